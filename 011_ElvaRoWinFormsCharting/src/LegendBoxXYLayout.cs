@@ -1062,18 +1062,18 @@ internal class LegendBoxXYLayout
 					RectangleRD labelRect = measureText(minText, valueFont);
 					int minLabelWidth = (int)labelRect.Width;
 					// Assumes at least one step, since the last step is read after the loop.
-					int stepCount = layer.m_palette.natme.Count;
+					int stepCount = layer.m_palette.m_listSortedPaletteStepsForLegendBox.Count;
 					// The last step is measured separately below, so this loop covers all steps
 					// but the last.
 					for (int i = 0; i < stepCount - 1; i++)
 					{
-						labelRect = measureText(layer.m_palette.natme[i].m_dMaxValue.ToString(layer.m_strLegendBoxValuesFormat), valueFont);
+						labelRect = measureText(layer.m_palette.m_listSortedPaletteStepsForLegendBox[i].m_dMaxValue.ToString(layer.m_strLegendBoxValuesFormat), valueFont);
 						if (maxLabelWidth < labelRect.Width)
 						{
 							maxLabelWidth = (int)labelRect.Width;
 						}
 					}
-					labelRect = measureText(layer.m_palette.natme[stepCount - 1].m_dMaxValue.ToString(layer.m_strLegendBoxValuesFormat), valueFont);
+					labelRect = measureText(layer.m_palette.m_listSortedPaletteStepsForLegendBox[stepCount - 1].m_dMaxValue.ToString(layer.m_strLegendBoxValuesFormat), valueFont);
 					int lastLabelWidth = (int)labelRect.Width;
 					if (maxLabelWidth < minLabelWidth)
 					{
@@ -1311,7 +1311,7 @@ internal class LegendBoxXYLayout
 			int stepCount = (palette.m_listSteps != null) ? palette.m_listSteps.Count : 0;
 			// Rebuilds the cached step lists whenever their counts no longer match the steps, so
 			// the indexing below stays in range.
-			if (palette.natmd == null || palette.natmd.Count != stepCount || palette.natme == null || palette.natme.Count != stepCount)
+			if (palette.m_listSortedScaledPaletteSteps == null || palette.m_listSortedScaledPaletteSteps.Count != stepCount || palette.m_listSortedPaletteStepsForLegendBox == null || palette.m_listSortedPaletteStepsForLegendBox.Count != stepCount)
 			{
 				palette.ysrip();
 			}
@@ -1338,9 +1338,9 @@ internal class LegendBoxXYLayout
 					}
 					minLabelHeight = (int)labelRect.Height;
 				}
-				for (int i = 0; i < palette.natme.Count; i++)
+				for (int i = 0; i < palette.m_listSortedPaletteStepsForLegendBox.Count; i++)
 				{
-					if (palette.natme[i].m_bShowLegendLabel)
+					if (palette.m_listSortedPaletteStepsForLegendBox[i].m_bShowLegendLabel)
 					{
 						label = FormatPaletteValue(series, palette, i);
 						labelRect = measureText(label, valueFont);
@@ -1350,7 +1350,7 @@ internal class LegendBoxXYLayout
 						}
 						// Only the last step's label is tracked for width, because it hangs past
 						// the scale end.
-						if (i == palette.natme.Count - 1)
+						if (i == palette.m_listSortedPaletteStepsForLegendBox.Count - 1)
 						{
 							if (maxLastLabelWidth < labelRect.Width)
 							{
@@ -2097,14 +2097,14 @@ internal class LegendBoxXYLayout
 	internal static bool MeasurePaletteLabels(LightningChart.delegateMeasureString measureText, object series, ValueRangePalette palette, SharedFont font, ref int minLabelWidth, ref int lastLabelWidth, ref int widestLabel)
 	{
 		bool hasLabels = HasPaletteLabels(palette);
-		if (hasLabels && palette != null && 0 < palette.natme.Count)
+		if (hasLabels && palette != null && 0 < palette.m_listSortedPaletteStepsForLegendBox.Count)
 		{
-			int count = palette.natme.Count;
+			int count = palette.m_listSortedPaletteStepsForLegendBox.Count;
 			if (palette.m_bShowMinValueLegendLabel)
 			{
 				minLabelWidth = (int)measureText(FormatPaletteValue(series, palette, -1), font).Width;
 			}
-			if (palette.natme[count - 1].m_bShowLegendLabel)
+			if (palette.m_listSortedPaletteStepsForLegendBox[count - 1].m_bShowLegendLabel)
 			{
 				lastLabelWidth = (int)measureText(FormatPaletteValue(series, palette, count - 1), font).Width;
 			}
@@ -2118,7 +2118,7 @@ internal class LegendBoxXYLayout
 			}
 			for (int i = 0; i < count - 1; i++)
 			{
-				if (palette.natme[i].m_bShowLegendLabel)
+				if (palette.m_listSortedPaletteStepsForLegendBox[i].m_bShowLegendLabel)
 				{
 					int labelWidth = (int)measureText(FormatPaletteValue(series, palette, i), font).Width;
 					if (widestLabel < labelWidth)
@@ -2140,11 +2140,11 @@ internal class LegendBoxXYLayout
 		bool result = false;
 		if (palette != null)
 		{
-			int count = palette.natme.Count;
+			int count = palette.m_listSortedPaletteStepsForLegendBox.Count;
 			result = (palette.m_bShowMinValueLegendLabel && 0 < count);
 			for (int i = 0; i < count; i++)
 			{
-				if (palette.natme[i].m_bShowLegendLabel)
+				if (palette.m_listSortedPaletteStepsForLegendBox[i].m_bShowLegendLabel)
 				{
 					result = true;
 					break;
@@ -2161,7 +2161,7 @@ internal class LegendBoxXYLayout
 	/// </summary>
 	internal static string FormatPaletteValue(object series, ValueRangePalette palette, int stepIndex)
 	{
-		string text = palette.ysril((stepIndex < 0) ? palette.m_dMinValue : palette.natme[stepIndex].m_dMaxValue);
+		string text = palette.ysril((stepIndex < 0) ? palette.m_dMinValue : palette.m_listSortedPaletteStepsForLegendBox[stepIndex].m_dMaxValue);
 		if (!string.IsNullOrEmpty(text))
 		{
 			return text;
@@ -2174,7 +2174,7 @@ internal class LegendBoxXYLayout
 			{
 				return null;
 			}
-			double value = (stepIndex < 0) ? palette.m_dMinValue : palette.natme[stepIndex].m_dMaxValue;
+			double value = (stepIndex < 0) ? palette.m_dMinValue : palette.m_listSortedPaletteStepsForLegendBox[stepIndex].m_dMaxValue;
 			if (series is SurfaceSeries3DBase)
 			{
 				AxisBase axis = (series as SurfaceSeries3DBase).natwb;

@@ -67,6 +67,12 @@ namespace ElvaRo.WinForms.Charting
 		[NonSerialized]
 		internal List<PaletteStep> m_listStepsFiltered = new List<PaletteStep>();
 
+		/// <summary>
+		/// The steps sorted and scaled for rendering, and the sorted steps shown in the legend box.
+		/// </summary>
+		internal List<PaletteStep> m_listSortedScaledPaletteSteps = new List<PaletteStep>();
+		internal List<PaletteStep> m_listSortedPaletteStepsForLegendBox = new List<PaletteStep>();
+
 		#endregion
 
 		/// <summary>

@@ -16,4 +16,9 @@ internal class BarGroup
 	internal int BarIndex;
 	internal double BarWidth;
 	internal List<BarSeries> SeriesList = new List<BarSeries>();
+	// The chart's layout of the group: its centre pixel, the summed bar thickness and the summed
+	// absolute values (016's BarGroupData m_iCenterCoord, m_iBarsThicknessSum, m_dAbsValuesSum).
+	internal int CenterCoord;
+	internal int TotalThickness;
+	internal double AbsSum;
 }

@@ -3635,7 +3635,7 @@ internal class tawae : IDisposable
         }
         if (shapeStyle.m_enumGradientFill == ElvaRo.WPF.Charting.GradientFillPoint.Linear
             || shapeStyle.m_enumGradientFill == default(ElvaRo.WPF.Charting.GradientFillPoint)
-            || shapeStyle.m_color1 == shapeStyle.m_color2)
+            || shapeStyle.m_color1RD == shapeStyle.m_color2RD)
         {
             vertices = new ElvaRo.RenderingDefinitions.PointFloat[points.Length * 2 * 3];
             int vertexIndex = 0;
@@ -3785,7 +3785,7 @@ internal class tawae : IDisposable
     /// either after or before the rectangle is applied, depending on clipBeforeExclusion. A
     /// non-negative onlyIndex draws that one series.
     /// </summary>
-    internal void rbhns(global::ElvaRo.RenderingEngine.DrawData primitive, tavxg seriesInfo, bool clipBeforeExclusion, int onlyIndex)
+    internal void rbhns(global::ElvaRo.RenderingEngine.DrawData primitive, ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties seriesInfo, bool clipBeforeExclusion, int onlyIndex)
     {
         tawac container = primitive as tawac;
         if (container == null)
@@ -3975,7 +3975,7 @@ internal class tawae : IDisposable
     /// Builds or refreshes the container's line primitives for each series from samples, point
     /// arrays or block-stored points. An existing container is updated, not replaced.
     /// </summary>
-    internal void rbhnu(ref global::ElvaRo.RenderingEngine.DrawData primitive, double[][,] pointData, float[][][] sampleBlocks, double[][][,] pointBlocks, tavxg seriesInfo, taweb segmentInfo)
+    internal void rbhnu(ref global::ElvaRo.RenderingEngine.DrawData primitive, double[][,] pointData, float[][][] sampleBlocks, double[][][,] pointBlocks, ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties seriesInfo, taweb segmentInfo)
     {
         tawac container = primitive as tawac;
         if (container == null)
@@ -4071,7 +4071,7 @@ internal class tawae : IDisposable
         }
     }
 
-    private void rbhnv(tavxg seriesInfo, taweb segmentInfo, tawac container, int seriesCount, int seriesIndex, tawab linePrimitive, ElvaRo.WPF.Charting.PointFloat[] samples)
+    private void rbhnv(ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties seriesInfo, taweb segmentInfo, tawac container, int seriesCount, int seriesIndex, tawab linePrimitive, ElvaRo.WPF.Charting.PointFloat[] samples)
     {
         float segmentTop = segmentInfo.rblcf[seriesIndex];
         float segmentHeight = segmentInfo.rblcg[seriesIndex];
@@ -4100,7 +4100,7 @@ internal class tawae : IDisposable
         container.rbhlg[seriesIndex] = linePrimitive;
     }
 
-    private void rbhnv(tavxg seriesInfo, taweb segmentInfo, tawac container, int seriesCount, int seriesIndex, tawab linePrimitive, ElvaRo.WPF.Charting.PointDouble2D[] seriesPoints)
+    private void rbhnv(ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties seriesInfo, taweb segmentInfo, tawac container, int seriesCount, int seriesIndex, tawab linePrimitive, ElvaRo.WPF.Charting.PointDouble2D[] seriesPoints)
     {
         float segmentTop = segmentInfo.rblcf[seriesIndex];
         float segmentHeight = segmentInfo.rblcg[seriesIndex];

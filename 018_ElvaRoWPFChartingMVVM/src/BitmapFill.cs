@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Ids below zero mean no resource exists, so nothing is freed.
 			if (0 <= m_iResourceId)
 			{
-				tasnc.amwhv(m_chart, ref m_iResourceId);
+				tasnc.DisposeTexture(m_chart, ref m_iResourceId);
 			}
 		} // FreeResources
 		#endregion
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// changes; the next render creates a new one.
 				if (0 <= m_iResourceId)
 				{
-					tasnc.amwhv(m_chart, ref m_iResourceId);
+					tasnc.DisposeTexture(m_chart, ref m_iResourceId);
 				}
 
 				m_image = value;
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void OnImageTintColorChanged(Color value)
 		{
 			m_imageTintColorUI = value;
-			m_imageTintColor = tasnc.amwga(m_imageTintColorUI);
+			m_imageTintColor = tasnc.ToColorRD(m_imageTintColorUI);
 		} // OnImageTintColorChanged
 
 		/// <summary>Called when image alpha property is changed.</summary>
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						// Alpha is part of the built resource, so a change forces it to be
 						// rebuilt; only the tint and the layout keep the resource.
-						tasnc.amwhv(m_chart, ref m_iResourceId);
+						tasnc.DisposeTexture(m_chart, ref m_iResourceId);
 					}
 				}
 			}
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			// The copy gets the owner of the source, so both copies sit under the same parent.
-			BitmapFill o = new BitmapFill(source.amynb as IChartNode);
+			BitmapFill o = new BitmapFill(source.m_owner as IChartNode);
 
 			o.m_enumLayout = source.m_enumLayout;
 
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			try
 			{
 				p.OnImageChanged(newVal);
-				p.amxoy(0u, null);
+				p.InvalidateChart(0u, null);
 			}
 			catch(Exception)
 			{
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			p.OnImageTintColorChanged(newVal);
-			p.amxoy(0u, null);
+			p.InvalidateChart(0u, null);
 		} // ImageTintColorChangedCallback
 
 		internal static void ImageAlphaChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			p.OnImageAlphaChanged(newVal);
-			p.amxoy(0u, null);
+			p.InvalidateChart(0u, null);
 		} // ImageAlphaChangedCallback
 
 		internal static void LayoutChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			p.OnLayoutChanged(newVal);
-			p.amxoy(0u, null);
+			p.InvalidateChart(0u, null);
 		} // LayoutChangedCallback
 		#endregion
 		#endregion

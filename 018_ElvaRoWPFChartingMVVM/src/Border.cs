@@ -51,12 +51,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void SetColor1(Color color)
         {
             m_color1UI = color;
-            m_color1 = tasnc.amwga(m_color1UI);
+            m_color1 = tasnc.ToColorRD(m_color1UI);
         }
         private void SetColor2(Color color)
         {
             m_color2UI = color;
-            m_color2 = tasnc.amwga(m_color2UI);
+            m_color2 = tasnc.ToColorRD(m_color2UI);
         }
         /// <summary>
         /// Converts both UI colours, then pushes them into the dependency properties. The fields
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Skips repeat values, including the ones SyncColors writes back.
             if (border.m_color1UI == value) { return; }
             border.SetColor1(value);
-            border.amxoy();
+            border.InvalidateChart();
         }
 
         [Description("Gets or sets primary color. This is a dependency property.")]
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             var value = (Color)e.NewValue;
             if (border.m_color2UI == value) { return; }
             border.SetColor2(value);
-            border.amxoy();
+            border.InvalidateChart();
         }
         [Description("Gets or sets secondary color. This is a dependency property.")]
         [DefaultValue(typeof(Color), "Black")]
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             var value = (BorderType)e.NewValue;
             if (border.m_style == value) { return; }
             border.m_style = value;
-            border.amxoy();
+            border.InvalidateChart();
         }
         [Description("Gets or sets border style. This is a dependency property.")]
         [DefaultValue(BorderType.Inner)]
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             var value = (double)e.NewValue;
             if (border.m_dWidth == value) { return; }
             border.m_dWidth = value;
-            border.amxoy();
+            border.InvalidateChart();
         }
 
         /// <summary>

@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_dRadiusMax = rMax;
             UpdateDependencyProperties();
             // One angla call follows the batch, since the per-property callbacks stayed silent.
-            angla(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
     
         public override string ToString()
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (bounds.m_dAngleMinUI == value) { return; }
             bounds.m_dAngleMinUI = value;
             bounds.m_dAngleMin = MathRoutines.DegreesAsRadians(bounds.m_dAngleMinUI);
-            bounds.amxoy();
+            bounds.InvalidateChart();
         }
         [Description("Gets or sets angle minimum value. This is a dependency property.")]
         [DefaultValue(typeof(double), "0")]
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (bounds.m_dAngleMaxUI == value) { return; }
             bounds.m_dAngleMaxUI = value;
             bounds.m_dAngleMax = MathRoutines.DegreesAsRadians(bounds.m_dAngleMaxUI);
-            bounds.amxoy();
+            bounds.InvalidateChart();
         }
 
         [Description("Gets or sets angle maximum value. This is a dependency property.")]
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Radii take no conversion and no range check.
             if (bounds.m_dRadiusMin == value) { return; }
             bounds.m_dRadiusMin = value;
-            bounds.amxoy();
+            bounds.InvalidateChart();
         }
 
         [Description("Gets or sets radius minimum value. This is a dependency property.")]
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             var value = (double)e.NewValue;
             if (bounds.m_dRadiusMax == value) { return; }
             bounds.m_dRadiusMax = value;
-            bounds.amxoy();
+            bounds.InvalidateChart();
         }
         /// <summary>
         /// Pushes the fields into the dependency properties. Callers set the fields first.

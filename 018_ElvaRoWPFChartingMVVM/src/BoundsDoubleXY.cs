@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_dYMax = yMax;
             UpdateDependencyProperties();
             // A single angla call replaces the four amxoy calls the callbacks skipped.
-            angla(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // UpdateDependencyProperties.
             if (bounds.m_dXMin == value) { return; }
             bounds.m_dXMin = value;
-            bounds.amxoy();
+            bounds.InvalidateChart();
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             var value = (double)e.NewValue;
             if (bounds.m_dXMax == value) { return; }
             bounds.m_dXMax = value;
-            bounds.amxoy();
+            bounds.InvalidateChart();
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             var value = (double)e.NewValue;
             if (bounds.m_dYMin == value) { return; }
             bounds.m_dYMin = value;
-            bounds.amxoy();
+            bounds.InvalidateChart();
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             var value = (double)e.NewValue;
             if (bounds.m_dYMax == value) { return; }
             bounds.m_dYMax = value;
-            bounds.amxoy();
+            bounds.InvalidateChart();
         }
 
         /// <summary>

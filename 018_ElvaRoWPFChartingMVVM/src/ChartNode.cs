@@ -90,13 +90,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         void IChartNodeInt.OnChartObjectPropertyChanged(object sender, object e, uint eventNumber, string ownerMessageInfo)
         {
-            angla(sender, e, eventNumber, ownerMessageInfo);
+            ChildPropertyChanged(sender, e, eventNumber, ownerMessageInfo);
         }
 
         /// <summary>
         /// Passes a change up to the owner; a node without an owner ends the relay.
         /// </summary>
-        internal virtual void angla(object sender, object e, uint eventNumber, string ownerMessageInfo)
+        internal virtual void ChildPropertyChanged(object sender, object e, uint eventNumber, string ownerMessageInfo)
         {
             if (m_bIsDisposed)
                 throw new ObjectDisposedException(ToString(), "Trying to change property on disposed item.");
@@ -110,13 +110,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         bool IChartNodeInt.IsCallFromChild(IChartNodeInt chartObject)
         {
-            return anglb(chartObject);
+            return SetSubNodeOwners(chartObject);
         }
 
         /// <summary>
         /// Sets the owner of this node and takes its chart. Returns true when the owner changed.
         /// </summary>
-        internal virtual bool anglb(IChartNodeInt ownerNode)
+        internal virtual bool SetSubNodeOwners(IChartNodeInt ownerNode)
         {
             bool bChanged = false;
             LightningChart newChart = m_chart;
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 (member as IDisposable).Dispose();
             member = value;
             if (member is ChartNode)
-                (member as ChartNode).anglb(owner);
+                (member as ChartNode).SetSubNodeOwners(owner);
             else if (member == null && createAction != null)
                 createAction();
         }

@@ -101,8 +101,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_fontRef != null)
                 m_fontRef.Dispose();
 
-            m_fontSource = taspg.amwqd(taspf.amywy);
-            m_fontRef = tasnc.amtqa(m_fontSource, this);
+            m_fontSource = DefaultFonts.Create(FontUsage.amywy);
+            m_fontRef = tasnc.ToPlatFont(m_fontSource, this);
 
             // -- dependency prop. current value -- //
             SetCurrentValue(ContourLineLabels.FontProperty, m_fontRef);
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_fontRef.Dispose();
 
             m_fontRef = sfont_;
-            m_fontSource = tasnc.amwjm(m_fontRef);
+            m_fontSource = tasnc.ToSharedFont(m_fontRef);
 
             if (m_fontSource == null)
                 InitFont();
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void InitColor(Color color_)
         {
             m_colorUI = color_;
-            m_colorRD = tasnc.amwga(m_colorUI);
+            m_colorRD = tasnc.ToColorRD(m_colorUI);
         }
 
 
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             cll.m_bVisible = visible;
-            cll.amxoy(0u, null);
+            cll.InvalidateChart(0u, null);
         }
 
         internal static void OnFontPropertyChanged(DependencyObject dObj_, DependencyPropertyChangedEventArgs e_)
@@ -201,8 +201,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             ContourLineLabels cll = (ContourLineLabels)dObj_;
             WpfFont font = (WpfFont)e_.NewValue;
 
-            if (cll.m_fontRef != null && cll.m_fontRef.amynb == null)
-                cll.m_fontRef.anglb(cll);
+            if (cll.m_fontRef != null && cll.m_fontRef.m_owner == null)
+                cll.m_fontRef.SetSubNodeOwners(cll);
 
             // A repeated non-null instance returns here. A null font is always applied and then
             // calls amxoy.
@@ -210,11 +210,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             if (font != null)
-                font.anglb(cll);
+                font.SetSubNodeOwners(cll);
 
             cll.m_fontRef = font;
-            cll.m_fontSource = tasnc.amwjm(cll.m_fontRef);
-            cll.amxoy(0u, null);
+            cll.m_fontSource = tasnc.ToSharedFont(cll.m_fontRef);
+            cll.InvalidateChart(0u, null);
         }
 
         internal static void OnColorPropertyChanged(DependencyObject dObj_, DependencyPropertyChangedEventArgs e_)
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Going through InitColor keeps m_colorRD matching the new m_colorUI.
             cll.InitColor(color);
-            cll.amxoy(0u, null);
+            cll.InvalidateChart(0u, null);
         }
 
         internal static void OnLabelsNumberFormatPropertyChanged(DependencyObject dObj_, DependencyPropertyChangedEventArgs e_)
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             cll.m_strLabelsNumberFormat = numberFormat;
-            cll.amxoy(0u, null);
+            cll.InvalidateChart(0u, null);
         }
 
         public override string ToString()

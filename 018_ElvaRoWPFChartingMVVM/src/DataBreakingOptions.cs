@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             str.m_bEnabled = enabled;
-            str.amxoy(0u, null);
+            str.InvalidateChart(0u, null);
         }
 
         internal static void OnValuePropertyChanged(DependencyObject dObj_, DependencyPropertyChangedEventArgs e_)
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             dbo.m_dValue = dbValue;
             // The flag is updated together with m_dValue, before amxoy runs.
             dbo.m_bValueIsNaN = double.IsNaN(dbValue);
-            dbo.amxoy(0u, null);
+            dbo.InvalidateChart(0u, null);
         }
 
         public override string ToString()

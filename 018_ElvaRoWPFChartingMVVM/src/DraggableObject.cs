@@ -164,9 +164,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		    m_pointMouseMoveValuePosition = new SeriesXY.PointDouble2D(double.NaN, double.NaN);
 		}
 
-        internal override bool anglq(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, PositionOverStatus overStatus, bool dontAllowCursorChange, bool isOutsideGraphArea, bool isCursorInsideResizingMargin)
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, PositionOverStatus overStatus, bool dontAllowCursorChange, bool isOutsideGraphArea, bool isCursorInsideResizingMargin)
         {
-		    bool bNeedsRedraw = base.anglq(eventArgs, eventType, overStatus, dontAllowCursorChange, isOutsideGraphArea, isCursorInsideResizingMargin);
+		    bool bNeedsRedraw = base.InteractiveDeviceStateChanged(eventArgs, eventType, overStatus, dontAllowCursorChange, isOutsideGraphArea, isCursorInsideResizingMargin);
 
             // Begin dragging?
             if (m_interactionState == InteractionState.Selecting && eventType == UserInteractiveDeviceEventType.Moved)
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_bDraggedByUser = false;
 			// Raising a property change makes the item redraw from its original, non-dragged
 			// settings.
-			angla(this, this, 0, "");
+			ChildPropertyChanged(this, this, 0, "");
 		}
 
         #endregion methods

@@ -182,9 +182,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		
 
 		#region InternalIndexed
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
-			bool returnValue = base.anglb(owner);
+			bool returnValue = base.SetSubNodeOwners(owner);
 			// Restores a missing bitmap fill, so later code can rely on it not being null.
 			if (null == m_bitmapFill) 
 			{

@@ -958,7 +958,7 @@ internal class GdiRenderer : IDisposable
       int hResult = Marshal.GetHRForException(ex);
       if (hResult == OverflowHResult || hResult == GenericErrorHResult)
       {
-        m_chart.amxpa(MessageSeverity.Information, MessageType.DrawingOfImageFailed, this, tastd.anfys(15542), ex.StackTrace, false, ex);
+        m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.DrawingOfImageFailed, this, tastd.anfys(15542), ex.StackTrace, false, ex);
       }
     }
 
@@ -1065,7 +1065,7 @@ internal class GdiRenderer : IDisposable
     }
 
     RenderPrimitive line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.amvjk : RenderPrimitive.PrimitiveKind.amvjl);
-    line.StrokePen = new Pen(tasnc.amwjk(style.amvlw));
+    line.StrokePen = new Pen(tasnc.amwjk(style.m_color));
     line.StrokePen.Width = (float)style.m_dWidth;
     line.StrokePen.DashStyle = DashStyle.Custom;
     ApplyCaps(line.StrokePen, roundCaps);
@@ -1146,7 +1146,7 @@ internal class GdiRenderer : IDisposable
     }
     else
     {
-      line.StrokePen = new Pen(tasnc.amwjk(style.amvlw));
+      line.StrokePen = new Pen(tasnc.amwjk(style.m_color));
     }
 
     // Returns null when no colour array was supplied, even though a plain pen was created.
@@ -1287,7 +1287,7 @@ internal class GdiRenderer : IDisposable
 
     foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text in texts)
     {
-      Brush brush = new SolidBrush(tasnc.amwjk(text.amvlw));
+      Brush brush = new SolidBrush(tasnc.amwjk(text.m_color));
       RectangleRD textBounds = MeasureText(text.amvlq, text.amuxw);
       float width = textBounds.Width;
       float height = textBounds.Height;
@@ -1331,20 +1331,20 @@ internal class GdiRenderer : IDisposable
       float shiftY = 0f;
       // The alignment shifts the rotated text so that its bounding box ends or starts at the
       // anchor. With the other value it stays centred.
-      if (text.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.amutu)
+      if (text.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Near)
       {
         shiftX = -maxX;
       }
-      else if (text.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.amutv)
+      else if (text.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Far)
       {
         shiftX = -minX;
       }
 
-      if (text.amvly == global::ElvaRo.RenderingDefinitions.Alignment.amutu)
+      if (text.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Near)
       {
         shiftY = -maxY;
       }
-      else if (text.amvly == global::ElvaRo.RenderingDefinitions.Alignment.amutv)
+      else if (text.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Far)
       {
         shiftY = -minY;
       }
@@ -1975,7 +1975,7 @@ internal class GdiRenderer : IDisposable
         {
           if (m_chart != null)
           {
-            m_chart.amxpa(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, tastd.anfys(15178), new System.Diagnostics.StackTrace().ToString(), false, null);
+            m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, tastd.anfys(15178), new System.Diagnostics.StackTrace().ToString(), false, null);
           }
 
           return shapes;
@@ -2600,7 +2600,7 @@ internal class GdiRenderer : IDisposable
     int count = points.Length;
     PointFloat lineStart = new PointFloat(points[0].X, points[0].Y);
     PointFloat lineEnd = new PointFloat(points[count - 1].X, points[count - 1].Y);
-    ColorRD color = style.amvlw;
+    ColorRD color = style.m_color;
 
     if (startArrow == ArrowStyle.Arrow || startArrow == ArrowStyle.Caliper)
     {
@@ -2631,20 +2631,20 @@ internal class GdiRenderer : IDisposable
         startShapes.Add(CreateTriangles(ToPointFloats(head), color, false));
         if (startArrow == ArrowStyle.Caliper)
         {
-          global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData caliper = CreateSolidMarker(style.amvlw, Shape.Rectangle, (float)MathRoutines.RadiansAsDegrees(-angle), arrowWidth, 1d);
+          global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData caliper = CreateSolidMarker(style.m_color, Shape.Rectangle, (float)MathRoutines.RadiansAsDegrees(-angle), arrowWidth, 1d);
           startShapes.Add(CreatePoints(new PointFloat[] { points[0] }, caliper, PointColoringTarget.Off, null));
         }
       }
     }
     else if (startArrow == ArrowStyle.Circle)
     {
-      global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData circle = CreateSolidMarker(style.amvlw, Shape.Circle, 0d, style.m_dWidth * 3d, style.m_dWidth * 3d);
+      global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData circle = CreateSolidMarker(style.m_color, Shape.Circle, 0d, style.m_dWidth * 3d, style.m_dWidth * 3d);
       startShapes = new List<RenderPrimitive>();
       startShapes.Add(CreatePoints(new PointFloat[] { points[0] }, circle, PointColoringTarget.Off, null));
     }
     else if (startArrow == ArrowStyle.Square)
     {
-      global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData square = CreateSolidMarker(style.amvlw, Shape.Rectangle, 0d, style.m_dWidth * 3d, style.m_dWidth * 3d);
+      global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData square = CreateSolidMarker(style.m_color, Shape.Rectangle, 0d, style.m_dWidth * 3d, style.m_dWidth * 3d);
       startShapes = new List<RenderPrimitive>();
       startShapes.Add(CreatePoints(new PointFloat[] { points[0] }, square, PointColoringTarget.Off, null));
     }
@@ -2674,20 +2674,20 @@ internal class GdiRenderer : IDisposable
         endShapes.Add(CreateTriangles(ToPointFloats(head), color, false));
         if (endArrow == ArrowStyle.Caliper)
         {
-          global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData caliper = CreateSolidMarker(style.amvlw, Shape.Rectangle, MathRoutines.RadiansAsDegrees(-angle) + 180d, arrowWidth, 1d);
+          global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData caliper = CreateSolidMarker(style.m_color, Shape.Rectangle, MathRoutines.RadiansAsDegrees(-angle) + 180d, arrowWidth, 1d);
           endShapes.Add(CreatePoints(new PointFloat[] { points[count - 1] }, caliper, PointColoringTarget.Off, null));
         }
       }
     }
     else if (endArrow == ArrowStyle.Circle)
     {
-      global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData circle = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData(style.amvlw, GradientFillPoint.Solid, Shape.Circle, style.m_dWidth * 3d, style.m_dWidth * 3d);
+      global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData circle = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData(style.m_color, GradientFillPoint.Solid, Shape.Circle, style.m_dWidth * 3d, style.m_dWidth * 3d);
       endShapes = new List<RenderPrimitive>();
       endShapes.Add(CreatePoints(new PointFloat[] { points[count - 1] }, circle, PointColoringTarget.Off, null));
     }
     else if (endArrow == ArrowStyle.Square)
     {
-      global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData square = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData(style.amvlw, GradientFillPoint.Solid, Shape.Rectangle, style.m_dWidth * 3d, style.m_dWidth * 3d);
+      global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData square = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData(style.m_color, GradientFillPoint.Solid, Shape.Rectangle, style.m_dWidth * 3d, style.m_dWidth * 3d);
       endShapes = new List<RenderPrimitive>();
       endShapes.Add(CreatePoints(new PointFloat[] { points[count - 1] }, square, PointColoringTarget.Off, null));
     }
@@ -3013,7 +3013,7 @@ internal class GdiRenderer : IDisposable
     // Other fills use a four-triangle fan from the centre.
     if (style.m_enumGradientFill == GradientFillPoint.Linear
       || style.m_enumGradientFill == default(GradientFillPoint)
-      || style.amyme == style.amymf)
+      || style.m_color1 == style.m_color2)
     {
       vertices = new PointFloat[points.Length * 2 * 3];
       int index = 0;
@@ -3078,7 +3078,7 @@ internal class GdiRenderer : IDisposable
     }
 
     RenderPrimitive line = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvjk);
-    line.StrokePen = new Pen(tasnc.amwjk(style.amvlw));
+    line.StrokePen = new Pen(tasnc.amwjk(style.m_color));
     line.StrokePen.Width = 2f;
     line.StrokePen.DashStyle = DashStyle.Custom;
     line.StrokePen.EndCap = LineCap.Flat;

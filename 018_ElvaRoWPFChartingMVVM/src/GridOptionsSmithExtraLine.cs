@@ -59,11 +59,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Update gridlines
         /// </summary>
-        internal override bool anglb(IChartNodeInt node)
+        internal override bool SetSubNodeOwners(IChartNodeInt node)
         {
             // Adds nothing to the base update; the owning GridOptionsSmith combines this result
             // into its own dirty flag.
-            return base.anglb(node);
+            return base.SetSubNodeOwners(node);
         }
 
         #endregion

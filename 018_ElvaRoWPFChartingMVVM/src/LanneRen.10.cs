@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // All three lists are rebuilt from scratch on every call, so annotations removed or
             // hidden since the last frame drop out.
-            amxfu.Clear();
+            m_listDrawedAnnotations.Clear();
             amxfz.Clear();
             amxgb.Clear();
             if (m_viewXY.m_listAnnotations != null)
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (IsAnnotationInRange(ann))
                 {
-                    amxfu.Add(ann);
+                    m_listDrawedAnnotations.Add(ann);
                 }
             }
             IList<AnnotationXY> listAhead = amxgb;
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (IsAnnotationInRange(ann))
                 {
-                    amxfu.Add(ann);
+                    m_listDrawedAnnotations.Add(ann);
                 }
             }
         }
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get
             {
                 // Total height minus two margins. For example, 600 - 40 - 20 gives 540.
-                return m_iClientSizeW - amxgg - amxgi;
+                return m_iClientSizeW - m_iMarginLeft - amxgi;
             }
         }
 

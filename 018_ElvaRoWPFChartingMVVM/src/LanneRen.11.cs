@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         return;
       }
 
-      this.m_view3D.anglb(this);
+      this.m_view3D.SetSubNodeOwners(this);
 
       // The flag is cleared right after angma, so angma runs once each time the flag is set, not
       // on every frame.
@@ -99,9 +99,9 @@ namespace ElvaRo.WPF.ChartingMVVM
       {
         foreach (PointLineSeries3D series in this.m_view3D.m_listPointLineSeries3D)
         {
-          if (series.amynb == null || series.m_chart == null)
+          if (series.m_owner == null || series.m_chart == null)
           {
-            series.anglb(this.m_view3D);
+            series.SetSubNodeOwners(this.m_view3D);
           }
           // The break stops at the first CompactPointsColor series, so series after it do not get
           // the anglb call in this loop.
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
           if (light.m_bEnabled)
           {
-            light?.anglb(this.m_view3D);
+            light?.SetSubNodeOwners(this.m_view3D);
 
             if (light.m_type == LightType.Classic)
             {
@@ -236,69 +236,69 @@ namespace ElvaRo.WPF.ChartingMVVM
         var closestToCamAndVisiableWalls = new List<WallBase>();
         if (null != this.m_view3D.m_wallBack && this.m_view3D.m_wallBack.m_bVisible)
         {
-          this.m_view3D.m_wallBack.anglb(this.m_view3D);
+          this.m_view3D.m_wallBack.SetSubNodeOwners(this.m_view3D);
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallBack);
 
-          if (this.m_view3D.m_wallBack.anbiq)
+          if (this.m_view3D.m_wallBack.m_bIsDrawDataDirty)
           {
-            this.m_view3D.m_wallBack.anbbk();
+            this.m_view3D.m_wallBack.RebuildDrawData();
           }
         }
         if (null != this.m_view3D.m_wallFront && this.m_view3D.m_wallFront.m_bVisible)
         {
-          this.m_view3D.m_wallFront.anglb(this.m_view3D);
+          this.m_view3D.m_wallFront.SetSubNodeOwners(this.m_view3D);
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallFront);
 
-          if (this.m_view3D.m_wallFront.anbiq)
+          if (this.m_view3D.m_wallFront.m_bIsDrawDataDirty)
           {
-            this.m_view3D.m_wallFront.anbbk();
+            this.m_view3D.m_wallFront.RebuildDrawData();
           }
         }
 
         if (null != this.m_view3D.m_wallBottom && this.m_view3D.m_wallBottom.m_bVisible)
         {
-          this.m_view3D.m_wallBottom.anglb(this.m_view3D);
+          this.m_view3D.m_wallBottom.SetSubNodeOwners(this.m_view3D);
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallBottom);
 
-          if (this.m_view3D.m_wallBottom.anbiq)
+          if (this.m_view3D.m_wallBottom.m_bIsDrawDataDirty)
           {
-            this.m_view3D.m_wallBottom.anbbk();
+            this.m_view3D.m_wallBottom.RebuildDrawData();
           }
         }
         if (null != this.m_view3D.m_wallTop && this.m_view3D.m_wallTop.m_bVisible)
         {
-          this.m_view3D.m_wallTop.anglb(this.m_view3D);
+          this.m_view3D.m_wallTop.SetSubNodeOwners(this.m_view3D);
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallTop);
 
-          if (this.m_view3D.m_wallTop.anbiq)
+          if (this.m_view3D.m_wallTop.m_bIsDrawDataDirty)
           {
-            this.m_view3D.m_wallTop.anbbk();
+            this.m_view3D.m_wallTop.RebuildDrawData();
           }
         }
         if (null != this.m_view3D.m_wallLeft && this.m_view3D.m_wallLeft.m_bVisible)
         {
-          this.m_view3D.m_wallLeft.anglb(this.m_view3D);
+          this.m_view3D.m_wallLeft.SetSubNodeOwners(this.m_view3D);
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallLeft);
 
-          if (this.m_view3D.m_wallLeft.anbiq)
+          if (this.m_view3D.m_wallLeft.m_bIsDrawDataDirty)
           {
-            this.m_view3D.m_wallLeft.anbbk();
+            this.m_view3D.m_wallLeft.RebuildDrawData();
           }
         }
         if (null != this.m_view3D.m_wallRight && this.m_view3D.m_wallRight.m_bVisible)
         {
-          this.m_view3D.m_wallRight.anglb(this.m_view3D);
+          this.m_view3D.m_wallRight.SetSubNodeOwners(this.m_view3D);
 
           closestToCamAndVisiableWalls.Add(this.m_view3D.m_wallRight);
 
-          if (this.m_view3D.m_wallRight.anbiq)
+          if (this.m_view3D.m_wallRight.m_bIsDrawDataDirty)
           {
-            this.m_view3D.m_wallRight.anbbk();
+            this.m_view3D.m_wallRight.RebuildDrawData();
           }
         }
 
@@ -543,11 +543,11 @@ namespace ElvaRo.WPF.ChartingMVVM
       inPoints3[1] = farWorldFixed + new Vector3(0, 0, arrowWidthClip); //zAxis
 
       global::ElvaRo.RenderingEngine.DrawData model1 = rd.MakeLineDrawData3D(inPoints, true, arrowHeadLength, global::tasiu.amsyx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
-        global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, this.m_view3D.m_orientationArrowsOptions.anbke, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim);
+        global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_view3D.m_orientationArrowsOptions.anbke, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
       global::ElvaRo.RenderingEngine.DrawData model2 = rd.MakeLineDrawData3D(inPoints2, true, arrowHeadLength, global::tasiu.amsyx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
-        global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, this.m_view3D.m_orientationArrowsOptions.anbkf, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim);
+        global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_view3D.m_orientationArrowsOptions.anbkf, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
       global::ElvaRo.RenderingEngine.DrawData model3 = rd.MakeLineDrawData3D(inPoints3, true, arrowHeadLength, global::tasiu.amsyx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
-        global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, this.m_view3D.m_orientationArrowsOptions.anbkg, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim);
+        global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_view3D.m_orientationArrowsOptions.anbkg, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 
       // The rotation is applied before the translation, so each head is turned to its axis and
       // then moved to the arrow tip. The y head needs no rotation.
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     private void amxrk()
     {
       // No highlight when anbmg is 0.
-      if (this.m_view3D == null || this.m_view3D.anbmg == 0)
+      if (this.m_view3D == null || this.m_view3D.m_eZoomBoxStyle == 0)
       {
         return;
       }
@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.m_rd.SetTransform(global::tashx.amvet, global::SharpDX.Matrix.Identity);
 
         this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, true);
-        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.amtzx);
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.None);
 
         var chyData = new RenderingEngineBase.smchy();
         // highlight color
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       v[5] = direction * length;
 
       global::ElvaRo.RenderingEngine.DrawData model = this.m_rd.MakeLineDrawData3D(v, true, lengthHead, global::tasiu.amtyv, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
-        global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, color, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim);
+        global::ElvaRo.RenderingDefinitions.LineAntialias.None, color, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
       this.m_rd.DrawWithDrawData(model);
 
       global::ElvaRo.RenderingEngine.DrawData.Dispose(model);
@@ -687,11 +687,11 @@ namespace ElvaRo.WPF.ChartingMVVM
               vectorRectangleTransparentWhite.Add(rect);
             }
 
-            if (rect.anbiq)
+            if (rect.m_bIsDrawDataDirty)
             {
-              rect?.anglb(this.m_view3D);
+              rect?.SetSubNodeOwners(this.m_view3D);
 
-              rect.anbbk();
+              rect.RebuildDrawData();
             }
 
             drawings++;
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.anbdo);
 
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvao, true);
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.amtzx);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvah, global::tashu.None);
 
       rd.SetSamplerState(0, SamplerState.AddressU, global::tashw.amvee);
       rd.SetSamplerState(0, SamplerState.AddressV, global::tashw.amvee);
@@ -759,14 +759,14 @@ namespace ElvaRo.WPF.ChartingMVVM
           {
             // The texture is made again when there is none yet (negative id) or when amuoj reports
             // it for the current id.
-            if (rectFill.amtqi < 0 || rd.IsTextureDisposed(rectFill.amtqi))
+            if (rectFill.m_texture < 0 || rd.IsTextureDisposed(rectFill.m_texture))
             {
-              rectFill.amtqi =
+              rectFill.m_texture =
                 rd.CreateTexture(rectFill.amylu, rectFill.m_iImageAlpha);
             }
           }
 
-          rd.SetTexture(0, rectFill.amtqi);
+          rd.SetTexture(0, rectFill.m_texture);
 
           visibility = rectFill.m_iImageAlpha;
         }
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         if (rect.IsHighlighted())
         {
-          var chyData = rectFill.m_material.anbah;
+          var chyData = rectFill.m_material.m_material;
 
           var color = chyData.amwvw;
           if (rect.m_mouseHighlight == Highlight.Blink)
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.ChartingMVVM
           }
           else if (rect.m_mouseHighlight == Highlight.Simple)
           {
-            color = global::tasnc.amwga(DefaultColors.amysl);
+            color = global::tasnc.ToColorRD(DefaultColors.amysl);
           }
 
           var hiData = new RenderingEngineBase.smchy();
@@ -812,20 +812,20 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
           // The shared material is changed only for this draw and restored at 754, so the image
           // alpha does not build up over frames.
-          var curValue = rectFill.m_material.anbah.amvok;
+          var curValue = rectFill.m_material.m_material.amvok;
 
           if (visibility < 255)
           {
-            rectFill.m_material.anbah.amvok = RenderingDefinitions.ColorRD.FromArgb(visibility,
-              rectFill.m_material.anbah.amvok);
+            rectFill.m_material.m_material.amvok = RenderingDefinitions.ColorRD.FromArgb(visibility,
+              rectFill.m_material.m_material.amvok);
           }
 
-          this.m_rd.SetMaterial(rectFill.m_material.anbah);
+          this.m_rd.SetMaterial(rectFill.m_material.m_material);
 
-          rectFill.m_material.anbah.amvok = curValue;
+          rectFill.m_material.m_material.amvok = curValue;
         }
 
-        this.m_rd.DrawWith3DDrawData(rect.amtxb);
+        this.m_rd.DrawWith3DDrawData(rect.m_dd);
 
         if (rectFill.m_bUseImage)
         {

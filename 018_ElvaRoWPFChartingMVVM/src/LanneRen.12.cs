@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				foreach (var p in listPolygonsForThisPass)
 				{
 					if (p.m_bSetupMatrix)
-						p.anbbk();
+						p.RebuildDrawData();
 
 					if (p.m_mtxTransform != null)
 					{
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							else if (p.m_mouseHighlight == Highlight.Simple)
 							{
-								eColor = tasnc.amwga(DefaultColors.amysl);
+								eColor = tasnc.ToColorRD(DefaultColors.amysl);
 							}
 
 							// A separate material is built from the stored one, so the highlight
@@ -169,12 +169,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// Centres are mapped through each polygon's normalisation strategy with the view
 			// dimensions, so the distance is measured in the same space as the camera eye.
-			float p1x = (float)p1.StrategyNormalizedX.anewg(p1.m_vecCenter.X, m_view3D.m_dimensions.m_dWidth);
-			float p1y = (float)p1.StrategyNormalizedY.anewg(p1.m_vecCenter.Y, m_view3D.m_dimensions.m_dHeight);
-			float p1z = (float)p1.StrategyNormalizedZ.anewg(p1.m_vecCenter.Z, m_view3D.m_dimensions.m_dDepth);
-			float p2x = (float)p2.StrategyNormalizedX.anewg(p2.m_vecCenter.X, m_view3D.m_dimensions.m_dWidth);
-			float p2y = (float)p2.StrategyNormalizedY.anewg(p2.m_vecCenter.Y, m_view3D.m_dimensions.m_dHeight);
-			float p2z = (float)p2.StrategyNormalizedZ.anewg(p2.m_vecCenter.Z, m_view3D.m_dimensions.m_dDepth);
+			float p1x = (float)p1.StrategyNormalizedX.ValueToCoordW(p1.m_vecCenter.X, m_view3D.m_dimensions.m_dWidth);
+			float p1y = (float)p1.StrategyNormalizedY.ValueToCoordW(p1.m_vecCenter.Y, m_view3D.m_dimensions.m_dHeight);
+			float p1z = (float)p1.StrategyNormalizedZ.ValueToCoordW(p1.m_vecCenter.Z, m_view3D.m_dimensions.m_dDepth);
+			float p2x = (float)p2.StrategyNormalizedX.ValueToCoordW(p2.m_vecCenter.X, m_view3D.m_dimensions.m_dWidth);
+			float p2y = (float)p2.StrategyNormalizedY.ValueToCoordW(p2.m_vecCenter.Y, m_view3D.m_dimensions.m_dHeight);
+			float p2z = (float)p2.StrategyNormalizedZ.ValueToCoordW(p2.m_vecCenter.Z, m_view3D.m_dimensions.m_dDepth);
 
 			Vector3 vec1 = new Vector3(p1x, p1y, p1z);
 			Vector3 vec2 = new Vector3(p2x, p2y, p2z);
@@ -193,12 +193,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private int amxrq(Rectangle3D r1, Rectangle3D r2)
 		{
-			float p1x = (float)r1.StrategyNormalizedX.anewg(r1.m_center.X, m_view3D.m_dimensions.m_dWidth);
-			float p1y = (float)r1.StrategyNormalizedY.anewg(r1.m_center.Y, m_view3D.m_dimensions.m_dHeight);
-			float p1z = (float)r1.StrategyNormalizedZ.anewg(r1.m_center.Z, m_view3D.m_dimensions.m_dDepth);
-			float p2x = (float)r2.StrategyNormalizedX.anewg(r2.m_center.X, m_view3D.m_dimensions.m_dWidth);
-			float p2y = (float)r2.StrategyNormalizedY.anewg(r2.m_center.Y, m_view3D.m_dimensions.m_dHeight);
-			float p2z = (float)r2.StrategyNormalizedZ.anewg(r2.m_center.Z, m_view3D.m_dimensions.m_dDepth);
+			float p1x = (float)r1.StrategyNormalizedX.ValueToCoordW(r1.m_center.X, m_view3D.m_dimensions.m_dWidth);
+			float p1y = (float)r1.StrategyNormalizedY.ValueToCoordW(r1.m_center.Y, m_view3D.m_dimensions.m_dHeight);
+			float p1z = (float)r1.StrategyNormalizedZ.ValueToCoordW(r1.m_center.Z, m_view3D.m_dimensions.m_dDepth);
+			float p2x = (float)r2.StrategyNormalizedX.ValueToCoordW(r2.m_center.X, m_view3D.m_dimensions.m_dWidth);
+			float p2y = (float)r2.StrategyNormalizedY.ValueToCoordW(r2.m_center.Y, m_view3D.m_dimensions.m_dHeight);
+			float p2z = (float)r2.StrategyNormalizedZ.ValueToCoordW(r2.m_center.Z, m_view3D.m_dimensions.m_dDepth);
 
 			Vector3 vec1 = new Vector3(p1x, p1y, p1z);
 			Vector3 vec2 = new Vector3(p2x, p2y, p2z);
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (m_view3D.m_listAnnotations[k] != null)
 					{
-						m_view3D.m_listAnnotations[k].anglb(m_view3D);
+						m_view3D.m_listAnnotations[k].SetSubNodeOwners(m_view3D);
 					}
 
 					if (m_view3D.m_listAnnotations[k].m_bVisible)
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (m_viewPie3D.m_listAnnotations[k] != null)
 					{
-						m_viewPie3D.m_listAnnotations[k].anglb(m_viewPie3D);
+						m_viewPie3D.m_listAnnotations[k].SetSubNodeOwners(m_viewPie3D);
 					}
 
 					if (m_viewPie3D.m_listAnnotations[k].m_bVisible)
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			else
 			{
-				amxpa(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, rdViewportRect, tastd.anfys(46057), null, false, null);
+				HandleChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, rdViewportRect, tastd.anfys(46057), null, false, null);
 				return;
 			}
 
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if (ann != null)
 				{
-					ann.anglb(v3d);
+					ann.SetSubNodeOwners(v3d);
 				}
 				// Clearing the crosshair material for selected or always-on annotations forces
 				// angpr to rebuild it below each time.
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				if (ann.m_bRenderMirrored[0])
 				{
-					ann.anbbk();
+					ann.RebuildDrawData();
 				}
 
 				m_rd.SetClipRect(RectangleRD.Empty);

@@ -41,13 +41,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Without a view, nothing is built or drawn and every output stays null.
             if (m_view3D == null)
             {
-                amxpa(MessageSeverity.Debug, MessageType.NullReference, m_view3D, tastd.anfys(45116), null, false, null);
+                HandleChartMessage(MessageSeverity.Debug, MessageType.NullReference, m_view3D, tastd.anfys(45116), null, false, null);
                 return;
             }
 
             if (axis != null)
             {
-                axis.anglb(m_view3D);
+                axis.SetSubNodeOwners(m_view3D);
             }
 
             // With no amwxz, nothing is rebuilt or drawn. The title and units texts cached on the
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // axis in Blink mode, because the highlight colors are baked into the cells that angbf
             // creates, so a blinking axis must be rebuilt on every call.
             bool labelsChecker = true;
-            if (!axis.anbiq && axis.anevc != null && (axis.m_title == null || !axis.m_title.amzbs))
+            if (!axis.m_bIsDrawDataDirty && axis.anevc != null && (axis.m_title == null || !axis.m_title.amzbs))
             {
                 labelsChecker = axis.m_bUserInteraction && axis.m_mouseHighlight == Highlight.Blink;
             }
@@ -101,9 +101,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The highlight and grid colors both start from the nib color and are changed only
                 // by the highlight block.
                 int axisColor = axis.anexv.amvqd();
-                int axisMouseHighlightColor = axis.m_axisDragNib.amvlw.amvqd();
+                int axisMouseHighlightColor = axis.m_axisDragNib.m_color.amvqd();
 
-                int linearGridColor = axis.m_axisDragNib.amvlw.amvqd();
+                int linearGridColor = axis.m_axisDragNib.m_color.amvqd();
 
                 int lineThickness = 6;
 
@@ -909,7 +909,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // anbcx spans line vertices 1 and 4, and anevq spans the grid bounds that amxsa
                 // returned.
-                axis.anbcx = new BoundingBox(axisVertex1, axisVertex4);
+                axis.m_boundingBox = new BoundingBox(axisVertex1, axisVertex4);
                 axis.anevq = new BoundingBox(gridBoundsMin, gridBoundsMax);
 
                 // The two nib quads are filled only when mouse scaling is allowed. Drawing them
@@ -1101,7 +1101,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 tickValue = ticks[i].m_dValue;
                                 if (axis.m_dMinimum <= tickValue && tickValue <= axis.m_dMaximum)
                                 {
-                                    _tickColors[supported] = ticks[i].amvlw.amvqd();
+                                    _tickColors[supported] = ticks[i].m_color.amvqd();
                                     _tickValues[supported++] = tickValue;
                                 }
                             }
@@ -1179,7 +1179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int majorTickColor2 = 0;
                 if ((axis.m_bCustomTicksEnabled == false) && (axis.m_majorTickStyle != null))
                 {
-                    majorTickColor2 = axis.m_majorTickStyle.amvlw.amvqd();
+                    majorTickColor2 = axis.m_majorTickStyle.m_color.amvqd();
                 }
 
                 Vector3 labelPos = new Vector3();
@@ -1239,7 +1239,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (axis.m_dMinimum <= val && val <= axis.m_dMaximum)
                     {
                         // Only the coordinate along the axis dimension takes the mapped position.
-                        screenX = (float)axis.anewg(val, totalsize);
+                        screenX = (float)axis.ValueToCoordW(val, totalsize);
 
                         if (axis.m_dimension == AxisDimension3D.X)
                             offsetX = screenX;
@@ -1303,9 +1303,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // tick.
                                     customVertices[v] = majorStart;
 
-                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, customTick.amvlw.amvqd());
+                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, customTick.m_color.amvqd());
                                     customVertices[v] = majorEnd;
-                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, customTick.amvlw.amvqd());
+                                    m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, customTick.m_color.amvqd());
                                     customTickAdded = true;
                                 }
                             }
@@ -1378,7 +1378,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             _screenPos = amwxz.anbtu(labelPos, false);
 
-                            string text = axis.anezn(val);
+                            string text = axis.DoFormatLabelValue(val);
 
                             // An empty or null text from anezn falls back to the format strings
                             // chosen above.
@@ -1393,7 +1393,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             PointFloat labelPosition = amxtl(coords, computedAlign, labelSize, labelsOffset);
 
                             axis.anevf.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, text, labelPosition, font, axis.anexw, 
-                                global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, axis.m_dLabelsAngle, ref labelBounds));
+                                global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, axis.m_dLabelsAngle, ref labelBounds));
                         }
                     }
                 }
@@ -1422,8 +1422,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         global::ElvaRo.RenderingEngine.DrawData cell = m_rd.MakeLineDrawData3D(
                             customVertices, true, 1f,
                             tasiu.amtyv, global::ElvaRo.RenderingDefinitions.LinePattern.Solid,
-                            1, global::ElvaRo.RenderingDefinitions.LineAntialias.amsyx, colors, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim);
-                        tasnc.amwho(axis.anevd);
+                            1, global::ElvaRo.RenderingDefinitions.LineAntialias.amsyx, colors, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+                        tasnc.NullSafeDispose(axis.anevd);
                         axis.anevd = cell;
                     }
                 }
@@ -1445,7 +1445,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     double tickValue;
                     int vertCount = 0;
 
-                    int minorTickColor2 = axis.m_minorTickStyle.amvlw.amvqd();
+                    int minorTickColor2 = axis.m_minorTickStyle.m_color.amvqd();
 
                     for (int i = 0; i < minTickAmnt; i++)
                     {
@@ -1453,7 +1453,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (axis.m_dMinimum <= tickValue && tickValue <= axis.m_dMaximum)
                         {
-                            screenX = (float)axis.anewg(tickValue, totalsize);
+                            screenX = (float)axis.ValueToCoordW(tickValue, totalsize);
 
                             if (axis.m_dimension == AxisDimension3D.X)
                                 offsetX = screenX;
@@ -1521,16 +1521,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                     PointFloat anchor = new PointFloat(titleScreen.X, titleScreen.Y);
 
                     axis.anevi = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText, anchor, axis.m_title.amuxw,
-                        axis.m_title.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, adjust, ref axis.m_title.amvlr);
+                        axis.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_title.amvlr);
 
                     axis.m_title.anbyg = adjust; //in degree;
                     // The stored rectangle is centred on the anchor, with int casts truncating.
                     // For example, an anchor of (300,150) and a size of 80×20 give
                     // (260,140,80,20).
-                    axis.m_title.anbzg.X = (int)(anchor.X - (axis.m_title.amvlr.Width / 2));
-                    axis.m_title.anbzg.Y = (int)(anchor.Y - (axis.m_title.amvlr.Height / 2));
-                    axis.m_title.anbzg.Width = (int)(axis.m_title.amvlr.Width);
-                    axis.m_title.anbzg.Height = (int)(axis.m_title.amvlr.Height);
+                    axis.m_title.m_rectDraw.X = (int)(anchor.X - (axis.m_title.amvlr.Width / 2));
+                    axis.m_title.m_rectDraw.Y = (int)(anchor.Y - (axis.m_title.amvlr.Height / 2));
+                    axis.m_title.m_rectDraw.Width = (int)(axis.m_title.amvlr.Width);
+                    axis.m_title.m_rectDraw.Height = (int)(axis.m_title.amvlr.Height);
 
                     axis.anevk = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // A new shadow list is made on every rebuild from the freshly built title
@@ -1578,7 +1578,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Vector2 unitScreen = amwxz.anbtu(unitPos, false);
                     PointFloat anchor = new PointFloat(unitScreen.X, unitScreen.Y);
 
-                    axis.anevj = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, anchor, axis.m_units.amuxw, axis.m_units.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, adjust, ref axis.m_units.amvlr);
+                    axis.anevj = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, anchor, axis.m_units.amuxw, axis.m_units.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_units.amvlr);
 
                     axis.anevl = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     axis.anevl.AddRange(axis.m_units.m_shadow.amzru(axis.anevj));
@@ -1586,7 +1586,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Clearing anbiq and amzbs means the next call reuses these cells unless something
                 // sets a flag again.
-                axis.anbiq = false;
+                axis.m_bIsDrawDataDirty = false;
 
                 // The old cells are released with amuzh before the axis takes ownership of the new
                 // ones.
@@ -1606,10 +1606,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             // amxwu color while highlighting is on and the view's anaby.amuyx is this title.
             if (axis != null && axis.m_title != null && axis.anevi != null)
             {
-                if (axis.m_title.m_mouseHighlight != Highlight.Off && this.m_view3D.anaby.amuyx == axis.m_title)
-                    axis.anevi.amvlw = amxwu(axis.m_title);
+                if (axis.m_title.m_mouseHighlight != Highlight.Off && this.m_view3D.m_mousedObject.Item == axis.m_title)
+                    axis.anevi.m_color = amxwu(axis.m_title);
                 else
-                    axis.anevi.amvlw = axis.m_title.amvlw;
+                    axis.anevi.m_color = axis.m_title.m_color;
             }
 
             m_rd.EnableAntiAlias(true);
@@ -1657,7 +1657,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD rect = new RectangleRD(axis.anevi.amvlv.X - (axis.m_title.amvlr.Width / 2),
                     axis.anevi.amvlv.Y - (axis.m_title.amvlr.Height / 2), axis.m_title.amvlr.Width, axis.m_title.amvlr.Height);
                 amxwq(rect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.anevi.amvlz,
-                    axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.amyme, axis.m_title.m_border.amymf, false);
+                    axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
             }
 
             if (axis.anevj != null && axis.m_units != null)
@@ -1670,7 +1670,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD rect = new RectangleRD(axis.anevj.amvlv.X - (axis.m_units.amvlr.Width / 2),
                     axis.anevj.amvlv.Y - (axis.m_units.amvlr.Height / 2), axis.m_units.amvlr.Width, axis.m_units.amvlr.Height);
                 amxwq(rect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.anevj.amvlz,
-                    axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.amyme, axis.m_units.m_border.amymf, false);
+                    axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
             }
             // These states are set only when a title or units box was drawn.
             if (axisTextStarted)

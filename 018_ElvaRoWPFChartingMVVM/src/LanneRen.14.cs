@@ -30,14 +30,14 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			bool useShaderParams = m_rd.CurrentEffectLoaded ();
 			if (series.m_bVisible) {
 				// Any missing reference among anbii, anbij and anbik forces the rebuild below.
-				if (series.anbii == null || series.anbij == null || series.anbik == null) {
-					series.anbiq = true;
+				if (series.m_xAxis == null || series.m_yAxis == null || series.m_zAxis == null) {
+					series.m_bIsDrawDataDirty = true;
 				}
 				// Rebuild also happens when andgi is null for a style that fills. Clearing the
 				// title rectangle makes it get measured again further down.
-				if (series.anbiq || (series.andgi == null && series.m_fillStyle != SurfaceFillStyle.None)) {
-					series?.anglb (m_view3D);
-					series.anbbk ();
+				if (series.m_bIsDrawDataDirty || (series.andgi == null && series.m_fillStyle != SurfaceFillStyle.None)) {
+					series?.SetSubNodeOwners (m_view3D);
+					series.RebuildDrawData ();
 					series.m_title.amvlr = RectangleRD.Empty;
 				}
 
@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				List<Light3D> listLights = amxrn (m_view3D);
 
 				//material
-				RenderingEngineBase.MaterialParams matParams = series.m_material.anbah;
+				RenderingEngineBase.MaterialParams matParams = series.m_material.m_material;
 
 				bool isHighlight = series.IsHighlighted ();
 				if (isHighlight) {
@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					}
 					else {
 						series.amyys = true;
-						colorToSet = DefaultColors.amysl.amwga();
+						colorToSet = DefaultColors.amysl.ToColorRD();
 					}
 					// The highlight colour is mixed into amwvw with a factor of 50.
 					matParams.amwvw = matParams.amwvw.amvqe (colorToSet, 50d);
@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				// Worked example: height 100, zone range 10, anbij bounds 0 to 50 gives 100 * 10 /
 				// 50 = 20. With equal bounds the double division gives infinity, or NaN when the
 				// numerator is also zero.
-				double heightScaler = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.anbij.m_dMaximum - series.anbij.m_dMinimum);
+				double heightScaler = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.m_yAxis.m_dMaximum - series.m_yAxis.m_dMinimum);
 				//alpha if used
 				amxtd (series);
 				// Suppressed lighting passes null instead of the light list.
@@ -153,10 +153,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							// A negative handle, or a true result from amuoj, makes a new texture.
 							// The handle is stored back on the bitmap fill so later frames reuse
 							// it.
-							if (bm.amtqi < 0 || m_rd.IsTextureDisposed (bm.amtqi)) {
-								bm.amtqi = m_rd.CreateTexture (bm.amylu, bm.m_iImageAlpha);
+							if (bm.m_texture < 0 || m_rd.IsTextureDisposed (bm.m_texture)) {
+								bm.m_texture = m_rd.CreateTexture (bm.amylu, bm.m_iImageAlpha);
 							}
-							m_rd.CurrentEffectSetTexture (global::tastd.anfys (85417), bm.amtqi);
+							m_rd.CurrentEffectSetTexture (global::tastd.anfys (85417), bm.m_texture);
 							m_rd.CurrentEffectCommitChanges ();
 							m_rd.SetMaterial (matParams);
 							//sampler setstate
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							m_rd.CurrentEffectSetValue (global::tastd.anfys (85429), 19);
 							m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 2);
 							m_rd.CurrentEffectSetValue (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.CurrentEffectSetValue<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.amvlw.amvry ());
+							m_rd.CurrentEffectSetValue<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.m_color.amvry ());
 							//set perspective values
 							m_rd.SetTransform(MatrixType.View, m_view3D.m_camera.anbdl);
 							m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.anbdo);
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							}
 							m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 2);
 							m_rd.CurrentEffectSetValue (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.CurrentEffectSetValue<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.amvlw.amvry ());
+							m_rd.CurrentEffectSetValue<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.m_color.amvry ());
 						}
 						amxsr(series);
 						//set perspective values
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							}
 							m_rd.CurrentEffectSetValue (global::tastd.anfys (85064), 4);
 							m_rd.CurrentEffectSetValue (global::tastd.anfys (85453), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.CurrentEffectSetValue<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.amvlw.amvry ());
+							m_rd.CurrentEffectSetValue<RawColor4> (global::tastd.anfys (85490), series.m_lineStyleWireframe.m_color.amvry ());
 						}
 						amxsr(series);
 						//set perspective values
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							if (mtx != null && mtx.Length > 0) {
 								if (isMonochrome && hasAreaMap) {
 									var step = series.m_palette.m_listSteps[i];
-									m_rd.ChangeVerticeColors3D(paramsToSet, step.amvlw);
+									m_rd.ChangeVerticeColors3D(paramsToSet, step.m_color);
 								}
 								for (var j = 0; j < mtx.Length; j++) {
 									m_rd.SetTransform(MatrixType.World, mtx[j]);
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					FontDrawParamsWPF fontParams = new FontDrawParamsWPF (
 						series.m_title, series.m_title, series.m_title.m_strTitleText,
 						new PointFloat (pInt.X, pInt.Y), series.m_title.amuxw,
-						series.m_title.amvlw,
+						series.m_title.m_color,
 						Alignment.Center,
 						Alignment.Center,
 						series.m_title.m_dAngle, ref series.m_title.amvlr);
@@ -723,7 +723,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
 					//labelBgParams
 					var mainRect = new RectangleRD (pInt.X - series.m_title.amvlr.Width / 2f, pInt.Y - series.m_title.amvlr.Height / 2f, series.m_title.amvlr.Width, series.m_title.amvlr.Height);
-					amxwq (mainRect, new PointFloat (0.5f, 0.5f), series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.amyme, series.m_title.m_border.amymf, false);
+					amxwq (mainRect, new PointFloat (0.5f, 0.5f), series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
 				}
 			}
 

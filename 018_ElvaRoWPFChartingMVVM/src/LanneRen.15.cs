@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // && binds tighter than ||. Mouse-over recolours the text only when
             // m_bHighlightSeriesWhenMouseOverTitle is set, while IsHighlighted() is enough on its
             // own.
-            if (pieSlice.amzbq == UserInteractiveObject.InteractionState.IdleOver &&
+            if (pieSlice.m_interactionState == UserInteractiveObject.InteractionState.IdleOver &&
                 m_viewPie3D.m_legendBox3DPie.m_bHighlightSeriesWhenMouseOverTitle ||
                 pieSlice.IsHighlighted())
             {
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The text is not drawn here. It is only added to the caller's list.
                 questionsPiesLegend.Add(new PieText(pieSlice.m_title, pieSlice.m_title, text,
                     new PointFloat(iLegendStartTextX, iLegendStartTextY), font,
-                    clrLegendStyleTextColor, TextAlignment.amutv, TextAlignment.amutv, 0.0,
+                    clrLegendStyleTextColor, TextAlignment.Far, TextAlignment.Far, 0.0,
                     ref rectTextLegendMaxWidthHeight));
 
                 pieSlice.anbaz.amzzb = rectText;
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
 
-            m_viewPolar.anglb(this);
+            m_viewPolar.SetSubNodeOwners(this);
 
             m_viewPolar.anavf();
 
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             PointFloat pointFloat = new PointFloat((float) amxaz.X,
                                 (float) amxaz.Y);
-                            m_viewPolar.m_dataCursor.anglb(m_viewPolar);
+                            m_viewPolar.m_dataCursor.SetSubNodeOwners(m_viewPolar);
                             amxrd(m_viewPolar.m_dataCursor, pointFloat, false);
                         }
                     }
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             catch (Exception ex)
             {
-                amxpa(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, ex.ToString(),
+                HandleChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, ex.ToString(),
                     ex.StackTrace, false, ex);
             }
 
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (axis.m_bVisible && axis.GridVisibilityOrder == GridVisibilityOrder.FrontOfSeries !=
                     drawFrontOfSeriesPass)
                 {
-                    if (axis.anfdk)
+                    if (axis.m_bIsGridDrawDataDirty)
                     {
                         axis.anfbu();
                     }
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (axisPolar.m_bVisible)
                 {
-                    axisPolar?.anglb(viewPolar); //rarely the variable typed "Axis" might be null
+                    axisPolar?.SetSubNodeOwners(viewPolar); //rarely the variable typed "Axis" might be null
 
                     List<PieText> questionsPiesLegend = new List<PieText>();
 
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             axisPolar.m_title.amvlr.Width, axisPolar.m_title.amvlr.Height);
                         // Casting to int truncates toward zero, so 80.7 becomes 80 and -0.5
                         // becomes 0.
-                        axisPolar.m_title.anbzg = new RectangleRD((int) rectS.Left, (int) rectS.Top,
+                        axisPolar.m_title.m_rectDraw = new RectangleRD((int) rectS.Left, (int) rectS.Top,
                             (int) rectS.Width,
                             (int) rectS.Height);
                         axisPolar.m_title.anbzm();
@@ -468,8 +468,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             angle + Extensions.Extensions.RadToDeg(ampAxisRad),
                             axisPolar.m_title.m_border.m_style,
                             (float) axisPolar.m_title.m_border.m_dWidth,
-                            axisPolar.m_title.m_border.amyme,
-                            axisPolar.m_title.m_border.amymf, false);
+                            axisPolar.m_title.m_border.m_color1,
+                            axisPolar.m_title.m_border.m_color2, false);
 
 
                         axisPolar.m_title.m_dDrawAngle = angle;
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         RectangleRD rectS = new RectangleRD(pointFloat2.X - axisPolar.m_units.amvlr.Width / 2,
                             pointFloat2.Y - axisPolar.m_units.amvlr.Height / 2,
                             axisPolar.m_units.amvlr.Width, axisPolar.m_units.amvlr.Height);
-                        axisPolar.m_units.anbzg =
+                        axisPolar.m_units.m_rectDraw =
                             new RectangleRD((int) rectS.Left, (int) rectS.Top, (int) rectS.Width,
                                 (int) rectS.Height);
                         axisPolar.m_units.anbzm();
@@ -512,14 +512,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             false,
                             RectangleRD.Empty,
                             angle + Extensions.Extensions.RadToDeg(angAxisRad), axisPolar.m_units.m_border.m_style,
-                            (float) axisPolar.m_units.m_border.m_dWidth, axisPolar.m_units.m_border.amyme,
-                            axisPolar.m_units.m_border.amymf, false);
+                            (float) axisPolar.m_units.m_border.m_dWidth, axisPolar.m_units.m_border.m_color1,
+                            axisPolar.m_units.m_border.m_color2, false);
 
                         axisPolar.m_units.m_dDrawAngle = angle;
                     }
 
 
-                    if (axisPolar.anfdj || (axisPolar.m_bAllowMouseScaling))
+                    if (axisPolar.m_bIsAxisDrawDataDirty || (axisPolar.m_bAllowMouseScaling))
                     {
                         axisPolar.angpl();
                     }
@@ -562,9 +562,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // amwyx, as blinking series do.
                         if (axisPolar.m_bUserInteraction &&
                             axisPolar.m_mouseHighlight != Highlight.None &&
-                            (axisPolar.anfdg == AxisRoundBase.mbjve.anffb ||
+                            (axisPolar.m_state == AxisRoundBase.mbjve.DragAxis ||
                              (axisPolar.m_mouseOverState == AxisRoundBase.mbjvf.anewz &&
-                              axisPolar.anfdg == AxisRoundBase.mbjve.mboum && axisPolar.m_bAllowMouseScrolling)))
+                              axisPolar.m_state == AxisRoundBase.mbjve.mboum && axisPolar.m_bAllowMouseScrolling)))
                         {
                             if (axisPolar.m_mouseHighlight == Highlight.Simple)
                             {
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF,
-                            clrNib, clrNib, tasil.amtzx,
+                            clrNib, clrNib, tasil.None,
                             axisPolar.AmplitudeAxisRenderedAngle,
                             tasix.amvio, 0f, axisPolar.anexv,
                             axisPolar.anexv
@@ -601,36 +601,36 @@ namespace ElvaRo.WPF.ChartingMVVM
                             sizeF = new SizeFloat(axisPolar.anfdt.Size.Width, axisPolar.anfdt.Size.Height);
 
                             if (axisPolar.m_bUserInteraction &&
-                                (axisPolar.anfdg == AxisPolar.mbjve.anffd ||
+                                (axisPolar.m_state == AxisPolar.mbjve.anffd ||
                                  (axisPolar.m_mouseOverState == AxisRoundBase.mbjvf.anffg &&
-                                  axisPolar.anfdg == AxisRoundBase.mbjve.mboum)))
+                                  axisPolar.m_state == AxisRoundBase.mbjve.mboum)))
                             {
-                                clrNib = axisPolar.m_scaleNib.amvlw.amvqe(ColorRD.White, 50);
+                                clrNib = axisPolar.m_scaleNib.m_color.amvqe(ColorRD.White, 50);
                             }
                             else
                             {
-                                clrNib = axisPolar.m_scaleNib.amvlw.amvqe(ColorRD.Black, 50);
+                                clrNib = axisPolar.m_scaleNib.m_color.amvqe(ColorRD.Black, 50);
                             }
 
                             m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
-                                tasil.amtzx,
+                                tasil.None,
                                 axisPolar.m_dAngleScaleNib, tasix.amvio, 1f,
-                                axisPolar.m_scaleNib.amvlw,
-                                axisPolar.m_scaleNib.amvlw
+                                axisPolar.m_scaleNib.m_color,
+                                axisPolar.m_scaleNib.m_color
                             );
 
                             pointFloat3 = new PointFloat(axisPolar.anfdu.Left, axisPolar.anfdu.Top);
 
                             if (axisPolar.m_bUserInteraction &&
-                                (axisPolar.anfdg == AxisPolar.mbjve.anffe ||
+                                (axisPolar.m_state == AxisPolar.mbjve.anffe ||
                                  (axisPolar.m_mouseOverState == AxisRoundBase.mbjvf.anffh &&
-                                  axisPolar.anfdg == AxisRoundBase.mbjve.mboum)))
+                                  axisPolar.m_state == AxisRoundBase.mbjve.mboum)))
                             {
-                                clrNib = axisPolar.m_scaleNib.amvlw.amvqe(ColorRD.White, 50);
+                                clrNib = axisPolar.m_scaleNib.m_color.amvqe(ColorRD.White, 50);
                             }
                             else
                             {
-                                clrNib = axisPolar.m_scaleNib.amvlw.amvqe(ColorRD.Black, 50);
+                                clrNib = axisPolar.m_scaleNib.m_color.amvqe(ColorRD.Black, 50);
                             }
 
                             // The second nib's size comes from anfdu and is set after its colour
@@ -638,10 +638,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             sizeF = new SizeFloat(axisPolar.anfdu.Size.Width, axisPolar.anfdu.Size.Height);
 
                             m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
-                                tasil.amtzx,
+                                tasil.None,
                                 axisPolar.m_dAngleScaleNib, tasix.amvio, 1f,
-                                axisPolar.m_scaleNib.amvlw,
-                                axisPolar.m_scaleNib.amvlw
+                                axisPolar.m_scaleNib.m_color,
+                                axisPolar.m_scaleNib.m_color
                             );
                         }
                     }
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             List<SeriesBasePolar> listSeriesAll = m_viewPolar.anazx();
             SeriesBasePolar selectedSeriesRearrangeLayerDisabled = null;
-            if (m_viewPolar.anaby.amuyx is SeriesBasePolar seriesBasePolar)
+            if (m_viewPolar.m_mousedObject.Item is SeriesBasePolar seriesBasePolar)
             {
                 selectedSeriesRearrangeLayerDisabled = seriesBasePolar;
             }
@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Within one axis, series follow the order returned by anazx().
                     if (series.m_bVisible && ReferenceEquals(series.amzcr, ampAxis))
                     {
-                        series?.anglb(m_viewPolar); //rarely the variable typed "Axis" might be null
+                        series?.SetSubNodeOwners(m_viewPolar); //rarely the variable typed "Axis" might be null
 
                         //prepare highlight color
                         bool bHighlighted = false;
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (bBlink)
                         {
                             bHighlighted = true;
-                            currentColor = series.m_lineStyle.amvlw;
+                            currentColor = series.m_lineStyle.m_color;
                             if (series.m_mouseHighlight == Highlight.Blink)
                             {
                                 amwyx++;
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (series.m_mouseHighlight == Highlight.Simple)
                             {
                                 series.amyys = true;
-                                currentdHighlightColor = tasnc.amwga(DefaultColors.amysl);
+                                currentdHighlightColor = tasnc.ToColorRD(DefaultColors.amysl);
                             }
                             else
                             {
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (series.IsHighlighted())
                                 {
-                                    series.m_lineStyle.amvlw = currentColor.amvqe(currentdHighlightColor, 50);
+                                    series.m_lineStyle.m_color = currentColor.amvqe(currentdHighlightColor, 50);
                                 }
                             }
                         }
@@ -752,10 +752,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
                         //clip drawing if necessary
-                        if (((series.anbiq || !series.andao || selectedSeriesRearrangeLayerDisabled != null) ||
+                        if (((series.m_bIsDrawDataDirty || !series.andao || selectedSeriesRearrangeLayerDisabled != null) ||
                              bBlink))
                         {
-                            series.anbbk(0);
+                            series.RebuildDrawData(0);
                         }
 
 
@@ -827,7 +827,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // for the step colour.
                                 m_rd.CurrentEffectSetValue(tastd.anfys(83942) + i + tastd.anfys(83738), floats[i]);
 
-                                ColorRD tval = series.m_palette.amztj[i].amvlw;
+                                ColorRD tval = series.m_palette.amztj[i].m_color;
                                 if (bBlink)
                                 {
                                     // While blinking, each step colour goes through amvqe with the
@@ -902,7 +902,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         //title.
                         if (series.m_title.m_bVisible & bDrawStar)
                         {
-                            series.m_title?.anglb(series);
+                            series.m_title?.SetSubNodeOwners(series);
                             amxuh(ampAxis, series);
                         }
 
@@ -915,7 +915,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {
-                                series.m_lineStyle.amvlw = currentColor;
+                                series.m_lineStyle.m_color = currentColor;
                             }
                         }
 
@@ -932,7 +932,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // This frame's highlight state is kept in anbiq. The next frame's clipping
                         // check reads it, so a series highlighted last frame still goes through
                         // anbbk(0) once after the highlight ends.
-                        series.anbiq = bHighlighted;
+                        series.m_bIsDrawDataDirty = bHighlighted;
                     }
                 }
             }

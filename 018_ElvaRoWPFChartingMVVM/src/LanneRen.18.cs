@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (axisState.amykj != null && axisState.amykj.m_bVisible)
                     {
                         //To refresh the value of property m_AxisTickTextDirection.
-                        axisState.amykj.anglb(m_viewXY);
+                        axisState.amykj.SetSubNodeOwners(m_viewXY);
 
                         bool bRTLAxis = axisState.amykj.anfmd(m_viewXY);
 
@@ -187,8 +187,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 iTickStartYX = x - iTickLength + (int)axisState.amykj.m_dAxisThickness;
                                 labelState.amykg = iTickStartYX - (int)axisState.amykj.m_dLabelTickGap;
                                 iTickEndYX = iTickStartYX + iTickLength;
-                                axisState.amykj.anflf.X = labelState.amykg;
-                                if (axisState.amykj.m_bLabelsVisible) axisState.amykj.anflf.X -= axisState.amykj.anexy;
+                                axisState.amykj.m_rectAxisActiveArea.X = labelState.amykg;
+                                if (axisState.amykj.m_bLabelsVisible) axisState.amykj.m_rectAxisActiveArea.X -= axisState.amykj.m_fValueLabelMaxSize;
                             }
                             else if (axisState.amykj.m_majorTickStyle.m_enumAlignment == Alignment.Far)
                             {
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 iTickStartYX = x;
                                 iTickEndYX = x + iTickLength;
                                 labelState.amykg = iTickEndYX + (int)axisState.amykj.m_dLabelTickGap;
-                                axisState.amykj.anflf.X = iTickStartYX;
+                                axisState.amykj.m_rectAxisActiveArea.X = iTickStartYX;
                             }
                             else
                             {
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 iTickStartYX = x - iTickLength / 2 + (int)(axisState.amykj.m_dAxisThickness / 2);
                                 iTickEndYX = iTickStartYX + iTickLength;
                                 labelState.amykg = x;
-                                axisState.amykj.anflf.X = iTickStartYX;
+                                axisState.amykj.m_rectAxisActiveArea.X = iTickStartYX;
                             }
                         }
                         else
@@ -216,16 +216,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                             iTickStartYX = x;
                             iTickEndYX = iTickStartYX + iTickLength;
                             labelState.amykg = x;
-                            axisState.amykj.anflf.X = iTickStartYX;
-                            if (axisState.amykj.m_bLabelsVisible) axisState.amykj.anflf.X -= (float)(axisState.amykj.m_dLabelTickGap + axisState.amykj.anexy);
+                            axisState.amykj.m_rectAxisActiveArea.X = iTickStartYX;
+                            if (axisState.amykj.m_bLabelsVisible) axisState.amykj.m_rectAxisActiveArea.X -= (float)(axisState.amykj.m_dLabelTickGap + axisState.amykj.m_fValueLabelMaxSize);
                         }
 
                         // The reserved width is the larger of ticks plus gap plus label width, and
                         // the body thickness.
-                        if (axisState.amykj.m_bLabelsVisible) axisState.amykj.anflf.Width = (float)Math.Max(
-                                                              iTickLength + axisState.amykj.m_dLabelTickGap + axisState.amykj.anexy,
+                        if (axisState.amykj.m_bLabelsVisible) axisState.amykj.m_rectAxisActiveArea.Width = (float)Math.Max(
+                                                              iTickLength + axisState.amykj.m_dLabelTickGap + axisState.amykj.m_fValueLabelMaxSize,
                                                               axisState.amykj.m_dAxisThickness);
-                        else axisState.amykj.anflf.Width = (float)Math.Max(iTickLength, axisState.amykj.m_dAxisThickness);
+                        else axisState.amykj.m_rectAxisActiveArea.Width = (float)Math.Max(iTickLength, axisState.amykj.m_dAxisThickness);
 
                         // + label x point = label's tick's x point
                         axisState.amyjx.X = labelState.amykg;
@@ -265,8 +265,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // A negative anexy or anexj is treated as unset. anexj is then computed by
                         // anfnv(true), and anexy falls back to it.
-                        if (axisState.amykj.anexy < 0 || axisState.amykj.anexj < 0) axisState.amykj.anexj = axisState.amykj.anfnv(true);
-                        if (axisState.amykj.anexy < 0) axisState.amykj.anexy = axisState.amykj.anexj;
+                        if (axisState.amykj.m_fValueLabelMaxSize < 0 || axisState.amykj.anexj < 0) axisState.amykj.anexj = axisState.amykj.anfnv(true);
+                        if (axisState.amykj.m_fValueLabelMaxSize < 0) axisState.amykj.m_fValueLabelMaxSize = axisState.amykj.anexj;
 
                         // When anfno is null, values always come from anfob, including for custom
                         // ticks. The array-mode values apply only without custom ticks, so custom
@@ -294,8 +294,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         PointFloat[] gridPoints = new PointFloat[nGridTicks * 2];
                         int t = 0;
                         axisState.amykb = RectangleRD.Empty;
-                        axisState.amykj.anflf.Y = fTop;
-                        axisState.amykj.anflf.Height = fHeight;
+                        axisState.amykj.m_rectAxisActiveArea.Y = fTop;
+                        axisState.amykj.m_rectAxisActiveArea.Height = fHeight;
 
                         int y;
                         bool bCustomDrawAll =
@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // anezn supplies per-value label text. When it returns null or
                                 // empty, the value is formatted with the axis time and number
                                 // formats.
-                                labelState.amyjs = axisState.amykj.anezn(dm);
+                                labelState.amyjs = axisState.amykj.DoFormatLabelValue(dm);
                                 if (string.IsNullOrEmpty(labelState.amyjs))
                                 {
                                     labelState.amyjs = axisState.amykj.FormatAxisValue(dm, labelState.amyjt, formatLabelsNumber,
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     if (bDraw2)
                                     {
-                                        global::ElvaRo.RenderingDefinitions.Alignment taso = global::ElvaRo.RenderingDefinitions.Alignment.amutu;
+                                        global::ElvaRo.RenderingDefinitions.Alignment taso = global::ElvaRo.RenderingDefinitions.Alignment.Near;
                                         if (axisState.amykj.m_majorTickStyle != null)
                                         {
                                             // The cast maps by numeric value, so Alignment and
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // amykb is passed by ref and collects the label bounds of
                                         // this axis across all its labels.
                                         labelState.amykh.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisState.amyjx, null, labelState.amyjs, axisState.amyjx,
-                                            axisState.amyjz, labelState.amyka, taso, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, axisState.amykj.m_dLabelsAngle,
+                                            axisState.amyjz, labelState.amyka, taso, global::ElvaRo.RenderingDefinitions.Alignment.Center, axisState.amykj.m_dLabelsAngle,
                                             ref axisState.amykb));
                                     }
                                 }
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             && labelState.amykh.Count <= axisState.amykj.m_iEndPointMajorTickThreshold &&
                             axisState.amykj.m_bEndPointLabelsVisible)
                         {
-                            global::ElvaRo.RenderingDefinitions.Alignment taso = global::ElvaRo.RenderingDefinitions.Alignment.amutu;
+                            global::ElvaRo.RenderingDefinitions.Alignment taso = global::ElvaRo.RenderingDefinitions.Alignment.Near;
                             if (axisState.amykj.m_majorTickStyle != null)
                             {
                                 taso = (global::ElvaRo.RenderingDefinitions.Alignment)axisState.amykj.m_majorTickStyle.m_enumAlignment;
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxxj(labelState.amyjt, axisState.amyjx, axisState.amyjz, labelState.amyka, axisState.amykb,
                                 iMidAxisThickness, gridPoints,
                                 axisState.amykj.anfns, values2, labelState.amykh, axisState.amykj, axisState.amykj.m_title,
-                                taso, global::ElvaRo.RenderingDefinitions.Alignment.amvhe);
+                                taso, global::ElvaRo.RenderingDefinitions.Alignment.Center);
                         }
 
                         // Creating grid.
@@ -514,8 +514,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // axisArea spans the plot horizontally over this axis's segment, and
                             // it is used as the clip for strips and grid lines.
-                            RectangleRD axisArea = new RectangleRD((float)amxgg, fMainTop,
-                                (float)(m_iClientSizeW - amxgg - (amxgi)), fMainHeight);
+                            RectangleRD axisArea = new RectangleRD((float)m_iMarginLeft, fMainTop,
+                                (float)(m_iClientSizeW - m_iMarginLeft - (amxgi)), fMainHeight);
                             axisArea.amvlm(m_viewXY.analy);
                             if (bUpdateAxisGrid)
                             {
@@ -557,15 +557,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         // second passes, it starts at the minimum. When
                                                         // neither passes, no strip is added.
                                                         if (
-                                                            tasnc.amvlj(values, item1.m_dValue) &&
-                                                            tasnc.amvlj(values, item2.m_dValue))
+                                                            tasnc.Contains(values, item1.m_dValue) &&
+                                                            tasnc.Contains(values, item2.m_dValue))
                                                         {
                                                             yRectangleStartValue = item1YPosition;
                                                             yRectangleEndValue = item2YPosition;
                                                             drawRectangle = true;
                                                         }
-                                                        else if (tasnc.amvlj(values, item1.m_dValue) &&
-                                                                 !tasnc.amvlj(values, item2.m_dValue))
+                                                        else if (tasnc.Contains(values, item1.m_dValue) &&
+                                                                 !tasnc.Contains(values, item2.m_dValue))
                                                         {
                                                             yRectangleStartValue = item1YPosition;
                                                             yRectangleEndValue = MathRoutines.RoundToInt(
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                     fHeight));
                                                             drawRectangle = true;
                                                         }
-                                                        else if (tasnc.amvlj(values, item2.m_dValue))
+                                                        else if (tasnc.Contains(values, item2.m_dValue))
                                                         {
                                                             yRectangleStartValue = MathRoutines.RoundToInt(
                                                                 axisState.amykj.anfco(axisState.amykj.m_dMinimum, fMainTop, fHeight));
@@ -584,8 +584,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         {
                                                             RectangleRD rrd;
                                                             rrd = new RectangleRD();
-                                                            rrd.X = amxgg;
-                                                            rrd.Width = (m_iClientSizeW - amxgi - amxgg);
+                                                            rrd.X = m_iMarginLeft;
+                                                            rrd.Width = (m_iClientSizeW - amxgi - m_iMarginLeft);
                                                             rrd.Height = Math.Abs(yRectangleStartValue - yRectangleEndValue);
                                                             rrd.Y = Math.Min(yRectangleStartValue, yRectangleEndValue);
                                                             this.amxfy.Add(rrd);
@@ -603,7 +603,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // zero, then reset to values[0] or values[1] below.
                                             int valuesIndex = 0;
                                             int extremeCount = values.Length;
-                                            while ((ChartTools.amyov(axisState.amykj.anflo) || axisState.amykj.anflo == 0) &&
+                                            while ((ChartTools.IsNaN(axisState.amykj.anflo) || axisState.amykj.anflo == 0) &&
                                                    valuesIndex < extremeCount)
                                             {
                                                 axisState.amykj.anflo = values[valuesIndex++];
@@ -633,9 +633,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                             RectangleRD rect;
                                             rect = new RectangleRD();
-                                            rect.X = amxgg;
+                                            rect.X = m_iMarginLeft;
                                             rect.Y = amxgh;
-                                            rect.Width = (m_iClientSizeW - amxgi - amxgg);
+                                            rect.Width = (m_iClientSizeW - amxgi - m_iMarginLeft);
                                             int i = foundTwo; //which one to draw.
                                             // Clearing here leaves only this axis's strips in
                                             // amxfy, even when earlier axes in this call added
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             RectangleRD rectClippingRectState = this.m_rd.GetClipRect();
                                             this.m_rd.SetClipRect(axisArea);
                                             global::ElvaRo.RenderingEngine.DrawData taso = this.m_rd.MakeRectListDrawData(this.amxfy.ToArray(), axisState.amykj.anflq,
-                                                axisState.amykj.anflq, tasil.amtzx, 0, axisState.amykj.anflq); // draw gridlines
+                                                axisState.amykj.anflq, tasil.None, 0, axisState.amykj.anflq); // draw gridlines
                                             this.m_rd.DrawWithDrawData(taso);
                                             global::ElvaRo.RenderingEngine.DrawData.Dispose(taso);
                                             this.m_rd.SetClipRect(rectClippingRectState);
@@ -716,8 +716,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzsn,
                                             amxzy(axisState.amykj.anfns, false, axisState.amykj.m_minorGrid), true, 1,
-                                            global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, axisState.amykj.m_minorGrid.amvlw.amvqd(),
-                                            global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
+                                            global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axisState.amykj.m_minorGrid.m_color.amvqd(),
+                                            global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                     }
                                     this.m_rd.DrawWithDrawData(axisState.amykj.amzsn);
                                 }
@@ -734,14 +734,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             //For custom ticks, the dash styles of each line are set here. Code flow is little weird so that the whole list is processed before, so that if there is lots of gridlines, it won t skip dashstyles.
                                             this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzso,
                                                 amxzy(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
-                                                global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false, dashStyles);
+                                                global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, dashStyles);
                                         }
                                         else
                                         {
                                             this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzso,
                                                 amxzy(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
-                                                global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, axisState.amykj.m_majorGrid.amvlw.amvqd(),
-                                                global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
+                                                global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axisState.amykj.m_majorGrid.m_color.amvqd(),
+                                                global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                         }
                                     }
                                     this.m_rd.DrawWithDrawData(axisState.amykj.amzso);
@@ -848,8 +848,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         amxxb(axisState.amykj.anfns, fTop, fTop + fHeight);
                                     this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.anfby,
                                         skippedMinorPoints,
-                                        true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx,
-                                        axisState.amykj.m_minorTickStyle.amvlw.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
+                                        true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
+                                        axisState.amykj.m_minorTickStyle.m_color.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                 }
                                 this.m_rd.DrawWithDrawData(axisState.amykj.anfby);
                             }
@@ -860,15 +860,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (axisState.amykj.m_bCustomTicksEnabled)
                                 {
                                     this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.anfmx,
-                                        skippedPoints, true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx,
-                                        0, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false, customDashStyles
+                                        skippedPoints, true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
+                                        0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customDashStyles
                                         );
                                 }
                                 else
                                 {
                                     this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.anfmx,
-                                        skippedPoints, true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx,
-                                        axisState.amykj.m_majorTickStyle.amvlw.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
+                                        skippedPoints, true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
+                                        axisState.amykj.m_majorTickStyle.m_color.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                 }
 
                                 this.m_rd.DrawWithDrawData(axisState.amykj.anfmx);
@@ -900,22 +900,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     axisState.amykj.anfdu = tempRect1;
                                 }
 
-                                this.m_rd.DrawRect(axisState.amykj.anfdu, axisState.amykj.m_scaleNib.amvlw);
+                                this.m_rd.DrawRect(axisState.amykj.anfdu, axisState.amykj.m_scaleNib.m_color);
 
                                 ColorRD
-                                    cj = axisState.amykj.m_scaleNib.amvlw.amvqe(ColorRD.Black, 50);
+                                    cj = axisState.amykj.m_scaleNib.m_color.amvqe(ColorRD.Black, 50);
                                 if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.jvupz
                                         .anexe ||
                                     axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.jvupx.anfmr)
                                 {
                                     if (axisState.amykj.m_mouseHighlight == Highlight.Simple)
                                     {
-                                        cj = axisState.amykj.m_scaleNib.amvlw.amvqe(ColorRD.White, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_color.amvqe(ColorRD.White, 50);
                                     }
                                     else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
                                     {
                                         amwyx++;
-                                        cj = axisState.amykj.m_scaleNib.amvlw.amvqe(amwyf, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_color.amvqe(amwyf, 50);
                                     }
                                 }
 
@@ -933,22 +933,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     axisState.amykj.anfdt = tempRect2;
                                 }
 
-                                this.m_rd.DrawRect(axisState.amykj.anfdt, axisState.amykj.m_scaleNib.amvlw);
+                                this.m_rd.DrawRect(axisState.amykj.anfdt, axisState.amykj.m_scaleNib.m_color);
 
                                 // The color is reset so a highlight on the first nib does not
                                 // carry over to the second.
-                                cj = axisState.amykj.m_scaleNib.amvlw.amvqe(ColorRD.Black, 50);
+                                cj = axisState.amykj.m_scaleNib.m_color.amvqe(ColorRD.Black, 50);
                                 if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.jvupz.anexd ||
                                     axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.jvupx.anfmq)
                                 {
                                     if (axisState.amykj.m_mouseHighlight == Highlight.Simple)
                                     {
-                                        cj = axisState.amykj.m_scaleNib.amvlw.amvqe(ColorRD.White, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_color.amvqe(ColorRD.White, 50);
                                     }
                                     else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
                                     {
                                         amwyx++;
-                                        cj = axisState.amykj.m_scaleNib.amvlw.amvqe(amwyf, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_color.amvqe(amwyf, 50);
                                     }
                                 }
 
@@ -963,7 +963,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 // anbzg is cleared every pass, so a hidden title keeps no bounds
                                 // from an earlier pass.
-                                axisState.amykj.m_title.anbzg = RectangleRD.Empty;
+                                axisState.amykj.m_title.m_rectDraw = RectangleRD.Empty;
                             }
 
                             if (axisState.amykj.m_title != null && axisState.amykj.m_title.m_bVisible)
@@ -999,7 +999,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     int labelOffset = (int)(tickLength + axisState.amykj.m_dLabelTickGap);
                                     if (axisState.amykj.m_bLabelsVisible)
                                     {
-                                        labelOffset += (int)axisState.amykj.anexy;
+                                        labelOffset += (int)axisState.amykj.m_fValueLabelMaxSize;
                                     }
                                     if (horizAlignment == YAxisTitleAlignmentHorizontal.Right)
                                     {
@@ -1045,7 +1045,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 // anbzg keeps the rectangle truncated to whole pixels, while
                                 // drawing uses the unrounded rectangle.
-                                axisState.amykj.m_title.anbzg = new RectangleRD(
+                                axisState.amykj.m_title.m_rectDraw = new RectangleRD(
                                      (float)(int)rectTitle2.Location.X,
                                      (float)(int)rectTitle2.Location.Y,
                                      (float)(int)rectTitle2.Size.Width,
@@ -1057,15 +1057,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     RectangleRD.Empty, axisState.amykj.m_title.m_dAngle,
                                     axisState.amykj.m_title.m_border.m_style,
                                     (float)axisState.amykj.m_title.m_border.m_dWidth,
-                                    axisState.amykj.m_title.m_border.amyme,
-                                    axisState.amykj.m_title.m_border.amymf, false);
+                                    axisState.amykj.m_title.m_border.m_color1,
+                                    axisState.amykj.m_title.m_border.m_color2, false);
 
                                 // The title is highlighted only when it is anaby.amuyx and its
                                 // highlight mode is not None.
-                                if (axisState.amykj.m_title == m_viewXY.anaby.amuyx &&
+                                if (axisState.amykj.m_title == m_viewXY.m_mousedObject.Item &&
                                     axisState.amykj.m_title.m_mouseHighlight != Highlight.None)
                                 {
-                                    devicePoint.amvlw = amxwu(axisState.amykj.m_title);
+                                    devicePoint.m_color = amxwu(axisState.amykj.m_title);
                                 }
                             }
 
@@ -1073,7 +1073,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (axisState.amykj.m_units != null)
                             {
                                 // Units bounds are cleared every pass, like the title's.
-                                axisState.amykj.m_units.anbzg = RectangleRD.Empty;
+                                axisState.amykj.m_units.m_rectDraw = RectangleRD.Empty;
                             }
 
                             if (axisState.amykj.m_units != null && axisState.amykj.m_units.m_bVisible)
@@ -1097,7 +1097,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     int labelOffset = (int)(tickLength + axisState.amykj.m_dLabelTickGap);
                                     if (axisState.amykj.m_bLabelsVisible)
                                     {
-                                        labelOffset += (int)axisState.amykj.anexy;
+                                        labelOffset += (int)axisState.amykj.m_fValueLabelMaxSize;
                                     }
                                     if (horizAlignment == YAxisTitleAlignmentHorizontal.Left)
                                     {
@@ -1132,7 +1132,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     axisState.amykj.m_units.amvlr.Width,
                                     axisState.amykj.m_units.amvlr.Height);
 
-                                axisState.amykj.m_units.anbzg = new RectangleRD(
+                                axisState.amykj.m_units.m_rectDraw = new RectangleRD(
                                         (float)(int)rectTitle2.Location.X,
                                         (float)(int)rectTitle2.Location.Y,
                                         (float)(int)rectTitle2.Size.Width,
@@ -1143,13 +1143,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     RectangleRD.Empty, axisState.amykj.m_units.m_dAngle,
                                     axisState.amykj.m_units.m_border.m_style,
                                     (float)axisState.amykj.m_units.m_border.m_dWidth,
-                                    axisState.amykj.m_units.m_border.amyme,
-                                    axisState.amykj.m_units.m_border.amymf, false);
+                                    axisState.amykj.m_units.m_border.m_color1,
+                                    axisState.amykj.m_units.m_border.m_color2, false);
 
-                                if (axisState.amykj.m_units == m_viewXY.anaby.amuyx &&
+                                if (axisState.amykj.m_units == m_viewXY.m_mousedObject.Item &&
                                     axisState.amykj.m_units.m_mouseHighlight != Highlight.None)
                                 {
-                                    devicePoint.amvlw = amxwu(axisState.amykj.m_units);
+                                    devicePoint.m_color = amxwu(axisState.amykj.m_units);
                                 }
                             }
                         }
@@ -1263,7 +1263,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Any exception stops the remaining axes and is reported as a warning instead of
                 // being thrown.
-                amxpa(MessageSeverity.Warning, MessageType.Unknown, this, ex.ToString(),
+                HandleChartMessage(MessageSeverity.Warning, MessageType.Unknown, this, ex.ToString(),
                     ex.StackTrace, false, ex);
             }
         }

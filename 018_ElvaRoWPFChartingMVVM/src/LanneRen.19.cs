@@ -311,8 +311,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             scaleX += offsetX;
             scaleY += offsetY;
 
-            xAxis.anfjc(scaleX, out yAxis.m_miniScale.anajh, false);
-            yAxis.anfjc(scaleY, out yAxis.m_miniScale.anaji);
+            xAxis.CoordToValueNonDPI(scaleX, out yAxis.m_miniScale.anajh, false);
+            yAxis.CoordToValueNonDPI(scaleY, out yAxis.m_miniScale.anaji);
 
             int lineWidth = 1;   /* line width: 1 */
             int capLength = 2;
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // bar is still processed.
                 if (yAxis.m_scaleType == ScaleType.Logarithmic)
                 {
-                    amxpa(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this,
+                    HandleChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this,
                         tastd.anfys(77838), "", false);
                 }
                 else
@@ -342,11 +342,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect1 =
                         new RenderingDefinitions.RectangleRD(
                             (int)scaleX, scaleY + lineWidth, yAxis.m_miniScale.m_iThickness, barLength);
-                    m_rd.DrawRect(rect1, yAxis.m_miniScale.amvlw);
+                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_color);
                     ElvaRo.RenderingDefinitions.RectangleRD rect2 =
                         new RenderingDefinitions.RectangleRD((int)scaleX - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2, scaleY,
                             capSize, lineWidth);
-                    m_rd.DrawRect(rect2, yAxis.m_miniScale.amvlw);
+                    m_rd.DrawRect(rect2, yAxis.m_miniScale.m_color);
 
                     // When the X bar meets the Y bar at the bottom, only the part of the cap left
                     // of the Y bar is drawn, and the X bar covers the rest. Otherwise the full cap
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect3 =
                         new RenderingDefinitions.RectangleRD((int)scaleX - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth,
                             bottomCapLength, lineWidth);
-                    m_rd.DrawRect(rect3, yAxis.m_miniScale.amvlw);
+                    m_rd.DrawRect(rect3, yAxis.m_miniScale.m_color);
 
                     if (yAxis.m_miniScale.m_labelY.m_bVisible)
                     {
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             yLabelString,
                             new PointFloat(yLabelX, yLabelY),
                             yLabelFont,
-                            yAxis.m_miniScale.m_labelY.amvlw,
+                            yAxis.m_miniScale.m_labelY.m_color,
                             (global::ElvaRo.RenderingDefinitions.Alignment)yLabelHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)yLabelVertAlign,
                             yAxis.m_miniScale.m_labelY.m_dAngle,
                             ref yAxis.m_miniScale.m_labelY.amvlr);
@@ -418,8 +418,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             yAxis.m_miniScale.m_labelY.m_dAngle,
                             yAxis.m_miniScale.m_labelY.m_border.m_style,
                             (float)yAxis.m_miniScale.m_labelY.m_border.m_dWidth,
-                            yAxis.m_miniScale.m_labelY.m_border.amyme,
-                            yAxis.m_miniScale.m_labelY.m_border.amymf,
+                            yAxis.m_miniScale.m_labelY.m_border.m_color1,
+                            yAxis.m_miniScale.m_labelY.m_border.m_color2,
                             false);
                     }
                 }
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (xAxis.m_scaleType == Charting.ScaleType.Logarithmic)
                 {
-                    amxpa(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this,
+                    HandleChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this,
                         tastd.anfys(77896), "", false);
                 }
                 else
@@ -470,19 +470,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect =
                         new RenderingDefinitions.RectangleRD(
                             barX, barY, xBarLength, yAxis.m_miniScale.m_iThickness);
-                    m_rd.DrawRect(rect, yAxis.m_miniScale.amvlw);
+                    m_rd.DrawRect(rect, yAxis.m_miniScale.m_color);
                     ElvaRo.RenderingDefinitions.RectangleRD rect1;
                     if (drawStartCap)
                     {
                         rect1 = new RenderingDefinitions.RectangleRD(
                                 (int)scaleX, startCapY, lineWidth, startCapHeight);
-                        m_rd.DrawRect(rect1, yAxis.m_miniScale.amvlw);
+                        m_rd.DrawRect(rect1, yAxis.m_miniScale.m_color);
                     }
                     rect1 = new RenderingDefinitions.RectangleRD(
                             (int)scaleX + scaleWidth - lineWidth,
                             barY - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2,
                             lineWidth, capSize);
-                    m_rd.DrawRect(rect1, yAxis.m_miniScale.amvlw);
+                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_color);
 
                     if (yAxis.m_miniScale.m_labelX.m_bVisible)
                     {
@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             xLabelString,
                             new PointFloat(xLabelX, xLabelY),
                             xLabelFont,
-                            yAxis.m_miniScale.m_labelX.amvlw,
+                            yAxis.m_miniScale.m_labelX.m_color,
                             (global::ElvaRo.RenderingDefinitions.Alignment)xLabelHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)xLabelVertAlign,
                             yAxis.m_miniScale.m_labelX.m_dAngle,
                             ref yAxis.m_miniScale.m_labelX.amvlr);
@@ -537,8 +537,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             yAxis.m_miniScale.m_labelX.m_dAngle,
                             yAxis.m_miniScale.m_labelX.m_border.m_style,
                             (float)yAxis.m_miniScale.m_labelX.m_border.m_dWidth,
-                            yAxis.m_miniScale.m_labelX.m_border.amyme,
-                            yAxis.m_miniScale.m_labelX.m_border.amymf,
+                            yAxis.m_miniScale.m_labelX.m_border.m_color1,
+                            yAxis.m_miniScale.m_labelX.m_border.m_color2,
                             false);
                     }
                 }
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 subWindowIndex,
                 subWindowCount,
                 m_viewXY.m_iMarginTop,
-                m_viewXY.analx.Height,
+                m_viewXY.m_drawRoundGraphRect.Height,
                 startIndex,
                 min,
                 max,
@@ -640,21 +640,21 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 m_rd.MakeLineDrawData(tasjg.amvjg, ref axis.m_triggering.amzsn, amxzy(points, true,
                     axis.m_triggering.m_staticXGridMinorOptions),
-                    true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx,
-                    axis.m_triggering.m_staticXGridMinorOptions.amvlw.amvqd(),
-                    global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
+                    true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
+                    axis.m_triggering.m_staticXGridMinorOptions.m_color.amvqd(),
+                    global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
             }
 
             bool stripsRendered = false;
-            if (null != axis.anfic.amznn && 0 < axis.anfic.amznn.Count)
+            if (null != axis.m_drawingSettings.ListVisibleRangePage0 && 0 < axis.m_drawingSettings.ListVisibleRangePage0.Count)
             {
                 stripsRendered = true;
                 //////////////////// render all strip lines ////////////////////
-                foreach (tasqq strip in axis.anfic.amznn)
+                foreach (tasqq strip in axis.m_drawingSettings.ListVisibleRangePage0)
                 {
                     // Each strip geometry is released right after it is passed to amwbh. amwbl is
                     // called only if any strip was used.
-                    global::ElvaRo.RenderingEngine.DrawData geometry = m_rd.angcu(strip.amzod, 0, new ColorRD(255, 255, 255, 255));
+                    global::ElvaRo.RenderingEngine.DrawData geometry = m_rd.angcu(strip.DrawRectangle, 0, new ColorRD(255, 255, 255, 255));
                     m_rd.DrawDataAsStencil(geometry);
                     global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref geometry);
                 }
@@ -696,9 +696,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 m_rd.MakeLineDrawData(tasjg.amvjg, ref axis.m_triggering.amzso, amxzy(points, true,
                     axis.m_triggering.m_staticXGridMajorOptions),
-                    true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx,
-                    axis.m_triggering.m_staticXGridMajorOptions.amvlw.amvqd(),
-                    global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
+                    true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
+                    axis.m_triggering.m_staticXGridMajorOptions.m_color.amvqd(),
+                    global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
             }
 
 
@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (null != xAxis)
                 {
-                    xAxis.anglb(m_viewXY);
+                    xAxis.SetSubNodeOwners(m_viewXY);
                 }
 
                 bool isActive = xAxis.anfmd(m_viewXY);
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             0,
                             m,
                             position,
-                            m_viewXY.analx.Height,
+                            m_viewXY.m_drawRoundGraphRect.Height,
                             0,
                             xAxis.m_dMinimum, xAxis.m_dMaximum,
                             renderAxisLine, isActive, renderLabels, renderGrid, true,
@@ -802,16 +802,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                         double gapStart = xAxis.m_dScrollPos - range + gap;
                         int gapWidth = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * xAxis.m_dSweepingGapPercents / 100);
 
-                        RectangleF rctdata = m_viewXY.analx;
+                        RectangleF rctdata = m_viewXY.m_drawRoundGraphRect;
 
                         if (xAxis.m_bReversed)
                         {
                             xAxis.anfhx.X = rctdata.X - 1;
-                            xAxis.anfhx.Width = MathRoutines.RoundToInt(xAxis.anapc(gapStart, false, null) - m_viewXY.m_iMarginLeft);
+                            xAxis.anfhx.Width = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(gapStart, false, null) - m_viewXY.m_iMarginLeft);
                         }
                         else
                         {
-                            xAxis.anfhx.X = MathRoutines.RoundToInt(xAxis.anapc(gapStart, false, null));
+                            xAxis.anfhx.X = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(gapStart, false, null));
                             xAxis.anfhx.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - xAxis.anfhx.X + 1;
                         }
 
@@ -829,7 +829,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 0,
                                 m,
                                 position,
-                                m_viewXY.analx.Height,
+                                m_viewXY.m_drawRoundGraphRect.Height,
                                 0,
                                 xAxis.m_dMinimum, xAxis.m_dMaximum,
                                 renderAxisLine, isActive, renderLabels, renderGrid, true,
@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (xAxis.m_bReversed)
                         {
-                            int gapEnd = MathRoutines.RoundToInt(xAxis.anapc(xAxis.m_dScrollPos - range, false, null));
+                            int gapEnd = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(xAxis.m_dScrollPos - range, false, null));
                             xAxis.anfhy.X = gapEnd;
                             if (gapEnd - gapWidth < rctdata.Left)
                             {
@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            int gapEnd = MathRoutines.RoundToInt(xAxis.anapc(xAxis.m_dScrollPos - range, false, null));
+                            int gapEnd = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(xAxis.m_dScrollPos - range, false, null));
                             if (gapEnd + gapWidth > m_iClientSizeW - m_viewXY.m_iMarginRight)
                             {
                                 xAxis.anfhy.Width = m_iClientSizeW - gapWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
@@ -917,7 +917,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 1,
                                 m,
                                 position,
-                                m_viewXY.analx.Height,
+                                m_viewXY.m_drawRoundGraphRect.Height,
                                 0,
                                 xAxis.m_dMinimum + range, xAxis.m_dMaximum + range,
                                 renderAxisLine, isActive, renderLabels, renderGrid, true,
@@ -977,11 +977,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
-                    if (null != xAxis.anfic.amznn && 0 < xAxis.anfic.amznn.Count)
+                    if (null != xAxis.m_drawingSettings.ListVisibleRangePage0 && 0 < xAxis.m_drawingSettings.ListVisibleRangePage0.Count)
                     {
-                        for (int j = 0; j < xAxis.anfic.amznn.Count; j++)
+                        for (int j = 0; j < xAxis.m_drawingSettings.ListVisibleRangePage0.Count; j++)
                         {
-                            tasqq strip = xAxis.anfic.amznn[j];
+                            tasqq strip = xAxis.m_drawingSettings.ListVisibleRangePage0[j];
 
                             // The strip index is stored on the axis before each strip is rendered
                             // with its own value range.
@@ -990,9 +990,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 xAxis,
                                 0, 1,
                                 position,
-                                m_viewXY.analx.Height,
+                                m_viewXY.m_drawRoundGraphRect.Height,
                                 0,
-                                strip.amvfh, strip.amvfi,
+                                strip.Minimum, strip.amvfi,
                                 renderAxisLine, isActive,
                                 renderLabels,
                                 renderGrid, true,
@@ -1026,7 +1026,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             xAxis,
                             0, 1,
                             position,
-                            m_viewXY.analx.Height,
+                            m_viewXY.m_drawRoundGraphRect.Height,
                             0,
                             xAxis.m_dMinimum, xAxis.m_dMaximum,
                             renderAxisLine, isActive,

@@ -36,20 +36,20 @@ namespace ElvaRo.WPF.ChartingMVVM {
         ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensity = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase;
         // The highlight colour replaces the title colour while the series is highlighted. It also
         // does so while the mouse is over the series and the legend highlights on hover.
-        if (intensity.amzbq == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || intensity.IsHighlighted()) {
+        if (intensity.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || intensity.IsHighlighted()) {
           titleColor = legend.amzux;
         }
         // When amzyx returns false, no half value-label height is added above the units text.
         if (!global::tasrh.amzyx(intensity.m_palette)) valueTextHeight = 0;
       } else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase) {
         ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase surface = series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase;
-        if (surface.amzbq == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted()) {
+        if (surface.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted()) {
           titleColor = legend.amzux;
         }
         if (!global::tasrh.amzyx(surface.m_palette)) valueTextHeight = 0;
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar) {
         ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar polar = series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar;
-        if (polar.amzbq == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || polar.IsHighlighted()) {
+        if (polar.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || polar.IsHighlighted()) {
           titleColor = legend.amzux;
         }
         if (!global::tasrh.amzyx(polar.m_palette)) valueTextHeight = 0;
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // The text part must be added before the renderer, because the renderer takes a
             // reference into the last text part.
             textParts.Add(new global::taspu(line, RectangleRD.Empty, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref textParts[textParts.Count - 1].amvlr));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].amvlr));
             titleHeight += lineHeight;
             measureRect = amxcp.Invoke(line, titleFont);
             int width = (int)(measureRect.Width);
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++) {
           string line = titleLines[lineIndex];
           textParts.Add(new global::taspu(line, RectangleRD.Empty, false));
-          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X - lineHeight / 2, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutu, 90.0, ref textParts[textParts.Count - 1].amvlr));
+          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X - lineHeight / 2, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textParts[textParts.Count - 1].amvlr));
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           // A rotated line is one line height wide, so the widths add up and the height is that of
           // the longest line.
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           for (int index = 0; index < unitLines.Length; index++) {
             string unitLine = unitLines[index];
             textParts.Add(new global::taspu(unitLine, RectangleRD.Empty, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref textParts[textParts.Count - 1].amvlr));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].amvlr));
             unitY += unitLineHeight;
           }
         }
@@ -156,17 +156,17 @@ namespace ElvaRo.WPF.ChartingMVVM {
       int titleHeight;
       if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase) {
         ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensity = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase;
-        if (intensity.amzbq == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || intensity.IsHighlighted()) {
+        if (intensity.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || intensity.IsHighlighted()) {
           titleColor = legend.amzux;
         }
       } else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase) {
         ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase surface = series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase;
-        if (surface.amzbq == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted()) {
+        if (surface.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted()) {
           titleColor = legend.amzux;
         }
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar) {
         ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar polar = series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar;
-        if (polar.amzbq == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || polar.IsHighlighted()) {
+        if (polar.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || polar.IsHighlighted()) {
           titleColor = legend.amzux;
         }
       }
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
               amxzr(ref line, titleFont, amxcp, ref clipRect, titleX);
             }
             textParts.Add(new global::taspu(line, RectangleRD.Empty, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (int)titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref textParts[textParts.Count - 1].amvlr));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (int)titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].amvlr));
             // Width comes from the clipped rectangle, not from measuring the shortened line again.
             int width = (int)(clipRect.Width);
             titleHeight += lineHeight;
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++) {
           string line = titleLines[lineIndex];
           textParts.Add(new global::taspu(line, RectangleRD.Empty, false));
-          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutu, 90.0, ref textParts[textParts.Count - 1].amvlr));
+          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textParts[textParts.Count - 1].amvlr));
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           titleWidth += (int)(lineSize.Height);
           int width = (int)(lineSize.Width);
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // 100, 88 and 76.
             string unitLine = unitLines[unitLines.Length - index - 1];
             textParts.Add(new global::taspu(unitLine, RectangleRD.Empty, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref textParts[textParts.Count - 1].amvlr));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].amvlr));
             unitY -= unitLineHeight;
           }
         }
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           offsetY += segmentHeight;
         }
         segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(int)scaleX, (float)(int)(top + offsetY), scaleWidth, separatorHeight);
-        fill.amvlw = amxly(series, steps, 0);
+        fill.m_color = amxly(series, steps, 0);
         fill.m_enumGradientFillType = GradientFill.Solid;
         fill.m_enumStyle = RectFillStyle.ColorOnly;
         ElvaRo.RenderingDefinitions.RectangleRD separatorClip = new ElvaRo.RenderingDefinitions.RectangleRD(segmentRect.X, segmentRect.Y, segmentRect.Width, segmentRect.Height);
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         labelRect.Location = new PointFloat((int)labelX, (int)posY);
         if (palette.m_bShowMinValueLegendLabel) {
           textParts.Add(new global::taspu(label, labelRect, false));
-          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
+          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
         }
       }
       for (int stepIndex = 1; stepIndex < count; stepIndex++) {
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         posY = top + offsetY;
         if (separatorHeight > 0f && stepIndex < count - 1) {
           segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(int)scaleX, (float)(int)posY, scaleWidth, separatorHeight);
-          fill.amvlw = amxly(series, steps, stepIndex);
+          fill.m_color = amxly(series, steps, stepIndex);
           fill.m_enumStyle = RectFillStyle.ColorOnly;
           fill.m_enumGradientFillType = GradientFill.Solid;
           ElvaRo.RenderingDefinitions.RectangleRD stepSeparatorClip = new ElvaRo.RenderingDefinitions.RectangleRD(segmentRect.X, segmentRect.Y, segmentRect.Width, segmentRect.Height);
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         if (stepIndex < count - 1 && !amvlm(textParts, labelRect)) {
           if (steps[stepIndex - 1].m_bShowLegendLabel) {
             textParts.Add(new global::taspu(label, labelRect, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
           }
         } else if (stepIndex == count - 1) {
           string lastLabel = global::tasrh.amzyy(series, palette, count - 1);
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           if (steps[stepIndex - 1].m_bShowLegendLabel && !amvlm(textParts, labelRect)) {
             if (!amvlm(new List<global::taspu> { new global::taspu(label, labelRect, false) }, lastLabelRect)) {
               textParts.Add(new global::taspu(label, labelRect, false));
-              renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
+              renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
             }
           }
         }
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         } else {
           segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)(int)scaleX, top + scaleTop + scaleLength, scaleWidth, separatorHeight);
         }
-        fill.amvlw = amxly(series, steps, count - 1);
+        fill.m_color = amxly(series, steps, count - 1);
         fill.m_enumStyle = RectFillStyle.ColorOnly;
         fill.m_enumGradientFillType = GradientFill.Solid;
         ElvaRo.RenderingDefinitions.RectangleRD lastSeparatorClip = new ElvaRo.RenderingDefinitions.RectangleRD(segmentRect.X, segmentRect.Y, segmentRect.Width, segmentRect.Height);
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         label = global::tasrh.amzyy(series, palette, count - 1);
         labelRect = amxcp.Invoke(label, valueFont);
         textParts.Add(new global::taspu(label, RectangleRD.Empty, false));
-        renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
+        renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, 0.0, ref textParts[textParts.Count - 1].amvlr));
       }
       borderTop = borderTopY - borderWidth / 2f;
       borderLeft = scaleX - borderWidth / 2f;
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       if (amxzt(legend, ref clipRect, false)) {
         ElvaRo.RenderingDefinitions.RectangleRD savedBorderClip = this.m_rd.GetClipRect();
         m_rd.SetClipRect(clipRect);
-        global::ElvaRo.RenderingEngine.DrawData border = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop) }, true, borderWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, scale.amzzi.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim, true, false);
+        global::ElvaRo.RenderingEngine.DrawData border = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop) }, true, borderWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, scale.amzzi.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
         this.m_rd.DrawWithDrawData(border);
         global::ElvaRo.RenderingEngine.DrawData.Dispose(border);
         m_rd.SetClipRect(savedBorderClip);
@@ -530,8 +530,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
         float x = rect.X;
         for (int index = 0; index < (ColorSpectrumArray.Length - 1); index++) {
           RectangleRD segment = new RectangleRD(x, rect.Y, segmentWidth, rect.Height);
-          fill.amvlw = ColorSpectrumArray[index];
-          fill.amyxs = ColorSpectrumArray[index + 1];
+          fill.m_color = ColorSpectrumArray[index];
+          fill.m_colorGradient = ColorSpectrumArray[index + 1];
           amxwp(segment, fill, true, clip);
           x += segmentWidth;
         }

@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			if ( !series.ancws( m_viewXY ) )
 			{
-				series.anglb( m_viewXY );
+				series.SetSubNodeOwners( m_viewXY );
 			}
 
 			// A failed axis check throws instead of returning, unlike the null-axis cases below.
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77614), false );
 			}
 
-			AxisX axisX = series.amzcp;
+			AxisX axisX = series.m_axisX;
 
 			if ( axisX == null || series.m_iAssignXAxisIndex < 0 )
 			{
@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77676), false );
 			}
 
-			if ( series.amzcq == null || series.m_iAssignYAxisIndex < 0 )
+			if ( series.m_axisY == null || series.m_iAssignYAxisIndex < 0 )
 			{
 				return;
 			}
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The Y axis must be in the view's list in every layout; the layered layout then draws
             // every series into slot 0.
-            int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf( series.amzcq ) : -1;
+            int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf( series.m_axisY ) : -1;
 
 			if ( yAxisIndex < 0 )
 			{
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Pixel distance between the last stored xMax and the new one, e.g.
                             // 320 and 300 give 20; the existing bars are moved by it before new
                             // ones are added.
-                            float xOffset = axisX.anapc(pointLineSeries.ancrn, false) - axisX.anapc(xMax, false);
+                            float xOffset = axisX.ValueToCoordNonDPI(pointLineSeries.ancrn, false) - axisX.ValueToCoordNonDPI(xMax, false);
                             // The list is copied before Clear so angdb still gets every piece;
                             // afterwards the list holds only the single object it returns.
                             global::ElvaRo.RenderingEngine.DrawData errorBars = m_rd.ShiftDataX(new List<global::ElvaRo.RenderingEngine.DrawData>(pointLineSeries.ancgf), xOffset);
@@ -286,12 +286,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Without a data update the bars follow the line's last xMax when the line
 						// is shown, otherwise the points' last xMax.
 						xValue = series.ancte;
-						errorBarOffset = axisX.anapc(series.ancsm, false) - axisX.anapc(xMax, false);
+						errorBarOffset = axisX.ValueToCoordNonDPI(series.ancsm, false) - axisX.ValueToCoordNonDPI(xMax, false);
 					}
 					else
 					{
 						xValue = series.ancsl;
-						errorBarOffset = axisX.anapc(series.ancsn, false) - axisX.anapc(xMax, false);
+						errorBarOffset = axisX.ValueToCoordNonDPI(series.ancsn, false) - axisX.ValueToCoordNonDPI(xMax, false);
 					}
 
 					if ( axisX.anfib && xValue != double.MinValue )
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if ( axisX.anfib && xValue != double.MinValue &&
 							axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
-							pixelOffset = axisX.anapc(xValue, false) - lastPixelX;
+							pixelOffset = axisX.ValueToCoordNonDPI(xValue, false) - lastPixelX;
 
 							if ( series.m_bScrollModeShiftPixelRounding )
 							{
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											float joinOffset = 0;
 											if ( axisX.anfib && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && xValue != double.MinValue )
 											{
-												joinOffset = axisX.anapc(series.ancsm, false) - axisX.anapc(xMax, false);
+												joinOffset = axisX.ValueToCoordNonDPI(series.ancsm, false) - axisX.ValueToCoordNonDPI(xMax, false);
 												if ( series.m_bScrollModeShiftPixelRounding )
 												{
 													float unrounded = joinOffset + shiftRemainder;
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // amwyx counts blink draws and grows on every
                                             // highlighted redraw.
                                             amwyx++;
-                                            lineColor = series.m_lineStyle.amvlw.amvqe( amwyf, 50 ).amvqd();
+                                            lineColor = series.m_lineStyle.m_color.amvqe( amwyf, 50 ).amvqd();
                                             // Highlight widens the line by 2, e.g. width 1 draws
                                             // as 3, and mixes the colour at 50 with the highlight
                                             // colour.
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                         else if ( series.m_mouseHighlight == Highlight.Simple )
                                         {
-                                            lineColor = series.m_lineStyle.amvlw.amvqe( tasnc.amwga( DefaultColors.amysl ), 50 ).amvqd();
+                                            lineColor = series.m_lineStyle.m_color.amvqe( tasnc.ToColorRD( DefaultColors.amysl ), 50 ).amvqd();
                                             lineWidth = ( (float)series.m_lineStyle.m_dWidth + 2.0f );
                                             series.amyys = true;
                                         }
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Compute offset based on internal Visible range
 						if ( axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
-							pixelOffset = axisX.anapc(previousXMin, false) - axisX.anapc(xMin, false);
+							pixelOffset = axisX.ValueToCoordNonDPI(previousXMin, false) - axisX.ValueToCoordNonDPI(xMin, false);
 
 							if ( series.m_bScrollModeShiftPixelRounding )
 							{
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// Replaces any earlier offset: the shift is measured between the xMax of the
 					// last line draw and the new xMax, e.g. pixels 320 and 300 give 20.
-					pixelOffset = axisX.anapc(series.ancsm, false) - axisX.anapc(xMax, false);
+					pixelOffset = axisX.ValueToCoordNonDPI(series.ancsm, false) - axisX.ValueToCoordNonDPI(xMax, false);
 					series.anctg = shiftRemainder;
 
 					if ( series.m_bScrollModeShiftPixelRounding )
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								// Thick lines of style amvim pass the data-breaking state on;
 								// every other line passes true.
-								if (series.m_lineStyle.amyyx == global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim && series.m_lineStyle.m_dWidth > 1)
+								if (series.m_lineStyle.amyyx == global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered && series.m_lineStyle.m_dWidth > 1)
 								{
 									shiftedLine = m_rd.CombineDrawData(series.ancsw[lineIndex].amzoq, pixelOffset, !series.m_dataBreaking.m_bEnabled);
 								}
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if ( axisX.anfib && xValue != double.MinValue && !series.m_bLineVisible &&
 							axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
-							pixelOffset = axisX.anapc(xValue, false) - lastPointsX;
+							pixelOffset = axisX.ValueToCoordNonDPI(xValue, false) - lastPointsX;
 
 							if ( series.m_bScrollModeShiftPixelRounding )
 							{
@@ -797,10 +797,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if ( series.m_pointStyle.m_enumShape == Shape.Bitmap )
 							{
 								// Update bitmap brush if changed
-								if ( series.m_pointStyle.amtqi < 0 ||
-									m_rd.IsTextureDisposed( series.m_pointStyle.amtqi ) )
+								if ( series.m_pointStyle.m_texture < 0 ||
+									m_rd.IsTextureDisposed( series.m_pointStyle.m_texture ) )
 								{
-									series.m_pointStyle.amtqi = m_rd.CreateTexture( series.m_pointStyle.amylu,
+									series.m_pointStyle.m_texture = m_rd.CreateTexture( series.m_pointStyle.amylu,
 										series.m_pointStyle.m_iBitmapAlphaLevel );
 								}
 							}
@@ -812,8 +812,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 							if ( series.IsHighlighted() )
 							{
-								ColorRD color = series.m_pointStyle.amyme;
-								ColorRD gradientColor = series.m_pointStyle.amymf;
+								ColorRD color = series.m_pointStyle.m_color1;
+								ColorRD gradientColor = series.m_pointStyle.m_color2;
 								ColorRD borderColor = series.m_pointStyle.amzds;
 								series.amyys = true;
 								ColorRD highlightColor;
@@ -824,10 +824,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								else
 								{
-									highlightColor = tasnc.amwga( DefaultColors.amysl );
+									highlightColor = tasnc.ToColorRD( DefaultColors.amysl );
 								}
-								color = series.m_pointStyle.amyme.amvqe( highlightColor, 50 );
-								gradientColor = series.m_pointStyle.amymf.amvqe( highlightColor, 50 );
+								color = series.m_pointStyle.m_color1.amvqe( highlightColor, 50 );
+								gradientColor = series.m_pointStyle.m_color2.amvqe( highlightColor, 50 );
 								borderColor = series.m_pointStyle.amzds.amvqe( highlightColor, 50 );
 
 								if ( colorizeArg != PointColoringTarget.Off )
@@ -876,8 +876,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 									bounds.Height += 1;
 									series.anctn = m_rd.angke( points, dataIndex, bounds );
 
-									tasnc.amwhv( this, ref series.ancth );
-									series.ancth = m_rd.CreateTexture( series.anctn, series.m_pointStyle.amyme, bounds );
+									tasnc.DisposeTexture( this, ref series.ancth );
+									series.ancth = m_rd.CreateTexture( series.anctn, series.m_pointStyle.m_color1, bounds );
 									// Bitmap width kept alongside the bitmap in ancth.
 									series.ancto = (int)bounds.Width;
 								}
@@ -903,7 +903,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Compute offset based on internal Visible range
 						if ( !series.m_bLineVisible && axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 						{
-							pixelOffset = axisX.anapc(series.m_stat.VisibleXMin, false) - axisX.anapc(xMin, false);
+							pixelOffset = axisX.ValueToCoordNonDPI(series.m_stat.VisibleXMin, false) - axisX.ValueToCoordNonDPI(xMin, false);
 							// anctf moves by the unrounded offset; rounding is applied to
 							// pixelOffset only afterwards.
 							series.anctf += pixelOffset;
@@ -922,7 +922,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if ( shiftRequired && axisX.anfib && !series.m_bLineVisible &&
 					axisX.m_enumScrollMode == XAxisScrollMode.Scrolling )
 				{
-					pixelOffset = axisX.anapc(series.ancsn, false) - axisX.anapc(xMax, false);
+					pixelOffset = axisX.ValueToCoordNonDPI(series.ancsn, false) - axisX.ValueToCoordNonDPI(xMax, false);
 					if ( pointsShifted )
 					{
 						series.anctg = shiftRemainder;
@@ -1001,20 +1001,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			if ( !series.ancws( m_viewXY ) )
 			{
-				series.anglb( m_viewXY );
+				series.SetSubNodeOwners( m_viewXY );
 			}
 
 			// The X axis is looked up only while unset and only for an index inside the list; an
 			// out-of-range index leaves it null and the axis test below returns.
-			if ( series.amzcp == null && series.m_iAssignXAxisIndex >= 0 )
+			if ( series.m_axisX == null && series.m_iAssignXAxisIndex >= 0 )
 			{
 				if ( series.m_iAssignXAxisIndex < (( m_viewXY.m_listXAxes != null ) ? ( m_viewXY.m_listXAxes.Count ) : ( 0 )) )
 				{
-					series.amzcp = m_viewXY.m_listXAxes[ series.m_iAssignXAxisIndex ];
+					series.m_axisX = m_viewXY.m_listXAxes[ series.m_iAssignXAxisIndex ];
 				}
 			}
 
-			if ( !series.m_bVisible || series.amzcp != axisX )
+			if ( !series.m_bVisible || series.m_axisX != axisX )
 			{
 				return;
 			}
@@ -1035,7 +1035,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			int axisYIndex = -1;
 			if ( m_viewXY.m_listYAxes != null )
 			{
-				axisYIndex = m_viewXY.m_listYAxes.IndexOf( series.amzcq );
+				axisYIndex = m_viewXY.m_listYAxes.IndexOf( series.m_axisY );
 			}
 			YAxesLayout yAxesLayout = YAxesLayout.Layered;
 			if ( m_viewXY.m_axisLayout != null )
@@ -1056,7 +1056,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// Here ancsv is tested before being reset, the reverse of the point-line path; a true
 			// value left from before stops this draw.
-			if ( !series.m_bVisible || series.amzcq == null || series.ancsv )
+			if ( !series.m_bVisible || series.m_axisY == null || series.ancsv )
 			{
 				return;
 			}

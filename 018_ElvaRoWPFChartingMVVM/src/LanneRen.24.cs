@@ -261,18 +261,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         if (series.m_mouseHighlight == Highlight.Blink)
                                         {
                                             amwyx++;
-                                            lineStyle.m_colorRD = series.m_lineStyle.m_colorRD.Blend(amwyf, 50.0);
+                                            lineStyle.m_color = series.m_lineStyle.m_color.Blend(amwyf, 50.0);
                                             if (lineStyleLow != null)
                                             {
-                                                lineStyleLow.m_colorRD = series.m_lineStyleLow.m_colorRD.Blend(amwyf, 50.0);
+                                                lineStyleLow.m_color = series.m_lineStyleLow.m_color.Blend(amwyf, 50.0);
                                             }
                                         }
                                         else
                                         {
-                                            lineStyle.m_colorRD = series.m_lineStyle.m_colorRD.Blend(ChartUtils.ToColorRD(DefaultColors.HighlightColor), 50.0);
+                                            lineStyle.m_color = series.m_lineStyle.m_color.Blend(ChartUtils.ToColorRD(DefaultColors.HighlightColor), 50.0);
                                             if (lineStyleLow != null)
                                             {
-                                                lineStyleLow.m_colorRD = series.m_lineStyleLow.m_colorRD.Blend(ChartUtils.ToColorRD(DefaultColors.HighlightColor), 50.0);
+                                                lineStyleLow.m_color = series.m_lineStyleLow.m_color.Blend(ChartUtils.ToColorRD(DefaultColors.HighlightColor), 50.0);
                                             }
                                         }
 
@@ -291,14 +291,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 lineStyleLow.m_iPatternScale,
                                                 (AntiAliasingRD)lineStyleLow.m_enumAntiAliasing,
                                                 lineStyleLow.m_iLinePatternStyle,
-                                                lineStyleLow.m_colorRD.ToColorInt(),
+                                                lineStyleLow.m_color.ToColorInt(),
 
                                                 (float)lineStyle.m_dWidth,
                                                 (LinePatternRD)lineStyle.m_enumPattern,
                                                 lineStyle.m_iPatternScale,
                                                 (AntiAliasingRD)lineStyle.m_enumAntiAliasing,
                                                 lineStyle.m_iLinePatternStyle,
-                                                lineStyle.m_colorRD.ToColorInt(),
+                                                lineStyle.m_color.ToColorInt(),
                                                 iRenderingPass
                                             );
                                         else
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 lineStyle.m_iPatternScale,
                                                 (AntiAliasingRD)lineStyle.m_enumAntiAliasing,
                                                 lineStyle.m_iLinePatternStyle,
-                                                lineStyle.m_colorRD.ToColorInt(),
+                                                lineStyle.m_color.ToColorInt(),
                                                 iRenderingPass
                                             );
 
@@ -367,14 +367,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 series.m_lineStyleLow.m_iPatternScale,
                                                 (AntiAliasingRD)series.m_lineStyleLow.m_enumAntiAliasing,
                                                 series.m_lineStyleLow.m_iLinePatternStyle,
-                                                series.m_lineStyleLow.m_colorRD.ToColorInt(),
+                                                series.m_lineStyleLow.m_color.ToColorInt(),
 
                                                 (float)series.m_lineStyle.m_dWidth,
                                                 (LinePatternRD)series.m_lineStyle.m_enumPattern,
                                                 series.m_lineStyle.m_iPatternScale,
                                                 (AntiAliasingRD)series.m_lineStyle.m_enumAntiAliasing,
                                                 series.m_lineStyle.m_iLinePatternStyle,
-                                                series.m_lineStyle.m_colorRD.ToColorInt(),
+                                                series.m_lineStyle.m_color.ToColorInt(),
                                                 iRenderingPass);
                                         else
                                             renderData = m_rd.RenderMinMaxSeriesLine(
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 series.m_lineStyle.m_iPatternScale,
                                                 (AntiAliasingRD)series.m_lineStyle.m_enumAntiAliasing,
                                                 series.m_lineStyle.m_iLinePatternStyle,
-                                                series.m_lineStyle.m_colorRD.ToColorInt(),
+                                                series.m_lineStyle.m_color.ToColorInt(),
                                                 iRenderingPass);
 
                                         if (iDataSet == 0)

@@ -81,10 +81,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// Binding happens before the visibility check, so hidden markers are attached
 					// too.
-					if (marker.amzcp == null &&
+					if (marker.m_axisX == null &&
 						marker.m_bBindToXAxis)
 					{
-						marker.anglb(m_viewXY);
+						marker.SetSubNodeOwners(m_viewXY);
 					}
 
 					if (!marker.m_bVisible)
@@ -96,13 +96,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						// A marker is drawn only in the pass for its own X axis, and only when
 						// anfjz accepts its X value.
-						if (marker.amzcp != xAxis ||
+						if (marker.m_axisX != xAxis ||
 							!ElvaRo.WPF.ChartingMVVM.Axes.AxisX.anfjz(xAxis, 0, marker.m_dXValue, marker.m_bClipInsideXRange))
 						{
 							continue;
 						}
 
-						fX = xAxis.anapc(marker.m_dXValue, startValue, endValue);
+						fX = xAxis.ValueToCoordNonDPI(marker.m_dXValue, startValue, endValue);
 					}
 					else
 					{
@@ -133,22 +133,22 @@ namespace ElvaRo.WPF.ChartingMVVM
 							break;
 					}
 
-					if (marker.amzco) // if direct coordinates (by mouse), set the coordinates
+					if (marker.m_bDraggedByUser) // if direct coordinates (by mouse), set the coordinates
 					{
 						if (marker.m_bBindToXAxis)
 						{
-							fX = xAxis.anapc(marker.amzcn.X, false, (global::tasqq)null) + (float)-marker.m_offset.m_iX;
+							fX = xAxis.ValueToCoordNonDPI(marker.m_pointMouseMoveValuePosition.X, false, (global::tasqq)null) + (float)-marker.m_offset.m_iX;
 						}
 						else
 						{
-							fX = marker.amzbx + marker.amzbz + (float)-marker.m_offset.m_iX + (float)marker.anbyn;
+							fX = marker.amzbx + marker.m_iMouseMoveOffsetFromDownX + (float)-marker.m_offset.m_iX + (float)marker.anbyn;
 						}
-						fY = marker.amzby + marker.amzca + (float)-marker.m_offset.m_iY + (float)marker.anbyo;
+						fY = marker.amzby + marker.m_iMouseMoveOffsetFromDownY + (float)-marker.m_offset.m_iY + (float)marker.anbyo;
 					}
 					else
 					{ // the marker remains at same position relative to values/coords
 						ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = xAxis;
-						ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = marker.amzcq;
+						ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = marker.m_axisY;
 						if (axisX == null)
 						{
 							axisX = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[0] : null;
@@ -159,9 +159,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 							axisY = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes[0] : null;
 						}
 
-						axisX.anfjc((int)fX + marker.anbyn, out double dX, marker.m_bClipInsideGraph);
-						axisY.anfjc(fY, out double dY);
-						marker.amzcn = new PointDouble2D(dX, dY);
+						axisX.CoordToValueNonDPI((int)fX + marker.anbyn, out double dX, marker.m_bClipInsideGraph);
+						axisY.CoordToValueNonDPI(fY, out double dY);
+						marker.m_pointMouseMoveValuePosition = new PointDouble2D(dX, dY);
 					}
 
 					// For markers with direct coordinates this adds back the offset subtracted
@@ -196,13 +196,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// truncate.
 					if (renderIndex == 0)
 					{
-						marker.anekr = (int)marker.anekp.X;
-						marker.aneks = (int)marker.anekp.Y;
+						marker.m_iX = (int)marker.m_rectSymbolPage0.X;
+						marker.m_iY = (int)marker.m_rectSymbolPage0.Y;
 					}
 					else
 					{
-						marker.anekr = (int)marker.anekq.X;
-						marker.aneks = (int)marker.anekq.Y;
+						marker.m_iX = (int)marker.m_rectSymbolPage1.X;
+						marker.m_iY = (int)marker.m_rectSymbolPage1.Y;
 					}
 				}
 			}
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// ChartException, and nothing is drawn.
 			if (!series.ancws(m_viewXY))
 			{
-				series.anglb(m_viewXY);
+				series.SetSubNodeOwners(m_viewXY);
 			}
 
 			if (!m_viewXY.anapy(series))
@@ -248,12 +248,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			// Missing axes end the call quietly.
-			if (series.amzcq == null || series.amzcp == null)
+			if (series.m_axisY == null || series.m_axisX == null)
 			{
 				return;
 			}
 
-			series.amzcq.GetGraphSegmentTopAndHeight(out float fGraphSegmentTopY, out float fGraphSegmentHeight);
+			series.m_axisY.GetGraphSegmentTopAndHeight(out float fGraphSegmentTopY, out float fGraphSegmentHeight);
 
 			bool showErrorNoData = false;
 			bool showErrorNotTrackable = false;
@@ -337,8 +337,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (liSoVi.Count > 0)
 			{
 				RectangleRD rectAtmGraphRect = m_rd.GetClipRect();
-				int iNewHeight = (m_iClientSizeW - amxgg - amxgi);
-				float fNewTop = amxgg;
+				int iNewHeight = (m_iClientSizeW - m_iMarginLeft - amxgi);
+				float fNewTop = m_iMarginLeft;
 				float fNewHeight = (m_iClientSizeW - amxgi);
 
 				ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = null;
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				// axisX is still null here, and amzcp was checked non-null above, so amxrc always
 				// runs and fills axisX and the value range.
-				if (series.amzcp != axisX)
+				if (series.m_axisX != axisX)
 				{
 					amxrc(series
 					, startValue, endValue, renderIndex
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 
 					bool showingVarianceValuedMarker = false;
-					marker.anglb(series);
+					marker.SetSubNodeOwners(series);
 					// When aneln returns false, the marker is skipped. Its error flags are
 					// reported once after the loop.
 					if (marker.aneln(chartObjectHelper, m_viewXY, series
@@ -404,13 +404,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						if (renderIndex == 0)
 						{
-							marker.anekr = (int)marker.anekp.X;
-							marker.aneks = (int)marker.anekp.Y;
+							marker.m_iX = (int)marker.m_rectSymbolPage0.X;
+							marker.m_iY = (int)marker.m_rectSymbolPage0.Y;
 						}
 						else
 						{
-							marker.anekr = (int)marker.anekq.X;
-							marker.aneks = (int)marker.anekq.Y;
+							marker.m_iX = (int)marker.m_rectSymbolPage1.X;
+							marker.m_iY = (int)marker.m_rectSymbolPage1.Y;
 						}
 					}
 				}
@@ -440,12 +440,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if (showErrorNoData)
 				{
-					amxpa(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, tastd.anfys(76171), "");
+					HandleChartMessage(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, tastd.anfys(76171), "");
 				}
 
 				if (showErrorNotTrackable)
 				{
-					amxpa(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, tastd.anfys(75416), "");
+					HandleChartMessage(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, tastd.anfys(75416), "");
 				}
 			}
 		}
@@ -454,12 +454,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// An amyov coordinate leaves everything untouched, so anekp, anekq and the label cache
 			// keep their previous values.
-			if (ChartTools.amyov(x) || ChartTools.amyov(y))
+			if (ChartTools.IsNaN(x) || ChartTools.IsNaN(y))
 			{
 				return;
 			}
 
-			global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData pointShapeStyle = marker.angrf;
+			global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData pointShapeStyle = marker.SymbolData;
 			float fPointSize = (float)pointShapeStyle.amzpg;
 
 			m_rd.EnableAntiAlias(pointShapeStyle.amzpf);
@@ -473,11 +473,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (pst == Shape.Bitmap)
 				{
-					if (marker.angrg < 0 || m_rd.IsTextureDisposed(marker.angrg))
+					if (marker.SymbolTextureID < 0 || m_rd.IsTextureDisposed(marker.SymbolTextureID))
 					{
 						if (pointShapeStyle.m_bitmapImage != null)
 						{
-							marker.angrg = m_rd.CreateTexture(pointShapeStyle.m_bitmapImage, pointShapeStyle.amzpc);
+							marker.SymbolTextureID = m_rd.CreateTexture(pointShapeStyle.m_bitmapImage, pointShapeStyle.amzpc);
 						}
 					}
 
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					ColorRD colorTempLabelTextColor = pointShapeStyle.m_colorBorder;
 					ColorRD colorTempLabelTextColorGraphAndToBottom = pointShapeStyle.amzdt;
 
-					ColorRD colorToAddTempFinner = global::tasnc.amwga(DefaultColors.amysl);
+					ColorRD colorToAddTempFinner = global::tasnc.ToColorRD(DefaultColors.amysl);
 
 					if (marker.m_mouseHighlight == Highlight.Blink)
 					{
@@ -513,18 +513,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 					pointShapeStyle.m_colorBorder = pointShapeStyle.m_colorBorder.amvqe(colorToAddTempFinner, 50);
 					pointShapeStyle.amzdt = pointShapeStyle.amzdt.amvqe(colorToAddTempFinner, 50);
 
-					global::taskg shapeParams = global::tasnc.amwio(pointShapeStyle, (global::tasip)pst, marker.angrg);
-					m_rd.UpdatePointShapeDrawData(ref marker.amtxb, iFX, iFY, shapeParams);
+					global::taskg shapeParams = global::tasnc.amwio(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
+					m_rd.UpdatePointShapeDrawData(ref marker.m_dd, iFX, iFY, shapeParams);
 
 					marker.aneku = iFX;
 					marker.anekv = iFY;
 
 					if (marker is ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker)
 					{
-						RenderSeriesEventMarkerStripLine(marker as ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker, pointShapeStyle, marker.amzcq, iFX);
+						RenderSeriesEventMarkerStripLine(marker as ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker, pointShapeStyle, marker.m_axisY, iFX);
 					}
 
-					if (marker.amtxb != null)
+					if (marker.m_dd != null)
 					{
 						if (pst == Shape.Bitmap)
 						{
@@ -533,7 +533,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							m_rd.SetSamplerState(0, SamplerState.MipFilter, TextureFilter.None);
 						}
 
-						m_rd.DrawWithDrawData(marker.amtxb);
+						m_rd.DrawWithDrawData(marker.m_dd);
 					}
 
 					pointShapeStyle.m_color1 = colorTempFinner;
@@ -546,21 +546,21 @@ namespace ElvaRo.WPF.ChartingMVVM
 					shapeParams.amvpm = colorTempLabelTextHalo.amvqd();
 					shapeParams.amvpq = colorTempLabelTextColor.amvqd();
 					shapeParams.amvps = colorTempLabelTextColorGraphAndToBottom.amvqd();
-					m_rd.UpdatePointShapeDrawData(ref marker.amtxb, iFX, iFY, shapeParams);
+					m_rd.UpdatePointShapeDrawData(ref marker.m_dd, iFX, iFY, shapeParams);
 				}
 				else
 				{
 					// The shape is rebuilt only when it is missing, amwoo is set, or the rounded
 					// position moved. Moves smaller than half a pixel reuse amtxb.
-					if (marker.amtxb == null ||
-						marker.amtxb.amwoo ||
+					if (marker.m_dd == null ||
+						marker.m_dd.amwoo ||
 						marker.aneku != iFX ||
 						marker.anekv != iFY)
 					{
-						global::taskg shapeParams = global::tasnc.amwio(pointShapeStyle, (global::tasip)pst, marker.angrg);
+						global::taskg shapeParams = global::tasnc.amwio(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
 						// When anekt matches and a shape exists, the previous position goes into
 						// amvpu with amvqb set. anekt is then stored with the new position.
-						if (shapeParams.amsze(marker.anekt) && marker.amtxb != null)
+						if (shapeParams.amsze(marker.anekt) && marker.m_dd != null)
 						{
 							shapeParams.amvqb = true;
 							shapeParams.amvpu.X = marker.aneku;
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							shapeParams.amvpu.Y = iFY;
 						}
 
-						m_rd.UpdatePointShapeDrawData(ref marker.amtxb, iFX, iFY, shapeParams);
+						m_rd.UpdatePointShapeDrawData(ref marker.m_dd, iFX, iFY, shapeParams);
 
 						marker.aneku = iFX;
 						marker.anekv = iFY;
@@ -584,10 +584,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					if (marker is ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker)
 					{
-						RenderSeriesEventMarkerStripLine(marker as ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker, pointShapeStyle, marker.amzcq, iFX);
+						RenderSeriesEventMarkerStripLine(marker as ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker, pointShapeStyle, marker.m_axisY, iFX);
 					}
 
-					if (marker.amtxb != null)
+					if (marker.m_dd != null)
 					{
 						if (pst == Shape.Bitmap)
 						{
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							m_rd.SetSamplerState(0, SamplerState.MipFilter, TextureFilter.None);
 						}
 
-						m_rd.DrawWithDrawData(marker.amtxb);
+						m_rd.DrawWithDrawData(marker.m_dd);
 
 						if (pst == Shape.Bitmap)
 						{
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			if (renderIndex == 1)
 			{
-				marker.anekq = rectForSArcLightningMarkerTemp;
+				marker.m_rectSymbolPage1 = rectForSArcLightningMarkerTemp;
 			}
 			else
 			{
@@ -638,14 +638,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Otherwise the old one stays.
 				if (graphArea != null)
 				{
-					if (rectForSArcLightningMarkerTemp.amvll(graphArea.amzod))
+					if (rectForSArcLightningMarkerTemp.amvll(graphArea.DrawRectangle))
 					{
-						marker.anekp = rectForSArcLightningMarkerTemp;
+						marker.m_rectSymbolPage0 = rectForSArcLightningMarkerTemp;
 					}
 				}
 				else
 				{
-					marker.anekp = rectForSArcLightningMarkerTemp;
+					marker.m_rectSymbolPage0 = rectForSArcLightningMarkerTemp;
 				}
 			}
 
@@ -707,7 +707,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem objTitle = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText
 																, new PointFloat(fX, fY)
 																, marker.m_label.amuxw
-																, marker.m_label.amvlw
+																, marker.m_label.m_color
 																, (global::ElvaRo.RenderingDefinitions.Alignment)eVA
 																, (global::ElvaRo.RenderingDefinitions.Alignment)eHA
 																, marker.m_label.m_dAngle
@@ -741,13 +741,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 						, new PointFloat(0.5f, 0.5f), marker.m_label.m_fill
 						, false
 						, RectangleRD.Empty
-						, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float)marker.m_label.m_border.m_dWidth, marker.m_label.m_border.amyme, marker.m_label.m_border.amymf, renderImmediately);
+						, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float)marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2, renderImmediately);
 
 				// update cache
-				marker.m_label.anbzg.X = (int)rectLabel.X;
-				marker.m_label.anbzg.Y = (int)rectLabel.Y;
-				marker.m_label.anbzg.Width = (int)rectLabel.Width;
-				marker.m_label.anbzg.Height = (int)rectLabel.Height;
+				marker.m_label.m_rectDraw.X = (int)rectLabel.X;
+				marker.m_label.m_rectDraw.Y = (int)rectLabel.Y;
+				marker.m_label.m_rectDraw.Width = (int)rectLabel.Width;
+				marker.m_label.m_rectDraw.Height = (int)rectLabel.Height;
 
 				marker.m_label.anbzm();
 			}
@@ -756,15 +756,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void RenderSeriesEventMarkerStripLine(ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker marker, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData pointShapeStyle, ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis, int x)
 		{
 			// -1000 stays in anelg whenever no strip line is drawn.
-			marker.anelg = -1000;
+			marker.m_iDrawCenterCursorX = -1000;
 
 			if (yAxis == null ||
-				!marker.aneli())
+				!marker.IsCursoredMarker())
 			{
 				return;
 			}
 
-			marker.anelg = x;
+			marker.m_iDrawCenterCursorX = x;
 
 			float fTop, fHeight;
 			int[] arrStripLineIndices;
@@ -772,24 +772,24 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// A single index is passed as a scalar. Otherwise the whole array is passed.
 			if (arrStripLineIndices != null && arrStripLineIndices.Length == 1)
-				m_rd.MakeLineDrawData(global::tasjg.amvjg, ref marker.anele, arrStripLineCoordinates, true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, arrStripLineIndices[0], global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim, false, false);
+				m_rd.MakeLineDrawData(global::tasjg.amvjg, ref marker.m_ddCursorTicks, arrStripLineCoordinates, true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, arrStripLineIndices[0], global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false);
 			else
-				m_rd.MakeLineDrawData(global::tasjg.amvjg, ref marker.anele, arrStripLineCoordinates, true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim, false, false, arrStripLineIndices);
+				m_rd.MakeLineDrawData(global::tasjg.amvjg, ref marker.m_ddCursorTicks, arrStripLineCoordinates, true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, arrStripLineIndices);
 
 			// crops off the left side of the graph for the stripline
 			RectangleRD rectAtmGraphRect = m_rd.GetClipRect();
 			// This starts one pixel right of amxgg and is two pixels narrower. When the X axis has
 			// anfig, its X range replaces this one. Top and height come from amxrb.
-			RectangleRD newGraphRect = new RectangleRD((float)(amxgg + 1), fTop, (float)(m_iClientSizeW - amxgg - amxgi - 2), fHeight);
-			if (marker.amzcp != null && marker.amzcp.anfig != null)
+			RectangleRD newGraphRect = new RectangleRD((float)(m_iMarginLeft + 1), fTop, (float)(m_iClientSizeW - m_iMarginLeft - amxgi - 2), fHeight);
+			if (marker.m_axisX != null && marker.m_axisX.anfig != null)
 			{
-				newGraphRect.X = marker.amzcp.anfig.amzod.Left;
-				newGraphRect.Width = marker.amzcp.anfig.amzod.Width;
+				newGraphRect.X = marker.m_axisX.anfig.DrawRectangle.Left;
+				newGraphRect.Width = marker.m_axisX.anfig.DrawRectangle.Width;
 			}
 			m_rd.SetClipRect(newGraphRect);
 
 			// render the stripLine object
-			m_rd.DrawWithDrawData(marker.anele);
+			m_rd.DrawWithDrawData(marker.m_ddCursorTicks);
 
 			m_rd.SetClipRect(rectAtmGraphRect);
 		}

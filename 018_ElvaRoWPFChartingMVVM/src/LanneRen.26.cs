@@ -55,14 +55,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // The cached shape holds absolute pixel positions, so it is reused only
                         // while it exists, amzco is off and neither scroll bar is shown. Otherwise
                         // it is rebuilt on every call.
-                        if (pointLineSeriesBase.ancde == null || legendBox.amzco || scrollBarVisible)
+                        if (pointLineSeriesBase.ancde == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                         {
                             // amyyx is switched to amvim only while the icon shape is built and is
                             // restored right after, so the series' own drawing keeps its setting.
                             // The restore must follow amwck, because amwck reads the switched
                             // value.
                             global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = pointLineSeriesBase.m_lineStyle.amyyx;
-                            pointLineSeriesBase.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+                            pointLineSeriesBase.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                             // The old shape is passed to global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull by ref before the assignment,
                             // since the assignment overwrites the only reference held here.
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pointLineSeriesBase.ancde);
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                            }, false, (float)pointLineSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)pointLineSeriesBase.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)pointLineSeriesBase.m_lineStyle.m_enumAntiAliasing, pointLineSeriesBase.m_lineStyle.amvlw.amvqd(), pointLineSeriesBase.m_lineStyle.amyyx, true, false);
+                            }, false, (float)pointLineSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)pointLineSeriesBase.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)pointLineSeriesBase.m_lineStyle.m_enumAntiAliasing, pointLineSeriesBase.m_lineStyle.m_color.amvqd(), pointLineSeriesBase.m_lineStyle.amyyx, true, false);
                             pointLineSeriesBase.m_lineStyle.amyyx = savedMode;
                         }
                         ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             pointLineSeriesBase.m_pointStyle.amzdx = m_rd.CreateTexture(pointLineSeriesBase.m_pointStyle.amylu, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
                         }
-                        if (pointLineSeriesBase.anctc == null || legendBox.amzco || scrollBarVisible)
+                        if (pointLineSeriesBase.anctc == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                         {
                             float savedWidth = (float)pointLineSeriesBase.m_pointStyle.m_dWidth;
                             float savedHeight = (float)pointLineSeriesBase.m_pointStyle.m_dHeight;
@@ -172,14 +172,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase blockSeriesBase = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase;
                     if (blockSeriesBase.m_bVisible)
                     {
-                        if (blockSeriesBase.ancde == null || legendBox.amzco || scrollBarVisible)
+                        if (blockSeriesBase.ancde == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                         {
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref blockSeriesBase.ancde);
                             blockSeriesBase.ancde = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                                 new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                            }, false, (float)blockSeriesBase.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.amsyx, blockSeriesBase.amvlw.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim, true, false);
+                            }, false, (float)blockSeriesBase.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.amsyx, blockSeriesBase.m_color.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
                         }
                         ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
                         if (clipRect.Width > 0f && clipRect.Height > 0f)
@@ -194,16 +194,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection)
                 {
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection lineCollection = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection;
-                    if (lineCollection.ancqj == null || legendBox.amzco || scrollBarVisible)
+                    if (lineCollection.ancqj == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                     {
                         global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = lineCollection.m_lineStyle.amyyx;
-                        lineCollection.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+                        lineCollection.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(lineCollection.ancqj);
                         lineCollection.ancqj = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                        }, false, (float)lineCollection.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)lineCollection.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineCollection.m_lineStyle.m_enumAntiAliasing, lineCollection.m_lineStyle.amvlw.amvqd(), lineCollection.m_lineStyle.amyyx, true, false);
+                        }, false, (float)lineCollection.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)lineCollection.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineCollection.m_lineStyle.m_enumAntiAliasing, lineCollection.m_lineStyle.m_color.amvqd(), lineCollection.m_lineStyle.amyyx, true, false);
                         lineCollection.m_lineStyle.amyyx = savedMode;
                     }
                     ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxzu(legendBox, false);
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.ConstantLine)
                 {
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.ConstantLine constantLine = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.ConstantLine;
-                    if (constantLine.ancde == null || legendBox.amzco || scrollBarVisible)
+                    if (constantLine.ancde == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                     {
                         global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = constantLine.m_lineStyle.amyyx;
                         float savedWidth = (float)constantLine.m_lineStyle.m_dWidth;
@@ -226,13 +226,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // integer division. Example: iconHeight 12 or 14 both give 3. The real
                         // width is restored afterwards.
                         constantLine.m_lineStyle.m_dWidth = iconHeight / 4;
-                        constantLine.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+                        constantLine.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                         global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref constantLine.ancde);
                         constantLine.ancde = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
-                        }, false, (float)constantLine.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)constantLine.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing, constantLine.m_lineStyle.amvlw.amvqd(), constantLine.m_lineStyle.amyyx, true, false);
+                        }, false, (float)constantLine.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)constantLine.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing, constantLine.m_lineStyle.m_color.amvqd(), constantLine.m_lineStyle.amyyx, true, false);
                         constantLine.m_lineStyle.amyyx = savedMode;
                         constantLine.m_lineStyle.m_dWidth = savedWidth;
                     }
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries barSeries = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries;
                     // The old icon fill is disposed before it is replaced. This cache is rebuilt
                     // only when it is missing or amzco is set.
-                    if (barSeries.m_fillLegendIcon == null || legendBox.amzco)
+                    if (barSeries.m_fillLegendIcon == null || legendBox.m_bDraggedByUser)
                     {
                         if (barSeries.m_fillLegendIcon != null)
                         {
@@ -266,8 +266,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         barSeries.m_fillLegendIcon.m_bitmapFill = BitmapFill.amylz(barSeries.m_fill.m_bitmapFill, true);
                         barSeries.m_fillLegendIcon.m_bitmapSmoothingFilter = barSeries.m_fill.m_bitmapSmoothingFilter;
-                        barSeries.m_fillLegendIcon.amvlw = barSeries.m_fill.amvlw;
-                        barSeries.m_fillLegendIcon.amyxs = barSeries.m_fill.amyxs;
+                        barSeries.m_fillLegendIcon.m_color = barSeries.m_fill.m_color;
+                        barSeries.m_fillLegendIcon.m_colorGradient = barSeries.m_fill.m_colorGradient;
                         barSeries.m_fillLegendIcon.m_dGradientDirection = barSeries.m_fill.m_dGradientDirection;
                         barSeries.m_fillLegendIcon.m_enumGradientFillType = barSeries.m_fill.m_enumGradientFillType;
                         barSeries.m_fillLegendIcon.m_enumStyle = barSeries.m_fill.m_enumStyle;
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX, checkBoxY + iconHeight - 6),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 1, checkBoxY + 9),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 5, checkBoxY + 9)
-                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, stockSeries.ancxx.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, false, false);
+                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.ancxx.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false);
                             ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(tick);
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX, checkBoxY + 3),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 1, checkBoxY + iconHeight - 6),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 5, checkBoxY + iconHeight - 6)
-                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, stockSeries.ancxy.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, false, false);
+                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.ancxy.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false);
                             previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(tick);
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // 100 at the top. Example: with top 4, bottom 16 and iconHeight 12, an
                             // upperQuarter point at y 7 gets 100·9/12 = 75.
                             double percent = (double)(100f * ((float)(bottom - (int)points[i].Y) / (float)iconHeight));
-                            colors[i] = highLowSeriesBase.m_fill.amvlw.amvqe(highLowSeriesBase.m_fill.amyxs, percent);
+                            colors[i] = highLowSeriesBase.m_fill.m_color.amvqe(highLowSeriesBase.m_fill.m_colorGradient, percent);
                         }
                         bool previousState = m_rd.AntiAliasActive();
                         m_rd.EnableAntiAlias(true);
@@ -508,10 +508,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // points.
                         if (highLowSeriesBase.m_bLineVisibleLow && series is ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeries)
                         {
-                            if (highLowSeriesBase.anciz == null || legendBox.amzco || scrollBarVisible)
+                            if (highLowSeriesBase.anciz == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                             {
                                 global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = highLowSeriesBase.m_lineStyleLow.amyyx;
-                                highLowSeriesBase.m_lineStyleLow.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+                                highLowSeriesBase.m_lineStyleLow.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                 float savedWidth = (float)highLowSeriesBase.m_lineStyleLow.m_dWidth;
                                 // The line width is capped at 2 only for building the icon and
                                 // restored afterwards, so thick series lines don't swamp the small
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, lowerQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, lowerQuarter)
-                                }, false, (float)highLowSeriesBase.m_lineStyleLow.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyleLow.m_enumPattern, highLowSeriesBase.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyleLow.m_enumAntiAliasing, highLowSeriesBase.m_lineStyleLow.amvlw.amvqd(), highLowSeriesBase.m_lineStyleLow.amyyx, true, false);
+                                }, false, (float)highLowSeriesBase.m_lineStyleLow.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyleLow.m_enumPattern, highLowSeriesBase.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyleLow.m_enumAntiAliasing, highLowSeriesBase.m_lineStyleLow.m_color.amvqd(), highLowSeriesBase.m_lineStyleLow.amyyx, true, false);
                                 highLowSeriesBase.m_lineStyleLow.amyyx = savedMode;
                                 highLowSeriesBase.m_lineStyleLow.m_dWidth = (double)savedWidth;
                             }
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         if (highLowSeriesBase.m_bLineVisible)
                         {
-                            if (highLowSeriesBase.ancde == null || legendBox.amzco || scrollBarVisible)
+                            if (highLowSeriesBase.ancde == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                             {
                                 global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = highLowSeriesBase.m_lineStyle.amyyx;
                                 float savedWidth = (float)highLowSeriesBase.m_lineStyle.m_dWidth;
@@ -542,14 +542,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     highLowSeriesBase.m_lineStyle.m_dWidth = 2.0;
                                 }
-                                highLowSeriesBase.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+                                highLowSeriesBase.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeriesBase.ancde);
                                 highLowSeriesBase.ancde = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, upperQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, top),
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, center)
-                                }, false, (float)highLowSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyle.m_enumPattern, highLowSeriesBase.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyle.m_enumAntiAliasing, highLowSeriesBase.m_lineStyle.amvlw.amvqd(), highLowSeriesBase.m_lineStyle.amyyx, true, false);
+                                }, false, (float)highLowSeriesBase.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)highLowSeriesBase.m_lineStyle.m_enumPattern, highLowSeriesBase.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeriesBase.m_lineStyle.m_enumAntiAliasing, highLowSeriesBase.m_lineStyle.m_color.amvqd(), highLowSeriesBase.m_lineStyle.amyyx, true, false);
                                 highLowSeriesBase.m_lineStyle.amyyx = savedMode;
                                 highLowSeriesBase.m_lineStyle.m_dWidth = (double)savedWidth;
                             }
@@ -560,11 +560,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         float pointSize = (float)iconWidth / 2f;
                         if (highLowSeriesBase.m_bPointsVisibleLow)
                         {
-                            if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleLow.amtqi < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleLow.amtqi)))
+                            if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleLow.m_texture < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleLow.m_texture)))
                             {
-                                highLowSeriesBase.m_pointStyleLow.amtqi = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.amylu, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                highLowSeriesBase.m_pointStyleLow.m_texture = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.amylu, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
                             }
-                            if (highLowSeriesBase.ancja == null || legendBox.amzco || scrollBarVisible)
+                            if (highLowSeriesBase.ancja == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                             {
                                 float savedWidth = (float)highLowSeriesBase.m_pointStyleLow.m_dWidth;
                                 float savedHeight = (float)highLowSeriesBase.m_pointStyleLow.m_dHeight;
@@ -598,9 +598,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // rotated offset; high-value flags are not.
                                     pointY += (int)offset.Y - 4;
                                 }
-                                if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && highLowSeriesBase.m_pointStyleLow.amtqi < 0)
+                                if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && highLowSeriesBase.m_pointStyleLow.m_texture < 0)
                                 {
-                                    highLowSeriesBase.m_pointStyleLow.amtqi = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.amylu, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                    highLowSeriesBase.m_pointStyleLow.m_texture = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.amylu, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
                                 m_rd.MakeShapeListDrawData(ref highLowSeriesBase.ancja, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
@@ -614,11 +614,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         if (highLowSeriesBase.m_bPointsVisibleHigh)
                         {
-                            if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleHigh.amtqi < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleHigh.amtqi)))
+                            if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleHigh.m_texture < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleHigh.m_texture)))
                             {
-                                highLowSeriesBase.m_pointStyleHigh.amtqi = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleHigh.amylu, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                highLowSeriesBase.m_pointStyleHigh.m_texture = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleHigh.amylu, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
                             }
-                            if (highLowSeriesBase.anctc == null || legendBox.amzco || scrollBarVisible)
+                            if (highLowSeriesBase.anctc == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                             {
                                 float savedWidth = (float)highLowSeriesBase.m_pointStyleHigh.m_dWidth;
                                 float savedHeight = (float)highLowSeriesBase.m_pointStyleHigh.m_dHeight;
@@ -650,9 +650,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     pointX -= (int)offset.X;
                                     pointY += (int)offset.Y;
                                 }
-                                if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && highLowSeriesBase.m_pointStyleHigh.amtqi < 0)
+                                if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && highLowSeriesBase.m_pointStyleHigh.m_texture < 0)
                                 {
-                                    highLowSeriesBase.m_pointStyleHigh.amtqi = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleHigh.amylu, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                    highLowSeriesBase.m_pointStyleHigh.m_texture = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleHigh.amylu, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
                                 m_rd.MakeShapeListDrawData(ref highLowSeriesBase.anctc, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         for (int j = 0; j < count; j++)
                         {
                             double percent = (double)(100f * ((float)(bottom - (int)points[j].Y) / (float)iconHeight));
-                            colors[j] = polygonSeries.m_fill.amvlw.amvqe(polygonSeries.m_fill.amyxs, percent);
+                            colors[j] = polygonSeries.m_fill.m_color.amvqe(polygonSeries.m_fill.m_colorGradient, percent);
                         }
                         bool previousState = m_rd.AntiAliasActive();
                         m_rd.EnableAntiAlias(true);
@@ -716,11 +716,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(fillShape);
                         if (polygonSeries.m_bBorderVisible)
                         {
-                            if (polygonSeries.ancqk == null || legendBox.amzco)
+                            if (polygonSeries.ancqk == null || legendBox.m_bDraggedByUser)
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(polygonSeries.ancqk);
                                 global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = polygonSeries.m_lineStyle.amyyx;
-                                polygonSeries.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+                                polygonSeries.m_lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                 float savedWidth = (float)polygonSeries.m_lineStyle.m_dWidth;
                                 if (savedWidth > 2f)
                                 {
@@ -737,7 +737,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     new ElvaRo.RenderingDefinitions.PointFloat(right, lowerQuarter),
                                     new ElvaRo.RenderingDefinitions.PointFloat(middle, bottom),
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom)
-                                }, false, (float)polygonSeries.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)polygonSeries.m_lineStyle.m_enumPattern, polygonSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)polygonSeries.m_lineStyle.m_enumAntiAliasing, polygonSeries.m_lineStyle.amvlw.amvqd(), polygonSeries.m_lineStyle.amyyx, true, false);
+                                }, false, (float)polygonSeries.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)polygonSeries.m_lineStyle.m_enumPattern, polygonSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)polygonSeries.m_lineStyle.m_enumAntiAliasing, polygonSeries.m_lineStyle.m_color.amvqd(), polygonSeries.m_lineStyle.amyyx, true, false);
                                 polygonSeries.m_lineStyle.amyyx = savedMode;
                                 polygonSeries.m_lineStyle.m_dWidth = (double)savedWidth;
                             }
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LegendBoxXY legendBoxXY = legendBox as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LegendBoxXY;
             // The title switches to amzux when the mouse is over it and
             // m_bHighlightSeriesWhenMouseOverTitle is set, or when the series is highlighted.
-            if ((series.amzbq == UserInteractiveObject.InteractionState.IdleOver && legendBoxXY.m_bHighlightSeriesWhenMouseOverTitle) || series.IsHighlighted())
+            if ((series.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBoxXY.m_bHighlightSeriesWhenMouseOverTitle) || series.IsHighlighted())
             {
                 titleColor = legendBoxXY.amzux;
             }
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     amxzr(ref title, font, amxcp, ref titleRect, titleX);
                 }
-                labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, title, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), font, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref empty));
+                labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, title, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), font, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref empty));
                 // The stored title area is truncated to whole pixels toward zero. Example: X 10.7
                 // becomes 10.
                 series.anbaz.amzzb = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)titleRect.X), (float)((int)titleRect.Y), (float)((int)titleRect.Width), (float)((int)titleRect.Height));

@@ -78,12 +78,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 					solveResult.MinIndex = iIndex;
 
 					if (plSeries.m_pointsType == PointsType.XY) {
-						fCoordTop = fCoordBottom = plSeries.amzcq.anapc(plSeries.m_points[iIndex].Y);
-						solveResult.NearestX = (int)plSeries.amzcp.anapc(plSeries.m_points[iIndex].X, /*bConsiderDiscontinuities=*/false, null);
+						fCoordTop = fCoordBottom = plSeries.m_axisY.ValueToCoordNonDPI(plSeries.m_points[iIndex].Y);
+						solveResult.NearestX = (int)plSeries.m_axisX.ValueToCoordNonDPI(plSeries.m_points[iIndex].X, /*bConsiderDiscontinuities=*/false, null);
 					}
 					else {
-						fCoordTop = fCoordBottom = plSeries.amzcq.anapc(plSeries.m_pointsWithErrors[iIndex].Y);
-						solveResult.NearestX = (int)plSeries.amzcp.anapc(plSeries.m_pointsWithErrors[iIndex].X, /*bConsiderDiscontinuities=*/false, null);
+						fCoordTop = fCoordBottom = plSeries.m_axisY.ValueToCoordNonDPI(plSeries.m_pointsWithErrors[iIndex].Y);
+						solveResult.NearestX = (int)plSeries.m_axisX.ValueToCoordNonDPI(plSeries.m_pointsWithErrors[iIndex].X, /*bConsiderDiscontinuities=*/false, null);
 					}
 
 					// CoordTop, CoordBottom and PointCount are replaced only when the scan moved
@@ -125,17 +125,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // or lies outside the sample count.
                     if (solveResult.MinIndex != iIndex && 0 <= iIndex && iIndex < fastSampleDataSeries.amuan) {
                         solveResult.NearestX = (float)Math.Round(
-									    axisX.anapc(iIndex / fastSampleDataSeries.m_dSamplingFrequency +
+									    axisX.ValueToCoordNonDPI(iIndex / fastSampleDataSeries.m_dSamplingFrequency +
 												    fastSampleDataSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
                         solveResult.MinIndex = iIndex;
 
                         if (fastSampleDataSeries.m_enumSampleFormat == SampleFormat.DoubleFloat) {
-                            solveResult.CoordTop = solveResult.CoordBottom = fastSampleDataSeries.amzcq.ValueToCoord(
+                            solveResult.CoordTop = solveResult.CoordBottom = fastSampleDataSeries.m_axisY.ValueToCoord(
                                     fastSampleDataSeries.m_aSamplesDouble[iIndex],
                                     /*bConsiderDiscontinuities=*/false);
                         }
                         else {		//SAMPLE_FORMAT_SINGLE_FLOAT:
-                            solveResult.CoordTop = solveResult.CoordBottom = fastSampleDataSeries.amzcq.ValueToCoord(
+                            solveResult.CoordTop = solveResult.CoordBottom = fastSampleDataSeries.m_axisY.ValueToCoord(
                                 fastSampleDataSeries.m_aSamplesSingle[iIndex], /*bConsiderDiscontinuities=*/false);
                         }
 
@@ -154,10 +154,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (0 <= index && index < digiSeries.ancen) {
                         //nearest x on left/right:
                         float leftX = (float)Math.Round(
-                                axisX.anapc(index / digiSeries.m_dSamplingFrequency +
+                                axisX.ValueToCoordNonDPI(index / digiSeries.m_dSamplingFrequency +
                                             digiSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
                         float rightX = (float)Math.Round(
-                                axisX.anapc((index + 1) / digiSeries.m_dSamplingFrequency +
+                                axisX.ValueToCoordNonDPI((index + 1) / digiSeries.m_dSamplingFrequency +
                                             digiSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
                         // Compares the pixel X of both neighbours to the solver's NearestX. Strict
                         // less-than sends a tie to the right sample, index + 1.
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         double dValueX = digitalSolveResult.MinIndex / digiSeries.m_dSamplingFrequency + digiSeries.m_dFirstSampleTimeStamp;
 
                         double dValueY = digiSeries.angne(digitalSolveResult.MinIndex).Y;
-                        digitalSolveResult.CoordTop = digitalSolveResult.CoordBottom = digiSeries.amzcq.ValueToCoord(dValueY + digiSeries.m_dOffset, false);
+                        digitalSolveResult.CoordTop = digitalSolveResult.CoordBottom = digiSeries.m_axisY.ValueToCoord(dValueY + digiSeries.m_dOffset, false);
                         digitalSolveResult.PointCount = 1;
 
                         double dDeltaX = Math.Abs(dCursorValueX - dValueX);
@@ -191,10 +191,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (0 <= iIndex && iIndex < fastSampleDataBlockSeries.amuan) {
                         //nearest x on left/right:
                         float leftX = (float)Math.Round(
-                                axisX.anapc(iIndex / fastSampleDataBlockSeries.m_dSamplingFrequency +
+                                axisX.ValueToCoordNonDPI(iIndex / fastSampleDataBlockSeries.m_dSamplingFrequency +
                                             fastSampleDataBlockSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
                         float rightX = (float)Math.Round(
-                                axisX.anapc((iIndex + 1) / fastSampleDataBlockSeries.m_dSamplingFrequency +
+                                axisX.ValueToCoordNonDPI((iIndex + 1) / fastSampleDataBlockSeries.m_dSamplingFrequency +
                                             fastSampleDataBlockSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
                         // This is the same left/right choice as for digital series, so a tie picks
                         // iIndex + 1.
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         double dValueX = solveResult.MinIndex / fastSampleDataBlockSeries.m_dSamplingFrequency + fastSampleDataBlockSeries.m_dFirstSampleTimeStamp;
                         double dValueY;
                         fastSampleDataBlockSeries.ancdq(solveResult.MinIndex, out dValueY);
-                        solveResult.CoordTop = solveResult.CoordBottom = fastSampleDataBlockSeries.amzcq.ValueToCoord(dValueY + fastSampleDataBlockSeries.m_dOffset, false);
+                        solveResult.CoordTop = solveResult.CoordBottom = fastSampleDataBlockSeries.m_axisY.ValueToCoord(dValueY + fastSampleDataBlockSeries.m_dOffset, false);
                         solveResult.PointCount = 1;
 
                         double dDeltaX = Math.Abs(dCursorValueX - dValueX);
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             liteLineSeries.ancfk(iPointIndex, ref iFrameIndex, ref iFrameSampleCount, out point);
                         }
 
-                        solveResult.CoordTop = solveResult.CoordBottom = liteLineSeries.amzcq.ValueToCoord(point.Y + liteLineSeries.m_dOffset, false);
+                        solveResult.CoordTop = solveResult.CoordBottom = liteLineSeries.m_axisY.ValueToCoord(point.Y + liteLineSeries.m_dOffset, false);
                         solveResult.PointCount = 1;
 
                         double dValueX = point.X;
@@ -348,10 +348,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     ColorRD rgbColor;
                     if (cursor.m_bHairCrossColorMixing) {
-                        rgbColor = cursor.m_lineStyle.amvlw.amvqe(seriesColor, 40);
+                        rgbColor = cursor.m_lineStyle.m_color.amvqe(seriesColor, 40);
                     }
                     else {
-                        rgbColor = cursor.m_lineStyle.amvlw;
+                        rgbColor = cursor.m_lineStyle.m_color;
                     }
                     // bDrawToRenderingEngine chooses the target, which is m_rd when set and amxhg
                     // otherwise.
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_rd.DrawRect(rect, rgbColor);
                     }
                     else {
-                        this.amxhg.FillRectangle(rect, rgbColor);
+                        this.m_rdGDI.FillRectangle(rect, rgbColor);
                     }
                 }
                 else if (cursor.m_enumStyle == CursorStyle.PointTracking) {
@@ -407,16 +407,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     ColorRD rgbColor;
                     if (cursor.m_bHairCrossColorMixing) {
-                        rgbColor = cursor.m_lineStyle.amvlw.amvqe(seriesColor, 40);
+                        rgbColor = cursor.m_lineStyle.m_color.amvqe(seriesColor, 40);
                     }
                     else {
-                        rgbColor = cursor.m_lineStyle.amvlw;
+                        rgbColor = cursor.m_lineStyle.m_color;
                     }
                     if (bDrawToRenderingEngine) {
                         this.m_rd.DrawRect(rect, rgbColor);
                     }
                     else {
-                        this.amxhg.FillRectangle(rect, rgbColor);
+                        this.m_rdGDI.FillRectangle(rect, rgbColor);
                     }
                 }
                 else if (cursor.m_enumStyle == CursorStyle.PointTracking) {
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             int iSeriesCount = this.m_viewXY.m_listHighLowSeries.Count;
             for (int i = 0; i < iSeriesCount; i++) {
                 HighLowSeries highLowSeries = this.m_viewXY.m_listHighLowSeries[i];
-                if (highLowSeries.amzcp == axisX && highLowSeries.m_bVisible) {   //which axis plotter does it draw to
+                if (highLowSeries.m_axisX == axisX && highLowSeries.m_bVisible) {   //which axis plotter does it draw to
                     hlList.Add(highLowSeries);
                 }
             }
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             iSeriesCount = this.m_viewXY.m_listAreaSeries.Count;
             for (int i = 0; i < iSeriesCount; i++) {
                 AreaSeries areaSeries = this.m_viewXY.m_listAreaSeries[i];
-                if (areaSeries.amzcp == axisX && areaSeries.m_bVisible) {
+                if (areaSeries.m_axisX == axisX && areaSeries.m_bVisible) {
                     hlList.Add(areaSeries);
                 }
             }
@@ -484,10 +484,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void amyae(HighLowSeriesBase series, bool bLess) {
             float fTop = series.ancji;
             float fBottom = series.ancjh;
-            int iLeft = (int)this.m_viewXY.analx.Left;
-            int iTop = (int)this.m_viewXY.analx.Top;
-            int iRight = (int)this.m_viewXY.analx.Right;
-            int iBottom = (int)this.m_viewXY.analx.Bottom;
+            int iLeft = (int)this.m_viewXY.m_drawRoundGraphRect.Left;
+            int iTop = (int)this.m_viewXY.m_drawRoundGraphRect.Top;
+            int iRight = (int)this.m_viewXY.m_drawRoundGraphRect.Right;
+            int iBottom = (int)this.m_viewXY.m_drawRoundGraphRect.Bottom;
 
             ColorRD rgbCurrentColor = series.anceo;
 
@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // XOR selects the fill. It is m_fillReverse when exactly one of axis reversal and
                 // bLess is true, and m_fill when both or neither are.
-                if (series.amzcq.m_bReversed ^ bLess) {
+                if (series.m_axisY.m_bReversed ^ bLess) {
                     amxwp(rect, series.m_fillReverse, false,//visRangeChanged
                           this.m_viewXY.analy);
                 }
@@ -529,11 +529,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if(bBlink) {
                     // The temporary solid fill is disposed right after it is painted.
                     Fill tmpliteFillOverride = new Fill(null);
-                    tmpliteFillOverride.amvlw = rgbCurrentColor;
+                    tmpliteFillOverride.m_color = rgbCurrentColor;
                     tmpliteFillOverride.m_enumStyle = RectFillStyle.ColorOnly;
                     tmpliteFillOverride.m_enumGradientFillType = GradientFill.Solid;
 
-                    amxwp(this.m_viewXY.analx, tmpliteFillOverride, false,//visRangeChanged
+                    amxwp(this.m_viewXY.m_drawRoundGraphRect, tmpliteFillOverride, false,//visRangeChanged
                           RectangleRD.Empty);
 
                     tmpliteFillOverride.Dispose();
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The limit rectangles are painted after the fill, so they lie over it. A reversed
                 // Y axis swaps which end gets ancil and which gets ancim. The +1 on the lower
                 // rectangle extends it to cover the row at iBottom.
-                if(series.amzcq.m_bReversed) {//Redraw limit rectangles!
+                if(series.m_axisY.m_bReversed) {//Redraw limit rectangles!
                     m_rd.DrawRect(
                         new RectangleRD(
                             (float)iLeft,
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // pixels.
                 RectangleRD rect = new RectangleRD((float)iLeft, (float)iTop, (int)(iRight - iLeft), (int)(iBottom - iTop));
 
-                if (series.amzcq.m_bReversed ^ bLess) {
+                if (series.m_axisY.m_bReversed ^ bLess) {
                     amxwp(rect, series.m_fillReverse, false,//visRangeChanged
                           this.m_viewXY.analy);
                 }
@@ -591,11 +591,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (bBlink) {
                 Fill tmpliteFillOverride = new Fill(null);
-                tmpliteFillOverride.amvlw = rgbCurrentColor;
+                tmpliteFillOverride.m_color = rgbCurrentColor;
                 tmpliteFillOverride.m_enumStyle = RectFillStyle.ColorOnly;
                 tmpliteFillOverride.m_enumGradientFillType = GradientFill.Solid;
 
-                amxwp(this.m_viewXY.analx, tmpliteFillOverride, false,//visRangeChanged
+                amxwp(this.m_viewXY.m_drawRoundGraphRect, tmpliteFillOverride, false,//visRangeChanged
                       this.m_viewXY.analy);
 
                 tmpliteFillOverride.Dispose();

@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             List<Graphics3DEntity> backgroundFreehandImageSeries = new List<Graphics3DEntity>();
 
             // The caller's scissors rectangle is saved so it can be restored at the very end.
-            RectangleRD rectPrevious = amxhg.GetClipRect();
+            RectangleRD rectPrevious = m_rdGDI.GetClipRect();
 
             // Axis drawing
             for (int iAxisIndex = 0; iAxisIndex < amxgs; iAxisIndex++)
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Only one view part
                         // Update scissors' rectangle
-                        amxhg.SetClipRect(amxhk);
+                        m_rdGDI.SetClipRect(amxhk);
                         List<Graphics3DEntity> firstGraphics = new List<Graphics3DEntity>();
                         // Draw one view part
                         DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0,
@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Add points to image
                         if (firstGraphics.Count > 0)
                         {
-                            amxhg.AddElements(firstGraphics);
+                            m_rdGDI.AddElements(firstGraphics);
                         }
                         // Add background shapes
                         if (0 < backgroundLineSeries.Count)
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Lower area background image
                             List<Graphics3DEntity> secondGraphics = new List<Graphics3DEntity>();
 
-                            amxhg.SetClipRect(axisX.m_rectViewMeasures);
+                            m_rdGDI.SetClipRect(axisX.m_rectViewMeasures);
                             // Draw lower area background
                             DrawAxisX(axisX, 0, iTotalViewPartCount, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0,
                                 axisX.m_dMinimum, axisX.m_dMaximum,
@@ -167,13 +167,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     axisX.m_rectViewMeasures.Width = m_iClientSizeW - iOriginalX;
                                 }
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
-                                amxhg.SetClipRect(axisX.m_rectViewMeasures);
-                                amxhg.AddElements(secondGraphics);
+                                m_rdGDI.SetClipRect(axisX.m_rectViewMeasures);
+                                m_rdGDI.AddElements(secondGraphics);
                                 axisX.m_rectViewMeasures.X = iOriginalX;
                                 axisX.m_rectViewMeasures.Width = iOriginalWidth;
                             }
                             // Reveret scissors rectangle to default
-                            amxhg.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                            m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                             secondGraphics.DisposeAllAndClear();
                         }
                         // Second Area
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // This second part is drawn as view part 1 with the axis range moved
                             // by one interval. Its values therefore line up with the first part
                             // across the gap.
-                            amxhg.SetClipRect(axisX.m_rectViewMeasures2);
+                            m_rdGDI.SetClipRect(axisX.m_rectViewMeasures2);
                             // Draw upper area background
                             DrawAxisX(axisX, 1, iTotalViewPartCount, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0,
                                 axisX.m_dMinimum + dInterval, axisX.m_dMaximum + dInterval,
@@ -252,14 +252,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         axisX.m_rectViewMeasures2.Width = m_viewXY.m_iMarginLeft + iOriginalWidth;
                                     }
                                 }
-                                amxhg.SetClipRect(axisX.m_rectViewMeasures2);
+                                m_rdGDI.SetClipRect(axisX.m_rectViewMeasures2);
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
-                                amxhg.AddElements(graphics3DEntitySecond);
+                                m_rdGDI.AddElements(graphics3DEntitySecond);
                                 axisX.m_rectViewMeasures2.X = iOriginalX;
                                 axisX.m_rectViewMeasures2.Width = iOriginalWidth;
                             }
                             // Reveret scissors rectangle to default
-                            amxhg.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                            m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                             graphics3DEntitySecond.DisposeAllAndClear();
                         }
                     }
@@ -271,7 +271,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axisX.m_rectViewMeasures = m_viewXY.m_rectViewAll;
 
                     List<Graphics3DEntity> graphics = new List<Graphics3DEntity>();
-                    amxhg.SetClipRect(RectangleRD.Empty);
+                    m_rdGDI.SetClipRect(RectangleRD.Empty);
                     // When scale breaks are present, each visible segment is drawn separately with
                     // that break's ends as the range. The zone index is set first so each drawing
                     // call knows which segment it is.
@@ -307,9 +307,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_rectViewXY.Height, 0, axisX.m_dMinimum, axisX.m_dMaximum, bCalcEvenPointDistances, bUseSlidingLabels,
                             _bBackgroundLineSeriesAdded, bPreserveUpperGraphics, true, ref graphics, ref graphics3DEntityList, ref backgroundFreehandImageSeries, null);
                     }
-                    amxhg.SetClipRect(RectangleRD.Empty);
+                    m_rdGDI.SetClipRect(RectangleRD.Empty);
                     if (graphics.Count > 0)
-                        amxhg.AddElements(graphics);
+                        m_rdGDI.AddElements(graphics);
                     if (0 < backgroundFreehandImageSeries.Count)
                     {
                         m_viewXY.backgroundLineSeries.AddRange(backgroundFreehandImageSeries);
@@ -346,16 +346,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                 axisX.FreeDrawData();
             }
             // Revert scissors rectangle to default
-            amxhg.SetClipRect(amxhk);
+            m_rdGDI.SetClipRect(amxhk);
             // Upper-layer entities from all axes are added once, under the default scissors, after
             // every axis has been drawn.
             if (graphics3DEntityList.Count > 0)
             {
-                amxhg.AddElements(graphics3DEntityList);
+                m_rdGDI.AddElements(graphics3DEntityList);
             }
             graphics3DEntityList.DisposeAllAndClear();
             // The caller's clipping is restored so later drawing is unaffected.
-            amxhg.SetClipRect(rectPrevious);
+            m_rdGDI.SetClipRect(rectPrevious);
         }
         /// <summary>
         /// Private method for drawing cursor lines.
@@ -437,8 +437,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             System.Collections.Generic.IList<PointLineSeriesBase> allDataSeries = m_viewXY.GetAllLineSeries();
                             // Tracking output is clipped to the plot area. The previous scissors
                             // rectangle is restored after the search.
-                            RectangleRD prevRectangle = amxhg.GetClipRect();
-                            amxhg.SetClipRect(m_viewXY.m_rectViewXY);
+                            RectangleRD prevRectangle = m_rdGDI.GetClipRect();
+                            m_rdGDI.SetClipRect(m_viewXY.m_rectViewXY);
                             bool bHasOverlappingPoint = false;
                             double dBestMatchSqureDistance = 0;
                             double dCursorXValue = cursor.m_dXValue;
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         // margins. A 1000 px control with margins 50 and 30
                                                         // gives X 50 and width 920.
                                                         RectangleRD hairRect = new RectangleRD(m_viewXY.m_iMarginLeft, currSeriesHaircrossCoord, m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, hairCrossWidthCurr);
-                                                        amxhg.FillRectangle(hairRect, hairCrossColorCurr);
+                                                        m_rdGDI.FillRectangle(hairRect, hairCrossColorCurr);
                                                     }
                                                     else
                                                     {
@@ -616,7 +616,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                 currSeriesHaircrossCoord = lineSeriesSolveResult.CoordTop - hairCrossWidthCurr / 2; // Point positioned at pixel center
                                                         }
                                                         RectangleRD hairRect = new RectangleRD(m_viewXY.m_iMarginLeft, currSeriesHaircrossCoord, m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, hairCrossWidthCurr);
-                                                        amxhg.FillRectangle(hairRect, hairCrossColorCurr);
+                                                        m_rdGDI.FillRectangle(hairRect, hairCrossColorCurr);
                                                         if (bEnableCrosshairCentering)
                                                         {
                                                             if (cursor.m_bThinHairCross)
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                 currSeriesHaircrossCoord = lineSeriesSolveResult.CoordBottom - hairCrossWidthCurr / 2; // Point positioned at pixel center
                                                         }
                                                         hairRect.Y = currSeriesHaircrossCoord;
-                                                        amxhg.FillRectangle(hairRect, hairCrossColorCurr);
+                                                        m_rdGDI.FillRectangle(hairRect, hairCrossColorCurr);
                                                     }
                                                 }
                                             }
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 continue;
                             }
-                            amxhg.SetClipRect(prevRectangle);
+                            m_rdGDI.SetClipRect(prevRectangle);
                         }
                         // Cursors
 
@@ -704,18 +704,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // entity has been created.
                             LineStyle highlightCursorLineStyle = new LineStyle(null) { m_colorFill = highLightColor, m_enumAntiAliasing = cursor.m_lineStyle.m_enumAntiAliasing, m_colorEllipseBackground = cursor.m_lineStyle.m_colorEllipseBackground, m_enumPattern = cursor.m_lineStyle.m_enumPattern, m_dWidth = cursor.m_lineStyle.m_dWidth, m_iPatternScale = cursor.m_lineStyle.m_iPatternScale };
                             float fLineXCoord = (float)(cursor.m_rdBoundaries.Left + cursor.m_lineStyle.m_dWidth / 2);
-                            Graphics3DEntity drawLine = amxhg.DrawLines(
+                            Graphics3DEntity drawLine = m_rdGDI.DrawLines(
                                 new PointFloat[] {
                                 new PointFloat(fLineXCoord, cursor.m_rdBoundaries.Top),
                                 new PointFloat(fLineXCoord, cursor.m_rdBoundaries.Bottom)
                                 }
                                 , true, highlightCursorLineStyle, false);
-                            amxhg.AddElement(drawLine, true);
+                            m_rdGDI.AddElement(drawLine, true);
                             highlightCursorLineStyle.Dispose();
                             if (cursor.m_enumStyle == CursorStyle.PointTracking)
                             {
-                                RectangleRD _scissorsRectOld = amxhg.GetClipRect();
-                                amxhg.SetClipRect(m_viewXY.m_rectViewXY);
+                                RectangleRD _scissorsRectOld = m_rdGDI.GetClipRect();
+                                m_rdGDI.SetClipRect(m_viewXY.m_rectViewXY);
                                 {
                                     // The marker colours are lightened only for this draw. They
                                     // must be restored afterwards because the point style belongs
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     cursor.m_pointStyle.m_colorBackgroundFill = ColorRD.Gray;
                                     foreach (PointInt eachPointCoord in scatterPointPositions)
                                     {
-                                        amxhg.DrawScatterStyle(cursor.m_pointStyle.ConvertToScatterStyle(), eachPointCoord.X, eachPointCoord.Y);
+                                        m_rdGDI.DrawScatterStyle(cursor.m_pointStyle.ConvertToScatterStyle(), eachPointCoord.X, eachPointCoord.Y);
                                     }
                                     cursor.m_pointStyle.m_primaryColorFill = oldPrimary;
                                     cursor.m_pointStyle.m_primaryColorOutline = oldPrimaryOutline;
@@ -746,30 +746,30 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     cursor.m_pointStyle.m_secondaryColorOutline = oldSecondaryOutline;
                                     cursor.m_pointStyle.m_colorBackgroundFill = oldBackground;
                                 }
-                                amxhg.SetClipRect(_scissorsRectOld);
+                                m_rdGDI.SetClipRect(_scissorsRectOld);
                             }
                         }
                         else
                         {
                             float fLineXCoord = (float)(cursor.m_rdBoundaries.Left + cursor.m_lineStyle.m_dWidth / 2);
-                            Graphics3DEntity drawLine = amxhg.DrawLines(
+                            Graphics3DEntity drawLine = m_rdGDI.DrawLines(
                                 new PointFloat[] {
                                 new PointFloat(fLineXCoord, cursor.m_rdBoundaries.Top),
                                 new PointFloat(fLineXCoord, cursor.m_rdBoundaries.Bottom)
                                 }
                                 , true, cursor.m_lineStyle, false);
-                            amxhg.AddElement(drawLine, true);
+                            m_rdGDI.AddElement(drawLine, true);
                             if (cursor.m_enumStyle == CursorStyle.PointTracking)
                             {
-                                RectangleRD _scissorsRectOld = amxhg.GetClipRect();
-                                amxhg.SetClipRect(m_viewXY.m_rectViewXY);
+                                RectangleRD _scissorsRectOld = m_rdGDI.GetClipRect();
+                                m_rdGDI.SetClipRect(m_viewXY.m_rectViewXY);
                                 {
                                     foreach (PointInt eachPointCoord in scatterPointPositions)
                                     {
-                                        amxhg.DrawScatterStyle(cursor.m_pointStyle.ConvertToScatterStyle(), eachPointCoord.X, eachPointCoord.Y);
+                                        m_rdGDI.DrawScatterStyle(cursor.m_pointStyle.ConvertToScatterStyle(), eachPointCoord.X, eachPointCoord.Y);
                                     }
                                 }
-                                amxhg.SetClipRect(_scissorsRectOld);
+                                m_rdGDI.SetClipRect(_scissorsRectOld);
                             }
                         }
                     }

@@ -25,8 +25,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				for (int i = 0; i < ColorSpectrumArray.Length - 1; i++)
 				{
 					RectangleRD bandRect = new RectangleRD(rect.X, bandY, rect.Width, bandHeight);
-					fill.amvlw = ColorSpectrumArray[i + 1];
-					fill.amyxs = ColorSpectrumArray[i];
+					fill.m_color = ColorSpectrumArray[i + 1];
+					fill.m_colorGradient = ColorSpectrumArray[i];
 					amxwp(bandRect, fill, true, clipRect);
 					bandY += bandHeight;
 				}
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// switches it to a solid colour, which is safe only because the loop disposes it
 				// and builds a fresh fill for the next step.
 				stepRect = new RectangleRD((int)(scaleLeft + stepWidth), (int)scaleTop, lineWidth, scaleHeight);
-				fill.amvlw = amxly(series, steps, 0);
+				fill.m_color = amxly(series, steps, 0);
 				fill.m_enumGradientFillType = GradientFill.Solid;
 				fill.m_enumStyle = RectFillStyle.ColorOnly;
 				RectangleRD lineClipRect = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					labels.Add(new taspu(label, labelRect, false));
 					// The text takes the label's amvlr by ref, so every label added here is paired
 					// with a text appended at the same time.
-					texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref labels[labels.Count - 1].amvlr));
+					texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].amvlr));
 				}
 			}
 			posX += stepWidth + lineWidth;
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (steps[i - 1].m_bShowLegendLabel)
 					{
 						labels.Add(new taspu(label, labelRect, false));
-						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref labels[labels.Count - 1].amvlr));
+						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].amvlr));
 					}
 				}
 				else if (i == count - 1)
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}, nextLabelRect))
 					{
 						labels.Add(new taspu(label, labelRect, false));
-						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref labels[labels.Count - 1].amvlr));
+						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].amvlr));
 					}
 				}
 				// Separators go between steps only. The closing one after the last step is drawn
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (lineWidth > 0f && i < count - 1)
 				{
 					stepRect = new RectangleRD((int)((float)x + posX + (float)stepWidth), (int)((float)y + posY), lineWidth, scaleHeight);
-					fill.amvlw = amxly(series, steps, i);
+					fill.m_color = amxly(series, steps, i);
 					fill.m_enumStyle = RectFillStyle.ColorOnly;
 					fill.m_enumGradientFillType = GradientFill.Solid;
 					RectangleRD stepLineClipRect = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// posX has already moved past a separator slot, so stepping back by lineWidth puts
 				// this line right after the last band.
 				stepRect = new RectangleRD((int)((float)x + posX - lineWidth), (int)((float)y + posY), lineWidth, scaleHeight);
-				fill.amvlw = amxly(series, steps, count - 1);
+				fill.m_color = amxly(series, steps, count - 1);
 				fill.m_enumStyle = RectFillStyle.ColorOnly;
 				fill.m_enumGradientFillType = GradientFill.Solid;
 				RectangleRD lastLineClipRect = new RectangleRD(stepRect.X, stepRect.Y, stepRect.Width, stepRect.Height);
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				labels.Add(new taspu(label, RectangleRD.Empty, false));
 				int lastLabelX = (int)((float)x + posX - labelRect.Width / 2f);
 				int lastLabelY = (int)(y + origin.Y + labelOffsetY + scaleHeight + labelGap);
-				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(lastLabelX, lastLabelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref labels[labels.Count - 1].amvlr));
+				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(lastLabelX, lastLabelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].amvlr));
 				RectangleRD lastLabelBounds = labelRect;
 				lastLabelBounds.X += lastLabelX;
 				lastLabelBounds.Y += lastLabelY;
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					new PointFloat(frameRight + borderWidth / 2f, frameBottom),
 					new PointFloat(frameLeft, frameBottom),
 					new PointFloat(frameLeft, frameTop)
-				}, true, borderWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, legendBoxSurfaces.amzzi.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim, true, false);
+				}, true, borderWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, legendBoxSurfaces.amzzi.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
 				m_rd.SetClipRect(clipRect);
 				m_rd.DrawWithDrawData(brush);
 				global::ElvaRo.RenderingEngine.DrawData.Dispose(brush);
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					amxzr(ref text, font, amxcp, ref textRect, textX);
 				}
-				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, text, new PointFloat(textX, textY), font, color, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0.0, ref labels[index].amvlr));
+				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, text, new PointFloat(textX, textY), font, color, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[index].amvlr));
 			}
 		}
 
@@ -518,15 +518,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Work on a copy so the colour override below does not change the series' own
 			// wireframe style. The copy is disposed before returning.
 			LineStyle lineStyle = new LineStyle(null);
-			lineStyle.amvlw = sourceLineStyle.amvlw;
+			lineStyle.m_color = sourceLineStyle.m_color;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
-			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			// Only WireframePalettedByY takes the step colour, and only for an index that exists
 			// in steps.
 			if (wireframeType == SurfaceWireframeType3D.WireframePalettedByY && stepIndex < steps.Count)
 			{
-				lineStyle.amvlw = steps[stepIndex].amvlw;
+				lineStyle.m_color = steps[stepIndex].m_color;
 			}
 			List<global::ElvaRo.RenderingEngine.DrawData> result = null;
 			switch (wireframeType)
@@ -534,11 +534,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			case SurfaceWireframeType3D.Dots:
 				// Vertical dot samples start at y - height, and their width is reduced by half a
 				// grid cell.
-				result = amxlu(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.amvlw, steps, stepIndex, false, flipped);
+				result = amxlu(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, false, flipped);
 				break;
 			case SurfaceWireframeType3D.DotsPalettedByY:
 			case SurfaceWireframeType3D.DotsPalettedByValue:
-				result = amxlu(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.amvlw, steps, stepIndex, gradient, flipped);
+				result = amxlu(false, x, y - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, gradient, flipped);
 				break;
 			case SurfaceWireframeType3D.DotsSourcePointColored:
 				result = amxlv(false, x, y - height, width - gridWidth / 2f, height, gridWidth, gridHeight);
@@ -561,13 +561,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private List<global::ElvaRo.RenderingEngine.DrawData> CreateVerticalWireframeSample(float x, float y, float width, float height, float gridWidth, float gridHeight, LineStyle sourceLineStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, float cellWidth, float cellHeight, bool gradient, bool flipped)
 		{
 			LineStyle lineStyle = new LineStyle(null);
-			lineStyle.amvlw = sourceLineStyle.amvlw;
+			lineStyle.m_color = sourceLineStyle.m_color;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
-			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			if (wireframeType == WaterfallWireframeType.WireframePalettedByY && stepIndex < steps.Count)
 			{
-				lineStyle.amvlw = steps[stepIndex].amvlw;
+				lineStyle.m_color = steps[stepIndex].m_color;
 			}
 			List<global::ElvaRo.RenderingEngine.DrawData> result = null;
 			// Only the wireframe kinds are mapped onto the surface types. Any other value returns
@@ -591,9 +591,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private List<global::ElvaRo.RenderingEngine.DrawData> CreateHorizontalWireframeSample(float x, float y, float width, float height, float gridWidth, float gridHeight, LineStyle sourceLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
 		{
 			LineStyle lineStyle = new LineStyle(null);
-			lineStyle.amvlw = sourceLineStyle.amvlw;
+			lineStyle.m_color = sourceLineStyle.m_color;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
-			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			// Unlike the vertical version, this one keeps the series line colour for
 			// WireframePalettedByY.
@@ -602,11 +602,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 			case SurfaceWireframeType3D.Dots:
 				// Horizontal dot samples have their height reduced by half a grid cell.
-				result = amxlu(true, x, y, gridWidth, gridHeight, width, height - gridHeight / 2f, wireframeType, lineStyle.amvlw, steps, stepIndex, false, false);
+				result = amxlu(true, x, y, gridWidth, gridHeight, width, height - gridHeight / 2f, wireframeType, lineStyle.m_color, steps, stepIndex, false, false);
 				break;
 			case SurfaceWireframeType3D.DotsPalettedByY:
 			case SurfaceWireframeType3D.DotsPalettedByValue:
-				result = amxlu(true, x, y, gridWidth, gridHeight, width, height - gridHeight / 2f, wireframeType, lineStyle.amvlw, steps, stepIndex, gradient, false);
+				result = amxlu(true, x, y, gridWidth, gridHeight, width, height - gridHeight / 2f, wireframeType, lineStyle.m_color, steps, stepIndex, gradient, false);
 				break;
 			case SurfaceWireframeType3D.DotsSourcePointColored:
 				result = amxlv(true, x, y, width, height, gridWidth, gridHeight);

@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Each branch below restores this rectangle, so every marker starts from the same
             // clip.
-            RectangleRD savedClipRectangle = amxhg.GetClipRect(); //store for later
+            RectangleRD savedClipRectangle = m_rdGDI.GetClipRect(); //store for later
             // Markers clipped inside the graph may draw only where both the graph rectangle and
             // the current clip allow.
             RectangleRD outsideGraphRect = RectangleRD.Intersect(m_viewXY.m_rectGraphRect, savedClipRectangle);
@@ -122,24 +122,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (marker.m_bClipInsideGraph == true)
                     {
                         //Draw on top; clipped to graph bounds
-                        amxhg.SetClipRect(outsideGraphRect);
+                        m_rdGDI.SetClipRect(outsideGraphRect);
                         // bClipInside is true in this branch and in the last one. It is false only
                         // in the unclipped branch, where the shape is drawn even outside the
                         // margins.
                         drawSingleEventMarker(XCoord, YCoord, marker, 0, ref moveDataToBack, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
-                        amxhg.SetClipRect(savedClipRectangle);
+                        m_rdGDI.SetClipRect(savedClipRectangle);
                     }
                     else if (marker.m_bClipInsideXRange == false)
                     {
                         //Draw on the front; not clipped
-                        amxhg.SetClipRect(RectangleRD.Empty);
+                        m_rdGDI.SetClipRect(RectangleRD.Empty);
                         drawSingleEventMarker(XCoord, YCoord, marker, 0, ref moveDataToFront, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
-                        amxhg.SetClipRect(savedClipRectangle);
+                        m_rdGDI.SetClipRect(savedClipRectangle);
                     }
                     else
                     {
                         //Draw on the back; clipped to graph bounds
-                        amxhg.SetClipRect(savedClipRectangle);
+                        m_rdGDI.SetClipRect(savedClipRectangle);
                         drawSingleEventMarker(XCoord, YCoord, marker, 0, ref sameLayerDrawData, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
                     }
                 }
@@ -148,24 +148,24 @@ namespace ElvaRo.WPF.ChartingMVVM
             //Then if there are markers with setting ChartEventMarker.m_bClipInsideXRange == false
             if (0 < moveDataToFront.Count)
             {
-                amxhg.SetClipRect(RectangleRD.Empty);
-                amxhg.PlaceDataCommon(moveDataToFront);
-                amxhg.SetClipRect(savedClipRectangle);
+                m_rdGDI.SetClipRect(RectangleRD.Empty);
+                m_rdGDI.PlaceDataCommon(moveDataToFront);
+                m_rdGDI.SetClipRect(savedClipRectangle);
             }
 
             //Draw these regularly
             if (0 < sameLayerDrawData.Count)
             {
-                amxhg.SetClipRect(savedClipRectangle);
-                amxhg.PlaceDataCommon(sameLayerDrawData);
+                m_rdGDI.SetClipRect(savedClipRectangle);
+                m_rdGDI.PlaceDataCommon(sameLayerDrawData);
             }
 
             //All is drawn; finally draw items with (ChartEventMarker.m_bClipInsideGraph == true) on top of everything
             if (0 < moveDataToBack.Count)
             {
-                amxhg.SetClipRect(outsideGraphRect);
-                amxhg.PlaceDataCommon(moveDataToBack);
-                amxhg.SetClipRect(savedClipRectangle);
+                m_rdGDI.SetClipRect(outsideGraphRect);
+                m_rdGDI.PlaceDataCommon(moveDataToBack);
+                m_rdGDI.SetClipRect(savedClipRectangle);
             }
         }
 
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     fill.m_bitmap = pointShapeStyle.m_bitmap;
                     fill.m_enumLayout = BitmapFillLayout.Stretch;
                     fill.m_colorTint = ColorRD.White;
-                    amxhg.PaintBitmap(new PointFloat(0.5f, 0.5f), new PointFloat(X, Y), new SizeFloat((float)pointShapeStyle.m_iPointWidth, (float)pointShapeStyle.m_iPointHeight), fill, (float)pointShapeStyle.m_iPointAngle, 0);
+                    m_rdGDI.PaintBitmap(new PointFloat(0.5f, 0.5f), new PointFloat(X, Y), new SizeFloat((float)pointShapeStyle.m_iPointWidth, (float)pointShapeStyle.m_iPointHeight), fill, (float)pointShapeStyle.m_iPointAngle, 0);
                     // The fill is local to this draw, so it is disposed as soon as the bitmap is
                     // painted.
                     fill.Dispose();
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     pointShapeStyle.m_colorHighlight = pointShapeStyle.m_colorHighlight.MultiplyAlpha(color, 50);
                     pointShapeStyle.m_colorBackground = pointShapeStyle.m_colorBackground.MultiplyAlpha(color, 50);
 
-                    amxhg.DrawPointShape(pointShapeStyle, x, MathRoutines.RoundToInt(Y));
+                    m_rdGDI.DrawPointShape(pointShapeStyle, x, MathRoutines.RoundToInt(Y));
 
                     if (pMarker is SeriesEventMarker)
                     {
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    amxhg.DrawPointShape(pointShapeStyle, x, MathRoutines.RoundToInt(Y));
+                    m_rdGDI.DrawPointShape(pointShapeStyle, x, MathRoutines.RoundToInt(Y));
                     if (pMarker is SeriesEventMarker)
                     {
                         DrawEventMarkerLine(pMarker as SeriesEventMarker, pointShapeStyle, pMarker.m_axisY, x);
@@ -387,17 +387,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // colour in lineColors.
                 if (lineColors != null && lineColors.Length == 1)
                 {
-                    lineFill = amxhg.PlaceNewLine(linePoints, true, 1f, PenStyle.SolidPen, 1, LineBorderType.Simple, lineColors[0], MarkerLineTypes.Simple, false, false);
+                    lineFill = m_rdGDI.PlaceNewLine(linePoints, true, 1f, PenStyle.SolidPen, 1, LineBorderType.Simple, lineColors[0], MarkerLineTypes.Simple, false, false);
                 }
                 else
                 {
-                    amxhg.PlaceNewLine(linePoints, true, 1f, PenStyle.SolidPen, 1, LineBorderType.Simple, lineColors[0], MarkerLineTypes.Simple, false, false, lineColors, ref lineFill);
+                    m_rdGDI.PlaceNewLine(linePoints, true, 1f, PenStyle.SolidPen, 1, LineBorderType.Simple, lineColors[0], MarkerLineTypes.Simple, false, false, lineColors, ref lineFill);
                 }
-                RectangleRD currentClipRect = amxhg.GetClipRect();
+                RectangleRD currentClipRect = m_rdGDI.GetClipRect();
 
                 // This area is inset one pixel from amxgg on the left and amxgi on the right. For
                 // example, with amwza 800, amxgg 60 and amxgi 40, it gives X = 61 and width 698.
-                RectangleRD NewMarkerLineArea = new RectangleRD(amxgg + 1, lowestPoint, m_iClientSizeW - amxgg - amxgi - 2, lineLength);
+                RectangleRD NewMarkerLineArea = new RectangleRD(m_iMarginLeft + 1, lowestPoint, m_iClientSizeW - m_iMarginLeft - amxgi - 2, lineLength);
                 // When the X axis has a selected time-stamp label, the line is clipped to that
                 // label's horizontal span only.
                 if (markerEvent.m_axisX != null && markerEvent.m_axisX.m_selectedTimeStampLabel != null)
@@ -408,9 +408,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The clip is narrowed only while the line fill is placed, then the previous clip
                 // is restored.
-                amxhg.SetClipRect(NewMarkerLineArea);
-                amxhg.PlaceFillData(lineFill, true); // draw line here
-                amxhg.SetClipRect(currentClipRect);
+                m_rdGDI.SetClipRect(NewMarkerLineArea);
+                m_rdGDI.PlaceFillData(lineFill, true); // draw line here
+                m_rdGDI.SetClipRect(currentClipRect);
 
                 lineFill.Dispose();
             }
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void DrawTickMarks(AxisX axisX, double viewPortXMin, double viewPortXMax, int idx, double location, int drawnLabels, bool bDrawTicks)
         {
-            if (amxhg == null)
+            if (m_rdGDI == null)
                 return;
             // With no stock series there is nothing to draw, so no fill is placed.
             if (m_viewXY.m_listStockStickSeries.Count < 1)
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool customDraws = axisX.CustomAxisRangeDefined(idx);
             // A single white box is placed per call. Special boxes are placed on top of it inside
             // a temporary fill.
-            FillRGBA enclBoxFill = amxhg.PlaceFilledBox(savedRect, 0, ColorRD.White, ColorRD.White, 0);
+            FillRGBA enclBoxFill = m_rdGDI.PlaceFilledBox(savedRect, 0, ColorRD.White, ColorRD.White, 0);
 
             YAxesLayout layoutStyle = YAxesLayout.Layered;
             if (m_viewXY.m_axisLayout != null)
@@ -533,32 +533,32 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // The wick runs from High to Low. It is placed below, after the clip for
                         // this layout mode is set.
-                        FillRGBA candleStickBox = amxhg.PlaceNewLine(new PointFloat[] { coord.High, coord.Low }, true, line, false);
+                        FillRGBA candleStickBox = m_rdGDI.PlaceNewLine(new PointFloat[] { coord.High, coord.Low }, true, line, false);
 
                         // In non-Classic modes the data clip is set before the special box is
                         // placed, so the box is clipped too. In Classic mode it is set afterwards,
                         // so only the candle itself is clipped.
                         if (bFinalLayoutStyleConsidered == true)
                         {
-                            amxhg.SetClipRect(drawBoundsForData);
+                            m_rdGDI.SetClipRect(drawBoundsForData);
                         }
 
                         if (spBoxFill != null)
                         {
-                            amxhg.BeginTemporaryFill();
-                            amxhg.SetFill(enclBoxFill);
+                            m_rdGDI.BeginTemporaryFill();
+                            m_rdGDI.SetFill(enclBoxFill);
 
-                            amxhg.PlaceFilledBoxCustom(spBoxFill);
+                            m_rdGDI.PlaceFilledBoxCustom(spBoxFill);
 
-                            amxhg.RelocateTemporaryFillData();
+                            m_rdGDI.RelocateTemporaryFillData();
                         }
 
                         if (bFinalLayoutStyleConsidered == false)
                         {
-                            amxhg.SetClipRect(drawBoundsForData);
+                            m_rdGDI.SetClipRect(drawBoundsForData);
                         }
 
-                        amxhg.PlaceFillData(candleStickBox, true);
+                        m_rdGDI.PlaceFillData(candleStickBox, true);
 
                         if (series.m_style == StockStyle.CandleStick || series.m_style == StockStyle.OptimizedCandleStick)
                         {
@@ -597,16 +597,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     up_left.X = coord.Range.Right;
 
                                 PointFloat low_left = new PointFloat(coord.Low.X, coord.Range.Bottom);
-                                candleStickBox = amxhg.PlaceNewLine(new PointFloat[] { up_left, low_left }, true, line, false);	// Line
-                                amxhg.PlaceFillData(candleStickBox, true);
+                                candleStickBox = m_rdGDI.PlaceNewLine(new PointFloat[] { up_left, low_left }, true, line, false);	// Line
+                                m_rdGDI.PlaceFillData(candleStickBox, true);
 
                                 PointFloat low_Right = new PointFloat(coord.Low.X, coord.Range.Top);
                                 PointFloat up_right = new PointFloat(coord.Range.Right, coord.Range.Top);
                                 if (axisX.m_bReversed)
                                     up_right.X = coord.Range.Left;
 
-                                candleStickBox = amxhg.PlaceNewLine(new PointFloat[] { low_Right, up_right }, true, line, false); // Line
-                                amxhg.PlaceFillData(candleStickBox, true);
+                                candleStickBox = m_rdGDI.PlaceNewLine(new PointFloat[] { low_Right, up_right }, true, line, false); // Line
+                                m_rdGDI.PlaceFillData(candleStickBox, true);
                             }
                             else
                             {
@@ -615,16 +615,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     up_left.X = coord.Range.Right;
 
                                 PointFloat up_right = new PointFloat(coord.High.X, coord.Range.Top);
-                                candleStickBox = amxhg.PlaceNewLine(new PointFloat[] { up_left, up_right }, true, line, false);	// Line
-                                amxhg.PlaceFillData(candleStickBox, true);
+                                candleStickBox = m_rdGDI.PlaceNewLine(new PointFloat[] { up_left, up_right }, true, line, false);	// Line
+                                m_rdGDI.PlaceFillData(candleStickBox, true);
 
                                 PointFloat low_Left = new PointFloat(coord.Low.X, coord.Range.Bottom);
                                 PointFloat low_Right = new PointFloat(coord.Range.Right, coord.Range.Bottom);
                                 if (axisX.m_bReversed)
                                     low_Right.X = coord.Range.Left;
 
-                                candleStickBox = amxhg.PlaceNewLine(new PointFloat[] { low_Left, low_Right }, true, line, false); // Line
-                                amxhg.PlaceFillData(candleStickBox, true);
+                                candleStickBox = m_rdGDI.PlaceNewLine(new PointFloat[] { low_Left, low_Right }, true, line, false); // Line
+                                m_rdGDI.PlaceFillData(candleStickBox, true);
                             }
                         }
                     }

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			dcnej axisState;
 			axisState.amyjr = drawAxes;
 			// Nothing is drawn without a renderer, a view or a Y-axis list.
-			if (amxhg is null || (m_viewXY is null) || m_viewXY.m_listYAxes is null)
+			if (m_rdGDI is null || (m_viewXY is null) || m_viewXY.m_listYAxes is null)
 			{
 				return;
 			}
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							if (axisContext.amykj is not null)
 							{
-								axisContext.amykj.anglb(m_viewXY);
+								axisContext.amykj.SetSubNodeOwners(m_viewXY);
 							}
 							labelState.amyjt = axisContext.amykj.m_strLabelsTimeFormat;
 							numberFormat = axisContext.amykj.m_strLabelsNumberFormat;
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								labelState.amykg = axisX;
 								if (axisContext.amykj.m_bLabelsVisible)
 								{
-									axisContext.amykj.anflf.X -= (float)(axisContext.amykj.m_dLabelTickGap + axisContext.amykj.anexy);
+									axisContext.amykj.m_rectAxisActiveArea.X -= (float)(axisContext.amykj.m_dLabelTickGap + axisContext.amykj.m_fValueLabelMaxSize);
 								}
 							}
 							axisContext.amyjx.X = labelState.amykg;
@@ -230,9 +230,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								axisContext.amykj.anexj = axisContext.amykj.anfnv(false);
 								// A negative anexy counts as unset and takes the value of anexj.
-								if (axisContext.amykj.anexy < 0f)
+								if (axisContext.amykj.m_fValueLabelMaxSize < 0f)
 								{
-									axisContext.amykj.anexy = axisContext.amykj.anexj;
+									axisContext.amykj.m_fValueLabelMaxSize = axisContext.amykj.anexj;
 								}
 								// Ticks are computed only when anfno is null, and anfob then also
 								// updates the formats by ref. Otherwise the cached anfno is used
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										// Text from anezn takes priority. Empty text falls back to
 										// the formatted value, and a still empty result gives no
 										// label.
-										labelState.amyjs = axisContext.amykj.anezn(tickValue);
+										labelState.amyjs = axisContext.amykj.DoFormatLabelValue(tickValue);
 										if (string.IsNullOrEmpty(labelState.amyjs))
 										{
 											labelState.amyjs = axisContext.amykj.FormatAxisValue(tickValue, labelState.amyjt, numberFormat, true);
@@ -372,12 +372,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 											}
 											if (addLabel)
 											{
-												global::ElvaRo.RenderingDefinitions.Alignment labelAlignment = global::ElvaRo.RenderingDefinitions.Alignment.amutu;
+												global::ElvaRo.RenderingDefinitions.Alignment labelAlignment = global::ElvaRo.RenderingDefinitions.Alignment.Near;
 												if (axisContext.amykj.m_majorTickStyle is not null)
 												{
 													labelAlignment = (global::ElvaRo.RenderingDefinitions.Alignment)axisContext.amykj.m_majorTickStyle.m_enumAlignment;
 												}
-												labelState.amykh.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisContext.amyjx, null, labelState.amyjs, axisContext.amyjx, axisContext.amyjz, labelState.amyka, labelAlignment, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, axisContext.amykj.m_dLabelsAngle, ref axisContext.amykb));
+												labelState.amykh.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisContext.amyjx, null, labelState.amyjs, axisContext.amyjx, axisContext.amyjz, labelState.amyka, labelAlignment, global::ElvaRo.RenderingDefinitions.Alignment.Center, axisContext.amykj.m_dLabelsAngle, ref axisContext.amykb));
 											}
 										}
 									}
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								// this off, since Count is never negative.
 								if (axisState.amyjr & isLogarithmic && axisContext.amykj.anfns is not null && axisContext.amykj.anfns.Length != 0 && labelState.amykh.Count <= axisContext.amykj.m_iEndPointMajorTickThreshold && axisContext.amykj.m_bEndPointLabelsVisible)
 								{
-									global::ElvaRo.RenderingDefinitions.Alignment minorLabelAlignment = global::ElvaRo.RenderingDefinitions.Alignment.amutu;
+									global::ElvaRo.RenderingDefinitions.Alignment minorLabelAlignment = global::ElvaRo.RenderingDefinitions.Alignment.Near;
 									if (axisContext.amykj.m_majorTickStyle is not null)
 									{
 										minorLabelAlignment = (global::ElvaRo.RenderingDefinitions.Alignment)axisContext.amykj.m_majorTickStyle.m_enumAlignment;
@@ -438,11 +438,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 									// The middle minor point is the anchor; with 10 points it is
 									// index 5.
 									axisContext.amyjx.Y = axisContext.amykj.anfns[axisContext.amykj.anfns.Length / divisor].Y;
-									amxxj(labelState.amyjt, axisContext.amyjx, axisContext.amyjz, labelState.amyka, axisContext.amykb, divisor, tickPoints, axisContext.amykj.anfns, minorTickValues, labelState.amykh, axisContext.amykj, axisContext.amykj.m_title, minorLabelAlignment, global::ElvaRo.RenderingDefinitions.Alignment.amvhe);
+									amxxj(labelState.amyjt, axisContext.amyjx, axisContext.amyjz, labelState.amyka, axisContext.amykb, divisor, tickPoints, axisContext.amykj.anfns, minorTickValues, labelState.amykh, axisContext.amykj, axisContext.amykj.m_title, minorLabelAlignment, global::ElvaRo.RenderingDefinitions.Alignment.Center);
 								}
 								graphTop = 0f;
 								axisContext.amykj.GetGraphSegmentTopAndHeight(out graphTop, out segmentHeight);
-								graphRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(amxgg, graphTop, m_iClientSizeW - amxgg - amxgi, segmentHeight);
+								graphRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(m_iMarginLeft, graphTop, m_iClientSizeW - m_iMarginLeft - amxgi, segmentHeight);
 								graphRect.amvlm(m_viewXY.analy);
 								tickPointCount = tickPoints.Length;
 								if (drawGrid)
@@ -499,8 +499,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 															{
 																global::ElvaRo.RenderingDefinitions.RectangleRD stripRect;
 																stripRect = default;
-																stripRect.X = amxgg;
-																stripRect.Width = m_iClientSizeW - amxgi - amxgg;
+																stripRect.X = m_iMarginLeft;
+																stripRect.Width = m_iClientSizeW - amxgi - m_iMarginLeft;
 																stripRect.Height = global::System.Math.Abs(stripStart - stripEnd);
 																stripRect.Y = global::System.Math.Min(stripStart, stripEnd);
 																amxfy.Add(stripRect);
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												// anflo is replaced by the first non-zero tick value
 												// while it is zero or ChartTools.amyov reports true
 												// for it.
-												while ((ChartTools.amyov(axisContext.amykj.anflo) || axisContext.amykj.anflo == 0.0) && searchIndex < searchCount)
+												while ((ChartTools.IsNaN(axisContext.amykj.anflo) || axisContext.amykj.anflo == 0.0) && searchIndex < searchCount)
 												{
 													axisContext.amykj.anflo = tickValues[searchIndex++];
 												}
@@ -539,9 +539,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 													axisContext.amykj.anflo = tickValues[0];
 												}
 												global::ElvaRo.RenderingDefinitions.RectangleRD strip = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-												strip.X = amxgg;
+												strip.X = m_iMarginLeft;
 												strip.Y = amxgh;
-												strip.Width = m_iClientSizeW - amxgi - amxgg;
+												strip.Width = m_iClientSizeW - amxgi - m_iMarginLeft;
 												int stripIndex = startIndex;
 												amxfy.Clear();
 												int pointCount = tickPoints.Length;
@@ -571,12 +571,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 											{
 												// Strips are clipped to the graph area and the
 												// earlier clip is restored afterwards.
-												global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = amxhg.GetClipRect();
-												amxhg.SetClipRect(graphRect);
-												global::ElvaRo.RenderingEngine.DrawData stripShape = amxhg.CreateRectangles(amxfy.ToArray(), axisContext.amykj.anflq, axisContext.amykj.anflq, tasil.amtzx, 0f, axisContext.amykj.anflq);
-												amxhg.DrawPrimitive(stripShape, true);
+												global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rdGDI.GetClipRect();
+												m_rdGDI.SetClipRect(graphRect);
+												global::ElvaRo.RenderingEngine.DrawData stripShape = m_rdGDI.CreateRectangles(amxfy.ToArray(), axisContext.amykj.anflq, axisContext.amykj.anflq, tasil.None, 0f, axisContext.amykj.anflq);
+												m_rdGDI.DrawPrimitive(stripShape, true);
 												global::ElvaRo.RenderingEngine.DrawData.Dispose(stripShape);
-												amxhg.SetClipRect(previousClip);
+												m_rdGDI.SetClipRect(previousClip);
 											}
 										}
 									}
@@ -584,8 +584,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 								clippedTickPoints = amxxb(tickPoints, segmentTop, segmentTop + segmentHeight);
 								if (drawGrid)
 								{
-									global::ElvaRo.RenderingDefinitions.RectangleRD gridClip = amxhg.GetClipRect();
-									amxhg.SetClipRect(graphRect);
+									global::ElvaRo.RenderingDefinitions.RectangleRD gridClip = m_rdGDI.GetClipRect();
+									m_rdGDI.SetClipRect(graphRect);
 									// Grid lines are forced to width 1 without antialiasing. Each
 									// LineStyle is disposed once its shape has been drawn.
 									if (axisContext.amykj.m_minorGrid is not null && axisContext.amykj.m_minorGrid.m_bVisible && !axisContext.amykj.m_bCustomTicksEnabled)
@@ -594,12 +594,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											m_enumAntiAliasing = LineAntialias.None
 										};
-										minorGridStyle.amvlw = axisContext.amykj.m_minorGrid.amvlw;
+										minorGridStyle.m_color = axisContext.amykj.m_minorGrid.m_color;
 										minorGridStyle.m_enumPattern = axisContext.amykj.m_minorGrid.m_enumPattern;
 										minorGridStyle.m_iPatternScale = axisContext.amykj.m_minorGrid.m_iPatternScale;
 										minorGridStyle.m_dWidth = 1.0;
-										global::ElvaRo.RenderingEngine.DrawData minorGridShape = amxhg.CreateLine(amycm(axisContext.amykj.anfns, false), true, minorGridStyle, false);
-										amxhg.DrawPrimitive(minorGridShape, true);
+										global::ElvaRo.RenderingEngine.DrawData minorGridShape = m_rdGDI.CreateLine(amycm(axisContext.amykj.anfns, false), true, minorGridStyle, false);
+										m_rdGDI.DrawPrimitive(minorGridShape, true);
 										minorGridStyle.Dispose();
 									}
 									if (axisContext.amykj.m_majorGrid is not null && axisContext.amykj.m_majorGrid.m_bVisible)
@@ -608,7 +608,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											m_enumAntiAliasing = LineAntialias.None
 										};
-										majorGridStyle.amvlw = axisContext.amykj.m_majorGrid.amvlw;
+										majorGridStyle.m_color = axisContext.amykj.m_majorGrid.m_color;
 										majorGridStyle.m_enumPattern = axisContext.amykj.m_majorGrid.m_enumPattern;
 										majorGridStyle.m_iPatternScale = axisContext.amykj.m_majorGrid.m_iPatternScale;
 										majorGridStyle.m_dWidth = 1.0;
@@ -619,16 +619,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 											// Custom ticks choose a grid style per tick through
 											// anfod.
 											gridStyles = axisContext.amykj.anfod(tickPoints, customTickStyles, customTickFlags, m_viewXY, m_iClientSizeH, m_iClientSizeW, axisContext.amykj.m_majorGrid);
-											majorGridShape = amxhg.CreateColoredLine(amycm(clippedTickPoints, false), true, majorGridStyle, false, gridStyles);
+											majorGridShape = m_rdGDI.CreateColoredLine(amycm(clippedTickPoints, false), true, majorGridStyle, false, gridStyles);
 										}
 										else
 										{
-											majorGridShape = amxhg.CreateLine(amycm(clippedTickPoints, false), true, majorGridStyle, false);
+											majorGridShape = m_rdGDI.CreateLine(amycm(clippedTickPoints, false), true, majorGridStyle, false);
 										}
-										amxhg.DrawPrimitive(majorGridShape, true);
+										m_rdGDI.DrawPrimitive(majorGridShape, true);
 										majorGridStyle.Dispose();
 									}
-									amxhg.SetClipRect(gridClip);
+									m_rdGDI.SetClipRect(gridClip);
 								}
 								if (axisState.amyjr)
 								{
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									// A zero-width or zero-height rectangle is not filled.
 									if (0f < axisRect.Width && 0f < axisRect.Height)
 									{
-										amxhg.FillRectangle(axisRect, axisContext.amykj.anexv);
+										m_rdGDI.FillRectangle(axisRect, axisContext.amykj.anexv);
 									}
 									if (axisContext.amykj.m_minorTickStyle is not null && axisContext.amykj.anfns is not null && axisContext.amykj.anfns.Length != 0 && axisContext.amykj.m_minorTickStyle.m_bVisible && !axisContext.amykj.m_bCustomTicksEnabled)
 									{
@@ -676,13 +676,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											m_enumAntiAliasing = LineAntialias.None
 										};
-										minorTickLineStyle.amvlw = axisContext.amykj.m_minorTickStyle.amvlw;
+										minorTickLineStyle.m_color = axisContext.amykj.m_minorTickStyle.m_color;
 										minorTickLineStyle.m_enumPattern = LinePattern.Solid;
 										minorTickLineStyle.m_iPatternScale = 1;
 										minorTickLineStyle.m_dWidth = 1.0;
 										global::ElvaRo.RenderingDefinitions.PointFloat[] minorTickPoints = amxxb(axisContext.amykj.anfns, segmentTop, segmentTop + segmentHeight);
-										global::ElvaRo.RenderingEngine.DrawData minorTickShape = amxhg.CreateLine(minorTickPoints, true, minorTickLineStyle, true);
-										amxhg.DrawPrimitive(minorTickShape, true);
+										global::ElvaRo.RenderingEngine.DrawData minorTickShape = m_rdGDI.CreateLine(minorTickPoints, true, minorTickLineStyle, true);
+										m_rdGDI.DrawPrimitive(minorTickShape, true);
 										minorTickLineStyle.Dispose();
 									}
 									if (axisContext.amykj.m_majorTickStyle is not null && tickPoints is not null && tickPointCount > 0 && axisContext.amykj.m_majorTickStyle.m_bVisible)
@@ -691,7 +691,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											m_enumAntiAliasing = LineAntialias.None
 										};
-										majorTickLineStyle.amvlw = axisContext.amykj.m_majorTickStyle.amvlw;
+										majorTickLineStyle.m_color = axisContext.amykj.m_majorTickStyle.m_color;
 										majorTickLineStyle.m_enumPattern = LinePattern.Solid;
 										majorTickLineStyle.m_iPatternScale = 1;
 										majorTickLineStyle.m_dWidth = 1.0;
@@ -699,13 +699,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axisContext.amykj.anfmx);
 										if (axisContext.amykj.m_bCustomTicksEnabled)
 										{
-											majorTickShape = amxhg.CreateColoredLine(clippedTickPoints, true, majorTickLineStyle, false, customTickStyles);
+											majorTickShape = m_rdGDI.CreateColoredLine(clippedTickPoints, true, majorTickLineStyle, false, customTickStyles);
 										}
 										else
 										{
-											majorTickShape = amxhg.CreateLine(clippedTickPoints, true, majorTickLineStyle, true);
+											majorTickShape = m_rdGDI.CreateLine(clippedTickPoints, true, majorTickLineStyle, true);
 										}
-										amxhg.DrawPrimitive(majorTickShape, true);
+										m_rdGDI.DrawPrimitive(majorTickShape, true);
 										majorTickLineStyle.Dispose();
 									}
 									if (axisContext.amykj.m_title is not null && axisContext.amykj.m_title.m_bVisible)
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											int titleOffset = (int)(global::System.Math.Max(axisContext.amykj.m_dAxisThickness, tickLength) + axisContext.amykj.m_dLabelTickGap);
 											if (axisContext.amykj.m_bLabelsVisible)
 											{
-												titleOffset += (int)axisContext.amykj.anexy;
+												titleOffset += (int)axisContext.amykj.m_fValueLabelMaxSize;
 											}
 											if (titleAlign == YAxisTitleAlignmentHorizontal.Right)
 											{
@@ -760,14 +760,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 										global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new(axisContext.amykj.m_title.amuxw, axisContext.amykj.m_title.amuxw.amswc * 0.9f);
 										axisContext.amykj.m_title.amvlr = amxcp(axisContext.amykj.m_title.m_strTitleText, titleFont);
 										global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new(titleCenter.X - (axisContext.amykj.m_title.amvlr.Width / 2f), titleCenter.Y - (axisContext.amykj.m_title.amvlr.Height / 2f), axisContext.amykj.m_title.amvlr.Width, axisContext.amykj.m_title.amvlr.Height);
-										amyco(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.amykj.m_title.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_title.m_dAngle, axisContext.amykj.m_title.m_border.m_style, (float)axisContext.amykj.m_title.m_border.m_dWidth, axisContext.amykj.m_title.m_border.amyme, axisContext.amykj.m_title.m_border.amymf);
+										amyco(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.amykj.m_title.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_title.m_dAngle, axisContext.amykj.m_title.m_border.m_style, (float)axisContext.amykj.m_title.m_border.m_dWidth, axisContext.amykj.m_title.m_border.m_color1, axisContext.amykj.m_title.m_border.m_color2);
 										axisContext.amykj.m_title.amvlr = savedTitleRect;
 									}
 									if (axisContext.amykj.m_units is not null)
 									{
 										// The units bounds are reset on every pass, including when
 										// the units are hidden.
-										axisContext.amykj.m_units.anbzg = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+										axisContext.amykj.m_units.m_rectDraw = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 									}
 									if (axisContext.amykj.m_units is not null && axisContext.amykj.m_units.m_bVisible)
 									{
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											int unitsOffset = global::System.Math.Max((int)axisContext.amykj.m_dAxisThickness, unitsTickLength);
 											if (axisContext.amykj.m_bLabelsVisible)
 											{
-												unitsOffset += (int)(axisContext.amykj.m_dLabelTickGap + axisContext.amykj.anexy);
+												unitsOffset += (int)(axisContext.amykj.m_dLabelTickGap + axisContext.amykj.m_fValueLabelMaxSize);
 											}
 											if (unitsAlign == YAxisTitleAlignmentHorizontal.Left)
 											{
@@ -806,16 +806,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 										global::ElvaRo.RenderingDefinitions.RectangleRD savedUnitsRect = axisContext.amykj.m_units.amvlr;
 										axisContext.amykj.m_units.amvlr = amxcp(axisContext.amykj.m_units.m_strTitleText, unitsFont);
 										global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new(unitsCenter.X - (axisContext.amykj.m_units.amvlr.Width / 2f), unitsCenter.Y - (axisContext.amykj.m_units.amvlr.Height / 2f), axisContext.amykj.m_units.amvlr.Width, axisContext.amykj.m_units.amvlr.Height);
-										amyco(unitsRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.amykj.m_units.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_units.m_dAngle, axisContext.amykj.m_units.m_border.m_style, (float)axisContext.amykj.m_units.m_border.m_dWidth, axisContext.amykj.m_units.m_border.amyme, axisContext.amykj.m_units.m_border.amymf);
+										amyco(unitsRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.amykj.m_units.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_units.m_dAngle, axisContext.amykj.m_units.m_border.m_style, (float)axisContext.amykj.m_units.m_border.m_dWidth, axisContext.amykj.m_units.m_border.m_color1, axisContext.amykj.m_units.m_border.m_color2);
 										axisContext.amykj.m_units.amvlr = savedUnitsRect;
 									}
 								}
 								if (axisContext.amykj.m_miniScale is not null & axisState.amyjr && axisContext.amykj.m_miniScale.m_bVisible)
 								{
-									global::ElvaRo.RenderingDefinitions.RectangleRD savedMiniScaleClip = amxhg.GetClipRect();
+									global::ElvaRo.RenderingDefinitions.RectangleRD savedMiniScaleClip = m_rdGDI.GetClipRect();
 									// The mini scale is drawn with the clip cleared, then the
 									// earlier clip is restored.
-									amxhg.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+									m_rdGDI.SetClipRect(global::ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 									// In Layered layout, other axes with the same mini-scale
 									// alignment share one corner. Each slot is two preferred
 									// widths wide, and ownIndex is the axis's position in the
@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										}
 									}
 									amycn(axisContext.amykj, segmentTop, segmentTop + segmentHeight, offsetX, offsetY, ref miniScaleLabels);
-									amxhg.SetClipRect(savedMiniScaleClip);
+									m_rdGDI.SetClipRect(savedMiniScaleClip);
 								}
 							}
 						}
@@ -869,18 +869,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Axis labels of all axes are drawn together under the current clip. Mini-scale
 				// and title labels are drawn under amxhk, and the lists are disposed only after
 				// drawing.
-				amxhg.DrawTexts(labelState.amykh);
-				savedClip = amxhg.GetClipRect();
-				amxhg.SetClipRect(amxhk);
+				m_rdGDI.DrawTexts(labelState.amykh);
+				savedClip = m_rdGDI.GetClipRect();
+				m_rdGDI.SetClipRect(amxhk);
 				if (miniScaleLabels.Count > 0)
 				{
-					amxhg.DrawTexts(miniScaleLabels);
+					m_rdGDI.DrawTexts(miniScaleLabels);
 				}
 				if (titleLabels.Count > 0)
 				{
-					amxhg.DrawTexts(titleLabels);
+					m_rdGDI.DrawTexts(titleLabels);
 				}
-				amxhg.SetClipRect(savedClip);
+				m_rdGDI.SetClipRect(savedClip);
 				ExtensionsClass.DisposeAllAndClear(miniScaleLabels);
 				ExtensionsClass.DisposeAllAndClear(titleLabels);
 				ExtensionsClass.DisposeAllAndClear(labelState.amykh);
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// Any exception ends rendering for this call and is reported as a warning, never
 				// rethrown. Parts drawn before it remain.
-				amxpa(MessageSeverity.Warning, MessageType.Unknown, this, exception.ToString(), exception.StackTrace, false, exception);
+				HandleChartMessage(MessageSeverity.Warning, MessageType.Unknown, this, exception.ToString(), exception.StackTrace, false, exception);
 			}
 		}
 	}

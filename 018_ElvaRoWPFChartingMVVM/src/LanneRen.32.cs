@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxzr(ref lineText, titleFont, amxcp, ref lineRect, titleLeft);
                         }
                         labels.Add(new taspu(lineText, RectangleRD.Empty, false));
-                        texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[line].amvlr));
+                        texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].amvlr));
                         titleHeight += lineHeight;
                         // The text is measured again so the title bounds use the shortened text.
                         measured = amxcp.Invoke(lineText, titleFont);
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     string lineText = titleLines[line];
                     labels.Add(new taspu(lineText, RectangleRD.Empty, false));
-                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X - lineHeight / 2), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutu, 90d, ref labels[line].amvlr));
+                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X - lineHeight / 2), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].amvlr));
                     RectangleRD lineSize = amxcp.Invoke(lineText, titleFont);
                     titleWidth += (int)lineSize.Height;
                     int lineWidth = (int)lineSize.Width;
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         string unitsLine = unitsLines[line];
                         labels.Add(new taspu(unitsLine, RectangleRD.Empty, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                         unitsItem.amvma = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
                         unitsY += unitsLineHeight;
@@ -169,21 +169,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                 SeriesXY.IntensitySeriesBase intensitySeries = (SeriesXY.IntensitySeriesBase)series;
                 // The title takes the highlight colour while the pointer is over the series, if
                 // the legend box enables that, or while the series is highlighted.
-                if ((intensitySeries.amzbq == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle) || intensitySeries.IsHighlighted())
+                if ((intensitySeries.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle) || intensitySeries.IsHighlighted())
                     titleColor = legendBox.amzux;
             }
             else
                 if (series is Series3D.SurfaceSeries3DBase)
                 {
                     Series3D.SurfaceSeries3DBase surfaceSeries = (Series3D.SurfaceSeries3DBase)series;
-                    if ((surfaceSeries.amzbq == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle) || surfaceSeries.IsHighlighted())
+                    if ((surfaceSeries.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle) || surfaceSeries.IsHighlighted())
                         titleColor = legendBox.amzux;
                 }
                 else
                     if (series is SeriesPolar.PointLineSeriesPolar)
                     {
                         SeriesPolar.PointLineSeriesPolar polarSeries = (SeriesPolar.PointLineSeriesPolar)series;
-                        if ((polarSeries.amzbq == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle) || polarSeries.IsHighlighted())
+                        if ((polarSeries.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle) || polarSeries.IsHighlighted())
                             titleColor = legendBox.amzux;
                     }
             // Here the title layout depends only on the title position, not on scale visibility,
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     labels.Add(new taspu(lineText, RectangleRD.Empty, false));
                     // labels[line] addresses this line's label only while the title labels are the
                     // first entries in the list.
-                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lineItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[line].amvlr);
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lineItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].amvlr);
                     lineItem.amvma = amxcp.Invoke(lineText, titleFont);
                     texts.Add(lineItem);
                 }
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     string lineText = titleLines[line];
                     labels.Add(new taspu(lineText, RectangleRD.Empty, false));
-                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutu, 90d, ref labels[line].amvlr));
+                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].amvlr));
                 }
             }
             if ((surfaceLegend != null) && surfaceLegend.m_bVisible)
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // offset Y 100 put lines three, two and one at y+100, y+88 and y+76.
                         string unitsLine = unitsLines[unitsLines.Length - line - 1];
                         labels.Add(new taspu(unitsLine, RectangleRD.Empty, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                         unitsItem.amvma = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
                         unitsY -= unitsLineHeight;
@@ -308,8 +308,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD gradientClip = gradientRect;
                 if (amxzt(legendBox, ref gradientClip, true))
                 {
-                    RectangleRD oldClip = amxhg.GetClipRect();
-                    amxhg.SetClipRect(gradientClip);
+                    RectangleRD oldClip = m_rdGDI.GetClipRect();
+                    m_rdGDI.SetClipRect(gradientClip);
                     amydj(x, y, gap, series, legendBox, contourLineWidth, scaleText, gradientRect, palette, steps, offset, labels, texts, separatorRects, separatorFills);
                     if (((SeriesXY.IntensitySeriesBase)series).m_wireframeType == SurfaceWireframeType.Wireframe)
                     {
@@ -344,24 +344,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                         amycu(separatorRects[index], separatorFills[index], false);
                     // The previous clip is restored before the border is drawn, because the border
                     // reaches half its width outside the scale.
-                    amxhg.SetClipRect(oldClip);
+                    m_rdGDI.SetClipRect(oldClip);
                     if (borderLine != null)
                         borderLine.Dispose();
                     borderLine = new LineStyle((IChartNode)null);
-                    borderLine.amvlw = surfaceLegend.amzzi;
+                    borderLine.m_color = surfaceLegend.amzzi;
                     borderLine.m_dWidth = borderWidth;
                     borderLine.m_enumPattern = LinePattern.Solid;
                     borderLine.m_enumAntiAliasing = LineAntialias.None;
-                    borderLine.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+                    borderLine.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                     // The border clip grows by half the border width on every side plus one pixel,
                     // so the stroke is not cut off at the edges.
                     RectangleRD borderClip = new RectangleRD(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f, gradientRect.Right + borderWidth / 2f - (gradientRect.Left - borderWidth / 2f) + 1f, gradientRect.Bottom + borderWidth / 2f - (gradientRect.Top - borderWidth / 2f) + 1f);
                     if (amxzt(legendBox, ref borderClip, true))
                     {
-                        oldClip = amxhg.GetClipRect();
-                        amxhg.SetClipRect(borderClip);
-                        amxhg.DrawPrimitive(amxhg.CreateLine(new PointFloat[]{new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f)}, true, borderLine, false), true);
-                        amxhg.SetClipRect(oldClip);
+                        oldClip = m_rdGDI.GetClipRect();
+                        m_rdGDI.SetClipRect(borderClip);
+                        m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(new PointFloat[]{new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f)}, true, borderLine, false), true);
+                        m_rdGDI.SetClipRect(oldClip);
                     }
                     borderLine.Dispose();
                 }
@@ -380,12 +380,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_viewXY.analy = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
                 amydq(fillStyle, stepRect, stepFill, stepRect);
                 m_viewXY.analy = oldView;
-                RectangleRD oldClip = amxhg.GetClipRect();
-                amxhg.SetClipRect(clipRect);
+                RectangleRD oldClip = m_rdGDI.GetClipRect();
+                m_rdGDI.SetClipRect(clipRect);
                 // The grid is drawn with the full scale width, but the clip set just above limits
                 // it to the first step's rectangle.
                 amydk(series, left, top, gridWidth, gridHeight, (float)scaleSize, scaleThickness, steps, 0);
-                amxhg.SetClipRect(oldClip);
+                m_rdGDI.SetClipRect(oldClip);
             }
             // Value labels sit below the scale by gap plus twice the border width.
             int labelGap = surfaceLegend.m_iScaleBorderWidth * 2;
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (palette.m_bShowMinValueLegendLabel)
             {
                 labels.Add(new taspu(labelText, labelRect, false));
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem minText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem minText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                 minText.amvma = amxcp.Invoke(labelText, valueFont);
                 texts.Add(minText);
             }
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD firstSeparator = new RectangleRD(stepLeft - separatorWidth, top, separatorWidth, scaleThickness);
                 separatorRects.Add(firstSeparator);
                 Fill firstSeparatorFill = new Fill((IChartNode)null);
-                firstSeparatorFill.amvlw = amxly(series, steps, 0);
+                firstSeparatorFill.m_color = amxly(series, steps, 0);
                 firstSeparatorFill.m_enumStyle = RectFillStyle.ColorOnly;
                 firstSeparatorFill.m_enumGradientFillType = GradientFill.Solid;
                 separatorFills.Add(firstSeparatorFill);
@@ -442,10 +442,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_viewXY.analy = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
                     amydq(fillStyle, stepRect, stepFill, stepRect);
                     m_viewXY.analy = oldView;
-                    RectangleRD oldClip = amxhg.GetClipRect();
-                    amxhg.SetClipRect(clipRect);
+                    RectangleRD oldClip = m_rdGDI.GetClipRect();
+                    m_rdGDI.SetClipRect(clipRect);
                     amydk(series, stepLeft, top, gridWidth, gridHeight, stepWidth, scaleThickness, steps, step);
-                    amxhg.SetClipRect(oldClip);
+                    m_rdGDI.SetClipRect(oldClip);
                 }
                 // No separator follows the last step, because the border closes that edge.
                 if (0 < separatorWidth && step < stepCount - 1)
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD separatorRect = new RectangleRD(stepLeft + stepWidth - separatorWidth, top, separatorWidth, scaleThickness);
                     separatorRects.Add(separatorRect);
                     Fill separatorFill = new Fill((IChartNode)null);
-                    separatorFill.amvlw = amxly(series, steps, step);
+                    separatorFill.m_color = amxly(series, steps, step);
                     separatorFill.m_enumStyle = RectFillStyle.ColorOnly;
                     separatorFill.m_enumGradientFillType = GradientFill.Solid;
                     separatorFills.Add(separatorFill);
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (steps[step - 1].m_bShowLegendLabel)
                     {
                         labels.Add(new taspu(labelText, labelRect, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                         stepText.amvma = amxcp.Invoke(labelText, valueFont);
                         texts.Add(stepText);
                     }
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (!amvlm(new List<taspu>() { new taspu(labelText, labelRect, false) }, lastRect))
                             {
                                 labels.Add(new taspu(labelText, labelRect, false));
-                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                                 stepText.amvma = amxcp.Invoke(labelText, valueFont);
                                 texts.Add(stepText);
                             }
@@ -505,15 +505,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelText = tasrh.amzyy(series, palette, stepCount - 1);
                 labelRect = amxcp.Invoke(labelText, valueFont);
                 labels.Add(new taspu(labelText, RectangleRD.Empty, false));
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat((float)(stepLeft - labelRect.Width / 2f), (float)(y + offset.Y + gap + scaleThickness + labelGap)), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0d, ref labels[labels.Count - 1].amvlr);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat((float)(stepLeft - labelRect.Width / 2f), (float)(y + offset.Y + gap + scaleThickness + labelGap)), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
                 maxText.amvma = amxcp.Invoke(labelText, valueFont);
                 texts.Add(maxText);
             }
             RectangleRD scaleRect = new RectangleRD(left, top, scaleLength, scaleThickness);
             if (amxzt(legendBox, ref scaleRect, true))
             {
-                RectangleRD oldClip = amxhg.GetClipRect();
-                amxhg.SetClipRect(scaleRect);
+                RectangleRD oldClip = m_rdGDI.GetClipRect();
+                m_rdGDI.SetClipRect(scaleRect);
                 // Separators are collected during the step loop and drawn here, after every step
                 // fill, so no step fill can paint over them. Each separator fill is disposed once
                 // it is drawn.
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     amycu(separatorRects[index], separatorFills[index], false);
                     separatorFills[index].Dispose();
                 }
-                amxhg.SetClipRect(oldClip);
+                m_rdGDI.SetClipRect(oldClip);
             }
             float borderLeft = (float)(left - borderWidth / 2f);
             float borderTop = (float)(top - borderWidth / 2f);
@@ -534,15 +534,15 @@ namespace ElvaRo.WPF.ChartingMVVM
             clipRect = new RectangleRD(left - borderWidth, top - borderWidth, scaleLength + borderWidth * 2f, scaleThickness + borderWidth * 2f);
             if (amxzt(legendBox, ref clipRect, true))
             {
-                borderLine.amvlw = surfaceLegend.amzzi;
+                borderLine.m_color = surfaceLegend.amzzi;
                 borderLine.m_dWidth = borderWidth;
                 borderLine.m_enumPattern = LinePattern.Solid;
                 borderLine.m_enumAntiAliasing = LineAntialias.None;
-                borderLine.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
-                RectangleRD oldClip = amxhg.GetClipRect();
-                amxhg.SetClipRect(clipRect);
-                amxhg.DrawPrimitive(amxhg.CreateLine(new PointFloat[]{new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop)}, true, borderLine, false), true);
-                amxhg.SetClipRect(oldClip);
+                borderLine.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+                RectangleRD oldClip = m_rdGDI.GetClipRect();
+                m_rdGDI.SetClipRect(clipRect);
+                m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(new PointFloat[]{new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop)}, true, borderLine, false), true);
+                m_rdGDI.SetClipRect(oldClip);
             }
             if (stepFill != null)
                 stepFill.Dispose();

@@ -62,9 +62,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( oOveralyLabel.m_bLimitInsideGraphMargins )
 			{
 				//Save original zoom state
-				rectPrevClip = amxhg.GetClipRect();
+				rectPrevClip = m_rdGDI.GetClipRect();
 				
-				amxhg.SetClipRect( m_viewXY.analx );
+				m_rdGDI.SetClipRect( m_viewXY.m_drawRoundGraphRect );
 			}
 
 			#endregion
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( oOveralyLabel.m_shadow.m_bVisible )
 			{
 				var fill = new Fill( ( IChartNode )null );
-				fill.amvlw = oOveralyLabel.m_shadow.amvlw;
+				fill.m_color = oOveralyLabel.m_shadow.m_color;
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 // The shadow box is centered on the label location and moved by the shadow offset.
                 // For example, location (100,50), size 40x20 and offset (3,3) give a box at
@@ -101,8 +101,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				oOveralyLabel.m_bLimitInsideGraphMargins, m_viewXY.analy, oOveralyLabel.m_dAngle,
 				oOveralyLabel.m_border.m_style,
 				( float )oOveralyLabel.m_border.m_dWidth,
-				oOveralyLabel.m_border.amyme,
-				oOveralyLabel.m_border.amymf );
+				oOveralyLabel.m_border.m_color1,
+				oOveralyLabel.m_border.m_color2 );
 
 
 			global::tasra.amzsa( new SizeFloat( ( float )oOveralyLabel.m_size.m_dWidth, ( float )oOveralyLabel.m_size.m_dHeight ), new PointFloat( ( float )oOveralyLabel.m_pnLocation.m_dX, ( float )oOveralyLabel.m_pnLocation.m_dY ),
@@ -125,9 +125,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// With margin limiting on, the margin clip set above is combined with the
 					// label area through amvlm. Otherwise the label area alone is used.
 					if( oOveralyLabel.m_bLimitInsideGraphMargins )
-						amxhg.SetClipRect( RectangleRD.amvlm( amxhg.GetClipRect(), rectXYArea ) );
+						m_rdGDI.SetClipRect( RectangleRD.amvlm( m_rdGDI.GetClipRect(), rectXYArea ) );
 					else 
-						amxhg.SetClipRect( rectXYArea );
+						m_rdGDI.SetClipRect( rectXYArea );
 				}
 
 				// Shadow copies are drawn before the main text at line 160, so the text ends up on
@@ -140,9 +140,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 						( Point1.X + oOveralyLabel.m_textStyle.m_offset.m_iX + oOveralyLabel.m_textStyle.m_shadow.m_offset.m_iX ),
 						( float )
 						( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY + oOveralyLabel.m_textStyle.m_shadow.m_offset.m_iY ) );
-					amxhg.DrawText( oOveralyLabel.m_strText, pointShadow, textLocation,
+					m_rdGDI.DrawText( oOveralyLabel.m_strText, pointShadow, textLocation,
 						oOveralyLabel.m_textStyle.amuxw,
-						oOveralyLabel.m_textStyle.m_shadow.amvlw,
+						oOveralyLabel.m_textStyle.m_shadow.m_color,
 						oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
 						ref rect );
 				}
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							( Point1.X + oOveralyLabel.m_textStyle.m_offset.m_iX + arr_x[ i ] ),
 							( float )
 							( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY + arr_y[ i ] ) );
-						amxhg.DrawText( oOveralyLabel.m_strText, pointShadow, textLocation,
+						m_rdGDI.DrawText( oOveralyLabel.m_strText, pointShadow, textLocation,
 							oOveralyLabel.m_textStyle.amuxw,
 							oOveralyLabel.m_textStyle.m_shadow.amzrs,
 							oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
@@ -170,12 +170,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				// The main text is always drawn last, with its own offset but no shadow offset.
 				// Its measured rectangle is written back into amvlr by ref.
-				amxhg.DrawText( oOveralyLabel.m_strText, new PointFloat( ( float )
+				m_rdGDI.DrawText( oOveralyLabel.m_strText, new PointFloat( ( float )
 					( Point1.X + oOveralyLabel.m_textStyle.m_offset.m_iX ),
 					( float )
 					( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY ) ), textLocation,
 					oOveralyLabel.m_textStyle.amuxw,
-					oOveralyLabel.m_textStyle.amvlw,
+					oOveralyLabel.m_textStyle.m_color,
 					oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
 					ref oOveralyLabel.m_textStyle.amvlr );
 			}
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( oOveralyLabel.m_bLimitInsideGraphMargins || bCutText )
 			{
 				//Restore original zoom state
-				amxhg.SetClipRect( rectPrevClip );
+				m_rdGDI.SetClipRect( rectPrevClip );
 			}
 		}
 
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Set mouseHighlight to none since this method draws a texture which 
 				// cannot be highlighted in this method.
 				s.m_mouseHighlight = Highlight.None;
-				s.amzcq.anfnl = false;
+				s.m_axisY.anfnl = false;
 			}
 
             amxxs( viewX, dAxisX_Min, dAxisX_Max, iXAxis_Index, dXAxis_Thickness, p_Margin, bUpper );
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // transparent, whatever its alpha.
             bmpTemp.MakeTransparent( global::System.Drawing.Color.FromArgb( ( int )EmptyColor.R, ( int )EmptyColor.G, ( int )EmptyColor.B ) );
 
-			global::tasnc.amwhv( this, ref p_nSrc_height );
+			global::tasnc.DisposeTexture( this, ref p_nSrc_height );
             
 			// surface area
 			RectangleRD rdArea = new RectangleRD();
@@ -325,11 +325,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
             if( amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG )
             {
-                amxhg.m_vectorWriter.amvwe( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ) );
+                m_rdGDI.m_vectorWriter.amvwe( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ) );
             }
             else
             {
-				amxhg.m_graphics.DrawImage( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ), GraphicsUnit.Pixel );
+				m_rdGDI.m_graphics.DrawImage( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ), GraphicsUnit.Pixel );
             }
 			
 			bmpTemp.Dispose();
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		tasqb CalculateTitlePosition( ViewBase viewBase )
 		{
 			tasqb oTitleSize = new tasqb();
-			if( m_title.amzco )
+			if( m_title.m_bDraggedByUser )
 			{
 				m_title.amvlr = amxcp.Invoke( m_title.m_strTitleText, m_title.amuxw );
 				oTitleSize.amwkk = amycl( m_title, ref oTitleSize.amzke, ref oTitleSize.amzkf );
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         // A visible top legend box places the title by anbzh
                                         // instead of by the top margin and axis space.
-                                        fGap = m_title.anbzh / 2f;
+                                        fGap = m_title.m_fAxisTitleSize / 2f;
                                         bBreak = true;
                                         break;
                                     }
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         // Bottom gaps are measured from the full height amwyz
                                         // upward, for example 400 - 30 / 2 = 385 when anbzh is 30.
-                                        fGap = m_iClientSizeH - m_title.anbzh/2f;
+                                        fGap = m_iClientSizeH - m_title.m_fAxisTitleSize/2f;
                                         bBreak = true;
                                         break;
                                     }
@@ -708,10 +708,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					collNew.amyqj.Target = oLanneRen;
 					collNew.anglj();
 					foreach( HorizontalScrollBar horizontalScrollBar in collNew )
-						horizontalScrollBar.anglb( oLanneRen );
+						horizontalScrollBar.SetSubNodeOwners( oLanneRen );
 				}
 				// Render when property value has changed
-                oLanneRen.amxoy( oLanneRen );
+                oLanneRen.InvalidateChart( oLanneRen );
 			}
 		}
 
@@ -738,10 +738,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     collNew.amyqj.Target = oLanneRen;
 					collNew.anglj();
 					foreach( VerticalScrollBar verticalScrollBar in collNew )
-						verticalScrollBar.anglb( oLanneRen );
+						verticalScrollBar.SetSubNodeOwners( oLanneRen );
 				}
 				// Render when property value has changed
-				oLanneRen.amxoy( oLanneRen );
+				oLanneRen.InvalidateChart( oLanneRen );
 			}
 		}
 
@@ -784,7 +784,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			oLanneRen.amxjm( e.NewValue as Fill ); // Set cached valued.
 
 			// Render when property value has changed
-			oLanneRen.amxoy( oLanneRen );// Render chart and refresh screen.
+			oLanneRen.InvalidateChart( oLanneRen );// Render chart and refresh screen.
 		}
 
 		internal static void OnChartTitleChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				oLanneRen.amxmc();
 
 			// Render when property value has changed
-			oLanneRen.amxoy( oLanneRen );// Render chart and refresh screen.
+			oLanneRen.InvalidateChart( oLanneRen );// Render chart and refresh screen.
 		}
 
 		internal static void OnView3DChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
@@ -822,7 +822,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			oLanneRen.amxjr( newValue ); // Set cached valued.
 
 			// Render when property value has changed
-			oLanneRen.amxoy( oLanneRen );
+			oLanneRen.InvalidateChart( oLanneRen );
 		}
 
 		internal static void OnViewXYChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
@@ -838,7 +838,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			oLanneRen.amxjo( newValue ); // Set cached valued.
 
 			// Render when property value has changed
-			oLanneRen.amxoy( oLanneRen );
+			oLanneRen.InvalidateChart( oLanneRen );
 		}
 
 		internal static void OnViewPolarChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
@@ -854,7 +854,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			oLanneRen.amxjp( newValue ); // Set cached valued.
 
 			// Render when property value has changed
-			oLanneRen.amxoy( oLanneRen );
+			oLanneRen.InvalidateChart( oLanneRen );
 		}
 
 		internal static void OnViewSmithChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			oLanneRen.amxjq( oSmithView ); // Set cached valued.
 
 			// Render when property value has changed
-			oLanneRen.amxoy( oLanneRen );
+			oLanneRen.InvalidateChart( oLanneRen );
 		}
 
 		internal static void OnViewPie3DChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			oLanneRen.amxjs( oViewPie3D ); // Set cached valued.
 
 			// Render when property value has changed
-			oLanneRen.amxoy( oLanneRen );
+			oLanneRen.InvalidateChart( oLanneRen );
 		}
 
 		internal static void OnChartTypeChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )
@@ -911,7 +911,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			oLanneRen.amxjt( type );
 
 			// Render when property value has changed
-			oLanneRen.amxoy( oLanneRen );
+			oLanneRen.InvalidateChart( oLanneRen );
 		}
 
 		internal static void OnEffectControllerTimerChanged( DependencyObject sender, DependencyPropertyChangedEventArgs e )

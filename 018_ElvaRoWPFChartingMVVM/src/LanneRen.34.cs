@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (this.amwzx)
                     {
                         this.amwzx = false;
-                        this.amwht();
+                        this.BeginUpdateInternal();
                     }
                     if (this.amxbg != dcndy.amygb)
                     {
@@ -291,12 +291,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             throw new WorkAroundWarpException("amugpvlmfopmke", exception);
                         }
-                        this.amxpa(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this.m_rd, "(1748) amugpvnlenvbx: ", exception.StackTrace, false, exception);
+                        this.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this.m_rd, "(1748) amugpvnlenvbx: ", exception.StackTrace, false, exception);
                         this.amxom(true);
                     }
                     else
                     {
-                        this.amxpa(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, exception.Message, exception.StackTrace, false, exception);
+                        this.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, exception.Message, exception.StackTrace, false, exception);
                     }
                 }
             }
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 this.m_viewXY.analv =
                     this.m_viewXY.GetGraphSegmentInfo();
-                this.m_viewXY.analx =
+                this.m_viewXY.m_drawRoundGraphRect =
                     this.m_viewXY.anabg();
             }
 
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Worked example: with amxbu 2 and amxbv 1.5, the new tasoa is 192 by 144.
             this.amxhl =
-                new tasoa(this.amxbu * 96f, this.amxbv * 96f);
+                new tasoa(this.amxbu * 96f, this.m_fDPIYCoeff * 96f);
             this.amxhm.Source =
                 this.amxhl;
             this.m_rd.angkb(

@@ -841,7 +841,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Unlike MeasureTextPX, the size is divided by amxbu and amxbv and truncated. Example:
             // width 101.5 with amxbu 1.25 gives 81.2, reported as 81.
-            return new PointInt((int)(rect.Width / amxbu), (int)(rect.Height / amxbv));
+            return new PointInt((int)(rect.Width / amxbu), (int)(rect.Height / m_fDPIYCoeff));
         }
 
         internal PointInt passTypeface(string text, FontRendering type)

@@ -101,15 +101,15 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         // white, value labels 60.0, and category and shadow 40.0. The check box is mixed 100.0
         // toward black. The gradient colour comes from LegendFillGradientColor darkened by the
         // theme's gradient strength.
-        ColorRD legendFillColor = global::tasnc.amwga(theme.LegendFillColor);
-        ColorRD legendFillGradientColor = global::tasnc.amwga(theme.LegendFillGradientColor).amvqe(ColorRD.Black, theme.GradientStrength);
-        ColorRD legendBorderColor = global::tasnc.amwga(theme.LegendFillColor).amvqe(ColorRD.White, 80.0);
-        ColorRD legendCategoryColor = global::tasnc.amwga(theme.LegendFillColor).amvqe(ColorRD.White, 40.0);
-        ColorRD checkBoxColor = global::tasnc.amwga(theme.LegendFillColor).amvqe(ColorRD.Black, 100.0);
+        ColorRD legendFillColor = global::tasnc.ToColorRD(theme.LegendFillColor);
+        ColorRD legendFillGradientColor = global::tasnc.ToColorRD(theme.LegendFillGradientColor).amvqe(ColorRD.Black, theme.GradientStrength);
+        ColorRD legendBorderColor = global::tasnc.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 80.0);
+        ColorRD legendCategoryColor = global::tasnc.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 40.0);
+        ColorRD checkBoxColor = global::tasnc.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.Black, 100.0);
         ColorRD checkMarkColor = ColorRD.White;
-        ColorRD legendShadowColor = global::tasnc.amwga(theme.LegendFillColor).amvqe(ColorRD.White, 40.0);
-        ColorRD valueLabelColor = global::tasnc.amwga(theme.LegendFillColor).amvqe(ColorRD.White, 60.0);
-        ColorRD unitsColor = global::tasnc.amwga(theme.LegendFillColor).amvqe(ColorRD.White, 80.0);
+        ColorRD legendShadowColor = global::tasnc.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 40.0);
+        ColorRD valueLabelColor = global::tasnc.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 60.0);
+        ColorRD unitsColor = global::tasnc.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 80.0);
         m_title.SetCurrentValue(TitleBase.ColorProperty, global::tasnc.amwjl(titleColor));
         // A theme without a dynamic background image clears any image currently set. The fill
         // style changes only when an image is set; otherwise the current style stays.
@@ -476,7 +476,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             // Wall colours come from View3DWallsColoring; the back wall's current material value
             // is passed along with them.
-            amxqd(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse, theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular, view3D.m_wallBack.m_material.anbah.amwvx, theme.View3DWallsColoring.GridStrip1, theme.View3DWallsColoring.GridStrip2);
+            amxqd(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse, theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular, view3D.m_wallBack.m_material.m_material.amwvx, theme.View3DWallsColoring.GridStrip1, theme.View3DWallsColoring.GridStrip2);
             List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
             palette = theme.amyfq ? global::tasnc.amwid<ColorRD>(amxif(theme, all3DSeries.Count)) : global::tasnc.amwid<ColorRD>(amxie(theme, all3DSeries.Count, paletteBaseColor));
             // Bar and point-line series keep separate counters, so each kind takes palette entries

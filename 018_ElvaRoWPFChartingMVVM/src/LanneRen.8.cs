@@ -71,19 +71,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                 position = new ElvaRo.RenderingDefinitions.PointFloat(label.amvlv.X, label.amvlv.Y);
                 // amutu moves the anchor back by half the size and amutv forward by half. Any
                 // other value leaves the label centered on amvlv.
-                if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.amutu)
+                if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
                     position.X -= label.amvma.Width / 2;
                 }
-                else if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.amutv)
+                else if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
                     position.X += label.amvma.Width / 2;
                 }
-                if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.amutu)
+                if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
                     position.Y -= label.amvma.Height / 2;
                 }
-                else if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.amutv)
+                else if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
                     position.Y += label.amvma.Height / 2;
                 }
@@ -136,19 +136,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The offset places the chosen edge of the rotated bounding box on the anchor. At 0
             // degrees this equals the half-size shift of the unrotated branch. For example, at 90
             // degrees a 100 × 20 label has a box 20 wide, so amutu gives an offsetX of -10.
-            if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.amutu)
+            if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Near)
             {
                 offsetX = -maxX;
             }
-            else if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.amutv)
+            else if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Far)
             {
                 offsetX = -minX;
             }
-            if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.amutu)
+            if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Near)
             {
                 offsetY = -maxY;
             }
-            else if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.amutv)
+            else if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Far)
             {
                 offsetY = -minY;
             }
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // spacing 4 and 3 bars gives (100 - 8) / 3 = 30, and amzjy becomes 90. The
                         // first group must hold at least one bar here.
                         fitBarWidth = (groupWidth - (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / barCount;
-                        group.amzjy = fitBarWidth * barCount;
+                        group.m_iBarsThicknessSum = fitBarWidth * barCount;
                     }
                     if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Adjacent)
                     {
@@ -206,11 +206,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 // The reversed start without fit-width is the right edge of the
                                 // span. Each bar's width is subtracted before it is placed.
-                                barX = group.amzjx + (group.amzjy + (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
+                                barX = group.amzjx + (group.m_iBarsThicknessSum + (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
                             }
                             else
                             {
-                                barX = group.amzjx - (group.amzjy + (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
+                                barX = group.amzjx - (group.m_iBarsThicknessSum + (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
                             }
                         }
 
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             // In adjacent mode the plotted level is the value plus its base level,
                             // and this shifted value is what gets stored in amzoi.
-                            double value = group.amzju[barIndex].Value + group.amzjw[barIndex].m_dBaseLevel;
+                            double value = group.m_listValues[barIndex].Value + group.amzjw[barIndex].m_dBaseLevel;
                             float valueY = yAxis.anfco(value, screenMin, screenMax);
                             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
                             {
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     negativeY = valueY - 0.5f;
                                     negativeHeight = baseLevelY - valueY + 1 + 0.5f;
                                 }
-                                if (group.amzju[barIndex].Value == 0)
+                                if (group.m_listValues[barIndex].Value == 0)
                                 {
                                     negativeHeight = 0;
                                 }
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // A zero value normally gets no height. When the base level is
                                 // kept at the axis minimum, a zero bar still reaches down to that
                                 // minimum. The negative branch has no such exception.
-                                if (group.amzju[barIndex].Value == 0 && !m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
+                                if (group.m_listValues[barIndex].Value == 0 && !m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
                                 {
                                     positiveHeight = 0;
                                 }
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Stacked values are measured from each bar's base level. The running
                             // sums are mapped to screen directly, while the stack starts at
                             // baseLevelY truncated to whole pixels.
-                            double stackedValue = group.amzju[barIndex].Value - group.amzjw[barIndex].m_dBaseLevel;
+                            double stackedValue = group.m_listValues[barIndex].Value - group.amzjw[barIndex].m_dBaseLevel;
                             if (stackedValue < 0)
                             {
                                 negativeSum += stackedValue;
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 barWidth = group.amzjw[barIndex].m_iBarThickness;
                             }
-                            double barValue = group.amzju[barIndex].Value - group.amzjw[barIndex].m_dBaseLevel;
+                            double barValue = group.m_listValues[barIndex].Value - group.amzjw[barIndex].m_dBaseLevel;
                             if (barValue < 0)
                             {
                                 barValue = -barValue;
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             int rightEdge = m_iClientSizeW - m_viewXY.m_iMarginRight;
             if (segment != null)
             {
-                rightEdge = (int)segment.amzod.Right;
+                rightEdge = (int)segment.DrawRectangle.Right;
             }
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
@@ -498,17 +498,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                 groups.Sort(comparison);
                 if (segment != null)
                 {
-                    double scaleFactor = xAxis.anfic.amznp.amznz;
+                    double scaleFactor = xAxis.m_drawingSettings.amznp.amznz;
                     for (int index = 0; index < groupCount; index++)
                     {
-                        groups[index].amzjx = MathRoutines.RoundToInt(xAxis.anfjb(segment.amvfh, xAxis.anezd(segment.amvfh), xAxis.anezd(segment.amvfi), groups[index].amzjt, scaleFactor, segment.amzod.Width, segment.amzod.Left, segment.amzod.Right));
+                        groups[index].amzjx = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPId(segment.Minimum, xAxis.LogClamp(segment.Minimum), xAxis.LogClamp(segment.amvfi), groups[index].amzjt, scaleFactor, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right));
                     }
                 }
                 else
                 {
                     for (int index = 0; index < groupCount; index++)
                     {
-                        groups[index].amzjx = MathRoutines.RoundToInt(xAxis.anapc(groups[index].amzjt, false, null));
+                        groups[index].amzjx = MathRoutines.RoundToInt(xAxis.ValueToCoordNonDPI(groups[index].amzjt, false, null));
                     }
                 }
             }

@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // The usable area is the full size minus two offsets on each axis; screenPoint must be
             // relative to that area.
-            float width = this.m_iClientSizeW - this.amxgg - this.amxgi;
+            float width = this.m_iClientSizeW - this.m_iMarginLeft - this.amxgi;
             float height = this.m_iClientSizeH - this.amxgh - this.amxgj;
             // normalized device coordinates
             float scaleX = projection[0, 0];
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (model.m_bVisible)
                 {
-                    bool highlighted = this.m_view3D.anaby.amuyx == model && model.m_mouseHighlight != MouseOverHighlight.None;
+                    bool highlighted = this.m_view3D.m_mousedObject.Item == model && model.m_mouseHighlight != MouseOverHighlight.None;
                     PointRGB darkness = model.Darkness;
                     if (highlighted)
                     {
@@ -201,10 +201,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         model.Darkness = new PointRGB(darkness.R - 0.1f, darkness.G - 0.1f, darkness.B - 0.1f);
                     }
                     // Rebuilds when the model is flagged by anbiq or has no anbuq yet.
-                    if (model.anbiq || model.anbuq == null)
+                    if (model.m_bIsDrawDataDirty || model.anbuq == null)
                     {
                         modelsUpdated = true;
-                        model.anglb(this.m_view3D);
+                        model.SetSubNodeOwners(this.m_view3D);
                         model.anbut();
 
                         // After the rebuild, the temporary darkness value is disposed and the
@@ -258,16 +258,16 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Builds the wall on first use, then rebuilds it whenever anbiq is set. The same
                 // order is used for grid lines.
-                if (wall.amynb == null)
+                if (wall.m_owner == null)
                 {
-                    wall.anglb(this.m_view3D);
+                    wall.SetSubNodeOwners(this.m_view3D);
                 }
-                if (wall.anbiq)
+                if (wall.m_bIsDrawDataDirty)
                 {
-                    wall.anbbk();
+                    wall.RebuildDrawData();
                 }
 
-                m_rd.SetMaterial(wall.m_material.anbah);
+                m_rd.SetMaterial(wall.m_material.m_material);
                 m_rd.DrawWith3DDrawData(wall.anbvf);
             }
         }
@@ -278,13 +278,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            if (wall.amynb == null)
+            if (wall.m_owner == null)
             {
-                wall.anglb(this.m_view3D);
+                wall.SetSubNodeOwners(this.m_view3D);
             }
-            if (wall.anbiq)
+            if (wall.m_bIsDrawDataDirty)
             {
-                wall.anbbk();
+                wall.RebuildDrawData();
             }
 
             // Each of the four grid line sets is optional and drawn only if it exists.
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Parameter names carry the step index and an "i" suffix, e.g. step 2 gives
                 // "fMax2i" and "Col2i". iNumItems tells the shader how many of them apply.
                 m_rd.CurrentEffectSetValue("fMax" + i.ToString() + "i", (float)palette.amztj[i].m_dMaxValue);
-                m_rd.CurrentEffectSetValue("Col" + i.ToString() + "i", taskl.amvry(palette.amztj[i].amvlw));
+                m_rd.CurrentEffectSetValue("Col" + i.ToString() + "i", taskl.amvry(palette.amztj[i].m_color));
                 itemCount++;
             }
             m_rd.CurrentEffectSetValue("iNumItems", itemCount);
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The "w" suffix keeps wireframe palette values apart from the fill palette's
                     // "i" values. When the series is not paletted, nothing is written here.
                     m_rd.CurrentEffectSetValue("fMax" + i.ToString() + "w", (float)series.m_palette.amztj[i].m_dMaxValue);
-                    m_rd.CurrentEffectSetValue("Col" + i.ToString() + "w", taskl.amvry(series.m_palette.amztj[i].amvlw));
+                    m_rd.CurrentEffectSetValue("Col" + i.ToString() + "w", taskl.amvry(series.m_palette.amztj[i].m_color));
                     itemCount++;
                 }
                 m_rd.CurrentEffectSetValue("iNumItemsWireframe", itemCount);
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rd.SetRenderState(EffectParams.CameraStatus, CameraStatusMode.ParallelExceptAxisPrimitives);
             foreach (SeriesBase3D series in seriesList)
             {
-                series.anglb(this.m_view3D);
+                series.SetSubNodeOwners(this.m_view3D);
                 m_rd.SetLighting(lights, this.m_view3D.m_camera.anbdn);
                 m_rd.SetRenderState(EffectParams.IsSeriesRendeing, true);
 
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // matrices are set directly instead.
                     if (!m_rd.CurrentEffectLoaded())
                     {
-                        amxpa(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, "Shader4 card does not support surface series window resize", "", false, null);
+                        HandleChartMessage(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, "Shader4 card does not support surface series window resize", "", false, null);
                         m_rd.SetLighting(lights, this.m_view3D.m_camera.anbdn);
                         m_rd.SetTransform(MatrixType.WVP, this.m_view3D.m_camera.anbdl);
                         m_rd.SetTransform(MatrixType.Projection, this.m_view3D.m_camera.anbdo);

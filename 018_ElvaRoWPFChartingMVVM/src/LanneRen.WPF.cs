@@ -712,7 +712,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the same target as the box.
             if (forScreenshot)
             {
-                amxhg.AddClipRect(new RectangleRD(
+                m_rdGDI.AddClipRect(new RectangleRD(
                     (float)x, (float)y, (float)iWidth, (float)iHeight));
             }
             else

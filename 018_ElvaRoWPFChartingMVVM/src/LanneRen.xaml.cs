@@ -23,13 +23,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             titleTexts = new List<TextCreationParams>();
             if (series.m_bVisible)
             {
-                if (series.anbiq)
+                if (series.m_bIsDrawDataDirty)
                 {
                     if (series != null)
                     {
-                        series.anglb(this.m_view3D);
+                        series.SetSubNodeOwners(this.m_view3D);
                     }
-                    series.anbbk();
+                    series.RebuildDrawData();
                     series.m_title.amvlr = RectangleRD.Empty;
                 }
                 this.m_rd.SetTransform(RenderingEngineBase.dmagn.amvej, this.m_view3D.m_camera.anbdl);
@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (series.m_bPointsVisible && series.m_pointStyle != null)
                 {
                     bool isShape2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
-                    ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = series.m_material.anbah;
+                    ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = series.m_material.m_material;
                     ColorRD savedColor = material.amwvw;
                     // A feature number of 9 selects the shader path. Material is then passed as
                     // shader variables by amxsx instead of through anbca.
@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else if (series.m_mouseHighlight == Highlight.Simple)
                         {
                             series.amyys = true;
-                            rhs = Extensions.amwga(DefaultColors.amysl);
+                            rhs = Extensions.ToColorRD(DefaultColors.amysl);
                         }
                         else
                         {
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
                             }
                         }
-                        this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amtzx);
+                        this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.None);
                     }
                     else
                     {
@@ -188,10 +188,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (series.m_bLineVisible && series.m_lineStyle != null && series.ancek != null)
                 {
                     bool highlighted = false;
-                    ColorRD lineColor = series.m_lineStyle.amvlw;
+                    ColorRD lineColor = series.m_lineStyle.m_color;
                     // Unlike points, a line also counts as highlighted when it is the view's
                     // anaby.amuyx object. With Highlight.Off the colour is left unchanged.
-                    if (series == this.m_view3D.anaby.amuyx || series.IsHighlighted())
+                    if (series == this.m_view3D.m_mousedObject.Item || series.IsHighlighted())
                     {
                         if (series.m_mouseHighlight == Highlight.Blink)
                         {
@@ -201,13 +201,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else if (series.m_mouseHighlight == Highlight.Simple)
                         {
-                            lineColor = lineColor.amvqe(Extensions.amwga(DefaultColors.amysl), 50.0);
+                            lineColor = lineColor.amvqe(Extensions.ToColorRD(DefaultColors.amysl), 50.0);
                             highlighted = true;
                         }
                     }
                     // Captured so the buffer colour can be restored after drawing. Multi-colour
                     // lines instead call FreeDrawData.
-                    ColorRD originalLineColor = series.m_lineStyle.amvlw;
+                    ColorRD originalLineColor = series.m_lineStyle.m_color;
                     if (highlighted)
                     {
                         this.m_rd.ChangeVerticeColors3D(series.ancek, lineColor);
@@ -218,11 +218,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Built field by field so that only amvok carries the line colour. The other
                     // fields come from the series material.
                     ElvaRo.RenderingEngine.RenderingEngineBase.smchy lineMaterial = default(ElvaRo.RenderingEngine.RenderingEngineBase.smchy);
-                    lineMaterial.amvoj = series.m_material.anbah.amvoj;
+                    lineMaterial.amvoj = series.m_material.m_material.amvoj;
                     lineMaterial.amvok = lineColor;
-                    lineMaterial.amvol = series.m_material.anbah.amvol;
-                    lineMaterial.amwvw = series.m_material.anbah.amwvw;
-                    lineMaterial.amwvx = series.m_material.anbah.amwvx;
+                    lineMaterial.amvol = series.m_material.m_material.amvol;
+                    lineMaterial.amwvw = series.m_material.m_material.amwvw;
+                    lineMaterial.amwvx = series.m_material.m_material.amwvx;
                     bool withShading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
                     this.amxtm(withShading);
                     this.m_rd.SetMaterial(this.m_view3D.anbtm);
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (highlighted)
                                     lineMaterial.amvok = lineColor;
                                 else if (series.m_pointsType == PointsType3D.XYZ)
-                                    lineMaterial.amvok = Extensions.amwga(series.m_points[pointIndex].Color);
+                                    lineMaterial.amvok = Extensions.ToColorRD(series.m_points[pointIndex].Color);
                                 else if (series.m_pointsType == PointsType3D.CompactPointsColor)
                                     lineMaterial.amvok = ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
                                 this.m_rd.SetMaterial(this.m_view3D.anbtm);
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         series.m_title.amvlr = this.amxcp(series.m_title.m_strTitleText, series.m_title.amuxw);
                     }
-                    TextCreationParams textCreationParams = new TextCreationParams(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat((float)pointInt.X, (float)pointInt.Y), series.m_title.amuxw, series.m_title.amvlw, 0.0f, 0.0f, series.m_title.m_dAngle, ref series.m_title.amvlr);
+                    TextCreationParams textCreationParams = new TextCreationParams(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat((float)pointInt.X, (float)pointInt.Y), series.m_title.amuxw, series.m_title.m_color, 0.0f, 0.0f, series.m_title.m_dAngle, ref series.m_title.amvlr);
                     // Shadow copies are added before the main text so they precede it in the list.
                     titleTexts.AddRange((IEnumerable<TextCreationParams>)series.m_title.m_shadow.amzru(textCreationParams));
                     titleTexts.Add(textCreationParams);
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // (200, 100) gives the rectangle (160, 90, 80, 20).
                     RectangleRD rectangleRd = new RectangleRD((float)pointInt.X - series.m_title.amvlr.Width / 2f, (float)pointInt.Y - series.m_title.amvlr.Height / 2f, series.m_title.amvlr.Width, series.m_title.amvlr.Height);
                     ElvaRo.RenderingDefinitions.PointFloat mixPoint = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-                    this.amxwq(rectangleRd, mixPoint, series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.amyme, series.m_title.m_border.amymf, false);
+                    this.amxwq(rectangleRd, mixPoint, series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
                 }
                 this.m_rd.DisableLights();
             }
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvad, 16);
                         this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvab, 7);
-                        this.m_rd.CurrentEffectSetTexture(RenderingEngineBase.ShaderVariables.amoa, series.m_pointStyle.m_shape2D.amtqi);
+                        this.m_rd.CurrentEffectSetTexture(RenderingEngineBase.ShaderVariables.amoa, series.m_pointStyle.m_shape2D.m_texture);
                     }
                     else
                     {
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // With no view, reports a recoverable NullReference message and draws nothing.
             if (this.m_view3D == null)
             {
-                this.amxpa(MessageSeverity.RecoverableError, MessageType.NullReference, this.m_rd, RenderingEngineBase.EffectPassNames.amvaj, null, false, null);
+                this.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, this.m_rd, RenderingEngineBase.EffectPassNames.amvaj, null, false, null);
             }
             else
             {
@@ -416,15 +416,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (barSeries3d.m_bVisible)
                     {
-                        if (barSeries3d.anbiq)
+                        if (barSeries3d.m_bIsDrawDataDirty)
                         {
                             if (barSeries3d != null)
                             {
-                                barSeries3d.anglb(this.m_view3D);
+                                barSeries3d.SetSubNodeOwners(this.m_view3D);
                             }
-                            barSeries3d.anbbk();
+                            barSeries3d.RebuildDrawData();
                         }
-                        any_new.AddRange((IEnumerable<ElvaRo.WPF.ChartingMVVM.Helpers.em>)barSeries3d.andcf);
+                        any_new.AddRange((IEnumerable<ElvaRo.WPF.ChartingMVVM.Helpers.em>)barSeries3d.m_listBarItemDrawData);
                     }
                 }
                 foreach (ElvaRo.WPF.ChartingMVVM.Helpers.em item in any_new)
@@ -449,10 +449,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // amwyz.
                     this.m_rd.SetViewPort(viewport);
                     this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, item.anbcv);
-                    if (item.anbap != null)
+                    if (item.m_ddDrawData != null)
                     {
                         this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
-                        ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = barSeries.m_material.anbah;
+                        ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = barSeries.m_material.m_material;
                         // Any highlight mode other than Blink uses the default highlight colour.
                         if (item.amzog.IsHighlighted())
                         {
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else
                             {
                                 barSeries.amyys = true;
-                                rhs = Extensions.amwga(DefaultColors.amysl);
+                                rhs = Extensions.ToColorRD(DefaultColors.amysl);
                             }
                             material.amwvw = material.amwvw.amvqe(rhs, 50.0);
                         }
@@ -478,9 +478,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // amvao is on only while the bar mesh itself is drawn.
                         this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfq);
                         this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, true);
-                        if (item.anbap != null)
+                        if (item.m_ddDrawData != null)
                         {
-                            this.m_rd.DrawWith3DDrawData(item.anbap);
+                            this.m_rd.DrawWith3DDrawData(item.m_ddDrawData);
                         }
                         this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvao, false);
                     }
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_view3D.anady();
                         // Labels are anchored at the projected Maximum corner of the item's anbcx
                         // box.
-                        SharpDX.Vector2 vector2 = this.m_view3D.anbtu(item.anbcx.Maximum, false);
+                        SharpDX.Vector2 vector2 = this.m_view3D.anbtu(item.m_boundingBox.Maximum, false);
                         // The value label style belongs to the series and is shared by its items,
                         // so its text is overwritten just before each item's label is drawn.
                         barSeries.m_valueLabelStyle.m_strTitleText = item.anbct;
@@ -511,10 +511,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_view3D.anady();
                         this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
                     }
-                    if (item.anbcu != null && item.anbcu.m_bVisible)
+                    if (item.m_title != null && item.m_title.m_bVisible)
                     {
                         this.m_view3D.anady();
-                        SharpDX.Vector2 vector2 = this.m_view3D.anbtu(item.anbcx.Maximum, false);
+                        SharpDX.Vector2 vector2 = this.m_view3D.anbtu(item.m_boundingBox.Maximum, false);
                         if (this.m_view3D.m_bUseFlatShading)
                         {
                             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_rd.SetViewPort(new RectangleRD(0.0f, 0.0f, (float)this.m_iClientSizeW, (float)this.m_iClientSizeH));
                         this.m_view3D.anady();
                         this.m_rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.anbdv);
-                        this.amxtc(new PointFloat(vector2.X, vector2.Y), item.anbcu);
+                        this.amxtc(new PointFloat(vector2.X, vector2.Y), item.m_title);
                         if (this.m_view3D.m_bUseFlatShading)
                         {
                             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Flat));
@@ -574,10 +574,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Rebuilds a model when anbiq is set or when its anbil or amuxh data is
                     // missing.
-                    if (meshModel.anbiq || meshModel.anbil == null || meshModel.anbil.amuxh == null)
+                    if (meshModel.m_bIsDrawDataDirty || meshModel.m_mesh == null || meshModel.m_mesh.amuxh == null)
                     {
-                        meshModel.anglb(this.m_view3D);
-                        meshModel.anbbk();
+                        meshModel.SetSubNodeOwners(this.m_view3D);
+                        meshModel.RebuildDrawData();
                     }
                     ++visibleCount;
                 }
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
             foreach (ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel meshModel in meshmodels)
             {
-                if (meshModel.m_bVisible && meshModel.m_meshModelRenderingOrder == renderingOrder && meshModel.anbil != null)
+                if (meshModel.m_bVisible && meshModel.m_meshModelRenderingOrder == renderingOrder && meshModel.m_mesh != null)
                 {
                     ColorRD colorRd_CurrentFill = ColorRD.Empty;
                     ColorRD wireframeColor = ColorRD.Empty;
@@ -610,8 +610,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (RenderingEngineBase.TextureAddressMode)meshModel.anbif);
                     this.m_rd.SetRenderState<Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, meshModel.m_cull);
                     this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, meshModel.amtbu);
-                    if (meshModel.m_bRenderFill && meshModel.anbil != null)
-                        colorRd_CurrentFill = meshModel.anbil.amwpn.amwph.amwvw;
+                    if (meshModel.m_bRenderFill && meshModel.m_mesh != null)
+                        colorRd_CurrentFill = meshModel.m_mesh.amwpn.amwph.amwvw;
                     if (meshModel.m_bRenderWireframe)
                     {
                         meshModel.anbjd();
@@ -626,21 +626,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                             emmlDColor = this.amwyf;
                         }
                         else
-                            emmlDColor = Extensions.amwga(DefaultColors.amysl);
+                            emmlDColor = Extensions.ToColorRD(DefaultColors.amysl);
                         // Meshes blend the highlight at weight 25.0, while point, bar and line
                         // highlights use 50.0. highlightFillColor stays Empty when the mesh is not
                         // highlighted.
-                        if (meshModel.anbil != null)
-                            highlightFillColor = meshModel.anbil.amwpn.amwph.amwvw.amvqe(emmlDColor, 25.0);
+                        if (meshModel.m_mesh != null)
+                            highlightFillColor = meshModel.m_mesh.amwpn.amwph.amwvw.amvqe(emmlDColor, 25.0);
                     }
                     // The fill and wireframe colours captured above are written back after angck.
                     // This keeps the stored amwph.amwvw values as they were before the call. Each
                     // is restored only if it was captured, so a non-Empty value is required.
-                    if (meshModel.anbil != null)
+                    if (meshModel.m_mesh != null)
                     {
-                        this.m_rd.DrawEngineMesh(meshModel.anbil, meshModel.anbim, meshModel.m_bRenderFill, meshModel.m_bRenderWireframe, (RenderingEngineBase.Cull)meshModel.m_cull, Extensions.amwih(meshModel.m_shadeMode), highlightFillColor);
+                        this.m_rd.DrawEngineMesh(meshModel.m_mesh, meshModel.anbim, meshModel.m_bRenderFill, meshModel.m_bRenderWireframe, (RenderingEngineBase.Cull)meshModel.m_cull, Extensions.amwih(meshModel.m_shadeMode), highlightFillColor);
                         if (!colorRd_CurrentFill.IsEmpty)
-                            meshModel.anbil.amwpn.amwph.amwvw = colorRd_CurrentFill;
+                            meshModel.m_mesh.amwpn.amwph.amwvw = colorRd_CurrentFill;
                     }
                     if (!wireframeColor.IsEmpty && meshModel.anbim != null)
                         meshModel.anbim.amwpn.amwph.amwvw = wireframeColor;
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // material for later drawing.
             this.m_rd.SetTransform(ElvaRo.RenderingEngine.RenderingEngineBase.dmagn.amvet, this.m_mtxIdentity);
             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvab, Extensions.amwih(ShadeMode.Gouraud));
-            this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.amtzx);
+            this.m_rd.SetRenderState<RenderingEngineBase.Cull>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvah, RenderingEngineBase.Cull.None);
             this.m_rd.SetMaterial(this.m_view3D.anbtm);
         }
 
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private ElvaRo.RenderingEngine.RenderingEngineBase.smchy amxtb(ElvaRo.RenderingEngine.RenderingEngineBase.smchy material, ElvaRo.WPF.ChartingMVVM.Views.View3D.MeshModel meshModel)
         {
-            if (this.m_view3D.anaby.amuyx == meshModel && meshModel.m_mouseHighlight != Highlight.Off)
+            if (this.m_view3D.m_mousedObject.Item == meshModel && meshModel.m_mouseHighlight != Highlight.Off)
             {
                 ElvaRo.RenderingEngine.RenderingEngineBase.smchy withoutLight = default(ElvaRo.RenderingEngine.RenderingEngineBase.smchy);
                 withoutLight.amvoj = material.amvoj;
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     rhs = this.amwyf;
                 }
                 else if (meshModel.m_mouseHighlight == Highlight.Simple)
-                    rhs = Extensions.amwga(DefaultColors.amysl);
+                    rhs = Extensions.ToColorRD(DefaultColors.amysl);
                 withoutLight.amwvw = material.amwvw.amvqe(rhs, 50.0);
                 withoutLight.amwvx = material.amwvx;
                 withoutLight.amvol = material.amvol;
@@ -695,10 +695,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             List<TextCreationParams> textCreationParamsList = new List<TextCreationParams>();
             ElvaRo.RenderingDefinitions.PointFloat pos = new ElvaRo.RenderingDefinitions.PointFloat(position.X, position.Y);
-            TextCreationParams creationParams = new TextCreationParams(title, title, title.m_strTitleText, pos, title.amuxw, title.amvlw, 0.0f, 0.0f, title.m_dAngle, ref title.amvlr);
-            if (((object)title == this.amwxz.anaby.amuyx && title.m_mouseHighlight != Highlight.Off))
+            TextCreationParams creationParams = new TextCreationParams(title, title, title.m_strTitleText, pos, title.amuxw, title.m_color, 0.0f, 0.0f, title.m_dAngle, ref title.amvlr);
+            if (((object)title == this.amwxz.m_mousedObject.Item && title.m_mouseHighlight != Highlight.Off))
             {
-                creationParams.amvlw = this.amxwu(title);
+                creationParams.m_color = this.amxwu(title);
             }
             textCreationParamsList.AddRange((IEnumerable<TextCreationParams>)title.m_shadow.amzru(creationParams));
             textCreationParamsList.Add(creationParams);
@@ -709,10 +709,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Truncation toward zero. For example, a rectangle at (130.7, 75.2) sized 40 × 10
             // stores (130, 75, 40, 10), and -3.6 stores -3.
-            title.anbzg.X = (int)rectangleRd.Location.X;
-            title.anbzg.Y = (int)rectangleRd.Location.Y;
-            title.anbzg.Width = (int)rectangleRd.Size.Width;
-            title.anbzg.Height = (int)rectangleRd.Size.Height;
+            title.m_rectDraw.X = (int)rectangleRd.Location.X;
+            title.m_rectDraw.Y = (int)rectangleRd.Location.Y;
+            title.m_rectDraw.Width = (int)rectangleRd.Size.Width;
+            title.m_rectDraw.Height = (int)rectangleRd.Size.Height;
             title.anbzm();
 
             if (this.m_rd.GetDirectX() == FeatureNumberViewPie3D)
@@ -723,7 +723,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfp);
             ElvaRo.RenderingDefinitions.PointFloat mixPoint = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             // The box is drawn before the texts, so the text lands over the fill.
-            this.amxwq(rectangleRd, mixPoint, title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.amyme, title.m_border.amymf, false);
+            this.amxwq(rectangleRd, mixPoint, title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
             this.m_rd.DrawRotatedStringBatch(textCreationParamsList, false);
             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvac, true);
             this.m_rd.PrepareFor3D(this.m_view3D.m_bUseFlatShading);

@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> currentCreatedTitlesToDraw = list_polygonSeriesTitlesAtGraphMargins;
             // Disposing last pass's labels keeps anacc limited to the labels created in this pass.
             // Each label is added back right after it is registered with the locator.
-            m_viewXY.anacc.DisposeAllAndClear();
+            m_viewXY.m_listSeriesTitles.DisposeAllAndClear();
             #region "Looping all Y-axis for available series."
             // Going setting titles for all y-axis.
             if (m_viewXY.m_listYAxes != null)
@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (!currentSeries.ancws(m_viewXY))
                             {
-                                currentSeries.anglb(m_viewXY);
+                                currentSeries.SetSubNodeOwners(m_viewXY);
                             }
                             #region "Series is valid (have non-negative axis-indexes that are valid)"
                             // A series with a negative X or Y axis index gets no title and raises
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // is on and the title asks for it, the method is amwkl if the
                                     // position is locked and amwkm if not. Every other case gets
                                     // amwkk.
-                                    if (seriesTitleBase.amzco)
+                                    if (seriesTitleBase.m_bDraggedByUser)
                                         enumPositioningMethod = tasnl.amwkj;
                                     else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                     {
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (!polySeriesTitle.m_bVisible) continue;
                                     currentTitleToDraw = polySeriesTitle;
 
-                                    if (polySeriesTitle.amzco)
+                                    if (polySeriesTitle.m_bDraggedByUser)
                                         enumPositioningMethod = tasnl.amwkj;
                                     else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                     {
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     currentTitleToDraw = seriesTitleBase;
                                     limitToMargins = seriesTitleBase.m_bLimitInsideGraphMargins;
 
-                                    if (seriesTitleBase.amzco) enumPositioningMethod = tasnl.amwkj;
+                                    if (seriesTitleBase.m_bDraggedByUser) enumPositioningMethod = tasnl.amwkj;
                                     else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                     {
                                         if (seriesTitleBase.m_bAutoPlacement)
@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // The line's value is mapped into this segment and rounded
                                         // to a whole pixel. The horizontal alignment works the
                                         // same way as for series titles.
-                                        titleY = MathRoutines.RoundToInt(constantLine.amzcq.anfco(constantLine.m_dValue, top, height));
+                                        titleY = MathRoutines.RoundToInt(constantLine.m_axisY.anfco(constantLine.m_dValue, top, height));
                                         // Here the anchor is the line's own Y rather than a
                                         // segment edge, so Top maps to Near and Bottom to Far, the
                                         // reverse of the series-title mapping. The outer border
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (!seriesTitleBase.m_bVisible) continue;
                                     currentTitleToDraw = seriesTitleBase;
 
-                                    if (seriesTitleBase.amzco) enumPositioningMethod = tasnl.amwkj;
+                                    if (seriesTitleBase.m_bDraggedByUser) enumPositioningMethod = tasnl.amwkj;
                                     else if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
                                     {
                                         if (seriesTitleBase.m_bAutoPlacement)
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // until it is overwritten below.
                                     if (currentTitleToDraw.anbzj != RectangleRD.Empty)
                                     {
-                                        currentTitleToDraw.anbzg = currentTitleToDraw.anbzj;
+                                        currentTitleToDraw.m_rectDraw = currentTitleToDraw.anbzj;
                                     }
                                     #region "Mouse-sensitive label."
                                     if (enumPositioningMethod == tasnl.amwkj)
@@ -469,8 +469,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // point, converted through the series' X and Y axes into
                                         // this segment and truncated to whole pixels. They are
                                         // centered on that point both ways.
-                                        position.X = (int)currentSeries.amzcp.anapc(currentTitleToDraw.anbyp.amsyz);
-                                        position.Y = (int)currentSeries.amzcq.anfco(currentTitleToDraw.anbyp.amsza, top, height);
+                                        position.X = (int)currentSeries.m_axisX.ValueToCoordNonDPI(currentTitleToDraw.anbyp.amsyz);
+                                        position.Y = (int)currentSeries.m_axisY.anfco(currentTitleToDraw.anbyp.amsza, top, height);
 
                                         horizAlignment = Alignment.Center;
                                         alignment = Alignment.Center;
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         currentTitleToDraw.m_strTitleText,
                                         new pointf(position.X, position.Y),
                                         titleFont,
-                                        currentTitleToDraw.amvlw,
+                                        currentTitleToDraw.m_color,
                                         (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment,
                                         (global::ElvaRo.RenderingDefinitions.Alignment)alignment,
                                         currentTitleToDraw.m_dAngle,
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // keep whatever anbzg already holds.
                                     if (!isPolygonSeriesTitle)
                                     {
-                                        currentTitleToDraw.anbzg = new RectangleRD(
+                                        currentTitleToDraw.m_rectDraw = new RectangleRD(
                                             (int)bounds.Left,
                                             (int)bounds.Top,
                                             (int)bounds.Width,
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         );
 
                                         currentTitleToDraw.anbzm();
-                                        currentTitleToDraw.anbzj = currentTitleToDraw.anbzg;
+                                        currentTitleToDraw.anbzj = currentTitleToDraw.m_rectDraw;
                                     }
                                     #endregion
 
@@ -536,22 +536,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         {
                                             amxwq(bounds, new pointf(0.5F, 0.5F), currentTitleToDraw.m_fill,
                                             true, graphicsSegmentRect, currentTitleToDraw.m_dAngle, currentTitleToDraw.m_border.m_style,
-                                            (float)currentTitleToDraw.m_border.m_dWidth, currentTitleToDraw.m_border.amyme, currentTitleToDraw.m_border.amymf,
+                                            (float)currentTitleToDraw.m_border.m_dWidth, currentTitleToDraw.m_border.m_color1, currentTitleToDraw.m_border.m_color2,
                                             false);
                                         }
                                         else
                                         {
                                             amxwq(bounds, new pointf(0.5F, 0.5F), currentTitleToDraw.m_fill,
                                                 limitToMargins, m_viewXY.analy, currentTitleToDraw.m_dAngle, currentTitleToDraw.m_border.m_style,
-                                                (float)currentTitleToDraw.m_border.m_dWidth, currentTitleToDraw.m_border.amyme, currentTitleToDraw.m_border.amymf,
+                                                (float)currentTitleToDraw.m_border.m_dWidth, currentTitleToDraw.m_border.m_color1, currentTitleToDraw.m_border.m_color2,
                                                 false);
                                         }
 
                                         // Only the title recorded in anaby.amuyx gets amxwu's
                                         // value, and only when its mouse highlight is not None.
-                                        if (currentTitleToDraw == m_viewXY.anaby.amuyx && currentTitleToDraw.m_mouseHighlight != MouseHighlight.None)
+                                        if (currentTitleToDraw == m_viewXY.m_mousedObject.Item && currentTitleToDraw.m_mouseHighlight != MouseHighlight.None)
                                         {
-                                            s.amvlw = amxwu(currentTitleToDraw);
+                                            s.m_color = amxwu(currentTitleToDraw);
                                         }
                                         // Shadow labels from amzru are added ahead of s, so they
                                         // precede it in the list that gets drawn.
@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // Rebuilt from anbzg, which for non-polygon titles is the
                                     // truncated rectangle set above. It seeds any new reference
                                     // bounds.
-                                    bounds = new RectangleRD(currentTitleToDraw.anbzg.X, currentTitleToDraw.anbzg.Y, currentTitleToDraw.anbzg.Width, currentTitleToDraw.anbzg.Height);
+                                    bounds = new RectangleRD(currentTitleToDraw.m_rectDraw.X, currentTitleToDraw.m_rectDraw.Y, currentTitleToDraw.m_rectDraw.Width, currentTitleToDraw.m_rectDraw.Height);
 
                                     #region "Set reference bounds to series title."
                                     if (currentSeries is PointLineSeriesBase || currentSeries is BarSeries || currentSeries is StockSeries
@@ -598,16 +598,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             if (sT.anbyv == null)
                                             {
                                                 sT.anbyv = new global::tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(currentSeries, sT, sT.m_strTitleText, default(pointf), titleFont,
-                                                    sT.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, sT.m_dAngle, ref bounds));
+                                                    sT.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, sT.m_dAngle, ref bounds));
                                             }
                                             else // Optimization - reset reference bounds instead of generating new objects.
                                             {
-                                                sT.anbyv.anbxs.amvlw = sT.amvlw;
+                                                sT.anbyv.anbxs.m_color = sT.m_color;
                                                 sT.anbyv.anbxs.amvlz = sT.m_dAngle;
                                                 sT.anbyv.anbxs.amuxw = titleFont;
                                                 sT.anbyv.anbxs.amvmb = currentSeries;
                                                 sT.anbyv.anbxs.amvlq = sT.m_strTitleText;
-                                                sT.anbyv.anbxs.amvmc = sT;
+                                                sT.anbyv.anbxs.m_titleRelated = sT;
                                                 if (!sT.m_bLockAutoPosition)
                                                 {
                                                     sT.anbyv.anbxv = new pointdd(double.NaN, double.NaN);
@@ -625,16 +625,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             if (cLTitle.anbyv == null)
                                             {
                                                 cLTitle.anbyv = new global::tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(currentSeries, cLTitle, cLTitle.m_strTitleText, default(pointf), titleFont,
-                                                    cLTitle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, cLTitle.m_dAngle, ref bounds));
+                                                    cLTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, cLTitle.m_dAngle, ref bounds));
                                             }
                                             else
                                             {
-                                                cLTitle.anbyv.anbxs.amvlw = cLTitle.amvlw;
+                                                cLTitle.anbyv.anbxs.m_color = cLTitle.m_color;
                                                 cLTitle.anbyv.anbxs.amvlz = cLTitle.m_dAngle;
                                                 cLTitle.anbyv.anbxs.amuxw = titleFont;
                                                 cLTitle.anbyv.anbxs.amvmb = currentSeries;
                                                 cLTitle.anbyv.anbxs.amvlq = cLTitle.m_strTitleText;
-                                                cLTitle.anbyv.anbxs.amvmc = cLTitle;
+                                                cLTitle.anbyv.anbxs.m_titleRelated = cLTitle;
                                                 if (!cLTitle.m_bLockAutoPosition)
                                                 {
                                                     cLTitle.anbyv.anbxv = new pointdd(double.NaN, double.NaN);
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         if (s != null)
                                         {
                                             m_viewXY.m_autoLabelLocator.anaem(s); // 2015-06-02: Register mouse sensitive title!
-                                            m_viewXY.anacc.Add(s); // 2015-06-02
+                                            m_viewXY.m_listSeriesTitles.Add(s); // 2015-06-02
                                         }
                                     }
                                 }
@@ -727,7 +727,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // A label whose title's amynb is not a SeriesBaseXY is not drawn, but it is
                     // still disposed with the rest of the list.
-                    SeriesBaseXY referenceSeries = (seriesLabel.amvmc as SeriesTitle).amynb as SeriesBaseXY;
+                    SeriesBaseXY referenceSeries = (seriesLabel.m_titleRelated as SeriesTitle).m_owner as SeriesBaseXY;
                     if(referenceSeries != null)
                     {
                         // Fallback segment for a series without amzcq: the space between the top
@@ -735,9 +735,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // 50 give height 400.
                         top = m_viewXY.m_iMarginTop;
                         height = m_iClientSizeH - top - m_viewXY.m_iMarginBottom;
-                        if (referenceSeries.amzcq != null)
+                        if (referenceSeries.m_axisY != null)
                         {
-                            referenceSeries.amzcq.GetGraphSegmentTopAndHeight(out top, out height);
+                            referenceSeries.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
                         }
                         m_rd.SetClipRect(new RectangleRD(m_viewXY.analy.X, top, m_viewXY.analy.Width, height));
                         m_rd.DrawRotatedString(seriesLabel);

@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (!series.ancws(m_viewXY))
                             {
-                                series.anglb(m_viewXY);
+                                series.SetSubNodeOwners(m_viewXY);
                             }
                             // Only visible series are checked. A throw here abandons every text
                             // collected so far, because the lists are drawn only after both loops
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // title's own flag picks amwkl when locked and amwkm when not, and
                                 // amwkk when the flag is off. amwkk is also used whenever auto
                                 // placement is disabled.
-                                if (seriesTitle.amzco)
+                                if (seriesTitle.m_bDraggedByUser)
                                 {
                                     placement = tasnl.amwkj;
                                 }
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
 
                                 title = polygonTitle;
-                                if (polygonTitle.amzco)
+                                if (polygonTitle.m_bDraggedByUser)
                                 {
                                     placement = tasnl.amwkj;
                                 }
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 title = lineTitle;
                                 limitInsideMargins = lineTitle.m_bLimitInsideGraphMargins;
-                                if (lineTitle.amzco)
+                                if (lineTitle.m_bDraggedByUser)
                                 {
                                     placement = tasnl.amwkj;
                                 }
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // into the segment, rounded to whole pixels. Because the
                                     // anchor is the line and not a segment edge, Top gives Near
                                     // here, while the series branch maps Top to Far.
-                                    posY = MathRoutines.RoundToInt(constantLine.amzcq.anfco(constantLine.m_dValue, segmentTop, segmentHeight));
+                                    posY = MathRoutines.RoundToInt(constantLine.m_axisY.anfco(constantLine.m_dValue, segmentTop, segmentHeight));
                                     if (lineTitle.m_enumVertAlign == AlignmentVertical.Top)
                                     {
                                         vertAlign = Alignment.Near;
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
 
                                 title = bandTitle;
-                                if (bandTitle.amzco)
+                                if (bandTitle.m_bDraggedByUser)
                                 {
                                     placement = tasnl.amwkj;
                                 }
@@ -483,13 +483,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // stored in anbyp. They are mapped through the series' X and Y
                                     // axes, truncated to whole pixels, and the text is centred on
                                     // that point.
-                                    position.X = (int)series.amzcp.anapc(title.anbyp.amsyz, false, (tasqq)null);
-                                    position.Y = (int)series.amzcq.anfco(title.anbyp.amsza, segmentTop, segmentHeight);
+                                    position.X = (int)series.m_axisX.ValueToCoordNonDPI(title.anbyp.amsyz, false, (tasqq)null);
+                                    position.Y = (int)series.m_axisY.anfco(title.anbyp.amsza, segmentTop, segmentHeight);
                                     horizAlign = Alignment.Center;
                                     vertAlign = Alignment.Center;
                                 }
 
-                                titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, position, font, title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.amvlr);
+                                titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, position, font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.amvlr);
                                 titleText.amvma = amxcp(title.m_strTitleText, font);
                                 center = amxqe(titleText, amxcp);
                                 // The bounds are centred on the text's computed centre. A centre
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 bounds = new RenderingDefinitions.RectangleRD(center.X - title.amvlr.Width / 2f, center.Y - title.amvlr.Height / 2f, title.amvlr.Width, title.amvlr.Height);
                                 // The bounds are stored truncated to whole pixels. This rectangle
                                 // sizes the auto-label text created below.
-                                title.anbzg = new RenderingDefinitions.RectangleRD((int)bounds.Left, (int)bounds.Top, (int)bounds.Width, (int)bounds.Height);
+                                title.m_rectDraw = new RenderingDefinitions.RectangleRD((int)bounds.Left, (int)bounds.Top, (int)bounds.Width, (int)bounds.Height);
 
                                 // Polygon and band titles, and titles left to free auto placement
                                 // (amwkm), get no box and no queued text. titleText is nulled so
@@ -507,22 +507,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The clip is narrowed to the stack segment only while the box
                                     // is drawn, and restored right after. The text itself is
                                     // clipped later, when its list is drawn.
-                                    RenderingDefinitions.RectangleRD clip = amxhg.GetClipRect();
+                                    RenderingDefinitions.RectangleRD clip = m_rdGDI.GetClipRect();
                                     if (series.m_bLimitYToStackSegment)
                                     {
-                                        amxhg.SetClipRect(new RenderingDefinitions.RectangleRD(clip.X, segmentTop, clip.Width, segmentHeight));
+                                        m_rdGDI.SetClipRect(new RenderingDefinitions.RectangleRD(clip.X, segmentTop, clip.Width, segmentHeight));
                                     }
-                                    amyco(bounds, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, limitInsideMargins, m_viewXY.analy, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.amyme, title.m_border.amymf);
+                                    amyco(bounds, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, limitInsideMargins, m_viewXY.analy, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
                                     // When this title is the one held in m_viewXY.anaby.amuyx and
                                     // it has a mouse highlight, its text's amvlw is replaced with
                                     // the result of amxwu.
-                                    if (ReferenceEquals(title, m_viewXY.anaby.amuyx) && title.m_mouseHighlight != MouseOverHighlight.None)
+                                    if (ReferenceEquals(title, m_viewXY.m_mousedObject.Item) && title.m_mouseHighlight != MouseOverHighlight.None)
                                     {
-                                        titleText.amvlw = amxwu(title);
+                                        titleText.m_color = amxwu(title);
                                     }
                                     if (series.m_bLimitYToStackSegment)
                                     {
-                                        amxhg.SetClipRect(clip);
+                                        m_rdGDI.SetClipRect(clip);
                                     }
                                     // Shadow texts are added ahead of the title text, so they come
                                     // first in the list that gets drawn.
@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 title.amvlr = savedRect;
 
                                 tasrq autoLabel = null;
-                                RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(title.anbzg.Location, title.anbzg.Size);
+                                RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(title.m_rectDraw.Location, title.m_rectDraw.Size);
                                 // The same type dispatch as above is repeated to reach the title
                                 // as a SeriesTitle, which owns the auto-label object.
                                 if (series is PointLineSeriesBase || series is BarSeries || series is SeriesXY.StockSeries || series is IntensitySeriesBase || series is LineCollection || series is BlockSeriesBase)
@@ -575,16 +575,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // passes.
                                         if (ownTitle.anbyv == null)
                                         {
-                                            ownTitle.anbyv = new tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, ownTitle, ownTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, ownTitle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, ownTitle.m_dAngle, ref titleRect));
+                                            ownTitle.anbyv = new tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, ownTitle, ownTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, ownTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, ownTitle.m_dAngle, ref titleRect));
                                         }
                                         else
                                         {
-                                            ownTitle.anbyv.anbxs.amvlw = ownTitle.amvlw;
+                                            ownTitle.anbyv.anbxs.m_color = ownTitle.m_color;
                                             ownTitle.anbyv.anbxs.amvlz = ownTitle.m_dAngle;
                                             ownTitle.anbyv.anbxs.amuxw = font;
                                             ownTitle.anbyv.anbxs.amvmb = series;
                                             ownTitle.anbyv.anbxs.amvlq = ownTitle.m_strTitleText;
-                                            ownTitle.anbyv.anbxs.amvmc = ownTitle;
+                                            ownTitle.anbyv.anbxs.m_titleRelated = ownTitle;
                                             // A locked auto position keeps its previous result.
                                             // Otherwise anbxv is reset to NaN and anbxx is cleared
                                             // on every pass.
@@ -604,16 +604,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         if (lineTitle.anbyv == null)
                                         {
-                                            lineTitle.anbyv = new tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, lineTitle, lineTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, lineTitle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, lineTitle.m_dAngle, ref titleRect));
+                                            lineTitle.anbyv = new tasrq(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, lineTitle, lineTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, lineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, lineTitle.m_dAngle, ref titleRect));
                                         }
                                         else
                                         {
-                                            lineTitle.anbyv.anbxs.amvlw = lineTitle.amvlw;
+                                            lineTitle.anbyv.anbxs.m_color = lineTitle.m_color;
                                             lineTitle.anbyv.anbxs.amvlz = lineTitle.m_dAngle;
                                             lineTitle.anbyv.anbxs.amuxw = font;
                                             lineTitle.anbyv.anbxs.amvmb = series;
                                             lineTitle.anbyv.anbxs.amvlq = lineTitle.m_strTitleText;
-                                            lineTitle.anbyv.anbxs.amvmc = lineTitle;
+                                            lineTitle.anbyv.anbxs.m_titleRelated = lineTitle;
                                             if (!lineTitle.m_bLockAutoPosition)
                                             {
                                                 lineTitle.anbyv.anbxv = new PointDouble2D(double.NaN, double.NaN);
@@ -695,12 +695,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (unclippedTexts.Count > 0)
             {
                 // Unclipped texts are drawn under whatever clip is current.
-                amxhg.DrawTexts(unclippedTexts);
+                m_rdGDI.DrawTexts(unclippedTexts);
             }
 
             if (segmentTexts.Count > 0)
             {
-                RenderingDefinitions.RectangleRD savedClip = amxhg.GetClipRect();
+                RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
                 foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text in segmentTexts)
                 {
                     // Each text is clipped to its owner's Y-axis segment across the graph width
@@ -713,25 +713,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // of 50, this gives top 30 and height 520.
                         float top = m_viewXY.m_iMarginTop;
                         float height = m_iClientSizeH - top - m_viewXY.m_iMarginBottom;
-                        if (owner.amzcq != null)
+                        if (owner.m_axisY != null)
                         {
-                            owner.amzcq.GetGraphSegmentTopAndHeight(out top, out height);
+                            owner.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
                         }
-                        amxhg.SetClipRect(new RenderingDefinitions.RectangleRD(m_viewXY.analy.X, top, m_viewXY.analy.Width, height));
-                        amxhg.DrawText(text.amvlq, text.amvlv, text.amvmd, text.amuxw, text.amvlw, text.amvlz, ref text.amvma);
+                        m_rdGDI.SetClipRect(new RenderingDefinitions.RectangleRD(m_viewXY.analy.X, top, m_viewXY.analy.Width, height));
+                        m_rdGDI.DrawText(text.amvlq, text.amvlv, text.amvmd, text.amuxw, text.m_color, text.amvlz, ref text.amvma);
                     }
                 }
                 // The caller's clip is restored once, after all segment texts are drawn.
-                amxhg.SetClipRect(savedClip);
+                m_rdGDI.SetClipRect(savedClip);
             }
 
             if (marginTexts.Count > 0)
             {
-                RenderingDefinitions.RectangleRD savedClip = amxhg.GetClipRect();
+                RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
                 // Margin texts share a single clip to analx, which is restored afterwards.
-                amxhg.SetClipRect(m_viewXY.analx);
-                amxhg.DrawTexts(marginTexts);
-                amxhg.SetClipRect(savedClip);
+                m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRect);
+                m_rdGDI.DrawTexts(marginTexts);
+                m_rdGDI.SetClipRect(savedClip);
             }
         }
     }

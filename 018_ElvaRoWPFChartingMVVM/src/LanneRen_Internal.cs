@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool bTransformReset = false;
                 // The window is reset to amxhk for every axis, so a segment window set for the
                 // previous axis never carries over.
-                amxhg.SetClipRect(amxhk);
+                m_rdGDI.SetClipRect(amxhk);
                 // An axis whose segment index is out of range keeps the amxhk window.
                 if (0 <= iIndex && iIndex < m_viewXY.m_segmentLayout.SegmentCount)
                 {
@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         axisX.m_rdAxisPosition.Width,
                         m_viewXY.m_segmentLayout.SegmentBottoms[iIndex] - m_viewXY.m_segmentLayout.SegmentTops[iIndex]);
 
-                    amxhg.SetClipRect(rectangle);
+                    m_rdGDI.SetClipRect(rectangle);
                     bTransformReset = true;
                 }
                 
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // amxhk stays in place.
                 if (bTransformReset)
                 {
-                    amxhg.SetClipRect(RectangleRD.Empty);
+                    m_rdGDI.SetClipRect(RectangleRD.Empty);
                 }
             }
         }
@@ -89,9 +89,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 StopCaching("");
             }
             SetCacheCurrentXY(null);
-            amxhg.Dispose();
+            m_rdGDI.Dispose();
 
-            amxhg = null;
+            m_rdGDI = null;
             amwyn = renderState;
             m_viewXY.ForceGraphCalculation(false);
             ApplyProportionChange();
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Width and height are scaled separately and truncated by the int cast, while the
                 // position is kept. Example: a width of 301 with amxbu 0.5 becomes 150.
                 rdRect.Width = (int)(a_rdRect.Width * amxbu);
-                rdRect.Height = (int)(a_rdRect.Height * amxbv);
+                rdRect.Height = (int)(a_rdRect.Height * m_fDPIYCoeff);
             }
             return rdRect;
         }
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
             }
-            amxhg.RenderMany(listGrouped);
+            m_rdGDI.RenderMany(listGrouped);
         }
 
 
@@ -176,17 +176,17 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Both the window and the transform are saved here and restored at the end, so tile
             // drawing leaves the caller's state as it found it.
-            RectangleRD rect = amxhg.GetClipRect();
-            amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
+            RectangleRD rect = m_rdGDI.GetClipRect();
+            m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
 
             System.Drawing.Drawing2D.Matrix matrix;
             if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
             {
-                matrix = amxhg.m_bufferRenderingMode.m_matrixTransform;
+                matrix = m_rdGDI.m_bufferRenderingMode.m_matrixTransform;
             }
             else
             {
-                matrix = amxhg.m_graphics.Transform;
+                matrix = m_rdGDI.m_graphics.Transform;
             }
 
             // Outside paint-window state the current transform is set aside before tiles draw: it
@@ -195,11 +195,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
                 {
-                    amxhg.m_bufferRenderingMode.SaveTransform();
+                    m_rdGDI.m_bufferRenderingMode.SaveTransform();
                 }
                 else
                 {
-                    amxhg.m_graphics.ResetTransform();
+                    m_rdGDI.m_graphics.ResetTransform();
                 }
             }
 
@@ -215,15 +215,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
             {
-                amxhg.m_bufferRenderingMode.m_matrixTransform = matrix;
+                m_rdGDI.m_bufferRenderingMode.m_matrixTransform = matrix;
             }
             else
             {
-                amxhg.m_graphics.Transform = matrix;
+                m_rdGDI.m_graphics.Transform = matrix;
             }
 
 
-            amxhg.SetClipRect(rect);
+            m_rdGDI.SetClipRect(rect);
         }
 
         private void WriteLicenseString()
@@ -232,11 +232,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             System.Drawing.Drawing2D.Matrix matrix = null;
             if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
             {
-                matrix = amxhg.m_bufferRenderingMode.m_matrixTransform;
+                matrix = m_rdGDI.m_bufferRenderingMode.m_matrixTransform;
             }
             else
             {
-                matrix = amxhg.m_graphics.Transform;
+                matrix = m_rdGDI.m_graphics.Transform;
             }
 
             bool bSatelliteTilesFound = false;
@@ -328,17 +328,17 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The transform read at the start is put back after the attribution is drawn.
             if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
             {
-                amxhg.m_bufferRenderingMode.m_matrixTransform = matrix;
+                m_rdGDI.m_bufferRenderingMode.m_matrixTransform = matrix;
             }
             else
             {
-                amxhg.m_graphics.Transform = matrix;
+                m_rdGDI.m_graphics.Transform = matrix;
             }
         }
 
         private void WriteMap()
         {
-            if (m_viewXY == null || amxhg == null)
+            if (m_viewXY == null || m_rdGDI == null)
             {
                 return;
             }
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the previous.
             WriteMapBackgrounds(map);
 
-            amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
+            m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
             WriteMapLayers(map, 0, map.m_layers.Length - 1);
             WriteMapCities(map);
         }
@@ -394,8 +394,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     GraphicsBitmap gb = new GraphicsBitmap(drawingBitmapFill);
                     fill.m_image = System.Windows.Media.Imaging.BitmapFrame.Create(BitmapFrameConverter.DrawingBitmapToBitmapFrame(gb));
 
-                    amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
-                    amxhg.BitBltRect(
+                    m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
+                    m_rdGDI.BitBltRect(
                         pnScale,
                         pnPosition,
                         size,
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
+            m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
             int iConut = map.m_layers.Length;
             List<int> priorities = new System.Collections.Generic.List<int>(iConut);
             for (int i = 0; i < iConut; i++)
@@ -599,8 +599,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         m_viewXY.CalcPoints(line.m_arrayPoints[i2], fTop, fHeight, 
                                                             map.m_axisX.m_dMinimum, map.m_axisX.m_dMaximum,
                                                             map.m_axisX, map.m_axisY);
-                                    amxhg.RenderLine(
-                                        amxhg.MakeLinesFromArray(points, false, lineStyle, true), true);
+                                    m_rdGDI.RenderLine(
+                                        m_rdGDI.MakeLinesFromArray(points, false, lineStyle, true), true);
                                 }
 
                                 lineStyle.m_dWidth = fOriginalWidth;
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
+            m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
             float fTop = 0;
             float fHeight = 0;
             map.m_axisY.GetGraphSegmentTopAndHeight(out fTop, out fHeight);
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     fillRegion = region.m_fillArea;
                 }
-                amxhg.BeginGroup();
+                m_rdGDI.BeginGroup();
 
                 float fMarginX = -amwzs.Left;
                 float fMarginY = -amwzs.Top;
@@ -695,10 +695,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD rectangleRight = new RectangleRD((float)(m_iClientSizeW - m_viewXY.m_iMarginRight - 1), fMarginY, width + fMarginX - (float)m_viewXY.m_iMarginRight + (float)1, height);
                 List<GraphicElement> listOut = new List<GraphicElement>();
 
-                listOut.Add(amxhg.MakeRectangle(rectangleTop, 0, ColorRD.White, ColorRD.White, 0));
-                listOut.Add(amxhg.MakeRectangle(rectangleBottom, 0, ColorRD.White, ColorRD.White, 0));
-                listOut.Add(amxhg.MakeRectangle(rectangleLeft, 0, ColorRD.White, ColorRD.White, 0));
-                listOut.Add(amxhg.MakeRectangle(rectangleRight, 0, ColorRD.White, ColorRD.White, 0));
+                listOut.Add(m_rdGDI.MakeRectangle(rectangleTop, 0, ColorRD.White, ColorRD.White, 0));
+                listOut.Add(m_rdGDI.MakeRectangle(rectangleBottom, 0, ColorRD.White, ColorRD.White, 0));
+                listOut.Add(m_rdGDI.MakeRectangle(rectangleLeft, 0, ColorRD.White, ColorRD.White, 0));
+                listOut.Add(m_rdGDI.MakeRectangle(rectangleRight, 0, ColorRD.White, ColorRD.White, 0));
 
                 Fill fillHelper = new Fill(null);
                 fillHelper.m_colorPoint = ColorRD.White;
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // true join the margin bands and are rendered with the group.
                     if (!region.m_aboveOrBelow[iHoleIndex])
                     {
-                        amxhg.RenderGraphicElement(tempHole);
+                        m_rdGDI.RenderGraphicElement(tempHole);
                     }
                     else
                     {
@@ -732,12 +732,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // the group is closed, and a gradient fill is applied over the region bounds.
                 if (amxhf.m_renderState == ChartRenderState.dxStateBufferRenderingMode)
                 {
-                    amxhg.EndGroup();
+                    m_rdGDI.EndGroup();
                     System.Drawing.Brush sb = tempHole.m_solidBrush = new SolidBrush(GraphicsConverter.ColorRDToDrawingColor(region.m_fillArea.m_colorPoint));
                     foreach (GraphicElement ge in listHolesTmp)
                     {
                         ge.m_solidBrush = sb;
-                        amxhg.RenderLine(ge, true);
+                        m_rdGDI.RenderLine(ge, true);
                     }
                 }
                 else
@@ -745,9 +745,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int iLength = listOut.Count;
                     for (int iIx = 0; iIx < iLength; iIx++)
                     {
-                        amxhg.RenderGroupElement(listOut[iIx]);
+                        m_rdGDI.RenderGroupElement(listOut[iIx]);
                     }
-                    amxhg.EndGroup();
+                    m_rdGDI.EndGroup();
 
                     ElvaRo.RenderingDefinitions.RectangleRD regionBounds = new RectangleRD(
                          (float)region.DrawMinX, (float)region.DrawMinY,
@@ -756,12 +756,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (0 < regionBounds.Width && 0 < regionBounds.Height)
                     {
                         FillGradient(regionBounds, fillRegion, false);
-                        amxhg.BeginGroup();
+                        m_rdGDI.BeginGroup();
                     }
                 }
                 fillHelper.Dispose();
 
-                amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
+                m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
             }
 
             bool bHatching = false;
@@ -777,8 +777,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 for (int iIndex = region.m_points.Count, ii = 0; ii < iIndex; ii++)
                 {
-                    amxhg.RenderLine(
-                        amxhg.MakeLinesFromArray(region.m_points[ii], false, lineHatching, true), true);
+                    m_rdGDI.RenderLine(
+                        m_rdGDI.MakeLinesFromArray(region.m_points[ii], false, lineHatching, true), true);
                 }
             }
         }
@@ -804,7 +804,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void WriteMapCities(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
         {
-            amxhg.SetClipRect(m_viewXY.m_rdInnerPosition);
+            m_rdGDI.SetClipRect(m_viewXY.m_rdInnerPosition);
             int iIndex = m_viewXY.m_map.m_cityOptions.m_listPopulationCategories.Count;
             if (m_viewXY.m_map.m_arrayPopulatedCities == null)
             {
@@ -815,8 +815,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // city points are drawn.
             for (int i = 0; i < iIndex; i++)
             {
-                GraphicElement geCities = amxhg.MakePoints(m_viewXY.m_map.m_arrayPopulatedCities[i].ToArray(), GraphicsConverter.PointStyleToDrawingColor(m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle), ElvaRo.RenderingDefinitions.PointColoringTarget.Off, null);
-                amxhg.RenderLine(geCities, true);
+                GraphicElement geCities = m_rdGDI.MakePoints(m_viewXY.m_map.m_arrayPopulatedCities[i].ToArray(), GraphicsConverter.PointStyleToDrawingColor(m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle), ElvaRo.RenderingDefinitions.PointColoringTarget.Off, null);
+                m_rdGDI.RenderLine(geCities, true);
             }
 
             int iAnnotationCount = amxfn.Count;
@@ -871,9 +871,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (map.m_listCityAnnotationText.Count > 0)
                     {
-                        amxhg.RenderMany(map.m_listCityAnnotationText);
+                        m_rdGDI.RenderMany(map.m_listCityAnnotationText);
                     }
-                    amxhg.RenderMany(map.m_listCityAnnotations);
+                    m_rdGDI.RenderMany(map.m_listCityAnnotations);
                 }
 
             }
@@ -890,9 +890,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (0 < listOverlap.Count)
                 {
-                    amxhg.RenderMany(listOverlap);
+                    m_rdGDI.RenderMany(listOverlap);
                 }
-                amxhg.RenderMany(amxfn);
+                m_rdGDI.RenderMany(amxfn);
             }
         }
 

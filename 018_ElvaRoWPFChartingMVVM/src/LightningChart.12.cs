@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             //For XAML usage !!!
             if (this.m_viewXY.OwnerChart != this)
             {
-                this.m_viewXY.anglb(this);
+                this.m_viewXY.SetSubNodeOwners(this);
             }
 
             if (this.m_viewXY.m_listXAxes == null || this.m_viewXY.m_listXAxes.Count < 1 ||
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (x != null)
                     {
-                        x.anglb(this.m_viewXY);
+                        x.SetSubNodeOwners(this.m_viewXY);
                     }
 
                     if (x.m_bVisible)
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (y != null)
                     {
-                        y.anglb(this.m_viewXY);
+                        y.SetSubNodeOwners(this.m_viewXY);
                     }
 
                     if (y.m_bVisible)
@@ -189,19 +189,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_viewXY.m_iMarginTop = (int)this.m_viewXY.m_margins.Top;
             this.m_viewXY.m_iMarginBottom = (int)this.m_viewXY.m_margins.Bottom;
 
-            this.amwzj = amxgg;
+            this.amwzj = m_iMarginLeft;
             this.amwzk = amxgi;
 
             //Get dimensions of the title so that margin adjust will be correct
-            if (this.m_title != null && this.m_title.m_bVisible == true && this.m_title.amzco == false &&
-                this.m_title.anbzh < 0)
+            if (this.m_title != null && this.m_title.m_bVisible == true && this.m_title.m_bDraggedByUser == false &&
+                this.m_title.m_fAxisTitleSize < 0)
             {
-                this.m_title.anbzh = ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.anezs(this.m_title.m_strTitleText, this.m_title.amuxw, this.m_title.m_dAngle, this.amxcp).Height;
+                this.m_title.m_fAxisTitleSize = ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.CalculateSizeOfString(this.m_title.m_strTitleText, this.m_title.amuxw, this.m_title.m_dAngle, this.amxcp).Height;
             }
 
             //Apply scale breaks before margins.
-            this.m_viewXY.anaqd(m_iClientSizeW - amxgg - amxgi, this.amxcp);
-            this.m_viewXY.anaqe(m_iClientSizeW - amxgg - amxgi, this.amxcp);
+            this.m_viewXY.anaqd(m_iClientSizeW - m_iMarginLeft - amxgi, this.amxcp);
+            this.m_viewXY.anaqe(m_iClientSizeW - m_iMarginLeft - amxgi, this.amxcp);
 
             //Try to fit x labels into fixed margin
             amxed.amzym(this.m_viewXY, this.amxcp, m_iClientSizeW, m_iClientSizeH, 5, amxbu);
@@ -247,29 +247,29 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            this.m_viewXY.anaqe(m_iClientSizeW - amxgg - amxgi, this.amxcp);
+            this.m_viewXY.anaqe(m_iClientSizeW - m_iMarginLeft - amxgi, this.amxcp);
 
             this.m_viewXY.anaqc();
 
             this.m_rd.SetMargins(this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginTop, this.m_viewXY.m_iMarginRight, this.m_viewXY.m_iMarginBottom);
 
-            this.m_viewXY.analx = this.m_viewXY.anabg();
+            this.m_viewXY.m_drawRoundGraphRect = this.m_viewXY.anabg();
 
             // With no positive area nothing more is drawn. Only texts are updated, and the
             // information message appears only when auto-adjust is off and the chart is larger
             // than one pixel each way.
-            if (this.m_viewXY.analx.Width <= 0 || this.m_viewXY.analx.Height <= 0)
+            if (this.m_viewXY.m_drawRoundGraphRect.Width <= 0 || this.m_viewXY.m_drawRoundGraphRect.Height <= 0)
             {
                 if (this._featureNumbers[8] > 0)
                 {//Data grids
                     amxzp();
                 }
 
-                this.m_viewXY.analx = this.m_viewXY.anabg();
+                this.m_viewXY.m_drawRoundGraphRect = this.m_viewXY.anabg();
 
                 if (this.m_viewXY.m_axisLayout.m_bAutoAdjustMargins == false && 1 < m_iClientSizeW && 1 < m_iClientSizeH)
                 {
-                    amxpa(ElvaRo.WPF.ChartingMVVM.MessageSeverity.Information, ElvaRo.WPF.ChartingMVVM.MessageType.InvalidPropertySetting, this, "Margins cannot be adjusted to a positive chart background area.");
+                    HandleChartMessage(ElvaRo.WPF.ChartingMVVM.MessageSeverity.Information, ElvaRo.WPF.ChartingMVVM.MessageType.InvalidPropertySetting, this, "Margins cannot be adjusted to a positive chart background area.");
                 }
 
                 //Texts updating when caption property set etc.
@@ -285,37 +285,37 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			this.m_viewXY.m_iPreviousTimerRoundXAxisCount = this.m_viewXY.m_listXAxes != null ? this.m_viewXY.m_listXAxes.Count : 0;
 
-			this.m_viewXY.analy.X = this.m_viewXY.analx.X;
-            this.m_viewXY.analy.Y = this.m_viewXY.analx.Y;
-            this.m_viewXY.analy.Width = this.m_viewXY.analx.Width;
-            this.m_viewXY.analy.Height = this.m_viewXY.analx.Height;
+			this.m_viewXY.analy.X = this.m_viewXY.m_drawRoundGraphRect.X;
+            this.m_viewXY.analy.Y = this.m_viewXY.m_drawRoundGraphRect.Y;
+            this.m_viewXY.analy.Width = this.m_viewXY.m_drawRoundGraphRect.Width;
+            this.m_viewXY.analy.Height = this.m_viewXY.m_drawRoundGraphRect.Height;
 
             amxwn();
 
             // Captured after amxwn and put back at the end of the drawing block, because analx is
             // shifted and shrunk by one pixel below.
-            ElvaRo.RenderingDefinitions.RectangleRD originalMarginBoundary = this.m_viewXY.analx;
+            ElvaRo.RenderingDefinitions.RectangleRD originalMarginBoundary = this.m_viewXY.m_drawRoundGraphRect;
 
             amxwo();
 
             if (this.m_viewXY.m_tbMarginBorder.m_Visible == true)
             {
                 //Border will be drawn/rendered in margins
-                this.m_viewXY.analy.X = this.m_viewXY.analx.X + 1;
-                this.m_viewXY.analy.Y = this.m_viewXY.analx.Y + 1;
-                this.m_viewXY.analy.Width = this.m_viewXY.analx.Width - 2;
-                this.m_viewXY.analy.Height = this.m_viewXY.analx.Height - 2;
+                this.m_viewXY.analy.X = this.m_viewXY.m_drawRoundGraphRect.X + 1;
+                this.m_viewXY.analy.Y = this.m_viewXY.m_drawRoundGraphRect.Y + 1;
+                this.m_viewXY.analy.Width = this.m_viewXY.m_drawRoundGraphRect.Width - 2;
+                this.m_viewXY.analy.Height = this.m_viewXY.m_drawRoundGraphRect.Height - 2;
             }
             else
             {
-                this.m_viewXY.analy = this.m_viewXY.analx;
+                this.m_viewXY.analy = this.m_viewXY.m_drawRoundGraphRect;
             }
 
             //Lower border rendering area to border size-1
-            this.m_viewXY.analx.X = this.m_viewXY.analx.X + 1;
-            this.m_viewXY.analx.Y = this.m_viewXY.analx.Y + 1;
-            this.m_viewXY.analx.Width = this.m_viewXY.analx.Width - 1;
-            this.m_viewXY.analx.Height = this.m_viewXY.analx.Height - 1;
+            this.m_viewXY.m_drawRoundGraphRect.X = this.m_viewXY.m_drawRoundGraphRect.X + 1;
+            this.m_viewXY.m_drawRoundGraphRect.Y = this.m_viewXY.m_drawRoundGraphRect.Y + 1;
+            this.m_viewXY.m_drawRoundGraphRect.Width = this.m_viewXY.m_drawRoundGraphRect.Width - 1;
+            this.m_viewXY.m_drawRoundGraphRect.Height = this.m_viewXY.m_drawRoundGraphRect.Height - 1;
 
             //AxisY/segmentation changes can cause relayout
             bool changed = false;
@@ -369,8 +369,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 foreach (AxisX x in this.m_viewXY.m_listXAxes)
                 {
-                    x.anfjl(m_iClientSizeW, m_iClientSizeH, amxgg, amxgh, amxgi, amxgj);
-                    if (x.anfic.amznn != null && 0 < x.anfic.amznn.Count)
+                    x.anfjl(m_iClientSizeW, m_iClientSizeH, m_iMarginLeft, amxgh, amxgi, amxgj);
+                    if (x.m_drawingSettings.ListVisibleRangePage0 != null && 0 < x.m_drawingSettings.ListVisibleRangePage0.Count)
                     {
                         newDataOk = true;
                     }
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (s.m_mouseHighlight == Highlight.Blink)
                 {
-                    if (s.amzbq != 0 || s.IsHighlighted())
+                    if (s.m_interactionState != 0 || s.IsHighlighted())
                     {
                         s.FreeDrawData(false);
                     }
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             foreach (HighLowSeriesBase hls in hilows)
             {
-                if ((hls.m_mouseHighlight == Highlight.Blink && hls.amzbq != 0) || hls.IsHighlighted())
+                if ((hls.m_mouseHighlight == Highlight.Blink && hls.m_interactionState != 0) || hls.IsHighlighted())
                 {
                     hls.FreeDrawData(false);
                 }
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 bool anyScrollModeSet = false;
 
-                this.amwzj = amxgg;
+                this.amwzj = m_iMarginLeft;
                 this.amwzk = amxgi;
 
                 {
@@ -620,13 +620,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 //Rendering the zoom rectangle
-                if (this.m_viewXY.anabi == trkou.anabk)
+                if (this.m_viewXY.anabi == trkou.Zooming)
                 {
                     if (this.m_viewXY.anabb != RectangleRD.Empty)
                     {
                         if (this.m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != FillStyle.None)
                         {
-                            amxwp(this.m_viewXY.anabb, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.analx);
+                            amxwp(this.m_viewXY.anabb, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.m_drawRoundGraphRect);
                         }
 
                         this.m_rd.DrawWithDrawData(this.m_viewXY.anabd);
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != FillStyle.None)
                         {
-                            amxwp(this.m_viewXY.anabc, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.analx);
+                            amxwp(this.m_viewXY.anabc, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.m_drawRoundGraphRect);
                         }
 
                         this.m_rd.DrawWithDrawData(this.m_viewXY.anabd);
@@ -645,15 +645,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 {//Restore original margins
-                    this.m_viewXY.analx = originalMarginBoundary;
+                    this.m_viewXY.m_drawRoundGraphRect = originalMarginBoundary;
                 }
 
 
                 // The flags are cleared only when anfzu reports true and all the listed map parts
                 // exist.
                 if (this.m_rd != null && this.m_rd.anfzu() == true && this.m_viewXY != null && this.m_viewXY.m_listYAxes != null &&
-                    this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.anbii != null &&
-                    this.m_viewXY.m_map.anbij != null && this.m_viewXY.m_map.andsr != null)
+                    this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.m_xAxis != null &&
+                    this.m_viewXY.m_map.m_yAxis != null && this.m_viewXY.m_map.andsr != null)
                 {
                     this.amxfm = false;
                     this.m_viewXY.m_map.andta = false;
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 var lol = new PointFloat((float)this.amxaz.X, (float)this.amxaz.Y);
 
                 //Render it back ...
-                this.m_viewXY.m_dataCursor.anglb(this.m_viewXY);
+                this.m_viewXY.m_dataCursor.SetSubNodeOwners(this.m_viewXY);
                 this.amxrd(this.m_viewXY.m_dataCursor, lol, true);
             }
 
@@ -741,11 +741,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (glow == true)
                     {
-                        this.amxux(x, 0, 1, x.anfic.amznn);//Glow
+                        this.amxux(x, 0, 1, x.m_drawingSettings.ListVisibleRangePage0);//Glow
                     }
                     else
                     {
-                        this.amxva(0, 1, _bGroupRendered, _bLayeredAxesLayout, i, x, x.anfic.amznn);
+                        this.amxva(0, 1, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.ListVisibleRangePage0);
                     }
                 }
                 else
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // m_dScrollPos 9, n 10 and o 2, p is 1. The rounded result of x.anapc(p)
                     // becomes the left edge of the first part.
                     double p = x.m_dScrollPos - n + o;
-                    x.anfhx.X = MathRoutines.RoundToInt(x.anapc(p));
+                    x.anfhx.X = MathRoutines.RoundToInt(x.ValueToCoordNonDPI(p));
                     x.anfhx.Y = this.m_viewXY.analy.Y; x.anfhx.Height = this.m_viewXY.analy.Height;
                     x.anfhx.Width = m_iClientSizeW - this.m_viewXY.m_iMarginRight - x.anfhx.X - 1;
                     //Clamp to chart area.
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         float newXrx = this.m_viewXY.analy.X;
                         x.anfhx.X = newXrx;
-                        x.anfhx.Width = MathRoutines.RoundToInt(x.anapc(p)) - newXrx - 1;
+                        x.anfhx.Width = MathRoutines.RoundToInt(x.ValueToCoordNonDPI(p)) - newXrx - 1;
                     }
 
                     x.anfhx.Y = this.m_viewXY.analy.Y; x.anfhx.Height = this.m_viewXY.analy.Height;
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (x.m_bReversed == true)
                     {
                         // n1 is the mapped position one full span behind the scroll position.
-                        int n1 = MathRoutines.RoundToInt(x.anapc(x.m_dScrollPos - n));
+                        int n1 = MathRoutines.RoundToInt(x.ValueToCoordNonDPI(x.m_dScrollPos - n));
                         x.anfhy.X = n1;
 
                         if (n1 - iGap < MarginsRD.Left)
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     { //Normal = Begin on right screen
-                        int n2 = MathRoutines.RoundToInt(x.anapc(x.m_dScrollPos - n));
+                        int n2 = MathRoutines.RoundToInt(x.ValueToCoordNonDPI(x.m_dScrollPos - n));
                         x.anfhy.X = MarginsRD.X;
                         // If the gap after n2 would pass the right margin edge, the second part's
                         // left edge moves right by the overflow so that the gap stays free. With
@@ -841,11 +841,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // true instead of amxva.
                     if (glow == true || x.anfhx.Width <= 0)
                     {
-                        this.amxux(x, 0, 2, x.anfic.amznn, false, !glow);//Glow
+                        this.amxux(x, 0, 2, x.m_drawingSettings.ListVisibleRangePage0, false, !glow);//Glow
                     }
                     else
                     {
-                        this.amxva(0, 2, _bGroupRendered, _bLayeredAxesLayout, i, x, x.anfic.amznn);
+                        this.amxva(0, 2, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.ListVisibleRangePage0);
                     }
 
                     // After the first part is drawn, its rectangle is reset to the full height
@@ -876,11 +876,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (glow == true || x.anfhy.Width <= 0)
                     {
-                        this.amxux(x, 1, 2, x.anfic.amzno, false, !glow);//Glow
+                        this.amxux(x, 1, 2, x.m_drawingSettings.amzno, false, !glow);//Glow
                     }
                     else if (x.anfhy.Width > 0)
                     {
-                        this.amxva(1, 2, _bGroupRendered, _bLayeredAxesLayout, i, x, x.anfic.amzno);
+                        this.amxva(1, 2, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.amzno);
                     }
 
                     x.anfhy.Height = m_iClientSizeH;
@@ -906,22 +906,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // Drawing runs only when the axis has data in anfic.amznn.
-                if (x.anfic.amznn != null && 0 < x.anfic.amznn.Count)
+                if (x.m_drawingSettings.ListVisibleRangePage0 != null && 0 < x.m_drawingSettings.ListVisibleRangePage0.Count)
                 {
-                    int wGl = amxgg; int hGl = amxgi;
+                    int wGl = m_iMarginLeft; int hGl = amxgi;
                     int wlOld = this.m_viewXY.m_iMarginLeft; int wrOld = this.m_viewXY.m_iMarginRight;
 
                     if (glow == true)
                     {
-                        this.amxux(x, 0, 1, x.anfic.amznn);//Glow
+                        this.amxux(x, 0, 1, x.m_drawingSettings.ListVisibleRangePage0);//Glow
                     }
                     else
                     {
-                        this.amxva(0, 1, _bGroupRendered, _bLayeredAxesLayout, i, x, x.anfic.amznn);
+                        this.amxva(0, 1, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.ListVisibleRangePage0);
                     }
 
                     //Width, height and margins can change while rendering. They must be restored
-                    amxgg = wGl; amxgi = hGl;
+                    m_iMarginLeft = wGl; amxgi = hGl;
                     this.m_viewXY.m_iMarginLeft = wlOld; this.m_viewXY.m_iMarginRight = wrOld;
                 }
             }

@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 foreach (Views.ViewXY.PersistentSeriesRenderingLayerBase psrlb in m_viewXY.anama)
                 {
-                    if (psrlb.amzcp == axisX)
+                    if (psrlb.m_axisX == axisX)
                     {
                         amxyp(psrlb, paletteSize);
                     }
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int width = layer.m_iWidth;
                 int height = layer.m_iHeight;
 
-                int textureId = layer.amtqi;
+                int textureId = layer.m_texture;
 
                 // When decoding and anti-aliasing are both on, the decoded result goes into the
                 // layer's own buffer (anajz) first. That buffer is then drawn through the blur
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (m_rd.TextureSizeMatch(psril.anajz, this.m_iClientSizeW, this.m_iClientSizeH) == false)
                         {
-                            Utils.amwhv(this, ref psril.anajz);
+                            Utils.DisposeTexture(this, ref psril.anajz);
 
                         }
                         // Builds the buffer at the current amwza × amwyz whenever it is missing
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     series.amyys = true;
 
-                                    error_color = error_bar_settings.anahg.amvqe(Utils.amwga(DefaultColors.amysl), 50);
+                                    error_color = error_bar_settings.anahg.amvqe(Utils.ToColorRD(DefaultColors.amysl), 50);
                                 }
                             }
 
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             PointFloat[] vs = new PointFloat[nPoints * 6];
                             float fHalfThickness = error_bar_settings.m_iYThickness / 2.0f;
 
-                            if (series.amzcq.m_bReversed)
+                            if (series.m_axisY.m_bReversed)
                             {
                                 fHalfThickness = -fHalfThickness;
                             }
@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     series.amyys = true;
 
-                                    error_color = error_color.amvqe(Utils.amwga(DefaultColors.amysl), 50);
+                                    error_color = error_color.amvqe(Utils.ToColorRD(DefaultColors.amysl), 50);
                                 }
                             }
                             else
@@ -519,10 +519,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (series != null)
             {
-                series.anglb(m_viewXY);
+                series.SetSubNodeOwners(m_viewXY);
             }
 
-            if ((series.amzcp == null) || (series.amzcq == null))
+            if ((series.m_axisX == null) || (series.m_axisY == null))
             {
                 return;
             }
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (error_bar_settings.m_bShowXError && (x_bar_list != null) && (0 < x_bar_list.Count))
             {
                 //remember where this surface related to
-                if (series.amzcp.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                if (series.m_axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {
                     // With zeroMove on index 0, angdb applies the pixel move to the existing
                     // surfaces. Every other scrolling case goes through amtgs with the move.
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (error_bar_settings.m_bShowYError && (y_bar_list != null) && (0 < y_bar_list.Count))
             {
                 //remember where this surface related to
-                if (series.amzcp.m_enumScrollMode == XAxisScrollMode.Scrolling)
+                if (series.m_axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                 {
                     if ((zeroMove) && (axisIndex == 0))
                     {
@@ -675,11 +675,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             foreach (SeriesXY.StockSeries stockseries in stockStickSeries)
             {
-                if ((stockseries.amzcp == axisX) && (stockseries.amzcq != null))
+                if ((stockseries.m_axisX == axisX) && (stockseries.m_axisY != null))
                 {
                     float graphics_top; float graphics_height;
 
-                    stockseries.amzcq.GetGraphSegmentTopAndHeight(out graphics_top, out graphics_height);
+                    stockseries.m_axisY.GetGraphSegmentTopAndHeight(out graphics_top, out graphics_height);
 
                     RectangleRD segmentRectangle = axisX_graphics_clientarea;
 
@@ -691,9 +691,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         (axisIndex == 0)
                         && isInverted
                         && (axisX.anfhz >= 0)
-                        && (axisX.anfhz < axisX.anfic.amznn.Count))
+                        && (axisX.anfhz < axisX.m_drawingSettings.ListVisibleRangePage0.Count))
                     {
-                        RectangleRD tmp = axisX.anfic.amznn[axisX.anfhz].amzod;
+                        RectangleRD tmp = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.anfhz].DrawRectangle;
                         tmp.amvlm(vecVolumeBars);
                         vecVolumeBars = tmp;
                     }
@@ -764,12 +764,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Axes are resolved once through anglb. If either is still missing the series is
             // skipped.
-            if ((series.amzcp == null) || (series.amzcq == null))
+            if ((series.m_axisX == null) || (series.m_axisY == null))
             {
-                series.anglb(m_viewXY);
+                series.SetSubNodeOwners(m_viewXY);
             }
 
-            if ((series.amzcp == null) || (series.amzcq == null))
+            if ((series.m_axisX == null) || (series.m_axisY == null))
             {
                 return;
             }
@@ -777,15 +777,15 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool zeroMove = false;
             float fMove = 0;
 
-            AxisX axisX = series.amzcp;
+            AxisX axisX = series.m_axisX;
 
             // An inverted axis at index 0 with a valid anfhz index always forces a rebuild.
             if ((axisX.anfiy(axisIndex)) && (axisIndex == 0) && (axisX.anfhz >= 0))
             {
-                series.ancdg[axisIndex] = true;
+                series.m_aHasPointsChangedSinceLastDrawdataUpdate[axisIndex] = true;
             }
 
-            bool shouldUpdate = series.ancdg[axisIndex];
+            bool shouldUpdate = series.m_aHasPointsChangedSinceLastDrawdataUpdate[axisIndex];
 
             int arIndex = series.ancoi();
 
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Clearing the flag means the next call only shifts the geometry, unless something
                 // sets the flag again.
-                series.ancdg[axisIndex] = false;
+                series.m_aHasPointsChangedSinceLastDrawdataUpdate[axisIndex] = false;
 
                 int axisStatsIndex = 0;
                 double origin_position = 0;
@@ -870,11 +870,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // The back-fill move is the pixel distance from the previous xMax (ancsm)
                         // to the current xMax.
-                        fMove = axisX.anapc(series.ancsm, false, null) - axisX.anapc(xMax, false, null);
+                        fMove = axisX.ValueToCoordNonDPI(series.ancsm, false, null) - axisX.ValueToCoordNonDPI(xMax, false, null);
                     }
                     else
                     {
-                        fMove = axisX.anapc(origin_position, false, null) - axisX.anapc(originPositionForFix, false, null);
+                        fMove = axisX.ValueToCoordNonDPI(origin_position, false, null) - axisX.ValueToCoordNonDPI(originPositionForFix, false, null);
                     }
                 }
 
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Pixel distance from the previous xMax to the new one, rounded with carry.
                     // Example: 500.0 to 497.6 gives -2.4, which becomes -2 with -0.4 carried.
-                    fMove = axisX.anapc(series.ancsm, false, null) - axisX.anapc(xMax, false, null);
+                    fMove = axisX.ValueToCoordNonDPI(series.ancsm, false, null) - axisX.ValueToCoordNonDPI(xMax, false, null);
 
                     fMove = amxyr(series, fMove);
                 }

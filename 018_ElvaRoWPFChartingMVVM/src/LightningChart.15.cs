@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				float segmentTop = 0f;
 				float segmentHeight = 0f;
-				series.amzcq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+				series.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 				// When no axis layout is set, the layout is treated as Layered, so no segment
 				// clipping happens.
 				YAxesLayout yAxesLayout = YAxesLayout.Layered;
@@ -95,13 +95,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// overwritten only for this candle and restored after drawing, so the
 						// configured colours never change.
 						Fill fill = (point.CloseAboveOpen ? series.m_fillUp : series.m_fillDown);
-						ColorRD oldColor = fill.amvlw;
-						ColorRD oldGradientColor = fill.amyxs;
-						fill.amvlw = (point.CloseAboveOpen ? series.ancyq : series.ancys);
-						fill.amyxs = (point.CloseAboveOpen ? series.ancyr : series.ancyt);
-						this.amxwq(point.Range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.amyme, series.m_border.amymf, series.ancwk != null);
-						fill.amvlw = oldColor;
-						fill.amyxs = oldGradientColor;
+						ColorRD oldColor = fill.m_color;
+						ColorRD oldGradientColor = fill.m_colorGradient;
+						fill.m_color = (point.CloseAboveOpen ? series.ancyq : series.ancys);
+						fill.m_colorGradient = (point.CloseAboveOpen ? series.ancyr : series.ancyt);
+						this.amxwq(point.Range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.ancwk != null);
+						fill.m_color = oldColor;
+						fill.m_colorGradient = oldGradientColor;
 					}
 					return;
 				}
@@ -141,8 +141,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 					StockSeriesPointCoordinates point = points[j];
 					PointFloat origin = new PointFloat(0.5f, 0.5f);
 					Fill fill = (point.CloseAboveOpen ? series.m_fillUp : series.m_fillDown);
-					ColorRD oldColor = fill.amvlw;
-					ColorRD oldGradientColor = fill.amyxs;
+					ColorRD oldColor = fill.m_color;
+					ColorRD oldGradientColor = fill.m_colorGradient;
 					RectangleRD range = points[j].Range;
 					// Recentres the body on the original slot. For example, X=10 and Width=8 with
 					// ancza[j]=4 give X=12 and Width=4. ancza and the colour arrays must be at
@@ -151,13 +151,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					range.Width = series.ancza[j];
 					if (point.CloseAboveOpen)
 					{
-						fill.amvlw = ColorRD.FromArgb(series.anczd[j]);
-						fill.amyxs = ColorRD.FromArgb(series.ancze[j]);
+						fill.m_color = ColorRD.FromArgb(series.anczd[j]);
+						fill.m_colorGradient = ColorRD.FromArgb(series.ancze[j]);
 					}
 					else
 					{
-						fill.amvlw = ColorRD.FromArgb(series.anczf[j]);
-						fill.amyxs = ColorRD.FromArgb(series.anczg[j]);
+						fill.m_color = ColorRD.FromArgb(series.anczf[j]);
+						fill.m_colorGradient = ColorRD.FromArgb(series.anczg[j]);
 					}
 					if (series.IsHighlighted())
 					{
@@ -166,23 +166,23 @@ namespace ElvaRo.WPF.ChartingMVVM
 							series.amyys = true;
 							// The amwyx counter goes up once for every candle drawn in blink mode.
 							amwyx++;
-							fill.amvlw = fill.amvlw.amvqe(amwyf, 50.0);
-							fill.amyxs = fill.amyxs.amvqe(amwyf, 50.0);
+							fill.m_color = fill.m_color.amvqe(amwyf, 50.0);
+							fill.m_colorGradient = fill.m_colorGradient.amvqe(amwyf, 50.0);
 						}
 						else
 						{
 							series.amyys = true;
-							fill.amvlw = fill.amvlw.amvqe(tasnc.amwga(DefaultColors.amysl), 50.0);
-							fill.amyxs = fill.amyxs.amvqe(tasnc.amwga(DefaultColors.amysl), 50.0);
+							fill.m_color = fill.m_color.amvqe(tasnc.ToColorRD(DefaultColors.amysl), 50.0);
+							fill.m_colorGradient = fill.m_colorGradient.amvqe(tasnc.ToColorRD(DefaultColors.amysl), 50.0);
 						}
 					}
 					else
 					{
 						series.amyys = false;
 					}
-					this.amxwq(range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.amyme, series.m_border.amymf, series.ancwk != null);
-					fill.amvlw = oldColor;
-					fill.amyxs = oldGradientColor;
+					this.amxwq(range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.ancwk != null);
+					fill.m_color = oldColor;
+					fill.m_colorGradient = oldGradientColor;
 				}
 			}
 		}
@@ -217,13 +217,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				if (!line.ancws(m_viewXY))
 				{
-					line.anglb(m_viewXY);
+					line.SetSubNodeOwners(m_viewXY);
 				}
 				if (!m_viewXY.anapy(line))
 				{
 					throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(76376), false);
 				}
-				if (line.amzcp != axisX)
+				if (line.m_axisX != axisX)
 				{
 					continue;
 				}
@@ -237,14 +237,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					continue;
 				}
-				AxisY axisY = line.amzcq;
+				AxisY axisY = line.m_axisY;
 				axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 				line.ancxa(ref hidden);
 				if (hidden)
 				{
 					continue;
 				}
-				if ((line.amzbq != ConstantLine.Selection.None && line.m_mouseHighlight != Highlight.None) || line.amzbq != line.amzbr || line.IsHighlighted())
+				if ((line.m_interactionState != ConstantLine.Selection.None && line.m_mouseHighlight != Highlight.None) || line.m_interactionState != line.amzbr || line.IsHighlighted())
 				{
 					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
 				}
@@ -256,8 +256,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					gap = (float)axisX.anfio[axisX.anfig.amzoc].m_dGap;
 				}
-				float left = ((areaIndex == 0) ? line.amzcp.anfhx.Left : line.amzcp.anfhy.Left);
-				float right = ((areaIndex == 0) ? line.amzcp.anfhx.Right : line.amzcp.anfhy.Right);
+				float left = ((areaIndex == 0) ? line.m_axisX.anfhx.Left : line.m_axisX.anfhy.Left);
+				float right = ((areaIndex == 0) ? line.m_axisX.anfhx.Right : line.m_axisX.anfhy.Right);
 				bool rebuild;
 				// The non-short-circuit '|' makes sure anfiy runs and 'rebuild' is assigned even
 				// when no cached geometry exists yet, because 'rebuild' is read again further
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// The edge is moved by the gap, for example Right=200 with gap=5 gives
 							// 205. The edge is then kept in ancab for the next rebuild while ancaa
 							// is false.
-							left = (int)((float)axisX.anfig.amzod.Left - gap);
+							left = (int)((float)axisX.anfig.DrawRectangle.Left - gap);
 							line.ancab = (int)left;
 						}
 						else
@@ -289,16 +289,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								left = line.ancab;
 							}
-							right = (float)axisX.anfig.amzod.Right + gap;
+							right = (float)axisX.anfig.DrawRectangle.Right + gap;
 							line.ancab = (int)right;
 						}
 					}
 					// Centres the band on the rounded line Y. For example, lineY=100 with width 3
 					// gives Y=(int)98.5=98 and height 3.
-					line.anbzg = ((areaIndex != 0) ? new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth) : new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth));
+					line.m_rectDraw = ((areaIndex != 0) ? new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth) : new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth));
 					if (line.IsHighlighted())
 					{
-						ColorRD highlightColor = tasnc.amwga(DefaultColors.amysl);
+						ColorRD highlightColor = tasnc.ToColorRD(DefaultColors.amysl);
 						float extraWidth = 0f;
 						if (line.m_mouseHighlight == Highlight.Blink)
 						{
@@ -310,25 +310,25 @@ namespace ElvaRo.WPF.ChartingMVVM
 						else
 						{
 							line.amyys = true;
-							highlightColor = tasnc.amwga(DefaultColors.amysl);
+							highlightColor = tasnc.ToColorRD(DefaultColors.amysl);
 							// A highlighted line is drawn 2 px wider than its style width and
 							// blended 50% with the highlight colour.
 							extraWidth = 2f;
 						}
 						line.ancek = m_rd.MakeLineDrawData(new PointFloat[2]
 						{
-							new PointFloat(amxgg, lineY),
+							new PointFloat(m_iMarginLeft, lineY),
 							new PointFloat(m_iClientSizeW - amxgi, lineY)
-						}, bContinuous: false, (float)((double)extraWidth + line.m_lineStyle.m_dWidth), line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqe(highlightColor, 50.0).amvqd(), line.m_lineStyle.amyyx, true, false);
+						}, bContinuous: false, (float)((double)extraWidth + line.m_lineStyle.m_dWidth), line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.amvqe(highlightColor, 50.0).amvqd(), line.m_lineStyle.amyyx, true, false);
 					}
 					else
 					{
 						line.amyys = false;
 						line.ancek = m_rd.MakeLineDrawData(new PointFloat[2]
 						{
-							new PointFloat(amxgg, lineY),
+							new PointFloat(m_iMarginLeft, lineY),
 							new PointFloat(m_iClientSizeW - amxgi, lineY)
-						}, bContinuous: false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqd(), line.m_lineStyle.amyyx, true, false);
+						}, bContinuous: false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.amvqd(), line.m_lineStyle.amyyx, true, false);
 					}
 				}
 				RectangleRD rectangle = clipRect;

@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       // Width and margins are saved here and written back, together with the view margins, on
       // every exit, including both throw paths.
       int iWidthBackup = m_iClientSizeW;
-      int iMarginLeftBackup = amxgg;
+      int iMarginLeftBackup = m_iMarginLeft;
       int iMarginRightBackup = amxgi;
       StackedYInfo stackedInfo = null;
 
@@ -42,11 +42,11 @@ namespace ElvaRo.WPF.ChartingMVVM
       {
         if (viewIndex == 0)
         {
-          stackedInfo = axisX.anfic.amznn[stackIndex];
+          stackedInfo = axisX.m_drawingSettings.ListVisibleRangePage0[stackIndex];
         }
         else
         {
-          stackedInfo = axisX.anfic.amzno[stackIndex];
+          stackedInfo = axisX.m_drawingSettings.amzno[stackIndex];
         }
       }
       YAxesLayout yAxesLayout = YAxesLayout.Layered;
@@ -69,14 +69,14 @@ namespace ElvaRo.WPF.ChartingMVVM
           {
             // Resolving the axis must come before the identity test below, otherwise a band whose
             // axis is not yet set would never match axisX.
-            if (((object)oBand.amzcp == null && oBand.m_enumBinding == AxisBinding.XAxis) ||
+            if (((object)oBand.m_axisX == null && oBand.m_enumBinding == AxisBinding.XAxis) ||
 
-                ((object)oBand.amzcq == null && oBand.m_enumBinding == AxisBinding.YAxis))
+                ((object)oBand.m_axisY == null && oBand.m_enumBinding == AxisBinding.YAxis))
             {
-              oBand.anglb(m_viewXY);
+              oBand.SetSubNodeOwners(m_viewXY);
             }
 
-            if (object.ReferenceEquals(oBand.amzcp, axisX))
+            if (object.ReferenceEquals(oBand.m_axisX, axisX))
             {
               if (oBand.m_enumBinding == AxisBinding.XAxis &&
 
@@ -85,9 +85,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Restore before throwing so a failed pass leaves width and margins as they were
                 // on entry.
                 m_iClientSizeW = iWidthBackup;
-                amxgg = iMarginLeftBackup;
+                m_iMarginLeft = iMarginLeftBackup;
                 amxgi = iMarginRightBackup;
-                m_viewXY.m_iMarginLeft = amxgg;
+                m_viewXY.m_iMarginLeft = m_iMarginLeft;
                 m_viewXY.m_iMarginRight = amxgi;
 
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid X axis index for SeriesXY", false);
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM
               // Y-bound bands always pass. X-bound bands pass only when their range overlaps
               // [dMin, dMax], touching ends included: visible 0..100 and band 100..120 is drawn.
               if (oBand.m_enumBinding != AxisBinding.XAxis
-                  || object.ReferenceEquals(oBand.amzcp, axisX) && !(dMax < dBandMin) && !(dBandMax < dMin))
+                  || object.ReferenceEquals(oBand.m_axisX, axisX) && !(dMax < dBandMin) && !(dBandMax < dMin))
               {
                 // Check that the band is associated with a valid Y axis
                 if (oBand.m_enumBinding == AxisBinding.YAxis &&
@@ -113,15 +113,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     !(m_viewXY.anapz((SeriesBaseXY)oBand)))
                 {
                   m_iClientSizeW = iWidthBackup;
-                  amxgg = iMarginLeftBackup;
+                  m_iMarginLeft = iMarginLeftBackup;
                   amxgi = iMarginRightBackup;
-                  m_viewXY.m_iMarginLeft = amxgg;
+                  m_viewXY.m_iMarginLeft = m_iMarginLeft;
                   m_viewXY.m_iMarginRight = amxgi;
 
                   throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid Y axis index for SeriesXY", false);
                 }
 
-                AxisY oAxisY = oBand.amzcq;
+                AxisY oAxisY = oBand.m_axisY;
 
                 oBand.ancxa(ref bHidden);
                 if (bHidden == false)
@@ -166,8 +166,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                   // Highlight tinting writes into the band's own fill. These originals are
                   // restored after drawing and before each continue, so the tint never outlasts
                   // this call.
-                  ColorRD colorRDBeforeHighlight = oBand.m_fill.amvlw;
-                  ColorRD colorRDVerticalBeforeHighlight = oBand.m_fill.amyxs;
+                  ColorRD colorRDBeforeHighlight = oBand.m_fill.m_color;
+                  ColorRD colorRDVerticalBeforeHighlight = oBand.m_fill.m_colorGradient;
                   ColorRD colorRDBitmapBeforeHighlight = oBand.m_fill.m_bitmapFill.amylq;
 
                   if (oBand.IsHighlighted() == true)
@@ -177,8 +177,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (oBand.m_mouseHighlight == Highlight.Blink)
                     {
                       oBand.amyys = true;
-                      oBand.m_fill.amvlw = oBand.m_fill.amvlw.amvqe(amwyf, 40d);
-                      oBand.m_fill.amyxs = oBand.m_fill.amyxs.amvqe(amwyf, 40d);
+                      oBand.m_fill.m_color = oBand.m_fill.m_color.amvqe(amwyf, 40d);
+                      oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.amvqe(amwyf, 40d);
                       oBand.m_fill.m_bitmapFill.amylq = oBand.m_fill.m_bitmapFill.amylq.amvqe(amwyf, 40d);
 
                       amwyx++;
@@ -186,9 +186,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     else
                     {
                       oBand.amyys = true;
-                      oBand.m_fill.amvlw = oBand.m_fill.amvlw.amvqe(ColorRDConverter.amwga(DefaultColors.amysl), 40d);
-                      oBand.m_fill.amyxs = oBand.m_fill.amyxs.amvqe(ColorRDConverter.amwga(DefaultColors.amysl), 40d);
-                      oBand.m_fill.m_bitmapFill.amylq = oBand.m_fill.m_bitmapFill.amylq.amvqe(ColorRDConverter.amwga(DefaultColors.amysl), 40d);
+                      oBand.m_fill.m_color = oBand.m_fill.m_color.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
+                      oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
+                      oBand.m_fill.m_bitmapFill.amylq = oBand.m_fill.m_bitmapFill.amylq.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
                     }
                   }
                   else
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                   if (bRenderDirect == false)
                   {
                     // In callback mode the surface clip is reset before each band is drawn.
-                    amxhg.SetClipRect(RectangleRD.Empty);
+                    m_rdGDI.SetClipRect(RectangleRD.Empty);
                   }
 
                   if (oBand.m_enumBinding == AxisBinding.YAxis)
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (draw == true)
                     {
-                      oBand.amzcq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                      oBand.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 
                       float yPixel1 = oAxisY.anfco(oBand.m_dValueBegin, segmentTop, segmentHeight);
                       float yPixel2 = oAxisY.anfco(oBand.m_dValueEnd, segmentTop, segmentHeight);
@@ -288,26 +288,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                           if (bReversed)
                           {
-                            fBandPosition = axisX.anfig.amzod.Left - fGap - 0.5f;
+                            fBandPosition = axisX.anfig.DrawRectangle.Left - fGap - 0.5f;
                             fBandEnd = oBand.ancab;
                           }
                           else
                           {
                             fBandPosition = oBand.ancab;
-                            fBandEnd = axisX.anfig.amzod.Right + fGap;
+                            fBandEnd = axisX.anfig.DrawRectangle.Right + fGap;
                           }
                         }
                         else if (bStackedAxis)
                         {
                           if (bReversed)
                           {
-                            fBandPosition = stackedInfo.amzod.Left - fGap - 0.5f;
-                            fBandEnd = stackedInfo.amzod.Right;
+                            fBandPosition = stackedInfo.DrawRectangle.Left - fGap - 0.5f;
+                            fBandEnd = stackedInfo.DrawRectangle.Right;
                           }
                           else
                           {
-                            fBandPosition = stackedInfo.amzod.Left;
-                            fBandEnd = stackedInfo.amzod.Right + fGap;
+                            fBandPosition = stackedInfo.DrawRectangle.Left;
+                            fBandEnd = stackedInfo.DrawRectangle.Right + fGap;
                           }
                         }
                         else if (viewIndex == 0)
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       if (bSeparateClip == true)
                       {
-                        amxhg.SetClipRect(rdPlottingBand);
+                        m_rdGDI.SetClipRect(rdPlottingBand);
                       }
 
                       bool bBandUsesPlotMatrix = oBand.ancwk != null;
@@ -395,10 +395,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                           GeometryForCallback firstSectionPlotMatrixGeometry = amyce(oBand, dMin, dMax, segmentTop, segmentHeight);
 
-                          amxhg.ResetClipPaths();
-                          amxhg.AddClipRegion(amxhi);
-                          amxhg.AddExcludedRegion(firstSectionPlotMatrixGeometry);
-                          amxhg.ApplyClipPaths();
+                          m_rdGDI.ResetClipPaths();
+                          m_rdGDI.AddClipRegion(amxhi);
+                          m_rdGDI.AddExcludedRegion(firstSectionPlotMatrixGeometry);
+                          m_rdGDI.ApplyClipPaths();
 
                           GeometryRD.amuzh(firstSectionPlotMatrixGeometry);
                         }
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       // plot-matrix geometry has been applied.
                       if (bRenderDirect == false && bSeparateClip == false)
                       {
-                        amxhg.SetClipRect(rdPlottingBand);
+                        m_rdGDI.SetClipRect(rdPlottingBand);
                       }
 
                       if (bRenderDirect == true)
@@ -462,8 +462,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                          amxhg.ResetClipPaths();
-                          amxhg.RestoreClipRect();
+                          m_rdGDI.ResetClipPaths();
+                          m_rdGDI.RestoreClipRect();
                         }
                       }
 
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       }
                       else
                       {
-                        amxhg.SetClipRect(rectClip);
+                        m_rdGDI.SetClipRect(rectClip);
                       }
                     }
                   }
@@ -494,13 +494,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (draw == true)
                     {
-                      var miscParameters = viewIndex == 0 ? axisX.anfic.amznp : axisX.anfic.amznq;
+                      var miscParameters = viewIndex == 0 ? axisX.m_drawingSettings.amznp : axisX.m_drawingSettings.amznq;
 
                       double dMaxValue = miscParameters.amznz;
 
-                      int nPlotWidth = m_iClientSizeW - amxgg - amxgi;
+                      int nPlotWidth = m_iClientSizeW - m_iMarginLeft - amxgi;
 
-                      float fMoveBegin = amxgg;
+                      float fMoveBegin = m_iMarginLeft;
                       float fMoveEnd = m_iClientSizeW - amxgi;
 
                       // Inside a stack the mapping uses the stack's span. fMoveEnd is the smaller
@@ -509,17 +509,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                       // stack left.
                       if (stackedInfo != null)
                       {
-                        fMoveBegin = (int)stackedInfo.amzod.Left;
+                        fMoveBegin = (int)stackedInfo.DrawRectangle.Left;
 
-                        fMoveEnd = (int)(fMoveEnd < stackedInfo.amzod.Right ? fMoveEnd : stackedInfo.amzod.Right + 0.5f);
+                        fMoveEnd = (int)(fMoveEnd < stackedInfo.DrawRectangle.Right ? fMoveEnd : stackedInfo.DrawRectangle.Right + 0.5f);
 
                         nPlotWidth = (int)(fMoveEnd - fMoveBegin);
 
                       }
 
-                      float dPixelXBegin = (float)axisX.anfjb(dMin, axisX.anezd(dMin), axisX.anezd(dMax), oBand.m_dValueBegin,
+                      float dPixelXBegin = (float)axisX.ValueToCoordNonDPId(dMin, axisX.LogClamp(dMin), axisX.LogClamp(dMax), oBand.m_dValueBegin,
                               dMaxValue, nPlotWidth, fMoveBegin, fMoveEnd);
-                      float dPixelXEnd = (float)axisX.anfjb(dMin, axisX.anezd(dMin), axisX.anezd(dMax), oBand.m_dValueEnd,
+                      float dPixelXEnd = (float)axisX.ValueToCoordNonDPId(dMin, axisX.LogClamp(dMin), axisX.LogClamp(dMax), oBand.m_dValueEnd,
                               dMaxValue, nPlotWidth, fMoveBegin, fMoveEnd);
 
                       // Rounded before sorting, so the left and right edges fall on whole pixels.
@@ -545,8 +545,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_viewXY.m_autoLabelLocator.anafp(oBand.m_title);
 
                         //revert highlight change
-                        oBand.m_fill.amvlw = colorRDBeforeHighlight;
-                        oBand.m_fill.amyxs = colorRDVerticalBeforeHighlight;
+                        oBand.m_fill.m_color = colorRDBeforeHighlight;
+                        oBand.m_fill.m_colorGradient = colorRDVerticalBeforeHighlight;
                         oBand.m_fill.m_bitmapFill.amylq = colorRDBitmapBeforeHighlight;
 
                         continue;
@@ -575,8 +575,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_viewXY.m_autoLabelLocator.anafp(oBand.m_title);
 
                         //revert highlight change
-                        oBand.m_fill.amvlw = colorRDBeforeHighlight;
-                        oBand.m_fill.amyxs = colorRDVerticalBeforeHighlight;
+                        oBand.m_fill.m_color = colorRDBeforeHighlight;
+                        oBand.m_fill.m_colorGradient = colorRDVerticalBeforeHighlight;
                         oBand.m_fill.m_bitmapFill.amylq = colorRDBitmapBeforeHighlight;
 
 
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       if (bSeparateClip == true)
                       {
-                        amxhg.SetClipRect(rdPlottingBand);
+                        m_rdGDI.SetClipRect(rdPlottingBand);
                       }
 
                       bool bBandUsesPlotMatrix = oBand.ancwk != null;
@@ -624,10 +624,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                           GeometryForCallback listGeometriesForCallback0 = amyce(oBand, dMin, dMax, m_viewXY.analy.Top, m_viewXY.analy.Height);
 
-                          amxhg.ResetClipPaths();
-                          amxhg.AddClipRegion(amxhi);
-                          amxhg.AddExcludedRegion(listGeometriesForCallback0);
-                          amxhg.ApplyClipPaths();
+                          m_rdGDI.ResetClipPaths();
+                          m_rdGDI.AddClipRegion(amxhi);
+                          m_rdGDI.AddExcludedRegion(listGeometriesForCallback0);
+                          m_rdGDI.ApplyClipPaths();
 
                           GeometryRD.amuzh(listGeometriesForCallback0);
 
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       if (bRenderDirect == false && bSeparateClip == false)
                       {
-                        amxhg.SetClipRect(rdPlottingBand);
+                        m_rdGDI.SetClipRect(rdPlottingBand);
                       }
 
                       if (bRenderDirect == true)
@@ -700,8 +700,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                          amxhg.ResetClipPaths();
-                          amxhg.RestoreClipRect();
+                          m_rdGDI.ResetClipPaths();
+                          m_rdGDI.RestoreClipRect();
 
                         }
                       }
@@ -709,8 +709,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                   }
 
                   //revert highlight change
-                  oBand.m_fill.amvlw = colorRDBeforeHighlight;
-                  oBand.m_fill.amyxs = colorRDVerticalBeforeHighlight;
+                  oBand.m_fill.m_color = colorRDBeforeHighlight;
+                  oBand.m_fill.m_colorGradient = colorRDVerticalBeforeHighlight;
                   oBand.m_fill.m_bitmapFill.amylq = colorRDBitmapBeforeHighlight;
                 }
               }
@@ -720,10 +720,10 @@ namespace ElvaRo.WPF.ChartingMVVM
       }
 
       m_iClientSizeW = iWidthBackup;
-      amxgg = iMarginLeftBackup;
+      m_iMarginLeft = iMarginLeftBackup;
       amxgi = iMarginRightBackup;
 
-      m_viewXY.m_iMarginLeft = amxgg;
+      m_viewXY.m_iMarginLeft = m_iMarginLeft;
       m_viewXY.m_iMarginRight = amxgi;
     }
 

@@ -14,20 +14,20 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private RectangleRD DrawAnnotationXY(double dXValue, double dYValue, int iSideIndex, int iPassIndex, RectangleRD rectResult, AnnotationXY annotation, tasqq pasting = null) {
             if (!annotation.anfuh(m_viewXY)) {
-                annotation.anglb(m_viewXY);
+                annotation.SetSubNodeOwners(m_viewXY);
             }
 
             if (annotation.m_textStyle != null) {
-                annotation.m_textStyle.anglb(annotation);
+                annotation.m_textStyle.SetSubNodeOwners(annotation);
             }
 
             // The axis references are resolved from the assigned indices only while they are still
             // null.
-            if (annotation.amzcp == null) {
+            if (annotation.m_axisX == null) {
                 annotation.ancwu(annotation.m_iAssignXAxisIndex);
             }
 
-            if (annotation.amzcq == null) {
+            if (annotation.m_axisY == null) {
                 annotation.ancwt(annotation.m_iAssignYAxisIndex);
             }
 
@@ -47,16 +47,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (annotation.m_bLimitInsideGraphMargins) {
                         return RectangleRD.Empty;
                     }
-                    PointFloat ptPasted = annotation.angpt(pasting.amvfh, pasting.amvfi, 0);
-                    SizeFloat sizePasted = annotation.angpv(pasting.amvfh, pasting.amvfi, 0);
+                    PointFloat ptPasted = annotation.GetLocationCoordinate(pasting.Minimum, pasting.amvfi, 0);
+                    SizeFloat sizePasted = annotation.GetSizeInScreenCoordinates(pasting.Minimum, pasting.amvfi, 0);
                     // The box is centred on the pasted point. For example, a point (100, 50) with
                     // size 40x20 gives the rectangle (80, 40, 40, 20).
                     RectangleRD rectPasted = new RectangleRD(ptPasted.X - sizePasted.Width / 2f, ptPasted.Y - sizePasted.Height / 2f, sizePasted.Width, sizePasted.Height);
-                    if (annotation.amzcp != null) {
-                        if (iSideIndex == 0 && !MathRoutines.amzah(rectPasted, annotation.m_dAngle, annotation.amzcp.anfhx, 0d)) {
+                    if (annotation.m_axisX != null) {
+                        if (iSideIndex == 0 && !MathRoutines.amzah(rectPasted, annotation.m_dAngle, annotation.m_axisX.anfhx, 0d)) {
                             return RectangleRD.Empty;
                         }
-                        if (iSideIndex == 1 && !MathRoutines.amzah(rectPasted, annotation.m_dAngle, annotation.amzcp.anfhy, 0d)) {
+                        if (iSideIndex == 1 && !MathRoutines.amzah(rectPasted, annotation.m_dAngle, annotation.m_axisX.anfhy, 0d)) {
                             return RectangleRD.Empty;
                         }
                     }
@@ -64,19 +64,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // AxisValuesBoundaries sizing needs the whole paste object; other sizings need
                 // only its x and y values.
                 if (annotation.m_sizing == AnnotationXYSizing.AxisValuesBoundaries) {
-                    annotation.anbbk(pasting, iSideIndex, false);
+                    annotation.RebuildDrawData(pasting, iSideIndex, false);
                 } else {
-                    annotation.anbbk(pasting.amvfh, pasting.amvfi, iSideIndex);
+                    annotation.RebuildDrawData(pasting.Minimum, pasting.amvfi, iSideIndex);
                 }
             } else if (annotation.anfrj[iSideIndex]) {
-                annotation.anbbk(dXValue, dYValue, iSideIndex);
+                annotation.RebuildDrawData(dXValue, dYValue, iSideIndex);
             }
 
             AxisX axisX = null;
             bool bClipRegion = false;
             XAxisScrollMode enumScrollMode = XAxisScrollMode.None;
-            if (annotation.amzcp != null) {
-                axisX = annotation.amzcp;
+            if (annotation.m_axisX != null) {
+                axisX = annotation.m_axisX;
                 enumScrollMode = axisX.m_enumScrollMode;
                 // Scale-break clipping applies only to side 0, only when the axis neither scrolls
                 // nor sweeps, and only when both anfiy and m_bClipOnScaleBreak agree.
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // This is a temporary fill with no parent node that takes only the shadow
                     // colour. It is disposed right after the draw.
                     Fill aFillGeneratedForShadow = new Fill((IChartNode)null);
-                    aFillGeneratedForShadow.amvlw = annotation.m_shadow.amvlw;
+                    aFillGeneratedForShadow.m_color = annotation.m_shadow.m_color;
                     aFillGeneratedForShadow.m_enumGradientFillType = GradientFill.Solid;
 
                     this.amxwq(rectangle, annotation.anfso, aFillGeneratedForShadow, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Draw: background rectangle.
             m_rd.SetClipRect(areaXGraphMargins);
-            if (!bClipRegion || annotation.anfxe) { // Annotations are displayed also when using Chart scale break clip feature
+            if (!bClipRegion || annotation.m_bLocationInsideXRange) { // Annotations are displayed also when using Chart scale break clip feature
                 if (rgnBorder_OLD != null) {
                     // Arrows never use the predefined border.
                     bool bUsePredefinedBorder = annotation.m_bBorderVisible && !(annotation.m_style == AnnotationStyle.Arrow);
@@ -270,26 +270,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                             RectangleRD oBBAABBpxRD = new RectangleRD((int)oBBAABBpx.Left, (int)oBBAABBpx.Top, (int)oBBAABBpx.Width, (int)oBBAABBpx.Height);
                             // A negative amtqi means the texture has not been created yet. Once
                             // created, its handle is stored back so later draws reuse it.
-                            if (fillArea.m_bitmapFill.amtqi < 0) {
-                                fillArea.m_bitmapFill.amtqi = m_rd.CreateTexture(fillArea.m_bitmapFill.amylu, fillArea.m_bitmapFill.m_iImageAlpha);
+                            if (fillArea.m_bitmapFill.m_texture < 0) {
+                                fillArea.m_bitmapFill.m_texture = m_rd.CreateTexture(fillArea.m_bitmapFill.amylu, fillArea.m_bitmapFill.m_iImageAlpha);
                             }
-                            amxbd = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.amtqi, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.amylr,
+                            amxbd = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.m_texture, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.amylr,
                                 fillArea.m_bitmapFill.amyls, fillArea.m_bitmapFill.amylq, annotation.m_dAngle, 0f);
                         }
                         fillArea.m_enumStyle = styleFillOriginal; // Restore enumStyle after changing it.
 
                         // Rectangle area mouse hightlight effect overlay.
-                        if ((annotation.amzbq != SeriesDragMode.None && annotation.amzbt || annotation.amyyt) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)) {
-                            ColorRD aColor = tasnc.amwga(DefaultColors.amysl);
+                        if ((annotation.m_interactionState != SeriesDragMode.None && annotation.m_bSelected || annotation.amyyt) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)) {
+                            ColorRD aColor = tasnc.ToColorRD(DefaultColors.amysl);
                             if (annotation.m_mouseHighlight == Highlight.Blink) {
                                 aColor = amwyf;
                                 amwyx++; // Cycles between two different colors.
                             } else if (annotation.m_mouseHighlight == Highlight.Simple) {
-                                aColor = tasnc.amwga(DefaultColors.amysl);
+                                aColor = tasnc.ToColorRD(DefaultColors.amysl);
                             }
                             Fill aFillGenerated = new Fill((IChartNode)null);
                             // An alpha of 100 out of 255 lets the fill show through the overlay.
-                            aFillGenerated.amvlw = ColorRD.FromArgb(100, aColor); // Semi-transparent.
+                            aFillGenerated.m_color = ColorRD.FromArgb(100, aColor); // Semi-transparent.
                             aFillGenerated.m_enumStyle = RectFillStyle.ColorOnly;
                             aFillGenerated.m_enumGradientFillType = GradientFill.Solid;
 
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // Draw: text.
-                if (!bClipRegion || annotation.anfxe) { // Annotations are displayed also when using Chart scale break clip feature
+                if (!bClipRegion || annotation.m_bLocationInsideXRange) { // Annotations are displayed also when using Chart scale break clip feature
                     if (annotation.m_textStyle.m_bVisible) {
                         // amxyz reports whether it changed state that amwbl must undo once the
                         // text is drawn.
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // Drag helper lines.
-                if (annotation.amzbt || annotation.anfro != 0) {
+                if (annotation.m_bSelected || annotation.anfro != 0) {
                     m_rd.EnableAntiAlias(true);
                     bool bDirectAntiAliasingSwitch = this.amxyz(annotation, rgnBase);
                     m_rd.SetClipRect(areaXGraphMargins);
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Clip: x axis sweeping.
-            if (annotation.amzcp != null && annotation.amzcp.m_enumScrollMode == XAxisScrollMode.Sweeping) {
+            if (annotation.m_axisX != null && annotation.m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping) {
                 // On pass 1, side 0 widens the margin rectangle to the full client width and adds
                 // no sweep rectangles.
                 if (iSideIndex == 0 && iPassIndex == 1) {
@@ -388,24 +388,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                     areaXGraphMargins.Width = m_iClientSizeW;
                 } else if (annotation.m_bClipWhenXAxisSweeping) {
                     // Left
-                    if (annotation.amzcp.anfhx.Width <= 0) {
-                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.analy.Left, m_viewXY.analy.Top, annotation.amzcp.anfhy.Left - m_viewXY.analy.Left, m_viewXY.analy.Height);
-                        RectangleRD clipAreaRight = new RectangleRD(annotation.amzcp.anfhy.Right, clipAreaLeft.Top, m_viewXY.analy.Right - annotation.amzcp.anfhy.Right, clipAreaLeft.Height);
+                    if (annotation.m_axisX.anfhx.Width <= 0) {
+                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.analy.Left, m_viewXY.analy.Top, annotation.m_axisX.anfhy.Left - m_viewXY.analy.Left, m_viewXY.analy.Height);
+                        RectangleRD clipAreaRight = new RectangleRD(annotation.m_axisX.anfhy.Right, clipAreaLeft.Top, m_viewXY.analy.Right - annotation.m_axisX.anfhy.Right, clipAreaLeft.Height);
                         listRegions.Add(clipAreaLeft);
                         listRegions.Add(clipAreaRight);
                     }
                     // Right
-                    else if (annotation.amzcp.anfhy.Width <= 0) {
-                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.analy.Left, m_viewXY.analy.Top, annotation.amzcp.anfhx.Left - m_viewXY.analy.Left, m_viewXY.analy.Height);
-                        RectangleRD clipAreaRight = new RectangleRD(annotation.amzcp.anfhx.Right, clipAreaLeft.Top, m_viewXY.analy.Right - annotation.amzcp.anfhx.Right, clipAreaLeft.Height);
+                    else if (annotation.m_axisX.anfhy.Width <= 0) {
+                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.analy.Left, m_viewXY.analy.Top, annotation.m_axisX.anfhx.Left - m_viewXY.analy.Left, m_viewXY.analy.Height);
+                        RectangleRD clipAreaRight = new RectangleRD(annotation.m_axisX.anfhx.Right, clipAreaLeft.Top, m_viewXY.analy.Right - annotation.m_axisX.anfhx.Right, clipAreaLeft.Height);
                         listRegions.Add(clipAreaLeft);
                         listRegions.Add(clipAreaRight);
                     } else { // Both.
-                        if (annotation.amzcp.m_bReversed) { // Remove area in the middle.
-                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.amzcp.anfhx.Right, m_viewXY.analy.Top, annotation.amzcp.anfhy.Left - annotation.amzcp.anfhx.Right, m_viewXY.analy.Height);
+                        if (annotation.m_axisX.m_bReversed) { // Remove area in the middle.
+                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.m_axisX.anfhx.Right, m_viewXY.analy.Top, annotation.m_axisX.anfhy.Left - annotation.m_axisX.anfhx.Right, m_viewXY.analy.Height);
                             listRegions.Add(clipAreaMiddle);
                         } else { // Keep area in the middle.
-                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.amzcp.anfhy.Right, m_viewXY.analy.Top, annotation.amzcp.anfhx.Left - annotation.amzcp.anfhy.Right, m_viewXY.analy.Height);
+                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.m_axisX.anfhy.Right, m_viewXY.analy.Top, annotation.m_axisX.anfhx.Left - annotation.m_axisX.anfhy.Right, m_viewXY.analy.Height);
                             listRegions.Add(clipAreaMiddle);
                         }
                     }
@@ -414,19 +414,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Pass 2 overrides the horizontal bounds, uses the full client height, and makes
                 // areaGraphMargin follow.
                 if (iPassIndex == 2) {
-                    bool bReversed = annotation.amzcp.m_bReversed;
+                    bool bReversed = annotation.m_axisX.m_bReversed;
                     if (iSideIndex == 0) {
                         if (bReversed) { // Left to Right.
-                            if (0 < annotation.amzcp.anfhx.Width) {
+                            if (0 < annotation.m_axisX.anfhx.Width) {
                                 areaXGraphMargins.X = 0;
-                                areaXGraphMargins.Width = annotation.amzcp.anfhy.Left; // From left to the break starting point.
+                                areaXGraphMargins.Width = annotation.m_axisX.anfhy.Left; // From left to the break starting point.
                             } else { // Not breaked
                                 // When there is no break, the whole client area is used.
                                 areaXGraphMargins = new RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH);
                             }
                         } else { // Right to Left.
-                            if (0 < annotation.amzcp.anfhx.Width && 0 < annotation.amzcp.anfhy.Width) {
-                                areaXGraphMargins.X = annotation.amzcp.anfhy.Right; // From break to the right.
+                            if (0 < annotation.m_axisX.anfhx.Width && 0 < annotation.m_axisX.anfhy.Width) {
+                                areaXGraphMargins.X = annotation.m_axisX.anfhy.Right; // From break to the right.
                                 // For example, a client width of 800 and anfhy.Right of 300 give X
                                 // = 300 and width = 500.
                                 areaXGraphMargins.Width = m_iClientSizeW - areaXGraphMargins.X;
@@ -437,11 +437,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     } else {
                         if (bReversed) { // Left to Right.
-                            areaXGraphMargins.X = annotation.amzcp.anfhy.Right; // From break to the right.
+                            areaXGraphMargins.X = annotation.m_axisX.anfhy.Right; // From break to the right.
                             areaXGraphMargins.Width = m_iClientSizeW - areaXGraphMargins.X;
                         } else {// Right to Left.
                             areaXGraphMargins.X = 0; // From left to the break starting point.
-                            areaXGraphMargins.Width = annotation.amzcp.anfhy.Right; // From left to the break starting point.
+                            areaXGraphMargins.Width = annotation.m_axisX.anfhy.Right; // From left to the break starting point.
                         }
                     }
                     areaXGraphMargins.Y = 0;
@@ -455,23 +455,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (annotation.m_bLimitInsideGraphMargins) {
                     // When the annotation is not limited to the margins, the client rectangle is
                     // kept.
-                    areaXGraphMargins = pasting.amzod; // Pasting area instead of margins by default.
+                    areaXGraphMargins = pasting.DrawRectangle; // Pasting area instead of margins by default.
                 }
                 areaGraphMargin = areaXGraphMargins;
 
                 // Add Viewport clip.
                 if (bClipRegion) {
-                    listRegions.Add(new RectangleRD(0, 0, pasting.amzod.X, m_iClientSizeH));
-                    listRegions.Add(new RectangleRD(pasting.amzod.Right, 0, m_iClientSizeW, m_iClientSizeH));
+                    listRegions.Add(new RectangleRD(0, 0, pasting.DrawRectangle.X, m_iClientSizeH));
+                    listRegions.Add(new RectangleRD(pasting.DrawRectangle.Right, 0, m_iClientSizeW, m_iClientSizeH));
                 }
             }
 
             // Create a region.
             if (0 < listRegions.Count) {
                 if (bRendererRegion) {
-                    return m_rd.MakeRectListDrawData(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.amtzx, 0f, ColorRD.White);
+                    return m_rd.MakeRectListDrawData(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.None, 0f, ColorRD.White);
                 }
-                return amxhg.CreateRectangles(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.amtzx, 0f, ColorRD.White);
+                return m_rdGDI.CreateRectangles(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.None, 0f, ColorRD.White);
             }
             return null;
         }
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Origins are passed through anfdz only when the angle is not a whole
                             // turn; 0 or 720 skip it.
                             if (annotation.m_dAngle % 360 != 0d) {
-                                AxisRoundBase.anfdz(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
+                                AxisRoundBase.RotateAround(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
                             }
 
                             // Draw: shadow.
@@ -566,11 +566,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // of drawn now. The shadow loop runs first, so its items come
                                     // before the text items.
                                     if (annotation.m_bLayerGrouping) {
-                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_textStyle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, annotation.m_dAngle, ref oRectTextDS);
+                                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextDS);
                                         oTDO.amvmd = ptAlignmentCenter;
                                         annotation.anfsv.Add(oTDO); // Delayed drawing to save time
                                     } else {
-                                        m_rd.DrawRotatedString(sText, fptDSOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.amvlw, annotation.m_dAngle, ref oRectTextDS);
+                                        m_rd.DrawRotatedString(sText, fptDSOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref oRectTextDS);
                                     }
                                 } else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast) {
                                     int[] iaOffsetX = new int[]
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         RectangleRD oRectTextHCS = new RectangleRD(oRectText.X, oRectText.Y, oRectText.Width, oRectText.Height);
                                         PointFloat fptHCSOriginStatic = new PointFloat(oPtTextOriginAdjusted.X + iaOffsetX[iii], oPtTextOriginAdjusted.Y + iaOffsetY[iii]);
                                         if (annotation.m_bLayerGrouping) {
-                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_textStyle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, annotation.m_dAngle, ref oRectTextHCS);
+                                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextHCS);
                                             oTDO.amvmd = ptAlignmentCenter;
                                             annotation.anfsv.Add(oTDO); // Delayed drawing to save time
                                         } else {
@@ -640,15 +640,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Draw: text.
                     if (!string.IsNullOrWhiteSpace(sText)) { // Draw, only if not an empty string
                         if (annotation.m_dAngle % 360 != 0d) {
-                            AxisRoundBase.anfdz(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
+                            AxisRoundBase.RotateAround(aBBAABBPixelCoordStatic, ref oPtTextOriginAdjusted, fAngleRadianValue);
                         }
 
                         if (annotation.m_bLayerGrouping) {
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_textStyle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, annotation.m_dAngle, ref oRectText);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted, oFS, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectText);
                             oTDO.amvmd = ptAlignmentCenter;
                             annotation.anfsv.Add(oTDO); // Delayed drawing to save time
                         } else {
-                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.amvlw, annotation.m_dAngle, ref oRectText);
+                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_color, annotation.m_dAngle, ref oRectText);
                         }
                     }
                 }

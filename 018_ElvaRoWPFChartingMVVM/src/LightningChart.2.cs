@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // gives about -0.3.
             return new PointFloat(
                 ((float)matrix.OffsetX * this.amxbu) % 1f,
-                ((float)matrix.OffsetY * this.amxbv) % 1f);
+                ((float)matrix.OffsetY * this.m_fDPIYCoeff) % 1f);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// bars are subtracted only when the box is not auto-sized and ignoreScrollBars is false.
         /// </summary>
         private static ElvaRo.RenderingDefinitions.RectangleRD GetLegendBoxContentRect(ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, bool ignoreScrollBars = false) {
-            ElvaRo.RenderingDefinitions.RectangleRD rect = legendBox.amzvd;
+            ElvaRo.RenderingDefinitions.RectangleRD rect = legendBox.m_borderRect;
             rect.X = rect.X + legendBox.m_iBorderWidth;
             rect.Y = rect.Y + legendBox.m_iBorderWidth;
             // The border comes off both sides. For example, width 100 with border 2 gives width

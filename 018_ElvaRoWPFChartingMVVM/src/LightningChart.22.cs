@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						RectangleRD oldClip = m_rd.GetClipping();
 						// Tracking lines and markers are clipped to the plot area. The old clip is
 						// restored once all series are handled.
-						m_rd.SetClipping(m_viewXY.analx);
+						m_rd.SetClipping(m_viewXY.m_drawRoundGraphRect);
 
 						bool valueUpdated = false;
 						double lastUpdatedValue = 0;
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								listPoints,
 								ref valueUpdated,
 								ref lastUpdatedValue, originalValue, ref oldestValue,
-								srsxy, srsxy.m_lineStyle.amvlw, ref nCoordXTemp, ref coordinateResult, ref digitalCoordinateResult, true
+								srsxy, srsxy.m_lineStyle.m_color, ref nCoordXTemp, ref coordinateResult, ref digitalCoordinateResult, true
 								);
 						}
 
@@ -255,11 +255,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 									ColorRD colr;
 									if (cur.m_bHairCrossColorMixing)
 									{
-										colr = cur.m_lineStyle.amvlw.amvqe(bs.m_lineStyle.amvlw, 40.0);
+										colr = cur.m_lineStyle.m_color.amvqe(bs.m_lineStyle.m_color, 40.0);
 									}
 									else
 									{
-										colr = cur.m_lineStyle.amvlw;
+										colr = cur.m_lineStyle.m_color;
 									}
 
 									// Area series get only the top line. Other high-low series get
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (cur.m_bFullHeight == false)
 					{
 						nY = m_viewXY.m_iMarginTop;
-						nH = (Int32)m_viewXY.analx.Height;
+						nH = (Int32)m_viewXY.m_drawRoundGraphRect.Height;
 					}
 
 					// The left edge is rounded to a whole pixel. With X=100 and width 3,
@@ -424,12 +424,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						if (cur.m_mouseHighlight == Highlight.Simple)
 						{
-							chooseColor = cur.m_lineStyle.amvlw.amvqe(ColorRD.FromArgb((int)cur.m_lineStyle.amvlw.A, ColorRD.White), 50);
+							chooseColor = cur.m_lineStyle.m_color.amvqe(ColorRD.FromArgb((int)cur.m_lineStyle.m_color.A, ColorRD.White), 50);
 						}
 						else if (cur.m_mouseHighlight == Highlight.Blink)
 						{
 							amwyx++;
-							chooseColor = cur.m_lineStyle.amvlw.amvqe(amwyf, 50);
+							chooseColor = cur.m_lineStyle.m_color.amvqe(amwyf, 50);
 						}
 
 						const float HALF = 0.5f;
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if (cur.m_enumStyle == CursorStyle.PointTracking)
 						{
 							RectangleRD oldClip = m_rd.GetClipping();
-							m_rd.SetClipping(m_viewXY.analx);
+							m_rd.SetClipping(m_viewXY.m_drawRoundGraphRect);
 							// The point-style colours are brightened only for this draw.
 							// GetColoredPointShape reads them, so they must change before it runs
 							// and be restored afterwards, or the highlight would persist into
@@ -533,7 +533,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if (cur.m_enumStyle == CursorStyle.PointTracking)
 						{
 							RectangleRD oldClip = m_rd.GetClipping();
-							m_rd.SetClipping(m_viewXY.analx);
+							m_rd.SetClipping(m_viewXY.m_drawRoundGraphRect);
 							bool antialiasing = m_rd.AntiAliasActive();
 							if (antialiasing != cur.m_pointStyle.m_bAntialiasing)
 							{
@@ -734,7 +734,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				listPoints,
 				ref valueUpdated,
 				ref lastUpdatedValue, originalValue, ref oldestValue,
-				srsxy, srsxy.amvlw, ref nCoordXTemp, ref coordinateResult, ref digitalCoordinateResult, validateCursor
+				srsxy, srsxy.m_color, ref nCoordXTemp, ref coordinateResult, ref digitalCoordinateResult, validateCursor
 				);
 		}
 	}

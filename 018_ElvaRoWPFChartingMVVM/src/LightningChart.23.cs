@@ -42,20 +42,20 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void RenderPointLineSeries(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, double minX, double maxX, int pass, double passStart, int passOption)
         {
-            if (amxhg == null)
+            if (m_rdGDI == null)
             {
                 return;
             }
             System.Collections.Generic.IList<ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase> lineSeries = m_viewXY.GetLineSeriesOfAxisX(axisX);
-            ElvaRo.RenderingDefinitions.RectangleRD currentClip = amxhg.GetClipRect();
-            global::ElvaRo.RenderingEngine.DrawData clipGeometry = amxhg.CreateRectangle(currentClip, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+            ElvaRo.RenderingDefinitions.RectangleRD currentClip = m_rdGDI.GetClipRect();
+            global::ElvaRo.RenderingEngine.DrawData clipGeometry = m_rdGDI.CreateRectangle(currentClip, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
             if ((object)m_viewXY.m_axisLayout != null)
             {
                 yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
             ElvaRo.RenderingDefinitions.RectangleRD graphRect = pass == 0 ? axisX.anfhx : axisX.anfhy;
-            amxhg.SetClipRect(amxhk);
+            m_rdGDI.SetClipRect(amxhk);
             // This flag sets the order of state changes for every draw below. When amxhf.amvzh is
             // not tasnm.amwks, the clip rectangle is set before the mask is pushed; otherwise it
             // is set after the mask.
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // current binding.
                     if (!series.ancws(m_viewXY))
                     {
-                        series.anglb(m_viewXY);
+                        series.SetSubNodeOwners(m_viewXY);
                     }
                     // A series whose X or Y axis index does not resolve in this view stops
                     // rendering with a ChartException, not a logged message.
@@ -81,9 +81,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         throw new ChartException((object)this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74955), false);
                     }
-                    if ((object)series.amzcp != null)
+                    if ((object)series.m_axisX != null)
                     {
-                        ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = series.amzcq;
+                        ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = series.m_axisY;
                         if ((object)axisY != null)
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD seriesClip = graphRect;
@@ -106,13 +106,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             if (pass == 0)
                             {
-                                int segmentCount = axisX.anfic.amznn.Count;
+                                int segmentCount = axisX.m_drawingSettings.ListVisibleRangePage0.Count;
                                 // An out-of-range segment index leaves the clip unchanged instead
                                 // of failing.
                                 if (0 <= axisX.anfhz && axisX.anfhz < segmentCount)
                                 {
-                                    global::tasqq scaleBreakSegment = axisX.anfic.amznn[axisX.anfhz];
-                                    ElvaRo.RenderingDefinitions.RectangleRD segmentArea = scaleBreakSegment.amzod;
+                                    global::tasqq scaleBreakSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.anfhz];
+                                    ElvaRo.RenderingDefinitions.RectangleRD segmentArea = scaleBreakSegment.DrawRectangle;
                                     if (series.m_bContinuousOverScaleBreak && 0 <= scaleBreakSegment.amzoc)
                                     {
                                         // With m_bContinuousOverScaleBreak the segment clip is
@@ -167,23 +167,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // drawing follows only when a mask was pushed.
                                     if (clipBeforeMask)
                                     {
-                                        amxhg.SetClipRect(seriesClip);
+                                        m_rdGDI.SetClipRect(seriesClip);
                                     }
                                     if (maskGeometry != null)
                                     {
-                                        amxhg.ResetClipPaths();
-                                        amxhg.AddClipRegion(clipGeometry);
-                                        amxhg.AddExcludedRegion(maskGeometry);
-                                        amxhg.ApplyClipPaths();
+                                        m_rdGDI.ResetClipPaths();
+                                        m_rdGDI.AddClipRegion(clipGeometry);
+                                        m_rdGDI.AddExcludedRegion(maskGeometry);
+                                        m_rdGDI.ApplyClipPaths();
                                     }
                                     if (!clipBeforeMask)
                                     {
-                                        amxhg.SetClipRect(seriesClip);
+                                        m_rdGDI.SetClipRect(seriesClip);
                                     }
-                                    amxhg.DrawPrimitive(errorBars);
+                                    m_rdGDI.DrawPrimitive(errorBars);
                                     if (maskGeometry != null)
                                     {
-                                        amxhg.ResetClipPaths();
+                                        m_rdGDI.ResetClipPaths();
                                     }
                                 }
                                 if (series.m_bLineVisible && series.amuan > 0)
@@ -263,23 +263,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // runs again for every polyline.
                                             if (clipBeforeMask)
                                             {
-                                                amxhg.SetClipRect(seriesClip);
+                                                m_rdGDI.SetClipRect(seriesClip);
                                             }
                                             if (maskGeometry != null)
                                             {
-                                                amxhg.ResetClipPaths();
-                                                amxhg.AddClipRegion(clipGeometry);
-                                                amxhg.AddExcludedRegion(maskGeometry);
-                                                amxhg.ApplyClipPaths();
+                                                m_rdGDI.ResetClipPaths();
+                                                m_rdGDI.AddClipRegion(clipGeometry);
+                                                m_rdGDI.AddExcludedRegion(maskGeometry);
+                                                m_rdGDI.ApplyClipPaths();
                                             }
                                             if (!clipBeforeMask)
                                             {
-                                                amxhg.SetClipRect(seriesClip);
+                                                m_rdGDI.SetClipRect(seriesClip);
                                             }
-                                            lineGeometry = amxhg.CreateLine(points, lineClosed, series.m_lineStyle, true);
+                                            lineGeometry = m_rdGDI.CreateLine(points, lineClosed, series.m_lineStyle, true);
                                             if (lineGeometry != null)
                                             {
-                                                amxhg.DrawPrimitive(lineGeometry, true);
+                                                m_rdGDI.DrawPrimitive(lineGeometry, true);
                                                 series.m_lineStyle.m_dWidth = originalWidth;
                                                 lineGeometry.Dispose();
                                             }
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                     }
                                 }
-                                amxhg.RestoreClipRect();
+                                m_rdGDI.RestoreClipRect();
                                 if (series.m_bPointsVisible && series.amuan > 0)
                                 {
                                     // The point scan position is saved and reset to minX and -1,
@@ -317,23 +317,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // same clip and mask.
                                     if (clipBeforeMask)
                                     {
-                                        amxhg.SetClipRect(seriesClip);
+                                        m_rdGDI.SetClipRect(seriesClip);
                                     }
                                     if (maskGeometry != null)
                                     {
-                                        amxhg.ResetClipPaths();
-                                        amxhg.AddClipRegion(clipGeometry);
-                                        amxhg.AddExcludedRegion(maskGeometry);
-                                        amxhg.ApplyClipPaths();
+                                        m_rdGDI.ResetClipPaths();
+                                        m_rdGDI.AddClipRegion(clipGeometry);
+                                        m_rdGDI.AddExcludedRegion(maskGeometry);
+                                        m_rdGDI.ApplyClipPaths();
                                     }
                                     if (!clipBeforeMask)
                                     {
-                                        amxhg.SetClipRect(seriesClip);
+                                        m_rdGDI.SetClipRect(seriesClip);
                                     }
                                     // Per-point colouring applies only to IPerPointColoredSeries;
                                     // other series pass the default target.
                                     PointColoringTarget coloringTarget = (object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries ? ((object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries).PointColoringTaget : default(PointColoringTarget);
-                                    amxhg.DrawPrimitive(amxhg.CreatePoints(pointCoords, global::tasnc.amwit(series.m_pointStyle), coloringTarget, pointIndices), true);
+                                    m_rdGDI.DrawPrimitive(m_rdGDI.CreatePoints(pointCoords, global::tasnc.amwit(series.m_pointStyle), coloringTarget, pointIndices), true);
                                     series.ancso = savedPointsIndex;
                                     series.ancsl = savedPointsX;
                                 }
@@ -342,8 +342,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(maskGeometry);
                                 // Markers are drawn as pass 0, whatever pass this call is for.
                                 RenderSeriesEventMarkers(minX, maxX, series, 0);
-                                amxhg.ResetClipPaths();
-                                amxhg.RestoreClipRect();
+                                m_rdGDI.ResetClipPaths();
+                                m_rdGDI.RestoreClipRect();
                                 // The visible X minimum is recorded only for series that reached
                                 // drawing.
                                 series.m_stat.VisibleXMin = minX;
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool renderPerSeries = false;
             // anapt both decides whether there is anything to draw and sets renderPerSeries. On
             // false, no render state has been touched yet.
-            if (!m_viewXY.anapt<ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase>(minX, maxX, amxhg, pass, passOption, blockSeries, out renderPerSeries))
+            if (!m_viewXY.anapt<ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase>(minX, maxX, m_rdGDI, pass, passOption, blockSeries, out renderPerSeries))
             {
                 return;
             }
@@ -383,9 +383,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
             // amwcm is switched from the value amwcl reports and reset to false at the end.
-            amxhg.SetMultisampling(!amxhg.UsesDirectX());
+            m_rdGDI.SetMultisampling(!m_rdGDI.UsesDirectX());
             // Width between the margins, for example 1000 - 60 - 20 = 920.
-            int graphWidth = m_iClientSizeW - amxgg - amxgi;
+            int graphWidth = m_iClientSizeW - m_iMarginLeft - amxgi;
             bool reversed = axisX.m_bReversed;
             int seriesCount = blockSeries.Count;
             // The shared batch container is reused across calls and rebuilt only when the series
@@ -410,20 +410,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                 blockSeries[index].anccz = true;
                 blockSeries[index].ancfo(minX, maxX, pass, passOption, ref colors, ref floatRows, ref valueGrids, ref floatRowSets, ref floatGridSets, ref valueGridSets, graphWidth, reversed, amxhc, true, index);
                 float segmentTop, segmentHeight;
-                blockSeries[index].amzcq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-                amxhc.amsyu[index] = blockSeries[index].amvlw;
+                blockSeries[index].m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                amxhc.amsyu[index] = blockSeries[index].m_color;
                 segmentInfo.amzqv[index] = blockSeries[index].m_eLimitYToSegment;
                 segmentInfo.amzqs[index] = segmentHeight;
                 segmentInfo.amzqr[index] = segmentTop;
-                segmentInfo.amysn[index] = blockSeries[index].amzcp;
-                segmentInfo.amyso[index] = blockSeries[index].amzcq;
+                segmentInfo.amysn[index] = blockSeries[index].m_axisX;
+                segmentInfo.amyso[index] = blockSeries[index].m_axisY;
                 segmentInfo.amzqt[index] = minX;
                 segmentInfo.amzqu[index] = maxX;
             }
             clipBeforeMask = !(amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
             batch = null;
             // The batch is built once from all series data before any series is drawn.
-            amxhg.BuildSampledSeries(ref batch, valueGrids, floatRowSets, valueGridSets, amxhc, segmentInfo);
+            m_rdGDI.BuildSampledSeries(ref batch, valueGrids, floatRowSets, valueGridSets, amxhc, segmentInfo);
             for (int seriesIndex = 0; seriesIndex < seriesCount; seriesIndex++)
             {
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase series = blockSeries[seriesIndex];
@@ -432,12 +432,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // A series goes on when ancbp is at least 1 or amxxw accepts the range.
                     if (series.ancbp >= 1 || series.amxxw(minX, maxX))
                     {
-                        ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = series.amzcq;
-                        if ((object)axisY != null && (object)series.amzcp != null)
+                        ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = series.m_axisY;
+                        if ((object)axisY != null && (object)series.m_axisX != null)
                         {
-                            global::tasqq scaleBreakSegment = axisX.anfic.amznn[axisX.anfhz];
-                            ElvaRo.RenderingDefinitions.RectangleRD segmentArea = scaleBreakSegment.amzod;
-                            int segmentCount = axisX.anfic.amznn.Count;
+                            global::tasqq scaleBreakSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.anfhz];
+                            ElvaRo.RenderingDefinitions.RectangleRD segmentArea = scaleBreakSegment.DrawRectangle;
+                            int segmentCount = axisX.m_drawingSettings.ListVisibleRangePage0.Count;
                             if (0 <= axisX.anfhz && axisX.anfhz < segmentCount)
                             {
                                 segmentArea.amvlm(graphRect);
@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                         else
                                         {
-                                            segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(scaleBreakSegment.amzod.X, top, scaleBreakSegment.amzod.Width, height);
+                                            segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(scaleBreakSegment.DrawRectangle.X, top, scaleBreakSegment.DrawRectangle.Width, height);
                                         }
                                         segmentRect.amvlm(graphRect);
                                         seriesClip = segmentRect;
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // segment, but only when its index is in range.
                                 if (pass == 0 && 0 <= axisX.anfhz && axisX.anfhz < segmentCount)
                                 {
-                                    ElvaRo.RenderingDefinitions.RectangleRD clippedArea = scaleBreakSegment.amzod;
+                                    ElvaRo.RenderingDefinitions.RectangleRD clippedArea = scaleBreakSegment.DrawRectangle;
                                     clippedArea.amvlm(seriesClip);
                                     seriesClip = clippedArea;
                                 }
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // the final amwcr call.
                                     if (renderPerSeries & clipBeforeMask)
                                     {
-                                        amxhg.SetClipRect(seriesClip);
+                                        m_rdGDI.SetClipRect(seriesClip);
                                     }
                                     maskGeometry = null;
                                     object maskObject;
@@ -497,17 +497,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // mask object is then passed to global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull by reference.
                                         if (renderPerSeries)
                                         {
-                                            amxhg.ResetClipPaths(amxbo);
-                                            amxhg.SetClipRegion(amxhi);
-                                            amxhg.AddExcludedRegion(maskGeometry);
-                                            amxhg.ApplyClipPaths();
+                                            m_rdGDI.ResetClipPaths(amxbo);
+                                            m_rdGDI.SetClipRegion(amxhi);
+                                            m_rdGDI.AddExcludedRegion(maskGeometry);
+                                            m_rdGDI.ApplyClipPaths();
                                             maskObject = maskGeometry;
                                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref maskObject);
                                         }
                                     }
                                     if (renderPerSeries && !clipBeforeMask)
                                     {
-                                        amxhg.SetClipRect(seriesClip);
+                                        m_rdGDI.SetClipRect(seriesClip);
                                     }
                                     // Y values are unbounded unless the series uses
                                     // ClampToSegment, which limits them to its Y axis minimum and
@@ -516,8 +516,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     double maxY = double.MaxValue;
                                     if (series.m_eLimitYToSegment == LimitYToSegment.ClampToSegment)
                                     {
-                                        minY = series.amzcq.m_dMinimum;
-                                        maxY = series.amzcq.m_dMaximum;
+                                        minY = series.m_axisY.m_dMinimum;
+                                        maxY = series.m_axisY.m_dMaximum;
                                     }
                                     amxhc.amvms[seriesIndex, 0] = minY;
                                     amxhc.amvms[seriesIndex, 1] = maxY;
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     amxhc.amszk[seriesIndex] = lineWidth;
                                     if (renderPerSeries)
                                     {
-                                        amxhg.DrawClippedSeries(batch, amxhc, clipBeforeMask, seriesIndex);
+                                        m_rdGDI.DrawClippedSeries(batch, amxhc, clipBeforeMask, seriesIndex);
                                     }
                                     else
                                     {
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // possible.
                                     if (series.ancwk != null)
                                     {
-                                        amxhg.RestoreClipRect();
+                                        m_rdGDI.RestoreClipRect();
                                     }
                                     // Event markers for block series are drawn only in per-series
                                     // mode.
@@ -560,13 +560,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (!renderPerSeries)
             {
-                amxhg.DrawClippedSeries(batch, amxhc, clipBeforeMask, -1);
+                m_rdGDI.DrawClippedSeries(batch, amxhc, clipBeforeMask, -1);
             }
             // Afterwards the graph clip, amwcm and counter-clockwise culling are set for whatever
             // draws next.
-            amxhg.SetClipRect(graphRect);
-            amxhg.SetMultisampling(false);
-            amxhg.SetCulling(global::ElvaRo.RenderingDefinitions.RenderState.amvah, Cull.CounterClockwise);
+            m_rdGDI.SetClipRect(graphRect);
+            m_rdGDI.SetMultisampling(false);
+            m_rdGDI.SetCulling(global::ElvaRo.RenderingDefinitions.RenderState.amvah, Cull.CounterClockwise);
         }
         /// <summary>
         /// Builds X and Y error bar geometries for the visible range, with X bars first. The list
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             xErrorLineStyle = new LineStyle((IChartNode)null);
                             xErrorLineStyle.m_dWidth = errorBarSettings.m_iXThickness;
-                            xErrorLineStyle.amvlw = errorBarSettings.anahg;
+                            xErrorLineStyle.m_color = errorBarSettings.anahg;
                             if (series.IsHighlighted())
                             {
                                 // Blink highlighting tints with amwyf and increments amwyx for
@@ -670,14 +670,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
                                     amwyx++;
-                                    xErrorLineStyle.amvlw = xErrorLineStyle.amvlw.amvqe(amwyf, 50d);
+                                    xErrorLineStyle.m_color = xErrorLineStyle.m_color.amvqe(amwyf, 50d);
                                 }
                                 else
                                 {
-                                    xErrorLineStyle.amvlw = xErrorLineStyle.amvlw.amvqe(global::tasnc.amwga(DefaultColors.amysl), 50d);
+                                    xErrorLineStyle.m_color = xErrorLineStyle.m_color.amvqe(global::tasnc.ToColorRD(DefaultColors.amysl), 50d);
                                 }
                             }
-                            xErrorGeometries.Add(amxhg.CreateLine(xErrorPoints, true, xErrorLineStyle, true));
+                            xErrorGeometries.Add(m_rdGDI.CreateLine(xErrorPoints, true, xErrorLineStyle, true));
                             // The line style is only needed to build the geometry and is disposed
                             // at once.
                             xErrorLineStyle.Dispose();
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             ElvaRo.RenderingDefinitions.PointFloat[] yErrorPoints = new ElvaRo.RenderingDefinitions.PointFloat[pointCount * 6];
                             float halfThicknessY = errorBarSettings.m_iYThickness / 2f;
-                            if (series.amzcq.m_bReversed)
+                            if (series.m_axisY.m_bReversed)
                             {
                                 halfThicknessY = -halfThicknessY;
                             }
@@ -714,20 +714,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             yErrorLineStyle = new LineStyle((IChartNode)null);
                             yErrorLineStyle.m_dWidth = errorBarSettings.m_iYThickness;
-                            yErrorLineStyle.amvlw = errorBarSettings.anahh;
+                            yErrorLineStyle.m_color = errorBarSettings.anahh;
                             if (series.IsHighlighted())
                             {
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
                                     amwyx++;
-                                    yErrorLineStyle.amvlw = yErrorLineStyle.amvlw.amvqe(amwyf, 50d);
+                                    yErrorLineStyle.m_color = yErrorLineStyle.m_color.amvqe(amwyf, 50d);
                                 }
                                 else
                                 {
-                                    yErrorLineStyle.amvlw = yErrorLineStyle.amvlw.amvqe(global::tasnc.amwga(DefaultColors.amysl), 50d);
+                                    yErrorLineStyle.m_color = yErrorLineStyle.m_color.amvqe(global::tasnc.ToColorRD(DefaultColors.amysl), 50d);
                                 }
                             }
-                            yErrorGeometries.Add(amxhg.CreateLine(yErrorPoints, true, yErrorLineStyle, true));
+                            yErrorGeometries.Add(m_rdGDI.CreateLine(yErrorPoints, true, yErrorLineStyle, true));
                             yErrorLineStyle.Dispose();
                         }
                     }
@@ -746,7 +746,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (!series.ancws(m_viewXY))
             {
-                series.anglb(m_viewXY);
+                series.SetSubNodeOwners(m_viewXY);
             }
             if (!m_viewXY.anapy(series))
             {
@@ -757,12 +757,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 throw new ChartException((object)this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74873), false);
             }
             // Without both resolved axes there is nothing to place markers against.
-            if ((object)series.amzcq == null || (object)series.amzcp == null)
+            if ((object)series.m_axisY == null || (object)series.m_axisX == null)
             {
                 return;
             }
             float segmentTop, segmentHeight;
-            series.amzcq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+            series.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
             bool invalidResolverData = false;
             bool notTrackable = false;
             System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedMarkers = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
@@ -819,9 +819,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // The current clip is read before the loop, since the loop switches between it and
                 // an empty rectangle.
-                ElvaRo.RenderingDefinitions.RectangleRD graphClip = amxhg.GetClipRect();
-                int graphWidth = m_iClientSizeW - amxgg - amxgi;
-                float left = amxgg;
+                ElvaRo.RenderingDefinitions.RectangleRD graphClip = m_rdGDI.GetClipRect();
+                int graphWidth = m_iClientSizeW - m_iMarginLeft - amxgi;
+                float left = m_iMarginLeft;
                 float right = m_iClientSizeW - amxgi;
                 ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = null;
                 double axisMin = 0d;
@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // axisX is still null and amzcp was checked non-null above, so amxrc always runs.
                 // It fills the X axis, graph width, left and right edges, range and factor used
                 // for every marker.
-                if ((object)series.amzcp != (object)axisX)
+                if ((object)series.m_axisX != (object)axisX)
                 {
                     amxrc(series, minX, maxX, pass, ref graphWidth, ref left, ref right, out axisX, ref axisMin, ref axisMax, out axisFactor);
                 }
@@ -839,7 +839,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bool drawSecond = false;
                     if ((object)marker != null)
                     {
-                        marker.anglb(series);
+                        marker.SetSubNodeOwners(series);
                     }
                     float markerX, markerY, markerY2;
                     // aneln returns false for markers that are not drawn. It also sets the
@@ -850,7 +850,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // drawSecond is set, a second shape goes at markerY2 with the same X.
                         if (!marker.m_bClipInsideGraph)
                         {
-                            amxhg.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                            m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                             this.amybd<SeriesMarkerPointShapeStyle>(markerX, markerY, marker, pass, ref unclippedMarkers, false);
                             if (drawSecond)
                             {
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            amxhg.SetClipRect(graphClip);
+                            m_rdGDI.SetClipRect(graphClip);
                             this.amybd<SeriesMarkerPointShapeStyle>(markerX, markerY, marker, pass, ref clippedMarkers, false);
                             if (drawSecond)
                             {
@@ -872,23 +872,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // clip when clipped markers exist.
                 if (0 < unclippedMarkers.Count)
                 {
-                    amxhg.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-                    amxhg.DrawTexts(unclippedMarkers);
+                    m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                    m_rdGDI.DrawTexts(unclippedMarkers);
                 }
                 if (clippedMarkers.Count > 0)
                 {
-                    amxhg.SetClipRect(graphClip);
-                    amxhg.DrawTexts(clippedMarkers);
+                    m_rdGDI.SetClipRect(graphClip);
+                    m_rdGDI.DrawTexts(clippedMarkers);
                 }
                 // Data problems are reported once per call as Information messages and do not stop
                 // rendering.
                 if (invalidResolverData)
                 {
-                    amxpa(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, global::tastd.anfys(75181), "", false, null);
+                    HandleChartMessage(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, global::tastd.anfys(75181), "", false, null);
                 }
                 if (notTrackable)
                 {
-                    amxpa(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, global::tastd.anfys(74418), "", false, null);
+                    HandleChartMessage(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, global::tastd.anfys(74418), "", false, null);
                 }
             }
         }

@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void DrawHighLowSeriesOfAxis(AxisX axisX, double minimum, double maximum, int rectangleIndex, double offset, int index, bool forceDraw)
         {
-            if (amxhg == null)
+            if (m_rdGDI == null)
             {
                 return;
             }
@@ -51,19 +51,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (series != null)
                 {
-                    series.anglb(m_viewXY);
+                    series.SetSubNodeOwners(m_viewXY);
                 }
                 if (!series.m_bVisible && !forceDraw)
                 {
                     continue;
                 }
-                if (series.amzcq == null || series.ancsv)
+                if (series.m_axisY == null || series.ancsv)
                 {
                     continue;
                 }
                 if (!series.ancws(m_viewXY))
                 {
-                    series.anglb(m_viewXY);
+                    series.SetSubNodeOwners(m_viewXY);
                 }
                 if (!m_viewXY.anapy((SeriesBaseXY)series))
                 {
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74240), false);
                 }
-                int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(series.amzcq) : -1;
+                int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(series.m_axisY) : -1;
                 // In Layered layout every series uses index 0, so the lookup only matters for
                 // stacked or segmented layouts. A series whose Y axis is not in m_listYAxes is
                 // skipped.
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     continue;
                 }
-                bool reversed = series.amzcp.m_bReversed;
+                bool reversed = series.m_axisX.m_bReversed;
                 List<global::ElvaRo.RenderingEngine.DrawData> fills = new List<global::ElvaRo.RenderingEngine.DrawData>();
                 List<global::ElvaRo.RenderingEngine.DrawData> reverseFills = new List<global::ElvaRo.RenderingEngine.DrawData>();
                 List<global::ElvaRo.RenderingEngine.DrawData> lowLines = new List<global::ElvaRo.RenderingEngine.DrawData>();
@@ -103,14 +103,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (points != null)
                     {
                         List<global::ElvaRo.RenderingEngine.DrawData> segmentReverseFills = null;
-                        List<global::ElvaRo.RenderingEngine.DrawData> segmentFills = amxhg.CreateHighLowFill(points, series.ancji, series.ancjh, reversed, series.ancjn || series.ancjo, series.m_fill.amvlw, series.m_fillReverse.amvlw, out segmentReverseFills);
+                        List<global::ElvaRo.RenderingEngine.DrawData> segmentFills = m_rdGDI.CreateHighLowFill(points, series.ancji, series.ancjh, reversed, series.ancjn || series.ancjo, series.m_fill.m_color, series.m_fillReverse.m_color, out segmentReverseFills);
                         fills.AddRange(segmentFills);
                         reverseFills.AddRange(segmentReverseFills);
                         if (series.m_bLineVisible || series.m_bLineVisibleLow)
                         {
                             bool highLineVisible = series.m_bLineVisible;
                             bool lowLineVisible = series.m_bLineVisibleLow;
-                            List<global::ElvaRo.RenderingEngine.DrawData> lines = amxhg.CreateLine(points, lowLineVisible, highLineVisible, series.m_lineStyleLow, series.m_lineStyle);
+                            List<global::ElvaRo.RenderingEngine.DrawData> lines = m_rdGDI.CreateLine(points, lowLineVisible, highLineVisible, series.m_lineStyleLow, series.m_lineStyle);
                             if (lines[0] != null)
                             {
                                 lowLines.Add(lines[0]);
@@ -135,18 +135,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                             PointColoringTarget coloringTarget = series != null ? (PointColoringTarget)((IPerPointColoredSeries)series).PointColoringTaget : default(PointColoringTarget);
                             if (lowStyle != null)
                             {
-                                lowPoints.Add(amxhg.CreatePoints(lowPositions, global::tasnc.amwit(lowStyle), coloringTarget, colorIndices));
+                                lowPoints.Add(m_rdGDI.CreatePoints(lowPositions, global::tasnc.amwit(lowStyle), coloringTarget, colorIndices));
                             }
                             if (highStyle != null)
                             {
-                                highPoints.Add(amxhg.CreatePoints(highPositions, global::tasnc.amwit(highStyle), coloringTarget, colorIndices));
+                                highPoints.Add(m_rdGDI.CreatePoints(highPositions, global::tasnc.amwit(highStyle), coloringTarget, colorIndices));
                             }
                         }
                     }
                 }
                 float segmentTop;
                 float segmentHeight;
-                series.amzcq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                series.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                 ElvaRo.RenderingDefinitions.RectangleRD clipRect = graphRect;
                 // The clip is narrowed to the Y axis's own segment, spanning the graph's full
                 // width, only when the series asks for it and the layout is Stacked or Segmented.
@@ -158,10 +158,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // A scale break takes over from the Y segment clip, but only for rectangle 0 and
                 // only while anfhz indexes a valid entry of amznn.
-                if (rectangleIndex == 0 && axisX.anfiy(rectangleIndex) && 0 <= axisX.anfhz && axisX.anfhz < axisX.anfic.amznn.Count)
+                if (rectangleIndex == 0 && axisX.anfiy(rectangleIndex) && 0 <= axisX.anfhz && axisX.anfhz < axisX.m_drawingSettings.ListVisibleRangePage0.Count)
                 {
-                    global::tasqq scaleBreakSegment = axisX.anfic.amznn[axisX.anfhz];
-                    ElvaRo.RenderingDefinitions.RectangleRD segmentBounds = scaleBreakSegment.amzod;
+                    global::tasqq scaleBreakSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.anfhz];
+                    ElvaRo.RenderingDefinitions.RectangleRD segmentBounds = scaleBreakSegment.DrawRectangle;
                     // A series drawn across the break gets its clip widened by the break gap. With
                     // X=100, Width=200 and gap=10 the clip becomes 100..310; on a reversed X axis
                     // X moves to 90, so the extra width is on the left.
@@ -194,22 +194,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (!limitFill)
                     {
-                        amxhg.SetClipRect(clipRect);
-                        amxhg.DrawPrimitives(fills);
+                        m_rdGDI.SetClipRect(clipRect);
+                        m_rdGDI.DrawPrimitives(fills);
                     }
                     else
                     {
                         if (clipBeforeMask)
                         {
-                            amxhg.SetClipRect(clipRect);
+                            m_rdGDI.SetClipRect(clipRect);
                         }
-                        amxhg.ResetClipPaths();
+                        m_rdGDI.ResetClipPaths();
                         AddToMask(fills);
                         if (mask != null)
                         {
-                            amxhg.AddExcludedRegion(mask);
+                            m_rdGDI.AddExcludedRegion(mask);
                         }
-                        amxhg.ApplyClipPaths();
+                        m_rdGDI.ApplyClipPaths();
                         if (clipBeforeMask)
                         {
                             FillHighLowLimits(series, false);
@@ -219,105 +219,105 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // This path repaints the fill shapes in the solid m_fill colour, so
                             // FillHighLowLimits, with its limit colours and highlight, is not used
                             // here.
-                            amxhg.SetClipRect(clipRect);
+                            m_rdGDI.SetClipRect(clipRect);
                             foreach (global::ElvaRo.RenderingEngine.DrawData fill in fills)
                             {
-                                fill.FillBrush = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fill.amvlw));
+                                fill.FillBrush = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fill.m_color));
                             }
-                            amxhg.DrawPrimitives(fills);
+                            m_rdGDI.DrawPrimitives(fills);
                         }
                     }
                 }
                 // amwbl follows each limited group even when that group had no shapes.
                 if (limitFill)
                 {
-                    amxhg.RestoreClipRect();
+                    m_rdGDI.RestoreClipRect();
                 }
                 if (0 < reverseFills.Count)
                 {
                     if (!limitFill)
                     {
-                        amxhg.SetClipRect(clipRect);
-                        amxhg.DrawPrimitives(reverseFills);
+                        m_rdGDI.SetClipRect(clipRect);
+                        m_rdGDI.DrawPrimitives(reverseFills);
                     }
                     else
                     {
                         if (clipBeforeMask)
                         {
-                            amxhg.SetClipRect(clipRect);
+                            m_rdGDI.SetClipRect(clipRect);
                         }
-                        amxhg.ResetClipPaths();
+                        m_rdGDI.ResetClipPaths();
                         AddToMask(reverseFills);
                         if (mask != null)
                         {
-                            amxhg.AddExcludedRegion(mask);
+                            m_rdGDI.AddExcludedRegion(mask);
                         }
-                        amxhg.ApplyClipPaths();
+                        m_rdGDI.ApplyClipPaths();
                         if (clipBeforeMask)
                         {
                             FillHighLowLimits(series, true);
                         }
                         else
                         {
-                            amxhg.SetClipRect(clipRect);
+                            m_rdGDI.SetClipRect(clipRect);
                             foreach (global::ElvaRo.RenderingEngine.DrawData reverseFill in reverseFills)
                             {
-                                reverseFill.FillBrush = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fillReverse.amvlw));
+                                reverseFill.FillBrush = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fillReverse.m_color));
                             }
-                            amxhg.DrawPrimitives(reverseFills);
+                            m_rdGDI.DrawPrimitives(reverseFills);
                         }
                     }
                 }
                 if (limitFill)
                 {
-                    amxhg.RestoreClipRect();
+                    m_rdGDI.RestoreClipRect();
                 }
                 if (clipBeforeMask)
                 {
-                    amxhg.SetClipRect(clipRect);
+                    m_rdGDI.SetClipRect(clipRect);
                 }
                 // The series mask is applied to a white rectangle covering the whole control. This
                 // happens after both fill groups, so it affects only the lines and points drawn
                 // next.
                 if (mask != null)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
-                    amxhg.ResetClipPaths();
-                    amxhg.AddClipRegion(maskArea);
-                    amxhg.AddExcludedRegion(mask);
-                    amxhg.ApplyClipPaths();
+                    global::ElvaRo.RenderingEngine.DrawData maskArea = m_rdGDI.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+                    m_rdGDI.ResetClipPaths();
+                    m_rdGDI.AddClipRegion(maskArea);
+                    m_rdGDI.AddExcludedRegion(mask);
+                    m_rdGDI.ApplyClipPaths();
                 }
                 // Lines and points end up inside clipRect in both modes; only the order relative
                 // to the mask differs.
                 if (!clipBeforeMask)
                 {
-                    amxhg.SetClipRect(clipRect);
+                    m_rdGDI.SetClipRect(clipRect);
                 }
                 if (0 < lowLines.Count)
                 {
-                    amxhg.DrawPrimitives(lowLines);
+                    m_rdGDI.DrawPrimitives(lowLines);
                 }
                 if (0 < highLines.Count)
                 {
-                    amxhg.DrawPrimitives(highLines);
+                    m_rdGDI.DrawPrimitives(highLines);
                 }
                 if (series.m_bPointsVisibleLow || series.m_bPointsVisibleHigh)
                 {
                     if (0 < lowPoints.Count)
                     {
-                        amxhg.DrawPrimitives(lowPoints);
+                        m_rdGDI.DrawPrimitives(lowPoints);
                     }
                     if (0 < highPoints.Count)
                     {
-                        amxhg.DrawPrimitives(highPoints);
+                        m_rdGDI.DrawPrimitives(highPoints);
                     }
                 }
                 amybj(minimum, maximum, series, 0);
             }
             // The clip is reset to the whole control so drawing after this method is not confined
             // to the last series' clipRect.
-            amxhg.RestoreClipRect();
-            amxhg.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH));
+            m_rdGDI.RestoreClipRect();
+            m_rdGDI.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH));
         }
 
         /// <summary>
@@ -329,10 +329,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             float limitY1 = series.ancji;
             float limitY2 = series.ancjh;
-            int left = (int)m_viewXY.analx.Left;
-            int top = (int)m_viewXY.analx.Top;
-            int right = (int)m_viewXY.analx.Right;
-            int bottom = (int)m_viewXY.analx.Bottom;
+            int left = (int)m_viewXY.m_drawRoundGraphRect.Left;
+            int top = (int)m_viewXY.m_drawRoundGraphRect.Top;
+            int right = (int)m_viewXY.m_drawRoundGraphRect.Right;
+            int bottom = (int)m_viewXY.m_drawRoundGraphRect.Bottom;
             ElvaRo.RenderingDefinitions.ColorRD highlightColor = series.anceo;
             bool highlighted = series.IsHighlighted();
             if (highlighted)
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ElvaRo.RenderingDefinitions.RectangleRD limitRect = new ElvaRo.RenderingDefinitions.RectangleRD(left, (int)fillTop, right - left, (int)fillHeight);
                 // The XOR picks the fill: a reversed Y axis swaps m_fill and m_fillReverse, and
                 // reverse=true swaps them back, so a reversed axis with reverse=true uses m_fill.
-                if (series.amzcq.m_bReversed ^ reverse)
+                if (series.m_axisY.m_bReversed ^ reverse)
                 {
                     amycu(limitRect, series.m_fillReverse, false);
                 }
@@ -369,29 +369,29 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (highlighted)
                 {
                     Fill highlightFill = new Fill((IChartNode)null);
-                    highlightFill.amvlw = highlightColor;
+                    highlightFill.m_color = highlightColor;
                     highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
                     highlightFill.m_enumGradientFillType = GradientFill.Solid;
-                    amycu(m_viewXY.analx, highlightFill, false);
+                    amycu(m_viewXY.m_drawRoundGraphRect, highlightFill, false);
                     highlightFill.Dispose();
                 }
-                if (series.amzcq.m_bReversed)
+                if (series.m_axisY.m_bReversed)
                 {
                     // On a reversed Y axis the two outer rectangles trade sides: ancil goes below
                     // limitY2 and ancim above limitY1.
-                    amxhg.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY2 - 0.5f, right - left, bottom - limitY2 + 1f), series.ancil);
-                    amxhg.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY1 - top + 0.5f), series.ancim);
+                    m_rdGDI.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY2 - 0.5f, right - left, bottom - limitY2 + 1f), series.ancil);
+                    m_rdGDI.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY1 - top + 0.5f), series.ancim);
                     return;
                 }
                 // Each outer rectangle reaches half a pixel past its limit line so no gap shows at
                 // the edge. With top=20, limitY2=80, limitY1=200 and bottom=400, ancil covers 20
                 // to 80.5 and ancim covers 199.5 to 400.5.
-                amxhg.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY2 - top + 0.5f), series.ancil);
-                amxhg.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY1 - 0.5f, right - left, bottom - limitY1 + 1f), series.ancim);
+                m_rdGDI.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, limitY2 - top + 0.5f), series.ancil);
+                m_rdGDI.FillRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(left, limitY1 - 0.5f, right - left, bottom - limitY1 + 1f), series.ancim);
                 return;
             }
             ElvaRo.RenderingDefinitions.RectangleRD areaRect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, bottom - top);
-            if (series.amzcq.m_bReversed ^ reverse)
+            if (series.m_axisY.m_bReversed ^ reverse)
             {
                 amycu(areaRect, series.m_fillReverse, false);
                 return;
@@ -404,17 +404,17 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void AddToMask(ElvaRo.RenderingDefinitions.RectangleRD rect)
         {
-            amxhg.AddClipRegion(rect);
+            m_rdGDI.AddClipRegion(rect);
         }
 
         private void AddToMask(List<global::ElvaRo.RenderingEngine.DrawData> shapes)
         {
-            amxhg.AddClipRegion(shapes);
+            m_rdGDI.AddClipRegion(shapes);
         }
 
         private void AddToMask(global::ElvaRo.RenderingEngine.DrawData shape)
         {
-            amxhg.AddClipRegion(shape);
+            m_rdGDI.AddClipRegion(shape);
         }
 
         /// <summary>

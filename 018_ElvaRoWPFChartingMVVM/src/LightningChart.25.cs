@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             _ = xAxis.m_dMaximum;
             if (viewport != null)
             {
-                _ = viewport.amvfh;
+                _ = viewport.Minimum;
                 _ = viewport.amvfi;
             }
 
@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Runs once per call, before any Y axis is processed.
-            amxhg.CreateRectangle(new RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0.0, ColorRD.White, ColorRD.White, 0.0);
+            m_rdGDI.CreateRectangle(new RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0.0, ColorRD.White, ColorRD.White, 0.0);
             int yAxisCount = ((m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes.Count : 0);
             // Sets the order of clipping. When true, the clip rectangle is set before the clip
             // mask is applied; otherwise the mask goes first and the rectangle after it. Shadows
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // bad axis index never throws.
                     if (barSeries.m_bVisible)
                     {
-                        barSeries?.anglb(m_viewXY);
+                        barSeries?.SetSubNodeOwners(m_viewXY);
                         // A visible series that fails this check throws and aborts the whole
                         // render, so series after it are not drawn.
                         if (!m_viewXY.anapy(barSeries))
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(74304), false);
                         }
 
-                        if (barSeries.amzcp == xAxis)
+                        if (barSeries.m_axisX == xAxis)
                         {
                             // Checked only for series bound to this X axis.
                             if (!m_viewXY.anapz(barSeries))
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(74630), false);
                             }
 
-                            if (barSeries.amzcq == axisY)
+                            if (barSeries.m_axisY == axisY)
                             {
                                 barSeries.ancxa(ref excluded);
                                 if (!excluded)
@@ -115,11 +115,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Reset for every Y axis, so after the loop these hold the first and last group of
                 // the last Y axis only, or null if it produced no groups.
                 xAxis.anfhv = null;
-                xAxis.anfhw = null;
+                xAxis.m_barGroupDataLast = null;
                 if (barGroups.Count > 0)
                 {
                     xAxis.anfhv = barGroups[0];
-                    xAxis.anfhw = barGroups[barGroups.Count - 1];
+                    xAxis.m_barGroupDataLast = barGroups[barGroups.Count - 1];
                 }
 
                 // Graph-rect edges used to cull shadows and labels that lie wholly outside the
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     BarSeries series = seriesOnAxis[k];
                     int rectCount = series.ancat.amzoh.Count;
-                    series.amzcq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                    series.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                     // A clip mask is built only for series whose ancwk is set.
                     global::ElvaRo.RenderingEngine.DrawData clipMask = null;
                     if (series.ancwk != null)
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (series.m_shadow.m_bVisible)
                     {
-                        RectangleRD savedClip = amxhg.GetClipRect();
+                        RectangleRD savedClip = m_rdGDI.GetClipRect();
                         // One entry per bar rectangle so indices stay aligned; culled entries keep
                         // zero width.
                         RectangleRD[] shadowRects = new RectangleRD[rectCount];
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             shadowRects[l].Height = barRect.Height;
                         }
 
-                        global::ElvaRo.RenderingEngine.DrawData shadowGeometry = amxhg.CreateRectangles(shadowRects, series.m_shadow.amvlw, series.m_shadow.amvlw, tasil.amtzx, 0f, series.m_shadow.amvlw);
+                        global::ElvaRo.RenderingEngine.DrawData shadowGeometry = m_rdGDI.CreateRectangles(shadowRects, series.m_shadow.m_color, series.m_shadow.m_color, tasil.None, 0f, series.m_shadow.m_color);
                         RectangleRD shadowClip;
                         // Shadows use the segment clip only in Stacked layout; the bars below also
                         // use it in Segmented layout.
@@ -182,23 +182,23 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (clipFirst)
                         {
-                            amxhg.SetClipRect(shadowClip);
+                            m_rdGDI.SetClipRect(shadowClip);
                         }
 
                         if (clipMask != null)
                         {
-                            amxhg.AddExcludedRegion(clipMask);
-                            amxhg.ApplyClipPaths();
+                            m_rdGDI.AddExcludedRegion(clipMask);
+                            m_rdGDI.ApplyClipPaths();
                         }
 
                         if (!clipFirst)
                         {
-                            amxhg.SetClipRect(shadowClip);
+                            m_rdGDI.SetClipRect(shadowClip);
                         }
 
-                        amxhg.DrawPrimitive(shadowGeometry, true);
+                        m_rdGDI.DrawPrimitive(shadowGeometry, true);
                         // Puts back the clip that was active before this series' shadow.
-                        amxhg.SetClipRect(savedClip);
+                        m_rdGDI.SetClipRect(savedClip);
                     }
                     else
                     {
@@ -218,14 +218,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     BarSeries series = seriesOnAxis[m];
                     float seriesSegmentTop;
-                    series.amzcq.GetGraphSegmentTopAndHeight(out seriesSegmentTop, out segmentHeight);
+                    series.m_axisY.GetGraphSegmentTopAndHeight(out seriesSegmentTop, out segmentHeight);
                     global::ElvaRo.RenderingEngine.DrawData clipMask = null;
                     if (series.ancwk != null)
                     {
                         clipMask = amyce(series, xAxis.m_dMinimum, xAxis.m_dMaximum, seriesSegmentTop, segmentHeight);
                     }
 
-                    RectangleRD savedClip = amxhg.GetClipRect();
+                    RectangleRD savedClip = m_rdGDI.GetClipRect();
                     bool highlighted = series.IsHighlighted();
                     _ = series.amzdr;
                     if (highlighted)
@@ -256,8 +256,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Original colours, saved before the highlight overwrites the per-bar
                         // fills so they can be written back after drawing.
                         int fillCount = series.ancat.amzoj.Count;
-                        ColorRD fillColor = series.m_fill.amvlw;
-                        ColorRD gradientColor = series.m_fill.amyxs;
+                        ColorRD fillColor = series.m_fill.m_color;
+                        ColorRD gradientColor = series.m_fill.m_colorGradient;
                         ColorRD bitmapTint = series.m_fill.m_bitmapFill.amylq;
                         GradientFill gradientType = series.m_fill.m_enumGradientFillType;
                         if (highlighted)
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Per-bar fills are changed for this draw only; the block
                                     // after drawing writes back the saved colours.
-                                    series.ancat.amzoj[f].amvlw = fillColor.amvqe(amwyf, 50.0);
+                                    series.ancat.amzoj[f].m_color = fillColor.amvqe(amwyf, 50.0);
                                     series.ancat.amzoj[f].amyxs = gradientColor.amvqe(amwyf, 50.0);
                                     series.ancat.amzoj[f].m_bitmapFill.amylq = bitmapTint.amvqe(amwyf, 50.0);
                                     series.ancat.amzoj[f].m_enumGradientFillType = gradientType;
@@ -280,9 +280,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 for (int f = 0; f < fillCount; f++)
                                 {
-                                    series.ancat.amzoj[f].amvlw = fillColor.amvqe(tasnc.amwga(DefaultColors.amysl), 50.0);
-                                    series.ancat.amzoj[f].amyxs = gradientColor.amvqe(tasnc.amwga(DefaultColors.amysl), 50.0);
-                                    series.ancat.amzoj[f].m_bitmapFill.amylq = bitmapTint.amvqe(tasnc.amwga(DefaultColors.amysl), 50.0);
+                                    series.ancat.amzoj[f].m_color = fillColor.amvqe(tasnc.ToColorRD(DefaultColors.amysl), 50.0);
+                                    series.ancat.amzoj[f].amyxs = gradientColor.amvqe(tasnc.ToColorRD(DefaultColors.amysl), 50.0);
+                                    series.ancat.amzoj[f].m_bitmapFill.amylq = bitmapTint.amvqe(tasnc.ToColorRD(DefaultColors.amysl), 50.0);
                                     series.ancat.amzoj[f].m_enumGradientFillType = gradientType;
                                 }
                             }
@@ -304,18 +304,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (clipFirst)
                         {
-                            amxhg.SetClipRect(barClip);
+                            m_rdGDI.SetClipRect(barClip);
                         }
 
                         if (clipMask != null)
                         {
-                            amxhg.AddExcludedRegion(clipMask);
-                            amxhg.ApplyClipPaths();
+                            m_rdGDI.AddExcludedRegion(clipMask);
+                            m_rdGDI.ApplyClipPaths();
                         }
 
                         if (!clipFirst)
                         {
-                            amxhg.SetClipRect(barClip);
+                            m_rdGDI.SetClipRect(barClip);
                         }
 
                         amybq(series.ancat.amzoh, series.ancat.amzoj, 0, (float)series.m_dBorderWidth, series.amzdr, false);
@@ -323,11 +323,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // gradient type needs no restore because it was set to its own value.
                         if (highlighted)
                         {
-                            series.m_fill.amvlw = fillColor;
-                            series.m_fill.amyxs = gradientColor;
+                            series.m_fill.m_color = fillColor;
+                            series.m_fill.m_colorGradient = gradientColor;
                             for (int f = 0; f < fillCount; f++)
                             {
-                                series.ancat.amzoj[f].amvlw = fillColor;
+                                series.ancat.amzoj[f].m_color = fillColor;
                                 series.ancat.amzoj[f].amyxs = gradientColor;
                                 series.ancat.amzoj[f].m_bitmapFill.amylq = bitmapTint;
                             }
@@ -480,13 +480,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // With BarOnBar, the edge depends on the value's sign as well
                                     // as the axis reversal. Example: BarLeft, not reversed, value
                                     // -3 uses the right edge.
-                                    alignToLeftEdge = (((series.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && !series.amzcp.m_bReversed && 0.0 <= value) || (series.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && series.amzcp.m_bReversed && value < 0.0) || (series.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && series.amzcp.m_bReversed && 0.0 <= value) || (series.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && !series.amzcp.m_bReversed && value < 0.0)) ? true : false);
+                                    alignToLeftEdge = (((series.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && !series.m_axisX.m_bReversed && 0.0 <= value) || (series.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && series.m_axisX.m_bReversed && value < 0.0) || (series.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && series.m_axisX.m_bReversed && 0.0 <= value) || (series.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && !series.m_axisX.m_bReversed && value < 0.0)) ? true : false);
                                 }
                                 else
                                 {
                                     // For other stacking only alignment and reversal count, and
                                     // every such label is deferred.
-                                    alignToLeftEdge = ((series.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && !series.amzcp.m_bReversed) || (series.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && series.amzcp.m_bReversed));
+                                    alignToLeftEdge = ((series.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && !series.m_axisX.m_bReversed) || (series.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && series.m_axisX.m_bReversed));
                                     deferLabel = true;
                                 }
 
@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             RectangleRD labelClip = amxhk;
                             if (useSegmentClip)
                             {
-                                labelClip = amxhg.GetClipRect();
+                                labelClip = m_rdGDI.GetClipRect();
                                 _ = amxhk;
                             }
 
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // ref into the label; the saved value is put back once the label is
                             // queued or drawn.
                             series.m_labelStyle.amvlr = amxcp(series.m_aValues[valueIndex].Text, labelFont);
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, null, series.m_aValues[valueIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.amvlr);
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, null, series.m_aValues[valueIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.amvlr);
                             label.amvma = amxcp(series.m_aValues[valueIndex].Text, labelFont);
                             PointFloat labelCenter = amxqe(label, amxcp);
                             // Centred on the computed label centre. Example: centre (50, 20), size
@@ -570,8 +570,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             float leftLimit = m_viewXY.m_iMarginLeft;
                             if (viewport != null)
                             {
-                                leftLimit = viewport.amzod.Left;
-                                rightLimit = viewport.amzod.Right;
+                                leftLimit = viewport.DrawRectangle.Left;
+                                rightLimit = viewport.DrawRectangle.Right;
                             }
 
                             // Dropped if its left edge is past either horizontal limit, or if it
@@ -604,8 +604,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         backgroundClip = labelRect;
                                     }
 
-                                    amxhg.SetClipRect(backgroundClip);
-                                    amyco(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.analy, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.amyme, series.m_labelStyle.m_border.amymf);
+                                    m_rdGDI.SetClipRect(backgroundClip);
+                                    amyco(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.analy, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
                                 }
 
                                 // Shadow items are added to the list before the label itself.
@@ -634,8 +634,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         textClip = graphRect;
                                     }
 
-                                    amxhg.SetClipRect(textClip);
-                                    amxhg.DrawTexts(labelItems);
+                                    m_rdGDI.SetClipRect(textClip);
+                                    m_rdGDI.DrawTexts(labelItems);
                                 }
 
                                 series.m_labelStyle.amvlr = savedLabelRect;
@@ -643,14 +643,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (useSegmentClip)
                             {
-                                amxhg.SetClipRect(labelClip);
+                                m_rdGDI.SetClipRect(labelClip);
                             }
                         }
                     }
 
                     // Puts back the clip saved before this series' bars. FreeDrawData comes only
                     // after the label loop, which still reads amzoh and amzok.
-                    amxhg.SetClipRect(savedClip);
+                    m_rdGDI.SetClipRect(savedClip);
                     series.FreeDrawData(false);
                 }
 
@@ -662,14 +662,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     for (int d = 0; d < deferredCount; d++)
                     {
                         BarSeries series = deferredSeries[d];
-                        if (series.amzcq == null)
+                        if (series.m_axisY == null)
                         {
-                            series.anglb(m_viewXY);
+                            series.SetSubNodeOwners(m_viewXY);
                         }
 
                         // If amzcq is still null, segmentTop and segmentHeight keep their earlier
                         // values.
-                        series.amzcq?.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                        series.m_axisY?.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                         RectangleRD labelRect = deferredLabelRects[d];
                         List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = deferredLabels[d];
                         bool restoreClip = deferredRestoreClip[d];
@@ -686,8 +686,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             backgroundClip = labelRect;
                         }
 
-                        amxhg.SetClipRect(backgroundClip);
-                        amyco(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.analy, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.amyme, series.m_labelStyle.m_border.amymf);
+                        m_rdGDI.SetClipRect(backgroundClip);
+                        amyco(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.analy, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
                         RectangleRD textClip;
                         if (series.m_bLimitYToStackSegment && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
                         {
@@ -700,12 +700,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                             textClip = graphRect;
                         }
 
-                        amxhg.SetClipRect(textClip);
-                        amxhg.DrawTexts(labelItems);
+                        m_rdGDI.SetClipRect(textClip);
+                        m_rdGDI.DrawTexts(labelItems);
                         // Puts back the clip captured when this label was queued.
                         if (restoreClip)
                         {
-                            amxhg.SetClipRect(labelClip);
+                            m_rdGDI.SetClipRect(labelClip);
                         }
                     }
                 }

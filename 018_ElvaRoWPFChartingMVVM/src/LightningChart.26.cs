@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double rangeMax = axisX.m_dMaximum;
             if (range != null)
             {
-                rangeMin = range.amvfh;
+                rangeMin = range.Minimum;
                 rangeMax = range.amvfi;
             }
             // A null Y axis list counts as zero axes, and then nothing is drawn.
@@ -55,17 +55,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (series.m_bVisible)
                         {
                             if (!series.ancws(m_viewXY))
-                                series.anglb(m_viewXY);
+                                series.SetSubNodeOwners(m_viewXY);
                             // The series' X axis is validated before it is compared with axisX.
                             // The Y axis is checked only for series on this X axis. Either failure
                             // throws.
                             if (!m_viewXY.anapy(series))
                                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74692), false);
-                            if (series.amzcp == axisX)
+                            if (series.m_axisX == axisX)
                             {
                                 if (!m_viewXY.anapz(series))
                                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74527), false);
-                                if (series.amzcq == yAxis)
+                                if (series.m_axisY == yAxis)
                                 {
                                     // ancxa decides through skip whether the series joins this
                                     // axis.
@@ -93,11 +93,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int groupLayout = amxqg(axisX, groupCount, groups, range);
                 amxqf(axisX, segmentTop, segmentHeight, yAxis, groupLayout, groupCount, zeroCoord, groups);
                 yAxis.anfhv = null;
-                yAxis.anfhw = null;
+                yAxis.m_barGroupDataLast = null;
                 if (groupCount > 0)
                 {
                     yAxis.anfhv = groups[0];
-                    yAxis.anfhw = groups[groups.Count - 1];
+                    yAxis.m_barGroupDataLast = groups[groups.Count - 1];
                 }
                 float graphLeft = graphRect.Left;
                 float graphRight = graphRect.Right;
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 float graphBottom = graphRect.Bottom;
                 // This graph-area geometry is built once per Y axis and serves as the base that
                 // each series clip is combined with in both passes.
-                global::ElvaRo.RenderingEngine.DrawData graphRegion = amxhg.CreateRectangle(graphRect, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0.0);
+                global::ElvaRo.RenderingEngine.DrawData graphRegion = m_rdGDI.CreateRectangle(graphRect, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0.0);
                 YAxesLayout yAxesLayout = YAxesLayout.Layered;
                 if (m_viewXY.m_axisLayout != null)
                     yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                     if (barSeries.m_shadow.m_bVisible)
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD savedClip = amxhg.GetClipRect();
+                        ElvaRo.RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
                         // The array holds one slot per bar rectangle, so a culled shadow keeps its
                         // index.
                         ElvaRo.RenderingDefinitions.RectangleRD[] shadowRects = new ElvaRo.RenderingDefinitions.RectangleRD[barSeries.ancat.amzoh.Count];
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else
                                 shadowRects[rectIndex].Width = 0.0f;
                         }
-                        global::ElvaRo.RenderingEngine.DrawData shadowGeometry = amxhg.CreateRectangles(shadowRects, barSeries.m_shadow.amvlw, barSeries.m_shadow.amvlw, global::tasil.amtzx, 0.0f, barSeries.m_shadow.amvlw);
+                        global::ElvaRo.RenderingEngine.DrawData shadowGeometry = m_rdGDI.CreateRectangles(shadowRects, barSeries.m_shadow.m_color, barSeries.m_shadow.m_color, global::tasil.None, 0.0f, barSeries.m_shadow.m_color);
                         // The segment rectangle replaces the graph rectangle only when the series
                         // limits Y to its segment and the Y axes are Stacked or Segmented.
                         if (barSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
@@ -148,42 +148,42 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
                             segmentRect.amvlm(graphRect);
                             if (clipFirst)
-                                amxhg.SetClipRect(segmentRect);
+                                m_rdGDI.SetClipRect(segmentRect);
                             if (hasClip)
                             {
-                                amxhg.ResetClipPaths();
-                                amxhg.SetClipRegion(graphRegion);
-                                amxhg.AddExcludedRegion(seriesClip);
-                                amxhg.ApplyClipPaths();
+                                m_rdGDI.ResetClipPaths();
+                                m_rdGDI.SetClipRegion(graphRegion);
+                                m_rdGDI.AddExcludedRegion(seriesClip);
+                                m_rdGDI.ApplyClipPaths();
                             }
                             if (!clipFirst)
-                                amxhg.SetClipRect(segmentRect);
+                                m_rdGDI.SetClipRect(segmentRect);
                         }
                         else
                         {
                             if (clipFirst)
-                                amxhg.SetClipRect(graphRect);
+                                m_rdGDI.SetClipRect(graphRect);
                             if (hasClip)
                             {
-                                amxhg.ResetClipPaths();
-                                amxhg.SetClipRegion(graphRegion);
-                                amxhg.AddExcludedRegion(seriesClip);
-                                amxhg.ApplyClipPaths();
+                                m_rdGDI.ResetClipPaths();
+                                m_rdGDI.SetClipRegion(graphRegion);
+                                m_rdGDI.AddExcludedRegion(seriesClip);
+                                m_rdGDI.ApplyClipPaths();
                             }
                             if (!clipFirst)
-                                amxhg.SetClipRect(graphRect);
+                                m_rdGDI.SetClipRect(graphRect);
                         }
-                        amxhg.DrawPrimitive(shadowGeometry, true);
+                        m_rdGDI.DrawPrimitive(shadowGeometry, true);
                         // Restores the clip captured before the shadow was drawn, so the next
                         // series starts from the same state.
-                        amxhg.SetClipRect(savedClip);
+                        m_rdGDI.SetClipRect(savedClip);
                     }
                     else
                         barSeries.ancas = null;
                     // This runs under the same hasClip condition as the block that pushed the
                     // series clip, keeping the two paired.
                     if (hasClip)
-                        amxhg.RestoreClipRect();
+                        m_rdGDI.RestoreClipRect();
                 }
                 // These five lists are filled side by side under the same deferLabel condition, so
                 // one index addresses the same label in each of them.
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (hasClip)
                         seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                     int barCount = barSeries.ancat.amzoh.Count;
-                    ElvaRo.RenderingDefinitions.RectangleRD savedClip = amxhg.GetClipRect();
+                    ElvaRo.RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
                     if (0 < barCount)
                     {
                         bool highlighted = barSeries.IsHighlighted();
@@ -219,8 +219,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         int fillCount = barSeries.ancat.amzoj.Count;
                         // These are the original colours and settings, captured before any
                         // highlight blending so they can be restored after the bars are drawn.
-                        ElvaRo.RenderingDefinitions.ColorRD fillColor = barSeries.m_fill.amvlw;
-                        ElvaRo.RenderingDefinitions.ColorRD gradientColor = barSeries.m_fill.amyxs;
+                        ElvaRo.RenderingDefinitions.ColorRD fillColor = barSeries.m_fill.m_color;
+                        ElvaRo.RenderingDefinitions.ColorRD gradientColor = barSeries.m_fill.m_colorGradient;
                         ElvaRo.RenderingDefinitions.ColorRD bitmapTint = barSeries.m_fill.m_bitmapFill.amylq;
                         double gradientDirection = barSeries.m_fill.m_dGradientDirection;
                         GradientFill gradientType = barSeries.m_fill.m_enumGradientFillType;
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 for (int k = 0; k < fillCount; ++k)
                                 {
                                     // Blink blends every per-bar colour halfway toward amwyf.
-                                    barSeries.ancat.amzoj[k].amvlw = fillColor.amvqe(amwyf, 50.0);
+                                    barSeries.ancat.amzoj[k].m_color = fillColor.amvqe(amwyf, 50.0);
                                     barSeries.ancat.amzoj[k].amyxs = gradientColor.amvqe(amwyf, 50.0);
                                     barSeries.ancat.amzoj[k].m_bitmapFill.amylq = bitmapTint.amvqe(amwyf, 50.0);
                                     barSeries.ancat.amzoj[k].m_enumGradientFillType = gradientType;
@@ -245,9 +245,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Simple highlight blends halfway toward the default highlight
                                     // colour.
-                                    barSeries.ancat.amzoj[k].amvlw = fillColor.amvqe(global::tasnc.amwga(DefaultColors.amysl), 50.0);
-                                    barSeries.ancat.amzoj[k].amyxs = gradientColor.amvqe(global::tasnc.amwga(DefaultColors.amysl), 50.0);
-                                    barSeries.ancat.amzoj[k].m_bitmapFill.amylq = bitmapTint.amvqe(global::tasnc.amwga(DefaultColors.amysl), 50.0);
+                                    barSeries.ancat.amzoj[k].m_color = fillColor.amvqe(global::tasnc.ToColorRD(DefaultColors.amysl), 50.0);
+                                    barSeries.ancat.amzoj[k].amyxs = gradientColor.amvqe(global::tasnc.ToColorRD(DefaultColors.amysl), 50.0);
+                                    barSeries.ancat.amzoj[k].m_bitmapFill.amylq = bitmapTint.amvqe(global::tasnc.ToColorRD(DefaultColors.amysl), 50.0);
                                     barSeries.ancat.amzoj[k].m_enumGradientFillType = gradientType;
                                 }
                             }
@@ -274,34 +274,34 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
                             segmentRect.amvlm(graphRect);
                             if (clipFirst)
-                                amxhg.SetClipRect(segmentRect);
+                                m_rdGDI.SetClipRect(segmentRect);
                             if (hasClip)
                             {
-                                amxhg.ResetClipPaths();
-                                amxhg.SetClipRegion(graphRegion);
-                                amxhg.AddExcludedRegion(seriesClip);
-                                amxhg.ApplyClipPaths();
+                                m_rdGDI.ResetClipPaths();
+                                m_rdGDI.SetClipRegion(graphRegion);
+                                m_rdGDI.AddExcludedRegion(seriesClip);
+                                m_rdGDI.ApplyClipPaths();
                             }
                             if (!clipFirst)
-                                amxhg.SetClipRect(segmentRect);
+                                m_rdGDI.SetClipRect(segmentRect);
                         }
                         else
                         {
                             if (clipFirst)
-                                amxhg.SetClipRect(graphRect);
+                                m_rdGDI.SetClipRect(graphRect);
                             if (hasClip)
                             {
-                                amxhg.ResetClipPaths();
-                                amxhg.SetClipRegion(graphRegion);
-                                amxhg.AddExcludedRegion(seriesClip);
-                                amxhg.ApplyClipPaths();
+                                m_rdGDI.ResetClipPaths();
+                                m_rdGDI.SetClipRegion(graphRegion);
+                                m_rdGDI.AddExcludedRegion(seriesClip);
+                                m_rdGDI.ApplyClipPaths();
                             }
                             if (!clipFirst)
-                                amxhg.SetClipRect(graphRect);
+                                m_rdGDI.SetClipRect(graphRect);
                         }
                         amybq(barSeries.ancat.amzoh, barSeries.ancat.amzoj, 0, (float)barSeries.m_dBorderWidth, barSeries.amzdr, false);
                         if (hasClip)
-                            amxhg.RestoreClipRect();
+                            m_rdGDI.RestoreClipRect();
                         if (savedDirections != null)
                         {
                             for (int k = 0; k < directionCount; ++k)
@@ -312,11 +312,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // them again, so the highlight would drift further each frame.
                         if (highlighted)
                         {
-                            barSeries.m_fill.amvlw = fillColor;
-                            barSeries.m_fill.amyxs = gradientColor;
+                            barSeries.m_fill.m_color = fillColor;
+                            barSeries.m_fill.m_colorGradient = gradientColor;
                             for (int k = 0; k < fillCount; ++k)
                             {
-                                barSeries.ancat.amzoj[k].amvlw = fillColor;
+                                barSeries.ancat.amzoj[k].m_color = fillColor;
                                 barSeries.ancat.amzoj[k].amyxs = gradientColor;
                                 barSeries.ancat.amzoj[k].m_bitmapFill.amylq = bitmapTint;
                             }
@@ -383,13 +383,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // bar's Y edge and a negative value anchors at the opposite
                                     // edge. Reversal swaps both cases. Other stacking modes ignore
                                     // the sign.
-                                    if ((barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.amzcq.m_bReversed && 0.0 <= value) || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && barSeries.amzcq.m_bReversed && value < 0.0) || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.amzcq.m_bReversed && 0.0 <= value) || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && !barSeries.amzcq.m_bReversed && value < 0.0))
+                                    if ((barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.m_axisY.m_bReversed && 0.0 <= value) || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && barSeries.m_axisY.m_bReversed && value < 0.0) || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.m_axisY.m_bReversed && 0.0 <= value) || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && !barSeries.m_axisY.m_bReversed && value < 0.0))
                                         atBarTop = true;
                                     else
                                         atBarTop = false;
                                 }
                                 else
-                                    atBarTop = (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.amzcq.m_bReversed) || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.amzcq.m_bReversed);
+                                    atBarTop = (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.m_axisY.m_bReversed) || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.m_axisY.m_bReversed);
                                 // Every stacking mode except Adjacent defers these labels.
                                 // Deferred labels are drawn after all series on this Y axis have
                                 // drawn their bars, so a later series cannot paint over an earlier
@@ -520,18 +520,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // restore at the end of the loop.
                             if (segmentAligned)
                             {
-                                labelSavedClip = amxhg.GetClipRect();
-                                amxhg.SetClipRect(amxhk);
+                                labelSavedClip = m_rdGDI.GetClipRect();
+                                m_rdGDI.SetClipRect(amxhk);
                             }
                             else
-                                amxhg.SetClipRect(graphRect);
+                                m_rdGDI.SetClipRect(graphRect);
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                             ElvaRo.RenderingDefinitions.RectangleRD valueTextRect = barSeries.m_aValues[valueIndex].amzis;
                             ElvaRo.RenderingDefinitions.RectangleRD savedLabelRect = barSeries.m_labelStyle.amvlr;
                             // amvlr is overwritten only so it can be handed by ref to the label
                             // text, and it is put back after the label is handled.
                             barSeries.m_labelStyle.amvlr = amxcp(barSeries.m_aValues[valueIndex].Text, labelFont);
-                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(barSeries, null, barSeries.m_aValues[valueIndex].Text, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, barSeries.m_labelStyle.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.amvlr)
+                            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(barSeries, null, barSeries.m_aValues[valueIndex].Text, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, barSeries.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.amvlr)
                             {
                                 amvma = amxcp(barSeries.m_aValues[valueIndex].Text, labelFont)
                             };
@@ -556,11 +556,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         ElvaRo.RenderingDefinitions.RectangleRD clippedRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
                                         clippedRect.amvlm(labelRect);
-                                        amxhg.SetClipRect(clippedRect);
+                                        m_rdGDI.SetClipRect(clippedRect);
                                     }
                                     else
-                                        amxhg.SetClipRect(labelRect);
-                                    amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.analy, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.amyme, barSeries.m_labelStyle.m_border.amymf);
+                                        m_rdGDI.SetClipRect(labelRect);
+                                    amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.analy, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
                                 }
                                 // Shadow texts go into the list ahead of the label text, so amwbs
                                 // receives them first.
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
                                         segmentRect.amvlm(graphRect);
-                                        amxhg.SetClipRect(segmentRect);
+                                        m_rdGDI.SetClipRect(segmentRect);
                                     }
                                     else
                                     {
@@ -583,21 +583,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // past the graph area. Inside labels stay within
                                         // graphRect.
                                         if (barSeries.m_labelStyle.m_bOutside)
-                                            amxhg.SetClipRect(amxhk);
+                                            m_rdGDI.SetClipRect(amxhk);
                                         else
-                                            amxhg.SetClipRect(graphRect);
+                                            m_rdGDI.SetClipRect(graphRect);
                                     }
-                                    amxhg.DrawTexts(labelTexts);
+                                    m_rdGDI.DrawTexts(labelTexts);
                                 }
                             }
                             barSeries.m_labelStyle.amvlr = savedLabelRect;
                             if (segmentAligned)
-                                amxhg.SetClipRect(labelSavedClip);
+                                m_rdGDI.SetClipRect(labelSavedClip);
                         }
                     }
                     // Restores the clip captured before this series drew. FreeDrawData runs last
                     // because the label loop above still reads the ancat rectangles.
-                    amxhg.SetClipRect(savedClip);
+                    m_rdGDI.SetClipRect(savedClip);
                     barSeries.FreeDrawData(false);
                 }
                 // The deferred pass rebuilds each series clip on top of amxhi, then draws the
@@ -618,34 +618,34 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (hasClip)
                         {
                             seriesClip = amyce(labelSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
-                            amxhg.ResetClipPaths();
-                            amxhg.SetClipRegion(amxhi);
-                            amxhg.AddExcludedRegion(seriesClip);
-                            amxhg.ApplyClipPaths();
+                            m_rdGDI.ResetClipPaths();
+                            m_rdGDI.SetClipRegion(amxhi);
+                            m_rdGDI.AddExcludedRegion(seriesClip);
+                            m_rdGDI.ApplyClipPaths();
                         }
                         if (labelSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD clippedRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
                             clippedRect.amvlm(labelRect);
-                            amxhg.SetClipRect(clippedRect);
+                            m_rdGDI.SetClipRect(clippedRect);
                         }
                         else
-                            amxhg.SetClipRect(labelRect);
+                            m_rdGDI.SetClipRect(labelRect);
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(seriesClip);
-                        amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelSeries.m_labelStyle.m_fill, !labelSeries.m_labelStyle.m_bOutside, m_viewXY.analy, labelSeries.m_labelStyle.m_dAngle, labelSeries.m_labelStyle.m_border.m_style, (float)labelSeries.m_labelStyle.m_border.m_dWidth, labelSeries.m_labelStyle.m_border.amyme, labelSeries.m_labelStyle.m_border.amymf);
+                        amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelSeries.m_labelStyle.m_fill, !labelSeries.m_labelStyle.m_bOutside, m_viewXY.analy, labelSeries.m_labelStyle.m_dAngle, labelSeries.m_labelStyle.m_border.m_style, (float)labelSeries.m_labelStyle.m_border.m_dWidth, labelSeries.m_labelStyle.m_border.m_color1, labelSeries.m_labelStyle.m_border.m_color2);
                         if (labelSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
                             segmentRect.amvlm(graphRect);
-                            amxhg.SetClipRect(segmentRect);
+                            m_rdGDI.SetClipRect(segmentRect);
                         }
                         else
-                            amxhg.SetClipRect(graphRect);
-                        amxhg.DrawTexts(texts);
+                            m_rdGDI.SetClipRect(graphRect);
+                        m_rdGDI.DrawTexts(texts);
                         if (restoreClip)
-                            amxhg.SetClipRect(restoredClip);
+                            m_rdGDI.SetClipRect(restoredClip);
                         if (hasClip)
-                            amxhg.RestoreClipRect();
+                            m_rdGDI.RestoreClipRect();
                     }
                 }
             }
@@ -658,7 +658,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void amybq(List<ElvaRo.RenderingDefinitions.RectangleRD> rects, List<Fill> fills, int angle, float borderWidth, ElvaRo.RenderingDefinitions.ColorRD borderColor, bool inside)
         {
             int count = rects.Count;
-            ElvaRo.RenderingDefinitions.RectangleRD clipRect = amxhg.GetClipRect();
+            ElvaRo.RenderingDefinitions.RectangleRD clipRect = m_rdGDI.GetClipRect();
             ElvaRo.RenderingDefinitions.PointFloat center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             for (int index = 0; index < count; ++index)
             {

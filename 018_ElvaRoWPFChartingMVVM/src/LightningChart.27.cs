@@ -23,14 +23,14 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				if (line.m_iAssignXAxisIndex >= 0 && line.m_iAssignYAxisIndex >= 0) {
 					if (line.m_bVisible == true) {
 						if (!line.ancws(m_viewXY)) {
-							line.anglb(m_viewXY);
+							line.SetSubNodeOwners(m_viewXY);
 						}
 						// This check runs for every visible line. The anapz check below runs only
 						// for lines on this x axis.
 						if (!m_viewXY.anapy(line)) {
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(74578), false);
 						}
-						if (line.amzcp == xAxis) {
+						if (line.m_axisX == xAxis) {
 							if (!m_viewXY.anapz(line)) {
 								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(73872), false);
 							}
@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							// tasni.amwka, so each line is drawn in exactly one layer pass and
 							// skipped in every other.
 							if (line.m_bIsBehind && layer == 0 ? true : !line.m_bIsBehind && layer == tasni.amwka) {
-								Axes.AxisY yAxis = line.amzcq;
+								Axes.AxisY yAxis = line.m_axisY;
 								yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 								line.ancxa(ref skip);
 								if (!skip) {
@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									if (0 <= xAxis.anfig.amzoc) {
 										gap = (float) xAxis.anfio[xAxis.anfig.amzoc].m_dGap;
 									}
-									float left = partIndex == 0 ? line.amzcp.anfhx.Left : line.amzcp.anfhy.Left, right = partIndex == 0 ? line.amzcp.anfhx.Right : line.amzcp.anfhy.Right;
+									float left = partIndex == 0 ? line.m_axisX.anfhx.Left : line.m_axisX.anfhy.Left, right = partIndex == 0 ? line.m_axisX.anfhx.Right : line.m_axisX.anfhy.Right;
 									bool hasScaleBreak = xAxis.anfiy(partIndex);
 									global::ElvaRo.RenderingEngine.DrawData path = null;
 									lineY = yAxis.anfco(line.m_dValue, segmentTop, segmentHeight);
@@ -64,13 +64,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 												}
 												// Example: amzod.Left 100.6 and gap 5 give (int)95.6
 												// = 95, used both as left and as the stored ancab.
-												left = (int) (xAxis.anfig.amzod.Left - gap);
+												left = (int) (xAxis.anfig.DrawRectangle.Left - gap);
 												line.ancab = left;
 											} else {
 												if (!line.ancaa) {
 													left = line.ancab;
 												}
-												right = xAxis.anfig.amzod.Right + gap;
+												right = xAxis.anfig.DrawRectangle.Right + gap;
 												line.ancab = (int) right;
 											}
 										}
@@ -78,15 +78,15 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									if (partIndex == 0) {
 										// Example: lineY 200 and width 3 give top (int)198.5 = 198
 										// and height 3. A width below 1 gives height 0.
-										line.anbzg = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
+										line.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
 									} else {
-										line.anbzg = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
+										line.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj, (int) (lineY - line.m_lineStyle.m_dWidth / 2d), m_iClientSizeW - amwzj - amwzk, (int) line.m_lineStyle.m_dWidth);
 									}
 									// A highlighted line is drawn 2 px wider, in its own colour
 									// blended with the highlight colour at 50. Blink uses amwyf
 									// instead and counts each such line in amwyx.
 									if (line.IsHighlighted()) {
-										ElvaRo.RenderingDefinitions.ColorRD highlightColor = tasnc.amwga(DefaultColors.amysl);
+										ElvaRo.RenderingDefinitions.ColorRD highlightColor = tasnc.ToColorRD(DefaultColors.amysl);
 										float extraWidth = 0;
 										if (line.m_mouseHighlight == Highlight.Blink) {
 											line.amyys = true;
@@ -95,16 +95,16 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											extraWidth = 2;
 										} else {
 											line.amyys = true;
-											highlightColor = tasnc.amwga(DefaultColors.amysl);
+											highlightColor = tasnc.ToColorRD(DefaultColors.amysl);
 											extraWidth = 2;
 										}
 										// The path always spans from amxgg to amwza - amxgi. Only
 										// the clip rectangle built from left and right limits its
 										// visible horizontal extent.
-										path = amxhg.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(amxgg, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - amxgi, lineY)}, false, (float) (line.m_lineStyle.m_dWidth + extraWidth), (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqe(highlightColor, 50).amvqd(), line.m_lineStyle.amyyx, true, false);
+										path = m_rdGDI.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - amxgi, lineY)}, false, (float) (line.m_lineStyle.m_dWidth + extraWidth), (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.amvqe(highlightColor, 50).amvqd(), line.m_lineStyle.amyyx, true, false);
 									} else {
 										line.amyys = false;
-										path = amxhg.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(amxgg, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - amxgi, lineY)}, false, (float) line.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.amvlw.amvqd(), line.m_lineStyle.amyyx, true, false);
+										path = m_rdGDI.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - amxgi, lineY)}, false, (float) line.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.amvqd(), line.m_lineStyle.amyyx, true, false);
 									}
 									ElvaRo.RenderingDefinitions.RectangleRD lineRect = graphArea;
 									lineRect.X = left;
@@ -130,17 +130,17 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									// The amwbi/amwbj block before drawing and the amwbl after it
 									// share the same ancwk test, so they always come in pairs.
 									if (line.ancwk != null) {
-										amxhg.ResetClipPaths();
-										amxhg.SetClipRegion(lineRect);
+										m_rdGDI.ResetClipPaths();
+										m_rdGDI.SetClipRegion(lineRect);
 										global::ElvaRo.RenderingEngine.DrawData mask = amyce(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
-										amxhg.AddExcludedRegion(mask);
-										amxhg.ApplyClipPaths();
+										m_rdGDI.AddExcludedRegion(mask);
+										m_rdGDI.ApplyClipPaths();
 										global::ElvaRo.RenderingEngine.DrawData.Dispose(mask);
 									}
-									amxhg.SetClipRect(clipRect);
-									amxhg.DrawPrimitive(path, true);
+									m_rdGDI.SetClipRect(clipRect);
+									m_rdGDI.DrawPrimitive(path, true);
 									if (line.ancwk != null) {
-										amxhg.RestoreClipRect();
+										m_rdGDI.RestoreClipRect();
 									}
 									path.Dispose();
 									global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
@@ -158,13 +158,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		private void amybs(Axes.AxisX xAxis, tasni layer, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphArea, int sectionIndex = -1) {
 			float segmentTop, segmentHeight, bandBottom, bandRight, bandTop, bandLeft;
 			// The clip in effect on entry is set back after the loop.
-			ElvaRo.RenderingDefinitions.RectangleRD previousClip = amxhg.GetClipRect();
+			ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rdGDI.GetClipRect();
 			tasqq section = null;
 			if (0 <= sectionIndex) {
 				if (partIndex == 0) {
-					section = xAxis.anfic.amznn[sectionIndex];
+					section = xAxis.m_drawingSettings.ListVisibleRangePage0[sectionIndex];
 				} else {
-					section = xAxis.anfic.amzno[sectionIndex];
+					section = xAxis.m_drawingSettings.amzno[sectionIndex];
 				}
 			}
 			YAxesLayout yAxesLayout = YAxesLayout.Layered;
@@ -174,8 +174,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			if (m_viewXY.m_listBands != null) {
 				foreach (SeriesXY.Band band in m_viewXY.m_listBands) {
 					if (band.m_bVisible) {
-						if (band.amzcp == null && band.m_enumBinding == AxisBinding.XAxis || band.amzcq == null && band.m_enumBinding == AxisBinding.YAxis) {
-							band.anglb(m_viewXY);
+						if (band.m_axisX == null && band.m_enumBinding == AxisBinding.XAxis || band.m_axisY == null && band.m_enumBinding == AxisBinding.YAxis) {
+							band.SetSubNodeOwners(m_viewXY);
 						}
 						if (band.m_enumBinding == AxisBinding.XAxis && !m_viewXY.anapy(band)) {
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(73942), false);
@@ -191,17 +191,17 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						if (band.m_enumBinding == AxisBinding.XAxis) {
 							// Example: with minimum 0 and maximum 10, an X band from 12 to 15 is
 							// skipped.
-							if (band.amzcp != xAxis || maximum < valueBegin || valueEnd < minimum) {
+							if (band.m_axisX != xAxis || maximum < valueBegin || valueEnd < minimum) {
 								continue;
 							}
 						}
 						if (band.m_enumBinding == AxisBinding.YAxis && !m_viewXY.anapz(band)) {
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(73973), false);
 						}
-						Axes.AxisY yAxis = band.amzcq;
+						Axes.AxisY yAxis = band.m_axisY;
 						// X bands always pass. Y bands are skipped when their range lies wholly
 						// outside the y axis minimum..maximum.
-						if (band.m_enumBinding != AxisBinding.YAxis || band.amzcq == yAxis && !(yAxis.m_dMaximum < valueBegin) && !(valueEnd < yAxis.m_dMinimum)) {
+						if (band.m_enumBinding != AxisBinding.YAxis || band.m_axisY == yAxis && !(yAxis.m_dMaximum < valueBegin) && !(valueEnd < yAxis.m_dMinimum)) {
 							bool skip = false;
 							band.ancxa(ref skip);
 							if (!skip) {
@@ -227,8 +227,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								}
 								// The fill colours are saved so they can be written back on each
 								// skip path and while the band is in Drag state.
-								ElvaRo.RenderingDefinitions.ColorRD fillColor = band.m_fill.amvlw;
-								ElvaRo.RenderingDefinitions.ColorRD gradientColor = band.m_fill.amyxs;
+								ElvaRo.RenderingDefinitions.ColorRD fillColor = band.m_fill.m_color;
+								ElvaRo.RenderingDefinitions.ColorRD gradientColor = band.m_fill.m_colorGradient;
 								ElvaRo.RenderingDefinitions.ColorRD bitmapColor = band.m_fill.m_bitmapFill.amylq;
 								// clipFirst decides whether the clip rectangle is set before or
 								// after the mask block. When amxhf.amvzh equals tasnm.amwks it is
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								bool clipFirst = !(amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
 								// Each band starts from an Empty clip, so the previous band's clip
 								// does not carry over.
-								amxhg.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+								m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 								if (band.m_enumBinding == AxisBinding.YAxis) {
 									bool drawNow = false;
 									if (band.m_bIsBehind && layer == 0) {
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										drawNow = true;
 									}
 									if (drawNow) {
-										band.amzcq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+										band.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 										float beginY = yAxis.anfco(band.m_dValueBegin, segmentTop, segmentHeight), endY = yAxis.anfco(band.m_dValueEnd, segmentTop, segmentHeight);
 										// Screen Y grows downward, so the values are swapped to
 										// keep bandTop <= bandBottom. Example: beginY 120.4 and
@@ -272,13 +272,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 												if (!band.ancaa) {
 													right = band.ancab;
 												}
-												left = xAxis.anfig.amzod.Left - gap - .5f;
+												left = xAxis.anfig.DrawRectangle.Left - gap - .5f;
 												band.ancab = (int) left;
 											} else {
 												if (!band.ancaa) {
 													left = band.ancab;
 												}
-												right = xAxis.anfig.amzod.Right + gap;
+												right = xAxis.anfig.DrawRectangle.Right + gap;
 												band.ancab = (int) right;
 											}
 										} else {
@@ -304,21 +304,21 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										List<Fill> fills = new List<Fill>();
 										fills.Add(band.m_fill);
 										if (clipFirst) {
-											amxhg.SetClipRect(clipArea);
+											m_rdGDI.SetClipRect(clipArea);
 										}
 										bool hasMask = band.ancwk != null;
 										if (hasMask) {
 											global::ElvaRo.RenderingEngine.DrawData mask = amyce(band, minimum, maximum, segmentTop, segmentHeight);
 											// The mask area covers the whole control, from (0,0)
 											// to amwza by amwyz.
-											global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
-											amxhg.ResetClipPaths();
-											amxhg.AddClipRegion(maskArea);
-											amxhg.AddExcludedRegion(mask);
-											amxhg.ApplyClipPaths();
+											global::ElvaRo.RenderingEngine.DrawData maskArea = m_rdGDI.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+											m_rdGDI.ResetClipPaths();
+											m_rdGDI.AddClipRegion(maskArea);
+											m_rdGDI.AddExcludedRegion(mask);
+											m_rdGDI.ApplyClipPaths();
 										}
 										if (!clipFirst) {
-											amxhg.SetClipRect(clipArea);
+											m_rdGDI.SetClipRect(clipArea);
 										}
 										amybq(rectangles, fills, 0, (float) band.m_dBorderWidth, band.amzdr, false);
 										if (band.m_title.m_bVisible) {
@@ -327,9 +327,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
 										}
 										if (hasMask) {
-											amxhg.ResetClipPaths();
+											m_rdGDI.ResetClipPaths();
 										}
-										amxhg.SetClipRect(graphArea);
+										m_rdGDI.SetClipRect(graphArea);
 									}
 								} else if (band.m_enumBinding == AxisBinding.XAxis) {
 									bool drawNow = false;
@@ -341,23 +341,23 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									if (drawNow) {
 										tasqp axisScale;
 										if (partIndex == 0) {
-											axisScale = xAxis.anfic.amznp;
+											axisScale = xAxis.m_drawingSettings.amznp;
 										} else {
-											axisScale = xAxis.anfic.amznq;
+											axisScale = xAxis.m_drawingSettings.amznq;
 										}
 										double scaleValue = axisScale.amznz;
-										int widthPixels = m_iClientSizeW - amxgg - amxgi;
-										float leftX = amxgg, rightX = m_iClientSizeW - amxgi;
+										int widthPixels = m_iClientSizeW - m_iMarginLeft - amxgi;
+										float leftX = m_iMarginLeft, rightX = m_iClientSizeW - amxgi;
 										if (section != null) {
-											leftX = (int) section.amzod.Left;
+											leftX = (int) section.DrawRectangle.Left;
 											// The right edge is held to the section. Example:
 											// rightX 800 and section right 599.6 give (int)600.1 =
 											// 600.
-											rightX = (int) (rightX < section.amzod.Right ? rightX : section.amzod.Right + .5f);
+											rightX = (int) (rightX < section.DrawRectangle.Right ? rightX : section.DrawRectangle.Right + .5f);
 											widthPixels = (int) (rightX - leftX);
 										}
-										float beginX = (float) xAxis.anfjb(minimum, xAxis.anezd(minimum), xAxis.anezd(maximum), band.m_dValueBegin, scaleValue, widthPixels, leftX, rightX);
-										float endX = (float) xAxis.anfjb(minimum, xAxis.anezd(minimum), xAxis.anezd(maximum), band.m_dValueEnd, scaleValue, widthPixels, leftX, rightX);
+										float beginX = (float) xAxis.ValueToCoordNonDPId(minimum, xAxis.LogClamp(minimum), xAxis.LogClamp(maximum), band.m_dValueBegin, scaleValue, widthPixels, leftX, rightX);
+										float endX = (float) xAxis.ValueToCoordNonDPId(minimum, xAxis.LogClamp(minimum), xAxis.LogClamp(maximum), band.m_dValueEnd, scaleValue, widthPixels, leftX, rightX);
 										beginX = MathRoutines.RoundToInt(beginX);
 										endX = MathRoutines.RoundToInt(endX);
 										if (endX > beginX) {
@@ -372,8 +372,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										// and its fill colours are restored.
 										if (bandRight < m_viewXY.m_iMarginLeft || m_iClientSizeW - m_viewXY.m_iMarginRight < bandLeft) {
 											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
-											band.m_fill.amvlw = fillColor;
-											band.m_fill.amyxs = gradientColor;
+											band.m_fill.m_color = fillColor;
+											band.m_fill.m_colorGradient = gradientColor;
 											band.m_fill.m_bitmapFill.amylq = bitmapColor;
 											continue;
 										}
@@ -387,8 +387,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										}
 										if ((bandRect.Width <= 0) || (bandRect.Height <= 0)) {
 											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
-											band.m_fill.amvlw = fillColor;
-											band.m_fill.amyxs = gradientColor;
+											band.m_fill.m_color = fillColor;
+											band.m_fill.m_colorGradient = gradientColor;
 											band.m_fill.m_bitmapFill.amylq = bitmapColor;
 											continue;
 										}
@@ -401,19 +401,19 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										List<Fill> fills = new List<Fill>();
 										fills.Add(band.m_fill);
 										if (clipFirst) {
-											amxhg.SetClipRect(clipArea);
+											m_rdGDI.SetClipRect(clipArea);
 										}
 										bool hasMask = band.ancwk != null;
 										if (hasMask) {
 											global::ElvaRo.RenderingEngine.DrawData mask = amyce(band, minimum, maximum, m_viewXY.analy.Top, m_viewXY.analy.Height);
-											global::ElvaRo.RenderingEngine.DrawData maskArea = amxhg.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
-											amxhg.ResetClipPaths();
-											amxhg.AddClipRegion(maskArea);
-											amxhg.AddExcludedRegion(mask);
-											amxhg.ApplyClipPaths();
+											global::ElvaRo.RenderingEngine.DrawData maskArea = m_rdGDI.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+											m_rdGDI.ResetClipPaths();
+											m_rdGDI.AddClipRegion(maskArea);
+											m_rdGDI.AddExcludedRegion(mask);
+											m_rdGDI.ApplyClipPaths();
 										}
 										if (!clipFirst) {
-											amxhg.SetClipRect(clipArea);
+											m_rdGDI.SetClipRect(clipArea);
 										}
 										amybq(rectangles, fills, 0, (float) band.m_dBorderWidth, band.amzdr, false);
 										// The rectangle, after amvlm with graphArea, is stored per
@@ -430,13 +430,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											m_viewXY.m_autoLabelLocator.anafp(band.m_title);
 										}
 										if (hasMask) {
-											amxhg.ResetClipPaths();
+											m_rdGDI.ResetClipPaths();
 										}
 									}
 								}
-								if (band.amzbq == UserInteractiveObject.InteractionState.Drag) {
-									band.m_fill.amvlw = fillColor;
-									band.m_fill.amyxs = gradientColor;
+								if (band.m_interactionState == UserInteractiveObject.InteractionState.Drag) {
+									band.m_fill.m_color = fillColor;
+									band.m_fill.m_colorGradient = gradientColor;
 									band.m_fill.m_bitmapFill.amylq = bitmapColor;
 								}
 							}
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					}
 				}
 			}
-			amxhg.SetClipRect(previousClip);
+			m_rdGDI.SetClipRect(previousClip);
 		}
 		/// <summary>
 		/// Draws one annotation for one part and returns bounds unchanged. Returns Empty when anfxm
@@ -452,15 +452,15 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// </summary>
 		private ElvaRo.RenderingDefinitions.RectangleRD amybt(double minimum, double maximum, int partIndex, int renderIndex, ElvaRo.RenderingDefinitions.RectangleRD bounds, Annotations.AnnotationXY annotation, tasqq section = null) {
 			if (!annotation.anfuh(m_viewXY)) {
-				annotation.anglb(m_viewXY);
+				annotation.SetSubNodeOwners(m_viewXY);
 			}
 			if (annotation.m_textStyle != null) {
-				annotation.m_textStyle.anglb(annotation);
+				annotation.m_textStyle.SetSubNodeOwners(annotation);
 			}
-			if (annotation.amzcp == null) {
+			if (annotation.m_axisX == null) {
 				annotation.ancwu(annotation.m_iAssignXAxisIndex);
 			}
-			if (annotation.amzcq == null) {
+			if (annotation.m_axisY == null) {
 				annotation.ancwt(annotation.m_iAssignYAxisIndex);
 			}
 			if (!annotation.anfxm(partIndex, renderIndex, section)) {
@@ -468,9 +468,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			}
 			if (section != null) {
 				if (annotation.m_sizing == AnnotationXYSizing.AxisValuesBoundaries) {
-					annotation.anbbk(section, partIndex, true);
+					annotation.RebuildDrawData(section, partIndex, true);
 				} else {
-					annotation.ancqs(section.amvfh, section.amvfi, partIndex);
+					annotation.ancqs(section.Minimum, section.amvfi, partIndex);
 				}
 			} else {
 				annotation.ancqs(minimum, maximum, partIndex);
@@ -479,12 +479,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			Axes.AxisX xAxis = null;
 			bool clipOnScaleBreak = false;
 			XAxisScrollMode scrollMode = XAxisScrollMode.None;
-			if (annotation.amzcp != null) {
-				xAxis = annotation.amzcp;
+			if (annotation.m_axisX != null) {
+				xAxis = annotation.m_axisX;
 				scrollMode = xAxis.m_enumScrollMode;
 				// Clipping at the scale break needs all of these: part 0, no x-axis scrolling, a
 				// break in this part, and m_bClipOnScaleBreak set.
-				clipOnScaleBreak = xAxis.anfiy(partIndex) && annotation.m_bClipOnScaleBreak && partIndex == 0 && annotation.amzcp.m_enumScrollMode == XAxisScrollMode.None;
+				clipOnScaleBreak = xAxis.anfiy(partIndex) && annotation.m_bClipOnScaleBreak && partIndex == 0 && annotation.m_axisX.m_enumScrollMode == XAxisScrollMode.None;
 			}
 			ElvaRo.RenderingDefinitions.RectangleRD clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH);
 			ElvaRo.RenderingDefinitions.RectangleRD fillClipRect = clipRect;
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				// amxzc may replace both clip rectangles through ref.
 				clipGeometry = amxzc(partIndex, renderIndex, annotation, section, clipOnScaleBreak, ref clipRect, ref fillClipRect, false);
 			}
-			ElvaRo.RenderingDefinitions.RectangleRD previousClip = amxhg.GetClipRect();
+			ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rdGDI.GetClipRect();
 			if (partIndex == 0) {
 				anchor = annotation.anfsk;
 				size = annotation.anfsm;
@@ -525,56 +525,56 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			if (annotation.m_style != AnnotationStyle.Arrow) {
 				if (annotation.m_shadow.m_bVisible && annotation.anfrh != null) {
 					ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f + annotation.m_shadow.m_offset.m_iX, anchor.Y - size.Height / 2f + annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
-					amxhg.SetClipRect(clipRect);
-					amxhg.ResetClipPaths();
+					m_rdGDI.SetClipRect(clipRect);
+					m_rdGDI.ResetClipPaths();
 					amybm(annotation.anfrh);
-					amxhg.ExcludeRegion(clipGeometry);
-					amxhg.ApplyClipPaths();
+					m_rdGDI.ExcludeRegion(clipGeometry);
+					m_rdGDI.ApplyClipPaths();
 					// A new solid fill is built on each draw and disposed after use.
 					Fill shadowFill = new Fill(null);
-					shadowFill.amvlw = annotation.m_shadow.amvlw;
+					shadowFill.m_color = annotation.m_shadow.m_color;
 					shadowFill.m_enumGradientFillType = GradientFill.Solid;
 					amyco(shadowRect, annotation.anfso, shadowFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
-					amxhg.RestoreClipRect();
+					m_rdGDI.RestoreClipRect();
 					shadowFill.Dispose();
 				}
 			}
 			if (annotation.anfrc != null) {
-				amxhg.SetClipRect(fillClipRect);
+				m_rdGDI.SetClipRect(fillClipRect);
 				if (annotation.anfuo() && annotation.anfrg != null) {
-					amxhg.ResetClipPaths(amxbo);
+					m_rdGDI.ResetClipPaths(amxbo);
 					if (annotation.m_bLimitInsideGraphMargins) {
-						amxhg.SetClipRegion(amxhi);
+						m_rdGDI.SetClipRegion(amxhi);
 					} else {
-						amxhg.SetClipRegion(amxhj);
+						m_rdGDI.SetClipRegion(amxhj);
 					}
-					amxhg.ExcludeRegion(annotation.anfrg);
-					amxhg.ExcludeRegion(clipGeometry);
-					amxhg.ApplyClipPaths();
+					m_rdGDI.ExcludeRegion(annotation.anfrg);
+					m_rdGDI.ExcludeRegion(clipGeometry);
+					m_rdGDI.ApplyClipPaths();
 				} else {
 					amybw(annotation, clipGeometry);
 				}
-				amxhg.DrawPrimitive(annotation.anfrc);
+				m_rdGDI.DrawPrimitive(annotation.anfrc);
 				if (annotation.anfrd != null) {
-					amxhg.DrawPrimitive(annotation.anfrd);
+					m_rdGDI.DrawPrimitive(annotation.anfrd);
 				}
 				if (annotation.anfre != null) {
-					amxhg.DrawPrimitive(annotation.anfre);
+					m_rdGDI.DrawPrimitive(annotation.anfre);
 				}
 				amybv(annotation.anfrg, clipGeometry);
 			}
-			amxhg.SetClipRect(clipRect);
+			m_rdGDI.SetClipRect(clipRect);
 			// With scale-break clipping on, fill, border and text are drawn only when anfxe is
 			// set.
-			if (!clipOnScaleBreak || annotation.anfxe) {
+			if (!clipOnScaleBreak || annotation.m_bLocationInsideXRange) {
 				if (annotation.anfrg != null && annotation.m_fill.m_enumStyle != FillType.None && annotation.anfuo()) {
-					amxhg.ResetClipPaths();
+					m_rdGDI.ResetClipPaths();
 					amybm(annotation.anfrg);
-					amxhg.ExcludeRegion(clipGeometry);
-					amxhg.ApplyClipPaths();
+					m_rdGDI.ExcludeRegion(clipGeometry);
+					m_rdGDI.ApplyClipPaths();
 					ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f, anchor.Y - size.Height / 2f, size.Width, size.Height);
 					amyco(fillRect, annotation.anfso, annotation.m_fill, false, clipRect, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
-					amxhg.RestoreClipRect();
+					m_rdGDI.RestoreClipRect();
 				}
 				if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow) {
 					if (annotation.anfrf != null) {
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					bool clipped = amybw(annotation, clipGeometry);
 					amybx(annotation, textLocation, textOrigin);
 					if (clipped) {
-						amxhg.RestoreClipRect();
+						m_rdGDI.RestoreClipRect();
 					}
 				}
 			}
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			if (clipGeometry != null) {
 				clipGeometry.Dispose();
 			}
-			amxhg.SetClipRect(previousClip);
+			m_rdGDI.SetClipRect(previousClip);
 			return bounds;
 		}
 		/// <summary>
@@ -602,31 +602,31 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// is overwritten with the border colour on every call.
 		/// </summary>
 		private void amybu(int partIndex, Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData borderPath, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
-			if (annotation.m_lineStyleBorder.amvlw.A == 255) {
+			if (annotation.m_lineStyleBorder.m_color.A == 255) {
 				if (clipGeometry != null) {
-					amxhg.ResetClipPaths(amxbo);
-					amxhg.SetClipRegion(borderPath);
-					amxhg.ExcludeRegion(clipGeometry);
-					amxhg.ApplyClipPaths();
+					m_rdGDI.ResetClipPaths(amxbo);
+					m_rdGDI.SetClipRegion(borderPath);
+					m_rdGDI.ExcludeRegion(clipGeometry);
+					m_rdGDI.ApplyClipPaths();
 				}
-				amxhg.DrawPrimitive(borderPath, true);
+				m_rdGDI.DrawPrimitive(borderPath, true);
 				if (clipGeometry != null) {
-					amxhg.RestoreClipRect();
+					m_rdGDI.RestoreClipRect();
 				}
 			} else {
-				amxhg.ResetClipPaths(amxbo);
-				amxhg.SetClipRegion(borderPath);
+				m_rdGDI.ResetClipPaths(amxbo);
+				m_rdGDI.SetClipRegion(borderPath);
 				if (clipGeometry != null) {
-					amxhg.ExcludeRegion(clipGeometry);
+					m_rdGDI.ExcludeRegion(clipGeometry);
 				}
-				amxhg.ApplyClipPaths();
+				m_rdGDI.ApplyClipPaths();
 				ElvaRo.RenderingDefinitions.RectangleRD borderRect;
 				if (partIndex == 0) {
 					borderRect = annotation.anfsf;
 				} else {
 					borderRect = annotation.anfsg;
 				}
-				annotation.m_fillBorder.amvlw = annotation.m_lineStyleBorder.amvlw;
+				annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.m_color;
 				amyco(borderRect, 
 					new ElvaRo.RenderingDefinitions.PointFloat (0.5f, 0.5f), 
 					annotation.m_fillBorder, 
@@ -637,11 +637,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					0, 
 					ElvaRo.RenderingDefinitions.ColorRD.Transparent, 
 					ElvaRo.RenderingDefinitions.ColorRD.Transparent);
-				amxhg.RestoreClipRect();}
+				m_rdGDI.RestoreClipRect();}
 		}
 		private void amybv(global::ElvaRo.RenderingEngine.DrawData shapeGeometry, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (shapeGeometry != null || clipGeometry != null){
-				amxhg.RestoreClipRect();
+				m_rdGDI.RestoreClipRect();
 			}
 		}
 		/// <summary>
@@ -650,14 +650,14 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// </summary>
 		private bool amybw(Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (clipGeometry != null){
-				amxhg.ResetClipPaths(amxbo);
+				m_rdGDI.ResetClipPaths(amxbo);
 				if (annotation.m_bLimitInsideGraphMargins) {
-					amxhg.SetClipRegion(amxhi);
+					m_rdGDI.SetClipRegion(amxhi);
 				} else {
-					amxhg.SetClipRegion(amxhj);
+					m_rdGDI.SetClipRegion(amxhj);
 				}
-				amxhg.ExcludeRegion(clipGeometry);
-				amxhg.ApplyClipPaths();
+				m_rdGDI.ExcludeRegion(clipGeometry);
+				m_rdGDI.ApplyClipPaths();
 				return true;
 			}
 			return false;

@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Rows rotate about the annotation origin, not about their own
                             // centres, so a multi-row block turns as one piece. Whole turns are
                             // skipped.
-                            Axes.AxisRoundBase.anfdz(origin, ref rowPoint, ((double) angleRadians));
+                            Axes.AxisRoundBase.RotateAround(origin, ref rowPoint, ((double) angleRadians));
                         }
                         TextShadow shadow = annotation.m_textStyle.m_shadow;
                         if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
@@ -78,13 +78,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.Location, rowRect.Size);
                             if (annotation.m_bLayerGrouping)
                             {
-                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_textStyle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, annotation.m_dAngle, ref shadowRect);
+                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
                                 textItem.amvmd = pivot;
                                 annotation.anfsv.Add(textItem);
                             }
                             else
                             {
-                                amxhg.DrawText(rowText, shadowPoint, pivot, font, annotation.m_textStyle.m_shadow.amvlw, annotation.m_dAngle, ref shadowRect);
+                                m_rdGDI.DrawText(rowText, shadowPoint, pivot, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
                             }
 
                         }
@@ -100,13 +100,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ElvaRo.RenderingDefinitions.PointFloat contrastPoint = new ElvaRo.RenderingDefinitions.PointFloat(rowPoint.X + offsetsX[k], rowPoint.Y + offsetsY[k]);
                                 if (annotation.m_bLayerGrouping)
                                 {
-                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_textStyle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, annotation.m_dAngle, ref contrastRect);
+                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
                                     textItem.amvmd = pivot;
                                     annotation.anfsv.Add(textItem);
                                 }
                                 else
                                 {
-                                    amxhg.DrawText(rowText, contrastPoint, pivot, font, annotation.m_textStyle.m_shadow.amzrs, annotation.m_dAngle, ref contrastRect);
+                                    m_rdGDI.DrawText(rowText, contrastPoint, pivot, font, annotation.m_textStyle.m_shadow.amzrs, annotation.m_dAngle, ref contrastRect);
                                 }
 
                             }
@@ -146,17 +146,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (annotation.m_dAngle % 360.0 != 0.0)
                         {
-                            Axes.AxisRoundBase.anfdz(origin, ref rowPoint, ((double) angleRadians));
+                            Axes.AxisRoundBase.RotateAround(origin, ref rowPoint, ((double) angleRadians));
                         }
                         if (annotation.m_bLayerGrouping)
                         {
-                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPoint, font, annotation.m_textStyle.amvlw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, annotation.m_dAngle, ref rowRect);
+                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, rowPoint, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rowRect);
                             textItem.amvmd = pivot;
                             annotation.anfsv.Add(textItem);
                         }
                         else
                         {
-                            amxhg.DrawText(rowText, rowPoint, pivot, font, annotation.m_textStyle.amvlw, annotation.m_dAngle, ref rowRect);
+                            m_rdGDI.DrawText(rowText, rowPoint, pivot, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rowRect);
                         }
 
                     }
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             y += band.m_title.m_offset.m_iY;
             titlePosition = new ElvaRo.RenderingDefinitions.PointFloat(x, y);
             // This replaces the aligned position, and the user offset with it.
-            if (band.m_title.amzco)
+            if (band.m_title.m_bDraggedByUser)
             {
                 titlePosition = amycl(band.m_title, ref verticalAlignment, ref horizontalAlignment);
             }
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // then put back before drawing.
             savedRect = band.m_title.amvlr;
             band.m_title.amvlr = amxcp(band.m_title.m_strTitleText, font);
-            titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(band.m_title, band.m_title, band.m_title.m_strTitleText, titlePosition, font, band.m_title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment) horizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) verticalAlignment, band.m_title.m_dAngle, ref band.m_title.amvlr);
+            titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(band.m_title, band.m_title, band.m_title.m_strTitleText, titlePosition, font, band.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment) horizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) verticalAlignment, band.m_title.m_dAngle, ref band.m_title.amvlr);
             titleItem.amvma = amxcp(band.m_title.m_strTitleText, font);
             // Shadow items go in ahead of the title so they are drawn beneath it.
             items.AddRange(band.m_title.m_shadow.amzru(titleItem));
@@ -259,40 +259,40 @@ namespace ElvaRo.WPF.ChartingMVVM
             titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(((float) (titleCenter.X - (band.m_title.amvlr.Width / 2))), ((float) (titleCenter.Y - (band.m_title.amvlr.Height / 2))), band.m_title.amvlr.Width, band.m_title.amvlr.Height);
             amyco(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
                 band.m_title.m_fill, band.m_title.m_bLimitInsideGraphMargins, m_viewXY.analy,
-                 band.m_title.m_dAngle, band.m_title.m_border.m_style, ((float) band.m_title.m_border.m_dWidth), band.m_title.m_border.amyme, band.m_title.m_border.amymf);
+                 band.m_title.m_dAngle, band.m_title.m_border.m_style, ((float) band.m_title.m_border.m_dWidth), band.m_title.m_border.m_color1, band.m_title.m_border.m_color2);
             // The current clip is saved here and restored after drawing, so the band clip does not
             // cut off later drawing.
-            savedClip = amxhg.GetClipRect();
+            savedClip = m_rdGDI.GetClipRect();
             if (band.m_title.m_bLimitInsideGraphMargins)
             {
-                ElvaRo.RenderingDefinitions.RectangleRD graphRect = m_viewXY.analx;
+                ElvaRo.RenderingDefinitions.RectangleRD graphRect = m_viewXY.m_drawRoundGraphRect;
                 if (band.m_enumBinding == AxisBinding.YAxis)
                 {
-                    amxhg.SetClipRect(graphRect);
+                    m_rdGDI.SetClipRect(graphRect);
                 }
                 else
                 {
                     // X-bound titles are clipped to the band's horizontal extent but only to the
                     // graph area's height.
-                    amxhg.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(bounds.X, graphRect.Y, bounds.Width, graphRect.Height));
+                    m_rdGDI.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(bounds.X, graphRect.Y, bounds.Width, graphRect.Height));
                 }
             }
             else if (band.m_enumBinding == AxisBinding.XAxis)
             {
                 // Without the margin limit, an X-bound title may run the full height of the
                 // control within the band's horizontal extent.
-                amxhg.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(bounds.X, 0, bounds.Width, this.m_iClientSizeH));
+                m_rdGDI.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(bounds.X, 0, bounds.Width, this.m_iClientSizeH));
 
             }
             else
             {
-                amxhg.SetClipRect(amxhk);
+                m_rdGDI.SetClipRect(amxhk);
 
             }
 
             band.m_title.amvlr = savedRect;
-            amxhg.DrawTexts(items);
-            amxhg.SetClipRect(savedClip);
+            m_rdGDI.DrawTexts(items);
+            m_rdGDI.SetClipRect(savedClip);
         }
 
         private void amybz(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis, int xStart, int xEnd, double minValue, double maxValue, int axisIndex, tasqq renderContext)
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             // Only grid lines are wanted here. The tick and label lists are filled to satisfy the
             // call and are not used afterwards.
-            amyca(axis, xStart, xEnd, m_viewXY.m_iMarginTop, m_viewXY.analx.Height, 0, minValue, maxValue, false, false, false, true, false, ref gridItems, ref tickItems, ref labelItems, renderContext);
+            amyca(axis, xStart, xEnd, m_viewXY.m_iMarginTop, m_viewXY.m_drawRoundGraphRect.Height, 0, minValue, maxValue, false, false, false, true, false, ref gridItems, ref tickItems, ref labelItems, renderContext);
         }
     }
 }

@@ -43,8 +43,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void Draw2DBreaks(AxisX axisX, tasqq parentXSeg, ScaleBreak breakRange)
         {
             // Get top and bottom edges of graph.
-            float graphTop = this.m_viewXY.analx.Y;
-            float graphBottom = this.m_viewXY.analx.Bottom;
+            float graphTop = this.m_viewXY.m_drawRoundGraphRect.Y;
+            float graphBottom = this.m_viewXY.m_drawRoundGraphRect.Bottom;
 
             // Calc break left and right edges.
             float xStart = 0.0f;
@@ -59,14 +59,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // towards the pixel of m_dEnd.
                 if (axisX.m_bReversed)
                 {
-                    xEnd = this.m_viewXY.analx.Right - 1;
-                    width = (float)(xEnd - axisX.anapc(breakRange.m_dEnd, false, null));
+                    xEnd = this.m_viewXY.m_drawRoundGraphRect.Right - 1;
+                    width = (float)(xEnd - axisX.ValueToCoordNonDPI(breakRange.m_dEnd, false, null));
                     xStart = xEnd - width;
                 }
                 else
                 {
-                    xStart = this.m_viewXY.analx.X;
-                    width = (float)(axisX.anapc(breakRange.m_dEnd, false, null) - xStart);
+                    xStart = this.m_viewXY.m_drawRoundGraphRect.X;
+                    width = (float)(axisX.ValueToCoordNonDPI(breakRange.m_dEnd, false, null) - xStart);
                     xEnd = xStart + width;
                 }
             }
@@ -76,12 +76,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The nested break on a reversed axis sits left of the parent segment and ends
                     // at its left edge.
-                    xStart = parentXSeg.amzod.Left - width;
-                    xEnd = parentXSeg.amzod.Left;
+                    xStart = parentXSeg.DrawRectangle.Left - width;
+                    xEnd = parentXSeg.DrawRectangle.Left;
                 }
                 else
                 {
-                    xStart = parentXSeg.amzod.Right;
+                    xStart = parentXSeg.DrawRectangle.Right;
                     // One pixel less than m_dGap, so a gap of 10 spans xStart to xStart + 9.
                     width--;
                     xEnd = xStart + width;
@@ -93,9 +93,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ElvaRo.RenderingDefinitions.RectangleRD rect = new ElvaRo.RenderingDefinitions.RectangleRD();
                 rect.X = xStart;
                 rect.Width = width;
-                rect.Y = this.m_viewXY.analx.Y;
+                rect.Y = this.m_viewXY.m_drawRoundGraphRect.Y;
                 // One pixel shorter than analx, so the fill stops above the bottom edge line.
-                rect.Height = this.m_viewXY.analx.Height - 1;
+                rect.Height = this.m_viewXY.m_drawRoundGraphRect.Height - 1;
 
                 // A break whose end lies on or before its start gives zero or negative width, and
                 // then nothing is drawn.
@@ -143,40 +143,40 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The geometry covers the whole unclipped break. Only the clip rectangle set below
                 // trims it to the graph; the line ends are not moved.
-                global::ElvaRo.RenderingEngine.DrawData e = this.amxhg.CreateLine(lineGeometry, true,
+                global::ElvaRo.RenderingEngine.DrawData e = this.m_rdGDI.CreateLine(lineGeometry, true,
                     (float)breakRange.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)breakRange.m_lineStyle.m_enumPattern,
                     breakRange.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)breakRange.m_lineStyle.m_enumAntiAliasing,
                     breakRange.m_lineStyle.amyyw, breakRange.m_lineStyle.amyyx, false, false);
 
                 // Right edge over graph.
-                if (this.m_viewXY.analx.Right < xEnd)
+                if (this.m_viewXY.m_drawRoundGraphRect.Right < xEnd)
                 {
                     // xStart and xEnd are clamped only after the geometry is built, so the clamp
                     // limits the clip rectangle and not the lines.
-                    xEnd = this.m_viewXY.analx.Right;
+                    xEnd = this.m_viewXY.m_drawRoundGraphRect.Right;
                 }
                 // Left edge over graph.
-                if (xStart < this.m_viewXY.analx.Left)
+                if (xStart < this.m_viewXY.m_drawRoundGraphRect.Left)
                 {
-                    xStart = this.m_viewXY.analx.Left;
+                    xStart = this.m_viewXY.m_drawRoundGraphRect.Left;
                 }
                 // Width
                 if (xStart < xEnd)
                 {
                     // The current clip is saved and restored, so drawing after the break keeps the
                     // clip it had before.
-                    RectangleRD origClip = this.amxhg.GetClipRect();
-                    this.amxhg.SetClipRect(new RectangleRD(xStart, graphTop, xEnd - xStart, graphBottom - graphTop - 1));
-                    this.amxhg.DrawPrimitive(e, true); // draw lines inside.
+                    RectangleRD origClip = this.m_rdGDI.GetClipRect();
+                    this.m_rdGDI.SetClipRect(new RectangleRD(xStart, graphTop, xEnd - xStart, graphBottom - graphTop - 1));
+                    this.m_rdGDI.DrawPrimitive(e, true); // draw lines inside.
                     e.Dispose();
-                    this.amxhg.SetClipRect(origClip);
+                    this.m_rdGDI.SetClipRect(origClip);
                 }
             }
             else if (breakRange.m_style != AxisRangeGapStyle.NoGap)
             {
                 // Any other style except NoGap only reports an informational message, and nothing
                 // is drawn for it.
-                this.amxpa(MessageSeverity.Information, MessageType.InvalidPropertySetting,
+                this.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting,
                     this, string.Format(tastd.anfys(73748), breakRange.m_style), "", false, null);
             }
         }
@@ -288,23 +288,23 @@ namespace ElvaRo.WPF.ChartingMVVM
             PointFloat titlePt = new PointFloat(titleXPos, (int)(titleYPos + 0.5f));
 
             // Check for cached v-h-align values.
-            if (title.amzco)
+            if (title.m_bDraggedByUser)
             {
                 // A cached alignment replaces both the computed point and both alignments.
                 titlePt = this.amycl(title, ref titleVAlign, ref titleHAlign);
             }
 
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, titlePt,
-                title.amuxw, title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.amvlr);
+                title.amuxw, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.amvlr);
 
             // Check for mouse highlight.
-            if (title == this.m_viewXY.anaby.amuyx)
+            if (title == this.m_viewXY.m_mousedObject.Item)
             {
                 if (title.m_mouseHighlight != Highlight.Off)
                 {
                     // Only the title under the mouse, with highlighting other than Off, gets the
                     // color from amxwu.
-                    titleGeom.amvlw = this.amxwu(title);
+                    titleGeom.m_color = this.amxwu(title);
                 }
             }
 
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // next amwju pass.
             if (background == tasni.amwju)
             {
-                this.m_viewXY.analo.Clear();
+                this.m_viewXY.m_listPolygonSeriesTitles.Clear();
             }
 
             int seriesCount = this.m_viewXY.m_listPolygonSeries == null ? 0 : this.m_viewXY.m_listPolygonSeries.Count;
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Assigned axes and ranges has precedence over YLayout
                     if (!ser.ancws(this.m_viewXY))
                     {
-                        ser.anglb(this.m_viewXY); // Get assigned axes.
+                        ser.SetSubNodeOwners(this.m_viewXY); // Get assigned axes.
                     }
 
                     // Check axes validity
@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     // Check that series' axes are assigned.
-                    if (ser.amzcp == null || ser.amzcq == null)
+                    if (ser.m_axisX == null || ser.m_axisY == null)
                     {
                         // Series with unresolved axes are skipped silently, unlike invalid indexes
                         // above.
@@ -419,13 +419,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ser.ancxa(ref bOutOfRange);
                     // Series bound to another X axis, or reported out of range by ancxa, are
                     // skipped here.
-                    if (ser.amzcp != axisX || bOutOfRange)
+                    if (ser.m_axisX != axisX || bOutOfRange)
                     {
                         continue;
                     }
 
                     // Series should be drawn
-                    AxisY y0 = ser.amzcq;
+                    AxisY y0 = ser.m_axisY;
                     ElvaRo.RenderingDefinitions.RectangleRD axisRect = rectBkg;
 
 
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
 
-                    ser.anbbk(segTop, segmentHeight, xMin, xMax, 0, this.m_viewXY.analy);
+                    ser.RebuildDrawData(segTop, segmentHeight, xMin, xMax, 0, this.m_viewXY.analy);
                     // Series is valid and visible at this point.
 
                     ser.amzbs = true;
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (bClipCropping)
                         {
                             // 2D graph, rendered with full window coords.
-                            this.amxhg.SetClipRect(axisRect);
+                            this.m_rdGDI.SetClipRect(axisRect);
                         }
 
                         if (ser.ancwk != null)
@@ -480,19 +480,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // geom0 covers the whole amwza by amwyz area; geom1 holds the clip
                             // bands.
-                            global::ElvaRo.RenderingEngine.DrawData geom0 = this.amxhg.CreateRectangle(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH), 0, ColorRD.White,
+                            global::ElvaRo.RenderingEngine.DrawData geom0 = this.m_rdGDI.CreateRectangle(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH), 0, ColorRD.White,
                                 ColorRD.White, 0);
 
-                            this.amxhg.ResetClipPaths();
-                            this.amxhg.AddClipRegion(geom0);
-                            this.amxhg.AddExcludedRegion(geom1);
-                            this.amxhg.ApplyClipPaths();
+                            this.m_rdGDI.ResetClipPaths();
+                            this.m_rdGDI.AddClipRegion(geom0);
+                            this.m_rdGDI.AddExcludedRegion(geom1);
+                            this.m_rdGDI.ApplyClipPaths();
                         }
 
                         if (!bClipCropping)
                         {
                             // 2D graph, rendered with full window coords.
-                            this.amxhg.SetClipRect(axisRect);
+                            this.m_rdGDI.SetClipRect(axisRect);
                         }
 
                         // A null or empty point array draws neither fill nor border, but the title
@@ -501,15 +501,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             global::ElvaRo.RenderingEngine.DrawData geom = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwac);
                             geom.AddPoints(ser.ancvp);
-                            geom.FillBrush = new System.Drawing.SolidBrush(tasnc.amwjk(ser.m_fill.amvlw));
-                            this.amxhg.DrawPrimitive(geom, true);
+                            geom.FillBrush = new System.Drawing.SolidBrush(tasnc.amwjk(ser.m_fill.m_color));
+                            this.m_rdGDI.DrawPrimitive(geom, true);
                             // The border is drawn after the fill, so it stays on top of it.
                             if (ser.m_bBorderVisible)
                             {
                                 // Render outline.
                                 // Default to highlight border width whenever series SemiTransparent and no NonHighlightOutlines
-                                var geomOutline = this.amxhg.CreateLine(ser.ancvp, false, ser.m_lineStyle, true);
-                                this.amxhg.DrawPrimitive(geomOutline, true);
+                                var geomOutline = this.m_rdGDI.CreateLine(ser.ancvp, false, ser.m_lineStyle, true);
+                                this.m_rdGDI.DrawPrimitive(geomOutline, true);
                                 geomOutline.Dispose();
                             }
                             geom.Dispose();
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // exist.
                         if (ser.ancwk != null)
                         {
-                            this.amxhg.ResetClipPaths();
+                            this.m_rdGDI.ResetClipPaths();
                         }
 
                         // Polygon values are only available after the polygon has been rendered
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             // Check for cached v-h-align values.
-                            if (title.amzco)
+                            if (title.m_bDraggedByUser)
                             {
                                 titlePt = this.amycl(title, ref titleVAlign, ref titleHAlign);
                             }
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // Create geometry.
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(ser, title, title.m_strTitleText, titlePt,
-                                fScaledFont, title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.amvlr);
+                                fScaledFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.amvlr);
                             titleGeom.amvma = this.amxcp(title.m_strTitleText, fScaledFont);
 
                             // Measure release for drop node.
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 title.amvlr.Width, title.amvlr.Height);
 
                             // Polygon title does not rotate.
-                            title.anbzg =  // info
+                            title.m_rectDraw =  // info
                                 new RectangleRD(
                                 (int)rectCentered.Left, (int)rectCentered.Top,
                                 (int)rectCentered.Width, (int)rectCentered.Height);
@@ -653,14 +653,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Auto placement needs both the title flag and the locator switch, and
                             // a cached alignment overrides it. Otherwise the title goes straight
                             // to analo.
-                            if (bAutoDrop && !title.amzco)
+                            if (bAutoDrop && !title.m_bDraggedByUser)
                             {
                                 // Add for auto-dropping.
                                 this.m_viewXY.m_autoLabelLocator.amwny(new tasrq(titleGeom));
                             }
                             else
                             {
-                                this.m_viewXY.analo.Add(titleGeom);
+                                this.m_viewXY.m_listPolygonSeriesTitles.Add(titleGeom);
                             }
                         }
                         else
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             ClipArea[] clipAreas = ser.ancwk;
             // Returns null when there are no clip areas, when either axis is unassigned, or when
             // the array is empty.
-            if (clipAreas == null || ser.amzcp == null || ser.amzcq == null)
+            if (clipAreas == null || ser.m_axisX == null || ser.m_axisY == null)
             {
                 return null;
             }
@@ -698,8 +698,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Y-axis range.
-            double yMin = ser.amzcq.m_dMinimum;
-            double yMax = ser.amzcq.m_dMaximum;
+            double yMin = ser.m_axisY.m_dMinimum;
+            double yMax = ser.m_axisY.m_dMaximum;
 
             global::ElvaRo.RenderingEngine.DrawData geom1 = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwab);
 
@@ -712,10 +712,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             double start, end;
 
             // Graph edges, extended by one pixel.
-            float graphTop = m_viewXY.analx.Top - 1;
-            float graphBottom = m_viewXY.analx.Bottom + 1;
-            float graphLeft = m_viewXY.analx.Left - 1;
-            float graphRight = m_viewXY.analx.Right + 1;
+            float graphTop = m_viewXY.m_drawRoundGraphRect.Top - 1;
+            float graphBottom = m_viewXY.m_drawRoundGraphRect.Bottom + 1;
+            float graphLeft = m_viewXY.m_drawRoundGraphRect.Left - 1;
+            float graphRight = m_viewXY.m_drawRoundGraphRect.Right + 1;
 
             for (int i = 0; i < clipAreaCount; i++)
             {
@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // conversion.
                 if (indexX != clipAreaCount * 2) System.Array.Resize(ref arrX, indexX);
 
-                geometry = ser.amzcp.anapd(arrX, xMin, xMax);
+                geometry = ser.m_axisX.anapd(arrX, xMin, xMax);
 
                 float min;
                 float max;
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (indexY != clipAreaCount * 2) System.Array.Resize(ref arrY, indexY);
 
-                geometry1 = ser.amzcq.anapf(arrY, segTop, segmentHeight, false);
+                geometry1 = ser.m_axisY.anapf(arrY, segTop, segmentHeight, false);
 
                 float min;
                 float max;
@@ -861,7 +861,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The border box uses the whole-pixel rectangle stored while the title was laid out.
             // It is drawn before the shadows and text, so they lie on top.
-            RectangleRD rectColor = title.anbzg;
+            RectangleRD rectColor = title.m_rectDraw;
 
             float titleCenterX = titlePt.X;
             float titleCenterY = titlePt.Y;
@@ -877,8 +877,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 title.m_dAngle,
                 title.m_border.m_style,
                 (float)title.m_border.m_dWidth,
-                title.m_border.amyme,
-                title.m_border.amymf);
+                title.m_border.m_color1,
+                title.m_border.m_color2);
 
 
             if (title.m_shadow.m_style == TextShadowStyle.DropShadow)
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         titleCenterY + (title.m_shadow.m_offset.m_iY));
 
                 // Check aligned pos.
-                if (title.amzco)
+                if (title.m_bDraggedByUser)
                 {
                     ptOffset =
                         new PointFloat(
@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD measureRect = RectangleRD.Empty;
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem shadowPt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(
                     series, title, title.m_strTitleText, ptOffset, autofitFont,
-                    title.amvlw,
+                    title.m_color,
                     vAlignment,
                     hAlignment,
                     title.m_dAngle, ref measureRect);
@@ -916,7 +916,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD measureRect = new RectangleRD();
 
                 // Check for center style.
-                if (title.amzco)
+                if (title.m_bDraggedByUser)
                 {
                     titleCenterX = titlePt.X;
                     titleCenterY = titlePt.Y;
@@ -956,7 +956,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             shadowGeoms.Add(pt);
 
             // Draw all shadows and the title.
-            this.amxhg.DrawTexts(shadowGeoms);
+            this.m_rdGDI.DrawTexts(shadowGeoms);
 
             // Reset rect info.
             title.amvlr = RectangleRD.Empty;
@@ -988,7 +988,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool bClipCropping = !(amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
             // The clip starts at amxhk and is replaced per collection by axisRect. It is not
             // restored at the end.
-            this.amxhg.SetClipRect(this.amxhk);
+            this.m_rdGDI.SetClipRect(this.amxhk);
 
             #region loop LineCollections
             for (int i = 0; i < setCount; i++, flagUnitChanged = false)
@@ -998,7 +998,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Ensure refresh.
                 if (col != null)
                 {
-                    col.anglb(m_viewXY); // Get assigned axes.
+                    col.SetSubNodeOwners(m_viewXY); // Get assigned axes.
                 }
 
                 // Only collections whose m_bBehind matches bBehind are drawn in this call.
@@ -1027,18 +1027,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // Check that series' axes are assigned.
-                if (col.amzcp == null || col.amzcq == null)
+                if (col.m_axisX == null || col.m_axisY == null)
                 {
-                    col.anglb(m_viewXY);
+                    col.SetSubNodeOwners(m_viewXY);
                 }
 
                 // Check whether not visible.
-                if (col.amzcp != axisX || flagUnitChanged)
+                if (col.m_axisX != axisX || flagUnitChanged)
                 {
                     continue;
                 }
 
-                AxisY yAxis0 = col.amzcq;
+                AxisY yAxis0 = col.m_axisY;
 
                 if (yAxis0 != null)
                 {
@@ -1068,7 +1068,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // A blinking highlighted collection raises amwyx by one each time it
                         // passes here.
-                        col.amyxu(depth, false);
+                        col.FreeDrawData(depth, false);
                         this.amwyx++;
                     }
 
@@ -1120,33 +1120,33 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (bClipCropping)
                             {
                                 // 2D graph, rendered with full window coords.
-                                this.amxhg.SetClipRect(axisRect);
+                                this.m_rdGDI.SetClipRect(axisRect);
                             }
 
                             // The segment is fetched again from amzcq for the clip areas.
                             if (col.ancwk != null)
                             {
                                 // Get unit coordinate region.
-                                col.amzcq.GetGraphSegmentTopAndHeight(out segTop, out segmentHeight);
+                                col.m_axisY.GetGraphSegmentTopAndHeight(out segTop, out segmentHeight);
 
                                 global::ElvaRo.RenderingEngine.DrawData geom1 = this.CreateClipAreaGeometry(col, xMin, xMax, segTop, segmentHeight);
 
-                                this.amxhg.AddExcludedRegion(geom1);
-                                this.amxhg.ApplyClipPaths();
+                                this.m_rdGDI.AddExcludedRegion(geom1);
+                                this.m_rdGDI.ApplyClipPaths();
                             }
 
                             if (!bClipCropping)
                             {
                                 // 2D graph, rendered with full window coords.
-                                this.amxhg.SetClipRect(axisRect);
+                                this.m_rdGDI.SetClipRect(axisRect);
                             }
 
-                            this.amxhg.DrawPrimitive(geom, true);
+                            this.m_rdGDI.DrawPrimitive(geom, true);
 
                             // Closes with amwbl here, where polygons use amwbi.
                             if (col.ancwk != null)
                             {
-                                this.amxhg.RestoreClipRect();
+                                this.m_rdGDI.RestoreClipRect();
                             }
                         }
                     }
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             ElvaRo.RenderingDefinitions.PointFloat[] inside = this.ClipPointsToGraph(points);
             tgeom.AddPoints(inside);
-            tgeom.FillBrush = new System.Drawing.SolidBrush(tasnc.amwjk(fill.amvlw));
+            tgeom.FillBrush = new System.Drawing.SolidBrush(tasnc.amwjk(fill.m_color));
         
             return tgeom;
         }

@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (m_bDisposed || m_bDisposing)
                 {
                     string strTrace_DispObjAct = new System.Diagnostics.StackTrace().ToString();
-                    amxpa(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, "", strTrace_DispObjAct, false);
+                    HandleChartMessage(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, "", strTrace_DispObjAct, false);
                     break;
                 }
                 amxjy();
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         lock (amxai)
                         {
                             status = WM_PAINT;
-                            amxpa(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, amxah), "", false);
+                            HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, amxah), "", false);
                         }
                     }
                     else // Render the instance with temporary evaluation license
@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     lock (amxai)
                     {
                         status = WM_PAINT;
-                        amxpa(MessageSeverity.RecoverableError, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED_DURING_EXECUTION, amxah), "", false);
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED_DURING_EXECUTION, amxah), "", false);
                     }
                 }
 
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         lock (amxai)
                         {
                             status = WM_PAINT;
-                            amxpa(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, amxah), "", false);
+                            HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, amxah), "", false);
                         }
                     }
                     // At exactly 4000 ms neither this check nor the one above applies, so status
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // The default clear colour is black; a background fill overrides it.
                 m_iColorRenderDeviceClear = ElvaRo.RenderingDefinitions.ColorRD.Black.amvqd();
-                if (m_fillBackground != null) m_iColorRenderDeviceClear = m_fillBackground.amvlw.amvqd();
+                if (m_fillBackground != null) m_iColorRenderDeviceClear = m_fillBackground.m_color.amvqd();
                 amxca = false; //init
 
                 //Can GDI-drawing be performed
@@ -207,15 +207,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (m_activeView.m_chart == null)
                         {
-                            m_activeView.anglb(this);
+                            m_activeView.SetSubNodeOwners(this);
                         }
 
-                        if (amwyd && amxot(amwzb, amwzc) == false)
+                        if (amwyd && amxot(m_iResizeWidth, m_iResizeHeight) == false)
                         {
                             break;
                         }
-                        amwzb = m_iClientSizeW;
-                        amwzc = m_iClientSizeH;
+                        m_iResizeWidth = m_iClientSizeW;
+                        m_iResizeHeight = m_iClientSizeH;
                         amwib(true);
 
                         // An XY view on the GDI path is drawn entirely by amyaf and always ends
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         break;
                     }
 
-                    if (amwyd && amxot(amwzb, amwzc) == false)
+                    if (amwyd && amxot(m_iResizeWidth, m_iResizeHeight) == false)
                     {
                         lock (amxbh)
                         {
@@ -521,8 +521,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // amwzb and amwzc hold the size last rendered; amxot compares against them on
                     // later passes.
-                    amwzb = m_iClientSizeW;
-                    amwzc = m_iClientSizeH;
+                    m_iResizeWidth = m_iClientSizeW;
+                    m_iResizeHeight = m_iClientSizeH;
 
                     // *** Pre-processing for automatic map tile fetching
                     if (m_chartType == ActiveView.ViewXY)
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     if (_featureNumbers[9] > 0)
                                     {
-                                        if (m_viewXY.m_map.m_mapType == global::tasno.amtzx)
+                                        if (m_viewXY.m_map.m_mapType == global::tasno.None)
                                         {
                                             amxvv();
                                             amxvw();
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (m_fillBackground != null)
                     {
-                        m_rd.Clear(m_fillBackground.amvlw, 1.0f, 0);
+                        m_rd.Clear(m_fillBackground.m_color, 1.0f, 0);
                     }
                     else
                     {
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (m_chartType == ActiveView.ViewXY)
                             {
                                 bool bIs2D = (m_viewXY.GetAll2DSeries().Count > 0);
-                                bool bIsMap = ((m_viewXY.m_map.m_mapType != global::tasno.amtzx) || (m_viewXY.m_map.m_listTileLayers.Count > 0));
+                                bool bIsMap = ((m_viewXY.m_map.m_mapType != global::tasno.None) || (m_viewXY.m_map.m_listTileLayers.Count > 0));
 
                                 // A map flagged with a faulty size is zoomed to fit before
                                 // drawing.
@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (features[8] > 0 || features[9] > 0)
                                 {
                                     amxuv();
-                                    m_viewXY.anabw = global::tasno.amtzx;
+                                    m_viewXY.anabw = global::tasno.None;
                                     if (features[8] < 1)
                                     {
                                         if (bIs2D)
@@ -815,9 +815,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.EnableAntiAlias(1 < m_renderOptions.m_uiAntiAliasLevel);
                         m_rd.anggs(
                             new ElvaRo.RenderingDefinitions.RectangleRD(
-                            amxgg,
+                            m_iMarginLeft,
                             amxgh,
-                            m_iClientSizeW - amxgg - amxgi,
+                            m_iClientSizeW - m_iMarginLeft - amxgi,
                             m_iClientSizeH - amxgh - amxgj));
                         m_rd.EnableAntiAlias(false);
                         m_rd.DisableStencil(); // clear to black before overlay
@@ -906,7 +906,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            amxpa(MessageSeverity.RecoverableError, MessageType.NullReference, ex.Source, ex.Message, ex.StackTrace, false, ex);
+                            HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, ex.Source, ex.Message, ex.StackTrace, false, ex);
                         }
                     }
                     else if (ex is SharpDX.SharpDXException)
@@ -917,26 +917,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // message types. Every SharpDX error ends with amxmf.
                         if (ce != null)
                         {
-                            amxpa(MessageSeverity.RecoverableError, MessageType.ShaderLoadingFailed, ce.Source, ce.Message, ex.StackTrace, false, ex);
+                            HandleChartMessage(MessageSeverity.RecoverableError, MessageType.ShaderLoadingFailed, ce.Source, ce.Message, ex.StackTrace, false, ex);
                         }
                         else if (se != null && se.ResultCode == new SharpDX.Result(0x8007000Eu))
                         {
-                            amxpa(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, se.Source, se.Message, ex.StackTrace, false, se);
+                            HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, se.Source, se.Message, ex.StackTrace, false, se);
                         }
                         else
                         {
-                            amxpa(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, C_ERROR_REINITIALIZATION + ex.Message, ex.StackTrace, false, ex);
+                            HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, C_ERROR_REINITIALIZATION + ex.Message, ex.StackTrace, false, ex);
                         }
                         amxmf();
                     }
                     else if (ex is global::tasoq)
                     {
-                        amxpa(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, C_ERROR_REINITIALIZATION + ex.Message, ex.StackTrace, false, ex);
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, C_ERROR_REINITIALIZATION + ex.Message, ex.StackTrace, false, ex);
                         amxmf();
                     }
                     else
                     {
-                        amxpa(MessageSeverity.RecoverableError, MessageType.Unknown, ex.Source, ex.Message, ex.StackTrace, false, ex);
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.Unknown, ex.Source, ex.Message, ex.StackTrace, false, ex);
                     }
                 }
 
@@ -1005,7 +1005,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 // An entry without a delegate is dropped with a warning, and the
                                 // loop continues with the remaining entries.
-                                amxpa(MessageSeverity.Warning, MessageType.EventSystemError, this, "Invalid event elements in event list to raise. Check sequence in code.", "", false);
+                                HandleChartMessage(MessageSeverity.Warning, MessageType.EventSystemError, this, "Invalid event elements in event list to raise. Check sequence in code.", "", false);
                             }
                         }
                         if (!bDispatcherAccess)
@@ -1246,11 +1246,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public void HighqualityFontConflictCheck()
         {
-            if (m_renderOptions != null && m_renderOptions.m_fontsQuality == FontsRenderingQuality.High && m_fillBackground != null && m_fillBackground.amvlw.A == 0 && amxck == FeatureNumberViewPie3D)
+            if (m_renderOptions != null && m_renderOptions.m_fontsQuality == FontsRenderingQuality.High && m_fillBackground != null && m_fillBackground.m_color.A == 0 && amxck == FeatureNumberViewPie3D)
             {
                 if (!amxdo)
                 {
-                    amxpa(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "Using 3D:s might cause errors with high quality font and transparent background.\r\nHigh quality font disabled automatically.", "", false);
+                    HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "Using 3D:s might cause errors with high quality font and transparent background.\r\nHigh quality font disabled automatically.", "", false);
                     amxdo = true;
                 }
             }
@@ -1267,7 +1267,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             amxku();
             m_iClientSizeW = (int)((double)(width) * amxbu); // This screen metrics scaling step is what we want.
-            m_iClientSizeH = (int)((double)(height) * amxbv);
+            m_iClientSizeH = (int)((double)(height) * m_fDPIYCoeff);
         }
         #endregion
     }

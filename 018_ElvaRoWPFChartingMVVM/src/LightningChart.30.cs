@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// Any other vertical alignment anchors the title at a data value converted to a
 				// screen Y through the axis.
-				titleY = axis.anapc(title.m_dAlignToValue);
+				titleY = axis.ValueToCoordNonDPI(title.m_dAlignToValue);
 				alignVertical = Alignment.Center;
 			}
 			Alignment alignHorizontal;
@@ -77,14 +77,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			PointFloat position = new PointFloat(titleX, (int)(titleY + 0.5f));
 			// The text size must be measured before CalculateTitlePosition, because that method
 			// centres the title by subtracting half of amvlr.Width.
-			if (title.amzco)
+			if (title.m_bDraggedByUser)
 			{
 				title.amvlr = amxcp(title.m_strTitleText, title.amuxw);
 				position = CalculateTitlePosition(title, ref alignVertical, ref alignHorizontal);
 			}
 			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem renderInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText,
 			position,
-			title.amuxw, title.amvlw,
+			title.amuxw, title.m_color,
 			(global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, 
 			(global::ElvaRo.RenderingDefinitions.Alignment)alignVertical, 
 			title.m_dAngle, ref title.amvlr);
@@ -105,9 +105,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			alignVertical = Alignment.Center;
 			PointFloat position;
-			position = new PointFloat(title.amzbx + title.amzbz, 
-			                        title.amzby + title.amzca);
-			if (!ChartTools.amyov(title.amzcn.X))
+			position = new PointFloat(title.amzbx + title.m_iMouseMoveOffsetFromDownX, 
+			                        title.amzby + title.m_iMouseMoveOffsetFromDownY);
+			if (!ChartTools.IsNaN(title.m_pointMouseMoveValuePosition.X))
 			{
 			  	// This is a fraction of the height above the bottom margin. With height 600,
 			  	// bottom margin 50 and amzcf 0.5, the value is 275.
@@ -118,12 +118,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 				    axisX = m_viewXY.m_listXAxes[0];
 				}
 				bool lockAutoPosition = false;
-				if (title.amynb is SeriesBaseXY)
+				if (title.m_owner is SeriesBaseXY)
 				{
-				    SeriesBaseXY series = (title.amynb as SeriesBaseXY);
-					if (series.amzcp != null)
+				    SeriesBaseXY series = (title.m_owner as SeriesBaseXY);
+					if (series.m_axisX != null)
 					{
-					    axisX = series.amzcp;
+					    axisX = series.m_axisX;
 					}
 					if (axisX == null)
 					{
@@ -131,9 +131,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					    // point.
 					    return default(PointFloat);
 					}
-					if (series.amzcq != null)
+					if (series.m_axisY != null)
 					{
-					    positionY = series.amzcq.anapc(title.amzcn.Y);
+					    positionY = series.m_axisY.ValueToCoordNonDPI(title.m_pointMouseMoveValuePosition.Y);
 					}
 					else
 					{
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 				    // The title is centred on the data X. With the axis at 400 and a width of 80,
 				    // X is 360.
-				    position = new PointFloat(axisX.anapc(title.amzcn.X, false, null) - title.amvlr.Width / 2, positionY);
+				    position = new PointFloat(axisX.ValueToCoordNonDPI(title.m_pointMouseMoveValuePosition.X, false, null) - title.amvlr.Width / 2, positionY);
 				}
 				else if (title.amzcc)
 				{
@@ -173,9 +173,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					if (m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0)
 				    {
-				        positionY = m_viewXY.m_listYAxes[0].anapc(title.amzcn.Y);
+				        positionY = m_viewXY.m_listYAxes[0].ValueToCoordNonDPI(title.m_pointMouseMoveValuePosition.Y);
 				    }
-				    position = new PointFloat(axisX.anapc(title.amzcn.X, false, null) - title.amvlr.Width / 2, positionY);
+				    position = new PointFloat(axisX.ValueToCoordNonDPI(title.m_pointMouseMoveValuePosition.X, false, null) - title.amvlr.Width / 2, positionY);
 
 				}
 			}
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				alignHorizontal = Alignment.Far;
 			}
 			// amwyx grows by one for each title being dragged in this pass.
-			if (title.amzbq == UserInteractiveObject.InteractionState.Drag)
+			if (title.m_interactionState == UserInteractiveObject.InteractionState.Drag)
 			{
 				amwyx++;
 			}
@@ -278,8 +278,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The pixel length of a step is the distance between the screen positions of the step
 			// value and zero. For example, if 0 maps to 300 and 10 maps to 250, the height is 50.
 			// The sign depends on axis direction, so only the magnitude is kept.
-			int scaleWidth = (int)(axisX.anapc(axisY.m_miniScale.anajd, false, null) - axisX.anapc(0, false, null));
-			int scaleHeight = (int)(axisY.anapc(axisY.m_miniScale.anaje) - axisY.anapc(0));
+			int scaleWidth = (int)(axisX.ValueToCoordNonDPI(axisY.m_miniScale.anajd, false, null) - axisX.ValueToCoordNonDPI(0, false, null));
+			int scaleHeight = (int)(axisY.ValueToCoordNonDPI(axisY.m_miniScale.anaje) - axisY.ValueToCoordNonDPI(0));
 
             if (scaleWidth < 0)
 			{
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			    scaleHeight = -scaleHeight;
 			}
 			int scaleX = 0; float scaleY = 0;
-			if (ChartTools.amyov(axisY.m_miniScale.anajh))
+			if (ChartTools.IsNaN(axisY.m_miniScale.anajh))
 			{
 				if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
@@ -311,15 +311,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else
 				{
-					scaleX = (int)axisX.anapc(axisY.m_miniScale.anajh, false, null);
+					scaleX = (int)axisX.ValueToCoordNonDPI(axisY.m_miniScale.anajh, false, null);
 				}
 				scaleX += offsetX;
 			}
 			else
 			{
-				scaleX = (int)axisX.anapc(axisY.m_miniScale.anajh, false, null);
+				scaleX = (int)axisX.ValueToCoordNonDPI(axisY.m_miniScale.anajh, false, null);
 			}
-			if (ChartTools.amyov(axisY.m_miniScale.anaji))
+			if (ChartTools.IsNaN(axisY.m_miniScale.anaji))
 			{
 				if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{
@@ -339,14 +339,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else
 				{
-					scaleY = axisY.anapc(axisY.m_miniScale.anaji);
+					scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.anaji);
 				}
 				scaleX += offsetX;
 				scaleY += offsetY;
 			}
 			else
 			{
-				scaleY = axisY.anapc(axisY.m_miniScale.anaji);
+				scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.anaji);
 			}
 
 			// Ticks overhang the bar by tickLength on each side. A thickness of 3 gives a tickSize
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (axisY.m_scaleType == ScaleType.Logarithmic)
 				{
-					amxpa(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, tastd.anfys(74028));
+					HandleChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, tastd.anfys(74028));
 				}
 				else
 				{
@@ -369,10 +369,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						barHeight -= lineWidth;
 					}
-					amxhg.FillRectangle(new RectangleRD(scaleX, scaleY + lineWidth, axisY.m_miniScale.m_iThickness, barHeight), axisY.m_miniScale.amvlw);
+					m_rdGDI.FillRectangle(new RectangleRD(scaleX, scaleY + lineWidth, axisY.m_miniScale.m_iThickness, barHeight), axisY.m_miniScale.m_color);
 					// The tick is centred on the bar. With thickness 3 and tickSize 7, integer
 					// division puts it at scaleX - 2.
-					amxhg.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY, tickSize, lineWidth), axisY.m_miniScale.amvlw);
+					m_rdGDI.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY, tickSize, lineWidth), axisY.m_miniScale.m_color);
 					int endTickWidth = tickLength;
 					// The end tick spans the full tickSize when no X bar joins it or in Center
 					// direction. Otherwise it spans only tickLength and meets the X bar.
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						endTickWidth = tickSize;
 					}
-					amxhg.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth, endTickWidth, lineWidth), axisY.m_miniScale.amvlw);
+					m_rdGDI.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth, endTickWidth, lineWidth), axisY.m_miniScale.m_color);
 					
 					if (axisY.m_miniScale.m_labelY.m_bVisible)
 					{
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						global::ElvaRo.RenderingDefinitions.SharedFont labelFont = axisY.m_miniScale.m_labelY.amuxw;
 						global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY.m_miniScale.m_labelY, null, labelText,
 						                                               new PointFloat(labelX, labelY), labelFont,
-						                                               axisY.m_miniScale.m_labelY.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
+						                                               axisY.m_miniScale.m_labelY.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
 						                                               axisY.m_miniScale.m_labelY.m_dAngle,
 						                                               ref axisY.m_miniScale.m_labelY.amvlr);
 						renderInfos.AddRange(axisY.m_miniScale.m_labelY.m_shadow.amzru(labelInfo));
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						axisY.m_miniScale.m_labelY.amvlr = amxcp(labelText, axisY.m_miniScale.m_labelY.amuxw);
                         PointFloat labelCenter = amxqe(labelInfo, amxcp);
 					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelY.amvlr.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelY.amvlr.Height / 2, axisY.m_miniScale.m_labelY.amvlr.Width, axisY.m_miniScale.m_labelY.amvlr.Height);
-					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelY.m_dAngle, axisY.m_miniScale.m_labelY.m_border.m_style, (float)axisY.m_miniScale.m_labelY.m_border.m_dWidth, axisY.m_miniScale.m_labelY.m_border.amyme, axisY.m_miniScale.m_labelY.m_border.amymf);
+					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelY.m_dAngle, axisY.m_miniScale.m_labelY.m_border.m_style, (float)axisY.m_miniScale.m_labelY.m_border.m_dWidth, axisY.m_miniScale.m_labelY.m_border.m_color1, axisY.m_miniScale.m_labelY.m_border.m_color2);
 					}
 				}
 			}
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 			    if (axisX.m_scaleType == ScaleType.Logarithmic)
 			    {
-			        amxpa(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, tastd.anfys(74094));
+			        HandleChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, tastd.anfys(74094));
 			    }
 			    else
 			    {
@@ -457,12 +457,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			            startTickY = barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2;
 			            startTickHeight = tickSize;
 			        }
-			        amxhg.FillRectangle(new RectangleRD(barX, barY, barWidth, axisY.m_miniScale.m_iThickness), axisY.m_miniScale.amvlw);
+			        m_rdGDI.FillRectangle(new RectangleRD(barX, barY, barWidth, axisY.m_miniScale.m_iThickness), axisY.m_miniScale.m_color);
 			        if (drawStartTick)
 			        {
-			            amxhg.FillRectangle(new RectangleRD(scaleX, startTickY, lineWidth, startTickHeight), axisY.m_miniScale.amvlw);
+			            m_rdGDI.FillRectangle(new RectangleRD(scaleX, startTickY, lineWidth, startTickHeight), axisY.m_miniScale.m_color);
 			        }
-			        amxhg.FillRectangle(new RectangleRD(scaleX + scaleWidth - lineWidth, barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, lineWidth, tickSize), axisY.m_miniScale.amvlw);
+			        m_rdGDI.FillRectangle(new RectangleRD(scaleX + scaleWidth - lineWidth, barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, lineWidth, tickSize), axisY.m_miniScale.m_color);
 			        
 			        if (axisY.m_miniScale.m_labelX.m_bVisible)
 			        {
@@ -486,15 +486,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 			            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = axisY.m_miniScale.m_labelX.amuxw;
 			            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY.m_miniScale.m_labelX, null, labelText,
 			                                                           new PointFloat(labelX, labelY), labelFont,
-			                                                           axisY.m_miniScale.m_labelX.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
+			                                                           axisY.m_miniScale.m_labelX.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
 			                                                           axisY.m_miniScale.m_labelX.m_dAngle,
 			                                                           ref axisY.m_miniScale.m_labelX.amvlr);
 			            renderInfos.AddRange(axisY.m_miniScale.m_labelX.m_shadow.amzru(labelInfo));
 			            renderInfos.Add(labelInfo);
-			            axisY.m_miniScale.m_labelX.amvlr = amxhg.MeasureText(labelText, axisY.m_miniScale.m_labelX.amuxw);
+			            axisY.m_miniScale.m_labelX.amvlr = m_rdGDI.MeasureText(labelText, axisY.m_miniScale.m_labelX.amuxw);
                         PointFloat labelCenter = amxqe(labelInfo, amxcp);
 					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelX.amvlr.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelX.amvlr.Height / 2, axisY.m_miniScale.m_labelX.amvlr.Width, axisY.m_miniScale.m_labelX.amvlr.Height);
-					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style, (float)axisY.m_miniScale.m_labelX.m_border.m_dWidth, axisY.m_miniScale.m_labelX.m_border.amyme, axisY.m_miniScale.m_labelX.m_border.amymf);
+					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style, (float)axisY.m_miniScale.m_labelX.m_border.m_dWidth, axisY.m_miniScale.m_labelX.m_border.m_color1, axisY.m_miniScale.m_labelX.m_border.m_color2);
 					}
 				}
 			}
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		internal void DrawRectangle(RectangleRD rect, PointFloat rotationCenter, Fill fill, bool useClip, RectangleRD clipRect, double angle, BorderType borderType, float borderWidth, ColorRD borderColor, ColorRD borderColor2)
 		{
-			if (amxhg == null)
+			if (m_rdGDI == null)
 			{
 				return;
 			}
@@ -517,8 +517,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			RectangleRD previousClip = amxhk;
 			if (useClip)
 			{
-				previousClip = amxhg.GetClipRect();
-				amxhg.SetClipRect(clipRect);
+				previousClip = m_rdGDI.GetClipRect();
+				m_rdGDI.SetClipRect(clipRect);
 			}
 			if (fill.m_enumStyle != RectFillStyle.None)
 			{
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			SizeFloat size = new SizeFloat(rect.Width, rect.Height);
 			if (borderType != BorderType.None && 0 < borderWidth)
 			{
-				amxhg.DrawBorder(rect, 
+				m_rdGDI.DrawBorder(rect, 
 				            rotationCenter,
                             angle,
 				            borderType, 
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (useClip)
 			{
-				amxhg.SetClipRect(previousClip);
+				m_rdGDI.SetClipRect(previousClip);
 			}
 			// The bitmap texture is drawn after the fill and the border.
 			if (fill.m_enumStyle == RectFillStyle.Bitmap)
@@ -562,8 +562,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RectangleRD bitmapClip = RectangleRD.Empty;
 				if (useClip)
 				{
-					bitmapClip = amxhg.GetClipRect();
-					amxhg.SetClipRect(previousClip);
+					bitmapClip = m_rdGDI.GetClipRect();
+					m_rdGDI.SetClipRect(previousClip);
 				}
 				float borderInset = 0;
 				// An inner border insets the bitmap by the border width, keeping the texture
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					                                       MathRoutines.DegreesAsRadians(angle));
                     rectCenter.X += (int)rotatedOffset.X;
                     rectCenter.Y -= (int)rotatedOffset.Y;
-                    amxhg.DrawBitmapFill(new PointFloat(0.5f, 0.5f), 
+                    m_rdGDI.DrawBitmapFill(new PointFloat(0.5f, 0.5f), 
 					                         rectCenter,
 					                         size,
                                              fill.m_bitmapFill, angle, borderInset);
@@ -592,7 +592,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				else
 				{
                  	PointFloat rectCenter = new PointFloat(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
-					amxhg.DrawBitmapFill(rotationCenter,
+					m_rdGDI.DrawBitmapFill(rotationCenter,
 					                     rectCenter,
 					                     size,
                                          fill.m_bitmapFill,
@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 			    if (useClip)
 			    {
-			        amxhg.SetClipRect(bitmapClip);
+			        m_rdGDI.SetClipRect(bitmapClip);
 			    }
 			}
 		}
@@ -618,33 +618,33 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void DrawGraphBorder()
 		{
 		    LineStyle lineStyle = new LineStyle(null);
-		    lineStyle.amvlw = m_activeView.m_tbMarginBorder.anaba;
+		    lineStyle.m_color = m_activeView.m_tbMarginBorder.anaba;
 			lineStyle.m_dWidth = 1; 
 			lineStyle.m_enumPattern = LinePattern.Solid;
 			lineStyle.m_enumAntiAliasing = LineAntialias.None;
-			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			
 			// Points form pairs for the top, bottom, left and right edges. Right - 1 and Bottom -
 			// 1 keep the lines on the last pixel column and row inside the area.
 			PointFloat[] points = new PointFloat[] 
 			{
-				new PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Top),
-				new PointFloat(m_viewXY.analx.Right - 1, m_viewXY.analx.Top),
-				new PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Bottom - 1),
-				new PointFloat(m_viewXY.analx.Right - 1, m_viewXY.analx.Bottom - 1),
-				new PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Top),
-				new PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Bottom - 1),
-				new PointFloat(m_viewXY.analx.Right - 1, m_viewXY.analx.Top),
-				new PointFloat(m_viewXY.analx.Right - 1, m_viewXY.analx.Bottom - 1),
+				new PointFloat(m_viewXY.m_drawRoundGraphRect.Left, m_viewXY.m_drawRoundGraphRect.Top),
+				new PointFloat(m_viewXY.m_drawRoundGraphRect.Right - 1, m_viewXY.m_drawRoundGraphRect.Top),
+				new PointFloat(m_viewXY.m_drawRoundGraphRect.Left, m_viewXY.m_drawRoundGraphRect.Bottom - 1),
+				new PointFloat(m_viewXY.m_drawRoundGraphRect.Right - 1, m_viewXY.m_drawRoundGraphRect.Bottom - 1),
+				new PointFloat(m_viewXY.m_drawRoundGraphRect.Left, m_viewXY.m_drawRoundGraphRect.Top),
+				new PointFloat(m_viewXY.m_drawRoundGraphRect.Left, m_viewXY.m_drawRoundGraphRect.Bottom - 1),
+				new PointFloat(m_viewXY.m_drawRoundGraphRect.Right - 1, m_viewXY.m_drawRoundGraphRect.Top),
+				new PointFloat(m_viewXY.m_drawRoundGraphRect.Right - 1, m_viewXY.m_drawRoundGraphRect.Bottom - 1),
 			};
-		    amxhg.DrawPrimitive(amxhg.CreateLine(points, true, lineStyle, false), true);
+		    m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(points, true, lineStyle, false), true);
             // The temporary line style is disposed once the lines are drawn.
             lineStyle.Dispose();
 		}
 
 		private void DrawGraphBackground()
 		{
-			FillRectangle(new RectangleRD(m_viewXY.analx.X, m_viewXY.analx.Y, m_viewXY.analx.Width, m_viewXY.analx.Height), m_viewXY.m_fillGraph, true);
+			FillRectangle(new RectangleRD(m_viewXY.m_drawRoundGraphRect.X, m_viewXY.m_drawRoundGraphRect.Y, m_viewXY.m_drawRoundGraphRect.Width, m_viewXY.m_drawRoundGraphRect.Height), m_viewXY.m_fillGraph, true);
 		}
 
 		private void DrawChartBackground()
@@ -660,10 +660,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// transform is put back afterwards.
 				if (amwyn == ElvaRo.Common.InternalEnums.Destination.Print)
 				{
-					System.Drawing.Drawing2D.Matrix transform = amxhg.m_graphics.Transform;
-					amxhg.m_graphics.ResetTransform();
+					System.Drawing.Drawing2D.Matrix transform = m_rdGDI.m_graphics.Transform;
+					m_rdGDI.m_graphics.ResetTransform();
 					FillRectangle(amwzs, m_fillBackground, false);
-					amxhg.m_graphics.Transform = transform;
+					m_rdGDI.m_graphics.Transform = transform;
 				}
 				else
 				{
@@ -680,7 +680,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private void FillRectangle(RectangleRD rect, Fill fill, bool clipToGraph)
 		{
-			if (amxhg == null || fill == null)
+			if (m_rdGDI == null || fill == null)
 			{
 				return;
 			}
@@ -691,14 +691,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			RectangleRD previousClip = amxhk;
 			if (clipToGraph)
 			{
-				previousClip = amxhg.GetClipRect();
-				amxhg.SetClipRect(m_viewXY.analy);
+				previousClip = m_rdGDI.GetClipRect();
+				m_rdGDI.SetClipRect(m_viewXY.analy);
 			}
 			PointFloat center = new PointFloat(0.5f, 0.5f);
 			RenderFill(rect, center, 0, fill, true);
 			if (clipToGraph)
 			{
-				amxhg.SetClipRect(previousClip);
+				m_rdGDI.SetClipRect(previousClip);
 			}
 		}
 
@@ -729,18 +729,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Other cases get a brush built from the centre and size.
 				if (angle % 90 == 0 && anchor.X == 0.5 && anchor.Y == 0.5)
 				{
-					brush = amxhg.CreateRectangle(rect, angle, fill.amvlw, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.amvlw : fill.amyxs, totalDirection);
+					brush = m_rdGDI.CreateRectangle(rect, angle, fill.m_color, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.m_color : fill.m_colorGradient, totalDirection);
 				}
 				else
 				{
-					brush = amxhg.CreateRectangle(gradientCenter, rectCenter, width, height, (float)angle, fill.amvlw, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.amvlw : fill.amyxs);
+					brush = m_rdGDI.CreateRectangle(gradientCenter, rectCenter, width, height, (float)angle, fill.m_color, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.m_color : fill.m_colorGradient);
 				}
 			}
 			else
 			{
-				brush = amxhg.CreateRectangle(rect, 0, fill.amvlw, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.amvlw : fill.amyxs, totalDirection);
+				brush = m_rdGDI.CreateRectangle(rect, 0, fill.m_color, fill.m_enumGradientFillType == GradientFillType.BottomToTop ? fill.m_color : fill.m_colorGradient, totalDirection);
 			}
-			amxhg.DrawPrimitive(brush, true);
+			m_rdGDI.DrawPrimitive(brush, true);
 		}
 
 		
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private void DrawLegendBoxes()
 		{
-			if (m_viewXY.m_listLegendBoxes == null || m_viewXY.m_listLegendBoxes.Count < 1 || amxhg == null)
+			if (m_viewXY.m_listLegendBoxes == null || m_viewXY.m_listLegendBoxes.Count < 1 || m_rdGDI == null)
 			{
 				return;
 			}
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				amycx(index);
 			}
 			m_viewXY.analy = savedGraphRect;
-			amxhg.SetClipRect(amxhk);
+			m_rdGDI.SetClipRect(amxhk);
 		}
     }
 }

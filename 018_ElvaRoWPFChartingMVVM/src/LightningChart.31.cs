@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             int top = legendBoxXY.anahs.amzlc;
             // The stored offset is applied only when amzco is false and an offset exists.
             // Otherwise the box stays at the position held in anahs.
-            if ( !legendBoxXY.amzco
+            if ( !legendBoxXY.m_bDraggedByUser
                 && legendBoxXY.m_offset != null )
             {
                 left += legendBoxXY.m_offset.X;
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     else if (source is PersistentSeriesRenderingIntensityLayer sourceLayer)
                                     {
-                                        baseColor = sourceLayer.m_titleItem.amvlw;
+                                        baseColor = sourceLayer.m_titleItem.m_color;
                                     }
                                 }
 
@@ -258,10 +258,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD renderedRect = amxzu( legendBoxXY, true );
                     if ( renderedRect.Height > 0f && renderedRect.Width > 0f )
                     {
-                        RectangleRD previousClip = amxhg.GetClipRect();
-                        amxhg.SetClipRect( renderedRect );
-                        amxhg.DrawTexts( renderItems );
-                        amxhg.SetClipRect( previousClip );
+                        RectangleRD previousClip = m_rdGDI.GetClipRect();
+                        m_rdGDI.SetClipRect( renderedRect );
+                        m_rdGDI.DrawTexts( renderItems );
+                        m_rdGDI.SetClipRect( previousClip );
                     }
 
                     // renderItems holds disposable items created for this pass only, so they are
@@ -317,8 +317,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         new PointFloat( textX, textY ),
                                         legendBoxXY.anahs.amzlw,
                                         legendBoxXY.anahr,
-                                        global::ElvaRo.RenderingDefinitions.Alignment.amutv,
-                                        global::ElvaRo.RenderingDefinitions.Alignment.amutv,
+                                        global::ElvaRo.RenderingDefinitions.Alignment.Far,
+                                        global::ElvaRo.RenderingDefinitions.Alignment.Far,
                                         0.0,
                                         ref items[ itemIndex ].amvlr );
                                     // The item keeps the full measured size, not the clipped one.
@@ -377,10 +377,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD renderedRect = amxzu( legendBoxXY, true );
                     if ( renderedRect.Height > 0f && renderedRect.Width > 0f )
                     {
-                        RectangleRD previousClip = amxhg.GetClipRect();
-                        amxhg.SetClipRect( renderedRect );
-                        amxhg.DrawTexts( renderItems );
-                        amxhg.SetClipRect( previousClip );
+                        RectangleRD previousClip = m_rdGDI.GetClipRect();
+                        m_rdGDI.SetClipRect( renderedRect );
+                        m_rdGDI.DrawTexts( renderItems );
+                        m_rdGDI.SetClipRect( previousClip );
                     }
 
                     ExtensionsClass.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>( renderItems );
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The shadow is drawn before the panel so that the panel's fill and border paint
                 // over it. The temporary fill is disposed straight after use.
                 Fill shadowFill = new Fill( null );
-                shadowFill.amvlw = shadow.amvlw;
+                shadowFill.m_color = shadow.m_color;
                 shadowFill.m_enumStyle = RectFillStyle.ColorOnly;
                 shadowFill.m_enumGradientFillType = GradientFill.Solid;
                 amycu(
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The returned rectangle and the new clip exclude both padding and shadow. The
             // caller's previous clip is not restored here.
             renderedRect = new RectangleRD( x, y, width, height );
-            amxhg.SetClipRect( renderedRect );
+            m_rdGDI.SetClipRect( renderedRect );
         }
     }
 }

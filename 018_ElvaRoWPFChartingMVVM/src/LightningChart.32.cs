@@ -146,12 +146,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 FillLegendScaleRect(fillStyle, bandRect, fill, clipRectInt);
                 // The value from amwbt is saved and handed back to amwbu after the wireframe, so
                 // the drawing that follows sees it unchanged.
-                RectangleRD oldClip = this.amxhg.GetClipRect();
-                this.amxhg.SetClipRect(clipRect);
+                RectangleRD oldClip = this.m_rdGDI.GetClipRect();
+                this.m_rdGDI.SetClipRect(clipRect);
                 // bottom is the band's lower edge. The height is one less than the band's, so the
                 // preview stays on the band's own pixel rows.
                 DrawLegendWireframe(series, scaleX, offsetY + bandY + bandHeight, gridWidth, gridHeight, scaleWidth, bandHeight - 1f, steps, 0, reversed);
-                this.amxhg.SetClipRect(oldClip);
+                this.m_rdGDI.SetClipRect(oldClip);
             }
             // Draw thin band, if needed
             if (0f < bandGap)
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bandRect = new RectangleRD((float)(int)scaleX, (float)(int)(offsetY + bandY), (float)(int)scaleWidth, (float)(int)bandGap);
                 // The gap reuses the band's Fill, switched to a solid block in the colour amxly
                 // gives for this step.
-                fill.amvlw = amxly(series, steps, 0);
+                fill.m_color = amxly(series, steps, 0);
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
                 clipRect = new RectangleRD(bandRect.X, bandRect.Y, bandRect.Width, bandRect.Height);
@@ -248,10 +248,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD stepClipRectInt = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
                     m_viewXY.analy = stepClipRectInt;
                     FillLegendScaleRect(fillStyle, bandRect, fill, stepClipRectInt);
-                    RectangleRD stepOldClip = amxhg.GetClipRect();
-                    amxhg.SetClipRect(clipRect);
+                    RectangleRD stepOldClip = m_rdGDI.GetClipRect();
+                    m_rdGDI.SetClipRect(clipRect);
                     DrawLegendWireframe(series, scaleX, stepY + bandHeight, gridWidth, gridHeight, scaleWidth, bandHeight - 1f, steps, i, reversed);
-                    amxhg.SetClipRect(stepOldClip);
+                    m_rdGDI.SetClipRect(stepOldClip);
                 }
                 if (!reversed)
                 {
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (0f < bandGap && i < count - 1)
                 {
                     bandRect = new RectangleRD((float)(int)scaleX, (float)(int)stepY, (float)(int)scaleWidth, (float)(int)bandGap);
-                    fill.amvlw = amxly(series, steps, i);
+                    fill.m_color = amxly(series, steps, i);
 
                     fill.m_enumStyle = RectFillStyle.ColorOnly;
                     fill.m_enumGradientFillType = GradientFill.Solid;
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (amxzt(legendBox, ref clipRect, true))
             {
                 LineStyle lineStyle = new LineStyle(null);
-                lineStyle.amvlw = legendBoxSurfaces.amzzi;
+                lineStyle.m_color = legendBoxSurfaces.amzzi;
                 lineStyle.m_dWidth = borderWidth;
                 lineStyle.m_enumPattern = LinePattern.Solid;
                 lineStyle.m_enumAntiAliasing = LineAntialias.None;
@@ -405,10 +405,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     new PointFloat(left, bottom),
                     new PointFloat(left, top)
                 };
-                RectangleRD frameOldClip = amxhg.GetClipRect();
-                amxhg.SetClipRect(clipRect);
-                amxhg.DrawPrimitive(amxhg.CreateLine(points, polygon: true, lineStyle, checkLineVisibility: false), checkLineVisibility: true);
-                amxhg.SetClipRect(frameOldClip);
+                RectangleRD frameOldClip = m_rdGDI.GetClipRect();
+                m_rdGDI.SetClipRect(clipRect);
+                m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(points, polygon: true, lineStyle, checkLineVisibility: false), checkLineVisibility: true);
+                m_rdGDI.SetClipRect(frameOldClip);
                 lineStyle.Dispose();
             }
 
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 foreach (PolygonFillObject3D item in list)
                 {
-                    amxhg.DrawPrimitive(item, checkLineVisibility: true);
+                    m_rdGDI.DrawPrimitive(item, checkLineVisibility: true);
                 }
             }
         }
@@ -497,10 +497,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD checkboxRect = new RectangleRD(left, top, legendBox.amzvu, legendBox.amzvu);
                 if (amxzt(legendBox, ref checkboxRect, doOffset: true))
                 {
-                    RectangleRD oldClip = amxhg.GetClipRect();
-                    amxhg.SetClipRect(checkboxRect);
-                    amxhg.DrawCheckBox(left, top, legendBox.amzvu, legendBox.amzve, isChecked, legendBox.amzuy, legendBox.amzuz);
-                    amxhg.SetClipRect(oldClip);
+                    RectangleRD oldClip = m_rdGDI.GetClipRect();
+                    m_rdGDI.SetClipRect(checkboxRect);
+                    m_rdGDI.DrawCheckBox(left, top, legendBox.amzvu, legendBox.amzve, isChecked, legendBox.amzuy, legendBox.amzuz);
+                    m_rdGDI.SetClipRect(oldClip);
                 }
             }
         }
@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private List<PolygonFillObject3D> CreateLegendWireframe(float x, float bottom, float width, float height, LineStyle wireframeLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, float gridWidth, float gridHeight, bool gradient, bool reversed)
         {
             LineStyle lineStyle = new LineStyle(null);
-            lineStyle.amvlw = wireframeLineStyle.amvlw;
+            lineStyle.m_color = wireframeLineStyle.m_color;
             lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
             lineStyle.amyyx = MapRenderingPattern.Line;
             lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the copied colour stays.
             if (wireframeType == SurfaceWireframeType3D.WireframePalettedByY && stepIndex < steps.Count)
             {
-                lineStyle.amvlw = steps[stepIndex].amvlw;
+                lineStyle.m_color = steps[stepIndex].m_color;
             }
             List<PolygonFillObject3D> list = null;
             switch (wireframeType)
@@ -529,11 +529,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 case SurfaceWireframeType3D.Dots:
                     // Dot previews get the width less half a grid step. Plain dots never use
                     // palette colours.
-                    list = amydp(diagonal: false, x, bottom - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.amvlw, steps, stepIndex, polyDefinedColors: false, reversed);
+                    list = amydp(diagonal: false, x, bottom - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, polyDefinedColors: false, reversed);
                     break;
                 case SurfaceWireframeType3D.DotsPalettedByY:
                 case SurfaceWireframeType3D.DotsPalettedByValue:
-                    list = amydp(diagonal: false, x, bottom - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.amvlw, steps, stepIndex, gradient, reversed);
+                    list = amydp(diagonal: false, x, bottom - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, gradient, reversed);
                     break;
                 case SurfaceWireframeType3D.DotsSourcePointColored:
                     list = amydo(diagonal: false, x, bottom - height, width - gridWidth / 2f, height, gridWidth, gridHeight);
@@ -561,13 +561,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         private List<PolygonFillObject3D> CreateLegendWireframe(float x, float bottom, float width, float height, float gridWidth, float gridHeight, LineStyle wireframeLineStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, float spacingX, float spacingY, bool gradient, bool reversed)
         {
             LineStyle lineStyle = new LineStyle(null);
-            lineStyle.amvlw = wireframeLineStyle.amvlw;
+            lineStyle.m_color = wireframeLineStyle.m_color;
             lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
             lineStyle.amyyx = MapRenderingPattern.Line;
             lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
             if (wireframeType == WaterfallWireframeType.WireframePalettedByY)
             {
-                lineStyle.amvlw = steps[stepIndex].amvlw;
+                lineStyle.m_color = steps[stepIndex].m_color;
             }
             List<PolygonFillObject3D> list = null;
             switch (wireframeType)
@@ -620,13 +620,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Vertical line
                 LineStyle lineStyle = new LineStyle(null);
-                lineStyle.amvlw = startColor.amvqe(endColor, percent);
+                lineStyle.m_color = startColor.amvqe(endColor, percent);
                 lineStyle.m_enumAntiAliasing = wireframeLineStyle.m_enumAntiAliasing;
                 lineStyle.amyyx = wireframeLineStyle.amyyx;
                 lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
                 lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
                 lineStyle.m_iPatternScale = wireframeLineStyle.m_iPatternScale;
-                list.Add(amxhg.CreateLine(new PointFloat[2] { point, point2 }, polygon: true, lineStyle, checkLineVisibility: false));
+                list.Add(m_rdGDI.CreateLine(new PointFloat[2] { point, point2 }, polygon: true, lineStyle, checkLineVisibility: false));
                 lineStyle.Dispose();
             }
             float lineY = bottom;
@@ -657,13 +657,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Horizontal lines
                     LineStyle lineStyle2 = new LineStyle(null);
-                    lineStyle2.amvlw = startColor.amvqe(endColor, segmentPercent);
+                    lineStyle2.m_color = startColor.amvqe(endColor, segmentPercent);
                     lineStyle2.m_enumAntiAliasing = wireframeLineStyle.m_enumAntiAliasing;
                     lineStyle2.amyyx = wireframeLineStyle.amyyx;
                     lineStyle2.m_enumPattern = wireframeLineStyle.m_enumPattern;
                     lineStyle2.m_dWidth = wireframeLineStyle.m_dWidth;
                     lineStyle2.m_iPatternScale = wireframeLineStyle.m_iPatternScale;
-                    list.Add(amxhg.CreateLine(new PointFloat[2] { point, point2 }, polygon: true, lineStyle2, checkLineVisibility: false));
+                    list.Add(m_rdGDI.CreateLine(new PointFloat[2] { point, point2 }, polygon: true, lineStyle2, checkLineVisibility: false));
                     lineStyle2.Dispose();
                 }
                 lineY -= stepY;
@@ -681,8 +681,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         private List<PolygonFillObject3D> CreatePalettedWireframe(float x, float bottom, float width, float height, float stepX, float stepY, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, LineStyle wireframeLineStyle, bool gradient, bool reversed)
         {
             List<PolygonFillObject3D> list = new List<PolygonFillObject3D>();
-            ColorRD topColor = steps[stepIndex].amvlw;
-            ColorRD bottomColor = ((1 <= stepIndex) ? steps[stepIndex - 1].amvlw : topColor);
+            ColorRD topColor = steps[stepIndex].m_color;
+            ColorRD bottomColor = ((1 <= stepIndex) ? steps[stepIndex - 1].m_color : topColor);
             double lineIndex = 0.0;
             double lineCount = (double)height / (double)stepY;
             // A plain wireframe ignores the palette and the gradient and uses the style's own
@@ -690,13 +690,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (wireframeType == SurfaceWireframeType3D.Wireframe)
             {
                 gradient = false;
-                topColor = wireframeLineStyle.amvlw;
+                topColor = wireframeLineStyle.m_color;
             }
             else if (wireframeType == SurfaceWireframeType3D.WireframePalettedByY || wireframeType == SurfaceWireframeType3D.WireframePalettedByValue)
             {
                 // The non-gradient path draws with wireframeLineStyle, so its colour is set to the
                 // step colour here. Reversed bands run top-down, so the blend ends are swapped.
-                wireframeLineStyle.amvlw = topColor;
+                wireframeLineStyle.m_color = topColor;
                 if (reversed)
                 {
                     ColorRD swapColor = topColor;
@@ -733,13 +733,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         points[0] = new PointFloat(lineX, lineY);
                         points[1] = new PointFloat(lineX, lineY - stepY);
                         LineStyle lineStyle = new LineStyle(null);
-                        lineStyle.amvlw = bottomColor.amvqe(topColor, percent);
+                        lineStyle.m_color = bottomColor.amvqe(topColor, percent);
                         lineStyle.m_enumAntiAliasing = wireframeLineStyle.m_enumAntiAliasing;
                         lineStyle.amyyx = wireframeLineStyle.amyyx;
                         lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
                         lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
                         lineStyle.m_iPatternScale = wireframeLineStyle.m_iPatternScale;
-                        list.Add(amxhg.CreateLine(points, polygon: true, lineStyle, checkLineVisibility: false));
+                        list.Add(m_rdGDI.CreateLine(points, polygon: true, lineStyle, checkLineVisibility: false));
                         lineIndex += 1.0;
                         lineStyle.Dispose();
                     }
@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     points[0] = new PointFloat(lineX, bottom);
                     points[1] = new PointFloat(lineX, bottom - height);
-                    list.Add(amxhg.CreateLine(points, polygon: true, wireframeLineStyle, checkLineVisibility: false));
+                    list.Add(m_rdGDI.CreateLine(points, polygon: true, wireframeLineStyle, checkLineVisibility: false));
                 }
             }
             lineIndex = 0.0;
@@ -767,14 +767,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     double rowPercent = 100.0 * lineIndex / lineCount;
 
-                    lineStyle2.amvlw = bottomColor.amvqe(topColor, rowPercent);
-                    list.Add(amxhg.CreateLine(points, polygon: true, lineStyle2, checkLineVisibility: false));
+                    lineStyle2.m_color = bottomColor.amvqe(topColor, rowPercent);
+                    list.Add(m_rdGDI.CreateLine(points, polygon: true, lineStyle2, checkLineVisibility: false));
                     lineIndex += 1.0;
                 }
                 else
                 {
-                    lineStyle2.amvlw = wireframeLineStyle.amvlw;
-                    list.Add(amxhg.CreateLine(points, polygon: true, lineStyle2, checkLineVisibility: false));
+                    lineStyle2.m_color = wireframeLineStyle.m_color;
+                    list.Add(m_rdGDI.CreateLine(points, polygon: true, lineStyle2, checkLineVisibility: false));
                 }
                 lineStyle2.Dispose();
             }
@@ -797,8 +797,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int i = 0; i < ColorSpectrumArray.Length - 1; i++)
                 {
                     RectangleRD segmentRect = new RectangleRD(segmentX, rect.Y, segmentWidth, rect.Height);
-                    fill.amvlw = ColorSpectrumArray[i];
-                    fill.amyxs = ColorSpectrumArray[i + 1];
+                    fill.m_color = ColorSpectrumArray[i];
+                    fill.m_colorGradient = ColorSpectrumArray[i + 1];
                     amycu(segmentRect, fill, drawBehind: true);
                     segmentX += segmentWidth;
                 }

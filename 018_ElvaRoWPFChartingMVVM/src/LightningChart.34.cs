@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Incomplete event data is logged and handed to the base class unprocessed.
             if (e == null || e.DeltaManipulation == null || e.Device == null || e.Manipulators == null)
             {
-                amxpa(MessageSeverity.Information, MessageType.InvalidPropertySetting, global::tastd.anfys(72877), global::tastd.anfys(72909), null, false, null);
+                HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, global::tastd.anfys(72877), global::tastd.anfys(72909), null, false, null);
                 base.OnManipulationDelta(e);
                 return;
             }
@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // More than two manipulators are logged and then handled as two.
             if (manipulatorCount > 2)
             {
-                amxpa(MessageSeverity.Information, MessageType.InvalidPropertySetting, global::tastd.anfys(72825), global::tastd.anfys(73100), null, false, null);
+                HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, global::tastd.anfys(72825), global::tastd.anfys(73100), null, false, null);
                 manipulatorCount = 2;
             }
 
@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 amxdh.X -= (float)(translation.X * amxbu);
             }
-            amxdh.Y += (float)(translation.Y * amxbv);
+            amxdh.Y += (float)(translation.Y * m_fDPIYCoeff);
 
             // Throttle so changes are applied at most every 20 ms. Scale and translation were
             // already accumulated above, so deltas skipped here carry into the next applied one.

@@ -18,23 +18,23 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Frees unmanaged resources allocated for drawing.
         /// </summary>
-        internal void FreeUnmanagedResources(global::tasnp cleanupMode)
+        internal void FreeUnmanagedResources(global::FreeDrawDataReason cleanupMode)
         {
             // View resources are freed only while m_rd exists. The background fill and amxfg below
             // are freed in every case.
             if (m_rd != null)
             {
-                global::tasnc.amwhv(this, ref amwzw);
+                global::tasnc.DisposeTexture(this, ref amwzw);
 
                 // ViewXY.
-                bool bDeviceLost = cleanupMode == global::tasnp.amwky || cleanupMode == global::tasnp.amwkz;
+                bool bDeviceLost = cleanupMode == global::FreeDrawDataReason.amwky || cleanupMode == global::FreeDrawDataReason.amwkz;
                 // The cleanup modes amwky and amwkz both count as a lost device. That flag decides
                 // how marker data and view data are released.
                 if (m_viewXY != null)
                 {
                     m_viewXY.anbcg();
                     m_viewXY.amxmd(bDeviceLost);
-                    m_viewXY.amyxu(cleanupMode);
+                    m_viewXY.FreeDrawData(cleanupMode);
 
                     if (m_viewXY.m_listChartEventMarkers != null)
                     {
@@ -45,13 +45,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // anghq is called on it.
                             if (bDeviceLost)
                             {
-                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref emarker.amtxb);
+                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref emarker.m_dd);
                             }
                             else
                             {
-                                if (emarker.amtxb != null)
+                                if (emarker.m_dd != null)
                                 {
-                                    emarker.amtxb.anghq();
+                                    emarker.m_dd.MarkVertexDataDirty();
                                 }
                             }
                         }
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     else
                     if (method == null || target == null)
                     {
-                        amxpa(MessageSeverity.RecoverableError, MessageType.EventSystemError, "Cannot invoke event handler method for event", "t== null or eventDelegate==null", new StackTrace().ToString(), false, null);
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EventSystemError, "Cannot invoke event handler method for event", "t== null or eventDelegate==null", new StackTrace().ToString(), false, null);
                     }
                     else
                     {
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 catch (TargetInvocationException)
                 {
-                    amxpa(MessageSeverity.RecoverableError, MessageType.EventSystemError, "Cannot invoke event handler method for event", "Method.Invoke failed.", new StackTrace().ToString(), false, null);
+                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EventSystemError, "Cannot invoke event handler method for event", "Method.Invoke failed.", new StackTrace().ToString(), false, null);
                 }
             }
             return true;
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             array[1].Y = 200f;
             array[2].X = 202f;
             array[2].Y = 202f;
-            m_rd.DrawPolyLine(array, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, ColorRD.Black.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil);
+            m_rd.DrawPolyLine(array, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, ColorRD.Black.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded);
         }
 
         /// <summary>
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (amxav == null)
             {
-                amxav = global::taspg.amwqd(global::taspf.amyus);
+                amxav = global::DefaultFonts.Create(global::FontUsage.amyus);
             }
             PointFloat location;
             if (amxac == null)
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // its height. Without a logo it sits at the canvas center.
                 location = new PointFloat((float)amxac.andmj.m_pnLocation.m_dX, (float)(amxac.andmj.m_pnLocation.m_dY + (amxac.andmj.Size.Height / 2.0)));
             }
-            m_rd.DrawString(amxau, location, amxav, amxaw, global::ElvaRo.RenderingDefinitions.Alignment.amvhe, global::ElvaRo.RenderingDefinitions.Alignment.amutv);
+            m_rd.DrawString(amxau, location, amxav, amxaw, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Far);
         }
 
         private void RenderDebugData()
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (amxat == null)
             {
-                amxat = global::taspg.amwqd(global::taspf.amyut);
+                amxat = global::DefaultFonts.Create(global::FontUsage.amyut);
             }
             // The first column is left-aligned in 42 characters and the second right-aligned in 9.
             string format = "{0,-" + 42 + "} {1," + 9 + "}";
@@ -533,7 +533,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The text is drawn at (2, 0) in light green with alpha 220.
             PointFloat location = new PointFloat(2f, 0f);
             ColorRD foreColor = ColorRD.FromArgb(220, ColorRD.LightGreen);
-            m_rd.DrawString(s, location, amxat, foreColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv);
+            m_rd.DrawString(s, location, amxat, foreColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far);
         }
 
         /// <summary>
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     lPosition.Y - anSize.Height / 2f + an.m_shadow.m_offset.m_iY,
                     anSize.Width, anSize.Height);
                 var f = new Fill(null);
-                f.amvlw = an.m_shadow.amvlw;
+                f.m_color = an.m_shadow.m_color;
                 f.m_enumGradientFillType = GradientFill.Solid;
 
                 // Anti-aliasing is forced on for the shadow only when no border will be drawn over
@@ -772,12 +772,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 #region Draw highlight fill
 
-                if ((an.amzbq != 0 && an.amzbt) || an.amyyt)
+                if ((an.m_interactionState != 0 && an.m_bSelected) || an.amyyt)
                 {
                     if (an.m_mouseHighlight == Highlight.Blink
                         || an.m_mouseHighlight == Highlight.Simple)
                     {
-                        ColorRD highlightColor = global::tasnc.amwga(DefaultColors.amysl);
+                        ColorRD highlightColor = global::tasnc.ToColorRD(DefaultColors.amysl);
                         if (an.m_mouseHighlight == Highlight.Blink)
                         {
                             highlightColor = amwyf;
@@ -787,12 +787,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else if (an.m_mouseHighlight == Highlight.Simple)
                         {
-                            highlightColor = global::tasnc.amwga(DefaultColors.amysl);
+                            highlightColor = global::tasnc.ToColorRD(DefaultColors.amysl);
                         }
                         Fill highlightFill = new Fill(null);
                         // The highlight is drawn inside the same fill region at alpha 100 of 255,
                         // about 39 % opacity.
-                        highlightFill.amvlw = ColorRD.FromArgb(100, highlightColor);
+                        highlightFill.m_color = ColorRD.FromArgb(100, highlightColor);
                         highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
                         highlightFill.m_enumGradientFillType = GradientFill.Solid;
 
@@ -838,7 +838,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Annotation object drag'n'drop highlight.
-            if (an.amzbt || an.anfro != 0)
+            if (an.m_bSelected || an.anfro != 0)
             {
                 // Anti-aliasing stays on for all drag highlights, drawn at transparency 50.0, and
                 // is reset afterwards.
@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // An opaque border color draws the path directly. A partly transparent one instead
             // fills a rectangle with the border color inside the region built from the path.
-            if (an.m_lineStyleBorder.amvlw.A == 255)
+            if (an.m_lineStyleBorder.m_color.A == 255)
             {
                 if (parc2 != null)
                 {
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     rectF = an.anfsg;
                 }
                 // m_fillBorder's color is overwritten with the border line color on every call.
-                an.m_fillBorder.amvlw = an.m_lineStyleBorder.amvlw;
+                an.m_fillBorder.m_color = an.m_lineStyleBorder.m_color;
                 amxwq(rectF, new PointFloat(0.5f, 0.5f), an.m_fillBorder, false, RectangleRD.Empty, 0.0, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true);
                 m_rd.DisableStencil();
             }
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (an.m_mouseHighlight == Highlight.Simple)
                     {
-                        prarc = m_rd.MakeHighlightedTriangleDrawData(parc, global::tasnc.amwga(DefaultColors.amysl), highlightTransparency);
+                        prarc = m_rd.MakeHighlightedTriangleDrawData(parc, global::tasnc.ToColorRD(DefaultColors.amysl), highlightTransparency);
                     }
                     else if (an.m_mouseHighlight == Highlight.Blink)
                     {
@@ -948,7 +948,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (an.m_mouseHighlight == Highlight.Simple)
                         {
-                            prarc3 = m_rd.MakeHighlightedTriangleDrawData(prarc2, global::tasnc.amwga(DefaultColors.amysl), highlightTransparency);
+                            prarc3 = m_rd.MakeHighlightedTriangleDrawData(prarc2, global::tasnc.ToColorRD(DefaultColors.amysl), highlightTransparency);
                         }
                         else if (an.m_mouseHighlight == Highlight.Blink)
                         {
@@ -981,7 +981,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
-                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, global::tasnc.amwga(DefaultColors.amysl), highlightTransparency);
+                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, global::tasnc.ToColorRD(DefaultColors.amysl), highlightTransparency);
                 }
                 else if (an.m_mouseHighlight == Highlight.Blink)
                 {
@@ -1009,7 +1009,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
-                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, global::tasnc.amwga(DefaultColors.amysl), highlightTransparency);
+                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, global::tasnc.ToColorRD(DefaultColors.amysl), highlightTransparency);
                 }
                 else if (an.m_mouseHighlight == Highlight.Blink)
                 {
@@ -1052,7 +1052,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             amxeq = null;
             amwye = true;
             amxjz();
-            amwht();
+            BeginUpdateInternal();
             amxno(updateType);
             switch (m_chartType)
             {
@@ -1092,7 +1092,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             amxbk = false;
             amxnr(width, height, false);
-            amwhu(true);
+            EndUpdateInternal(true);
             // The timer restarts only when requested and when one exists.
             if (restartTimer && amwxx != null)
             {

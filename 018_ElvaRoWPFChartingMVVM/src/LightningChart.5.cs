@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             PaletteStep copy = new PaletteStep();
             copy.m_dMaxValue = step.m_dMaxValue;
-            ChartTools.amypq(ref copy.amvlw, step.amvlw, ref copy.m_colorUI);
+            ChartTools.SetColorRD(ref copy.m_color, step.m_color, ref copy.m_colorUI);
             return copy;
         }
     }

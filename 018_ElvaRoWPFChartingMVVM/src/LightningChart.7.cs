@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             List<SurfaceSeries3DBase> all3DSurfaceSeries = m_view3D.GetAll3DSurfaceSeries();
             List<SeriesBase3D> all3DSeries = m_view3D.GetAll3DSeries();
             LegendBox3D m_legendBox3D = m_view3D.m_legendBox3D;
-            m_legendBox3D?.anglb(m_view3D);
+            m_legendBox3D?.SetSubNodeOwners(m_view3D);
             bool any3DSurfaceSeries = 0 < all3DSurfaceSeries.Count;
             if (all3DSeries.Count > 0)
             {
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     amxlg(surfaceX, surfaceY, checkBoxX, checkBoxY, surfaceSeries, legendState.amzlx,
                                         surfaceSeries.m_bVisible, surfaceSeries.m_bShowInLegendBox, surfaceSeries.m_dContourLineWidth, surfaceSeries.ancmn,
                                         surfaceSeries.m_fillStyle, surfaceSeries.m_title, surfaceSeries.m_palette,
-                                        (((surfaceSeries.anbij.m_units != null) ? (surfaceSeries.anbij.m_units.m_strTitleText) : null)),
+                                        (((surfaceSeries.m_yAxis.m_units != null) ? (surfaceSeries.m_yAxis.m_units.m_strTitleText) : null)),
                                         4, legendState.amzll, ref legendState.amzma, ref legendState.amzmb, ref legendState.amzmc, listBoxData, listToolTipAreas, m_legendBox3D);
                                 }
 
@@ -319,11 +319,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D bSeries = listLegendBoxSeries[iSeries] as ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D;
                                     if (plSeries != null)
                                     {
-                                        colorSeriesTitle = plSeries.m_title.amvlw;
+                                        colorSeriesTitle = plSeries.m_title.m_color;
                                     }
                                     else if (bSeries != null)
                                     {
-                                        colorSeriesTitle = bSeries.m_title.amvlw;
+                                        colorSeriesTitle = bSeries.m_title.m_color;
                                     }
                                 }
 
@@ -345,12 +345,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     textX, textY, m_legendBox3D.m_bShowCheckboxes,
                                     ref listToolTipAreas);
                                 }
-                                else if (listLegendBoxSeries[iSeries].anbij != null)
+                                else if (listLegendBoxSeries[iSeries].m_yAxis != null)
                                 {
                                     SurfaceSeries3DBase surfaceSeries = listLegendBoxSeries[iSeries] as SurfaceSeries3DBase;
-                                    amxlf(surfaceX, surfaceY, surfaceSeries, legendState.amzlx, legendState.amzln, surfaceSeries.anbij.m_bReversed, checkBoxX, checkBoxY,
+                                    amxlf(surfaceX, surfaceY, surfaceSeries, legendState.amzlx, legendState.amzln, surfaceSeries.m_yAxis.m_bReversed, checkBoxX, checkBoxY,
                                         surfaceSeries.m_bVisible, surfaceSeries.m_bShowInLegendBox, surfaceSeries.m_dContourLineWidth, surfaceSeries.ancmn,
-                                        surfaceSeries.m_fillStyle, surfaceSeries.m_title, surfaceSeries.m_palette, (((surfaceSeries.anbij.m_units != null) ? (surfaceSeries.anbij.m_units.m_strTitleText) : null))
+                                        surfaceSeries.m_fillStyle, surfaceSeries.m_title, surfaceSeries.m_palette, (((surfaceSeries.m_yAxis.m_units != null) ? (surfaceSeries.m_yAxis.m_units.m_strTitleText) : null))
                                         , 4, legendState.amzll, ref legendState.amzma, ref legendState.amzmb, ref legendState.amzmc, listBoxData, listToolTipAreas, m_legendBox3D);
                                 }
                             }
@@ -697,8 +697,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // With no steps to take colors from, the cell is filled solid transparent.
                 if (step_palette == null || step_palette.Count < 1)
                 {
-                    fill.amvlw = ElvaRo.RenderingDefinitions.ColorRD.Transparent;
-                    fill.amyxs = fill.amvlw;
+                    fill.m_color = ElvaRo.RenderingDefinitions.ColorRD.Transparent;
+                    fill.m_colorGradient = fill.m_color;
                     fill.m_enumGradientFillType = GradientFill.Solid;
                 }
                 else
@@ -710,8 +710,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     && 1 < step_palette.Count
                     && 0 != i)
                     {
-                        fill.amvlw = step_palette[i - 1].amvlw;
-                        fill.amyxs = step_palette[i].amvlw;
+                        fill.m_color = step_palette[i - 1].m_color;
+                        fill.m_colorGradient = step_palette[i].m_color;
 
                         // In an interpolated view the gradient runs at 0 degrees. Otherwise it
                         // runs at 90, or at 270 when the palette is reversed.
@@ -728,8 +728,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        fill.amvlw = step_palette[i].amvlw;
-                        fill.amyxs = step_palette[i].amvlw;
+                        fill.m_color = step_palette[i].m_color;
+                        fill.m_colorGradient = step_palette[i].m_color;
                         fill.m_enumGradientFillType = GradientFill.Solid;
                     }
                 }
@@ -739,8 +739,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             else if (surfaceFillStyle == SurfaceFillStyle.Toned)
             {
                 // colorSurface
-                fill.amvlw = colorSurface;
-                fill.amyxs = colorSurface;
+                fill.m_color = colorSurface;
+                fill.m_colorGradient = colorSurface;
                 fill.m_enumStyle = RectFillStyle.ColorOnly;
 
                 fill.m_enumGradientFillType = GradientFill.Solid;
@@ -749,8 +749,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // FromSurfacePoints always shows a fixed red-to-violet sample. Its directions are
                 // the opposite of the paletted case, 90 when interpolated and 0 otherwise.
-                fill.amvlw = ElvaRo.RenderingDefinitions.ColorRD.Red;
-                fill.amyxs = ElvaRo.RenderingDefinitions.ColorRD.Violet;
+                fill.m_color = ElvaRo.RenderingDefinitions.ColorRD.Red;
+                fill.m_colorGradient = ElvaRo.RenderingDefinitions.ColorRD.Violet;
 
                 if (IsViewInterpolated)
                 {
@@ -809,14 +809,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Icon geometry is cached on the series, in anbba, anctc and ancde, and is
                         // rebuilt only when missing, when amzco is set, or when a scroll bar
                         // changed.
-                        if (seriesForDrawingIcon.anbba == null || m_legendBox3D.amzco || scaleChanged)
+                        if (seriesForDrawingIcon.anbba == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
                         {
                             // The bar icon is centred with float division (width 15 gives +7.5),
                             // while the point icon below uses integer division (+7).
                             seriesForDrawingIcon.anbba = m_rd.angcq(new PointFloat(x_rect + iRectWidth / 2f, y_rect),
                                 new ElvaRo.RenderingDefinitions.SizeFloat(iRectWidth, iRectHeight),
                                 (global::tasik)(series3D as ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D).m_shape,
-                                seriesForDrawingIcon.m_material.anbah.amvok);
+                                seriesForDrawingIcon.m_material.m_material.amvok);
                         }
 
                         // The icon rect is treated as square. Its top is y_rect minus half the
@@ -838,13 +838,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         //point
                         if (ser3d.m_bPointsVisible)
                         {
-                            if (ser3d.anctc == null || m_legendBox3D.amzco || scaleChanged)
+                            if (ser3d.anctc == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
                             {
                                 // The old point icon goes through global::ElvaRo.RenderingEngine.DrawData.Dispose before being
                                 // replaced. The line icon below goes through amwon by ref in the
                                 // same way.
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(ser3d.anctc);
-                                ser3d.anctc = m_rd.angkv(new PointFloat(x_rect + iRectWidth / 2, y_rect), iRectWidth, iRectHeight, (global::tasij)ser3d.m_pointStyle.m_shape, ser3d.m_material.anbah.amvok);
+                                ser3d.anctc = m_rd.angkv(new PointFloat(x_rect + iRectWidth / 2, y_rect), iRectWidth, iRectHeight, (global::tasij)ser3d.m_pointStyle.m_shape, ser3d.m_material.m_material.amvok);
                             }
 
                             RectangleRD rect = new RectangleRD(x_rect, y_rect - iRectWidth / 2, iRectWidth, iRectHeight);
@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         //line
                         if (ser3d.m_bLineVisible)
                         {
-                            if (ser3d.ancde == null || m_legendBox3D.amzco || scaleChanged)
+                            if (ser3d.ancde == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ser3d.ancde);
                                 ser3d.ancde = m_rd.MakeLegendIconLineDrawData(iRectWidth, new PointFloat[] { new PointFloat(x_rect, y_rect), new PointFloat(x_rect + iRectWidth, y_rect) }, false, (float)ser3d.m_lineStyle.m_dWidth,
@@ -898,7 +898,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // && binds tighter than ||. A highlighted series always gets the highlight color, but
             // hover only does so when m_bHighlightSeriesWhenMouseOverTitle is set.
-            if (series.amzbq == UserInteractiveObject.InteractionState.IdleOver &&
+            if (series.m_interactionState == UserInteractiveObject.InteractionState.IdleOver &&
             m_legendBox3D.m_bHighlightSeriesWhenMouseOverTitle ||
                 series.IsHighlighted())
             {
@@ -919,7 +919,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Titles are not drawn here. They are queued in listToolTipAreas, which the caller
                 // hands to m_rd.amwbs after all entries are placed.
-                listToolTipAreas.Add(new RectUpdateArguments3D(m_legendBox3D, null, text, new PointFloat(x_text, linesY_Value), fontSeriesTitle, colorSeriesTitle, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0, ref emptyToolTip));
+                listToolTipAreas.Add(new RectUpdateArguments3D(m_legendBox3D, null, text, new PointFloat(x_text, linesY_Value), fontSeriesTitle, colorSeriesTitle, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref emptyToolTip));
                 series.anbaz.amzzb = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);
             }
             else

@@ -42,7 +42,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     {
       if (barSeries3D.m_bVisible)
       {
-        barSeries3D?.anglb(this.m_view3D);
+        barSeries3D?.SetSubNodeOwners(this.m_view3D);
         ++this.m_view3D.m_barViewOptions.m_iBarSeriesVisibleCount;
         // A series spans its bars plus the gaps between them. E.g. bar width 2, 5 points and
         // spacing 1 give 2*5 + 4*1 = 14.
@@ -66,8 +66,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             // Each stacked bar starts where the earlier values in the same group end. E.g. Y
             // values 3, 4, 2 get bases 0, 3 and 7. A negative value lowers the base of the bars
             // after it.
-            barSeriesValue3D.amziw = num;
-            barSeriesValue3D.amziu = 0.0;
+            barSeriesValue3D.m_dDrawStartY = num;
+            barSeriesValue3D.m_dDrawGroupIndex = 0.0;
             num += barSeriesValue3D.Y;
           }
         }
@@ -86,8 +86,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             num += list[index1].amzka;
             // Grouped bars stand side by side, so the slot is the index within the group and the
             // stacking base is zero.
-            list[index1].amzkb[index3].amziu = (double) index3;
-            list[index1].amzkb[index3].amziw = 0.0;
+            list[index1].amzkb[index3].m_dDrawGroupIndex = (double) index3;
+            list[index1].amzkb[index3].m_dDrawStartY = 0.0;
           }
           list[index1].amzka = num / (double) list[index1].amzkb.Count;
         }
@@ -101,7 +101,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
           {
             BarSeriesValue3D barSeriesValue3D = list[index1].amzkb[index2];
             // Same stacking base as the other stacked modes, but amziu is not reset here.
-            barSeriesValue3D.amziw = num;
+            barSeriesValue3D.m_dDrawStartY = num;
             num += barSeriesValue3D.Y;
           }
         }
@@ -157,10 +157,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
               // amziv is the running width offset within the group. E.g. bar widths 1, 2, 1 give
               // offsets 0, 1 and 3, and amzkd becomes 4.
               barSeries[index2].m_aValues[index1].amziv = d;
-              group.amzkc += Math.Abs(barSeries[index2].m_aValues[index1].Y);
+              group.m_dYAbsValuesSum += Math.Abs(barSeries[index2].m_aValues[index1].Y);
               group.amzkb.Add(barSeries[index2].m_aValues[index1]);
               group.amzkd += barSeries[index2].m_dBarWidth;
-              barSeries[index2].m_aValues[index1].amzix = group;
+              barSeries[index2].m_aValues[index1].m_barGroupData = group;
               d += barSeries[index2].m_dBarWidth;
             }
           }
@@ -191,27 +191,27 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 if (group.amzka == barSeries[index2].m_aValues[index1].X)
                 {
                   flag = true;
-                  group.amzkc += Math.Abs(barSeries[index2].m_aValues[index1].Y);
+                  group.m_dYAbsValuesSum += Math.Abs(barSeries[index2].m_aValues[index1].Y);
                   // The slot is the number of values already in the group, so slots follow series
                   // order, then point order.
-                  barSeries[index2].m_aValues[index1].amziu = (double) group.amzkb.Count;
+                  barSeries[index2].m_aValues[index1].m_dDrawGroupIndex = (double) group.amzkb.Count;
                   barSeries[index2].m_aValues[index1].amziy = barSeries[index2];
                   group.amzkb.Add(barSeries[index2].m_aValues[index1]);
                   group.amzkd += barSeries[index2].m_dBarWidth;
-                  barSeries[index2].m_aValues[index1].amzix = group;
+                  barSeries[index2].m_aValues[index1].m_barGroupData = group;
                   break;
                 }
               }
               if (!flag)
               {
                 global::tasqa group = new global::tasqa();
-                barSeries[index2].m_aValues[index1].amziu = 0.0;
+                barSeries[index2].m_aValues[index1].m_dDrawGroupIndex = 0.0;
                 barSeries[index2].m_aValues[index1].amziy = barSeries[index2];
                 group.amzka = barSeries[index2].m_aValues[index1].X;
-                group.amzkc = Math.Abs(barSeries[index2].m_aValues[index1].Y);
+                group.m_dYAbsValuesSum = Math.Abs(barSeries[index2].m_aValues[index1].Y);
                 group.amzkb.Add(barSeries[index2].m_aValues[index1]);
                 group.amzkd = barSeries[index2].m_dBarWidth;
-                barSeries[index2].m_aValues[index1].amzix = group;
+                barSeries[index2].m_aValues[index1].m_barGroupData = group;
                 list.Add(group);
               }
             }
@@ -372,7 +372,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
   {
     if (this.m_rd == null || this.m_viewPie3D == null)
     {
-      this.amxpa(MessageSeverity.RecoverableError, MessageType.NullReference, this.m_rd, global::tastd.anfys(83494), null, false, null);
+      this.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, this.m_rd, global::tastd.anfys(83494), null, false, null);
     }
     else
     {
@@ -388,7 +388,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       // legend is drawn last so it lies over the slices.
       global::tasql viewportClipRect = this.m_viewPie3D.anazk(this.amxbu, this.amxcp);
       this.m_rd.SetMargins(this.m_viewPie3D.m_iMarginLeft, this.m_viewPie3D.m_iMarginTop, this.m_viewPie3D.m_iMarginRight, this.m_viewPie3D.m_iMarginBottom);
-      this.m_viewPie3D?.anglb(this);
+      this.m_viewPie3D?.SetSubNodeOwners(this);
       ElvaRo.RenderingDefinitions.RectangleRD rectangleRd2 = this.m_viewPie3D.anabs;
       // The rectangle returned when switching to the pie viewport is handed to amxry after the
       // slices are drawn.
@@ -435,7 +435,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     {
       ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice listPieItem = this.m_viewPie3D.m_listPieItems[index];
       if (listPieItem != null)
-        listPieItem.anglb(this.m_viewPie3D);
+        listPieItem.SetSubNodeOwners(this.m_viewPie3D);
       // A NaN value gets no angle span and no geometry, so the next slice starts where the
       // previous valid one ended.
       if (!double.IsNaN(listPieItem.m_dValue))
@@ -451,7 +451,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // Geometry is rebuilt only when anbbh is set. Otherwise the slice keeps its earlier
         // geometry, which is still added for sorting.
         if (listPieItem.anbbh)
-          listPieItem.anbbk(num, angle2, m_dWidth, m_dHeight, m_dDepth);
+          listPieItem.RebuildDrawData(num, angle2, m_dWidth, m_dHeight, m_dDepth);
         listPieItem.anbbg.anbav(this.m_viewPie3D.m_camera.anbdn);
         slices.Add(listPieItem.anbbg);
         num = angle2;
@@ -477,12 +477,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       else
         matrix = this.m_mtxIdentity;
       this.m_rd.SetTransform(global::tashx.amvet, matrix);
-      ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = this.m_viewPie3D.m_material.anbah;
+      ElvaRo.RenderingEngine.RenderingEngineBase.smchy material = this.m_viewPie3D.m_material.m_material;
       ElvaRo.RenderingDefinitions.ColorRD originalColor = material.amwvw;
       if (slice.IsHighlighted())
       {
         slice.amyys = slice.m_mouseHighlight != default;
-        ElvaRo.RenderingDefinitions.ColorRD colorRd = global::tasnc.amwga(DefaultColors.amysl);
+        ElvaRo.RenderingDefinitions.ColorRD colorRd = global::tasnc.ToColorRD(DefaultColors.amysl);
         if (slice.m_bBlinkOnMouseOver)
         {
           ++this.amwyx;
@@ -495,7 +495,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       else
         slice.amyys = false;
       this.m_rd.SetMaterial(material);
-      this.m_rd.DrawWith3DDrawData(sliceGeometry.anbap);
+      this.m_rd.DrawWith3DDrawData(sliceGeometry.m_ddDrawData);
       // Restores the base color so the highlight tint applied to this slice does not carry into
       // the next slice's draw.
       material.amwvw = originalColor;
@@ -592,7 +592,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       return;
     this.m_rd.EnableAntiAlias(false);
     ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox = this.m_viewPie3D.m_legendBox3DPie;
-    legendBox?.anglb(this.m_viewPie3D);
+    legendBox?.SetSubNodeOwners(this.m_viewPie3D);
     this.amxma(legendBox, layout.amvmf, layout.amzlc, layout.amzld, layout.amzle, layout.amzlf, false);
     int num1 = this.m_viewPie3D.m_listPieItems != null ? this.m_viewPie3D.m_listPieItems.Count : 0;
     for (int index1 = 0; index1 < num1; ++index1)
@@ -632,7 +632,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
           {
             ElvaRo.RenderingDefinitions.ColorRD copyFrom = legendBox.amzva;
             if (legendBox.m_bUseSeriesTitlesColors)
-              copyFrom = pieSliceList[index2].m_title.amvlw;
+              copyFrom = pieSliceList[index2].m_title.m_color;
             int itemX;
             int itemY;
             int iconX;
@@ -668,7 +668,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
           {
             ElvaRo.RenderingDefinitions.ColorRD copyFrom = legendBox.amzva;
             if (legendBox.m_bUseSeriesTitlesColors)
-              copyFrom = pieSliceList[index2].m_title.amvlw;
+              copyFrom = pieSliceList[index2].m_title.m_color;
             int itemX;
             int itemY;
             int iconX;

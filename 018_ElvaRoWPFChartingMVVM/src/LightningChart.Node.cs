@@ -2,8 +2,8 @@
 // the render options...), and the chart's IChartNodeInt side: the chart is the root node of its
 // tree, so it is its own Chart and Parent, and amxpc is the change handler that every node's change
 // reaches last. Written after the WinForms twin (011_ElvaRoWinFormsCharting/src/LanneRen.5.cs), with
-// this flavour's names; amxhg is the chart's GDI renderer (018 GdiRenderer, the twin of 016's
-// RenderDeviceGDIPlus that 016's chart keeps in m_rdGDI).
+// this flavour's names; m_rdGDI is the chart's GDI renderer (018 GdiRenderer, the twin of 016's
+// RenderDeviceGDIPlus, which 016's chart keeps under the same name).
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views;
@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     {
         internal IRenderingEngine m_rd;
         internal IRenderingEngine m_OrgEngine;
-        internal GdiRenderer amxhg;
+        internal GdiRenderer m_rdGDI;
         internal ViewBase m_activeView;
         internal ActiveView m_chartType;
         internal ViewXY m_viewXY;

@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // anglb runs for every series in the list, including those not drawn.
-                s?.anglb(m_viewXY);
+                s?.SetSubNodeOwners(m_viewXY);
             }
 
             if (validseries.Count < 1) { return; }
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //Don't try to release textures if they are retained
                 if (0 <= amwzw && (!m_rd.TextureSizeMatch(amwzw, theirSampleWidth, theirSampleHeight)))
                 {
-                    global::tasnc.amwhv(this, ref amwzw);
+                    global::tasnc.DisposeTexture(this, ref amwzw);
                 }
                 // A negative amwzw means no sample texture is held, so one is created at the
                 // current sample size.
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Alpha 0 keeps the fill color's channels but clears the sample texture to
                     // fully transparent.
-                    ColorRD color = ColorRD.FromArgb(0, m_viewXY.m_fillGraph.amvlw);
+                    ColorRD color = ColorRD.FromArgb(0, m_viewXY.m_fillGraph.m_color);
                     m_rd.Clear(color, 0, 0);
                 }
                 else
@@ -148,12 +148,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             for (int i = 0; i < count; i++)
             {
                 string istr = i.ToString();
-                float value = yAxis.anapc(palette.amztj[i].m_dMaxValue);
+                float value = yAxis.ValueToCoordNonDPI(palette.amztj[i].m_dMaxValue);
                 string param = global::tastd.anfys(77322) + istr + global::tastd.anfys(77358);
 
                 m_rd.CurrentEffectSetValue(param, value);
 
-                var color = palette.amztj[i].amvlw;
+                var color = palette.amztj[i].m_color;
                 if (halfAlpha)
                     color = ColorRD.FromArgb(color.A / 2, color.R, color.G, color.B);
 
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // anapy or anapz rejects throws.
                     if ((series.m_iAssignXAxisIndex >= 0) && (series.m_iAssignYAxisIndex >= 0))
                     {
-                        if (!series.ancws(m_viewXY)) { series.anglb(m_viewXY); }
+                        if (!series.ancws(m_viewXY)) { series.SetSubNodeOwners(m_viewXY); }
                         if (!m_viewXY.anapy(series))
                         {
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(77418));
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(77780));
                         }
 
-                        AxisY yAxis = series.amzcq;
+                        AxisY yAxis = series.m_axisY;
 
                         // When amzcq is null, the Y axis is looked up by index. An index past the
                         // end of m_listYAxes skips the series instead of throwing.
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             yAxis = m_viewXY.m_listYAxes[series.m_iAssignYAxisIndex];
                         }
 
-                        if (series.amzcp != null && !series.ancsv)
+                        if (series.m_axisX != null && !series.ancsv)
                         {
                             // bPaletteExist is recomputed for each series here, so from this point
                             // it describes only the current series. The angam calls further down
@@ -329,9 +329,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     else //StackSegmentBorder is involved
                                     {
-                                        global::tasqq stackSegment = axisX.anfic.amznn[axisX.anfhz];
-                                        rdClinpRect = new RectangleRD(stackSegment.amzod.X, y,
-                                                                stackSegment.amzod.Width, height);
+                                        global::tasqq stackSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.anfhz];
+                                        rdClinpRect = new RectangleRD(stackSegment.DrawRectangle.X, y,
+                                                                stackSegment.DrawRectangle.Width, height);
                                     }
 
                                     rdClinpRect.amvlm(clipRectYLimited);
@@ -343,13 +343,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // outside the segment list leaves the clip unchanged.
                             if (graphIndex == 0)
                             {
-                                int count = axisX.anfic.amznn.Count;
+                                int count = axisX.m_drawingSettings.ListVisibleRangePage0.Count;
 
                                 if (axisX.anfhz >= 0 && axisX.anfhz < count)
                                 {
                                     global::tasqq stackSegment =
-                                        axisX.anfic.amznn[axisX.anfhz];
-                                    RectangleRD rdClipRect = stackSegment.amzod;
+                                        axisX.m_drawingSettings.ListVisibleRangePage0[axisX.anfhz];
+                                    RectangleRD rdClipRect = stackSegment.DrawRectangle;
 
                                     // A series drawn continuously over a scale break gets a clip
                                     // widened by the break gap of its axis segment. On a reversed
@@ -575,8 +575,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             SetPaletteStepParameters(yAxis, palette, false);
             m_rd.CurrentEffectSetValue(global::tastd.anfys(77590), (int)scale);                                 // transformationType
-            m_rd.CurrentEffectSetValue(global::tastd.anfys(77594), yAxis.anapc(palette.m_dMinValue));  // startvalue
-            m_rd.CurrentEffectSetValue(global::tastd.anfys(77616), yAxis.anapc(palette.amztj[palette.amztj.Count - 1].m_dMaxValue));  // endvalue
+            m_rd.CurrentEffectSetValue(global::tastd.anfys(77594), yAxis.ValueToCoordNonDPI(palette.m_dMinValue));  // startvalue
+            m_rd.CurrentEffectSetValue(global::tastd.anfys(77616), yAxis.ValueToCoordNonDPI(palette.amztj[palette.amztj.Count - 1].m_dMaxValue));  // endvalue
             m_rd.CurrentEffectCommitChanges();
 
         }

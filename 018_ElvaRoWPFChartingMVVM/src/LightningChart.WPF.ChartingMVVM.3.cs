@@ -9,7 +9,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			amxfm = true;
 			return;
 		}
-		if (amxhg == null || (object)amxhg.m_graphics == null)
+		if (m_rdGDI == null || (object)m_rdGDI.m_graphics == null)
 		{
 			amxfm = true;
 			return;
@@ -46,12 +46,12 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			amxfm = true;
 			return;
 		}
-		if (map.anbii == null)
+		if (map.m_xAxis == null)
 		{
 			amxfm = true;
 			return;
 		}
-		if (map.anbij == null)
+		if (map.m_yAxis == null)
 		{
 			amxfm = true;
 			return;
@@ -65,26 +65,26 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 		bool renderMap = map.m_mapType != ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.NoMap && map.andsr != null;
 		if (renderMap)
 		{
-			amxhg.SetClipRect(m_viewXY.analy);
+			m_rdGDI.SetClipRect(m_viewXY.analy);
 			// Map layers below the intensity-series index are drawn before the axes and series.
 			// Line 159 draws the rest afterwards.
 			amyas(map, 0, m_iRenderIntensitySeriesBeforeLayerIndex - 1);
-			amxhg.SetClipRect(m_viewXY.analy);
+			m_rdGDI.SetClipRect(m_viewXY.analy);
 			// The amxvw call may change amwza and amwyz. They are saved here and restored
 			// afterwards, and analx and analv are recomputed from the restored size.
 			int savedWidth = m_iClientSizeW;
 			int savedHeight = m_iClientSizeH;
-			amwzb = m_iClientSizeW;
-			amwzc = m_iClientSizeH;
-			m_viewXY.analx = m_viewXY.anabg();
+			m_iResizeWidth = m_iClientSizeW;
+			m_iResizeHeight = m_iClientSizeH;
+			m_viewXY.m_drawRoundGraphRect = m_viewXY.anabg();
 			m_viewXY.analv = m_viewXY.GetGraphSegmentInfo();
 			amxfm = true;
 			amxvw();
 			m_iClientSizeW = savedWidth;
 			m_iClientSizeH = savedHeight;
-			amwzb = m_iClientSizeW;
-			amwzc = m_iClientSizeH;
-			m_viewXY.analx = m_viewXY.anabg();
+			m_iResizeWidth = m_iClientSizeW;
+			m_iResizeHeight = m_iClientSizeH;
+			m_viewXY.m_drawRoundGraphRect = m_viewXY.anabg();
 			m_viewXY.analv = m_viewXY.GetGraphSegmentInfo();
 		}
 		if (m_viewXY.m_listXAxes != null)
@@ -107,9 +107,9 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					if (sweepPart == 1)
 					{
 						axis.anfhx = m_viewXY.analy;
-						amxhg.SetClipRect(axis.anfhx);
+						m_rdGDI.SetClipRect(axis.anfhx);
 						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, renderOption);
-						amxhg.SetClipRect(amxhk);
+						m_rdGDI.SetClipRect(amxhk);
 						continue;
 					}
 					// This is where the current sweep begins. With the numbers above it is 95 -
@@ -121,12 +121,12 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					axis.anfhx.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.anfhx.X - 1f;
 					if (axis.anfhx.Width > 0f)
 					{
-						amxhg.SetClipRect(axis.anfhx);
+						m_rdGDI.SetClipRect(axis.anfhx);
 						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, sweepStart, sweepPart, renderOption);
 						axis.anfhx.Y = 0f;
 						axis.anfhx.Height = m_iClientSizeH;
 						axis.anfhx.Width = m_iClientSizeW - axis.anfhx.X;
-						amxhg.SetClipRect(amxhk);
+						m_rdGDI.SetClipRect(amxhk);
 					}
 					ElvaRo.RenderingDefinitions.RectangleRD graphArea = m_viewXY.analy;
 					axis.anfhy.X = graphArea.X;
@@ -144,26 +144,26 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					axis.anfhy.Width = sweepCoord - axis.anfhy.X;
 					if (axis.anfhy.Width > 0f)
 					{
-						amxhg.SetClipRect(axis.anfhy);
+						m_rdGDI.SetClipRect(axis.anfhy);
 						// Values are shifted up by one range to draw the previous sweep into the
 						// older region.
 						amydt(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, renderOption);
 						axis.anfhy.Height = m_iClientSizeH;
-						amxhg.SetClipRect(amxhk);
+						m_rdGDI.SetClipRect(amxhk);
 					}
 				}
 				else
 				{
 					axis.anfhx = m_viewXY.analy;
-					amxhg.SetClipRect(axis.anfhx);
+					m_rdGDI.SetClipRect(axis.anfhx);
 					amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, renderOption);
-					amxhg.SetClipRect(amxhk);
+					m_rdGDI.SetClipRect(amxhk);
 				}
 			}
 		}
 		if (renderMap)
 		{
-			amxhg.SetClipRect(m_viewXY.analy);
+			m_rdGDI.SetClipRect(m_viewXY.analy);
 			amxfm = true;
 			amxvw();
 			amyas(map, m_iRenderIntensitySeriesBeforeLayerIndex, map.andsr.Length - 1);
@@ -181,10 +181,10 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			catch (System.Exception)
 			{
 			}
-			RenderingDefinitions.RectangleRD savedClip = amxhg.GetClipRect();
-			amxhg.SetClipRect(m_viewXY.analy);
+			RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
+			m_rdGDI.SetClipRect(m_viewXY.analy);
 			m_viewXY.m_autoLabelLocator.anafo();
-			amxhg.SetClipRect(savedClip);
+			m_rdGDI.SetClipRect(savedClip);
 		}
 	}
 
@@ -192,7 +192,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 	{
 		if (m_title != null && m_title.m_bVisible)
 		{
-			amxhg.SetClipRect(amxhk);
+			m_rdGDI.SetClipRect(amxhk);
 			// This copy of amxab is taken before drawing and put back as amxab at the end.
 			tasqb nextPlacement = new tasqb();
 			if (amxab == null)
@@ -207,14 +207,14 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			// amvlr is temporarily set to the measured text size and restored after drawing.
 			RenderingDefinitions.RectangleRD savedRect = m_title.amvlr;
 			m_title.amvlr = amxcp.Invoke(m_title.m_strTitleText, font);
-			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.amvlr);
+			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.amvlr);
 			titleText.amvma = amxcp.Invoke(m_title.m_strTitleText, font);
 			RenderingDefinitions.PointFloat center = amxqe(titleText, amxcp);
 			RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(center.X - m_title.amvlr.Width / 2f, center.Y - m_title.amvlr.Height / 2f, m_title.amvlr.Width, m_title.amvlr.Height);
-			amyco(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, bFillBackgroundEnabled: false, RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.amyme, m_title.m_border.amymf);
+			amyco(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, bFillBackgroundEnabled: false, RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
 			textItems.AddRange(m_title.m_shadow.amzru(titleText));
 			textItems.Add(titleText);
-			amxhg.DrawTexts(textItems);
+			m_rdGDI.DrawTexts(textItems);
 			m_title.amvlr = savedRect;
 			amxab = nextPlacement;
 		}

@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// At least one step is required, because steps[0] and steps[count - 1] are read
 			// unconditionally.
 			int count = steps.Count;
-			LinearGradientBrush gradientBrush = new LinearGradientBrush(tasnc.amwjd(scaleRect), tasnc.amwjk(steps[0].amvlw), tasnc.amwjk(steps[count - 1].amvlw), 0f);
+			LinearGradientBrush gradientBrush = new LinearGradientBrush(tasnc.amwjd(scaleRect), tasnc.amwjk(steps[0].m_color), tasnc.amwjk(steps[count - 1].m_color), 0f);
 			gradientBrush.WrapMode = System.Drawing.Drawing2D.WrapMode.TileFlipX;
 			ColorBlend colorBlend = new ColorBlend(count);
 			float offsetX = (float)position.X;
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				RectangleRD firstSeparatorRect = new RectangleRD(startX + stepWidth, startY, separatorWidth, scaleHeight);
 				Fill firstSeparatorFill = new Fill((IChartNode)null);
-				firstSeparatorFill.amvlw = this.amxly(series, steps, 0);
+				firstSeparatorFill.m_color = this.amxly(series, steps, 0);
 				firstSeparatorFill.m_enumGradientFillType = GradientFill.Solid;
 				firstSeparatorFill.m_enumStyle = RectFillStyle.ColorOnly;
 				separatorRects.Add(firstSeparatorRect);
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			double minValue = palette.m_dMinValue;
 			for (int i = 0; i < count; i++)
 			{
-				colorBlend.Colors[i] = tasnc.amwjk(steps[i].amvlw);
+				colorBlend.Colors[i] = tasnc.amwjk(steps[i].m_color);
 				colorBlend.Positions[i] = (float)((steps[i].m_dMaxValue - minValue) / valueRange);
 				string text = palette.m_dMinValue.ToString(valueFormat);
 				if (0 < i)
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					RectangleRD separatorRect = new RectangleRD(left + offsetX + stepWidth, startY, separatorWidth, scaleHeight);
 					Fill separatorFill = new Fill((IChartNode)null);
-					separatorFill.amvlw = this.amxly(series, steps, i);
+					separatorFill.m_color = this.amxly(series, steps, i);
 					separatorFill.m_enumGradientFillType = GradientFill.Solid;
 					separatorFill.m_enumStyle = RectFillStyle.ColorOnly;
 					separatorRects.Add(separatorRect);
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if ((i != 0 ? steps[i].m_bShowLegendLabel : palette.m_bShowMinValueLegendLabel))
 					{
 						labelAreas.Add(new taspu(text, textRect, false));
-						global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
+						global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
 						{
 							amvma = this.amxcp(text, font)
 						};
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}, lastTextRect))
 						{
 							labelAreas.Add(new taspu(text, textRect, false));
-							global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
+							global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
 							{
 								amvma = this.amxcp(text, font)
 							};
@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				string maxText = tasrh.amzyy(series, palette, count - 1);
 				RectangleRD maxTextRect = this.amxcp(maxText, font);
 				labelAreas.Add(new taspu(maxText, RectangleRD.Empty, false));
-				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, maxText, new PointFloat(left + offsetX - maxTextRect.Width / 2f, top + (float)position.Y + (float)labelOffset + scaleHeight + (float)borderOffset), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.amutv, global::ElvaRo.RenderingDefinitions.Alignment.amutv, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
+				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, maxText, new PointFloat(left + offsetX - maxTextRect.Width / 2f, top + (float)position.Y + (float)labelOffset + scaleHeight + (float)borderOffset), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
 				{
 					amvma = this.amxcp(maxText, font)
 				};
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// replaces the two end colours given to the brush constructor.
 			gradientBrush.InterpolationColors = colorBlend;
 			gradientShape.amvzo = gradientBrush;
-			this.amxhg.DrawPrimitive(gradientShape, true);
+			this.m_rdGDI.DrawPrimitive(gradientShape, true);
 		}
 
 		private void amydk(object series, float x, float y, float stepX, float stepY, float width, float height, List<PaletteStep> steps, int stepIndex)
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				foreach (global::ElvaRo.RenderingEngine.DrawData shape in shapes)
 				{
-					this.amxhg.DrawPrimitive(shape, true);
+					this.m_rdGDI.DrawPrimitive(shape, true);
 				}
 			}
 		}
@@ -243,12 +243,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// A new LineStyle is built so that the colour changes made here and in amydn do not
 			// touch the series' own wireframe style.
 			LineStyle lineStyle = new LineStyle((IChartNode)null);
-			lineStyle.amvlw = sourceLineStyle.amvlw;
+			lineStyle.m_color = sourceLineStyle.m_color;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			if (wireframeType == WaterfallWireframeType.WireframePalettedByY)
 			{
-				lineStyle.amvlw = steps[stepIndex].amvlw;
+				lineStyle.m_color = steps[stepIndex].m_color;
 			}
 			List<global::ElvaRo.RenderingEngine.DrawData> shapes = null;
 			switch (wireframeType)
@@ -284,9 +284,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private List<global::ElvaRo.RenderingEngine.DrawData> amydl(float x, float y, float width, float height, float stepX, float stepY, LineStyle sourceLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
 		{
 			LineStyle lineStyle = new LineStyle((IChartNode)null);
-			lineStyle.amvlw = sourceLineStyle.amvlw;
+			lineStyle.m_color = sourceLineStyle.m_color;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
-			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim;
+			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
 			List<global::ElvaRo.RenderingEngine.DrawData> shapes = null;
 			switch (wireframeType)
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// Dot previews get height reduced by half a step, because dots are placed at
 					// cell centres offset by stepY/2.
-					shapes = this.amydp(true, x, y, stepX, stepY, width, height - stepY / 2f, wireframeType, lineStyle.amvlw, steps, stepIndex, false, false);
+					shapes = this.amydp(true, x, y, stepX, stepY, width, height - stepY / 2f, wireframeType, lineStyle.m_color, steps, stepIndex, false, false);
 					break;
 				}
 				case SurfaceWireframeType3D.DotsPalettedByY:
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// every type except DotsPalettedByY.
 				case SurfaceWireframeType3D.DotsPalettedByValue:
 				{
-					shapes = this.amydp(true, x, y, stepX, stepY, width, height - stepY / 2f, wireframeType, lineStyle.amvlw, steps, stepIndex, gradient, false);
+					shapes = this.amydp(true, x, y, stepX, stepY, width, height - stepY / 2f, wireframeType, lineStyle.m_color, steps, stepIndex, gradient, false);
 					break;
 				}
 				case SurfaceWireframeType3D.DotsSourcePointColored:
@@ -358,13 +358,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				points[0] = new PointFloat(x, lineY);
 				points[1] = new PointFloat(x + width, lineY);
 				LineStyle rowLineStyle = new LineStyle((IChartNode)null);
-				rowLineStyle.amvlw = fromColor.amvqe(toColor, percent);
+				rowLineStyle.m_color = fromColor.amvqe(toColor, percent);
 				rowLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
 				rowLineStyle.amyyx = lineStyle.amyyx;
 				rowLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 				rowLineStyle.m_dWidth = lineStyle.m_dWidth;
 				rowLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
-				shapes.Add(this.amxhg.CreateLine(points, true, rowLineStyle, false));
+				shapes.Add(this.m_rdGDI.CreateLine(points, true, rowLineStyle, false));
 				rowLineStyle.Dispose();
 			}
 			for (float lineX = x; lineX < x + width; lineX += stepX)
@@ -390,13 +390,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					points[0] = new PointFloat(lineX, segmentY);
 					points[1] = new PointFloat(lineX, segmentY + stepY);
 					LineStyle segmentLineStyle = new LineStyle((IChartNode)null);
-					segmentLineStyle.amvlw = fromColor.amvqe(toColor, segmentPercent);
+					segmentLineStyle.m_color = fromColor.amvqe(toColor, segmentPercent);
 					segmentLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
 					segmentLineStyle.amyyx = lineStyle.amyyx;
 					segmentLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 					segmentLineStyle.m_dWidth = lineStyle.m_dWidth;
 					segmentLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
-					shapes.Add(this.amxhg.CreateLine(points, true, segmentLineStyle, false));
+					shapes.Add(this.m_rdGDI.CreateLine(points, true, segmentLineStyle, false));
 					segmentLineStyle.Dispose();
 				}
 			}
@@ -406,20 +406,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private List<global::ElvaRo.RenderingEngine.DrawData> amydn(float x, float y, float width, float height, float stepX, float stepY, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, LineStyle lineStyle, bool gradient)
 		{
 			List<global::ElvaRo.RenderingEngine.DrawData> shapes = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			ColorRD endColor = steps[stepIndex].amvlw;
+			ColorRD endColor = steps[stepIndex].m_color;
 			// The gradient runs from the previous step's colour to this step's colour. Step 0 has
 			// no previous step and uses its own colour at both ends.
-			ColorRD startColor = (1 > stepIndex ? endColor : steps[stepIndex - 1].amvlw);
+			ColorRD startColor = (1 > stepIndex ? endColor : steps[stepIndex - 1].m_color);
 			// Plain Wireframe ignores the palette: gradient is turned off and the line style's own
 			// colour is used.
 			if (wireframeType == SurfaceWireframeType3D.Wireframe)
 			{
 				gradient = false;
-				endColor = lineStyle.amvlw;
+				endColor = lineStyle.m_color;
 			}
 			else if (wireframeType == SurfaceWireframeType3D.WireframePalettedByY || wireframeType == SurfaceWireframeType3D.WireframePalettedByValue)
 			{
-				lineStyle.amvlw = endColor;
+				lineStyle.m_color = endColor;
 			}
 			PointFloat[] points = new PointFloat[2];
 			double segment = 0;
@@ -444,13 +444,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 						points[0] = new PointFloat(segmentX, lineY);
 						points[1] = new PointFloat(segmentX + stepX, lineY);
 						LineStyle segmentLineStyle = new LineStyle((IChartNode)null);
-						segmentLineStyle.amvlw = startColor.amvqe(endColor, percent);
+						segmentLineStyle.m_color = startColor.amvqe(endColor, percent);
 						segmentLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
 						segmentLineStyle.amyyx = lineStyle.amyyx;
 						segmentLineStyle.m_enumPattern = lineStyle.m_enumPattern;
 						segmentLineStyle.m_dWidth = lineStyle.m_dWidth;
 						segmentLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
-						shapes.Add(this.amxhg.CreateLine(points, true, segmentLineStyle, false));
+						shapes.Add(this.m_rdGDI.CreateLine(points, true, segmentLineStyle, false));
 						segmentLineStyle.Dispose();
 						segment++;
 					}
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					points[0] = new PointFloat(x, lineY);
 					points[1] = new PointFloat(x + width, lineY);
-					shapes.Add(this.amxhg.CreateLine(points, true, lineStyle, false));
+					shapes.Add(this.m_rdGDI.CreateLine(points, true, lineStyle, false));
 				}
 			}
 			segment = 0;
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				points[1] = new PointFloat(lineX, y + height);
 				if (!gradient)
 				{
-					shapes.Add(this.amxhg.CreateLine(points, true, lineStyle, false));
+					shapes.Add(this.m_rdGDI.CreateLine(points, true, lineStyle, false));
 				}
 				else
 				{
@@ -481,8 +481,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 					columnLineStyle.m_dWidth = lineStyle.m_dWidth;
 					columnLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
 					double columnPercent = (double)(100 * segment / segmentCount);
-					columnLineStyle.amvlw = startColor.amvqe(endColor, columnPercent);
-					shapes.Add(this.amxhg.CreateLine(points, true, columnLineStyle, false));
+					columnLineStyle.m_color = startColor.amvqe(endColor, columnPercent);
+					shapes.Add(this.m_rdGDI.CreateLine(points, true, columnLineStyle, false));
 					columnLineStyle.Dispose();
 					segment++;
 				}
@@ -551,14 +551,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 				}
 			}
-			shapes.Add(this.amxhg.CreateColoredPoints(points, colors));
+			shapes.Add(this.m_rdGDI.CreateColoredPoints(points, colors));
 			return shapes;
 		}
 
 		private List<global::ElvaRo.RenderingEngine.DrawData> amydp(bool byColumns, float x, float y, float stepX, float stepY, float width, float height, SurfaceWireframeType3D wireframeType, ColorRD dotColor, List<PaletteStep> steps, int stepIndex, bool gradient, bool ascending)
 		{
-			ColorRD endColor = steps[stepIndex].amvlw;
-			ColorRD startColor = (1 > stepIndex ? endColor : steps[stepIndex - 1].amvlw);
+			ColorRD endColor = steps[stepIndex].m_color;
+			ColorRD startColor = (1 > stepIndex ? endColor : steps[stepIndex - 1].m_color);
 			float columns = (float)((int)(width / stepX + 1f));
 			float rows = (float)((int)(height / stepY + 1f));
 			int capacity = (int)(Math.Max(1f, columns) * Math.Max(1f, rows));
@@ -639,7 +639,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			return new List<global::ElvaRo.RenderingEngine.DrawData>(1)
 			{
-				this.amxhg.CreateColoredPoints(points, colors)
+				this.m_rdGDI.CreateColoredPoints(points, colors)
 			};
 		}
 
@@ -660,8 +660,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			for (int i = 0; i < (int)LightningChart.ColorSpectrumArray.Length - 1; i++)
 			{
 				RectangleRD bandRect = new RectangleRD(rect.X, bandY, rect.Width, bandHeight);
-				fill.amvlw = LightningChart.ColorSpectrumArray[i + 1];
-				fill.amyxs = LightningChart.ColorSpectrumArray[i];
+				fill.m_color = LightningChart.ColorSpectrumArray[i + 1];
+				fill.m_colorGradient = LightningChart.ColorSpectrumArray[i];
 				this.amycu(bandRect, fill, true);
 				bandY += bandHeight;
 			}

@@ -26,20 +26,20 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		}
 		if (m_title != null)
 		{
-			m_title.anglb(this);
+			m_title.SetSubNodeOwners(this);
 		}
 		// The clip is cleared so the title can be drawn outside the graph area. The saved clip is
 		// restored at the end.
 		RectangleRD previousClip = m_rd.GetClipRect();
 		m_rd.SetClipRect(RectangleRD.Empty);
-		m_title.anbzg = RectangleRD.Empty;
-		if (view.anaby == null)
+		m_title.m_rectDraw = RectangleRD.Empty;
+		if (view.m_mousedObject == null)
 		{
 			view.amwbe();
 		}
 		// The placement is cached in amxab. It is recomputed only when none exists or when this
 		// title equals view.anaby.amuyx.
-		if (amxab == null || (view != null && m_title == view.anaby.amuyx))
+		if (amxab == null || (view != null && m_title == view.m_mousedObject.Item))
 		{
 			amxab = CalculateTitlePlacement(view, amxcp);
 		}
@@ -50,18 +50,18 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		{
 			m_title.amvlr = amxcp(m_title.m_strTitleText, font);
 		}
-		global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.amvlr);
+		global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.amvlr);
 		PointFloat point = amxqe(titleItem, amxcp);
 		RectangleRD titleRect = new RectangleRD(point.X - m_title.amvlr.Width / 2f, point.Y - m_title.amvlr.Height / 2f, m_title.amvlr.Width, m_title.amvlr.Height);
 		// anbzg keeps a whole-pixel copy of the bounds, while the fill below uses the unrounded
 		// rectangle.
-		m_title.anbzg = new RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);
+		m_title.m_rectDraw = new RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);
 		m_title.anbzm();
-		amxwq(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.amyme, m_title.m_border.amymf, bitmapForGradientAlphaChannel: false);
+		amxwq(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, bitmapForGradientAlphaChannel: false);
 		items.AddRange(m_title.m_shadow.amzru(titleItem));
-		if (view != null && m_title == view.anaby.amuyx && m_title.m_mouseHighlight != 0)
+		if (view != null && m_title == view.m_mousedObject.Item && m_title.m_mouseHighlight != 0)
 		{
-			titleItem.amvlw = GetHighlightColor(m_title);
+			titleItem.m_color = GetHighlightColor(m_title);
 		}
 		// Maps the title centre to axis values, falling back to the first X and Y axes. amzcn
 		// changes only when both axes exist.
@@ -70,8 +70,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			ViewXY viewXY = view as ViewXY;
 			double x = default(double);
 			double y = default(double);
-			AxisX axisX = m_title.amzcp;
-			AxisY axisY = m_title.amzcq;
+			AxisX axisX = m_title.m_axisX;
+			AxisY axisY = m_title.m_axisY;
 			if (axisX == null && viewXY.m_listXAxes != null && viewXY.m_listXAxes.Count > 0)
 			{
 				axisX = viewXY.m_listXAxes[0];
@@ -83,9 +83,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			if (axisX != null && axisY != null)
 			{
 				// The centre is the placement point plus half the rounded size.
-				axisX.anfjc((int)(amxab.amwkk.X + m_title.anbzg.Width / 2f), out x, false);
-				axisY.anfjc(amxab.amwkk.Y + m_title.anbzg.Height / 2f, out y);
-				m_title.amzcn = new PointDouble2D(x, y);
+				axisX.CoordToValueNonDPI((int)(amxab.amwkk.X + m_title.m_rectDraw.Width / 2f), out x, false);
+				axisY.CoordToValueNonDPI(amxab.amwkk.Y + m_title.m_rectDraw.Height / 2f, out y);
+				m_title.m_pointMouseMoveValuePosition = new PointDouble2D(x, y);
 			}
 		}
 		items.Add(titleItem);
@@ -101,13 +101,13 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
 	internal ColorRD GetHighlightColor(BorderedFilledTitle title)
 	{
-		int red = title.amvlw.R;
-		int green = title.amvlw.G;
-		int blue = title.amvlw.B;
+		int red = title.m_color.R;
+		int green = title.m_color.G;
+		int blue = title.m_color.B;
 		if (title.m_mouseHighlight == Highlight.Blink)
 		{
 			amwyx++;
-			return title.amvlw.amvqe(amwyf, 50.0);
+			return title.m_color.amvqe(amwyf, 50.0);
 		}
 		// Inverting a colour near mid grey gives almost the same colour; (128, 128, 128) would
 		// become (127, 127, 127). So white is returned when all channels lie within 5 of red and
@@ -117,7 +117,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			return ColorRD.White;
 		}
 		// Each channel is inverted and alpha is kept, so (200, 50, 10) becomes (55, 205, 245).
-		return ColorRD.FromArgb(title.amvlw.A, 255 - red, 255 - green, 255 - blue);
+		return ColorRD.FromArgb(title.m_color.A, 255 - red, 255 - green, 255 - blue);
 	}
 
 	private void UpdateSeriesTitleAutoPlacement(bool xAxisScrolling)
@@ -156,7 +156,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		RectangleRD graphArea = new RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH);
 		if (m_viewXY != null)
 		{
-			graphArea = m_viewXY.analx;
+			graphArea = m_viewXY.m_drawRoundGraphRect;
 		}
 		if (label.m_bLimitInsideGraphMargins)
 		{
@@ -169,14 +169,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		if (label.m_shadow.m_bVisible)
 		{
 			Fill fill = new Fill((IChartNode)null);
-			fill.amvlw = label.m_shadow.amvlw;
+			fill.m_color = label.m_shadow.m_color;
 			fill.m_enumGradientFillType = GradientFill.Solid;
 			RectangleRD shadowRect = new RectangleRD((float)((double)label.m_pnLocation.X - (double)width / 2.0 + (double)label.m_shadow.m_offset.m_iX), (float)((double)label.m_pnLocation.Y - (double)height / 2.0 + (double)label.m_shadow.m_offset.m_iY), width, height);
 			amxky(shadowRect, anchor, label.m_dAngle, fill, filledCircleOrRectangle: true, filledCircleOrRectangleIsScaled: true);
 			fill.Dispose();
 		}
 		amxar = new RectangleRD((float)((double)label.m_pnLocation.m_dX - (double)width / 2.0), (float)((double)label.m_pnLocation.m_dY - (double)height / 2.0), width, height);
-		amxwq(amxar, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, graphArea, label.m_dAngle, label.m_border.m_style, (float)label.m_border.m_dWidth, label.m_border.amyme, label.m_border.amymf, bitmapForGradientAlphaChannel: false);
+		amxwq(amxar, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, graphArea, label.m_dAngle, label.m_border.m_style, (float)label.m_border.m_dWidth, label.m_border.m_color1, label.m_border.m_color2, bitmapForGradientAlphaChannel: false);
 		PointFloat anchorAdjusted = default(PointFloat);
 		PointFloat textStart = default(PointFloat);
 		global::tasra.amzsa(new SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight), new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY), anchor, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign, label.m_dAngle, label.m_textStyle.m_iDistance, out anchorAdjusted, out textStart);
@@ -205,7 +205,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
 			{
 				PointFloat shadowPoint = new PointFloat(anchorAdjusted.X + (float)label.m_textStyle.m_offset.m_iX + (float)label.m_textStyle.m_shadow.m_offset.m_iX, anchorAdjusted.Y + (float)label.m_textStyle.m_offset.m_iY + (float)label.m_textStyle.m_shadow.m_offset.m_iY);
-				m_rd.DrawRotatedString(label.m_strText, shadowPoint, labelAnchor, font, label.m_textStyle.m_shadow.amvlw, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
+				m_rd.DrawRotatedString(label.m_strText, shadowPoint, labelAnchor, font, label.m_textStyle.m_shadow.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
 			}
 			else if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
 			{
@@ -220,7 +220,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 				}
 			}
 			// The text is rotated by the text style angle plus the label angle.
-			m_rd.DrawRotatedString(label.m_strText, new PointFloat(anchorAdjusted.X + (float)label.m_textStyle.m_offset.m_iX, anchorAdjusted.Y + (float)label.m_textStyle.m_offset.m_iY), labelAnchor, font, label.m_textStyle.amvlw, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
+			m_rd.DrawRotatedString(label.m_strText, new PointFloat(anchorAdjusted.X + (float)label.m_textStyle.m_offset.m_iX, anchorAdjusted.Y + (float)label.m_textStyle.m_offset.m_iY), labelAnchor, font, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
 		}
 		// When only edge cutting is active, previousClip is still Empty, so the clip is reset to
 		// Empty.
@@ -333,7 +333,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 								// the title at half of anbzh and ignores the axis space.
 								if (legend.m_bVisible && 0 <= (int)legend.m_position && (int)legend.m_position <= 2)
 								{
-									titleY = m_title.anbzh / 2f;
+									titleY = m_title.m_fAxisTitleSize / 2f;
 									legendFound = true;
 									break;
 								}
@@ -412,7 +412,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 								// amwyz.
 								if (legend.m_bVisible && 5 <= (int)legend.m_position && (int)legend.m_position <= 7)
 								{
-									titleY = m_iClientSizeH - m_title.anbzh / 2f;
+									titleY = m_iClientSizeH - m_title.m_fAxisTitleSize / 2f;
 									legendFound = true;
 									break;
 								}
@@ -535,7 +535,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		placement.amwkk.Y = (int)titleY;
 		// When amzco is set, amxxp replaces the computed position and may change both alignments
 		// through ref.
-		if (m_title.amzco)
+		if (m_title.m_bDraggedByUser)
 		{
 			PointFloat pointFloat = amxxp(m_title, ref placement.amzke, ref placement.amzkf);
 			placement.amwkk.X = pointFloat.X;

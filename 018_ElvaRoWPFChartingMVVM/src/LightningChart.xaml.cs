@@ -167,7 +167,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 for (int num8 = 0; num8 < num7; num8++)
                 {
                     ElvaRo.WPF.ChartingMVVM.Maps.Line line = array3[num8];
-                    if (line.anbap == null)
+                    if (line.m_ddDrawData == null)
                     {
                         continue;
                     }
@@ -178,10 +178,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                         m_rd.EnableAntiAlias(lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                     }
 
-                    int num9 = line.anbap.Length;
+                    int num9 = line.m_ddDrawData.Length;
                     for (int num10 = 0; num10 < num9; num10++)
                     {
-                        m_rd.DrawWithDrawData(line.anbap[num10]);
+                        m_rd.DrawWithDrawData(line.m_ddDrawData[num10]);
                     }
                 }
 
@@ -197,12 +197,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     private void amxwj(ElvaRo.WPF.ChartingMVVM.Maps.Map map)
     {
         // Needs both map axes and at least one background.
-        if (map == null || map.anbii == null || map.anbij == null || map.m_listBackground == null || map.m_listBackground.Count < 1)
+        if (map == null || map.m_xAxis == null || map.m_yAxis == null || map.m_listBackground == null || map.m_listBackground.Count < 1)
         {
             return;
         }
 
-        ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = map.anbii;
+        ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = map.m_xAxis;
         int count = map.m_listBackground.Count;
         for (int num = 0; num < count; num++)
         {
@@ -214,22 +214,22 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
             if (amxfm)
             {
-                tasnc.amwhv(this, ref mapBackground.amtqi);
+                tasnc.DisposeTexture(this, ref mapBackground.m_texture);
             }
 
             // The texture is created on first use, when the handle is below zero. It is created
             // again whenever amuoj returns true for the current handle.
-            if (mapBackground.amtqi < 0 || m_rd.IsTextureDisposed(mapBackground.amtqi))
+            if (mapBackground.m_texture < 0 || m_rd.IsTextureDisposed(mapBackground.m_texture))
             {
-                mapBackground.amtqi = m_rd.CreateTexture(mapBackground.andwo, mapBackground.m_iImageAlpha);
+                mapBackground.m_texture = m_rd.CreateTexture(mapBackground.andwo, mapBackground.m_iImageAlpha);
             }
 
             ElvaRo.RenderingDefinitions.RectangleRD m_Rectangle;
             m_Rectangle = default(ElvaRo.RenderingDefinitions.RectangleRD);
-            float num2 = axisX.anapc(mapBackground.m_dLongitudeMin);
-            float num3 = axisX.anapc(mapBackground.m_dLongitudeMax);
-            float num4 = map.anbij.anapc(mapBackground.m_dLatitudeMin);
-            float num5 = map.anbij.anapc(mapBackground.m_dLatitudeMax);
+            float num2 = axisX.ValueToCoordNonDPI(mapBackground.m_dLongitudeMin);
+            float num3 = axisX.ValueToCoordNonDPI(mapBackground.m_dLongitudeMax);
+            float num4 = map.m_yAxis.ValueToCoordNonDPI(mapBackground.m_dLatitudeMin);
+            float num5 = map.m_yAxis.ValueToCoordNonDPI(mapBackground.m_dLatitudeMax);
             // Normalise so the rectangle has positive width and height whatever the axis
             // direction. Y swaps the other way because num4 must end as the larger screen value.
             // Example: latitudes 10 and 50 mapped to y 300 and 100 keep num4 = 300 and num5 = 100,
@@ -258,10 +258,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
             }
 
-            amxbd = !m_rd.IsTextureDisposed(mapBackground.amtqi);
+            amxbd = !m_rd.IsTextureDisposed(mapBackground.m_texture);
             // The rectangle is normalised, so axis reversal is passed separately to let the image
             // be flipped.
-            m_rd.DrawTexture(mapBackground.amtqi, (int)drawRect.Left, (int)drawRect.Top, (int)drawRect.Width, (int)drawRect.Height, map.anbii.m_bReversed, map.anbij.m_bReversed);
+            m_rd.DrawTexture(mapBackground.m_texture, (int)drawRect.Left, (int)drawRect.Top, (int)drawRect.Width, (int)drawRect.Height, map.m_xAxis.m_bReversed, map.m_yAxis.m_bReversed);
         }
     }
 
@@ -294,7 +294,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
             m_rd.EnableAntiAlias(b_bAntialiasFill);
             m_rd.ClearStencil(amxbo, 0);
-            region.andzm.anghq();
+            region.andzm.MarkVertexDataDirty();
             m_rd.DrawDataAsStencil(region.andzm);
             // andzl flags which entries of andzk are passed to amwcp. Both arrays are read with
             // the same index, so andzk must be at least as long as andzl.
@@ -315,7 +315,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             m_rd.EnableAntiAlias(b_bAntialiasFill);
             // The highlight fill's colour and gradient are saved before the gradient is forced to
             // solid.
-            ElvaRo.RenderingDefinitions.ColorRD amvlw = amwyt.amvlw;
+            ElvaRo.RenderingDefinitions.ColorRD m_color = amwyt.m_color;
             GradientFill m_enumGradientFillType = amwyt.m_enumGradientFillType;
             amwyt.m_enumGradientFillType = GradientFill.Solid;
             if (fillVisible)
@@ -324,12 +324,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 {
                     if (region.m_fillArea.amyxr != null)
                     {
-                        region.m_fillArea.amyxr.anghq();
+                        region.m_fillArea.amyxr.MarkVertexDataDirty();
                     }
 
                     if (region.m_fillArea.amyxt != null)
                     {
-                        region.m_fillArea.amyxt.anghq();
+                        region.m_fillArea.amyxt.MarkVertexDataDirty();
                     }
 
                     amxwp(regionRect, region.m_fillArea, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -338,12 +338,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 {
                     if (fill.amyxr != null)
                     {
-                        fill.amyxr.anghq();
+                        fill.amyxr.MarkVertexDataDirty();
                     }
 
                     if (fill.amyxt != null)
                     {
-                        fill.amyxt.anghq();
+                        fill.amyxt.MarkVertexDataDirty();
                     }
 
                     amxwp(regionRect, fill, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -353,18 +353,18 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             {
                 // With no regular fill, the highlight colour is drawn at alpha 128 over the bare
                 // region. The original colour and gradient are put back below.
-                amwyt.amvlw = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(128, amwyt.amvlw);
+                amwyt.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(128, amwyt.m_color);
                 amwyt.m_enumGradientFillType = GradientFill.Solid;
             }
 
             if (amwyt.amyxr != null)
             {
-                amwyt.amyxr.anghq();
+                amwyt.amyxr.MarkVertexDataDirty();
             }
 
             if (amwyt.amyxt != null)
             {
-                amwyt.amyxt.anghq();
+                amwyt.amyxt.MarkVertexDataDirty();
             }
 
             // Drawn only when the caller asks; the call in amxwi passes false.
@@ -377,7 +377,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             // down is the original, not the alpha-128 one.
             if (!fillVisible)
             {
-                amwyt.amvlw = amvlw;
+                amwyt.m_color = m_color;
                 amwyt.m_enumGradientFillType = m_enumGradientFillType;
             }
 
@@ -429,18 +429,18 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // so the line objects keep their own colour.
         if (map.andth == region && map.m_mouseOverHighLight != 0)
         {
-            int num7 = amwyt.amvlw.amvqd();
+            int num7 = amwyt.m_color.amvqd();
             if (layer.m_layerType == ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Lake)
             {
-                num7 = map.m_lakeOptions.m_lineStyle.amvlw.amvqd();
+                num7 = map.m_lakeOptions.m_lineStyle.m_color.amvqd();
             }
             else if (layer.m_layerType == ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Land)
             {
-                num7 = map.m_landOptions.m_lineStyle.amvlw.amvqd();
+                num7 = map.m_landOptions.m_lineStyle.m_color.amvqd();
             }
             else if (layer.m_layerType == ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Other)
             {
-                num7 = map.m_otherOptions.m_lineStyle.amvlw.amvqd();
+                num7 = map.m_otherOptions.m_lineStyle.m_color.amvqd();
             }
 
             for (int num8 = 0; num8 < num6; num8++)
@@ -468,7 +468,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // Labels are drawn only for the X axis the map is bound to. The map type and optimisation
         // must also match, or m_iRenderIntensitySeriesBeforeLayerIndex must be set to something
         // other than -1.
-        if (m_map != null && ((m_map.m_mapType != 0 && m_map.m_drawOptimization == 0) || m_map.m_iRenderIntensitySeriesBeforeLayerIndex != -1) && m_map.anbii == axisX)
+        if (m_map != null && ((m_map.m_mapType != 0 && m_map.m_drawOptimization == 0) || m_map.m_iRenderIntensitySeriesBeforeLayerIndex != -1) && m_map.m_xAxis == axisX)
         {
             amxwm(m_map);
         }
@@ -594,7 +594,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             if (m_viewXY.m_fillGraph != null && m_viewXY.m_fillGraph.m_enumStyle != 0)
             {
                 // The fill covers analx but is clipped to analy.
-                amxwp(new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.analx.X, m_viewXY.analx.Y, m_viewXY.analx.Width, m_viewXY.analx.Height), m_viewXY.m_fillGraph, clip: true, m_viewXY.analy);
+                amxwp(new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRect.X, m_viewXY.m_drawRoundGraphRect.Y, m_viewXY.m_drawRoundGraphRect.Width, m_viewXY.m_drawRoundGraphRect.Height), m_viewXY.m_fillGraph, clip: true, m_viewXY.analy);
             }
         }
     }
@@ -615,18 +615,18 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // The eight points are read as four segments: top, bottom, left, right.
         ElvaRo.RenderingDefinitions.PointFloat[] array = new ElvaRo.RenderingDefinitions.PointFloat[8]
         {
-            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Top),
-            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Right - num, m_viewXY.analx.Top),
-            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Bottom - num),
-            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Right, m_viewXY.analx.Bottom - num),
-            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Top),
-            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Left, m_viewXY.analx.Bottom - num),
-            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Right - num, m_viewXY.analx.Top),
-            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.analx.Right - num, m_viewXY.analx.Bottom - num)
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.m_drawRoundGraphRect.Left, m_viewXY.m_drawRoundGraphRect.Top),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.m_drawRoundGraphRect.Right - num, m_viewXY.m_drawRoundGraphRect.Top),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.m_drawRoundGraphRect.Left, m_viewXY.m_drawRoundGraphRect.Bottom - num),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.m_drawRoundGraphRect.Right, m_viewXY.m_drawRoundGraphRect.Bottom - num),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.m_drawRoundGraphRect.Left, m_viewXY.m_drawRoundGraphRect.Top),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.m_drawRoundGraphRect.Left, m_viewXY.m_drawRoundGraphRect.Bottom - num),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.m_drawRoundGraphRect.Right - num, m_viewXY.m_drawRoundGraphRect.Top),
+            new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.m_drawRoundGraphRect.Right - num, m_viewXY.m_drawRoundGraphRect.Bottom - num)
         };
         m_rd.EnableAntiAlias(b_smooth: false);
 
-        global::ElvaRo.RenderingEngine.DrawData r = m_rd.MakeLineDrawData(array, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.amtzx, m_viewXY.m_tbMarginBorder.anaba.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.amvil, true, false);
+        global::ElvaRo.RenderingEngine.DrawData r = m_rd.MakeLineDrawData(array, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_viewXY.m_tbMarginBorder.anaba.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
         m_rd.DrawWithDrawData(r);
         // The line object is built on every call and released right after drawing.
         global::ElvaRo.RenderingEngine.DrawData.Dispose(r);
@@ -679,9 +679,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
             // Same rebuild rule as map backgrounds: create the texture when the handle is negative
             // or amuoj returns true for it.
-            if (fill.m_bitmapFill.amtqi < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.amtqi))
+            if (fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.m_texture))
             {
-                fill.m_bitmapFill.amtqi = m_rd.CreateTexture(fill.m_bitmapFill.amylu, fill.m_bitmapFill.m_iImageAlpha);
+                fill.m_bitmapFill.m_texture = m_rd.CreateTexture(fill.m_bitmapFill.amylu, fill.m_bitmapFill.m_iImageAlpha);
             }
 
             ElvaRo.RenderingDefinitions.RectangleRD m_Rectangle = new ElvaRo.RenderingDefinitions.RectangleRD((int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height);
@@ -692,7 +692,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
             }
 
-            amxbd = m_rd.DrawRotatedTexturedRect(m_Rectangle, rect, fill.m_bitmapFill.amtqi, (tasiv)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.amylr, fill.m_bitmapFill.amyls, fill.m_bitmapFill.amylq, 0.0, 0f);
+            amxbd = m_rd.DrawRotatedTexturedRect(m_Rectangle, rect, fill.m_bitmapFill.m_texture, (tasiv)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.amylr, fill.m_bitmapFill.amyls, fill.m_bitmapFill.amylq, 0.0, 0f);
 
             // Filters are reset to None after the bitmap, so later textures are not sampled with
             // this fill's filter.

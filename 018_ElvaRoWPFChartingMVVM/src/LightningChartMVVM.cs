@@ -17,12 +17,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			DpiHelper.DpiAware = amxbs;
 			DpiHelper.amyxl();
 			amxbu = DpiHelper.DpiXFactor;
-			amxbv = DpiHelper.DpiYFactor;
+			m_fDPIYCoeff = DpiHelper.DpiYFactor;
 			// The factors go to the renderer only when it exists; otherwise only amxbt is set and
 			// nothing is passed on.
 			if (m_rd != null)
 			{
-				m_rd.anfzz(amxbu, amxbv, amxbs);
+				m_rd.anfzz(amxbu, m_fDPIYCoeff, amxbs);
 				return;
 			}
 			amxbt = true;
@@ -34,8 +34,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_iClientSizeH = (int)amwzs.Height;
 			// amwzb/amwzc take the new size too, so the size-change check in amxkx sees no change
 			// right after this call.
-			amwzb = m_iClientSizeW;
-			amwzc = m_iClientSizeH;
+			m_iResizeWidth = m_iClientSizeW;
+			m_iResizeHeight = m_iClientSizeH;
 			amxou();
 		}
 
@@ -50,20 +50,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// This is OR-ed in, so a pending amwyd is never cleared here. It turns true when the
 			// size differs from the last recorded size, and then the record is updated.
-			amwyd |= amwzb != m_iClientSizeW || amwzc != m_iClientSizeH;
-			amwzb = m_iClientSizeW;
-			amwzc = m_iClientSizeH;
+			amwyd |= m_iResizeWidth != m_iClientSizeW || m_iResizeHeight != m_iClientSizeH;
+			m_iResizeWidth = m_iClientSizeW;
+			m_iResizeHeight = m_iClientSizeH;
 			m_viewXY.m_iMarginLeft = (int)amwyw.Left;
 			m_viewXY.m_iMarginTop = (int)amwyw.Top;
 			m_viewXY.m_iMarginRight = (int)amwyw.Right;
 			m_viewXY.m_iMarginBottom = (int)amwyw.Bottom;
-			if (amxhg != null)
+			if (m_rdGDI != null)
 			{
-				if (amxhg.m_graphics != null)
+				if (m_rdGDI.m_graphics != null)
 				{
-					amxhg.m_graphics.ResetTransform();
+					m_rdGDI.m_graphics.ResetTransform();
 				}
-				amxhg.SetClipRect(RectangleRD.Empty);
+				m_rdGDI.SetClipRect(RectangleRD.Empty);
 			}
 			amxou();
 		}
@@ -117,13 +117,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// the +1 absorbs rounding. For example, 100x60 becomes about 142.4x85.9.
 						width = (float)(width * Math.Sqrt(2d)) + 1f;
 						height = (float)(height * Math.Sqrt(2d)) + 1f;
-						m_rd.MakeEllipseSectorDrawData(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, maskDiameter, ref fill.amyxt);
+						m_rd.MakeEllipseSectorDrawData(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, maskDiameter, ref fill.amyxt);
 					}
 					else
 					{
 						PointFloat[] maskPoints = null;
 						RectangleRD maskBounds = default;
-						m_rd.MakeCircleSectorDrawData(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.amvlw, fill.amyxs, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.amyxt);
+						m_rd.MakeCircleSectorDrawData(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.m_color, fill.m_colorGradient, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.amyxt);
 					}
 				}
 				// Masked drawing starts here and is closed by amwbl at the end. Both steps run
@@ -206,11 +206,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
 					{
 						// amyxs is passed on both sides of amvlw.
-						m_rd.MakeCylinder(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.amyxs, fill.amvlw, fill.amyxs, ref fill.amyxr);
+						m_rd.MakeCylinder(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.amyxr);
 					}
 					else if (fill.m_enumGradientFillType == GradientFill.Linear)
 					{
-						m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.amvlw, fill.amyxs, ref fill.amyxr);
+						m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y), center, fillWidth, fillHeight, (float)totalAngle, fill.m_color, fill.m_colorGradient, ref fill.amyxr);
 					}
 					else
 					{
@@ -225,24 +225,24 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							width = (int)(width * Math.Sqrt(2.0)) + 1;
 							height = (int)(height * Math.Sqrt(2.0)) + 1;
-							m_rd.MakeEllipseSectorDrawData(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, diameter, ref fill.amyxr);
+							m_rd.MakeEllipseSectorDrawData(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, diameter, ref fill.amyxr);
 						}
 						else
 						{
 							PointFloat[] points = null;
 							RectangleRD bounds = default;
-							m_rd.MakeCircleSectorDrawData(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.amvlw, fill.amyxs, diameter / 2f + 1f, ref points, ref bounds, ref fill.amyxr);
+							m_rd.MakeCircleSectorDrawData(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.m_color, fill.m_colorGradient, diameter / 2f + 1f, ref points, ref bounds, ref fill.amyxr);
 						}
 					}
 				}
 			}
 			else if (angle % 90d == 0d && originalOrigin.X == 0.5f && originalOrigin.Y == 0.5f)
 			{
-				m_rd.MakeRectangle(rect, angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
+				m_rd.MakeRectangle(rect, angle, fill.m_color, fill.m_color, ref fill.amyxr);
 			}
 			else
 			{
-				m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y), center, width, height, (float)angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
+				m_rd.MakeRectangle(new PointFloat(origin.X, origin.Y), center, width, height, (float)angle, fill.m_color, fill.m_color, ref fill.amyxr);
 			}
 			// amyxr is drawn whenever it is non-null, including when this call built no geometry.
 			if (fill.amyxr != null)
@@ -289,13 +289,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						width = (float)(width * Math.Sqrt(2d)) + 1f;
 						height = (float)(height * Math.Sqrt(2d)) + 1f;
-						m_rd.MakeEllipseSectorDrawData(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, maskDiameter, ref fill.amyxt);
+						m_rd.MakeEllipseSectorDrawData(maskCenter, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, maskDiameter, ref fill.amyxt);
 					}
 					else
 					{
 						PointFloat[] maskPoints = null;
 						RectangleRD maskBounds = default;
-						m_rd.MakeCircleSectorDrawData(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.amvlw, fill.amyxs, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.amyxt);
+						m_rd.MakeCircleSectorDrawData(maskCenter, 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.m_color, fill.m_colorGradient, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.amyxt);
 					}
 				}
 				m_rd.ClearStencil(amxbo, 0);
@@ -357,11 +357,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					PointFloat origin = new PointFloat(0.5F, 0.5F);
 					if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
 					{
-						m_rd.MakeCylinder(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.amyxs, fill.amvlw, fill.amyxs, ref fill.amyxr);
+						m_rd.MakeCylinder(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.amyxr);
 					}
 					else if (fill.m_enumGradientFillType == GradientFill.Linear)
 					{
-						m_rd.MakeRectangle(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.amvlw, fill.amyxs, ref fill.amyxr);
+						m_rd.MakeRectangle(origin, center, fillWidth, fillHeight, (float)totalAngle, fill.m_color, fill.m_colorGradient, ref fill.amyxr);
 					}
 					else
 					{
@@ -374,25 +374,25 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							width = (int)(width * Math.Sqrt(2.0)) + 1;
 							height = (int)(height * Math.Sqrt(2.0)) + 1;
-							m_rd.MakeEllipseSectorDrawData(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.amvlw, fill.amyxs, diameter, ref fill.amyxr);
+							m_rd.MakeEllipseSectorDrawData(center, 0d, 6.283185307179586d, MathRoutines.DegreesAsRadians(angle), width, height, fill.m_color, fill.m_colorGradient, diameter, ref fill.amyxr);
 						}
 						else
 						{
 							PointFloat[] points = null;
 							RectangleRD bounds = default;
-							m_rd.MakeCircleSectorDrawData(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.amvlw, fill.amyxs, diameter / 2f + 1f, ref points, ref bounds, ref fill.amyxr);
+							m_rd.MakeCircleSectorDrawData(center, 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.m_color, fill.m_colorGradient, diameter / 2f + 1f, ref points, ref bounds, ref fill.amyxr);
 						}
 					}
 				}
 			}
 			else if (angle % 90d == 0d)
 			{
-				m_rd.MakeRectangle(rect, angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
+				m_rd.MakeRectangle(rect, angle, fill.m_color, fill.m_color, ref fill.amyxr);
 			}
 			else
 			{
 				PointFloat solidOrigin = new PointFloat(0.5F, 0.5F);
-				m_rd.MakeRectangle(solidOrigin, center, width, height, (float)angle, fill.amvlw, fill.amvlw, ref fill.amyxr);
+				m_rd.MakeRectangle(solidOrigin, center, width, height, (float)angle, fill.m_color, fill.m_color, ref fill.amyxr);
 			}
 			if (fill.amyxr != null)
 			{
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
 			{
 				LegendBoxXY legendBox = m_viewXY.m_listLegendBoxes[i];
-				if (legendBox.m_bVisible && !legendBox.amzco)
+				if (legendBox.m_bVisible && !legendBox.m_bDraggedByUser)
 				{
 					switch (legendBox.m_position)
 					{
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			for (int j = 0; j < m_viewXY.m_listLegendBoxes.Count; j++)
 			{
 				LegendBoxXY box = m_viewXY.m_listLegendBoxes[j];
-				if (!box.m_bVisible || box.amzco)
+				if (!box.m_bVisible || box.m_bDraggedByUser)
 				{
 					continue;
 				}
@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// Only the Graph* positions from GraphTopLeft to GraphBottomRight are handled, relying
 			// on the enum order.
-			if (legendBox.amzco || legendBox.m_position < LegendBoxPosition.GraphTopLeft || LegendBoxPosition.GraphBottomRight < legendBox.m_position)
+			if (legendBox.m_bDraggedByUser || legendBox.m_position < LegendBoxPosition.GraphTopLeft || LegendBoxPosition.GraphBottomRight < legendBox.m_position)
 			{
 				return;
 			}

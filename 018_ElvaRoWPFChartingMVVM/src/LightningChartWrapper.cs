@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // If bar series has a built in internal x axis, don't call this because then
                             // the x axis is invalid and won't be possible to get Luid.
-                            serie.anglb(m_viewXY);
+                            serie.SetSubNodeOwners(m_viewXY);
                         }
                         // This check runs for every visible series, including those bound to
                         // another X axis, so a bad index on any of them throws.
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
                                 StringTable.ChartExceptionInvalidAxisIndexForSeries, false);
                         }
-                        if (serie.amzcp == axisX)
+                        if (serie.m_axisX == axisX)
                         {
                             if (m_viewXY.anapz(serie) == false)
                             {
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Series with a null value array are skipped here and never reach the
                             // layout or label code. That code indexes m_aValues without a null
                             // check.
-                            if (serie.amzcq == currentAxisY && serie.m_aValues != null)
+                            if (serie.m_axisY == currentAxisY && serie.m_aValues != null)
                             {
                                 serie.ancxa(ref errorsProcessed);
                                 if (errorsProcessed == false)
@@ -125,13 +125,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 amxqf(axisX, yGraphTop, yGraphHeight, currentAxisY, overlappingOffset, validDataIndex, yZeroPosition, tickPositionsForBars);
 
                 currentAxisY.anfhv = null;
-                currentAxisY.anfhw = null;
+                currentAxisY.m_barGroupDataLast = null;
                 // First and last ticks are set only when validDataIndex is positive, which needs
                 // at least one entry in tickPositionsForBars. Otherwise both stay null.
                 if (validDataIndex > 0)
                 {
                     currentAxisY.anfhv = tickPositionsForBars[0];
-                    currentAxisY.anfhw = tickPositionsForBars[^1];
+                    currentAxisY.m_barGroupDataLast = tickPositionsForBars[^1];
                 }
 
                 //get Y values
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // dispose prev resource, before acquiring new one.
                         TransformInfo.amuzh(currentBarSeries.ancas);
-                        currentBarSeries.ancas = m_rd.MakeRectListDrawData(shadowRects, currentBarSeries.m_shadow.amvlw, currentBarSeries.m_shadow.amvlw, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, currentBarSeries.m_shadow.amvlw);
+                        currentBarSeries.ancas = m_rd.MakeRectListDrawData(shadowRects, currentBarSeries.m_shadow.m_color, currentBarSeries.m_shadow.m_color, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, currentBarSeries.m_shadow.m_color);
                         if (currentBarSeries.m_bLimitYToStackSegment)
                         {
                             if (enumAxesLayout == YAxesLayout.Stacked || enumAxesLayout == YAxesLayout.Segmented)
@@ -319,9 +319,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // If fill style uses a bitmap, register its image with the renderer:
                         if ((currentBarSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || currentBarSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) &&
                             currentBarSeries.m_fill.m_bitmapFill.m_image != null &&
-                            (currentBarSeries.m_fill.m_bitmapFill.amtqi < 0 || m_rd.IsTextureDisposed(currentBarSeries.m_fill.m_bitmapFill.amtqi)))
+                            (currentBarSeries.m_fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(currentBarSeries.m_fill.m_bitmapFill.m_texture)))
                         {
-                            currentBarSeries.m_fill.m_bitmapFill.amtqi = m_rd.CreateTexture(currentBarSeries.m_fill.m_bitmapFill.amylu, currentBarSeries.m_fill.m_bitmapFill.m_iImageAlpha);
+                            currentBarSeries.m_fill.m_bitmapFill.m_texture = m_rd.CreateTexture(currentBarSeries.m_fill.m_bitmapFill.amylu, currentBarSeries.m_fill.m_bitmapFill.m_iImageAlpha);
                         }
                         // Ensure there is a fill for each bar.
                         while (currentBarSeries.ancat.amzoj.Count < barsInSeriesCount)
@@ -333,11 +333,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (fill.amyxr != null)
                             {
-                                fill.amyxr.anghq();
+                                fill.amyxr.MarkVertexDataDirty();
                             }
                             if (fill.amyxt != null)
                             {
-                                fill.amyxt.anghq();
+                                fill.amyxt.MarkVertexDataDirty();
                             }
 
                         }
@@ -355,8 +355,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // The original series colors and gradient type are cached here. Highlight
                         // blending always starts from them, and they are written back after
                         // drawing.
-                        ColorRD color = currentBarSeries.m_fill.amvlw;
-                        ColorRD Color2 = currentBarSeries.m_fill.amyxs;
+                        ColorRD color = currentBarSeries.m_fill.m_color;
+                        ColorRD Color2 = currentBarSeries.m_fill.m_colorGradient;
                         ColorRD colorInImageFill = currentBarSeries.m_fill.m_bitmapFill.amylq;
                         double gradientFillAngle = currentBarSeries.m_fill.m_dGradientDirection;
                         GradientFill enumGradientFillType = currentBarSeries.m_fill.m_enumGradientFillType;
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Every fill gets the blended series-level color, so per-fill
                                     // colors are replaced while the series is highlighted.
-                                    currentBarSeries.ancat.amzoj[j].amvlw = color.amvqe(amwyf, 50);
+                                    currentBarSeries.ancat.amzoj[j].m_color = color.amvqe(amwyf, 50);
                                     currentBarSeries.ancat.amzoj[j].amyxs = Color2.amvqe(amwyf, 50);
                                     currentBarSeries.ancat.amzoj[j].m_bitmapFill.amylq = colorInImageFill.amvqe(amwyf, 50);
                                     currentBarSeries.ancat.amzoj[j].m_enumGradientFillType = enumGradientFillType;
@@ -382,9 +382,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Simple highlight, by blending with the highlight color
                                 for (int j = 0; j < iFillCount; ++j)
                                 {
-                                    currentBarSeries.ancat.amzoj[j].amvlw = color.amvqe(ColorRDConverter.amwga(DefaultColors.amysl), 50);
-                                    currentBarSeries.ancat.amzoj[j].amyxs = Color2.amvqe(ColorRDConverter.amwga(DefaultColors.amysl), 50);
-                                    currentBarSeries.ancat.amzoj[j].m_bitmapFill.amylq = colorInImageFill.amvqe(ColorRDConverter.amwga(DefaultColors.amysl), 50);
+                                    currentBarSeries.ancat.amzoj[j].m_color = color.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
+                                    currentBarSeries.ancat.amzoj[j].amyxs = Color2.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
+                                    currentBarSeries.ancat.amzoj[j].m_bitmapFill.amylq = colorInImageFill.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
                                     currentBarSeries.ancat.amzoj[j].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }
@@ -490,11 +490,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Restore original states after each series is handled
                         if (highlightChanged)
                         {
-                            currentBarSeries.m_fill.amvlw = color;
-                            currentBarSeries.m_fill.amyxs = Color2;
+                            currentBarSeries.m_fill.m_color = color;
+                            currentBarSeries.m_fill.m_colorGradient = Color2;
                             for (int j = 0; j < iFillCount; ++j)
                             {
-                                currentBarSeries.ancat.amzoj[j].amvlw = color;
+                                currentBarSeries.ancat.amzoj[j].m_color = color;
                                 currentBarSeries.ancat.amzoj[j].amyxs = Color2;
                                 currentBarSeries.ancat.amzoj[j].m_bitmapFill.amylq = colorInImageFill;
                             }
@@ -578,13 +578,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Regular ||
                                 m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
                             {
-                                bTop = currentBarSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && ((!currentBarSeries.amzcq.m_bReversed && 0 <= value) || (currentBarSeries.amzcq.m_bReversed && value < 0))
-                                    || currentBarSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && ((!currentBarSeries.amzcq.m_bReversed && value < 0) || (currentBarSeries.amzcq.m_bReversed && 0 <= value));
+                                bTop = currentBarSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && ((!currentBarSeries.m_axisY.m_bReversed && 0 <= value) || (currentBarSeries.m_axisY.m_bReversed && value < 0))
+                                    || currentBarSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && ((!currentBarSeries.m_axisY.m_bReversed && value < 0) || (currentBarSeries.m_axisY.m_bReversed && 0 <= value));
                             }
                             else
                             {
-                                bTop = currentBarSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !currentBarSeries.amzcq.m_bReversed
-                                    || currentBarSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && currentBarSeries.amzcq.m_bReversed;
+                                bTop = currentBarSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !currentBarSeries.m_axisY.m_bReversed
+                                    || currentBarSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && currentBarSeries.m_axisY.m_bReversed;
                             }
 
                             // Every stacking mode except Regular defers these labels to the final
@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             currentBarSeries.m_aValues[valsIndex].Text,
                             new PointFloat(xp, yp),
                             labelFont,
-                            currentBarSeries.m_labelStyle.amvlw,
+                            currentBarSeries.m_labelStyle.m_color,
                             (ElvaRo.RenderingDefinitions.Alignment)hAlign,
                             (ElvaRo.RenderingDefinitions.Alignment)vAlign,
                             currentBarSeries.m_labelStyle.m_dAngle,
@@ -801,8 +801,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // their text, with the on-device flag passed as false.
                                 amxwq(r, new PointFloat(0.5f, 0.5f), currentBarSeries.m_labelStyle.m_fill, !currentBarSeries.m_labelStyle.m_bOutside,
                                     m_viewXY.analy, currentBarSeries.m_labelStyle.m_dAngle, currentBarSeries.m_labelStyle.m_border.m_style,
-                                    (float)currentBarSeries.m_labelStyle.m_border.m_dWidth, currentBarSeries.m_labelStyle.m_border.amyme,
-                                    currentBarSeries.m_labelStyle.m_border.amymf, false);
+                                    (float)currentBarSeries.m_labelStyle.m_border.m_dWidth, currentBarSeries.m_labelStyle.m_border.m_color1,
+                                    currentBarSeries.m_labelStyle.m_border.m_color2, false);
                             }
 
                             // Either an original label text, or eventual shadow and the text collected
@@ -901,7 +901,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // series' on-device flag.
                         amxwq(helpRenderRect, new PointFloat(0.5f, 0.5f), currentBarSeries.m_labelStyle.m_fill, !currentBarSeries.m_labelStyle.m_bOutside, m_viewXY.analy,
                             currentBarSeries.m_labelStyle.m_dAngle, currentBarSeries.m_labelStyle.m_border.m_style, (float)currentBarSeries.m_labelStyle.m_border.m_dWidth,
-                            currentBarSeries.m_labelStyle.m_border.amyme, currentBarSeries.m_labelStyle.m_border.amymf, usingOnDeviceRenderingPlatform);
+                            currentBarSeries.m_labelStyle.m_border.m_color1, currentBarSeries.m_labelStyle.m_border.m_color2, usingOnDeviceRenderingPlatform);
 
                         if (currentBarSeries.m_bLimitYToStackSegment)
                         {

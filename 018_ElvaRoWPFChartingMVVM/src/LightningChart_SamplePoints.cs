@@ -25,8 +25,8 @@ namespace ElvaRo.WPF.ChartingMVVM
     {
         private void RenderScaleBreakGap(ElvaRo.WPF.ChartingMVVM.Axes.AxisX sender, global::tasqq args, ElvaRo.WPF.ChartingMVVM.Axes.ScaleBreak scaleBreak)
         {
-            float top = this.m_viewXY.analx.Y;
-            float bottom = this.m_viewXY.analx.Bottom;
+            float top = this.m_viewXY.m_drawRoundGraphRect.Y;
+            float bottom = this.m_viewXY.m_drawRoundGraphRect.Bottom;
             float left = 0f;
             float right = 0f;
             float gapWidth = (float)scaleBreak.m_dGap;
@@ -41,25 +41,25 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (sender.m_bReversed)
                 {
-                    right = (this.m_viewXY.analx.Right - 1f);
-                    gapWidth = (float)(right - sender.anapc(scaleBreak.m_dEnd, false, null));
+                    right = (this.m_viewXY.m_drawRoundGraphRect.Right - 1f);
+                    gapWidth = (float)(right - sender.ValueToCoordNonDPI(scaleBreak.m_dEnd, false, null));
                     left = right - gapWidth;
                 }
                 else
                 {
-                    left = this.m_viewXY.analx.X;
-                    gapWidth = (float)(sender.anapc(scaleBreak.m_dEnd, false, null) - (double)left);
+                    left = this.m_viewXY.m_drawRoundGraphRect.X;
+                    gapWidth = (float)(sender.ValueToCoordNonDPI(scaleBreak.m_dEnd, false, null) - (double)left);
                     right = left + gapWidth;
                 }
             }
             else if (sender.m_bReversed)
             {
-                left = args.amzod.Left - gapWidth;
-                right = args.amzod.Left;
+                left = args.DrawRectangle.Left - gapWidth;
+                right = args.DrawRectangle.Left;
             }
             else
             {
-                left = args.amzod.Right;
+                left = args.DrawRectangle.Right;
                 // The width is reduced by one pixel only in this direction. The reversed branch
                 // keeps the full m_dGap.
                 gapWidth--;
@@ -71,8 +71,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     X = left,
                     Width = gapWidth,
-                    Y = this.m_viewXY.analx.Y,
-                    Height = (this.m_viewXY.analx.Height - 1f)
+                    Y = this.m_viewXY.m_drawRoundGraphRect.Y,
+                    Height = (this.m_viewXY.m_drawRoundGraphRect.Height - 1f)
                 };
                 // Nothing is filled when the width is zero or negative, for example when the break
                 // end lies at or before the plot's left edge.
@@ -119,13 +119,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     global::ElvaRo.RenderingEngine.DrawData lines = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)scaleBreak.m_lineStyle.m_enumPattern, scaleBreak.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.amyyw, scaleBreak.m_lineStyle.amyyx, false, false);
                     // The gap is clamped to the plot area before it becomes the clip rectangle. If
                     // nothing is left, no lines are drawn, but they are still released below.
-                    if (this.m_viewXY.analx.Right < right)
+                    if (this.m_viewXY.m_drawRoundGraphRect.Right < right)
                     {
-                        right = this.m_viewXY.analx.Right;
+                        right = this.m_viewXY.m_drawRoundGraphRect.Right;
                     }
-                    if (left < this.m_viewXY.analx.Left)
+                    if (left < this.m_viewXY.m_drawRoundGraphRect.Left)
                     {
-                        left = this.m_viewXY.analx.Left;
+                        left = this.m_viewXY.m_drawRoundGraphRect.Left;
                     }
                     if (left < right)
                     {
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else if (scaleBreak.m_style != AxisRangeGapStyle.None)
                 {
-                    this.amxpa(ElvaRo.WPF.ChartingMVVM.MessageSeverity.Information, ElvaRo.WPF.ChartingMVVM.MessageType.InvalidPropertySetting, this, string.Format(global::tastd.anfys(78216), scaleBreak.m_style), "", false, null);
+                    this.HandleChartMessage(ElvaRo.WPF.ChartingMVVM.MessageSeverity.Information, ElvaRo.WPF.ChartingMVVM.MessageType.InvalidPropertySetting, this, string.Format(global::tastd.anfys(78216), scaleBreak.m_style), "", false, null);
                 }
             }
             this.m_rd.SetClipRect(rectangle);
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Example: 602 available pixels and labelMaxHeight 20 give fitCount 30. With
                 // iMajTick 75 the interval is 75 / 30 + 1 = 3.
-                int fitCount = (this.m_iClientSizeW - this.amxgg - this.amxgi + 2) / labelMaxHeight;
+                int fitCount = (this.m_iClientSizeW - this.m_iMarginLeft - this.amxgi + 2) / labelMaxHeight;
                 // At least one label must be assumed to fit.
                 if (fitCount < 1)
                 {
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Any other horizontal alignment centres the title on the pixel position of
                     // m_dAlignToValue on this axis.
-                    x = (int)axis.anapc(title.m_dAlignToValue, false, null);
+                    x = (int)axis.ValueToCoordNonDPI(title.m_dAlignToValue, false, null);
                     horizontal = Alignment.Center;
                 }
             }
@@ -289,14 +289,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             PointFloat location = new PointFloat((float)x, MathRoutines.RoundToInt(titleY));
             // For a floating title, GetFloatingTitleLocation replaces the computed location and
             // can change both alignments.
-            if (title.amzco)
+            if (title.m_bDraggedByUser)
             {
                 PointFloat pointFloat = this.GetFloatingTitleLocation(title, ref vertical, ref horizontal);
                 location.X = pointFloat.X;
                 location.Y = pointFloat.Y;
             }
-            ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = title.amzcp;
-            ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = title.amzcq;
+            ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = title.m_axisX;
+            ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = title.m_axisY;
             // Without an assigned axis, the first axis of the view is used.
             if (axisX == null)
             {
@@ -309,16 +309,16 @@ namespace ElvaRo.WPF.ChartingMVVM
             double valueX;
             // The location is converted back into axis values and stored in amzcn. X uses the
             // title's centre, half of anbzg's width in.
-            axisX.anfjc((int)(location.X + title.anbzg.Width / 2f), out valueX, false);
+            axisX.CoordToValueNonDPI((int)(location.X + title.m_rectDraw.Width / 2f), out valueX, false);
             double valueY;
-            axisY.anfjc(location.Y, out valueY);
-            title.amzcn = new PointDouble2D(valueX, valueY);
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location, title.amuxw, title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.amvlr);
+            axisY.CoordToValueNonDPI(location.Y, out valueY);
+            title.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location, title.amuxw, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.amvlr);
             // The highlight colour replaces amvlw only for the title held in anaby.amuyx, and only
             // when highlighting is enabled.
-            if (title == this.m_viewXY.anaby.amuyx && title.m_mouseHighlight != ElvaRo.WPF.ChartingMVVM.TitleMouseHighlight.None)
+            if (title == this.m_viewXY.m_mousedObject.Item && title.m_mouseHighlight != ElvaRo.WPF.ChartingMVVM.TitleMouseHighlight.None)
             {
-                titleText.amvlw = this.amxwu(title);
+                titleText.m_color = this.amxwu(title);
             }
             // Shadow texts enter the list before the title text.
             list.AddRange(title.m_shadow.amzru(titleText));
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else
             {
-                y = axis.anapc(title.m_dAlignToValue);
+                y = axis.ValueToCoordNonDPI(title.m_dAlignToValue);
                 vertical = Alignment.Center;
             }
             int titleX;
@@ -371,13 +371,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 horizontal = Alignment.Far;
             }
             PointFloat location = new PointFloat((float)titleX, MathRoutines.RoundToInt(y));
-            if (title.amzco)
+            if (title.m_bDraggedByUser)
             {
                 PointFloat pointFloat = this.GetFloatingTitleLocation(title, ref vertical, ref horizontal);
                 location.X = pointFloat.X;
                 location.Y = pointFloat.Y;
             }
-            ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = title.amzcp;
+            ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = title.m_axisX;
             // axisY starts as the given axis, so the fallback below applies only when axis is
             // null.
             ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = axis;
@@ -391,11 +391,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             double valueX;
             // Unlike the X axis title, X is converted without a half-width offset.
-            axisX.anfjc((int)location.X, out valueX, false);
+            axisX.CoordToValueNonDPI((int)location.X, out valueX, false);
             double valueY;
-            axisY.anfjc(location.Y, out valueY);
-            title.amzcn = new PointDouble2D(valueX, valueY);
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText, location, title.amuxw, title.amvlw, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.amvlr);
+            axisY.CoordToValueNonDPI(location.Y, out valueY);
+            title.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText, location, title.amuxw, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.amvlr);
             // The title goes into both lists. Its shadows go only into list_isoTitles.
             list_yAxisTitles.Add(titleText);
             list_isoTitles.AddRange(title.m_shadow.amzru(titleText));
@@ -405,30 +405,30 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private ElvaRo.RenderingDefinitions.PointFloat GetFloatingTitleLocation(ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ref Alignment vertical, ref Alignment horizontal)
         {
-            PointFloat pointFloat = new PointFloat(title.amzbx + title.amzbz, title.amzby + title.amzca);
+            PointFloat pointFloat = new PointFloat(title.amzbx + title.m_iMouseMoveOffsetFromDownX, title.amzby + title.m_iMouseMoveOffsetFromDownY);
             // vertical is always set to Center, whatever the caller passed.
             vertical = Alignment.Center;
             // The position is recomputed from amzcn only when amyov of its X is false. Otherwise
             // the stored offsets from amzbx, amzbz, amzby and amzca are used.
-            if (ChartTools.amyov(title.amzcn.X) == false)
+            if (ChartTools.IsNaN(title.m_pointMouseMoveValuePosition.X) == false)
             {
-                ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = title.amzcp;
-                ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = title.amzcq;
+                ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX = title.m_axisX;
+                ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = title.m_axisY;
                 bool boundToSeries = false;
-                float left = title.amzbx + title.amzbz;
-                float top = title.amzby + title.amzca;
+                float left = title.amzbx + title.m_iMouseMoveOffsetFromDownX;
+                float top = title.amzby + title.m_iMouseMoveOffsetFromDownY;
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY serie = null;
                 // A series owner's axes take precedence over the title's own axes.
-                if (title.amynb is ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY)
+                if (title.m_owner is ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY)
                 {
-                    serie = (title.amynb as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY);
-                    axisX = serie.amzcp;
-                    axisY = serie.amzcq;
+                    serie = (title.m_owner as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY);
+                    axisX = serie.m_axisX;
+                    axisY = serie.m_axisY;
                     boundToSeries = true;
                 }
                 if (axisY != null)
                 {
-                    top = axisY.anapc((double)title.amzcn.Y);
+                    top = axisY.ValueToCoordNonDPI((double)title.m_pointMouseMoveValuePosition.Y);
                 }
                 title.amzcf = top / (float)(this.m_iClientSizeH - this.m_viewXY.m_iMarginBottom);
                 if (axisX == null && this.m_viewXY.m_listXAxes != null && 0 < this.m_viewXY.m_listXAxes.Count)
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else if (boundToSeries)
                 {
-                    pointFloat = new PointFloat(axisX.anapc((double)title.amzcn.X, false, null) - title.amvlr.Width / 2f, top);
+                    pointFloat = new PointFloat(axisX.ValueToCoordNonDPI((double)title.m_pointMouseMoveValuePosition.X, false, null) - title.amvlr.Width / 2f, top);
                 }
                 else
                 {
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             for (int i = 0; i < count; i++)
             {
                 this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78302) + i.ToString() + global::tastd.anfys(78323), (float)palette.amztj[i].m_dMaxValue);
-                ColorRD color = palette.amztj[i].amvlw;
+                ColorRD color = palette.amztj[i].m_color;
                 if (halfTransparent)
                 {
                     // Only alpha is halved, with integer division: 255 becomes 127.
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int i = 0; i < count; i++)
                 {
                     this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78088) + i.ToString() + global::tastd.anfys(78125), (float)series.m_palette.amztj[i].m_dMaxValue);
-                    this.m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(78127) + i.ToString() + global::tastd.anfys(78125), global::taskl.amvry(series.m_palette.amztj[i].amvlw));
+                    this.m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(78127) + i.ToString() + global::tastd.anfys(78125), global::taskl.amvry(series.m_palette.amztj[i].m_color));
                     stepCount++;
                 }
                 this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78145), stepCount);

@@ -208,9 +208,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             base.Dispose(disposing);
         }
         #region child-parent communication
-        internal override bool anglb(IChartNodeInt ownerNode)
+        internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
         {
-            bool isSet = base.anglb(ownerNode);
+            bool isSet = base.SetSubNodeOwners(ownerNode);
             // Becomes null when the new owner is not a ValueRangePalette.
             m_ownerVRP = m_owner as ValueRangePalette;
             return isSet;

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_dY = y;
 
             UpdateDPValues();
-            angla(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>Returns an empty string.</summary>

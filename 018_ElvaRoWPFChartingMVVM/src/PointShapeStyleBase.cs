@@ -400,11 +400,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         internal void UpdateRenderingColors()
         {
-            m_color1RD   = m_color1UI.amwga();
-            m_color2RD   = m_color2UI.amwga();
-            m_color3RD   = m_color3UI.amwga();
-            m_colorBitmapImageTintRD   = m_colorBitmapImageTintUI.amwga();
-            m_colorBorderRD = m_colorBorderUI.amwga();
+            m_color1RD   = m_color1UI.ToColorRD();
+            m_color2RD   = m_color2UI.ToColorRD();
+            m_color3RD   = m_color3UI.ToColorRD();
+            m_colorBitmapImageTintRD   = m_colorBitmapImageTintUI.ToColorRD();
+            m_colorBorderRD = m_colorBorderUI.ToColorRD();
         }
 
 
@@ -529,12 +529,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if(0 <= m_iBitmapResourceIndex)
                 {
-                    m_chart.amwhv(ref m_iBitmapResourceIndex);
+                    m_chart.DisposeTexture(ref m_iBitmapResourceIndex);
                 }
 
                 if(0 <= m_iBitmapResourceIndex2)
                 {
-                    m_chart.amwhv(ref m_iBitmapResourceIndex2);
+                    m_chart.DisposeTexture(ref m_iBitmapResourceIndex2);
                 }
             }
         }
@@ -590,11 +590,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            m_colorBorderRD = m_colorBorderUI.amwga();
-            m_color1RD   = m_color1UI       .amwga();
-            m_color2RD   = m_color2UI     .amwga();
-            m_color3RD   = m_color3UI     .amwga();
-            m_colorBitmapImageTintRD         = m_colorBitmapImageTintUI.amwga();
+            m_colorBorderRD = m_colorBorderUI.ToColorRD();
+            m_color1RD   = m_color1UI       .ToColorRD();
+            m_color2RD   = m_color2UI     .ToColorRD();
+            m_color3RD   = m_color3UI     .ToColorRD();
+            m_colorBitmapImageTintRD         = m_colorBitmapImageTintUI.ToColorRD();
             m_bDeleteBitmaps         = true;
             m_iBitmapResourceIndex         = -1;
             m_iBitmapResourceIndex2         = -1;
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             Direction linearGradientDirection,
             BitmapFrame bitmapImage) : base(owner)
         {
-            SetValues(shape, color1.amwga(), color2.amwga(), color3.amwga(), borderColor.amwga(),
+            SetValues(shape, color1.ToColorRD(), color2.ToColorRD(), color3.ToColorRD(), borderColor.ToColorRD(),
                 width, height, borderWidth, angle, bodyThickness,
                 gradientFill, linearGradientDirection, bitmapImage);
         }
@@ -729,7 +729,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             _this.SetShape(newValue);
-            _this.amxoy();
+            _this.InvalidateChart();
         }
 
         internal static void OnWidthChanged(
@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // An explicit width becomes the new explicit size. Width and height are recorded
             // together, so setting one also records the current value of the other.
             _this.StoreOrRestoreSize();
-            _this.amxoy();
+            _this.InvalidateChart();
         }
 
         internal static void OnHeightChanged(
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             _this.m_dHeight = newValue;
             _this.StoreOrRestoreSize();
-            _this.amxoy();
+            _this.InvalidateChart();
         }
 
         internal static void OnColor1Changed(
@@ -778,8 +778,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Updates the UI and rendering copies of the color together, so the two never diverge.
-            ChartTools.amypp(ref _this.m_color1UI, newColor, ref _this.m_color1RD);
-            _this.amxoy();
+            ChartTools.SetColor(ref _this.m_color1UI, newColor, ref _this.m_color1RD);
+            _this.InvalidateChart();
         }
 
         internal static void OnColor2Changed(
@@ -793,8 +793,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            ChartTools.amypp(ref _this.m_color2UI, newColor, ref _this.m_color2RD);
-            _this.amxoy();
+            ChartTools.SetColor(ref _this.m_color2UI, newColor, ref _this.m_color2RD);
+            _this.InvalidateChart();
         }
 
         internal static void OnColor3Changed(
@@ -808,8 +808,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            ChartTools.amypp(ref _this.m_color3UI, newColor, ref _this.m_color3RD);
-            _this.amxoy();
+            ChartTools.SetColor(ref _this.m_color3UI, newColor, ref _this.m_color3RD);
+            _this.InvalidateChart();
         }
 
         internal static void OnAngleChanged(
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             _this.m_dAngle = newValue;
-            _this.amxoy();
+            _this.InvalidateChart();
         }
 
         internal static void OnLinearGradientDirectionChanged(
@@ -839,7 +839,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             _this.m_enumLinearGradientDirection = newValue;
-            _this.amxoy();
+            _this.InvalidateChart();
         }
 
         internal static void OnGradientFillChanged(
@@ -854,7 +854,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             _this.m_enumGradientFill = newValue;
-            _this.amxoy();
+            _this.InvalidateChart();
         }
 
         internal static void OnBorderWidthChanged(
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             _this.m_dBorderWidth = newValue;
-            _this.amxoy();
+            _this.InvalidateChart();
         }
 
         internal static void OnBodyThicknessChanged(
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             _this.m_dBodyThickness = newValue;
-            _this.amxoy();
+            _this.InvalidateChart();
         }
 
         internal static void OnBorderColorChanged(
@@ -898,8 +898,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            ChartTools.amypp(ref _this.m_colorBorderUI, newColor, ref _this.m_colorBorderRD);
-            _this.amxoy();
+            ChartTools.SetColor(ref _this.m_colorBorderUI, newColor, ref _this.m_colorBorderRD);
+            _this.InvalidateChart();
         }
 
         internal static void OnBitmapImageChanged(
@@ -918,7 +918,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // used by the other callbacks.
             _this.m_bitmapImage = newValue;
             _this.SetBitmapImage(newValue);
-            _this.amxoy(32u, null);
+            _this.InvalidateChart(32u, null);
         }
 
         internal static void OnBitmapAlphaLevelChanged(
@@ -937,10 +937,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             // new alpha. The second slot is left as is.
             if(0 <= _this.m_iBitmapResourceIndex)
             {
-                _this.m_chart.amwhv(ref _this.m_iBitmapResourceIndex);
+                _this.m_chart.DisposeTexture(ref _this.m_iBitmapResourceIndex);
             }
 
-            _this.amxoy();
+            _this.InvalidateChart();
         }
 
         internal static void OnBitmapImageTintColorChanged(
@@ -954,8 +954,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            ChartTools.amypp(ref _this.m_colorBitmapImageTintUI, newColor, ref _this.m_colorBitmapImageTintRD);
-            _this.amxoy();
+            ChartTools.SetColor(ref _this.m_colorBitmapImageTintUI, newColor, ref _this.m_colorBitmapImageTintRD);
+            _this.InvalidateChart();
         }
 
         internal static void OnUseImageSizeChanged(
@@ -972,7 +972,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // SetUseImageSize stores the flag and resizes. The early return above prevents a
             // resize when the flag value does not change.
             _this.SetUseImageSize(newValue);
-            _this.amxoy();
+            _this.InvalidateChart();
         }
 
         internal static void OnAntialiasingChanged(
@@ -987,7 +987,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             _this.m_bAntialiasing = newValue;
-            _this.amxoy();
+            _this.InvalidateChart();
         }
 
         /// <summary>

@@ -166,16 +166,16 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Registers the range as a client of both ends when they are chart nodes, so changes
         /// inside Min or Max reach the range. The result is true if any registration returned true.
         /// </summary>
-        internal override bool anglb(IChartNodeInt client_)
+        internal override bool SetSubNodeOwners(IChartNodeInt client_)
         {
-            var ret = base.anglb(client_);
+            var ret = base.SetSubNodeOwners(client_);
             if (m_max is ChartNode)
             {
-                ret |= (m_max as ChartNode).anglb(this);
+                ret |= (m_max as ChartNode).SetSubNodeOwners(this);
             }
             if (m_min is ChartNode)
             {
-                ret |= (m_min as ChartNode).anglb(this);
+                ret |= (m_min as ChartNode).SetSubNodeOwners(this);
             }
             return ret;
         }
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // subscribed.
             if (value is IChartNode)
             {
-                (value as ChartNode).anglb(pt);
+                (value as ChartNode).SetSubNodeOwners(pt);
             }
             pt.m_min = value;
             pt.UpdateRender(0u, null);
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (value is IChartNode)
             {
-                (value as ChartNode).anglb(pt);
+                (value as ChartNode).SetSubNodeOwners(pt);
             }
             pt.m_max = value;
             pt.UpdateRender(0u, null);

@@ -60,12 +60,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Subscribes this object to its range so that edits to the range's Min or Max trigger a
         /// redraw here.
         /// </summary>
-        internal override bool anglb(IChartNodeInt newClient)
+        internal override bool SetSubNodeOwners(IChartNodeInt newClient)
         {
-            bool ret = base.anglb(newClient);
+            bool ret = base.SetSubNodeOwners(newClient);
             if (m_samplingRateRange != null)
             {
-                ret |= m_samplingRateRange.anglb(this);
+                ret |= m_samplingRateRange.SetSubNodeOwners(this);
             }
             return ret;
         }
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Null is accepted and clears the range.
                 if (value != null)
                 {
-                    value.anglb(pt);
+                    value.SetSubNodeOwners(pt);
                 }
                 pt.m_samplingRateRange = value;
             }

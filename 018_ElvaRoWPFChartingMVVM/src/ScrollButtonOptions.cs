@@ -143,12 +143,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Also makes this object the owner of the icon. The result is true if either call reports
         /// a change.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool b = base.anglb(owner);
+            bool b = base.SetSubNodeOwners(owner);
             if (m_symbol != null)
             {
-                b |= m_symbol.anglb(this);
+                b |= m_symbol.SetSubNodeOwners(this);
             }
             return (b);
         }
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_symbol = n;
             if (this.m_symbol != null)
             {
-                this.m_symbol.anglb(this);
+                this.m_symbol.SetSubNodeOwners(this);
                 return;
             }
             this.InitializeProperties();

@@ -515,17 +515,17 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// horizontal bar makes it as tall as the bar. With AutoSize off, only the height is reset
         /// to the requested value and the width is left unchanged.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             bool flag;
-            flag = base.anglb(owner);
+            flag = base.SetSubNodeOwners(owner);
             this.m_owner = base.Owner as ScrollBarBase;
             bool v = false;
             if (base.Owner is VerticalScrollBar)
             {
                 v = true;
             }
-            flag |= this.m_buttonShape.anglb(this);
+            flag |= this.m_buttonShape.SetSubNodeOwners(this);
             if (this.m_bAutoSize == true)
             {
                 if (v == true)

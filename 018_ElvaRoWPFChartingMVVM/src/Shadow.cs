@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_offset = n;
             if (this.m_offset != null)
             {
-                this.m_offset.anglb(this);
+                this.m_offset.SetSubNodeOwners(this);
                 return;
             }
             InitializeProperties();
@@ -251,13 +251,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Also makes this shadow the owner of the offset. The result is true if either call
         /// reports a change.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)   
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)   
         {
             bool flag;
-            flag = base.anglb(owner);
+            flag = base.SetSubNodeOwners(owner);
             if (this.m_offset != null)
             {
-                flag |= this.m_offset.anglb(this);
+                flag |= this.m_offset.SetSubNodeOwners(this);
             }
             return (flag);
         }

@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				// A redraw is requested only when the resolved series instance actually changed.
 				if (m_oTriggerLineSeries != oldSeries)
-					angla(this, this, 0, "");
+					ChildPropertyChanged(this, this, 0, "");
 			}
 			// The index is stored even when no view exists, so it can be resolved later.
 			this.m_iTriggerLineSeriesIndex = newValue;
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// The supplied grid is adopted as a child so that its changes reach
 				// ChartRequestChange.
-				m_staticXGridMajorOptions.anglb(this);
+				m_staticXGridMajorOptions.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_staticXGridMinorOptions = options;
 			if (m_staticXGridMinorOptions != null)
 			{
-				m_staticXGridMinorOptions.anglb(this);
+				m_staticXGridMinorOptions.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -377,8 +377,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		}
 		#endregion
 
-		#region angla(object sender, object senderParent, uint eventID, string doWhat)
-		internal override void angla(object sender, object senderParent, uint eventID, string doWhat)
+		#region ChildPropertyChanged(object sender, object senderParent, uint eventID, string doWhat)
+		internal override void ChildPropertyChanged(object sender, object senderParent, uint eventID, string doWhat)
 		{
 			// A change to the major grid discards both cached bitmaps. A change to the minor grid
 			// drops only the minor bitmap reference.
@@ -398,14 +398,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			// Every change is passed up to the axis so that the chart redraws.
 			if (m_oAxisX != null)
-				m_oAxisX.angla(this, senderParent, eventID, doWhat);
+				m_oAxisX.ChildPropertyChanged(this, senderParent, eventID, doWhat);
 		}
 		#endregion
 		
-		#region anglb(IChartNodeInt newParent)
-		internal override bool anglb(IChartNodeInt newParent)
+		#region SetSubNodeOwners(IChartNodeInt newParent)
+		internal override bool SetSubNodeOwners(IChartNodeInt newParent)
 		{
-			bool fill = base.anglb(newParent);
+			bool fill = base.SetSubNodeOwners(newParent);
 			// The first parent other than this node is taken as the owning axis. A parent that is
 			// not an AxisX makes the cast throw.
 			if (newParent != this && m_oAxisX == null)
@@ -415,9 +415,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			// register child grid nodes
 			if (this.m_staticXGridMajorOptions != null)
-				fill |= this.m_staticXGridMajorOptions.anglb(this);
+				fill |= this.m_staticXGridMajorOptions.SetSubNodeOwners(this);
 			if (this.m_staticXGridMinorOptions != null)
-				fill |= this.m_staticXGridMinorOptions.anglb(this);
+				fill |= this.m_staticXGridMinorOptions.SetSubNodeOwners(this);
 			return fill;
 		}
 		#endregion
@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             triggering.m_bTriggeringActive = newValue;
             // Switching triggering on only requests a redraw. The seek itself happens when the
             // axis is refreshed.
-            triggering.angla(triggering, triggering, 0, null);
+            triggering.ChildPropertyChanged(triggering, triggering, 0, null);
         }
 		#endregion
 		#endregion
@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             triggering.m_enumEdge = newValue;
-            triggering.angla(triggering, triggering, 0, null);
+            triggering.ChildPropertyChanged(triggering, triggering, 0, null);
         }
 		#endregion
 		#endregion
@@ -649,7 +649,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The view is re-aligned before the redraw request, so the redraw uses the new axis
             // range.
             triggering.AdjustTriggering();
-            triggering.angla(triggering, triggering, 0, null);
+            triggering.ChildPropertyChanged(triggering, triggering, 0, null);
         }
 
         /// <summary>
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // A new level can move the crossing point, so the view is searched again before the
             // redraw.
             triggering.AdjustTriggering();
-            triggering.angla(triggering, triggering, 0, null);
+            triggering.ChildPropertyChanged(triggering, triggering, 0, null);
         }
 		#endregion
 		#endregion
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             triggering.SetStaticMajorXGridOptions(newValue);
-            triggering.angla(triggering, triggering, 0, null);
+            triggering.ChildPropertyChanged(triggering, triggering, 0, null);
         }
 		#endregion
 		#endregion
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             triggering.SetStaticMinorXGridOptions((StaticXGrid)dpea.NewValue);
-            triggering.angla(triggering, triggering, 0, null);
+            triggering.ChildPropertyChanged(triggering, triggering, 0, null);
         }
 		#endregion
 		#endregion

@@ -85,6 +85,6 @@ internal abstract class UiSettingsDependentNode : ChartNode, tasow, IDDContainer
 	protected virtual void OnUiSettingsChanged()
 	{
 		if (m_chart != null)
-			m_chart.amxoy(0u);
+			m_chart.InvalidateChart(0u);
 	}
 }

@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// when the state changed in a way that needs handling. Events are raised separately by
         /// InvokeEvent.
         /// </summary>
-        internal virtual bool anglq(UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs, UserInteractiveDeviceEventType userInteractiveDeviceEventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus eventType, bool read, bool write, bool changeCursor)
+        internal virtual bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs, UserInteractiveDeviceEventType userInteractiveDeviceEventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus eventType, bool read, bool write, bool changeCursor)
         {
             // Without an owner, a parent or the parent's render data nothing is tracked, and the
             // mouse positions and states keep their old values.

@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				foreach( PaletteStep ps in m_listSteps ) {
 					if (ps != null)
 					{
-						ps.anglb(this);
+						ps.SetSubNodeOwners(this);
 					}
 					// Each step limit is copied into a new PaletteStep. On surfaces the copy holds
 					// the limit mapped through the 3D view, otherwise the raw limit. The user's
@@ -292,10 +292,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
 		#region Methods, internal
 
-		internal override bool anglb(IChartNodeInt owner) {
-			bool flag = base.anglb(owner);
+		internal override bool SetSubNodeOwners(IChartNodeInt owner) {
+			bool flag = base.SetSubNodeOwners(owner);
 			if( m_listSteps != null ) {
-				foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { flag |= ps.anglb(this); } }
+				foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { flag |= ps.SetSubNodeOwners(this); } }
 			}
 
 			int listStepsCount = m_listSteps != null ? m_listSteps.Count : 0;
@@ -309,12 +309,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			return flag;
 		}
 
-		internal override void angla(object sender, object source, uint changeFlags, string info) {
+		internal override void ChildPropertyChanged(object sender, object source, uint changeFlags, string info) {
 			if (source is PaletteStep) {
 				rblhk();
 			}
 
-			base.angla(this, source, changeFlags, info);
+			base.ChildPropertyChanged(this, source, changeFlags, info);
 		}
 
 
@@ -362,11 +362,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				rblhj();
 				m_listSteps = value;
 				if (m_listSteps != null){
-					foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { ps.anglb(this); } }
+					foreach( PaletteStep ps in m_listSteps ) { if( ps != null ) { ps.SetSubNodeOwners(this); } }
 				}
 				else { CreateDefaultStepList(); }
 				rblhk();
-				angla(this, this, 0, "");
+				ChildPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -379,11 +379,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				// on, and the old value stays.
 				if (m_LegendLabelShowMode == LegendLabelShowMode.ValueDependedLogarithmical
 					&& value <= 0) {
-					rbemg.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, tawgm.rbqwg(40991), tawgm.rbqwg(40999), "", false, null );
+					rbemg.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, StringTable.rbqwg(40991), StringTable.rbqwg(40999), "", false, null );
 				} else {
 					m_dMinValue = value;
 					UpdateSortedSteps();
-					angla(this, this, 0, "");
+					ChildPropertyChanged(this, this, 0, "");
 				}
 			}
 		}
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		public PaletteType Type {
 			get { return m_type; }
 			set { m_type = value;
-				angla(this, this, 0, "");}
+				ChildPropertyChanged(this, this, 0, "");}
 		}
 
 		/// <summary> Show palette step minimum label. </summary>
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		public bool ShowMinValueLegendLabel {
 			get { return m_bShowMinValueLegendLabel; }
 			set { m_bShowMinValueLegendLabel = value;
-				angla(this, this, 0, "");}
+				ChildPropertyChanged(this, this, 0, "");}
 		}
 
 		/// <summary> Label show mode in legend. </summary>
@@ -410,10 +410,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			get { return m_LegendLabelShowMode; }
 			set {
 				if (value == LegendLabelShowMode.ValueDependedLogarithmical && m_dMinValue <= 0) {
-					rbemg.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, tawgm.rbqwg(49051), tawgm.rbqwg(48994), "", false, null );
+					rbemg.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, StringTable.rbqwg(49051), StringTable.rbqwg(48994), "", false, null );
 				} else {
 					m_LegendLabelShowMode = value;
-					angla(this, this, 0, "");
+					ChildPropertyChanged(this, this, 0, "");
 				}
 			}
 		}

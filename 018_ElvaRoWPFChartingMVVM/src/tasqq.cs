@@ -12,13 +12,13 @@ using ElvaRo.RenderingDefinitions;
 internal class tasqq
 {
     /// <summary>Minimum value of the segment.</summary>
-    internal double amvfh;
+    internal double Minimum;
 
     /// <summary>Maximum value of the segment.</summary>
     internal double amvfi;
 
     /// <summary>Screen rectangle of the segment.</summary>
-    internal RectangleRD amzod;
+    internal RectangleRD DrawRectangle;
 
     /// <summary>Index of the scale break that ends this segment; -1 when none.</summary>
     internal int amzoc = -1;

@@ -309,10 +309,10 @@ namespace ElvaRo.WPF.Charting {
                // drawing outside the legend is not cut.
                ElvaRo.RenderingDefinitions.RectangleRD clipRect = rjqda(legendBox, false);
                if (clipRect.Height > 0 && clipRect.Width > 0) {
-                  ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.rjoek();
-                  m_rd.rjoel(clipRect);
-                  m_rd.rjoej(drawItems, false);
-                  m_rd.rjoel(previousClip);
+                  ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+                  m_rd.SetClipRect(clipRect);
+                  m_rd.DrawRotatedStringBatch(drawItems, false);
+                  m_rd.SetClipRect(previousClip);
                }
                // Draw items are disposed even when they were not drawn because the clip area was
                // empty.
@@ -466,10 +466,10 @@ namespace ElvaRo.WPF.Charting {
                }
                ElvaRo.RenderingDefinitions.RectangleRD clipRect = rjqda(legendBox, false);
                if (clipRect.Height > 0 && clipRect.Width > 0) {
-                  ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.rjoek();
-                  m_rd.rjoel(clipRect);
-                  m_rd.rjoej(drawItems, false);
-                  m_rd.rjoel(previousClip);
+                  ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
+                  m_rd.SetClipRect(clipRect);
+                  m_rd.DrawRotatedStringBatch(drawItems, false);
+                  m_rd.SetClipRect(previousClip);
                }
                foreach (global::xtovi drawItem in drawItems)
                   drawItem.Dispose();

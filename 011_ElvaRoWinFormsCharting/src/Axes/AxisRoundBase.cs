@@ -1428,7 +1428,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			if (render.TicksVisible || (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible))
 			{
-				RectangleRD viewRect = m_ViewBase.natog;
+				RectangleRD viewRect = m_ViewBase.m_rectfMarginArea;
 
 			    bool bTmp = true;
 				for (int i = 0; i < circumference; i++)
@@ -1575,7 +1575,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			if (render.TicksVisible)
 			{
-				ElvaRo.RenderingEngine.DrawData _1 = m_Chart.m_rd.mcrmc(ptfBuffForCircle, true, render.TickLineWidth, LinePattern.Solid, 1, tcwtf.bvras, render.TickColor, gtasd.nkutr, true, false);
+				ElvaRo.RenderingEngine.DrawData _1 = m_Chart.m_rd.mcrmc(ptfBuffForCircle, true, render.TickLineWidth, LinePattern.Solid, 1, tcwtf.bvras, render.TickColor, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
 				ElvaRo.RenderingEngine.DrawData pHandleBackup = _1;
 				if (pHandleBackup == null && _1 != null)
 				{
@@ -1591,7 +1591,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 					m_gridOptionsAngular.m_iPatternScale,
 					tcwtf.bvras,
 					m_gridOptionsAngular.m_color.ToArgb(),
-					gtasd.nkutr, true, false);
+					ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
 			}
 			// The grid is marked clean even when neither ticks nor grid were built, so nothing is
 			// rebuilt until something sets the flag again.

@@ -86,6 +86,15 @@ namespace ElvaRo.WinForms.Charting.Axes
             get { return (0 <= navbn && m_measureInfo != null && navbn < m_measureInfo.vumsz.Count) ? m_measureInfo.vumsz[navbn] : m_mainArea; }
         }
         internal Lcal m_currentSegment { get { return m_currentSegmentRect; } }
+        // Set and read by 008's chart under these names; 016's copy of the chart names them
+        // m_rectClipSweepPage0, m_rectClipSweepPage1 (the clip rectangles of the two sweeping pages)
+        // and m_activeAxisRange (the area of the axis in use).
+        [NonSerialized]
+        internal RectangleRD navbl;
+        [NonSerialized]
+        internal RectangleRD navbm;
+        [NonSerialized]
+        internal Lcal navbu;
         #endregion
         #region >--- Serializable variables ---
 
@@ -594,6 +603,11 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal float xqrng(double xValue, double minVal, double maxVal) { return ValueToCoordNoXRL(xValue, minVal, maxVal); }
         internal bool xqrnh(int xCoord, out double xValue, bool rangeValidation) { return CoordToValuePx(xCoord, out xValue, rangeValidation); }
         internal int xqrmz(float coord) { return GetAreaIndexOfCoordF(coord); }
+        // Pixel (not DIP) conversions under the names of AxisBase and the code joined from 018 (016:
+        // ValueToCoordNonDPI, CoordToValueNonDPI).
+        internal float ValueToCoordNonDPI(double xValue) { return ValueToCoord(xValue, false); }
+        internal float anapc(double xValue) { return ValueToCoord(xValue, false); }
+        internal bool anfjc(int xCoord, out double xValue, bool rangeValidation) { return CoordToValuePx(xCoord, out xValue, rangeValidation); }
         internal Lcal xqrnz(int screenX, int screenY, int axisValueType = 0, bool scaleBreakOnly = false) { return GetWhichAxisAreaContainThisPoint(screenX, screenY, axisValueType, scaleBreakOnly); }
 
         internal int GetAreaIndexOfCoordF(float coord)

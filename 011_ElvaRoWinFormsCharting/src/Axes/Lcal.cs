@@ -27,6 +27,10 @@ internal class Lcal
 	/// <summary>The area's rectangle on screen.</summary>
 	internal RectangleRD oqoit;
 
+	/// <summary>018's names (LogMinimum, LogMaximum in 016) for the scaled start and end values.</summary>
+	internal double amzoa { get { return oqoiq; } }
+	internal double amzob { get { return oqoir; } }
+
 	/// <summary>The series read the area's rectangle as m_rectBounds.</summary>
 	internal RectangleRD m_rectBounds { get { return oqoit; } }
 

@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 var norm = m_Chart.ViewSmith.m_Axis.AbsToNorm(real);
                 realLabelText = norm.ToString(LanguageCulture.InvariantCulture);
             }
-            var render_labelText = this.m_Chart.m_measureString.Invoke(realLabelText, QFont);
+            var render_labelText = this.m_Chart.lmtgt.Invoke(realLabelText, QFont);
             m_realLabelSize = render_labelText.Size;
 
             mRealLabelCoord = axis.ValueToCoord(new PointSmith(real, 0, null), false).CoordToFloat();
@@ -337,7 +337,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 var norm = m_Chart.ViewSmith.m_Axis.AbsToNorm(img);
                 imgLabelText = norm.ToString(LanguageCulture.InvariantCulture);
             }
-            var render_labelText2 = this.m_Chart.m_measureString.Invoke(imgLabelText, QFont);
+            var render_labelText2 = this.m_Chart.lmtgt.Invoke(imgLabelText, QFont);
 
             m_imgLabelSize = render_labelText2.Size;
             pt2.SetMagAngle(m_Chart.ViewSmith.m_Axis.m_dRefValue);

@@ -15,6 +15,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
     [Description("Polar axis event marker class.")]
     public class PolarEventMarker : RoundEventMarkerBase
     {
+        /// <summary>The polar axis the marker is assigned to (016's copy names it m_axisPolar); declared nowhere.</summary>
+        [NonSerialized] internal ElvaRo.WinForms.Charting.Axes.AxisPolar natkr;
         #region --Fields
         [NonSerialized]
         internal double m_dAngleRad;
@@ -126,7 +128,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                         // update axis from the series found
                         this.m_iAssignPolarAxisIndex = natkr.m_ViewBase.seriesFound.m_iAssignPolarAxisIndex;
-                        natkr = natkr.m_ViewBase.seriesFound.natkr;
+                        natkr = natkr.m_ViewBase.seriesFound.m_axisPolar;
 
                         natkr.m_ViewBase.FindClosestPoint(new PointFloat(x, y), ref xy);
                     }

@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // The modified event is raised here so the view redraws after a wheel move, in
             // addition to the coordinate change event.
-            angla(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -508,14 +508,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// A change to the crosshair line style drops the cached line strip so the next draw builds
         /// it with the new style. The event is then forwarded with this annotation as sender.
         /// </summary>
-        internal override void angla(Object sender, Object subSender, UInt32 modCode, String propName)
+        internal override void ChildPropertyChanged(Object sender, Object subSender, UInt32 modCode, String propName)
         {
             if (sender == m_lineStyleTargetCrosshair)
             {
                 WelveLio.DisposeItAndNull(ref m_crossLocation);                
             }
 
-            base.angla(this, subSender, modCode, propName);
+            base.ChildPropertyChanged(this, subSender, modCode, propName);
         }
 
         /// <summary>
@@ -523,9 +523,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// coordinate flags array is created with two entries on first association; on later ones
         /// only the first flag is set.
         /// </summary>
-        internal override bool anglb(IChartNodeInt newParent)
+        internal override bool SetSubNodeOwners(IChartNodeInt newParent)
         {
-            var result = base.anglb(newParent);
+            var result = base.SetSubNodeOwners(newParent);
 
             if (result)
             {

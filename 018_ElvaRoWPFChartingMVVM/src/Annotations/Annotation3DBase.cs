@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if( m_pnTargetAxisValues != null )
             {
                 // Relinks the incoming point to this annotation as its parent.
-                m_pnTargetAxisValues.anglb( this );
+                m_pnTargetAxisValues.SetSubNodeOwners( this );
             }
             else
             {
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if( m_lineStyleTargetCrosshair != null )
             {
                 // Relinks the incoming style to this annotation.
-                m_lineStyleTargetCrosshair.anglb( this );
+                m_lineStyleTargetCrosshair.SetSubNodeOwners( this );
             }
             else
             {
@@ -271,11 +271,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         internal void UpdateLocationAndCrosshair ()
         {
             // Without anakm there is nothing to place the annotation in, so nothing is updated.
-            if (anakm == null)
+            if (m_ownerView == null)
             {
                 return;
             }
-            anbbk( -1, -1, 0 );
+            RebuildDrawData( -1, -1, 0 );
             // A crosshair is drawn only when it is not Off and the target is given in axis values.
             if ( m_eTargetCrosshair != TargetCrossHair.Off && m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues )
             {
@@ -304,16 +304,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         }
 
         /// <summary> 3D annotation doesn't support this method.</summary>
-        internal override PointFloat angpt ( double x, double y, int channelIndex = 0 )
+        internal override PointFloat GetLocationCoordinate ( double x, double y, int channelIndex = 0 )
         {
             // Always the zero point, whatever the arguments.
             return new PointFloat();
         }
-        internal override PointFloat angps ( double x, double y, int channelIndex = 0 )
+        internal override PointFloat GetTargetCoordinate ( double x, double y, int channelIndex = 0 )
         {
             return new PointFloat();
         }
-        internal override SizeFloat angpv ( double x, double y, int channelIndex = 0 )
+        internal override SizeFloat GetSizeInScreenCoordinates ( double x, double y, int channelIndex = 0 )
         {
             SizeFloat ret = new SizeFloat { Width = 0, Height = 0 };
             // Without amtbt, the size is 0 x 0 in every sizing mode.
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     }
                     if ( m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow )
                     {
-                        anfvf( amvlr, ref ret );
+                        TriangleAnnotationsAuto( amvlr, ref ret );
                     }
                     else
                     {
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     }
                     if( m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow )
                     {
-                        anfvf( amvlr, ref ret );
+                        TriangleAnnotationsAuto( amvlr, ref ret );
                     }
                     else
                     {
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             return ret;
         }
 
-        internal override void angpx ( ref bool cancelRendering )
+        internal override void RaiseTargetChangedByUserEvent ( ref bool cancelRendering )
         {
             // The event is raised only with subscribers. It reports the current target, and a
             // handler's CancelRendering is returned through the ref argument.
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal override void angpu ( ref bool cancelRendering )
+        internal override void RaiseLocationAxisValuesChangedByUserEvent ( ref bool cancelRendering )
         {
         }
 
@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             SetCurrentValue( SizingProperty, m_sizing );
             m_sizeScreenCoords.m_dWidth = eatenW;
             m_sizeScreenCoords.m_dHeight = eatenH;
-            m_sizeScreenCoords.amymx();
+            m_sizeScreenCoords.UpdateDPValues();
             // Location shift weighted by the anchor. With anchor X 0.5, right +10 and left 0, the
             // location moves 5. With anchor X 0 it moves by -leftChange, so the right edge stays
             // put.
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // during one drag do not add up.
             m_pnLocationScreenCoords.m_dX = overLocation.X + wh.X;
             m_pnLocationScreenCoords.m_dY = overLocation.Y + wh.Y;
-            m_pnLocationScreenCoords.amymx();
+            m_pnLocationScreenCoords.UpdateDPValues();
 
             uint flags = 0;
             bool cancelRendering = false;
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // value, angla is called in the normal way.
                 flags |= 32768u;
             }
-            angla( this, this, flags, "" );
+            ChildPropertyChanged( this, this, flags, "" );
 
         }
 
@@ -544,11 +544,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Uses -1, -1 as the coordinates, so the size depends only on sizing mode and
                 // text.
-                SizeFloat tryGetSize = angpv( -1, -1 );
+                SizeFloat tryGetSize = GetSizeInScreenCoordinates( -1, -1 );
                 m_sizeScreenCoords.m_dWidth = tryGetSize.Width;
                 m_sizeScreenCoords.m_dHeight = tryGetSize.Height;
                 m_sizing = Annotation3DSizing.ScreenCoordinates;
-                m_sizeScreenCoords.amymx();
+                m_sizeScreenCoords.UpdateDPValues();
                 SetCurrentValue( SizingProperty, m_sizing );
             }
         }
@@ -589,10 +589,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // result is (60, 35).
             m_pnLocationScreenCoords.m_dX = pnRenderLocationCoordOnMouseDown.X + xw;
             m_pnLocationScreenCoords.m_dY = pnRenderLocationCoordOnMouseDown.Y + yw;
-            m_pnLocationScreenCoords.amymx();
+            m_pnLocationScreenCoords.UpdateDPValues();
         }
 
-        internal override bool angpz ()
+        internal override bool IsAutoSized ()
         {
             // True only for Automatic sizing.
             return m_sizing == Annotation3DSizing.Automatic;
@@ -603,26 +603,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         /// <param name="p">Parent chart node.</param>
         /// <returns>True if any private members have been changed.</returns>
-        internal override bool anglb ( IChartNodeInt p )
+        internal override bool SetSubNodeOwners ( IChartNodeInt p )
         {
             // Every owned child is relinked, and any change is collected into one result.
-            bool differs = base.anglb( p );
+            bool differs = base.SetSubNodeOwners( p );
             if( m_pnTargetAxisValues != null )
             {
-                differs |= m_pnTargetAxisValues.anglb( this );
+                differs |= m_pnTargetAxisValues.SetSubNodeOwners( this );
             }
             if ( m_lineStyleTargetCrosshair != null )
             {
-                differs |= m_lineStyleTargetCrosshair.anglb( this );
+                differs |= m_lineStyleTargetCrosshair.SetSubNodeOwners( this );
             }
             if( m_pnLocationScreenCoords != null )
             {
-                differs |= m_pnLocationScreenCoords.anglb( this );
+                differs |= m_pnLocationScreenCoords.SetSubNodeOwners( this );
             }
             // anakm is filled only once. Later calls keep the first view even if p differs.
-            if (anakm == null)
+            if (m_ownerView == null)
             {
-                anakm = p as View3DBase;
+                m_ownerView = p as View3DBase;
                 differs = true;
             }
             if( differs )
@@ -680,7 +680,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 return;
             }
             o.SetTargetAxisValues( value );
-            o.amxoy();
+            o.InvalidateChart();
         }
         #endregion
 
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 return;
             }
             o.m_eTargetCrosshair = value;
-            o.amxoy();
+            o.InvalidateChart();
         }
         #endregion
 
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 return;
             }
             o.SetTargetCrosshairLineStyle( value );
-            o.amxoy();
+            o.InvalidateChart();
         }
         #endregion
 
@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 return;
             }
             o.m_sizing = value;
-            o.amxoy();
+            o.InvalidateChart();
         }
         #endregion
 
@@ -837,7 +837,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 return;
             }
             o.m_dWheelChangeStep = value;
-            o.amxoy();
+            o.InvalidateChart();
         }
         #endregion
         #endregion

@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Returns true early when the chart has no polar view, so the caller still counts the
         /// owner update as applied even though no axis can be resolved.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             if (IsDisposed)
             {
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             // The base call must come first because OwnerChart, used below, depends on the owner
             // being set.
-            bool result = base.anglb(owner);
+            bool result = base.SetSubNodeOwners(owner);
             bool bAxisAssigned = false;
             if (OwnerChart.m_viewPolar == null || OwnerChart.m_viewPolar.m_listAxesPolar == null)
             {
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // The target point is re-parented so its change notifications reach this
                 // annotation.
-                result |= m_pnTargetAxisValues.anglb(this);
+                result |= m_pnTargetAxisValues.SetSubNodeOwners(this);
             }
             return result;
         }
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <summary>
         /// Width, height and page are ignored; the polar axis supplies its own render area.
         /// </summary>
-        internal override PointFloat angps(double chartWidth, double chartHeight, int pageIndex = 0)
+        internal override PointFloat GetTargetCoordinate(double chartWidth, double chartHeight, int pageIndex = 0)
         {
             PointFloat coord;
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Any case that falls through, such as axis values without an assigned axis, yields (0,
         /// 0).
         /// </summary>
-        internal override PointFloat angpt(double chartWidth, double chartHeight, int pageIndex = 0)
+        internal override PointFloat GetLocationCoordinate(double chartWidth, double chartHeight, int pageIndex = 0)
         {
             PointFloat coord;
             coord.X = 0;
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // The relative offset is applied to the target's render point, so moving the
                 // target carries the location with it. Example: target (200, 150) with offset (30,
                 // -20) gives (230, 130).
-                PointFloat targetCoord = angps(-1, -1, 0);
+                PointFloat targetCoord = GetTargetCoordinate(-1, -1, 0);
                 coord.X = targetCoord.X;
                 coord.Y = targetCoord.Y;
                 coord.X += (float)m_pnLocationRelativeOffset.X;
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_locationAxisValues = value;
             if (m_locationAxisValues != null)
             {
-                m_locationAxisValues.anglb(this);
+                m_locationAxisValues.SetSubNodeOwners(this);
             }
             else
             {
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_pnTargetAxisValues = value;
             if (m_pnTargetAxisValues != null)
             {
-                m_pnTargetAxisValues.anglb(this);
+                m_pnTargetAxisValues.SetSubNodeOwners(this);
             }
             else
             {
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             SetCurrentValue(TargetAxisValuesProperty, m_pnTargetAxisValues);
         }
 
-        internal override void angpx(ref bool cancelRendering)
+        internal override void RaiseTargetChangedByUserEvent(ref bool cancelRendering)
         {
             if (TargetChangedByUser != null)
             {
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal override void angpu(ref bool cancelRendering)
+        internal override void RaiseLocationAxisValuesChangedByUserEvent(ref bool cancelRendering)
         {
             if (LocationAxisValuesChangedByUser != null)
             {
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal override bool angpz()
+        internal override bool IsAutoSized()
         {
             return m_sizing == AnnotationRoundSizing.Automatic;
         }
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             base.HandleUserOverResizeNib();
             if (m_sizing == AnnotationRoundSizing.Automatic)
             {
-                SizeFloat size = angpv(-1, -1, 0);
+                SizeFloat size = GetSizeInScreenCoordinates(-1, -1, 0);
                 m_sizeScreenCoords.m_dWidth = size.Width;
                 m_sizeScreenCoords.m_dHeight = size.Height;
                 m_sizing = AnnotationRoundSizing.ScreenCoordinates;

@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Width, height and page are ignored. With sizing other than screen coordinates or
         /// automatic, the size stays 0 by 0.
         /// </summary>
-        internal override SizeFloat angpv(double chartWidth, double chartHeight, int pageIndex = 0)
+        internal override SizeFloat GetSizeInScreenCoordinates(double chartWidth, double chartHeight, int pageIndex = 0)
         {
             SizeFloat size;
             size.Width = 0;
@@ -277,9 +277,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             NotifyChange(this, this, iChange, "");
         }
 
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            return base.anglb(owner);
+            return base.SetSubNodeOwners(owner);
         }
 
         internal static void OnChange_Sizing(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)

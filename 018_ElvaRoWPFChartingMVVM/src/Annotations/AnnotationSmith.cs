@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         #region offset
                 
-        internal override bool anglb(IChartNodeInt sender)
+        internal override bool SetSubNodeOwners(IChartNodeInt sender)
         {
             if (m_isBatchUpdating)
             {
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 return false;//ignore parental events of Batching.
             }
 
-            bool changed = base.anglb(sender);
+            bool changed = base.SetSubNodeOwners(sender);
 
             // Resolves the axis lazily for annotations created without one, so the coordinate
             // conversions have something to use.
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Non-short-circuit OR, so the target point is always re-linked even when the base
             // call already reported a change.
             return (changed 
-                |m_pnTargetAxisValues.anglb(this)
+                |m_pnTargetAxisValues.SetSubNodeOwners(this)
                 );
         }
 
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <param name="move">Not in use.</param>
         /// <param name="nSweepPageID">Sweep rendering page identification.</param>
         /// <returns>Target render coordinate.</returns>
-        internal override PointFloat angps(double location, double move, int nSweepPageID = 0)
+        internal override PointFloat GetTargetCoordinate(double location, double move, int nSweepPageID = 0)
         {
             // Stays (0, 0) when the target is in axis values but no axis is known yet.
             ElvaRo.RenderingDefinitions.PointFloat mineSpot = default(ElvaRo.RenderingDefinitions.PointFloat);
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <param name="move">Not in use.</param>
         /// <param name="nSweepPageID">Sweep rendering page identification.</param>
         /// <returns>Render location coordinates.</returns>
-        internal override PointFloat angpt(double location, double move, int nSweepPageID = 0)
+        internal override PointFloat GetLocationCoordinate(double location, double move, int nSweepPageID = 0)
         {
             // Defaults to (0, 0), which is returned in AxisValues mode while no axis is set.
             ElvaRo.RenderingDefinitions.PointFloat retLocation;
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 ElvaRo.RenderingDefinitions.PointFloat tTarget;
                 // The arguments are unused by this override, so -1 only fills the signature.
-                tTarget = angps(-1, -1);
+                tTarget = GetTargetCoordinate(-1, -1);
                 retLocation.X = tTarget.X;
                 retLocation.Y = tTarget.Y;
 
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             if (m_locationAxisValues != null)
             {
-                m_locationAxisValues.anglb(this);//Override parental event linkage for more spot control management
+                m_locationAxisValues.SetSubNodeOwners(this);//Override parental event linkage for more spot control management
             }
             else
             {
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             if (m_pnTargetAxisValues != null)
             {
-                m_pnTargetAxisValues.anglb(this);//Override parental event linkage for more spot control management
+                m_pnTargetAxisValues.SetSubNodeOwners(this);//Override parental event linkage for more spot control management
             }
             else
             {
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             SetCurrentValue(TargetAxisValuesProperty, m_pnTargetAxisValues);
         }
 
-        internal override void angpx(ref bool cancelRendering)
+        internal override void RaiseTargetChangedByUserEvent(ref bool cancelRendering)
         {
             // Nothing is raised when there are no subscribers, and cancelRendering is left
             // unchanged.
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal override void angpu(ref bool cancelRendering)
+        internal override void RaiseLocationAxisValuesChangedByUserEvent(ref bool cancelRendering)
         {
             if (locationByUser != null)
             {
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
         }
 
-        internal override bool angpz()
+        internal override bool IsAutoSized()
         {
             return (m_sizing == AnnotationRoundSizing.Automatic);
         }
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Takes the current automatic size as the starting screen size, so the annotation
                 // does not jump when resizing begins.
-                ElvaRo.RenderingDefinitions.SizeFloat currentSizeScreen = angpv(-1, -1);//get current size
+                ElvaRo.RenderingDefinitions.SizeFloat currentSizeScreen = GetSizeInScreenCoordinates(-1, -1);//get current size
                 m_sizeScreenCoords.m_dWidth = currentSizeScreen.Width;
                 m_sizeScreenCoords.m_dHeight = currentSizeScreen.Height;
                 // From here on the size is fixed in screen coordinates and no longer follows the

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 m_ifontRef = value;
                 // Each assigned font is linked to this style as its parent.
-                if (m_ifontRef != null) m_ifontRef.anglb(this);
+                if (m_ifontRef != null) m_ifontRef.SetSubNodeOwners(this);
             }
         }
         [NonSerialized]
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_shadow = shadow;
             if (m_shadow != null)
             {
-                m_shadow.anglb(this);//Override parental event linkage for more spot control management
+                m_shadow.SetSubNodeOwners(this);//Override parental event linkage for more spot control management
             }
             else
             {
@@ -213,12 +213,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         /// <param name="parent">Parent object that caused event.</param>
         /// <returns>TRUE if anything has changed.</returns>
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            bool changed = base.anglb(parent);
+            bool changed = base.SetSubNodeOwners(parent);
 
             // Re-links the owned shadow whenever this style is linked.
-            if (m_shadow != null) changed |= m_shadow.anglb(this);
+            if (m_shadow != null) changed |= m_shadow.SetSubNodeOwners(this);
 
             return changed;
         }
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Adopts a current font that has no owner, even when the value itself is
                 // unchanged.
-                if (AddThis.FontRef.Owner == null) AddThis.FontRef.anglb(AddThis);
+                if (AddThis.FontRef.Owner == null) AddThis.FontRef.SetSubNodeOwners(AddThis);
             }
 
             // A null new value is not short-circuited, so clearing the font still updates the
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
 
             // The new font is linked here; the old one is neither disposed nor unlinked.
-            if (newValue != null) newValue.anglb(AddThis);
+            if (newValue != null) newValue.SetSubNodeOwners(AddThis);
             AddThis.FontRef = newValue;
             AddThis.m_fontIndexer = ChartUtils.ToFontIndexer(AddThis.FontRef);
             AddThis.NotifyChanged(0, null);

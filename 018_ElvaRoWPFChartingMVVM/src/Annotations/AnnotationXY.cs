@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         [NonSerialized]
         internal PointDouble2D anfpz;
         [NonSerialized]
-        internal bool anfxe;
+        internal bool m_bLocationInsideXRange;
         [NonSerialized]
         internal float anfxf = 0;
         [NonSerialized]
@@ -322,34 +322,34 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         }
         internal bool ancwt(int axisIndex)
         {
-            if (tasnc.amwhn(m_chart, false) == false)
+            if (tasnc.IsValidRef(m_chart, false) == false)
             {
-                amzcq = null;
+                m_axisY = null;
                 m_iAssignYAxisIndex = axisIndex;
                 return false;
             }
-            AxisY prevAxisYAssigned = amzcq;
+            AxisY prevAxisYAssigned = m_axisY;
             int nYCount = m_chart.m_viewXY.m_listYAxes != null ? m_chart.m_viewXY.m_listYAxes.Count : 0;
-            if (axisIndex >= 0 && axisIndex < nYCount) amzcq = m_chart.m_viewXY.m_listYAxes[axisIndex];
-            else amzcq = null;
+            if (axisIndex >= 0 && axisIndex < nYCount) m_axisY = m_chart.m_viewXY.m_listYAxes[axisIndex];
+            else m_axisY = null;
             m_iAssignYAxisIndex = axisIndex;
-            if (amzcq != prevAxisYAssigned)
+            if (m_axisY != prevAxisYAssigned)
                 return true;
             return false;
         }
         internal bool ancwu(int axisIndex)
         {
-            if (tasnc.amwhn(m_chart, false) == false)
+            if (tasnc.IsValidRef(m_chart, false) == false)
             {
                 m_iAssignXAxisIndex = axisIndex;
                 return false;
             }
-            AxisX prev = amzcp;
-            if (axisIndex == -1) amzcp = null;
-            else if (axisIndex >= 0 && axisIndex < (m_chart.m_viewXY.m_listXAxes != null ? m_chart.m_viewXY.m_listXAxes.Count : 0)) amzcp = m_chart.m_viewXY.m_listXAxes[axisIndex];
-            else amzcp = null;
+            AxisX prev = m_axisX;
+            if (axisIndex == -1) m_axisX = null;
+            else if (axisIndex >= 0 && axisIndex < (m_chart.m_viewXY.m_listXAxes != null ? m_chart.m_viewXY.m_listXAxes.Count : 0)) m_axisX = m_chart.m_viewXY.m_listXAxes[axisIndex];
+            else m_axisX = null;
             m_iAssignXAxisIndex = axisIndex;
-            if (amzcp != prev)
+            if (m_axisX != prev)
                 return true;
             return false;
         }
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_locationAxisValues.Dispose();
             m_locationAxisValues = value;
             if (m_locationAxisValues != null)
-                m_locationAxisValues.anglb(this);
+                m_locationAxisValues.SetSubNodeOwners(this);
             else
                 CreateLocationAxisValues();
         }
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_boundsAxisValues.Dispose();
             m_boundsAxisValues = value;
             if (m_boundsAxisValues != null)
-                m_boundsAxisValues.anglb(this);
+                m_boundsAxisValues.SetSubNodeOwners(this);
             else
                 CreateAxisValuesBoundaries();
         }
@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_pnTargetAxisValues.Dispose();
             m_pnTargetAxisValues = value;
             if (m_pnTargetAxisValues != null)
-                m_pnTargetAxisValues.anglb(this);
+                m_pnTargetAxisValues.SetSubNodeOwners(this);
             else
                 CreateTargetAxisValues();
         }
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 m_sizeScreenCoords.m_dWidth = nSizeW;
                 m_sizeScreenCoords.m_dHeight = nSizeH;
-                m_sizeScreenCoords.amymx();
+                m_sizeScreenCoords.UpdateDPValues();
 
                 // The location must move by part of the size change, weighted by the anchor. With
                 // anchor X 0.5, deltaRight 10 and deltaLeft 0, the location moves 5 pixels right;
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     m_pnLocationScreenCoords.m_dX = screenLocation.X + pnAnchor.X;
                     m_pnLocationScreenCoords.m_dY = screenLocation.Y + pnAnchor.Y;
-                    m_pnLocationScreenCoords.amymx();
+                    m_pnLocationScreenCoords.UpdateDPValues();
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.AxisValues)
                 {
@@ -432,15 +432,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // The X axis takes an integer pixel and the Y axis a float one, so X is
                     // rounded here. Both write straight into the stored location fields, which
                     // bypasses the dependency property setter, so amymx is called afterwards.
-                    amzcp.anfjc(MathRoutines.RoundToInt(tmpX), out m_locationAxisValues.m_dX, true);
-                    amzcq.CoordToValue((float)tmpY, out m_locationAxisValues.m_dY, false);
-                    m_locationAxisValues.amymx();
+                    m_axisX.CoordToValueNonDPI(MathRoutines.RoundToInt(tmpX), out m_locationAxisValues.m_dX, true);
+                    m_axisY.CoordToValue((float)tmpY, out m_locationAxisValues.m_dY, false);
+                    m_locationAxisValues.UpdateDPValues();
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
                     m_pnLocationRelativeOffset.m_dX = anftg.X + pnAnchor.X;
                     m_pnLocationRelativeOffset.m_dY = anftg.Y + pnAnchor.Y;
-                    m_pnLocationRelativeOffset.amymx();
+                    m_pnLocationRelativeOffset.UpdateDPValues();
                 }
             }
             else if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 float tmpYMax = corners[3].Y + deltaBottom;
                 // On a reversed Y axis the top edge maps to the smaller value, so the pixel edges
                 // are swapped before being converted back to values.
-                if (amzcq.m_bReversed)
+                if (m_axisY.m_bReversed)
                 {
                     tmpYMin = corners[3].Y + deltaBottom;
                     tmpYMax = corners[0].Y - deltaTop;
@@ -462,20 +462,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // A side is written back only when it was dragged and the pixel converted to a
                 // value; otherwise the stored value stays as it was, which avoids drift from the
                 // float round trip.
-                if (deltaLeft != 0 && amzcp.anfjc((int)tmpXMin, out b2, false))
+                if (deltaLeft != 0 && m_axisX.CoordToValueNonDPI((int)tmpXMin, out b2, false))
                     m_boundsAxisValues.m_dXMin = b2;
                 double b3;
-                if (deltaRight != 0 && amzcp.anfjc((int)tmpXMax, out b3, false))
+                if (deltaRight != 0 && m_axisX.CoordToValueNonDPI((int)tmpXMax, out b3, false))
                     m_boundsAxisValues.m_dXMax = b3;
                 double b1;
                 // Dragging the top edge changes YMax and dragging the bottom edge changes YMin,
                 // because screen Y grows downward.
-                if (deltaTop != 0 && amzcq.anfjc(tmpYMin, out b1))
+                if (deltaTop != 0 && m_axisY.CoordToValueNonDPI(tmpYMin, out b1))
                     m_boundsAxisValues.m_dYMax = b1;
                 double b4;
-                if (deltaBottom != 0 && amzcq.anfjc(tmpYMax, out b4))
+                if (deltaBottom != 0 && m_axisY.CoordToValueNonDPI(tmpYMax, out b4))
                     m_boundsAxisValues.m_dYMin = b4;
-                m_boundsAxisValues.amymx();
+                m_boundsAxisValues.UpdateDPValues();
             }
 
             // The angle and radius fields in the event arguments are always zero here. They are
@@ -507,24 +507,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 nStateFlags |= 0x00008000u;
             }
-            angla(this, this, nStateFlags, "");
+            ChildPropertyChanged(this, this, nStateFlags, "");
         }
         /// <summary>
         /// Returns the target point in screen pixels. In axis-value mode it returns (0,0) when
         /// either axis or the X axis data is missing, so callers get a point instead of an
         /// exception.
         /// </summary>
-        internal override PointFloat angps(double minimum, double maximum, int sweepPageIndex = 0)
+        internal override PointFloat GetTargetCoordinate(double minimum, double maximum, int sweepPageIndex = 0)
         {
             PointFloat tmp;
             tmp = new PointFloat();
 
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                if (amzcp == null || amzcq == null || amzcp.anfif == null)
+                if (m_axisX == null || m_axisY == null || m_axisX.m_activePageSettings == null)
                     return tmp;
                 tmp.X = ValueToBlockCoord(minimum, maximum, m_pnTargetAxisValues.m_dX, sweepPageIndex);
-                tmp.Y = amzcq.anapc(m_pnTargetAxisValues.m_dY);
+                tmp.Y = m_axisY.ValueToCoordNonDPI(m_pnTargetAxisValues.m_dY);
             }
             else
             {
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             return tmp;
         }
 
-        internal override bool angpz()
+        internal override bool IsAutoSized()
         {
             if (m_sizing == AnnotationXYSizing.Automatic)
                 return true;
@@ -545,7 +545,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Returns the centre location in screen pixels and sets anfxe to whether the annotation
         /// falls in the given X value range. minimum and maximum are that range, in X axis values.
         /// </summary>
-        internal override PointFloat angpt(double minimum, double maximum, int sweepPageIndex = 0)
+        internal override PointFloat GetLocationCoordinate(double minimum, double maximum, int sweepPageIndex = 0)
         {
             PointFloat tmp;
             tmp.X = 0;
@@ -554,31 +554,31 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The centre bound is taken from the target in the RelativeCoordinatesToTarget branch,
             // so KeepVisible can later store the clamped position back as an offset from it.
             PointFloat aCenterBound = tasnc.amubp(tmp);
-            anfxe = false;
+            m_bLocationInsideXRange = false;
             if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
             {
-                if (amzcp != null && amzcq != null)
+                if (m_axisX != null && m_axisY != null)
                 {
-                    double d10 = amzcp.anfif.amznz;
+                    double d10 = m_axisX.m_activePageSettings.amznz;
                     double d1 = m_chart.m_iClientSizeW;
-                    double d2 = m_chart.amxgg;
+                    double d2 = m_chart.m_iMarginLeft;
                     double d3 = m_chart.m_iClientSizeW - m_chart.amxgi;
-                    double d4 = amzcp.anexn;
-                    double d5 = amzcp.anexn;
+                    double d4 = m_axisX.m_dLogMinimum;
+                    double d5 = m_axisX.m_dLogMinimum;
                     // When the X axis has a display block, its pixel span and value span replace
                     // the whole-graph width and axis limits used as defaults.
-                    if (amzcp.anfig != null)
+                    if (m_axisX.anfig != null)
                     {
-                        d1 = amzcp.anfig.amzod.Width;
-                        d2 = amzcp.anfig.amzod.Left;
-                        d3 = amzcp.anfig.amzod.Right;
-                        d4 = amzcp.anfig.amzoa;
-                        d5 = amzcp.anfig.amzob;
+                        d1 = m_axisX.anfig.DrawRectangle.Width;
+                        d2 = m_axisX.anfig.DrawRectangle.Left;
+                        d3 = m_axisX.anfig.DrawRectangle.Right;
+                        d4 = m_axisX.anfig.LogMinimum;
+                        d5 = m_axisX.anfig.LogMaximum;
                     }
-                    float c0 = (float)amzcp.anfjb(minimum, d4, d5, m_boundsAxisValues.m_dXMin, d10, d1, d2, d3);
-                    float c1 = (float)amzcp.anfjb(minimum, d4, d5, m_boundsAxisValues.m_dXMax, d10, d1, d2, d3);
-                    float c2 = (float)amzcq.anapc(m_boundsAxisValues.m_dYMax);
-                    float c3 = (float)amzcq.anapc(m_boundsAxisValues.m_dYMin);
+                    float c0 = (float)m_axisX.ValueToCoordNonDPId(minimum, d4, d5, m_boundsAxisValues.m_dXMin, d10, d1, d2, d3);
+                    float c1 = (float)m_axisX.ValueToCoordNonDPId(minimum, d4, d5, m_boundsAxisValues.m_dXMax, d10, d1, d2, d3);
+                    float c2 = (float)m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMax);
+                    float c3 = (float)m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMin);
 
                     // anfxf and anfxg are only updated when the matching edge lies inside the
                     // range, so they can keep values from an earlier call. Both take the XMin
@@ -586,17 +586,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     if (minimum <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= maximum)
                     {
                         anfxf = c0;
-                        anfxe = true;
+                        m_bLocationInsideXRange = true;
                     }
                     if (minimum <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= maximum)
                     {
                         anfxg = c0;
-                        anfxe = true;
+                        m_bLocationInsideXRange = true;
                     }
-                    if (amzcq.m_bReversed)
+                    if (m_axisY.m_bReversed)
                     {
-                        c2 = (float)amzcq.anapc(m_boundsAxisValues.m_dYMin);
-                        c3 = (float)amzcq.anapc(m_boundsAxisValues.m_dYMax);
+                        c2 = (float)m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMin);
+                        c3 = (float)m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMax);
                     }
 
                     // Centre is the midpoint of the edges. Example: c0 = 100 and c1 = 300 give X =
@@ -607,33 +607,33 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             else if (m_locationCoordSystem == CoordinateSystem.AxisValues)
             {
-                if (amzcp != null && amzcq != null && amzcp.anfif != null)
+                if (m_axisX != null && m_axisY != null && m_axisX.m_activePageSettings != null)
                 {
                     tmp.X = ValueToBlockCoord(minimum, maximum, m_locationAxisValues.m_dX, sweepPageIndex);
-                    tmp.Y = amzcq.anapc(m_locationAxisValues.m_dY);
-                    anfxe = (minimum <= m_locationAxisValues.m_dX && m_locationAxisValues.m_dX <= maximum);
+                    tmp.Y = m_axisY.ValueToCoordNonDPI(m_locationAxisValues.m_dY);
+                    m_bLocationInsideXRange = (minimum <= m_locationAxisValues.m_dX && m_locationAxisValues.m_dX <= maximum);
                 }
             }
             else if (m_locationCoordSystem == CoordinateSystem.Relative)
             {
                 tmp.X = (float)m_pnLocationScreenCoords.m_dX;
                 tmp.Y = (float)m_pnLocationScreenCoords.m_dY;
-                anfxe = true;
+                m_bLocationInsideXRange = true;
             }
             else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
             {
-                tmp = angps(minimum, maximum, sweepPageIndex);
+                tmp = GetTargetCoordinate(minimum, maximum, sweepPageIndex);
                 aCenterBound = tasnc.amubp(tmp);
                 tmp.Y += (float)m_pnLocationRelativeOffset.Y;
                 tmp.X += (float)m_pnLocationRelativeOffset.X;
-                anfxe = true;
+                m_bLocationInsideXRange = true;
             }
 
             // KeepVisible pushes the rotated bounding box back inside the graph margins, with a 1
             // pixel gap from each margin.
-            if (m_bKeepVisible && tasnc.amwhn(m_chart, false) && m_chart.m_viewXY != null)
+            if (m_bKeepVisible && tasnc.IsValidRef(m_chart, false) && m_chart.m_viewXY != null)
             {
-                SizeFloat size = angpv(minimum, maximum, sweepPageIndex);
+                SizeFloat size = GetSizeInScreenCoordinates(minimum, maximum, sweepPageIndex);
                 float x0 = -size.Width / 2, y0 = -size.Height / 2,
                     x1 = x0 + size.Width, y1 = y0 + size.Height,
                     width = size.Width, height = size.Height;
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     m_pnLocationRelativeOffset.m_dX = tmp.X - aCenterBound.X;
                     m_pnLocationRelativeOffset.m_dY = tmp.Y - aCenterBound.Y;
-                    m_pnLocationRelativeOffset.amymx();
+                    m_pnLocationRelativeOffset.UpdateDPValues();
                 }
             }
             return tmp;
@@ -721,37 +721,37 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             tasqq eAtMin = null;
             tasqq eAtMax = null;
             int nDisplayBlockIndexLast = 0;
-            double range = amzcp.anfif.amznz;
-            if (sweepPageIndex <= 0) nDisplayBlockIndexLast = amzcp.anfic.amznn.Count - 1;
-            else nDisplayBlockIndexLast = amzcp.anfic.amzno.Count - 1;
+            double range = m_axisX.m_activePageSettings.amznz;
+            if (sweepPageIndex <= 0) nDisplayBlockIndexLast = m_axisX.m_drawingSettings.ListVisibleRangePage0.Count - 1;
+            else nDisplayBlockIndexLast = m_axisX.m_drawingSettings.amzno.Count - 1;
 
-            ScaleBreak atSB = amzcp.anfjt(value);
+            ScaleBreak atSB = m_axisX.GetScaleBreakAtValue(value);
 
-            bool visibleAtSB = atSB != null ? atSB.anfpg(amzcp.m_dMinimum, amzcp.m_dMaximum) : false;
+            bool visibleAtSB = atSB != null ? atSB.Inside(m_axisX.m_dMinimum, m_axisX.m_dMaximum) : false;
 
             // One loop scans blocks from the start for the first block starting at or after the
             // value, and from the end for the last block ending at or before it.
             for (int i = 0; i <= nDisplayBlockIndexLast; i++)
             {
                 tasqq e
-                    = sweepPageIndex <= 0 ? amzcp.anfic.amznn[i] :
-                    amzcp.anfic.amzno[i];
+                    = sweepPageIndex <= 0 ? m_axisX.m_drawingSettings.ListVisibleRangePage0[i] :
+                    m_axisX.m_drawingSettings.amzno[i];
 
                 // A value inside a block maps directly, but only when it is not in a scale break.
-                if (atSB == null && e.amvfh <= value && value <= e.amvfi)
+                if (atSB == null && e.Minimum <= value && value <= e.amvfi)
                 {
-                    return (float)amzcp.anfjb(minimum, e.amzoa, e.amzob, value, range,
-                        e.amzod.Width, e.amzod.Left, e.amzod.Right);
+                    return (float)m_axisX.ValueToCoordNonDPId(minimum, e.LogMinimum, e.LogMaximum, value, range,
+                        e.DrawRectangle.Width, e.DrawRectangle.Left, e.DrawRectangle.Right);
                 }
                 if (eAtMin == null)
                 {
-                    if (value <= e.amvfh)
+                    if (value <= e.Minimum)
                         eAtMin = e;
                 }
                 if (eAtMax == null)
                 {
-                    e = sweepPageIndex <= 0 ? amzcp.anfic.amznn[nDisplayBlockIndexLast - i] :
-                        amzcp.anfic.amzno[nDisplayBlockIndexLast - i];
+                    e = sweepPageIndex <= 0 ? m_axisX.m_drawingSettings.ListVisibleRangePage0[nDisplayBlockIndexLast - i] :
+                        m_axisX.m_drawingSettings.amzno[nDisplayBlockIndexLast - i];
                     if (e.amvfi <= value)
                         eAtMax = e;
                 }
@@ -762,15 +762,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 if (atSB == null)
                 {
-                    return (float)amzcp.anfjb(eAtMin.amvfh, eAtMin.amzoa, eAtMin.amzob,
-                        value, range, eAtMin.amzod.Width, eAtMin.amzod.Left, eAtMin.amzod.Right);
+                    return (float)m_axisX.ValueToCoordNonDPId(eAtMin.Minimum, eAtMin.LogMinimum, eAtMin.LogMaximum,
+                        value, range, eAtMin.DrawRectangle.Width, eAtMin.DrawRectangle.Left, eAtMin.DrawRectangle.Right);
                 }
                 else if (visibleAtSB)
                 {
-                    if (amzcp.m_bReversed == false)
-                        return eAtMin.amzod.Left;
+                    if (m_axisX.m_bReversed == false)
+                        return eAtMin.DrawRectangle.Left;
                     else
-                        return eAtMin.amzod.Right;
+                        return eAtMin.DrawRectangle.Right;
                 }
 
             }
@@ -778,15 +778,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 if (atSB == null)
                 {
-                    return (float)amzcp.anfjb(eAtMax.amvfh, eAtMax.amzoa, eAtMax.amzob,
-                        value, range, eAtMax.amzod.Width, eAtMax.amzod.Left, eAtMax.amzod.Right);
+                    return (float)m_axisX.ValueToCoordNonDPId(eAtMax.Minimum, eAtMax.LogMinimum, eAtMax.LogMaximum,
+                        value, range, eAtMax.DrawRectangle.Width, eAtMax.DrawRectangle.Left, eAtMax.DrawRectangle.Right);
                 }
                 else if (visibleAtSB)
                 {
-                    if (amzcp.m_bReversed == false)
-                        return eAtMax.amzod.Right;
+                    if (m_axisX.m_bReversed == false)
+                        return eAtMax.DrawRectangle.Right;
                     else
-                        return eAtMax.amzod.Left;
+                        return eAtMax.DrawRectangle.Left;
                 }
             }
             // NaN tells callers that the value lies in a hidden break or outside all blocks.
@@ -796,7 +796,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Returns the box size in pixels for the given X range. Automatic size is the text bounds
         /// plus padding on both sides plus the shadow size.
         /// </summary>
-        internal override SizeFloat angpv(double minimum, double maximum, int sweepPageIndex = 0)
+        internal override SizeFloat GetSizeInScreenCoordinates(double minimum, double maximum, int sweepPageIndex = 0)
         {
             SizeFloat size;
             size.Width = 0;
@@ -811,10 +811,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 case AnnotationXYSizing.AxisValuesBoundaries:
                     // Pixel differences can be negative on reversed axes, so their absolute value
                     // is used.
-                    size.Width = amzcp.anapc(m_boundsAxisValues.m_dXMax, minimum, maximum) - amzcp.anapc(m_boundsAxisValues.m_dXMin, minimum, maximum);
+                    size.Width = m_axisX.ValueToCoordNonDPI(m_boundsAxisValues.m_dXMax, minimum, maximum) - m_axisX.ValueToCoordNonDPI(m_boundsAxisValues.m_dXMin, minimum, maximum);
                     if (size.Width < 0)
                         size.Width = -size.Width;
-                    size.Height = amzcq.anapc(m_boundsAxisValues.m_dYMax) - amzcq.anapc(m_boundsAxisValues.m_dYMin);
+                    size.Height = m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMax) - m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMin);
                     if (size.Height < 0)
                         size.Height = -size.Height;
                     break;
@@ -827,7 +827,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     }
                     if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                     {
-                        anfvf(amvlr, ref size);
+                        TriangleAnnotationsAuto(amvlr, ref size);
                     }
                     else
                     {
@@ -871,20 +871,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             else if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
             {
-                size.Width = amzcp.ValueToCoord(m_boundsAxisValues.m_dXMax, false) - amzcp.ValueToCoord(m_boundsAxisValues.m_dXMin, false);
+                size.Width = m_axisX.ValueToCoord(m_boundsAxisValues.m_dXMax, false) - m_axisX.ValueToCoord(m_boundsAxisValues.m_dXMin, false);
                 if (size.Width < 0) size.Width = -size.Width;
-                size.Height = amzcq.ValueToCoord(m_boundsAxisValues.m_dYMax, false) - amzcq.ValueToCoord(m_boundsAxisValues.m_dYMin, false);
+                size.Height = m_axisY.ValueToCoord(m_boundsAxisValues.m_dYMax, false) - m_axisY.ValueToCoord(m_boundsAxisValues.m_dYMin, false);
                 if (size.Height < 0) size.Height = -size.Height;
             }
             else if (m_sizing == AnnotationXYSizing.Automatic)
             {
-                if (amvlr.IsEmpty && m_chart.amxhg != null)
+                if (amvlr.IsEmpty && m_chart.m_rdGDI != null)
                 {
                     anfuj(true);
                 }
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    anfvf(amvlr, ref size);
+                    TriangleAnnotationsAuto(amvlr, ref size);
                 }
                 else
                 {
@@ -910,38 +910,38 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         internal bool anfxm(int sweepPageIndex, int clipMode, tasqq block = null)
         {
-            if (anakm == null)
+            if (m_ownerView == null)
             {
-                if (m_chart != null) anglb(m_chart.m_viewXY);
+                if (m_chart != null) SetSubNodeOwners(m_chart.m_viewXY);
                 else return false;
-                if (anakm == null)
-                    anakm = m_chart.m_viewXY;
+                if (m_ownerView == null)
+                    m_ownerView = m_chart.m_viewXY;
             }
-            if (amzcp == null)
-                anglb(m_chart.ViewXY);
-            if (anakm == null)
+            if (m_axisX == null)
+                SetSubNodeOwners(m_chart.ViewXY);
+            if (m_ownerView == null)
                 return false;
-            float a = anakm.m_iMarginLeft, b = anakm.m_iMarginTop,
-                c = m_chart.m_iClientSizeW - anakm.m_iMarginRight, d = m_chart.m_iClientSizeH - anakm.m_iMarginBottom;
+            float a = m_ownerView.m_iMarginLeft, b = m_ownerView.m_iMarginTop,
+                c = m_chart.m_iClientSizeW - m_ownerView.m_iMarginRight, d = m_chart.m_iClientSizeH - m_ownerView.m_iMarginBottom;
             if (clipMode == 2)
             {
-                if (amzcp == null)
+                if (m_axisX == null)
                     return false;
                 if (sweepPageIndex == 0)
                 {
-                    a = amzcp.anfhx.Left; c = amzcp.anfhx.Right;
+                    a = m_axisX.anfhx.Left; c = m_axisX.anfhx.Right;
                 }
                 else
                 {
-                    a = amzcp.anfhy.Left; c = amzcp.anfhy.Right;
+                    a = m_axisX.anfhy.Left; c = m_axisX.anfhy.Right;
                 }
             }
             else if (block != null)
             {
-                a = block.amzod.Left;
-                b = block.amzod.Top;
-                c = block.amzod.Right;
-                d = block.amzod.Bottom;
+                a = block.DrawRectangle.Left;
+                b = block.DrawRectangle.Top;
+                c = block.DrawRectangle.Right;
+                d = block.DrawRectangle.Bottom;
             }
 
             // With ClipInsideGraph off the area grows to the whole chart. In sweep mode 2 the X
@@ -955,16 +955,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 b = 0; d = m_chart.m_iClientSizeH;
             }
             // Without an X axis both limits are negative infinity.
-            double p = amzcp != null ? amzcp.m_dMinimum : double.NegativeInfinity,
-                q = amzcp != null ? amzcp.m_dMaximum : double.NegativeInfinity;
+            double p = m_axisX != null ? m_axisX.m_dMinimum : double.NegativeInfinity,
+                q = m_axisX != null ? m_axisX.m_dMaximum : double.NegativeInfinity;
             if (block != null)
             {
-                p = block.amvfh; q = block.amvfi;
+                p = block.Minimum; q = block.amvfi;
             }
             SharpDX.Vector2[] r = new SharpDX.Vector2[4];
             PointFloat[] abs = new PointFloat[4];
-            PointFloat apn = angpt(p, q, sweepPageIndex);
-            SizeFloat octf = angpv(p, q, sweepPageIndex);
+            PointFloat apn = GetLocationCoordinate(p, q, sweepPageIndex);
+            SizeFloat octf = GetSizeInScreenCoordinates(p, q, sweepPageIndex);
             anful(apn, octf, r, abs, out SharpDX.Vector2 x0,
                 out SharpDX.Matrix x2, out SharpDX.Vector2 x3, out SharpDX.Vector2 x4,
                 out SharpDX.Vector2 x5);
@@ -988,7 +988,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // crossing an area edge, then an area corner inside the box's bounds.
             for (int i = 0; i < abs.Length; i++)
             {
-                if (e.amvlj(abs[i]))
+                if (e.Contains(abs[i]))
                     return true;
             }
             // The index pairs 0-1, 1-3, 3-2 and 2-0 follow the box outline, so abs must hold the
@@ -1013,7 +1013,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             t = MathRoutines.amzaz(abs);
             for (int i = 0; i < avs.Length; i++)
             {
-                if (t.amvlj(avs[i]))
+                if (t.Contains(avs[i]))
                     return true;
             }
             // With no arrow or callout to the target, a box that misses the area counts as
@@ -1021,20 +1021,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (anfui() == false)
                 return false;
             PointFloat apn2;
-            if (amzcp != null)
-                apn2 = angps(p, q, sweepPageIndex);
+            if (m_axisX != null)
+                apn2 = GetTargetCoordinate(p, q, sweepPageIndex);
             else
-                apn2 = angps(0, 1, sweepPageIndex);
+                apn2 = GetTargetCoordinate(0, 1, sweepPageIndex);
             if (m_bLimitInsideGraphMargins)
             {
-                if (e.amvlj(apn2))
+                if (e.Contains(apn2))
                     return true;
             }
             else
             {
                 e.X = 0; e.Y = 0; e.Width = m_chart.m_iClientSizeW;
                 e.Height = m_chart.m_iClientSizeH;
-                if (e.amvlj(apn2))
+                if (e.Contains(apn2))
                     return true;
                 avs[0].X = e.X; avs[0].Y = e.Y;
                 avs[1].X = e.Width; avs[1].Y = e.Y;
@@ -1058,11 +1058,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             base.HandleUserOverResizeNib();
             if (m_sizing == AnnotationXYSizing.Automatic)
             {
-                SizeFloat sz = angpv(amzcp.m_dMinimum, amzcp.m_dMaximum, 0);
+                SizeFloat sz = GetSizeInScreenCoordinates(m_axisX.m_dMinimum, m_axisX.m_dMaximum, 0);
                 m_sizeScreenCoords.m_dWidth = sz.Width;
                 m_sizeScreenCoords.m_dHeight = sz.Height;
                 m_sizing = AnnotationXYSizing.ScreenCoordinates;
-                m_sizeScreenCoords.amymx();
+                m_sizeScreenCoords.UpdateDPValues();
                 SetCurrentValue(SizingProperty, m_sizing);
             }
             // The axis-value location at the start of the drag is kept in anfpy.
@@ -1084,20 +1084,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             // Dragging stops here when secondary dragging is off.
             if (m_bAllowSecondaryDragging == default) return;
-            if (amzcp != null)
+            if (m_axisX != null)
             {
                 // Which conversion is used is decided by the X axis through anfiz.
-                if (amzcp.anfiz())
-                    m_locationAxisValues.m_dX = amzcp.anfjw((int)
+                if (m_axisX.anfiz())
+                    m_locationAxisValues.m_dX = m_axisX.anfjw((int)
                         (pnRenderLocationCoordOnButtonDown.X + (x - anfrv.X)));
                 else
-                    amzcp.anfjc((int)
+                    m_axisX.CoordToValueNonDPI((int)
                         (pnRenderLocationCoordOnButtonDown.X + (x - anfrv.X)), out m_locationAxisValues.m_dX, false);
             }
-            if (amzcq != null)
-                amzcq.anfjc(pnRenderLocationCoordOnButtonDown.Y +
+            if (m_axisY != null)
+                m_axisY.CoordToValueNonDPI(pnRenderLocationCoordOnButtonDown.Y +
                     (y - anfrv.Y), out m_locationAxisValues.m_dY);
-            m_locationAxisValues.amymx();
+            m_locationAxisValues.UpdateDPValues();
         }
         protected override void MoveTargetLocationByUser(float x, float y,
             PointFloat vButtonDownFromTargetRenderCenter)
@@ -1107,17 +1107,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
                 double d;
-                if (amzcp != null && amzcp.anfjc((int)(x - vButtonDownFromTargetRenderCenter.X), out d, false))
+                if (m_axisX != null && m_axisX.CoordToValueNonDPI((int)(x - vButtonDownFromTargetRenderCenter.X), out d, false))
                     m_pnTargetAxisValues.m_dX = d;
                 double e;
-                if (amzcq != null && amzcq.anfjc(y - vButtonDownFromTargetRenderCenter.Y, out e))
+                if (m_axisY != null && m_axisY.CoordToValueNonDPI(y - vButtonDownFromTargetRenderCenter.Y, out e))
                     m_pnTargetAxisValues.m_dY = e;
-                m_pnTargetAxisValues.amymx();
+                m_pnTargetAxisValues.UpdateDPValues();
                 return;
             }
             m_targetScreenCoord.m_dX = x;
             m_targetScreenCoord.m_dY = y;
-            m_targetScreenCoord.amymx();
+            m_targetScreenCoord.UpdateDPValues();
         }
 
         /// <summary>
@@ -1133,11 +1133,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 delta = anfrr;
             else if (sweepPageIndex == 1)
                 delta = anfrs;
-            if (amzcp.anfjc(amzbz + (int)delta.X, out d, false) == true)
+            if (m_axisX.CoordToValueNonDPI(m_iMouseMoveOffsetFromDownX + (int)delta.X, out d, false) == true)
                 m_locationAxisValues.m_dX = d;
-            if (amzcq.anfjc(amzca + delta.Y, out d) == true)
+            if (m_axisY.CoordToValueNonDPI(m_iMouseMoveOffsetFromDownY + delta.Y, out d) == true)
                 m_locationAxisValues.m_dY = d;
-            m_locationAxisValues.amymx();
+            m_locationAxisValues.UpdateDPValues();
         }
         /// <summary>
         /// Returns the sweep page under pixel x. Outside every page it returns -1, except that 0 is
@@ -1146,9 +1146,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         protected override int DetectPositionOverSweepPageIndex(int x)
         {
             int index = -1;
-            if (amzcp != null)
+            if (m_axisX != null)
             {
-                index = amzcp.anfiv(x);
+                index = m_axisX.anfiv(x);
                 if (index == -1 && m_bLimitInsideGraphMargins == false)
                     index = 0;
             }
@@ -1161,46 +1161,46 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Connects the annotation and its value objects to an owner, then assigns axes again. An
         /// axis no longer in the view's list makes its index -1.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool visiBle = base.anglb(owner);
+            bool visiBle = base.SetSubNodeOwners(owner);
             if (m_locationAxisValues != null)
-                visiBle |= m_locationAxisValues.anglb(this);
+                visiBle |= m_locationAxisValues.SetSubNodeOwners(this);
             if (m_boundsAxisValues != null)
-                visiBle |= m_boundsAxisValues.anglb(this);
+                visiBle |= m_boundsAxisValues.SetSubNodeOwners(this);
             if (m_pnTargetAxisValues != null)
-                visiBle |= m_pnTargetAxisValues.anglb(this);
+                visiBle |= m_pnTargetAxisValues.SetSubNodeOwners(this);
 
             if (m_textStyle != null)
-                m_textStyle.anglb(this);
+                m_textStyle.SetSubNodeOwners(this);
 
-            if (amzcq == null)
+            if (m_axisY == null)
             {
                 AssignYAxisIndex = m_iAssignYAxisIndex;
             }
-            else if (tasnc.amwhn(m_chart, false) && m_chart.m_viewXY != null
+            else if (tasnc.IsValidRef(m_chart, false) && m_chart.m_viewXY != null
                 && m_chart.m_viewXY.m_listYAxes != null
-                && m_chart.m_viewXY.m_listYAxes.IndexOf(amzcq) < 0)
+                && m_chart.m_viewXY.m_listYAxes.IndexOf(m_axisY) < 0)
                 AssignYAxisIndex = -1;
 
-            if (amzcp == null)
+            if (m_axisX == null)
             {
                 AssignXAxisIndex = m_iAssignXAxisIndex;
                 // The stored index is used without a range check, so it must be smaller than the
                 // number of X axes.
-                if (m_iAssignXAxisIndex >= 0 && amzcp == null && tasnc.amwhn(m_chart, false) && m_chart.m_viewXY != null)
+                if (m_iAssignXAxisIndex >= 0 && m_axisX == null && tasnc.IsValidRef(m_chart, false) && m_chart.m_viewXY != null)
                     if (m_chart.m_viewXY.m_listXAxes != null)
-                        amzcp = m_chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
+                        m_axisX = m_chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
             }
-            else if (tasnc.amwhn(m_chart, false) && m_chart.m_viewXY != null
+            else if (tasnc.IsValidRef(m_chart, false) && m_chart.m_viewXY != null
                 && m_chart.m_viewXY.m_listXAxes != null
-                && m_chart.m_viewXY.m_listXAxes.IndexOf(amzcp) < 0)
+                && m_chart.m_viewXY.m_listXAxes.IndexOf(m_axisX) < 0)
                 AssignXAxisIndex = -1;
 
             return visiBle;
         }
 
-        internal override void angpu(ref bool cancelRendering)
+        internal override void RaiseLocationAxisValuesChangedByUserEvent(ref bool cancelRendering)
         {
             if (m_locationAxisValuesChangedByUser != null)
             {
@@ -1214,7 +1214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 cancelRendering = e.CancelRendering;
             }
         }
-        internal override void angpx(ref bool cancelRendering)
+        internal override void RaiseTargetChangedByUserEvent(ref bool cancelRendering)
         {
             if (m_targetChangedByUser != null)
             {
@@ -1241,32 +1241,32 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Draws a box sized by axis values inside one display block. Edges that fall in a break
         /// are pinned to the nearest block edge, or give NaN when the break is hidden.
         /// </summary>
-        internal void anbbk(tasqq block, int sweepPageIndex, bool useSecondaryRenderer = false)
+        internal void RebuildDrawData(tasqq block, int sweepPageIndex, bool useSecondaryRenderer = false)
         {
             if (!useSecondaryRenderer)
             {
                 if (m_chart == null || m_chart.m_rd == null)
                     return;
             }
-            else if (m_chart == null || m_chart.amxhg == null)
+            else if (m_chart == null || m_chart.m_rdGDI == null)
                 return;
 
-            float yTop = amzcq.anapc(m_boundsAxisValues.m_dYMin);
-            float yBottom = amzcq.anapc(m_boundsAxisValues.m_dYMax);
+            float yTop = m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMin);
+            float yBottom = m_axisY.ValueToCoordNonDPI(m_boundsAxisValues.m_dYMax);
             if (yBottom < yTop)
             {
                 float swap = yBottom;
                 yBottom = yTop;
                 yTop = swap;
             }
-            anfxe = false;
+            m_bLocationInsideXRange = false;
             tasqq blockAtMin = null;
             tasqq blockAtMax = null;
-            ScaleBreak breakAtMin = amzcp.anfjt(m_boundsAxisValues.m_dXMin);
-            ScaleBreak breakAtMax = amzcp.anfjt(m_boundsAxisValues.m_dXMax);
-            bool breakAtMinVisible = breakAtMin != null ? breakAtMin.anfpg(amzcp.m_dMinimum, amzcp.m_dMaximum) : false;
-            bool breakAtMaxVisible = breakAtMax != null ? breakAtMax.anfpg(amzcp.m_dMinimum, amzcp.m_dMaximum) : false;
-            List<tasqq> blocks = sweepPageIndex == 0 ? amzcp.anfic.amznn : amzcp.anfic.amzno;
+            ScaleBreak breakAtMin = m_axisX.GetScaleBreakAtValue(m_boundsAxisValues.m_dXMin);
+            ScaleBreak breakAtMax = m_axisX.GetScaleBreakAtValue(m_boundsAxisValues.m_dXMax);
+            bool breakAtMinVisible = breakAtMin != null ? breakAtMin.Inside(m_axisX.m_dMinimum, m_axisX.m_dMaximum) : false;
+            bool breakAtMaxVisible = breakAtMax != null ? breakAtMax.Inside(m_axisX.m_dMinimum, m_axisX.m_dMaximum) : false;
+            List<tasqq> blocks = sweepPageIndex == 0 ? m_axisX.m_drawingSettings.ListVisibleRangePage0 : m_axisX.m_drawingSettings.amzno;
 
             // Blocks are searched only for edges outside breaks. Max is searched from the end and
             // min from the start, so a value between blocks takes the closest block on its side.
@@ -1278,14 +1278,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     if (breakAtMax == null)
                     {
                         tasqq fromEnd = blocks[last - i];
-                        if ((fromEnd.amvfh <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= fromEnd.amvfi)
-                            || (blockAtMax == null && fromEnd.amvfh < m_boundsAxisValues.m_dXMax))
+                        if ((fromEnd.Minimum <= m_boundsAxisValues.m_dXMax && m_boundsAxisValues.m_dXMax <= fromEnd.amvfi)
+                            || (blockAtMax == null && fromEnd.Minimum < m_boundsAxisValues.m_dXMax))
                             blockAtMax = fromEnd;
                     }
                     if (breakAtMin == null)
                     {
                         tasqq fromStart = blocks[i];
-                        if ((fromStart.amvfh <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= fromStart.amvfi)
+                        if ((fromStart.Minimum <= m_boundsAxisValues.m_dXMin && m_boundsAxisValues.m_dXMin <= fromStart.amvfi)
                             || (blockAtMin == null && m_boundsAxisValues.m_dXMin < fromStart.amvfi))
                             blockAtMin = fromStart;
                     }
@@ -1294,40 +1294,40 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // An edge with no block of its own is worked out with a neighbouring block, or with
             // the given block when there is none, so the block must not be null.
-            double range = amzcp.anfif.amznz;
+            double range = m_axisX.m_activePageSettings.amznz;
             float xMin = 0;
             if (blockAtMin != null)
-                xMin = (float)amzcp.anfjb(blockAtMin.amvfh, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMin, range,
-                    blockAtMin.amzod.Width, blockAtMin.amzod.Left, blockAtMin.amzod.Right);
+                xMin = (float)m_axisX.ValueToCoordNonDPId(blockAtMin.Minimum, blockAtMin.LogMinimum, blockAtMin.LogMaximum, m_boundsAxisValues.m_dXMin, range,
+                    blockAtMin.DrawRectangle.Width, blockAtMin.DrawRectangle.Left, blockAtMin.DrawRectangle.Right);
             else if (breakAtMin == null)
             {
                 if (blockAtMax != null)
-                    xMin = (float)amzcp.anfjb(blockAtMax.amvfh, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMin, range,
-                        blockAtMax.amzod.Width, blockAtMax.amzod.Left, blockAtMax.amzod.Right);
+                    xMin = (float)m_axisX.ValueToCoordNonDPId(blockAtMax.Minimum, blockAtMax.LogMinimum, blockAtMax.LogMaximum, m_boundsAxisValues.m_dXMin, range,
+                        blockAtMax.DrawRectangle.Width, blockAtMax.DrawRectangle.Left, blockAtMax.DrawRectangle.Right);
                 else
-                    xMin = (float)amzcp.anfjb(block.amvfh, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMin, range,
-                        block.amzod.Width, block.amzod.Left, block.amzod.Right);
+                    xMin = (float)m_axisX.ValueToCoordNonDPId(block.Minimum, block.LogMinimum, block.LogMaximum, m_boundsAxisValues.m_dXMin, range,
+                        block.DrawRectangle.Width, block.DrawRectangle.Left, block.DrawRectangle.Right);
             }
             else
                 xMin = breakAtMinVisible ? GetNearestBlockEdgeCoord(m_boundsAxisValues.m_dXMin) : float.NaN;
 
             float xMax = 0;
             if (blockAtMax != null)
-                xMax = (float)amzcp.anfjb(blockAtMax.amvfh, blockAtMax.amzoa, blockAtMax.amzob, m_boundsAxisValues.m_dXMax, range,
-                    blockAtMax.amzod.Width, blockAtMax.amzod.Left, blockAtMax.amzod.Right);
+                xMax = (float)m_axisX.ValueToCoordNonDPId(blockAtMax.Minimum, blockAtMax.LogMinimum, blockAtMax.LogMaximum, m_boundsAxisValues.m_dXMax, range,
+                    blockAtMax.DrawRectangle.Width, blockAtMax.DrawRectangle.Left, blockAtMax.DrawRectangle.Right);
             else if (breakAtMax == null)
             {
                 if (blockAtMin != null)
-                    xMax = (float)amzcp.anfjb(blockAtMin.amvfh, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMax, range,
-                        blockAtMin.amzod.Width, blockAtMin.amzod.Left, blockAtMin.amzod.Right);
+                    xMax = (float)m_axisX.ValueToCoordNonDPId(blockAtMin.Minimum, blockAtMin.LogMinimum, blockAtMin.LogMaximum, m_boundsAxisValues.m_dXMax, range,
+                        blockAtMin.DrawRectangle.Width, blockAtMin.DrawRectangle.Left, blockAtMin.DrawRectangle.Right);
                 else
-                    xMax = (float)amzcp.anfjb(block.amvfh, block.amzoa, block.amzob, m_boundsAxisValues.m_dXMax, range,
-                        block.amzod.Width, block.amzod.Left, block.amzod.Right);
+                    xMax = (float)m_axisX.ValueToCoordNonDPId(block.Minimum, block.LogMinimum, block.LogMaximum, m_boundsAxisValues.m_dXMax, range,
+                        block.DrawRectangle.Width, block.DrawRectangle.Left, block.DrawRectangle.Right);
             }
             else
                 xMax = breakAtMaxVisible ? GetNearestBlockEdgeCoord(m_boundsAxisValues.m_dXMax) : float.NaN;
 
-            if (amzcp.m_bReversed)
+            if (m_axisX.m_bReversed)
             {
                 float swap = xMax;
                 xMax = xMin;
@@ -1335,13 +1335,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             // A NaN edge hides the box unless the target point is shown and lies inside this
             // block.
-            anfxe = !float.IsNaN(xMin) && !float.IsNaN(xMax);
-            double minimum = block.amvfh;
+            m_bLocationInsideXRange = !float.IsNaN(xMin) && !float.IsNaN(xMax);
+            double minimum = block.Minimum;
             double maximum = block.amvfi;
-            PointFloat target = angps(minimum, maximum, sweepPageIndex);
+            PointFloat target = GetTargetCoordinate(minimum, maximum, sweepPageIndex);
             if (anfui() && IsPointInsideBlock(block, target))
-                anfxe = true;
-            if (!anfxe)
+                m_bLocationInsideXRange = true;
+            if (!m_bLocationInsideXRange)
                 return;
 
             PointFloat center = new PointFloat((xMin + xMax) / 2, (yTop + yBottom) / 2);
@@ -1360,8 +1360,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         private bool IsPointInsideBlock(tasqq block, PointFloat point)
         {
-            return block.amzod.Left <= point.X && point.X <= block.amzod.Right
-                && block.amzod.Top <= point.Y && point.Y <= block.amzod.Bottom;
+            return block.DrawRectangle.Left <= point.X && point.X <= block.DrawRectangle.Right
+                && block.DrawRectangle.Top <= point.Y && point.Y <= block.DrawRectangle.Bottom;
         }
 
         /// <summary>
@@ -1372,21 +1372,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             float coord = 0;
             double nearest = double.MaxValue;
-            for (int i = 0; i < amzcp.anfic.amznn.Count; i++)
+            for (int i = 0; i < m_axisX.m_drawingSettings.ListVisibleRangePage0.Count; i++)
             {
                 double previous = nearest;
-                tasqq block = amzcp.anfic.amznn[i];
-                double distanceToMin = Math.Abs(block.amvfh - value);
+                tasqq block = m_axisX.m_drawingSettings.ListVisibleRangePage0[i];
+                double distanceToMin = Math.Abs(block.Minimum - value);
                 if (distanceToMin <= nearest)
                 {
                     nearest = distanceToMin;
-                    coord = amzcp.m_bReversed ? block.amzod.Right : block.amzod.Left;
+                    coord = m_axisX.m_bReversed ? block.DrawRectangle.Right : block.DrawRectangle.Left;
                 }
                 double distanceToMax = Math.Abs(block.amvfi - value);
                 if (distanceToMax <= nearest)
                 {
                     nearest = distanceToMax;
-                    coord = amzcp.m_bReversed ? block.amzod.Left : block.amzod.Right;
+                    coord = m_axisX.m_bReversed ? block.DrawRectangle.Left : block.DrawRectangle.Right;
                 }
                 if (previous < nearest)
                     break;
@@ -1401,50 +1401,50 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         internal override void angqc(double minimum, double maximum, int sweepPageIndex, out PointFloat target, out PointFloat location, out SizeFloat size, out SizeFloat renderSize, bool restore = false)
         {
-            target = angps(minimum, maximum, sweepPageIndex);
-            location = angpt(minimum, maximum, sweepPageIndex);
-            size = angpv(minimum, maximum, sweepPageIndex);
+            target = GetTargetCoordinate(minimum, maximum, sweepPageIndex);
+            location = GetLocationCoordinate(minimum, maximum, sweepPageIndex);
+            size = GetSizeInScreenCoordinates(minimum, maximum, sweepPageIndex);
             renderSize = size;
-            if (amzcp == null || amzcq == null)
+            if (m_axisX == null || m_axisY == null)
                 return;
             if (!restore)
             {
                 double x, y;
                 if (m_locationCoordSystem == CoordinateSystem.Relative)
                 {
-                    amzcp.anfjc((int)location.X, out x, false);
-                    amzcq.anfjc((float)location.Y, out y);
-                    anftd.X = x;
-                    anftd.Y = y;
+                    m_axisX.CoordToValueNonDPI((int)location.X, out x, false);
+                    m_axisY.CoordToValueNonDPI((float)location.Y, out y);
+                    m_pnLocationAsAxisValueForGDI.X = x;
+                    m_pnLocationAsAxisValueForGDI.Y = y;
                 }
                 if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
                 {
-                    amzcp.anfjc((int)target.X, out x, false);
-                    anfte.X = x;
-                    amzcq.anfjc(target.Y, out y);
-                    anfte.Y = y;
+                    m_axisX.CoordToValueNonDPI((int)target.X, out x, false);
+                    m_pnTargetLocationAsAxisValueForGDI.X = x;
+                    m_axisY.CoordToValueNonDPI(target.Y, out y);
+                    m_pnTargetLocationAsAxisValueForGDI.Y = y;
                 }
             }
             else
             {
                 if (m_locationCoordSystem == CoordinateSystem.Relative)
                 {
-                    location.X = amzcp.anapc(anftd.X, false, null);
-                    location.Y = amzcq.anapc(anftd.Y);
+                    location.X = m_axisX.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.X, false, null);
+                    location.Y = m_axisY.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.Y);
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
                     double x;
-                    amzcp.anfjc((int)target.X, out x, false);
-                    anfte.X = x;
+                    m_axisX.CoordToValueNonDPI((int)target.X, out x, false);
+                    m_pnTargetLocationAsAxisValueForGDI.X = x;
                     double y;
-                    amzcq.anfjc(target.Y, out y);
-                    anfte.Y = y;
+                    m_axisY.CoordToValueNonDPI(target.Y, out y);
+                    m_pnTargetLocationAsAxisValueForGDI.Y = y;
                 }
                 if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
                 {
-                    target.X = amzcp.anapc(anfte.X, false, null);
-                    target.Y = amzcq.anapc(anfte.Y);
+                    target.X = m_axisX.ValueToCoordNonDPI(m_pnTargetLocationAsAxisValueForGDI.X, false, null);
+                    target.Y = m_axisY.ValueToCoordNonDPI(m_pnTargetLocationAsAxisValueForGDI.Y);
                 }
             }
         }
@@ -1584,10 +1584,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         public AnnotationXY(ViewXY owner, AxisX axisX, AxisY axisY)
             : base(owner)
         {
-            amzcq = axisY;
+            m_axisY = axisY;
             if (owner != null && owner.m_listYAxes != null)
                 SetValue(AssignYAxisIndexProperty, owner.m_listYAxes.IndexOf(axisY));
-            amzcp = axisX;
+            m_axisX = axisX;
             if (owner != null && owner.m_listXAxes != null)
                 SetValue(AssignXAxisIndexProperty, owner.m_listXAxes.IndexOf(axisX));
             CreateDefaultAxisValueObjects();
@@ -1603,7 +1603,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             int newYIndex = (int)e.NewValue;
             // The chart is told to update only when the resolved axis actually changed.
             if (a.ancwt(newYIndex))
-                a.amxoy(0, null);
+                a.InvalidateChart(0, null);
         }
 
         internal static void OnAssignXAxisIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1611,7 +1611,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             AnnotationXY agf = (AnnotationXY)d;
             int newXIndex = (int)e.NewValue;
             if (agf.ancwu(newXIndex))
-                agf.amxoy(0, null);
+                agf.InvalidateChart(0, null);
         }
 
         internal static void OnLocationAxisValuesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1623,7 +1623,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (a.m_locationAxisValues == p)
                 return;
             a.SetLocationAxisValues(p);
-            a.amxoy(0, null);
+            a.InvalidateChart(0, null);
         }
 
         internal static void OnAxisValuesBoundariesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1633,7 +1633,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (a.m_boundsAxisValues == p)
                 return;
             a.SetAxisValuesBoundaries(p);
-            a.amxoy(0, null);
+            a.InvalidateChart(0, null);
         }
 
         internal static void OnTargetAxisValuesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1643,7 +1643,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (a.m_pnTargetAxisValues == p)
                 return;
             a.SetTargetAxisValues(p);
-            a.amxoy(0, null);
+            a.InvalidateChart(0, null);
         }
 
         internal static void OnSizingChanged(DependencyObject d, DependencyPropertyChangedEventArgs
@@ -1657,7 +1657,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The rotation settings are coerced again because they depend on the sizing mode.
             ag.CoerceValue(RotateAngleProperty);
             ag.CoerceValue(AllowRotateProperty);
-            ag.amxoy(0, null);
+            ag.InvalidateChart(0, null);
         }
 
         internal static void OnClipInsideGraphChanged(DependencyObject d, DependencyPropertyChangedEventArgs
@@ -1668,7 +1668,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (ag.m_bLimitInsideGraphMargins == b0)
                 return;
             ag.m_bLimitInsideGraphMargins = b0;
-            ag.amxoy(0, null);
+            ag.InvalidateChart(0, null);
         }
 
         internal static void OnClipWhenSweepingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1678,7 +1678,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (ag.m_bClipWhenXAxisSweeping == b0)
                 return;
             ag.m_bClipWhenXAxisSweeping = b0;
-            ag.amxoy(0, null);
+            ag.InvalidateChart(0, null);
         }
 
         internal static void OnBehindChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1688,7 +1688,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (ag.m_bBehind == b0)
                 return;
             ag.m_bBehind = b0;
-            ag.amxoy(0, null);
+            ag.InvalidateChart(0, null);
         }
         internal static void OnKeepVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1697,7 +1697,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (a.m_bKeepVisible == b)
                 return;
             a.m_bKeepVisible = b;
-            a.amxoy(0, null);
+            a.InvalidateChart(0, null);
         }
         internal static void OnClipOnScaleBreakChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1706,7 +1706,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (a.m_bClipOnScaleBreak == b)
                 return;
             a.m_bClipOnScaleBreak = b;
-            a.amxoy(0, null);
+            a.InvalidateChart(0, null);
         }
         internal static void OnRenderBehindAxesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1715,7 +1715,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (a.m_bRenderBehindAxes == b)
                 return;
             a.m_bRenderBehindAxes = b;
-            a.amxoy(0, null);
+            a.InvalidateChart(0, null);
         }
         internal static bool ValidateAxisIndex(object value)
         {
@@ -1733,7 +1733,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             AnnotationXY agf = (AnnotationXY)d;
             int whi = (int)value;
-            if (tasnc.amwhn(agf.m_chart, false) && agf.m_chart.m_viewXY != null && whi >= 0)
+            if (tasnc.IsValidRef(agf.m_chart, false) && agf.m_chart.m_viewXY != null && whi >= 0)
             {
                 int max = agf.m_chart.m_viewXY.m_listXAxes != null ? agf.m_chart.m_viewXY.m_listXAxes.Count - 1 : -1;
                 if (max < whi)

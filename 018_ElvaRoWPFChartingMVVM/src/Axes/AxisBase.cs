@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 // Each tick gets this axis as owner so its changes reach angla.
                 foreach (CustomAxisTick i in newValue)
                 {
-                    i.anglb(axis);
+                    i.SetSubNodeOwners(axis);
                 }
             }
             axis.InvalidateChart(0u, null);
@@ -1317,7 +1317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_majorTickStyle = value;
             if (m_majorTickStyle != null)
             {
-                m_majorTickStyle.anglb(this);
+                m_majorTickStyle.SetSubNodeOwners(this);
             }
         }
         #endregion
@@ -1354,7 +1354,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_minorTickStyle = value;
             if (m_minorTickStyle != null)
             {
-                m_minorTickStyle.anglb(this);
+                m_minorTickStyle.SetSubNodeOwners(this);
             }
         }
         #endregion
@@ -1734,7 +1734,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_fValueLabelMaxSize = 0;
             if (m_majorGrid != null)
             {
-                m_majorGrid.anglb(this);
+                m_majorGrid.SetSubNodeOwners(this);
             }
         }
         #endregion
@@ -1773,7 +1773,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_fValueLabelMaxSize = 0;
             if (m_minorGrid != null)
             {
-                m_minorGrid.anglb(this);
+                m_minorGrid.SetSubNodeOwners(this);
             }
         }
         #endregion
@@ -2256,7 +2256,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (this is AxisX)
             {
                 flags |= 128u;
-                this.angla(this, this, flags, "");
+                this.ChildPropertyChanged(this, this, flags, "");
                 if (dropOldData)
                 {
                     ((AxisX)this).DropOldData();
@@ -2265,12 +2265,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             else if (this is AxisY)
             {
                 flags |= 128u;
-                this.angla(this, this, flags, "");
+                this.ChildPropertyChanged(this, this, flags, "");
             }
             else if (this is Axis3DBase)
             {
                 flags |= 2048u;
-                this.angla(this, this, flags, "");
+                this.ChildPropertyChanged(this, this, flags, "");
             }
         }
 
@@ -2480,7 +2480,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             this.m_iDateOriginMonths = date.Month;
             this.m_iDateOriginYears = date.Year;
             this.UpdateDateOrigin();
-            this.angla(this, this, 0, "");
+            this.ChildPropertyChanged(this, this, 0, "");
         }
 
         private void UpdateDateOrigin()
@@ -2673,7 +2673,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// Any custom tick change marks the sorted lists stale. Tick style changes also add flag
         /// 2u. The change is passed up with this axis as the relayer.
         /// </summary>
-        internal override void angla(object relayer, object source, uint flags, string param)
+        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
         {
             if (relayer is AxisTickStyle)
             {
@@ -2690,7 +2690,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 this.FreeDrawData();
             }
 
-            base.angla(this, source, flags, param);
+            base.ChildPropertyChanged(this, source, flags, param);
         }
 
         #endregion
@@ -2699,17 +2699,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// sorted lists are rebuilt when anything was re-owned or their count differs from the
         /// collection, which also covers the empty lists left by deserialization.
         /// </summary>
-        internal override bool anglb(IChartNodeInt ownerNode)
+        internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
         {
-            bool flag = base.anglb(ownerNode);
+            bool flag = base.SetSubNodeOwners(ownerNode);
             if (this.m_majorTickStyle != null)
-                flag |= this.m_majorTickStyle.anglb(this);
+                flag |= this.m_majorTickStyle.SetSubNodeOwners(this);
             if (this.m_minorTickStyle != null)
-                flag |= this.m_minorTickStyle.anglb(this);
+                flag |= this.m_minorTickStyle.SetSubNodeOwners(this);
             if (this.m_majorGrid != null)
-                flag |= this.m_majorGrid.anglb(this);
+                flag |= this.m_majorGrid.SetSubNodeOwners(this);
             if (this.m_minorGrid != null)
-                flag |= this.m_minorGrid.anglb(this);
+                flag |= this.m_minorGrid.SetSubNodeOwners(this);
             if (this.m_listCustomAxisTicks != null && this.m_listSortedCustomAxisTicks != null)
             {
                 if (this.m_listCustomAxisTicks.Count != this.m_iListCustomTicksListLastCount)
@@ -2717,7 +2717,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     foreach (CustomAxisTick customAxisTick in this.m_listCustomAxisTicks)
                     {
                         if (customAxisTick != null)
-                            flag |= customAxisTick.anglb(this);
+                            flag |= customAxisTick.SetSubNodeOwners(this);
                     }
                     this.m_iListCustomTicksListLastCount = this.m_listCustomAxisTicks.Count;
                 }

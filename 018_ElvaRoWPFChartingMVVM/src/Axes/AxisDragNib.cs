@@ -167,13 +167,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 #endregion
 
 #region --- Functions ---
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            bool result = base.anglb(parent);
+            bool result = base.SetSubNodeOwners(parent);
             // Size can be null after disposal. A true from either the base or the size is
             // reported.
             if (m_size != null)
-                result |= m_size.anglb(this);
+                result |= m_size.SetSubNodeOwners(this);
             return result;
         }
 
@@ -186,10 +186,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             return "";
         }
 
-        internal override void angla(object sender, object oldValue, uint changeFlags, string name)
+        internal override void ChildPropertyChanged(object sender, object oldValue, uint changeFlags, string name)
         {
             // This object is passed as the sender, whatever sender was received.
-            base.angla(this, oldValue, changeFlags, name);
+            base.ChildPropertyChanged(this, oldValue, changeFlags, name);
         }
 #endregion
 
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 // The same size assigned again causes no notification, only removal of its layout
                 // dependencies.
-                thisObject.m_size.anglb(thisObject);
+                thisObject.m_size.SetSubNodeOwners(thisObject);
             }
         }
 

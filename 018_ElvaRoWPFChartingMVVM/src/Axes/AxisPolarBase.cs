@@ -1062,7 +1062,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <param name="relayer">Owner of this object</param>
 		/// <param name = "source">Object that has been changed</param>
 		/// <param name = "flags">InvalidateFlags value specified here are used for invalidating whole chart</param>
-		internal override void angla(object relayer, object source, uint flags, string param)
+		internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
 		{
 			// The child member classes are in ownership of these PolarAxis instances so this catch is correct
 			if (relayer == m_majorGrid || relayer == m_minorGrid || relayer == m_majorTickStyle)
@@ -1070,7 +1070,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_bIsGridDrawDataDirty = true;
 			}
 
-			base.angla(this, source, flags, param);
+			base.ChildPropertyChanged(this, source, flags, param);
 		}
 		#endregion
 
@@ -1130,7 +1130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// Invalidation is automatic if the change was not done using the API e.g. UI
 				if (!cancelRendering)
 				{
-					angla(this, this, (uint) InvalidateChartFlags.Layout, "");
+					ChildPropertyChanged(this, this, (uint) InvalidateChartFlags.Layout, "");
 				}
 			}
 		}
@@ -1183,7 +1183,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (m_majorGrid != null)
 			{
 				// Re-parents the new grid so its changes reach angla on this axis.
-				m_majorGrid.anglb(this);
+				m_majorGrid.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -1206,7 +1206,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_minorGrid = value;
 			if (m_minorGrid != null)
 			{
-				m_minorGrid.anglb(this);
+				m_minorGrid.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -1227,7 +1227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_majorTickStyle = value;
 			if (m_majorTickStyle != null)
 			{
-				m_majorTickStyle.anglb(this);
+				m_majorTickStyle.SetSubNodeOwners(this);
 			}
 
 			// Angular tick draw data is always dropped, even when the same style is set again.
@@ -1248,7 +1248,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_minorTickStyle = value;
 			if (m_minorTickStyle != null)
 			{
-				m_minorTickStyle.anglb(this);
+				m_minorTickStyle.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -1678,7 +1678,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return new AxisPolarBase();
 		}
 
-		internal override bool anglb(IChartNodeInt ownerNode)
+		internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
 		{
 			bool returnValue = false;
 			if (m_View != ownerNode)
@@ -1689,39 +1689,39 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_View = ownerNode as ViewPolarBase;
 			}
 
-			returnValue = base.anglb(ownerNode);
+			returnValue = base.SetSubNodeOwners(ownerNode);
 			if (m_majorTickStyle != null)
 			{
-				returnValue |= m_majorTickStyle.anglb(this);
+				returnValue |= m_majorTickStyle.SetSubNodeOwners(this);
 			}
 			if (m_minorTickStyle != null)
 			{
-				returnValue |= m_minorTickStyle.anglb(this);
+				returnValue |= m_minorTickStyle.SetSubNodeOwners(this);
 			}
 			if (m_title != null)
 			{
-				returnValue |= m_title.anglb(this);
+				returnValue |= m_title.SetSubNodeOwners(this);
 			}
 			if (m_units != null)
 			{
-				returnValue |= m_units.anglb(this);
+				returnValue |= m_units.SetSubNodeOwners(this);
 			}
 			if (m_majorGrid != null)
 			{
-				returnValue |= m_majorGrid.anglb(this);
+				returnValue |= m_majorGrid.SetSubNodeOwners(this);
 			}
 			if (m_minorGrid != null)
 			{
-				returnValue |= m_minorGrid.anglb(this);
+				returnValue |= m_minorGrid.SetSubNodeOwners(this);
 			}
 			if (m_scaleNib != null)
 			{
-				returnValue |= m_scaleNib.anglb(this);
+				returnValue |= m_scaleNib.SetSubNodeOwners(this);
 			}
 
 			if (m_labelsFont != null)
 			{
-				returnValue |= m_labelsFontRef.anglb(this);
+				returnValue |= m_labelsFontRef.SetSubNodeOwners(this);
 			}
 
 			return returnValue || m_bIsAxisDrawDataDirty || m_bIsAxisDrawDataDirty;
@@ -1731,7 +1731,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <summary>
 		/// Mouse device has moved
 		/// </summary>
-		internal override bool anglq(UserInteractiveDeviceEventArgs eventArgs,
+		internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs,
 			UserInteractiveDeviceEventType eventType, PositionOverStatus overStatus, bool dontAllowCursorChange,
 			bool bIsOutsideGraphArea, bool isCursorInsideResizingMargin)
 		{
@@ -1741,7 +1741,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 
 			// Primary attempt
-			base.anglq(eventArgs, eventType, overStatus, true, bIsOutsideGraphArea, isCursorInsideResizingMargin);
+			base.InteractiveDeviceStateChanged(eventArgs, eventType, overStatus, true, bIsOutsideGraphArea, isCursorInsideResizingMargin);
 
 			// Secondary attempt
 			m_prevMouseOverState = m_mouseOverState;

@@ -1288,12 +1288,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <summary>
 		/// Assigns the parent node of the axis.
 		/// </summary>
-		internal override bool anglb(IChartNodeInt sender)
+		internal override bool SetSubNodeOwners(IChartNodeInt sender)
 		{
 			// The owner chart is captured before the base call, so a change of chart can be
 			// detected and all geometry invalidated.
 			LightningChart chart = OwnerChart;
-			bool updatedAnything = base.anglb(sender);
+			bool updatedAnything = base.SetSubNodeOwners(sender);
 			bool bInvalidateAll = chart != OwnerChart;
 
 			if (sender != null)
@@ -1435,7 +1435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			m_gridOptionsAngular = gridAngular;
-			m_gridOptionsAngular?.anglb(this);
+			m_gridOptionsAngular?.SetSubNodeOwners(this);
 		}
 		/// <summary>
 		/// The previous title is disposed only when a different object replaces it.
@@ -1447,7 +1447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_title.Dispose();
 			}
 			m_title = title;
-			m_title?.anglb(this);
+			m_title?.SetSubNodeOwners(this);
 		}
 		private void SetUnits(RoundAxisTitle units)
 		{
@@ -1456,7 +1456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_units.Dispose();
 			}
 			m_units = units;
-			m_units?.anglb(this);
+			m_units?.SetSubNodeOwners(this);
 		}
 		/// <summary>
 		/// Returns whether anything changed, so callers can skip notifying. The view re-arranges
@@ -1487,7 +1487,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_scaleNib = nib;
 			if (m_scaleNib != null)
 			{
-				m_scaleNib.anglb(this);
+				m_scaleNib.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -1657,7 +1657,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <summary>
 		/// Calls the base class's content change handler and invalidates the angular grid
 		/// </summary>
-		internal override void angla(object sender, object args, uint flags, string propName)
+		internal override void ChildPropertyChanged(object sender, object args, uint flags, string propName)
 		{
 			// Tick-style changes add flag 2u before forwarding.
 			if (args is AxisTickStyle)
@@ -1676,7 +1676,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_vertexBufferAngularGrid = null;
 			}
 			// Forwarded with this axis as the sender, not the original child.
-			base.angla(this, args, flags, propName);
+			base.ChildPropertyChanged(this, args, flags, propName);
 		}
 
 		[global::System.ComponentModel.DescriptionAttribute("Event to format angle as a custom string.")]

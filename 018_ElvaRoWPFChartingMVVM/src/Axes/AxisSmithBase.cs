@@ -186,9 +186,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> anfgf = null;
         [NonSerialized]
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> anfgg = null;
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listRealLabels = null;
         [NonSerialized]
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> anfgh = null;
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listImgLabels = null;
         internal GridOptionsSmith m_GridOptionsReal = null;
         internal GridOptionsSmith m_GridOptionsImg = null;
 
@@ -244,14 +244,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // both cases so that nothing is used after disposal.
             if(disposing)
             {          
-                if (anfgg != null) { anfgg.DisposeAllAndClear(); }
-                if (anfgh != null) { anfgh.DisposeAllAndClear(); }
+                if (m_listRealLabels != null) { m_listRealLabels.DisposeAllAndClear(); }
+                if (m_listImgLabels != null) { m_listImgLabels.DisposeAllAndClear(); }
                 if (m_AngularTickStyle != null) { m_AngularTickStyle.Dispose(); }
                 if (m_GridOptionsReal != null) { m_GridOptionsReal.Dispose(); }
                 if (m_GridOptionsImg != null) { m_GridOptionsImg.Dispose(); }
             }
-            anfgg = null;
-            anfgh = null;
+            m_listRealLabels = null;
+            m_listImgLabels = null;
             m_GridOptionsReal = null;
             m_GridOptionsImg = null;
             m_cursorAxisDrag = null;
@@ -264,9 +264,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         // FUNCTIONS REQUIRED BY OBJECT BASE :
         protected override void CreateLabelsFont()
         {
-            m_labelsFont = taspg.amwqd(taspf.amyvi);
+            m_labelsFont = DefaultFonts.Create(FontUsage.amyvi);
             if (m_labelsFontRef != null) { m_labelsFontRef.Dispose(); }
-            m_labelsFontRef = tasnc.amtqa(m_labelsFont, this);
+            m_labelsFontRef = tasnc.ToPlatFont(m_labelsFont, this);
             SetCurrentValue(LabelsFontProperty, m_labelsFontRef);
         }
 
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (m_AngularTickStyle != null) { m_AngularTickStyle.Dispose(); }
             m_AngularTickStyle = new AxisTickStyleRound(this);
             m_AngularTickStyle.m_iLineLength = 8;
-            ChartTools.amypp(ref m_AngularTickStyle.m_colorUI, DefaultColors.amyto, ref m_AngularTickStyle.amvlw);
+            ChartTools.SetColor(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.m_color);
             m_AngularTickStyle.m_enumAlignment = Alignment.Near;
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_AngularTickStyle.m_iLineLength);
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_AngularTickStyle.m_colorUI);
@@ -293,8 +293,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             m_GridOptionsReal = new GridOptionsSmith(this);
             // The real grid uses the default axis colour at one third of its alpha.
-            ColorRD colorGrid = ColorRD.FromArgb(DefaultColors.amyto.A / 3, (int)DefaultColors.amyto.R, (int)DefaultColors.amyto.G, (int)DefaultColors.amyto.B);
-            ChartTools.amypq(ref m_GridOptionsReal.amvlw, colorGrid, ref m_GridOptionsReal.m_colorUI);
+            ColorRD colorGrid = ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A / 3, (int)DefaultColors.AxisMajorDivTick.R, (int)DefaultColors.AxisMajorDivTick.G, (int)DefaultColors.AxisMajorDivTick.B);
+            ChartTools.SetColorRD(ref m_GridOptionsReal.m_color, colorGrid, ref m_GridOptionsReal.m_colorUI);
         }
 
         protected virtual void CreateGridOptionsImg()
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_GridOptionsImg = new GridOptionsSmith(this);
             // The imaginary grid copies its colour from the real grid, so CreateGridOptionsReal
             // must run before this method. m_GridOptionsReal must not be null here.
-            ChartTools.amypq(ref m_GridOptionsImg.amvlw, m_GridOptionsReal.amvlw, ref m_GridOptionsImg.m_colorUI);
+            ChartTools.SetColorRD(ref m_GridOptionsImg.m_color, m_GridOptionsReal.m_color, ref m_GridOptionsImg.m_colorUI);
         }
         
 
@@ -318,21 +318,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             base.CreateGridOptionsAngular();
             // The angular grid uses a quarter of its own alpha and starts hidden.
-            ChartTools.amypq(ref m_gridOptionsAngular.amvlw, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(m_gridOptionsAngular.amvlw.A / 4, m_gridOptionsAngular.amvlw), ref m_gridOptionsAngular.m_colorUI);
+            ChartTools.SetColorRD(ref m_gridOptionsAngular.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(m_gridOptionsAngular.m_color.A / 4, m_gridOptionsAngular.m_color), ref m_gridOptionsAngular.m_colorUI);
             m_gridOptionsAngular.Visible = false;
         }
         
         
         internal override void FreeDrawData()
         {
-            anfdj = true;
-            anfdk = true;
+            m_bIsAxisDrawDataDirty = true;
+            m_bIsGridDrawDataDirty = true;
 
             // Both grid geometry caches and the label caches are released, and anfdj and anfdk are
             // set so that everything is regenerated on the next draw.
-            tasnc.amwho(anfgc);
+            tasnc.NullSafeDispose(anfgc);
             anfgc = null;    
-            tasnc.amwho(anfgd);
+            tasnc.NullSafeDispose(anfgd);
             anfgd = null;
             global::ElvaRo.RenderingEngine.DrawData.Dispose(anfge);
             global::ElvaRo.RenderingEngine.DrawData.Dispose(anfgf);
@@ -345,18 +345,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         }
 
 
-        internal override void angla(object sender, object changedObject, uint changeFlags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object changedObject, uint changeFlags, string propertyName)
         {
             // A change in the angular tick style drops the cached anfdn so that the ticks are
             // rebuilt.
             if (changedObject == m_AngularTickStyle) 
             { 
-                anfdj = true; 
-                tasnc.amwho(anfdn); 
+                m_bIsAxisDrawDataDirty = true; 
+                tasnc.NullSafeDispose(anfdn); 
                 anfdn = null; 
             } 
-            if (sender == m_scaleNib) { anfdj = true; }
-            base.angla(this, changedObject, changeFlags, propertyName);
+            if (sender == m_scaleNib) { m_bIsAxisDrawDataDirty = true; }
+            base.ChildPropertyChanged(this, changedObject, changeFlags, propertyName);
             return;
         }
         
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             get
             {
-                if (anfdk == false)
+                if (m_bIsGridDrawDataDirty == false)
                 {
                     if ((m_GridOptionsReal == null) || (m_GridOptionsReal.m_bIsGridlineSettingsDirty == false))
                     {
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 aneyz(ref flag);
                 // angla runs only when the handled flag is still false after the RangeChanged
                 // notification. The event is always raised before the axis is marked changed.
-                if (!flag) { angla(this, this, 128u, ""); }            
+                if (!flag) { ChildPropertyChanged(this, this, 128u, ""); }            
             }
         }
 
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         void SetShowAbsoluteValues(bool value)
         {
             m_bShowAbsValues = value;
-            anfdk = true;
+            m_bIsGridDrawDataDirty = true;
         }
 
        
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     }
                 
                     m_GridOptionsReal = options;
-                    if (m_GridOptionsReal != null) { m_GridOptionsReal.anglb(this); }
+                    if (m_GridOptionsReal != null) { m_GridOptionsReal.SetSubNodeOwners(this); }
                 }
                 return true;
             }
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     }
 
                     m_GridOptionsImg = options;         
-                    if (m_GridOptionsImg != null) { m_GridOptionsImg.anglb(this); }
+                    if (m_GridOptionsImg != null) { m_GridOptionsImg.SetSubNodeOwners(this); }
                 }
                 return true;
             }
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_AngularTickStyle = tickStyle;
             if (m_AngularTickStyle != null)
             {
-                m_AngularTickStyle.anglb(this);
+                m_AngularTickStyle.SetSubNodeOwners(this);
                 return true;
             }
             return false;
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (m_GridType != gridType) 
             { 
                 m_GridType = gridType; 
-                anfdk = true; 
+                m_bIsGridDrawDataDirty = true; 
                 return true; 
             }
             return false;
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 m_dGridSpacing = spacing;
                 // Spacing affects the grid only in Distance mode. In other modes the value is
                 // stored without forcing a grid rebuild.
-                if (m_GridType == GridTypeSmith.Distance) { anfdk = true; }
+                if (m_GridType == GridTypeSmith.Distance) { m_bIsGridDrawDataDirty = true; }
                 return true;
             } return false;
         }
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (drawOutside != m_bDrawGridOutside)
             {
                 m_bDrawGridOutside = drawOutside;
-                anfdk = true;
+                m_bIsGridDrawDataDirty = true;
                 return true;
             }
             return false;
@@ -535,9 +535,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
         }
 
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool flag = base.anglb(owner);
+            bool flag = base.SetSubNodeOwners(owner);
             ViewSmithBase viewSmith = owner as ViewSmithBase;
             // An owner that is not null and not a ViewSmithBase is rejected. A null owner detaches
             // the axis from its view.
@@ -546,19 +546,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             bool flag2 = false;
 
-            if (m_AngularTickStyle != null) { flag |= m_AngularTickStyle.anglb(this); }
-            if (m_title != null) { flag |= m_title.anglb(this); }
-            if (m_units != null) { flag |= m_units.anglb(this); }
-            if (m_GridOptionsReal != null) { flag2 |= m_GridOptionsReal.anglb(this); }
-            if (m_GridOptionsImg != null) { flag2 |= m_GridOptionsImg.anglb(this); }
+            if (m_AngularTickStyle != null) { flag |= m_AngularTickStyle.SetSubNodeOwners(this); }
+            if (m_title != null) { flag |= m_title.SetSubNodeOwners(this); }
+            if (m_units != null) { flag |= m_units.SetSubNodeOwners(this); }
+            if (m_GridOptionsReal != null) { flag2 |= m_GridOptionsReal.SetSubNodeOwners(this); }
+            if (m_GridOptionsImg != null) { flag2 |= m_GridOptionsImg.SetSubNodeOwners(this); }
 
             flag |= flag2;
             // Reattaching either grid options object forces the grid to be rebuilt, in addition to
             // reporting the change.
-            if (flag2) { anfdk = true; }
+            if (flag2) { m_bIsGridDrawDataDirty = true; }
 
 
-            if (m_scaleNib != null) { flag |= m_scaleNib.anglb(this); }
+            if (m_scaleNib != null) { flag |= m_scaleNib.SetSubNodeOwners(this); }
 
             
             return flag;
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// <summary>
         /// MOUSE INTERACTION HANDLER
         /// </summary>
-        internal override bool anglq(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus mp, bool bLeftMouseButtonPressed, bool bOutside, bool bAxis)
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus mp, bool bLeftMouseButtonPressed, bool bOutside, bool bAxis)
         {
             // A hidden axis ignores all mouse input and reports no change.
             if (m_bVisible == false)
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 return false;
             }
 
-            base.anglq(e, enumEventType, mp, true, bOutside, bAxis);
+            base.InteractiveDeviceStateChanged(e, enumEventType, mp, true, bOutside, bAxis);
 
             anfdh = m_mouseOverState;
             m_mouseOverState = mbjvf.amtxn;
@@ -607,16 +607,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
 
             // paint the visible handles if we're idling over axis
-            if ((m_mouseOverState != mbjvf.amtxn) && (amzbq == InteractionState.Idle))
+            if ((m_mouseOverState != mbjvf.amtxn) && (m_interactionState == InteractionState.Idle))
             {
-                amzbq = InteractionState.IdleOver;
+                m_interactionState = InteractionState.IdleOver;
             }
             if (anfdh != m_mouseOverState)
             {
                 amzbs = true;
             }
 
-            if (amzbq == InteractionState.Selecting)
+            if (m_interactionState == InteractionState.Selecting)
             {
                 if (enumEventType == UserInteractiveDeviceEventType.Pressed)
                 {
@@ -626,17 +626,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
                     switch (m_mouseOverState) {
                         case mbjvf.anewz:                            
-                            if (m_bAllowMouseScaling) { anfdg = mbjve.anffb; }
+                            if (m_bAllowMouseScaling) { m_state = mbjve.DragAxis; }
                             break;
                         case mbjvf.anffh:
-                            if (m_bAllowMouseScaling) { anfdg = mbjve.anffe; }
+                            if (m_bAllowMouseScaling) { m_state = mbjve.anffe; }
                             break;
                         default:
                             // Pressing outside a scalable part cancels the drag mode. It also
                             // drops back to IdleOver, so a later move cannot enter Drag from this
                             // press.
-                            anfdg = mbjve.amwmd;
-                            amzbq = UserInteractiveObject.InteractionState.IdleOver;
+                            m_state = mbjve.amwmd;
+                            m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
                             break;
                     }
                     
@@ -645,23 +645,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 }
                 else if(enumEventType == UserInteractiveDeviceEventType.Moved)
                 {
-                    amzbq = UserInteractiveObject.InteractionState.Drag;
+                    m_interactionState = UserInteractiveObject.InteractionState.Drag;
                 }
             }
-            if (amzbq == InteractionState.Drag)
+            if (m_interactionState == InteractionState.Drag)
             {
                 // The distance is measured from amzbv, not from the previous move. Every drag step
                 // therefore recomputes the reference from m_dRefValueAtDragStart instead of
                 // compounding step by step.
-                double dMouseDiff = amzbv - m_iMouseX;
-                switch (anfdg)  
+                double dMouseDiff = m_iMouseDownX - m_iMouseX;
+                switch (m_state)  
                 {
-                    case mbjve.anffb:
+                    case mbjve.DragAxis:
                     case mbjve.anffe:
                         // Only the anffe drag mode takes m_scaleNib.Reversed into account. Unless
                         // the nib is reversed, its direction is flipped so that it moves the
                         // opposite way to anffb.
-                        if (anfdg != mbjve.anffb)
+                        if (m_state != mbjve.DragAxis)
                         {
                             if (!m_scaleNib.Reversed) { dMouseDiff *= -1; }
                         }
@@ -693,23 +693,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 amzbs = true;
                 return true;
             }
-            if (amzbq != InteractionState.Release)
+            if (m_interactionState != InteractionState.Release)
             {
-                anfdg = mbjve.amwmd;
+                m_state = mbjve.amwmd;
                 if (m_mouseOverState == mbjvf.amtxn)
                 {
-                    amzbq = InteractionState.Idle;
+                    m_interactionState = InteractionState.Idle;
                 }
             }
             else
             {
                 if (m_mouseOverState == mbjvf.amtxn)
                 {
-                    amzbq = InteractionState.Idle;
+                    m_interactionState = InteractionState.Idle;
                 }
             }
             // A redraw is reported only if the interaction state differs from amzbr.
-            return (amzbq != amzbr);
+            return (m_interactionState != amzbr);
         }
         
         /// <summary>
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // The point is converted to normalized form using the current reference and then
             // mapped. The temporary is disposed once its coordinates have been taken.
             var point = value.amwhh(m_dRefValue);
-            var result = anfgw(point);
+            var result = NormValueToUCValue(point);
             m_View.UCValueToCoord(ref result, useDIP);
             point.Dispose();
             return result;
@@ -884,15 +884,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 p.amzeu(m_dRefValue);
             }
 
-            return anfgw(p);
+            return NormValueToUCValue(p);
         }
 
-        internal PointFloat anfgw(PointSmith point)
+        internal PointFloat NormValueToUCValue(PointSmith point)
         {          
-            return anfgw(new PointDouble(point.amzez, point.amzey));
+            return NormValueToUCValue(new PointDouble(point.amzez, point.amzey));
         }
 
-        internal PointFloat anfgw(PointDouble point)
+        internal PointFloat NormValueToUCValue(PointDouble point)
         {
             // This is the forward Smith mapping from normalized (real, imaginary) to a unit-circle
             // position. For example, (0, 0) gives realValue 1 and imgValue +∞, so the angle is π
@@ -949,7 +949,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         internal override PointFloat angpm(BorderedFilledTitle title)
         {
             // The title position is treated as a Smith value and converted in pixels, not DIPs.
-            return tasnc.amwgn(ValueToCoord(new PointSmith(title.amzcn.X, title.amzcn.Y), false));
+            return tasnc.amwgn(ValueToCoord(new PointSmith(title.m_pointMouseMoveValuePosition.X, title.m_pointMouseMoveValuePosition.Y), false));
         }
         
         internal override mbjvg angpn()
@@ -958,7 +958,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 anffi = m_AngularTickStyle != null && m_AngularTickStyle.m_bVisible,
                 anffj = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
-                anffk = m_AngularTickStyle != null ? m_AngularTickStyle.amvlw.amvqd() : 0,
+                anffk = m_AngularTickStyle != null ? m_AngularTickStyle.m_color.amvqd() : 0,
                 anffl = m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 5,
                 anffm = 0,
                 anffn = false,
@@ -1030,7 +1030,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
         void RequestViewUpdate(uint updateType)
         {
-            if (m_ViewBase != null) { m_ViewBase.amxoy(updateType, null); }
+            if (m_ViewBase != null) { m_ViewBase.InvalidateChart(updateType, null); }
         }
 
         internal static void AngularTickStylePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		private void SetColor(Color color)
 		{
 			m_colorUI = color;
-			m_colorRD = tasnc.amwga(m_colorUI);
+			m_colorRD = tasnc.ToColorRD(m_colorUI);
 		}
 		#endregion
 
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 
 			tickStyle.m_iLineLength = newValue;
-			tickStyle.amxoy(0, null);
+			tickStyle.InvalidateChart(0, null);
 		}
 
 		internal static void OnVisibleChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 
 			tickStyle.m_bVisible = newValue;
-			tickStyle.amxoy(0, null);
+			tickStyle.InvalidateChart(0, null);
 		}
 
 		internal static void OnAlignmentChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 
 			tickStyle.m_enumAlignment = newValue;
-			tickStyle.amxoy(0, null);
+			tickStyle.InvalidateChart(0, null);
 		}
 
 		internal static void OnColorChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 
 			tickStyle.SetColor(newValue);
-			tickStyle.amxoy(0, null);
+			tickStyle.InvalidateChart(0, null);
 		}
 
 		private static Boolean ValidateLineLength(Object value)

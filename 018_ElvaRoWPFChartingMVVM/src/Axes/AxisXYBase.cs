@@ -12,5 +12,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
     [Description("Base class of the X and Y axes of ViewXY.")]
     public class AxisXYBase : AxisBase
     {
+        [NonSerialized]
+        internal bool m_bReversed;
     }
 }

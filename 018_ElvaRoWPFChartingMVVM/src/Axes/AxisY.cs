@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_title.Dispose();
 			}
 			m_title = new global::ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle(
-				this, global::taspf.amyvl);
+				this, global::FontUsage.AxisYTitle);
 			// The field is assigned before SetCurrentValue. OnTitleChanged therefore sees the same
 			// instance and only re-attaches it instead of disposing it.
 			SetCurrentValue(TitleProperty, m_title);
@@ -379,12 +379,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_units.Dispose();
 			}
 			m_units = new global::ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle(
-				this, global::taspf.amyvm);
+				this, global::FontUsage.amyvm);
 			m_units.m_bVisible = false;
 			m_units.m_dAngle = 0;
 			// The units title is configured through its fields first, then each value is mirrored
 			// into its dependency property so both agree.
-			ChartTools.amypp(ref m_units.m_colorUI, DefaultColors.amysr, ref m_units.amvlw);
+			ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.amysr, ref m_units.m_color);
 			m_units.m_shadow.m_style = global::ElvaRo.WPF.ChartingMVVM.TextShadowStyle.Off;
 			m_units.m_enumHorizAlign = global::ElvaRo.WPF.ChartingMVVM.YAxisTitleAlignmentHorizontal.Left;
 			m_units.m_enumVertAlign = global::ElvaRo.WPF.ChartingMVVM.YAxisTitleAlignmentVertical.Top;
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_scaleNib.m_size.m_dWidth = 3;
 			// The width of 3 set here is the overshoot CalculateRequiredWidth reserves for the
 			// nib.
-			m_scaleNib.m_size.amymx();
+			m_scaleNib.m_size.UpdateDPValues();
 		} // CreateScaleNib
 
 		private void CreateMiniScale()
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_cachedValueType = global::ElvaRo.WPF.ChartingMVVM.AxisValueType.DateTime;
 			m_dCachedLabelsAngle = double.MaxValue;
 
-			m_units.m_colorUI = global::tasnc.amwjl(m_units.amvlw);
+			m_units.m_colorUI = global::tasnc.amwjl(m_units.m_color);
 		} // OnDeserialized
 
 		#endregion
@@ -462,33 +462,33 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		#region Changed by IChartNode implementation
 
-		internal override bool anglb(global::ElvaRo.WPF.ChartingMVVM.IChartNodeInt parent)
+		internal override bool SetSubNodeOwners(global::ElvaRo.WPF.ChartingMVVM.IChartNodeInt parent)
 		{
-			bool retVal = base.anglb(parent);
+			bool retVal = base.SetSubNodeOwners(parent);
 			// A parent that is not a ViewXY leaves the axis without an owner view. The results of
 			// the children are OR-ed into the return value.
 			m_ownerView = parent as global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY;
 			if (m_title != null)
 			{
-				retVal |= m_title.anglb(this);
+				retVal |= m_title.SetSubNodeOwners(this);
 			}
 			if (m_units != null)
 			{
-				retVal |= m_units.anglb(this);
+				retVal |= m_units.SetSubNodeOwners(this);
 			}
 			if (m_miniScale != null)
 			{
-				retVal |= m_miniScale.anglb(this);
+				retVal |= m_miniScale.SetSubNodeOwners(this);
 			}
 			return retVal;
 		}
 
-		internal override void angla(object source, object newValue, uint changeFlags, string info)
+		internal override void ChildPropertyChanged(object source, object newValue, uint changeFlags, string info)
 		{
 			// Any change notification drops the cached tick formats before the base class handles
 			// it, so the next measure rebuilds the ticks.
 			ClearTickFormatCache();
-			base.angla(source, newValue, changeFlags, info);
+			base.ChildPropertyChanged(source, newValue, changeFlags, info);
 		}
 
 		#endregion
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_miniScale = miniScale;
 			if (m_miniScale != null)
 			{
-				m_miniScale.anglb(this);
+				m_miniScale.SetSubNodeOwners(this);
 			}
 		}
 
@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_title = title;
 			if (m_title != null)
 			{
-				m_title.anglb(this);
+				m_title.SetSubNodeOwners(this);
 			}
 		}
 
@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_units = units;
 			if (m_units != null)
 			{
-				m_units.anglb(this);
+				m_units.SetSubNodeOwners(this);
 			}
 		}
 
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (m_strCachedFontName == m_labelsFont.amvqn && m_iCachedFontStyle == m_labelsFont.amutt
 				&& m_fCachedFontSize == m_labelsFont.amswc && m_cachedFontWeight == m_labelsFont.amvqo
 				&& m_cachedValueType == m_valueType && m_dCachedLabelsAngle == m_dLabelsAngle
-				&& 0 < anexy)
+				&& 0 < m_fValueLabelMaxSize)
 			{
 				return m_iCachedLabelsWidth;
 			}
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// Can't calculate right now if this axis is not currently used.
 			if (m_chart == null) { return 20; }
 			if (m_chart.m_rd == null) { return 20; }
-			if (!force && m_chart.amxhg == null) { return 20; }
+			if (!force && m_chart.m_rdGDI == null) { return 20; }
 			// Get str arr
 			string strFormatLower = "";
 			string strFormatUpper = "";
@@ -604,9 +604,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			string strLabelsNumberFormat = global::tastd.anfys(95664);
 			string strLabelsTimeFormat = this.m_strLabelsTimeFormat;
 			string strLabelsCSharpFormat = this.m_strLabelsNumberFormat;
-			if (anexy < 0)
+			if (m_fValueLabelMaxSize < 0)
 			{
-				CalculateTickLabelsWidth(ref anexy, totalBreadth, m_chart.amxcp);
+				CalculateTickLabelsWidth(ref m_fValueLabelMaxSize, totalBreadth, m_chart.amxcp);
 			}
 			double[] labelsWidthStrArr = GetTickValues(totalBreadth,
 				ref strLabelsNumberFormat, ref strLabelsTimeFormat, ref strLabelsCSharpFormat, m_chart.amxcp);
@@ -899,15 +899,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// and anexm act as exponents in that base.
 					return topY
 						+ (float)(
-							((anezd(value) - anexn) * (workingHeight - 1))
-							/ (anexm - anexn));
+							((LogClamp(value) - m_dLogMinimum) * (workingHeight - 1))
+							/ (m_dLogMaximum - m_dLogMinimum));
 				}
 				else
 				{
 					return topY + workingHeight - 1
 						- (float)(
-							((anezd(value) - anexn) * (workingHeight - 1))
-							/ (anexm - anexn));
+							((LogClamp(value) - m_dLogMinimum) * (workingHeight - 1))
+							/ (m_dLogMaximum - m_dLogMinimum));
 				}
 			}
 		} // ValueToCoordInternal
@@ -967,8 +967,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						result[i] = (topY
 							+ (float)(
-								((anezd(values[i]) - anexn) * (workingHeight - 1))
-								/ (anexm - anexn))) / useDpi;
+								((LogClamp(values[i]) - m_dLogMinimum) * (workingHeight - 1))
+								/ (m_dLogMaximum - m_dLogMinimum))) / useDpi;
 					}
 				}
 				else
@@ -977,8 +977,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						result[i] = (topY + workingHeight - 1
 							- (float)(
-								((anezd(values[i]) - anexn) * (workingHeight - 1))
-								/ (anexm - anexn))) / useDpi;
+								((LogClamp(values[i]) - m_dLogMinimum) * (workingHeight - 1))
+								/ (m_dLogMaximum - m_dLogMinimum))) / useDpi;
 					}
 				}
 			}
@@ -1080,9 +1080,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			scaleChanged = false;
 
-			if (global::tasnc.amwhn(m_chart, false))
+			if (global::tasnc.IsValidRef(m_chart, false))
 			{
-				m_chart.amwht();
+				m_chart.BeginUpdateInternal();
 			}
 
 			// The fit is bracketed by amwht and amwhu(true) only when amtbt passes the amwhn
@@ -1092,9 +1092,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				out scaleChanged,
 				thorough, ignoreLogZeros, false, 0, 0);
 
-			if (global::tasnc.amwhn(m_chart, false))
+			if (global::tasnc.IsValidRef(m_chart, false))
 			{
-				m_chart.amwhu(true);
+				m_chart.EndUpdateInternal(true);
 			}
 
 			#endregion
@@ -1123,9 +1123,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			scaleChanged = false;
 
-			if (global::tasnc.amwhn(m_chart, false))
+			if (global::tasnc.IsValidRef(m_chart, false))
 			{
-				m_chart.amwht();
+				m_chart.BeginUpdateInternal();
 			}
 
 			this.FitInternal(false,
@@ -1133,9 +1133,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				out scaleChanged,
 				thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
 
-			if (global::tasnc.amwhn(m_chart, false))
+			if (global::tasnc.IsValidRef(m_chart, false))
 			{
-				m_chart.amwhu(true);
+				m_chart.EndUpdateInternal(true);
 			}
 
 			#endregion
@@ -1165,14 +1165,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// scaleChanged stays false.
 			if (m_chart == null) { return; }
 
-			m_chart.amwht();
+			m_chart.BeginUpdateInternal();
 
 			this.FitInternal(true,
 				0, marginPixels,
 				out scaleChanged,
 				thorough, ignoreLogZeros, false, 0, 0);
 
-			m_chart.amwhu(true);
+			m_chart.EndUpdateInternal(true);
 
 			#endregion
 		} // Fit
@@ -1202,14 +1202,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (m_chart == null) { return; }
 
-			m_chart.amwht();
+			m_chart.BeginUpdateInternal();
 
 			this.FitInternal(true,
 				0, marginPixels,
 				out scaleChanged,
 				thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
 
-			m_chart.amwhu(true);
+			m_chart.EndUpdateInternal(true);
 
 			#endregion
 		} // Fit
@@ -1378,29 +1378,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 									int curMinConcentMargin = 0;
 									if (bvo.m_enumStacking == BarsStacking.Concentric)
 									{
-										curMinConcentMargin = axisX.anfhv.amzjy
-											+ (axisX.anfhv.amzju.Count - 1) * bvo.m_iBarSpacing;
+										curMinConcentMargin = axisX.anfhv.m_iBarsThicknessSum
+											+ (axisX.anfhv.m_listValues.Count - 1) * bvo.m_iBarSpacing;
 									}
 									else
 									{
-										curMinConcentMargin = axisX.anfhv.amzjy;
+										curMinConcentMargin = axisX.anfhv.m_iBarsThicknessSum;
 									}
 									if (curMinConcentMargin > totalMinMargin)
 									{
 										totalMinMargin = curMinConcentMargin;
 									}
 								}
-								if (axisX.anfhw != null)
+								if (axisX.m_barGroupDataLast != null)
 								{
 									int curMaxConcentMargin = 0;
 									if (bvo.m_enumStacking == BarsStacking.Concentric)
 									{
-										curMaxConcentMargin = axisX.anfhw.amzjy
-											+ (axisX.anfhw.amzju.Count - 1) * bvo.m_iBarSpacing;
+										curMaxConcentMargin = axisX.m_barGroupDataLast.m_iBarsThicknessSum
+											+ (axisX.m_barGroupDataLast.m_listValues.Count - 1) * bvo.m_iBarSpacing;
 									}
 									else
 									{
-										curMaxConcentMargin = axisX.anfhw.amzjy;
+										curMaxConcentMargin = axisX.m_barGroupDataLast.m_iBarsThicknessSum;
 									}
 									if (curMaxConcentMargin > totalMaxMargin)
 									{
@@ -1412,7 +1412,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								// it uses fit values of y-axis that user declared.
 
 								AxisY axisY = new AxisY(null);
-								axisY.anglb(m_ownerView);
+								axisY.SetSubNodeOwners(m_ownerView);
 
 								axisY.m_dMinimum = dMin;
 								axisY.m_dMaximum = dMax;
@@ -1580,7 +1580,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						#region
 
 						PointInt fitPoint = new PointInt(
-							(m_ownerView.analx.Left + m_ownerView.analx.Left + m_ownerView.analx.Width) / 2,
+							(m_ownerView.m_drawRoundGraphRect.Left + m_ownerView.m_drawRoundGraphRect.Left + m_ownerView.m_drawRoundGraphRect.Width) / 2,
 							(float)MathRoutines.RoundToInt(segmentTop + segmentHeight / 2));
 
 						#endregion
@@ -1732,9 +1732,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 									// axis range count. Bars on the end values are excluded.
 									if (!groupByLocation
 										|| (barSeries.m_aValues[i].Location
-											> (barSeries.amzcp.m_dMinimum)
+											> (barSeries.m_axisX.m_dMinimum)
 											&& barSeries.m_aValues[i].Location
-											< (barSeries.amzcp.m_dMaximum)))
+											< (barSeries.m_axisX.m_dMaximum)))
 									{
 										if (barSeries.m_dBaseLevel + barSeries.m_aValues[i].Value >
 											totalMax)
@@ -1778,12 +1778,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					for (int i = 0; i < maxValues; i++)
 					{
 						global::taspz stackGroup = m_stackGroups[i];
-						int sSize = stackGroup.amzju.Count;
+						int sSize = stackGroup.m_listValues.Count;
 						double totalPositiveSum = 0;
 						double totalNegativeSum = 0;
 						for (int j = 0; j < sSize; ++j)
 						{
-							double val = stackGroup.amzju[j].Value;
+							double val = stackGroup.m_listValues[j].Value;
 							if (0 <= val)
 							{
 								totalPositiveSum += val;
@@ -1880,14 +1880,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// next layout remeasures.
 			ClearTickFormatCache();
 			m_bSegmentCacheValid = false;
-			anexy = -1;
+			m_fValueLabelMaxSize = -1;
 
 			base.FreeDrawData();
 
-			global::tasnc.amwho(m_drawResource4);
-			global::tasnc.amwho(m_drawResource2);
-			global::tasnc.amwho(m_drawResource3);
-			global::tasnc.amwho(m_drawResource1);
+			global::tasnc.NullSafeDispose(m_drawResource4);
+			global::tasnc.NullSafeDispose(m_drawResource2);
+			global::tasnc.NullSafeDispose(m_drawResource3);
+			global::tasnc.NullSafeDispose(m_drawResource1);
 
 			if (m_title != null)
 			{
@@ -2009,8 +2009,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				double dCNUO = anexn;
-				double dCNUP = anexm;
+				double dCNUO = m_dLogMinimum;
+				double dCNUP = m_dLogMaximum;
 				double exponent = 1;
 				if (!m_bReversed)
 				{
@@ -2048,7 +2048,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			double[] result = new double[size];
 			// amtbt is dereferenced only when useDIP is set. Coordinates are scaled into pixels
 			// before the mapping.
-			float pixelRate = useDIP ? m_chart.amxbv : 1;
+			float pixelRate = useDIP ? m_chart.m_fDPIYCoeff : 1;
 
 			if (m_scaleType == global::ElvaRo.WPF.ChartingMVVM.ScaleType.Linear)
 			{
@@ -2078,8 +2078,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				double dCNUO = anexn;
-				double dCNUP = anexm;
+				double dCNUO = m_dLogMinimum;
+				double dCNUP = m_dLogMaximum;
 				double exponent = 1;
 				if (!m_bReversed)
 				{
@@ -2162,12 +2162,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				// anexy at 0 or below means the label width has not been measured since the last
 				// FreeDrawData.
-				if (anexy <= 0)
+				if (m_fValueLabelMaxSize <= 0)
 				{
 					// Calculate max label width for currently used format
-					CalculateTickLabelsWidth(ref anexy, segmentHeight, measureTextRect);
+					CalculateTickLabelsWidth(ref m_fValueLabelMaxSize, segmentHeight, measureTextRect);
 				}
-				maxLabelsWidth = anexy;
+				maxLabelsWidth = m_fValueLabelMaxSize;
 			}
 
 			#endregion
@@ -2226,17 +2226,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				// Calculate title's rotated rectangle size along Y-axis
 
-				if (m_title.anbzh < 0)
+				if (m_title.m_fAxisTitleSize < 0)
 				{
-					m_title.anbzh =
-						AxisBase.anezs(
+					m_title.m_fAxisTitleSize =
+						AxisBase.CalculateSizeOfString(
 							m_title.m_strTitleText, m_title.amuxw, m_title.m_dAngle, measureTextRect).Width;
 				}
 
 				#endregion
 
 				size_AxisTitle = m_title.m_iDistanceFromAxis;
-				m_fTitleWidth = m_title.anbzh;
+				m_fTitleWidth = m_title.m_fAxisTitleSize;
 
 				horT0 = global::tasnc.amwhy(m_title.m_enumHorizAlign);
 			}
@@ -2248,11 +2248,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				// Calculate units' rotated rectangle size along Y-axis
 
-				if (m_units.anbzh < 0)
+				if (m_units.m_fAxisTitleSize < 0)
 				{
 					// Units get 9 extra pixels on top of their measured text width.
-					m_units.anbzh =
-						AxisBase.anezs(
+					m_units.m_fAxisTitleSize =
+						AxisBase.CalculateSizeOfString(
 							m_units.m_strTitleText, m_units.amuxw, m_units.m_dAngle, measureTextRect).Width
 						+ 9;
 				}
@@ -2260,7 +2260,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				#endregion
 
 				size_AxisUnits = m_units.m_iDistanceFromAxis;
-				m_fUnitsWidth = m_units.anbzh;
+				m_fUnitsWidth = m_units.m_fAxisTitleSize;
 
 				horT1 = global::tasnc.amwhy(m_units.m_enumHorizAlign);
 			}
@@ -2274,11 +2274,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			#region
 
-			double horT0Value = global::tasnc.amwhx(horT0);
-			double horT1Value = global::tasnc.amwhx(horT1);
-			double horV0Value = global::tasnc.amwhx(horV0);
-			double horV1Value = global::tasnc.amwhx(horV1);
-			double alignValue = global::tasnc.amwhx(this.m_enumAlignment);
+			double horT0Value = global::tasnc.ToDiv(horT0);
+			double horT1Value = global::tasnc.ToDiv(horT1);
+			double horV0Value = global::tasnc.ToDiv(horV0);
+			double horV1Value = global::tasnc.ToDiv(horV1);
+			double alignValue = global::tasnc.ToDiv(this.m_enumAlignment);
 			// Alignment factors split every part between the side before the axis line (bearing0)
 			// and the side after it (bearing1). A factor of 0.5 splits a 4-pixel axis into 2 and
 			// 2.
@@ -2396,9 +2396,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			#region
 
-			if (m_labelsFontRef.amynb == null)
+			if (m_labelsFontRef.m_owner == null)
 			{
-				m_labelsFontRef.anglb(this);
+				m_labelsFontRef.SetSubNodeOwners(this);
 			}
 			global::ElvaRo.RenderingDefinitions.SharedFont fontIncludingAppliedStyle = m_labelsFont;
 
@@ -2424,7 +2424,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					double tick = ticks[i];
 					// A custom label text from anezn takes precedence. Formatting is used only
 					// when it is empty.
-					string str = anezn(tick);
+					string str = DoFormatLabelValue(tick);
 
 					#endregion
 
@@ -2441,7 +2441,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					#region
 
-					SizeFloat labelSize = AxisBase.anezs(str, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect);
+					SizeFloat labelSize = AxisBase.CalculateSizeOfString(str, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect);
 
 					#endregion
 
@@ -2475,7 +2475,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						&& !m_bPreferEndPointLabelsOverNearbyMajorTick)
 					{
 						// Find label for custom tick
-						strTmp = anezn(m_dMinimum);
+						strTmp = DoFormatLabelValue(m_dMinimum);
 						if (string.IsNullOrEmpty(strTmp))
 						{
 							string strFormatTmp = anezo(m_dMinimum);
@@ -2484,7 +2484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						ticksWidth = System.Math.Max(
 							ticksWidth,
-							AxisBase.anezs(strTmp, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect).Width);
+							AxisBase.CalculateSizeOfString(strTmp, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect).Width);
 					}
 
 					// Maximum endpoint label 
@@ -2505,7 +2505,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						&& !m_bPreferEndPointLabelsOverNearbyMajorTick)
 					{
 						// Find label for custom tick
-						strTmp = anezn(m_dMaximum);
+						strTmp = DoFormatLabelValue(m_dMaximum);
 						if (string.IsNullOrEmpty(strTmp))
 						{
 							string strFormatTmp = anezo(m_dMaximum);
@@ -2514,7 +2514,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						ticksWidth = System.Math.Max(
 							ticksWidth,
-							AxisBase.anezs(strTmp, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect).Width);
+							AxisBase.CalculateSizeOfString(strTmp, fontIncludingAppliedStyle, m_dLabelsAngle, measureTextRect).Width);
 					}
 				}
 
@@ -2688,7 +2688,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				this.anfmg();
 
 				float dCalcAxisCoord1 =
-					ValueToCoordPx(anflr);
+					ValueToCoordPx(m_dStoredMin);
 
 				#endregion
 
@@ -2701,8 +2701,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					< System.Math.Abs(dCalcAxisCoord1 - start.Y);
 				// The values under the start and end points are captured for UpdateZoom to keep
 				// under the pointer.
-				CoordToValueInternal(start.Y, out anflv);
-				CoordToValueInternal(end.Y, out anflw);
+				CoordToValueInternal(start.Y, out m_dTouchV1);
+				CoordToValueInternal(end.Y, out m_dTouchV2);
 
 				#endregion
 			}
@@ -2721,13 +2721,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					// The old span is measured in values for linear scales and in exponents for
 					// log scales.
-					oldRange = (anfls - anflr);
+					oldRange = (anfls - m_dStoredMin);
 				}
 				else
 				{
 					oldRange =
 						System.Math.Log(anfls, m_dLogBase)
-						- System.Math.Log(anflr, m_dLogBase);
+						- System.Math.Log(m_dStoredMin, m_dLogBase);
 				}
 				double dCalcZoomHeightUnit =
 					System.Math.Abs(rangeStart.Y - rangeEnd.Y);
@@ -2750,7 +2750,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double dValueMultiply =
 					oldRange * (dCalcZoomHeightUnit / dCalcMousePosition);
 
-				double workingAreaHeight = anflf.Height;
+				double workingAreaHeight = m_rectAxisActiveArea.Height;
 				float segmentTop = 0;
 				// When the stored area has no height, or its top or bottom edge is 0, the segment
 				// geometry is used instead.
@@ -2768,37 +2768,37 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					if (m_bReversed)
 					{
-						double minY = anflf.Top;
+						double minY = m_rectAxisActiveArea.Top;
 						if (minY == 0) { minY = segmentTop; }
 						// anflu picks which remembered value, the one under the drag end (anflw)
 						// or under the start (anflv), is kept under the pointer.
 						if (anflu) // choose lower
 						{
 							anexz =
-								(minY + dDynamicVisualTicks * anflw
+								(minY + dDynamicVisualTicks * m_dTouchV2
 									- dragEnd.Y) / dDynamicVisualTicks;
 						}
 						else // choose upper
 						{
 							anexz =
-								(minY + dDynamicVisualTicks * anflv
+								(minY + dDynamicVisualTicks * m_dTouchV1
 									- dragStart.Y) / dDynamicVisualTicks;
 						}
 					}
 					else
 					{
-						double maxY = anflf.Bottom;
+						double maxY = m_rectAxisActiveArea.Bottom;
 						if (maxY == 0) { maxY = segmentTop + workingAreaHeight; }
 						if (anflu) // choose lower
 						{
 							anexz =
-								(dragEnd.Y - maxY + dDynamicVisualTicks * anflw)
+								(dragEnd.Y - maxY + dDynamicVisualTicks * m_dTouchV2)
 								/ dDynamicVisualTicks;
 						}
 						else // choose upper
 						{
 							anexz =
-								(dragStart.Y - maxY + dDynamicVisualTicks * anflv)
+								(dragStart.Y - maxY + dDynamicVisualTicks * m_dTouchV1)
 								/ dDynamicVisualTicks;
 						}
 					}
@@ -2811,43 +2811,43 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					if (m_bReversed)
 					{
-						double minY = anflf.Top;
+						double minY = m_rectAxisActiveArea.Top;
 						if (minY == 0) { minY = segmentTop; }
 						if (anflu) // choose lower
 						{
 							dynamicVisualTicks = dValueMultiply *
 								((dragEnd.Y - minY - workingAreaHeight *
-								System.Math.Log(anflw, m_dLogBase) / dValueMultiply) / -workingAreaHeight);
+								System.Math.Log(m_dTouchV2, m_dLogBase) / dValueMultiply) / -workingAreaHeight);
 						}
 						else // choose upper
 						{
 							dynamicVisualTicks = dValueMultiply *
 								((dragStart.Y - minY - workingAreaHeight *
-								System.Math.Log(anflv, m_dLogBase) / dValueMultiply) / -workingAreaHeight);
+								System.Math.Log(m_dTouchV1, m_dLogBase) / dValueMultiply) / -workingAreaHeight);
 						}
 					}
 					else
 					{
-						double maxY = anflf.Bottom;
+						double maxY = m_rectAxisActiveArea.Bottom;
 						if (maxY == 0) { maxY = segmentTop + workingAreaHeight; }
 						if (anflu) // choose lower
 						{
 							dynamicVisualTicks =
 								(dValueMultiply * (dragEnd.Y - maxY
-								+ workingAreaHeight * System.Math.Log(anflw, m_dLogBase) / dValueMultiply))
+								+ workingAreaHeight * System.Math.Log(m_dTouchV2, m_dLogBase) / dValueMultiply))
 									/ workingAreaHeight;
 						}
 						else // choose upper
 						{
 							dynamicVisualTicks =
 								(dValueMultiply * (dragStart.Y - maxY
-								+ workingAreaHeight * System.Math.Log(anflv, m_dLogBase) / dValueMultiply))
+								+ workingAreaHeight * System.Math.Log(m_dTouchV1, m_dLogBase) / dValueMultiply))
 									/ workingAreaHeight;
 						}
 					}
 
 					anexz = System.Math.Pow(m_dLogBase, dynamicVisualTicks);
-					aneya = System.Math.Pow(m_dLogBase, anexn + dValueMultiply);
+					aneya = System.Math.Pow(m_dLogBase, m_dLogMinimum + dValueMultiply);
 				}
 
 				// The new maximum must exceed the new minimum. If adding cdMinRange is lost to
@@ -2930,7 +2930,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 									values[count++] = dValue;
 									// Each kept tick takes two color entries, the same color
 									// twice.
-									colors[pos] = customTicks[i].amvlw.amvqd();
+									colors[pos] = customTicks[i].m_color.amvqd();
 									colors[pos + 1] = colors[pos];
 									pos += 2;
 								}
@@ -2982,7 +2982,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								if (customTicks[i].m_style == global::ElvaRo.WPF.ChartingMVVM.CustomTickStyle.Both
 									|| customTicks[i].m_style == global::ElvaRo.WPF.ChartingMVVM.CustomTickStyle.Grid)
 								{
-									colors[count] = customTicks[i].amvlw.amvqd();
+									colors[count] = customTicks[i].m_color.amvqd();
 								}
 							}
 							values[count++] = customTicks[i].m_dValue;
@@ -3193,7 +3193,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		private void InitializeDefaults()
 		{
-			ChartTools.amypp(ref m_axisColorUI, DefaultColors.amyso, ref anexv);
+			ChartTools.SetColor(ref m_axisColorUI, DefaultColors.amyso, ref anexv);
 
 			// The value type becomes Number although the label cache starts at DateTime, so the
 			// first width query is always measured.
@@ -3239,7 +3239,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axis.m_dPositionInPercents = dPosition;
-			axis.amxoy(0, null);
+			axis.InvalidateChart(0, null);
 		} // OnPositionChanged
 
 		internal static void OnPositionOffsetChanged(
@@ -3255,7 +3255,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axis.m_iPositionOffset = iPositionOffset;
-			axis.amxoy(0, null);
+			axis.InvalidateChart(0, null);
 		} // OnPositionOffsetChanged
 
 		internal static void OnAlignmentChanged(
@@ -3271,7 +3271,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axis.m_enumAlignment = enumAlignment;
-			axis.amxoy(0, null);
+			axis.InvalidateChart(0, null);
 		} // OnAlignmentChanged
 
 		internal static void OnMiniScaleChanged(
@@ -3287,7 +3287,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axis.SetMiniScale(newValue);
-			axis.amxoy(0, null);
+			axis.InvalidateChart(0, null);
 		} // OnMiniScaleChanged
 
 		internal static void OnPaletteSeriesChanged(
@@ -3303,7 +3303,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axis.m_paletteSeries = newValue;
-			axis.amxoy(0, null);
+			axis.InvalidateChart(0, null);
 		} // OnPaletteSeriesChanged
 
 		internal static void OnUsePaletteChanged(
@@ -3319,7 +3319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axis.m_bUsePalette = bUsePalette;
-			axis.amxoy(0, null);
+			axis.InvalidateChart(0, null);
 		} // OnUsePaletteChanged
 
 		internal static void OnTitleChanged(
@@ -3332,11 +3332,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				(global::ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle)e.NewValue;
 			if (axis.m_title == newValue && newValue != null)
 			{
-				axis.m_title.anglb(axis.m_title);
+				axis.m_title.SetSubNodeOwners(axis.m_title);
 				return;
 			}
 			axis.SetTitle(newValue);
-			axis.amxoy(0, null);
+			axis.InvalidateChart(0, null);
 		} // OnTitleChanged
 
 		internal static void OnUnitsChanged(
@@ -3349,11 +3349,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				(global::ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle)e.NewValue;
 			if (axis.m_units == newValue && newValue != null)
 			{
-				axis.m_units.anglb(axis.m_units);
+				axis.m_units.SetSubNodeOwners(axis.m_units);
 				return;
 			}
 			axis.SetUnits(newValue);
-			axis.amxoy(0, null);
+			axis.InvalidateChart(0, null);
 		} // OnUnitsChanged
 
 		internal static void OnSegmentIndexChanged(
@@ -3371,7 +3371,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			axis.SetSegmentIndex(iSegmentIndex);
 			// Segment index and placement side changes notify with flags other than the 0 used
 			// elsewhere.
-			axis.amxoy(1u, null);
+			axis.InvalidateChart(1u, null);
 		} // OnSegmentIndexChanged
 
 		internal static void OnExplicitAutoPlacementSideChanged(
@@ -3387,7 +3387,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 			axis.m_eExplicitAutoPlacementSide = eExplicitAutoPlacementSide;
-			axis.amxoy(1024, null);
+			axis.InvalidateChart(1024, null);
 		} // OnExplicitAutoPlacementSideChanged
 
 		#endregion
@@ -3654,7 +3654,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				// A series without both axis references cannot be ranged and is skipped.
-				if (series.amzcp == null || series.amzcq == null)
+				if (series.m_axisX == null || series.m_axisY == null)
 					// a cheap way to filter out incompletely constructed series
 				{
 					return;
@@ -3683,12 +3683,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						double minimum;
 						double maximum;
-						double dXMax = highLowSeries.amzcp.m_dMaximum;
+						double dXMax = highLowSeries.m_axisX.m_dMaximum;
 
 						#endregion
 
 						if (highLowSeries.GetMinMaxFromXRange(out minimum, out maximum,
-							highLowSeries.amzcp.m_dMinimum, dXMax, IgnoreZeros))
+							highLowSeries.m_axisX.m_dMinimum, dXMax, IgnoreZeros))
 						{
 							Ranges[index].Maximum =
 								maximum;
@@ -3758,15 +3758,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						#region
 
 						double minimum, maximum;
-						double dRangeMax = pointLineSeries.amzcp.m_dMaximum;
+						double dRangeMax = pointLineSeries.m_axisX.m_dMaximum;
 
 						// In sweeping X mode the scan end is extended by one full X range. X 0..10
 						// scans 0..20.
-						if (pointLineSeries.amzcp.m_enumScrollMode == global::ElvaRo.WPF.ChartingMVVM.XAxisScrollMode.Sweeping)
+						if (pointLineSeries.m_axisX.m_enumScrollMode == global::ElvaRo.WPF.ChartingMVVM.XAxisScrollMode.Sweeping)
 						{
 							dRangeMax +=
-								(pointLineSeries.amzcp.m_dMaximum
-									- pointLineSeries.amzcp.m_dMinimum);
+								(pointLineSeries.m_axisX.m_dMaximum
+									- pointLineSeries.m_axisX.m_dMinimum);
 						}
 
 						#endregion
@@ -3775,7 +3775,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						if (pointLineSeries.DataBreaking.Enabled)
 						{
 							if (pointLineSeries.GetMinMaxFromXRangeIgnoreValue(out minimum, out maximum,
-								pointLineSeries.amzcp.m_dMinimum, dRangeMax,
+								pointLineSeries.m_axisX.m_dMinimum, dRangeMax,
 								pointLineSeries.DataBreaking.m_dValue))
 							{
 								Ranges[index].Maximum = maximum;
@@ -3787,7 +3787,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						else
 						{
 							if (pointLineSeries.GetMinMaxFromXRange(out minimum, out maximum,
-								pointLineSeries.amzcp.m_dMinimum, dRangeMax, IgnoreZeros))
+								pointLineSeries.m_axisX.m_dMinimum, dRangeMax, IgnoreZeros))
 							{
 								Ranges[index].Maximum =
 									maximum;
@@ -3833,12 +3833,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					#region
 
-					double dRangeMax = blockSeries.amzcp.m_dMaximum;
+					double dRangeMax = blockSeries.m_axisX.m_dMaximum;
 
-					if (blockSeries.amzcp.m_enumScrollMode == global::ElvaRo.WPF.ChartingMVVM.XAxisScrollMode.Sweeping)
+					if (blockSeries.m_axisX.m_enumScrollMode == global::ElvaRo.WPF.ChartingMVVM.XAxisScrollMode.Sweeping)
 					{
 						dRangeMax +=
-							(blockSeries.amzcp.m_dMaximum - blockSeries.amzcp.m_dMinimum);
+							(blockSeries.m_axisX.m_dMaximum - blockSeries.m_axisX.m_dMinimum);
 					}
 
 					#endregion
@@ -3848,7 +3848,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					if (Thorough
 						|| !blockSeries.ancdd.StatDataValid
-						|| blockSeries.ancdd.VisibleXMin != blockSeries.amzcp.m_dMinimum
+						|| blockSeries.ancdd.VisibleXMin != blockSeries.m_axisX.m_dMinimum
 						|| blockSeries.ancdd.VisibleXMax != dRangeMax)
 					{
 						#region
@@ -3856,7 +3856,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						double minimum, maximum;
 
 						if (blockSeries.GetMinMaxFromXRange(out minimum, out maximum,
-							blockSeries.amzcp.m_dMinimum, dRangeMax, IgnoreZeros))
+							blockSeries.m_axisX.m_dMinimum, dRangeMax, IgnoreZeros))
 						{
 							#region
 
@@ -3880,7 +3880,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							blockSeries.ancdd.VisibleYMin =
 								minimum;
 							blockSeries.ancdd.VisibleXMin =
-								blockSeries.amzcp.m_dMinimum;
+								blockSeries.m_axisX.m_dMinimum;
 							blockSeries.ancdd.VisibleXMax =
 								dRangeMax;
 							blockSeries.ancdd.StatDataValid =
@@ -3989,12 +3989,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						double minimum;
 						double maximum;
-						double dRangeMax = stockSeries.amzcp.m_dMaximum;
+						double dRangeMax = stockSeries.m_axisX.m_dMaximum;
 
 						#endregion
 
 						if (stockSeries.GetMinMaxFromXRange(out minimum, out maximum,
-							stockSeries.amzcp.m_dMinimum, dRangeMax, IgnoreZeros))
+							stockSeries.m_axisX.m_dMinimum, dRangeMax, IgnoreZeros))
 						{
 							Ranges[index].Maximum =
 								maximum;
@@ -4042,7 +4042,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						#endregion
 
 						if (polygonSeries.ancqq(out minimum, out maximum,
-							series.amzcp.m_dMinimum, series.amzcp.m_dMaximum, IgnoreZeros))
+							series.m_axisX.m_dMinimum, series.m_axisX.m_dMaximum, IgnoreZeros))
 						{
 							Ranges[index].Maximum =
 								maximum;
@@ -4089,7 +4089,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						#endregion
 
 						if (polygonSeries.ancqq(out minimum, out maximum,
-							series.amzcp.m_dMinimum, series.amzcp.m_dMaximum, IgnoreZeros))
+							series.m_axisX.m_dMinimum, series.m_axisX.m_dMaximum, IgnoreZeros))
 						{
 							Ranges[index].Maximum =
 								maximum;

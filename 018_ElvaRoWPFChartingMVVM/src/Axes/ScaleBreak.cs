@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // attached to this break. Null is accepted and leaves no line style.
             if (m_lineStyle != null) m_lineStyle.Dispose();
             m_lineStyle = lineStyle;
-            if (m_lineStyle != null) m_lineStyle.anglb(this);
+            if (m_lineStyle != null) m_lineStyle.SetSubNodeOwners(this);
         }
 
         private void SetFill(Fill fill)
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // this break. Null is accepted and leaves no fill.
             if (m_fill != null) m_fill.Dispose();
             m_fill = fill;
-            if (m_fill != null) m_fill.anglb(this);
+            if (m_fill != null) m_fill.SetSubNodeOwners(this);
         }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             copy.m_style = m_style;
             copy.m_iIndex = m_iIndex;
             // The copy is attached to the same parent as this break.
-            copy.anglb(((IChartNodeInt)this).Parent);
+            copy.SetSubNodeOwners(((IChartNodeInt)this).Parent);
             return copy;
         }
 
@@ -190,9 +190,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         internal float GetRemainingGap(double value, out bool atBegin)
         {
             atBegin = false;
-            if (amynb is AxisX)
+            if (m_owner is AxisX)
             {
-                AxisX axis = amynb as AxisX;
+                AxisX axis = m_owner as AxisX;
                 if (m_dBegin <= value && value <= m_dEnd)
                 {
                     // Checked before the division, so a break with Begin equal to End returns the
@@ -226,9 +226,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         internal float GetPassedGap(double value, out bool atEnd)
         {
             atEnd = false;
-            if (amynb is AxisX)
+            if (m_owner is AxisX)
             {
-                AxisX axis = amynb as AxisX;
+                AxisX axis = m_owner as AxisX;
                 if (m_dBegin <= value && value <= m_dEnd)
                 {
                     // Checked before the division, so a break with Begin equal to End returns the
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             scaleBreak.m_dBegin = newValue;
             scaleBreak.m_dRangeLength = scaleBreak.m_dEnd - scaleBreak.m_dBegin;
-            scaleBreak.amxoy(128u, null);
+            scaleBreak.InvalidateChart(128u, null);
         }
 
         internal static void OnEndChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             scaleBreak.m_dEnd = newValue;
             scaleBreak.m_dRangeLength = scaleBreak.m_dEnd - scaleBreak.m_dBegin;
-            scaleBreak.amxoy(128u, null);
+            scaleBreak.InvalidateChart(128u, null);
         }
 
         internal static void OnEnabledChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (scaleBreak.m_bEnabled == newValue) return;
 
             scaleBreak.m_bEnabled = newValue;
-            scaleBreak.amxoy(128u, null);
+            scaleBreak.InvalidateChart(128u, null);
         }
 
         internal static void OnGapChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (scaleBreak.m_dGap == newValue) return;
 
             scaleBreak.m_dGap = newValue;
-            scaleBreak.amxoy(128u, null);
+            scaleBreak.InvalidateChart(128u, null);
         }
 
         private static void OnStyleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             scaleBreak.m_style = newValue;
             // Style, fill and line style changes pass 0, while range, gap, enabled and spacing
             // changes pass 128.
-            scaleBreak.amxoy(0u, null);
+            scaleBreak.InvalidateChart(0u, null);
         }
 
         internal static void OnLineStyleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (scaleBreak.m_lineStyle == newValue) return;
 
             scaleBreak.SetLineStyle(newValue);
-            scaleBreak.amxoy(0u, null);
+            scaleBreak.InvalidateChart(0u, null);
         }
 
         internal static void OnFillChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (scaleBreak.m_fill == newValue) return;
 
             scaleBreak.SetFill(newValue);
-            scaleBreak.amxoy(0u, null);
+            scaleBreak.InvalidateChart(0u, null);
         }
 
         internal static void OnDiagonalLineSpacingChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             scaleBreak.m_dDiagonalLineSpacing = newValue;
             // Passes 128, as the range, gap and enabled callbacks do.
-            scaleBreak.amxoy(128u, null);
+            scaleBreak.InvalidateChart(128u, null);
         }
 
         internal static object CoerceGap(DependencyObject sender, object value)

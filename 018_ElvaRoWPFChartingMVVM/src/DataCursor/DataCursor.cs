@@ -9,10 +9,10 @@ using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 
 using EngineFont = global::ElvaRo.RenderingDefinitions.SharedFont;
 using RenderData = global::ElvaRo.RenderingEngine.DrawData;
-using FontProvider = global::taspg;
-using EngineFontType = global::taspf;
+using FontProvider = global::DefaultFonts;
+using EngineFontType = global::FontUsage;
 using StringTable = global::tastd;
-using DrawDataScope = global::tasnp;
+using DrawDataScope = global::FreeDrawDataReason;
 using PointDrawOptions = global::taskg;
 using TextDrawingProperties = global::ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 using CaptionAlignment = global::ElvaRo.RenderingDefinitions.Alignment;
@@ -186,15 +186,15 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             m_labelBorderStyle = new Border(this);
             // amyme is derived from the UI colour, so it must be set after that colour.
             m_labelBorderStyle.m_color1UI = DefaultColors.amyrw;
-            m_labelBorderStyle.amyme = m_labelBorderStyle.m_color1UI.amwga();
+            m_labelBorderStyle.m_color1 = m_labelBorderStyle.m_color1UI.ToColorRD();
             m_labelBorderStyle.m_dWidth = 2;
             // The engine font is created first, and the WPF font is built from it. The two must
             // describe the same font.
-            m_labelEngineFont = FontProvider.amwqd(EngineFontType.amywz);
-            m_labelFont = m_labelEngineFont.amtqa(this);
+            m_labelEngineFont = FontProvider.Create(EngineFontType.amywz);
+            m_labelFont = m_labelEngineFont.ToPlatFont(this);
             m_labelFill = new Fill(this);
             m_labelFill.m_colorUI = DefaultColors.amysd;
-            m_labelFill.amvlw = m_labelFill.m_colorUI.amwga();
+            m_labelFill.m_color = m_labelFill.m_colorUI.ToColorRD();
             m_bShowHaircross = true;
             m_bShowLabels = true;
             m_bShowResultTable = true;
@@ -209,10 +209,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// <summary>
         /// Uses |= so the result table is always visited, even when the base already returned true.
         /// </summary>
-        internal override bool anglb(IChartNodeInt node) {
-            bool a = base.anglb(node);
+        internal override bool SetSubNodeOwners(IChartNodeInt node) {
+            bool a = base.SetSubNodeOwners(node);
             if(m_results != null) {
-                a |= m_results.anglb(this);
+                a |= m_results.SetSubNodeOwners(this);
             }
             return a;
         }
@@ -248,12 +248,12 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// </summary>
         internal virtual void FreeDrawData(DrawDataScope scope) {
             if(scope == DrawDataScope.amwky) {
-                m_cursorDrawData.amwho();
-                m_trackingPointDrawData.amwho();
+                m_cursorDrawData.NullSafeDispose();
+                m_trackingPointDrawData.NullSafeDispose();
                 m_cursorDrawData = null;
                 m_trackingPointDrawData = null;
             }
-            if(m_results != null) m_results.amyxu(scope);
+            if(m_results != null) m_results.FreeDrawData(scope);
         }
         #endregion
 
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 m_labelFont.Dispose();
             m_labelFont = font;
             if(m_labelFont != null)
-                m_labelEngineFont = m_labelFont.amwjm();
+                m_labelEngineFont = m_labelFont.ToSharedFont();
             else
                 m_labelEngineFont = null;
         }
@@ -327,21 +327,21 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// </summary>
         internal virtual void PrepareTrackingPoint(IRenderingEngine engine, PointFloat point) {
             if((!m_bShowTrackingPoint) || (m_trackingPointStyle.BitmapImage == null && m_trackingPointStyle.m_enumShape == Shape.Bitmap)) {
-                m_trackingPointDrawData.amwho();
+                m_trackingPointDrawData.NullSafeDispose();
                 m_trackingPointDrawData = null;
                 return;
             }
             if(m_trackingPointStyle.m_enumShape == Shape.Bitmap) {
-                if((m_trackingPointStyle.amtqi < 0) || (engine.IsTextureDisposed(m_trackingPointStyle.amtqi))) {
-                    m_trackingPointDrawData.amwho();
+                if((m_trackingPointStyle.m_texture < 0) || (engine.IsTextureDisposed(m_trackingPointStyle.m_texture))) {
+                    m_trackingPointDrawData.NullSafeDispose();
                     m_trackingPointDrawData = null;
-                    m_trackingPointStyle.amtqi = engine.CreateTexture(m_trackingPointStyle.amylu, m_trackingPointStyle.m_iBitmapAlphaLevel);
+                    m_trackingPointStyle.m_texture = engine.CreateTexture(m_trackingPointStyle.amylu, m_trackingPointStyle.m_iBitmapAlphaLevel);
                 }
 
-            } else if(m_trackingPointStyle.amtqi > 0) {
+            } else if(m_trackingPointStyle.m_texture > 0) {
 
                 m_trackingPointStyle.amwpz();
-                m_trackingPointDrawData.amwho();
+                m_trackingPointDrawData.NullSafeDispose();
                 m_trackingPointDrawData = null;
             }
             PointDrawOptions aOptions = m_trackingPointStyle.amwio();
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// </summary>
         internal virtual void PrepareResultTable(IRenderingEngine engine, PointFloat point) {
             if(!m_bShowResultTable) return;
-            m_results.anglb(this);
+            m_results.SetSubNodeOwners(this);
             m_results.anerq(engine);
             SizeFloat aSize = m_results.amwnd;
             m_resultTableRect = new RectangleRD(point.X, point.Y - aSize.Height, aSize.Width, aSize.Height);
@@ -372,16 +372,16 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// the rectangle. Overrides signal "no value" by returning NaN in X.
         /// </summary>
         internal virtual void TrackPosition(IRenderingEngine engine, PointFloat point) {
-            var rectangleRD = new RectangleRD((float)m_chart.amxgg, (float)m_chart.amxgh, m_chart.amyfo, m_chart.amyfp);
+            var rectangleRD = new RectangleRD((float)m_chart.m_iMarginLeft, (float)m_chart.amxgh, m_chart.amyfo, m_chart.amyfp);
             m_results.anerp();
-            if(!rectangleRD.amvlj(point)) {
+            if(!rectangleRD.Contains(point)) {
                 m_bTrackingValid = false;
                 return;
             }
             var pointFloat = TrackPosition(engine, point, m_bSnapToNearestDataPoint);
             m_bTrackingValid = !float.IsNaN(pointFloat.X);
             if(m_bTrackingValid) {
-                if(!rectangleRD.amvlj(pointFloat)) m_bTrackingValid = false;
+                if(!rectangleRD.Contains(pointFloat)) m_bTrackingValid = false;
             }
         }
 
@@ -411,54 +411,54 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             }
             // Row 0 rotates the rectangle's own corners about amwgj(). Its last entry is the pivot
             // itself, so it stays put.
-            m_aRotatingCornerCandidates[0][0] = AxisRoundBase.anfdz(rect.amwgj(), rect.Location, angle);
-            m_aRotatingCornerCandidates[0][1] = AxisRoundBase.anfdz(rect.amwgj(), rect.amwgh(), angle);
-            m_aRotatingCornerCandidates[0][2] = AxisRoundBase.anfdz(rect.amwgj(), rect.amwgi(), angle);
-            m_aRotatingCornerCandidates[0][3] = AxisRoundBase.anfdz(rect.amwgj(), rect.amwgj(), angle);
+            m_aRotatingCornerCandidates[0][0] = AxisRoundBase.RotateAround(rect.LBC(), rect.Location, angle);
+            m_aRotatingCornerCandidates[0][1] = AxisRoundBase.RotateAround(rect.LBC(), rect.RTC(), angle);
+            m_aRotatingCornerCandidates[0][2] = AxisRoundBase.RotateAround(rect.LBC(), rect.RBC(), angle);
+            m_aRotatingCornerCandidates[0][3] = AxisRoundBase.RotateAround(rect.LBC(), rect.LBC(), angle);
 
             // Rows 1 to 3 pivot on Location, amwgh() and amwgi(). The corners are first shifted by
             // (+W,+H), (-W,+H) and (-W,0). This tries the table on each side of the pivot.
-            m_aRotatingCornerCandidates[1][0] = AxisRoundBase.anfdz(
+            m_aRotatingCornerCandidates[1][0] = AxisRoundBase.RotateAround(
                 rect.Location,
                 rect.Location + new PointFloat(rect.Width, rect.Height), angle);
 
-            m_aRotatingCornerCandidates[1][1] = AxisRoundBase.anfdz(
+            m_aRotatingCornerCandidates[1][1] = AxisRoundBase.RotateAround(
                 rect.Location,
-                rect.amwgh() + new PointFloat(rect.Width, rect.Height), angle);
+                rect.RTC() + new PointFloat(rect.Width, rect.Height), angle);
 
-            m_aRotatingCornerCandidates[1][2] = AxisRoundBase.anfdz(
+            m_aRotatingCornerCandidates[1][2] = AxisRoundBase.RotateAround(
                 rect.Location,
-                rect.amwgi() + new PointFloat(rect.Width, rect.Height), angle);
+                rect.RBC() + new PointFloat(rect.Width, rect.Height), angle);
 
-            m_aRotatingCornerCandidates[1][3] = AxisRoundBase.anfdz(
+            m_aRotatingCornerCandidates[1][3] = AxisRoundBase.RotateAround(
                 rect.Location,
-                rect.amwgj() + new PointFloat(rect.Width, rect.Height), angle);
+                rect.LBC() + new PointFloat(rect.Width, rect.Height), angle);
 
-            m_aRotatingCornerCandidates[2][0] = AxisRoundBase.anfdz(
-                rect.amwgh(),
+            m_aRotatingCornerCandidates[2][0] = AxisRoundBase.RotateAround(
+                rect.RTC(),
                 rect.Location + new PointFloat(-rect.Width, rect.Height), angle);
-            m_aRotatingCornerCandidates[2][1] = AxisRoundBase.anfdz(
-                rect.amwgh(),
-                rect.amwgh() + new PointFloat(-rect.Width, rect.Height), angle);
-            m_aRotatingCornerCandidates[2][2] = AxisRoundBase.anfdz(
-                rect.amwgh(),
-                rect.amwgi() + new PointFloat(-rect.Width, rect.Height), angle);
-            m_aRotatingCornerCandidates[2][3] = AxisRoundBase.anfdz(
-                rect.amwgh(),
-                rect.amwgj() + new PointFloat(-rect.Width, rect.Height), angle);
+            m_aRotatingCornerCandidates[2][1] = AxisRoundBase.RotateAround(
+                rect.RTC(),
+                rect.RTC() + new PointFloat(-rect.Width, rect.Height), angle);
+            m_aRotatingCornerCandidates[2][2] = AxisRoundBase.RotateAround(
+                rect.RTC(),
+                rect.RBC() + new PointFloat(-rect.Width, rect.Height), angle);
+            m_aRotatingCornerCandidates[2][3] = AxisRoundBase.RotateAround(
+                rect.RTC(),
+                rect.LBC() + new PointFloat(-rect.Width, rect.Height), angle);
 
-            m_aRotatingCornerCandidates[3][0] = AxisRoundBase.anfdz(
-                rect.amwgi(),
+            m_aRotatingCornerCandidates[3][0] = AxisRoundBase.RotateAround(
+                rect.RBC(),
                 rect.Location + new PointFloat(-rect.Width, 0), angle);
-            m_aRotatingCornerCandidates[3][1] = AxisRoundBase.anfdz(
-                rect.amwgi(),
-                rect.amwgh() + new PointFloat(-rect.Width, 0), angle);
-            m_aRotatingCornerCandidates[3][2] = AxisRoundBase.anfdz(
-                rect.amwgi(),
-                rect.amwgi() + new PointFloat(-rect.Width, 0), angle);
-            m_aRotatingCornerCandidates[3][3] = AxisRoundBase.anfdz(
-                rect.amwgi(),
-                rect.amwgj() + new PointFloat(-rect.Width, 0), angle);
+            m_aRotatingCornerCandidates[3][1] = AxisRoundBase.RotateAround(
+                rect.RBC(),
+                rect.RTC() + new PointFloat(-rect.Width, 0), angle);
+            m_aRotatingCornerCandidates[3][2] = AxisRoundBase.RotateAround(
+                rect.RBC(),
+                rect.RBC() + new PointFloat(-rect.Width, 0), angle);
+            m_aRotatingCornerCandidates[3][3] = AxisRoundBase.RotateAround(
+                rect.RBC(),
+                rect.LBC() + new PointFloat(-rect.Width, 0), angle);
 
             // the right transformation matrix is the one where all the rect co-ordinates fit the plot-area.
             float aMargin = 4;
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 for(int k = 0; k < aMatrix.Length; k++) {
                     // Comparisons are strict, so a point exactly on a bound fails. The loop stops
                     // at the first miss, so kPoint reaches 4 only if every point is inside.
-                    if(m_chart.amxgg + 1 < aMatrix[k].X && aMatrix[k].X < aRight && m_chart.amxgh + 1 < aMatrix[k].Y && aMatrix[k].Y < aBottom) {
+                    if(m_chart.m_iMarginLeft + 1 < aMatrix[k].X && aMatrix[k].X < aRight && m_chart.amxgh + 1 < aMatrix[k].Y && aMatrix[k].Y < aBottom) {
                         kPoint++;
                     } else
                         break;
@@ -482,22 +482,22 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         case 0:
                             rotationOrigin = new PointFloat(0, 1);
                             var p1 = new PointFloat(aMargin, -aMargin);
-                            displacement = rect.amwgj();
+                            displacement = rect.LBC();
                             return p1;
                         case 1:
                             rotationOrigin = new PointFloat(0, 0);
                             var p2 = new PointFloat(aMargin, aMargin);
-                            displacement = rect.amwgj();
+                            displacement = rect.LBC();
                             return p2;
                         case 2:
                             rotationOrigin = new PointFloat(1, 0);
                             var p3 = new PointFloat(-aMargin, aMargin);
-                            displacement = rect.amwgj();
+                            displacement = rect.LBC();
                             return p3;
                         case 3:
                             rotationOrigin = new PointFloat(1, 1);
                             var p4 = new PointFloat(-aMargin, -aMargin);
-                            displacement = rect.amwgj();
+                            displacement = rect.LBC();
                             return p4;
                     }
                 }
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
 
             // When no candidate fits, this placement is used even though it may cross the bounds.
             rotationOrigin = new PointFloat(1, 1);
-            displacement = rect.amwgj();
+            displacement = rect.LBC();
             return new PointFloat(aMargin, -aMargin);
         }
         internal virtual void RenderHaircross(IRenderingEngine engine) { }
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(m_bShowTrackingPoint) RenderTrackingPoint(engine);
             if(m_bShowLabels) RenderLabels(engine);
             // The table is skipped when it has no rows, even if ShowResultTable is set.
-            if(m_bShowResultTable && 0 < m_results.anerk.Count) {
+            if(m_bShowResultTable && 0 < m_results.m_listSeriesData.Count) {
                 float w = (float)m_results.m_border.m_dWidth;
                 RectangleRD anProjectLocationRect = m_resultTableRect;
                 // An outer border moves the box right by w and up by w. Example: w 2 and location
@@ -561,10 +561,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 if(engine is ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI) {
 
                     m_chart.amyco(rendPos, rotationOrigin, m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
-                        m_results.m_border.m_style, w, m_results.m_border.amyme, m_results.m_border.amymf);
+                        m_results.m_border.m_style, w, m_results.m_border.m_color1, m_results.m_border.m_color2);
                 } else {
                     m_chart.amxwq(rendPos, rotationOrigin, m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
-                        m_results.m_border.m_style, w, m_results.m_border.amyme, m_results.m_border.amymf, false);
+                        m_results.m_border.m_style, w, m_results.m_border.m_color1, m_results.m_border.m_color2, false);
                 }
 
                 // Content starts at the location, moved left by origin.X×width and down by
@@ -581,8 +581,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 var aRelativeRowOrigin = new PointFloat(0.5f, 0.5f);
                 // Holds the fixed left X of the rows. Every title and item row restarts from it.
                 var aRowWidth = aCurrentLocation.X;
-                for(var rkRndCounter = 0; rkRndCounter < m_results.anerk.Count; rkRndCounter++) {
-                    var rk = m_results.anerk[rkRndCounter];
+                for(var rkRndCounter = 0; rkRndCounter < m_results.m_listSeriesData.Count; rkRndCounter++) {
+                    var rk = m_results.m_listSeriesData[rkRndCounter];
                     var anRenderPosition = rk.anesc;
                     anRenderPosition.X = aRowWidth;
                     anRenderPosition.Y = aCurrentLocation.Y;
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         // Every drawn point follows the same steps. Place it unrotated, rotate it
                         // about finalDisplacement, then add aRotationPoint. Skipping a step puts
                         // that item out of line with the rotated box.
-                        AxisRoundBase.anfdz(finalDisplacement, ref unrotatedArrowRndBasePoint, anRotationAngleR);
+                        AxisRoundBase.RotateAround(finalDisplacement, ref unrotatedArrowRndBasePoint, anRotationAngleR);
                         unrotatedArrowRndBasePoint += aRotationPoint;
 
                         engine.DrawRotatedRectBordered(
@@ -619,9 +619,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                             arrowRndSize,
                             rkultrathinseriescolor,
                             rkultrathinseriescolor,
-                            IndicatorArrowType.amtzx,
+                            IndicatorArrowType.None,
                             aRotationAngle,
-                            IndicatorDirection.amtzx,
+                            IndicatorDirection.None,
                             0,
                             rkultrathinseriescolor,
                             rkultrathinseriescolor
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                     aCurrentLocation.X = aRowWidth;
                     aCurrentLocation.Y += 2;
                     rotatedBasePoint = aCurrentLocation + new PointFloat(anRenderPosition.Size.Width / 2f, anRenderPosition.Size.Height / 2f);
-                    AxisRoundBase.anfdz(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
+                    AxisRoundBase.RotateAround(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
                     rotatedBasePoint += aRotationPoint;
                     var aRowCaptionProps = new TextDrawingProperties(
                         this,
@@ -641,8 +641,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         rotatedBasePoint,
                         m_results.aneri,
                         rkseriesColor,
-                        CaptionAlignment.amvhe,
-                        CaptionAlignment.amvhe,
+                        CaptionAlignment.Center,
+                        CaptionAlignment.Center,
                         aRotationAngle,
                         ref anRenderPosition);
                     aRowCaptionProps.amvma = RectangleRD.Empty;
@@ -666,9 +666,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         foreach(var rowItem in rk.anesb) {
                             colWidth = aCurrentLocation.X;
                             aCurrentLocation.X = colWidth + 4f;
-                            var rowItemAnRenderPosition = engine.amwcd(rowItem.anery, m_results.anerj);
+                            var rowItemAnRenderPosition = engine.amwcd(rowItem.anery, m_results.m_dataRowFontShared);
                             rotatedBasePoint = aCurrentLocation + new PointFloat(rowItemAnRenderPosition.Size.Width / 2f, rowItemAnRenderPosition.Size.Height / 2f);
-                            AxisRoundBase.anfdz(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
+                            AxisRoundBase.RotateAround(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
                             rotatedBasePoint += aRotationPoint;
 
                             var aColKeyCaptionProps = new TextDrawingProperties(
@@ -676,33 +676,33 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                                 null,
                                 rowItem.anery,
                                 rotatedBasePoint,
-                                m_results.anerj,
+                                m_results.m_dataRowFontShared,
                                 rkseriesColor,
-                                CaptionAlignment.amvhe,
-                                CaptionAlignment.amvhe,
+                                CaptionAlignment.Center,
+                                CaptionAlignment.Center,
                                 aRotationAngle,
                                 ref rowItemAnRenderPosition);
 
                             engine.DrawRotatedString(aColKeyCaptionProps);
                             aCurrentLocation.X += rowKeyWidth;
 
-                            for(int valueItrK = 0; valueItrK < rowItem.andmu.Count; valueItrK++) {
-                                rowItemAnRenderPosition = engine.amwcd(rowItem.andmu[valueItrK], m_results.anerj);
+                            for(int valueItrK = 0; valueItrK < rowItem.Values.Count; valueItrK++) {
+                                rowItemAnRenderPosition = engine.amwcd(rowItem.Values[valueItrK], m_results.m_dataRowFontShared);
                                 aCurrentLocation.X += ResultTable.ValueOffset + 4f;
 
                                 rotatedBasePoint = aCurrentLocation + new PointFloat(rowItemAnRenderPosition.Size.Width / 2f, rowItemAnRenderPosition.Size.Height / 2f);
-                                AxisRoundBase.anfdz(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
+                                AxisRoundBase.RotateAround(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
                                 rotatedBasePoint += aRotationPoint;
 
                                 var aValueCaptionProps = new TextDrawingProperties(
                                     this,
                                     null,
-                                    rowItem.andmu[valueItrK],
+                                    rowItem.Values[valueItrK],
                                     rotatedBasePoint,
-                                    m_results.anerj,
+                                    m_results.m_dataRowFontShared,
                                     rkseriesColor,
-                                    CaptionAlignment.amvhe,
-                                    CaptionAlignment.amvhe,
+                                    CaptionAlignment.Center,
+                                    CaptionAlignment.Center,
                                     aRotationAngle,
                                     ref rowItemAnRenderPosition);
 
@@ -717,8 +717,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         colWidth += rowKeyWidth + ResultTable.ValueOffset;
                         PointFloat aColPoint1 = new PointFloat(colWidth, aTitleBottom);
                         PointFloat aColPoint2 = new PointFloat(colWidth, aCurrentLocation.Y);
-                        AxisRoundBase.anfdz(finalDisplacement, ref aColPoint1, anRotationAngleR);
-                        AxisRoundBase.anfdz(finalDisplacement, ref aColPoint2, anRotationAngleR);
+                        AxisRoundBase.RotateAround(finalDisplacement, ref aColPoint1, anRotationAngleR);
+                        AxisRoundBase.RotateAround(finalDisplacement, ref aColPoint2, anRotationAngleR);
                         aColPoint1 += aRotationPoint;
                         aColPoint2 += aRotationPoint;
 
@@ -729,26 +729,26 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                             (float)(w / 2),
                             SeparatorLineStyle.amvhf,
                             1,
-                            SeparatorLineFill.amtzx,
-                            m_results.m_border.amyme.Color,
-                            LineAnchoring.amvim
+                            SeparatorLineFill.None,
+                            m_results.m_border.m_color1.Color,
+                            LineAnchoring.Mitered
                         );
                         aCurrentLocation.Y += 2;
 
                         // Separators are drawn only between rows, never after the last one. They
                         // span the title row's width.
-                        if(1 < m_results.anerk.Count && rkRndCounter < m_results.anerk.Count - 1) {
+                        if(1 < m_results.m_listSeriesData.Count && rkRndCounter < m_results.m_listSeriesData.Count - 1) {
                             var aSeparatorLineStart = new PointFloat(anRenderPosition.X, aCurrentLocation.Y);
                             var aSeparatorLineEnd = new PointFloat(anRenderPosition.Right, aCurrentLocation.Y);
 
-                            AxisRoundBase.anfdz(finalDisplacement, ref aSeparatorLineStart, anRotationAngleR);
-                            AxisRoundBase.anfdz(finalDisplacement, ref aSeparatorLineEnd, anRotationAngleR);
+                            AxisRoundBase.RotateAround(finalDisplacement, ref aSeparatorLineStart, anRotationAngleR);
+                            AxisRoundBase.RotateAround(finalDisplacement, ref aSeparatorLineEnd, anRotationAngleR);
 
                             aSeparatorLineStart += aRotationPoint;
                             aSeparatorLineEnd += aRotationPoint;
 
                             engine.DrawPolyLine(new[] { aSeparatorLineStart, aSeparatorLineEnd }, (float)(w / 2), SeparatorLineStyle.amvhf, 1,
-                                SeparatorLineFill.amtzx, m_results.m_border.amyme.Color, LineAnchoring.amvim);
+                                SeparatorLineFill.None, m_results.m_border.m_color1.Color, LineAnchoring.Mitered);
                         }
                     }
                 }
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
         /// </summary>
         [System.Runtime.Serialization.OnDeserialized]
         void OnDeserialized(System.Runtime.Serialization.StreamingContext context) {
-            m_labelEngineFont = m_labelFont.amwjm();
+            m_labelEngineFont = m_labelFont.ToSharedFont();
         }
 
         /// <summary>
@@ -813,7 +813,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(cursor.m_bSnapToNearestDataPoint == bNewValue) return;
 
             cursor.m_bSnapToNearestDataPoint = bNewValue;
-            cursor.amxoy(0, null);
+            cursor.InvalidateChart(0, null);
         }
         #endregion
 
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(cursor.m_bShowLabels == bNewValue) return;
 
             cursor.m_bShowLabels = bNewValue;
-            cursor.amxoy(0, null);
+            cursor.InvalidateChart(0, null);
         }
         #endregion
 
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(cursor.m_bShowColorIndicator == bNewValue) return;
 
             cursor.m_bShowColorIndicator = bNewValue;
-            cursor.amxoy(0, null);
+            cursor.InvalidateChart(0, null);
         }
         #endregion
 
@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(cursor.m_bShowTag == bNewValue) return;
 
             cursor.m_bShowTag = bNewValue;
-            cursor.amxoy(0, null);
+            cursor.InvalidateChart(0, null);
         }
         #endregion
 
@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(cursor.m_strTag == strNewValue) return;
 
             cursor.m_strTag = strNewValue;
-            cursor.amxoy(0, null);
+            cursor.InvalidateChart(0, null);
         }
         #endregion
 
@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             bool bNewValue = (bool)e.NewValue;
             if(cursor.m_bShowTrackingPoint == bNewValue) return;
             cursor.m_bShowTrackingPoint = bNewValue;
-            cursor.amxoy(0, null);
+            cursor.InvalidateChart(0, null);
         }
         #endregion
 
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(cursor.m_bShowHaircross == bNewValue) return;
 
             cursor.m_bShowHaircross = bNewValue;
-            cursor.amxoy(0, null);
+            cursor.InvalidateChart(0, null);
         }
         #endregion
 
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(cursor.m_bShowResultTable == bNewValue) return;
 
             cursor.m_bShowResultTable = bNewValue;
-            cursor.amxoy(0, null);
+            cursor.InvalidateChart(0, null);
         }
         #endregion
 
@@ -903,7 +903,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(cursor.m_trackingPointStyle != null && cursor.m_trackingPointStyle == pointStyle) return;
 
             cursor.m_trackingPointStyle = pointStyle;
-            cursor.amxoy(0, null);
+            cursor.InvalidateChart(0, null);
         }
         #endregion
 
@@ -918,8 +918,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(m.m_labelEngineFont != null && m.m_labelFont == newFont) return;
 
             m.m_labelFont = newFont;
-            m.m_labelEngineFont = newFont.amwjm();
-            m.amxoy(0, null);
+            m.m_labelEngineFont = newFont.ToSharedFont();
+            m.InvalidateChart(0, null);
         }
         #endregion
 
@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(m.m_results != null && m.m_results == newResults) return;
 
             m.m_results = newResults;
-            m.amxoy(0, null);
+            m.InvalidateChart(0, null);
         }
         #endregion
 
@@ -944,7 +944,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(cursor.m_bVisible == bNewValue) return;
 
             cursor.m_bVisible = bNewValue;
-            cursor.amxoy(0, null);
+            cursor.InvalidateChart(0, null);
         }
         #endregion
 

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             bool redraw = ChartNode.amynh(ref instance.m_dAxisIndicatorLength, (double)e.NewValue);
             if (redraw)
             {
-                instance.amxoy(0u, null);
+                instance.InvalidateChart(0u, null);
             }
         }
 
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             bool redraw = ChartNode.amynh(ref instance.m_dAxisIndicatorWidth, (double)e.NewValue);
             if (redraw)
             {
-                instance.amxoy(0u, null);
+                instance.InvalidateChart(0u, null);
             }
         }
 
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             bool redraw = ChartNode.amynh(ref instance.m_bTrackSeries, (bool)e.NewValue);
             if (redraw)
             {
-                instance.amxoy(0u, null);
+                instance.InvalidateChart(0u, null);
             }
         }
 
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             bool redraw = ChartNode.amynh(ref instance.m_dPixelToleranceForTracking, (double)e.NewValue);
             if (redraw)
             {
-                instance.amxoy(0u, null);
+                instance.InvalidateChart(0u, null);
             }
         }
 
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             bool redraw = ChartNode.amynh(ref instance.m_trackingPointStyle, (PointStyleBasic3D)e.NewValue);
             if (redraw)
             {
-                instance.amxoy(0u, null);
+                instance.InvalidateChart(0u, null);
             }
         }
 
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (!unchanged)
             {
                 cursor.m_lineStyle = newValue;
-                cursor.amxoy(0u, null);
+                cursor.InvalidateChart(0u, null);
             }
         }
 
@@ -242,29 +242,29 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// <summary>
         /// Updates data series and data cursor visual properties. This method is called automatically by UpdateChartVisualProperties when needed.
         /// </summary>
-        internal override bool anglb(IChartNodeInt node)
+        internal override bool SetSubNodeOwners(IChartNodeInt node)
         {
             bool flag = false;
 
-            flag |= base.anglb(node);
+            flag |= base.SetSubNodeOwners(node);
 
             // The view is looked up again on every update, because the owner can change after
             // construction.
-            m_view = amynb as View3D;
+            m_view = m_owner as View3D;
 
             if (m_results != null)
             {
-                flag |= m_results.anglb(this);
+                flag |= m_results.SetSubNodeOwners(this);
             }
 
             if (m_trackingPointStyle != null)
             {
-                flag |= m_trackingPointStyle.anglb(this);
+                flag |= m_trackingPointStyle.SetSubNodeOwners(this);
             }
 
             if (m_axisTickGrid != null)
             {
-                flag |= m_axisTickGrid.anglb(this);
+                flag |= m_axisTickGrid.SetSubNodeOwners(this);
             }
 
             return flag;
@@ -311,12 +311,12 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Frees resources on invalidation.
         /// </summary>
         /// <param name="operation"></param>
-        internal override void FreeDrawData(global::tasnp operation)
+        internal override void FreeDrawData(global::FreeDrawDataReason operation)
         {
             base.FreeDrawData(operation);
             // The cursor data is released only for this operation. Other operations are handled by
             // the base class alone.
-            if (operation == global::tasnp.amwky)
+            if (operation == global::FreeDrawDataReason.amwky)
             {
                 angpb(true);
             }
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 Polygon3D polygon3D = node as Polygon3D;
                 if (polygon3D != null)
                 {
-                    result = global::tasnc.amwga(polygon3D.m_material.m_diffuseColorUI);
+                    result = global::tasnc.ToColorRD(polygon3D.m_material.m_diffuseColorUI);
                 }
                 else
                 {
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal override void angpj(RenderingEngine.IRenderingEngine engine)
         {
             BeginCursorDrawing(engine, true);
-            RenderingEngine.RenderingEngineBase.smchy material = m_trackingPointStyle.m_material.anbah;
+            RenderingEngine.RenderingEngineBase.smchy material = m_trackingPointStyle.m_material.m_material;
             // The effect path is used only when the engine reports 9. The effect calls and their
             // closing calls are paired under the same condition.
             bool useEffect = engine.GetDirectX() == 9;
@@ -785,7 +785,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             PointDouble3D cursorValue = m_cursorData.amzrl;
             // The tick grid's view is refreshed before Reset. Reset clears every cached point so
             // that points from the previous cursor value are not reused.
-            m_axisTickGrid.anglb(this);
+            m_axisTickGrid.SetSubNodeOwners(this);
             m_axisTickGrid.Reset(cursorValue, m_dAxisIndicatorLength, m_dAxisIndicatorWidth);
             AxisX3D axisX;
             AxisY3D axisY;
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 array[i] = m_axisTickGrid.GetPoint(list[i]);
             }
 
-            engine.angbl(ref anena, array, true, (float)m_lineStyle.m_dWidth, global::tasiu.amtyv, (global::ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.amyyw, global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim);
+            engine.angbl(ref anena, array, true, (float)m_lineStyle.m_dWidth, global::tasiu.amtyv, (global::ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.amyyw, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
         }
 
         /// <summary>
@@ -1125,27 +1125,27 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             SeriesBase3D seriesBase3D = node as SeriesBase3D;
             if (seriesBase3D != null)
             {
-                axisX = seriesBase3D.anbii as AxisX3D;
-                axisY = seriesBase3D.anbij as AxisY3D;
-                axisZ = seriesBase3D.anbik as AxisZ3D;
+                axisX = seriesBase3D.m_xAxis as AxisX3D;
+                axisY = seriesBase3D.m_yAxis as AxisY3D;
+                axisZ = seriesBase3D.m_zAxis as AxisZ3D;
                 return;
             }
 
             Polygon3D polygon3D = node as Polygon3D;
             if (polygon3D != null)
             {
-                axisX = polygon3D.anbii as AxisX3D;
-                axisY = polygon3D.anbij as AxisY3D;
-                axisZ = polygon3D.anbik as AxisZ3D;
+                axisX = polygon3D.m_xAxis as AxisX3D;
+                axisY = polygon3D.m_yAxis as AxisY3D;
+                axisZ = polygon3D.m_zAxis as AxisZ3D;
                 return;
             }
 
             MeshModel meshModel = node as MeshModel;
             if (meshModel != null)
             {
-                axisX = meshModel.anbii as AxisX3D;
-                axisY = meshModel.anbij as AxisY3D;
-                axisZ = meshModel.anbik as AxisZ3D;
+                axisX = meshModel.m_xAxis as AxisX3D;
+                axisY = meshModel.m_yAxis as AxisY3D;
+                axisZ = meshModel.m_zAxis as AxisZ3D;
             }
         }
 
@@ -1262,17 +1262,17 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         #region handling of style notifications
 
-        internal override void angla(object sender, object source, uint flags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object source, uint flags, string propertyName)
         {
             // A change in the line style drops the cached haircross draw data. angpf then rebuilds
             // it with the new width, pattern and color.
             if (source == (object)m_lineStyle)
             {
-                global::tasnc.amwho(anena);
+                global::tasnc.NullSafeDispose(anena);
                 anena = null;
             }
             // The cursor itself is passed on as the sender, whatever the original sender was.
-            base.angla(this, source, flags, propertyName);
+            base.ChildPropertyChanged(this, source, flags, propertyName);
         }
         #endregion
 
@@ -1330,7 +1330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             {
                 // The owner is the cursor, and the view is its owner. The view can be null here
                 // when the cursor has no owner yet, and it is set again in anglb.
-                m_view = ((ChartNode)amynb as DataCursor3D).amynb as View3D;
+                m_view = ((ChartNode)m_owner as DataCursor3D).m_owner as View3D;
                 // One slot for each index constant from CursorPoint to TickXEndYStart, which is
                 // 19.
                 int count = TickXEndYStart + 1;
@@ -1338,10 +1338,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 m_pointCalculated = new bool[count];
             }
 
-            internal override bool anglb(IChartNodeInt node)
+            internal override bool SetSubNodeOwners(IChartNodeInt node)
             {
-                bool result = base.anglb(node);
-                SetView(((ChartNode)amynb as DataCursor3D).amynb as View3D);
+                bool result = base.SetSubNodeOwners(node);
+                SetView(((ChartNode)m_owner as DataCursor3D).m_owner as View3D);
                 return result;
             }
 
@@ -1365,7 +1365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             {
                 if (!m_pointCalculated[index])
                 {
-                    DataCursor3D dataCursor3D = amynb as DataCursor3D;
+                    DataCursor3D dataCursor3D = m_owner as DataCursor3D;
                     // Ticks are pushed inward by the indicator length only when labels are shown
                     // and drawn inside. The haircross then meets the indicator's tip instead of
                     // the wall edge. Otherwise the offset is 0.
@@ -1450,7 +1450,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             private void SetPoint(int index, double x, double y, double z, double offsetX = 0.0, double offsetY = 0.0, double offsetZ = 0.0)
             {
-                DataCursor3D dataCursor3D = amynb as DataCursor3D;
+                DataCursor3D dataCursor3D = m_owner as DataCursor3D;
                 AxisX3D axisX;
                 AxisY3D axisY;
                 AxisZ3D axisZ;

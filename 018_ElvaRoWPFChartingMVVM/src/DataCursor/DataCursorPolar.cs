@@ -118,22 +118,22 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Verifies the base and each owned child; the result is true when any of them reports
         /// true.
         /// </summary>
-        internal override bool anglb(IChartNodeInt info)
+        internal override bool SetSubNodeOwners(IChartNodeInt info)
         {
 
-            bool xmlOK = base.anglb(info);
+            bool xmlOK = base.SetSubNodeOwners(info);
 
             if (this.m_results != null)
             {
-                xmlOK |= m_results.anglb(this);
+                xmlOK |= m_results.SetSubNodeOwners(this);
             }
             if (this.m_Configure != null)
             {
-                xmlOK |= m_Configure.anglb(this);
+                xmlOK |= m_Configure.SetSubNodeOwners(this);
             }
             if (this.m_trackingPointStyle != null)
             {
-                xmlOK |= m_trackingPointStyle.anglb(this);
+                xmlOK |= m_trackingPointStyle.SetSubNodeOwners(this);
             }
             return xmlOK;
         }

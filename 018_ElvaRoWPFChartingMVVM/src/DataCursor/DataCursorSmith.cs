@@ -101,25 +101,25 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		
 
 		#region change flags
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
-			var hasChanged = base.anglb(owner);
+			var hasChanged = base.SetSubNodeOwners(owner);
 			
 			
 			if(m_results!=null)
 			{
 				// The results, configuration and tracking-point style are checked too, so a change
 				// in any of them triggers a redraw.
-				hasChanged |= m_results.anglb(this);
+				hasChanged |= m_results.SetSubNodeOwners(this);
 			}
 			if(m_Configure!=null)
 			{
-				hasChanged |= m_Configure.anglb(this);
+				hasChanged |= m_Configure.SetSubNodeOwners(this);
 			}
 
 			if(this.m_trackingPointStyle!=null)
 			{
-				hasChanged |= this.m_trackingPointStyle.anglb(this);
+				hasChanged |= this.m_trackingPointStyle.SetSubNodeOwners(this);
 			}
 
 
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 			// around it.
 			double XXX = m_realValueLabelPosition.X - (m_realValueLabelPosition.X - PointFloatCenter.X) / 2;
 			PointFloat nextPointXaxis = new PointFloat((float)XXX, sA.m_coordCenter.Y);
-			renderingEngine.CreateLine(nextPointXaxis, 0, 2 * Math.PI, 0, 0, lenghtL / 2, m_Configure.m_RealLineStyle.m_colorRD, m_Configure.m_RealLineStyle.m_colorRD, m_Configure.m_RealLineStyle.m_dWidth, false, (PatternRD)m_Configure.m_RealLineStyle.m_enumPattern, m_Configure.m_RealLineStyle.m_iPatternScale, ref xyData1, ref tmp_RectRD1, ref m_drawDataRealLine);
+			renderingEngine.CreateLine(nextPointXaxis, 0, 2 * Math.PI, 0, 0, lenghtL / 2, m_Configure.m_RealLineStyle.m_color, m_Configure.m_RealLineStyle.m_color, m_Configure.m_RealLineStyle.m_dWidth, false, (PatternRD)m_Configure.m_RealLineStyle.m_enumPattern, m_Configure.m_RealLineStyle.m_iPatternScale, ref xyData1, ref tmp_RectRD1, ref m_drawDataRealLine);
 
 			// A coordinate 400 px beyond the right edge is mapped back to a value, then paired
 			// with the imaginary part i. m_imgValueLabelSize here still holds the size from the
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
 
 
-			renderingEngine.CreateLine(nextPointXaxis, 0, 2 * Math.PI, 0, 0, lenghtL / 2, m_Configure.m_ImgLineStyle.m_colorRD, m_Configure.m_ImgLineStyle.m_colorRD, m_Configure.m_ImgLineStyle.m_dWidth, false, (PatternRD)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref xyData1, ref tmp_RectRD1, ref m_drawDataImgLine);
+			renderingEngine.CreateLine(nextPointXaxis, 0, 2 * Math.PI, 0, 0, lenghtL / 2, m_Configure.m_ImgLineStyle.m_color, m_Configure.m_ImgLineStyle.m_color, m_Configure.m_ImgLineStyle.m_dWidth, false, (PatternRD)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref xyData1, ref tmp_RectRD1, ref m_drawDataImgLine);
 
 
 			RectangleRD panelRect = AxisCursor.m_viewSmith.m_rectPanel;
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 		internal override ColorRD GetPointFloatColorValueAt(ChartNode series)
 		{
 
-			return (series as PointLineSeriesSmith).m_lineStyle.m_colorRD;
+			return (series as PointLineSeriesSmith).m_lineStyle.m_color;
 		}
 		internal override ColorRD GetColorValueAt(ChartNode series)
 		{

@@ -101,13 +101,13 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             dataCursor.InvalidateView(0u, null);
         }
 
-        internal override bool anglb(IChartNodeInt view)
+        internal override bool SetSubNodeOwners(IChartNodeInt view)
         {
-            bool changed = base.anglb(view);
+            bool changed = base.SetSubNodeOwners(view);
 
             m_viewXY = view as ViewXY;
             if (m_results != null) {
-                changed |= m_results.anglb(this);
+                changed |= m_results.SetSubNodeOwners(this);
             }
             return changed;
         }

@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 font.Dispose();
             }
             font = value;
-            renderFont = global::tasnc.amwjm(font);
+            renderFont = global::tasnc.ToSharedFont(font);
         }
 
 
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal void SetTextColor(Color value)
         {
             m_textColorUI = value;
-            m_textColor = global::tasnc.amwga(m_textColorUI);
+            m_textColor = global::tasnc.ToColorRD(m_textColorUI);
         }
 
 
@@ -413,21 +413,21 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         private void init()
         {
             m_backGround = new Fill(this);
-            ChartTools.amypq(ref m_backGround.amvlw, global::tasnc.amwga(DefaultColors.amyrz), ref m_backGround.m_colorUI);
+            ChartTools.SetColorRD(ref m_backGround.m_color, global::tasnc.ToColorRD(DefaultColors.amyrz), ref m_backGround.m_colorUI);
             m_backGround.m_enumStyle = RectFillStyle.ColorOnly;
             m_backGround.m_enumGradientFillType = GradientFill.Solid;
             m_border = new Border(this);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.None;
-            ChartTools.amypq(ref m_border.amyme, global::tasnc.amwga(DefaultColors.amyrx), ref m_border.m_color1UI);
-            ChartTools.amypq(ref m_border.amymf, global::tasnc.amwga(DefaultColors.amyry), ref m_border.m_color2UI);
+            ChartTools.SetColorRD(ref m_border.m_color1, global::tasnc.ToColorRD(DefaultColors.amyrx), ref m_border.m_color1UI);
+            ChartTools.SetColorRD(ref m_border.m_color2, global::tasnc.ToColorRD(DefaultColors.amyry), ref m_border.m_color2UI);
             m_padding = new Thickness(2);
-            m_titleFontRD = global::taspg.amwqd(global::taspf.amyxa);
-            m_titleFont = global::tasnc.amtqa(m_titleFontRD, this);
-            m_dataRowFontRD = global::taspg.amwqd(global::taspf.amyxb);
-            m_dataRowFont = global::tasnc.amtqa(m_dataRowFontRD, this);
+            m_titleFontRD = global::DefaultFonts.Create(global::FontUsage.amyxa);
+            m_titleFont = global::tasnc.ToPlatFont(m_titleFontRD, this);
+            m_dataRowFontRD = global::DefaultFonts.Create(global::FontUsage.amyxb);
+            m_dataRowFont = global::tasnc.ToPlatFont(m_dataRowFontRD, this);
             m_entries = new List<SeriesEntry>();
-            ChartTools.amypq(ref m_textColor, global::tasnc.amwga(DefaultColors.amyse), ref m_textColorUI);
+            ChartTools.SetColorRD(ref m_textColor, global::tasnc.ToColorRD(DefaultColors.amyse), ref m_textColorUI);
             // Done last, because the change callbacks compare against the fields set above and
             // return early when they already match, so nothing is disposed or rebuilt here.
             UpdateDependencyProperties();
@@ -460,11 +460,11 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// <summary>
         /// Only the one event kind is acted on; any other event type is ignored.
         /// </summary>
-        internal void HandleRenderingEvent(global::tasnp eventType)
+        internal void HandleRenderingEvent(global::FreeDrawDataReason eventType)
         {
-            if (eventType == global::tasnp.amwky)
+            if (eventType == global::FreeDrawDataReason.amwky)
             {
-                m_backGround.amyxu();
+                m_backGround.FreeDrawData();
             }
         }
 
@@ -503,8 +503,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
             m_entries = new List<SeriesEntry>();
-            m_titleFontRD = global::tasnc.amwjm(m_titleFont);
-            m_dataRowFontRD = global::tasnc.amwjm(m_dataRowFont);
+            m_titleFontRD = global::tasnc.ToSharedFont(m_titleFont);
+            m_dataRowFontRD = global::tasnc.ToSharedFont(m_dataRowFont);
             m_textColor = (ElvaRo.RenderingDefinitions.ColorRD)this.m_textColorUI.ToCurrentPlat();
             UpdateDependencyProperties();
         }
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // Disposes the previous fill and adopts the new one, which may be null when the
             // property is cleared.
             resultTable.SetBackground(newValue);
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 return;
             }
             resultTable.SetBorder(newValue);
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 return;
             }
             resultTable.SetPadding(newValue);
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 return;
             }
             resultTable.SetFont(newValue, ref resultTable.m_titleFont, ref resultTable.m_titleFontRD);
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 return;
             }
             resultTable.SetFont(newValue, ref resultTable.m_dataRowFont, ref resultTable.m_dataRowFontRD);
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -746,7 +746,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 return;
             }
             resultTable.m_dRotateAngle = newValue;
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 return;
             }
             resultTable.m_bUseSeriesTitleColor = newValue;
-            resultTable.amxoy(0u, null);
+            resultTable.InvalidateChart(0u, null);
         }
 
 
@@ -773,8 +773,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
             // Passes the colour through the same conversion as the default colour before storing
             // it, so the UI copy and the rendering copy come from the same value.
-            resultTable.SetTextColor((Color)global::tasnc.amwga(newValue));
-            resultTable.amxoy(0u, null);
+            resultTable.SetTextColor((Color)global::tasnc.ToColorRD(newValue));
+            resultTable.InvalidateChart(0u, null);
         }
         #endregion 
 

@@ -106,20 +106,20 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          SetCurrentValue(SymbolProperty, m_symbol);
       }
 
-      internal override global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData angrf
+      internal override global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData SymbolData
       {
          get
          {
             // Created on first use and then refreshed from the symbol on each read.
-            if(aneko == null)
+            if(m_symbolData == null)
             {
-               aneko = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData();
+               m_symbolData = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData();
             }
             if(m_symbol != null)
             {
-               tasnc.amwit((IChartNode)m_symbol, ref aneko);
+               tasnc.amwit((IChartNode)m_symbol, ref m_symbolData);
             }
-            return aneko;
+            return m_symbolData;
          }
       }
 
@@ -130,17 +130,17 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          return Shape.Rectangle;
       }
 
-      internal override int angrg
+      internal override int SymbolTextureID
       {
          set
          {
             if(m_symbol != null)
-               m_symbol.amtqi = value;
+               m_symbol.m_texture = value;
          }
          get
          {
             if(m_symbol != null)
-               return m_symbol.amtqi;
+               return m_symbol.m_texture;
             // -1 when there is no symbol.
             return -1;
          }
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       /// <exclude />
       protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
       {
-         if(tasnc.amwhn(base.m_chart, false))
+         if(tasnc.IsValidRef(base.m_chart, false))
          {
             if(base.m_chart.m_viewXY == null) return;
             var axisX = m_axisOfMarkerX;
@@ -213,14 +213,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          }
       }
 
-      internal override bool anglq(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType chartEventType,
+      internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType chartEventType,
          IChart chartInterface, bool bMouseInsideGraph, bool bMouseInsideLegendBox, bool bMouseInsideView3D)
       {
          // Hidden or non-interactive markers ignore input and ask for no repaint.
          if(m_bVisible == false || m_bUserInteraction == false) return false;
          // The value before the base call, kept so a change made during the drag can be detected.
          double dValue = m_dXValue;
-         bool bRepaint = base.anglq(e, chartEventType, chartInterface, bMouseInsideGraph, bMouseInsideLegendBox, bMouseInsideView3D);
+         bool bRepaint = base.InteractiveDeviceStateChanged(e, chartEventType, chartInterface, bMouseInsideGraph, bMouseInsideLegendBox, bMouseInsideView3D);
          if(m_destinationState == UserInteractiveObject.InteractionState.Drag)
          {
             // An unbound marker follows the mouse in pixels through its offset and leaves XValue
@@ -268,12 +268,12 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          return bRepaint;
       }
 
-      internal override bool anglb(IChartNodeInt oParent)
+      internal override bool SetSubNodeOwners(IChartNodeInt oParent)
       {
-         bool bRet = base.anglb(oParent);
+         bool bRet = base.SetSubNodeOwners(oParent);
          // A marker that only has a stored index is matched to its axis once it is attached to a
          // chart with a view, but only when the index is inside the axis list.
-         if(m_axisOfMarkerX == null && m_bBindToXAxis && tasnc.amwhn(base.m_chart, false) && base.m_chart.m_viewXY != null && base.m_chart.m_viewXY.m_listXAxes != null && m_iAssignXAxisIndex >= 0 && m_iAssignXAxisIndex < base.m_chart.m_viewXY.m_listXAxes.Count)
+         if(m_axisOfMarkerX == null && m_bBindToXAxis && tasnc.IsValidRef(base.m_chart, false) && base.m_chart.m_viewXY != null && base.m_chart.m_viewXY.m_listXAxes != null && m_iAssignXAxisIndex >= 0 && m_iAssignXAxisIndex < base.m_chart.m_viewXY.m_listXAxes.Count)
          {
             m_axisOfMarkerX = base.m_chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
          }
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          // field from causing a redraw.
          if(attr.m_bBindToXAxis == bNewFlag) return;
          attr.m_bBindToXAxis = bNewFlag;
-         attr.amxoy(0u, null);
+         attr.InvalidateChart(0u, null);
       }
       internal static void OnClipInsideXRangeChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
       {
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          bool bNewFlag = (bool)args.NewValue;
          if(attr.m_bClipInsideXRange == bNewFlag) return;
          attr.m_bClipInsideXRange = bNewFlag;
-         attr.amxoy(0u, null);
+         attr.InvalidateChart(0u, null);
       }
       /// <summary>
       /// With an owning chart, -1 clears the axis and any index outside the list throws. Without an
@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
          ChartEventMarker attr = (ChartEventMarker)obj;
          int i = (int)args.NewValue;
-         if(tasnc.amwhn(attr.m_chart, false))
+         if(tasnc.IsValidRef(attr.m_chart, false))
          {
             Axes.AxisX axisOld = attr.m_axisOfMarkerX;
             if(i == -1)
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             // A redraw is requested only when the axis actually changed.
             if(attr.m_axisOfMarkerX != axisOld)
             {
-               attr.amxoy(0u, null);
+               attr.InvalidateChart(0u, null);
             }
          }
          else
@@ -500,7 +500,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          ChartEventMarkerVerticalPosition enumNew = (ChartEventMarkerVerticalPosition)args.NewValue;
          if(attr.m_enumVertPosition == enumNew) return;
          attr.m_enumVertPosition = enumNew;
-         attr.amxoy(0u, null);
+         attr.InvalidateChart(0u, null);
       }
       internal static void OnXValueChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
       {
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                ev_args.Marker = attr;
                attr.PositionChanged(attr, ev_args);
             }
-            attr.amxoy(0u, null);
+            attr.InvalidateChart(0u, null);
          }
       }
       internal static void OnSymbolChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          // Setting the same symbol instance again does nothing.
          if(attr.m_symbol == styleNew) return;
          attr.anekx(styleNew);
-         attr.amxoy(0u, null);
+         attr.InvalidateChart(0u, null);
       }
       #endregion
 

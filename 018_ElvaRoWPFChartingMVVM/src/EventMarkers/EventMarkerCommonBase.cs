@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 				return;
 			}
 			markerBase.m_bVisible = controlValue;
-			markerBase.amxoy();
+			markerBase.InvalidateChart();
 		}
 		#endregion
 
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			// anekw disposes the previous title and rebinds the new one, or builds a default one
 			// when null is assigned.
 			emb.anekw(val);
-			emb.amxoy();
+			emb.InvalidateChart();
 		}
 		#endregion
 
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			if (obj.m_offset == val)
 				return;
 			obj.amzgs(val);
-			obj.amxoy();
+			obj.InvalidateChart();
 		}
 		#endregion
 
@@ -142,14 +142,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			// then.
 			if (em.andbs(val))
 			{
-				em.amxoy();
+				em.InvalidateChart();
 			}
 		}
 		#endregion
 		// *** END OF DEPENDENCY PROPERTIES ***
 
 		[NonSerialized]
-		internal global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData aneko;
+		internal global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData m_symbolData;
 		
 		private int m_resourceIndex;
 		internal EventMarkerTitle m_label;
@@ -158,19 +158,19 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		internal CenterClipping m_CenterClipping = CenterClipping.Center;
 		internal bool m_bClipInsideGraph = true;
 		[NonSerialized]
-		internal RectangleRD anekp;
+		internal RectangleRD m_rectSymbolPage0;
 		[NonSerialized]
-		internal RectangleRD anekq;
+		internal RectangleRD m_rectSymbolPage1;
 		[NonSerialized]
 		internal int anbyn;
 		[NonSerialized]
 		internal int anbyo;
 		[NonSerialized]
-		internal int anekr;
+		internal int m_iX;
 		[NonSerialized]
-		internal int aneks;
+		internal int m_iY;
 		[NonSerialized]
-		internal global::ElvaRo.RenderingEngine.DrawData amtxb;
+		internal global::ElvaRo.RenderingEngine.DrawData m_dd;
 		 [NonSerialized]
 		internal taskg anekt;
 		[NonSerialized]
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			CreateOffset();
 		}
 
-		internal virtual global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData angrf
+		internal virtual global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData SymbolData
 		{
 			get
 			{
@@ -211,11 +211,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
 		internal virtual Shape angox()
 		{
-			m_chart.amxpa(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34505), new StackTrace().ToString());
+			m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34505), new StackTrace().ToString());
 			return Shape.Bitmap;
 		}
 
-		internal virtual int angrg
+		internal virtual int SymbolTextureID
 		{
 			get
 			{
@@ -236,8 +236,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			{
 				m_label.Dispose();
 			}
-			m_label = new EventMarkerTitle(this, taspf.amyuz);
-			ChartTools.amypp(ref m_label.m_colorUI, System.Windows.Media.Colors.White, ref m_label.amvlw);
+			m_label = new EventMarkerTitle(this, FontUsage.amyuz);
+			ChartTools.SetColor(ref m_label.m_colorUI, System.Windows.Media.Colors.White, ref m_label.m_color);
 			m_label.m_enumHorizAlign = AlignmentHorizontal.Right;
 			m_label.m_enumVertAlign = AlignmentVertical.Bottom;
 			m_label.m_shadow.m_style = TextShadowStyle.Off;
@@ -304,15 +304,15 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		/// </summary>
 		internal virtual void FreeDrawData(bool releaseAll = false)
 		{
-			anekp = RectangleRD.Empty;
-			anekq = RectangleRD.Empty;
+			m_rectSymbolPage0 = RectangleRD.Empty;
+			m_rectSymbolPage1 = RectangleRD.Empty;
 			if (releaseAll)
 			{
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref amtxb);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_dd);
 			}
-			else if (amtxb != null)
+			else if (m_dd != null)
 			{
-				amtxb.anghq();
+				m_dd.MarkVertexDataDirty();
 			}
 			if (m_symbol is IDDContainer)
 			{
@@ -321,11 +321,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			if (releaseAll)
 			{
 				// A negative resource index means no slot is held, so nothing is released.
-				if (0 <= angrg)
+				if (0 <= SymbolTextureID)
 				{
-					int index = angrg;
-					tasnc.amwhv(m_chart, ref index);
-					angrg = index;
+					int index = SymbolTextureID;
+					tasnc.DisposeTexture(m_chart, ref index);
+					SymbolTextureID = index;
 				}
 			}
 			if (m_label != null)
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			SetCurrentValue(LabelProperty, m_label);
 			if (m_label != null)
 			{
-				m_label.anglb(this);
+				m_label.SetSubNodeOwners(this);
 				return;
 			}
 			// Null is never stored for long: a default title is created instead.
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			m_symbol = symbol;
 			if (m_symbol != null)
 			{
-				m_symbol.anglb(this);
+				m_symbol.SetSubNodeOwners(this);
 				return;
 			}
 			CreateSymbol();
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			SetCurrentValue(OffsetProperty, m_offset);
 			if (m_offset != null)
 			{
-				m_offset.anglb(this);
+				m_offset.SetSubNodeOwners(this);
 				return;
 			}
 			CreateOffset();
@@ -403,26 +403,26 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		{
 			// The cached rectangles are not serialized, so they are reset after loading; the
 			// render colour is rebuilt from the serialized UI colour.
-			anekp = default(RectangleRD);
-			anekq = default(RectangleRD);
-			m_label.amvlw = tasnc.amwga(m_label.m_colorUI);
+			m_rectSymbolPage0 = default(RectangleRD);
+			m_rectSymbolPage1 = default(RectangleRD);
+			m_label.m_color = tasnc.ToColorRD(m_label.m_colorUI);
 		}
 
-		internal virtual bool angoy()
+		internal virtual bool IsSymbolFlag()
 		{
-			m_chart.amxpa(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34308), new StackTrace().ToString());
+			m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34308), new StackTrace().ToString());
 			return false;
 		}
 
-		internal virtual float angoz()
+		internal virtual float SymbolWidth()
 		{
-			m_chart.amxpa(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34397), new StackTrace().ToString());
+			m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34397), new StackTrace().ToString());
 			return 0f;
 		}
 
-		internal virtual float angpa()
+		internal virtual float SymbolHeight()
 		{
-			m_chart.amxpa(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34701), new StackTrace().ToString());
+			m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, global::tastd.anfys(34701), new StackTrace().ToString());
 			return 0f;
 		}
 
@@ -433,14 +433,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			if (useDIP)
 			{
 				// In DIP mode the coordinates are converted in place before the rectangle test.
-				UserInteractiveObject.amzci(ref x, ref y);
+				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 			}
 			// A hit on either of the two cached rectangles counts; both are reset to empty by
 			// FreeDrawData, so nothing is hit until they are set again.
-			return (anekp.X <= x && x <= anekp.Right && anekp.Y <= y && y <= anekp.Bottom) || (anekq.X <= x && x <= anekq.Right && anekq.Y <= y && y <= anekq.Bottom);
+			return (m_rectSymbolPage0.X <= x && x <= m_rectSymbolPage0.Right && m_rectSymbolPage0.Y <= y && y <= m_rectSymbolPage0.Bottom) || (m_rectSymbolPage1.X <= x && x <= m_rectSymbolPage1.Right && m_rectSymbolPage1.Y <= y && y <= m_rectSymbolPage1.Bottom);
 		}
 
-		internal override bool anglq(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus objectType, bool firstFlag, bool secondFlag, bool thirdFlag)
+		internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus objectType, bool firstFlag, bool secondFlag, bool thirdFlag)
 		{
 			// Hidden or non-interactive markers ignore every device event.
 			if (!m_bVisible || !m_bUserInteraction)
@@ -448,30 +448,30 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 				return false;
 			}
 			// The object type passed in is replaced, so the base always sees the marker type.
-			return base.anglq(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, firstFlag, secondFlag, thirdFlag);
+			return base.InteractiveDeviceStateChanged(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, firstFlag, secondFlag, thirdFlag);
 		}
 
 		protected override void SetItemDragStartPosition()
 		{
 			base.SetItemDragStartPosition();
-			amzbx = amzbv;
+			amzbx = m_iMouseDownX;
 			amzby = amzbw;
 			// When angoy is true the vertical offset adds the full angpa value and the horizontal
 			// one adds no width term; otherwise half of each is added. For example, angoz 10 and
 			// angpa 6 add 5 and 3.
-			if (angoy())
+			if (IsSymbolFlag())
 			{
-				anbyn = anekr - amzbv;
-				anbyo = (int)((float)(aneks - amzbw) + angpa());
+				anbyn = m_iX - m_iMouseDownX;
+				anbyo = (int)((float)(m_iY - amzbw) + SymbolHeight());
 			}
 			else
 			{
-				anbyn = (int)((float)(anekr - amzbv) + angoz() / 2f);
-				anbyo = (int)((float)(aneks - amzbw) + angpa() / 2f);
+				anbyn = (int)((float)(m_iX - m_iMouseDownX) + SymbolWidth() / 2f);
+				anbyo = (int)((float)(m_iY - amzbw) + SymbolHeight() / 2f);
 			}
-			if (amtxb != null)
+			if (m_dd != null)
 			{
-				amtxb.anghq();
+				m_dd.MarkVertexDataDirty();
 			}
 		}
 
@@ -482,16 +482,16 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			base.SetItemDragPosition(x + anbyn, y + anbyo, FinalPosition);
 		}
 
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
-			bool changed = base.anglb(owner);
+			bool changed = base.SetSubNodeOwners(owner);
 			if (m_label != null)
 			{
-				changed |= m_label.anglb(this);
+				changed |= m_label.SetSubNodeOwners(this);
 			}
 			if (m_symbol != null)
 			{
-				changed |= m_symbol.anglb(this);
+				changed |= m_symbol.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -500,20 +500,20 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			}
 			if (m_offset != null)
 			{
-				changed |= m_offset.anglb(this);
+				changed |= m_offset.SetSubNodeOwners(this);
 			}
 			return changed;
 		}
 
-		internal override void angla(object sender, object value, uint flags, string propertyName)
+		internal override void ChildPropertyChanged(object sender, object value, uint flags, string propertyName)
 		{
 			// Any child property change resets the cached draw object before the change is
 			// forwarded with this marker as sender.
-			if (amtxb != null)
+			if (m_dd != null)
 			{
-				amtxb.anghq();
+				m_dd.MarkVertexDataDirty();
 			}
-			base.angla(this, value, flags, propertyName);
+			base.ChildPropertyChanged(this, value, flags, propertyName);
 		}
 	}
 }

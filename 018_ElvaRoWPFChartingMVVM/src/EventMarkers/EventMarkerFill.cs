@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			if (obj.m_enumStyle == val)
 				return;
 			obj.m_enumStyle = val;
-			obj.amxoy();
+			obj.InvalidateChart();
 		}
 		#endregion
 
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			if (obj.m_colorUI == val)
 				return;
 			obj.SetColor(val);
-			obj.amxoy();
+			obj.InvalidateChart();
 		}
 		#endregion
 
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			if (obj.m_colorGradientUI == val)
 				return;
 			obj.SetGradientColor(val);
-			obj.amxoy();
+			obj.InvalidateChart();
 		}
 		#endregion
 
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			if (obj.m_enumGradientDirection == val)
 				return;
 			obj.m_enumGradientDirection = val;
-			obj.amxoy();
+			obj.InvalidateChart();
 		}
 		#endregion
 
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			if (obj.m_enumGradientFillType == val)
 				return;
 			obj.m_enumGradientFillType = val;
-			obj.amxoy();
+			obj.InvalidateChart();
 		}
 		#endregion
 
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 				return;
 			}
 			line.SetBitmapFill(val);
-			line.amxoy();
+			line.InvalidateChart();
 		}
 		#endregion
 		// *** END OF DEPENDENCY PROPERTIES ***
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		/// The render colours are not serialized and are rebuilt from the UI colours after loading.
 		/// </summary>
 		[NonSerialized]
-		internal ColorRD amvlw = ColorRD.White;
+		internal ColorRD m_color = ColorRD.White;
 		internal Direction m_enumGradientDirection;
 		[NonSerialized]
 		internal ColorRD amyxs = ColorRD.FromArgb(255, 140, 140, 140);
@@ -224,8 +224,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		{
 			CreateBitmapFill();
 			// The UI colours are derived from the render defaults so both forms start equal.
-			ChartTools.amypq(ref amvlw, amvlw, ref m_colorUI);
-			ChartTools.amypq(ref amyxs, amyxs, ref m_colorGradientUI);
+			ChartTools.SetColorRD(ref m_color, m_color, ref m_colorUI);
+			ChartTools.SetColorRD(ref amyxs, amyxs, ref m_colorGradientUI);
 			SetCurrentValue(BitmapProperty, m_bitmapFill);
 			SetCurrentValue(ColorProperty, m_colorUI);
 			SetCurrentValue(GradientColorProperty, m_colorGradientUI);
@@ -262,15 +262,15 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 				return null;
 			}
 			// The new fill shares the source's owner, so it is attached to the same parent.
-			EventMarkerFill evdFill = new EventMarkerFill(source.amynb as IChartNode);
+			EventMarkerFill evdFill = new EventMarkerFill(source.m_owner as IChartNode);
 			if (source.m_bitmapFill != null)
 			{
 				evdFill.m_bitmapFill = BitmapFill.amylz(source.m_bitmapFill, copyFlag);
 			}
-			ChartTools.amypq(ref evdFill.amvlw, source.amvlw, ref evdFill.m_colorUI);
+			ChartTools.SetColorRD(ref evdFill.m_color, source.m_color, ref evdFill.m_colorUI);
 			// The gradient render colour is rebuilt from the source's UI colour rather than
 			// copied.
-			ChartTools.amypq(ref evdFill.amyxs, tasnc.amwga(source.m_colorGradientUI), ref evdFill.m_colorGradientUI);
+			ChartTools.SetColorRD(ref evdFill.amyxs, tasnc.ToColorRD(source.m_colorGradientUI), ref evdFill.m_colorGradientUI);
 			evdFill.m_enumGradientFillType = source.m_enumGradientFillType;
 			evdFill.m_enumStyle = source.m_enumStyle;
 			return evdFill;
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			m_bitmapFill = bitmapFill;
 			if (m_bitmapFill != null)
 			{
-				m_bitmapFill.anglb(this);
+				m_bitmapFill.SetSubNodeOwners(this);
 				return;
 			}
 			CreateBitmapFill();
@@ -298,21 +298,21 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		private void SetColor(System.Windows.Media.Color color)
 		{
 			m_colorUI = color;
-			amvlw = tasnc.amwga(m_colorUI);
+			m_color = tasnc.ToColorRD(m_colorUI);
 		}
 
 		private void SetGradientColor(System.Windows.Media.Color color)
 		{
 			m_colorGradientUI = color;
-			amyxs = tasnc.amwga(m_colorGradientUI);
+			amyxs = tasnc.ToColorRD(m_colorGradientUI);
 		}
 
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
-			bool changed = base.anglb(owner);
+			bool changed = base.SetSubNodeOwners(owner);
 			if (m_bitmapFill != null)
 			{
-				changed |= m_bitmapFill.anglb(this);
+				changed |= m_bitmapFill.SetSubNodeOwners(this);
 			}
 			return changed;
 		}
@@ -320,8 +320,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		[OnDeserialized]
 		protected void OnDeserialized(StreamingContext context)
 		{
-			amvlw = tasnc.amwga(m_colorUI);
-			amyxs = tasnc.amwga(m_colorGradientUI);
+			m_color = tasnc.ToColorRD(m_colorUI);
+			amyxs = tasnc.ToColorRD(m_colorGradientUI);
 		}
 
 		/// <summary>

@@ -105,9 +105,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             m_bVisible = true;
             SetCurrentValue(PolarEventMarker.VisibleProperty, m_bVisible);
         }
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool bInvalidate = base.anglb(owner);
+            bool bInvalidate = base.SetSubNodeOwners(owner);
             // The axis is restored only when a chart is attached and at least one polar axis
             // exists; otherwise m_axis stays as it was.
             if (InternalChartTools.CalculateIfNull(m_chart, false))

@@ -145,9 +145,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         {
             return (float)m_symbol.m_dHeight;
         }
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            return base.anglb(owner);
+            return base.SetSubNodeOwners(owner);
         }
 
         /// <summary>

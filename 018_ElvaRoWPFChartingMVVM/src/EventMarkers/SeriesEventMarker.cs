@@ -59,9 +59,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
     internal double m_dXValue, m_dYValue;
     [NonSerialized]
-    internal int anelg = -1;
+    internal int m_iDrawCenterCursorX = -1;
     [NonSerialized]
-    internal global::ElvaRo.RenderingEngine.DrawData anele;
+    internal global::ElvaRo.RenderingEngine.DrawData m_ddCursorTicks;
     [NonSerialized]
     internal global::ElvaRo.RenderingEngine.DrawData anelf;
     [NonSerialized]
@@ -77,8 +77,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     {
       if (owner != null)
       {
-        amzcp = owner.amzcp;
-        amzcq = owner.amzcq;
+        m_axisX = owner.m_axisX;
+        m_axisY = owner.m_axisY;
       }
       InitializeMarker();
       return;
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     {
       if (disposing)
       {
-        global::ElvaRo.RenderingEngine.DrawData.Dispose(anele);
+        global::ElvaRo.RenderingEngine.DrawData.Dispose(m_ddCursorTicks);
         global::ElvaRo.RenderingEngine.DrawData.Dispose(anelf);
       }
       base.Dispose(disposing);
@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     {
       if (owner != null)
       {
-        amzcp = owner.amzcp;
-        amzcq = owner.amzcq;
+        m_axisX = owner.m_axisX;
+        m_axisY = owner.m_axisY;
       }
       // The vertical position is set before InitializeMarker, because that method picks the drag
       // cursor from it.
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       m_label = label;
       if (m_label != null)
       {
-        m_label.anglb(this);
+        m_label.SetSubNodeOwners(this);
       }
 
       if (m_symbol != null && m_symbol != symbol)
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       m_symbol = symbol;
       if (m_symbol != null)
       {
-        m_symbol.anglb(this);
+        m_symbol.SetSubNodeOwners(this);
       }
       base.SetCurrentValue(VerticalPositionProperty, (object)m_enumVertPosition);
       base.SetCurrentValue(XValueProperty, (object)m_dXValue);
@@ -180,40 +180,40 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// The draw style object is created once and then refreshed from the symbol on every read. This
     /// property requires m_symbol to be non-null.
     /// </summary>
-    internal override global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData angrf
+    internal override global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData SymbolData
     {
       get
       {
-        if (aneko == null)
+        if (m_symbolData == null)
         {
-          aneko = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData();
+          m_symbolData = new global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData();
         }
 
-        aneko.amzpf = m_symbol.m_bAntialiasing;
-        aneko.m_bitmapImage = m_symbol.amylu;
-        aneko.amzpc = m_symbol.m_iBitmapAlphaLevel;
-        aneko.amzpe = m_symbol.m_bUseImageSize;
-        aneko.m_color1 = m_symbol.amyme;
-        aneko.amzot = m_symbol.m_color1UI;
-        aneko.m_color2 = m_symbol.amymf;
-        aneko.amzou = m_symbol.m_color2UI;
-        aneko.m_color3 = m_symbol.amzds;
-        aneko.amzov = m_symbol.m_color3UI;
-        aneko.amzdt = m_symbol.amzdt;
-        aneko.amzpd = m_symbol.m_colorBitmapImageTintUI;
-        aneko.m_colorBorder = m_symbol.amzdr;
-        aneko.amzoz = m_symbol.m_colorBorderUI;
-        aneko.m_enumGradientFill = m_symbol.m_enumGradientFill;
-        aneko.amzow = m_symbol.m_enumLinearGradientDirection;
-        aneko.m_dAngle = m_symbol.m_dAngle;
-        aneko.amzpg = m_symbol.m_dBodyThickness;
-        aneko.m_dBorderWidth = m_symbol.m_dBorderWidth;
-        aneko.m_dHeight = m_symbol.m_dHeight;
-        aneko.m_dWidth = m_symbol.m_dWidth;
-        aneko.amzdu = m_symbol.amzdu;
-        aneko.amzdv = m_symbol.amzdv;
-        aneko.m_enumShape = angox();
-        return aneko;
+        m_symbolData.amzpf = m_symbol.m_bAntialiasing;
+        m_symbolData.m_bitmapImage = m_symbol.amylu;
+        m_symbolData.amzpc = m_symbol.m_iBitmapAlphaLevel;
+        m_symbolData.amzpe = m_symbol.m_bUseImageSize;
+        m_symbolData.m_color1 = m_symbol.m_color1;
+        m_symbolData.amzot = m_symbol.m_color1UI;
+        m_symbolData.m_color2 = m_symbol.m_color2;
+        m_symbolData.amzou = m_symbol.m_color2UI;
+        m_symbolData.m_color3 = m_symbol.amzds;
+        m_symbolData.amzov = m_symbol.m_color3UI;
+        m_symbolData.amzdt = m_symbol.amzdt;
+        m_symbolData.amzpd = m_symbol.m_colorBitmapImageTintUI;
+        m_symbolData.m_colorBorder = m_symbol.amzdr;
+        m_symbolData.amzoz = m_symbol.m_colorBorderUI;
+        m_symbolData.m_enumGradientFill = m_symbol.m_enumGradientFill;
+        m_symbolData.amzow = m_symbol.m_enumLinearGradientDirection;
+        m_symbolData.m_dAngle = m_symbol.m_dAngle;
+        m_symbolData.amzpg = m_symbol.m_dBodyThickness;
+        m_symbolData.m_dBorderWidth = m_symbol.m_dBorderWidth;
+        m_symbolData.m_dHeight = m_symbol.m_dHeight;
+        m_symbolData.m_dWidth = m_symbol.m_dWidth;
+        m_symbolData.amzdu = m_symbol.amzdu;
+        m_symbolData.amzdv = m_symbol.amzdv;
+        m_symbolData.m_enumShape = angox();
+        return m_symbolData;
       }
     }
     #endregion
@@ -265,19 +265,19 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       }
     }
 
-    internal override bool angoy()
+    internal override bool IsSymbolFlag()
     {
       return (m_symbol != null)
         && (m_symbol.m_enumShape == SeriesMarkerPointShape.Flag || m_symbol.m_enumShape == SeriesMarkerPointShape.FlagLightning);
     }
 
-    internal bool aneli()
+    internal bool IsCursoredMarker()
     {
       return (m_symbol != null)
         && (m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxis || m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxisActive);
     }
 
-    internal override float angoz()
+    internal override float SymbolWidth()
     {
       if (m_symbol != null)
       {
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       return 0;
     }
 
-    internal override float angpa()
+    internal override float SymbolHeight()
     {
       if (m_symbol != null)
       {
@@ -299,13 +299,13 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// <summary>
     /// This returns -1 when there is no symbol. Setting it without a symbol has no effect.
     /// </summary>
-    internal override int angrg
+    internal override int SymbolTextureID
     {
       get
       {
         if (m_symbol != null)
         {
-          return m_symbol.amtqi;
+          return m_symbol.m_texture;
         }
         else
         {
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         if (m_symbol != null)
         {
-          m_symbol.amtqi = value;
+          m_symbol.m_texture = value;
         }
       }
     }
@@ -333,9 +333,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
       m_symbol = new SeriesMarkerPointShapeStyle(this);
 
-      ChartTools.amypp(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.amyme);
-      ChartTools.amypp(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.amymf);
-      ChartTools.amypp(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.amzds);
+      ChartTools.SetColor(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1);
+      ChartTools.SetColor(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2);
+      ChartTools.SetColor(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.amzds);
 
       m_symbol.m_enumLinearGradientDirection = Direction.Right;
       m_symbol.m_enumShape = SeriesMarkerPointShape.Rectangle;
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       if (freeAll)
       {
         global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anelf);
-        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anele);
+        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddCursorTicks);
       }
       base.FreeDrawData(freeAll);
     }
@@ -389,9 +389,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       if (m_symbol != null && (m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxis || m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxisActive))
       {
         int iMarkerLineOverWidth = 0;
-        if (amzcq != null && amzcq.m_majorTickStyle != null)
+        if (m_axisY != null && m_axisY.m_majorTickStyle != null)
         {
-          iMarkerLineOverWidth = amzcq.m_majorTickStyle.m_iLineLength / 2;
+          iMarkerLineOverWidth = m_axisY.m_majorTickStyle.m_iLineLength / 2;
         }
         if (iMarkerLineOverWidth < 2 * DpiHelper.DpiXFactor)
         {
@@ -404,9 +404,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           y = (int)(DpiHelper.DipToPx(y, false));
         }
         // Is mouse in the rectangle of the marker line?
-        if (-iMarkerLineOverWidth <= anelg - x && anelg - x <= iMarkerLineOverWidth)
+        if (-iMarkerLineOverWidth <= m_iDrawCenterCursorX - x && m_iDrawCenterCursorX - x <= iMarkerLineOverWidth)
         {
-          RectangleRD rect = amzcq.anflf;
+          RectangleRD rect = m_axisY.m_rectAxisActiveArea;
           if (rect.Top <= y && y <= rect.Bottom)
           {
             return true;
@@ -414,11 +414,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         }
 
         // Symbol?
-        if (tasnc.amwhn(m_chart, false))
+        if (tasnc.IsValidRef(m_chart, false))
         {
           if (m_chart.m_rd != null)
           {
-            return m_chart.m_rd.IsMouseOverDrawData(anele, x, y);
+            return m_chart.m_rd.IsMouseOverDrawData(m_ddCursorTicks, x, y);
           }
         }
       }
@@ -429,32 +429,32 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// <summary>
     ///Indicates if this event marker is over the given position.
     /// </summary>
-    internal override bool anglq(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus interaction, bool flagA, bool flagB, bool flagC)
+    internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus interaction, bool flagA, bool flagB, bool flagC)
     {
       // These are the position values before the drag step. They are compared against later to
       // decide whether PositionChanged must be raised.
       double dXValue = m_dXValue, dYValue = m_dYValue;
-      if (amynb == null)
+      if (m_owner == null)
       {
         return false;
       }
-      bool res = base.anglq(eventArgs, eventType, interaction, flagA, flagB, flagC);
-      SeriesBaseXY series = (SeriesBaseXY)amynb;
+      bool res = base.InteractiveDeviceStateChanged(eventArgs, eventType, interaction, flagA, flagB, flagC);
+      SeriesBaseXY series = (SeriesBaseXY)m_owner;
       // Both axes are required before any coordinate conversion. The axes are copied from the
       // owner series on every call, so the marker follows the series if it is moved to other axes.
-      if (series.amzcp == null || series.amzcq == null)
+      if (series.m_axisX == null || series.m_axisY == null)
       {
         return false;
       }
-      amzcp = series.amzcp;
-      amzcq = series.amzcq;
+      m_axisX = series.m_axisX;
+      m_axisY = series.m_axisY;
 
       // When a HollowYAxis symbol moves from Selecting to Drag, the grab offsets are cleared. The
       // marker then jumps to the pointer instead of keeping the offset where it was grabbed. The X
       // offset is cleared only in AtXValue mode, because in SnapToPoints mode X comes from the
       // data.
-      if (amzbr == UserInteractiveObject.InteractionState.Selecting && amzbq == UserInteractiveObject.InteractionState.Drag
-        && aneli())
+      if (amzbr == UserInteractiveObject.InteractionState.Selecting && m_interactionState == UserInteractiveObject.InteractionState.Drag
+        && IsCursoredMarker())
       {
         if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
         {
@@ -462,31 +462,31 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         }
         anbyo = 0;
       }
-      if (amzbq == UserInteractiveObject.InteractionState.Drag)
+      if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
       {
         anelm(out int x, out int y);
         double dx;
-        amzcp.anfjc(x, out dx, m_bClipInsideGraph);
+        m_axisX.CoordToValueNonDPI(x, out dx, m_bClipInsideGraph);
         double dy;
-        amzcq.anfjc((float)y, out dy);
-        amzcn.X = dx;
-        amzcn.Y = dy;
+        m_axisY.CoordToValueNonDPI((float)y, out dy);
+        m_pointMouseMoveValuePosition.X = dx;
+        m_pointMouseMoveValuePosition.Y = dy;
         // In sweeping scroll mode, anfiv picks which record set the pointer is over: 0 looks in
         // amznn and 1 looks in amzno. In other modes it is always 0. If anfix finds nothing, the
         // code falls back to the first record of the chosen set, and only if that set is
         // non-empty.
-        int iCheckRec = (amzcp.m_enumScrollMode == XAxisScrollMode.Sweeping
-        ? amzcp.anfiv(x) : 0);
+        int iCheckRec = (m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
+        ? m_axisX.anfiv(x) : 0);
         tasqq rec;
-        if (!amzcp.anfix(x, iCheckRec, out rec))
+        if (!m_axisX.anfix(x, iCheckRec, out rec))
         {
-          if (iCheckRec == 0 && 0 < amzcp.anfic.amznn.Count)
+          if (iCheckRec == 0 && 0 < m_axisX.m_drawingSettings.ListVisibleRangePage0.Count)
           {
-            rec = amzcp.anfic.amznn[0];
+            rec = m_axisX.m_drawingSettings.ListVisibleRangePage0[0];
           }
-          else if (iCheckRec == 1 && 0 < amzcp.anfic.amzno.Count)
+          else if (iCheckRec == 1 && 0 < m_axisX.m_drawingSettings.amzno.Count)
           {
-            rec = amzcp.anfic.amzno[0];
+            rec = m_axisX.m_drawingSettings.amzno[0];
           }
         }
         if (rec == null)
@@ -494,10 +494,10 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           // When no record lies under the pointer, nothing is snapped and no event fires. The
           // redraw flag is still raised when the interaction state changed (amzbr differs from
           // amzbq), so the chart can show the state change.
-          amzbs |= (amzbr != amzbq);
+          amzbs |= (amzbr != m_interactionState);
           return res;
         }
-        SnapToSeriesPoint(rec.amvfh, rec.amvfi);
+        SnapToSeriesPoint(rec.Minimum, rec.amvfi);
         
         // The event fires only if the snap actually moved the stored X or Y and the marker is
         // visible. The values are compared against the copies taken on entry, so a drag that snaps
@@ -520,14 +520,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           // dragging, amzbs is then forced to true anyway, and this branch is reached only during
           // a drag. So within this method, cancelling never prevents the flag from being set.
           amzbs |= !bCancelRendering;
-          if (amzbq == UserInteractiveObject.InteractionState.Drag)
+          if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
           {
             amzbs = true;
           }
         }
         else
         {
-          amzbs |= (amzbr != amzbq);
+          amzbs |= (amzbr != m_interactionState);
         }
       }
 
@@ -546,18 +546,18 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       double prev_Xvalue = m_dXValue, prev_YValue = m_dYValue;
       if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
       {
-        m_dXValue = amzcn.X;
+        m_dXValue = m_pointMouseMoveValuePosition.X;
       }
       if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
       {
-        m_dYValue = amzcn.Y;
+        m_dYValue = m_pointMouseMoveValuePosition.Y;
       }
 
       if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints || m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
       {
-        if (amynb is FreeformPointLineSeries)
+        if (m_owner is FreeformPointLineSeries)
         {
-          FreeformPointLineSeries series = amynb as FreeformPointLineSeries;
+          FreeformPointLineSeries series = m_owner as FreeformPointLineSeries;
           LineSeriesCoordinateSolveResult solveresult = SolveNearestFreeformPoint(rangeMin, rangeMax, series, m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue);
           if (solveresult.SolveStatus == LineSeriesSolveStatus.OK)
           {
@@ -588,9 +588,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             }
           }
         }
-        else if (amynb is LiteFreeformLineSeries)
+        else if (m_owner is LiteFreeformLineSeries)
         {
-          LiteFreeformLineSeries series = amynb as LiteFreeformLineSeries;
+          LiteFreeformLineSeries series = m_owner as LiteFreeformLineSeries;
           LineSeriesCoordinateSolveResult solveresult = SolveNearestLiteFreeformPoint(rangeMin, rangeMax, series, m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue);
           if (solveresult.SolveStatus == LineSeriesSolveStatus.OK)
           {
@@ -604,22 +604,22 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             }
           }
         }
-        else if (amynb is IDataReader)
+        else if (m_owner is IDataReader)
         {
           int index = -1;
-          IDataReader series = amynb as IDataReader;
-          if (amynb is SampleDataSeries)
+          IDataReader series = m_owner as IDataReader;
+          if (m_owner is SampleDataSeries)
           {
-            SampleDataSeries sampleseries = amynb as SampleDataSeries;
+            SampleDataSeries sampleseries = m_owner as SampleDataSeries;
             // ancwg gives an index near X. The next sample is then checked, and it is chosen if it
             // lies strictly closer. For example, with X = 2.6, samples at 2 and 3, and index
             // pointing at 2: |2.6 - 3| = 0.4 is less than 0.6, so the index becomes the one at 3.
             // On a tie, the lower index is kept.
-            index = sampleseries.ancwg(amzcn.X);
+            index = sampleseries.ancwg(m_pointMouseMoveValuePosition.X);
             if (index + 1 < sampleseries.amuan)
             {
-              double x1 = series.angoa(index + 1);
-              if (Math.Abs(amzcn.X - x1) < Math.Abs(amzcn.X - series.angoa(index)))
+              double x1 = series.GetXAtIndex(index + 1);
+              if (Math.Abs(m_pointMouseMoveValuePosition.X - x1) < Math.Abs(m_pointMouseMoveValuePosition.X - series.GetXAtIndex(index)))
               {
                 ++index;
               }
@@ -627,7 +627,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           }
           else
           {
-            index = SeriesBaseXY.ancxd(series, amzcn.X, series.angod());
+            index = SeriesBaseXY.ancxd(series, m_pointMouseMoveValuePosition.X, series.angod());
           }
           // A negative index means no point was found, and the values from the AtXValue or
           // AtYValue step above remain.
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           {
             if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
             {
-              m_dXValue = series.angoa(index);
+              m_dXValue = series.GetXAtIndex(index);
             }
             if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
             {
@@ -678,29 +678,29 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       int nearestIndex = -1;
 
       int x, y;
-      if (amzco)
+      if (m_bDraggedByUser)
       {
-        if (!ChartTools.amyov(amzcn.X) && !ChartTools.amyov(amzcn.Y))
+        if (!ChartTools.IsNaN(m_pointMouseMoveValuePosition.X) && !ChartTools.IsNaN(m_pointMouseMoveValuePosition.Y))
         {
-          x = (int)series.amzcp.anapc(amzcn.X, rangeMin, rangeMax);
-          y = (int)series.amzcq.ValueToCoord(amzcn.Y, false);
+          x = (int)series.m_axisX.ValueToCoordNonDPI(m_pointMouseMoveValuePosition.X, rangeMin, rangeMax);
+          y = (int)series.m_axisY.ValueToCoord(m_pointMouseMoveValuePosition.Y, false);
         }
         else
         {
-          x = amzbv + amzbz;
-          y = amzbw + amzca;
+          x = m_iMouseDownX + m_iMouseMoveOffsetFromDownX;
+          y = amzbw + m_iMouseMoveOffsetFromDownY;
         }
       }
       else
       {
-        x = (int)series.amzcp.anapc(m_dXValue, rangeMin, rangeMax);
-        y = (int)series.amzcq.ValueToCoord(m_dYValue, false);
+        x = (int)series.m_axisX.ValueToCoordNonDPI(m_dXValue, rangeMin, rangeMax);
+        y = (int)series.m_axisY.ValueToCoord(m_dYValue, false);
       }
       if (series.ancgs(x, y, out dxn, out dyn, out nearestIndex, false, getAbove))
       {
-        res.CoordBottom = res.CoordTop = series.amzcq.ValueToCoord(dyn, false);
+        res.CoordBottom = res.CoordTop = series.m_axisY.ValueToCoord(dyn, false);
         res.MinIndex = nearestIndex;
-        res.NearestX = series.amzcp.anapc(dxn, rangeMin, rangeMax);
+        res.NearestX = series.m_axisX.ValueToCoordNonDPI(dxn, rangeMin, rangeMax);
         res.PointCount = 1;
         res.SolveStatus = LineSeriesSolveStatus.OK;
       }
@@ -725,29 +725,29 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       int nearestIndex = -1;
 
       int x, y;
-      if (amzco)
+      if (m_bDraggedByUser)
       {
-        if (!ChartTools.amyov(amzcn.X) && !ChartTools.amyov(amzcn.Y))
+        if (!ChartTools.IsNaN(m_pointMouseMoveValuePosition.X) && !ChartTools.IsNaN(m_pointMouseMoveValuePosition.Y))
         {
-          x = (int)series.amzcp.anapc(amzcn.X, rangeMin, rangeMax);
-          y = (int)series.amzcq.ValueToCoord(amzcn.Y, false);
+          x = (int)series.m_axisX.ValueToCoordNonDPI(m_pointMouseMoveValuePosition.X, rangeMin, rangeMax);
+          y = (int)series.m_axisY.ValueToCoord(m_pointMouseMoveValuePosition.Y, false);
         }
         else
         {
-          x = amzbv + amzbz;
-          y = amzbw + amzca;
+          x = m_iMouseDownX + m_iMouseMoveOffsetFromDownX;
+          y = amzbw + m_iMouseMoveOffsetFromDownY;
         }
       }
       else
       {
-        x = (int)series.amzcp.anapc(m_dXValue, rangeMin, rangeMax);
-        y = (int)series.amzcq.ValueToCoord(m_dYValue, false);
+        x = (int)series.m_axisX.ValueToCoordNonDPI(m_dXValue, rangeMin, rangeMax);
+        y = (int)series.m_axisY.ValueToCoord(m_dYValue, false);
       }
       if (series.SolveNearestSampleByCoord(x, y, out dxn, out dyn, out nearestIndex))
       {
-        res.CoordBottom = res.CoordTop = series.amzcq.ValueToCoord(dyn, false);
+        res.CoordBottom = res.CoordTop = series.m_axisY.ValueToCoord(dyn, false);
         res.MinIndex = nearestIndex;
-        res.NearestX = series.amzcp.anapc(dxn, rangeMin, rangeMax);
+        res.NearestX = series.m_axisX.ValueToCoordNonDPI(dxn, rangeMin, rangeMax);
         res.PointCount = 1;
         res.SolveStatus = LineSeriesSolveStatus.OK;
       }
@@ -762,15 +762,15 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// </summary>
     internal void anelm(out int x, out int y)
     {
-      if (amzco)
+      if (m_bDraggedByUser)
       {
-        x = (amzbv + anbyn) + amzbz;
-        y = (amzbw + anbyo) + amzca;
+        x = (m_iMouseDownX + anbyn) + m_iMouseMoveOffsetFromDownX;
+        y = (amzbw + anbyo) + m_iMouseMoveOffsetFromDownY;
       }
       else
       {
-        x = (int)amzcp.anapc(m_dXValue, false, null);
-        y = (int)amzcq.anapc(m_dYValue);
+        x = (int)m_axisX.ValueToCoordNonDPI(m_dXValue, false, null);
+        y = (int)m_axisY.ValueToCoordNonDPI(m_dYValue);
       }
     }
     #endregion
@@ -780,22 +780,22 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// </summary>
     protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
     {
-      if (tasnc.amwhn(m_chart, false))
+      if (tasnc.IsValidRef(m_chart, false))
       {
         if (m_chart.m_viewXY != null)
         {
-          AxisX xAxis = amzcp;
-          AxisY yAxis = amzcq;
+          AxisX xAxis = m_axisX;
+          AxisY yAxis = m_axisY;
 
           // If the axes are missing, they are taken from the owner series. The method gives up if
           // the series still lacks either axis.
-          if (amzcp == null || amzcq == null)
+          if (m_axisX == null || m_axisY == null)
           {
-            if (amynb is SeriesBaseXY)
+            if (m_owner is SeriesBaseXY)
             {
-              SeriesBaseXY series = amynb as SeriesBaseXY;
-              xAxis = amzcp = series.amzcp;
-              yAxis = amzcq = series.amzcq;
+              SeriesBaseXY series = m_owner as SeriesBaseXY;
+              xAxis = m_axisX = series.m_axisX;
+              yAxis = m_axisY = series.m_axisY;
               if (xAxis == null)
               {
                 return ;
@@ -811,7 +811,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           {
             double dX;
 
-            xAxis.anfjc((int)x + anbyn, out dX, m_bClipInsideGraph);
+            xAxis.CoordToValueNonDPI((int)x + anbyn, out dX, m_bClipInsideGraph);
 
             double dY;
 
@@ -833,9 +833,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                 }
               }
             }
-            yAxis.anfjc((float)newpos_y, out dY);
+            yAxis.CoordToValueNonDPI((float)newpos_y, out dY);
                        
-            amzcn = new PointDouble2D(dX, dY);
+            m_pointMouseMoveValuePosition = new PointDouble2D(dX, dY);
           }
         }
       }
@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// </summary>
     public SeriesBaseXY GetOwnerSeries()
     {
-      return (SeriesBaseXY)amynb;
+      return (SeriesBaseXY)m_owner;
     }
 
     #region Rendering
@@ -870,11 +870,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         return false;
       }
-      if (series.amzcp != xAxis)
+      if (series.m_axisX != xAxis)
       {
         return false;
       }
-      if (ChartTools.amyov(m_dXValue) || (m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue && ChartTools.amyov(m_dYValue)))
+      if (ChartTools.IsNaN(m_dXValue) || (m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue && ChartTools.IsNaN(m_dYValue)))
       {
         return false;
       }
@@ -882,8 +882,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         return false;
       }
-      amzcp = series.amzcp;
-      amzcq = series.amzcq;
+      m_axisX = series.m_axisX;
+      m_axisY = series.m_axisY;
 
       LineSeriesCoordinateSolveResult lineSolvingResult = new LineSeriesCoordinateSolveResult();
       lineSolvingResult.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
@@ -891,34 +891,34 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
       {
         var xValue = 0.0;
-        if (amynb is FreeformPointLineSeries)
+        if (m_owner is FreeformPointLineSeries)
         {
-          lineSolvingResult = SolveNearestFreeformPoint(xMin, xMax, amynb as FreeformPointLineSeries, false);
+          lineSolvingResult = SolveNearestFreeformPoint(xMin, xMax, m_owner as FreeformPointLineSeries, false);
         }
-        else if (amynb is LiteFreeformLineSeries)
+        else if (m_owner is LiteFreeformLineSeries)
         {
-          lineSolvingResult = SolveNearestLiteFreeformPoint(xMin, xMax, amynb as LiteFreeformLineSeries, false);
+          lineSolvingResult = SolveNearestLiteFreeformPoint(xMin, xMax, m_owner as LiteFreeformLineSeries, false);
         }
         else
         {
           int index = 0;
           lineSolvingResult = new LineSeriesCoordinateSolveResult();
-          if (amynb is IDataReader)
+          if (m_owner is IDataReader)
           {
-            IDataReader dataReader = amynb as IDataReader;
+            IDataReader dataReader = m_owner as IDataReader;
 
-            if (amynb is SampleDataSeries)
+            if (m_owner is SampleDataSeries)
             {
-              SampleDataSeries sampleseries = amynb as SampleDataSeries;
+              SampleDataSeries sampleseries = m_owner as SampleDataSeries;
               index = sampleseries.ancwg(m_dXValue);
 
               if (index + 1 < sampleseries.amuan)
               {
                 double x0 = m_dXValue;
 
-                double x1 = dataReader.angoa(index + 1);
+                double x1 = dataReader.GetXAtIndex(index + 1);
 
-                if (Math.Abs(m_dXValue - x1) < Math.Abs(x0 - dataReader.angoa(index)))
+                if (Math.Abs(m_dXValue - x1) < Math.Abs(x0 - dataReader.GetXAtIndex(index)))
                 {
                   ++index;
                 }
@@ -930,8 +930,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             }
             if (0 <= index)
             {              
-              xValue = dataReader.angoa(index);
-              lineSolvingResult.CoordTop = lineSolvingResult.CoordBottom = (float)amzcq.anapc(dataReader.angob(index));
+              xValue = dataReader.GetXAtIndex(index);
+              lineSolvingResult.CoordTop = lineSolvingResult.CoordBottom = (float)m_axisY.ValueToCoordNonDPI(dataReader.angob(index));
             }
             else
             {
@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           if (-1 < index)
           {
             lineSolvingResult.MinIndex = index;
-            lineSolvingResult.NearestX = (float)xAxis.anapc(xValue, xMin, xMax);
+            lineSolvingResult.NearestX = (float)xAxis.ValueToCoordNonDPI(xValue, xMin, xMax);
             lineSolvingResult.PointCount = 1;
             lineSolvingResult.SolveStatus = LineSeriesSolveStatus.OK;
           }
@@ -962,38 +962,38 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           // half reaches 101, so the marker is still drawn.
           if (m_bClipInsideGraph && !((xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling
             && graphLeft <= markerX && markerX < graphRight)
-            || (graphLeft <= markerX + angrf.m_dWidth / 2 && markerX - angrf.m_dWidth / 2 <= graphRight)))
+            || (graphLeft <= markerX + SymbolData.m_dWidth / 2 && markerX - SymbolData.m_dWidth / 2 <= graphRight)))
           {
             return false;
           }
-          if (amzco)
+          if (m_bDraggedByUser)
           {
-            if (amynb is FreeformPointLineSeries)
+            if (m_owner is FreeformPointLineSeries)
             {
-              FreeformPointLineSeries freeformSeries = amynb as FreeformPointLineSeries;
+              FreeformPointLineSeries freeformSeries = m_owner as FreeformPointLineSeries;
               if (freeformSeries.m_pointsType == LinearXYPointsType.Normal)
               {
-                amzcn.X = freeformSeries.m_aPoints[lineSolvingResult.MinIndex].X;
+                m_pointMouseMoveValuePosition.X = freeformSeries.m_aPoints[lineSolvingResult.MinIndex].X;
               }
               else
               {
-                amzcn.X = freeformSeries.m_aPointsWithErrors[lineSolvingResult.MinIndex].X;
+                m_pointMouseMoveValuePosition.X = freeformSeries.m_aPointsWithErrors[lineSolvingResult.MinIndex].X;
               }
             }
             else
             {
-              amzcn.X = xValue;
+              m_pointMouseMoveValuePosition.X = xValue;
             }
           }
         }        
         else
         {
-          markerX = (float)xAxis.anfjb(xMin, sweepMin, sweepMax, m_dXValue, axisRange, sweepPage, graphLeft, graphRight);
+          markerX = (float)xAxis.ValueToCoordNonDPId(xMin, sweepMin, sweepMax, m_dXValue, axisRange, sweepPage, graphLeft, graphRight);
         }
       }
       else
       {
-        markerX = (float)xAxis.anfjb(xMin, sweepMin, sweepMax, m_dXValue, axisRange, sweepPage, graphLeft, graphRight);
+        markerX = (float)xAxis.ValueToCoordNonDPId(xMin, sweepMin, sweepMax, m_dXValue, axisRange, sweepPage, graphLeft, graphRight);
       }
 
       var isTrackable = series is ITrackable;
@@ -1087,7 +1087,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           // HollowYAxis symbols on point-line series need the Y level that lies exactly on the
           // line at the marker X. The series' own ancjv supplies it, which is why it overrides the
           // Y chosen above.
-          if (series is PointLineSeriesBase && aneli())
+          if (series is PointLineSeriesBase && IsCursoredMarker())
           {
             if (lineSolvingResult.SolveStatus != LineSeriesSolveStatus.OK && !(series is FreeformPointLineSeries))
             {
@@ -1117,11 +1117,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           }
           break;
         case SeriesEventMarkerVerticalPosition.AtYValue:
-          markerY = (float)amzcq.anapc(m_dYValue);
+          markerY = (float)m_axisY.ValueToCoordNonDPI(m_dYValue);
           break;
 
         case SeriesEventMarkerVerticalPosition.ZeroLevel:
-          markerY = (float)amzcq.anapc(0.0);
+          markerY = (float)m_axisY.ValueToCoordNonDPI(0.0);
           break;
 
         case SeriesEventMarkerVerticalPosition.YAxisTop:
@@ -1144,25 +1144,25 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       // While amzco is set, the Y value being dragged wins for non-trackable series, and for
       // tracking series only in AtYValue mode. Otherwise amzcn is rebuilt from the final pixel
       // position, so a later drag starts from where the marker is drawn.
-      if (amzco)
+      if (m_bDraggedByUser)
       {
         if (isTrackable || series is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
         {
           if(m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
-            markerY = (float)amzcq.anapc(amzcn.Y);
+            markerY = (float)m_axisY.ValueToCoordNonDPI(m_pointMouseMoveValuePosition.Y);
         }
         else
         {
-          markerY = (float)amzcq.anapc(amzcn.Y);
+          markerY = (float)m_axisY.ValueToCoordNonDPI(m_pointMouseMoveValuePosition.Y);
         }
       }
       else
       {
         double dX;
-        xAxis.anfjc((int)markerX, out dX, m_bClipInsideGraph);
+        xAxis.CoordToValueNonDPI((int)markerX, out dX, m_bClipInsideGraph);
         double dY;
-        amzcq.anfjc(markerY, out dY);
-        amzcn = new PointDouble2D(dX, dY);
+        m_axisY.CoordToValueNonDPI(markerY, out dY);
+        m_pointMouseMoveValuePosition = new PointDouble2D(dX, dY);
       }
       // The offset is applied last, after amzcn has been worked out. The stored value position
       // therefore excludes the offset.
@@ -1197,13 +1197,13 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         // TrackSeries is refused, with a warning, for owners that are neither ITrackable nor
         // FreeformPointLineSeries. In that case the field keeps its old value, while the
         // dependency property keeps the new one.
-        if (marker.amynb != null && !(marker.amynb is ITrackable)
-          && !(marker.amynb is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
+        if (marker.m_owner != null && !(marker.m_owner is ITrackable)
+          && !(marker.m_owner is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
           && val == SeriesEventMarkerVerticalPosition.TrackSeries)
         {
-          if (tasnc.amwhn(marker.m_chart, false))
+          if (tasnc.IsValidRef(marker.m_chart, false))
           {
-            marker.m_chart.amxpa(MessageSeverity.Warning, MessageType.InvalidPropertySetting, marker,
+            marker.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, marker,
               tastd.anfys(35088), "", true, null);
           }
         }
@@ -1214,9 +1214,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           {
             // Switching to AtYValue while amzco is set copies the stored values into amzcn. This
             // way the next drag step does not move the marker to a stale point.
-            if (marker.amzco)
+            if (marker.m_bDraggedByUser)
             {
-              marker.amzcn = new PointDouble2D(marker.m_dXValue, marker.m_dYValue);
+              marker.m_pointMouseMoveValuePosition = new PointDouble2D(marker.m_dXValue, marker.m_dYValue);
             }
             marker.m_cursorDragging = MouseCursors.SizeAll;
           }
@@ -1224,7 +1224,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           {
             marker.m_cursorDragging = MouseCursors.SizeWE;
           }
-          marker.amxoy(0, null);
+          marker.InvalidateChart(0, null);
         }
       }
     }
@@ -1240,9 +1240,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         // movement is allowed, so the drag cursor changes to match.
         if (marker.m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
         {
-          if (marker.amzco)
+          if (marker.m_bDraggedByUser)
           {
-            marker.amzcn = new PointDouble2D(marker.m_dXValue, marker.m_dYValue);
+            marker.m_pointMouseMoveValuePosition = new PointDouble2D(marker.m_dXValue, marker.m_dYValue);
           }
           marker.m_cursorDragging = MouseCursors.SizeAll;
         }
@@ -1250,7 +1250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         {
           marker.m_cursorDragging = MouseCursors.SizeWE;
         }
-        marker.amxoy(0, null);
+        marker.InvalidateChart(0, null);
       }
     }
 
@@ -1263,16 +1263,16 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       // callback, this early path still does that sync.
       if (marker.m_dXValue.Equals(val))
       {
-        if (marker.amzco)
+        if (marker.m_bDraggedByUser)
         {
-          marker.amzcn.X = marker.m_dXValue;
+          marker.m_pointMouseMoveValuePosition.X = marker.m_dXValue;
         }
         return;
       }
       marker.m_dXValue = val;
-      if (marker.amzco)
+      if (marker.m_bDraggedByUser)
       {
-        marker.amzcn.X = marker.m_dXValue;
+        marker.m_pointMouseMoveValuePosition.X = marker.m_dXValue;
       }
 
       // The X callback raises PositionChanged only when a handler is attached and amtbt is set, so
@@ -1295,7 +1295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         iRenderingOptimizationFlags |= 32768u;
       }
-      marker.amxoy(iRenderingOptimizationFlags, null);
+      marker.InvalidateChart(iRenderingOptimizationFlags, null);
     }
 
     internal static void anelp(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1307,9 +1307,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         return;
       }
       marker.m_dYValue = val;
-      if (marker.amzco)
+      if (marker.m_bDraggedByUser)
       {
-        marker.amzcn.Y = marker.m_dYValue;
+        marker.m_pointMouseMoveValuePosition.Y = marker.m_dYValue;
       }
 
       // This mirrors the X callback. An equal Y value returns early, so listeners hear about real
@@ -1330,7 +1330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         iRenderingOptimizationFlags |= 32768u;
       }
-      marker.amxoy(iRenderingOptimizationFlags, null);
+      marker.InvalidateChart(iRenderingOptimizationFlags, null);
     }
 
     internal static void anekm(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1345,7 +1345,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       }
 
       marker.anekx(val);
-      marker.amxoy(0, null);
+      marker.InvalidateChart(0, null);
     }
     
     internal static void andba(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1357,7 +1357,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         return;
       }
       marker.m_bClipInsideGraph = val;
-      marker.amxoy(0, null);
+      marker.InvalidateChart(0, null);
     }
 
 

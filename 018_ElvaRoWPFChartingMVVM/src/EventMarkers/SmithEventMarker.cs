@@ -189,13 +189,13 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         /// When the marker joins a chart whose Smith view uses another axis, it adopts that axis
         /// and recomputes its screen position from the stored values.
         /// </summary>
-        internal override bool anglb(IChartNodeInt node)
+        internal override bool SetSubNodeOwners(IChartNodeInt node)
         {
             // A marker that is being disposed is never added.
             if (KillingMe)
                 return false;
 
-            bool bRet = base.anglb(node);
+            bool bRet = base.SetSubNodeOwners(node);
 
             if (m_ParentChart.IsAlive(false) && m_ParentChart.m_viewSmith != null && Axis != m_ParentChart.m_viewSmith.Axis)
             {

@@ -1579,7 +1579,7 @@ namespace ElvaRo.Common.InternalExtensions
                 font.Weight == SharedFontWeight.Bold,
                 font.Style == SharedFontStyle.Italic);
 
-            if (owner != null) res.anglb(owner);
+            if (owner != null) res.SetSubNodeOwners(owner);
 
             return res;
         }

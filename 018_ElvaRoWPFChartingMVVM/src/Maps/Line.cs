@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
 			// A null style is never kept: a fresh default one takes its place, so m_lineStyle is
 			// non-null after this returns.
 			if (this.m_lineStyle != null)
-				lineStyle.anglb(this);
+				lineStyle.SetSubNodeOwners(this);
 			else
 				this.CreateDefaultLineStyle();
 		}
@@ -237,22 +237,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
 				return long.MaxValue;
 			return Math.Max(0L, stream.Length - stream.Position);
 		}
-		internal override void angla(object sender, object source, uint flags, string info) {
+		internal override void ChildPropertyChanged(object sender, object source, uint flags, string info) {
 			// Changes coming from this line's own style get flag 1024 added before they go to the
 			// base class.
 			if (source == this.m_lineStyle)
 				flags |= 1024u;
-			base.angla(this, source, flags, info);
+			base.ChildPropertyChanged(this, source, flags, info);
 		}
-		internal override bool anglb(IChartNodeInt parent) {
-			bool result = base.anglb(parent);
+		internal override bool SetSubNodeOwners(IChartNodeInt parent) {
+			bool result = base.SetSubNodeOwners(parent);
 			// Rebuilds the style if it is missing, so the call below always has an object to
 			// attach to.
 			if (this.m_lineStyle == null)
 				m_lineStyle = new LineStyle(this);
 			return
 				result
-				| this.m_lineStyle.anglb(this);
+				| this.m_lineStyle.SetSubNodeOwners(this);
 		}
 		internal static void OnLineStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
 			Line line = (Line)d;
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
 			if (line.m_lineStyle == newValue)
 				return;
 			line.SetLineStyle(newValue);
-			line.amxoy(16384u, null);
+			line.InvalidateChart(16384u, null);
         }
         /// <summary>
         /// Returns a CloneCore which is a non-frozencopy of the current object's property values.

@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
             layer.m_bAutoAdjustLineWidth = newValue;
             // Flag 16384 is the same notice every property callback in these classes sends after
             // changing a mirror field.
-            layer.amxoy(16384u, null);
+            layer.InvalidateChart(16384u, null);
         }
         internal static void OnLineWidthCoeffChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             LineLayer layer = (LineLayer)d;
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
             if (layer.m_dLineWidthCoeff == newValue)
                 return;
             layer.m_dLineWidthCoeff = newValue;
-            layer.amxoy(16384u, null);
+            layer.InvalidateChart(16384u, null);
         }
         internal static void OnLineDrawStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             LineLayer layer = (LineLayer)d;
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
             if (layer.m_lineDrawStyle == newValue)
                 return;
             layer.m_lineDrawStyle = newValue;
-            layer.amxoy(16384u, null);
+            layer.InvalidateChart(16384u, null);
         }
         /// <summary>
         /// Returns a CloneCore which is a non-frozencopy of the current object's property values.

@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
             // A null line style is turned into a new default style, whose SetCurrentValue makes
             // the callback run again; that inner run returns at the equality check.
             if (this.m_lineStyle != null)
-                lineStyle.anglb(this);
+                lineStyle.SetSubNodeOwners(this);
             else
                 this.CreateDefaultLineStyle();
 		}
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
             m_itemNameTextStyle = labelStyle;
             // The same null-to-default rule as for the line style, applied to the label style.
             if (this.m_itemNameTextStyle != null)
-                labelStyle.anglb(this);
+                labelStyle.SetSubNodeOwners(this);
             else
                 this.CreateDefaultLabelStyle();
         }
@@ -131,8 +131,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
             // An empty string keeps this node's text short where it is shown as a string.
             return "";
         }
-        internal override bool anglb(IChartNodeInt parent) {
-            bool result = base.anglb(parent);
+        internal override bool SetSubNodeOwners(IChartNodeInt parent) {
+            bool result = base.SetSubNodeOwners(parent);
             // Missing styles are created without SetCurrentValue, so the properties may not match
             // the fields until they are next set.
             if (this.m_lineStyle == null)
@@ -143,8 +143,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
             // Non-short-circuit | so that both styles are always attached, even when an earlier
             // part returns true.
             return result
-                | this.m_lineStyle.anglb(this)
-                | this.m_itemNameTextStyle.anglb(this);
+                | this.m_lineStyle.SetSubNodeOwners(this)
+                | this.m_itemNameTextStyle.SetSubNodeOwners(this);
         }
         internal static void OnLineStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             LineOptions options = (LineOptions)d;
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
             if (options.m_lineStyle == newValue)
                 return;
             options.SetLineStyle(newValue);
-            options.amxoy(16384u, null);
+            options.InvalidateChart(16384u, null);
         }
         internal static void OnLabelStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             LineOptions options = (LineOptions)d;
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
             if (options.m_itemNameTextStyle == newValue)
                 return;
             options.SetLabelStyle(newValue);
-            options.amxoy(16384u, null);
+            options.InvalidateChart(16384u, null);
         }
         /// <summary>
         /// Returns a CloneCore which is a non-frozencopy of the current object's property values.

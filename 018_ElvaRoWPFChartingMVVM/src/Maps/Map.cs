@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 			this.m_cityOptions = options;
 			// The new options are attached to this map so their changes notify it.
-			if(this.m_cityOptions != null) this.m_cityOptions.anglb(this);
+			if(this.m_cityOptions != null) this.m_cityOptions.SetSubNodeOwners(this);
 			else CreateDefaultCityOptions();
 		}
 
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			if(this.m_landOptions != null && this.m_landOptions != options) this.m_landOptions.Dispose();
 
 			this.m_landOptions = options;
-			if(this.m_landOptions != null) this.m_landOptions.anglb(this);
+			if(this.m_landOptions != null) this.m_landOptions.SetSubNodeOwners(this);
 			else CreateDefaultLandOptions();
 		}
 
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			if(this.m_lakeOptions != null && this.m_lakeOptions != options) this.m_lakeOptions.Dispose();
 
 			this.m_lakeOptions = options;
-			if(this.m_lakeOptions != null) this.m_lakeOptions.anglb(this);
+			if(this.m_lakeOptions != null) this.m_lakeOptions.SetSubNodeOwners(this);
 			else CreateDefaultLakeOptions();
 		}
 
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			if(this.m_riverOptions != null && this.m_riverOptions != options) this.m_riverOptions.Dispose();
 
 			this.m_riverOptions = options;
-			if(this.m_riverOptions != null) this.m_riverOptions.anglb(this);
+			if(this.m_riverOptions != null) this.m_riverOptions.SetSubNodeOwners(this);
 			else CreateDefaultRiverOptions();
 		}
 
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			if(this.m_roadOptions != null && this.m_roadOptions != options) this.m_roadOptions.Dispose();
 
 			this.m_roadOptions = options;
-			if(this.m_roadOptions != null) this.m_roadOptions.anglb(this);
+			if(this.m_roadOptions != null) this.m_roadOptions.SetSubNodeOwners(this);
 			else CreateDefaultRoadOptions();
 		}
 
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			if(this.m_otherOptions != null && this.m_otherOptions != options) this.m_otherOptions.Dispose();
 
 			this.m_otherOptions = options;
-			if(this.m_otherOptions != null) this.m_otherOptions.anglb(this);
+			if(this.m_otherOptions != null) this.m_otherOptions.SetSubNodeOwners(this);
 			else CreateDefaultOtherOptions();
 		}
 
@@ -1989,7 +1989,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				((City)mapItem).m_dictValues.Clear();
 
 			// Detaching the owner stops a freed item from notifying the map.
-			mapItem.anglb(null);
+			mapItem.SetSubNodeOwners(null);
 		}
 
 		/// <summary>
@@ -2253,7 +2253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// <summary>
 		/// Informs about parent IChartNode state changes.
 		/// </summary>
-		internal override void angla(object sender, object source, uint flags, String propertyName)
+		internal override void ChildPropertyChanged(object sender, object source, uint flags, String propertyName)
 		{
 			// Changes coming from layers, items, backgrounds or any options object get flag 16384
 			// added. Every notification is then forwarded with this map as sender.
@@ -2261,15 +2261,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				flags |= 16384u;
 			else if(sender == this.m_listBackground || sender == this.m_cityOptions || sender == this.m_landOptions || sender == this.m_lakeOptions || 
 				sender == this.m_riverOptions || sender == this.m_roadOptions || sender == this.m_otherOptions) flags |= 16384u;
-			base.angla(this, source, flags, propertyName);
+			base.ChildPropertyChanged(this, source, flags, propertyName);
 		}
 
 		/// <summary>
 		/// Sets the owner and updates the child nodes of the map.
 		/// </summary>
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
-			bool changed = base.anglb(owner);
+			bool changed = base.SetSubNodeOwners(owner);
 			if(changed)
 			{
 				m_ownerView = rjqpt as ViewXY;
@@ -2296,13 +2296,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			if(m_roadOptions == null) m_roadOptions = new LineOptions(this);
 			if(m_otherOptions == null) m_otherOptions = new RegionOptions(this);
 
-			changed |= m_cityOptions.anglb(this);
-			changed |= m_landOptions.anglb(this);
-			changed |= m_lakeOptions.anglb(this);
-			changed |= m_riverOptions.anglb(this);
-			changed |= m_roadOptions.anglb(this);
-			changed |= m_otherOptions.anglb(this);
-			if(m_listBackground != null) foreach(MapBackground background in m_listBackground) changed |= background.anglb(this);
+			changed |= m_cityOptions.SetSubNodeOwners(this);
+			changed |= m_landOptions.SetSubNodeOwners(this);
+			changed |= m_lakeOptions.SetSubNodeOwners(this);
+			changed |= m_riverOptions.SetSubNodeOwners(this);
+			changed |= m_roadOptions.SetSubNodeOwners(this);
+			changed |= m_otherOptions.SetSubNodeOwners(this);
+			if(m_listBackground != null) foreach(MapBackground background in m_listBackground) changed |= background.SetSubNodeOwners(this);
 
 			// The pending-import list is created on first attach. Imports queued before the attach
 			// are applied as soon as the owner is set again.
@@ -2311,9 +2311,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 			if(m_aLayers != null)
 				for(int count = m_aLayers.Length, index = 0; index < count; index++)
-					m_aLayers[index].anglb(this);
+					m_aLayers[index].SetSubNodeOwners(this);
 
-			if(m_listTileLayers != null) foreach(TileLayer tileLayer in m_listTileLayers) changed |= tileLayer.anglb(this);
+			if(m_listTileLayers != null) foreach(TileLayer tileLayer in m_listTileLayers) changed |= tileLayer.SetSubNodeOwners(this);
             
 			// Any child whose owner changed marks the map for update.
 			m_bNeedsUpdate |= changed;
@@ -2720,7 +2720,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				if(m_listBackground != null)
 				{
 					foreach(MapBackground background in m_listBackground)
-						if(background != null) background.anglb(this);
+						if(background != null) background.SetSubNodeOwners(this);
 				}
 				else m_listBackground = new MapBackgroundList();
 				rjxjx(this, this, 16384u, "");
@@ -2741,7 +2741,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				if(m_listTileLayers != null)
 				{
 					foreach(TileLayer tileLayer in m_listTileLayers)
-						if(tileLayer != null) tileLayer.anglb(this);
+						if(tileLayer != null) tileLayer.SetSubNodeOwners(this);
 				}
 				else m_listTileLayers = new TileLayerList();
 				rjxjx(this, this, 0, "");

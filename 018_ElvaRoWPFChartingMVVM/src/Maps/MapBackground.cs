@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// owner's backgrounds are reapplied before the event goes up the chain, and this
         /// background is passed on as the sender.
         /// </summary>
-        internal override void angla(object sender, object sender2, uint flags, string propertyStr)
+        internal override void ChildPropertyChanged(object sender, object sender2, uint flags, string propertyStr)
         {
             if (Owner != null)
             {
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 m_owner = this.Owner as Map;
                 m_owner.ApplyBackgrounds(false);
 
-                base.angla(this, sender2, flags, propertyStr);
+                base.ChildPropertyChanged(this, sender2, flags, propertyStr);
             }
         }
 
@@ -149,9 +149,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// The new owner is cached only when none is cached yet. In that case the method reports
         /// true, whatever the base returned.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool bRet = base.anglb(owner);
+            bool bRet = base.SetSubNodeOwners(owner);
 
             if (m_owner == null)
             {

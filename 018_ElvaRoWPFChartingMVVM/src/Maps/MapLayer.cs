@@ -161,9 +161,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// Re-parenting cascades to every item. The result is true if the base or any item reports
         /// a reallocation. m_map becomes null when the new owner is not a Map.
         /// </summary>
-        internal override Boolean anglb( IChartNodeInt owner )
+        internal override Boolean SetSubNodeOwners( IChartNodeInt owner )
         {
-            Boolean bReallocated = base.anglb( owner );
+            Boolean bReallocated = base.SetSubNodeOwners( owner );
 
             m_map = m_owner as Map;
 
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 for( int i = 0; i < m_aMapItems.Length; i++ )
                 {
                     // Assumes that no entry of a non-null item array is null.
-                    bReallocated |= m_aMapItems[ i ].anglb( this );
+                    bReallocated |= m_aMapItems[ i ].SetSubNodeOwners( this );
                 }
             }
 

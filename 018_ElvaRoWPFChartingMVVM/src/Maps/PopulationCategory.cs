@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
             if( m_cityTitle != null )
             {
-                m_cityTitle.anglb( this );
+                m_cityTitle.SetSubNodeOwners( this );
                 return;
             }
 
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
             if( m_pointStyle != null )
             {
-                m_pointStyle.anglb( this );
+                m_pointStyle.SetSubNodeOwners( this );
                 return;
             }
 
@@ -205,20 +205,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// Propagates the new owner to both styles. m_cityOptions becomes null if the owner is not
         /// a CityOptions, while m_ownerCOTemp keeps the old value.
         /// </summary>
-        internal override Boolean anglb( IChartNodeInt owner )
+        internal override Boolean SetSubNodeOwners( IChartNodeInt owner )
         {
-            Boolean bReallocated = base.anglb( owner );
+            Boolean bReallocated = base.SetSubNodeOwners( owner );
 
             m_cityOptions = m_owner as CityOptions;
 
             if( m_pointStyle != null )
             {
-                bReallocated |= m_pointStyle.anglb( this );
+                bReallocated |= m_pointStyle.SetSubNodeOwners( this );
             }
 
             if( m_cityTitle != null )
             {
-                bReallocated |= m_cityTitle.anglb( this );
+                bReallocated |= m_cityTitle.SetSubNodeOwners( this );
             }
 
             return (bReallocated);

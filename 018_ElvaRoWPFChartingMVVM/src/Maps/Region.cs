@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             m_lineStyleBorder = value;
             if (m_lineStyleBorder != null)
             {
-                m_lineStyleBorder.anglb(this);
+                m_lineStyleBorder.SetSubNodeOwners(this);
             }
             else
             {
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             m_fillArea = value;
             if (m_fillArea != null)
             {
-                m_fillArea.anglb(this);
+                m_fillArea.SetSubNodeOwners(this);
             }
             else
             {
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             }
         }
 
-        internal override void angla(object relayer, object source, uint flags, string param)
+        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
         {
             if (source == m_lineStyleBorder)
             {
@@ -394,22 +394,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 flags |= 1024u;
             }
 
-            base.angla(this, source, flags, param);
+            base.ChildPropertyChanged(this, source, flags, param);
         }
 
 
-        internal override bool anglb(IChartNodeInt ownerNode)
+        internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
         {
             // Uses |= rather than ||, so the fill and the border are always re-owned. The result
             // is true if any of the three calls reports true.
-            bool ret = base.anglb(ownerNode);
+            bool ret = base.SetSubNodeOwners(ownerNode);
             if (m_fillArea != null)
             {
-                ret |= m_fillArea.anglb(this);
+                ret |= m_fillArea.SetSubNodeOwners(this);
             }
             if (m_lineStyleBorder != null)
             {
-                ret |= m_lineStyleBorder.anglb(this);
+                ret |= m_lineStyleBorder.SetSubNodeOwners(this);
             }
             return ret;
         }

@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         {
             m_lineStyle = value;
             if (m_lineStyle != null)
-                m_lineStyle.anglb(this);
+                m_lineStyle.SetSubNodeOwners(this);
             else CreateLineStyle();
         }
 
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             if (value == m_fill) return;
             if (m_fill != null) m_fill.Dispose();
             m_fill = value;
-            if (m_fill != null) m_fill.anglb(this);
+            if (m_fill != null) m_fill.SetSubNodeOwners(this);
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             if (m_itemNameTextStyle != null) m_itemNameTextStyle.Dispose();
             m_itemNameTextStyle = value;
             if (m_itemNameTextStyle != null)
-                m_itemNameTextStyle.anglb(this);
+                m_itemNameTextStyle.SetSubNodeOwners(this);
         }
 
         void CreateLineStyle()
@@ -259,26 +259,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
         #region IChartNode members.
 
-        internal override void angla(object sender, object node, uint flags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object node, uint flags, string propertyName)
         {
             // Changes coming from the fill always carry the redraw flag 16384.
             if (sender == m_fill) flags |= 16384u;
-            base.angla(this, node, flags, propertyName);
+            base.ChildPropertyChanged(this, node, flags, propertyName);
         }
 
         /// <summary>
         /// Recreates any child that was set to null, then attaches all three. The | operator
         /// ensures that every child's rbrjb runs.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool bStyleChanged = base.anglb(owner);
+            bool bStyleChanged = base.SetSubNodeOwners(owner);
             if (m_lineStyle == null) m_lineStyle = new LineStyle(this);
             if (m_itemNameTextStyle == null) m_itemNameTextStyle = new MapItemTitle(this, tawcm.rbiuc);
             if (m_fill == null) m_fill = new Fill(this);
-            return bStyleChanged | m_lineStyle.anglb(this)
-                                  | m_itemNameTextStyle.anglb(this)
-                                  | m_fill.anglb(this);
+            return bStyleChanged | m_lineStyle.SetSubNodeOwners(this)
+                                  | m_itemNameTextStyle.SetSubNodeOwners(this)
+                                  | m_fill.SetSubNodeOwners(this);
         }
 
         #endregion

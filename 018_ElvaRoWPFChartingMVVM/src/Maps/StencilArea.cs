@@ -424,9 +424,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             return "";
         }
 
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool result = base.anglb(owner);
+            bool result = base.SetSubNodeOwners(owner);
             m_intensityStencil = owner as IntensitySeriesStencil;
             return result;
         }

@@ -312,16 +312,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// </summary>
 		/// <param name="owner">New node owner</param>
 		/// <returns>True if modified anything</returns>
-		internal override bool anglb( IChartNodeInt owner )
+		internal override bool SetSubNodeOwners( IChartNodeInt owner )
 		{
-			bool mod = base.anglb( owner );
+			bool mod = base.SetSubNodeOwners( owner );
 
 			int pc = ( m_listPopulationCategories != null ? m_listPopulationCategories.Count : 0 );
 			for( int i = 0; i < pc; i++ )
 			{
 				if( m_listPopulationCategories[i] != null )
 				{
-					mod |= m_listPopulationCategories[i].anglb( this );
+					mod |= m_listPopulationCategories[i].SetSubNodeOwners( this );
 				}
 			}
 			return mod;
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				{
 					pcColNew.m_cityOptions.Target = cityOpts;
 					pcColNew.AddToPopulationCategoryList();
-					foreach( PopulationCategory pc in pcColNew ) pc.anglb( cityOpts );
+					foreach( PopulationCategory pc in pcColNew ) pc.SetSubNodeOwners( cityOpts );
 				}
 				cityOpts.CityOptPropChangedNodeChanged( 0, null );
 			}

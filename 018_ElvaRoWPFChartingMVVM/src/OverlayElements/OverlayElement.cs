@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
       set
       {
         m_dAngle = value;
-        angla(this, this, 0, "");
+        ChildPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
         // again keeps it alive.
         if (m_pnAnchor != null && m_pnAnchor != value)
           m_pnAnchor.Dispose();
-        m_pnAnchor = value; angla(this, this, 0, "");
+        m_pnAnchor = value; ChildPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
       {
         if (m_pnLocation != null && m_pnLocation != value)
           m_pnLocation.Dispose();
-        m_pnLocation = value; angla(this, this, 0, "");
+        m_pnLocation = value; ChildPropertyChanged(this, this, 0, "");
       }
     }
     /// <summary>
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
         if (m_size != null && m_size != value)
           m_size.Dispose();
         m_size = value;
-        angla(this, this, 0, "");
+        ChildPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
     public bool LimitInsideGraphMargins
     {
       get { return m_bLimitInsideGraphMargins; }
-      set { m_bLimitInsideGraphMargins = value; angla(this, this, 0, ""); }
+      set { m_bLimitInsideGraphMargins = value; ChildPropertyChanged(this, this, 0, ""); }
     }
 
     /// <see cref="Visible"/>
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
     public bool Visible
     {
       get {  return m_bVisible; }
-      set { m_bVisible = value; angla(this, this, 0, ""); }
+      set { m_bVisible = value; ChildPropertyChanged(this, this, 0, ""); }
     }
 
     /// <see cref="Shadow"/>
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
         if (m_shadow != null && m_shadow != value)
           m_shadow.Dispose();
         m_shadow = value;
-        angla(this, this, 0, "");
+        ChildPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
       set { if (m_border != null && m_border != value)
           m_border.Dispose();
         m_border = value;
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
       }
     }
 
@@ -219,37 +219,37 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
           if (m_fill != null)
             m_fill.Dispose();
           m_fill = value;
-          m_fill.anglb(this);
+          m_fill.SetSubNodeOwners(this);
         }
-        angla(this, this, 0, "");
+        ChildPropertyChanged(this, this, 0, "");
       }
     }
 
     /// <see cref="ChartNode.OnDataChanged"/>
-    internal override void angla(object sender, object data, uint info, string e)
+    internal override void ChildPropertyChanged(object sender, object data, uint info, string e)
     {
-      base.angla(sender, data, info, e);
+      base.ChildPropertyChanged(sender, data, info, e);
     }
 
     /// <summary>
     /// Inform chart background fill to update
     /// </summary>
     /// <returns></returns>
-    internal override bool anglb(IChartNodeInt chart)
+    internal override bool SetSubNodeOwners(IChartNodeInt chart)
     {
-      bool bRet = base.anglb(chart);
+      bool bRet = base.SetSubNodeOwners(chart);
       if (m_shadow != null)
-        bRet |= m_shadow.anglb(this);
+        bRet |= m_shadow.SetSubNodeOwners(this);
       if (m_fill != null)
-        bRet |= m_fill.anglb(this);
+        bRet |= m_fill.SetSubNodeOwners(this);
       if (m_border != null)
-        bRet |= m_border.anglb(this);
+        bRet |= m_border.SetSubNodeOwners(this);
       if (m_pnLocation != null)
-        bRet |= m_pnLocation.anglb(this);
+        bRet |= m_pnLocation.SetSubNodeOwners(this);
       if (m_size != null)
-        bRet |= m_size.anglb(this);
+        bRet |= m_size.SetSubNodeOwners(this);
       if (m_pnAnchor != null)
-        bRet |= m_pnAnchor.anglb(this);
+        bRet |= m_pnAnchor.SetSubNodeOwners(this);
       return bRet;
     }
 

@@ -99,12 +99,12 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
     /// Hash to update background and border
     /// </summary>
     /// <returns></returns>
-    internal override bool anglb(IChartNodeInt chart)
+    internal override bool SetSubNodeOwners(IChartNodeInt chart)
     {
       bool bRet = false;
-      bRet |= base.anglb(chart);
+      bRet |= base.SetSubNodeOwners(chart);
       if (m_textStyle != null)
-        bRet |= m_textStyle.anglb(this);
+        bRet |= m_textStyle.SetSubNodeOwners(this);
       return bRet;
     }
   }

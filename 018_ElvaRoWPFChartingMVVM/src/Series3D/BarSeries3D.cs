@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
     public class BarSeries3D : SeriesBase3D, IDataCursor<PointDouble3D>
     {
         [NonSerialized]
-        internal List<global::tasrn> andcf;
+        internal List<global::BarItemDrawData> m_listBarItemDrawData;
 
         internal BarSeriesValue3D[] m_aValues;
 
@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal BarShape3D m_shape;
 
         [NonSerialized]
-        internal object anbil;
+        internal object m_mesh;
 
         [NonSerialized]
         internal int andci;
@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         }
 
         [NonSerialized]
-        internal int andcg = -1;
+        internal int m_iMousedBarIndex = -1;
 
         internal double m_dBarWidth = 2.0;
 
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             barSeries3D.SetCurrentValue(BarSeries3D.ValueCountProperty, barSeries3D.m_iActualPointCount);
             // Draw data depends on every value, so it is freed before the change is signalled.
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnValueCountChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
             }
             barSeries3D.SetValueLabelStyle(valueTitle3DBar);
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnTitleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
             }
             barSeries3D.SetTitle(seriesTitle3DBar);
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnBaseLevelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             barSeries3D.m_dBaseLevel = num;
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnShapeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             barSeries3D.m_shape = barShape3D;
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnBarWidthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             barSeries3D.m_dBarWidth = num;
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnBarDepthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             barSeries3D.m_dBarDepth = num;
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnCornerPercentageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             barSeries3D.m_dCornerPercentage = num;
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         internal static void OnDetailLevelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             barSeries3D.m_iDetailLevel = num;
             barSeries3D.FreeDrawData();
-            barSeries3D.amxoy(0u, null);
+            barSeries3D.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -433,12 +433,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         internal override ColorRD angmx()
         {
-            return m_title.amvlw;
+            return m_title.m_color;
         }
 
         private void Initialize()
         {
-            andcf = new List<global::tasrn>();
+            m_listBarItemDrawData = new List<global::BarItemDrawData>();
             CreateValueLabelStyle();
             CreateTitle();
         }
@@ -450,31 +450,31 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         private void CreateValueLabelStyle()
         {
-            m_valueLabelStyle = new ValueTitle3DBar(this, global::taspf.amyvw);
+            m_valueLabelStyle = new ValueTitle3DBar(this, global::FontUsage.amyvw);
             // The shadow is attached to m_title, which at construction time is still null because
             // CreateTitle runs after this method in Initialize.
-            m_valueLabelStyle.m_shadow.anglb(m_title);
+            m_valueLabelStyle.m_shadow.SetSubNodeOwners(m_title);
             m_valueLabelStyle.m_bVisible = false;
             m_valueLabelStyle.m_strTitleText = "";
             m_valueLabelStyle.m_dAngle = 0.0;
-            ChartTools.amypq(ref m_valueLabelStyle.amvlw, ColorRD.Black, ref m_valueLabelStyle.m_colorUI);
+            ChartTools.SetColorRD(ref m_valueLabelStyle.m_color, ColorRD.Black, ref m_valueLabelStyle.m_colorUI);
             m_valueLabelStyle.m_border.m_style = BorderType.Outer;
             m_valueLabelStyle.m_border.m_dWidth = 2.0;
             m_valueLabelStyle.m_fill.m_enumStyle = RectFillStyle.ColorOnly;
             m_valueLabelStyle.m_fill.m_enumGradientFillType = GradientFill.Radial;
-            ChartTools.amypq(ref m_valueLabelStyle.m_fill.amvlw, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
-            ChartTools.amypq(ref m_valueLabelStyle.m_fill.amyxs, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
+            ChartTools.SetColorRD(ref m_valueLabelStyle.m_fill.m_color, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
+            ChartTools.SetColorRD(ref m_valueLabelStyle.m_fill.m_colorGradient, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
             m_valueLabelStyle.m_shadow.m_style = TextShadowStyle.Off;
             m_valueLabelStyle.SetCurrentValue(TitleBase.VisibleProperty, m_valueLabelStyle.m_bVisible);
             m_valueLabelStyle.SetCurrentValue(TitleBase.TextProperty, m_valueLabelStyle.m_strTitleText);
             m_valueLabelStyle.SetCurrentValue(TitleBase.AngleProperty, m_valueLabelStyle.m_dAngle);
-            m_valueLabelStyle.SetCurrentValue(TitleBase.ColorProperty, global::tasnc.amwjl(m_valueLabelStyle.amvlw));
+            m_valueLabelStyle.SetCurrentValue(TitleBase.ColorProperty, global::tasnc.amwjl(m_valueLabelStyle.m_color));
             m_valueLabelStyle.m_border.SetCurrentValue(Border.StyleProperty, m_valueLabelStyle.m_border.m_style);
             m_valueLabelStyle.m_border.SetCurrentValue(Border.WidthProperty, m_valueLabelStyle.m_border.m_dWidth);
             m_valueLabelStyle.m_fill.SetCurrentValue(Fill.StyleProperty, m_valueLabelStyle.m_fill.m_enumStyle);
             m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientFillProperty, m_valueLabelStyle.m_fill.m_enumGradientFillType);
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, global::tasnc.amwjl(m_valueLabelStyle.m_fill.amvlw));
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, global::tasnc.amwjl(m_valueLabelStyle.m_fill.amyxs));
+            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, global::tasnc.amwjl(m_valueLabelStyle.m_fill.m_color));
+            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, global::tasnc.amwjl(m_valueLabelStyle.m_fill.m_colorGradient));
             m_valueLabelStyle.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_valueLabelStyle.m_shadow.m_style);
             SetCurrentValue(ValueLabelSettingsProperty, m_valueLabelStyle);
         }
@@ -484,19 +484,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         private void CreateTitle()
         {
-            m_title = new SeriesTitle3DBar(this, global::taspf.amyvx);
+            m_title = new SeriesTitle3DBar(this, global::FontUsage.amyvx);
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0.0;
-            ChartTools.amypq(ref m_title.amvlw, ColorRD.Red, ref m_title.m_colorUI);
-            ChartTools.amypq(ref m_title.m_shadow.amvlw, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+            ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
+            ChartTools.SetColorRD(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_strTitleText = "";
             m_title.SetCurrentValue(TitleBase.VisibleProperty, m_title.m_bVisible);
             m_title.SetCurrentValue(TitleBase.AngleProperty, m_title.m_dAngle);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, global::tasnc.amwjl(m_title.amvlw));
-            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, global::tasnc.amwjl(m_title.m_shadow.amvlw));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, global::tasnc.amwjl(m_title.m_color));
+            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, global::tasnc.amwjl(m_title.m_shadow.m_color));
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_title.m_shadow.m_offset.m_iX);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_title.m_shadow.m_offset.m_iY);
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_valueLabelStyle = valueLabelStyle;
             if (m_valueLabelStyle != null)
             {
-                m_valueLabelStyle.anglb(this);
+                m_valueLabelStyle.SetSubNodeOwners(this);
             }
             else
             {
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_title = title;
             if (m_title != null)
             {
-                m_title.anglb(this);
+                m_title.SetSubNodeOwners(this);
             }
             else
             {
@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         values[i].amziy = this;
                     }
                 }
-                anbiq = true;
+                m_bIsDrawDataDirty = true;
                 m_bMinMaxCalculated = false;
                 if (m_aValues == null)
                 {
@@ -599,9 +599,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (global::tasnc.amwhn(m_chart, false))
+                            if (global::tasnc.IsValidRef(m_chart, false))
                             {
-                                m_chart.amxpa(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Not enough memory for problem resolving. Change: MaxDataPointsX value.", ex.StackTrace, false, ex);
+                                m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Not enough memory for problem resolving. Change: MaxDataPointsX value.", ex.StackTrace, false, ex);
                             }
                             return m_iActualPointCount;
                         }
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             SetCurrentValue(ValueCountProperty, m_iActualPointCount);
             if (invalidateChart)
             {
-                angla(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
             return m_iActualPointCount;
         }
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         public bool GetBarInfoOnUserInteractiveDeviceLocation(out int barValueIndex, out double xValue, out double yValue, out double zValue)
         {
-            if (andcg < 0)
+            if (m_iMousedBarIndex < 0)
             {
                 barValueIndex = -1;
                 xValue = 0.0;
@@ -722,10 +722,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 zValue = 0.0;
                 return false;
             }
-            barValueIndex = andcg;
-            xValue = m_aValues[andcg].X;
-            yValue = m_aValues[andcg].Y;
-            zValue = m_aValues[andcg].Z;
+            barValueIndex = m_iMousedBarIndex;
+            xValue = m_aValues[m_iMousedBarIndex].X;
+            yValue = m_aValues[m_iMousedBarIndex].Y;
+            zValue = m_aValues[m_iMousedBarIndex].Z;
             return true;
         }
 
@@ -735,14 +735,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         internal override bool IsPositionOver(int x, int y, SharpDX.Ray ray, out float distance, bool option = false)
         {
-            return anbji(x, y, ray, out distance, out andcg, option);
+            return IsPositionOver(x, y, ray, out distance, out m_iMousedBarIndex, option);
         }
 
         /// <summary>
         /// Returns the nearest bar whose bounding box the ray enters; title and value label items
         /// are tested but never chosen. With user interaction off, nothing is hit.
         /// </summary>
-        internal bool anbji(int x, int y, SharpDX.Ray ray, out float distance, out int valueIndex, bool option = false)
+        internal bool IsPositionOver(int x, int y, SharpDX.Ray ray, out float distance, out int valueIndex, bool option = false)
         {
             valueIndex = -1;
             distance = -1f;
@@ -752,9 +752,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             float num = float.MaxValue;
             int num2 = -1;
-            foreach (global::tasrn item in andcf)
+            foreach (global::BarItemDrawData item in m_listBarItemDrawData)
             {
-                if (!ray.Intersects(ref item.anbcx, out SharpDX.Vector3 intersection))
+                if (!ray.Intersects(ref item.m_boundingBox, out SharpDX.Vector3 intersection))
                 {
                     continue;
                 }
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     // divided by the visible series count, and the bar sits in the middle of lane
                     // andci. With a Z range of 0..10 and 4 series, lane 2 is centred at 0 + 1.25 +
                     // 2*2.5 = 6.25.
-                    z = anbik.m_dMinimum + seriesDepth / 2.0 + andci * seriesDepth;
+                    z = m_zAxis.m_dMinimum + seriesDepth / 2.0 + andci * seriesDepth;
                     baseY = m_dBaseLevel;
                     break;
                 case BarViewGrouping3D.GroupedIndexed:
@@ -811,13 +811,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         // seriesMaxValueCount - 1 gaps; with one value per series this divides by
                         // zero and gives infinity or NaN.
                         groupSpacing = (view.m_dimensions.m_dWidth - view.m_barViewOptions.m_dBarSeriesTotalWidth) / (seriesMaxValueCount - 1.0);
-                        double num6 = m_aValues[valueIndex].amzix.amzkd + (seriesVisibleCount - 1.0) * barSpacing + ((0.0 < seriesVisibleCount) ? groupSpacing : 0.0);
+                        double num6 = m_aValues[valueIndex].m_barGroupData.amzkd + (seriesVisibleCount - 1.0) * barSpacing + ((0.0 < seriesVisibleCount) ? groupSpacing : 0.0);
                         // The group's left edge in pixels scales its index by width per group,
                         // then is changed to world units with worldPerPixel.
-                        double num7 = m_aValues[valueIndex].amzix.amzka * view.m_dimensions.m_dWidth / seriesMaxValueCount;
+                        double num7 = m_aValues[valueIndex].m_barGroupData.amzka * view.m_dimensions.m_dWidth / seriesMaxValueCount;
                         groupStep = num6 * worldPerPixel;
-                        groupOffset = (groupSpacing / 2.0 + m_dBarWidth / 2.0 + m_aValues[valueIndex].amziv + m_aValues[valueIndex].amziu * barSpacing) * worldPerPixel;
-                        x = anbii.m_dMinimum + groupOffset + num7 * worldPerPixel;
+                        groupOffset = (groupSpacing / 2.0 + m_dBarWidth / 2.0 + m_aValues[valueIndex].amziv + m_aValues[valueIndex].m_dDrawGroupIndex * barSpacing) * worldPerPixel;
+                        x = m_xAxis.m_dMinimum + groupOffset + num7 * worldPerPixel;
                         barWidth = (float)m_dBarWidth;
                         baseY = m_dBaseLevel;
                         break;
@@ -838,7 +838,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         groupOffset = num8 + num7 / 2.0;
                         // Here the group is chosen by the value index itself, not by a stored
                         // group index.
-                        x = anbii.m_dMinimum + groupOffset + (double)valueIndex * groupStep + barStep * m_aValues[valueIndex].amziu;
+                        x = m_xAxis.m_dMinimum + groupOffset + (double)valueIndex * groupStep + barStep * m_aValues[valueIndex].m_dDrawGroupIndex;
                         barWidth = (float)num4;
                         baseY = m_dBaseLevel;
                         break;
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     {
                         // Bars sharing an X value are centred on that X: shift left by half the
                         // total group width, then right to this bar's own slot.
-                        double num2 = ((0.0 - (m_aValues[valueIndex].amzix.amzkd + (seriesVisibleCount - 1.0) * barSpacing)) / 2.0 + m_aValues[valueIndex].amziv + m_aValues[valueIndex].amziu * barSpacing + m_dBarWidth / 2.0) * worldPerPixel;
+                        double num2 = ((0.0 - (m_aValues[valueIndex].m_barGroupData.amzkd + (seriesVisibleCount - 1.0) * barSpacing)) / 2.0 + m_aValues[valueIndex].amziv + m_aValues[valueIndex].m_dDrawGroupIndex * barSpacing + m_dBarWidth / 2.0) * worldPerPixel;
                         x += num2;
                         barWidth = (float)m_dBarWidth;
                         baseY = m_dBaseLevel;
@@ -858,15 +858,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     {
                         // Stacked modes lift the bar by the stored offset of the values beneath
                         // it; the X position stays the raw value.
-                        baseY += m_aValues[valueIndex].amziw;
+                        baseY += m_aValues[valueIndex].m_dDrawStartY;
                         break;
                     }
                 case BarViewGrouping3D.StackedStretchedToSum:
                     // Stretched stacking rescales both offset and height by StackSum divided by
                     // the stored group total, so each stack reaches the same total; a zero total
                     // gives infinity or NaN.
-                    baseY += m_aValues[valueIndex].amziw * view.m_barViewOptions.m_dStackSum / m_aValues[valueIndex].amzix.amzkc;
-                    y = m_aValues[valueIndex].Y * view.m_barViewOptions.m_dStackSum / m_aValues[valueIndex].amzix.amzkc;
+                    baseY += m_aValues[valueIndex].m_dDrawStartY * view.m_barViewOptions.m_dStackSum / m_aValues[valueIndex].m_barGroupData.m_dYAbsValuesSum;
+                    y = m_aValues[valueIndex].Y * view.m_barViewOptions.m_dStackSum / m_aValues[valueIndex].m_barGroupData.m_dYAbsValuesSum;
                     break;
             }
         }
@@ -876,20 +876,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// missing, then adds titles, bars and value labels. Returns early with no render device,
         /// and leaves the list empty when hidden or without values.
         /// </summary>
-        internal void anbbk()
+        internal void RebuildDrawData()
         {
             if (m_chart == null || m_chart.m_rd == null)
             {
                 return;
             }
-            global::tasnc.amwho(anbil as IDisposable);
-            anbil = null;
-            foreach (global::tasrn item2 in andcf)
+            global::tasnc.NullSafeDispose(m_mesh as IDisposable);
+            m_mesh = null;
+            foreach (global::BarItemDrawData item2 in m_listBarItemDrawData)
             {
-                global::ElvaRo.RenderingEngine.DrawData.Dispose(item2.anbap);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(item2.m_ddDrawData);
             }
-            andcf.Clear();
-            if (anbii == null || anbij == null || anbik == null)
+            m_listBarItemDrawData.Clear();
+            if (m_xAxis == null || m_yAxis == null || m_zAxis == null)
             {
                 anbjg();
             }
@@ -897,20 +897,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 return;
             }
-            View3D view3D = amynb as View3D;
+            View3D view3D = m_owner as View3D;
             float num = 1f;
             if (m_shape == BarShape3D.Ellipsoid)
             {
                 // For ellipsoids a shared unit sphere mesh is made at half the detail level per
                 // direction; each bar below also builds its own.
-                anbil = m_chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
+                m_mesh = m_chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
             }
-            double num2 = anbii.m_dMaximum - anbii.m_dMinimum;
+            double num2 = m_xAxis.m_dMaximum - m_xAxis.m_dMinimum;
             float num4 = (float)m_dBarWidth;
             float num5 = (float)m_dBarDepth;
             double num6 = view3D.m_barViewOptions.m_iBarSeriesVisibleCount;
             double num7 = view3D.m_barViewOptions.m_iBarSeriesMaxValueCount;
-            double num8 = (anbik.m_dMaximum - anbik.m_dMinimum) / num6;
+            double num8 = (m_zAxis.m_dMaximum - m_zAxis.m_dMinimum) / num6;
             // World units per pixel along X, used to turn pixel layout values into axis units.
             double num10 = num2 / (double)view3D.m_dimensions.m_dWidth;
             double num11 = view3D.m_barViewOptions.m_dBarSpacing;
@@ -922,39 +922,39 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 {
                     case BarViewGrouping3D.Manhattan:
                         {
-                            global::tasrn barDrawData3D4 = new global::tasrn(this, BarDrawItemType3D.Title);
-                            SharpDX.Vector3 vector5 = view3D.anboq(anbii.m_dMaximum, m_dBaseLevel, anbik.m_dMinimum + num8 / 2.0 + (double)andci * num8, this);
+                            global::BarItemDrawData barDrawData3D4 = new global::BarItemDrawData(this, BarDrawItemType3D.Title);
+                            SharpDX.Vector3 vector5 = view3D.Point3DToCoordW(m_xAxis.m_dMaximum, m_dBaseLevel, m_zAxis.m_dMinimum + num8 / 2.0 + (double)andci * num8, this);
                             SharpDX.Vector3 position = new SharpDX.Vector3((float)(vector5.X + m_title.m_worldOffset.X), (float)(vector5.Y + m_title.m_worldOffset.Y), (float)(vector5.Z + m_title.m_worldOffset.Z));
-                            barDrawData3D4.anbcx.Minimum = position;
-                            barDrawData3D4.anbcx.Maximum = position;
-                            barDrawData3D4.anbcu = m_title;
-                            andcf.Add(barDrawData3D4);
+                            barDrawData3D4.m_boundingBox.Minimum = position;
+                            barDrawData3D4.m_boundingBox.Maximum = position;
+                            barDrawData3D4.m_title = m_title;
+                            m_listBarItemDrawData.Add(barDrawData3D4);
                             break;
                         }
                     case BarViewGrouping3D.StackedIndexed:
                     case BarViewGrouping3D.StackedByXValue:
                         {
-                            global::tasrn barDrawData3D3 = new global::tasrn(this, BarDrawItemType3D.Title);
+                            global::BarItemDrawData barDrawData3D3 = new global::BarItemDrawData(this, BarDrawItemType3D.Title);
                             // Stacked titles are placed at the middle height of the first bar, so
                             // this needs at least one value and a non-null first entry.
-                            SharpDX.Vector3 vector4 = view3D.anboq(anbii.m_dMinimum, m_dBaseLevel + m_aValues[0].amziw + m_aValues[0].Y / 2.0, anbik.m_dMinimum, this);
+                            SharpDX.Vector3 vector4 = view3D.Point3DToCoordW(m_xAxis.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dDrawStartY + m_aValues[0].Y / 2.0, m_zAxis.m_dMinimum, this);
                             SharpDX.Vector3 position2 = new SharpDX.Vector3((float)(vector4.X + m_title.m_worldOffset.X), (float)(vector4.Y + m_title.m_worldOffset.Y), (float)(vector4.Z + m_title.m_worldOffset.Z));
-                            barDrawData3D3.anbcx.Minimum = position2;
-                            barDrawData3D3.anbcx.Maximum = position2;
-                            barDrawData3D3.anbcu = m_title;
-                            andcf.Add(barDrawData3D3);
+                            barDrawData3D3.m_boundingBox.Minimum = position2;
+                            barDrawData3D3.m_boundingBox.Maximum = position2;
+                            barDrawData3D3.m_title = m_title;
+                            m_listBarItemDrawData.Add(barDrawData3D3);
                             break;
                         }
                     case BarViewGrouping3D.StackedStretchedToSum:
                         {
-                            global::tasrn barDrawData3D = new global::tasrn(this, BarDrawItemType3D.Title);
-                            double num13 = m_dBaseLevel + m_aValues[0].amziw * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].amzix.amzkc + m_aValues[0].Y * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].amzix.amzkc / 2.0;
-                            SharpDX.Vector3 vector3 = view3D.anboq(anbii.m_dMinimum, num13, anbik.m_dMinimum, this);
+                            global::BarItemDrawData barDrawData3D = new global::BarItemDrawData(this, BarDrawItemType3D.Title);
+                            double num13 = m_dBaseLevel + m_aValues[0].m_dDrawStartY * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_barGroupData.m_dYAbsValuesSum + m_aValues[0].Y * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_barGroupData.m_dYAbsValuesSum / 2.0;
+                            SharpDX.Vector3 vector3 = view3D.Point3DToCoordW(m_xAxis.m_dMinimum, num13, m_zAxis.m_dMinimum, this);
                             SharpDX.Vector3 position3 = new SharpDX.Vector3((float)(vector3.X + m_title.m_worldOffset.X), (float)(vector3.Y + m_title.m_worldOffset.Y), (float)(vector3.Z + m_title.m_worldOffset.Z));
-                            barDrawData3D.anbcx.Minimum = position3;
-                            barDrawData3D.anbcx.Maximum = position3;
-                            barDrawData3D.anbcu = m_title;
-                            andcf.Add(barDrawData3D);
+                            barDrawData3D.m_boundingBox.Minimum = position3;
+                            barDrawData3D.m_boundingBox.Maximum = position3;
+                            barDrawData3D.m_title = m_title;
+                            m_listBarItemDrawData.Add(barDrawData3D);
                             break;
                         }
                 }
@@ -975,64 +975,64 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     BarViewGrouping3D grouping = view3D.m_barViewOptions.m_enumViewGrouping;
                     if (grouping == BarViewGrouping3D.GroupedByXValue || grouping == BarViewGrouping3D.GroupedIndexed || grouping == BarViewGrouping3D.GroupedIndexedFitWidth)
                     {
-                        global::tasrn barDrawData3D5 = new global::tasrn(this, BarDrawItemType3D.Title, i);
-                        SharpDX.Vector3 vector6 = view3D.anboq(x, anbij.m_dMinimum, anbik.m_dMinimum, this);
+                        global::BarItemDrawData barDrawData3D5 = new global::BarItemDrawData(this, BarDrawItemType3D.Title, i);
+                        SharpDX.Vector3 vector6 = view3D.Point3DToCoordW(x, m_yAxis.m_dMinimum, m_zAxis.m_dMinimum, this);
                         SharpDX.Vector3 position4 = new SharpDX.Vector3((float)(vector6.X + m_title.m_worldOffset.X), (float)(vector6.Y + m_title.m_worldOffset.Y), (float)(vector6.Z + m_title.m_worldOffset.Z));
-                        barDrawData3D5.anbcx.Minimum = position4;
-                        barDrawData3D5.anbcx.Maximum = position4;
-                        barDrawData3D5.anbcu = m_title;
-                        andcf.Add(barDrawData3D5);
+                        barDrawData3D5.m_boundingBox.Minimum = position4;
+                        barDrawData3D5.m_boundingBox.Maximum = position4;
+                        barDrawData3D5.m_title = m_title;
+                        m_listBarItemDrawData.Add(barDrawData3D5);
                     }
                 }
-                global::tasrn barDrawData3D = new global::tasrn(this, BarDrawItemType3D.Bar, i);
+                global::BarItemDrawData barDrawData3D = new global::BarItemDrawData(this, BarDrawItemType3D.Bar, i);
                 switch (m_shape)
                 {
                     case BarShape3D.Simple:
-                        barDrawData3D.anbap = CreateSimpleBar(y, baseY, num4, num5);
+                        barDrawData3D.m_ddDrawData = CreateSimpleBar(y, baseY, num4, num5);
                         break;
                     case BarShape3D.Cone:
-                        barDrawData3D.anbap = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel);
+                        barDrawData3D.m_ddDrawData = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel);
                         break;
                     case BarShape3D.ReversedCone:
-                        barDrawData3D.anbap = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel, reversed: true);
+                        barDrawData3D.m_ddDrawData = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel, reversed: true);
                         break;
                     case BarShape3D.Cylinder:
-                        barDrawData3D.anbap = CreateCylinderBar(y, baseY, num4, num5, m_iDetailLevel);
+                        barDrawData3D.m_ddDrawData = CreateCylinderBar(y, baseY, num4, num5, m_iDetailLevel);
                         break;
                     case BarShape3D.Beveled:
-                        barDrawData3D.anbap = CreateBeveledBar(y, baseY, num4, num5);
+                        barDrawData3D.m_ddDrawData = CreateBeveledBar(y, baseY, num4, num5);
                         break;
                     case BarShape3D.Pyramid:
-                        barDrawData3D.anbap = CreatePyramidBar(y, baseY, num4, num5);
+                        barDrawData3D.m_ddDrawData = CreatePyramidBar(y, baseY, num4, num5);
                         break;
                     case BarShape3D.ReversedPyramid:
-                        barDrawData3D.anbap = CreatePyramidBar(y, baseY, num4, num5, reversed: true);
+                        barDrawData3D.m_ddDrawData = CreatePyramidBar(y, baseY, num4, num5, reversed: true);
                         break;
                     case BarShape3D.RoundedCylinder:
-                        barDrawData3D.anbap = CreateRoundedCylinderBar(y, baseY, num4, num5, m_iDetailLevel, m_iDetailLevel / 4);
+                        barDrawData3D.m_ddDrawData = CreateRoundedCylinderBar(y, baseY, num4, num5, m_iDetailLevel, m_iDetailLevel / 4);
                         break;
                     case BarShape3D.Ellipsoid:
                         {
                             // Ellipsoid height comes from the axis-mapped base and top; the unit
                             // sphere is scaled into width, that height and depth and then moved to
                             // the bar's centre.
-                            double num17 = anbij.anewg(baseY, view3D.m_dimensions.m_dHeight);
-                            double num16 = anbij.anewg(y + baseY, view3D.m_dimensions.m_dHeight);
+                            double num17 = m_yAxis.ValueToCoordW(baseY, view3D.m_dimensions.m_dHeight);
+                            double num16 = m_yAxis.ValueToCoordW(y + baseY, view3D.m_dimensions.m_dHeight);
                             float num14 = (float)(num17 + (num16 - num17) / 2.0);
-                            float x1 = anbii.anewg(x, view3D.m_dimensions.m_dWidth);
-                            float z1 = anbik.anewg(z, view3D.m_dimensions.m_dDepth);
+                            float x1 = m_xAxis.ValueToCoordW(x, view3D.m_dimensions.m_dWidth);
+                            float z1 = m_zAxis.ValueToCoordW(z, view3D.m_dimensions.m_dDepth);
                             SharpDX.Vector3 vector7 = new SharpDX.Vector3(x1, num14, z1);
-                            barDrawData3D.anbcx.Minimum = view3D.anboq(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
-                            barDrawData3D.anbcx.Maximum = view3D.anboq(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
-                            barDrawData3D.anbap = m_chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
-                            m_chart.m_rd.ChangeVerticeColors3D(barDrawData3D.anbap, global::tasnc.amwga(m_material.DiffuseColor));
+                            barDrawData3D.m_boundingBox.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
+                            barDrawData3D.m_boundingBox.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
+                            barDrawData3D.m_ddDrawData = m_chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
+                            m_chart.m_rd.ChangeVerticeColors3D(barDrawData3D.m_ddDrawData, global::tasnc.ToColorRD(m_material.DiffuseColor));
                             // The scale is applied to the mesh itself, and the stored scale matrix
                             // is then reset to identity so it is not applied a second time.
                             float num15 = (float)Math.Abs(num17 - num16);
-                            barDrawData3D.anbcw = SharpDX.Matrix.Scaling(num4, num15, num5);
-                            m_chart.m_rd.Transform3DDrawDataPositions(barDrawData3D.anbap, ref barDrawData3D.anbcw);
+                            barDrawData3D.m_scaleMatrix = SharpDX.Matrix.Scaling(num4, num15, num5);
+                            m_chart.m_rd.Transform3DDrawDataPositions(barDrawData3D.m_ddDrawData, ref barDrawData3D.m_scaleMatrix);
                             barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector7);
-                            barDrawData3D.anbcw = SharpDX.Matrix.Identity;
+                            barDrawData3D.m_scaleMatrix = SharpDX.Matrix.Identity;
                             break;
                         }
                 }
@@ -1042,26 +1042,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 {
                     // The bounding box spans base to top and half the bar size each way in X and
                     // Z; hit testing uses this box, not the mesh.
-                    barDrawData3D.anbcx.Minimum = view3D.anboq(x, baseY, z, this) - new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
-                    barDrawData3D.anbcx.Maximum = view3D.anboq(x, y + baseY, z, this) + new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
-                    double num18 = anbij.anewg(baseY, view3D.m_dimensions.m_dHeight);
-                    float num19 = (float)(num18 + (anbij.anewg(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
-                    float x2 = anbii.anewg(x, view3D.m_dimensions.m_dWidth);
-                    float z2 = anbik.anewg(z, view3D.m_dimensions.m_dDepth);
+                    barDrawData3D.m_boundingBox.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
+                    barDrawData3D.m_boundingBox.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
+                    double num18 = m_yAxis.ValueToCoordW(baseY, view3D.m_dimensions.m_dHeight);
+                    float num19 = (float)(num18 + (m_yAxis.ValueToCoordW(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
+                    float x2 = m_xAxis.ValueToCoordW(x, view3D.m_dimensions.m_dWidth);
+                    float z2 = m_zAxis.ValueToCoordW(z, view3D.m_dimensions.m_dDepth);
                     SharpDX.Vector3 vector8 = new SharpDX.Vector3(x2, (float)num19, z2);
                     barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector8);
-                    barDrawData3D.anbcw = SharpDX.Matrix.Identity;
+                    barDrawData3D.m_scaleMatrix = SharpDX.Matrix.Identity;
                 }
-                andcf.Add(barDrawData3D);
+                m_listBarItemDrawData.Add(barDrawData3D);
                 if (!m_valueLabelStyle.m_bVisible)
                 {
                     continue;
                 }
-                global::tasrn barDrawData3D2 = new global::tasrn(this, BarDrawItemType3D.Value, i);
-                SharpDX.Vector3 vector9 = view3D.anboq(x, y + baseY, z, this);
+                global::BarItemDrawData barDrawData3D2 = new global::BarItemDrawData(this, BarDrawItemType3D.Value, i);
+                SharpDX.Vector3 vector9 = view3D.Point3DToCoordW(x, y + baseY, z, this);
                 SharpDX.Vector3 position5 = new SharpDX.Vector3((float)(vector9.X + m_valueLabelStyle.m_worldOffset.X), (float)(vector9.Y + m_valueLabelStyle.m_worldOffset.Y), (float)(vector9.Z + m_valueLabelStyle.m_worldOffset.Z));
-                barDrawData3D2.anbcx.Minimum = position5;
-                barDrawData3D2.anbcx.Maximum = position5;
+                barDrawData3D2.m_boundingBox.Minimum = position5;
+                barDrawData3D2.m_boundingBox.Maximum = position5;
                 barDrawData3D2.anbcy = m_valueLabelStyle.m_shadow.m_style != TextShadowStyle.Off;
                 // The label's cached rectangle is cleared so its size is remeasured for the new
                 // text.
@@ -1073,70 +1073,70 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 // otherwise from the Y value's default ToString.
                 ValueToString(this, supplyCustomValueStringEventArgs);
                 barDrawData3D2.anbct = supplyCustomValueStringEventArgs.ValueAsString;
-                andcf.Add(barDrawData3D2);
+                m_listBarItemDrawData.Add(barDrawData3D2);
             }
             // Marks draw data as current; FreeDrawData, Clear and AddValues set it back.
-            anbiq = false;
+            m_bIsDrawDataDirty = false;
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateSimpleBar(double yValue, double baseLevel, float width, float depth)
         {
-            View3D view3D = amynb as View3D;
-            double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            View3D view3D = m_owner as View3D;
+            double num = m_yAxis.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_yAxis.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             // Mesh height is the distance between the axis-mapped base and top, so bars below the
             // base level get a positive height too.
             float num3 = (float)Math.Abs(num2 - num);
-            return m_chart.m_rd.MakeBoxDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
+            return m_chart.m_rd.MakeBoxDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateBeveledBar(double yValue, double baseLevel, float width, float depth)
         {
             // Bevel size is CornerPercentage of the bar width: 25 percent of width 2 gives 0.5.
             float bevel = (float)m_dCornerPercentage * width / 100f;
-            View3D view3D = amynb as View3D;
-            double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            View3D view3D = m_owner as View3D;
+            double num = m_yAxis.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_yAxis.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return m_chart.m_rd.MakeBeveledBoxDrawData3D(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
+            return m_chart.m_rd.MakeBeveledBoxDrawData3D(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
         {
-            View3D view3D = amynb as View3D;
-            double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            View3D view3D = m_owner as View3D;
+            double num = m_yAxis.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_yAxis.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             // Round shapes use half the width as radius; the depth argument is not used for them.
-            return m_chart.m_rd.MakeCylinderDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
+            return m_chart.m_rd.MakeCylinderDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
         {
-            View3D view3D = amynb as View3D;
-            double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            View3D view3D = m_owner as View3D;
+            double num = m_yAxis.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_yAxis.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return m_chart.m_rd.MakeConeDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok, reversed);
+            return m_chart.m_rd.MakeConeDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok, reversed);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreateRoundedCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel, int cornerDetailLevel)
         {
-            View3D view3D = amynb as View3D;
+            View3D view3D = m_owner as View3D;
             float num = (float)m_dCornerPercentage * width / 100f;
-            double num2 = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num3 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_yAxis.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num3 = m_yAxis.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num4 = (float)Math.Abs(num3 - num2);
-            return m_chart.m_rd.MakeRoundedCylinderDrawData3D(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok);
+            return m_chart.m_rd.MakeRoundedCylinderDrawData3D(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok);
         }
 
         private global::ElvaRo.RenderingEngine.DrawData CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
         {
-            View3D view3D = amynb as View3D;
-            double num = anbij.anewg(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.anewg(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            View3D view3D = m_owner as View3D;
+            double num = m_yAxis.ValueToCoordW(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_yAxis.ValueToCoordW(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return m_chart.m_rd.MakePyramidDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.anbah.amvok, reversed);
+            return m_chart.m_rd.MakePyramidDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_material.amvok, reversed);
         }
 
         /// <summary>
@@ -1146,9 +1146,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            andcf = new List<global::tasrn>();
+            m_listBarItemDrawData = new List<global::BarItemDrawData>();
             m_lock = new object();
-            andcg = -1;
+            m_iMousedBarIndex = -1;
         }
 
         /// <summary>
@@ -1159,7 +1159,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             lock (m_lock)
             {
-                anbiq = true;
+                m_bIsDrawDataDirty = true;
                 m_aValues = null;
                 m_iActualPointCount = 0;
                 andcj = 0.0;
@@ -1167,7 +1167,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 SetCurrentValue(ValuesProperty, m_aValues);
                 SetCurrentValue(ValueCountProperty, m_iActualPointCount);
             }
-            angla(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
 
         /// <summary>
@@ -1176,12 +1176,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         internal override void FreeDrawData()
         {
-            anbiq = true;
+            m_bIsDrawDataDirty = true;
             andcj = 0.0;
             m_bMinMaxCalculated = false;
-            foreach (global::tasrn item in andcf)
+            foreach (global::BarItemDrawData item in m_listBarItemDrawData)
             {
-                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.anbap);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.m_ddDrawData);
             }
             if (m_title != null)
             {
@@ -1191,8 +1191,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 m_valueLabelStyle.FreeDrawData();
             }
-            global::tasnc.amwho(anbil as IDisposable);
-            anbil = null;
+            global::tasnc.NullSafeDispose(m_mesh as IDisposable);
+            m_mesh = null;
         }
 
         internal override void andbq()
@@ -1205,12 +1205,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             if (disposing)
             {
-                foreach (global::tasrn item in andcf)
+                foreach (global::BarItemDrawData item in m_listBarItemDrawData)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.anbap);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.m_ddDrawData);
                 }
-                andcf.Clear();
-                global::tasnc.amwho(anbil as IDisposable);
+                m_listBarItemDrawData.Clear();
+                global::tasnc.NullSafeDispose(m_mesh as IDisposable);
                 if (m_title != null)
                 {
                     m_title.Dispose();
@@ -1222,7 +1222,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             m_title = null;
             m_valueLabelStyle = null;
-            anbil = null;
+            m_mesh = null;
             base.Dispose(disposing);
         }
 
@@ -1263,7 +1263,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 return ColorRD.Transparent;
             }
-            return global::tasnc.amwga(m_material.m_diffuseColorUI);
+            return global::tasnc.ToColorRD(m_material.m_diffuseColorUI);
         }
 
         PointDouble3D IDataCursor<PointDouble3D>.angmr(PointFloat location, DataCursor.DataCursor cursor, out PointFloat nearestLocation, out float distanceSquared)
@@ -1280,18 +1280,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // and the old setting is restored on both paths.
             bool userInteraction = m_bUserInteraction;
             m_bUserInteraction = true;
-            if (anbji((int)location.X, (int)location.Y, ray, out var distance, out var valueIndex))
+            if (IsPositionOver((int)location.X, (int)location.Y, ray, out var distance, out var valueIndex))
             {
                 m_cursorValueIndex = valueIndex;
                 m_bUserInteraction = userInteraction;
                 nearestLocation = location;
                 distanceSquared = distance * distance;
-                View3D view3D = amynb as View3D;
+                View3D view3D = m_owner as View3D;
                 float num = (float)m_dBarWidth;
                 double m_iBarSeriesVisibleCount = view3D.m_barViewOptions.m_iBarSeriesVisibleCount;
                 double m_iBarSeriesMaxValueCount = view3D.m_barViewOptions.m_iBarSeriesMaxValueCount;
-                double num2 = (anbik.m_dMaximum - anbik.m_dMinimum) / m_iBarSeriesVisibleCount;
-                double num3 = (anbii.m_dMaximum - anbii.m_dMinimum) / (double)view3D.m_dimensions.m_dWidth;
+                double num2 = (m_zAxis.m_dMaximum - m_zAxis.m_dMinimum) / m_iBarSeriesVisibleCount;
+                double num3 = (m_xAxis.m_dMaximum - m_xAxis.m_dMinimum) / (double)view3D.m_dimensions.m_dWidth;
                 double m_dBarSpacing = view3D.m_barViewOptions.m_dBarSpacing;
                 double groupSpacing = 0.0;
                 double barStep = 0.0;
@@ -1310,20 +1310,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// Any change invalidation frees draw data first so the next draw rebuilds meshes for the
         /// new state.
         /// </summary>
-        internal override void angla(object sender, object source, uint flags, string reason)
+        internal override void ChildPropertyChanged(object sender, object source, uint flags, string reason)
         {
             FreeDrawData();
             andbq();
-            base.angla(this, source, flags, reason);
+            base.ChildPropertyChanged(this, source, flags, reason);
         }
 
         /// <summary>
         /// On attach, every stored value, including spare slots past the count, is pointed back at
         /// this series, and the material is attached too.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool num = base.anglb(owner);
+            bool num = base.SetSubNodeOwners(owner);
             if (m_aValues != null)
             {
                 for (int i = m_aValues.Length, j = 0; j < i; j++)
@@ -1336,7 +1336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             if (m_material != null)
             {
-                num |= m_material.anglb(this);
+                num |= m_material.SetSubNodeOwners(this);
             }
             return num;
         }
@@ -1359,9 +1359,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     return false;
                 }
                 BarSeriesValue3D barSeriesValue3D = new BarSeriesValue3D();
-                barSeriesValue3D.X = ancxb(array[0]);
-                barSeriesValue3D.Y = ancxb(array[1]);
-                barSeriesValue3D.Z = ancxb(array[2]);
+                barSeriesValue3D.X = ParseDouble(array[0]);
+                barSeriesValue3D.Y = ParseDouble(array[1]);
+                barSeriesValue3D.Z = ParseDouble(array[2]);
                 barSeriesValue3D.Text = array[3];
                 list.Add(barSeriesValue3D);
                 return true;
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         }
                         // Numbers are written with the decimal point chosen for the separator
                         // setting; the text field is written as it is, without quoting.
-                        string value2 = string.Format("{0}" + separator2 + "{1}" + separator2 + "{2}" + separator2 + "{3}", ChartTools.amyoi(barSeriesValue3D.X, separatorDecimalPoint), ChartTools.amyoi(barSeriesValue3D.Y, separatorDecimalPoint), ChartTools.amyoi(barSeriesValue3D.Z, separatorDecimalPoint), barSeriesValue3D.Text);
+                        string value2 = string.Format("{0}" + separator2 + "{1}" + separator2 + "{2}" + separator2 + "{3}", ChartTools.FormatValueForCSV(barSeriesValue3D.X, separatorDecimalPoint), ChartTools.FormatValueForCSV(barSeriesValue3D.Y, separatorDecimalPoint), ChartTools.FormatValueForCSV(barSeriesValue3D.Z, separatorDecimalPoint), barSeriesValue3D.Text);
                         streamWriter.WriteLine(value2);
                     }
                 }

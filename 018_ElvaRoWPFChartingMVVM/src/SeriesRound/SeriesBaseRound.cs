@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		{
 			this.m_lineStyle = value;
 			if (this.m_lineStyle != null)
-				this.m_lineStyle.anglb(this);
+				this.m_lineStyle.SetSubNodeOwners(this);
 			else
 				this.constructLineStyle();
 		}
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		{
 			this.m_pointStyle = value;
 			if (this.m_pointStyle != null)
-				this.m_pointStyle.anglb(this);
+				this.m_pointStyle.SetSubNodeOwners(this);
 			else
 				this.constructPointStyles();
 		}
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		{
 			this.m_title = value;
 			if (this.m_title != null)
-				this.m_title.anglb(this);
+				this.m_title.SetSubNodeOwners(this);
 			else
 				this.constructTitle();
 		}
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		public virtual void InvalidateData()
 		{
 			this.invalidateDrawData();
-			this.angla(this, this, 32u, "");
+			this.ChildPropertyChanged(this, this, 32u, "");
 		}
 
 
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		/// unchanged. The base always receives this series as the sender, whichever child raised
 		/// the event.
 		/// </summary>
-		internal override void angla(object sender, object subSender, uint invalidateFlags, string strDescription)
+		internal override void ChildPropertyChanged(object sender, object subSender, uint invalidateFlags, string strDescription)
 		{
 			if (this.m_ownerView != null)
 			{
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 					invalidateFlags |= 2u;
 				}
 			}
-			base.angla(this, subSender, invalidateFlags, strDescription);
+			base.ChildPropertyChanged(this, subSender, invalidateFlags, strDescription);
 		}
 
 
@@ -477,16 +477,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		/// Ownership is passed on to the line style, point style and title. Any change among them,
 		/// or in the base class, flags the legend for update.
 		/// </summary>
-		internal override bool anglb(IChartNodeInt value)
+		internal override bool SetSubNodeOwners(IChartNodeInt value)
 		{
-			bool bChanged = base.anglb(value);
+			bool bChanged = base.SetSubNodeOwners(value);
 
 			if (this.m_lineStyle != null)
-				bChanged |= this.m_lineStyle.anglb(this);
+				bChanged |= this.m_lineStyle.SetSubNodeOwners(this);
 			if (this.m_pointStyle != null)
-				bChanged |= this.m_pointStyle.anglb(this);
+				bChanged |= this.m_pointStyle.SetSubNodeOwners(this);
 			if (this.m_title != null)
-				bChanged |= this.m_title.anglb(this);
+				bChanged |= this.m_title.SetSubNodeOwners(this);
 
 			this.m_bLegendBoxUpdateNeeded |= bChanged;
 
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			if (this.m_bIncludeInAutoFit != value)
 			{
 				this.m_bIncludeInAutoFit = value;
-				this.angla(this, this, 32u, "");
+				this.ChildPropertyChanged(this, this, 32u, "");
 				return true;
 			}
 			return false;
@@ -909,7 +909,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			// the children. Any other value only sends a plain notification.
 			if ((s.m_ownerView == value) && (value != null))
 			{
-				s.anglb(value);
+				s.SetSubNodeOwners(value);
 			}
 			else
 			{

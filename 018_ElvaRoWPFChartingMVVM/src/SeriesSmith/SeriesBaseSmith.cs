@@ -28,12 +28,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
         {
             m_axisSmith = axisSmith;
         }
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             IChartNodeInt old = m_ownerObject;
             // The old owner is saved before base.Events runs because that call may replace
             // m_ownerObject, and the comparison below detects that change.
-            bool bEvents = base.anglb(owner);
+            bool bEvents = base.SetSubNodeOwners(owner);
             // The view and axis are taken again when the owner changes or when no axis is known
             // yet, as happens after the parameterless constructor.
             if (old != m_ownerObject || m_axisSmith == null)

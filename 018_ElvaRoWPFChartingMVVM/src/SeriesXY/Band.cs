@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // pushed back into FillProperty.
             if (m_fill != null)
             {
-                m_fill.anglb(this);
+                m_fill.SetSubNodeOwners(this);
             }
             else
             {
@@ -346,9 +346,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Missing title or fill is recreated here instead of having its owner set. Any other owner
         /// change is reported through the returned flag.
         /// </summary>
-        internal override bool anglb(IChartNodeInt ownerNode)
+        internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
         {
-            bool changed = base.anglb(ownerNode);
+            bool changed = base.SetSubNodeOwners(ownerNode);
 
             if (m_title == null)
             {
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                changed |= m_title.anglb(this);
+                changed |= m_title.SetSubNodeOwners(this);
             }
 
             if (m_fill == null)
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                changed |= m_fill.anglb(this);
+                changed |= m_fill.SetSubNodeOwners(this);
             }
 
             return changed;
@@ -658,7 +658,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return OverBorderStatus.None;
         }
 
-        internal override bool anglq(UserInteractiveDeviceEventArgs eventArgs,
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs,
             UserInteractiveDeviceEventType eventType, PositionOverStatus positionOverStatus,
             bool dontAllowCursorChange, bool isOutsideGraphArea, bool isCursorInsideResizingMargin)
         {
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return false;
             }
 
-            bool bStateChanged = base.anglq(eventArgs, eventType, positionOverStatus,
+            bool bStateChanged = base.InteractiveDeviceStateChanged(eventArgs, eventType, positionOverStatus,
                 dontAllowCursorChange, isOutsideGraphArea, isCursorInsideResizingMargin);
 
             // The band keeps the event when the state falls back to Idle, so no other object

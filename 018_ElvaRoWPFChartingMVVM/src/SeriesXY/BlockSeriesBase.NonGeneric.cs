@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_title = title;
             if (m_title != null)
             {
-                m_title.anglb(this);
+                m_title.SetSubNodeOwners(this);
             }
             else
             {
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         if (eventMarker != null)
                         {
-                            eventMarker.anglb(this);
+                            eventMarker.SetSubNodeOwners(this);
                         }
                     }
                 }

@@ -853,9 +853,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Attaches the series to a chart.
         /// </summary>
         /// <param name="owner">To which the series is attached to.</param>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool bChanged = base.anglb(owner);
+            bool bChanged = base.SetSubNodeOwners(owner);
 
             if (m_lineStyle == null)
             {
@@ -863,7 +863,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                bChanged |= m_lineStyle.anglb(this);
+                bChanged |= m_lineStyle.SetSubNodeOwners(this);
             }
 
             if (m_title == null)
@@ -872,7 +872,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                bChanged |= m_title.anglb(this);
+                bChanged |= m_title.SetSubNodeOwners(this);
             }
 
             if (ChartHelpers.IsValid(m_chart, false))
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_title = title;
             if (m_title != null)
             {
-                m_title.anglb(this);
+                m_title.SetSubNodeOwners(this);
             }
             else
             {
@@ -934,7 +934,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_lineStyle = style;
             if (m_lineStyle != null)
             {
-                m_lineStyle.anglb(this);
+                m_lineStyle.SetSubNodeOwners(this);
             }
             else
             {

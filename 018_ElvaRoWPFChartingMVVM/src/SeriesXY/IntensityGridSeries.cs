@@ -96,8 +96,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             )
             : base(owner)
         {
-            amzcq = axisY;
-            amzcp = axisX;
+            m_axisY = axisY;
+            m_axisX = axisX;
             // --- attach to data point owner ---
             ancwr(owner);
 
@@ -128,8 +128,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // remaining draw data and the indices are kept for reuse.
             if (bFreeIndices)
             {
-                OpenGLTessellatorVBOIndices.amwon(ref m_vboIndices);
-                OpenGLTessellatorVBOIndices.amwon(ref m_vboIndicesSecondary);
+                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndices);
+                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndicesSecondary);
                 if (m_indexBuffer != null)
                 {
                     m_indexBuffer.Dispose();
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 UpdateDataPointCoordinates();
             }
 
-            angla(this, this, (uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), "");
+            ChildPropertyChanged(this, this, (uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), "");
         }
 
         #region --- IntensityBaseSeries abstract methods ---
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return true;
         }
 
-        internal override void anbbk(
+        internal override void RebuildDrawData(
             double                      dWindowMinX,
             double                      dWindowMaxX,
             int                         viewIndex,
@@ -279,12 +279,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (viewIndex == 0)
                 {
                     // free volumetric geometry
-                    OpenGLTessellatorVBOIndices.amwon(ref m_vboIndices);
+                    OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndices);
                 }
                 else
                 {
                     // free volumetric geometry
-                    OpenGLTessellatorVBOIndices.amwon(ref m_vboIndicesSecondary);
+                    OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndicesSecondary);
                 }
 
                 // Grid point coordinates are not updated while pixel rendering is on, so they are
@@ -293,7 +293,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     UpdateDataPointCoordinates();
                 }
-                base.anbbk(dWindowMinX, dWindowMaxX, viewIndex, fViewSizeX, fViewSizeY);
+                base.RebuildDrawData(dWindowMinX, dWindowMaxX, viewIndex, fViewSizeX, fViewSizeY);
             }
 
             // The data area is recorded for both render modes, and the switch flag is cleared only
@@ -308,8 +308,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // cleared in every case.
             if (disposing)
             {
-                OpenGLTessellatorVBOIndices.amwon(ref m_vboIndices);
-                OpenGLTessellatorVBOIndices.amwon(ref m_vboIndicesSecondary);
+                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndices);
+                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndicesSecondary);
             }
             m_vboIndices = null;
             m_vboIndicesSecondary = null;
@@ -514,12 +514,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
 
-            if ((amzcp == null) || (amzcq == null))
+            if ((m_axisX == null) || (m_axisY == null))
                 return;
 
             // Calculate min and max X
-            PointFloat                  ptStart = m_chart.m_viewXY.anapc(m_dXMin, m_dYMin, fSizeX, fSizeY, amzcp, amzcq);
-            PointFloat                  ptEnd   = m_chart.m_viewXY.anapc(m_dXMax, m_dYMax, fSizeX, fSizeY, amzcp, amzcq);
+            PointFloat                  ptStart = m_chart.m_viewXY.ValueToCoordNonDPI(m_dXMin, m_dYMin, fSizeX, fSizeY, m_axisX, m_axisY);
+            PointFloat                  ptEnd   = m_chart.m_viewXY.ValueToCoordNonDPI(m_dXMax, m_dYMax, fSizeX, fSizeY, m_axisX, m_axisY);
             float minTempX = ptStart.X;
             if (ptEnd.X < minTempX) minTempX = ptEnd.X;
             float maxTempX = ptStart.X;
@@ -543,13 +543,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // The primary-view rectangle list is indexed by the X axis value of anfhz; the
                 // list grows by one entry when that index is new, otherwise the slot is
                 // overwritten.
-                if (rcs.Count < amzcp.anfhz + 1)
+                if (rcs.Count < m_axisX.anfhz + 1)
                 {
                     rcs.Add(rc);
                 }
                 else
                 {
-                    rcs[amzcp.anfhz] = rc;
+                    rcs[m_axisX.anfhz] = rc;
                 }
             }
             else
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // Negative indices mean no cell has been picked yet, so the previous picked value and
             // colour stay unchanged.
-            if (ancmg < 0 || ancmh < 0)
+            if (m_iCursoredCol < 0 || m_iCursoredRow < 0)
             {
                 return;
             }
@@ -574,12 +574,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // In pixel rendering the picked cell indices come straight from the cursor; with
                 // RowsColumns order the jagged arrays are indexed row first, so the two indices
                 // are swapped before lookup.
-                int             i = ancmg;
-                int             k = ancmh;
+                int             i = m_iCursoredCol;
+                int             k = m_iCursoredRow;
                 if (ancnm == IntensityGridValuesDataOrder.RowsColumns)
                 {
-                    i = ancmh;
-                    k = ancmg;
+                    i = m_iCursoredRow;
+                    k = m_iCursoredCol;
                 }
                 if (ancmb != null)
                 {
@@ -587,24 +587,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // otherwise only the value is taken, leaving the other output as it was.
                     if (m_fillStyle == IntensityFillStyle.FromSurfacePoints)
                     {
-                        if (ancmc != null)
+                        if (m_aFastColorsData != null)
                         {
-                            ancmf = (ColorRD)ancmc[i][k];
+                            m_colorCursored = (ColorRD)m_aFastColorsData[i][k];
                         }
                     }
                     else
                     {
-                        ancme = ancmb[i][k];
+                        m_dCursoredValue = ancmb[i][k];
                     }
                 }
                 else if (m_data != null)
                 {
-                    ancme = m_data[i, k].Value;
-                    ancmf = (ColorRD)m_data[i, k].Color;
+                    m_dCursoredValue = m_data[i, k].Value;
+                    m_colorCursored = (ColorRD)m_data[i, k].Color;
                 }
-                else if (ancmc != null)
+                else if (m_aFastColorsData != null)
                 {
-                    ancmf = (ColorRD)ancmc[i][k];
+                    m_colorCursored = (ColorRD)m_aFastColorsData[i][k];
                 }
             }
             else
@@ -623,31 +623,31 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // r0/r2 are the two neighbouring column indices and r1/r3 the two neighbouring row
                 // indices of the picked cell; they are swapped below when an axis is reversed so
                 // that the triangle split matches the on-screen orientation.
-                int                     r0 = ancmg, r1 = ancmh + 1, r2 = ancmg + 1, r3 = ancmh;
+                int                     r0 = m_iCursoredCol, r1 = m_iCursoredRow + 1, r2 = m_iCursoredCol + 1, r3 = m_iCursoredRow;
                 // fXLambda and fYLambda are the cell width and height in screen units; x and y are
                 // the cursor offset inside the cell, built from the fractions ancml and ancmm.
-                float                   fXLambda = ancmi;
-                float                   fYLambda = ancmj;
-                float                   x = ancmi * ancml;
-                float                   y = ancmj * ancmm;
+                float                   fXLambda = m_fCursoredCellWidth;
+                float                   fYLambda = m_fCursoredCellHeight;
+                float                   x = m_fCursoredCellWidth * m_fColorInterpolationOffsetX;
+                float                   y = m_fCursoredCellHeight * m_fColorInterpolationOffsetY;
                                            
                 // The diagonal of the cell flips when exactly one axis is reversed, so the two
                 // triangle layouts are chosen by XOR of the reversal flags, not by either flag
                 // alone.
-                bool                    bColumnsRows = (amzcp.m_bReversed ^ amzcq.m_bReversed);
-                if (amzcp.m_bReversed)
+                bool                    bColumnsRows = (m_axisX.m_bReversed ^ m_axisY.m_bReversed);
+                if (m_axisX.m_bReversed)
                 {
-                    r0 = ancmg + 1;
-                    r2 = ancmg;
+                    r0 = m_iCursoredCol + 1;
+                    r2 = m_iCursoredCol;
                     // With a reversed X axis the in-cell fraction is measured from the other side,
                     // so it is mirrored as 1 - fraction.
-                    x = ancmi * (1 - ancml);
+                    x = m_fCursoredCellWidth * (1 - m_fColorInterpolationOffsetX);
                 }
-                if (amzcq.m_bReversed)
+                if (m_axisY.m_bReversed)
                 {
-                    r1 = ancmh;
-                    r3 = ancmh + 1;
-                    y = ancmj * (1 - ancmm);
+                    r1 = m_iCursoredRow;
+                    r3 = m_iCursoredRow + 1;
+                    y = m_fCursoredCellHeight * (1 - m_fColorInterpolationOffsetY);
                 }
                 // Clamp neighbour indices to the last grid index so the cell at the far edge
                 // reuses its own row or column instead of reading past the array.
@@ -723,8 +723,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // Value and colour are blended with the same weights, so the reported colour
                 // matches the interpolated value. Example: weights 0.5, 0.25, 0.25 over values 10,
                 // 20, 30 give 17.5.
-                ancme = dL0 * m_data[iX0, iY0].Value + dL1 * m_data[iX1, iY1].Value + dL2 * m_data[iX2, iY2].Value;
-                ancmf = dL0 * (ColorRD)m_data[iX0, iY0].Color + dL1 * (ColorRD)m_data[iX1, iY1].Color + dL2 * (ColorRD)m_data[iX2, iY2].Color;
+                m_dCursoredValue = dL0 * m_data[iX0, iY0].Value + dL1 * m_data[iX1, iY1].Value + dL2 * m_data[iX2, iY2].Value;
+                m_colorCursored = dL0 * (ColorRD)m_data[iX0, iY0].Color + dL1 * (ColorRD)m_data[iX1, iY1].Color + dL2 * (ColorRD)m_data[iX2, iY2].Color;
             }
         }
         #endregion // --- private methods ---
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // Surface picking needs the projected points in ancmd; pixel picking works from the
             // ranges alone.
-            if ((ancmd == null)  &&  !m_bPixelRendering)
+            if ((m_renderingPoints == null)  &&  !m_bPixelRendering)
             {
                 return ptResult;
             }
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // A negative view index means the cursor is outside every X view part, so no point is
             // reported and the result stays NaN.
-            int             iViewIndex = amzcp.anfiw(ptCursor.X);
+            int             iViewIndex = m_axisX.anfiw(ptCursor.X);
             if (iViewIndex < 0)
                 return ptResult;
 
@@ -766,12 +766,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // screen comparisons.
             ancos(viewPart, ref ptCursor);
 
-            RectangleRD     rc = viewPart.amzod;
+            RectangleRD     rc = viewPart.DrawRectangle;
 
             int         iSizeX = m_iSizeX;
             int         iSizeY = m_iSizeY;
-            bool            revX = amzcp.m_bReversed;
-            bool            revY = amzcq.m_bReversed;
+            bool            revX = m_axisX.m_bReversed;
+            bool            revY = m_axisY.m_bReversed;
             // ancmk records whether the value is to be interpolated inside the cell rather than
             // taken at the grid point.
             ancmk = !dataCursor.m_bSnapToNearestDataPoint;
@@ -779,10 +779,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (m_bPixelRendering)
             {
                 // Find the data point
-                float                   left = amzcp.anapc(m_dXMin, false, viewPart);
-                float                   right = amzcp.anapc(m_dXMax, false, viewPart);
-                float                   bottom = amzcq.anapc(m_dYMin);
-                float                   top = amzcq.anapc(m_dYMax);
+                float                   left = m_axisX.ValueToCoordNonDPI(m_dXMin, false, viewPart);
+                float                   right = m_axisX.ValueToCoordNonDPI(m_dXMax, false, viewPart);
+                float                   bottom = m_axisY.ValueToCoordNonDPI(m_dYMin);
+                float                   top = m_axisY.ValueToCoordNonDPI(m_dYMax);
 
                 // no chance for hits behind the picture
                 if ((left <= rc.X && right <= rc.X) || (rc.Right <= left && rc.Right <= right))
@@ -815,70 +815,70 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // Cell width in screen units and the cell under the cursor. Example: left 100,
                     // right 300, 10 columns gives 20 px cells; a cursor at 165 falls in cell 3
                     // with its centre at 170.
-                    ancmi = (left - right) / m_iSizeX;
-                    ancmg = (int)((left - ptCursor.X) * iSizeX / (left - right));
+                    m_fCursoredCellWidth = (left - right) / m_iSizeX;
+                    m_iCursoredCol = (int)((left - ptCursor.X) * iSizeX / (left - right));
                     // Clamped so a cursor exactly on the far edge or just outside still maps to
                     // the first or last cell.
-                    if (iSizeX <= ancmg) ancmg = iSizeX - 1;
-                    if (ancmg < 0) ancmg = 0;
+                    if (iSizeX <= m_iCursoredCol) m_iCursoredCol = iSizeX - 1;
+                    if (m_iCursoredCol < 0) m_iCursoredCol = 0;
 
-                    ptScreen.X = left - ancmi * ancmg + ancmi / 2;
+                    ptScreen.X = left - m_fCursoredCellWidth * m_iCursoredCol + m_fCursoredCellWidth / 2;
                 }
                 else
                 {
-                    ancmi = (right - left) / m_iSizeX;
-                    ancmg = (int)((ptCursor.X - left) * iSizeX / (right - left));
-                    if (iSizeX <= ancmg) ancmg = iSizeX - 1;
-                    if (ancmg < 0) ancmg = 0;
+                    m_fCursoredCellWidth = (right - left) / m_iSizeX;
+                    m_iCursoredCol = (int)((ptCursor.X - left) * iSizeX / (right - left));
+                    if (iSizeX <= m_iCursoredCol) m_iCursoredCol = iSizeX - 1;
+                    if (m_iCursoredCol < 0) m_iCursoredCol = 0;
 
-                    ptScreen.X = left + ancmi * ancmg + ancmi / 2;
+                    ptScreen.X = left + m_fCursoredCellWidth * m_iCursoredCol + m_fCursoredCellWidth / 2;
                 }
 
                 if (revY)
                 {
                     // Y grows downwards on screen, so with a non-reversed Y axis the cell index is
                     // counted from the bottom edge upwards.
-                    ancmj = (top - bottom) / m_iSizeY;
-                    ancmh = (int)((ptCursor.Y - bottom) * iSizeY / (top - bottom));
-                    if (iSizeY <= ancmh) ancmh = iSizeY - 1;
-                    if (ancmh < 0) ancmh = 0;
+                    m_fCursoredCellHeight = (top - bottom) / m_iSizeY;
+                    m_iCursoredRow = (int)((ptCursor.Y - bottom) * iSizeY / (top - bottom));
+                    if (iSizeY <= m_iCursoredRow) m_iCursoredRow = iSizeY - 1;
+                    if (m_iCursoredRow < 0) m_iCursoredRow = 0;
 
-                    ptScreen.Y = bottom + ancmj * ancmh + ancmj / 2;
+                    ptScreen.Y = bottom + m_fCursoredCellHeight * m_iCursoredRow + m_fCursoredCellHeight / 2;
                 }
                 else
                 {
-                    ancmj = (bottom - top) / m_iSizeY;
-                    ancmh = (int)((bottom - ptCursor.Y) * iSizeY / (bottom - top));
-                    if (iSizeY <= ancmh) ancmh = iSizeY - 1;
-                    if (ancmh < 0) ancmh = 0;
+                    m_fCursoredCellHeight = (bottom - top) / m_iSizeY;
+                    m_iCursoredRow = (int)((bottom - ptCursor.Y) * iSizeY / (bottom - top));
+                    if (iSizeY <= m_iCursoredRow) m_iCursoredRow = iSizeY - 1;
+                    if (m_iCursoredRow < 0) m_iCursoredRow = 0;
 
-                    ptScreen.Y = bottom - ancmj * ancmh - ancmj / 2;
+                    ptScreen.Y = bottom - m_fCursoredCellHeight * m_iCursoredRow - m_fCursoredCellHeight / 2;
                 }
 
-                if (ancmg == iSizeX)
+                if (m_iCursoredCol == iSizeX)
                 {
-                    ptScreen.X -= ancmi;
+                    ptScreen.X -= m_fCursoredCellWidth;
                 }
-                if (ancmh == iSizeY)
+                if (m_iCursoredRow == iSizeY)
                 {
-                    ptScreen.Y += ancmj;
+                    ptScreen.Y += m_fCursoredCellHeight;
                 }
 
                 if(dataCursor.m_bSnapToNearestDataPoint)
                 {
                     double x;
 
-                    amzcp.anfjc((int)ptScreen.X,  out x, false);
+                    m_axisX.CoordToValueNonDPI((int)ptScreen.X,  out x, false);
                     ptResult.X = x;
-                    amzcq.anfjc(ptScreen.Y, out x);
+                    m_axisY.CoordToValueNonDPI(ptScreen.Y, out x);
                     ptResult.Y = x;
                 }
                 else
                 {
                     double x;
-                    amzcp.anfjc((int)ptScreen.X, out x, false);
+                    m_axisX.CoordToValueNonDPI((int)ptScreen.X, out x, false);
                     ptResult.X = x;
-                    amzcq.anfjc(ptScreen.Y, out x);
+                    m_axisY.CoordToValueNonDPI(ptScreen.Y, out x);
                     ptResult.Y = x;
                 }
             }
@@ -887,10 +887,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 //
                 // visible part of the surface
                 //
-                float                   left = revX ? ancmd[iSizeX - 1][0].amsyz : ancmd[0][0].amsyz;
-                float                   right = revX ? ancmd[0][0].amsyz : ancmd[iSizeX - 1][0].amsyz;
-                float                   bottom = revY ? ancmd[0][0].amsza : ancmd[0][iSizeY - 1].amsza;
-                float                   top = revY ? ancmd[0][iSizeY - 1].amsza : ancmd[0][0].amsza;
+                float                   left = revX ? m_renderingPoints[iSizeX - 1][0].amsyz : m_renderingPoints[0][0].amsyz;
+                float                   right = revX ? m_renderingPoints[0][0].amsyz : m_renderingPoints[iSizeX - 1][0].amsyz;
+                float                   bottom = revY ? m_renderingPoints[0][0].amsza : m_renderingPoints[0][iSizeY - 1].amsza;
+                float                   top = revY ? m_renderingPoints[0][iSizeY - 1].amsza : m_renderingPoints[0][0].amsza;
 
                 // no chance for hits behind the picture
                 if ((left <= rc.X && right <= rc.X) || (rc.Right <= left && rc.Right <= right))
@@ -904,45 +904,45 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // Surface rendering places points on cell corners, so the span is divided by size
                 // - 1 intervals rather than size cells. Example: width 200 px and 11 points give
                 // 20 px intervals.
-                ancmg = revX ? (int)((right - ptCursor.X) * (iSizeX - 1) / (right - left)) : (int)((ptCursor.X - left) * (iSizeX - 1) / (right - left));
-                ancmh = revY ? (int)((ptCursor.Y - bottom) * (iSizeY - 1) / (top - bottom)) : (int)((top - ptCursor.Y) * (iSizeY - 1) / (top - bottom));
+                m_iCursoredCol = revX ? (int)((right - ptCursor.X) * (iSizeX - 1) / (right - left)) : (int)((ptCursor.X - left) * (iSizeX - 1) / (right - left));
+                m_iCursoredRow = revY ? (int)((ptCursor.Y - bottom) * (iSizeY - 1) / (top - bottom)) : (int)((top - ptCursor.Y) * (iSizeY - 1) / (top - bottom));
 
-                if (ancmg < 0) ancmg = 0;
-                if (ancmh < 0) ancmh = 0;
-                if (iSizeX <= ancmg) ancmg = iSizeX - 1;
-                if (iSizeY <= ancmh) ancmh = iSizeY - 1;
+                if (m_iCursoredCol < 0) m_iCursoredCol = 0;
+                if (m_iCursoredRow < 0) m_iCursoredRow = 0;
+                if (iSizeX <= m_iCursoredCol) m_iCursoredCol = iSizeX - 1;
+                if (iSizeY <= m_iCursoredRow) m_iCursoredRow = iSizeY - 1;
 
                 // Interval size between neighbouring grid points in screen units, needed below for
                 // the in-cell fractions.
-                ancmi = (right - left) / (m_iSizeX - 1);
-                ancmj = (top - bottom) / (m_iSizeY - 1);
+                m_fCursoredCellWidth = (right - left) / (m_iSizeX - 1);
+                m_fCursoredCellHeight = (top - bottom) / (m_iSizeY - 1);
 
                 double                  x, y;
                 if (revX)
                 {
-                    amzcp.anfjc((int)(right - ancmg * ancmi), out x, false);
+                    m_axisX.CoordToValueNonDPI((int)(right - m_iCursoredCol * m_fCursoredCellWidth), out x, false);
                 }
                 else
                 {
-                    amzcp.anfjc((int)(ancmg * ancmi + left), out x, false);
+                    m_axisX.CoordToValueNonDPI((int)(m_iCursoredCol * m_fCursoredCellWidth + left), out x, false);
                 }
                 if (revY)
                 {
-                    amzcq.anfjc(ancmh * ancmj - bottom, out y);
+                    m_axisY.CoordToValueNonDPI(m_iCursoredRow * m_fCursoredCellHeight - bottom, out y);
                 }
                 else
                 {
-                    amzcq.anfjc(top - ancmh * ancmj, out y);
+                    m_axisY.CoordToValueNonDPI(top - m_iCursoredRow * m_fCursoredCellHeight, out y);
                 }
 
-                ptScreen.X = amzcp.anapc(x, false, null);
-                ptScreen.Y = amzcq.anapc(y);
+                ptScreen.X = m_axisX.ValueToCoordNonDPI(x, false, null);
+                ptScreen.Y = m_axisY.ValueToCoordNonDPI(y);
 
                 if(dataCursor.m_bSnapToNearestDataPoint)
                 {
-                    amzcp.anfjc((int)ptScreen.X,  out x, false);
+                    m_axisX.CoordToValueNonDPI((int)ptScreen.X,  out x, false);
                     ptResult.X = x;
-                    amzcq.anfjc(ptScreen.Y, out x);
+                    m_axisY.CoordToValueNonDPI(ptScreen.Y, out x);
                     ptResult.Y = x;
                 }
                 else
@@ -952,19 +952,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         // Fraction of the way across the current interval, between 0 and 1.
                         // Example: 20 px intervals with the cursor 47 px from the edge give 7 / 20
                         // = 0.35.
-                        ancml = ((right - ptCursor.X) % ancmi) / ancmi;
+                        m_fColorInterpolationOffsetX = ((right - ptCursor.X) % m_fCursoredCellWidth) / m_fCursoredCellWidth;
                     }
                     else
                     {
-                        ancml = ((ptCursor.X - left) % ancmi) / ancmi;
+                        m_fColorInterpolationOffsetX = ((ptCursor.X - left) % m_fCursoredCellWidth) / m_fCursoredCellWidth;
                     }
                     if (revY)
                     {
-                        ancmm = ((ptCursor.Y - bottom) % ancmj) / ancmj;
+                        m_fColorInterpolationOffsetY = ((ptCursor.Y - bottom) % m_fCursoredCellHeight) / m_fCursoredCellHeight;
                     }
                     else
                     {
-                        ancmm = ((top - ptCursor.Y) % ancmj) / ancmj;
+                        m_fColorInterpolationOffsetY = ((top - ptCursor.Y) % m_fCursoredCellHeight) / m_fCursoredCellHeight;
                     }
 
                     // Now the picked point. 
@@ -980,9 +980,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     ptScreen.X = xx;
                     ptScreen.Y = yy;
 
-                    amzcp.anfjc((int)ptScreen.X, out x, false);
+                    m_axisX.CoordToValueNonDPI((int)ptScreen.X, out x, false);
                     ptResult.X = x;
-                    amzcq.anfjc(ptScreen.Y, out x);
+                    m_axisY.CoordToValueNonDPI(ptScreen.Y, out x);
                     ptResult.Y = x;
                 }
             }
@@ -1023,11 +1023,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 // Both view slots of ancdg are set so the primary and secondary views are both
                 // rebuilt.
-                intensitySeries.ancdg[0] = true;
-                intensitySeries.ancdg[1] = true;
-                intensitySeries.amxoy((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
+                intensitySeries.m_aHasPointsChangedSinceLastDrawdataUpdate[0] = true;
+                intensitySeries.m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
+                intensitySeries.InvalidateChart((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
             }
-            intensitySeries.amxoy((uint)WhyNotValidEvents.Refresh, null);
+            intensitySeries.InvalidateChart((uint)WhyNotValidEvents.Refresh, null);
         }
 
         internal static void OnRangeMinXChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1048,11 +1048,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     intensitySeries.UpdateDataPointCoordinates();
                 }
-                intensitySeries.ancdg[0] = true;
-                intensitySeries.ancdg[1] = true;
-                intensitySeries.amxoy((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
+                intensitySeries.m_aHasPointsChangedSinceLastDrawdataUpdate[0] = true;
+                intensitySeries.m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
+                intensitySeries.InvalidateChart((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
             }
-            intensitySeries.amxoy((uint)WhyNotValidEvents.Refresh, null);
+            intensitySeries.InvalidateChart((uint)WhyNotValidEvents.Refresh, null);
         }
 
         internal static void OnRangeMaxYChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1073,9 +1073,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     intensitySeries.UpdateDataPointCoordinates();
                 }
-                intensitySeries.amxoy((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
+                intensitySeries.InvalidateChart((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
             }
-            intensitySeries.amxoy((uint)WhyNotValidEvents.Refresh, null);
+            intensitySeries.InvalidateChart((uint)WhyNotValidEvents.Refresh, null);
         }
 
         internal static void OnRangeMinYChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1096,9 +1096,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     intensitySeries.UpdateDataPointCoordinates();
                 }
-                intensitySeries.amxoy((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
+                intensitySeries.InvalidateChart((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
             }
-            intensitySeries.amxoy((uint)WhyNotValidEvents.Refresh, null);
+            intensitySeries.InvalidateChart((uint)WhyNotValidEvents.Refresh, null);
         }
 
         internal static void OnPixelRenderingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1117,7 +1117,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             intensitySeries.ancnp = true;
             intensitySeries.m_bPixelRendering = newValue;
             intensitySeries.m_bPixelRenderingChanged = true;
-            intensitySeries.amxoy((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
+            intensitySeries.InvalidateChart((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
         }
 
         #endregion // --- dependency property handler ---

@@ -81,19 +81,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Sets the owner on this stencil and then on every area in both lists. The result is true
         /// if any one of those calls asks for a redraw.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool invalidate = base.anglb(owner);
+            bool invalidate = base.SetSubNodeOwners(owner);
             // m_owner becomes null when the new owner is not an intensity series.
             m_owner = this.m_oOwner as IntensitySeriesBase;
 
             if (m_listAdditiveStencilData != null)
             {
-                for (int i = m_listAdditiveStencilData.Count, j = 0; j < i; j++) invalidate |= m_listAdditiveStencilData[j].anglb(this);
+                for (int i = m_listAdditiveStencilData.Count, j = 0; j < i; j++) invalidate |= m_listAdditiveStencilData[j].SetSubNodeOwners(this);
             }
             if (m_listSubtractiveStencilData != null)
             {
-                for (int i = m_listSubtractiveStencilData.Count, j = 0; j < i; j++) invalidate |= m_listSubtractiveStencilData[j].anglb(this);
+                for (int i = m_listSubtractiveStencilData.Count, j = 0; j < i; j++) invalidate |= m_listSubtractiveStencilData[j].SetSubNodeOwners(this);
             }
 
             return invalidate;
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // so areas added to it later can reach this stencil.
                     newColl.m_oStencilAreaChild.Target = us;
                     newColl.Rebase();
-                    foreach (Maps.StencilArea a in newColl) a.anglb(us);
+                    foreach (Maps.StencilArea a in newColl) a.SetSubNodeOwners(us);
                 }
                 // A change from one list to another, or to or from null, always triggers a redraw.
                 // Setting the same instance again skips all of this, including the redraw.
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     newColl.m_oStencilAreaChild.Target = us;
                     newColl.Rebase();
-                    foreach (Maps.StencilArea a in newColl) a.anglb(us);
+                    foreach (Maps.StencilArea a in newColl) a.SetSubNodeOwners(us);
                 }
                 us.InternalInvalidate(0, null);
             }

@@ -1080,17 +1080,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// A change that comes from the data-breaking options makes the cached draw data invalid,
 		/// so it is freed before the change is passed on.
 		/// </summary>
-		internal override void angla(object sender, object member, uint modifyFlags, string strMember = "")
+		internal override void ChildPropertyChanged(object sender, object member, uint modifyFlags, string strMember = "")
 		{
 			if (member == m_dataBreaking)
 				FreeDrawData(false);
 
-			base.angla(sender, member, modifyFlags, strMember);
+			base.ChildPropertyChanged(sender, member, modifyFlags, strMember);
 		}
 
-		internal override bool anglb(IChartNodeInt sender)
+		internal override bool SetSubNodeOwners(IChartNodeInt sender)
 		{
-			bool changed = base.anglb(sender);
+			bool changed = base.SetSubNodeOwners(sender);
 
 			if (m_lineStyle == null)
 				CreateLineStyle();

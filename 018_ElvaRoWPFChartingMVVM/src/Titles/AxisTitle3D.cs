@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 		/// <summary>
 		/// Dependency property constructor.
 		/// </summary>
-		internal AxisTitle3D(IChartNode owner, taspf defaults)
+		internal AxisTitle3D(IChartNode owner, FontUsage defaults)
 			: base(owner, defaults)
         {
 			InitializeDefaults();
@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			// amypp fills both m_colorUI and amvlw; the property is then pushed from m_colorUI, so
 			// that field must be ready first.
-			ChartTools.amypp(ref m_colorUI, DefaultColors.amyst, ref amvlw);
+			ChartTools.SetColor(ref m_colorUI, DefaultColors.amyst, ref m_color);
 
 			// SetCurrentValue changes the effective value without replacing a local value or
 			// binding the user may set later.
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			// those see the converted values.
 			if (useDIP)
 			{
-				UserInteractiveObject.amzci(ref x, ref y);
+				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 			}
 
 			// When anbyg is nonzero, the point is rotated by anbyg degrees about the centre of
@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			// the centre stays 10 units from it.
 			if (anbyg != 0)
 			{
-				float fX_Middle = (anbzg.Left + anbzg.Right) / 2.0F;
-				float fY_Middle = (anbzg.Top + anbzg.Bottom) / 2.0F;
+				float fX_Middle = (m_rectDraw.Left + m_rectDraw.Right) / 2.0F;
+				float fY_Middle = (m_rectDraw.Top + m_rectDraw.Bottom) / 2.0F;
 				PointFloat point = MathRoutines.amvkw(new PointFloat(x - fX_Middle, y - fY_Middle), MathRoutines.DegreesAsRadians(anbyg));
 
 				// The casts truncate toward zero, so a rotated coordinate of 12.9 becomes 12.
@@ -128,9 +128,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			// An empty rectangle is never a hit. All four edges are inclusive, so a point on the
 			// border counts as over.
-			if (anbzg != RectangleRD.Empty
-			&&  anbzg.Left <= x && x <= anbzg.Right
-			&&  anbzg.Top <= y && y <= anbzg.Bottom)
+			if (m_rectDraw != RectangleRD.Empty
+			&&  m_rectDraw.Left <= x && x <= m_rectDraw.Right
+			&&  m_rectDraw.Top <= y && y <= m_rectDraw.Bottom)
 			{
 				return true;
 			}
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			// amzbs is set before amxoy runs; keep this order in all three callbacks.
 			it.amzbs = true;
 
-			it.amxoy();
+			it.InvalidateChart();
 		}
 		internal static void OnDistanceToAxisChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			it.amzbs = true;
 
-			it.amxoy();
+			it.InvalidateChart();
 		}
 		internal static void OnAllowUpsideDownChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			it.amzbs = true;
 
-			it.amxoy();
+			it.InvalidateChart();
 		}
 
 		/// <summary>

@@ -16,7 +16,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 		/// Inherited from base class.
 		/// </summary>
 		public AxisXTitle()
-			: this(null, taspf.amyvj)
+			: this(null, FontUsage.AxisXTitle)
 		{
 		}
 
@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 		/// Inherited from base class.
 		/// </summary>
 		public AxisXTitle(IChartNode owner)
-			: this(owner, taspf.amyvj)
+			: this(owner, FontUsage.AxisXTitle)
         {
 		}
 
@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 		/// Inherited from base class.
 		/// <para>Only constructor is public, rest are internal.</para>
 		/// </summary>
-		internal AxisXTitle(IChartNode owner, taspf defaults)
+		internal AxisXTitle(IChartNode owner, FontUsage defaults)
 			: base(owner, defaults)
         {
 			amwbd();
@@ -62,12 +62,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 				m_fontRef.Dispose();
 			}
 
-			amuxw = taspg.amwqd(taspf.amyvj);
-			m_fontRef = tasnc.amtqa(amuxw, this);
+			amuxw = DefaultFonts.Create(FontUsage.AxisXTitle);
+			m_fontRef = tasnc.ToPlatFont(amuxw, this);
 
 			// The shadow colour is derived from black with alpha 200 through amvqe and amwjl.
 			// amypp stores it in both m_shadow.m_colorUI and m_shadow.amvlw.
-			ChartTools.amypp(ref m_shadow.m_colorUI, tasnc.amwjl(amvlw.amvqe(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.amvlw);
+			ChartTools.SetColor(ref m_shadow.m_colorUI, tasnc.amwjl(m_color.amvqe(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
 			m_shadow.m_style = TextShadowStyle.DropShadow;
 			// The offset fields are set directly here, and amymx is called later after the other
 			// shadow values have been pushed.
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			base.SetCurrentValue(TitleBase.ColorProperty, m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
-			m_shadow.m_offset.amymx();
+			m_shadow.m_offset.UpdateDPValues();
 			base.SetCurrentValue(TitleBase.VisibleProperty, m_bVisible);
 			base.SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);
 			base.SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			it.m_enumVertAlign = newValue;
 
-			it.amxoy();
+			it.InvalidateChart();
 		}
 		internal static void OnHorizontalAlignChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			it.m_enumHorizAlign = newValue;
 
-			it.amxoy();
+			it.InvalidateChart();
 		}
 
 		/// <summary>

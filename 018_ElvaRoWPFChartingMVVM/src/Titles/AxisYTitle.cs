@@ -16,14 +16,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 		/// Inherited from base class.
 		/// </summary>
 		public AxisYTitle()
-			: this(null, taspf.amyvl)
+			: this(null, FontUsage.AxisYTitle)
         {
 		}
 		/// <summary>
 		/// Inherited from base class.
 		/// </summary>
 		public AxisYTitle(IChartNode owner)
-			: this(owner, taspf.amyvl)
+			: this(owner, FontUsage.AxisYTitle)
         {
 		}
 
@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 		/// Inherited from base class.
 		/// <para>Only constructor is public, rest are internal.</para>
 		/// </summary>
-		internal AxisYTitle(IChartNode owner, taspf defaults)
+		internal AxisYTitle(IChartNode owner, FontUsage defaults)
 			: base(owner, defaults)
         {
 			anbyj();
@@ -55,12 +55,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 				m_fontRef.Dispose();
 			}
 
-			amuxw = taspg.amwqd(taspf.amyvl);
-			m_fontRef = tasnc.amtqa(amuxw, this);
+			amuxw = DefaultFonts.Create(FontUsage.AxisYTitle);
+			m_fontRef = tasnc.ToPlatFont(amuxw, this);
 
 			// This is the same shadow colour derivation as the X title: black with alpha 200,
 			// passed through amvqe with 90.
-			ChartTools.amypp(ref m_shadow.m_colorUI, tasnc.amwjl(amvlw.amvqe(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.amvlw);
+			ChartTools.SetColor(ref m_shadow.m_colorUI, tasnc.amwjl(m_color.amvqe(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
 			m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_shadow.m_offset.m_iX = 1;
 			m_shadow.m_offset.m_iY = 1;
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			base.SetCurrentValue(TitleBase.ColorProperty, m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
-			m_shadow.m_offset.amymx();
+			m_shadow.m_offset.UpdateDPValues();
 			base.SetCurrentValue(DistanceToAxisProperty, m_iDistanceFromAxis);
 			base.SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
 			base.SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			it.m_enumVertAlign = newValue;
 
-			it.amxoy();
+			it.InvalidateChart();
 		}
 		internal static void OnHorizontalAlignChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			it.m_enumHorizAlign = newValue;
 
-			it.amxoy();
+			it.InvalidateChart();
 		}
 
 		/// <summary>

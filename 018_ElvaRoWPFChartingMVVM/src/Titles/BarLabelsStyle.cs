@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 		private void InitializeDefaults()
 		{
 			// amypq fills amvlw and m_colorUI; the colour property below is pushed from amvlw.
-			ChartTools.amypq(ref amvlw, ColorRD.White, ref m_colorUI);
+			ChartTools.SetColorRD(ref m_color, ColorRD.White, ref m_colorUI);
 
 			// The default angle is 90, the same as the Y-axis title.
 			m_dAngle = 90;
@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			// is null.
 			CreateOffset();
 
-			base.SetCurrentValue(TitleBase.ColorProperty, tasnc.amwjl(amvlw));
+			base.SetCurrentValue(TitleBase.ColorProperty, tasnc.amwjl(m_color));
 			base.SetCurrentValue(AngleProperty, m_dAngle);
 		}
 
@@ -97,8 +97,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 				m_fontRef.Dispose();
 			}
 
-			amuxw = taspg.amwqd(taspf.amyvn);
-			m_fontRef = tasnc.amtqa(amuxw, this);
+			amuxw = DefaultFonts.Create(FontUsage.amyvn);
+			m_fontRef = tasnc.ToPlatFont(amuxw, this);
 
 			base.SetCurrentValue(TitleBase.FontProperty, m_fontRef);
 		}
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			// kept: a fresh (0, 0) offset replaces it.
 			if (m_offset != null)
 			{
-				m_offset.anglb(this);
+				m_offset.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -152,14 +152,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 		/// <summary>
 		/// Inherited from base class.
 		/// </summary>
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
 			// The result is true when either the base or the offset reports true for anglb.
-			bool rv = base.anglb(owner);
+			bool rv = base.SetSubNodeOwners(owner);
 
 			if (m_offset != null)
 			{
-				rv |= m_offset.anglb(this);
+				rv |= m_offset.SetSubNodeOwners(this);
 			}
 
 			return rv;
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			it.m_enumVertAlign = newValue;
 
-			it.amxoy();
+			it.InvalidateChart();
 		}
 		internal static void OnHorizAlignChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			it.m_enumHorizAlign = newValue;
 
-			it.amxoy();
+			it.InvalidateChart();
 		}
 		internal static void OnOutsideChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			it.m_bOutside = newValue;
 
-			it.amxoy();
+			it.InvalidateChart();
 		}
 		internal static void OnOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			// after this call.
 			it.SetOffset(newValue);
 
-			it.amxoy();
+			it.InvalidateChart();
 		}
 		internal static void OnDistanceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
 			it.m_iDistance = newValue;
 
-			it.amxoy();
+			it.InvalidateChart();
 		}
 
 		/// <summary>

@@ -244,9 +244,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         }
 
         //Query changes
-        internal override bool anglb(IChartNodeInt sender)
+        internal override bool SetSubNodeOwners(IChartNodeInt sender)
         {
-            bool b = base.anglb(sender);
+            bool b = base.SetSubNodeOwners(sender);
 
             // A null border marks an element whose parts were cleared, as Dispose does. Both parts
             // are rebuilt and a change is reported.
@@ -259,9 +259,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             {
                 // |= does not short-circuit, so every child is still processed after an earlier
                 // one reports a change.
-                b |= m_border.anglb(this);
+                b |= m_border.SetSubNodeOwners(this);
                 if (m_fill != null)
-                    b |= m_fill.anglb(this);
+                    b |= m_fill.SetSubNodeOwners(this);
             }
             return b;
         }

@@ -162,13 +162,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         }
 
         //Query changes
-        internal override bool anglb(IChartNodeInt sender)
+        internal override bool SetSubNodeOwners(IChartNodeInt sender)
         {
-            bool b = base.anglb(sender);
+            bool b = base.SetSubNodeOwners(sender);
             // Offset changes count toward the result in addition to the fill and border changes
             // from the base.
             if (m_offset != null)
-                b |= m_offset.anglb(this);
+                b |= m_offset.SetSubNodeOwners(this);
             return b;
         }
         #endregion

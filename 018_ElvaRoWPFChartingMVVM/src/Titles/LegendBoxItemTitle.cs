@@ -159,9 +159,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         }
 
         //Query changes
-        internal override bool anglb(IChartNodeInt sender)
+        internal override bool SetSubNodeOwners(IChartNodeInt sender)
         {
-            bool b = base.anglb(sender);
+            bool b = base.SetSubNodeOwners(sender);
 
             // A null m_fontUI triggers a full rebuild, including a new m_titleInternal, and forces
             // a change.
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             }
 
             if (m_fontRef != null)
-                b |= m_fontRef.anglb(this);
+                b |= m_fontRef.SetSubNodeOwners(this);
 
             return b;
         }

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         private void InitializeClass()
         {
             // Basics
-            amvlw = ColorRD.White;
+            m_color = ColorRD.White;
             m_dAngle = 0;
             CreateOfList();
         }
@@ -95,8 +95,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             if(m_fontRef != null)
                 m_fontRef.Dispose();
-            amuxw = taspg.amwqd(taspf.amyvv);
-            m_fontRef = tasnc.amtqa(amuxw, this);
+            amuxw = DefaultFonts.Create(FontUsage.amyvv);
+            m_fontRef = tasnc.ToPlatFont(amuxw, this);
         }
         #endregion --- [CreateFont] ---
         
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 m_enumVertAlign = value;
                 // There is no equality check here, so assigning the current value still calls
                 // angla.
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
         /// <summary>
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             set
             {
                 m_enumHorizAlign = value;
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -168,10 +168,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 // Null is never kept: a fresh (0,0) offset takes its place, so Offset does not
                 // read back as null after a set.
                 if(m_offset != null)
-                    m_offset.anglb(this);
+                    m_offset.SetSubNodeOwners(this);
                 else
                     CreateOfList();
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             set
             {
                 m_iDistance = value;
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             set
             {
                 m_bCutOnEdges = value;
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
         
@@ -217,14 +217,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
         #region --- [XML Load/Save] ---
 
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             // Results are OR-ed, so a change reported by the base or by the offset makes the whole
             // call report a layout change.
-            bool chartLayoutChanged = base.anglb(owner);
+            bool chartLayoutChanged = base.SetSubNodeOwners(owner);
 
             if (m_offset != null)
-                chartLayoutChanged |= m_offset.anglb(this);
+                chartLayoutChanged |= m_offset.SetSubNodeOwners(this);
 
             return chartLayoutChanged;
         }

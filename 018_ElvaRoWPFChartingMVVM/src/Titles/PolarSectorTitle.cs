@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// Create sector title with given owner.
         /// </summary>
         /// <param name="owner">Title owner.</param>
-        public PolarSectorTitle(IChartNode owner) : this(owner, taspf.amyvp) { }
+        public PolarSectorTitle(IChartNode owner) : this(owner, FontUsage.amyvp) { }
         #endregion --- [public MEMBER VARIABLES] ---
 
         #region --- [internal MEMBER VARIABLES] ---
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// Both public constructors end up here. The parameterless one passes a null owner, and
         /// both pass taspf.amyvp as font info.
         /// </summary>
-        internal PolarSectorTitle(IChartNode owner, taspf fiFontInfo) : base(owner, fiFontInfo)
+        internal PolarSectorTitle(IChartNode owner, FontUsage fiFontInfo) : base(owner, fiFontInfo)
         {
             InitializeClass();
         }
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // A null value is replaced by a new (0,0) offset, so the property does not stay null
             // after a change.
             if (m_pointOffset != null)
-                m_pointOffset.anglb(this);
+                m_pointOffset.SetSubNodeOwners(this);
             else
                 CreateOfList();
         }
@@ -149,13 +149,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
         #region --- [XML Load/Save] ---
 
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             bool chartLayoutChanged;
 
-            chartLayoutChanged = base.anglb(owner);
+            chartLayoutChanged = base.SetSubNodeOwners(owner);
             if (m_pointOffset != null)
-                chartLayoutChanged |= m_pointOffset.anglb(this);
+                chartLayoutChanged |= m_pointOffset.SetSubNodeOwners(this);
 
             return chartLayoutChanged;
         }
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 return;
 
             g.SetOffset(nextValue);
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnRadialOffsetPercentageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 return;
 
             g.m_iRadialOffsetPercentage = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
         #endregion
 

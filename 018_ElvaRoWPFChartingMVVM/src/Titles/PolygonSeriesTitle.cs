@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// <summary>
         /// Uses taspf.amyvy, the same font info that CreateFont passes to taspg.amwqd.
         /// </summary>
-        public PolygonSeriesTitle(IChartNode owner) : base(owner, taspf.amyvy)
+        public PolygonSeriesTitle(IChartNode owner) : base(owner, FontUsage.amyvy)
         {
             InitializeClass();
         }
@@ -120,8 +120,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         [System.Runtime.Serialization.OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            amvlw = tasnc.amwga(m_colorUI);
-            amuxw = tasnc.amwjm(m_fontRef);
+            m_color = tasnc.ToColorRD(m_colorUI);
+            amuxw = tasnc.ToSharedFont(m_fontRef);
         }
         #endregion --- [Serialization] ---
         /// <summary>
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_bVisible = false;
             m_strTitleText = tastd.anfys(57239);
             m_dAngle = 0;
-            ChartTools.amypq(ref amvlw, ColorRD.Red, ref m_colorUI);
+            ChartTools.SetColorRD(ref m_color, ColorRD.Red, ref m_colorUI);
             CreateOfList();
 
             // Set DP values after the base has been created
@@ -176,8 +176,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             if (m_fontRef != null)
                 m_fontRef.Dispose();
-            amuxw = taspg.amwqd(taspf.amyvy);
-            m_fontRef = tasnc.amtqa(amuxw, this);
+            amuxw = DefaultFonts.Create(FontUsage.amyvy);
+            m_fontRef = tasnc.ToPlatFont(amuxw, this);
             SetCurrentValue(TitleBase.FontProperty, m_fontRef);
         }
 
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             base.CreateShadow();
             // The shadow color is black at alpha 200 out of 255, about 78 percent opaque. The
             // offset is set to 1 on both X and Y.
-            ChartTools.amypq(ref m_shadow.amvlw, ColorRD.FromArgb(200, ColorRD.Black), ref m_shadow.m_colorUI);
+            ChartTools.SetColorRD(ref m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_shadow.m_colorUI);
             m_shadow.m_style = TextShadowStyle.DropShadow;
             m_shadow.m_offset.m_iX = 1;
             m_shadow.m_offset.m_iY = 1;
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 m_offset.Dispose();
             m_offset = offset;
             if (m_offset != null)
-                m_offset.anglb(this);
+                m_offset.SetSubNodeOwners(this);
             else
                 CreateOfList();
         }
@@ -325,30 +325,30 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             {
                 anbyn = 0;
                 anbyo = 0;
-                amzbz = 0;
-                amzca = 0;
+                m_iMouseMoveOffsetFromDownX = 0;
+                m_iMouseMoveOffsetFromDownY = 0;
 
                 // The centre is computed in float and truncated toward zero. For example, X 10 and
                 // Width 31 give 10 + 15.5 = 25.5, which is stored as 25.
-                amzbv = (int)(anbzg.X + anbzg.Width / 2f);
-                amzbw = (int)(anbzg.Y + anbzg.Height / 2f);
-                amzbx = amzbv;
+                m_iMouseDownX = (int)(m_rectDraw.X + m_rectDraw.Width / 2f);
+                amzbw = (int)(m_rectDraw.Y + m_rectDraw.Height / 2f);
+                amzbx = m_iMouseDownX;
                 amzby = amzbw;
 
                 // Recomputes the same centre with the same truncation, so the drag position and
                 // amzbv/amzbw agree.
-                SetItemDragPosition((int)(anbzg.X + anbzg.Width / 2f), (int)(anbzg.Y + anbzg.Height / 2f), false);
+                SetItemDragPosition((int)(m_rectDraw.X + m_rectDraw.Width / 2f), (int)(m_rectDraw.Y + m_rectDraw.Height / 2f), false);
             }
             else
             {
-                amzco = false;
-                amzcn = new PointDouble2D(Double.NaN, Double.NaN);
+                m_bDraggedByUser = false;
+                m_pointMouseMoveValuePosition = new PointDouble2D(Double.NaN, Double.NaN);
             }
         }
         #endregion --- [Public PROPERTIES] ---
 
         #region --- [XML Load/Save] ---
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             // Any exception makes the method report no layout change instead of propagating.
             // Unlike the other titles, this one also passes m_fontRef through anglb.
@@ -356,11 +356,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             {
                 bool chartLayoutChanged;
 
-                chartLayoutChanged = base.anglb(owner);
+                chartLayoutChanged = base.SetSubNodeOwners(owner);
                 if (m_offset != null)
-                    chartLayoutChanged |= m_offset.anglb(this);
+                    chartLayoutChanged |= m_offset.SetSubNodeOwners(this);
                 if (m_fontRef != null)
-                    chartLayoutChanged |= m_fontRef.anglb(this);
+                    chartLayoutChanged |= m_fontRef.SetSubNodeOwners(this);
 
                 return chartLayoutChanged;
             }
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 return;
 
             g.m_enumVertAlign = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnHorizontalAlignChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 return;
 
             g.m_enumHorizAlign = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 return;
 
             g.SetOffset(nextValue);
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnLimitInsideGraphMarginsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 return;
 
             g.m_bLimitInsideGraphMargins = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
         internal static void OnAutoPlacementChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
             g.m_bAutoPlacement = nextValue;
             // This handler passes 1 to amxoy, where every other handler in this class passes 0.
-            g.amxoy(1, null);
+            g.InvalidateChart(1, null);
         }
 
         internal static void OnLockAutoPositionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
             // The position state is updated before amxoy, so the following call sees it.
             g.SetLockAutoPosition(nextValue);
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
         #endregion
 

@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
         }
 
-        internal RoundAxisTitle(IChartNode owner, taspf fiFontInfo) : base(owner, fiFontInfo)
+        internal RoundAxisTitle(IChartNode owner, FontUsage fiFontInfo) : base(owner, fiFontInfo)
         {
         }
 
@@ -104,19 +104,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // With useDIP, the coordinates are converted by UserInteractiveObject.amzci before any
             // other step.
             if(useDIP)
-                UserInteractiveObject.amzci(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 
             if (m_dDrawAngle != 0)
             {
                 // The centre is kept as a float. For example, Left 0 and Right 101 give 50.5.
-                float cx = (anbzg.Left + anbzg.Right) / 2f, cy = (anbzg.Top + anbzg.Bottom) / 2f;
+                float cx = (m_rectDraw.Left + m_rectDraw.Right) / 2f, cy = (m_rectDraw.Top + m_rectDraw.Bottom) / 2f;
                 PointFloat p = MathRoutines.amvkw(new PointFloat(x - cx, y - cy), MathRoutines.DegreesAsRadians(m_dDrawAngle));
                 // The casts truncate toward zero, so a rotated coordinate of 12.9 is tested as 12.
                 x = (int)(p.X + cx);
                 y = (int)(p.Y + cy);
             }
             // An empty rectangle never matches, even for a point on its bounds.
-            if (anbzg != RectangleRD.Empty && anbzg.Left <= x && x <= anbzg.Right && anbzg.Top <= y && y <= anbzg.Bottom)
+            if (m_rectDraw != RectangleRD.Empty && m_rectDraw.Left <= x && x <= m_rectDraw.Right && m_rectDraw.Top <= y && y <= m_rectDraw.Bottom)
                 return true;
             
             return false;
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 return;
 
             g.m_enumVertAlign = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnDistanceToAxisChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 return;
 
             g.m_iDistanceFromAxis = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnRadialOffsetPercentageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 return;
 
             g.m_iRadialOffsetPercentage = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
 
         internal static void OnRadialOffsetPixelsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 return;
 
             g.m_iRadialOffsetPixels = nextValue;
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
         #endregion
 

@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// Create series title with given owner.
         /// </summary>
         /// <param name="owner">Title owner.</param>
-        public RoundSeriesTitle(IChartNode owner) : this(owner, taspf.amyvq) { }
+        public RoundSeriesTitle(IChartNode owner) : this(owner, FontUsage.amyvq) { }
         #endregion --- [public MEMBER VARIABLES] ---
 
         #region --- [internal MEMBER VARIABLES] ---
@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// <summary>
         /// Both public constructors end up here, using taspf.amyvq as font info.
         /// </summary>
-        internal RoundSeriesTitle(IChartNode owner, taspf fiFontInfo) : base(owner, fiFontInfo)
+        internal RoundSeriesTitle(IChartNode owner, FontUsage fiFontInfo) : base(owner, fiFontInfo)
         {
             InitializeClass();
         }
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_pointOffset = offset;
             // Null is replaced by a fresh (0,0) offset, so the property does not stay null.
             if (m_pointOffset != null)
-                m_pointOffset.anglb(this);
+                m_pointOffset.SetSubNodeOwners(this);
             else
                 CreateOfList();
         }
@@ -111,13 +111,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
         #region --- [XML Load/Save] ---
 
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             bool chartLayoutChanged;
 
-            chartLayoutChanged = base.anglb(owner);
+            chartLayoutChanged = base.SetSubNodeOwners(owner);
             if (m_pointOffset != null)
-                chartLayoutChanged |= m_pointOffset.anglb(this);
+                chartLayoutChanged |= m_pointOffset.SetSubNodeOwners(this);
 
             return chartLayoutChanged;
         }
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 return;
 
             g.SetOffset(nextValue);
-            g.amxoy(0, null);
+            g.InvalidateChart(0, null);
         }
         #endregion
 

@@ -33,12 +33,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         #region Construction
         /// <summary> Constructor. </summary>
         public SeriesTitle()
-            : this(null, ConstructionArgs.amyvo)
+            : this(null, ConstructionArgs.SeriesTitle)
         {
         }
         /// <summary> Constructor. </summary>
         public SeriesTitle(IChartNode owner)
-            : this(owner, ConstructionArgs.amyvo)
+            : this(owner, ConstructionArgs.SeriesTitle)
         {
         }
         /// <summary> Constructor. </summary>
@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             // amvlw is rebuilt from the deserialized m_colorUI, matching how both are set together
             // in InitializeMembers.
-            amvlw = m_colorUI.amwga();
+            m_color = m_colorUI.ToColorRD();
         }
         private void InitializeMembers()
         {
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_strTitleText = "New Title";
             m_dAngle = 0;
             // amvlw and m_colorUI are both set here by reference from the same red color.
-            ChartTools.amypq(ref amvlw, ColorRD.Red, ref m_colorUI);
+            ChartTools.SetColorRD(ref m_color, ColorRD.Red, ref m_colorUI);
             m_enumHorizAlign = AlignmentHorizontal.Left;
             m_enumVertAlign = AlignmentVertical.Center;
             CreateOffset();
@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             SetCurrentValue(VisibleProperty, m_bVisible);
             SetCurrentValue(TextProperty, m_strTitleText);
             SetCurrentValue(AngleProperty, m_dAngle);
-            SetCurrentValue(ColorProperty, amvlw.amwjl());
+            SetCurrentValue(ColorProperty, m_color.amwjl());
             SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
             SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);
         }
@@ -107,8 +107,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             base.CreateShadow();
             // The shadow is semi-transparent black, with alpha 200 out of 255.
-            ChartTools.amypq(
-                ref m_shadow.amvlw,
+            ChartTools.SetColorRD(
+                ref m_shadow.m_color,
                 ColorRD.FromArgb(200, ColorRD.Black),
                 ref m_shadow.m_colorUI);
             m_shadow.m_style = TextShadowStyle.DropShadow;
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_shadow.m_offset.m_iY = 1;
             // Each field set above is mirrored into its dependency property so that the property
             // getters report the same values.
-            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.amvlw.amwjl());
+            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_color.amwjl());
             m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_shadow.m_offset.m_iX);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_shadow.m_offset.m_iY);
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (m_offset != null)
             {
                 // The new offset is attached to this title as its parent.
-                m_offset.anglb(this);
+                m_offset.SetSubNodeOwners(this);
             }
             else
             {
@@ -154,44 +154,44 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 {
                     anbyn = 0;
                     anbyo = 0;
-                    amzbz = 0;
-                    amzca = 0;
+                    m_iMouseMoveOffsetFromDownX = 0;
+                    m_iMouseMoveOffsetFromDownY = 0;
                     // The horizontal centre is shifted one pixel right and truncated by the int
                     // cast. For X 100 and Width 50 this gives 100 + 1 + 25 = 126.
-                    amzbv = (int)(anbzj.X + 1 + anbzj.Width / 2);
+                    m_iMouseDownX = (int)(anbzj.X + 1 + anbzj.Width / 2);
                     amzbw = (int)(anbzj.Y + anbzj.Height / 2);
                     double y = anbzj.Y + anbzj.Height / 2;
                     // This replaces the truncated value from the line above with a rounded one, so
                     // amzbw, and amzby copied from it, hold the rounded centre. For X 100, Width
                     // 50, Y 20 and Height 16 the locked point is (126, 28).
                     amzbw = (int)Math.Round(y);
-                    amzbx = amzbv;
+                    amzbx = m_iMouseDownX;
                     amzby = amzbw;
                     // The screen centre is turned into axis values only for XY series. Other
                     // owners leave anbyp unchanged.
-                    if (amynb is SeriesBaseXY)
+                    if (m_owner is SeriesBaseXY)
                     {
-                        SeriesBaseXY series = amynb as SeriesBaseXY;
+                        SeriesBaseXY series = m_owner as SeriesBaseXY;
                         double x2 = 0;
                         double y2 = 0;
                         // The series' own X axis is used first. Without one, the first X axis of
                         // the view is used, but only when amtbt.amwhn(false) holds and the view
                         // has at least one X axis. If neither applies, x2 stays 0.
-                        if (series.amzcp != null)
+                        if (series.m_axisX != null)
                         {
-                            series.amzcp.CoordToValue(amzbv, out x2, false, false);
+                            series.m_axisX.CoordToValue(m_iMouseDownX, out x2, false, false);
                         }
-                        else if (m_chart.amwhn(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listXAxes != null && m_chart.m_viewXY.m_listXAxes.Count > 0)
+                        else if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listXAxes != null && m_chart.m_viewXY.m_listXAxes.Count > 0)
                         {
-                            m_chart.m_viewXY.m_listXAxes[0].CoordToValue(amzbv, out x2, false, false);
+                            m_chart.m_viewXY.m_listXAxes[0].CoordToValue(m_iMouseDownX, out x2, false, false);
                         }
                         // The same fallback applies to Y: the series axis first, then the view's
                         // first Y axis, otherwise 0.
-                        if (series.amzcq != null)
+                        if (series.m_axisY != null)
                         {
-                            series.amzcq.CoordToValue(amzbw, out y2, false);
+                            series.m_axisY.CoordToValue(amzbw, out y2, false);
                         }
-                        else if (m_chart.amwhn(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listYAxes != null && m_chart.m_viewXY.m_listYAxes.Count > 0)
+                        else if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listYAxes != null && m_chart.m_viewXY.m_listYAxes.Count > 0)
                         {
                             m_chart.m_viewXY.m_listYAxes[0].CoordToValue(amzbw, out y2, false);
                         }
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             {
                 // Unlocking clears amzco and marks the locked data point as unset with NaN in both
                 // coordinates.
-                amzco = false;
+                m_bDraggedByUser = false;
                 anbyp = new PointDouble(double.NaN, double.NaN);
             }
         }
@@ -214,51 +214,51 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // not an XY series, the exception is thrown after the base has already applied the
             // move.
             base.SetItemDragPosition(x, y, FinalPosition);
-            amzco = true;
-            if (amynb is SeriesBaseXY)
+            m_bDraggedByUser = true;
+            if (m_owner is SeriesBaseXY)
             {
-                SeriesBaseXY series = amynb as SeriesBaseXY;
+                SeriesBaseXY series = m_owner as SeriesBaseXY;
                 double x2 = 0;
                 double y2 = 0;
-                if (series.amzcp != null)
+                if (series.m_axisX != null)
                 {
                     // The screen position passed in, not the base's result, is converted to axis
                     // values using the same axis fallback as SetLockAutoPosition. An axis that
                     // cannot be found leaves its value at 0.
-                    series.amzcp.CoordToValue(x, out x2, false, false);
+                    series.m_axisX.CoordToValue(x, out x2, false, false);
                 }
-                else if (m_chart.amwhn(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listXAxes != null && m_chart.m_viewXY.m_listXAxes.Count > 0)
+                else if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listXAxes != null && m_chart.m_viewXY.m_listXAxes.Count > 0)
                 {
                     m_chart.m_viewXY.m_listXAxes[0].CoordToValue(x, out x2, false, false);
                 }
-                if (series.amzcq != null)
+                if (series.m_axisY != null)
                 {
-                    series.amzcq.CoordToValue(y, out y2, false);
+                    series.m_axisY.CoordToValue(y, out y2, false);
                 }
-                else if (m_chart.amwhn(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listYAxes != null && m_chart.m_viewXY.m_listYAxes.Count > 0)
+                else if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null && m_chart.m_viewXY.m_listYAxes != null && m_chart.m_viewXY.m_listYAxes.Count > 0)
                 {
                     m_chart.m_viewXY.m_listYAxes[0].CoordToValue(y, out y2, false);
                 }
-                amzcn = new PointDouble2D(x2, y2);
+                m_pointMouseMoveValuePosition = new PointDouble2D(x2, y2);
             }
             else
             {
                 // Dragging a title is supported only when its owner is a SeriesBaseXY.
-                throw new Exception("Type of m_owner is not SeriesBaseXY: " + amynb.ToString());
+                throw new Exception("Type of m_owner is not SeriesBaseXY: " + m_owner.ToString());
             }
         }
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
             // The non-short-circuiting |= makes sure every child is re-parented even after an
             // earlier one has reported a change.
-            bool bVisibilityChanged = base.anglb(parent);
+            bool bVisibilityChanged = base.SetSubNodeOwners(parent);
             if (m_offset != null)
             {
-                bVisibilityChanged |= m_offset.anglb(this);
+                bVisibilityChanged |= m_offset.SetSubNodeOwners(this);
             }
             if (m_fontRef != null)
             {
-                bVisibilityChanged |= m_fontRef.anglb(this);
+                bVisibilityChanged |= m_fontRef.SetSubNodeOwners(this);
             }
             return bVisibilityChanged;
         }
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             {
                 o.m_enumVertAlign = NewValue;
                 // The display is refreshed only after the field has changed.
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         internal static void OnHorizontalAlignChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (o.m_enumHorizAlign != NewValue)
             {
                 o.m_enumHorizAlign = NewValue;
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         internal static void OnOffsetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (o.m_offset != NewValue)
             {
                 o.SetOffset(NewValue);
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         internal static void OnLimitInsideGraphMarginsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (o.m_bLimitInsideGraphMargins != NewValue)
             {
                 o.m_bLimitInsideGraphMargins = NewValue;
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         internal static void OnAutoPlacementChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (o.m_bAutoPlacement != NewValue)
             {
                 o.m_bAutoPlacement = NewValue;
-                o.amxoy(1, null);
+                o.InvalidateChart(1, null);
             }
         }
         internal static void OnLockAutoPositionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 // The lock state is captured or cleared before the refresh, so the refresh sees
                 // the updated anbyp.
                 o.SetLockAutoPosition(NewValue);
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         #endregion
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         }
         /// <summary> Constructor. </summary>
         public SeriesTitle3D(IChartNode owner)
-            : this(owner, ConstructionArgs.amyvo)
+            : this(owner, ConstructionArgs.SeriesTitle)
         {
         }
         /// <summary> Constructor. </summary>
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_worldOffset = value;
             if (m_worldOffset != null)
             {
-                m_worldOffset.anglb(this);
+                m_worldOffset.SetSubNodeOwners(this);
             }
             else
             {
@@ -552,9 +552,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 CreateWorldOffset();
             }
         }
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            bool bVisibilityChanged = base.anglb(parent);
+            bool bVisibilityChanged = base.SetSubNodeOwners(parent);
             // A missing world offset is recreated at the origin and reported as a change. Unlike
             // CreateWorldOffset, this does not write the new point into WorldOffsetProperty.
             if (m_worldOffset == null)
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             {
                 // An existing world offset is re-parented to this title, and any change it reports
                 // is merged in.
-                bVisibilityChanged |= m_worldOffset.anglb(this);
+                bVisibilityChanged |= m_worldOffset.SetSubNodeOwners(this);
             }
             return bVisibilityChanged;
         }
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (o.m_worldOffset != NewValue)
             {
                 o.SetWorldOffset(NewValue);
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         #endregion
@@ -683,7 +683,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_worldOffset = value;
             if (m_worldOffset != null)
             {
-                m_worldOffset.anglb(this);
+                m_worldOffset.SetSubNodeOwners(this);
             }
             else
             {
@@ -691,9 +691,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 CreateWorldOffset();
             }
         }
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            bool bVisibilityChanged = base.anglb(parent);
+            bool bVisibilityChanged = base.SetSubNodeOwners(parent);
             // A missing world offset is recreated at the origin and reported as a change. This
             // does not write the new point into WorldOffsetProperty.
             if (m_worldOffset == null)
@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             }
             else
             {
-                bVisibilityChanged |= m_worldOffset.anglb(this);
+                bVisibilityChanged |= m_worldOffset.SetSubNodeOwners(this);
             }
             return bVisibilityChanged;
         }
@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (o.m_worldOffset != NewValue)
             {
                 o.SetWorldOffset(NewValue);
-                o.amxoy(0, null);
+                o.InvalidateChart(0, null);
             }
         }
         #endregion

@@ -276,9 +276,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// <summary>
         /// Adjusts title color, font.
         /// </summary>
-        internal override bool anglb(IChartNodeInt node)
+        internal override bool SetSubNodeOwners(IChartNodeInt node)
         {
-            bool modified = base.anglb(node);
+            bool modified = base.SetSubNodeOwners(node);
             // Without a shadow the object is rebuilt in full and reported as modified. When the
             // shadow's mtcbd flag is set, false is returned even if the base reported a change.
             if (m_shadow == null)

@@ -689,7 +689,7 @@ public class RenderOptionsCommon : ChartNode
         // defaults, so the ViewXY property is never left null.
         if (m_renderOptionsViewXY != null)
         {
-            m_renderOptionsViewXY.anglb(this);
+            m_renderOptionsViewXY.SetSubNodeOwners(this);
         }
         else
         {
@@ -831,9 +831,9 @@ public class RenderOptionsCommon : ChartNode
 
     /// <inheritdoc />
     [Description("Set subnode owners.")]
-    internal override bool anglb(IChartNodeInt parent)
+    internal override bool SetSubNodeOwners(IChartNodeInt parent)
     {
-        var CheckedAnySubNodeChanged = base.anglb(parent);
+        var CheckedAnySubNodeChanged = base.SetSubNodeOwners(parent);
         // A true result from the base means the owner or other subnodes changed. The
         // service-session check is then repeated for the new context.
         if (CheckedAnySubNodeChanged)
@@ -843,7 +843,7 @@ public class RenderOptionsCommon : ChartNode
 
         if (m_renderOptionsViewXY != null)
         {
-            CheckedAnySubNodeChanged |= m_renderOptionsViewXY.anglb(this);
+            CheckedAnySubNodeChanged |= m_renderOptionsViewXY.SetSubNodeOwners(this);
         }
 
         // Update render options to device instance, if engine already exists.

@@ -34,9 +34,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 				return;
 
 			// Keeps m_ColorUI and the render colour anaba in step; both must change together.
-			ChartTools.amypp( ref This.m_ColorUI, NewValue, ref This.anaba );
+			ChartTools.SetColor( ref This.m_ColorUI, NewValue, ref This.anaba );
             
-			This.amxoy( 0, null );
+			This.InvalidateChart( 0, null );
 		}
 
 		// Properties
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 				return;
 
 			This.m_Visible = NewValue;
-			This.amxoy( 0, null );
+			This.InvalidateChart( 0, null );
 		}
 
 		// Properties
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 
 		[NonSerialized]
-		internal ElvaRo.RenderingDefinitions.ColorRD anaba = tasnc.amwga( DefaultColors.amytl );
+		internal ElvaRo.RenderingDefinitions.ColorRD anaba = tasnc.ToColorRD( DefaultColors.amytl );
 
 
 		public ThinBorder()
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			: base( Owner )
 		{
 			m_Visible = Visible;
-			ChartTools.amypp( ref m_ColorUI, DefaultColors.amytl, ref anaba );
+			ChartTools.SetColor( ref m_ColorUI, DefaultColors.amytl, ref anaba );
 		}
 
 		[OnDeserialized]
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		{
 			// Rebuilds the non-serialized render colour from the serialized UI colour, since anaba
 			// is skipped by serialization and would otherwise keep its field-initializer default.
-			anaba = tasnc.amwga( m_ColorUI );
+			anaba = tasnc.ToColorRD( m_ColorUI );
 		}
 
 		public override string ToString()

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 			This.SetGraphBackground( NewValue );
 
-			This.amxoy( 0, null );
+			This.InvalidateChart( 0, null );
 		}
 
 		// Properties
@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		{
 			amwmd,
 			anabj,
-			anabk,
+			Zooming,
 			anabl,
 			anabm,
 			anabn,
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 				if ( m_ZoomPanStateInternal != value )
 				{
 					// Free ZoomPan data
-					if ( m_ZoomPanStateInternal == trkou.anabk )
+					if ( m_ZoomPanStateInternal == trkou.Zooming )
 						FreeZoomDrawData();
 
 					m_ZoomPanStateInternal = value;
@@ -147,8 +147,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 				m_fillGraph.Dispose();
 
 			m_fillGraph = new Fill( this );
-			ChartTools.amypp( ref m_fillGraph.m_colorUI, DefaultColors.amytm, ref m_fillGraph.amvlw );
-			ChartTools.amypp( ref m_fillGraph.m_colorGradientUI, DefaultColors.amytn, ref m_fillGraph.amyxs );
+			ChartTools.SetColor( ref m_fillGraph.m_colorUI, DefaultColors.amytm, ref m_fillGraph.m_color );
+			ChartTools.SetColor( ref m_fillGraph.m_colorGradientUI, DefaultColors.amytn, ref m_fillGraph.m_colorGradient );
 			m_fillGraph.m_enumGradientFillType = GradientFill.Linear;
 			// Pushes the defaults into the fill's dependency properties with SetCurrentValue so
 			// that existing bindings are not overwritten.
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			m_fillGraph?.Dispose();
             m_fillGraph = value;
             // The new fill is re-parented to this view; null clears the background without error.
-            m_fillGraph?.anglb( this );
+            m_fillGraph?.SetSubNodeOwners( this );
 		}
 
 		[Description( "Gets a rectangle defining the area inside margins in DIPs." )]
@@ -209,16 +209,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			{
 				// Without a usable amtbt only the origin is known, so the rectangle keeps zero
 				// size.
-				if ( tasnc.amwhn( m_chart, false ) )
+				if ( tasnc.IsValidRef( m_chart, false ) )
 				{
 					// Margins are divided by the scale factors for DIPs, e.g. a left margin of 60
 					// with factor 1.5 gives X = 40. Values are truncated to whole units.
 					rect.X = (int)( m_iMarginLeft / m_chart.amxbu );
-					rect.Y = (int)( m_iMarginTop / m_chart.amxbv );
+					rect.Y = (int)( m_iMarginTop / m_chart.m_fDPIYCoeff );
                     // Size is the client extent minus both margins, clamped at zero when the
                     // margins exceed it.
-                    rect.Height =  Math.Max( (int)((m_chart.amwzc - m_iMarginTop - m_iMarginBottom) / m_chart.amxbv), 0 );
-					rect.Width =  Math.Max( (int)((m_chart.amwzb - m_iMarginLeft - m_iMarginRight) / m_chart.amxbu), 0 );                    
+                    rect.Height =  Math.Max( (int)((m_chart.m_iResizeHeight - m_iMarginTop - m_iMarginBottom) / m_chart.m_fDPIYCoeff), 0 );
+					rect.Width =  Math.Max( (int)((m_chart.m_iResizeWidth - m_iMarginLeft - m_iMarginRight) / m_chart.amxbu), 0 );                    
 				}
 				else
 				{
@@ -230,10 +230,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			{
 				rect.X = m_iMarginLeft;
 				rect.Y = m_iMarginTop;
-				if ( tasnc.amwhn( m_chart, false ) )
+				if ( tasnc.IsValidRef( m_chart, false ) )
 				{
-                    rect.Height =  Math.Max( m_chart.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
-					rect.Width =  Math.Max( m_chart.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                    
+                    rect.Height =  Math.Max( m_chart.m_iResizeHeight - m_iMarginTop - m_iMarginBottom, 0 );
+					rect.Width =  Math.Max( m_chart.m_iResizeWidth - m_iMarginLeft - m_iMarginRight, 0 );                    
 				}
 			}
 			return rect;
@@ -248,10 +248,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 			rc.X = m_iMarginLeft;
 			rc.Y = m_iMarginTop;
-			if ( tasnc.amwhn( m_chart, false ) )
+			if ( tasnc.IsValidRef( m_chart, false ) )
 			{
-                rc.Height =  Math.Max( m_chart.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
-				rc.Width =  Math.Max( m_chart.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                
+                rc.Height =  Math.Max( m_chart.m_iResizeHeight - m_iMarginTop - m_iMarginBottom, 0 );
+				rc.Width =  Math.Max( m_chart.m_iResizeWidth - m_iMarginLeft - m_iMarginRight, 0 );                
 			}
 
 			return rc;
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		internal override void FreeDrawData()
 		{
 			if ( m_fillGraph != null )
-				m_fillGraph.amyxu();
+				m_fillGraph.FreeDrawData();
 
 			// The base class data is released last, after this view's own fill and zoom resources.
 			amxmd( false );
@@ -272,10 +272,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 		protected virtual void FreeZoomDrawData()
 		{
-			tasnc.amwho( anabd );
+			tasnc.NullSafeDispose( anabd );
 			anabd = null;
 
-			tasnc.amwho( anabe );
+			tasnc.NullSafeDispose( anabe );
 			anabe = null;
 		}
 
@@ -293,18 +293,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		}
 
 
-		internal override bool anglb( IChartNodeInt Owner )
+		internal override bool SetSubNodeOwners( IChartNodeInt Owner )
 		{
-			bool b = base.anglb( Owner );
+			bool b = base.SetSubNodeOwners( Owner );
 			if ( m_fillGraph != null )
-				b |= m_fillGraph.anglb( this );
+				b |= m_fillGraph.SetSubNodeOwners( this );
 			return b;
 		}
 
 		internal virtual void anbcg()
 		{
 			if ( m_fillGraph != null && m_fillGraph.m_bitmapFill != null )
-				m_fillGraph.m_bitmapFill.amwhv();
+				m_fillGraph.m_bitmapFill.DisposeTexture();
 		}
 	}
 }

@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             return (dataCursor != null && dataCursor.m_bVisible && !dataCursor.m_bRealtimeTracking && dataCursor.m_bCursorPointFound);
           
         }
-        internal virtual bool anglq(
+        internal virtual bool InteractiveDeviceStateChanged(
             UserInteractiveDeviceEventArgs eventArguments,
             UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
@@ -666,7 +666,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     // A plain move over the legend redraws only when rendering was already asked
                     // for. Any other event always redraws.
                     if (bDoRender || eventType != UserInteractiveDeviceEventType.Moved)
-                        this.angla(this, this, (uint)PropertyChangedEventSource.RenderingRequest,
+                        this.ChildPropertyChanged(this, this, (uint)PropertyChangedEventSource.RenderingRequest,
                                                   "");
 
                     // return old value to support "event capture"
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             eventArguments.Handled = legendBox.m_bMouseEventHandled;
                         }
 
-                        angla(this, this, (uint)PropertyChangedEventSource.RenderingRequest, "");
+                        ChildPropertyChanged(this, this, (uint)PropertyChangedEventSource.RenderingRequest, "");
 
                         return true;
                     }
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // Render
             if (bDoRender || (m_chart.IsValidRef() && m_chart.m_bRenderingPending))
             {
-                angla(this, this, (uint)PropertyChangedEventSource.RenderingRequest, "");
+                ChildPropertyChanged(this, this, (uint)PropertyChangedEventSource.RenderingRequest, "");
             }
 
             return bRetVal;
@@ -1277,7 +1277,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     if (list[i].m_bUserInteraction)
                     {
-                        list[i].anglq(
+                        list[i].InteractiveDeviceStateChanged(
                             eventArguments, eventType, PositionOverStatus.Unknown,
                             true, bIsOutsideGraphArea, false);
 
@@ -1308,7 +1308,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_bUserInteraction)
             {
-                legendBox.m_horizontalScrollBar.anglq(
+                legendBox.m_horizontalScrollBar.InteractiveDeviceStateChanged(
                         eventArguments, eventType, PositionOverStatus.Unknown,
                         true, bIsOutsideGraphArea, false);
 
@@ -1335,7 +1335,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (legendBox.m_verticalScrollBar.m_bUserInteraction)
                 {
-                    legendBox.m_verticalScrollBar.anglq(
+                    legendBox.m_verticalScrollBar.InteractiveDeviceStateChanged(
                             eventArguments, eventType, PositionOverStatus.Unknown,
                             true, bIsOutsideGraphArea, false);
 
@@ -1377,7 +1377,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     if (list[i].m_bUserInteraction)
                     {
-                        list[i].anglq(
+                        list[i].InteractiveDeviceStateChanged(
                             eventArguments, eventType, PositionOverStatus.Unknown,
                             true, bIsOutsideGraphArea, false);
 
@@ -1437,7 +1437,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 bIsOutsideGraphArea = false;
             }
 
-            item.anglq(
+            item.InteractiveDeviceStateChanged(
                 eventArguments, UserInteractiveDeviceEventType.Moved,
                 PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
 
@@ -1508,7 +1508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 bIsOutsideGraphArea = false;
             }
 
-            item.anglq(eventArguments,
+            item.InteractiveDeviceStateChanged(eventArguments,
                 UserInteractiveDeviceEventType.ButtonDown, PositionOverStatus.Unknown,
                 true, bIsOutsideGraphArea, false);
 
@@ -1636,7 +1636,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // bExit is set when the hovered item receives the release.
             bExit |= this.m_mousedObject.Item == item;
 
-            if (item.anglq(eventArguments, eventType, PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false))
+            if (item.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false))
             {
                 // Only the first item that accepts the release keeps its state. Later ones are set
                 // idle.
@@ -1906,7 +1906,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
             }
 
-            angla(this, sender, (uint)PropertyChangedEventSource.RenderingRequest, "");
+            ChildPropertyChanged(this, sender, (uint)PropertyChangedEventSource.RenderingRequest, "");
         }
 
         #region INTERNAL METHODS

@@ -888,7 +888,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // The segment layout and the selection conversion ratio depend on the margins, so
                 // both are recomputed after the base class has handled the change.
                 analv = GetGraphSegmentInfo();
-                analx = RecalculateAxisSelectionConversionRatio();
+                m_drawRoundGraphRect = RecalculateAxisSelectionConversionRatio();
             }
 
             /// <summary>

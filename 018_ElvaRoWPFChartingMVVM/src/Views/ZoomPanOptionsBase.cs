@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			// Assigning null restores the default style, so the property never stays null.
 			if (m_zoomRectLine != null)
 			{
-				m_zoomRectLine.anglb(this);
+				m_zoomRectLine.SetSubNodeOwners(this);
 			}
 			else { InitZoomRectLine(); }
 		}
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			m_zoomRectFill = value;
 			if (value != null)
 			{
-				m_zoomRectFill.anglb(this);
+				m_zoomRectFill.SetSubNodeOwners(this);
 			}
 			else { InitZoomRectFill(); }
 		}
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			m_zoomOutRectFill = value;
 			if (value != null)
 			{
-				m_zoomOutRectFill.anglb(this);
+				m_zoomOutRectFill.SetSubNodeOwners(this);
 			}
 			else { InitZoomOutRectFill(); }
 		}
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			m_rectangleZoomingThreshold = value;
 			if (value != null)
 			{
-				m_rectangleZoomingThreshold.anglb(this);
+				m_rectangleZoomingThreshold.SetSubNodeOwners(this);
 			}
 			else { InitRectangleZoomingThreshold(); }
 		}
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			m_zoomOutRectLine = value;
 			if (value != null)
 			{
-				m_zoomOutRectLine.anglb(this);
+				m_zoomOutRectLine.SetSubNodeOwners(this);
 			}
 			else { InitZoomOutRectLine(); }
 		}
@@ -472,16 +472,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		/// Set subnode owners.
 		/// </summary>
 		[System.ComponentModel.Description("Set subnode owners.")]
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
 			// A null zoom rectangle line is taken as a sign that the sub nodes are missing, so all
 			// of them are rebuilt with defaults. Otherwise the existing children are re-owned. The
 			// result is true if the base or any child reports true.
-			bool bReturn = base.anglb(owner);
+			bool bReturn = base.SetSubNodeOwners(owner);
 			if (m_zoomRectLine == null) { InitializeSubNodes(); }
-			else { bReturn |= m_zoomRectLine.anglb(this); }
-			if (m_zoomOutRectFill != null) { bReturn |= m_zoomOutRectFill.anglb(this); }
-			if (m_zoomRectFill != null) { bReturn |= m_zoomRectFill.anglb(this); }
+			else { bReturn |= m_zoomRectLine.SetSubNodeOwners(this); }
+			if (m_zoomOutRectFill != null) { bReturn |= m_zoomOutRectFill.SetSubNodeOwners(this); }
+			if (m_zoomRectFill != null) { bReturn |= m_zoomRectFill.SetSubNodeOwners(this); }
 			return bReturn;
 		}
 

@@ -430,11 +430,11 @@ namespace ElvaRo.WPF.Charting.CustomControls
 			m_zoomChart.ViewXY.ZoomPanOptions.AltEnabled = false;
 			m_zoomChart.ViewXY.ZoomPanOptions.DevicePrimaryButtonAction = UserInteractiveDeviceButtonAction.None;
 			m_zoomChart.ViewXY.ZoomPanOptions.DeviceSecondaryButtonAction = UserInteractiveDeviceButtonAction.None;
-			m_zoomChart.ViewXY.YAxes[0].ZoomingEnabled = false;
-			m_zoomChart.ViewXY.XAxes[0].ZoomingEnabled = false;
+			m_zoomChart.ViewXY.YAxes[0].m_bZoomingEnabled = false;
+			m_zoomChart.ViewXY.XAxes[0].m_bZoomingEnabled = false;
 			m_zoomChart.ViewXY.XAxes[0].ValueType = m_chart.ViewXY.XAxes[0].ValueType;
-			m_zoomChart.ViewXY.YAxes[0].PanningEnabled = false;
-			m_zoomChart.ViewXY.XAxes[0].PanningEnabled = false;
+			m_zoomChart.ViewXY.YAxes[0].m_bPanningEnabled = false;
+			m_zoomChart.ViewXY.XAxes[0].m_bPanningEnabled = false;
 			m_zoomChart.Title.Align = ChartTitleAlignment.TopLeftMargin;
 			m_zoomChart.Title.Text = "Zoombar";
 			InvalidateYAxis();
@@ -960,8 +960,8 @@ namespace ElvaRo.WPF.Charting.CustomControls
 						},
 						AllowUserInteraction = false,
 						SegmentIndex = m_chart.ViewXY.YAxes[i].SegmentIndex,
-						PanningEnabled = false,
-						ZoomingEnabled = false,
+						m_bPanningEnabled = false,
+						m_bZoomingEnabled = false,
 						LabelsVisible = false,
 						MajorGrid = new GridOptions()
 						{

@@ -397,6 +397,18 @@ namespace ElvaRo.RenderingDefinitions
             m_rectTextMeasured = rectTextMeasured;
         }
         /// <summary>
+        /// Create new object for a text and its area; categoryTitle marks a legend category title.
+        /// </summary>
+        internal TextWithDimensions(string text, RectangleRD rectTextMeasured, bool categoryTitle)
+            : this(text, rectTextMeasured)
+        {
+            m_bCategoryTitle = categoryTitle;
+        }
+        /// <summary>
+        /// Text is a legend category title.
+        /// </summary>
+        internal bool m_bCategoryTitle;
+        /// <summary>
         /// Text to draw.
         /// </summary>
         internal string m_strText;

@@ -280,4 +280,43 @@ namespace ElvaRo.Common.InternalEnums
     /// Destination of a render pass: the screen, the printer, the clipboard, or a file format.
     /// </summary>
     internal enum Destination { Form, Print, ClipboardEMF, FileImage, FileEMF, FileSVG, FileWMF }
+
+    /// <summary>
+    /// Change flags that a round view's ChildPropertyChanged tests (bit values as its twins in the other flavours test them).
+    /// </summary>
+    [Flags]
+    internal enum PropertyApplyFlags : uint
+    {
+        NONE = 0,
+        CHART_STATE_NORMAL = 1,
+        DRAWPROPS_CHANGED = 2,
+        LEGENDBOX_CHANGED = 16,
+        MARGINS_CHANGED = 32,
+        SERIES_CHANGED = 64,
+        DRAWDATA_CHANGED = 128,
+        CHART_STATE_AXIS = 1024,
+        CHILD_ORDER_CHANGED = 8192,
+    }
+
+    /// <summary>
+    /// Indexes into the chart's licensed feature counts (_featureNumbers).
+    /// </summary>
+    internal enum FeatureFamilyNumbers
+    {
+        Surface = 10,
+        VolumeModel = 17,
+    }
+
+    /// <summary>
+    /// Invalidation flags that chart items pass to InvalidateChart.
+    /// </summary>
+    [Flags]
+    internal enum InvalidationFlags : uint
+    {
+        None = 0,
+        /// <summary>
+        /// 3D data is dirty (a pie slice's legend visibility change).
+        /// </summary>
+        Data3DDirty = 16,
+    }
 }

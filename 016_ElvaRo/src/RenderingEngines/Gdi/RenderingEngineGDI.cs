@@ -11,6 +11,7 @@ using ElvaRo.RenderingEngine;
 using SharpDX;
 using SharpDX.Mathematics.Interop;
 using BindableCharting = ElvaRo.WPF.BindableCharting;
+using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
 
 
 namespace ElvaRo.RenderingEngines.Gdi

@@ -16,6 +16,7 @@ using System.Xml.Serialization;
 
 namespace ElvaRo.WPF.BindableCharting
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region static Methods

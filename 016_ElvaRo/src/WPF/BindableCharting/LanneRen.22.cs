@@ -20,6 +20,8 @@ using ElvaRo.RenderingEngines.Gdi;
 
 namespace ElvaRo.WPF.BindableCharting
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
     {
         #region Annotation rendering

@@ -14,6 +14,7 @@ using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
     /// Chart control.
     /// </summary>

@@ -17,6 +17,11 @@ using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using Direction = ElvaRo.RenderingDefinitions.Direction;
+    using BorderType = ElvaRo.RenderingDefinitions.BorderType;
+    using Alignment = ElvaRo.RenderingDefinitions.Alignment;
     /// <summary>
     /// Chart control.
     /// </summary>

@@ -25,6 +25,7 @@ using System.Windows.Resources;
 
 namespace ElvaRo.WPF.BindableCharting
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
     {
         #region Non Public Members

@@ -619,7 +619,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (value > 90) value = 90;
             m_dFovAngle = value;
             UpdateFOV();
-            angla(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
         private void RotationX_PropertySet(double value)
         {
@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             if (m_target != null)
             {
-                m_target.anglb(this);
+                m_target.SetSubNodeOwners(this);
             }
             else
             {
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_SnapOptions = value;
             if (m_SnapOptions != null)
             {
-                m_SnapOptions.anglb(this);
+                m_SnapOptions.SetSubNodeOwners(this);
                 return;
             }
             m_SnapOptions = new UserInteractionRotateSnappingOptions();
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             m_eProjection = value;
             UpdateFOV();
-            angla(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
         private void MinimumViewDistance_PropertySet(double value)
         {
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else
             {
-                angla(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
         private void ViewDistance_PropertySet(double value)
@@ -785,7 +785,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Both the camera position and the orthographic view size depend on the distance, so
             // both are rebuilt.
             UpdateViewWithFov();
-            angla(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
         internal void OrientationMode_PropertySet(OrientationModes value)
         {
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The drag axis is relocked under the new mode before the orientation is rebuilt.
             LockPointerDeviceHorizRotationAxis();
             UpdateViewOrientationParameters();
-            angla(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
         #endregion
         /// <summary>
@@ -916,7 +916,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             this.m_fNearClipDist = nearClipDist;
             this.UpdateFOV();
-            base.angla(this, this, 0u, null);
+            base.ChildPropertyChanged(this, this, 0u, null);
         }
         /// <summary>
         /// Get camera's nearClip distance.
@@ -935,7 +935,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             this.m_fFarClipDist = farClipDist;
             this.UpdateFOV();
-            base.angla(this, this, 0u, null);
+            base.ChildPropertyChanged(this, this, 0u, null);
         }
         /// <summary>
         /// Gets camera's far clip distance.
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Overridden to handle relative camera unit vector in Internal Chart Rendering World coordinate system.
         /// </summary>
-        internal override void angla(object parent, object subnode, uint flags, string propertyName)
+        internal override void ChildPropertyChanged(object parent, object subnode, uint flags, string propertyName)
         {
             // Edits to the target coordinates arrive as subnode updates. The camera position
             // follows them before the notification goes up.
@@ -1066,16 +1066,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 UpdateViewOrientationParameters();
             }
             flags |= UpdateFlagNotDescendant;
-            base.angla(this, subnode, flags, propertyName);
+            base.ChildPropertyChanged(this, subnode, flags, propertyName);
         }
-        internal override bool anglb(IChartNodeInt newParent)
+        internal override bool SetSubNodeOwners(IChartNodeInt newParent)
         {
             // The target is reattached so its updates keep routing to this camera. The result is
             // true if either owner changed.
-            bool flag = base.anglb(newParent);
+            bool flag = base.SetSubNodeOwners(newParent);
             if (this.m_target != null)
             {
-                flag |= this.m_target.anglb(this);
+                flag |= this.m_target.SetSubNodeOwners(this);
             }
             return flag;
         }
@@ -1104,7 +1104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             Matrix m = (Matrix)matrix;
             matView = m;
             matViewProjection = matView * matProjection;
-            angla(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
 
         /// <summary>
@@ -1114,7 +1114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public void SetPredefinedCamera(PredefinedCamera predefinedCamera)
         {
             UpdateViewParameters(predefinedCamera);
-            angla(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
 
         internal void SetViewportScaling(float squeeze, float aspectX, float aspectY)
@@ -1428,7 +1428,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // 2) update mouse lock axis
             LockPointerDeviceHorizRotationAxis();
 
-            angla(this, this, UpdateFlagNotDescendant, "");
+            ChildPropertyChanged(this, this, UpdateFlagNotDescendant, "");
         }
 
 
@@ -1636,7 +1636,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 UpdateFOV();
             }
-            angla(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
             return success;
         }
 

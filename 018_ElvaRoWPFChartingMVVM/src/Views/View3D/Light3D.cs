@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_target != null)
             {
-                m_target.anglb(this);
+                m_target.SetSubNodeOwners(this);
             }
             else InitTarget();
         }
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_location = newValue;
             if (m_location != null)
             {
-                m_location.anglb(this);
+                m_location.SetSubNodeOwners(this);
             }
             else InitLocation();
         }
@@ -424,16 +424,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Provides ChartNode update from parent nodes.
         /// </summary>        
-        internal override bool anglb(IChartNodeInt parentNode)
+        internal override bool SetSubNodeOwners(IChartNodeInt parentNode)
         {
             // Uses |= rather than || so both child points are always updated, even after an
             // earlier step has reported a change. The result is true if the base or either point
             // changed.
-            bool updated = base.anglb(parentNode);
+            bool updated = base.SetSubNodeOwners(parentNode);
             if (m_target != null)
-                updated |= m_target.anglb(this);
+                updated |= m_target.SetSubNodeOwners(this);
             if (m_location != null)
-                updated |= m_location.anglb(this);
+                updated |= m_location.SetSubNodeOwners(this);
             return updated;
         }
 

@@ -729,10 +729,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // model, so its later changes reach angla.
             m_size = value;
             if (m_size != null)
-                m_size.anglb(this);
+                m_size.SetSubNodeOwners(this);
             else
                 CreateSize();
-            angla(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
 
         /// <summary>
@@ -743,10 +743,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             m_rotation = value;
             if (m_rotation != null)
-                m_rotation.anglb(this);
+                m_rotation.SetSubNodeOwners(this);
             else
                 CreateRotation();
-            angla(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
 
         /// <summary>
@@ -757,10 +757,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             m_position = value;
             if (m_position != null)
-                m_position.anglb(this);
+                m_position.SetSubNodeOwners(this);
             else
                 CreatePosition();
-            angla(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
 
         /// <summary>
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_xAxis = o.m_XAxisPrimary3D;
             else
                 m_xAxis = o.m_XAxisSecondary3D;
-            angla(this, this, 96u, "");
+            ChildPropertyChanged(this, this, 96u, "");
         }
 
         /// <summary>
@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_yAxis = o.m_YAxisPrimary3D;
             else
                 m_yAxis = o.m_YAxisSecondary3D;
-            angla(this, this,
+            ChildPropertyChanged(this, this,
                 4192u,
                 "");
         }
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_zAxis = o.m_ZAxisPrimary3D;
             else
                 m_zAxis = o.m_ZAxisSecondary3D;
-            angla(this, this, 96u, "");
+            ChildPropertyChanged(this, this, 96u, "");
         }
 
         private void SetModelFileName(string value) => m_strModelFileName = value;
@@ -867,7 +867,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_bIsDrawDataDirty = true;
             // angla runs RebuildDrawData, so the mesh is rebuilt from the new bytes
             // right away when a chart is attached.
-            angla(this, this, 1024u, "");
+            ChildPropertyChanged(this, this, 1024u, "");
         }
 
         /// <summary>
@@ -1566,7 +1566,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The ray is stored, so the parameterless IsPositionOver overload can test the same
             // ray later.
             this.m_pickRay = pickRay;
-            bool result = anglq(eventArgs, eventType, mouseOverStatus, true, false, false);
+            bool result = InteractiveDeviceStateChanged(eventArgs, eventType, mouseOverStatus, true, false, false);
             // TriangleTraced fires only on pointer moves while the pointer is over the model and
             // the model is idle-over or selected. The hit data comes from the last IsPositionOver
             // call.
@@ -1741,15 +1741,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Draw data is rebuilt before notifying the base, so listeners see the updated transform
         /// and mesh. This model is passed on as relayer.
         /// </summary>
-        internal override void angla(object relayer, object source, uint flags, string param)
+        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
         {
             this.RebuildDrawData();
-            base.angla(this, source, flags, param);
+            base.ChildPropertyChanged(this, source, flags, param);
         }
 
-        internal override bool anglb(IChartNodeInt ownerNode)
+        internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
         {
-            bool r = base.anglb(ownerNode);
+            bool r = base.SetSubNodeOwners(ownerNode);
             // A changed owner invalidates draw data. The axes are then taken from the new owner,
             // and the size, rotation and position nodes are re-owned.
             m_bIsDrawDataDirty |= r;
@@ -1757,13 +1757,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             UpdateAxesFromOwner();
 
             if (m_size != null)
-                r |= m_size.anglb(this);
+                r |= m_size.SetSubNodeOwners(this);
 
             if (m_rotation != null)
-                r |= m_rotation.anglb(this);
+                r |= m_rotation.SetSubNodeOwners(this);
 
             if (m_position != null)
-                r |= m_position.anglb(this);
+                r |= m_position.SetSubNodeOwners(this);
 
             return r;
         }

@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_size = pSize;
             if (m_size != null)
             {
-                m_size.anglb(this);
+                m_size.SetSubNodeOwners(this);
 
             }
             else
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_rotation = rotation;
             if (m_rotation != null)
             {
-                m_rotation.anglb(this);
+                m_rotation.SetSubNodeOwners(this);
             }
             else
             {
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_shape2D = shape2D;
             if (m_shape2D != null)
             {
-                m_shape2D.anglb(this);
+                m_shape2D.SetSubNodeOwners(this);
             }
             else
             {
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// stay equal: setting Width to 8 also sets Depth to 8. For Sphere, all three take the
         /// edited value: setting Height to 6 on 10 x 10 x 10 gives 6 x 6 x 6.
         /// </summary>
-        internal override void angla(object sender, object node, uint nodeFullPathId, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object node, uint nodeFullPathId, string propertyName)
         {
             if (node == m_size)
             {
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
             }
             // Forwards the change with this node as sender.
-            base.angla(this, node, nodeFullPathId, propertyName);
+            base.ChildPropertyChanged(this, node, nodeFullPathId, propertyName);
         }
 
         #endregion SetSize
@@ -310,20 +310,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Returns true if the base or any child reported connecting or changing something.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool ret = base.anglb(owner);
+            bool ret = base.SetSubNodeOwners(owner);
             if (m_size != null)
             {
-                ret |= m_size.anglb(this);
+                ret |= m_size.SetSubNodeOwners(this);
             }
             if (m_rotation != null)
             {
-                ret |= m_rotation.anglb(this);
+                ret |= m_rotation.SetSubNodeOwners(this);
             }
             if (m_shape2D != null)
             {
-                ret |= m_shape2D.anglb(this);
+                ret |= m_shape2D.SetSubNodeOwners(this);
             }
             return ret; // indicate parent we connected some property, or changed 
         }

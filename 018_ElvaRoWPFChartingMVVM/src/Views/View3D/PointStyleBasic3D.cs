@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_size = isize;
             if (m_size != null)
             {
-                m_size.anglb(this);
+                m_size.SetSubNodeOwners(this);
             }
             else
             {
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_rotation = irotation;
             if (m_rotation != null)
             {
-                m_rotation.anglb(this);
+                m_rotation.SetSubNodeOwners(this);
             }
             else
             {
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// depth. Sphere copies the changed axis to all three, so setting height to 5 gives 5 × 5 ×
         /// 5. Any other property name falls back to width.
         /// </summary>
-        internal override void angla(object sender, object obj, uint nFlags, string strPropName)
+        internal override void ChildPropertyChanged(object sender, object obj, uint nFlags, string strPropName)
         {
             if (obj == this.m_size)
             {
@@ -221,27 +221,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             // This always passes itself as the sender, so the owner sees the change as coming from
             // this style rather than from the child.
-            base.angla(this, obj, nFlags, strPropName);
+            base.ChildPropertyChanged(this, obj, nFlags, strPropName);
         }
 
         /// <summary>
         /// Re-points the size, rotation and material at this node so their changes reach
         /// InternalHostPropertyChanged. The result is true if any of them reports a change.
         /// </summary>
-        internal override bool anglb(IChartNodeInt ihost)
+        internal override bool SetSubNodeOwners(IChartNodeInt ihost)
         {
-            bool bModified = base.anglb(ihost);
+            bool bModified = base.SetSubNodeOwners(ihost);
             if (m_size != null)
             {
-                bModified |= m_size.anglb(this);
+                bModified |= m_size.SetSubNodeOwners(this);
             }
             if (m_rotation != null)
             {
-                bModified |= m_rotation.anglb(this);
+                bModified |= m_rotation.SetSubNodeOwners(this);
             }
             if (m_material != null)
             {
-                bModified |= m_material.anglb(this);
+                bModified |= m_material.SetSubNodeOwners(this);
             }
             return bModified;
         }

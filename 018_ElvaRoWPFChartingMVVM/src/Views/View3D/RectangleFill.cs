@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_material = value;
             if (m_material != null)
             {
-                m_material.anglb(this);
+                m_material.SetSubNodeOwners(this);
             }
             else
             {
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     m_chart.DisposeTexture(ref m_texture);
                 }
                 m_bIsDrawDataDirty = true;
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -229,12 +229,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// the next line then throws. The flag is OR-merged so an owner already marked dirty stays
         /// dirty. With no owner nothing is relayed and the local flag stays set.
         /// </summary>
-        internal override void angla(object relayer, object source, uint flags, string param)
+        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
         {
             if (m_owner != null)
             {
                 (m_owner as Rectangle3D).m_bIsDrawDataDirty |= m_bIsDrawDataDirty;
-                base.angla(this, source, flags, param);
+                base.ChildPropertyChanged(this, source, flags, param);
                 // Cleared only after the relay, because the owner now carries the dirty state.
                 m_bIsDrawDataDirty = false;
             }

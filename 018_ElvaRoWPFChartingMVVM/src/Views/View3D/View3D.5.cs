@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         //
         // OnChildPropertyChanged
         //
-        internal override void angla(object sender, object childSender, uint propertyFlags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object childSender, uint propertyFlags, string propertyName)
         {
             // Axis, camera and size changes set this flag. Point-line shape models are then marked
             // for repositioning once, at the end.
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The view itself is passed as sender, so the base handler sees this view rather than
             // the child that raised the change.
-            base.angla(this, childSender, propertyFlags, propertyName);
+            base.ChildPropertyChanged(this, childSender, propertyFlags, propertyName);
         }
 
         //
@@ -726,7 +726,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             // With zero flags and the view as both senders, none of the
                             // type-specific branches in OnChildPropertyChanged match. The call
                             // only reaches the legend check and the base handler.
-                            angla(this, this, 0, "");
+                            ChildPropertyChanged(this, this, 0, "");
                         }
                     }
                     #endregion

@@ -781,31 +781,31 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         protected void OnDeserialized(StreamingContext context)
         {
             anblu = new List<WallBase>();
-            anblv = new List<WallBase>();
-            anbmg = ScreenCoordinateMode.None;
-            anbmh = new SharpDX.Vector3();
-            anbmi = new SharpDX.Vector3();
-            anbml = UserInteractiveDeviceButtonAction3D.None;
+            m_listWalls = new List<WallBase>();
+            m_eZoomBoxStyle = ScreenCoordinateMode.None;
+            m_v3FrontTopLeft = new SharpDX.Vector3();
+            m_v3BackBottomRight = new SharpDX.Vector3();
+            m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
             // This point starts with Double.MinValue in all three coordinates rather than at the
             // origin.
             anbmm = new PointDouble3D(System.Double.MinValue, System.Double.MinValue, System.Double.MinValue);
             anbmt = new PointDouble3D();
             anbmu = new PointDouble3D();
             // This is created from m_frameBoxInt, which has already been restored.
-            anbms = new FrameBoxDecoration((IChartNode)this, m_frameBoxInt);
+            m_frameBoxObject = new FrameBoxDecoration((IChartNode)this, m_frameBoxInt);
             // The walls are listed in the order bottom, top, left, right, back, front.
-            anblv.Add(m_wallBottom);
-            anblv.Add(m_wallTop);
-            anblv.Add(m_wallLeft);
-            anblv.Add(m_wallRight);
-            anblv.Add(m_wallBack);
-            anblv.Add(m_wallFront);
-            m_wallBottom.anglb(this);
-            m_wallTop.anglb(this);
-            m_wallLeft.anglb(this);
-            m_wallRight.anglb(this);
-            m_wallFront.anglb(this);
-            m_wallBack.anglb(this);
+            m_listWalls.Add(m_wallBottom);
+            m_listWalls.Add(m_wallTop);
+            m_listWalls.Add(m_wallLeft);
+            m_listWalls.Add(m_wallRight);
+            m_listWalls.Add(m_wallBack);
+            m_listWalls.Add(m_wallFront);
+            m_wallBottom.SetSubNodeOwners(this);
+            m_wallTop.SetSubNodeOwners(this);
+            m_wallLeft.SetSubNodeOwners(this);
+            m_wallRight.SetSubNodeOwners(this);
+            m_wallFront.SetSubNodeOwners(this);
+            m_wallBack.SetSubNodeOwners(this);
         }
 
         #endregion Serialization
@@ -815,81 +815,81 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Initializes the 3D view. This method register objects to charting control or creates new objects for further initialization.  
         /// </summary>
-        internal override bool anglb(IChartNodeInt parentNode)
+        internal override bool SetSubNodeOwners(IChartNodeInt parentNode)
         {
             // Each result is combined with |=, which does not short-circuit, so every child's
             // Initialize always runs even after an earlier one reported a change.
-            bool isDefaultChanged = base.anglb(parentNode);
+            bool isDefaultChanged = base.SetSubNodeOwners(parentNode);
             if (m_zoomPanOptions != null)
             {
-                isDefaultChanged |= m_zoomPanOptions.anglb(this);
+                isDefaultChanged |= m_zoomPanOptions.SetSubNodeOwners(this);
             }
             if (m_XAxisPrimary3D != null)
             {
-                isDefaultChanged |= m_XAxisPrimary3D.anglb(this);
+                isDefaultChanged |= m_XAxisPrimary3D.SetSubNodeOwners(this);
             }
             if (m_XAxisSecondary3D != null)
             {
-                isDefaultChanged |= m_XAxisSecondary3D.anglb(this);
+                isDefaultChanged |= m_XAxisSecondary3D.SetSubNodeOwners(this);
             }
             if (m_YAxisPrimary3D != null)
             {
-                isDefaultChanged |= m_YAxisPrimary3D.anglb(this);
+                isDefaultChanged |= m_YAxisPrimary3D.SetSubNodeOwners(this);
             }
             if (m_YAxisSecondary3D != null)
             {
-                isDefaultChanged |= m_YAxisSecondary3D.anglb(this);
+                isDefaultChanged |= m_YAxisSecondary3D.SetSubNodeOwners(this);
             }
             if (m_ZAxisPrimary3D != null)
             {
-                isDefaultChanged |= m_ZAxisPrimary3D.anglb(this);
+                isDefaultChanged |= m_ZAxisPrimary3D.SetSubNodeOwners(this);
             }
             if (m_ZAxisSecondary3D != null)
             {
-                isDefaultChanged |= m_ZAxisSecondary3D.anglb(this);
+                isDefaultChanged |= m_ZAxisSecondary3D.SetSubNodeOwners(this);
             }
             if (m_wallBottom != null)
             {
-                isDefaultChanged |= m_wallBottom.anglb(this);
+                isDefaultChanged |= m_wallBottom.SetSubNodeOwners(this);
             }
             if (m_wallTop != null)
             {
-                isDefaultChanged |= m_wallTop.anglb(this);
+                isDefaultChanged |= m_wallTop.SetSubNodeOwners(this);
             }
             if (m_wallLeft != null)
             {
-                isDefaultChanged |= m_wallLeft.anglb(this);
+                isDefaultChanged |= m_wallLeft.SetSubNodeOwners(this);
             }
             if (m_wallRight != null)
             {
-                isDefaultChanged |= m_wallRight.anglb(this);
+                isDefaultChanged |= m_wallRight.SetSubNodeOwners(this);
             }
             if (m_wallFront != null)
             {
-                isDefaultChanged |= m_wallFront.anglb(this);
+                isDefaultChanged |= m_wallFront.SetSubNodeOwners(this);
             }
             if (m_wallBack != null)
             {
-                isDefaultChanged |= m_wallBack.anglb(this);
+                isDefaultChanged |= m_wallBack.SetSubNodeOwners(this);
             }
-            if (anbms != null)
+            if (m_frameBoxObject != null)
             {
-                isDefaultChanged |= anbms.anglb(this);
+                isDefaultChanged |= m_frameBoxObject.SetSubNodeOwners(this);
             }
             // The series list gathered here is reused for the count comparison below.
             List<SeriesBase3D> series3DList = GetAll3DSeries();
             foreach (SeriesBase3D series3D in series3DList)
             {
-                isDefaultChanged |= series3D.anglb(this);
+                isDefaultChanged |= series3D.SetSubNodeOwners(this);
             }
             int modelCount = (m_listMeshModels != null ? m_listMeshModels.Count : 0);
             // The cached model counts are shared with Initialize3DTypeSeriesCounts. Whichever of
             // the two runs first after a count change updates the cache and reports the change, so
             // the other one then sees no difference.
-            if (anbmb != modelCount)
+            if (m_iMeshModelCount != modelCount)
             {
                 isDefaultChanged = true;
-                anbmb = modelCount;
+                m_iMeshModelCount = modelCount;
             }
             if (m_listMeshModels != null)
             {
@@ -897,17 +897,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     if (model != null)
                     {
-                        isDefaultChanged |= model.anglb(this);
+                        isDefaultChanged |= model.SetSubNodeOwners(this);
                     }
                 }
             }
             // Volume models and rectangles follow the same count-then-initialize pattern as mesh
             // models. Null entries are skipped.
             modelCount = (m_listVolumeModels != null ? m_listVolumeModels.Count : 0);
-            if (anbmc != modelCount)
+            if (m_iVolumeModelCount != modelCount)
             {
                 isDefaultChanged = true;
-                anbmc = modelCount;
+                m_iVolumeModelCount = modelCount;
             }
             if (m_listVolumeModels != null)
             {
@@ -915,15 +915,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     if (model != null)
                     {
-                        isDefaultChanged |= model.anglb(this);
+                        isDefaultChanged |= model.SetSubNodeOwners(this);
                     }
                 }
             }
             modelCount = (m_listRectangles != null ? m_listRectangles.Count : 0);
-            if (anbmd != modelCount)
+            if (m_iRectanglesCount != modelCount)
             {
                 isDefaultChanged = true;
-                anbmd = modelCount;
+                m_iRectanglesCount = modelCount;
             }
             if (m_listRectangles != null)
             {
@@ -931,7 +931,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     if (model != null)
                     {
-                        isDefaultChanged |= model.anglb(this);
+                        isDefaultChanged |= model.SetSubNodeOwners(this);
                     }
                 }
             }
@@ -941,7 +941,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     if (annotation3D != null)
                     {
-                        isDefaultChanged |= annotation3D.anglb(this);
+                        isDefaultChanged |= annotation3D.SetSubNodeOwners(this);
                     }
                 }
             }
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     if (p != null)
                     {
-                        isDefaultChanged |= p.anglb(this);
+                        isDefaultChanged |= p.SetSubNodeOwners(this);
                     }
                 }
             }
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // state.
             if (m_legendBox3D != null)
             {
-                isDefaultChanged |= m_legendBox3D.anglb(this);
+                isDefaultChanged |= m_legendBox3D.SetSubNodeOwners(this);
             }
 
             // The stored count is updated only after the legend has been refreshed, so a change is
@@ -1025,22 +1025,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 anbbs = n;
             }
             int modelCount = (m_listMeshModels != null ? m_listMeshModels.Count : 0);
-            if (anbmb != modelCount)
+            if (m_iMeshModelCount != modelCount)
             {
                 bInitializationNeeded = true;
-                anbmb = modelCount;
+                m_iMeshModelCount = modelCount;
             }
             int volModelCount = (m_listVolumeModels != null ? m_listVolumeModels.Count : 0);
-            if (anbmc != volModelCount)
+            if (m_iVolumeModelCount != volModelCount)
             {
                 bInitializationNeeded = true;
-                anbmc = volModelCount;
+                m_iVolumeModelCount = volModelCount;
             }
             int recCount = (m_listRectangles != null ? m_listRectangles.Count : 0);
-            if (anbmd != recCount)
+            if (m_iRectanglesCount != recCount)
             {
                 bInitializationNeeded = true;
-                anbmd = recCount;
+                m_iRectanglesCount = recCount;
             }
             int lightCount = (m_listLights != null ? m_listLights.Count : 0);
             if (m_lightsCountPrevious != lightCount)

@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         internal override void PanCamera(SharpDX.Vector3 diffVector, int currentX, int currentY)
         {
-            anbmg = LineType.None;
+            m_eZoomBoxStyle = LineType.None;
 
             // Only the pan modes change anything here. None and Rotate fall through with no
             // effect, and zoom modes are not listed.
@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                 // start by their difference. For example, with a start value of 5
                                 // and a current value of 7, the range moves by -2, so the data
                                 // follows the pointer.
-                                double dXStartMin = m_XAxisPrimary3D.GetValueAtPointX(anbmk.X, m_dimensions.m_dWidth);
+                                double dXStartMin = m_XAxisPrimary3D.GetValueAtPointX(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
                                 double dXCurrent = m_XAxisPrimary3D.GetValueAtPointX(v3DGlobalCurrent.X, m_dimensions.m_dWidth);
                                 double dDiffX = dXStartMin - dXCurrent;
                                 m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dDiffX, m_rangePanOrZoomStartAMax + dDiffX);
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             // Z axis
                             if (m_ZAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
                             {
-                                double dZStartMin = m_ZAxisPrimary3D.GetValueAtPointZ(anbmk.Z, m_dimensions.m_dDepth);
+                                double dZStartMin = m_ZAxisPrimary3D.GetValueAtPointZ(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
                                 double dZCurrent = m_ZAxisPrimary3D.GetValueAtPointZ(v3DGlobalCurrent.Z, m_dimensions.m_dDepth);
                                 double dDiffZ = dZStartMin - dZCurrent;
                                 // The Z axis in the XZ plane uses the B pair of the saved range,
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // X axis
                         if (m_XAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
                         {
-                            double dXStartMin = m_XAxisPrimary3D.GetValueAtPointX(anbmk.X, m_dimensions.m_dWidth);
+                            double dXStartMin = m_XAxisPrimary3D.GetValueAtPointX(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
                             double dXCurrent = m_XAxisPrimary3D.GetValueAtPointX(currentLocationVectorInt.X, m_dimensions.m_dWidth);
                             double dDiffX = dXStartMin - dXCurrent;
                             m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dDiffX, m_rangePanOrZoomStartAMax + dDiffX);
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Y axis
                         if (m_YAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
                         {
-                            double dYStartMin = m_YAxisPrimary3D.GetValueAtPointY(anbmk.Y, m_dimensions.m_dHeight);
+                            double dYStartMin = m_YAxisPrimary3D.GetValueAtPointY(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
                             double dYCurrent = m_YAxisPrimary3D.GetValueAtPointY(currentLocationVectorInt.Y, m_dimensions.m_dHeight);
                             double dDiffY = dYStartMin - dYCurrent;
                             // In XY pan the Y axis takes the B pair of the saved range. In YZ pan,
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Y axis
                         if (m_YAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
                         {
-                            double dYStartMin = m_YAxisPrimary3D.GetValueAtPointY(anbmk.Y, m_dimensions.m_dHeight);
+                            double dYStartMin = m_YAxisPrimary3D.GetValueAtPointY(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
                             double dYCurrent = m_YAxisPrimary3D.GetValueAtPointY(currentVectorInt.Y, m_dimensions.m_dHeight);
                             double dDiffY = dYStartMin - dYCurrent;
                             m_YAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dDiffY, m_rangePanOrZoomStartAMax + dDiffY);
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Z axis
                         if (m_ZAxisPrimary3D.m_scaleType == AxisScaleType.Linear)
                         {
-                            double dZStartMin = m_ZAxisPrimary3D.GetValueAtPointZ(anbmk.Z, m_dimensions.m_dDepth);
+                            double dZStartMin = m_ZAxisPrimary3D.GetValueAtPointZ(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
                             double dZCurrent = m_ZAxisPrimary3D.GetValueAtPointZ(currentVectorInt.Z, m_dimensions.m_dDepth);
                             double dDiffZ = dZStartMin - dZCurrent;
                             m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + dDiffZ, m_rangePanOrZoomStartBMax + dDiffZ);
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         internal override void Rectangle(int currentX, int currentY)
         {
-            anbmg = LineType.None;
+            m_eZoomBoxStyle = LineType.None;
 
             // When right-to-left drags are set to take no action, no frame is drawn and anbmg
             // stays None.
@@ -265,8 +265,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
 
                 // An XY frame always spans the full depth, so only X and Y follow the pointer.
-                anbmh.Z = -depth2;
-                anbmi.Z = depth2;
+                m_v3FrontTopLeft.Z = -depth2;
+                m_v3BackBottomRight.Z = depth2;
 
                 // With the limit enabled, the pointer point is clamped to the half-extents of the
                 // box. The frame then cannot reach past the chart bounds.
@@ -293,19 +293,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 // Corners are ordered by X so that anbmh holds the smaller-X corner. Y goes with
                 // its own corner and is not sorted separately.
-                if (anbmk.X < currentLocationVector.X)
+                if (m_zoomPointIntersectStartW.X < currentLocationVector.X)
                 {
-                    anbmh.X = anbmk.X;
-                    anbmh.Y = anbmk.Y;
-                    anbmi.X = currentLocationVector.X;
-                    anbmi.Y = currentLocationVector.Y;
+                    m_v3FrontTopLeft.X = m_zoomPointIntersectStartW.X;
+                    m_v3FrontTopLeft.Y = m_zoomPointIntersectStartW.Y;
+                    m_v3BackBottomRight.X = currentLocationVector.X;
+                    m_v3BackBottomRight.Y = currentLocationVector.Y;
                 }
                 else
                 {
-                    anbmh.X = currentLocationVector.X;
-                    anbmh.Y = currentLocationVector.Y;
-                    anbmi.X = anbmk.X;
-                    anbmi.Y = anbmk.Y;
+                    m_v3FrontTopLeft.X = currentLocationVector.X;
+                    m_v3FrontTopLeft.Y = currentLocationVector.Y;
+                    m_v3BackBottomRight.X = m_zoomPointIntersectStartW.X;
+                    m_v3BackBottomRight.Y = m_zoomPointIntersectStartW.Y;
                 }
             }
             else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomXZ)
@@ -339,22 +339,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 // An XZ frame spans the full height, with anbmh at +height/2 and anbmi at
                 // -height/2.
-                anbmh.Y = height2;
-                anbmi.Y = -height2;
+                m_v3FrontTopLeft.Y = height2;
+                m_v3BackBottomRight.Y = -height2;
 
-                if (anbmk.X < vector3DCurrent.X)
+                if (m_zoomPointIntersectStartW.X < vector3DCurrent.X)
                 {
-                    anbmh.X = anbmk.X;
-                    anbmh.Z = anbmk.Z;
-                    anbmi.X = vector3DCurrent.X;
-                    anbmi.Z = vector3DCurrent.Z;
+                    m_v3FrontTopLeft.X = m_zoomPointIntersectStartW.X;
+                    m_v3FrontTopLeft.Z = m_zoomPointIntersectStartW.Z;
+                    m_v3BackBottomRight.X = vector3DCurrent.X;
+                    m_v3BackBottomRight.Z = vector3DCurrent.Z;
                 }
                 else
                 {
-                    anbmh.X = vector3DCurrent.X;
-                    anbmh.Z = vector3DCurrent.Z;
-                    anbmi.X = anbmk.X;
-                    anbmi.Z = anbmk.Z;
+                    m_v3FrontTopLeft.X = vector3DCurrent.X;
+                    m_v3FrontTopLeft.Z = vector3DCurrent.Z;
+                    m_v3BackBottomRight.X = m_zoomPointIntersectStartW.X;
+                    m_v3BackBottomRight.Z = m_zoomPointIntersectStartW.Z;
                 }
             }
             else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomYZ)
@@ -386,24 +386,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
                 }
 
-                anbmh.X = -width2;
-                anbmi.X = width2;
+                m_v3FrontTopLeft.X = -width2;
+                m_v3BackBottomRight.X = width2;
 
                 // Here the larger-Y point goes into anbmh, which is the reverse of the XY and
                 // ZoomY ordering.
-                if (anbmk.Y < currentLocationVector.Y)
+                if (m_zoomPointIntersectStartW.Y < currentLocationVector.Y)
                 {
-                    anbmh.Y = currentLocationVector.Y;
-                    anbmh.Z = currentLocationVector.Z;
-                    anbmi.Y = anbmk.Y;
-                    anbmi.Z = anbmk.Z;
+                    m_v3FrontTopLeft.Y = currentLocationVector.Y;
+                    m_v3FrontTopLeft.Z = currentLocationVector.Z;
+                    m_v3BackBottomRight.Y = m_zoomPointIntersectStartW.Y;
+                    m_v3BackBottomRight.Z = m_zoomPointIntersectStartW.Z;
                 }
                 else
                 {
-                    anbmh.Y = anbmk.Y;
-                    anbmh.Z = anbmk.Z;
-                    anbmi.Y = currentLocationVector.Y;
-                    anbmi.Z = currentLocationVector.Z;
+                    m_v3FrontTopLeft.Y = m_zoomPointIntersectStartW.Y;
+                    m_v3FrontTopLeft.Z = m_zoomPointIntersectStartW.Z;
+                    m_v3BackBottomRight.Y = currentLocationVector.Y;
+                    m_v3BackBottomRight.Z = currentLocationVector.Z;
                 }
             }
             else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomX)
@@ -412,12 +412,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // Single-axis zoom uses the plane of the mode recorded in anbml for the hit test.
                 // It bails out when that mode is not a matching two-axis plane or the ray misses.
                 // The matching ZoomFrameDirection is kept for drawing.
-                if (anbml == UserInteractiveDeviceButtonAction3D.ZoomXZ &&
+                if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ &&
                     this.CalcUI3DHoverRayXZ(ref m_rayUIHover, out currentLocationVector))
                 {
                     zoomFrameDirection = ZoomFrameDirection.Xz;
                 }
-                else if (anbml == UserInteractiveDeviceButtonAction3D.ZoomXY &&
+                else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY &&
                     this.CalcUI3DHoverRayXY(ref m_rayUIHover, out currentLocationVector))
                 {
                     zoomFrameDirection = ZoomFrameDirection.Xy;
@@ -439,32 +439,32 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
                 }
 
-                if (anbmk.X < currentLocationVector.X)
+                if (m_zoomPointIntersectStartW.X < currentLocationVector.X)
                 {
-                    anbmh.X = anbmk.X;
-                    anbmi.X = currentLocationVector.X;
+                    m_v3FrontTopLeft.X = m_zoomPointIntersectStartW.X;
+                    m_v3BackBottomRight.X = currentLocationVector.X;
                 }
                 else
                 {
-                    anbmh.X = currentLocationVector.X;
-                    anbmi.X = anbmk.X;
+                    m_v3FrontTopLeft.X = currentLocationVector.X;
+                    m_v3BackBottomRight.X = m_zoomPointIntersectStartW.X;
                 }
 
                 // A single-axis X frame spans the full height and depth of the box.
-                anbmh.Y = height2;
-                anbmh.Z = -depth2;
-                anbmi.Y = -height2;
-                anbmi.Z = depth2;
+                m_v3FrontTopLeft.Y = height2;
+                m_v3FrontTopLeft.Z = -depth2;
+                m_v3BackBottomRight.Y = -height2;
+                m_v3BackBottomRight.Z = depth2;
             }
             else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomY)
             {
                 SharpDX.Vector3 currentLocationVector;
-                if (anbml == UserInteractiveDeviceButtonAction3D.ZoomXY &&
+                if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY &&
                     this.CalcUI3DHoverRayXY(ref m_rayUIHover, out currentLocationVector))
                 {
                     zoomFrameDirection = ZoomFrameDirection.Xy;
                 }
-                else if (anbml == UserInteractiveDeviceButtonAction3D.ZoomYZ &&
+                else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ &&
                   this.CalcUI3DHoverRayYZ(ref m_rayUIHover, out currentLocationVector))
                 {
                     zoomFrameDirection = ZoomFrameDirection.Yz;
@@ -486,31 +486,31 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
                 }
 
-                if (anbmk.Y < currentLocationVector.Y)
+                if (m_zoomPointIntersectStartW.Y < currentLocationVector.Y)
                 {
-                    anbmh.Y = anbmk.Y;
-                    anbmi.Y = currentLocationVector.Y;
+                    m_v3FrontTopLeft.Y = m_zoomPointIntersectStartW.Y;
+                    m_v3BackBottomRight.Y = currentLocationVector.Y;
                 }
                 else
                 {
-                    anbmh.Y = currentLocationVector.Y;
-                    anbmi.Y = anbmk.Y;
+                    m_v3FrontTopLeft.Y = currentLocationVector.Y;
+                    m_v3BackBottomRight.Y = m_zoomPointIntersectStartW.Y;
                 }
 
-                anbmh.X = -width2;
-                anbmh.Z = -depth2;
-                anbmi.X = width2;
-                anbmi.Z = depth2;
+                m_v3FrontTopLeft.X = -width2;
+                m_v3FrontTopLeft.Z = -depth2;
+                m_v3BackBottomRight.X = width2;
+                m_v3BackBottomRight.Z = depth2;
             }
             else if (m_userInteractiveDeviceButtonAction == UserInteractiveDeviceButtonAction3D.ZoomZ)
             {
                 SharpDX.Vector3 vector3DCurrentTag;
-                if (anbml == UserInteractiveDeviceButtonAction3D.ZoomXZ &&
+                if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ &&
                     this.CalcUI3DHoverRayXZ(ref m_rayUIHover, out vector3DCurrentTag))
                 {
                     zoomFrameDirection = ZoomFrameDirection.Xz;
                 }
-                else if (anbml == UserInteractiveDeviceButtonAction3D.ZoomYZ &&
+                else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ &&
                     this.CalcUI3DHoverRayYZ(ref m_rayUIHover, out vector3DCurrentTag))
                 {
                     zoomFrameDirection = ZoomFrameDirection.Yz;
@@ -533,45 +533,45 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
                 }
 
-                if (anbmk.Z < vector3DCurrentTag.Z)
+                if (m_zoomPointIntersectStartW.Z < vector3DCurrentTag.Z)
                 {
-                    anbmh.Z = anbmk.Z;
-                    anbmi.Z = vector3DCurrentTag.Z;
+                    m_v3FrontTopLeft.Z = m_zoomPointIntersectStartW.Z;
+                    m_v3BackBottomRight.Z = vector3DCurrentTag.Z;
                 }
                 else
                 {
-                    anbmh.Z = vector3DCurrentTag.Z;
-                    anbmi.Z = anbmk.Z;
+                    m_v3FrontTopLeft.Z = vector3DCurrentTag.Z;
+                    m_v3BackBottomRight.Z = m_zoomPointIntersectStartW.Z;
                 }
 
-                anbmh.X = -width2;
-                anbmh.Y = -height2;
-                anbmi.X = width2;
-                anbmi.Y = height2;
+                m_v3FrontTopLeft.X = -width2;
+                m_v3FrontTopLeft.Y = -height2;
+                m_v3BackBottomRight.X = width2;
+                m_v3BackBottomRight.Y = height2;
             }
 
             // A right-to-left drag in zoom-out mode is drawn dashed with the zoom-out edge style.
             // Every other drag is drawn solid with the zoom-in style.
             if (currentX < m_pnMouseDownCoord.X && m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomAction3D.ZoomOut)
             {
-                anbmg = LineType.Dashed;
+                m_eZoomBoxStyle = LineType.Dashed;
             }
             else
             {
-                anbmg = LineType.Solid;
+                m_eZoomBoxStyle = LineType.Solid;
             }
 
-            if (anbmg == LineType.Solid)
+            if (m_eZoomBoxStyle == LineType.Solid)
             {
                 m_chartOwner.m_rd.UpdateZoomRectangle(ref anbme, ref anbmf,
-                    anbmg, m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, anbmh, anbmi,
+                    m_eZoomBoxStyle, m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight,
                     m_zoomPanOptions.m_zoomRectColor.ToArgb(), (ElvaRo.RenderingDefinitions.PatternType)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale,
                     (ElvaRo.RenderingDefinitions.AntiAliasing)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_lfWidth, zoomFrameDirection);
             }
             else
             {
                 m_chartOwner.m_rd.UpdateZoomRectangle(ref anbme, ref anbmf,
-                    anbmg, m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, anbmh, anbmi,
+                    m_eZoomBoxStyle, m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight,
                     m_zoomPanOptions.m_zoomRectColor.ToArgb(), (ElvaRo.RenderingDefinitions.PatternType)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
                     (ElvaRo.RenderingDefinitions.AntiAliasing)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_lfWidth, zoomFrameDirection);
             }
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The plane is flipped to the opposite face when the angle between the reversed anbmj
             // direction and the normal is over 90 degrees. The hover point is then taken on
             // whichever of the two faces the normal test picks.
-            double angle = VectorHelper.AngleBetween(-anbmj.Direction, plane.Normal);
+            double angle = VectorHelper.AngleBetween(-m_rayMouseDown.Direction, plane.Normal);
             if (Math.PI / 2.0 < angle)
             {
                 plane = new SharpDX.Plane(
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Same face choice as for XY. The top face (+height/2) is used unless the reversed
             // anbmj direction makes more than 90 degrees with its normal, in which case the bottom
             // face is used.
-            double angle = VectorHelper.AngleBetween(-anbmj.Direction, plane.Normal);
+            double angle = VectorHelper.AngleBetween(-m_rayMouseDown.Direction, plane.Normal);
             if (Math.PI / 2.0 < angle)
             {
                 plane = new SharpDX.Plane(
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // Same face choice, between the -width/2 and +width/2 faces. The plane point also
             // carries -depth/2 in Z, but that does not move a plane whose normal lies along X.
-            double angle = VectorHelper.AngleBetween(-anbmj.Direction, plane.Normal);
+            double angle = VectorHelper.AngleBetween(-m_rayMouseDown.Direction, plane.Normal);
             if (Math.PI / 2.0 < angle)
             {
                 plane = new SharpDX.Plane(
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // A missing anbms is treated as an error, unlike a missing owner or engine, which just
             // return.
-            if (anbms == null)
+            if (m_frameBoxObject == null)
             {
                 throw new Exception(StringTableRes.GetString(StringIds.Id_Exception_UpdateRenderableFailed));
             }
@@ -791,7 +791,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Registration with anbms is wrapped in UploadData(true) and UploadData(false), so the
             // add happens inside that pair.
             m_chartOwner.UploadData(true);
-            anbms.Add(renderingEngine);
+            m_frameBoxObject.Add(renderingEngine);
             m_chartOwner.UploadData(false);
         }
         #endregion
@@ -826,9 +826,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         protected override void SortingDirty()
         {
-            if (anbms != null)
+            if (m_frameBoxObject != null)
             {
-                anbms.DirtySorting();
+                m_frameBoxObject.DirtySorting();
             }
         }
 
@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     return;
                 }
                 m_frameBoxInt = value;
-                anbms.m_frameBox = value;
+                m_frameBoxObject.m_frameBox = value;
             }
         }
 

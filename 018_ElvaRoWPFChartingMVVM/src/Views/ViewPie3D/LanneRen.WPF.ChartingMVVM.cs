@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         internal static void OnAmbientColorChanged(DependencyObject rdd, DependencyPropertyChangedEventArgs e)
         {
             MaterialPie3D material = (MaterialPie3D)rdd;
-            RenderingDefinitions.ColorRD value = global::tasnc.amwga((global::System.Windows.Media.Color)e.NewValue);
+            RenderingDefinitions.ColorRD value = global::tasnc.ToColorRD((global::System.Windows.Media.Color)e.NewValue);
             // Returns when the converted colour equals the stored one, so neither the render data
             // nor amxoy is touched for an unchanged value.
             if (material.m_ambientColor == value)
@@ -260,29 +260,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 return;
             }
             material.SetAmbientColor(value);
-            material.amxoy(0u, null);
+            material.InvalidateChart(0u, null);
         }
         internal static void OnEmissiveColorChanged(DependencyObject rdd, DependencyPropertyChangedEventArgs e)
         {
             MaterialPie3D material = (MaterialPie3D)rdd;
-            RenderingDefinitions.ColorRD value = global::tasnc.amwga((global::System.Windows.Media.Color)e.NewValue);
+            RenderingDefinitions.ColorRD value = global::tasnc.ToColorRD((global::System.Windows.Media.Color)e.NewValue);
             if (material.m_emissiveColor == value)
             {
                 return;
             }
             material.SetEmissiveColor(value);
-            material.amxoy(0u, null);
+            material.InvalidateChart(0u, null);
         }
         internal static void OnSpecularColorChanged(DependencyObject rdd, DependencyPropertyChangedEventArgs e)
         {
             MaterialPie3D material = (MaterialPie3D)rdd;
-            RenderingDefinitions.ColorRD value = global::tasnc.amwga((global::System.Windows.Media.Color)e.NewValue);
+            RenderingDefinitions.ColorRD value = global::tasnc.ToColorRD((global::System.Windows.Media.Color)e.NewValue);
             if (material.m_specularColor == value)
             {
                 return;
             }
             material.SetSpecularColor(value);
-            material.amxoy(0u, null);
+            material.InvalidateChart(0u, null);
         }
         internal static void OnSpecularPowerChanged(DependencyObject rdd, DependencyPropertyChangedEventArgs e)
         {
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // The render data holds the power as a float, so it keeps less precision than the
             // double in the property.
             material.m_materialData.amwvx = (float)material.m_power;
-            material.amxoy(0u, null);
+            material.InvalidateChart(0u, null);
         }
 
         public override string ToString()

@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             m_material = New3DPieMaterial;
             if (m_material != null)
             {
-                m_material.anglb(this);
+                m_material.SetSubNodeOwners(this);
                 return;
             }
             _viewPie3D_InitMaterial();
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             m_legendBox3DPie = NewPieLegend3D;
             if (m_legendBox3DPie != null)
             {
-                m_legendBox3DPie.anglb(this);
+                m_legendBox3DPie.SetSubNodeOwners(this);
             }
         }
 
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             m_zoomPanOptions = newZoomPanOptions;
             if (m_zoomPanOptions != null)
             {
-                m_zoomPanOptions.anglb(this);
+                m_zoomPanOptions.SetSubNodeOwners(this);
                 return;
             }
             // Null options are replaced with a fresh default, because the button handlers read
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     {
                         if (pieItem != null)
                         {
-                            pieItem.anglb(this);
+                            pieItem.SetSubNodeOwners(this);
                             // Any non-null slice marks the draw data as stale, even when its value
                             // is NaN.
                             bChanged = true;
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                         }
                         if (flag)
                         {
-                            angla(this, this, 0u);
+                            ChildPropertyChanged(this, this, 0u);
                         }
                     }
                     return true;
@@ -1101,7 +1101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // The cached bounding box depends on the dimensions just changed, so it must be reset
             // before the change notification.
             m_dimensions.ResetBoundingBox();
-            angla(this, this, 1024u);
+            ChildPropertyChanged(this, this, 1024u);
         }
         /// <summary>
         /// Get ZoomPanOptions instance
@@ -1177,7 +1177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         /// Handle onPropertyChanged
         /// </summary>
         /// <param name="whatChanged"></param>
-        internal override void angla(object changeSource, object chart, uint whatChanged, string nameProperty = "")
+        internal override void ChildPropertyChanged(object changeSource, object chart, uint whatChanged, string nameProperty = "")
         {
             // Camera changes reuse the existing slice buffers. Every other change frees them
             // before the base class handles the notification.
@@ -1186,22 +1186,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 FreePieDrawData();
             }
             // The view itself, not the original sender, is passed on as the change source.
-            base.angla(this, chart, whatChanged, nameProperty);
+            base.ChildPropertyChanged(this, chart, whatChanged, nameProperty);
         }
-        internal override bool anglb(IChartNodeInt toChart)
+        internal override bool SetSubNodeOwners(IChartNodeInt toChart)
         {
-            bool flag = base.anglb(toChart);
+            bool flag = base.SetSubNodeOwners(toChart);
             if (m_zoomPanOptions != null)
             {
-                flag |= m_zoomPanOptions.anglb(this);
+                flag |= m_zoomPanOptions.SetSubNodeOwners(this);
             }
             if (m_material != null)
             {
-                flag |= m_material.anglb(this);
+                flag |= m_material.SetSubNodeOwners(this);
             }
             if (m_legendBox3DPie != null)
             {
-                flag |= m_legendBox3DPie.anglb(this);
+                flag |= m_legendBox3DPie.SetSubNodeOwners(this);
             }
             if (m_listPieItems != null)
             {
@@ -1209,7 +1209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 {
                     if (item != null)
                     {
-                        flag |= item.anglb(this);
+                        flag |= item.SetSubNodeOwners(this);
                     }
                 }
             }
@@ -1219,7 +1219,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 {
                     if (item2 != null)
                     {
-                        flag |= item2.anglb(this);
+                        flag |= item2.SetSubNodeOwners(this);
                     }
                 }
             }
@@ -1581,7 +1581,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     {
                         // Each slice is bound to this view before the sum is rebuilt, because
                         // _UpdatePieSum reads slice values.
-                        item.anglb(viewPie32);
+                        item.SetSubNodeOwners(viewPie32);
                     }
                 }
                 // The sum must be current before the layout change triggers a redraw.
@@ -1688,7 +1688,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     annotation3DPieCollection.OnParentSet();
                     foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie item in annotation3DPieCollection)
                     {
-                        item.anglb(viewPie25);
+                        item.SetSubNodeOwners(viewPie25);
                     }
                 }
                 viewPie25.AxisLayoutHasChanged(0u, null);

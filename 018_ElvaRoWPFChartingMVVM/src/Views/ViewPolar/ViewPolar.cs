@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     newValue.SetParents();
 
                     foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar in newValue)
-                        axisPolar.anglb(view);
+                        axisPolar.SetSubNodeOwners(view);
                 }
 
                 // Axis geometry depends on the axis set, so cached axis and sector draw data is
@@ -139,14 +139,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// </summary>
         /// <param name="parent"></param>
         /// <returns>True if anything changed.</returns>
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            bool changed = base.anglb(parent);
+            bool changed = base.SetSubNodeOwners(parent);
             if (m_listAxesPolar != null)
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
                 {
-                    changed |= axis.anglb(this);
+                    changed |= axis.SetSubNodeOwners(this);
                 }
             }
             // A count that differs from m_iAxisCount means axes were added or removed since the
@@ -694,9 +694,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 firstAxAngleRad -= angleRad;
             }
         }
-        internal override void angla(object view2D, object obj, uint uiContext, string propertyChanged)
+        internal override void ChildPropertyChanged(object view2D, object obj, uint uiContext, string propertyChanged)
         {
-            base.angla(view2D, obj, uiContext, propertyChanged);
+            base.ChildPropertyChanged(view2D, obj, uiContext, propertyChanged);
         }
         #endregion
 
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 viewpolar.m_dataCursor = (DataCursorPolar)e.NewValue;
                 // The context value 0x400 is passed on to SetAxisAngle to mark this kind of
                 // change.
-                viewpolar.angla(viewpolar, viewpolar, 0x400u, null);
+                viewpolar.ChildPropertyChanged(viewpolar, viewpolar, 0x400u, null);
             }
         }
         private void FreePersistentData(bool disposing)
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             m_dataCursor = dataCursor;
             if (m_dataCursor != null)
             {
-                m_dataCursor.anglb(this);
+                m_dataCursor.SetSubNodeOwners(this);
             }
         }
         #endregion
@@ -804,7 +804,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 polarview.m_bAxisAutoPlacement = newValue;
                 polarview.PolarAxisAutoPlacement();
-                polarview.angla(polarview, polarview, 0x400u, null);
+                polarview.ChildPropertyChanged(polarview, polarview, 0x400u, null);
             }
         }
         #endregion
@@ -987,7 +987,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 }
                 PointUnitCircle t = m_pucZoomCenter;
                 m_pucZoomCenter = centerPoint;
-                m_pucZoomCenter.anglb(this);
+                m_pucZoomCenter.SetSubNodeOwners(this);
                 // The previous center object is disposed only after the new one has been attached.
                 t.Dispose();
             }

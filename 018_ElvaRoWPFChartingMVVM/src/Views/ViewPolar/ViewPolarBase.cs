@@ -288,9 +288,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// </summary>
         /// <param name="chartNode">Interface to changing object</param>
         /// <returns>Whether chart need for redraw</returns>
-        internal override bool anglb(IChartNodeInt chartNode)
+        internal override bool SetSubNodeOwners(IChartNodeInt chartNode)
         {
-            bool bRedrawNeeded = base.anglb(chartNode);
+            bool bRedrawNeeded = base.SetSubNodeOwners(chartNode);
 
             // Notify all inner properties of changes ////////////////////////////////////////////////////////////////////////////
 
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 // The flags are ORed together so that a redraw is requested if any child reports
                 // one. Nothing short-circuits, so every child's OnChanged always runs.
-                bRedrawNeeded |= m_zoomPanOptions.anglb(this);
+                bRedrawNeeded |= m_zoomPanOptions.SetSubNodeOwners(this);
             }
 
             #region Series polar
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 if (areaSeries != null)
                 {
-                    bRedrawNeeded |= areaSeries.anglb(this);
+                    bRedrawNeeded |= areaSeries.SetSubNodeOwners(this);
                 }
             }
 
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 if (lineSeries != null)
                 {
-                    bRedrawNeeded |= lineSeries.anglb(this);
+                    bRedrawNeeded |= lineSeries.SetSubNodeOwners(this);
                 }
             }
 
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     if (sector != null)
                     {
-                        bRedrawNeeded |= sector.anglb(this);
+                        bRedrawNeeded |= sector.SetSubNodeOwners(this);
                     }
                 }
             }
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     if (eventMarker != null)
                     {
-                        bRedrawNeeded |= eventMarker.anglb(this);
+                        bRedrawNeeded |= eventMarker.SetSubNodeOwners(this);
                     }
                 }
             }
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 m_zoomPanOptions = value;
                 if (m_zoomPanOptions != null)
                 {
-                    m_zoomPanOptions.anglb(this);
+                    m_zoomPanOptions.SetSubNodeOwners(this);
                 }
             }
         }
@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// <param name="arg1">Value that action used</param>
         /// <param name="inAction">Action code</param>
         /// <param name="sActionName">Action Name</param>
-        internal override void angla(object arg0, object arg1, uint inAction, string sActionName)
+        internal override void ChildPropertyChanged(object arg0, object arg1, uint inAction, string sActionName)
         {
             // Axes scaling divisions changed -> refresh sector amplitude labels
             if ((arg0 is AxisRoundBase) && ((inAction & (int) OnChartActionEnum.AxisDivisionChanged) ==
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 sector.ClearRadialAmplitudeLabelMedium();
             }
 
-            base.angla(arg0, arg1, inAction, sActionName);
+            base.ChildPropertyChanged(arg0, arg1, inAction, sActionName);
         }
 
         protected override bool HandleDeviceButtonDownAction(UserInteractiveDeviceEventArgs eventArguments,
@@ -1078,7 +1078,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             }
         }
 
-        internal override IEnumerator muehr()
+        internal override IEnumerator GetLegedBoxObjectContainersIterator()
         {
             // Line series, area series and sectors are enumerated in this order, one after
             // another.
@@ -1154,7 +1154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 m_chart.drawingCallsSuspensionCount--;
         }
 
-        internal override ZoomPanOptionsRound muehv()
+        internal override ZoomPanOptionsRound GetZoomPanOptions()
         {
             return m_zoomPanOptions;
         }
@@ -1210,10 +1210,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     newValue.TakeOverCollection();
                     foreach (var change in newValue)
                     {
-                        change.anglb(view);
+                        change.SetSubNodeOwners(view);
                     }
                 }
-                view.angla((uint)OnChartActionEnum.AnyPropertyChanged, null);
+                view.ChildPropertyChanged((uint)OnChartActionEnum.AnyPropertyChanged, null);
             }
         }
 
@@ -1243,7 +1243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 type.TakeOverCollection();
                 foreach (var area in view.m_listPolarLineSeries)
                 {
-                    area.anglb(view);
+                    area.SetSubNodeOwners(view);
                 }
             }
             else
@@ -1253,7 +1253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
             // A line-series change refreshes the sector text labels rather than raising a general
             // property change.
-            view.angla((uint)OnChartActionEnum.SectorRecalculateTextBricks, null);
+            view.ChildPropertyChanged((uint)OnChartActionEnum.SectorRecalculateTextBricks, null);
         }
 
         internal static void OnSeriesAreaPolarChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1280,7 +1280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 view.m_listAreaSeriesPolar.TakeOverCollection();
                 foreach (var area in view.m_listAreaSeriesPolar)
                 {
-                    area.anglb(view);
+                    area.SetSubNodeOwners(view);
                 }
             }
             else
@@ -1288,7 +1288,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 view.m_listAreaSeriesPolar = new AreaSeriesPolarCollection();
             }
             view.MakeDataRangeDirtyCore(false);
-            view.angla((uint)OnChartActionEnum.AnyPropertyChanged, null);
+            view.ChildPropertyChanged((uint)OnChartActionEnum.AnyPropertyChanged, null);
         }
 
         internal static void OnMarkersPolarChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1317,11 +1317,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     newValue.TakeOverCollection();
                     foreach (PolarEventMarker eventMarker in newValue)
                     {
-                        eventMarker.anglb(view);
+                        eventMarker.SetSubNodeOwners(view);
                     }
                 }
                 view.MakeDataRangeDirtyCore(false);
-                view.angla((uint)OnChartActionEnum.AnyPropertyChanged, null);
+                view.ChildPropertyChanged((uint)OnChartActionEnum.AnyPropertyChanged, null);
             }
         }
 
@@ -1353,7 +1353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 view.m_listAnnotations.TakeOverCollection();
                 foreach (var annotation in view.m_listAnnotations)
                 {
-                    annotation.anglb(view);
+                    annotation.SetSubNodeOwners(view);
                 }
             }
             else
@@ -1361,7 +1361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 view.m_listAnnotations = new AnnotationPolarCollection();
             }
 
-            view.angla((uint)OnChartActionEnum.AnyPropertyChanged, null);
+            view.ChildPropertyChanged((uint)OnChartActionEnum.AnyPropertyChanged, null);
         }
 
         internal static void OnZoomPanOptionsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -132,28 +132,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			}
 		}
 
-		internal override bool anglb(IChartNodeInt parent)
+		internal override bool SetSubNodeOwners(IChartNodeInt parent)
 		{
 			LightningChart oldParentChart = ParentChart;
-			bool bRetVal = base.anglb(parent);
+			bool bRetVal = base.SetSubNodeOwners(parent);
 			// True only when this call changed the parent chart; the view geometry is then
 			// recomputed once the axis and zoom center have their defaults.
 			bool bInstanceAttached = !ReferenceEquals(oldParentChart, ParentChart);
 			if (m_Axis != null)
 			{
-				bRetVal |= m_Axis.anglb(this);
+				bRetVal |= m_Axis.SetSubNodeOwners(this);
 			}
 
 			if (startingZoomCenterSmith != null)
 			{
-				bRetVal |= startingZoomCenterSmith.anglb(this);
+				bRetVal |= startingZoomCenterSmith.SetSubNodeOwners(this);
 			}
 
 			if (bInstanceAttached) HandleViewChanged();
 			return bRetVal;
 		}
 
-		internal override void angla(object sender, object source, uint changeFlags, string info)
+		internal override void ChildPropertyChanged(object sender, object source, uint changeFlags, string info)
 		{
 
 			if (sender == m_Axis)
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				}
 			}
 
-			base.angla(sender, source, changeFlags, info);
+			base.ChildPropertyChanged(sender, source, changeFlags, info);
 		}
 
 		protected override double CalcRadius(double zoomFactor)
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				{
 					SetZoomCenterStarting(newCenter);
 				}
-				newCenter.anglb(this);
+				newCenter.SetSubNodeOwners(this);
 				startingZoomCenterSmith = newCenter;
 			}
 		}
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			m_dataCursor = dataCursor;
 			if (m_dataCursor != null)
 			{
-				m_dataCursor.anglb(this);
+				m_dataCursor.SetSubNodeOwners(this);
 			}
 		}
 
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			if (!ReferenceEquals(e.NewValue, e.OldValue))
 			{
 				view.m_dataCursor = (DataCursorSmith)e.NewValue;
-				view.angla(view, view, (uint)ChangeType.GRAPHBOUNDS, null);
+				view.ChildPropertyChanged(view, view, (uint)ChangeType.GRAPHBOUNDS, null);
 			}
 		}
 
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			{ view.m_Axis.Dispose(); }
 
 			if(newValue != null)
-			{ newValue.anglb(view); }
+			{ newValue.SetSubNodeOwners(view); }
 			else { newValue = new AxisSmith(view); }
 
 			view.m_Axis = newValue;

@@ -239,9 +239,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Set subnode owners.
         /// </summary>
         [Description("Set subnode owners.")]
-        internal override bool anglb(IChartNodeInt nodeOwner)
+        internal override bool SetSubNodeOwners(IChartNodeInt nodeOwner)
         {
-            bool ret =  base.anglb(nodeOwner);
+            bool ret =  base.SetSubNodeOwners(nodeOwner);
             // m_owner is set only when the new owner is a ZoomPanOptions; any other owner clears
             // it, which disables the view lookups.
             m_owner = nodeOwner as ZoomPanOptions;
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 // Each axis is re-attached to this view before its visibility and
                                 // scale type are read.
                                 if (xaxi != null)
-                                    xaxi.anglb(viewxy);
+                                    xaxi.SetSubNodeOwners(viewxy);
                                 if (xaxi.m_bVisible)
                                     logscale |= (xaxi.m_scaleType == ScaleType.Logarithmic);
                             }
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             foreach (AxisY yaxi in viewxy.m_listYAxes ?? Enumerable.Empty<AxisY>())
                             {
                                 if (yaxi != null)
-                                    yaxi.anglb(viewxy);
+                                    yaxi.SetSubNodeOwners(viewxy);
                                 if (yaxi.m_bVisible)
                                     logscale |= (yaxi.m_scaleType == ScaleType.Logarithmic);
                             }

@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
           newValue.Owner.Target = al;
           newValue.SetInheritedPropertyDefaults();
           foreach (YAxisSegment axisSeries in newValue)
-            axisSeries.anglb(al);
+            axisSeries.SetSubNodeOwners(al);
         }
         if (null != al.Owner)
           (al.Owner as ViewXY).CheckLegendItemHierarchy();
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       if (null == owner) return false;
       // The owner view may not be linked yet, so this links it from the passed owner. If it is
       // still missing after that, nothing can be laid out.
-      if (null == OwnerView) anglb(owner);
+      if (null == OwnerView) SetSubNodeOwners(owner);
       if (null == OwnerView)
         return false;
       if (null == m_listYAxisSegments) return false;
@@ -414,15 +414,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
     }
 
     /// <summary> This function is called when object gets a reference to parent object.</summary>
-    internal override bool anglb(IChartNodeInt parent)
+    internal override bool SetSubNodeOwners(IChartNodeInt parent)
     {
       // Passes initialization on to every segment and skips null entries. The result is true if
       // the base or any segment reports a change.
-      bool bSomethingChanged = base.anglb(parent);
+      bool bSomethingChanged = base.SetSubNodeOwners(parent);
       if (null != m_listYAxisSegments)
         foreach (YAxisSegment segment in m_listYAxisSegments)
           if (null != segment)
-            bSomethingChanged |= segment.anglb(this);
+            bSomethingChanged |= segment.SetSubNodeOwners(this);
       return bSomethingChanged;
     }
 

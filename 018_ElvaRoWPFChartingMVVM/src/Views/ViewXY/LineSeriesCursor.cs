@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             this.m_lineStyle = style;
             if (this.m_lineStyle != null)
             {
-                this.m_lineStyle.anglb(this);
+                this.m_lineStyle.SetSubNodeOwners(this);
             }
             else
             {
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             this.m_pointStyle = style;
             if (this.m_pointStyle != null)
             {
-                this.m_pointStyle.anglb(this);
+                this.m_pointStyle.SetSubNodeOwners(this);
             }
             else
             {
@@ -334,20 +334,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Set subnode owners.
         /// </summary>
         [DescriptionAttribute("Set subnode owners.")]
-        internal override bool anglb(IChartNodeInt superiorParentOwner)
+        internal override bool SetSubNodeOwners(IChartNodeInt superiorParentOwner)
         {
             // The result is true if the base or any child style reports a change, because the
             // flags are combined with OR.
-            bool flag = base.anglb(superiorParentOwner);
+            bool flag = base.SetSubNodeOwners(superiorParentOwner);
 
             if (m_pointStyle != null)
             {
-                flag |= m_pointStyle.anglb(this);
+                flag |= m_pointStyle.SetSubNodeOwners(this);
             }
 
             if (m_lineStyle != null)
             {
-                flag |= m_lineStyle.anglb(this);
+                flag |= m_lineStyle.SetSubNodeOwners(this);
             }
 
             // Check that the point is on the view and that the axis of this cursor exists in the view.

@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // If new value given, store it.
             if (this.m_preferredSize != null)
-                this.m_preferredSize.anglb(this);
+                this.m_preferredSize.SetSubNodeOwners(this);
             // Create new object by default.
             else
                 this.NewPreferredSize();
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // If new value given, store it.
             if (this.m_offset != null)
-                this.m_offset.anglb(this);
+                this.m_offset.SetSubNodeOwners(this);
             // Create new object by default.
             else
                 this.NewOffset();
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // A null label is stored as null here, with no default object created. It stays null
             // until SetOwner runs, which then calls NewLabelX.
             if (this.m_labelX != null)
-                this.m_labelX.anglb(this);
+                this.m_labelX.SetSubNodeOwners(this);
         }
 
         /// <summary>
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // As with LabelX, null is stored as is. SetOwner later replaces it with a new default
             // label.
             if (this.m_labelY != null)
-                this.m_labelY.anglb(this);
+                this.m_labelY.SetSubNodeOwners(this);
         }
 
         #endregion
@@ -993,23 +993,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// <param name="owner">Object that is set as the owner.</param>
         /// <returns>Value whether or not owner changed.</returns>
         [Description("Set subnode owners.")]
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             // Set base class owner.
-            bool bReturn = base.anglb(owner);
+            bool bReturn = base.SetSubNodeOwners(owner);
 
             // A missing label or offset is recreated with defaults here, so after SetOwner these
             // three are never null.
             if (this.m_labelX != null)
-                bReturn |= this.m_labelX.anglb(this);
+                bReturn |= this.m_labelX.SetSubNodeOwners(this);
             else
                 this.NewLabelX();
             if (this.m_labelY != null)
-                bReturn |= this.m_labelY.anglb(this);
+                bReturn |= this.m_labelY.SetSubNodeOwners(this);
             else
                 this.NewLabelY();
             if (this.m_offset != null)
-                bReturn |= this.m_offset.anglb(this);
+                bReturn |= this.m_offset.SetSubNodeOwners(this);
             else
                 this.NewOffset();
 

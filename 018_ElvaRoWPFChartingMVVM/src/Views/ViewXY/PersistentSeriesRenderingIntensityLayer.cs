@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
             view.SetValueRangePalette(newValue);
-			view.angla((uint)ChangeEventFlagV.GeometryRenderInfo, null);
+			view.ChildPropertyChanged((uint)ChangeEventFlagV.GeometryRenderInfo, null);
 		}
 		/// <summary>
 		/// The old palette is disposed only if its step list differs from the new one and is not
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			m_palette = value;
 			if (m_palette != null)
 			{
-                m_palette.anglb(this);
+                m_palette.SetSubNodeOwners(this);
 			}
             else
             {
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			view.m_strLegendBoxValuesFormat = newValue;
 			// The change flags are 0 here, but the override of OnPropertyChanged below always adds
 			// GeometryRenderInfo and ViewXYLayout.
-			view.angla(0, null);
+			view.ChildPropertyChanged(0, null);
 		}
 		#endregion
 
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
 			view.m_strUnitsText = newValue;
-			view.angla(0, null);
+			view.ChildPropertyChanged(0, null);
 		}
 		#endregion
 
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
 			view.m_valueType = newValue;
-			view.angla(0, null);
+			view.ChildPropertyChanged(0, null);
 		}
 		#endregion
 
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
 			view.SetTitleItem(newValue);
-			view.angla((uint)ChangeEventFlagV.Title, null);
+			view.ChildPropertyChanged((uint)ChangeEventFlagV.Title, null);
 		}
 		/// <summary>
 		/// The previous title is disposed only when a different instance replaces it. Null is
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				CreateTitleItem();
 				return;
 			}
-			m_titleItem.anglb(this);
+			m_titleItem.SetSubNodeOwners(this);
 		}
 		#endregion
 
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
 			view.m_bShowTextInLegendBox = newValue;
-			view.angla(0, null);
+			view.ChildPropertyChanged(0, null);
 		}
 		#endregion
 
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(255, 255, 255, 0).ToWpfColor(), 60.0));
             m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(255, 255, 0, 0).ToWpfColor(), 100.0));
             SetCurrentValue(ValueRangePaletteProperty, m_palette);
-            m_palette.anglb(this);
+            m_palette.SetSubNodeOwners(this);
 		}
 		private void CreateTitleItem()
 		{
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Returns false in every case. Its only job is to make sure a title item exists after the
         /// layer is assigned.
         /// </summary>
-        internal override bool anglb(IChartNodeInt newOwner)
+        internal override bool SetSubNodeOwners(IChartNodeInt newOwner)
         {
             if(null == m_titleItem)
             {
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// GeometryRenderInfo and ViewXYLayout added, so the owner view updates layout and
 		/// geometry. Without an owner view nothing is forwarded.
 		/// </summary>
-		internal override void angla(object source, object e, uint flags, string position)
+		internal override void ChildPropertyChanged(object source, object e, uint flags, string position)
 		{
             if(0 != (flags&(uint)ChangeEventFlagV.Style))
             {
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if(null != m_ownerViewXY)
             {
-                m_ownerViewXY.angla(this, e, flags, position);
+                m_ownerViewXY.ChildPropertyChanged(this, e, flags, position);
             }
 		}
 	}

@@ -267,16 +267,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             m_renderTextureHandleCreatedByDriver = null;
         }
 
-        internal override bool anglb(IChartNodeInt newOwner)
+        internal override bool SetSubNodeOwners(IChartNodeInt newOwner)
         {
-            base.anglb(newOwner);
+            base.SetSubNodeOwners(newOwner);
             return false;
         }
 
         /// <summary>
         /// Property changes are not forwarded at this level. Derived layers override this.
         /// </summary>
-        internal override void angla(object source, object e, uint flags, string position)
+        internal override void ChildPropertyChanged(object source, object e, uint flags, string position)
         {
                 
         }

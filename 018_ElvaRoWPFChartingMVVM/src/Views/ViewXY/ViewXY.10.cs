@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					double val = amuuz[row, i].Y;
 					// Example: anezd(val) 5, anexn 0, anexm 10, anasj 201 gives anash + 5 * 200 /
 					// 10 = anash + 100.
-					anasb[row][i].amsza = anash + (float)((anasi.anezd(val) - anasi.anexn) * (anasj - 1f) / (anasi.anexm - anasi.anexn));
+					anasb[row][i].amsza = anash + (float)((anasi.LogClamp(val) - anasi.m_dLogMinimum) * (anasj - 1f) / (anasi.m_dLogMaximum - anasi.m_dLogMinimum));
 					if (anasd)
 					{
 						anasb[row][i].amsyu = ExtensionsClass.amvqd(anase.m_data[row, i].Color);
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					double val = amuuz[row, i].Y;
 					// Example: with the numbers above, the result is anash + 200 - 100 = anash +
 					// 100 for the midpoint. A value equal to anexn lands on anash + 200.
-					anasb[row][i].amsza = anash + anasj - 1f - (float)((anasi.anezd(val) - anasi.anexn) * (anasj - 1f) / (anasi.anexm - anasi.anexn));
+					anasb[row][i].amsza = anash + anasj - 1f - (float)((anasi.LogClamp(val) - anasi.m_dLogMinimum) * (anasj - 1f) / (anasi.m_dLogMaximum - anasi.m_dLogMinimum));
 					if (anasd)
 					{
 						anasb[row][i].amsyu = ExtensionsClass.amvqd(anase.m_data[row, i].Color);

@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY {
                     // The mapped value is scaled into pixels from the left margin. For example,
                     // with Minimum 0, Range 10 and Length 200, a mapped value of 5 lands at margin
                     // + 100. A Range of zero gives an infinite or NaN position.
-                    Context.anasb[columnIndex][row].amsyz = Context.amtlc.m_iMarginLeft + (float)((Context.anasg.anezd(x) - Minimum) * Length / Range);
+                    Context.anasb[columnIndex][row].amsyz = Context.amtlc.m_iMarginLeft + (float)((Context.anasg.LogClamp(x) - Minimum) * Length / Range);
                     if (Context.anasd) {
                         Context.anasb[columnIndex][row].amsyu = ExtensionsClass.amvqd(Context.anase.m_data[columnIndex, row].Color);
                     } else if (Context.amuun) {
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY {
                     double x = point.X;
                     context.anasb[columnIndex][row].amsyy = (float)point.Value;
                     // Screen Y grows downward, so the scaled distance is subtracted from Bottom.
-                    context.anasb[columnIndex][row].amsyz = Bottom - (float)((context.anasg.anezd(x) - Scaled.Minimum) * Scaled.Length / Scaled.Range);
+                    context.anasb[columnIndex][row].amsyz = Bottom - (float)((context.anasg.LogClamp(x) - Scaled.Minimum) * Scaled.Length / Scaled.Range);
                     if (context.anasd) {
                         context.anasb[columnIndex][row].amsyu = ExtensionsClass.amvqd(context.anase.m_data[columnIndex, row].Color);
                     } else if (context.amuun) {

@@ -106,15 +106,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             return list;
         }
 
-        internal bool UpdateZoomCursor(tasnk modifierKeys)
+        internal bool UpdateZoomCursor(ModKeys modifierKeys)
         {
             // With an aspect ratio active, Shift and Ctrl are both ignored, so no zoom pointer is
             // set here.
             bool xyAspectRatio = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
             // A modifier counts only when the matching option is enabled. Shift gives X zoom, Ctrl
             // gives Y zoom, and both together give XY zoom.
-            bool shiftDown = !xyAspectRatio && m_zoomPanOptions.m_bShiftEnabled && (modifierKeys & tasnk.amwkg) != 0;
-            bool ctrlDown = !xyAspectRatio && m_zoomPanOptions.m_bCtrlEnabled && (modifierKeys & tasnk.amwkf) != 0;
+            bool shiftDown = !xyAspectRatio && m_zoomPanOptions.m_bShiftEnabled && (modifierKeys & ModKeys.amwkg) != 0;
+            bool ctrlDown = !xyAspectRatio && m_zoomPanOptions.m_bCtrlEnabled && (modifierKeys & ModKeys.amwkf) != 0;
 
             bool pointerSetToZoom = false;
 
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 SetChartCursor(MouseCursors.ZoomY);
                 pointerSetToZoom = true;
             }
-            else if (tasnc.amwhn(m_chart, false))
+            else if (tasnc.IsValidRef(m_chart, false))
             {
                 // With no modifier, only a zoom pointer is reset to Default. Any other pointer is
                 // left as it is.
@@ -146,10 +146,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // True when a zoom pointer was set, or whenever anabi is trkou.anabk, whatever the
             // keys.
-            return pointerSetToZoom || anabi == trkou.anabk;
+            return pointerSetToZoom || anabi == trkou.Zooming;
         }
 
-        internal bool UpdatePanCursor(tasnk modifierKeys)
+        internal bool UpdatePanCursor(ModKeys modifierKeys)
         {
             // Any other pan direction leaves the pointer unchanged.
             if (m_zoomPanOptions.m_panDirection == PanDirection.Both)
@@ -162,9 +162,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             return anabi == trkou.anabo;
         }
 
-        internal void UpdateCursorOnInputEvent(tasnq inputEvent, tasnk modifierKeys, tasnh eventType)
+        internal void UpdateCursorOnInputEvent(tasnq inputEvent, ModKeys modifierKeys, KeyEventType eventType)
         {
-            if (amynb == null)
+            if (m_owner == null)
                 return;
 
             bool userInteractionLMBMW = m_zoomPanOptions.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction.Zoom ||
@@ -173,9 +173,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // The pointer is updated only while no object holds the interaction, and only for
             // these two event types.
-            if (anaby.amuyx == null)
+            if (m_mousedObject.Item == null)
             {
-                if (eventType == tasnh.amvha || eventType == tasnh.amvhb)
+                if (eventType == KeyEventType.amvha || eventType == KeyEventType.amvhb)
                 {
                     // A zoom pointer is considered only when some button action is Zoom or wheel
                     // zooming is not amzeg.
@@ -225,12 +225,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // An object that already holds the interaction gets the event before any hit test, and
             // keeps it while it stays non-idle, so an interaction in progress is not taken over by
             // another element under the pointer.
-            if (anaby.amuyx != null)
+            if (m_mousedObject.Item != null)
             {
-                if (anaby.amuyx is UserInteractiveObject)
+                if (m_mousedObject.Item is UserInteractiveObject)
                 {
-                    (anaby.amuyx as UserInteractiveObject).anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                    if ((anaby.amuyx as UserInteractiveObject).amzbq != UserInteractiveObject.InteractionState.Idle)
+                    (m_mousedObject.Item as UserInteractiveObject).InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                    if ((m_mousedObject.Item as UserInteractiveObject).m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         return true;
                     }
@@ -240,10 +240,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Tested only when the title is visible and has user interaction on.
             if (m_chart.m_title != null && m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
             {
-                m_chart.m_title.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
-                if (m_chart.m_title.amzbq != UserInteractiveObject.InteractionState.Idle)
+                m_chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
+                if (m_chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    anaby.amuyx = m_chart.m_title;
+                    m_mousedObject.Item = m_chart.m_title;
                     return true;
                 }
             }
@@ -268,8 +268,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     LegendBoxXY legendBox = m_listLegendBoxes[i];
                     // Edges are inclusive: a box with X 100 and Right 150 is hit for pointer X
                     // from 100 through 150.
-                    if (mousePositionX_pixels >= legendBox.amzvd.X && mousePositionX_pixels <= legendBox.amzvd.Right &&
-                        mousePositionY_pixels >= legendBox.amzvd.Y && mousePositionY_pixels <= legendBox.amzvd.Bottom) // hit test for legend box
+                    if (mousePositionX_pixels >= legendBox.m_borderRect.X && mousePositionX_pixels <= legendBox.m_borderRect.Right &&
+                        mousePositionY_pixels >= legendBox.m_borderRect.Y && mousePositionY_pixels <= legendBox.m_borderRect.Bottom) // hit test for legend box
                     {
                         var all2dSeries = GetAll2DSeries();
 
@@ -313,13 +313,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     // Let the legend box handle input if the previous checks did not set anything & the cursor is
                     // hovering over the legend box.
-                    legendBox.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
+                    legendBox.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
                     // The box's scrollbars and the box itself receive the event even when the
                     // pointer is outside the box rectangle; the box takes the click only if it
                     // leaves Idle.
-                    if (legendBox.amzbq != UserInteractiveObject.InteractionState.Idle)
+                    if (legendBox.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        anaby.amuyx = legendBox;
+                        m_mousedObject.Item = legendBox;
                         return true;
                     }
                 }
@@ -328,20 +328,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Annotations with neither m_bBehind nor m_bRenderBehindAxes receive the event here,
             // but their state is not checked, so processing always continues past this loop. The
             // loop is skipped when anabi is trkou.anabk.
-            int annotationCount = m_chart.amxfu.Count;
-            if (anabi != trkou.anabk && annotationCount > 0)
+            int annotationCount = m_chart.m_listDrawedAnnotations.Count;
+            if (anabi != trkou.Zooming && annotationCount > 0)
             {
                 for (int i = annotationCount - 1; 0 <= i; i--)
                 {
-                    AnnotationXY annotation = m_chart.amxfu[i];
+                    AnnotationXY annotation = m_chart.m_listDrawedAnnotations[i];
                     if (annotation.m_bVisible && !annotation.m_bBehind && !annotation.m_bRenderBehindAxes)
                     {
-                        annotation.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, false, false);
+                        annotation.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, false, false);
                     }
                 }
             }
 
-            if (anabi != trkou.anabk && m_chart.amxgf != null)
+            if (anabi != trkou.Zooming && m_chart.amxgf != null)
             {
                 AnnotationXY annotationDragTarget = m_chart.amxgf;
 
@@ -349,31 +349,31 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // amzbt and anfrk, so the drag target never keeps interaction enabled afterwards.
                 // amxvq runs only when the target left Idle, and processing continues either way.
                 annotationDragTarget.m_bUserInteraction = true;
-                annotationDragTarget.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
-                if (annotationDragTarget.amzbq != UserInteractiveObject.InteractionState.Idle)
+                annotationDragTarget.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
+                if (annotationDragTarget.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_chart.amxvq(annotationDragTarget, eventArguments);
                 }
 
                 annotationDragTarget.m_bUserInteraction = false;
-                annotationDragTarget.amzbt = false;
+                annotationDragTarget.m_bSelected = false;
                 annotationDragTarget.anfrk = AnnotationBase.iidxb.amwmd;
 
             }
 
-            int titleCount = anacc.Count;
+            int titleCount = m_listSeriesTitles.Count;
             if (titleCount > 0)
             {
                 for (int i = titleCount - 1; 0 <= i; i--)
                 {
                     // Entries whose amvmc is null are skipped.
-                    if (anacc[i].amvmc != null)
+                    if (m_listSeriesTitles[i].m_titleRelated != null)
                     {
-                        var current = anacc[i].amvmc as TitleBase;
-                        current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                        if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
+                        var current = m_listSeriesTitles[i].m_titleRelated as TitleBase;
+                        current.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                        if (current.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
-                            anaby.amuyx = current;
+                            m_mousedObject.Item = current;
 
                             return true;
                         }
@@ -384,18 +384,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             TitleBase unitsTitle;
             TitleBase axisTitle;
 
-            int listTitlesTopCount = analo.Count;
+            int listTitlesTopCount = m_listPolygonSeriesTitles.Count;
             if (listTitlesTopCount > 0)
             {
                 for (int i = listTitlesTopCount - 1; 0 <= i; i--)
                 {
-                    if (analo[i].amvmc != null)
+                    if (m_listPolygonSeriesTitles[i].m_titleRelated != null)
                     {
-                        var current = analo[i].amvmc as TitleBase;
-                        current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                        if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
+                        var current = m_listPolygonSeriesTitles[i].m_titleRelated as TitleBase;
+                        current.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                        if (current.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
-                            anaby.amuyx = current;
+                            m_mousedObject.Item = current;
                             return true;
                         }
                     }
@@ -408,13 +408,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 for (int i = listTitlesBottomCount - 1; 0 <= i; i--)
                 {
-                    if (analr[i].amvmc != null)
+                    if (analr[i].m_titleRelated != null)
                     {
-                        var current = analr[i].amvmc as TitleBase;
-                        current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                        if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
+                        var current = analr[i].m_titleRelated as TitleBase;
+                        current.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                        if (current.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
-                            anaby.amuyx = current;
+                            m_mousedObject.Item = current;
                             return true;
                         }
                     }
@@ -433,10 +433,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     if (current.m_bVisible && current.m_bUserInteraction)
                     {
-                        current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                        if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
+                        current.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                        if (current.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
-                            anaby.amuyx = current;
+                            m_mousedObject.Item = current;
                             return true;
                         }
                     }
@@ -450,10 +450,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     unitsTitle = m_listYAxes[i].m_units;
                     if (unitsTitle.m_bVisible && unitsTitle.m_bUserInteraction)
                     {
-                        unitsTitle.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                        if (unitsTitle.amzbq != UserInteractiveObject.InteractionState.Idle)
+                        unitsTitle.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                        if (unitsTitle.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
-                            anaby.amuyx = unitsTitle;
+                            m_mousedObject.Item = unitsTitle;
                             return true;
                         }
                     }
@@ -472,10 +472,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                         if (current.m_bVisible && current.m_bUserInteraction)
                         {
-                            current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                            if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
+                            current.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                            if (current.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
-                                anaby.amuyx = current;
+                                m_mousedObject.Item = current;
                                 return true;
                             }
                         }
@@ -490,10 +490,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         axisTitle = m_listXAxes[i].m_units;
                         if (axisTitle.m_bVisible && axisTitle.m_bUserInteraction)
                         {
-                            axisTitle.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                            if (axisTitle.amzbq != UserInteractiveObject.InteractionState.Idle)
+                            axisTitle.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                            if (axisTitle.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
-                                anaby.amuyx = axisTitle;
+                                m_mousedObject.Item = axisTitle;
                                 return true;
                             }
                         }
@@ -504,22 +504,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             for (int i = annotationCount - 1; i >= 0; i--)
             {
-                AnnotationXY annotation = m_chart.amxfu[i];
+                AnnotationXY annotation = m_chart.m_listDrawedAnnotations[i];
                 // Exactly one of the two flags is set. Annotations with both flags set are tested
                 // only after axes and behind cursors.
                 if (annotation.m_bVisible && annotation.m_bBehind ^ annotation.m_bRenderBehindAxes)
                 {
-                    annotation.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                    if (annotation.amzbq != UserInteractiveObject.InteractionState.Idle)
+                    annotation.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                    if (annotation.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        anaby.amuyx = annotation;
+                        m_mousedObject.Item = annotation;
 
                         // Only one annotation can hold an editing focus at a time since
                         // keyboard input is tracked by a single editing focus variable.
                         // If the Annotation we clicked on indicates that it can hold
                         // editing focus after mouse click, remove that focus from other
                         // annotations.
-                        if (annotation.amzbt)
+                        if (annotation.m_bSelected)
                         {
                             // Other annotations that held editing focus lose it and have their
                             // draw data freed. angla is called once, only if at least one of them
@@ -527,16 +527,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             bool broughtToTop = false;
                             foreach (AnnotationXY annot in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
                             {
-                                if (annot != annotation && annot.amzbt)
+                                if (annot != annotation && annot.m_bSelected)
                                 {
-                                    annot.amzbt = false;
-                                    annot.FreeDrawData(tasnp.amwld);
+                                    annot.m_bSelected = false;
+                                    annot.FreeDrawData(FreeDrawDataReason.amwld);
                                     broughtToTop = true;
                                 }
                             }
                             if (broughtToTop)
                             {
-                                angla(this, this, 0u, "");
+                                ChildPropertyChanged(this, this, 0u, "");
                             }
                         }
 
@@ -556,12 +556,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // dragTrgtCursor ends as the last cursor that was already in Drag before its
                     // own call. If no cursor was, it is the first cursor that left Idle.
-                    if (cursor.amzbq == UserInteractiveObject.InteractionState.Drag)
+                    if (cursor.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         dragTrgtCursor = cursor;
-                    cursor.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                    if (cursor.amzbq != UserInteractiveObject.InteractionState.Idle)
+                    cursor.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                    if (cursor.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        anaby.amuyx = cursor;
+                        m_mousedObject.Item = cursor;
 
                         if (dragTrgtCursor == null)
                             dragTrgtCursor = cursor;
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // A drag cursor that is not the captured object is kept in anabz.
-            if (dragTrgtCursor != null && dragTrgtCursor != anaby.amuyx)
+            if (dragTrgtCursor != null && dragTrgtCursor != m_mousedObject.Item)
                 anabz = dragTrgtCursor;
 
 
@@ -584,13 +584,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 ChartEventMarker current = m_listChartEventMarkers[i];
 
-                anyScrollbarInvolved |= current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                anyScrollbarInvolved |= current.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
 
-                if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
+                if (current.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     // A marker with amzcg false is reset to Idle, yet the click still ends here
                     // with true.
-                    if (!current.amzcg)
+                    if (!current.m_bMouseOver)
                     {
                         ViewBase.SetInteractiveObjectToIdle(current);
                     }
@@ -598,14 +598,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // When a cursor is being dragged and its amzcg is also true, the cursor
                         // keeps the interaction and the marker goes back to Idle.
-                        if (dragTrgtCursor != null && dragTrgtCursor.amzcg)
+                        if (dragTrgtCursor != null && dragTrgtCursor.m_bMouseOver)
                         {
-                            anaby.amuyx = dragTrgtCursor;
+                            m_mousedObject.Item = dragTrgtCursor;
                             ViewBase.SetInteractiveObjectToIdle(current);
                             return true;
                         }
 
-                        anaby.amuyx = current;
+                        m_mousedObject.Item = current;
                     }
 
                     return true;
@@ -616,17 +616,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // ends nothing here; it only sets the flag checked further down.
                     if (current.m_label != null && current.m_label.m_bVisible)
                     {
-                        current.m_label.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                        current.m_label.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                         {
-                            if (current.m_label.amzbq != UserInteractiveObject.InteractionState.Idle)
+                            if (current.m_label.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
-                                if (!current.m_label.amzcg)
+                                if (!current.m_label.m_bMouseOver)
                                 {
                                     ViewBase.SetInteractiveObjectToIdle(current.m_label);
                                 }
                                 else
                                 {
-                                    anaby.amuyx = current.m_label;
+                                    m_mousedObject.Item = current.m_label;
                                     anyScrollbarInvolved = true;
                                 }
                             }
@@ -659,23 +659,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         if (current.m_bVisible)
                         {
 
-                            current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                            if (current.amzbq != UserInteractiveObject.InteractionState.Idle)
+                            current.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                            if (current.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
-                                if (!current.amzcg)
+                                if (!current.m_bMouseOver)
                                 {
                                     ViewBase.SetInteractiveObjectToIdle(current);
                                 }
                                 else
                                 {
-                                    if (dragTrgtCursor != null && dragTrgtCursor.amzcg)
+                                    if (dragTrgtCursor != null && dragTrgtCursor.m_bMouseOver)
                                     {
-                                        anaby.amuyx = dragTrgtCursor;
+                                        m_mousedObject.Item = dragTrgtCursor;
                                         ViewBase.SetInteractiveObjectToIdle(current);
                                         return true;
                                     }
 
-                                    anaby.amuyx = current;
+                                    m_mousedObject.Item = current;
                                 }
 
                                 anyScrollbarInvolved = true;
@@ -684,17 +684,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             {
                                 if (current.m_label != null && current.m_label.m_bVisible)
                                 {
-                                    current.m_label.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                                    current.m_label.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                                     {
-                                        if (current.m_label.amzbq != UserInteractiveObject.InteractionState.Idle)
+                                        if (current.m_label.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                                         {
-                                            if (!current.m_label.amzcg)
+                                            if (!current.m_label.m_bMouseOver)
                                             {
                                                 ViewBase.SetInteractiveObjectToIdle(current.m_label);
                                             }
                                             else
                                             {
-                                                anaby.amuyx = current.m_label;
+                                                m_mousedObject.Item = current.m_label;
                                                 anyScrollbarInvolved = true;
                                             }
                                         }
@@ -724,18 +724,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 AxisXYBase current = axisList[i];
                 if (current != null && current.m_bVisible)
                 {
-                    current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
+                    current.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
                     if (current.anfle != AxisXYBase.iidxf.amwme)
                     {
                         anyScrollbarInvolved = true;
-                        anaby.amuyx = current;
+                        m_mousedObject.Item = current;
                     }
                 }
             }
 
             // True only while nothing has taken the interaction. It is passed by reference to
             // anang.
-            bool pointerInInteractiveZone = anaby.amuyx == null;
+            bool pointerInInteractiveZone = m_mousedObject.Item == null;
             anyScrollbarInvolved |= anang(eventArguments, eventType, mouseCursorOverGraph, ref pointerInInteractiveZone, seriesList);
 
             if (anyScrollbarInvolved)
@@ -748,12 +748,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 LineSeriesCursor cursor = m_listCursors[i];
                 if (cursor.m_bBehind)
                 {
-                    if (cursor.amzbq == UserInteractiveObject.InteractionState.Drag)
+                    if (cursor.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         dragTrgtCursor = cursor;
-                    cursor.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                    if (cursor.amzbq != UserInteractiveObject.InteractionState.Idle)
+                    cursor.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                    if (cursor.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        anaby.amuyx = cursor;
+                        m_mousedObject.Item = cursor;
 
                         if (dragTrgtCursor == null)
                             dragTrgtCursor = cursor;
@@ -764,45 +764,45 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
 
-            if (dragTrgtCursor != null && dragTrgtCursor != anaby.amuyx)
+            if (dragTrgtCursor != null && dragTrgtCursor != m_mousedObject.Item)
                 anabz = dragTrgtCursor;
 
             if (anyScrollbarInvolved)
                 return true;
 
 
-            annotationCount = m_chart.amxfu.Count;
+            annotationCount = m_chart.m_listDrawedAnnotations.Count;
             for (int i = annotationCount - 1; i >= 0; i--)
             {
-                AnnotationXY annotation = m_chart.amxfu[i];
+                AnnotationXY annotation = m_chart.m_listDrawedAnnotations[i];
                 // Both flags set: these annotations lose to every other element above.
                 if (annotation.m_bVisible && annotation.m_bBehind && annotation.m_bRenderBehindAxes)
                 {
-                    annotation.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
-                    if (annotation.amzbq != UserInteractiveObject.InteractionState.Idle)
+                    annotation.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
+                    if (annotation.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        anaby.amuyx = annotation;
+                        m_mousedObject.Item = annotation;
 
                         // Only one annotation can hold an editing focus at a time since
                         // keyboard input is tracked by a single editing focus variable.
                         // If the Annotation we clicked on indicates that it can hold
                         // editing focus after mouse click, remove that focus from other
                         // annotations.
-                        if (annotation.amzbt)
+                        if (annotation.m_bSelected)
                         {
                             bool broughtToTop = false;
                             foreach (AnnotationXY annot in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
                             {
-                                if (annot != annotation && annot.amzbt)
+                                if (annot != annotation && annot.m_bSelected)
                                 {
-                                    annot.amzbt = false;
-                                    annot.FreeDrawData(tasnp.amwld);
+                                    annot.m_bSelected = false;
+                                    annot.FreeDrawData(FreeDrawDataReason.amwld);
                                     broughtToTop = true;
                                 }
                             }
                             if (broughtToTop)
                             {
-                                angla(this, this, 0u, "");
+                                ChildPropertyChanged(this, this, 0u, "");
                             }
                         }
 

@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool bInteractiveSomething = false;
             // While the view is in anabk, where the zoom rectangle is finished below, title and
             // legend clicks are ignored.
-            if (m_internalViewState != trkou.anabk)
+            if (m_internalViewState != trkou.Zooming)
             {
                 if (m_chart.m_title != null && m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
                 {
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             Double2 chartDim = m_chart.ptViewDimensionsInPixels;
             int iX = (int)chartDim.X;
             int iY = (int)chartDim.Y;
-            if (m_internalViewState != trkou.anabk)
+            if (m_internalViewState != trkou.Zooming)
             {
                 if (m_listLegendBoxes != null)
                 {
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // chart titles
             int iNbTitles = m_listChartTitles.Count;
-            if (m_internalViewState != trkou.anabk && 0 < iNbTitles)
+            if (m_internalViewState != trkou.Zooming && 0 < iNbTitles)
             {
                 for (int i = iNbTitles - 1; 0 <= i; i--)
                 {
@@ -333,22 +333,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // view titles
-            int iNbViewTitles = analo.Count;
-            if (m_internalViewState != trkou.anabk && 0 < iNbViewTitles)
+            int iNbViewTitles = m_listPolygonSeriesTitles.Count;
+            if (m_internalViewState != trkou.Zooming && 0 < iNbViewTitles)
             {
                 for (int i = iNbViewTitles - 1; 0 <= i; i--)
                 {
-                    if (analo[i].m_title != null)
+                    if (m_listPolygonSeriesTitles[i].m_title != null)
                     {
                         HandleDeviceButtonUpAction(eventArguments, eventType, bButtonUpOverGraph,
-                                ref bStateNeverUsed, ref bInteractiveSomething, analo[i].m_title as TitleBase);
+                                ref bStateNeverUsed, ref bInteractiveSomething, m_listPolygonSeriesTitles[i].m_title as TitleBase);
                     }
                 }
             }
 
             // view footer titles
             int iNbViewFooterTitles = analr.Count;
-            if (m_internalViewState != trkou.anabk && 0 < iNbViewFooterTitles)
+            if (m_internalViewState != trkou.Zooming && 0 < iNbViewFooterTitles)
             {
                 for (int i = iNbViewFooterTitles - 1; 0 <= i; i--)
                 {
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Check action on axes
             int iNbYAxes = m_listYAxes != null ? m_listYAxes.Count : 0;
             // Titles of all Y axes are handled before any units, each from last axis to first.
-            if (m_internalViewState != trkou.anabk && 0 < iNbYAxes)
+            if (m_internalViewState != trkou.Zooming && 0 < iNbYAxes)
             {
                 for (int i = iNbYAxes - 1; i >= 0; i--)
                 {
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
             int iNbXAxes = m_listXAxes != null ? m_listXAxes.Count : 0;
-            if (m_internalViewState != trkou.anabk && 0 < iNbXAxes)
+            if (m_internalViewState != trkou.Zooming && 0 < iNbXAxes)
             {
                 for (int i = iNbXAxes - 1; 0 <= i; i--)
                 {
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (bInteractiveSomething == true)
                     {
                         // cursors behind series
-                        if (m_internalViewState != trkou.anabk && 0 < iNbCursors)
+                        if (m_internalViewState != trkou.Zooming && 0 < iNbCursors)
                         {
                             for (int i = 0; i < iNbCursors; i++)
                             {
@@ -619,7 +619,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 bool bSeriesInteractiveSomething = DeviceButtonUpOverSeries(eventArguments, eventType, bButtonUpOverGraph, ref bStateNeverUsed, listSeriesOver);
                 bInteractiveSomething |= bSeriesInteractiveSomething;
                 // cursors behind series
-                if (m_internalViewState != trkou.anabk && 0 < iNbCursors)
+                if (m_internalViewState != trkou.Zooming && 0 < iNbCursors)
                 {
                     for (int i = 0; i < iNbCursors; i++)
                     {
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     return true;
                 }
             }
-            else if (m_internalViewState == trkou.anabk)
+            else if (m_internalViewState == trkou.Zooming)
             {
                 // A rectangle is zoomed only when some mouse button is mapped to Zoom. Otherwise
                 // the rectangle is just discarded.

@@ -27,20 +27,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             IList<AxisX> xAxes = m_listXAxes;
             foreach (AxisX axisX in xAxes ?? global::tasph<AxisX>.amsyy)
             {
-                if (anabz != axisX || axisX.amzbq != UserInteractiveObject.InteractionState.None)
+                if (anabz != axisX || axisX.m_interactionState != UserInteractiveObject.InteractionState.None)
                 {
-                    axisX.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, interactionEnabled, false);
+                    axisX.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, interactionEnabled, false);
                     // Dragging series around.
-                    if (anaby.amuyx is SeriesBaseXY)
+                    if (m_mousedObject.Item is SeriesBaseXY)
                     {
-                        SeriesBaseXY series = anaby.amuyx as SeriesBaseXY;
-                        if (series.amzbq == UserInteractiveObject.InteractionState.Drag)
+                        SeriesBaseXY series = m_mousedObject.Item as SeriesBaseXY;
+                        if (series.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             // While a series is dragged, each processed axis counts either as a
                             // target or as a refusal. One accepting axis is enough for the Hand
                             // cursor, whatever the others say. The series' own amzcp is never a
                             // target.
-                            if (axisX.m_bAllowSeriesDragDrop && axisX.anfle == AxisXYBase.jvupx.anfmp && axisX != series.amzcp)
+                            if (axisX.m_bAllowSeriesDragDrop && axisX.anfle == AxisXYBase.jvupx.anfmp && axisX != series.m_axisX)
                             {
                                 dropAllowed = true;
                             }
@@ -50,13 +50,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             }
                         }
                     }
-                    if (axisX.amzbq != UserInteractiveObject.InteractionState.None)
+                    if (axisX.m_interactionState != UserInteractiveObject.InteractionState.None)
                     {
                         // This replaces anaby.amuyx, possibly after a series was examined above.
                         // Later iterations and the cursor choice below then see the axis.
-                        anaby.amuyx = axisX;
+                        m_mousedObject.Item = axisX;
                         redraw = true;
-                        if (axisX.anewa != AxisBase.MouseOverPart.None || axisX.amzbq == UserInteractiveObject.InteractionState.Drag)
+                        if (axisX.anewa != AxisBase.MouseOverPart.None || axisX.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             // Map needs redraw.
                             if (m_map != null)
@@ -80,24 +80,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 Double2 position = m_chart.amxaz;
                 int x = (int)position.X;
                 int y = (int)position.Y;
-                if (anaby.amuyx is ConstantLine)
+                if (m_mousedObject.Item is ConstantLine)
                 {
                     if (m_chart.IsPositionOver(x, y))
                     {
                         SetChartCursor(MouseCursors.HSplit);
                     }
                 }
-                else if (anaby.amuyx is Band)
+                else if (m_mousedObject.Item is Band)
                 {
                     if (m_chart.IsPositionOver(x, y))
                     {
-                        ((anaby.amuyx as Band)).SetProperCursor();
+                        ((m_mousedObject.Item as Band)).SetProperCursor();
                     }
                 }
                 else
                 {
-                    UserInteractiveObject interactiveObject = anaby.amuyx as UserInteractiveObject;
-                    if (interactiveObject != null && interactiveObject.amzbq == UserInteractiveObject.InteractionState.Drag)
+                    UserInteractiveObject interactiveObject = m_mousedObject.Item as UserInteractiveObject;
+                    if (interactiveObject != null && interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                     {
                         // A dragged series shows the No cursor only when its dragging is disabled.
                         // Any other dragged object always shows it.
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 continue;
                             }
                             PanAxisByWheel(deltaPositive, axisY);
-                            anaby.amuyx = axisY;
+                            m_mousedObject.Item = axisY;
                             // With PanAll the loop goes on, so every pannable Y axis shifts by the
                             // same step, and the X loop and the wheel handling after it run as
                             // well. With Pan, the first axis under the pointer ends the call.
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 axisY.GetGraphSegmentTopAndHeight(out float segmentTop, out float segmentHeight);
                                 double value = axisY.anfcp(y, segmentTop, segmentHeight);
                                 ZoomYAxisByWheel(deltaPositive, axisY, y, value, segmentTop, segmentHeight);
-                                anaby.amuyx = axisY;
+                                m_mousedObject.Item = axisY;
                                 if (zoomOnly)
                                 {
                                     return true;
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 continue;
                             }
                             PanAxisByWheel(deltaPositive, axisX);
-                            anaby.amuyx = axisX;
+                            m_mousedObject.Item = axisX;
                             if (!panOnly)
                             {
                                 continue;
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             if (zoomOnly && axisX.angpq(x, y) || !zoomOnly && overXAxis)
                             {
                                 ZoomXAxisByWheel(deltaPositive, axisX, x);
-                                anaby.amuyx = axisX;
+                                m_mousedObject.Item = axisX;
                                 if (zoomOnly)
                                 {
                                     return true;
@@ -255,12 +255,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Rest handled by base class:
             base.WheelScrolled(eventArguments, chart);
             // Zoom shift/ctrl.
-            global::tasnk modifierKeys = m_chart.amxpp();
+            global::ModKeys modifierKeys = m_chart.amxpp();
             anane(modifierKeys);
             bool aspectRatioLocked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatios.Off;
             // Modifier keys pressed with mouse wheel.
-            bool shiftPressed = m_zoomPanOptions.m_bShiftEnabled && (m_chart.amxpp() & global::tasnk.amwkg) != 0;
-            bool ctrlPressed = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.amxpp() & global::tasnk.amwkf) != 0;
+            bool shiftPressed = m_zoomPanOptions.m_bShiftEnabled && (m_chart.amxpp() & global::ModKeys.amwkg) != 0;
+            bool ctrlPressed = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.amxpp() & global::ModKeys.amwkf) != 0;
             // Any wheel zooming enabled.
             if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.None && m_chart.amwzt == null && eventArguments.Delta != 0)
             {
@@ -626,13 +626,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 {
                                     Line line = anami[layer][lineIndex];
                                     // Make sure there are parts of polyline.
-                                    if (line.anbap != null)
+                                    if (line.m_ddDrawData != null)
                                     {
                                         // Iterate through line segments.
-                                        for (int segmentCount = line.anbap.Length, segment = 0; segment < segmentCount; segment++)
+                                        for (int segmentCount = line.m_ddDrawData.Length, segment = 0; segment < segmentCount; segment++)
                                         {
                                             // Check for each line segment individually because segments can be overlapping.
-                                            if (m_chart.m_rd.IsMouseOverDrawData(line.anbap[segment], fx, fy))
+                                            if (m_chart.m_rd.IsMouseOverDrawData(line.m_ddDrawData[segment], fx, fy))
                                             {
                                                 // A hit on a layer whose entry in m_map.andsr is
                                                 // null is ignored, and the search goes on.
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                     m_map.andtj = fillVisible;
                                                     m_map.andtk = showLine;
                                                     // Return which ever object in map is currently under mouse.
-                                                    anaby.amuyx = line;
+                                                    m_mousedObject.Item = line;
                                                     // Map segment hit return true for redraw.
                                                     return true;
                                                 }
@@ -746,7 +746,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                             m_map.andtj = fillVisible;
                                                             m_map.andtk = showLine;
                                                             // Return which ever object in map is currently under mouse.
-                                                            anaby.amuyx = region;
+                                                            m_mousedObject.Item = region;
                                                             // Map segment hit return true for redraw.
                                                             return true;
                                                         }
@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (previousItem != m_map.andth)
             {
                 // Return which ever object in map is currently under mouse.
-                anaby.amuyx = m_map.andth;
+                m_mousedObject.Item = m_map.andth;
                 return true;
             }
             return false;
@@ -865,7 +865,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         analf.anflk = analf.m_dMinimum;
                         analf.anfll = analf.m_dMaximum;
-                        analf.amzbv = x;
+                        analf.m_iMouseDownX = x;
                         analf.amzbw = y;
                     }
                     xAxes.Add(analf);
@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         anale.anflk = anale.m_dMinimum;
                         anale.anfll = anale.m_dMaximum;
-                        anale.amzbv = x;
+                        anale.m_iMouseDownX = x;
                         anale.amzbw = y;
                     }
                     yAxes.Add(anale);
@@ -895,7 +895,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     axisX.anfll = axisX.m_dMaximum;
                     axisX.aneyb = axisX.m_dMinimum;
                     axisX.aneyc = axisX.m_dMaximum;
-                    axisX.amzbv = x;
+                    axisX.m_iMouseDownX = x;
                     axisX.amzbw = y;
                 }
                 if (axisX.m_bPanningEnabled)
@@ -912,7 +912,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     axisY.anfll = axisY.m_dMaximum;
                     axisY.aneyb = axisY.m_dMinimum;
                     axisY.aneyc = axisY.m_dMaximum;
-                    axisY.amzbv = x;
+                    axisY.m_iMouseDownX = x;
                     axisY.amzbw = y;
                 }
                 if (axisY.m_bPanningEnabled)

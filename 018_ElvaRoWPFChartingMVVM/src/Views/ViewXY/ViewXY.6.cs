@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (y_axis.m_bPanningEnabled)
                     {
                         // The shown code resets this Y-axis field to zero on every pan step.
-                        y_axis.anexy = 0;
+                        y_axis.m_fValueLabelMaxSize = 0;
                         //-------- Y-axis ---------
                         y_axis.aneyg = false;
                         if (y_axis.m_scaleType == ScaleType.Linear)
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             if (min < y_axis.m_dZeroLogClamp)
                             {
                                 min = y_axis.m_dZeroLogClamp;
-                                float yy = y_axis.anapc(min);
+                                float yy = y_axis.ValueToCoordNonDPI(min);
                                 // Plot height is the render height minus the top and bottom
                                 // margins.
                                 int graphHeight = this.m_chart.m_iClientSizeH - this.m_iMarginBottom - this.m_iMarginTop;
@@ -433,8 +433,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // Shift and Ctrl count only when enabled in the options; with neither held
                     // both directions zoom out, Shift limits it to the horizontal axes, Ctrl to
                     // the vertical ones.
-                    bool shiftDown = m_zoomPanOptions.m_bShiftEnabled && (this.m_chart.amxpp() & tasnk.amwkg) != 0;
-                    bool ctrlDown = m_zoomPanOptions.m_bCtrlEnabled && (this.m_chart.amxpp() & tasnk.amwkf) != 0;
+                    bool shiftDown = m_zoomPanOptions.m_bShiftEnabled && (this.m_chart.amxpp() & ModKeys.amwkg) != 0;
+                    bool ctrlDown = m_zoomPanOptions.m_bCtrlEnabled && (this.m_chart.amxpp() & ModKeys.amwkf) != 0;
                     if (!shiftDown && !ctrlDown)
                     {
                         left = true;
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         bottom = true;
                     }
-                    this.m_chart.amwht();
+                    this.m_chart.BeginUpdateInternal();
                     // Zoom out uses the reciprocal of the zoom factor about the mouse-down point;
                     // for example a factor of 2 gives 0.5.
                     this.anapb(m_pnMouseDownCoord, 1 / m_zoomPanOptions.m_dZoomFactor, left, bottom, false, false);
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             }
                         }
                     }
-                    this.m_chart.amwht();
+                    this.m_chart.BeginUpdateInternal();
                     // The zoom event is raised before ranges are applied, so a handler can cancel
                     // through the flag checked next.
                     this.anaoy(ListRevertedXAxes, ListRevertedYAxes, true, false);
@@ -564,16 +564,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             if (x_axis.m_bReversed)
                                             {
                                                 if (!leftBoundOfView)
-                                                    x_axis.anfjc(Math.Max(rectX1, rectX2), out currentMin, false);
+                                                    x_axis.CoordToValueNonDPI(Math.Max(rectX1, rectX2), out currentMin, false);
                                                 if (!rightBoundOfView)
-                                                    x_axis.anfjc(Math.Min(rectX1, rectX2), out currentMax, false);
+                                                    x_axis.CoordToValueNonDPI(Math.Min(rectX1, rectX2), out currentMax, false);
                                             }
                                             else
                                             {
                                                 if (!leftBoundOfView)
-                                                    x_axis.anfjc(Math.Min(rectX1, rectX2), out currentMin, false);
+                                                    x_axis.CoordToValueNonDPI(Math.Min(rectX1, rectX2), out currentMin, false);
                                                 if (!rightBoundOfView)
-                                                x_axis.anfjc(Math.Max(rectX1, rectX2), out currentMax, false);
+                                                x_axis.CoordToValueNonDPI(Math.Max(rectX1, rectX2), out currentMax, false);
                                             }
 
 
@@ -618,16 +618,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                     if (y_axis.m_bReversed)
                                                     {
                                                         if (!bottomBoundOfView)
-                                                            y_axis.anfjc((float)Math.Min(rectY1, rectY2), out currentMin);
+                                                            y_axis.CoordToValueNonDPI((float)Math.Min(rectY1, rectY2), out currentMin);
                                                         if (!topBoundOfView)
-                                                            y_axis.anfjc((float)Math.Max(rectY1, rectY2), out currentMax);
+                                                            y_axis.CoordToValueNonDPI((float)Math.Max(rectY1, rectY2), out currentMax);
                                                     }
                                                     else
                                                     {
                                                         if (!bottomBoundOfView)
-                                                            y_axis.anfjc((float)Math.Max(rectY1, rectY2), out currentMin);
+                                                            y_axis.CoordToValueNonDPI((float)Math.Max(rectY1, rectY2), out currentMin);
                                                         if (!topBoundOfView)
-                                                            y_axis.anfjc((float)Math.Min(rectY1, rectY2), out currentMax);
+                                                            y_axis.CoordToValueNonDPI((float)Math.Min(rectY1, rectY2), out currentMax);
                                                     }
                                                     //-------------------
                                                  
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                                         //Quick zoom axis stuff
                                         //Cached attributes should get new ranges, like Grid
-                                        this.m_chart.amwht();
+                                        this.m_chart.BeginUpdateInternal();
                                         this.anaoy(this.m_listXAxes, this.m_listYAxes, true, false);
                                         //Do not proceed if fire ZoomedEvent returns true
                                         if (anals == false)
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         }
                                         // The view is refreshed even when a handler cancels the
                                         // zoom.
-                                        this.m_chart.amwhu(true);
+                                        this.m_chart.EndUpdateInternal(true);
                                         return;
                                     }
                         }
@@ -783,8 +783,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             AxisY zoomYAxis = this.m_listYAxes[this.m_zoomPanOptions.m_aspectRatio.m_iYAxisIndex];
                             if (zoomXAxis.m_bZoomingEnabled)
                             {
-                                zoomXAxis.anfjc(rectX1, out xMax, false);
-                                zoomXAxis.anfjc(rectX2, out xMin, false);
+                                zoomXAxis.CoordToValueNonDPI(rectX1, out xMax, false);
+                                zoomXAxis.CoordToValueNonDPI(rectX2, out xMin, false);
                                 if (xMax < xMin)
                                 {
                                     zoomXAxis.anexz = xMax;
@@ -818,8 +818,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             }
                             if (zoomYAxis.m_bZoomingEnabled)
                             {
-                                zoomYAxis.anfjc(rectY1, out yMax);
-                                zoomYAxis.anfjc(rectY2, out yMin);
+                                zoomYAxis.CoordToValueNonDPI(rectY1, out yMax);
+                                zoomYAxis.CoordToValueNonDPI(rectY2, out yMin);
                                 if (yMax < yMin)
                                 {
                                     zoomYAxis.anexz = yMax;
@@ -868,7 +868,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         }
                                     }
 
-                            this.m_chart.amwht();
+                            this.m_chart.BeginUpdateInternal();
                             this.anaoy(this.m_listXAxes, this.m_listYAxes, true, false);
                             //Do not proceed if fire ZoomedEvent returns true
                             if (anals == false)
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 this.anaoz();
                             }
                             //Refresh view/viewport only
-                            this.m_chart.amwhu(true);
+                            this.m_chart.EndUpdateInternal(true);
                         }
             }
         }
@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 //If the zoomed axis is Map visible axis, set the Map for redraw process.
                 if (this.m_map != null) {
                     // A map that uses this axis is flagged for redraw before the new range is set.
-                    if (this.m_map.anbii == axis || this.m_map.anbij == axis) {
+                    if (this.m_map.m_xAxis == axis || this.m_map.m_yAxis == axis) {
                         this.m_map.andta = true;
                     }
                 }

@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 if (axisX.m_scaleType == ScaleType.Linear)
                                 {
                                     double dbMiddleValue = 0.0;
-                                    axisX.anfjc(point.X, out dbMiddleValue, false);
+                                    axisX.CoordToValueNonDPI(point.X, out dbMiddleValue, false);
 
                                     if (!double.IsNaN(dbMiddleValue))
                                     {
@@ -155,8 +155,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     double currentRangeRight = 1.0 / zoomFactor * widthAllRight;
 
                                     double ds, de;
-                                    axisX.anfjc(point.X - (int)currentRangeLeft, out ds, false);
-                                    axisX.anfjc(point.X + (int)currentRangeRight, out de, false);
+                                    axisX.CoordToValueNonDPI(point.X - (int)currentRangeLeft, out ds, false);
+                                    axisX.CoordToValueNonDPI(point.X + (int)currentRangeRight, out de, false);
 
                                     if (!double.IsNaN(ds) && !double.IsNaN(de))
                                     {
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // All Y axes are zoomed together only when the m_bAltEnabled option is off or
                     // the tasnk.amwke bit of amxpp() is clear. Otherwise, only the segment under
                     // the cursor is zoomed.
-                    if ((m_zoomPanOptions.m_bAltEnabled && (m_chart.amxpp() & tasnk.amwke) != 0) == false)
+                    if ((m_zoomPanOptions.m_bAltEnabled && (m_chart.amxpp() & ModKeys.amwke) != 0) == false)
                     {
                         if (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
                         {
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Converts one data point to a pixel in a graph segment given by top and height. Returns
         /// NaN for both coordinates when amtbt is null.
         /// </summary>
-        internal PointFloat anapc(double x, double y, float top, float height, AxisX axisX, AxisY axisY)
+        internal PointFloat ValueToCoordNonDPI(double x, double y, float top, float height, AxisX axisX, AxisY axisY)
         {
             if (m_chart == null)
             {
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             PointFloat locationPoint = new PointFloat();
             double scale = 0;
-            locationPoint.X = axisX.anapc(x, false);
+            locationPoint.X = axisX.ValueToCoordNonDPI(x, false);
             if (axisY.m_scaleType == ScaleType.Linear) // Linear scale
             {
                 // A zero Y range leaves the scale at 0, so every point maps to the bottom row (or
@@ -406,11 +406,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (!axisY.m_bReversed)
                 {
                     // A log Y axis is placed by the position of anezd(y) between anexn and anexm.
-                    locationPoint.Y = top + height - 1 - (float)((axisY.anezd(y) - axisY.anexn) * (height - 1) / (axisY.anexm - axisY.anexn));
+                    locationPoint.Y = top + height - 1 - (float)((axisY.LogClamp(y) - axisY.m_dLogMinimum) * (height - 1) / (axisY.m_dLogMaximum - axisY.m_dLogMinimum));
                 }
                 else
                 {
-                    locationPoint.Y = top + (float)((axisY.anezd(y) - axisY.anexn) * (height - 1) / (axisY.anexm - axisY.anexn));
+                    locationPoint.Y = top + (float)((axisY.LogClamp(y) - axisY.m_dLogMinimum) * (height - 1) / (axisY.m_dLogMaximum - axisY.m_dLogMinimum));
                 }
             }
             return locationPoint;
@@ -495,8 +495,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // A log X axis is placed by anezd(x) relative to anezd(minX), over the span up
                     // to anezd(maxX).
-                    double dbX = axisX.anezd(minX);
-                    double dbWidth = axisX.anezd(maxX) - dbX;
+                    double dbX = axisX.LogClamp(minX);
+                    double dbWidth = axisX.LogClamp(maxX) - dbX;
 
                     double val;
                     if (axisX.m_bReversed)
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         for (int i = 0; i < Length; ++i)
                         {
                             val = points[i].X;
-                            pointsConv[i].X = (float)m_chart.m_iClientSizeW - (float)m_iMarginRight - (float)((axisX.anezd(val) - dbX) * (float)(m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight) / dbWidth);
+                            pointsConv[i].X = (float)m_chart.m_iClientSizeW - (float)m_iMarginRight - (float)((axisX.LogClamp(val) - dbX) * (float)(m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight) / dbWidth);
                         }
                     }
                     else
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         for (int i = 0; i < Length; ++i)
                         {
                             val = points[i].X;
-                            pointsConv[i].X = (float)m_iMarginLeft + (float)((axisX.anezd(val) - dbX) * (float)(m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight) / dbWidth);
+                            pointsConv[i].X = (float)m_iMarginLeft + (float)((axisX.LogClamp(val) - dbX) * (float)(m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight) / dbWidth);
                         }
                     }
                 }
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         for (int i = 0; i < Length; ++i)
                         {
                             val = points[i].Y;
-                            pointsConv[i].Y = top + (float)((axisY.anezd(val) - axisY.anexn) * (height - 1) / (axisY.anexm - axisY.anexn));
+                            pointsConv[i].Y = top + (float)((axisY.LogClamp(val) - axisY.m_dLogMinimum) * (height - 1) / (axisY.m_dLogMaximum - axisY.m_dLogMinimum));
                         }
                     }
                     else
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         for (int i = 0; i < Length; ++i)
                         {
                             val = points[i].Y;
-                            pointsConv[i].Y = top + height - 1 - (float)((axisY.anezd(val) - axisY.anexn) * (height - 1) / (axisY.anexm - axisY.anexn));
+                            pointsConv[i].Y = top + height - 1 - (float)((axisY.LogClamp(val) - axisY.m_dLogMinimum) * (height - 1) / (axisY.m_dLogMaximum - axisY.m_dLogMinimum));
                         }
                     }
                 }
@@ -626,13 +626,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 float endPointX = m_chart.m_iClientSizeW - m_iMarginRight;
                 // For segment 0, when anfig and anfic are set, the X start, end, scale and left
                 // value are taken from them, not from the margins.
-                if (segmentIndex == 0 && axisX.anfig != null && axisX.anfic != null) // First segment
+                if (segmentIndex == 0 && axisX.anfig != null && axisX.m_drawingSettings != null) // First segment
                 {
-                    startPointX = (int)axisX.anfig.amzod.Left;
-                    endPointX = (int)axisX.anfig.amzod.Right;
+                    startPointX = (int)axisX.anfig.DrawRectangle.Left;
+                    endPointX = (int)axisX.anfig.DrawRectangle.Right;
 
-                    rowState.amyjn = axisX.anfic.amznp.amznz;
-                    rowState.amyjl = axisX.anfig.amvfh;
+                    rowState.amyjn = axisX.m_drawingSettings.amznp.amznz;
+                    rowState.amyjl = axisX.anfig.Minimum;
                 }
                 linearState.anasp = startPointX;
                 // Both the start and the scale are negated for a reversed X axis, so columns run
@@ -666,8 +666,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 logState.amtli = rowState;
                 // The log X span is measured in anezd units. anasv holds the usable pixel width
                 // with the last pixel removed.
-                logState.anasu = axisX.anezd(rowState.amyjl);
-                double dbRightEdgeLog = axisX.anezd(rightEdge);
+                logState.anasu = axisX.LogClamp(rowState.amyjl);
+                double dbRightEdgeLog = axisX.LogClamp(rightEdge);
                 logState.anasw = dbRightEdgeLog - logState.anasu;
                 logState.anasv = m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight;
 
@@ -699,12 +699,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // anasy holds the right pixel edge used by the reversed row pass. For segment 0 it
                 // comes from anfig.
                 mixedState.anasy = m_chart.m_iClientSizeW - m_iMarginRight;
-                if (segmentIndex == 0 && axisX.anfig != null && axisX.anfic != null) // First segment
+                if (segmentIndex == 0 && axisX.anfig != null && axisX.m_drawingSettings != null) // First segment
                 {
-                    mixedState.anasy = axisX.anfig.amzod.Right;
+                    mixedState.anasy = axisX.anfig.DrawRectangle.Right;
 
-                    rowState.amyjn = axisX.anfic.amznp.amznz;
-                    rowState.amyjl = axisX.anfig.amvfh;
+                    rowState.amyjn = axisX.m_drawingSettings.amznp.amznz;
+                    rowState.amyjl = axisX.anfig.Minimum;
                 }
                 if (axisX.m_bReversed) // Right orientation
                 {
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             double dbXScale = 0.0;
             double dbYScale = 0.0;
-            tasqp viewXYDataPart = axisX.anfif;
+            tasqp viewXYDataPart = axisX.m_activePageSettings;
 
             double value = maxX - minX;
             float startPointX = 0;
@@ -776,8 +776,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // in by one pixel.
             if (axisX.anfig != null)
             {
-                startPointX = axisX.anfig.amzod.Left;
-                endPointX = axisX.anfig.amzod.Right - 1;
+                startPointX = axisX.anfig.DrawRectangle.Left;
+                endPointX = axisX.anfig.DrawRectangle.Right - 1;
             }
             else
             {
@@ -819,7 +819,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // anfif scale.
             if (axisX.anfiz())
             {
-                minX = axisX.anfig.amvfh;
+                minX = axisX.anfig.Minimum;
                 maxX = axisX.anfig.amvfi;
             }
             if (axisX.m_scaleType == ScaleType.Linear && axisY.m_scaleType == ScaleType.Linear)
@@ -908,15 +908,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             float dbXLength = 0.0f;
             if (axisX.anfig != null)
             {
-                dbXLength = axisX.anfig.amzod.Width;
+                dbXLength = axisX.anfig.DrawRectangle.Width;
             }
             else
             {
                 dbXLength = m_chart.m_iClientSizeW - 1 - m_iMarginLeft - m_iMarginRight;
             }
 
-            double dbx = axisX.anezd(minX);
-            double dbWidth = axisX.anezd(maxX) - dbx;
+            double dbx = axisX.LogClamp(minX);
+            double dbWidth = axisX.LogClamp(maxX) - dbx;
             // Negating the log width makes values run from startPointX toward smaller pixels on a
             // reversed X axis.
             if (axisX.m_bReversed)
@@ -925,8 +925,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             double dby = axisY.m_dMinimum;
-            double dbylog = axisY.anexn;
-            double dbheightlog = axisY.anexm - dbylog;
+            double dbylog = axisY.m_dLogMinimum;
+            double dbheightlog = axisY.m_dLogMaximum - dbylog;
             // On a normal Y axis the value is subtracted from the bottom start. A negative height
             // flips this for a reversed axis.
             if (axisY.m_bReversed)
@@ -946,7 +946,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 else
                 {
-                    x2 = axisX.anezd(points[i].X);
+                    x2 = axisX.LogClamp(points[i].X);
                     pointsConv[i].X = startPointX + (float)((x2 - dbx) * dbXLength / dbWidth);
                 }
 
@@ -956,7 +956,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 else
                 {
-                    double y = axisY.anezd(points[i].Y);
+                    double y = axisY.LogClamp(points[i].Y);
                     pointsConv[i].Y = startPointY - (float)((y - dbylog) * heightPixels / dbheightlog);
                 }
                 if (bRound)

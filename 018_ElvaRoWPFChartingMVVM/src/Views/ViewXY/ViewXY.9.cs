@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// Child property has changed.
 		/// </summary>
 		[DescriptionAttribute("Child property has changed.")]
-		internal override void angla(object owner, object child, uint flags, string propertyName)
+		internal override void ChildPropertyChanged(object owner, object child, uint flags, string propertyName)
 		{
 			if (child is AxisX)
 			{
@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				{
 					// Auto Y fit runs only when flag bit 8 is set, fitting is enabled and
 					// amwhn(false) holds; otherwise the AutoYFit change does nothing here.
-					if ((flags & 8U) == 8U && m_zoomPanOptions.m_autoYFit.m_bEnabled && m_chart.amwhn(false))
+					if ((flags & 8U) == 8U && m_zoomPanOptions.m_autoYFit.m_bEnabled && m_chart.IsValidRef(false))
 					{
 						// The counter is raised before the fit and lowered after it, always under
 						// the same lock as amxbh. If anfnx throws, the decrement is skipped and
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						amxmd(false);
 					}
 
-					if (m_chart.amwhn(false))
+					if (m_chart.IsValidRef(false))
 						m_chart.amxab = null;
 				}
 			}
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					{
 						foreach (AnnotationXY annotationXY in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
 						{
-							if (annotationXY.amzcq is object && annotationXY.amzcq == owner) annotationXY.FreeDrawData(tasnp.amwlc);
+							if (annotationXY.m_axisY is object && annotationXY.m_axisY == owner) annotationXY.FreeDrawData(FreeDrawDataReason.amwlc);
 						}
 					}
 
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						// axis branch calls only amxmc.
 						amxmc();
 						amxmd(false);
-						if (m_chart.amwhn(false))
+						if (m_chart.IsValidRef(false))
 							m_chart.amxab = null;
 					}
 				}
@@ -210,14 +210,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					{
 						foreach (AnnotationXY annotationXY in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
 						{
-							if (annotationXY.amzcp is object && annotationXY.amzcp == owner) annotationXY.FreeDrawData(tasnp.amwlc);
+							if (annotationXY.m_axisX is object && annotationXY.m_axisX == owner) annotationXY.FreeDrawData(FreeDrawDataReason.amwlc);
 						}
 					}
 
 					if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
 					{
 						amxmc();
-						if (m_chart.amwhn(false))
+						if (m_chart.IsValidRef(false))
 							m_chart.amxab = null;
 					}
 				}
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					if ((flags & 8192U) == 8192U)
 						anacm(ann, propertyName, this);
 					else
-						ann.FreeDrawData(tasnp.amwlb);
+						ann.FreeDrawData(FreeDrawDataReason.amwlb);
 				}
 			}
 
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
 				{
 					amxmc();
-					if (m_chart.amwhn(false))
+					if (m_chart.IsValidRef(false))
 						m_chart.amxab = null;
 				}
 				else
@@ -267,11 +267,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
 					amxmd(false);
 
-				if (m_chart.amwhn(false))
+				if (m_chart.IsValidRef(false))
 					m_chart.amxab = null;
 			}
 
-			if (owner == m_fillGraph && m_chart.amwhn(false))
+			if (owner == m_fillGraph && m_chart.IsValidRef(false))
 				m_chart.amxfm = true;
 
 			if (m_autoLabelLocator is object && m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
@@ -313,14 +313,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				anali = m_axisLayout.m_listYAxisSegments.Count;
 
-				if (m_chart.amwhn(false)) m_chart.amwib(false);
+				if (m_chart.IsValidRef(false)) m_chart.amwib(false);
 			}
 
-			if ((flags & 16384U) == 16384U && m_chart.amwhn(false))
+			if ((flags & 16384U) == 16384U && m_chart.IsValidRef(false))
 				m_chart.amxfm = true;
 
 			// The base class is called with this view as owner, not the original owner.
-			base.angla(this, child, flags, propertyName);
+			base.ChildPropertyChanged(this, child, flags, propertyName);
 		}
 
 		internal void anapq()
@@ -493,18 +493,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				if (series.m_iAssignXAxisIndex >= 0 && series.m_iAssignYAxisIndex >= 0)
 				{
-					if (!series.ancws(this)) series.anglb(this);
+					if (!series.ancws(this)) series.SetSubNodeOwners(this);
 					// A series with a bad axis index throws ChartException instead of being
 					// skipped, so one bad series stops the whole pass.
 					if (!anapy(series))
 						throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(65143), false);
 
-					if (series.amzcp is object && series.m_iAssignXAxisIndex >= 0)
+					if (series.m_axisX is object && series.m_iAssignXAxisIndex >= 0)
 					{
 						if (!anapz(series))
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(65500), false);
 
-						if (series.amzcq is object && series.m_iAssignYAxisIndex >= 0)
+						if (series.m_axisY is object && series.m_iAssignYAxisIndex >= 0)
 						{
 							if (series is BlockSeriesBase)
 							{
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 							// A visible series with angnd() above zero counts as changed even when
 							// amxxw found no surface update.
 							alResult |= series.m_bVisible && series.angnd() > 0;
-							if (series is object) series.anglb(this);
+							if (series is object) series.SetSubNodeOwners(this);
 						}
 					}
 				}
@@ -531,29 +531,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Check if changes happened after Timer1 round.
 		/// </summary>
-		internal override bool anglb(IChartNodeInt node)
+		internal override bool SetSubNodeOwners(IChartNodeInt node)
 		{
-			bool avGotChanges = base.anglb(node);
+			bool avGotChanges = base.SetSubNodeOwners(node);
 
 			// A missing label locator is created here and always counts as a change.
 			if (m_autoLabelLocator is null) { anamr(); avGotChanges = true; }
 
-			if (m_barViewOptions is object) avGotChanges |= m_barViewOptions.anglb(this);
-			if (m_zoomPanOptions is object) avGotChanges |= m_zoomPanOptions.anglb(this);
+			if (m_barViewOptions is object) avGotChanges |= m_barViewOptions.SetSubNodeOwners(this);
+			if (m_zoomPanOptions is object) avGotChanges |= m_zoomPanOptions.SetSubNodeOwners(this);
 
 			foreach (LegendBoxXY legendBox in m_listLegendBoxes ?? Enumerable.Empty<LegendBoxXY>())
 			{
-				if (legendBox is object) avGotChanges |= legendBox.anglb(this);
+				if (legendBox is object) avGotChanges |= legendBox.SetSubNodeOwners(this);
 			}
 
 			foreach (AxisY axisY in m_listYAxes ?? Enumerable.Empty<AxisY>())
 			{
-				if (axisY is object) avGotChanges |= axisY.anglb(this);
+				if (axisY is object) avGotChanges |= axisY.SetSubNodeOwners(this);
 			}
 
 			foreach (AxisX axisX in m_listXAxes ?? Enumerable.Empty<AxisX>())
 			{
-				if (axisX is object) avGotChanges |= axisX.anglb(this);
+				if (axisX is object) avGotChanges |= axisX.SetSubNodeOwners(this);
 			}
 
 			int nAnnotationsCount = m_listAnnotations is object ? m_listAnnotations.Count : 0;
@@ -567,10 +567,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 			foreach (AnnotationXY annotation in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
 			{
-				if (annotation is object) avGotChanges |= annotation.anglb(this);
+				if (annotation is object) avGotChanges |= annotation.SetSubNodeOwners(this);
 			}
 
-			if (m_autoLabelLocator is object) avGotChanges |= m_autoLabelLocator.anglb(this);
+			if (m_autoLabelLocator is object) avGotChanges |= m_autoLabelLocator.SetSubNodeOwners(this);
 
 			// Check if axis count changed
 			int yAxisCount = m_listYAxes is object ? m_listYAxes.Count : 0;
@@ -595,27 +595,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				if (series is object)
 				{
-					avGotChanges |= series.anglb(this);
-					if (series.amzcq is null)
+					avGotChanges |= series.SetSubNodeOwners(this);
+					if (series.m_axisY is null)
 					{
 						// Setting the index to its own value makes the series look up its axis
 						// again when the axis reference is null.
 						series.AssignYAxisIndex = series.AssignYAxisIndex;
 					}
-					else if (series.amzcq is object && m_listYAxes.IndexOf(series.amzcq) < 0)
+					else if (series.m_axisY is object && m_listYAxes.IndexOf(series.m_axisY) < 0)
 					{
 						// A series whose Y axis is no longer in the list is unassigned with index
 						// -1. This lookup needs m_listYAxes to be set.
 						series.AssignYAxisIndex = -1;
 					}
 
-					if (series.amzcp is null)
+					if (series.m_axisX is null)
 					{
 						series.AssignXAxisIndex = series.AssignXAxisIndex;
 					}
-					else if (series.amzcp is object)
+					else if (series.m_axisX is object)
 					{
-						if ((m_listXAxes is object ? m_listXAxes.IndexOf(series.amzcp) : -1) < 0)
+						if ((m_listXAxes is object ? m_listXAxes.IndexOf(series.m_axisX) : -1) < 0)
 						{
 							series.AssignXAxisIndex = -1;
 						}
@@ -652,7 +652,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 			foreach (LineSeriesCursor cursor in m_listCursors ?? Enumerable.Empty<LineSeriesCursor>())
 			{
-				if (cursor is object) avGotChanges |= cursor.anglb(this);
+				if (cursor is object) avGotChanges |= cursor.SetSubNodeOwners(this);
 			}
 
 			int nChartEventMarkersCount = m_listChartEventMarkers is object ? m_listChartEventMarkers.Count : 0;
@@ -664,12 +664,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 			foreach (var marker in m_listChartEventMarkers ?? Enumerable.Empty<ChartEventMarker>())
 			{
-				if (marker is object) avGotChanges |= marker.anglb(this);
+				if (marker is object) avGotChanges |= marker.SetSubNodeOwners(this);
 			}
 
-			if (m_map is object) avGotChanges |= m_map.anglb(this);
+			if (m_map is object) avGotChanges |= m_map.SetSubNodeOwners(this);
 
-			if (m_axisLayout is object) avGotChanges |= m_axisLayout.anglb(this);
+			if (m_axisLayout is object) avGotChanges |= m_axisLayout.SetSubNodeOwners(this);
 
 			return avGotChanges;
 		}
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					m_zoomPanOptions.m_aspectRatio.anady();
 
 			analv = GetGraphSegmentInfo();
-			analx = anabg();
+			m_drawRoundGraphRect = anabg();
 
 			// Order matters: segment info and analx are refreshed before the layout steps that
 			// follow.
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			anapl();
 			anglz();
 			amxmd(false);
-			anapm(tasnp.amwle);
+			anapm(FreeDrawDataReason.amwle);
 			anapj();
 		}
 		#endregion
@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				// Resets anexy to 0 on every axis before the layout is redone.
 				for (int i = m_listYAxes.Count, aviCounter = 0; aviCounter < i; aviCounter++)
 				{
-					m_listYAxes[aviCounter].anexy = 0f;
+					m_listYAxes[aviCounter].m_fValueLabelMaxSize = 0f;
 				}
 			}
 
@@ -717,7 +717,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				for (int i = m_listXAxes.Count, aviCounter = 0; aviCounter < i; aviCounter++)
 				{
-					m_listXAxes[aviCounter].anexy = 0f;
+					m_listXAxes[aviCounter].m_fValueLabelMaxSize = 0f;
 				}
 			}
 		}
@@ -737,11 +737,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (analp is object) analp.DisposeAllAndClear();
 			analp = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-			if (analo is object) analo.DisposeAllAndClear();
-			analo = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			if (m_listPolygonSeriesTitles is object) m_listPolygonSeriesTitles.DisposeAllAndClear();
+			m_listPolygonSeriesTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-			if (anacc is object) anacc.DisposeAllAndClear();
-			anacc = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			if (m_listSeriesTitles is object) m_listSeriesTitles.DisposeAllAndClear();
+			m_listSeriesTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 		}
 
 		/// <summary>
@@ -751,12 +751,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		{
 			// Runs only while a rectangle zoom is in progress. anals is set and the zoom drawing
 			// freed before the state goes back to amwmd and a change is reported.
-			if (anabi == trkou.anabk)
+			if (anabi == trkou.Zooming)
 			{
 				anals = true;
 				FreeZoomDrawData();
 				anabi = trkou.amwmd;
-				angla(this, this, 0, "");
+				ChildPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion

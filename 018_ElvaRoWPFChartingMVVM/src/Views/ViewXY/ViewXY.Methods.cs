@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             m_dataCursor = dataCursor;
             if (m_dataCursor != null)
             {
-                m_dataCursor.anglb(this);
+                m_dataCursor.SetSubNodeOwners(this);
             }
         }
 
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if (view.m_axisLayout == newLayout) return;
             view.anamx(newLayout);
-            view.amxoy(0, null);
+            view.InvalidateChart(0, null);
         }
         /// <summary>
         /// Stores the new flag only. It requests no redraw, so the change is picked up the next
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if (view.m_tbMarginBorder == (ThinBorderXY)e.NewValue) return;
             view.m_tbMarginBorder = (ThinBorderXY)e.NewValue;
-            view.amxoy(0, null);
+            view.InvalidateChart(0, null);
         }
 
         internal static void anaqi(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (Axes.AxisY item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
 
                     // Runs only when axes were actually attached, so it always sees the new
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // with no Y axes.
                 view.anapz();
                 view.anaqb();
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (Axes.AxisX item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
 
                     view.amxmc();
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 view.anapy();
 
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -253,12 +253,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (Annotations.AnnotationXY item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
 
                     view.amxmc();
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -288,10 +288,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.PointLineSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -315,12 +315,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.FreeformPointLineSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
 
                     view.amxmc();
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -344,10 +344,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.SampleDataSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -371,10 +371,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.SampleDataBlockSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -398,10 +398,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.LiteLineSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -425,10 +425,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.LiteFreeformLineSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -452,10 +452,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.DigitalLineSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -479,10 +479,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.StockSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -506,11 +506,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.LineCollection item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                     view.amxmc();
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -534,11 +534,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.IntensityGridSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                     view.amxmc();
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -562,11 +562,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.IntensityMeshSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                     view.amxmc();
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -591,11 +591,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.HighLowSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                     view.amxmc();
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -619,11 +619,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.AreaSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                     view.amxmc();
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -647,10 +647,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.ConstantLine item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -674,10 +674,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.Band item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -701,10 +701,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.BarSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -728,10 +728,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (SeriesXY.PolygonSeries item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -755,10 +755,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (LineSeriesCursor item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -782,10 +782,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (EventMarkers.ChartEventMarker item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             view.m_map = newMap;
             if (view.m_map != null)
             {
-                view.m_map.anglb(view);
+                view.m_map.SetSubNodeOwners(view);
             }
             else
             {
@@ -831,7 +831,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
 
             }
-            view.amxoy(0, null);
+            view.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -844,7 +844,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if (view.m_autoLabelLocator == newLocator) return;
             view.anana(newLocator);
-            view.amxoy(0, null);
+            view.InvalidateChart(0, null);
         }
 
         internal static void anarl(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -867,10 +867,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     foreach (LegendBoxXY item in newCollection)
                     {
-                        item.anglb(view);
+                        item.SetSubNodeOwners(view);
                     }
                 }
-                view.amxoy(0, null);
+                view.InvalidateChart(0, null);
             }
         }
 
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if (view.m_bAutoSpaceLegendBoxes == newValue) return;
             view.m_bAutoSpaceLegendBoxes = newValue;
-            view.amxoy(1, null);
+            view.InvalidateChart(1, null);
         }
 
         internal static void anarn(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             if (view.m_bUseMultithreadingForBlockSeries == newValue) return;
             view.m_bUseMultithreadingForBlockSeries = newValue;
-            view.amxoy(0, null);
+            view.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             view.m_dataCursor = newCursor;
 
-            view.amxoy(0, null);
+            view.InvalidateChart(0, null);
         }
         #endregion
     }

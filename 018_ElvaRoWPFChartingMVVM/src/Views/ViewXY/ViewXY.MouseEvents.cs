@@ -84,10 +84,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         #region Checkboxes
                         // legend-box location
-                        if (devicePointX >= legendBox.amzvd.X &&
-                            devicePointX <= legendBox.amzvd.Right &&
-                            devicePointY >= legendBox.amzvd.Y &&
-                            devicePointY <= legendBox.amzvd.Bottom)
+                        if (devicePointX >= legendBox.m_borderRect.X &&
+                            devicePointX <= legendBox.m_borderRect.Right &&
+                            devicePointY >= legendBox.m_borderRect.Y &&
+                            devicePointY <= legendBox.m_borderRect.Bottom)
                         {
                             // get all series
                             IList<SeriesBaseXY> listSeries = GetAll2DSeries();
@@ -137,17 +137,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             #endregion // LegendBoxes
 
             // annotations on top
-            int annotationsInBackCount = m_chart.amxfu.Count;
+            int annotationsInBackCount = m_chart.m_listDrawedAnnotations.Count;
             // These annotation passes are skipped while the state already equals trkou.anabk, the
             // value set when a zoom starts below.
-            if (anabi != trkou.anabk &&
+            if (anabi != trkou.Zooming &&
                 annotationsInBackCount > 0)
             {
                 // Walks from the last annotation to the first, so the one added last is tried
                 // first.
                 for (int i2 = annotationsInBackCount - 1; 0 <= i2; i2--)
                 {
-                    AnnotationXY annotationXY = m_chart.amxfu[i2];
+                    AnnotationXY annotationXY = m_chart.m_listDrawedAnnotations[i2];
                     // This first pass takes only annotations that are neither behind nor behind
                     // axes. Annotations with exactly one of the two flags are tried after the axis
                     // titles, and those with both only after series and behind cursors.
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             #region ViewXY drawn titles (and quadrants) /////////////////////
             // handle view-drawn titles
-            int iTitlesCount = anacc.Count;
+            int iTitlesCount = m_listSeriesTitles.Count;
             // Three title lists are checked in turn, and each is walked from its last entry to its
             // first.
             if (0 < iTitlesCount)
@@ -169,10 +169,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // Entries with no title object are skipped. The result of the cast is passed
                     // on unchecked, so a non-title object reaches the handler as null.
-                    if (anacc[i].amvmc != null)
+                    if (m_listSeriesTitles[i].m_titleRelated != null)
                     {
                         // cast to title-base
-                        TitleBase titleBase = (anacc[i].amvmc as TitleBase);
+                        TitleBase titleBase = (m_listSeriesTitles[i].m_titleRelated as TitleBase);
 
                         if (HandleDeviceButtonDownAction(eventArguments, bUnderInDeviceControl,
                             titleBase))
@@ -182,16 +182,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // handle top-viewdrawn-titles
-            int iTitlesTopCount = analo.Count;
+            int iTitlesTopCount = m_listPolygonSeriesTitles.Count;
             if (0 < iTitlesTopCount)
             {
                 // handle bottom-to-top
                 for (int i = iTitlesTopCount - 1; 0 <= i; i--)
                 {
-                    if (analo[i].amvmc != null)
+                    if (m_listPolygonSeriesTitles[i].m_titleRelated != null)
                     {
                         // cast to title-base
-                        TitleBase titleBase = (analo[i].amvmc as TitleBase);
+                        TitleBase titleBase = (m_listPolygonSeriesTitles[i].m_titleRelated as TitleBase);
 
                         if (HandleDeviceButtonDownAction(eventArguments, bUnderInDeviceControl,
                             titleBase))
@@ -207,10 +207,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // handle bottom-to-top
                 for (int i = iTitlesLastCount - 1; 0 <= i; i--)
                 {
-                    if (analr[i].amvmc != null)
+                    if (analr[i].m_titleRelated != null)
                     {
                         // cast to title-base
-                        TitleBase titleBase = (analr[i].amvmc as TitleBase);
+                        TitleBase titleBase = (analr[i].m_titleRelated as TitleBase);
 
                         if (HandleDeviceButtonDownAction(eventArguments, bUnderInDeviceControl,
                             titleBase))
@@ -310,13 +310,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             #region Annotations ///////////////////////////////////////////
             // handle annotations that are either behind or behind axes, but not both
-            if (anabi != trkou.anabk &&
+            if (anabi != trkou.Zooming &&
                 annotationsInBackCount > 0)
             {
                 // handle down-to-up
                 for (int i = annotationsInBackCount - 1; 0 <= i; i--)
                 {
-                    AnnotationXY annotation = m_chart.amxfu[i];
+                    AnnotationXY annotation = m_chart.m_listDrawedAnnotations[i];
                     // The XOR means exactly one of the two flags is set. Since && binds tighter
                     // than ^, this reads as visible && (behind ^ behindAxes), which holds because
                     // the XOR result is combined first.
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // A band takes priority only when it accepts the press, its anbzv flag is
                         // set, and it has left the Idle state. The first such band ends the loop.
                         if (handledBand == null &&
-                            series is Band && ((series as Band).anbzv) && series.amzbq !=
+                            series is Band && ((series as Band).anbzv) && series.m_interactionState !=
                             UserInteractiveObject.InteractionState.Idle)
                         {
                             // After this break, series later in the list are never tested for this
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             handledSeries = series;
 
                         // if handled series is in special state "Selecting" ==> set it selected internally
-                        if (series.amzbq == UserInteractiveObject.InteractionState.Selecting &&
+                        if (series.m_interactionState == UserInteractiveObject.InteractionState.Selecting &&
                             m_chart.m_chartManager != null)
                             m_chart.m_chartManager.aneuu(m_chart, this, series);
 
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             #endregion
             // If a series is still the mouse-over object, the press is kept from falling through
             // to zoom or pan.
-            if (anaby.amuyx is SeriesBaseXY)
+            if (m_mousedObject.Item is SeriesBaseXY)
             {
                 return true;
             }
@@ -550,12 +550,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             #region Annotations /////////////////////////////////////////////
             // attention on annotations rendered behind and behind axes
-            if (anabi != trkou.anabk && annotationsInBackCount > 0)
+            if (anabi != trkou.Zooming && annotationsInBackCount > 0)
             {
                 // handle down-to-up
                 for (int i = annotationsInBackCount - 1; 0 <= i; i--)
                 {
-                    AnnotationXY annotationXY = m_chart.amxfu[i];
+                    AnnotationXY annotationXY = m_chart.m_listDrawedAnnotations[i];
                     // The last annotation pass takes only those that are both behind and behind
                     // axes.
                     if (annotationXY.m_bVisible && annotationXY.m_bBehind && annotationXY.m_bRenderBehindAxes &&
@@ -576,10 +576,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // shift button down is legal and shift button down
             bool bShift = m_zoomPanOptions.m_bShiftEnabled &&
                 (m_chart.amxpp() &
-                 tasnk.amwkg) != 0;
+                 ModKeys.amwkg) != 0;
             // ctrl button down is legal and ctrl button down
             bool bControl = m_zoomPanOptions.m_bCtrlEnabled &&
-                (m_chart.amxpp() & tasnk.amwkf) != 0;
+                (m_chart.amxpp() & ModKeys.amwkf) != 0;
 
             // Runs before the map and zoom checks whatever button is down.
             anaoe(eventArguments);
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if ((bRightDown || bLeftDown) && (bShift || bControl))
             {
                 // clear mouse-over object without further checks
-                anaby.amuyx = null;
+                m_mousedObject.Item = null;
 
                 #region Shift zoom / ctrl zoom / both//////////////////////////////////////////////
                 // Strict bounds, so a press right on a margin edge does not zoom. The plain zoom
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // The state is set before zooming, which also keeps the annotation passes
                         // above from running on later presses while it holds.
-                        anabi = trkou.anabk;
+                        anabi = trkou.Zooming;
 
                         // Zooms at once around the stored press point. The left button zooms by
                         // the factor and the right by its inverse; with a factor of 2, left uses 2
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 (m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Zoom && bRightDown))
             {
                 // clear mouse-over object without further checks
-                anaby.amuyx = null;
+                m_mousedObject.Item = null;
 
                 #region Zoom/////////////////////////////////////////////
                 // should do zoom (within view area)
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         annotation.m_bUserInteraction = false;
                         // The annotation's interaction fields are reset after the call, so no drag
                         // or hover state is left behind.
-                        annotation.amzbt = false;
+                        annotation.m_bSelected = false;
                         annotation.anfrk = AnnotationBase.iidxb.amwmd;
                     }
                     // Only when the annotation did not take the press does the cross cursor appear
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (doDefaultZoom)
                     {
                         SetChartCursor(MouseCursors.Cross);
-                        anabi = trkou.anabk;
+                        anabi = trkou.Zooming;
                     }
                     // The rectangles are cleared and true is returned even when the annotation
                     // took the press.
@@ -708,7 +708,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 (m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Pan && bRightDown))
             {
                 // clear mouse-over object without further checks
-                anaby.amuyx = null;
+                m_mousedObject.Item = null;
 
                 #region Pan//////////////////////////////////////////////
                 // is pan request within drawing (view) area

@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             apiProperties.m_dHeight = newValue;
             // The chart is asked to update only after the mirror field holds the new height, so
             // the update reads the current value.
-            apiProperties.amxoy(0U, null);
+            apiProperties.InvalidateChart(0U, null);
         }
         protected override Freezable CreateInstanceCore()
         {

@@ -135,12 +135,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Creating one counts as a change, so the method reports true.
         /// </summary>
         [Description("Set subnode owners.")]
-        internal override bool anglb(IChartNodeInt ownerNode)
+        internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
         {
-            bool fired = base.anglb(ownerNode);
+            bool fired = base.SetSubNodeOwners(ownerNode);
             if (m_autoYFit != null)
             {
-                fired |= m_autoYFit.anglb(this);
+                fired |= m_autoYFit.SetSubNodeOwners(this);
             }
             else
             {
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             if (m_aspectRatio != null)
             {
-                fired |= m_aspectRatio.anglb(this);
+                fired |= m_aspectRatio.SetSubNodeOwners(this);
             }
             else
             {
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             m_autoYFit = value;
             if (m_autoYFit != null)
             {
-                m_autoYFit.anglb(this);
+                m_autoYFit.SetSubNodeOwners(this);
             }
             else
             {
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             m_aspectRatio = value;
             if (m_aspectRatio != null)
             {
-                m_aspectRatio.anglb(this);
+                m_aspectRatio.SetSubNodeOwners(this);
             }
             else
             {

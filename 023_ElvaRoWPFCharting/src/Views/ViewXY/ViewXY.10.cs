@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     axisY = this.m_listYAxes[i1]; if (axisY.m_bVisible == false) { continue; }
                     double logUseMax;
-                    axisY.rjwhi = axisY.CalculateRequiredWidth(this.m_axisLayout, device, out logUseMax);
+                    axisY.m_fAxisWidth = axisY.CalculateAxisWidth(this.m_axisLayout, device, out logUseMax);
                 }
             }
         }

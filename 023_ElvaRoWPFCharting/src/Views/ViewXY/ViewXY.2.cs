@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     }
                     acH.m_bUserInteraction = false;
                     acH.rjrdd = false;
-                    acH.rjwky = AnnotationBase.mmaig.rjopa;
+                    acH.m_eSelectedState = AnnotationBase.SelectedState.rjopa;
                 }
             }
 

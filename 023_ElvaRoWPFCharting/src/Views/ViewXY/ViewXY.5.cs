@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             foreach (AxisX axisX in m_listXAxes ?? new())
             {
-                if (FpreviousMouseOverObject != axisX || axisX.FstateMouseOver != UserInteractiveObject.InteractionState.Inactive)
+                if (FpreviousMouseOverObject != axisX || axisX.m_interactionState != UserInteractiveObject.InteractionState.Inactive)
                 {
                     axisX.MouseMoved(eventArguments, eventType, MouseOverDirection.Default, true, calculate, false);
 
@@ -60,11 +60,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         }
                     }
 
-                    if (axisX.FstateMouseOver != UserInteractiveObject.InteractionState.Inactive)
+                    if (axisX.m_interactionState != UserInteractiveObject.InteractionState.Inactive)
                     {
                         mibMouseOn.Item = axisX;
                         MouseOverUpdated = true;
-                        if (axisX.FmouseOverPart != AxisMouseOverPart.None || axisX.FstateMouseOver == UserInteractiveObject.InteractionState.Drag)
+                        if (axisX.FmouseOverPart != AxisMouseOverPart.None || axisX.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             if (m_map != null)
                             {
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
 
                 axis.SetRange(min, max);
-                axis.FullRange_SetVisible(previousMin, previousMax);
+                axis.CheckAndRestoreAxisRangeOnPan(previousMin, previousMax);
             }
             else
             {
@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 double lastMin = axis.m_dMinimum;
                 double lastMax = axis.m_dMaximum;
                 axis.SetRange(min, max);
-                axis.FullRange_SetVisible(lastMin, lastMax);
+                axis.CheckAndRestoreAxisRangeOnPan(lastMin, lastMax);
             }
             return;
         }

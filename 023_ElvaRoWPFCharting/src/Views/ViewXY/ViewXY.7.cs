@@ -417,8 +417,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (a.m_bZoomingEnabled)
                 {
-                    a.m_dZoomMin = a.m_dMinimum;
-                    a.m_dZoomMax = a.m_dMaximum;
+                    a.m_dBeforeZoomMin = a.m_dMinimum;
+                    a.m_dBeforeZoomMax = a.m_dMaximum;
                 }
             }
 
@@ -526,13 +526,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     continue;
                 // Only axes whose pending zoom range differs from the current range are reported,
                 // so an unchanged axis never appears in the event.
-                if (xa.m_dZoomMin != xa.m_dMinimum || xa.m_dZoomMax != xa.m_dMaximum)
+                if (xa.m_dBeforeZoomMin != xa.m_dMinimum || xa.m_dBeforeZoomMax != xa.m_dMaximum)
                 {
                     RangeChangeInfo newRange = new RangeChangeInfo
                     {
                         Axis = xa,
-                        NewMin = xa.m_dZoomMin,
-                        NewMax = xa.m_dZoomMax,
+                        NewMin = xa.m_dBeforeZoomMin,
+                        NewMax = xa.m_dBeforeZoomMax,
                         OldMin = xa.m_dMinimum,
                         OldMax = xa.m_dMaximum,
                     };

@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								if (m_zoomPanOptions.m_autoYFit.m_bTargetAllYAxes
 									|| axis.m_bAllowAutoYFit)
 								{
-									axis.AutoAdjustRange(false, m_zoomPanOptions.m_autoYFit.m_dMarginPercent, 0, out bool bYAxisAdjustFailed, m_zoomPanOptions.m_autoYFit.m_bThorough, m_zoomPanOptions.m_bIgnoreZerosInLogFit, false, 0d, 0d);
+									axis.DoFit(false, m_zoomPanOptions.m_autoYFit.m_dMarginPercent, 0, out bool bYAxisAdjustFailed, m_zoomPanOptions.m_autoYFit.m_bThorough, m_zoomPanOptions.m_bIgnoreZerosInLogFit, false, 0d, 0d);
 								}
 							}
 
@@ -900,7 +900,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				int yAxisCount = m_listYAxes.Count;
 				for (int i = 0; i < yAxisCount; i++)
 				{
-					m_listYAxes[i].m_fOffsetWithBar = 0.0f;
+					m_listYAxes[i].m_fValueLabelMaxSize = 0.0f;
 				}
 			}
 

@@ -528,18 +528,18 @@ namespace ElvaRo.Common.InternalExtensions
         static internal void BeginUpdateInternal(this LightningChart chart)
         {
             if (chart != null)
-                chart.m_iBeginEndUpdateCount++;
+                chart.lmtgx++;
         }
 
         static internal void EndUpdateInternal(this LightningChart chart)
         {
             if (chart != null)
             {
-                chart.m_iBeginEndUpdateCount--;
+                chart.lmtgx--;
                 // An unbalanced EndUpdate drives the counter negative. This is reported as an
                 // error and not silently clamped, so the counter is left at -1 when the exception
                 // is thrown.
-                if (chart.m_iBeginEndUpdateCount < 0)
+                if (chart.lmtgx < 0)
                 {
                     throw new ChartException(chart, MessageType.BeginUpdateEndUpdateCallCountMismatch,
                         "EndUpdate() called more often than BeginUpdate()", true);

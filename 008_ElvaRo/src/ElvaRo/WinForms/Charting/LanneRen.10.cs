@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting
 				default(SharpDX.Vector3),
 				direction * length
 			};
-			DrawData line = this.m_rd.MakeLineDrawData3D(points, true, 1f, gtasb.gnode, LinePattern.Solid, 1, LineAntialias.None, color, gtasd.nkutr);
+			DrawData line = this.m_rd.MakeLineDrawData3D(points, true, 1f, gtasb.gnode, LinePattern.Solid, 1, LineAntialias.None, color, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
 			this.m_rd.DrawWithDrawData(line);
 			// The line buffer is created and released on every call, so nothing is kept between
 			// frames.
@@ -692,7 +692,7 @@ namespace ElvaRo.WinForms.Charting
 						// The crosshair is drawn inside the view's own rectangle, then the
 						// viewport and camera projection are restored for the annotation drawing
 						// that follows.
-						RectangleRD viewRectangle = view.natog;
+						RectangleRD viewRectangle = view.m_rectfMarginArea;
 						view.ysdal();
 						this.m_rd.PrepareFor3D(false);
 						this.m_rd.qodnp(view.m_camera.matViewProjection);

@@ -216,7 +216,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // Contours change the option here only when the palette has steps.
                             // With an empty palette, option 7 is used even if contours were asked
                             // for.
-                            if (showContours && 0 < series.m_palette.natmd.Count)
+                            if (showContours && 0 < series.m_palette.m_listSortedScaledPaletteSteps.Count)
                             {
                                 if (!paletteContours)
                                 {
@@ -297,7 +297,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             // With an empty palette, option 1 is used, the same code NoFill uses
                             // without contours. The palette type is checked only when steps exist.
-                            if (series.m_palette.natmd.Count <= 0)
+                            if (series.m_palette.m_listSortedScaledPaletteSteps.Count <= 0)
                             {
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 1);
                             }
@@ -356,7 +356,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // Same option table as PalettedByY. The only difference is
                             // CalculateSurfaceNormalsOption 3.
                             m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 3);
-                            if (series.m_palette.natmd.Count <= 0)
+                            if (series.m_palette.m_listSortedScaledPaletteSteps.Count <= 0)
                             {
                                 m_rd.CurrentEffectSetValue("OptionsSCeFC", 1);
                             }

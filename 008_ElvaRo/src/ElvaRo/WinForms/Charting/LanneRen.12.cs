@@ -408,7 +408,7 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 
-			List<gtazw> allBars = new List<gtazw>();
+			List<ElvaRo.WinForms.Charting.Views.View3D.BarItemDrawData> allBars = new List<ElvaRo.WinForms.Charting.Views.View3D.BarItemDrawData>();
 			foreach (var item in bars)
 			{
 				if (item.m_bVisible)
@@ -429,8 +429,8 @@ namespace ElvaRo.WinForms.Charting
 				item.yxqnp(m_view3D.m_camera.relativeViewPos);
 			}
 
-			System.Comparison<gtazw> mySC;
-			mySC = new System.Comparison<gtazw>(CompareBarDepth);
+			System.Comparison<ElvaRo.WinForms.Charting.Views.View3D.BarItemDrawData> mySC;
+			mySC = new System.Comparison<ElvaRo.WinForms.Charting.Views.View3D.BarItemDrawData>(CompareBarDepth);
 			allBars.Sort(mySC);
 
 			var lightList = ibios(m_view3D);
@@ -441,7 +441,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
 			m_view3D.ysdal();
-			var lastRect = m_view3D.natog;
+			var lastRect = m_view3D.m_rectfMarginArea;
 			// The view is set up once here; lastRect is what each bar restores.
 			m_rd.SetClipRect(lastRect);
 			foreach (var item in allBars)
@@ -560,7 +560,7 @@ namespace ElvaRo.WinForms.Charting
 		} //BarSeries3D
 
 		//BarSeries3D
-		private int CompareBarDepth(gtazw item1, gtazw item2)
+		private int CompareBarDepth(ElvaRo.WinForms.Charting.Views.View3D.BarItemDrawData item1, ElvaRo.WinForms.Charting.Views.View3D.BarItemDrawData item2)
 		{
 			// Sorts descending by dpxlt. Depths 1, 5, 3 draw as 5, 3, 1, which is far to near.
 			if (item1.dpxlt < item2.dpxlt) return 1;

@@ -56,11 +56,11 @@ namespace ElvaRo.WinForms.Charting
             int iStepCount = vrp.m_listSteps == null ? 0 : vrp.m_listSteps.Count;
             // natme is rebuilt whenever either cached list is missing or its count differs from
             // m_listSteps. Tone layout reads only natme after this point.
-            if ((vrp.natmd == null) || (vrp.natmd.Count != iStepCount) || (vrp.natme == null) || (vrp.natme.Count != iStepCount))
+            if ((vrp.m_listSortedScaledPaletteSteps == null) || (vrp.m_listSortedScaledPaletteSteps.Count != iStepCount) || (vrp.m_listSortedPaletteStepsForLegendBox == null) || (vrp.m_listSortedPaletteStepsForLegendBox.Count != iStepCount))
             {
                 vrp.sbqrn();
             }
-            List<PaletteStep> listSteps = vrp.natme;
+            List<PaletteStep> listSteps = vrp.m_listSortedPaletteStepsForLegendBox;
             int iSteps = listSteps.Count;
             // With no steps there is nothing to draw and no labels are added.
             if (iSteps < 1)
@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting
                     RectangleRD rectClipping = m_rd.GetClipRect();
                     // The horizontal edges extend half a border width past the vertical ones, so
                     // the corners are filled where the thick strokes meet.
-                    global::ElvaRo.RenderingEngine.DrawData tri = m_rd.MakeLineDrawData(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false, true);
+                    global::ElvaRo.RenderingEngine.DrawData tri = m_rd.MakeLineDrawData(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, csurf.natnu.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false, true);
                     m_rd.SetClipRect(rc);
                     m_rd.DrawWithDrawData(tri);
                     // The border mesh is released right after drawing, and the saved clip is
@@ -457,7 +457,7 @@ namespace ElvaRo.WinForms.Charting
                 else
                 {
                     RectangleRD rectClipping = lmtlq.dyckz();
-                    global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi tri = lmtlq.dycko(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, csurf.natnu.ToArgb(), global::gtasd.nkutr, true, false);
+                    global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi tri = lmtlq.dycko(new[] { new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder1), new PointFloat(xborder2, yborder1), new PointFloat(xborder2, yborder2), new PointFloat(xborder1 - fltToneWidth / 2.0f, yborder2), new PointFloat(xborder2 + fltToneWidth / 2.0f, yborder2), new PointFloat(xborder1, yborder2), new PointFloat(xborder1, yborder1) }, true, fltToneWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, csurf.natnu.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
                     lmtlq.dycla(rc);
                     lmtlq.dyckj(tri, true);
                     global::ElvaRo.RenderingEngine.DrawData.Dispose(tri);
@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting
             if (!item.HasWireframeEnabled)
                 return;
 
-            List<DrawData> list = CreateWireframeHorizontal(x, y, toneWidth, toneHeight, gridWidth, gridHeight, item.WireframeLineWidth, item.WireframeLinePattern, item.WireframeLineColor, item.WireframeType3D, item.Palette.natme, stepIndex, item.Palette.m_type == PaletteType.Gradient, useOverlayRenderer);
+            List<DrawData> list = CreateWireframeHorizontal(x, y, toneWidth, toneHeight, gridWidth, gridHeight, item.WireframeLineWidth, item.WireframeLinePattern, item.WireframeLineColor, item.WireframeType3D, item.Palette.m_listSortedPaletteStepsForLegendBox, stepIndex, item.Palette.m_type == PaletteType.Gradient, useOverlayRenderer);
 
             // The overlay renderer draws each mesh separately. The main renderer first merges the
             // list into one mesh, then releases it after drawing.
@@ -565,7 +565,7 @@ namespace ElvaRo.WinForms.Charting
             if (!item.HasWireframeEnabled)
                 return;
 
-            List<DrawData> list = CreateWireframeVertical(x, y, toneWidth, toneHeight, item.WireframeLineColor, item.WireframeLinePattern, item.WireframeLineWidth, item.WireframeType3D, item.Palette.natme, stepIndex, gridWidth, gridHeight, item.Palette.m_type == PaletteType.Gradient, flip, useOverlayRenderer);
+            List<DrawData> list = CreateWireframeVertical(x, y, toneWidth, toneHeight, item.WireframeLineColor, item.WireframeLinePattern, item.WireframeLineWidth, item.WireframeType3D, item.Palette.m_listSortedPaletteStepsForLegendBox, stepIndex, gridWidth, gridHeight, item.Palette.m_type == PaletteType.Gradient, flip, useOverlayRenderer);
 
             if (useOverlayRenderer)
             {
@@ -662,7 +662,7 @@ namespace ElvaRo.WinForms.Charting
         {
             LineStyle ls = new LineStyle((IChartNode)null);
 
-            ls.natja = lineColor; ls.m_enumPattern = linePattern; ls.natjn = gtasd.nkutr; ls.m_dWidth = lineWidth;
+            ls.natja = lineColor; ls.m_enumPattern = linePattern; ls.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered; ls.m_dWidth = lineWidth;
             // In WireframePalettedByY mode the line takes the step's colour. The index is checked
             // against steps, and otherwise the given line colour is kept.
             if (wireframeType == SurfaceWireframeType3D.WireframePalettedByY && stepIndex < steps.Count)
@@ -709,7 +709,7 @@ namespace ElvaRo.WinForms.Charting
         {
             LineStyle ls = new LineStyle((IChartNode)null);
             List<DrawData> list = null;
-            ls.natja = lineColor; ls.m_enumPattern = linePattern; ls.natjn = gtasd.nkutr; ls.m_dWidth = lineWidth;
+            ls.natja = lineColor; ls.m_enumPattern = linePattern; ls.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered; ls.m_dWidth = lineWidth;
 
             switch (wireframeType)
             {

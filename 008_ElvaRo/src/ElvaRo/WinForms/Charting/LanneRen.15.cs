@@ -816,7 +816,7 @@ namespace ElvaRo.WinForms.Charting
             // series use the contour line colour.
             if (!series.IsPaletted)
             {
-                return series.Palette.natme[index].natja;
+                return series.Palette.m_listSortedPaletteStepsForLegendBox[index].natja;
             }
             else
             {

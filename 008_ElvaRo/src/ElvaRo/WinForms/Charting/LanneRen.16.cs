@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Charting {
 				// The palette colour is taken from the middle step. For example, 5 steps gives
 				// index 2, and 4 steps also gives index 2.
 				if(null != palette)
-					fill.m_color = palette.natme[palette.natme.Count / 2].natja;
+					fill.m_color = palette.m_listSortedPaletteStepsForLegendBox[palette.m_listSortedPaletteStepsForLegendBox.Count / 2].natja;
 				else
 					fill.m_color = ColorRD.Green;
 			}
@@ -469,7 +469,7 @@ namespace ElvaRo.WinForms.Charting {
 				m_viewPie3D.ChangeParentChartNode(this);
 			}
 
-			RectangleRD rdlegend = this.m_viewPie3D.natog;
+			RectangleRD rdlegend = this.m_viewPie3D.m_rectfMarginArea;
 			rd = m_rd.SetViewPort(rdlegend);
 
 			m_rd.SetClipRect(rdlegend);

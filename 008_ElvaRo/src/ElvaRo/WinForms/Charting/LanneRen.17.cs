@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Charting
 						item.m_palette.sbqrn();
 						// The effect is created with the step count, which must equal the number
 						// of Value…Threshold and Value…Color pairs set below.
-						this.m_rd.CurrentEffectSet(m_rd.LoadEffect(RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { item.m_palette.natmd.Count }));
+						this.m_rd.CurrentEffectSet(m_rd.LoadEffect(RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { item.m_palette.m_listSortedScaledPaletteSteps.Count }));
 
 						// The heatmap shader is used only on the DX2DGPU driver for intensity
 						// grids; every other case falls back to the PolarPalette effect.
@@ -383,13 +383,13 @@ namespace ElvaRo.WinForms.Charting
 						// One threshold per step, in palette order; the array length equals
 						// natmd.Count, which the loop below relies on.
 						float[] valueThresholds = ibisg(item.m_palette);
-						m_rd.CurrentEffectSetValue("CorrespondingValuesCount", item.m_palette.natmd.Count);
-						for (int step = 0; step < item.m_palette.natmd.Count; step++)
+						m_rd.CurrentEffectSetValue("CorrespondingValuesCount", item.m_palette.m_listSortedScaledPaletteSteps.Count);
+						for (int step = 0; step < item.m_palette.m_listSortedScaledPaletteSteps.Count; step++)
 						{
 							// Parameter names are built from the step index: step 2 sets
 							// "Value2Threshold" and "Value2Color".
 							m_rd.CurrentEffectSetValue("Value" + step + "Threshold", valueThresholds[step]);
-							ElvaRo.RenderingDefinitions.ColorRD col = item.m_palette.natmd[step].natja;
+							ElvaRo.RenderingDefinitions.ColorRD col = item.m_palette.m_listSortedScaledPaletteSteps[step].natja;
 							// While highlighted, every palette colour is mixed with the highlight
 							// colour at the weight of 50, not only the line colour.
 							if (bHighlight)
@@ -491,9 +491,9 @@ namespace ElvaRo.WinForms.Charting
         {
 			if (palette == null)
 				return new float[0];
-			float[] palams = new float[palette.natmd.Count];
-			for (int i = 0; i < palette.natmd.Count; i++)
-				palams[i] = (float)palette.natmd[i].m_dMaxValue;
+			float[] palams = new float[palette.m_listSortedScaledPaletteSteps.Count];
+			for (int i = 0; i < palette.m_listSortedScaledPaletteSteps.Count; i++)
+				palams[i] = (float)palette.m_listSortedScaledPaletteSteps[i].m_dMaxValue;
 			return palams;
         }
 

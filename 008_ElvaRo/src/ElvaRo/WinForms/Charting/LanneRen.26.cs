@@ -155,7 +155,7 @@ namespace ElvaRo.WinForms.Charting
                 // wuevd runs with xwzic set to natrc, and the previous rectangle is restored
                 // afterwards.
                 RectangleRD rectangleRD = m_rd.GetClipRect();
-                m_rd.SetClipRect(m_viewXY.natrc);
+                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
                 this.m_viewXY.m_autoLabelLocator.wuevd();
                 m_rd.SetClipRect(rectangleRD);
             }
@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Charting
                 RectangleRD rectangleRD3 = new RectangleRD( 0f, 0f, (float)this.lmtct, (float)this.lmtcs );
                 if (m_viewXY != null)
                 {
-                    rectangleRD3 = m_viewXY.natrb;
+                    rectangleRD3 = m_viewXY.m_drawRoundGraphRect;
                 }
                 // When the label is limited to the graph margins, the current rectangle is saved
                 // in rectangleRD2 before the margins are applied.
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Charting
                 this.ibivo(lmtem, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, rectangleRD3, label.m_dAngle, label.m_border.m_style, (float) label.m_border.m_dWidth, label.m_border.m_color1, label.m_border.m_color2, false, false);
                 PointFloat pointFloat = default(PointFloat);
                 PointFloat textAnchor = default(PointFloat);
-                gtazh.eekcj( new SizeFloat( (float) label.m_size.m_dWidth, (float) label.m_size.m_dHeight ), new PointFloat( (float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY ), anchor, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign, label.m_dAngle, label.m_textStyle.m_iDistance, out pointFloat, out textAnchor );
+                Tools2D.eekcj( new SizeFloat( (float) label.m_size.m_dWidth, (float) label.m_size.m_dHeight ), new PointFloat( (float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY ), anchor, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign, label.m_dAngle, label.m_textStyle.m_iDistance, out pointFloat, out textAnchor );
                 PointFloat pointFloat2 = new PointFloat( textAnchor.X, textAnchor.Y );
                 // Text is cut to the label edges only when the label angle is an exact multiple of
                 // 90 degrees, for example 0, 90 or -180.
@@ -321,9 +321,9 @@ namespace ElvaRo.WinForms.Charting
         /// Works out where the title goes and how it aligns. The layout is left at its defaults
         /// when there is no view or title, or when an XY view has no axis layout.
         /// </summary>
-        private gtayj ibivx( ViewBase view, dgjsu measure, bool useAlternate )
+        private ChartTitlePosition ibivx( ViewBase view, dgjsu measure, bool useAlternate )
         {
-            gtayj layout = new gtayj();
+            ChartTitlePosition layout = new ChartTitlePosition();
             if (view == null || m_title == null)
             {
                 return layout;

@@ -135,18 +135,18 @@ namespace ElvaRo.WinForms.Charting
         private void SetPaletteStepParameters(AxisY axisY, ValueRangePalette palette, bool halfTransparent)
         {
             // A null m_listSteps counts as zero, so natmd is rebuilt when it still holds steps.
-            if (palette.natmd.Count != (palette.m_listSteps?.Count ?? 0))
+            if (palette.m_listSortedScaledPaletteSteps.Count != (palette.m_listSteps?.Count ?? 0))
             {
                 palette.sbqrn();
             }
-            int count = palette.natmd.Count;
+            int count = palette.m_listSortedScaledPaletteSteps.Count;
             for (int i = 0; i < count; i++)
             {
                 string text = i.ToString();
-                float value = axisY.faozf(palette.natmd[i].m_dMaxValue);
+                float value = axisY.faozf(palette.m_listSortedScaledPaletteSteps[i].m_dMaxValue);
                 string name = gtbbp.ljpln(86468) + text + gtbbp.ljpln(86304);
                 m_rd.CurrentEffectSetValue(name, value);
-                ColorRD color = palette.natmd[i].natja;
+                ColorRD color = palette.m_listSortedScaledPaletteSteps[i].natja;
                 if (halfTransparent)
                 {
                     // Integer halving of alpha, e.g. 255 becomes 127 and 1 becomes 0.
@@ -242,13 +242,13 @@ namespace ElvaRo.WinForms.Charting
                 // A null step list counts as zero steps. natmd is rebuilt whenever it is null or
                 // its count differs.
                 int stepCount = ((series.m_palette.m_listSteps != null) ? series.m_palette.m_listSteps.Count : 0);
-                if (series.m_palette.natmd == null || stepCount != series.m_palette.natmd.Count)
+                if (series.m_palette.m_listSortedScaledPaletteSteps == null || stepCount != series.m_palette.m_listSortedScaledPaletteSteps.Count)
                 {
                     series.m_palette.sbqrn();
                 }
-                if (maxStepCount < series.m_palette.natmd.Count)
+                if (maxStepCount < series.m_palette.m_listSortedScaledPaletteSteps.Count)
                 {
-                    maxStepCount = series.m_palette.natmd.Count;
+                    maxStepCount = series.m_palette.m_listSortedScaledPaletteSteps.Count;
                 }
                 usePalette |= (series.m_bUsePalette && series.m_palette != null && stepCount > 0);
             }
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting
                 // otherwise.
                 if (series.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                 {
-                    RectangleRD segmentRect = (m_viewXY.Border.m_RenderBehindSeries ? new RectangleRD(axisX.navbq.yxkhn[axisX.navbn].oqoit.X, segmentTop, axisX.navbq.yxkhn[axisX.navbn].oqoit.Width, segmentHeight) : new RectangleRD(m_viewXY.natrc.Left, segmentTop, m_viewXY.natrc.Width, segmentHeight));
+                    RectangleRD segmentRect = (m_viewXY.Border.m_RenderBehindSeries ? new RectangleRD(axisX.navbq.yxkhn[axisX.navbn].oqoit.X, segmentTop, axisX.navbq.yxkhn[axisX.navbn].oqoit.Width, segmentHeight) : new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, segmentTop, m_viewXY.m_drawRoundGraphRectInside.Width, segmentHeight));
                     segmentRect.Intersect(areaRect);
                     clipRect = segmentRect;
                 }
@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting
                     // origin.
                     if (0 <= series.m_iPointsResourceId)
                     {
-                        RectangleRD spriteRect = ((areaIndex != 0) ? RectangleRD.Intersect(axisX.navbm, m_viewXY.natrc) : RectangleRD.Intersect(axisX.navbl, m_viewXY.natrc));
+                        RectangleRD spriteRect = ((areaIndex != 0) ? RectangleRD.Intersect(axisX.navbm, m_viewXY.m_drawRoundGraphRectInside) : RectangleRD.Intersect(axisX.navbl, m_viewXY.m_drawRoundGraphRectInside));
                         series.naujc = new PointFloat(spriteRect.X, spriteRect.Y);
                         lmtfh = !m_rd.IsTextureDisposed(series.m_iPointsResourceId);
                         if (lmtgo == 9)
@@ -498,14 +498,14 @@ namespace ElvaRo.WinForms.Charting
             {
                 paletteMode = ((palette.m_type == PaletteType.Gradient) ? (axisY.m_bReversed ? dgjth.LogarithmicGradientReversed : dgjth.LogarithmicGradient) : (axisY.m_bReversed ? dgjth.UniformReversed : dgjth.Uniform));
             }
-            if (palette.natmd.Count >= 1)
+            if (palette.m_listSortedScaledPaletteSteps.Count >= 1)
             {
                 SetPaletteStepParameters(axisY, palette, halfTransparent: false);
                 m_rd.CurrentEffectSetValue(gtbbp.ljpln(86248), (int)paletteMode);
                 m_rd.CurrentEffectSetValue(gtbbp.ljpln(86228), axisY.faozf(palette.m_dMinValue));
                 // The upper limit is the last step's maximum, and the lower limit is m_dMinValue,
                 // both mapped by the y axis.
-                m_rd.CurrentEffectSetValue(gtbbp.ljpln(86222), axisY.faozf(palette.natmd[palette.natmd.Count - 1].m_dMaxValue));
+                m_rd.CurrentEffectSetValue(gtbbp.ljpln(86222), axisY.faozf(palette.m_listSortedScaledPaletteSteps[palette.m_listSortedScaledPaletteSteps.Count - 1].m_dMaxValue));
                 m_rd.CurrentEffectCommitChanges();
             }
         }

@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Charting
 						this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(86592), (float)persistentSeriesRenderingIntensityLayer.m_dHistoryIntensityFactor);
 						// natmd must hold at least one entry, because its last entry supplies the
 						// maximum. An empty list throws here.
-						double dMaxValue = persistentSeriesRenderingIntensityLayer.m_palette.natmd[persistentSeriesRenderingIntensityLayer.m_palette.natmd.Count - 1].m_dMaxValue;
+						double dMaxValue = persistentSeriesRenderingIntensityLayer.m_palette.m_listSortedScaledPaletteSteps[persistentSeriesRenderingIntensityLayer.m_palette.m_listSortedScaledPaletteSteps.Count - 1].m_dMaxValue;
 						double dMinValue = persistentSeriesRenderingIntensityLayer.m_palette.m_dMinValue;
 						double value = persistentSeriesRenderingIntensityLayer.m_dNewTraceIntensity;
 						// Scales by the maximum only when the palette spans a nonzero range.
@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87549), paletteMode);
 					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87507), (float)persistentSeriesRenderingIntensityLayer.m_palette.m_dMinValue);
-					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87488), (float)persistentSeriesRenderingIntensityLayer.m_palette.natmd[persistentSeriesRenderingIntensityLayer.m_palette.natmd.Count - 1].m_dMaxValue);
+					this.m_rd.CurrentEffectSetValue(gtbbp.ljpln(87488), (float)persistentSeriesRenderingIntensityLayer.m_palette.m_listSortedScaledPaletteSteps[persistentSeriesRenderingIntensityLayer.m_palette.m_listSortedScaledPaletteSteps.Count - 1].m_dMaxValue);
 					this.m_rd.CurrentEffectCommitChanges();
 					this.m_rd.CurrentEffectBegin();
 					this.m_rd.CurrentEffectBeginPass(0);
@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Charting
 									xColor = errorBarSettings.natoz.ivhfx(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
 								}
 							}
-							xErrorGeometries.Add(this.m_rd.MakeLineDrawData(xPoints, true, (float)errorBarSettings.m_iXThickness, LinePattern.Solid, 1, LineAntialias.None, xColor.ToArgb(), gtasd.nkutq, false, false, true));
+							xErrorGeometries.Add(this.m_rd.MakeLineDrawData(xPoints, true, (float)errorBarSettings.m_iXThickness, LinePattern.Solid, 1, LineAntialias.None, xColor.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, false, false, true));
 						}
 						if (errorBarSettings.m_bShowYError && errorPoints != null && 0 < pointCount)
 						{
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								series.natjj = false;
 							}
-							yErrorGeometries.Add(this.m_rd.MakeLineDrawData(yPoints, true, (float)errorBarSettings.m_iYThickness, LinePattern.Solid, 1, LineAntialias.None, yColor.ToArgb(), gtasd.nkutq, false, false, true));
+							yErrorGeometries.Add(this.m_rd.MakeLineDrawData(yPoints, true, (float)errorBarSettings.m_iYThickness, LinePattern.Solid, 1, LineAntialias.None, yColor.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, false, false, true));
 						}
 					}
 				}

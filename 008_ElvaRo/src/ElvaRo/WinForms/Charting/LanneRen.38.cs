@@ -39,13 +39,13 @@ namespace ElvaRo.WinForms.Charting
                 // the per-point colored call, which fills path by ref.
                 if( colorIndices != null && colorIndices.Length == 1 )
                 {
-                    path = this.lmtlq.dycko( points, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, colorIndices[ 0 ], gtasd.nkutr, false, false );
+                    path = this.lmtlq.dycko( points, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, colorIndices[ 0 ], ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, false, false );
                 }
                 else
                 {
                     // This branch indexes colorIndices[0] directly, so colorIndices must be
                     // non-null and non-empty whenever it is not exactly one element long.
-                    this.lmtlq.dyckp( points, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, colorIndices[ 0 ], gtasd.nkutr, false, false, colorIndices, ref path );
+                    this.lmtlq.dyckp( points, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, colorIndices[ 0 ], ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, false, false, colorIndices, ref path );
                 }
 			    // The current clip is saved here and put back after the path is drawn, so later
 			    // drawing is not limited to this marker's band.
@@ -271,14 +271,14 @@ namespace ElvaRo.WinForms.Charting
                                     fillBody.m_colorGradient = rgndCoordinates[ tick ].CloseAboveOpen ? originalBrushUp : originalBrushDown;
                                     if ( neSeries.m_style == StockStyle.CandleStick )
                                     {
-										ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, ChartExtensions.ToBorderKind(neSeries.m_border.m_style), (float)neSeries.m_border.m_dWidth, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
+										ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.m_drawRoundGraphRectInside, 0d, ChartExtensions.ToBorderKind(neSeries.m_border.m_style), (float)neSeries.m_border.m_dWidth, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
                                     }
                                     else
                                     {
                                         // The optimized candlestick draws its body with a fixed
                                         // border style and zero width, whatever the series border
                                         // settings are.
-                                        ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, BorderType.bvpmd, 0f, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
+                                        ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.m_drawRoundGraphRectInside, 0d, BorderType.bvpmd, 0f, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
                                     }
                                     fillBody.m_color = fillBodyColor;
                                     fillBody.m_colorGradient = fillBodyBrushColor;
@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     // The segment band spans the full view width horizontally; it
                                     // is then cut to the current clip so it never grows larger.
-                                    segmentArea = new ElvaRo.RenderingDefinitions.RectangleRD( this.m_viewXY.natrc.Left, maSegmentTop, this.m_viewXY.natrc.Width, maSegmentHeight );
+                                    segmentArea = new ElvaRo.RenderingDefinitions.RectangleRD( this.m_viewXY.m_drawRoundGraphRectInside.Left, maSegmentTop, this.m_viewXY.m_drawRoundGraphRectInside.Width, maSegmentHeight );
                                     segmentArea.Intersect( secondaryClipArea );
                                     secondaryClipArea = segmentArea;
                                 }
@@ -590,7 +590,7 @@ namespace ElvaRo.WinForms.Charting
 										if(isNanEtc != null)
 										{
 											bool intoNonClearPath = false;
-											this.lmtlq.dyckp(intoNonClearPath ? newClusterSource : gtazh.eekcq(newClusterSource), false, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, LineAntialias.Normal, series.m_lineStyle.natjm, gtasd.nkutq, false, false, intoNonClearPath ? isNanEtc : gtazh.eekct(isNanEtc), ref neNewWLPath);
+											this.lmtlq.dyckp(intoNonClearPath ? newClusterSource : Tools2D.eekcq(newClusterSource), false, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, LineAntialias.Normal, series.m_lineStyle.natjm, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, false, false, intoNonClearPath ? isNanEtc : Tools2D.eekct(isNanEtc), ref neNewWLPath);
 										}
 										else
 										{
@@ -743,7 +743,7 @@ namespace ElvaRo.WinForms.Charting
             float[][][] blockData = new float[ seriesCount ][][];
             float[][][,] blockGrids = new float[ seriesCount ][][,];
             double[][][,] blockValueGrids = new double[ seriesCount ][][,];
-            gtazb renderSettings = new gtazb( seriesCount );
+            GDIMultiseriesProperties renderSettings = new GDIMultiseriesProperties( seriesCount );
             bool initialize = true;
             // Generate points
             if ( this.m_viewXY.m_bUseMultithreadingForBlockSeries )
@@ -844,7 +844,7 @@ namespace ElvaRo.WinForms.Charting
                                         // width.
                                         if ( !m_viewXY.Border.m_RenderBehindSeries )
                                         {
-                                            eqclipShell = new ElvaRo.RenderingDefinitions.RectangleRD( this.m_viewXY.natrc.Left, maSegmentTop, this.m_viewXY.natrc.Width, maSegmentHeight );
+                                            eqclipShell = new ElvaRo.RenderingDefinitions.RectangleRD( this.m_viewXY.m_drawRoundGraphRectInside.Left, maSegmentTop, this.m_viewXY.m_drawRoundGraphRectInside.Width, maSegmentHeight );
                                         }
                                         else
                                         {

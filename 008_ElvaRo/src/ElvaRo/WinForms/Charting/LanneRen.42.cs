@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting
                 // Save the current clip before narrowing it to the graph area. The restore at the
                 // end of the method depends on this value.
                 rdOrigClip = lmtlq.dyckz();
-                lmtlq.dycla(m_viewXY.natrb);
+                lmtlq.dycla(m_viewXY.m_drawRoundGraphRect);
             }
 
             PointFloat AnchorPoint = new PointFloat((float)label.m_pnAnchor.m_dX, (float)label.m_pnAnchor.m_dY);
@@ -84,11 +84,11 @@ namespace ElvaRo.WinForms.Charting
                                                   (float)(label.m_pnLocation.m_dY - LabelHeight / 2.0),
                                                   LabelWidth, LabelHeight);
 
-            ibjbo(rdLabel, AnchorPoint, label.m_fill, label.m_bLimitInsideGraphMargins, m_viewXY.natrc, label.m_dAngle,
+            ibjbo(rdLabel, AnchorPoint, label.m_fill, label.m_bLimitInsideGraphMargins, m_viewXY.m_drawRoundGraphRectInside, label.m_dAngle,
                      label.m_border.m_style.PixAlign(), (float)label.m_border.m_dWidth, label.m_border.m_pnColor, label.m_border.m_pnColorHighlight);
 
             //Rotation 
-            global::gtazh.eekcj(new SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight),
+            Tools2D.eekcj(new SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight),
                                new PointFloat((float)(label.m_pnLocation.m_dX), (float)(label.m_pnLocation.m_dY)),
                                AnchorPoint, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign,
                                label.m_dAngle, label.m_textStyle.m_iDistance, out PointFloat pnStartposRot, out PointFloat pnAnchorRot);
@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Charting
             ColorRD colorRd = new ColorRD(0, 0, 0, 0);
             m_rd.ClearBitmap(colorRd, 0);
 
-            m_rd.SetClipRect(m_viewXY.natrc);
+            m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
             // Drop cached draw data so each series rebuilds it for the new target bitmap.
             foreach (Charting.SeriesXY.IntensitySeriesBase _intSeries in _intensitySeriesListOfAxisX)
                 _intSeries.FreeDrawData(false);
@@ -533,8 +533,8 @@ namespace ElvaRo.WinForms.Charting
                 // Graph geometry is computed once at load time, before the active view is set.
                 if (m_viewXY != null)
                 {
-                    m_viewXY.natrb = m_viewXY.kdayu();
-                    m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
+                    m_viewXY.m_drawRoundGraphRect = m_viewXY.kdayu();
+                    m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
                 }
 
                 // Errors during setup are ignored, so the control is always marked as loaded.

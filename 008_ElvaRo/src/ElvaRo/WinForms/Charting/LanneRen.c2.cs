@@ -295,16 +295,16 @@ namespace ElvaRo.WinForms.Charting
 			int stepCount = 0;
 			// natmd is rebuilt when its count differs from m_listSteps. A null m_listSteps counts
 			// as 0.
-			if (palette.natmd.Count != ((palette.m_listSteps != null) ? palette.m_listSteps.Count : 0))
+			if (palette.m_listSortedScaledPaletteSteps.Count != ((palette.m_listSteps != null) ? palette.m_listSteps.Count : 0))
 			{
 				palette.sbqrn();
 			}
-			int count = palette.natmd.Count;
+			int count = palette.m_listSortedScaledPaletteSteps.Count;
             
 			for (int i = 0; i < count; i++)
 			{
-				m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83716) + i.ToString() + global::gtbbp.ljpln(83809), (float)palette.natmd[i].m_dMaxValue);
-				m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83815) + i.ToString() + global::gtbbp.ljpln(83809), global::gtatt.asgdw(palette.natmd[i].natja));
+				m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83716) + i.ToString() + global::gtbbp.ljpln(83809), (float)palette.m_listSortedScaledPaletteSteps[i].m_dMaxValue);
+				m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83815) + i.ToString() + global::gtbbp.ljpln(83809), global::gtatt.asgdw(palette.m_listSortedScaledPaletteSteps[i].natja));
 				stepCount++;
 			}
 			// The step count is sent after all steps, then xwzbs is called once.
@@ -344,11 +344,11 @@ namespace ElvaRo.WinForms.Charting
 			// already holds.
 			if (paletted)
 			{
-				int count = series.m_palette.natmd.Count;
+				int count = series.m_palette.m_listSortedScaledPaletteSteps.Count;
 				for (int i = 0; i < count; i++)
 				{
-					m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83642) + i.ToString() + global::gtbbp.ljpln(83607), (float)series.m_palette.natmd[i].m_dMaxValue);
-					m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83605) + i.ToString() + global::gtbbp.ljpln(83607), global::gtatt.asgdw(series.m_palette.natmd[i].natja));
+					m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83642) + i.ToString() + global::gtbbp.ljpln(83607), (float)series.m_palette.m_listSortedScaledPaletteSteps[i].m_dMaxValue);
+					m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83605) + i.ToString() + global::gtbbp.ljpln(83607), global::gtatt.asgdw(series.m_palette.m_listSortedScaledPaletteSteps[i].natja));
 					stepCount++;
 				}
 				m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83699), stepCount);

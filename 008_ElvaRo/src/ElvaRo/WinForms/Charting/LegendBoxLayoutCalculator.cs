@@ -662,7 +662,7 @@ namespace ElvaRo.WinForms.Charting
 				int stepCount = palette.m_listSteps != null ? palette.m_listSteps.Count : 0;
 				// The palette's cached step lists are rebuilt by sbqrn whenever their counts no
 				// longer match m_listSteps, before labels are read from natme.
-				if (palette.natmd == null || palette.natmd.Count != stepCount || palette.natme == null || palette.natme.Count != stepCount)
+				if (palette.m_listSortedScaledPaletteSteps == null || palette.m_listSortedScaledPaletteSteps.Count != stepCount || palette.m_listSortedPaletteStepsForLegendBox == null || palette.m_listSortedPaletteStepsForLegendBox.Count != stepCount)
 				{
 					palette.sbqrn();
 				}
@@ -679,9 +679,9 @@ namespace ElvaRo.WinForms.Charting
 						firstLabelWidth = (int)labelRect.Width;
 						labelHeight = (int)labelRect.Height;
 					}
-					for (int i = 0; i < palette.natme.Count; i++)
+					for (int i = 0; i < palette.m_listSortedPaletteStepsForLegendBox.Count; i++)
 					{
-						if (palette.natme[i].m_bShowLegendLabel)
+						if (palette.m_listSortedPaletteStepsForLegendBox[i].m_bShowLegendLabel)
 						{
 							labelText = GetPaletteLabelText(item, palette, i);
 							labelRect = measureText.Invoke(labelText, labelFont);
@@ -693,7 +693,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								firstLabelWidth = labelRect.Width;
 							}
-							if (i == palette.natme.Count - 1)
+							if (i == palette.m_listSortedPaletteStepsForLegendBox.Count - 1)
 							{
 								lastLabelWidth = labelRect.Width;
 							}
@@ -1200,14 +1200,14 @@ namespace ElvaRo.WinForms.Charting
 		private bool MeasurePaletteLabels(LightningChart.dgjsu measureText, ILegendBoxItem item, ValueRangePalette palette, SharedFont labelFont, ref float firstLabelWidth, ref float lastLabelWidth, ref float maxLabelWidth, ref float maxLabelHeight)
 		{
 			bool hasLabels = HasPaletteLabels(palette);
-			if (hasLabels && palette != null && 0 < palette.natme.Count)
+			if (hasLabels && palette != null && 0 < palette.m_listSortedPaletteStepsForLegendBox.Count)
 			{
-				int stepCount = palette.natme.Count;
+				int stepCount = palette.m_listSortedPaletteStepsForLegendBox.Count;
 				if (palette.m_bShowMinValueLegendLabel)
 				{
 					firstLabelWidth = measureText.Invoke(GetPaletteLabelText(item, palette, -1), labelFont).Width;
 				}
-				if (palette.natme[stepCount - 1].m_bShowLegendLabel)
+				if (palette.m_listSortedPaletteStepsForLegendBox[stepCount - 1].m_bShowLegendLabel)
 				{
 					lastLabelWidth = measureText.Invoke(GetPaletteLabelText(item, palette, stepCount - 1), labelFont).Width;
 				}
@@ -1221,7 +1221,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				for (int i = 0; i < stepCount - 1; i++)
 				{
-					if (palette.natme[i].m_bShowLegendLabel)
+					if (palette.m_listSortedPaletteStepsForLegendBox[i].m_bShowLegendLabel)
 					{
 						RectangleRD labelRect = measureText.Invoke(GetPaletteLabelText(item, palette, i), labelFont);
 						float labelWidth = labelRect.Width;
@@ -1248,11 +1248,11 @@ namespace ElvaRo.WinForms.Charting
 			bool hasLabels = false;
 			if (palette != null)
 			{
-				int stepCount = palette.natme.Count;
+				int stepCount = palette.m_listSortedPaletteStepsForLegendBox.Count;
 				hasLabels = palette.m_bShowMinValueLegendLabel && 0 < stepCount;
 				for (int i = 0; i < stepCount; i++)
 				{
-					if (palette.natme[i].m_bShowLegendLabel)
+					if (palette.m_listSortedPaletteStepsForLegendBox[i].m_bShowLegendLabel)
 					{
 						hasLabels = true;
 						break;
@@ -1271,7 +1271,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		internal string GetPaletteLabelText(ILegendBoxItem item, ValueRangePalette palette, int stepIndex)
 		{
-			string text = palette.sbqrj(stepIndex < 0 ? palette.m_dMinValue : palette.natme[stepIndex].m_dMaxValue);
+			string text = palette.sbqrj(stepIndex < 0 ? palette.m_dMinValue : palette.m_listSortedPaletteStepsForLegendBox[stepIndex].m_dMaxValue);
 			if (!string.IsNullOrEmpty(text))
 			{
 				return text;
@@ -1286,14 +1286,14 @@ namespace ElvaRo.WinForms.Charting
 
 				if (stepIndex >= 0)
 				{
-					string customText = palette.natme[stepIndex].m_sCustomLegendLabelText;
+					string customText = palette.m_listSortedPaletteStepsForLegendBox[stepIndex].m_sCustomLegendLabelText;
 					if (customText != null)
 					{
 						return customText;
 					}
 				}
 
-				double value = stepIndex < 0 ? palette.m_dMinValue : palette.natme[stepIndex].m_dMaxValue;
+				double value = stepIndex < 0 ? palette.m_dMinValue : palette.m_listSortedPaletteStepsForLegendBox[stepIndex].m_dMaxValue;
 				if (item is SurfaceSeries3DBase)
 				{
 					AxisBase axis = (item as SurfaceSeries3DBase).natwb;

@@ -644,7 +644,7 @@ namespace ElvaRo.WinForms.Charting
 									m_rd.MakeLineDrawData(ref state.pwndr.navbf, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
 										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
 										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(),
-										gtasd.nkutq, true, false, true);
+										ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
 								}
 								if (segment != null)
 								{
@@ -658,7 +658,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								var gridShape = lmtlq.dycko(ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
 									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.None,
-									state.pwndr.m_minorGrid.m_color.ToArgb(), gtasd.nkutq, true, false);
+									state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
 								if (segment != null)
 								{
 									var clipShape = lmtlq.dyckt(segment.oqoit, 0d, RenderingDefinitions.ColorRD.White, RenderingDefinitions.ColorRD.White, 0d);
@@ -677,7 +677,7 @@ namespace ElvaRo.WinForms.Charting
 								if (state.pwndr.navbh == null)
 								{
 									m_rd.MakeLineDrawData(ref state.pwndr.navbh, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
-										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(), gtasd.nkutq, true, false, true);
+										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbh);
 							}
@@ -685,7 +685,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								var gridShape = lmtlq.dycko(ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
 									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.None,
-									state.pwndr.m_minorGrid.m_color.ToArgb(), gtasd.nkutq, true, false);
+									state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
 								lmtlq.dyckj(gridShape, true);
 								gridShape.Dispose();
 							}
@@ -728,14 +728,14 @@ namespace ElvaRo.WinForms.Charting
 										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
 											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
 											LineAntialias.None,
-											gridColor, gtasd.nkutq, true, false, lineColors, true);
+											gridColor, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, lineColors, true);
 									}
 									else
 									{
 										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
 											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
 											LineAntialias.None,
-											gridColor, gtasd.nkutq, true, false, true);
+											gridColor, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
 									}
 								}
 								if (segment != null)
@@ -792,7 +792,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									m_rd.MakeLineDrawData(ref state.pwndr.navbi, ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
 										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.None,
-										state.pwndr.m_majorGrid.m_color.ToArgb(), gtasd.nkutq, true, false, true);
+										state.pwndr.m_majorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
 								}
 								if (segment != null)
 								{
@@ -810,7 +810,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								var gridShape = lmtlq.dycko(ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
 									true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.None,
-									state.pwndr.m_majorGrid.m_color.ToArgb(), gtasd.nkutq, true, false);
+									state.pwndr.m_majorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
 								if (segment != null)
 								{
 									DrawData clipShape = null;
@@ -936,7 +936,7 @@ namespace ElvaRo.WinForms.Charting
 								DrawData.Dispose(minorTickCache[axisIndex]);
 							}
 							minorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
-								state.pwndr.m_minorTickStyle.natja.ToArgb(), gtasd.nkutq, true, false, true);
+								state.pwndr.m_minorTickStyle.natja.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
 						}
 						m_rd.DrawWithDrawData(minorTickCache[axisIndex]);
 					}
@@ -944,7 +944,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						var points = ibiwd(minorTickPoints, state.pwndv, state.pwndw);
 						var shape = lmtlq.dycko(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
-							state.pwndr.m_minorTickStyle.natja.ToArgb(), gtasd.nkutq, true, false);
+							state.pwndr.m_minorTickStyle.natja.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
 						lmtlq.dyckj(shape, true);
 						if (shape != null)
 						{
@@ -977,13 +977,13 @@ namespace ElvaRo.WinForms.Charting
 							{
 								// Custom-coloured major ticks are built into a temporary shape
 								// that is released after drawing, not stored in the cache.
-								m_rd.MakeLineDrawData(ref customTickShape, points, true, 1f, LinePattern.Solid, 1, LineAntialias.None, 0, gtasd.nkutq, true, false,
+								m_rd.MakeLineDrawData(ref customTickShape, points, true, 1f, LinePattern.Solid, 1, LineAntialias.None, 0, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false,
 									tickColors, true);
 							}
 							else
 							{
 								majorTickCache[axisIndex] = m_rd.MakeLineDrawData(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
-									state.pwndr.m_majorTickStyle.natja.ToArgb(), gtasd.nkutq, true, false, true);
+									state.pwndr.m_majorTickStyle.natja.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
 							}
 						}
 						if (state.pwndr.m_bCustomTicksEnabled)
@@ -1009,13 +1009,13 @@ namespace ElvaRo.WinForms.Charting
 						var points = ibiwd(majorTickPoints, lmtkp, lmtct - lmtkr);
 						if (state.pwndr.m_bCustomTicksEnabled)
 						{
-							lmtlq.dyckp(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None, 0, gtasd.nkutq, true, false, tickColors,
+							lmtlq.dyckp(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None, 0, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, tickColors,
 								ref tickShape);
 						}
 						else
 						{
 							tickShape = lmtlq.dycko(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
-								state.pwndr.m_majorTickStyle.natja.ToArgb(), gtasd.nkutq, true, false);
+								state.pwndr.m_majorTickStyle.natja.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
 						}
 						lmtlq.dyckj(tickShape, true);
 						tickLineStyle.Dispose();

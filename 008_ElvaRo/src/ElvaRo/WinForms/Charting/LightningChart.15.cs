@@ -459,11 +459,11 @@ namespace ElvaRo.WinForms.Charting
                                         series.natjj = false;
 
 
-                                    this.m_rd.MakeLineDrawData(ref series.nauis, fixLines ? points : gtazh.eekcq(points), false, lineWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : gtazh.eekct(gapIndices), series is FreeformPointLineSeries);
+                                    this.m_rd.MakeLineDrawData(ref series.nauis, fixLines ? points : Tools2D.eekcq(points), false, lineWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : Tools2D.eekct(gapIndices), series is FreeformPointLineSeries);
 
                                     // The palette flag is true only when palette use is on and at
                                     // least one palette entry exists.
-                                    series.nauis.apfjy = series.m_bUsePalette && series.m_palette != null && series.m_palette.natmd != null && 0 < series.m_palette.natmd.Count;
+                                    series.nauis.apfjy = series.m_bUsePalette && series.m_palette != null && series.m_palette.m_listSortedScaledPaletteSteps != null && 0 < series.m_palette.m_listSortedScaledPaletteSteps.Count;
                                     if (side == 0)
                                         series.nauiq[bufferIndex].jdtsm(series.nauis);
                                     else
@@ -560,7 +560,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 // Pattern natjn lines wider than 1 px stay unjoined when data
                                 // breaking is on, so break gaps are not bridged by the merge.
-                                if (series.m_lineStyle.natjn == gtasd.nkutr && series.m_lineStyle.m_dWidth > 1)
+                                if (series.m_lineStyle.natjn == ElvaRo.Common.InternalEnums.LineJointMitering.Mitered && series.m_lineStyle.m_dWidth > 1)
                                     merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, shiftPixels, !series.m_dataBreaking.m_bEnabled, continuous);
                                 else
                                     merged = this.m_rd.CombineDrawData(series.nauiq[bufferIndex].paodn, shiftPixels, true, continuous);
@@ -760,12 +760,12 @@ namespace ElvaRo.WinForms.Charting
                                     if (side == 0)
                                     {
                                         //left
-                                        area = RectangleRD.Intersect(xAxis.navbl, this.m_viewXY.natrc);
+                                        area = RectangleRD.Intersect(xAxis.navbl, this.m_viewXY.m_drawRoundGraphRectInside);
                                     }
                                     else
                                     {
                                         //bottom
-                                        area = RectangleRD.Intersect(xAxis.navbm, this.m_viewXY.natrc);
+                                        area = RectangleRD.Intersect(xAxis.navbm, this.m_viewXY.m_drawRoundGraphRectInside);
                                     }
                                     // The area is grown by one pixel in each direction so points
                                     // on the far edge fall inside the bitmap.

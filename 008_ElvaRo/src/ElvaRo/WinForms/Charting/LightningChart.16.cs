@@ -34,15 +34,15 @@ namespace ElvaRo.WinForms.Charting
                 // The cached palette steps are rebuilt whenever they are missing or their count no
                 // longer matches the configured step list, so a palette edited since the last
                 // frame is picked up before drawing.
-                if (series.m_palette.natmd == null || count != series.m_palette.natmd.Count)
+                if (series.m_palette.m_listSortedScaledPaletteSteps == null || count != series.m_palette.m_listSortedScaledPaletteSteps.Count)
                 {
                     series.m_palette.sbqrn();
                 }
                 // The effect is created once for the whole pass, sized to the largest palette
                 // among all series, so every series' steps fit into it.
-                if (maxPaletteSteps < series.m_palette.natmd.Count)
+                if (maxPaletteSteps < series.m_palette.m_listSortedScaledPaletteSteps.Count)
                 {
-                    maxPaletteSteps = series.m_palette.natmd.Count;
+                    maxPaletteSteps = series.m_palette.m_listSortedScaledPaletteSteps.Count;
                 }
                 // The effect is needed only if at least one series both uses a palette and has one
                 // or more steps; a palette with zero steps draws with plain colours.

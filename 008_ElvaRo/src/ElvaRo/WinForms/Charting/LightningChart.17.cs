@@ -270,7 +270,7 @@ namespace ElvaRo.WinForms.Charting
                                         else
                                         {
                                             // lineseries mode ignore
-                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.None, gtasd.nkutr, 0, (float)lsHighlight.m_dWidth, ChartExtensions.ToLineDash(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
+                                            lpolyHighlights = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.None, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, 0, (float)lsHighlight.m_dWidth, ChartExtensions.ToLineDash(lsHighlight.m_enumPattern), lsHighlight.m_iPatternScale, (LineAntialias)lsHighlight.m_enumAntiAliasing, lsHighlight.natjn, lsHighlight.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         // The temporary styles have no parent node and are
                                         // disposed here once xwzge has built the polylines from
@@ -320,7 +320,7 @@ namespace ElvaRo.WinForms.Charting
                                         else
                                         {
                                             // lineseries mode ignore
-                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.None, gtasd.nkutr, 0, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
+                                            lpolyLoadings = m_rd.MakeLineDrawData(aquadDrawProgress, false, boLineVisible, false, 1f, LinePattern.Solid, 1, LineAntialias.None, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, 0, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, series.m_lineStyle.natjn, series.m_lineStyle.natja.ToArgb(), iStatTickStorageIndex);
                                         }
                                         if (drawDataIndex == 0)
                                         {

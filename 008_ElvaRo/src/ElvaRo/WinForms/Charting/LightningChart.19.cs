@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting
 			List<BatchTextDrawItem> fastItems = new List<BatchTextDrawItem>(9);
 
 			RectangleRD originalVP = m_rd.GetClipRect();
-			RectangleRD extendedVP = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(m_viewXY.natrc, originalVP);
+			RectangleRD extendedVP = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(m_viewXY.m_drawRoundGraphRectInside, originalVP);
 
 			if (m_viewXY.m_listChartEventMarkers != null)
 			{
@@ -691,11 +691,11 @@ namespace ElvaRo.WinForms.Charting
 				// array.
 				if (indices != null && indices.Length == 1)
 				{
-					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, indices[0], gtasd.nkutr, false, false, true);
+					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, indices[0], ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, false, false, true);
 				}
 				else
 				{
-					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, 0, gtasd.nkutr, false, false, indices, true);
+					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, 0, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, false, false, indices, true);
 				}
 
 

@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Charting
             public bool ngemi;
             public LightningChart ngemj;
             public bool ngemk;
-            public gtazb ngeml;
+            public GDIMultiseriesProperties ngeml;
 
             internal void qcsxr(int index)
             {

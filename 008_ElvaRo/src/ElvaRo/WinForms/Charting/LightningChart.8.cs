@@ -1540,7 +1540,7 @@ namespace ElvaRo.WinForms.Charting
                 // after the loop.
                 if (0 < lAxisCoordinateCount)
                 {
-                    m_rd.SetViewPort(m_view3D.natog);
+                    m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
 
                     m_view3D.ysdal();
 
@@ -1741,7 +1741,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (0 < lAxisCoordinateCount)
                 {
-                    m_rd.SetViewPort(m_view3D.natog);
+                    m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
 
                     m_view3D.ysdal();
 
@@ -1766,7 +1766,7 @@ namespace ElvaRo.WinForms.Charting
                     global::ElvaRo.RenderingEngine.DrawData tmppix = m_rd.MakeLineDrawData3D(ldrfDivPositionsLvl3, true,
                             1f, global::gtasb.gnode, ElvaRo.RenderingDefinitions.LinePattern.Solid,
                             1, ElvaRo.RenderingDefinitions.LineAntialias.Normal,
-                            tmppixcolors, global::gtasd.nkutr);
+                            tmppixcolors, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
 
                     ChartExtensions.SafeDispose(axis.nauwx);
 

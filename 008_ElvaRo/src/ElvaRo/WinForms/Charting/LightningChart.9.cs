@@ -258,13 +258,13 @@ namespace ElvaRo.WinForms.Charting
             int stepCount = palette.m_listSteps != null ? palette.m_listSteps.Count : 0;
             // The derived step lists are rebuilt when they are missing or no longer match the
             // number of steps.
-            if (palette.natmd == null || palette.natmd.Count != stepCount ||
-                palette.natme == null || palette.natme.Count != stepCount)
+            if (palette.m_listSortedScaledPaletteSteps == null || palette.m_listSortedScaledPaletteSteps.Count != stepCount ||
+                palette.m_listSortedPaletteStepsForLegendBox == null || palette.m_listSortedPaletteStepsForLegendBox.Count != stepCount)
             {
                 palette.sbqrn();
             }
 
-            List<PaletteStep> steps = palette.natme;
+            List<PaletteStep> steps = palette.m_listSortedPaletteStepsForLegendBox;
 
             int count = steps.Count;
             if (count < 1)
@@ -676,7 +676,7 @@ namespace ElvaRo.WinForms.Charting
                     frameLine.m_dWidth = borderWidth;
                     frameLine.m_enumPattern = LinePattern.Solid;
                     frameLine.m_enumAntiAliasing = LineAntialias.None;
-                    frameLine.natjn = global::gtasd.nkutr;
+                    frameLine.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 
                     RectangleRD previousClip = lmtlq.dyckz();
                     lmtlq.dycla(rect);

@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Charting
             m_rd.qodov(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 
-            ElvaRo.RenderingDefinitions.RectangleRD viewRect = m_view3D.natog;
+            ElvaRo.RenderingDefinitions.RectangleRD viewRect = m_view3D.m_rectfMarginArea;
             previousViewport = m_rd.SetViewPort(viewRect);
             m_rd.SetClipRect(viewRect);
             m_view3D.ysdal();
@@ -780,9 +780,9 @@ namespace ElvaRo.WinForms.Charting
             SharpDX.Vector3[] yLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, worldLength, 0f) };
             SharpDX.Vector3[] zLine = new SharpDX.Vector3[] { origin, origin + new SharpDX.Vector3(0f, 0f, worldLength) };
 
-            global::ElvaRo.RenderingEngine.DrawData xShaft = m_rd.MakeLineDrawData3D(xLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.natwl, global::gtasd.nkutr);
-            global::ElvaRo.RenderingEngine.DrawData yShaft = m_rd.MakeLineDrawData3D(yLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.natwm, global::gtasd.nkutr);
-            global::ElvaRo.RenderingEngine.DrawData zShaft = m_rd.MakeLineDrawData3D(zLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.natwn, global::gtasd.nkutr);
+            global::ElvaRo.RenderingEngine.DrawData xShaft = m_rd.MakeLineDrawData3D(xLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.natwl, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
+            global::ElvaRo.RenderingEngine.DrawData yShaft = m_rd.MakeLineDrawData3D(yLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.natwm, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
+            global::ElvaRo.RenderingEngine.DrawData zShaft = m_rd.MakeLineDrawData3D(zLine, true, worldWidth, global::gtasb.gnodf, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_view3D.m_orientationArrowsOptions.natwn, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
 
             // Heads are three times the shaft width in radius and one fifth of the shaft length,
             // so they scale with the arrows.

@@ -1359,7 +1359,7 @@ namespace ElvaRo.WinForms.Charting
 			return geometry;
 		}
 
-		public DrawDataGdi dycko(PointFloatRD[] points, bool asLineList, float width, LinePattern pattern, int patternScale, LineAntialias gap, int argbColor, gtasd corners, bool dxsye, bool roundCaps)
+		public DrawDataGdi dycko(PointFloatRD[] points, bool asLineList, float width, LinePattern pattern, int patternScale, LineAntialias gap, int argbColor, ElvaRo.Common.InternalEnums.LineJointMitering corners, bool dxsye, bool roundCaps)
 		{
 			if (points == null || points.Length < 2)
 			{
@@ -1425,7 +1425,7 @@ namespace ElvaRo.WinForms.Charting
 			return geometry;
 		}
 
-		internal void dyckp(PointFloatRD[] points, bool asLineList, float width, LinePattern pattern, int patternScale, LineAntialias gap, int argbColor, gtasd corners, bool roundCaps, bool dxsyf, int[] argbColors, ref DrawDataGdi geometry)
+		internal void dyckp(PointFloatRD[] points, bool asLineList, float width, LinePattern pattern, int patternScale, LineAntialias gap, int argbColor, ElvaRo.Common.InternalEnums.LineJointMitering corners, bool roundCaps, bool dxsyf, int[] argbColors, ref DrawDataGdi geometry)
 		{
 			if (points == null || points.Length < 2)
 			{
@@ -4360,7 +4360,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Reuses the existing segment object when possible, and otherwise disposes the old target
 		/// before replacing it.
 		/// </summary>
-		internal void dycmh(ref DrawData target, double[][,] pointData, float[][][] sampleData, double[][][,] pointChunks, MultiSeriesCommonProperties layout, gtazb mapping)
+		internal void dycmh(ref DrawData target, double[][,] pointData, float[][][] sampleData, double[][][,] pointChunks, MultiSeriesCommonProperties layout, GDIMultiseriesProperties mapping)
 		{
 			DrawDataMultiSeriesGdi segments = target as DrawDataMultiSeriesGdi;
 			if (segments == null)
@@ -4466,7 +4466,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void SetSampleSeriesLine(MultiSeriesCommonProperties layout, gtazb mapping, DrawDataMultiSeriesGdi segments, int seriesCount, int seriesIndex, DrawDataGdi line, PointFloat[] samplePoints)
+		private void SetSampleSeriesLine(MultiSeriesCommonProperties layout, GDIMultiseriesProperties mapping, DrawDataMultiSeriesGdi segments, int seriesCount, int seriesIndex, DrawDataGdi line, PointFloat[] samplePoints)
 		{
 			float segmentTop = mapping.aobcc[seriesIndex];
 			float segmentHeight = mapping.aobcd[seriesIndex];
@@ -4499,7 +4499,7 @@ namespace ElvaRo.WinForms.Charting
 			segments.m_aDD[seriesIndex] = line;
 		}
 
-		private void SetPointSeriesLine(MultiSeriesCommonProperties layout, gtazb mapping, DrawDataMultiSeriesGdi segments, int seriesCount, int seriesIndex, DrawDataGdi line, PointDouble2D[] dataPoints)
+		private void SetPointSeriesLine(MultiSeriesCommonProperties layout, GDIMultiseriesProperties mapping, DrawDataMultiSeriesGdi segments, int seriesCount, int seriesIndex, DrawDataGdi line, PointDouble2D[] dataPoints)
 		{
 			float segmentTop = mapping.aobcc[seriesIndex];
 			float segmentHeight = mapping.aobcd[seriesIndex];

@@ -76,7 +76,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             // With no gradient, a linear gradient, or equal colors, each rectangle is two
             // triangles, giving 6 vertices per point.
             if ((pointShapeStyle.m_enumGradientFill == GradientFillPoint.Linear || pointShapeStyle.m_enumGradientFill == GradientFillPoint.None)
-                || pointShapeStyle.m_color1 == pointShapeStyle.m_color2)
+                || pointShapeStyle.m_color1RD == pointShapeStyle.m_color2RD)
             {
                 // Triangle one uses corners 3, 0 and 2, and triangle two uses corners 0, 1 and 2.
                 // Together they cover the quad along the diagonal from corner 0 to corner 2.
@@ -100,7 +100,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 aRectPoints = new PointFloat[centerPoints.Length * iRepeatedPoints * iTrianglePoints];
                 int iRectPoint = 0;
                 int iPointColor;
-                int iColor2 = pointShapeStyle.m_color2.ToArgb();
+                int iColor2 = pointShapeStyle.m_color2RD.ToArgb();
                 for (int iPoint = 0; iPoint < iPointCount; iPoint++)
                 {
                     iPointColor = primaryColors[iPoint];
@@ -167,7 +167,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             else
             {
                 int iPointColor;
-                int iColor2 = pointShapeStyle.m_color2.ToArgb();
+                int iColor2 = pointShapeStyle.m_color2RD.ToArgb();
                 // use gradient fill where color2 has priority
                 aRectPoints = new PointFloat[iPointCount * iInitialRectPointCount * 3]; // triangles => *3
                 for (int iRectPoint = 0, iPoint = 0; iPoint < iPointCount; iPoint++)

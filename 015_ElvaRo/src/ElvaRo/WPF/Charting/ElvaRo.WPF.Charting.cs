@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				global::ElvaRo.WPF.Charting.Views.ViewPie3D.PieSlice pieSlice = m_viewPie3D.m_listPieItems[i];
 				int sliceIndex = 0;
-				List<tawda> entries = new List<tawda>();
+				List<ElvaRo.RenderingDefinitions.TextWithDimensions> entries = new List<ElvaRo.RenderingDefinitions.TextWithDimensions>();
 				List<global::ElvaRo.WPF.Charting.Views.ViewPie3D.PieSlice> slices = new List<global::ElvaRo.WPF.Charting.Views.ViewPie3D.PieSlice>();
 				int entryIndex = 0;
 				// Only slices with m_bShowInLegendBox get a place. Entries and slices are filled
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.Charting
 						global::ElvaRo.WPF.Charting.Titles.SeriesTitle3DBase title = item.m_title;
 						if (item.m_bShowInLegendBox)
 						{
-							entries.Add(new tawda(title.m_strTitleText, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, bUnit: false));
+							entries.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(title.m_strTitleText, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
 							slices.Add(item);
 						}
 					}
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Charting
 				// check, the cursor's visibility and rbjdj all hold.
 				if (m_rd != null && m_rd.IsValidDevice() && m_viewPolar != null && m_viewPolar.m_dataCursor != null && m_viewPolar.m_dataCursor.m_bVisible && rbjdj)
 				{
-					global::ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new global::ElvaRo.RenderingDefinitions.PointFloat((float)rbizo.X, (float)rbizo.Y);
+					global::ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new global::ElvaRo.RenderingDefinitions.PointFloat((float)rjped.X, (float)rjped.Y);
 					m_viewPolar.m_dataCursor.SetNewParent(m_viewPolar);
 					rbjpq(m_viewPolar.m_dataCursor, cursorPosition, false);
 				}
@@ -603,22 +603,22 @@ namespace ElvaRo.WPF.Charting
 						{
 							if (axis.m_mouseHighlight == Highlight.Simple)
 							{
-								axisColor = axis.m_axisColor.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
+								axisColor = axis.m_axisColor.CalculateGradient(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
 							}
 							else
 							{
 								rbixa++;
-								axisColor = axis.m_axisColor.rbhbi(rbiwi, 50.0);
+								axisColor = axis.m_axisColor.CalculateGradient(rbiwi, 50.0);
 							}
 						}
 						else
 						{
-							axisColor = axis.m_axisColor.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+							axisColor = axis.m_axisColor.CalculateGradient(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 						}
 					}
 					else
 					{
-						axisColor = axis.m_axisColor.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+						axisColor = axis.m_axisColor.CalculateGradient(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 					}
 					m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.AmplitudeAxisRenderedAngle, ElvaRo.RenderingDefinitions.BorderType.Outer, 0f, axis.m_axisColor, axis.m_axisColor);
 					// Two scale nibs are drawn at rbqfh and rbqfi with the same m_dAngleScaleNib

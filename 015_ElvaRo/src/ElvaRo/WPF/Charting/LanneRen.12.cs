@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting {
                     if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap) {
                         m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54033), 16);
                         m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54021), 7);
-                        m_rd.CurrentEffectSetTexture(global::tawgm.rbqwg(54069), series.m_pointStyle.m_shape2D.rbfbk);
+                        m_rd.CurrentEffectSetTexture(global::tawgm.rbqwg(54069), series.m_pointStyle.m_shape2D.m_iBitmapResourceIndex);
                     }
                     else {
                         m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54033), 0);

@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.Charting
             // gets the frame drawn just above.
             if ((source.Count > 0) || ((this.m_viewPolar.m_listSectors != null) && (this.m_viewPolar.m_listSectors.Count > 0)))
             {
-                List<global::tawda> entries = new List<global::tawda>();
+                List<global::ElvaRo.RenderingDefinitions.TextWithDimensions> entries = new List<global::ElvaRo.RenderingDefinitions.TextWithDimensions>();
                 List<object> entryObjects = new List<object>();
                 if (polar.m_enumCategorization == PolarLegendBoxCategorization.SeriesType)
                 {
@@ -49,43 +49,43 @@ namespace ElvaRo.WPF.Charting
                     // layoutInfo says that group is present; headers get no entry in entryObjects.
                     if (layoutInfo.rbkyt)
                     {
-                        entries.Add(new global::tawda(polar.rbmiq, RectangleRD.Empty, true));
+                        entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(polar.rbmiq, RectangleRD.Empty, true));
                     }
                     foreach (ElvaRo.WPF.Charting.SeriesPolar.AreaSeriesPolar item in this.m_viewPolar.m_listAreaSeriesPolar.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
                     {
-                        entries.Add(new global::tawda(item.m_title.m_strTitleText, RectangleRD.Empty, false));
+                        entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(item.m_title.m_strTitleText, RectangleRD.Empty, false));
                         entryObjects.Add(item);
                     }
                     if (layoutInfo.rbkyo)
                     {
-                        entries.Add(new global::tawda(polar.rbmir, RectangleRD.Empty, true));
+                        entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(polar.rbmir, RectangleRD.Empty, true));
                     }
                     foreach (ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar lineSeries in this.m_viewPolar.m_listPolarLineSeries.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
                     {
-                        entries.Add(new global::tawda(lineSeries.m_title.m_strTitleText, RectangleRD.Empty, false));
+                        entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(lineSeries.m_title.m_strTitleText, RectangleRD.Empty, false));
                         entryObjects.Add(lineSeries);
                     }
                     if (layoutInfo.rbkyu)
                     {
-                        entries.Add(new global::tawda(polar.rbmis, RectangleRD.Empty, true));
+                        entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(polar.rbmis, RectangleRD.Empty, true));
                     }
                     if (this.m_viewPolar.m_listSectors != null)
                     {
                         foreach (ElvaRo.WPF.Charting.SeriesPolar.Sector sector in this.m_viewPolar.m_listSectors.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
                         {
-                            entries.Add(new global::tawda(sector.m_title.m_strTitleText, RectangleRD.Empty, false));
+                            entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(sector.m_title.m_strTitleText, RectangleRD.Empty, false));
                             entryObjects.Add(sector);
                         }
                     }
                     if (layoutInfo.rbkyv)
                     {
-                        entries.Add(new global::tawda(polar.rbmit, RectangleRD.Empty, true));
+                        entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(polar.rbmit, RectangleRD.Empty, true));
                     }
                     if (this.m_viewPolar.m_listIntensityGridSeries != null)
                     {
                         foreach (ElvaRo.WPF.Charting.SeriesPolar.IntensityGridSeriesPolar gridSeries in this.m_viewPolar.m_listIntensityGridSeries.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
                         {
-                            entries.Add(new global::tawda(gridSeries.m_title.m_strTitleText, RectangleRD.Empty, false));
+                            entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(gridSeries.m_title.m_strTitleText, RectangleRD.Empty, false));
                             entryObjects.Add(gridSeries);
                         }
                     }
@@ -97,17 +97,17 @@ namespace ElvaRo.WPF.Charting
                     // sector appears twice.
                     foreach (ElvaRo.WPF.Charting.Axes.AxisPolar axis in this.m_viewPolar.m_listAxesPolar)
                     {
-                        entries.Add(new global::tawda(axis.m_title.m_strTitleText, RectangleRD.Empty, true));
+                        entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(axis.m_title.m_strTitleText, RectangleRD.Empty, true));
                         foreach (ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase axisItem in this.m_viewPolar.rbmja(axis).Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
                         {
-                            entries.Add(new global::tawda(axisItem.m_title.m_strTitleText, RectangleRD.Empty, false));
+                            entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(axisItem.m_title.m_strTitleText, RectangleRD.Empty, false));
                             entryObjects.Add(axisItem);
                         }
                         if (this.m_viewPolar.m_listSectors != null)
                         {
                             foreach (ElvaRo.WPF.Charting.SeriesPolar.Sector axisSector in this.m_viewPolar.m_listSectors.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
                             {
-                                entries.Add(new global::tawda(axisSector.m_title.m_strTitleText, RectangleRD.Empty, false));
+                                entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(axisSector.m_title.m_strTitleText, RectangleRD.Empty, false));
                                 entryObjects.Add(axisSector);
                             }
                         }
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.Charting
                                                                                                                                                select (s.m_iLegendBoxSortIndex, s.m_title.m_strTitleText, (object)s)) : Enumerable.Empty<(int, string, object)>();
                     foreach ((int, string, object) entry in roundEntries.Concat(sectorEntries).OrderBy(t => t.Item1).ToList())
                     {
-                        entries.Add(new global::tawda(entry.Item2, RectangleRD.Empty, false));
+                        entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(entry.Item2, RectangleRD.Empty, false));
                         entryObjects.Add(entry.Item3);
                     }
                 }
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.Charting
                             // Left unset here because both branches assign it: rbjju through its
                             // out parameter, the else branch directly.
                             bool advanceItem;
-                            if (entries[entryIndex].rbkur)
+                            if (entries[entryIndex].m_bCategoryTitle)
                             {
                                 // Header cells go to rbjju, which decides through advanceItem
                                 // whether an item slot was used; in this method only the
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].rbgwy, color, layoutInfo.rbkxj, markerX, markerY, polar.rbljo, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
+                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.rbkxj, markerX, markerY, polar.rbljo, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
                                 }
                             }
                             if (advanceItem)
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting
                             // Starts false so it is never read unassigned; the header branch
                             // overwrites it through the out parameter.
                             bool advanceItem = false;
-                            if (entries[entryIndex].rbkur)
+                            if (entries[entryIndex].m_bCategoryTitle)
                             {
                                 this.rbjju(polar, layoutInfo.rbklp, layoutInfo.rbkwo, column, row, layoutInfo.rbkwv, layoutInfo.rbkwt, scrollX, scrollY, margin, layoutInfo.rbkxi, polar.rblrq, entries, entryIndex, out advanceItem, texts);
                             }
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].rbgwy, color, layoutInfo.rbkxj, markerX, markerY, polar.rbljo, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
+                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.rbkxj, markerX, markerY, polar.rbljo, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
                                 }
                             }
                             if (advanceItem)

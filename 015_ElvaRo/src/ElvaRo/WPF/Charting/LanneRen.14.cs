@@ -98,9 +98,9 @@ namespace ElvaRo.WPF.Charting
         		    {
                         if (roundSeries.m_pointStyle.m_enumShape == Shape.Bitmap)
                         {
-                            if (roundSeries.m_pointStyle.rbfbk < 0 || m_rd.IsTextureDisposed(roundSeries.m_pointStyle.rbfbk))
+                            if (roundSeries.m_pointStyle.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(roundSeries.m_pointStyle.m_iBitmapResourceIndex))
                             {
-                                roundSeries.m_pointStyle.rbfbk = m_rd.CreateTexture(roundSeries.m_pointStyle.rbikd, roundSeries.m_pointStyle.m_iBitmapAlphaLevel);
+                                roundSeries.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture(roundSeries.m_pointStyle.rbikd, roundSeries.m_pointStyle.m_iBitmapAlphaLevel);
                             }
                         }
                         ElvaRo.RenderingDefinitions.RectangleRD pointRect;
@@ -286,9 +286,9 @@ namespace ElvaRo.WPF.Charting
         	}
         	// The annotation is laid out again only when the first flag is set, before it is
         	// drawn.
-        	if (annotation.rbqqp[0])
+        	if (annotation.m_aIsDrawDataDirty[0])
         	{
-        		annotation.rbmkd(-1d, -1d, 0);
+        		annotation.RebuildDrawData(-1d, -1d, 0);
         	}
         	// An empty viewport is set so a clip rectangle left by earlier drawing does not cut
         	// the annotation.
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting
                 // The data cursor is drawn last so it lies over everything else.
                 if (m_rd != null && m_rd.IsValidDevice() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && rbjdj)
                 {
-                    ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rbizo.X, (float)rbizo.Y);
+                    ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rjped.X, (float)rjped.Y);
                     m_viewSmith.m_dataCursor.SetNewParent(m_viewSmith);
                     rbjpq(m_viewSmith.m_dataCursor, cursorPosition, false);
                 }
@@ -546,18 +546,18 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (axis.m_mouseHighlight == Highlight.Simple)
                     {
-                        nibColor = axis.m_axisColor.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 50d);
+                        nibColor = axis.m_axisColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 50d);
                     }
                     else if (axis.m_mouseHighlight == Highlight.Blink)
                     {
                         // Each blink frame advances the counter that drives the blinking colour.
                         rbixa++;
-                        nibColor = axis.m_axisColor.rbhbi(rbiwi, 50d);
+                        nibColor = axis.m_axisColor.CalculateGradient(rbiwi, 50d);
                     }
                 }
                 else
                 {
-                    nibColor = axis.m_axisColor.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
+                    nibColor = axis.m_axisColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
                 }
                 m_rd.DrawRotatedRectBordered(origin, position, size, nibColor, nibColor, global::ElvaRo.RenderingDefinitions.Direction.None, axis.AmplitudeAxisRenderedAngle, global::ElvaRo.RenderingDefinitions.BorderType.Outer, 0f, axis.m_axisColor, axis.m_axisColor);
                 // The scale handle is drawn only when mouse scaling is allowed, and only when the

@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.Charting
       // dimension differs from the list length.
       if (aa_This.rbjft == null || aa_This.rbjft.rbgyf.GetLength(0) != bb_Count)
       {
-        aa_This.rbjft = new tavxg(bb_Count);
+        aa_This.rbjft = new ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties(bb_Count);
       }
       aa_This.rbjft.rbgys = m_viewXY.m_bUseMultithreadingForBlockSeries;
       ColorRD[] a_Colors = new ColorRD[bb_Count];

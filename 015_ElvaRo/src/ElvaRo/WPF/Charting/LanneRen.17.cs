@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting
                                         // value mapped into this segment, rather than at a segment
                                         // edge. Vertical alignment then chooses which side of the
                                         // line the text sits on.
-                                        titleY = (float)MathRoutines.rblfn(constantLine.m_axisY.rbqes(constantLine.m_dValue, segmentTop, segmentHeight));
+                                        titleY = (float)MathRoutines.rblfn(constantLine.m_axisY.ValueToCoord(constantLine.m_dValue, segmentTop, segmentHeight));
 
                                         if (constantLineTitle.m_enumVertAlign == AlignmentVertical.Top)
                                         {
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.Charting
                                         // (int) casts truncate to whole pixels, and the text is
                                         // centred on that point.
                                         titlePosition.X = (int)series.m_axisX.ValueToCoordPx(title.rbnav.rbejo, false, null);
-                                        titlePosition.Y = (int)series.m_axisY.rbqes(title.rbnav.rbejp, segmentTop, segmentHeight);
+                                        titlePosition.Y = (int)series.m_axisY.ValueToCoord(title.rbnav.rbejp, segmentTop, segmentHeight);
                                         alignHorizontal = Alignment.Center;
                                         alignVertical = Alignment.Center;
                                     }

@@ -20,12 +20,12 @@ namespace ElvaRo.WPF.Charting
 	    /// headings appear. Only series whose legend box index equals index are taken. The order of
 	    /// the blocks is the order shown in the legend.
 	    /// </summary>
-	    private void AddViewXYLegendItems(ref tawdp headers, List<tawda> items, List<object> objects, int index)
+	    private void AddViewXYLegendItems(ref tawdp headers, List<ElvaRo.RenderingDefinitions.TextWithDimensions> items, List<object> objects, int index)
 	    {
 	        if (headers.rbkxu)
 	        {
 	            // Heading entries are marked by the true flag and carry no object.
-	            items.Add(new tawda(tawgm.rbqwg(78674), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78674), RectangleRD.Empty, true));
 	        }
 	        // Some series lists are checked for null before use, others are enumerated directly.
 	        if(m_viewXY.m_listFreeformPointLineSeries!=null)
@@ -33,137 +33,137 @@ namespace ElvaRo.WPF.Charting
 	            {
 	                // Each series entry pairs its title text with an empty rectangle. The
 	                // rectangle is filled in later, during layout.
-	                items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+	                items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 	                objects.Add(entry);
 	            }
 	        if (headers.rbkxv)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78657), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78657), RectangleRD.Empty, true));
 	        }
 	        foreach (PointLineSeries entry in m_viewXY.m_listPointLineSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x=>x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 	            objects.Add(entry);
 	        }
 	        if (headers.rbkxw)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78709), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78709), RectangleRD.Empty, true));
 	        }
             if (m_viewXY.m_listSampleDataSeries != null)
                 foreach (SampleDataSeries entry in m_viewXY.m_listSampleDataSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x => x.m_iLegendBoxIndex))
 			    {
-			        items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+			        items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 			        objects.Add(entry);
 			    }
 	        if (headers.rbkxx)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78713), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78713), RectangleRD.Empty, true));
 	        }
             if (m_viewXY.m_listSampleDataBlockSeries != null)
                 foreach (SampleDataBlockSeries entry in m_viewXY.m_listSampleDataBlockSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x => x.m_iLegendBoxIndex))
                 {
-                    items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+                    items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
                     objects.Add(entry);
                 }
 	        if (headers.rbkxy)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78699), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78699), RectangleRD.Empty, true));
 	        }
 	        foreach (ConstantLine entry in m_viewXY.m_listConstantLineSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x=>x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 	            objects.Add(entry);
 	        }
 	        if (headers.rbkxz)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78618), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78618), RectangleRD.Empty, true));
 	        }
             if (m_viewXY.m_listBarSeries != null)
                 foreach (BarSeries entry in m_viewXY.m_listBarSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x=>x.m_iLegendBoxIndex))
 			    {
-			        items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+			        items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 			        objects.Add(entry);
 			    }
 	        if (headers.rbkya)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78599), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78599), RectangleRD.Empty, true));
 	        }
             if (m_viewXY.m_listBands != null)
                 foreach (Band entry in m_viewXY.m_listBands.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x => x.m_iLegendBoxIndex))
                 {
-                    items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+                    items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
                     objects.Add(entry);
                 }
 	        if (headers.rbkyb)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78605), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78605), RectangleRD.Empty, true));
 	        }
 	        foreach (AreaSeries entry in m_viewXY.m_listAreaSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x=>x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 	            objects.Add(entry);
 	        }
 	        if (headers.rbkyc)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78603), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78603), RectangleRD.Empty, true));
 	        }
 	        foreach (HighLowSeries entry in m_viewXY.m_listHighLowSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x=>x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 	            objects.Add(entry);
 	        }
 	        if (headers.rbkyd)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78654), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78654), RectangleRD.Empty, true));
 	        }
             if (m_viewXY.m_listIntensityGridSeries != null)
                 foreach (IntensityGridSeries entry in m_viewXY.m_listIntensityGridSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x => x.m_iLegendBoxIndex))
                 {
-                    items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+                    items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
                     objects.Add(entry);
                 }
 	        if (headers.rbkye)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78638), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78638), RectangleRD.Empty, true));
 	        }
 	        foreach (IntensityMeshSeries entry in m_viewXY.m_listIntensityMeshSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x=>x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 	            objects.Add(entry);
 	        }
 	        if (headers.rbkyf)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78559), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78559), RectangleRD.Empty, true));
 	        }
             if (m_viewXY.m_listPolygonSeries != null)
                 foreach (PolygonSeries entry in m_viewXY.m_listPolygonSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x => x.m_iLegendBoxIndex))
                 {
-                    items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+                    items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
                     objects.Add(entry);
                 }
 	        if (headers.rbkyg)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78528), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78528), RectangleRD.Empty, true));
 	        }
             if (m_viewXY.m_listStockStickSeries != null)
                 foreach (StockSeries entry in m_viewXY.m_listStockStickSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x => x.m_iLegendBoxIndex))
                 {
-                    items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+                    items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
                     objects.Add(entry);
                 }
 	        if (headers.rbkyj)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78699), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78699), RectangleRD.Empty, true));
 	        }
             if (m_viewXY.m_listLineCollections != null)
                 foreach (LineCollection entry in m_viewXY.m_listLineCollections.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x => x.m_iLegendBoxIndex))
                 {
-                    items.Add(new tawda(entry.m_title.m_strTitleText, RectangleD.Empty, false));
+                    items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
                     objects.Add(entry);
                 }
 	        if (headers.rbkyh)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78542), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78542), RectangleRD.Empty, true));
 	        }
 	        // Persistent rendering layers are not filtered by index here. Only intensity layers
 	        // that have m_bShowTextInLegendBox set add an entry, and they use their title item's
@@ -175,46 +175,46 @@ namespace ElvaRo.WPF.Charting
 	                PersistentSeriesRenderingIntensityLayer layer = entry as PersistentSeriesRenderingIntensityLayer;
 	                if (layer.m_bShowTextInLegendBox)
 	                {
-	                    items.Add(new tawda(layer.m_titleItem.m_strTitleText, RectangleD.Empty, false));
+	                    items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(layer.m_titleItem.m_strTitleText, RectangleD.Empty, false));
 	                    objects.Add(entry);
 	                }
 	            }
 	        }
 	        if (headers.rbkyk)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78585), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78585), RectangleRD.Empty, true));
 	        }
 	        // These kinds get their text from rbrkr() rather than from m_title.
 	        foreach (ImageLayer entry in m_viewXY.m_listImageLayers.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x => x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new tawda(entry.rbrkr(), RectangleRD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.rbrkr(), RectangleRD.Empty, false));
 	            objects.Add(entry);
 	        }
 	        if (headers.rbkyl)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78572), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78572), RectangleRD.Empty, true));
 	        }
 	        foreach (LiteLineSeries entry in m_viewXY.m_listLiteLineSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x=>x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new tawda(entry.rbrkr(), RectangleRD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.rbrkr(), RectangleRD.Empty, false));
 	            objects.Add(entry);
 	        }
 	        if (headers.rbkym)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78493), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78493), RectangleRD.Empty, true));
 	        }
 	        foreach (LiteFreeformLineSeries entry in m_viewXY.m_listLiteFreeformLineSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x=>x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new tawda(entry.rbrkr(), RectangleRD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.rbrkr(), RectangleRD.Empty, false));
 	            objects.Add(entry);
 	        }
 	        if (headers.rbkyn)
 	        {
-	            items.Add(new tawda(tawgm.rbqwg(78519), RectangleRD.Empty, true));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78519), RectangleRD.Empty, true));
 	        }
 	        foreach (DigitalLineSeries entry in m_viewXY.m_listDigitalLineSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x=>x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new tawda(entry.rbrkr(), RectangleRD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.rbrkr(), RectangleRD.Empty, false));
 	            objects.Add(entry);
 	        }
 	    }

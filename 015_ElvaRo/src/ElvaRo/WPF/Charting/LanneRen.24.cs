@@ -488,9 +488,9 @@ namespace ElvaRo.WPF.Charting
                             if (highLowSeries.m_pointStyleLow.m_enumShape == Shape.Bitmap)
                             {
                                 // bitmap has been disposed
-                                if (highLowSeries.m_pointStyleLow.rbfbk < 0 || m_rd.IsTextureDisposed(highLowSeries.m_pointStyleLow.rbfbk))
+                                if (highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex))
                                 {
-                                    highLowSeries.m_pointStyleLow.rbfbk = m_rd.CreateTexture(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                    highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
                             }
                             if (highLowSeries.rbnkj == null || legendBox.rbkqd || recreate)
@@ -530,9 +530,9 @@ namespace ElvaRo.WPF.Charting
                                     pointY += (int)offset.Y - 4;                                        
                                 }
 
-                                if (highLowSeries.m_pointStyleLow.m_enumShape == Shape.Bitmap && highLowSeries.m_pointStyleLow.rbfbk < 0)
+                                if (highLowSeries.m_pointStyleLow.m_enumShape == Shape.Bitmap && highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex < 0)
                                 {
-                                    highLowSeries.m_pointStyleLow.rbfbk = m_rd.CreateTexture(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                    highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
                                 // The low marker sits half the icon height below the middle, and
                                 // the high marker sits half the icon height above it.
@@ -550,9 +550,9 @@ namespace ElvaRo.WPF.Charting
                             if (highLowSeries.m_pointStyleHigh.m_enumShape == Shape.Bitmap)
                             {
                                 // bitmap has been disposed
-                                if (highLowSeries.m_pointStyleHigh.rbfbk < 0 || m_rd.IsTextureDisposed(highLowSeries.m_pointStyleHigh.rbfbk))
+                                if (highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex))
                                 {
-                                    highLowSeries.m_pointStyleHigh.rbfbk = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                    highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
                             }
                             if (highLowSeries.rbnum == null || legendBox.rbkqd || recreate)
@@ -591,9 +591,9 @@ namespace ElvaRo.WPF.Charting
                                     pointY += (int)offset.Y;
                                 }
 
-                                if (highLowSeries.m_pointStyleHigh.m_enumShape == Shape.Bitmap && highLowSeries.m_pointStyleHigh.rbfbk < 0)
+                                if (highLowSeries.m_pointStyleHigh.m_enumShape == Shape.Bitmap && highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex < 0)
                                 {
-                                    highLowSeries.m_pointStyleHigh.rbfbk = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                    highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
                                 m_rd.MakeShapeListDrawData(ref highLowSeries.rbnum, new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2) }, 
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeries.m_pointStyleHigh),

@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting
 									// mapped into segment pixels and rounded. Top alignment puts
 									// the text below the line (Near) and Bottom puts it above
 									// (Far).
-									titleY = (float)MathRoutines.rblfn(constantLine.m_axisY.rbqes(constantLine.m_dValue, segmentTop, segmentHeight));
+									titleY = (float)MathRoutines.rblfn(constantLine.m_axisY.ValueToCoord(constantLine.m_dValue, segmentTop, segmentHeight));
 									if (lineTitle.m_enumVertAlign == AlignmentVertical.Top)
 									{
 										vertAlignment = Alignment.Near;
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.Charting
 									// converted to pixels on each draw, so it follows zooming and
 									// panning. The result is truncated to whole pixels.
 									pointFloat.X = (int)seriesBaseXY.m_axisX.ValueToCoordPx(borderedFilledTitle.rbnav.rbejo, false, (AxisRange)null);
-									pointFloat.Y = (int)seriesBaseXY.m_axisY.rbqes(borderedFilledTitle.rbnav.rbejp, segmentTop, segmentHeight);
+									pointFloat.Y = (int)seriesBaseXY.m_axisY.ValueToCoord(borderedFilledTitle.rbnav.rbejp, segmentTop, segmentHeight);
 									horizAlignment = Alignment.Center;
 									vertAlignment = Alignment.Center;
 								}

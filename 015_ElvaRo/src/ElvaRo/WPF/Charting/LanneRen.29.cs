@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             // While highlighted, the border colour rbkqy is blended with black at
                             // 50.
-                            seriesBar.rbkqy.rbhbi(ColorRD.Black, 50.0);
+                            seriesBar.m_colorBorderRD.CalculateGradient(ColorRD.Black, 50.0);
                         }
                         seriesBar.rbivr = highlighted;
                         {
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting
                                 DrawBarRectangles(seriesBar.rbncd.m_rectangles,
                                     seriesBar.rbncd.rbkzy, 0,
                                     (float)seriesBar.m_dBorderWidth,
-                                    seriesBar.rbkqy, false);
+                                    seriesBar.m_colorBorderRD, false);
                                 if (hasClipAreas)
                                 {
                                     rbjfx.rbhmk();

@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting
                         }
                     }
                 }
-                List<tawda> texts = new List<tawda>();
+                List<ElvaRo.RenderingDefinitions.TextWithDimensions> texts = new List<ElvaRo.RenderingDefinitions.TextWithDimensions>();
                 List<object> items = new List<object>();
                 string text;
 
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Charting
                                     // Titles go into texts but not into items. The two lists can
                                     // therefore have different lengths, and the drawing loops keep
                                     // separate indexes for them.
-                                    texts.Add(new tawda(axis.m_title.m_strTitleText, RectangleRD.Empty, true));
+                                    texts.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(axis.m_title.m_strTitleText, RectangleRD.Empty, true));
                                     break;
                                 }
                             }
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (series.GetXAxisUnitScaleExtension(out text))
                                 {
-                                    texts.Add(new tawda(text, RectangleRD.Empty, false));
+                                    texts.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(text, RectangleRD.Empty, false));
                                     items.Add(series);
                                 }
                             }
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
                             PersistentSeriesRenderingIntensityLayer layer = layerBase as PersistentSeriesRenderingIntensityLayer;
                             if (layer.m_bShowTextInLegendBox)
                             {
-                                texts.Add(new tawda((layer.m_titleItem.m_strTitleText), RectangleRD.Empty, false));
+                                texts.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions((layer.m_titleItem.m_strTitleText), RectangleRD.Empty, false));
                                 items.Add(layerBase);
                             }
                         }
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (series.GetXAxisUnitScaleExtension(out text))
                         {
-                            texts.Add(new tawda(text, RectangleRD.Empty, false));
+                            texts.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(text, RectangleRD.Empty, false));
                             items.Add(series);
                         }
                     }
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting
                             PersistentSeriesRenderingIntensityLayer layer = layerBase as PersistentSeriesRenderingIntensityLayer;
                             if (layer.m_bShowTextInLegendBox)
                             {
-                                texts.Add(new tawda((layer.m_titleItem.m_strTitleText), RectangleRD.Empty, false));
+                                texts.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions((layer.m_titleItem.m_strTitleText), RectangleRD.Empty, false));
                                 items.Add(layerBase);
                             }
                         }
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting
                             if (textIndex >= texts.Count || seriesIndex >= items.Count) break;
 
                             // Legend box item is a title
-                            if (texts[textIndex].rbkur)
+                            if (texts[textIndex].m_bCategoryTitle)
                                 rbjju(legendBox, boxX, boxY, column, row, legendBox.rblrr.rbkwv, legendBox.rblrr.rbkwt, scrollX, scrollY, border,
                                     legendBox.rblrr.rbkxi, legendBox.rblrq, texts, textIndex, out advanceSeries, textItems);
                             else
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
                                     legendBox.rblrr.rbkwx, ref legendBox.rblrr.rbkxm, ref legendBox.rblrr.rbkxn, ref legendBox.rblrr.rbkxo, texts, textItems, legendBox, false);
                                 }
                                 else
-                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].rbgwy, color, legendBox.rblrr.rbkxj, checkBoxX, checkBoxY,
+                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.rblrr.rbkxj, checkBoxX, checkBoxY,
                                     legendBox.rbljo, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.rblrr.rbkwt, legendBox.m_bShowCheckboxes, ref textItems);
                             }
                             if (advanceSeries)
@@ -287,15 +287,15 @@ namespace ElvaRo.WPF.Charting
                             if (textIndex >= texts.Count || seriesIndex >= items.Count) break;
 
                             // Legend Box Item is a Title
-                            if (texts[textIndex].rbgwy != null && texts[textIndex].rbgwy.Length > 0 && texts[textIndex].rbkur)
+                            if (texts[textIndex].m_strText != null && texts[textIndex].m_strText.Length > 0 && texts[textIndex].m_bCategoryTitle)
                             {
                                 // A title does not own an item, so the item index must stay put
                                 // while the text index moves on.
                                 advanceSeries = false;
 
                                 string titleText = "";
-                                if (texts[textIndex].rbgwy != null)
-                                    titleText = texts[textIndex].rbgwy ?? "";
+                                if (texts[textIndex].m_strText != null)
+                                    titleText = texts[textIndex].m_strText ?? "";
 
                                 // Cells are laid out from the box corner past the border, then
                                 // shifted back by the scroll amount. For example, boxX 100, border
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (titleRect.Width < textSize.Width)
                                         rbjzb(ref titleText, legendBox.rblrr.rbkxi, rbjbe, ref titleRect, titleX);
-                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), legendBox.rblrr.rbkxi, legendBox.rblrq, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref texts[textIndex].rbgwz);
+                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), legendBox.rblrr.rbkxi, legendBox.rblrq, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref texts[textIndex].m_rectTextMeasured);
                                     // The measured size is stored on the item even when the text
                                     // was shortened.
                                     titleItem.m_rectFTextMeasured = textSize;
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.Charting
 
                                 }
                                 else
-                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].rbgwy, color, legendBox.rblrr.rbkxj, checkBoxX, checkBoxY,
+                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.rblrr.rbkxj, checkBoxX, checkBoxY,
                                     legendBox.rbljo, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.rblrr.rbkwt, legendBox.m_bShowCheckboxes, ref textItems);
                             }
                             if (advanceSeries) seriesIndex++;

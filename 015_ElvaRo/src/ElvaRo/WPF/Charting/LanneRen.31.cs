@@ -20,9 +20,9 @@ namespace ElvaRo.WPF.Charting
         /// Lays out one series' entry in the surface legend for a horizontal scale: wrapped title,
         /// colour scale with labels, optional units text and checkboxes. Does nothing when the
         /// entry is not visible. Text goes into textItems and textEntries, which are filled
-        /// together so each global::ElvaRo.RenderingDefinitions.BatchTextDrawItem can hold a ref to the matching tawda's rbgwz.
+        /// together so each global::ElvaRo.RenderingDefinitions.BatchTextDrawItem can hold a ref to the matching ElvaRo.RenderingDefinitions.TextWithDimensions's rbgwz.
         /// </summary>
-        private void rbkck(int left, int top, object item, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int requiredScaleWidth, bool scaleOption, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int labelSpacing, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<tawda> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries, LegendBoxBase legendBox)
+        private void rbkck(int left, int top, object item, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, int requiredScaleWidth, bool scaleOption, int checkboxX, int checkboxY, bool unusedFlag, bool visible, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int labelSpacing, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<ElvaRo.RenderingDefinitions.TextWithDimensions> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries, LegendBoxBase legendBox)
         {
             if (!visible)
             {
@@ -87,12 +87,12 @@ namespace ElvaRo.WPF.Charting
                         {
                             rbjzb(ref line, titleFont, rbjbe, ref lineRect, boundsX);
                         }
-                        textItems.Add(new tawda(line, RectangleRD.Empty, false));
+                        textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(line, RectangleRD.Empty, false));
                         textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
                             new ElvaRo.RenderingDefinitions.PointFloat(left + titleOffset.X,
                             top + (lineIndex + firstRow) * lineHeight + titleOffset.Y),
                             titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
-                            ref textItems[lineIndex].rbgwz));
+                            ref textItems[lineIndex].m_rectTextMeasured));
                         boundsHeight += lineHeight;
                         lineBounds = rbjbe(line, titleFont);
                         int lineWidth = (int)lineBounds.Width;
@@ -118,11 +118,11 @@ namespace ElvaRo.WPF.Charting
                 for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++)
                 {
                     string line = titleLines[lineIndex];
-                    textItems.Add(new tawda(line, RectangleRD.Empty, false));
+                    textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(line, RectangleRD.Empty, false));
                     textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
                         new ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + firstRow) * lineHeight + titleOffset.X - lineHeight / 2, top + titleOffset.Y),
                         titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0,
-                        ref textItems[lineIndex].rbgwz));
+                        ref textItems[lineIndex].m_rectTextMeasured));
                     RectangleRD lineSize = rbjbe(line, titleFont);
                     boundsWidth += (int)lineSize.Height;
                     int lineWidth = (int)lineSize.Width;
@@ -172,11 +172,11 @@ namespace ElvaRo.WPF.Charting
                     for (int unitsIndex = 0; unitsIndex < unitsLines.Length; unitsIndex++)
                     {
                         string unitsLine = unitsLines[unitsIndex];
-                        textItems.Add(new tawda(unitsLine, RectangleRD.Empty, false));
+                        textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(unitsLine, RectangleRD.Empty, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, unitsLine,
                                     new ElvaRo.RenderingDefinitions.PointFloat(left + unitsX, top + unitsY),
                                     unitsFont, legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
-                                    ref textItems[textItems.Count - 1].rbgwz);
+                                    ref textItems[textItems.Count - 1].m_rectTextMeasured);
                         entry.m_rectFTextMeasured = rbjbe(unitsLine, unitsFont);
                         textEntries.Add(entry);
                         unitsY += unitsLineHeight;
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting
         /// colour on hover or highlight, and units lines stack upward. Checkboxes are always added
         /// here, without checking m_bShowCheckboxes.
         /// </summary>
-        private void rbkcl(int left, int top, int checkboxX, int checkboxY, object item, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int labelSpacing, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<tawda> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries, LegendBoxBase legendBox)
+        private void rbkcl(int left, int top, int checkboxX, int checkboxY, object item, global::ElvaRo.RenderingDefinitions.SharedFont titleFont, bool unusedFlag, bool visible, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, BorderedFilledTitle title, ValueRangePalette palette, string unitsText, int labelSpacing, int titleRows, ref PointInt titleOffset, ref PointInt scaleOffset, ref PointInt unitsOffset, List<ElvaRo.RenderingDefinitions.TextWithDimensions> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries, LegendBoxBase legendBox)
         {
             if (!visible)
             {
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             rbjzb(ref line, titleFont, rbjbe, ref lineRect, boundsX);
                         }
-                        textItems.Add(new tawda(line, RectangleRD.Empty, false));
+                        textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(line, RectangleRD.Empty, false));
                         // Here the width comes from the rectangle after clipping. rbkck measures
                         // the shortened text instead.
                         int lineWidth = (int)lineRect.Width;
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.Charting
                             titleFont, titleColor,
                             global::ElvaRo.RenderingDefinitions.Alignment.Far,
                             global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
-                            ref textItems[lineIndex].rbgwz));
+                            ref textItems[lineIndex].m_rectTextMeasured));
                         boundsHeight += lineHeight;
                         if (boundsWidth < lineWidth)
                         {
@@ -281,13 +281,13 @@ namespace ElvaRo.WPF.Charting
                 for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++)
                 {
                     string line = titleLines[lineIndex];
-                    textItems.Add(new tawda(line, RectangleRD.Empty, false));
+                    textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(line, RectangleRD.Empty, false));
                     textEntries.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, line,
                         new ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + firstRow) * lineHeight + titleOffset.X,
                         top + titleOffset.Y),
                         titleFont, titleColor,
                         global::ElvaRo.RenderingDefinitions.Alignment.Far,
-                        global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textItems[lineIndex].rbgwz));
+                        global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textItems[lineIndex].m_rectTextMeasured));
                     RectangleRD lineSize = rbjbe(line, titleFont);
                     boundsWidth += (int)lineSize.Height;
                     int lineWidth = (int)lineSize.Width;
@@ -314,11 +314,11 @@ namespace ElvaRo.WPF.Charting
                         // Units lines are emitted last-first while moving upward, so they read top
                         // to bottom in their original order above the anchor.
                         string unitsLine = unitsLines[unitsLines.Length - unitsIndex - 1];
-                        textItems.Add(new tawda(unitsLine, RectangleRD.Empty, false));
+                        textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(unitsLine, RectangleRD.Empty, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, unitsLine,
                                     new ElvaRo.RenderingDefinitions.PointFloat(left + unitsX, top + unitsY), unitsFont,
                                     legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
-                                    ref textItems[textItems.Count - 1].rbgwz);
+                                    ref textItems[textItems.Count - 1].m_rectTextMeasured);
                         entry.m_rectFTextMeasured = rbjbe(unitsLine, unitsFont);
                         textEntries.Add(entry);
                         unitsY -= unitsLineHeight;
@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.Charting
         /// separators, grid, border and value labels. Band widths are whole pixels and the
         /// fractional remainder is carried forward, so the bands add up to the full scale length.
         /// </summary>
-        private void rbkcm(int left, int top, int labelSpacing, object item, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt scaleOffset, List<tawda> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries)
+        private void rbkcm(int left, int top, int labelSpacing, object item, double contourLineWidth, ColorRD fillColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt scaleOffset, List<ElvaRo.RenderingDefinitions.TextWithDimensions> textItems, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textEntries)
         {
             LegendBoxSurfaces surfaces = rbjjn(legendBox);
             float contourWidth = (float)contourLineWidth;
@@ -472,10 +472,10 @@ namespace ElvaRo.WPF.Charting
             labelRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
             if (palette.m_bShowMinValueLegendLabel)
             {
-                textItems.Add(new tawda(labelText, labelRect, false));
+                textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(labelText, labelRect, false));
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
                     labelFont, labelColor,
-                    global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textItems[textItems.Count - 1].rbgwz);
+                    global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textItems[textItems.Count - 1].m_rectTextMeasured);
                 entry.m_rectFTextMeasured = rbjbe(labelText, labelFont);
                 textEntries.Add(entry);
             }
@@ -583,12 +583,12 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (steps[stepIndex - 1].m_bShowLegendLabel)
                     {
-                        textItems.Add(new tawda(labelText, labelRect, false));
+                        textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(labelText, labelRect, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText,
                             new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY),
                             labelFont, labelColor,
                             global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far,
-                            0.0, ref textItems[textItems.Count - 1].rbgwz);
+                            0.0, ref textItems[textItems.Count - 1].m_rectTextMeasured);
                         entry.m_rectFTextMeasured = rbjbe(labelText, labelFont);
                         textEntries.Add(entry);
                     }
@@ -601,15 +601,15 @@ namespace ElvaRo.WPF.Charting
                     if (steps[stepCount - 1].m_bShowLegendLabel && !rbgwu(textItems, labelRect))
                     {
                         // Check whether it overlaps its previous legend item.
-                        if (!rbgwu(new List<tawda>() {
-                            new tawda(labelText, labelRect, false)
+                        if (!rbgwu(new List<ElvaRo.RenderingDefinitions.TextWithDimensions>() {
+                            new ElvaRo.RenderingDefinitions.TextWithDimensions(labelText, labelRect, false)
                             }, lastRect))
                         {
-                            textItems.Add(new tawda(labelText, labelRect, false));
+                            textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(labelText, labelRect, false));
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText,
                                 new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor,
                                 global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
-                                ref textItems[textItems.Count - 1].rbgwz);
+                                ref textItems[textItems.Count - 1].m_rectTextMeasured);
                             entry.m_rectFTextMeasured = rbjbe(labelText, labelFont);
                             textEntries.Add(entry);
                         }
@@ -624,12 +624,12 @@ namespace ElvaRo.WPF.Charting
             {
                 labelText = taweo.rblma(item, palette, stepCount - 1);
                 labelRect = rbjbe(labelText, labelFont);
-                textItems.Add(new tawda(labelText, RectangleRD.Empty, false));
+                textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(labelText, RectangleRD.Empty, false));
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastEntry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, labelText,
                     new ElvaRo.RenderingDefinitions.PointFloat(segmentX - labelRect.Width / 2, top +
                     offsetY + labelSpacing + scaleThickness + doubleBorder),
                     labelFont, labelColor,
-                    global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textItems[textItems.Count - 1].rbgwz);
+                    global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textItems[textItems.Count - 1].m_rectTextMeasured);
                 lastEntry.m_rectFTextMeasured = rbjbe(labelText, labelFont);
                 textEntries.Add(lastEntry);
             }

@@ -13,7 +13,7 @@ using ElvaRo.WPF.Charting.Views.ViewXY;
 using ColorRD = ElvaRo.RenderingDefinitions.ColorRD;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using RectangleRd = ElvaRo.RenderingDefinitions.RectangleRD;
-using SeriesLabel = global::tawda;
+using SeriesLabel = global::ElvaRo.RenderingDefinitions.TextWithDimensions;
 using RectLabelLinear = global::ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 
 namespace ElvaRo.WPF.Charting
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.Charting
                     labels.Add(new SeriesLabel(input, textRect, false));
                     labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,
                             labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0,
-                            ref labels[labels.Count - 1].rbgwz));
+                            ref labels[labels.Count - 1].m_rectTextMeasured));
                 }
             }
 
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting
                         labels.Add(new SeriesLabel(input, textRect, false));
                         labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,
                                 labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0,
-                                ref labels[labels.Count - 1].rbgwz));
+                                ref labels[labels.Count - 1].m_rectTextMeasured));
                     }
                 }
                 else if (index == count2 - 1)
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting
                         labels.Add(new SeriesLabel(input, textRect, false));
                         labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,
                                 labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0,
-                                ref labels[labels.Count - 1].rbgwz));
+                                ref labels[labels.Count - 1].m_rectTextMeasured));
                     }
                 }
 
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.Charting
                 labels.Add(new SeriesLabel(input, RectangleRd.Empty, false));
                 labelItems.Add(new RectLabelLinear(scale, null, input, new ElvaRo.RenderingDefinitions.PointFloat(num14, num15), labelFont,
                         labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0,
-                        ref labels[labels.Count - 1].rbgwz));
+                        ref labels[labels.Count - 1].m_rectTextMeasured));
             }
 
             // The frame rectangle is grown by half the border width on each side so the stroked

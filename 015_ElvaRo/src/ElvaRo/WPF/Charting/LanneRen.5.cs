@@ -766,15 +766,15 @@ namespace ElvaRo.WPF.Charting
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_backgroundFill.m_colorGradient, scrollBarButtonBorder, ref item.m_backgroundFill.m_colorGradientUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_border.m_color1, scrollBarButtonBackground, ref item.m_border.m_color1UI);
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_border.m_color2, scrollBarButtonBackground2, ref item.m_border.m_color2UI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.rbkqy, scrollBarThumbBorder, ref item.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_color1, scrollBarThumbBackground, ref item.m_buttonOptions.m_buttonShape.m_color1UI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_color2, scrollBarThumbBackground2, ref item.m_buttonOptions.m_buttonShape.m_color2UI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_color1, scrollBarButtonSymbol2, ref item.m_buttonOptions.m_symbol.m_color1UI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_color2, scrollButtonSymbolBorder, ref item.m_buttonOptions.m_symbol.m_color2UI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.rbkqy, scrollBarButtonSymbol1, ref item.m_buttonOptions.m_symbol.m_colorBorderUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.rbkqy, scrollBarThumbButtonBorder, ref item.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_color1, scrollBarThumbButtonBackground, ref item.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_color2, scrollBarThumbButtonBackground2, ref item.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_colorBorderRD, scrollBarThumbBorder, ref item.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_color1RD, scrollBarThumbBackground, ref item.m_buttonOptions.m_buttonShape.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_color2RD, scrollBarThumbBackground2, ref item.m_buttonOptions.m_buttonShape.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_color1RD, scrollBarButtonSymbol2, ref item.m_buttonOptions.m_symbol.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_color2RD, scrollButtonSymbolBorder, ref item.m_buttonOptions.m_symbol.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_colorBorderRD, scrollBarButtonSymbol1, ref item.m_buttonOptions.m_symbol.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_colorBorderRD, scrollBarThumbButtonBorder, ref item.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_color1RD, scrollBarThumbButtonBackground, ref item.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_color2RD, scrollBarThumbButtonBackground2, ref item.m_scrollThumbOptions.m_buttonShape.m_color2UI);
 			}
 			// Vertical scroll bars must mirror the horizontal mapping exactly.
 			foreach (VerticalScrollBar item in m_listVerticalScrollBars)
@@ -783,15 +783,15 @@ namespace ElvaRo.WPF.Charting
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_backgroundFill.m_colorGradient, scrollBarButtonBorder, ref item.m_backgroundFill.m_colorGradientUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_border.m_color1, scrollBarButtonBackground, ref item.m_border.m_color1UI);
 				ChartTools.SetColorAndUpdateColorWPF(ref item.m_border.m_color2, scrollBarButtonBackground2, ref item.m_border.m_color2UI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.rbkqy, scrollBarThumbBorder, ref item.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_color1, scrollBarThumbBackground, ref item.m_buttonOptions.m_buttonShape.m_color1UI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_color2, scrollBarThumbBackground2, ref item.m_buttonOptions.m_buttonShape.m_color2UI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_color1, scrollBarButtonSymbol2, ref item.m_buttonOptions.m_symbol.m_color1UI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_color2, scrollButtonSymbolBorder, ref item.m_buttonOptions.m_symbol.m_color2UI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.rbkqy, scrollBarButtonSymbol1, ref item.m_buttonOptions.m_symbol.m_colorBorderUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.rbkqy, scrollBarThumbButtonBorder, ref item.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_color1, scrollBarThumbButtonBackground, ref item.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_color2, scrollBarThumbButtonBackground2, ref item.m_scrollThumbOptions.m_buttonShape.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_colorBorderRD, scrollBarThumbBorder, ref item.m_buttonOptions.m_buttonShape.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_color1RD, scrollBarThumbBackground, ref item.m_buttonOptions.m_buttonShape.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_buttonShape.m_color2RD, scrollBarThumbBackground2, ref item.m_buttonOptions.m_buttonShape.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_color1RD, scrollBarButtonSymbol2, ref item.m_buttonOptions.m_symbol.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_color2RD, scrollButtonSymbolBorder, ref item.m_buttonOptions.m_symbol.m_color2UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_buttonOptions.m_symbol.m_colorBorderRD, scrollBarButtonSymbol1, ref item.m_buttonOptions.m_symbol.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_colorBorderRD, scrollBarThumbButtonBorder, ref item.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_color1RD, scrollBarThumbButtonBackground, ref item.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+				ChartTools.SetColorAndUpdateColorWPF(ref item.m_scrollThumbOptions.m_buttonShape.m_color2RD, scrollBarThumbButtonBackground2, ref item.m_scrollThumbOptions.m_buttonShape.m_color2UI);
 			}
 			// Written only at the end of the palette path, after all views and scroll bars have
 			// been updated. The preset themes returned earlier without setting it.

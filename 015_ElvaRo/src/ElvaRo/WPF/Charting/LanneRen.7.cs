@@ -180,9 +180,9 @@ namespace ElvaRo.WPF.Charting {
                 // coloured independently, so the first line series and the first polygon series
                 // share colour 0.
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, allLineSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, allLineSeries.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, allLineSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, allLineSeries.Count, rect));
                 }
                 for (int i = 0; i < allLineSeries.Count; i++) {
                     // Line series also get a private palette copy, for value-based colouring, in
@@ -201,20 +201,20 @@ namespace ElvaRo.WPF.Charting {
                     // toward the theme gradient colour by GradientStrength, so markers stand apart
                     // from their line.
                     allLineSeries[i].m_lineStyle.SetColor((Color) alphad[i]);
-                    ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_pointStyle.m_color1, alphad[i].CalculateGradient(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                    ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_pointStyle.m_color1RD, alphad[i].CalculateGradient(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                     // Only freeform point-line series carry error bars and per-series event
                     // markers. Other point-line series receive just the line, palette and point
                     // colours.
                     if (allLineSeries[i] is FreeformPointLineSeries) {
                         ChartTools.SetColorAndUpdateColorWPF(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorX, alphad[i].CalculateGradient(ColorRD.White, grStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorXUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorY, alphad[i].CalculateGradient(ColorRD.White, grStrength), ref (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.m_colorYUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_pointStyle.m_color1, alphad[i].CalculateGradient(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_pointStyle.m_color1RD, alphad[i].CalculateGradient(col2Gradient, grStrength), ref allLineSeries[i].m_pointStyle.m_color1UI);
                         for (int j = 0; j < allLineSeries[i].m_listSeriesEventMarkers.Count; j++) {
                             // Event marker symbols are filled at alpha 180 over the marker colour,
                             // while their borders stay at full colour, so the border outlines the
                             // fill.
-                            ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1, (ColorRD)ColorWithAlpha((Color)alphad[i].CalculateGradient(col2Gradient, grStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
-                            ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorder, alphad[i].CalculateGradient(col2Gradient, grStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
+                            ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1RD, (ColorRD)ColorWithAlpha((Color)alphad[i].CalculateGradient(col2Gradient, grStrength), 180), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_color1UI);
+                            ChartTools.SetColorAndUpdateColorWPF(ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderRD, alphad[i].CalculateGradient(col2Gradient, grStrength), ref allLineSeries[i].m_listSeriesEventMarkers[j].m_symbol.m_colorBorderUI);
                         }
                     }
                 }
@@ -234,9 +234,9 @@ namespace ElvaRo.WPF.Charting {
                 }
                 IList<PolygonSeries> listPolygonSeries = viewXY.m_listPolygonSeries;
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listPolygonSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listPolygonSeries.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listPolygonSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listPolygonSeries.Count, rect));
                 }
                 for (int i = 0; i < listPolygonSeries.Count; i++) {
                     // Polygon fills use the theme AlphaLevel on both the base and the gradient
@@ -246,57 +246,57 @@ namespace ElvaRo.WPF.Charting {
                     ChartTools.SetColorAndUpdateColorWPF(ref listPolygonSeries[i].m_fill.m_color, (ColorRD)ColorWithAlpha((Color)alphad[i], alpha), ref listPolygonSeries[i].m_fill.m_colorUI);
                 }
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listSampleDataBlockSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewXY.m_listSampleDataBlockSeries.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listSampleDataBlockSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewXY.m_listSampleDataBlockSeries.Count, rect));
                 }
                 for (int i = 0; i < viewXY.m_listSampleDataBlockSeries.Count; i++) {
                     // The colour is converted to a media colour and back before it is stored on
                     // the block series. The digital and lite series below make the same round
                     // trip.
-                    viewXY.m_listSampleDataBlockSeries[i].m_color = (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(alphad[i]);
+                    viewXY.m_listSampleDataBlockSeries[i].m_color = (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(alphad[i]);
                 }
                 IList<LineCollection> allLineCollectionSeries = viewXY.GetAllLineCollectionSeries();
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, allLineCollectionSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, allLineCollectionSeries.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, allLineCollectionSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, allLineCollectionSeries.Count, rect));
                 }
                 for (int i = 0; i < allLineCollectionSeries.Count; i++) {
                     allLineCollectionSeries[i].m_lineStyle.SetColor((Color) alphad[i]);
                 }
                 IList<DigitalLineSeries> listDigitalLineSeries = viewXY.m_listDigitalLineSeries;
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listDigitalLineSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listDigitalLineSeries.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listDigitalLineSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listDigitalLineSeries.Count, rect));
                 }
                 for (int i = 0; i < listDigitalLineSeries.Count; i++) {
-                    ChartTools.SetColorAndUpdateColorWPF(ref listDigitalLineSeries[i].m_color, (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(alphad[i]), ref listDigitalLineSeries[i].m_colorRef);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listDigitalLineSeries[i].m_color, (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(alphad[i]), ref listDigitalLineSeries[i].m_colorRef);
                 }
                 IList<LiteFreeformLineSeries> listLiteFreeformLineSeries = viewXY.m_listLiteFreeformLineSeries;
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listLiteFreeformLineSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listLiteFreeformLineSeries.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listLiteFreeformLineSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listLiteFreeformLineSeries.Count, rect));
                 }
                 for (int i = 0; i < listLiteFreeformLineSeries.Count; i++) {
-                    ChartTools.SetColorAndUpdateColorWPF(ref listLiteFreeformLineSeries[i].m_color, (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(alphad[i]), ref listLiteFreeformLineSeries[i].m_colorRef);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listLiteFreeformLineSeries[i].m_color, (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(alphad[i]), ref listLiteFreeformLineSeries[i].m_colorRef);
                 }
                 IList<LiteLineSeries> listLiteLineSeries = viewXY.m_listLiteLineSeries;
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listLiteLineSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listLiteLineSeries.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listLiteLineSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listLiteLineSeries.Count, rect));
                 }
                 for (int i = 0; i < listLiteLineSeries.Count; i++) {
-                    ChartTools.SetColorAndUpdateColorWPF(ref listLiteLineSeries[i].m_color, (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(alphad[i]), ref listLiteLineSeries[i].m_colorRef);
+                    ChartTools.SetColorAndUpdateColorWPF(ref listLiteLineSeries[i].m_color, (ColorRD)global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(alphad[i]), ref listLiteLineSeries[i].m_colorRef);
                 }
                 List<Band> bands = viewXY.Bands;
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, bands.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, bands.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, bands.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, bands.Count, rect));
                 }
                 for (int i = 0; i < bands.Count; i++) {
                     // Bands take a blended colour at whatever alpha the generated colour has, not
@@ -306,9 +306,9 @@ namespace ElvaRo.WPF.Charting {
                 
                 IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, allHighLowSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, allHighLowSeries.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, allHighLowSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, allHighLowSeries.Count, rect));
                 }
                 for (int i = 0; i < allHighLowSeries.Count; i++) {
                     ValueRangePalette valueRangePalette5 = new ValueRangePalette();
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.Charting {
                     // Only area series have a separate high-point style; it is tinted toward
                     // white.
                     if (allHighLowSeries[i] is AreaSeries) {
-                        ChartTools.SetColorAndUpdateColorWPF(ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1, alphad[i].CalculateGradient(ColorRD.White, grStrength), ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1UI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1RD, alphad[i].CalculateGradient(ColorRD.White, grStrength), ref (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.m_color1UI);
                     }
                     // High-low fills run from a black-blended base to a white-blended gradient
                     // end, both at AlphaLevel, so GradientStrength sets how strongly the fill
@@ -340,9 +340,9 @@ namespace ElvaRo.WPF.Charting {
                 }
                 if (viewXY.m_listBarSeries != null) {
                     if (theme.UseMultiColorPalette) {
-                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listBarSeries.Count));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewXY.m_listBarSeries.Count));
                     } else {
-                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listBarSeries.Count, rect));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewXY.m_listBarSeries.Count, rect));
                     }
                     for (int i = 0; i < viewXY.m_listBarSeries.Count; i++) {
                         // Bar fills use the same black-to-white blend pair as high-low fills, but
@@ -353,9 +353,9 @@ namespace ElvaRo.WPF.Charting {
                 }
                 if (viewXY.m_listConstantLineSeries != null) {
                     if (theme.UseMultiColorPalette) {
-                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listConstantLineSeries.Count));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewXY.m_listConstantLineSeries.Count));
                     } else {
-                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listConstantLineSeries.Count, rect));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewXY.m_listConstantLineSeries.Count, rect));
                     }
                     for (int i = 0; i < viewXY.m_listConstantLineSeries.Count; i++) {
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_color, alphad[i].CalculateGradient(ColorRD.Black, grStrength), ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorUI);
@@ -379,13 +379,13 @@ namespace ElvaRo.WPF.Charting {
                             // SetColor takes the UI field first and the render field last, the
                             // reverse of AssignColor's argument order. Keep each pair matched to
                             // the helper being called.
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color) alphad[i], ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color) alphad[i], ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1RD);
                             ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, (Color) alphad[i], ref viewXY.m_listChartEventMarkers[i].m_label.m_color);
                         }
                     }
                     else {
                         for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++) {
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color) pointColor, ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1UI, (Color) pointColor, ref viewXY.m_listChartEventMarkers[i].m_symbol.m_color1RD);
                             ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listChartEventMarkers[i].m_label.m_colorUI, (Color) axisLabelsColor, ref viewXY.m_listChartEventMarkers[i].m_label.m_color);
                         }
                     }
@@ -398,16 +398,16 @@ namespace ElvaRo.WPF.Charting {
                             // colour. Blends toward white at 40, 60 and 80 and toward black at 100
                             // give the border, category, shadow, value, units and check box
                             // shades. The check mark is always pure white.
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableFirstColumnFill), ref viewXY.m_listLegendBoxes[i].m_fill.m_color);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableFirstColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradient);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableSecondColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorBorder);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableSecondColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorCategory);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(legendTextColor), ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitle);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableSecondColumnCheckBoxFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckBox);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckMark);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableThirdColumnFill), ref viewXY.m_listLegendBoxes[i].m_shadow.m_color);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableThirdColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorSeriesValue);
-                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorUnitsUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(colorDataCursorResultTableFourthColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorUnits);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorDataCursorResultTableFirstColumnFill), ref viewXY.m_listLegendBoxes[i].m_fill.m_color);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradientUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorDataCursorResultTableFirstColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_fill.m_colorGradient);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorBorderUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorDataCursorResultTableSecondColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorBorder);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCategoryUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorDataCursorResultTableSecondColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorCategory);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitleUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendTextColor), ref viewXY.m_listLegendBoxes[i].m_colorSeriesTitle);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCheckBoxUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorDataCursorResultTableSecondColumnCheckBoxFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckBox);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorCheckMarkUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorDataCursorResultTableSecondColumnCheckBoxCHeckMarkFill), ref viewXY.m_listLegendBoxes[i].m_colorCheckMark);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_shadow.m_colorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorDataCursorResultTableThirdColumnFill), ref viewXY.m_listLegendBoxes[i].m_shadow.m_color);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorSeriesValueUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorDataCursorResultTableThirdColumnFillGrad), ref viewXY.m_listLegendBoxes[i].m_colorSeriesValue);
+                            ChartTools.SetColorAndUpdateColorRD(ref viewXY.m_listLegendBoxes[i].m_colorUnitsUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorDataCursorResultTableFourthColumnFill), ref viewXY.m_listLegendBoxes[i].m_colorUnits);
                         }
                     }
                 }
@@ -437,9 +437,9 @@ namespace ElvaRo.WPF.Charting {
 
                 if (viewXY.m_listXAxes != null) {
                     if (theme.UseMultiColorPalette) {
-                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listXAxes.Count));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewXY.m_listXAxes.Count));
                     } else {
-                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listXAxes.Count, rect));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewXY.m_listXAxes.Count, rect));
                     }
                     for (int i = 0; i < viewXY.m_listXAxes.Count; i++) {
                         ColorRD axisLabelsColor2 = col1;
@@ -476,9 +476,9 @@ namespace ElvaRo.WPF.Charting {
                 }
                 if (viewXY.m_listYAxes != null) {
                     if (theme.UseMultiColorPalette) {
-                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewXY.m_listYAxes.Count));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewXY.m_listYAxes.Count));
                     } else {
-                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewXY.m_listYAxes.Count, rect));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewXY.m_listYAxes.Count, rect));
                     }
                     for (int i = 0; i < viewXY.m_listYAxes.Count; i++) {
                         ColorRD axisLabelsColor2 = col1;
@@ -508,9 +508,9 @@ namespace ElvaRo.WPF.Charting {
                         m_view3D;
                 List<Axis3DBase> axes = view3D.GetAxes();
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, axes.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, axes.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, axes.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, axes.Count, rect));
                 }
                 for (int i = 0; i < axes.Count; i++) {
                     ColorRD axisLabelsColor2 = col1;
@@ -525,18 +525,18 @@ namespace ElvaRo.WPF.Charting {
                     }
                     // 3D axes apply the same label, title, tick and grid rules as the XY axes.
                     // Tick and grid colours are passed as media colours with the shared alphas.
-                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_axisColorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(axisLabelsColor2),
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_axisColorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLabelsColor2),
                         ref axes[i].m_axisColor);
-                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_title.m_colorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(axisLabelsColor2),
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_title.m_colorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLabelsColor2),
                         ref axes[i].m_title.m_color);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_majorTickStyle.m_colorUI,
                         ColorWithAlpha((Color)axisColor, alphaMajorTicks), ref axes[i].m_majorTickStyle.m_color);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_minorTickStyle.m_colorUI,
                         ColorWithAlpha((Color)axisColor, alphaMinorTicks), ref axes[i].m_minorTickStyle.m_color);
-                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_labelsFontColorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(axisTitleColor2),
+                    ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_labelsFontColorUI, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisTitleColor2),
                         ref axes[i].m_labelsFontColor);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_axisDragNib.m_colorUI,
-                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToMediaColor(axisLabelsColor2.CalculateGradient(ColorRD.White, 30)), ref axes[i].m_axisDragNib.m_color);
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLabelsColor2.CalculateGradient(ColorRD.White, 30)), ref axes[i].m_axisDragNib.m_color);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_majorGrid.m_colorUI,
                         ColorWithAlpha((Color)axisColor, alphaMajorGrid), ref axes[i].m_majorGrid.m_color);
                     ChartTools.SetColorAndUpdateColorRD(ref axes[i].m_minorGrid.m_colorUI,
@@ -550,9 +550,9 @@ namespace ElvaRo.WPF.Charting {
                     theme.View3DWallsColoring.GridStrip2);
                 List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, all3DSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, all3DSeries.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, all3DSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, all3DSeries.Count, rect));
                 }
                 // Bar and line series keep separate counters into the one colour array, so the
                 // first bar series and the first line series both take colour 0. Surface, mesh and
@@ -608,9 +608,9 @@ namespace ElvaRo.WPF.Charting {
                 }
                 List<Polygon3D> polygons = view3D.Polygons;
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, polygons.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, polygons.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, polygons.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, polygons.Count, rect));
                 }
                 for (int i = 0; i < polygons.Count; i++) {
                     // 3D polygons and rectangles set only the material diffuse colour, at
@@ -621,9 +621,9 @@ namespace ElvaRo.WPF.Charting {
                 }
                 List<Rectangle3D> rectangles = view3D.Rectangles;
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, rectangles.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, rectangles.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, rectangles.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, rectangles.Count, rect));
                 }
                 for (int i = 0; i < rectangles.Count; i++) {
                     ChartTools.SetColorAndUpdateColorWPF(ref rectangles[i].m_rectangleFill.m_material.m_materialColors.Diffuse,
@@ -706,9 +706,9 @@ namespace ElvaRo.WPF.Charting {
                 List<AreaSeriesPolar> listAreaSeriesPolar = viewPolar.m_listAreaSeriesPolar;
                 List<PointLineSeriesPolar> listPolarLineSeries = viewPolar.m_listPolarLineSeries;
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listAreaSeriesPolar.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listAreaSeriesPolar.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listAreaSeriesPolar.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listAreaSeriesPolar.Count, rect));
                 }
                 // Polar area series take a fill at AlphaLevel and an outline blended toward white,
                 // plus their own palette copy.
@@ -728,14 +728,14 @@ namespace ElvaRo.WPF.Charting {
                         ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
                 }
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listPolarLineSeries.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listPolarLineSeries.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listPolarLineSeries.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listPolarLineSeries.Count, rect));
                 }
                 for (int i = 0; i < listPolarLineSeries.Count; i++) {
                     ChartTools.SetColorAndUpdateColorWPF(ref listPolarLineSeries[i].m_lineStyle.m_color, alphad[i],
                         ref listPolarLineSeries[i].m_lineStyle.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref listPolarLineSeries[i].m_pointStyle.m_color1,
+                    ChartTools.SetColorAndUpdateColorWPF(ref listPolarLineSeries[i].m_pointStyle.m_color1RD,
                         alphad[i].CalculateGradient(ColorRD.White, grStrength),
                         ref listPolarLineSeries[i].m_pointStyle.m_color1UI);
                     ValueRangePalette valueRangePalette10 = new ValueRangePalette();
@@ -748,26 +748,26 @@ namespace ElvaRo.WPF.Charting {
                 }
                 List<PolarEventMarker> listEventMarkers = viewPolar.m_listEventMarkers;
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listEventMarkers.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listEventMarkers.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listEventMarkers.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listEventMarkers.Count, rect));
                 }
                 for (int i = 0; i < listEventMarkers.Count; i++) {
                     // When MultiColorSeries is off, every polar event marker uses the theme marker
                     // colour. The colour array is built anyway but is not read in that case.
                     if (theme.MultiColorSeries) {
-                        ChartTools.SetColorAndUpdateColorWPF(ref listEventMarkers[i].m_symbol.m_color1, alphad[i],
+                        ChartTools.SetColorAndUpdateColorWPF(ref listEventMarkers[i].m_symbol.m_color1RD, alphad[i],
                             ref listEventMarkers[i].m_symbol.m_color1UI);
                     } else {
-                        ChartTools.SetColorAndUpdateColorWPF(ref listEventMarkers[i].m_symbol.m_color1, pointColor,
+                        ChartTools.SetColorAndUpdateColorWPF(ref listEventMarkers[i].m_symbol.m_color1RD, pointColor,
                             ref listEventMarkers[i].m_symbol.m_color1UI);
                     }
                 }
                 List<Sector> listSectors = viewPolar.m_listSectors;
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listSectors.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listSectors.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listSectors.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listSectors.Count, rect));
                 }
                 for (int i = 0; i < listSectors.Count; i++) {
                     // When MultiColorSeries is off, sectors share the theme's single sector
@@ -796,9 +796,9 @@ namespace ElvaRo.WPF.Charting {
                         colorAnnotationTextColor, ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorUI);
                 }
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewPolar.Axes.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewPolar.Axes.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewPolar.Axes.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewPolar.Axes.Count, rect));
                 }
                 // The bound is the colour array's length rather than the axis count. Both come
                 // from viewPolar.Axes.Count just above, so they agree.
@@ -923,9 +923,9 @@ namespace ElvaRo.WPF.Charting {
                 // slot in the colour array, so indexes stay aligned with the item list.
                 List<RoundItemBase> seriesList = viewSmith.GetAllItems();
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, seriesList.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, seriesList.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, seriesList.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, seriesList.Count, rect));
                 }
                 for (int i = 0; i < seriesList.Count; i++) {
                     SeriesBaseRound seriesBaseRound = seriesList[i] as SeriesBaseRound;
@@ -934,27 +934,27 @@ namespace ElvaRo.WPF.Charting {
                             ref seriesBaseRound.m_lineStyle.m_colorUI);
                         // Smith point markers use a fixed 20 blend toward white instead of
                         // GradientStrength.
-                        ChartTools.SetColorAndUpdateColorWPF(ref seriesBaseRound.m_pointStyle.m_color1,
+                        ChartTools.SetColorAndUpdateColorWPF(ref seriesBaseRound.m_pointStyle.m_color1RD,
                             alphad[i].CalculateGradient(ColorRD.White, 20),
                             ref seriesBaseRound.m_pointStyle.m_color1UI);
                     }
                 }
                 List<SmithEventMarker> listEventMarkers = viewSmith.m_listEventMarkers;
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, listEventMarkers.Count));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, listEventMarkers.Count));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, listEventMarkers.Count, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, listEventMarkers.Count, rect));
                 }
                 for (int i = 0; i < listEventMarkers.Count; i++) {
-                    ChartTools.SetColorAndUpdateColorWPF(ref listEventMarkers[i].m_symbol.m_color1, alphad[i],
+                    ChartTools.SetColorAndUpdateColorWPF(ref listEventMarkers[i].m_symbol.m_color1RD, alphad[i],
                         ref listEventMarkers[i].m_symbol.m_color1UI);
                 }
                 // The Smith chart has a single axis, so one colour is generated and index 0 is
                 // always present.
                 if (theme.UseMultiColorPalette) {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, 1));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, 1));
                 } else {
-                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, 1, rect));
+                    alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, 1, rect));
                 }
                 ColorRD axisLabelsColor2 = col1;
                 ColorRD axisTitleColor2 = axisTitleColor0;
@@ -1036,9 +1036,9 @@ namespace ElvaRo.WPF.Charting {
                 }
                 if (viewPie.m_listPieItems != null) {
                     if (theme.UseMultiColorPalette) {
-                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateMultiColors(theme, viewPie.m_listPieItems.Count));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreatePaletteThemeColors(theme, viewPie.m_listPieItems.Count));
                     } else {
-                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateHueColors(theme, viewPie.m_listPieItems.Count, rect));
+                        alphad = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(CreateGradientThemeColors(theme, viewPie.m_listPieItems.Count, rect));
                     }
                     for (int i = 0; i < viewPie.m_listPieItems.Count; i++) {
                         // Pie slices take AlphaLevel over their generated colour.
@@ -1086,28 +1086,28 @@ namespace ElvaRo.WPF.Charting {
                     ref horizontalScrollBar.m_border.m_color1UI);
                 ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_border.m_color2, nibFillColors0,
                     ref horizontalScrollBar.m_border.m_color2UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorder,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorderRD,
                     negativeTickFillColors0,
                     ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD,
                     negativeTickLineColors0,
                     ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color2,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD,
                     negativeTickShadowColors0,
                     ref horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color1,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color1RD,
                     nibBorderColor, ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color2, nibFillColor,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color2RD, nibFillColor,
                     ref horizontalScrollBar.m_buttonOptions.m_symbol.m_color2UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_colorBorder,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_buttonOptions.m_symbol.m_colorBorderRD,
                     nibGripMarkerColors0, ref horizontalScrollBar.m_buttonOptions.m_symbol.m_colorBorderUI);
-                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorder,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderRD,
                     scrollBarNibGripMarkerDarkColor,
                     ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD,
                     scrollBarNibGripMarkerColor,
                     ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2,
+                ChartTools.SetColorAndUpdateColorWPF(ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD,
                     scrollBarNibGripMarkerLightColor,
                     ref horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
             }
@@ -1120,28 +1120,28 @@ namespace ElvaRo.WPF.Charting {
                     ref verticalScrollBar.m_border.m_color1UI);
                 ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_border.m_color2, nibFillColors0,
                     ref verticalScrollBar.m_border.m_color2UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorder,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorderRD,
                     negativeTickFillColors0,
                     ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD,
                     negativeTickLineColors0,
                     ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD,
                     negativeTickShadowColors0,
                     ref verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_symbol.m_color1,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_symbol.m_color1RD,
                     nibBorderColor, ref verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_symbol.m_color2, nibFillColor,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_symbol.m_color2RD, nibFillColor,
                     ref verticalScrollBar.m_buttonOptions.m_symbol.m_color2UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_symbol.m_colorBorder, nibGripMarkerColors0,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_buttonOptions.m_symbol.m_colorBorderRD, nibGripMarkerColors0,
                     ref verticalScrollBar.m_buttonOptions.m_symbol.m_colorBorderUI);
-                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorder,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderRD,
                     scrollBarNibGripMarkerDarkColor,
                     ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD,
                     scrollBarNibGripMarkerColor,
                     ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2,
+                ChartTools.SetColorAndUpdateColorWPF(ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD,
                     scrollBarNibGripMarkerLightColor,
                     ref verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2UI);
             }

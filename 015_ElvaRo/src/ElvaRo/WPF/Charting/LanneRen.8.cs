@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Charting
 			for (int groupIndex = 0; groupIndex < groupCount; groupIndex++)
 			{
 				BarGroup group = groups[groupIndex];
-				int seriesCount = group.Series.Count;
+				int seriesCount = group.SeriesList.Count;
 				if (fitWidth && groupIndex == 0)
 				{
 					// Fit-width thickness is computed once from the first group and reused for
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						// This subtracts the average per-series thickness, so with mixed series
 						// thicknesses the first bar's top edge is approximate.
-						barY = group.CenterCoord + (group.TotalThickness + spacingSum) / 2 - group.TotalThickness / group.Series.Count;
+						barY = group.CenterCoord + (group.TotalThickness + spacingSum) / 2 - group.TotalThickness / group.SeriesList.Count;
 					}
 					else
 					{
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.Charting
 					float minimumCoord = baseCoord;
 					for (int i = 0; i < seriesCount; i++)
 					{
-						BarSeries series = group.Series[i];
+						BarSeries series = group.SeriesList[i];
 						if (options.m_bBaseLevelKeepAxisAtMinimum)
 						{
 							baseCoord = minimumCoord;
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting
 						}
 						// Clamping to 50 pixels beyond the chart keeps far off-screen coordinates
 						// finite while the clipped edge stays outside the visible area.
-						baseCoord = MathRoutines.Clamp<float>(baseCoord, -50f, m_iChartWidth + 50);
+						baseCoord = MathRoutines.Clamp<float>(baseCoord, -50f, rbixd + 50);
 
 						if (fitWidth)
 						{
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							valueCoord = axisX.ValueToCoord(value, false, null);
 						}
-						valueCoord = MathRoutines.Clamp<float>(valueCoord, -50f, m_iChartWidth + 50);
+						valueCoord = MathRoutines.Clamp<float>(valueCoord, -50f, rbixd + 50);
 
 						float left;
 						float width;
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.Charting
 						// Values and Indices are appended in the same order as the rectangles, so
 						// the three lists stay parallel per series.
 						series.RenderData.Values.Add(value);
-						series.RenderData.Indices.Add(group.ValueIndices[i]);
+						series.RenderData.Indices.Add(group.SeriesIndices[i]);
 					}
 				}
 				else if (options.m_enumStacking == BarsStacking.Stack)
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					for (int i = 0; i < seriesCount; i++)
 					{
-						BarSeries series = group.Series[i];
+						BarSeries series = group.SeriesList[i];
 						if (!fitWidth)
 						{
 							barY = group.CenterCoord - series.m_iBarThickness / 2f;
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting
 								negativeCoord += negativeWidth;
 							}
 						}
-						series.RenderData.Indices.Add(group.ValueIndices[i]);
+						series.RenderData.Indices.Add(group.SeriesIndices[i]);
 						series.RenderData.Values.Add(value);
 					}
 				}
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					for (int i = 0; i < seriesCount; i++)
 					{
-						BarSeries series = group.Series[i];
+						BarSeries series = group.SeriesList[i];
 						if (!fitWidth)
 						{
 							barY = group.CenterCoord - series.m_iBarThickness / 2f;
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Charting
 						// Stored values here are the absolute offsets from base level, not the
 						// scaled sums.
 						series.RenderData.Values.Add(value);
-						series.RenderData.Indices.Add(group.ValueIndices[i]);
+						series.RenderData.Indices.Add(group.SeriesIndices[i]);
 					}
 				}
 			}
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting
 					// Index grouping splits the plot height evenly, using integer division.
 					// Example: 400 px across 4 groups gives width 100 and centers 50, 150, 250 and
 					// 350 below the top margin.
-					groupWidth = (m_iChartHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom) / groupCount;
+					groupWidth = (rbixc - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom) / groupCount;
 					for (int i = 0; i < groupCount; i++)
 					{
 						groups[i].CenterCoord = m_viewXY.m_iMarginTop + i * groupWidth + groupWidth / 2;
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting
 				int coord = m_viewXY.m_iMarginTop + options.m_iIndexGroupFitSideMargins;
 				// The trailing minus one, together with the extra pixel in each step, leaves a
 				// one-pixel separator between groups.
-				groupWidth = (m_iChartHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom
+				groupWidth = (rbixc - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom
 					- options.m_iIndexGroupingFitGroupDistance * (groupCount - 1)
 					- options.m_iIndexGroupFitSideMargins * 2) / groupCount - 1;
 				if (axisY.m_bReversed)
@@ -544,8 +544,8 @@ namespace ElvaRo.WPF.Charting
 								{
 									double value = series.m_aValues[j].Value - series.m_dBaseLevel;
 									group.Values.Add(series.m_aValues[j]);
-									group.ValueIndices.Add(j);
-									group.Series.Add(series);
+									group.SeriesIndices.Add(j);
+									group.SeriesList.Add(series);
 									// Location grouping keeps the thickest series as the group
 									// thickness, while the range variant sums thicknesses.
 									group.TotalThickness = Math.Max(group.TotalThickness, series.m_iBarThickness);
@@ -584,8 +584,8 @@ namespace ElvaRo.WPF.Charting
 								{
 									found = true;
 									group.Values.Add(series.m_aValues[index]);
-									group.ValueIndices.Add(index);
-									group.Series.Add(series);
+									group.SeriesIndices.Add(index);
+									group.SeriesList.Add(series);
 									group.TotalThickness += series.m_iBarThickness;
 									group.AbsSum += Math.Abs(value);
 									break;
@@ -596,8 +596,8 @@ namespace ElvaRo.WPF.Charting
 								BarGroup group = new BarGroup();
 								group.Location = key;
 								group.Values.Add(series.m_aValues[index]);
-								group.ValueIndices.Add(index);
-								group.Series.Add(series);
+								group.SeriesIndices.Add(index);
+								group.SeriesList.Add(series);
 								group.TotalThickness += series.m_iBarThickness;
 								group.AbsSum += Math.Abs(value);
 								groups.Add(group);
@@ -650,8 +650,8 @@ namespace ElvaRo.WPF.Charting
 								if (series.m_aValues[j].Location == group.Location)
 								{
 									group.Values.Add(series.m_aValues[j]);
-									group.ValueIndices.Add(j);
-									group.Series.Add(series);
+									group.SeriesIndices.Add(j);
+									group.SeriesList.Add(series);
 									group.TotalThickness += series.m_iBarThickness;
 									double value = series.m_aValues[j].Value - series.m_dBaseLevel;
 									group.AbsSum += Math.Abs(value);
@@ -684,8 +684,8 @@ namespace ElvaRo.WPF.Charting
 								{
 									found = true;
 									group.Values.Add(series.m_aValues[index]);
-									group.ValueIndices.Add(index);
-									group.Series.Add(series);
+									group.SeriesIndices.Add(index);
+									group.SeriesList.Add(series);
 									group.TotalThickness += series.m_iBarThickness;
 									group.AbsSum += Math.Abs(value);
 									break;
@@ -696,8 +696,8 @@ namespace ElvaRo.WPF.Charting
 								BarGroup group = new BarGroup();
 								group.Location = key;
 								group.Values.Add(series.m_aValues[index]);
-								group.ValueIndices.Add(index);
-								group.Series.Add(series);
+								group.SeriesIndices.Add(index);
+								group.SeriesList.Add(series);
 								group.TotalThickness += series.m_iBarThickness;
 								group.AbsSum += Math.Abs(value);
 								groups.Add(group);
@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				// Right-to-left flow mirrors X, so touch positions match the chart's pixel
 				// coordinates after DPI scaling.
-				point.X = m_iChartWidth - touchPoint.Position.X * m_dDpiScaleX;
+				point.X = rbixd - touchPoint.Position.X * m_dDpiScaleX;
 			}
 			else
 			{

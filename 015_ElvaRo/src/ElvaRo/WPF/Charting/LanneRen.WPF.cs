@@ -405,9 +405,9 @@ namespace ElvaRo.WPF.Charting
                         // A bitmap marker is loaded into the renderer when it has no handle yet
                         // (negative) or when rbfzx reports that the existing handle needs
                         // reloading.
-                        if (lineSeriesCursor.m_pointStyle.m_enumShape == Shape.Bitmap && (lineSeriesCursor.m_pointStyle.rbfbk < 0 || this.m_rd.IsTextureDisposed(lineSeriesCursor.m_pointStyle.rbfbk)))
+                        if (lineSeriesCursor.m_pointStyle.m_enumShape == Shape.Bitmap && (lineSeriesCursor.m_pointStyle.m_iBitmapResourceIndex < 0 || this.m_rd.IsTextureDisposed(lineSeriesCursor.m_pointStyle.m_iBitmapResourceIndex)))
                         {
-                            lineSeriesCursor.m_pointStyle.rbfbk = this.m_rd.CreateTexture(lineSeriesCursor.m_pointStyle.rbikd, lineSeriesCursor.m_pointStyle.m_iBitmapAlphaLevel);
+                            lineSeriesCursor.m_pointStyle.m_iBitmapResourceIndex = this.m_rd.CreateTexture(lineSeriesCursor.m_pointStyle.rbikd, lineSeriesCursor.m_pointStyle.m_iBitmapAlphaLevel);
                         }
                         if (lineSeriesCursor.IsHighlighted())
                         {
@@ -437,15 +437,15 @@ namespace ElvaRo.WPF.Charting
                                 // The point colours are lightened for highlighting and then
                                 // restored after drawing. The style object is shared, so leaving
                                 // them changed would persist into later frames.
-                                ElvaRo.RenderingDefinitions.ColorRD savedColor1 = lineSeriesCursor.m_pointStyle.m_color1;
-                                ElvaRo.RenderingDefinitions.ColorRD savedColor2 = lineSeriesCursor.m_pointStyle.m_color2;
-                                ElvaRo.RenderingDefinitions.ColorRD savedColor3 = lineSeriesCursor.m_pointStyle.m_color3;
-                                ElvaRo.RenderingDefinitions.ColorRD savedColorA = lineSeriesCursor.m_pointStyle.rbkqy;
+                                ElvaRo.RenderingDefinitions.ColorRD savedColor1 = lineSeriesCursor.m_pointStyle.m_color1RD;
+                                ElvaRo.RenderingDefinitions.ColorRD savedColor2 = lineSeriesCursor.m_pointStyle.m_color2RD;
+                                ElvaRo.RenderingDefinitions.ColorRD savedColor3 = lineSeriesCursor.m_pointStyle.m_color3RD;
+                                ElvaRo.RenderingDefinitions.ColorRD savedColorA = lineSeriesCursor.m_pointStyle.m_colorBorderRD;
                                 ElvaRo.RenderingDefinitions.ColorRD savedColorB = lineSeriesCursor.m_pointStyle.rbkqz;
-                                lineSeriesCursor.m_pointStyle.m_color1 = lineSeriesCursor.m_pointStyle.m_color1.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color1.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
-                                lineSeriesCursor.m_pointStyle.m_color2 = lineSeriesCursor.m_pointStyle.m_color2.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color2.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
-                                lineSeriesCursor.m_pointStyle.m_color3 = lineSeriesCursor.m_pointStyle.m_color3.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color3.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
-                                lineSeriesCursor.m_pointStyle.rbkqy = lineSeriesCursor.m_pointStyle.rbkqy.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.rbkqy.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+                                lineSeriesCursor.m_pointStyle.m_color1RD = lineSeriesCursor.m_pointStyle.m_color1RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color1RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+                                lineSeriesCursor.m_pointStyle.m_color2RD = lineSeriesCursor.m_pointStyle.m_color2RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color2RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+                                lineSeriesCursor.m_pointStyle.m_color3RD = lineSeriesCursor.m_pointStyle.m_color3RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color3RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+                                lineSeriesCursor.m_pointStyle.m_colorBorderRD = lineSeriesCursor.m_pointStyle.m_colorBorderRD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_colorBorderRD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
                                 // The rbkqz colour is set to gray for the duration of the
                                 // highlight and restored afterwards.
                                 lineSeriesCursor.m_pointStyle.rbkqz = ElvaRo.RenderingDefinitions.ColorRD.Gray;
@@ -476,10 +476,10 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     this.m_rd.EnableAntiAlias(antialiasing);
                                 }
-                                lineSeriesCursor.m_pointStyle.m_color1 = savedColor1;
-                                lineSeriesCursor.m_pointStyle.m_color2 = savedColor2;
-                                lineSeriesCursor.m_pointStyle.m_color3 = savedColor3;
-                                lineSeriesCursor.m_pointStyle.rbkqy = savedColorA;
+                                lineSeriesCursor.m_pointStyle.m_color1RD = savedColor1;
+                                lineSeriesCursor.m_pointStyle.m_color2RD = savedColor2;
+                                lineSeriesCursor.m_pointStyle.m_color3RD = savedColor3;
+                                lineSeriesCursor.m_pointStyle.m_colorBorderRD = savedColorA;
                                 lineSeriesCursor.m_pointStyle.rbkqz = savedColorB;
                                 this.m_rd.SetClipRect(previousClip);
                             }

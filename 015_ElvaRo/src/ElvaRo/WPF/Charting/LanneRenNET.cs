@@ -661,6 +661,7 @@ namespace ElvaRo.WPF.Charting
             try
             {
                 rbjfx = new tawae(renderTarget, this);
+                rbjfw = renderTarget;
                 rbjid(rbjfx);
                 rbiwq = renderTarget.rbhkf;
                 if (m_viewXY.m_autoLabelLocator != null)
@@ -671,7 +672,7 @@ namespace ElvaRo.WPF.Charting
                 rbjgb = RectangleRD.Empty;
                 if (m_title != null && m_title.m_bVisible && !m_title.rbkqd)
                 {
-                    m_title.rbnbf = AxisBase.rbqdv(m_title.m_strTitleText, m_title.rbgjr, m_title.m_dAngle, rbjbe);
+                    m_title.rbnbf = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.rbgjr, m_title.m_dAngle, rbjbe);
                 }
                 rbhtp(true);
                 bool marginsChanged = false;

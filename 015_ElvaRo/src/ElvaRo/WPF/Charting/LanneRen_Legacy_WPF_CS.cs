@@ -842,23 +842,23 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		private void DrawAnnotation(AnnotationBase annotation, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> groupedLabels)
 		{
-			global::ElvaRo.RenderingEngine.DrawData annotationImage = annotation.rbqps;
-			global::ElvaRo.RenderingEngine.DrawData tailImage = annotation.rbqpu;
-			global::ElvaRo.RenderingEngine.DrawData texture = annotation.rbnwk;
-			global::ElvaRo.RenderingEngine.DrawData outerLinesImage = annotation.rbqpw;
-			global::ElvaRo.RenderingEngine.DrawData rect = annotation.rbnwi;
-			global::ElvaRo.RenderingEngine.DrawData handleStart = annotation.rbqqg;
-			global::ElvaRo.RenderingEngine.DrawData handleEnd = annotation.rbqqc;
-			global::ElvaRo.RenderingEngine.DrawData handleRotation = annotation.rbqqe;
-			global::ElvaRo.RenderingEngine.DrawData[] array = annotation.rbqqa;
-			ElvaRo.RenderingDefinitions.PointFloat point = annotation.rbqrq;
-			ElvaRo.RenderingDefinitions.SizeFloat size = annotation.rbqrs;
-			ElvaRo.RenderingDefinitions.PointFloat point2 = annotation.rbqrf;
-			ElvaRo.RenderingDefinitions.PointFloat point3 = annotation.rbqrh;
+			global::ElvaRo.RenderingEngine.DrawData annotationImage = annotation.m_ddArrowBeginTip0;
+			global::ElvaRo.RenderingEngine.DrawData tailImage = annotation.m_ddArrowEndTip0;
+			global::ElvaRo.RenderingEngine.DrawData texture = annotation.m_ddBorder0;
+			global::ElvaRo.RenderingEngine.DrawData outerLinesImage = annotation.m_ddBorderFill0;
+			global::ElvaRo.RenderingEngine.DrawData rect = annotation.m_ddFillStencil0;
+			global::ElvaRo.RenderingEngine.DrawData handleStart = annotation.m_ddSelectedStateTargetNib0;
+			global::ElvaRo.RenderingEngine.DrawData handleEnd = annotation.m_ddSelectedStateRotationNib0;
+			global::ElvaRo.RenderingEngine.DrawData handleRotation = annotation.m_ddSelectedStateAnchorNib0;
+			global::ElvaRo.RenderingEngine.DrawData[] array = annotation.m_aSelectedStateResizeNibsDD0;
+			ElvaRo.RenderingDefinitions.PointFloat point = annotation.m_pnRenderLocationCoord0;
+			ElvaRo.RenderingDefinitions.SizeFloat size = annotation.m_renderFillSize0;
+			ElvaRo.RenderingDefinitions.PointFloat point2 = annotation.m_pnTextLocation0;
+			ElvaRo.RenderingDefinitions.PointFloat point3 = annotation.m_pnTextAnchor0;
 			// The border is drawn only when it has a texture and is visible. Arrow styles never
 			// get the border image or the shadow.
 			bool flag = texture != null && annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow;
-			bool flag2 = rect != null && annotation.rbqtu();
+			bool flag2 = rect != null && annotation.IsFilledStyle();
 			global::ElvaRo.RenderingEngine.DrawData texture2 = annotation.rbqpy;
 			bool m_bVisible = annotation.m_shadow.m_bVisible;
 			if (m_bVisible)
@@ -881,14 +881,14 @@ namespace ElvaRo.WPF.Charting
 					Fill fill = new Fill(null);
 					fill.m_color = annotation.m_shadow.m_color;
 					fill.m_enumGradientFillType = GradientFill.Solid;
-					this.FillShape(rectangleRD, annotation.rbqru, fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+					this.FillShape(rectangleRD, annotation.m_pnRenderFillAnchor, fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 					this.m_rd.DisableStencil();
 					this.m_rd.EnableAntiAlias(false);
 					fill.Dispose();
 				}
 			}
-			global::ElvaRo.RenderingEngine.DrawData texture3 = annotation.rbqpq;
-			bool flag5 = texture3 != null && annotation.rbqtt();
+			global::ElvaRo.RenderingEngine.DrawData texture3 = annotation.m_ddArrowLineDrawData0;
+			bool flag5 = texture3 != null && annotation.IsArrowStyled();
 			if (flag5)
 			{
 				bool m_enumAntiAliasing = annotation.m_lineStyleArrow.m_enumAntiAliasing != LineAntialias.None;
@@ -954,10 +954,10 @@ namespace ElvaRo.WPF.Charting
 					this.m_rd.EnableAntiAlias(false);
 				}
 				ElvaRo.RenderingDefinitions.RectangleRD rectangleRD2 = new ElvaRo.RenderingDefinitions.RectangleRD(point.X - size.Width / 2f, point.Y - size.Height / 2f, size.Width, size.Height);
-				this.FillShape(rectangleRD2, annotation.rbqru, annotation.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+				this.FillShape(rectangleRD2, annotation.m_pnRenderFillAnchor, annotation.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 				// The highlight is drawn when rbkpi is non-zero together with rbkpl, or when rbivs
 				// holds. It overlays the body with the highlight colour at alpha 100.
-				bool flag16 = (int)annotation.rbkpi != 0 && annotation.rbkpl || annotation.rbivs;
+				bool flag16 = (int)annotation.m_interactionState != 0 && annotation.m_bSelected || annotation.rbivs;
 				if (flag16)
 				{
 					bool flag17 = annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple;
@@ -983,7 +983,7 @@ namespace ElvaRo.WPF.Charting
 						fill2.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, color);
 						fill2.m_enumStyle = RectFillStyle.ColorOnly;
 						fill2.m_enumGradientFillType = GradientFill.Solid;
-						this.FillShape(rectangleRD2, annotation.rbqru, fill2, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+						this.FillShape(rectangleRD2, annotation.m_pnRenderFillAnchor, fill2, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 						fill2.Dispose();
 						fill2 = null;
 					}
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			// Handles are drawn when rbkpl holds or rbqqu is not rbqus. The value 50 is the
 			// highlight amount passed to each handle.
-			bool flag21 = annotation.rbkpl || annotation.rbqqu != AnnotationBase.rgdbe.rbqus;
+			bool flag21 = annotation.m_bSelected || annotation.rbqqu != AnnotationBase.rgdbe.rbqus;
 			if (flag21)
 			{
 				this.m_rd.EnableAntiAlias(true);
@@ -1078,11 +1078,11 @@ namespace ElvaRo.WPF.Charting
 				ElvaRo.RenderingDefinitions.RectangleRD rectangle;
 				if (rectIndex == 0)
 				{
-					rectangle = annotation.rbqrl;
+					rectangle = annotation.m_rectBorder0;
 				}
 				else
 				{
-					rectangle = annotation.rbqrm;
+					rectangle = annotation.m_rectBorder1;
 				}
 				annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.m_color;
 				this.FillShape(rectangle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), annotation.m_fillBorder, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0.0, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);

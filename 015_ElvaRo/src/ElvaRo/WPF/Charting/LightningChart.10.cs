@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting
                 if (listAnnotation != null)
                     listAnnotation.SetNewParent(this.m_viewSmith);
                 // Annotations without an axis are skipped even when visible.
-                if (listAnnotation.m_bVisible && listAnnotation.rbkqh != null)
+                if (listAnnotation.m_bVisible && listAnnotation.m_axisPolar != null)
                     this.DrawAnnotation(listAnnotation, ref shapes);
             }
             this.m_rd.DrawRotatedStringBatch(shapes, false);
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting
                 legendBox.SetNewParent(this.m_viewSmith);
             this.rbjkf(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwp, layout.rbkwq, layout.rbkwr, false);
             int seriesIndex = 0;
-            List<tawda> items = new List<tawda>();
+            List<ElvaRo.RenderingDefinitions.TextWithDimensions> items = new List<ElvaRo.RenderingDefinitions.TextWithDimensions>();
             List<object> objectList = new List<object>();
             int itemIndex = 0;
             List<RoundItemBase> list = this.m_viewSmith.rbrke();
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (item.rbfhb)
                         return;
-                    items.Add(new tawda(item.m_title.m_strTitleText, RectangleRD.Empty, false));
+                    items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(item.m_title.m_strTitleText, RectangleRD.Empty, false));
                     objectList.Add((object) item);
                 }
                 PointInt legendPosition = new PointInt();
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting
                             if (itemIndex < items.Count)
                             {
                                 bool flag;
-                                if (items[itemIndex].rbkur)
+                                if (items[itemIndex].m_bCategoryTitle)
                                     this.rbjju(legendBox, layout.rbklp, layout.rbkwo, column, row, layout.rbkwv, layout.rbkwt, scrollX, scrollY, layout.rbkwr, layout.rbkxj, legendBox.rblrq, items, itemIndex, out flag, shapes);
                                 else {
                                     flag = true;
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.Charting
                                     int iUnusedA;
                                     int iUnusedB;
                                     this.rbjji(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwr, scrollX, scrollY, row, column, layout.rbkwt, layout.rbkwv, layout.rbkww, false, false, out iMinX, out iMaxX, out iMinY1, out iMinY2, out iMaxY1, out iMaxY2, out iUnusedA, out iUnusedB, ref legendPosition);
-                                    this.rbjsw(legendBox, objectList[seriesIndex], items[itemIndex].rbgwy, textColor, layout.rbkxj, iMinY1, iMinY2, legendBox.rbljo, iMaxY1, iMaxY2, legendBox.rbliz, legendBox.rblja, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
+                                    this.rbjsw(legendBox, objectList[seriesIndex], items[itemIndex].m_strText, textColor, layout.rbkxj, iMinY1, iMinY2, legendBox.rbljo, iMaxY1, iMaxY2, legendBox.rbliz, legendBox.rblja, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
                                 }
                                 // The item index always advances, but the series index advances
                                 // only when the cell consumed a series. This keeps objectList
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting
                             if (itemIndex < items.Count)
                             {
                                 bool flag;
-                                if (items[itemIndex].rbkur)
+                                if (items[itemIndex].m_bCategoryTitle)
                                     this.rbjju(legendBox, layout.rbklp, layout.rbkwo, column, row, layout.rbkwv, layout.rbkwt, scrollX, scrollY, layout.rbkwr, layout.rbkxj, legendBox.rblrq, items, itemIndex, out flag, shapes);
                                 else {
                                     flag = true;
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting
                                     iMaxX += 3;
                                     ++iMinY2;
                                     ++iMaxY2;
-                                    this.rbjsw(legendBox, objectList[seriesIndex], items[itemIndex].rbgwy, textColor, layout.rbkxj, iMinY1, iMinY2, legendBox.rbljo, iMaxY1, iMaxY2, legendBox.rbliz, legendBox.rblja, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
+                                    this.rbjsw(legendBox, objectList[seriesIndex], items[itemIndex].m_strText, textColor, layout.rbkxj, iMinY1, iMinY2, legendBox.rbljo, iMaxY1, iMaxY2, legendBox.rbliz, legendBox.rblja, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
                                 }
                                 if (flag)
                                     ++seriesIndex;
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.Charting
                         // only when the renderer check and the chart flag both pass.
                         if (this.m_rd != null && this.m_rd.IsValidDevice() && this.m_viewXY != null && this.m_viewXY.m_dataCursor != null && this.m_viewXY.m_dataCursor.m_bVisible && this.rbjdj)
                         {
-                            PointFloat mouse = new PointFloat((float) this.rbizo.X, (float) this.rbizo.Y);
+                            PointFloat mouse = new PointFloat((float) this.rjped.X, (float) this.rjped.Y);
                             this.m_viewXY.m_dataCursor.SetNewParent(this.m_viewXY);
                             this.rbjpq(this.m_viewXY.m_dataCursor, mouse, true);
                         }

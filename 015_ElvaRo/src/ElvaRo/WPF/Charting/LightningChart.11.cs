@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.Charting
 				if (m_title.rbnbf.Height < 0)
 				{
 					m_title.rbnbf =
-					ElvaRo.WPF.Charting.Axes.AxisBase.rbqdv(m_title.m_strTitleText,
+					ElvaRo.WPF.Charting.Axes.AxisBase.CalculateSizeOfString(m_title.m_strTitleText,
 					  m_title.rbgjr, m_title.m_dAngle,
 					  rbjbe);
 				}
@@ -715,7 +715,7 @@ namespace ElvaRo.WPF.Charting
 					if (m_title.rbnbf.Width <= 0)
 					{
 						m_title.rbnbf =
-						ElvaRo.WPF.Charting.Axes.AxisBase.rbqdv(m_title.m_strTitleText,
+						ElvaRo.WPF.Charting.Axes.AxisBase.CalculateSizeOfString(m_title.m_strTitleText,
 						  m_title.rbgjr, m_title.m_dAngle,
 						  rbjbe);
 					}
@@ -806,19 +806,19 @@ namespace ElvaRo.WPF.Charting
 
 						if (yAxis.m_bReversed)
 						{
-							fTestBoxHeight1 = ElvaRo.WPF.Charting.Axes.AxisBase.rbqdv(strYLabelMin,
+							fTestBoxHeight1 = ElvaRo.WPF.Charting.Axes.AxisBase.CalculateSizeOfString(strYLabelMin,
 							  xAppearance, yAxis.m_dLabelsAngle,
 							  rbjbe).Height;
-							fTestBoxHeight2 = ElvaRo.WPF.Charting.Axes.AxisBase.rbqdv(strYLabelMax,
+							fTestBoxHeight2 = ElvaRo.WPF.Charting.Axes.AxisBase.CalculateSizeOfString(strYLabelMax,
 							  xAppearance, yAxis.m_dLabelsAngle,
 							  rbjbe).Height;
 						}
 						else
 						{
-							fTestBoxHeight1 = ElvaRo.WPF.Charting.Axes.AxisBase.rbqdv(strYLabelMax,
+							fTestBoxHeight1 = ElvaRo.WPF.Charting.Axes.AxisBase.CalculateSizeOfString(strYLabelMax,
 							  xAppearance, yAxis.m_dLabelsAngle,
 							  rbjbe).Height;
-							fTestBoxHeight2 = ElvaRo.WPF.Charting.Axes.AxisBase.rbqdv(strYLabelMin,
+							fTestBoxHeight2 = ElvaRo.WPF.Charting.Axes.AxisBase.CalculateSizeOfString(strYLabelMin,
 							  xAppearance, yAxis.m_dLabelsAngle,
 							  rbjbe).Height;
 						}

@@ -965,7 +965,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         rbiww.m_color = map.m_colorSimpleHighlight;
                     }
-                    rbjvr(map, map.rbosn, false, map.rbosp, true, (global::ElvaRo.WPF.Charting.Maps.Region)map.rbosm);
+                    rbjvr(map, map.m_mouseOverLayer, false, map.rbosp, true, (global::ElvaRo.WPF.Charting.Maps.Region)map.rbosm);
                     return;
                 }
                 if (map.rbosm is global::ElvaRo.WPF.Charting.Maps.Line)

@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.Charting
                 else
                 {
                     prevClip = rbjfx.GetClip();
-                    rbjfx.SetClip(clipRect);
+                    rbjfx.rbhmv(clipRect);
                 }
 
                 if (useRenderer)
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting
                 else
                 {
                     DrawScaleWireframeExport(series, pos_x, pos_y, Value, Value2, stepWidth, sDim2, _steps, 0);
-                    rbjfx.SetClip(prevClip);
+                    rbjfx.rbhmv(prevClip);
                 }
             }
 
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                         prevClip = rbjfx.GetClip();
-                        rbjfx.SetClip(clipRect);
+                        rbjfx.rbhmv(clipRect);
                     }
 
                     if (useRenderer)
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                         DrawScaleWireframeExport(series, offsetX + startPos_x, offsetY + startPos_y, Value, Value2, stepWidth, sDim2, _steps, i);
-                        rbjfx.SetClip(prevClip);
+                        rbjfx.rbhmv(prevClip);
                     }
                 }
 
@@ -525,10 +525,10 @@ namespace ElvaRo.WPF.Charting
                                                                         , new ElvaRo.RenderingDefinitions.PointFloat(pal_t, pal_b)
                                                                         , new ElvaRo.RenderingDefinitions.PointFloat(pal_t, pal_r)}, true, border, global::LinePatternRD.Solid, 1, global::MiterOptPoints.None, legendSurf.m_theme.GetLineColor(), global::LineThicknessRD.Thin, true, false);
 
-                    rbjfx.SetClip(rect);
+                    rbjfx.rbhmv(rect);
                     rbjfx.Draw(drawElements, true);
                     global::RenderElement.Release(drawElements);
-                    rbjfx.SetClip(prevClip);
+                    rbjfx.rbhmv(prevClip);
                 }
             }
 

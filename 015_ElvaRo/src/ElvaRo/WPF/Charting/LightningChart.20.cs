@@ -371,16 +371,16 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     // The bitmap texture is created on first use (negative handle)
                                     // or again when rbfzx reports the existing handle.
-                                    if (series.m_pointStyleHigh.rbfbk < 0 || this.m_rd.IsTextureDisposed(series.m_pointStyleHigh.rbfbk))
+                                    if (series.m_pointStyleHigh.m_iBitmapResourceIndex < 0 || this.m_rd.IsTextureDisposed(series.m_pointStyleHigh.m_iBitmapResourceIndex))
                                     {
-                                        series.m_pointStyleHigh.rbfbk = this.m_rd.CreateTexture(series.m_pointStyleHigh.rbikd, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                        series.m_pointStyleHigh.m_iBitmapResourceIndex = this.m_rd.CreateTexture(series.m_pointStyleHigh.rbikd, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                     }
                                 }
                                 if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null && series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
                                 {
-                                    if (series.m_pointStyleLow.rbfbk < 0 || this.m_rd.IsTextureDisposed(series.m_pointStyleLow.rbfbk))
+                                    if (series.m_pointStyleLow.m_iBitmapResourceIndex < 0 || this.m_rd.IsTextureDisposed(series.m_pointStyleLow.m_iBitmapResourceIndex))
                                     {
-                                        series.m_pointStyleLow.rbfbk = this.m_rd.CreateTexture(series.m_pointStyleLow.rbikd, series.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                        series.m_pointStyleLow.m_iBitmapResourceIndex = this.m_rd.CreateTexture(series.m_pointStyleLow.rbikd, series.m_pointStyleLow.m_iBitmapAlphaLevel);
                                     }
                                 }
                                 PointColoringTarget pointColoringTarget = PointColoringTarget.Off;
@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Charting
                                         // The highlighted high marker is 2 units larger in width
                                         // and height. All three fill colours are mixed 50% toward
                                         // the highlight colour, and the border colour is kept.
-                                        pointShapeStyle3 = new PointShapeStyle(null, pointShapeStyle2.m_enumShape, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle2.m_color1.rbhbi((ColorRD)highlightColor, 50.0)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle2.m_color2.rbhbi((ColorRD)highlightColor, 50.0)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle2.m_color3.rbhbi((ColorRD)highlightColor, 50.0)), pointShapeStyle2.BorderColor, pointShapeStyle2.m_dWidth + 2.0, pointShapeStyle2.m_dHeight + 2.0, pointShapeStyle2.m_dBorderWidth, pointShapeStyle2.m_dAngle, pointShapeStyle2.m_dBodyThickness, pointShapeStyle2.m_enumGradientFill, pointShapeStyle2.m_enumLinearGradientDirection, null);
+                                        pointShapeStyle3 = new PointShapeStyle(null, pointShapeStyle2.m_enumShape, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle2.m_color1RD.CalculateGradient((ColorRD)highlightColor, 50.0)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle2.m_color2RD.CalculateGradient((ColorRD)highlightColor, 50.0)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle2.m_color3RD.CalculateGradient((ColorRD)highlightColor, 50.0)), pointShapeStyle2.BorderColor, pointShapeStyle2.m_dWidth + 2.0, pointShapeStyle2.m_dHeight + 2.0, pointShapeStyle2.m_dBorderWidth, pointShapeStyle2.m_dAngle, pointShapeStyle2.m_dBodyThickness, pointShapeStyle2.m_enumGradientFill, pointShapeStyle2.m_enumLinearGradientDirection, null);
                                         highlightColors.rbkmk = array8;
                                         if (pointColoringTarget != PointColoringTarget.Off)
                                         {
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.Charting
                                         pointShapeStyle3.rbkre = pointShapeStyle2.rbkre;
                                         pointShapeStyle3.rbkra = pointShapeStyle2.rbkra;
                                         pointShapeStyle3.rbkrb = pointShapeStyle2.rbkrb;
-                                        pointShapeStyle3.rbfbk = pointShapeStyle2.rbfbk;
+                                        pointShapeStyle3.m_iBitmapResourceIndex = pointShapeStyle2.m_iBitmapResourceIndex;
                                         pointShapeStyle3.rbkqz = pointShapeStyle2.rbkqz.CalculateGradient((ColorRD)highlightColor, 50.0);
                                     }
                                     highlightColors.rbkml = array8;
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
                                         // Sizes and angles pass through float before being widened
                                         // back, so the temporary low style carries float
                                         // precision.
-                                        pointShapeStyle4 = new PointShapeStyle(null, pointShapeStyle.m_enumShape, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle.m_color1.rbhbi((ColorRD)highlightColor, 50.0)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle.m_color2.rbhbi((ColorRD)highlightColor, 50.0)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle.m_color3.rbhbi((ColorRD)highlightColor, 50.0)), pointShapeStyle.BorderColor, (double)((float)(pointShapeStyle.m_dWidth + 2.0)), (double)((float)(pointShapeStyle.m_dHeight + 2.0)), (double)((float)pointShapeStyle.m_dBorderWidth), (double)((float)pointShapeStyle.m_dAngle), (double)((float)pointShapeStyle.m_dBodyThickness), pointShapeStyle.m_enumGradientFill, pointShapeStyle.m_enumLinearGradientDirection, null);
+                                        pointShapeStyle4 = new PointShapeStyle(null, pointShapeStyle.m_enumShape, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle.m_color1RD.CalculateGradient((ColorRD)highlightColor, 50.0)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle.m_color2RD.CalculateGradient((ColorRD)highlightColor, 50.0)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(pointShapeStyle.m_color3RD.CalculateGradient((ColorRD)highlightColor, 50.0)), pointShapeStyle.BorderColor, (double)((float)(pointShapeStyle.m_dWidth + 2.0)), (double)((float)(pointShapeStyle.m_dHeight + 2.0)), (double)((float)pointShapeStyle.m_dBorderWidth), (double)((float)pointShapeStyle.m_dAngle), (double)((float)pointShapeStyle.m_dBodyThickness), pointShapeStyle.m_enumGradientFill, pointShapeStyle.m_enumLinearGradientDirection, null);
                                         if (pointColoringTarget != PointColoringTarget.Off)
                                         {
                                             LightningChart.dkamn lowBlender = new LightningChart.dkamn();
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.Charting
                                         pointShapeStyle4.rbkre = pointShapeStyle.rbkre;
                                         pointShapeStyle4.rbkra = pointShapeStyle.rbkra;
                                         pointShapeStyle4.rbkrb = pointShapeStyle.rbkrb;
-                                        pointShapeStyle4.rbfbk = pointShapeStyle.rbfbk;
+                                        pointShapeStyle4.m_iBitmapResourceIndex = pointShapeStyle.m_iBitmapResourceIndex;
                                         pointShapeStyle4.rbkqz = pointShapeStyle.rbkqz.CalculateGradient((ColorRD)highlightColor, 50.0);
                                     }
                                     // Low markers use the array6 positions with rbkmk colours, and

@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting
 
                     if (barHighlighted)
                     {
-                        series3.rbkqy.rbhbi(ColorRD.Black, 50.0);
+                        series3.m_colorBorderRD.CalculateGradient(ColorRD.Black, 50.0);
                     }
                     // The highlight state found this frame is stored on the series in rbivr.
                     series3.rbivr = barHighlighted;
@@ -260,9 +260,9 @@ namespace ElvaRo.WPF.Charting
                         if ((series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && series3.m_fill.m_bitmapFill != null)
                         {
                             bitmapColor = series3.m_fill.m_bitmapFill.rbijz;
-                            if (series3.m_fill.m_bitmapFill.rbijy != null && (series3.m_fill.m_bitmapFill.rbfbk < 0 || m_rd.IsTextureDisposed(series3.m_fill.m_bitmapFill.rbfbk)))
+                            if (series3.m_fill.m_bitmapFill.rbijy != null && (series3.m_fill.m_bitmapFill.rjlth < 0 || m_rd.IsTextureDisposed(series3.m_fill.m_bitmapFill.rjlth)))
                             {
-                                series3.m_fill.m_bitmapFill.rbfbk = m_rd.CreateTexture(series3.m_fill.m_bitmapFill.rbikd, series3.m_fill.m_bitmapFill.m_iImageAlpha);
+                                series3.m_fill.m_bitmapFill.rjlth = m_rd.CreateTexture(series3.m_fill.m_bitmapFill.rbikd, series3.m_fill.m_bitmapFill.m_iImageAlpha);
                             }
                         }
                         // The fill list is grown to one entry per rectangle, each built by
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.Charting
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(camera4);
                             }
                         }
-                        rbjyo(series3.rbncd.m_rectangles, series3.rbncd.rbkzy, 0, (float)series3.m_dBorderWidth, series3.rbkqy, useClipRectangles);
+                        rbjyo(series3.rbncd.m_rectangles, series3.rbncd.rbkzy, 0, (float)series3.m_dBorderWidth, series3.m_colorBorderRD, useClipRectangles);
                         if (useClipRectangles)
                         {
                             m_rd.DisableStencil();

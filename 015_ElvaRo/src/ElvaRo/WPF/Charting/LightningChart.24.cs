@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 // Titles and items are built in parallel, but headings add a title with no
                 // matching item. So i indexes titles and j indexes items, and they can differ.
-                List<global::tawda> titles = new List<global::tawda>();
+                List<global::ElvaRo.RenderingDefinitions.TextWithDimensions> titles = new List<global::ElvaRo.RenderingDefinitions.TextWithDimensions>();
                 List<object> items = new List<object>();
                 string text = "";
                 bool advance;
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.Charting
                                     // The true flag marks a heading entry. The layout loops test
                                     // it through rbkur and draw it with rbjju instead of as an
                                     // item.
-                                    titles.Add(new global::tawda(axisY.m_title.m_strTitleText, ElvaRo.RenderingDefinitions.RectangleRD.Empty, true));
+                                    titles.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(axisY.m_title.m_strTitleText, ElvaRo.RenderingDefinitions.RectangleRD.Empty, true));
                                     break;
                                 }
                             }
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.Charting
                                 // text comes from that call.
                                 if (series.GetXAxisUnitScaleExtension(out text))
                                 {
-                                    titles.Add(new global::tawda(text, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
+                                    titles.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(text, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
                                     items.Add(series);
                                 }
                             }
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.Charting
                             PersistentSeriesRenderingIntensityLayer intensityLayer = layer as PersistentSeriesRenderingIntensityLayer;
                             if (intensityLayer.m_bShowTextInLegendBox)
                             {
-                                titles.Add(new global::tawda(intensityLayer.m_titleItem.m_strTitleText, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
+                                titles.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(intensityLayer.m_titleItem.m_strTitleText, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
                                 items.Add(layer);
                             }
                         }
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (series.GetXAxisUnitScaleExtension(out text))
                         {
-                            titles.Add(new global::tawda(text, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
+                            titles.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(text, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
                             items.Add(series);
                         }
                     }
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting
                             PersistentSeriesRenderingIntensityLayer intensityLayer = layer as PersistentSeriesRenderingIntensityLayer;
                             if (intensityLayer.m_bShowTextInLegendBox)
                             {
-                                titles.Add(new global::tawda(intensityLayer.m_titleItem.m_strTitleText, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
+                                titles.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(intensityLayer.m_titleItem.m_strTitleText, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false));
                                 items.Add(layer);
                             }
                         }
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 break;
                             }
-                            if (titles[i].rbkur)
+                            if (titles[i].m_bCategoryTitle)
                             {
                                 this.rbjju(legendBoxXY, x, y, l, k, legendBoxXY.rblrr.rbkwv, legendBoxXY.rblrr.rbkwt, scrollX, scrollY, borderOffset, legendBoxXY.rblrr.rbkxi, legendBoxXY.rblrq, titles, i, out advance, drawItems);
                             }
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].rbgwy, colorRD, legendBoxXY.rblrr.rbkxj, titleX, titleY, legendBoxXY.rbljo, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.rblrr.rbkwt, legendBoxXY.m_bShowCheckboxes, ref drawItems);
+                                    this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.rblrr.rbkxj, titleX, titleY, legendBoxXY.rbljo, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.rblrr.rbkwt, legendBoxXY.m_bShowCheckboxes, ref drawItems);
                                 }
                             }
                             if (advance)
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             break;
                         }
-                        if (titles[i].rbkur)
+                        if (titles[i].m_bCategoryTitle)
                         {
                             this.rbjju(legendBoxXY, x, y, l, k, legendBoxXY.rblrr.rbkwv, legendBoxXY.rblrr.rbkwt, verticalScrollX, verticalScrollY, borderOffset, legendBoxXY.rblrr.rbkxi, legendBoxXY.rblrq, titles, i, out advance, verticalDrawItems);
                         }
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].rbgwy, colorRD, legendBoxXY.rblrr.rbkxj, titleX, titleY, legendBoxXY.rbljo, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.rblrr.rbkwt, legendBoxXY.m_bShowCheckboxes, ref verticalDrawItems);
+                                this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.rblrr.rbkxj, titleX, titleY, legendBoxXY.rbljo, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.rblrr.rbkwt, legendBoxXY.m_bShowCheckboxes, ref verticalDrawItems);
                             }
                         }
                         if (advance)

@@ -406,24 +406,24 @@ namespace ElvaRo.WPF.Charting
 									// forced to gray and is restored the same way.
 									ElvaRo.RenderingDefinitions.RectangleRD savedClip = this.rbjfx.rbhmu();
 									this.rbjfx.rbhmv(this.m_viewXY.rbluo);
-									ElvaRo.RenderingDefinitions.ColorRD savedColor1 = lineSeriesCursor.m_pointStyle.m_color1;
-									ElvaRo.RenderingDefinitions.ColorRD savedColor2 = lineSeriesCursor.m_pointStyle.m_color2;
-									ElvaRo.RenderingDefinitions.ColorRD savedColor3 = lineSeriesCursor.m_pointStyle.m_color3;
-									ElvaRo.RenderingDefinitions.ColorRD savedColor4 = lineSeriesCursor.m_pointStyle.rbkqy;
+									ElvaRo.RenderingDefinitions.ColorRD savedColor1 = lineSeriesCursor.m_pointStyle.m_color1RD;
+									ElvaRo.RenderingDefinitions.ColorRD savedColor2 = lineSeriesCursor.m_pointStyle.m_color2RD;
+									ElvaRo.RenderingDefinitions.ColorRD savedColor3 = lineSeriesCursor.m_pointStyle.m_color3RD;
+									ElvaRo.RenderingDefinitions.ColorRD savedColor4 = lineSeriesCursor.m_pointStyle.m_colorBorderRD;
 									ElvaRo.RenderingDefinitions.ColorRD savedColor5 = lineSeriesCursor.m_pointStyle.rbkqz;
-									lineSeriesCursor.m_pointStyle.m_color1 = lineSeriesCursor.m_pointStyle.m_color1.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color1.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
-									lineSeriesCursor.m_pointStyle.m_color2 = lineSeriesCursor.m_pointStyle.m_color2.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color2.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
-									lineSeriesCursor.m_pointStyle.m_color3 = lineSeriesCursor.m_pointStyle.m_color3.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color3.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
-									lineSeriesCursor.m_pointStyle.rbkqy = lineSeriesCursor.m_pointStyle.rbkqy.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.rbkqy.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineSeriesCursor.m_pointStyle.m_color1RD = lineSeriesCursor.m_pointStyle.m_color1RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color1RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineSeriesCursor.m_pointStyle.m_color2RD = lineSeriesCursor.m_pointStyle.m_color2RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color2RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineSeriesCursor.m_pointStyle.m_color3RD = lineSeriesCursor.m_pointStyle.m_color3RD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_color3RD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
+									lineSeriesCursor.m_pointStyle.m_colorBorderRD = lineSeriesCursor.m_pointStyle.m_colorBorderRD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb((int)lineSeriesCursor.m_pointStyle.m_colorBorderRD.A, ElvaRo.RenderingDefinitions.ColorRD.White), 50.0);
 									lineSeriesCursor.m_pointStyle.rbkqz = ElvaRo.RenderingDefinitions.ColorRD.Gray;
 									foreach (ElvaRo.RenderingDefinitions.PointInt point in trackPoints)
 									{
 										this.rbjfx.rbhnf(global::tawak.rbhug(lineSeriesCursor.m_pointStyle), point.X, point.Y);
 									}
-									lineSeriesCursor.m_pointStyle.m_color1 = savedColor1;
-									lineSeriesCursor.m_pointStyle.m_color2 = savedColor2;
-									lineSeriesCursor.m_pointStyle.m_color3 = savedColor3;
-									lineSeriesCursor.m_pointStyle.rbkqy = savedColor4;
+									lineSeriesCursor.m_pointStyle.m_color1RD = savedColor1;
+									lineSeriesCursor.m_pointStyle.m_color2RD = savedColor2;
+									lineSeriesCursor.m_pointStyle.m_color3RD = savedColor3;
+									lineSeriesCursor.m_pointStyle.m_colorBorderRD = savedColor4;
 									lineSeriesCursor.m_pointStyle.rbkqz = savedColor5;
 									this.rbjfx.rbhmv(savedClip);
 								}

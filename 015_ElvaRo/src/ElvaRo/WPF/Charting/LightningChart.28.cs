@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting
 						// The two device types need the clip rectangle set in a different order
 						// relative to the clip area.
 						if (zLibrary)
-							rbjfx.SetClipRectangle(limitRect);
+							rbjfx.rbhmv(limitRect);
 
 						//clipping
 						if (clipArea != null)
@@ -217,12 +217,12 @@ namespace ElvaRo.WPF.Charting
 						}
 
 						if (zLibrary == false)
-							rbjfx.SetClipRectangle(limitRect);
+							rbjfx.rbhmv(limitRect);
 
 						rbjfx.DrawAreas(shAreaSeries, true);
 
 						// Restore clip areas
-						rbjfx.SetClipRectangle(clBackup);
+						rbjfx.rbhmv(clBackup);
 					}
 					else
 					{
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.Charting
 						}
 
 						if (zLibrary)
-							rbjfx.SetClipRectangle(limitRect);
+							rbjfx.rbhmv(limitRect);
 						// bar clipping
 						if (clipArea != null)
 						{
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.Charting
 						}
 
 						if (zLibrary == false)
-							rbjfx.SetClipRectangle(limitRect);
+							rbjfx.rbhmv(limitRect);
 
 						// Fill and rectangle counts match at this point, so each bar gets its own
 						// fill.
@@ -601,10 +601,10 @@ namespace ElvaRo.WPF.Charting
 										// the label, so the background cannot spill into other
 										// segments.
 										tmpcliprect.CopyClippingOf(rectangleRD);
-										rbjfx.SetClipRectangle(tmpcliprect);
+										rbjfx.rbhmv(tmpcliprect);
 									}
 									else
-										rbjfx.SetClipRectangle(rectangleRD);
+										rbjfx.rbhmv(rectangleRD);
 
 									DrawLabelBackground(rectangleRD, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.LabelAntialiasing,
 										series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth,
@@ -627,10 +627,10 @@ namespace ElvaRo.WPF.Charting
 									{
 										RectangleRD tmpcliprect = new RectangleRD(graphRectangle.Left, top, graphRectangle.Width, graphSegmentHeight);
 										tmpcliprect.CopyClippingOf(graphRectangle);
-										rbjfx.SetClipRectangle(tmpcliprect);
+										rbjfx.rbhmv(tmpcliprect);
 									}
 									else
-										rbjfx.SetClipRectangle(graphRectangle);
+										rbjfx.rbhmv(graphRectangle);
 
 									rbjfx.DrawTexts(drawingInfos);
 								}
@@ -644,12 +644,12 @@ namespace ElvaRo.WPF.Charting
 							// repeat this in the second pass.
 							if (exactPositioning)
 							{
-								rbjfx.SetClipRectangle(clipBackup);
+								rbjfx.rbhmv(clipBackup);
 							}
 						}
 					}
 
-					rbjfx.SetClipRectangle(tbackup);
+					rbjfx.rbhmv(tbackup);
 					// Draw data is freed after labels, because the label loop still reads the
 					// rectangles.
 					series.FreeDrawData(false);
@@ -679,10 +679,10 @@ namespace ElvaRo.WPF.Charting
 						{
 							RectangleRD tmpcliprect = new RectangleRD(graphRectangle.Left, top, graphRectangle.Width, graphSegmentHeight);
 							tmpcliprect.CopyClippingOf(labelRect);
-							rbjfx.SetClipRectangle(tmpcliprect);
+							rbjfx.rbhmv(tmpcliprect);
 						}
 						else
-							rbjfx.SetClipRectangle(labelRect);
+							rbjfx.rbhmv(labelRect);
 
 						DrawLabelBackground(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.LabelAntialiasing,
 							series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth,
@@ -692,16 +692,16 @@ namespace ElvaRo.WPF.Charting
 						{
 							RectangleRD tmpcliprect = new RectangleRD(graphRectangle.Left, top, graphRectangle.Width, graphSegmentHeight);
 							tmpcliprect.CopyClippingOf(graphRectangle);
-							rbjfx.SetClipRectangle(tmpcliprect);
+							rbjfx.rbhmv(tmpcliprect);
 						}
 						else
-							rbjfx.SetClipRectangle(graphRectangle);
+							rbjfx.rbhmv(graphRectangle);
 
 						rbjfx.DrawTexts(drawingInfos);
 
 						if (exactPositioning)
 						{
-							rbjfx.SetClipRectangle(clipBackup);
+							rbjfx.rbhmv(clipBackup);
 						}
 					}
 				}

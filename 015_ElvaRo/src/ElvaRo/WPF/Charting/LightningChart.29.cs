@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.Charting
 {
     public sealed partial class LightningChart
     {
-        private void rbkcd(int offsetX, int offsetY, int spacing, object series, bool drawDownwards, double defaultSeparatorHeight, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<tawda> labelRects, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels)
+        private void rbkcd(int offsetX, int offsetY, int spacing, object series, bool drawDownwards, double defaultSeparatorHeight, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<ElvaRo.RenderingDefinitions.TextWithDimensions> labelRects, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels)
         {
             LegendBoxSurfaces surfaces = rbjjn(legendBox);
             ColorRD labelColor = legendBox.rbliv;
@@ -187,11 +187,11 @@ namespace ElvaRo.WPF.Charting
             labelBounds.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
             if (palette.m_bShowMinValueLegendLabel)
             {
-                labelRects.Add(new tawda(label, labelBounds, false));
+                labelRects.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(label, labelBounds, false));
                 // The label is passed a reference into the rectangle list entry, so it shares that
                 // entry's state. The entry must be added first, and the list must not be reordered
                 // afterwards.
-                labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].rbgwz));
+                labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured));
             }
             for (int i = 1; i < stepCount; i++)
             {
@@ -290,8 +290,8 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (steps[i - 1].m_bShowLegendLabel)
                     {
-                        labelRects.Add(new tawda(label, labelBounds, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
+                        labelRects.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(label, labelBounds, false));
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
                         stepLabel.m_rectFTextMeasured = rbjbe(label, labelFont);
                         labels.Add(stepLabel);
                     }
@@ -310,13 +310,13 @@ namespace ElvaRo.WPF.Charting
                         lastLabelY -= lastLabelBounds.Height / 2f;
                     }
                     lastLabelBounds.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)lastLabelY);
-                    if (steps[stepCount - 1].m_bShowLegendLabel && !rbgwu(labelRects, labelBounds) && !rbgwu(new List<tawda>
+                    if (steps[stepCount - 1].m_bShowLegendLabel && !rbgwu(labelRects, labelBounds) && !rbgwu(new List<ElvaRo.RenderingDefinitions.TextWithDimensions>
                     {
-                        new tawda(label, labelBounds, false)
+                        new ElvaRo.RenderingDefinitions.TextWithDimensions(label, labelBounds, false)
                     }, lastLabelBounds))
                     {
-                        labelRects.Add(new tawda(label, labelBounds, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
+                        labelRects.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(label, labelBounds, false));
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
                         stepLabel.m_rectFTextMeasured = rbjbe(label, labelFont);
                         labels.Add(stepLabel);
                     }
@@ -345,8 +345,8 @@ namespace ElvaRo.WPF.Charting
                 labelBounds = rbjbe(label, labelFont);
                 // The maximum label is always added, with an empty rectangle, so it never blocks
                 // the overlap test.
-                labelRects.Add(new tawda(label, RectangleRD.Empty, false));
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].rbgwz);
+                labelRects.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(label, RectangleRD.Empty, false));
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, label, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
                 maxLabel.m_rectFTextMeasured = rbjbe(label, labelFont);
                 labels.Add(maxLabel);
             }

@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.Charting
             if (groupMode == BarsGrouping.ByIndexFitWidth)
             {
                 var xy = barGroups[0];
-                var groupCount = xy.rbkvi.Count;
+                var groupCount = xy.SeriesList.Count;
 
                 // Integer division: with barWidth 100, three bars and a spacing of 5, each bar
                 // gets (100 - 2*5)/3 = 30 pixels and rbkvk becomes 90. The bar count comes from
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting
                 // range or divides by zero.
                 thickness = (barWidth - (groupCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / groupCount;
 
-                xy.rbkvk = thickness * groupCount;
+                xy.TotalThickness = thickness * groupCount;
             }
 
             for (int seriesIndex = 0; seriesIndex < seriesCount; seriesIndex++)
@@ -316,13 +316,13 @@ namespace ElvaRo.WPF.Charting
 
             double prevValue = 0;
             double sum = 0;
-            for (int i = 0; i < bars.rbkvi.Count; i++)
+            for (int i = 0; i < bars.SeriesList.Count; i++)
             {
                 float x;
                 float width;
                 if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
                 {
-                    x = bars.rbkvj - (int)(barWidth / 2);
+                    x = bars.CenterCoord - (int)(barWidth / 2);
                     if (xAxis.m_bReversed)
                     {
                         x -= 1;
@@ -335,19 +335,19 @@ namespace ElvaRo.WPF.Charting
                     {
                         // On a reversed X axis the bar shifts one pixel right. For thickness 9, x
                         // is the centre minus 3 instead of minus 4.
-                        x = bars.rbkvj - (int)(bars.rbkvi[i].m_iBarThickness / 2f - 1);
+                        x = bars.CenterCoord - (int)(bars.SeriesList[i].m_iBarThickness / 2f - 1);
                     }
                     else
                     {
-                        x = bars.rbkvj - (int)(bars.rbkvi[i].m_iBarThickness / 2f);
+                        x = bars.CenterCoord - (int)(bars.SeriesList[i].m_iBarThickness / 2f);
                     }
-                    width = bars.rbkvi[i].m_iBarThickness;
+                    width = bars.SeriesList[i].m_iBarThickness;
                 }
 
                 // Values are taken as absolute distances from each bar's base level, so negative
                 // values stack in the same direction as positive ones. rbkzx records this unscaled
                 // absolute value.
-                double value = bars.rbkvg[i].Value - bars.rbkvi[i].m_dBaseLevel;
+                double value = bars.Values[i].Value - bars.SeriesList[i].m_dBaseLevel;
                 if (value < 0)
                 {
                     value = -value;
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Charting
 
                 // A zero or negative rbkvl would make the scaling divide by zero, so such a stack
                 // puts every segment end at 0.
-                if (bars.rbkvl <= double.Epsilon)
+                if (bars.AbsSum <= double.Epsilon)
                 {
                     prevValue = 0;
                 }
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.Charting
                     // Scales the running sum so that a total equal to rbkvl ends at m_dStackSum.
                     // With absolute values 2, 3 and 5, rbkvl 10 and m_dStackSum 100, the segment
                     // ends fall at 20, 50 and 100.
-                    prevValue = sum * m_viewXY.m_barViewOptions.m_dStackSum / bars.rbkvl;
+                    prevValue = sum * m_viewXY.m_barViewOptions.m_dStackSum / bars.AbsSum;
                 }
 
 
@@ -441,9 +441,9 @@ namespace ElvaRo.WPF.Charting
                 }
                 rect = new RectangleRD(x, y2, width, height);
                 ClipRectangleVertically(ref rect);
-                bars.rbkvi[i].rbncd.m_rectangles.Add(rect);
-                bars.rbkvi[i].rbncd.rbkzx.Add(value);
-                bars.rbkvi[i].rbncd.rbkzz.Add(bars.rbkvh[i]);
+                bars.SeriesList[i].rbncd.m_rectangles.Add(rect);
+                bars.SeriesList[i].rbncd.rbkzx.Add(value);
+                bars.SeriesList[i].rbncd.rbkzz.Add(bars.SeriesIndices[i]);
             }
         }
 
@@ -484,13 +484,13 @@ namespace ElvaRo.WPF.Charting
             double prevValue = 0;
             double sum = 0;
 
-            for (int i = 0; i < bars.rbkvi.Count; i++)
+            for (int i = 0; i < bars.SeriesList.Count; i++)
             {
                 float width;
                 float x;
                 if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
                 {
-                    x = bars.rbkvj - barWidth / 2f;
+                    x = bars.CenterCoord - barWidth / 2f;
                     if (xAxis.m_bReversed)
                     {
                         x -= 1;
@@ -502,19 +502,19 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (xAxis.m_bReversed)
                     {
-                        x = bars.rbkvj - (int)(bars.rbkvi[i].m_iBarThickness / 2f - 1);
+                        x = bars.CenterCoord - (int)(bars.SeriesList[i].m_iBarThickness / 2f - 1);
                     }
                     else
                     {
-                        x = bars.rbkvj - (int)(bars.rbkvi[i].m_iBarThickness / 2f);
+                        x = bars.CenterCoord - (int)(bars.SeriesList[i].m_iBarThickness / 2f);
                     }
-                    width = bars.rbkvi[i].m_iBarThickness;
+                    width = bars.SeriesList[i].m_iBarThickness;
 
                 }
 
                 // This is the signed distance from the bar's own base level. Its sign picks the
                 // stack, and rbkzx records it.
-                double value = bars.rbkvg[i].Value - bars.rbkvi[i].m_dBaseLevel;
+                double value = bars.Values[i].Value - bars.SeriesList[i].m_dBaseLevel;
 
                 RectangleRD rect;
                 if (value < 0)
@@ -671,9 +671,9 @@ namespace ElvaRo.WPF.Charting
 
                 ClipRectangleVertically(ref rect);
 
-                bars.rbkvi[i].rbncd.m_rectangles.Add(rect);
-                bars.rbkvi[i].rbncd.rbkzx.Add(value);
-                bars.rbkvi[i].rbncd.rbkzz.Add(bars.rbkvh[i]);
+                bars.SeriesList[i].rbncd.m_rectangles.Add(rect);
+                bars.SeriesList[i].rbncd.rbkzx.Add(value);
+                bars.SeriesList[i].rbncd.rbkzz.Add(bars.SeriesIndices[i]);
 
             }
         }
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.Charting
             float x;
             float width;
 
-            int groupCount = bars.rbkvi.Count;
+            int groupCount = bars.SeriesList.Count;
             // Example with barWidth 30, three bars and spacing 5: the group is 3*30 + 2*5 = 100
             // pixels wide. The first bar starts at centre - 50, or on a reversed axis at centre +
             // 50 - 30, which is its right-most slot.
@@ -714,11 +714,11 @@ namespace ElvaRo.WPF.Charting
             {
                 if (xAxis.m_bReversed)
                 {
-                    x = bars.rbkvj + (groupCount * barWidth + (groupCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2 - barWidth;
+                    x = bars.CenterCoord + (groupCount * barWidth + (groupCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2 - barWidth;
                 }
                 else
                 {
-                    x = bars.rbkvj - (groupCount * barWidth + (groupCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
+                    x = bars.CenterCoord - (groupCount * barWidth + (groupCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
                 }
             }
             else
@@ -727,11 +727,11 @@ namespace ElvaRo.WPF.Charting
                 {
                     // rbkvk serves as the group's total bar width. On a reversed axis x starts at
                     // the group's right edge and bars are laid leftward.
-                    x = bars.rbkvj + (bars.rbkvk + (groupCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
+                    x = bars.CenterCoord + (bars.TotalThickness + (groupCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
                 }
                 else
                 {
-                    x = bars.rbkvj - (bars.rbkvk + (groupCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
+                    x = bars.CenterCoord - (bars.TotalThickness + (groupCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / 2;
                 }
             }
 
@@ -755,14 +755,14 @@ namespace ElvaRo.WPF.Charting
                     // Both the base and value positions are clamped to -50..rbixc+50. This keeps
                     // huge values bounded, while a clamped end still lies outside the visible
                     // range for ClipRectangleVertically to trim.
-                    baseLevelPos = yAxis.rbqes(bars.rbkvi[i].m_dBaseLevel, areaLength, startPos);
+                    baseLevelPos = yAxis.ValueToCoord(bars.SeriesList[i].m_dBaseLevel, areaLength, startPos);
                 }
 
                 // limit position of the bar within range
                 baseLevelPos = MathRoutines.rbgpn<float>(baseLevelPos, -50f, rbixc + 50);
 
                 //calculate height of this bar
-                double barValue = bars.rbkvg[i].Value + bars.rbkvi[i].m_dBaseLevel;
+                double barValue = bars.Values[i].Value + bars.SeriesList[i].m_dBaseLevel;
                 // barValue adds the base level to the value, and rbkzx records this sum.
                 float y = yAxis.ValueToCoord(barValue, areaLength, startPos);
 
@@ -776,7 +776,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    width = bars.rbkvi[i].m_iBarThickness;
+                    width = bars.SeriesList[i].m_iBarThickness;
                     //subtracted because of next bar position.
                     if (xAxis.m_bReversed)
                     {
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 //In case bar has 0 value.
-                if (bars.rbkvg[i].Value == 0 && !m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
+                if (bars.Values[i].Value == 0 && !m_viewXY.m_barViewOptions.m_bBaseLevelKeepAxisAtMinimum)
                 {
                     // This applies only to an exact zero. With m_bBaseLevelKeepAxisAtMinimum a
                     // zero value still spans from the axis minimum.
@@ -831,7 +831,7 @@ namespace ElvaRo.WPF.Charting
                 // x has already been advanced at this point. A bar without rbncd ends the whole
                 // group: later bars in it get no rectangles, and the returned x points past this
                 // bar.
-                if (bars.rbkvi[i].rbncd is null)
+                if (bars.SeriesList[i].rbncd is null)
                 {
                     break;
                 }
@@ -846,9 +846,9 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 ClipRectangleVertically(ref rect);
-                bars.rbkvi[i].rbncd.m_rectangles.Add(rect);
-                bars.rbkvi[i].rbncd.rbkzx.Add(barValue);
-                bars.rbkvi[i].rbncd.rbkzz.Add(bars.rbkvh[i]);
+                bars.SeriesList[i].rbncd.m_rectangles.Add(rect);
+                bars.SeriesList[i].rbncd.rbkzx.Add(barValue);
+                bars.SeriesList[i].rbncd.rbkzz.Add(bars.SeriesIndices[i]);
             }
             return x;
         }
@@ -893,7 +893,7 @@ namespace ElvaRo.WPF.Charting
                     double wanted = xAxis.m_segments.PageSettings0.XFactor;
                     for (int seriesIndex = 0; seriesIndex < groupCount; seriesIndex++)
                     {
-                        barGroups[seriesIndex].rbkvj = MathRoutines.RoundToInt(xAxis.ValueToCoordInSegment(
+                        barGroups[seriesIndex].CenterCoord = MathRoutines.RoundToInt(xAxis.ValueToCoordInSegment(
                             segment.Minimum,
                             xAxis.LogClamp(segment.Minimum),
                             xAxis.LogClamp(segment.Maximum),
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     for (int seriesIndex = 0; seriesIndex < groupCount; seriesIndex++)
                     {
-                        barGroups[seriesIndex].rbkvj = MathRoutines.RoundToInt(xAxis.ValueToCoordPx(barGroups[seriesIndex].Location, false, null));
+                        barGroups[seriesIndex].CenterCoord = MathRoutines.RoundToInt(xAxis.ValueToCoordPx(barGroups[seriesIndex].Location, false, null));
                     }
                 }
 
@@ -930,11 +930,11 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (xAxis.m_bReversed)
                                 {
-                                    barGroups[i].rbkvj = rightEdge - i * barSpacing - barSpacing / 2;
+                                    barGroups[i].CenterCoord = rightEdge - i * barSpacing - barSpacing / 2;
                                 }
                                 else
                                 {
-                                    barGroups[i].rbkvj = m_viewXY.m_iMarginLeft + i * barSpacing + barSpacing / 2;
+                                    barGroups[i].CenterCoord = m_viewXY.m_iMarginLeft + i * barSpacing + barSpacing / 2;
                                 }
                             }
                         }
@@ -960,12 +960,12 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (xAxis.m_bReversed)
                             {
-                                barGroups[i].rbkvj = nextStartingPos - barSpacing / 2;
+                                barGroups[i].CenterCoord = nextStartingPos - barSpacing / 2;
                                 nextStartingPos -= barSpacing + m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance + 1;
                             }
                             else
                             {
-                                barGroups[i].rbkvj = nextStartingPos + barSpacing / 2;
+                                barGroups[i].CenterCoord = nextStartingPos + barSpacing / 2;
                                 nextStartingPos += barSpacing + m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance + 1;
                             }
                         }

@@ -1070,7 +1070,7 @@ namespace ElvaRo.WPF.Charting
                     SharpDX.Vector2 value2 = m_scene3D.ProjectTo2D(axisCorner1, false);
                     string labelsTimeFormat = axis.m_strLabelsTimeFormat;
                     bool logScale = axis.m_scaleType == ScaleType.Logarithmic;
-                    TextOnRenderTargetSettings labelTextSettings = axis.m_labelTextSettings;
+                    TextOnRenderTargetSettings labelTextSettings = axis.m_labelsFont;
 
                     double[] wantedTickPointsD = null;
                     int[] colors = null;
@@ -1112,10 +1112,10 @@ namespace ElvaRo.WPF.Charting
                         // when the set has changed.
                         if (axis.m_bCustomTicksEnabled)
                         {
-                            if (axis.m_customTicksChanged)
-                                axis.InitCustomTicks();
+                            if (axis.m_bCustomTicksSortPending)
+                                axis.UpdateSortedCustomAxisTickList();
 
-                            var tempList = axis.m_customTicksSorted;
+                            var tempList = axis.m_listSortedCustomTicks;
 
                             IList<CustomAxisTick> customAxisTicks0 = tempList;
                             int customAxisTicksCount = customAxisTicks0.Count;
@@ -1165,13 +1165,13 @@ namespace ElvaRo.WPF.Charting
                             customTicks = true;
                         }
                         else if (logScale)
-                            axis.m_majorTickValues = axis.GenerateLogTickPositions();
+                            axis.m_majorTickValues = axis.CalculateMajorTicksLog();
                         else
                         {
                             // The requested tick density is based on the projected axis length in
                             // pixels. For example, a 300-pixel axis gets more ticks than a
                             // 100-pixel one.
-                            axis.m_majorTickValues = axis.GenerateTickPositions(axis.m_dMinimum, axis.m_dMaximum, (int)labelVector.Length());
+                            axis.m_majorTickValues = axis.CalculateMajorTicks(axis.m_dMinimum, axis.m_dMaximum, (int)labelVector.Length());
                             wantedDivisions = axis.m_majorTickValues.Length;
 
                             if (axis.m_bAutoFormatLabels == true)
@@ -1186,7 +1186,7 @@ namespace ElvaRo.WPF.Charting
                                 if (Divisions < 2)
                                     Divisions = 2;
                                 double zstart = 0.0;
-                                axis.GenerateDateTimeFormat((axis.m_dMaximum - axis.m_dMinimum) / (Divisions - 1), ref sTest, ref zstart, double.NaN);
+                                axis.CalculateAutolabelsFormat((axis.m_dMaximum - axis.m_dMinimum) / (Divisions - 1), ref sTest, ref zstart, double.NaN);
 
                                 // In this path, DateTime axes also use the time format, unlike the
                                 // auto-spacing path above.
@@ -1296,15 +1296,15 @@ namespace ElvaRo.WPF.Charting
                             // template segment.
                             if (axis.m_bCustomTicksEnabled)
                             {
-                                IList<CustomAxisTick> customAxisTicks0 = axis.m_customTicksSorted;
+                                IList<CustomAxisTick> customAxisTicks0 = axis.m_listSortedCustomTicks;
                                 int customAxisTicksCount = customAxisTicks0.Count;
                                 // If the sorted list is empty, it is rebuilt once when the set is
                                 // flagged as changed, so indexing below matches the current ticks.
                                 if (customAxisTicks0 == null || customAxisTicksCount < 1)
                                 {
-                                    if (axis.m_customTicksChanged)
-                                        axis.InitCustomTicks();
-                                    customAxisTicks0 = axis.m_customTicksSorted;
+                                    if (axis.m_bCustomTicksSortPending)
+                                        axis.UpdateSortedCustomAxisTickList();
+                                    customAxisTicks0 = axis.m_listSortedCustomTicks;
                                     customAxisTicksCount = customAxisTicks0.Count;
                                 }
 
@@ -1417,14 +1417,14 @@ namespace ElvaRo.WPF.Charting
 
                                 value1 = m_scene3D.ProjectTo2D(labelPointFinal, false);
                                 bool f1;
-                                string text = axis.FormatTickLabel(currentTickPointD, labelsTimeFormat, labelsNumberFormat, out f1);
+                                string text = axis.DoFormatLabelValue(currentTickPointD, labelsTimeFormat, labelsNumberFormat, out f1);
 
                                 PointFloat labelPointRD = new PointFloat(value1.X, value1.Y);
                                 RectangleRD labelRectangle = m_measureText(text, labelTextSettings);
                                 PointFloat modifiedPointRD = AdjustLabelPosition(labelPointRD, linePointFloat1, labelRectangle, angle);
 
                                 // r2 stays empty, so the label object measures or sizes itself.
-                                axis.m_tickLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, text, modifiedPointRD.ToRenderingType(), labelTextSettings, axis.m_labelColor,
+                                axis.m_tickLabels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, text, modifiedPointRD.ToRenderingType(), labelTextSettings, axis.m_labelsFontColor,
                                     RenderType.Normal, RenderType.Normal, axis.m_dLabelsAngle, ref r2));
                             }
                         }

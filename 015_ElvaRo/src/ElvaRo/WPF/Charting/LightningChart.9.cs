@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting
                 if (annotation != null)
                     annotation.SetNewParent(this.m_viewPolar);
                 // Annotations without an assigned axis are never drawn.
-                if (annotation.m_bVisible && annotation.rbkqg != null)
+                if (annotation.m_bVisible && annotation.m_axisPolar != null)
                     this.DrawAnnotation(annotation, ref texts);
             }
             this.m_rd.DrawRotatedStringBatch(texts, false);

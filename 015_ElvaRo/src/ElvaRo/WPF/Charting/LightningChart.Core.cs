@@ -803,10 +803,10 @@ namespace ElvaRo.WPF.Charting
                             // A bitmap shape loads its texture when it has none yet or when rbfzx
                             // reports the held one.
                             if (series.m_pointStyle.m_enumShape == Shape.Bitmap &&
-                                (series.m_pointStyle.rbfbk < 0 ||
-                                m_rd.IsTextureDisposed(series.m_pointStyle.rbfbk)))
+                                (series.m_pointStyle.m_iBitmapResourceIndex < 0 ||
+                                m_rd.IsTextureDisposed(series.m_pointStyle.m_iBitmapResourceIndex)))
                             {
-                                series.m_pointStyle.rbfbk = m_rd.CreateTexture(series.m_pointStyle.rbikd, series.m_pointStyle.m_iBitmapAlphaLevel);
+                                series.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture(series.m_pointStyle.rbikd, series.m_pointStyle.m_iBitmapAlphaLevel);
                             }
 
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rbnuj);
@@ -819,9 +819,9 @@ namespace ElvaRo.WPF.Charting
 
                             if (series.IsHighlighted())
                             {
-                                ElvaRo.RenderingDefinitions.ColorRD color1 = series.m_pointStyle.m_color1;
-                                ElvaRo.RenderingDefinitions.ColorRD color2 = series.m_pointStyle.m_color2;
-                                ElvaRo.RenderingDefinitions.ColorRD color3 = series.m_pointStyle.m_color3;
+                                ElvaRo.RenderingDefinitions.ColorRD color1 = series.m_pointStyle.m_color1RD;
+                                ElvaRo.RenderingDefinitions.ColorRD color2 = series.m_pointStyle.m_color2RD;
+                                ElvaRo.RenderingDefinitions.ColorRD color3 = series.m_pointStyle.m_color3RD;
 
                                 series.rbivr = true;
 
@@ -836,9 +836,9 @@ namespace ElvaRo.WPF.Charting
                                     highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
                                 }
 
-                                color1 = series.m_pointStyle.m_color1.rbhbi(highlightColor, 50);
-                                color2 = series.m_pointStyle.m_color2.rbhbi(highlightColor, 50);
-                                color3 = series.m_pointStyle.m_color3.rbhbi(highlightColor, 50);
+                                color1 = series.m_pointStyle.m_color1RD.CalculateGradient(highlightColor, 50);
+                                color2 = series.m_pointStyle.m_color2RD.CalculateGradient(highlightColor, 50);
+                                color3 = series.m_pointStyle.m_color3RD.CalculateGradient(highlightColor, 50);
                                 series.m_pointStyle.rbkqz.CalculateGradient(highlightColor, 50);
 
                                 if (coloringTarget != default(PointColoringTarget))
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.Charting
                                     series.rbnux = m_rd.CoordsToOnOffPixels(pointData, segment, bounds);
 
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref series.rbnur);
-                                    series.rbnur = m_rd.CreateTexture(series.rbnux, series.m_pointStyle.m_color1, bounds);
+                                    series.rbnur = m_rd.CreateTexture(series.rbnux, series.m_pointStyle.m_color1RD, bounds);
                                     series.rbnuy = (int)bounds.Width;
                                 }
                                 else

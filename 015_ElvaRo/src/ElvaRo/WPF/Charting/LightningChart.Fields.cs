@@ -49,6 +49,13 @@ namespace ElvaRo.WPF.Charting
 		// Stencil of the graph area that series clip to.
 		internal DrawData rbjem;
 
+		// The GDI render target being drawn (set with the GDI engine rbjfx) and its destination.
+		internal Axes.tawaa rbjfw;
+		internal ElvaRo.Common.InternalEnums.Destination rbiwq;
+
+		// The common properties of the multi-series (block) rendering, rebuilt when the series count changes.
+		internal ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties rbjft;
+
 		/// <summary>
 		/// Points the text measurer at the active engine, or at the GDI engine when one is given; with
 		/// neither, the measurer is cleared (016 BindableCharting's UpdateEngineDelegates).

@@ -78,7 +78,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             float right = pass == 0 ? constantLine.m_axisX.m_rectPrimaryRange.Right : constantLine.m_axisX.m_rectSecondaryRange.Right;
                             bool hasScaleBreak = axisX.HasScaleBreaksInRange(pass);
                             tawab linePath = null;
-                            lineY = (float)MathRoutines.rblfn(constantLine.m_axisY.rbqes(constantLine.m_dValue, segmentTop, segmentHeight));
+                            lineY = (float)MathRoutines.rblfn(constantLine.m_axisY.ValueToCoord(constantLine.m_dValue, segmentTop, segmentHeight));
                             if (axisX.m_activeAxisRange != null) {
                                 // Under a scale break the clip extent spans segments. The edge
                                 // that was stored on the previous segment becomes one side, and
@@ -313,16 +313,16 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // clip.
             ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.rbjfx.rbhmu();
             if (pass == 0) {
-                center = annotation.rbqrq;
-                size = annotation.rbqrs;
-                textLocation = annotation.rbqrf;
-                textAnchor = annotation.rbqrh;
+                center = annotation.m_pnRenderLocationCoord0;
+                size = annotation.m_renderFillSize0;
+                textLocation = annotation.m_pnTextLocation0;
+                textAnchor = annotation.m_pnTextAnchor0;
             }
             else {
-                center = annotation.rbqrr;
-                size = annotation.rbqrt;
-                textLocation = annotation.rbqrg;
-                textAnchor = annotation.rbqri;
+                center = annotation.m_pnRenderLocationCoord1;
+                size = annotation.m_renderFillSize1;
+                textLocation = annotation.m_pnTextLocation1;
+                textAnchor = annotation.m_pnTextAnchor1;
             }
             // Arrow annotations get no shadow shape. The shadow is the annotation shape moved by
             // the shadow offset.
@@ -342,7 +342,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         shadowFill.m_enumGradientFillType = GradientFill.Solid;
                         this.rbkbs(
                             shadowRect,
-                            annotation.rbqru,
+                            annotation.m_pnRenderFillAnchor,
                             shadowFill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
                         this.rbjfx.rbhmk();
                         // The temporary shadow fill is made per draw and disposed here.
@@ -357,7 +357,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 // rectangle and the fill geometry together with any clip region.
                 // ReleaseAnnotationClip pops that layer only when a fill or clip was actually
                 // pushed.
-                if (annotation.rbqtu() && annotation.rbqqm != null) {
+                if (annotation.IsFilledStyle() && annotation.rbqqm != null) {
                     this.rbjfx.rbhmh(this.rbjad);
                     if (annotation.m_bLimitInsideGraphMargins) {
                         this.rbjfx.rbhmg(this.rbjfz);
@@ -390,7 +390,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             if (!clipOnScaleBreak || annotation.rbquy) {
                 if (annotation.rbqqm != null) {
                     if (annotation.m_fill.m_enumStyle != RectFillStyle.None) {
-                        if (annotation.rbqtu()) {
+                        if (annotation.IsFilledStyle()) {
                             this.rbjfx.rbhmh();
                             this.rbkav(annotation.rbqqm);
 
@@ -400,7 +400,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 
                             this.rbkbs(
                                 fillRect,
-                                annotation.rbqru,
+                                annotation.m_pnRenderFillAnchor,
                                 annotation.m_fill,
                                 false,
                                 textArea,
@@ -428,7 +428,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
 
             // The text bounds are reset after drawing, so the next layout has to recompute them.
-            annotation.rbgwz = RectangleRD.Empty;
+            annotation.m_rectTextMeasured = RectangleRD.Empty;
             // The clip region is owned by this call and disposed here.
             if (clipRegion != null) {
                 clipRegion.Dispose();
@@ -464,10 +464,10 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             this.rbjfx.rbhmi();
             ElvaRo.RenderingDefinitions.RectangleRD borderRect;
             if (pass == 0) {
-                borderRect = annotation.rbqrl;
+                borderRect = annotation.m_rectBorder0;
             }
             else {
-                borderRect = annotation.rbqrm;
+                borderRect = annotation.m_rectBorder1;
             }
             // The border fill takes the border line colour on every draw, so the colour set on the
             // fill itself is overwritten.
@@ -515,7 +515,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         annotation.rbqtp(true);
         ElvaRo.RenderingDefinitions.PointFloat rowPosition;
         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;
-        ElvaRo.RenderingDefinitions.RectangleRD bounds = annotation.rbgwz;
+        ElvaRo.RenderingDefinitions.RectangleRD bounds = annotation.m_rectTextMeasured;
         // Shifts the anchor point to the centre of the text block. Example: width 100, anchor X 0
         // gives offset 50, so the block centre sits 50 pixels right of the location.
         PointFloat offset = new PointFloat(bounds.Width * (0.5F - textAnchor.X), bounds.Height * (0.5F - textAnchor.Y));

@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting
 			// Draw Data Cursor
 			if (this.m_rd != null && this.m_rd.IsValidDevice() && this.m_view3D != null && rbjdj)
 			{
-				ElvaRo.RenderingDefinitions.PointFloat ptCPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rbizo.X, (float)rbizo.Y);
+				ElvaRo.RenderingDefinitions.PointFloat ptCPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rjped.X, (float)rjped.Y);
 				m_view3D.m_dataCursor.rbpjx(0, iDirectionalLightCount, iPointLightCount);
 				this.rbjpq(m_view3D.m_dataCursor, ptCPosition, false);
 			}

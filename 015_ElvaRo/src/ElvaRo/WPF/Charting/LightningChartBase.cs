@@ -668,51 +668,51 @@ namespace ElvaRo.WPF.Charting
             // mixed.
             if (partIndex == 0)
             {
-                center = annotation.rbqrq;
-                size = annotation.rbqrs;
+                center = annotation.m_pnRenderLocationCoord0;
+                size = annotation.m_renderFillSize0;
 
-                textPoint1 = annotation.rbqrf;
-                textPoint2 = annotation.rbqrh;
+                textPoint1 = annotation.m_pnTextLocation0;
+                textPoint2 = annotation.m_pnTextAnchor0;
 
                 shadowArea = annotation.rbqpy;
-                arrowLine = annotation.rbqpq;
-                arrowHead1 = annotation.rbqps;
-                arrowHead2 = annotation.rbqpu;
+                arrowLine = annotation.m_ddArrowLineDrawData0;
+                arrowHead1 = annotation.m_ddArrowBeginTip0;
+                arrowHead2 = annotation.m_ddArrowEndTip0;
 
                 fillArea = annotation.rbnwi;
 
                 borderLine = annotation.rbnwk;
 
-                roundedArea = annotation.rbqpw;
+                roundedArea = annotation.m_ddBorderFill0;
 
-                firstHandle = annotation.rbqqg;
-                edgeHandle = annotation.rbqqc;
-                edgeHandles = annotation.rbqqa;
-                lastHandle = annotation.rbqqe;
+                firstHandle = annotation.m_ddSelectedStateTargetNib0;
+                edgeHandle = annotation.m_ddSelectedStateRotationNib0;
+                edgeHandles = annotation.m_aSelectedStateResizeNibsDD0;
+                lastHandle = annotation.m_ddSelectedStateAnchorNib0;
             }
             else
             {
-                center = annotation.rbqrr;
-                size = annotation.rbqrt;
+                center = annotation.m_pnRenderLocationCoord1;
+                size = annotation.m_renderFillSize1;
 
-                textPoint1 = annotation.rbqrg;
-                textPoint2 = annotation.rbqri;
+                textPoint1 = annotation.m_pnTextLocation1;
+                textPoint2 = annotation.m_pnTextAnchor1;
 
                 shadowArea = annotation.rbqpz;
-                arrowLine = annotation.rbqpr;
-                arrowHead1 = annotation.rbqpt;
-                arrowHead2 = annotation.rbqpv;
+                arrowLine = annotation.m_ddArrowLineDrawData1;
+                arrowHead1 = annotation.m_ddArrowBeginTip1;
+                arrowHead2 = annotation.m_ddArrowEndTip1;
 
                 fillArea = annotation.rbnwj;
 
                 borderLine = annotation.rbnwl;
 
-                roundedArea = annotation.rbqpx;
+                roundedArea = annotation.m_ddBorderFill1;
 
-                firstHandle = annotation.rbqqh;
-                edgeHandle = annotation.rbqqd;
-                edgeHandles = annotation.rbqqb;
-                lastHandle = annotation.rbqqf;
+                firstHandle = annotation.m_ddSelectedStateTargetNib1;
+                edgeHandle = annotation.m_ddSelectedStateRotationNib1;
+                edgeHandles = annotation.m_aSelectedStateResizeNibsDD1;
+                lastHandle = annotation.m_ddSelectedStateAnchorNib1;
             }
 
             // Arrow style has no shadow. The shadow is the body rectangle moved by the shadow
@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.Charting
                 fill.m_color = annotation.m_shadow.m_color;
                 fill.m_enumGradientFillType = ElvaRo.WPF.Charting.GradientFill.Solid;
 
-                FillShape(shadowRect, annotation.rbqru, fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+                FillShape(shadowRect, annotation.m_pnRenderFillAnchor, fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 
                 m_rd.DisableStencil();
                 m_rd.EnableAntiAlias(false);
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.Charting
 
                 // The arrow is clipped to the fill area when rbqtu is true, and also to fillClip
                 // when there is one.
-                if ((annotation.rbqtu()) && fillArea != null)
+                if ((annotation.IsFilledStyle()) && fillArea != null)
                 {
                     m_rd.ClearStencil(rbjad, 0);
                     if (annotation.m_bLimitInsideGraphMargins)
@@ -827,7 +827,7 @@ namespace ElvaRo.WPF.Charting
 
                     var annotationFill = annotation.m_fill;
                     var fillStyle = annotationFill.m_enumStyle;
-                    if (fillStyle != RectFillStyle.NoFill && annotation.rbqtu())
+                    if (fillStyle != RectFillStyle.NoFill && annotation.IsFilledStyle())
                     {
                         if (fillStyle == RectFillStyle.Bitmap)
                         {
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.Charting
                         }
 
                         m_rd.ClearDataFromStencil(fillClip);
-                        FillShape(fillRect, annotation.rbqru, annotationFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+                        FillShape(fillRect, annotation.m_pnRenderFillAnchor, annotationFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 
                         if (centeredBitmap == true)
                         {
@@ -866,17 +866,17 @@ namespace ElvaRo.WPF.Charting
 
                             // The texture is created lazily while the handle is negative, then
                             // reused.
-                            if (annotationFill.m_bitmapFill.rbfbk < 0)
+                            if (annotationFill.m_bitmapFill.rjlth < 0)
                             {
-                                annotationFill.m_bitmapFill.rbfbk = m_rd.CreateTexture(annotationFill.m_bitmapFill.rbikd, annotationFill.m_bitmapFill.m_iImageAlpha);
+                                annotationFill.m_bitmapFill.rjlth = m_rd.CreateTexture(annotationFill.m_bitmapFill.rbikd, annotationFill.m_bitmapFill.m_iImageAlpha);
                             }
-                            rbizs = m_rd.DrawRotatedTexturedRect(bitmapRect, bitmapArea, annotationFill.m_bitmapFill.rbfbk, (ElvaRo.RenderingDefinitions.BitmapFillLayout)annotationFill.m_bitmapFill.m_enumLayout, annotationFill.m_bitmapFill.rbika, annotationFill.m_bitmapFill.rbikb, annotationFill.m_bitmapFill.rbijz, annotation.m_dAngle, 0f);
+                            rbizs = m_rd.DrawRotatedTexturedRect(bitmapRect, bitmapArea, annotationFill.m_bitmapFill.rjlth, (ElvaRo.RenderingDefinitions.BitmapFillLayout)annotationFill.m_bitmapFill.m_enumLayout, annotationFill.m_bitmapFill.rbika, annotationFill.m_bitmapFill.rbikb, annotationFill.m_bitmapFill.rbijz, annotation.m_dAngle, 0f);
                         }
 
                         annotationFill.m_enumStyle = fillStyle;
 
 #pragma warning disable 618
-                        if ((((int)annotation.rbkpi != (int)Highlight.None && annotation.rbkpl) || annotation.rbivs) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple))
+                        if ((((int)annotation.m_interactionState != (int)Highlight.None && annotation.m_bSelected) || annotation.rbivs) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple))
 #pragma warning restore 618
                         {
                             ElvaRo.RenderingDefinitions.ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.Charting
                             highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
                             highlightFill.m_enumGradientFillType = GradientFill.Solid;
 
-                            FillShape(fillRect, annotation.rbqru, highlightFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+                            FillShape(fillRect, annotation.m_pnRenderFillAnchor, highlightFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 
                             highlightFill.Dispose();
                         }
@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 // Handles are drawn when rbkpl is set or the clip state is anything but Inside.
                 // The draw area is set again before each handle kind.
-                if (annotation.rbkpl || annotation.rbqqu != RectangleClipState.Inside)
+                if (annotation.m_bSelected || annotation.rbqqu != RectangleClipState.Inside)
                 {
                     m_rd.EnableAntiAlias(true);
                     var handlesClipped = rbjyj(annotation, fillClip);

@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (axis.m_bCustomTicksEnabled)
                         {
-                            int customTickCount = axis.rbqbc.Count;
+                            int customTickCount = axis.m_listSortedCustomAxisTicks.Count;
                             if (customTickCount > 1)
                             {
                                 rbjeo.Clear();
@@ -480,12 +480,12 @@ namespace ElvaRo.WPF.Charting
                                 // m_dMaximum. If neither end is found, the pair is skipped.
                                 for (int customIndex = 0; customIndex < customTickCount; customIndex++)
                                 {
-                                    CustomAxisTick startTick = axis.rbqbc[customIndex];
+                                    CustomAxisTick startTick = axis.m_listSortedCustomAxisTicks[customIndex];
                                     float startX = MathRoutines.RoundToInt((float)axis.ValueToCoordInSegment(state.rbkld, axis.LogClamp(state.rbkld), axis.LogClamp(state.rbkle), startTick.m_dValue, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh));
                                     customIndex++;
                                     if (customIndex < customTickCount)
                                     {
-                                        CustomAxisTick endTick = axis.rbqbc[customIndex];
+                                        CustomAxisTick endTick = axis.m_listSortedCustomAxisTicks[customIndex];
                                         float endX = MathRoutines.RoundToInt((float)axis.ValueToCoordInSegment(state.rbkld, axis.LogClamp(state.rbkld), axis.LogClamp(state.rbkle), endTick.m_dValue, labelState.rbklo, state.rbklf, state.rbklg, state.rbklh));
                                         float stripStart = 0f;
                                         float stripEnd = 0f;
@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (hardware)
                         {
-                            m_rd.DrawRect(new RectangleRD(axisRect.X + 1f, axisRect.Y + 1f, axisRect.Width - 2f, axisRect.Height - 2f), axis.m_axisColor.rbhbi(ColorRD.White, 50d));
+                            m_rd.DrawRect(new RectangleRD(axisRect.X + 1f, axisRect.Y + 1f, axisRect.Width - 2f, axisRect.Height - 2f), axis.m_axisColor.CalculateGradient(ColorRD.White, 50d));
                         }
                     }
                     else if (axis.m_mouseHighlight == Highlight.Blink)
@@ -881,7 +881,7 @@ namespace ElvaRo.WPF.Charting
                         if (hardware)
                         {
                             rbixa++;
-                            m_rd.DrawRect(new RectangleRD(axisRect.X + 1f, axisRect.Y + 1f, axisRect.Width - 2f, axisRect.Height - 2f), axis.m_axisColor.rbhbi(rbiwi, 50d));
+                            m_rd.DrawRect(new RectangleRD(axisRect.X + 1f, axisRect.Y + 1f, axisRect.Width - 2f, axisRect.Height - 2f), axis.m_axisColor.CalculateGradient(rbiwi, 50d));
                         }
                     }
                 }
@@ -905,14 +905,14 @@ namespace ElvaRo.WPF.Charting
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(minorTickCache[axisIndex]);
                             }
-                            minorTickCache[axisIndex] = m_rd.MakeLineDrawData(minorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+                            minorTickCache[axisIndex] = m_rd.MakeLineDrawData(minorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                         }
                         m_rd.DrawWithDrawData(minorTickCache[axisIndex]);
                     }
                     else
                     {
                         PointFloat[] minorPoints = rbjwj(minorTickPoints, state.rbklg, state.rbklh);
-                        global::tawab minorTicks = rbjfx.rbhmo(minorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                        global::tawab minorTicks = rbjfx.rbhmo(minorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                         rbjfx.rbhme(minorTicks, true);
                         minorTicks.Dispose();
                     }
@@ -939,7 +939,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                majorTickCache[axisIndex] = m_rd.MakeLineDrawData(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+                                majorTickCache[axisIndex] = m_rd.MakeLineDrawData(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
                             }
                         }
                         if (axis.m_bCustomTicksEnabled)
@@ -969,7 +969,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                            majorTicks = rbjfx.rbhmo(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                            majorTicks = rbjfx.rbhmo(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                         }
                         rbjfx.rbhme(majorTicks, true);
                         tickLineStyle.Dispose();

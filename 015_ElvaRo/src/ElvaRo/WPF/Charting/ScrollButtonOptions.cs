@@ -33,9 +33,9 @@ namespace ElvaRo.WPF.Charting
             // The icon belongs to this node. It is disposed in Dispose and whenever Icon is
             // replaced. Its width is copied from m_dWidth only here.
             m_symbol = new PointShapeStyle(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_symbol.m_color1, ElvaRo.RenderingDefinitions.ColorRD.Orange, ref m_symbol.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_symbol.m_color2, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_symbol.m_color2UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_symbol.m_color3, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_symbol.m_color3UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_symbol.m_color1RD, ElvaRo.RenderingDefinitions.ColorRD.Orange, ref m_symbol.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_symbol.m_color2RD, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_symbol.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_symbol.m_color3RD, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_symbol.m_color3UI);
             m_symbol.m_enumLinearGradientDirection = Direction.Right;
             m_symbol.m_enumGradientFill = GradientFillPoint.Edge;
             m_symbol.m_enumShape = Shape.Triangle;
@@ -107,9 +107,9 @@ namespace ElvaRo.WPF.Charting
         [System.Runtime.Serialization.OnDeserialized]
         private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
-            m_symbol.m_color1 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_symbol.m_color1UI);
-            m_symbol.m_color2 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_symbol.m_color2UI);
-            m_symbol.m_color3 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_symbol.m_color3UI);
+            m_symbol.m_color1RD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_symbol.m_color1UI);
+            m_symbol.m_color2RD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_symbol.m_color2UI);
+            m_symbol.m_color3RD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_symbol.m_color3UI);
         }
 
         [System.ComponentModel.Description("Automatically size the scroll buttons. Width and height are set to match bar height.")]

@@ -39,9 +39,9 @@ namespace ElvaRo.WPF.Charting
             m_buttonShape = new PointShapeStyle(this);
             // Default is a 10 x 10 rectangle with a 1 px border and a light-to-dark grey gradient
             // running down.
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonShape.m_color1, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(240, 240, 240), ref m_buttonShape.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonShape.m_color2, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 100, 100), ref m_buttonShape.m_color2UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonShape.m_color3, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_buttonShape.m_color3UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonShape.m_color1RD, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(240, 240, 240), ref m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonShape.m_color2RD, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 100, 100), ref m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonShape.m_color3RD, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_buttonShape.m_color3UI);
             m_buttonShape.m_enumLinearGradientDirection = Direction.Down;
             m_buttonShape.m_enumGradientFill = GradientFillPoint.Linear;
             m_buttonShape.m_enumShape = Shape.Rectangle;
@@ -56,9 +56,9 @@ namespace ElvaRo.WPF.Charting
         [System.Runtime.Serialization.OnDeserialized]
         private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
-            m_buttonShape.m_color1 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_buttonShape.m_color1UI);
-            m_buttonShape.m_color2 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_buttonShape.m_color2UI);
-            m_buttonShape.m_color3 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_buttonShape.m_color3UI);
+            m_buttonShape.m_color1RD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_buttonShape.m_color1UI);
+            m_buttonShape.m_color2RD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_buttonShape.m_color2UI);
+            m_buttonShape.m_color3RD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_buttonShape.m_color3UI);
         }
 
         /// <summary>
@@ -189,14 +189,14 @@ namespace ElvaRo.WPF.Charting
         {
             get
             {
-                return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonShape.m_color1);
+                return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonShape.m_color1RD);
             }
             set
             {
                 // Both the WPF color and the rendering color are written. The getter reads the
                 // rendering color, converted back.
                 m_buttonShape.m_color1UI = value;
-                m_buttonShape.m_color1 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
+                m_buttonShape.m_color1RD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
                 OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
@@ -206,12 +206,12 @@ namespace ElvaRo.WPF.Charting
         {
             get
             {
-                return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonShape.m_color2);
+                return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonShape.m_color2RD);
             }
             set
             {
                 m_buttonShape.m_color2UI = value;
-                m_buttonShape.m_color2 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
+                m_buttonShape.m_color2RD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
                 OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }
@@ -268,14 +268,14 @@ namespace ElvaRo.WPF.Charting
         {
             get
             {
-                return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonShape.rbkqy);
+                return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonShape.m_colorBorderRD);
             }
             set
             {
                 // The color is stored twice, in m_colorBorderUI and in rbkqy. The getter reads
                 // rbkqy.
                 m_buttonShape.m_colorBorderUI = value;
-                m_buttonShape.rbkqy = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
+                m_buttonShape.m_colorBorderRD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(value);
                 OnPropertyChanged(this, (IChartNode)this, 0U, "");
             }
         }

@@ -12,6 +12,8 @@ using System.Windows;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
     [Serializable]
     [TypeConverter(typeof(GeneralTypeConverter))]
     [Description("Annotation for 3D views.")]

@@ -20,6 +20,11 @@ using SharpDX;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
+    using ArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
 	/// <summary>
 	/// Annotation base class.
 	/// </summary>

@@ -6,6 +6,10 @@ using SharpDX;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
     /// <summary>
     /// Annotation base class.
     /// </summary>

@@ -6,6 +6,10 @@ using ElvaRo.WPF.BindableCharting.Axes;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Annotation base class.
     /// </summary>

@@ -10,6 +10,7 @@ using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
+    using ArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;
 	/// <summary>
 	/// Annotation base class.
 	/// </summary>

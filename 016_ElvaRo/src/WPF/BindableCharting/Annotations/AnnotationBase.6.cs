@@ -7,6 +7,7 @@ using ElvaRo.WPF.BindableCharting.TypeConverters;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     abstract public partial class AnnotationBase : DraggableObject, IDDContainer
     {
         #region methods

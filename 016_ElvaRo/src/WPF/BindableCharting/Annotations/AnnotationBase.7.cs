@@ -10,6 +10,8 @@ using Vector2 = SharpDX.Vector2;
 using InternalEnums = ElvaRo.Common.InternalEnums;
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
+    using Shape = ElvaRo.RenderingDefinitions.Shape;
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 	public abstract partial class AnnotationBase : DraggableObject, IDDContainer
 	{
 		/// <param name="selectedStateResizeNibsDD">resize nibs draw data array, 8 nibs at corners and y and x center edge line</param>

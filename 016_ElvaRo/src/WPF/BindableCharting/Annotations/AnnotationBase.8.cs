@@ -16,6 +16,9 @@ using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using ArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;
     /// <summary>
     /// An abstract base class for annotations in the context of data visualization.
     /// </summary>

@@ -7,6 +7,7 @@ using ElvaRo.WPF.BindableCharting.Extensions;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 
 namespace ElvaRo.WPF.BindableCharting.Axes {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
     /// Represents a polar axis. Polar axis functions as amplitude axes for polar charts.
     /// </summary>

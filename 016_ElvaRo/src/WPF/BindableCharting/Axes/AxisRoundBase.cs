@@ -19,6 +19,7 @@ using PointFloatRD = ElvaRo.RenderingDefinitions.PointFloat;
 
 namespace ElvaRo.WPF.BindableCharting.Axes
 {
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
 	/// <summary>
 	/// Base class for round axes.
 	/// </summary>

@@ -13,6 +13,10 @@ using PointFloatRD = ElvaRo.RenderingDefinitions.PointFloat;
 
 namespace ElvaRo.WPF.BindableCharting.Axes
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using Alignment = ElvaRo.RenderingDefinitions.Alignment;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
 	#region AxisSmith class
 
 	[Serializable]

@@ -15,6 +15,9 @@ using BorderType = ElvaRo.RenderingDefinitions.BorderType;
 using Direction = ElvaRo.RenderingDefinitions.Direction;
 
 namespace ElvaRo.WPF.BindableCharting.DataCursor {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using Alignment = ElvaRo.RenderingDefinitions.Alignment;
   [Serializable]
   [TypeConverter(typeof(GeneralTypeConverter))]
   [Description("DataCursor shows information about the closest data value to the mouse cursor.")]

@@ -15,6 +15,12 @@ using Matrix = SharpDX.Matrix;
 
 namespace ElvaRo.WPF.BindableCharting.DataCursor
 {
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using Alignment = ElvaRo.RenderingDefinitions.Alignment;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using Direction = ElvaRo.RenderingDefinitions.Direction;
+    using BorderType = ElvaRo.RenderingDefinitions.BorderType;
     /// <summary>
     /// DataCursorPolar class.
     /// </summary>

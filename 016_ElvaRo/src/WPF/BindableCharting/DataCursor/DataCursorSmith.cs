@@ -16,6 +16,12 @@ using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.DataCursor
 {
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using Alignment = ElvaRo.RenderingDefinitions.Alignment;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using Direction = ElvaRo.RenderingDefinitions.Direction;
+    using BorderType = ElvaRo.RenderingDefinitions.BorderType;
     /// <summary>
     /// Cursor for Smith charts. It finds the data point nearest the mouse among the series that
     /// have cursor tracking on. It shows that point's real and imaginary parts as rotated labels,

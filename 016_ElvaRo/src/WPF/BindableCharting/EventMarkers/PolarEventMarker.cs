@@ -16,6 +16,7 @@ using Colors = System.Windows.Media.Colors;
 
 namespace ElvaRo.WPF.BindableCharting.EventMarkers
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
 	/// Polar axis event marker class.
 	/// </summary>

@@ -13,6 +13,7 @@ using LCIExtensions = ElvaRo.Common.InternalExtensions.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting.Maps
 {
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// A single map tile: its geographic corner and extent come from the tile X/Y/zoom, and its
     /// image is downloaded asynchronously and reported through TileReady, with AddToCache true on

@@ -26,6 +26,8 @@ using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.BindableCharting.Maps
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
 	/// <summary>
 	/// Map tile layer
 	/// </summary>

@@ -14,6 +14,9 @@ using ElvaRo.WPF.BindableCharting.Views;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
 	[Serializable]
 	[TypeConverter(typeof(GeneralTypeConverter))]
 	[Description("Sector class.")]

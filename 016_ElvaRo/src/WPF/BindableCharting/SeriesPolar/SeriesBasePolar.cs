@@ -18,6 +18,9 @@ using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
 	/// <summary>
 	/// <para>Base class for building <b>Polar series</b>.</para>
 	/// <para>Please use <b>PolarSeriesPoint</b> class as points and <see cref="T:PolarSeriesPointCollection"/> as points' <see cref="P:SeriesBasePolar.Points"/> collection as they basically just wrap the basemost series point classes to more explicit and descriptive wrappers.</para>

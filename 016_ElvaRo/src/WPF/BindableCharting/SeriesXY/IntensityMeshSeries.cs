@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
     /// Intensity mesh series.
     /// </summary>

@@ -20,6 +20,7 @@ using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 	/// <summary>
 	/// Triangle/Quadrilateral series
 	/// </summary>

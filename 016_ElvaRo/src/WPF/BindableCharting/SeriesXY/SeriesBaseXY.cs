@@ -11,6 +11,7 @@ using ElvaRo.RenderingDefinitions;
 using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
     /// Serie base class for single-series XY type charts
     /// </summary>

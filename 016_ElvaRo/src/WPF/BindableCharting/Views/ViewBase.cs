@@ -24,6 +24,7 @@ using System.Runtime.Serialization;
 
 namespace ElvaRo.WPF.BindableCharting.Views
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     #region ViewBase
     /// <summary>View base class.</summary>
     [Serializable]

@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         ///     Default font size.
         /// </summary>
         [NonSerialized]
-        internal jjktj m_defaultFontSize = jjktj.mtunf;
+        internal FontUsage m_defaultFontSize = FontUsage.mtunf;
 
         /// <summary>
         ///     Initializes a new instance of the <see cref="CustomMessageOptions" /> class.
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             options._foregroundColor = newValue;
-            options.mtvhe(0U, null);
+            options.InvalidateChart(0U, null);
         }
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             options._backgroundColor = newValue;
-            options.mtvhe(0U, null);
+            options.InvalidateChart(0U, null);
         }
 
         /// <summary>
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 options.m_renderFont = jjkrh.mttmd(options.m_font);
             }
 
-            options.mtvhe(0U, null);
+            options.InvalidateChart(0U, null);
         }
 
         /// <summary>
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             options._SetChartMessageAsCustomMessage = newValue;
-            options.mtvhe(0U, null);
+            options.InvalidateChart(0U, null);
         }
 
         /// <summary>
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             options.m_offset = newValue;
-            options.mtvhe(0U, null);
+            options.InvalidateChart(0U, null);
         }
 
         /// <summary>

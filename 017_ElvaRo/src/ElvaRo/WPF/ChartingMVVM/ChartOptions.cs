@@ -66,14 +66,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // This is a plain field rather than a dependency property, so it cannot be bound
                 // or styled. Changing it is pushed into the renderer only when one exists and is a
                 // jjknq; other renderer types only keep the flag.
-                if (this.mtqcj != null && this.mtqcj.m_rd != null)
+                if (this.m_chart != null && this.m_chart.m_rd != null)
                 {
-                    if (this.mtqcj.m_rd is global::jjknq)
+                    if (this.m_chart.m_rd is global::jjknq)
                     {
                         // When fallback is switched off, mtvya runs before muelz is set to true,
                         // so that call runs while the renderer still has muelz false.
-                        if (!this.m_bFallbackWpfImagePresentation) this.mtqcj.mtvya();
-                        (this.mtqcj.m_rd as global::jjknq).muelz = !this.m_bFallbackWpfImagePresentation;
+                        if (!this.m_bFallbackWpfImagePresentation) this.m_chart.mtvya();
+                        (this.m_chart.m_rd as global::jjknq).muelz = !this.m_bFallbackWpfImagePresentation;
                     }
                 }
             }
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // This reports the change through angla with the options as both arguments and code
             // 0u. The same call follows the hints, interaction, event-timing and message-level
             // changes.
-            options.angla(options, options, 0u, null);
+            options.ChildPropertyChanged(options, options, 0u, null);
         }
         public static readonly DependencyProperty ShowDebugDataProperty = DependencyProperty.Register(global::jjkxj.mudtt(19612), typeof(bool), typeof(ChartOptions),
     new PropertyMetadata(false, new PropertyChangedCallback(OnShowDebugDataChanged)));
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Chart is null while the options are not attached to a chart, so the refresh there is
             // skipped and only the change notification below is sent.
             if (((IChartNodeInt)options).Chart != null) ((IChartNodeInt)options).Chart.mtver();
-            options.angla(options, options, 0u, null);
+            options.ChildPropertyChanged(options, options, 0u, null);
         }
         public static readonly DependencyProperty ShowHintsProperty = DependencyProperty.Register(global::jjkxj.mudtt(19690), typeof(HintsVisible), typeof(ChartOptions),
     new PropertyMetadata(HintsVisible.Always, new PropertyChangedCallback(OnShowHintsChanged)));
@@ -282,16 +282,16 @@ namespace ElvaRo.WPF.ChartingMVVM
             // view or map yet.
             if (!b)
             {
-                if (options.mtqcj != null)
+                if (options.m_chart != null)
                 {
-                    if (options.mtqcj.m_viewXY != null)
+                    if (options.m_chart.m_viewXY != null)
                     {
-                        if (options.mtqcj.m_viewXY.m_map != null)
-                            options.mtqcj.m_viewXY.m_map.mublr = null;
+                        if (options.m_chart.m_viewXY.m_map != null)
+                            options.m_chart.m_viewXY.m_map.mublr = null;
                     }
                 }
             }
-            options.angla(options, options, 0u, null);
+            options.ChildPropertyChanged(options, options, 0u, null);
         }
         public static readonly DependencyProperty AllowUserInteractionProperty = DependencyProperty.Register(global::jjkxj.mudtt(19657), typeof(bool), typeof(ChartOptions),
     new PropertyMetadata(true, new PropertyChangedCallback(OnAllowUserInteractionChanged)));
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             ChartOptions options = (ChartOptions)d;
             bool b = (bool)e.NewValue;
             options.m_bRaiseEventsAfterDraw = b;
-            options.angla(options, options, 0u, null);
+            options.ChildPropertyChanged(options, options, 0u, null);
         }
         public static readonly DependencyProperty RaiseEventsAfterDrawProperty = DependencyProperty.Register(global::jjkxj.mudtt(19678), typeof(bool), typeof(ChartOptions),
     new PropertyMetadata(false, new PropertyChangedCallback(OnRaiseEventsAfterDrawChanged)));
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             ChartOptions options = (ChartOptions)d;
             MessageSeverity eCML = (MessageSeverity)e.NewValue;
             options.m_eChartMessageMinimumLevel = eCML;
-            options.angla(options, options, 0u, null);
+            options.ChildPropertyChanged(options, options, 0u, null);
         }
         public static readonly DependencyProperty ChartMessageMinimumLevelProperty = DependencyProperty.Register(global::jjkxj.mudtt(20228), typeof(MessageSeverity), typeof(ChartOptions),
     new PropertyMetadata(MessageSeverity.Warning, new PropertyChangedCallback(OnChartMessageMinimumLevelChanged)));

@@ -85,14 +85,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// When the owner is an AxisPolarBase, its mgi flag is set before the change is forwarded.
         /// The change is forwarded with this object as sender, whoever raised it.
         /// </summary>
-        internal override void angla(object sender, object e, uint change_type, string additionalData)
+        internal override void ChildPropertyChanged(object sender, object e, uint change_type, string additionalData)
         {
             if (m_ownerNode != null && m_ownerNode is ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase)
             {
                 (m_ownerNode as ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase).mgi = true;
             }
 
-            base.angla(this, e, change_type, additionalData);
+            base.ChildPropertyChanged(this, e, change_type, additionalData);
         }
         #endregion
 
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             options.m_bVisible = value;
-            options.angla((uint)ChangeType.Change, null);
+            options.ChildPropertyChanged((uint)ChangeType.Change, null);
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             options.SetColorUI(newColor);
-            options.angla((uint)ChangeType.Change, null);
+            options.ChildPropertyChanged((uint)ChangeType.Change, null);
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             options.m_enumPattern = value;
-            options.angla((uint)ChangeType.Change, null);
+            options.ChildPropertyChanged((uint)ChangeType.Change, null);
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             options.m_iPatternScale = value;
-            options.angla((uint)ChangeType.Change, null);
+            options.ChildPropertyChanged((uint)ChangeType.Change, null);
         }
         /// <summary>
         /// Gets or sets pattern scale. This is a dependency property.

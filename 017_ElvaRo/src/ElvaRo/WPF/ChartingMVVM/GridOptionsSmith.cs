@@ -64,12 +64,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         /// <param name="xData">Communication handle.</param>
         /// <returns>True if style is completely translated, false if not.</returns>
-        internal override bool anglb(IChartNodeInt xData)
+        internal override bool SetSubNodeOwners(IChartNodeInt xData)
         {
             // The result is true when the settings were dirty or any custom line reports true. The
             // result is also stored back as the new dirty flag.
             bool bRetVal = m_bIsGridlineSettingsDirty;
-            m_bIsGridlineSettingsDirty |= base.anglb(xData);
+            m_bIsGridlineSettingsDirty |= base.SetSubNodeOwners(xData);
 
             if (m_CustomGridVals != null)
             {
@@ -85,12 +85,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
         #endregion
         #region internal override void DependencyChanged(object sender, object e, uint change_type, string additionalData)
-        internal override void angla(object sender, object e, uint change_type, string additionalData)
+        internal override void ChildPropertyChanged(object sender, object e, uint change_type, string additionalData)
         {
             // Any change from this object or its children marks the grid lines for rebuilding
             // before it is forwarded.
             m_bIsGridlineSettingsDirty = true;
-            base.angla(this, e, change_type, additionalData);
+            base.ChildPropertyChanged(this, e, change_type, additionalData);
         }
         #endregion
 

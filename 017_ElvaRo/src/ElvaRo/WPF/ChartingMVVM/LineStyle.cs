@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Not serialised; derived from m_colorUI and rebuilt in OnDeserialized.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_colorRenderingDefinition = (ColorRD)DefaultColors.mtulo[0];
+        internal ColorRD m_color = (ColorRD)DefaultColors.mtulo[0];
 
         [NonSerialized]
         internal int m_iColor;
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // SetColor must run first so that ApplyDefaults pushes the default colour into
             // ColorProperty rather than the unset m_colorUI.
-            SetColor(m_colorRenderingDefinition.mttmc());
+            SetColor(m_color.mttmc());
             ApplyDefaults();
         }
 
@@ -80,8 +80,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal void SetColor(System.Windows.Media.Color color)
         {
             m_colorUI = color;
-            m_colorRenderingDefinition = m_colorUI.mttis();
-            m_iColor = m_colorRenderingDefinition.Color;
+            m_color = m_colorUI.mttis();
+            m_iColor = m_color.Color;
         }
 
         protected override void Dispose(bool disposing)
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             LineStyle copy = new LineStyle();
 
-            ChartTools.mtufq(ref copy.m_colorRenderingDefinition, m_colorRenderingDefinition, ref copy.m_colorUI);
+            ChartTools.SetColorRD(ref copy.m_color, m_color, ref copy.m_colorUI);
             copy.m_iColor = m_iColor;
             copy.m_enumAntiAliasing = m_enumAntiAliasing;
             copy.m_lineState = m_lineState;
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (o.m_dWidth == x) return;
 
             o.m_dWidth = x;
-            o.mtvhe(48u, null);
+            o.InvalidateChart(48u, null);
         }
 
         static internal void OnPatternChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (o.m_enumPattern == x) return;
 
             o.m_enumPattern = x;
-            o.mtvhe(48u, null);
+            o.InvalidateChart(48u, null);
         }
 
         static internal void OnPatternScaleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (o.m_iPatternScale == x) return;
             o.m_iPatternScale = x;
 
-            o.mtvhe(48u, null);
+            o.InvalidateChart(48u, null);
         }
 
         static internal void OnAntiAliasingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // OnWidthChanged sends its own notification before the one below.
             o.CoerceValue(WidthProperty);
 
-            o.mtvhe(48u, null);
+            o.InvalidateChart(48u, null);
         }
 
         static internal void OnColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (o.m_colorUI == x) return;
             o.SetColor(x);
 
-            o.mtvhe(48u, null);
+            o.InvalidateChart(48u, null);
         }
 
         /// <summary>
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // throws.
             base.ClonePrivates(sourceFreezable);
             LineStyle src = sourceFreezable as LineStyle;
-            m_colorRenderingDefinition = src.m_colorRenderingDefinition;
+            m_color = src.m_color;
             m_enumAntiAliasing = src.m_enumAntiAliasing;
             m_lineState = src.m_lineState;
             m_enumPattern = src.m_enumPattern;

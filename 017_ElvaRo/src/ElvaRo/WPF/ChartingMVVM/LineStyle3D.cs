@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// DefaultColors.mtulo[0], and OnDeserialized rebuilds it from m_colorUI.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_colorRenderingDefinition = (DefaultColors.mtulo[0]).mttis();
+        internal ColorRD m_color = (DefaultColors.mtulo[0]).mttis();
 
         [NonSerialized]
         internal int m_iColor = ExtensionsClass.mtssf(DefaultColors.mtulo[0]);
@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Only Color is pushed with SetCurrentValue. The other properties start from their
             // registered defaults, which must stay equal to the field initializers: width 1.0,
             // Normal, Solid, pattern scale 1.
-            SetColor(m_colorRenderingDefinition.mttmc());
+            SetColor(m_color.mttmc());
             this.SetCurrentValue(ColorProperty, m_colorUI);
         }
 
@@ -67,16 +67,16 @@ namespace ElvaRo.WPF.ChartingMVVM
         [System.Runtime.Serialization.OnDeserialized]
         internal void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
-            m_colorRenderingDefinition = m_colorUI.mttis();
-            m_iColor = m_colorRenderingDefinition.Color;
+            m_color = m_colorUI.mttis();
+            m_iColor = m_color.Color;
             m_lineState = jjkna.mtski;
         }
 
         private void SetColor(System.Windows.Media.Color color)
         {
             m_colorUI = color;
-            m_colorRenderingDefinition = m_colorUI.mttis();
-            m_iColor = m_colorRenderingDefinition.Color;
+            m_color = m_colorUI.mttis();
+            m_iColor = m_color.Color;
         }
 
         /// <summary>
@@ -88,8 +88,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             LineStyle style = new LineStyle();
 
-            ChartTools.mtufq(ref style.m_colorRenderingDefinition, s.m_colorRenderingDefinition, ref style.m_colorUI);
-            style.m_iColor = style.m_colorRenderingDefinition.Color;
+            ChartTools.SetColorRD(ref style.m_color, s.m_color, ref style.m_colorUI);
+            style.m_iColor = style.m_color.Color;
             style.m_enumAntiAliasing = s.m_enumAntiAliasing;
             style.m_lineState = s.m_lineState;
             style.m_enumPattern = s.m_enumPattern;
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // 0.100000001490116 and 1e39 becomes infinity, so the mirror can differ slightly from
             // the property value.
             o.m_dWidth = (float)(x);
-            o.mtvhe(48u, null);
+            o.InvalidateChart(48u, null);
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             LineOptimization x = (LineOptimization)e.NewValue;
             if (o.m_enumLineOptimization == x) return;
             o.m_enumLineOptimization = x;
-            o.mtvhe(48u, null);
+            o.InvalidateChart(48u, null);
         }
 
         static internal void OnPatternChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             LinePattern x = (LinePattern)e.NewValue;
             if (o.m_enumPattern == x) return;
             o.m_enumPattern = x;
-            o.mtvhe(48u, null);
+            o.InvalidateChart(48u, null);
         }
 
         static internal void OnPatternScaleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (o.m_iPatternScale == x) return;
             o.m_iPatternScale = x;
 
-            o.mtvhe(48u, null);
+            o.InvalidateChart(48u, null);
         }
 
         static internal void OnAntiAliasingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             LineAntialias x = (LineAntialias)e.NewValue;
             if (o.m_enumAntiAliasing == x) return;
             o.m_enumAntiAliasing = x;
-            o.mtvhe(48u, null);
+            o.InvalidateChart(48u, null);
         }
 
         static internal void OnColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (o.m_colorUI == x) return;
             o.SetColor(x);
 
-            o.mtvhe(48u, null);
+            o.InvalidateChart(48u, null);
         }
 
         /// <summary>
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // throws.
             base.ClonePrivates(sourceFreezable);
             LineStyle3D src = sourceFreezable as LineStyle3D;
-            m_colorRenderingDefinition = src.m_colorRenderingDefinition;
+            m_color = src.m_color;
             m_enumAntiAliasing = src.m_enumAntiAliasing;
             m_lineState = src.m_lineState;
             m_enumLineOptimization = src.m_enumLineOptimization;

@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// with DefaultColors.mtulo[0].
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_colorRenderingDefinition = (DefaultColors.mtukd).mttis();
+        internal ColorRD m_color = (DefaultColors.mtukd).mttis();
 
         [NonSerialized]
         internal int m_iColor = ExtensionsClass.mtssf(DefaultColors.mtukd);
@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public LineStyle3DZoomBox(IChartNode owner) : base(owner)
         {
-            SetColor(m_colorRenderingDefinition.mttmc());
+            SetColor(m_color.mttmc());
             // Without this line Color would read the registered default rather than the mtukd
             // colour held in the fields.
             this.SetCurrentValue(ColorProperty, m_colorUI);
@@ -62,8 +62,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void SetColor(System.Windows.Media.Color color)
         {
             m_colorUI = color;
-            m_colorRenderingDefinition = m_colorUI.mttis();
-            m_iColor = m_colorRenderingDefinition.Color;
+            m_color = m_colorUI.mttis();
+            m_iColor = m_color.Color;
         }
 
         protected override void Dispose(bool disposing)
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // throws.
             base.ClonePrivates(sourceFreezable);
             LineStyle3DZoomBox src = sourceFreezable as LineStyle3DZoomBox;
-            m_colorRenderingDefinition = src.m_colorRenderingDefinition;
+            m_color = src.m_color;
             m_enumAntiAliasing = src.m_enumAntiAliasing;
             m_enumPattern = src.m_enumPattern;
             m_iPatternScale = src.m_iPatternScale;

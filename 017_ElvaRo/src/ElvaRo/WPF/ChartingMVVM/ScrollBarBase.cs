@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             scrollBar.m_bVisible = (bool)e.NewValue;
 
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         /// <summary>
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             scrollBar.m_bEnabled = (bool)e.NewValue;
 
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         /// <summary>
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // back to 50.
             scrollBar.m_dMinimum = value;
             scrollBar.CoerceValue(MaximumProperty);
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         /// <summary>
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             scrollBar.m_dMaximum = value;
             scrollBar.CoerceValue(MinimumProperty);
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         /// <summary>
@@ -467,10 +467,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Stored before the handlers run, so code that reads m_dValue during ValueChanged
                 // sees the new value.
                 scrollBar.m_dValue = value;
-                if (global::jjkrh.mttkf(scrollBar.mtqcj, false))
+                if (global::jjkrh.mttkf(scrollBar.m_chart, false))
                 {
-                    scrollBar.mtqcj.mtvej(scrollBar.m_valueChangedHandler, new object[] { scrollBar, null });
-                    scrollBar.mtvhe(512, null);
+                    scrollBar.m_chart.RaiseEvent(scrollBar.m_valueChangedHandler, new object[] { scrollBar, null });
+                    scrollBar.InvalidateChart(512, null);
                 }
             }
         }
@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (scrollBar.m_dSmallChange == value)
                 return;
             scrollBar.m_dSmallChange = value;
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         /// <summary>
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (scrollBar.m_dLargeChange == value)
                 return;
             scrollBar.m_dLargeChange = value;
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         /// <summary>
@@ -616,7 +616,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (scrollBar.m_backgroundFill == fill && fill != null)
                 return;
             scrollBar.SetBackgroundFill(fill);
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         /// <summary>
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (!scrollBar.m_bKeyControlEnabled)
             {
                 scrollBar.m_bHasKeyFocus = false;
-                scrollBar.mtvhe(512, null);
+                scrollBar.InvalidateChart(512, null);
             }
         }
 
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (scrollBar.m_lineStyle == lineStyle && lineStyle != null)
                 return;
             scrollBar.SetKeyControlFocus(lineStyle);
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         /// <summary>
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (scrollBar.m_size == size)
                 return;
             scrollBar.SetSize(size);
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         /// <summary>
@@ -707,7 +707,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (scrollBar.m_offset == offset && offset != null)
                 return;
             scrollBar.SetOffset(offset);
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         /// <summary>
@@ -729,7 +729,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (scrollBar.m_border == border && border != null)
                 return;
             scrollBar.SetBorder(border);
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         /// <summary>
@@ -751,7 +751,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (scrollBar.m_buttonOptions == options && options != null)
                 return;
             scrollBar.SetButtonOptions(options);
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         /// <summary>
@@ -773,7 +773,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (scrollBar.m_scrollThumbOptions == options && options != null)
                 return;
             scrollBar.SetScrollThumbOptions(options);
-            scrollBar.mtvhe(512, null);
+            scrollBar.InvalidateChart(512, null);
         }
 
         #endregion
@@ -960,7 +960,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // A null argument is replaced by a new default, so the field is not left null after a
             // set. The same holds for the other Set methods below.
             if (m_size != null)
-                m_size.anglb(this);
+                m_size.SetSubNodeOwners(this);
             else
                 CreateDefaultSize();
         }
@@ -973,12 +973,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the cached values and the properties agree.
             m_backgroundFill = new Fill(this);
             m_backgroundFill.m_enumStyle = RectFillStyle.ColorOnly;
-            ChartTools.mtufq(ref m_backgroundFill.mtsnw, global::jjkrh.mttis(DefaultColors.mtulb), ref m_backgroundFill.m_colorUI);
-            ChartTools.mtufq(ref m_backgroundFill.mtuot, global::jjkrh.mttis(DefaultColors.mtulc), ref m_backgroundFill.m_colorGradientUI);
+            ChartTools.SetColorRD(ref m_backgroundFill.m_color, global::jjkrh.mttis(DefaultColors.mtulb), ref m_backgroundFill.m_colorUI);
+            ChartTools.SetColorRD(ref m_backgroundFill.m_colorGradient, global::jjkrh.mttis(DefaultColors.mtulc), ref m_backgroundFill.m_colorGradientUI);
             m_backgroundFill.m_dGradientDirection = 90;
             m_backgroundFill.SetCurrentValue(Fill.StyleProperty, m_backgroundFill.m_enumStyle);
-            m_backgroundFill.SetCurrentValue(Fill.ColorProperty, global::jjkrh.mttmc(m_backgroundFill.mtsnw));
-            m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, global::jjkrh.mttmc(m_backgroundFill.mtuot));
+            m_backgroundFill.SetCurrentValue(Fill.ColorProperty, global::jjkrh.mttmc(m_backgroundFill.m_color));
+            m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, global::jjkrh.mttmc(m_backgroundFill.m_colorGradient));
             m_backgroundFill.SetCurrentValue(Fill.GradientDirectionProperty, m_backgroundFill.m_dGradientDirection);
             // SetCurrentValue changes the effective value without removing a binding or style on
             // the property.
@@ -990,12 +990,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_border != null)
                 m_border.Dispose();
             m_border = new Border(this);
-            ChartTools.mtufq(ref m_border.mtubx, global::jjkrh.mttis(DefaultColors.mtuld), ref m_border.m_color1UI);
-            ChartTools.mtufq(ref m_border.mtuby, global::jjkrh.mttis(DefaultColors.mtule), ref m_border.m_color2UI);
+            ChartTools.SetColorRD(ref m_border.m_color1, global::jjkrh.mttis(DefaultColors.mtuld), ref m_border.m_color1UI);
+            ChartTools.SetColorRD(ref m_border.m_color2, global::jjkrh.mttis(DefaultColors.mtule), ref m_border.m_color2UI);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.Outer;
-            m_border.SetCurrentValue(Border.Color1Property, global::jjkrh.mttmc(m_border.mtubx));
-            m_border.SetCurrentValue(Border.Color2Property, global::jjkrh.mttmc(m_border.mtuby));
+            m_border.SetCurrentValue(Border.Color1Property, global::jjkrh.mttmc(m_border.m_color1));
+            m_border.SetCurrentValue(Border.Color2Property, global::jjkrh.mttmc(m_border.m_color2));
             m_border.SetCurrentValue(Border.WidthProperty, m_border.m_dWidth);
             m_border.SetCurrentValue(Border.StyleProperty, m_border.m_style);
             SetCurrentValue(BorderProperty, m_border);
@@ -1008,13 +1008,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_lineStyle = new LineStyle(this);
             m_lineStyle.m_dWidth = 1;
             m_lineStyle.m_iPatternScale = 1;
-            ChartTools.mtufq(ref m_lineStyle.mtsnw, ColorRD.Black, ref m_lineStyle.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_enumAntiAliasing = LineAntialias.None;
             m_lineStyle.mtwja = global::jjkna.mtski;
             m_lineStyle.m_enumPattern = LinePattern.Dot;
             m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, m_lineStyle.m_dWidth);
             m_lineStyle.SetCurrentValue(LineStyle.PatternScaleProperty, m_lineStyle.m_iPatternScale);
-            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, global::jjkrh.mttmc(m_lineStyle.mtsnw));
+            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, global::jjkrh.mttmc(m_lineStyle.m_color));
             m_lineStyle.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
             m_lineStyle.SetCurrentValue(LineStyle.PatternProperty, m_lineStyle.m_enumPattern);
             SetCurrentValue(KeyControlFocusProperty, m_lineStyle);
@@ -1046,7 +1046,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_buttonOptions.Dispose();
             m_buttonOptions = options;
             if (m_buttonOptions != null)
-                m_buttonOptions.anglb(this);
+                m_buttonOptions.SetSubNodeOwners(this);
             else
                 CreateDefaultButtonOptions();
         }
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_scrollThumbOptions.Dispose();
             m_scrollThumbOptions = options;
             if (m_scrollThumbOptions != null)
-                m_scrollThumbOptions.anglb(this);
+                m_scrollThumbOptions.SetSubNodeOwners(this);
             else
                 CreateDefaultScrollThumbOptions();
         }
@@ -1067,18 +1067,18 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_buttonOptions != null)
                 m_buttonOptions.Dispose();
             m_buttonOptions = new ScrollButtonOptions(this);
-            ChartTools.mtufq(ref m_buttonOptions.m_buttonShape.mtwny, global::jjkrh.mttis(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.mtufq(ref m_buttonOptions.m_buttonShape.mtubx, global::jjkrh.mttis(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
-            ChartTools.mtufq(ref m_buttonOptions.m_buttonShape.mtuby, global::jjkrh.mttis(DefaultColors.mtulh), ref m_buttonOptions.m_buttonShape.m_color2UI);
-            ChartTools.mtufq(ref m_buttonOptions.m_symbol.mtubx, global::jjkrh.mttis(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
-            ChartTools.mtufq(ref m_buttonOptions.m_symbol.mtuby, global::jjkrh.mttis(DefaultColors.mtulk), ref m_buttonOptions.m_symbol.m_color2UI);
-            ChartTools.mtufq(ref m_buttonOptions.m_symbol.mtwny, global::jjkrh.mttis(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.mtwny, global::jjkrh.mttis(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_color1, global::jjkrh.mttis(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_color2, global::jjkrh.mttis(DefaultColors.mtulh), ref m_buttonOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_color1, global::jjkrh.mttis(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_color2, global::jjkrh.mttis(DefaultColors.mtulk), ref m_buttonOptions.m_symbol.m_color2UI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.mtwny, global::jjkrh.mttis(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
             m_buttonOptions.m_symbol.m_dBorderWidth = 0;
             m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.mtwny));
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.mtubx));
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.mtuby));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_buttonOptions.m_symbol.mtubx));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::jjkrh.mttmc(m_buttonOptions.m_symbol.mtuby));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.m_color1));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.m_color2));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_buttonOptions.m_symbol.m_color1));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::jjkrh.mttmc(m_buttonOptions.m_symbol.m_color2));
             m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::jjkrh.mttmc(m_buttonOptions.m_symbol.mtwny));
             m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderWidthProperty, m_buttonOptions.m_symbol.m_dBorderWidth);
             SetCurrentValue(ButtonOptionsProperty, m_buttonOptions);
@@ -1090,13 +1090,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_scrollThumbOptions.Dispose();
             m_scrollThumbOptions = new ScrollThumbOptions(this);
             m_scrollThumbOptions.m_style = ScrollButtonStyle.Rectangle;
-            ChartTools.mtufq(ref m_scrollThumbOptions.m_buttonShape.mtwny, global::jjkrh.mttis(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.mtufq(ref m_scrollThumbOptions.m_buttonShape.mtubx, global::jjkrh.mttis(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
-            ChartTools.mtufq(ref m_scrollThumbOptions.m_buttonShape.mtuby, global::jjkrh.mttis(DefaultColors.mtuln), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.mtwny, global::jjkrh.mttis(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_color1, global::jjkrh.mttis(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_color2, global::jjkrh.mttis(DefaultColors.mtuln), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
             m_scrollThumbOptions.SetCurrentValue(ScrollThumbOptions.StyleProperty, m_scrollThumbOptions.m_style);
             m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.mtwny));
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.mtubx));
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.mtuby));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.m_color1));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.m_color2));
             SetCurrentValue(ScrollThumbOptionsProperty, m_scrollThumbOptions);
         }
 
@@ -1109,7 +1109,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_backgroundFill.Dispose();
             m_backgroundFill = fill;
             if (m_backgroundFill != null)
-                m_backgroundFill.anglb(this);
+                m_backgroundFill.SetSubNodeOwners(this);
             else
                 CreateDefaultBackgroundFill();
         }
@@ -1120,7 +1120,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_lineStyle.Dispose();
             m_lineStyle = lineStyle;
             if (m_lineStyle != null)
-                m_lineStyle.anglb(this);
+                m_lineStyle.SetSubNodeOwners(this);
             else
                 CreateDefaultKeyControlFocus();
         }
@@ -1131,7 +1131,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_offset.Dispose();
             m_offset = offset;
             if (m_offset != null)
-                m_offset.anglb(this);
+                m_offset.SetSubNodeOwners(this);
             else
                 CreateDefaultOffset();
         }
@@ -1142,7 +1142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_border.Dispose();
             m_border = border;
             if (m_border != null)
-                m_border.anglb(this);
+                m_border.SetSubNodeOwners(this);
             else
                 CreateDefaultBorder();
         }
@@ -1231,7 +1231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Handles one pointer event. Returns true while a button, thumb, track or wheel gesture is
         /// active, or on the event that released one.
         /// </summary>
-        internal override bool anglq(UserInteractiveDeviceEventArgs args,
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs args,
             UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus mode, bool process, bool exclusive, bool forward)
         {
             // Ignored while interaction is off or the bar is hidden.
@@ -1249,7 +1249,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Base call can't bail out immediately because this is where all controls 
             // determine state changes generically.
-            bool changed = base.anglq(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, forward);
+            bool changed = base.InteractiveDeviceStateChanged(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, forward);
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool secondaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             // Tertiary and the extra buttons count only when neither primary nor secondary is
@@ -1271,12 +1271,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // repeating.
                 if (m_changedByUser == ChangedByUser.none || m_changedByUser == ChangedByUser.buttonUpClicked)
                 {
-                    if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
+                    if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
                     {
                         m_changedByUser = ChangedByUser.buttonUpClicked; // clicked
                         // A click gives the bar key focus, unless key control is off or the owner
                         // is a LegendBoxBase.
-                        m_bHasKeyFocus = !(mtucu is LegendBoxBase) && m_bKeyControlEnabled;
+                        m_bHasKeyFocus = !(m_owner is LegendBoxBase) && m_bKeyControlEnabled;
                         // Small step toward Minimum. Value 5 with SmallChange 1 gives 4. Value 0.5
                         // gives 0.
                         double newValue = m_dValue - m_dSmallChange;
@@ -1288,7 +1288,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // goes to Minimum.
                         if (newValue > m_dValue)
                             newValue = m_dMinimum;
-                        if (global::jjkrh.mttkf(mtqcj, false))
+                        if (global::jjkrh.mttkf(m_chart, false))
                         {
                             ScrollEventArgs scrollArgs = new ScrollEventArgs();
                             scrollArgs.NewValue = newValue;
@@ -1298,7 +1298,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Value itself. If it did and the owner is not a LegendBoxBase, the
                             // handler's value is kept.
                             RaiseScroll(scrollArgs);
-                            if (!(mtucu is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
+                            if (!(m_owner is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
                             {
                                 newValue = m_dValue;
                             }
@@ -1310,7 +1310,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_repeatPosition.Y = m_iMouseY;
                         StartRepeatTimer();
                     }
-                    else if (mtwlw == UserInteractiveObject.InteractionState.Release)
+                    else if (m_interactionState == UserInteractiveObject.InteractionState.Release)
                         StopRepeatTimer();
                 }
             }
@@ -1318,10 +1318,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (m_changedByUser == ChangedByUser.none || m_changedByUser == ChangedByUser.buttonDownClicked)
                 {
-                    if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
+                    if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
                     {
                         m_changedByUser = ChangedByUser.buttonDownClicked; // clicked
-                        m_bHasKeyFocus = !(mtucu is LegendBoxBase) && m_bKeyControlEnabled;
+                        m_bHasKeyFocus = !(m_owner is LegendBoxBase) && m_bKeyControlEnabled;
                         // Small step upward. The upper limit is Maximum - LargeChange + 1: with
                         // Maximum 100 and LargeChange 10, the value stops at 91.
                         double newValue = m_dValue + m_dSmallChange;
@@ -1333,14 +1333,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // goes to the upper limit.
                         if (newValue < m_dValue)
                             newValue = m_dMaximum - m_dLargeChange + 1;
-                        if (global::jjkrh.mttkf(mtqcj, false))
+                        if (global::jjkrh.mttkf(m_chart, false))
                         {
                             ScrollEventArgs scrollArgs = new ScrollEventArgs();
                             scrollArgs.NewValue = newValue;
                             scrollArgs.OldValue = m_dValue;
                             scrollArgs.Type = ScrollBarScrollType.SmallIncrement;
                             RaiseScroll(scrollArgs);
-                            if (!(mtucu is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
+                            if (!(m_owner is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
                             {
                                 newValue = m_dValue;
                             }
@@ -1350,7 +1350,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_repeatPosition.Y = m_iMouseY;
                         StartRepeatTimer();
                     }
-                    else if (mtwlw == UserInteractiveObject.InteractionState.Release)
+                    else if (m_interactionState == UserInteractiveObject.InteractionState.Release)
                         StopRepeatTimer();
                 }
             }
@@ -1360,29 +1360,29 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // A press on the thumb switches to Drag and records where the drag started and
                     // at what value.
-                    if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
+                    if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
                     {
-                        m_bHasKeyFocus = !(mtucu is LegendBoxBase) && m_bKeyControlEnabled;
-                        mtwlw = UserInteractiveObject.InteractionState.Drag;
+                        m_bHasKeyFocus = !(m_owner is LegendBoxBase) && m_bKeyControlEnabled;
+                        m_interactionState = UserInteractiveObject.InteractionState.Drag;
                         m_dragStartPosition.X = m_iMouseX;
                         m_dragStartPosition.Y = m_iMouseY;
                         m_dDragStartValue = m_dValue;
                         changed = true;
                     }
-                    else if (mtwlw == UserInteractiveObject.InteractionState.Release)
+                    else if (m_interactionState == UserInteractiveObject.InteractionState.Release)
                         StopRepeatTimer();
                 }
             }
             else
                 if (m_buttonState == ScrollBarButtonState.none && eventType != UserInteractiveDeviceEventType.Moved &&
                 eventType != UserInteractiveDeviceEventType.WheelScrolled &&
-                eventType != UserInteractiveDeviceEventType.ButtonDown && mtwlw == UserInteractiveObject.InteractionState.Drag)
+                eventType != UserInteractiveDeviceEventType.ButtonDown && m_interactionState == UserInteractiveObject.InteractionState.Drag)
             {
                 // No part is under the pointer while a drag state remains, and the event is not a
                 // move, wheel or press, so go back to Idle. The state being left is kept in mtwlx,
                 // which is compared with mtwlw near the end.
-                mtwlx = mtwlw;
-                mtwlw = UserInteractiveObject.InteractionState.Idle;
+                m_enumPrevState = m_interactionState;
+                m_interactionState = UserInteractiveObject.InteractionState.Idle;
                 m_changedByUser = ChangedByUser.none;
                 StopRepeatTimer();
             }
@@ -1441,7 +1441,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Same upper limit as the buttons: Maximum - LargeChange + 1.
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::jjkrh.mttkf(mtqcj, false))
+                    if (global::jjkrh.mttkf(m_chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1452,7 +1452,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // m_iDragCorrection so later moves in this drag keep the handler's offset.
                         // Example: computed 30, handler sets 35, so the correction grows by 5.
                         // Only the whole part of the difference is kept.
-                        if (!(mtucu is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
+                        if (!(m_owner is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
                         {
                             m_iDragCorrection += (int)(m_dValue - newValue);
                             newValue = m_dValue;
@@ -1465,7 +1465,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Releasing the button ends the drag.
                     m_changedByUser = ChangedByUser.none;
-                    mtwlw = UserInteractiveObject.InteractionState.Release;
+                    m_interactionState = UserInteractiveObject.InteractionState.Release;
                 }
             }
             else
@@ -1477,9 +1477,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (m_buttonState == ScrollBarButtonState.scrollArea &&
                     m_changedByUser != ChangedByUser.buttonUpClicked && m_changedByUser != ChangedByUser.buttonDownClicked)
                 {
-                    if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
+                    if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
                     {
-                        m_bHasKeyFocus = !(mtucu is LegendBoxBase) && m_bKeyControlEnabled;
+                        m_bHasKeyFocus = !(m_owner is LegendBoxBase) && m_bKeyControlEnabled;
                         m_changedByUser = ChangedByUser.scrollAreaClicked; // clicked
                         int trackLength;
                         if (isVertical)
@@ -1525,14 +1525,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 newValue = m_dMaximum;
                             if (newValue > m_dValue)
                                 newValue = m_dMinimum;
-                            if (global::jjkrh.mttkf(mtqcj, false))
+                            if (global::jjkrh.mttkf(m_chart, false))
                             {
                                 ScrollEventArgs scrollArgs = new ScrollEventArgs();
                                 scrollArgs.NewValue = newValue;
                                 scrollArgs.OldValue = m_dValue;
                                 scrollArgs.Type = ScrollBarScrollType.LargeDecrement;
                                 RaiseScroll(scrollArgs);
-                                if (!(mtucu is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
+                                if (!(m_owner is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
                                     newValue = m_dValue;
                             }
                         }
@@ -1548,14 +1548,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 newValue = m_dMaximum;
                             if (newValue > m_dMaximum - m_dLargeChange + 1)
                                 newValue = m_dMaximum - m_dLargeChange + 1;
-                            if (global::jjkrh.mttkf(mtqcj, false))
+                            if (global::jjkrh.mttkf(m_chart, false))
                             {
                                 ScrollEventArgs scrollArgs = new ScrollEventArgs();
                                 scrollArgs.NewValue = newValue;
                                 scrollArgs.OldValue = m_dValue;
                                 scrollArgs.Type = ScrollBarScrollType.LargeIncrement;
                                 RaiseScroll(scrollArgs);
-                                if (!(mtucu is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
+                                if (!(m_owner is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
                                     newValue = m_dValue;
                             }
                         }
@@ -1572,7 +1572,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         HandleWheel(args);
                         changed = true;
                     }
-                    else if (mtwlw == UserInteractiveObject.InteractionState.Release)
+                    else if (m_interactionState == UserInteractiveObject.InteractionState.Release)
                         StopRepeatTimer();
                 }
                 else if (eventType == UserInteractiveDeviceEventType.WheelScrolled)
@@ -1597,13 +1597,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             // gesture yet marks the start of a thumb drag.
             if (m_buttonState != ScrollBarButtonState.none && primaryPressed)
             {
-                if (mtwlw == UserInteractiveObject.InteractionState.Release)
+                if (m_interactionState == UserInteractiveObject.InteractionState.Release)
                 {
                     m_changedByUser = ChangedByUser.none;
                     released = true;
                     StopRepeatTimer();
                 }
-                else if (mtwlw == UserInteractiveObject.InteractionState.Drag && m_changedByUser == ChangedByUser.none)
+                else if (m_interactionState == UserInteractiveObject.InteractionState.Drag && m_changedByUser == ChangedByUser.none)
                 {
                     m_changedByUser = ChangedByUser.scrollBoxDragged; // dragged
                 }
@@ -1614,25 +1614,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // _None states. These never change the value.
                 if (eventType == UserInteractiveDeviceEventType.ButtonDown)
                 {
-                    mtwlw = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Press_None :
+                    m_interactionState = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Press_None :
                         UserInteractiveObject.InteractionState.Context_ScrollBar_Press_Context;
                     changed = true;
                 }
                 else if (eventType == UserInteractiveDeviceEventType.ButtonClicked)
                 {
-                    mtwlw = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Click_None :
+                    m_interactionState = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Click_None :
                         UserInteractiveObject.InteractionState.Context_ScrollBar_Click_Context;
                     changed = true;
                 }
                 else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
                 {
-                    mtwlw = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Click2_None :
+                    m_interactionState = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Click2_None :
                         UserInteractiveObject.InteractionState.Context_ScrollBar_Click2_Context;
                     changed = true;
                 }
                 else if (eventType == UserInteractiveDeviceEventType.ButtonUp)
                 {
-                    mtwlw = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Release_None :
+                    m_interactionState = otherPressed ? UserInteractiveObject.InteractionState.Context_ScrollBar_Release_None :
                         UserInteractiveObject.InteractionState.Context_ScrollBar_Release_Context;
                     changed = true;
                 }
@@ -1641,11 +1641,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Not pressing on a part: any state change counts as a change, and a Release stops
                 // the repeat.
-                if (mtwlw != mtwlx)
+                if (m_interactionState != m_enumPrevState)
                 {
                     changed = true;
                 }
-                if (mtwlw == UserInteractiveObject.InteractionState.Release)
+                if (m_interactionState == UserInteractiveObject.InteractionState.Release)
                 {
                     StopRepeatTimer();
                     m_changedByUser = ChangedByUser.none;
@@ -1672,7 +1672,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_lastScrollEventArgs.NewValue = args.NewValue;
                 m_lastScrollEventArgs.OldValue = args.OldValue;
                 m_lastScrollEventArgs.Type = args.Type;
-                mtqcj.mtvej(m_scrollHandler, new object[] { this, args });
+                m_chart.RaiseEvent(m_scrollHandler, new object[] { this, args });
             }
         }
 
@@ -1680,14 +1680,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Acts only when the pointer is over the bar and the state is not Idle. A negative
             // delta steps down by WheelChange; zero or positive steps up.
-            if (mtqcj == null)
+            if (m_chart == null)
                 return;
             PointInt position = new PointInt(
                 (int)args.Position.X, (int)args.Position.Y);
             if (!IsPositionOver(position.X, position.Y, false) ||
-                mtwlw == UserInteractiveObject.InteractionState.Idle)
+                m_interactionState == UserInteractiveObject.InteractionState.Idle)
                 return;
-            mtwlw = UserInteractiveObject.InteractionState.Drag;
+            m_interactionState = UserInteractiveObject.InteractionState.Drag;
             m_changedByUser = ChangedByUser.wheelScrolled; // user interactive device wheel scrolled
             double newValue;
             if (args.Delta < 0)
@@ -1731,7 +1731,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // m_buttonState is reset first, so a miss always leaves it at none. It also stays none
             // when mtqcj or its m_rd is missing.
             m_buttonState = ScrollBarButtonState.none;
-            if (mtqcj == null || mtqcj.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 return false;
             }
@@ -1741,17 +1741,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The buttons and the thumb are tested before the bounds rectangle because they lie
             // inside it. The rectangle test includes its edges.
-            if (mtqcj.m_rd.mueay(m_upButtonGeometry, x, y))
+            if (m_chart.m_rd.mueay(m_upButtonGeometry, x, y))
             {
                 m_buttonState = ScrollBarButtonState.upButton;
                 return true;
             }
-            else if (mtqcj.m_rd.mueay(m_downButtonGeometry, x, y))
+            else if (m_chart.m_rd.mueay(m_downButtonGeometry, x, y))
             {
                 m_buttonState = ScrollBarButtonState.downButton;
                 return true;
             }
-            else if (mtqcj.m_rd.mueay(m_thumbGeometry, x, y))
+            else if (m_chart.m_rd.mueay(m_thumbGeometry, x, y))
             {
                 m_buttonState = ScrollBarButtonState.scrollBox;
                 return true;
@@ -1787,10 +1787,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             UserInteractiveDeviceEventArgs args = new UserInteractiveDeviceEventArgs(
                 UserInteractiveDeviceButton.Primary, UserInteractiveDeviceButtonState.Pressed,
                 new CoordXY((double)m_repeatPosition.X, (double)m_repeatPosition.Y), 0, UserInteractiveDeviceEventType.ButtonDown);
-            anglq(args, UserInteractiveDeviceEventType.ButtonDown, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
+            InteractiveDeviceStateChanged(args, UserInteractiveDeviceEventType.ButtonDown, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
             // A change notification is sent only while a gesture is still running.
             if (m_changedByUser != ChangedByUser.none)
-                angla(this, this, 512, "");
+                ChildPropertyChanged(this, this, 512, "");
             m_repeatTimer.Interval = new TimeSpan(0, 0, 0, 0, m_iRepeatIntervalMs);
         }
 
@@ -1798,7 +1798,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         #region Protected methods
 
-        internal void HandleKey(global::jjkrv key, global::jjkrp keyState, global::jjkrm modifiers)
+        internal void HandleKey(global::CommonKey key, global::jjkrp keyState, global::jjkrm modifiers)
         {
             // Keys act only with key control on, the bar visible and enabled, and key focus taken
             // by an earlier click. Keys with modifiers are ignored. A value set by a Scroll
@@ -1808,7 +1808,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool handled = false;
             if (modifiers == global::jjkrm.none)
             {
-                if (key == global::jjkrv.mttny)
+                if (key == global::CommonKey.mttny)
                 {
                     // Large step down, to no lower than Minimum.
                     double newValue = m_dValue - m_dLargeChange;
@@ -1818,7 +1818,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         newValue = m_dMaximum;
                     if (newValue > m_dValue)
                         newValue = m_dMinimum;
-                    if (global::jjkrh.mttkf(mtqcj, false))
+                    if (global::jjkrh.mttkf(m_chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1831,7 +1831,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     SetValueInternal(newValue);
                     handled = true;
                 }
-                else if (key == global::jjkrv.mttnz)
+                else if (key == global::CommonKey.mttnz)
                 {
                     // Large step up, to no higher than Maximum - LargeChange + 1.
                     double newValue = m_dValue + m_dLargeChange;
@@ -1843,7 +1843,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         newValue = m_dMaximum;
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::jjkrh.mttkf(mtqcj, false))
+                    if (global::jjkrh.mttkf(m_chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1856,7 +1856,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     SetValueInternal(newValue);
                     handled = true;
                 }
-                else if (key == global::jjkrv.mtrvs || key == global::jjkrv.mtsiu)
+                else if (key == global::CommonKey.mtrvs || key == global::CommonKey.mtsiu)
                 {
                     // Small step down; it is also capped at Maximum - LargeChange + 1.
                     double newValue = m_dValue - m_dSmallChange;
@@ -1868,7 +1868,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         newValue = m_dMinimum;
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::jjkrh.mttkf(mtqcj, false))
+                    if (global::jjkrh.mttkf(m_chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1881,7 +1881,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     SetValueInternal(newValue);
                     handled = true;
                 }
-                else if (key == global::jjkrv.mtsis || key == global::jjkrv.mtsit)
+                else if (key == global::CommonKey.mtsis || key == global::CommonKey.mtsit)
                 {
                     // Small step up, to no higher than Maximum - LargeChange + 1.
                     double newValue = m_dValue + m_dSmallChange;
@@ -1893,7 +1893,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         newValue = m_dMaximum;
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::jjkrh.mttkf(mtqcj, false))
+                    if (global::jjkrh.mttkf(m_chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1909,7 +1909,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // A notification is sent only when a key was handled.
             if (handled)
-                angla(this, this, 512, "");
+                ChildPropertyChanged(this, this, 512, "");
         }
 
         private void SetValueInternal(double value)
@@ -1922,40 +1922,40 @@ namespace ElvaRo.WPF.ChartingMVVM
                 value = m_dMaximum;
             m_dValue = value;
             SetCurrentValue(ValueProperty, m_dValue);
-            if (mtucu is LegendBoxBase)
+            if (m_owner is LegendBoxBase)
             {
                 if (m_dValue != value)
-                    global::jjkrh.mttkf(mtqcj, false);
+                    global::jjkrh.mttkf(m_chart, false);
             }
-            else if (m_dValue != value && global::jjkrh.mttkf(mtqcj, false))
-                mtqcj.mtvej(m_valueChangedHandler, new object[] { this, null });
+            else if (m_dValue != value && global::jjkrh.mttkf(m_chart, false))
+                m_chart.RaiseEvent(m_valueChangedHandler, new object[] { this, null });
         }
 
         #endregion
 
         #region Internal methods
 
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
             // |= evaluates every call, so each owned object is visited even after one has reported
             // a change.
-            bool changed = base.anglb(parent);
+            bool changed = base.SetSubNodeOwners(parent);
             if (m_backgroundFill != null)
-                changed |= m_backgroundFill.anglb(this);
+                changed |= m_backgroundFill.SetSubNodeOwners(this);
             if (m_border != null)
-                changed |= m_border.anglb(this);
+                changed |= m_border.SetSubNodeOwners(this);
             if (m_lineStyle != null)
-                changed |= m_lineStyle.anglb(this);
+                changed |= m_lineStyle.SetSubNodeOwners(this);
             if (m_offset != null)
-                changed |= m_offset.anglb(this);
+                changed |= m_offset.SetSubNodeOwners(this);
             if (m_scrollThumbOptions != null)
-                changed |= m_scrollThumbOptions.anglb(this);
+                changed |= m_scrollThumbOptions.SetSubNodeOwners(this);
             if (m_buttonOptions != null)
-                changed |= m_buttonOptions.anglb(this);
+                changed |= m_buttonOptions.SetSubNodeOwners(this);
             return changed;
         }
 
-        internal override void angla(object sender, object source, uint flags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object source, uint flags, string propertyName)
         {
             // Notifications from the border, button options, thumb options, focus line style and
             // offset get flag 512 added. All notifications go on with this bar as sender.
@@ -1965,7 +1965,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 sender == m_lineStyle ||
                 sender == m_offset)
                 flags |= 512;
-            base.angla(this, source, flags, propertyName);
+            base.ChildPropertyChanged(this, source, flags, propertyName);
         }
 
         #endregion

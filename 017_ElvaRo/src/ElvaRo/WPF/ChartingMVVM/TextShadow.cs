@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			cs.OnDropColorPropertyChanged_Raw(c);
 			// Every property change below ends with this same call after the cached fields are
 			// updated.
-			cs.mtvhe(0u, null);
+			cs.InvalidateChart(0u, null);
 		}
 
 		/// <summary>
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			cs.OnContrastColorPropertyChanged_Raw(c);
-			cs.mtvhe(0u, null);
+			cs.InvalidateChart(0u, null);
 		}
 
 		[NonSerialized]
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 			cs.m_style = s;
-			cs.mtvhe(0u, null);
+			cs.InvalidateChart(0u, null);
 		}
 
 		internal TextShadowStyle m_style = TextShadowStyle.DropShadow;
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			cs.OnDropOffsetPropertyChanged_Raw(p);
-			cs.mtvhe(0u, null);
+			cs.InvalidateChart(0u, null);
 		}
 
 		private void OnDropOffsetPropertyChanged_Raw(PointIntXY p)
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// CreateShadowTexts can read m_offset without a null check.
 			if (m_offset != null)
 			{
-				m_offset.anglb(this);
+				m_offset.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -339,41 +339,41 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Returns one shadow for DropShadow, eight for HighContrast and an empty array for any
 		/// other style; shadows copy every setting of the text except position and color.
 		/// </summary>
-		internal jjkoa[] CreateShadowTexts(jjkoa text)
+		internal BatchTextDrawItem[] CreateShadowTexts(BatchTextDrawItem text)
 		{
-			ElvaRo.WPF.ChartingMVVM.Titles.TitleBase title = text.mtsoc as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
-			jjkoa[] shadows;
+			ElvaRo.WPF.ChartingMVVM.Titles.TitleBase title = text.m_objectRelated as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
+			BatchTextDrawItem[] shadows;
 			if (m_style == TextShadowStyle.DropShadow)
 			{
-				shadows = new jjkoa[1];
-				shadows[0] = new jjkoa(text, title, text.mtsnq, new ElvaRo.RenderingDefinitions.PointFloat(text.mtsnv.X + m_offset.m_iX, text.mtsnv.Y + m_offset.m_iY), text.mtsaa, m_dropColorRD,
-									text.mtsnx, text.mtsny, text.mtsnz, ref text.mtsoa);
+				shadows = new BatchTextDrawItem[1];
+				shadows[0] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X + m_offset.m_iX, text.m_pnLocation.Y + m_offset.m_iY), text.m_font, m_dropColorRD,
+									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
 			}
 			else if (m_style == TextShadowStyle.HighContrast)
 			{
 				// The eight copies are shifted one pixel in each diagonal and axis direction,
 				// forming an outline around the glyphs in the contrast color.
-				shadows = new jjkoa[8];
-				shadows[0] = new jjkoa(text, title, text.mtsnq, new ElvaRo.RenderingDefinitions.PointFloat(text.mtsnv.X + 1, text.mtsnv.Y + 1), text.mtsaa, m_contrastColorRD,
-									text.mtsnx, text.mtsny, text.mtsnz, ref text.mtsoa);
-				shadows[1] = new jjkoa(text, title, text.mtsnq, new ElvaRo.RenderingDefinitions.PointFloat(text.mtsnv.X - 1, text.mtsnv.Y + 1), text.mtsaa, m_contrastColorRD,
-									text.mtsnx, text.mtsny, text.mtsnz, ref text.mtsoa);
-				shadows[2] = new jjkoa(text, title, text.mtsnq, new ElvaRo.RenderingDefinitions.PointFloat(text.mtsnv.X + 1, text.mtsnv.Y - 1), text.mtsaa, m_contrastColorRD,
-									text.mtsnx, text.mtsny, text.mtsnz, ref text.mtsoa);
-				shadows[3] = new jjkoa(text, title, text.mtsnq, new ElvaRo.RenderingDefinitions.PointFloat(text.mtsnv.X - 1, text.mtsnv.Y - 1), text.mtsaa, m_contrastColorRD,
-									text.mtsnx, text.mtsny, text.mtsnz, ref text.mtsoa);
-				shadows[4] = new jjkoa(text, title, text.mtsnq, new ElvaRo.RenderingDefinitions.PointFloat(text.mtsnv.X + 1, text.mtsnv.Y), text.mtsaa, m_contrastColorRD,
-									text.mtsnx, text.mtsny, text.mtsnz, ref text.mtsoa);
-				shadows[5] = new jjkoa(text, title, text.mtsnq, new ElvaRo.RenderingDefinitions.PointFloat(text.mtsnv.X - 1, text.mtsnv.Y), text.mtsaa, m_contrastColorRD,
-									text.mtsnx, text.mtsny, text.mtsnz, ref text.mtsoa);
-				shadows[6] = new jjkoa(text, title, text.mtsnq, new ElvaRo.RenderingDefinitions.PointFloat(text.mtsnv.X, text.mtsnv.Y + 1), text.mtsaa, m_contrastColorRD,
-									text.mtsnx, text.mtsny, text.mtsnz, ref text.mtsoa);
-				shadows[7] = new jjkoa(text, title, text.mtsnq, new ElvaRo.RenderingDefinitions.PointFloat(text.mtsnv.X, text.mtsnv.Y - 1), text.mtsaa, m_contrastColorRD,
-									text.mtsnx, text.mtsny, text.mtsnz, ref text.mtsoa);
+				shadows = new BatchTextDrawItem[8];
+				shadows[0] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X + 1, text.m_pnLocation.Y + 1), text.m_font, m_contrastColorRD,
+									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
+				shadows[1] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X - 1, text.m_pnLocation.Y + 1), text.m_font, m_contrastColorRD,
+									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
+				shadows[2] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X + 1, text.m_pnLocation.Y - 1), text.m_font, m_contrastColorRD,
+									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
+				shadows[3] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X - 1, text.m_pnLocation.Y - 1), text.m_font, m_contrastColorRD,
+									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
+				shadows[4] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X + 1, text.m_pnLocation.Y), text.m_font, m_contrastColorRD,
+									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
+				shadows[5] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X - 1, text.m_pnLocation.Y), text.m_font, m_contrastColorRD,
+									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
+				shadows[6] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X, text.m_pnLocation.Y + 1), text.m_font, m_contrastColorRD,
+									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
+				shadows[7] = new BatchTextDrawItem(text, title, text.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(text.m_pnLocation.X, text.m_pnLocation.Y - 1), text.m_font, m_contrastColorRD,
+									text.m_enumHorizontalAlign, text.m_enumVerticalAlign, text.m_dAngle, ref text.m_rectFTextMeasured);
 			}
 			else
 			{
-				shadows = new jjkoa[0];
+				shadows = new BatchTextDrawItem[0];
 			}
 			return shadows;
 		}
@@ -396,14 +396,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		#region ChartNode methods
 
-		internal override bool anglb(IChartNodeInt pcnOwner)
+		internal override bool SetSubNodeOwners(IChartNodeInt pcnOwner)
 		{
-			bool modified = base.anglb(pcnOwner);
+			bool modified = base.SetSubNodeOwners(pcnOwner);
 
 			if (m_offset != null)
 			{
 				// The offset is re-owned by this shadow whenever this node gets a new owner.
-				modified |= m_offset.anglb(this);
+				modified |= m_offset.SetSubNodeOwners(this);
 			}
 
 			return modified;

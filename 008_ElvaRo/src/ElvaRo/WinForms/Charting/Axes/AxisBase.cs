@@ -66,9 +66,11 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         [NonSerialized]
         internal double m_dLogMaximum = 10;
+        internal double nauxy { get { return m_dLogMaximum; } set { m_dLogMaximum = value; } }
 
         [NonSerialized]
         internal double m_dLogMinimum = 1;
+        internal double nauxz { get { return m_dLogMinimum; } set { m_dLogMinimum = value; } }
 
         /// <summary>
         /// Custom tick count at the last re-owning pass. SetSubNodeOwners re-owns ticks only when
@@ -109,6 +111,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         [NonSerialized]
         internal float m_fValueLabelMaxSize;
+        internal float nauyw { get { return m_fValueLabelMaxSize; } set { m_fValueLabelMaxSize = value; } }
 
         /// <summary>
         /// Range at the start of a zoom or pan, updated when a range change is accepted.
@@ -147,12 +150,14 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal CustomAxisTickCollection nauye { get { return m_listSortedCustomTicks; } set { m_listSortedCustomTicks = value; } }
 
         internal CustomAxisTickCollection m_listSortedCustomGrids = new CustomAxisTickCollection();
+        internal CustomAxisTickCollection nauyf { get { return m_listSortedCustomGrids; } set { m_listSortedCustomGrids = value; } }
 
         /// <summary>
         /// The custom ticks sorted by value. FormatAxisValue and GetCustomTickIndexBelowOrAt search
         /// it.
         /// </summary>
         internal CustomAxisTickCollection m_listSortedCustomAxisTicks = new CustomAxisTickCollection();
+        internal CustomAxisTickCollection nauyg { get { return m_listSortedCustomAxisTicks; } set { m_listSortedCustomAxisTicks = value; } }
 
         internal CustomAxisTickCollection m_listCustomAxisTicks;
 
@@ -187,6 +192,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal bool m_bLabelsVisible = true;
 
         internal ElvaRo.RenderingDefinitions.SharedFont m_labelsFont;
+        internal ElvaRo.RenderingDefinitions.SharedFont nauzl { get { return m_labelsFont; } set { m_labelsFont = value; } }
 
         internal bool m_bEndPointLabelsVisible;
 
@@ -1817,7 +1823,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             axis.m_labelsFont = axis.m_labelsFontRef.ToSharedFont();
             // Label extent is measured only while a chart with a measuring delegate exists. AxisY
             // uses its largest label height; other axes use the height of the test string.
-            if (axis.m_Chart.IsValidRef() && axis.m_Chart.m_measureString != null && axis.m_labelsFontRef != null)
+            if (axis.m_Chart.IsValidRef() && axis.m_Chart.lmtgt != null && axis.m_labelsFontRef != null)
             {
                 if (axis is AxisY)
                 {
@@ -1825,7 +1831,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else
                 {
-                    axis.m_iLabelsDimensionsOnAxis = (int)axis.m_Chart.m_measureString(csLabelsTestString, axis.m_labelsFont).Height;
+                    axis.m_iLabelsDimensionsOnAxis = (int)axis.m_Chart.lmtgt(csLabelsTestString, axis.m_labelsFont).Height;
                 }
             }
 
@@ -3183,6 +3189,11 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// and clamp 1e-50, 0 gives -50. With clamping off, Math.Log gives negative infinity for 0
         /// and NaN for negative values.
         /// </summary>
+        // The code joined from 016 invalidates through ChartNode.InvalidateChart(flags, param), which
+        // this flavour's ChartNode does not have; here it is the change notification it amounts to.
+        internal void InvalidateChart(uint flags, string param = null) { ExecPropertyChanged(this, this, flags, param); }
+        internal void InvalidateChart() { ExecPropertyChanged(this, this, 0u, null); }
+
         // The axes and series read the clamped logarithm as nnmeo and GetLogValue too.
         internal double nnmeo(double value) { return LogClamp(value); }
         internal double GetLogValue(double value) { return LogClamp(value); }

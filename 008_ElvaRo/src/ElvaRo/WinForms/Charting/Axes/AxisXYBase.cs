@@ -272,12 +272,15 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         [NonSerialized]
         internal bool m_bReverseTouchMinMax;
+        internal bool navcy { get { return m_bReverseTouchMinMax; } set { m_bReverseTouchMinMax = value; } }
 
         /// <summary>
         /// Screen areas of the axis, stored when the axis is drawn, for the mouse.
         /// </summary>
         [NonSerialized]
         internal RectangleRD m_rectAxisActiveArea;
+        internal RectangleRD nvkur { get { return m_rectAxisActiveArea; } set { m_rectAxisActiveArea = value; } }
+        internal RectangleRD navch { get { return m_rectAxisActiveArea; } set { m_rectAxisActiveArea = value; } }
 
         [NonSerialized]
         internal RectangleRD m_rectAxisLine;

@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 // With auto formatting on, labels are calculated only once a width has been
                 // measured (not negative) and the active format string is non-empty.
-                calcLabels &= this.nauyw >= 0;
+                calcLabels &= this.m_fValueLabelMaxSize >= 0;
 
                 calcLabels &= nnmeg() ? !String.IsNullOrEmpty(this.nauzd) : !String.IsNullOrEmpty(this.nauzc);
             }
@@ -571,14 +571,14 @@ namespace ElvaRo.WinForms.Charting.Axes
                 lastGapTextStyle == nauzl.Style &&
                 lastGapAxisValueType == m_valueType &&
                 lastGapMajorAxisAngle == m_dLabelsAngle &&
-                nauyw > 0)
+                m_fValueLabelMaxSize > 0)
             {
                 return (lastMaxXWidth, lastMaxMajorYHeight);
             }
 
             // A width of zero or less means the label layout is stale, so the cached label height
             // is reset too. CalculateStep will then remeasure it.
-            if (nauyw <= 0)
+            if (m_fValueLabelMaxSize <= 0)
                 nauxv = -1;
 
             // Without a chart, renderer or string measurer the gap cannot be measured, and a fixed
@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             // Labels and formats are rebuilt only when no auto format is selected or the width was
             // reset. Otherwise the current formats from the last layout are reused.
-            if (string.IsNullOrEmpty(strAutoFormat) || this.nauyw < 0)
+            if (string.IsNullOrEmpty(strAutoFormat) || this.m_fValueLabelMaxSize < 0)
             {
                 //Calculate needed text format:
                 this.strSelectedAutoFormat = null;
@@ -620,7 +620,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     strTimeFormat = m_strLabelsTimeFormat;
                 }
 
-                this.nauya = CalculateMajorLabels(ref nauyw, height, this.m_Chart.lmtgt);
+                this.nauya = CalculateMajorLabels(ref m_fValueLabelMaxSize, height, this.m_Chart.lmtgt);
                 this.natsc = true;
             }
 
@@ -870,9 +870,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             //logarithmic scale, calculated in linear space
             if (m_bReversed)
-                return graphSegmentTop + (float)((nnmeo(valueY) - nauxz) * (graphSegmentHeight - 1f) / (nauxy - nauxz));
+                return graphSegmentTop + (float)((nnmeo(valueY) - m_dLogMinimum) * (graphSegmentHeight - 1f) / (m_dLogMaximum - m_dLogMinimum));
 
-            return graphSegmentTop + graphSegmentHeight - 1f - (float)((nnmeo(valueY) - nauxz) * (graphSegmentHeight - 1f) / (nauxy - nauxz));
+            return graphSegmentTop + graphSegmentHeight - 1f - (float)((nnmeo(valueY) - m_dLogMinimum) * (graphSegmentHeight - 1f) / (m_dLogMaximum - m_dLogMinimum));
         }
 
         /// <summary> This method calculates coordinate positions needed. </summary>
@@ -908,12 +908,12 @@ namespace ElvaRo.WinForms.Charting.Axes
             else if (m_bReversed)
             {
                 for (int i = 0; i < axisValuesCount; ++i)
-                    coords[i] = (graphSegmentTop + (float)((nnmeo(axisValues[i]) - nauxz) * (graphSegmentHeight - 1f) / (nauxy - nauxz))) / dpifactor;
+                    coords[i] = (graphSegmentTop + (float)((nnmeo(axisValues[i]) - m_dLogMinimum) * (graphSegmentHeight - 1f) / (m_dLogMaximum - m_dLogMinimum))) / dpifactor;
             }
             else
             {
                 for (int i = 0; i < axisValuesCount; ++i)
-                    coords[i] = (graphSegmentTop + graphSegmentHeight - 1f - (float)((nnmeo(axisValues[i]) - nauxz) * (graphSegmentHeight - 1f) / (nauxy - nauxz))) / dpifactor;
+                    coords[i] = (graphSegmentTop + graphSegmentHeight - 1f - (float)((nnmeo(axisValues[i]) - m_dLogMinimum) * (graphSegmentHeight - 1f) / (m_dLogMaximum - m_dLogMinimum))) / dpifactor;
             }
 
             return coords;
@@ -975,7 +975,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return true;
             }
 
-            var stackInfo = _viewXY.natqy;
+            var stackInfo = _viewXY.m_drawRoundGsdi;
             if (stackInfo == null)
                 return false;
 
@@ -1631,7 +1631,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
                     if (marginPixels != 0 && 2f * marginPixels < height)
                     {
-                        PointInt target = new PointInt((this._viewXY.natrb.Left + this._viewXY.natrb.Left + this._viewXY.natrb.Width) / 2f, (float)MathRoutines.RoundToInt(topY + height / 2f));
+                        PointInt target = new PointInt((this._viewXY.m_drawRoundGraphRect.Left + this._viewXY.m_drawRoundGraphRect.Left + this._viewXY.m_drawRoundGraphRect.Width) / 2f, (float)MathRoutines.RoundToInt(topY + height / 2f));
                         double newMax = (height - 2f * marginPixels) / height;
                         _viewXY.nihqo(target, newMax, false, true, true, false);
                         _viewXY.ysdbk();
@@ -1838,7 +1838,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             lastGapGridStrPosition = 0;
             m_titleSize = -1;
             m_unitsSize = -1;
-            nauyw = -1;
+            m_fValueLabelMaxSize = -1;
             nauxv = -1;
             lastMaxMajorYHeight = -1;
             lastGapGridFont = -1;
@@ -1881,6 +1881,14 @@ namespace ElvaRo.WinForms.Charting.Axes
             return (float)Math.Floor(ValueToCoordPx(value) + 0.5);
         }
 
+        /// <summary>
+        /// Pixel (not DIP) conversions under the names that AxisBase and the code joined from 018
+        /// use (016 names them ValueToCoordNonDPI and CoordToValueNonDPI).
+        /// </summary>
+        internal float ValueToCoordNonDPI(double value) { return ValueToCoordPx(value); }
+        internal float anapc(double value) { return ValueToCoordPx(value); }
+        internal bool anfjc(float coord, out double value) { return CoordToValue(coord, out value); }
+
         /// <summary>The chart reads the pixel coordinate of a value as faozf.</summary>
         internal float faozf(double value) { return ValueToCoordPx(value); }
 
@@ -1888,7 +1896,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal float ValueToCoordPx(double value)
         {
             // Returns 0 when there is no view or stack information yet.
-            if (_viewXY == null || _viewXY.natqy == null)
+            if (_viewXY == null || _viewXY.m_drawRoundGsdi == null)
                 return 0;
 
             float graphSegmentTop;
@@ -1935,15 +1943,15 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return m_dMaximum + (graphSegmentTop + graphSegmentHeight - 1f - coordY) * -ratio;
             }
 
-            double linearMin = nauxz;
-            double linearMax = nauxy;
+            double linearMin = m_dLogMinimum;
+            double linearMax = m_dLogMaximum;
             double linearValue;
             if (!m_bReversed)
                 linearValue = linearMin + (linearMax - linearMin) * (graphSegmentTop + graphSegmentHeight - 1f - coordY) / (graphSegmentHeight - 1f);
             else
                 linearValue = (coordY - graphSegmentTop) * (linearMax - linearMin) / (graphSegmentHeight - 1d) + linearMin;
 
-            // The logarithmic result is interpolated in exponent space between nauxz and nauxy,
+            // The logarithmic result is interpolated in exponent space between m_dLogMinimum and m_dLogMaximum,
             // then raised to the log base.
             return Math.Pow(m_dLogBase, linearValue);
         }
@@ -1982,8 +1990,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else
             {
-                double linearMin = nauxz;
-                double linearMax = nauxy;
+                double linearMin = m_dLogMinimum;
+                double linearMax = m_dLogMaximum;
                 double linearValue;
                 if (!m_bReversed)
                 {
@@ -2041,7 +2049,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (nauya == null)
                 {
-                    nauya = CalculateMajorLabels(ref nauyw, segmentHeight, m_Chart.lmtgt);
+                    nauya = CalculateMajorLabels(ref m_fValueLabelMaxSize, segmentHeight, m_Chart.lmtgt);
                     natsc = true;
                 }
 
@@ -2065,7 +2073,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
 
                 if (labelsIncludedInGap)
-                    strGap = nauyw;
+                    strGap = m_fValueLabelMaxSize;
             }
 
             //Axis tick and tick size
@@ -2287,7 +2295,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             // Cached labels, format and a positive width are returned together, with the formats
             // they were built with, so the formats and values stay paired.
-            if (nauya != null && strSelectedAutoFormat != null && nauyw > 0)
+            if (nauya != null && strSelectedAutoFormat != null && m_fValueLabelMaxSize > 0)
             {
                 numberFormat = navcq;
                 timeFormat = navcr;
@@ -2381,14 +2389,14 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_bZoomingEnabled)
             {
                 hadfs();
-                float minimumCoord = ValueToCoordPx(navcv);
-                // Records which finger started nearer the pixel of navcv. UpdateTouchZoom later
+                float minimumCoord = ValueToCoordPx(m_dStoredMin);
+                // Records which finger started nearer the pixel of m_dStoredMin. UpdateTouchZoom later
                 // anchors the zoom on that finger.
                 navcy = Math.Abs(minimumCoord - point2.Y) < Math.Abs(minimumCoord - point1.Y);
                 // The values under both fingers are captured at the start. UpdateTouchZoom solves
                 // for the range that keeps the anchor value under its finger.
-                CoordToValue(point1.Y, out navcz);
-                CoordToValue(point2.Y, out navda);
+                CoordToValue(point1.Y, out m_dTouchV1);
+                CoordToValue(point2.Y, out m_dTouchV2);
             }
         }
 
@@ -2401,9 +2409,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // Linear zoom works on raw values; logarithmic zoom works on the exponents, so a
                 // pinch scales decades evenly rather than raw values.
                 if (m_scaleType == ScaleType.Linear)
-                    range = navcw - navcv;
+                    range = m_dStoredMax - m_dStoredMin;
                 else
-                    range = Math.Log(navcw, m_dLogBase) - Math.Log(navcv, m_dLogBase);
+                    range = Math.Log(m_dStoredMax, m_dLogBase) - Math.Log(m_dStoredMin, m_dLogBase);
 
                 // Both finger distances are clamped to at least one pixel. This keeps the range
                 // ratio finite when the fingers touch or start on the same row.
@@ -2441,9 +2449,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                         // The anchor is whichever finger navcy picked at the start. Its original
                         // value stays under its current pixel, so the content follows that finger.
                         if (navcy)
-                            nauyx = (top + ratio * navda - point2.Y) / ratio;
+                            m_dBeforeZoomMin = (top + ratio * m_dTouchV2 - point2.Y) / ratio;
                         else
-                            nauyx = (top + ratio * navcz - point1.Y) / ratio;
+                            m_dBeforeZoomMin = (top + ratio * m_dTouchV1 - point1.Y) / ratio;
                     }
                     else
                     {
@@ -2451,13 +2459,13 @@ namespace ElvaRo.WinForms.Charting.Axes
                         if (bottom == 0)
                             bottom = segmentTop + length;
                         if (navcy)
-                            nauyx = (point2.Y - bottom + ratio * navda) / ratio;
+                            m_dBeforeZoomMin = (point2.Y - bottom + ratio * m_dTouchV2) / ratio;
                         else
-                            nauyx = (point1.Y - bottom + ratio * navcz) / ratio;
+                            m_dBeforeZoomMin = (point1.Y - bottom + ratio * m_dTouchV1) / ratio;
                     }
                     // The maximum is always the solved minimum plus the new range. Only the anchor
                     // finger sets the position; the other finger only sets the scale.
-                    nauyy = nauyx + newRange;
+                    m_dBeforeZoomMax = m_dBeforeZoomMin + newRange;
                 }
                 else
                 {
@@ -2468,9 +2476,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                         if (top == 0)
                             top = segmentTop;
                         if (navcy)
-                            logMinimum = newRange * ((point2.Y - top - length * Math.Log(navda, m_dLogBase) / newRange) / -length);
+                            logMinimum = newRange * ((point2.Y - top - length * Math.Log(m_dTouchV2, m_dLogBase) / newRange) / -length);
                         else
-                            logMinimum = newRange * ((point1.Y - top - length * Math.Log(navcz, m_dLogBase) / newRange) / -length);
+                            logMinimum = newRange * ((point1.Y - top - length * Math.Log(m_dTouchV1, m_dLogBase) / newRange) / -length);
                     }
                     else
                     {
@@ -2478,23 +2486,23 @@ namespace ElvaRo.WinForms.Charting.Axes
                         if (bottom == 0)
                             bottom = segmentTop + length;
                         if (navcy)
-                            logMinimum = newRange * ((point2.Y - bottom + length * Math.Log(navda, m_dLogBase) / newRange) / length);
+                            logMinimum = newRange * ((point2.Y - bottom + length * Math.Log(m_dTouchV2, m_dLogBase) / newRange) / length);
                         else
-                            logMinimum = newRange * ((point1.Y - bottom + length * Math.Log(navcz, m_dLogBase) / newRange) / length);
+                            logMinimum = newRange * ((point1.Y - bottom + length * Math.Log(m_dTouchV1, m_dLogBase) / newRange) / length);
                     }
                     // Both ends are converted back from exponent space. The maximum is based on
-                    // nauxz, not on the solved minimum.
-                    nauyx = Math.Pow(m_dLogBase, logMinimum);
-                    nauyy = Math.Pow(m_dLogBase, nauxz + newRange);
+                    // m_dLogMinimum, not on the solved minimum.
+                    m_dBeforeZoomMin = Math.Pow(m_dLogBase, logMinimum);
+                    m_dBeforeZoomMax = Math.Pow(m_dLogBase, m_dLogMinimum + newRange);
                 }
 
                 // A collapsed or inverted result is widened by cdMinRange. If the sum still rounds
                 // to the minimum (large magnitudes), nnmdv gets a final chance to separate them.
-                if (nauyy <= nauyx)
-                    nauyy = nauyx + cdMinRange;
+                if (m_dBeforeZoomMax <= m_dBeforeZoomMin)
+                    m_dBeforeZoomMax = m_dBeforeZoomMin + cdMinRange;
 
-                if (nauyy == nauyx)
-                    AxisBase.nnmdv(ref nauyx, ref nauyy, true);
+                if (m_dBeforeZoomMax == m_dBeforeZoomMin)
+                    AxisBase.nnmdv(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
             }
         }
 

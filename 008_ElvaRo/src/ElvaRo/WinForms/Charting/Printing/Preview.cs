@@ -59,11 +59,11 @@ namespace ElvaRo.WinForms.Charting.Printing
         private System.Drawing.Printing.PageSettings pageSettings;
         private PrintDocument printDocument;
         private PageSetupDialog pageSetupDialog;
-        private ChartPrinter printer;
+        private PrintProvider printer;
 
         internal bool isDialog;
         private LightningChart chart;
-        private ChartPrintSettings settings;
+        private PrintSettingsStore settings;
 
         private void ApplyFillSettings()
         {
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Charting.Printing
             this.isDialog = isDialog;
             this.chart = lightningChart; //store the original chart
 
-            this.settings = new ChartPrintSettings();
+            this.settings = new PrintSettingsStore();
             //setup default options
             this.pageSettings = new System.Drawing.Printing.PageSettings();
             this.printDocument = new PrintDocument();
@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting.Printing
 
             // The printer object shares pageSettings, printDocument and settings with this form,
             // so changes made here are seen by it without copying.
-            this.printer = new ChartPrinter(
+            this.printer = new PrintProvider(
                 this,
                 this.printPreviewControl,
                 lightningChart,

@@ -3235,7 +3235,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           new PointFloat(x + width, y) },
             false, (float)m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
             (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natjm,
-            gtasd.nkutr, true, false);
+            ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
 
         }
 

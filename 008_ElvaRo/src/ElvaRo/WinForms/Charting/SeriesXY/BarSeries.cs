@@ -71,6 +71,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized]
         internal BarSeriesDrawHelper m_drawHelper;
 
+        /// <summary>The chart's name for m_drawHelper (the bars of the last drawing).</summary>
+        internal BarSeriesDrawHelper nauan { get { return m_drawHelper; } }
+
         internal Fill m_fillLegendIcon;
 
         internal bool m_bValuesCreatedByDesignerRandomizer = false;

@@ -2043,7 +2043,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         new PointFloat(x, y),
                         new PointFloat(x + width, y)
-                    }, false, (float)m_dLineWidth, LinePattern.Solid, LineAntialias.Normal, natja.ToArgb(), gtasd.nkutr, true, false);
+                    }, false, (float)m_dLineWidth, LinePattern.Solid, LineAntialias.Normal, natja.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
                 }
                 RectangleRD clientRD = LightningChart.ibiqr(legendBox, false);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
@@ -2066,7 +2066,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 lineStyle.Pattern = LinePattern.Solid;
                 lineStyle.Color = (System.Drawing.Color)natja;
                 lineStyle.AntiAliasing = LineAntialias.Normal;
-                lineStyle.natjn = gtasd.nkutr;
+                lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
                 DrawDataGdi line = graphics.dyclx(width, new PointFloat[2]
                 {
                     new PointFloat(x, y),

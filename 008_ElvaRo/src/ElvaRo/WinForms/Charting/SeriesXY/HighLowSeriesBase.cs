@@ -9,6 +9,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WPF.BindableCharting;
+using SegmentPathGroup = global::gtayy;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
@@ -114,6 +115,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal List<SegmentPathGroup> m_auxSegments2 = new List<SegmentPathGroup>();
         [NonSerialized]
         internal List<DrawData> m_auxSegments2Clipped = new List<DrawData>();
+        // The chart builds these groups under other names (016's copy: m_ddLineListLow0/High0,
+        // m_ddAreaList0, m_ddAreaList0Reversed, m_ddPointsListLow0/High0).
+        internal List<SegmentPathGroup> naudz { get { return m_lowLineSegments; } }
+        internal List<SegmentPathGroup> naueb { get { return m_highLineSegments; } }
+        internal List<SegmentPathGroup> naued { get { return m_fillSegments; } }
+        internal List<SegmentPathGroup> nauef { get { return m_fillReverseSegments; } }
+        internal List<SegmentPathGroup> nauel { get { return m_lowPointSegments; } }
+        internal List<SegmentPathGroup> nauen { get { return m_highPointSegments; } }
         /// <summary>The chart whose engine draws and hit-tests the paths (m_Chart).</summary>
         internal LightningChart m_ptrRefToOldOrOwnerGraphics { get { return m_Chart; } }
         [NonSerialized]
@@ -2428,8 +2437,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						// The line style is changed temporarily, capped at 2 px width with the
 						// shape forced, to draw the icon. It is restored afterwards, so the series
 						// line keeps its settings.
-						gtasd shapeBackup = m_lineStyleLow.m_renderShape;
-						m_lineStyleLow.m_renderShape = gtasd.nkutr;
+						ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = m_lineStyleLow.m_renderShape;
+						m_lineStyleLow.m_renderShape = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 
 						float widthBackup = (float)m_lineStyleLow.m_dWidth;
 						if (widthBackup > 2)
@@ -2462,11 +2471,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					if (D2DPath_highLineSegm_AlignedForLegend == null || bAllowUpdateDrawData)
 					{
-						gtasd shapeBackup = m_lineStyle.m_renderShape;
+						ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = m_lineStyle.m_renderShape;
 						float widthBackup = (float)m_lineStyle.m_dWidth;
 						if (2 < widthBackup)
 							m_lineStyle.m_dWidth = 2;
-						m_lineStyle.m_renderShape = gtasd.nkutr;
+						m_lineStyle.m_renderShape = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 
 						DrawData.Dispose(D2DPath_highLineSegm_AlignedForLegend);
 						D2DPath_highLineSegm_AlignedForLegend = rd.MakeLineDrawData(new PointFloat[]
@@ -2676,8 +2685,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				if (this.m_bLineVisibleLow && this is HighLowSeries)
 				{
-					gtasd shapeBackup = m_lineStyleLow.m_renderShape;
-					m_lineStyleLow.m_renderShape = gtasd.nkutr;
+					ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = m_lineStyleLow.m_renderShape;
+					m_lineStyleLow.m_renderShape = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 
 					float widthBackup = (float)m_lineStyleLow.m_dWidth;
 					if (2 < widthBackup)
@@ -2698,12 +2707,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				if (this.m_bLineVisible)
 				{
-					gtasd shapeBackup = this.m_lineStyle.m_renderShape;
+					ElvaRo.Common.InternalEnums.LineJointMitering shapeBackup = this.m_lineStyle.m_renderShape;
 					float widthBackup = (float)m_lineStyle.m_dWidth;
 					if (widthBackup > 2)
 						m_lineStyle.m_dWidth = 2;
 
-					m_lineStyle.m_renderShape = gtasd.nkutr;
+					m_lineStyle.m_renderShape = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 					ExportPathItem item = exporter.CreatePolyline(new PointFloat[]{
 							new PointFloat(x1, yUpper),
 							new PointFloat(x2, yTop),

@@ -1728,8 +1728,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					if (nauhk == null || lbbParent.natko)
 					{
 						global::ElvaRo.RenderingEngine.DrawData.Dispose(nauhk);
-						gtasd zod3 = m_lineStyle.natjn;
-						m_lineStyle.natjn = gtasd.nkutr;
+						ElvaRo.Common.InternalEnums.LineJointMitering zod3 = m_lineStyle.natjn;
+						m_lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 						float lineS = (float)m_lineStyle.m_dWidth;
 						// The legend border is capped at two pixels wide, and the style is
 						// restored after the cached item is built.
@@ -1776,8 +1776,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				if (m_bBorderVisible)
 				{
-					gtasd zod3 = m_lineStyle.natjn;
-					m_lineStyle.natjn = gtasd.nkutr;
+					ElvaRo.Common.InternalEnums.LineJointMitering zod3 = m_lineStyle.natjn;
+					m_lineStyle.natjn = ElvaRo.Common.InternalEnums.LineJointMitering.Mitered;
 					float lineS = (float)m_lineStyle.m_dWidth;
 					if (lineS > 2f)
 					{ m_lineStyle.m_dWidth = 2.0; }

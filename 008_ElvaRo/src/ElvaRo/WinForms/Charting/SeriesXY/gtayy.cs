@@ -3,9 +3,10 @@
 // name it so in the global namespace. Written from its callers: PolygonSeries.cs (one per axis
 // state, found again by jdtso, filled by jdtsm, cleared by jdtsl, hit-tested by jdtsp),
 // LightningChart.10.cs (draws paodn[0] of a line collection's group), and the same class under the
-// names VariableBufferGroup (LineCollection.cs: mtsnh, mtwti) and SpatialIndex
-// (PointLineSeriesBase.cs: IsFor, HitTest), whose callers point here. Disposing it frees the draw
-// data.
+// names VariableBufferGroup (LineCollection.cs: mtsnh, mtwti), SpatialIndex (PointLineSeriesBase.cs:
+// IsFor, HitTest) and SegmentPathGroup (HighLowSeriesBase.cs: one per X-axis area, Paths,
+// IsForSegment, IsPointNear, IsPathNear for triangles with a tolerance), whose callers point here
+// (016's copy of the chart calls it PagedDrawData). Disposing it frees the draw data.
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingEngine;
@@ -54,6 +55,38 @@ internal class gtayy : IDisposable
 		for (int i = 0; i < paodn.Count; i++)
 		{
 			if (paodn[i] != null && rd.IsMouseOverDrawData(paodn[i], x, y))
+				return true;
+		}
+		return false;
+	}
+
+	/// <summary>HighLowSeriesBase's name for the draw data.</summary>
+	internal List<DrawData> Paths
+	{
+		get { return paodn; }
+	}
+
+	/// <summary>HighLowSeriesBase's name for jdtso.</summary>
+	internal bool IsForSegment(object axisStateKey)
+	{
+		return jdtso(axisStateKey);
+	}
+
+	/// <summary>HighLowSeriesBase's name for jdtsp.</summary>
+	internal bool IsPointNear(int x, int y, IRenderingEngine rd)
+	{
+		return jdtsp(x, y, rd);
+	}
+
+	/// <summary>Tests the point against the triangles of each draw data; hitIndex is the triangle hit.</summary>
+	internal bool IsPathNear(int x, int y, IRenderingEngine rd, float tolerance, out int hitIndex)
+	{
+		hitIndex = -1;
+		if (rd == null)
+			return false;
+		for (int i = 0; i < paodn.Count; i++)
+		{
+			if (paodn[i] != null && rd.IsMouseOverTriangleDrawData(paodn[i], x, y, tolerance, out hitIndex))
 				return true;
 		}
 		return false;

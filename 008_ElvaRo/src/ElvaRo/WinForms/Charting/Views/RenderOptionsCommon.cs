@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
                 // QLAA is only pushed to a version 11 device, and only when the active view is 2D;
                 // a 3D view uses the 3D setting instead.
-                if (this.m_Chart.m_activeView is View2D && this.m_Chart.m_rd != null && this.m_Chart.m_rd.GetDeviceVersion() == 11)
+                if (this.m_Chart.lmtbt is View2D && this.m_Chart.m_rd != null && this.m_Chart.m_rd.GetDeviceVersion() == 11)
                 {
                     (this.m_Chart.m_rd as RendererDX11).QLAA = this.m_LineAAType2D == LineAntiAliasingType.QLAA;
                     // ResumeRendering is called here with no matching pause in this method.
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     this.m_bRenderOptionsAlreadySetToDevice = false;
                     return;
                 }
-                if (!(this.m_Chart.m_activeView is View2D) && this.m_Chart.m_rd != null && this.m_Chart.m_rd.GetDeviceVersion() == 11)
+                if (!(this.m_Chart.lmtbt is View2D) && this.m_Chart.m_rd != null && this.m_Chart.m_rd.GetDeviceVersion() == 11)
                 {
                     (this.m_Chart.m_rd as RendererDX11).QLAA = this.m_LineAAType3D == LineAntiAliasingType.QLAA;
                     this.m_Chart.ResumeRendering();

@@ -2,6 +2,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 {
     using ElvaRo.RenderingDefinitions;
     using ElvaRo.WPF.Charting;
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     using ElvaRo.WPF.Charting.Axes;
     using ElvaRo.WPF.Charting.Views.View3D;
     using SharpDX;
@@ -194,8 +195,8 @@ namespace ElvaRo.WPF.Charting.Annotations
                     return;
 
                 // Get prev 3d screen coords of target
-                float prevX = (float)xAxis.ValueToPixel(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
-                float prevY = (float)yAxis.ValueToPixel(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
+                float prevX = (float)xAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
+                float prevY = (float)yAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
                 float prevZ = (float)zAxis.ValueToPixel(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
 
                 Vector3 prevScreenPos = new Vector3(prevX, prevY, prevZ);
@@ -230,8 +231,8 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // axis values stay unchanged for this move.
                 if (m_planeTarget.Intersects(ref camView, out crosshairHit))
                 {
-                    m_pnTargetAxisValues.m_dX = xAxis.PixelToValue(crosshairHit.X, view.m_dimensions.m_dWidth);
-                    m_pnTargetAxisValues.m_dY = yAxis.PixelToValue(crosshairHit.Y, view.m_dimensions.m_dHeight);
+                    m_pnTargetAxisValues.m_dX = xAxis.CoordinateToValue(crosshairHit.X, view.m_dimensions.m_dWidth);
+                    m_pnTargetAxisValues.m_dY = yAxis.CoordinateToValue(crosshairHit.Y, view.m_dimensions.m_dHeight);
                     m_pnTargetAxisValues.m_dZ = zAxis.PixelToValue(crosshairHit.Z, view.m_dimensions.m_dDepth);
                 }
             }
@@ -282,8 +283,8 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return;
 
             // Get prev 3d screen coords of target
-            float prevX = (float)xAxis.ValueToPixel(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
-            float prevY = (float)yAxis.ValueToPixel(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
+            float prevX = (float)xAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
+            float prevY = (float)yAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
             float prevZ = (float)zAxis.ValueToPixel(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
 
             // Ray from camera to the point in the view frustum [to do this, set view rect first]
@@ -299,8 +300,8 @@ namespace ElvaRo.WPF.Charting.Annotations
             float worldMoveZ = (float)(m_vTargetRayDirection.Z * this.m_dWheelState);
 
             // Compute final value in axis values
-            m_pnTargetAxisValues.m_dX = xAxis.PixelToValue(prevX + worldMoveX, view.m_dimensions.m_dWidth);
-            m_pnTargetAxisValues.m_dY = yAxis.PixelToValue(prevY + worldMoveY, view.m_dimensions.m_dHeight);
+            m_pnTargetAxisValues.m_dX = xAxis.CoordinateToValue(prevX + worldMoveX, view.m_dimensions.m_dWidth);
+            m_pnTargetAxisValues.m_dY = yAxis.CoordinateToValue(prevY + worldMoveY, view.m_dimensions.m_dHeight);
             m_pnTargetAxisValues.m_dZ = zAxis.PixelToValue(prevZ + worldMoveZ, view.m_dimensions.m_dDepth);
 
             // Request render
@@ -333,15 +334,15 @@ namespace ElvaRo.WPF.Charting.Annotations
             View3D view = this.m_Parent as View3D;
 
             // Get prev 3d screen coords of target
-            float prevX = (float)xAxis.ValueToPixel(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
-            float prevY = (float)yAxis.ValueToPixel(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
+            float prevX = (float)xAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
+            float prevY = (float)yAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
             float prevZ = (float)zAxis.ValueToPixel(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
 
-            float limitXMin = (float)xAxis.ValueToPixel(xAxis.m_dMinimum, view.m_dimensions.m_dWidth);
-            float limitXMax = (float)xAxis.ValueToPixel(xAxis.m_dMaximum, view.m_dimensions.m_dWidth);
-            float limitYMin = (float)yAxis.ValueToPixel(yAxis.m_dMinimum, view.m_dimensions.m_dHeight);
-            float limitYMax = (float)yAxis.ValueToPixel(yAxis.m_dMaximum, view.m_dimensions.m_dHeight);
-            float limitZMin = (float)zAxis.ValueToPixel(zAxis.m_dMinimum, view.m_dimensions.m_dDepth);
+            float limitXMin = (float)xAxis.ValueToCoordinate(xAxis.m_dMinimum, view.m_dimensions.m_dWidth);
+            float limitXMax = (float)xAxis.ValueToCoordinate(xAxis.m_dMaximum, view.m_dimensions.m_dWidth);
+            float limitYMin = (float)yAxis.ValueToCoordinate(yAxis.m_dMinimum, view.m_dimensions.m_dHeight);
+            float limitYMax = (float)yAxis.ValueToCoordinate(yAxis.m_dMaximum, view.m_dimensions.m_dHeight);
+            float limitZMin = (float)zAxis.ValueToCoordinate(zAxis.m_dMinimum, view.m_dimensions.m_dDepth);
             float limitZMax = (float)zAxis.ValueToPixel(zAxis.m_dMaximum, view.m_dimensions.m_dDepth);
 
             // 3 lines on target pos
@@ -381,8 +382,8 @@ namespace ElvaRo.WPF.Charting.Annotations
                 View3D view = this.m_Parent as View3D;
 
                 // Get prev 3d screen coords of target
-                float prevX = (float)xAxis.ValueToPixel(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
-                float prevY = (float)yAxis.ValueToPixel(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
+                float prevX = (float)xAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
+                float prevY = (float)yAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
                 float prevZ = (float)zAxis.ValueToPixel(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
 
                 Vector2 screenCoords = view.Project_ModelSpace_To_ScreenSpace(new Vector3(prevX, prevY, prevZ), false);
@@ -418,8 +419,8 @@ namespace ElvaRo.WPF.Charting.Annotations
                 {
                     View3DBase view = this.m_Parent as View3DBase;
 
-                    float x1 = (float)xAxis.ValueToPixel(this.m_locationAxisValues.X, view.m_dimensions.m_dWidth);
-                    float y1 = (float)yAxis.ValueToPixel(this.m_locationAxisValues.Y, view.m_dimensions.m_dHeight);
+                    float x1 = (float)xAxis.ValueToCoordinate(this.m_locationAxisValues.X, view.m_dimensions.m_dWidth);
+                    float y1 = (float)yAxis.ValueToCoordinate(this.m_locationAxisValues.Y, view.m_dimensions.m_dHeight);
                     float z1 = (float)zAxis.ValueToPixel(this.m_locationAxisValues.Z, view.m_dimensions.m_dDepth);
 
                     Vector2 screenCoords = view.Project_ModelSpace_To_ScreenSpace(new Vector3(x1, y1, z1), false);

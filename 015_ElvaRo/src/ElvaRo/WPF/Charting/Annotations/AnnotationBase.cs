@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             // The border fill is built without an owner node and is not published through a
             // dependency property, so it holds default white solid styling that users cannot set.
             m_fillBorder = new Fill((IChartNode)null);
-            ChartTools.SetColorRD(ref m_fillBorder.m_color, ColorRD.White, ref m_fillBorder.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_fillBorder.m_color, ColorRD.White, ref m_fillBorder.m_colorUI);
             m_fillBorder.m_enumStyle = RectFillStyle.ColorOnly;
             m_fillBorder.m_enumGradientFillType = GradientFill.Solid;
             this.CreateLocationRelativeOffset();
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             m_lineStyleBorder = new LineStyle(this);
 
-            ChartTools.SetColorRD(ref m_lineStyleBorder.m_color, DefaultColors.AnnotationBorder.ToColorRD(), ref m_lineStyleBorder.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleBorder.m_color, DefaultColors.AnnotationBorder.ToColorRD(), ref m_lineStyleBorder.m_colorUI);
             m_lineStyleBorder.m_dWidth = 2.0;
             m_lineStyleBorder.m_enumAntiAliasing = LineAntialias.Normal.ToChartType();
             m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleBorder.m_colorUI);
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 m_lsFillBorder.Dispose();
 
             m_lsFillBorder = new LineStyle();
-            ChartTools.SetColorRD(ref m_lsFillBorder.m_color, ColorRD.White, ref m_lsFillBorder.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lsFillBorder.m_color, ColorRD.White, ref m_lsFillBorder.m_colorUI);
             m_lsFillBorder.m_dWidth = 1.0;
         }
 
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             m_lineStyleArrow = new LineStyle(this);
 
-            ChartTools.SetColorRD(ref m_lineStyleArrow.m_color, DefaultColors.AnnotationArrow.ToColorRD(), ref m_lineStyleArrow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleArrow.m_color, DefaultColors.AnnotationArrow.ToColorRD(), ref m_lineStyleArrow.m_colorUI);
             m_lineStyleArrow.m_dWidth = 3.0;
             m_lineStyleArrow.m_enumAntiAliasing = LineAntialias.Normal.ToChartType();
             m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleArrow.m_colorUI);

@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.Charting.Axes
         internal double CoordinateToValue(double coord, double axisLength)
         {
         	double dInterval = 0;
-        	if (m_scaleType == AxisScaleType.Linear)
+        	if (m_scaleType == ScaleType.Linear)
         	{
                 double dRange = m_dMaximum - m_dMinimum;
                 // A zero axis length leaves the interval at 0, so every coordinate maps to the
@@ -842,8 +842,8 @@ namespace ElvaRo.WPF.Charting.Axes
 
         private double LogCoordinateToValue(double coord, double axisLength)
         {
-            double dMin = rbqde(m_dMinimum);
-            double dRange = rbqau - rbqav;
+            double dMin = LogClamp(m_dMinimum);
+            double dRange = m_dLogMaximum - m_dLogMinimum;
             if (m_bReversed == true)
             {
                 // Inverse of LogValueToCoordinate: the coordinate's fraction of the length is
@@ -867,7 +867,7 @@ namespace ElvaRo.WPF.Charting.Axes
         internal float ValueToCoordinate(double value, double axisLength)
         {
             double interval = 0;
-            if (m_scaleType == AxisScaleType.Linear)
+            if (m_scaleType == ScaleType.Linear)
             {
                 // If min equals max the interval stays 0, and every value maps to the start end of
                 // the axis.
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
 
             // Do conversion.
-            if (m_scaleType == AxisScaleType.Linear)
+            if (m_scaleType == ScaleType.Linear)
             {
                 //Find interval.
                 double interval = 0;
@@ -965,7 +965,7 @@ namespace ElvaRo.WPF.Charting.Axes
             clScale.m_aafValue = coords;
 
             // Do conversion.
-            if (m_scaleType == AxisScaleType.Linear)
+            if (m_scaleType == ScaleType.Linear)
             {
                 //Find interval.
                 clScale.m_dInterval = 0;
@@ -1029,11 +1029,11 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 // The log value is placed linearly between the log bounds. Example, base 10, log
                 // bounds 0..2, length 100: value 10 gives -50 + 1 * 50 = 0.
-                fCoord = (float)((axisLength / 2f) - (rbqde(value) - rbqav) * axisLength / (rbqau - rbqav));
+                fCoord = (float)((axisLength / 2f) - (LogClamp(value) - m_dLogMinimum) * axisLength / (m_dLogMaximum - m_dLogMinimum));
             }
             else
             {
-                fCoord = (float)(-(axisLength / 2f) + (rbqde(value) - rbqav) * axisLength / (rbqau - rbqav));
+                fCoord = (float)(-(axisLength / 2f) + (LogClamp(value) - m_dLogMinimum) * axisLength / (m_dLogMaximum - m_dLogMinimum));
             }
 
             return fCoord;
@@ -1293,7 +1293,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			//Remember old states to check later if re-painting the control is needed.
 			Axis3DBase.AxisHitArea eInteractionModeXOld = this.m_eInteractionModeX;
 			Axis3DBase.AxisDragMode eInteractionModeX2Old = this.m_eInteractionModeX2;
-			var eInteractionStateOld = this.rbkpi;
+			var eInteractionStateOld = this.m_interactionState;
 
 			base.rbrjg(args, eventType, tawar.rbhvq, true, false, false);
 			
@@ -1319,8 +1319,8 @@ namespace ElvaRo.WPF.Charting.Axes
 					this.m_iMouseDownY = this.m_iMouseY;
 					this.m_dMouseDownMin = this.m_dMinimum;
 					this.m_dMouseDownMax = this.m_dMaximum;
-					this.m_dMouseDownLogMin = this.rbqav;
-					this.m_dMouseDownLogMax = this.rbqau;
+					this.m_dMouseDownLogMin = this.m_dLogMinimum;
+					this.m_dMouseDownLogMax = this.m_dLogMaximum;
 
 					// Returning right after the press leaves the state handling below for the next
 					// event, when the drag mode is already set.
@@ -1337,8 +1337,8 @@ namespace ElvaRo.WPF.Charting.Axes
 					this.m_iMouseDownY = this.m_iMouseY;
 					this.m_dMouseDownMin = this.m_dMinimum;
 					this.m_dMouseDownMax = this.m_dMaximum;
-					this.m_dMouseDownLogMin = this.rbqav;
-					this.m_dMouseDownLogMax = this.rbqau;
+					this.m_dMouseDownLogMin = this.m_dLogMinimum;
+					this.m_dMouseDownLogMax = this.m_dLogMaximum;
 
 					return true;
 				}
@@ -1348,9 +1348,9 @@ namespace ElvaRo.WPF.Charting.Axes
 			bool bScaledOverNib = false;
             if (this.m_eInteractionModeX2 == Axis3DBase.AxisDragMode.ScaleMinimum)
             {
-				this.rbkpi = InteractionState.Drag;
+				this.m_interactionState = InteractionState.Drag;
 
-                if (this.m_scaleType == AxisScaleType.Linear)
+                if (this.m_scaleType == ScaleType.Linear)
                 {
                     // Update axis minimum.
                     double dMouseMin;
@@ -1421,9 +1421,9 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else if (this.m_eInteractionModeX2 == Axis3DBase.AxisDragMode.ScaleMaximum)
             {
-				this.rbkpi = InteractionState.Drag;
+				this.m_interactionState = InteractionState.Drag;
 
-                if (this.m_scaleType == AxisScaleType.Linear)
+                if (this.m_scaleType == ScaleType.Linear)
                 {
                     // Update axis maximum.
                     double dMouseMin;
@@ -1482,9 +1482,9 @@ namespace ElvaRo.WPF.Charting.Axes
 			// Update axis interaction mode.
             bScaledOverNib = (this.m_eInteractionModeX2 == Axis3DBase.AxisDragMode.ScaleMinimum || this.m_eInteractionModeX2 == Axis3DBase.AxisDragMode.ScaleMaximum || this.m_eInteractionModeX == Axis3DBase.AxisHitArea.GreaterNib || this.m_eInteractionModeX == Axis3DBase.AxisHitArea.LesserNib);
 			// The state is not changed while dragging.
-			if (bScaledOverNib && this.rbkpi != InteractionState.Drag) //Do not change state while dragging.
+			if (bScaledOverNib && this.m_interactionState != InteractionState.Drag) //Do not change state while dragging.
 			{
-				this.rbkpi = InteractionState.IdleOver; //over the scale nib.
+				this.m_interactionState = InteractionState.IdleOver; //over the scale nib.
 			}
 
 			// Handle scrolling
@@ -1498,15 +1498,15 @@ namespace ElvaRo.WPF.Charting.Axes
 					this.m_iMouseDownY = this.m_iMouseY;
 					this.m_dMouseDownMin = this.m_dMinimum;
 					this.m_dMouseDownMax = this.m_dMaximum;
-					this.m_dMouseDownLogMin = this.rbqav;
-					this.m_dMouseDownLogMax = this.rbqau;
+					this.m_dMouseDownLogMin = this.m_dLogMinimum;
+					this.m_dMouseDownLogMax = this.m_dLogMaximum;
 
 					return true;
                 }
             }
             if (this.m_eInteractionModeX2 == Axis3DBase.AxisDragMode.Scroll && eventType == UserInteractiveDeviceEventType.Moved)
             {
-				this.rbkpi = InteractionState.Drag;
+				this.m_interactionState = InteractionState.Drag;
 
                 // Update axis minimum and maximum.
                 double dMouseMin;
@@ -1519,7 +1519,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
 				bool bClampError = false;
 
-				if (this.m_scaleType == AxisScaleType.Linear)
+				if (this.m_scaleType == ScaleType.Linear)
 				{
 					if (this.GetMouseDragValues(ref ray, view, out dMouseMin, out dMouseMax))
 					{
@@ -1611,21 +1611,21 @@ namespace ElvaRo.WPF.Charting.Axes
 				this.m_eInteractionModeX2 = Axis3DBase.AxisDragMode.None;
 				if (this.m_eInteractionModeX != Axis3DBase.AxisHitArea.None)
 				{
-					this.rbkpi = InteractionState.IdleOver;
+					this.m_interactionState = InteractionState.IdleOver;
 				}
 				else
 				{
-					this.rbkpi = InteractionState.Idle;
+					this.m_interactionState = InteractionState.Idle;
 				}
 			}
 
 			if (eventType == UserInteractiveDeviceEventType.ButtonUp)
 			{
 				this.m_eInteractionModeX2 = Axis3DBase.AxisDragMode.None;
-				if (this.rbkpi != InteractionState.Idle)
+				if (this.m_interactionState != InteractionState.Idle)
 				{
 					// Release marks the draw data for rebuilding so the final range is drawn.
-					this.rbkpi = InteractionState.Release;
+					this.m_interactionState = InteractionState.Release;
                     this.m_recreateGraphicsDeviceIndepentDrawData = true;
 				}
 			}
@@ -1633,23 +1633,23 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				if (this.m_eInteractionModeX != Axis3DBase.AxisHitArea.None)
 				{
-					this.rbkpi = InteractionState.Selected;
+					this.m_interactionState = InteractionState.Selected;
 				}
 			}
 			else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
 			{
 				if (this.m_eInteractionModeX != Axis3DBase.AxisHitArea.None)
 				{
-					this.rbkpi = InteractionState.Open;
+					this.m_interactionState = InteractionState.Open;
 				}
 			}
 
 			// Return true if repaint needed
-			this.rbkpk = (eInteractionModeXOld != this.m_eInteractionModeX || eInteractionModeX2Old != this.m_eInteractionModeX2 || !(eInteractionStateOld == this.rbkpi));
+			this.m_bCurrentStateChanged = (eInteractionModeXOld != this.m_eInteractionModeX || eInteractionModeX2Old != this.m_eInteractionModeX2 || !(eInteractionStateOld == this.m_interactionState));
 
-            this.m_recreateGraphicsDeviceIndepentDrawData = this.rbkpk;
+            this.m_recreateGraphicsDeviceIndepentDrawData = this.m_bCurrentStateChanged;
 
-			if (this.rbkpk == true || !(rbkpi == rbkpj))
+			if (this.m_bCurrentStateChanged == true || !(m_interactionState == m_enumPrevState))
 			{
 				return true;
 			}
@@ -1684,8 +1684,8 @@ namespace ElvaRo.WPF.Charting.Axes
 
             dMax = m_dMaximum;
             dMin = m_dMinimum;
-            dLogRange = rbqau;
-			dLogMin = rbqav;
+            dLogRange = m_dLogMaximum;
+			dLogMin = m_dLogMinimum;
 
 			// The mouse-down range and log bounds are put back for a moment so the conversions
 			// below use the scale as it was at mouse down. Without this, each move event would
@@ -1693,8 +1693,8 @@ namespace ElvaRo.WPF.Charting.Axes
 			// before returning.
 			m_dMinimum = m_dMouseDownMin;
             m_dMaximum = m_dMouseDownMax;
-			rbqav = m_dMouseDownLogMin;
-			rbqau = m_dMouseDownLogMax;
+			m_dLogMinimum = m_dMouseDownLogMin;
+			m_dLogMaximum = m_dMouseDownLogMax;
 
 			if (this is AxisX3D)
             {
@@ -1750,8 +1750,8 @@ namespace ElvaRo.WPF.Charting.Axes
 			double ret=this.CoordinateToValue(fMouseDownToReferencePixels, dSize);
 			m_dMinimum=dMin;
 			m_dMaximum=dMax;
-			rbqau=dLogRange;
-			rbqav=dLogMin;
+			m_dLogMaximum=dLogRange;
+			m_dLogMinimum=dLogMin;
 			return ret;
 		}
 
@@ -1861,7 +1861,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         public override void SetProperCursor()
         {
-            if (this.rbkpi == InteractionState.Selecting)
+            if (this.m_interactionState == InteractionState.Selecting)
             {
                 if (this.m_bAllowMouseScaling)
                 {
@@ -1882,7 +1882,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 return;
             }
 
-            if (this.rbkpi == InteractionState.IdleOver)
+            if (this.m_interactionState == InteractionState.IdleOver)
             {
                 if (this.m_bAllowMouseScaling)
                 {
@@ -1903,7 +1903,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 return;
             }
 
-            if (this.rbkpi == InteractionState.Release || this.rbkpi == InteractionState.Drag || this.rbkpi == InteractionState.Selected)
+            if (this.m_interactionState == InteractionState.Release || this.m_interactionState == InteractionState.Drag || this.m_interactionState == InteractionState.Selected)
             {
                 this.SetChartCursor(MouseCursors.Scroll3D);
                 return;
@@ -2038,7 +2038,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				return rbqaw;
 			}
 
-			if (this.m_scaleType == AxisScaleType.Linear)
+			if (this.m_scaleType == ScaleType.Linear)
 			{
 				// The first and last ticks are set straight from the minimum and maximum rather
 				// than summed, so they match the range exactly despite floating-point rounding.

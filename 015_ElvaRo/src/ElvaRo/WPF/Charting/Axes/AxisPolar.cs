@@ -390,13 +390,13 @@ namespace ElvaRo.WPF.Charting.Axes
             if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible)
             {
                 tawak.rbhtc(rbqed);
-                rbqed = m_Chart.m_rd.MakeLineDrawData(pointsGrid, true, (float)m_majorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_majorTickStyle.m_color.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+                rbqed = m_Chart.m_rd.MakeLineDrawData(pointsGrid, true, (float)m_majorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_majorTickStyle.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             }
 
             if (m_minorTickStyle != null && m_minorTickStyle.m_bVisible)
             {
                 tawak.rbhtc(rbqec);
-                rbqec = m_Chart.m_rd.MakeLineDrawData(pointsMinor, true, (float)m_minorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_minorTickStyle.m_color.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+                rbqec = m_Chart.m_rd.MakeLineDrawData(pointsMinor, true, (float)m_minorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_minorTickStyle.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             }
             #endregion
 

@@ -1073,7 +1073,7 @@ namespace ElvaRo.WPF.Charting.Axes
     /// </summary>
     /// <param name="pobjTitle"></param>
     /// <returns></returns>
-    internal override ElvaRo.RenderingDefinitions.PointFloat TitleValueToCoord(BorderedFilledTitle pobjTitle)
+    internal override ElvaRo.RenderingDefinitions.PointFloat GetTitlePosition(BorderedFilledTitle pobjTitle)
     {
       double fTitlePA = pobjTitle.m_pointFPos1V.m_X;
       var sec = pobjTitle.m_objBase as SeriesPolar.Sector;
@@ -1094,24 +1094,24 @@ namespace ElvaRo.WPF.Charting.Axes
 
     }
 
-    internal override AxisRoundBase.AngularTransformProps GetAngularTransformProps()
+    internal override AxisRoundBase.AngularGridSettings GetAngularGridSettings()
     {
-      return new AxisRoundBase.AngularTransformProps { m_fTickMarkVisible = m_bAngularTicksVisible
-        , m_iTickMarkWidth = ((m_majorTickStyle != null)
+      return new AxisRoundBase.AngularGridSettings { TicksVisible = m_bAngularTicksVisible
+        , TickWidth = ((m_majorTickStyle != null)
           ? (m_majorTickStyle.TickMarkWidth)
           : (1))
         , TickColor = ((m_majorTickStyle != null)
-        ? (m_majorTickStyle.m_color.Get32BitValue())
-        : ((uint)0))
-        , m_iTickMarkLen = ((m_majorTickStyle != null)
+        ? ((int)m_majorTickStyle.m_color.Get32BitValue())
+        : (0))
+        , TickLength = ((m_majorTickStyle != null)
         ? (m_majorTickStyle.m_iLineLength)
         : (5))
-        , m_fTickMarkCentralPos = (float)(m_innerCircleRadiusPercentage / 200.0)
-        , m_fTickMarkIsOutwards = true
-        , m_HorAlignment = Alignment.Near};
+        , AxisLengthFactor = (float)(m_innerCircleRadiusPercentage / 200.0)
+        , KeepLabelsInView = true
+        , TickAlignment = Alignment.Near};
     }
 
-    internal override int GetTickMarkLength()
+    internal override int GetOuterLabelsExtraSpace()
     {
       if (m_majorTickStyle == null)
       {

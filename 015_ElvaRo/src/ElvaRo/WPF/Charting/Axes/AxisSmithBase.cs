@@ -954,23 +954,23 @@ namespace ElvaRo.WPF.Charting.Axes
         /// <summary> 
         /// STRING RENDERING:
         /// </summary>
-        internal override PointFloat angpm(BorderedFilledTitle title)
+        internal override ElvaRo.RenderingDefinitions.PointFloat GetTitlePosition(BorderedFilledTitle title)
         {
             // The title position is treated as a Smith value and converted in pixels, not DIPs.
             return tasnc.amwgn(ValueToCoord(new PointSmith(title.amzcn.X, title.amzcn.Y), false));
         }
         
-        internal override mbjvg angpn()
+        internal override AngularGridSettings GetAngularGridSettings()
         {
-            return new mbjvg()
+            return new AngularGridSettings()
             {
-                anffi = m_AngularTickStyle != null && m_AngularTickStyle.m_bVisible,
-                anffj = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
-                anffk = m_AngularTickStyle != null ? m_AngularTickStyle.amvlw.amvqd() : 0,
-                anffl = m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 5,
-                anffm = 0,
-                anffn = false,
-                anffo = m_AngularTickStyle != null ? m_AngularTickStyle.m_enumAlignment : Alignment.Near
+                TicksVisible = m_AngularTickStyle != null && m_AngularTickStyle.m_bVisible,
+                TickWidth = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
+                TickColor = m_AngularTickStyle != null ? m_AngularTickStyle.amvlw.amvqd() : 0,
+                TickLength = m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 5,
+                AxisLengthFactor = 0,
+                KeepLabelsInView = false,
+                TickAlignment = m_AngularTickStyle != null ? m_AngularTickStyle.m_enumAlignment : Alignment.Near
             };
         }
 

@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 maxDigits++;
             }
             int digits = Math.Max(rbqar, maxDigits);
-            rbqar = (int)AxisBase.rbqdv(new string('0', digits + 3), m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width + 8;
+            rbqar = (int)AxisBase.CalculateSizeOfString(new string('0', digits + 3), m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width + 8;
             // m_dAutoDivSpacePercent widens each label slot. For example, a 400 px graph with 40
             // px labels and 25 percent extra space gives 400 / 50 = 8 divisions.
             int divCount = (int)(graphWidth / (rbqar * (100.0 + m_dAutoDivSpacePercent) / 100.0));
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     spacingDigits++;
                 }
-                rbqar = (int)AxisBase.rbqdv(new string('0', spacingDigits + 3), m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width + 8;
+                rbqar = (int)AxisBase.CalculateSizeOfString(new string('0', spacingDigits + 3), m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width + 8;
                 divCount = (int)(graphWidth / (rbqar * (100.0 + m_dAutoDivSpacePercent) / 100.0));
                 if (divCount <= 1)
                 {
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 minLength = (maxLength = 20);
                 minLabel = (maxLabel = new string('0', minLength));
             }
-            float labelWidth = AxisBase.rbqdv((minLength < maxLength) ? maxLabel : minLabel, m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width;
+            float labelWidth = AxisBase.CalculateSizeOfString((minLength < maxLength) ? maxLabel : minLabel, m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width;
             int divCount = (int)(graphWidth / (labelWidth * (100.0 + m_dAutoDivSpacePercent) / 100.0));
             double maxSpacing = 1e+12;
             double spacing;
@@ -614,8 +614,8 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             minLength = minLabel.Length;
             maxLength = maxLabel.Length;
-            labelWidth = (float)(AxisBase.rbqdv(minLabel, m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
-            float maxLabelWidth = (float)(AxisBase.rbqdv(maxLabel, m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
+            labelWidth = (float)(AxisBase.CalculateSizeOfString(minLabel, m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
+            float maxLabelWidth = (float)(AxisBase.CalculateSizeOfString(maxLabel, m_labelsFont, m_dLabelsAngle, m_Chart.rbjbe).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
             labelWidth = Math.Max(labelWidth, maxLabelWidth);
             float widthChange = Math.Abs(m_iLastGraphWidth - graphWidth);
             float labelWidthChange = Math.Abs(m_fLastLabelMaxWidth - labelWidth);
@@ -1400,7 +1400,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     pixelsPerValue = width / range;
                 }
             }
-            return (float)ValueToCoordInSegment(m_dMinimum, rbqav, rbqau, value, pixelsPerValue, width, m_Chart.m_viewXY.m_iMarginLeft, m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight);
+            return (float)ValueToCoordInSegment(m_dMinimum, m_dLogMinimum, m_dLogMaximum, value, pixelsPerValue, width, m_Chart.m_viewXY.m_iMarginLeft, m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight);
         }
 
         /// <summary>
@@ -1489,7 +1489,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
         }
 
-        internal bool CoordToValuePx(int coord, out double value, bool rangeValidation)
+        internal bool CoordToValuePx(int coord, out double value, bool rangeValidation = false)
         {
             return CoordToValue(coord, out value, rangeValidation, false);
         }
@@ -2535,7 +2535,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (m_title.rbnbf.Width < 0f)
                 {
-                    m_title.rbnbf = AxisBase.rbqdv(m_title.m_strTitleText, m_title.rbgjr, m_title.m_dAngle, measureText);
+                    m_title.rbnbf = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.rbgjr, m_title.m_dAngle, measureText);
                 }
                 m_fTitleHeight = m_title.rbnbf.Height;
             }
@@ -2547,7 +2547,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (m_units.rbnbf.Width < 0f)
                 {
-                    m_units.rbnbf = AxisBase.rbqdv(m_units.m_strTitleText, m_units.rbgjr, m_units.m_dAngle, measureText);
+                    m_units.rbnbf = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.rbgjr, m_units.m_dAngle, measureText);
                 }
                 m_fUnitsHeight = m_units.rbnbf.Height;
             }
@@ -2728,7 +2728,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 values = GetAutoDivPositions(graphWidth, out formatInfo.AutoLabelsFormat, minimum, maximum);
             }
-            else if (m_bCustomTicksEnabled && 0 < rbqbc.Count)
+            else if (m_bCustomTicksEnabled && 0 < m_listSortedCustomAxisTicks.Count)
             {
                 List<CustomAxisTick> ticks = rbqba;
                 int tickCount = ticks.Count;
@@ -2880,7 +2880,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         }
                     }
                     rbqbt = Math.Pow(m_dLogBase, logMinimum);
-                    rbqbu = Math.Pow(m_dLogBase, rbqav + newRange);
+                    rbqbu = Math.Pow(m_dLogBase, m_dLogMinimum + newRange);
                 }
                 // Forces the maximum above the minimum by cdMinRange. If that addition is lost to
                 // rounding, rbqcl widens the limits.
@@ -3188,8 +3188,8 @@ namespace ElvaRo.WPF.Charting.Axes
                 float segmentHeight = height;
                 float segmentTop = 0f;
                 double segmentStart = m_dMinimum;
-                double logStart = rbqav = LogClamp(m_dMinimum);
-                double logEnd = rbqau = LogClamp(m_dMaximum);
+                double logStart = m_dLogMinimum = LogClamp(m_dMinimum);
+                double logEnd = m_dLogMaximum = LogClamp(m_dMaximum);
                 int firstIndex = 0;
                 LayoutFirstSegment(width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, ref logStart, logEnd, ref firstIndex, m_segments.PageSettings0.XFactor, m_segments.ListVisibleRangePage0);
                 width = (int)(right - left);
@@ -4276,7 +4276,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_listLabelWidths.Clear();
             if (m_bLabelsVisible && values != null && values.Length != 0)
             {
-                if (m_bCustomTicksEnabled && 0 < rbqbc.Count)
+                if (m_bCustomTicksEnabled && 0 < m_listSortedCustomAxisTicks.Count)
                 {
                     for (int i = 0; i < values.Length; i++)
                     {

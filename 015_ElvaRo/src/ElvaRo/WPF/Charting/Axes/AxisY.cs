@@ -583,11 +583,11 @@ namespace ElvaRo.WPF.Charting.Axes
                 bRet = m_miniScale.SetNewParent(this) || bRet;
             return bRet;
         }
-        internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+        internal override void OnPropertyChanged(object relayer, object source, uint flags, string param)
         {
             // Any child change may affect label formatting, so the format cache is cleared first.
             ClearMajorGridAndLabelFormat();
-            base.ChildPropertyChanged(relayer, source, flags, param);
+            base.OnPropertyChanged(relayer, source, flags, param);
         }
         #region Setters / getters
         private void SetMiniScale(MiniScale value)

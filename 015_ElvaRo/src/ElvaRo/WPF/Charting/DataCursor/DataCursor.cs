@@ -226,16 +226,16 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			}
 			if (Shape.Bitmap == m_trackingPointStyle.m_enumShape)
 			{
-				if (m_trackingPointStyle.rbfbk < 0 || engine.IsTextureDisposed(m_trackingPointStyle.rbfbk))
+				if (m_trackingPointStyle.m_iBitmapResourceIndex < 0 || engine.IsTextureDisposed(m_trackingPointStyle.m_iBitmapResourceIndex))
 				{
 					tawak.rbhtc(m_trackingPointDrawData);
 					m_trackingPointDrawData = null;
-					m_trackingPointStyle.rbfbk = engine.CreateTexture(m_trackingPointStyle.rbikd, m_trackingPointStyle.m_iBitmapAlphaLevel);
+					m_trackingPointStyle.m_iBitmapResourceIndex = engine.CreateTexture(m_trackingPointStyle.rbikd, m_trackingPointStyle.m_iBitmapAlphaLevel);
                 }
             }
 			else
 			{
-				if (0 < m_trackingPointStyle.rbfbk)
+				if (0 < m_trackingPointStyle.m_iBitmapResourceIndex)
 				{
 					m_trackingPointStyle.rbibq();
 					tawak.rbhtc(m_trackingPointDrawData);

@@ -227,9 +227,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 m_symbol.Dispose();
             }
             m_symbol = new PointShapeStyle(this);
-            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1);
-            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2);
-            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3);
+            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1RD);
+            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2RD);
+            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3RD);
             m_symbol.m_enumLinearGradientDirection = Direction.Right;
             m_symbol.m_enumShape = Shape.Rectangle;
             m_symbol.m_dHeight = 10.0;
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 if (this.m_symbol != null)
                 {
-                    return this.m_symbol.rbfbk;
+                    return this.m_symbol.m_iBitmapResourceIndex;
                 }
                 return -1;
             }
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 if (this.m_symbol != null)
                 {
-                    this.m_symbol.rbfbk = value;
+                    this.m_symbol.m_iBitmapResourceIndex = value;
                 }
             }
         }

@@ -53,14 +53,14 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             get
             {
                 if (m_symbol != null)
-                    return m_symbol.rbfbk;
+                    return m_symbol.m_iBitmapResourceIndex;
                 else
                     return -1;
             }
             set
             {
                 if (m_symbol != null)
-                    m_symbol.rbfbk = value;
+                    m_symbol.m_iBitmapResourceIndex = value;
             }
         }
 
@@ -90,9 +90,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 m_symbol.Dispose();
             m_symbol = new PointShapeStyle(this);
 
-            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color1UI, System.Windows.Media.Colors.Red, ref m_symbol.m_color1);
-            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color2UI, System.Windows.Media.Colors.Black, ref m_symbol.m_color2);
-            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color3UI, System.Windows.Media.Colors.Yellow, ref m_symbol.m_color3);
+            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color1UI, System.Windows.Media.Colors.Red, ref m_symbol.m_color1RD);
+            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color2UI, System.Windows.Media.Colors.Black, ref m_symbol.m_color2RD);
+            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color3UI, System.Windows.Media.Colors.Yellow, ref m_symbol.m_color3RD);
             m_symbol.m_enumLinearGradientDirection = Direction.Right;
             m_symbol.m_enumShape = Shape.Rectangle;
             m_symbol.m_dHeight = 10.0;

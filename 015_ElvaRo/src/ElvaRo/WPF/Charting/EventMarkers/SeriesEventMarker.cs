@@ -182,15 +182,15 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				m_shape.m_BitmapImage = m_symbol.m_bitmapImage;
 				m_shape.m_iBitmapAlphaLevel = m_symbol.m_iBitmapAlphaLevel;
 				m_shape.m_bUseImageSize = m_symbol.m_bUseImageSize;
-				m_shape.m_color1 = m_symbol.m_color1;
+				m_shape.m_color1 = m_symbol.m_color1RD;
 				m_shape.m_color1UI = m_symbol.m_color1UI;
-				m_shape.m_color2 = m_symbol.m_color2;
+				m_shape.m_color2 = m_symbol.m_color2RD;
 				m_shape.m_color2UI = m_symbol.m_color2UI;
-				m_shape.m_color3 = m_symbol.m_color3;
+				m_shape.m_color3 = m_symbol.m_color3RD;
 				m_shape.m_color3UI = m_symbol.m_color3UI;
 				m_shape.m_colorBitmapImageFallbackShape = m_symbol.m_colorBitmapImageFallbackShape;
 				m_shape.m_colorBitmapImageTintUI = m_symbol.m_colorBitmapImageTintUI;
-				m_shape.m_colorBorder = m_symbol.m_colorBorder;
+				m_shape.m_colorBorder = m_symbol.m_colorBorderRD;
 				m_shape.m_colorBorderUI = m_symbol.m_colorBorderUI;
 				m_shape.m_enumGradientFill = m_symbol.m_enumGradientFill;
 				m_shape.m_enumLinearGradientDirection = m_symbol.m_enumLinearGradientDirection;
@@ -337,9 +337,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 			// yellow with a rightward gradient.
 			base.CreateSymbol();
 			this.m_symbol = new SeriesMarkerPointShapeStyle(this);
-			ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1);
-			ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2);
-			ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3);
+			ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1RD);
+			ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2RD);
+			ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3RD);
 			m_symbol.m_enumLinearGradientDirection = Direction.Right;
 			m_symbol.m_enumShape = SeriesMarkerPointShape.Rectangle;
 			m_symbol.m_dHeight = 10;

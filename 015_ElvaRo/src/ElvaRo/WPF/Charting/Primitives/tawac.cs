@@ -7,12 +7,12 @@ namespace ElvaRo.WPF.Charting.Primitives
     /// </summary>
     internal class tawac : tawab
     {
-        public tawac(double[][,] values, float[][][] coordinates, double[][][,] data, tavxg palette) : base(tawab.hsgym.rbguq)
+        public tawac(double[][,] values, float[][][] coordinates, double[][][,] data, ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties palette) : base(tawab.hsgym.rbguq)
         {
             this.rbflv(values, coordinates, data, palette);
         }
 
-        public void rbflv(double[][,] values, float[][][] coordinates, double[][][,] data, tavxg palette)
+        public void rbflv(double[][,] values, float[][][] coordinates, double[][][,] data, ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties palette)
         {
             this.rbhlc = values;
             this.rbhld = coordinates;
@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting.Primitives
 
         internal double[][][,] rbhle;
 
-        internal tavxg rbhlf;
+        internal ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties rbhlf;
 
         internal tawab[] rbhlg;
     }

@@ -1897,7 +1897,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 			{
 				return ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_material.m_diffuseColorUI);
 			}
-			return m_pointStyle.m_shape2D.m_color1;
+			return m_pointStyle.m_shape2D.m_color1RD;
 		}
 
 		PointDouble3D IDataCursor<PointDouble3D>.rbrkj(PointFloat inputPoint, DataCursor.DataCursor cursor, out PointFloat screenCoord, out float distance)

@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.Charting.Series3D
             // event.
             if (m_bUserInteraction == false)
             {
-                rbkpi = UserInteractiveObject.InteractionState.Idle;
+                m_interactionState = UserInteractiveObject.InteractionState.Idle;
                 return false;
             }
 
@@ -529,10 +529,10 @@ namespace ElvaRo.WPF.Charting.Series3D
             rbkpm = args;
             m_userInteractiveDeviceEventType = evntType;
 
-            var mousePos = m_Chart.rbizo;
+            var mousePos = m_Chart.rjped;
             int mouseX = (int)mousePos.X;
             int mouseY = (int)mousePos.Y;
-            rbkpk = false;
+            m_bCurrentStateChanged = false;
 
             // Store last mouse position.
             if (evntType == UserInteractiveDeviceEventType.ButtonDown)
@@ -552,16 +552,16 @@ namespace ElvaRo.WPF.Charting.Series3D
 
             // Record the interaction state before processing. This is
             // done to be able to check if some event was generated.
-            rbkpj = rbkpi;
+            m_enumPrevState = m_interactionState;
 
             if (targetType == MouseTargetType.rbhvo)
             {
-                rbkpy = true;
+                m_bMouseIsOver = true;
             }
 
             if (targetType == MouseTargetType.rbhvp)
             {
-                rbkpy = false;
+                m_bMouseIsOver = false;
             }
 
             // Only this target type runs the ray hit test. The other two set the over flag
@@ -569,10 +569,10 @@ namespace ElvaRo.WPF.Charting.Series3D
             if (targetType == MouseTargetType.rbhvq)
             {
                 float distance = 0;
-                rbkpy = IsPositionOver(m_iMouseX, m_iMouseY, ray, out distance);
+                m_bMouseIsOver = IsPositionOver(m_iMouseX, m_iMouseY, ray, out distance);
             }
 
-            if (rbkpy)
+            if (m_bMouseIsOver)
             {
                 HandleOver();
             }
@@ -582,8 +582,8 @@ namespace ElvaRo.WPF.Charting.Series3D
             }
 
             // Return if any event was generated.
-            rbkpk |= (rbkpj != rbkpi);
-            return rbkpj != rbkpi;
+            m_bCurrentStateChanged |= (m_enumPrevState != m_interactionState);
+            return m_enumPrevState != m_interactionState;
         }
 
 

@@ -609,10 +609,10 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 				}
 				
                 // Calculating section edges in graph coordinates
-				m_dOldRadiusMax = m_pointOldCenter.iGetDifference(m_axisPolar.PolarToPixels(m_dBeginAngle, dChangedAmplitude0, false));
+				m_dOldRadiusMax = m_pointOldCenter.iGetDifference(m_axisPolar.ValueToCoord(m_dBeginAngle, dChangedAmplitude0, false));
 				// The radii are measured at the begin and end angles, but they depend only on the
 				// amplitude, so the angle does not change the distance from the centre.
-				m_dOldRadiusMin = m_pointOldCenter.iGetDifference(m_axisPolar.PolarToPixels(m_dEndAngle, dChangedAmplitude1, false));
+				m_dOldRadiusMin = m_pointOldCenter.iGetDifference(m_axisPolar.ValueToCoord(m_dEndAngle, dChangedAmplitude1, false));
 
 			}
 			double dCorrection0 = 0.0;

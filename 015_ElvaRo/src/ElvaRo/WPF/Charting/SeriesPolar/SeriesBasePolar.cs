@@ -387,9 +387,9 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                 {
                     // If the bitmap handle is missing or was disposed by the renderer, it is
                     // reloaded before the point definition is built.
-                    if(m_pointStyle.m_iBitmapImageIndex < 0 || true == m_Chart.m_rd.IsD2DBitmapDisposed(m_pointStyle.m_iBitmapImageIndex))
+                    if(m_pointStyle.m_iBitmapResourceIndex < 0 || true == m_Chart.m_rd.IsD2DBitmapDisposed(m_pointStyle.m_iBitmapResourceIndex))
                     {
-                        m_pointStyle.m_iBitmapImageIndex = m_Chart.m_rd.CreateTexture(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
+                        m_pointStyle.m_iBitmapResourceIndex = m_Chart.m_rd.CreateTexture(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
                     }
                 }
 

@@ -176,8 +176,8 @@ namespace ElvaRo.WPF.Charting.SeriesRound
         private void CreateDefaultPointStyle()
         {
             m_pointStyle = new PointShapeStyle(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_pointStyle.m_color1, ElvaRo.RenderingDefinitions.ColorRD.Red, ref m_pointStyle.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_pointStyle.m_color2, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_pointStyle.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_pointStyle.m_color1RD, ElvaRo.RenderingDefinitions.ColorRD.Red, ref m_pointStyle.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_pointStyle.m_color2RD, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_pointStyle.m_color2UI);
             m_pointStyle.m_enumLinearGradientDirection = Direction.None;
             m_pointStyle.m_enumShape = Shape.Circle;
             m_pointStyle.m_dHeight = 10;
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             // graph, the state goes back to Idle.
             if (!m_bUserInteraction || m_Chart == null || m_Chart.m_rd == null || this.ClipInsideGraph && isOutsideGraph == true)
             {
-                rbkpi = InteractionState.Idle;
+                m_interactionState = InteractionState.Idle;
                 return false;
             }
 
@@ -296,24 +296,24 @@ namespace ElvaRo.WPF.Charting.SeriesRound
 
             // Once the mouse button is released, a drag ends and this returns true so the chart
             // updates.
-            if (rbkpi == InteractionState.Drag && !rbkpy)
+            if (m_interactionState == InteractionState.Drag && !m_bMouseIsOver)
             {
                 //stop dragging after mouse up
                 if (eventType == UserInteractiveDeviceEventType.ButtonClicked ||
                     eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked ||
                     eventType == UserInteractiveDeviceEventType.ButtonUp)
                 {
-                    rbkpi = InteractionState.Idle;
-                    rbkpk = true;
+                    m_interactionState = InteractionState.Idle;
+                    m_bCurrentStateChanged = true;
                     return true;
                 }
             }
 
             // Remembers that a drag took place during this interaction.
-            rbkpk |= rbkpi == InteractionState.Drag;
+            m_bCurrentStateChanged |= m_interactionState == InteractionState.Drag;
 
             // True when the state changed from before or a drag is still running.
-            return !(rbkpi == rbkpj) | rbkpi == InteractionState.Drag;
+            return !(m_interactionState == m_enumPrevState) | m_interactionState == InteractionState.Drag;
         }
 
         void IDDContainer.FreeDrawData()

@@ -1199,7 +1199,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				this.SetTitle(value);
-                Change(this, this, 32u, "");
+                OnPropertyChanged(this, this, 32u, "");
             }
 		}
 
@@ -1216,7 +1216,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				this.m_enumBinding = value;
-                Change(this, this, 32u, "");
+                OnPropertyChanged(this, this, 32u, "");
             }
 		}
 
@@ -1290,7 +1290,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					this.LimitValues();
 					TestNValuesChangedEvent(oldBegin, oldEnd);
 				}
-                Change(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
 		}
 
@@ -1307,7 +1307,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				this.SetFill(value);
-                Change(this, this, 96u, "");
+                OnPropertyChanged(this, this, 96u, "");
             }
 		}
 
@@ -1328,7 +1328,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (value < 0)
 					value = 0;
 				this.m_dBorderWidth = value;
-                Change(this, this, 96u, "");
+                OnPropertyChanged(this, this, 96u, "");
             }
 		}
 
@@ -1346,7 +1346,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 
 				this.SetBorderColor(value);
-                Change(this, this, 96u, "");
+                OnPropertyChanged(this, this, 96u, "");
             }
 		}
 
@@ -1435,7 +1435,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			set
 			{
 				this.m_bIsBehind = value;
-                Change(this, this, 32u, "");
+                OnPropertyChanged(this, this, 32u, "");
             }
 		}
 

@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             nauat = 0;
             m_iPointCount = 0;
             natja = ColorRD.Yellow;
-            m_colorRef = gtawl.cwndq(natja);
+            m_colorRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(natja);
         }
         protected override void CreateTitle()
         {
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     throw new ObjectDisposedException(tawgm.rbqwg(12490), (tawgm.rbqwg(12346)));
                 }
                 m_dOffset = value;
-                yyekb(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     m_listSeriesEventMarkers = new SeriesEventMarkerList();
                 }
-                yyekb(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         /// <summary>
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             set
             {
                 m_bEnableCursorTracking = value;
-                yyekb(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         public override void InvalidateData()
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
             }
             bool bReversedX = m_axisX.m_bReversed;
-            lock (naukh)
+            lock (m_lockPointsChanged)
             {
                 if (segmentIndex < 0)
                 {
@@ -260,10 +260,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 double dVal, dMinVal, dMaxVal;
                 m_axisX.CoordToValuePx(MathRoutines.RoundToInt(x), out dVal, false);
-                int min = nauar;
+                int min = m_iStartBlockIndexForAllData;
                 int nMin = 0, max;
                 int nResult = uwnvu(dVal, out min, out nMin);
-                max = naucj[min];
+                max = m_aSampleIndex[min];
                 PointDouble2D ptMin, ptMax;
                 if (!uwnvk(nResult, ref min, ref max, out ptMin))
                 {
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         return false;
                     }
-                    if (uwnwb(m_iPointCount - 1) + dCompensate < dVal)
+                    if (GetSeriesXFromIndex(m_iPointCount - 1) + dCompensate < dVal)
                     {
                         return false;
                     }
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         return false;
                     }
-                    nextmin = naucj[min];
+                    nextmin = m_aSampleIndex[min];
                     float dWidth = (float)m_Chart.ibitf();
                     uwnvv(m_axisX.m_dMinimum, m_axisX.m_dMaximum, dWidth);
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
@@ -385,8 +385,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         int nResult = result;
                         while (0 < result && dPointDistance <= dPrevDistance)
                         {
-                            min = nauar;
-                            nextmin = naucj[min];
+                            min = m_iStartBlockIndexForAllData;
+                            nextmin = m_aSampleIndex[min];
                             uwnvk(result, ref min, ref nextmin, out var pt2);
                             PointFloat ptCoord2 = new PointFloat(m_axisX.ValueToCoord(pt2.X, useDIP), m_axisY.ValueToCoord(pt2.Y + m_dOffset, useDIP));
                             dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptCoord, ptCoord2, ptTarget);
@@ -403,8 +403,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             ptCoord = ptCoord2;
                         }
                         result = nResult;
-                        min = nauar;
-                        nextmin = naucj[min];
+                        min = m_iStartBlockIndexForAllData;
+                        nextmin = m_aSampleIndex[min];
                         while (result + 1 < m_iPointCount)
                         {
                             uwnvk(result, ref min, ref nextmin, out var pt2);
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         // Binned mode tests the min/max segments of the bins instead of the
                         // samples.
-                        if (naubk != null)
+                        if (m_aBinPoints != null)
                         {
                             if (IsPositionOverBins(mjlpw(dVal), ptTarget, useDIP))
                             {
@@ -446,11 +446,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         internal bool inhvz(int binIndex)
         {
-            if (binIndex < 0 || naubk == null || naubk.GetLength(0) <= binIndex)
+            if (binIndex < 0 || m_aBinPoints == null || m_aBinPoints.GetLength(0) <= binIndex)
             {
                 return false;
             }
-            return naubm || (naubj <= binIndex && !(binIndex > naubn));
+            return naubm || (m_iBinStartIndexForAllData <= binIndex && !(binIndex > m_iBinIndexActive));
         }
         /// <summary>
         /// Colors are stored only as a System.Drawing.Color, so the render color is rebuilt from it
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [OnDeserialized]
         void RestoreAfterDeserialization(StreamingContext context)
         {
-            natja = gtawl.cwndp(m_colorRef);
+            natja = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorRef);
             naucr = -1;
         }
         /// <summary>
@@ -479,8 +479,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (inhvz(binIndex))
             {
                 bHasC0 = true;
-                ptC0 = new PointFloat(m_axisX.ValueToCoord(naubk[binIndex, BIN_X0], useDIP), m_axisY.ValueToCoord(naubk[binIndex, BIN_Y0] + m_dOffset, useDIP));
-                ptC1 = new PointFloat(m_axisX.ValueToCoord(naubk[binIndex, BIN_X1], useDIP), m_axisY.ValueToCoord(naubk[binIndex, BIN_Y1] + m_dOffset, useDIP));
+                ptC0 = new PointFloat(m_axisX.ValueToCoord(m_aBinPoints[binIndex, BIN_X0], useDIP), m_axisY.ValueToCoord(m_aBinPoints[binIndex, BIN_Y0] + m_dOffset, useDIP));
+                ptC1 = new PointFloat(m_axisX.ValueToCoord(m_aBinPoints[binIndex, BIN_X1], useDIP), m_axisY.ValueToCoord(m_aBinPoints[binIndex, BIN_Y1] + m_dOffset, useDIP));
                 dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC0, ptC1, target);
                 if (dPointDistance <= m_dLineWidth / 2 + 1)
                 {
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             bool bHadC0 = bHasC0;
             while (inhvz(binIndex) && dPointDistance <= dPrevDistance)
             {
-                PointFloat ptC3 = new PointFloat(m_axisX.ValueToCoord(naubk[binIndex, BIN_X1], useDIP), m_axisY.ValueToCoord(naubk[binIndex, BIN_Y1] + m_dOffset, useDIP));
+                PointFloat ptC3 = new PointFloat(m_axisX.ValueToCoord(m_aBinPoints[binIndex, BIN_X1], useDIP), m_axisY.ValueToCoord(m_aBinPoints[binIndex, BIN_Y1] + m_dOffset, useDIP));
                 if (bHasC0)
                 {
                     dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC0, ptC3, target);
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                     dMinDistance = dPointDistance;
                 }
-                PointFloat ptC1_ = new PointFloat(m_axisX.ValueToCoord(naubk[binIndex, BIN_X0], useDIP), m_axisY.ValueToCoord(naubk[binIndex, BIN_Y0] + m_dOffset, useDIP));
+                PointFloat ptC1_ = new PointFloat(m_axisX.ValueToCoord(m_aBinPoints[binIndex, BIN_X0], useDIP), m_axisY.ValueToCoord(m_aBinPoints[binIndex, BIN_Y0] + m_dOffset, useDIP));
                 dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC3, ptC1_, target);
                 if (dPointDistance <= m_dLineWidth / 2 + 1)
                 {
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             dPointDistance = dPrevDistance = dMinDistance;
             while (inhvz(binIndex) && dPointDistance <= dPrevDistance)
             {
-                PointFloat ptC2_ = new PointFloat(m_axisX.ValueToCoord(naubk[binIndex, BIN_X0], useDIP), m_axisY.ValueToCoord(naubk[binIndex, BIN_Y0] + m_dOffset, useDIP));
+                PointFloat ptC2_ = new PointFloat(m_axisX.ValueToCoord(m_aBinPoints[binIndex, BIN_X0], useDIP), m_axisY.ValueToCoord(m_aBinPoints[binIndex, BIN_Y0] + m_dOffset, useDIP));
                 if (bHasC0)
                 {
                     dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC1, ptC2_, target);
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                     dMinDistance = dPointDistance;
                 }
-                PointFloat ptC3_ = new PointFloat(m_axisX.ValueToCoord(naubk[binIndex, BIN_X1], useDIP), m_axisY.ValueToCoord(naubk[binIndex, BIN_Y1] + m_dOffset, useDIP));
+                PointFloat ptC3_ = new PointFloat(m_axisX.ValueToCoord(m_aBinPoints[binIndex, BIN_X1], useDIP), m_axisY.ValueToCoord(m_aBinPoints[binIndex, BIN_Y1] + m_dOffset, useDIP));
                 dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC2_, ptC3_, target);
                 if (dPointDistance <= m_dLineWidth / 2 + 1)
                 {
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 blockStart += count;
                 block++;
-                if (nauaq <= block)
+                if (m_iBlockCapacity <= block)
                 {
                     block = 0;
                 }
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     m_dLineWidth = value;
                 }
-                yyekb(this, this, 96u, "");
+                OnPropertyChanged(this, this, 96u, "");
             }
         }
         /// <summary>
@@ -650,8 +650,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     throw new ObjectDisposedException(tawgm.rbqwg(12246), tawgm.rbqwg(12230));
                 }
                 m_colorRef = value;
-                natja = gtawl.cwndp(m_colorRef);
-                yyekb(this, this, 96u, "");
+                natja = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorRef);
+                OnPropertyChanged(this, this, 96u, "");
             }
         }
         /// <summary>
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     throw new ObjectDisposedException(tawgm.rbqwg(12137), tawgm.rbqwg(12479));
                 }
                 inhvy(value);
-                yyekb(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
             }
         }
         internal double m_dOffset;
@@ -707,10 +707,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         internal int inhwd()
         {
-            int n = nauar + nauat - 1;
-            if (nauaq <= n)
+            int n = m_iStartBlockIndexForAllData + nauat - 1;
+            if (m_iBlockCapacity <= n)
             {
-                n -= nauaq;
+                n -= m_iBlockCapacity;
             }
             return n;
         }
@@ -743,8 +743,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             blockIndex = -1;
             indexInBlock = -1;
-            int min = nauar;
-            int max = (min + nauat - 1) % nauaq;
+            int min = m_iStartBlockIndexForAllData;
+            int max = (min + nauat - 1) % m_iBlockCapacity;
             if (max < 0) return false;
             // When the filled blocks wrap around the end of the table, the start indices are no
             // longer sorted as a whole, so the search is limited to the sorted run that can hold
@@ -752,30 +752,30 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (max < min)
             {
                 // Circular buffer
-                if (naucj[0] <= index && index < naucj[max] + uwnvl(max))
+                if (m_aSampleIndex[0] <= index && index < m_aSampleIndex[max] + uwnvl(max))
                 {
                     min = 0;
                 }
-                else if (naucj[min] <= index && index < naucj[nauaq - 1] + uwnvl(nauaq - 1))
+                else if (m_aSampleIndex[min] <= index && index < m_aSampleIndex[m_iBlockCapacity - 1] + uwnvl(m_iBlockCapacity - 1))
                 {
-                    max = nauaq - 1;
+                    max = m_iBlockCapacity - 1;
                 }
                 else if (max < min)
                 {
                     // Critical area
-                    if (naucj[0] <= index && index < naucj[max] + uwnvl(max))
+                    if (m_aSampleIndex[0] <= index && index < m_aSampleIndex[max] + uwnvl(max))
                     {
                         min = 0;
                     }
-                    else if (naucj[min] <= index && index < naucj[nauaq - 1] + uwnvl(nauaq - 1))
+                    else if (m_aSampleIndex[min] <= index && index < m_aSampleIndex[m_iBlockCapacity - 1] + uwnvl(m_iBlockCapacity - 1))
                     {
-                        max = nauaq - 1;
+                        max = m_iBlockCapacity - 1;
                     }
                 }
             }
             // BinarySearch returns the bitwise complement of the insertion point on a miss; one
             // less than that is the block whose start precedes the index.
-            int n = System.Array.BinarySearch(naucj, min, max - min + 1, index);
+            int n = System.Array.BinarySearch(m_aSampleIndex, min, max - min + 1, index);
             if (n < 0)
             {
                 n = ~n;
@@ -792,11 +792,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     if (max + 1 == n)
                     {
                         // Last is smaller
-                        if (index < naucj[max] + uwnvl(max))
+                        if (index < m_aSampleIndex[max] + uwnvl(max))
                         {
                             // Is in range
                             blockIndex = max;
-                            indexInBlock = index - naucj[blockIndex];
+                            indexInBlock = index - m_aSampleIndex[blockIndex];
                             return true;
                         }
                         else
@@ -806,41 +806,46 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                     }
                     blockIndex = n;
-                    indexInBlock = index - naucj[blockIndex];
+                    indexInBlock = index - m_aSampleIndex[blockIndex];
                     return true;
                 }
             }
             else
             {
                 blockIndex = n;
-                indexInBlock = index - naucj[blockIndex];
+                indexInBlock = index - m_aSampleIndex[blockIndex];
                 return true;
             }
             // Reached only when the index is below the first start in range; the linear scan
             // checks each block's end.
             for (n = min; n <= max; n++)
             {
-                if (0 <= index && index < naucj[n] + uwnvl(n))
+                if (0 <= index && index < m_aSampleIndex[n] + uwnvl(n))
                 {
                     blockIndex = n;
-                    indexInBlock = index - naucj[blockIndex];
+                    indexInBlock = index - m_aSampleIndex[blockIndex];
                     return true;
                 }
             }
             return false;
         }
+        /// <summary>
+        /// X value of the data point at the index counted over all blocks; each block series
+        /// supplies its own.
+        /// </summary>
+        internal abstract double GetSeriesXFromIndex(int index);
         internal virtual double mjlpm()
         {
-            return uwnwb(0);
+            return GetSeriesXFromIndex(0);
         }
         internal virtual double inhxa()
         {
-            return uwnwb(m_iPointCount - 1);
+            return GetSeriesXFromIndex(m_iPointCount - 1);
         }
         internal virtual bool uwnvk(int index, out PointDouble2D point)
         {
             point = new PointDouble2D();
-            lock (naukh)
+            lock (m_lockPointsChanged)
             {
                 if (nauby)
                 {
@@ -917,22 +922,22 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal void inhwg(ref int binIndex, double x, double y, int lastBinIndex, double x0,
             double y0, double x1, double y1, bool keepOrder = false)
         {
-            naubn = binIndex;
+            m_iBinIndexActive = binIndex;
             naubl[binIndex, BIN_X0] = x;
             naubl[binIndex, BIN_Y0] = y;
             if (x0 < x1 || keepOrder)
             {
-                naubk[binIndex, BIN_X0] = x0;
-                naubk[binIndex, BIN_Y0] = y0;
-                naubk[binIndex, BIN_X1] = x1;
-                naubk[binIndex, BIN_Y1] = y1;
+                m_aBinPoints[binIndex, BIN_X0] = x0;
+                m_aBinPoints[binIndex, BIN_Y0] = y0;
+                m_aBinPoints[binIndex, BIN_X1] = x1;
+                m_aBinPoints[binIndex, BIN_Y1] = y1;
             }
             else
             {
-                naubk[binIndex, BIN_X0] = x1;
-                naubk[binIndex, BIN_Y0] = y1;
-                naubk[binIndex, BIN_X1] = x0;
-                naubk[binIndex, BIN_Y1] = y0;
+                m_aBinPoints[binIndex, BIN_X0] = x1;
+                m_aBinPoints[binIndex, BIN_Y0] = y1;
+                m_aBinPoints[binIndex, BIN_X1] = x0;
+                m_aBinPoints[binIndex, BIN_Y1] = y0;
             }
             // Past the last slot the write wraps to zero and the ring counts as full from then on.
             if (lastBinIndex < ++binIndex)
@@ -942,12 +947,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             // Once the ring is full and the write reaches the oldest bin, the oldest bin moves
             // forward one slot (wrapping), so the newest bin always overwrites the oldest one.
-            if (naubm && naubj == binIndex)
+            if (naubm && m_iBinStartIndexForAllData == binIndex)
             {
-                naubj = binIndex + 1;
-                if (lastBinIndex < naubj)
+                m_iBinStartIndexForAllData = binIndex + 1;
+                if (lastBinIndex < m_iBinStartIndexForAllData)
                 {
-                    naubj = 0;
+                    m_iBinStartIndexForAllData = 0;
                 }
             }
         }
@@ -965,7 +970,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual void inhxl(double minX, double maxX, float graphWidth, bool grabVisible)
         {
-            if (nauau == nauaq)
+            if (nauau == m_iBlockCapacity)
             {
                 nauau = 0;
                 naucg = true;
@@ -987,14 +992,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // Without grabbing, the last block to draw is the one before the write position,
                 // wrapping to the final block when that is zero.
                 nauav = nauas - 1;
-                if (nauav < 0) nauav = nauaq - 1;
+                if (nauav < 0) nauav = m_iBlockCapacity - 1;
                 // No new blocks since the last upload and no pending full resend: the limits stay
                 // as they are.
                 if (nauau == nauas && !naucg) return;
             }
             if (naucg)
             {
-                nauau = nauar;
+                nauau = m_iStartBlockIndexForAllData;
             }
             naucc = minX;
             naucd = maxX;
@@ -1008,14 +1013,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal void inhwh(bool forceUpdate, double minX, double maxX,
             float graphWidth, int refreshLevel, int renderPass, int seriesIndex)
         {
-            if (naubk == null)
+            if (m_aBinPoints == null)
             {
                 naubp = 0;
                 nauci = -1;
             }
             // Same width and range as last time with a valid resume index: only the live-bin count
             // needs refreshing.
-            if (!nauco && graphWidth == naubr && naubk != null && naubz == minX &&
+            if (!nauco && graphWidth == naubr && m_aBinPoints != null && naubz == minX &&
                 nauca == maxX && 0 <= nauci)
             {
                 inhwk(minX);
@@ -1026,7 +1031,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // In the second render pass, when the view lies before the scroll position, the
                 // existing bins are kept.
                 if (renderPass == 2 && refreshLevel == 0 && maxX < m_axisX.m_dScrollPos && graphWidth == naubr &&
-                    naubk != null && 0 <= nauci)
+                    m_aBinPoints != null && 0 <= nauci)
                 {
                     inhwk(minX);
                     return;
@@ -1042,7 +1047,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         int firstIndex = uwnvu(minX, out var blockIndex, out var indexInBlock);
                         // If the first visible sample is older than the oldest bin, the bins no
                         // longer cover the view and must be rebuilt.
-                        if (uwnwb(firstIndex) < naubl[naubj, BIN_X0])
+                        if (GetSeriesXFromIndex(firstIndex) < naubl[m_iBinStartIndexForAllData, BIN_X0])
                         {
                             bForceRefresh = (refreshLevel == 0);
                         }
@@ -1053,8 +1058,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             if (!m_axisX.navbp && !nauco && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
                                 int lastIndex = uwnvu(maxX, out blockIndex, out indexInBlock);
-                                double dLastX = uwnwb(lastIndex);
-                                if (naubl[naubn, BIN_Y0] < dLastX)
+                                double dLastX = GetSeriesXFromIndex(lastIndex);
+                                if (naubl[m_iBinIndexActive, BIN_Y0] < dLastX)
                                 {
                                     bForceRefresh = (refreshLevel == 0);
                                 }
@@ -1092,18 +1097,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         naubs = m_axisX.m_enumScrollMode;
                         naubt = m_axisX.m_bReversed;
                         naubp = 0;
-                        naubj = 0;
-                        naubn = naubj;
+                        m_iBinStartIndexForAllData = 0;
+                        m_iBinIndexActive = m_iBinStartIndexForAllData;
                         naubm = false;
-                        naubo = 0;
+                        m_iBinCountToRender = 0;
                         naucg = true;
                         n = uwnvu(minX, out nauba, out _);
                         nauci = -1;
                         naubd = naube = n;
                         naubg = naubh = minX;
-                        naubb = naucj[nauba];
+                        naubb = m_aSampleIndex[nauba];
                         mjlpl(n, ref nauba, ref naubb, out dPrevVal); dPrevVal2 = dPrevVal;
-                        naubf = naubw;
+                        naubf = m_iPointsPerPixel;
                         naubi = Double.NaN;
                     }
                     if (refreshLevel == 0)
@@ -1120,8 +1125,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             naubu = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight;
                         }
                     }
-                    uwnwb(n);
-                    int begin = n, end = n, length = naubk.GetLength(0) - 1, nComputed = naubn;
+                    GetSeriesXFromIndex(n);
+                    int begin = n, end = n, length = m_aBinPoints.GetLength(0) - 1, nComputed = m_iBinIndexActive;
                     // Resuming: if every sample is already binned, nothing is added. If the last
                     // bin was complete, a new bin is opened at the next slot, wrapping to zero and
                     // marking the ring full. Otherwise the partial bin's min, max and bounds are
@@ -1143,8 +1148,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                     nComputed = 0;
                                     naubm = true;
                                 }
-                                naubn = nComputed;
-                                naubf = naubw;
+                                m_iBinIndexActive = nComputed;
+                                naubf = m_iPointsPerPixel;
                                 naubd = naube = end = begin = nauci;
                                 if (mjlpl(nauci, ref nauba, ref naubb, out dPrevVal))
                                 {
@@ -1199,11 +1204,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         nauci = n - 1;
                         if (nauci < naubb)
                         {
-                            if (nauba != nauar)
+                            if (nauba != m_iStartBlockIndexForAllData)
                             {
                                 nauba--;
                             }
-                            naubb = naucj[nauba];
+                            naubb = m_aSampleIndex[nauba];
                         }
                     }
                     // The live-bin count is refreshed only when a new bin was written.
@@ -1220,31 +1225,31 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // Capacity is three bins per pixel, rounded down to an even number; 801 pixels give
             // 2402 bins.
             int length = (int)(graphWidth * 3) & ~1;
-            if (naubk == null)
+            if (m_aBinPoints == null)
             {
-                naubk = new double[length, 4];
+                m_aBinPoints = new double[length, 4];
                 naubl = new double[length, 2];
                 nauci = -1;
             }
-            else if (naubk.GetLength(0) < length)
+            else if (m_aBinPoints.GetLength(0) < length)
             {
                 double[,] array = new double[length, 4], array2 = new double[length, 2];
-                for (int i = 0; i < naubk.GetLength(0); i++)
+                for (int i = 0; i < m_aBinPoints.GetLength(0); i++)
                 {
-                    array[i, 0] = naubk[i, 0];
-                    array[i, 1] = naubk[i, 1];
-                    array[i, 2] = naubk[i, 2];
-                    array[i, 3] = naubk[i, 3];
+                    array[i, 0] = m_aBinPoints[i, 0];
+                    array[i, 1] = m_aBinPoints[i, 1];
+                    array[i, 2] = m_aBinPoints[i, 2];
+                    array[i, 3] = m_aBinPoints[i, 3];
                     array2[i, 0] = naubl[i, 0];
                     array2[i, 1] = naubl[i, 1];
                 }
-                naubk = array;
+                m_aBinPoints = array;
                 naubl = array2;
                 naubm = false;
                 nauci = -1;
             }
             // Index of the last usable bin slot, used as the wrap target.
-            naubq = naubk.GetLength(0) - 1;
+            naubq = m_aBinPoints.GetLength(0) - 1;
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual bool uwnvr(double maxX, ref int index, ref int binIndex,
@@ -1262,7 +1267,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (!nauco &&
                 minX == naucc && maxX == naucd && !naucg &&
                 graphWidth == naubr || nauat < 1) return;
-            lock (naukh)
+            lock (m_lockPointsChanged)
             {
                 if (nauby)
                 {
@@ -1278,7 +1283,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // Bin width is the integer number of X units per pixel. While it is at most the
                 // threshold the raw samples are drawn directly; above it the data is reduced into
                 // bins of min/max pairs.
-                if (0 < naubw && naubw <= naubx)
+                if (0 < m_iPointsPerPixel && m_iPointsPerPixel <= naubx)
                 {
                     // Switching between raw and binned mode invalidates the resume index so the
                     // next pass starts over.
@@ -1293,7 +1298,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     // A non-positive bin width is forced to one so the binning loop always
                     // advances.
-                    if (naubw < 0) naubw = 1;
+                    if (m_iPointsPerPixel < 0) m_iPointsPerPixel = 1;
                     if (!nauch)
                     {
                         nauch = true;
@@ -1328,7 +1333,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 // If the requested maximum X lies at or before the oldest kept bin, the stored
                 // bins cannot cover the view and a rebuild is forced.
-                bool bForceRefresh = (naubk != null && maxX <= naubk[naubj, BIN_X0]);
+                bool bForceRefresh = (m_aBinPoints != null && maxX <= m_aBinPoints[m_iBinStartIndexForAllData, BIN_X0]);
                 if (nauco || naucg || refreshLevel == 1 || graphWidth != naubr || !(m_axisX.m_enumScrollMode == naubs) || bForceRefresh || m_axisX.m_bReversed != naubt)
                 {
                     ywedz(seriesIndex, forceUpdate, graphWidth, minX, maxX, refreshLevel, renderPass, grabVisible);
@@ -1342,7 +1347,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                     else
                     {
-                        colors[seriesIndex] = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+                        colors[seriesIndex] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                     }
                 }
                 else
@@ -1363,20 +1368,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 transforms[seriesIndex] = new float[4];
                 nauaz = 0;
-                naubo = 0;
+                m_iBinCountToRender = 0;
             }
             // Binned mode hands the bin ring to the renderer: vertex count is two per bin, and the
             // oldest and newest bin slots tell it where the ring starts and wraps.
             if (nauch)
             {
-                bins[seriesIndex] = naubk;
+                bins[seriesIndex] = m_aBinPoints;
                 renderData.npywh[seriesIndex] = false;
-                renderData.npyvz[seriesIndex] = naubo * 2;
+                renderData.npyvz[seriesIndex] = m_iBinCountToRender * 2;
                 renderData.npywi[seriesIndex] = false;
-                renderData.npywd[seriesIndex] = naubj;
-                renderData.npywe[seriesIndex] = naubj;
-                renderData.npywf[seriesIndex] = naubn;
-                renderData.npyvx[seriesIndex, 0] = ((naubk != null) ? naubk[naubj, 0] : minX);
+                renderData.npywd[seriesIndex] = m_iBinStartIndexForAllData;
+                renderData.npywe[seriesIndex] = m_iBinStartIndexForAllData;
+                renderData.npywf[seriesIndex] = m_iBinIndexActive;
+                renderData.npyvx[seriesIndex, 0] = ((m_aBinPoints != null) ? m_aBinPoints[m_iBinStartIndexForAllData, 0] : minX);
                 renderData.npywm[seriesIndex] = 0;
                 renderData.npywl[seriesIndex] = renderData.npyvz[seriesIndex];
                 renderData.npywn = true;
@@ -1433,17 +1438,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         internal virtual int mjlpw(double x)
         {
-            if (naubk == null)
+            if (m_aBinPoints == null)
             {
                 return -1;
             }
-            // Binary search between naubj and naubn
-            int min = naubj, max = naubn;
-            if (x <= naubk[min, BIN_X0])
+            // Binary search between m_iBinStartIndexForAllData and m_iBinIndexActive
+            int min = m_iBinStartIndexForAllData, max = m_iBinIndexActive;
+            if (x <= m_aBinPoints[min, BIN_X0])
             {
                 return min;
             }
-            if (naubk[max, BIN_X1] <= x)
+            if (m_aBinPoints[max, BIN_X1] <= x)
             {
                 return max;
             }
@@ -1452,13 +1457,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (max < min)
             {
                 // Critical area
-                if (naubk[0, BIN_X0] <= x && x < naubk[max, BIN_X0])
+                if (m_aBinPoints[0, BIN_X0] <= x && x < m_aBinPoints[max, BIN_X0])
                 {
                     min = 0;
                 }
                 else
                 {
-                    max = naubk.GetLength(0) - 1;
+                    max = m_aBinPoints.GetLength(0) - 1;
                 }
             }
             while (min < max)
@@ -1466,7 +1471,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // Rounds the midpoint up so that setting min to n always makes progress and the
                 // loop ends.
                 int n = (min + max + 1) / 2;
-                if (x < naubk[n, BIN_X0])
+                if (x < m_aBinPoints[n, BIN_X0])
                 {
                     max = n - 1;
                 }
@@ -1482,8 +1487,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         internal virtual void uwnvt()
         {
-            nauaq = ciSampleBlocksInitCount;
-            naucj = new int[nauaq];
+            m_iBlockCapacity = ciSampleBlocksInitCount;
+            m_aSampleIndex = new int[m_iBlockCapacity];
         }
 
         internal virtual int uwnvu(double x, out int blockIndex, out int indexInBlock)
@@ -1506,7 +1511,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             double pointsPerPixel = (maxX - minX) / graphWidth;
             int pointsPerPixelInt = (int)pointsPerPixel;
             if (pointsPerPixelInt < 1) pointsPerPixelInt = 1;
-            if (pointsPerPixelInt != naubw) naubw = pointsPerPixelInt;
+            if (pointsPerPixelInt != m_iPointsPerPixel) m_iPointsPerPixel = pointsPerPixelInt;
             return pointsPerPixel;
         }
         internal bool inhwj(double minX, double maxX)
@@ -1542,10 +1547,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         internal void inhwk(double minX)
         {
-            if (naubk == null) return;
+            if (m_aBinPoints == null) return;
             naubc = true;
-            int lastBin = naubn;
-            if (naubf == naubw)
+            int lastBin = m_iBinIndexActive;
+            if (naubf == m_iPointsPerPixel)
             {
                 lastBin--;
                 if (lastBin < 0)
@@ -1563,13 +1568,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // Counts bins from oldest to newest, adding the array length when the ring has
             // wrapped. For example with 1200 slots, oldest at 1000 and newest at 99, the count is
             // 1200 - 1000 + 99 + 1 = 300.
-            if (naubj <= lastBin)
+            if (m_iBinStartIndexForAllData <= lastBin)
             {
-                naubo = lastBin - naubj + 1;
+                m_iBinCountToRender = lastBin - m_iBinStartIndexForAllData + 1;
             }
             else
             {
-                naubo = naubk.GetLength(0) - naubj + lastBin + 1;
+                m_iBinCountToRender = m_aBinPoints.GetLength(0) - m_iBinStartIndexForAllData + lastBin + 1;
             }
             nauay = mjlpw(minX);
         }
@@ -1578,7 +1583,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             base.FreeDrawData(freeAll);
             if (freeAll)
             {
-                naubk = null;
+                m_aBinPoints = null;
                 naubl = null;
                 if (m_listSeriesEventMarkers != null && 0 < m_listSeriesEventMarkers.Count)
                 {
@@ -1594,7 +1599,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 naucm = null;
             }
             naucg = true;
-            nauau = nauar;
+            nauau = m_iStartBlockIndexForAllData;
         }
         internal void inhwl(string operation, bool busy)
         {
@@ -1643,7 +1648,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 throw new ObjectDisposedException(tawgm.rbqwg(11626), tawgm.rbqwg(11612));
             }
             inhxt();
-            yyekb(this, this, 0u, "");
+            OnPropertyChanged(this, this, 0u, "");
         }
         /// <summary>
         /// Resets all sample, block and bin bookkeeping under the data lock while flagged busy, so
@@ -1652,7 +1657,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         internal virtual void inhxt(bool reset = true)
         {
-            lock (naukh)
+            lock (m_lockPointsChanged)
             {
                 if (nauby)
                 {
@@ -1660,21 +1665,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 inhwl(tawgm.rbqwg(11495), true);
                 m_iPointCount = 0;
-                naubn = -1;
-                naubj = 0;
-                naubo = 0;
+                m_iBinIndexActive = -1;
+                m_iBinStartIndexForAllData = 0;
+                m_iBinCountToRender = 0;
                 naubp = 0;
                 naubm = false;
                 nauau = 0;
                 nauci = -1;
-                nauar = 0;
+                m_iStartBlockIndexForAllData = 0;
                 nauba = 0;
                 naubb = 0;
                 nauat = 0;
                 nauas = 0;
-                nauck.Reset();
-                nauck.PointCount = m_iPointCount;
-                nauck.StatDataValid = false;
+                m_stat.Reset();
+                m_stat.PointCount = m_iPointCount;
+                m_stat.StatDataValid = false;
                 if (reset)
                 {
                     uwnvt();
@@ -1750,7 +1755,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 if (0 < nauaz)
                 {
-                    double firstX = uwnwb(min);
+                    double firstX = GetSeriesXFromIndex(min);
                     float yReference = m_Chart.lmtkp;
                     if (reversedY)
                     {
@@ -1766,10 +1771,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 scaleX = inhxh(m_Chart.lmtct);
                 if (!naubc) inhwk(minX);
-                if (naubo <= 0) return;
-                double firstBinX = naubk[naubj, 0];
+                if (m_iBinCountToRender <= 0) return;
+                double firstBinX = m_aBinPoints[m_iBinStartIndexForAllData, 0];
                 nauay = 0;
-                nauaz = naubo;
+                nauaz = m_iBinCountToRender;
                 if (grabVisible)
                 {
                     // With visible grabbing two vertices are counted per bin.
@@ -1827,10 +1832,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal bool inhwm(out double triggerX, int startIndex, int blockIndex,
             double level, double minX, double maxX, TriggeringEdge edge)
         {
-            int nLastCA = naucj[blockIndex];
+            int nLastCA = m_aSampleIndex[blockIndex];
             for (int i = startIndex + 1; i < m_iPointCount; i++)
             {
-                double dX = uwnwb(i);
+                double dX = GetSeriesXFromIndex(i);
                 if (dX < minX)
                 {
                     continue;
@@ -1910,7 +1915,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [System.NonSerialized]
         internal float naubv;
         [System.NonSerialized]
-        internal int naubw;
+        internal int m_iPointsPerPixel;
         [System.NonSerialized]
         internal int naubx = 3;
         [System.NonSerialized]
@@ -1936,17 +1941,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [System.NonSerialized]
         internal bool nauch;
         [System.NonSerialized]
-        internal int[] naucj;
+        internal int[] m_aSampleIndex;
         [System.NonSerialized]
-        internal double[,] naubk;
+        internal double[,] m_aBinPoints;
         [System.NonSerialized]
         internal double[,] naubl;
         [System.NonSerialized]
         internal bool naubm;
         [System.NonSerialized]
-        internal int naubn;
+        internal int m_iBinIndexActive;
         [System.NonSerialized]
-        internal int naubo;
+        internal int m_iBinCountToRender;
         [System.NonSerialized]
         internal int naubp;
         [System.NonSerialized]
@@ -1954,7 +1959,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [System.NonSerialized]
         internal int nauci = -1;
         [System.NonSerialized]
-        internal LineSeriesStat nauck;
+        internal LineSeriesStat m_stat;
         [System.NonSerialized]
         internal float naubr = float.MinValue;
         [System.NonSerialized]
@@ -1979,9 +1984,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [NonSerialized]
         internal ColorRD natja;
         [NonSerialized]
-        internal int nauaq;
+        internal int m_iBlockCapacity;
         [NonSerialized]
-        internal int nauar;
+        internal int m_iStartBlockIndexForAllData;
         [NonSerialized]
         internal int nauas;
         [NonSerialized]
@@ -2017,7 +2022,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [NonSerialized]
         internal double naubi = double.NaN;
         [NonSerialized]
-        internal int naubj;
+        internal int m_iBinStartIndexForAllData;
         internal const int ciSampleBlocksInitCount = 1000;
         internal SeriesEventMarkerList m_listSeriesEventMarkers = new SeriesEventMarkerList();
         internal LimitYToSegment m_eLimitYToSegment;
@@ -2039,7 +2044,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         void ILegendBoxItem.whdex(int x, int y, int width, int height,
             bool rebuild, IRenderingEngine engine, Views.LegendBoxBase legendBox)
         {
-            if (!(natiw is ViewXY)) return;
+            if (!(m_Parent is ViewXY)) return;
             if (m_bVisible)
             {
                 if (naucl == null || rebuild)
@@ -2064,7 +2069,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         void ILegendBoxItem.whdey(int x, int y, int width, int height,
             ElvaRo.RenderingEngines.Gdi.RenderDeviceGDIPlus graphics, Views.LegendBoxBase legendBox)
         {
-            if (!(natiw is ViewXY)) return;
+            if (!(m_Parent is ViewXY)) return;
             if (m_bVisible)
             {
                 LineStyle lineStyle = new LineStyle((IChartNode)null);
@@ -2114,7 +2119,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // Rounding up on a reversed axis makes truncation pick the pixel on the same side as
             // on a normal axis.
             m_axisX.CoordToValuePx(bReversed ? ((int)(x + 1.0)) : ((int)x), out xValue, false);
-            ViewXY viewXY = this.natiw as ViewXY;
+            ViewXY viewXY = this.m_Parent as ViewXY;
             int segmentIndex = this.m_axisX.GetRangeIndexAt(x);
             if (segmentIndex < 0)
             {
@@ -2137,7 +2142,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (cursor.m_bSnapToNearestDataPoint)
             {
                 int i = this.uwnvu(xValue, out int minIndex, out int minNextIndex);
-                int nextminnext = this.naucj[minIndex];
+                int nextminnext = this.m_aSampleIndex[minIndex];
                 int iBack = i - 1;
                 while (this.uwnvk(i, ref minIndex, ref nextminnext, out var pt))
                 {
@@ -2205,8 +2210,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     snappedPoint = new PointFloat(float.NaN, float.NaN);
                     return new PointDouble2D(double.NaN, double.NaN);
                 }
-                int blockIndex = nauar;
-                int lastBin = (this.naubk != null) ? this.naubk.GetLength(0) - 1 : -1;
+                int blockIndex = m_iStartBlockIndexForAllData;
+                int lastBin = (this.m_aBinPoints != null) ? this.m_aBinPoints.GetLength(0) - 1 : -1;
                 int index;
                 int lastIndex;
                 double x1Value, y1Value;
@@ -2220,11 +2225,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         if (this.naubm) index = lastBin;
                         else index = 0;
                     }
-                    lastIndex = naubn;
+                    lastIndex = m_iBinIndexActive;
                     if (index == lastIndex || lastBin == lastIndex)
                     {
-                        x1Value = this.naubk[index, BIN_X0];
-                        y1Value = this.naubk[index, BIN_Y0] + m_dOffset;
+                        x1Value = this.m_aBinPoints[index, BIN_X0];
+                        y1Value = this.m_aBinPoints[index, BIN_Y0] + m_dOffset;
                         opjzg(cursorPoint, ref minDistance, ref ptClosestSnappedDataPoint, ref result, x1Value, y1Value, x1Value, y1Value, valueRange, bClampY, out _, true);
                         snappedPoint = ptClosestSnappedDataPoint;
                         return new PointDouble2D(x1Value, y1Value);
@@ -2236,12 +2241,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     if (index < 0) index = 0;
                     lastIndex = this.m_iPointCount - 1;
                 }
-                int blockStart = this.naucj[blockIndex];
+                int blockStart = this.m_aSampleIndex[blockIndex];
                 PointDouble2D pair;
                 if (this.nauch)
                 {
-                    x1Value = this.naubk[index, BIN_X0];
-                    y1Value = this.naubk[index, BIN_Y0] + m_dOffset;
+                    x1Value = this.m_aBinPoints[index, BIN_X0];
+                    y1Value = this.m_aBinPoints[index, BIN_Y0] + m_dOffset;
                 }
                 else
                 {
@@ -2274,8 +2279,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             {
                                 index = 0;
                             }
-                            x2Value = this.naubk[index, BIN_X1];
-                            y2Value = this.naubk[index, BIN_Y1] + m_dOffset;
+                            x2Value = this.m_aBinPoints[index, BIN_X1];
+                            y2Value = this.m_aBinPoints[index, BIN_Y1] + m_dOffset;
                         }
                         else
                         {

@@ -23,19 +23,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     {
         // Fields that this class reads and writes and that none of its files declared.
         internal long m_lSolvedDigitalPointIndex;
+
+        // Message of the ObjectDisposedException that the members throw once the series is disposed.
+        internal const string c_szSeriesDisposedErrorMessage = "The series has been disposed and cannot be used.";
         internal bool rbnds;
         internal long rbnsd;
 
         // Fields that this class reads and writes and that none of its files declared.
-        internal int rbndi;
         internal bool rbndl;
-        internal int rbndm;
-        internal int rbndn;
         internal int rbndq;
         internal global::ElvaRo.WPF.Charting.XAxisScrollMode rbndr;
         internal float rbndu;
-        internal int rbndv;
-        internal bool rbndx;
         internal double rbneb;
         internal double rbnec;
         internal double rbnee;
@@ -116,10 +114,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <summary>Resets the optimized rectangle indexes.</summary>
         private void ResetRectIndexes()
         {
-            rbndn = 0;
-            rbndm = -1;
-            rbndi = 0;
-            rbndv = -1;
+            m_iBinCountToRender = 0;
+            m_iBinIndexActive = -1;
+            m_iBinStartIndexForAllData = 0;
+            m_iPointsPerPixel = -1;
         }
         private void ResetOptimizationState()
         {
@@ -133,7 +131,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_nLastMMBitIndex = -1;
             m_nLastRenderedWidth = -1;
             rbndl = false;
-            rbndm = -1;
+            m_iBinIndexActive = -1;
             m_dUsedPixelValueDifference = double.NaN;
             m_dLastScrollOptimizedX = double.MinValue;
         }
@@ -173,8 +171,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             get
             {
-                int blockIndex = rbncq;
-                long blockIndicesStartIndex = rbnei[blockIndex] * 32L;
+                int blockIndex = m_iStartBlockIndexForAllData;
+                long blockIndicesStartIndex = m_aSampleIndex[blockIndex] * 32L;
                 // Get value
                 bool val;
                 if (TryGetBit(index, ref blockIndex, ref blockIndicesStartIndex, out val))
@@ -208,7 +206,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
             lock (m_lockPointsChanged)
             {
-                if (rbndx)
+                if (nauby)
                 {
                     throw new Exception("Chart is going to crash after exception: " + rbnes);
                 }
@@ -261,7 +259,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             TriggeringEdge edge
             )
         {
-            var oldSampleDataArrIndex = rbnei[trigBlockIndex] * 32L;
+            var oldSampleDataArrIndex = m_aSampleIndex[trigBlockIndex] * 32L;
 
             // Starts one past the seek start so that index - 1 always has a previous sample to
             // compare against.
@@ -339,9 +337,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             int c = (int)count;
             // The cached per-pixel count is at least 1.
             if (c < 1) c = 1;
-            if (c != rbndv)
+            if (c != m_iPointsPerPixel)
             {
-                rbndv = c;
+                m_iPointsPerPixel = c;
             }
             return count;
         }
@@ -349,7 +347,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// <summary>Don't use</summary>
 		override internal double rbrlo(int blockIndex)
         {            
-            var startindex = rbnei[blockIndex] * 32L;
+            var startindex = m_aSampleIndex[blockIndex] * 32L;
             if (startindex < 0)
             {
                 return double.MaxValue;
@@ -363,7 +361,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// <summary>Don't use</summary>
 		override internal int GetPointCount()
         {
-            return rbnff[rbncq].Length;
+            return rbnff[m_iStartBlockIndexForAllData].Length;
         }
 
 		/// <summary>Don't use</summary>
@@ -414,7 +412,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         /// <param name="index"></param>
         /// <returns></returns>
-        override internal double rbnsg(int index)
+        override internal double GetSeriesXFromIndex(int index)
         {
             return rbrkv((long)index).X;
         }
@@ -434,7 +432,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		override internal void rbrli()
         {
             base.rbrli();
-            rbnff = new UInt32[rbncp][];
+            rbnff = new UInt32[m_iBlockCapacity][];
         }
 
         /// <summary>
@@ -487,7 +485,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return 0;
             }
             // Get block start index and time stamp:
-            var blockArrayIndison = rbnei[dataArrayIndex] * 32L;
+            var blockArrayIndison = m_aSampleIndex[dataArrayIndex] * 32L;
             var blockStartTimestamp = rbnsg(blockArrayIndison);
             // Handle sample time stamps smaller than block start time stamp:
             if (xValue < blockStartTimestamp)
@@ -519,7 +517,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // fast check if x is invalid:
             if (xValue <= m_dFirstSampleTimeStamp || m_nMMCount < 1)
             {
-                dataArrayIndex = rbncq;
+                dataArrayIndex = m_iStartBlockIndexForAllData;
                 return 0;
             }
             // An X past one sample period after the last sample is clamped to the last sample.
@@ -531,7 +529,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return m_nMMCount - 1;
             }
             // binary search block containing given timestamp: 
-            int i1 = rbncq, i2 = rbnew();
+            int i1 = m_iStartBlockIndexForAllData, i2 = rbnew();
             while (i1 != i2)
             {
                 // Rounding the midpoint up makes it always greater than i1 while i1 < i2, so the
@@ -539,7 +537,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 var half = (int)(Math.Ceiling((i1 + i2) / 2d));
                 // Block start time is the first stamp plus the block's starting word offset times
                 // 32 bits, divided by the sampling frequency.
-                var startX = m_dFirstSampleTimeStamp + rbnei[half] * 32d / m_dSamplingFrequency;
+                var startX = m_dFirstSampleTimeStamp + m_aSampleIndex[half] * 32d / m_dSamplingFrequency;
                 if (xValue < startX)
                 {
                     i2 = half - 1;
@@ -653,7 +651,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             int endBlockIndex, endSampleIndex;
             long endMMSampleIndex = rbnsk(xRangeMax, out endBlockIndex, out endSampleIndex);
 
-            long blockArrayIndex = rbnei[startBlockIndex] * 32;
+            long blockArrayIndex = m_aSampleIndex[startBlockIndex] * 32;
                         
             // Scans from the start index to the end index inclusive and stops early once both
             // levels have been seen.
@@ -715,7 +713,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 blockStartBit += blockLengthInBits;
                 dataArrayIndex++;
-                if (rbncp <= dataArrayIndex)
+                if (m_iBlockCapacity <= dataArrayIndex)
                     dataArrayIndex = 0;
                 blockLengthInBits = rbnsh(dataArrayIndex);
             }
@@ -770,7 +768,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // added before moving to the next block.
                     dataArrayStartIndex += (int)(blockLengthInBits / 32L);
                     dataArrayIndex++;
-                    if (rbncp <= dataArrayIndex)
+                    if (m_iBlockCapacity <= dataArrayIndex)
                         dataArrayIndex = 0;
                     blockLengthInBits = rbnsh(dataArrayIndex);
                 }
@@ -834,23 +832,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             blockIndex = -1;
             wordIndex = -1;
-            int i1 = rbncq;
+            int i1 = m_iStartBlockIndexForAllData;
             int i2 = i1 + rbncs - 1;
-            i2 = i2 % rbncp;
+            i2 = i2 % m_iBlockCapacity;
             // When the used blocks wrap past the end of the ring, the search is limited to the
             // part that can hold the index, or fails if neither part does.
             if (i2 < i1)
             {
                 // Range is across end of buffer arrays
-                if (rbnei[0] * 32L <= index && index <= rbnei[i2] * 32L + rbnsh(i2) - 1)
+                if (m_aSampleIndex[0] * 32L <= index && index <= m_aSampleIndex[i2] * 32L + rbnsh(i2) - 1)
                 {
                     // Range is from start of array
                     i1 = 0;
                 }
-                else if (rbnei[i1] * 32L <= index && index <= rbnei[rbncp - 1] * 32L + rbnsh(rbncp - 1) - 1)
+                else if (m_aSampleIndex[i1] * 32L <= index && index <= m_aSampleIndex[m_iBlockCapacity - 1] * 32L + rbnsh(m_iBlockCapacity - 1) - 1)
                 {
                     // Range is until end of array
-                    i2 = rbncp - 1;
+                    i2 = m_iBlockCapacity - 1;
                 }
                 else
                 {
@@ -861,7 +859,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             while (i1 != i2)
             {
                 var half = (int)Math.Ceiling((i1 + i2) / 2d);
-                if (index < rbnei[half] * 32L)
+                if (index < m_aSampleIndex[half] * 32L)
                 {
                     i2 = half - 1;
                 }
@@ -871,7 +869,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
             }
             blockIndex = i1;
-            wordIndex = (int)((index - rbnei[blockIndex] * 32L) / 32);
+            wordIndex = (int)((index - m_aSampleIndex[blockIndex] * 32L) / 32);
             // Indexes beyond a block's last word are clamped to that word, and indexes before its
             // first word are clamped to word 0.
             if (rbnff[blockIndex].Length <= wordIndex)
@@ -900,7 +898,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (index < 0)
             {
                 wordIndex = 0;
-                return rbncq;
+                return m_iStartBlockIndexForAllData;
             }
             int blockIndex;
             if (rbney(index, out blockIndex, out wordIndex))
@@ -917,10 +915,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// <summary>Don't use</summary>
 		private double[] CopyRectValues(double[] target, int index)
         {
-            target[0] = rbndj[index, RECT_LEFT];
-            target[1] = rbndj[index, RECT_TOP];
-            target[2] = rbndj[index, RECT_RIGHT];
-            target[3] = rbndj[index, RECT_BOTTOM];
+            target[0] = m_aBinPoints[index, RECT_LEFT];
+            target[1] = m_aBinPoints[index, RECT_TOP];
+            target[2] = m_aBinPoints[index, RECT_RIGHT];
+            target[3] = m_aBinPoints[index, RECT_BOTTOM];
             return target;
         }
 
@@ -929,10 +927,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             return new double[]
             {
-                rbndj[index,RECT_LEFT], 
-                rbndj[index,RECT_TOP],
-                rbndj[index,RECT_RIGHT], 
-                rbndj[index,RECT_BOTTOM]
+                m_aBinPoints[index,RECT_LEFT], 
+                m_aBinPoints[index,RECT_TOP],
+                m_aBinPoints[index,RECT_RIGHT], 
+                m_aBinPoints[index,RECT_BOTTOM]
             };
         }
 
@@ -973,7 +971,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             var mnDiffLog = Math.Log10(Math.Abs(pixelValueDifference - m_dUsedPixelValueDifference));
 
             // Check if previous optimization is fine
-            if (rbndj is null ||
+            if (m_aBinPoints is null ||
                 m_nLastRenderedWidth != graphWidth || 
                 double.IsNaN(m_dUsedPixelValueDifference) ||
                 ( (double.NegativeInfinity < mnDiffLog) && (mnDiffLog < -6) )  
@@ -986,7 +984,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_nLastMMBlockIndex = -1;
                 m_dUsedPixelValueDifference = pixelValueDifference;
                 m_dLastScrollOptimizedX = double.MinValue;
-                var oldLength = rbndj.GetLength(0);
+                var oldLength = m_aBinPoints.GetLength(0);
                 if (m_rectTypes is null)
                 {
                     m_rectTypes = new OptimizedRectangleTypeEnum[oldLength];
@@ -1003,10 +1001,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                 }
             }
-            var mmIndexesIndex = rbndj.GetLength(0) - 1;
+            var mmIndexesIndex = m_aBinPoints.GetLength(0) - 1;
 
             // Wrap around to the start of the rectangle buffer when it is full
-            var mmNextMMIndex = rbndm + 1;
+            var mmNextMMIndex = m_iBinIndexActive + 1;
             // The rectangle buffer is a ring. Writing past its last slot wraps to 0 and marks it
             // as wrapped.
             if (mmIndexesIndex < mmNextMMIndex)
@@ -1015,7 +1013,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 rbndl = true;
             }
             // Check if we need to redo an optimization part after X axis change.
-            var firstMMCheck = xMax <= rbndj[rbndi, RECT_LEFT];
+            var firstMMCheck = xMax <= m_aBinPoints[m_iBinStartIndexForAllData, RECT_LEFT];
             rbnef |= (graphWidth != rbndq || m_axisX.m_enumScrollMode != rbndr || m_axisX.m_bReversed != rbnds) | firstMMCheck;
 
             // While scrolling, the already optimized range needs no update
@@ -1039,7 +1037,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     if (continuePrevious)
                     {
                         var firstRectIndex = rbrlh(xMin);
-                        if (0 <= firstRectIndex && xMin < rbndj[firstRectIndex, RECT_LEFT] && m_dFirstSampleTimeStamp <= xMin)
+                        if (0 <= firstRectIndex && xMin < m_aBinPoints[firstRectIndex, RECT_LEFT] && m_dFirstSampleTimeStamp <= xMin)
                         {
                             continuePrevious = false;
                         }
@@ -1051,20 +1049,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         // A view that ends before the first sample has no rectangles to draw.
                         if (xMax < m_dFirstSampleTimeStamp)
                         {
-                            rbndn = 0;
+                            m_iBinCountToRender = 0;
                             return;
                         }
                         mmIndex = FindBlockIndexAtX(xMin, out mmIndex2);
                         if (mmIndex < 0)
                         {
                             // There is no data in the current range
-                            rbndn = 0;
+                            m_iBinCountToRender = 0;
                             return;
                         }
                         // Time at the start of the found word. The offset from it to xMin, times
                         // the frequency, is the starting bit within the word, and a negative
                         // offset is clamped to bit 0.
-                        var time = m_dFirstSampleTimeStamp + (rbnei[mmIndex] + mmIndex2) * 32L / m_dSamplingFrequency;
+                        var time = m_dFirstSampleTimeStamp + (m_aSampleIndex[mmIndex] + mmIndex2) * 32L / m_dSamplingFrequency;
                         mmSampleIndex = (int)((xMin - time) * m_dSamplingFrequency);
                         if (mmSampleIndex < 0)
                         {
@@ -1076,8 +1074,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         m_rectType = OptimizedRectangleTypeEnum.LeftEdge;
                         m_dMMLastX = double.NaN;
                         rbndl = false;
-                        rbndm = 0;
-                        mmNextMMIndex = rbndm;
+                        m_iBinIndexActive = 0;
+                        mmNextMMIndex = m_iBinIndexActive;
                         m_nLastRenderedWidth = graphWidth;
                         m_dUsedPixelValueDifference = pixelValueDifference;
                         continuePrevious = false;
@@ -1093,13 +1091,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         newBlockArrayIndex = rbncr - 1;
                         if (newBlockArrayIndex < 0)
                         {
-                            newBlockArrayIndex = rbncp - 1;
+                            newBlockArrayIndex = m_iBlockCapacity - 1;
                         }
                         newBlockElemNdx = rbnff[newBlockArrayIndex].Length - 1;
                         newEndSampleIndex = 31;
                     }
                     else {
-                        var time = m_dFirstSampleTimeStamp + (rbnei[newBlockArrayIndex] + newBlockElemNdx + 1) * 32L / m_dSamplingFrequency;
+                        var time = m_dFirstSampleTimeStamp + (m_aSampleIndex[newBlockArrayIndex] + newBlockElemNdx + 1) * 32L / m_dSamplingFrequency;
                         // If the word ends at or before xMax, all 32 of its bits are walked. Any
                         // computed end bit outside 1..31 also becomes 31.
                         if (time <= xMax){
@@ -1119,7 +1117,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         // the first change is measured against it.
                         mmLastSegmentValue = ((uint)rbnff[mmIndex][mmIndex2] & (1U << mmSampleIndex)) != 0;
                     }
-                    var lastValT = m_dFirstSampleTimeStamp + ((rbnei[mmIndex] + mmIndex2) * 32L + mmSampleIndex) / m_dSamplingFrequency;
+                    var lastValT = m_dFirstSampleTimeStamp + ((m_aSampleIndex[mmIndex] + mmIndex2) * 32L + mmSampleIndex) / m_dSamplingFrequency;
                     var dataEndReached = false;
                     // The walk continues from the bit after the last processed one, carrying into
                     // the next word and next block. It wraps at the ring's capacity.
@@ -1131,7 +1129,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             mmIndex2 = 0;
                             mmIndex++;
-                            if (rbncp <= mmIndex)
+                            if (m_iBlockCapacity <= mmIndex)
                             {
                                 mmIndex = 0;
                             }
@@ -1154,19 +1152,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             {
                                 m_rectType = OptimizedRectangleTypeEnum.MaxY;
                                 rbnez(ref mmNextMMIndex, lastValT, lastValT3, rbndp, lastValT, m_dDigitalHigh, lastValT3, m_dDigitalHigh, true);
-                                m_rectTypes[rbndm] = OptimizedRectangleTypeEnum.MaxY;
+                                m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.MaxY;
                             }
                             else
                             {
                                 m_rectType = OptimizedRectangleTypeEnum.MinY;
                                 rbnez(ref mmNextMMIndex, lastValT, lastValT3, rbndp, lastValT, m_dDigitalLow, lastValT3, m_dDigitalLow, true);
-                                m_rectTypes[rbndm] = OptimizedRectangleTypeEnum.MinY;
+                                m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.MinY;
                             }
                         }
                         var minYNdx = mmSampleIndex;
                         var blockIndex = mmIndex;
                         for (; ; ){
-                            if (blockIndex == rbncp)
+                            if (blockIndex == m_iBlockCapacity)
                             {
                                 blockIndex = 0;
                             }
@@ -1174,7 +1172,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             for (var wordIndex = mmIndex2; wordIndex <= blockEndIndex; wordIndex++)
                             {
                                 var timeOffset = blockIndex == newBlockArrayIndex && wordIndex == newBlockElemNdx ? newEndSampleIndex : 31;
-                                var wordStartTime = m_dFirstSampleTimeStamp + (rbnei[blockIndex] + wordIndex) * 32d / m_dSamplingFrequency;
+                                var wordStartTime = m_dFirstSampleTimeStamp + (m_aSampleIndex[blockIndex] + wordIndex) * 32d / m_dSamplingFrequency;
                                 var sample = rbnff[blockIndex][wordIndex];
                                 var allValuesSame = sample == uint.MaxValue;
                                 // Optimize with 32x bool skip if all bits are equal
@@ -1247,21 +1245,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 rbndu += axisYGraphHeight;
             }
 
-            // rbndm is set to the last written rectangle, wrapping to the final slot when the next
+            // m_iBinIndexActive is set to the last written rectangle, wrapping to the final slot when the next
             // index is 0.
-            if (mmNextMMIndex != rbndm) {
-                rbndm = mmNextMMIndex - 1;
-                if (rbndm < 0) {
-                    rbndm = mmIndexesIndex;
+            if (mmNextMMIndex != m_iBinIndexActive) {
+                m_iBinIndexActive = mmNextMMIndex - 1;
+                if (m_iBinIndexActive < 0) {
+                    m_iBinIndexActive = mmIndexesIndex;
                 }
                 // Once the ring has wrapped, the oldest rectangle is the one right after the
                 // newest.
                 if (rbndl)
                 {
-                    rbndi = rbndm + 1;
-                    if (mmIndexesIndex < rbndi)
+                    m_iBinStartIndexForAllData = m_iBinIndexActive + 1;
+                    if (mmIndexesIndex < m_iBinStartIndexForAllData)
                     {
-                        rbndi = 0;
+                        m_iBinStartIndexForAllData = 0;
                     }
                 }
             }
@@ -1269,11 +1267,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             rbnfb(xMin);
 
             // Reset rect count if outside of range xMin ... xMax
-            if (xMax < rbndj[rbncx, RECT_LEFT]){
-                rbndn = 0;
+            if (xMax < m_aBinPoints[rbncx, RECT_LEFT]){
+                m_iBinCountToRender = 0;
             }
-            if (rbndj[rbndm,RECT_RIGHT] < xMin){
-                rbndn = 0;
+            if (m_aBinPoints[m_iBinIndexActive,RECT_RIGHT] < xMin){
+                m_iBinCountToRender = 0;
             }
         }
 
@@ -1298,15 +1296,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             m_rectType = OptimizedRectangleTypeEnum.MaxY;
                             rbnez(ref nextRectIndex, m_dRectStartX, m_dMMLastX, rbndp, m_dRectStartX, m_dDigitalHigh, m_dMMLastX, m_dDigitalHigh, true);
-                            m_rectTypes[rbndm] = OptimizedRectangleTypeEnum.MaxY;
+                            m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.MaxY;
                             return;
                         }
                         m_rectType = OptimizedRectangleTypeEnum.MinY;
                         rbnez(ref nextRectIndex, m_dRectStartX, m_dMMLastX, rbndp, m_dRectStartX, m_dDigitalLow, m_dMMLastX, m_dDigitalLow, true);
-                        m_rectTypes[rbndm] = OptimizedRectangleTypeEnum.MinY;
+                        m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.MinY;
                         return;
                     }
-                    rbndj[rbndm, RECT_RIGHT] = m_dMMLastX;
+                    m_aBinPoints[m_iBinIndexActive, RECT_RIGHT] = m_dMMLastX;
                     return;
                 }
             }
@@ -1316,45 +1314,45 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // or when the previous change is more than a pixel away.
                 if (!m_bLeftPointDone || pixelValueDifference < m_dMMLastX - m_dRectStartX)
                 {
-                    rbndj[rbndm, RECT_RIGHT] = x;
+                    m_aBinPoints[m_iBinIndexActive, RECT_RIGHT] = x;
                     m_bLeftPointDone = true;
                     m_dLastEdgeX = x;
                     m_rectType = OptimizedRectangleTypeEnum.None;
 
                     rbnez(ref nextRectIndex, x, x, rbndp, x, m_dDigitalHigh, x, m_dDigitalLow, true);
-                    m_rectTypes[rbndm] = OptimizedRectangleTypeEnum.None;
+                    m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.None;
                     m_dRectStartX = m_dMMLastX;
 
                     if (value)
                     {
                         m_rectType = OptimizedRectangleTypeEnum.MaxY;
                         rbnez(ref nextRectIndex, x, m_dMMLastX, rbndp, x, m_dDigitalHigh, m_dMMLastX, m_dDigitalHigh, true);
-                        m_rectTypes[rbndm] = OptimizedRectangleTypeEnum.MaxY;
+                        m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.MaxY;
                     }
                     else {
                         m_rectType = OptimizedRectangleTypeEnum.MinY;
                         rbnez(ref nextRectIndex, x, m_dMMLastX, rbndp, x, m_dDigitalLow, m_dMMLastX, m_dDigitalLow, true);
-                        m_rectTypes[rbndm] = OptimizedRectangleTypeEnum.MinY;
+                        m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.MinY;
                     }
                 }
                 else if (m_rectType == OptimizedRectangleTypeEnum.MinY || m_rectType == OptimizedRectangleTypeEnum.MaxY) {
                     // A level rectangle narrower than a pixel becomes a single full-height
                     // rectangle, from low to high, that covers the rapid toggling.
-                    if (rbndj[rbndm, RECT_RIGHT] - rbndj[rbndm, RECT_LEFT] < pixelValueDifference)
+                    if (m_aBinPoints[m_iBinIndexActive, RECT_RIGHT] - m_aBinPoints[m_iBinIndexActive, RECT_LEFT] < pixelValueDifference)
                     {
                         m_rectType = OptimizedRectangleTypeEnum.None;
-                        rbndj[rbndm, RECT_TOP] = m_dDigitalHigh;
-                        rbndj[rbndm, RECT_BOTTOM] = m_dDigitalLow;
-                        rbndj[rbndm, RECT_RIGHT] = x;
-                        m_rectTypes[rbndm] = OptimizedRectangleTypeEnum.None;
+                        m_aBinPoints[m_iBinIndexActive, RECT_TOP] = m_dDigitalHigh;
+                        m_aBinPoints[m_iBinIndexActive, RECT_BOTTOM] = m_dDigitalLow;
+                        m_aBinPoints[m_iBinIndexActive, RECT_RIGHT] = x;
+                        m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.None;
                     }
                     else {
-                        rbndj[rbndm, RECT_RIGHT] = x;
+                        m_aBinPoints[m_iBinIndexActive, RECT_RIGHT] = x;
                         rbnez(ref nextRectIndex, x, x, rbndp, x, m_dDigitalHigh, x, m_dDigitalLow, true);
                     }
                 }
                 else {
-                    rbndj[rbndm, RECT_RIGHT] = x;
+                    m_aBinPoints[m_iBinIndexActive, RECT_RIGHT] = x;
                 }
                 m_dRectStartX = m_dMMLastX;
                 lastValue = value;
@@ -1378,11 +1376,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (rbnff != null)
             {
-                bool oldState = rbndx;
-                rbndx = false;
+                bool oldState = nauby;
+                nauby = false;
                 var max = rbrkv(m_nMMCount - 1);
                 rbnej.XMax = max.X;
-                rbndx = oldState;
+                nauby = oldState;
             }
         }
 
@@ -1427,10 +1425,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 double dVdelta = ((tmpY[1] - tmpY[0]) / 1000.0) * (m_dLineWidth + 2) / 2;
                 if (dVdelta < 0) dVdelta = -dVdelta;
 
-                double left = rbndj[dataBlockIndex, RECT_LEFT];                 
-                double top = (rbndj[dataBlockIndex, RECT_TOP]) + m_dOffset;
-                double right = rbndj[dataBlockIndex, RECT_RIGHT];                
-                double bottom = (rbndj[dataBlockIndex, RECT_BOTTOM]) + m_dOffset;
+                double left = m_aBinPoints[dataBlockIndex, RECT_LEFT];                 
+                double top = (m_aBinPoints[dataBlockIndex, RECT_TOP]) + m_dOffset;
+                double right = m_aBinPoints[dataBlockIndex, RECT_RIGHT];                
+                double bottom = (m_aBinPoints[dataBlockIndex, RECT_BOTTOM]) + m_dOffset;
 
                 if (left - dHdelta <= valueX && valueX <= right + dHdelta && bottom - dVdelta <= valueY && valueY <= top + dVdelta)
                 {
@@ -1445,10 +1443,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 if (rbncx <= dataBlockIndex)
                 {
-                    left = rbndj[dataBlockIndex, RECT_LEFT];
-                    top = (rbndj[dataBlockIndex, RECT_TOP]) + m_dOffset;
-                    right = rbndj[dataBlockIndex, RECT_RIGHT];
-                    bottom = (rbndj[dataBlockIndex, RECT_BOTTOM]) + m_dOffset;
+                    left = m_aBinPoints[dataBlockIndex, RECT_LEFT];
+                    top = (m_aBinPoints[dataBlockIndex, RECT_TOP]) + m_dOffset;
+                    right = m_aBinPoints[dataBlockIndex, RECT_RIGHT];
+                    bottom = (m_aBinPoints[dataBlockIndex, RECT_BOTTOM]) + m_dOffset;
                     if (left - dHdelta <= valueX && valueX <= right + dHdelta && bottom - dVdelta <= valueY && valueY <= top + dVdelta)
                     {
                         return true;
@@ -1457,7 +1455,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                 // Check next rect when hit was in boundary of two rects
                 dataBlockIndex = dataBlockIndex + 2;
-                if (rbndm < dataBlockIndex || rbndp < dataBlockIndex)
+                if (m_iBinIndexActive < dataBlockIndex || rbndp < dataBlockIndex)
                 {
                     if (rbndl && rbndp < dataBlockIndex)
                     {
@@ -1467,10 +1465,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         return false; // No hit in next rect
                     }
                 }
-                left = rbndj[dataBlockIndex, RECT_LEFT];
-                top = (rbndj[dataBlockIndex, RECT_TOP]) + m_dOffset;
-                right = rbndj[dataBlockIndex, RECT_RIGHT];
-                bottom = (rbndj[dataBlockIndex, RECT_BOTTOM]) + m_dOffset;
+                left = m_aBinPoints[dataBlockIndex, RECT_LEFT];
+                top = (m_aBinPoints[dataBlockIndex, RECT_TOP]) + m_dOffset;
+                right = m_aBinPoints[dataBlockIndex, RECT_RIGHT];
+                bottom = (m_aBinPoints[dataBlockIndex, RECT_BOTTOM]) + m_dOffset;
                 return left - dHdelta <= valueX && valueX <= right + dHdelta && bottom - dVdelta <= valueY && valueY <= top + dVdelta;
             }
             return false;
@@ -1512,7 +1510,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <returns></returns>
 		internal override PointDouble2D uwnvp(int dataArrayIndex, int sampleArrayIndex)
         {
-            var time = m_dFirstSampleTimeStamp + rbnei[dataArrayIndex] * 32L / m_dSamplingFrequency;
+            var time = m_dFirstSampleTimeStamp + m_aSampleIndex[dataArrayIndex] * 32L / m_dSamplingFrequency;
             var val = rbnff[dataArrayIndex][sampleArrayIndex];
             // This whole-word lookup treats any nonzero word as high. It does not look at a single
             // bit.
@@ -1524,8 +1522,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// <summary>Don't use</summary>
 		override internal PointDouble2D rbrkv(long index)
         {
-            var dataArrayIndex = rbncq;
-            var sampleArrayIndex = rbnei[dataArrayIndex];
+            var dataArrayIndex = m_iStartBlockIndexForAllData;
+            var sampleArrayIndex = m_aSampleIndex[dataArrayIndex];
             if (rbnsm(index, ref dataArrayIndex, ref sampleArrayIndex, out var point, false, false))
             {
                 return point;
@@ -1592,12 +1590,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                 // Get logical value of mouse location
                 m_axisX.CoordToValue(MathRoutines.RoundToInt(x), out var axisXVal, false, useDIP);
-                var dataArrayIndex = rbncq;
+                var dataArrayIndex = m_iStartBlockIndexForAllData;
                 var sampleArrayIndex = 0;
                 // The sample at or to the left of the mouse X and the next sample are both
                 // checked, since either may give the Y extent.
                 var blockIndex = rbnsk(axisXVal, out dataArrayIndex, out sampleArrayIndex);
-                var sampleArrayStartIndex = rbnei[dataArrayIndex];
+                var sampleArrayStartIndex = m_aSampleIndex[dataArrayIndex];
                 PointDouble2D xy;
                 var yCoord = (m_eLimitYToSegment != YLimitToSegment.None) || m_bLimitYToStackSegment;
                 // search signal data containing mouse x
@@ -1734,7 +1732,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             lock (m_lockPointsChanged)
             {
-                if (rbndx)
+                if (nauby)
                 {
                     throw new Exception("Chart is going to crash after exception: " + rbnes);
                 }
@@ -1850,8 +1848,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if ( cursor.m_bSnapToNearestDataPoint ) {
                 // Snap Track cursor to nearest data point
                 int sampleIndex = 0;
-                var waverArrayIndex = rbncq;
-                var waverArrayStartIndex = rbnei[sampleIndex];
+                var waverArrayIndex = m_iStartBlockIndexForAllData;
+                var waverArrayStartIndex = m_aSampleIndex[sampleIndex];
                 // Snap mode scans every sample from index 0 and keeps the one with the smallest
                 // screen distance to the mouse.
                 while (rbnsm(sampleIndex, ref waverArrayIndex, ref waverArrayStartIndex, out var point, yCoord, false))
@@ -1885,7 +1883,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     return new PointDouble2D(double.NaN, double.NaN);
                 }
                 var startSampleIndex = rbnsk(x1, out var startDataArrayIndex, out var startSampleArrayIndex);
-                var startDataArrayIdx = rbnei[startDataArrayIndex];
+                var startDataArrayIdx = m_aSampleIndex[startDataArrayIndex];
                 var lastSampleIndex = m_nMMCount - 1;
                 _ = stack.rbgqp;
                 if (rbnsm(startSampleIndex, ref startDataArrayIndex, ref startDataArrayIdx, out var point1, yCoord, false))

@@ -296,14 +296,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (drawIndex == 0)
                 {
                     if (swapDimensions)
-                        m_Chart.m_rd.rbrdi(rbnlu, out existingTextureId, sizeY, sizeX);
+                        m_Chart.m_rd.UpdateIntensityGridPixelTexture(rbnlu, out existingTextureId, sizeY, sizeX);
                     else
-                        m_Chart.m_rd.rbrdi(rbnlu, out existingTextureId, sizeX, sizeY);
+                        m_Chart.m_rd.UpdateIntensityGridPixelTexture(rbnlu, out existingTextureId, sizeX, sizeY);
                 }
                 else if (swapDimensions)
-                    m_Chart.m_rd.rbrdi(rbnlv, out existingTextureId, sizeY, sizeX);
+                    m_Chart.m_rd.UpdateIntensityGridPixelTexture(rbnlv, out existingTextureId, sizeY, sizeX);
                 else
-                    m_Chart.m_rd.rbrdi(rbnlv, out existingTextureId, sizeX, sizeY);
+                    m_Chart.m_rd.UpdateIntensityGridPixelTexture(rbnlv, out existingTextureId, sizeX, sizeY);
                 // A non-negative id from rbrdi means an existing texture is refilled in place.
                 // Otherwise a new texture is created and its id cached in m_iLastTexture together with the
                 // orientation.

@@ -1864,7 +1864,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// m_bContinuousOverScaleBreak is set.
 			if (m_axisX.HasEnabledScaleBreaks())
 			{
-				ScaleBreak iBreak = m_axisX.mudek(x);
+				ScaleBreak iBreak = m_axisX.FindScaleBreakAt(x);
 
 				bool bToggle = true;
 				if (iBreak != null)

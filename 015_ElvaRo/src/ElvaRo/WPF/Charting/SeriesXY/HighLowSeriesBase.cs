@@ -854,17 +854,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		internal void rbnlg()
 		{
-			if (m_fill != null && m_fill.m_bitmapFill != null && 0 <= m_fill.m_bitmapFill.rbfbk)
+			if (m_fill != null && m_fill.m_bitmapFill != null && 0 <= m_fill.m_bitmapFill.rjlth)
 			{
-				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fill.m_bitmapFill.rbfbk);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fill.m_bitmapFill.rjlth);
 			}
-			if (m_fillReverse != null && m_fillReverse.m_bitmapFill != null && 0 <= m_fillReverse.m_bitmapFill.rbfbk)
+			if (m_fillReverse != null && m_fillReverse.m_bitmapFill != null && 0 <= m_fillReverse.m_bitmapFill.rjlth)
 			{
-				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fillReverse.m_bitmapFill.rbfbk);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fillReverse.m_bitmapFill.rjlth);
 			}
-			if (m_fillLegendIcon != null && m_fillLegendIcon.m_bitmapFill != null && 0 <= m_fillLegendIcon.m_bitmapFill.rbfbk)
+			if (m_fillLegendIcon != null && m_fillLegendIcon.m_bitmapFill != null && 0 <= m_fillLegendIcon.m_bitmapFill.rjlth)
 			{
-				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fillLegendIcon.m_bitmapFill.rbfbk);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fillLegendIcon.m_bitmapFill.rjlth);
 			}
 		}
 
@@ -1130,13 +1130,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						if (yReversed)
 						{
-							yHighCoord = top + (float)((m_axisY.rbqde(yHigh) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.rbqau - m_axisY.m_dLogMinimum));
-							yLowCoord = top + (float)((m_axisY.rbqde(yLow) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.rbqau - m_axisY.m_dLogMinimum));
+							yHighCoord = top + (float)((m_axisY.rbqde(yHigh) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
+							yLowCoord = top + (float)((m_axisY.rbqde(yLow) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 						}
 						else
 						{
-							yHighCoord = top + height - 1f - (float)((m_axisY.rbqde(yHigh) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.rbqau - m_axisY.m_dLogMinimum));
-							yLowCoord = top + height - 1f - (float)((m_axisY.rbqde(yLow) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.rbqau - m_axisY.m_dLogMinimum));
+							yHighCoord = top + height - 1f - (float)((m_axisY.rbqde(yHigh) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
+							yLowCoord = top + height - 1f - (float)((m_axisY.rbqde(yLow) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 						}
 					}
 					else if (yReversed)

@@ -905,7 +905,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             FreeDrawData(true);
             m_aLineSegments = null;
 
-            ChartChange(this, this, 0, "");
+            OnPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -1314,7 +1314,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				SetTitle(value);
 
                 //We can be sure that 0 axes are changed and all data is valid, but this change might change chart layout.
-                ChartChange(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -1332,7 +1332,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				SetLineStyle(value);
                 //We can be sure that 0 axes are changed and all data is valid
-                ChartChange(this, this, 32u, "");
+                OnPropertyChanged(this, this, 32u, "");
 			}
 		}
 
@@ -1363,7 +1363,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_bBehind = value;
 
                 //We can be sure that 0 axes are changed and all data is valid, but this change might change chart layout.
-                ChartChange(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion
@@ -1393,7 +1393,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
 
                 //We can be sure that 0 axes are changed and all data is valid.
-                ChartChange(this, this, 32u, "");
+                OnPropertyChanged(this, this, 32u, "");
             }
         }
 
@@ -1412,7 +1412,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_bEnableCursorTracking = value;
 
                 //We can be sure that 0 axes are changed and all data is valid, but this change might change chart layout.
-                ChartChange(this, this, 0, "");
+                OnPropertyChanged(this, this, 0, "");
             }
         }
         #endregion

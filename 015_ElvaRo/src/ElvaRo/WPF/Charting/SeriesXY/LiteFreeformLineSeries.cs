@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       this.m_ptrZoomedDataBlocks = new double[this.m_blocksLength][,];
     }
 
-    internal override double GetXValue(int index)
+    internal override double GetSeriesXFromIndex(int index)
     {
       return this.GetCoordAtIndex(index).m_X;
     }

@@ -177,8 +177,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal override double uwnvv(double from, double to, float thickNess)
 		{
 			//Get first point
-			int fromIndex = SeriesBaseXY.__FindPointIndex(this, from, m_nTotalPointCount);
-			int toIndex = SeriesBaseXY.__FindPointIndex(this, to, m_nTotalPointCount);
+			int fromIndex = SeriesBaseXY.__FindPointIndex(this, from, m_iPointCount);
+			int toIndex = SeriesBaseXY.__FindPointIndex(this, to, m_iPointCount);
 
 			if (toIndex == fromIndex) return base.uwnvv(from, to, thickNess);
 
@@ -191,12 +191,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 				}
 			}
-			if (toIndex < m_nTotalPointCount - 1)
+			if (toIndex < m_iPointCount - 1)
 			{
 				double toValueX = GetPointAtIndex(toIndex).X;
 				// Moves toIndex right over later points that share its X, for the same reason as
 				// the left-hand walk.
-				for (PointDouble2D nextPnt = GetPointAtIndex(toIndex + 1); nextPnt.X == toValueX && toIndex < m_nTotalPointCount - 1; toIndex++, nextPnt = GetPointAtIndex(toIndex))
+				for (PointDouble2D nextPnt = GetPointAtIndex(toIndex + 1); nextPnt.X == toValueX && toIndex < m_iPointCount - 1; toIndex++, nextPnt = GetPointAtIndex(toIndex))
 				{
 				}
 			}
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		internal override int GetOrganizedPointCount()
 		{
-			int nCount = __GetTotalSamplesInBlock(m_nFirstPoint);
+			int nCount = uwnvl(m_iStartBlockIndexForAllData);
 			if (m_bRollingMode)
 			{
 				// In rolling mode, removing the first block moves the remaining points down by its
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_points = new double[m_nExpandAmount][,];
 		}
 
-		internal override double GetXValueAt(int index)
+		internal override double GetSeriesXFromIndex(int index)
 		{
 			return __GetPoint(index).X;
 		}
@@ -337,13 +337,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			localBlockIndex = 0;
 			// With no first block, or x at or before the first X, the result is global index 0 in
 			// the first block.
-			if (m_points[m_nFirstPoint] == null || x <= m_points[m_nFirstPoint][0, 0])
+			if (m_points[m_iStartBlockIndexForAllData] == null || x <= m_points[m_iStartBlockIndexForAllData][0, 0])
 			{
-				globalBlockIndex = m_nFirstPoint;
+				globalBlockIndex = m_iStartBlockIndexForAllData;
 				return 0;
 			}
 
-			int nLow = m_nFirstPoint;
+			int nLow = m_iStartBlockIndexForAllData;
 			int nHigh = __GetLastPointBlock();
 			int count = m_points[nHigh].GetLength(0);
 			// Past the last point, the last point is returned, so lookups beyond the data clamp
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		int IDataReader.getPointCount()
 		{
-			return m_nTotalPointCount;
+			return m_iPointCount;
 		}
 
 		internal override float uwnvn(float sizeX, double rangeX, float offset)
@@ -500,12 +500,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal override bool uwnvk(int index, ref int block, ref int indexInBlock, out PointDouble2D pnt)
 		{
 			pnt = new PointDouble2D(double.NaN, double.NaN);
-			if (m_nTotalPointCount <= index) return false;
+			if (m_iPointCount <= index) return false;
 
 			int iBlock = block;
 
 			//Take the amount of points in current block
-			int samplesInBlockCount = __GetTotalSamplesInBlock(iBlock);
+			int samplesInBlockCount = uwnvl(iBlock);
 
 			// Walks forward through the block ring from the cached block. block and indexInBlock
 			// are passed by ref so that sequential reads resume where the last one ended and do
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						iBlock = 0;
 					}
-					samplesInBlockCount = __GetTotalSamplesInBlock(iBlock);
+					samplesInBlockCount = uwnvl(iBlock);
 				}
 
 			}
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// pixel step further.
 				if (double.IsNaN(m_nextRenderingTriggerPointX))
 				{
-					segmentStart = GetXValueAt(segStartSampleIndex);
+					segmentStart = GetSeriesXFromIndex(segStartSampleIndex);
 					m_nextRenderingTriggerPointX = segmentStart + XValueStep;
 				}
 				else
@@ -586,7 +586,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				else
 				{
-					segmentEnd = GetXValueAt(renderMinSegmentIndex);
+					segmentEnd = GetSeriesXFromIndex(renderMinSegmentIndex);
 				}
 
 				if (renderMaxSegmentIndex == segStartSampleIndex)
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				else
 				{
-					segmentEndInDx = GetXValueAt(renderMaxSegmentIndex);
+					segmentEndInDx = GetSeriesXFromIndex(renderMaxSegmentIndex);
 				}
 
 				m_tempSegmentStart = segmentStart;
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// Each outer pass collects samples until X reaches the next trigger, tracking min and
 			// max Y. The pair is then emitted as one cut-off point pair, so each pixel holds at
 			// most a min and a max.
-			while (segStartSampleIndex < m_nTotalPointCount && !needDragReset)
+			while (segStartSampleIndex < m_iPointCount && !needDragReset)
 			{
 				bool found = false;
 				PointDouble2D point;
@@ -737,12 +737,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		public override bool GetXMinMax(out double xMin, out double xMax)
 		{
-			if (0 < m_nTotalPointCount)
+			if (0 < m_iPointCount)
 			{
-				xMin = m_points[m_nFirstPoint][0, 0];
+				xMin = m_points[m_iStartBlockIndexForAllData][0, 0];
 				// The last block slot is counted from the first one, modulo the ring size.
 				// Example: first = 6, step = 3, ring size 8 gives slot 0.
-				int nLastPoint = (m_nFirstPoint + m_nExpandStep - 1) % m_nExpandAmount;
+				int nLastPoint = (m_iStartBlockIndexForAllData + m_nExpandStep - 1) % m_nExpandAmount;
 				xMax = m_points[nLastPoint][m_points[nLastPoint].GetLength(0) - 1, 0];
 				return true;
 			}
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			LineSeriesValueSolveResult result = new LineSeriesValueSolveResult();
 			result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
 			result.NearestX = double.NaN;
-			if (m_axisX == null || m_nTotalPointCount < 1)
+			if (m_axisX == null || m_iPointCount < 1)
 			{
 				return result;
 			}
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 
 				// X values outside the data range return NoPointsFound and are not extrapolated.
-				if (x < m_points[m_nFirstPoint][0, 0])
+				if (x < m_points[m_iStartBlockIndexForAllData][0, 0])
 				{
 					return result;
 				}
@@ -831,7 +831,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					return result;
 				}
 
-				if (index + 1 < m_nTotalPointCount)
+				if (index + 1 < m_iPointCount)
 				{
 					PointDouble2D nextPnt = __GetPoint(index + 1);
 					// A NaN X in the next point breaks the line, so the Y of the left point is
@@ -929,7 +929,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				else
 				{
-					return m_nTotalPointCount;
+					return m_iPointCount;
 				}
 			}
 		}

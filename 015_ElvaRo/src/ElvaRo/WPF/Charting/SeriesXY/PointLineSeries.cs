@@ -2317,7 +2317,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         fu_dRight = m_points[index].X;
                         // Trailing break points are skipped. If all points are breaks, the X at
                         // index 0 is returned anyway.
-                        while ((ChartTools.DoubleIsNaN(fu_dRight) || ChartTools.DoubleIsNaN(m_points[index].Y)) && 0 < index)
+                        while ((ChartTools.IsNaN(fu_dRight) || ChartTools.IsNaN(m_points[index].Y)) && 0 < index)
                         {
                             fu_dRight = m_points[--index].X;
                         }
@@ -2339,7 +2339,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         int index = m_iPointsArrayUsedSize - 1;
                         fu_dRight = m_pointsWithErrors[index].X;
-                        while ((ChartTools.DoubleIsNaN(fu_dRight) || ChartTools.DoubleIsNaN(m_pointsWithErrors[index].Y)) && 0 < index)
+                        while ((ChartTools.IsNaN(fu_dRight) || ChartTools.IsNaN(m_pointsWithErrors[index].Y)) && 0 < index)
                         {
                             fu_dRight = m_pointsWithErrors[--index].X;
                         }
@@ -2656,7 +2656,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         if (m_dataBreaking.m_bBreakInValues)
                         {
-                            if (ChartTools.DoubleIsNaN(dX) || ChartTools.DoubleIsNaN(dY))
+                            if (ChartTools.IsNaN(dX) || ChartTools.IsNaN(dY))
                             {
                                 continue;
                             }

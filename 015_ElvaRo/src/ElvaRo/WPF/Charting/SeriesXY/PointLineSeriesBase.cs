@@ -479,8 +479,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_pointStyle.Dispose();
 
 			m_pointStyle = new PointShapeStyle(this);
-			ChartTools.SetColorAndUpdateColorRD(ref m_pointStyle.m_color1, ColorRD.Red, ref m_pointStyle.m_color1UI);
-			ChartTools.SetColorAndUpdateColorRD(ref m_pointStyle.m_color2, ColorRD.Black, ref m_pointStyle.m_color2UI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_pointStyle.m_color1RD, ColorRD.Red, ref m_pointStyle.m_color1UI);
+			ChartTools.SetColorAndUpdateColorRD(ref m_pointStyle.m_color2RD, ColorRD.Black, ref m_pointStyle.m_color2UI);
 			m_pointStyle.m_enumLinearGradientDirection = Direction.None;
 			m_pointStyle.m_enumShape = Shape.Circle;
 			m_pointStyle.m_dHeight = 10;
@@ -721,8 +721,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_aLineAreaRects.DisposeAllAndClear();
 			m_aPointAreas.DisposeAllAndClear();
 			m_aPointAreaRects.DisposeAllAndClear();
-			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_highlightLineObject);
-			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_highlightPointObject);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_highlightLineObject);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_highlightPointObject);
 
 			if (m_pointStyle != null)
 				m_pointStyle.ClearDrawCache();
@@ -829,8 +829,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal override void ReleaseRenderObjects()
 		{
 			base.ReleaseRenderObjects();
-			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_lineObject);
-			global::ElvaRo.RenderingEngine.DrawData.Release(ref m_pointsObject);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_lineObject);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_pointsObject);
 		}
 
 		///<summary>

@@ -775,9 +775,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	internal void rbnlg()
 	{
 		// A negative bitmap handle means there is no fill image to pass to the engine.
-		if (0 <= this.m_fill.m_bitmapFill.rbfbk)
+		if (0 <= this.m_fill.m_bitmapFill.rjlth)
 		{
-			ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref this.m_fill.m_bitmapFill.rbfbk);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref this.m_fill.m_bitmapFill.rjlth);
 		}
 	}
 

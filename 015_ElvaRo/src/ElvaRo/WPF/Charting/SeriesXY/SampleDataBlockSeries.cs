@@ -27,12 +27,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         ElvaRo.WPF.Charting.SeriesXY.ILevelTriggable, ISingleLineSeriesSolveResultReturningSeries, IDataReader, IRealtimeShiftable, ITrackable
     {
         // Fields that this class reads and writes and that none of its files declared.
-        internal int m_iBinIndexActive;
         internal int m_iRemainingPointCountInBin;
 
         // Fields that this class reads and writes and that none of its files declared.
         internal float[][] m_aaSamples;
-        internal int m_iPointsPerPixel;
 
         /// <summary>
         /// The delegate to use for handlers that receive the OldDataDropped event.
@@ -72,7 +70,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // end. Example: first 0, 1000 points, 100 Hz gives XMax 9.99; at 200 Hz it becomes
             // 4.995. Zero points give first minus one interval. A zero rate yields an infinite or
             // NaN XMax here, since nothing rejects it.
-            sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
+            sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iPointCount - 1) / sds.m_dSamplingFrequency;
             sds.SetProperty((int)ViewXYInvalidationFlags.DetailLevel);
         }
 
@@ -91,7 +89,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             sds.m_dFirstSampleTimeStamp = dNewV;
             // XMax moves by the same offset as the first time stamp. Example: first 1, 100 points,
             // 10 Hz gives 1 + 99/10 = 10.9.
-            sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
+            sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iPointCount - 1) / sds.m_dSamplingFrequency;
             sds.SetProperty((int)ViewXYInvalidationFlags.DetailLevel);
         }
 
@@ -110,10 +108,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return;
             }
             sds.SetSeriesData(fSamples, false);
-            sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
+            sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iPointCount - 1) / sds.m_dSamplingFrequency;
             // SetCurrentValue keeps any binding on PointCount in place while publishing the new
             // count.
-            sds.SetCurrentValue(PointCountProperty, sds.m_iActualPointCount);
+            sds.SetCurrentValue(PointCountProperty, sds.m_iPointCount);
             sds.SetProperty((int)ViewXYInvalidationFlags.DetailLevel);
         }
 
@@ -299,7 +297,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         internal override void UpdatePointCountBindableProperty()
         {
-            SetValue(PointCountProperty, m_iActualPointCount);
+            SetValue(PointCountProperty, m_iPointCount);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -387,9 +385,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             // The count check skips clamping on an empty series, so block lookup decides, and -1
             // results if no block holds the index.
-            if (0 < m_iActualPointCount && m_iActualPointCount <= index)
+            if (0 < m_iPointCount && m_iPointCount <= index)
             {
-                return m_iActualPointCount - 1;
+                return m_iPointCount - 1;
             }
 
             if (FindBlockIndexes(index, out blockIndex, out indexAtBlock))
@@ -435,7 +433,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         int IDataReader.getPointCount()
         {
-            return m_iActualPointCount;
+            return m_iPointCount;
         }
 
         /// <summary>
@@ -556,12 +554,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // lies past the last sample. The result is clamped to 0..count-1.
             int iStartIndex = 0;
 
-            if (m_iActualPointCount == 0)
+            if (m_iPointCount == 0)
             {
                 return -1;
             }
 
-            if (m_dFirstSampleTimeStamp + ((double)m_iActualPointCount - 1) / m_dSamplingFrequency < startXValue)
+            if (m_dFirstSampleTimeStamp + ((double)m_iPointCount - 1) / m_dSamplingFrequency < startXValue)
             {
                 return -1;
             }
@@ -574,9 +572,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 return 0;
             }
-            else if (m_iActualPointCount-1 <= iStartIndex)
+            else if (m_iPointCount-1 <= iStartIndex)
             {
-                return m_iActualPointCount-1;
+                return m_iPointCount-1;
             }
             return iStartIndex;
         }
@@ -672,9 +670,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // The end is the start plus the range in samples, held in long so a wide range times a
             // high rate cannot overflow int. Example: start 100, range 2 s, 50 Hz gives end 200.
             long endIndex = startIndex + (long)((xRangeMax - xRangeMin) * m_dSamplingFrequency);
-            if (m_iActualPointCount - 1 < endIndex)
+            if (m_iPointCount - 1 < endIndex)
             {
-                endIndex = m_iActualPointCount - 1;
+                endIndex = m_iPointCount - 1;
             }
             // The block cursor is carried across iterations so each lookup continues from the
             // previous block instead of rescanning.
@@ -733,9 +731,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             double maxValue = Double.MinValue;
             double yvalue;
             long endIndex = startIndex + (long)((xRangeMax - xRangeMin) * m_dSamplingFrequency);
-            if (m_iActualPointCount - 1 < endIndex)
+            if (m_iPointCount - 1 < endIndex)
             {
-                endIndex = m_iActualPointCount - 1;
+                endIndex = m_iPointCount - 1;
             }
             int iBlockIndex = m_iStartBlockIndexForAllData;
             int nIndexToBlockStart = 0; // Irrelevant here
@@ -791,7 +789,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         internal override void UpdateStatXMax()
         {
-            m_stat.XMax = m_dFirstSampleTimeStamp + (m_iActualPointCount - 1) / m_dSamplingFrequency;
+            m_stat.XMax = m_dFirstSampleTimeStamp + (m_iPointCount - 1) / m_dSamplingFrequency;
         }
 
         internal override int CalculatePointsToDelete(double xValue)
@@ -799,7 +797,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // Zero when the cut lies at or before the first sample or the series is empty.
             // Example: first 2, 10 Hz, x 2.55 gives 5 points.
             int iPointsToDelete = 0;
-            if (m_dFirstSampleTimeStamp < xValue && m_iActualPointCount > 0)
+            if (m_dFirstSampleTimeStamp < xValue && m_iPointCount > 0)
             {
                 iPointsToDelete = (int)((xValue - m_dFirstSampleTimeStamp) * m_dSamplingFrequency);
             }
@@ -830,10 +828,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_stat.Reset();
             }
 
-            if (m_iActualPointCount > 0)
+            if (m_iPointCount > 0)
             {
                 m_stat.XMin = m_dFirstSampleTimeStamp;
-                m_stat.XMax = m_dFirstSampleTimeStamp + (m_iActualPointCount - 1) / m_dSamplingFrequency;
+                m_stat.XMax = m_dFirstSampleTimeStamp + (m_iPointCount - 1) / m_dSamplingFrequency;
             }
         }
         #endregion
@@ -846,7 +844,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal override bool mjlpl(int index, ref int startBlockIndex, ref int indexToBlockStart, out double value)
         {
-            if (m_iActualPointCount <= index)
+            if (m_iPointCount <= index)
             {
                 value = 0;
                 return false;
@@ -899,7 +897,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             double xFirst = xValue;
             allSamplesRead = false;
-            while (xValue <= axisMax && srcIndex < m_iActualPointCount)
+            while (xValue <= axisMax && srcIndex < m_iPointCount)
             {
                 for (int i = 0; i < remainingPointCountInBin; i++)
                 {
@@ -1045,7 +1043,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             // No interpolation is tried outside the first-to-last sample span; NoPointsFound is
             // returned.
-            if (m_iActualPointCount < 1 || x < m_dFirstSampleTimeStamp || m_dFirstSampleTimeStamp + ((double)m_iActualPointCount -1) / m_dSamplingFrequency < x)
+            if (m_iPointCount < 1 || x < m_dFirstSampleTimeStamp || m_dFirstSampleTimeStamp + ((double)m_iPointCount -1) / m_dSamplingFrequency < x)
             {
                 return lsqr;//no point match
             }
@@ -1074,7 +1072,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     int indexLocal = index;
                     int indexLocal2 = indexLocal + 1;
 
-                    if (0 <= indexLocal && indexLocal2 < m_iActualPointCount)
+                    if (0 <= indexLocal && indexLocal2 < m_iPointCount)
                     {
                         int iBlockIndex = m_iStartBlockIndexForAllData;
                         int nIndexToBlockStart = m_aSampleIndex[iBlockIndex];
@@ -1104,7 +1102,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                 // Reached when neighbours share a pixel or when index is the last sample with no
                 // successor.
-                if (0 <= index && index < m_iActualPointCount)
+                if (0 <= index && index < m_iPointCount)
                 {
                     if (yVal1 == float.MaxValue)
                     {
@@ -1147,7 +1145,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             double nearestDist;
 
             float[][] aaXYPoints = m_aaSamples;
-            int maxpoints = m_iActualPointCount;
+            int maxpoints = m_iPointCount;
 
             if (m_axisX == null || m_axisY == null || m_Chart == null || m_Chart.m_viewXY == null)
             {
@@ -1328,7 +1326,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 char cfloatPoint;
                 ChartTools.GetCSVSeparatorChars(separator, out cValueSepar, out cfloatPoint);
 
-                if (m_iActualPointCount > 0)
+                if (m_iPointCount > 0)
                 {
                     sw.WriteLine("X" + cValueSepar + "Y");
                     string line;
@@ -1339,7 +1337,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // matches the ring only when data begins at block 0.
                     int blockIndex = 0;
                     int subIndex = 0;
-                    for (int i=0; i < m_iActualPointCount; i++)
+                    for (int i=0; i < m_iPointCount; i++)
                     {
                         x = m_dFirstSampleTimeStamp + i / m_dSamplingFrequency;
                         line = String.Format("{0}" + cValueSepar + "{1}", ChartTools.FormatValueForCSV(x, cfloatPoint),
@@ -1394,14 +1392,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             xMin = 0;
             xMax = 0;
 
-            if (m_iActualPointCount <= 0)
+            if (m_iPointCount <= 0)
             {
                 return false;
             }
 
             xMin = m_dFirstSampleTimeStamp;
             // Last sample x. Example: first 1, 11 points, 5 Hz gives xMax 3.
-            xMax = m_dFirstSampleTimeStamp + (m_iActualPointCount - 1) / m_dSamplingFrequency;
+            xMax = m_dFirstSampleTimeStamp + (m_iPointCount - 1) / m_dSamplingFrequency;
 
             return true;
         }

@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting.Titles
 		/// </summary>
 		internal void amwbd()
 		{
-			m_strTitleText = tastd.anfys(57468);
+			m_strTitleText = global::tawgm.rbqwg(57468);
 			m_dAngle = 0.0;
 
 			// The current font is disposed before it is replaced, so calling amwbd again does not
@@ -162,8 +162,8 @@ namespace ElvaRo.WPF.Charting.Titles
 
         #region Dependency properties
 
-        public static readonly DependencyProperty VerticalAlignProperty = DependencyProperty.Register(tastd.anfys(57441), typeof(XAxisTitleAlignmentVertical), typeof(AxisXTitle), new PropertyMetadata(XAxisTitleAlignmentVertical.Center, OnVerticalAlignChanged));
-        public static readonly DependencyProperty HorizontalAlignProperty = DependencyProperty.Register(tastd.anfys(57751), typeof(XAxisTitleAlignmentHorizontal), typeof(AxisXTitle), new PropertyMetadata(XAxisTitleAlignmentHorizontal.Center, OnHorizontalAlignChanged));
+        public static readonly DependencyProperty VerticalAlignProperty = DependencyProperty.Register(global::tawgm.rbqwg(57441), typeof(XAxisTitleAlignmentVertical), typeof(AxisXTitle), new PropertyMetadata(XAxisTitleAlignmentVertical.Center, OnVerticalAlignChanged));
+        public static readonly DependencyProperty HorizontalAlignProperty = DependencyProperty.Register(global::tawgm.rbqwg(57751), typeof(XAxisTitleAlignmentHorizontal), typeof(AxisXTitle), new PropertyMetadata(XAxisTitleAlignmentHorizontal.Center, OnHorizontalAlignChanged));
 
 		#endregion
 

@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.Charting.Titles
 		/// </summary>
 		internal void anbyj()
 		{
-			m_strTitleText = tastd.anfys(57735);
+			m_strTitleText = global::tawgm.rbqwg(57735);
 			// An angle of 90 turns the Y title sideways; the X title uses 0.
 			m_dAngle = 90;
 
@@ -153,8 +153,8 @@ namespace ElvaRo.WPF.Charting.Titles
 
 		#region Dependency properties
 
-		public static readonly DependencyProperty VerticalAlignProperty = DependencyProperty.Register(tastd.anfys(57780), typeof(YAxisTitleAlignmentVertical), typeof(AxisYTitle), new PropertyMetadata(YAxisTitleAlignmentVertical.Center, OnVerticalAlignChanged));
-		public static readonly DependencyProperty HorizontalAlignProperty = DependencyProperty.Register(tastd.anfys(57786), typeof(YAxisTitleAlignmentHorizontal), typeof(AxisYTitle), new PropertyMetadata(YAxisTitleAlignmentHorizontal.Center, OnHorizontalAlignChanged));
+		public static readonly DependencyProperty VerticalAlignProperty = DependencyProperty.Register(global::tawgm.rbqwg(57780), typeof(YAxisTitleAlignmentVertical), typeof(AxisYTitle), new PropertyMetadata(YAxisTitleAlignmentVertical.Center, OnVerticalAlignChanged));
+		public static readonly DependencyProperty HorizontalAlignProperty = DependencyProperty.Register(global::tawgm.rbqwg(57786), typeof(YAxisTitleAlignmentHorizontal), typeof(AxisYTitle), new PropertyMetadata(YAxisTitleAlignmentHorizontal.Center, OnHorizontalAlignChanged));
 
 		#endregion
 

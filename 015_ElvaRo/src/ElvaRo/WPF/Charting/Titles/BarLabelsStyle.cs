@@ -321,15 +321,15 @@ namespace ElvaRo.WPF.Charting.Titles
 
 		#region Dependency properties
 
-		public static readonly DependencyProperty VerticalAlignProperty = DependencyProperty.Register(tastd.anfys(57770), typeof(BarsTitleVerticalAlign), typeof(BarLabelsStyle), new PropertyMetadata(BarsTitleVerticalAlign.BarCenter, OnVerticalAlignChanged));
-		public static readonly DependencyProperty HorizAlignProperty = DependencyProperty.Register(tastd.anfys(57816), typeof(BarsTitleHorizontalAlign), typeof(BarLabelsStyle), new PropertyMetadata(BarsTitleHorizontalAlign.BarCenter, OnHorizAlignChanged));
-		public static readonly DependencyProperty OutsideProperty = DependencyProperty.Register(tastd.anfys(57795), typeof(bool), typeof(BarLabelsStyle), new PropertyMetadata(false, OnOutsideChanged));
+		public static readonly DependencyProperty VerticalAlignProperty = DependencyProperty.Register(global::tawgm.rbqwg(57770), typeof(BarsTitleVerticalAlign), typeof(BarLabelsStyle), new PropertyMetadata(BarsTitleVerticalAlign.BarCenter, OnVerticalAlignChanged));
+		public static readonly DependencyProperty HorizAlignProperty = DependencyProperty.Register(global::tawgm.rbqwg(57816), typeof(BarsTitleHorizontalAlign), typeof(BarLabelsStyle), new PropertyMetadata(BarsTitleHorizontalAlign.BarCenter, OnHorizAlignChanged));
+		public static readonly DependencyProperty OutsideProperty = DependencyProperty.Register(global::tawgm.rbqwg(57795), typeof(bool), typeof(BarLabelsStyle), new PropertyMetadata(false, OnOutsideChanged));
 		/// <summary>
 		/// The default is null; every constructor replaces it with a real offset through
 		/// CreateOffset.
 		/// </summary>
-		public static readonly DependencyProperty OffsetProperty = DependencyProperty.Register(tastd.anfys(57803), typeof(PointIntXY), typeof(BarLabelsStyle), new PropertyMetadata(null, OnOffsetChanged));
-		public static readonly DependencyProperty DistanceProperty = DependencyProperty.Register(tastd.anfys(57842), typeof(int), typeof(BarLabelsStyle), new PropertyMetadata(2, OnDistanceChanged));
+		public static readonly DependencyProperty OffsetProperty = DependencyProperty.Register(global::tawgm.rbqwg(57803), typeof(PointIntXY), typeof(BarLabelsStyle), new PropertyMetadata(null, OnOffsetChanged));
+		public static readonly DependencyProperty DistanceProperty = DependencyProperty.Register(global::tawgm.rbqwg(57842), typeof(int), typeof(BarLabelsStyle), new PropertyMetadata(2, OnDistanceChanged));
 
 		#endregion
 

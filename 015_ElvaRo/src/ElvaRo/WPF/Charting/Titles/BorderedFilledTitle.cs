@@ -67,10 +67,10 @@ namespace ElvaRo.WPF.Charting.Titles
             m_drawStartPositionRD = new PointRD(double.NaN, double.NaN);
             // After loading, the UI colors are the source and the rendering colors are rebuilt
             // from them. This requires m_border and m_fill to have been deserialized non-null.
-            m_border.m_color1 = ChartTools.CalcColor(m_border.m_color1UI);
-            m_border.m_color2 = ChartTools.CalcColor(m_border.m_color2UI);
-            m_fill.m_color = ChartTools.CalcColor(m_fill.m_colorUI);
-            m_fill.m_colorGradient = ChartTools.CalcColor(m_fill.m_colorGradientUI);
+            m_border.m_color1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_border.m_color1UI);
+            m_border.m_color2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_border.m_color2UI);
+            m_fill.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_fill.m_colorUI);
+            m_fill.m_colorGradient = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_fill.m_colorGradientUI);
         }
         #endregion
         #endregion
@@ -136,19 +136,19 @@ namespace ElvaRo.WPF.Charting.Titles
             // Defaults are white to gray at alpha 120 of 255 (about 47% opaque), direction 270 and
             // style None.
             m_fill = new Fill(this);
-            ChartTools.CalcUIColor(ref m_fill.m_color, ColorRD.FromArgb(120, ColorRD.White),
+            ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_color, ColorRD.FromArgb(120, ColorRD.White),
                 ref m_fill.m_colorUI);
-            ChartTools.CalcUIColor(ref m_fill.m_colorGradient, ColorRD.FromArgb(120, ColorRD.Gray),
+            ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_colorGradient, ColorRD.FromArgb(120, ColorRD.Gray),
                 ref m_fill.m_colorGradientUI);
             m_fill.m_dGradientDirection = 270;
             m_fill.m_enumStyle = RectFillStyle.None;
 
             //Do not remove
-            m_fill.SetCurrentValue(Fill.ColorProperty, ChartTools.CalcColor(m_fill.m_color));
+            m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_fill.m_color));
             // These calls push each field into the matching Fill dependency property, so GetValue
             // and the internal fields agree.
             m_fill.SetCurrentValue(Fill.GradientColorProperty,
-                ChartTools.CalcColor(m_fill.m_colorGradient));
+                ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_fill.m_colorGradient));
             m_fill.SetCurrentValue(Fill.GradientDirectionProperty, m_fill.m_dGradientDirection);
             m_fill.SetCurrentValue(Fill.StyleProperty, m_fill.m_enumStyle);
 
@@ -172,18 +172,18 @@ namespace ElvaRo.WPF.Charting.Titles
             m_border = new Border(this);
             m_border.m_style = BorderType.None;
             m_border.m_dWidth = 3;
-            ChartTools.CalcUIColor(ref m_border.m_color1, ColorRD.FromArgb(180, ColorRD.Silver),
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color1, ColorRD.FromArgb(180, ColorRD.Silver),
                 ref m_border.m_color1UI);
-            ChartTools.CalcUIColor(ref m_border.m_color2, ColorRD.FromArgb(180, ColorRD.Black),
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color2, ColorRD.FromArgb(180, ColorRD.Black),
                 ref m_border.m_color2UI);
 
             //Do not remove
             m_border.SetCurrentValue(Border.StyleProperty, m_border.m_style);
             m_border.SetCurrentValue(Border.WidthProperty, m_border.m_dWidth);
             m_border.SetCurrentValue(Border.Color1Property,
-                ChartTools.CalcColor(m_border.m_color1));
+                ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_border.m_color1));
             m_border.SetCurrentValue(Border.Color2Property,
-                ChartTools.CalcColor(m_border.m_color2));
+                ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_border.m_color2));
 
             // OnBorderPropertyChanged returns early here because m_border already equals the
             // value.

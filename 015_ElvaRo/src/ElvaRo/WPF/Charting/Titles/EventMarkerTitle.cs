@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.Charting.Titles
             // Rebuilds the font from m_fontUI and round-trips m_color so that m_colorUI matches
             // it. The public constructor that takes text and styling does not run these steps.
             m_fontRef = ChartTools.CreateFont(m_fontUI, this);
-            ChartTools.CalcUIColor(ref m_color, ChartTools.CalcColor(m_color), ref m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_color, ChartTools.CalcColor(m_color), ref m_colorUI);
         }
 
         //Create shadow
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 m_shadow.Dispose();
             m_shadow = shadow;
             m_iDistance = distance;
-            ChartTools.CalcUIColor(ref m_color, ChartTools.CalcColor(color), ref m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_color, ChartTools.CalcColor(color), ref m_colorUI);
 
             //Do not remove
             SetCurrentValue(TextProperty, m_strTitleText);
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.Charting.Titles
             SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
 
             SetCurrentValue(FontProperty, m_fontRef);
-            SetCurrentValue(ColorProperty, ChartTools.CalcColor(m_color));
+            SetCurrentValue(ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_color));
             SetCurrentValue(AngleProperty, m_dAngle);
             SetCurrentValue(ShadowProperty, m_shadow);
 

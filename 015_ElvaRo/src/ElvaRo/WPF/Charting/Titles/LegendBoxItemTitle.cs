@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting.Titles
             CreateFont();
             // m_colorUI is derived from m_color, which is white by default, so the SetCurrentValue
             // below matches and the color callback returns early.
-            m_colorUI = ChartTools.CalcColor(m_color);
+            m_colorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_color);
 
             // The internal title is a plain BorderedFilledTitle owned by this node. Its existing
             // font is disposed and rebuilt from this node's m_fontUI.
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 m_titleInternal.m_fontRef.Dispose();
             m_titleInternal.m_fontRef = ChartTools.CreateFont(m_fontUI, m_titleInternal);
             // The internal title takes m_color directly and derives its own m_colorUI from it.
-            ChartTools.CalcUIColor(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
 
             //Do not remove
             SetCurrentValue(ColorProperty, m_colorUI);
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.Charting.Titles
         {
             // m_colorUI is the source here, and m_color is recomputed from it.
             m_colorUI = color;
-            m_color = ChartTools.CalcColor(m_colorUI);
+            m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
         }
 
         //Query changes

@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting.Titles
         private void InitializeClass()
         {
             m_bVisible = false;
-            m_strTitleText = tastd.anfys(57239);
+            m_strTitleText = global::tawgm.rbqwg(57239);
             m_dAngle = 0;
             ChartTools.SetColorAndUpdateColorWPF(ref m_color, ColorRD.Red, ref m_colorUI);
             CreateOfList();

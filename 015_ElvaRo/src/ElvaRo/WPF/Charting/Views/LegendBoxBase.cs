@@ -925,15 +925,15 @@ public class LegendBoxBase : DraggableObject
     m_horizontalScrollBar.m_border.m_dWidth= 1;
     m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth= 0;
     m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, m_colorBorder, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
     m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dWidth= 6;
     m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dHeight= 6;
     m_horizontalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
     m_horizontalScrollBar.m_scrollThumbOptions.m_bAutoSize= false;
     m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth= 0;
     m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, m_colorBorder, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
     m_horizontalScrollBar.m_scrollThumbOptions.m_dHeight= 6;
     m_horizontalScrollBar.m_backgroundFill.m_enumGradientFillType= GradientFill.Solid;
     ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_horizontalScrollBar.m_backgroundFill.m_colorUI);
@@ -950,15 +950,15 @@ public class LegendBoxBase : DraggableObject
     m_verticalScrollBar.m_border.m_dWidth= 1;
     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth= 0;
     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, m_colorBorder, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
     m_verticalScrollBar.m_buttonOptions.m_symbol.m_dWidth= 6;
     m_verticalScrollBar.m_buttonOptions.m_symbol.m_dHeight= 6;
     m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
     m_verticalScrollBar.m_scrollThumbOptions.m_bAutoSize= false;
     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth= 0;
     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill= GradientFillPoint.Solid;
-    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+    ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, m_colorBorder, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
     m_verticalScrollBar.m_scrollThumbOptions.m_dHeight= 6;
     m_verticalScrollBar.m_backgroundFill.m_enumGradientFillType= GradientFill.Solid;
     ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
@@ -973,17 +973,17 @@ public class LegendBoxBase : DraggableObject
       {
       ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_border.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_border.m_color1UI);
       ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_border.m_color2, m_colorBorder, ref m_horizontalScrollBar.m_border.m_color2UI);
-      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, m_colorBorder, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, m_colorBorder, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
       }
     if (m_verticalScrollBar != null)
       {
       ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_border.m_color1, m_colorBorder, ref m_verticalScrollBar.m_border.m_color1UI);
       ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_border.m_color2, m_colorBorder, ref m_verticalScrollBar.m_border.m_color2UI);
-      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, m_colorBorder, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD, m_colorBorder, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1RD, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD, m_colorBorder, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
       }
     }
   #endregion
@@ -1581,7 +1581,7 @@ private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingConte
 				// the fill gradient or border color no longer matches.
 				if (!m_bAutoSize)
 				{
-					if (m_fill.m_colorGradient != m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1
+					if (m_fill.m_colorGradient != m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1RD
 					  || m_colorBorder != m_horizontalScrollBar.m_border.m_color1)
 						UpdateScrollBarColors();
 				}
@@ -1631,7 +1631,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 			// runs.
 			if (m_Chart != null)
 			{
-			    var mousePosition = m_Chart.rbizo;
+			    var mousePosition = m_Chart.rjped;
 				mouseX= (int) mousePosition.X;
 				mouseY= (int) mousePosition.Y;
 			}
@@ -1701,7 +1701,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     	int	mouseX;
     	int	mouseY;
 
-			    var mousePosition = m_Chart.rbizo;
+			    var mousePosition = m_Chart.rjped;
 				mouseX = (int) mousePosition.X ;
 				mouseY = (int) mousePosition.Y;
 			// Deltas are relative to the previous Resize step, not to the grab point, because the
@@ -1919,15 +1919,15 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     if (hsb.rbksd == null || hsb.rbkse == null)
     {
       //---------------- draw scroll button 1,2
-      ColorRD color1= hsb.m_buttonOptions.m_buttonShape.m_color1;
-      ColorRD color2= hsb.m_buttonOptions.m_buttonShape.m_color2;
+      ColorRD color1= hsb.m_buttonOptions.m_buttonShape.m_color1RD;
+      ColorRD color2= hsb.m_buttonOptions.m_buttonShape.m_color2RD;
 
       // The pressed first button is drawn with its gradient colors swapped; the originals are
       // restored right after building each button.
       if (hsb.rbksc == ScrollBarBase.uarmg.rbkts && hsb.rbksb == ScrollBarBase.uarmf.rbkto)
       {
-        hsb.m_buttonOptions.m_buttonShape.m_color1 = color2;
-        hsb.m_buttonOptions.m_buttonShape.m_color2 = color1;
+        hsb.m_buttonOptions.m_buttonShape.m_color1RD = color2;
+        hsb.m_buttonOptions.m_buttonShape.m_color2RD = color1;
       }
 
       renderEngine.MakeShapeListDrawData(ref hsb.rbksd, 
@@ -1938,13 +1938,13 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         null,
         PointColoringTarget.Off);
 
-      hsb.m_buttonOptions.m_buttonShape.m_color1 = color1;
-      hsb.m_buttonOptions.m_buttonShape.m_color2 = color2;
+      hsb.m_buttonOptions.m_buttonShape.m_color1RD = color1;
+      hsb.m_buttonOptions.m_buttonShape.m_color2RD = color2;
 
 	  if (hsb.rbksc == ScrollBarBase.uarmg.rbktt && hsb.rbksb == ScrollBarBase.uarmf.rbktp)
       {
-        hsb.m_buttonOptions.m_buttonShape.m_color1 = color2;
-        hsb.m_buttonOptions.m_buttonShape.m_color2 = color1;
+        hsb.m_buttonOptions.m_buttonShape.m_color1RD = color2;
+        hsb.m_buttonOptions.m_buttonShape.m_color2RD = color1;
       }
 
       renderEngine.MakeShapeListDrawData(ref hsb.rbkse,
@@ -1955,8 +1955,8 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         null,
         PointColoringTarget.Off);
 
-      hsb.m_buttonOptions.m_buttonShape.m_color1 = color1;
-      hsb.m_buttonOptions.m_buttonShape.m_color2 = color2;
+      hsb.m_buttonOptions.m_buttonShape.m_color1RD = color1;
+      hsb.m_buttonOptions.m_buttonShape.m_color2RD = color2;
     }
 
     if (hsb.rbksf == null || hsb.rbksg == null)
@@ -1977,8 +1977,8 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       if (hsb.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
         {
-        if (hsb.m_buttonOptions.m_symbol.rbfbk < 0 || renderEngine.IsTextureDisposed(hsb.m_buttonOptions.m_symbol.rbfbk))
-            hsb.m_buttonOptions.m_symbol.rbfbk = renderEngine.CreateTexture(hsb.m_buttonOptions.m_symbol.rbikd, hsb.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+        if (hsb.m_buttonOptions.m_symbol.m_iBitmapResourceIndex < 0 || renderEngine.IsTextureDisposed(hsb.m_buttonOptions.m_symbol.m_iBitmapResourceIndex))
+            hsb.m_buttonOptions.m_symbol.m_iBitmapResourceIndex = renderEngine.CreateTexture(hsb.m_buttonOptions.m_symbol.rbikd, hsb.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
         }
 
       renderEngine.MakeShapeListDrawData(ref hsb.rbksf,
@@ -2011,14 +2011,14 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     // thumb
     if (hsb.rbksh == null)
     {
-      ColorRD color1= hsb.m_scrollThumbOptions.m_buttonShape.m_color1;
-      ColorRD color2= hsb.m_scrollThumbOptions.m_buttonShape.m_color2;
+      ColorRD color1= hsb.m_scrollThumbOptions.m_buttonShape.m_color1RD;
+      ColorRD color2= hsb.m_scrollThumbOptions.m_buttonShape.m_color2RD;
       bool h= hsb.rbksc == ScrollBarBase.uarmg.rbktu || (hsb.m_interactionState == InteractionState.Selecting && hsb.rbksb == ScrollBarBase.uarmf.rbktq);
 
       if (h)
         {
-        hsb.m_scrollThumbOptions.m_buttonShape.m_color1= color2;
-        hsb.m_scrollThumbOptions.m_buttonShape.m_color2= color1;
+        hsb.m_scrollThumbOptions.m_buttonShape.m_color1RD= color2;
+        hsb.m_scrollThumbOptions.m_buttonShape.m_color2RD= color1;
         }
 
       renderEngine.MakeShapeListDrawData(ref hsb.rbksh, 
@@ -2031,8 +2031,8 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       if (h)
         {
-        hsb.m_scrollThumbOptions.m_buttonShape.m_color1= color1;
-        hsb.m_scrollThumbOptions.m_buttonShape.m_color2= color2;
+        hsb.m_scrollThumbOptions.m_buttonShape.m_color1RD= color1;
+        hsb.m_scrollThumbOptions.m_buttonShape.m_color2RD= color2;
         }
       }
 
@@ -2199,13 +2199,13 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     if (m_verticalScrollBar.rbksd == null || m_verticalScrollBar.rbkse == null)
     {
       // draw scroll button 1,2
-      ColorRD color1= m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1;
-      ColorRD color2= m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2;
+      ColorRD color1= m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD;
+      ColorRD color2= m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD;
 
       if (m_verticalScrollBar.rbksc == ScrollBarBase.uarmg.rbkts && m_verticalScrollBar.rbksb == ScrollBarBase.uarmf.rbkto)
       {
-        m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color2;
-        m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
+        m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = color2;
+        m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = color1;
       }
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksd, 
@@ -2216,13 +2216,13 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         null,
         PointColoringTarget.Off);
 
-      m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
-      m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
+      m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = color1;
+      m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = color2;
 
       if (m_verticalScrollBar.rbksc == ScrollBarBase.uarmg.rbktt && m_verticalScrollBar.rbksb == ScrollBarBase.uarmf.rbktp)
       {
-        m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color2;
-        m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color1;
+        m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = color2;
+        m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = color1;
       }
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbkse, 
@@ -2233,8 +2233,8 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         null,
         PointColoringTarget.Off);
 
-      m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
-      m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
+      m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = color1;
+      m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = color2;
     }
 
     if (m_verticalScrollBar.rbksf == null || m_verticalScrollBar.rbksg == null)
@@ -2252,8 +2252,8 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
         {
-        if (m_verticalScrollBar.m_buttonOptions.m_symbol.rbfbk < 0 || renderEngine.IsTextureDisposed(m_verticalScrollBar.m_buttonOptions.m_symbol.rbfbk))
-            m_verticalScrollBar.m_buttonOptions.m_symbol.rbfbk = renderEngine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.rbikd, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+        if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex < 0 || renderEngine.IsTextureDisposed(m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex))
+            m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex = renderEngine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.rbikd, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
         }
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksf, 
@@ -2286,14 +2286,14 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     // thumb
     if (m_verticalScrollBar.rbksh == null)
     {
-      ColorRD color1= m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
-      ColorRD color2= m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
+      ColorRD color1= m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD;
+      ColorRD color2= m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD;
       bool h= m_verticalScrollBar.rbksc == ScrollBarBase.uarmg.rbktu || (m_verticalScrollBar.m_interactionState == InteractionState.Selecting && m_verticalScrollBar.rbksb == ScrollBarBase.uarmf.rbktq);
 
       if (h)
         {
-        m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1= color2;
-        m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2= color1;
+        m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD= color2;
+        m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD= color1;
         }
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksh, 
@@ -2306,8 +2306,8 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       if (h)
         {
-        m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1= color1;
-        m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2= color2;
+        m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD= color1;
+        m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD= color2;
         }
       }
 

@@ -9,6 +9,7 @@ using ElvaRo.WPF.BindableCharting.TypeConverters;
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Rectangle visual properties.
     /// </summary>

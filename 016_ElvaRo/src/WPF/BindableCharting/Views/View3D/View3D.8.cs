@@ -11,6 +11,8 @@ using SharpDX;
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
     /// <summary>
     /// 3D view class.
     /// </summary>

@@ -19,6 +19,7 @@ using System.Windows;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     [Serializable]
     [TypeConverter(typeof(GeneralTypeConverter))]
     public class ViewPolar : ViewPolarBase

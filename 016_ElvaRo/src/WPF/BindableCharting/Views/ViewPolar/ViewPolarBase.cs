@@ -18,6 +18,7 @@ using static System.Math;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     /// <summary>
     /// Polar chart view's base class.
     /// </summary>

@@ -1,5 +1,6 @@
 namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
   using System;
   using System.Collections;
   using System.Collections.Concurrent;

@@ -11,6 +11,8 @@ using ElvaRo.WPF.BindableCharting.TypeConverters;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
     public partial class ViewXY : View2D
     {
         #region UserInteraction

@@ -9,6 +9,7 @@ using Math = System.Math;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     public partial class ViewXY:View2D
     {
         #region Private Methods

@@ -1,5 +1,7 @@
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {
+    using PointInt = ElvaRo.RenderingDefinitions.PointInt;
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 	#region --- Usings ---
 	using System;
 	using System.Collections;

@@ -300,9 +300,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		}
 
 
-		internal override bool anglb(IChartNodeInt vItem)
+		internal override bool SetSubNodeOwners(IChartNodeInt vItem)
 		{
-			bool bState = base.anglb(vItem);
+			bool bState = base.SetSubNodeOwners(vItem);
 
 			if (bState)
 			{

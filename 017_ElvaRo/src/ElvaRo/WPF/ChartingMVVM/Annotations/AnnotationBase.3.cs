@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (!found)
                 {
                     PointFloat[] segment = new PointFloat[2] { new PointFloat(topEdgeLeft.X, topEdgeLeft.Y), new PointFloat(topEdgeRight.X, topEdgeRight.Y) };
-                    if (MathRoutines.mtwkj(center, target, segment))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, segment))
                     {
                         tipBegin = segment[0];
                         tipEnd = segment[1];
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (!found)
                 {
                     PointFloat[] segment = new PointFloat[2] { new PointFloat(bottomEdgeLeft.X, bottomEdgeLeft.Y), new PointFloat(bottomEdgeRight.X, bottomEdgeRight.Y) };
-                    if (MathRoutines.mtwkj(center, target, segment))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, segment))
                     {
                         tipBegin = segment[0];
                         tipEnd = segment[1];
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (!found)
                 {
                     PointFloat[] segment = new PointFloat[2] { new PointFloat(leftEdgeTop.X, leftEdgeTop.Y), new PointFloat(leftEdgeBottom.X, leftEdgeBottom.Y) };
-                    if (MathRoutines.mtwkj(center, target, segment))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, segment))
                     {
                         tipBegin = segment[0];
                         tipEnd = segment[1];
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (!found)
                 {
                     PointFloat[] segment = new PointFloat[2] { new PointFloat(rightEdgeTop.X, rightEdgeTop.Y), new PointFloat(rightEdgeBottom.X, rightEdgeBottom.Y) };
-                    if (MathRoutines.mtwkj(center, target, segment))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, segment))
                     {
                         tipBegin = segment[0];
                         tipEnd = segment[1];
@@ -195,8 +195,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (!found)
                 {
-                    PointFloat[] arcPoints = jjkve.mtxcv(topLeftArc);
-                    if (MathRoutines.mtwkj(center, target, arcPoints))
+                    PointFloat[] arcPoints = jjkve.ConvertVector2ToPointFloatArray(topLeftArc);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arcPoints))
                     {
                         tipBegin = arcPoints[0];
                         // For a corner, the tip spans the whole arc, from its first point to its
@@ -209,8 +209,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (!found)
                 {
-                    PointFloat[] arcPoints = jjkve.mtxcv(bottomLeftArc);
-                    if (MathRoutines.mtwkj(center, target, arcPoints))
+                    PointFloat[] arcPoints = jjkve.ConvertVector2ToPointFloatArray(bottomLeftArc);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arcPoints))
                     {
                         tipBegin = arcPoints[0];
                         tipEnd = arcPoints[arcLength - 1];
@@ -220,8 +220,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (!found)
                 {
-                    PointFloat[] arcPoints = jjkve.mtxcv(topRightArc);
-                    if (MathRoutines.mtwkj(center, target, arcPoints))
+                    PointFloat[] arcPoints = jjkve.ConvertVector2ToPointFloatArray(topRightArc);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arcPoints))
                     {
                         tipBegin = arcPoints[0];
                         tipEnd = arcPoints[arcLength - 1];
@@ -231,8 +231,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (!found)
                 {
-                    PointFloat[] arcPoints = jjkve.mtxcv(bottomRightArc);
-                    if (MathRoutines.mtwkj(center, target, arcPoints))
+                    PointFloat[] arcPoints = jjkve.ConvertVector2ToPointFloatArray(bottomRightArc);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arcPoints))
                     {
                         tipBegin = arcPoints[0];
                         tipEnd = arcPoints[arcLength - 1];
@@ -247,9 +247,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // 50 or 50 to 75.
             if (bottomEdge || leftEdge || topEdge || rightEdge)
             {
-                PointFloat quarterPoint = ChartTools.mttvp(tipBegin, tipEnd, 0.25f);
-                PointFloat halfPoint = ChartTools.mttvp(tipBegin, tipEnd, 0.5f);
-                PointFloat threeQuarterPoint = ChartTools.mttvp(tipBegin, tipEnd, 0.75f);
+                PointFloat quarterPoint = ChartTools.SolvePointBetweenPoints(tipBegin, tipEnd, 0.25f);
+                PointFloat halfPoint = ChartTools.SolvePointBetweenPoints(tipBegin, tipEnd, 0.5f);
+                PointFloat threeQuarterPoint = ChartTools.SolvePointBetweenPoints(tipBegin, tipEnd, 0.75f);
                 float length1 = (target.X - quarterPoint.X) * (target.X - quarterPoint.X) + (target.Y - quarterPoint.Y) * (target.Y - quarterPoint.Y);
                 float length2 = (target.X - threeQuarterPoint.X) * (target.X - threeQuarterPoint.X) + (target.Y - threeQuarterPoint.Y) * (target.Y - threeQuarterPoint.Y);
                 if (length1 < length2)
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 Array.Resize<PointFloat>(ref fillVertices, vertexCount);
             }
-            mtqcj.m_rd.mtteb(ref fillContainer, fillVertices, mudnv, true);
+            m_chart.m_rd.mtteb(ref fillContainer, fillVertices, mudnv, true);
             // The outline walks the shape clockwise on screen from the top-left arc and closes by
             // repeating its first point. By default it has 4 arcs of quarter + 1 points plus that
             // closing point, which is 4 * quarter + 5.
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Otherwise borderContainer and mudne keep whatever they held before.
             if (m_bBorderVisible)
             {
-                borderContainer = mtqcj.m_rd.mudwd(outline, false, (float)m_lineStyleBorder.m_dWidth, jjkrh.mttmf(m_lineStyleBorder.m_enumPattern), m_lineStyleBorder.m_iPatternScale, (jjkmx)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.mtsnw.mtssf(), m_lineStyleBorder.mtwja, true, false, true);
+                borderContainer = m_chart.m_rd.MakeLineDrawData(outline, false, (float)m_lineStyleBorder.m_dWidth, jjkrh.mttmf(m_lineStyleBorder.m_enumPattern), m_lineStyleBorder.m_iPatternScale, (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.mtssf(), m_lineStyleBorder.mtwja, true, false, true);
                 UpdateBorderBounds(outline);
             }
         }
@@ -657,12 +657,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         internal void muagh(double valueX, double valueY, int locationIndex)
         {
-            if (mtqcj == null || mtqcj.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 return;
             }
             mudpc(locationIndex, true);
-            if (mtqcj.mtuzw != null)
+            if (m_chart.m_rdGDI != null)
             {
                 mudpg(true);
             }
@@ -673,10 +673,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             PointDoubleXY savedLocation = new PointDoubleXY();
             // In axis-value mode, the box point is taken from the axes before muelr runs. mudoa is
             // saved at the same time.
-            if (m_locationCoordSystem == CoordinateSystem.AxisValues && mtwmv != null && mtwmw != null)
+            if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_axisX != null && m_axisY != null)
             {
-                axisPoint.X = mtwmv.mtyav(mudoa.X, valueX, valueY);
-                axisPoint.Y = mtwmw.mtyav(mudoa.Y);
+                axisPoint.X = m_axisX.mtyav(mudoa.X, valueX, valueY);
+                axisPoint.Y = m_axisY.mtyav(mudoa.Y);
                 savedLocation.X = mudoa.X;
                 savedLocation.Y = mudoa.Y;
             }
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // muelr's box point is replaced by the axis point captured earlier, and mudoa is
             // restored. Whatever muelr did to them is undone, so the position stays fixed to the
             // axis values.
-            if (m_locationCoordSystem == CoordinateSystem.AxisValues && mtwmv != null && mtwmw != null)
+            if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_axisX != null && m_axisY != null)
             {
                 point = axisPoint;
                 mudoa.X = savedLocation.X;
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         internal void mudpr(int locationIndex, bool drawArrow, bool drawShape, PointFloat targetPoint, PointFloat boxPoint, SizeFloat size, SizeFloat renderedSize)
         {
             muelp(true);
-            if (mtqcj == null || mtqcj.mtuzw == null)
+            if (m_chart == null || m_chart.m_rdGDI == null)
             {
                 return;
             }
@@ -749,7 +749,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     mudnz = (float)Math.Sqrt(m_dArrowEndAspectRatio);
                 }
-                mtqcj.mtuzw.mtteg(new PointFloat[2]
+                m_chart.m_rdGDI.mtteg(new PointFloat[2]
                 {
                     new PointFloat(boxPoint.X, boxPoint.Y),
                     new PointFloat(targetPoint.X, targetPoint.Y)
@@ -931,7 +931,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     }
                 }
                 global::ElvaRo.RenderingEngine.DrawData shadowContainer = null;
-                mtqcj.mtuzw.mtteb(ref shadowContainer, shadowPoints, ColorRD.FromArgb(mudnv), false);
+                m_chart.m_rdGDI.mtteb(ref shadowContainer, shadowPoints, ColorRD.FromArgb(mudnv), false);
                 mudme = shadowContainer as jjkqy;               
             }
             // The text position is derived from the unexpanded size and the configured anchor, not

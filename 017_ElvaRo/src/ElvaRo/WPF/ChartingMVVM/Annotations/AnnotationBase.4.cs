@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             bool edgeFound = false;
             // Nothing can be built without mtqcj and its mtuzw, so the method returns here with
             // both outputs still null.
-            if (this.mtqcj == null || this.mtqcj.mtuzw == null)
+            if (this.m_chart == null || this.m_chart.m_rdGDI == null)
             {
                 return;
             }
@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (edgeFound == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(corners[0].X, corners[0].Y), new PointFloat(corners[1].X, corners[1].Y) };
-                    if (MathRoutines.mtwkj(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (edgeFound == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(corners[2].X, corners[2].Y), new PointFloat(corners[3].X, corners[3].Y) };
-                    if (MathRoutines.mtwkj(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (edgeFound == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(corners[0].X, corners[0].Y), new PointFloat(corners[2].X, corners[2].Y) };
-                    if (MathRoutines.mtwkj(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (edgeFound == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(corners[1].X, corners[1].Y), new PointFloat(corners[3].X, corners[3].Y) };
-                    if (MathRoutines.mtwkj(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -91,9 +91,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // wide and starts at 25 or at 50.
                 if (hitEdge23 || hitEdge02 || hitEdge01 || hitEdge13)
                 {
-                    PointFloat quarter = ChartTools.mttvp(tipStart, tipEnd, 0.25f);
-                    PointFloat half = ChartTools.mttvp(tipStart, tipEnd, 0.5f);
-                    PointFloat threeQuarters = ChartTools.mttvp(tipStart, tipEnd, 0.75f);
+                    PointFloat quarter = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.25f);
+                    PointFloat half = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.5f);
+                    PointFloat threeQuarters = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.75f);
                     // These are squared distances. They are only compared with each other, so no
                     // square root is needed.
                     float quarterDistance = (this.mudnf.X - quarter.X) * (this.mudnf.X - quarter.X) + (this.mudnf.Y - quarter.Y) * (this.mudnf.Y - quarter.Y);
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 fillPoints[index++].Y = tipEnd.Y;
             }
             global::ElvaRo.RenderingEngine.DrawData fill = null;
-            this.mtqcj.mtuzw.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
+            this.m_chart.m_rdGDI.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
             fillElement = fill as global::jjkqy;
             if (this.m_bBorderVisible == true)
             {
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // The first corner is repeated to close the outline.
                 borderPoints[borderIndex].X = corners[0].X;
                 borderPoints[borderIndex++].Y = corners[0].Y;
-                borderElement = this.mtqcj.mtuzw.mttdo(borderPoints, false, this.m_lineStyleBorder, true);
+                borderElement = this.m_chart.m_rdGDI.mttdo(borderPoints, false, this.m_lineStyleBorder, true);
             }
         }
 
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             fillElement = null;
             borderElement = null;
-            if (this.mtqcj == null || this.mtqcj.mtuzw == null)
+            if (this.m_chart == null || this.m_chart.m_rdGDI == null)
             {
                 return;
             }
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (found == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(topEdgeLeft.X, topEdgeLeft.Y), new PointFloat(topEdgeRight.X, topEdgeRight.Y) };
-                    if (MathRoutines.mtwkj(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (found == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(bottomEdgeLeft.X, bottomEdgeLeft.Y), new PointFloat(bottomEdgeRight.X, bottomEdgeRight.Y) };
-                    if (MathRoutines.mtwkj(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (found == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(leftEdgeTop.X, leftEdgeTop.Y), new PointFloat(leftEdgeBottom.X, leftEdgeBottom.Y) };
-                    if (MathRoutines.mtwkj(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (found == false)
                 {
                     PointFloat[] edge = new PointFloat[2] { new PointFloat(rightEdgeTop.X, rightEdgeTop.Y), new PointFloat(rightEdgeBottom.X, rightEdgeBottom.Y) };
-                    if (MathRoutines.mtwkj(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         tipStart = edge[0];
                         tipEnd = edge[1];
@@ -387,8 +387,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // For a corner the whole arc is passed in. The tail base then spans the arc
                     // from its first point to its last, and it is not narrowed the way straight
                     // edges are.
-                    PointFloat[] arc = global::jjkve.mtxcv(arcTopLeft);
-                    if (MathRoutines.mtwkj(center, target, arc))
+                    PointFloat[] arc = global::jjkve.ConvertVector2ToPointFloatArray(arcTopLeft);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         tipStart = arc[0];
                         tipEnd = arc[arcPointCount - 1];
@@ -398,8 +398,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (found == false)
                 {
-                    PointFloat[] arc = global::jjkve.mtxcv(arcBottomLeft);
-                    if (MathRoutines.mtwkj(center, target, arc))
+                    PointFloat[] arc = global::jjkve.ConvertVector2ToPointFloatArray(arcBottomLeft);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         tipStart = arc[0];
                         tipEnd = arc[arcPointCount - 1];
@@ -409,8 +409,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (found == false)
                 {
-                    PointFloat[] arc = global::jjkve.mtxcv(arcTopRight);
-                    if (MathRoutines.mtwkj(center, target, arc))
+                    PointFloat[] arc = global::jjkve.ConvertVector2ToPointFloatArray(arcTopRight);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         tipStart = arc[0];
                         tipEnd = arc[arcPointCount - 1];
@@ -420,8 +420,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 if (found == false)
                 {
-                    PointFloat[] arc = global::jjkve.mtxcv(arcBottomRight);
-                    if (MathRoutines.mtwkj(center, target, arc))
+                    PointFloat[] arc = global::jjkve.ConvertVector2ToPointFloatArray(arcBottomRight);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         tipStart = arc[0];
                         tipEnd = arc[arcPointCount - 1];
@@ -433,9 +433,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             //
             if (hitBottom || hitLeft || hitTop || hitRight)
             {
-                PointFloat quarter = ChartTools.mttvp(tipStart, tipEnd, 0.25f);
-                PointFloat half = ChartTools.mttvp(tipStart, tipEnd, 0.5f);
-                PointFloat threeQuarters = ChartTools.mttvp(tipStart, tipEnd, 0.75f);
+                PointFloat quarter = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.25f);
+                PointFloat half = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.5f);
+                PointFloat threeQuarters = ChartTools.SolvePointBetweenPoints(tipStart, tipEnd, 0.75f);
                 float quarterDistance = (this.mudnf.X - quarter.X) * (this.mudnf.X - quarter.X) + (this.mudnf.Y - quarter.Y) * (this.mudnf.Y - quarter.Y);
                 float threeQuartersDistance = (this.mudnf.X - threeQuarters.X) * (this.mudnf.X - threeQuarters.X) + (this.mudnf.Y - threeQuarters.Y) * (this.mudnf.Y - threeQuarters.Y);
                 if (quarterDistance < threeQuartersDistance)
@@ -666,7 +666,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             //
             global::ElvaRo.RenderingEngine.DrawData fill = null;
-            this.mtqcj.mtuzw.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
+            this.m_chart.m_rdGDI.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
             fillElement = fill as global::jjkqy;
             // 
             if (this.m_bBorderVisible == true)
@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // the tail start.
                 borderPoints[borderIndex].X = borderPoints[0].X;
                 borderPoints[borderIndex++].Y = borderPoints[0].Y;
-                borderElement = this.mtqcj.mtuzw.mttdo(borderPoints, false, this.m_lineStyleBorder, true);
+                borderElement = this.m_chart.m_rdGDI.mttdo(borderPoints, false, this.m_lineStyleBorder, true);
             }
         }
 
@@ -810,7 +810,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             fillElement = null;
             borderElement = null;
-            if (this.mtqcj == null || this.mtqcj.mtuzw == null)
+            if (this.m_chart == null || this.m_chart.m_rdGDI == null)
             {
                 return;
             }
@@ -867,7 +867,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             //
             global::ElvaRo.RenderingEngine.DrawData fill = null;
-            this.mtqcj.mtuzw.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
+            this.m_chart.m_rdGDI.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
             fillElement = fill as global::jjkqy;
             // 
             if (this.m_bBorderVisible == true)
@@ -882,7 +882,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 borderPoints[borderIndex].X = ellipsePoints[0].X;
                 borderPoints[borderIndex++].Y = ellipsePoints[0].Y;
-                borderElement = this.mtqcj.mtuzw.mttdo(borderPoints, false, this.m_lineStyleBorder, true);
+                borderElement = this.m_chart.m_rdGDI.mttdo(borderPoints, false, this.m_lineStyleBorder, true);
             }
         }
 
@@ -893,7 +893,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             fillElement = null;
             borderElement = null;
-            if (this.mtqcj == null || this.mtqcj.mtuzw == null)
+            if (this.m_chart == null || this.m_chart.m_rdGDI == null)
             {
                 return;
             }
@@ -915,7 +915,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             fillPoints[2].X = trianglePoints[2].X;
             fillPoints[2].Y = trianglePoints[2].Y;
             global::ElvaRo.RenderingEngine.DrawData fill = null;
-            this.mtqcj.mtuzw.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
+            this.m_chart.m_rdGDI.mtteb(ref fill, fillPoints, ColorRD.FromArgb(mudnv), false);
             fillElement = fill as global::jjkqy;
             //
             if (this.m_bBorderVisible == true)
@@ -930,7 +930,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // The first vertex is repeated to close the outline.
                 borderPoints[borderIndex].X = trianglePoints[0].X;
                 borderPoints[borderIndex++].Y = trianglePoints[0].Y;
-                borderElement = this.mtqcj.mtuzw.mttdo(borderPoints, false, this.m_lineStyleBorder, true);
+                borderElement = this.m_chart.m_rdGDI.mttdo(borderPoints, false, this.m_lineStyleBorder, true);
             }
         }
         #endregion

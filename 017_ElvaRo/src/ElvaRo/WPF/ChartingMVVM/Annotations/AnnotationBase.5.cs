@@ -31,12 +31,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             anchorNib = null;
             targetNib = null;
 
-            if (mtqcj == null || mtqcj.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 return;
             }
 
-            global::ElvaRo.RenderingEngine.IRenderingEngine engine = mtqcj.m_rd;
+            global::ElvaRo.RenderingEngine.IRenderingEngine engine = m_chart.m_rd;
 
             global::ElvaRo.RenderingDefinitions.PointFloat topCenter;
             // The midpoints pair corners as 0-1 (top), 0-2 (left), 1-3 (right) and 2-3 (bottom).
@@ -55,12 +55,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             bottomCenter.Y = (corners[2].Y + corners[3].Y) / 2.0f;
 
             global::ElvaRo.RenderingDefinitions.ColorRD nibColor;
-            nibColor = m_nibStyle.mtsnw;
+            nibColor = m_nibStyle.m_color;
             // Each channel is halved with integer division, e.g. R 200 gives 100 and R 255 gives
             // 127. The dark colour divides by 10 instead, so 255 gives 25. Both take their alpha
             // from m_iAlpha, not from the nib colour.
-            global::ElvaRo.RenderingDefinitions.ColorRD halfColor = new global::ElvaRo.RenderingDefinitions.ColorRD((Byte)m_nibStyle.m_iAlpha, (Byte)(m_nibStyle.mtsnw.R / 2), (Byte)(m_nibStyle.mtsnw.G / 2), (Byte)(m_nibStyle.mtsnw.B / 2));
-            global::ElvaRo.RenderingDefinitions.ColorRD darkColor = new global::ElvaRo.RenderingDefinitions.ColorRD((Byte)m_nibStyle.m_iAlpha, (Byte)(m_nibStyle.mtsnw.R / 10), (Byte)(m_nibStyle.mtsnw.G / 10), (Byte)(m_nibStyle.mtsnw.B / 10));
+            global::ElvaRo.RenderingDefinitions.ColorRD halfColor = new global::ElvaRo.RenderingDefinitions.ColorRD((Byte)m_nibStyle.m_iAlpha, (Byte)(m_nibStyle.m_color.R / 2), (Byte)(m_nibStyle.m_color.G / 2), (Byte)(m_nibStyle.m_color.B / 2));
+            global::ElvaRo.RenderingDefinitions.ColorRD darkColor = new global::ElvaRo.RenderingDefinitions.ColorRD((Byte)m_nibStyle.m_iAlpha, (Byte)(m_nibStyle.m_color.R / 10), (Byte)(m_nibStyle.m_color.G / 10), (Byte)(m_nibStyle.m_color.B / 10));
 
             if (m_bAllowResizeByMouse)
             {
@@ -159,27 +159,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             if ((!m_bVisible) || (!m_bUserInteraction)) return false;
 
-            if (mtqcj == null)
+            if (m_chart == null)
             {
                 return false;
             }
-            global::ElvaRo.RenderingDefinitions.Double2 mousePosition = mtqcj.mtutn;
+            global::ElvaRo.RenderingDefinitions.Double2 mousePosition = m_chart.mtutn;
 
             float mouseX = (float)mousePosition.X, mouseY = (float)mousePosition.Y;
             int sweepPageIndex = DetectPositionOverSweepPageIndex((int)mouseX);
 
             bool handled = base.muegv(args, eventType, global::jjkro.mttmw, suppressCursor, outsideGraphMargins, passThrough);
 
-            bool constrain = (mtqcj.mtvhu() & global::jjkrp.mttmz) != 0;
+            bool constrain = (m_chart.mtvhu() & global::jjkrp.mttmz) != 0;
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool anyButtonPressed = args.mtxav();
 
             // While another object owns the pointer, the event is reported as handled and nothing
             // here changes.
-            if (mtwlw == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonOpen ||
-                mtwlw == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonRelease ||
-                mtwlw == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelected ||
-                mtwlw == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting)
+            if (m_interactionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonOpen ||
+                m_interactionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonRelease ||
+                m_interactionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelected ||
+                m_interactionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting)
             {
                 return true;
             }
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // below.
             if (eventType == UserInteractiveDeviceEventType.ButtonClicked && !showSuppressingVisual)
             {
-                if (mtwlw == InteractionState.Selected || mtwlw == UserInteractiveObject.InteractionState.IdleOver)
+                if (m_interactionState == InteractionState.Selected || m_interactionState == UserInteractiveObject.InteractionState.IdleOver)
                 {
                     // Selecting needs at least one of resize, rotate or anchor adjust. Allowing
                     // only target move does not make a click select the annotation.
@@ -223,17 +223,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         mtwlz = true;
                         SetCurrentValue(SelectedProperty, mtwlz);
                         handled = true;
-                        mtwly = true;
+                        m_bRefreshDraw = true;
                         FreeDrawData(jjkru.mttnv);
                     }
                 }
 
-                if (mtwlw == InteractionState.ContextMenuSelecting)
+                if (m_interactionState == InteractionState.ContextMenuSelecting)
                 {
                     mtwlz = false;
                     SetCurrentValue(SelectedProperty, mtwlz);
                     handled = true;
-                    mtwly = true;
+                    m_bRefreshDraw = true;
                     FreeDrawData(jjkru.mttnv);
                 }
 
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // On selecting, the press point, anchor, corners, size and centres are frozen. Every
             // later move is measured from these frozen values rather than from geometry that
             // changes during the drag.
-            if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
+            if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
             {
                 if (!showSuppressingVisual)
                 {
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
 
                 // Detect User Over from Nibs
-                if (mtwlw == UserInteractiveObject.InteractionState.Selecting && !showSuppressingVisual)
+                if (m_interactionState == UserInteractiveObject.InteractionState.Selecting && !showSuppressingVisual)
                 {
                     // Pressing on the anchor nib enters anchor-drag mode and returns at once, so
                     // this event does no move processing below.
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         mudof = m_dAngle;
 
                         if (!suppressCursor) SetChartCursor(MouseCursors.Rotate);
-                        mtwlw = UserInteractiveObject.InteractionState.Rotate;
+                        m_interactionState = UserInteractiveObject.InteractionState.Rotate;
                     }
                     else if (mudml == lbsgi.mudrw)
                     {
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // changed. It then returns before any drag handling.
                     if (!anyButtonPressed && !showSuppressingVisual && previousOverPart != mudml)
                     {
-                        mtwly = true;
+                        m_bRefreshDraw = true;
                         return true;
                     }
                 }
@@ -693,8 +693,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                 // Wheel input is handled only while hovering or just after release, never in the
                 // middle of a drag.
-                if (mtwlw == UserInteractiveObject.InteractionState.IdleOver ||
-                    mtwlw == UserInteractiveObject.InteractionState.Release)
+                if (m_interactionState == UserInteractiveObject.InteractionState.IdleOver ||
+                    m_interactionState == UserInteractiveObject.InteractionState.Release)
                 {
                     HandleWheelStateChanged(wheelDelta, eventType);
                 }
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (mtwlz) return handled;
             }
 
-            if (mtwlw == UserInteractiveObject.InteractionState.Drag && !showSuppressingVisual)
+            if (m_interactionState == UserInteractiveObject.InteractionState.Drag && !showSuppressingVisual)
             {
                 // Body drag takes over only when no nib mode is active. It then holds the mode at
                 // mudrn until the button is released.
@@ -819,21 +819,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The branches are tried in priority order: dragging shows the hand, then resize,
             // rotate, anchor drag and a resize-nib hover. A selected annotation that is not idle
             // shows the hand, and everything else gets the default cursor.
-            if (mtwlw == UserInteractiveObject.InteractionState.Drag)
+            if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
             {
                 SetChartCursor(MouseCursors.Hand);
             }
-            else if (mtwlw == UserInteractiveObject.InteractionState.Resize ||
+            else if (m_interactionState == UserInteractiveObject.InteractionState.Resize ||
                 mudmh == lbsgh.mudrp || (m_bAllowResizeByMouse && mudml == lbsgi.mudru))
             {
                 SetChartCursor(MouseCursors.SizeAll);
             }
-            else if (mtwlw == UserInteractiveObject.InteractionState.Rotate ||
+            else if (m_interactionState == UserInteractiveObject.InteractionState.Rotate ||
                 mudmh == lbsgh.mudrq || (m_bAllowRotateByMouse && mudml == lbsgi.mudrv))
             {
                 SetChartCursor(MouseCursors.Rotate);
             }
-            else if (mtwlw == UserInteractiveObject.InteractionState.Selected && mudmh == lbsgh.mudro)
+            else if (m_interactionState == UserInteractiveObject.InteractionState.Selected && mudmh == lbsgh.mudro)
             {
                 SetChartCursor(MouseCursors.Hand);
             }
@@ -841,7 +841,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 SetChartCursor(MouseCursors.SizeAll);
             }
-            else if ((mtwlz && (mtwlw != UserInteractiveObject.InteractionState.Idle)))
+            else if ((mtwlz && (m_interactionState != UserInteractiveObject.InteractionState.Idle)))
             {
                 SetChartCursor(MouseCursors.Hand);
             }
@@ -907,7 +907,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Overrides that replace this must still set a mode and a state, or the resize branch
             // in muegv will not run.
             mudmh = lbsgh.mudrp;
-            mtwlw = UserInteractiveObject.InteractionState.Resize;
+            m_interactionState = UserInteractiveObject.InteractionState.Resize;
         }
 
         /// <summary>
@@ -926,7 +926,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The state goes back to Selecting so the target move passes through the same
             // press-time snapshot as the other nib drags.
             mudmh = lbsgh.mudrr;
-            mtwlw = UserInteractiveObject.InteractionState.Selecting;
+            m_interactionState = UserInteractiveObject.InteractionState.Selecting;
         }
 
         //-----------------------------------------------------------------------------------------------------
@@ -951,13 +951,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
 
             // Without an engine nothing can be hit-tested, so the hovered part is cleared.
-            if (mtqcj == null || mtqcj.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 mudml = lbsgi.mtrbe;
                 return;
             }
 
-            global::ElvaRo.RenderingEngine.IRenderingEngine engine = mtqcj.m_rd;
+            global::ElvaRo.RenderingEngine.IRenderingEngine engine = m_chart.m_rd;
 
             // The test order sets priority where nibs overlap: anchor first, then the resize nibs,
             // then rotate, then target. The first hit returns, so a later nib is never reported
@@ -1010,18 +1010,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         private global::ElvaRo.RenderingEngine.IRenderingEngine GetRenderingEngine(Boolean useGdi = true)
         {
-            if (mtqcj == null)
+            if (m_chart == null)
             {
                 return null;
             }
 
             if (useGdi)
             {
-                return mtqcj.m_reGDI;
+                return m_chart.m_reGDI;
             }
             else
             {
-                return mtqcj.m_rd;
+                return m_chart.m_rd;
             }
         }
 
@@ -1101,7 +1101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // part set.
             mudml = lbsgi.mtrbe;
 
-            if (mtqcj == null || mtqcj.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 return false;
             }
@@ -1111,7 +1111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 mtwmo(ref x, ref y);
             }
 
-            int sweepPageIndex = (mtwmv != null) ? mtwmv.muddp(x) : 0;
+            int sweepPageIndex = (m_axisX != null) ? m_axisX.muddp(x) : 0;
             // Unlike the event handler, a negative page index is clamped to 0 here, so the hit
             // test never runs with -1.
             if (sweepPageIndex < 0) sweepPageIndex = 0;
@@ -1165,7 +1165,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             for (int i = 0; i < elements.Length; i++)
             {
-                if (mtqcj.m_rd.mueay(elements[i], x, y))
+                if (m_chart.m_rd.mueay(elements[i], x, y))
                 {
                     return true;
                 }

@@ -21,37 +21,37 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		/// already reported a change. Null children are skipped, and any change drops the cached
 		/// arrow drawing.
 		/// </summary>
-		internal override bool anglb(IChartNodeInt nodeWaitFor)
+		internal override bool SetSubNodeOwners(IChartNodeInt nodeWaitFor)
 		{
-			bool b = base.anglb(nodeWaitFor);
+			bool b = base.SetSubNodeOwners(nodeWaitFor);
 			if(this.m_sizeScreenCoords != null)
-				b |= this.m_sizeScreenCoords.anglb(this);
+				b |= this.m_sizeScreenCoords.SetSubNodeOwners(this);
 			if(this.m_pnLocationScreenCoords != null)
-				b |= this.m_pnLocationScreenCoords.anglb(this);
+				b |= this.m_pnLocationScreenCoords.SetSubNodeOwners(this);
 			if(this.m_pnAnchor != null)
-				b |= this.m_pnAnchor.anglb(this);
+				b |= this.m_pnAnchor.SetSubNodeOwners(this);
 			if(this.m_fill != null)
-				b |= this.m_fill.anglb(this);
+				b |= this.m_fill.SetSubNodeOwners(this);
 			if(this.m_lineStyleBorder != null)
-				b |= this.m_lineStyleBorder.anglb(this);
+				b |= this.m_lineStyleBorder.SetSubNodeOwners(this);
 			if(this.m_lineStyleArrow != null)
-				b |= this.m_lineStyleArrow.anglb(this);
+				b |= this.m_lineStyleArrow.SetSubNodeOwners(this);
 			if(this.m_shadow != null)
-				b |= this.m_shadow.anglb(this);
+				b |= this.m_shadow.SetSubNodeOwners(this);
 			if(this.m_textStyle != null)
-				b |= this.m_textStyle.anglb(this);
+				b |= this.m_textStyle.SetSubNodeOwners(this);
 			if(this.m_pnLocationRelativeOffset != null)
-				b |= this.m_pnLocationRelativeOffset.anglb(this);
+				b |= this.m_pnLocationRelativeOffset.SetSubNodeOwners(this);
 			if(this.m_nibStyle != null)
-				b |= this.m_nibStyle.anglb(this);
+				b |= this.m_nibStyle.SetSubNodeOwners(this);
 			if(this.m_targetScreenCoord != null)
-				b |= this.m_targetScreenCoord.anglb(this);
+				b |= this.m_targetScreenCoord.SetSubNodeOwners(this);
 			if(b)
 				FreeDrawData(FreeDrawFlags.Arrows);
 			return b;
 		}
 
-		internal override void angla(object obj, object attr, uint level, string name)
+		internal override void ChildPropertyChanged(object obj, object attr, uint level, string name)
 		{
 			if(obj == this.m_textStyle)
 			{
@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			}
 			// The annotation itself, not the child that raised the change, is passed on as the
 			// source, so the base treats every child change as a change of this annotation.
-			base.angla(this, attr, level, name);
+			base.ChildPropertyChanged(this, attr, level, name);
 		}
 
 		//  Called by Annotation Reset methods and SetByUser ...

@@ -415,21 +415,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <summary>
         /// Implemented by each concrete annotation type. The index argument defaults to 0.
         /// </summary>
-        internal abstract ElvaRo.WPF.ChartingMVVM.PointFloat angpt(double x, double y, int index = 0);
+        internal abstract ElvaRo.WPF.ChartingMVVM.PointFloat GetLocationCoordinate(double x, double y, int index = 0);
 
-        internal abstract ElvaRo.WPF.ChartingMVVM.PointFloat angps(double x, double y, int index = 0);
+        internal abstract ElvaRo.WPF.ChartingMVVM.PointFloat GetTargetCoordinate(double x, double y, int index = 0);
 
-        internal abstract ElvaRo.WPF.ChartingMVVM.SizeFloat angpv(double width, double height, int index = 0);
+        internal abstract ElvaRo.WPF.ChartingMVVM.SizeFloat GetSizeInScreenCoordinates(double width, double height, int index = 0);
 
         internal abstract ElvaRo.WPF.ChartingMVVM.SizeFloat angpw();
 
-        internal abstract void angpu(ref bool changed);
+        internal abstract void RaiseLocationAxisValuesChangedByUserEvent(ref bool changed);
 
-        internal abstract void angpx(ref bool changed);
+        internal abstract void RaiseTargetChangedByUserEvent(ref bool changed);
 
         internal abstract void angpy(ElvaRo.WPF.ChartingMVVM.PointFloat location, ElvaRo.WPF.ChartingMVVM.PointFloat[] corners, ElvaRo.WPF.ChartingMVVM.SizeFloat size, ElvaRo.WPF.ChartingMVVM.PointFloat target, ElvaRo.WPF.ChartingMVVM.PointFloat arrowOrigin, float angle, float scaleX, float scaleY, float borderWidth, bool updateArrow = true);
 
-        internal abstract bool angpz();
+        internal abstract bool IsAutoSized();
 
         #endregion Abstract members
 
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_lineStyleBorder.Dispose();
             }
             m_lineStyleBorder = new ChartingMVVM.LineStyle(this);
-            ChartTools.SetColorRD(ref m_lineStyleBorder.m_colorRD, InternalExtensions.ToColorRD(DefaultColors.ShapeBorder), ref m_lineStyleBorder.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyleBorder.m_color, InternalExtensions.ToColorRD(DefaultColors.ShapeBorder), ref m_lineStyleBorder.m_colorUI);
             // Border width 2 with normal anti-aliasing; the arrow style uses width 3.
             m_lineStyleBorder.m_dWidth = 2.0;
             m_lineStyleBorder.m_enumAntiAliasing = LineAntialias.Normal;
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Built with the parameterless constructor, so unlike m_lineStyleBorder this style has
             // no owner and no dependency property behind it.
             m_lineStyleNibs = new ChartingMVVM.LineStyle();
-            ChartTools.SetColorRD(ref m_lineStyleNibs.m_colorRD, ColorRD.White, ref m_lineStyleNibs.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyleNibs.m_color, ColorRD.White, ref m_lineStyleNibs.m_colorUI);
             m_lineStyleNibs.m_dWidth = 1.0;
         }
 
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_lineStyleArrow.Dispose();
             }
             m_lineStyleArrow = new ChartingMVVM.LineStyle(this);
-            ChartTools.SetColorRD(ref m_lineStyleArrow.m_colorRD, InternalExtensions.ToColorRD(DefaultColors.ArrowColor), ref m_lineStyleArrow.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyleArrow.m_color, InternalExtensions.ToColorRD(DefaultColors.ArrowColor), ref m_lineStyleArrow.m_colorUI);
             m_lineStyleArrow.m_dWidth = 3.0;
             m_lineStyleArrow.m_enumAntiAliasing = LineAntialias.Normal;
             m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleArrow.m_colorUI);

@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal global::ElvaRo.RenderingEngine.DrawData m_drawObject5;
 
 		[NonSerialized]
-		internal List<jjkoa> m_drawItems;
+		internal List<BatchTextDrawItem> m_drawItems;
 
 		[NonSerialized]
 		internal bool m_bNeedsRedraw = true;
@@ -54,16 +54,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal double[] m_cachedValues;
 
 		[NonSerialized]
-		internal jjkoa m_drawItem1;
+		internal BatchTextDrawItem m_drawItem1;
 
 		[NonSerialized]
-		internal jjkoa m_drawItem2;
+		internal BatchTextDrawItem m_drawItem2;
 
 		[NonSerialized]
-		internal List<jjkoa> m_drawItemsA;
+		internal List<BatchTextDrawItem> m_drawItemsA;
 
 		[NonSerialized]
-		internal List<jjkoa> m_drawItemsB;
+		internal List<BatchTextDrawItem> m_drawItemsB;
 
 		[NonSerialized]
 		internal bool m_bStateFlag;
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			get
 			{
-				return mtucu as View3DBase;
+				return m_owner as View3DBase;
 			}
 		}
 
@@ -421,12 +421,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		private void CreateTitle()
 		{
-			m_title = new AxisTitle3D(this, jjktj.mtumb);
+			m_title = new AxisTitle3D(this, FontUsage.mtumb);
 			m_title.m_strTitleText = "";
 			m_title.m_dAngle = 0.0;
-			ChartTools.mtufp(ref m_title.m_colorUI, DefaultColors.mtujr, ref m_title.mtsnw);
-			ColorRD colorRD = m_title.mtsnw.mtssg(new ColorRD(200, 0, 0, 0), 50.0);
-            ChartTools.mtufp(ref m_title.m_shadow.m_colorUI, jjkrh.mttmc(colorRD), ref m_title.m_shadow.mtsnw);
+			ChartTools.SetColor(ref m_title.m_colorUI, DefaultColors.mtujr, ref m_title.m_color);
+			ColorRD colorRD = m_title.m_color.mtssg(new ColorRD(200, 0, 0, 0), 50.0);
+            ChartTools.SetColor(ref m_title.m_shadow.m_colorUI, jjkrh.mttmc(colorRD), ref m_title.m_shadow.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -448,13 +448,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		private void CreateUnits()
 		{
-			m_units = new AxisTitle3D(this, jjktj.mtumc);
+			m_units = new AxisTitle3D(this, FontUsage.mtumc);
 			m_units.m_bVisible = false;
 			m_units.m_dAngle = 0.0;
 			m_units.m_dDistanceToAxis = 8.0;
 			m_units.m_strTitleText = "";
 			m_units.m_alignment = AxisTitleAlignment3D.OutsideEnd;
-			ChartTools.mtufp(ref m_units.m_colorUI, DefaultColors.mtujp, ref m_units.mtsnw);
+			ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.mtujp, ref m_units.m_color);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.SetCurrentValue(TitleBase.VisibleProperty, m_units.m_bVisible);
             m_units.SetCurrentValue(TitleBase.AngleProperty, m_units.m_dAngle);
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		protected override void CreateMajorTickStyle()
 		{
 			base.CreateMajorTickStyle();
-            ChartTools.mtufp(ref m_majorTickStyle.m_colorUI, System.Windows.Media.Colors.Black, ref m_majorTickStyle.mtsnw);
+            ChartTools.SetColor(ref m_majorTickStyle.m_colorUI, System.Windows.Media.Colors.Black, ref m_majorTickStyle.m_color);
 			m_majorTickStyle.m_iLineLength = 2;
 			m_majorTickStyle.m_enumAlignment = Alignment.Far;
             m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		protected override void CreateMinorTickStyle()
 		{
 			base.CreateMinorTickStyle();
-            ChartTools.mtufp(ref m_minorTickStyle.m_colorUI, System.Windows.Media.Colors.DarkGray, ref m_minorTickStyle.mtsnw);
+            ChartTools.SetColor(ref m_minorTickStyle.m_colorUI, System.Windows.Media.Colors.DarkGray, ref m_minorTickStyle.m_color);
 			m_minorTickStyle.m_iLineLength = 1;
 			m_minorTickStyle.m_enumAlignment = Alignment.Far;
             m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);
@@ -493,8 +493,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			base.CreateMajorGrid();
 			m_majorGrid.m_bVisible = true;
 			m_majorGrid.m_enumPattern = LinePattern.Solid;
-			System.Windows.Media.Color color = jjkrh.mttmc(ColorRD.FromArgb(DefaultColors.mtujq.A / 4, DefaultColors.mtujq.R, DefaultColors.mtujq.G, DefaultColors.mtujq.B));
-            ChartTools.mtufp(ref m_majorGrid.m_colorUI, color, ref m_majorGrid.mtsnw);
+			System.Windows.Media.Color color = jjkrh.mttmc(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 4, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B));
+            ChartTools.SetColor(ref m_majorGrid.m_colorUI, color, ref m_majorGrid.m_color);
             m_majorGrid.SetCurrentValue(GridOptions.VisibleProperty, m_majorGrid.m_bVisible);
             m_majorGrid.SetCurrentValue(GridOptions.PatternProperty, m_majorGrid.m_enumPattern);
             m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, m_majorGrid.m_colorUI);
@@ -505,8 +505,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			base.CreateMinorGrid();
 			m_minorGrid.m_bVisible = true;
 			m_minorGrid.m_enumPattern = LinePattern.Solid;
-			System.Windows.Media.Color color = (System.Windows.Media.Color)ColorRD.FromArgb(DefaultColors.mtujq.A / 8, DefaultColors.mtujq.R, DefaultColors.mtujq.G, DefaultColors.mtujq.B);
-            ChartTools.mtufp(ref m_minorGrid.m_colorUI, color, ref m_minorGrid.mtsnw);
+			System.Windows.Media.Color color = (System.Windows.Media.Color)ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 8, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B);
+            ChartTools.SetColor(ref m_minorGrid.m_colorUI, color, ref m_minorGrid.m_color);
             m_minorGrid.SetCurrentValue(GridOptions.VisibleProperty, m_minorGrid.m_bVisible);
             m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, m_minorGrid.m_colorUI);
             m_minorGrid.SetCurrentValue(GridOptions.PatternProperty, m_minorGrid.m_enumPattern);
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_dragMode = DragMode.None;
 			m_bNeedsRedraw = true;
 			m_bCreateAtStart = true;
-			m_drawItems = new List<jjkoa>();
+			m_drawItems = new List<BatchTextDrawItem>();
 		}
 
 		private void SetTitle(AxisTitle3D title)
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_title = title;
 			if (m_title != null)
 			{
-				m_title.anglb(this);
+				m_title.SetSubNodeOwners(this);
 			}
 		}
 
@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_units = units;
 			if (m_units != null)
 			{
-				m_units.anglb(this);
+				m_units.SetSubNodeOwners(this);
 			}
 		}
 
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_material = material;
 			if (m_material != null)
 			{
-				m_material.anglb(this);
+				m_material.SetSubNodeOwners(this);
 				return;
 			}
 			CreateMaterial();
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_axisDragNib = dragNib;
 			if (m_axisDragNib != null)
 			{
-				m_axisDragNib.anglb(this);
+				m_axisDragNib.SetSubNodeOwners(this);
 				return;
 			}
 			CreateDragNib();
@@ -626,11 +626,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		public double World3DCoordToValue(float coord)
 		{
-			if (mtucu == null || !(mtucu is View3D))
+			if (m_owner == null || !(m_owner is View3D))
 			{
 				return double.NaN;
 			}
-			View3D view3D = mtucu as View3D;
+			View3D view3D = m_owner as View3D;
 			if (view3D.m_dimensions == null)
 			{
 				return double.NaN;
@@ -652,11 +652,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		public float ValueTo3DWorldCoord(double value)
 		{
-			if (mtucu == null || !(mtucu is View3D))
+			if (m_owner == null || !(m_owner is View3D))
 			{
 				return float.NaN;
 			}
-			View3D view3D = mtucu as View3D;
+			View3D view3D = m_owner as View3D;
 			if (view3D.m_dimensions == null)
 			{
 				return float.NaN;
@@ -682,8 +682,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// </summary>
 		private double CoordToLogAxisValue(double coord, double size)
 		{
-			double logMinimum = muctq(m_dMinimum);
-			double logRange = mucrl - mucrm;
+			double logMinimum = LogClamp(m_dMinimum);
+			double logRange = m_dLogMaximum - m_dLogMinimum;
 			if (m_bReversed)
 			{
 				double reversedExponent = logMinimum + logRange * (size / 2.0 - coord) / size;
@@ -828,11 +828,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             if (m_bReversed)
             {
-                result = (float)(size / 2.0 - (muctq(value) - mucrm) * size / (mucrl - mucrm));
+                result = (float)(size / 2.0 - (LogClamp(value) - m_dLogMinimum) * size / (m_dLogMaximum - m_dLogMinimum));
             }
             else
             {
-                result = (float)(-size / 2.0 + (muctq(value) - mucrm) * size / (mucrl - mucrm));
+                result = (float)(-size / 2.0 + (LogClamp(value) - m_dLogMinimum) * size / (m_dLogMaximum - m_dLogMinimum));
             }
             return result;
         }
@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             int divCount = 1;
             string value = FormatMaximumValue();
-            Rectangle labelRect = mtqcj.mtuvd(value, m_labelsFont);
+            Rectangle labelRect = m_chart.mtuvd(value, m_labelsFont);
             double divSpacing = CalculateDivSpacing(start, end, out divCount, labelRect);
             if (double.IsNaN(divSpacing))
             {
@@ -975,13 +975,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             int count;
             double spacing;
             float axisLength = (start - end).Length();
-            if (mtqcj.mturb < axisLength)
+            if (m_chart.m_iClientSizeH < axisLength)
             {
-                axisLength = mtqcj.mturb;
+                axisLength = m_chart.m_iClientSizeH;
             }
-            if (mtqcj.mturc < axisLength)
+            if (m_chart.m_iClientSizeW < axisLength)
             {
-                axisLength = mtqcj.mturc;
+                axisLength = m_chart.m_iClientSizeW;
             }
             float labelLength = jjkvf.mtxdd(labelRect, m_dLabelsAngle, start - end);
             if (labelLength < labelRect.Width)
@@ -1014,12 +1014,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
         public List<WallBase> GetGridWalls()
         {
-            if (mtucu == null)
+            if (m_owner == null)
             {
                 return null;
             }
             List<WallBase> list = new List<WallBase>();
-            View3D view3D = mtucu as View3D;
+            View3D view3D = m_owner as View3D;
             foreach (WallBase wall in view3D.mtzam)
             {
                 if ((object)wall.mtzkn() == this)
@@ -1039,15 +1039,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_lastRay = ray;
             HitPart previousHitPart = m_hitPart;
             DragMode previousDragMode = m_dragMode;
-            UserInteractiveObject.InteractionState previousState = mtwlw;
+            UserInteractiveObject.InteractionState previousState = m_interactionState;
             // The base handler runs first and can update the hit part and pointer fields that the
             // branches below read.
-            base.anglq(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
-            if (mtqcj.mtuqb == null)
+            base.InteractiveDeviceStateChanged(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
+            if (m_chart.m_activeView3D == null)
             {
                 return false;
             }
-            View3DBase view = mtqcj.mtuqb;
+            View3DBase view = m_chart.m_activeView3D;
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool secondaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             bool buttonDownPrimary = eventType == UserInteractiveDeviceEventType.ButtonDown && primaryPressed;
@@ -1062,8 +1062,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 m_iDragStartY = m_iMouseY;
                 m_dDragStartMinimum = m_dMinimum;
                 m_dDragStartMaximum = m_dMaximum;
-                m_dDragStartLogMinimum = mucrm;
-                m_dDragStartLogMaximum = mucrl;
+                m_dDragStartLogMinimum = m_dLogMinimum;
+                m_dDragStartLogMaximum = m_dLogMaximum;
                 return true;
             }
 
@@ -1071,7 +1071,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             double currentValue;
             if (m_dragMode == DragMode.ScaleMinimum)
             {
-                mtwlw = UserInteractiveObject.InteractionState.Drag;
+                m_interactionState = UserInteractiveObject.InteractionState.Drag;
                 if (m_scaleType == AxisScaleType.Linear)
                 {
                     if (GetDragValues(ref ray, view, out startValue, out currentValue))
@@ -1124,7 +1124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             else if (m_dragMode == DragMode.ScaleMaximum)
             {
-                mtwlw = UserInteractiveObject.InteractionState.Drag;
+                m_interactionState = UserInteractiveObject.InteractionState.Drag;
                 if (m_scaleType == AxisScaleType.Linear)
                 {
                     if (GetDragValues(ref ray, view, out startValue, out currentValue))
@@ -1161,9 +1161,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // the IdleOver state even before any button is pressed.
             bool scaling = m_dragMode == DragMode.ScaleMinimum || m_dragMode == DragMode.ScaleMaximum
                 || m_hitPart == HitPart.MinimumNib || m_hitPart == HitPart.MaximumNib;
-            if (scaling && mtwlw != UserInteractiveObject.InteractionState.Drag)
+            if (scaling && m_interactionState != UserInteractiveObject.InteractionState.Drag)
             {
-                mtwlw = UserInteractiveObject.InteractionState.IdleOver;
+                m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
             }
 
             // A scroll starts only from the axis line, and only when no nib is hit and no scale
@@ -1175,14 +1175,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 m_iDragStartY = m_iMouseY;
                 m_dDragStartMinimum = m_dMinimum;
                 m_dDragStartMaximum = m_dMaximum;
-                m_dDragStartLogMinimum = mucrm;
-                m_dDragStartLogMaximum = mucrl;
+                m_dDragStartLogMinimum = m_dLogMinimum;
+                m_dDragStartLogMaximum = m_dLogMaximum;
                 return true;
             }
 
             if (m_dragMode == DragMode.Scroll && eventType == UserInteractiveDeviceEventType.Moved)
             {
-                mtwlw = UserInteractiveObject.InteractionState.Drag;
+                m_interactionState = UserInteractiveObject.InteractionState.Drag;
                 double oldMinimum = m_dMinimum;
                 double oldMaximum = m_dMaximum;
                 double newMinimum = oldMinimum;
@@ -1272,20 +1272,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 m_dragMode = DragMode.None;
                 if (m_hitPart != HitPart.None)
                 {
-                    mtwlw = UserInteractiveObject.InteractionState.IdleOver;
+                    m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
                 }
                 else
                 {
-                    mtwlw = UserInteractiveObject.InteractionState.Idle;
+                    m_interactionState = UserInteractiveObject.InteractionState.Idle;
                 }
             }
 
             if (eventType == UserInteractiveDeviceEventType.ButtonUp)
             {
                 m_dragMode = DragMode.None;
-                if (mtwlw != UserInteractiveObject.InteractionState.Idle)
+                if (m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    mtwlw = UserInteractiveObject.InteractionState.Release;
+                    m_interactionState = UserInteractiveObject.InteractionState.Release;
                     m_bNeedsRedraw = true;
                 }
             }
@@ -1293,20 +1293,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 if (m_hitPart != HitPart.None)
                 {
-                    mtwlw = UserInteractiveObject.InteractionState.Selected;
+                    m_interactionState = UserInteractiveObject.InteractionState.Selected;
                 }
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked && m_hitPart != HitPart.None)
             {
-                mtwlw = UserInteractiveObject.InteractionState.Open;
+                m_interactionState = UserInteractiveObject.InteractionState.Open;
             }
 
             // The change flag is set only when the hit part, the drag mode or the interaction
             // state differs from the values at entry. That flag drives the redraw request, and the
             // return value also reports a state that differs from mtwlx.
-            mtwly = previousHitPart != m_hitPart || previousDragMode != m_dragMode || previousState != mtwlw;
-            m_bNeedsRedraw = mtwly;
-            return mtwly || mtwlw != mtwlx;
+            m_bRefreshDraw = previousHitPart != m_hitPart || previousDragMode != m_dragMode || previousState != m_interactionState;
+            m_bNeedsRedraw = m_bRefreshDraw;
+            return m_bRefreshDraw || m_interactionState != m_enumPrevState;
         }
 
         /// <summary>
@@ -1325,12 +1325,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             double size = 0.0;
             double savedMinimum = m_dMinimum;
             double savedMaximum = m_dMaximum;
-            double savedLogMaximum = mucrl;
-            double savedLogMinimum = mucrm;
+            double savedLogMaximum = m_dLogMaximum;
+            double savedLogMinimum = m_dLogMinimum;
             m_dMinimum = m_dDragStartMinimum;
             m_dMaximum = m_dDragStartMaximum;
-            mucrm = m_dDragStartLogMinimum;
-            mucrl = m_dDragStartLogMaximum;
+            m_dLogMinimum = m_dDragStartLogMinimum;
+            m_dLogMaximum = m_dDragStartLogMaximum;
             if (this is AxisX3D)
             {
                 float startCoordX = AxisValueToCoord(startValue, view.m_dimensions.m_dWidth);
@@ -1357,8 +1357,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             double result = CoordToAxisValue(coord, size);
             m_dMinimum = savedMinimum;
             m_dMaximum = savedMaximum;
-            mucrm = savedLogMinimum;
-            mucrl = savedLogMaximum;
+            m_dLogMinimum = savedLogMinimum;
+            m_dLogMaximum = savedLogMaximum;
             return result;
         }
 
@@ -1374,7 +1374,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             currentValue = 0.0;
             // The start ray comes from mtwmb/mtwmc, not m_iDragStartX/Y. CalculateDragValues swaps
             // those fields for this reason.
-            SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(mtwmb, mtwmc));
+            SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(m_iMouseDownX, m_iMouseDownY));
             SharpDX.Vector3 startPoint;
             startPoint = default(SharpDX.Vector3);
             SharpDX.Vector3 currentPoint;
@@ -1391,13 +1391,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 startCoord = startPoint.X;
                 currentCoord = currentPoint.X;
-                size = mtqcj.m_view3D.m_dimensions.m_dWidth;
+                size = m_chart.m_view3D.m_dimensions.m_dWidth;
             }
             else if (this is AxisY3D)
             {
                 startCoord = startPoint.Y;
                 currentCoord = currentPoint.Y;
-                size = mtqcj.m_view3D.m_dimensions.m_dHeight;
+                size = m_chart.m_view3D.m_dimensions.m_dHeight;
             }
             else
             {
@@ -1407,7 +1407,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 }
                 startCoord = startPoint.Z;
                 currentCoord = currentPoint.Z;
-                size = mtqcj.m_view3D.m_dimensions.m_dDepth;
+                size = m_chart.m_view3D.m_dimensions.m_dDepth;
             }
             // Only the linear bounds are swapped here. The log bounds are not, so on a log scale
             // this uses the current log range.
@@ -1429,23 +1429,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// </summary>
         internal void CalculateDragValues(int mouseX, int mouseY, double startMinimum, double startMaximum, out double startValue, out double currentValue)
         {
-            int savedDownX = mtwmb;
-            int savedDownY = mtwmc;
-            mtwmb = mtqcj.mtuqb.m_pnMouseDownCoord.X;
-            mtwmc = mtqcj.mtuqb.m_pnMouseDownCoord.Y;
+            int savedDownX = m_iMouseDownX;
+            int savedDownY = m_iMouseDownY;
+            m_iMouseDownX = m_chart.m_activeView3D.m_pnMouseDownCoord.X;
+            m_iMouseDownY = m_chart.m_activeView3D.m_pnMouseDownCoord.Y;
             m_iMouseX = mouseX;
             m_iMouseY = mouseY;
             m_dDragStartMinimum = startMinimum;
             m_dDragStartMaximum = startMaximum;
-            SharpDX.Ray ray = mtqcj.mtuqb.mtzip(new SharpDX.Vector2(mouseX, mouseY));
-            GetDragValues(ref ray, mtqcj.mtuqb, out startValue, out currentValue);
-            mtwmb = savedDownX;
-            mtwmc = savedDownY;
+            SharpDX.Ray ray = m_chart.m_activeView3D.mtzip(new SharpDX.Vector2(mouseX, mouseY));
+            GetDragValues(ref ray, m_chart.m_activeView3D, out startValue, out currentValue);
+            m_iMouseDownX = savedDownX;
+            m_iMouseDownY = savedDownY;
         }
 
         public override void SetProperCursor()
         {
-            if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
+            if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
             {
                 if (m_bAllowMouseScaling && (m_dragMode == DragMode.ScaleMinimum || m_dragMode == DragMode.ScaleMaximum))
                 {
@@ -1460,7 +1460,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     SetChartCursor(MouseCursors.Default);
                 }
             }
-            else if (mtwlw == UserInteractiveObject.InteractionState.IdleOver)
+            else if (m_interactionState == UserInteractiveObject.InteractionState.IdleOver)
             {
                 if (m_bAllowMouseScaling && (m_hitPart == HitPart.MinimumNib || m_hitPart == HitPart.MaximumNib))
                 {
@@ -1475,7 +1475,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     SetChartCursor(MouseCursors.Default);
                 }
             }
-            else if (mtwlw == UserInteractiveObject.InteractionState.Release || mtwlw == UserInteractiveObject.InteractionState.Drag || mtwlw == UserInteractiveObject.InteractionState.Selected)
+            else if (m_interactionState == UserInteractiveObject.InteractionState.Release || m_interactionState == UserInteractiveObject.InteractionState.Drag || m_interactionState == UserInteractiveObject.InteractionState.Selected)
             {
                 SetChartCursor(MouseCursors.Scroll3D);
             }
@@ -1487,7 +1487,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (mtqcj == null || mtqcj.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 return false;
             }
@@ -1601,15 +1601,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 if (m_dimension == AxisDimension3D.X)
                 {
-                    return CoordToAxisValue(hitPoint.X, mtqcj.mtuqb.m_dimensions.m_dWidth);
+                    return CoordToAxisValue(hitPoint.X, m_chart.m_activeView3D.m_dimensions.m_dWidth);
                 }
                 if (m_dimension == AxisDimension3D.Y)
                 {
-                    return CoordToAxisValue(hitPoint.Y, mtqcj.mtuqb.m_dimensions.m_dHeight);
+                    return CoordToAxisValue(hitPoint.Y, m_chart.m_activeView3D.m_dimensions.m_dHeight);
                 }
                 if (m_dimension == AxisDimension3D.Z)
                 {
-                    return CoordToAxisValue(hitPoint.Z, mtqcj.mtuqb.m_dimensions.m_dDepth);
+                    return CoordToAxisValue(hitPoint.Z, m_chart.m_activeView3D.m_dimensions.m_dDepth);
                 }
             }
             return double.NaN;
@@ -1651,29 +1651,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             return -1;
         }
 
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool flag = base.anglb(owner);
+            bool flag = base.SetSubNodeOwners(owner);
             if (m_drawItems == null)
             {
-                m_drawItems = new List<jjkoa>();
+                m_drawItems = new List<BatchTextDrawItem>();
             }
             if (m_material != null)
             {
-                flag |= m_material.anglb(this);
+                flag |= m_material.SetSubNodeOwners(this);
             }
 
             if (m_title != null)
             {
-                flag |= m_title.anglb(this);
+                flag |= m_title.SetSubNodeOwners(this);
             }
             if (m_units != null)
             {
-                flag |= m_units.anglb(this);
+                flag |= m_units.SetSubNodeOwners(this);
             }
             if (m_axisDragNib != null)
             {
-                flag |= m_axisDragNib.anglb(this);
+                flag |= m_axisDragNib.SetSubNodeOwners(this);
             }
             return flag;
         }
@@ -1682,10 +1682,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// Any child property change frees the draw data before it is passed upward, so the next
 		/// render rebuilds it.
 		/// </summary>
-		internal override void angla(object sender, object item, uint reason, string propertyName)
+		internal override void ChildPropertyChanged(object sender, object item, uint reason, string propertyName)
 		{
 			FreeDrawData();
-			base.angla(this, item, reason, propertyName);
+			base.ChildPropertyChanged(this, item, reason, propertyName);
 		}
 
         static Axis3DBase()
@@ -1712,7 +1712,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				axis3DBase.m_alignment = axisAlignment;
 				axis3DBase.FreeDrawData();
-				axis3DBase.mtvhe(0u, null);
+				axis3DBase.InvalidateChart(0u, null);
 			}
 		}
 
@@ -1725,7 +1725,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (axis3DBase.m_title != title || title == null)
 			{
 				axis3DBase.SetTitle(title);
-				axis3DBase.mtvhe(0u, null);
+				axis3DBase.InvalidateChart(0u, null);
 			}
 		}
 
@@ -1736,7 +1736,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (axis3DBase.m_units != units || units == null)
 			{
 				axis3DBase.SetUnits(units);
-				axis3DBase.mtvhe(0u, null);
+				axis3DBase.InvalidateChart(0u, null);
 			}
 		}
 
@@ -1747,7 +1747,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (axis3DBase.m_bReversed != value)
 			{
 				axis3DBase.m_bReversed = value;
-				axis3DBase.mtvhe(2048u, null);
+				axis3DBase.InvalidateChart(2048u, null);
 			}
 		}
 
@@ -1758,7 +1758,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (axis3DBase.m_material != material)
 			{
 				axis3DBase.SetMaterial(material);
-				axis3DBase.mtvhe(0u, null);
+				axis3DBase.InvalidateChart(0u, null);
 			}
 		}
 
@@ -1769,7 +1769,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (axis3DBase.m_axisDragNib != dragNib)
             {
                 axis3DBase.SetDragNib(dragNib);
-                axis3DBase.mtvhe(0u, null);
+                axis3DBase.InvalidateChart(0u, null);
             }
         }
 
@@ -1780,7 +1780,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (axis3DBase.m_bAllowMouseScaling != flag)
             {
                 axis3DBase.m_bAllowMouseScaling = flag;
-                axis3DBase.mtvhe(0u, null);
+                axis3DBase.InvalidateChart(0u, null);
             }
         }
 
@@ -1791,7 +1791,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (axis3DBase.m_bAllowMouseScrolling != flag)
             {
                 axis3DBase.m_bAllowMouseScrolling = flag;
-                axis3DBase.mtvhe(0u, null);
+                axis3DBase.InvalidateChart(0u, null);
             }
         }
 
@@ -1809,7 +1809,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     axis3DBase.m_bKeepDivCount = false;
                     axis3DBase.SetCurrentValue(AxisBase.KeepDivCountOnRangeChangeProperty, false);
                 }
-                axis3DBase.mtvhe(0u, null);
+                axis3DBase.InvalidateChart(0u, null);
             }
 
         }
@@ -1837,7 +1837,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             SetCurrentValue(AxisBase.MinimumProperty, m_dMinimum);
             SetCurrentValue(AxisBase.MaximumProperty, m_dMaximum);
             SetCurrentValue(LabelTicksGapProperty, m_dLabelTickGap);
-			m_drawItems = new List<jjkoa>();
+			m_drawItems = new List<BatchTextDrawItem>();
 		}
 
         internal enum HitPart

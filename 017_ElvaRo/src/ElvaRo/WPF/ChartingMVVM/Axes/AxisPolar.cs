@@ -21,12 +21,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
         internal override void muegk(ChartNode node)
         {
-            if (m_bIsDisposedByOwner && this.mtucu != null && this.mtucu.Chart != null && this.mtucu.Chart.m_viewPolar.m_listAxesPolar != null)
-                this.mtucu.Chart.m_viewPolar.m_listAxesPolar.Remove((AxisPolar)node);
+            if (m_bIsDisposedByOwner && this.m_owner != null && this.m_owner.Chart != null && this.m_owner.Chart.m_viewPolar.m_listAxesPolar != null)
+                this.m_owner.Chart.m_viewPolar.m_listAxesPolar.Remove((AxisPolar)node);
         }
 
         internal void mucwl() {
-            if (CheckIfInvalidRefAndComplain(mtqcj) || CheckIfInvalidRefAndComplain(mtqcj.m_rd))
+            if (CheckIfInvalidRefAndComplain(m_chart) || CheckIfInvalidRefAndComplain(m_chart.m_rd))
                 return;
             // Old grid handles are released before any early return so a hidden or collapsed axis
             // leaves no stale circles.
@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             this.mtxdh = null;
             this.mtxdg.DisposeAllAndClear();
             this.mtxdg = null;
-            double axisLength = this.mucyh;
+            double axisLength = this.m_dGridDiameterMax;
             if (!this.m_bVisible)
                 return;
             // Pie radius < 1 pixels is treated as invisible
@@ -46,27 +46,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 // Radial spacing of the major circles across the band outside the inner circle.
                 // Example: diameter 200 with 20 percent inner gives (200 - 40) / 5 = 32 per
                 // division for 5 divisions.
-                double radiusProtion = (((this.mucyh) - (this.m_innerCircleRadiusPercentage * this.mucyh / 100d)) / this.m_iGridDivCount);
+                double radiusProtion = (((this.m_dGridDiameterMax) - (this.m_innerCircleRadiusPercentage * this.m_dGridDiameterMax / 100d)) / this.m_iGridDivCount);
                 for (int divIndex = 0; divIndex < this.m_iGridDivCount; divIndex++) {
                     PointFloat[] p_tempPnts = null;
                     RectangleRD rect = default(RectangleRD);
                     global::ElvaRo.RenderingEngine.DrawData handle = null;
                     // The radius passed is half of the remaining diameter, so mucyh is treated as
                     // a diameter here.
-                    mtqcj.m_rd.mudxw(this.mucym, 0d, Math.PI * 2.0, 0d, 0d, ((mucyh - (double)divIndex * radiusProtion) / 2d), this.m_majorGrid.mtsnw, this.m_majorGrid.mtsnw, this.m_majorGrid.m_dLineWidth, false, this.m_majorGrid.Pattern.mttjf(), this.m_majorGrid.m_iPatternScale, ref p_tempPnts, ref rect, ref handle);
+                    m_chart.m_rd.mudxw(this.m_drawCenter, 0d, Math.PI * 2.0, 0d, 0d, ((m_dGridDiameterMax - (double)divIndex * radiusProtion) / 2d), this.m_majorGrid.m_color, this.m_majorGrid.m_color, this.m_majorGrid.m_dLineWidth, false, this.m_majorGrid.Pattern.mttjf(), this.m_majorGrid.m_iPatternScale, ref p_tempPnts, ref rect, ref handle);
                     this.mtxdh.Add(handle);
                     if (this.m_minorGrid != null && this.m_minorGrid.m_bVisible) {
                         double minorDivRadiusDiff = radiusProtion / (double)this.m_iMinorDivCount;
                         // Starts at 1 because minor index 0 would coincide with the major circle
                         // already drawn.
                         for (int minorDivIndex = 1; minorDivIndex < this.m_iMinorDivCount; ++minorDivIndex) {
-                            double tempRadius = mucyh - (double)divIndex * radiusProtion - ((double)minorDivIndex * minorDivRadiusDiff);
+                            double tempRadius = m_dGridDiameterMax - (double)divIndex * radiusProtion - ((double)minorDivIndex * minorDivRadiusDiff);
                             // Minor circles with a non-positive radius are skipped.
                             if (0 < tempRadius) {
                                 PointFloat[] p_tempPnts2 = null;
                                 RectangleRD rect2 = default(RectangleRD);
                                 global::ElvaRo.RenderingEngine.DrawData handle2 = null;
-                                mtqcj.m_rd.mudxw(this.mucym, 0d, Math.PI * 2.0, 0d, 0d, ((double)(tempRadius) / 2d), this.m_minorGrid.mtsnw, this.m_minorGrid.mtsnw, this.m_minorGrid.m_dLineWidth, false, this.m_minorGrid.Pattern.mttjf(), this.m_minorGrid.m_iPatternScale, ref p_tempPnts2, ref rect2, ref handle2);
+                                m_chart.m_rd.mudxw(this.m_drawCenter, 0d, Math.PI * 2.0, 0d, 0d, ((double)(tempRadius) / 2d), this.m_minorGrid.m_color, this.m_minorGrid.m_color, this.m_minorGrid.m_dLineWidth, false, this.m_minorGrid.Pattern.mttjf(), this.m_minorGrid.m_iPatternScale, ref p_tempPnts2, ref rect2, ref handle2);
                                 this.mtxdg.Add(handle2);
                             }
                         }
@@ -91,13 +91,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.mucyg);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.mucwr);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.mucwq);
-            if (CheckIfInvalidRefAndComplain(mtqcj) || CheckIfInvalidRefAndComplain(m_View))
+            if (CheckIfInvalidRefAndComplain(m_chart) || CheckIfInvalidRefAndComplain(m_View))
                 return;
-            this.mtsnr = mtqcj.mtuvd(_prj._0x5294262f2d815d68, this.m_labelsFont);
+            this.mtsnr = m_chart.mtuvd(_prj._0x5294262f2d815d68, this.m_labelsFont);
             // Label height is measured from a fixed sample string so the reserved margin does not
             // depend on the actual values.
             this.mucwm((float)this.mtsnr.Height);
-            double axisLength = this.mucyh;
+            double axisLength = this.m_dGridDiameterMax;
             if (!this.m_bVisible || axisLength < 1)
                 return;
             PointFloat[] rawLinePnts = new PointFloat[2];
@@ -114,21 +114,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             double innerRadius = axisLength / 2 - margin;
             double x = innerRadius / this.m_iGridDivCount;
             double yValue = total / this.m_iGridDivCount;
-            rawLinePnts[0] = new ElvaRo.RenderingDefinitions.PointFloat((float)(mucym.X + margin), (float)mucym.Y);
-            rawLinePnts[1] = new ElvaRo.RenderingDefinitions.PointFloat((float)(mucym.X + margin + innerRadius), (float)mucym.Y);
-            mucyj = new ElvaRo.RenderingDefinitions.RectangleRD(rawLinePnts[0].X + (float)innerRadius / 2, rawLinePnts[0].Y, (float)innerRadius, (float)this.m_iAxisThickness);
+            rawLinePnts[0] = new ElvaRo.RenderingDefinitions.PointFloat((float)(m_drawCenter.X + margin), (float)m_drawCenter.Y);
+            rawLinePnts[1] = new ElvaRo.RenderingDefinitions.PointFloat((float)(m_drawCenter.X + margin + innerRadius), (float)m_drawCenter.Y);
+            m_rectAxisLine = new ElvaRo.RenderingDefinitions.RectangleRD(rawLinePnts[0].X + (float)innerRadius / 2, rawLinePnts[0].Y, (float)innerRadius, (float)this.m_iAxisThickness);
             double angle = this.m_dAmplitudeAxisRenderedAngleRad;
-            ElvaRo.RenderingDefinitions.PointFloat scaleNibLoc = new ElvaRo.RenderingDefinitions.PointFloat(mucyj.X, mucyj.Y);
-            mucyq(mucym, ref scaleNibLoc, angle);
-            mucyj.Location = scaleNibLoc;
+            ElvaRo.RenderingDefinitions.PointFloat scaleNibLoc = new ElvaRo.RenderingDefinitions.PointFloat(m_rectAxisLine.X, m_rectAxisLine.Y);
+            RotateAround(m_drawCenter, ref scaleNibLoc, angle);
+            m_rectAxisLine.Location = scaleNibLoc;
             float scaleNibWidth = (float)this.m_scaleNib.m_size.m_dWidth;
             float scaleNibHeight = (float)this.m_scaleNib.m_size.m_dHeight;
             ElvaRo.RenderingDefinitions.PointFloat msLoc1, msLoc2;
             msLoc1 = new ElvaRo.RenderingDefinitions.PointFloat(rawLinePnts[0].X + scaleNibWidth / 2, rawLinePnts[0].Y + scaleNibHeight / 2 - 2);
-            mucyq(mucym, ref msLoc1, angle);
+            RotateAround(m_drawCenter, ref msLoc1, angle);
             ElvaRo.RenderingDefinitions.RectangleRD scaleNibRect = new ElvaRo.RenderingDefinitions.RectangleRD(msLoc1.X, msLoc1.Y, scaleNibWidth, scaleNibHeight);
             msLoc2 = new ElvaRo.RenderingDefinitions.PointFloat(rawLinePnts[1].X - scaleNibWidth / 2, rawLinePnts[1].Y + scaleNibHeight / 2 - 2);
-            mucyq(mucym, ref msLoc2, angle);
+            RotateAround(m_drawCenter, ref msLoc2, angle);
             ElvaRo.RenderingDefinitions.RectangleRD scaleNibRect2 = new ElvaRo.RenderingDefinitions.RectangleRD(msLoc2.X, msLoc2.Y, scaleNibWidth, scaleNibHeight);
             // With reversed amplitude the scale handles at the two ends swap roles, so mucyl and
             // mucyk follow the drawing direction.
@@ -144,8 +144,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             else {
                 this.mucyk = scaleNibRect;
             }
-            mucyq(mucym, ref rawLinePnts[0], angle);
-            mucyq(mucym, ref rawLinePnts[1], angle);
+            RotateAround(m_drawCenter, ref rawLinePnts[0], angle);
+            RotateAround(m_drawCenter, ref rawLinePnts[1], angle);
             m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(angle);
             int _axLabelDrawCounter = 0;
             this.mucws.DisposeAllAndClear();
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                         break;
                 }
             }
-            RectangleRD viewPort = this.m_View.mtxnc;
+            RectangleRD viewPort = this.m_View.m_rectfMarginArea;
             if ((m_majorTickStyle != null && this.m_majorTickStyle.m_bVisible) || this.m_bAmplitudeLabelsVisible) {
                 int _minor_draw_serial = 0;
                 float _minor_dist = (float)x / this.m_iMinorDivCount;
@@ -203,15 +203,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 // last division at max is still drawn; the array bound caps the loop at
                 // m_iGridDivCount + 1 passes even when repeated addition overshoots.
                 for (double yV = m_dMinAmplitude; yV <= amplitudeRangeLimit && _axLabelDrawCounter * 2 < length; yV += yValue) {
-                    float x1 = (float)(mucym.X + margin + innerRadius - _axLabelDrawCounter * x);
-                    float x2 = (float)(mucym.X + margin + _axLabelDrawCounter * x);
+                    float x1 = (float)(m_drawCenter.X + margin + innerRadius - _axLabelDrawCounter * x);
+                    float x2 = (float)(m_drawCenter.X + margin + _axLabelDrawCounter * x);
                     _axLabelX = m_bAmplitudeReversed ? x1 : x2;
-                    _axLabelY = (float)(mucym.Y - offsetMajorT);
+                    _axLabelY = (float)(m_drawCenter.Y - offsetMajorT);
                     if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible) {
                         rawTickPnts[_axLabelDrawCounter * 2] = new ElvaRo.RenderingDefinitions.PointFloat(_axLabelX, _axLabelY);
                         rawTickPnts[_axLabelDrawCounter * 2 + 1] = new ElvaRo.RenderingDefinitions.PointFloat(_axLabelX, _axLabelY + (float)lenMajorT);
-                        mucyq(mucym, ref rawTickPnts[_axLabelDrawCounter * 2], angle);
-                        mucyq(mucym, ref rawTickPnts[_axLabelDrawCounter * 2 + 1], angle);
+                        RotateAround(m_drawCenter, ref rawTickPnts[_axLabelDrawCounter * 2], angle);
+                        RotateAround(m_drawCenter, ref rawTickPnts[_axLabelDrawCounter * 2 + 1], angle);
                     }
                     // Minor ticks are placed only after divisions that have a following major
                     // tick, so none are drawn past the last major tick.
@@ -221,12 +221,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             x_m = _axLabelX - _minor_dist;
                         else
                             x_m = _axLabelX + _minor_dist;
-                        float y_m = (float)(mucym.Y - offsetMinorT);
+                        float y_m = (float)(m_drawCenter.Y - offsetMinorT);
                         for (int minorIndex = 0; minorIndex < m_iMinorDivCount - 1; minorIndex++) {
                             rawMinorTickPnts[_minor_draw_serial * 2] = new ElvaRo.RenderingDefinitions.PointFloat(x_m, y_m);
                             rawMinorTickPnts[_minor_draw_serial * 2 + 1] = new ElvaRo.RenderingDefinitions.PointFloat(x_m, y_m + (float)m_minorTickStyle.m_iLineLength);
-                            mucyq(mucym, ref rawMinorTickPnts[_minor_draw_serial * 2], angle);
-                            mucyq(mucym, ref rawMinorTickPnts[_minor_draw_serial * 2 + 1], angle);
+                            RotateAround(m_drawCenter, ref rawMinorTickPnts[_minor_draw_serial * 2], angle);
+                            RotateAround(m_drawCenter, ref rawMinorTickPnts[_minor_draw_serial * 2 + 1], angle);
                             if (m_bAmplitudeReversed)
                                 x_m -= _minor_dist;
                             else
@@ -247,22 +247,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             text = ev.ValueAsString;
                         }
                         global::ElvaRo.RenderingDefinitions.SharedFont font = this.m_labelsFont;
-                        RectangleRD labelRect = this.mtqcj.mtuvd(text, font);
+                        RectangleRD labelRect = this.m_chart.mtuvd(text, font);
                         ElvaRo.RenderingDefinitions.PointFloat labelLoc = new ElvaRo.RenderingDefinitions.PointFloat(_axLabelX, (float)(_axLabelY + lenMajorT / 2 + (this.m_dLabelTickGap + labelRect.Height / 2d + lenMajorT / 2) * direction));
-                        mucyq(mucym, ref labelLoc, angle);
+                        RotateAround(m_drawCenter, ref labelLoc, angle);
                         labelRect = labelRect.mttje(labelLoc);
                         double angleLocal = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.RadToDeg(angle) + this.m_dAmplitudeLabelsAngle;
-                        labelRect = this.mtqcj.m_rd.muefg(labelRect.Size, angleLocal, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelLoc);
+                        labelRect = this.m_chart.m_rd.muefg(labelRect.Size, angleLocal, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelLoc);
                         // When the rotated label leaves the viewport, it is moved back inside a
                         // viewport shrunk by half the label size on each side, at the same
                         // distance from the centre, and its angle is recomputed from the new
                         // position.
-                        if (!viewPort.mtsnh(labelRect)) {
+                        if (!viewPort.Contains(labelRect)) {
                             RectangleRD newVp = new ElvaRo.RenderingDefinitions.RectangleRD(viewPort.X + labelRect.Width / 2, viewPort.Y + labelRect.Height / 2, viewPort.Width - labelRect.Width, viewPort.Height - labelRect.Height);
-                            double distance0 = Math.Abs(_axLabelX - mucym.X);
-                            var adjustedLabelLochere = jjkrh.mttjw(newVp, mucym, distance0);
+                            double distance0 = Math.Abs(_axLabelX - m_drawCenter.X);
+                            var adjustedLabelLochere = jjkrh.mttjw(newVp, m_drawCenter, distance0);
                             labelLoc = adjustedLabelLochere.mttjy(labelLoc);
-                            angleLocal = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.RadToDeg((labelLoc - mucym).Angle * -1d) + AmplitudeLabelsAngle;
+                            angleLocal = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.RadToDeg((labelLoc - m_drawCenter).Angle * -1d) + AmplitudeLabelsAngle;
                         }
                         // Adding 1800 (five full turns) first keeps the remainder non-negative for
                         // angles down to -1800 degrees, since % in C# keeps the sign of the
@@ -274,21 +274,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             angleLocal = (angleLocal + 180) % 360;
                         }
                         var col = m_majorGrid.mtupg;
-                        jjkoa ovho = new jjkoa(m_majorTickStyle, null, text, labelLoc, font.mttlb(), col, jjkmq.mtsix, jjkmq.mtsix, angleLocal, ref labelRect);
+                        BatchTextDrawItem ovho = new BatchTextDrawItem(m_majorTickStyle, null, text, labelLoc, font.mttlb(), col, jjkmq.mtsix, jjkmq.mtsix, angleLocal, ref labelRect);
                         this.mucws.Add(ovho);
                     }
                     _axLabelDrawCounter++;
                 }
             }
             mucyg.mttkg();
-            this.mucyg = this.mtqcj.m_rd.mudwd(rawLinePnts, true, (float)this.m_iAxisThickness, jjkmw.mtsiy, 1, jjkmx.mtrbe, this.mucsd.mtssf(), jjkna.mtskj, true, false, true);
+            this.mucyg = this.m_chart.m_rd.MakeLineDrawData(rawLinePnts, true, (float)this.m_iAxisThickness, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.mucsd.mtssf(), jjkna.mtskj, true, false, true);
             if (this.m_majorTickStyle != null && this.m_majorTickStyle.m_bVisible) {
                 this.mucwr.mttkg();
-                this.mucwr = this.mtqcj.m_rd.mudwd(rawTickPnts, true, (float)this.m_majorTickStyle.TickMarkWidth, jjkmw.mtsiy, 1, jjkmx.mtrbe, this.m_majorTickStyle.mtsnw.mtssf(), jjkna.mtskj, true, false, true);
+                this.mucwr = this.m_chart.m_rd.MakeLineDrawData(rawTickPnts, true, (float)this.m_majorTickStyle.TickMarkWidth, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.m_majorTickStyle.m_color.mtssf(), jjkna.mtskj, true, false, true);
             }
             if (this.m_minorTickStyle != null && this.m_minorTickStyle.m_bVisible) {
                 this.mucwq.mttkg();
-                this.mucwq = this.mtqcj.m_rd.mudwd(rawMinorTickPnts, true, (float)this.m_minorTickStyle.TickMarkWidth, jjkmw.mtsiy, 1, jjkmx.mtrbe, this.m_minorTickStyle.mtsnw.mtssf(), jjkna.mtskj, true, false, true);
+                this.mucwq = this.m_chart.m_rd.MakeLineDrawData(rawMinorTickPnts, true, (float)this.m_minorTickStyle.TickMarkWidth, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.m_minorTickStyle.m_color.mtssf(), jjkna.mtskj, true, false, true);
             }
             this.mucya = false;
         }

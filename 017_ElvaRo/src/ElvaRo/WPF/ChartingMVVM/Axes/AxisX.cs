@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal List<global::ElvaRo.RenderingEngine.DrawData> mudci = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
-		internal global::jjkur mudcu = new global::jjkur();
+		internal global::jjkur m_drawingSettings = new global::jjkur();
 
 		[NonSerialized]
 		internal List<RectangleRD> mudcv = new List<RectangleRD>();
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal global::jjkus mudcx;
 
 		[NonSerialized]
-		internal global::tasqq mudcy;
+		internal global::tasqq m_activeAxisRange;
 
 		[NonSerialized]
 		internal double mudcz;
@@ -169,9 +169,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		internal override void muegk(ChartNode node)
 		{
-			if (m_bIsDisposedByOwner && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_viewXY.m_listXAxes != null)
+			if (m_bIsDisposedByOwner && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_viewXY.m_listXAxes != null)
 			{
-				mtucu.Chart.m_viewXY.m_listXAxes.Remove((AxisX)node);
+				m_owner.Chart.m_viewXY.m_listXAxes.Remove((AxisX)node);
 			}
 		}
 
@@ -182,20 +182,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			mucrp = m_strLabelsTimeFormat;
 			if (!string.IsNullOrEmpty(m_strLabelsNumberFormat))
 			{
-				mudcu.mtwyb.mtwyh = m_strLabelsNumberFormat;
+				m_drawingSettings.mtwyb.mtwyh = m_strLabelsNumberFormat;
 			}
 			else
 			{
-				mudcu.mtwyb.mtwyh = "0.###";
+				m_drawingSettings.mtwyb.mtwyh = "0.###";
 			}
 
 			if (!string.IsNullOrEmpty(m_strLabelsTimeFormat))
 			{
-				mudcu.mtwyb.mtwyi = m_strLabelsTimeFormat;
+				m_drawingSettings.mtwyb.mtwyi = m_strLabelsTimeFormat;
 			}
 			else
 			{
-				mudcu.mtwyb.mtwyi = "";
+				m_drawingSettings.mtwyb.mtwyi = "";
 			}
 		}
 
@@ -236,11 +236,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		protected virtual void CreateUnits()
 		{
-			m_units = new AxisXTitle(this, global::jjktj.mtumi);
+			m_units = new AxisXTitle(this, global::FontUsage.mtumi);
 			m_units.m_strTitleText = "Units";
 			m_units.m_dAngle = 0.0;
 			m_units.m_bVisible = false;
-			ChartTools.mtufp(ref m_units.m_colorUI, DefaultColors.mtujp, ref m_units.mtsnw);
+			ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.mtujp, ref m_units.m_color);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
 			m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
 			m_units.m_enumHorizAlign = XAxisTitleAlignmentHorizontal.Right;
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			mudch = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			mudci = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			mudde = new List<float>();
-			mudcu = new global::jjkur();
+			m_drawingSettings = new global::jjkur();
 			mudcv = new List<RectangleRD>();
 			mudcp = default(RectangleRD);
 			mudcq = default(RectangleRD);
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_triggering = triggering;
 			if (m_triggering != null)
 			{
-				m_triggering.anglb(this);
+				m_triggering.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_title = title;
 			if (m_title != null)
 			{
-				m_title.anglb(this);
+				m_title.SetSubNodeOwners(this);
 			}
 		}
 
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_units = units;
 			if (m_units != null)
 			{
-				m_units.anglb(this);
+				m_units.SetSubNodeOwners(this);
 			}
 		}
 
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		internal double[] mucqi(int graphWidth, out string format, double minimum, double maximum)
 		{
-			global::jjkus labelInfo = mudcu.mtwyb;
+			global::jjkus labelInfo = m_drawingSettings.mtwyb;
 			if (m_bAutoDivSpacing)
 			{
 				labelInfo.mtwyj = CalculateAutoDivSpacing(graphWidth, minimum, maximum);
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			int num2 = Math.Max(mucri, num);
 			// Labels are sized as a string of zeros, the digit count plus 3, with 8 px padding.
-			mucri = (int)AxisBase.mucuh(new string('0', num2 + 3), m_labelsFont, m_dLabelsAngle, mtqcj.mtuvd).Width + 8;
+			mucri = (int)AxisBase.mucuh(new string('0', num2 + 3), m_labelsFont, m_dLabelsAngle, m_chart.mtuvd).Width + 8;
 			// Divisions that fit: plot width divided by the padded label width. With 400 px, 40 px
 			// labels and 25% spacing, 400 / 50 gives 8.
 			int num3 = (int)((double)graphWidth / ((double)mucri * (100.0 + m_dAutoDivSpacePercent) / 100.0));
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					num5++;
 				}
 
-				mucri = (int)AxisBase.mucuh(new string('0', num5 + 3), m_labelsFont, m_dLabelsAngle, mtqcj.mtuvd).Width + 8;
+				mucri = (int)AxisBase.mucuh(new string('0', num5 + 3), m_labelsFont, m_dLabelsAngle, m_chart.mtuvd).Width + 8;
 				num3 = (int)((double)graphWidth / ((double)mucri * (100.0 + m_dAutoDivSpacePercent) / 100.0));
 				if (num3 <= 1)
 				{
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				val = val2 = new string('0', length);
 			}
 
-			float width = AxisBase.mucuh((length < length2) ? val2 : val, m_labelsFont, m_dLabelsAngle, mtqcj.mtuvd).Width;
+			float width = AxisBase.mucuh((length < length2) ? val2 : val, m_labelsFont, m_dLabelsAngle, m_chart.mtuvd).Width;
 			int num2 = (int)((double)graphWidth / ((double)width * (100.0 + m_dAutoDivSpacePercent) / 100.0));
 			double num3 = 1E+12;
 			double num4;
@@ -523,8 +523,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				val2 = mucub(maximum - num7, text, text, out isValid);
 			}
 
-			width = (float)((double)AxisBase.mucuh(val, m_labelsFont, m_dLabelsAngle, mtqcj.mtuvd).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
-			float num14 = (float)((double)AxisBase.mucuh(val2, m_labelsFont, m_dLabelsAngle, mtqcj.mtuvd).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
+			width = (float)((double)AxisBase.mucuh(val, m_labelsFont, m_dLabelsAngle, m_chart.mtuvd).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
+			float num14 = (float)((double)AxisBase.mucuh(val2, m_labelsFont, m_dLabelsAngle, m_chart.mtuvd).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
 			width = Math.Max(width, num14);
 			float num15 = Math.Abs(m_iLastGraphWidth - graphWidth);
 			float num16 = Math.Abs(m_fLastLabelMaxWidth - width);
@@ -622,19 +622,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				text = AxisBase.muctz(value, mucsm, AxisDimension.X, m_cdDIT, m_valueType);
 			}
 
-			if (mtqcj == null)
+			if (m_chart == null)
 			{
 				return (width: 20, height: 20);
 			}
 
-			if (mtqcj.m_rd == null)
+			if (m_chart.m_rd == null)
 			{
 				return (width: 20, height: 20);
 			}
 
 			if (!string.IsNullOrEmpty(text))
 			{
-				RectangleRD rectangleRD = mtqcj.mtuvd(text, m_labelsFont);
+				RectangleRD rectangleRD = m_chart.mtuvd(text, m_labelsFont);
 				float num = jjkvf.mtxdd(rectangleRD, m_dLabelsAngle, new SharpDX.Vector2(1f, 0f));
 				float num2 = jjkvf.mtxdd(rectangleRD, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
 				return (width: (int)Math.Ceiling(num), height: (int)Math.Ceiling(num2));
@@ -645,14 +645,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		internal int muddp(int coord)
 		{
-			if (mtqcj == null || mtqcj.m_viewXY == null)
+			if (m_chart == null || m_chart.m_viewXY == null)
 			{
 				return -1;
 			}
 
 			// Returns -1 outside the plot margins, 0 for the main segment, and 1 for the sweep
 			// segment, which counts only when its rectangle is not empty.
-			if (coord < mtqcj.m_viewXY.m_iMarginLeft || coord > mtqcj.mturc - mtqcj.m_viewXY.m_iMarginRight)
+			if (coord < m_chart.m_viewXY.m_iMarginLeft || coord > m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight)
 			{
 				return -1;
 			}
@@ -688,18 +688,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		public bool CoordToValue(int xCoord, out double xValue, bool rangeValidation, bool UseDIP = true)
 		{
 			xValue = 0.0;
-			if (mtqcj == null || mtqcj.m_viewXY == null)
+			if (m_chart == null || m_chart.m_viewXY == null)
 			{
 				return false;
 			}
 
 			if (UseDIP)
 			{
-				xCoord = (int)((float)xCoord * mtqcj.mtuui);
+				xCoord = (int)((float)xCoord * m_chart.mtuui);
 			}
 
-			int num = mtqcj.m_viewXY.m_iMarginLeft;
-			int num2 = mtqcj.mturc - mtqcj.m_viewXY.m_iMarginRight;
+			int num = m_chart.m_viewXY.m_iMarginLeft;
+			int num2 = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight;
 			if (rangeValidation)
 			{
 				if (xCoord < num)
@@ -745,13 +745,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if (segment != null)
 				{
-					minValue = segment.mtsha;
-					maxValue = segment.mtshb;
-					num3 = segment.mtwyo.Width - 1f;
-					num = (int)segment.mtwyo.Left;
+					minValue = segment.Minimum;
+					maxValue = segment.Maximum;
+					num3 = segment.DrawRectangle.Width - 1f;
+					num = (int)segment.DrawRectangle.Left;
 					// The segment's right edge is made exclusive with +1, matching the plot-wide
 					// right limit used above.
-					num2 = (int)segment.mtwyo.Right + 1;
+					num2 = (int)segment.DrawRectangle.Right + 1;
 				}
 				else
 				{
@@ -779,8 +779,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				double num7 = muctq(minValue);
-				double num8 = muctq(maxValue);
+				double num7 = LogClamp(minValue);
+				double num8 = LogClamp(maxValue);
 				double num9 = num2 - 1 - num;
 				if (m_bReversed)
 				{
@@ -823,11 +823,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				List<global::tasqq> list = null;
 				if (sweepIndex == 0)
 				{
-					list = mudcu.mtwxz;
+					list = m_drawingSettings.mtwxz;
 				}
 				else
 				{
-					list = mudcu.mtwya;
+					list = m_drawingSettings.mtwya;
 				}
 
 				if (list != null && 0 < list.Count)
@@ -836,13 +836,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// reversed, the last segment sits on the left.
 					if (m_bReversed)
 					{
-						if ((float)coord < list[list.Count - 1].mtwyo.X)
+						if ((float)coord < list[list.Count - 1].DrawRectangle.X)
 						{
 							segment = list[list.Count - 1];
 							return true;
 						}
 
-						if (list[0].mtwyo.Right < (float)coord)
+						if (list[0].DrawRectangle.Right < (float)coord)
 						{
 							segment = list[0];
 							return true;
@@ -850,13 +850,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 					else
 					{
-						if ((float)coord < list[0].mtwyo.X)
+						if ((float)coord < list[0].DrawRectangle.X)
 						{
 							segment = list[0];
 							return true;
 						}
 
-						if (list[list.Count - 1].mtwyo.Right < (float)coord)
+						if (list[list.Count - 1].DrawRectangle.Right < (float)coord)
 						{
 							segment = list[list.Count - 1];
 							return true;
@@ -868,7 +868,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						global::tasqq current = list[i];
 						// The segment edges are widened by half a pixel before truncation, so a
 						// coordinate on a rounded edge still hits a segment.
-						if ((int)(current.mtwyo.Left - 0.5f) <= coord && coord <= (int)(current.mtwyo.Right + 0.5f))
+						if ((int)(current.DrawRectangle.Left - 0.5f) <= coord && coord <= (int)(current.DrawRectangle.Right + 0.5f))
 						{
 							segment = current;
 							return true;
@@ -927,7 +927,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			int[] coords = xCoords;
 			xValues = null;
-			if (mtqcj == null || mtqcj.m_viewXY == null || coords == null)
+			if (m_chart == null || m_chart.m_viewXY == null || coords == null)
 			{
 				return false;
 			}
@@ -935,10 +935,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// The conversion happens in place, so the caller's array is overwritten with rounded
 			// pixel values. Rounding goes away from zero, for example 2.5 px becomes 3 and -2.5 px
 			// becomes -3.
-			if (mtqcj.mtuui != 1f && UseDIP)
+			if (m_chart.mtuui != 1f && UseDIP)
 			{
 				int num = coords.Length;
-				float scale = mtqcj.mtuui;
+				float scale = m_chart.mtuui;
 				Parallel.For(0, num, jjkim.mtpwk, delegate (int index)
 				{
 					float num2 = scale * (float)coords[index];
@@ -959,11 +959,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			double minValue = m_dMinimum;
 			bool num4 = mudds(0);
 			int num5 = 0;
-			int num6 = mtqcj.m_viewXY.m_iMarginLeft;
+			int num6 = m_chart.m_viewXY.m_iMarginLeft;
 			if (m_scaleType == ScaleType.Linear)
 			{
 				double num7 = 0.0;
-				double num8 = mtqcj.mturc - 1 - mtqcj.m_viewXY.m_iMarginLeft - mtqcj.m_viewXY.m_iMarginRight;
+				double num8 = m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight;
 				if (num8 != 0.0)
 				{
 					num7 = (maxValue - minValue) / num8;
@@ -979,13 +979,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						{
 							if (segment != null)
 							{
-								minValue = segment.mtsha;
-								maxValue = segment.mtshb;
+								minValue = segment.Minimum;
+								maxValue = segment.Maximum;
 								// In this batch path the segment width is not reduced by one,
 								// unlike in CoordToValue, so results can differ slightly at
 								// segment edges.
-								num8 = segment.mtwyo.Width;
-								num6 = (int)segment.mtwyo.Left;
+								num8 = segment.DrawRectangle.Width;
+								num6 = (int)segment.DrawRectangle.Left;
 								if (num8 != 0.0)
 								{
 									num7 = (maxValue - minValue) / num8;
@@ -1018,11 +1018,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						{
 							// A coordinate outside every break segment falls back to the plain
 							// full-range mapping, without the gap correction.
-							xValues[num10] = m_dMaximum - (double)(coords[num10] - mtqcj.m_viewXY.m_iMarginLeft) * num9;
+							xValues[num10] = m_dMaximum - (double)(coords[num10] - m_chart.m_viewXY.m_iMarginLeft) * num9;
 						}
 						else
 						{
-							xValues[num10] = m_dMinimum + (double)(coords[num10] - mtqcj.m_viewXY.m_iMarginLeft) * num9;
+							xValues[num10] = m_dMinimum + (double)(coords[num10] - m_chart.m_viewXY.m_iMarginLeft) * num9;
 						}
 					}
 				}
@@ -1043,24 +1043,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				double num12 = muctq(minValue);
-				double num13 = muctq(maxValue);
+				double num12 = LogClamp(minValue);
+				double num13 = LogClamp(maxValue);
 				if (num4)
 				{
 					for (int num10 = 0; num10 < num3; num10++)
 					{
 						global::tasqq segment = null;
-						double num14 = mtqcj.mturc - 1 - mtqcj.m_viewXY.m_iMarginLeft - mtqcj.m_viewXY.m_iMarginRight;
+						double num14 = m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight;
 						if (muddr(coords[num10], num5, out segment))
 						{
 							if (segment != null)
 							{
-								minValue = segment.mtsha;
-								maxValue = segment.mtshb;
-								num12 = muctq(minValue);
-								num13 = muctq(maxValue);
-								num6 = (int)segment.mtwyo.Left;
-								num14 = segment.mtwyo.Width - 1f;
+								minValue = segment.Minimum;
+								maxValue = segment.Maximum;
+								num12 = LogClamp(minValue);
+								num13 = LogClamp(maxValue);
+								num6 = (int)segment.DrawRectangle.Left;
+								num14 = segment.DrawRectangle.Width - 1f;
 								if (m_bReversed)
 								{
 									double num15 = num13 - ((double)coords[num10] - (double)num6) * (num13 - num12) / num14;
@@ -1100,12 +1100,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 				else
 				{
-					double num14 = mtqcj.mturc - 1 - mtqcj.m_viewXY.m_iMarginLeft - mtqcj.m_viewXY.m_iMarginRight;
+					double num14 = m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight;
 					if (m_bReversed)
 					{
 						for (int num10 = 0; num10 < num3; num10++)
 						{
-							double num19 = num13 - ((double)coords[num10] - (double)mtqcj.m_viewXY.m_iMarginLeft) * (num13 - num12) / num14;
+							double num19 = num13 - ((double)coords[num10] - (double)m_chart.m_viewXY.m_iMarginLeft) * (num13 - num12) / num14;
 							xValues[num10] = Math.Pow(m_dLogBase, num19);
 						}
 
@@ -1114,7 +1114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					for (int num10 = 0; num10 < num3; num10++)
 					{
-						double num20 = num12 + ((double)coords[num10] - (double)mtqcj.m_viewXY.m_iMarginLeft) * (num13 - num12) / num14;
+						double num20 = num12 + ((double)coords[num10] - (double)m_chart.m_viewXY.m_iMarginLeft) * (num13 - num12) / num14;
 						xValues[num10] = Math.Pow(m_dLogBase, num20);
 					}
 				}
@@ -1143,31 +1143,31 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		internal float mtyav(double value, bool allowInBreak = false, global::tasqq segment = null)
 		{
-			if (mtqcj == null || mtqcj.m_viewXY == null)
+			if (m_chart == null || m_chart.m_viewXY == null)
 			{
 				return 0f;
 			}
 
 			double num = 0.0;
-			double num2 = mtqcj.mturc - 1 - mtqcj.m_viewXY.m_iMarginLeft - mtqcj.m_viewXY.m_iMarginRight;
+			double num2 = m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight;
 			if (mudds(0))
 			{
 				if (segment != null)
 				{
-					num = mudcu.mtwyb.mtwyk;
-					num2 = segment.mtwyo.Width;
-					return (float)muddv(segment.mtsha, segment.mtwyl, segment.mtwym, value, num, num2, segment.mtwyo.Left, segment.mtwyo.Right);
+					num = m_drawingSettings.mtwyb.mtwyk;
+					num2 = segment.DrawRectangle.Width;
+					return (float)muddv(segment.Minimum, segment.mtwyl, segment.mtwym, value, num, num2, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 				}
 
 				// The first segment whose value span contains the value wins. A value on a shared
 				// boundary maps into the earlier segment.
-				foreach (global::tasqq current in mudcu.mtwxz)
+				foreach (global::tasqq current in m_drawingSettings.mtwxz)
 				{
-					if (current.mtsha <= value && value <= current.mtshb)
+					if (current.Minimum <= value && value <= current.Maximum)
 					{
-						num = mudcu.mtwyb.mtwyk;
-						num2 = current.mtwyo.Width;
-						return (float)muddv(current.mtsha, current.mtwyl, current.mtwym, value, num, num2, current.mtwyo.Left, current.mtwyo.Right);
+						num = m_drawingSettings.mtwyb.mtwyk;
+						num2 = current.DrawRectangle.Width;
+						return (float)muddv(current.Minimum, current.mtwyl, current.mtwym, value, num, num2, current.DrawRectangle.Left, current.DrawRectangle.Right);
 					}
 				}
 
@@ -1192,9 +1192,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					if (allowInBreak)
 					{
 						int num3 = -1;
-						for (int i = 0; i < mudcu.mtwxz.Count; i++)
+						for (int i = 0; i < m_drawingSettings.mtwxz.Count; i++)
 						{
-							global::tasqq current2 = mudcu.mtwxz[i];
+							global::tasqq current2 = m_drawingSettings.mtwxz[i];
 							if (0 <= current2.mtwyn && current2.mtwyn == scaleBreak.mudkb)
 							{
 								num3 = i - 1;
@@ -1204,28 +1204,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						if (0 <= num3)
 						{
-							global::tasqq previous = mudcu.mtwxz[num3];
+							global::tasqq previous = m_drawingSettings.mtwxz[num3];
 							ScaleBreak scaleBreak2 = muddg[previous.mtwyn];
 							// Position inside the gap. For example, a break from 50 to 60 with a
 							// 20 px gap puts value 55 at 10 px past the previous segment's edge.
-							float num4 = (float)((value - previous.mtsha) * scaleBreak2.m_dGap / (scaleBreak2.m_dEnd - scaleBreak2.m_dBegin));
+							float num4 = (float)((value - previous.Minimum) * scaleBreak2.m_dGap / (scaleBreak2.m_dEnd - scaleBreak2.m_dBegin));
 							if (m_bReversed)
 							{
-								return (float)((double)previous.mtwyo.Left - (double)num4);
+								return (float)((double)previous.DrawRectangle.Left - (double)num4);
 							}
 
-							return (float)((double)previous.mtwyo.Right + (double)num4);
+							return (float)((double)previous.DrawRectangle.Right + (double)num4);
 						}
 
-						global::tasqq first = mudcu.mtwxz[0];
+						global::tasqq first = m_drawingSettings.mtwxz[0];
 						if (m_bReversed)
 						{
-							float num5 = (float)((first.mtshb - value) * scaleBreak.m_dGap / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
-							return (float)((double)first.mtwyo.Right + (double)num5);
+							float num5 = (float)((first.Maximum - value) * scaleBreak.m_dGap / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
+							return (float)((double)first.DrawRectangle.Right + (double)num5);
 						}
 
-						float num6 = (float)((first.mtsha - value) * scaleBreak.m_dGap / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
-						return (float)((double)first.mtwyo.Left - (double)num6);
+						float num6 = (float)((first.Minimum - value) * scaleBreak.m_dGap / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
+						return (float)((double)first.DrawRectangle.Left - (double)num6);
 					}
 
 					// Without allowInBreak, a value hidden inside a break has no coordinate and
@@ -1238,9 +1238,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if (segment != null)
 				{
-					num = mudcu.mtwyb.mtwyk;
-					num2 = segment.mtwyo.Width;
-					return (float)muddv(segment.mtsha, segment.mtwyl, segment.mtwym, value, num, num2, segment.mtwyo.Left, segment.mtwyo.Right);
+					num = m_drawingSettings.mtwyb.mtwyk;
+					num2 = segment.DrawRectangle.Width;
+					return (float)muddv(segment.Minimum, segment.mtwyl, segment.mtwym, value, num, num2, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 				}
 
 				double num7 = m_dMaximum - m_dMinimum;
@@ -1252,7 +1252,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			// The whole-plot path uses the cached log bounds mucrm and mucrl and the plot edges
 			// from the view margins.
-			return (float)muddv(m_dMinimum, mucrm, mucrl, value, num, num2, mtqcj.m_viewXY.m_iMarginLeft, mtqcj.mturc - mtqcj.m_viewXY.m_iMarginRight);
+			return (float)muddv(m_dMinimum, m_dLogMinimum, m_dLogMaximum, value, num, num2, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight);
 		}
 
 		internal double muddv(double minimum, double logMinimum, double logMaximum, double value, double pixelsPerUnit, double width, double left, double right)
@@ -1262,7 +1262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				// Log scale positions by the share of log distance. With base 10 over 1..1000,
 				// value 10 lies one third of the width from the start.
-				num = (muctq(value) - logMinimum) * width / (logMaximum - logMinimum);
+				num = (LogClamp(value) - logMinimum) * width / (logMaximum - logMinimum);
 				if (m_bReversed)
 				{
 					return right - num - 1.0;
@@ -1306,27 +1306,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double num2 = maximum - minimum;
 				if (num2 != 0.0)
 				{
-					num = (double)(mtqcj.mturc - 1 - mtqcj.m_viewXY.m_iMarginLeft - mtqcj.m_viewXY.m_iMarginRight) / num2;
+					num = (double)(m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / num2;
 				}
 
 				float num3 = (float)((value - minimum) * num);
 				if (m_bReversed)
 				{
-					return (float)mtqcj.mturc - (float)mtqcj.m_viewXY.m_iMarginRight - num3 - 1f;
+					return (float)m_chart.m_iClientSizeW - (float)m_chart.m_viewXY.m_iMarginRight - num3 - 1f;
 				}
 
-				return (float)mtqcj.m_viewXY.m_iMarginLeft + num3;
+				return (float)m_chart.m_viewXY.m_iMarginLeft + num3;
 			}
 
-			double num4 = muctq(minimum);
-			double num5 = muctq(maximum);
-			float num6 = (float)((muctq(value) - num4) * (float)(mtqcj.mturc - 1 - mtqcj.m_viewXY.m_iMarginLeft - mtqcj.m_viewXY.m_iMarginRight) / (num5 - num4));
+			double num4 = LogClamp(minimum);
+			double num5 = LogClamp(maximum);
+			float num6 = (float)((LogClamp(value) - num4) * (float)(m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / (num5 - num4));
 			if (m_bReversed)
 			{
-				return (float)mtqcj.mturc - (float)mtqcj.m_viewXY.m_iMarginRight - num6 - 1f;
+				return (float)m_chart.m_iClientSizeW - (float)m_chart.m_viewXY.m_iMarginRight - num6 - 1f;
 			}
 
-			return (float)mtqcj.m_viewXY.m_iMarginLeft + num6;
+			return (float)m_chart.m_viewXY.m_iMarginLeft + num6;
 		}
 
 		internal bool muddw(int coord, out double value, bool rangeValidation)
@@ -1341,7 +1341,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		internal float[] mtyay(double[] values, double minimum, double maximum, bool useDip)
 		{
-			if (mtqcj == null || values == null)
+			if (m_chart == null || values == null)
 			{
 				return null;
 			}
@@ -1355,22 +1355,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double num3;
 				if (flag)
 				{
-					double pixelsPerUnit = mudcu.mtwyb.mtwyk;
+					double pixelsPerUnit = m_drawingSettings.mtwyb.mtwyk;
 					for (int i = 0; i < num; i++)
 					{
 						double value = values[i];
-						foreach (global::tasqq segment in mudcu.mtwxz)
+						foreach (global::tasqq segment in m_drawingSettings.mtwxz)
 						{
-							if (segment.mtsha <= value && value <= segment.mtshb)
+							if (segment.Minimum <= value && value <= segment.Maximum)
 							{
-								segmentWidth = segment.mtwyo.Width;
-								array[i] = (float)muddv(segment.mtsha, segment.mtwyl, segment.mtwym, value, pixelsPerUnit, segmentWidth, segment.mtwyo.Left, segment.mtwyo.Right);
+								segmentWidth = segment.DrawRectangle.Width;
+								array[i] = (float)muddv(segment.Minimum, segment.mtwyl, segment.mtwym, value, pixelsPerUnit, segmentWidth, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 								if (!useDip)
 								{
 									break;
 								}
 
-								array[i] /= mtqcj.mtuui;
+								array[i] /= m_chart.mtuui;
 								break;
 							}
 
@@ -1384,7 +1384,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					num3 = maximum - minimum;
 					if (num3 != 0.0)
 					{
-						num2 = (double)(mtqcj.mturc - 1 - mtqcj.m_viewXY.m_iMarginLeft - mtqcj.m_viewXY.m_iMarginRight) / num3;
+						num2 = (double)(m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / num3;
 					}
 
 					for (int j = 0; j < num; j++)
@@ -1392,16 +1392,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						float num4 = (float)((values[j] - minimum) * num2);
 						if (m_bReversed)
 						{
-							array[j] = (float)mtqcj.mturc - (float)mtqcj.m_viewXY.m_iMarginRight - num4 - 1f;
+							array[j] = (float)m_chart.m_iClientSizeW - (float)m_chart.m_viewXY.m_iMarginRight - num4 - 1f;
 						}
 						else
 						{
-							array[j] = (float)mtqcj.m_viewXY.m_iMarginLeft + num4;
+							array[j] = (float)m_chart.m_viewXY.m_iMarginLeft + num4;
 						}
 
 						if (useDip)
 						{
-							array[j] /= mtqcj.mtuui;
+							array[j] /= m_chart.mtuui;
 						}
 					}
 				}
@@ -1411,22 +1411,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (flag)
 			{
-				double pixelsPerUnit2 = mudcu.mtwyb.mtwyk;
+				double pixelsPerUnit2 = m_drawingSettings.mtwyb.mtwyk;
 				for (int k = 0; k < num; k++)
 				{
 					double value2 = values[k];
-					foreach (global::tasqq segment2 in mudcu.mtwxz)
+					foreach (global::tasqq segment2 in m_drawingSettings.mtwxz)
 					{
-						if (segment2.mtsha <= value2 && value2 <= segment2.mtshb)
+						if (segment2.Minimum <= value2 && value2 <= segment2.Maximum)
 						{
-							double segmentWidth2 = segment2.mtwyo.Width;
-							array[k] = (float)muddv(segment2.mtsha, segment2.mtwyl, segment2.mtwym, value2, pixelsPerUnit2, segmentWidth2, segment2.mtwyo.Left, segment2.mtwyo.Right);
+							double segmentWidth2 = segment2.DrawRectangle.Width;
+							array[k] = (float)muddv(segment2.Minimum, segment2.mtwyl, segment2.mtwym, value2, pixelsPerUnit2, segmentWidth2, segment2.DrawRectangle.Left, segment2.DrawRectangle.Right);
 							if (!useDip)
 							{
 								break;
 							}
 
-							array[k] /= mtqcj.mtuui;
+							array[k] /= m_chart.mtuui;
 							break;
 						}
 
@@ -1436,23 +1436,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				double logMinimum = muctq(minimum);
-				double logMaximum = muctq(maximum);
+				double logMinimum = LogClamp(minimum);
+				double logMaximum = LogClamp(maximum);
 				for (int l = 0; l < num; l++)
 				{
-					float num5 = (float)((muctq(values[l]) - logMinimum) * (float)(mtqcj.mturc - 1 - mtqcj.m_viewXY.m_iMarginLeft - mtqcj.m_viewXY.m_iMarginRight) / (logMaximum - logMinimum));
+					float num5 = (float)((LogClamp(values[l]) - logMinimum) * (float)(m_chart.m_iClientSizeW - 1 - m_chart.m_viewXY.m_iMarginLeft - m_chart.m_viewXY.m_iMarginRight) / (logMaximum - logMinimum));
 					if (m_bReversed)
 					{
-						array[l] = (float)mtqcj.mturc - (float)mtqcj.m_viewXY.m_iMarginRight - num5 - 1f;
+						array[l] = (float)m_chart.m_iClientSizeW - (float)m_chart.m_viewXY.m_iMarginRight - num5 - 1f;
 					}
 					else
 					{
-						array[l] = (float)mtqcj.m_viewXY.m_iMarginLeft + num5;
+						array[l] = (float)m_chart.m_viewXY.m_iMarginLeft + num5;
 					}
 
 					if (useDip)
 					{
-						array[l] /= mtqcj.mtuui;
+						array[l] /= m_chart.mtuui;
 					}
 				}
 			}
@@ -1465,7 +1465,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			scaleChanged = false;
 			double maximum = m_dMaximum;
 			double minimum = m_dMinimum;
-			IList<SeriesBaseXY> seriesList = mtqcj.m_viewXY.GetSeriesOfAxisX(this);
+			IList<SeriesBaseXY> seriesList = m_chart.m_viewXY.GetSeriesOfAxisX(this);
 			int count = seriesList.Count;
 			SeriesXRange[] ranges = new SeriesXRange[count];
 			double barMinimum = double.MaxValue;
@@ -1507,7 +1507,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				else if (series is BlockSeriesBase)
 				{
 					BlockSeriesBase blockSeries = series as BlockSeriesBase;
-					if (thorough || !blockSeries.mtzrp.StatDataValid)
+					if (thorough || !blockSeries.m_stat.StatDataValid)
 					{
 						double xMin;
 						double xMax;
@@ -1520,8 +1520,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 					else
 					{
-						ranges[index].Maximum = blockSeries.mtzrp.XMax;
-						ranges[index].Minimum = blockSeries.mtzrp.XMin;
+						ranges[index].Maximum = blockSeries.m_stat.XMax;
+						ranges[index].Minimum = blockSeries.m_stat.XMin;
 						ranges[index].IsValid = true;
 					}
 				}
@@ -1529,7 +1529,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					BarSeries barSeries = series as BarSeries;
 					int valueCount = barSeries.m_aValues.Length;
-					if (mtqcj.m_viewXY.m_barViewOptions.m_orientation == BarsOrientation.Vertical)
+					if (m_chart.m_viewXY.m_barViewOptions.m_orientation == BarsOrientation.Vertical)
 					{
 						for (int i = 0; i < valueCount; i++)
 						{
@@ -1637,7 +1637,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				else if (series is PolygonSeries)
 				{
 					PolygonSeries polygonSeries = series as PolygonSeries;
-					if (thorough || !polygonSeries.mtzrp.StatDataValid)
+					if (thorough || !polygonSeries.m_stat.StatDataValid)
 					{
 						double xMin;
 						double xMax;
@@ -1652,8 +1652,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 					else
 					{
-						ranges[index].Maximum = polygonSeries.mtzrp.XMax;
-						ranges[index].Minimum = polygonSeries.mtzrp.XMin;
+						ranges[index].Maximum = polygonSeries.m_stat.XMax;
+						ranges[index].Minimum = polygonSeries.m_stat.XMin;
 						ranges[index].IsValid = true;
 					}
 				}
@@ -1662,7 +1662,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					LineCollection lineCollection = series as LineCollection;
 					if (!lineCollection.m_stat.StatDataValid)
 					{
-						lineCollection.muagi();
+						lineCollection.InitializeStat();
 					}
 
 					ranges[index].Maximum = lineCollection.m_stat.XMax;
@@ -1683,17 +1683,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			});
 			if (hasBars)
 			{
-				BarViewOptions barViewOptions = mtqcj.m_viewXY.m_barViewOptions;
-				if (mtqcj.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation && barViewOptions.m_orientation == BarsOrientation.Vertical)
+				BarViewOptions barViewOptions = m_chart.m_viewXY.m_barViewOptions;
+				if (m_chart.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation && barViewOptions.m_orientation == BarsOrientation.Vertical)
 				{
 					int num = 0;
 					int num2 = 0;
-					if (mtqcj.m_viewXY.m_listYAxes != null)
+					if (m_chart.m_viewXY.m_listYAxes != null)
 					{
-						foreach (AxisY yAxis in mtqcj.m_viewXY.m_listYAxes)
+						foreach (AxisY yAxis in m_chart.m_viewXY.m_listYAxes)
 						{
 							bool flag = false;
-							foreach (SeriesBaseXY item in mtqcj.m_viewXY.GetSeriesOfAxisY(yAxis))
+							foreach (SeriesBaseXY item in m_chart.m_viewXY.GetSeriesOfAxisY(yAxis))
 							{
 								if (item is BarSeries && item.m_bVisible)
 								{
@@ -1735,8 +1735,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							// Widens the bar bounds by the pixel width of the widest bar group,
 							// converted to values through a temporary axis with the bar range.
 							// This keeps the edge bars fully visible.
-							barMinimum -= mtqcj.m_viewXY.mtybb(axisX, num, 0, -1, -1.0);
-							barMaximum += mtqcj.m_viewXY.mtybb(axisX, num2, 0, -1, -1.0);
+							barMinimum -= m_chart.m_viewXY.mtybb(axisX, num, 0, -1, -1.0);
+							barMaximum += m_chart.m_viewXY.mtybb(axisX, num2, 0, -1, -1.0);
 							axisX.Dispose();
 						}
 					}
@@ -1901,34 +1901,34 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		internal void muddx()
 		{
-			if (mtqcj == null)
+			if (m_chart == null)
 			{
 				return;
 			}
 
-			IList<SeriesBaseXY> seriesOfAxisX = mtqcj.m_viewXY.GetSeriesOfAxisX(this);
+			IList<SeriesBaseXY> seriesOfAxisX = m_chart.m_viewXY.GetSeriesOfAxisX(this);
 			double minimum = m_dMinimum;
 			DropOldSeriesData(seriesOfAxisX, minimum);
-			if (mtqcj.m_viewXY.m_bDropOldEventMarkers)
+			if (m_chart.m_viewXY.m_bDropOldEventMarkers)
 			{
-				for (int num = ((mtqcj.m_viewXY.m_listChartEventMarkers == null) ? 0 : mtqcj.m_viewXY.m_listChartEventMarkers.Count) - 1; num >= 0; num--)
+				for (int num = ((m_chart.m_viewXY.m_listChartEventMarkers == null) ? 0 : m_chart.m_viewXY.m_listChartEventMarkers.Count) - 1; num >= 0; num--)
 				{
-					ChartEventMarker chartEventMarker = mtqcj.m_viewXY.m_listChartEventMarkers[num];
-					if (chartEventMarker.mtwmv == this && chartEventMarker.m_dXValue < minimum)
+					ChartEventMarker chartEventMarker = m_chart.m_viewXY.m_listChartEventMarkers[num];
+					if (chartEventMarker.m_axisX == this && chartEventMarker.m_dXValue < minimum)
 					{
-						mtqcj.m_viewXY.m_listChartEventMarkers.RemoveAndDispose(num);
+						m_chart.m_viewXY.m_listChartEventMarkers.RemoveAndDispose(num);
 					}
 				}
 			}
 
-			if (mtqcj.m_viewXY.m_listBarSeries == null)
+			if (m_chart.m_viewXY.m_listBarSeries == null)
 			{
 				return;
 			}
 
-			foreach (BarSeries barSeries in mtqcj.m_viewXY.m_listBarSeries)
+			foreach (BarSeries barSeries in m_chart.m_viewXY.m_listBarSeries)
 			{
-				if (!mtqcj.m_viewXY.m_bDropOldSeriesData || mtqcj.m_viewXY.m_barViewOptions.m_enumGrouping != BarsGrouping.ByLocation)
+				if (!m_chart.m_viewXY.m_bDropOldSeriesData || m_chart.m_viewXY.m_barViewOptions.m_enumGrouping != BarsGrouping.ByLocation)
 				{
 					continue;
 				}
@@ -1974,10 +1974,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			// Data is treated as old when its last coordinate is more than half a plot width left
 			// of the plot, or 1.5 widths to the right when reversed.
-			float num2 = (float)(-mtqcj.mturc) / 2f;
+			float num2 = (float)(-m_chart.m_iClientSizeW) / 2f;
 			if (m_bReversed)
 			{
-				num2 = 1.5f * (float)mtqcj.mturc;
+				num2 = 1.5f * (float)m_chart.m_iClientSizeW;
 			}
 
 			for (int i = 0; i < num; i++)
@@ -1999,12 +1999,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				flag = false;
 				flag2 = false;
-				if (mtqcj.m_viewXY.m_bDropOldSeriesData)
+				if (m_chart.m_viewXY.m_bDropOldSeriesData)
 				{
 					if (series is PointLineSeries)
 					{
 						PointLineSeries pointLineSeries = series as PointLineSeries;
-						if (pointLineSeries.mtrbu > 0)
+						if (pointLineSeries.m_iActualPointCount > 0)
 						{
 							if (pointLineSeries.m_pointsType == PointLineSeriesPointsType.OnlyValues)
 							{
@@ -2037,7 +2037,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						BlockSeriesBase blockSeriesBase = series as BlockSeriesBase;
 						PointDouble2D value;
-						if (blockSeriesBase.TryGetPoint(0, out value) && mtqcj.m_viewXY.m_bDropOldSeriesData && value.m_X < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+						if (blockSeriesBase.TryGetPoint(0, out value) && m_chart.m_viewXY.m_bDropOldSeriesData && value.m_X < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
 						{
 							flag = true;
 							flag2 = true;
@@ -2046,7 +2046,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					else if (series is HighLowSeriesBase)
 					{
 						HighLowSeriesBase highLowSeriesBase = series as HighLowSeriesBase;
-						if (highLowSeriesBase.mtrbu > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+						if (highLowSeriesBase.m_iActualPointCount > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * ((double)highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
 						{
 							flag = true;
 							flag2 = true;
@@ -2063,7 +2063,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 				}
 
-				if (!flag2 && !mtqcj.m_viewXY.m_bDropOldSeriesData)
+				if (!flag2 && !m_chart.m_viewXY.m_bDropOldSeriesData)
 				{
 					float lastCoord = 0f;
 					bool flag3 = false;
@@ -2119,7 +2119,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (series is PointLineSeries)
 				{
 					PointLineSeries pointLineSeries2 = series as PointLineSeries;
-					if (pointLineSeries2.mtrbu > 0)
+					if (pointLineSeries2.m_iActualPointCount > 0)
 					{
 						if (pointLineSeries2.m_pointsType == PointLineSeriesPointsType.OnlyValues)
 						{
@@ -2155,7 +2155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				else if (series is HighLowSeriesBase)
 				{
 					HighLowSeriesBase highLowSeriesBase2 = series as HighLowSeriesBase;
-					if (highLowSeriesBase2.mtrbu > 0 && highLowSeriesBase2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
+					if (highLowSeriesBase2.m_iActualPointCount > 0 && highLowSeriesBase2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
 					{
 						flag = true;
 					}
@@ -2177,7 +2177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 
-			if (mtqcj.m_viewXY.m_bDropOldSeriesData)
+			if (m_chart.m_viewXY.m_bDropOldSeriesData)
 			{
 				if (series is PointLineSeries)
 				{
@@ -2240,7 +2240,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 			}
 
-			if (!mtqcj.m_viewXY.m_bDropOldEventMarkers)
+			if (!m_chart.m_viewXY.m_bDropOldEventMarkers)
 			{
 				return;
 			}
@@ -2305,9 +2305,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return muddf;
 			}
 
-			if (m_labelsFontRef.mtucu == null)
+			if (m_labelsFontRef.m_owner == null)
 			{
-				m_labelsFontRef.anglb(this);
+				m_labelsFontRef.SetSubNodeOwners(this);
 			}
 
 			global::ElvaRo.RenderingDefinitions.SharedFont labelsFont = m_labelsFont;
@@ -2337,21 +2337,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						mucts(num, ref format, ref x, double.NaN);
 						if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
 						{
-							mudcu.mtwyb.mtwyi = format;
+							m_drawingSettings.mtwyb.mtwyi = format;
 							mudgh = format;
 						}
 						else
 						{
-							mudcu.mtwyb.mtwyh = format;
+							m_drawingSettings.mtwyb.mtwyh = format;
 							mudgg = format;
 						}
 
-						mudcu.mtwyb.mtwyj = num;
+						m_drawingSettings.mtwyb.mtwyj = num;
 					}
 					else
 					{
-						mudcu.mtwyb.mtwyi = m_strLabelsTimeFormat;
-						mudcu.mtwyb.mtwyh = m_strLabelsNumberFormat;
+						m_drawingSettings.mtwyb.mtwyi = m_strLabelsTimeFormat;
+						m_drawingSettings.mtwyb.mtwyh = m_strLabelsNumberFormat;
 						mudgh = m_strLabelsTimeFormat;
 						mudgg = m_strLabelsNumberFormat;
 					}
@@ -2364,7 +2364,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						for (int i = 0; i < num2; i++)
 						{
 							double gridValue = m_aMajorGrid[i];
-							string text = mucub(gridValue, mudcu.mtwyb.mtwyi, mudcu.mtwyb.mtwyh, out var _);
+							string text = mucub(gridValue, m_drawingSettings.mtwyb.mtwyi, m_drawingSettings.mtwyb.mtwyh, out var _);
 							if (!string.IsNullOrEmpty(text))
 							{
 								mudde.Add(MeasureLabel(text, measureText, labelsFont));
@@ -2375,13 +2375,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						{
 							// End-point labels use the number format picked for the minimum for
 							// both ends, so both ends get the same format.
-							string text2 = mucub(minimum, mudcu.mtwyb.mtwyi, mucud(minimum), out var _);
+							string text2 = mucub(minimum, m_drawingSettings.mtwyb.mtwyi, mucud(minimum), out var _);
 							if (!string.IsNullOrEmpty(text2))
 							{
 								mudde.Insert(0, MeasureLabel(text2, measureText, labelsFont));
 							}
 
-							text2 = mucub(maximum, mudcu.mtwyb.mtwyi, mucud(minimum), out var _);
+							text2 = mucub(maximum, m_drawingSettings.mtwyb.mtwyi, mucud(minimum), out var _);
 							if (!string.IsNullOrEmpty(text2))
 							{
 								mudde.Add(MeasureLabel(text2, measureText, labelsFont));
@@ -2405,7 +2405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if (m_title.mtznu.Width < 0f)
 				{
-					m_title.mtznu = AxisBase.mucuh(m_title.m_strTitleText, m_title.mtsaa, m_title.m_dAngle, measureText);
+					m_title.mtznu = AxisBase.mucuh(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, measureText);
 				}
 
 				muddb = m_title.mtznu.Height;
@@ -2419,7 +2419,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if (m_units.mtznu.Width < 0f)
 				{
-					m_units.mtznu = AxisBase.mucuh(m_units.m_strTitleText, m_units.mtsaa, m_units.m_dAngle, measureText);
+					m_units.mtznu = AxisBase.mucuh(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, measureText);
 				}
 
 				muddc = m_units.mtznu.Height;
@@ -2559,7 +2559,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			bool flag = m_scaleType == ScaleType.Logarithmic;
 			double[] array = null;
-			global::jjkus labelInfo = mudcu.mtwyb;
+			global::jjkus labelInfo = m_drawingSettings.mtwyb;
 			// Automatic spacing applies only to linear axes without custom ticks. Custom ticks
 			// keep only values inside the range, and an empty result gives null.
 			if (m_bAutoDivSpacing && !flag && !m_bCustomTicksEnabled)
@@ -2635,7 +2635,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 
-			ViewXY viewXY = mtucu as ViewXY;
+			ViewXY viewXY = m_owner as ViewXY;
 			double num;
 			if (m_scaleType == ScaleType.Linear)
 			{
@@ -2661,13 +2661,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// The new span scales by start distance over current distance, with both at least 1
 			// px, so spreading the fingers apart shrinks the range.
 			double num4 = num * (num2 / num3);
-			double num5 = mtqcj.mturc - viewXY.m_iMarginRight - viewXY.m_iMarginLeft - 2;
+			double num5 = m_chart.m_iClientSizeW - viewXY.m_iMarginRight - viewXY.m_iMarginLeft - 2;
 			if (m_scaleType == ScaleType.Linear)
 			{
 				double num8 = num5 / num4;
 				if (m_bReversed)
 				{
-					double num9 = (double)mtqcj.mturc - (double)viewXY.m_iMarginRight - 1.0;
+					double num9 = (double)m_chart.m_iClientSizeW - (double)viewXY.m_iMarginRight - 1.0;
 					mucsh = ((!mudgo) ? ((currentA.X - num9 + num8 * (double)mudgp) / num8) : ((currentB.X - num9 + num8 * (double)mudgq) / num8));
 				}
 				else
@@ -2684,7 +2684,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double num13;
 				if (m_bReversed)
 				{
-					double num12 = (double)mtqcj.mturc - (double)viewXY.m_iMarginRight - 1.0;
+					double num12 = (double)m_chart.m_iClientSizeW - (double)viewXY.m_iMarginRight - 1.0;
 					num13 = (mudgo ? (num4 * ((currentB.X - num12 + num5 * Math.Log(mudgq, m_dLogBase) / num4) / num5)) : (num4 * ((currentA.X - num12 + num5 * Math.Log(mudgp, m_dLogBase) / num4) / num5)));
 				}
 				else
@@ -2694,7 +2694,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				mucsh = Math.Pow(m_dLogBase, num13);
-				mucsi = Math.Pow(m_dLogBase, mucrm + num4);
+				mucsi = Math.Pow(m_dLogBase, m_dLogMinimum + num4);
 			}
 
 			// A collapsed or inverted result is widened by cdMinRange, so the range always keeps a
@@ -2715,22 +2715,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return "AxisX";
 		}
 
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
-			bool flag = base.anglb(owner);
+			bool flag = base.SetSubNodeOwners(owner);
 			if (m_title != null)
 			{
-				flag |= m_title.anglb(this);
+				flag |= m_title.SetSubNodeOwners(this);
 			}
 
 			if (m_units != null)
 			{
-				flag |= m_units.anglb(this);
+				flag |= m_units.SetSubNodeOwners(this);
 			}
 
 			if (m_triggering != null)
 			{
-				flag |= m_triggering.anglb(this);
+				flag |= m_triggering.SetSubNodeOwners(this);
 			}
 
 			if (muddg != null && muddg.Count > 0)
@@ -2739,7 +2739,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					if (scaleBreak != null)
 					{
-						flag |= scaleBreak.anglb(this);
+						flag |= scaleBreak.SetSubNodeOwners(this);
 					}
 				}
 			}
@@ -2781,7 +2781,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							if (minimum <= dValue && dValue <= maximum)
 							{
 								array[num++] = dValue;
-								colors[num2] = customTicks[i].mtsnw.mtssf();
+								colors[num2] = customTicks[i].m_color.mtssf();
 								colors[num2 + 1] = colors[num2];
 								num2 += 2;
 							}
@@ -2816,7 +2816,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						if (customGrids[j].m_style == CustomTickStyle.Both || customGrids[j].m_style == CustomTickStyle.Grid)
 						{
-							colors[num3] = customGrids[j].mtsnw.mtssf();
+							colors[num3] = customGrids[j].m_color.mtssf();
 							double dValue2 = customGrids[j].m_dValue;
 							if (minimum <= dValue2 && dValue2 <= maximum)
 							{
@@ -2840,15 +2840,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		internal void mudec(ViewXY view, int width, int height, int marginLeft, int marginTop, int marginRight, int marginBottom)
 		{
-			if (mudcu == null)
+			if (m_drawingSettings == null)
 			{
-				mudcu = new global::jjkur();
+				m_drawingSettings = new global::jjkur();
 			}
 			else
 			{
 				// The layout state is rebuilt on every call. A non-positive range leaves no
 				// segments and mudcr at -1.
-				mudcu.mtsre();
+				m_drawingSettings.mtsre();
 			}
 
 			mudcv.Clear();
@@ -2879,26 +2879,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 				}
 
-				mudcu.mtwxz.Clear();
+				m_drawingSettings.mtwxz.Clear();
 				global::tasqq item = new global::tasqq();
-				item.mtsha = m_dMinimum;
-				item.mtshb = m_dMaximum;
-				item.mtwyo = new RectangleRD(marginLeft, marginTop, num3, num4);
-				item.mtwyl = muctq(item.mtsha);
-				item.mtwym = muctq(item.mtshb);
-				mudcu.mtwxz.Add(item);
-				mudcv.Add(item.mtwyo);
-				mudcu.mtwyb.mtwyh = mucsm;
-				mudcu.mtwyb.mtwyi = mucsn;
+				item.Minimum = m_dMinimum;
+				item.Maximum = m_dMaximum;
+				item.DrawRectangle = new RectangleRD(marginLeft, marginTop, num3, num4);
+				item.mtwyl = LogClamp(item.Minimum);
+				item.mtwym = LogClamp(item.Maximum);
+				m_drawingSettings.mtwxz.Add(item);
+				mudcv.Add(item.DrawRectangle);
+				m_drawingSettings.mtwyb.mtwyh = mucsm;
+				m_drawingSettings.mtwyb.mtwyi = mucsn;
 				if (m_bAutoFormatLabels)
 				{
 					if (mucti())
 					{
-						mudcu.mtwyb.mtwyg = mucsn;
+						m_drawingSettings.mtwyb.mtwyg = mucsn;
 					}
 					else
 					{
-						mudcu.mtwyb.mtwyg = mucsm;
+						m_drawingSettings.mtwyb.mtwyg = mucsm;
 					}
 				}
 
@@ -2908,38 +2908,38 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 				else
 				{
-					item.mtwyq = mudea(m_dMinimum, m_dMaximum, (int)item.mtwyo.Width);
+					item.mtwyq = mudea(m_dMinimum, m_dMaximum, (int)item.DrawRectangle.Width);
 				}
 
-				mucsm = mudcu.mtwyb.mtwyh;
-				mucsn = mudcu.mtwyb.mtwyi;
+				mucsm = m_drawingSettings.mtwyb.mtwyh;
+				mucsn = m_drawingSettings.mtwyb.mtwyi;
 				// Pixels per value unit over the plot width. The "- 1" makes the last pixel column
 				// match Maximum. For example, width 500, margins 50 + 50 and range 100 give 399 /
 				// 100 = 3.99 px per unit.
-				mudcu.mtwyb.mtwyk = (double)(width - 1 - marginLeft - marginRight) / num;
+				m_drawingSettings.mtwyb.mtwyk = (double)(width - 1 - marginLeft - marginRight) / num;
 				if (num2 == 2)
 				{
 					global::tasqq sweepSegment = new global::tasqq();
 					// The sweep segment covers the next range (min + range .. max + range) but
 					// reuses the same screen rectangle, so new data overdraws the old pass in
 					// place.
-					sweepSegment.mtsha = m_dMinimum + num;
-					sweepSegment.mtshb = m_dMaximum + num;
-					sweepSegment.mtwyo = item.mtwyo;
-					sweepSegment.mtwyl = muctq(sweepSegment.mtsha);
-					sweepSegment.mtwym = muctq(sweepSegment.mtshb);
+					sweepSegment.Minimum = m_dMinimum + num;
+					sweepSegment.Maximum = m_dMaximum + num;
+					sweepSegment.DrawRectangle = item.DrawRectangle;
+					sweepSegment.mtwyl = LogClamp(sweepSegment.Minimum);
+					sweepSegment.mtwym = LogClamp(sweepSegment.Maximum);
 					sweepSegment.mtwyp = true;
-					mudcu.mtwya.Add(sweepSegment);
-					mudcv.Add(sweepSegment.mtwyo);
-					sweepSegment.mtwyq = mudea(sweepSegment.mtsha, sweepSegment.mtshb, (int)sweepSegment.mtwyo.Width);
+					m_drawingSettings.mtwya.Add(sweepSegment);
+					mudcv.Add(sweepSegment.DrawRectangle);
+					sweepSegment.mtwyq = mudea(sweepSegment.Minimum, sweepSegment.Maximum, (int)sweepSegment.DrawRectangle.Width);
 				}
 				else
 				{
 					item.mtwyp = true;
 				}
 
-				mudcx = mudcu.mtwyb;
-				mudcy = item;
+				mudcx = m_drawingSettings.mtwyb;
+				m_activeAxisRange = item;
 				return;
 			}
 
@@ -2947,15 +2947,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				foreach (ScaleBreak scaleBreak in muddg)
 				{
-					scaleBreak?.anglb(this);
+					scaleBreak?.SetSubNodeOwners(this);
 				}
 			}
 
 			List<ScaleBreak> breaks = null;
 			double valueRange = num;
 			double gapSum = 0.0;
-			mudcu.mtwxz = CreateSegments(m_dMinimum, m_dMaximum, out breaks, out valueRange, out gapSum);
-			if (mudcu.mtwxz == null || mudcu.mtwxz.Count < 1)
+			m_drawingSettings.mtwxz = CreateSegments(m_dMinimum, m_dMaximum, out breaks, out valueRange, out gapSum);
+			if (m_drawingSettings.mtwxz == null || m_drawingSettings.mtwxz.Count < 1)
 			{
 				if (breaks != null)
 				{
@@ -2969,14 +2969,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				// The screen space taken by break gaps is removed before scaling, so only the
 				// segments share the remaining pixels.
-				mudcu.mtwyb.mtwyk = (width - 1 - gapSum - marginLeft - marginRight) / valueRange;
+				m_drawingSettings.mtwyb.mtwyk = (width - 1 - gapSum - marginLeft - marginRight) / valueRange;
 			}
 			else
 			{
 				valueRange = m_dMaximum - m_dMinimum;
 				if (valueRange != 0.0)
 				{
-					mudcu.mtwyb.mtwyk = (double)(width - 1 - marginLeft - marginRight) / valueRange;
+					m_drawingSettings.mtwyb.mtwyk = (double)(width - 1 - marginLeft - marginRight) / valueRange;
 				}
 
 				if (breaks != null)
@@ -2987,18 +2987,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 
-			if (breaks != null && mudcu.mtwxz != null)
+			if (breaks != null && m_drawingSettings.mtwxz != null)
 			{
 				float startGap = 0f;
 				float endGap = 0f;
 				// The same factor is recomputed with the gap total, including the partial gaps at
 				// both ends. The first value is replaced here whenever breaks are present.
 				float totalGap = CalculateBreakGaps(m_dMinimum, m_dMaximum, breaks, out startGap, out endGap);
-				mudcu.mtwyb.mtwyj = double.MinValue;
-				mudcu.mtwyb.mtwyk = 0.0;
+				m_drawingSettings.mtwyb.mtwyj = double.MinValue;
+				m_drawingSettings.mtwyb.mtwyk = 0.0;
 				if (valueRange != 0.0)
 				{
-					mudcu.mtwyb.mtwyk = (double)(width - 1 - totalGap - marginLeft - marginRight) / valueRange;
+					m_drawingSettings.mtwyb.mtwyk = (double)(width - 1 - totalGap - marginLeft - marginRight) / valueRange;
 				}
 
 				float left = startGap + (float)marginLeft;
@@ -3006,49 +3006,49 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				float segmentHeight = height;
 				float segmentTop = 0f;
 				double segmentStart = m_dMinimum;
-				double logStart = (mucrm = muctq(m_dMinimum));
-				double logEnd = (mucrl = muctq(m_dMaximum));
+				double logStart = (m_dLogMinimum = LogClamp(m_dMinimum));
+				double logEnd = (m_dLogMaximum = LogClamp(m_dMaximum));
 				int firstIndex = 0;
 				// A leading piece that lies before the first break is placed first. LayoutSegments
 				// then carries on from firstIndex, with left or right moved past that piece and
 				// its gap.
-				LayoutFirstSegment(width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, ref logStart, logEnd, ref firstIndex, mudcu.mtwyb.mtwyk, mudcu.mtwxz);
+				LayoutFirstSegment(width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, ref logStart, logEnd, ref firstIndex, m_drawingSettings.mtwyb.mtwyk, m_drawingSettings.mtwxz);
 				width = (int)(right - left);
-				LayoutSegments(ref width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, logStart, logEnd, firstIndex, mudcu.mtwyb.mtwyk, mudcu.mtwxz);
+				LayoutSegments(ref width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, logStart, logEnd, firstIndex, m_drawingSettings.mtwyb.mtwyk, m_drawingSettings.mtwxz);
 				global::tasqq widestSegment = null;
 				// The widest segment is measured first so that its tick spacing and label size set
 				// the shared label layout. The other segments are then measured one by one, with
 				// the cached size cleared each time.
 				if (!m_bCustomTicksEnabled)
 				{
-					mudcu.mtwyb.mtwyj = double.MinValue;
-					foreach (global::tasqq item2 in mudcu.mtwxz)
+					m_drawingSettings.mtwyb.mtwyj = double.MinValue;
+					foreach (global::tasqq item2 in m_drawingSettings.mtwxz)
 					{
-						if (widestSegment == null || widestSegment.mtwyo.Width <= item2.mtwyo.Width)
+						if (widestSegment == null || widestSegment.DrawRectangle.Width <= item2.DrawRectangle.Width)
 						{
 							widestSegment = item2;
 						}
 					}
 
 					mucri = -1;
-					widestSegment.mtwyq = mudea(widestSegment.mtsha, widestSegment.mtshb, (int)widestSegment.mtwyo.Width);
+					widestSegment.mtwyq = mudea(widestSegment.Minimum, widestSegment.Maximum, (int)widestSegment.DrawRectangle.Width);
 					muddf = -1f;
 					mucsg = -1f;
-					muddz(mtqcj.m_viewXY.m_axisLayout, mtqcj.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.mtsha, widestSegment.mtshb, mtqcj.mtuvd, (int)widestSegment.mtwyo.Width);
+					muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.Minimum, widestSegment.Maximum, m_chart.mtuvd, (int)widestSegment.DrawRectangle.Width);
 				}
 
-				foreach (global::tasqq item3 in mudcu.mtwxz)
+				foreach (global::tasqq item3 in m_drawingSettings.mtwxz)
 				{
-					mudcv.Add(item3.mtwyo);
+					mudcv.Add(item3.DrawRectangle);
 					if (!(item3 == widestSegment))
 					{
 						muddf = -1f;
 						mucsg = -1f;
-						muddz(mtqcj.m_viewXY.m_axisLayout, mtqcj.m_viewXY.m_listXAxes.IndexOf(this), item3.mtsha, item3.mtshb, mtqcj.mtuvd, (int)item3.mtwyo.Width);
+						muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), item3.Minimum, item3.Maximum, m_chart.mtuvd, (int)item3.DrawRectangle.Width);
 						if (!m_bCustomTicksEnabled)
 						{
 							mucri = -1;
-							item3.mtwyq = mudea(item3.mtsha, item3.mtshb, (int)item3.mtwyo.Width);
+							item3.mtwyq = mudea(item3.Minimum, item3.Maximum, (int)item3.DrawRectangle.Width);
 						}
 						else
 						{
@@ -3059,14 +3059,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				mudcu.mtwxz.Clear();
+				m_drawingSettings.mtwxz.Clear();
 				global::tasqq singleSegment = new global::tasqq();
-				singleSegment.mtsha = m_dMinimum;
-				singleSegment.mtshb = m_dMaximum;
-				singleSegment.mtwyl = muctq(singleSegment.mtsha);
-				singleSegment.mtwym = muctq(singleSegment.mtshb);
-				singleSegment.mtwyo = new RectangleRD(marginLeft, marginTop, num3, num4);
-				mudcv.Add(singleSegment.mtwyo);
+				singleSegment.Minimum = m_dMinimum;
+				singleSegment.Maximum = m_dMaximum;
+				singleSegment.mtwyl = LogClamp(singleSegment.Minimum);
+				singleSegment.mtwym = LogClamp(singleSegment.Maximum);
+				singleSegment.DrawRectangle = new RectangleRD(marginLeft, marginTop, num3, num4);
+				mudcv.Add(singleSegment.DrawRectangle);
 				mucri = -1;
 				double[] array = mudea(m_dMinimum, m_dMaximum, num3);
 				if (array != null && array.Length != 0)
@@ -3084,10 +3084,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// keep the user's formats for the single segment.
 				string numberFormat = mucsm;
 				string timeFormat = mucsn;
-				muddz(mtqcj.m_viewXY.m_axisLayout, mtqcj.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, mtqcj.mtuvd, (int)singleSegment.mtwyo.Width);
+				muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_chart.mtuvd, (int)singleSegment.DrawRectangle.Width);
 				mucsm = numberFormat;
 				mucsn = timeFormat;
-				mudcu.mtwxz.Add(singleSegment);
+				m_drawingSettings.mtwxz.Add(singleSegment);
 			}
 
 			if (breaks != null)
@@ -3105,7 +3105,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				rectangleRD.Height = height;
 				// Widths are rounded to whole pixels, so that adjacent segments and gaps do not
 				// leave sub-pixel seams.
-				rectangleRD.Width = (float)Math.Floor((segments[i].mtshb - segmentStart) * pixelsPerUnit + 0.5);
+				rectangleRD.Width = (float)Math.Floor((segments[i].Maximum - segmentStart) * pixelsPerUnit + 0.5);
 				if (m_bReversed)
 				{
 					rectangleRD.X = right - rectangleRD.Width;
@@ -3122,7 +3122,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 				}
 
-				segments[i].mtwyo = rectangleRD;
+				segments[i].DrawRectangle = rectangleRD;
 				// A segment with no following break (mtwyn < 0) ends the layout, since no gap
 				// comes after it.
 				if (0 > segments[i].mtwyn)
@@ -3149,9 +3149,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		private void LayoutFirstSegment(int width, ref float left, ref float right, float height, float top, ref double segmentStart, ref double logStart, double logEnd, ref int firstIndex, double pixelsPerUnit, List<global::tasqq> segments)
 		{
-			if (segmentStart < segments[0].mtsha)
+			if (segmentStart < segments[0].Minimum)
 			{
-				ScaleBreak scaleBreak = mudek(segments[0].mtsha);
+				ScaleBreak scaleBreak = mudek(segments[0].Minimum);
 				if (scaleBreak == null)
 				{
 					scaleBreak = mudek(segmentStart);
@@ -3166,7 +3166,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				RectangleRD rectangleRD = default(RectangleRD);
 				rectangleRD.Y = top;
 				rectangleRD.Height = height;
-				rectangleRD.Width = (float)((segments[0].mtshb - segments[0].mtsha) * pixelsPerUnit);
+				rectangleRD.Width = (float)((segments[0].Maximum - segments[0].Minimum) * pixelsPerUnit);
 				if (m_bReversed)
 				{
 					rectangleRD.X = right - rectangleRD.Width;
@@ -3178,7 +3178,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					left = rectangleRD.Right;
 				}
 
-				segments[0].mtwyo = rectangleRD;
+				segments[0].DrawRectangle = rectangleRD;
 				if (0 <= segments[0].mtwyn)
 				{
 					if (m_bReversed)
@@ -3191,12 +3191,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 
 					segmentStart = muddg[segments[0].mtwyn].m_dEnd;
-					logStart = muctq(segmentStart);
+					logStart = LogClamp(segmentStart);
 				}
 				else
 				{
 					segmentStart = m_dMaximum;
-					logEnd = muctq(segmentStart);
+					logEnd = LogClamp(segmentStart);
 				}
 			}
 		}
@@ -3261,10 +3261,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				valueRange = maximum - minimum;
 				global::tasqq item = new global::tasqq();
-				item.mtsha = minimum;
-				item.mtshb = maximum;
-				item.mtwyl = muctq(item.mtsha);
-				item.mtwym = muctq(item.mtshb);
+				item.Minimum = minimum;
+				item.Maximum = maximum;
+				item.mtwyl = LogClamp(item.Minimum);
+				item.mtwym = LogClamp(item.Maximum);
 				item.mtwyp = true;
 				list.Add(item);
 				return list;
@@ -3282,10 +3282,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (num < num2)
 				{
 					segment.mtwyn = scaleBreak.mudkb;
-					segment.mtsha = num;
-					segment.mtshb = num2;
-					segment.mtwyl = muctq(segment.mtsha);
-					segment.mtwym = muctq(segment.mtshb);
+					segment.Minimum = num;
+					segment.Maximum = num2;
+					segment.mtwyl = LogClamp(segment.Minimum);
+					segment.mtwym = LogClamp(segment.Maximum);
 					valueRange += num2 - num;
 					// A break that runs past the maximum adds only the visible share of its gap.
 					// With Begin 80, max 90 and gap 20, the added gap is (90 - 80) / mudkc * 20.
@@ -3307,21 +3307,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					double breakEnd = scaleBreak.m_dEnd;
 					segment = new global::tasqq();
 					segment.mtwyn = scaleBreak.mudkb;
-					segment.mtsha = num;
-					segment.mtwyl = muctq(segment.mtsha);
+					segment.Minimum = num;
+					segment.mtwyl = LogClamp(segment.Minimum);
 					// A break that ends past the maximum closes the list: its partial gap is added
 					// scaled by (max - begin) / (end - begin), and no tail segment follows.
 					if (breakEnd <= maximum)
 					{
-						segment.mtshb = num2;
-						segment.mtwym = muctq(segment.mtshb);
+						segment.Maximum = num2;
+						segment.mtwym = LogClamp(segment.Maximum);
 						valueRange += num2 - num;
 						gapSum = gapSum + muddg[scaleBreak.mudkb].m_dGap;
 					}
 					else
 					{
-						segment.mtshb = num2;
-						segment.mtwym = muctq(segment.mtshb);
+						segment.Maximum = num2;
+						segment.mtwym = LogClamp(segment.Maximum);
 						valueRange += num2 - num;
 						gapSum = gapSum + (maximum - num2) / (breakEnd - num2) * scaleBreak.m_dGap;
 						list.Add(segment);
@@ -3336,10 +3336,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (num < maximum)
 				{
 					segment = new global::tasqq();
-					segment.mtsha = num;
-					segment.mtshb = maximum;
-					segment.mtwyl = muctq(segment.mtsha);
-					segment.mtwym = muctq(segment.mtshb);
+					segment.Minimum = num;
+					segment.Maximum = maximum;
+					segment.mtwyl = LogClamp(segment.Minimum);
+					segment.mtwym = LogClamp(segment.Maximum);
 					valueRange += maximum - num;
 					list.Add(segment);
 				}
@@ -3348,10 +3348,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				valueRange = maximum - minimum;
 				global::tasqq item2 = new global::tasqq();
-				item2.mtsha = minimum;
-				item2.mtshb = maximum;
-				item2.mtwyl = muctq(item2.mtsha);
-				item2.mtwym = muctq(item2.mtshb);
+				item2.Minimum = minimum;
+				item2.Maximum = maximum;
+				item2.mtwyl = LogClamp(item2.Minimum);
+				item2.mtwym = LogClamp(item2.Maximum);
 				list.Add(item2);
 			}
 
@@ -3376,7 +3376,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					ScaleBreak obj = m_listScaleBreaksFromUser[i];
 					if (obj != null)
 					{
-						obj.anglb(this);
+						obj.SetSubNodeOwners(this);
 					}
 
 					// A user break is used only when it is enabled, has Begin < End and a positive
@@ -3515,21 +3515,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		internal global::tasqq mudej(int x, int y, int sweepIndex = 0, bool xOnly = false)
 		{
-			if (mudcu != null)
+			if (m_drawingSettings != null)
 			{
-				List<global::tasqq> list = ((sweepIndex == 0) ? mudcu.mtwxz : mudcu.mtwya);
+				List<global::tasqq> list = ((sweepIndex == 0) ? m_drawingSettings.mtwxz : m_drawingSettings.mtwya);
 				if (list != null)
 				{
 					foreach (global::tasqq item in list)
 					{
 						if (xOnly)
 						{
-							if ((float)x >= item.mtwyo.X && (float)x <= item.mtwyo.Right)
+							if ((float)x >= item.DrawRectangle.X && (float)x <= item.DrawRectangle.Right)
 							{
 								return item;
 							}
 						}
-						else if (item.mtwyo.mtsnh(x, y))
+						else if (item.DrawRectangle.Contains(x, y))
 						{
 							return item;
 						}
@@ -3559,8 +3559,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal override void mtxzd(ViewXY view, int coordX, int coordY)
 		{
 			base.mtxzd(view, coordX, coordY);
-			mudcu.mtwyc = false;
-			mudcu.mtwyd = false;
+			m_drawingSettings.mtwyc = false;
+			m_drawingSettings.mtwyd = false;
 		}
 
 		internal override void muele(ViewXY view, int delta, ref int panStart, int coord, int unused, ref double newMinimum, ref double newMaximum, double range)
@@ -3583,7 +3583,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				breaks.DisposeAllAndClear();
 				// mtybb converts 100 px to values, here using the plot width minus break gaps, so
 				// mudgb is the value per pixel.
-				mudgb = (double)view.mtybb(this, 100, 100, (int)(mtqcj.mtvys - gapSum), valueRange) / 100.0;
+				mudgb = (double)view.mtybb(this, 100, 100, (int)(m_chart.mtvys - gapSum), valueRange) / 100.0;
 				num2 = mudgb * (double)num;
 				bool flag = false;
 				if (scaleBreak != null)
@@ -3592,9 +3592,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// offset. Later moves convert pixel travel through the break's value-per-gap
 					// ratio (mudkc / gap), so dragging through a gap moves the range by the hidden
 					// span.
-					if (!mudcu.mtwyc)
+					if (!m_drawingSettings.mtwyc)
 					{
-						mudcu.mtwyc = true;
+						m_drawingSettings.mtwyc = true;
 						newMinimum = mudgc + num2;
 						if (m_bMouseDragSnapToDiv)
 						{
@@ -3602,19 +3602,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						}
 
 						newMaximum = newMinimum + (m_dMaximum - m_dMinimum);
-						mudcu.mtwye = coord;
+						m_drawingSettings.mtwye = coord;
 						mudcz = num2;
 						if (scaleBreak2 != null)
 						{
-							mudcu.mtwyd = true;
-							mudcu.mtwyf = coord;
+							m_drawingSettings.mtwyd = true;
+							m_drawingSettings.mtwyf = coord;
 							mudda = num2;
 						}
 
 						return;
 					}
 
-					float num3 = mudcu.mtwye - coord;
+					float num3 = m_drawingSettings.mtwye - coord;
 					if (m_bReversed)
 					{
 						num3 = 0f - num3;
@@ -3640,13 +3640,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							mudgd = newMaximum;
 							mudcz = num2;
 							view.m_pointPanStart.X = (panStart = coord);
-							mudcu.mtwyc = false;
+							m_drawingSettings.mtwyc = false;
 						}
 
 						return;
 					}
 				}
-				else if (mudcu.mtwyc)
+				else if (m_drawingSettings.mtwyc)
 				{
 					newMinimum = m_dMinimum;
 					newMaximum = m_dMaximum;
@@ -3654,7 +3654,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					mudgd = newMaximum;
 					mudcz = num2;
 					view.m_pointPanStart.X = (panStart = coord);
-					mudcu.mtwyc = false;
+					m_drawingSettings.mtwyc = false;
 					if (scaleBreak2 == null)
 					{
 						return;
@@ -3663,9 +3663,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				if (scaleBreak2 != null)
 				{
-					if (!mudcu.mtwyd)
+					if (!m_drawingSettings.mtwyd)
 					{
-						mudcu.mtwyd = true;
+						m_drawingSettings.mtwyd = true;
 						if (!flag)
 						{
 							newMinimum = mudgc + num2;
@@ -3677,12 +3677,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							newMaximum = ChartTools.RoundToNearestInterval(newMaximum, m_dMajorDivMagnitude);
 						}
 
-						mudcu.mtwyf = coord;
+						m_drawingSettings.mtwyf = coord;
 						mudda = num2;
 						return;
 					}
 
-					float num5 = mudcu.mtwyf - coord;
+					float num5 = m_drawingSettings.mtwyf - coord;
 					if (m_bReversed)
 					{
 						num5 = 0f - num5;
@@ -3714,19 +3714,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							mudgd = newMaximum;
 							mudda = num2;
 							view.m_pointPanStart.X = (panStart = coord);
-							mudcu.mtwyd = false;
+							m_drawingSettings.mtwyd = false;
 						}
 
 						return;
 					}
 				}
-				else if (mudcu.mtwyd)
+				else if (m_drawingSettings.mtwyd)
 				{
 					mudgc = m_dMinimum;
 					mudgd = m_dMaximum;
 					panStart = coord;
 					view.m_pointPanStart.X = coord;
-					mudcu.mtwyd = false;
+					m_drawingSettings.mtwyd = false;
 					if (scaleBreak == null)
 					{
 						return;
@@ -3735,14 +3735,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				mudgb = (double)view.mtybb(this, 100, 100, mtqcj.mturc - 1 - mtqcj.mtuyw - mtqcj.mtuyy, -1.0) / 100.0;
+				mudgb = (double)view.mtybb(this, 100, 100, m_chart.m_iClientSizeW - 1 - m_chart.mtuyw - m_chart.mtuyy, -1.0) / 100.0;
 				num2 = mudgb * (double)num;
 			}
 
 			if (scaleBreak == null && scaleBreak2 == null)
 			{
-				mudcu.mtwyc = false;
-				mudcu.mtwyd = false;
+				m_drawingSettings.mtwyc = false;
+				m_drawingSettings.mtwyd = false;
 				newMinimum = mudgc + num2;
 				if (m_bMouseDragSnapToDiv)
 				{
@@ -3819,32 +3819,32 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// The usable pixel span runs from one past the left margin to one before the right
 			// margin.
-			int num = mtqcj.mturn + 1;
-			int num2 = mtqcj.mturc - mtqcj.mturo - 1;
-			double num3 = mudcu.mtwyb.mtwyk;
+			int num = m_chart.mturn + 1;
+			int num2 = m_chart.m_iClientSizeW - m_chart.mturo - 1;
+			double num3 = m_drawingSettings.mtwyb.mtwyk;
 			int num4 = -1;
 			global::tasqq segment;
 			if (num <= coord && coord <= num2)
 			{
 				segment = null;
-				for (int i = 0; i < mudcu.mtwxz.Count; i++)
+				for (int i = 0; i < m_drawingSettings.mtwxz.Count; i++)
 				{
-					global::tasqq current = mudcu.mtwxz[i];
-					if ((float)coord < current.mtwyo.X)
+					global::tasqq current = m_drawingSettings.mtwxz[i];
+					if ((float)coord < current.DrawRectangle.X)
 					{
 						num4 = current.mtwyn - 1;
 						break;
 					}
 
-					if (current.mtwyo.X <= (float)coord && (float)coord <= current.mtwyo.Right)
+					if (current.DrawRectangle.X <= (float)coord && (float)coord <= current.DrawRectangle.Right)
 					{
 						// Inside a segment, value = segment start + pixels / pixels-per-unit.
 						// Between segments, the coordinate falls in a gap and is scaled by the
 						// break's value-per-gap ratio.
-						return current.mtsha + ((double)coord - (double)current.mtwyo.X) / num3;
+						return current.Minimum + ((double)coord - (double)current.DrawRectangle.X) / num3;
 					}
 
-					if (current.mtwyo.Right < (float)coord && (i == mudcu.mtwxz.Count - 1 || (i < mudcu.mtwxz.Count - 1 && (float)coord < mudcu.mtwxz[i + 1].mtwyo.X)))
+					if (current.DrawRectangle.Right < (float)coord && (i == m_drawingSettings.mtwxz.Count - 1 || (i < m_drawingSettings.mtwxz.Count - 1 && (float)coord < m_drawingSettings.mtwxz[i + 1].DrawRectangle.X)))
 					{
 						num4 = current.mtwyn;
 						segment = current;
@@ -3860,21 +3860,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				ScaleBreak scaleBreak = muddg[num4];
 				if (segment != null)
 				{
-					return scaleBreak.m_dBegin + ((double)coord - (double)segment.mtwyo.Right) * scaleBreak.mudkc / scaleBreak.m_dGap;
+					return scaleBreak.m_dBegin + ((double)coord - (double)segment.DrawRectangle.Right) * scaleBreak.mudkc / scaleBreak.m_dGap;
 				}
 
-				return mudcu.mtwxz[0].mtsha - (double)(mudcu.mtwxz[0].mtwyo.X - (float)coord) * scaleBreak.mudkc / scaleBreak.m_dGap;
+				return m_drawingSettings.mtwxz[0].Minimum - (double)(m_drawingSettings.mtwxz[0].DrawRectangle.X - (float)coord) * scaleBreak.mudkc / scaleBreak.m_dGap;
 			}
 
 			if (coord < num)
 			{
-				segment = mudcu.mtwxz[0];
+				segment = m_drawingSettings.mtwxz[0];
 				num4 = segment.mtwyn - 1;
 				if (num4 < 0)
 				{
 					for (int num5 = muddg.Count - 1; 0 <= num5; num5--)
 					{
-						if (muddg[num5].m_dEnd <= segment.mtsha)
+						if (muddg[num5].m_dEnd <= segment.Minimum)
 						{
 							num4 = num5;
 							break;
@@ -3883,13 +3883,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					if (num4 < 0)
 					{
-						return segment.mtsha - ((double)segment.mtwyo.X - (double)coord) / num3;
+						return segment.Minimum - ((double)segment.DrawRectangle.X - (double)coord) / num3;
 					}
 				}
 
 				ScaleBreak scaleBreak = muddg[num4];
-				double num6 = segment.mtwyo.X;
-				num6 -= (segment.mtsha - scaleBreak.m_dEnd) * num3;
+				double num6 = segment.DrawRectangle.X;
+				num6 -= (segment.Minimum - scaleBreak.m_dEnd) * num3;
 				if (num6 <= (double)coord)
 				{
 					return scaleBreak.m_dEnd + ((double)coord - num6) / num3;
@@ -3925,13 +3925,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return scaleBreak.m_dBegin - (num6 - (double)coord) / num3;
 			}
 
-			segment = mudcu.mtwxz[mudcu.mtwxz.Count - 1];
+			segment = m_drawingSettings.mtwxz[m_drawingSettings.mtwxz.Count - 1];
 			num4 = segment.mtwyn;
 			if (num4 < 0)
 			{
 				for (int j = 0; j < muddg.Count; j++)
 				{
-					if (segment.mtshb <= muddg[j].m_dBegin)
+					if (segment.Maximum <= muddg[j].m_dBegin)
 					{
 						num4 = j;
 						break;
@@ -3941,15 +3941,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (num4 < 0)
 			{
-				return segment.mtshb + ((double)coord - (double)segment.mtwyo.Right) / num3;
+				return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.Right) / num3;
 			}
 
 			ScaleBreak nextBreak = muddg[num4];
-			double num7 = segment.mtwyo.Right;
-			num7 += (nextBreak.m_dBegin - segment.mtshb) * num3;
+			double num7 = segment.DrawRectangle.Right;
+			num7 += (nextBreak.m_dBegin - segment.Maximum) * num3;
 			if ((double)coord < num7)
 			{
-				return segment.mtshb + ((double)coord - (double)segment.mtwyo.Right) / num3;
+				return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.Right) / num3;
 			}
 
 			// Right of the plot, walks forward through later breaks in the same way.
@@ -3985,29 +3985,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// </summary>
 		internal double mudep(int coord)
 		{
-			int num = mtqcj.mturn + 1;
-			int num2 = mtqcj.mturc - mtqcj.mturo - 1;
-			double num3 = mudcu.mtwyb.mtwyk;
+			int num = m_chart.mturn + 1;
+			int num2 = m_chart.m_iClientSizeW - m_chart.mturo - 1;
+			double num3 = m_drawingSettings.mtwyb.mtwyk;
 			int num4 = -1;
 			global::tasqq segment;
 			if (num <= coord && coord <= num2)
 			{
-				for (int i = 0; i < mudcu.mtwxz.Count; i++)
+				for (int i = 0; i < m_drawingSettings.mtwxz.Count; i++)
 				{
-					global::tasqq current = mudcu.mtwxz[i];
-					if (current.mtwyo.X <= (float)coord && (float)coord <= current.mtwyo.Right)
+					global::tasqq current = m_drawingSettings.mtwxz[i];
+					if (current.DrawRectangle.X <= (float)coord && (float)coord <= current.DrawRectangle.Right)
 					{
-						return current.mtsha + ((double)current.mtwyo.Right - (double)coord) / num3;
+						return current.Minimum + ((double)current.DrawRectangle.Right - (double)coord) / num3;
 					}
 
-					if (current.mtwyo.Right < (float)coord)
+					if (current.DrawRectangle.Right < (float)coord)
 					{
 						num4 = current.mtwyn - 1;
 						if (num4 < 0)
 						{
 							for (int num5 = muddg.Count - 1; 0 <= num5; num5--)
 							{
-								if (muddg[num5].m_dEnd <= current.mtsha)
+								if (muddg[num5].m_dEnd <= current.Minimum)
 								{
 									num4 = num5;
 									break;
@@ -4016,31 +4016,31 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						}
 
 						ScaleBreak scaleBreak = muddg[num4];
-						return scaleBreak.m_dEnd - ((double)coord - current.mtwyo.Right) * scaleBreak.mudkc / scaleBreak.m_dGap;
+						return scaleBreak.m_dEnd - ((double)coord - current.DrawRectangle.Right) * scaleBreak.mudkc / scaleBreak.m_dGap;
 					}
 				}
 
-				segment = mudcu.mtwxz[mudcu.mtwxz.Count - 1];
+				segment = m_drawingSettings.mtwxz[m_drawingSettings.mtwxz.Count - 1];
 				num4 = segment.mtwyn;
 				if (num4 < 0)
 				{
-					return segment.mtshb + ((double)coord - (double)segment.mtwyo.X) / num3;
+					return segment.Maximum + ((double)coord - (double)segment.DrawRectangle.X) / num3;
 				}
 
 				ScaleBreak lastBreak = muddg[num4];
-				return lastBreak.m_dBegin + ((double)segment.mtwyo.Left - (double)coord) * lastBreak.mudkc / lastBreak.m_dGap;
+				return lastBreak.m_dBegin + ((double)segment.DrawRectangle.Left - (double)coord) * lastBreak.mudkc / lastBreak.m_dGap;
 			}
 
 			if (coord < num)
 			{
-				segment = mudcu.mtwxz[mudcu.mtwxz.Count - 1];
+				segment = m_drawingSettings.mtwxz[m_drawingSettings.mtwxz.Count - 1];
 				num4 = segment.mtwyn;
-				double num6 = segment.mtwyo.X;
+				double num6 = segment.DrawRectangle.X;
 				if (num4 < 0)
 				{
 					for (int j = 0; j < muddg.Count; j++)
 					{
-						if (segment.mtshb <= muddg[j].m_dBegin)
+						if (segment.Maximum <= muddg[j].m_dBegin)
 						{
 							num4 = j;
 							break;
@@ -4050,14 +4050,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				if (num4 < 0)
 				{
-					return segment.mtshb + ((double)segment.mtwyo.X - (double)coord) / num3;
+					return segment.Maximum + ((double)segment.DrawRectangle.X - (double)coord) / num3;
 				}
 
 				ScaleBreak scaleBreak2 = muddg[num4];
-				num6 -= (scaleBreak2.m_dBegin - segment.mtshb) * num3;
+				num6 -= (scaleBreak2.m_dBegin - segment.Maximum) * num3;
 				if (num6 <= (double)coord)
 				{
-					return segment.mtshb + ((double)segment.mtwyo.X - (double)coord) / num3;
+					return segment.Maximum + ((double)segment.DrawRectangle.X - (double)coord) / num3;
 				}
 
 				while ((double)coord < num6 && num4 < muddg.Count - 1)
@@ -4086,7 +4086,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return scaleBreak2.m_dEnd + (num6 - (double)coord) / num3;
 			}
 
-			segment = mudcu.mtwxz[0];
+			segment = m_drawingSettings.mtwxz[0];
 			num4 = -1;
 			if (0 <= segment.mtwyn)
 			{
@@ -4097,7 +4097,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				for (int k = muddg.Count - 1; 0 <= k; k--)
 				{
-					if (muddg[k].m_dEnd <= segment.mtsha)
+					if (muddg[k].m_dEnd <= segment.Minimum)
 					{
 						num4 = k;
 						break;
@@ -4107,15 +4107,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (num4 < 0)
 			{
-				return segment.mtsha - ((double)coord - (double)segment.mtwyo.Right) / num3;
+				return segment.Minimum - ((double)coord - (double)segment.DrawRectangle.Right) / num3;
 			}
 
 			ScaleBreak prevBreak = muddg[num4];
-			double num8 = segment.mtwyo.Right;
-			num8 += (segment.mtsha - prevBreak.m_dEnd) * num3;
+			double num8 = segment.DrawRectangle.Right;
+			num8 += (segment.Minimum - prevBreak.m_dEnd) * num3;
 			if ((double)coord < num8)
 			{
-				return segment.mtsha - ((double)coord - (double)segment.mtwyo.Right) / num3;
+				return segment.Minimum - ((double)coord - (double)segment.DrawRectangle.Right) / num3;
 			}
 
 			while (num8 < (double)coord && 0 < num4)
@@ -4148,11 +4148,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			if (axis.mudds(sweepIndex))
 			{
-				foreach (global::tasqq segment in axis.mudcu.mtwxz)
+				foreach (global::tasqq segment in axis.m_drawingSettings.mtwxz)
 				{
 					// With breaks, a value in any segment other than the main one (mudcy) counts
 					// as not drawable in the main segment.
-					if (segment != axis.mudcy && segment.mtsha <= value && value <= segment.mtshb)
+					if (segment != axis.m_activeAxisRange && segment.Minimum <= value && value <= segment.Maximum)
 					{
 						return false;
 					}
@@ -4161,9 +4161,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (mustBeInMainSegment)
 			{
-				if (axis.mudcy.mtsha <= value)
+				if (axis.m_activeAxisRange.Minimum <= value)
 				{
-					return value <= axis.mudcy.mtshb;
+					return value <= axis.m_activeAxisRange.Maximum;
 				}
 
 				return false;
@@ -4190,7 +4190,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						// without a matching tick add no width.
 						if (m_listSortedCustomTicks[j].AxisValue == values[i])
 						{
-							mudde.Add(mtqcj.mtuvd(m_listSortedCustomTicks[j].m_strText, m_labelsFont).Width);
+							mudde.Add(m_chart.mtuvd(m_listSortedCustomTicks[j].m_strText, m_labelsFont).Width);
 							break;
 						}
 					}
@@ -4201,7 +4201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				for (int k = 0; k < values.Length; k++)
 				{
 					string text = mucub(values[k], labelInfo.mtwyi, labelInfo.mtwyh, out var _);
-					mudde.Add(mtqcj.mtuvd(text, m_labelsFont).Width);
+					mudde.Add(m_chart.mtuvd(text, m_labelsFont).Width);
 				}
 			}
 		}
@@ -4223,7 +4223,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (axisX.m_iGridSegmentIndex != num)
 			{
 				axisX.SetGridSegmentIndex(num);
-				axisX.mtvhe(0u, null);
+				axisX.InvalidateChart(0u, null);
 			}
 		}
 
@@ -4234,7 +4234,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (axisX.m_triggering != triggering)
 			{
 				axisX.SetTriggering(triggering);
-				axisX.mtvhe(0u, null);
+				axisX.InvalidateChart(0u, null);
 			}
 		}
 
@@ -4273,7 +4273,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// Re-pushes the stored scroll position so that the property value matches the field
 			// after the mode switch.
 			axisX.SetCurrentValue(ScrollPositionProperty, axisX.m_dScrollPos);
-			axisX.mtvhe(num, null);
+			axisX.InvalidateChart(num, null);
 		}
 
 		internal static void OnAllowScalingChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -4300,7 +4300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				axisX.m_bAllowMouseScaling = mouseScaling;
 			}
 
-			axisX.mtvhe(0u, null);
+			axisX.InvalidateChart(0u, null);
 		}
 
 		internal static void OnScrollPositionChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -4343,7 +4343,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							}
 
 							axisX.mudct = true;
-							axisX.mtvhe(num2, null);
+							axisX.InvalidateChart(num2, null);
 						}
 						else if (axisX.m_dScrollPos < axisX.m_dMinimum + num4)
 						{
@@ -4358,7 +4358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							}
 
 							axisX.mudct = true;
-							axisX.mtvhe(num2, null);
+							axisX.InvalidateChart(num2, null);
 						}
 
 						return;
@@ -4393,7 +4393,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							}
 
 							num5 |= 0x80u;
-							axisX.mtvhe(num5, null);
+							axisX.InvalidateChart(num5, null);
 						}
 						else if (axisX.m_dScrollPos < axisX.m_dMinimum)
 						{
@@ -4408,7 +4408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							}
 
 							num5 |= 0x80u;
-							axisX.mtvhe(num5, null);
+							axisX.InvalidateChart(num5, null);
 						}
 
 						return;
@@ -4439,7 +4439,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							}
 
 							num7 |= 0x80u;
-							axisX.mtvhe(num7, null);
+							axisX.InvalidateChart(num7, null);
 						}
 
 						return;
@@ -4470,7 +4470,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							num10 |= 0x8000u;
 						}
 
-						axisX.mtvhe(num10, null);
+						axisX.InvalidateChart(num10, null);
 						break;
 					}
 			}
@@ -4504,7 +4504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 			}
 
-			axisX.mtvhe(131200u, null);
+			axisX.InvalidateChart(131200u, null);
 		}
 
 		internal static void OnSteppingIntervalChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -4514,7 +4514,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (axisX.m_dSteppingInterval != num)
 			{
 				axisX.m_dSteppingInterval = num;
-				axisX.mtvhe(131200u, null);
+				axisX.InvalidateChart(131200u, null);
 			}
 		}
 
@@ -4531,7 +4531,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				axisX.m_dPositionInPercents = num;
 				axisX.FreeDrawData();
-				axisX.mtvhe(0u, null);
+				axisX.InvalidateChart(0u, null);
 			}
 		}
 
@@ -4543,7 +4543,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				axisX.m_enumAlignment = alignmentVertical;
 				axisX.FreeDrawData();
-				axisX.mtvhe(0u, null);
+				axisX.InvalidateChart(0u, null);
 			}
 		}
 
@@ -4554,7 +4554,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (axisX.m_enumLabelsPos != labelsPosition)
 			{
 				axisX.m_enumLabelsPos = labelsPosition;
-				axisX.mtvhe(2u, null);
+				axisX.InvalidateChart(2u, null);
 			}
 		}
 
@@ -4564,12 +4564,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			AxisXTitle axisXTitle = (AxisXTitle)e.NewValue;
 			if (axisX.m_title == axisXTitle && axisXTitle != null)
 			{
-				axisX.m_title.anglb(axisX.m_title);
+				axisX.m_title.SetSubNodeOwners(axisX.m_title);
 				return;
 			}
 
 			axisX.SetTitle(axisXTitle);
-			axisX.mtvhe(0u, null);
+			axisX.InvalidateChart(0u, null);
 		}
 
 		internal static void OnUnitsChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -4578,12 +4578,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			AxisXTitle axisXTitle = (AxisXTitle)e.NewValue;
 			if (axisX.m_units == axisXTitle && axisXTitle != null)
 			{
-				axisX.m_units.anglb(axisX.m_units);
+				axisX.m_units.SetSubNodeOwners(axisX.m_units);
 				return;
 			}
 
 			axisX.SetUnits(axisXTitle);
-			axisX.mtvhe(0u, null);
+			axisX.InvalidateChart(0u, null);
 		}
 
 		internal static void OnScaleBreaksChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -4625,11 +4625,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				scaleBreaksCollection.muego();
 				foreach (ScaleBreak item in scaleBreaksCollection)
 				{
-					item.anglb(axisX);
+					item.SetSubNodeOwners(axisX);
 				}
 			}
 
-			axisX.mtvhe(0u, null);
+			axisX.InvalidateChart(0u, null);
 		}
 
 		internal static void OnExplicitAutoPlacementSideChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -4639,7 +4639,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (axisX.m_eExplicitAutoPlacementSide != xAxisExplicitAutoPlacementSide)
 			{
 				axisX.m_eExplicitAutoPlacementSide = xAxisExplicitAutoPlacementSide;
-				axisX.mtvhe(1024u, null);
+				axisX.InvalidateChart(1024u, null);
 			}
 		}
 
@@ -4710,7 +4710,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		protected override void Construct()
 		{
 			base.Construct();
-			ChartTools.mtufp(ref m_axisColorUI, DefaultColors.mtujl, ref mucsd);
+			ChartTools.SetColor(ref m_axisColorUI, DefaultColors.mtujl, ref mucsd);
 			m_valueType = AxisValueType.Number;
 			m_cursorNibScaleDrag = MouseCursors.SizeWE;
 			m_bKeepDivCount = false;

@@ -1514,7 +1514,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 }
                 this.m_bRedrawing = true;
             }
-            this.angla(this, this, 0, "");
+            this.ChildPropertyChanged(this, this, 0, "");
             this.m_bRedrawing = false;
         }
 
@@ -2065,7 +2065,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
             if (force)
             {
-                angla(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
             else
             {
@@ -2168,7 +2168,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// A re-entrancy guard makes nested change notifications from the same layer return at
         /// once. The guard is cleared on every path, including the disposing return.
         /// </summary>
-        internal override void angla(object sender, object source, uint changeFlags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object source, uint changeFlags, string propertyName)
         {
             lock (m_oIsInCPC)
             {
@@ -2210,13 +2210,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     {
                         if (m_map != null)
                         {
-                            m_map.angla(sender, source, changeFlags, propertyName);
+                            m_map.ChildPropertyChanged(sender, source, changeFlags, propertyName);
                         }
                     }));
                 }
                 else
                 {
-                    m_map.angla(sender, source, changeFlags, propertyName);
+                    m_map.ChildPropertyChanged(sender, source, changeFlags, propertyName);
                 }
             }
 
@@ -2226,9 +2226,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             }
         }
 
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            bool hasChanged = base.anglb(parent);
+            bool hasChanged = base.SetSubNodeOwners(parent);
             if (parent != this && this.m_map == null)
             {
                 hasChanged = true;
@@ -2243,7 +2243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             // NullReferenceException.
             if (m_bingOptions == null)
             {
-                hasChanged |= m_bingOptions.anglb(this);
+                hasChanged |= m_bingOptions.SetSubNodeOwners(this);
             }
 
             hasChanged |= SetFetcherOwners();
@@ -2255,7 +2255,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     IChartNodeInt node = (de.Value as IChartNodeInt);
                     if (node != null)
                     {
-                        hasChanged |= node.anglb(this);
+                        hasChanged |= node.SetSubNodeOwners(this);
                     }
                 }
             }
@@ -2266,7 +2266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     IChartNodeInt node = (de.Value as IChartNodeInt);
                     if (node != null)
                     {
-                        hasChanged |= node.anglb(this);
+                        hasChanged |= node.SetSubNodeOwners(this);
                     }
                 }
             }

@@ -793,7 +793,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             // Notify renderer
             if (invalidateChart)
-                this.angla(this, this, 0, "");
+                this.ChildPropertyChanged(this, this, 0, "");
 
             return nPointCountInside;
         }
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             // Notify renderer
             if (invalidateChart)
-                this.angla(this, this, 0, "");
+                this.ChildPropertyChanged(this, this, 0, "");
 
             return nPointCountCompact;
         }
@@ -957,7 +957,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             // Notify renderer
             if (invalidateChart)
-                this.angla(this, this, 0, "");
+                this.ChildPropertyChanged(this, this, 0, "");
 
             return nPointCountCompactColored;
         }
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
 
             // Notify renderer
-            this.angla(this, this, 0, "");
+            this.ChildPropertyChanged(this, this, 0, "");
         }
 
         #endregion
@@ -2317,7 +2317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         #region Update, Render, Hit test
 
-        internal override void angla(object source, object sender, uint code, string cstring)
+        internal override void ChildPropertyChanged(object source, object sender, uint code, string cstring)
         {
             if (m_pointStyle != null)
             {
@@ -2342,23 +2342,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 FreeDrawData();
             }
 
-            base.angla(this, sender, code, cstring);
+            base.ChildPropertyChanged(this, sender, code, cstring);
         }
 
         /// <summary>
         /// Registers the child objects to this series.
         /// </summary>
         /// <returns>True if any child object was changed.</returns>
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            bool bRetVal = base.anglb(parent);
+            bool bRetVal = base.SetSubNodeOwners(parent);
             // Child objects lost in serialization are recreated. Existing ones are re-registered,
             // and any change they report is returned.
-            if (m_pointStyle == null) _ConstructPointStyle(); else bRetVal |= m_pointStyle.anglb(this);
-            if (m_title == null) _ConstructTitle(); else bRetVal |= m_title.anglb(this);
-            if (m_lineStyle == null) _ConstructLineStyle(); else bRetVal |= m_lineStyle.anglb(this);
-            if (m_material != null) bRetVal |= m_material.anglb(this);
-            if (m_dataBreaking == null) _ConstructDataBreaking(); else bRetVal |= m_dataBreaking.anglb(this);
+            if (m_pointStyle == null) _ConstructPointStyle(); else bRetVal |= m_pointStyle.SetSubNodeOwners(this);
+            if (m_title == null) _ConstructTitle(); else bRetVal |= m_title.SetSubNodeOwners(this);
+            if (m_lineStyle == null) _ConstructLineStyle(); else bRetVal |= m_lineStyle.SetSubNodeOwners(this);
+            if (m_material != null) bRetVal |= m_material.SetSubNodeOwners(this);
+            if (m_dataBreaking == null) _ConstructDataBreaking(); else bRetVal |= m_dataBreaking.SetSubNodeOwners(this);
 
             return bRetVal;
         }
@@ -2481,7 +2481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_pointStyle = value;
 
             if (m_pointStyle != null)
-                m_pointStyle.anglb(this);
+                m_pointStyle.SetSubNodeOwners(this);
             else
                 _ConstructPointStyle();
 
@@ -2502,7 +2502,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_lineStyle = value;
 
             if (m_lineStyle != null)
-                m_lineStyle.anglb(this);
+                m_lineStyle.SetSubNodeOwners(this);
             else
                 _ConstructLineStyle();
         }
@@ -2513,7 +2513,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 m_title.Dispose();
             m_title = value;
             if (m_title != null)
-                m_title.anglb(this);
+                m_title.SetSubNodeOwners(this);
             else
                 _ConstructTitle();
         }
@@ -2524,7 +2524,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 m_dataBreaking.Dispose();
             m_dataBreaking = value;
             if (m_dataBreaking != null)
-                m_dataBreaking.anglb(this);
+                m_dataBreaking.SetSubNodeOwners(this);
             else
                 _ConstructDataBreaking();
         }

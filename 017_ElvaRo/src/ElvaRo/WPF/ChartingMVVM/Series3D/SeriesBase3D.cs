@@ -228,13 +228,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             // With no owner the axis fields are left as they are, possibly null; anglb calls this
             // again once the series has an owner and an axis is still missing.
-            if (mtucu == null)
+            if (m_owner == null)
             {
                 return;
             }
             // Here the owner is assumed to be a View3D; any other owner type makes 'a' null and
             // the next access throws.
-            View3D a = mtucu as View3D;
+            View3D a = m_owner as View3D;
 
             if (m_xAxisBinding == Axis3DBinding.Primary)
                 this.m_axisX = a.m_XAxisPrimary3D;
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             if (m_material != null)
             {
-                m_material.anglb(this);
+                m_material.SetSubNodeOwners(this);
             }
             else
                 this.CreateMaterial();
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // The binding field is always updated. The axis reference changes only while the owner
             // is a View3D; otherwise anglb or UpdateAxis resolves it later.
             this.m_xAxisBinding = value;
-            View3D view = this.mtucu as View3D;
+            View3D view = this.m_owner as View3D;
             if (view != null)
             {
                 if (m_xAxisBinding == Axis3DBinding.Primary)
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         private void SetYAxisBinding(Axis3DBinding value)
         {
             this.m_yAxisBinding = value;
-            View3D view = this.mtucu as View3D;
+            View3D view = this.m_owner as View3D;
             if (view != null)
             {
                 if (m_yAxisBinding == Axis3DBinding.Primary)
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         private void SetZAxisBinding(Axis3DBinding value)
         {
             this.m_zAxisBinding = value;
-            View3D view = this.mtucu as View3D;
+            View3D view = this.m_owner as View3D;
             if (view != null)
             {
                 if (m_zAxisBinding == Axis3DBinding.Primary)
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             get
             {
-                return this.mtucu as View3D;
+                return this.m_owner as View3D;
             }
         } //End public View3D OwnerView
         #endregion //public View3D OwnerView
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             // Unlike UpdateAxis, this getter does not check for a missing owner, so calling it
             // before the series has a View3D owner throws.
-            View3D a = this.mtucu as View3D;
+            View3D a = this.m_owner as View3D;
 
             if (this.m_xAxisBinding == Axis3DBinding.Primary)
             {
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         public Axis3DBase GetYAxis()
         {
-            View3D a = this.mtucu as View3D;
+            View3D a = this.m_owner as View3D;
 
             if (this.m_yAxisBinding == Axis3DBinding.Primary)
             {
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         public Axis3DBase GetZAxis()
         {
-            View3D a = this.mtucu as View3D;
+            View3D a = this.m_owner as View3D;
 
             if (this.m_zAxisBinding == Axis3DBinding.Primary)
             {
@@ -528,13 +528,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // even if the state was something else before, so no state change is reported.
             if (this.m_bUserInteraction == false)
             {
-                mtwlw = InteractionState.Idle;
+                m_interactionState = InteractionState.Idle;
                 return false;
             }
 
             // Without an owner or render target there is nothing to hit-test, so the event is
             // ignored and no state fields are touched.
-            if (mtucu == null || mtqcj == null || mtqcj.m_rd == null)
+            if (m_owner == null || m_chart == null || m_chart.m_rd == null)
             {
                 return false;
             }
@@ -543,10 +543,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_userInteractiveDeviceEventType = eventType;
 
             // The mouse position is truncated to whole pixels.
-            var value = this.mtqcj.mtutn;
+            var value = this.m_chart.mtutn;
             int num = (int)value.X;
             int num2 = (int)value.Y;
-            mtwly = false;
+            m_bRefreshDraw = false;
             // On MouseDown the "last" position is the press point itself; for other events it is
             // the previous position, so the difference between the two is the movement since the
             // last event.
@@ -564,23 +564,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_iMouseY = num2;
             // The state before HandleOver or HandleNotOver runs is saved so the return value can
             // report whether handling changed it.
-            mtwlx = mtwlw;
+            m_enumPrevState = m_interactionState;
             if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)
             {
-                mtwmm = true;
+                m_bMouseOver = true;
             }
             if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
             {
-                mtwmm = false;
+                m_bMouseOver = false;
             }
             // Only when the caller gives no over or not-over result does the series run its own
             // ray hit test; the distance it returns is not used here.
             if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown)
             {
                 float t = 0f;
-                mtwmm = this.IsPositionOver(m_iMouseX, m_iMouseY, ray, out t, false);
+                m_bMouseOver = this.IsPositionOver(m_iMouseX, m_iMouseY, ray, out t, false);
             }
-            if (mtwmm)
+            if (m_bMouseOver)
             {
                 HandleOver();
             }
@@ -590,8 +590,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             // mtwly is cleared at the start of each call, so after this line it is true exactly
             // when this call changed the interaction state.
-            mtwly |= mtwlx != mtwlw;
-            return mtwlx != mtwlw;
+            m_bRefreshDraw |= m_enumPrevState != m_interactionState;
+            return m_enumPrevState != m_interactionState;
         } //End internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus overState)
         #endregion //internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus overState)
 
@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             // Without a render target and the object that builds the pick ray there is nothing to
             // test against, so the answer is false.
-            if (mtqcj == null || mtqcj.mtuqb == null || mtqcj.m_rd == null)
+            if (m_chart == null || m_chart.m_activeView3D == null || m_chart.m_rd == null)
             {
                 return false;
             }
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 UserInteractiveObject.mtwmo(ref x, ref y);
             }
             // The inner call always gets useDIP false because x and y have already been converted.
-            return this.IsPositionOver(x, y, mtqcj.mtuqb.mtzip(new Vector2((float)x, (float)y)), out t, false);
+            return this.IsPositionOver(x, y, m_chart.m_activeView3D.mtzip(new Vector2((float)x, (float)y)), out t, false);
         }
         #endregion //public override bool IsPositionOver(int x, int y, bool useDIP = false)
 
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // Clearing the flag makes the next GetMinMaxValues call scan all points again.
             m_bMinMaxCalculated = false;
 
-            angla(this, this, 32u, "");
+            ChildPropertyChanged(this, this, 32u, "");
         }
 
         #endregion //public virtual void InvalidateData()
@@ -922,22 +922,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// The sender is always replaced with this series before the call is passed on, whatever
         /// object was given.
         /// </summary>
-        internal override void angla(object xhamp, object xhamq, uint xhamr, string xhams)
+        internal override void ChildPropertyChanged(object xhamp, object xhamq, uint xhamr, string xhams)
         {
-            base.angla(this, xhamq, xhamr, xhams);
+            base.ChildPropertyChanged(this, xhamq, xhamr, xhams);
         }
 
 
         //////////////////////////////
 
-        #region internal override bool anglb(IChartNodeInt xhamp)
+        #region internal override bool SetSubNodeOwners(IChartNodeInt xhamp)
 
-        internal override bool anglb(IChartNodeInt xhamp)
+        internal override bool SetSubNodeOwners(IChartNodeInt xhamp)
         {
             // If any axis is still unbound after attaching, the axes are resolved again and draw
             // data and layout caches are dropped, because they were built against different or
             // missing axes.
-            bool num = base.anglb(xhamp);
+            bool num = base.SetSubNodeOwners(xhamp);
             if (this.m_axisX == null || this.m_axisY == null || this.m_axisZ == null)
             {
                 UpdateAxis();
@@ -948,11 +948,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 // The result is true if either the base attach or the material attach reports
                 // true.
-                num |= this.m_material.anglb(this);
+                num |= this.m_material.SetSubNodeOwners(this);
             }
             return num;
-        } //End internal override bool anglb(IChartNodeInt xhamp)
-        #endregion // internal override bool anglb(IChartNodeInt xhamp)
+        } //End internal override bool SetSubNodeOwners(IChartNodeInt xhamp)
+        #endregion // internal override bool SetSubNodeOwners(IChartNodeInt xhamp)
 
         //////////////////////////////
 
@@ -980,7 +980,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
             }
             seriesBase.m_iLegendBoxOrderIndex = num;
-            seriesBase.mtvhe(16u, null);
+            seriesBase.InvalidateChart(16u, null);
         } //End internal static void OnLegendBoxOrderIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         #endregion //internal static void OnLegendBoxOrderIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 
@@ -997,7 +997,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
             }
             seriesBase.SetMaterial(materiaL3D);
-            seriesBase.mtvhe();
+            seriesBase.InvalidateChart();
         } //End internal static void OnMaterialChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         #endregion //internal static void OnMaterialChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             seriesBase.SetXAxisBinding(axis3DBinding);
             // A binding change sends a different update flag value than the legend changes do.
-            seriesBase.mtvhe(96u, null);
+            seriesBase.InvalidateChart(96u, null);
         } //End internal static void OnXAxisBindingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         #endregion //internal static void OnXAxisBindingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 
@@ -1030,7 +1030,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
             }
             seriesBase.SetYAxisBinding(axis3DBinding);
-            seriesBase.mtvhe(96u, null);
+            seriesBase.InvalidateChart(96u, null);
         } //End internal static void OnYAxisBindingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         #endregion //internal static void OnYAxisBindingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 
@@ -1045,7 +1045,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
             }
             seriesBase.SetZAxisBinding(axis3DBinding);
-            seriesBase.mtvhe(96u, null);
+            seriesBase.InvalidateChart(96u, null);
         } //End internal static void OnZAxisBindingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         #endregion //internal static void OnZAxisBindingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 
@@ -1060,7 +1060,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
             }
             a.m_bIncludeInAutoFit = num;
-            a.mtvhe();
+            a.InvalidateChart();
         } //End internal static void OnIncludeInAutoFitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         #endregion //internal static void OnIncludeInAutoFitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 
@@ -1076,7 +1076,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
             }
             a.m_bVisible = flag;
-            a.mtvhe();
+            a.InvalidateChart();
         } //End internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         #endregion //internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 
@@ -1093,7 +1093,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
             }
             a.m_bShowInLegendBox = showInLegendBox;
-            a.mtvhe(16u, null);
+            a.InvalidateChart(16u, null);
         } //End internal static void OnShowInLegendBoxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         #endregion //internal static void OnShowInLegendBoxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 
@@ -1285,7 +1285,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         public static readonly DependencyProperty CursorTrackEnabledProperty =
             mtucz<bool, PointLineSeries3D>(jjkxj.mudtt(70878), true,
-            UserInteractiveObject.mtwmr);
+            UserInteractiveObject.CursorTrackEnabledChanged);
 
         /// <summary>
         /// Cursor tracking enabled. This is a dependency property.

@@ -96,8 +96,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				}
 				// The renderer receives the original block plus the full matrix size, not the
 				// merged matrix.
-				this.mtqcj.m_rd.muebw(ref this.m_renderData, data, (uint)angleStart, (uint)amplitudeStart, angleCount, amplitudeCount);
-				this.angla(this, this, 0u, "");
+				this.m_chart.m_rd.muebw(ref this.m_renderData, data, (uint)angleStart, (uint)amplitudeStart, angleCount, amplitudeCount);
+				this.ChildPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -125,9 +125,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		/// </summary>
 		internal override void muegk(ChartNode node)
 		{
-			if (this.m_bIsDisposedByOwner && this.mtucu != null && this.mtucu.Chart != null && this.mtucu.Chart.m_viewPolar.m_listIntensityGridSeries != null)
+			if (this.m_bIsDisposedByOwner && this.m_owner != null && this.m_owner.Chart != null && this.m_owner.Chart.m_viewPolar.m_listIntensityGridSeries != null)
 			{
-				this.mtucu.Chart.m_viewPolar.m_listIntensityGridSeries.Remove((IntensityGridSeriesPolar)node);
+				this.m_owner.Chart.m_viewPolar.m_listIntensityGridSeries.Remove((IntensityGridSeriesPolar)node);
 			}
 		}
 
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		internal void UpdateGeometry()
 		{
 			this.m_center = this.mtwmx.muczq;
-			this.m_dRadius = (double)this.mtwmx.mucyh / 2.0;
+			this.m_dRadius = (double)this.mtwmx.m_dGridDiameterMax / 2.0;
 			double beginAngle;
 			double endAngle;
 			// With a reversed axis both ends are negated, not swapped, before the axis rendered
@@ -199,11 +199,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		{
 			// Rebuilds only when mtwmx and mtqcj exist, mucyh is at least 1, a matrix exists and
 			// mtyin is set.
-			if (this.mtwmx == null || this.mtqcj == null)
+			if (this.mtwmx == null || this.m_chart == null)
 			{
 				return;
 			}
-			if (this.mtwmx.mucyh < 1.0)
+			if (this.mtwmx.m_dGridDiameterMax < 1.0)
 			{
 				return;
 			}
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			// The previous render object is released before its replacement is created.
 			global::jjkli.mtrdm(this.m_renderData);
 			this.m_renderData = null;
-			this.mtqcj.m_rd.muebx(ref this.m_renderData, this.m_aData);
+			this.m_chart.m_rd.muebx(ref this.m_renderData, this.m_aData);
 		}
 
 		internal override void FreeDrawData(bool disposing = false)
@@ -253,18 +253,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		/// Set subnode owners.
 		/// </summary>
 		[Description("Set subnode owners.")]
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
 			// Returns false without touching the axis when m_bIsDisposedByOwner is set.
 			if (this.m_bIsDisposedByOwner)
 			{
 				return false;
 			}
-			bool changed = base.anglb(owner);
+			bool changed = base.SetSubNodeOwners(owner);
 			ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar viewPolar = owner as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
 			// The axis is taken from the owner's list only once, while none is assigned, and only
 			// for a non-negative m_iAssignPolarAxisIndex, which must lie within m_listAxesPolar.
-			if (viewPolar != null && this.mtwmx == null && global::jjkrh.mttkf(this.mtqcj, false) && 0 <= this.m_iAssignPolarAxisIndex)
+			if (viewPolar != null && this.mtwmx == null && global::jjkrh.mttkf(this.m_chart, false) && 0 <= this.m_iAssignPolarAxisIndex)
 			{
 				this.mtwmx = viewPolar.m_listAxesPolar[this.m_iAssignPolarAxisIndex];
 				changed = true;
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				return new PointDouble3D(double.NaN, double.NaN, double.NaN);
 			}
 			PointDouble3D result = new PointDouble3D(double.NaN, double.NaN, double.NaN);
-			if (!(this.mtucu is ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar))
+			if (!(this.m_owner is ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar))
 			{
 				return result;
 			}
@@ -603,7 +603,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			intensityGridSeriesPolar.m_dBeginAngleUI = value;
 			intensityGridSeriesPolar.m_dBeginAngleRad = MathRoutines.DegreesAsRadians(intensityGridSeriesPolar.m_dBeginAngleUI);
 			// Angle and amplitude changes pass 32 to mtvhe; legend and text changes pass 0.
-			intensityGridSeriesPolar.mtvhe(32u, null);
+			intensityGridSeriesPolar.InvalidateChart(32u, null);
 		}
 
 		internal static void OnEndAngleChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -616,7 +616,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			}
 			intensityGridSeriesPolar.m_dEndAngleUI = value;
 			intensityGridSeriesPolar.m_dEndAngleRad = MathRoutines.DegreesAsRadians(intensityGridSeriesPolar.m_dEndAngleUI);
-			intensityGridSeriesPolar.mtvhe(32u, null);
+			intensityGridSeriesPolar.InvalidateChart(32u, null);
 		}
 
 		internal static void OnMinimumAmplitudeChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				return;
 			}
 			intensityGridSeriesPolar.m_dMinAmplitude = value;
-			intensityGridSeriesPolar.mtvhe(32u, null);
+			intensityGridSeriesPolar.InvalidateChart(32u, null);
 		}
 
 		internal static void OnMaximumAmplitudeChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				return;
 			}
 			intensityGridSeriesPolar.m_dMaxAmplitude = value;
-			intensityGridSeriesPolar.mtvhe(32u, null);
+			intensityGridSeriesPolar.InvalidateChart(32u, null);
 		}
 
 		internal static void OnPaletteValueFormatChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -654,7 +654,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			// PaletteValueFormat and LegendBoxValueFormat write the same field, so whichever was
 			// set last is used.
 			intensityGridSeriesPolar.m_strLegendBoxValuesFormat = text;
-			intensityGridSeriesPolar.mtvhe(0u, null);
+			intensityGridSeriesPolar.InvalidateChart(0u, null);
 		}
 
 		private static void OnDataChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			// call rebuild the render data from it.
 			series.m_aData = array;
 			series.FreeDrawData(false);
-			series.mtvhe(0u, null);
+			series.InvalidateChart(0u, null);
 		}
 
 		private static void OnShowInLegendBoxChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			IntensityGridSeriesPolar series = (IntensityGridSeriesPolar)d;
 			bool flag = (bool)e.NewValue;
 			series.m_bShowInLegendBox = flag;
-			series.mtvhe(0u, null);
+			series.InvalidateChart(0u, null);
 		}
 
 		private static void OnLegendBoxValueFormatChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			IntensityGridSeriesPolar intensityGridSeriesPolar = (IntensityGridSeriesPolar)d;
 			string text = (string)e.NewValue;
 			intensityGridSeriesPolar.m_strLegendBoxValuesFormat = text;
-			intensityGridSeriesPolar.mtvhe(0u, null);
+			intensityGridSeriesPolar.InvalidateChart(0u, null);
 		}
 
 		private static void OnLegendBoxUnitsChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			IntensityGridSeriesPolar series = (IntensityGridSeriesPolar)d;
 			string strUnitsText = (string)e.NewValue;
 			series.m_strUnitsText = strUnitsText;
-			series.mtvhe(0u, null);
+			series.InvalidateChart(0u, null);
 		}
 
 		private static void OnTitleChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				return;
 			}
 			intensityGridSeriesPolar.m_title = roundSeriesTitle;
-			intensityGridSeriesPolar.mtvhe(0u, null);
+			intensityGridSeriesPolar.InvalidateChart(0u, null);
 		}
 	}
 }

@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			bool value = (bool)e.NewValue;
 			if (polarLine.m_bClosedLine == value) return;
 			polarLine.m_bClosedLine = value;
-			polarLine.mtvhe(32u, null);
+			polarLine.InvalidateChart(32u, null);
 		}
 
 		#region Custom line coloring and shaping
@@ -86,10 +86,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
 		internal override void muegk(ChartNode node)
 		{
-			if (m_bIsDisposedByOwner && mtucu != null &&
-				mtucu.Chart != null && mtucu.Chart.m_viewPolar.m_listPolarLineSeries != null)
+			if (m_bIsDisposedByOwner && m_owner != null &&
+				m_owner.Chart != null && m_owner.Chart.m_viewPolar.m_listPolarLineSeries != null)
 			{
-				mtucu.Chart.m_viewPolar.m_listPolarLineSeries.Remove((PointLineSeriesPolar)node);
+				m_owner.Chart.m_viewPolar.m_listPolarLineSeries.Remove((PointLineSeriesPolar)node);
 			}
 		}
 
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 					// 1.
 					float dpiXFactor = 1f;
 					float dpiYFactor = 1f;
-					if (mtqcj != null)
+					if (m_chart != null)
 					{
 						dpiXFactor = DpiHelper.DpiXFactor;
 						dpiYFactor = DpiHelper.DpiYFactor;
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			string value = (string)e.NewValue;
 			if (polarLine.m_strLegendBoxValuesFormat == value) return;
 			polarLine.m_strLegendBoxValuesFormat = value;
-			polarLine.mtvhe(0u, null);
+			polarLine.InvalidateChart(0u, null);
 		}
 
 		/// <summary>
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			string value = (string)e.NewValue;
 			if (polarLine.m_strLegendBoxValuesFormat == value) return;
 			polarLine.m_strLegendBoxValuesFormat = value;
-			polarLine.mtvhe(0u, null);
+			polarLine.InvalidateChart(0u, null);
 		}
 	}
 }

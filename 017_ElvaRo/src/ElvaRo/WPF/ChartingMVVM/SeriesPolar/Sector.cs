@@ -190,21 +190,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// index only when none is set yet, and the method returns false early when mtqcj is not
         /// available. A missing title, fill or border style is recreated and counts as a change.
         /// </summary>
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            bool bChanged = base.anglb(parent);
+            bool bChanged = base.SetSubNodeOwners(parent);
             if (0 <= m_iAssignPolarAxisIndex && mtwmx == null)
             {
-                if (mtqcj == null)
+                if (m_chart == null)
                     return false;
                 mtyin = true;
-                mtwmx = mtqcj.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                mtwmx = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 bChanged = true;
             }
 
             if (m_title != null)
             {
-                bChanged |= m_title.anglb(this);
+                bChanged |= m_title.SetSubNodeOwners(this);
             }
             else
             {
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             if (m_fill != null)
             {
-                bChanged |= m_fill.anglb(this);
+                bChanged |= m_fill.SetSubNodeOwners(this);
 
             }
             else
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             if (m_lineStyleBorder != null)
             {
-                bChanged |= m_lineStyleBorder.anglb(this);
+                bChanged |= m_lineStyleBorder.SetSubNodeOwners(this);
             }
             else
             {
@@ -254,10 +254,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             m_dAxisRadius = -1;
             muasz = new PointFloat();
             mtyio = new LegendBoxObject(this);
-            m_title.mtsnw = jjkrh.mttis(m_title.m_colorUI);
-            m_title.m_shadow.mtsnw = jjkrh.mttis(m_title.m_shadow.m_colorUI);
-            m_fill.mtsnw = jjkrh.mttis(m_fill.m_colorUI);
-            m_fill.mtuot = jjkrh.mttis(m_fill.m_colorGradientUI);
+            m_title.m_color = jjkrh.mttis(m_title.m_colorUI);
+            m_title.m_shadow.m_color = jjkrh.mttis(m_title.m_shadow.m_colorUI);
+            m_fill.m_color = jjkrh.mttis(m_fill.m_colorUI);
+            m_fill.m_colorGradient = jjkrh.mttis(m_fill.m_colorGradientUI);
         }
         /// <summary>
         /// Clean Up.
@@ -342,9 +342,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// </summary>
         internal override void muegk(ChartNode node)
         {
-            if (m_bIsDisposedByOwner && this.mtucu != null && this.mtucu.Chart != null && this.mtucu.Chart.m_viewPolar.m_listSectors != null)
+            if (m_bIsDisposedByOwner && this.m_owner != null && this.m_owner.Chart != null && this.m_owner.Chart.m_viewPolar.m_listSectors != null)
             {
-                this.mtucu.Chart.m_viewPolar.m_listSectors.Remove((Sector)(object)node);
+                this.m_owner.Chart.m_viewPolar.m_listSectors.Remove((Sector)(object)node);
             }
         }
 
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 m_title.Dispose();
             m_title = title;
             if (m_title != null)
-                m_title.anglb(this);
+                m_title.SetSubNodeOwners(this);
         }
         /// <summary>
         /// Reassigning the current fill returns early, so the fill is never disposed while it is
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 m_fill.Dispose();
             m_fill = fill;
             if (m_fill != null)
-                m_fill.anglb(this);
+                m_fill.SetSubNodeOwners(this);
         }
         void SetBorderlineStyle(LineStyle lineStyle)
         {
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 m_lineStyleBorder.Dispose();
             m_lineStyleBorder = lineStyle;
             if (m_lineStyleBorder != null)
-                m_lineStyleBorder.anglb(this);
+                m_lineStyleBorder.SetSubNodeOwners(this);
         }
 
         /// <summary>
@@ -424,14 +424,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         {
             if (m_title != null)
                 m_title.Dispose();
-            m_title = new Titles.PolarSectorTitle(this, jjktj.mtumn);
+            m_title = new Titles.PolarSectorTitle(this, FontUsage.mtumn);
             // The shadow is attached to the title, not to the sector.
-            m_title.m_shadow.anglb(m_title);
+            m_title.m_shadow.SetSubNodeOwners(m_title);
             m_title.m_bVisible = false;
             m_title.m_strTitleText = jjkxj.mudtt(59562);
             m_title.m_dAngle = 0;
-            ChartTools.mtufq(ref m_title.mtsnw, ColorRD.Black, ref m_title.m_colorUI);
-            ChartTools.mtufq(ref m_title.m_shadow.mtsnw, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+            ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.SetColorRD(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;
@@ -439,8 +439,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             m_title.SetCurrentValue(Titles.TitleBase.VisibleProperty, m_title.m_bVisible);
             m_title.SetCurrentValue(Titles.TitleBase.TextProperty, m_title.m_strTitleText);
             m_title.SetCurrentValue(Titles.TitleBase.AngleProperty, m_title.m_dAngle);
-            m_title.SetCurrentValue(Titles.TitleBase.ColorProperty, jjkrh.mttmc(m_title.mtsnw));
-            m_title.m_shadow.SetCurrentValue(TextShadow.ContrastColorProperty, jjkrh.mttmc(m_title.m_shadow.mtsnw));
+            m_title.SetCurrentValue(Titles.TitleBase.ColorProperty, jjkrh.mttmc(m_title.m_color));
+            m_title.m_shadow.SetCurrentValue(TextShadow.ContrastColorProperty, jjkrh.mttmc(m_title.m_shadow.m_color));
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_title.m_shadow.m_offset.m_iX);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_title.m_shadow.m_offset.m_iY);
@@ -451,10 +451,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             if (m_fill != null)
                 m_fill.Dispose();
             m_fill = new Fill(this);
-            ChartTools.mtufp(ref m_fill.m_colorUI, jjkrh.mttmc(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.mtsnw);
-            ChartTools.mtufp(ref m_fill.m_colorGradientUI, jjkrh.mttmc(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.mtuot);
+            ChartTools.SetColor(ref m_fill.m_colorUI, jjkrh.mttmc(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_color);
+            ChartTools.SetColor(ref m_fill.m_colorGradientUI, jjkrh.mttmc(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_colorGradient);
             m_fill.m_enumGradientFillType = GradientFill.Solid;
-            m_fill.SetCurrentValue(Fill.ColorProperty, jjkrh.mttmc(m_fill.mtsnw));
+            m_fill.SetCurrentValue(Fill.ColorProperty, jjkrh.mttmc(m_fill.m_color));
             m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);
             m_fill.SetCurrentValue(Fill.GradientFillProperty, m_fill.m_enumGradientFillType);
             SetCurrentValue(FillProperty, m_fill);
@@ -464,9 +464,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// While the sector is attached to a view, a change in a nested style object raises flags
         /// 32 and 64. This is the same pair that replacing the Fill raises.
         /// </summary>
-        internal override void angla(object sender, Object changedObject, uint flags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, Object changedObject, uint flags, string propertyName)
         {
-            if (this.mtucu != null)
+            if (this.m_owner != null)
             {
                 if (changedObject is PointShapeStyle || changedObject is LineStyle || changedObject is Fill || changedObject is Titles.RoundAxisTitle)
                 {
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     flags |= 64;
                 }
             }
-            base.angla(this, changedObject, flags, propertyName);
+            base.ChildPropertyChanged(this, changedObject, flags, propertyName);
         }
 
         #region PropertyWrappers
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             int n = (int)e.NewValue;
             if (sector.m_iLegendBoxOrderIndex == n) return;
             sector.m_iLegendBoxOrderIndex = n;
-            sector.mtvhe(16, null); // render component
+            sector.InvalidateChart(16, null); // render component
         }
         static internal void muati(DependencyObject d, DependencyPropertyChangedEventArgs e) // BorderLocationProperty
         {
@@ -794,7 +794,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             var n = (BorderStyle)e.NewValue;
             if (sector.m_edgeStyle == n) return;
             sector.m_edgeStyle = n;
-            sector.mtvhe(32, null); // render component
+            sector.InvalidateChart(32, null); // render component
         }
 
         /// <summary>
@@ -807,16 +807,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         {
             var sector = d as Sector;
             int n = (int)e.NewValue;
-            if (sector.mtucu != null)
+            if (sector.m_owner != null)
             {
                 Axes.AxisPolar axisOld = sector.mtwmx;
                 if (n == -1)
                 {
                     sector.mtwmx = null;
                 }
-                else if (n >= 0 && n < sector.mtqcj.m_viewPolar.m_listAxesPolar.Count)
+                else if (n >= 0 && n < sector.m_chart.m_viewPolar.m_listAxesPolar.Count)
                 {
-                    sector.mtwmx = sector.mtqcj.m_viewPolar.m_listAxesPolar[n];
+                    sector.mtwmx = sector.m_chart.m_viewPolar.m_listAxesPolar[n];
                 }
                 else
                 {
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 }
                 if (sector.mtwmx != axisOld)
                 {
-                    sector.mtvhe(32 + 64, null); // render component
+                    sector.InvalidateChart(32 + 64, null); // render component
                 }
                 sector.m_iAssignPolarAxisIndex = sector.mtwmx != null ? n : -1;
             }
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             Titles.PolarSectorTitle n = (Titles.PolarSectorTitle)e.NewValue;
             if ((object)sector.m_title == (object)n) return;
             sector.SetTitle(n); //impl
-            sector.mtvhe(0, null); // require redraw
+            sector.InvalidateChart(0, null); // require redraw
         }
         static internal void mtxhx(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             Fill n = (Fill)e.NewValue;
             if ((object)sector.m_fill == (object)n) return;
             sector.SetFill(n); //impl
-            sector.mtvhe(32 + 64, null); // require redraw & refeed
+            sector.InvalidateChart(32 + 64, null); // require redraw & refeed
         }
         static internal void muatk(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -851,7 +851,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             LineStyle n = (LineStyle)e.NewValue;
             if ((object)sector.m_lineStyleBorder == (object)n) return;
             sector.SetBorderlineStyle(n); //impl
-            sector.mtvhe(32, null); // require redraw
+            sector.InvalidateChart(32, null); // require redraw
         }
         static internal void muass(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             // Degrees to radians: 90 becomes π/2, about 1.5708. A drag writes m_dBeginAngleUI
             // itself first, so this callback then returns at the guard above.
             sector.m_dBeginAngle = MathRoutines.DegreesAsRadians(sector.m_dBeginAngleUI);
-            sector.mtvhe(32, null); // render component
+            sector.InvalidateChart(32, null); // render component
         }
         static internal void muast(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -871,7 +871,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             if (sector.m_dEndAngleUI == n) return;
             sector.m_dEndAngleUI = n;
             sector.m_dEndAngle = MathRoutines.DegreesAsRadians(sector.m_dEndAngleUI);
-            sector.mtvhe(32, null); // render component
+            sector.InvalidateChart(32, null); // render component
         }
 
         static internal void muasu(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -880,7 +880,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             double n = (double)e.NewValue;
             if (sector.m_dMinAmplitude == n) return;
             sector.m_dMinAmplitude = n;
-            sector.mtvhe(32, null); // render component
+            sector.InvalidateChart(32, null); // render component
         }
         static internal void muasv(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -888,7 +888,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             double n = (double)e.NewValue;
             if (sector.m_dMaxAmplitude == n) return;
             sector.m_dMaxAmplitude = n;
-            sector.mtvhe(32, null); // render component
+            sector.InvalidateChart(32, null); // render component
         }
         static internal void mtwsy(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -896,7 +896,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             bool n = (bool)e.NewValue;
             if (sector.m_bIsBehind == n) return;
             sector.m_bIsBehind = n;
-            sector.mtvhe(0, null); // render component
+            sector.InvalidateChart(0, null); // render component
         }
         static internal void mtuhs(DependencyObject d, DependencyPropertyChangedEventArgs e) // VisibleProperty
         {
@@ -904,7 +904,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             bool n = (bool)e.NewValue;
             if (c.m_bVisible == n) return;
             c.m_bVisible = n;
-            c.mtvhe(0, null); // render component
+            c.InvalidateChart(0, null); // render component
         }
         static internal void mtyqd(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -913,14 +913,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             bool n = (bool)e.NewValue;
             if (sector.m_bShowInLegendBox == n) return;
             sector.m_bShowInLegendBox = n;
-            sector.mtvhe(16, null); // render component
+            sector.InvalidateChart(16, null); // render component
         }
         private static void OnClipInsideGraphChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var sector = d as Sector;
             if (sector.SetClipInsideGraph((bool)e.NewValue))
             {
-                sector.mtvhe(0, null);
+                sector.InvalidateChart(0, null);
             }
         }
         private static void OnCenterClippingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -928,7 +928,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             var sector = d as Sector;
             if (sector.SetCenterClipping((CenterClipping)e.NewValue))
             {
-                sector.mtvhe(0, null);
+                sector.InvalidateChart(0, null);
             }
         }
         #endregion
@@ -940,7 +940,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         public ViewPolarBase OwnerView
         {
             // Null when the owner is not a ViewPolarBase.
-            get { return mtucu as ViewPolarBase; }
+            get { return m_owner as ViewPolarBase; }
         }
 
 
@@ -966,40 +966,40 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// <summary/>
         public override void SetProperCursor()
         {
-            if (mtwlw == InteractionState.Drag)
+            if (m_interactionState == InteractionState.Drag)
                 SetChartCursor(MouseCursors.Hand);
-            else if (mtwlw == InteractionState.Resize)
+            else if (m_interactionState == InteractionState.Resize)
                 SetChartCursor(MouseCursors.HSplit);
             else
                 SetChartCursor(MouseCursors.Default);
         }
 
-        internal override bool anglq(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus state, bool cursorSet, bool outsideGraph, bool handled)
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus state, bool cursorSet, bool outsideGraph, bool handled)
         {
             // With no m_rd, or with clipping on and the pointer outside the graph, the sector
             // drops to Idle and reports no change. This means it cannot be dragged from outside
             // the circle.
-            if (mtqcj == null || mtqcj.m_rd == null || ClipInsideGraph && outsideGraph)
+            if (m_chart == null || m_chart.m_rd == null || ClipInsideGraph && outsideGraph)
             {
-                mtwlw = InteractionState.Idle;
+                m_interactionState = InteractionState.Idle;
                 return false;
             }
 
-            base.anglq(args, eventType, state, cursorSet, outsideGraph, handled);
+            base.InteractiveDeviceStateChanged(args, eventType, state, cursorSet, outsideGraph, handled);
             // On press, the pointer angle and both sector angles are snapshotted. Every drag step
             // is measured from these, so the rotation does not pile up rounding from step to step.
-            if (mtwlw == InteractionState.Selecting)
+            if (m_interactionState == InteractionState.Selecting)
             {
                 double assy;
-                mtwmx.mucxh(m_iMouseX, m_iMouseY, mtwmx.mucyh / 2, out m_dDragStartAngle, out assy, false);
+                mtwmx.mucxh(m_iMouseX, m_iMouseY, mtwmx.m_dGridDiameterMax / 2, out m_dDragStartAngle, out assy, false);
                 m_dDragBeginAngle = m_dBeginAngle;
                 m_dDragEndAngle = m_dEndAngle;
             }
-            else if (mtwlw == InteractionState.Drag)
+            else if (m_interactionState == InteractionState.Drag)
             {
                 double x = 0;
                 double y;
-                mtwmx.mucxh(m_iMouseX, m_iMouseY, mtwmx.mucyh / 2, out x, out y, false);
+                mtwmx.mucxh(m_iMouseX, m_iMouseY, mtwmx.m_dGridDiameterMax / 2, out x, out y, false);
                 // Both edges shift by the same delta, which keeps the span. For a press at 0.5 rad
                 // and a pointer now at 0.8 rad, a sector from 0 to 0.5 moves to 0.3 to 0.8.
                 double xp = x - m_dDragStartAngle;
@@ -1013,11 +1013,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 SetCurrentValue(BeginAngleProperty, m_dBeginAngleUI);
                 SetCurrentValue(EndAngleProperty, m_dEndAngleUI);
 
-                mtwly = true;
+                m_bRefreshDraw = true;
             }
-            else if (mtwlw == InteractionState.Release && mtwmm == false)
+            else if (m_interactionState == InteractionState.Release && m_bMouseOver == false)
             {
-                mtwlw = InteractionState.Idle;
+                m_interactionState = InteractionState.Idle;
             }
 
             if (!cursorSet)
@@ -1027,10 +1027,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             // A change is reported only when mtwlw differs from mtwlx, and mtwly is set in that
             // case too.
-            bool bChanged = mtwlx != mtwlw;
+            bool bChanged = m_enumPrevState != m_interactionState;
             if (bChanged)
             {
-                mtwly = true;
+                m_bRefreshDraw = true;
             }
 
             return bChanged;
@@ -1038,7 +1038,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
         internal void mtvge()
         {
-            mtwlw = InteractionState.Idle;
+            m_interactionState = InteractionState.Idle;
         }
         /// <summary>
         /// Checks if cursor is over the sector.
@@ -1059,7 +1059,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             double posAmplitude = 0;
             // The pointer is converted with the same radius argument, half of mucyh, that the drag
             // code uses.
-            mtwmx.mucxh(x, y, mtwmx.mucyh / 2, out posAngle, out posAmplitude, false);
+            mtwmx.mucxh(x, y, mtwmx.m_dGridDiameterMax / 2, out posAngle, out posAmplitude, false);
             // With InnerCircle clipping, points inside the axis' inner circle never count as over
             // the sector. These are points below the axis minimum, or above its maximum when
             // amplitude is reversed.
@@ -1143,16 +1143,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// </summary>
         internal void mtyqa()
         {
-            if (mtwmx == null || mtqcj == null)
+            if (mtwmx == null || m_chart == null)
                 return;
 
             // mucyh is twice the axis radius, as the next lines show. Below 1 the geometry is
             // skipped, which leaves the previous values in place and mtyin still set.
-            if (mtwmx.mucyh < 1)
+            if (mtwmx.m_dGridDiameterMax < 1)
                 return;
 
             m_pointCenter = mtwmx.muczq;
-            m_dAxisRadius = mtwmx.mucyh / 2;
+            m_dAxisRadius = mtwmx.m_dGridDiameterMax / 2;
 
             double minAmplitude = 0;
             double maxAmplitude = 0;
@@ -1277,17 +1277,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             }
 
             PointFloat[] ptsBorder = null;
-            var colorAct = m_fill.mtsnw;
+            var colorAct = m_fill.m_color;
             // While the pointer interacts with the sector, the fill color is replaced. Blink takes
             // the owner's shared color and advances mtuqz on every rebuild. Simple uses a fixed
             // default color.
-            if (mtwlw != InteractionState.Idle)
+            if (m_interactionState != InteractionState.Idle)
             {
                 switch (m_mouseHighlight)
                 {
                     case Highlight.Blink:
-                        mtqcj.mtuqz++;
-                        colorAct = mtqcj.mtuqh;
+                        m_chart.mtuqz++;
+                        colorAct = m_chart.mtuqh;
                         break;
                     case Highlight.Simple:
                         colorAct = jjkrh.mttis(DefaultColors.mtujj);
@@ -1314,13 +1314,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 if (m_bClipInsideGraph && rad2 != m_dOuterRadius)
                 {
                     RectangleRD r = new RectangleRD();
-                    mtqcj.m_rd.mudxx(m_pointCenter, begin, end, rotateBeginBorder, rotateEndBorder, m_dOuterRadius, colorAct, colorAct, (m_dOuterRadius - m_dInnerRadius), ref ptsBorder, ref r, ref muatb);
+                    m_chart.m_rd.mudxx(m_pointCenter, begin, end, rotateBeginBorder, rotateEndBorder, m_dOuterRadius, colorAct, colorAct, (m_dOuterRadius - m_dInnerRadius), ref ptsBorder, ref r, ref muatb);
                     PointFloat[] ptsOver = null;
-                    mtqcj.m_rd.mudxx(m_pointCenter, begin, end, rotateBeginBorder, rotateEndBorder, rad2, colorAct, colorAct, (radDiff), ref ptsOver, ref muasy, ref muatb);
+                    m_chart.m_rd.mudxx(m_pointCenter, begin, end, rotateBeginBorder, rotateEndBorder, rad2, colorAct, colorAct, (radDiff), ref ptsOver, ref muasy, ref muatb);
                 }
                 else
                 {
-                    mtqcj.m_rd.mudxx(m_pointCenter, begin, end, rotateBeginBorder, rotateEndBorder, rad2, colorAct, colorAct, (radDiff), ref ptsBorder, ref muasy, ref muatb);
+                    m_chart.m_rd.mudxx(m_pointCenter, begin, end, rotateBeginBorder, rotateEndBorder, rad2, colorAct, colorAct, (radDiff), ref ptsBorder, ref muasy, ref muatb);
                 }
             }
 
@@ -1330,8 +1330,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 {
                     if (!mtwmx.m_bAmplitudeReversed || m_dMinAmplitude <= minAmplitude)
                     {
-                        muatc = mtqcj.m_rd.mudwd(ptsBorder, false, (float)width, jjkrh.mttmf(m_lineStyleBorder.m_enumPattern),
-                            m_lineStyleBorder.m_iPatternScale, (jjkmx)this.m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.mtsnw.mtssf(), m_lineStyleBorder.mtwja, true, false, true);
+                        muatc = m_chart.m_rd.MakeLineDrawData(ptsBorder, false, (float)width, jjkrh.mttmf(m_lineStyleBorder.m_enumPattern),
+                            m_lineStyleBorder.m_iPatternScale, (LineAntialias)this.m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.mtssf(), m_lineStyleBorder.mtwja, true, false, true);
                     }
                     else
                     {
@@ -1352,7 +1352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             // about (+35, −35) from the centre after the int casts truncate. Y is subtracted
             // because screen Y grows downward.
             double angleText = (begin + (end - begin) / 2) % (Math.PI * 2);
-            RectangleRD titleSize = mtqcj.mtuvd(m_title.m_strTitleText, m_title.mtsaa);
+            RectangleRD titleSize = m_chart.mtuvd(m_title.m_strTitleText, m_title.m_font);
             float pointTitleX = m_pointCenter.X + (int)(m_dOuterRadius * m_title.m_iRadialOffsetPercentage / 100.0 * Math.Cos(angleText)); // pointTitle: radial location of title along the sector midline
             float pointTitleY = m_pointCenter.Y - (int)(m_dOuterRadius * m_title.m_iRadialOffsetPercentage / 100.0 * Math.Sin(angleText));
             if (angleText < 0) angleText += 2 * Math.PI;

@@ -71,9 +71,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// <summary>
         /// Used to check whether all relevant axes exist before rendering is invoked.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool bAxisCheckOK = base.anglb(owner);
+            bool bAxisCheckOK = base.SetSubNodeOwners(owner);
 
             // Lazily binds the axis from the owner view when no axis reference exists yet. An
             // index of -1 means the series is deliberately unassigned.

@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal global::ElvaRo.RenderingEngine.DrawData mtypq;
         
         [NonSerialized]
-        internal jjkuu mtzpf;
+        internal jjkuu m_barRenderingData;
         
         [NonSerialized]
         private List<RectangleRD> m_listHitRects = new List<ElvaRo.RenderingDefinitions.RectangleRD>();
@@ -144,8 +144,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public BarSeries(Views.ViewXY.ViewXY ownerView, AxisX axisX, AxisY axisY)
             : base(ownerView)
         {
-            mtwmw = axisY;
-            mtwmv = axisX;
+            m_axisY = axisY;
+            m_axisX = axisX;
      
             muans(ownerView);
 
@@ -154,10 +154,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override void muegk(ChartNode node)
         {
-            if (m_bIsDisposedByOwner && null != mtucu)
-                if (null != mtucu.Chart)
-                    if (null != mtucu.Chart.m_viewXY.m_listBarSeries)
-                        mtucu.Chart.m_viewXY.m_listBarSeries.Remove((BarSeries)node);
+            if (m_bIsDisposedByOwner && null != m_owner)
+                if (null != m_owner.Chart)
+                    if (null != m_owner.Chart.m_viewXY.m_listBarSeries)
+                        m_owner.Chart.m_viewXY.m_listBarSeries.Remove((BarSeries)node);
         }
         
         /// <summary>
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             base.Construct();
 
-            mtzpf = new jjkuu(this);
+            m_barRenderingData = new jjkuu(this);
 
             m_colorBorderUI = jjkrh.mttmc(mtwny);
             SetCurrentValue(BarSeries.BorderColorProperty, m_colorBorderUI);
@@ -187,8 +187,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_fill.Dispose();
             
             m_fill = new Fill(this);
-            ChartTools.mtufq(ref m_fill.mtsnw, jjkrh.mttis(DefaultColors.mtukn), ref m_fill.m_colorUI);
-            ChartTools.mtufq(ref m_fill.mtuot, jjkrh.mttis(DefaultColors.mtukn), ref m_fill.m_colorGradientUI);
+            ChartTools.SetColorRD(ref m_fill.m_color, jjkrh.mttis(DefaultColors.mtukn), ref m_fill.m_colorUI);
+            ChartTools.SetColorRD(ref m_fill.m_colorGradient, jjkrh.mttis(DefaultColors.mtukn), ref m_fill.m_colorGradientUI);
             m_fill.SetCurrentValue(Fill.ColorProperty, m_fill.m_colorUI);
             m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);
             SetCurrentValue(FillProperty, m_fill);
@@ -234,8 +234,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (null != mtzpe)
                     global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzpe);
 
-                if (null != mtzpf)
-                    mtzpf.Dispose();
+                if (null != m_barRenderingData)
+                    m_barRenderingData.Dispose();
 
                 if (null != m_shadow)
                     m_shadow.Dispose();
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             m_aValues = null;
 
-            mtzpf = null;
+            m_barRenderingData = null;
             m_shadow = null;
             m_title = null;
             m_fill = null;
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            mtzpf = new jjkuu(this);
+            m_barRenderingData = new jjkuu(this);
             m_listHitRects = new List<RectangleRD>();
 
             m_bValuesCreatedByDesignerRandomizer = false;
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override ColorRD GetTitleTextColor()
         {
-            return m_title.mtsnw;
+            return m_title.m_color;
         }
 
         internal override SeriesTitle GetTitle()
@@ -304,21 +304,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// of them. Otherwise each existing child is re-attached, and the method reports whether
         /// any of the calls returned true.
         /// </summary>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool changed = base.anglb(owner);
+            bool changed = base.SetSubNodeOwners(owner);
             if (null == m_shadow)
                 Construct();
             else
             {
                 if (null != m_shadow)
-                    changed |= m_shadow.anglb(this);
+                    changed |= m_shadow.SetSubNodeOwners(this);
                 if (null != m_fill)
-                    changed |= m_fill.anglb(this);
+                    changed |= m_fill.SetSubNodeOwners(this);
                 if (null != m_labelStyle)
-                    changed |= m_labelStyle.anglb(this);
+                    changed |= m_labelStyle.SetSubNodeOwners(this);
                 if (null != m_title)
-                    changed |= m_title.anglb(this);
+                    changed |= m_title.SetSubNodeOwners(this);
             }
 
             return changed;
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_fill = fill;
             
             if (null != m_fill)
-                m_fill.anglb(this);
+                m_fill.SetSubNodeOwners(this);
             else
                 CreateFill();
         }
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_labelStyle = labelStyle;
             
             if (null != m_labelStyle)
-                m_labelStyle.anglb(this);
+                m_labelStyle.SetSubNodeOwners(this);
             else
                 CreateLabelStyle();
         }
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_shadow = shadow;
            
             if (null != m_shadow)
-                m_shadow.anglb(this);
+                m_shadow.SetSubNodeOwners(this);
             else
                 CreateShadow();
         }
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 m_aValues = new BarSeriesValue[0];
             }
-            angla(this, this, 32u, "");
+            ChildPropertyChanged(this, this, 32u, "");
         }
 
         /// <summary>
@@ -442,8 +442,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (null != m_title)
                 m_title.FreeDrawData();
-            if (null != mtzpf)
-                mtzpf.mtsre();
+            if (null != m_barRenderingData)
+                m_barRenderingData.mtsre();
             if (null != m_listHitRects)
                 m_listHitRects.Clear();
             
@@ -472,10 +472,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal void mtzpn(RectangleRD clipRect)
         {
-            if (null == mtzpf || null == mtzpf.mtwys)
+            if (null == m_barRenderingData || null == m_barRenderingData.mtwys)
                 return;
 
-            foreach (RectangleRD rr in mtzpf.mtwys)
+            foreach (RectangleRD rr in m_barRenderingData.mtwys)
             {
                 if (0 < clipRect.Width)
                     rr.mtsnm(clipRect);
@@ -531,14 +531,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // returned valueIndex is a data index and not a rectangle index. The first rectangle
             // that contains the point wins.
             int i = 0;
-            if (null != mtzpf)
-                for (int j = 0; j < mtzpf.mtwys.Count; ++j)
+            if (null != m_barRenderingData)
+                for (int j = 0; j < m_barRenderingData.mtwys.Count; ++j)
                 {
-                    RectangleRD rr = mtzpf.mtwys[j];
+                    RectangleRD rr = m_barRenderingData.mtwys[j];
 
                     if (x >= rr.X && x <= rr.Right && y >= rr.Y && y <= rr.Bottom)
                     {
-                        valueIndex = mtzpf.mtwyv[j];
+                        valueIndex = m_barRenderingData.mtwyv[j];
                         return true;
                     }
                     ++i;
@@ -552,11 +552,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
          public RectangleXY[] GetBarRectangles()
          {
             // Coordinates are truncated to int. The method returns null when mtzpf does not exist.
-            if (null != mtzpf)
+            if (null != m_barRenderingData)
             {
-                RectangleXY[] temp = new RectangleXY[mtzpf.mtwys.Count];
+                RectangleXY[] temp = new RectangleXY[m_barRenderingData.mtwys.Count];
                 for (int i = 0; i < temp.Length; ++i)
-                    temp[i] = new RectangleXY((int)mtzpf.mtwys[i].X, (int)mtzpf.mtwys[i].Y, (int)mtzpf.mtwys[i].Width, (int)mtzpf.mtwys[i].Height);
+                    temp[i] = new RectangleXY((int)m_barRenderingData.mtwys[i].X, (int)m_barRenderingData.mtwys[i].Y, (int)m_barRenderingData.mtwys[i].Width, (int)m_barRenderingData.mtwys[i].Height);
                 
                 return temp;
             }
@@ -570,12 +570,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // The number of entries removed is capped at the list's Count. Each removed entry is
             // disposed before RemoveRange takes it out of the list.
-            if (mtzpf.mtwyu.Count < count)
-                rangeToRemove = mtzpf.mtwyu.Count;
+            if (m_barRenderingData.m_fills.Count < count)
+                rangeToRemove = m_barRenderingData.m_fills.Count;
             int addx = startIndex;
             for (int i = 0; i < rangeToRemove; ++i)
-                mtzpf.mtwyu[addx++].Dispose();
-            mtzpf.mtwyu.RemoveRange(startIndex, rangeToRemove);
+                m_barRenderingData.m_fills[addx++].Dispose();
+            m_barRenderingData.m_fills.RemoveRange(startIndex, rangeToRemove);
         }
 
         #endregion
@@ -620,8 +620,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             return false;
                         }
                         BarSeriesValue sv = new BarSeriesValue();
-                        sv.Location = muaoc(parsed[0]);
-                        sv.Value = muaoc(parsed[1]);
+                        sv.Location = ParseCsvDouble(parsed[0]);
+                        sv.Value = ParseCsvDouble(parsed[1]);
                         sv.Text = parsed[2];
                         sv.amzis = RectangleRD.Empty;
                         // A freshly loaded value starts with an empty amzis and amzit set to -1.
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (invalidateChart)
             {
-                angla(this, this, 32u, "");
+                ChildPropertyChanged(this, this, 32u, "");
             }
 
             return fOk;
@@ -962,7 +962,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (invalidateChart)
             {
-                angla(this, this, 32u, "");
+                ChildPropertyChanged(this, this, 32u, "");
             }
 
             // The returned index is read after the lock has been released.
@@ -1001,7 +1001,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (invalidateChart)
             {
-                angla(this, this, 32u, "");
+                ChildPropertyChanged(this, this, 32u, "");
             }
 
             return fOk;
@@ -1020,7 +1020,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override ColorRD GetDataCursorLabelColor()
         {
-            return m_fill.mtsnw;
+            return m_fill.m_color;
         }
 
         #endregion
@@ -1035,21 +1035,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             nearestPoint = new PointFloat(float.NaN, float.NaN);
             distance = float.MaxValue;
             int count = m_aValues.Length;
-            int locx = mtwmv.muddq(position.X);
+            int locx = m_axisX.muddq(position.X);
             PointDouble2D retval = new PointDouble2D(double.NaN, double.NaN);
             // The method returns NaN for both coordinates when tracking is disabled, the series is
             // hidden, there is no data, or the cursor X maps to a negative location.
             if (!m_bEnableCursorTracking || !m_bVisible || null == m_aValues || count < 1 || locx < 0)
                 return retval;
 
-            global::tasqq ds = mtwmv.mudej((int)position.X, 0, locx, true);
+            global::tasqq ds = m_axisX.mudej((int)position.X, 0, locx, true);
 
             if (ds == null)
             {
                 return retval;
             }
 
-            RectangleRD yRectRD = ds.mtwyo;
+            RectangleRD yRectRD = ds.DrawRectangle;
 
             // With stack limiting on, vertical bars are clamped to the Y axis segment so that
             // their ends are measured inside that segment only.
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 float yT;
                 float yB;
-                mtwmw.GetGraphSegmentTopAndHeight(out yT, out yB);
+                m_axisY.GetGraphSegmentTopAndHeight(out yT, out yB);
 
                 yRectRD.Y = yT;
                 yRectRD.Height = yB;
@@ -1068,20 +1068,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             PointFloat yPointUIXY = new PointFloat(float.NaN, float.NaN);
 
             double xReal;
-            mtwmv.muddw((int)position.X, out xReal, false);
+            m_axisX.muddw((int)position.X, out xReal, false);
             double yReal;
-            mtwmw.muddw(position.Y, out yReal);
+            m_axisY.muddw(position.Y, out yReal);
 
-            bool barsAreHorizontal = (mtucu as Views.ViewXY.ViewXY).m_barViewOptions.m_orientation == BarsOrientation.Horizontal;
+            bool barsAreHorizontal = (m_owner as Views.ViewXY.ViewXY).m_barViewOptions.m_orientation == BarsOrientation.Horizontal;
 
             double selectedValue = double.NaN;
             float currentSmallestSquaredDistance = float.MaxValue;
             int yBarRectIdx = -1;
             // Only bars whose cross-axis span contains the cursor are considered. Among those, the
             // bar end nearest to the cursor in pixels wins, comparing squared distances.
-            for (int i = 0; i < mtzpf.mtwys.Count; ++i)
+            for (int i = 0; i < m_barRenderingData.mtwys.Count; ++i)
             {
-                RectangleRD barRect = mtzpf.mtwys[i];
+                RectangleRD barRect = m_barRenderingData.mtwys[i];
 
                 if (barsAreHorizontal)
                 {
@@ -1108,11 +1108,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             // The reported value snaps to the base level or to the bar's value,
                             // whichever is closer to the cursor's real coordinate. For example,
                             // with base level 0, bar value 10 and cursor value 3, the result is 0.
-                            if (Math.Abs(xReal - m_dBaseLevel) < Math.Abs(xReal - mtzpf.mtwyt[i]))
+                            if (Math.Abs(xReal - m_dBaseLevel) < Math.Abs(xReal - m_barRenderingData.m_values[i]))
                                 selectedValue = m_dBaseLevel;
                             else
-                                selectedValue = mtzpf.mtwyt[i];
-                            yPointUIXY.X = mtwmv.mtyav(selectedValue, false);
+                                selectedValue = m_barRenderingData.m_values[i];
+                            yPointUIXY.X = m_axisX.mtyav(selectedValue, false);
                         }
                     }
                 }
@@ -1147,11 +1147,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         if (replace)
                         {
                             yBarRectIdx = i;
-                            if (Math.Abs(yReal - m_dBaseLevel) < Math.Abs(yReal - mtzpf.mtwyt[i]))
+                            if (Math.Abs(yReal - m_dBaseLevel) < Math.Abs(yReal - m_barRenderingData.m_values[i]))
                                 selectedValue = m_dBaseLevel;
                             else
-                                selectedValue = mtzpf.mtwyt[i];
-                            yPointUIXY.Y = mtwmw.mtyav(selectedValue);
+                                selectedValue = m_barRenderingData.m_values[i];
+                            yPointUIXY.Y = m_axisY.mtyav(selectedValue);
                         }
                     }
                 }
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     retval.m_X = selectedValue;
                     yPointUIXY.Y = position.Y;
                     double yV;
-                    mtwmw.muddw(yPointUIXY.Y, out yV);
+                    m_axisY.muddw(yPointUIXY.Y, out yV);
                     retval.m_Y = yV;
                 }
                 else
@@ -1300,7 +1300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         public static readonly DependencyProperty CursorTrackEnabledProperty =
         ChartNode.RegisterDependencyProperty<bool, BarSeries>("CursorTrackEnabled",
-            true, new PropertyChangedCallback(UserInteractiveObject.mtwmr), null, null);
+            true, new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged), null, null);
 
         [System.ComponentModel.Description("Gets or sets if cursor tracking is enabled. This is a dependency property.")]
         public bool CursorTrackEnabled
@@ -1320,7 +1320,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
 
             barseries.SetTitle(yNewValue);
-            barseries.mtvhe(0u, null);
+            barseries.InvalidateChart(0u, null);
         }
 
         internal static void mtxhx(DependencyObject d,
@@ -1332,7 +1332,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
 
             barseries.SetFill(yNewValue);
-            barseries.mtvhe(96u, null);
+            barseries.InvalidateChart(96u, null);
         }
 
         internal static void mtzpq(DependencyObject d,
@@ -1344,7 +1344,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
 
             barseries.SetLabelStyle(yNewValue);
-            barseries.mtvhe(0u, null);
+            barseries.InvalidateChart(0u, null);
         }
 
         internal static void mtwoq(DependencyObject d,
@@ -1358,7 +1358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
 
             barseries.m_dBorderWidth = yNewValue;
-            barseries.mtvhe(96u, null);
+            barseries.InvalidateChart(96u, null);
         }
 
         internal static void mtwos(DependencyObject d,
@@ -1370,7 +1370,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
 
             barseries.SetBorderColor(yNewValue);
-            barseries.mtvhe(96u, null);
+            barseries.InvalidateChart(96u, null);
         }
 
         internal static void mtxhy(DependencyObject d,
@@ -1382,7 +1382,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
 
             barseries.SetShadow(yNewValue);
-            barseries.mtvhe(0u, null);
+            barseries.InvalidateChart(0u, null);
         }
 
         internal static void mtyqz(DependencyObject d,
@@ -1406,7 +1406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Any explicit assignment of Values clears the flag that marks the values as created
             // by the designer randomizer.
             barseries.m_bValuesCreatedByDesignerRandomizer = false;
-            barseries.mtvhe(32u, null);
+            barseries.InvalidateChart(32u, null);
         }
 
         internal static void mtzpr(DependencyObject d,
@@ -1418,7 +1418,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
 
             barseries.m_iBarThickness = yNewValue;
-            barseries.mtvhe(32u, null);
+            barseries.InvalidateChart(32u, null);
         }
 
         internal static void mtzps(DependencyObject d,
@@ -1430,7 +1430,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
 
             barseries.m_dBaseLevel = yNewValue;
-            barseries.mtvhe(32u, null);
+            barseries.InvalidateChart(32u, null);
         }
 
         /// <summary>

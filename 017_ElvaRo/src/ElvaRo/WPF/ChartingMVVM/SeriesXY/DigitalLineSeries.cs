@@ -40,11 +40,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal double m_dDigitalLow;
         internal double m_dDigitalHigh = 5.0;
         [NonSerialized]
-        internal Int64 muagt;
+        internal Int64 m_lActualBitCount;
         [NonSerialized]
-        internal PIDV_DigitalLineSeriesDrawType[] muagu;
+        internal PIDV_DigitalLineSeriesDrawType[] m_aRectTypes;
         [NonSerialized]
-        internal ColorRD mtzyb = ColorRD.FromArgb(128, ColorRD.White);
+        internal ColorRD m_colorSimpleHighlight = ColorRD.FromArgb(128, ColorRD.White);
         [NonSerialized]
         double m_dLastTransitionX = double.NaN;
         [NonSerialized]
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [NonSerialized]
         bool m_bTransitionPending;
         [NonSerialized]
-        PIDV_DigitalLineSeriesDrawType m_currentDrawType = PIDV_DigitalLineSeriesDrawType.mtsle;
+        PIDV_DigitalLineSeriesDrawType m_currentDrawType = PIDV_DigitalLineSeriesDrawType.LowHigh;
         [NonSerialized]
         double m_dLastSampleX = double.NaN;
         [NonSerialized]
@@ -97,9 +97,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // Only a series that is being disposed and is still attached to a chart removes itself
             // from the view's digital series list.
-            if (m_bIsDisposedByOwner == false || mtucu == null || mtucu.Chart == null || mtucu.Chart.m_viewXY.m_listDigitalLineSeries == null)
+            if (m_bIsDisposedByOwner == false || m_owner == null || m_owner.Chart == null || m_owner.Chart.m_viewXY.m_listDigitalLineSeries == null)
                 return;
-            mtucu.Chart.m_viewXY.m_listDigitalLineSeries.Remove((DigitalLineSeries)node);
+            m_owner.Chart.m_viewXY.m_listDigitalLineSeries.Remove((DigitalLineSeries)node);
         }
 
         /// <summary>
@@ -127,19 +127,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         void ResetDrawIndices()
         {
             // mtzqt 0 marks the series as not drawable until a draw pass fills the list.
-            mtzqt = 0; //not drawable
-            mtzqs = -1;
-            mtzqo = 0;
-            mtzrb = -1;
+            m_iBinCountToRender = 0; //not drawable
+            m_iBinIndexActive = -1;
+            m_iBinStartIndexForAllData = 0;
+            m_iPointsPerPixel = -1;
         }
 
         void ResetDigitalState()
         {
             ResetDrawIndices();
-            muagt = 0;
+            m_lActualBitCount = 0;
             m_dLastTransitionX = double.NaN;
             m_dRunStartX = double.NaN;
-            m_currentDrawType = PIDV_DigitalLineSeriesDrawType.mtsle;
+            m_currentDrawType = PIDV_DigitalLineSeriesDrawType.LowHigh;
             m_dLastSampleX = double.NaN;
             m_iCachedEndDataArrayIndex = -1;
             m_iCachedEndIndexInBuffer = -1;
@@ -148,8 +148,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // The wrap flag and the newest slot are cleared again here so that a reset always
             // starts an empty, non-wrapping draw list.
-            mtzqr = false;
-            mtzqs = -1;
+            m_bBinDataWrapped = false;
+            m_iBinIndexActive = -1;
             m_dCachedStep = double.NaN;
             m_dLastDrawnX = double.MinValue;
         }
@@ -167,11 +167,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // The stored bit count is always a whole number of words, 32 per uint, taken from the
             // total word count that mtzst returns.
             int dataArrayCount = mtzst(data, invalidateChart);
-            muagt = dataArrayCount * 32L;
+            m_lActualBitCount = dataArrayCount * 32L;
 
-            mueii();// Update dependency property
+            UpdatePointCountBindableProperty();// Update dependency property
 
-            return muagt;
+            return m_lActualBitCount;
         }
 
         /// <summary>
@@ -194,10 +194,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             get
             {
                 // Try to use the cached information first.
-                int dataArrayIndex = mtzpw;
+                int dataArrayIndex = m_iStartBlockIndexForAllData;
                 // The lookup starts from the first data array. Its preceding bit count seeds
                 // TryGetBit, which then walks forward.
-                Int64 curTotalBits = mtzro[dataArrayIndex] * 32L;
+                Int64 curTotalBits = m_aSampleIndex[dataArrayIndex] * 32L;
                 bool bitValAtIndex;
                 if (TryGetBit(index, ref dataArrayIndex, ref curTotalBits, out bitValAtIndex))
                     return (bitValAtIndex);
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Clear of digital line series
             ResetDigitalState();
 
-            mueii();// Update dependency property
+            UpdatePointCountBindableProperty();// Update dependency property
         }
 
         #endregion
@@ -241,10 +241,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (m_bIsDisposedByOwner == true)
                 throw new ObjectDisposedException(StringTable.mudtt(57042), StringTable.mudtt(49444));
 
-            lock (muano)
+            lock (m_lockDataPoints)
             {
-                if (mtzrd == true)
-                    throw new Exception(StringTable.mudtt(49439) + mtzry);
+                if (m_bModifyingDataPoints == true)
+                    throw new Exception(StringTable.mudtt(49439) + m_strUsingDataPointLastUpdate);
                 int dataArrayIndex;
                 int indexInDataArray;
                 // The seek starts at the bit nearest seekStartX. A negative index means nothing to
@@ -285,8 +285,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>true on success</returns>
         internal bool mtzsj(out double trigPosX, Int64 startIndex, int startBufIndex, double trigLevelY, double leftX, double rightX, TriggeringEdge edge)
         {
-            Int64 totalBitsIfBufIndex = mtzro[startBufIndex] * 32L;
-            for (Int64 i = startIndex + 1; i < muagt; i++)
+            Int64 totalBitsIfBufIndex = m_aSampleIndex[startBufIndex] * 32L;
+            for (Int64 i = startIndex + 1; i < m_lActualBitCount; i++)
             {
                 double xPos = GetSeriesXFromIndex(i);
                 if (xPos < leftX)
@@ -339,14 +339,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             mtzsw(xValue, compactMemory);
         }
 
-        internal override void mueii()
+        internal override void UpdatePointCountBindableProperty()
         {
-            SetValue(BitCountProperty, muagt);
+            SetValue(BitCountProperty, m_lActualBitCount);
         }
 
         internal override void mueij()
         {
-            SetCurrentValue(DigitsProperty, mtzsp);
+            SetCurrentValue(DigitsProperty, m_aaSamples);
         }
 
         internal override void mueik()
@@ -362,24 +362,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal override double ComputeRenderStartX(double startX, double walkX, float walkXPixels)
         {
-            int startPointIndex = SeriesBaseXY.muaof(this, startX, mtrbu);
-            int walkPointIndex = SeriesBaseXY.muaof(this, walkX, mtrbu);
+            int startPointIndex = SeriesBaseXY.GetNearestIndex(this, startX, m_iActualPointCount);
+            int walkPointIndex = SeriesBaseXY.GetNearestIndex(this, walkX, m_iActualPointCount);
 
             PointDouble2D startp, walkp;
             this.TryGetPoint(startPointIndex, out startp);
             this.TryGetPoint(walkPointIndex, out walkp);
 
-            float dpixels = mtwmv.mtyav(walkp.m_X, false);
-            float startPixels = mtwmv.mtyav(startp.m_X, false);
+            float dpixels = m_axisX.mtyav(walkp.m_X, false);
+            float startPixels = m_axisX.mtyav(startp.m_X, false);
             double indexStep = (walkPointIndex - startPointIndex) / (dpixels - startPixels);
             if (indexStep < 0)
                 indexStep = -indexStep;
             int newCompareindex = (int)indexStep;
             if (newCompareindex < 1)
                 newCompareindex = 1;
-            if (newCompareindex != mtzrb)
+            if (newCompareindex != m_iPointsPerPixel)
             {
-                mtzrb = newCompareindex;
+                m_iPointsPerPixel = newCompareindex;
             }
 
             return indexStep;
@@ -391,13 +391,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override double muejh(int dataArrayIndex)
         {
-            Int64 totalBits = mtzro[dataArrayIndex] * 32L;
+            Int64 totalBits = m_aSampleIndex[dataArrayIndex] * 32L;
             if (totalBits < 0)
                 return double.MaxValue;
 
             // X of the array's last bit. For example, with 2 preceding words, 3 words in the array
             // and frequency 1, it is the first timestamp plus 159.
-            return (m_dFirstSampleTimeStamp + (totalBits + mtzsp[dataArrayIndex].Length * 32L - 1) / m_dSamplingFrequency);
+            return (m_dFirstSampleTimeStamp + (totalBits + m_aaSamples[dataArrayIndex].Length * 32L - 1) / m_dSamplingFrequency);
         }
 
         /// <summary>
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>number of values on the buffer</returns>
         internal override int mueji()
         {
-            return mtzsp[mtzpw].Length;
+            return m_aaSamples[m_iStartBlockIndexForAllData].Length;
         }
 
         /// <summary>
@@ -417,9 +417,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal Int64 GetBlockLength(int bufIndex)
         {
-            if (mtzsp[bufIndex] == null)
+            if (m_aaSamples[bufIndex] == null)
                 return 0;
-            return mtzsp[bufIndex].Length * 32L;
+            return m_aaSamples[bufIndex].Length * 32L;
         }
 
         /// <summary>
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             base.muejn(i);
             Int64 precededBits = i * 32L;
-            muagt -= precededBits;
+            m_lActualBitCount -= precededBits;
             m_dFirstSampleTimeStamp += precededBits / m_dSamplingFrequency;
             m_iCachedEndDataArrayIndex = -1;
             m_iCachedEndIndexInBuffer = -1;
@@ -441,14 +441,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal override double GetBlockY(int arrayIndex, int sampleIndex)
         {
-            return mtzsp[arrayIndex][sampleIndex];
+            return m_aaSamples[arrayIndex][sampleIndex];
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal PointDouble2D GetBlockPoint(int arrayIndex, int sampleIndex, Int64 globalBitIndex)
         {
             // Only the global bit index modulo 32 selects the bit inside the addressed word. The
             // long shift keeps bit 31 from becoming a sign bit.
-            bool bitVal = (mtzsp[arrayIndex][sampleIndex] & (1L << (int)(globalBitIndex % 32))) != 0;
+            bool bitVal = (m_aaSamples[arrayIndex][sampleIndex] & (1L << (int)(globalBitIndex % 32))) != 0;
             return new PointDouble2D(GetSeriesXFromIndex(globalBitIndex), bitVal ? m_dDigitalHigh : m_dDigitalLow);
         }
 
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal override void CreateBlockStorage()
         {
             base.CreateBlockStorage();
-            mtzsp = new uint[mtzpv][];
+            m_aaSamples = new uint[m_iBlockCapacity][];
         }
 
         internal override double mueio()
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override double mueip()
         {
-            return GetSeriesDataPointFromIndex(muagt - 1).m_X;
+            return GetSeriesDataPointFromIndex(m_lActualBitCount - 1).m_X;
         }
 
         internal override double GetSeriesXFromIndex(int index)
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (xValue <= m_dFirstSampleTimeStamp)
                 return 0;
 
-            Int64 totalBits = mtzro[dataArrayIndex] * 32L;
+            Int64 totalBits = m_aSampleIndex[dataArrayIndex] * 32L;
             double dataArrayFirstX = GetSeriesXFromIndex(totalBits);
 
             if (xValue < dataArrayFirstX)
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return 0;
             }
 
-            uint[] tmpData = mtzsp[dataArrayIndex];
+            uint[] tmpData = m_aaSamples[dataArrayIndex];
 
             Int64 arrayLastIndex = totalBits + (tmpData.Length * 32L) - 1;
             double arrayLastX = GetSeriesXFromIndex(arrayLastIndex);
@@ -530,25 +530,25 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             bufferIndex = 0;
             // xValue before 1st sample
-            if (xValue <= m_dFirstSampleTimeStamp || muagt < 1)
+            if (xValue <= m_dFirstSampleTimeStamp || m_lActualBitCount < 1)
             {
-                dataIndex = mtzpw;
+                dataIndex = m_iStartBlockIndexForAllData;
                 return 0;
             }
 
             // muahk(muagt) is the X one sample past the last bit, so any X up to it is searched
             // normally.
-            double fullAreaXMaxValue = GetSeriesXFromIndex(muagt);
+            double fullAreaXMaxValue = GetSeriesXFromIndex(m_lActualBitCount);
             // xValue after last data sample
             if (fullAreaXMaxValue < xValue)
             {
-                dataIndex = mtzsc();
-                bufferIndex = mtzsp[dataIndex].Length - 1;
-                return (muagt - 1);
+                dataIndex = GetLastAddedBlockIndex();
+                bufferIndex = m_aaSamples[dataIndex].Length - 1;
+                return (m_lActualBitCount - 1);
             }
 
-            int Left = mtzpw;
-            int Right = mtzsc();
+            int Left = m_iStartBlockIndexForAllData;
+            int Right = GetLastAddedBlockIndex();
 
             while (Left != Right)
             {
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // range.
                 int midIndex = (int)Math.Ceiling((Left + Right) / 2.0);
 
-                double minX = m_dFirstSampleTimeStamp + ((double)mtzro[midIndex] * 32) / m_dSamplingFrequency;
+                double minX = m_dFirstSampleTimeStamp + ((double)m_aSampleIndex[midIndex] * 32) / m_dSamplingFrequency;
 
                 if (xValue < minX)
                 {
@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         int IDataReader.getPointCount()
         {
-            return mtrbu;
+            return m_iActualPointCount;
         }
 
         internal override float uwnvn(float totalXPixels, double totalXRangeAbs, float finalXStepPixels)
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             if (m_bIsDisposedByOwner == true)
                 throw new ObjectDisposedException(StringTable.mudtt(49596), StringTable.mudtt(49550));
-            if (muagt < 1)
+            if (m_lActualBitCount < 1)
             {
                 yMin = double.NaN; yMax = double.NaN;
                 return false;
@@ -654,7 +654,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             int maxBufferIndex;
             Int64 maxSampleIndex = FindBlockForX(xRangeMax, out maxDataIndex, out maxBufferIndex);
             curDataIndex = dataIndex;
-            curTotalBits = mtzro[curDataIndex] * 32;
+            curTotalBits = m_aSampleIndex[curDataIndex] * 32;
 
             // The scan stops as soon as both levels are seen, so mixed data costs only a few
             // samples. With only one level found, yMin and yMax both equal that level. The method
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         private bool TryGetBit(Int64 index, ref int dataArrayIndex, ref Int64 totalBitsPreceding, out bool result)
         {
             result = false;
-            if (muagt <= index)
+            if (m_lActualBitCount <= index)
                 return false;
 
             int i = dataArrayIndex;
@@ -707,7 +707,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // from the global index. This only matches when totalBitsPreceding is a
                     // multiple of 32, which holds while every array length is counted in whole
                     // words.
-                    uint curData = mtzsp[i][(index - totalBitsPreceding) / 32];
+                    uint curData = m_aaSamples[i][(index - totalBitsPreceding) / 32];
 
                     int curBitIndex = (int)(index % 32);
                     result = (curData & (1 << curBitIndex)) != 0;
@@ -716,7 +716,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 totalBitsPreceding += length;
                 i += 1;
-                if (i >= mtzpv)
+                if (i >= m_iBlockCapacity)
                     i = 0;
 
                 length = GetBlockLength(i);
@@ -742,7 +742,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (searchBackwards == false)
             {
-                if (muagt <= globalBitIndex)
+                if (m_lActualBitCount <= globalBitIndex)
                     return false;
 
                 // globalDataIndex is the global word index. For example, bit 70 is in word 2.
@@ -757,13 +757,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         point = GetBlockPoint(tempIndex, globalDataIndex - globalSampleIndex, globalBitIndex);
                         if (clampYtoAxis)
                         {
-                            if (point.m_Y < mtwmw.m_dMinimum)
+                            if (point.m_Y < m_axisY.m_dMinimum)
                             {
-                                point.m_Y = mtwmw.m_dMinimum;
+                                point.m_Y = m_axisY.m_dMinimum;
                             }
-                            else if (mtwmw.m_dMaximum < point.m_Y)
+                            else if (m_axisY.m_dMaximum < point.m_Y)
                             {
-                                point.m_Y = mtwmw.m_dMaximum;
+                                point.m_Y = m_axisY.m_dMaximum;
                             }
                         }
                         return true;
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                     globalSampleIndex += (int)(len / 32);
                     tempIndex += 1;
-                    if (tempIndex >= mtzpv)
+                    if (tempIndex >= m_iBlockCapacity)
                         tempIndex = 0;
 
                     len = GetBlockLength(tempIndex);
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                if (muagt <= globalBitIndex)
+                if (m_lActualBitCount <= globalBitIndex)
                     return false;
 
                 int globalDataIndex = (int)(globalBitIndex / 32);
@@ -795,13 +795,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             point = GetBlockPoint(tempIndex, globalDataIndex - globalSampleIndex, globalBitIndex);
                             if (clampYtoAxis)
                             {
-                                if (point.m_Y < mtwmw.m_dMinimum)
+                                if (point.m_Y < m_axisY.m_dMinimum)
                                 {
-                                    point.m_Y = mtwmw.m_dMinimum;
+                                    point.m_Y = m_axisY.m_dMinimum;
                                 }
-                                else if (mtwmw.m_dMaximum < point.m_Y)
+                                else if (m_axisY.m_dMaximum < point.m_Y)
                                 {
-                                    point.m_Y = mtwmw.m_dMaximum;
+                                    point.m_Y = m_axisY.m_dMaximum;
                                 }
                             }
                             return true;
@@ -811,7 +811,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     globalSampleIndex -= (int)(len / 32);
                     tempIndex -= 1;
                     if (tempIndex < 0)
-                        tempIndex = mtzpx - 1;
+                        tempIndex = m_iNextBlockAddIndex - 1;
 
                     len = GetBlockLength(tempIndex);
                 }
@@ -829,18 +829,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal bool mtzse(Int64 index, out int bufferIndex, out int indexInBuffer)
         {
             bufferIndex = indexInBuffer = -1;
-            int dataArrayIndex = mtzpw;
-            int lastDataArrayIndex = (dataArrayIndex + mtzpy - 1) % mtzpv;
+            int dataArrayIndex = m_iStartBlockIndexForAllData;
+            int lastDataArrayIndex = (dataArrayIndex + mtzpy - 1) % m_iBlockCapacity;
             if (lastDataArrayIndex < dataArrayIndex)
             {
 
-                if (mtzro[0] * 32L <= index && index <= mtzro[lastDataArrayIndex] * 32L + GetBlockLength(lastDataArrayIndex) - 1)
+                if (m_aSampleIndex[0] * 32L <= index && index <= m_aSampleIndex[lastDataArrayIndex] * 32L + GetBlockLength(lastDataArrayIndex) - 1)
                 {
                     dataArrayIndex = 0;
                 }
-                else if (mtzro[dataArrayIndex] * 32L <= index && index <= mtzro[mtzpv - 1] * 32L + GetBlockLength(mtzpv - 1) - 1)
+                else if (m_aSampleIndex[dataArrayIndex] * 32L <= index && index <= m_aSampleIndex[m_iBlockCapacity - 1] * 32L + GetBlockLength(m_iBlockCapacity - 1) - 1)
                 {
-                    lastDataArrayIndex = mtzpv - 1;
+                    lastDataArrayIndex = m_iBlockCapacity - 1;
                 }
                 else
                 {
@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // The ceiling-based midpoint keeps the loop moving when Left and Right are
                 // adjacent and Left = midIndex is taken.
                 int midIndex = (int)Math.Ceiling((dataArrayIndex + lastDataArrayIndex) / 2.0);
-                if (index < mtzro[midIndex] * 32L)
+                if (index < m_aSampleIndex[midIndex] * 32L)
                     lastDataArrayIndex = midIndex - 1;
                 else
                     dataArrayIndex = midIndex;
@@ -862,11 +862,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // The word index inside the found array is clamped to its bounds. An index in a gap
             // between arrays maps to the nearest word.
-            indexInBuffer = (int)((index - mtzro[bufferIndex] * 32L) / 32);
+            indexInBuffer = (int)((index - m_aSampleIndex[bufferIndex] * 32L) / 32);
             // Correct the sample index, it can exceed the data array row index, when index is in between 
             // two data array rows.
-            if (mtzsp[bufferIndex].Length <= indexInBuffer)
-                indexInBuffer = mtzsp[bufferIndex].Length - 1;
+            if (m_aaSamples[bufferIndex].Length <= indexInBuffer)
+                indexInBuffer = m_aaSamples[bufferIndex].Length - 1;
             if (indexInBuffer < 0)
                 indexInBuffer = 0;
             return true;
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (globalBitIndex < 0)
             {
                 indexInBuffer = 0;
-                return mtzpw;
+                return m_iStartBlockIndexForAllData;
             }
 
             int result;
@@ -907,19 +907,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (mtzpy < 1)
                 return;
 
-            int middleX = (int)mtwmv.mtyav((isMinX + isMaxX) / 2d, false);
+            int middleX = (int)m_axisX.mtyav((isMinX + isMaxX) / 2d, false);
             Osa osa;
-            if (mtwmv.muddt() == false || mtwmv.muddr(middleX, segIndex, out osa) == false)
+            if (m_axisX.muddt() == false || m_axisX.muddr(middleX, segIndex, out osa) == false)
             {
-                osa = mtwmv.mudcy;
+                osa = m_axisX.m_activeAxisRange;
             }
 
-            int width = (int)osa.mtwyo.Width;
+            int width = (int)osa.DrawRectangle.Width;
             double[] yAxisXValues;
-            mtwmv.CoordsToValues(new int[] { (int)mtwmv.mudcy.mtwyo.Left, (int)mtwmv.mudcy.mtwyo.Right }, out yAxisXValues);
+            m_axisX.CoordsToValues(new int[] { (int)m_axisX.m_activeAxisRange.DrawRectangle.Left, (int)m_axisX.m_activeAxisRange.DrawRectangle.Right }, out yAxisXValues);
             // newStep is the X value covered by one pixel of the whole axis area, made positive.
             // ProcessSample uses it as the merge threshold.
-            double newStep = (yAxisXValues[1] - yAxisXValues[0]) / mtwmv.mudcy.mtwyo.Width;
+            double newStep = (yAxisXValues[1] - yAxisXValues[0]) / m_axisX.m_activeAxisRange.DrawRectangle.Width;
             if (newStep < 0)
                 newStep = -newStep;
             // The log10 of the step difference is below -6 when the step moved by less than 1e-6.
@@ -927,7 +927,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // drift forces a rebuild here. A NaN cached step is handled by the explicit IsNaN
             // test.
             double pixelStep = Math.Log10(Math.Abs(newStep - m_dCachedStep));
-            if ((mtzqp == null) || (m_iCachedWidth != width) || (double.IsNaN(m_dCachedStep)) || ((double.NegativeInfinity < pixelStep) && (pixelStep < -6)))
+            if ((m_aBinPoints == null) || (m_iCachedWidth != width) || (double.IsNaN(m_dCachedStep)) || ((double.NegativeInfinity < pixelStep) && (pixelStep < -6)))
             {
                 m_iCachedWidth = width;
                 mtzsg(width);
@@ -938,41 +938,41 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // muagu is kept parallel to mtzqp by index. It only grows, keeping earlier
                 // entries, so every index written through mtzqs stays in range.
-                int drawTypeCount = mtzqp.GetLength(0);
-                if (muagu == null)
-                    muagu = new PIDV_DigitalLineSeriesDrawType[drawTypeCount];
-                else if (muagu.Length < drawTypeCount)
+                int drawTypeCount = m_aBinPoints.GetLength(0);
+                if (m_aRectTypes == null)
+                    m_aRectTypes = new PIDV_DigitalLineSeriesDrawType[drawTypeCount];
+                else if (m_aRectTypes.Length < drawTypeCount)
                 {
                     PIDV_DigitalLineSeriesDrawType[] newDrawTypes = new PIDV_DigitalLineSeriesDrawType[drawTypeCount];
-                    Array.Copy(muagu, 0, newDrawTypes, 0, muagu.Length);
-                    muagu = newDrawTypes;
+                    Array.Copy(m_aRectTypes, 0, newDrawTypes, 0, m_aRectTypes.Length);
+                    m_aRectTypes = newDrawTypes;
                 }
             }
-            int cur0 = mtzqp.GetLength(0) - 1;
+            int cur0 = m_aBinPoints.GetLength(0) - 1;
 
             // curDrawable is the next free draw slot. Once it passes the last row, writing wraps
             // to row 0, and mtzqr records that the buffer now wraps.
-            int curDrawable = mtzqs + 1;
+            int curDrawable = m_iBinIndexActive + 1;
             if (cur0 < curDrawable) //buffer 0 contains (maybe) not yet used buffers
             {
                 curDrawable = 0;
-                mtzqr = true;
+                m_bBinDataWrapped = true;
             }
             // If the visible range ends before the first stored entry, the data has been shifted
             // out from under the cache and it must be rebuilt.
-            bool isShiftedData = isMaxX <= mtzqp[mtzqo, 0];
-            mtzrl |= ((width != mtzqw) || (mtwmv.m_enumScrollMode != mtzqx) || ((mtwmv.m_bReversed != mtzqy)) || isShiftedData);
+            bool isShiftedData = isMaxX <= m_aBinPoints[m_iBinStartIndexForAllData, 0];
+            mtzrl |= ((width != mtzqw) || (m_axisX.m_enumScrollMode != mtzqx) || ((m_axisX.m_bReversed != mtzqy)) || isShiftedData);
 
             // On the second draw pass of segment 0, a range that lies wholly left of both the
             // scroll position and the last drawn X has already been drawn, so the update is
             // skipped.
-            bool skipUpdate = mtzrl == false && drawPass == 2 && segIndex == 0 && isMaxX < mtwmv.m_dScrollPos && isMaxX < m_dLastDrawnX;
+            bool skipUpdate = mtzrl == false && drawPass == 2 && segIndex == 0 && isMaxX < m_axisX.m_dScrollPos && isMaxX < m_dLastDrawnX;
 
             if (skipUpdate == false && (mtzrt || mtzrl))
             {
                 mtzqw = width;
-                mtzqx = mtwmv.m_enumScrollMode;
-                mtzqy = mtwmv.m_bReversed;
+                mtzqx = m_axisX.m_enumScrollMode;
+                mtzqy = m_axisX.m_bReversed;
 
                 mtzrh = isMinX;
                 mtzri = isMaxX;
@@ -989,7 +989,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (restart == true)
                 {
                     int nearest = mueja(isMinX);
-                    if (0 <= nearest && isMinX < mtzqp[nearest, 0] && m_dFirstSampleTimeStamp <= isMinX)
+                    if (0 <= nearest && isMinX < m_aBinPoints[nearest, 0] && m_dFirstSampleTimeStamp <= isMinX)
                         restart = false;
                 }
 
@@ -1001,19 +1001,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // marked not drawable.
                     if (isMaxX < m_dFirstSampleTimeStamp)
                     {
-                        mtzqt = 0;
+                        m_iBinCountToRender = 0;
                         return;
                     }
 
                     curIndex = FindDataArrayIndex(isMinX, out indexInBuffer);
                     if (curIndex < 0)
                     {
-                        mtzqt = 0;
+                        m_iBinCountToRender = 0;
                         return;
                     }
 
                     // Initial conditions.
-                    double curDataBeginning = m_dFirstSampleTimeStamp + (((Int64)mtzro[curIndex] + indexInBuffer) * 32) / m_dSamplingFrequency;
+                    double curDataBeginning = m_dFirstSampleTimeStamp + (((Int64)m_aSampleIndex[curIndex] + indexInBuffer) * 32) / m_dSamplingFrequency;
                     // Bit offset of isMinX within the found 32-bit word. For example, with
                     // sampling frequency 2 and isMinX 1.5 X units after the word's start, the
                     // offset is 3.
@@ -1026,10 +1026,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     m_bTransitionPending = false;
                     m_currentDrawType = PIDV_DigitalLineSeriesDrawType.mtsld;
                     m_dLastSampleX = double.NaN;
-                    mtzqr = false;
-                    mtzqs = 0;
+                    m_bBinDataWrapped = false;
+                    m_iBinIndexActive = 0;
 
-                    curDrawable = mtzqs;
+                    curDrawable = m_iBinIndexActive;
 
                     m_iCachedWidth = width;
                     m_dCachedStep = newStep;
@@ -1045,10 +1045,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     // When isMaxX lies past the data, drawing runs to the end of the last data
                     // array. The fallback to mtzpv - 1 covers mtzpx being 0.
-                    endIndex = mtzpx - 1;
+                    endIndex = m_iNextBlockAddIndex - 1;
                     if (endIndex < 0)
-                        endIndex = mtzpv - 1;
-                    endIndexInBuffer = mtzsp[endIndex].Length - 1;
+                        endIndex = m_iBlockCapacity - 1;
+                    endIndexInBuffer = m_aaSamples[endIndex].Length - 1;
                     endIndexOfSampleInBuffer = 31;
                 }
                 else
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // the bit isMaxX maps to. Because isMaxX is before that X, the product is
                     // negative or zero, so this branch always falls back to 31 and the whole end
                     // word is processed.
-                    double endIndexBufBegin = m_dFirstSampleTimeStamp + (((Int64)mtzro[endIndex] + endIndexInBuffer + 1) * 32) / m_dSamplingFrequency;
+                    double endIndexBufBegin = m_dFirstSampleTimeStamp + (((Int64)m_aSampleIndex[endIndex] + endIndexInBuffer + 1) * 32) / m_dSamplingFrequency;
                     if (endIndexBufBegin <= isMaxX) // All samples in this buffer should be processed.
                         endIndexOfSampleInBuffer = 31;
                     else
@@ -1071,12 +1071,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // On a fresh start the level is read from the bit at isMinX. On a resume it comes
                 // from m_bCachedLastBit, which holds the last bit processed in the previous call.
                 if (restart == false)
-                    prevBit = (mtzsp[curIndex][indexInBuffer] & (1L << indexOfSampleInBuffer)) != 0;
+                    prevBit = (m_aaSamples[curIndex][indexInBuffer] & (1L << indexOfSampleInBuffer)) != 0;
 
                 bool noMoreData = false;
                 // firstX is the X of the first sample. For example, with mtzro 10, word 2, bit 5
                 // and frequency 1, it is the first timestamp plus (12 * 32 + 5) = 389.
-                double firstX = m_dFirstSampleTimeStamp + (((Int64)mtzro[curIndex] + indexInBuffer) * 32 + indexOfSampleInBuffer) / m_dSamplingFrequency;
+                double firstX = m_dFirstSampleTimeStamp + (((Int64)m_aSampleIndex[curIndex] + indexInBuffer) * 32 + indexOfSampleInBuffer) / m_dSamplingFrequency;
 
                 // The first sample is consumed here as the initial level, so the loop starts at
                 // the next bit. The carry moves on to the next word, or to the next data array
@@ -1087,16 +1087,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     indexOfSampleInBuffer = 0;
                     indexInBuffer += 1;
-                    if (mtzsp[curIndex].Length <= indexInBuffer)
+                    if (m_aaSamples[curIndex].Length <= indexInBuffer)
                     {
                         indexInBuffer = 0;
                         curIndex += 1;
-                        if (mtzpv <= curIndex)
+                        if (m_iBlockCapacity <= curIndex)
                             curIndex = 0;
 
                         // Reaching mtzpx after the wrap means the first sample was the last bit of
                         // stored data.
-                        noMoreData = curIndex == mtzpx;
+                        noMoreData = curIndex == m_iNextBlockAddIndex;
                     }
                 }
 
@@ -1113,15 +1113,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         // This is the first sample leftwards in this series.
                         if (prevBit == true)
                         {
-                            m_currentDrawType = PIDV_DigitalLineSeriesDrawType.mtsfw;
-                            mtzsf(ref curDrawable, firstX, x_1, mtzqv, firstX, m_dDigitalHigh, x_1, m_dDigitalHigh, true);
-                            muagu[mtzqs] = PIDV_DigitalLineSeriesDrawType.mtsfw;
+                            m_currentDrawType = PIDV_DigitalLineSeriesDrawType.High;
+                            UpdateBinPointsAndIncreaseIndex(ref curDrawable, firstX, x_1, m_iBinMaxIndex, firstX, m_dDigitalHigh, x_1, m_dDigitalHigh, true);
+                            m_aRectTypes[m_iBinIndexActive] = PIDV_DigitalLineSeriesDrawType.High;
                         }
                         else
                         {
-                            m_currentDrawType = PIDV_DigitalLineSeriesDrawType.mtsfu;
-                            mtzsf(ref curDrawable, firstX, x_1, mtzqv, firstX, m_dDigitalLow, x_1, m_dDigitalLow, true);
-                            muagu[mtzqs] = PIDV_DigitalLineSeriesDrawType.mtsfu;
+                            m_currentDrawType = PIDV_DigitalLineSeriesDrawType.Low;
+                            UpdateBinPointsAndIncreaseIndex(ref curDrawable, firstX, x_1, m_iBinMaxIndex, firstX, m_dDigitalLow, x_1, m_dDigitalLow, true);
+                            m_aRectTypes[m_iBinIndexActive] = PIDV_DigitalLineSeriesDrawType.Low;
                         }
                     }
 
@@ -1130,18 +1130,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     while (true)
                     {
                         // Wraps the circular index of the data arrays.
-                        if (curIndex == mtzpv)
+                        if (curIndex == m_iBlockCapacity)
                             curIndex = 0;
 
                         // j is the last word to visit in this data array: the whole array, or
                         // endIndexInBuffer in the end array. j2 starts at indexInBuffer only for
                         // the first array, which is reset to 0 below.
-                        for (int j = (curIndex != endIndex) ? mtzsp[curIndex].Length - 1 : endIndexInBuffer, j2 = indexInBuffer; j2 <= j; j2++) // For each value in the data array.
+                        for (int j = (curIndex != endIndex) ? m_aaSamples[curIndex].Length - 1 : endIndexInBuffer, j2 = indexInBuffer; j2 <= j; j2++) // For each value in the data array.
                         {
                             int lastBitIndex = (curIndex == endIndex && j2 == endIndexInBuffer) ? endIndexOfSampleInBuffer : 31;
-                            double dataArrayLeftX = m_dFirstSampleTimeStamp + ((Int64)mtzro[curIndex] + j2) * 32d / m_dSamplingFrequency;
+                            double dataArrayLeftX = m_dFirstSampleTimeStamp + ((Int64)m_aSampleIndex[curIndex] + j2) * 32d / m_dSamplingFrequency;
 
-                            uint tmpData = mtzsp[curIndex][j2];
+                            uint tmpData = m_aaSamples[curIndex][j2];
                             bool bitSet = tmpData == uint.MaxValue;
                             // A word that is all zeros or all ones, and is scanned whole, is
                             // handled with one ProcessSample call at its left X. m_dLastSampleX
@@ -1193,25 +1193,25 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // mtzrj, mtzqz, mtzrk and mtzra map X and Y values to pixels. The X scale and origin
             // flip to the right edge when X is reversed. The Y scale is negative so that larger
             // values go up, and the origin moves to the bottom unless Y is reversed.
-            mtzrj = mtwmv.mudcx.mtwyk;
-            if (mtwmv.m_bReversed == true)
+            m_dXFactor = m_axisX.mudcx.mtwyk;
+            if (m_axisX.m_bReversed == true)
             {
-                mtzrj = -mtzrj;
-                mtzqz = mtwmv.mudcy.mtwyo.Right;
+                m_dXFactor = -m_dXFactor;
+                mtzqz = m_axisX.m_activeAxisRange.DrawRectangle.Right;
             }
             else
             {
-                mtzqz = mtwmv.mudcy.mtwyo.Left;
+                mtzqz = m_axisX.m_activeAxisRange.DrawRectangle.Left;
             }
 
             float viewTop2, viewHeight;
-            mtwmw.GetGraphSegmentTopAndHeight(out viewTop2, out viewHeight);
-            mtzrk = -viewHeight / (mtwmw.m_dMaximum - mtwmw.m_dMinimum);
+            m_axisY.GetGraphSegmentTopAndHeight(out viewTop2, out viewHeight);
+            m_dYFactor = -viewHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
             mtzra = viewTop2;
 
-            if (mtwmw.m_bReversed == true)
+            if (m_axisY.m_bReversed == true)
             {
-                mtzrk = -mtzrk;
+                m_dYFactor = -m_dYFactor;
             }
             else
             {
@@ -1220,16 +1220,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // mtzqs is set to the last written slot, wrapping to the last row when writing ended
             // at slot 0. While the buffer wraps, mtzqo, the oldest slot, is the one just after it.
-            if (curDrawable != mtzqs) //something added
+            if (curDrawable != m_iBinIndexActive) //something added
             {
-                mtzqs = curDrawable - 1;
-                if (mtzqs < 0)
-                    mtzqs = cur0;
-                if (mtzqr == true) //buffer 0 contents shifted but not yet reached
+                m_iBinIndexActive = curDrawable - 1;
+                if (m_iBinIndexActive < 0)
+                    m_iBinIndexActive = cur0;
+                if (m_bBinDataWrapped == true) //buffer 0 contents shifted but not yet reached
                 {
-                    mtzqo = mtzqs + 1;
-                    if (cur0 < mtzqo)
-                        mtzqo = 0;
+                    m_iBinStartIndexForAllData = m_iBinIndexActive + 1;
+                    if (cur0 < m_iBinStartIndexForAllData)
+                        m_iBinStartIndexForAllData = 0;
                 }
             }
 
@@ -1237,11 +1237,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             mtzsh(isMinX);
 
             //Try to detect if no points can be drawn ->this helps for ScrollMode::Scope
-            if (isMaxX < mtzqp[mtzqd, 0])
-                mtzqt = 0;//not drawable
+            if (isMaxX < m_aBinPoints[mtzqd, 0])
+                m_iBinCountToRender = 0;//not drawable
             // If the newest entry ends before the visible range, nothing can be drawn.
-            if (mtzqp[mtzqs, 2] < isMinX)
-                mtzqt = 0;//not drawable
+            if (m_aBinPoints[m_iBinIndexActive, 2] < isMinX)
+                m_iBinCountToRender = 0;//not drawable
         }
 
         /// <summary>
@@ -1265,26 +1265,26 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // After a transition the current entry is the vertical line, so a new
                     // horizontal level entry has to be appended. Otherwise the existing level
                     // entry is only stretched to the latest sample.
-                    if (m_currentDrawType == PIDV_DigitalLineSeriesDrawType.mtsle)
+                    if (m_currentDrawType == PIDV_DigitalLineSeriesDrawType.LowHigh)
                     {
                         if (curBit == true)
                         {
-                            m_currentDrawType = PIDV_DigitalLineSeriesDrawType.mtsfw;
-                            mtzsf(ref curDrawable, m_dRunStartX, m_dLastSampleX, mtzqv, m_dRunStartX, m_dDigitalHigh, m_dLastSampleX, m_dDigitalHigh, true);
-                            muagu[mtzqs] = PIDV_DigitalLineSeriesDrawType.mtsfw;
+                            m_currentDrawType = PIDV_DigitalLineSeriesDrawType.High;
+                            UpdateBinPointsAndIncreaseIndex(ref curDrawable, m_dRunStartX, m_dLastSampleX, m_iBinMaxIndex, m_dRunStartX, m_dDigitalHigh, m_dLastSampleX, m_dDigitalHigh, true);
+                            m_aRectTypes[m_iBinIndexActive] = PIDV_DigitalLineSeriesDrawType.High;
                         }
                         else
                         {
-                            m_currentDrawType = PIDV_DigitalLineSeriesDrawType.mtsfu;
-                            mtzsf(ref curDrawable, m_dRunStartX, m_dLastSampleX, mtzqv, m_dRunStartX, m_dDigitalLow, m_dLastSampleX, m_dDigitalLow, true);
-                            muagu[mtzqs] = PIDV_DigitalLineSeriesDrawType.mtsfu;
+                            m_currentDrawType = PIDV_DigitalLineSeriesDrawType.Low;
+                            UpdateBinPointsAndIncreaseIndex(ref curDrawable, m_dRunStartX, m_dLastSampleX, m_iBinMaxIndex, m_dRunStartX, m_dDigitalLow, m_dLastSampleX, m_dDigitalLow, true);
+                            m_aRectTypes[m_iBinIndexActive] = PIDV_DigitalLineSeriesDrawType.Low;
                         }
                     }
                     else
                     {
                         // Column 2 of the current entry is its right X. Extending it in place
                         // keeps one draw entry per run instead of one per sample.
-                        mtzqp[mtzqs, 2] = m_dLastSampleX;
+                        m_aBinPoints[m_iBinIndexActive, 2] = m_dLastSampleX;
                     }
                 }
             }
@@ -1298,15 +1298,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     // The current entry is closed at the transition X before the vertical line is
                     // appended, so the level and the edge meet without a gap.
-                    mtzqp[mtzqs, 2] = x;
+                    m_aBinPoints[m_iBinIndexActive, 2] = x;
                     m_bTransitionPending = true;
                     m_dLastTransitionX = x;
-                    m_currentDrawType = PIDV_DigitalLineSeriesDrawType.mtsle;
+                    m_currentDrawType = PIDV_DigitalLineSeriesDrawType.LowHigh;
                     // The transition entry always runs from DigitalHigh down to DigitalLow at a
                     // single X, whatever the edge direction, so one vertical segment covers both
                     // rising and falling edges.
-                    mtzsf(ref curDrawable, x, x, mtzqv, x, m_dDigitalHigh, x, m_dDigitalLow, true);
-                    muagu[mtzqs] = PIDV_DigitalLineSeriesDrawType.mtsle;
+                    UpdateBinPointsAndIncreaseIndex(ref curDrawable, x, x, m_iBinMaxIndex, x, m_dDigitalHigh, x, m_dDigitalLow, true);
+                    m_aRectTypes[m_iBinIndexActive] = PIDV_DigitalLineSeriesDrawType.LowHigh;
 
                     // The run restarts at the latest sample so the width test above measures from
                     // this change.
@@ -1314,40 +1314,40 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                     if (curBit == true)
                     {
-                        m_currentDrawType = PIDV_DigitalLineSeriesDrawType.mtsfw;
-                        mtzsf(ref curDrawable, x, m_dLastSampleX, mtzqv, x, m_dDigitalHigh, m_dLastSampleX, m_dDigitalHigh, true);
-                        muagu[mtzqs] = PIDV_DigitalLineSeriesDrawType.mtsfw;
+                        m_currentDrawType = PIDV_DigitalLineSeriesDrawType.High;
+                        UpdateBinPointsAndIncreaseIndex(ref curDrawable, x, m_dLastSampleX, m_iBinMaxIndex, x, m_dDigitalHigh, m_dLastSampleX, m_dDigitalHigh, true);
+                        m_aRectTypes[m_iBinIndexActive] = PIDV_DigitalLineSeriesDrawType.High;
                     }
                     else
                     {
-                        m_currentDrawType = PIDV_DigitalLineSeriesDrawType.mtsfu;
-                        mtzsf(ref curDrawable, x, m_dLastSampleX, mtzqv, x, m_dDigitalLow, m_dLastSampleX, m_dDigitalLow, true);
-                        muagu[mtzqs] = PIDV_DigitalLineSeriesDrawType.mtsfu;
+                        m_currentDrawType = PIDV_DigitalLineSeriesDrawType.Low;
+                        UpdateBinPointsAndIncreaseIndex(ref curDrawable, x, m_dLastSampleX, m_iBinMaxIndex, x, m_dDigitalLow, m_dLastSampleX, m_dDigitalLow, true);
+                        m_aRectTypes[m_iBinIndexActive] = PIDV_DigitalLineSeriesDrawType.Low;
                     }
                 }
-                else if (m_currentDrawType == PIDV_DigitalLineSeriesDrawType.mtsfu || m_currentDrawType == PIDV_DigitalLineSeriesDrawType.mtsfw)
+                else if (m_currentDrawType == PIDV_DigitalLineSeriesDrawType.Low || m_currentDrawType == PIDV_DigitalLineSeriesDrawType.High)
                 {
                     // Segment narrower than one pixel: turn it into a transition.
-                    if (mtzqp[mtzqs, 2] - mtzqp[mtzqs, 0] < newStep)
+                    if (m_aBinPoints[m_iBinIndexActive, 2] - m_aBinPoints[m_iBinIndexActive, 0] < newStep)
                     {
-                        m_currentDrawType = PIDV_DigitalLineSeriesDrawType.mtsle;
+                        m_currentDrawType = PIDV_DigitalLineSeriesDrawType.LowHigh;
 
-                        mtzqp[mtzqs, 1] = m_dDigitalHigh;
-                        mtzqp[mtzqs, 3] = m_dDigitalLow;
-                        mtzqp[mtzqs, 2] = x;
-                        muagu[mtzqs] = PIDV_DigitalLineSeriesDrawType.mtsle;
+                        m_aBinPoints[m_iBinIndexActive, 1] = m_dDigitalHigh;
+                        m_aBinPoints[m_iBinIndexActive, 3] = m_dDigitalLow;
+                        m_aBinPoints[m_iBinIndexActive, 2] = x;
+                        m_aRectTypes[m_iBinIndexActive] = PIDV_DigitalLineSeriesDrawType.LowHigh;
                     }
                     else
                     {
-                        mtzqp[mtzqs, 2] = x;
-                        mtzsf(ref curDrawable, x, x, mtzqv, x, m_dDigitalHigh, x, m_dDigitalLow, true);
+                        m_aBinPoints[m_iBinIndexActive, 2] = x;
+                        UpdateBinPointsAndIncreaseIndex(ref curDrawable, x, x, m_iBinMaxIndex, x, m_dDigitalHigh, x, m_dDigitalLow, true);
                     }
                 }
                 else
                 {
                     // While a transition is still the current entry, further sub-pixel changes
                     // only push its right X outward.
-                    mtzqp[mtzqs, 2] = x;
+                    m_aBinPoints[m_iBinIndexActive, 2] = x;
                 }
 
                 // These two assignments run on every branch of a change, so the next call compares
@@ -1373,15 +1373,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override void muejl()
         {
-            if (mtzsp != null)
+            if (m_aaSamples != null)
             {
                 // mtzrd is cleared around the lookup of the last point and then restored, so the
                 // read is not blocked by the data-changed state.
-                bool oldValDataChanged = mtzrd;
-                mtzrd = false;
-                PointDouble2D lastPoint = GetSeriesDataPointFromIndex(muagt - 1);
-                mtzrp.XMax = lastPoint.m_X;
-                mtzrd = oldValDataChanged;
+                bool oldValDataChanged = m_bModifyingDataPoints;
+                m_bModifyingDataPoints = false;
+                PointDouble2D lastPoint = GetSeriesDataPointFromIndex(m_lActualBitCount - 1);
+                m_stat.XMax = lastPoint.m_X;
+                m_bModifyingDataPoints = oldValDataChanged;
             }
         }
 
@@ -1408,28 +1408,28 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Hit testing is done against the draw-list entry nearest X and its two neighbours,
             // with a tolerance of half the line width plus one pixel on each side, converted to X
             // and Y values.
-            if (mtqcj != null && mtwmv != null && mtwmw != null && 0 < mtrbu && mtwmv.CoordToValue(x, out xValue, false, useDIP) && mtwmw.CoordToValue(y, out yValue))
+            if (m_chart != null && m_axisX != null && m_axisY != null && 0 < m_iActualPointCount && m_axisX.CoordToValue(x, out xValue, false, useDIP) && m_axisY.CoordToValue(y, out yValue))
             {
                 int index = mueja(xValue);
                 if (index < 0)
                     return false;
 
                 double[] xyRange;
-                mtwmv.CoordsToValues(new int[] { (int)mtwmv.mudcy.mtwyo.Left, (int)mtwmv.mudcy.mtwyo.Right }, out xyRange);
-                double deltax = (xyRange[1] - xyRange[0]) / mtwmv.mudcy.mtwyo.Width * (m_dLineWidth + 2) / 2;
+                m_axisX.CoordsToValues(new int[] { (int)m_axisX.m_activeAxisRange.DrawRectangle.Left, (int)m_axisX.m_activeAxisRange.DrawRectangle.Right }, out xyRange);
+                double deltax = (xyRange[1] - xyRange[0]) / m_axisX.m_activeAxisRange.DrawRectangle.Width * (m_dLineWidth + 2) / 2;
                 if (deltax < 0)
                     deltax = -deltax;
                 // The Y tolerance is taken from a 1000-pixel span, which gives a value-per-pixel
                 // rate that does not depend on the axis origin.
-                mtwmw.CoordsToValues(new float[] { 0, 1000 }, out xyRange);
+                m_axisY.CoordsToValues(new float[] { 0, 1000 }, out xyRange);
                 double deltay = (xyRange[1] - xyRange[0]) / 1000 * (m_dLineWidth + 2) / 2;
                 if (deltay < 0)
                     deltay = -deltay;
 
-                double left = mtzqp[index, 0];
-                double top = mtzqp[index, 1] + m_dOffset;
-                double right = mtzqp[index, 2];
-                double bottom = mtzqp[index, 3] + m_dOffset;
+                double left = m_aBinPoints[index, 0];
+                double top = m_aBinPoints[index, 1] + m_dOffset;
+                double right = m_aBinPoints[index, 2];
+                double bottom = m_aBinPoints[index, 3] + m_dOffset;
 
                 if (left - deltax <= xValue && xValue <= right + deltax && bottom - deltay <= yValue && yValue <= top + deltay)
                     return true;
@@ -1437,14 +1437,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     index -= 1;
                     //circular
-                    if (index < 0 && mtzqr)
-                        index = mtzqv;
+                    if (index < 0 && m_bBinDataWrapped)
+                        index = m_iBinMaxIndex;
                     if (mtzqd <= index)
                     {
-                        double left0 = mtzqp[index, 0];
-                        top = mtzqp[index, 1] + m_dOffset;
-                        right = mtzqp[index, 2];
-                        bottom = mtzqp[index, 3] + m_dOffset;
+                        double left0 = m_aBinPoints[index, 0];
+                        top = m_aBinPoints[index, 1] + m_dOffset;
+                        right = m_aBinPoints[index, 2];
+                        bottom = m_aBinPoints[index, 3] + m_dOffset;
 
                         if (left0 - deltax <= xValue && xValue <= right + deltax && bottom - deltay <= yValue && yValue <= top + deltay)
                             return true;
@@ -1453,19 +1453,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     index += 2;
                     // The next neighbour must not pass the newest slot or the last row. With
                     // wrapping, past the last row continues at slot 0.
-                    if (mtzqs < index || mtzqv < index)
+                    if (m_iBinIndexActive < index || m_iBinMaxIndex < index)
                     {
-                        if (mtzqr && mtzqv < index)
+                        if (m_bBinDataWrapped && m_iBinMaxIndex < index)
                             //circular
                             index = 0;
                         else
                             return false;
                     }
 
-                    double left1 = mtzqp[index, 0];
-                    top = mtzqp[index, 1] + m_dOffset;
-                    right = mtzqp[index, 2];
-                    bottom = mtzqp[index, 3] + m_dOffset;
+                    double left1 = m_aBinPoints[index, 0];
+                    top = m_aBinPoints[index, 1] + m_dOffset;
+                    right = m_aBinPoints[index, 2];
+                    bottom = m_aBinPoints[index, 3] + m_dOffset;
 
                     return (left1 - deltax <= xValue && xValue <= right + deltax && bottom - deltay <= yValue && yValue <= top + deltay);
                 }
@@ -1485,10 +1485,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // X range runs to one sample past the last bit. For example, 64 bits at frequency 2
             // span 32 X units.
-            if (0 < muagt)
+            if (0 < m_lActualBitCount)
             {
                 xMin = m_dFirstSampleTimeStamp;
-                xMax = xMin + muagt / m_dSamplingFrequency;
+                xMax = xMin + m_lActualBitCount / m_dSamplingFrequency;
                 return true;
             }
             xMin = xMax = 0;
@@ -1516,15 +1516,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // Represents the whole word by one point at the data array's first X. Any set bit
             // gives DigitalHigh.
-            double x = m_dFirstSampleTimeStamp + mtzro[arrayIndex] * 32L / m_dSamplingFrequency;
-            uint data = mtzsp[arrayIndex][sampleIndex];
+            double x = m_dFirstSampleTimeStamp + m_aSampleIndex[arrayIndex] * 32L / m_dSamplingFrequency;
+            uint data = m_aaSamples[arrayIndex][sampleIndex];
             return new PointDouble2D(x, data == 0 ? m_dDigitalLow : m_dDigitalHigh);
         }
 
         internal override PointDouble2D GetSeriesDataPointFromIndex(Int64 index)
         {
-            int dataArrayIndex = mtzpw;
-            int precedingSamples = mtzro[dataArrayIndex];
+            int dataArrayIndex = m_iStartBlockIndexForAllData;
+            int precedingSamples = m_aSampleIndex[dataArrayIndex];
             PointDouble2D point;
             if (TryGetPoint(index, ref dataArrayIndex, ref precedingSamples, out point, false, false))
                 return point;
@@ -1533,7 +1533,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override Int64 GetPointCountLong()
         {
-            return muagt;
+            return m_lActualBitCount;
         }
 
         #region ISingleLineSeriesSolveResultReturningSeries interface
@@ -1549,23 +1549,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (m_bIsDisposedByOwner == true)
                 throw new ObjectDisposedException(StringTable.mudtt(50472), StringTable.mudtt(50490));
 
-            if (mtwmv == null || mtwmw == null)
+            if (m_axisX == null || m_axisY == null)
                 return new DigitalLineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
 
             if (useDIP)
                 x = DpiHelper.DipToPx(x, true);
 
-            lock (muano)
+            lock (m_lockDataPoints)
             {
 
                 // The plot segment under the pixel is looked for in one bounds list first, then in
                 // the second list.
-                var masterBounds = mtwmv.mudcu.mtwya;
+                var masterBounds = m_axisX.m_drawingSettings.mtwya;
                 Osa osa = null;
                 // Find the segment under the coordinate.
                 for (int i = 0; i < masterBounds.Count; i++)
                 {
-                    if ((masterBounds[i].mtwyo.Left <= x && x <= masterBounds[i].mtwyo.Right) == true)
+                    if ((masterBounds[i].DrawRectangle.Left <= x && x <= masterBounds[i].DrawRectangle.Right) == true)
                     {
                         osa = masterBounds[i];
                         break;
@@ -1573,11 +1573,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 if (osa == null)
                 {
-                    masterBounds = mtwmv.mudcu.mtwxz;
+                    masterBounds = m_axisX.m_drawingSettings.mtwxz;
 
                     for (int i = 0; i < masterBounds.Count; i++)
                     {
-                        if ((masterBounds[i].mtwyo.Left <= x && x <= masterBounds[i].mtwyo.Right) == true)
+                        if ((masterBounds[i].DrawRectangle.Left <= x && x <= masterBounds[i].DrawRectangle.Right) == true)
                         {
                             osa = masterBounds[i];
                             break;
@@ -1589,12 +1589,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     return new DigitalLineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
 
                 double minx;
-                mtwmv.CoordToValue(MathRoutines.RoundToInt(x), out minx, false, useDIP);
+                m_axisX.CoordToValue(MathRoutines.RoundToInt(x), out minx, false, useDIP);
 
-                int curDataIndex = mtzpw;
+                int curDataIndex = m_iStartBlockIndexForAllData;
                 int curBufIndex = 0;
                 Int64 globalIndex = FindBlockForX(minx, out curDataIndex, out curBufIndex);
-                int curDataBufIndex = mtzro[curDataIndex];
+                int curDataBufIndex = m_aSampleIndex[curDataIndex];
                 bool clampYtoAxis = m_eLimitYToSegment == LimitYToSegment.Clip ? true : false || m_bLimitYToStackSegment;
 
                 PointDouble2D point;
@@ -1606,8 +1606,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (TryGetPoint(globalIndex + 1, ref curDataIndex, ref curDataBufIndex, out point2, clampYtoAxis, false) == false)
                 {
                     // One point only.
-                    float minpos = mtwmv.mtyav(point.m_X, false);
-                    float p1pos = mtwmw.mtyav(point.m_Y + m_dOffset);
+                    float minpos = m_axisX.mtyav(point.m_X, false);
+                    float p1pos = m_axisY.mtyav(point.m_Y + m_dOffset);
 
                     return new DigitalLineSeriesCoordinateSolveResult
                     {
@@ -1623,11 +1623,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 minx = point.m_X;
                 double maxx = point2.m_X;
 
-                float minpos2 = mtwmv.ValueToCoord(minx, useDIP);
-                float maxpos2 = mtwmv.ValueToCoord(maxx, useDIP);
+                float minpos2 = m_axisX.ValueToCoord(minx, useDIP);
+                float maxpos2 = m_axisX.ValueToCoord(maxx, useDIP);
 
-                float firstCoord = mtwmw.ValueToCoord(point.m_Y + m_dOffset, useDIP);
-                float secondCoord = mtwmw.ValueToCoord(point2.m_Y + m_dOffset, useDIP);
+                float firstCoord = m_axisY.ValueToCoord(point.m_Y + m_dOffset, useDIP);
+                float secondCoord = m_axisY.ValueToCoord(point2.m_Y + m_dOffset, useDIP);
 
                 var solveResult = new DigitalLineSeriesCoordinateSolveResult()
                 {
@@ -1723,22 +1723,22 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             solveResult.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
             solveResult.NearestX = double.NaN;
 
-            if (mtwmv == null || mtrbu < 1)
+            if (m_axisX == null || m_iActualPointCount < 1)
                 return solveResult;
 
-            lock (muano)
+            lock (m_lockDataPoints)
             {
-                if (mtzrd == true)
+                if (m_bModifyingDataPoints == true)
                 {
-                    throw new Exception(StringTable.mudtt(50624) + mtzry);
+                    throw new Exception(StringTable.mudtt(50624) + m_strUsingDataPointLastUpdate);
                 }
 
                 // X outside the first timestamp up to one past the last sample has no value.
                 if (x < m_dFirstSampleTimeStamp)
                     return solveResult;
 
-                mtzsc();
-                if (GetSeriesXFromIndex(muagt) < x)
+                GetLastAddedBlockIndex();
+                if (GetSeriesXFromIndex(m_lActualBitCount) < x)
                     return solveResult;
 
                 bool clampYtoAxis = m_eLimitYToSegment == LimitYToSegment.Clip ? true : false || m_bLimitYToStackSegment;
@@ -1747,7 +1747,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 int curBufIndex;
 
                 Int64 minSampleIndex = FindBlockForX(x, out curDataIndex, out curBufIndex);
-                int precedingSamples = mtzro[curDataIndex];
+                int precedingSamples = m_aSampleIndex[curDataIndex];
 
                 PointDouble2D point;
                 if (TryGetPoint(minSampleIndex, ref curDataIndex, ref precedingSamples, out point, clampYtoAxis, false) == false)
@@ -1767,7 +1767,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // Next point.
                 PointDouble2D point2;
-                if (minSampleIndex + 1 < muagt && TryGetPoint(minSampleIndex + 1, ref curDataIndex, ref precedingSamples, out point2, clampYtoAxis, false))
+                if (minSampleIndex + 1 < m_lActualBitCount && TryGetPoint(minSampleIndex + 1, ref curDataIndex, ref precedingSamples, out point2, clampYtoAxis, false))
                 {
                     if (double.IsNaN(point2.m_X))
                     {
@@ -1811,7 +1811,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         PointDouble2D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>.findNearestSourcePoint(ElvaRo.WPF.ChartingMVVM.PointFloat pointPixels, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.WPF.ChartingMVVM.PointFloat outPointPixels, out float distance)
         {
             distance = float.MaxValue;
-            if (m_bEnableCursorTracking == false || m_bVisible == false || muagt < 1)
+            if (m_bEnableCursorTracking == false || m_bVisible == false || m_lActualBitCount < 1)
             {
                 outPointPixels = new PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
@@ -1819,18 +1819,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             float xPixels = pointPixels.X;
 
-            int segmentIndex = mtwmv.muddq(xPixels);
+            int segmentIndex = m_axisX.muddq(xPixels);
             if (segmentIndex < 0)
             {
                 outPointPixels = new PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
             }
 
-            var view = mtucu as ViewXY;
+            var view = m_owner as ViewXY;
 
             float viewTop, viewHeight;
-            mtwmw.GetGraphSegmentTopAndHeight(out viewTop, out viewHeight);
-            RectangleRD bounds = mtwmv.mudej((int)xPixels, (int)pointPixels.Y, segmentIndex, true).mtwyo;
+            m_axisY.GetGraphSegmentTopAndHeight(out viewTop, out viewHeight);
+            RectangleRD bounds = m_axisX.mudej((int)xPixels, (int)pointPixels.Y, segmentIndex, true).DrawRectangle;
             bool clampYtoStackedSegments = m_eLimitYToSegment == LimitYToSegment.Clip ? true : false || m_bLimitYToStackSegment;
             if (clampYtoStackedSegments == true)
             {
@@ -1847,16 +1847,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 // The snap-to-nearest mode walks every stored bit from the start, so its cost
                 // grows with the bit count.
-                int dataArrayIndex = mtzpw;
-                int precedingSamples = mtzro[0];
+                int dataArrayIndex = m_iStartBlockIndexForAllData;
+                int precedingSamples = m_aSampleIndex[0];
                 for (int i = 0; ; i++)
                 {
                     PointDouble2D dataPoint;
                     if (TryGetPoint(i, ref dataArrayIndex, ref precedingSamples, out dataPoint, clampYtoStackedSegments, false) == false)
                         break;
 
-                    PointFloat pixels = view.mtyav(dataPoint.m_X, dataPoint.m_Y, viewTop, viewHeight, mtwmv, mtwmw);
-                    float tempdist = MathRoutines.mtwjz(pixels, pointPixels);
+                    PointFloat pixels = view.mtyav(dataPoint.m_X, dataPoint.m_Y, viewTop, viewHeight, m_axisX, m_axisY);
+                    float tempdist = MathRoutines.DistanceOfPoints(pixels, pointPixels);
                     if (tempdist < mindist)
                     {
                         mindist = tempdist;
@@ -1869,18 +1869,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             else
             {
                 // Choose search direction.
-                bool reversedX = mtwmv.m_bReversed;
+                bool reversedX = m_axisX.m_bReversed;
 
                 // The X value is taken one pixel before the cursor in the scan direction, so that
                 // the bracketing pair starts at or before the cursor.
                 double xvalue;
                 if (reversedX == true)
-                    mtwmv.muddw((int)(xPixels + 1), out xvalue);
+                    m_axisX.muddw((int)(xPixels + 1), out xvalue);
                 else
-                    mtwmv.muddw((int)xPixels - 1, out xvalue);
+                    m_axisX.muddw((int)xPixels - 1, out xvalue);
 
-                Osa yVis = mtwmv.mudej((int)xPixels, (int)pointPixels.Y, segmentIndex, false);
-                if (yVis == null || muagt < 1)
+                Osa yVis = m_axisX.mudej((int)xPixels, (int)pointPixels.Y, segmentIndex, false);
+                if (yVis == null || m_lActualBitCount < 1)
                 {
                     outPointPixels = new PointFloat(float.NaN, float.NaN);
                     return new PointDouble2D(double.NaN, double.NaN);
@@ -1889,8 +1889,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 int dataArrayIndex;
                 int bufferIndex;
                 Int64 startIndex = FindBlockForX(xvalue, out dataArrayIndex, out bufferIndex);
-                int precedingSamples = mtzro[dataArrayIndex];
-                Int64 lastIndex = muagt - 1;
+                int precedingSamples = m_aSampleIndex[dataArrayIndex];
+                Int64 lastIndex = m_lActualBitCount - 1;
 
                 PointDouble2D samplePoint;
                 if (TryGetPoint(startIndex, ref dataArrayIndex, ref precedingSamples, out samplePoint, clampYtoStackedSegments, false) == true)
@@ -1901,7 +1901,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (lastIndex <= startIndex)
                     {
                         // Last sample only: snap to it when the cursor is near enough.
-                        PointFloat pixels = view.mtyav(lastValX, lastValY, viewTop, viewHeight, mtwmv, mtwmw);
+                        PointFloat pixels = view.mtyav(lastValX, lastValY, viewTop, viewHeight, m_axisX, m_axisY);
                         if (Math.Abs(xPixels - pixels.X) < 2f)
                         {
                             float dy = pointPixels.Y - pixels.Y;
@@ -1917,7 +1917,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                     else
                     {
-                        float lastPixels = mtwmv.mtyav(lastValX, false, yVis);
+                        float lastPixels = m_axisX.mtyav(lastValX, false, yVis);
                         for (Int64 i = startIndex + 1; i <= lastIndex; i++)
                         {
                             if (TryGetPoint(i, ref dataArrayIndex, ref precedingSamples, out samplePoint, clampYtoStackedSegments, false) == false)
@@ -1925,7 +1925,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                             double currentValX = samplePoint.m_X;
                             double currentValY = samplePoint.m_Y;
-                            float currentPixels = mtwmv.mtyav(currentValX, false, yVis);
+                            float currentPixels = m_axisX.mtyav(currentValX, false, yVis);
 
                             // The first sample pair whose pixel span contains the cursor gives a
                             // flat segment at the earlier level, which matches how a digital step
@@ -1933,7 +1933,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             if ((reversedX == true && currentPixels <= xPixels && xPixels <= lastPixels) ||
                                 (reversedX == false && lastPixels <= xPixels && xPixels <= currentPixels))
                             {
-                                PointFloat p1 = new PointFloat(lastPixels, mtwmw.mtyav(lastValY));
+                                PointFloat p1 = new PointFloat(lastPixels, m_axisY.mtyav(lastValY));
                                 PointFloat p2 = new PointFloat(currentPixels, p1.Y);
                                 outPointPixels = mtzsk(p1, p2, yVis, bounds, segmentIndex, i - 1, i, pointPixels, ref mindist, out myRetPnt);
 
@@ -1942,7 +1942,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                     return myRetPnt;
 
                                 double x;
-                                mtwmv.muddw((int)xPixels, out x);
+                                m_axisX.muddw((int)xPixels, out x);
                                 myRetPnt.m_X = x;
                                 myRetPnt.m_Y = lastValY;
                                 return myRetPnt;
@@ -1974,17 +1974,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // Clamp point to axis bounds, if enabled.
                 if (clampYtoStackedSegments == true)
                 {
-                    if (myRetPnt.m_Y < mtwmw.m_dMinimum)
+                    if (myRetPnt.m_Y < m_axisY.m_dMinimum)
                     {
-                        myRetPnt.m_Y = mtwmw.m_dMinimum;
+                        myRetPnt.m_Y = m_axisY.m_dMinimum;
                     }
-                    else if (mtwmw.m_dMaximum < myRetPnt.m_Y)
+                    else if (m_axisY.m_dMaximum < myRetPnt.m_Y)
                     {
-                        myRetPnt.m_Y = mtwmw.m_dMaximum;
+                        myRetPnt.m_Y = m_axisY.m_dMaximum;
                     }
                 }
 
-                outPoint.Y = mtwmw.mtyav(myRetPnt.m_Y);
+                outPoint.Y = m_axisY.mtyav(myRetPnt.m_Y);
 
             }
             outPointPixels = outPoint;
@@ -2004,8 +2004,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             series.m_dSamplingFrequency = value;
             // After a frequency or timestamp change, the maximum X is recomputed from mtrbu, and a
             // refresh is requested.
-            series.mtzrp.XMax = series.m_dFirstSampleTimeStamp + (series.mtrbu - 1) / series.m_dSamplingFrequency;
-            series.mtvhe(32u, null);
+            series.m_stat.XMax = series.m_dFirstSampleTimeStamp + (series.m_iActualPointCount - 1) / series.m_dSamplingFrequency;
+            series.InvalidateChart(32u, null);
         }
 
         internal static void OnFirstSampleTimeStampChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2015,8 +2015,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (series.m_dFirstSampleTimeStamp == value)
                 return;
             series.m_dFirstSampleTimeStamp = value;
-            series.mtzrp.XMax = series.m_dFirstSampleTimeStamp + (series.mtrbu - 1) / series.m_dSamplingFrequency;
-            series.mtvhe(32u, null);
+            series.m_stat.XMax = series.m_dFirstSampleTimeStamp + (series.m_iActualPointCount - 1) / series.m_dSamplingFrequency;
+            series.InvalidateChart(32u, null);
         }
 
         internal static void OnDigitalLowChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2026,7 +2026,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (series.m_dDigitalLow == value)
                 return;
             series.m_dDigitalLow = value;
-            series.mtvhe(32u, null);
+            series.InvalidateChart(32u, null);
         }
 
         internal static void OnDigitalHighChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2036,20 +2036,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (series.m_dDigitalHigh == value)
                 return;
             series.m_dDigitalHigh = value;
-            series.mtvhe(32u, null);
+            series.InvalidateChart(32u, null);
         }
 
         internal static void OnDigitsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             DigitalLineSeries series = (DigitalLineSeries)d;
             uint[][] value = (uint[][])e.NewValue;
-            if (series.mtzsp == value)
+            if (series.m_aaSamples == value)
                 return;
             series.mtzsq(value, false);
             // Here the maximum X uses the bit count muagt, which mtzsq is expected to have
             // updated.
-            series.mtzrp.XMax = series.m_dFirstSampleTimeStamp + (series.muagt - 1) / series.m_dSamplingFrequency;
-            series.mtvhe(32u, null);
+            series.m_stat.XMax = series.m_dFirstSampleTimeStamp + (series.m_lActualBitCount - 1) / series.m_dSamplingFrequency;
+            series.InvalidateChart(32u, null);
         }
 
         internal static void OnLimitYToStackSegmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2062,7 +2062,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Switching the flag off resets the mode to the enum's default value, not to its
             // earlier value.
             series.m_eLimitYToSegment = value ? LimitYToSegment.Clip : default(LimitYToSegment);
-            series.mtvhe(0u, null);
+            series.InvalidateChart(0u, null);
         }
 
         /// <summary>

@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			ChartNode.RegisterDependencyProperty<bool, FreeformPointLineSeries>(
 				"CursorTrackEnabled", // Name
 				true, // Default value
-				new PropertyChangedCallback(UserInteractiveObject.mtwmr), // Callback
+				new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged), // Callback
 				null, // Coerce callback
 				null // Validate callback
 			);
@@ -204,8 +204,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		public FreeformPointLineSeries(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY owner, ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY)
 			: base(owner)
 		{
-			mtwmw = axisY;
-			mtwmv = axisX;
+			m_axisY = axisY;
+			m_axisX = axisX;
 			muans(owner);
 			Construct();
 		}
@@ -220,8 +220,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// When m_bIsDisposedByOwner holds and the chart is reachable, this series is removed from the view's
 			// freeform series list. Every link in the chain is checked, because a detached node
 			// may have no owner or chart.
-			if (m_bIsDisposedByOwner && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_viewXY.m_listFreeformPointLineSeries != null)
-				mtucu.Chart.m_viewXY.m_listFreeformPointLineSeries.Remove((FreeformPointLineSeries)node);
+			if (m_bIsDisposedByOwner && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_viewXY.m_listFreeformPointLineSeries != null)
+				m_owner.Chart.m_viewXY.m_listFreeformPointLineSeries.Remove((FreeformPointLineSeries)node);
 		}
 
 		protected override void Dispose(bool disposing)
@@ -253,10 +253,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		private void SetPointsInternal(SeriesPoint[] points)
 		{
 			int count = points != null ? points.Length : 0;
-			lock (muano)
+			lock (m_lockDataPoints)
 			{
 				m_aPoints = points;
-				mtrbu = count;
+				m_iActualPointCount = count;
 				// mtrbu is set before LimitPointCount, which reads it, and set again afterwards
 				// because a shrink can lower the count to the limit.
 				if (m_bPointCountLimitEnabled && count > m_iPointCountLimit)
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				m_bPointsCreatedByDesignerRandomizer = false;
 				muakl = 0;
 				muakm = 0;
-				mtrbu = count;
+				m_iActualPointCount = count;
 				muaji = count;
 				m_stat.Reset();
 			}
@@ -279,19 +279,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// Switching the point type restores the count last saved for that type, so each array
 			// keeps its own length across a switch.
 			if (pointsType == PointsType.ErrorPoints)
-				mtrbu = muajj;
+				m_iActualPointCount = muajj;
 			else if (pointsType == PointsType.Points)
-				mtrbu = muaji;
+				m_iActualPointCount = muaji;
 			m_stat.Reset();
 		}
 
 		private void SetPointsWithErrorsInternal(SeriesErrorPoint[] points)
 		{
 			int count = points != null ? points.Length : 0;
-			lock (muano)
+			lock (m_lockDataPoints)
 			{
 				m_aPointsWithErrors = points;
-				mtrbu = count;
+				m_iActualPointCount = count;
 				if (m_bPointCountLimitEnabled && count > m_iPointCountLimit)
 				{
 					LimitPointCount(true);
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				muakl = 0;
 				muakm = 0;
 				m_bPointsCreatedByDesignerRandomizer = false;
-				mtrbu = count;
+				m_iActualPointCount = count;
 				muajj = count;
 				m_stat.Reset();
 			}
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_errorBarSettings = settings;
 			if (m_errorBarSettings != null)
 			{
-				m_errorBarSettings.anglb(this);
+				m_errorBarSettings.SetSubNodeOwners(this);
 				return;
 			}
 			CreateErrorBarSettings();
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (fplSeries.m_aPoints == newPoints) return;
 			fplSeries.SetPointsInternal(newPoints);
 			fplSeries.muejy();
-			fplSeries.mtvhe(32u, null);
+			fplSeries.InvalidateChart(32u, null);
 		}
 
 		private static void PointsWithErrorsChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (fplSeries.m_aPointsWithErrors == newPoints) return;
 			fplSeries.SetPointsWithErrorsInternal(newPoints);
 			fplSeries.muejy();
-			fplSeries.mtvhe(32u, null);
+			fplSeries.InvalidateChart(32u, null);
 		}
 
 		internal static void PointsTypeChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			FreeformPointLineSeries fplSeries = d as FreeformPointLineSeries;
 			PointsType newValue = (PointsType)e.NewValue;
 			fplSeries.SetPointsTypeInternal(newValue);
-			fplSeries.mtvhe(32u, null);
+			fplSeries.InvalidateChart(32u, null);
 		}
 
 		internal static void OnErrorBarsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -384,14 +384,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// rewired.
 			if (fplSeries.m_errorBarSettings == newValue) return;
 			fplSeries.SetErrorBarsInternal(newValue);
-			fplSeries.mtvhe(32u, null);
+			fplSeries.InvalidateChart(32u, null);
 		}
 
 		internal static void PointCountLimitEnabledChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			FreeformPointLineSeries pls = (FreeformPointLineSeries)d;
 			pls.SetPointCountLimitEnabledInternal((bool)e.NewValue);
-			pls.mtvhe(32u, null);
+			pls.InvalidateChart(32u, null);
 		}
 
 		internal static void PointCountLimitChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			FreeformPointLineSeries pls = (FreeformPointLineSeries)d;
 			var iValue = (int)e.NewValue;
 			pls.SetPointCountLimitInternal(iValue);
-			pls.mtvhe(32u, null);
+			pls.InvalidateChart(32u, null);
 		}
 
 		internal static void IndividualPointColoringChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			var value = (PointColoringTarget)e.NewValue;
 			if (fps.m_eColoringSource == value) return;
 			fps.m_eColoringSource = value;
-			fps.mtvhe(0u, null);
+			fps.InvalidateChart(0u, null);
 		}
 
 		/// <summary>
@@ -439,12 +439,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		public SeriesPoint GetLastPoint()
 		{
 			SeriesPoint point = new SeriesPoint();
-			if (mtrbu > 0)
+			if (m_iActualPointCount > 0)
 			{
 				if (m_iIndexOfFirstPointInArray == 0)
 				{
-					point.X = m_aPoints[mtrbu - 1].X;
-					point.Y = m_aPoints[mtrbu - 1].Y;
+					point.X = m_aPoints[m_iActualPointCount - 1].X;
+					point.Y = m_aPoints[m_iActualPointCount - 1].Y;
 				}
 				else
 				{
@@ -462,14 +462,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			xMax = 0;
 
 			// An empty series reports no range and leaves both outputs at 0.
-			if (mtrbu <= 0) return false;
+			if (m_iActualPointCount <= 0) return false;
 			double min = double.MaxValue;
 			double max = double.MinValue;
 
 			double x;
 			if (m_pointsType == PointsType.Points)
 			{
-				for (int i = 0; i < mtrbu; i++)
+				for (int i = 0; i < m_iActualPointCount; i++)
 				{
 					x = m_aPoints[i].X;
 					// Points equal to the data breaking value are line breaks, not data, so they
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			else
 			{
-				for (int i = 0; i < mtrbu; i++)
+				for (int i = 0; i < m_iActualPointCount; i++)
 				{
 					x = m_aPointsWithErrors[i].X;
 					if (x > max) max = x;
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// </summary>
 		private void LimitPointCount(bool bLimitPointCount)
 		{
-			lock (muano)
+			lock (m_lockDataPoints)
 			{
 				if (bLimitPointCount)
 				{
@@ -541,8 +541,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							}
 							catch (OutOfMemoryException ex)
 							{
-								if (global::jjkrh.mttkf(mtqcj, false))
-									mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to limit series FreeformPointLineSeries.", ex.StackTrace, false, ex);
+								if (global::jjkrh.mttkf(m_chart, false))
+									m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to limit series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 								return;
 							}
 						}
@@ -562,26 +562,26 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							// The limit was already on and the ring never wrapped, so the points
 							// are in order from slot 0. Up to limit of the newest points, ending
 							// at mtrbu, are kept.
-							if (m_iIndexOfFirstPointInArray == 0 && mtrbu < existingPointCount)
+							if (m_iIndexOfFirstPointInArray == 0 && m_iActualPointCount < existingPointCount)
 							{
 								if (m_pointsType == PointsType.Points)
 								{
-									if (mtrbu > 0)
+									if (m_iActualPointCount > 0)
 									{
-										if (mtrbu <= m_iPointCountLimit)
-											Array.Copy(m_aPoints, 0, spArray, 0, mtrbu);
+										if (m_iActualPointCount <= m_iPointCountLimit)
+											Array.Copy(m_aPoints, 0, spArray, 0, m_iActualPointCount);
 										else
-											Array.Copy(m_aPoints, mtrbu - m_iPointCountLimit, spArray, 0, m_iPointCountLimit);
+											Array.Copy(m_aPoints, m_iActualPointCount - m_iPointCountLimit, spArray, 0, m_iPointCountLimit);
 									}
 								}
 								else
 								{
-									if (mtrbu > 0)
+									if (m_iActualPointCount > 0)
 									{
-										if (mtrbu <= m_iPointCountLimit)
-											Array.Copy(m_aPointsWithErrors, 0, sepArray, 0, mtrbu);
+										if (m_iActualPointCount <= m_iPointCountLimit)
+											Array.Copy(m_aPointsWithErrors, 0, sepArray, 0, m_iActualPointCount);
 										else
-											Array.Copy(m_aPointsWithErrors, mtrbu - m_iPointCountLimit, sepArray, 0, m_iPointCountLimit);
+											Array.Copy(m_aPointsWithErrors, m_iActualPointCount - m_iPointCountLimit, sepArray, 0, m_iPointCountLimit);
 									}
 								}
 							}
@@ -606,9 +606,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								{
 									int iLastCount = m_iPointCountLimit - iPrepend;
 									if (m_pointsType == PointsType.Points)
-										Array.Copy(m_aPoints, mtrbu - iLastCount, spArray, 0, iLastCount);
+										Array.Copy(m_aPoints, m_iActualPointCount - iLastCount, spArray, 0, iLastCount);
 									else
-										Array.Copy(m_aPointsWithErrors, mtrbu - iLastCount, sepArray, 0, iLastCount);
+										Array.Copy(m_aPointsWithErrors, m_iActualPointCount - iLastCount, sepArray, 0, iLastCount);
 								}
 							}
 
@@ -622,13 +622,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							m_aPoints = spArray;
 							m_aPointsWithErrors = sepArray;
 							if (spArray != null)
-								mtrbu = spArray.Length;
+								m_iActualPointCount = spArray.Length;
 							else
-								mtrbu = sepArray.Length;
+								m_iActualPointCount = sepArray.Length;
 						}
 
 						// The stored count never exceeds the limit after a shrink.
-						mtrbu = Math.Min(mtrbu, m_iPointCountLimit);
+						m_iActualPointCount = Math.Min(m_iActualPointCount, m_iPointCountLimit);
 						
 							if (bUpdateValueBinding)
 							{
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					}
 					else if (existingPointCount < m_iPointCountLimit)
 					{
-						if (m_iIndexOfFirstPointInArray == 0 && mtrbu < existingPointCount)
+						if (m_iIndexOfFirstPointInArray == 0 && m_iActualPointCount < existingPointCount)
 						{
 							// Points are located at the beginning of array, only the storage capacity changes
 							if (m_pointsType == PointsType.Points)
@@ -679,8 +679,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								}
 								catch (OutOfMemoryException ex)
 								{
-									if (global::jjkrh.mttkf(mtqcj, false))
-										mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
+									if (global::jjkrh.mttkf(m_chart, false))
+										m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 									return;
 								}
 							}
@@ -688,11 +688,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							// Unrolls the ring: points from the oldest index to mtrbu come first,
 							// then slots 0 up to the oldest index. Example: with mtrbu 5 and
 							// oldest index 3, the order becomes slots 3, 4, 0, 1, 2.
-							int iNewAppendCount = mtrbu - m_iIndexOfFirstPointInArray;
+							int iNewAppendCount = m_iActualPointCount - m_iIndexOfFirstPointInArray;
 							if (m_pointsType == PointsType.Points)
 							{
 								Array.Copy(m_aPoints, m_iIndexOfFirstPointInArray, spArray, 0, iNewAppendCount);
-								Array.Copy(m_aPoints, 0, spArray, iNewAppendCount, mtrbu - iNewAppendCount);
+								Array.Copy(m_aPoints, 0, spArray, iNewAppendCount, m_iActualPointCount - iNewAppendCount);
 
 								m_aPoints = spArray;
 								UpdatePointsBinding();
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							else
 							{
 								Array.Copy(m_aPointsWithErrors, m_iIndexOfFirstPointInArray, sepArray, 0, iNewAppendCount);
-								Array.Copy(m_aPointsWithErrors, 0, sepArray, iNewAppendCount, mtrbu - iNewAppendCount);
+								Array.Copy(m_aPointsWithErrors, 0, sepArray, iNewAppendCount, m_iActualPointCount - iNewAppendCount);
 
 								m_aPointsWithErrors = sepArray;
 								UpdatePointsWithErrorsBinding();
@@ -737,19 +737,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						}
 						catch (OutOfMemoryException ex)
 						{
-							if (global::jjkrh.mttkf(mtqcj, false))
-								mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
+							if (global::jjkrh.mttkf(m_chart, false))
+								m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 							return;
 						}
 					}
 
 					// Same unroll as the capacity change: oldest through mtrbu first, then the
 					// wrapped front part.
-					int iNewAppendCount = mtrbu - m_iIndexOfFirstPointInArray;
+					int iNewAppendCount = m_iActualPointCount - m_iIndexOfFirstPointInArray;
 					if (m_pointsType == PointsType.Points)
 					{
 						Array.Copy(m_aPoints, m_iIndexOfFirstPointInArray, spArray, 0, iNewAppendCount);
-						Array.Copy(m_aPoints, 0, spArray, iNewAppendCount, mtrbu - iNewAppendCount);
+						Array.Copy(m_aPoints, 0, spArray, iNewAppendCount, m_iActualPointCount - iNewAppendCount);
 
 						m_aPoints = spArray;
 						UpdatePointsBinding();
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					else
 					{
 						Array.Copy(m_aPointsWithErrors, m_iIndexOfFirstPointInArray, sepArray, 0, iNewAppendCount);
-						Array.Copy(m_aPointsWithErrors, 0, sepArray, iNewAppendCount, mtrbu - iNewAppendCount);
+						Array.Copy(m_aPointsWithErrors, 0, sepArray, iNewAppendCount, m_iActualPointCount - iNewAppendCount);
 
 						m_aPointsWithErrors = sepArray;
 						UpdatePointsWithErrorsBinding();
@@ -780,15 +780,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			if (m_pointsType != ElvaRo.WPF.ChartingMVVM.PointsType.Points)
 			{
-				if (global::jjkrh.mttkf(mtqcj, false))
-					mtqcj.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.Points.", "", false, null);
-				return mtrbu;
+				if (global::jjkrh.mttkf(m_chart, false))
+					m_chart.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.Points.", "", false, null);
+				return m_iActualPointCount;
 			}
 			// Empty or null inputs add nothing and return the current count.
 			if (xValues == null || xValues.Length == 0 || yValues == null || yValues.Length == 0)
-				return mtrbu;
+				return m_iActualPointCount;
 
-			if (xValues == null || yValues == null) return mtrbu;
+			if (xValues == null || yValues == null) return m_iActualPointCount;
 			int xValuesLength = xValues.Length;
 			int yValuesLength = yValues.Length;
 			int newPointCount = xValuesLength;
@@ -810,9 +810,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 				catch (OutOfMemoryException ex)
 				{
-					if (global::jjkrh.mttkf(mtqcj, false))
-						mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
-					return mtrbu;
+					if (global::jjkrh.mttkf(m_chart, false))
+						m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+					return m_iActualPointCount;
 				}
 			}
 
@@ -831,13 +831,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			if (m_pointsType != ElvaRo.WPF.ChartingMVVM.PointsType.ErrorPoints)
 			{
-				if (global::jjkrh.mttkf(mtqcj, false))
-					mtqcj.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.ErrorPoints.", "", false, null);
-				return mtrbu;
+				if (global::jjkrh.mttkf(m_chart, false))
+					m_chart.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.ErrorPoints.", "", false, null);
+				return m_iActualPointCount;
 			}
 			if (points == null || points.Length == 0)
-				return mtrbu;
-			lock (muano)
+				return m_iActualPointCount;
+			lock (m_lockDataPoints)
 			{
 				if (m_bPointCountLimitEnabled)
 				{
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					{
 						// Replace all points with new points
 						Array.Copy(points, newPointCount - m_iPointCountLimit, m_aPointsWithErrors, 0, m_iPointCountLimit);
-						mtrbu = m_iPointCountLimit;
+						m_iActualPointCount = m_iPointCountLimit;
 						m_iIndexOfFirstPointInArray = 0;
 					}
 					else
@@ -856,7 +856,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						int iStartIndex;
 						int iOldAppendCount = newPointCount;
 						bool bAppendToArrayEnd = true;
-						if (mtrbu == m_iPointCountLimit)
+						if (m_iActualPointCount == m_iPointCountLimit)
 						{
 							if (m_iPointCountLimit - m_iIndexOfFirstPointInArray < iOldAppendCount)
 							{
@@ -878,13 +878,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							// one. Example: with limit 5, count 3 and 4 new points, 2 points fill
 							// slots 3..4 and the count becomes 5. The other 2 points wrap into
 							// slots 0..1, and the oldest index becomes 2.
-							int iTillEnd = m_iPointCountLimit - mtrbu;
+							int iTillEnd = m_iPointCountLimit - m_iActualPointCount;
 							if (iTillEnd < iOldAppendCount)
 							{
 								iOldAppendCount = iTillEnd;
 								bAppendToArrayEnd = false;
 							}
-							iStartIndex = mtrbu;
+							iStartIndex = m_iActualPointCount;
 						}
 
 						if (m_aPointsWithErrors == null)
@@ -893,8 +893,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							Array.Resize<SeriesErrorPoint>(ref m_aPointsWithErrors, m_iPointCountLimit);
 
 						Array.Copy(points, 0, m_aPointsWithErrors, iStartIndex, iOldAppendCount);
-						mtrbu += iOldAppendCount;
-						if (mtrbu > m_iPointCountLimit) mtrbu = m_iPointCountLimit;
+						m_iActualPointCount += iOldAppendCount;
+						if (m_iActualPointCount > m_iPointCountLimit) m_iActualPointCount = m_iPointCountLimit;
 
 						// The wrapped part of the batch overwrites the oldest slots from 0 upward.
 						// The oldest index moves past the slots just written so the ring order
@@ -912,10 +912,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// No point count limit.
 					if (m_aPointsWithErrors == null)
 						m_aPointsWithErrors = new SeriesErrorPoint[0];
-					if ((mtrbu + points.Length) > m_aPointsWithErrors.Length)
+					if ((m_iActualPointCount + points.Length) > m_aPointsWithErrors.Length)
 					{
 						// Resize arrays
-						int newCount = 6 * (mtrbu + points.Length) / 4;//1.50
+						int newCount = 6 * (m_iActualPointCount + points.Length) / 4;//1.50
 						SeriesErrorPoint[] newErrorpoints = null;
 						try
 						{
@@ -930,29 +930,29 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							}
 							catch (OutOfMemoryException ex)
 							{
-								if (global::jjkrh.mttkf(mtqcj, false))
-									mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
-								return mtrbu;
+								if (global::jjkrh.mttkf(m_chart, false))
+									m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+								return m_iActualPointCount;
 							}
 						}
 
-						Array.Copy(m_aPointsWithErrors, newErrorpoints, mtrbu);
+						Array.Copy(m_aPointsWithErrors, newErrorpoints, m_iActualPointCount);
 						m_aPointsWithErrors = newErrorpoints;
 					}
 
 					// Set new points
-					Array.Copy(points, 0, m_aPointsWithErrors, mtrbu, points.Length);
-					mtrbu += points.Length;
-					m_stat.PointCount = mtrbu;
+					Array.Copy(points, 0, m_aPointsWithErrors, m_iActualPointCount, points.Length);
+					m_iActualPointCount += points.Length;
+					m_stat.PointCount = m_iActualPointCount;
 				}
-				muajj = mtrbu;
+				muajj = m_iActualPointCount;
 			}
 			// In sweeping scroll mode, once the scroll position is past the axis maximum, the main
 			// draw data is not marked as changed. The other draw data always is.
 			bool bHasScrolled = false;
-			if (global::jjkrh.mttkf(mtqcj, false) && mtwmv != null)
+			if (global::jjkrh.mttkf(m_chart, false) && m_axisX != null)
 			{
-				bHasScrolled = mtwmv.m_enumScrollMode == XAxisScrollMode.Sweeping && mtwmv.m_dScrollPos > mtwmv.m_dMaximum;
+				bHasScrolled = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
 			}
 			m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !bHasScrolled;
 			m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
@@ -964,9 +964,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			SetValue(PointsWithErrorsProperty, m_aPointsWithErrors);
 
             if (invalidateChart)
-                angla(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
 
-            return mtrbu;
+            return m_iActualPointCount;
 		}
 		/// <summary> Adds points to series. </summary>
 		/// <param name="points"> points </param>
@@ -975,11 +975,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			if (m_pointsType != ElvaRo.WPF.ChartingMVVM.PointsType.Points)
 			{
-				if (global::jjkrh.mttkf(mtqcj, false))
-					mtqcj.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.Points.", "", false, null);
-				return mtrbu;
+				if (global::jjkrh.mttkf(m_chart, false))
+					m_chart.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.Points.", "", false, null);
+				return m_iActualPointCount;
 			}
-			lock (muano)
+			lock (m_lockDataPoints)
 			{
 				if (m_bPointCountLimitEnabled)
 				{
@@ -989,7 +989,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					{
 						// Replace all points with new points
 						Array.Copy(points, newPointCount - m_iPointCountLimit, m_aPoints, 0, m_iPointCountLimit);
-						mtrbu = m_iPointCountLimit;
+						m_iActualPointCount = m_iPointCountLimit;
 						m_iIndexOfFirstPointInArray = 0;
 					}
 					else
@@ -998,7 +998,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						int iStartIndex;
 						int iOldAppendCount = newPointCount;
 						bool bAppendToArrayEnd = true;
-						if (mtrbu == m_iPointCountLimit)
+						if (m_iActualPointCount == m_iPointCountLimit)
 						{
 							if (m_iPointCountLimit - m_iIndexOfFirstPointInArray < iOldAppendCount)
 							{
@@ -1016,13 +1016,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						{
 							// Free slots left before the ring is full. Points beyond that number
 							// wrap to slot 0 and overwrite the oldest entries.
-							int iTillEnd = m_iPointCountLimit - mtrbu;
+							int iTillEnd = m_iPointCountLimit - m_iActualPointCount;
 							if (iTillEnd < iOldAppendCount)
 							{
 								iOldAppendCount = iTillEnd;
 								bAppendToArrayEnd = false;
 							}
-							iStartIndex = mtrbu;
+							iStartIndex = m_iActualPointCount;
 						}
 
 						if (m_aPoints == null)
@@ -1031,8 +1031,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							Array.Resize<SeriesPoint>(ref m_aPoints, m_iPointCountLimit);
 
 						Array.Copy(points, 0, m_aPoints, iStartIndex, iOldAppendCount);
-						mtrbu += iOldAppendCount;
-						if (mtrbu > m_iPointCountLimit) mtrbu = m_iPointCountLimit;
+						m_iActualPointCount += iOldAppendCount;
+						if (m_iActualPointCount > m_iPointCountLimit) m_iActualPointCount = m_iPointCountLimit;
 
 						if (bAppendToArrayEnd == false)
 						{
@@ -1044,10 +1044,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 				else
 				{
-					if ((mtrbu + points.Length) > m_aPoints.Length)
+					if ((m_iActualPointCount + points.Length) > m_aPoints.Length)
 					{
 						// Resize arrays
-						int newCount = 6 * (mtrbu + points.Length) / 4;//1.50
+						int newCount = 6 * (m_iActualPointCount + points.Length) / 4;//1.50
 						SeriesPoint[] newPoints = null;
 						try
 						{
@@ -1062,51 +1062,51 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							}
 							catch (OutOfMemoryException ex)
 							{
-								if (global::jjkrh.mttkf(mtqcj, false))
-									mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
-								return mtrbu;
+								if (global::jjkrh.mttkf(m_chart, false))
+									m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+								return m_iActualPointCount;
 							}
 						}
 
-						Array.Copy(m_aPoints, newPoints, mtrbu);
+						Array.Copy(m_aPoints, newPoints, m_iActualPointCount);
 						m_aPoints = newPoints;
 					}
 					// Set new points
-					Array.Copy(points, 0, m_aPoints, mtrbu, points.Length);
-					mtrbu += points.Length;
-					m_stat.PointCount = mtrbu;
+					Array.Copy(points, 0, m_aPoints, m_iActualPointCount, points.Length);
+					m_iActualPointCount += points.Length;
+					m_stat.PointCount = m_iActualPointCount;
 				}
-				muaji = mtrbu;
+				muaji = m_iActualPointCount;
 			}
 			bool bHasScrolled = false;
-			if (global::jjkrh.mttkf(mtqcj, false) && mtwmv != null)
+			if (global::jjkrh.mttkf(m_chart, false) && m_axisX != null)
 			{
-				bHasScrolled = mtwmv.m_enumScrollMode == XAxisScrollMode.Sweeping && mtwmv.m_dScrollPos > mtwmv.m_dMaximum;
+				bHasScrolled = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
 			}
 			m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !bHasScrolled;
 			m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
 			mtzrt = true;
 			// The count and the points are pushed to their properties after the lock is released,
 			// so change callbacks do not run while muano is held.
-			SetValue(PointCountProperty, mtrbu);
+			SetValue(PointCountProperty, m_iActualPointCount);
 			SetValue(PointsProperty, m_aPoints);
 
             if (invalidateChart)
-                angla(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
 
-            return mtrbu;
+            return m_iActualPointCount;
 		}
 
 		public override void InvalidateData()
 		{
 			m_stat.Reset();
-			m_stat.PointCount = mtrbu;
-			m_stat.VisiblePointCount = mtrbu;
+			m_stat.PointCount = m_iActualPointCount;
+			m_stat.VisiblePointCount = m_iActualPointCount;
 			int length = m_aPoints.Length;
 			if (m_pointsType == ElvaRo.WPF.ChartingMVVM.PointsType.ErrorPoints)
 				length = m_aPointsWithErrors.Length;
 			// For an empty series the statistics keep the values just set by Reset.
-			if (mtrbu > 0)
+			if (m_iActualPointCount > 0)
 			{
 				if (m_pointsType == ElvaRo.WPF.ChartingMVVM.PointsType.Points)
 				{
@@ -1115,7 +1115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					double ymax = double.MinValue;
 					double xmin = double.MaxValue;
 					double xmax = double.MinValue;
-					for (int i = 0; i < mtrbu; i++)
+					for (int i = 0; i < m_iActualPointCount; i++)
 					{
 						// Reads in ring order, from the oldest slot, taking the remainder by the
 						// array length so a wrapped buffer is visited oldest to newest.
@@ -1144,7 +1144,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					double ymax = double.MinValue;
 					double xmin = double.MaxValue;
 					double xmax = double.MinValue;
-					for (int i = 0; i < mtrbu; i++)
+					for (int i = 0; i < m_iActualPointCount; i++)
 					{
 						sp = m_aPointsWithErrors[(m_iIndexOfFirstPointInArray + i) % length];
 						if (xmax < sp.X)
@@ -1170,10 +1170,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		public double[] GetXValues()
 		{
-			lock (muano)
+			lock (m_lockDataPoints)
 			{
-				double[] xValues = new double[mtrbu];
-				for (int i = 0; i < mtrbu; i++)
+				double[] xValues = new double[m_iActualPointCount];
+				for (int i = 0; i < m_iActualPointCount; i++)
 				{
 					xValues[i] = m_aPoints[i].X;
 				}
@@ -1183,10 +1183,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		public double[] GetYValues()
 		{
-			lock (muano)
+			lock (m_lockDataPoints)
 			{
-				double[] yValues = new double[mtrbu];
-				for (int i = 0; i < mtrbu; i++)
+				double[] yValues = new double[m_iActualPointCount];
+				for (int i = 0; i < m_iActualPointCount; i++)
 				{
 					yValues[i] = m_aPoints[i].Y;
 				}
@@ -1196,9 +1196,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		public void SetXValue(int index, double xValue)
 		{
-			if (index < mtrbu && index >= 0)
+			if (index < m_iActualPointCount && index >= 0)
 			{
-				lock (muano)
+				lock (m_lockDataPoints)
 				{
 					m_aPoints[index].X = xValue;
 				}
@@ -1207,9 +1207,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		public void SetYValue(int index, double yValue)
 		{
-			if (index < mtrbu && index >= 0)
+			if (index < m_iActualPointCount && index >= 0)
 			{
-				lock (muano)
+				lock (m_lockDataPoints)
 				{
 					m_aPoints[index].Y = yValue;
 				}
@@ -1224,7 +1224,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		public override void Clear()
 		{
 			base.Clear();
-			lock (muano)
+			lock (m_lockDataPoints)
 			{
 				if (m_bPointCountLimitEnabled)
 				{
@@ -1242,7 +1242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					else
 						m_aPointsWithErrors = new SeriesErrorPoint[0];
 				}
-				mtrbu = 0;
+				m_iActualPointCount = 0;
 			}
 			SetCurrentValue(PointsProperty, m_aPoints);
 			SetCurrentValue(PointsWithErrorsProperty, m_aPointsWithErrors);
@@ -1266,7 +1266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// afterwards sets both bounds.
 			m_stat.XMax = double.MinValue;
 			m_stat.XMin = double.MaxValue;
-			angla(this, this, 0u, "");
+			ChildPropertyChanged(this, this, 0u, "");
 		}
 		public bool SolveNearestDataPointByCoord(int xCoordinate, int yCoordinate, out double nearestPointXValue, out double nearestPointYValue, out int nearestIndex)
 		{
@@ -1282,12 +1282,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			nearestIndex = -1;
 			nearestPointXValue = 0;
 			nearestPointYValue = 0;
-			if (mtwmv == null || mtwmw == null) return false;
-			if (mtqcj == null) return false;
+			if (m_axisX == null || m_axisY == null) return false;
+			if (m_chart == null) return false;
 			double x = 0d;
-			var fResultX = mtwmv.CoordToValue(xCoordinate, out x, false, useValueLimits);
+			var fResultX = m_axisX.CoordToValue(xCoordinate, out x, false, useValueLimits);
 			double y = 0d;
-			var fResultY = mtwmw.CoordToValue(yCoordinate, out y, useValueLimits);
+			var fResultY = m_axisY.CoordToValue(yCoordinate, out y, useValueLimits);
 			if (!fResultX || !fResultY) return false;
 			if (bCursorTracking)
 				return SolveNearestDataPointByValue(x, y, out nearestPointXValue, out nearestPointYValue, out nearestIndex, m_pointsType, m_aPoints, m_aPointsWithErrors, !bCursorTracking, null);
@@ -1305,12 +1305,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			nearestIndex = -1;
 			nearestPointXValue = 0;
 			nearestPointYValue = 0;
-			int iValuesCount = mtrbu;
-			if (mtwmv == null || mtwmw == null || mtqcj == null || mtqcj.m_viewXY == null)
+			int iValuesCount = m_iActualPointCount;
+			if (m_axisX == null || m_axisY == null || m_chart == null || m_chart.m_viewXY == null)
 				return false;
 			// On linear axes the search works in values. On any log axis it works in screen
 			// coordinates, because value distances there do not match what the user sees.
-			if (mtwmv.m_scaleType == ScaleType.Linear && mtwmw.m_scaleType == ScaleType.Linear)
+			if (m_axisX.m_scaleType == ScaleType.Linear && m_axisY.m_scaleType == ScaleType.Linear)
 			{
 				double dist;
 				double minDist = double.MaxValue;
@@ -1333,7 +1333,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							x1 = ErrorPoints[i].X;
 							x2 = ErrorPoints[i + 1].X;
 						}
-						if (ChartTools.mtuev(x1) || ChartTools.mtuev(x2))
+						if (ChartTools.IsNaN(x1) || ChartTools.IsNaN(x2))
 							continue;
 						// A segment is a candidate when xValue lies between its ends in either
 						// direction. Freeform X values need not be sorted, so segments may run
@@ -1351,7 +1351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								y1 = ErrorPoints[i].Y;
 								y2 = ErrorPoints[i + 1].Y;
 							}
-							if (ChartTools.mtuev(y1) || ChartTools.mtuev(y2)) continue;
+							if (ChartTools.IsNaN(y1) || ChartTools.IsNaN(y2)) continue;
 							double dy = 0;
 							double y = y1;
 							if (y2 != y1)
@@ -1386,7 +1386,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							{
 								if (bCursorTracking == false)
 								{
-									pointBuffer.Add(new PointInt(mtwmv.mtyav(xValue, false, null), mtwmw.mtyav(y)));
+									pointBuffer.Add(new PointInt(m_axisX.mtyav(xValue, false, null), m_axisY.mtyav(y)));
 								}
 								else
 								{
@@ -1406,7 +1406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 												pointBuffer.Clear();
 												minDistCursorTracking = nearestX1;
 											}
-											pointBuffer.Add(new PointInt(mtwmv.mtyav(x1, false, null), mtwmw.mtyav(y1)));
+											pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.mtyav(y1)));
 										}
 									}
 									else if (nearestX2 < nearestX1)
@@ -1418,7 +1418,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 												minDistCursorTracking = nearestX2;
 												pointBuffer.Clear();
 											}
-											pointBuffer.Add(new PointInt(mtwmv.mtyav(x2, false, null), mtwmw.mtyav(y2)));
+											pointBuffer.Add(new PointInt(m_axisX.mtyav(x2, false, null), m_axisY.mtyav(y2)));
 										}
 									}
 									else
@@ -1434,12 +1434,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 											// rather than twice.
 											if (x1 == x2 && y1 == y2)
 											{
-												pointBuffer.Add(new PointInt(mtwmv.mtyav(x1, false, null), mtwmw.mtyav(y1)));
+												pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.mtyav(y1)));
 											}
 											else
 											{
-												pointBuffer.Add(new PointInt(mtwmv.mtyav(x1, false, null), mtwmw.mtyav(y1)));
-												pointBuffer.Add(new PointInt(mtwmv.mtyav(x2, false, null), mtwmw.mtyav(y2)));
+												pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.mtyav(y1)));
+												pointBuffer.Add(new PointInt(m_axisX.mtyav(x2, false, null), m_axisY.mtyav(y2)));
 											}
 										}
 									}
@@ -1456,11 +1456,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// Pixels per X unit across the plot width without margins. Scaling both axes
 					// to pixels makes the distance match the screen. Example: 800 wide with 50 and
 					// 50 margins over the range 0..70 gives 10 pixels per unit.
-					double dWidthMult = (double)(mtqcj.mturc - mtqcj.m_viewXY.m_margins.Left - mtqcj.m_viewXY.m_margins.Right) / (mtwmv.m_dMaximum - mtwmv.m_dMinimum);
+					double dWidthMult = (double)(m_chart.m_iClientSizeW - m_chart.m_viewXY.m_margins.Left - m_chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
 
 					float top, height;
-					mtwmw.GetGraphSegmentTopAndHeight(out top, out height);
-					double dHeightMult = (double)(height) / (mtwmw.m_dMaximum - mtwmw.m_dMinimum);
+					m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
+					double dHeightMult = (double)(height) / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
 
 					for (int i = 0; i < iValuesCount; i++)
 					{
@@ -1486,8 +1486,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			else
 			{
 				// Values are in Log scales, use Coords instead
-				float coordX = mtwmv.ValueToCoord(xValue, true);
-				float coordY = mtwmw.mtyav(yValue);
+				float coordX = m_axisX.ValueToCoord(xValue, true);
+				float coordY = m_axisY.mtyav(yValue);
 				float coordXpoint, coordYpoint;
 
 				float minDist = float.MaxValue;
@@ -1497,13 +1497,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					if (pointsType == PointsType.Points)
 					{
-						x = mtwmv.ValueToCoord(SeriesPoints[i].X, true);
-						y = mtwmw.mtyav(SeriesPoints[i].Y);
+						x = m_axisX.ValueToCoord(SeriesPoints[i].X, true);
+						y = m_axisY.mtyav(SeriesPoints[i].Y);
 					}
 					else
 					{
-						x = mtwmv.ValueToCoord(ErrorPoints[i].X, true);
-						y = mtwmw.mtyav(ErrorPoints[i].Y);
+						x = m_axisX.ValueToCoord(ErrorPoints[i].X, true);
+						y = m_axisY.mtyav(ErrorPoints[i].Y);
 					}
 					coordXpoint = x - coordX;
 					coordYpoint = y - coordY;
@@ -1543,7 +1543,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (useDIP)
 				x = DpiHelper.DipToPx(x, true);
 			// Returns an empty list when the coordinate is outside the area this series can solve.
-			if (!muaol((int)x, mtrbu, m_dataBreaking, false))
+			if (!muaol((int)x, m_iActualPointCount, m_dataBreaking, false))
 				return NormalsPointIndexes;
 
 			PointFloat[] PointFloats = null;
@@ -1557,8 +1557,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				float xvalue, yvalue;
 				foreach (SeriesPoint sp in m_aPoints)
 				{
-					xvalue = mtwmv.ValueToCoord(sp.X, false);
-					yvalue = mtwmw.ValueToCoord(sp.Y, false);
+					xvalue = m_axisX.ValueToCoord(sp.X, false);
+					yvalue = m_axisY.ValueToCoord(sp.Y, false);
 					PointFloat dtemp = new PointFloat(xvalue, yvalue);
 					PointFloats[i] = dtemp;
 					i++;
@@ -1571,8 +1571,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				float xvalue, yvalue;
 				foreach (SeriesErrorPoint sp in m_aPointsWithErrors)
 				{
-					xvalue = mtwmv.ValueToCoord(sp.X, false);
-					yvalue = mtwmw.ValueToCoord(sp.Y, false);
+					xvalue = m_axisX.ValueToCoord(sp.X, false);
+					yvalue = m_axisY.ValueToCoord(sp.Y, false);
 					PointFloat dtemp = new PointFloat(xvalue, yvalue);
 					PointFloats[i] = dtemp;
 					i++;
@@ -1603,7 +1603,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 					if (m_pointsType == PointsType.Points)
 					{
-						mtwmv.CoordToValue((int)x, out currentx, true, false);
+						m_axisX.CoordToValue((int)x, out currentx, true, false);
 						if (iBreakingValue == currentx && currentx == m_aPoints[i - 1].X)
 						{
 							leftcontinuation = true;
@@ -1614,8 +1614,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						}
 						datapoint_to_the_left = m_aPoints[i - 1].X < currentx && currentx < m_aPoints[i].X;
 						datapoint_to_the_right = m_aPoints[i - 1].X > currentx && currentx > m_aPoints[i].X;
-						left_hand_point_is_breakingpoint = ChartTools.mtuev(m_aPoints[i - 1].X) || ChartTools.mtuev(m_aPoints[i - 1].Y);
-						right_hand_point_is_breakingpoint = ChartTools.mtuev(m_aPoints[i].X) || ChartTools.mtuev(m_aPoints[i].Y);
+						left_hand_point_is_breakingpoint = ChartTools.IsNaN(m_aPoints[i - 1].X) || ChartTools.IsNaN(m_aPoints[i - 1].Y);
+						right_hand_point_is_breakingpoint = ChartTools.IsNaN(m_aPoints[i].X) || ChartTools.IsNaN(m_aPoints[i].Y);
 						left_hand_point_calc = m_aPoints[i - 1].X == iBreakingValue || m_aPoints[i - 1].Y == iBreakingValue;
 						right_hand_point_calc = m_aPoints[i].X == iBreakingValue || m_aPoints[i].Y == iBreakingValue;
 						left_recursion = m_aPoints[i - 1].X < iBreakingValue && iBreakingValue < m_aPoints[i].X;
@@ -1626,7 +1626,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					}
 					else if (m_pointsType == PointsType.ErrorPoints)
 					{
-						mtwmv.CoordToValue((int)x, out currentx, true, false);
+						m_axisX.CoordToValue((int)x, out currentx, true, false);
 						if (iBreakingValue == currentx && currentx == m_aPointsWithErrors[i - 1].X)
 						{
 							leftcontinuation = true;
@@ -1637,8 +1637,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						}
 						datapoint_to_the_left = m_aPointsWithErrors[i - 1].X < currentx && currentx < m_aPointsWithErrors[i].X;
 						datapoint_to_the_right = m_aPointsWithErrors[i - 1].X > currentx && currentx > m_aPointsWithErrors[i].X;
-						left_hand_point_is_breakingpoint = ChartTools.mtuev(m_aPointsWithErrors[i - 1].X) || ChartTools.mtuev(m_aPointsWithErrors[i - 1].Y);
-						right_hand_point_is_breakingpoint = ChartTools.mtuev(m_aPointsWithErrors[i].X) || ChartTools.mtuev(m_aPointsWithErrors[i].Y);
+						left_hand_point_is_breakingpoint = ChartTools.IsNaN(m_aPointsWithErrors[i - 1].X) || ChartTools.IsNaN(m_aPointsWithErrors[i - 1].Y);
+						right_hand_point_is_breakingpoint = ChartTools.IsNaN(m_aPointsWithErrors[i].X) || ChartTools.IsNaN(m_aPointsWithErrors[i].Y);
 						left_hand_point_calc = m_aPointsWithErrors[i - 1].X == iBreakingValue || m_aPointsWithErrors[i - 1].Y == iBreakingValue;
 						right_hand_point_calc = m_aPointsWithErrors[i].X == iBreakingValue || m_aPointsWithErrors[i].Y == iBreakingValue;
 						left_recursion = m_aPointsWithErrors[i - 1].X < iBreakingValue && iBreakingValue < m_aPointsWithErrors[i].X;
@@ -1652,9 +1652,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				double ldp = 0, rdp = 0, recursionpoint = 0;
 				double currentorigy = 0;
 				recursionspointfound = false;
-				mtwmv.CoordToValue((int)x, out currentorigy, true, false);
-				left_hand_point_is_breakingpoint = ChartTools.mtuev((double)previoususedpoint.X);
-				right_hand_point_is_breakingpoint = ChartTools.mtuev((double)PointFloats[i].X);
+				m_axisX.CoordToValue((int)x, out currentorigy, true, false);
+				left_hand_point_is_breakingpoint = ChartTools.IsNaN((double)previoususedpoint.X);
+				right_hand_point_is_breakingpoint = ChartTools.IsNaN((double)PointFloats[i].X);
 
 				// When exactly one end is an invalid point, the segment can still count if the X
 				// position lies between the valid end and the other end and the X axis has scale
@@ -1665,9 +1665,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						ldp = m_aPoints[i - 1].X;
 					else if (m_pointsType == PointsType.ErrorPoints)
 						ldp = m_aPointsWithErrors[i - 1].X;
-					mtwmv.CoordToValue((int)PointFloats[i].X, out recursionpoint, true, false);
-					bool b1 = ldp < currentorigy && currentorigy < recursionpoint && mtwmv.muddt() && !leftcontinuation;
-					bool b2 = ldp > currentorigy && currentorigy > recursionpoint && mtwmv.muddt() && !leftcontinuation;
+					m_axisX.CoordToValue((int)PointFloats[i].X, out recursionpoint, true, false);
+					bool b1 = ldp < currentorigy && currentorigy < recursionpoint && m_axisX.muddt() && !leftcontinuation;
+					bool b2 = ldp > currentorigy && currentorigy > recursionpoint && m_axisX.muddt() && !leftcontinuation;
 					if (b1 || b2)
 						recursionspointfound = true;
 				}
@@ -1677,9 +1677,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						rdp = m_aPoints[i].X;
 					else if (m_pointsType == PointsType.ErrorPoints)
 						rdp = m_aPointsWithErrors[i].X;
-					mtwmv.CoordToValue((int)previoususedpoint.X, out recursionpoint, true, false);
-					bool b1 = rdp < currentorigy && currentorigy < recursionpoint && mtwmv.muddt() && !leftcontinuation;
-					bool b2 = rdp > currentorigy && currentorigy > recursionpoint && mtwmv.muddt() && !leftcontinuation;
+					m_axisX.CoordToValue((int)previoususedpoint.X, out recursionpoint, true, false);
+					bool b1 = rdp < currentorigy && currentorigy < recursionpoint && m_axisX.muddt() && !leftcontinuation;
+					bool b2 = rdp > currentorigy && currentorigy > recursionpoint && m_axisX.muddt() && !leftcontinuation;
 					if (b1 || b2)
 						recursionspointfound = true;
 				}
@@ -1688,8 +1688,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				// direction.
 				bool sf = previoususedpoint.X < x && x < PointFloats[i].X && !leftcontinuation;
 				rightcontinuation = previoususedpoint.X > x && x > PointFloats[i].X && !leftcontinuation;
-				bool rightrecursion = ldp < currentorigy && currentorigy < rdp && mtwmv.muddt() && !leftcontinuation;
-				bool leftrecursion = ldp > currentorigy && currentorigy > rdp && mtwmv.muddt() && !leftcontinuation;
+				bool rightrecursion = ldp < currentorigy && currentorigy < rdp && m_axisX.muddt() && !leftcontinuation;
+				bool leftrecursion = ldp > currentorigy && currentorigy > rdp && m_axisX.muddt() && !leftcontinuation;
 				if ((sf || rightcontinuation || (left_hand_point_is_breakingpoint && right_hand_point_is_breakingpoint && rightrecursion) || (left_hand_point_is_breakingpoint && right_hand_point_is_breakingpoint && leftrecursion)) || recursionspointfound)
 				{
 					incorrectpoint = false;
@@ -1813,38 +1813,38 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			LineSeriesValueSolveResult result = new LineSeriesValueSolveResult();
 			result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
 			// NaN or infinite X values are rejected before any lookup.
-			if (ChartTools.mtuev(x))
+			if (ChartTools.IsNaN(x))
 			{
-				mtqcj.mtucv(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Value of x cannot be an invalid value (such as NaN or Infinity).", "", false, null);
+				m_chart.mtucv(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "Value of x cannot be an invalid value (such as NaN or Infinity).", "", false, null);
 				return NormalsPointIndexes;
 			}
 
-			if (mtqcj == null)
+			if (m_chart == null)
 			{
-				mtqcj.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when series chart reference is null.", "", false, null);
+				m_chart.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when series chart reference is null.", "", false, null);
 				return NormalsPointIndexes;
 			}
-			if (mtwmv == null || mtwmw == null)
+			if (m_axisX == null || m_axisY == null)
 			{
-				mtqcj.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when value axes references are null", "", false, null);
+				m_chart.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when value axes references are null", "", false, null);
 				return NormalsPointIndexes;
 			}
-			if (mtrbu < 1)
+			if (m_iActualPointCount < 1)
 			{
-				mtqcj.mtucv(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "Series does not contain any points.", "", false, null);
+				m_chart.mtucv(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "Series does not contain any points.", "", false, null);
 				return NormalsPointIndexes;
 			}
 
 			// With X scale breaks, an X inside a break yields nothing unless
 			// m_bContinuousOverScaleBreak is set.
-			if (mtwmv.muddt())
+			if (m_axisX.muddt())
 			{
-				ScaleBreak iBreak = mtwmv.mudek(x);
+				ScaleBreak iBreak = m_axisX.mudek(x);
 
 				bool bToggle = true;
 				if (iBreak != null)
 					bToggle = iBreak.m_dBegin < m_dataBreaking.m_dValue && m_dataBreaking.m_dValue < iBreak.m_dEnd;
-				if ((iBreak != null && bToggle == false) || ChartTools.mtuev(x))
+				if ((iBreak != null && bToggle == false) || ChartTools.IsNaN(x))
 				{
 					if (m_bContinuousOverScaleBreak == false)
 						return NormalsPointIndexes;
@@ -1852,7 +1852,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			double currentorigx;
-			currentorigx = mtwmv.ValueToCoord(x, false);
+			currentorigx = m_axisX.ValueToCoord(x, false);
 
 			Double2[] PointFloats = null;
 			int i;
@@ -1911,8 +1911,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					}
 					datapoint_to_the_left = origx1 < x && x < origx2;
 					datapoint_to_the_right = origx1 > x && x > origx2;
-					left_hand_point_is_breakingpoint = ChartTools.mtuev(origx1) || ChartTools.mtuev(origy1);
-					right_hand_point_is_breakingpoint = ChartTools.mtuev(origx2) || ChartTools.mtuev(origy2);
+					left_hand_point_is_breakingpoint = ChartTools.IsNaN(origx1) || ChartTools.IsNaN(origy1);
+					right_hand_point_is_breakingpoint = ChartTools.IsNaN(origx2) || ChartTools.IsNaN(origy2);
 					left_hand_point_calc = origx1 == iBreakingValue || origy1 == iBreakingValue;
 					right_hand_point_calc = origx2 == iBreakingValue || origy2 == iBreakingValue;
 					left_recursion = origx1 < iBreakingValue && iBreakingValue < origx2;
@@ -1942,8 +1942,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						result.YMin = origy2;
 						result.YMax = origy1;
 					}
-					float orig1 = mtwmv.ValueToCoord(previoususedpoint.X, false);
-					float orig2 = mtwmv.ValueToCoord(PointFloats[i].X, false);
+					float orig1 = m_axisX.ValueToCoord(previoususedpoint.X, false);
+					float orig2 = m_axisX.ValueToCoord(PointFloats[i].X, false);
 					double no1 = Math.Abs(currentorigx - orig1);
 					double no2 = Math.Abs(currentorigx - orig2);
 					if (no1 < no2)
@@ -2045,18 +2045,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal override List<PointFloat[]> GetLineCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] triggerInfo, bool bHasToExportData, out List<int[]> dataPoints, bool bOptimizePointLinesBetweenValueLimits = true)
 		{
 			triggerInfo = new int[0]; dataPoints = null;
-			if (mtwmw == null || mtwmv == null || mtqcj == null || mtrbu < 2)
+			if (m_axisY == null || m_axisX == null || m_chart == null || m_iActualPointCount < 2)
 				return null;
 			float top;
 			float baseHeight;
-			mtwmw.GetGraphSegmentTopAndHeight(out top, out baseHeight);
+			m_axisY.GetGraphSegmentTopAndHeight(out top, out baseHeight);
 
 			double xLengthMult = 1;
 			double yLengthMult = 1;
-			bool areaXReversed = mtwmv.m_bReversed;
-			bool areaYReversed = mtwmw.m_bReversed;
-			double yMinRange = mtwmw.m_dMinimum;
-			double yMaxRange = mtwmw.m_dMaximum;
+			bool areaXReversed = m_axisX.m_bReversed;
+			bool areaYReversed = m_axisY.m_bReversed;
+			double yMinRange = m_axisY.m_dMinimum;
+			double yMaxRange = m_axisY.m_dMaximum;
 			double horizontalMin = graphXRegionMin;
 			// horizontalSpan is the right edge used as the origin when the X axis is reversed. A
 			// reversed axis moves it one pixel left.
@@ -2075,24 +2075,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				yLengthMult = verticalAreaHeight / (yMaxRange - yMinRange);
 
 			// Manual scroll modifiers: use the X axis viewport modifiers instead of regular scrolling
-			if (passIndex == 0 && mtwmv.mudds(passIndex) && mtwmv.mudcu != null && mtwmv.mudcy != null)
+			if (passIndex == 0 && m_axisX.mudds(passIndex) && m_axisX.m_drawingSettings != null && m_axisX.m_activeAxisRange != null)
 			{
 				mustUseManualScrolling = true;
-				horizontalMin = mtwmv.mudcy.mtwyo.Left;
-				horizontalSpan = mtwmv.mudcy.mtwyo.Right;
-				xLengthMult = mtwmv.mudcu.mtwyb.mtwyk;
-				horizontalAreaWidth = mtwmv.mudcy.mtwyo.Width;
-				xRangeMin = mtwmv.mudcy.mtsha;
-				xRangeMax = mtwmv.mudcy.mtshb;
+				horizontalMin = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+				horizontalSpan = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+				xLengthMult = m_axisX.m_drawingSettings.mtwyb.mtwyk;
+				horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+				xRangeMin = m_axisX.m_activeAxisRange.Minimum;
+				xRangeMax = m_axisX.m_activeAxisRange.Maximum;
 			}
-			bool areaYLogarithmic = mtwmw.m_scaleType == ScaleType.Logarithmic;
-			bool areaXLogarithmic = mtwmv.m_scaleType == ScaleType.Logarithmic;
+			bool areaYLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
+			bool areaXLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
 			double logRangeMin = 0;
 			double logRangeMax = 1;
 			if (areaXLogarithmic == true)
 			{
-				logRangeMin = mtwmv.muctq(xRangeMin);
-				logRangeMax = mtwmv.muctq(xRangeMax);
+				logRangeMin = m_axisX.LogClamp(xRangeMin);
+				logRangeMax = m_axisX.LogClamp(xRangeMax);
 			}
 			int pointCount = 0;
 			int firstPointIndex = 0;
@@ -2100,7 +2100,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// slot, so the previous pass output is cleared.
 			if (m_bPointCountLimitEnabled)
 			{
-				pointCount = mtrbu;
+				pointCount = m_iActualPointCount;
 				firstPointIndex = m_iIndexOfFirstPointInArray;
 
 				if (passIndex == 0)
@@ -2117,12 +2117,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				if (passIndex == 0)
 				{
-					pointCount = mtrbu - m_iLineStartIndexMain;
+					pointCount = m_iActualPointCount - m_iLineStartIndexMain;
 					firstPointIndex = m_iLineStartIndexMain;
 				}
 				else
 				{
-					pointCount = mtrbu - m_iLineStartIndexOther;
+					pointCount = m_iActualPointCount - m_iLineStartIndexOther;
 					firstPointIndex = m_iLineStartIndexOther;
 				}
 			}
@@ -2132,7 +2132,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (mustUseManualScrolling)
 			{
 				firstPointIndex = 0;
-				pointCount = mtrbu;
+				pointCount = m_iActualPointCount;
 			}
 
 			// Fewer than 3 new points: start one index earlier so the new run shares its first
@@ -2190,8 +2190,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 				catch (OutOfMemoryException ex)
 				{
-					if (global::jjkrh.mttkf(mtqcj, false))
-						mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+					if (global::jjkrh.mttkf(m_chart, false))
+						m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return null;
 				}
 			}
@@ -2215,7 +2215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				// Ring read with the remainder by mtrbu. With the limit on, firstPointIndex is the
 				// oldest slot, so the line is drawn oldest to newest.
-				orbitIndex = (pointIndex + firstPointIndex) % mtrbu;
+				orbitIndex = (pointIndex + firstPointIndex) % m_iActualPointCount;
 				mtzrn = orbitIndex;
 				if (orbitIndex < pointCountInList)
 				{ 
@@ -2238,7 +2238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					bool triggersBreakingValue = false;
 					if (m_dataBreaking.mtuir) // NaN
 					{
-						if (ChartTools.mtuev(xValueActual) || ChartTools.mtuev(yValueActual)) triggersBreakingValue = true;
+						if (ChartTools.IsNaN(xValueActual) || ChartTools.IsNaN(yValueActual)) triggersBreakingValue = true;
 					}
 					else
 					{
@@ -2282,8 +2282,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								}
 								catch (OutOfMemoryException ex)
 								{
-									if (global::jjkrh.mttkf(mtqcj, false))
-										mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+									if (global::jjkrh.mttkf(m_chart, false))
+										m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 									return null;
 								}
 							}
@@ -2306,9 +2306,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					if (areaXLogarithmic == true)
 					{
 						if (areaXReversed == true)
-							xOut = (float)(horizontalSpan - (mtwmv.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+							xOut = (float)(horizontalSpan - (m_axisX.LogClamp(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 						else
-							xOut = (float)(horizontalMin + (mtwmv.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+							xOut = (float)(horizontalMin + (m_axisX.LogClamp(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 					}
 					else
 					{
@@ -2324,9 +2324,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					if (areaYLogarithmic == true)
 					{
 						if (areaYReversed == true)
-							yOut = top + (float)((mtwmw.muctq(yValueActual) - mtwmw.mucrm) * verticalAreaHeight / (mtwmw.mucrl - mtwmw.mucrm));
+							yOut = top + (float)((m_axisY.LogClamp(yValueActual) - m_axisY.m_dLogMinimum) * verticalAreaHeight / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 						else
-							yOut = top + baseHeight - 1f - (float)((mtwmw.muctq(yValueActual) - mtwmw.mucrm) * verticalAreaHeight / (mtwmw.mucrl - mtwmw.mucrm));
+							yOut = top + baseHeight - 1f - (float)((m_axisY.LogClamp(yValueActual) - m_axisY.m_dLogMinimum) * verticalAreaHeight / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 					}
 					else
 					{
@@ -2387,7 +2387,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 			}
 
-			if (mtrbu > 0)
+			if (m_iActualPointCount > 0)
 				m_stat.StatDataValid = true;
 			else
 				m_stat.StatDataValid = false;
@@ -2399,11 +2399,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				if (areaXReversed == true)
 				{
-					mtzrv = (float)(horizontalSpan - (mtwmv.muctq(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+					mtzrv = (float)(horizontalSpan - (m_axisX.LogClamp(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 				}
 				else
 				{
-					mtzrv = (float)(horizontalMin + (mtwmv.muctq(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+					mtzrv = (float)(horizontalMin + (m_axisX.LogClamp(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 				}
 			}
 			else
@@ -2414,18 +2414,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					mtzrv = (float)(horizontalMin + (xRangeMax - xRangeMin) * xLengthMult);
 			}
 			m_stat.VisiblePointCount += pointCount;
-			m_stat.PointCount = mtrbu;
+			m_stat.PointCount = m_iActualPointCount;
 			// Without the limit, the next pass resumes at the last point drawn, not after it, so
 			// the new run shares its first point and the line stays continuous.
 			if (m_bPointCountLimitEnabled == false)
 			{
 				if (passIndex == 0)
 				{
-					m_iLineStartIndexMain = mtrbu - 1;
+					m_iLineStartIndexMain = m_iActualPointCount - 1;
 				}
 				else
 				{
-					m_iLineStartIndexOther = mtrbu - 1;
+					m_iLineStartIndexOther = m_iActualPointCount - 1;
 				}
 			}
 
@@ -2478,20 +2478,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal override PointFloat[] GetPointCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] pointColors)
 		{
 			pointColors = new int[0];
-			if (mtwmw == null || mtwmv == null || mtqcj == null || mtrbu == 0)
+			if (m_axisY == null || m_axisX == null || m_chart == null || m_iActualPointCount == 0)
 				return null;
 			int[] colors = pointColors;
 
-			lock (muano)
+			lock (m_lockDataPoints)
 			{
 				float top;
 				float baseHeight;
-				mtwmw.GetGraphSegmentTopAndHeight(out top, out baseHeight);
+				m_axisY.GetGraphSegmentTopAndHeight(out top, out baseHeight);
 
 				double xLengthMult = 1;
 				double yLengthMult = 1;
-				double yMinRange = mtwmw.m_dMinimum;
-				double yMaxRange = mtwmw.m_dMaximum;
+				double yMinRange = m_axisY.m_dMinimum;
+				double yMaxRange = m_axisY.m_dMaximum;
 				double horizontalMin = graphXRegionMin;
 				double horizontalSpan = width - graphXRegionMax;
 				double horizontalAreaWidth = (double)(width - graphXRegionMin) - graphXRegionMax;
@@ -2501,18 +2501,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					yLengthMult = (baseHeight - 1f) / (yMaxRange - yMinRange);
 
 				// - Manual scroll modifiers -
-				bool bScrollModifiersActive = mtwmv.mudds(passIndex);
-				if (passIndex == 0 && mtwmv.muddg != null && 0 < mtwmv.muddg.Count && mtwmv.mudcy != null && mtwmv.mudcu != null)
+				bool bScrollModifiersActive = m_axisX.mudds(passIndex);
+				if (passIndex == 0 && m_axisX.muddg != null && 0 < m_axisX.muddg.Count && m_axisX.m_activeAxisRange != null && m_axisX.m_drawingSettings != null)
 				{
-					horizontalMin = mtwmv.mudcy.mtwyo.Left;
-					horizontalSpan = mtwmv.mudcy.mtwyo.Right;
-					xLengthMult = mtwmv.mudcu.mtwyb.mtwyk;
-					horizontalAreaWidth = mtwmv.mudcy.mtwyo.Width;
-					xRangeMin = mtwmv.mudcy.mtsha;
-					xRangeMax = mtwmv.mudcy.mtshb;
+					horizontalMin = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+					horizontalSpan = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+					xLengthMult = m_axisX.m_drawingSettings.mtwyb.mtwyk;
+					horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+					xRangeMin = m_axisX.m_activeAxisRange.Minimum;
+					xRangeMax = m_axisX.m_activeAxisRange.Maximum;
 				}
-				bool areaXReversed = mtwmv.m_bReversed;
-				bool areaYReversed = mtwmw.m_bReversed;
+				bool areaXReversed = m_axisX.m_bReversed;
+				bool areaYReversed = m_axisY.m_bReversed;
 				bool bColorsEnabled = m_eColoringSource != PointColoringTarget.Off;
 
 				int pointCount = 0;
@@ -2522,7 +2522,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				// pass maintains them.
 				if (m_bPointCountLimitEnabled)
 				{
-					pointCount = mtrbu;
+					pointCount = m_iActualPointCount;
 					chunkStartIndex = m_iIndexOfFirstPointInArray;
 
 					if (passIndex == 0)
@@ -2541,12 +2541,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					if (passIndex == 0)
 					{
-						pointCount = mtrbu - m_iPointStartIndexMain;
+						pointCount = m_iActualPointCount - m_iPointStartIndexMain;
 						chunkStartIndex = m_iPointStartIndexMain;
 					}
 					else
 					{
-						pointCount = mtrbu - m_iPointStartIndexOther;
+						pointCount = m_iActualPointCount - m_iPointStartIndexOther;
 						chunkStartIndex = m_iPointStartIndexOther;
 					}
 				}
@@ -2571,16 +2571,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					}
 					catch (OutOfMemoryException ex)
 					{
-						if (global::jjkrh.mttkf(mtqcj, false))
-							mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+						if (global::jjkrh.mttkf(m_chart, false))
+							m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 						return null;
 					}
 				}
 
-				bool areaYLogarithmic = mtwmw.m_scaleType == ScaleType.Logarithmic;
-				bool areaXLogarithmic = mtwmv.m_scaleType == ScaleType.Logarithmic;
-				double logRangeMin = mtwmv.muctq(xRangeMin);
-				double logRangeMax = mtwmv.muctq(xRangeMax);
+				bool areaYLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
+				bool areaXLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
+				double logRangeMin = m_axisX.LogClamp(xRangeMin);
+				double logRangeMax = m_axisX.LogClamp(xRangeMax);
 				float horizontalMinF = (float)horizontalMin;
 				float horizontalSpanF = (float)horizontalSpan;
 				double verticalAreaHeight = baseHeight - 1d;
@@ -2593,7 +2593,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// No line breaking: convert all points in parallel
 					Parallel.For(0, pointCount, global::jjkim.mtpwk, index =>
 					{
-						int orbitIndex = (index + chunkStartIndex) % mtrbu;
+						int orbitIndex = (index + chunkStartIndex) % m_iActualPointCount;
 						double xValue, yValue;
 						if (m_pointsType == PointsType.Points)
 						{
@@ -2614,9 +2614,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						if (areaXLogarithmic)
 						{
 							if (areaXReversed)
-								xOut = (float)(horizontalSpanF - (mtwmv.muctq(xValue) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
+								xOut = (float)(horizontalSpanF - (m_axisX.LogClamp(xValue) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
 							else
-								xOut = (float)(horizontalMinF + (mtwmv.muctq(xValue) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
+								xOut = (float)(horizontalMinF + (m_axisX.LogClamp(xValue) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
 						}
 						else if (areaXReversed)
 							xOut = horizontalSpanF - (float)((xValue - xRangeMin) * xLengthMult);
@@ -2627,9 +2627,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						if (areaYLogarithmic)
 						{
 							if (areaYReversed)
-								yOut = top + (float)((mtwmw.muctq(yValue) - mtwmw.mucrm) * verticalAreaHeight / (mtwmw.mucrl - mtwmw.mucrm));
+								yOut = top + (float)((m_axisY.LogClamp(yValue) - m_axisY.m_dLogMinimum) * verticalAreaHeight / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 							else
-								yOut = top + baseHeight - 1f - (float)((mtwmw.muctq(yValue) - mtwmw.mucrm) * verticalAreaHeight / (mtwmw.mucrl - mtwmw.mucrm));
+								yOut = top + baseHeight - 1f - (float)((m_axisY.LogClamp(yValue) - m_axisY.m_dLogMinimum) * verticalAreaHeight / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 						}
 						else if (areaYReversed)
 							yOut = top - (float)((yValue - yMinRange) * -yLengthMult);
@@ -2651,7 +2651,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					int z = 0;
 					for (int index = 0; index < pointCount; index++)
 					{
-						int orbitIndex = (index + chunkStartIndex) % mtrbu;
+						int orbitIndex = (index + chunkStartIndex) % m_iActualPointCount;
 						double xValueActual, yValueActual;
 						if (m_pointsType == PointsType.Points)
 						{
@@ -2671,7 +2671,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						// Break line
 						if (m_dataBreaking.mtuir) // NaN
 						{
-							if (ChartTools.mtuev(xValueActual) || ChartTools.mtuev(yValueActual)) continue;
+							if (ChartTools.IsNaN(xValueActual) || ChartTools.IsNaN(yValueActual)) continue;
 						}
 						else if (xValueActual == m_dataBreaking.m_dValue || yValueActual == m_dataBreaking.m_dValue)
 							continue;
@@ -2681,9 +2681,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						if (areaXLogarithmic == true)
 						{
 							if (areaXReversed == true)
-								xOut = (float)(horizontalSpanF - (mtwmv.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
+								xOut = (float)(horizontalSpanF - (m_axisX.LogClamp(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
 							else
-								xOut = (float)(horizontalMinF + (mtwmv.muctq(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
+								xOut = (float)(horizontalMinF + (m_axisX.LogClamp(xValueActual) - logRangeMin) * (horizontalAreaWidth - 1d) / (logRangeMax - logRangeMin));
 						}
 						else
 						{
@@ -2698,9 +2698,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						if (areaYLogarithmic == true)
 						{
 							if (areaYReversed == true)
-								yOut = top + (float)((mtwmw.muctq(yValueActual) - mtwmw.mucrm) * verticalAreaHeight / (mtwmw.mucrl - mtwmw.mucrm));
+								yOut = top + (float)((m_axisY.LogClamp(yValueActual) - m_axisY.m_dLogMinimum) * verticalAreaHeight / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 							else
-								yOut = top + baseHeight - 1f - (float)((mtwmw.muctq(yValueActual) - mtwmw.mucrm) * verticalAreaHeight / (mtwmw.mucrl - mtwmw.mucrm));
+								yOut = top + baseHeight - 1f - (float)((m_axisY.LogClamp(yValueActual) - m_axisY.m_dLogMinimum) * verticalAreaHeight / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 						}
 						else
 						{
@@ -2730,13 +2730,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					}
 				}
 
-				if (mtrbu > 0)
+				if (m_iActualPointCount > 0)
 					m_stat.StatDataValid = true;
 				else
 					m_stat.StatDataValid = false;
 
 				m_stat.VisiblePointCount += pointCount;
-				m_stat.PointCount = mtrbu;
+				m_stat.PointCount = m_iActualPointCount;
 				// Unless scroll modifiers are active, the next pass converts all points again from
 				// slot 0.
 				if (bScrollModifiersActive == false)
@@ -2763,20 +2763,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// </summary>
 		internal virtual SeriesErrorPoint[] CalculateErrorPointCoords(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height)
 		{
-			if (mtwmw == null || mtwmv == null || mtqcj == null)
+			if (m_axisY == null || m_axisX == null || m_chart == null)
 				return null;
-			if (mtrbu == 0)
+			if (m_iActualPointCount == 0)
 				return null;
 			#region Variable initializations -----------------------------------------------------------------------------------------------
 
 			float top;
 			float baseHeight;
-			mtwmw.GetGraphSegmentTopAndHeight(out top, out baseHeight);
+			m_axisY.GetGraphSegmentTopAndHeight(out top, out baseHeight);
 
 			double xLengthMult = 1;
 			double yLengthMult = 1;
-			double yMinRange = mtwmw.m_dMinimum;
-			double yMaxRange = mtwmw.m_dMaximum;
+			double yMinRange = m_axisY.m_dMinimum;
+			double yMaxRange = m_axisY.m_dMaximum;
 			double horizontalSpan = width - graphXRegionMax;
 			double horizontalMin = graphXRegionMin;
 			double horizontalAreaWidth = width - horizontalMin - graphXRegionMax;
@@ -2786,25 +2786,25 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				yLengthMult = (baseHeight - 1f) / (yMaxRange - yMinRange);
 
 			// - Manual scroll modifiers -
-			mtwmv.mudds(passIndex);
-			if (passIndex == 0 && mtwmv.muddg != null && 0 < mtwmv.muddg.Count && mtwmv.mudcy != null && mtwmv.mudcu != null)
+			m_axisX.mudds(passIndex);
+			if (passIndex == 0 && m_axisX.muddg != null && 0 < m_axisX.muddg.Count && m_axisX.m_activeAxisRange != null && m_axisX.m_drawingSettings != null)
 			{
-				horizontalMin = mtwmv.mudcy.mtwyo.Left;
-				horizontalSpan = mtwmv.mudcy.mtwyo.Right;
-				xLengthMult = mtwmv.mudcu.mtwyb.mtwyk;
-				horizontalAreaWidth = mtwmv.mudcy.mtwyo.Width;
-				xRangeMin = mtwmv.mudcy.mtsha;
-				xRangeMax = mtwmv.mudcy.mtshb;
+				horizontalMin = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+				horizontalSpan = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+				xLengthMult = m_axisX.m_drawingSettings.mtwyb.mtwyk;
+				horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+				xRangeMin = m_axisX.m_activeAxisRange.Minimum;
+				xRangeMax = m_axisX.m_activeAxisRange.Maximum;
 			}
 
-			bool areaXReversed = mtwmv.m_bReversed;
-			bool areaYReversed = mtwmw.m_bReversed;
+			bool areaXReversed = m_axisX.m_bReversed;
+			bool areaYReversed = m_axisY.m_bReversed;
 
 			int pointCount = 0;
 			int chunkStartIndex = 0;
 			if (m_bPointCountLimitEnabled)
 			{
-				pointCount = mtrbu;
+				pointCount = m_iActualPointCount;
 				chunkStartIndex = m_iIndexOfFirstPointInArray;
 
 				if (passIndex == 0)
@@ -2829,12 +2829,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				if (passIndex == 0)
 				{
-					pointCount = mtrbu - m_iErrorStartIndexMain;
+					pointCount = m_iActualPointCount - m_iErrorStartIndexMain;
 					chunkStartIndex = m_iErrorStartIndexMain;
 				}
 				else
 				{
-					pointCount = mtrbu - m_iErrorStartIndexOther;
+					pointCount = m_iActualPointCount - m_iErrorStartIndexOther;
 					chunkStartIndex = m_iErrorStartIndexOther;
 				}
 			}
@@ -2856,8 +2856,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 				catch (OutOfMemoryException ex)
 				{
-					if (global::jjkrh.mttkf(mtqcj, false))
-						mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data error points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
+					if (global::jjkrh.mttkf(m_chart, false))
+						m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data error points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return null;
 				}
 			}
@@ -2866,34 +2866,34 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 			double x1 = 0, y1 = 0;
 			float left = 0, bottom = 0;
-			bool areaYLogarithmic = mtwmw.m_scaleType == ScaleType.Logarithmic;
-			bool areaXLogarithmic = mtwmv.m_scaleType == ScaleType.Logarithmic;
+			bool areaYLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
+			bool areaXLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
 
 			// Pre-linearized values for calculating conversions in log mode
-			double hMin = mtwmv.muctq(xRangeMin);
-			double hMax = mtwmv.muctq(xRangeMax);
+			double hMin = m_axisX.LogClamp(xRangeMin);
+			double hMax = m_axisX.LogClamp(xRangeMax);
 			double graphSegMin = baseHeight - 1d;
 
 			for (int i = 0; i < pointCount; i++)
 			{
-				orbitingIndex = (i + chunkStartIndex) % mtrbu;
+				orbitingIndex = (i + chunkStartIndex) % m_iActualPointCount;
 				x1 = m_aPointsWithErrors[orbitingIndex].X;
 				if (areaXLogarithmic == true)
 				{
 					if (areaXReversed == true)
 					{
-						left = (float)(horizontalSpan - (mtwmv.muctq(x1) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
+						left = (float)(horizontalSpan - (m_axisX.LogClamp(x1) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
 						// On a log X axis an error length is the pixel distance between the
 						// projected point and the projected end of its error range. The error
 						// cannot simply be scaled, because pixels per unit vary along the axis.
-						error[z].ErrorXMinus = left - (float)(horizontalSpan - (mtwmv.muctq(x1 - m_aPointsWithErrors[i].ErrorXMinus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
-						error[z].ErrorXPlus = (float)(horizontalSpan - (mtwmv.muctq(x1 + m_aPointsWithErrors[i].ErrorXPlus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin)) - left;
+						error[z].ErrorXMinus = left - (float)(horizontalSpan - (m_axisX.LogClamp(x1 - m_aPointsWithErrors[i].ErrorXMinus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
+						error[z].ErrorXPlus = (float)(horizontalSpan - (m_axisX.LogClamp(x1 + m_aPointsWithErrors[i].ErrorXPlus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin)) - left;
 					}
 					else
 					{
-						left = (float)(horizontalMin + (mtwmv.muctq(x1) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
-						error[z].ErrorXMinus = left - (float)(horizontalMin + (mtwmv.muctq(x1 - m_aPointsWithErrors[i].ErrorXMinus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
-						error[z].ErrorXPlus = (float)(horizontalMin + (mtwmv.muctq(x1 + m_aPointsWithErrors[i].ErrorXPlus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin)) - left;
+						left = (float)(horizontalMin + (m_axisX.LogClamp(x1) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
+						error[z].ErrorXMinus = left - (float)(horizontalMin + (m_axisX.LogClamp(x1 - m_aPointsWithErrors[i].ErrorXMinus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin));
+						error[z].ErrorXPlus = (float)(horizontalMin + (m_axisX.LogClamp(x1 + m_aPointsWithErrors[i].ErrorXPlus) - hMin) * (horizontalAreaWidth - 1) / (hMax - hMin)) - left;
 					}
 				}
 				else if (areaXReversed == true)
@@ -2917,18 +2917,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					if (areaYReversed == true)
 					{
-						bottom = top + (float)((mtwmw.muctq(y1) - mtwmw.mucrm) * (graphSegMin) / (mtwmw.mucrl - mtwmw.mucrm));
+						bottom = top + (float)((m_axisY.LogClamp(y1) - m_axisY.m_dLogMinimum) * (graphSegMin) / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 						// On a log Y axis each error length is the pixel distance between the
 						// projected point and the projected end of its error range.
-						error[z].ErrorYMinus = top + (float)((mtwmw.muctq(y1 - m_aPointsWithErrors[orbitingIndex].ErrorYMinus) - mtwmw.mucrm) * (graphSegMin) / (mtwmw.mucrl - mtwmw.mucrm)) - bottom;
-						error[z].ErrorYPlus = bottom - (top + (float)((mtwmw.muctq(y1 + m_aPointsWithErrors[orbitingIndex].ErrorYPlus) - mtwmw.mucrm) * (graphSegMin) / (mtwmw.mucrl - mtwmw.mucrm)));
+						error[z].ErrorYMinus = top + (float)((m_axisY.LogClamp(y1 - m_aPointsWithErrors[orbitingIndex].ErrorYMinus) - m_axisY.m_dLogMinimum) * (graphSegMin) / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)) - bottom;
+						error[z].ErrorYPlus = bottom - (top + (float)((m_axisY.LogClamp(y1 + m_aPointsWithErrors[orbitingIndex].ErrorYPlus) - m_axisY.m_dLogMinimum) * (graphSegMin) / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)));
 
 					}
 					else
 					{
-						bottom = top + baseHeight - 1f - (float)((mtwmw.muctq(y1) - mtwmw.mucrm) * (graphSegMin) / (mtwmw.mucrl - mtwmw.mucrm));
-						error[z].ErrorYMinus = top + baseHeight - 1f - (float)((mtwmw.muctq(y1 - m_aPointsWithErrors[orbitingIndex].ErrorYMinus) - mtwmw.mucrm) * (graphSegMin) / (mtwmw.mucrl - mtwmw.mucrm)) - bottom;
-						error[z].ErrorYPlus = bottom - (top + baseHeight - 1f - (float)((mtwmw.muctq(y1 + m_aPointsWithErrors[orbitingIndex].ErrorYPlus) - mtwmw.mucrm) * (graphSegMin) / (mtwmw.mucrl - mtwmw.mucrm)));
+						bottom = top + baseHeight - 1f - (float)((m_axisY.LogClamp(y1) - m_axisY.m_dLogMinimum) * (graphSegMin) / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
+						error[z].ErrorYMinus = top + baseHeight - 1f - (float)((m_axisY.LogClamp(y1 - m_aPointsWithErrors[orbitingIndex].ErrorYMinus) - m_axisY.m_dLogMinimum) * (graphSegMin) / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)) - bottom;
+						error[z].ErrorYPlus = bottom - (top + baseHeight - 1f - (float)((m_axisY.LogClamp(y1 + m_aPointsWithErrors[orbitingIndex].ErrorYPlus) - m_axisY.m_dLogMinimum) * (graphSegMin) / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)));
 					}
 				}
 				else if (areaYReversed == true)
@@ -2958,21 +2958,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				if (y1 > m_stat.VisibleYMax) m_stat.VisibleYMax = y1;
 			}
 
-			if (mtrbu > 0)
+			if (m_iActualPointCount > 0)
 				m_stat.StatDataValid = true;
 			else
 				m_stat.StatDataValid = false;
 			m_stat.VisiblePointCount += pointCount;
-			m_stat.PointCount = mtrbu;
+			m_stat.PointCount = m_iActualPointCount;
 
 			// The next pass for this pass index starts at mtrbu, after all points converted here.
 			if (passIndex == 0)
 			{
-				m_iErrorStartIndexMain = mtrbu;
+				m_iErrorStartIndexMain = m_iActualPointCount;
 			}
 			else
 			{
-				m_iErrorStartIndexOther = mtrbu;
+				m_iErrorStartIndexOther = m_iActualPointCount;
 			}
 
 			#endregion
@@ -3003,8 +3003,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			if (yArea != null)
 			{
-				firstPtX = yArea.mtsha;
-				ptLimRight = yArea.mtshb;
+				firstPtX = yArea.Minimum;
+				ptLimRight = yArea.Maximum;
 			}
 
 			int pointCount = GetPointCount();
@@ -3023,7 +3023,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					xCoord = iResult.NearestX;
 					yCoordinate = MathRoutines.RoundToInt((iResult.CoordTop + iResult.CoordBottom) / 2f);
 				}
-				else if ((iResult.NearestX < xCoord && mtwmv.m_bReversed == true) || (xCoord < iResult.NearestX && mtwmv.m_bReversed == false))
+				else if ((iResult.NearestX < xCoord && m_axisX.m_bReversed == true) || (xCoord < iResult.NearestX && m_axisX.m_bReversed == false))
 				{
 					if (iResult.MinIndex - 1 < 0)
 					{
@@ -3075,7 +3075,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					{
 						xCoord = iResult.NearestX;
 						PointDouble2D sep = GetSeriesDataPointFromIndex(iResult.MinIndex + iResult.PointCount - 1);
-						yCoordinate = (int)mtwmw.mtyav(sep.m_Y);
+						yCoordinate = (int)m_axisY.mtyav(sep.m_Y);
 					}
 				}
 			}
@@ -3127,8 +3127,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						if (values.Length != 4) return false;
 
 						var point = new SeriesPoint();
-						point.X = muaoc(values[0]);
-						point.Y = muaoc(values[1]);
+						point.X = ParseCsvDouble(values[0]);
+						point.Y = ParseCsvDouble(values[1]);
 						points.Add(point);
 
 						return true;
@@ -3146,12 +3146,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						if (values.Length != 6) return false;
 
 						SeriesErrorPoint point = new SeriesErrorPoint();
-						point.X = muaoc(values[0]);
-						point.Y = muaoc(values[1]);
-						point.ErrorXMinus = muaoc(values[2]);
-						point.ErrorXPlus = muaoc(values[3]);
-						point.ErrorYMinus = muaoc(values[4]);
-						point.ErrorYPlus = muaoc(values[5]);
+						point.X = ParseCsvDouble(values[0]);
+						point.Y = ParseCsvDouble(values[1]);
+						point.ErrorXMinus = ParseCsvDouble(values[2]);
+						point.ErrorXPlus = ParseCsvDouble(values[3]);
+						point.ErrorYMinus = ParseCsvDouble(values[4]);
+						point.ErrorYPlus = ParseCsvDouble(values[5]);
 						points.Add(point);
 						return true;
 					}).Item1)
@@ -3187,7 +3187,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					file_writer.WriteLine("X" + charSeparator + " Y");
 
 					string line;
-					for (int i = 0; i < mtrbu; i++)
+					for (int i = 0; i < m_iActualPointCount; i++)
 					{
 						sep = m_aPoints[(m_iIndexOfFirstPointInArray + i) % sep_count];
 						line = string.Format("{0}{1}{2}", ChartTools.mtuei(sep.X, charDelimiter), charSeparator, ChartTools.mtuei(sep.Y, charDelimiter));
@@ -3205,7 +3205,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					file_writer.WriteLine("X" + charSeparator + " Y" + charSeparator + "XErrorMinus" + charSeparator + "XErrorPlus" + charSeparator + "YErrorMinus" + charSeparator + "YErrorPlus");
 
 					string line;
-					for (int i = 0; i < mtrbu; i++)
+					for (int i = 0; i < m_iActualPointCount; i++)
 					{
 						sep = m_aPointsWithErrors[(m_iIndexOfFirstPointInArray + i) % errorPointCount];
 						line = string.Format("{0}{1}{2}{3}{4}{5}{6}{7}{8}{9}{10}", ChartTools.mtuei(sep.X, charDelimiter), charSeparator,
@@ -3250,7 +3250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					yMax = valueMax;
 					return false;
 				}
-				for (int i = 0; i < mtrbu; i++)
+				for (int i = 0; i < m_iActualPointCount; i++)
 				{
 					var x = m_aPoints[i].X;
 					// Only points inside the inclusive X range count. With ignoreZeros, Y values
@@ -3273,7 +3273,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					yMax = valueMax;
 					return false;
 				}
-				for (int i = 0; i < mtrbu; i++)
+				for (int i = 0; i < m_iActualPointCount; i++)
 				{
 					var x = m_aPointsWithErrors[i].X;
 					if (!(xRangeMin <= x && x <= xRangeMax)) continue;
@@ -3306,7 +3306,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					yMax = valueMax;
 					return false;
 				}
-				for (int i = 0; i < mtrbu; i++)
+				for (int i = 0; i < m_iActualPointCount; i++)
 				{
 					var x = m_aPoints[i].X;
 					if (!(xRangeMin <= x && x <= xRangeMax)) continue;
@@ -3329,7 +3329,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					yMax = valueMax;
 					return false;
 				}
-				for (int i = 0; i < mtrbu; i++)
+				for (int i = 0; i < m_iActualPointCount; i++)
 				{
 					var x = m_aPointsWithErrors[i].X;
 					if (!(xRangeMin <= x && x <= xRangeMax)) continue;
@@ -3361,10 +3361,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 			PointFloat currentPxSeparated = default(PointFloat);
 
-			double minY = mtwmw.m_dMinimum;
-			double maxY = mtwmw.m_dMaximum;
-			bool reversedX = mtwmv.m_bReversed;
-			for (int pointIndex = 0; pointIndex < mtrbu; pointIndex++)
+			double minY = m_axisY.m_dMinimum;
+			double maxY = m_axisY.m_dMaximum;
+			bool reversedX = m_axisX.m_bReversed;
+			for (int pointIndex = 0; pointIndex < m_iActualPointCount; pointIndex++)
 			{
 				// - Data samples
 				PointDouble2D sep = GetSeriesDataPointFromIndex(pointIndex);
@@ -3375,11 +3375,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					continue;
 
 				// Convert data point values to DIP's
-				currentPxSeparated.X = reversedX ? mtwmv.mtyav(sep.m_X, false, null) + 0.5f - 1 : mtwmv.mtyav(sep.m_X, false, null) + 0.5f;
+				currentPxSeparated.X = reversedX ? m_axisX.mtyav(sep.m_X, false, null) + 0.5f - 1 : m_axisX.mtyav(sep.m_X, false, null) + 0.5f;
 				if (float.IsNaN(currentPxSeparated.X)) continue;
-				currentPxSeparated.Y = (float)Math.Floor(mtwmw.mtyav(sep.m_Y) + 0.5f);
+				currentPxSeparated.Y = (float)Math.Floor(m_axisY.mtyav(sep.m_Y) + 0.5f);
 
-				float dist = MathRoutines.mtwka(currentPxSeparated, curPosInDip);
+				float dist = MathRoutines.RelativeDistanceOfPoints(currentPxSeparated, curPosInDip);
 				if (dist < minDist)
 				{
 					minDist = dist;
@@ -3396,7 +3396,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			distance = float.MaxValue;
 			// Tracking disabled, a hidden series or an empty series gives NaN results and a
 			// maximum distance.
-			if (!m_bEnableCursorTracking || !m_bVisible || mtrbu < 1)
+			if (!m_bEnableCursorTracking || !m_bVisible || m_iActualPointCount < 1)
 			{
 				pxPositionNearestShape = new PointFloat(float.NaN, float.NaN);
 				return new PointDouble2D(double.NaN, double.NaN);
@@ -3407,8 +3407,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (owner.m_bSnapToNearestDataPoint || m_bLineVisible == false)
 				return GetNearestDataPoint((int)coord.X, (int)coord.Y, out pxPositionNearestShape);
 
-			int horizontalSegment = mtwmv.muddq(coord.X);
-			global::tasqq verticalSegment = mtwmv.mudej((int)coord.X, (int)coord.Y, horizontalSegment, false);
+			int horizontalSegment = m_axisX.muddq(coord.X);
+			global::tasqq verticalSegment = m_axisX.mudej((int)coord.X, (int)coord.Y, horizontalSegment, false);
 			if (verticalSegment == null)
 			{
 				pxPositionNearestShape = new PointFloat(float.NaN, float.NaN);
@@ -3426,8 +3426,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			PointFloat minDistResult = new PointFloat(float.NaN, float.NaN);
 			PointDouble2D minDistClosestPoint = new PointDouble2D(double.NaN, double.NaN);
 
-			double minY = mtwmw.m_dMinimum;
-			double maxY = mtwmw.m_dMaximum;
+			double minY = m_axisY.m_dMinimum;
+			double maxY = m_axisY.m_dMaximum;
 
 			// - Series data breaking settings
 			bool hasVisibleDataBreaking = m_dataBreaking != null && m_dataBreaking.m_bEnabled;
@@ -3435,7 +3435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			double breakingValue = hasVisibleDataBreaking ? m_dataBreaking.m_dValue : 0; // If no visible data-breaking, unused value
 			// Walks consecutive pairs. x1 and y1 always carry the previous point forward,
 			// including on every early continue.
-			for (int pointIndex = 1; pointIndex < mtrbu; pointIndex++)
+			for (int pointIndex = 1; pointIndex < m_iActualPointCount; pointIndex++)
 			{
 				// - Data samples
 				PointDouble2D sep = GetSeriesDataPointFromIndex(pointIndex);
@@ -3547,11 +3547,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// </summary>
 		private void EvaluateJunction(double x1, double y1, PointFloat coord, global::tasqq verticalSegment, ref float minDist, ref PointFloat minDistResult, ref PointDouble2D minDistClosestPoint)
 		{
-			float px = mtwmv.mtyav(x1, false, verticalSegment);
-			float py = mtwmw.mtyav(y1);
+			float px = m_axisX.mtyav(x1, false, verticalSegment);
+			float py = m_axisY.mtyav(y1);
 
 			PointFloat junction = new PointFloat(px, py);
-			float dist = MathRoutines.mtwka(coord, junction);
+			float dist = MathRoutines.RelativeDistanceOfPoints(coord, junction);
 			if (dist < minDist)
 			{
 				minDist = dist;

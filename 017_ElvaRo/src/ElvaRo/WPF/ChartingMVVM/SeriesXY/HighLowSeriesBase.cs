@@ -19,8 +19,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         public HighLowSeriesBase(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY owner, ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY) : base(owner)
         {
-            mtwmw = axisY;
-            mtwmv = axisX;
+            m_axisY = axisY;
+            m_axisX = axisX;
             muans(owner);
         }
 
@@ -43,19 +43,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         private void SetDeceedColorUI(System.Windows.Media.Color color)
         {
             m_colorDeceedUI = color;
-            mtzyd = jjkrh.mttis(m_colorDeceedUI);
+            m_colorDeceed = jjkrh.mttis(m_colorDeceedUI);
         }
 
         private void SetExceedColorUI(System.Windows.Media.Color color)
         {
             m_colorExceedUI = color;
-            mtzyc = jjkrh.mttis(m_colorExceedUI);
+            m_colorExceed = jjkrh.mttis(m_colorExceedUI);
         }
 
         private void SetSimpleHighlightColorUI(System.Windows.Media.Color color)
         {
             m_colorSimpleHighlightUI = color;
-            mtzyb = jjkrh.mttis(m_colorSimpleHighlightUI);
+            m_colorSimpleHighlight = jjkrh.mttis(m_colorSimpleHighlightUI);
         }
 
         /// <summary>
@@ -64,16 +64,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         private void SyncUIColors()
         {
-            m_colorDeceedUI = jjkrh.mttmc(mtzyd);
-            m_colorExceedUI = jjkrh.mttmc(mtzyc);
-            m_colorSimpleHighlightUI = jjkrh.mttmc(mtzyb);
+            m_colorDeceedUI = jjkrh.mttmc(m_colorDeceed);
+            m_colorExceedUI = jjkrh.mttmc(m_colorExceed);
+            m_colorSimpleHighlightUI = jjkrh.mttmc(m_colorSimpleHighlight);
         }
 
         private void SyncRenderColors()
         {
-            mtzyd = jjkrh.mttis(m_colorDeceedUI);
-            mtzyc = jjkrh.mttis(m_colorExceedUI);
-            mtzyb = jjkrh.mttis(m_colorSimpleHighlightUI);
+            m_colorDeceed = jjkrh.mttis(m_colorDeceedUI);
+            m_colorExceed = jjkrh.mttis(m_colorExceedUI);
+            m_colorSimpleHighlight = jjkrh.mttis(m_colorSimpleHighlightUI);
         }
 
         /// <summary>
@@ -89,8 +89,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             m_fill = new Fill(this);
-            ChartTools.mtufq(ref m_fill.mtsnw, ElvaRo.RenderingDefinitions.ColorRD.Yellow, ref m_fill.m_colorUI);
-            m_fill.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Fill.ColorProperty, jjkrh.mttmc(m_fill.mtsnw));
+            ChartTools.SetColorRD(ref m_fill.m_color, ElvaRo.RenderingDefinitions.ColorRD.Yellow, ref m_fill.m_colorUI);
+            m_fill.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Fill.ColorProperty, jjkrh.mttmc(m_fill.m_color));
             SetCurrentValue(FillProperty, m_fill);
         }
 
@@ -102,8 +102,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             m_fillReverse = new Fill(this);
-            ChartTools.mtufq(ref m_fillReverse.mtsnw, ElvaRo.RenderingDefinitions.ColorRD.Purple, ref m_fillReverse.m_colorUI);
-            m_fillReverse.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Fill.ColorProperty, jjkrh.mttmc(m_fillReverse.mtsnw));
+            ChartTools.SetColorRD(ref m_fillReverse.m_color, ElvaRo.RenderingDefinitions.ColorRD.Purple, ref m_fillReverse.m_colorUI);
+            m_fillReverse.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Fill.ColorProperty, jjkrh.mttmc(m_fillReverse.m_color));
         }
 
         /// <summary>
@@ -113,10 +113,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             base.CreateLineStyle();
             m_lineStyle.m_dWidth = 2;
             m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
-            ChartTools.mtufq(ref m_lineStyle.mtsnw, ElvaRo.RenderingDefinitions.ColorRD.Lime, ref m_lineStyle.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyle.m_color, ElvaRo.RenderingDefinitions.ColorRD.Lime, ref m_lineStyle.m_colorUI);
             m_lineStyle.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.LineStyle.WidthProperty, m_lineStyle.m_dWidth);
             m_lineStyle.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
-            m_lineStyle.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.LineStyle.ColorProperty, jjkrh.mttmc(m_lineStyle.mtsnw));
+            m_lineStyle.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.LineStyle.ColorProperty, jjkrh.mttmc(m_lineStyle.m_color));
         }
 
         /// <summary>
@@ -133,15 +133,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_title.m_fontRef.Dispose();
             }
 
-            m_title.mtsaa = jjktk.mttta(jjktj.mtums);
-            m_title.m_fontRef = jjkrh.mtqrg(m_title.mtsaa, m_title);
-            ChartTools.mtufq(ref m_title.mtsnw, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
+            m_title.m_font = jjktk.mttta(FontUsage.mtums);
+            m_title.m_fontRef = jjkrh.mtqrg(m_title.m_font, m_title);
+            ChartTools.SetColorRD(ref m_title.m_color, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
             m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.TitleBase.TextProperty, m_title.m_strTitleText);
             m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
             m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
             m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.TitleBase.FontProperty, m_title.m_fontRef);
-            m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.TitleBase.ColorProperty, jjkrh.mttmc(m_title.mtsnw));
+            m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.TitleBase.ColorProperty, jjkrh.mttmc(m_title.m_color));
             SetCurrentValue(PointLineSeriesBase.TitleProperty, m_title);
         }
 
@@ -153,11 +153,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override ElvaRo.RenderingDefinitions.ColorRD GetTitleTextColor()
         {
-            return m_title.mtsnw;
+            return m_title.m_color;
         }
 
         // Returns X, low (or base value for area series) and high value of a point.
-        internal void mtzzl(int index, out double x, out double yLow, out double yHigh)
+        internal void GetSeriesDataXFromIndex(int index, out double x, out double yLow, out double yHigh)
         {
             x = m_points[index].X;
             AreaSeries areaSeries = this as AreaSeries;
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal void CalculateYCoordinate(ref float x, LineSeriesCoordinateSolveResult solveResult, bool interpolate, ref float lowCoord, ref float highCoord, double viewportMin, double viewportMax)
         {
-            int pointCount = mtrbu;
+            int pointCount = m_iActualPointCount;
             if (interpolate)
             {
                 float leftX = solveResult.NearestX;
@@ -192,10 +192,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // Which neighbour lies on the cursor's side depends on X axis direction: left of
                 // the nearest point on a normal axis means the previous index, and on a reversed
                 // axis the same index side flips.
-                bool useLeftNeighbour = solveResult.NearestX < x && mtwmv.m_bReversed || x < solveResult.NearestX && !mtwmv.m_bReversed;
+                bool useLeftNeighbour = solveResult.NearestX < x && m_axisX.m_bReversed || x < solveResult.NearestX && !m_axisX.m_bReversed;
 
-                int viewportIndex = mtwmv.muddq(x);
-                global::tasqq viewport = mtwmv.mudej((int)x, 0, viewportIndex, true);
+                int viewportIndex = m_axisX.muddq(x);
+                global::tasqq viewport = m_axisX.mudej((int)x, 0, viewportIndex, true);
                 int index;
                 double pointX, pointLow, pointHigh;
                 float leftLow, leftHigh, rightLow, rightHigh, dx;
@@ -214,15 +214,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                     if (index < pointCount - 1)
                     {
-                        mtzzl(index, out pointX, out pointLow, out pointHigh);
-                        leftX = mtwmv.mtyav(pointX, false, viewport);
-                        leftLow = mtwmw.mtyav(pointLow);
-                        leftHigh = mtwmw.mtyav(pointHigh);
+                        GetSeriesDataXFromIndex(index, out pointX, out pointLow, out pointHigh);
+                        leftX = m_axisX.mtyav(pointX, false, viewport);
+                        leftLow = m_axisY.mtyav(pointLow);
+                        leftHigh = m_axisY.mtyav(pointHigh);
 
-                        mtzzl(index + 1, out pointX, out pointLow, out pointHigh);
-                        rightX = mtwmv.mtyav(pointX, false, viewport);
-                        rightLow = mtwmw.mtyav(pointLow);
-                        rightHigh = mtwmw.mtyav(pointHigh);
+                        GetSeriesDataXFromIndex(index + 1, out pointX, out pointLow, out pointHigh);
+                        rightX = m_axisX.mtyav(pointX, false, viewport);
+                        rightLow = m_axisY.mtyav(pointLow);
+                        rightHigh = m_axisY.mtyav(pointHigh);
 
                         // Both lines are interpolated by the same fraction. For example, leftX
                         // 100, rightX 110 and x 104 give 0.4, so a low moving from 50 to 60 gives
@@ -242,15 +242,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 index = solveResult.MinIndex;
                 if (index < pointCount - 1)
                 {
-                    mtzzl(index, out pointX, out pointLow, out pointHigh);
-                    leftX = mtwmv.mtyav(pointX, false, viewport);
-                    leftLow = mtwmw.mtyav(pointLow);
-                    leftHigh = mtwmw.mtyav(pointHigh);
+                    GetSeriesDataXFromIndex(index, out pointX, out pointLow, out pointHigh);
+                    leftX = m_axisX.mtyav(pointX, false, viewport);
+                    leftLow = m_axisY.mtyav(pointLow);
+                    leftHigh = m_axisY.mtyav(pointHigh);
 
-                    mtzzl(index + 1, out pointX, out pointLow, out pointHigh);
-                    rightX = mtwmv.mtyav(pointX, false, viewport);
-                    rightLow = mtwmw.mtyav(pointLow);
-                    rightHigh = mtwmw.mtyav(pointHigh);
+                    GetSeriesDataXFromIndex(index + 1, out pointX, out pointLow, out pointHigh);
+                    rightX = m_axisX.mtyav(pointX, false, viewport);
+                    rightLow = m_axisY.mtyav(pointLow);
+                    rightHigh = m_axisY.mtyav(pointHigh);
 
                     dx = rightX - leftX;
                     lowCoord = leftLow + (((x - leftX) / dx) * (rightLow - leftLow));
@@ -317,8 +317,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_fill = null;
             m_fillReverse = null;
             m_fillLegendIcon = null;
-            mtzyo = null;
-            mtzyp = null;
+            m_vbPageLowLine0 = null;
+            m_vbPageHighLine0 = null;
             m_lineStyleLow = null;
             m_pointStyleHigh = null;
             m_pointStyleLow = null;
@@ -332,10 +332,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // The X statistics come from the first and last used points, which relies on X order.
             // An empty series keeps the previous values.
-            if (mtrbu > 0)
+            if (m_iActualPointCount > 0)
             {
                 m_stat.XMin = m_points[0].X;
-                m_stat.XMax = m_points[mtrbu - 1].X;
+                m_stat.XMax = m_points[m_iActualPointCount - 1].X;
             }
 
             base.InvalidateData();
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_fill = fill;
             if (m_fill != null)
             {
-                m_fill.anglb(this);
+                m_fill.SetSubNodeOwners(this);
             }
             else
             {
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         /// <summary>
         ///   Tells what part of the series is coloured for each point when <b>IndividualPointColoring</b> is not <b>Off</b>.</summary>
-        PointColoringTarget IPerPointColoredSeries.PointColoringTaget => mtzzg;
+        PointColoringTarget IPerPointColoredSeries.PointColoringTaget => m_eColoringSource;
 
         /// <summary>
         ///   Frees all necessary dynamic resources.</summary>
@@ -381,13 +381,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // Releases all cached draw data so the next render rebuilds it. base.FreeDrawData runs
             // last, after the drawing mode below is settled.
-            ExtensionsClass.DisposeAllAndClear(mtzyk);
-            ExtensionsClass.DisposeAllAndClear(mtzym);
+            ExtensionsClass.DisposeAllAndClear(m_ddAreaList0);
+            ExtensionsClass.DisposeAllAndClear(m_ddAreaList0Reversed);
             ExtensionsClass.DisposeAllAndClear(mtzyl);
             ExtensionsClass.DisposeAllAndClear(mtzyn);
             ExtensionsClass.DisposeAllAndClear(muajx);
             ExtensionsClass.DisposeAllAndClear(muajy);
-            ExtensionsClass.DisposeAllAndClear(mtzyi);
+            ExtensionsClass.DisposeAllAndClear(m_ddLineListHigh0);
             ExtensionsClass.DisposeAllAndClear(mtzyj);
             ExtensionsClass.DisposeAllAndClear(mtzyg);
             ExtensionsClass.DisposeAllAndClear(mtzyh);
@@ -395,17 +395,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             ExtensionsClass.DisposeAllAndClear(muakc);
             ExtensionsClass.DisposeAllAndClear(mtzyu);
             ExtensionsClass.DisposeAllAndClear(mtzyv);
-            ExtensionsClass.DisposeAllAndClear(mtzys);
+            ExtensionsClass.DisposeAllAndClear(m_ddPointsListLow0);
             ExtensionsClass.DisposeAllAndClear(mtzyt);
 
-            if (mtzye != null)
+            if (m_aCursorResolverDataPage0 != null)
             {
-                mtzye.Clear();
+                m_aCursorResolverDataPage0.Clear();
             }
 
-            if (mtzyf != null)
+            if (m_aCursorResolverDataPage1 != null)
             {
-                mtzyf.Clear();
+                m_aCursorResolverDataPage1.Clear();
             }
 
             if (m_fill != null)
@@ -432,10 +432,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             global::ElvaRo.RenderingEngine.DrawData.Dispose(mtzyw);
             // Device objects are released through the renderer only while mtqcj is usable.
             // Otherwise, anything still held goes to LightningChart.mtvjh.
-            if (jjkrh.mttkf(mtqcj, false) && mtqcj.m_rd != null)
+            if (jjkrh.mttkf(m_chart, false) && m_chart.m_rd != null)
             {
-                mtqcj.m_rd.mtqit(ref mtzyo);
-                mtqcj.m_rd.mtqit(ref mtzyp);
+                m_chart.m_rd.mtqit(ref m_vbPageLowLine0);
+                m_chart.m_rd.mtqit(ref m_vbPageHighLine0);
             }
             else if (HasUnreleasedDeviceResources())
             {
@@ -443,8 +443,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             mtzzo();
-            mtzyo = null;
-            mtzyp = null;
+            m_vbPageLowLine0 = null;
+            m_vbPageHighLine0 = null;
             muajz = null;
             mtzyx = null;
             mtzyw = null;
@@ -498,25 +498,25 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool result = false;
             if (m_fill != null)
             {
-                result = m_fill.mtuos != null || m_fill.mtuou != null;
+                result = m_fill.m_ddFill != null || m_fill.m_ddStencil != null;
             }
 
             if (m_fillReverse != null)
             {
-                result |= m_fillReverse.mtuos != null || m_fillReverse.mtuou != null;
+                result |= m_fillReverse.m_ddFill != null || m_fillReverse.m_ddStencil != null;
             }
 
             if (m_fillLegendIcon != null)
             {
-                result |= m_fillLegendIcon.mtuos != null || m_fillLegendIcon.mtuou != null;
+                result |= m_fillLegendIcon.m_ddFill != null || m_fillLegendIcon.m_ddStencil != null;
             }
 
-            if (mtzyo != null)
+            if (m_vbPageLowLine0 != null)
             {
                 result = true;
             }
 
-            if (mtzyp != null)
+            if (m_vbPageHighLine0 != null)
             {
                 result = true;
             }
@@ -554,19 +554,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal void mtzzo()
         {
-            if (m_fill != null && m_fill.m_bitmapFill != null && 0 <= m_fill.m_bitmapFill.mtqro)
+            if (m_fill != null && m_fill.m_bitmapFill != null && 0 <= m_fill.m_bitmapFill.m_texture)
             {
-                jjkrh.mttkn(mtqcj, ref m_fill.m_bitmapFill.mtqro);
+                jjkrh.mttkn(m_chart, ref m_fill.m_bitmapFill.m_texture);
             }
 
-            if (m_fillReverse != null && m_fillReverse.m_bitmapFill != null && 0 <= m_fillReverse.m_bitmapFill.mtqro)
+            if (m_fillReverse != null && m_fillReverse.m_bitmapFill != null && 0 <= m_fillReverse.m_bitmapFill.m_texture)
             {
-                jjkrh.mttkn(mtqcj, ref m_fillReverse.m_bitmapFill.mtqro);
+                jjkrh.mttkn(m_chart, ref m_fillReverse.m_bitmapFill.m_texture);
             }
 
-            if (m_fillLegendIcon != null && m_fillLegendIcon.m_bitmapFill != null && 0 <= m_fillLegendIcon.m_bitmapFill.mtqro)
+            if (m_fillLegendIcon != null && m_fillLegendIcon.m_bitmapFill != null && 0 <= m_fillLegendIcon.m_bitmapFill.m_texture)
             {
-                jjkrh.mttkn(mtqcj, ref m_fillLegendIcon.m_bitmapFill.mtqro);
+                jjkrh.mttkn(m_chart, ref m_fillLegendIcon.m_bitmapFill.m_texture);
             }
         }
 
@@ -584,13 +584,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             xMin = 0;
             xMax = 0;
-            if (mtrbu <= 0)
+            if (m_iActualPointCount <= 0)
             {
                 return false;
             }
 
             xMin = m_points[0].X;
-            xMax = m_points[mtrbu - 1].X;
+            xMax = m_points[m_iActualPointCount - 1].X;
             return true;
         }
 
@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             double max = double.MinValue;
             double high, low;
             bool found = false;
-            for (int i = startIndex; i < mtrbu; i++)
+            for (int i = startIndex; i < m_iActualPointCount; i++)
             {
                 if (m_points[i].X > xRangeMax)
                     break;
@@ -663,16 +663,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             colors = new int[0];
             lowPoints = null;
-            if (mtwmw == null || mtwmv == null || mtqcj == null || mtrbu < 1)
+            if (m_axisY == null || m_axisX == null || m_chart == null || m_iActualPointCount < 1)
             {
                 return null;
             }
 
             float segmentTop, segmentHeight;
-            mtwmw.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+            m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 
-            bool xReversed = mtwmv.m_bReversed;
-            bool yReversed = mtwmw.m_bReversed;
+            bool xReversed = m_axisX.m_bReversed;
+            bool yReversed = m_axisY.m_bReversed;
             double left = marginLeft;
             double right = areaWidth - marginRight;
 
@@ -684,12 +684,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             double width = areaWidth - left - marginRight;
-            double yMin = mtwmw.m_dMinimum;
-            double yMax = mtwmw.m_dMaximum;
-            bool yLogarithmic = mtwmw.m_scaleType == ScaleType.Logarithmic;
-            bool xLogarithmic = mtwmv.m_scaleType == ScaleType.Logarithmic;
-            double logMinX = mtwmv.muctq(minX);
-            double logMaxX = mtwmv.muctq(maxX);
+            double yMin = m_axisY.m_dMinimum;
+            double yMax = m_axisY.m_dMaximum;
+            bool yLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
+            bool xLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
+            double logMinX = m_axisX.LogClamp(minX);
+            double logMaxX = m_axisX.LogClamp(maxX);
 
             double xScale = 1;
             double yScale = 1;
@@ -708,26 +708,26 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // For the first viewport, when the X axis provides mudcy and mudcu, their bounds,
             // scale and X range replace the values computed from the margins above.
-            if (viewportIndex == 0 && mtwmv.mudcy != null && mtwmv.mudcu != null)
+            if (viewportIndex == 0 && m_axisX.m_activeAxisRange != null && m_axisX.m_drawingSettings != null)
             {
-                left = mtwmv.mudcy.mtwyo.Left;
-                right = mtwmv.mudcy.mtwyo.Right;
-                xScale = mtwmv.mudcu.mtwyb.mtwyk;
-                width = mtwmv.mudcy.mtwyo.Width;
-                minX = mtwmv.mudcy.mtsha;
-                maxX = mtwmv.mudcy.mtshb;
+                left = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+                right = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+                xScale = m_axisX.m_drawingSettings.mtwyb.mtwyk;
+                width = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+                minX = m_axisX.m_activeAxisRange.Minimum;
+                maxX = m_axisX.m_activeAxisRange.Maximum;
             }
 
             int startIndex = -1;
             ElvaRo.RenderingDefinitions.PointFloat[] highPoints = null;
-            bool perPointColors = mtzzg != PointColoringTarget.Off;
+            bool perPointColors = m_eColoringSource != PointColoringTarget.Off;
             // muano guards m_points, mtrbu and the resume fields against DeletePointsBeforeX and
             // the value solver, which take the same lock.
-            lock (muano)
+            lock (m_lockDataPoints)
             {
                 double seekX = Math.Max(minX, startX);
 
-                if (m_points[mtrbu - 1].X < seekX)
+                if (m_points[m_iActualPointCount - 1].X < seekX)
                 {
                     return null;
                 }
@@ -735,9 +735,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // muajp is -1 until a pass has finished. After that, drawing continues right after
                 // the last handled point instead of searching again. The search uses the start
                 // index stored for this viewport as a hint.
-                if (muajp == -1)
+                if (m_iPointsPreviousUpdateLastSampleIndex == -1)
                 {
-                    seekX = Math.Max(seekX, muajm);
+                    seekX = Math.Max(seekX, m_dPointsPreviousUpdateLastPointX);
                     int knownStartIndex = muajk;
                     if (viewportIndex == 1)
                     {
@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    startIndex = muajp + 1;
+                    startIndex = m_iPointsPreviousUpdateLastSampleIndex + 1;
                 }
 
                 // Stepping back backStepCount points redraws the tail of the previous pass so the
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // When mudds reports true for this viewport, the start is searched again from
                 // minX, using the point just before the current start as a hint.
-                if (mtwmv.mudds(viewportIndex))
+                if (m_axisX.mudds(viewportIndex))
                 {
                     startIndex = SeekVisibleRangeStartPointIndex(minX, 0 < startIndex ? startIndex - 1 : 0);
                 }
@@ -785,8 +785,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     muajk = startIndex;
                 }
 
-                m_stat.PointCount = mtrbu;
-                if (startIndex <= mtrbu - 1)
+                m_stat.PointCount = m_iActualPointCount;
+                if (startIndex <= m_iActualPointCount - 1)
                 {
                     m_stat.VisibleXMin = m_points[startIndex].X;
                 }
@@ -801,7 +801,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // The capacity is one more than the points left, and the arrays are trimmed to
                 // outIndex after the loop. Skipped and stopped points leave no gaps.
-                int capacity = mtrbu - startIndex + 1;
+                int capacity = m_iActualPointCount - startIndex + 1;
 
                 highPoints = new ElvaRo.RenderingDefinitions.PointFloat[capacity];
                 colors = new int[capacity];
@@ -815,7 +815,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 double visibleYMin = double.MaxValue;
                 double visibleYMax = double.MinValue;
 
-                muale(this, ref visibleYMin, ref visibleYMax, mtrbu - 1);
+                muale(this, ref visibleYMin, ref visibleYMax, m_iActualPointCount - 1);
                 int visibleCount = 0;
                 bool stoppedAtMax = false;
                 double x = 0;
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 double yRange = segmentHeight - 1d;
                 bool useBreaking = mualb();
                 bool breakOnNaN = useBreaking && m_dataBreaking.mtuir;
-                for (int i = startIndex; i < mtrbu; i++)
+                for (int i = startIndex; i < m_iActualPointCount; i++)
                 {
                     // Counted before the break checks, so points skipped by data breaking and the
                     // point that ends the loop are included in VisiblePointCount.
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // Data breaking drops a point whose X or high value equals the break value, or
                     // is NaN when breaking on NaN is enabled. No coordinate is emitted, which
                     // leaves a gap in the band.
-                    if (useBreaking && (breakOnNaN && ChartTools.mtuev(yHigh) || breakOnNaN && ChartTools.mtuev(x) || yHigh == m_dataBreaking.m_dValue || x == m_dataBreaking.m_dValue))
+                    if (useBreaking && (breakOnNaN && ChartTools.IsNaN(yHigh) || breakOnNaN && ChartTools.IsNaN(x) || yHigh == m_dataBreaking.m_dValue || x == m_dataBreaking.m_dValue))
                     {
                         continue;
                     }
@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // The yLow != baseValue term means a low equal to the base value never
                     // triggers a break. For an area series yLow is always the base value, so only
                     // the X tests apply to it. For HighLowSeries the base value stays 0.
-                    if (useBreaking && (breakOnNaN && isHighLow && ChartTools.mtuev(yLow) || breakOnNaN && ChartTools.mtuev(x) || yLow == m_dataBreaking.m_dValue && yLow != baseValue || x == m_dataBreaking.m_dValue))
+                    if (useBreaking && (breakOnNaN && isHighLow && ChartTools.IsNaN(yLow) || breakOnNaN && ChartTools.IsNaN(x) || yLow == m_dataBreaking.m_dValue && yLow != baseValue || x == m_dataBreaking.m_dValue))
                     {
                         continue;
                     }
@@ -868,11 +868,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         if (xReversed)
                         {
-                            coordX = right - ((mtwmv.muctq(x) - logMinX) * (width - 1) / (logMaxX - logMinX));
+                            coordX = right - ((m_axisX.LogClamp(x) - logMinX) * (width - 1) / (logMaxX - logMinX));
                         }
                         else
                         {
-                            coordX = left + ((mtwmv.muctq(x) - logMinX) * (width - 1) / (logMaxX - logMinX));
+                            coordX = left + ((m_axisX.LogClamp(x) - logMinX) * (width - 1) / (logMaxX - logMinX));
                         }
                     }
                     else
@@ -891,13 +891,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         if (yReversed)
                         {
-                            coordHigh = segmentTop + (float)((mtwmw.muctq(yHigh) - mtwmw.mucrm) * yRange / (mtwmw.mucrl - mtwmw.mucrm));
-                            coordLow = segmentTop + (float)((mtwmw.muctq(yLow) - mtwmw.mucrm) * yRange / (mtwmw.mucrl - mtwmw.mucrm));
+                            coordHigh = segmentTop + (float)((m_axisY.LogClamp(yHigh) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
+                            coordLow = segmentTop + (float)((m_axisY.LogClamp(yLow) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
                         }
                         else
                         {
-                            coordHigh = segmentTop + segmentHeight - 1f - (float)((mtwmw.muctq(yHigh) - mtwmw.mucrm) * yRange / (mtwmw.mucrl - mtwmw.mucrm));
-                            coordLow = segmentTop + segmentHeight - 1f - (float)((mtwmw.muctq(yLow) - mtwmw.mucrm) * yRange / (mtwmw.mucrl - mtwmw.mucrm));
+                            coordHigh = segmentTop + segmentHeight - 1f - (float)((m_axisY.LogClamp(yHigh) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
+                            coordLow = segmentTop + segmentHeight - 1f - (float)((m_axisY.LogClamp(yLow) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
                         }
                     }
                     else
@@ -937,9 +937,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (i > 0 && m_points[i - 1].X >= maxX)
                     {
                         m_stat.VisibleXMax = m_points[i - 1].X;
-                        muajm = m_points[i - 1].X;
+                        m_dPointsPreviousUpdateLastPointX = m_points[i - 1].X;
                         muakg = lastCoordX;
-                        muajp = i - 1;
+                        m_iPointsPreviousUpdateLastSampleIndex = i - 1;
                         stoppedAtMax = true;
                         break;
                     }
@@ -985,11 +985,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // When the loop ran to the last point, the resume state points at the last point
                 // so that the next pass starts after it.
-                if (mtrbu > 0 && !stoppedAtMax)
+                if (m_iActualPointCount > 0 && !stoppedAtMax)
                 {
-                    muajm = m_points[mtrbu - 1].X;
+                    m_dPointsPreviousUpdateLastPointX = m_points[m_iActualPointCount - 1].X;
                     muakg = lastCoordX;
-                    muajp = mtrbu - 1;
+                    m_iPointsPreviousUpdateLastSampleIndex = m_iActualPointCount - 1;
                 }
 
                 m_stat.VisibleYMax = visibleYMax;
@@ -1019,9 +1019,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             float value;
 
             List<global::ElvaRo.RenderingEngine.DrawData> items = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            if (mtzyk != null && 0 < mtzyk.Count && mtzyk[0].mtwzb != null)
+            if (m_ddAreaList0 != null && 0 < m_ddAreaList0.Count && m_ddAreaList0[0].ListDrawData != null)
             {
-                items.AddRange(mtzyk[0].mtwzb);
+                items.AddRange(m_ddAreaList0[0].ListDrawData);
             }
 
             if (mtzyl != null)
@@ -1029,9 +1029,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 items.AddRange(mtzyl);
             }
 
-            if (mtzym != null && 0 < mtzym.Count && mtzym[0].mtwzb != null)
+            if (m_ddAreaList0Reversed != null && 0 < m_ddAreaList0Reversed.Count && m_ddAreaList0Reversed[0].ListDrawData != null)
             {
-                items.AddRange(mtzym[0].mtwzb);
+                items.AddRange(m_ddAreaList0Reversed[0].ListDrawData);
             }
 
             if (mtzyn != null)
@@ -1039,9 +1039,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 items.AddRange(mtzyn);
             }
 
-            if (mtzyg != null && 0 < mtzyg.Count && mtzyg[0].mtwzb != null)
+            if (mtzyg != null && 0 < mtzyg.Count && mtzyg[0].ListDrawData != null)
             {
-                items.AddRange(mtzyg[0].mtwzb);
+                items.AddRange(mtzyg[0].ListDrawData);
             }
 
             if (mtzyh != null)
@@ -1049,9 +1049,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 items.AddRange(mtzyh);
             }
 
-            if (mtzyi != null && 0 < mtzyi.Count && mtzyi[0].mtwzb != null)
+            if (m_ddLineListHigh0 != null && 0 < m_ddLineListHigh0.Count && m_ddLineListHigh0[0].ListDrawData != null)
             {
-                items.AddRange(mtzyi[0].mtwzb);
+                items.AddRange(m_ddLineListHigh0[0].ListDrawData);
             }
 
             if (mtzyj != null)
@@ -1059,9 +1059,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 items.AddRange(mtzyj);
             }
 
-            if (mtzyu != null && 0 < mtzyu.Count && mtzyu[0].mtwzb != null)
+            if (mtzyu != null && 0 < mtzyu.Count && mtzyu[0].ListDrawData != null)
             {
-                items.AddRange(mtzyu[0].mtwzb);
+                items.AddRange(mtzyu[0].ListDrawData);
             }
 
             if (mtzyv != null)
@@ -1069,9 +1069,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 items.AddRange(mtzyv);
             }
 
-            if (mtzys != null && 0 < mtzys.Count && mtzys[0].mtwzb != null)
+            if (m_ddPointsListLow0 != null && 0 < m_ddPointsListLow0.Count && m_ddPointsListLow0[0].ListDrawData != null)
             {
-                items.AddRange(mtzys[0].mtwzb);
+                items.AddRange(m_ddPointsListLow0[0].ListDrawData);
             }
 
             if (mtzyt != null)
@@ -1079,9 +1079,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 items.AddRange(mtzyt);
             }
 
-            if (muajx != null && 0 < muajx.Count && muajx[0].mtwzb != null)
+            if (muajx != null && 0 < muajx.Count && muajx[0].ListDrawData != null)
             {
-                items.AddRange(muajx[0].mtwzb);
+                items.AddRange(muajx[0].ListDrawData);
             }
 
             if (muajy != null)
@@ -1089,9 +1089,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 items.AddRange(muajy);
             }
 
-            if (muakb != null && 0 < muakb.Count && muakb[0].mtwzb != null)
+            if (muakb != null && 0 < muakb.Count && muakb[0].ListDrawData != null)
             {
-                items.AddRange(muakb[0].mtwzb);
+                items.AddRange(muakb[0].ListDrawData);
             }
 
             if (muakc != null)
@@ -1102,7 +1102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             for (int i = 0; i < items.Count; i++)
             {
                 global::ElvaRo.RenderingEngine.DrawData item = items[i];
-                if (mtqcj.m_rd.muebc(item, out value))
+                if (m_chart.m_rd.muebc(item, out value))
                 {
                     if (seekMin && value < min)
                     {
@@ -1141,12 +1141,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // startXValue, and 0 when no point at or before the value exists.
             int index = 0;
             int knownIndex = currentRangeStartPointIndex;
-            if (mtrbu == 0)
+            if (m_iActualPointCount == 0)
             {
                 return -1;
             }
 
-            if (m_points[mtrbu - 1].X < startXValue)
+            if (m_points[m_iActualPointCount - 1].X < startXValue)
             {
                 return -1;
             }
@@ -1154,7 +1154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             int searchStart = 0;
             bool found = false;
             // A hint at or beyond the point count is ignored and the scan starts at 0.
-            if (knownIndex < mtrbu)
+            if (knownIndex < m_iActualPointCount)
             {
                 searchStart = knownIndex;
             }
@@ -1176,7 +1176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                for (int i = searchStart; i < mtrbu; i++)
+                for (int i = searchStart; i < m_iActualPointCount; i++)
                 {
                     if (startXValue <= m_points[i].X)
                     {
@@ -1223,21 +1223,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             lock (m_lockCursorResolverData)
             {
-                viewportIndex = mtwmv.muddq(x);
+                viewportIndex = m_axisX.muddq(x);
                 if (viewportIndex < 0)
                 {
                     return new LineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 }
 
-                List<jjkua<jjkob>> srcDataSections = viewportIndex == 0 ? mtzye : mtzyf;
+                List<DrawColumnsOnAxisRange<DrawColumnForArea>> srcDataSections = viewportIndex == 0 ? m_aCursorResolverDataPage0 : m_aCursorResolverDataPage1;
 
                 if (srcDataSections != null && 0 < srcDataSections.Count)
                 {
                     for (int i = 0; i < srcDataSections.Count; i++)
                     {
-                        jjkua<jjkob> section = srcDataSections[i];
+                        DrawColumnsOnAxisRange<DrawColumnForArea> section = srcDataSections[i];
 
-                        if (section.mtwtx <= x && x <= section.mtwty)
+                        if (section.MinX <= x && x <= section.mtwty)
                         {
                             pointsSectionIndex = i;
                             break;
@@ -1264,20 +1264,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal void mtzss(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX, double xValue)
         {
             float coord = axisX.ValueToCoord(xValue, true);
-            if (mtzyk != null)
+            if (m_ddAreaList0 != null)
             {
-                for (int i = 0; i < mtzyk.Count; i++)
+                for (int i = 0; i < m_ddAreaList0.Count; i++)
                 {
-                    for (int j = 0; j < mtzyk[i].mtwzb.Count; j++)
+                    for (int j = 0; j < m_ddAreaList0[i].ListDrawData.Count; j++)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData item = mtzyk[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = m_ddAreaList0[i].ListDrawData[j];
                         if (axisX.m_bReversed)
                         {
-                            mtqcj.m_rd.mueap(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                         }
                         else
                         {
-                            mtqcj.m_rd.mueaq(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                         }
                     }
                 }
@@ -1290,29 +1290,29 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     global::ElvaRo.RenderingEngine.DrawData item = mtzyl[i];
                     if (axisX.m_bReversed)
                     {
-                        mtqcj.m_rd.mueap(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                     }
                     else
                     {
-                        mtqcj.m_rd.mueaq(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                     }
                 }
             }
 
-            if (mtzym != null)
+            if (m_ddAreaList0Reversed != null)
             {
-                for (int i = 0; i < mtzym.Count; i++)
+                for (int i = 0; i < m_ddAreaList0Reversed.Count; i++)
                 {
-                    for (int j = 0; j < mtzym[i].mtwzb.Count; j++)
+                    for (int j = 0; j < m_ddAreaList0Reversed[i].ListDrawData.Count; j++)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData item = mtzym[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = m_ddAreaList0Reversed[i].ListDrawData[j];
                         if (axisX.m_bReversed)
                         {
-                            mtqcj.m_rd.mueap(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                         }
                         else
                         {
-                            mtqcj.m_rd.mueaq(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                         }
                     }
                 }
@@ -1325,11 +1325,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     global::ElvaRo.RenderingEngine.DrawData item = mtzyn[i];
                     if (axisX.m_bReversed)
                     {
-                        mtqcj.m_rd.mueap(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                     }
                     else
                     {
-                        mtqcj.m_rd.mueaq(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                     }
                 }
             }
@@ -1338,16 +1338,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < mtzyg.Count; i++)
                 {
-                    for (int j = 0; j < mtzyg[i].mtwzb.Count; j++)
+                    for (int j = 0; j < mtzyg[i].ListDrawData.Count; j++)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData item = mtzyg[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = mtzyg[i].ListDrawData[j];
                         if (axisX.m_bReversed)
                         {
-                            mtqcj.m_rd.mueap(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                         }
                         else
                         {
-                            mtqcj.m_rd.mueaq(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                         }
                     }
                 }
@@ -1360,29 +1360,29 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     global::ElvaRo.RenderingEngine.DrawData item = mtzyh[i];
                     if (axisX.m_bReversed)
                     {
-                        mtqcj.m_rd.mueap(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                     }
                     else
                     {
-                        mtqcj.m_rd.mueaq(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                     }
                 }
             }
 
-            if (mtzyi != null)
+            if (m_ddLineListHigh0 != null)
             {
-                for (int i = 0; i < mtzyi.Count; i++)
+                for (int i = 0; i < m_ddLineListHigh0.Count; i++)
                 {
-                    for (int j = 0; j < mtzyi[i].mtwzb.Count; j++)
+                    for (int j = 0; j < m_ddLineListHigh0[i].ListDrawData.Count; j++)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData item = mtzyi[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = m_ddLineListHigh0[i].ListDrawData[j];
                         if (axisX.m_bReversed)
                         {
-                            mtqcj.m_rd.mueap(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                         }
                         else
                         {
-                            mtqcj.m_rd.mueaq(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                         }
                     }
                 }
@@ -1395,11 +1395,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     global::ElvaRo.RenderingEngine.DrawData item = mtzyj[i];
                     if (axisX.m_bReversed)
                     {
-                        mtqcj.m_rd.mueap(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                     }
                     else
                     {
-                        mtqcj.m_rd.mueaq(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                     }
                 }
             }
@@ -1408,16 +1408,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < mtzyu.Count; i++)
                 {
-                    for (int j = 0; j < mtzyu[i].mtwzb.Count; j++)
+                    for (int j = 0; j < mtzyu[i].ListDrawData.Count; j++)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData item = mtzyu[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = mtzyu[i].ListDrawData[j];
                         if (axisX.m_bReversed)
                         {
-                            mtqcj.m_rd.mueap(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                         }
                         else
                         {
-                            mtqcj.m_rd.mueaq(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                         }
                     }
                 }
@@ -1430,29 +1430,29 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     global::ElvaRo.RenderingEngine.DrawData item = mtzyv[i];
                     if (axisX.m_bReversed)
                     {
-                        mtqcj.m_rd.mueap(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                     }
                     else
                     {
-                        mtqcj.m_rd.mueaq(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                     }
                 }
             }
 
-            if (mtzys != null)
+            if (m_ddPointsListLow0 != null)
             {
-                for (int i = 0; i < mtzys.Count; i++)
+                for (int i = 0; i < m_ddPointsListLow0.Count; i++)
                 {
-                    for (int j = 0; j < mtzys[i].mtwzb.Count; j++)
+                    for (int j = 0; j < m_ddPointsListLow0[i].ListDrawData.Count; j++)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData item = mtzys[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = m_ddPointsListLow0[i].ListDrawData[j];
                         if (axisX.m_bReversed)
                         {
-                            mtqcj.m_rd.mueap(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                         }
                         else
                         {
-                            mtqcj.m_rd.mueaq(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                         }
                     }
                 }
@@ -1465,11 +1465,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     global::ElvaRo.RenderingEngine.DrawData item = mtzyt[i];
                     if (axisX.m_bReversed)
                     {
-                        mtqcj.m_rd.mueap(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                     }
                     else
                     {
-                        mtqcj.m_rd.mueaq(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                     }
                 }
             }
@@ -1478,16 +1478,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < muajx.Count; i++)
                 {
-                    for (int j = 0; j < muajx[i].mtwzb.Count; j++)
+                    for (int j = 0; j < muajx[i].ListDrawData.Count; j++)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData item = muajx[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = muajx[i].ListDrawData[j];
                         if (axisX.m_bReversed)
                         {
-                            mtqcj.m_rd.mueap(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                         }
                         else
                         {
-                            mtqcj.m_rd.mueaq(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                         }
                     }
                 }
@@ -1500,11 +1500,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     global::ElvaRo.RenderingEngine.DrawData item = muajy[i];
                     if (axisX.m_bReversed)
                     {
-                        mtqcj.m_rd.mueap(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                     }
                     else
                     {
-                        mtqcj.m_rd.mueaq(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                     }
                 }
             }
@@ -1513,16 +1513,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int i = 0; i < muakb.Count; i++)
                 {
-                    for (int j = 0; j < muakb[i].mtwzb.Count; j++)
+                    for (int j = 0; j < muakb[i].ListDrawData.Count; j++)
                     {
-                        global::ElvaRo.RenderingEngine.DrawData item = muakb[i].mtwzb[j];
+                        global::ElvaRo.RenderingEngine.DrawData item = muakb[i].ListDrawData[j];
                         if (axisX.m_bReversed)
                         {
-                            mtqcj.m_rd.mueap(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                         }
                         else
                         {
-                            mtqcj.m_rd.mueaq(item, coord);
+                            m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                         }
                     }
                 }
@@ -1535,23 +1535,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     global::ElvaRo.RenderingEngine.DrawData item = muakc[i];
                     if (axisX.m_bReversed)
                     {
-                        mtqcj.m_rd.mueap(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
                     }
                     else
                     {
-                        mtqcj.m_rd.mueaq(item, coord);
+                        m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
                     }
                 }
             }
 
-            if (mtzye != null)
+            if (m_aCursorResolverDataPage0 != null)
             {
-                if (mtzye != null && 0 < mtzye.Count)
+                if (m_aCursorResolverDataPage0 != null && 0 < m_aCursorResolverDataPage0.Count)
                 {
                     int firstKept = -1;
-                    for (int i = 0; i < mtzye.Count; i++)
+                    for (int i = 0; i < m_aCursorResolverDataPage0.Count; i++)
                     {
-                        if (coord <= mtzye[i].mtwtx)
+                        if (coord <= m_aCursorResolverDataPage0[i].MinX)
                         {
                             firstKept = i;
                             break;
@@ -1564,18 +1564,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // position.
                     if (0 < firstKept)
                     {
-                        for (int i = firstKept; i < mtzye.Count; i++)
+                        for (int i = firstKept; i < m_aCursorResolverDataPage0.Count; i++)
                         {
-                            mtzye[i - firstKept] = mtzye[i];
+                            m_aCursorResolverDataPage0[i - firstKept] = m_aCursorResolverDataPage0[i];
                         }
 
-                        mtzye.RemoveRange(mtzye.Count - firstKept, firstKept);
+                        m_aCursorResolverDataPage0.RemoveRange(m_aCursorResolverDataPage0.Count - firstKept, firstKept);
                     }
                 }
 
-                if (mtzyf != null)
+                if (m_aCursorResolverDataPage1 != null)
                 {
-                    mtzyf.Clear();
+                    m_aCursorResolverDataPage1.Clear();
                 }
             }
         }
@@ -1595,7 +1595,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             result.CoordTop = 0;
             result.CoordBottom = 0;
             result.NearestX = 0;
-            if (mtrbu < 1)
+            if (m_iActualPointCount < 1)
             {
                 result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
                 return result;
@@ -1607,23 +1607,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     if (viewportIndex == 1)
                     {
-                        SolveNearestInSection((int)x, ref result, mtzyf[sectionIndex].mtwtz);
+                        SolveNearestInSection((int)x, ref result, m_aCursorResolverDataPage1[sectionIndex].DrawColumns);
                     }
                     else
                     {
-                        SolveNearestInSection((int)x, ref result, mtzye[sectionIndex].mtwtz);
+                        SolveNearestInSection((int)x, ref result, m_aCursorResolverDataPage0[sectionIndex].DrawColumns);
                     }
                     return result;
                 }
 
-                List<jjkua<jjkob>> sections = null;
+                List<DrawColumnsOnAxisRange<DrawColumnForArea>> sections = null;
                 if (viewportIndex == 1)
                 {
-                    sections = mtzyf;
+                    sections = m_aCursorResolverDataPage1;
                 }
                 else
                 {
-                    sections = mtzye;
+                    sections = m_aCursorResolverDataPage0;
                 }
 
                 if (sections != null && 0 < sections.Count)
@@ -1633,10 +1633,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // first find closest match
                     for (int i = 0; i < sections.Count; i++)
                     {
-                        jjkua<jjkob> section = sections[i];
-                        if (section.mtwtx <= x && x <= section.mtwty)
+                        DrawColumnsOnAxisRange<DrawColumnForArea> section = sections[i];
+                        if (section.MinX <= x && x <= section.mtwty)
                         {
-                            jjkob[] sectionPoints = section.mtwtz;
+                            DrawColumnForArea[] sectionPoints = section.DrawColumns;
                             if (sectionPoints != null && sectionPoints.Length != 0)
                             {
                                 SolveNearestInSection((int)x, ref result, sectionPoints);
@@ -1670,13 +1670,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// ends at its first or last point. When the two bracketing points are equally far away,
         /// the one at high wins.
         /// </summary>
-        private void SolveNearestInSection(int x, ref LineSeriesCoordinateSolveResult result, jjkob[] sectionPoints)
+        private void SolveNearestInSection(int x, ref LineSeriesCoordinateSolveResult result, DrawColumnForArea[] sectionPoints)
         {
             if (sectionPoints != null)
             {
                 int low = 0;
                 int high = sectionPoints.Length - 1;
-                bool reversed = mtwmv.m_bReversed;
+                bool reversed = m_axisX.m_bReversed;
                 if (reversed)
                 {
                     if (sectionPoints[low].mtsof <= x)
@@ -1710,7 +1710,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 int mid = high / 2;
                 while (true)
                 {
-                    jjkob midPoint = sectionPoints[mid];
+                    DrawColumnForArea midPoint = sectionPoints[mid];
                     if (x < midPoint.mtsof)
                     {
                         if (reversed)
@@ -1767,13 +1767,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// coordinate pair becomes top and bottom, and the pairs differ between a reversed and a
         /// normal Y axis and, when Y is reversed, between HighLowSeries and area series.
         /// </summary>
-        private void ApplyCoordinateResult(ref LineSeriesCoordinateSolveResult result, jjkob point)
+        private void ApplyCoordinateResult(ref LineSeriesCoordinateSolveResult result, DrawColumnForArea point)
         {
             result.MinIndex = point.mtqra;
             result.NearestX = point.mtsof;
             result.PointCount = point.mtsog;
             result.SolveStatus = LineSeriesSolveStatus.OK;
-            if (mtwmw.m_bReversed)
+            if (m_axisY.m_bReversed)
             {
                 if (this is HighLowSeries)
                 {
@@ -1827,7 +1827,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // first..last point range.
             LineSeriesValueSolveResult result = default(LineSeriesValueSolveResult);
 
-            if (mtrbu < 1 || ChartTools.mtuev(x))
+            if (m_iActualPointCount < 1 || ChartTools.IsNaN(x))
             {
                 result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
                 return result;
@@ -1835,13 +1835,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             result.SolveStatus = LineSeriesSolveStatus.OK;
             int left = 0;
-            int right = mtrbu - 1;
+            int right = m_iActualPointCount - 1;
             double currDataPointX = 0;
             int mid;
 
             // Holds muano because the search reads m_points and mtrbu, which DeletePointsBeforeX
             // replaces.
-            lock (muano)
+            lock (m_lockDataPoints)
             {
                 while (true)
                 {
@@ -1880,7 +1880,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             }
                         }
 
-                        int lastIndex = mtrbu - 1;
+                        int lastIndex = m_iActualPointCount - 1;
                         double leftDataPointX = 0;
                         double leftDataPointLow = 0, leftDataPointHigh = 0;
                         double rightDataPointX = 0, rightDataPointLow = 0, rightDataPointHigh = 0;
@@ -2016,7 +2016,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             // go up to right
-            for (int i = index + 1; i < mtrbu && m_points[i].X == x; i++)
+            for (int i = index + 1; i < m_iActualPointCount && m_points[i].X == x; i++)
             {
                 if (result.YMax < m_points[i].YHigh)
                 {
@@ -2040,13 +2040,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // The lists and render colours are NonSerialized and field initializers do not run
             // during formatter deserialization, so they are rebuilt here. The render colours come
             // from the serialized UI colours.
-            mtzyk = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            m_ddAreaList0 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             mtzyl = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            mtzym = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            m_ddAreaList0Reversed = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             mtzyn = new List<global::ElvaRo.RenderingEngine.DrawData>();
             muajx = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             muajy = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            mtzyi = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            m_ddLineListHigh0 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             mtzyj = new List<global::ElvaRo.RenderingEngine.DrawData>();
             mtzyg = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             mtzyh = new List<global::ElvaRo.RenderingEngine.DrawData>();
@@ -2054,10 +2054,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             muakc = new List<global::ElvaRo.RenderingEngine.DrawData>();
             mtzyu = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             mtzyv = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            mtzys = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+            m_ddPointsListLow0 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             mtzyt = new List<global::ElvaRo.RenderingEngine.DrawData>();
-            mtzye = new List<jjkua<jjkob>>();
-            mtzyf = new List<jjkua<jjkob>>();
+            m_aCursorResolverDataPage0 = new List<DrawColumnsOnAxisRange<DrawColumnForArea>>();
+            m_aCursorResolverDataPage1 = new List<DrawColumnsOnAxisRange<DrawColumnForArea>>();
             mtzze = true;
             SyncRenderColors();
         }
@@ -2068,7 +2068,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         ///   Parent chart node.</param>
         /// <returns>
         ///   True if the chart has changed (redraw).</returns>
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
             // While m_bIsDisposedByOwner is set, no children are registered and no change is reported.
             if (m_bIsDisposedByOwner)
@@ -2076,31 +2076,31 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return false;
             }
 
-            bool changed = base.anglb(parent);
+            bool changed = base.SetSubNodeOwners(parent);
 
             if (m_pointStyleHigh != null)
             {
-                changed |= m_pointStyleHigh.anglb(this);
+                changed |= m_pointStyleHigh.SetSubNodeOwners(this);
             }
 
             if (m_pointStyleLow != null)
             {
-                changed |= m_pointStyleLow.anglb(this);
+                changed |= m_pointStyleLow.SetSubNodeOwners(this);
             }
 
             if (m_title != null)
             {
-                changed |= m_title.anglb(this);
+                changed |= m_title.SetSubNodeOwners(this);
             }
 
             if (m_fill != null)
             {
-                changed |= m_fill.anglb(this);
+                changed |= m_fill.SetSubNodeOwners(this);
             }
 
             if (m_fillReverse != null)
             {
-                changed |= m_fillReverse.anglb(this);
+                changed |= m_fillReverse.SetSubNodeOwners(this);
             }
 
             if (m_listSeriesEventMarkers != null)
@@ -2109,7 +2109,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     if (marker != null)
                     {
-                        changed |= marker.anglb(this);
+                        changed |= marker.SetSubNodeOwners(this);
                     }
                 }
             }
@@ -2134,30 +2134,30 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 UserInteractiveObject.mtwmo(ref x, ref y);
             }
 
-            if (SeriesBaseXY.muaoa(x, y, mtwmv) == false)
+            if (SeriesBaseXY.muaoa(x, y, m_axisX) == false)
             {
                 return false;
             }
 
-            if (m_bLimitYToStackSegment && mtwmw != null)
+            if (m_bLimitYToStackSegment && m_axisY != null)
             {
                 float segmentTop, segmentHeight;
-                mtwmw.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                 if (y < segmentTop || segmentTop + segmentHeight < y)
                 {
                     return false;
                 }
             }
 
-            if (mtqcj == null || mtqcj.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 return false;
             }
 
-            ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY view = mtucu as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY;
-            if (view != null && jjkrh.mttkf(mtqcj, false))
+            ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY view = m_owner as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY;
+            if (view != null && jjkrh.mttkf(m_chart, false))
             {
-                if (y < view.m_iMarginTop || mtqcj.mturb - view.m_iMarginBottom < y || x < view.m_iMarginLeft || mtqcj.mturc - view.m_iMarginRight < x)
+                if (y < view.m_iMarginTop || m_chart.m_iClientSizeH - view.m_iMarginBottom < y || x < view.m_iMarginLeft || m_chart.m_iClientSizeW - view.m_iMarginRight < x)
                 {
                     return false;
                 }
@@ -2165,22 +2165,22 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // Only the entries of each list are hit tested, and the first hit wins.
             int hitIndex = 0;
-            for (int i = 0; i < mtzyk.Count; i++)
+            for (int i = 0; i < m_ddAreaList0.Count; i++)
             {
-                for (int j = 0; j < mtzyk[i].mtwzb.Count; j++)
+                for (int j = 0; j < m_ddAreaList0[i].ListDrawData.Count; j++)
                 {
-                    if (mtzyk[i].mtwza(x, y, mtqcj.m_rd, 1f, out hitIndex))
+                    if (m_ddAreaList0[i].IsPointInsideTriangle(x, y, m_chart.m_rd, 1f, out hitIndex))
                     {
                         return true;
                     }
                 }
             }
 
-            for (int i = 0; i < mtzym.Count; i++)
+            for (int i = 0; i < m_ddAreaList0Reversed.Count; i++)
             {
-                for (int j = 0; j < mtzym[i].mtwzb.Count; j++)
+                for (int j = 0; j < m_ddAreaList0Reversed[i].ListDrawData.Count; j++)
                 {
-                    if (mtzym[i].mtwza(x, y, mtqcj.m_rd, 1f, out hitIndex))
+                    if (m_ddAreaList0Reversed[i].IsPointInsideTriangle(x, y, m_chart.m_rd, 1f, out hitIndex))
                     {
                         return true;
                     }
@@ -2190,7 +2190,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             for (int i = 0; i < mtzyl.Count; i++)
             {
                 global::ElvaRo.RenderingEngine.DrawData item = mtzyl[i];
-                if (mtqcj.m_rd.mueam(item, x, y, 1f, out hitIndex))
+                if (m_chart.m_rd.IsMouseOverTriangleDrawData(item, x, y, 1f, out hitIndex))
                 {
                     return true;
                 }
@@ -2199,15 +2199,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             for (int i = 0; i < mtzyn.Count; i++)
             {
                 global::ElvaRo.RenderingEngine.DrawData item = mtzyn[i];
-                if (mtqcj.m_rd.mueam(item, x, y, 1f, out hitIndex))
+                if (m_chart.m_rd.IsMouseOverTriangleDrawData(item, x, y, 1f, out hitIndex))
                 {
                     return true;
                 }
             }
 
-            for (int i = 0; i < mtzyi.Count; i++)
+            for (int i = 0; i < m_ddLineListHigh0.Count; i++)
             {
-                if (mtzyi[i].mtwti(x, y, mtqcj.m_rd))
+                if (m_ddLineListHigh0[i].mtwti(x, y, m_chart.m_rd))
                 {
                     return true;
                 }
@@ -2216,7 +2216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             for (int i = 0; i < mtzyj.Count; i++)
             {
                 global::ElvaRo.RenderingEngine.DrawData item = mtzyj[i];
-                if (mtqcj.m_rd.mueay(item, x, y))
+                if (m_chart.m_rd.mueay(item, x, y))
                 {
                     return true;
                 }
@@ -2224,7 +2224,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (int i = 0; i < mtzyg.Count; i++)
             {
-                if (mtzyg[i].mtwti(x, y, mtqcj.m_rd))
+                if (mtzyg[i].mtwti(x, y, m_chart.m_rd))
                 {
                     return true;
                 }
@@ -2233,15 +2233,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             for (int i = 0; i < mtzyh.Count; i++)
             {
                 global::ElvaRo.RenderingEngine.DrawData item = mtzyh[i];
-                if (mtqcj.m_rd.mueay(item, x, y))
+                if (m_chart.m_rd.mueay(item, x, y))
                 {
                     return true;
                 }
             }
 
-            for (int i = 0; i < mtzys.Count; i++)
+            for (int i = 0; i < m_ddPointsListLow0.Count; i++)
             {
-                if (mtzys[i].mtwza(x, y, mtqcj.m_rd, 1f, out hitIndex))
+                if (m_ddPointsListLow0[i].IsPointInsideTriangle(x, y, m_chart.m_rd, 1f, out hitIndex))
                 {
                     return true;
                 }
@@ -2249,7 +2249,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (int i = 0; i < mtzyu.Count; i++)
             {
-                if (mtzyu[i].mtwza(x, y, mtqcj.m_rd, 1f, out hitIndex))
+                if (mtzyu[i].IsPointInsideTriangle(x, y, m_chart.m_rd, 1f, out hitIndex))
                 {
                     return true;
                 }
@@ -2258,7 +2258,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             for (int i = 0; i < mtzyt.Count; i++)
             {
                 global::ElvaRo.RenderingEngine.DrawData item = mtzyt[i];
-                if (mtqcj.m_rd.mueam(item, x, y, 1f, out hitIndex))
+                if (m_chart.m_rd.IsMouseOverTriangleDrawData(item, x, y, 1f, out hitIndex))
                 {
                     return true;
                 }
@@ -2267,7 +2267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             for (int i = 0; i < mtzyv.Count; i++)
             {
                 global::ElvaRo.RenderingEngine.DrawData item = mtzyv[i];
-                if (mtqcj.m_rd.mueam(item, x, y, 1f, out hitIndex))
+                if (m_chart.m_rd.IsMouseOverTriangleDrawData(item, x, y, 1f, out hitIndex))
                 {
                     return true;
                 }
@@ -2299,16 +2299,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // Runs under muano so the drawing and solving code never sees m_points and mtrbu out
             // of step.
-            lock (muano)
+            lock (m_lockDataPoints)
             {
                 // Nothing is deleted when the value is at or before the first point.
-                if (mtrbu < 1 || m_points == null || xValue <= m_points[0].X)
+                if (m_iActualPointCount < 1 || m_points == null || xValue <= m_points[0].X)
                 {
                     return;
                 }
 
                 int low = 0;
-                int high = mtrbu - 1;
+                int high = m_iActualPointCount - 1;
 
                 // Finds the last point whose X is at or below xValue. The mid is rounded up so low
                 // always moves and the loop ends. Points exactly at xValue are deleted too. For
@@ -2329,7 +2329,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 int deleteCount = low + 1;
                 // The new array keeps half again as much room as the remaining points: 100
                 // remaining points get 150 slots.
-                int newCapacity = 6 * (mtrbu - deleteCount) / 4;
+                int newCapacity = 6 * (m_iActualPointCount - deleteCount) / 4;
                 HighLowSeriesPoint[] tmpCopy = null;
                 try
                 {
@@ -2344,22 +2344,22 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                     catch (OutOfMemoryException ex)
                     {
-                        if (jjkrh.mttkf(mtqcj, false))
+                        if (jjkrh.mttkf(m_chart, false))
                         {
-                            mtqcj.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, jjkxj.mudtt(56377), ex.StackTrace, false, ex);
+                            m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, jjkxj.mudtt(56377), ex.StackTrace, false, ex);
                         }
                         return;
                     }
                 }
 
-                Array.Copy(m_points, deleteCount, tmpCopy, 0, mtrbu - deleteCount);
+                Array.Copy(m_points, deleteCount, tmpCopy, 0, m_iActualPointCount - deleteCount);
                 m_points = tmpCopy;
-                mtrbu -= deleteCount;
-                m_stat.PointCount = mtrbu;
-                if (mtrbu > 0)
+                m_iActualPointCount -= deleteCount;
+                m_stat.PointCount = m_iActualPointCount;
+                if (m_iActualPointCount > 0)
                 {
                     m_stat.XMin = m_points[0].X;
-                    m_stat.XMax = m_points[mtrbu - 1].X;
+                    m_stat.XMax = m_points[m_iActualPointCount - 1].X;
                 }
 
                 // mtzrn and muajp are indices into m_points, so they are shifted by the deleted
@@ -2372,10 +2372,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     mtzrn = -1;
                 }
 
-                muajp -= deleteCount;
-                if (muajp < -1)
+                m_iPointsPreviousUpdateLastSampleIndex -= deleteCount;
+                if (m_iPointsPreviousUpdateLastSampleIndex < -1)
                 {
-                    muajp = -1;
+                    m_iPointsPreviousUpdateLastSampleIndex = -1;
                 }
             }
         }
@@ -2388,52 +2388,52 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal int mtzzx()
         {
-            if (mtwmv == null)
+            if (m_axisX == null)
             {
                 return -1;
             }
 
-            if (mtwmv.m_enumScrollMode != XAxisScrollMode.None)
+            if (m_axisX.m_enumScrollMode != XAxisScrollMode.None)
             {
-                if (mtzyk.Count < 1)
+                if (m_ddAreaList0.Count < 1)
                 {
-                    mtzyk.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
+                    m_ddAreaList0.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
                 }
 
-                if (mtzym.Count < 1)
+                if (m_ddAreaList0Reversed.Count < 1)
                 {
-                    mtzym.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
+                    m_ddAreaList0Reversed.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
                 }
 
-                if (m_bLineVisible && mtzyi.Count < 1)
+                if (m_bLineVisible && m_ddLineListHigh0.Count < 1)
                 {
-                    mtzyi.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
+                    m_ddLineListHigh0.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_bLineVisibleLow && mtzyg.Count < 1)
                 {
-                    mtzyg.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
+                    mtzyg.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_bPointsVisibleHigh && mtzyu.Count < 1)
                 {
-                    mtzyu.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
+                    mtzyu.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
                 }
 
-                if (m_bPointsVisibleLow && mtzys.Count < 1)
+                if (m_bPointsVisibleLow && m_ddPointsListLow0.Count < 1)
                 {
-                    mtzys.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
+                    m_ddPointsListLow0.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
                 }
 
                 return 0;
             }
 
             int result = -1;
-            if (0 < mtzyk.Count)
+            if (0 < m_ddAreaList0.Count)
             {
-                for (int i = 0; i < mtzyk.Count; i++)
+                for (int i = 0; i < m_ddAreaList0.Count; i++)
                 {
-                    if (mtzyk[i].mtsnh(mtwmv.mudcy))
+                    if (m_ddAreaList0[i].Contains(m_axisX.m_activeAxisRange))
                     {
                         result = i;
                         break;
@@ -2443,9 +2443,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (result < 0)
             {
-                for (int j = 0; j < mtzym.Count; j++)
+                for (int j = 0; j < m_ddAreaList0Reversed.Count; j++)
                 {
-                    if (mtzym[j].mtsnh(mtwmv.mudcy))
+                    if (m_ddAreaList0Reversed[j].Contains(m_axisX.m_activeAxisRange))
                     {
                         result = j;
                         break;
@@ -2455,9 +2455,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (result < 0 && m_bLineVisible)
             {
-                for (int l = 0; l < mtzyi.Count; l++)
+                for (int l = 0; l < m_ddLineListHigh0.Count; l++)
                 {
-                    if (mtzyi[l].mtsnh(mtwmv.mudcy))
+                    if (m_ddLineListHigh0[l].Contains(m_axisX.m_activeAxisRange))
                     {
                         result = l;
                         break;
@@ -2469,7 +2469,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int n = 0; n < mtzyg.Count; n++)
                 {
-                    if (mtzyg[n].mtsnh(mtwmv.mudcy))
+                    if (mtzyg[n].Contains(m_axisX.m_activeAxisRange))
                     {
                         result = n;
                         break;
@@ -2481,7 +2481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 for (int p = 0; p < mtzyu.Count; p++)
                 {
-                    if (mtzyu[p].mtsnh(mtwmv.mudcy))
+                    if (mtzyu[p].Contains(m_axisX.m_activeAxisRange))
                     {
                         result = p;
                         break;
@@ -2491,9 +2491,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (result < 0 && m_bPointsVisibleLow)
             {
-                for (int r = 0; r < mtzys.Count; r++)
+                for (int r = 0; r < m_ddPointsListLow0.Count; r++)
                 {
-                    if (mtzys[r].mtsnh(mtwmv.mudcy))
+                    if (m_ddPointsListLow0[r].Contains(m_axisX.m_activeAxisRange))
                     {
                         result = r;
                         break;
@@ -2503,36 +2503,36 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (result < 0)
             {
-                mtzyk.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
-                mtzym.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
+                m_ddAreaList0.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
+                m_ddAreaList0Reversed.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
                 if (m_bLineVisible)
                 {
-                    mtzyi.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
+                    m_ddLineListHigh0.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_bLineVisibleLow)
                 {
-                    mtzyg.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
+                    mtzyg.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_bPointsVisibleHigh)
                 {
-                    mtzyu.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
+                    mtzyu.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
                 }
 
                 if (m_bPointsVisibleLow)
                 {
-                    mtzys.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(mtwmv.mudcy));
+                    m_ddPointsListLow0.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_axisX.m_activeAxisRange));
                 }
             }
 
-            return mtzyk.Count - 1;
+            return m_ddAreaList0.Count - 1;
         }
 
         /// <summary>
         /// Both readers give NaN for an index outside the array.
         /// </summary>
-        double IDataReader.muejs(int index)
+        double IDataReader.GetXAtIndex(int index)
         {
             if (m_points != null && 0 <= index && index < m_points.Length)
             {
@@ -2553,7 +2553,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         // Binary search across sections, then across the points of the found section.
-        private int FindNearestPointIndex(float x, List<jjkua<jjkob>> sections, out int sectionIndex)
+        private int FindNearestPointIndex(float x, List<DrawColumnsOnAxisRange<DrawColumnForArea>> sections, out int sectionIndex)
         {
             sectionIndex = -1;
             if (sections == null)
@@ -2563,12 +2563,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             int highSection = sections.Count - 1;
             int lowSection = 0;
-            if (mtwmv.m_bReversed)
+            if (m_axisX.m_bReversed)
             {
                 while (lowSection != highSection)
                 {
                     int mid = (int)Math.Ceiling(((double)lowSection + (double)highSection) / 2);
-                    if (x < sections[mid].mtwtz[sections[mid].mtwtz.Length - 1].mtsof)
+                    if (x < sections[mid].DrawColumns[sections[mid].DrawColumns.Length - 1].mtsof)
                     {
                         lowSection = mid;
                     }
@@ -2583,7 +2583,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 while (lowSection != highSection)
                 {
                     int mid = (int)Math.Ceiling(((double)lowSection + (double)highSection) / 2);
-                    if (x < sections[mid].mtwtz[0].mtsof)
+                    if (x < sections[mid].DrawColumns[0].mtsof)
                     {
                         highSection = mid - 1;
                     }
@@ -2596,10 +2596,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             sectionIndex = lowSection;
 
-            jjkob[] sectionPoints = sections[lowSection].mtwtz;
+            DrawColumnForArea[] sectionPoints = sections[lowSection].DrawColumns;
             int low = 0;
             int high = sectionPoints.Length - 1;
-            if (mtwmv.m_bReversed)
+            if (m_axisX.m_bReversed)
             {
                 while (low != high)
                 {
@@ -2639,10 +2639,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // cursor pick whenever m_lineStyleLow exists.
             if (m_cursorTrackedLine != TrackedLine.Low || m_lineStyleLow == null)
             {
-                return m_lineStyle.mtsnw;
+                return m_lineStyle.m_color;
             }
 
-            return m_lineStyleLow.mtsnw;
+            return m_lineStyleLow.m_color;
         }
 
         /// <summary>
@@ -2657,8 +2657,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             snappedPosition = new ElvaRo.RenderingDefinitions.PointFloat(float.NaN, float.NaN);
             PointDouble2D value = new PointDouble2D(double.NaN, double.NaN);
             LineSeriesCoordinateSolveResult solveResult = SolveYCoordAtXCoord(position.X, false);
-            int viewportIndex = mtwmv.muddq(position.X);
-            global::tasqq viewport = mtwmv.mudej((int)position.X, 0, viewportIndex, true);
+            int viewportIndex = m_axisX.muddq(position.X);
+            global::tasqq viewport = m_axisX.mudej((int)position.X, 0, viewportIndex, true);
 
             if (solveResult.SolveStatus == LineSeriesSolveStatus.OK && viewport != null)
             {
@@ -2667,9 +2667,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // The first and last point bound the cursor: a position past the last point or
                 // before the first, relative to the X axis direction, gets no value.
-                if (mtwmv.m_bReversed)
+                if (m_axisX.m_bReversed)
                 {
-                    if (cursorX < solveResult.NearestX && solveResult.MinIndex + solveResult.PointCount - 1 == mtrbu - 1)
+                    if (cursorX < solveResult.NearestX && solveResult.MinIndex + solveResult.PointCount - 1 == m_iActualPointCount - 1)
                     {
                         return value;
                     }
@@ -2686,7 +2686,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         return value;
                     }
 
-                    if (solveResult.NearestX < cursorX && solveResult.MinIndex + solveResult.PointCount - 1 == mtrbu - 1)
+                    if (solveResult.NearestX < cursorX && solveResult.MinIndex + solveResult.PointCount - 1 == m_iActualPointCount - 1)
                     {
                         return value;
                     }
@@ -2695,7 +2695,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 float lowCoord = 0f;
                 float highCoord = 0f;
 
-                CalculateYCoordinate(ref cursorX, solveResult, !cursor.m_bSnapToNearestDataPoint, ref lowCoord, ref highCoord, viewport.mtsha, viewport.mtshb);
+                CalculateYCoordinate(ref cursorX, solveResult, !cursor.m_bSnapToNearestDataPoint, ref lowCoord, ref highCoord, viewport.Minimum, viewport.Maximum);
                 snappedPosition.X = cursorX;
 
                 // A tie goes to the high line. The choice is stored so mueih reports the colour of
@@ -2720,8 +2720,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     return value;
                 }
 
-                mtwmv.muddw((int)snappedPosition.X, out valueX, false);
-                mtwmw.muddw(snappedPosition.Y, out valueY);
+                m_axisX.muddw((int)snappedPosition.X, out valueX, false);
+                m_axisY.muddw(snappedPosition.Y, out valueY);
                 value.m_X = valueX;
                 value.m_Y = valueY;
             }
@@ -2747,7 +2747,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             s.m_bAntialias = value;
-            s.mtvhe(32u, null);
+            s.InvalidateChart(32u, null);
         }
 
         internal static void mtzzz(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -2762,7 +2762,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             s.m_bScrollModeShiftPixelRounding = value;
-            s.mtvhe(32u, null);
+            s.InvalidateChart(32u, null);
         }
 
         internal static void mtxhx(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -2777,7 +2777,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             s.SetFill(value);
-            s.mtvhe(32u, null);
+            s.InvalidateChart(32u, null);
         }
 
         internal static void muaaa(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -2786,13 +2786,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             ElvaRo.RenderingDefinitions.ColorRD value = jjkrh.mttis((System.Windows.Media.Color)e.NewValue);
 
-            if (s.mtzyc == value)
+            if (s.m_colorExceed == value)
             {
                 return;
             }
 
-            s.mtzyc = value;
-            s.mtvhe(32u, null);
+            s.m_colorExceed = value;
+            s.InvalidateChart(32u, null);
         }
 
         internal static void muaab(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -2801,13 +2801,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             ElvaRo.RenderingDefinitions.ColorRD value = jjkrh.mttis((System.Windows.Media.Color)e.NewValue);
 
-            if (s.mtzyd == value)
+            if (s.m_colorDeceed == value)
             {
                 return;
             }
 
-            s.mtzyd = value;
-            s.mtvhe(32u, null);
+            s.m_colorDeceed = value;
+            s.InvalidateChart(32u, null);
         }
 
         internal static void mtzow(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -2822,7 +2822,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             s.m_bUseLimits = value;
-            s.mtvhe(32u, null);
+            s.InvalidateChart(32u, null);
         }
 
         internal static void muaac(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -2837,7 +2837,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             s.m_dExceedLimit = value;
-            s.mtvhe(32u, null);
+            s.InvalidateChart(32u, null);
         }
 
         internal static void muaad(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -2852,7 +2852,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             s.m_dDeceedLimit = value;
-            s.mtvhe(32u, null);
+            s.InvalidateChart(32u, null);
         }
 
         internal static void muaae(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -2861,13 +2861,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             ElvaRo.RenderingDefinitions.ColorRD value = jjkrh.mttis((System.Windows.Media.Color)e.NewValue);
 
-            if (s.mtzyb == value)
+            if (s.m_colorSimpleHighlight == value)
             {
                 return;
             }
 
-            s.mtzyb = value;
-            s.mtvhe(32u, null);
+            s.m_colorSimpleHighlight = value;
+            s.InvalidateChart(32u, null);
         }
 
         /// <summary>
@@ -2882,7 +2882,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             s.m_iScrollModePointsKeepLevel = value;
         }
 
-        internal static void mtwmr(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        internal static void CursorTrackEnabledChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             HighLowSeriesBase s = (HighLowSeriesBase)d;
 
@@ -2894,7 +2894,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             s.m_bEnableCursorTracking = value;
-            s.mtvhe(0u, null);
+            s.InvalidateChart(0u, null);
         }
 
         internal static void mtzwp(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -2903,13 +2903,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             PointColoringTarget value = (PointColoringTarget)e.NewValue;
 
-            if (s.mtzzg == value)
+            if (s.m_eColoringSource == value)
             {
                 return;
             }
 
-            s.mtzzg = value;
-            s.mtvhe(0u, null);
+            s.m_eColoringSource = value;
+            s.InvalidateChart(0u, null);
         }
 
         internal static void muaaf(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -2924,7 +2924,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             s.m_bContinuousOverScaleBreak = value;
-            s.mtvhe(0u, null);
+            s.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -3143,7 +3143,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
-        public static readonly System.Windows.DependencyProperty CursorTrackEnabledProperty = System.Windows.DependencyProperty.Register(jjkxj.mudtt(57196), typeof(bool), typeof(HighLowSeriesBase), new System.Windows.PropertyMetadata((object)true, new System.Windows.PropertyChangedCallback(mtwmr)));
+        public static readonly System.Windows.DependencyProperty CursorTrackEnabledProperty = System.Windows.DependencyProperty.Register(jjkxj.mudtt(57196), typeof(bool), typeof(HighLowSeriesBase), new System.Windows.PropertyMetadata((object)true, new System.Windows.PropertyChangedCallback(CursorTrackEnabledChanged)));
 
         /// <summary>
         ///   Gets or sets if cursor tracking is enabled. This is a dependency property.</summary>
@@ -3188,9 +3188,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         private System.Windows.Media.Color m_colorDeceedUI;
         protected const int ciPointInitialSize = 0;
         [NonSerialized]
-        internal object mtzyo;
+        internal object m_vbPageLowLine0;
         [NonSerialized]
-        internal object mtzyp;
+        internal object m_vbPageHighLine0;
         internal Fill m_fillLegendIcon;
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData mtzyq;
@@ -3216,11 +3216,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [NonSerialized]
         internal float mtzzc;
         [NonSerialized]
-        internal jjkob mtzzd;
+        internal DrawColumnForArea mtzzd;
         [NonSerialized]
         internal bool mtzzf;
         [NonSerialized]
-        internal PointColoringTarget mtzzg;
+        internal PointColoringTarget m_eColoringSource;
         [NonSerialized]
         private TrackedLine m_cursorTrackedLine;
         /// <summary>
@@ -3230,33 +3230,33 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal double m_dDeceedLimit = 10;
         internal int m_iScrollModePointsKeepLevel = 5;
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD mtzyb = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(128, ElvaRo.RenderingDefinitions.ColorRD.White);
+        internal ElvaRo.RenderingDefinitions.ColorRD m_colorSimpleHighlight = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(128, ElvaRo.RenderingDefinitions.ColorRD.White);
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD mtzyc = ElvaRo.RenderingDefinitions.ColorRD.Red;
+        internal ElvaRo.RenderingDefinitions.ColorRD m_colorExceed = ElvaRo.RenderingDefinitions.ColorRD.Red;
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD mtzyd = ElvaRo.RenderingDefinitions.ColorRD.Green;
+        internal ElvaRo.RenderingDefinitions.ColorRD m_colorDeceed = ElvaRo.RenderingDefinitions.ColorRD.Green;
         [NonSerialized]
-        internal List<jjkua<jjkob>> mtzye = new List<jjkua<jjkob>>();
+        internal List<DrawColumnsOnAxisRange<DrawColumnForArea>> m_aCursorResolverDataPage0 = new List<DrawColumnsOnAxisRange<DrawColumnForArea>>();
         [NonSerialized]
-        internal List<jjkua<jjkob>> mtzyf = new List<jjkua<jjkob>>();
+        internal List<DrawColumnsOnAxisRange<DrawColumnForArea>> m_aCursorResolverDataPage1 = new List<DrawColumnsOnAxisRange<DrawColumnForArea>>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzyg = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyh = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzyi = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_ddLineListHigh0 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyj = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzyk = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_ddAreaList0 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyl = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzym = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_ddAreaList0Reversed = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyn = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
-        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtzys = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_ddPointsListLow0 = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> mtzyt = new List<global::ElvaRo.RenderingEngine.DrawData>();
         [NonSerialized]
@@ -3273,9 +3273,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal struct jmokf
         {
-            public jjkob[] muaag;
+            public DrawColumnForArea[] muaag;
             public bool muaah;
-            public jmokf(jjkob[] items, bool flag = false)
+            public jmokf(DrawColumnForArea[] items, bool flag = false)
             {
                 muaag = items;
                 muaah = flag;

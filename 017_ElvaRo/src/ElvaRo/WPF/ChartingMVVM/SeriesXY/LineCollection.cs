@@ -21,7 +21,7 @@ using VariableBufferGroup = global::ElvaRo.RenderingDefinitions.BatchTextDrawIte
 using SegmentMarkerCollection = global::jjkqy;
 using RenderHelper = global::jjkrh;
 using Pattern = global::jjkmw;
-using AntiAliasing = global::jjkmx;
+using AntiAliasing = global::LineAntialias;
 using AxisSegmentRange = global::tasqq;
 using ParallelSettings = global::jjkim;
 
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Dependency property for CursorTrackEnabled property.
         /// </summary>
         public static readonly DependencyProperty CursorTrackEnabledProperty =
-            ChartNode.RegisterDependencyProperty<bool, LineCollection>("CursorTrackEnabled", true, new PropertyChangedCallback(UserInteractiveObject.mtwmr), null, null);
+            ChartNode.RegisterDependencyProperty<bool, LineCollection>("CursorTrackEnabled", true, new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged), null, null);
 
         /// <summary>
         /// Cursor tracking enabled. This is a dependency property.
@@ -180,17 +180,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         private static readonly int MaxCachedPointCount = 8;
 
         [NonSerialized]
-        internal VariableBuffer muafv;
+        internal VariableBuffer m_bufContextStrokeHighlightOff;
         [NonSerialized]
-        internal VariableBuffer muafw;
+        internal VariableBuffer m_bufContextStrokeHighlightOn;
         [NonSerialized]
-        internal SegmentMarkerCollection muafx;
+        internal SegmentMarkerCollection m_polyLineHighlightOff;
         [NonSerialized]
-        internal SegmentMarkerCollection muafy;
+        internal SegmentMarkerCollection m_polyLineHighlightOn;
         [NonSerialized]
-        internal VariableBuffer mtztl;
+        internal VariableBuffer m_bufContextPointHighlightOff;
         [NonSerialized]
-        internal VariableBuffer muafz;
+        internal VariableBuffer m_bufContextPointHighlightOn;
 
         /// <summary>
         /// Title.
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Line draw data. Not serializable.
         /// </summary>
         [NonSerialized]
-        internal List<VariableBufferGroup> muafu =
+        internal List<VariableBufferGroup> m_listPointsCacheHighlightOff =
             new List<VariableBufferGroup>();
         /// <summary>
         /// Line draw data is invalidated.
@@ -259,8 +259,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public LineCollection(ViewXY owner, AxisX axisX, AxisY axisY)
           : base(owner)
         {
-            mtwmw = axisY;
-            mtwmv = axisX;
+            m_axisY = axisY;
+            m_axisX = axisX;
 
             muans(owner);
 
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // Non-serialized fields are not restored, so the buffer list and the lock are rebuilt
             // here. Without them, drawing and Lines_Changed would hit null.
-            muafu = new List<VariableBufferGroup>();
+            m_listPointsCacheHighlightOff = new List<VariableBufferGroup>();
             m_lineSegmentsLock = new object();
         }
 
@@ -292,9 +292,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // Removes the source from the view's line collection list only when m_bIsDisposedByOwner is set and
             // the chain to that list exists.
-            if (m_bIsDisposedByOwner && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_viewXY.m_listLineCollections != null)
+            if (m_bIsDisposedByOwner && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_viewXY.m_listLineCollections != null)
             {
-                mtucu.Chart.m_viewXY.m_listLineCollections.Remove((LineCollection)source);
+                m_owner.Chart.m_viewXY.m_listLineCollections.Remove((LineCollection)source);
             }
         }
 
@@ -317,30 +317,30 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // Disposes the buffers first, then nulls every field in both paths, so that a
                 // finalizer-path call leaves no references behind.
-                VariableBuffer.mttrk(ref mtztl);
-                VariableBuffer.mttrk(ref muafz);
-                muafu.DisposeAllAndClear();
-                RenderHelper.mttkg(muafv);
-                VariableBuffer.mttrk(ref muafw);
-                if (muafx != null)
+                VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOff);
+                VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOn);
+                m_listPointsCacheHighlightOff.DisposeAllAndClear();
+                RenderHelper.mttkg(m_bufContextStrokeHighlightOff);
+                VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOn);
+                if (m_polyLineHighlightOff != null)
                 {
-                    muafx.Dispose();
+                    m_polyLineHighlightOff.Dispose();
                 }
-                if (muafy != null)
+                if (m_polyLineHighlightOn != null)
                 {
-                    muafy.Dispose();
+                    m_polyLineHighlightOn.Dispose();
                 }
             }
 
             m_title = null;
             m_lineStyle = null;
-            mtztl = null;
-            muafz = null;
-            muafu = null;
-            muafv = null;
-            muafw = null;
-            muafx = null;
-            muafy = null;
+            m_bufContextPointHighlightOff = null;
+            m_bufContextPointHighlightOn = null;
+            m_listPointsCacheHighlightOff = null;
+            m_bufContextStrokeHighlightOff = null;
+            m_bufContextStrokeHighlightOn = null;
+            m_polyLineHighlightOff = null;
+            m_polyLineHighlightOn = null;
 
             base.Dispose(disposing);
         }
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_title.Dispose();
             }
             m_title = new SeriesTitle(this);
-            m_title.m_shadow.anglb(m_title);
+            m_title.m_shadow.SetSubNodeOwners(m_title);
             m_title.m_bLimitInsideGraphMargins = true;
             SetCurrentValue(TitleProperty, m_title);
         }
@@ -393,10 +393,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Defaults: black color, width 2, normal anti-aliasing. They are pushed to the
             // dependency properties with SetCurrentValue, so that local values set later still
             // win.
-            ChartTools.mtufq(ref m_lineStyle.mtsnw, ColorRD.Black, ref m_lineStyle.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_dWidth = 2;
             m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
-            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, RenderHelper.mttmc(m_lineStyle.mtsnw));
+            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, RenderHelper.mttmc(m_lineStyle.m_color));
             m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, m_lineStyle.m_dWidth);
             m_lineStyle.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
 
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>Color used for drawing the series title.</returns>
         internal override ColorRD GetTitleTextColor()
         {
-            return m_title.mtsnw;
+            return m_title.m_color;
         }
 
         internal override SeriesTitle GetTitle()
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>Line color.</returns>
         internal override ColorRD GetDataCursorLabelColor()
         {
-            return m_lineStyle.mtsnw;
+            return m_lineStyle.m_color;
         }
 
         #endregion
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_lineStyle = o;
             if (m_lineStyle != null)
             {
-                m_lineStyle.anglb(this);
+                m_lineStyle.SetSubNodeOwners(this);
             }
             else
             {
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             series.UpdateTitle(title);
-            series.mtvhe(0, null);
+            series.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             series.UpdateLineStyle(lineStyle);
-            series.mtvhe(32, null);
+            series.InvalidateChart(32, null);
         }
 
         /// <summary>
@@ -690,9 +690,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     return;
                 }
                 series.m_aLineSegments = lines;
-                series.muagi();
+                series.InitializeStat();
             }
-            series.mtvhe(32, null);
+            series.InvalidateChart(32, null);
         }
 
         /// <summary>
@@ -707,7 +707,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             series.m_bBehind = behind;
-            series.mtvhe(0, null);
+            series.InvalidateChart(0, null);
         }
 
         #endregion
@@ -716,7 +716,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (mtqcj == null)
+            if (m_chart == null)
             {
                 return false;
             }
@@ -732,16 +732,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             // Detect if pointer is over line segments.
-            foreach (VariableBufferGroup value in muafu)
+            foreach (VariableBufferGroup value in m_listPointsCacheHighlightOff)
             {
-                if (value.mtwti(x, y, mtqcj.m_rd))
+                if (value.mtwti(x, y, m_chart.m_rd))
                 {
                     return true;
                 }
             }
 
             // Detect if pointer is over marker (only center annotation point).
-            if (mtqcj.m_rd.mueay(muafw, x, y))
+            if (m_chart.m_rd.mueay(m_bufContextStrokeHighlightOn, x, y))
             {
                 return true;
             }
@@ -767,8 +767,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Only segments inside the X range of the axis segment under the pointer are
             // considered. Without such a range the cursor gets NaN, just as it does for an empty
             // or hidden series.
-            int segmentIndex = mtwmv.muddq(position.X);
-            AxisSegmentRange range = mtwmv.mudej((int)position.X, (int)position.Y, segmentIndex, false);
+            int segmentIndex = m_axisX.muddq(position.X);
+            AxisSegmentRange range = m_axisX.mudej((int)position.X, (int)position.Y, segmentIndex, false);
             if (range == null)
             {
                 nearestCoord = new PointFloat(float.NaN, float.NaN);
@@ -787,8 +787,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 double by = segment.BY;
 
                 // Skip segments lying completely outside the X range.
-                if ((ax < range.mtsha && bx < range.mtsha) ||
-                    (range.mtshb < ax && range.mtshb < bx))
+                if ((ax < range.Minimum && bx < range.Minimum) ||
+                    (range.Maximum < ax && range.Maximum < bx))
                 {
                     continue;
                 }
@@ -797,8 +797,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     // Adds 0.5 and truncates to round the value to the nearest pixel column. On a
                     // reversed axis one pixel is taken off so the pixel matches the drawn line.
-                    float coordX = mtwmv.mtyav(ax, false, range) + 0.5f;
-                    if (mtwmv.m_bReversed)
+                    float coordX = m_axisX.mtyav(ax, false, range) + 0.5f;
+                    if (m_axisX.m_bReversed)
                     {
                         coordX -= 1f;
                     }
@@ -808,8 +808,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         PointFloat pointA;
                         pointA.X = (int)coordX;
-                        pointA.Y = (float)Math.Floor(mtwmw.mtyav(ay) + 0.5);
-                        float distA = MathRoutines.mtwka(position, pointA);
+                        pointA.Y = (float)Math.Floor(m_axisY.mtyav(ay) + 0.5);
+                        float distA = MathRoutines.RelativeDistanceOfPoints(position, pointA);
                         // Uses <= so that when distances tie, the later end point wins. B is
                         // tested after A, so B wins over A of the same segment.
                         if (distA <= minDistance)
@@ -821,8 +821,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         }
                     }
 
-                    coordX = mtwmv.mtyav(bx, false, range) + 0.5f;
-                    if (mtwmv.m_bReversed)
+                    coordX = m_axisX.mtyav(bx, false, range) + 0.5f;
+                    if (m_axisX.m_bReversed)
                     {
                         coordX -= 1f;
                     }
@@ -830,8 +830,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         PointFloat pointB;
                         pointB.X = (int)coordX;
-                        pointB.Y = (float)Math.Floor(mtwmw.mtyav(by) + 0.5);
-                        float distB = MathRoutines.mtwka(position, pointB);
+                        pointB.Y = (float)Math.Floor(m_axisY.mtyav(by) + 0.5);
+                        float distB = MathRoutines.RelativeDistanceOfPoints(position, pointB);
                         if (distB <= minDistance)
                         {
                             minDistance = distB;
@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal void mtyqa(double minX, double maxX, int yAxisIndex)
         {
-            if (mtqcj == null || mtqcj.m_rd == null || mtwmv == null || mtwmw == null)
+            if (m_chart == null || m_chart.m_rd == null || m_axisX == null || m_axisY == null)
             {
                 return;
             }
@@ -908,8 +908,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (m_bLimitYToStackSegment &&
                     ((m_aLineSegments[i].AX < minX && m_aLineSegments[i].BX <= minX) ||
                     (maxX < m_aLineSegments[i].AX && maxX < m_aLineSegments[i].BX) ||
-                    (m_aLineSegments[i].AY < mtwmw.m_dMinimum && m_aLineSegments[i].BY < mtwmw.m_dMinimum) ||
-                    (mtwmw.m_dMaximum < m_aLineSegments[i].AY && mtwmw.m_dMaximum < m_aLineSegments[i].BY) ||
+                    (m_aLineSegments[i].AY < m_axisY.m_dMinimum && m_aLineSegments[i].BY < m_axisY.m_dMinimum) ||
+                    (m_axisY.m_dMaximum < m_aLineSegments[i].AY && m_axisY.m_dMaximum < m_aLineSegments[i].BY) ||
                     ((m_aLineSegments[i].AX == m_aLineSegments[i].BX) &&
                      (m_aLineSegments[i].AY == m_aLineSegments[i].BY))))
                 {
@@ -941,24 +941,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 Array.Resize(ref aPoints, n);
             }
 
-            ViewXY ev = (ViewXY)mtucu;
+            ViewXY ev = (ViewXY)m_owner;
 
             // draw line
             float topDIP = 0;
             float heightDIP = 0;
-            mtwmw.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
+            m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
 
             ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
-              minX, maxX, mtwmv, mtwmw, ref aPointsCoords);
+              minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
             // Finds the buffer group for the current X axis segment, or creates one. Each X axis
             // segment keeps its own group of line buffers.
             int index = -1;
-            if (0 < muafu.Count)
+            if (0 < m_listPointsCacheHighlightOff.Count)
             {
-                for (int i = 0; i < muafu.Count; i++)
+                for (int i = 0; i < m_listPointsCacheHighlightOff.Count; i++)
                 {
-                    if (muafu[i].mtsnh(mtwmv.mudcy))
+                    if (m_listPointsCacheHighlightOff[i].Contains(m_axisX.m_activeAxisRange))
                     {
                         index = i;
                         break;
@@ -968,8 +968,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (index < 0)
             {
-                muafu.Add(new VariableBufferGroup(mtwmv.mudcy));
-                index = muafu.Count - 1;
+                m_listPointsCacheHighlightOff.Add(new VariableBufferGroup(m_axisX.m_activeAxisRange));
+                index = m_listPointsCacheHighlightOff.Count - 1;
             }
 
             float[] angele = CalculateSegmentAngles(aPointsCoords, aPoints);
@@ -995,74 +995,74 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     // A buffer flagged by mttro is dropped and not reused, so a new one is created
                     // by mudwc.
-                    if (muafv != null && muafv.mttro)
+                    if (m_bufContextStrokeHighlightOff != null && m_bufContextStrokeHighlightOff.IsDisposed)
                     {
-                        muafv = null;
+                        m_bufContextStrokeHighlightOff = null;
                     }
                     // Only the first group reuses the buffer kept in muafv. Other groups always
                     // get a fresh buffer.
-                    VariableBuffer first = (index == 0) ? muafv : null;
-                    mtqcj.m_rd.mudwc(ref first, aPointsCoords, angele,
+                    VariableBuffer first = (index == 0) ? m_bufContextStrokeHighlightOff : null;
+                    m_chart.m_rd.PointStroke(ref first, aPointsCoords, angele,
                       (float)(m_lineStyle.m_dWidth + dx),
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.mtsnw.mtssf());
+                      m_lineStyle.m_color.mtssf());
 
-                    muafu[index].mtwyz(first);
+                    m_listPointsCacheHighlightOff[index].mtwyz(first);
                     if (index == 0)
                     {
-                        muafv = first;
+                        m_bufContextStrokeHighlightOff = first;
                     }
                 }
                 else
                 {
-                    if (muafw != null && muafw.mttro)
+                    if (m_bufContextStrokeHighlightOn != null && m_bufContextStrokeHighlightOn.IsDisposed)
                     {
-                        muafw = null;
+                        m_bufContextStrokeHighlightOn = null;
                     }
-                    mtqcj.m_rd.mudwc(ref muafw, aPointsCoords, angele,
+                    m_chart.m_rd.PointStroke(ref m_bufContextStrokeHighlightOn, aPointsCoords, angele,
                       (float)(m_lineStyle.m_dWidth + dx),
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.mtsnw.mtssf());
+                      m_lineStyle.m_color.mtssf());
                 }
             }
             else
             {
                 if (yAxisIndex == 0)
                 {
-                    if (muafv != null && muafv.mttro)
+                    if (m_bufContextStrokeHighlightOff != null && m_bufContextStrokeHighlightOff.IsDisposed)
                     {
-                        muafv = null;
+                        m_bufContextStrokeHighlightOff = null;
                     }
-                    VariableBuffer first = (index == 0) ? muafv : null;
-                    mtqcj.m_rd.mudwc(ref first, aPointsCoords, angele,
+                    VariableBuffer first = (index == 0) ? m_bufContextStrokeHighlightOff : null;
+                    m_chart.m_rd.PointStroke(ref first, aPointsCoords, angele,
                       (float)m_lineStyle.m_dWidth,
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.mtsnw.mtssf());
+                      m_lineStyle.m_color.mtssf());
 
-                    muafu[index].mtwyz(first);
+                    m_listPointsCacheHighlightOff[index].mtwyz(first);
                     if (index == 0)
                     {
-                        muafv = first;
+                        m_bufContextStrokeHighlightOff = first;
                     }
                 }
                 else
                 {
-                    if (muafw != null && muafw.mttro)
+                    if (m_bufContextStrokeHighlightOn != null && m_bufContextStrokeHighlightOn.IsDisposed)
                     {
-                        muafw = null;
+                        m_bufContextStrokeHighlightOn = null;
                     }
-                    mtqcj.m_rd.mudwc(ref muafw, aPointsCoords, angele,
+                    m_chart.m_rd.PointStroke(ref m_bufContextStrokeHighlightOn, aPointsCoords, angele,
                       (float)m_lineStyle.m_dWidth,
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.mtsnw.mtssf());
+                      m_lineStyle.m_color.mtssf());
                 }
             }
 
@@ -1076,7 +1076,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 muagb = false;
             }
 
-            muagi();
+            InitializeStat();
         }
 
 
@@ -1087,11 +1087,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         public IntList GetSegmentsAtPoint(double x, double y, bool useDIP = true)
         {
-            if (mtwmv == null || mtwmw == null)
+            if (m_axisX == null || m_axisY == null)
             {
                 return null;
             }
-            ViewXY ev = mtucu as ViewXY;
+            ViewXY ev = m_owner as ViewXY;
             if (ev == null)
             {
                 return null;
@@ -1099,14 +1099,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // Convert point coord to value, to prevent convert segments coord to points.
             double dx = 0;
-            mtwmv.CoordToValue((int)x, out dx, false, useDIP);
+            m_axisX.CoordToValue((int)x, out dx, false, useDIP);
             double dy = 0;
-            mtwmw.CoordToValue((float)y, out dy, useDIP);
+            m_axisY.CoordToValue((float)y, out dy, useDIP);
 
             int count = m_aLineSegments.Length;
             float topDIP;
             float heightDIP;
-            mtwmw.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
+            m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
             IntList indexHits = new IntList();
             PointFloat po = new PointFloat((float)x, (float)y);
             if (useDIP)
@@ -1131,8 +1131,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     double ay = m_aLineSegments[i].AY;
                     double bx = m_aLineSegments[i].BX;
                     double by = m_aLineSegments[i].BY;
-                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, mtwmv, mtwmw);
-                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, mtwmv, mtwmw);
+                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
                     // optimized filtering
                     if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
                         (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
@@ -1165,8 +1165,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     double ay = m_aLineSegments[i].AY;
                     double bx = m_aLineSegments[i].BX;
                     double by = m_aLineSegments[i].BY;
-                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, mtwmv, mtwmw);
-                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, mtwmv, mtwmw);
+                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
                     // optimized filtering
                     if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
                         (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
@@ -1251,7 +1251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         public override void InvalidateData()
         {
-            muagi();
+            InitializeStat();
             base.InvalidateData();
         }
 
@@ -1263,7 +1263,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal void muagh(double minX, double maxX, int yAxisIndex)
         {
             mtuov(yAxisIndex, true);
-            if (mtqcj == null || mtqcj.m_rd == null)
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 return;
             }
@@ -1284,13 +1284,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 aPoints[n++].m_Y = m_aLineSegments[i].BY;
             }
 
-            ViewXY ev = (ViewXY)mtucu;
+            ViewXY ev = (ViewXY)m_owner;
             float topDIP = 0;
             float heightDIP = 0;
-            mtwmw.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
+            m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
             PointFloat[] aPointsCoords = new PointFloat[aPoints.Length];
             ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
-              minX, maxX, mtwmv, mtwmw, ref aPointsCoords);
+              minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
             // Create segment marker collection.
             if (IsHighlighted())
@@ -1300,7 +1300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 if (m_mouseHighlight == Highlight.Blink)
                 {
-                    c = mtqcj.mtuqh;
+                    c = m_chart.mtuqh;
                     extraThickness = 2;
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
@@ -1310,7 +1310,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    c = m_lineStyle.mtsnw;
+                    c = m_lineStyle.m_color;
                 }
 
                 // Make a custom linestyle for cursor over effect
@@ -1319,17 +1319,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 highlight.m_enumPattern = m_lineStyle.m_enumPattern;
                 highlight.m_iPatternScale = m_lineStyle.m_iPatternScale;
                 highlight.mtwja = m_lineStyle.mtwja;
-                highlight.mtsnw = m_lineStyle.mtsnw.mtssg(c, 50);
+                highlight.m_color = m_lineStyle.m_color.mtssg(c, 50);
                 highlight.m_enumAntiAliasing = m_lineStyle.m_enumAntiAliasing;
 
                 if (yAxisIndex == 0)
                 {
-                    muafx = mtqcj.mtuzw.mttdo(
+                    m_polyLineHighlightOff = m_chart.m_rdGDI.mttdo(
                       aPointsCoords, true, highlight, true);
                 }
                 else
                 {
-                    muafy = mtqcj.mtuzw.mttdo(
+                    m_polyLineHighlightOn = m_chart.m_rdGDI.mttdo(
                       aPointsCoords, true, highlight, true);
                 }
                 // The temporary style is owned here and disposed once the markers are built.
@@ -1339,12 +1339,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (yAxisIndex == 0)
                 {
-                    muafx = mtqcj.mtuzw.mttdo(
+                    m_polyLineHighlightOff = m_chart.m_rdGDI.mttdo(
                       aPointsCoords, true, m_lineStyle, true);
                 }
                 else
                 {
-                    muafy = mtqcj.mtuzw.mttdo(
+                    m_polyLineHighlightOn = m_chart.m_rdGDI.mttdo(
                       aPointsCoords, true, m_lineStyle, true);
                 }
             }
@@ -1365,7 +1365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // null, such as GetSegmentsAtPoint and muagf, will throw.
             m_aLineSegments = null;
 
-            angla(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <param name="axisIndex">Y-axis index [0,1].</param>
@@ -1382,23 +1382,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (userCleared)
                 {
-                    muafu.DisposeAllAndClear();
-                    VariableBuffer.mttrk(ref muafv);
+                    m_listPointsCacheHighlightOff.DisposeAllAndClear();
+                    VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOff);
                 }
                 else
                 {
-                    foreach (VariableBufferGroup buffers in muafu)
+                    foreach (VariableBufferGroup buffers in m_listPointsCacheHighlightOff)
                     {
-                        foreach (object buffer in buffers.mtwzb)
+                        foreach (object buffer in buffers.ListDrawData)
                         {
                             VariableBuffer vb = buffer as VariableBuffer;
-                            if (vb != null && vb != muafv)
+                            if (vb != null && vb != m_bufContextStrokeHighlightOff)
                             {
                                 vb.Dispose();
                             }
                         }
                     }
-                    muafu.Clear();
+                    m_listPointsCacheHighlightOff.Clear();
                 }
                 muaga = true;
             }
@@ -1406,7 +1406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (userCleared)
                 {
-                    VariableBuffer.mttrk(ref muafw);
+                    VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOn);
                 }
                 muagb = true;
             }
@@ -1425,8 +1425,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override void FreeLegendBoxIconData()
         {
-            VariableBuffer.mttrk(ref mtztl);
-            VariableBuffer.mttrk(ref muafz);
+            VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOff);
+            VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOn);
             base.FreeLegendBoxIconData();
         }
 
@@ -1442,7 +1442,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>
         /// Updates the series statistics.
         /// </summary>
-        internal void muagi()
+        internal void InitializeStat()
         {
             m_stat.PointCount = 0;
             m_stat.StatDataValid = false;
@@ -1508,15 +1508,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             SetCurrentValue(StatisticsProperty, m_stat);
         }
 
-        internal override bool anglb(IChartNodeInt chart)
+        internal override bool SetSubNodeOwners(IChartNodeInt chart)
         {
             // Reattaches the style and title to this series, creating defaults for any that are
             // missing. It reports whether any attach changed something.
-            bool changed = base.anglb(chart);
+            bool changed = base.SetSubNodeOwners(chart);
 
             if (m_lineStyle != null)
             {
-                changed |= m_lineStyle.anglb(this);
+                changed |= m_lineStyle.SetSubNodeOwners(this);
             }
             else
             {
@@ -1525,7 +1525,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             if (m_title != null)
             {
-                changed |= m_title.anglb(this);
+                changed |= m_title.SetSubNodeOwners(this);
             }
             else
             {
@@ -1563,10 +1563,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     return false;
                 }
                 SegmentLine segment = new SegmentLine();
-                segment.AX = muaoc(pieces[0]);
-                segment.AY = muaoc(pieces[1]);
-                segment.BX = muaoc(pieces[2]);
-                segment.BY = muaoc(pieces[3]);
+                segment.AX = ParseCsvDouble(pieces[0]);
+                segment.AY = ParseCsvDouble(pieces[1]);
+                segment.BX = ParseCsvDouble(pieces[2]);
+                segment.BY = ParseCsvDouble(pieces[3]);
                 listSegments.Add(segment);
                 return true;
             }).Item1;

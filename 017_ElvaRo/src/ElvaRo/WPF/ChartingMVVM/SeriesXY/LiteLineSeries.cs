@@ -186,11 +186,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
       // The search start and the scan both run under muano so that the blocks cannot change in
       // between.
-      lock (this.muano)
+      lock (this.m_lockDataPoints)
       {
-        if (this.mtzrd)
+        if (this.m_bModifyingDataPoints)
         {
-          throw new Exception(jjkxj.mudtt(51048) + this.mtzry);
+          throw new Exception(jjkxj.mudtt(51048) + this.m_strUsingDataPointLastUpdate);
         }
 
         Int32 blockIndex;
@@ -228,27 +228,27 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
       result.NearestX = double.NaN;
       // Checked before taking the lock; an empty series returns NoPointsFound with NearestX NaN.
-      if (this.mtwmv == null || this.mtrbu < 1)
+      if (this.m_axisX == null || this.m_iActualPointCount < 1)
       {
         return result;
       }
 
-      lock (this.muano)
+      lock (this.m_lockDataPoints)
       {
-        if (this.mtzrd)
+        if (this.m_bModifyingDataPoints)
         {
-          throw new Exception(jjkxj.mudtt(50797) + this.mtzry);
+          throw new Exception(jjkxj.mudtt(50797) + this.m_strUsingDataPointLastUpdate);
         }
 
         // An x outside the first or last sample also yields NoPointsFound rather than
         // extrapolating.
-        if (x < this.mtzsp[this.mtzpw][0, 0])
+        if (x < this.m_aaSamples[this.m_iStartBlockIndexForAllData][0, 0])
         {
           return result;
         }
 
-        var lastBlockIndex = this.mtzsc();
-        if (this.mtzsp[lastBlockIndex][this.mtzsp[lastBlockIndex].GetLength(0) - 1, 0] < x)
+        var lastBlockIndex = this.GetLastAddedBlockIndex();
+        if (this.m_aaSamples[lastBlockIndex][this.m_aaSamples[lastBlockIndex].GetLength(0) - 1, 0] < x)
         {
           return result;
         }
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           return result;
         }
 
-        if (index + 1 < this.mtrbu)
+        if (index + 1 < this.m_iActualPointCount)
         {
           var nextPoint = this.GetSeriesDataPointFromIndex(index + 1);
           // A NaN x in the next sample marks a break in the line, so the current sample's y is
@@ -331,14 +331,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       return -1f + (float)(2.0 * (offset / canvasWidth + (value - minValue) / valueRange * scaleFactor));
     }
 
-    internal override void mueii()
+    internal override void UpdatePointCountBindableProperty()
     {
-      this.SetValue(PointCountProperty, this.mtrbu);
+      this.SetValue(PointCountProperty, this.m_iActualPointCount);
     }
 
     internal override void mueij()
     {
-      this.SetCurrentValue(PointsProperty, this.mtzsp);
+      this.SetCurrentValue(PointsProperty, this.m_aaSamples);
     }
 
     /// <summary>Calculates the number of points per pixel within the given x range, stores it (at least 1) in mtzrb and returns it.</summary>
@@ -347,8 +347,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <param name="canvasWidth">Canvas width in pixels.</param>
     internal override Double ComputeRenderStartX(Double startX, Double endX, float canvasWidth)
     {
-      var startIndex = SeriesBaseXY.muaof(this, startX, this.mtrbu);
-      var endIndex = SeriesBaseXY.muaof(this, endX, this.mtrbu);
+      var startIndex = SeriesBaseXY.GetNearestIndex(this, startX, this.m_iActualPointCount);
+      var endIndex = SeriesBaseXY.GetNearestIndex(this, endX, this.m_iActualPointCount);
       if (endIndex == startIndex)
       {
         return base.ComputeRenderStartX(startX, endX, canvasWidth);
@@ -365,10 +365,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       }
 
       // Same widening forward for endIndex, stopping at the last sample.
-      if (endIndex < this.mtrbu - 1)
+      if (endIndex < this.m_iActualPointCount - 1)
       {
         var x2 = this.GetPointAtIndex(endIndex).X;
-        for (var point2 = this.GetPointAtIndex(endIndex + 1); point2.X == x2 && endIndex < this.mtrbu - 1; endIndex++, point2 = this.GetPointAtIndex(endIndex))
+        for (var point2 = this.GetPointAtIndex(endIndex + 1); point2.X == x2 && endIndex < this.m_iActualPointCount - 1; endIndex++, point2 = this.GetPointAtIndex(endIndex))
         {
         }
       }
@@ -377,8 +377,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       this.TryGetPoint(startIndex, out startPoint);
       PointDouble2D endPoint;
       this.TryGetPoint(endIndex, out endPoint);
-      float endCoord = this.mtwmv.mtyav(endPoint.m_X, false, null);
-      float startCoord = this.mtwmv.mtyav(startPoint.m_X, false, null);
+      float endCoord = this.m_axisX.mtyav(endPoint.m_X, false, null);
+      float startCoord = this.m_axisX.mtyav(startPoint.m_X, false, null);
       // Example: 1000 samples spanning 250 pixels gives 4 points per pixel. The value is negative
       // when the axis runs right to left, hence the sign flip below.
       Double pointsPerPixel = (endIndex - startIndex) / (endCoord - startCoord);
@@ -395,9 +395,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         step = 1;
       }
 
-      if (step != this.mtzrb)
+      if (step != this.m_iPointsPerPixel)
       {
-        this.mtzrb = step;
+        this.m_iPointsPerPixel = step;
       }
 
       return pointsPerPixel;
@@ -410,19 +410,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
     internal override Double muejh(Int32 blockIndex)
     {
-      var array = this.mtzsp[blockIndex];
+      var array = this.m_aaSamples[blockIndex];
       return array[array.GetLength(0) - 1, 0];
     }
 
     internal override void PrepareForRendering(Double rangeMin, Double rangeMax, Int32 count)
     {
       base.PrepareForRendering(rangeMin, rangeMax, count);
-      _ = this.mtsnw;
+      _ = this.m_color;
       if (this.IsHighlighted())
       {
         if (this.m_mouseHighlight == Highlight.Blink)
         {
-          _ = this.mtqcj.mtuqh;
+          _ = this.m_chart.mtuqh;
           return;
         }
 
@@ -434,19 +434,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     internal override Int32 GetBlockLength(Int32 blockIndex)
     {
       // A null block counts as 0 rows, which is what stops the ring walk in muahq.
-      return this.mtzsp[blockIndex]?.GetLength(0) ?? 0;
+      return this.m_aaSamples[blockIndex]?.GetLength(0) ?? 0;
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     internal override Double GetBlockY(Int32 blockIndex, Int32 index)
     {
-      return this.mtzsp[blockIndex][index, 1];
+      return this.m_aaSamples[blockIndex][index, 1];
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     internal override PointDouble2D GetBlockPoint(Int32 blockIndex, Int32 index)
     {
-      return new PointDouble2D(this.mtzsp[blockIndex][index, 0], this.mtzsp[blockIndex][index, 1]);
+      return new PointDouble2D(this.m_aaSamples[blockIndex][index, 0], this.m_aaSamples[blockIndex][index, 1]);
     }
 
     /// <summary>
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// </summary>
     internal int muaif(Int32 blockIndex, Double x)
     {
-      var array = this.mtzsp[blockIndex];
+      var array = this.m_aaSamples[blockIndex];
       if (x <= array[0, 0])
       {
         return 0;
@@ -497,18 +497,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       indexInBlock = 0;
       // A null first block or an x at or before the first sample both resolve to global index 0 in
       // block mtzpw.
-      if (this.mtzsp[this.mtzpw] == null || x <= this.mtzsp[this.mtzpw][0, 0])
+      if (this.m_aaSamples[this.m_iStartBlockIndexForAllData] == null || x <= this.m_aaSamples[this.m_iStartBlockIndexForAllData][0, 0])
       {
-        blockIndex = this.mtzpw;
+        blockIndex = this.m_iStartBlockIndexForAllData;
         return 0;
       }
 
-      var low = this.mtzpw;
-      var high = this.mtzsc();
-      var lastIndex = this.mtzsp[high].GetLength(0) - 1;
+      var low = this.m_iStartBlockIndexForAllData;
+      var high = this.GetLastAddedBlockIndex();
+      var lastIndex = this.m_aaSamples[high].GetLength(0) - 1;
       // An x past the last sample clamps to the last row of the last block; the global index then
       // comes from mueim() - 1.
-      if (this.mtzsp[high][lastIndex, 0] < x)
+      if (this.m_aaSamples[high][lastIndex, 0] < x)
       {
         blockIndex = high;
         indexInBlock = lastIndex;
@@ -519,13 +519,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       // high. The search range is narrowed to whichever side can contain x.
       if (high < low)
       {
-        if (this.mtzsp[0][0, 0] <= x && x <= this.mtzsp[high][this.mtzsp[high].GetLength(0) - 1, 0])
+        if (this.m_aaSamples[0][0, 0] <= x && x <= this.m_aaSamples[high][this.m_aaSamples[high].GetLength(0) - 1, 0])
         {
           low = 0;
         }
         else
         {
-          high = this.mtzpv - 1;
+          high = this.m_iBlockCapacity - 1;
         }
       }
 
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         // The middle is rounded up so that low = middle always advances; with floor, low + 1 ==
         // high could loop forever.
         var middle = (Int32)Math.Ceiling(((double)low + (double)high) / 2.0);
-        if (x < this.mtzsp[middle][0, 0])
+        if (x < this.m_aaSamples[middle][0, 0])
         {
           high = middle - 1;
         }
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
       blockIndex = low;
       indexInBlock = this.muaif(blockIndex, x);
-      return this.mtzro[blockIndex] + indexInBlock;
+      return this.m_aSampleIndex[blockIndex] + indexInBlock;
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -588,12 +588,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
     Int32 IDataReader.getPointCount()
     {
-      return this.mtrbu;
+      return this.m_iActualPointCount;
     }
 
     internal override Int32 mueji()
     {
-      var count = this.GetBlockLength(this.mtzpw);
+      var count = this.GetBlockLength(this.m_iStartBlockIndexForAllData);
       // When mtzrm is set, the counters mtzqj and mtzqi are shifted down by the row count of the
       // first block.
       if (this.mtzrm)
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       base.CreateBlockStorage();
       // The block array is rebuilt empty with mtzpv slots, so every earlier block reference is
       // dropped.
-      this.mtzsp = new double[this.mtzpv][,];
+      this.m_aaSamples = new double[this.m_iBlockCapacity][,];
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -618,8 +618,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     {
       // X value covered by one pixel of the plot area; the absolute value keeps column stepping
       // positive on a reversed axis.
-      this.mtwmv.CoordsToValues(new Int32[2] { (Int32)this.mtwmv.mudcy.mtwyo.Left, (Int32)this.mtwmv.mudcy.mtwyo.Right }, out var values, false);
-      var xPerPixel = (values[1] - values[0]) / this.mtwmv.mudcy.mtwyo.Width;
+      this.m_axisX.CoordsToValues(new Int32[2] { (Int32)this.m_axisX.m_activeAxisRange.DrawRectangle.Left, (Int32)this.m_axisX.m_activeAxisRange.DrawRectangle.Right }, out var values, false);
+      var xPerPixel = (values[1] - values[0]) / this.m_axisX.m_activeAxisRange.DrawRectangle.Width;
       if (xPerPixel < 0.0)
       {
         xPerPixel = -xPerPixel;
@@ -633,15 +633,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       // the minimum is decided by comparing yMin with column 1.
       if (!this.m_segmentCompleted && !double.IsNaN(this.mtzqn))
       {
-        if (yMin == this.mtzqp[this.mtzqs, 1])
+        if (yMin == this.m_aBinPoints[this.m_iBinIndexActive, 1])
         {
-          yMinX = this.mtzqp[this.mtzqs, 0];
-          yMaxX = this.mtzqp[this.mtzqs, 2];
+          yMinX = this.m_aBinPoints[this.m_iBinIndexActive, 0];
+          yMaxX = this.m_aBinPoints[this.m_iBinIndexActive, 2];
         }
         else
         {
-          yMinX = this.mtzqp[this.mtzqs, 2];
-          yMaxX = this.mtzqp[this.mtzqs, 0];
+          yMinX = this.m_aBinPoints[this.m_iBinIndexActive, 2];
+          yMaxX = this.m_aBinPoints[this.m_iBinIndexActive, 0];
         }
 
         pixelStartX = this.mtzqn - xPerPixel;
@@ -691,10 +691,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       }
 
       dataEnded = false;
-      this.mtzqk = this.mtzrb;
+      this.mtzqk = this.m_iPointsPerPixel;
       // Each pass collects the y minimum and maximum of the samples in one pixel column. A column
       // is emitted through mtzsf when a sample reaches the boundary mtzqn.
-      while (index < this.mtrbu && !dataEnded)
+      while (index < this.m_iActualPointCount && !dataEnded)
       {
         var found = false;
         PointDouble2D point = default;
@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           return false;
         }
 
-        this.mtzsf(ref segmentIndex, this.m_segmentStartX, this.m_segmentEndX, lastSegmentIndex, yMaxX, yMax, yMinX, yMin, false);
+        this.UpdateBinPointsAndIncreaseIndex(ref segmentIndex, this.m_segmentStartX, this.m_segmentEndX, lastSegmentIndex, yMaxX, yMax, yMinX, yMin, false);
         this.mtzrn = index;
         // An unfinished column is remembered so the next call continues it through the branch
         // above.
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           // scan stops.
           if (endX < pixelStartX)
           {
-            this.mtzsf(ref segmentIndex, this.m_segmentStartX, this.m_segmentEndX, lastSegmentIndex, yMaxX, yMax, yMinX, yMin, false);
+            this.UpdateBinPointsAndIncreaseIndex(ref segmentIndex, this.m_segmentStartX, this.m_segmentEndX, lastSegmentIndex, yMaxX, yMax, yMinX, yMin, false);
             break;
           }
         }
@@ -793,10 +793,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         points[seriesIndex] = null;
         blockCoordinates[seriesIndex] = null;
         blockPointCoordinates[seriesIndex] = null;
-        blockPoints[seriesIndex] = this.mtzsp;
+        blockPoints[seriesIndex] = this.m_aaSamples;
       }
 
-      renderData.mtsou[seriesIndex, 0] = this.mtzrj;
+      renderData.mtsou[seriesIndex, 0] = this.m_dXFactor;
     }
 
     /// <summary>Gets minimum and maximum y values of the points within the given x range.</summary>
@@ -825,7 +825,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       var min = double.MaxValue;
       var max = double.MinValue;
       var endIndex = this.FindBlockForX(xRangeMax, out _, out _);
-      var blockStartIndex = this.mtzro[blockIndex] + indexInBlock;
+      var blockStartIndex = this.m_aSampleIndex[blockIndex] + indexInBlock;
       for (var index = startIndex; index <= endIndex; index++)
       {
         if (this.mueil(index, ref blockIndex, ref blockStartIndex, out var y))
@@ -855,13 +855,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <returns>True if the series has points.</returns>
     public override Boolean GetXMinMax(out Double xMin, out Double xMax)
     {
-      if (0 < this.mtrbu)
+      if (0 < this.m_iActualPointCount)
       {
-        xMin = this.mtzsp[this.mtzpw][0, 0];
+        xMin = this.m_aaSamples[this.m_iStartBlockIndexForAllData][0, 0];
         // The last live block in the ring. Example: first block 6, 3 live blocks, ring size 8
         // gives (6 + 3 - 1) % 8 = 0.
-        var lastBlockIndex = (this.mtzpw + this.mtzpy - 1) % this.mtzpv;
-        xMax = this.mtzsp[lastBlockIndex][this.mtzsp[lastBlockIndex].GetLength(0) - 1, 0];
+        var lastBlockIndex = (this.m_iStartBlockIndexForAllData + this.mtzpy - 1) % this.m_iBlockCapacity;
+        xMax = this.m_aaSamples[lastBlockIndex][this.m_aaSamples[lastBlockIndex].GetLength(0) - 1, 0];
         return true;
       }
 
@@ -878,7 +878,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     internal override Boolean TryGetPoint(Int32 index, ref Int32 blockIndex, ref Int32 blockStartIndex, out PointDouble2D point)
     {
       point = new PointDouble2D(double.NaN, double.NaN);
-      if (this.mtrbu <= index)
+      if (this.m_iActualPointCount <= index)
       {
         return false;
       }
@@ -896,7 +896,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         blockStartIndex += count;
         ++block;
-        if (this.mtzpv <= block)
+        if (this.m_iBlockCapacity <= block)
           block = 0;
         count = this.GetBlockLength(block);
       }
@@ -927,9 +927,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     {
       // Unlinking from the view's list happens only once m_bIsDisposedByOwner is set and the owner chain is
       // present.
-      if (this.m_bIsDisposedByOwner && this.mtucu != null && this.mtucu.Chart != null && this.mtucu.Chart.m_viewXY.m_listLiteLineSeries != null)
+      if (this.m_bIsDisposedByOwner && this.m_owner != null && this.m_owner.Chart != null && this.m_owner.Chart.m_viewXY.m_listLiteLineSeries != null)
       {
-        this.mtucu.Chart.m_viewXY.m_listLiteLineSeries.Remove((LiteLineSeries)node);
+        this.m_owner.Chart.m_viewXY.m_listLiteLineSeries.Remove((LiteLineSeries)node);
       }
     }
 
@@ -939,7 +939,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       var array = (Double[][,])e.NewValue;
       // The same array reference is ignored, so data changed in place and set again through Points
       // is not reloaded.
-      if (liteLineSeries.mtzsp == array)
+      if (liteLineSeries.m_aaSamples == array)
       {
         return;
       }
@@ -949,12 +949,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       {
         // XMin and XMax read the first and last rows directly. A non-null array therefore needs
         // non-empty first and last blocks, or indexing throws.
-        liteLineSeries.mtzrp.XMin = array[0][0, 0];
-        liteLineSeries.mtzrp.XMax = array[array.GetLength(0) - 1][array[array.GetLength(0) - 1].GetLength(0) - 1, 0];
+        liteLineSeries.m_stat.XMin = array[0][0, 0];
+        liteLineSeries.m_stat.XMax = array[array.GetLength(0) - 1][array[array.GetLength(0) - 1].GetLength(0) - 1, 0];
       }
 
-      liteLineSeries.SetCurrentValue(PointCountProperty, liteLineSeries.mtrbu);
-      liteLineSeries.mtvhe(32u, null);
+      liteLineSeries.SetCurrentValue(PointCountProperty, liteLineSeries.m_iActualPointCount);
+      liteLineSeries.InvalidateChart(32u, null);
     }
 
     internal static void OnLimitYToStackSegmentChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -965,7 +965,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       if (limitYToSegment != liteLineSeries.m_eLimitYToSegment)
       {
         liteLineSeries.m_eLimitYToSegment = limitYToSegment;
-        liteLineSeries.mtvhe(0u, null);
+        liteLineSeries.InvalidateChart(0u, null);
       }
     }
 

@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             m_title = new PolygonSeriesTitle(this);
-            m_title.m_shadow.anglb(m_title);
+            m_title.m_shadow.SetSubNodeOwners(m_title);
 
             //- limit to graph segment
             m_title.m_bLimitInsideGraphMargins = true;
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // The default border is black, 2.0 wide, with normal antialiasing. The values are
             // mirrored into the LineStyle's dependency properties so fields and properties agree.
-            ChartTools.ConstructColorsRD(ref m_lineStyle.m_colorRD, ColorRD.Black, ref m_lineStyle.m_colorUI);
+            ChartTools.ConstructColorsRD(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
             this.m_lineStyle.m_dWidth = 2.0;
             this.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
 
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_title = title;
             if (null != m_title)
             {
-                m_title.anglb(this);
+                m_title.SetSubNodeOwners(this);
             }
             else
             {
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             this.m_fill = fill;
             if (null != this.m_fill)
             {
-                this.m_fill.anglb(this);
+                this.m_fill.SetSubNodeOwners(this);
             }
             else
             {
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_lineStyle = border;
             if (null != m_lineStyle)
             {
-                m_lineStyle.anglb(this);
+                m_lineStyle.SetSubNodeOwners(this);
             }
             else
             {
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 if (m_bBorderVisible)
                 {
-                    int childHighlightColor = m_lineStyle.m_colorRD.ToArgb();
+                    int childHighlightColor = m_lineStyle.m_color.ToArgb();
                     // The border color is tinted only while both highlight states are set. Simple
                     // mode mixes in the default highlight color. Other modes use the chart's
                     // highlight color and raise the chart's highlight counter.
@@ -597,12 +597,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         if (m_mouseHighlight == Highlight.Simple)
                         {
-                            childHighlightColor = m_lineStyle.m_colorRD.GetHighlightedColor(RenderHelper.ColorToColorRD(DefaultColors.DefaultUIColorForHighlight), 50.0).ToArgb();
+                            childHighlightColor = m_lineStyle.m_color.GetHighlightedColor(RenderHelper.ColorToColorRD(DefaultColors.DefaultUIColorForHighlight), 50.0).ToArgb();
                         }
                         else
                         {
                             m_ownerChartViewModel.m_iHighlightCount++;
-                            childHighlightColor = m_lineStyle.m_colorRD.GetHighlightedColor(m_ownerChartViewModel.m_colorHighlight, 50.0).ToArgb();
+                            childHighlightColor = m_lineStyle.m_color.GetHighlightedColor(m_ownerChartViewModel.m_colorHighlight, 50.0).ToArgb();
                         }
                     }
 
@@ -914,7 +914,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="enumInvalidateReason">Reason of invalidation.</param>
         /// <param name="strPropertyName">Changed property name in chart properties.</param>
         [Description("Child object property has changed.")]
-        internal override void angla(object subnode, object objData, uint enumInvalidateReason, string strPropertyName)
+        internal override void ChildPropertyChanged(object subnode, object objData, uint enumInvalidateReason, string strPropertyName)
         {
             // A change in the border or the title is reported with flag 32, the same flag
             // InvalidateData uses.
@@ -926,7 +926,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 enumInvalidateReason |= 32u;
             }
-            base.angla(this, objData, enumInvalidateReason, strPropertyName);
+            base.ChildPropertyChanged(this, objData, enumInvalidateReason, strPropertyName);
         }
 
         /// <summary>
@@ -935,9 +935,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="subnode">Parent node.</param>
         /// <returns>True if succeeded.</returns>
         [Description("Set subnode owners.")]
-        internal override bool anglb(IChartNodeInt subnode)
+        internal override bool SetSubNodeOwners(IChartNodeInt subnode)
         {
-            bool pass = base.anglb(subnode);
+            bool pass = base.SetSubNodeOwners(subnode);
             // A missing title rebuilds all defaults: Construct disposes the present fill and
             // border, creates new ones and a title, and the call reports success.
             if (m_title == null)
@@ -950,17 +950,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                pass |= m_title.anglb(this);
+                pass |= m_title.SetSubNodeOwners(this);
             }
 
             if (null != this.m_fill)
             {
-                pass |= this.m_fill.anglb(this);
+                pass |= this.m_fill.SetSubNodeOwners(this);
             }
 
             if (null != this.m_lineStyle)
             {
-                pass |= this.m_lineStyle.anglb(this);
+                pass |= this.m_lineStyle.SetSubNodeOwners(this);
             }
 
             return pass;
@@ -973,7 +973,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // The flag makes the next drawing pass triangulate again.
             m_bRecalculatePolygonPoints = true;
-            this.angla(this, this, 32u, "");
+            this.ChildPropertyChanged(this, this, 32u, "");
         }
 
         /// <summary>

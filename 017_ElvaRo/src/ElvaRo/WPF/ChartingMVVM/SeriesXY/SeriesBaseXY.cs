@@ -23,10 +23,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		#region OWNER AXES
 
 		[NonSerialized]
-		internal AxisY mtwmw;
+		internal AxisY m_axisY;
 
 		[NonSerialized]
-		internal AxisX mtwmv;
+		internal AxisX m_axisX;
 
 		/// <summary>
 		/// Index of Y axis to which this series is assigned.
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal ClipAreaList muanm = new ClipAreaList();
 
 		[NonSerialized]
-		internal object muano = new object();
+		internal object m_lockDataPoints = new object();
 
 		internal object m_lockPointsChanged = new object();
 
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		protected virtual void Construct()
 		{
 			mtyio = new LegendBoxObject(this);
-			muano = new object();
+			m_lockDataPoints = new object();
 			m_clipAreaComparison = CompareClipAreas;
 		}
 
@@ -135,8 +135,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 			// Index -100 lies outside the valid range (>= -1), which marks the series as disposed.
 			mtyio = null;
-			mtwmv = null;
-			mtwmw = null;
+			m_axisX = null;
+			m_axisY = null;
 
 			m_iAssignYAxisIndex = -100;
 			m_iAssignXAxisIndex = -100;
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			title = newTitle;
 			if (title != null)
 			{
-				title.anglb(this);
+				title.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -182,9 +182,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// </summary>
 		internal void muans(Views.ViewXY.ViewXY view)
 		{
-			if (mtwmw != null && view.m_listYAxes != null)
+			if (m_axisY != null && view.m_listYAxes != null)
 			{
-				int iIndex = view.m_listYAxes.IndexOf(mtwmw);
+				int iIndex = view.m_listYAxes.IndexOf(m_axisY);
 				if (0 <= iIndex)
 				{
 					m_iAssignYAxisIndex = iIndex;
@@ -192,9 +192,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 			}
 
-			if (mtwmv != null && view.m_listXAxes != null)
+			if (m_axisX != null && view.m_listXAxes != null)
 			{
-				int iIndex = view.m_listXAxes.IndexOf(mtwmv);
+				int iIndex = view.m_listXAxes.IndexOf(m_axisX);
 				if (0 <= iIndex)
 				{
 					m_iAssignXAxisIndex = iIndex;
@@ -209,15 +209,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal bool muant(ViewBase view)
 		{
 			// A series may belong to only one view. Checking it against another view throws.
-			if (mtucu != null && view != null)
+			if (m_owner != null && view != null)
 			{
-				if (mtucu != view)
+				if (m_owner != view)
 				{
 					throw new ChartException(this, MessageType.InvalidOwnerViewForItem, jjkxj.mudtt(64364), true);
 				}
 			}
 
-			return mtucu != null && mtucu == view && jjkrh.mttkf(mtqcj, false) && mtwmv != null && mtwmw != null;
+			return m_owner != null && m_owner == view && jjkrh.mttkf(m_chart, false) && m_axisX != null && m_axisY != null;
 		}
 
 		/// <summary>
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		private void RestoreAfterDeserialization(StreamingContext context)
 		{
 			mtyio = new LegendBoxObject(this);
-			muano = new object();
+			m_lockDataPoints = new object();
 			m_clipAreaComparison = CompareClipAreas;
 		}
 
@@ -263,20 +263,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// </summary>
 		private bool AssignYAxis(int index)
 		{
-			if (jjkrh.mttkf(mtqcj, false))
+			if (jjkrh.mttkf(m_chart, false))
 			{
-				AxisY axisBefore = mtwmw;
+				AxisY axisBefore = m_axisY;
 				if (index == -1)
 				{
-					mtwmw = null;
+					m_axisY = null;
 				}
-				else if (mtqcj.m_viewXY != null && mtqcj.m_viewXY.m_listYAxes != null && index >= 0 && index < mtqcj.m_viewXY.m_listYAxes.Count)
+				else if (m_chart.m_viewXY != null && m_chart.m_viewXY.m_listYAxes != null && index >= 0 && index < m_chart.m_viewXY.m_listYAxes.Count)
 				{
-					mtwmw = mtqcj.m_viewXY.m_listYAxes[index];
+					m_axisY = m_chart.m_viewXY.m_listYAxes[index];
 				}
 
 				m_iAssignYAxisIndex = index;
-				if (mtwmw != axisBefore)
+				if (m_axisY != axisBefore)
 				{
 					return true;
 				}
@@ -288,23 +288,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		private bool AssignXAxis(int index)
 		{
-			if (jjkrh.mttkf(mtqcj, false))
+			if (jjkrh.mttkf(m_chart, false))
 			{
-				AxisX xAxisBefore = mtwmv;
+				AxisX xAxisBefore = m_axisX;
 				if (index == -1)
 				{
-					mtwmv = null;
+					m_axisX = null;
 				}
 				else if (0 <= index)
 				{
-					if (index < ((mtqcj.m_viewXY != null && mtqcj.m_viewXY.m_listXAxes != null) ? mtqcj.m_viewXY.m_listXAxes.Count : 0))
+					if (index < ((m_chart.m_viewXY != null && m_chart.m_viewXY.m_listXAxes != null) ? m_chart.m_viewXY.m_listXAxes.Count : 0))
 					{
-						mtwmv = mtqcj.m_viewXY.m_listXAxes[index];
+						m_axisX = m_chart.m_viewXY.m_listXAxes[index];
 					}
 				}
 
 				m_iAssignXAxisIndex = index;
-				if (mtwmv != xAxisBefore)
+				if (m_axisX != xAxisBefore)
 				{
 					return true;
 				}
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 			if (ser.AssignYAxis(newI))
 			{
-				ser.mtvhe(65584u, null);
+				ser.InvalidateChart(65584u, null);
 			}
 		}
 
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 			if (ser.AssignXAxis(newI))
 			{
-				ser.mtvhe(65584u, null);
+				ser.InvalidateChart(65584u, null);
 			}
 		}
 
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			ser.m_bDisableDragging = newB;
-			ser.mtvhe(0u, null);
+			ser.InvalidateChart(0u, null);
 		}
 
 		/// <summary>
@@ -497,11 +497,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			ser.m_bUserInteraction = newB;
 			if (ser.m_bUserInteraction != oldVis)
 			{
-				ser.mtvhe(32u, null);
+				ser.InvalidateChart(32u, null);
 			}
 			else
 			{
-				ser.mtvhe(0u, null);
+				ser.InvalidateChart(0u, null);
 			}
 		}
 
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			ser.m_bVisible = newB;
-			ser.mtvhe(32u, null);
+			ser.InvalidateChart(32u, null);
 		}
 
 		#endregion
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			ser.m_bShowInLegendBox = newB;
-			ser.mtvhe(16u, null);
+			ser.InvalidateChart(16u, null);
 		}
 
 		/// <summary>
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			ser.m_iLegendBoxOrderIndex = newI;
-			ser.mtvhe(16u, null);
+			ser.InvalidateChart(16u, null);
 		}
 
 		/// <summary>
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			ser.m_iZIndex = newI;
-			ser.mtvhe(0u, null);
+			ser.InvalidateChart(0u, null);
 		}
 
 		/// <summary>
@@ -649,7 +649,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			ser.m_bIncludeInAutoFit = newB;
-			ser.mtvhe(0u, null);
+			ser.InvalidateChart(0u, null);
 		}
 
 		/// <summary>
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			ser.m_bLimitYToStackSegment = newB;
-			ser.mtvhe(32u, null);
+			ser.InvalidateChart(32u, null);
 		}
 
 		/// <summary>
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			ser.m_iLegendBoxIndex = newI;
-			ser.mtvhe(1048576u, null);
+			ser.InvalidateChart(1048576u, null);
 		}
 
 		/// <summary>
@@ -749,7 +749,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			ser.m_aClipAreas = newC;
-			ser.mtvhe(0u, null);
+			ser.InvalidateChart(0u, null);
 		}
 
 		/// <summary>
@@ -778,10 +778,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			SeriesBaseXY ser = (SeriesBaseXY)d;
 			int propVal = (int)baseValue;
 
-			if (jjkrh.mttkf(ser.mtqcj, false) && ser.mtqcj.m_viewXY != null && 0 <= propVal)
+			if (jjkrh.mttkf(ser.m_chart, false) && ser.m_chart.m_viewXY != null && 0 <= propVal)
 			{
 				// The value is clamped to the last axis index. With no axis list, it clamps to -1.
-				int count = ser.mtqcj.m_viewXY.m_listYAxes != null ? ser.mtqcj.m_viewXY.m_listYAxes.Count - 1 : -1;
+				int count = ser.m_chart.m_viewXY.m_listYAxes != null ? ser.m_chart.m_viewXY.m_listYAxes.Count - 1 : -1;
 				if (count < propVal)
 				{
 					return count;
@@ -795,9 +795,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			SeriesBaseXY ser = (SeriesBaseXY)d;
 			int propVal = (int)baseValue;
 
-			if (jjkrh.mttkf(ser.mtqcj, false) && ser.mtqcj.m_viewXY != null && 0 <= propVal)
+			if (jjkrh.mttkf(ser.m_chart, false) && ser.m_chart.m_viewXY != null && 0 <= propVal)
 			{
-				int count = ser.mtqcj.m_viewXY.m_listXAxes != null ? ser.mtqcj.m_viewXY.m_listXAxes.Count - 1 : -1;
+				int count = ser.m_chart.m_viewXY.m_listXAxes != null ? ser.m_chart.m_viewXY.m_listXAxes.Count - 1 : -1;
 				if (count < propVal)
 				{
 					return count;
@@ -876,7 +876,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		public void SetClipAreas(ClipAreaList clipAreas)
 		{
 			m_aClipAreas = clipAreas;
-			angla(this, this, 0u, "");
+			ChildPropertyChanged(this, this, 0u, "");
 		}
 
 		/// <summary>
@@ -1013,7 +1013,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <returns>
 		/// True if consumed, else false.
 		/// </returns>
-		internal override bool anglq(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus device, bool cursorHandled, bool optionA, bool optionB)
+		internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus device, bool cursorHandled, bool optionA, bool optionB)
 		{
 			// A hidden or non-interactive series never consumes input. Disabling interaction also
 			// resets the state to Idle.
@@ -1021,19 +1021,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				if (!m_bUserInteraction)
 				{
-					mtwlw = UserInteractiveObject.InteractionState.Idle;
+					m_interactionState = UserInteractiveObject.InteractionState.Idle;
 				}
 
 				return false;
 			}
 
-			bool bConsumed = base.anglq(args, eventType, device, cursorHandled, optionA, optionB);
+			bool bConsumed = base.InteractiveDeviceStateChanged(args, eventType, device, cursorHandled, optionA, optionB);
 
 			//Drag handling
-			if (!m_bDisableDragging && mtwlw == UserInteractiveObject.InteractionState.Selecting && eventType == UserInteractiveDeviceEventType.Moved &&
-				Math.Abs(mtwmb - m_iMouseX) + Math.Abs(mtwmc - m_iMouseY) > 5)
+			if (!m_bDisableDragging && m_interactionState == UserInteractiveObject.InteractionState.Selecting && eventType == UserInteractiveDeviceEventType.Moved &&
+				Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY) > 5)
 			{
-				mtwlw = UserInteractiveObject.InteractionState.Drag;
+				m_interactionState = UserInteractiveObject.InteractionState.Drag;
 				SetItemDragStartPosition();
 				bConsumed = true;
 			}
@@ -1046,16 +1046,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// Click
 			if (eventType == UserInteractiveDeviceEventType.ButtonClicked || eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
 			{
-				if (mtwlx != UserInteractiveObject.InteractionState.Idle)
+				if (m_enumPrevState != UserInteractiveObject.InteractionState.Idle)
 				{
-					if (mtwmm && Math.Abs(mtwmb - m_iMouseX) + Math.Abs(mtwmc - m_iMouseY) <= 5)
+					if (m_bMouseOver && Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY) <= 5)
 					{
-						mtwlw = eventType == UserInteractiveDeviceEventType.ButtonClicked ?
+						m_interactionState = eventType == UserInteractiveDeviceEventType.ButtonClicked ?
 							UserInteractiveObject.InteractionState.Click : UserInteractiveObject.InteractionState.DoubleClick;
 					}
-					else if (!mtwmm)
+					else if (!m_bMouseOver)
 					{
-						mtwlw = UserInteractiveObject.InteractionState.Idle;
+						m_interactionState = UserInteractiveObject.InteractionState.Idle;
 					}
 
 					bConsumed = true;
@@ -1064,21 +1064,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// Up
 			else if (eventType == UserInteractiveDeviceEventType.ButtonUp)
 			{
-				if (mtwlw == UserInteractiveObject.InteractionState.Drag)
+				if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
 				{
-					mtwlw = UserInteractiveObject.InteractionState.Release;
+					m_interactionState = UserInteractiveObject.InteractionState.Release;
 					bConsumed = true;
 				}
 
-				if (mtwlx != UserInteractiveObject.InteractionState.Idle)
+				if (m_enumPrevState != UserInteractiveObject.InteractionState.Idle)
 				{
-					if (mtwmm && Math.Abs(mtwmb - m_iMouseX) + Math.Abs(mtwmc - m_iMouseY) <= 5)
+					if (m_bMouseOver && Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY) <= 5)
 					{
-						mtwlw = UserInteractiveObject.InteractionState.Release;
+						m_interactionState = UserInteractiveObject.InteractionState.Release;
 					}
-					else if (!mtwmm)
+					else if (!m_bMouseOver)
 					{
-						mtwlw = UserInteractiveObject.InteractionState.Idle;
+						m_interactionState = UserInteractiveObject.InteractionState.Idle;
 					}
 
 					bConsumed = true;
@@ -1086,9 +1086,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			// mtwly marks that the state changed in this event.
-			if (mtwlw != mtwlx)
+			if (m_interactionState != m_enumPrevState)
 			{
-				mtwly = true;
+				m_bRefreshDraw = true;
 			}
 
 			return bConsumed;
@@ -1104,7 +1104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <returns>True when is over drawn element.</returns>
 		public override bool IsPositionOver(int x, int y, bool useDIP = false)
 		{
-			if (mtwmv == null || mtwmw == null || mtqcj == null || mtqcj.m_rd == null)
+			if (m_axisX == null || m_axisY == null || m_chart == null || m_chart.m_rd == null)
 			{
 				return false;
 			}
@@ -1115,21 +1115,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			// With stacked Y axes, hits outside this axis's segment are rejected.
-			if (m_bLimitYToStackSegment && mtwmw != null)
+			if (m_bLimitYToStackSegment && m_axisY != null)
 			{
-				mtwmw.GetGraphSegmentTopAndHeight(out float top, out float height);
+				m_axisY.GetGraphSegmentTopAndHeight(out float top, out float height);
 				if (y < top || top + height < y)
 				{
 					return false;
 				}
 			}
 
-			var view = mtucu as Views.ViewXY.ViewXY;
-			if (view != null && jjkrh.mttkf(mtqcj, false))
+			var view = m_owner as Views.ViewXY.ViewXY;
+			if (view != null && jjkrh.mttkf(m_chart, false))
 			{
 				// Positions in the view margins, outside the plot area, are not over the series.
-				if (y < view.m_iMarginTop || mtqcj.mturb - view.m_iMarginBottom < y ||
-					x < view.m_iMarginLeft || mtqcj.mturc - view.m_iMarginRight < x)
+				if (y < view.m_iMarginTop || m_chart.m_iClientSizeH - view.m_iMarginBottom < y ||
+					x < view.m_iMarginLeft || m_chart.m_iClientSizeW - view.m_iMarginRight < x)
 				{
 					return false;
 				}
@@ -1147,7 +1147,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				foreach (RectangleRD rect in axis.mudcv)
 				{
-					if (rect.mtsnh(x, y))
+					if (rect.Contains(x, y))
 					{
 						return true;
 					}
@@ -1187,7 +1187,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return false;
 		}
 
-		internal double muaoc(string text)
+		internal double ParseCsvDouble(string text)
 		{
 			double dVal = double.NaN;
 			try
@@ -1226,28 +1226,28 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return "";
 		}
 
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
-			bool bChanged = base.anglb(owner);
+			bool bChanged = base.SetSubNodeOwners(owner);
 
 			// Without an axis object, the axis is resolved from the stored index. With one, the
 			// index is refreshed from the axis's current position in the view.
-			if (mtwmv == null)
+			if (m_axisX == null)
 			{
 				bChanged |= AssignXAxis(m_iAssignXAxisIndex);
 			}
 			else
 			{
-				bChanged |= UpdateXAxisIndex(mtwmv, ref m_iAssignXAxisIndex);
+				bChanged |= UpdateXAxisIndex(m_axisX, ref m_iAssignXAxisIndex);
 			}
 
-			if (mtwmw == null)
+			if (m_axisY == null)
 			{
 				bChanged |= AssignYAxis(m_iAssignYAxisIndex);
 			}
 			else
 			{
-				bChanged |= UpdateYAxisIndex(mtwmw, ref m_iAssignYAxisIndex);
+				bChanged |= UpdateYAxisIndex(m_axisY, ref m_iAssignYAxisIndex);
 			}
 
 			return bChanged;
@@ -1256,12 +1256,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		private bool UpdateXAxisIndex(AxisX axis, ref int index)
 		{
 			int oldIdx = index;
-			var view = mtucu as Views.ViewXY.ViewXY;
+			var view = m_owner as Views.ViewXY.ViewXY;
 			if (view != null)
 			{
 				view.mtybr(this);
 				// IndexOf returns -1 if the axis is no longer in the view's list.
-				index = view.m_listXAxes.IndexOf(mtwmv);
+				index = view.m_listXAxes.IndexOf(m_axisX);
 			}
 			return oldIdx != index;
 		}
@@ -1269,18 +1269,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		private bool UpdateYAxisIndex(AxisY axis, ref int index)
 		{
 			int oldIdx = index;
-			var view = mtucu as Views.ViewXY.ViewXY;
+			var view = m_owner as Views.ViewXY.ViewXY;
 			if (view != null)
 			{
 				view.mtybs(this);
-				index = view.m_listYAxes.IndexOf(mtwmw);
+				index = view.m_listYAxes.IndexOf(m_axisY);
 			}
 			return oldIdx != index;
 		}
 
-		internal override void angla(object sender, object source, uint flags, string propertyName)
+		internal override void ChildPropertyChanged(object sender, object source, uint flags, string propertyName)
 		{
-			if (mtucu != null)
+			if (m_owner != null)
 			{
 				// The branches below add extra flag bits depending on which child object changed,
 				// before the change is passed to the base.
@@ -1320,17 +1320,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					BarSeries bar = (BarSeries)this;
 					if (sender == bar.m_fill)
 					{
-						foreach (Fill f in bar.mtzpf.mtwyu)
+						foreach (Fill f in bar.m_barRenderingData.m_fills)
 						{
 							f.Dispose();
 						}
 
 						// Each legend fill gets its own copy. A shared instance would change its
 						// look with the legend box orientation.
-						for (int i = 0; i < bar.mtzpf.mtwyu.Count; i++)
+						for (int i = 0; i < bar.m_barRenderingData.m_fills.Count; i++)
 						{
 							//No copy paste. Apprearance changes depending on LegendBox orientation, if the same object instance used. WPF, Silverlight.
-							bar.mtzpf.mtwyu[i] = new Fill((IChartNode)bar.m_fill);
+							bar.m_barRenderingData.m_fills[i] = new Fill((IChartNode)bar.m_fill);
 						}
 						flags = flags | 32u;
 						flags = flags | 64u;
@@ -1347,14 +1347,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 			}
 
-			base.angla(this, source, flags, propertyName);
+			base.ChildPropertyChanged(this, source, flags, propertyName);
 		}
 
 		/// <summary>
 		/// Binary search for the data index closest to the given value.
 		/// </summary>
 		/// <returns>Index where located either close to double value given as input parameter.</returns>
-		internal static int muaof(IDataReader reader, double value, int count)
+		internal static int GetNearestIndex(IDataReader reader, double value, int count)
 		{
 			// Returns -1 for an empty series. Otherwise it narrows [iMin, iMax] until the two are
 			// adjacent and then chooses between neighbours. NaN values are skipped by probing
@@ -1374,12 +1374,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			while (true)
 			{
 				iMid = (iMin + iMax) / 2;
-				dVal = reader.muejs(iMid);
+				dVal = reader.GetXAtIndex(iMid);
 
 				// A NaN at the midpoint does not order against the target. The probes below look
 				// for the nearest real values on each side. A range already collapsed to one index
 				// is left to the neighbour check.
-				bool bValuesWere_NaN = ChartTools.mtuev(dVal) && iMin != iMax;
+				bool bValuesWere_NaN = ChartTools.IsNaN(dVal) && iMin != iMax;
 				if (bValuesWere_NaN)
 				{
 					bool mbFoundSolution = true;
@@ -1389,8 +1389,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// bound.
 					while (mbFoundSolution && iMin < iMid)
 					{
-						dVal = reader.muejs(++iMin);
-						mbFoundSolution = ChartTools.mtuev(dVal);
+						dVal = reader.GetXAtIndex(++iMin);
+						mbFoundSolution = ChartTools.IsNaN(dVal);
 						if (!mbFoundSolution)
 						{
 							if (value < dVal)
@@ -1420,8 +1420,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// upper bound is restored and probing stops.
 					while (mbFoundSolution && iMin < iMax)
 					{
-						dVal = reader.muejs(--iMax);
-						mbFoundSolution = ChartTools.mtuev(dVal);
+						dVal = reader.GetXAtIndex(--iMax);
+						mbFoundSolution = ChartTools.IsNaN(dVal);
 						if (!mbFoundSolution)
 						{
 							if (value <= dVal)
@@ -1440,7 +1440,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					// returned, and only when it holds a real value.
 					if (mbFoundSolution)
 					{
-						if (iMin == iMinIdxTemp && !ChartTools.mtuev(reader.muejs(iBeginMax)))
+						if (iMin == iMinIdxTemp && !ChartTools.IsNaN(reader.GetXAtIndex(iBeginMax)))
 						{
 							return iBeginMax;
 						}
@@ -1459,7 +1459,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						iMin = iBeginMin;
 						iMax = iBeginMax;
 						iMid = iMin;
-						dVal = reader.muejs(iMid);
+						dVal = reader.GetXAtIndex(iMid);
 					}
 					else
 					{
@@ -1488,36 +1488,36 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 					// The delta is NaN when the midpoint value was NaN. Neighbours are then walked
 					// outward until a real value is found on each side.
-					bool bHasNaN = ChartTools.mtuev(delta);
+					bool bHasNaN = ChartTools.IsNaN(delta);
 					if (bHasNaN)
 					{
-						while (iMin >= 0 && ChartTools.mtuev(reader.muejs(iMin)))
+						while (iMin >= 0 && ChartTools.IsNaN(reader.GetXAtIndex(iMin)))
 						{
 							iMin--;
 						}
 
-						while (ChartTools.mtuev(reader.muejs(iMax)) && iMax < count)
+						while (ChartTools.IsNaN(reader.GetXAtIndex(iMax)) && iMax < count)
 						{
 							iMax++;
 						}
 					}
 
-					dMinValue = reader.muejs(iMin);
-					dMaxValue = reader.muejs(iMax);
+					dMinValue = reader.GetXAtIndex(iMin);
+					dMaxValue = reader.GetXAtIndex(iMax);
 
 					if (bHasNaN)
 					{
-						if (ChartTools.mtuev(dMinValue) && ChartTools.mtuev(dMaxValue))
+						if (ChartTools.IsNaN(dMinValue) && ChartTools.IsNaN(dMaxValue))
 						{
 							// Neither side has a real value, so the middle of the data is returned
 							// as a fallback.
 							return count / 2;
 						}
-						if (!ChartTools.mtuev(dMinValue) && ChartTools.mtuev(dMaxValue))
+						if (!ChartTools.IsNaN(dMinValue) && ChartTools.IsNaN(dMaxValue))
 						{
 							return iMin;
 						}
-						if (ChartTools.mtuev(dMinValue) && !ChartTools.mtuev(dMaxValue))
+						if (ChartTools.IsNaN(dMinValue) && !ChartTools.IsNaN(dMaxValue))
 						{
 							return iMax;
 						}
@@ -1528,11 +1528,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						return iMax;
 					}
 
-					if (ChartTools.mtuev(dMinValue) && ChartTools.mtuev(dMaxValue))
+					if (ChartTools.IsNaN(dMinValue) && ChartTools.IsNaN(dMaxValue))
 					{
 						return iMid;
 					}
-					if (!ChartTools.mtuev(dMinValue) && ChartTools.mtuev(dMaxValue))
+					if (!ChartTools.IsNaN(dMinValue) && ChartTools.IsNaN(dMaxValue))
 					{
 						if (delta < Math.Abs(dMinValue - value))
 						{
@@ -1540,7 +1540,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						}
 						return iMin;
 					}
-					if (ChartTools.mtuev(dMinValue) && !ChartTools.mtuev(dMaxValue))
+					if (ChartTools.IsNaN(dMinValue) && !ChartTools.IsNaN(dMaxValue))
 					{
 						if (delta < Math.Abs(dMaxValue - value))
 						{
@@ -1596,8 +1596,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// distance.
 			bool line = this is ProgressiveSingleLineSeriesBase || this is LiteLineSeries || this is SampleDataBlockSeries || this is DigitalLineSeries;
 
-			int first = mtwmv.muddq(position.X);
-			mtwmv.mudej((int)position.X, 0, first, true);
+			int first = m_axisX.muddq(position.X);
+			m_axisX.mudej((int)position.X, 0, first, true);
 
 			for (int i = 0; i < points.Count; i += 2)
 			{
@@ -1674,7 +1674,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						// so each endpoint is tried directly.
 						if (float.IsNaN(dSq))
 						{
-							dSq = MathRoutines.mtwka(p1, position);
+							dSq = MathRoutines.RelativeDistanceOfPoints(p1, position);
 							if (dSq <= minDistSq)
 							{
 								minDistSq = dSq;
@@ -1694,7 +1694,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								}
 							}
 
-							dSq = MathRoutines.mtwka(p2, position);
+							dSq = MathRoutines.RelativeDistanceOfPoints(p2, position);
 							if (dSq <= minDistSq)
 							{
 								minDistSq = dSq;
@@ -1726,8 +1726,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								nearestIndex = lastIndex;
 							}
 
-							float x1 = MathRoutines.mtwjz(p1, p);
-							float x2 = MathRoutines.mtwjz(p2, p);
+							float x1 = MathRoutines.DistanceOfPoints(p1, p);
+							float x2 = MathRoutines.DistanceOfPoints(p2, p);
 							float len = x1 + x2;
 							// The position along the segment is stored as a fraction, x2/(x1+x2).
 							// For example, a foot 3 px from p1 and 1 px from p2 gives 0.25.
@@ -1761,7 +1761,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			ps.End = end;
 
 			bool bChanged = false;
-			mtwmw.GetGraphSegmentTopAndHeight(out float top, out float height);
+			m_axisY.GetGraphSegmentTopAndHeight(out float top, out float height);
 			// With stacked Y axes, the vertical limit becomes this axis's segment instead of the
 			// whole graph.
 			if (m_bLimitYToStackSegment)
@@ -1770,8 +1770,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				rect.Height = height;
 			}
 
-			ps.StartInside = rect.mtsnh(start);
-			ps.EndInside = rect.mtsnh(end);
+			ps.StartInside = rect.Contains(start);
+			ps.EndInside = rect.Contains(end);
 			if (!(ps.StartInside && ps.EndInside))
 			{
 				#region if not both inside, test clip
@@ -1811,8 +1811,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				#endregion
 			}
 
-			bool xReversed = mtwmv.m_bReversed;
-			bool yReversed = mtwmw.m_bReversed;
+			bool xReversed = m_axisX.m_bReversed;
+			bool yReversed = m_axisY.m_bReversed;
 
 			// muanm holds the sorted and merged clip areas. Each X clip area removes its range,
 			// and only the gaps between areas are kept as visible pieces.
@@ -1828,23 +1828,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 				// last tracks the end of the previous area used. Areas outside the data range, or
 				// ending before it, are skipped so that overlapping gaps are not emitted twice.
-				double last = mtwmv.m_dMinimum;
+				double last = m_axisX.m_dMinimum;
 				for (int i = 0; i < muanm.Count; i++)
 				{
 					ClipArea range = muanm[i];
 
 					if (range.m_ClipDirection == ClipDirection.X &&
-						!(range.m_End <= dataRange.mtsha || dataRange.mtshb <= range.m_Begin || range.m_End <= last))
+						!(range.m_End <= dataRange.Minimum || dataRange.Maximum <= range.m_Begin || range.m_End <= last))
 					{
 						last = range.m_End;
-						float clippedRngTo = mtwmv.muddu(last, false, dataRange);
+						float clippedRngTo = m_axisX.muddu(last, false, dataRange);
 
 						RectangleRD recXRange = default(RectangleRD);
 						recXRange.Y = rect.Y;
 						recXRange.Height = rect.Height;
 
 						float dCoordX;
-						dCoordX = mtwmv.muddu(range.m_Begin, false, dataRange);
+						dCoordX = m_axisX.muddu(range.m_Begin, false, dataRange);
 
 						// On a reversed X axis the gap runs from the area's begin coordinate back
 						// toward X1, so X1 is the right edge. Otherwise X1 is the left edge of the
@@ -1891,8 +1891,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						var clipArea = muanm[i];
 						if (clipArea.m_ClipDirection == ClipDirection.X)
 						{
-							x1 = mtwmv.muddu(clipArea.m_Begin, false, dataRange);
-							dTemp = mtwmv.muddu(clipArea.m_End, false, dataRange);
+							x1 = m_axisX.muddu(clipArea.m_Begin, false, dataRange);
+							dTemp = m_axisX.muddu(clipArea.m_End, false, dataRange);
 
 							if (xReversed)
 							{
@@ -2001,7 +2001,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					ps.Start = start;
 					ps.End = end;
 
-					double last1 = mtwmw.m_dMinimum;
+					double last1 = m_axisY.m_dMinimum;
 					for (int i = 0; i < muanm.Count; i++)
 					{
 						var range = muanm[i];
@@ -2014,17 +2014,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							// outside the axis min/max, or ending before the previous area, are
 							// skipped.
 							if (!m_bLimitYToStackSegment ||
-								!(range.m_End <= mtwmw.m_dMinimum || mtwmw.m_dMaximum <= range.m_Begin) &&
+								!(range.m_End <= m_axisY.m_dMinimum || m_axisY.m_dMaximum <= range.m_Begin) &&
 								!(range.m_End <= last1))
 							{
 								last1 = range.m_End;
-								float clippedRngTo = mtwmw.mtyav(last1);
+								float clippedRngTo = m_axisY.mtyav(last1);
 
 								RectangleRD recYRange = default(RectangleRD);
 								float dCoordY;
-								recYRange.X = dataRange.mtwyo.Left;
-								recYRange.Width = dataRange.mtwyo.Width;
-								dCoordY = mtwmw.mtyav(range.m_Begin);
+								recYRange.X = dataRange.DrawRectangle.Left;
+								recYRange.Width = dataRange.DrawRectangle.Width;
+								dCoordY = m_axisY.mtyav(range.m_Begin);
 								if (yReversed)
 								{
 									recYRange.Height = dCoordY - nextY2;
@@ -2072,8 +2072,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								var clipArea = muanm[i];
 								if (clipArea.m_ClipDirection == ClipDirection.Y)
 								{
-									top1 = mtwmw.mtyav(clipArea.m_Begin);
-									dTemp = mtwmw.mtyav(clipArea.m_End);
+									top1 = m_axisY.mtyav(clipArea.m_Begin);
+									dTemp = m_axisY.mtyav(clipArea.m_End);
 
 									if (dTemp <= bottom1 && bottom1 <= top1)
 									{
@@ -2092,8 +2092,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							if (bMatch)
 							{
 								RectangleRD recYRemaining = default(RectangleRD);
-								recYRemaining.X = dataRange.mtwyo.Left;
-								recYRemaining.Width = dataRange.mtwyo.Width;
+								recYRemaining.X = dataRange.DrawRectangle.Left;
+								recYRemaining.Width = dataRange.DrawRectangle.Width;
 								if (yReversed)
 								{
 									recYRemaining.Y = nextY2;
@@ -2115,8 +2115,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							else if (!float.IsNaN(dTemp))
 							{
 								RectangleRD recYRemaining = default(RectangleRD);
-								recYRemaining.X = dataRange.mtwyo.Left;
-								recYRemaining.Width = dataRange.mtwyo.Width;
+								recYRemaining.X = dataRange.DrawRectangle.Left;
+								recYRemaining.Width = dataRange.DrawRectangle.Width;
 								if (yReversed)
 								{
 									recYRemaining.Y = dTemp;
@@ -2171,8 +2171,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			start = segment.Start;
 			end = segment.End;
-			segment.StartInside = rect.mtsnh(start);
-			segment.EndInside = rect.mtsnh(end);
+			segment.StartInside = rect.Contains(start);
+			segment.EndInside = rect.Contains(end);
 			if (!(segment.StartInside && segment.EndInside))
 			{
 				List<PointFloat> p = MathRoutines.mtwju(rect, start, end);
@@ -2249,14 +2249,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal float muaoj(PointFloat position, ref float minDistSq, ref PointFloat nearest, ref PointDouble2D nearestValue, double x1, double y1, double x2, double y2, global::tasqq dataRange, bool limitToSegment, out bool nearerToFirst, bool interpolate = true)
 		{
 			nearerToFirst = true;
-			if (x1 < dataRange.mtsha && x2 < dataRange.mtsha ||
-			   dataRange.mtshb < x1 && dataRange.mtshb < x2)
+			if (x1 < dataRange.Minimum && x2 < dataRange.Minimum ||
+			   dataRange.Maximum < x1 && dataRange.Maximum < x2)
 			{
 				return float.NaN;
 			}
 
 			float dCoordX_1;
-			dCoordX_1 = mtwmv.muddu(x1, false, dataRange);
+			dCoordX_1 = m_axisX.muddu(x1, false, dataRange);
 			if (float.IsNaN(dCoordX_1))
 			{
 				return float.NaN;
@@ -2265,26 +2265,26 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			PointFloat p1;
 			// X is truncated and Y is rounded to whole pixels, so the points match the drawn line.
 			p1.X = (int)dCoordX_1;
-			dCoordX_1 = mtwmv.muddu(x2, false, dataRange);
+			dCoordX_1 = m_axisX.muddu(x2, false, dataRange);
 			if (float.IsNaN(dCoordX_1))
 			{
 				return float.NaN;
 			}
-			p1.Y = (float)Math.Floor(mtwmw.mtyav(y1) + 0.5);
+			p1.Y = (float)Math.Floor(m_axisY.mtyav(y1) + 0.5);
 
 			PointFloat p2;
 			p2.X = (int)dCoordX_1;
-			p2.Y = (float)Math.Floor(mtwmw.mtyav(y2) + 0.5);
+			p2.Y = (float)Math.Floor(m_axisY.mtyav(y2) + 0.5);
 
-			RectangleRD clipArea = dataRange.mtwyo;
+			RectangleRD clipArea = dataRange.DrawRectangle;
 			if (limitToSegment)
 			{
-				mtwmw.GetGraphSegmentTopAndHeight(out float segmentTop, out float segmentHeight);
+				m_axisY.GetGraphSegmentTopAndHeight(out float segmentTop, out float segmentHeight);
 				clipArea.Y = segmentTop;
 				clipArea.Height = segmentHeight;
 			}
 
-			int first = mtwmv.muddq(position.X);
+			int first = m_axisX.muddq(position.X);
 
 			var clippedCoords = muaoh(p1, p2, clipArea, dataRange, first);
 
@@ -2312,7 +2312,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					float dSq = MathRoutines.mtwkd(p1, p2, position, out p, out dTo);
 					if (float.IsNaN(dSq))
 					{
-						dSq = MathRoutines.mtwka(position, p1);
+						dSq = MathRoutines.RelativeDistanceOfPoints(position, p1);
 						if (dSq < minDistSq)
 						{
 							nearest = p1;
@@ -2320,7 +2320,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							minDistSq = dSq;
 						}
 
-						dSq = MathRoutines.mtwka(position, p2);
+						dSq = MathRoutines.RelativeDistanceOfPoints(position, p2);
 						if (dSq < minDistSq)
 						{
 							nearest = p2;
@@ -2338,9 +2338,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					if (minDistSq <= dBlocked)
 					{
 						double val;
-						mtwmv.muddw((int)nearest.X, out val, false);
+						m_axisX.muddw((int)nearest.X, out val, false);
 						double dOutVal;
-						mtwmw.muddw(nearest.Y, out dOutVal);
+						m_axisY.muddw(nearest.Y, out dOutVal);
 						nearestValue.m_X = val;
 						nearestValue.m_Y = dOutVal;
 					}
@@ -2451,8 +2451,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							}
 
 
-							float len1 = MathRoutines.mtwjz(p1, nearest);
-							float len2 = MathRoutines.mtwjz(p2, nearest);
+							float len1 = MathRoutines.DistanceOfPoints(p1, nearest);
+							float len2 = MathRoutines.DistanceOfPoints(p2, nearest);
 							float len = len1 + len2;
 							muanq = len1 / len;
 							nearerToFirst = len1 < len2;
@@ -2469,10 +2469,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (minDistSq < dMinDist)
 			{
 				double val;
-				mtwmv.muddw((int)nearest.X, out val, false);
+				m_axisX.muddw((int)nearest.X, out val, false);
 				nearestValue.m_X = val;
 				double dOutVal;
-				mtwmw.muddw(nearest.Y, out dOutVal);
+				m_axisY.muddw(nearest.Y, out dOutVal);
 				nearestValue.m_Y = dOutVal;
 			}
 
@@ -2482,9 +2482,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal virtual bool IsClipAreaOverlapping(PointFloat point, out ClipArea clipArea)
 		{
 			double val;
-			mtwmv.muddw((int)point.X, out val, false);
+			m_axisX.muddw((int)point.X, out val, false);
 			double dOutVal;
-			mtwmw.muddw(point.Y, out dOutVal);
+			m_axisY.muddw(point.Y, out dOutVal);
 
 			if (m_aClipAreas != null)
 			{
@@ -2508,7 +2508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		internal bool muaok(float x, int firstIndex, out global::tasqq dataRange)
 		{
-			dataRange = mtwmv.mudej((int)x, 0, firstIndex, true);
+			dataRange = m_axisX.mudej((int)x, 0, firstIndex, true);
 
 			return dataRange != null;
 		}
@@ -2519,33 +2519,33 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// </summary>
 		internal bool muaol(float x, int count, DataBreakingOptions options, bool skipXCheck = false)
 		{
-			if (mtqcj == null)
+			if (m_chart == null)
 			{
 				return false;
 			}
 
-			if (!skipXCheck && ChartTools.mtuev(x))
+			if (!skipXCheck && ChartTools.IsNaN(x))
 			{
-				mtqcj.mtucv(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, jjkxj.mudtt(65177), "", false, null);
+				m_chart.mtucv(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, jjkxj.mudtt(65177), "", false, null);
 				return false;
 			}
 
-			if (mtwmv == null || mtwmw == null)
+			if (m_axisX == null || m_axisY == null)
 			{
-				mtqcj.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, jjkxj.mudtt(65243), "", false, null);
+				m_chart.mtucv(MessageSeverity.Warning, MessageType.NullReference, this, jjkxj.mudtt(65243), "", false, null);
 				return false;
 			}
 
 			if (count < 1)
 			{
-				mtqcj.mtucv(MessageSeverity.Information, MessageType.RequirementsNotMet, this, jjkxj.mudtt(57653), "", false, null);
+				m_chart.mtucv(MessageSeverity.Information, MessageType.RequirementsNotMet, this, jjkxj.mudtt(57653), "", false, null);
 				return false;
 			}
 
-			if (!skipXCheck && mtwmv.muddt())
+			if (!skipXCheck && m_axisX.muddt())
 			{
-				double xVal = mtwmv.muden(MathRoutines.RoundToInt(x));
-				if (mtwmv.mudek(xVal) != null && !m_bContinuousOverScaleBreak)
+				double xVal = m_axisX.muden(MathRoutines.RoundToInt(x));
+				if (m_axisX.mudek(xVal) != null && !m_bContinuousOverScaleBreak)
 				{
 					return false;
 				}
@@ -2573,7 +2573,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			get
 			{
-				return mtucu as Views.ViewXY.ViewXY;
+				return m_owner as Views.ViewXY.ViewXY;
 			}
 		}
 
@@ -2598,7 +2598,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// </summary>
 		public virtual void InvalidateData()
 		{
-			angla(this, this, 65568u, "");
+			ChildPropertyChanged(this, this, 65568u, "");
 		}
 
 		/// <summary>
@@ -2681,21 +2681,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// Fills in the data range from the cursor X when the caller gave none.
 			if (dataRange == null)
 			{
-				int first = mtwmv.muddq(x);
-				dataRange = mtwmv.mudej((int)x, 0, first, true);
+				int first = m_axisX.muddq(x);
+				dataRange = m_axisX.mudej((int)x, 0, first, true);
 			}
 
 			if (dataRange != null)
 			{
-				minX = dataRange.mtsha;
-				maxX = dataRange.mtshb;
+				minX = dataRange.Minimum;
+				maxX = dataRange.Maximum;
 			}
 
 			long count = digital ? GetPointCountLong() : GetPointCount();
 			var block = this as BlockSeriesBase;
 
 			// for slope calculation
-			mtwmv.muddw((int)x, out double temp, false);
+			m_axisX.muddw((int)x, out double temp, false);
 
 			int iDataPointIndex = 0;
 
@@ -2731,14 +2731,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					if (digital)
 					{
 						p1 = GetSeriesDataPointFromIndex(digitalResult.MinIndex);
-						iDataPointIndex = (int)mtwmw.mtyav(p1.m_Y + block.m_dOffset);
+						iDataPointIndex = (int)m_axisY.mtyav(p1.m_Y + block.m_dOffset);
 					}
 					else
 					{
 						iDataPointIndex = MathRoutines.RoundToInt((coordTop + coordBottom) / 2);
 					}
 				}
-				else if ((nearestX < x && mtwmv.m_bReversed) || (x < nearestX && !mtwmv.m_bReversed))
+				else if ((nearestX < x && m_axisX.m_bReversed) || (x < nearestX && !m_axisX.m_bReversed))
 				{
 					// pointing to the point left of the nearest
 					long iNearestIdxMin1 = digital ? digitalResult.MinIndex - 1 : lineResult.MinIndex - 1;
@@ -2752,7 +2752,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						{
 							p.m_Y += block.m_dOffset;
 						}
-						iDataPointIndex = (int)mtwmw.mtyav(p.m_Y);
+						iDataPointIndex = (int)m_axisY.mtyav(p.m_Y);
 					}
 					else if (iNearestIdxMin1 < count - 1)
 					{
@@ -2764,11 +2764,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							// an interpolated value.
 							if (Math.Abs(p1.m_X - temp) <= Math.Abs(p2.m_X - temp))
 							{
-								iDataPointIndex = (int)mtwmw.mtyav(p1.m_Y + block.m_dOffset);
+								iDataPointIndex = (int)m_axisY.mtyav(p1.m_Y + block.m_dOffset);
 							}
 							else
 							{
-								iDataPointIndex = (int)mtwmw.mtyav(p2.m_Y + block.m_dOffset);
+								iDataPointIndex = (int)m_axisY.mtyav(p2.m_Y + block.m_dOffset);
 							}
 						}
 						else
@@ -2803,7 +2803,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						{
 							p.m_Y += block.m_dOffset;
 						}
-						iDataPointIndex = (int)mtwmw.mtyav(p.m_Y);
+						iDataPointIndex = (int)m_axisY.mtyav(p.m_Y);
 					}
 				}
 				else
@@ -2818,11 +2818,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						{
 							if (p1.m_X <= temp)
 							{
-								iDataPointIndex = (int)mtwmw.mtyav(p1.m_Y + block.m_dOffset);
+								iDataPointIndex = (int)m_axisY.mtyav(p1.m_Y + block.m_dOffset);
 							}
 							else
 							{
-								iDataPointIndex = (int)mtwmw.mtyav(p2.m_Y + block.m_dOffset);
+								iDataPointIndex = (int)m_axisY.mtyav(p2.m_Y + block.m_dOffset);
 							}
 						}
 						else
@@ -2851,7 +2851,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						{
 							p.m_Y += block.m_dOffset;
 						}
-						iDataPointIndex = (int)mtwmw.mtyav(p.m_Y);
+						iDataPointIndex = (int)m_axisY.mtyav(p.m_Y);
 					}
 				}
 				#endregion mouse over
@@ -2866,10 +2866,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		internal void muanw(PointDouble2D p1, PointDouble2D p2, bool continuous, out float slopeX, out float slopeY, out float startX, out float endX, out float startY, out float endY, global::tasqq dataRange = null)
 		{
-			startX = mtwmv.mtyav(p1.m_X, continuous, dataRange);
-			endX = mtwmv.mtyav(p2.m_X, continuous, dataRange);
-			startY = mtwmw.mtyav(p1.m_Y);
-			endY = mtwmw.mtyav(p2.m_Y);
+			startX = m_axisX.mtyav(p1.m_X, continuous, dataRange);
+			endX = m_axisX.mtyav(p2.m_X, continuous, dataRange);
+			startY = m_axisY.mtyav(p1.m_Y);
+			endY = m_axisY.mtyav(p2.m_Y);
 
 			// The endpoints are ordered by X so the slope is always taken left to right.
 			if (endX < startX)

@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// </summary>
         /// <param name="owner"></param>
         /// <param name="profile"></param>
-        internal AxisTitle(IChartNode owner, jjktj profile): base(owner, profile)
+        internal AxisTitle(IChartNode owner, FontUsage profile): base(owner, profile)
         {
             InitColor();
         }
@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             // The colour UI field and its converted form are both set up before the Color property
             // gets its current value.
-            ChartTools.mtufp(ref m_colorUI, DefaultColors.mtujr, ref mtsnw);
+            ChartTools.SetColor(ref m_colorUI, DefaultColors.mtujr, ref m_color);
             // SetCurrentValue keeps any local value or binding that is set later from being
             // overwritten.
             SetCurrentValue(TitleBase.ColorProperty, m_colorUI);
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             runtimeDistanceFromAxis = 10;
             // The converted colour is not serialized and is rebuilt here from the UI colour.
-            mtsnw = jjkrh.mttis(m_colorUI);
+            m_color = jjkrh.mttis(m_colorUI);
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (title.m_dAlignToValue == newValue)
                 return;
             title.m_dAlignToValue = newValue;
-            title.mtvhe(0, null);
+            title.InvalidateChart(0, null);
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             if (title.m_iDistanceFromAxis == newValue)
                 return;
             title.m_iDistanceFromAxis = newValue;
-            title.mtvhe(0, null);
+            title.InvalidateChart(0, null);
         }
 
         /// <summary>

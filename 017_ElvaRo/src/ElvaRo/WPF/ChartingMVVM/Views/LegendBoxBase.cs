@@ -106,9 +106,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // the queue the new chart when the owner changes.
             add
             {
-                if (mtqcj != null)
+                if (m_chart != null)
                 {
-                    mtqcj.AddHandler(SeriesTitleMouseClickEvent, value);
+                    m_chart.AddHandler(SeriesTitleMouseClickEvent, value);
                 }
                 else
                 {
@@ -119,9 +119,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // attaching is never registered.
             remove
             {
-                if (mtqcj != null)
+                if (m_chart != null)
                 {
-                    mtqcj.RemoveHandler(SeriesTitleMouseClickEvent, value);
+                    m_chart.RemoveHandler(SeriesTitleMouseClickEvent, value);
                 }
                 else
                 {
@@ -136,9 +136,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         {
             add
             {
-                if (mtqcj != null)
+                if (m_chart != null)
                 {
-                    mtqcj.AddHandler(SeriesTitleMouseUpEvent, value);
+                    m_chart.AddHandler(SeriesTitleMouseUpEvent, value);
                 }
                 else
                 {
@@ -147,9 +147,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             remove
             {
-                if (mtqcj != null)
+                if (m_chart != null)
                 {
-                    mtqcj.RemoveHandler(SeriesTitleMouseUpEvent, value);
+                    m_chart.RemoveHandler(SeriesTitleMouseUpEvent, value);
                 }
             }
         }
@@ -160,9 +160,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         {
             add
             {
-                if (mtqcj != null)
+                if (m_chart != null)
                 {
-                    mtqcj.AddHandler(SeriesTitleMouseDoubleClickEvent, value);
+                    m_chart.AddHandler(SeriesTitleMouseDoubleClickEvent, value);
                 }
                 else
                 {
@@ -171,9 +171,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             remove
             {
-                if (mtqcj != null)
+                if (m_chart != null)
                 {
-                    mtqcj.RemoveHandler(SeriesTitleMouseDoubleClickEvent, value);
+                    m_chart.RemoveHandler(SeriesTitleMouseDoubleClickEvent, value);
                 }
             }
         }
@@ -184,9 +184,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         {
             add
             {
-                if (mtqcj != null)
+                if (m_chart != null)
                 {
-                    mtqcj.AddHandler(SeriesTitleMouseDownEvent, value);
+                    m_chart.AddHandler(SeriesTitleMouseDownEvent, value);
                 }
                 else
                 {
@@ -195,9 +195,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             remove
             {
-                if (mtqcj != null)
+                if (m_chart != null)
                 {
-                    mtqcj.RemoveHandler(SeriesTitleMouseDownEvent, value);
+                    m_chart.RemoveHandler(SeriesTitleMouseDownEvent, value);
                 }
             }
         }
@@ -872,56 +872,56 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_horizontalScrollBar.m_border.m_style = BorderType.Outer;
             // Scroll bar borders, buttons and thumb take the legend border colour from mtwny.
             // mtxgt reapplies the same sources when those colours change.
-            ChartTools.mtufq(ref m_horizontalScrollBar.m_border.mtubx, mtwny, ref m_horizontalScrollBar.m_border.m_color1UI);
-            ChartTools.mtufq(ref m_horizontalScrollBar.m_border.mtuby, mtwny, ref m_horizontalScrollBar.m_border.m_color2UI);
+            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_border.m_color1, mtwny, ref m_horizontalScrollBar.m_border.m_color1UI);
+            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_border.m_color2, mtwny, ref m_horizontalScrollBar.m_border.m_color2UI);
             m_horizontalScrollBar.m_border.m_dWidth = 1;
             m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0d;
             m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.mtufq(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.mtubx, mtwny, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1, mtwny, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6d;
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6d;
             m_horizontalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill = GradientFillPoint.Solid;
             // The arrow symbol takes the fill's gradient colour, which is why mtxgt must also run
             // when the fill changes.
-            ChartTools.mtufq(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.mtubx, m_fill.mtuot, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
             // The thumb is not auto-sized. Its fixed thickness of 6 fits inside the bar's 8
             // pixels.
             m_horizontalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
             m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth = 0d;
             m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.mtufq(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.mtubx, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_horizontalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
             m_horizontalScrollBar.m_backgroundFill.m_enumGradientFillType = GradientFill.Solid;
-            ChartTools.mtufq(ref m_horizontalScrollBar.m_backgroundFill.mtsnw, ColorRD.Transparent, ref m_horizontalScrollBar.m_backgroundFill.m_colorUI);
+            ChartTools.SetColorRD(ref m_horizontalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_horizontalScrollBar.m_backgroundFill.m_colorUI);
             // LargeChange is set one above Maximum. With a non-negative Minimum it then exceeds
             // the range, and the render step hides the thumb until a real range and LargeChange
             // are set.
             m_horizontalScrollBar.m_dLargeChange = m_horizontalScrollBar.m_dMaximum + 1;
             // Parenting the bar to this box makes anglb and change notification reach it.
-            m_horizontalScrollBar.anglb(this);
+            m_horizontalScrollBar.SetSubNodeOwners(this);
 
             m_verticalScrollBar = new VerticalScrollBar();
             m_verticalScrollBar.m_size.Width = 8;
             m_verticalScrollBar.m_border.m_style = BorderType.Outer;
-            ChartTools.mtufq(ref m_verticalScrollBar.m_border.mtubx, mtwny, ref m_verticalScrollBar.m_border.m_color1UI);
-            ChartTools.mtufq(ref m_verticalScrollBar.m_border.mtuby, mtwny, ref m_verticalScrollBar.m_border.m_color2UI);
+            ChartTools.SetColorRD(ref m_verticalScrollBar.m_border.m_color1, mtwny, ref m_verticalScrollBar.m_border.m_color1UI);
+            ChartTools.SetColorRD(ref m_verticalScrollBar.m_border.m_color2, mtwny, ref m_verticalScrollBar.m_border.m_color2UI);
             m_verticalScrollBar.m_border.m_dWidth = 1;
             m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_dBorderWidth = 0d;
             m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.mtufq(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtubx, mtwny, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1, mtwny, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_dWidth = 6d;
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_dHeight = 6d;
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.mtufq(ref m_verticalScrollBar.m_buttonOptions.m_symbol.mtubx, m_fill.mtuot, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_bAutoSize = false;
             m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_dBorderWidth = 0d;
             m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_enumGradientFill = GradientFillPoint.Solid;
-            ChartTools.mtufq(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.mtubx, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             m_verticalScrollBar.m_scrollThumbOptions.m_dHeight = 6;
             m_verticalScrollBar.m_backgroundFill.m_enumGradientFillType = GradientFill.Solid;
-            ChartTools.mtufq(ref m_verticalScrollBar.m_backgroundFill.mtsnw, ColorRD.Transparent, ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
+            ChartTools.SetColorRD(ref m_verticalScrollBar.m_backgroundFill.m_color, ColorRD.Transparent, ref m_verticalScrollBar.m_backgroundFill.m_colorUI);
             m_verticalScrollBar.m_dLargeChange = m_verticalScrollBar.m_dMaximum + 1;
-            m_verticalScrollBar.anglb(this);
+            m_verticalScrollBar.SetSubNodeOwners(this);
         }
 
         private void DisposeScrollBars()
@@ -947,20 +947,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         {
             if (m_horizontalScrollBar != null)
             {
-                ChartTools.mtufq(ref m_horizontalScrollBar.m_border.mtubx, mtwny, ref m_horizontalScrollBar.m_border.m_color1UI);
-                ChartTools.mtufq(ref m_horizontalScrollBar.m_border.mtuby, mtwny, ref m_horizontalScrollBar.m_border.m_color2UI);
-                ChartTools.mtufq(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.mtubx, mtwny, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.mtufq(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.mtubx, m_fill.mtuot, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.mtufq(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.mtubx, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_border.m_color1, mtwny, ref m_horizontalScrollBar.m_border.m_color1UI);
+                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_border.m_color2, mtwny, ref m_horizontalScrollBar.m_border.m_color2UI);
+                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1, mtwny, ref m_horizontalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.SetColorRD(ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, mtwny, ref m_horizontalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             }
 
             if (m_verticalScrollBar != null)
             {
-                ChartTools.mtufq(ref m_verticalScrollBar.m_border.mtubx, mtwny, ref m_verticalScrollBar.m_border.m_color1UI);
-                ChartTools.mtufq(ref m_verticalScrollBar.m_border.mtuby, mtwny, ref m_verticalScrollBar.m_border.m_color2UI);
-                ChartTools.mtufq(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtubx, mtwny, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
-                ChartTools.mtufq(ref m_verticalScrollBar.m_buttonOptions.m_symbol.mtubx, m_fill.mtuot, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
-                ChartTools.mtufq(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.mtubx, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
+                ChartTools.SetColorRD(ref m_verticalScrollBar.m_border.m_color1, mtwny, ref m_verticalScrollBar.m_border.m_color1UI);
+                ChartTools.SetColorRD(ref m_verticalScrollBar.m_border.m_color2, mtwny, ref m_verticalScrollBar.m_border.m_color2UI);
+                ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1, mtwny, ref m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1UI);
+                ChartTools.SetColorRD(ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1, m_fill.m_colorGradient, ref m_verticalScrollBar.m_buttonOptions.m_symbol.m_color1UI);
+                ChartTools.SetColorRD(ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1, mtwny, ref m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1UI);
             }
         }
 
@@ -975,8 +975,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 m_fill.Dispose();
             }
             m_fill = new Fill(this);
-            ChartTools.mtufp(ref m_fill.m_colorUI, DefaultColors.mtujv, ref m_fill.mtsnw);
-            ChartTools.mtufp(ref m_fill.m_colorGradientUI, DefaultColors.mtujw, ref m_fill.mtuot);
+            ChartTools.SetColor(ref m_fill.m_colorUI, DefaultColors.mtujv, ref m_fill.m_color);
+            ChartTools.SetColor(ref m_fill.m_colorGradientUI, DefaultColors.mtujw, ref m_fill.m_colorGradient);
             m_fill.SetCurrentValue(Fill.ColorProperty, m_fill.m_colorUI);
             m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);
             this.SetCurrentValue(FillProperty, (object)m_fill);
@@ -993,7 +993,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 m_shadow.Dispose();
             }
             m_shadow = new Shadow(this);
-            ChartTools.mtufp(ref m_shadow.m_colorUI, DefaultColors.mtujx, ref m_shadow.mtsnw);
+            ChartTools.SetColor(ref m_shadow.m_colorUI, DefaultColors.mtujx, ref m_shadow.m_color);
             m_shadow.m_offset.m_iX = 2;
             m_shadow.m_offset.m_iY = 2;
             m_shadow.m_bVisible = true;
@@ -1055,9 +1055,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // when mttkf accepts mtqcj.
                 if (m_pendingHandlers != null)
                 {
-                    if (jjkrh.mttkf(mtqcj, false))
+                    if (jjkrh.mttkf(m_chart, false))
                     {
-                        m_pendingHandlers.mtwpl(mtqcj);
+                        m_pendingHandlers.mtwpl(m_chart);
                     }
                     m_pendingHandlers.Dispose();
                 }
@@ -1082,9 +1082,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// </summary>
         internal void mtxgw()
         {
-            if (mtucu is ViewBase)
+            if (m_owner is ViewBase)
             {
-                (mtucu as ViewBase).muehf();
+                (m_owner as ViewBase).FreeAllLegendBoxIconData();
             }
         }
 
@@ -1119,7 +1119,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_offset = offset;
             if (m_offset != null)
             {
-                m_offset.anglb(this);
+                m_offset.SetSubNodeOwners(this);
             }
             else
             {
@@ -1145,7 +1145,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_fill = fill;
             if (m_fill != null)
             {
-                m_fill.anglb(this);
+                m_fill.SetSubNodeOwners(this);
             }
             else
             {
@@ -1162,7 +1162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             m_shadow = shadow;
             if (m_shadow != null)
             {
-                m_shadow.anglb(this);
+                m_shadow.SetSubNodeOwners(this);
             }
             else
             {
@@ -1186,7 +1186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 base.SetProperCursor();
             }
-            else if (mtwlw == UserInteractiveObject.InteractionState.IdleOver || mtwlw == UserInteractiveObject.InteractionState.Resize || mtwlw == UserInteractiveObject.InteractionState.Selecting || mtwlw == UserInteractiveObject.InteractionState.Release || mtwlw == UserInteractiveObject.InteractionState.Selected)
+            else if (m_interactionState == UserInteractiveObject.InteractionState.IdleOver || m_interactionState == UserInteractiveObject.InteractionState.Resize || m_interactionState == UserInteractiveObject.InteractionState.Selecting || m_interactionState == UserInteractiveObject.InteractionState.Release || m_interactionState == UserInteractiveObject.InteractionState.Selected)
             {
                 switch (mtxgk)
                 {
@@ -1266,7 +1266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             eventArgs.Series = mtxgb as UserInteractiveObject;
 
             // The result is whatever mtvej returns for the raised event. A chart must be attached.
-            return mtqcj.mtvej(CheckBoxStateChanged, new object[] { this, eventArgs });
+            return m_chart.RaiseEvent(CheckBoxStateChanged, new object[] { this, eventArgs });
         }
 
         /// <summary>
@@ -1294,7 +1294,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // check.
                 RoutedEventArgs eventArgs = new RoutedEventArgs(SeriesTitleMouseDownEvent);
                 eventArgs.Source = e;
-                mtqcj.RaiseEvent(eventArgs);
+                m_chart.RaiseEvent(eventArgs);
                 // The event counts as handled if either the routed args or the device args were
                 // marked handled.
                 m_bMouseEventHandled = eventArgs.Handled || e.UserEventArguments.Handled;
@@ -1304,7 +1304,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 RoutedEventArgs eventArgs = new RoutedEventArgs(SeriesTitleMouseClickEvent);
                 eventArgs.Source = e;
-                mtqcj.RaiseEvent(eventArgs);
+                m_chart.RaiseEvent(eventArgs);
                 m_bMouseEventHandled = eventArgs.Handled || e.UserEventArguments.Handled;
                 return true;
             }
@@ -1312,7 +1312,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 RoutedEventArgs eventArgs = new RoutedEventArgs(SeriesTitleMouseUpEvent);
                 eventArgs.Source = e;
-                mtqcj.RaiseEvent(eventArgs);
+                m_chart.RaiseEvent(eventArgs);
                 m_bMouseEventHandled = eventArgs.Handled || e.UserEventArguments.Handled;
                 return true;
             }
@@ -1320,7 +1320,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 RoutedEventArgs eventArgs = new RoutedEventArgs(SeriesTitleMouseDoubleClickEvent);
                 eventArgs.Source = e;
-                mtqcj.RaiseEvent(eventArgs);
+                m_chart.RaiseEvent(eventArgs);
                 m_bMouseEventHandled = eventArgs.Handled || e.UserEventArguments.Handled;
                 return true;
             }
@@ -1374,15 +1374,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // position fields, and mtxhi clears the flag when leaving Manual position.
             mtwmu = true;
 
-            if (jjkrh.mttkf(mtqcj, false))
+            if (jjkrh.mttkf(m_chart, false))
             {
-                AxisX axisX = mtwmv;
-                AxisY axisY = mtwmw;
+                AxisX axisX = m_axisX;
+                AxisY axisY = m_axisY;
 
                 // When no axes are assigned, the first X and Y axes of the view are used.
-                if (mtqcj.m_chartType == ActiveView.ViewXY)
+                if (m_chart.m_chartType == ActiveView.ViewXY)
                 {
-                    ViewXY.ViewXY view = mtqcj.m_viewXY;
+                    ViewXY.ViewXY view = m_chart.m_viewXY;
                     if (axisX == null)
                     {
                         axisX = view.m_listXAxes != null ? view.m_listXAxes[0] : null;
@@ -1392,14 +1392,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         axisY = view.m_listYAxes != null ? view.m_listYAxes[0] : null;
                     }
                 }
-                else if (mtqcj.m_chartType == ActiveView.ViewPolar)
+                else if (m_chart.m_chartType == ActiveView.ViewPolar)
                 {
                     AxisPolar axisPolar = mtwmx;
                     if (axisPolar == null)
                     {
-                        axisPolar = mtqcj.m_viewPolar.m_listAxesPolar[0];
+                        axisPolar = m_chart.m_viewPolar.m_listAxesPolar[0];
                     }
-                    axisPolar.mucxh(x, y, axisPolar.mucyh / 2d, out dX, out dY, false);
+                    axisPolar.mucxh(x, y, axisPolar.m_dGridDiameterMax / 2d, out dX, out dY, false);
                 }
 
                 // Both axes must be known. Otherwise dX and dY keep the values computed above.
@@ -1473,13 +1473,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// With AutoSize off, mtxgr has created the bars, so they are read without a null check.
         /// They are recoloured only when the fill or border colour no longer matches them.
         /// </summary>
-        internal override void angla(object source, object target, uint flags, string name)
+        internal override void ChildPropertyChanged(object source, object target, uint flags, string name)
         {
-            if (mtucu != null)
+            if (m_owner != null)
             {
                 if (!m_bAutoSize)
                 {
-                    if ((m_fill.mtuot != m_horizontalScrollBar.m_buttonOptions.m_symbol.mtubx || mtwny != m_horizontalScrollBar.m_border.mtubx))
+                    if ((m_fill.m_colorGradient != m_horizontalScrollBar.m_buttonOptions.m_symbol.m_color1 || mtwny != m_horizontalScrollBar.m_border.m_color1))
                     {
                         mtxgt();
                     }
@@ -1491,22 +1491,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     mtxge = m_offset.Y;
                 }
             }
-            base.angla(this, target, flags, name);
+            base.ChildPropertyChanged(this, target, flags, name);
         }
 
         /// <summary>
         /// The previous chart is captured first so a change of chart can be detected after the base
         /// call.
         /// </summary>
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
-            LightningChart previousChart = mtqcj;
-            bool changed = base.anglb(parent);
+            LightningChart previousChart = m_chart;
+            bool changed = base.SetSubNodeOwners(parent);
 
             // On a new chart, queued event handlers are handed over.
-            if (previousChart != mtqcj && mtqcj != null)
+            if (previousChart != m_chart && m_chart != null)
             {
-                m_pendingHandlers.mtwpk(mtqcj);
+                m_pendingHandlers.mtwpk(m_chart);
             }
 
             // A missing fill means the parts were never built, so everything is initialized again
@@ -1518,27 +1518,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             else
             {
-                changed |= m_fill.anglb(this);
+                changed |= m_fill.SetSubNodeOwners(this);
             }
 
             if (m_shadow != null)
             {
-                changed |= m_shadow.anglb(this);
+                changed |= m_shadow.SetSubNodeOwners(this);
             }
 
             if (m_offset != null)
             {
-                changed |= m_offset.anglb(this);
+                changed |= m_offset.SetSubNodeOwners(this);
             }
 
             if (m_horizontalScrollBar != null)
             {
-                changed |= m_horizontalScrollBar.anglb(this);
+                changed |= m_horizontalScrollBar.SetSubNodeOwners(this);
             }
 
             if (m_verticalScrollBar != null)
             {
-                changed |= m_verticalScrollBar.anglb(this);
+                changed |= m_verticalScrollBar.SetSubNodeOwners(this);
             }
 
             return changed;
@@ -1575,11 +1575,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             return false;
         }
 
-        internal override bool anglq(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus objectState, bool isActive, bool isCaptured, bool isResizing)
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus objectState, bool isActive, bool isCaptured, bool isResizing)
         {
             bool invalidate = false;
 
-            if (mtwlw == UserInteractiveObject.InteractionState.IdleOver || mtwlw == UserInteractiveObject.InteractionState.Selecting || mtwlw == UserInteractiveObject.InteractionState.Release || mtwlw == UserInteractiveObject.InteractionState.Selected)
+            if (m_interactionState == UserInteractiveObject.InteractionState.IdleOver || m_interactionState == UserInteractiveObject.InteractionState.Selecting || m_interactionState == UserInteractiveObject.InteractionState.Release || m_interactionState == UserInteractiveObject.InteractionState.Selected)
             {
                 // Start hit testing for interaction
                 woamt charthittest = woamt.mtrbe;
@@ -1594,9 +1594,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         int xpos = 0;
                         int ypos = 0;
 
-                        if (mtqcj != null)
+                        if (m_chart != null)
                         {
-                            Double2 position = mtqcj.mtutn;
+                            Double2 position = m_chart.mtutn;
                             xpos = (int)position.X;
                             ypos = (int)position.Y;
                         }
@@ -1680,11 +1680,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // hit. SetProperCursor and the base class read it.
                 mtxgk = charthittest;
             }
-            else if (mtwlw == UserInteractiveObject.InteractionState.Resize)
+            else if (m_interactionState == UserInteractiveObject.InteractionState.Resize)
             {
                 // This branch reads mtqcj without a null check, so a chart must be attached
                 // whenever the state is Resize.
-                Double2 position = mtqcj.mtutn;
+                Double2 position = m_chart.mtutn;
                 int xpos = (int)position.X;
                 int ypos = (int)position.Y;
 
@@ -1752,7 +1752,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             else
             {
-                if (mtwlw == UserInteractiveObject.InteractionState.Drag)
+                if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
                 {
                     invalidate = true;
                 }
@@ -1778,7 +1778,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             // The incoming isResizing is replaced by whether a handle is currently under the
             // pointer or held.
-            return base.anglq(e, eventType, objectState, isActive, isCaptured, mtxgk != woamt.mtrbe);
+            return base.InteractiveDeviceStateChanged(e, eventType, objectState, isActive, isCaptured, mtxgk != woamt.mtrbe);
         }
 
         /// <summary>
@@ -1786,7 +1786,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// </summary>
         protected internal virtual bool LegendBoxTitleStateUpdateEnabled()
         {
-            return m_bHighlightSeriesWhenMouseOverTitle && (mtwlw == UserInteractiveObject.InteractionState.IdleOver || mtwlw == UserInteractiveObject.InteractionState.Selected);
+            return m_bHighlightSeriesWhenMouseOverTitle && (m_interactionState == UserInteractiveObject.InteractionState.IdleOver || m_interactionState == UserInteractiveObject.InteractionState.Selected);
         }
 
         #region ScrollBar rendering
@@ -1918,30 +1918,30 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // Pressed or hovered buttons are drawn by swapping the normal and mouse-over
                 // colours for one draw and restoring them right after. The stored options
                 // therefore keep their configured colours.
-                var tmpColor_buttonColor = scrollBar.m_buttonOptions.m_buttonShape.mtubx;
-                var tmpColor_mouseOverColor = scrollBar.m_buttonOptions.m_buttonShape.mtuby;
+                var tmpColor_buttonColor = scrollBar.m_buttonOptions.m_buttonShape.m_color1;
+                var tmpColor_mouseOverColor = scrollBar.m_buttonOptions.m_buttonShape.m_color2;
 
                 if (scrollBar.mtwpx == ScrollBarBase.cyanp.mtwsg && scrollBar.mtwpw == ScrollBarBase.cyano.mtwsc)
                 {
-                    scrollBar.m_buttonOptions.m_buttonShape.mtubx = tmpColor_mouseOverColor;
-                    scrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_buttonColor;
+                    scrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_mouseOverColor;
+                    scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref scrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f, buttonY + buttonHeight / 2f) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
-                scrollBar.m_buttonOptions.m_buttonShape.mtubx = tmpColor_buttonColor;
-                scrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_mouseOverColor;
+                scrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
+                scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
 
                 if (scrollBar.mtwpx == ScrollBarBase.cyanp.mtwsh && scrollBar.mtwpw == ScrollBarBase.cyano.mtwsd)
                 {
-                    scrollBar.m_buttonOptions.m_buttonShape.mtubx = tmpColor_mouseOverColor;
-                    scrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_buttonColor;
+                    scrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_mouseOverColor;
+                    scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref scrollBar.mtwpz, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f, buttonY + buttonHeight / 2f) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
-                scrollBar.m_buttonOptions.m_buttonShape.mtubx = tmpColor_buttonColor;
-                scrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_mouseOverColor;
+                scrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
+                scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
             }
             // Arrows
             if (scrollBar.mtwqa == null || scrollBar.mtwqb == null)
@@ -1967,9 +1967,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     // The bitmap symbol is reloaded into the engine when mtqro is negative or when
                     // mtrqc returns true for it.
-                    if (scrollBar.m_buttonOptions.m_symbol.mtqro < 0 || engine.mtrqc(scrollBar.m_buttonOptions.m_symbol.mtqro))
+                    if (scrollBar.m_buttonOptions.m_symbol.m_texture < 0 || engine.mtrqc(scrollBar.m_buttonOptions.m_symbol.m_texture))
                     {
-                        scrollBar.m_buttonOptions.m_symbol.mtqro = engine.mtqig(scrollBar.m_buttonOptions.m_symbol.mtubm, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                        scrollBar.m_buttonOptions.m_symbol.m_texture = engine.mtqig(scrollBar.m_buttonOptions.m_symbol.mtubm, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
 
@@ -1991,16 +1991,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // "thumb" -button refreshing
             if (scrollBar.mtwqc == null)
             {
-                var tmpColor_buttonColor = scrollBar.m_scrollThumbOptions.m_buttonShape.mtubx;
-                var tmpColor_mouseOverColor = scrollBar.m_scrollThumbOptions.m_buttonShape.mtuby;
+                var tmpColor_buttonColor = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
+                var tmpColor_mouseOverColor = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
                 // The thumb counts as hovered either through mtwpx or while the bar is Selecting
                 // with mtwpw on the thumb. Colours are swapped only for that draw.
-                bool tmpBoolean_isMouseOver = (scrollBar.mtwpx == ScrollBarBase.cyanp.mtwsi || (scrollBar.mtwlw == UserInteractiveObject.InteractionState.Selecting && scrollBar.mtwpw == ScrollBarBase.cyano.mtwse));
+                bool tmpBoolean_isMouseOver = (scrollBar.mtwpx == ScrollBarBase.cyanp.mtwsi || (scrollBar.m_interactionState == UserInteractiveObject.InteractionState.Selecting && scrollBar.mtwpw == ScrollBarBase.cyano.mtwse));
 
                 if (tmpBoolean_isMouseOver)
                 {
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.mtubx = tmpColor_mouseOverColor;
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.mtuby = tmpColor_buttonColor;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = tmpColor_mouseOverColor;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
                 // The thumb centre uses integer halves of its length and height, so odd sizes
@@ -2009,8 +2009,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 if (tmpBoolean_isMouseOver)
                 {
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.mtubx = tmpColor_buttonColor;
-                    scrollBar.m_scrollThumbOptions.m_buttonShape.mtuby = tmpColor_mouseOverColor;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
+                    scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
                 }
             }
 
@@ -2019,7 +2019,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             PointFloat center = new PointFloat(0.5f, 0.5f);
             RectangleRD backgroundRect = new RectangleRD(xpos, ypos, barWidth, height);
 
-            mtqcj.mtvpu(backgroundRect, center, scrollBar.m_backgroundFill, false, RectangleRD.Empty, 0d, scrollBar.m_border.m_style, (float)scrollBar.m_border.m_dWidth, scrollBar.m_border.mtubx, scrollBar.m_border.mtuby, false);
+            m_chart.mtvpu(backgroundRect, center, scrollBar.m_backgroundFill, false, RectangleRD.Empty, 0d, scrollBar.m_border.m_style, (float)scrollBar.m_border.m_dWidth, scrollBar.m_border.m_color1, scrollBar.m_border.m_color2, false);
             bool ovalButtons = false;
             if (scrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
             {
@@ -2185,7 +2185,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 global::ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.mtwqd);
 
-                m_verticalScrollBar.mtwqd = engine.muefp(new RectangleRD(xpos - centerCorrectionX, ypos - centerCorrectionX, (float)(dWidth + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(dY + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, jjkrh.mttmf(m_verticalScrollBar.m_lineStyle.m_enumPattern), m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::jjkmx)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.mtsnw.mtssf(), m_verticalScrollBar.m_lineStyle.mtwja);
+                m_verticalScrollBar.mtwqd = engine.muefp(new RectangleRD(xpos - centerCorrectionX, ypos - centerCorrectionX, (float)(dWidth + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(dY + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, jjkrh.mttmf(m_verticalScrollBar.m_lineStyle.m_enumPattern), m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.m_color.mtssf(), m_verticalScrollBar.m_lineStyle.mtwja);
             }
 
             //////////////////////////////
@@ -2193,30 +2193,30 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             //
             if (m_verticalScrollBar.mtwpy == null || m_verticalScrollBar.mtwpz == null)
             {
-                var tmpColor_buttonColor = m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtubx;
-                var tmpColor_mouseOverColor = m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtuby;
+                var tmpColor_buttonColor = m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1;
+                var tmpColor_mouseOverColor = m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2;
 
                 if (m_verticalScrollBar.mtwpx == ScrollBarBase.cyanp.mtwsg && m_verticalScrollBar.mtwpw == ScrollBarBase.cyano.mtwsc)
                 {
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtubx = tmpColor_mouseOverColor;
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_buttonColor;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_mouseOverColor;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, topButtonPosY + buttonHeight / 2f) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtubx = tmpColor_buttonColor;
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_mouseOverColor;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
 
                 if (m_verticalScrollBar.mtwpx == ScrollBarBase.cyanp.mtwsh && m_verticalScrollBar.mtwpw == ScrollBarBase.cyano.mtwsd)
                 {
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtubx = tmpColor_mouseOverColor;
-                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_buttonColor;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_mouseOverColor;
+                    m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpz, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, bottombuttonPosY + buttonHeight / 2f) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtubx = tmpColor_buttonColor;
-                m_verticalScrollBar.m_buttonOptions.m_buttonShape.mtuby = tmpColor_mouseOverColor;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
+                m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
             }
             // Arrows
             if (m_verticalScrollBar.mtwqa == null || m_verticalScrollBar.mtwqb == null)
@@ -2238,9 +2238,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
                 {
-                    if (m_verticalScrollBar.m_buttonOptions.m_symbol.mtqro < 0 || engine.mtrqc(m_verticalScrollBar.m_buttonOptions.m_symbol.mtqro))
+                    if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture < 0 || engine.mtrqc(m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture))
                     {
-                        m_verticalScrollBar.m_buttonOptions.m_symbol.mtqro = engine.mtqig(m_verticalScrollBar.m_buttonOptions.m_symbol.mtubm, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                        m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture = engine.mtqig(m_verticalScrollBar.m_buttonOptions.m_symbol.mtubm, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
 
@@ -2262,22 +2262,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // "thumb" -button refreshing
             if (m_verticalScrollBar.mtwqc == null)
             {
-                var tmpColor_buttonColor = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.mtubx;
-                var tmpColor_mouseOverColor = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.mtuby;
-                bool tmpBoolean_isMouseOver = (m_verticalScrollBar.mtwpx == ScrollBarBase.cyanp.mtwsi || (m_verticalScrollBar.mtwlw == UserInteractiveObject.InteractionState.Selecting && m_verticalScrollBar.mtwpw == ScrollBarBase.cyano.mtwse));
+                var tmpColor_buttonColor = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1;
+                var tmpColor_mouseOverColor = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2;
+                bool tmpBoolean_isMouseOver = (m_verticalScrollBar.mtwpx == ScrollBarBase.cyanp.mtwsi || (m_verticalScrollBar.m_interactionState == UserInteractiveObject.InteractionState.Selecting && m_verticalScrollBar.mtwpw == ScrollBarBase.cyano.mtwse));
 
                 if (tmpBoolean_isMouseOver)
                 {
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.mtubx = tmpColor_mouseOverColor;
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.mtuby = tmpColor_buttonColor;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = tmpColor_mouseOverColor;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqc, new PointFloat[] { new PointFloat(thumbX + dWidth / 2f, thumbY + thumbHeight / 2) }, jjkrh.mttlf(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 if (tmpBoolean_isMouseOver)
                 {
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.mtubx = tmpColor_buttonColor;
-                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.mtuby = tmpColor_mouseOverColor;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
+                    m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
                 }
             }
 
@@ -2291,7 +2291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             PointFloat center = new PointFloat(0.5f, 0.5f);
             RectangleRD backgroundRect = new RectangleRD(xpos, ypos, dWidth, dY);
 
-            mtqcj.mtvpu(backgroundRect, center, m_verticalScrollBar.m_backgroundFill, false, RectangleRD.Empty, 0d, m_verticalScrollBar.m_border.m_style, (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.mtubx, m_verticalScrollBar.m_border.mtuby, false);
+            m_chart.mtvpu(backgroundRect, center, m_verticalScrollBar.m_backgroundFill, false, RectangleRD.Empty, 0d, m_verticalScrollBar.m_border.m_style, (float)m_verticalScrollBar.m_border.m_dWidth, m_verticalScrollBar.m_border.m_color1, m_verticalScrollBar.m_border.m_color2, false);
             bool ovalButtons = false;
             if (m_verticalScrollBar.m_buttonOptions.m_style == ScrollButtonStyle.Oval)
             {
@@ -2408,7 +2408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 legendBox.DisposeScrollBars();
             }
 
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtxhf(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2421,7 +2421,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             bool allowResize = (bool)e.NewValue;
             legendBox.m_bAllowMouseResize = allowResize;
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         /// <summary>
@@ -2448,7 +2448,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 legendBox.mtxgr();
             }
 
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtucf(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2469,7 +2469,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 legendBox.mtxgr();
             }
 
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         /// <summary>
@@ -2480,7 +2480,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             LegendBoxBase legendBox = d as LegendBoxBase;
             LegendBoxScrollBarVisibility legendBoxScrollBarVisibility_local = (LegendBoxScrollBarVisibility)e.NewValue;
             legendBox.m_scrollBarVisibility = legendBoxScrollBarVisibility_local;
-            legendBox.mtvhe(0, null);
+            legendBox.InvalidateChart(0, null);
         }
 
         internal static void mtuhs(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2492,7 +2492,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
             legendBox.m_bVisible = value;
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtxhh(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2505,7 +2505,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             legendBox.m_checkMarkStyle = style;
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtxhi(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2524,7 +2524,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             legendBox.m_position = position;
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         /// <summary>
@@ -2542,7 +2542,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             legendBox.SetOffset(offset);
 
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         /// <summary>
@@ -2581,7 +2581,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             LegendBoxLayout layout = (LegendBoxLayout)e.NewValue;
 
             legendBox.m_layout = layout;
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtxhk(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2594,7 +2594,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             legendBox.m_bShowCheckboxes = value;
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         /// <summary>
@@ -2610,7 +2610,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             legendBox.m_iLegendBoxCheckBoxSizeBase = legendBox.mtxgo = value;
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         /// <summary>
@@ -2631,8 +2631,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.mtufp(ref legendBox.m_colorCheckBoxUI, value, ref legendBox.mtxfs);
-            legendBox.mtvhe(16u, null);
+            ChartTools.SetColor(ref legendBox.m_colorCheckBoxUI, value, ref legendBox.mtxfs);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtxho(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2645,7 +2645,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             legendBox.mtxfy = value;
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtxhp(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2657,8 +2657,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.mtufp(ref legendBox.m_colorCheckMarkUI, value, ref legendBox.mtxft);
-            legendBox.mtvhe(16u, null);
+            ChartTools.SetColor(ref legendBox.m_colorCheckMarkUI, value, ref legendBox.mtxft);
+            legendBox.InvalidateChart(16u, null);
         }
 
         /// <summary>
@@ -2688,10 +2688,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // The new font is parented to this box so its changes reach it.
             if (font != null)
             {
-                font.anglb(legendBox);
+                font.SetSubNodeOwners(legendBox);
             }
 
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtxhr(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2703,8 +2703,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.mtufp(ref legendBox.m_colorSeriesTitleUI, value, ref legendBox.mtxfu);
-            legendBox.mtvhe(16u, null);
+            ChartTools.SetColor(ref legendBox.m_colorSeriesTitleUI, value, ref legendBox.mtxfu);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtxhs(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2728,10 +2728,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             if (font != null)
             {
-                font.anglb(legendBox);
+                font.SetSubNodeOwners(legendBox);
             }
 
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtxht(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2743,8 +2743,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.mtufp(ref legendBox.m_colorSeriesValueUI, value, ref legendBox.mtxfv);
-            legendBox.mtvhe(16u, null);
+            ChartTools.SetColor(ref legendBox.m_colorSeriesValueUI, value, ref legendBox.mtxfv);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtxhu(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2765,7 +2765,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             legendBox.m_fontUnitsTextRef = font;
 
             legendBox.m_fontUnitsText = jjkrh.mttmd(legendBox.m_fontUnitsTextRef);
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtxhv(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2777,8 +2777,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.mtufp(ref legendBox.m_colorUnitsUI, value, ref legendBox.mtxfw);
-            legendBox.mtvhe(16u, null);
+            ChartTools.SetColor(ref legendBox.m_colorUnitsUI, value, ref legendBox.mtxfw);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtxhw(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2791,7 +2791,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             legendBox.m_bUseSeriesTitlesColors = value;
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         /// <summary>
@@ -2807,7 +2807,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             legendBox.SetFill(value);
-            legendBox.mtvhe(96u, null);
+            legendBox.InvalidateChart(96u, null);
         }
 
         internal static void mtxhy(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2820,7 +2820,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             legendBox.SetShadow(value);
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtwoq(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2834,7 +2834,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             legendBox.m_iBorderWidth = value;
 
-            legendBox.mtvhe(16u, null);
+            legendBox.InvalidateChart(16u, null);
         }
 
         internal static void mtwos(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2846,8 +2846,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.mtufp(ref legendBox.m_colorBorderUI, value, ref legendBox.mtwny);
-            legendBox.mtvhe(16u, null);
+            ChartTools.SetColor(ref legendBox.m_colorBorderUI, value, ref legendBox.mtwny);
+            legendBox.InvalidateChart(16u, null);
         }
 
         /// <summary>
@@ -2871,7 +2871,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             legendBox.m_bShowIcons = value;
-            legendBox.mtvhe(0u, null);
+            legendBox.InvalidateChart(0u, null);
         }
 
         internal static void mtxib(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2884,7 +2884,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             legendBox.m_bHighlightSeriesWhenMouseOverTitle = value;
-            legendBox.mtvhe(0u, null);
+            legendBox.InvalidateChart(0u, null);
         }
 
         internal static void mtxic(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2896,8 +2896,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            ChartTools.mtufp(ref legendBox.m_colorHighlightSeriesTitleUI, value, ref legendBox.mtxfr);
-            legendBox.mtvhe(0u, null);
+            ChartTools.SetColor(ref legendBox.m_colorHighlightSeriesTitleUI, value, ref legendBox.mtxfr);
+            legendBox.InvalidateChart(0u, null);
         }
 
         #region Coerce...
@@ -2924,7 +2924,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// </summary>
         private void WPFSeriesTitleFont()
         {
-            m_fontSeriesTitle = global::jjktk.mttta(global::jjktj.mtunf);
+            m_fontSeriesTitle = global::jjktk.mttta(global::FontUsage.mtunf);
 
             if (m_fontSeriesTitleRef != null)
             {
@@ -2937,7 +2937,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
         private void WPFUnitsFont()
         {
-            m_fontUnitsText = global::jjktk.mttta(global::jjktj.mtung);
+            m_fontUnitsText = global::jjktk.mttta(global::FontUsage.mtung);
 
             if (m_fontUnitsTextRef != null)
             {
@@ -2950,7 +2950,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
         private void WPFValueFont()
         {
-            m_fontValueText = global::jjktk.mttta(global::jjktj.mtunh);
+            m_fontValueText = global::jjktk.mttta(global::FontUsage.mtunh);
 
             if (m_fontValueTextRef != null)
             {

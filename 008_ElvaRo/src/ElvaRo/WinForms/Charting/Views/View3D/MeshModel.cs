@@ -1523,7 +1523,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The ray starts at the camera and passes through the pointer position of the active
             // 3D view.
-            var pickRay = m_Chart.m_activeView3D.ConvertScreenCoordToRayFromCameraLocation(refPos.ToVector2());
+            var pickRay = m_Chart.lmtbs.ConvertScreenCoordToRayFromCameraLocation(refPos.ToVector2());
 
             var r = this.IsPositionOver(
                 (int)refPos.X,

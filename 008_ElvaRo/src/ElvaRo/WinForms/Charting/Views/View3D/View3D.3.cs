@@ -111,7 +111,7 @@ using SCG = System.Collections.Generic;
         series.whdei();
       }
 
-      RectangleRD r = this.natog;
+      RectangleRD r = this.m_rectfMarginArea;
       float width = r.Width;
       float height = r.Height;
       var vectorTransformed = Vector3.TransformCoordinate(new Vector3(series.natwa.cakwa(x, this.m_dimensions.m_dWidth),
@@ -150,7 +150,7 @@ using SCG = System.Collections.Generic;
         axisZ = this.m_ZAxisSecondary3D;
       }
 
-      RectangleRD r = this.natog;
+      RectangleRD r = this.m_rectfMarginArea;
       float width = r.Width;
       float height = r.Height;
       float left = r.Left;
@@ -205,7 +205,7 @@ using SCG = System.Collections.Generic;
       int pointCount = points.Count;
       b.tibwq = new PointInt[pointCount];
 
-      RectangleRD b3dModelRectangle = this.natog;
+      RectangleRD b3dModelRectangle = this.m_rectfMarginArea;
       b.tibxj = b3dModelRectangle.Width;
       b.tibxl = b3dModelRectangle.Height;
       b.tibxk = b3dModelRectangle.Left;
@@ -337,7 +337,7 @@ using SCG = System.Collections.Generic;
       int coordsCount = c.fkfpo.Length;
       c.fkfps = new PointInt[coordsCount];
 
-      RectangleRD b3dModelRectangle = this.natog;
+      RectangleRD b3dModelRectangle = this.m_rectfMarginArea;
       c.fkfpq = b3dModelRectangle.Width;
       c.fkfpt = b3dModelRectangle.Height;
       c.fkfpr = b3dModelRectangle.Left;
@@ -366,7 +366,7 @@ using SCG = System.Collections.Generic;
       int pointCount = b.hyyuj.Length;
       b.hyyun = new PointWithIndex[pointCount];
 
-      RectangleRD b3dModelRectangle = this.natog;
+      RectangleRD b3dModelRectangle = this.m_rectfMarginArea;
       b.hyyul = b3dModelRectangle.Width;
       b.hyyuo = b3dModelRectangle.Height;
       b.hyyum = b3dModelRectangle.Left;

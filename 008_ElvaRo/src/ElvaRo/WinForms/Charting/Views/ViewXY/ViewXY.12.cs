@@ -470,7 +470,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         internal void UpdateGraphSegmentInfo()
         {
-            natqy = this.GetGraphSegmentInfo();
+            m_drawRoundGsdi = this.GetGraphSegmentInfo();
         }
 
         /// <summary>

@@ -838,8 +838,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         protected override void HandleMarginsChanged()
         {
             base.HandleMarginsChanged();
-            natqy = GetGraphSegmentInfo();
-            natrb = UpdateGraphAreaPixelData();
+            m_drawRoundGsdi = GetGraphSegmentInfo();
+            m_drawRoundGraphRect = UpdateGraphAreaPixelData();
             this.natqo = true;
         }
         protected virtual void HandlePaddingChange()

@@ -344,9 +344,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             InitTarget();
             InitLocation();
 
-            m_ambientColorUI = ChartTools.CalcColor(m_ARGBamb);
-            m_diffuseColorUI = ChartTools.CalcColor(m_ARGBdiff);
-            m_specularColorUI = ChartTools.CalcColor(m_ARGBspec);
+            m_ambientColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_ARGBamb);
+            m_diffuseColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_ARGBdiff);
+            m_specularColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_ARGBspec);
             SetCurrentValue(AmbientColorProperty, m_ambientColorUI);
             SetCurrentValue(DiffuseColorProperty, m_diffuseColorUI);
             SetCurrentValue(SpecularColorProperty, m_specularColorUI);
@@ -449,9 +449,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             // Runs after the serialized fields are restored. Without it, the NonSerialized ColorRD
             // fields would not reflect the saved colours.
-            m_ARGBamb = ChartTools.mtufq(m_ambientColorUI);
-            m_ARGBdiff = ChartTools.mtufq(m_diffuseColorUI);
-            m_ARGBspec = ChartTools.mtufq(m_specularColorUI);
+            m_ARGBamb = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_ambientColorUI);
+            m_ARGBdiff = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_diffuseColorUI);
+            m_ARGBspec = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_specularColorUI);
         }
 
 

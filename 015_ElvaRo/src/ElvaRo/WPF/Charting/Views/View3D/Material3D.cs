@@ -35,9 +35,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
              // The incoming colour is converted to ColorRD and back, so both the comparison and
              // the stored value use the colour in its rendering form. An equal result returns
              // without a redraw.
-             ColorRD v = ChartTools.mtufq((Color)e.NewValue);
-             if (t.m_ambientColorUI == ChartTools.CalcColor(v)) return;                          
-             t.SetAmbientColor(ChartTools.CalcColor(v));
+             ColorRD v = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((Color)e.NewValue);
+             if (t.m_ambientColorUI == ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(v)) return;                          
+             t.SetAmbientColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(v));
              //          Setter call of the property does not invalidate needed object => manual invalidate required
              t.InvalidateInt(InvalidateChartFlags.Default, null);
          }));
@@ -59,9 +59,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         public static readonly DependencyProperty DiffuseColorProperty = DependencyProperty.Register("DiffuseColor", typeof(Color), typeof(Material3D), new PropertyMetadata(Colors.LightGray, (target, e) =>
               {
                   Material3D t = (target as Material3D);
-                  ColorRD v = ChartTools.mtufq((Color)e.NewValue);
-                  if (t.m_diffuseColorUI == ChartTools.CalcColor(v)) return;                                   
-                  t.SetDiffuseColor(ChartTools.CalcColor(v));
+                  ColorRD v = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((Color)e.NewValue);
+                  if (t.m_diffuseColorUI == ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(v)) return;                                   
+                  t.SetDiffuseColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(v));
                   t.InvalidateInt(InvalidateChartFlags.Default, null);
               }));
         
@@ -77,9 +77,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         public static readonly DependencyProperty EmissiveColorProperty = DependencyProperty.Register("EmissiveColor", typeof(Color), typeof(Material3D), new PropertyMetadata(Colors.Black, (target, e) =>
               {
                   Material3D t = (target as Material3D);
-                  ColorRD v = ChartTools.mtufq((Color)e.NewValue);
-                  if (t.m_emissiveColorUI == ChartTools.CalcColor(v)) return;                  
-                  t.SetEmissiveColor(ChartTools.CalcColor(v));
+                  ColorRD v = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((Color)e.NewValue);
+                  if (t.m_emissiveColorUI == ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(v)) return;                  
+                  t.SetEmissiveColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(v));
                   t.InvalidateInt(InvalidateChartFlags.Default, null);
               }));
 
@@ -94,9 +94,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         public static readonly DependencyProperty SpecularColorProperty = DependencyProperty.Register("SpecularColor", typeof(Color), typeof(Material3D), new PropertyMetadata(Colors.Gray, (target, e) =>
               {
                   Material3D t = (target as Material3D);
-                  ColorRD v = ChartTools.mtufq((Color)e.NewValue);
-                  if (t.m_specularColorUI == ChartTools.CalcColor(v)) return;
-                  t.SetSpecularColor(ChartTools.CalcColor(v));
+                  ColorRD v = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((Color)e.NewValue);
+                  if (t.m_specularColorUI == ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(v)) return;
+                  t.SetSpecularColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(v));
                   t.InvalidateInt(InvalidateChartFlags.Default, null);
               }));
 
@@ -149,13 +149,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         private void InitElements()
         {
             colors.m_ARGBamb = ColorRD.Black;
-            m_ambientColorUI = ChartTools.CalcColor(colors.m_ARGBamb);
+            m_ambientColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(colors.m_ARGBamb);
             colors.m_ARGBdiff = ColorRD.LightGray;
-            m_diffuseColorUI = ChartTools.CalcColor(colors.m_ARGBdiff);
+            m_diffuseColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(colors.m_ARGBdiff);
             colors.m_ARGBemis = ColorRD.Black;
-            m_emissiveColorUI = ChartTools.CalcColor(colors.m_ARGBemis);
+            m_emissiveColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(colors.m_ARGBemis);
             colors.m_ARGBspec = ColorRD.Gray;
-            m_specularColorUI = ChartTools.CalcColor(colors.m_ARGBspec);
+            m_specularColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(colors.m_ARGBspec);
             colors.fSpecularPower = 5;
             m_dSpecularPowerUI = colors.fSpecularPower;            
         }
@@ -167,22 +167,22 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         private void SetAmbientColor(Color v)
         {
             m_ambientColorUI = v;                        
-            colors.m_ARGBamb = ChartTools.mtufq(m_ambientColorUI);            
+            colors.m_ARGBamb = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_ambientColorUI);            
         }
         private void SetDiffuseColor(Color v)
         {
             m_diffuseColorUI = v;
-            colors.m_ARGBdiff = ChartTools.mtufq(m_diffuseColorUI);
+            colors.m_ARGBdiff = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_diffuseColorUI);
         }
         private void SetEmissiveColor(Color v)
         {
             m_emissiveColorUI = v;            
-            colors.m_ARGBemis = ChartTools.mtufq(m_emissiveColorUI);
+            colors.m_ARGBemis = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_emissiveColorUI);
         }
         private void SetSpecularColor(Color v)
         {
             m_specularColorUI = v;            
-            colors.m_ARGBspec = ChartTools.mtufq(m_specularColorUI);
+            colors.m_ARGBspec = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_specularColorUI);
         }
 
         #region SmartUI "dirty handlers"
@@ -205,19 +205,19 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             m_emissiveColorUI = v;
             SetCurrentValue(EmissiveColorProperty, m_emissiveColorUI);
-            colors.m_ARGBemis = ChartTools.mtufq(v);
+            colors.m_ARGBemis = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(v);
         }
         internal void SetDiffuseColorUI(Color v)
         {
             m_diffuseColorUI = v;
             SetCurrentValue(DiffuseColorProperty, m_diffuseColorUI);
-            colors.m_ARGBdiff = ChartTools.mtufq(v);
+            colors.m_ARGBdiff = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(v);
         }
         internal void SetSpecularColorUI(Color v)
         {
             m_specularColorUI = v;
             SetCurrentValue(SpecularColorProperty, m_specularColorUI);
-            colors.m_ARGBspec = ChartTools.mtufq(v);
+            colors.m_ARGBspec = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(v);
         }
         #endregion
 
@@ -228,10 +228,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // The colors value is created again here because serialization skipped it. Every
             // member is rebuilt from the serialized UI fields.
             colors = new RenderingEngineBase.MaterialColors();
-            colors.m_ARGBamb = ChartTools.mtufq(m_ambientColorUI);
-            colors.m_ARGBdiff = ChartTools.mtufq(m_diffuseColorUI);
-            colors.m_ARGBemis = ChartTools.mtufq(m_emissiveColorUI);
-            colors.m_ARGBspec = ChartTools.mtufq(m_specularColorUI);
+            colors.m_ARGBamb = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_ambientColorUI);
+            colors.m_ARGBdiff = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_diffuseColorUI);
+            colors.m_ARGBemis = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_emissiveColorUI);
+            colors.m_ARGBspec = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_specularColorUI);
             colors.fSpecularPower = (float)m_dSpecularPowerUI;
         }
         

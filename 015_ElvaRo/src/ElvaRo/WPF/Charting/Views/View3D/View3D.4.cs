@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				rbmki.Clear();
 			}
-			Double2 rbizo = base.m_Chart.rbizo;
+			Double2 rbizo = base.m_Chart.rjped;
 			int x = (int)rbizo.X; // mouse x position
 			int y = (int)rbizo.Y; // mouse y position
 			float distance = 0f;
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			bool bIsOutsideGraphArea = m_bUserInteractiveDeviceIsOverGraph == false;
 
-			Double2 rbizo = base.m_Chart.rbizo;
+			Double2 rbizo = base.m_Chart.rjped;
 			int x = (int)rbizo.X;
 			int y = (int)rbizo.Y;
 			// The pick ray is rebuilt from the current pointer position before anything else runs.
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// stay with it.
 			if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.None)
 			{
-				Double2 pos = base.m_Chart.rbizo;
+				Double2 pos = base.m_Chart.rjped;
 				int x = (int)pos.X;
 				int y = (int)pos.Y;
 				rbmot = CreatePickRay(new Vector2(x, y));

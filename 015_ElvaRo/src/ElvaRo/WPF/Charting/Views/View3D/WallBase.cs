@@ -506,13 +506,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			if ( axis.m_bCustomTicksEnabled == true )
 			{
-				IList<CustomAxisTick> list = axis.m_listCustomTicks;
+				IList<CustomAxisTick> list = axis.m_listSortedCustomAxisTicks;
 				// The list is compared with itself here, so the rebuild branch can never run as
 				// the code is written.
-				if ( list.Count != axis.m_listCustomTicks.Count )
+				if ( list.Count != axis.m_listSortedCustomAxisTicks.Count )
 				{
 					axis.ConstructCustomTicksArray();
-					list = axis.m_listCustomTicks;
+					list = axis.m_listSortedCustomAxisTicks;
 				}
 				if ( list.Count < 1 )
 					return new Vector3[ 0 ];
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// The colours here come from the tick-and-grid list and are filtered only by
 			// visibility and range, not by style. Their count should match the vertex pairs made
 			// by CreateCustomVertices.
-			IList<CustomAxisTick> list = axis.m_listCustomTicksAndCustomGrids;
+			IList<CustomAxisTick> list = axis.m_listSortedCustomGrids;
 			int size = list.Count;
 			ColorRD[] customColorArr = new ColorRD[ size * 2 ];
 
@@ -1479,9 +1479,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				minValue = axis.m_dDistance;
 				double firstValue = 0;
 				if ( axis.m_bCustomTicksEnabled == true )
-					firstValue = axis.m_listCustomTicks[ 0 ].m_dValue;
+					firstValue = axis.m_listSortedCustomAxisTicks[ 0 ].m_dValue;
 				else
-					firstValue = axis.m_dArrStripValues[ 0 ];
+					firstValue = axis.m_aTickValuesMajor0[ 0 ];
 				// The tick spacing is doubled to give one full period of alternating strips. Value
 				// is the first tick's offset within that period, folded to the nearer side. For
 				// example, with spacing 10 and a first value of 35, the period is 20, 35 % 20 =
@@ -1523,11 +1523,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					double[] gridStrips = null;
 					if ( axis.m_bCustomTicksEnabled == true )
 					{
-						gridStrips = FetchCustomTickValues( axis.m_listCustomTicksAndCustomGrids );
+						gridStrips = FetchCustomTickValues( axis.m_listSortedCustomGrids );
 					}
 					else
 					{
-						gridStrips = axis.m_dArrStripValues;
+						gridStrips = axis.m_aTickValuesMajor0;
 					}
 					bool cross = false;
 					double firstValue = 0;
@@ -1872,7 +1872,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// Keeps the first occurrence of each value in its original order. The check is linear,
 			// so the cost is quadratic in the count.
 			List<Double> result = new List<Double>();
-			foreach ( double value in axis.m_dArrStripValues )
+			foreach ( double value in axis.m_aTickValuesMajor0 )
 				if ( !result.Contains( value ) )
 					result.Add( value );
 

@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           // A fixed sample text is measured to get a representative label height for this axis's
           // font. The height is used to place the label ring.
           var fontHeight =
-            m_Chart.MeasureText("Qwkt_4356678", axis.m_fontLabels).Height;
+            m_Chart.MeasureText("Qwkt_4356678", axis.m_labelsFont).Height;
 
           axis.CalculateRadiusB(fontHeight);
           // The label radius becomes the amount the next axis's diameter shrinks by. Example: a

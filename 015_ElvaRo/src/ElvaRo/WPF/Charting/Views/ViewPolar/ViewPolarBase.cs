@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
             if (item is LegendBoxRound)
             {
-                Double2 pp = m_Chart.rbizo;
+                Double2 pp = m_Chart.rjped;
                 int X = (int)pp.X;
                 int Y = (int)pp.Y;
                 // The bounds test is inclusive on all four edges.
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         protected override void HandleDeviceButtonUpAction(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea, ref bool bMousedObjectFirst, ref bool bExit, UserInteractiveObject item)
         {
             bool bKeepLooking = true;
-            Double2 pp = m_Chart.rbizo;
+            Double2 pp = m_Chart.rjped;
             int X = (int)pp.X;
             int Y = (int)pp.Y;
 

@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // When output switches away from GDIPlusDestination.BOTH, a recalculation is
                 // forced, because positions computed for the combined output may not fit the new
                 // destination.
-                m_bRecalculate |= m_prevGDIDestination == GDIPlusDestination.BOTH && m_Chart.m_currentGDIDestination != GDIPlusDestination.BOTH;
+                m_bRecalculate |= m_prevGDIDestination == GDIPlusDestination.BOTH && m_Chart.rbiwq != GDIPlusDestination.BOTH;
 
                 if (m_listItems != null)
                 {
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (m_listItems != null && 0 < m_iCountListItems)
                     {
-                        bool recalculatelocations = m_bXAxisScrolling || m_prevGDIDestination == GDIPlusDestination.BOTH && m_Chart.m_currentGDIDestination != GDIPlusDestination.BOTH;
+                        bool recalculatelocations = m_bXAxisScrolling || m_prevGDIDestination == GDIPlusDestination.BOTH && m_Chart.rbiwq != GDIPlusDestination.BOTH;
 
                         // cond_changed_title_text returns false when an item has no usable cached
                         // position. A single such item is enough to rebuild the candidates for
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 // This stores the destination for the next call's switch check. It runs whether or
                 // not a recalculation happened.
-                m_prevGDIDestination = m_Chart.m_currentGDIDestination;
+                m_prevGDIDestination = m_Chart.rbiwq;
             }
         }
 
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // With GDI output on both destinations and a stored location on the first item, the
             // distance ordering is skipped, so the positions from the form stay in place.
-            if (m_bUseSeriesTitleLocationsFromForm && m_Chart.m_currentGDIDestination == GDIPlusDestination.BOTH)
+            if (m_bUseSeriesTitleLocationsFromForm && m_Chart.rbiwq == GDIPlusDestination.BOTH)
                 if (m_Chart.m_bTriggerGDIRender || m_Chart.m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering)
                     if (!Double.IsNaN(m_listItems[0].m_ptLocation.m_X))
                         return;
@@ -1134,9 +1134,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             int labelWidth = (int)lli.m_RenderItem.RenderingSize.Width;
             int labelHeight = (int)lli.m_RenderItem.RenderingSize.Height;
 
-            int max = m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight - labelWidth / 2;
+            int max = m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight - labelWidth / 2;
             int minBottom = m_Chart.m_viewXY.m_iMarginTop + labelHeight;
-            int maxBottom = m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight;
+            int maxBottom = m_Chart.rbixc - m_Chart.m_viewXY.m_iMarginBottom - labelHeight;
 
             // Candidates go just above the line's top edge and just below its bottom edge, stepped
             // one label width apart across the plot. A side is used only when that edge lies
@@ -1171,9 +1171,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             float labelHeight = lli.m_RenderItem.RenderingSize.Height;
 
             float left = m_Chart.m_viewXY.m_iMarginLeft;
-            float right = m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight - labelWidth;
+            float right = m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight - labelWidth;
             float top = m_Chart.m_viewXY.m_iMarginTop;
-            float bottom = m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight;
+            float bottom = m_Chart.rbixc - m_Chart.m_viewXY.m_iMarginBottom - labelHeight;
 
             PointFloat locationToTest = new PointFloat();
 
@@ -1241,7 +1241,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 float ptMiddle = (rect.Left + rect.Right) / 2.0f;
 
                 if (ptMiddle < m_Chart.m_viewXY.m_iMarginLeft) continue;
-                if ((m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight) < ptMiddle) continue;
+                if ((m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight) < ptMiddle) continue;
 
                 // Candidates run down the bar's centre line from half a label below its bottom
                 // edge, one label height at a time, until they pass one label height above its
@@ -1249,7 +1249,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 for (float locationY = rect.Bottom + labelHeight / 2.0f; rect.Top - labelHeight < locationY; locationY -= labelHeight)
                 {
                     if (locationY < (m_Chart.m_viewXY.m_iMarginTop + labelHeight / 2.0f)) continue;
-                    if ((m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight / 2.0f) < locationY) continue;
+                    if ((m_Chart.rbixc - m_Chart.m_viewXY.m_iMarginBottom - labelHeight / 2.0f) < locationY) continue;
 
                     list.Add(new PointFloat(ptMiddle, locationY));
                 }
@@ -1272,9 +1272,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             float labelWidth = lli.m_RenderItem.RenderingSize.Width;
 
             float benchmarkX = m_Chart.m_viewXY.m_iMarginLeft + labelWidth / 2.0f;
-            float boundsListWithLabels = m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight - labelWidth / 2.0f;
+            float boundsListWithLabels = m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight - labelWidth / 2.0f;
             float top = m_Chart.m_viewXY.m_iMarginTop + labelHeight / 2.0f;
-            float bottom = m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight / 2.0f;
+            float bottom = m_Chart.rbixc - m_Chart.m_viewXY.m_iMarginBottom - labelHeight / 2.0f;
 
             if (arrSeriesLocations != null && arrSeriesLocations.Length != 0)
             {
@@ -1311,8 +1311,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         float tmpXLast = arrSeriesLocations[i].X;
                         float tmpYLast = arrSeriesLocations[i].Y;
 
-                        if ((m_Chart.m_viewXY.m_iMarginLeft < tmpXLast) && (tmpXLast < m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight - labelWidth) &&
-                            (m_Chart.m_viewXY.m_iMarginTop + labelHeight < tmpYLast) && (tmpYLast < m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight))
+                        if ((m_Chart.m_viewXY.m_iMarginLeft < tmpXLast) && (tmpXLast < m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight - labelWidth) &&
+                            (m_Chart.m_viewXY.m_iMarginTop + labelHeight < tmpYLast) && (tmpYLast < m_Chart.rbixc - m_Chart.m_viewXY.m_iMarginBottom - labelHeight))
                         {
                             list.Add(new PointFloat(tmpXLast, tmpYLast));
                             break;
@@ -1346,9 +1346,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             float labelWidth = lli.m_RenderItem.RenderingSize.Width;
 
             float benchmarkX = m_Chart.m_viewXY.m_iMarginLeft + labelWidth / 2.0f;
-            float boundsListWithLabels = m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight - labelWidth / 2.0f;
+            float boundsListWithLabels = m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight - labelWidth / 2.0f;
             float top = m_Chart.m_viewXY.m_iMarginTop + labelHeight / 2.0f;
-            float bottom = m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight / 2.0f;
+            float bottom = m_Chart.rbixc - m_Chart.m_viewXY.m_iMarginBottom - labelHeight / 2.0f;
 
             if (arrSeriesLocations != null && arrSeriesLocations.Length != 0)
             {
@@ -1383,9 +1383,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             float tmpXLast = arrSeriesLocations[i].X;
                             float tmpYLast = arrSeriesLocations[i].Y;
 
-                            if ((m_Chart.m_viewXY.m_iMarginLeft < tmpXLast) && (tmpXLast < m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight - labelWidth))
+                            if ((m_Chart.m_viewXY.m_iMarginLeft < tmpXLast) && (tmpXLast < m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight - labelWidth))
                             {
-                                if ((m_Chart.m_viewXY.m_iMarginTop + labelHeight < tmpYLast) && (tmpYLast < m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom - labelHeight))
+                                if ((m_Chart.m_viewXY.m_iMarginTop + labelHeight < tmpYLast) && (tmpYLast < m_Chart.rbixc - m_Chart.m_viewXY.m_iMarginBottom - labelHeight))
                                 {
                                     list.Add(new PointFloat(tmpXLast, tmpYLast));
                                     break;
@@ -1557,7 +1557,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 PointFloat[] lowLocations = null;
                 int[] indexes = null;
-                retval = (plsb as HighLowSeriesBase).GetHighLowPolylines(plsb.m_axisX.m_dMinimum, plsb.m_axisX.m_dMaximum, m_Chart.m_iChartWidth,
+                retval = (plsb as HighLowSeriesBase).GetHighLowPolylines(plsb.m_axisX.m_dMinimum, plsb.m_axisX.m_dMaximum, m_Chart.rbixd,
                     m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, plsb.m_axisX.m_dMinimum, 1, out lowLocations, 0.0, out indexes);
                 // The high polyline and the low polyline are concatenated into one array.
                 if (lowLocations != null)
@@ -1571,7 +1571,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             else
             {
                 List<int[]> indexes = null;
-                List<PointFloat[]> polylines = plsb.ConvertToPolylines(plsb.m_axisX.m_dMinimum, plsb.m_axisX.m_dMaximum, m_Chart.m_iChartWidth,
+                List<PointFloat[]> polylines = plsb.ConvertToPolylines(plsb.m_axisX.m_dMinimum, plsb.m_axisX.m_dMaximum, m_Chart.rbixd,
                     m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, plsb.m_axisX.m_dMinimum, 1, plsb.m_fPixelDistance, false, out indexes, false);
                 List<PointFloat> points = new List<PointFloat>();
                 if (polylines != null)
@@ -1947,8 +1947,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             if (bounds.Right < (float)m_Chart.m_viewXY.m_iMarginLeft) { return false; }
             if (bounds.Bottom < (float)m_Chart.m_viewXY.m_iMarginTop) { return false; }
-            if ((float)(m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom) < bounds.Top) { return false; }
-            if ((float)(m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight) < bounds.Left) { return false; }
+            if ((float)(m_Chart.rbixc - m_Chart.m_viewXY.m_iMarginBottom) < bounds.Top) { return false; }
+            if ((float)(m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight) < bounds.Left) { return false; }
             return true;
         }
 
@@ -1956,8 +1956,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             if (bounds.X < (float)m_Chart.m_viewXY.m_iMarginLeft) { return false; }
             if (bounds.Y < (float)m_Chart.m_viewXY.m_iMarginTop) { return false; }
-            if ((float)(m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom) < bounds.Y) { return false; }
-            if ((float)(m_Chart.m_iChartWidth - m_Chart.m_viewXY.m_iMarginRight) < bounds.X) { return false; }
+            if ((float)(m_Chart.rbixc - m_Chart.m_viewXY.m_iMarginBottom) < bounds.Y) { return false; }
+            if ((float)(m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight) < bounds.X) { return false; }
             return true;
         }
 
@@ -2014,7 +2014,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 return false;
 
             // After the output destination changes, cached positions are reported as unusable.
-            if (m_Chart.m_currentGDIDestination != m_prevGDIDestination)
+            if (m_Chart.rbiwq != m_prevGDIDestination)
                 return false;
             bool okay;
 

@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 m_iImageAlpha = value;
                 BitmapHolderTools.ReleaseHolder(m_chartOwner, ref m_nHolderID);
-                angla(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (value != m_bMirrorHorizontal)
             {
                 m_bMirrorHorizontal = value;
-                angla(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (value != m_bMirrorVertical)
             {
                 m_bMirrorVertical = value;
-                angla(this, this, 0u, "");
+                ChildPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -169,13 +169,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         #endregion Friend methods
 
-        internal override void angla(object source, object changeObject, uint nLayerFlags, string strPropertyName)
+        internal override void ChildPropertyChanged(object source, object changeObject, uint nLayerFlags, string strPropertyName)
         {
             // Every invalidation from this fill adds flags 32 and 64 to the caller's flags. It
             // also names this fill as the source, whatever source was passed in.
             nLayerFlags |= 32u;
             nLayerFlags |= 64u;
-            base.angla(this, changeObject, nLayerFlags, strPropertyName);
+            base.ChildPropertyChanged(this, changeObject, nLayerFlags, strPropertyName);
         }
 
         #region Public methods

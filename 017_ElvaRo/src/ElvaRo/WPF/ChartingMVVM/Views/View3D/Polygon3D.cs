@@ -27,14 +27,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         public static readonly DependencyProperty YMinProperty = DependencyProperty.Register(nameof (YMin), typeof (double), typeof (Polygon3D), new PropertyMetadata(0.0, OnYMinChanged));
         public static readonly DependencyProperty YMaxProperty = DependencyProperty.Register(nameof (YMax), typeof (double), typeof (Polygon3D), new PropertyMetadata(50.0, OnYMaxChanged));
         public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register(nameof(Visible), typeof(bool), typeof(Polygon3D), new PropertyMetadata(true, OnVisibleChanged));
-        public static readonly DependencyProperty CursorTrackEnabledProperty = ChartNode.RegisterDependencyProperty<bool, Polygon3D>(nameof(CursorTrackEnabled), true, new PropertyChangedCallback(UserInteractiveObject.mtwmr), null, null);
+        public static readonly DependencyProperty CursorTrackEnabledProperty = ChartNode.RegisterDependencyProperty<bool, Polygon3D>(nameof(CursorTrackEnabled), true, new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged), null, null);
         internal PointDoubleXYZ m_rotation = null;
         internal Axis3DBinding m_xAxisBinding;
         internal Axis3DBinding m_yAxisBinding;
         internal Axis3DBinding m_zAxisBinding;
         internal Material3D m_material = null;
         [NonSerialized]
-        internal Polygon3DPoint[] mtyzl;
+        internal Polygon3DPoint[] m_aPointsConvertedW;
         /// <summary>
         /// These mirror the defaults of YMinProperty and YMaxProperty and must match them. Setting
         /// a property to the default it already has raises no change callback, so a differing field
@@ -46,25 +46,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         [NonSerialized]
         internal Axis3DBase mtywy = null;
         [NonSerialized]
-        internal Axis3DBase mtywz = null;
+        internal Axis3DBase m_yAxis = null;
         [NonSerialized]
         internal Axis3DBase mtyxa = null;
         [NonSerialized]
-        internal global::ElvaRo.RenderingEngine.DrawData mtqyh = null;
+        internal global::ElvaRo.RenderingEngine.DrawData m_dd = null;
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData mtyzm = null;
         [NonSerialized]
         internal Matrix mtqck = Matrix.Identity;
         [NonSerialized]
-        internal int mtrbu = 0;
+        internal int m_iActualPointCount = 0;
         [NonSerialized]
         internal bool mtyin = true;
         [NonSerialized]
-        internal Polygon3DPoint[] mtyzo;
+        internal Polygon3DPoint[] m_aTriangulatedPointsW;
         [NonSerialized]
-        internal List<PointDouble2D> mtyzn = new List<PointDouble2D>();
+        internal List<PointDouble2D> m_listTriangulatedPointsW = new List<PointDouble2D>();
         [NonSerialized]
-        internal PointFloatXYZ mtyzp = new PointFloatXYZ();
+        internal PointFloatXYZ m_centerW = new PointFloatXYZ();
         [NonSerialized]
         private View3D m_ownerView = null;
         [NonSerialized]
@@ -148,16 +148,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     m_material.Dispose();
                 }
-                if (mtyzp != null)
+                if (m_centerW != null)
                 {
-                    mtyzp.Dispose();
+                    m_centerW.Dispose();
                 }
             }
             // The references are cleared whether or not disposing is true; only the disposing path
             // calls Dispose on them.
             m_rotation = null;
             m_material = null;
-            mtyzp = null;
+            m_centerW = null;
             base.Dispose(disposing);
         }
         private void CreateMaterial()
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_rotation = rotation;
             if (m_rotation != null)
             {
-                m_rotation.anglb(this);
+                m_rotation.SetSubNodeOwners(this);
             }
             else
             {
@@ -196,12 +196,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_xAxisBinding = binding;
 
             // Without an owner only the binding is stored, and UpdateAxes resolves the axis later.
-            if (mtucu == null)
+            if (m_owner == null)
             {
                 return;
             }
 
-            View3D owner = mtucu as View3D;
+            View3D owner = m_owner as View3D;
             if (m_xAxisBinding == Axis3DBinding.Primary)
             {
                 mtywy = owner.m_XAxisPrimary3D;
@@ -215,38 +215,38 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             m_yAxisBinding = binding;
 
-            if (mtucu == null)
+            if (m_owner == null)
             {
                 return;
             }
 
-            View3D owner = mtucu as View3D;
+            View3D owner = m_owner as View3D;
             if (m_yAxisBinding == Axis3DBinding.Primary)
             {
-                mtywz = owner.m_YAxisPrimary3D;
+                m_yAxis = owner.m_YAxisPrimary3D;
             }
             else
             {
-                mtywz = owner.m_YAxisSecondary3D;
+                m_yAxis = owner.m_YAxisSecondary3D;
             }
         }
         internal override void muegk(ChartNode node)
         {
-            if (m_bIsDisposedByOwner && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_view3D.m_listPolygons != null)
+            if (m_bIsDisposedByOwner && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_view3D.m_listPolygons != null)
             {
-                mtucu.Chart.m_view3D.m_listPolygons.Remove(((Polygon3D)node));
+                m_owner.Chart.m_view3D.m_listPolygons.Remove(((Polygon3D)node));
             }
         }
         private void SetZAxisBinding(Axis3DBinding binding)
         {
             m_zAxisBinding = binding;
 
-            if (mtucu == null)
+            if (m_owner == null)
             {
                 return;
             }
 
-            View3D owner = mtucu as View3D;
+            View3D owner = m_owner as View3D;
             if (m_zAxisBinding == Axis3DBinding.Primary)
             {
                 mtyxa = owner.m_ZAxisPrimary3D;
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_material = material;
             if (m_material != null)
             {
-                m_material.anglb(this);
+                m_material.SetSubNodeOwners(this);
             }
             else
             {
@@ -285,11 +285,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // mtrbu holds the count after duplicate removal. The vertex builder,
                     // TriangulateCap and the cursor readout rely on it rather than on the length
                     // of the array that was passed in.
-                    mtrbu = m_aPoints.Length;
+                    m_iActualPointCount = m_aPoints.Length;
                 }
                 else
                 {
-                    mtrbu = 0;
+                    m_iActualPointCount = 0;
                 }
                 mtuov();
             }
@@ -347,27 +347,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
         internal void mtuov()
         {
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtqyh);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_dd);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtyzm);
             mtyin = true;
-            mtyzo = null;
+            m_aTriangulatedPointsW = null;
         }
         internal void mtyqa()
         {
-            View3D view = mtucu as View3D;
-            if (view == null || view.mtqcj == null || view.mtqcj.m_rd == null)
+            View3D view = m_owner as View3D;
+            if (view == null || view.m_chart == null || view.m_chart.m_rd == null)
             {
                 return;
             }
 
             // Axis references stay null while the polygon has no owner, because UpdateAxes and the
             // axis setters return early then. They are filled here on the first build.
-            if (mtywy == null || mtywz == null || mtyxa == null)
+            if (mtywy == null || m_yAxis == null || mtyxa == null)
             {
                 UpdateAxes();
             }
 
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtqyh);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_dd);
             // Fewer than three points cannot form a cap. The check comes after the mtqyh call so
             // that call happens even when no new mesh is built; mtyin is not cleared in that case.
             if (m_aPoints == null || m_aPoints.Length < 3)
@@ -382,56 +382,56 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // holds 3 entries per triangle. Each outline edge becomes two wall triangles of 6
             // vertices, and there are at most mtrbu edges. An open square of 4 points with 2 cap
             // triangles needs 6 * 2 + 4 * 6 = 36 vertices.
-            ElvaRo.RenderingDefinitions.PointDouble3D[] vertices = new ElvaRo.RenderingDefinitions.PointDouble3D[mtyzo.Length * 2 + mtrbu * 6];
+            ElvaRo.RenderingDefinitions.PointDouble3D[] vertices = new ElvaRo.RenderingDefinitions.PointDouble3D[m_aTriangulatedPointsW.Length * 2 + m_iActualPointCount * 6];
             int vertexIndex = 0;
             // mtyzo holds three entries per triangle; the integer division drops any remainder.
-            int triangleCount = mtyzo.Length / 3;
-            float centerY = mtyzp.m_fY;
+            int triangleCount = m_aTriangulatedPointsW.Length / 3;
+            float centerY = m_centerW.m_fY;
             // Heights are taken relative to the center Y in mtyzp because mtqck translates the
             // mesh by mtyzp, so vertices are local to the polygon center. If YMin maps to 0 and
             // YMax to 40, the center is 20, bottomY is -20 and topY is 20.
-            float bottomY = mtywz.mucqf(m_dYMin, view.m_dimensions.m_dHeight) - centerY;
-            float topY = mtywz.mucqf(m_dYMax, view.m_dimensions.m_dHeight) - centerY;
+            float bottomY = m_yAxis.ValueToCoordW(m_dYMin, view.m_dimensions.m_dHeight) - centerY;
+            float topY = m_yAxis.ValueToCoordW(m_dYMax, view.m_dimensions.m_dHeight) - centerY;
             for (int i = 0; i < triangleCount; i++)
             {
                 // The top cap takes each triangle in the order 0, 2, 1 and the bottom cap in the
                 // order 0, 1, 2, so the two caps wind opposite ways and face away from each other.
-                vertices[vertexIndex].X = mtyzo[i * 3].m_X;
+                vertices[vertexIndex].X = m_aTriangulatedPointsW[i * 3].m_X;
                 vertices[vertexIndex].Y = topY;
-                vertices[vertexIndex].Z = mtyzo[i * 3].m_Z;
+                vertices[vertexIndex].Z = m_aTriangulatedPointsW[i * 3].m_Z;
                 vertexIndex++;
 
-                vertices[vertexIndex].X = mtyzo[i * 3 + 2].m_X;
+                vertices[vertexIndex].X = m_aTriangulatedPointsW[i * 3 + 2].m_X;
                 vertices[vertexIndex].Y = topY;
-                vertices[vertexIndex].Z = mtyzo[i * 3 + 2].m_Z;
+                vertices[vertexIndex].Z = m_aTriangulatedPointsW[i * 3 + 2].m_Z;
                 vertexIndex++;
 
-                vertices[vertexIndex].X = mtyzo[i * 3 + 1].m_X;
+                vertices[vertexIndex].X = m_aTriangulatedPointsW[i * 3 + 1].m_X;
                 vertices[vertexIndex].Y = topY;
-                vertices[vertexIndex].Z = mtyzo[i * 3 + 1].m_Z;
+                vertices[vertexIndex].Z = m_aTriangulatedPointsW[i * 3 + 1].m_Z;
                 vertexIndex++;
 
-                vertices[vertexIndex].X = mtyzo[i * 3].m_X;
+                vertices[vertexIndex].X = m_aTriangulatedPointsW[i * 3].m_X;
                 vertices[vertexIndex].Y = bottomY;
-                vertices[vertexIndex].Z = mtyzo[i * 3].m_Z;
+                vertices[vertexIndex].Z = m_aTriangulatedPointsW[i * 3].m_Z;
                 vertexIndex++;
 
-                vertices[vertexIndex].X = mtyzo[i * 3 + 1].m_X;
+                vertices[vertexIndex].X = m_aTriangulatedPointsW[i * 3 + 1].m_X;
                 vertices[vertexIndex].Y = bottomY;
-                vertices[vertexIndex].Z = mtyzo[i * 3 + 1].m_Z;
+                vertices[vertexIndex].Z = m_aTriangulatedPointsW[i * 3 + 1].m_Z;
                 vertexIndex++;
 
-                vertices[vertexIndex].X = mtyzo[i * 3 + 2].m_X;
+                vertices[vertexIndex].X = m_aTriangulatedPointsW[i * 3 + 2].m_X;
                 vertices[vertexIndex].Y = bottomY;
-                vertices[vertexIndex].Z = mtyzo[i * 3 + 2].m_Z;
+                vertices[vertexIndex].Z = m_aTriangulatedPointsW[i * 3 + 2].m_Z;
                 vertexIndex++;
             }
 
-            for (int i = 0; i < mtrbu - 1; i++)
+            for (int i = 0; i < m_iActualPointCount - 1; i++)
             {
-                vertices[vertexIndex].X = mtyzl[i].m_X;
+                vertices[vertexIndex].X = m_aPointsConvertedW[i].m_X;
                 vertices[vertexIndex].Y = bottomY;
-                vertices[vertexIndex].Z = mtyzl[i].m_Z;
+                vertices[vertexIndex].Z = m_aPointsConvertedW[i].m_Z;
                 vertexIndex++;
 
                 // When TriangulateCap reports the outline as flipped, the second and third
@@ -439,56 +439,56 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // way as the caps whatever direction the input runs.
                 if (triangulationIsFlipped)
                 {
-                    vertices[vertexIndex].X = mtyzl[i].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[i].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[i].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[i].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[i + 1].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[i + 1].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[i + 1].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[i + 1].m_Z;
                     vertexIndex++;
                 }
                 else
                 {
-                    vertices[vertexIndex].X = mtyzl[i + 1].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[i + 1].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[i + 1].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[i + 1].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[i].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[i].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[i].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[i].m_Z;
                     vertexIndex++;
                 }
 
-                vertices[vertexIndex].X = mtyzl[i].m_X;
+                vertices[vertexIndex].X = m_aPointsConvertedW[i].m_X;
                 vertices[vertexIndex].Y = topY;
-                vertices[vertexIndex].Z = mtyzl[i].m_Z;
+                vertices[vertexIndex].Z = m_aPointsConvertedW[i].m_Z;
                 vertexIndex++;
 
                 if (triangulationIsFlipped)
                 {
-                    vertices[vertexIndex].X = mtyzl[i + 1].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[i + 1].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[i + 1].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[i + 1].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[i + 1].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[i + 1].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[i + 1].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[i + 1].m_Z;
                     vertexIndex++;
                 }
                 else
                 {
-                    vertices[vertexIndex].X = mtyzl[i + 1].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[i + 1].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[i + 1].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[i + 1].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[i + 1].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[i + 1].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[i + 1].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[i + 1].m_Z;
                     vertexIndex++;
                 }
             }
@@ -496,66 +496,66 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The walls between consecutive points cover mtrbu - 1 edges. The edge from the last
             // point back to the first is added only when the outline is open; a closed outline
             // already ends on its starting point, so this edge would have zero length.
-            if (m_aPoints[0].m_X != m_aPoints[mtrbu - 1].m_X || m_aPoints[0].m_Z != m_aPoints[mtrbu - 1].m_Z)
+            if (m_aPoints[0].m_X != m_aPoints[m_iActualPointCount - 1].m_X || m_aPoints[0].m_Z != m_aPoints[m_iActualPointCount - 1].m_Z)
             {
-                int lastIndex = mtrbu - 1;
-                vertices[vertexIndex].X = mtyzl[lastIndex].m_X;
+                int lastIndex = m_iActualPointCount - 1;
+                vertices[vertexIndex].X = m_aPointsConvertedW[lastIndex].m_X;
                 vertices[vertexIndex].Y = bottomY;
-                vertices[vertexIndex].Z = mtyzl[lastIndex].m_Z;
+                vertices[vertexIndex].Z = m_aPointsConvertedW[lastIndex].m_Z;
                 vertexIndex++;
 
                 if (triangulationIsFlipped)
                 {
-                    vertices[vertexIndex].X = mtyzl[lastIndex].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[lastIndex].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[lastIndex].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[lastIndex].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[0].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[0].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[0].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[0].m_Z;
                     vertexIndex++;
                 }
                 else
                 {
-                    vertices[vertexIndex].X = mtyzl[0].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[0].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[0].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[0].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[lastIndex].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[lastIndex].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[lastIndex].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[lastIndex].m_Z;
                     vertexIndex++;
                 }
 
-                vertices[vertexIndex].X = mtyzl[lastIndex].m_X;
+                vertices[vertexIndex].X = m_aPointsConvertedW[lastIndex].m_X;
                 vertices[vertexIndex].Y = topY;
-                vertices[vertexIndex].Z = mtyzl[lastIndex].m_Z;
+                vertices[vertexIndex].Z = m_aPointsConvertedW[lastIndex].m_Z;
                 vertexIndex++;
 
                 if (triangulationIsFlipped)
                 {
-                    vertices[vertexIndex].X = mtyzl[0].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[0].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[0].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[0].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[0].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[0].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[0].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[0].m_Z;
                     vertexIndex++;
                 }
                 else
                 {
-                    vertices[vertexIndex].X = mtyzl[0].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[0].m_X;
                     vertices[vertexIndex].Y = bottomY;
-                    vertices[vertexIndex].Z = mtyzl[0].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[0].m_Z;
                     vertexIndex++;
 
-                    vertices[vertexIndex].X = mtyzl[0].m_X;
+                    vertices[vertexIndex].X = m_aPointsConvertedW[0].m_X;
                     vertices[vertexIndex].Y = topY;
-                    vertices[vertexIndex].Z = mtyzl[0].m_Z;
+                    vertices[vertexIndex].Z = m_aPointsConvertedW[0].m_Z;
                     vertexIndex++;
                 }
             }
@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_ownerView == null)
             {
-                m_ownerView = mtucu as View3D;
+                m_ownerView = m_owner as View3D;
             }
 
             if (m_ownerView != null && m_ownerView.m_camera != null)
@@ -577,14 +577,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_cameraVector = m_ownerView.m_camera.mtysd;
             }
 
-            int colorArgb = m_material.mtyoy.mtsql.mtssf();
+            int colorArgb = m_material.m_material.m_diffuseColor.mtssf();
             RenderingEngineBase.xwbyz materialParams = new RenderingEngineBase.xwbyz();
-            materialParams.mtsqk = m_material.mtyoy.mtsqk;
-            materialParams.mtsql = m_material.mtyoy.mtsql;
-            materialParams.mttyy = m_material.mtyoy.mttyy;
-            materialParams.mtsqm = m_material.mtyoy.mtsqm;
+            materialParams.mtsqk = m_material.m_material.mtsqk;
+            materialParams.m_diffuseColor = m_material.m_material.m_diffuseColor;
+            materialParams.mttyy = m_material.m_material.mttyy;
+            materialParams.mtsqm = m_material.m_material.mtsqm;
             materialParams.mttyz = (float)m_material.SpecularPower;
-            mtqyh = mtqcj.m_rd.mudwx(vertices, colorArgb, materialParams, out mtyzm);
+            m_dd = m_chart.m_rd.mudwx(vertices, colorArgb, materialParams, out mtyzm);
             mtzaj = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
             mtyin = false;
         }
@@ -602,7 +602,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 sourcePoints[i].Z = m_aPoints[i].m_Z;
             }
 
-            Vector3[] transformed = view.mtzdi(sourcePoints, mtywy, mtywz, mtyxa, pointCount);
+            Vector3[] transformed = view.mtzdi(sourcePoints, mtywy, m_yAxis, mtyxa, pointCount);
             float minX = float.MaxValue;
             float minZ = float.MaxValue;
             float maxX = float.MinValue;
@@ -632,51 +632,51 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // 10 to 30 give centerX 20 and local X from -10 to 10.
             float centerX = (minX + maxX) / 2;
             float centerZ = (minZ + maxZ) / 2;
-            mtyzl = new Polygon3DPoint[pointCount];
+            m_aPointsConvertedW = new Polygon3DPoint[pointCount];
             for (int i = 0; i < pointCount; i++)
             {
-                mtyzl[i].m_X = transformed[i].X - centerX;
-                mtyzl[i].m_Z = transformed[i].Z - centerZ;
+                m_aPointsConvertedW[i].m_X = transformed[i].X - centerX;
+                m_aPointsConvertedW[i].m_Z = transformed[i].Z - centerZ;
             }
 
-            float centerY = (mtywz.mucqf(m_dYMin, view.m_dimensions.m_dHeight) + mtywz.mucqf(m_dYMax, view.m_dimensions.m_dHeight)) / 2;
-            if (mtyzp != null)
+            float centerY = (m_yAxis.ValueToCoordW(m_dYMin, view.m_dimensions.m_dHeight) + m_yAxis.ValueToCoordW(m_dYMax, view.m_dimensions.m_dHeight)) / 2;
+            if (m_centerW != null)
             {
-                mtyzp.Dispose();
+                m_centerW.Dispose();
             }
 
             // A new mtyzp is made on each call and the old one is disposed above. It is the
             // translation used by mtyzx and the offset added back in mtyxy.
-            mtyzp = new PointFloatXYZ(this, centerX, centerY, centerZ);
+            m_centerW = new PointFloatXYZ(this, centerX, centerY, centerZ);
         }
         internal void mtyxy<TList>(ref TList list) where TList : IList<Vector3>
         {
-            View3D owner = mtucu as View3D;
+            View3D owner = m_owner as View3D;
             if (owner == null)
             {
                 return;
             }
 
             UpdateLocalPoints(owner);
-            if (mtyzl == null)
+            if (m_aPointsConvertedW == null)
             {
                 return;
             }
 
-            float bottomY = mtywz.mucqf(m_dYMin, owner.m_dimensions.m_dHeight);
-            float topY = mtywz.mucqf(m_dYMax, owner.m_dimensions.m_dHeight);
-            for (int i = 0; i < mtyzl.Length; i++)
+            float bottomY = m_yAxis.ValueToCoordW(m_dYMin, owner.m_dimensions.m_dHeight);
+            float topY = m_yAxis.ValueToCoordW(m_dYMax, owner.m_dimensions.m_dHeight);
+            for (int i = 0; i < m_aPointsConvertedW.Length; i++)
             {
                 // Unlike mtyqa, this adds the center back and uses absolute heights, so the list
                 // receives world positions of the unrotated outline: one top and one bottom vertex
                 // per point.
-                list.Add(new Vector3((float)(mtyzl[i].m_X + mtyzp.X), topY, (float)(mtyzl[i].m_Z + mtyzp.Z)));
-                list.Add(new Vector3((float)(mtyzl[i].m_X + mtyzp.X), bottomY, (float)(mtyzl[i].m_Z + mtyzp.Z)));
+                list.Add(new Vector3((float)(m_aPointsConvertedW[i].m_X + m_centerW.X), topY, (float)(m_aPointsConvertedW[i].m_Z + m_centerW.Z)));
+                list.Add(new Vector3((float)(m_aPointsConvertedW[i].m_X + m_centerW.X), bottomY, (float)(m_aPointsConvertedW[i].m_Z + m_centerW.Z)));
             }
         }
         internal void mtyzx(View3D view)
         {
-            if (mtyzp != null)
+            if (m_centerW != null)
             {
                 // Rotation values are in degrees. Yaw comes from the Y component, pitch from X and
                 // roll from Z. A Y rotation of 90 becomes PI / 2 radians of yaw.
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // With SharpDX row-vector matrices this scales first, then rotates about the local
                 // origin, which is the polygon center, then translates to the center position.
                 // Swapping the order would rotate the polygon about the view origin instead.
-                mtqck = scaling * rotation * Matrix.Translation(mtyzp.m_fX, mtyzp.m_fY, mtyzp.m_fZ);
+                mtqck = scaling * rotation * Matrix.Translation(m_centerW.m_fX, m_centerW.m_fY, m_centerW.m_fZ);
             }
             // Runs after mtqck is rebuilt so mtyzz passes the current world matrix along with the
             // hit-test arrays.
@@ -693,37 +693,37 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
         private bool TriangulateCap()
         {
-            PointDouble2D[] points2D = new PointDouble2D[mtrbu];
-            for (int i = 0; i < mtrbu; i++)
+            PointDouble2D[] points2D = new PointDouble2D[m_iActualPointCount];
+            for (int i = 0; i < m_iActualPointCount; i++)
             {
-                points2D[i].m_X = mtyzl[i].m_X;
-                points2D[i].m_Y = mtyzl[i].m_Z;
+                points2D[i].m_X = m_aPointsConvertedW[i].m_X;
+                points2D[i].m_Y = m_aPointsConvertedW[i].m_Z;
             }
 
-            mtyzn.Clear();
+            m_listTriangulatedPointsW.Clear();
             bool flipped = false;
             MapConverter mapConverter = new MapConverter(true);
             // Z is passed as the 2D Y coordinate and copied back into m_Z, so triangulation works
             // in the X-Z plane. mtyzn is a reused buffer and is emptied both before and after.
-            mapConverter.muamv(points2D, mtyzn, out flipped);
-            int count = mtyzn.Count;
-            mtyzo = new Polygon3DPoint[count];
+            mapConverter.muamv(points2D, m_listTriangulatedPointsW, out flipped);
+            int count = m_listTriangulatedPointsW.Count;
+            m_aTriangulatedPointsW = new Polygon3DPoint[count];
             for (int i = 0; i < count; i++)
             {
-                mtyzo[i].m_X = mtyzn[i].m_X;
-                mtyzo[i].m_Z = mtyzn[i].m_Y;
+                m_aTriangulatedPointsW[i].m_X = m_listTriangulatedPointsW[i].m_X;
+                m_aTriangulatedPointsW[i].m_Z = m_listTriangulatedPointsW[i].m_Y;
             }
-            mtyzn.Clear();
+            m_listTriangulatedPointsW.Clear();
             return flipped;
         }
         private void UpdateAxes()
         {
-            if (mtucu == null)
+            if (m_owner == null)
             {
                 return;
             }
 
-            View3D owner = mtucu as View3D;
+            View3D owner = m_owner as View3D;
             if (m_xAxisBinding == Axis3DBinding.Primary)
             {
                 mtywy = owner.m_XAxisPrimary3D;
@@ -734,11 +734,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             if (m_yAxisBinding == Axis3DBinding.Primary)
             {
-                mtywz = owner.m_YAxisPrimary3D;
+                m_yAxis = owner.m_YAxisPrimary3D;
             }
             else
             {
-                mtywz = owner.m_YAxisSecondary3D;
+                m_yAxis = owner.m_YAxisSecondary3D;
             }
             if (m_zAxisBinding == Axis3DBinding.Primary)
             {
@@ -751,37 +751,37 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
         internal void mtyzz()
         {
-            if (mtqyh == null || mtqcj == null || mtqcj.m_rd == null)
+            if (m_dd == null || m_chart == null || m_chart.m_rd == null)
             {
                 return;
             }
 
-            mtqcj.m_rd.mttgz(mtqyh, ref mtqck, ref m_hitTestPositions, ref m_hitTestNormals);
+            m_chart.m_rd.mttgz(m_dd, ref mtqck, ref m_hitTestPositions, ref m_hitTestNormals);
         }
         /// <summary>
         /// Material values are read into the render call when the mesh is built, so a change
         /// reported by the material invalidates the mesh. The notification is then passed on with
         /// this polygon as sender.
         /// </summary>
-        internal override void angla(object sender, object value, uint changeFlags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object value, uint changeFlags, string propertyName)
         {
             if (sender is Material3D)
             {
                 mtuov();
             }
-            base.angla(this, value, changeFlags, propertyName);
+            base.ChildPropertyChanged(this, value, changeFlags, propertyName);
         }
 
         /// <param name="owner">New owner node.</param>
         /// <returns><b>True</b> if changes were made.</returns>
-        internal override bool anglb(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             // A change of owner, or of the rotation's owner, marks the mesh for rebuild. Axes are
             // re-resolved every time because they are taken from the owning view.
-            bool retVal = base.anglb(owner);
+            bool retVal = base.SetSubNodeOwners(owner);
             if (m_rotation != null)
             {
-                retVal |= m_rotation.anglb(this);
+                retVal |= m_rotation.SetSubNodeOwners(this);
             }
             if (retVal)
             {
@@ -799,30 +799,30 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <returns><b>True</b> if the position is over the polygon.</returns>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (mtqcj == null)
+            if (m_chart == null)
                 return false;
             if (!m_bUserInteraction)
                 return false;
-            if (mtqcj.mtuqb == null)
+            if (m_chart.m_activeView3D == null)
                 return false;
             // The conversion must happen before the ray is built, because the ray uses the
             // converted x and y.
             if (useDIP)
                 UserInteractiveObject.mtwmo(ref x, ref y);
 
-            Ray ray = mtqcj.mtuqb.mtzip(new Vector2(x, y));
+            Ray ray = m_chart.m_activeView3D.mtzip(new Vector2(x, y));
             float distance = 0f;
             Vector3 hitPoint;
-            bool isOver = mtyxx(x, y, ray, out distance, out hitPoint);
+            bool isOver = IsPositionOver(x, y, ray, out distance, out hitPoint);
             return isOver;
         }
-        internal bool mtyxx(int x, int y, Ray ray, out float distance, out Vector3 hitPoint)
+        internal bool IsPositionOver(int x, int y, Ray ray, out float distance, out Vector3 hitPoint)
         {
             // On a miss, distance stays at float.MaxValue and hitPoint is all NaN, so callers must
             // rely on the return value.
             distance = float.MaxValue;
             hitPoint = new Vector3(float.NaN, float.NaN, float.NaN);
-            if (mtqyh == null)
+            if (m_dd == null)
             {
                 return false;
             }
@@ -832,9 +832,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 return false;
             }
-            if (jjkrh.mttkf(mtqcj, false))
+            if (jjkrh.mttkf(m_chart, false))
             {
-                if (mtqcj.m_rd != null && mtqcj.m_rd.mueaz(mtqyh, x, y, ray, m_hitTestPositions, m_hitTestNormals, out distance, out hitPoint, false))
+                if (m_chart.m_rd != null && m_chart.m_rd.mueaz(m_dd, x, y, ray, m_hitTestPositions, m_hitTestNormals, out distance, out hitPoint, false))
                 {
                     return true;
                 }
@@ -848,22 +848,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             distanceSquared = float.MaxValue;
             // A polygon with no points, a hidden one, or one with tracking off returns mtwtl. A
             // miss further down returns a NaN point instead.
-            if (mtrbu < 1 || !m_bVisible || !m_bEnableCursorTracking)
+            if (m_iActualPointCount < 1 || !m_bVisible || !m_bEnableCursorTracking)
             {
                 return PointDouble3D.NaN;
             }
 
-            View3D owner = mtucu as View3D;
-            Ray ray = mtqcj.mtuqb.mtzip(jjkrh.mtrcv(position));
+            View3D owner = m_owner as View3D;
+            Ray ray = m_chart.m_activeView3D.mtzip(jjkrh.mtrcv(position));
             float distance;
             Vector3 hitPoint;
-            if (mtyxx((int)position.X, (int)position.Y, ray, out distance, out hitPoint))
+            if (IsPositionOver((int)position.X, (int)position.Y, ray, out distance, out hitPoint))
             {
                 // The reported position is the query position itself, and distanceSquared is the
                 // square of the distance returned by mtyxx.
                 nearestPosition = position;
                 distanceSquared = distance * distance;
-                PointDouble3D value = owner.mtzdm(mtywy as AxisX3D, mtywz as AxisY3D, mtyxa as AxisZ3D, hitPoint);
+                PointDouble3D value = owner.mtzdm(mtywy as AxisX3D, m_yAxis as AxisY3D, mtyxa as AxisZ3D, hitPoint);
                 return value;
             }
             return new PointDouble3D(double.NaN, double.NaN, double.NaN);
@@ -872,21 +872,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             if (!m_bUserInteraction)
             {
-                mtwlw = InteractionState.Idle;
+                m_interactionState = InteractionState.Idle;
                 return false;
             }
 
-            if (mtucu == null || mtqcj == null || mtqcj.m_rd == null)
+            if (m_owner == null || m_chart == null || m_chart.m_rd == null)
             {
                 return false;
             }
 
             mtwma = args;
             m_userInteractiveDeviceEventType = eventType;
-            ElvaRo.RenderingDefinitions.Double2 mousePosition = mtqcj.mtutn;
+            ElvaRo.RenderingDefinitions.Double2 mousePosition = m_chart.mtutn;
             int mouseX = (int)mousePosition.X;
             int mouseY = (int)mousePosition.Y;
-            mtwly = false;
+            m_bRefreshDraw = false;
             // For move events the current position also becomes the last position. For other
             // events the previous position is kept as the last one.
             if (eventType == UserInteractiveDeviceEventType.Move)
@@ -901,23 +901,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             m_iMouseX = mouseX;
             m_iMouseY = mouseY;
-            mtwlx = mtwlw;
+            m_enumPrevState = m_interactionState;
             // Only global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown runs a hit test; the other two states set the over flag directly.
             if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)
             {
-                mtwmm = true;
+                m_bMouseOver = true;
             }
             if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
             {
-                mtwmm = false;
+                m_bMouseOver = false;
             }
             if (overState == global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown)
             {
                 float distance = 0f;
                 Vector3 hitPoint;
-                mtwmm = mtyxx(m_iMouseX, m_iMouseY, ray, out distance, out hitPoint);
+                m_bMouseOver = IsPositionOver(m_iMouseX, m_iMouseY, ray, out distance, out hitPoint);
             }
-            if (mtwmm)
+            if (m_bMouseOver)
             {
                 HandleOver();
             }
@@ -927,8 +927,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             // The return value and mtwly report whether HandleOver or HandleNotOver changed the
             // interaction state.
-            mtwly |= !(mtwlx == mtwlw);
-            return !(mtwlx == mtwlw);
+            m_bRefreshDraw |= !(m_enumPrevState == m_interactionState);
+            return !(m_enumPrevState == m_interactionState);
         }
         /// <summary>
         /// Returns string representation of the item.
@@ -1107,7 +1107,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             polygon.SetRotation(newValue);
-            polygon.mtvhe(0u);
+            polygon.InvalidateChart(0u);
         }
         internal static void OnXAxisBindingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1119,7 +1119,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             polygon.SetXAxisBinding(newValue);
-            polygon.mtvhe(96u);
+            polygon.InvalidateChart(96u);
         }
         internal static void OnYAxisBindingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1131,7 +1131,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             polygon.SetYAxisBinding(newValue);
-            polygon.mtvhe(4192u);
+            polygon.InvalidateChart(4192u);
         }
         internal static void OnZAxisBindingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1143,7 +1143,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             polygon.SetZAxisBinding(newValue);
-            polygon.mtvhe(96u);
+            polygon.InvalidateChart(96u);
         }
         internal static void OnMaterialChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1155,7 +1155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             polygon.SetMaterial(newValue);
-            polygon.mtvhe(0u);
+            polygon.InvalidateChart(0u);
         }
         internal static void OnPointsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             polygon.SetPoints(newValue);
-            polygon.mtvhe(32u);
+            polygon.InvalidateChart(32u);
         }
         internal static void OnYMinChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1183,7 +1183,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             polygon.m_dYMin = newValue;
             // The Y limits are built into the vertex heights, so a change invalidates the mesh.
             polygon.mtuov();
-            polygon.mtvhe(0u);
+            polygon.InvalidateChart(0u);
         }
         internal static void OnYMaxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1196,7 +1196,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             polygon.m_dYMax = newValue;
             polygon.mtuov();
-            polygon.mtvhe(0u);
+            polygon.InvalidateChart(0u);
         }
         internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -1209,7 +1209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // Only the flag changes here; the mesh is kept.
             polygon.m_bVisible = newValue;
-            polygon.mtvhe(0u);
+            polygon.InvalidateChart(0u);
         }
         private struct PickInfo
         {

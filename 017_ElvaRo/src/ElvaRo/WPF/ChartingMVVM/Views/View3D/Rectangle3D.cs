@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// point, and the property is updated to it.
 			m_center = value;
 			if (m_center != null)
-				m_center.anglb(this);
+				m_center.SetSubNodeOwners(this);
 			else
 				InitializeCenter();
 		}
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		{
 			m_rotation = value;
 			if (m_rotation != null)
-				m_rotation.anglb(this);
+				m_rotation.SetSubNodeOwners(this);
 			else
 				InitializeRotation();
 		}
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		{
 			m_rectangleFill = value;
 			if (m_rectangleFill != null)
-				m_rectangleFill.anglb(this);
+				m_rectangleFill.SetSubNodeOwners(this);
 			else
 				InitializeFill();
 		}
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		{
 			m_size = value;
 			if (m_size != null)
-				m_size.anglb(this);
+				m_size.SetSubNodeOwners(this);
 			else
 				InitializeSize();
 
@@ -732,13 +732,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// <summary>
 		/// Marks the fill for update when the size changes.
 		/// </summary>
-		internal override void angla(object sender, object child, uint flags, string propertyName)
+		internal override void ChildPropertyChanged(object sender, object child, uint flags, string propertyName)
 		{
 			// Only size changes need new buffers. Center and rotation affect only the orientation
 			// matrix.
 			if (child == m_size)
 				m_rectangleFillNeesUpdate = true;
-			base.angla(sender, child, flags, propertyName);
+			base.ChildPropertyChanged(sender, child, flags, propertyName);
 		}
 
 		/// <summary>
@@ -746,21 +746,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// </summary>
 		/// <param name="owner"> New owner. </param>
 		/// <returns> true if an owner changed; otherwise false. </returns>
-		internal override bool anglb(IChartNodeInt owner)
+		internal override bool SetSubNodeOwners(IChartNodeInt owner)
 		{
 			// Children are re-owned and the axes re-resolved even when this object's own owner is
 			// unchanged. The result is true if any of these changed.
-			bool changed = base.anglb(owner);
+			bool changed = base.SetSubNodeOwners(owner);
 			if (changed)
 				m_rectangleFillNeesUpdate = true;
 			if (m_center != null)
-				changed |= m_center.anglb(this);
+				changed |= m_center.SetSubNodeOwners(this);
 			if (m_rotation != null)
-				changed |= m_rotation.anglb(this);
+				changed |= m_rotation.SetSubNodeOwners(this);
 			if (m_rectangleFill != null)
-				changed |= m_rectangleFill.anglb(this);
+				changed |= m_rectangleFill.SetSubNodeOwners(this);
 			if (m_size != null)
-				changed |= m_size.anglb(this);
+				changed |= m_size.SetSubNodeOwners(this);
 			UpdateAxisBindings();
 			return changed;
 		}

@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // and re-enters the callback.
             m_dimensions = value;
             if (m_dimensions != null)
-                m_dimensions.anglb(this);
+                m_dimensions.SetSubNodeOwners(this);
             else
                 CreateDimensions();
             m_bSortingDirtyInternal = true;
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_tbMarginBorder = value;
             //Set or create default if null
             if (m_tbMarginBorder != null)
-                m_tbMarginBorder.anglb(this);
+                m_tbMarginBorder.SetSubNodeOwners(this);
             else
                 CreateDefaultMarginBorder();
         }
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Assigning null creates a new default camera instead of leaving the view without one.
             m_camera = value;
             if (m_camera != null)
-                m_camera.anglb(this);
+                m_camera.SetSubNodeOwners(this);
             else
                 CreateCamera();
         }
@@ -1644,7 +1644,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     if (anno.CurrentState == UserInteractiveObject.InteractionState.IdleOver || anno.CurrentState == UserInteractiveObject.InteractionState.Selected)
                     {
                         anno.AdjustSelectedAnnotationTargetZ(zChange);
-                        angla(anno, anno, 0, "");
+                        ChildPropertyChanged(anno, anno, 0, "");
                     }
                 }
             }
@@ -1664,27 +1664,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
         }
 
-        internal override bool anglb(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt parent)
         {
             // All owned lights, dimensions and camera are reparented. The result is true if any of
             // them changed parent.
-            bool bChanged = base.anglb(parent);
+            bool bChanged = base.SetSubNodeOwners(parent);
             if (m_listLights != null)
             {
                 foreach (Light3D light in m_listLights)
-                    bChanged |= light.anglb(this);
+                    bChanged |= light.SetSubNodeOwners(this);
             }
             if (m_dimensions != null)
-                bChanged |= m_dimensions.anglb(this);
+                bChanged |= m_dimensions.SetSubNodeOwners(this);
             if (m_camera != null)
-                bChanged |= m_camera.anglb(this);
+                bChanged |= m_camera.SetSubNodeOwners(this);
             return bChanged;
         }
 
-        internal override void angla(object sender, object source, uint flags, string propertyName)
+        internal override void ChildPropertyChanged(object sender, object source, uint flags, string propertyName)
         {
             // Children report upward with this view as the sender.
-            base.angla(this, source, flags, propertyName);
+            base.ChildPropertyChanged(this, source, flags, propertyName);
             // Camera or dimension changes invalidate the depth-sorting cache, because draw order
             // depends on the view.
             if (sender is Camera3D)

@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_material = m;
             if (m_material != null)
             {
-                m_material.anglb(this);
+                m_material.SetSubNodeOwners(this);
             }
             else
             {
@@ -2151,7 +2151,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <param name="aSource">Source of the notification.</param>
         /// <param name="aData">Notification data.</param>
         /// <param name="aProgress">Notification text.</param>
-        internal override void angla(object sender, object aSource, uint aData, string aProgress)
+        internal override void ChildPropertyChanged(object sender, object aSource, uint aData, string aProgress)
         {
             // Only notifications from the wall's own material trigger a geometry rebuild.
             if (aSource == m_material)
@@ -2159,22 +2159,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_bRecalculateRequired = true;
             }
 
-            base.angla(this, aSource, aData, aProgress);
+            base.ChildPropertyChanged(this, aSource, aData, aProgress);
         }
 
         /// <summary>
         /// Sets nodes parent.
         /// </summary>
         /// <param name="aParentNode">New parent node.</param>
-        internal override bool anglb(IChartNodeInt aParentNode)
+        internal override bool SetSubNodeOwners(IChartNodeInt aParentNode)
         {
-            bool handled = base.anglb(aParentNode);
+            bool handled = base.SetSubNodeOwners(aParentNode);
             // A parent change that was handled marks the wall for rebuild, and the material is
             // moved to the same node as the wall.
             this.m_bRecalculateRequired |= handled;
             if (m_material != null)
             {
-                handled |= m_material.anglb(this);
+                handled |= m_material.SetSubNodeOwners(this);
             }
 
             return handled;
@@ -2271,7 +2271,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             m_bRecalculateRequired = true;
-            angla(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -2300,7 +2300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             m_bRecalculateRequired = true;
-            angla(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         internal static void OnFullTransparentChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)

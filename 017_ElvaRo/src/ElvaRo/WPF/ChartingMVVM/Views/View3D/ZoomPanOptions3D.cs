@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 zoomPanOptionsObj.m_bAutoFit = value;
                 // A graph-level change is signalled so that axis ranges can be refitted to the
                 // data.
-                zoomPanOptionsObj.mtvhe(ChartSurfaceObjectChange3D.Graph, null);
+                zoomPanOptionsObj.InvalidateChart(ChartSurfaceObjectChange3D.Graph, null);
             }));
 
         internal Boolean m_bAutoFit = false;
@@ -227,8 +227,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // reallocation is requested only when the color actually changes.
                 if (value != zoomPanOptionsObj.m_colorZoomBoxUI)
                 {
-                    ChartTools.mtufp(ref zoomPanOptionsObj.m_colorZoomBoxUI, value, ref zoomPanOptionsObj.mtzll);
-                    zoomPanOptionsObj.mtvhe(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
+                    ChartTools.SetColor(ref zoomPanOptionsObj.m_colorZoomBoxUI, value, ref zoomPanOptionsObj.mtzll);
+                    zoomPanOptionsObj.InvalidateChart(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
                 }
             }));
 
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 var lineStyle3D = (LineStyle3DZoomBox)e.NewValue;
                 if (zoomPanOptionsObj.SetZoomInBoxLineStyle(lineStyle3D))
-                    zoomPanOptionsObj.mtvhe(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
+                    zoomPanOptionsObj.InvalidateChart(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
             }));
 
         internal LineStyle3DZoomBox m_lineStyleEdgeZoomIn;
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 var lineStyle3D = (LineStyle3DZoomBox)e.NewValue;
                 if (zoomPanOptionsObj.SetZoomOutBoxLineStyle(lineStyle3D))
-                    zoomPanOptionsObj.mtvhe(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
+                    zoomPanOptionsObj.InvalidateChart(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
             }));
 
         internal LineStyle3DZoomBox m_lineStyleEdgeZoomOut;
@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 if (zoomPanOptionsObj.m_bDrawFrontCrossWhenZoomingOut != value)
                 {
                     zoomPanOptionsObj.m_bDrawFrontCrossWhenZoomingOut = value;
-                    zoomPanOptionsObj.mtvhe(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
+                    zoomPanOptionsObj.InvalidateChart(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
                 }
             }));
 
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_lineStyleEdgeZoomIn = lineStyle;
             if (m_lineStyleEdgeZoomIn != null)
             {
-                m_lineStyleEdgeZoomIn.anglb(this);
+                m_lineStyleEdgeZoomIn.SetSubNodeOwners(this);
                 return true;
             }
             // A null style leaves nothing to draw, so no reallocation is requested even though the
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_lineStyleEdgeZoomOut = lineStyle;
             if (m_lineStyleEdgeZoomOut != null)
             {
-                m_lineStyleEdgeZoomOut.anglb(this);
+                m_lineStyleEdgeZoomOut.SetSubNodeOwners(this);
                 return true;
             }
             return false;
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             m_rectangleZoomingThreshold = threshold;
             if (m_rectangleZoomingThreshold != null)
-                m_rectangleZoomingThreshold.anglb(this);
+                m_rectangleZoomingThreshold.SetSubNodeOwners(this);
             else
                 SetDefaultRectangleZoomingThreshold();
         }
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         public Boolean GetAutoFitRange(out PointDouble3D minimum, out PointDouble3D maximum)
         {
-            if (mtucu == null)
+            if (m_owner == null)
             {
                 minimum = new PointDouble3D(Double.MaxValue, Double.MaxValue, Double.MaxValue);
                 maximum = new PointDouble3D(Double.MinValue, Double.MinValue, Double.MinValue);
@@ -616,8 +616,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         void OnDeserialized(StreamingContext context)
         {
             mtzll = ChartTools.mttis(m_colorZoomBoxUI);
-            m_lineStyleEdgeZoomIn.mtsnw = ChartTools.mttis(m_lineStyleEdgeZoomIn.m_colorUI);
-            m_lineStyleEdgeZoomOut.mtsnw = ChartTools.mttis(m_lineStyleEdgeZoomOut.m_colorUI);           
+            m_lineStyleEdgeZoomIn.m_color = ChartTools.mttis(m_lineStyleEdgeZoomIn.m_colorUI);
+            m_lineStyleEdgeZoomOut.m_color = ChartTools.mttis(m_lineStyleEdgeZoomOut.m_colorUI);           
         }
 
         public override String ToString()
@@ -634,9 +634,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void InitializeDefaults()
         {
             m_lineStyleEdgeZoomIn = new LineStyle3DZoomBox(this);
-            ChartTools.mtufq(ref m_lineStyleEdgeZoomIn.mtsnw, ChartTools.mttis(DefaultColors.mtukd), ref m_lineStyleEdgeZoomIn.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyleEdgeZoomIn.m_color, ChartTools.mttis(DefaultColors.mtukd), ref m_lineStyleEdgeZoomIn.m_colorUI);
             m_lineStyleEdgeZoomOut = new LineStyle3DZoomBox(this);
-            ChartTools.mtufq(ref m_lineStyleEdgeZoomOut.mtsnw, ChartTools.mttis(DefaultColors.mtukd), ref m_lineStyleEdgeZoomOut.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyleEdgeZoomOut.m_color, ChartTools.mttis(DefaultColors.mtukd), ref m_lineStyleEdgeZoomOut.m_colorUI);
             // The threshold default is created before the zoom box color is set. The color line
             // below reads mtzll, which is already initialized by its field initializer.
             SetDefaultRectangleZoomingThreshold();

@@ -45,11 +45,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Register.
         /// </summary>
         /// <param name="node"></param>
-        internal override bool anglb(IChartNodeInt node)
+        internal override bool SetSubNodeOwners(IChartNodeInt node)
         {
             // The base result is returned unchanged; only the cached owner is refreshed, and it
             // becomes null when the new node is not a View3DBase.
-            bool wasRegistrationChange = base.anglb(node);
+            bool wasRegistrationChange = base.SetSubNodeOwners(node);
             ownerView = node as View3DBase;
             return wasRegistrationChange;
         }
@@ -127,9 +127,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             zoomPanOptions.m_ppZoomPadding = (Thickness)e.NewValue;
             // A view is notified only when the parent node is a View3DBase; under any other parent
             // only the field changes.
-            if (zoomPanOptions.mtucu is View3DBase)
+            if (zoomPanOptions.m_owner is View3DBase)
             {
-                (zoomPanOptions.mtucu as View3DBase).mtxnp();
+                (zoomPanOptions.m_owner as View3DBase).mtxnp();
             }
         }
 

@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             //Initialize design objects.
 
-            m_title = new SeriesTitle3D(this, jjktj.mtunb);
+            m_title = new SeriesTitle3D(this, FontUsage.mtunb);
             // The title fields are written before the dependency properties, in the same order the
             // callbacks rely on.
             m_title.m_strTitleText = jjkxj.mudtt(47686);
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 case PieStyle3D.Pie:
                     int vertexCountPie = (int)(edgeSize * 4) + 2;
-                    m_vp.m_vertBuffCommon = mtqcj.m_rd.mudwv(rx, height, edgeSize, nSlices, vertexCountPie, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_indicesCommon, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
+                    m_vp.m_vertBuffCommon = m_chart.m_rd.mudwv(rx, height, edgeSize, nSlices, vertexCountPie, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_indicesCommon, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
                     break;
 
                 case PieStyle3D.Donut:
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     // has no such cap.
                     edgeSize = System.Math.Min(edgeSize, donutInnerHeight);
                     int vertexCountDonut = (int)(edgeSize * 4) + 2;
-                    m_vp.m_vertBuffCommon = mtqcj.m_rd.mudww(rx, donutInnerRadius, height, edgeSize, nSlices, vertexCountDonut, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_indicesCommon, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
+                    m_vp.m_vertBuffCommon = m_chart.m_rd.mudww(rx, donutInnerRadius, height, edgeSize, nSlices, vertexCountDonut, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_indicesCommon, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
                     break;
             }
         }
@@ -421,9 +421,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         #region Tree logic.
 
         [Description("Set subnode owners.")]
-        internal override bool anglb(IChartNodeInt xNewOwner)
+        internal override bool SetSubNodeOwners(IChartNodeInt xNewOwner)
         {
-            bool change = base.anglb(xNewOwner);
+            bool change = base.SetSubNodeOwners(xNewOwner);
 
             // De-serialized instance etc., creates connections.
 
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             if (m_title != null)
             {
-                change |= m_title.anglb(this);
+                change |= m_title.SetSubNodeOwners(this);
             }
 
             // Any owner change marks the mesh for rebuilding.
@@ -455,22 +455,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
         #region Rendering.
 
-        internal virtual bool anglq(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus interactiveObject)
+        internal virtual bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus interactiveObject)
         {
             m_ray = ray;
-            return base.anglq(args, eventType, interactiveObject, true, false, false);
+            return base.InteractiveDeviceStateChanged(args, eventType, interactiveObject, true, false, false);
         }
 
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (mtqcj == null || mtqcj.mtuqb == null)
+            if (m_chart == null || m_chart.m_activeView3D == null)
                 return false;
 
             float distance = 0;
             if(useDIP)
                 UserInteractiveObject.mtwmo(ref x, ref y);
           
-            Ray ray = mtqcj.mtuqb.mtzip(new Vector2(x, y));
+            Ray ray = m_chart.m_activeView3D.mtzip(new Vector2(x, y));
 
             return IsPositionOver(x, y, ray, out distance);
         }
@@ -489,16 +489,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 return false;
             }
 
-            if (mtqcj == null)
+            if (m_chart == null)
             {
                 return false;
             }
-            if (mtqcj.m_rd == null)
+            if (m_chart.m_rd == null)
             {
                 return false;
             }
 
-            float flag = mtqcj.m_rd.mttge(m_bExplode, m_vAfterExplode, m_vp.m_vertBuffCommon, ref ray1, m_viewPie.m_camera.m_v3ViewPoint, out m_vPickedPosition, out m_fMouseCollisionDistance);
+            float flag = m_chart.m_rd.mttge(m_bExplode, m_vAfterExplode, m_vp.m_vertBuffCommon, ref ray1, m_viewPie.m_camera.m_v3ViewPoint, out m_vPickedPosition, out m_fMouseCollisionDistance);
 
             // A result of float.MaxValue means no hit. Any smaller value is the hit distance.
             if (flag < float.MaxValue)
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
             if (m_title != null)
             {
-                m_title.anglb(this);
+                m_title.SetSubNodeOwners(this);
             }
             else
             {
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
             sender.SetTitleValue(value);
 
-            sender.mtvhe(1024, null);
+            sender.InvalidateChart(1024, null);
         }
 
         internal static void OnTitleAlignmentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
             sender.m_titleAlign = value;
 
-            sender.mtvhe(1024, null);
+            sender.InvalidateChart(1024, null);
         }
 
         internal static void OnColorPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
             ChartTools.SetValueR(ref sender.m_colorPieUI, value, ref sender.m_colorPie);
 
-            sender.mtvhe(1024, null);
+            sender.InvalidateChart(1024, null);
         }
 
         internal static void OnValuePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
             sender.SetPieValue(value);
 
-            sender.mtvhe(1024, null);
+            sender.InvalidateChart(1024, null);
         }
 
         internal static void OnShowInLegendBoxPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             sender.m_bShowInLegendBox = value;
 
             // Legend visibility sends a different notification code from the other properties.
-            sender.mtvhe(16, null);
+            sender.InvalidateChart(16, null);
         }
 
         internal static void OnExplodePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
             sender.m_bExplode = value;
 
-            sender.mtvhe(1024, null);
+            sender.InvalidateChart(1024, null);
         }
 
         internal static void OnBlinkPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
             sender.m_bBlinkOnMouseOver = value;
 
-            sender.mtvhe(1024, null);
+            sender.InvalidateChart(1024, null);
         }
 
         #endregion Property changed events, property value changes.

@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		[NonSerialized]
 		internal RD_DX::PointFloat mtyiy;
 		[NonSerialized]
-		internal RD_DX::PointFloat mtyiz;
+		internal RD_DX::PointFloat m_PanStartZP;
 		[NonSerialized]
 		private bool m_bPanning;
 		[NonSerialized]
@@ -93,9 +93,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		private bool m_bSizingDirty;
 		internal LegendBoxRound m_legendBox;
 		[NonSerialized]
-		internal List<jjkoa> mtyjg;
+		internal List<BatchTextDrawItem> mtyjg;
 		[NonSerialized]
-		internal List<jjkoa> mtyjh;
+		internal List<BatchTextDrawItem> m_listRoundAxisTitles;
 		[NonSerialized]
 		private global::ElvaRo.RenderingEngine.DrawData m_contentMask;
 		[NonSerialized]
@@ -137,17 +137,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 
 		internal abstract int muehq(RD_DX::PointFloat point, SeriesBaseRound series, out double distance, out double firstValue, out double secondValue);
 
-		internal abstract IEnumerator muehr();
+		internal abstract IEnumerator GetLegedBoxObjectContainersIterator();
 
-		internal abstract jjktp<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> muehs(bool interactive=false);
+		internal abstract jjktp<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> GetAnnotations(bool interactive=false);
 
-		internal abstract List<RoundItemBase> mueht();
+		internal abstract List<RoundItemBase> GetAllSeries();
 
-		internal abstract IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> muehu(bool interactive=false);
+		internal abstract IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> GetEventMarkerEnumerator(bool interactive=false);
 
 		protected abstract double CalcRadius(double zoomFactor);
 
-		internal abstract ZoomPanOptionsRound muehv();
+		internal abstract ZoomPanOptionsRound GetZoomPanOptions();
 
 		/// <summary>
 		/// This runs once per instance and throws if it is called again. The steps run in order.
@@ -161,9 +161,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				throw new Exception("Constructed many time...");
 			}
-			if (this.mtqcj!=null)
+			if (this.m_chart!=null)
 			{
-				this.mtqcj.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
+				this.m_chart.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 			}
 			this.m_pucZoomCenter=new PointUnitCircle(0d, 0d, (IChartNode)this);
 			// This keeps the same default as the metadata override in the static constructor.
@@ -171,9 +171,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			this.CreateGraphFill();
 			this.CreateLegendBox();
 			this.CreateZoomPanOptions();
-			if (this.mtqcj!=null)
+			if (this.m_chart!=null)
 			{
-				this.SizeChanged(this.mtqcj.mturc, this.mtqcj.mturb);
+				this.SizeChanged(this.m_chart.m_iClientSizeW, this.m_chart.m_iClientSizeH);
 			}
 			else
 			{
@@ -183,8 +183,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			// The zoom is reset silently, so no BeforeZooming or BeforePanning events fire during
 			// construction.
 			this.ResetZoom(true);
-			this.mtyjg=new List<jjkoa>(10);
-			this.mtyjh=new List<jjkoa>(10);
+			this.mtyjg=new List<BatchTextDrawItem>(10);
+			this.m_listRoundAxisTitles=new List<BatchTextDrawItem>(10);
 			this.m_bConstructed=true;
 			// This creates the border only after m_bConstructed is set. CreatetbMarginBorder sets
 			// BorderProperty, and that triggers the property callback on this view.
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			this.m_tbMarginBorder=border;
 			if (this.m_tbMarginBorder!=null)
 			{
-				this.m_tbMarginBorder.anglb(this);
+				this.m_tbMarginBorder.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -234,8 +234,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.m_fillGraph.Dispose();
 			}
 			this.m_fillGraph=new Fill((IChartNode)this);
-			ChartTools.mtufp(ref this.m_fillGraph.m_colorUI, DefaultColors.mtukk, ref this.m_fillGraph.mtsnw);
-			ChartTools.mtufp(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.mtukl, ref this.m_fillGraph.mtuot);
+			ChartTools.SetColor(ref this.m_fillGraph.m_colorUI, DefaultColors.mtukk, ref this.m_fillGraph.m_color);
+			ChartTools.SetColor(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.mtukl, ref this.m_fillGraph.m_colorGradient);
 			this.m_fillGraph.m_enumGradientFillType=GradientFill.Radial;
 			this.m_fillGraph.SetCurrentValue(Fill.ColorProperty, this.m_fillGraph.m_colorUI);
 			this.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, this.m_fillGraph.m_colorGradientUI);
@@ -254,24 +254,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			if (disposing)
 			{
 				this.FreeDrawData();
-				if (jjkrh.mttkf(this.mtqcj, false))
+				if (jjkrh.mttkf(this.m_chart, false))
 				{
-					this.mtqcj.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
+					this.m_chart.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 				}
 				// Only non-interactive enumeration (false) is used here, so every annotation is
 				// disposed, not just the interactive ones.
-				foreach (object annotation in this.muehs(false))
+				foreach (object annotation in this.GetAnnotations(false))
 				{
 					ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound=(ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound)annotation;
 					annotationRound.Dispose();
 				}
 				if (this.mtyjg!=null)
 				{
-					this.mtyjg.DisposeAllAndClear<jjkoa>();
+					this.mtyjg.DisposeAllAndClear<BatchTextDrawItem>();
 				}
-				if (this.mtyjh!=null)
+				if (this.m_listRoundAxisTitles!=null)
 				{
-					this.mtyjh.DisposeAllAndClear<jjkoa>();
+					this.m_listRoundAxisTitles.DisposeAllAndClear<BatchTextDrawItem>();
 				}
 				if (this.m_legendBox!=null)
 				{
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.mtyjd.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>();
 			}
 			this.m_tbMarginBorder=null;
-			this.mtyjh=null;
+			this.m_listRoundAxisTitles=null;
 			this.mtyjg=null;
 			this.m_legendBox=null;
 			this.mtyjd=null;
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		}
 		public virtual void FreeMarkersDrawData(bool creatingDeviceOrDisposing=false)
 		{
-			IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> enumerator=this.muehu(false);
+			IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> enumerator=this.GetEventMarkerEnumerator(false);
 			if (enumerator != null)
 			{
 				while (enumerator.MoveNext())
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		internal void mtybf(jjkru freeMode=jjkru.mttnt)
 		{
-			jjktp<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> annotations=this.muehs(false);
+			jjktp<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
 			if (annotations != null)
 			{
 				foreach (object annotation in annotations)
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 
 		internal override void FreeAllSeriesDrawData(bool creatingDeviceOrDisposing=false)
 		{
-			foreach (RoundItemBase b in this.mueht())
+			foreach (RoundItemBase b in this.GetAllSeries())
 			{
 				b.FreeDrawData(creatingDeviceOrDisposing);
 			}
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		internal override void muehg()
 		{
 			base.muehg();
-			foreach (RoundItemBase b in this.mueht())
+			foreach (RoundItemBase b in this.GetAllSeries())
 			{
 				b.FreeLegendBoxIconData();
 			}
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 
 		protected override void FreeZoomDrawData()
 		{
-			ZoomPanOptionsRound zoomPanOptions=this.muehv();
+			ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
 			if (zoomPanOptions!=null)
 			{
 				if (zoomPanOptions.ZoomOutRectFill!=null)
@@ -394,26 +394,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// so the view never stays subscribed to a previous chart. The changed flags from every
 		/// child are OR-ed into the result.
 		/// </summary>
-		internal override bool anglb(IChartNodeInt parent)
+		internal override bool SetSubNodeOwners(IChartNodeInt parent)
 		{
 			// This is true only when moving from no chart to a chart. Only then are the size and
 			// zoom reset, so reparenting between charts keeps the current zoom.
-			bool firstAttach=(parent==null ? false : this.mtqcj==null);
-			if (jjkrh.mttkf(this.mtqcj, false))
+			bool firstAttach=(parent==null ? false : this.m_chart==null);
+			if (jjkrh.mttkf(this.m_chart, false))
 			{
-				this.mtqcj.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
+				this.m_chart.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 			}
-			bool changed=base.anglb(parent);
-			if (jjkrh.mttkf(this.mtqcj, false))
+			bool changed=base.SetSubNodeOwners(parent);
+			if (jjkrh.mttkf(this.m_chart, false))
 			{
-				this.mtqcj.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
+				this.m_chart.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 				if (firstAttach)
 				{
-					this.SizeChanged(this.mtqcj.mturc, this.mtqcj.mturb);
+					this.SizeChanged(this.m_chart.m_iClientSizeW, this.m_chart.m_iClientSizeH);
 					this.ResetZoom(true);
 				}
 			}
-			IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> enumerator=this.muehu(false);
+			IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> enumerator=this.GetEventMarkerEnumerator(false);
 			if (enumerator != null)
 			{
 				while (enumerator.MoveNext())
@@ -422,10 +422,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					{
 						continue;
 					}
-					changed|=enumerator.Current.anglb(this);
+					changed|=enumerator.Current.SetSubNodeOwners(this);
 				}
 			}
-			jjktp<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> annotations=this.muehs(false);
+			jjktp<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
 			if (annotations != null)
 			{
 				foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in annotations)
@@ -434,14 +434,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					{
 						continue;
 					}
-					changed|=annotationRound.anglb(this);
+					changed|=annotationRound.SetSubNodeOwners(this);
 				}
 			}
 			if (this.m_legendBox!=null)
 			{
-				changed|=this.m_legendBox.anglb(this);
+				changed|=this.m_legendBox.SetSubNodeOwners(this);
 			}
-			List<RoundItemBase> roundItemBases=this.mueht();
+			List<RoundItemBase> roundItemBases=this.GetAllSeries();
 			int count=roundItemBases.Count;
 			// When the number of round items has changed since the last attach, all item draw data
 			// is freed. The legend is refreshed when it is visible. The count is then remembered,
@@ -451,13 +451,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.FreeAllSeriesDrawData(false);
 				if (this.m_legendBox!=null && this.m_legendBox.m_bVisible)
 				{
-					this.muehf();
+					this.FreeAllLegendBoxIconData();
 				}
 				this.m_iItemCount=count;
 			}
 			foreach (RoundItemBase roundItemBase in roundItemBases)
 			{
-				changed|=roundItemBase.anglb(this);
+				changed|=roundItemBase.SetSubNodeOwners(this);
 			}
 			return changed;
 		}
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			this.mtyiw=0f;
 			this.m_ptCenter=new RD_DX::PointFloat(float.NaN, float.NaN);
 			this.mtyiy=new RD_DX::PointFloat();
-			this.mtyiz=new RD_DX::PointFloat();
+			this.m_PanStartZP=new RD_DX::PointFloat();
 			this.m_bPanning=false;
 			this.m_ptZoomStart=new PointInt();
 			this.m_ptZoomEnd=new PointInt();
@@ -487,13 +487,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			this.m_bAxesDirty=true;
 			this.m_bViewDirty=true;
 			this.m_bContentMaskDirty=true;
-			this.mtyjg=new List<jjkoa>(10);
-			this.mtyjh=new List<jjkoa>(10);
+			this.mtyjg=new List<BatchTextDrawItem>(10);
+			this.m_listRoundAxisTitles=new List<BatchTextDrawItem>(10);
 			this.m_contentMask=null;
 			this.m_fDiameterNaturalPx=this.CalcNaturalDiameter();
 		}
 
-		internal RD_DX::PointFloat mtykg
+		internal RD_DX::PointFloat DrawingCenter
 		{
 			get
 			{
@@ -627,14 +627,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		internal void mtyad(int startX, int startY, int stopX, int stopY)
 		{
-			lock (this.mtqcj.mtutv)
+			lock (this.m_chart.mtutv)
 			{
-				this.mtqcj.mtuvg++;
+				this.m_chart.m_iBeginEndUpdateCount++;
 			}
 			this.Zoom(startX, startY, stopX, stopY);
-			lock (this.mtqcj.mtutv)
+			lock (this.m_chart.mtutv)
 			{
-				this.mtqcj.mtuvg--;
+				this.m_chart.m_iBeginEndUpdateCount--;
 			}
 		}
 
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		internal void mtyau(PointInt coord, double factor)
 		{
-			if (this.mtqcj==null)
+			if (this.m_chart==null)
 			{
 				return;
 			}
@@ -662,8 +662,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			// size, plus the graph offset and half the graph extent rescaled. Example: graph 800
 			// wide at X offset 0, cursor X 400, factor 2. Relative = 0.5 and scaled = 400, so 400
 			// − 200 + 0 + 800/800·400/2 = 400, which keeps the cursor column fixed.
-			RD_DX::PointFloat center=point - offset + jjkrh.mttiy(this.mtxnc) / graphSize * scaledSize + jjkrh.mttjm(this.mtxnc) / graphSize * scaledSize / 2f;
-			this.ZoomRelative(this.mtyjr(center, false), factor);
+			RD_DX::PointFloat center=point - offset + jjkrh.LTC(this.m_rectfMarginArea) / graphSize * scaledSize + jjkrh.SizeToPF(this.m_rectfMarginArea) / graphSize * scaledSize / 2f;
+			this.ZoomRelative(this.CoordsToUCValue(center, false), factor);
 		}
 
 		/// <summary>
@@ -675,22 +675,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			if (this.m_pucZoomCenter!=center || factor!=this.m_dZoomScale)
 			{
-				lock (this.mtqcj.mtutv)
+				lock (this.m_chart.mtutv)
 				{
-					this.mtqcj.mtuvg++;
+					this.m_chart.m_iBeginEndUpdateCount++;
 				}
 				if (this.SetZoomCenter(center, true) | this.SetZoomScale(this.m_dZoomScale * factor, true))
 				{
 					this.HandleViewChanged();
 				}
-				lock (this.mtqcj.mtutv)
+				lock (this.m_chart.mtutv)
 				{
-					this.mtqcj.mtuvg--;
+					this.m_chart.m_iBeginEndUpdateCount--;
 				}
 			}
-			if (this.mtqcj.mtuvg==0 && this.m_bViewDirty)
+			if (this.m_chart.m_iBeginEndUpdateCount==0 && this.m_bViewDirty)
 			{
-				this.mtqcj.mtvci();
+				this.m_chart.DoDrawChart();
 			}
 		}
 
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		internal void mtyjn(PointInt coord, double zoomScale)
 		{
-			if (this.mtqcj==null)
+			if (this.m_chart==null)
 			{
 				return;
 			}
@@ -713,29 +713,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			RD_DX::PointFloat relative=point / graphSize;
 			RD_DX::PointFloat scaledSize=graphSize / (float)zoomScale;
 			RD_DX::PointFloat offset=relative * scaledSize;
-			RD_DX::PointFloat center=point - offset + jjkrh.mttiy(this.mtxnc) / graphSize * scaledSize + jjkrh.mttjm(this.mtxnc) / graphSize * scaledSize / 2f;
-			this.ZoomAbsolute(this.mtyjr(center, false), zoomScale);
+			RD_DX::PointFloat center=point - offset + jjkrh.LTC(this.m_rectfMarginArea) / graphSize * scaledSize + jjkrh.SizeToPF(this.m_rectfMarginArea) / graphSize * scaledSize / 2f;
+			this.ZoomAbsolute(this.CoordsToUCValue(center, false), zoomScale);
 		}
 		private void ZoomAbsolute(PointUnitCircle center, double zoomScale)
 		{
 			if (this.m_pucZoomCenter!=center || zoomScale!=this.m_dZoomScale)
 			{
-				lock (this.mtqcj.mtutv)
+				lock (this.m_chart.mtutv)
 				{
-					this.mtqcj.mtuvg++;
+					this.m_chart.m_iBeginEndUpdateCount++;
 				}
 				if (this.SetZoomCenter(center, true) | this.SetZoomScale(zoomScale, true))
 				{
 					this.HandleViewChanged();
 				}
-				lock (this.mtqcj.mtutv)
+				lock (this.m_chart.mtutv)
 				{
-					this.mtqcj.mtuvg--;
+					this.m_chart.m_iBeginEndUpdateCount--;
 				}
 			}
-			if (this.mtqcj.mtuvg==0 && this.m_bViewDirty)
+			if (this.m_chart.m_iBeginEndUpdateCount==0 && this.m_bViewDirty)
 			{
-				this.mtqcj.mtvci();
+				this.m_chart.DoDrawChart();
 			}
 		}
 
@@ -749,21 +749,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			MathRoutines.mtwko(ref rect);
 			RD_DX::PointFloat graphSize=this.mtxoc;
-			RD_DX::PointFloat rectSize=jjkrh.mttjm(rect);
-			RD_DX::PointFloat center=jjkrh.mttiy(rect) + jjkrh.mttiy(this.mtxnc) / graphSize * rectSize + jjkrh.mttjm(this.mtxnc) / graphSize * rectSize / 2f;
-			PointUnitCircle pointUnitCircle=this.mtyjr(center, false);
-			this.mtqcj.mttkl();
+			RD_DX::PointFloat rectSize=jjkrh.SizeToPF(rect);
+			RD_DX::PointFloat center=jjkrh.LTC(rect) + jjkrh.LTC(this.m_rectfMarginArea) / graphSize * rectSize + jjkrh.SizeToPF(this.m_rectfMarginArea) / graphSize * rectSize / 2f;
+			PointUnitCircle pointUnitCircle=this.CoordsToUCValue(center, false);
+			this.m_chart.mttkl();
 			// The | operator is used so that both the center and the scale are applied, even when
 			// the center does not change.
 			bool changed=this.SetZoomCenter(pointUnitCircle, true) | this.SetZoomScale((float)System.Math.Abs(graphSize.X * this.m_dZoomScale / rect.Width), true);
-			this.mtqcj.mttkm(true);
+			this.m_chart.mttkm(true);
 			if (changed)
 			{
 				this.HandleViewChanged();
 			}
-			if (this.mtqcj.mtuvg==0 && this.m_bViewDirty)
+			if (this.m_chart.m_iBeginEndUpdateCount==0 && this.m_bViewDirty)
 			{
-				this.mtqcj.mtvci();
+				this.m_chart.DoDrawChart();
 			}
 		}
 
@@ -782,7 +782,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		private bool ResetZoom(bool silent=false)
 		{
-			if (this.mtqcj==null)
+			if (this.m_chart==null)
 			{
 				return false;
 			}
@@ -818,7 +818,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		private float CalcNaturalDiameter()
 		{
-			RD_DX::RectangleRD rectangleRD=this.mtxnc;
+			RD_DX::RectangleRD rectangleRD=this.m_rectfMarginArea;
 			return System.Math.Min(rectangleRD.Width, rectangleRD.Height);
 		}
 
@@ -829,25 +829,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		public void CoordsToUCValue(ref PointFloat screenCoords, bool useDip=true)
 		{
-			if (this.mtqcj==null)
+			if (this.m_chart==null)
 			{
 				throw new ArgumentException("LightningChart has not engine yet");
 			}
-			RD_DX::PointFloat center=this.mtykg;
+			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.mtqcj.mtuui : (double)1) - (double)center.X) / num);
-			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.mtqcj.mtuuj : (double)1) - (double)center.Y) / (double)(-num));
+			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.m_chart.mtuui : (double)1) - (double)center.X) / num);
+			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.m_chart.mtuuj : (double)1) - (double)center.Y) / (double)(-num));
 		}
-		internal void mtyjr(ref RD_DX::PointFloat coords, bool useDip=true)
+		internal void CoordsToUCValue(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
-			if (this.mtqcj==null)
+			if (this.m_chart==null)
 			{
 				throw new ArgumentException("LightningChart has not engine yet");
 			}
-			RD_DX::PointFloat center=this.mtykg;
+			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * (useDip ? this.mtqcj.mtuui : (double)1) - (double)center.X) / num);
-			coords.Y=(float)(((double)coords.Y * (useDip ? this.mtqcj.mtuuj : (double)1) - (double)center.Y) / (double)(-num));
+			coords.X=(float)(((double)coords.X * (useDip ? this.m_chart.mtuui : (double)1) - (double)center.X) / num);
+			coords.Y=(float)(((double)coords.Y * (useDip ? this.m_chart.mtuuj : (double)1) - (double)center.Y) / (double)(-num));
 		}
 
 		public PointUnitCircle CoordsToUCValue(PointFloat screenCoords, bool useDip=true)
@@ -856,9 +856,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			return new PointUnitCircle((double)screenCoords.X, (double)screenCoords.Y, (IChartNode)null);
 		}
 
-		internal PointUnitCircle mtyjr(RD_DX::PointFloat coords, bool useDip=true)
+		internal PointUnitCircle CoordsToUCValue(RD_DX::PointFloat coords, bool useDip=true)
 		{
-			this.mtyjr(ref coords, useDip);
+			this.CoordsToUCValue(ref coords, useDip);
 			return new PointUnitCircle((double)coords.X, (double)coords.Y, (IChartNode)null);
 		}
 
@@ -869,18 +869,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		public void UCValueToCoord(ref PointFloat coords, bool useDip=true)
 		{
-			RD_DX::PointFloat center=this.mtykg;
+			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)((double)coords.X * num / (useDip ? this.mtqcj.mtuui : (double)1) + (double)center.X);
-			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.mtqcj.mtuuj : (double)1) + (double)center.Y);
+			coords.X=(float)((double)coords.X * num / (useDip ? this.m_chart.mtuui : (double)1) + (double)center.X);
+			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_chart.mtuuj : (double)1) + (double)center.Y);
 		}
 
-		internal void mtyjs(ref RD_DX::PointFloat coords, bool useDip=true)
+		internal void UCValueToCoord(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
-			RD_DX::PointFloat center=this.mtykg;
+			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)((double)coords.X * num / (useDip ? this.mtqcj.mtuui : (double)1) + (double)center.X);
-			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.mtqcj.mtuuj : (double)1) + (double)center.Y);
+			coords.X=(float)((double)coords.X * num / (useDip ? this.m_chart.mtuui : (double)1) + (double)center.X);
+			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_chart.mtuuj : (double)1) + (double)center.Y);
 		}
 
 		public PointFloat UCValueToCoord(PointFloat ucValue, bool useDip=true)
@@ -889,9 +889,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			return ucValue;
 		}
 
-		internal RD_DX::PointFloat mtyjs(RD_DX::PointFloat coords, bool useDip=true)
+		internal RD_DX::PointFloat UCValueToCoord(RD_DX::PointFloat coords, bool useDip=true)
 		{
-			this.mtyjs(ref coords, useDip);
+			this.UCValueToCoord(ref coords, useDip);
 			return coords;
 		}
 
@@ -909,7 +909,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// of the annotations and series bound to that axis. The call always ends by forwarding to
 		/// the base with this view as the sender.
 		/// </summary>
-		internal override void angla(object sender, object item, uint flags, string propertyName)
+		internal override void ChildPropertyChanged(object sender, object item, uint flags, string propertyName)
 		{
 			if (item==this.m_pucZoomCenter)
 			{
@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				if ((flags & 128) == 128)
 				{
 					(sender as AxisRoundBase).FreeDrawData();
-					foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in this.muehs(false))
+					foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in this.GetAnnotations(false))
 					{
 						if (annotationRound.mtwmx!=sender && annotationRound.mtwmy!=sender)
 						{
@@ -941,7 +941,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						}
 						annotationRound.FreeDrawData(jjkru.mtrbe);
 					}
-					foreach (SeriesBaseRound series in this.mueht())
+					foreach (SeriesBaseRound series in this.GetAllSeries())
 					{
 						// For Smith series the second axis reference is also checked, so a series
 						// bound to the changed axis through either of its two axes is rebuilt.
@@ -969,14 +969,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			// view-level data. It is the flag sent when AutoSizeMargins changes.
 			if ((flags & 1024) == 1024)
 			{
-				this.muehf();
+				this.FreeAllLegendBoxIconData();
 				this.FreeAllSeriesDrawData(false);
 				this.mtybf(jjkru.mttnt);
 				this.mtvef();
 			}
 			else if ((flags & 1) == 1)
 			{
-				this.muehf();
+				this.FreeAllLegendBoxIconData();
 				this.FreeAllSeriesDrawData(false);
 			}
 			// A round axis title change is treated as flag 16, so every round item refreshes its
@@ -987,16 +987,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			if ((flags & 16) == 16 || (flags & 64) == 64)
 			{
-				foreach (RoundItemBase roundItemBase1 in this.mueht())
+				foreach (RoundItemBase roundItemBase1 in this.GetAllSeries())
 				{
 					roundItemBase1.FreeLegendBoxIconData();
 				}
 			}
 			if (this.mtzeg())
 			{
-				this.muehf();
+				this.FreeAllLegendBoxIconData();
 			}
-			base.angla(this, item, flags, propertyName);
+			base.ChildPropertyChanged(this, item, flags, propertyName);
 		}
 
 		/// <summary>
@@ -1035,13 +1035,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		protected override bool PositionOverGraph(CoordXY coord)
 		{
-			if (this.mtucu==null)
+			if (this.m_owner==null)
 			{
 				return true;
 			}
 			RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)coord.X, (float)coord.Y);
 			double num=this.m_dOuterRadSq;
-			return pointFloat.mtsmx(this.mtykg) < num;
+			return pointFloat.mtsmx(this.DrawingCenter) < num;
 		}
 
 		/// <summary>
@@ -1052,13 +1052,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		protected override bool DeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
-			if (this.mtqcj==null)
+			if (this.m_chart==null)
 			{
 				return false;
 			}
 			base.DeviceButtonDown(eventArguments, eventType, chart);
 			bool outsideGraph=!this.m_bUserInteractiveDeviceIsOverGraph;
-			if (this.mtqcj.m_title!=null && this.mtqcj.m_title.m_bVisible && this.mtqcj.m_title.m_bUserInteraction && this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtqcj.m_title))
+			if (this.m_chart.m_title!=null && this.m_chart.m_title.m_bVisible && this.m_chart.m_title.m_bUserInteraction && this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.m_chart.m_title))
 			{
 				return true;
 			}
@@ -1070,14 +1070,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				return true;
 			}
-			RD_DX::Double2 position=this.mtqcj.mtutn;
+			RD_DX::Double2 position=this.m_chart.mtutn;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.m_legendBox!=null && this.m_legendBox.m_bVisible && this.m_legendBox.m_bUserInteraction)
 			{
 				if (x >= this.m_legendBox.mtxfx.X && x <= this.m_legendBox.mtxfx.Right && y >= this.m_legendBox.mtxfx.Y && y <= this.m_legendBox.mtxfx.Bottom)
 				{
-					List<RoundItemBase> roundItemBases=this.mueht();
+					List<RoundItemBase> roundItemBases=this.GetAllSeries();
 					this.m_legendBox.mtxgb=null;
 					this.m_legendBox.mtxgc=null;
 					if (this.m_legendBox.m_bShowCheckboxes)
@@ -1112,7 +1112,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					return true;
 				}
 			}
-			foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in this.muehs(true))
+			foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in this.GetAnnotations(true))
 			{
 				if (!this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, annotationRound))
 				{
@@ -1126,24 +1126,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				// the press first.
 				for (int i=this.mtyjg.Count - 1; 0 <= i; i--)
 				{
-					if (this.mtyjg[i].mtsob is ElvaRo.WPF.ChartingMVVM.Titles.TitleBase && this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtyjg[i].mtsoc as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase))
+					if (this.mtyjg[i].mtsob is ElvaRo.WPF.ChartingMVVM.Titles.TitleBase && this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtyjg[i].m_objectRelated as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase))
 					{
 						return true;
 					}
 				}
 			}
-			if (0 < this.mtyjh.Count)
+			if (0 < this.m_listRoundAxisTitles.Count)
 			{
-				for (int j=this.mtyjh.Count - 1; 0 <= j; j--)
+				for (int j=this.m_listRoundAxisTitles.Count - 1; 0 <= j; j--)
 				{
-					if (this.mtyjh[j].mtsoc==null || !this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtyjh[j].mtsoc as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase))
+					if (this.m_listRoundAxisTitles[j].m_objectRelated==null || !this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.m_listRoundAxisTitles[j].m_objectRelated as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase))
 					{
 						continue;
 					}
 					return true;
 				}
 			}
-			IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> enumerator=this.muehu(true);
+			IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> enumerator=this.GetEventMarkerEnumerator(true);
 			while (enumerator.MoveNext())
 			{
 				if (!this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, enumerator.Current))
@@ -1171,21 +1171,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			bool primaryPressed=eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary);
 			bool tertiaryPressed=eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Tertiary);
 			bool secondaryPressed=eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
-			ZoomPanOptionsRound zoomPanOptions=this.muehv();
+			ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
 			// A rectangle zoom starts when the pressed button is one mapped to Zoom in the zoom
 			// and pan options.
 			if ((zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Zoom & primaryPressed || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Zoom & tertiaryPressed ? true : zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Zoom & secondaryPressed))
 			{
-				this.mtxni.mtsbb=null;
+				this.mtxni.Item=null;
 				bool startZoom=true;
 				// When the chart has this annotation, it is made interactive only for the hit
 				// test. If it takes the press, no zoom rectangle starts. Its interaction flags are
 				// then switched off again either way.
-				if (this.mtqcj.mtuyv!=null)
+				if (this.m_chart.mtuyv!=null)
 				{
-					ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationXY annotationXY=this.mtqcj.mtuyv;
+					ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationXY annotationXY=this.m_chart.mtuyv;
 					annotationXY.m_bUserInteraction=true;
-					if (this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.mtqcj.mtuyv))
+					if (this.HandleDeviceButtonDownAction(eventArguments, outsideGraph, this.m_chart.mtuyv))
 					{
 						startZoom=false;
 					}
@@ -1205,13 +1205,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			if ((zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Pan & primaryPressed || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Pan & tertiaryPressed ? true : zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Pan & secondaryPressed))
 			{
-				this.mtxni.mtsbb=null;
+				this.mtxni.Item=null;
 				this.mtyiy=new RD_DX::PointFloat((float)x, (float)y);
 				// The pan start center is captured only when the chart's debug zoom key is not
 				// active. With that key active, panning keeps the previous start center.
-				if (this.mtqcj.mtvhu()!=LightningChart.m_KeyDebugZoom)
+				if (this.m_chart.mtvhu()!=LightningChart.m_KeyDebugZoom)
 				{
-					this.mtyiz=this.m_ptCenter;
+					this.m_PanStartZP=this.m_ptCenter;
 				}
 				this.mtxmr=View2D.ngahh.mtxmx;
 				return true;
@@ -1230,7 +1230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
-			if (this.mtucu==null)
+			if (this.m_owner==null)
 			{
 				return false;
 			}
@@ -1238,13 +1238,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			bool outsideGraph=!this.m_bUserInteractiveDeviceIsOverGraph;
 			bool objectFirst=true;
 			bool handled=false;
-			if (this.mtqcj.m_title.m_bVisible && this.mtqcj.m_title.m_bUserInteraction)
+			if (this.m_chart.m_title.m_bVisible && this.m_chart.m_title.m_bUserInteraction)
 			{
-				this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, this.mtqcj.m_title);
+				this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, this.m_chart.m_title);
 			}
 			this.HandleHorizontalScrollBarsDeviceButtonUp(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled);
 			this.HandleVerticalScrollBarsDeviceButtonUp(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled);
-			RD_DX::Double2 position=this.mtqcj.mtutn;
+			RD_DX::Double2 position=this.m_chart.mtutn;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.m_legendBox!=null && this.m_legendBox.m_bVisible)
@@ -1253,7 +1253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.m_legendBox.mtxgc=null;
 				if (this.m_legendBox.m_bShowCheckboxes)
 				{
-					foreach (RoundItemBase roundItemBase in this.mueht())
+					foreach (RoundItemBase roundItemBase in this.GetAllSeries())
 					{
 						if (!((LegendBoxObject)roundItemBase).mtxkn(x, y, this.m_legendBox, this))
 						{
@@ -1272,7 +1272,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				}
 				else if (!this.m_legendBox.m_bMoveFromSeriesTitle)
 				{
-					foreach (RoundItemBase roundItemBase1 in this.mueht())
+					foreach (RoundItemBase roundItemBase1 in this.GetAllSeries())
 					{
 						if (!((LegendBoxObject)roundItemBase1).mtxko(x, y, this.m_legendBox, this))
 						{
@@ -1284,7 +1284,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.HandleDeviceButtonUpOnLegendBoxScrollBars(this.m_legendBox, eventArguments, eventType, outsideGraph, ref objectFirst, ref handled);
 				this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, this.m_legendBox);
 			}
-			foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in this.muehs(true))
+			foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in this.GetAnnotations(true))
 			{
 				this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, annotationRound);
 			}
@@ -1296,18 +1296,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, title);
 				}
 			}
-			if (0 < this.mtyjh.Count)
+			if (0 < this.m_listRoundAxisTitles.Count)
 			{
-				for (int j=this.mtyjh.Count - 1; 0 <= j; j--)
+				for (int j=this.m_listRoundAxisTitles.Count - 1; 0 <= j; j--)
 				{
-					if (this.mtyjh[j].mtsoc!=null)
+					if (this.m_listRoundAxisTitles[j].m_objectRelated!=null)
 					{
-						UserInteractiveObject userInteractiveObject=this.mtyjh[j].mtsoc as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
+						UserInteractiveObject userInteractiveObject=this.m_listRoundAxisTitles[j].m_objectRelated as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
 						this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, userInteractiveObject);
 					}
 				}
 			}
-			IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> enumerator=this.muehu(true);
+			IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> enumerator=this.GetEventMarkerEnumerator(true);
 			while (enumerator.MoveNext())
 			{
 				this.HandleDeviceButtonUpAction(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled, enumerator.Current);
@@ -1322,13 +1322,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			else if (this.mtxmr==View2D.ngahh.mtxmt)
 			{
-				ZoomPanOptionsRound zoomPanOptions=this.muehv();
+				ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
 				// A zoom in progress finishes here using the press point and the release point.
 				// Zoom then applies its own threshold and direction rules.
 				if (zoomPanOptions.m_mouseButtonActionLeft==UserInteractiveDeviceButtonAction.Zoom || zoomPanOptions.m_mouseButtonActionMiddle==UserInteractiveDeviceButtonAction.Zoom || zoomPanOptions.m_mouseButtonActionRight==UserInteractiveDeviceButtonAction.Zoom)
 				{
 					this.mtyad(this.m_ptZoomStart.X, this.m_ptZoomStart.Y, x, y);
-					ViewBase.SetInteractiveObjectToIdle(this.mtxni.mtsbb as UserInteractiveObject);
+					ViewBase.SetInteractiveObjectToIdle(this.mtxni.Item as UserInteractiveObject);
 					handled=true;
 				}
 				this.mtxmk=RD_DX::RectangleRD.Empty;
@@ -1349,14 +1349,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
 		{
-			ZoomPanOptionsRound zoomPanOptions=this.muehv();
-			if (this.mtqcj==null || zoomPanOptions==null)
+			ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
+			if (this.m_chart==null || zoomPanOptions==null)
 			{
 				return false;
 			}
 			base.WheelScrolled(eventArguments, chart);
 			double zoomFactor=zoomPanOptions.m_dZoomFactor;
-			if (zoomPanOptions.m_mouseWheelZooming && this.mtqcj.mturx==null && eventArguments.Delta!=0)
+			if (zoomPanOptions.m_mouseWheelZooming && this.m_chart.mturx==null && eventArguments.Delta!=0)
 			{
 				PointInt position=jjkrh.mttld(new RD_DX::Double2(eventArguments.Position.X, eventArguments.Position.Y), jjkrs.mtrvz);
 				if (eventArguments.Delta > 0)
@@ -1370,7 +1370,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					this.mtxmr=View2D.ngahh.mttov;
 					// After a wheel zoom, every polar series on the chart's polar view is told to
 					// update. Other round series are skipped.
-					foreach (RoundItemBase roundItemBase in this.mtqcj.m_viewPolar.mtyon())
+					foreach (RoundItemBase roundItemBase in this.m_chart.m_viewPolar.mtyon())
 					{
 						ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar seriesBasePolar=roundItemBase as ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar;
 						if (seriesBasePolar==null)
@@ -1390,7 +1390,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					}
 					this.mtyau(position, factorOut);
 					this.mtxmr=View2D.ngahh.mttov;
-					foreach (RoundItemBase roundItemBase1 in this.mtqcj.m_viewPolar.mtyon())
+					foreach (RoundItemBase roundItemBase1 in this.m_chart.m_viewPolar.mtyon())
 					{
 						ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar seriesBasePolar1=roundItemBase1 as ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar;
 						if (seriesBasePolar1==null)
@@ -1419,9 +1419,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			if (item is AxisPolarBase)
 			{
-				bExit = bExit | this.mtxni.mtsbb==item;
+				bExit = bExit | this.mtxni.Item==item;
 				AxisPolarBase axisPolarBase=item as AxisPolarBase;
-				if (axisPolarBase.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.mbsgg.mteuj)
+				if (axisPolarBase.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.mbsgg.mteuj)
 				{
 					if (!bMousedObjectFirst)
 					{
@@ -1429,9 +1429,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					}
 					bMousedObjectFirst=false;
 					bExit=true;
-					if (this.mtxni.mtsbb==null)
+					if (this.mtxni.Item==null)
 					{
-						this.mtxni.mtsbb=item;
+						this.mtxni.Item=item;
 						return;
 					}
 				}
@@ -1449,21 +1449,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		protected override bool DeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
 			this.UserDeviceCheckStarting();
-			if (this.mtqcj==null)
+			if (this.m_chart==null)
 			{
 				return false;
 			}
 			base.DeviceButtonClicked(eventArguments, eventType, chart);
 			bool outsideGraph=!this.m_bUserInteractiveDeviceIsOverGraph;
-			RD_DX::Double2 position=this.mtqcj.mtutn;
+			RD_DX::Double2 position=this.m_chart.mtutn;
 			int x=(int)position.X;
 			int y=(int)position.Y;
-			if (this.mtqcj.m_title!=null && this.mtqcj.m_title.m_bVisible && this.mtqcj.m_title.m_bUserInteraction)
+			if (this.m_chart.m_title!=null && this.m_chart.m_title.m_bVisible && this.m_chart.m_title.m_bUserInteraction)
 			{
-				this.mtqcj.m_title.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, outsideGraph, false);
-				if (this.mtqcj.m_title.mtwlw!=0)
+				this.m_chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, outsideGraph, false);
+				if (this.m_chart.m_title.m_interactionState!=0)
 				{
-					this.mtxni.mtsbb=this.mtqcj.m_title;
+					this.mtxni.Item=this.m_chart.m_title;
 					return true;
 				}
 			}
@@ -1481,12 +1481,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				{
 					this.m_legendBox.mtxgb=null;
 					this.m_legendBox.mtxgc=null;
-					IEnumerator enumerator=this.muehr();
+					IEnumerator enumerator=this.GetLegedBoxObjectContainersIterator();
 					if (this.m_legendBox.m_bShowCheckboxes)
 					{
 						while (enumerator.MoveNext())
 						{
-							if (!((ILegendBoxObjectContainer)enumerator.Current).muegz().mtxkl(x, y, this.m_legendBox, this))
+							if (!((ILegendBoxObjectContainer)enumerator.Current).GetLegendBoxObject().mtxkl(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1496,7 +1496,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					else if (!this.m_legendBox.m_bMoveFromSeriesTitle)
 					{
 						while (enumerator.MoveNext()) {
-							if (!((ILegendBoxObjectContainer)enumerator.Current).muegz().mtxkm(x, y, this.m_legendBox, this))
+							if (!((ILegendBoxObjectContainer)enumerator.Current).GetLegendBoxObject().mtxkm(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1508,25 +1508,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				{
 					return true;
 				}
-				this.m_legendBox.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, !this.m_bUserInteractiveDeviceIsOverGraph, false);
-				if (this.m_legendBox.mtwlw!=0)
+				this.m_legendBox.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, !this.m_bUserInteractiveDeviceIsOverGraph, false);
+				if (this.m_legendBox.m_interactionState!=0)
 				{
-					this.mtxni.mtsbb=this.m_legendBox;
+					this.mtxni.Item=this.m_legendBox;
 					return true;
 				}
 			}
-			foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in this.muehs(true))
+			foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in this.GetAnnotations(true))
 			{
-				annotationRound.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
-				if (annotationRound.mtwlw!=0)
+				annotationRound.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
+				if (annotationRound.m_interactionState!=0)
 				{
-					this.mtxni.mtsbb=annotationRound;
+					this.mtxni.Item=annotationRound;
 					// Selecting an annotation deselects every other selected annotation. When at
 					// least one was deselected, a change notification is raised once for the view.
 					if (annotationRound.mtwlz)
 					{
 						bool deselected=false;
-						foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound other in this.muehs(false))
+						foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound other in this.GetAnnotations(false))
 						{
 							if (other==annotationRound || !other.mtwlz)
 							{
@@ -1538,7 +1538,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						}
 						if (deselected)
 						{
-							this.angla(this, this, (uint)0, "");
+							this.ChildPropertyChanged(this, this, (uint)0, "");
 						}
 					}
 					return true;
@@ -1554,43 +1554,43 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						continue;
 					}
 					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase titleBase=this.mtyjg[i].mtsob as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
-					titleBase.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
-					if (titleBase.mtwlw==0)
+					titleBase.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
+					if (titleBase.m_interactionState==0)
 					{
 						continue;
 					}
-					this.mtxni.mtsbb=titleBase;
+					this.mtxni.Item=titleBase;
 					return true;
 				}
 			}
-			int count2=this.mtyjh.Count;
+			int count2=this.m_listRoundAxisTitles.Count;
 			if (0 < count2)
 			{
 				for (int j=count2 - 1; 0 <= j; j--)
 				{
-					if (this.mtyjh[j].mtsoc==null)
+					if (this.m_listRoundAxisTitles[j].m_objectRelated==null)
 					{
 						continue;
 					}
-					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase titleBase1=this.mtyjh[j].mtsoc as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
-					titleBase1.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
-					if (titleBase1.mtwlw==0)
+					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase titleBase1=this.m_listRoundAxisTitles[j].m_objectRelated as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
+					titleBase1.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
+					if (titleBase1.m_interactionState==0)
 					{
 						continue;
 					}
-					this.mtxni.mtsbb=titleBase1;
+					this.mtxni.Item=titleBase1;
 					return true;
 				}
 			}
-			IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> markers=this.muehu(true);
+			IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> markers=this.GetEventMarkerEnumerator(true);
 			while (markers.MoveNext())
 			{
-				markers.Current.anglq(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
-				if (markers.Current.mtwlw==0)
+				markers.Current.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, outsideGraph, false);
+				if (markers.Current.m_interactionState==0)
 				{
 					continue;
 				}
-				this.mtxni.mtsbb=markers.Current;
+				this.mtxni.Item=markers.Current;
 				return true;
 			}
 			if (this.DeviceButtonClickCheck(View2D.ObjectType.Axis, eventArguments, eventType, outsideGraph, true))
@@ -1630,13 +1630,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
 		{
 			this.UserDeviceCheckStarting();
-			if (this.mtucu==null)
+			if (this.m_owner==null)
 			{
 				return false;
 			}
 			base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
 			bool outsideGraph=!this.m_bUserInteractiveDeviceIsOverGraph;
-			RD_DX::Double2 position=this.mtqcj.mtutn;
+			RD_DX::Double2 position=this.m_chart.mtutn;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.MoveOnSameCoordinate(x, y))
@@ -1646,27 +1646,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			UserInteractiveObject handledObject=null;
 			if (this.mtxmr==View2D.ngahh.mttov)
 			{
-				if (this.mtxni.mtsbb is UserInteractiveObject)
+				if (this.mtxni.Item is UserInteractiveObject)
 				{
-					UserInteractiveObject activeObject=this.mtxni.mtsbb as UserInteractiveObject;
+					UserInteractiveObject activeObject=this.mtxni.Item as UserInteractiveObject;
 					// The active object keeps the move only while it is in a state other than
 					// idle-over, zero or release. If it declines the move, it stops being the
 					// active object.
-					if (activeObject.mtwlw!=UserInteractiveObject.InteractionState.IdleOver && activeObject.mtwlw!=0 && activeObject.mtwlw!=UserInteractiveObject.InteractionState.Release)
+					if (activeObject.m_interactionState!=UserInteractiveObject.InteractionState.IdleOver && activeObject.m_interactionState!=0 && activeObject.m_interactionState!=UserInteractiveObject.InteractionState.Release)
 					{
 						handledObject=activeObject;
 						if (this.HandleDeviceMoveAction(eventArguments, outsideGraph, activeObject))
 						{
 							return true;
 						}
-						this.mtxni.mtsbb=null;
+						this.mtxni.Item=null;
 					}
-					else if (activeObject.mtwlw==0)
+					else if (activeObject.m_interactionState==0)
 					{
-						this.mtxni.mtsbb=null;
+						this.mtxni.Item=null;
 					}
 				}
-				if (this.mtqcj.m_title.m_bVisible && this.mtqcj.m_title.m_bUserInteraction && this.mtqcj.m_title!=handledObject && this.HandleDeviceMoveAction(eventArguments, outsideGraph, this.mtqcj.m_title))
+				if (this.m_chart.m_title.m_bVisible && this.m_chart.m_title.m_bUserInteraction && this.m_chart.m_title!=handledObject && this.HandleDeviceMoveAction(eventArguments, outsideGraph, this.m_chart.m_title))
 				{
 					return true;
 				}
@@ -1691,14 +1691,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						if (this.m_legendBox.LegendBoxTitleStateUpdateEnabled())
 						{
 							bool itemFound=false;
-							IEnumerator enumerator=this.muehr();
+							IEnumerator enumerator=this.GetLegedBoxObjectContainersIterator();
 							this.m_legendBox.mtxgn=false;
 							while (enumerator.MoveNext())
 							{
 								ChartNode current=(ChartNode)enumerator.Current;
 								UserInteractiveObject interactiveItem=enumerator.Current as UserInteractiveObject;
 								IHighlightingItemInt highlightingItem=enumerator.Current as HighlightingItemBase;
-								LegendBoxObject legendBoxObject=(current is ILegendBoxObjectContainer ? (current as ILegendBoxObjectContainer).muegz() : null);
+								LegendBoxObject legendBoxObject=(current is ILegendBoxObjectContainer ? (current as ILegendBoxObjectContainer).GetLegendBoxObject() : null);
 								bool highlightedAfter=false;
 								if (interactiveItem!=null && legendBoxObject!=null)
 								{
@@ -1707,14 +1707,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 									{
 										if (highlightingItem!=null)
 										{
-											highlightingItem.muegu(true);
+											highlightingItem.SetInternalHL(true);
 										}
 										legendChanged=true;
 										itemFound=true;
 									}
 									else if (highlightingItem!=null)
 									{
-										highlightingItem.muegu(false);
+										highlightingItem.SetInternalHL(false);
 									}
 									highlightedAfter=interactiveItem.mtwmn;
 									if (highlightedBefore!=highlightedAfter)
@@ -1726,21 +1726,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 							}
 							if (itemFound)
 							{
-								this.m_legendBox.mtwlx=this.m_legendBox.mtwlw;
+								this.m_legendBox.m_enumPrevState=this.m_legendBox.m_interactionState;
 								this.m_legendBox.mtxgn=true;
-								if (this.mtxni.mtsbb==null)
+								if (this.mtxni.Item==null)
 								{
-									this.mtxni.mtsbb=this.m_legendBox;
+									this.mtxni.Item=this.m_legendBox;
 								}
-								this.m_legendBox.mtwly=true;
+								this.m_legendBox.m_bRefreshDraw=true;
 								return true;
 							}
 						}
 						// When the legend was highlighting but its own state is now zero, all item
 						// highlights are cleared once and the flag is reset.
-						if (this.m_legendBox.mtxgn && this.m_legendBox.mtwlw==0)
+						if (this.m_legendBox.mtxgn && this.m_legendBox.m_interactionState==0)
 						{
-							IEnumerator enumerator1=this.muehr();
+							IEnumerator enumerator1=this.GetLegedBoxObjectContainersIterator();
 							while (enumerator1.MoveNext())
 							{
 								IHighlightingItemInt highlightingItem1=enumerator1.Current as HighlightingItemBase;
@@ -1748,7 +1748,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 								{
 									continue;
 								}
-								highlightingItem1.muegu(false);
+								highlightingItem1.SetInternalHL(false);
 							}
 							this.m_legendBox.mtxgn=false;
 						}
@@ -1756,7 +1756,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						{
 							if (legendChanged)
 							{
-								this.m_legendBox.mtwly=true;
+								this.m_legendBox.m_bRefreshDraw=true;
 							}
 							return true;
 						}
@@ -1764,7 +1764,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						{
 							if (legendChanged)
 							{
-								this.m_legendBox.mtwly=true;
+								this.m_legendBox.m_bRefreshDraw=true;
 							}
 							return true;
 						}
@@ -1774,7 +1774,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						}
 					}
 				}
-				foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in this.muehs(true))
+				foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in this.GetAnnotations(true))
 				{
 					if (!annotationRound.m_bVisible || annotationRound==handledObject || !this.HandleDeviceMoveAction(eventArguments, outsideGraph, annotationRound))
 					{
@@ -1795,20 +1795,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					}
 					return true;
 				}
-				for (int j=this.mtyjh.Count - 1; 0 <= j; j--)
+				for (int j=this.m_listRoundAxisTitles.Count - 1; 0 <= j; j--)
 				{
-					if (this.mtyjh[j].mtsoc==null)
+					if (this.m_listRoundAxisTitles[j].m_objectRelated==null)
 					{
 						continue;
 					}
-					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase titleBase1=this.mtyjh[j].mtsoc as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
+					ElvaRo.WPF.ChartingMVVM.Titles.TitleBase titleBase1=this.m_listRoundAxisTitles[j].m_objectRelated as ElvaRo.WPF.ChartingMVVM.Titles.TitleBase;
 					if (!titleBase1.m_bVisible || titleBase1==handledObject || !this.HandleDeviceMoveAction(eventArguments, outsideGraph, titleBase1))
 					{
 						continue;
 					}
 					return true;
 				}
-				IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> markers=this.muehu(true);
+				IEnumerator<ElvaRo.WPF.ChartingMVVM.EventMarkers.RoundEventMarkerBase> markers=this.GetEventMarkerEnumerator(true);
 				while (markers.MoveNext())
 				{
 					if (markers.Current==handledObject || !this.HandleDeviceMoveAction(eventArguments, outsideGraph, markers.Current))
@@ -1840,7 +1840,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.FreeZoomDrawData();
 				RectangleXYF rectangleXYF=new RectangleXYF((float)this.m_ptZoomStart.X, (float)this.m_ptZoomStart.Y, (float)(this.m_ptZoomEnd.X - this.m_ptZoomStart.X), (float)(this.m_ptZoomEnd.Y - this.m_ptZoomStart.Y));
 				this.NormalizeZoomRectangle(ref rectangleXYF);
-				RD_DX::PointFloat topLeft=jjkrh.mttiy(rectangleXYF);
+				RD_DX::PointFloat topLeft=jjkrh.LTC(rectangleXYF);
 				RD_DX::PointFloat bottomRight=jjkrh.mttja(rectangleXYF);
 				float left=topLeft.X;
 				float right=bottomRight.X;
@@ -1855,7 +1855,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					return true;
 				}
 				bool rightToLeft=this.m_ptZoomStart.X > this.m_ptZoomEnd.X;
-				ZoomPanOptionsRound zoomPanOptions=this.muehv();
+				ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
 				// A right-to-left drag that does not zoom into the rectangle is drawn as a frame
 				// with a diagonal cross, using the zoom-out line style. Any other drag is drawn as
 				// a plain rectangle using the zoom line style.
@@ -1864,8 +1864,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					RD_DX::PointFloat[] crossPoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(left, bottom) };
 					RD_DX::PointFloat[] framePoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(left, bottom), new RD_DX::PointFloat(left, top) };
 					this.FreeZoomDrawData();
-					this.mtxmn=this.mtqcj.m_rd.mudwd(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.mtsnw.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
-					this.mtxmm=this.mtqcj.m_rd.mudwd(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.mtsnw.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
+					this.mtxmn=this.m_chart.m_rd.MakeLineDrawData(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
+					this.mtxmm=this.m_chart.m_rd.MakeLineDrawData(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
 					this.mtxmk=RD_DX::RectangleRD.Empty;
 					this.mtxml=new RD_DX::RectangleRD(framePoints[0].X, System.Math.Min(crossPoints[0].Y, crossPoints[1].Y), crossPoints[1].X - crossPoints[0].X, System.Math.Abs(crossPoints[1].Y - crossPoints[0].Y));
 				}
@@ -1874,9 +1874,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					global::ElvaRo.RenderingEngine.DrawData.Dispose(this.mtxmm);
 					this.mtxmk=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
 					this.mtxml=RD_DX::RectangleRD.Empty;
-					this.mtxmm=this.mtqcj.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.mtsnw.mtssf(), zoomPanOptions.m_zoomRectLine.mtwja);
+					this.mtxmm=this.m_chart.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.mtssf(), zoomPanOptions.m_zoomRectLine.mtwja);
 				}
-				((IChartNodeInt)this.mtqcj).angla(this, this, 0u, "");
+				((IChartNodeInt)this.m_chart).ChildPropertyChanged(this, this, 0u, "");
 				return true;
 			}
 			// The pan starts only after the cursor has moved at least the pan threshold on either
@@ -1885,10 +1885,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			if (this.mtxmr==View2D.ngahh.mtxmx)
 			{
 				RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)x, (float)y) - this.mtyiy;
-				if (this.m_bPanning || System.Math.Abs(pointFloat.X) >= this.muehv().m_iMousePanThreshold || System.Math.Abs(pointFloat.Y) >= this.muehv().m_iMousePanThreshold)
+				if (this.m_bPanning || System.Math.Abs(pointFloat.X) >= this.GetZoomPanOptions().m_iMousePanThreshold || System.Math.Abs(pointFloat.Y) >= this.GetZoomPanOptions().m_iMousePanThreshold)
 				{
 					this.m_bPanning=true;
-					this.SetZoomCenter(this.CoordToZoomCenter(this.mtyiz + pointFloat), true);
+					this.SetZoomCenter(this.CoordToZoomCenter(this.m_PanStartZP + pointFloat), true);
 					this.HandleViewChanged();
 					return true;
 				}
@@ -1926,9 +1926,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			this.m_legendBox=value;
 			if (this.m_legendBox!=null)
 			{
-				this.m_legendBox.anglb(this);
+				this.m_legendBox.SetSubNodeOwners(this);
 			}
-			this.muehf();
+			this.FreeAllLegendBoxIconData();
 		}
 
 		/// <summary>
@@ -1987,7 +1987,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		private void NormalizeZoomRectangle(ref RectangleXYF rect)
 		{
 			this.FixAspectRatio(ref rect, false);
-			if (!this.muehv().m_bRectangleZoomAboutOrigin)
+			if (!this.GetZoomPanOptions().m_bRectangleZoomAboutOrigin)
 			{
 				if (rect.Width < 0)
 				{
@@ -2077,7 +2077,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		internal virtual bool muehp(RD_DX::PointFloat point, ref RD_DX::PointFloat nearestPoint)
 		{
 			RD_DX::PointFloat pointFloat;
-			List<RoundItemBase> roundItemBases=this.mueht();
+			List<RoundItemBase> roundItemBases=this.GetAllSeries();
 			RD_DX::PointFloat bestPoint=new RD_DX::PointFloat(float.NaN, float.NaN);
 			double distance=double.NaN;
 			double bestDistance=double.NaN;
@@ -2128,17 +2128,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			else if (!outerOnly && innerCircle)
 			{
-				outerRadius=(axis as AxisPolar).mucyh * (axis as AxisPolar).InnerCircleRadiusPercentage / 200d;
+				outerRadius=(axis as AxisPolar).m_dGridDiameterMax * (axis as AxisPolar).InnerCircleRadiusPercentage / 200d;
 				innerRadius=outerRadius;
 			}
 			else
 			{
 				outerRadius=this.mtyiv / 2;
-				innerRadius=(innerCircle ? this.mtyiv / 2 - (axis as AxisPolar).mucyh * (axis as AxisPolar).InnerCircleRadiusPercentage / 200d : outerRadius);
+				innerRadius=(innerCircle ? this.mtyiv / 2 - (axis as AxisPolar).m_dGridDiameterMax * (axis as AxisPolar).InnerCircleRadiusPercentage / 200d : outerRadius);
 			}
 			// The angle range 0 to 2π makes a full circle. When the inner and outer radii are
 			// equal, the shape is a filled disc rather than a ring.
-			this.mtqcj.m_rd.mudxx(this.m_ptCenter, 0, 6.283185307179586, 0, 0, outerRadius, RD_DX::ColorRD.White, RD_DX::ColorRD.White, innerRadius, ref pointFloatArray, ref rectangleRD, ref mask);
+			this.m_chart.m_rd.mudxx(this.m_ptCenter, 0, 6.283185307179586, 0, 0, outerRadius, RD_DX::ColorRD.White, RD_DX::ColorRD.White, innerRadius, ref pointFloatArray, ref rectangleRD, ref mask);
 			this.m_contentMask=mask;
 			this.m_bContentMaskDirty=false;
 			return this.m_contentMask;
@@ -2150,24 +2150,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		internal RD_DX::RectangleRD mtyjz()
 		{
-			if (this.mtqcj==null || this.mtqcj.m_rd==null)
+			if (this.m_chart==null || this.m_chart.m_rd==null)
 			{
 				return RD_DX::RectangleRD.Empty;
 			}
-			ElvaRo.RenderingEngine.IRenderingEngine renderingEngine = this.mtqcj.m_rd;
+			ElvaRo.RenderingEngine.IRenderingEngine renderingEngine = this.m_chart.m_rd;
 			RD_DX::RectangleRD previousClip = renderingEngine.GetClipRect();
-			RD_DX::RectangleRD rectangleRD = this.mtxnc;
+			RD_DX::RectangleRD rectangleRD = this.m_rectfMarginArea;
 			renderingEngine.SetClipRect(rectangleRD);
 			return previousClip;
 		}
 
 		internal void mtyjz(RD_DX::RectangleRD clip)
 		{
-			if (this.mtqcj==null || this.mtqcj.m_rd==null)
+			if (this.m_chart==null || this.m_chart.m_rd==null)
 			{
 				return;
 			}
-			this.mtqcj.m_rd.mttdv(clip);
+			this.m_chart.m_rd.mttdv(clip);
 		}
 
 		public override string ToString()
@@ -2184,7 +2184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			diameter=0;
 			centerX=0;
 			centerY=0;
-			if (this.mtqcj==null)
+			if (this.m_chart==null)
 			{
 				return false;
 			}
@@ -2218,8 +2218,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				return;
 			}
-			ZoomPanOptionsRound zoomPanOptions=this.muehv();
-			if (this.mtqcj==null || zoomPanOptions==null || zoomPanOptions.m_rectangleZoomingThreshold==null)
+			ZoomPanOptionsRound zoomPanOptions=this.GetZoomPanOptions();
+			if (this.m_chart==null || zoomPanOptions==null || zoomPanOptions.m_rectangleZoomingThreshold==null)
 			{
 				return;
 			}
@@ -2257,17 +2257,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						}
 						if (restore)
 						{
-							lock (this.mtqcj.mtutv)
+							lock (this.m_chart.mtutv)
 							{
-								this.mtqcj.mtuvg++;
+								this.m_chart.m_iBeginEndUpdateCount++;
 							}
 							if (this.SetZoomCenter(state.Center, false) | this.SetZoomScale((double)state.Scale, true))
 							{
 								this.HandleViewChanged();
 							}
-							lock (this.mtqcj.mtutv)
+							lock (this.m_chart.mtutv)
 							{
-								this.mtqcj.mtuvg--;
+								this.m_chart.m_iBeginEndUpdateCount--;
 							}
 						}
 					}
@@ -2382,9 +2382,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		public void ZoomToLabelsArea()
 		{
 			RD_DX::PointFloat padding=jjkrh.mttlg(this.GetZoomPadding());
-			double zoomScale=(double)System.Math.Min(this.mtxnc.Size.Width - padding.X, this.mtxnc.Size.Height - padding.Y) / (double)this.m_fDiameterNaturalPx;
+			double zoomScale=(double)System.Math.Min(this.m_rectfMarginArea.Size.Width - padding.X, this.m_rectfMarginArea.Size.Height - padding.Y) / (double)this.m_fDiameterNaturalPx;
 			double radius=this.CalcRadius(zoomScale);
-			RD_DX::PointFloat offset=jjkrh.mttjn(this.mtxnc) - jjkrh.mttjn(this.mtxnd);
+			RD_DX::PointFloat offset=jjkrh.mttjn(this.m_rectfMarginArea) - jjkrh.mttjn(this.mtxnd);
 			offset.Y = offset.Y * -1;
 			RD_DX::PointFloat center=offset / (float)radius;
 			this.SetZoomScale((double)((float)zoomScale), true);
@@ -2425,7 +2425,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			BeforePanningEventHandler handler=this.BeforePanning;
 			if (handler!=null)
 			{
-				BeforePanningRoundEventArgs args = new BeforePanningRoundEventArgs(){Cancel = false,NewValue = NewCenter,OldValue = this.CoordsToUCValue(jjkrh.mttjf(this.mtykg), false)};
+				BeforePanningRoundEventArgs args = new BeforePanningRoundEventArgs(){Cancel = false,NewValue = NewCenter,OldValue = this.CoordsToUCValue(jjkrh.mttjf(this.DrawingCenter), false)};
 				handler(this, args);
 				return args.Cancel;
 			}
@@ -2437,7 +2437,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			PannedEventHandler handler=this.Panned;
 			if (handler!=null)
 			{
-				PannedRoundEventArgs args = new PannedRoundEventArgs(){CancelRendering = false,NewValue = this.CoordsToUCValue(jjkrh.mttjf(this.mtykg), false),OldValue = OldCenter};
+				PannedRoundEventArgs args = new PannedRoundEventArgs(){CancelRendering = false,NewValue = this.CoordsToUCValue(jjkrh.mttjf(this.DrawingCenter), false),OldValue = OldCenter};
 				handler(this, args);
 				return args.CancelRendering;
 			}
@@ -2473,7 +2473,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		internal void mtykb(float deltaX, float deltaY)
 		{
-			this.mtyiz=this.m_ptCenter;
+			this.m_PanStartZP=this.m_ptCenter;
 			this.m_bPanning=false;
 			this.mtxmr=View2D.ngahh.mtxmx;
 		}
@@ -2484,11 +2484,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		internal void mtykc(float deltaX, float deltaY)
 		{
-			if (this.m_bPanning || System.Math.Abs(deltaX) >= this.muehv().m_iMousePanThreshold || System.Math.Abs(deltaY) >= this.muehv().m_iMousePanThreshold)
+			if (this.m_bPanning || System.Math.Abs(deltaX) >= this.GetZoomPanOptions().m_iMousePanThreshold || System.Math.Abs(deltaY) >= this.GetZoomPanOptions().m_iMousePanThreshold)
 			{
 				this.m_bPanning=true;
 				RD_DX::PointFloat pointFloat=new RD_DX::PointFloat(deltaX, deltaY);
-				this.SetZoomCenter(this.CoordToZoomCenter(this.mtyiz + pointFloat), true);
+				this.SetZoomCenter(this.CoordToZoomCenter(this.m_PanStartZP + pointFloat), true);
 				this.HandleViewChanged();
 			}
 		}
@@ -2502,7 +2502,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			if (viewRoundBase.m_legendBox!=mNewValue || mNewValue==null)
 			{
 				viewRoundBase.SetLegendBox(mNewValue);
-				viewRoundBase.mtvhe((uint)0, null);
+				viewRoundBase.InvalidateChart((uint)0, null);
 			}
 		}
 
@@ -2533,7 +2533,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				}
 				if (viewRoundBase.m_bViewDirty)
 				{
-					viewRoundBase.mtvhe((uint)0, null);
+					viewRoundBase.InvalidateChart((uint)0, null);
 				}
 			}
 		}
@@ -2551,7 +2551,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				viewRoundBase.HandleMarginsChanged();
 				changeFlags=(uint)1024;
 			}
-			viewRoundBase.mtvhe(changeFlags, null);
+			viewRoundBase.InvalidateChart(changeFlags, null);
 		}
 
 		/// <summary>
@@ -2568,7 +2568,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			if (viewRoundBase.m_bViewDirty)
 			{
-				viewRoundBase.mtvhe((uint)0, null);
+				viewRoundBase.InvalidateChart((uint)0, null);
 			}
 		}
 

@@ -75,10 +75,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// Set sub node owners.
 		/// </summary>
 		[Description("Set subnode owners.")]
-		internal override bool anglb(IChartNodeInt element)
+		internal override bool SetSubNodeOwners(IChartNodeInt element)
 		{
 			// Only the base owner propagation applies; this class has no child nodes of its own.
-			return base.anglb(element);
+			return base.SetSubNodeOwners(element);
 		}
 
 		#endregion

@@ -276,8 +276,8 @@ internal class axis_smith_grid
         this.OppositePoint = (this.LineType == axis_smith_grid_line.mtyla) ? new PointFloat(-2f * (float)this.Geometry.mtylg + 1f, 0) : this.EdgePoint;
         if (area.Width > 0 && area.Height > 0)
         {
-            PointFloat _tfrom = this.Owner.Axis.m_View.mtyjs(this.Geometry.mtsix, false);
-            PointFloat _t = this.Owner.Axis.m_View.mtyjs(this.OppositePoint, false);
+            PointFloat _tfrom = this.Owner.Axis.m_View.UCValueToCoord(this.Geometry.mtsix, false);
+            PointFloat _t = this.Owner.Axis.m_View.UCValueToCoord(this.OppositePoint, false);
 
             double radius = Math.Abs(this.Owner.Radius * this.Geometry.mtylg);
 
@@ -289,14 +289,14 @@ internal class axis_smith_grid
             this.StartPoint = this.BaseStartPoint;
             this.EndPoint = this.BaseEndPoint;
 
-            PointFloat startScreen = this.Owner.Axis.m_View.mtyjs(this.StartPoint, false);
-            PointFloat stopScreen = this.Owner.Axis.m_View.mtyjs(this.EndPoint, false);
+            PointFloat startScreen = this.Owner.Axis.m_View.UCValueToCoord(this.StartPoint, false);
+            PointFloat stopScreen = this.Owner.Axis.m_View.UCValueToCoord(this.EndPoint, false);
 
             if (this.Owner.ClipToArea == false)
             {
                 if (this.LineType == axis_smith_grid_line.mtylb)
                 {
-                    PointFloat originScreen = this.Owner.Axis.m_View.mtyjs(new PointFloat(1, 0), false);
+                    PointFloat originScreen = this.Owner.Axis.m_View.UCValueToCoord(new PointFloat(1, 0), false);
 
                     if (this.Geometry.mtsix.Y > 0)
                     {
@@ -318,15 +318,15 @@ internal class axis_smith_grid
                     }
                 }
 
-                this.Owner.Axis.m_View.mtyjr(ref startScreen, false);
-                this.Owner.Axis.m_View.mtyjr(ref stopScreen, false);
+                this.Owner.Axis.m_View.CoordsToUCValue(ref startScreen, false);
+                this.Owner.Axis.m_View.CoordsToUCValue(ref stopScreen, false);
                 this.StartPoint = startScreen;
                 this.EndPoint = stopScreen;
             }
 
-            bool isstartinside = area.mtsnh(startScreen.X, startScreen.Y);
-            bool isstopinside = area.mtsnh(stopScreen.X, stopScreen.Y);
-            bool iscenterinside = area.mtsnh(_t.X, _t.Y);
+            bool isstartinside = area.Contains(startScreen.X, startScreen.Y);
+            bool isstopinside = area.Contains(stopScreen.X, stopScreen.Y);
+            bool iscenterinside = area.Contains(_t.X, _t.Y);
 
             this.IsVisible = true;
 
@@ -381,8 +381,8 @@ internal class axis_smith_grid
                             }
                         }
 
-                        this.Owner.Axis.m_View.mtyjr(ref startScreen, false);
-                        this.Owner.Axis.m_View.mtyjr(ref stopScreen, false);
+                        this.Owner.Axis.m_View.CoordsToUCValue(ref startScreen, false);
+                        this.Owner.Axis.m_View.CoordsToUCValue(ref stopScreen, false);
                         this.StartPoint = startScreen;
                         this.EndPoint = stopScreen;
                     }
@@ -869,7 +869,7 @@ internal class axis_smith_grid_system
         // in chart coordinates.
         direction.Y *= -1;
 
-        PointFloat offsetPosition = this.Axis.m_View.mtyjs(lastResistance.EdgePoint, false) + direction;
+        PointFloat offsetPosition = this.Axis.m_View.UCValueToCoord(lastResistance.EdgePoint, false) + direction;
 
         double offsetValue = this.Axis.NormImg(this.Axis.CoordToValue(jjkrh.mttjf(offsetPosition), false).ImgValue);
         next = Math.Max(next, offsetValue);

@@ -119,12 +119,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		/// Set sub node owners.
 		/// </summary>
 		[Description("Set subnode owners.")]
-		internal override bool anglb(IChartNodeInt element)
+		internal override bool SetSubNodeOwners(IChartNodeInt element)
 		{
-			bool assigned = base.anglb(element);
+			bool assigned = base.SetSubNodeOwners(element);
 			// The options get this view as their owner, and any assignment from them is merged
 			// into the result.
-			if (m_zoomPanOptions != null) assigned |= m_zoomPanOptions.anglb(this);
+			if (m_zoomPanOptions != null) assigned |= m_zoomPanOptions.SetSubNodeOwners(this);
 			return assigned;
 		}
 
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 		#region Item collection Update go here
 		//Series 
-		internal override List<RoundItemBase> mueht()
+		internal override List<RoundItemBase> GetAllSeries()
 		{
 			// Returns a new list each time, so callers can change it without affecting the series
 			// collection. With no series collection the list is empty.
@@ -475,14 +475,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		}
 
 		#region GetSeriesEnum
-		internal override System.Collections.IEnumerator muehr()
+		internal override System.Collections.IEnumerator GetLegedBoxObjectContainersIterator()
 		{
 			// Only the line series are listed. Markers and annotations are enumerated separately.
 			return new CombinedListEnumerator(new System.Collections.IList[] { m_listSmithLineSeries }, false);
 		}
 		#endregion
 		#region GetZoomPanOptions
-		internal override ZoomPanOptionsRound muehv()
+		internal override ZoomPanOptionsRound GetZoomPanOptions()
 		{
 			return m_zoomPanOptions;
 		}
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				{
 					// Each series takes this view as its owner so that it can report changes to
 					// it.
-					item.anglb(_this);
+					item.SetSubNodeOwners(_this);
 				}
 			}
 			else
@@ -602,7 +602,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			if (_this.m_listEventMarkers != null)
 				foreach (SmithEventMarker item in _this.m_listEventMarkers)
 				{
-					item.anglb(_this);
+					item.SetSubNodeOwners(_this);
 				}
 			else
 				_this.m_listEventMarkers = new SmithEventMarkerCollection();
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			if (_this.m_listAnnotations != null)
 				foreach (AnnotationSmith item in _this.m_listAnnotations)
 				{
-					item.anglb(_this);
+					item.SetSubNodeOwners(_this);
 				}
 			else
 				_this.m_listAnnotations = new AnnotationSmithCollection();

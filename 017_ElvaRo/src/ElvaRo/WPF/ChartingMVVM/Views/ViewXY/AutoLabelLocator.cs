@@ -145,11 +145,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Creates the collections if they are still missing when owners are assigned.
         /// </summary>
         [Description( "Set subnode owners." )]
-        internal override bool anglb( IChartNodeInt owner )
+        internal override bool SetSubNodeOwners( IChartNodeInt owner )
         {
             bool bResult;
 
-            bResult = base.anglb( owner );
+            bResult = base.SetSubNodeOwners( owner );
 
             if( m_listItems == null )
             {
