@@ -586,7 +586,7 @@ internal class LegendBoxXYLayout
 		if (m_lastHeight != height || m_lastWidth != width)
 		{
 			// User-placed boxes keep their last pixel position across a chart resize.
-			if (legendBox.nvjfy)
+			if (legendBox.m_bDraggedByUser)
 			{
 				x = legendBox.nvjia;
 				y = legendBox.nvjhz;
@@ -622,14 +622,14 @@ internal class LegendBoxXYLayout
 			m_lastHeight = height;
 			m_lastWidth = width;
 		}
-		else if (legendBox.nvjfy)
+		else if (legendBox.m_bDraggedByUser)
 		{
 			if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 			{
 				// While dragging, the position is the drag origin plus the pointer offset.
 				// Relative fractions against the plot extent and the edge flags are stored so the
 				// box can be anchored after later resizes.
-				PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.natkd, legendBox.natkc + legendBox.natke);
+				PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.m_iMouseMoveOffsetFromDownX, legendBox.natkc + legendBox.m_iMouseMoveOffsetFromDownY);
 				legendBox.nvjfq = (float)legendBox.nvjhs.X / (float)(m_chartWidth - m_view.m_iMarginRight);
 				legendBox.nvjfu = (float)legendBox.nvjhs.Y / (float)(m_chartHeight - m_view.m_iMarginBottom);
 				legendBox.nvjfr = (legendBox.nvjhs.X <= m_view.m_iMarginLeft);
@@ -698,7 +698,7 @@ internal class LegendBoxXYLayout
 		axisX.ctlmm(x, out valueX, false);
 		double valueY;
 		axisY.umqdy(y, out valueY);
-		legendBox.nvjfx = new PointDouble2D(valueX, valueY);
+		legendBox.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
 		legendBox.m_renderingVariables.m_iPosY = x;
 		legendBox.m_renderingVariables.ixmue = y;
 		legendBox.m_renderingVariables.ixmuh = margin;
@@ -2355,7 +2355,7 @@ internal class LegendBoxXYLayout
 		// call. The stored size is then updated.
 		if (chart.oapco != chart.Height || chart.oapcn != chart.Width)
 		{
-			if (legendBox.nvjfy)
+			if (legendBox.m_bDraggedByUser)
 			{
 				x = legendBox.nvjia;
 				y = legendBox.nvjhz;
@@ -2378,11 +2378,11 @@ internal class LegendBoxXYLayout
 			chart.oapco = chart.Height;
 			chart.oapcn = chart.Width;
 		}
-		else if (legendBox.nvjfy)
+		else if (legendBox.m_bDraggedByUser)
 		{
 			if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 			{
-				PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.natkd, legendBox.natkc + legendBox.natke);
+				PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.m_iMouseMoveOffsetFromDownX, legendBox.natkc + legendBox.m_iMouseMoveOffsetFromDownY);
 				if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 				{
 					chart.lmtcq++;

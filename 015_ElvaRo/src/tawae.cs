@@ -3801,18 +3801,18 @@ internal class tawae : IDisposable
         }
         for (int i = first; i <= last; i++)
         {
-            RectangleRD clipRect = seriesInfo.rbgyl[i];
+            RectangleRD clipRect = seriesInfo.ClipRects[i];
             // The order matters. Setting the clip rectangle replaces the whole clip, so whichever
             // clip is applied last decides what is left.
             if (clipBeforeExclusion)
             {
                 rbhmv(clipRect);
             }
-            if (seriesInfo.rbgym != null && seriesInfo.rbgym[i] != null)
+            if (seriesInfo.ClipAreas != null && seriesInfo.ClipAreas[i] != null)
             {
-                rbhmh(seriesInfo.rbgyr);
-                rbhmg(seriesInfo.rbgyq as tawab);
-                rbhmj(seriesInfo.rbgym[i] as tawab);
+                rbhmh(seriesInfo.StencilClearColor);
+                rbhmg(seriesInfo.Fill as tawab);
+                rbhmj(seriesInfo.ClipAreas[i] as tawab);
                 rbhmi();
             }
             if (!clipBeforeExclusion)
@@ -3998,7 +3998,7 @@ internal class tawae : IDisposable
                 {
                     ElvaRo.WPF.Charting.PointFloat[] samples = new ElvaRo.WPF.Charting.PointFloat[seriesInfo.rbgyb[series]];
                     int sampleIndex = 0;
-                    int block = seriesInfo.rbgyf[series];
+                    int block = seriesInfo.VbSpace[series];
                     int blockCapacity = sampleBlocks[series].GetLength(0);
                     int blockCount = tawcb.rbiir(block, seriesInfo.rbgyh[series], blockCapacity);
                     double firstSampleTimeStamp = rbemg.m_viewXY.m_listSampleDataBlockSeries[series].m_dFirstSampleTimeStamp;
@@ -4041,7 +4041,7 @@ internal class tawae : IDisposable
                 {
                     ElvaRo.WPF.Charting.PointDouble2D[] seriesPoints = new ElvaRo.WPF.Charting.PointDouble2D[seriesInfo.rbgyb[series]];
                     int pointIndex = 0;
-                    int block = seriesInfo.rbgyf[series];
+                    int block = seriesInfo.VbSpace[series];
                     int blockCapacity = pointBlocks[series].GetLength(0);
                     int blockCount = tawcb.rbiir(block, seriesInfo.rbgyh[series], blockCapacity);
                     for (int n = 0; n < blockCount; n++)
@@ -4095,7 +4095,7 @@ internal class tawae : IDisposable
         }
         linePrimitive.rbhks(screenPoints);
         linePrimitive.rbhkl = new Pen(System.Drawing.Color.FromArgb(seriesInfo.Color[seriesIndex].Color),
-            (float)seriesInfo.rbejy[seriesIndex]);
+            (float)seriesInfo.LineWidth[seriesIndex]);
         linePrimitive.rbhkl.LineJoin = LineJoin.Round;
         container.rbhlg[seriesIndex] = linePrimitive;
     }
@@ -4124,7 +4124,7 @@ internal class tawae : IDisposable
         }
         linePrimitive.rbhks(screenPoints);
         linePrimitive.rbhkl = new Pen(System.Drawing.Color.FromArgb(seriesInfo.Color[seriesIndex].Color),
-            (float)seriesInfo.rbejy[seriesIndex]);
+            (float)seriesInfo.LineWidth[seriesIndex]);
         linePrimitive.rbhkl.LineJoin = LineJoin.Round;
         container.rbhlg[seriesIndex] = linePrimitive;
     }

@@ -457,11 +457,11 @@ internal class taweo
         int boxWidth;
         // A drag switches the box to Manual position, so later layout passes stop snapping it back
         // to its docked spot.
-        if (legendBoxXY.rbkpi == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
+        if (legendBoxXY.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
         {
             legendBoxXY.SetPositionValue(ElvaRo.WPF.Charting.LegendBoxPosition.Manual);
         }
-        else if (legendBoxXY.m_bAllowMouseResize && legendBoxXY.rbkpi == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Resize && legendBoxXY.m_bAutoSize)
+        else if (legendBoxXY.m_bAllowMouseResize && legendBoxXY.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Resize && legendBoxXY.m_bAutoSize)
         {
             legendBoxXY.m_bAutoSize = false;
             legendBoxXY.rbljt();
@@ -661,7 +661,7 @@ internal class taweo
         }
         else if (legendBoxXY.rbkqd)
         {
-            if (legendBoxXY.rbkpi == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
+            if (legendBoxXY.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
             {
                 ElvaRo.WPF.Charting.PointInt dragPosition = new ElvaRo.WPF.Charting.PointInt(legendBoxXY.rbkpp + legendBoxXY.rbkpr, legendBoxXY.rbkpq + legendBoxXY.rbkps);
                 // The drop point is stored as a fraction of the plot's right and bottom edges.
@@ -2282,11 +2282,11 @@ internal class taweo
     /// </summary>
     internal static void rblmb(ElvaRo.WPF.Charting.LightningChart chart, ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, int columnCount, int columnWidth, int rowCount, int rowHeight, out int x, out int y, out int width, out int height, int padding)
     {
-        if (legendBox.rbkpi == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
+        if (legendBox.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
         {
             legendBox.SetPositionValue(ElvaRo.WPF.Charting.LegendBoxPosition.Manual);
         }
-        else if (legendBox.m_bAllowMouseResize && legendBox.rbkpi == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
+        else if (legendBox.m_bAllowMouseResize && legendBox.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
         {
             legendBox.m_bAutoSize = false;
             legendBox.rbljt();
@@ -2405,10 +2405,10 @@ internal class taweo
         }
         else if (legendBox.rbkqd)
         {
-            if (legendBox.rbkpi == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
+            if (legendBox.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
             {
                 ElvaRo.WPF.Charting.PointInt dragPosition = new ElvaRo.WPF.Charting.PointInt(legendBox.rbkpp + legendBox.rbkpr, legendBox.rbkpq + legendBox.rbkps);
-                if (legendBox.rbkpi == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
+                if (legendBox.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
                 {
                     chart.rbixa++;
                 }

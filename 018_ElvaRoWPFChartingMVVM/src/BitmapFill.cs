@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// The UI colour is derived from the render colour, which starts as white, so both
 			// default to white.
-			m_imageTintColorUI = tasnc.amwjl(m_imageTintColor);
+			m_imageTintColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_imageTintColor);
 
 			// Pushing the field values into the properties makes the properties match the fields
 			// from the start.
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Ids below zero mean no resource exists, so nothing is freed.
 			if (0 <= m_iResourceId)
 			{
-				tasnc.DisposeTexture(m_chart, ref m_iResourceId);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_iResourceId);
 			}
 		} // FreeResources
 		#endregion
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// changes; the next render creates a new one.
 				if (0 <= m_iResourceId)
 				{
-					tasnc.DisposeTexture(m_chart, ref m_iResourceId);
+					ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_iResourceId);
 				}
 
 				m_image = value;
@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void OnImageTintColorChanged(Color value)
 		{
 			m_imageTintColorUI = value;
-			m_imageTintColor = tasnc.ToColorRD(m_imageTintColorUI);
+			m_imageTintColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_imageTintColorUI);
 		} // OnImageTintColorChanged
 
 		/// <summary>Called when image alpha property is changed.</summary>
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						// Alpha is part of the built resource, so a change forces it to be
 						// rebuilt; only the tint and the layout keep the resource.
-						tasnc.DisposeTexture(m_chart, ref m_iResourceId);
+						ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_iResourceId);
 					}
 				}
 			}

@@ -51,12 +51,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void SetColor1(Color color)
         {
             m_color1UI = color;
-            m_color1 = tasnc.ToColorRD(m_color1UI);
+            m_color1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_color1UI);
         }
         private void SetColor2(Color color)
         {
             m_color2UI = color;
-            m_color2 = tasnc.ToColorRD(m_color2UI);
+            m_color2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_color2UI);
         }
         /// <summary>
         /// Converts both UI colours, then pushes them into the dependency properties. The fields

@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             InitFont();
             // InitColor fills both m_colorUI and m_colorRD, so the two colour fields start out in
             // step.
-            InitColor(tasnc.amwjl(ColorRD.Black));
+            InitColor(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(ColorRD.Black));
 
             // -- need to set dependency prop's --
             // -- current values -- //
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_fontRef.Dispose();
 
             m_fontSource = DefaultFonts.Create(FontUsage.amywy);
-            m_fontRef = tasnc.ToPlatFont(m_fontSource, this);
+            m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontSource, this);
 
             // -- dependency prop. current value -- //
             SetCurrentValue(ContourLineLabels.FontProperty, m_fontRef);
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_fontRef.Dispose();
 
             m_fontRef = sfont_;
-            m_fontSource = tasnc.ToSharedFont(m_fontRef);
+            m_fontSource = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontRef);
 
             if (m_fontSource == null)
                 InitFont();
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void InitColor(Color color_)
         {
             m_colorUI = color_;
-            m_colorRD = tasnc.ToColorRD(m_colorUI);
+            m_colorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
         }
 
 
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 font.SetSubNodeOwners(cll);
 
             cll.m_fontRef = font;
-            cll.m_fontSource = tasnc.ToSharedFont(cll.m_fontRef);
+            cll.m_fontSource = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(cll.m_fontRef);
             cll.InvalidateChart(0u, null);
         }
 

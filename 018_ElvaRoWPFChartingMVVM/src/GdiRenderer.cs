@@ -658,7 +658,7 @@ internal class GdiRenderer : IDisposable
               {
                 if (perPointColors)
                 {
-                  pointBrush.Color = tasnc.amwjk(primitive.Colors[i]);
+                  pointBrush.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[i]);
                 }
 
                 float x = primitive.Points[i].X - primitive.ScaleX / 2f;
@@ -678,10 +678,10 @@ internal class GdiRenderer : IDisposable
 
           case RenderPrimitive.PrimitiveKind.amwaa:
             {
-              SolidBrush pointBrush = new SolidBrush(tasnc.amwjk(primitive.Colors[0]));
+              SolidBrush pointBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[0]));
               for (int i = 0; i < count; i++)
               {
-                pointBrush.Color = tasnc.amwjk(primitive.Colors[i]);
+                pointBrush.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[i]);
                 float x = primitive.Points[i].X - primitive.ScaleX / 2f;
                 float y = primitive.Points[i].Y - primitive.ScaleY / 2f;
                 if (useGraphics)
@@ -710,7 +710,7 @@ internal class GdiRenderer : IDisposable
               {
                 if (i < primitive.SecondaryColors.Count)
                 {
-                  primitive.StrokePen.Color = tasnc.amwjk(primitive.SecondaryColors[i * colorStep]);
+                  primitive.StrokePen.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.SecondaryColors[i * colorStep]);
                   PointF start = new PointF(points[i].X, points[i].Y);
                   PointF end = new PointF(points[i + 1].X, points[i + 1].Y);
                   if (useGraphics)
@@ -736,7 +736,7 @@ internal class GdiRenderer : IDisposable
               {
                 if (hasColors)
                 {
-                  primitive.StrokePen.Color = tasnc.amwjk(primitive.Colors[i]);
+                  primitive.StrokePen.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[i]);
                 }
 
                 PointF start = new PointF(primitive.Points[i].X, primitive.Points[i].Y);
@@ -825,7 +825,7 @@ internal class GdiRenderer : IDisposable
                 RectangleF rect = new RectangleF(primitive.Points[i].X, primitive.Points[i].Y, width, height);
                 if (0 < primitive.Colors.Count)
                 {
-                  Brush rectBrush = new SolidBrush(tasnc.amwjk(primitive.Colors[i]));
+                  Brush rectBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[i]));
                   if (useGraphics)
                   {
                     m_graphics.FillRectangle(rectBrush, rect);
@@ -864,7 +864,7 @@ internal class GdiRenderer : IDisposable
 
                 if (0 < primitive.Colors.Count)
                 {
-                  SolidBrush triangleBrush = new SolidBrush(tasnc.amwjk(primitive.Colors[index - 1]));
+                  SolidBrush triangleBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[index - 1]));
                   if (useGraphics)
                   {
                     m_graphics.FillPolygon(triangleBrush, triangle);
@@ -890,11 +890,11 @@ internal class GdiRenderer : IDisposable
           case RenderPrimitive.PrimitiveKind.amwac:
             if (useGraphics)
             {
-              m_graphics.FillPolygon(primitive.FillBrush, tasnc.amwid<PointF>(primitive.Points));
+              m_graphics.FillPolygon(primitive.FillBrush, ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<PointF>(primitive.Points));
             }
             else if (useWriter)
             {
-              m_vectorWriter.angjg(primitive.FillBrush, tasnc.amwid<PointF>(primitive.Points));
+              m_vectorWriter.angjg(primitive.FillBrush, ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<PointF>(primitive.Points));
             }
 
             break;
@@ -906,7 +906,7 @@ internal class GdiRenderer : IDisposable
               int polygonCount = primitive.Points.Count / primitive.Index;
               int start = 0;
               PointF[] polygon = new PointF[primitive.Index];
-              PointF[] allPoints = tasnc.amwid<PointF>(primitive.Points);
+              PointF[] allPoints = ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<PointF>(primitive.Points);
               SolidBrush polygonBrush = null;
               Color brushColor = Color.Black;
               for (int i = 0; i < polygonCount; i++)
@@ -916,9 +916,9 @@ internal class GdiRenderer : IDisposable
                 {
                   // A new brush is created only when the colour changes between consecutive
                   // polygons.
-                  if (polygonBrush == null || brushColor != tasnc.amwjk(primitive.Colors[start]))
+                  if (polygonBrush == null || brushColor != ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[start]))
                   {
-                    brushColor = tasnc.amwjk(primitive.Colors[start]);
+                    brushColor = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[start]);
                     polygonBrush = new SolidBrush(brushColor);
                   }
 
@@ -1065,7 +1065,7 @@ internal class GdiRenderer : IDisposable
     }
 
     RenderPrimitive line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.amvjk : RenderPrimitive.PrimitiveKind.amvjl);
-    line.StrokePen = new Pen(tasnc.amwjk(style.m_color));
+    line.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color));
     line.StrokePen.Width = (float)style.m_dWidth;
     line.StrokePen.DashStyle = DashStyle.Custom;
     ApplyCaps(line.StrokePen, roundCaps);
@@ -1146,7 +1146,7 @@ internal class GdiRenderer : IDisposable
     }
     else
     {
-      line.StrokePen = new Pen(tasnc.amwjk(style.m_color));
+      line.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color));
     }
 
     // Returns null when no colour array was supplied, even though a plain pen was created.
@@ -1201,19 +1201,19 @@ internal class GdiRenderer : IDisposable
       {
         // Gradient angles are negated because screen Y grows downward.
         LinearGradientBrush gradient = new LinearGradientBrush(
-          tasnc.amwjd(new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height)),
-          tasnc.amwjk(color1),
-          tasnc.amwjk(color2),
+          ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd(new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height)),
+          ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color1),
+          ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color2),
           -(float)gradientAngle);
         ColorBlend blend = new ColorBlend(2);
-        blend.Colors = new Color[] { tasnc.amwjk(color1), tasnc.amwjk(color2) };
+        blend.Colors = new Color[] { ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color2) };
         blend.Positions = new float[] { 0f, 1f };
         gradient.InterpolationColors = blend;
         fill.FillBrush = gradient;
       }
       else
       {
-        fill.FillBrush = new SolidBrush(tasnc.amwjk(color1));
+        fill.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color1));
       }
     }
     else
@@ -1249,16 +1249,16 @@ internal class GdiRenderer : IDisposable
         float boundsHeight = Math.Max(Math.Max(Math.Max(corners[0].Y, corners[1].Y), corners[2].Y), corners[3].Y) - minY;
         RectangleF bounds = new RectangleF(minX, minY, boundsWidth, boundsHeight);
         float brushAngle = (float)MathRoutines.RadiansAsDegrees(angle);
-        LinearGradientBrush gradient = new LinearGradientBrush(bounds, tasnc.amwjk(color1), tasnc.amwjk(color2), brushAngle);
+        LinearGradientBrush gradient = new LinearGradientBrush(bounds, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color2), brushAngle);
         ColorBlend blend = new ColorBlend(2);
-        blend.Colors = new Color[] { tasnc.amwjk(color1), tasnc.amwjk(color2) };
+        blend.Colors = new Color[] { ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color2) };
         blend.Positions = new float[] { 0f, 1f };
         gradient.InterpolationColors = blend;
         fill.FillBrush = gradient;
       }
       else
       {
-        fill.FillBrush = new SolidBrush(tasnc.amwjk(color1));
+        fill.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color1));
       }
     }
 
@@ -1287,8 +1287,8 @@ internal class GdiRenderer : IDisposable
 
     foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text in texts)
     {
-      Brush brush = new SolidBrush(tasnc.amwjk(text.m_color));
-      RectangleRD textBounds = MeasureText(text.amvlq, text.amuxw);
+      Brush brush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(text.m_color));
+      RectangleRD textBounds = MeasureText(text.amvlq, text.m_font);
       float width = textBounds.Width;
       float height = textBounds.Height;
       double angle = MathRoutines.DegreesAsRadians(text.amvlz);
@@ -1349,13 +1349,13 @@ internal class GdiRenderer : IDisposable
         shiftY = -minY;
       }
 
-      global::ElvaRo.RenderingDefinitions.SharedFont font = text.amuxw;
+      global::ElvaRo.RenderingDefinitions.SharedFont font = text.m_font;
       if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
       {
         Matrix saved = m_vectorWriter.amvsf;
         m_vectorWriter.angin();
         m_vectorWriter.angir((float)(-text.amvlz));
-        m_vectorWriter.angip(text.amvlv.X + shiftX, text.amvlv.Y + shiftY, MatrixOrder.Append);
+        m_vectorWriter.angip(text.m_pnLocation.X + shiftX, text.m_pnLocation.Y + shiftY, MatrixOrder.Append);
         global::ElvaRo.RenderingDefinitions.SharedFont scaledFont = font;
         // Vector output scales the font by the DPI factor and adds the ascent, because the vector
         // writer positions text at the baseline rather than the top of the cell.
@@ -1364,7 +1364,7 @@ internal class GdiRenderer : IDisposable
           scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.amswc * DpiHelper.amyxn.Y);
         }
 
-        Font gdiFont = tasnc.amwjn(scaledFont);
+        Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjn(scaledFont);
         // ascent = cell ascent × font height at the reference DPI ÷ line spacing ÷ DPI scale.
         float ascent = gdiFont.FontFamily.GetCellAscent(gdiFont.Style) * gdiFont.GetHeight(DpiHelper.amyxq.Y)
           / gdiFont.FontFamily.GetLineSpacing(gdiFont.Style) / DpiHelper.amyxn.Y;
@@ -1381,10 +1381,10 @@ internal class GdiRenderer : IDisposable
       {
         Matrix saved = m_graphics.Transform;
         m_graphics.RotateTransform((float)(-text.amvlz));
-        m_graphics.TranslateTransform(text.amvlv.X + shiftX, text.amvlv.Y + shiftY, MatrixOrder.Append);
+        m_graphics.TranslateTransform(text.m_pnLocation.X + shiftX, text.m_pnLocation.Y + shiftY, MatrixOrder.Append);
         StringFormat format = StringFormat.GenericTypographic;
         format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
-        m_graphics.DrawString(text.amvlq, tasnc.amwjn(font), brush, new PointF(-width / 2f, -height / 2f), format);
+        m_graphics.DrawString(text.amvlq, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjn(font), brush, new PointF(-width / 2f, -height / 2f), format);
         m_graphics.Transform = saved;
       }
     }
@@ -1587,7 +1587,7 @@ internal class GdiRenderer : IDisposable
   internal RenderPrimitive CreatePoints(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] pointColors = null)
   {
     RenderPrimitive shapes = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvji);
-    shapes.FillBrush = new SolidBrush(tasnc.amwjk(style.m_color1));
+    shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color1));
     tashn<ColorRD> fillColors = (tashn<ColorRD>)style.m_color1;
     tashn<ColorRD> borderColors = (tashn<ColorRD>)style.m_colorBorder;
     bool hollowShape = false;
@@ -1886,7 +1886,7 @@ internal class GdiRenderer : IDisposable
     {
       if (!fillColors.amuyw)
       {
-        shapes.FillBrush = new SolidBrush(tasnc.amwjk((ColorRD)fillColors));
+        shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk((ColorRD)fillColors));
       }
 
       tasjr[] vertices = null;
@@ -1982,7 +1982,7 @@ internal class GdiRenderer : IDisposable
         }
 
         shapes.Kind = RenderPrimitive.PrimitiveKind.amszr;
-        shapes.Picture = ChartTools.ConvertImageToFormat32bppArgb(tasnc.amwji(style.m_bitmapImage));
+        shapes.Picture = ChartTools.ConvertImageToFormat32bppArgb(ElvaRo.Common.InternalExtensions.InternalExtensions.amwji(style.m_bitmapImage));
         shapes.Thickness = (float)style.m_dAngle;
         shapes.ScaleX = (float)style.m_dWidth;
         shapes.ScaleY = (float)style.m_dHeight;
@@ -2050,7 +2050,7 @@ internal class GdiRenderer : IDisposable
   internal RenderPrimitive CreateRectangles(RectangleRD[] rects, ColorRD fillColor, ColorRD gradientColor, tasil gradient, float borderWidth, ColorRD borderColor)
   {
     RenderPrimitive result = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amwab);
-    result.FillBrush = new SolidBrush(tasnc.amwjk(fillColor));
+    result.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(fillColor));
     for (int i = 0; i < rects.Length; i++)
     {
       result.AddPoints(RectangleCorners(rects[i]));
@@ -2069,7 +2069,7 @@ internal class GdiRenderer : IDisposable
     PointF offset = new PointF(
       MathRoutines.RoundToInt(-origin.X * width),
       MathRoutines.RoundToInt(-origin.Y * height));
-    Brush brush = new SolidBrush(tasnc.amwjk(color));
+    Brush brush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color));
 
     if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
     {
@@ -2082,7 +2082,7 @@ internal class GdiRenderer : IDisposable
         scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.amswc * DpiHelper.amyxn.Y);
       }
 
-      Font gdiFont = tasnc.amwjn(scaledFont);
+      Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjn(scaledFont);
       float ascent = gdiFont.FontFamily.GetCellAscent(gdiFont.Style) * gdiFont.GetHeight(DpiHelper.amyxq.Y)
         / gdiFont.FontFamily.GetLineSpacing(gdiFont.Style) / DpiHelper.amyxn.Y;
       offset.Y += ascent;
@@ -2099,7 +2099,7 @@ internal class GdiRenderer : IDisposable
     m_graphics.TranslateTransform(x, y, MatrixOrder.Append);
     StringFormat stringFormat = StringFormat.GenericTypographic;
     stringFormat.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
-    m_graphics.DrawString(text, tasnc.amwjn(font), brush, offset, stringFormat);
+    m_graphics.DrawString(text, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjn(font), brush, offset, stringFormat);
     m_graphics.Transform = savedTransform;
   }
 
@@ -2354,7 +2354,7 @@ internal class GdiRenderer : IDisposable
   internal void CreateTriangles(ref global::ElvaRo.RenderingEngine.DrawData result, PointFloat[] points, ColorRD color, bool closed)
   {
     RenderPrimitive triangles = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvjl);
-    triangles.FillBrush = new SolidBrush(tasnc.amwjk(color));
+    triangles.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color));
     triangles.StrokePen = null;
     triangles.AddPoints(points);
     result = triangles;
@@ -2514,7 +2514,7 @@ internal class GdiRenderer : IDisposable
       return bounds;
     }
 
-    Font gdiFont = tasnc.amwjn(font);
+    Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjn(font);
     StringFormat format = StringFormat.GenericTypographic;
     format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
     if (m_graphics != null)
@@ -3078,7 +3078,7 @@ internal class GdiRenderer : IDisposable
     }
 
     RenderPrimitive line = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvjk);
-    line.StrokePen = new Pen(tasnc.amwjk(style.m_color));
+    line.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color));
     line.StrokePen.Width = 2f;
     line.StrokePen.DashStyle = DashStyle.Custom;
     line.StrokePen.EndCap = LineCap.Flat;
@@ -3508,8 +3508,8 @@ internal class GdiRenderer : IDisposable
 
   private static void PrepareHollowShape(global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, RenderPrimitive shapes)
   {
-    shapes.FillBrush = new SolidBrush(tasnc.amwjk(style.m_color1));
-    shapes.StrokePen = new Pen(tasnc.amwjk(style.m_color1));
+    shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color1));
+    shapes.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color1));
     shapes.Kind = RenderPrimitive.PrimitiveKind.amvjj;
   }
 

@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       }
 
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, global::tasic.amvfp);
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.amwih(ShadeMode.Gouraud));
 
       RectangleRD windowViewRD = RectangleRD.Empty;
       rd.SetClipRect(windowViewRD);
@@ -481,9 +481,9 @@ namespace ElvaRo.WPF.ChartingMVVM
       // depth whatever the camera distance.
       global::SharpDX.Vector3 farWorldFixed = nearWorld + farWorld * 100;
 
-      var listDynamic = amxrn(this.amwxz);
+      var listDynamic = amxrn(this.m_activeView3D);
 
-      rd.SetLighting(listDynamic, this.amwxz.m_camera.anbdn);
+      rd.SetLighting(listDynamic, this.m_activeView3D.m_camera.anbdn);
 
       this.amxtm(false);
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amuzz, true);
@@ -491,14 +491,14 @@ namespace ElvaRo.WPF.ChartingMVVM
       // Ten-unit segments along each axis are projected, and the longest on-screen one sets the
       // world-to-pixel scale.
       float toleranceStep = 10.0f;
-      global::SharpDX.Vector2 v0l = this.amwxz.anbtv(new Vector3(farWorldFixed.X - toleranceStep / 2, farWorldFixed.Y, farWorldFixed.Z), false);
-      global::SharpDX.Vector2 v0r = this.amwxz.anbtv(new Vector3(farWorldFixed.X + toleranceStep / 2, farWorldFixed.Y, farWorldFixed.Z), false);
+      global::SharpDX.Vector2 v0l = this.m_activeView3D.anbtv(new Vector3(farWorldFixed.X - toleranceStep / 2, farWorldFixed.Y, farWorldFixed.Z), false);
+      global::SharpDX.Vector2 v0r = this.m_activeView3D.anbtv(new Vector3(farWorldFixed.X + toleranceStep / 2, farWorldFixed.Y, farWorldFixed.Z), false);
 
-      global::SharpDX.Vector2 v1d = this.amwxz.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y - toleranceStep / 2, farWorldFixed.Z), false);
-      global::SharpDX.Vector2 v1u = this.amwxz.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y + toleranceStep / 2, farWorldFixed.Z), false);
+      global::SharpDX.Vector2 v1d = this.m_activeView3D.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y - toleranceStep / 2, farWorldFixed.Z), false);
+      global::SharpDX.Vector2 v1u = this.m_activeView3D.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y + toleranceStep / 2, farWorldFixed.Z), false);
 
-      global::SharpDX.Vector2 v2b = this.amwxz.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y, farWorldFixed.Z - toleranceStep / 2), false);
-      global::SharpDX.Vector2 v2u = this.amwxz.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y, farWorldFixed.Z + toleranceStep / 2), false);
+      global::SharpDX.Vector2 v2b = this.m_activeView3D.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y, farWorldFixed.Z - toleranceStep / 2), false);
+      global::SharpDX.Vector2 v2u = this.m_activeView3D.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y, farWorldFixed.Z + toleranceStep / 2), false);
 
       double distX = (v0r.X - v0l.X) * (v0r.X - v0l.X) + (v0r.Y - v0l.Y) * (v0r.Y - v0l.Y);
       double distY = (v1u.X - v1d.X) * (v1u.X - v1d.X) + (v1u.Y - v1d.Y) * (v1u.Y - v1d.Y);
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.ChartingMVVM
           }
           else if (rect.m_mouseHighlight == Highlight.Simple)
           {
-            color = global::tasnc.ToColorRD(DefaultColors.amysl);
+            color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
           }
 
           var hiData = new RenderingEngineBase.smchy();

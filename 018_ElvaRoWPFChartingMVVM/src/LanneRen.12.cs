@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							else if (p.m_mouseHighlight == Highlight.Simple)
 							{
-								eColor = tasnc.ToColorRD(DefaultColors.amysl);
+								eColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
 							}
 
 							// A separate material is built from the stored one, so the highlight
@@ -309,15 +309,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 		internal Vector3[] amxrt()
 		{
 			Vector3[] vOverAllBox = new Vector3[8];
-			vOverAllBox[0] = new Vector3((float)(-amwxz.m_dimensions.m_dWidth / 2.0f), (float)(amwxz.m_dimensions.m_dHeight / 2.0f), (float)(-amwxz.m_dimensions.m_dDepth / 2.0f));
-			vOverAllBox[1] = new Vector3((float)(amwxz.m_dimensions.m_dWidth / 2.0f), (float)(amwxz.m_dimensions.m_dHeight / 2.0f), (float)(-amwxz.m_dimensions.m_dDepth / 2.0f));
-			vOverAllBox[2] = new Vector3((float)(amwxz.m_dimensions.m_dWidth / 2.0f), (float)(-amwxz.m_dimensions.m_dHeight / 2.0f), (float)(-amwxz.m_dimensions.m_dDepth / 2.0f));
-			vOverAllBox[3] = new Vector3((float)(-amwxz.m_dimensions.m_dWidth / 2.0f), (float)(-amwxz.m_dimensions.m_dHeight / 2.0f), (float)(-amwxz.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[0] = new Vector3((float)(-m_activeView3D.m_dimensions.m_dWidth / 2.0f), (float)(m_activeView3D.m_dimensions.m_dHeight / 2.0f), (float)(-m_activeView3D.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[1] = new Vector3((float)(m_activeView3D.m_dimensions.m_dWidth / 2.0f), (float)(m_activeView3D.m_dimensions.m_dHeight / 2.0f), (float)(-m_activeView3D.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[2] = new Vector3((float)(m_activeView3D.m_dimensions.m_dWidth / 2.0f), (float)(-m_activeView3D.m_dimensions.m_dHeight / 2.0f), (float)(-m_activeView3D.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[3] = new Vector3((float)(-m_activeView3D.m_dimensions.m_dWidth / 2.0f), (float)(-m_activeView3D.m_dimensions.m_dHeight / 2.0f), (float)(-m_activeView3D.m_dimensions.m_dDepth / 2.0f));
 
-			vOverAllBox[4] = new Vector3((float)(-amwxz.m_dimensions.m_dWidth / 2.0f), (float)(amwxz.m_dimensions.m_dHeight / 2.0f), (float)(amwxz.m_dimensions.m_dDepth / 2.0f));
-			vOverAllBox[5] = new Vector3((float)(amwxz.m_dimensions.m_dWidth / 2.0f), (float)(amwxz.m_dimensions.m_dHeight / 2.0f), (float)(amwxz.m_dimensions.m_dDepth / 2.0f));
-			vOverAllBox[6] = new Vector3((float)(amwxz.m_dimensions.m_dWidth / 2.0f), (float)(-amwxz.m_dimensions.m_dHeight / 2.0f), (float)(amwxz.m_dimensions.m_dDepth / 2.0f));
-			vOverAllBox[7] = new Vector3((float)(-amwxz.m_dimensions.m_dWidth / 2.0f), (float)(-amwxz.m_dimensions.m_dHeight / 2.0f), (float)(amwxz.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[4] = new Vector3((float)(-m_activeView3D.m_dimensions.m_dWidth / 2.0f), (float)(m_activeView3D.m_dimensions.m_dHeight / 2.0f), (float)(m_activeView3D.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[5] = new Vector3((float)(m_activeView3D.m_dimensions.m_dWidth / 2.0f), (float)(m_activeView3D.m_dimensions.m_dHeight / 2.0f), (float)(m_activeView3D.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[6] = new Vector3((float)(m_activeView3D.m_dimensions.m_dWidth / 2.0f), (float)(-m_activeView3D.m_dimensions.m_dHeight / 2.0f), (float)(m_activeView3D.m_dimensions.m_dDepth / 2.0f));
+			vOverAllBox[7] = new Vector3((float)(-m_activeView3D.m_dimensions.m_dWidth / 2.0f), (float)(-m_activeView3D.m_dimensions.m_dHeight / 2.0f), (float)(m_activeView3D.m_dimensions.m_dDepth / 2.0f));
 
 			return vOverAllBox;
 		}
@@ -337,17 +337,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// The marker is created once at the camera target of that moment and reused
 			// afterwards, so later target changes do not move it.
-			if (amwxz.m_poly3DCamera == null)
-				amwxz.m_poly3DCamera = m_rd.MakeBoxDrawData3D(2.0f, 2.0f, 2.0f, new Vector3((float)amwxz.m_camera.m_target.m_dX, (float)amwxz.m_camera.m_target.m_dY, (float)amwxz.m_camera.m_target.m_dZ), ColorRD.Red);
+			if (m_activeView3D.m_poly3DCamera == null)
+				m_activeView3D.m_poly3DCamera = m_rd.MakeBoxDrawData3D(2.0f, 2.0f, 2.0f, new Vector3((float)m_activeView3D.m_camera.m_target.m_dX, (float)m_activeView3D.m_camera.m_target.m_dY, (float)m_activeView3D.m_camera.m_target.m_dZ), ColorRD.Red);
 
-			List<global::taskd> listPol = amxrn(amwxz);
-			m_rd.SetLighting(listPol, amwxz.m_camera.m_vecEye);
+			List<global::taskd> listPol = amxrn(m_activeView3D);
+			m_rd.SetLighting(listPol, m_activeView3D.m_camera.m_vecEye);
 
-			m_rd.SetTransform(tashx.m_mtxView, amwxz.m_camera.m_mtxView);
-			m_rd.SetTransform(tashx.m_mtxProjection, amwxz.m_camera.m_mtxProjection);
+			m_rd.SetTransform(tashx.m_mtxView, m_activeView3D.m_camera.m_mtxView);
+			m_rd.SetTransform(tashx.m_mtxProjection, m_activeView3D.m_camera.m_mtxProjection);
 
 
-			m_rd.DrawWith3DDrawData(amwxz.m_poly3DCamera);
+			m_rd.DrawWith3DDrawData(m_activeView3D.m_poly3DCamera);
 			m_rd.DisableLights();
 		}
 		#endregion //Draw Dorffle
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			List<Annotation3DBase> listAnnotations = new List<Annotation3DBase>();
 			// Only the two known views have annotations. Any other current view logs a warning and
 			// draws nothing.
-			if (amwxz == m_view3D)
+			if (m_activeView3D == m_view3D)
 			{
 				int iAnnoCount = m_view3D.m_listAnnotations != null ? m_view3D.m_listAnnotations.Count : 0;
 				for (int k = 0; k < iAnnoCount; k++)
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						listAnnotations.Add(m_view3D.m_listAnnotations[k]);
 				}
 			}
-			else if (amwxz == m_viewPie3D)
+			else if (m_activeView3D == m_viewPie3D)
 			{
 				int iAnnoCount = m_viewPie3D.m_listAnnotations != null ? m_viewPie3D.m_listAnnotations.Count : 0;
 				for (int k = 0; k < iAnnoCount; k++)
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			View3DBase v3d;
-			if (amwxz != m_viewPie3D)
+			if (m_activeView3D != m_viewPie3D)
 				v3d = m_view3D;
 			else
 				v3d = m_viewPie3D;
@@ -540,11 +540,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void amxrz(out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxes)
         {
             m_rd.DisableLights();
-            m_rd.SetTransform(tashx.m_mtxView, amwxz.m_camera.m_mtxView);
-            m_rd.SetTransform(tashx.m_mtxProjection, amwxz.m_camera.m_mtxProjection);
+            m_rd.SetTransform(tashx.m_mtxView, m_activeView3D.m_camera.m_mtxView);
+            m_rd.SetTransform(tashx.m_mtxProjection, m_activeView3D.m_camera.m_mtxProjection);
             // Depth is read-only while axis geometry is gathered and set back on at the end.
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bDepthWrite, eDepthBufferMode.DepthBufferReadOnly);
-            m_rd.SetMaterial(amwxz.m_materialBackgound);
+            m_rd.SetMaterial(m_activeView3D.m_materialBackgound);
 
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxesAdded = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 

@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // With no amwxz, nothing is rebuilt or drawn. The title and units texts cached on the
             // axis by the last build are returned, and labels stays null.
-            if (amwxz == null)
+            if (m_activeView3D == null)
             {
                 labels = null;
 
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (labelsChecker)
             {
                 // Generate new cells
-                taspv box = amwxz.anbtt();
+                taspv box = m_activeView3D.anbtt();
 
                 // The cached texts are cleared before rebuilding, because they are reassigned
                 // below only when the title or units is visible. A title that has been hidden
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Axes.AxisX3D xAxis = (Axes.AxisX3D)axis;
                     // totalsize is the extent along the axis: width for X, height for Y and depth
                     // for Z. anewg uses it to map a value to a position.
-                    totalsize = amwxz.m_dimensions.m_dWidth;
+                    totalsize = m_activeView3D.m_dimensions.m_dWidth;
 
                     switch (xAxis.m_location)
                     {
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else if (axis.m_dimension == AxisDimension3D.Y)
                 {
                     Axes.AxisY3D yAxis = (Axes.AxisY3D)axis;
-                    totalsize = amwxz.m_dimensions.m_dHeight;
+                    totalsize = m_activeView3D.m_dimensions.m_dHeight;
 
                     if (yAxis.m_location == AxisYLocation3D.FrontLeft)
                     {
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else if (axis.m_dimension == AxisDimension3D.Z)
                 {
                     Axes.AxisZ3D zAxis = (Axes.AxisZ3D)axis;
-                    totalsize = amwxz.m_dimensions.m_dDepth;
+                    totalsize = m_activeView3D.m_dimensions.m_dDepth;
 
                     if (zAxis.m_location == AxisZLocation3D.TopLeft)
                     {
@@ -885,8 +885,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The line endpoints are passed through amwrw with 0.25. Tick endpoints further
                 // down use 0.5.
-                activePoint = amwxz.amwrw(activePoint, 0.25f);
-                perpendicularPointAfter = amwxz.amwrw(perpendicularPointAfter, 0.25f);
+                activePoint = m_activeView3D.m_view(activePoint, 0.25f);
+                perpendicularPointAfter = m_activeView3D.m_view(perpendicularPointAfter, 0.25f);
 
                 Vector3 axisVertex1, axisVertex2, axisVertex3, axisVertex4;
                 Vector3 nibAVertex1, nibAVertex2, nibAVertex3, nibAVertex4;
@@ -905,7 +905,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The axis line quad is written into minorTickCell, which becomes anevc and is
                 // drawn on every call.
-                m_rd.Update3DAxisPosition(ref minorTickCell, ref noofVertices, ref axisVertex1, ref axisVertex2, ref axisVertex3, ref axisVertex4, ref amwxz.m_camera.anbdn, drawMinorTicks);
+                m_rd.Update3DAxisPosition(ref minorTickCell, ref noofVertices, ref axisVertex1, ref axisVertex2, ref axisVertex3, ref axisVertex4, ref m_activeView3D.m_camera.anbdn, drawMinorTicks);
 
                 // anbcx spans line vertices 1 and 4, and anevq spans the grid bounds that amxsa
                 // returned.
@@ -918,7 +918,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The vertex counter starts at 0 again for every cell that is filled.
                     noofVertices = 0;
-                    m_rd.Update3DAxisNibPosition(ref majorTickCell, ref noofVertices, ref nibAVertex1, ref nibAVertex2, ref nibAVertex3, ref nibAVertex4, ref amwxz.m_camera.anbdn, drawMinorTicks);
+                    m_rd.Update3DAxisNibPosition(ref majorTickCell, ref noofVertices, ref nibAVertex1, ref nibAVertex2, ref nibAVertex3, ref nibAVertex4, ref m_activeView3D.m_camera.anbdn, drawMinorTicks);
 
                     // With a reversed axis the nib bounds swap, so anevo spans nib B and anevp
                     // spans nib A.
@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         axis.anevp = new BoundingBox(nibBVertex1, nibBVertex3);
                     }
                     noofVertices = 0;
-                    m_rd.Update3DAxisNibPosition(ref gridMinorCell, ref noofVertices, ref nibBVertex1, ref nibBVertex2, ref nibBVertex3, ref nibBVertex4, ref amwxz.m_camera.anbdn, drawMinorTicks);
+                    m_rd.Update3DAxisNibPosition(ref gridMinorCell, ref noofVertices, ref nibBVertex1, ref nibBVertex2, ref nibBVertex3, ref nibBVertex4, ref m_activeView3D.m_camera.anbdn, drawMinorTicks);
                 }
 
                 // planePos holds -1, 0 or +1 per component, and multiplying by half the view size
@@ -1026,8 +1026,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 #region Position calculation
                 String format = tastd.anfys(45178);
                 String numberFormat = axis.m_strLabelsNumberFormat;
-                Vector2 start = amwxz.anbtu(axisVertex1, false);
-                Vector2 end = amwxz.anbtu(axisVertex2, false);
+                Vector2 start = m_activeView3D.anbtu(axisVertex1, false);
+                Vector2 end = m_activeView3D.anbtu(axisVertex2, false);
                 String timeFormat = axis.m_strLabelsTimeFormat;
                 bool isLogarithmic = axis.m_scaleType == ScaleType.Logarithmic;
 
@@ -1284,18 +1284,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // with the opposite sign.
                                     if (axis.m_dimension == AxisDimension3D.X)
                                     {
-                                        majorStart = amwxz.amwrw(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Z + offsetZ), 0.5f);
-                                        majorEnd = amwxz.amwrw(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                        majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Z + offsetZ), 0.5f);
+                                        majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                     }
                                     else if (axis.m_dimension == AxisDimension3D.Y)
                                     {
-                                        majorStart = amwxz.amwrw(new Vector3(majorTickEnd.X + offsetX + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                        majorEnd = amwxz.amwrw(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                        majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX + majorTickBelowLine - customTick.m_iLength, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                                        majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                     }
                                     else
                                     {
-                                        majorStart = amwxz.amwrw(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                        majorEnd = amwxz.amwrw(new Vector3(majorTickStart.X + offsetX - majorTickBelowLine + customTick.m_iLength, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                        majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                                        majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX - majorTickBelowLine + customTick.m_iLength, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                     }
                                     // v is passed by ref to angbj and then reused to index
                                     // customVertices. This keeps the two vertex stores written in
@@ -1315,25 +1315,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (axis.m_dimension == AxisDimension3D.X)
                                 {
-                                    majorStart = amwxz.amwrw(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                    majorEnd = amwxz.amwrw(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                    majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                                    majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                 }
                                 else if (axis.m_dimension == AxisDimension3D.Y)
                                 {
-                                    majorStart = amwxz.amwrw(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY,  majorTickEnd.Z + offsetZ), 0.5f);
-                                    majorEnd = amwxz.amwrw(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                    majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY,  majorTickEnd.Z + offsetZ), 0.5f);
+                                    majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                 }
                                 else
                                 {
-                                    majorStart = amwxz.amwrw(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                                    majorEnd = amwxz.amwrw(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                                    majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                                    majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
                                 }
                             }
                         }
                         else
                         {
-                            majorStart = amwxz.amwrw(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
-                            majorEnd = amwxz.amwrw(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
+                            majorStart = m_activeView3D.m_view(new Vector3(majorTickEnd.X + offsetX, majorTickEnd.Y + offsetY, majorTickEnd.Z + offsetZ), 0.5f);
+                            majorEnd = m_activeView3D.m_view(new Vector3(majorTickStart.X + offsetX, majorTickStart.Y + offsetY, majorTickStart.Z + offsetZ), 0.5f);
 
                             m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorStart, majorTickColor2);
                             m_rd.Update3DDrawDataPoint(ref axis.anevd, ref v, ref majorEnd, majorTickColor2);
@@ -1360,7 +1360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             PointFloat computedAlign =
-                                tasnc.amubp(amwxz.anbtu(majorStart, false));
+                                ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_activeView3D.anbtu(majorStart, false));
 
                             // The label is placed beyond the far end of the tick, but its
                             // alignment reference is the screen position of the opposite, near
@@ -1368,15 +1368,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (isLabelUp == true)
                             {
                                 labelPos = majorStart + renderDir;
-                                computedAlign = tasnc.amubp(amwxz.anbtu(majorEnd, false));
+                                computedAlign = ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_activeView3D.anbtu(majorEnd, false));
                             }
                             else
                             {
                                 labelPos = majorEnd + renderDir;
-                                computedAlign = tasnc.amubp(amwxz.anbtu(majorStart, false));
+                                computedAlign = ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_activeView3D.anbtu(majorStart, false));
                             }
 
-                            _screenPos = amwxz.anbtu(labelPos, false);
+                            _screenPos = m_activeView3D.anbtu(labelPos, false);
 
                             string text = axis.DoFormatLabelValue(val);
 
@@ -1423,7 +1423,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             customVertices, true, 1f,
                             tasiu.amtyv, global::ElvaRo.RenderingDefinitions.LinePattern.Solid,
                             1, global::ElvaRo.RenderingDefinitions.LineAntialias.amsyx, colors, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
-                        tasnc.NullSafeDispose(axis.anevd);
+                        ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(axis.anevd);
                         axis.anevd = cell;
                     }
                 }
@@ -1462,8 +1462,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (axis.m_dimension == AxisDimension3D.Z)
                                 offsetZ = screenX;
 
-                            majorStart = amwxz.amwrw(new Vector3(minorTickEnd.X + offsetX, minorTickEnd.Y + offsetY, minorTickEnd.Z + offsetZ), 0.5f);
-                            majorEnd = amwxz.amwrw(new Vector3(minorTickStart.X + offsetX, minorTickStart.Y + offsetY, minorTickStart.Z + offsetZ), 0.5f);
+                            majorStart = m_activeView3D.m_view(new Vector3(minorTickEnd.X + offsetX, minorTickEnd.Y + offsetY, minorTickEnd.Z + offsetZ), 0.5f);
+                            majorEnd = m_activeView3D.m_view(new Vector3(minorTickStart.X + offsetX, minorTickStart.Y + offsetY, minorTickStart.Z + offsetZ), 0.5f);
 
                             m_rd.Update3DDrawDataPoint(ref axis.aneve, ref vertCount, ref majorStart, minorTickColor2);
                             m_rd.Update3DDrawDataPoint(ref axis.aneve, ref vertCount, ref majorEnd, minorTickColor2);
@@ -1477,8 +1477,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Vector3 titleStart = activePoint + titleShift;
                     Vector3 titleEnd = perpendicularPointAfter + titleShift;
 
-                    Vector2 p1 = amwxz.anbtu(titleStart, false);
-                    Vector2 p2 = amwxz.anbtu(titleEnd, false);
+                    Vector2 p1 = m_activeView3D.anbtu(titleStart, false);
+                    Vector2 p2 = m_activeView3D.anbtu(titleEnd, false);
 
                     double angle = MathRoutines.amwse(new PointFloat(p1.X, p1.Y), new PointFloat(p2.X, p2.Y));
                     // This converts the screen angle from radians to degrees with the sign
@@ -1514,13 +1514,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (axis.m_title.amvlr == RectangleRD.Empty)
                     {
                         // recalc
-                        axis.m_title.amvlr = amxcp(axis.m_title.m_strTitleText, axis.m_title.amuxw);
+                        axis.m_title.amvlr = amxcp(axis.m_title.m_strTitleText, axis.m_title.m_font);
                     }
 
-                    Vector2 titleScreen = amwxz.anbtu(titlePos, false);
+                    Vector2 titleScreen = m_activeView3D.anbtu(titlePos, false);
                     PointFloat anchor = new PointFloat(titleScreen.X, titleScreen.Y);
 
-                    axis.anevi = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText, anchor, axis.m_title.amuxw,
+                    axis.anevi = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText, anchor, axis.m_title.m_font,
                         axis.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_title.amvlr);
 
                     axis.m_title.anbyg = adjust; //in degree;
@@ -1543,8 +1543,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     Vector3 unitsStart = activePoint + unitsShift;
                     Vector3 unitsEnd = perpendicularPointAfter + unitsShift;
 
-                    Vector2 z2 = amwxz.anbtu(unitsStart, false);
-                    Vector2 a2 = amwxz.anbtu(unitsEnd, false);
+                    Vector2 z2 = m_activeView3D.anbtu(unitsStart, false);
+                    Vector2 a2 = m_activeView3D.anbtu(unitsEnd, false);
                     double angle = MathRoutines.amwse(new PointFloat(z2.X, z2.Y), new PointFloat(a2.X, a2.Y));
 
                     // Unlike the title, units are always kept upright, and no upside-down setting
@@ -1571,14 +1571,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // whenever the units text or font changes.
                     if (axis.m_units.amvlr == RectangleRD.Empty)
                     {
-                        axis.m_units.amvlr = amxcp(axis.m_units.m_strTitleText, axis.m_units.amuxw);
+                        axis.m_units.amvlr = amxcp(axis.m_units.m_strTitleText, axis.m_units.m_font);
                         // recalc
                     }
 
-                    Vector2 unitScreen = amwxz.anbtu(unitPos, false);
+                    Vector2 unitScreen = m_activeView3D.anbtu(unitPos, false);
                     PointFloat anchor = new PointFloat(unitScreen.X, unitScreen.Y);
 
-                    axis.anevj = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, anchor, axis.m_units.amuxw, axis.m_units.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_units.amvlr);
+                    axis.anevj = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText, anchor, axis.m_units.m_font, axis.m_units.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, adjust, ref axis.m_units.amvlr);
 
                     axis.anevl = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     axis.anevl.AddRange(axis.m_units.m_shadow.amzru(axis.anevj));
@@ -1654,8 +1654,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The box is centred on the text anchor using the cached measured size. For
                 // example, an anchor of (300,150) and a size of 80×20 give a top-left of
                 // (260,140).
-                RectangleRD rect = new RectangleRD(axis.anevi.amvlv.X - (axis.m_title.amvlr.Width / 2),
-                    axis.anevi.amvlv.Y - (axis.m_title.amvlr.Height / 2), axis.m_title.amvlr.Width, axis.m_title.amvlr.Height);
+                RectangleRD rect = new RectangleRD(axis.anevi.m_pnLocation.X - (axis.m_title.amvlr.Width / 2),
+                    axis.anevi.m_pnLocation.Y - (axis.m_title.amvlr.Height / 2), axis.m_title.amvlr.Width, axis.m_title.amvlr.Height);
                 amxwq(rect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.anevi.amvlz,
                     axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
             }
@@ -1667,8 +1667,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.InitializeXYDraw();
                 }
                 axisTextStarted = true;
-                RectangleRD rect = new RectangleRD(axis.anevj.amvlv.X - (axis.m_units.amvlr.Width / 2),
-                    axis.anevj.amvlv.Y - (axis.m_units.amvlr.Height / 2), axis.m_units.amvlr.Width, axis.m_units.amvlr.Height);
+                RectangleRD rect = new RectangleRD(axis.anevj.m_pnLocation.X - (axis.m_units.amvlr.Width / 2),
+                    axis.anevj.m_pnLocation.Y - (axis.m_units.amvlr.Height / 2), axis.m_units.amvlr.Width, axis.m_units.amvlr.Height);
                 amxwq(rect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.anevj.amvlz,
                     axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
             }

@@ -706,11 +706,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					var pInt = new PointInt ((int)hh.X, (int)hh.Y);
 					// Measured only when empty, which happens after a rebuild or on first use.
 					if (series.m_title.amvlr.IsEmpty) {
-						series.m_title.amvlr = amxcp (series.m_title.m_strTitleText, series.m_title.amuxw);
+						series.m_title.amvlr = amxcp (series.m_title.m_strTitleText, series.m_title.m_font);
 					}
 					FontDrawParamsWPF fontParams = new FontDrawParamsWPF (
 						series.m_title, series.m_title, series.m_title.m_strTitleText,
-						new PointFloat (pInt.X, pInt.Y), series.m_title.amuxw,
+						new PointFloat (pInt.X, pInt.Y), series.m_title.m_font,
 						series.m_title.m_color,
 						Alignment.Center,
 						Alignment.Center,

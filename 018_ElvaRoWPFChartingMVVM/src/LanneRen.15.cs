@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (axisPolar.m_title.amvlr == RectangleRD.Empty)
                         {
                             axisPolar.m_title.amvlr = amxcp(axisPolar.m_title.m_strTitleText,
-                                axisPolar.m_title.amuxw);
+                                axisPolar.m_title.m_font);
                         }
 
                         PieText questionTitle = amxuf(viewPolar, axisPolar,
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (axisPolar.m_units.amvlr == RectangleRD.Empty)
                         {
                             axisPolar.m_units.amvlr = amxcp(axisPolar.m_units.m_strTitleText,
-                                axisPolar.m_units.amuxw);
+                                axisPolar.m_units.m_font);
                         }
 
                         PieText questionUnits = amxuf(viewPolar, axisPolar,
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (series.m_mouseHighlight == Highlight.Simple)
                             {
                                 series.amyys = true;
-                                currentdHighlightColor = tasnc.ToColorRD(DefaultColors.amysl);
+                                currentdHighlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
                             }
                             else
                             {

@@ -557,15 +557,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         // second passes, it starts at the minimum. When
                                                         // neither passes, no strip is added.
                                                         if (
-                                                            tasnc.Contains(values, item1.m_dValue) &&
-                                                            tasnc.Contains(values, item2.m_dValue))
+                                                            ElvaRo.Common.InternalExtensions.InternalExtensions.Contains(values, item1.m_dValue) &&
+                                                            ElvaRo.Common.InternalExtensions.InternalExtensions.Contains(values, item2.m_dValue))
                                                         {
                                                             yRectangleStartValue = item1YPosition;
                                                             yRectangleEndValue = item2YPosition;
                                                             drawRectangle = true;
                                                         }
-                                                        else if (tasnc.Contains(values, item1.m_dValue) &&
-                                                                 !tasnc.Contains(values, item2.m_dValue))
+                                                        else if (ElvaRo.Common.InternalExtensions.InternalExtensions.Contains(values, item1.m_dValue) &&
+                                                                 !ElvaRo.Common.InternalExtensions.InternalExtensions.Contains(values, item2.m_dValue))
                                                         {
                                                             yRectangleStartValue = item1YPosition;
                                                             yRectangleEndValue = MathRoutines.RoundToInt(
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                     fHeight));
                                                             drawRectangle = true;
                                                         }
-                                                        else if (tasnc.Contains(values, item2.m_dValue))
+                                                        else if (ElvaRo.Common.InternalExtensions.InternalExtensions.Contains(values, item2.m_dValue))
                                                         {
                                                             yRectangleStartValue = MathRoutines.RoundToInt(
                                                                 axisState.amykj.anfco(axisState.amykj.m_dMinimum, fMainTop, fHeight));
@@ -1026,7 +1026,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (axisState.amykj.m_title.amvlr == RectangleRD.Empty)
                                 {
                                     axisState.amykj.m_title.amvlr =
-                                        amxcp(axisState.amykj.m_title.m_strTitleText, axisState.amykj.m_title.amuxw);
+                                        amxcp(axisState.amykj.m_title.m_strTitleText, axisState.amykj.m_title.m_font);
                                 }
                                 // The title rectangle is centered on screenPoint. For example, a
                                 // point at (120, 200) with a 60 by 14 size gives a rectangle at
@@ -1117,7 +1117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (axisState.amykj.m_units.amvlr == RectangleRD.Empty)
                                 {
                                     axisState.amykj.m_units.amvlr =
-                                        amxcp(axisState.amykj.m_units.m_strTitleText, axisState.amykj.m_units.amuxw);
+                                        amxcp(axisState.amykj.m_units.m_strTitleText, axisState.amykj.m_units.m_font);
                                 }
                                 PointFloat screenPoint = amxqe(devicePoint, this.amxcp);
 

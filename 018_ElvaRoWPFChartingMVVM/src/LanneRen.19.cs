@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             yLabelVertAlign = Alignment.Near;
                             yLabelY = scaleY + scaleHeight;
                         }
-                        var yLabelFont = yAxis.m_miniScale.m_labelY.amuxw;
+                        var yLabelFont = yAxis.m_miniScale.m_labelY.m_font;
 
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem yLabelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelY,
                             null,
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             xLabelY = barY + yAxis.m_miniScale.m_iThickness + yAxis.m_miniScale.m_labelX.m_iDistance;
                         }
 
-                        var xLabelFont = yAxis.m_miniScale.m_labelX.amuxw;
+                        var xLabelFont = yAxis.m_miniScale.m_labelX.m_font;
 
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem xLabelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelX,
                             null,

@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     private void amxlh(int left, int top, int gap, object series, bool topToBottom, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend, PointInt scaleOffset, List<global::taspu> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers) {
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
       ColorRD valueColor = legend.amzvb;
-      global::ElvaRo.RenderingDefinitions.SharedFont valueFont = global::tasnc.amwik(legend.m_fontValueText);
+      global::ElvaRo.RenderingDefinitions.SharedFont valueFont = ElvaRo.Common.InternalExtensions.InternalExtensions.amwik(legend.m_fontValueText);
       SizeDoubleXY gridSize = scale.m_sizeGrid;
       float scaleTop = scaleOffset.Y + gap;
       float separatorHeight = 0f;

@@ -35,28 +35,28 @@ namespace ElvaRo.WPF.ChartingMVVM
                 string valueText = axis.anezo(value);
                 string labelText = axis.FormatAxisValue(value, valueFormat, valueText, true);
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_majorTickStyle, axisTitle, labelText, labelPosition, font, color, firstLayout, secondLayout, axis.m_dLabelsAngle, ref bounds);
-                RectangleRD labelRect = label.amvma;
+                RectangleRD labelRect = label.m_rectFTextMeasured;
                 // A label without a size of its own is measured from its text and font instead.
                 if (labelRect.IsEmpty)
                 {
                     labelRect = m_rd.MeasureString(labelText, font);
                 }
-                label.amvlv.X = x;
+                label.m_pnLocation.X = x;
                 // The box is centred on x. For example, x = 100 and width = 40 give X = 80.
-                labelRect.X = label.amvlv.X - labelRect.Width / 2f;
-                labelRect.Y = label.amvlv.Y;
+                labelRect.X = label.m_pnLocation.X - labelRect.Width / 2f;
+                labelRect.Y = label.m_pnLocation.Y;
                 bool overlaps = false;
                 foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem existing in labels)
                 {
-                    RectangleRD existingRect = existing.amvma;
+                    RectangleRD existingRect = existing.m_rectFTextMeasured;
                     if (existingRect.IsEmpty)
                     {
                         existingRect = m_rd.amwcd(existing.amvlq, font);
                     }
                     // Existing labels are placed the same way, so both boxes are compared on one
                     // basis.
-                    existingRect.X = existing.amvlv.X - existingRect.Width / 2f;
-                    existingRect.Y = existing.amvlv.Y;
+                    existingRect.X = existing.m_pnLocation.X - existingRect.Width / 2f;
+                    existingRect.Y = existing.m_pnLocation.Y;
                     if (labelRect.amvll(existingRect))
                     {
                         overlaps = true;

@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                         else if ( series.m_mouseHighlight == Highlight.Simple )
                                         {
-                                            lineColor = series.m_lineStyle.m_color.amvqe( tasnc.ToColorRD( DefaultColors.amysl ), 50 ).amvqd();
+                                            lineColor = series.m_lineStyle.m_color.amvqe( ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.amysl ), 50 ).amvqd();
                                             lineWidth = ( (float)series.m_lineStyle.m_dWidth + 2.0f );
                                             series.amyys = true;
                                         }
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								else
 								{
-									highlightColor = tasnc.ToColorRD( DefaultColors.amysl );
+									highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.amysl );
 								}
 								color = series.m_pointStyle.m_color1.amvqe( highlightColor, 50 );
 								gradientColor = series.m_pointStyle.m_color2.amvqe( highlightColor, 50 );
@@ -837,18 +837,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 									// is written only by its own iteration.
 									if ( 100000 < pointColors.Length )
 									{
-										System.Threading.Tasks.Parallel.For( 0, pointColors.Length, tasei.amsvv, index => pointColors[ index ] = tasnc.amwiw( pointColors[ index ], highlightArgb, 50 ) );
+										System.Threading.Tasks.Parallel.For( 0, pointColors.Length, tasei.amsvv, index => pointColors[ index ] = ElvaRo.Common.InternalExtensions.InternalExtensions.amwiw( pointColors[ index ], highlightArgb, 50 ) );
 									}
 									else
 									{
 										for ( int i = 0; i < pointColors.Length; i++ )
 										{
-											pointColors[ i ] = tasnc.amwiw( pointColors[ i ], highlightArgb, 50 );
+											pointColors[ i ] = ElvaRo.Common.InternalExtensions.InternalExtensions.amwiw( pointColors[ i ], highlightArgb, 50 );
 										}
 									}
 								}
 
-								taskg pointStyle = tasnc.amwio( series.m_pointStyle );
+								taskg pointStyle = ElvaRo.Common.InternalExtensions.InternalExtensions.amwio( series.m_pointStyle );
 								pointStyle.amvpk = color.amvqd();
 								pointStyle.amvpl = gradientColor.amvqd();
 								pointStyle.amvpm = borderColor.amvqd();
@@ -876,14 +876,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 									bounds.Height += 1;
 									series.anctn = m_rd.angke( points, dataIndex, bounds );
 
-									tasnc.DisposeTexture( this, ref series.ancth );
+									ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture( this, ref series.ancth );
 									series.ancth = m_rd.CreateTexture( series.anctn, series.m_pointStyle.m_color1, bounds );
 									// Bitmap width kept alongside the bitmap in ancth.
 									series.ancto = (int)bounds.Width;
 								}
 								else
 								{
-									m_rd.MakeShapeListDrawData(ref series.ancsz, points, tasnc.amwio(series.m_pointStyle), !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
+									m_rd.MakeShapeListDrawData(ref series.ancsz, points, ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(series.m_pointStyle), !series.m_bUserInteraction, pixelPoints, pointColors, colorizeArg);
 								}
 							}
 						}

@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					ColorRD colorTempLabelTextColor = pointShapeStyle.m_colorBorder;
 					ColorRD colorTempLabelTextColorGraphAndToBottom = pointShapeStyle.amzdt;
 
-					ColorRD colorToAddTempFinner = global::tasnc.ToColorRD(DefaultColors.amysl);
+					ColorRD colorToAddTempFinner = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
 
 					if (marker.m_mouseHighlight == Highlight.Blink)
 					{
@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					pointShapeStyle.m_colorBorder = pointShapeStyle.m_colorBorder.amvqe(colorToAddTempFinner, 50);
 					pointShapeStyle.amzdt = pointShapeStyle.amzdt.amvqe(colorToAddTempFinner, 50);
 
-					global::taskg shapeParams = global::tasnc.amwio(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
+					global::taskg shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
 					m_rd.UpdatePointShapeDrawData(ref marker.m_dd, iFX, iFY, shapeParams);
 
 					marker.aneku = iFX;
@@ -557,7 +557,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						marker.aneku != iFX ||
 						marker.anekv != iFY)
 					{
-						global::taskg shapeParams = global::tasnc.amwio(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
+						global::taskg shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
 						// When anekt matches and a shape exists, the previous position goes into
 						// amvpu with amvqb set. anekt is then stored with the new position.
 						if (shapeParams.amsze(marker.anekt) && marker.m_dd != null)
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem objTitle = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText
 																, new PointFloat(fX, fY)
-																, marker.m_label.amuxw
+																, marker.m_label.m_font
 																, marker.m_label.m_color
 																, (global::ElvaRo.RenderingDefinitions.Alignment)eVA
 																, (global::ElvaRo.RenderingDefinitions.Alignment)eHA
@@ -725,10 +725,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// with amxcp.
 				if (marker.m_label.amvlr == RectangleRD.Empty)
 				{ // was emptied
-					marker.m_label.amvlr = amxcp(marker.m_label.m_strTitleText, marker.m_label.amuxw);
+					marker.m_label.amvlr = amxcp(marker.m_label.m_strTitleText, marker.m_label.m_font);
 				}
 
-				objTitle.amvma = marker.m_label.amvlr;
+				objTitle.m_rectFTextMeasured = marker.m_label.amvlr;
 
 				PointFloat fVec = amxqe(objTitle, amxcp);
 
@@ -781,10 +781,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// This starts one pixel right of amxgg and is two pixels narrower. When the X axis has
 			// anfig, its X range replaces this one. Top and height come from amxrb.
 			RectangleRD newGraphRect = new RectangleRD((float)(m_iMarginLeft + 1), fTop, (float)(m_iClientSizeW - m_iMarginLeft - amxgi - 2), fHeight);
-			if (marker.m_axisX != null && marker.m_axisX.anfig != null)
+			if (marker.m_axisX != null && marker.m_axisX.m_activeAxisRange != null)
 			{
-				newGraphRect.X = marker.m_axisX.anfig.DrawRectangle.Left;
-				newGraphRect.Width = marker.m_axisX.anfig.DrawRectangle.Width;
+				newGraphRect.X = marker.m_axisX.m_activeAxisRange.DrawRectangle.Left;
+				newGraphRect.Width = marker.m_axisX.m_activeAxisRange.DrawRectangle.Width;
 			}
 			m_rd.SetClipRect(newGraphRect);
 

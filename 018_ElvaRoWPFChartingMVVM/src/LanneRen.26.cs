@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.MakeShapeListDrawData(ref pointLineSeriesBase.anctc, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY)
-                            }, global::tasnc.amwio(pointLineSeriesBase.m_pointStyle), true, false, null, PointColoringTarget.Off);
+                            }, ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(pointLineSeriesBase.m_pointStyle), true, false, null, PointColoringTarget.Off);
                             // Size and border are put back right after the shape is built, so the
                             // series' own points keep their real size. Only the cached anctc
                             // carries the icon-sized values.
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_rd.MakeShapeListDrawData(ref highLowSeriesBase.ancja, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY + iconHeight / 2)
-                                }, global::tasnc.amwio(highLowSeriesBase.m_pointStyleLow), true, false, null, PointColoringTarget.Off);
+                                }, ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(highLowSeriesBase.m_pointStyleLow), true, false, null, PointColoringTarget.Off);
                                 highLowSeriesBase.m_pointStyleLow.m_dWidth = savedWidth;
                                 highLowSeriesBase.m_pointStyleLow.m_dHeight = savedHeight;
                                 highLowSeriesBase.m_pointStyle.m_dBorderWidth = savedBorderWidth;
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_rd.MakeShapeListDrawData(ref highLowSeriesBase.anctc, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2)
-                                }, global::tasnc.amwio(highLowSeriesBase.m_pointStyleHigh), true, false, null, PointColoringTarget.Off);
+                                }, ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(highLowSeriesBase.m_pointStyleHigh), true, false, null, PointColoringTarget.Off);
                                 highLowSeriesBase.m_pointStyleHigh.m_dWidth = savedWidth;
                                 highLowSeriesBase.m_pointStyleHigh.m_dHeight = savedHeight;
                                 highLowSeriesBase.m_pointStyleHigh.m_dBorderWidth = savedBorderWidth;

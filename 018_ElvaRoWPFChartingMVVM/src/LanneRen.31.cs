@@ -752,12 +752,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 										}
 										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = amyck(axisContext.amykj, axisContext.amykj.m_title, titleX, segmentTop, segmentTop + segmentHeight, ref titleLabels);
 										axisContext.amykj.m_title.m_iDistanceFromAxis = titleDistance;
-										titleLabel.amvma = amxcp(axisContext.amykj.m_title.m_strTitleText, axisContext.amykj.m_title.amuxw);
+										titleLabel.m_rectFTextMeasured = amxcp(axisContext.amykj.m_title.m_strTitleText, axisContext.amykj.m_title.m_font);
 										global::ElvaRo.RenderingDefinitions.PointFloat titleCenter = amxqe(titleLabel, amxcp);
 										global::ElvaRo.RenderingDefinitions.RectangleRD savedTitleRect = axisContext.amykj.m_title.amvlr;
 										// The title is measured at 90 % of its font size. amvlr is
 										// swapped only for this drawing and then put back.
-										global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new(axisContext.amykj.m_title.amuxw, axisContext.amykj.m_title.amuxw.amswc * 0.9f);
+										global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new(axisContext.amykj.m_title.m_font, axisContext.amykj.m_title.m_font.amswc * 0.9f);
 										axisContext.amykj.m_title.amvlr = amxcp(axisContext.amykj.m_title.m_strTitleText, titleFont);
 										global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new(titleCenter.X - (axisContext.amykj.m_title.amvlr.Width / 2f), titleCenter.Y - (axisContext.amykj.m_title.amvlr.Height / 2f), axisContext.amykj.m_title.amvlr.Width, axisContext.amykj.m_title.amvlr.Height);
 										amyco(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.amykj.m_title.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_title.m_dAngle, axisContext.amykj.m_title.m_border.m_style, (float)axisContext.amykj.m_title.m_border.m_dWidth, axisContext.amykj.m_title.m_border.m_color1, axisContext.amykj.m_title.m_border.m_color2);
@@ -798,10 +798,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 											}
 											axisContext.amykj.m_units.m_iDistanceFromAxis = 0;
 										}
-										global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = new(axisContext.amykj.m_units.amuxw, axisContext.amykj.m_units.amuxw.amswc * 0.9f);
+										global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = new(axisContext.amykj.m_units.m_font, axisContext.amykj.m_units.m_font.amswc * 0.9f);
 										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsLabel = amyck(axisContext.amykj, axisContext.amykj.m_units, unitsX, segmentTop, segmentTop + segmentHeight, ref titleLabels);
 										axisContext.amykj.m_units.m_iDistanceFromAxis = unitsDistance;
-										unitsLabel.amvma = amxcp(axisContext.amykj.m_units.m_strTitleText, unitsFont);
+										unitsLabel.m_rectFTextMeasured = amxcp(axisContext.amykj.m_units.m_strTitleText, unitsFont);
 										global::ElvaRo.RenderingDefinitions.PointFloat unitsCenter = amxqe(unitsLabel, amxcp);
 										global::ElvaRo.RenderingDefinitions.RectangleRD savedUnitsRect = axisContext.amykj.m_units.amvlr;
 										axisContext.amykj.m_units.amvlr = amxcp(axisContext.amykj.m_units.m_strTitleText, unitsFont);

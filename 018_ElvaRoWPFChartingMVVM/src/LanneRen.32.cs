@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         string unitsLine = unitsLines[line];
                         labels.Add(new taspu(unitsLine, RectangleRD.Empty, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
-                        unitsItem.amvma = amxcp.Invoke(unitsLine, unitsFont);
+                        unitsItem.m_rectFTextMeasured = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
                         unitsY += unitsLineHeight;
                     }
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             Views.LegendBoxSurfaces surfaceLegend = amxli(legendBox);
             string[] titleLines = title.m_strTitleText.Split(new char[] { '\n' });
             global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
-            int lineHeight = (int)amxcp.Invoke(titleLines[0], title.amuxw).Height;
+            int lineHeight = (int)amxcp.Invoke(titleLines[0], title.m_font).Height;
             int firstRow = titleRows - titleLines.Length;
             ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? amxlz(series, legendBox.amzva) : legendBox.amzva;
             if (series is SeriesXY.IntensitySeriesBase)
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // labels[line] addresses this line's label only while the title labels are the
                     // first entries in the list.
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lineItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].amvlr);
-                    lineItem.amvma = amxcp.Invoke(lineText, titleFont);
+                    lineItem.m_rectFTextMeasured = amxcp.Invoke(lineText, titleFont);
                     texts.Add(lineItem);
                 }
             }
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         string unitsLine = unitsLines[unitsLines.Length - line - 1];
                         labels.Add(new taspu(unitsLine, RectangleRD.Empty, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.amzvc, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
-                        unitsItem.amvma = amxcp.Invoke(unitsLine, unitsFont);
+                        unitsItem.m_rectFTextMeasured = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
                         unitsY -= unitsLineHeight;
                     }
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 labels.Add(new taspu(labelText, labelRect, false));
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem minText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
-                minText.amvma = amxcp.Invoke(labelText, valueFont);
+                minText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                 texts.Add(minText);
             }
             // The first separator sits inside the first step and ends at that step's right edge.
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         labels.Add(new taspu(labelText, labelRect, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
-                        stepText.amvma = amxcp.Invoke(labelText, valueFont);
+                        stepText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                         texts.Add(stepText);
                     }
                 }
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 labels.Add(new taspu(labelText, labelRect, false));
                                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
-                                stepText.amvma = amxcp.Invoke(labelText, valueFont);
+                                stepText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                                 texts.Add(stepText);
                             }
                         }
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelRect = amxcp.Invoke(labelText, valueFont);
                 labels.Add(new taspu(labelText, RectangleRD.Empty, false));
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat((float)(stepLeft - labelRect.Width / 2f), (float)(y + offset.Y + gap + scaleThickness + labelGap)), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].amvlr);
-                maxText.amvma = amxcp.Invoke(labelText, valueFont);
+                maxText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                 texts.Add(maxText);
             }
             RectangleRD scaleRect = new RectangleRD(left, top, scaleLength, scaleThickness);

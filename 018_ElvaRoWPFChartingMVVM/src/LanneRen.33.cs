@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( !oOveralyLabel.m_bVisible )
 				return;
 
-			RectangleRD rectTextBounds = amxcp.Invoke( oOveralyLabel.m_strText, oOveralyLabel.m_textStyle.amuxw );
+			RectangleRD rectTextBounds = amxcp.Invoke( oOveralyLabel.m_strText, oOveralyLabel.m_textStyle.m_font );
 			// The measured size is stored on the label before drawing, because amzsa at line 106
 			// places the text from m_size.
 			oOveralyLabel.m_size.m_dWidth = rectTextBounds.Width;
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						( float )
 						( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY + oOveralyLabel.m_textStyle.m_shadow.m_offset.m_iY ) );
 					m_rdGDI.DrawText( oOveralyLabel.m_strText, pointShadow, textLocation,
-						oOveralyLabel.m_textStyle.amuxw,
+						oOveralyLabel.m_textStyle.m_font,
 						oOveralyLabel.m_textStyle.m_shadow.m_color,
 						oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
 						ref rect );
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							( float )
 							( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY + arr_y[ i ] ) );
 						m_rdGDI.DrawText( oOveralyLabel.m_strText, pointShadow, textLocation,
-							oOveralyLabel.m_textStyle.amuxw,
+							oOveralyLabel.m_textStyle.m_font,
 							oOveralyLabel.m_textStyle.m_shadow.amzrs,
 							oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
 							ref rect );
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					( Point1.X + oOveralyLabel.m_textStyle.m_offset.m_iX ),
 					( float )
 					( Point1.Y + oOveralyLabel.m_textStyle.m_offset.m_iY ) ), textLocation,
-					oOveralyLabel.m_textStyle.amuxw,
+					oOveralyLabel.m_textStyle.m_font,
 					oOveralyLabel.m_textStyle.m_color,
 					oOveralyLabel.m_textStyle.m_dAngle + oOveralyLabel.m_dAngle,
 					ref oOveralyLabel.m_textStyle.amvlr );
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // transparent, whatever its alpha.
             bmpTemp.MakeTransparent( global::System.Drawing.Color.FromArgb( ( int )EmptyColor.R, ( int )EmptyColor.G, ( int )EmptyColor.B ) );
 
-			global::tasnc.DisposeTexture( this, ref p_nSrc_height );
+			ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture( this, ref p_nSrc_height );
             
 			// surface area
 			RectangleRD rdArea = new RectangleRD();
@@ -325,11 +325,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
             if( amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG )
             {
-                m_rdGDI.m_vectorWriter.amvwe( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ) );
+                m_rdGDI.m_vectorWriter.amvwe( bmpTemp, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdMarginArea ), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdArea ) );
             }
             else
             {
-				m_rdGDI.m_graphics.DrawImage( bmpTemp, global::tasnc.amwjd( rdMarginArea ), global::tasnc.amwjd( rdArea ), GraphicsUnit.Pixel );
+				m_rdGDI.m_graphics.DrawImage( bmpTemp, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdMarginArea ), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdArea ), GraphicsUnit.Pixel );
             }
 			
 			bmpTemp.Dispose();
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			tasqb oTitleSize = new tasqb();
 			if( m_title.m_bDraggedByUser )
 			{
-				m_title.amvlr = amxcp.Invoke( m_title.m_strTitleText, m_title.amuxw );
+				m_title.amvlr = amxcp.Invoke( m_title.m_strTitleText, m_title.m_font );
 				oTitleSize.amwkk = amycl( m_title, ref oTitleSize.amzke, ref oTitleSize.amzkf );
 				return oTitleSize;
 			}
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// interim variable for left center and right center
 			float fInTemp = 0;
 			
-			m_title.amvlr = amxcp.Invoke( m_title.m_strTitleText, m_title.amuxw );
+			m_title.amvlr = amxcp.Invoke( m_title.m_strTitleText, m_title.m_font );
 			// Half the title height is the clamp bound applied at lines 543 to 547.
 			fInTemp = m_title.amvlr.Height / 2;
 

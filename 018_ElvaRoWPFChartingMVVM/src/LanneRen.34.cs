@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 default:
                     {
-                        return key == tasnc.amwjb(e.Key);
+                        return key == ElvaRo.Common.InternalExtensions.InternalExtensions.amwjb(e.Key);
                     }
             }
         }
@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // second.
                     twd = MathRoutines.RadiansAsDegrees(
                         MathRoutines.CalcAngleOfLineVectorDouble(
-                        tasnc.amubp(amxdq[0]), tasnc.amubp(amxdq[1])));
+                        ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(amxdq[0]), ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(amxdq[1])));
 
                 }
             }

@@ -61,36 +61,36 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // The size is measured lazily and cached on the label, so the measureText callback
             // only runs while amvma is still Empty.
-            if (label.amvma == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+            if (label.m_rectFTextMeasured == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
             {
-                label.amvma = measureText(label.amvlq, label.amuxw);
+                label.m_rectFTextMeasured = measureText(label.amvlq, label.m_font);
             }
             ElvaRo.RenderingDefinitions.PointFloat position;
             if (label.amvlz == 0)
             {
-                position = new ElvaRo.RenderingDefinitions.PointFloat(label.amvlv.X, label.amvlv.Y);
+                position = new ElvaRo.RenderingDefinitions.PointFloat(label.m_pnLocation.X, label.m_pnLocation.Y);
                 // amutu moves the anchor back by half the size and amutv forward by half. Any
                 // other value leaves the label centered on amvlv.
                 if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
-                    position.X -= label.amvma.Width / 2;
+                    position.X -= label.m_rectFTextMeasured.Width / 2;
                 }
                 else if (label.amvlx == global::ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
-                    position.X += label.amvma.Width / 2;
+                    position.X += label.m_rectFTextMeasured.Width / 2;
                 }
                 if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Near)
                 {
-                    position.Y -= label.amvma.Height / 2;
+                    position.Y -= label.m_rectFTextMeasured.Height / 2;
                 }
                 else if (label.amvly == global::ElvaRo.RenderingDefinitions.Alignment.Far)
                 {
-                    position.Y += label.amvma.Height / 2;
+                    position.Y += label.m_rectFTextMeasured.Height / 2;
                 }
                 return position;
             }
-            float width = label.amvma.Width;
-            float height = label.amvma.Height;
+            float width = label.m_rectFTextMeasured.Width;
+            float height = label.m_rectFTextMeasured.Height;
             // The angle is in degrees and is negated before conversion to radians. The label is
             // rotated around its own center.
             SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ(-(float)(System.Math.PI / 180 * label.amvlz));
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 offsetY = -minY;
             }
-            return new ElvaRo.RenderingDefinitions.PointFloat(label.amvlv.X + offsetX, label.amvlv.Y + offsetY);
+            return new ElvaRo.RenderingDefinitions.PointFloat(label.m_pnLocation.X + offsetX, label.m_pnLocation.Y + offsetY);
         }
         private void CalculateBarRectangles(ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis, float screenMin, float screenMax, ElvaRo.WPF.ChartingMVVM.Axes.AxisY yAxis, int groupWidth, int groupCount, float baseLevelY, System.Collections.Generic.List<global::taspz> groups)
         {
@@ -307,13 +307,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // The first bar without an ancat ends this group. Its rectangle is
                             // computed but not recorded, and later bars in the group are skipped.
                             // barX has already been advanced by then.
-                            if (group.amzjw[barIndex].ancat == null)
+                            if (group.amzjw[barIndex].m_barRenderingData == null)
                             {
                                 break;
                             }
-                            group.amzjw[barIndex].ancat.amzoh.Add(rect);
-                            group.amzjw[barIndex].ancat.amzoi.Add(value);
-                            group.amzjw[barIndex].ancat.amzok.Add(group.amzjv[barIndex]);
+                            group.amzjw[barIndex].m_barRenderingData.amzoh.Add(rect);
+                            group.amzjw[barIndex].m_barRenderingData.amzoi.Add(value);
+                            group.amzjw[barIndex].m_barRenderingData.amzok.Add(group.amzjv[barIndex]);
                         }
                     }
                     else if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
@@ -394,9 +394,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 rect = new ElvaRo.RenderingDefinitions.RectangleRD(barX, positiveY, barWidth, positiveHeight);
                             }
-                            group.amzjw[barIndex].ancat.amzoh.Add(rect);
-                            group.amzjw[barIndex].ancat.amzoi.Add(stackedValue);
-                            group.amzjw[barIndex].ancat.amzok.Add(group.amzjv[barIndex]);
+                            group.amzjw[barIndex].m_barRenderingData.amzoh.Add(rect);
+                            group.amzjw[barIndex].m_barRenderingData.amzoi.Add(stackedValue);
+                            group.amzjw[barIndex].m_barRenderingData.amzok.Add(group.amzjv[barIndex]);
                         }
                     }
                     else if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.StackStretchToSum)
@@ -466,9 +466,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 stretchY += positiveHeight;
                             }
                             rect = new ElvaRo.RenderingDefinitions.RectangleRD(barX, positiveY, barWidth, positiveHeight);
-                            group.amzjw[barIndex].ancat.amzoh.Add(rect);
-                            group.amzjw[barIndex].ancat.amzoi.Add(barValue);
-                            group.amzjw[barIndex].ancat.amzok.Add(group.amzjv[barIndex]);
+                            group.amzjw[barIndex].m_barRenderingData.amzoh.Add(rect);
+                            group.amzjw[barIndex].m_barRenderingData.amzoi.Add(barValue);
+                            group.amzjw[barIndex].m_barRenderingData.amzok.Add(group.amzjv[barIndex]);
                         }
                     }
                     groupIndex++;

@@ -319,9 +319,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     PointInt pointInt = new PointInt((int)vector2.X, (int)vector2.Y);
                     if (series.m_title.amvlr.IsEmpty)
                     {
-                        series.m_title.amvlr = this.amxcp(series.m_title.m_strTitleText, series.m_title.amuxw);
+                        series.m_title.amvlr = this.amxcp(series.m_title.m_strTitleText, series.m_title.m_font);
                     }
-                    TextCreationParams textCreationParams = new TextCreationParams(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat((float)pointInt.X, (float)pointInt.Y), series.m_title.amuxw, series.m_title.m_color, 0.0f, 0.0f, series.m_title.m_dAngle, ref series.m_title.amvlr);
+                    TextCreationParams textCreationParams = new TextCreationParams(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat((float)pointInt.X, (float)pointInt.Y), series.m_title.m_font, series.m_title.m_color, 0.0f, 0.0f, series.m_title.m_dAngle, ref series.m_title.amvlr);
                     // Shadow copies are added before the main text so they precede it in the list.
                     titleTexts.AddRange((IEnumerable<TextCreationParams>)series.m_title.m_shadow.amzru(textCreationParams));
                     titleTexts.Add(textCreationParams);
@@ -691,12 +691,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Measures the title only when no size is cached yet.
             if ((title.amvlr == RectangleRD.Empty))
             {
-                title.amvlr = this.amxcp(title.m_strTitleText, title.amuxw);
+                title.amvlr = this.amxcp(title.m_strTitleText, title.m_font);
             }
             List<TextCreationParams> textCreationParamsList = new List<TextCreationParams>();
             ElvaRo.RenderingDefinitions.PointFloat pos = new ElvaRo.RenderingDefinitions.PointFloat(position.X, position.Y);
-            TextCreationParams creationParams = new TextCreationParams(title, title, title.m_strTitleText, pos, title.amuxw, title.m_color, 0.0f, 0.0f, title.m_dAngle, ref title.amvlr);
-            if (((object)title == this.amwxz.m_mousedObject.Item && title.m_mouseHighlight != Highlight.Off))
+            TextCreationParams creationParams = new TextCreationParams(title, title, title.m_strTitleText, pos, title.m_font, title.m_color, 0.0f, 0.0f, title.m_dAngle, ref title.amvlr);
+            if (((object)title == this.m_activeView3D.m_mousedObject.Item && title.m_mouseHighlight != Highlight.Off))
             {
                 creationParams.m_color = this.amxwu(title);
             }

@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // (Constant line title Y-limited to Y-stack-segment).
                                         if (constantLine.m_bLimitYToStackSegment)
                                         {
-                                            titleFont = currentTitleToDraw.amuxw;
+                                            titleFont = currentTitleToDraw.m_font;
                                             // amvlr is measured only while it is Empty and reused
                                             // after that. It has to be reset to Empty before
                                             // changed text or font is measured again.
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             }
                                         }
                                     }
-                                    titleFont = currentTitleToDraw.amuxw;
+                                    titleFont = currentTitleToDraw.m_font;
                                     if (currentTitleToDraw.amvlr == RectangleRD.Empty)
                                     {
                                         currentTitleToDraw.amvlr = amxcp(currentTitleToDraw.m_strTitleText, titleFont);
@@ -604,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             {
                                                 sT.anbyv.anbxs.m_color = sT.m_color;
                                                 sT.anbyv.anbxs.amvlz = sT.m_dAngle;
-                                                sT.anbyv.anbxs.amuxw = titleFont;
+                                                sT.anbyv.anbxs.m_font = titleFont;
                                                 sT.anbyv.anbxs.amvmb = currentSeries;
                                                 sT.anbyv.anbxs.amvlq = sT.m_strTitleText;
                                                 sT.anbyv.anbxs.m_titleRelated = sT;
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             {
                                                 cLTitle.anbyv.anbxs.m_color = cLTitle.m_color;
                                                 cLTitle.anbyv.anbxs.amvlz = cLTitle.m_dAngle;
-                                                cLTitle.anbyv.anbxs.amuxw = titleFont;
+                                                cLTitle.anbyv.anbxs.m_font = titleFont;
                                                 cLTitle.anbyv.anbxs.amvmb = currentSeries;
                                                 cLTitle.anbyv.anbxs.amvlq = cLTitle.m_strTitleText;
                                                 cLTitle.anbyv.anbxs.m_titleRelated = cLTitle;

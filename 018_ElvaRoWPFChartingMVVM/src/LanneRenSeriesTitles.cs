@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // user offset is added.
                                     if (constantLine.m_bLimitYToStackSegment)
                                     {
-                                        global::ElvaRo.RenderingDefinitions.SharedFont titleFont = title.amuxw;
+                                        global::ElvaRo.RenderingDefinitions.SharedFont titleFont = title.m_font;
                                         // The cached rectangle is measured only when it is empty.
                                         // The half height therefore comes from the full title
                                         // font, not from the 90% font used for drawing.
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // The title is drawn with a copy of its font at 90% of amswc, so a
                                 // size of 10 becomes 9. This same font goes into the auto-label
                                 // text below.
-                                font = new global::ElvaRo.RenderingDefinitions.SharedFont(title.amuxw, title.amuxw.amswc * 0.9f);
+                                font = new global::ElvaRo.RenderingDefinitions.SharedFont(title.m_font, title.m_font.amswc * 0.9f);
                                 // amvlr is replaced by a measurement in the scaled font while the
                                 // text and bounds are built. The saved value is put back once they
                                 // are done, so the stored rectangle ends this pass unchanged.
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
 
                                 titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, position, font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.amvlr);
-                                titleText.amvma = amxcp(title.m_strTitleText, font);
+                                titleText.m_rectFTextMeasured = amxcp(title.m_strTitleText, font);
                                 center = amxqe(titleText, amxcp);
                                 // The bounds are centred on the text's computed centre. A centre
                                 // of (100, 50) with a 40×10 rectangle gives left 80 and top 45.
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         {
                                             ownTitle.anbyv.anbxs.m_color = ownTitle.m_color;
                                             ownTitle.anbyv.anbxs.amvlz = ownTitle.m_dAngle;
-                                            ownTitle.anbyv.anbxs.amuxw = font;
+                                            ownTitle.anbyv.anbxs.m_font = font;
                                             ownTitle.anbyv.anbxs.amvmb = series;
                                             ownTitle.anbyv.anbxs.amvlq = ownTitle.m_strTitleText;
                                             ownTitle.anbyv.anbxs.m_titleRelated = ownTitle;
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         {
                                             lineTitle.anbyv.anbxs.m_color = lineTitle.m_color;
                                             lineTitle.anbyv.anbxs.amvlz = lineTitle.m_dAngle;
-                                            lineTitle.anbyv.anbxs.amuxw = font;
+                                            lineTitle.anbyv.anbxs.m_font = font;
                                             lineTitle.anbyv.anbxs.amvmb = series;
                                             lineTitle.anbyv.anbxs.amvlq = lineTitle.m_strTitleText;
                                             lineTitle.anbyv.anbxs.m_titleRelated = lineTitle;
@@ -718,7 +718,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             owner.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
                         }
                         m_rdGDI.SetClipRect(new RenderingDefinitions.RectangleRD(m_viewXY.analy.X, top, m_viewXY.analy.Width, height));
-                        m_rdGDI.DrawText(text.amvlq, text.amvlv, text.amvmd, text.amuxw, text.m_color, text.amvlz, ref text.amvma);
+                        m_rdGDI.DrawText(text.amvlq, text.m_pnLocation, text.amvmd, text.m_font, text.m_color, text.amvlz, ref text.m_rectFTextMeasured);
                     }
                 }
                 // The caller's clip is restored once, after all segment texts are drawn.

@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (this.m_title != null && this.m_title.m_bVisible == true && this.m_title.m_bDraggedByUser == false &&
                 this.m_title.m_fAxisTitleSize < 0)
             {
-                this.m_title.m_fAxisTitleSize = ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.CalculateSizeOfString(this.m_title.m_strTitleText, this.m_title.amuxw, this.m_title.m_dAngle, this.amxcp).Height;
+                this.m_title.m_fAxisTitleSize = ElvaRo.WPF.ChartingMVVM.Axes.AxisBase.CalculateSizeOfString(this.m_title.m_strTitleText, this.m_title.m_font, this.m_title.m_dAngle, this.amxcp).Height;
             }
 
             //Apply scale breaks before margins.

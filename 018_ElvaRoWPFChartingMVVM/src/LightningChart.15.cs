@@ -172,8 +172,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						else
 						{
 							series.amyys = true;
-							fill.m_color = fill.m_color.amvqe(tasnc.ToColorRD(DefaultColors.amysl), 50.0);
-							fill.m_colorGradient = fill.m_colorGradient.amvqe(tasnc.ToColorRD(DefaultColors.amysl), 50.0);
+							fill.m_color = fill.m_color.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+							fill.m_colorGradient = fill.m_colorGradient.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
 						}
 					}
 					else
@@ -252,9 +252,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// The gap stays at -1 when anfig.amzoc is negative.
 				float gap = -1f;
 				bool reversed = axisX.m_bReversed;
-				if (0 <= axisX.anfig.amzoc)
+				if (0 <= axisX.m_activeAxisRange.amzoc)
 				{
-					gap = (float)axisX.anfio[axisX.anfig.amzoc].m_dGap;
+					gap = (float)axisX.anfio[axisX.m_activeAxisRange.amzoc].m_dGap;
 				}
 				float left = ((areaIndex == 0) ? line.m_axisX.anfhx.Left : line.m_axisX.anfhy.Left);
 				float right = ((areaIndex == 0) ? line.m_axisX.anfhx.Right : line.m_axisX.anfhy.Right);
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
 					}
 					lineY = MathRoutines.RoundToInt(axisY.anfco(line.m_dValue, segmentTop, segmentHeight));
-					if (axisX.anfig != null && rebuild)
+					if (axisX.m_activeAxisRange != null && rebuild)
 					{
 						if (reversed)
 						{
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// The edge is moved by the gap, for example Right=200 with gap=5 gives
 							// 205. The edge is then kept in ancab for the next rebuild while ancaa
 							// is false.
-							left = (int)((float)axisX.anfig.DrawRectangle.Left - gap);
+							left = (int)((float)axisX.m_activeAxisRange.DrawRectangle.Left - gap);
 							line.ancab = (int)left;
 						}
 						else
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								left = line.ancab;
 							}
-							right = (float)axisX.anfig.DrawRectangle.Right + gap;
+							right = (float)axisX.m_activeAxisRange.DrawRectangle.Right + gap;
 							line.ancab = (int)right;
 						}
 					}
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					line.m_rectDraw = ((areaIndex != 0) ? new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth) : new RectangleRD(amwzj, (int)((float)lineY - line.m_lineStyle.m_dWidth / 2.0), m_iClientSizeW - amwzj - amwzk, (int)line.m_lineStyle.m_dWidth));
 					if (line.IsHighlighted())
 					{
-						ColorRD highlightColor = tasnc.ToColorRD(DefaultColors.amysl);
+						ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
 						float extraWidth = 0f;
 						if (line.m_mouseHighlight == Highlight.Blink)
 						{
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						else
 						{
 							line.amyys = true;
-							highlightColor = tasnc.ToColorRD(DefaultColors.amysl);
+							highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
 							// A highlighted line is drawn 2 px wider than its style width and
 							// blended 50% with the highlight colour.
 							extraWidth = 2f;

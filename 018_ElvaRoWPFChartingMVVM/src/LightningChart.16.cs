@@ -288,13 +288,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                           if (bReversed)
                           {
-                            fBandPosition = axisX.anfig.DrawRectangle.Left - fGap - 0.5f;
+                            fBandPosition = axisX.m_activeAxisRange.DrawRectangle.Left - fGap - 0.5f;
                             fBandEnd = oBand.ancab;
                           }
                           else
                           {
                             fBandPosition = oBand.ancab;
-                            fBandEnd = axisX.anfig.DrawRectangle.Right + fGap;
+                            fBandEnd = axisX.m_activeAxisRange.DrawRectangle.Right + fGap;
                           }
                         }
                         else if (bStackedAxis)

@@ -280,12 +280,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // Rectangle area mouse hightlight effect overlay.
                         if ((annotation.m_interactionState != SeriesDragMode.None && annotation.m_bSelected || annotation.amyyt) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)) {
-                            ColorRD aColor = tasnc.ToColorRD(DefaultColors.amysl);
+                            ColorRD aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
                             if (annotation.m_mouseHighlight == Highlight.Blink) {
                                 aColor = amwyf;
                                 amwyx++; // Cycles between two different colors.
                             } else if (annotation.m_mouseHighlight == Highlight.Simple) {
-                                aColor = tasnc.ToColorRD(DefaultColors.amysl);
+                                aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
                             }
                             Fill aFillGenerated = new Fill((IChartNode)null);
                             // An alpha of 100 out of 255 lets the fill show through the overlay.
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// box, and the text is aligned inside that box by ptTextAlignment.
         /// </summary>
         private void DrawAnnotationText(AnnotationBase annotation, PointFloat ptText, PointFloat ptTextAlignment) {
-            global::ElvaRo.RenderingDefinitions.SharedFont oFS = annotation.m_textStyle.amuxw;
+            global::ElvaRo.RenderingDefinitions.SharedFont oFS = annotation.m_textStyle.m_font;
             // The anchor is truncated to whole pixels, and rotation is applied around this
             // truncated point.
             PointFloat aBBAABBPixelCoordStatic = new PointFloat((int)ptText.X, (int)ptText.Y);

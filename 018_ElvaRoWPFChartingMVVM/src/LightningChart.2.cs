@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // amxag is also written by DeploymentHandler and ReceiveWeakEvent, so every write
                 // goes through amxai.
-                lock (this.amxai)
+                lock (this.m_lockDataPoints)
                 {
                     this.amxag = nFeatureNumber;
                 }
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // other stored feature number is kept.
                 if (this.amxag == FeatureNumberTraderPro)
                 {
-                    lock (this.amxai)
+                    lock (this.m_lockDataPoints)
                     {
                         this.amxag = deploymentInfo.ErrorCode;
                     }
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         bool System.Windows.IWeakEventListener.ReceiveWeakEvent(Type type, object sender, EventArgs e)
         {
             ElvaRo.Licensing.CustomDataEventArgs customEvent = e as ElvaRo.Licensing.CustomDataEventArgs;
-            lock (this.amxai)
+            lock (this.m_lockDataPoints)
             {
                 // Returning true tells the weak event manager the event was handled. The resize is
                 // queued on the dispatcher, not run here.

@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // Per-point colouring applies only to IPerPointColoredSeries;
                                     // other series pass the default target.
                                     PointColoringTarget coloringTarget = (object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries ? ((object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.IPerPointColoredSeries).PointColoringTaget : default(PointColoringTarget);
-                                    m_rdGDI.DrawPrimitive(m_rdGDI.CreatePoints(pointCoords, global::tasnc.amwit(series.m_pointStyle), coloringTarget, pointIndices), true);
+                                    m_rdGDI.DrawPrimitive(m_rdGDI.CreatePoints(pointCoords, ElvaRo.Common.InternalExtensions.InternalExtensions.amwit(series.m_pointStyle), coloringTarget, pointIndices), true);
                                     series.ancso = savedPointsIndex;
                                     series.ancsl = savedPointsX;
                                 }
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    xErrorLineStyle.m_color = xErrorLineStyle.m_color.amvqe(global::tasnc.ToColorRD(DefaultColors.amysl), 50d);
+                                    xErrorLineStyle.m_color = xErrorLineStyle.m_color.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50d);
                                 }
                             }
                             xErrorGeometries.Add(m_rdGDI.CreateLine(xErrorPoints, true, xErrorLineStyle, true));
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    yErrorLineStyle.m_color = yErrorLineStyle.m_color.amvqe(global::tasnc.ToColorRD(DefaultColors.amysl), 50d);
+                                    yErrorLineStyle.m_color = yErrorLineStyle.m_color.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50d);
                                 }
                             }
                             yErrorGeometries.Add(m_rdGDI.CreateLine(yErrorPoints, true, yErrorLineStyle, true));

@@ -135,11 +135,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             PointColoringTarget coloringTarget = series != null ? (PointColoringTarget)((IPerPointColoredSeries)series).PointColoringTaget : default(PointColoringTarget);
                             if (lowStyle != null)
                             {
-                                lowPoints.Add(m_rdGDI.CreatePoints(lowPositions, global::tasnc.amwit(lowStyle), coloringTarget, colorIndices));
+                                lowPoints.Add(m_rdGDI.CreatePoints(lowPositions, ElvaRo.Common.InternalExtensions.InternalExtensions.amwit(lowStyle), coloringTarget, colorIndices));
                             }
                             if (highStyle != null)
                             {
-                                highPoints.Add(m_rdGDI.CreatePoints(highPositions, global::tasnc.amwit(highStyle), coloringTarget, colorIndices));
+                                highPoints.Add(m_rdGDI.CreatePoints(highPositions, ElvaRo.Common.InternalExtensions.InternalExtensions.amwit(highStyle), coloringTarget, colorIndices));
                             }
                         }
                     }
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rdGDI.SetClipRect(clipRect);
                             foreach (global::ElvaRo.RenderingEngine.DrawData fill in fills)
                             {
-                                fill.FillBrush = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fill.m_color));
+                                fill.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(series.m_fill.m_color));
                             }
                             m_rdGDI.DrawPrimitives(fills);
                         }
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rdGDI.SetClipRect(clipRect);
                             foreach (global::ElvaRo.RenderingEngine.DrawData reverseFill in reverseFills)
                             {
-                                reverseFill.FillBrush = new System.Drawing.SolidBrush(global::tasnc.amwjk(series.m_fillReverse.m_color));
+                                reverseFill.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(series.m_fillReverse.m_color));
                             }
                             m_rdGDI.DrawPrimitives(reverseFills);
                         }

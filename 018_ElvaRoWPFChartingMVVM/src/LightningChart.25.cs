@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The rectangle list is emptied before layout and read back as
                                     // bar rectangles afterwards, so rectangles from an earlier
                                     // pass do not survive.
-                                    barSeries.ancat.amzoh.Clear();
+                                    barSeries.m_barRenderingData.amzoh.Clear();
                                     seriesOnAxis.Add(barSeries);
                                     // maxValueCount ends as the longest value array among the
                                     // included series, e.g. arrays of 3, 7 and 5 values give 7.
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int k = 0; k < seriesCount; k++)
                 {
                     BarSeries series = seriesOnAxis[k];
-                    int rectCount = series.ancat.amzoh.Count;
+                    int rectCount = series.m_barRenderingData.amzoh.Count;
                     series.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                     // A clip mask is built only for series whose ancwk is set.
                     global::ElvaRo.RenderingEngine.DrawData clipMask = null;
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         RectangleRD[] shadowRects = new RectangleRD[rectCount];
                         for (int l = 0; l < rectCount; l++)
                         {
-                            RectangleRD barRect = series.ancat.amzoh[l];
+                            RectangleRD barRect = series.m_barRenderingData.amzoh[l];
                             // The test covers the bar and its offset copy together. Example: bar
                             // Left 10, Right 30, offset X -5 spans 5..30; with clipLeft 40,
                             // Max(25, 30) = 30 < 40, so it is culled.
@@ -235,27 +235,27 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Stores the highlight state that was used for this draw.
                     series.amyys = highlighted;
-                    int rectCount = series.ancat.amzoh.Count;
+                    int rectCount = series.m_barRenderingData.amzoh.Count;
                     if (0 < rectCount)
                     {
                         // Pads amzoj from m_fill so every bar rectangle has a fill entry; the bars
                         // are drawn with one fill per rectangle.
-                        while (series.ancat.amzoj.Count < rectCount)
+                        while (series.m_barRenderingData.amzoj.Count < rectCount)
                         {
-                            series.ancat.amzoj.Add(Fill.amylz(series.m_fill, true));
+                            series.m_barRenderingData.amzoj.Add(Fill.amylz(series.m_fill, true));
                         }
 
-                        if (series.ancat.amzoj.Count > series.ancat.amzoh.Count)
+                        if (series.m_barRenderingData.amzoj.Count > series.m_barRenderingData.amzoh.Count)
                         {
-                            for (int surplus = series.ancat.amzoh.Count; surplus < series.ancat.amzoj.Count; surplus++)
+                            for (int surplus = series.m_barRenderingData.amzoh.Count; surplus < series.m_barRenderingData.amzoj.Count; surplus++)
                             {
-                                series.ancbc(series.ancat.amzoh.Count, series.ancat.amzoj.Count - series.ancat.amzoh.Count);
+                                series.ancbc(series.m_barRenderingData.amzoh.Count, series.m_barRenderingData.amzoj.Count - series.m_barRenderingData.amzoh.Count);
                             }
                         }
 
                         // Original colours, saved before the highlight overwrites the per-bar
                         // fills so they can be written back after drawing.
-                        int fillCount = series.ancat.amzoj.Count;
+                        int fillCount = series.m_barRenderingData.amzoj.Count;
                         ColorRD fillColor = series.m_fill.m_color;
                         ColorRD gradientColor = series.m_fill.m_colorGradient;
                         ColorRD bitmapTint = series.m_fill.m_bitmapFill.amylq;
@@ -270,20 +270,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Per-bar fills are changed for this draw only; the block
                                     // after drawing writes back the saved colours.
-                                    series.ancat.amzoj[f].m_color = fillColor.amvqe(amwyf, 50.0);
-                                    series.ancat.amzoj[f].amyxs = gradientColor.amvqe(amwyf, 50.0);
-                                    series.ancat.amzoj[f].m_bitmapFill.amylq = bitmapTint.amvqe(amwyf, 50.0);
-                                    series.ancat.amzoj[f].m_enumGradientFillType = gradientType;
+                                    series.m_barRenderingData.amzoj[f].m_color = fillColor.amvqe(amwyf, 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor.amvqe(amwyf, 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint.amvqe(amwyf, 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_enumGradientFillType = gradientType;
                                 }
                             }
                             else if (series.m_mouseHighlight == Highlight.Simple)
                             {
                                 for (int f = 0; f < fillCount; f++)
                                 {
-                                    series.ancat.amzoj[f].m_color = fillColor.amvqe(tasnc.ToColorRD(DefaultColors.amysl), 50.0);
-                                    series.ancat.amzoj[f].amyxs = gradientColor.amvqe(tasnc.ToColorRD(DefaultColors.amysl), 50.0);
-                                    series.ancat.amzoj[f].m_bitmapFill.amylq = bitmapTint.amvqe(tasnc.ToColorRD(DefaultColors.amysl), 50.0);
-                                    series.ancat.amzoj[f].m_enumGradientFillType = gradientType;
+                                    series.m_barRenderingData.amzoj[f].m_color = fillColor.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_enumGradientFillType = gradientType;
                                 }
                             }
                         }
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rdGDI.SetClipRect(barClip);
                         }
 
-                        amybq(series.ancat.amzoh, series.ancat.amzoj, 0, (float)series.m_dBorderWidth, series.amzdr, false);
+                        amybq(series.m_barRenderingData.amzoh, series.m_barRenderingData.amzoj, 0, (float)series.m_dBorderWidth, series.amzdr, false);
                         // Writes the saved colours back to both m_fill and every per-bar fill. The
                         // gradient type needs no restore because it was set to its own value.
                         if (highlighted)
@@ -327,9 +327,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             series.m_fill.m_colorGradient = gradientColor;
                             for (int f = 0; f < fillCount; f++)
                             {
-                                series.ancat.amzoj[f].m_color = fillColor;
-                                series.ancat.amzoj[f].amyxs = gradientColor;
-                                series.ancat.amzoj[f].m_bitmapFill.amylq = bitmapTint;
+                                series.m_barRenderingData.amzoj[f].m_color = fillColor;
+                                series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor;
+                                series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint;
                             }
                         }
                     }
@@ -337,13 +337,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Runs even when no bars were drawn; with rectCount 0 it does nothing.
                     for (int n = 0; n < rectCount; n++)
                     {
-                        RectangleRD barRect = series.ancat.amzoh[n];
+                        RectangleRD barRect = series.m_barRenderingData.amzoh[n];
                         // Bars narrower than one pixel get no label.
                         if (!(barRect.Width < 1f))
                         {
                             // amzok maps a rectangle to its value index; a negative entry falls
                             // back to the rectangle index.
-                            int valueIndex = series.ancat.amzok[n];
+                            int valueIndex = series.m_barRenderingData.amzok[n];
                             if (valueIndex < 0)
                             {
                                 valueIndex = n;
@@ -552,14 +552,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = new global::ElvaRo.RenderingDefinitions.SharedFont(series.m_labelStyle.amuxw, series.m_labelStyle.amuxw.amswc * 0.9f);
+                            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = new global::ElvaRo.RenderingDefinitions.SharedFont(series.m_labelStyle.m_font, series.m_labelStyle.m_font.amswc * 0.9f);
                             RectangleRD savedLabelRect = series.m_labelStyle.amvlr;
                             // amvlr is replaced by this label's measured rectangle and passed by
                             // ref into the label; the saved value is put back once the label is
                             // queued or drawn.
                             series.m_labelStyle.amvlr = amxcp(series.m_aValues[valueIndex].Text, labelFont);
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, null, series.m_aValues[valueIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.amvlr);
-                            label.amvma = amxcp(series.m_aValues[valueIndex].Text, labelFont);
+                            label.m_rectFTextMeasured = amxcp(series.m_aValues[valueIndex].Text, labelFont);
                             PointFloat labelCenter = amxqe(label, amxcp);
                             // Centred on the computed label centre. Example: centre (50, 20), size
                             // 30×10 gives (35, 15, 30, 10).

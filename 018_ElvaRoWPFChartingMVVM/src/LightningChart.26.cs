@@ -122,10 +122,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ElvaRo.RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
                         // The array holds one slot per bar rectangle, so a culled shadow keeps its
                         // index.
-                        ElvaRo.RenderingDefinitions.RectangleRD[] shadowRects = new ElvaRo.RenderingDefinitions.RectangleRD[barSeries.ancat.amzoh.Count];
-                        for (int rectIndex = 0; rectIndex < barSeries.ancat.amzoh.Count; ++rectIndex)
+                        ElvaRo.RenderingDefinitions.RectangleRD[] shadowRects = new ElvaRo.RenderingDefinitions.RectangleRD[barSeries.m_barRenderingData.amzoh.Count];
+                        for (int rectIndex = 0; rectIndex < barSeries.m_barRenderingData.amzoh.Count; ++rectIndex)
                         {
-                            ElvaRo.RenderingDefinitions.RectangleRD barRect = barSeries.ancat.amzoh[rectIndex];
+                            ElvaRo.RenderingDefinitions.RectangleRD barRect = barSeries.m_barRenderingData.amzoh[rectIndex];
                             // The test uses the box spanning both the bar and its shadow. A bar
                             // whose shadow is offset out of view is still kept while the bar
                             // overlaps the graph. Entries that fail the test get zero width but
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bool hasClip = barSeries.ancwk != null;
                     if (hasClip)
                         seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
-                    int barCount = barSeries.ancat.amzoh.Count;
+                    int barCount = barSeries.m_barRenderingData.amzoh.Count;
                     ElvaRo.RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
                     if (0 < barCount)
                     {
@@ -209,14 +209,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         barSeries.amyys = highlighted;
                         // Each bar needs its own fill. Missing fills are appended as copies built
                         // from the series fill.
-                        while (barSeries.ancat.amzoj.Count < barCount)
-                            barSeries.ancat.amzoj.Add(Fill.amylz(barSeries.m_fill, true));
-                        if (barSeries.ancat.amzoj.Count > barSeries.ancat.amzoh.Count)
+                        while (barSeries.m_barRenderingData.amzoj.Count < barCount)
+                            barSeries.m_barRenderingData.amzoj.Add(Fill.amylz(barSeries.m_fill, true));
+                        if (barSeries.m_barRenderingData.amzoj.Count > barSeries.m_barRenderingData.amzoh.Count)
                         {
-                            for (int fillIndex = barSeries.ancat.amzoh.Count; fillIndex < barSeries.ancat.amzoj.Count; ++fillIndex)
-                                barSeries.ancbc(barSeries.ancat.amzoh.Count, barSeries.ancat.amzoj.Count - barSeries.ancat.amzoh.Count);
+                            for (int fillIndex = barSeries.m_barRenderingData.amzoh.Count; fillIndex < barSeries.m_barRenderingData.amzoj.Count; ++fillIndex)
+                                barSeries.ancbc(barSeries.m_barRenderingData.amzoh.Count, barSeries.m_barRenderingData.amzoj.Count - barSeries.m_barRenderingData.amzoh.Count);
                         }
-                        int fillCount = barSeries.ancat.amzoj.Count;
+                        int fillCount = barSeries.m_barRenderingData.amzoj.Count;
                         // These are the original colours and settings, captured before any
                         // highlight blending so they can be restored after the bars are drawn.
                         ElvaRo.RenderingDefinitions.ColorRD fillColor = barSeries.m_fill.m_color;
@@ -233,10 +233,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 for (int k = 0; k < fillCount; ++k)
                                 {
                                     // Blink blends every per-bar colour halfway toward amwyf.
-                                    barSeries.ancat.amzoj[k].m_color = fillColor.amvqe(amwyf, 50.0);
-                                    barSeries.ancat.amzoj[k].amyxs = gradientColor.amvqe(amwyf, 50.0);
-                                    barSeries.ancat.amzoj[k].m_bitmapFill.amylq = bitmapTint.amvqe(amwyf, 50.0);
-                                    barSeries.ancat.amzoj[k].m_enumGradientFillType = gradientType;
+                                    barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.amvqe(amwyf, 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.amvqe(amwyf, 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.amvqe(amwyf, 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_enumGradientFillType = gradientType;
                                 }
                             }
                             else if (barSeries.m_mouseHighlight == Highlight.Simple)
@@ -245,10 +245,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Simple highlight blends halfway toward the default highlight
                                     // colour.
-                                    barSeries.ancat.amzoj[k].m_color = fillColor.amvqe(global::tasnc.ToColorRD(DefaultColors.amysl), 50.0);
-                                    barSeries.ancat.amzoj[k].amyxs = gradientColor.amvqe(global::tasnc.ToColorRD(DefaultColors.amysl), 50.0);
-                                    barSeries.ancat.amzoj[k].m_bitmapFill.amylq = bitmapTint.amvqe(global::tasnc.ToColorRD(DefaultColors.amysl), 50.0);
-                                    barSeries.ancat.amzoj[k].m_enumGradientFillType = gradientType;
+                                    barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_enumGradientFillType = gradientType;
                                 }
                             }
                         }
@@ -256,17 +256,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // example, 90 becomes 270, 450 also becomes 270, and 0 becomes 360. The
                         // per-bar directions are saved first and put back after drawing, so the
                         // mirroring never carries into the next frame.
-                        int directionCount = barSeries.ancat.amzoj.Count;
+                        int directionCount = barSeries.m_barRenderingData.amzoj.Count;
                         List<double> savedDirections = (List<double>)null;
                         if (0 < directionCount)
                         {
                             savedDirections = new List<double>(directionCount);
                             for (int k = 0; k < directionCount; ++k)
-                                savedDirections.Add(barSeries.ancat.amzoj[k].m_dGradientDirection);
+                                savedDirections.Add(barSeries.m_barRenderingData.amzoj[k].m_dGradientDirection);
                             for (int k = 0; k < directionCount; ++k)
                             {
-                                if (barSeries.ancat.amzoi[k] < 0.0)
-                                    barSeries.ancat.amzoj[k].m_dGradientDirection = 360.0 - gradientDirection % 360.0;
+                                if (barSeries.m_barRenderingData.amzoi[k] < 0.0)
+                                    barSeries.m_barRenderingData.amzoj[k].m_dGradientDirection = 360.0 - gradientDirection % 360.0;
                             }
                         }
                         if (barSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
@@ -299,13 +299,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (!clipFirst)
                                 m_rdGDI.SetClipRect(graphRect);
                         }
-                        amybq(barSeries.ancat.amzoh, barSeries.ancat.amzoj, 0, (float)barSeries.m_dBorderWidth, barSeries.amzdr, false);
+                        amybq(barSeries.m_barRenderingData.amzoh, barSeries.m_barRenderingData.amzoj, 0, (float)barSeries.m_dBorderWidth, barSeries.amzdr, false);
                         if (hasClip)
                             m_rdGDI.RestoreClipRect();
                         if (savedDirections != null)
                         {
                             for (int k = 0; k < directionCount; ++k)
-                                barSeries.ancat.amzoj[k].m_dGradientDirection = savedDirections[k];
+                                barSeries.m_barRenderingData.amzoj[k].m_dGradientDirection = savedDirections[k];
                         }
                         // Put the captured colours back after drawing. Otherwise the next frame
                         // would capture the already blended colours as the originals and blend
@@ -316,9 +316,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             barSeries.m_fill.m_colorGradient = gradientColor;
                             for (int k = 0; k < fillCount; ++k)
                             {
-                                barSeries.ancat.amzoj[k].m_color = fillColor;
-                                barSeries.ancat.amzoj[k].amyxs = gradientColor;
-                                barSeries.ancat.amzoj[k].m_bitmapFill.amylq = bitmapTint;
+                                barSeries.m_barRenderingData.amzoj[k].m_color = fillColor;
+                                barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor;
+                                barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint;
                             }
                         }
                     }
@@ -326,15 +326,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                         seriesClip.Dispose();
                     for (int barIndex = 0; barIndex < barCount; ++barIndex)
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD barRect = barSeries.ancat.amzoh[barIndex];
+                        ElvaRo.RenderingDefinitions.RectangleRD barRect = barSeries.m_barRenderingData.amzoh[barIndex];
                         // amzok maps a bar to its entry in m_aValues. A negative entry means the
                         // bar index itself is used.
-                        int valueIndex = barSeries.ancat.amzok[barIndex];
+                        int valueIndex = barSeries.m_barRenderingData.amzok[barIndex];
                         if (valueIndex < 0)
                             valueIndex = barIndex;
                         if (barSeries.m_labelStyle.m_bVisible && barSeries.m_aValues[barIndex].Text != null && (barSeries.m_aValues[barIndex].Text.Length > 0))
                         {
-                            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = barSeries.m_labelStyle.amuxw;
+                            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = barSeries.m_labelStyle.m_font;
                             // The text is re-measured only when no size is cached yet or the font
                             // key has changed since the last measurement.
                             if (barSeries.m_aValues[valueIndex].amzis == ElvaRo.RenderingDefinitions.RectangleRD.Empty || barSeries.m_aValues[valueIndex].amzit != labelFont.amswc)
@@ -533,7 +533,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             barSeries.m_labelStyle.amvlr = amxcp(barSeries.m_aValues[valueIndex].Text, labelFont);
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(barSeries, null, barSeries.m_aValues[valueIndex].Text, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, barSeries.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.amvlr)
                             {
-                                amvma = amxcp(barSeries.m_aValues[valueIndex].Text, labelFont)
+                                m_rectFTextMeasured = amxcp(barSeries.m_aValues[valueIndex].Text, labelFont)
                             };
                             // The cull box is centred on amxqe's point and uses the cached
                             // unrotated text size, not the rotated labelSize. Vertically it is

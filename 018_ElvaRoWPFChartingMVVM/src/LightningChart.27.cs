@@ -45,14 +45,14 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									// A gap of -1 is used when amzoc is negative.
 									float gap = -1f;
 									bool reversed = xAxis.m_bReversed;
-									if (0 <= xAxis.anfig.amzoc) {
-										gap = (float) xAxis.anfio[xAxis.anfig.amzoc].m_dGap;
+									if (0 <= xAxis.m_activeAxisRange.amzoc) {
+										gap = (float) xAxis.anfio[xAxis.m_activeAxisRange.amzoc].m_dGap;
 									}
 									float left = partIndex == 0 ? line.m_axisX.anfhx.Left : line.m_axisX.anfhy.Left, right = partIndex == 0 ? line.m_axisX.anfhx.Right : line.m_axisX.anfhy.Right;
 									bool hasScaleBreak = xAxis.anfiy(partIndex);
 									global::ElvaRo.RenderingEngine.DrawData path = null;
 									lineY = yAxis.anfco(line.m_dValue, segmentTop, segmentHeight);
-									if (xAxis.anfig != null) {
+									if (xAxis.m_activeAxisRange != null) {
 										if (hasScaleBreak) {
 											// With a scale break, the near edge comes from ancab,
 											// which the previous call for this line stored. ancab
@@ -64,13 +64,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 												}
 												// Example: amzod.Left 100.6 and gap 5 give (int)95.6
 												// = 95, used both as left and as the stored ancab.
-												left = (int) (xAxis.anfig.DrawRectangle.Left - gap);
+												left = (int) (xAxis.m_activeAxisRange.DrawRectangle.Left - gap);
 												line.ancab = left;
 											} else {
 												if (!line.ancaa) {
 													left = line.ancab;
 												}
-												right = xAxis.anfig.DrawRectangle.Right + gap;
+												right = xAxis.m_activeAxisRange.DrawRectangle.Right + gap;
 												line.ancab = (int) right;
 											}
 										}
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									// blended with the highlight colour at 50. Blink uses amwyf
 									// instead and counts each such line in amwyx.
 									if (line.IsHighlighted()) {
-										ElvaRo.RenderingDefinitions.ColorRD highlightColor = tasnc.ToColorRD(DefaultColors.amysl);
+										ElvaRo.RenderingDefinitions.ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
 										float extraWidth = 0;
 										if (line.m_mouseHighlight == Highlight.Blink) {
 											line.amyys = true;
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											extraWidth = 2;
 										} else {
 											line.amyys = true;
-											highlightColor = tasnc.ToColorRD(DefaultColors.amysl);
+											highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
 											extraWidth = 2;
 										}
 										// The path always spans from amxgg to amwza - amxgi. Only
@@ -272,13 +272,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 												if (!band.ancaa) {
 													right = band.ancab;
 												}
-												left = xAxis.anfig.DrawRectangle.Left - gap - .5f;
+												left = xAxis.m_activeAxisRange.DrawRectangle.Left - gap - .5f;
 												band.ancab = (int) left;
 											} else {
 												if (!band.ancaa) {
 													left = band.ancab;
 												}
-												right = xAxis.anfig.DrawRectangle.Right + gap;
+												right = xAxis.m_activeAxisRange.DrawRectangle.Right + gap;
 												band.ancab = (int) right;
 											}
 										} else {

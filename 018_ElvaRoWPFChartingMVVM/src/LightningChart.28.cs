@@ -7,7 +7,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Truncating to whole pixels keeps rows and the one-pixel outline offsets on the pixel
             // grid.
             ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat((int) location.X, (int) location.Y);
-            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.amuxw;
+            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.m_font;
             annotation.anfuj(true);
             ElvaRo.RenderingDefinitions.PointFloat rowPoint;
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;
@@ -244,14 +244,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // The title is drawn at 90% of its font size.
-            font = new global::ElvaRo.RenderingDefinitions.SharedFont(band.m_title.amuxw, (band.m_title.amuxw.amswc * 0.9f));
+            font = new global::ElvaRo.RenderingDefinitions.SharedFont(band.m_title.m_font, (band.m_title.m_font.amswc * 0.9f));
             items = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             // The title's rectangle is swapped for the measured size while the items are built,
             // then put back before drawing.
             savedRect = band.m_title.amvlr;
             band.m_title.amvlr = amxcp(band.m_title.m_strTitleText, font);
             titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(band.m_title, band.m_title, band.m_title.m_strTitleText, titlePosition, font, band.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment) horizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) verticalAlignment, band.m_title.m_dAngle, ref band.m_title.amvlr);
-            titleItem.amvma = amxcp(band.m_title.m_strTitleText, font);
+            titleItem.m_rectFTextMeasured = amxcp(band.m_title.m_strTitleText, font);
             // Shadow items go in ahead of the title so they are drawn beneath it.
             items.AddRange(band.m_title.m_shadow.amzru(titleItem));
             items.Add(titleItem);

@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, titlePt,
-                title.amuxw, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.amvlr);
+                title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.amvlr);
 
             // Check for mouse highlight.
             if (title == this.m_viewXY.m_mousedObject.Item)
@@ -309,8 +309,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Measure title rect. Create correct shadow only after this.
-            titleGeom.amvma =
-                this.amxcp(title.m_strTitleText, title.amuxw);
+            titleGeom.m_rectFTextMeasured =
+                this.amxcp(title.m_strTitleText, title.m_font);
             // Shadow geometries are built from amvma, so the measurement must come first. A stale
             // rectangle would misplace the shadows.
             shadowGeometryVerts.AddRange(
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             global::ElvaRo.RenderingEngine.DrawData geom = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwac);
                             geom.AddPoints(ser.ancvp);
-                            geom.FillBrush = new System.Drawing.SolidBrush(tasnc.amwjk(ser.m_fill.m_color));
+                            geom.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(ser.m_fill.m_color));
                             this.m_rdGDI.DrawPrimitive(geom, true);
                             // The border is drawn after the fill, so it stays on top of it.
                             if (ser.m_bBorderVisible)
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             titlePt = new PointFloat(x, y);
 
                             // Create general size estimate.
-                            global::ElvaRo.RenderingDefinitions.SharedFont titleFont = title.amuxw;
+                            global::ElvaRo.RenderingDefinitions.SharedFont titleFont = title.m_font;
                             // The estimate is computed only while amvlr is empty.
                             // Draw2DPolygonTitle resets it after drawing, so it is measured again
                             // each time.
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Create geometry.
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(ser, title, title.m_strTitleText, titlePt,
                                 fScaledFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)titleHAlign, (global::ElvaRo.RenderingDefinitions.Alignment)titleVAlign, title.m_dAngle, ref title.amvlr);
-                            titleGeom.amvma = this.amxcp(title.m_strTitleText, fScaledFont);
+                            titleGeom.m_rectFTextMeasured = this.amxcp(title.m_strTitleText, fScaledFont);
 
                             // Measure release for drop node.
                             PointFloat rectCenter = this.amxqe(
@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             PolygonSeries series = pt.amvmb as PolygonSeries;
 
             ElvaRo.RenderingDefinitions.PointFloat titlePt =
-                pt.amvlv;
+                pt.m_pnLocation;
 
             PolygonSeriesTitle title = series.m_title;
             global::ElvaRo.RenderingDefinitions.Alignment hAlignment = pt.amvly;
@@ -905,7 +905,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     title.m_dAngle, ref measureRect);
 
                 // Measure title rect.
-                shadowPt.amvma =
+                shadowPt.m_rectFTextMeasured =
                     this.amxcp(
                     title.m_strTitleText, autofitFont);
 
@@ -943,7 +943,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         hAlignment,
                         title.m_dAngle, ref measureRect);
 
-                    shadowPt.amvma =
+                    shadowPt.m_rectFTextMeasured =
                         this.amxcp(
                         title.m_strTitleText, autofitFont);
 
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             ElvaRo.RenderingDefinitions.PointFloat[] inside = this.ClipPointsToGraph(points);
             tgeom.AddPoints(inside);
-            tgeom.FillBrush = new System.Drawing.SolidBrush(tasnc.amwjk(fill.m_color));
+            tgeom.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(fill.m_color));
         
             return tgeom;
         }

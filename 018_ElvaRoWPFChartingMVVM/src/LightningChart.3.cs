@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (GetTickDifference(GetTickCount(), amxam) > 4000) // if 4s elapsed in counting of unlicensed rendering
                     {
-                        lock (amxai)
+                        lock (m_lockDataPoints)
                         {
                             status = WM_PAINT;
                             HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, amxah), "", false);
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // replaced here when amxaj is false and amxah is nonzero.
                 if (!amxaj && status == 0 && amxah != 0)
                 {
-                    lock (amxai)
+                    lock (m_lockDataPoints)
                     {
                         status = WM_PAINT;
                         HandleChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED_DURING_EXECUTION, amxah), "", false);
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (GetTickDifference(GetTickCount(), amxal) > 4000)
                     {
-                        lock (amxai)
+                        lock (m_lockDataPoints)
                         {
                             status = WM_PAINT;
                             HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, amxah), "", false);
@@ -651,9 +651,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // strMissingLicText stays null when nothing is missing.
                                 if (features[10] > 0 || features[17] > 0)
                                 {
-                                    amwxz = m_view3D;
+                                    m_activeView3D = m_view3D;
                                     amxri();
-                                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
+                                    m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.amwih(ShadeMode.Gouraud));
                                     if (features[10] < 1)
                                     {
                                         if (bHas3DSeries)
@@ -773,7 +773,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (features[FeatureNumberViewPie3D] > 0)
                                 {
-                                    amwxz = m_viewPie3D;
+                                    m_activeView3D = m_viewPie3D;
                                     amxtn();
                                 }
                                 else

@@ -79,16 +79,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// centres the title by subtracting half of amvlr.Width.
 			if (title.m_bDraggedByUser)
 			{
-				title.amvlr = amxcp(title.m_strTitleText, title.amuxw);
+				title.amvlr = amxcp(title.m_strTitleText, title.m_font);
 				position = CalculateTitlePosition(title, ref alignVertical, ref alignHorizontal);
 			}
 			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem renderInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText,
 			position,
-			title.amuxw, title.m_color,
+			title.m_font, title.m_color,
 			(global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, 
 			(global::ElvaRo.RenderingDefinitions.Alignment)alignVertical, 
 			title.m_dAngle, ref title.amvlr);
-            renderInfo.amvma = amxcp(title.m_strTitleText, title.amuxw);
+            renderInfo.m_rectFTextMeasured = amxcp(title.m_strTitleText, title.m_font);
 			// Shadow entries are appended before the title entry, so the title always follows its
 			// shadows in the list.
 			renderInfos.AddRange(title.m_shadow.amzru(renderInfo));
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							labelAlignVertical = Alignment.Near;
 							labelY = scaleY + scaleHeight;
 						}
-						global::ElvaRo.RenderingDefinitions.SharedFont labelFont = axisY.m_miniScale.m_labelY.amuxw;
+						global::ElvaRo.RenderingDefinitions.SharedFont labelFont = axisY.m_miniScale.m_labelY.m_font;
 						global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY.m_miniScale.m_labelY, null, labelText,
 						                                               new PointFloat(labelX, labelY), labelFont,
 						                                               axisY.m_miniScale.m_labelY.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						renderInfos.Add(labelInfo);
 						// The measured label size gives the background rectangle, centred on the
 						// point amxqe returns for the label.
-						axisY.m_miniScale.m_labelY.amvlr = amxcp(labelText, axisY.m_miniScale.m_labelY.amuxw);
+						axisY.m_miniScale.m_labelY.amvlr = amxcp(labelText, axisY.m_miniScale.m_labelY.m_font);
                         PointFloat labelCenter = amxqe(labelInfo, amxcp);
 					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelY.amvlr.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelY.amvlr.Height / 2, axisY.m_miniScale.m_labelY.amvlr.Width, axisY.m_miniScale.m_labelY.amvlr.Height);
 					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelY.m_dAngle, axisY.m_miniScale.m_labelY.m_border.m_style, (float)axisY.m_miniScale.m_labelY.m_border.m_dWidth, axisY.m_miniScale.m_labelY.m_border.m_color1, axisY.m_miniScale.m_labelY.m_border.m_color2);
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			            {
 			                labelY = barY + axisY.m_miniScale.m_iThickness + axisY.m_miniScale.m_labelX.m_iDistance;
 			            }
-			            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = axisY.m_miniScale.m_labelX.amuxw;
+			            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = axisY.m_miniScale.m_labelX.m_font;
 			            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelInfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY.m_miniScale.m_labelX, null, labelText,
 			                                                           new PointFloat(labelX, labelY), labelFont,
 			                                                           axisY.m_miniScale.m_labelX.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)labelAlignVertical,
@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			                                                           ref axisY.m_miniScale.m_labelX.amvlr);
 			            renderInfos.AddRange(axisY.m_miniScale.m_labelX.m_shadow.amzru(labelInfo));
 			            renderInfos.Add(labelInfo);
-			            axisY.m_miniScale.m_labelX.amvlr = m_rdGDI.MeasureText(labelText, axisY.m_miniScale.m_labelX.amuxw);
+			            axisY.m_miniScale.m_labelX.amvlr = m_rdGDI.MeasureText(labelText, axisY.m_miniScale.m_labelX.m_font);
                         PointFloat labelCenter = amxqe(labelInfo, amxcp);
 					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelX.amvlr.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelX.amvlr.Height / 2, axisY.m_miniScale.m_labelX.amvlr.Width, axisY.m_miniScale.m_labelX.amvlr.Height);
 					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style, (float)axisY.m_miniScale.m_labelX.m_border.m_dWidth, axisY.m_miniScale.m_labelX.m_border.m_color1, axisY.m_miniScale.m_labelX.m_border.m_color2);

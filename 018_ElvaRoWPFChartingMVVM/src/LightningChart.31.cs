@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         0.0,
                                         ref items[ itemIndex ].amvlr );
                                     // The item keeps the full measured size, not the clipped one.
-                                    textItem.amvma = textBounds;
+                                    textItem.m_rectFTextMeasured = textBounds;
                                     renderItems.Add( textItem );
                                 }
                             }

@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         labelRects.Add(new XYLabelDrawingInfo(labelText, labelRect, false));
                         XYLabelAssembledInfo labelInfo = new XYLabelAssembledInfo(legendBoxSurfaces, null,
                             labelText, new PointFloat(labelX, stepY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].amvlr);
-                        labelInfo.amvma = amxcp(labelText, font);
+                        labelInfo.m_rectFTextMeasured = amxcp(labelText, font);
                         labels.Add(labelInfo);
                     }
                 }
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             labelRects.Add(new XYLabelDrawingInfo(labelText, labelRect, false));
                             XYLabelAssembledInfo labelInfo2 = new XYLabelAssembledInfo(legendBoxSurfaces, null,
                                 labelText, new PointFloat(labelX, stepY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].amvlr);
-                            labelInfo2.amvma = amxcp(labelText, font);
+                            labelInfo2.m_rectFTextMeasured = amxcp(labelText, font);
                             labels.Add(labelInfo2);
                         }
                     }
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelRects.Add(new XYLabelDrawingInfo(labelText, RectangleRD.Empty, false));
                 XYLabelAssembledInfo labelInfo3 = new XYLabelAssembledInfo(legendBoxSurfaces, null,
                     labelText, new PointFloat(labelX, labelY), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].amvlr);
-                labelInfo3.amvma = amxcp(labelText, font);
+                labelInfo3.m_rectFTextMeasured = amxcp(labelText, font);
                 labels.Add(labelInfo3);
             }
             // Each edge moves out by half the border width, so a line centred on it stays outside

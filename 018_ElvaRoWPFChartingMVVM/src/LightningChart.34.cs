@@ -191,12 +191,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (amxdw)
                         {
                             amxdw = false;
-                            amxdx = (float)Math.Sqrt(global::tasnc.amwgk(amxdr[0], amxdr[1]));
+                            amxdx = (float)Math.Sqrt(ElvaRo.Common.InternalExtensions.InternalExtensions.amwgk(amxdr[0], amxdr[1]));
                             amxdy = (float)roundView.m_dZoomScale;
                         }
                         else
                         {
-                            float span = (float)Math.Sqrt(global::tasnc.amwgk(amxdr[0], amxdr[1]));
+                            float span = (float)Math.Sqrt(ElvaRo.Common.InternalExtensions.InternalExtensions.amwgk(amxdr[0], amxdr[1]));
                             // Span changes of 2 or less leave zoomScale as NaN, so the zoom is not
                             // touched.
                             if (Math.Abs(span - amxdx) > 2f)

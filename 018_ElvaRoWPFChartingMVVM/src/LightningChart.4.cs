@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // are freed in every case.
             if (m_rd != null)
             {
-                global::tasnc.DisposeTexture(this, ref amwzw);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref amwzw);
 
                 // ViewXY.
                 bool bDeviceLost = cleanupMode == global::FreeDrawDataReason.amwky || cleanupMode == global::FreeDrawDataReason.amwkz;
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (amxav == null)
             {
-                amxav = global::DefaultFonts.Create(global::FontUsage.amyus);
+                amxav = global::DefaultFonts.Create(FontUsage.amyus);
             }
             PointFloat location;
             if (amxac == null)
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (amxat == null)
             {
-                amxat = global::DefaultFonts.Create(global::FontUsage.amyut);
+                amxat = global::DefaultFonts.Create(FontUsage.amyut);
             }
             // The first column is left-aligned in 42 characters and the second right-aligned in 9.
             string format = "{0,-" + 42 + "} {1," + 9 + "}";
@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (an.m_mouseHighlight == Highlight.Blink
                         || an.m_mouseHighlight == Highlight.Simple)
                     {
-                        ColorRD highlightColor = global::tasnc.ToColorRD(DefaultColors.amysl);
+                        ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
                         if (an.m_mouseHighlight == Highlight.Blink)
                         {
                             highlightColor = amwyf;
@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else if (an.m_mouseHighlight == Highlight.Simple)
                         {
-                            highlightColor = global::tasnc.ToColorRD(DefaultColors.amysl);
+                            highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
                         }
                         Fill highlightFill = new Fill(null);
                         // The highlight is drawn inside the same fill region at alpha 100 of 255,
@@ -910,7 +910,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (an.m_mouseHighlight == Highlight.Simple)
                     {
-                        prarc = m_rd.MakeHighlightedTriangleDrawData(parc, global::tasnc.ToColorRD(DefaultColors.amysl), highlightTransparency);
+                        prarc = m_rd.MakeHighlightedTriangleDrawData(parc, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), highlightTransparency);
                     }
                     else if (an.m_mouseHighlight == Highlight.Blink)
                     {
@@ -948,7 +948,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (an.m_mouseHighlight == Highlight.Simple)
                         {
-                            prarc3 = m_rd.MakeHighlightedTriangleDrawData(prarc2, global::tasnc.ToColorRD(DefaultColors.amysl), highlightTransparency);
+                            prarc3 = m_rd.MakeHighlightedTriangleDrawData(prarc2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), highlightTransparency);
                         }
                         else if (an.m_mouseHighlight == Highlight.Blink)
                         {
@@ -981,7 +981,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
-                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, global::tasnc.ToColorRD(DefaultColors.amysl), highlightTransparency);
+                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), highlightTransparency);
                 }
                 else if (an.m_mouseHighlight == Highlight.Blink)
                 {
@@ -1009,7 +1009,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {
-                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, global::tasnc.ToColorRD(DefaultColors.amysl), highlightTransparency);
+                    prarc = m_rd.MakeHighlightedTriangleDrawData(parc, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), highlightTransparency);
                 }
                 else if (an.m_mouseHighlight == Highlight.Blink)
                 {

@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // condition.
             if (m_view3D.m_bUseFlatShading)
             {
-                m_rd.SetRenderState<ArgbShaderDataRD>(ConfigShaderRD.amvab, global::tasnc.amwih(ShadeMode.Gouraud));
+                m_rd.SetRenderState<ArgbShaderDataRD>(ConfigShaderRD.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.amwih(ShadeMode.Gouraud));
             }
             List<SurfaceSeries3DBase> all3DSurfaceSeries = m_view3D.GetAll3DSurfaceSeries();
             List<SeriesBase3D> all3DSeries = m_view3D.GetAll3DSeries();
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_view3D.m_bUseFlatShading)
             {
-                m_rd.SetRenderState<ArgbShaderDataRD>(ConfigShaderRD.amvab, global::tasnc.amwih(ShadeMode.Flat));
+                m_rd.SetRenderState<ArgbShaderDataRD>(ConfigShaderRD.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.amwih(ShadeMode.Flat));
             }
             // The rectangle is reset to Empty before amwcm(true), so legend clipping state does
             // not carry over into later drawing.

@@ -482,7 +482,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       if (slice.IsHighlighted())
       {
         slice.amyys = slice.m_mouseHighlight != default;
-        ElvaRo.RenderingDefinitions.ColorRD colorRd = global::tasnc.ToColorRD(DefaultColors.amysl);
+        ElvaRo.RenderingDefinitions.ColorRD colorRd = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl);
         if (slice.m_bBlinkOnMouseOver)
         {
           ++this.amwyx;
@@ -533,7 +533,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         titlePosition.Y += (float) (listPieItem.m_title.m_worldOffset.m_dY + this.m_viewPie3D.m_dimensions.m_dHeight / 2.0);
         titlePosition.Z += (float) listPieItem.m_title.m_worldOffset.m_dZ;
         this.m_viewPie3D.anady();
-        Vector2 vector2_1 = this.amwxz.anbtu(titlePosition, false);
+        Vector2 vector2_1 = this.m_activeView3D.anbtu(titlePosition, false);
         ElvaRo.RenderingDefinitions.PointFloat pointFloat = new ElvaRo.RenderingDefinitions.PointFloat(vector2_1.X, vector2_1.Y);
         string strTitleText = listPieItem.m_title.m_strTitleText;
         // The title text is swapped for the formatted value or percent only while amxtc draws it,

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //Don't try to release textures if they are retained
                 if (0 <= amwzw && (!m_rd.TextureSizeMatch(amwzw, theirSampleWidth, theirSampleHeight)))
                 {
-                    global::tasnc.DisposeTexture(this, ref amwzw);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref amwzw);
                 }
                 // A negative amwzw means no sample texture is held, so one is created at the
                 // current sample size.

@@ -203,12 +203,12 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			nextPlacement.amzkf = amxab.amzkf;
 			nextPlacement.amzke = amxab.amzke;
 			System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textItems = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-			global::ElvaRo.RenderingDefinitions.SharedFont font = new global::ElvaRo.RenderingDefinitions.SharedFont(m_title.amuxw, m_title.amuxw.amswc * 0.9f);
+			global::ElvaRo.RenderingDefinitions.SharedFont font = new global::ElvaRo.RenderingDefinitions.SharedFont(m_title.m_font, m_title.m_font.amswc * 0.9f);
 			// amvlr is temporarily set to the measured text size and restored after drawing.
 			RenderingDefinitions.RectangleRD savedRect = m_title.amvlr;
 			m_title.amvlr = amxcp.Invoke(m_title.m_strTitleText, font);
 			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, amxab.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)amxab.amzke, m_title.m_dAngle, ref m_title.amvlr);
-			titleText.amvma = amxcp.Invoke(m_title.m_strTitleText, font);
+			titleText.m_rectFTextMeasured = amxcp.Invoke(m_title.m_strTitleText, font);
 			RenderingDefinitions.PointFloat center = amxqe(titleText, amxcp);
 			RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(center.X - m_title.amvlr.Width / 2f, center.Y - m_title.amvlr.Height / 2f, m_title.amvlr.Width, m_title.amvlr.Height);
 			amyco(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, bFillBackgroundEnabled: false, RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);

@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// At least one step is required, because steps[0] and steps[count - 1] are read
 			// unconditionally.
 			int count = steps.Count;
-			LinearGradientBrush gradientBrush = new LinearGradientBrush(tasnc.amwjd(scaleRect), tasnc.amwjk(steps[0].m_color), tasnc.amwjk(steps[count - 1].m_color), 0f);
+			LinearGradientBrush gradientBrush = new LinearGradientBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd(scaleRect), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(steps[0].m_color), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(steps[count - 1].m_color), 0f);
 			gradientBrush.WrapMode = System.Drawing.Drawing2D.WrapMode.TileFlipX;
 			ColorBlend colorBlend = new ColorBlend(count);
 			float offsetX = (float)position.X;
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			double minValue = palette.m_dMinValue;
 			for (int i = 0; i < count; i++)
 			{
-				colorBlend.Colors[i] = tasnc.amwjk(steps[i].m_color);
+				colorBlend.Colors[i] = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(steps[i].m_color);
 				colorBlend.Positions[i] = (float)((steps[i].m_dMaxValue - minValue) / valueRange);
 				string text = palette.m_dMinValue.ToString(valueFormat);
 				if (0 < i)
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						labelAreas.Add(new taspu(text, textRect, false));
 						global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
 						{
-							amvma = this.amxcp(text, font)
+							m_rectFTextMeasured = this.amxcp(text, font)
 						};
 						labels.Add(label);
 					}
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							labelAreas.Add(new taspu(text, textRect, false));
 							global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, text, new PointFloat(textX, textY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
 							{
-								amvma = this.amxcp(text, font)
+								m_rectFTextMeasured = this.amxcp(text, font)
 							};
 							labels.Add(lastLabel);
 						}
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				labelAreas.Add(new taspu(maxText, RectangleRD.Empty, false));
 				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, maxText, new PointFloat(left + offsetX - maxTextRect.Width / 2f, top + (float)position.Y + (float)labelOffset + scaleHeight + (float)borderOffset), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].amvlr)
 				{
-					amvma = this.amxcp(maxText, font)
+					m_rectFTextMeasured = this.amxcp(maxText, font)
 				};
 				labels.Add(maxLabel);
 			}
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						IntensitySeriesBase intensitySeries = series as IntensitySeriesBase;
 						if (intensitySeries.m_wireframeType != SurfaceWireframeType.None)
 						{
-							shapes = this.amydl(x, y, width, height, stepX, stepY, intensitySeries.m_lineStyleWireframe, tasnc.amwhw(intensitySeries.m_wireframeType), steps, stepIndex, intensitySeries.m_palette.m_type == PaletteType.Gradient);
+							shapes = this.amydl(x, y, width, height, stepX, stepY, intensitySeries.m_lineStyleWireframe, ElvaRo.Common.InternalExtensions.InternalExtensions.amwhw(intensitySeries.m_wireframeType), steps, stepIndex, intensitySeries.m_palette.m_type == PaletteType.Gradient);
 						}
 					}
 				}

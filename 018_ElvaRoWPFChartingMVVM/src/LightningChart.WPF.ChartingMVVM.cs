@@ -44,7 +44,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			amxab = CalculateTitlePlacement(view, amxcp);
 		}
 		List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-		global::ElvaRo.RenderingDefinitions.SharedFont font = m_title.amuxw;
+		global::ElvaRo.RenderingDefinitions.SharedFont font = m_title.m_font;
 		// The measured size is cached in amvlr and reused while it is not empty.
 		if (m_title.amvlr == RectangleRD.Empty)
 		{
@@ -146,7 +146,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		}
 		// A label with empty text takes its size from the fill bitmap instead of from measured
 		// text.
-		RectangleRD textBounds = ((!(label.m_strText != "")) ? new RectangleRD(0f, 0f, label.m_fill.Bitmap.amylr, label.m_fill.Bitmap.amyls) : amxcp(label.m_strText, label.m_textStyle.amuxw));
+		RectangleRD textBounds = ((!(label.m_strText != "")) ? new RectangleRD(0f, 0f, label.m_fill.Bitmap.amylr, label.m_fill.Bitmap.amyls) : amxcp(label.m_strText, label.m_textStyle.m_font));
 		label.m_size.Width = textBounds.Width;
 		float width = (float)label.m_size.Width;
 		label.m_size.Height = textBounds.Height;
@@ -200,7 +200,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 				}
 			}
 			RectangleRD outRectangle = default(RectangleRD);
-			global::ElvaRo.RenderingDefinitions.SharedFont font = label.m_textStyle.amuxw;
+			global::ElvaRo.RenderingDefinitions.SharedFont font = label.m_textStyle.m_font;
 			// The drop shadow is drawn before the main text so the text covers it.
 			if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
 			{
@@ -268,7 +268,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		int axisSpace = 0;
 		int tickSpace = 0;
 		float halfTitleHeight = 0f;
-		global::ElvaRo.RenderingDefinitions.SharedFont font = m_title.amuxw;
+		global::ElvaRo.RenderingDefinitions.SharedFont font = m_title.m_font;
 		// Measures again when the cached size is empty or has zero height.
 		if (m_title.amvlr == RectangleRD.Empty || m_title.amvlr.Height == 0f)
 		{

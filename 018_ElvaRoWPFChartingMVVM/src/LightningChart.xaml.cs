@@ -214,7 +214,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
             if (amxfm)
             {
-                tasnc.DisposeTexture(this, ref mapBackground.m_texture);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref mapBackground.m_texture);
             }
 
             // The texture is created on first use, when the handle is below zero. It is created

@@ -99,8 +99,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (plotData)
                                     {
                                         serie.ancbb(plottingScreenRect);
-                                        serie.ancat.amzoh.Clear();
-                                        serie.ancat.amzok.Clear();
+                                        serie.m_barRenderingData.amzoh.Clear();
+                                        serie.m_barRenderingData.amzok.Clear();
                                     }
                                     int iValuesCount = serie.m_aValues.Length;
                                     // This tracks the longest value array among the accepted
@@ -182,12 +182,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // This returns from the whole method, not only from this series. Later
                         // series and later Y axes are not processed in this call.
-                        if (currentBarSeries.ancat == null) return;
-                        RectangleRD[] shadowRects = new RectangleRD[currentBarSeries.ancat.amzoh.Count];
+                        if (currentBarSeries.m_barRenderingData == null) return;
+                        RectangleRD[] shadowRects = new RectangleRD[currentBarSeries.m_barRenderingData.amzoh.Count];
                         {
-                            for (int iBarIndex = 0; iBarIndex < currentBarSeries.ancat.amzoh.Count; iBarIndex++)
+                            for (int iBarIndex = 0; iBarIndex < currentBarSeries.m_barRenderingData.amzoh.Count; iBarIndex++)
                             {
-                                RectangleRD r = currentBarSeries.ancat.amzoh[iBarIndex];
+                                RectangleRD r = currentBarSeries.m_barRenderingData.amzoh[iBarIndex];
 
                                 // This overlap test uses the union of the bar rect and its shifted
                                 // copy. For example, with Left 10, Right 20 and X offset -5, the
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // A series with no bar rects skips fill, highlight and border work. Its label
                     // loop also runs zero times.
-                    int barsInSeriesCount = currentBarSeries.ancat.amzoh.Count;
+                    int barsInSeriesCount = currentBarSeries.m_barRenderingData.amzoh.Count;
                     if (0 < barsInSeriesCount)
                     {
                         bool highlightChanged = currentBarSeries.IsHighlighted();
@@ -324,11 +324,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             currentBarSeries.m_fill.m_bitmapFill.m_texture = m_rd.CreateTexture(currentBarSeries.m_fill.m_bitmapFill.amylu, currentBarSeries.m_fill.m_bitmapFill.m_iImageAlpha);
                         }
                         // Ensure there is a fill for each bar.
-                        while (currentBarSeries.ancat.amzoj.Count < barsInSeriesCount)
+                        while (currentBarSeries.m_barRenderingData.amzoj.Count < barsInSeriesCount)
                         {
-                            currentBarSeries.ancat.amzoj.Add(Fill.amylz(currentBarSeries.m_fill, true));
+                            currentBarSeries.m_barRenderingData.amzoj.Add(Fill.amylz(currentBarSeries.m_fill, true));
                         }
-                        foreach (var fill in currentBarSeries.ancat.amzoj)
+                        foreach (var fill in currentBarSeries.m_barRenderingData.amzoj)
                         {
 
                             if (fill.amyxr != null)
@@ -342,16 +342,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         }
                         // Clones of the fills needs to sync with match amount of rects.
-                        if (currentBarSeries.ancat.amzoj.Count > currentBarSeries.ancat.amzoh.Count)
+                        if (currentBarSeries.m_barRenderingData.amzoj.Count > currentBarSeries.m_barRenderingData.amzoh.Count)
                         {
-                            for (int i = currentBarSeries.ancat.amzoh.Count; i < currentBarSeries.ancat.amzoj.Count; i++)
+                            for (int i = currentBarSeries.m_barRenderingData.amzoh.Count; i < currentBarSeries.m_barRenderingData.amzoj.Count; i++)
                             {
-                                currentBarSeries.ancbc(currentBarSeries.ancat.amzoh.Count, currentBarSeries.ancat.amzoj.Count - currentBarSeries.ancat.amzoh.Count);
+                                currentBarSeries.ancbc(currentBarSeries.m_barRenderingData.amzoh.Count, currentBarSeries.m_barRenderingData.amzoj.Count - currentBarSeries.m_barRenderingData.amzoh.Count);
                             }
                         }
 
                         // Cache current color states:
-                        int iFillCount = currentBarSeries.ancat.amzoj.Count;
+                        int iFillCount = currentBarSeries.m_barRenderingData.amzoj.Count;
                         // The original series colors and gradient type are cached here. Highlight
                         // blending always starts from them, and they are written back after
                         // drawing.
@@ -371,10 +371,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Every fill gets the blended series-level color, so per-fill
                                     // colors are replaced while the series is highlighted.
-                                    currentBarSeries.ancat.amzoj[j].m_color = color.amvqe(amwyf, 50);
-                                    currentBarSeries.ancat.amzoj[j].amyxs = Color2.amvqe(amwyf, 50);
-                                    currentBarSeries.ancat.amzoj[j].m_bitmapFill.amylq = colorInImageFill.amvqe(amwyf, 50);
-                                    currentBarSeries.ancat.amzoj[j].m_enumGradientFillType = enumGradientFillType;
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_color = color.amvqe(amwyf, 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2.amvqe(amwyf, 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill.amvqe(amwyf, 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }
                             else if (currentBarSeries.m_mouseHighlight == Highlight.Simple)
@@ -382,16 +382,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Simple highlight, by blending with the highlight color
                                 for (int j = 0; j < iFillCount; ++j)
                                 {
-                                    currentBarSeries.ancat.amzoj[j].m_color = color.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
-                                    currentBarSeries.ancat.amzoj[j].amyxs = Color2.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
-                                    currentBarSeries.ancat.amzoj[j].m_bitmapFill.amylq = colorInImageFill.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
-                                    currentBarSeries.ancat.amzoj[j].m_enumGradientFillType = enumGradientFillType;
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_color = color.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }
                         }
 
                         // Invert gradient angles for negative values
-                        int clonedFillsCount = currentBarSeries.ancat.amzoj.Count;
+                        int clonedFillsCount = currentBarSeries.m_barRenderingData.amzoj.Count;
                         // Gradient angles of all fills are saved so they can be written back after
                         // drawing. The inversion below must not persist into the next frame.
                         List<double> dGradientDirectionBeforeFilling = null;
@@ -400,18 +400,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                             dGradientDirectionBeforeFilling = new(clonedFillsCount);
                             for (int j = 0; j < clonedFillsCount; ++j)
                             {
-                                dGradientDirectionBeforeFilling.Add(currentBarSeries.ancat.amzoj[j].m_dGradientDirection);
+                                dGradientDirectionBeforeFilling.Add(currentBarSeries.m_barRenderingData.amzoj[j].m_dGradientDirection);
                             }
                             for (int j = 0; j < clonedFillsCount; ++j)
                             {
                                 // amzoi is indexed with the fill index, so it must hold at least
                                 // as many entries as there are fills.
-                                if (currentBarSeries.ancat.amzoi[j] < 0)
+                                if (currentBarSeries.m_barRenderingData.amzoi[j] < 0)
                                 {
                                     // The inverted angle is taken from the series angle, not the
                                     // fill's own. For example, 30 gives 330 and 400 gives 320;
                                     // because C# % keeps the sign, -30 gives 390.
-                                    currentBarSeries.ancat.amzoj[j].m_dGradientDirection = (360.0 - (gradientFillAngle % 360.0));
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_dGradientDirection = (360.0 - (gradientFillAngle % 360.0));
                                 }
                             }
                         }
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The temporary transform is built from all bar rects with the
                                     // series border width and disposed after amwcp. Only its
                                     // effect on the renderer is kept.
-                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.ancat.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
+                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
                                     m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                     m_rd.ClearDataFromStencil(info);
                                     TransformInfo.amuzh(tmpTrnsfrmInfo);
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (usingOnDeviceRenderingPlatform)
                                 {
                                     m_rd.ClearStencil(amxbo, 0);
-                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.ancat.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
+                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
                                     m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                     m_rd.ClearDataFromStencil(info);
                                     TransformInfo.amuzh(tmpTrnsfrmInfo);
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (usingOnDeviceRenderingPlatform)
                             {
                                 m_rd.ClearStencil(amxbo, 0);
-                                TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.ancat.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
+                                TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
                                 m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                 m_rd.ClearDataFromStencil(info);
                                 TransformInfo.amuzh(tmpTrnsfrmInfo);
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         // Plot bar borders
-                        amxze(currentBarSeries.ancat.amzoh, currentBarSeries.ancat.amzoj, 0, (float)currentBarSeries.m_dBorderWidth, currentBarSeries.amzdr, usingOnDeviceRenderingPlatform);
+                        amxze(currentBarSeries.m_barRenderingData.amzoh, currentBarSeries.m_barRenderingData.amzoj, 0, (float)currentBarSeries.m_dBorderWidth, currentBarSeries.amzdr, usingOnDeviceRenderingPlatform);
 
                         // Finish (reset) rendering transform if used:
                         if (usingOnDeviceRenderingPlatform)
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // inverted.
                             for (int j = 0; j < clonedFillsCount; ++j)
                             {
-                                currentBarSeries.ancat.amzoj[j].m_dGradientDirection = dGradientDirectionBeforeFilling[j];
+                                currentBarSeries.m_barRenderingData.amzoj[j].m_dGradientDirection = dGradientDirectionBeforeFilling[j];
                             }
                         }
 
@@ -494,9 +494,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             currentBarSeries.m_fill.m_colorGradient = Color2;
                             for (int j = 0; j < iFillCount; ++j)
                             {
-                                currentBarSeries.ancat.amzoj[j].m_color = color;
-                                currentBarSeries.ancat.amzoj[j].amyxs = Color2;
-                                currentBarSeries.ancat.amzoj[j].m_bitmapFill.amylq = colorInImageFill;
+                                currentBarSeries.m_barRenderingData.amzoj[j].m_color = color;
+                                currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2;
+                                currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill;
                             }
                         }
                     }
@@ -508,10 +508,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     for (int iBarIndex = 0; iBarIndex < barsInSeriesCount; iBarIndex++)
                     {
                         // Get bar rect
-                        RectangleRD barRect = currentBarSeries.ancat.amzoh[iBarIndex];
+                        RectangleRD barRect = currentBarSeries.m_barRenderingData.amzoh[iBarIndex];
 
                         // Get values index
-                        int valsIndex = currentBarSeries.ancat.amzok[iBarIndex];
+                        int valsIndex = currentBarSeries.m_barRenderingData.amzok[iBarIndex];
                         // A negative entry in amzok means this bar maps straight to the value at
                         // the same index. Either way the index must be within m_aValues.
                         if (valsIndex < 0)
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             continue;
 
                         // Decide label font for bar, during render
-                        Font labelFont = currentBarSeries.m_labelStyle.amuxw;
+                        Font labelFont = currentBarSeries.m_labelStyle.m_font;
 
                         // Check what label sizing calc to be used for this bar
                         if (currentBarSeries.m_aValues[valsIndex].amzis == ElvaRo.RenderingDefinitions.RectangleRD.Empty ||

@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double valueY;
             axisY.CoordToValueNonDPI(location.Y, out valueY);
             title.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location, title.amuxw, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.amvlr);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.amvlr);
             // The highlight colour replaces amvlw only for the title held in anaby.amuyx, and only
             // when highlighting is enabled.
             if (title == this.m_viewXY.m_mousedObject.Item && title.m_mouseHighlight != ElvaRo.WPF.ChartingMVVM.TitleMouseHighlight.None)
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double valueY;
             axisY.CoordToValueNonDPI(location.Y, out valueY);
             title.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText, location, title.amuxw, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.amvlr);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, title, title.m_strTitleText, location, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.amvlr);
             // The title goes into both lists. Its shadows go only into list_isoTitles.
             list_yAxisTitles.Add(titleText);
             list_isoTitles.AddRange(title.m_shadow.amzru(titleText));

@@ -149,7 +149,7 @@ internal class RenderPrimitive : global::ElvaRo.RenderingEngine.DrawData
 		for (int i = 0; i < count; i++)
 		{
 			tmpPoints.Add(new PointFloat(points[i].X, points[i].Y));
-			tmpColors.Add(tasnc.ToColorRD(colors[i]));
+			tmpColors.Add(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(colors[i]));
 		}
 		Points.AddRange(tmpPoints);
 		Colors.AddRange(tmpColors);
@@ -172,7 +172,7 @@ internal class RenderPrimitive : global::ElvaRo.RenderingEngine.DrawData
 		for (int i = 0; i < count; i++)
 		{
 			tmpPoints.Add(new PointFloat(points[i].X, points[i].Y));
-			tmpColors.Add(tasnc.ToColorRD(colors[i]));
+			tmpColors.Add(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(colors[i]));
 		}
 		Points.AddRange(tmpPoints);
 		Colors.AddRange(tmpColors);

@@ -86,6 +86,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             get { return (0 <= navbn && m_measureInfo != null && navbn < m_measureInfo.vumsz.Count) ? m_measureInfo.vumsz[navbn] : m_mainArea; }
         }
         internal Lcal m_currentSegment { get { return m_currentSegmentRect; } }
+        internal Lcal m_activeSegment { get { return m_currentSegmentRect; } }
         // Set and read by 008's chart under these names; 016's copy of the chart names them
         // m_rectClipSweepPage0, m_rectClipSweepPage1 (the clip rectangles of the two sweeping pages)
         // and m_activeAxisRange (the area of the axis in use).
@@ -95,6 +96,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal RectangleRD navbm;
         [NonSerialized]
         internal Lcal navbu;
+        /// <summary>The line series key their hit-test groups by the area in use under this name.</summary>
+        internal Lcal m_scaleStateKey { get { return navbu; } }
         #endregion
         #region >--- Serializable variables ---
 

@@ -490,8 +490,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 double yTempValue;
                 nvjga.umqdy(y, out yTempValue);
 
-                nvjfx.X = xTempValue;
-                nvjfx.Y = yTempValue;
+                m_pointMouseMoveValuePosition.X = xTempValue;
+                m_pointMouseMoveValuePosition.Y = yTempValue;
 
                 // A sweeping axis can show two data pages. ctlmd tells which one is under the
                 // pointer; otherwise page 0 is used.
@@ -564,11 +564,11 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
             {
-                m_dXValue = nvjfx.X;
+                m_dXValue = m_pointMouseMoveValuePosition.X;
             }
             if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
             {
-                m_dYValue = nvjfx.Y;
+                m_dYValue = m_pointMouseMoveValuePosition.Y;
             }
 
             if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints
@@ -633,17 +633,17 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     if (nvjep is SampleDataSeries)
                     {
                         SampleDataSeries sampleDataSeries = nvjep as SampleDataSeries;
-                        srcPointIndex = sampleDataSeries.aiyui(nvjfx.X);
+                        srcPointIndex = sampleDataSeries.aiyui(m_pointMouseMoveValuePosition.X);
                         if ((srcPointIndex + 1) < sampleDataSeries.natwq
-                            && (Math.Abs(nvjfx.X - dataSeries.ycjiy(srcPointIndex + 1))
-                                < Math.Abs(nvjfx.X - dataSeries.ycjiy(srcPointIndex))))
+                            && (Math.Abs(m_pointMouseMoveValuePosition.X - dataSeries.ycjiy(srcPointIndex + 1))
+                                < Math.Abs(m_pointMouseMoveValuePosition.X - dataSeries.ycjiy(srcPointIndex))))
                         {
                             srcPointIndex++;
                         }
                     }
                     else
                     {
-                        srcPointIndex = SeriesBaseXY.fofqg(dataSeries, nvjfx.X, dataSeries.ycjja());
+                        srcPointIndex = SeriesBaseXY.fofqg(dataSeries, m_pointMouseMoveValuePosition.X, dataSeries.ycjja());
                     }
 
                     // A negative index means no point was found, and the values stay at the raw
@@ -686,17 +686,17 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 			// In interactive mode the search starts from the drag point. If that point has no
 			// valid values (cyjej), the raw stored pixel position is used instead. Otherwise it
 			// starts from the marker's own values.
-			if(nvjfy)//interactive
+			if(m_bDraggedByUser)//interactive
 			{
-				if (!ChartTools.IsNaN(nvjfx.X) && !ChartTools.IsNaN(nvjfx.Y))
+				if (!ChartTools.IsNaN(m_pointMouseMoveValuePosition.X) && !ChartTools.IsNaN(m_pointMouseMoveValuePosition.Y))
 				{
-					x = (int)series.natkp.xqrng(nvjfx.X, xMin, xMax);
-					y = (int)series.nvjga.ValueToCoord(nvjfx.Y, false);
+					x = (int)series.natkp.xqrng(m_pointMouseMoveValuePosition.X, xMin, xMax);
+					y = (int)series.nvjga.ValueToCoord(m_pointMouseMoveValuePosition.Y, false);
 				}
 				else
 				{
-					x = natjz + natkd;
-					y = natka + natke;
+					x = natjz + m_iMouseMoveOffsetFromDownX;
+					y = natka + m_iMouseMoveOffsetFromDownY;
 				}
 			}
 			else
@@ -736,17 +736,17 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
             int x, y;
 
-            if (nvjfy)//interactive
+            if (m_bDraggedByUser)//interactive
             {
-                if (!ChartTools.IsNaN(nvjfx.X) && !ChartTools.IsNaN(nvjfx.Y))
+                if (!ChartTools.IsNaN(m_pointMouseMoveValuePosition.X) && !ChartTools.IsNaN(m_pointMouseMoveValuePosition.Y))
                 {
-                    x = (int)series.natkp.xqrng(nvjfx.X, xMin, xMax);
-                    y = (int)series.nvjga.ValueToCoord(nvjfx.Y, false);
+                    x = (int)series.natkp.xqrng(m_pointMouseMoveValuePosition.X, xMin, xMax);
+                    y = (int)series.nvjga.ValueToCoord(m_pointMouseMoveValuePosition.Y, false);
                 }
                 else
                 {
-                    x = natjz + natkd;
-                    y = natka + natke;
+                    x = natjz + m_iMouseMoveOffsetFromDownX;
+                    y = natka + m_iMouseMoveOffsetFromDownY;
                 }
             }
             else
@@ -774,10 +774,10 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// </summary>
         internal void  rspvt(out int x, out int y)
         {
-            if (nvjfy)
+            if (m_bDraggedByUser)
             {
-                x = natjz + nvjts + natkd;
-                y = natka + nvjtt + natke;
+                x = natjz + nvjts + m_iMouseMoveOffsetFromDownX;
+                y = natka + nvjtt + m_iMouseMoveOffsetFromDownY;
             }
             else
             {
@@ -842,7 +842,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         }
                     }
                     yAxis.umqdy(yTemp, out yTempValue);
-                    nvjfx = new PointDouble2D(xTempValue, yTempValue);
+                    m_pointMouseMoveValuePosition = new PointDouble2D(xTempValue, yTempValue);
                 }
             }
         }
@@ -994,23 +994,23 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     // During interaction, the drag point's X is moved onto the snapped data X, so
                     // the next drag step starts from the point rather than from the raw mouse
                     // position.
-                    if (nvjfy) //interactive
+                    if (m_bDraggedByUser) //interactive
                     {
                         if (nvjep is FreeformPointLineSeries)
                         {
                             FreeformPointLineSeries series = nvjep as FreeformPointLineSeries;
                             if (series.m_pointsType == LineSeriesPointsType.SingleValues)
                             {
-                                nvjfx.X = series.m_aPoints[solveResult.MinIndex].X;
+                                m_pointMouseMoveValuePosition.X = series.m_aPoints[solveResult.MinIndex].X;
                             }
                             else
                             {
-                                nvjfx.X = series.m_aPointsWithErrors[solveResult.MinIndex].X;
+                                m_pointMouseMoveValuePosition.X = series.m_aPointsWithErrors[solveResult.MinIndex].X;
                             }
                         }
                         else
                         {
-                            nvjfx.X = xValue;
+                            m_pointMouseMoveValuePosition.X = xValue;
                         }
                     }
                 }
@@ -1193,7 +1193,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             }
             #endregion
 
-            if (nvjfy)  //interactive - mouse drag
+            if (m_bDraggedByUser)  //interactive - mouse drag
             {
                 // In interactive mode, a marker that cannot follow a line (neither trackable nor
                 // freeform) or that is placed at a Y value takes its Y from the drag point nvjfx.
@@ -1201,7 +1201,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 if (!isTrackable && !(xySeries is FreeformPointLineSeries) || m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
                 {
                     //if user drags the maker insted of point - drag should keep its y coordinate not jump to track series
-                    coordY = nvjga.faozf(nvjfx.Y);
+                    coordY = nvjga.faozf(m_pointMouseMoveValuePosition.Y);
                 }
             }
             else
@@ -1214,7 +1214,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                 double yDragValue;
                 nvjga.umqdy(coordY, out yDragValue);
-                nvjfx = new PointDouble2D(xDragValue, yDragValue);
+                m_pointMouseMoveValuePosition = new PointDouble2D(xDragValue, yDragValue);
             }
 
             // The offset is added last, after nvjfx has been derived, so the stored drag values
@@ -1299,9 +1299,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 // after the switch starts where the marker is.
                 if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
                 {
-                    if(nvjfy)//interactive
+                    if(m_bDraggedByUser)//interactive
 					{
-						nvjfx = new PointDouble2D(m_dXValue, m_dYValue);
+						m_pointMouseMoveValuePosition = new PointDouble2D(m_dXValue, m_dYValue);
 					}
                     m_cursorDragging = Cursors.SizeAll;
                 }
@@ -1331,9 +1331,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
 				if(m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
 				{
-					if(nvjfy)//interactive
+					if(m_bDraggedByUser)//interactive
 					{
-						nvjfx = new PointDouble2D(m_dXValue, m_dYValue);
+						m_pointMouseMoveValuePosition = new PointDouble2D(m_dXValue, m_dYValue);
 					}
 					m_cursorDragging = Cursors.SizeAll;
 				}
@@ -1366,9 +1366,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 					valueChanged = true;
 				}
 				m_dXValue = value;
-				if (nvjfy)//interactive
+				if (m_bDraggedByUser)//interactive
 				{
-					nvjfx.X = m_dXValue;
+					m_pointMouseMoveValuePosition.X = m_dXValue;
 				}
 				if(valueChanged)
 				{
@@ -1415,9 +1415,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 					valueChanged = true;
 				}
 				m_dYValue = value;
-				if (nvjfy)//interactive
+				if (m_bDraggedByUser)//interactive
 				{
-					nvjfx.Y = m_dYValue;
+					m_pointMouseMoveValuePosition.Y = m_dYValue;
 				}
 				if(valueChanged)
 				{

@@ -65,8 +65,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             base.Construct();
 
             lockedBlocks = new BLOCKDATATYPE[ciSampleBlocksInitCount];
-            m_ptaBlockBeginPointIndexes = new int[ciSampleBlocksInitCount];
-            m_ixBlockCount = lockedBlocks.GetLength(0);
+            naucj = new int[ciSampleBlocksInitCount];
+            nauaq = lockedBlocks.GetLength(0);
         }
         /////////////////////////////////////////////////////////////////////////////////////////////////////////////////
         // Methods
@@ -83,8 +83,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             RefreshBlockIndices();
             // The next free slot follows the last filled slot, which holds only when the filled
             // blocks are packed from slot zero.
-            m_ixNextBlock = m_ixBlockDataCount;
-            m_ixBlockCount = newLockedBlocks != null ? newLockedBlocks.GetLength(0) : 0;
+            nauas = nauat;
+            nauaq = newLockedBlocks != null ? newLockedBlocks.GetLength(0) : 0;
         }
 
         /// <summary>
@@ -94,17 +94,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         private void RefreshBlockIndices()
         {
 
-            m_ptStoredSampleCount = 0;
-            m_ixBlockDataCount = 0;
+            natwq = 0;
+            nauat = 0;
 
             if (lockedBlocks != null)
             {
 
                 // The index array is reallocated only when its length no longer matches the block
                 // array.
-                if (m_ptaBlockBeginPointIndexes == null || m_ptaBlockBeginPointIndexes.Length != lockedBlocks.GetLength(0))
+                if (naucj == null || naucj.Length != lockedBlocks.GetLength(0))
                 {
-                    m_ptaBlockBeginPointIndexes = new int[lockedBlocks.GetLength(0)];
+                    naucj = new int[lockedBlocks.GetLength(0)];
                 }
 
                 for (int i = 0; i < lockedBlocks.GetLength(0); i++)
@@ -112,9 +112,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // Null slots are skipped and get no begin index.
                     if (lockedBlocks[i] != null)
                     {
-                        m_ptaBlockBeginPointIndexes[i] = m_ptStoredSampleCount;
-                        m_ptStoredSampleCount += PointCount(i);
-                        m_ixBlockDataCount++;
+                        naucj[i] = natwq;
+                        natwq += PointCount(i);
+                        nauat++;
                     }
                 }
             }
@@ -134,10 +134,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
         internal override void DisposeDataStatistics()
         {
-            if (m_dataStatistics != null)
+            if (naucl != null)
             {
-                m_dataStatistics.Dispose();
-                m_dataStatistics = null;
+                naucl.Dispose();
+                naucl = null;
             }
         }
 
@@ -145,7 +145,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             base.FreeDrawData(disposeStatistics);
 
-            m_valueRectangle.Reset();
+            nauck.Reset();
         }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 this.m_bValueRectInvalidationNeeded = false;
                 if (this.TryGetPoint((GetSampleDataCount() - 1), out prevPt))
                 {
-                    m_valueRectangle.XMax = prevPt.X;
+                    nauck.XMax = prevPt.X;
                 }
                 this.m_bValueRectInvalidationNeeded = bValueRectInvalidationNeeded;
             }
@@ -178,23 +178,23 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             int ixSrc = ixRun2Block;
             // The first live block's begin index becomes the new zero, so every live begin index
             // is rebased by subtracting it; for example begins 300, 500, 800 become 0, 200, 500.
-            int ixDst = m_ptaBlockBeginPointIndexes[ixSrc];
-            for (int i = 0; i < m_ixBlockDataCount; i++)
+            int ixDst = naucj[ixSrc];
+            for (int i = 0; i < nauat; i++)
             {
-                // The walk wraps at m_ixBlockCount because live blocks form one cyclic run
+                // The walk wraps at nauaq because live blocks form one cyclic run
                 // starting at ixRun2Block.
-                m_ptaBlockBeginPointIndexes[ixSrc++] -= ixDst;
-                if (m_ixBlockCount <= ixSrc)
+                naucj[ixSrc++] -= ixDst;
+                if (nauaq <= ixSrc)
                 {
                     ixSrc = 0;
                 }
             }
             // Slots after the live run are marked -1, continuing the same wrapped walk past the
             // last live block.
-            for (int i = m_ixBlockDataCount; i < m_ixBlockCount; i++)
+            for (int i = nauat; i < nauaq; i++)
             {
-                m_ptaBlockBeginPointIndexes[ixSrc++] = -1;
-                if (m_ixBlockCount <= ixSrc)
+                naucj[ixSrc++] = -1;
+                if (nauaq <= ixSrc)
                 {
                     ixSrc = 0;
                 }
@@ -202,41 +202,41 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // The new head is the first block still holding data; the secondary block cursor and
             // the lookup cache are moved to it as well.
-            m_ixBlock = ixRun2Block;
-            m_ixBlock2 = m_ixBlock;
-            m_ptStoredSampleCount -= removedPtCount;
-            m_bHasTakenBlocksData = true;
-            m_valueRectangle.PointCount = m_ptStoredSampleCount;
+            nauar = ixRun2Block;
+            nauau = nauar;
+            natwq -= removedPtCount;
+            naucg = true;
+            nauck.PointCount = natwq;
             // The secondary pointer is a point index and shifts down by the removed count; a
             // result below zero means its point was removed.
-            m_ixPointer2 -= removedPtCount;
-            if (m_ixPointer2 < 0)
+            nauci -= removedPtCount;
+            if (nauci < 0)
             {
                 // Takes an invalid value.
-                m_ixPointer2 = -1;
+                nauci = -1;
             }
             // The sample counters are adjusted only when every node is visible.
-            if (m_bAllNodesVisible)
+            if (nauch)
             {
-                m_dpiRuntimeSamples -= removedPtCount;
-                m_dpiTotalSamples -= removedPtCount;
+                naubd -= removedPtCount;
+                naube -= removedPtCount;
             }
-            m_ptiBlockCacheIx = m_ixBlock;
+            nauba = nauar;
             // The cache is reseeded from the head block, whose begin index is now zero.
-            m_ptiBlockCacheValue = m_ptaBlockBeginPointIndexes[m_ptiBlockCacheIx];
+            naubb = naucj[nauba];
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal int AddBlock(BLOCKDATATYPE block, bool invalidate)
         {
-            if (mIsDisposed)
+            if (m_bIsDisposed)
             {
                 throw new ObjectDisposedException("BlockXYSeries", "Series has been diposed.");
             }
             // A null or empty block changes nothing and returns the current total sample count.
             if (block == null || GetPointCount(block) == 0)
             {
-                return m_ptStoredSampleCount;
+                return natwq;
             }
 
             lock (this.m_syncRoot)
@@ -250,23 +250,23 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 this.DebugSetStr("BlockSeriesBase.AddBlock", true);
                 // The count is raised first so that the test below detects a full ring before
                 // anything is written.
-                m_ixBlockDataCount++;
-                int ixDst = m_ixBlockCount;
+                nauat++;
+                int ixDst = nauaq;
                 bool resized = false;
                 // Growth adds ciSampleBlocksInitCount slots. Blocks that had wrapped to slots 0 to
-                // m_ixBlock-1 are moved after the old end, keeping the run contiguous in ring
+                // nauar-1 are moved after the old end, keeping the run contiguous in ring
                 // order. For example, with capacity 4, head 2 and blocks in 2,3,0,1, the new
                 // capacity is 8 and slots 0 and 1 move to 4 and 5.
-                if (m_ixBlockCount < m_ixBlockDataCount)
+                if (nauaq < nauat)
                 {
                     // Grow the ring and move the wrapped head blocks after the old end.
                     resized = true;
-                    m_ixBlockCount += ciSampleBlocksInitCount;
-                    Array.Resize<BLOCKDATATYPE>(ref lockedBlocks, m_ixBlockCount);
-                    Array.Resize<int>(ref m_ptaBlockBeginPointIndexes, m_ixBlockCount);
-                    for (int i = 0; i <= m_ixBlock - 1; i++)
+                    nauaq += ciSampleBlocksInitCount;
+                    Array.Resize<BLOCKDATATYPE>(ref lockedBlocks, nauaq);
+                    Array.Resize<int>(ref naucj, nauaq);
+                    for (int i = 0; i <= nauar - 1; i++)
                     {
-                        if (m_ixBlockCount <= ixDst)
+                        if (nauaq <= ixDst)
                         {
                             ixDst = 0;
                         }
@@ -282,79 +282,79 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             break;
                         }
                         lockedBlocks[ixDst] = lockedBlocks[i];
-                        m_ptaBlockBeginPointIndexes[ixDst] = m_ptaBlockBeginPointIndexes[i];
+                        naucj[ixDst] = naucj[i];
                         ixDst++;
                         lockedBlocks[i] = default(BLOCKDATATYPE);
-                        m_ptaBlockBeginPointIndexes[i] = -1;
+                        naucj[i] = -1;
                     }
                     // Indexes that pointed into the moved wrapped part are shifted by the old
-                    // capacity, m_ixBlockCount - ciSampleBlocksInitCount, and wrapped back into
+                    // capacity, nauaq - ciSampleBlocksInitCount, and wrapped back into
                     // range.
-                    if (m_ixNextBlock <= m_ixBlock)
+                    if (nauas <= nauar)
                     {
-                        m_ixNextBlock += m_ixBlockCount - ciSampleBlocksInitCount;
-                        if (m_ixBlockCount <= m_ixNextBlock)
+                        nauas += nauaq - ciSampleBlocksInitCount;
+                        if (nauaq <= nauas)
                         {
-                            m_ixNextBlock %= m_ixBlockCount;
+                            nauas %= nauaq;
                         }
                     }
-                    if (m_ptiBlockCacheIx < m_ixBlock)
+                    if (nauba < nauar)
                     {
-                        m_ptiBlockCacheIx += m_ixBlockCount - ciSampleBlocksInitCount;
-                        if (m_ixBlockCount <= m_ptiBlockCacheIx)
+                        nauba += nauaq - ciSampleBlocksInitCount;
+                        if (nauaq <= nauba)
                         {
-                            m_ptiBlockCacheIx %= m_ixBlockCount;
+                            nauba %= nauaq;
                         }
                     }
-                    if (m_ixBlock2 < m_ixBlock && ciSampleBlocksInitCount < m_ixBlockCount - ciSampleBlocksInitCount)
+                    if (nauau < nauar && ciSampleBlocksInitCount < nauaq - ciSampleBlocksInitCount)
                     {
-                        m_ixBlock2 += m_ixBlockCount - ciSampleBlocksInitCount;
-                        if (m_ixBlockCount <= m_ixBlock2)
+                        nauau += nauaq - ciSampleBlocksInitCount;
+                        if (nauaq <= nauau)
                         {
-                            m_ixBlock2 %= m_ixBlockCount;
+                            nauau %= nauaq;
                         }
                     }
                 }
                 // The write slot wraps to 0 when it reaches capacity.
-                if (m_ixNextBlock == m_ixBlockCount)
+                if (nauas == nauaq)
                 {
-                    m_ixNextBlock = 0;
+                    nauas = 0;
                 }
                 // An occupied write slot returns -1 without storing the block. By that point
-                // m_ixBlockDataCount has already been raised.
-                if (lockedBlocks[m_ixNextBlock] != null)
+                // nauat has already been raised.
+                if (lockedBlocks[nauas] != null)
                 {
                     return -1;
                 }
-                lockedBlocks[m_ixNextBlock] = block;
+                lockedBlocks[nauas] = block;
                 // A new block begins at the current total sample count, so begin indexes rise
                 // along the run.
-                m_ptaBlockBeginPointIndexes[m_ixNextBlock++] = m_ptStoredSampleCount;
-                if (m_ixNextBlock == m_ixBlock && m_ixBlockDataCount < m_ixBlockCount)
+                naucj[nauas++] = natwq;
+                if (nauas == nauar && nauat < nauaq)
                 {
-                    Console.WriteLine($"{DateTime.Now} BlockSeriesBase.AddBlock: resized = {resized}, next block = {m_ixNextBlock}, first block = {m_ixBlock}, blocks with data = {m_ixBlockDataCount}, block capacity = {m_ixBlockCount}");
+                    Console.WriteLine($"{DateTime.Now} BlockSeriesBase.AddBlock: resized = {resized}, next block = {nauas}, first block = {nauar}, blocks with data = {nauat}, block capacity = {nauaq}");
                 }
-                m_ptStoredSampleCount += GetPointCount(block);
+                natwq += GetPointCount(block);
                 UpdateValueRectangles();
                 // Both stored ranges and the data are marked stale so the next render recomputes
                 // them.
-                m_baRangeInvalidated[0] = true;
-                m_baRangeInvalidated[1] = true;
-                m_bDataInvalidated = true;
+                naucn[0] = true;
+                naucn[1] = true;
+                nauco = true;
                 // Deferred invalidation is recorded only while the owner is alive and updates are
                 // not suspended.
                 if (global::ChartHelper.IsAlive(m_owner, false) && m_owner.m_iUpdateSuspendCount == 0)
                 {
-                    m_bDeferredInvalidation = !invalidate;
+                    naucp = !invalidate;
                 }
                 this.DebugSetStr("BlockSeriesBase.AddBlock", false);
-                m_valueRectangle.Reset();
+                nauck.Reset();
             }
             if (invalidate)
             {
                 SeriesInvalidated(this, this, 0u, "");
             }
-            return m_ptStoredSampleCount;
+            return natwq;
         }
 
         [Conditional("DEBUG")]
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             int runEdges = 0;
             // Counts transitions between filled and empty slots; more than two would mean the data
             // is not one cyclic run.
-            for (int i = 1; i < m_ixBlockCount; i++)
+            for (int i = 1; i < nauaq; i++)
             {
                 if (lockedBlocks[i] != null)
                 {
@@ -390,14 +390,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         private void DebugCheckBlockCount()
         {
             int count = 0;
-            for (int i = 0; i < m_ixBlockCount; i++)
+            for (int i = 0; i < nauaq; i++)
             {
                 if (lockedBlocks[i] != null)
                 {
                     count++;
                 }
             }
-            if (count != m_ixBlockDataCount)
+            if (count != nauat)
             {
                 System.Diagnostics.Debugger.Break();
             }
@@ -413,7 +413,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 return;
             }
-            if (mIsDisposed)
+            if (m_bIsDisposed)
             {
                 throw new ObjectDisposedException("BlockXYSeries", "Series has been diposed.");
             }
@@ -427,9 +427,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 this.DebugSetStr("BlockSeriesBase.RemoveFromHead", true);
                 if (removeCount > 0)
                 {
-                    int ixRunBlock = m_ixBlock;
+                    int ixRunBlock = nauar;
                     int iRemovePoints = 0;
-                    int blockCount = m_ixBlockDataCount;
+                    int blockCount = nauat;
                     double pointX;
                     // The loop walks forward from the head and wraps at capacity.
                     while (0 < removeCount)
@@ -443,12 +443,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 break;
                             }
                             this.lockedBlocks[ixRunBlock] = default(BLOCKDATATYPE);
-                            this.m_ptaBlockBeginPointIndexes[ixRunBlock] = -1;
-                            this.m_ixBlockDataCount--;
+                            this.naucj[ixRunBlock] = -1;
+                            this.nauat--;
                             iRemovePoints += blockPoints;
                             removeCount -= blockPoints;
                             ixRunBlock++;
-                            if (ixRunBlock == m_ixBlockCount)
+                            if (ixRunBlock == nauaq)
                             {
                                 ixRunBlock = 0;
                             }
@@ -457,17 +457,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             // Reaching an empty slot clears everything: all stored points count as
                             // removed, and removeX is kept as the largest removed X.
-                            this.m_ixBlockDataCount = 0;
+                            this.nauat = 0;
                             ixRunBlock = 0;
-                            this.m_ixNextBlock = 0;
-                            iRemovePoints = this.m_ptStoredSampleCount;
-                            this.m_ixPointer2 = -1;
+                            this.nauas = 0;
+                            iRemovePoints = this.natwq;
+                            this.nauci = -1;
                             this.m_maxRemovedX = removeX;
                             break;
                         }
 
                         // Coming back around to the head means every block was removed.
-                        if (ixRunBlock == this.m_ixBlock)
+                        if (ixRunBlock == this.nauar)
                         {
                             // Removed all.
                             break;
@@ -475,7 +475,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
 
                     // If no block was removed, the indexes are left unchanged.
-                    if (blockCount == m_ixBlockDataCount)
+                    if (blockCount == nauat)
                     {
                         this.DebugSetStr("BlockSeriesBase.RemoveFromHead", false);
                         return;
@@ -484,9 +484,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     RemoveAndShiftBlocks(ixRunBlock, iRemovePoints);
                     // The secondary pointer is cleared when its point can no longer be read after
                     // the shift.
-                    if (0 <= m_ixPointer2 && !TryGetPointX(m_ixPointer2, ref m_ptiBlockCacheIx, ref m_ptiBlockCacheValue, out pointX))
+                    if (0 <= nauci && !TryGetPointX(nauci, ref nauba, ref naubb, out pointX))
                     {
-                        m_ixPointer2 = -1;
+                        nauci = -1;
                     }
                 }
                 this.DebugSetStr("BlockSeriesBase.RemoveFromHead", false);
@@ -495,11 +495,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         public int ActualPointCount()
         {
-            if (mIsDisposed)
+            if (m_bIsDisposed)
             {
                 throw new ObjectDisposedException("BlockXYSeries", "Series has been diposed.");
             }
-            return m_ptStoredSampleCount;
+            return natwq;
         }
     }
 }

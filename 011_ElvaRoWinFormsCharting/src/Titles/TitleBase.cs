@@ -266,8 +266,8 @@ namespace ElvaRo.WinForms.Charting.Titles
                 natkb = (int)m_rectDraw.Left;
                 natkc = (int)(m_rectDraw.Top + m_rectDraw.Height / 2);
             }
-            natkd = 0;
-            natke = 0;
+            m_iMouseMoveOffsetFromDownX = 0;
+            m_iMouseMoveOffsetFromDownY = 0;
         }
         /// <summary>
         /// Adjusts title color, font.

@@ -1276,8 +1276,8 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             natkb = (int)nvjhs.Location.X;
             natkc = (int)nvjhs.Location.Y;
-            natkd = 0;
-            natke = 0;
+            m_iMouseMoveOffsetFromDownX = 0;
+            m_iMouseMoveOffsetFromDownY = 0;
         }
 
         /// <summary>
@@ -1290,7 +1290,7 @@ namespace ElvaRo.WinForms.Charting.Views
             dAxisX = x;
             dAxisY = y;
             // The flag set here makes later property changes take the position from Offset again.
-            nvjfy = true;
+            m_bDraggedByUser = true;
             if (global::tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false))
             {
                 AxisX axisX = natkp;
@@ -1325,7 +1325,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     axisY.CoordToValue((int)nvjhs.Y, out dAxisY, true);
                 }
             }
-            nvjfx = new ElvaRo.RenderingDefinitions.PointDouble2D(dAxisX, dAxisY);
+            m_pointMouseMoveValuePosition = new ElvaRo.RenderingDefinitions.PointDouble2D(dAxisX, dAxisY);
             nvjia = (int)nvjhs.X;
             nvjhz = (int)nvjhs.Y;
         }
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
                 // After a drag has set a position, the stored position is reset from Offset each
                 // time a property changes.
-                if (nvjfy)
+                if (m_bDraggedByUser)
                 {
                     nvjia = m_offset.X;
                     nvjhz = m_offset.Y;

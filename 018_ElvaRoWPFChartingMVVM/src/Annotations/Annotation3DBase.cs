@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // empty. Text is measured only when it is visible and amtbt.m_rd exists.
                     if( m_textStyle.m_bVisible && amvlr.IsEmpty && m_chart.m_rd != null )
                     {
-                        amvlr = m_chart.amxcp( m_strText, m_textStyle.amuxw );
+                        amvlr = m_chart.amxcp( m_strText, m_textStyle.m_font );
                     }
                     if ( m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow )
                     {
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // measured even when the text style is hidden.
                     if( amvlr.IsEmpty && m_chart.m_rd != null )
                     {
-                        amvlr = m_chart.amxcp( m_strText, m_textStyle.amuxw );
+                        amvlr = m_chart.amxcp( m_strText, m_textStyle.m_font );
                     }
                     if( m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow )
                     {
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 e.Annotation = this;
                 e.CancelRendering = cancelRendering;
                 e.NewSize = new SizeFloat( eatenW, eatenH );
-                e.OldSize = tasnc.amwgf( size );
+                e.OldSize = ElvaRo.Common.InternalExtensions.InternalExtensions.amwgf( size );
                 e.RadiusValueMax = radiusValueMax;
                 e.RadiusValueMin = radiusValueMin;
                 m_resizedByUser( this, e );

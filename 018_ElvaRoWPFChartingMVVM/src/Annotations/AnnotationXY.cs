@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         }
         internal bool ancwt(int axisIndex)
         {
-            if (tasnc.IsValidRef(m_chart, false) == false)
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) == false)
             {
                 m_axisY = null;
                 m_iAssignYAxisIndex = axisIndex;
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         }
         internal bool ancwu(int axisIndex)
         {
-            if (tasnc.IsValidRef(m_chart, false) == false)
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) == false)
             {
                 m_iAssignXAxisIndex = axisIndex;
                 return false;
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     e.Annotation = this;
                     e.CancelRendering = bCancelRendering;
                     e.NewSize = new SizeFloat(nSizeW, nSizeH);
-                    e.OldSize = tasnc.amwgf(oldSize);
+                    e.OldSize = ElvaRo.Common.InternalExtensions.InternalExtensions.amwgf(oldSize);
                     e.RadiusValueMax = upper;
                     e.RadiusValueMin = lower;
                     m_resizedByUser(this, e);
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // The centre bound is taken from the target in the RelativeCoordinatesToTarget branch,
             // so KeepVisible can later store the clamped position back as an offset from it.
-            PointFloat aCenterBound = tasnc.amubp(tmp);
+            PointFloat aCenterBound = ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(tmp);
             m_bLocationInsideXRange = false;
             if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
             {
@@ -567,13 +567,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     double d5 = m_axisX.m_dLogMinimum;
                     // When the X axis has a display block, its pixel span and value span replace
                     // the whole-graph width and axis limits used as defaults.
-                    if (m_axisX.anfig != null)
+                    if (m_axisX.m_activeAxisRange != null)
                     {
-                        d1 = m_axisX.anfig.DrawRectangle.Width;
-                        d2 = m_axisX.anfig.DrawRectangle.Left;
-                        d3 = m_axisX.anfig.DrawRectangle.Right;
-                        d4 = m_axisX.anfig.LogMinimum;
-                        d5 = m_axisX.anfig.LogMaximum;
+                        d1 = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+                        d2 = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+                        d3 = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+                        d4 = m_axisX.m_activeAxisRange.LogMinimum;
+                        d5 = m_axisX.m_activeAxisRange.LogMaximum;
                     }
                     float c0 = (float)m_axisX.ValueToCoordNonDPId(minimum, d4, d5, m_boundsAxisValues.m_dXMin, d10, d1, d2, d3);
                     float c1 = (float)m_axisX.ValueToCoordNonDPId(minimum, d4, d5, m_boundsAxisValues.m_dXMax, d10, d1, d2, d3);
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
             {
                 tmp = GetTargetCoordinate(minimum, maximum, sweepPageIndex);
-                aCenterBound = tasnc.amubp(tmp);
+                aCenterBound = ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(tmp);
                 tmp.Y += (float)m_pnLocationRelativeOffset.Y;
                 tmp.X += (float)m_pnLocationRelativeOffset.X;
                 m_bLocationInsideXRange = true;
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // KeepVisible pushes the rotated bounding box back inside the graph margins, with a 1
             // pixel gap from each margin.
-            if (m_bKeepVisible && tasnc.IsValidRef(m_chart, false) && m_chart.m_viewXY != null)
+            if (m_bKeepVisible && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_chart.m_viewXY != null)
             {
                 SizeFloat size = GetSizeInScreenCoordinates(minimum, maximum, sweepPageIndex);
                 float x0 = -size.Width / 2, y0 = -size.Height / 2,
@@ -1178,7 +1178,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 AssignYAxisIndex = m_iAssignYAxisIndex;
             }
-            else if (tasnc.IsValidRef(m_chart, false) && m_chart.m_viewXY != null
+            else if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_chart.m_viewXY != null
                 && m_chart.m_viewXY.m_listYAxes != null
                 && m_chart.m_viewXY.m_listYAxes.IndexOf(m_axisY) < 0)
                 AssignYAxisIndex = -1;
@@ -1188,11 +1188,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 AssignXAxisIndex = m_iAssignXAxisIndex;
                 // The stored index is used without a range check, so it must be smaller than the
                 // number of X axes.
-                if (m_iAssignXAxisIndex >= 0 && m_axisX == null && tasnc.IsValidRef(m_chart, false) && m_chart.m_viewXY != null)
+                if (m_iAssignXAxisIndex >= 0 && m_axisX == null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_chart.m_viewXY != null)
                     if (m_chart.m_viewXY.m_listXAxes != null)
                         m_axisX = m_chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
             }
-            else if (tasnc.IsValidRef(m_chart, false) && m_chart.m_viewXY != null
+            else if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_chart.m_viewXY != null
                 && m_chart.m_viewXY.m_listXAxes != null
                 && m_chart.m_viewXY.m_listXAxes.IndexOf(m_axisX) < 0)
                 AssignXAxisIndex = -1;
@@ -1733,7 +1733,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             AnnotationXY agf = (AnnotationXY)d;
             int whi = (int)value;
-            if (tasnc.IsValidRef(agf.m_chart, false) && agf.m_chart.m_viewXY != null && whi >= 0)
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(agf.m_chart, false) && agf.m_chart.m_viewXY != null && whi >= 0)
             {
                 int max = agf.m_chart.m_viewXY.m_listXAxes != null ? agf.m_chart.m_viewXY.m_listXAxes.Count - 1 : -1;
                 if (max < whi)

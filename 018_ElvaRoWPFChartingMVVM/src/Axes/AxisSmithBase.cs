@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             m_labelsFont = DefaultFonts.Create(FontUsage.amyvi);
             if (m_labelsFontRef != null) { m_labelsFontRef.Dispose(); }
-            m_labelsFontRef = tasnc.ToPlatFont(m_labelsFont, this);
+            m_labelsFontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_labelsFont, this);
             SetCurrentValue(LabelsFontProperty, m_labelsFontRef);
         }
 
@@ -330,9 +330,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             // Both grid geometry caches and the label caches are released, and anfdj and anfdk are
             // set so that everything is regenerated on the next draw.
-            tasnc.NullSafeDispose(anfgc);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(anfgc);
             anfgc = null;    
-            tasnc.NullSafeDispose(anfgd);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(anfgd);
             anfgd = null;
             global::ElvaRo.RenderingEngine.DrawData.Dispose(anfge);
             global::ElvaRo.RenderingEngine.DrawData.Dispose(anfgf);
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (changedObject == m_AngularTickStyle) 
             { 
                 m_bIsAxisDrawDataDirty = true; 
-                tasnc.NullSafeDispose(anfdn); 
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(anfdn); 
                 anfdn = null; 
             } 
             if (sender == m_scaleNib) { m_bIsAxisDrawDataDirty = true; }
@@ -949,7 +949,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         internal override PointFloat angpm(BorderedFilledTitle title)
         {
             // The title position is treated as a Smith value and converted in pixels, not DIPs.
-            return tasnc.amwgn(ValueToCoord(new PointSmith(title.m_pointMouseMoveValuePosition.X, title.m_pointMouseMoveValuePosition.Y), false));
+            return ElvaRo.Common.InternalExtensions.InternalExtensions.amwgn(ValueToCoord(new PointSmith(title.m_pointMouseMoveValuePosition.X, title.m_pointMouseMoveValuePosition.Y), false));
         }
         
         internal override mbjvg angpn()

@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// those calls raise then finds an equal field and returns without calling amxoy.
 			m_iLineLength = 5;
 			m_enumAlignment = Alignment.Near;
-			SetColor(tasnc.amwjl(ElvaRo.RenderingDefinitions.ColorRD.White));
+			SetColor(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(ElvaRo.RenderingDefinitions.ColorRD.White));
 			SetCurrentValue(LineLengthProperty, m_iLineLength);
 			SetCurrentValue(AlignmentProperty, m_enumAlignment);
 			SetCurrentValue(ColorProperty, m_colorUI);
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		private void SetColor(Color color)
 		{
 			m_colorUI = color;
-			m_colorRD = tasnc.ToColorRD(m_colorUI);
+			m_colorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
 		}
 		#endregion
 

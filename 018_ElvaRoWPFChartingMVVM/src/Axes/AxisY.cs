@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_title.Dispose();
 			}
 			m_title = new global::ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle(
-				this, global::FontUsage.AxisYTitle);
+				this, FontUsage.AxisYTitle);
 			// The field is assigned before SetCurrentValue. OnTitleChanged therefore sees the same
 			// instance and only re-attaches it instead of disposing it.
 			SetCurrentValue(TitleProperty, m_title);
@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				m_units.Dispose();
 			}
 			m_units = new global::ElvaRo.WPF.ChartingMVVM.Titles.AxisYTitle(
-				this, global::FontUsage.amyvm);
+				this, FontUsage.amyvm);
 			m_units.m_bVisible = false;
 			m_units.m_dAngle = 0;
 			// The units title is configured through its fields first, then each value is mirrored
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_cachedValueType = global::ElvaRo.WPF.ChartingMVVM.AxisValueType.DateTime;
 			m_dCachedLabelsAngle = double.MaxValue;
 
-			m_units.m_colorUI = global::tasnc.amwjl(m_units.m_color);
+			m_units.m_colorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_units.m_color);
 		} // OnDeserialized
 
 		#endregion
@@ -1080,7 +1080,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			scaleChanged = false;
 
-			if (global::tasnc.IsValidRef(m_chart, false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
 				m_chart.BeginUpdateInternal();
 			}
@@ -1092,7 +1092,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				out scaleChanged,
 				thorough, ignoreLogZeros, false, 0, 0);
 
-			if (global::tasnc.IsValidRef(m_chart, false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
 				m_chart.EndUpdateInternal(true);
 			}
@@ -1123,7 +1123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			scaleChanged = false;
 
-			if (global::tasnc.IsValidRef(m_chart, false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
 				m_chart.BeginUpdateInternal();
 			}
@@ -1133,7 +1133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				out scaleChanged,
 				thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
 
-			if (global::tasnc.IsValidRef(m_chart, false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
 				m_chart.EndUpdateInternal(true);
 			}
@@ -1884,10 +1884,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			base.FreeDrawData();
 
-			global::tasnc.NullSafeDispose(m_drawResource4);
-			global::tasnc.NullSafeDispose(m_drawResource2);
-			global::tasnc.NullSafeDispose(m_drawResource3);
-			global::tasnc.NullSafeDispose(m_drawResource1);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawResource4);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawResource2);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawResource3);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawResource1);
 
 			if (m_title != null)
 			{
@@ -2230,7 +2230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					m_title.m_fAxisTitleSize =
 						AxisBase.CalculateSizeOfString(
-							m_title.m_strTitleText, m_title.amuxw, m_title.m_dAngle, measureTextRect).Width;
+							m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, measureTextRect).Width;
 				}
 
 				#endregion
@@ -2238,7 +2238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				size_AxisTitle = m_title.m_iDistanceFromAxis;
 				m_fTitleWidth = m_title.m_fAxisTitleSize;
 
-				horT0 = global::tasnc.amwhy(m_title.m_enumHorizAlign);
+				horT0 = ElvaRo.Common.InternalExtensions.InternalExtensions.amwhy(m_title.m_enumHorizAlign);
 			}
 
 			m_fUnitsWidth = 0;
@@ -2253,7 +2253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// Units get 9 extra pixels on top of their measured text width.
 					m_units.m_fAxisTitleSize =
 						AxisBase.CalculateSizeOfString(
-							m_units.m_strTitleText, m_units.amuxw, m_units.m_dAngle, measureTextRect).Width
+							m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, measureTextRect).Width
 						+ 9;
 				}
 
@@ -2262,7 +2262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				size_AxisUnits = m_units.m_iDistanceFromAxis;
 				m_fUnitsWidth = m_units.m_fAxisTitleSize;
 
-				horT1 = global::tasnc.amwhy(m_units.m_enumHorizAlign);
+				horT1 = ElvaRo.Common.InternalExtensions.InternalExtensions.amwhy(m_units.m_enumHorizAlign);
 			}
 			#endregion
 
@@ -2274,11 +2274,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			#region
 
-			double horT0Value = global::tasnc.ToDiv(horT0);
-			double horT1Value = global::tasnc.ToDiv(horT1);
-			double horV0Value = global::tasnc.ToDiv(horV0);
-			double horV1Value = global::tasnc.ToDiv(horV1);
-			double alignValue = global::tasnc.ToDiv(this.m_enumAlignment);
+			double horT0Value = ElvaRo.Common.InternalExtensions.InternalExtensions.ToDiv(horT0);
+			double horT1Value = ElvaRo.Common.InternalExtensions.InternalExtensions.ToDiv(horT1);
+			double horV0Value = ElvaRo.Common.InternalExtensions.InternalExtensions.ToDiv(horV0);
+			double horV1Value = ElvaRo.Common.InternalExtensions.InternalExtensions.ToDiv(horV1);
+			double alignValue = ElvaRo.Common.InternalExtensions.InternalExtensions.ToDiv(this.m_enumAlignment);
 			// Alignment factors split every part between the side before the axis line (bearing0)
 			// and the side after it (bearing1). A factor of 0.5 splits a 4-pixel axis into 2 and
 			// 2.

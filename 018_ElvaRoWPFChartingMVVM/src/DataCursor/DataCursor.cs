@@ -10,7 +10,7 @@ using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using EngineFont = global::ElvaRo.RenderingDefinitions.SharedFont;
 using RenderData = global::ElvaRo.RenderingEngine.DrawData;
 using FontProvider = global::DefaultFonts;
-using EngineFontType = global::FontUsage;
+using EngineFontType = FontUsage;
 using StringTable = global::tastd;
 using DrawDataScope = global::FreeDrawDataReason;
 using PointDrawOptions = global::taskg;
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                         CaptionAlignment.Center,
                         aRotationAngle,
                         ref anRenderPosition);
-                    aRowCaptionProps.amvma = RectangleRD.Empty;
+                    aRowCaptionProps.m_rectFTextMeasured = RectangleRD.Empty;
 
                     engine.DrawRotatedString(aRowCaptionProps);
 

@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 Polygon3D polygon3D = node as Polygon3D;
                 if (polygon3D != null)
                 {
-                    result = global::tasnc.ToColorRD(polygon3D.m_material.m_diffuseColorUI);
+                    result = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(polygon3D.m_material.m_diffuseColorUI);
                 }
                 else
                 {
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // The marker is placed at the 3D position of the stored nearest value, not at the
             // mouse point passed in.
             SharpDX.Vector3 position = m_view.anbos(axisX, axisY, axisZ, m_cursorData.amzrl);
-            global::taskg point3DDrawData = global::tasnc.amwio(m_trackingPointStyle);
+            global::taskg point3DDrawData = ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(m_trackingPointStyle);
             point3DDrawData.amvpk = ExtensionsClass.amvqd(m_trackingPointStyle.m_material.m_diffuseColorUI);
             // A single instance: one position, one color and a unit scale.
             engine.angbo(ref anenb, new SharpDX.Vector3[] { position }, new int[] { point3DDrawData.amvpk }, (SharpDX.Vector2[])null, new SharpDX.Vector3[]
@@ -533,13 +533,13 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             values.Add(m_cursorData.amzqx);
             // The X, Y and Z texts are each written as a separate entry under the same title. The
             // list is cleared in between so each entry holds exactly one value.
-            anenj(node, title, global::tastd.anfys(33228), values);
+            AddResult(node, title, global::tastd.anfys(33228), values);
             values.Clear();
             values.Add(m_cursorData.amzqy);
-            anenj(node, title, global::tastd.anfys(33230), values);
+            AddResult(node, title, global::tastd.anfys(33230), values);
             values.Clear();
             values.Add(m_cursorData.amzrm);
-            anenj(node, title, global::tastd.anfys(33224), values);
+            AddResult(node, title, global::tastd.anfys(33224), values);
         }
 
         /// <summary>
@@ -931,59 +931,59 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                         // cursor X. Points 1 and 2 sit half a width on either side along X and one
                         // length away along Z. Example: with width 2.5 and length 5, they are at X
                         // ± 1.25 and Z + 5 for an inside indicator on a front axis.
-                        m_cursorData.amzrh[0] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                         // On front axes the inside of the box is toward positive Z, so an inside
                         // indicator uses +length. Back axes use the opposite sign.
                         float offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
                         vector.Z += offset;
-                        m_cursorData.amzrh[1] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                         // Subtracting the full width moves from +width/2 to -width/2 around the
                         // base X.
                         vector.X -= (float)m_dAxisIndicatorWidth;
-                        m_cursorData.amzrh[2] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                         break;
                     }
                 case AxisXLocation3D.TopFront:
                     {
                         SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, value.X, dYEnd, dZStart);
-                        m_cursorData.amzrh[0] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                         float offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
                         vector.Z += offset;
-                        m_cursorData.amzrh[1] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                         vector.X -= (float)m_dAxisIndicatorWidth;
-                        m_cursorData.amzrh[2] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                         break;
                     }
                 case AxisXLocation3D.BottomBack:
                     {
                         SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, value.X, dYStart, dZEnd);
-                        m_cursorData.amzrh[0] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                         float offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
                         vector.Z += offset;
-                        m_cursorData.amzrh[1] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                         vector.X -= (float)m_dAxisIndicatorWidth;
-                        m_cursorData.amzrh[2] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                         break;
                     }
                 case AxisXLocation3D.TopBack:
                     {
                         SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, value.X, dYEnd, dZEnd);
-                        m_cursorData.amzrh[0] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                         float offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
                         vector.Z += offset;
-                        m_cursorData.amzrh[1] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                         vector.X -= (float)m_dAxisIndicatorWidth;
-                        m_cursorData.amzrh[2] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                         break;
                     }
             }
             // The draw data is kept in the cursor data and drawn later by angpe. The reference
             // lets the engine reuse or replace the existing object.
-            engine.angct(ref m_cursorData.amzra, m_cursorData.amzrh, color.Color);
+            engine.MakeTriangleStripDrawData(ref m_cursorData.amzra, m_cursorData.amzrh, color.Color);
         }
 
         /// <summary>
@@ -1016,29 +1016,29 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     // As for X, the Y indicator extends along Z into the box for front locations
                     // and away from it for back ones. Only the offset sign differs.
                     vector = m_view.anbos(axisX, axisY, axisZ, dXStart, value.Y, dZStart);
-                    m_cursorData.amzri[0] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
                 case AxisYLocation3D.FrontRight:
                     vector = m_view.anbos(axisX, axisY, axisZ, dXEnd, value.Y, dZStart);
-                    m_cursorData.amzri[0] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
                 case AxisYLocation3D.BackLeft:
                     vector = m_view.anbos(axisX, axisY, axisZ, dXStart, value.Y, dZEnd);
-                    m_cursorData.amzri[0] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
                 case AxisYLocation3D.BackRight:
                     vector = m_view.anbos(axisX, axisY, axisZ, dXEnd, value.Y, dZEnd);
-                    m_cursorData.amzri[0] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
             }
 
             vector.Y += (float)(m_dAxisIndicatorWidth / 2.0);
             vector.Z += offset;
-            m_cursorData.amzri[1] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+            m_cursorData.amzri[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
             // The third corner is built from points 0 and 1 after both have been passed through
             // amwrw and amwii. It takes X from point 0, Y from point 0 lowered by half a width,
             // and Z from point 1.
@@ -1046,7 +1046,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             m_cursorData.amzri[2].Y = m_cursorData.amzri[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
             m_cursorData.amzri[2].Z = m_cursorData.amzri[1].Z;
 
-            engine.angct(ref m_cursorData.amzrb, m_cursorData.amzri, color.Color);
+            engine.MakeTriangleStripDrawData(ref m_cursorData.amzrb, m_cursorData.amzri, color.Color);
         }
 
         /// <summary>
@@ -1079,22 +1079,22 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     // The default location uses the X end and Y start. The inside direction there
                     // is negative X, hence the negated length.
                     vector = m_view.anbos(axisX, axisY, axisZ, dXEnd, dYStart, value.Z);
-                    m_cursorData.amzrq[0] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
                 case AxisZLocation3D.BottomLeft:
                     vector = m_view.anbos(axisX, axisY, axisZ, dXStart, dYStart, value.Z);
-                    m_cursorData.amzrq[0] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
                 case AxisZLocation3D.TopRight:
                     vector = m_view.anbos(axisX, axisY, axisZ, dXEnd, dYEnd, value.Z);
-                    m_cursorData.amzrq[0] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
                 case AxisZLocation3D.TopLeft:
                     vector = m_view.anbos(axisX, axisY, axisZ, dXStart, dYEnd, value.Z);
-                    m_cursorData.amzrq[0] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
             }
@@ -1103,11 +1103,11 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // Point 1 is at Z - width/2 and point 2 at Z + width/2.
             vector.X += offset;
             vector.Z -= (float)m_dAxisIndicatorWidth / 2f;
-            m_cursorData.amzrq[1] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+            m_cursorData.amzrq[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
             vector.Z += (float)m_dAxisIndicatorWidth;
-            m_cursorData.amzrq[2] = global::tasnc.amwii(m_view.amwrw(vector, m_fIndicatorStep));
+            m_cursorData.amzrq[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.m_view(vector, m_fIndicatorStep));
 
-            engine.angct(ref m_cursorData.amzrn, m_cursorData.amzrq, color.Color);
+            engine.MakeTriangleStripDrawData(ref m_cursorData.amzrn, m_cursorData.amzrq, color.Color);
         }
 
         /// <summary>
@@ -1268,7 +1268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // it with the new width, pattern and color.
             if (source == (object)m_lineStyle)
             {
-                global::tasnc.NullSafeDispose(anena);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(anena);
                 anena = null;
             }
             // The cursor itself is passed on as the sender, whatever the original sender was.
@@ -1456,7 +1456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 AxisZ3D axisZ;
                 dataCursor3D.GetAxes(dataCursor3D.m_cursorData.amzqw, out axisX, out axisY, out axisZ);
                 SharpDX.Vector3 vector = m_view.anbos(axisX, axisY, axisZ, x, y, z);
-                vector = m_view.amwrw(vector, dataCursor3D.m_fIndicatorStep);
+                vector = m_view.m_view(vector, dataCursor3D.m_fIndicatorStep);
                 vector.X += (float)offsetX;
                 vector.Y += (float)offsetY;
                 vector.Z += (float)offsetZ;

@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 font.Dispose();
             }
             font = value;
-            renderFont = global::tasnc.ToSharedFont(font);
+            renderFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font);
         }
 
 
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         internal void SetTextColor(Color value)
         {
             m_textColorUI = value;
-            m_textColor = global::tasnc.ToColorRD(m_textColorUI);
+            m_textColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_textColorUI);
         }
 
 
@@ -413,21 +413,21 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         private void init()
         {
             m_backGround = new Fill(this);
-            ChartTools.SetColorRD(ref m_backGround.m_color, global::tasnc.ToColorRD(DefaultColors.amyrz), ref m_backGround.m_colorUI);
+            ChartTools.SetColorRD(ref m_backGround.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyrz), ref m_backGround.m_colorUI);
             m_backGround.m_enumStyle = RectFillStyle.ColorOnly;
             m_backGround.m_enumGradientFillType = GradientFill.Solid;
             m_border = new Border(this);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.None;
-            ChartTools.SetColorRD(ref m_border.m_color1, global::tasnc.ToColorRD(DefaultColors.amyrx), ref m_border.m_color1UI);
-            ChartTools.SetColorRD(ref m_border.m_color2, global::tasnc.ToColorRD(DefaultColors.amyry), ref m_border.m_color2UI);
+            ChartTools.SetColorRD(ref m_border.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyrx), ref m_border.m_color1UI);
+            ChartTools.SetColorRD(ref m_border.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyry), ref m_border.m_color2UI);
             m_padding = new Thickness(2);
-            m_titleFontRD = global::DefaultFonts.Create(global::FontUsage.amyxa);
-            m_titleFont = global::tasnc.ToPlatFont(m_titleFontRD, this);
-            m_dataRowFontRD = global::DefaultFonts.Create(global::FontUsage.amyxb);
-            m_dataRowFont = global::tasnc.ToPlatFont(m_dataRowFontRD, this);
+            m_titleFontRD = global::DefaultFonts.Create(FontUsage.amyxa);
+            m_titleFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_titleFontRD, this);
+            m_dataRowFontRD = global::DefaultFonts.Create(FontUsage.amyxb);
+            m_dataRowFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_dataRowFontRD, this);
             m_entries = new List<SeriesEntry>();
-            ChartTools.SetColorRD(ref m_textColor, global::tasnc.ToColorRD(DefaultColors.amyse), ref m_textColorUI);
+            ChartTools.SetColorRD(ref m_textColor, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyse), ref m_textColorUI);
             // Done last, because the change callbacks compare against the fields set above and
             // return early when they already match, so nothing is disposed or rebuilt here.
             UpdateDependencyProperties();
@@ -503,8 +503,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         private void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
             m_entries = new List<SeriesEntry>();
-            m_titleFontRD = global::tasnc.ToSharedFont(m_titleFont);
-            m_dataRowFontRD = global::tasnc.ToSharedFont(m_dataRowFont);
+            m_titleFontRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_titleFont);
+            m_dataRowFontRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_dataRowFont);
             m_textColor = (ElvaRo.RenderingDefinitions.ColorRD)this.m_textColorUI.ToCurrentPlat();
             UpdateDependencyProperties();
         }
@@ -773,7 +773,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
             // Passes the colour through the same conversion as the default colour before storing
             // it, so the UI copy and the rendering copy come from the same value.
-            resultTable.SetTextColor((Color)global::tasnc.ToColorRD(newValue));
+            resultTable.SetTextColor((Color)ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(newValue));
             resultTable.InvalidateChart(0u, null);
         }
         #endregion 

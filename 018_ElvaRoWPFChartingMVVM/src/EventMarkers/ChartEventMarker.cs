@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             }
             if(m_symbol != null)
             {
-               tasnc.amwit((IChartNode)m_symbol, ref m_symbolData);
+               ElvaRo.Common.InternalExtensions.InternalExtensions.amwit((IChartNode)m_symbol, ref m_symbolData);
             }
             return m_symbolData;
          }
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       /// <exclude />
       protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
       {
-         if(tasnc.IsValidRef(base.m_chart, false))
+         if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(base.m_chart, false))
          {
             if(base.m_chart.m_viewXY == null) return;
             var axisX = m_axisOfMarkerX;
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          bool bRet = base.SetSubNodeOwners(oParent);
          // A marker that only has a stored index is matched to its axis once it is attached to a
          // chart with a view, but only when the index is inside the axis list.
-         if(m_axisOfMarkerX == null && m_bBindToXAxis && tasnc.IsValidRef(base.m_chart, false) && base.m_chart.m_viewXY != null && base.m_chart.m_viewXY.m_listXAxes != null && m_iAssignXAxisIndex >= 0 && m_iAssignXAxisIndex < base.m_chart.m_viewXY.m_listXAxes.Count)
+         if(m_axisOfMarkerX == null && m_bBindToXAxis && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(base.m_chart, false) && base.m_chart.m_viewXY != null && base.m_chart.m_viewXY.m_listXAxes != null && m_iAssignXAxisIndex >= 0 && m_iAssignXAxisIndex < base.m_chart.m_viewXY.m_listXAxes.Count)
          {
             m_axisOfMarkerX = base.m_chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
          }
@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
          ChartEventMarker attr = (ChartEventMarker)obj;
          int i = (int)args.NewValue;
-         if(tasnc.IsValidRef(attr.m_chart, false))
+         if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(attr.m_chart, false))
          {
             Axes.AxisX axisOld = attr.m_axisOfMarkerX;
             if(i == -1)

@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 				if (0 <= SymbolTextureID)
 				{
 					int index = SymbolTextureID;
-					tasnc.DisposeTexture(m_chart, ref index);
+					ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref index);
 					SymbolTextureID = index;
 				}
 			}
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			// render colour is rebuilt from the serialized UI colour.
 			m_rectSymbolPage0 = default(RectangleRD);
 			m_rectSymbolPage1 = default(RectangleRD);
-			m_label.m_color = tasnc.ToColorRD(m_label.m_colorUI);
+			m_label.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_label.m_colorUI);
 		}
 
 		internal virtual bool IsSymbolFlag()

@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		internal ColorRD m_color = ColorRD.White;
 		internal Direction m_enumGradientDirection;
 		[NonSerialized]
-		internal ColorRD amyxs = ColorRD.FromArgb(255, 140, 140, 140);
+		internal ColorRD m_colorGradient = ColorRD.FromArgb(255, 140, 140, 140);
 		internal GradientFill m_enumGradientFillType =	ElvaRo.WPF.ChartingMVVM.GradientFill.Linear;
 		internal BitmapFill m_bitmapFill;
 		private System.Windows.Media.Color m_colorUI;
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			CreateBitmapFill();
 			// The UI colours are derived from the render defaults so both forms start equal.
 			ChartTools.SetColorRD(ref m_color, m_color, ref m_colorUI);
-			ChartTools.SetColorRD(ref amyxs, amyxs, ref m_colorGradientUI);
+			ChartTools.SetColorRD(ref m_colorGradient, m_colorGradient, ref m_colorGradientUI);
 			SetCurrentValue(BitmapProperty, m_bitmapFill);
 			SetCurrentValue(ColorProperty, m_colorUI);
 			SetCurrentValue(GradientColorProperty, m_colorGradientUI);
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			ChartTools.SetColorRD(ref evdFill.m_color, source.m_color, ref evdFill.m_colorUI);
 			// The gradient render colour is rebuilt from the source's UI colour rather than
 			// copied.
-			ChartTools.SetColorRD(ref evdFill.amyxs, tasnc.ToColorRD(source.m_colorGradientUI), ref evdFill.m_colorGradientUI);
+			ChartTools.SetColorRD(ref evdFill.m_colorGradient, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(source.m_colorGradientUI), ref evdFill.m_colorGradientUI);
 			evdFill.m_enumGradientFillType = source.m_enumGradientFillType;
 			evdFill.m_enumStyle = source.m_enumStyle;
 			return evdFill;
@@ -298,13 +298,13 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		private void SetColor(System.Windows.Media.Color color)
 		{
 			m_colorUI = color;
-			m_color = tasnc.ToColorRD(m_colorUI);
+			m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
 		}
 
 		private void SetGradientColor(System.Windows.Media.Color color)
 		{
 			m_colorGradientUI = color;
-			amyxs = tasnc.ToColorRD(m_colorGradientUI);
+			m_colorGradient = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorGradientUI);
 		}
 
 		internal override bool SetSubNodeOwners(IChartNodeInt owner)
@@ -320,8 +320,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		[OnDeserialized]
 		protected void OnDeserialized(StreamingContext context)
 		{
-			m_color = tasnc.ToColorRD(m_colorUI);
-			amyxs = tasnc.ToColorRD(m_colorGradientUI);
+			m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
+			m_colorGradient = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorGradientUI);
 		}
 
 		/// <summary>

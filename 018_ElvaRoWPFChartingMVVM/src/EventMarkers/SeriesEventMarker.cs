@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         }
 
         // Symbol?
-        if (tasnc.IsValidRef(m_chart, false))
+        if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
         {
           if (m_chart.m_rd != null)
           {
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// </summary>
     protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
     {
-      if (tasnc.IsValidRef(m_chart, false))
+      if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
       {
         if (m_chart.m_viewXY != null)
         {
@@ -1201,7 +1201,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           && !(marker.m_owner is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
           && val == SeriesEventMarkerVerticalPosition.TrackSeries)
         {
-          if (tasnc.IsValidRef(marker.m_chart, false))
+          if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(marker.m_chart, false))
           {
             marker.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, marker,
               tastd.anfys(35088), "", true, null);

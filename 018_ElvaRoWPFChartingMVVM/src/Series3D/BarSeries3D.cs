@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         private void CreateValueLabelStyle()
         {
-            m_valueLabelStyle = new ValueTitle3DBar(this, global::FontUsage.amyvw);
+            m_valueLabelStyle = new ValueTitle3DBar(this, FontUsage.amyvw);
             // The shadow is attached to m_title, which at construction time is still null because
             // CreateTitle runs after this method in Initialize.
             m_valueLabelStyle.m_shadow.SetSubNodeOwners(m_title);
@@ -468,13 +468,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_valueLabelStyle.SetCurrentValue(TitleBase.VisibleProperty, m_valueLabelStyle.m_bVisible);
             m_valueLabelStyle.SetCurrentValue(TitleBase.TextProperty, m_valueLabelStyle.m_strTitleText);
             m_valueLabelStyle.SetCurrentValue(TitleBase.AngleProperty, m_valueLabelStyle.m_dAngle);
-            m_valueLabelStyle.SetCurrentValue(TitleBase.ColorProperty, global::tasnc.amwjl(m_valueLabelStyle.m_color));
+            m_valueLabelStyle.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_valueLabelStyle.m_color));
             m_valueLabelStyle.m_border.SetCurrentValue(Border.StyleProperty, m_valueLabelStyle.m_border.m_style);
             m_valueLabelStyle.m_border.SetCurrentValue(Border.WidthProperty, m_valueLabelStyle.m_border.m_dWidth);
             m_valueLabelStyle.m_fill.SetCurrentValue(Fill.StyleProperty, m_valueLabelStyle.m_fill.m_enumStyle);
             m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientFillProperty, m_valueLabelStyle.m_fill.m_enumGradientFillType);
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, global::tasnc.amwjl(m_valueLabelStyle.m_fill.m_color));
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, global::tasnc.amwjl(m_valueLabelStyle.m_fill.m_colorGradient));
+            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_valueLabelStyle.m_fill.m_color));
+            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_valueLabelStyle.m_fill.m_colorGradient));
             m_valueLabelStyle.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_valueLabelStyle.m_shadow.m_style);
             SetCurrentValue(ValueLabelSettingsProperty, m_valueLabelStyle);
         }
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// </summary>
         private void CreateTitle()
         {
-            m_title = new SeriesTitle3DBar(this, global::FontUsage.amyvx);
+            m_title = new SeriesTitle3DBar(this, FontUsage.amyvx);
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0.0;
             ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
@@ -495,8 +495,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_title.m_strTitleText = "";
             m_title.SetCurrentValue(TitleBase.VisibleProperty, m_title.m_bVisible);
             m_title.SetCurrentValue(TitleBase.AngleProperty, m_title.m_dAngle);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, global::tasnc.amwjl(m_title.m_color));
-            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, global::tasnc.amwjl(m_title.m_shadow.m_color));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_title.m_color));
+            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_title.m_shadow.m_color));
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_title.m_shadow.m_offset.m_iX);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_title.m_shadow.m_offset.m_iY);
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (global::tasnc.IsValidRef(m_chart, false))
+                            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                             {
                                 m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Not enough memory for problem resolving. Change: MaxDataPointsX value.", ex.StackTrace, false, ex);
                             }
@@ -882,7 +882,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 return;
             }
-            global::tasnc.NullSafeDispose(m_mesh as IDisposable);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_mesh as IDisposable);
             m_mesh = null;
             foreach (global::BarItemDrawData item2 in m_listBarItemDrawData)
             {
@@ -1025,7 +1025,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             barDrawData3D.m_boundingBox.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.m_boundingBox.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.m_ddDrawData = m_chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
-                            m_chart.m_rd.ChangeVerticeColors3D(barDrawData3D.m_ddDrawData, global::tasnc.ToColorRD(m_material.DiffuseColor));
+                            m_chart.m_rd.ChangeVerticeColors3D(barDrawData3D.m_ddDrawData, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_material.DiffuseColor));
                             // The scale is applied to the mesh itself, and the stored scale matrix
                             // is then reset to identity so it is not applied a second time.
                             float num15 = (float)Math.Abs(num17 - num16);
@@ -1191,7 +1191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 m_valueLabelStyle.FreeDrawData();
             }
-            global::tasnc.NullSafeDispose(m_mesh as IDisposable);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_mesh as IDisposable);
             m_mesh = null;
         }
 
@@ -1210,7 +1210,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.m_ddDrawData);
                 }
                 m_listBarItemDrawData.Clear();
-                global::tasnc.NullSafeDispose(m_mesh as IDisposable);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_mesh as IDisposable);
                 if (m_title != null)
                 {
                     m_title.Dispose();
@@ -1263,7 +1263,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 return ColorRD.Transparent;
             }
-            return global::tasnc.ToColorRD(m_material.m_diffuseColorUI);
+            return ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_material.m_diffuseColorUI);
         }
 
         PointDouble3D IDataCursor<PointDouble3D>.angmr(PointFloat location, DataCursor.DataCursor cursor, out PointFloat nearestLocation, out float distanceSquared)
@@ -1275,7 +1275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 return PointDouble3D.NaN;
             }
-            SharpDX.Ray ray = m_chart.amwxz.anbty(new SharpDX.Vector2(location.X, location.Y));
+            SharpDX.Ray ray = m_chart.m_activeView3D.anbty(new SharpDX.Vector2(location.X, location.Y));
             // Hit testing is forced on for the cursor search even when user interaction is off,
             // and the old setting is restored on both paths.
             bool userInteraction = m_bUserInteraction;

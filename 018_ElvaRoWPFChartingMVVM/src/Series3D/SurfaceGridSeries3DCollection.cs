@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 			this.m_bDataInvalidated = true;
 			// Re-rendering is requested only when this check on the owner passes. Otherwise only
 			// the flags record the change.
-			if (global::tasnc.IsValidRef(m_owner, false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_owner, false))
 			{
 				this.m_owner.ReRenderSeries();
 			}
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 			}
 			this.m_bMinMaxCalculated = false;
 			this.m_bDataInvalidated = true;
-			if (global::tasnc.IsValidRef(m_owner, false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_owner, false))
 			{
 				this.m_owner.ReRenderSeries();
 			}

@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			}
 
 			m_fontRef = null;
-			amuxw = null;
+			m_font = null;
 
 			base.Dispose(disposing);
 		}

@@ -62,12 +62,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 				m_fontRef.Dispose();
 			}
 
-			amuxw = DefaultFonts.Create(FontUsage.AxisXTitle);
-			m_fontRef = tasnc.ToPlatFont(amuxw, this);
+			m_font = DefaultFonts.Create(FontUsage.AxisXTitle);
+			m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
 
 			// The shadow colour is derived from black with alpha 200 through amvqe and amwjl.
 			// amypp stores it in both m_shadow.m_colorUI and m_shadow.amvlw.
-			ChartTools.SetColor(ref m_shadow.m_colorUI, tasnc.amwjl(m_color.amvqe(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
+			ChartTools.SetColor(ref m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_color.amvqe(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
 			m_shadow.m_style = TextShadowStyle.DropShadow;
 			// The offset fields are set directly here, and amymx is called later after the other
 			// shadow values have been pushed.

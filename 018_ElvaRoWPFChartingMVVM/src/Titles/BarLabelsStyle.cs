@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			// is null.
 			CreateOffset();
 
-			base.SetCurrentValue(TitleBase.ColorProperty, tasnc.amwjl(m_color));
+			base.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_color));
 			base.SetCurrentValue(AngleProperty, m_dAngle);
 		}
 
@@ -97,8 +97,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 				m_fontRef.Dispose();
 			}
 
-			amuxw = DefaultFonts.Create(FontUsage.amyvn);
-			m_fontRef = tasnc.ToPlatFont(amuxw, this);
+			m_font = DefaultFonts.Create(FontUsage.amyvn);
+			m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
 
 			base.SetCurrentValue(TitleBase.FontProperty, m_fontRef);
 		}

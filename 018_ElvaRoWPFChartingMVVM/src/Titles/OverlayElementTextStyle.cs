@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             }
             m_offset = null;
             m_fontRef = null;
-            amuxw = null;
+            m_font = null;
             base.Dispose(disposing);
         }
         #endregion --- [Dispose] ---
@@ -95,8 +95,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             if(m_fontRef != null)
                 m_fontRef.Dispose();
-            amuxw = DefaultFonts.Create(FontUsage.amyvv);
-            m_fontRef = tasnc.ToPlatFont(amuxw, this);
+            m_font = DefaultFonts.Create(FontUsage.amyvv);
+            m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
         }
         #endregion --- [CreateFont] ---
         

@@ -120,8 +120,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         [System.Runtime.Serialization.OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            m_color = tasnc.ToColorRD(m_colorUI);
-            amuxw = tasnc.ToSharedFont(m_fontRef);
+            m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
+            m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontRef);
         }
         #endregion --- [Serialization] ---
         /// <summary>
@@ -176,8 +176,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             if (m_fontRef != null)
                 m_fontRef.Dispose();
-            amuxw = DefaultFonts.Create(FontUsage.amyvy);
-            m_fontRef = tasnc.ToPlatFont(amuxw, this);
+            m_font = DefaultFonts.Create(FontUsage.amyvy);
+            m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
             SetCurrentValue(TitleBase.FontProperty, m_fontRef);
         }
 

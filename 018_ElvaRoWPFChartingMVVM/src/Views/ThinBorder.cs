@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 
 		[NonSerialized]
-		internal ElvaRo.RenderingDefinitions.ColorRD anaba = tasnc.ToColorRD( DefaultColors.amytl );
+		internal ElvaRo.RenderingDefinitions.ColorRD anaba = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.amytl );
 
 
 		public ThinBorder()
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		{
 			// Rebuilds the non-serialized render colour from the serialized UI colour, since anaba
 			// is skipped by serialization and would otherwise keep its field-initializer default.
-			anaba = tasnc.ToColorRD( m_ColorUI );
+			anaba = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( m_ColorUI );
 		}
 
 		public override string ToString()

@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			{
 				// Without a usable amtbt only the origin is known, so the rectangle keeps zero
 				// size.
-				if ( tasnc.IsValidRef( m_chart, false ) )
+				if ( ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef( m_chart, false ) )
 				{
 					// Margins are divided by the scale factors for DIPs, e.g. a left margin of 60
 					// with factor 1.5 gives X = 40. Values are truncated to whole units.
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			{
 				rect.X = m_iMarginLeft;
 				rect.Y = m_iMarginTop;
-				if ( tasnc.IsValidRef( m_chart, false ) )
+				if ( ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef( m_chart, false ) )
 				{
                     rect.Height =  Math.Max( m_chart.m_iResizeHeight - m_iMarginTop - m_iMarginBottom, 0 );
 					rect.Width =  Math.Max( m_chart.m_iResizeWidth - m_iMarginLeft - m_iMarginRight, 0 );                    
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 			rc.X = m_iMarginLeft;
 			rc.Y = m_iMarginTop;
-			if ( tasnc.IsValidRef( m_chart, false ) )
+			if ( ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef( m_chart, false ) )
 			{
                 rc.Height =  Math.Max( m_chart.m_iResizeHeight - m_iMarginTop - m_iMarginBottom, 0 );
 				rc.Width =  Math.Max( m_chart.m_iResizeWidth - m_iMarginLeft - m_iMarginRight, 0 );                
@@ -272,10 +272,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 		protected virtual void FreeZoomDrawData()
 		{
-			tasnc.NullSafeDispose( anabd );
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose( anabd );
 			anabd = null;
 
-			tasnc.NullSafeDispose( anabe );
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose( anabe );
 			anabe = null;
 		}
 

@@ -1329,12 +1329,12 @@ namespace ElvaRo.WPF.BindableCharting
                                 vLabelDisp = vDrawTickMin + v3DLabelDispl;
                                 // The screen point of the opposite tick end gives the direction
                                 // used to align the label.
-                                vDrawHorzAlign = m_activeView3D.Convert3DWorldCoordToScreenCoord(vDrawTickMax, false).ToPointFloat();
+                                vDrawHorzAlign = m_activeView3D.Convert3DWorldCoordToScreenCoord(vDrawTickMax, false).ToPointFloat().ToChartType();
                             }
                             else
                             {
                                 vLabelDisp = vDrawTickMax + v3DLabelDispl;
-                                vDrawHorzAlign = m_activeView3D.Convert3DWorldCoordToScreenCoord(vDrawTickMin, false).ToPointFloat();
+                                vDrawHorzAlign = m_activeView3D.Convert3DWorldCoordToScreenCoord(vDrawTickMin, false).ToPointFloat().ToChartType();
                             }
 
                             Vector2 drawDispl = m_activeView3D.Convert3DWorldCoordToScreenCoord(vLabelDisp, false);
@@ -1356,9 +1356,9 @@ namespace ElvaRo.WPF.BindableCharting
 
                             axis.m_listBatchAxisLabels.Add(new BatchTextDrawItem(axis,
                                 null,
-                                strLabently, drawOffset,
+                                strLabently, drawOffset.ToRenderingType(),
                                 m_sLabelsFont, axis.m_labelsFontColor,
-                                Alignment.Center, Alignment.Center,
+                                Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(),
                                 axis.m_dLabelsAngle, ref rectZero));
                         }
                     }
@@ -1385,7 +1385,7 @@ namespace ElvaRo.WPF.BindableCharting
                         tempCustomColors[x * 2 + 1] = (ColorRD) colorList[x];
                     }
 
-                    DrawData ddCustomTicks = m_rd.MakeLineDrawData3D(adLinePoints, true, 1f, LineOptimization.Hairline, LinePattern.Solid, 1, LineAntialias.Normal, tempCustomColors, LineJointMitering.Mitered);
+                    DrawData ddCustomTicks = m_rd.MakeLineDrawData3D(adLinePoints, true, 1f, LineOptimization.Hairline, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.Normal.ToRenderingType(), tempCustomColors, LineJointMitering.Mitered);
                     InternalExtensions.NullSafeDispose(axis.m_ddMajorTicks3D);
                     axis.m_ddMajorTicks3D = ddCustomTicks;
                 }
@@ -1452,8 +1452,8 @@ namespace ElvaRo.WPF.BindableCharting
                     Vector2 pHorzTempMax = m_activeView3D.Convert3DWorldCoordToScreenCoord(v3DTitleRight, false);
 
                     double fAngle = (-180.0 * MathRoutines.CalcAngleOfLineVectorFloat(
-                        new PointFloat(pHorzTempMin.X, pHorzTempMin.Y),
-                        new PointFloat(pHorzTempMax.X, pHorzTempMax.Y))) / Math.PI
+                        (new PointFloat(pHorzTempMin.X, pHorzTempMin.Y)).ToRenderingType(),
+                        (new PointFloat(pHorzTempMax.X, pHorzTempMax.Y)).ToRenderingType())) / Math.PI
                         + axis.m_title.m_dAngle;
 
                     // Unless upside-down text is allowed, the angle is brought into [0, 360) and
@@ -1488,9 +1488,9 @@ namespace ElvaRo.WPF.BindableCharting
                     PointFloat drawOffset = new PointFloat(vAdjust2.X, vAdjust2.Y);
 
                     axis.m_btdiTitle = new BatchTextDrawItem(axis.m_title, axis.m_title, 
-                        axis.m_title.m_strTitleText, drawOffset, 
+                        axis.m_title.m_strTitleText, drawOffset.ToRenderingType(), 
                         axis.m_title.m_font, axis.m_title.m_color, 
-                        Alignment.Center, Alignment.Center, fAngle, 
+                        Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), fAngle, 
                         ref axis.m_title.m_rectTextMeasured);
 
 
@@ -1515,8 +1515,8 @@ namespace ElvaRo.WPF.BindableCharting
                     Vector2 pHorzTempMax = m_activeView3D.Convert3DWorldCoordToScreenCoord(v3DUnitsRight, false);
 
                     double fAngle = (-180.0 * MathRoutines.CalcAngleOfLineVectorFloat(
-                        new PointFloat(pHorzTempMin.X, pHorzTempMin.Y),
-                        new PointFloat(pHorzTempMax.X, pHorzTempMax.Y))) / Math.PI
+                        (new PointFloat(pHorzTempMin.X, pHorzTempMin.Y)).ToRenderingType(),
+                        (new PointFloat(pHorzTempMax.X, pHorzTempMax.Y)).ToRenderingType())) / Math.PI
                         + axis.m_units.m_dAngle;
 
                     if (fAngle < 0)
@@ -1542,9 +1542,9 @@ namespace ElvaRo.WPF.BindableCharting
                     Vector2 vAdjust2 = m_activeView3D.Convert3DWorldCoordToScreenCoord(vAdjust, false);
                     PointFloat drawOffset = new PointFloat(vAdjust2.X, vAdjust2.Y);
                     axis.m_btdiUnits = new BatchTextDrawItem(axis.m_units, axis.m_units,
-                        axis.m_units.m_strTitleText, drawOffset, 
+                        axis.m_units.m_strTitleText, drawOffset.ToRenderingType(), 
                         axis.m_units.m_font, axis.m_units.m_color, 
-                        Alignment.Center, Alignment.Center, fAngle, ref axis.m_units.m_rectTextMeasured);
+                        Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), fAngle, ref axis.m_units.m_rectTextMeasured);
 
 
                   

@@ -370,12 +370,12 @@ namespace ElvaRo.WPF.BindableCharting
                                 PointColoringTarget pt1 = ls != null ? ((IPerPointColoredSeries)ls).PointColoringTaget : PointColoringTarget.FillColor;
                                 if (ps1 != null)
                                     listPointDrawDataLow.Add(
-                                        m_rdGDI.MakeShapeListDrawData(listPoints,
+                                        m_rdGDI.MakeShapeListDrawData(listPoints.ToRenderingType(),
                                             ps1.ToMarkerSymbolData(), pt1, listThresholds));
 
                                 if (ps2 != null)
                                     listPointDrawDataHigh.Add(
-                                       m_rdGDI.MakeShapeListDrawData(listPoints2,
+                                       m_rdGDI.MakeShapeListDrawData(listPoints2.ToRenderingType(),
                                             ps2.ToMarkerSymbolData(), pt1, listThresholds));
                             }
                         }

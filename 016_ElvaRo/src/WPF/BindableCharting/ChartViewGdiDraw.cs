@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.BindableCharting
             if (reversed) {
                 fYpos = iY + fThisX + fBorderWidth;
             }
-            rectContourLabelText.Location = new PointFloat((int)fRightBlockStart, (int)fYpos);
+            rectContourLabelText.Location = (new PointFloat((int)fRightBlockStart, (int)fYpos)).ToRenderingType();
 
             #region batch draw text
 
@@ -208,8 +208,8 @@ namespace ElvaRo.WPF.BindableCharting
                 listItemTexts.Add(new TextWithDimensions(sTextToDraw, rectContourLabelText));
                 // Passing the measured rectangle by ref ties the batch item to the entry just
                 // added to listItemTexts. That entry is later used for overlap checks.
-                BatchTextDrawItem bxf1 = new BatchTextDrawItem(legendBoxSurfaceToUse, null, sTextToDraw, new PointFloat(fRightBlockStart, fYpos), fontValue, colorText,
-                    Alignment.Far, Alignment.Center, 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
+                BatchTextDrawItem bxf1 = new BatchTextDrawItem(legendBoxSurfaceToUse, null, sTextToDraw, (new PointFloat(fRightBlockStart, fYpos)).ToRenderingType(), fontValue, colorText,
+                    Alignment.Far.ToRenderingType(), Alignment.Center.ToRenderingType(), 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                 listBatchTexts.Add(bxf1);
             }
 
@@ -292,14 +292,14 @@ namespace ElvaRo.WPF.BindableCharting
                 } else {
                     fNewEndY += -fHeightThisStep + fBoxValueBorderWidthDrawn / 2;
                 }
-                rectContourLabelText.Location = new PointFloat((int)fRightBlockStart, (int)fNewEndY);
+                rectContourLabelText.Location = (new PointFloat((int)fRightBlockStart, (int)fNewEndY)).ToRenderingType();
                 if ((iPaletteIndexToDrawHere < iPalettesCount - 1) && !Intersect(listItemTexts, rectContourLabelText)) {
                     if (listUpPalettes[iPaletteIndexToDrawHere - 1].m_bShowLegendLabel) {
                         listItemTexts.Add(new TextWithDimensions(sTextToDraw, rectContourLabelText));
 
                         BatchTextDrawItem bxf = new BatchTextDrawItem(legendBoxSurfaceToUse,
-                            null, sTextToDraw, new PointFloat(fRightBlockStart, fNewEndY), fontValue, colorText,
-                            Alignment.Far, Alignment.Center, 0.0f,
+                            null, sTextToDraw, (new PointFloat(fRightBlockStart, fNewEndY)).ToRenderingType(), fontValue, colorText,
+                            Alignment.Far.ToRenderingType(), Alignment.Center.ToRenderingType(), 0.0f,
                             ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                         bxf.m_rectFTextMeasured = m_measureString(sTextToDraw, fontValue);
                         listBatchTexts.Add(bxf);
@@ -314,15 +314,15 @@ namespace ElvaRo.WPF.BindableCharting
                     } else {
                         fNewestEndY2 -= rectContourLabelText2.Height / 2;
                     }
-                    rectContourLabelText2.Location = new PointFloat((int)fRightBlockStart, (int)fNewestEndY2);
+                    rectContourLabelText2.Location = (new PointFloat((int)fRightBlockStart, (int)fNewestEndY2)).ToRenderingType();
                     if (listUpPalettes[iPalettesCount - 1].m_bShowLegendLabel) {
                         if (!Intersect(listItemTexts, rectContourLabelText)) {
                             if (!Intersect(new List<TextWithDimensions>() { new TextWithDimensions(sTextToDraw, rectContourLabelText) }, rectContourLabelText2)) {
                                 listItemTexts.Add(new TextWithDimensions(sTextToDraw, rectContourLabelText));
 
                                 BatchTextDrawItem bxf = new BatchTextDrawItem(legendBoxSurfaceToUse,
-                                    null, sTextToDraw, new PointFloat(fRightBlockStart, fNewEndY), fontValue, colorText,
-                                    Alignment.Far, Alignment.Center, 0.0f,
+                                    null, sTextToDraw, (new PointFloat(fRightBlockStart, fNewEndY)).ToRenderingType(), fontValue, colorText,
+                                    Alignment.Far.ToRenderingType(), Alignment.Center.ToRenderingType(), 0.0f,
                                     ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                                 bxf.m_rectFTextMeasured = m_measureString(sTextToDraw, fontValue);
                                 listBatchTexts.Add(bxf);
@@ -358,8 +358,8 @@ namespace ElvaRo.WPF.BindableCharting
                 listItemTexts.Add(new TextWithDimensions(sTextToDraw, RectangleRD.Empty));
 
                 BatchTextDrawItem bxf = new BatchTextDrawItem(legendBoxSurfaceToUse,
-                    null, sTextToDraw, new PointFloat(fRightBlockStart, fBXpalS), fontValue, colorText,
-                    Alignment.Far, Alignment.Center, 0.0f,
+                    null, sTextToDraw, (new PointFloat(fRightBlockStart, fBXpalS)).ToRenderingType(), fontValue, colorText,
+                    Alignment.Far.ToRenderingType(), Alignment.Center.ToRenderingType(), 0.0f,
                     ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                 bxf.m_rectFTextMeasured = m_measureString(sTextToDraw, fontValue);
                 listBatchTexts.Add(bxf);
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // The horizontal segments are extended by half the border width at both ends so
                 // the corners join without gaps. Segments are drawn as pairs of points.
                 m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData(
-                        new PointFloat[]{
+                        (new PointFloat[]{
                         new PointFloat(fBRectX1 - fBorderWidth / 2, fBRectY1),
                         new PointFloat(fBRectX2 + fBorderWidth / 2, fBRectY1),
                         new PointFloat(fBRectX2, fBRectY1),
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.BindableCharting
                         new PointFloat(fBRectX1 - fBorderWidth / 2, fBRectY2),
                         new PointFloat(fBRectX2 + fBorderWidth / 2, fBRectY2),
                         new PointFloat(fBRectX1, fBRectY2),
-                        new PointFloat(fBRectX1, fBRectY1) }, true, lineStyle, false), true);
+                        new PointFloat(fBRectX1, fBRectY1) }).ToRenderingType(), true, lineStyle, false), true);
                 m_rdGDI.SetClipRect(rectNewClipRect);
                 lineStyle.Dispose();
             }

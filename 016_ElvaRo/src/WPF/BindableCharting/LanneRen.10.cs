@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 // draw series icon
                 if (slice.m_ddLegendIcon == null && m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
-                    m_rd.MakeRectangle(new PointFloat(0.5f, 0.5f), new PointFloat(iconX + iconWidth / 2, iconY),
+                    m_rd.MakeRectangle((new PointFloat(0.5f, 0.5f)).ToRenderingType(), (new PointFloat(iconX + iconWidth / 2, iconY)).ToRenderingType(),
                         iconWidth, iconHeight, 0f, slice.m_colorPie, slice.m_colorPie, ref slice.m_ddLegendIcon);
 
                 var iconRect = new RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.BindableCharting
                 if (textRect.Width < sizeTitle.Width)
                     FitTextInRectangle(ref text, font, m_measureString, ref textRect, textX);
 
-                listBatchTexts.Add(new BatchTextDrawItem(slice.m_title, slice.m_title, text, new PointFloat(textX, textY), font, color, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref rdBoundingBoxOfDrawnText));
+                listBatchTexts.Add(new BatchTextDrawItem(slice.m_title, slice.m_title, text, (new PointFloat(textX, textY)).ToRenderingType(), font, color, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref rdBoundingBoxOfDrawnText));
                 slice.m_lbMouseObject.m_rectLegendBoxTitleText = textRect;
             }
             else
@@ -588,7 +588,7 @@ namespace ElvaRo.WPF.BindableCharting
                     var pointfMousePosition = new PointFloat((float)m_d2UserInteractiveDeviceEventCoord.X, (float)m_d2UserInteractiveDeviceEventCoord.Y);
                     if (m_viewPolar.m_dataCursor != null)
                         m_viewPolar.m_dataCursor.SetSubNodeOwners(m_viewPolar);
-                    RenderDataCursor(m_viewPolar.m_dataCursor, pointfMousePosition, false);
+                    RenderDataCursor(m_viewPolar.m_dataCursor, pointfMousePosition.ToRenderingType(), false);
                 }
 
                 m_viewPolar.MarkDrawn();

@@ -505,13 +505,13 @@ namespace ElvaRo.WPF.BindableCharting
         private void DrawRoundBackground(ViewRoundBase view)
         {
             if (view.m_fillGraph == null || view.m_fillGraph.m_enumStyle == SurfaceFillStyle.NoFill) return;
-            PointFloat drawingCenter = view.DrawingCenter;
+            PointFloat drawingCenter = view.DrawingCenter.ToChartType();
             float diameter = view.Diameter;            
             // The stencil is needed only when some corner of the client area lies outside the
             // circle. If all four corners are inside, the circle covers the whole client area, so
             // the square fill can be drawn without a mask.
-            bool needStencil = !MathRoutines.PointsInsideCircle(new PointFloat[]{new PointFloat(0, 0), new PointFloat(m_iClientSizeW, 0), new PointFloat(m_iClientSizeW, m_iClientSizeH), new PointFloat(0, m_iClientSizeH)},
-                drawingCenter, diameter / 2);
+            bool needStencil = !MathRoutines.PointsInsideCircle((new PointFloat[]{new PointFloat(0, 0), new PointFloat(m_iClientSizeW, 0), new PointFloat(m_iClientSizeW, m_iClientSizeH), new PointFloat(0, m_iClientSizeH)}).ToRenderingType(),
+                drawingCenter.ToRenderingType(), diameter / 2);
 
             if (needStencil)
             {
@@ -588,7 +588,7 @@ namespace ElvaRo.WPF.BindableCharting
             ElvaRo.RenderingDefinitions.BatchTextDrawItem item = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(title,
                 title, //source object
                 title.m_strTitleText, //text
-                drawPosition, //position                
+                drawPosition.ToRenderingType(), //position                
                 title.m_font, //font
                 title.m_color, //color
                 vertDrawAlign, horzDrawAlign, dRadAngle, ref title.m_rectTextMeasured);

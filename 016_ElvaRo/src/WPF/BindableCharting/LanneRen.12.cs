@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                 // Text is only queued here, not drawn. The caller renders the batch later, after
                 // icons and check boxes.
-                listBatchTexts.Add(new BatchTextDrawItem(legendBoxBase, null, text, new PointFloat(textX, textY), font, color, Alignment.Far, Alignment.Far, 0, ref clippedRect));
+                listBatchTexts.Add(new BatchTextDrawItem(legendBoxBase, null, text, (new PointFloat(textX, textY)).ToRenderingType(), font, color, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref clippedRect));
             }
             else
             {
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // computes the position instead.
                 pointAnchorCoordinates = axis.CalculateDraggedTitlePositionRound(title);
             }
-            BatchTextDrawItem titleText = new BatchTextDrawItem(title, title, title.m_strTitleText, pointAnchorCoordinates, title.m_font, title.m_color, horizontalAlign, verticalAlign, title.m_dAngle, ref title.m_rectTextMeasured);
+            BatchTextDrawItem titleText = new BatchTextDrawItem(title, title, title.m_strTitleText, pointAnchorCoordinates.ToRenderingType(), title.m_font, title.m_color, horizontalAlign.ToRenderingType(), verticalAlign.ToRenderingType(), title.m_dAngle, ref title.m_rectTextMeasured);
 
             // Highlight if needed.
             if (parentView.m_mousedObject.Item == title && title.m_mouseHighlight != MouseHighlight.Default)
@@ -423,14 +423,14 @@ namespace ElvaRo.WPF.BindableCharting
             listTitleTexts.Add(titleText);
 
             // Set title rectangle to mouse interactable object.
-            PointFloat textCenterPoint = CalcCenterPointOfBatchTextDrawItem(titleText, m_measureString);
+            PointFloat textCenterPoint = CalcCenterPointOfBatchTextDrawItem(titleText, m_measureString).ToChartType();
             // The hit rectangle has the measured size and is centred on the text's actual centre.
             // Its integer copy is truncated toward zero.
             RectangleRD textRect = new RectangleRD(textCenterPoint.X - title.m_rectTextMeasured.Width / 2, textCenterPoint.Y - title.m_rectTextMeasured.Height / 2, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
             title.m_rectDraw = new RectangleRD((int)textRect.Left, (int)textRect.Top, (int)textRect.Width, (int)textRect.Height);
             title.UpdateDrawRectWPF();
             // Draw transparent rectangles for mouse interaction.
-            DrawRectFillRotatedBordered(textRect, new PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+            DrawRectFillRotatedBordered(textRect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
 
             // RenderingBatch
             parentView.m_listRoundSeriesTitles.AddRange(listTitleTexts);
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     PointFloat saveClientCoordinate = new PointFloat((float)this.m_d2UserInteractiveDeviceEventCoord.X, (float)this.m_d2UserInteractiveDeviceEventCoord.Y);
                     this.m_viewSmith.m_dataCursor.SetSubNodeOwners(this.m_viewSmith);
-                    this.RenderDataCursor(this.m_viewSmith.m_dataCursor, saveClientCoordinate, false);
+                    this.RenderDataCursor(this.m_viewSmith.m_dataCursor, saveClientCoordinate.ToRenderingType(), false);
                 }
 
                 // Mark chart drawn.

@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.BindableCharting
             if (pfTris.Length > 0)
             {
                 DrawData res = null;
-                m_rd.MakeTriangleDrawData(ref res, pfTris, -1, true);
+                m_rd.MakeTriangleDrawData(ref res, pfTris.ToRenderingType(), -1, true);
                 
                 return res;
             }           

@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.BindableCharting
 
             // The title background and border are drawn before the text batch, so the text is
             // painted over the fill.
-            DrawRectFillRotatedBordered(rectangleRD, new PointFloat(0.5f, 0.5f), title.m_fill, false, clipRect,
+            DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), title.m_fill, false, clipRect,
                            title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth,
                            title.m_border.m_color1, title.m_border.m_color2, false);
 
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // 53).
                 var offset = new PointFloat(offsetXFloat + title.m_shadow.m_offset.m_iX, offsetYFloat + title.m_shadow.m_offset.m_iY);
                 var rect = new RectangleRD();
-                batch.Add(new BatchTextDrawItem(series, title, title.m_strTitleText, offset, font, title.m_shadow.m_color, hAlign, vAlign, title.m_dAngle, ref rect));
+                batch.Add(new BatchTextDrawItem(series, title, title.m_strTitleText, offset.ToRenderingType(), font, title.m_shadow.m_color, hAlign, vAlign, title.m_dAngle, ref rect));
             }
             else if (title.m_shadow.m_style == TextShadowStyle.HighContrast)
             {
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.BindableCharting
                 for (int i = 0; i < 8; ++i)
                 {
                     var offset = new PointFloat(offsetXFloat + xOffsets[i], offsetYFloat + yOffsets[i]);
-                    batch.Add(new BatchTextDrawItem(series, title, title.m_strTitleText, offset, font, title.m_shadow.m_contrastColor, hAlign, vAlign, title.m_dAngle, ref rect));
+                    batch.Add(new BatchTextDrawItem(series, title, title.m_strTitleText, offset.ToRenderingType(), font, title.m_shadow.m_contrastColor, hAlign, vAlign, title.m_dAngle, ref rect));
                 }
             }
 
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.BindableCharting
                         // PREPARE NAME FOR DRAW
                         var font = mapItemTitle.m_font;
 
-                        var b = new BatchTextDrawItem(map_item, mapItemTitle, cityName, new PointFloat(xF, yF), font, mapItemTitle.m_color, Alignment.Center, Alignment.Center, mapItemTitle.m_dAngle, ref map_item.m_rectText);
+                        var b = new BatchTextDrawItem(map_item, mapItemTitle, cityName, (new PointFloat(xF, yF)).ToRenderingType(), font, mapItemTitle.m_color, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), mapItemTitle.m_dAngle, ref map_item.m_rectText);
                         // The text is measured only when marked invalid, and the result is cached
                         // in the city. A drop shadow widens the box by the absolute shadow offset,
                         // and a high-contrast outline adds 2, one pixel per side. For example, a
@@ -579,14 +579,14 @@ namespace ElvaRo.WPF.BindableCharting
                             }
                             else if (mapItemTitle.m_shadow.m_style == TextShadowStyle.HighContrast)
                             {
-                                map_item.m_rectText.Size = new SizeFloat(map_item.m_rectText.Width + 2, map_item.m_rectText.Height + 2);
+                                map_item.m_rectText.Size = (new SizeFloat(map_item.m_rectText.Width + 2, map_item.m_rectText.Height + 2)).ToRenderingType();
                             }
                             b.m_rectFTextMeasured = map_item.m_rectText;
                         }
                         // The box is placed above the point and centred on it horizontally. For a
                         // 40x12 box at (100, 80) it spans x 80 to 120 and y 68 to 80. The text
                         // anchor moves up by half the height so the name sits in that box.
-                        map_item.m_rectText.Location = new PointFloat(0, 0);
+                        map_item.m_rectText.Location = (new PointFloat(0, 0)).ToRenderingType();
                         map_item.m_rectText.Offset(xF - map_item.m_rectText.Width / 2, yF - map_item.m_rectText.Height);
                         b.m_pnLocation.Y -= map_item.m_rectText.Height / 2;
 

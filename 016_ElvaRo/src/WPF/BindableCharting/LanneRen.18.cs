@@ -809,8 +809,8 @@ namespace ElvaRo.WPF.BindableCharting
                         top = tempValue;
                     }
 
-                    rect.Size = new SizeFloat(right - left, bottom - top);
-                    rect.Location = new PointFloat(left, top);
+                    rect.Size = (new SizeFloat(right - left, bottom - top)).ToRenderingType();
+                    rect.Location = (new PointFloat(left, top)).ToRenderingType();
 
                     RectangleRD tempRect = new RectangleRD((int)rect.Location.X, (int)rect.Location.Y, (int)rect.Width, (int)rect.Height);
 

@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.BindableCharting
 
       title.m_pointMouseMoveValuePosition = new PointDouble2D(axisVal, valueY);
 
-      BatchTextDrawItem item = new BatchTextDrawItem(title, title, title.m_strTitleText, textPosition, title.m_font,
+      BatchTextDrawItem item = new BatchTextDrawItem(title, title, title.m_strTitleText, textPosition.ToRenderingType(), title.m_font,
         title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment,
         (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, title.m_dAngle, ref title.m_rectTextMeasured);
       if (title == m_viewXY.m_mousedObject.Item)
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.BindableCharting
 
       title.m_pointMouseMoveValuePosition = new PointDouble2D(axisVal, valueY);
 
-      BatchTextDrawItem item = new BatchTextDrawItem(axisY, title, title.m_strTitleText, textPosition, title.m_font,
+      BatchTextDrawItem item = new BatchTextDrawItem(axisY, title, title.m_strTitleText, textPosition.ToRenderingType(), title.m_font,
         title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment,
         (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, title.m_dAngle, ref title.m_rectTextMeasured);
 

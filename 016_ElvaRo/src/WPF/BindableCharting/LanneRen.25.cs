@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.BindableCharting
                     IBitmapData m_bitmapDataWindowsForms = new BitmapDataWinForms(bmp, false);
                     bitmapFill.m_image = BitmapFrame.Create(new BitmapDataWpf(m_bitmapDataWindowsForms).GetImage(m_bitmapDataWindowsForms));
                     m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
-                    m_rdGDI.DrawRotatedTexturedRect(location, pnLocation, dims, bitmapFill, 0, 0f);
+                    m_rdGDI.DrawRotatedTexturedRect(location.ToRenderingType(), pnLocation.ToRenderingType(), dims.ToRenderingType(), bitmapFill, 0, 0f);
                     bitmapFill.Dispose();
                 }
             }

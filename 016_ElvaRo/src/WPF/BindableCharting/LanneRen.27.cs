@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.BindableCharting
                     bitmapFill.m_bitmapData = symbolData.m_bitmapImage;
                     bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                     bitmapFill.m_imageTintColor = ColorRD.White;
-                    m_rdGDI.DrawRotatedTexturedRect(new PointFloat(0.5f, 0.5f), new PointFloat(xCoord, yCoord), new SizeFloat((float)symbolData.m_dWidth, (float)symbolData.m_dHeight), bitmapFill, (float)symbolData.m_dAngle, 0.0f);
+                    m_rdGDI.DrawRotatedTexturedRect((new PointFloat(0.5f, 0.5f)).ToRenderingType(), (new PointFloat(xCoord, yCoord)).ToRenderingType(), (new SizeFloat((float)symbolData.m_dWidth, (float)symbolData.m_dHeight)).ToRenderingType(), bitmapFill, (float)symbolData.m_dAngle, 0.0f);
                     // The bitmap fill is made per draw and disposed right after, so it is not kept
                     // between frames.
                     bitmapFill.Dispose();
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.BindableCharting
                 }
                 // The label rectangle is passed by reference so the batch draw can write back the
                 // measured text rectangle.
-                var batchTextDrawItem = new BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new PointFloat(labelXCoord, labelYCoord), marker.m_label.m_font, marker.m_label.m_color, (ElvaRo.RenderingDefinitions.Alignment)near, (ElvaRo.RenderingDefinitions.Alignment)center, marker.m_label.m_dAngle, ref marker.m_label.m_rectTextMeasured);
+                var batchTextDrawItem = new BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, (new PointFloat(labelXCoord, labelYCoord)).ToRenderingType(), marker.m_label.m_font, marker.m_label.m_color, (ElvaRo.RenderingDefinitions.Alignment)near, (ElvaRo.RenderingDefinitions.Alignment)center, marker.m_label.m_dAngle, ref marker.m_label.m_rectTextMeasured);
                 batchTextDrawItem.m_rectFTextMeasured = m_measureString(marker.m_label.m_strTitleText, marker.m_label.m_font);
                 if (marker.m_label.m_shadow != null)
                 {
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // The background rectangle is centered on the label text's center point and drawn
                 // before the batched text, so the text lands on top of it.
                 var labelRect = new RectangleRD(labelCenter.X - marker.m_label.m_rectTextMeasured.Width / 2f, labelCenter.Y - marker.m_label.m_rectTextMeasured.Height / 2f, marker.m_label.m_rectTextMeasured.Width, marker.m_label.m_rectTextMeasured.Height);
-                DrawRectFillRotatedBorderedGDI(labelRect, new PointFloat(0.5f, 0.5f), marker.m_label.m_fill, false, RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float)marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2);
+                DrawRectFillRotatedBorderedGDI(labelRect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), marker.m_label.m_fill, false, RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float)marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2);
             }
         }
 
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.BindableCharting
                         // Up or down is picked per point, so one series mixes both colors.
                         lineStyle.m_color = stockSeriesPointCoordinatesArray[i].CloseAboveOpen ? colorStickUp : colorStickDown;
                         lineStyle.m_dWidth = stockSeries.m_iStickWidth;
-                        DrawDataGdi lineDrawData = m_rdGDI.MakeLineDrawData(new PointFloat[] { stockSeriesPointCoordinate.High, stockSeriesPointCoordinate.Low }, true, lineStyle, false);
+                        DrawDataGdi lineDrawData = m_rdGDI.MakeLineDrawData(new PointFloat[] { stockSeriesPointCoordinate.High.ToChartType(), stockSeriesPointCoordinate.Low.ToChartType() }, true, lineStyle, false);
                         if (preventClippingForSVG)
                         {
                             m_rdGDI.SetClipRect(clipRect);
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 openStart.X = stockSeriesPointCoordinate.Range.Right;
                             }
                             PointFloat openEnd = new PointFloat(stockSeriesPointCoordinate.Low.X, stockSeriesPointCoordinate.Range.Bottom);
-                            lineDrawData = m_rdGDI.MakeLineDrawData(new PointFloat[] { openStart, openEnd }, true, lineStyle, false);
+                            lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { openStart, openEnd }).ToRenderingType(), true, lineStyle, false);
                             m_rdGDI.DrawWithDrawData(lineDrawData, true);
                             PointFloat closeStart = new PointFloat(stockSeriesPointCoordinate.Low.X, stockSeriesPointCoordinate.Range.Top);
                             PointFloat closeEnd = new PointFloat(stockSeriesPointCoordinate.Range.Right, stockSeriesPointCoordinate.Range.Top);
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.BindableCharting
                             {
                                 closeEnd.X = stockSeriesPointCoordinate.Range.Left;
                             }
-                            lineDrawData = m_rdGDI.MakeLineDrawData(new PointFloat[] { closeStart, closeEnd }, true, lineStyle, false);
+                            lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { closeStart, closeEnd }).ToRenderingType(), true, lineStyle, false);
                             m_rdGDI.DrawWithDrawData(lineDrawData, true);
                         }
                         else
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 openStart.X = stockSeriesPointCoordinate.Range.Right;
                             }
                             PointFloat openEnd = new PointFloat(stockSeriesPointCoordinate.High.X, stockSeriesPointCoordinate.Range.Top);
-                            lineDrawData = m_rdGDI.MakeLineDrawData(new PointFloat[] { openStart, openEnd }, true, lineStyle, false);
+                            lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { openStart, openEnd }).ToRenderingType(), true, lineStyle, false);
                             m_rdGDI.DrawWithDrawData(lineDrawData, true);
                             PointFloat closeStart = new PointFloat(stockSeriesPointCoordinate.Low.X, stockSeriesPointCoordinate.Range.Bottom);
                             PointFloat closeEnd = new PointFloat(stockSeriesPointCoordinate.Range.Right, stockSeriesPointCoordinate.Range.Bottom);
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.BindableCharting
                             {
                                 closeEnd.X = stockSeriesPointCoordinate.Range.Left;
                             }
-                            lineDrawData = m_rdGDI.MakeLineDrawData(new PointFloat[] { closeStart, closeEnd }, true, lineStyle, false);
+                            lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { closeStart, closeEnd }).ToRenderingType(), true, lineStyle, false);
                             m_rdGDI.DrawWithDrawData(lineDrawData, true);
                         }
                     }

@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.BindableCharting
                 RectangleRD rect = listRects[i];
                 Fill fill = listFills[i];
 
-                DrawRectFillRotatedBorderedGDI(rect, ptfOffsetAll, fill, clip, oldClip, angle, BorderType.Inner, borderWidth, borderColor, borderColor);
+                DrawRectFillRotatedBorderedGDI(rect, ptfOffsetAll.ToRenderingType(), fill, clip, oldClip, angle, BorderType.Inner, borderWidth, borderColor, borderColor);
             }
         }
 

@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.BindableCharting
                     {
                         rectClipBackup = m_rdGDI.GetClipRect();
                         m_rdGDI.SetClipRect(scaleBorderClipRect);
-                        m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData(new PointFloat[]
+                        m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData((new PointFloat[]
                         {
                             new PointFloat((bar.Left - scaleBorderWidth / 2.0f), (bar.Top - scaleBorderWidth / 2.0f)),
                             new PointFloat((bar.Right + scaleBorderWidth / 2.0f), (bar.Top - scaleBorderWidth / 2.0f)),
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.BindableCharting
                             new PointFloat((bar.Left - scaleBorderWidth / 2.0f), (bar.Bottom + scaleBorderWidth / 2.0f)),
                             new PointFloat((bar.Right + scaleBorderWidth / 2.0f), (bar.Bottom + scaleBorderWidth / 2.0f)),
                             new PointFloat((bar.Left - scaleBorderWidth / 2.0f), (bar.Bottom + scaleBorderWidth / 2.0f)),
-                            new PointFloat((bar.Left - scaleBorderWidth / 2.0f), (bar.Top - scaleBorderWidth / 2.0f))}, true, ls1, false), true);
+                            new PointFloat((bar.Left - scaleBorderWidth / 2.0f), (bar.Top - scaleBorderWidth / 2.0f))}).ToRenderingType(), true, ls1, false), true);
                         m_rdGDI.SetClipRect(rectClipBackup);
                     }
                     ls1.Dispose();
@@ -298,13 +298,13 @@ namespace ElvaRo.WPF.BindableCharting
             float textY = fBoxY + ciSpace + scaleDim2 + iBorderMargins;
             // The label is centred on the step boundary it marks.
             float textX = fBoxX - (rectF.Width / 2);
-            rectF.Location = new PointFloat((int)(textX), (int)(textY));
+            rectF.Location = (new PointFloat((int)(textX), (int)(textY))).ToRenderingType();
             // The minimum label is skipped entirely unless m_bShowMinValueLegendLabel is set. It
             // is then also not added to the overlap list.
             if (palette.m_bShowMinValueLegendLabel)
             {
                 listItemTexts.Add(new TextWithDimensions(labelText, rectF, false));
-                BatchTextDrawItem t = new BatchTextDrawItem(bs, null, labelText, new PointFloat(textX, textY), fontPaletteSteps, colorPaletteText, Alignment.Far, Alignment.Far, 0.0f, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
+                BatchTextDrawItem t = new BatchTextDrawItem(bs, null, labelText, (new PointFloat(textX, textY)).ToRenderingType(), fontPaletteSteps, colorPaletteText, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0.0f, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                 t.m_rectFTextMeasured = m_measureString(labelText, fontPaletteSteps);
                 listBatchTexts.Add(t);
             }
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.BindableCharting
                    fontPaletteSteps);
 
                 textX = newLeft - (rectF.Width / 2);
-                rectF.Location = new PointFloat((int)(textX), (int)(textY));
+                rectF.Location = (new PointFloat((int)(textX), (int)(textY))).ToRenderingType();
                 // A label is kept only if it does not overlap a label already placed. Earlier,
                 // more leftward labels win.
                 if ((idx < cPalettes - 1) && (Intersect(listItemTexts, rectF) == false))
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.BindableCharting
                     if (bShow)
                     {
                         listItemTexts.Add(new TextWithDimensions(labelText, rectF, false));
-                        BatchTextDrawItem t = new BatchTextDrawItem(bs, null, labelText, new PointFloat(textX, textY), fontPaletteSteps, colorPaletteText, Alignment.Far, Alignment.Far, 0.0f, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
+                        BatchTextDrawItem t = new BatchTextDrawItem(bs, null, labelText, (new PointFloat(textX, textY)).ToRenderingType(), fontPaletteSteps, colorPaletteText, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0.0f, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                         t.m_rectFTextMeasured = m_measureString(labelText, fontPaletteSteps);
                         listBatchTexts.Add(t);
                     }
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.BindableCharting
                         s2,
                         fontPaletteSteps);
 
-                    t2Rect.Location = new PointFloat((int)(textX + rStepWidth), (int)(textY));
+                    t2Rect.Location = (new PointFloat((int)(textX + rStepWidth), (int)(textY))).ToRenderingType();
                     if ((listPalettes[cPalettes - 1].m_bShowLegendLabel) &&
                         (Intersect(listItemTexts, rectF) == false))
                     {
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.BindableCharting
                             if (bShow)
                             {
                                 listItemTexts.Add(new TextWithDimensions(labelText, rectF, false));
-                                BatchTextDrawItem t = new BatchTextDrawItem(bs, null, labelText, new PointFloat(textX, textY), fontPaletteSteps, colorPaletteText, Alignment.Far, Alignment.Far, 0.0f, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
+                                BatchTextDrawItem t = new BatchTextDrawItem(bs, null, labelText, (new PointFloat(textX, textY)).ToRenderingType(), fontPaletteSteps, colorPaletteText, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0.0f, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                                 t.m_rectFTextMeasured = m_measureString(labelText, fontPaletteSteps);
                                 listBatchTexts.Add(t);
                             }
@@ -459,8 +459,8 @@ namespace ElvaRo.WPF.BindableCharting
                 BatchTextDrawItem t = new BatchTextDrawItem(
                     bs,
                     null, labelText,
-                    new PointFloat((iX + fLeft) - (rectF.Width / 2), iY + pointScaleBoxStartOffset.Y + ciSpace + scaleDim2 + iBorderMargins), fontPaletteSteps,
-                    colorPaletteText, Alignment.Far, Alignment.Far, 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
+                    (new PointFloat((iX + fLeft) - (rectF.Width / 2), iY + pointScaleBoxStartOffset.Y + ciSpace + scaleDim2 + iBorderMargins)).ToRenderingType(), fontPaletteSteps,
+                    colorPaletteText, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                 t.m_rectFTextMeasured = m_measureString(labelText, fontPaletteSteps);
                 listBatchTexts.Add(t);
             }
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.BindableCharting
                 m_rdGDI.SetClipRect(r4);
                 // Horizontal segments are extended by another half width so the corners are fully
                 // covered. Without mitering, they would show notches.
-                m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData(new PointFloat[]
+                m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData((new PointFloat[]
                 {
                       new PointFloat((rx1 - scaleBorderWidth / 2.0f), ry1),
                             new PointFloat((rx2 + scaleBorderWidth / 2.0f), ry1),
@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.BindableCharting
                             new PointFloat((rx2 + scaleBorderWidth / 2.0f), (ry2)),
                             new PointFloat((rx1), (ry2)),
                             new PointFloat((rx1), (ry1))
-                }, true, ls1, false), true);
+                }).ToRenderingType(), true, ls1, false), true);
                 m_rdGDI.SetClipRect(rectClipBackup);
             }
 
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.BindableCharting
                 float textY = iY + pointScaleBoxStartOffset.Y + ciSpace + scaleDim2 + iBorderMargins;
 
                 float textX = iX + fLeft - (rectF.Width / 2);
-                rectF.Location = new PointFloat((int)(textX), (int)(textY));
+                rectF.Location = (new PointFloat((int)(textX), (int)(textY))).ToRenderingType();
                 if ((idx < cPalettes - 1) && (Intersect(listItemTexts, rectF) == false))
                 {
                     bool bShow = false;
@@ -709,8 +709,8 @@ namespace ElvaRo.WPF.BindableCharting
                     {
                         listItemTexts.Add(new TextWithDimensions(labelText, rectF, false));
                         BatchTextDrawItem t = new BatchTextDrawItem(bs, null, labelText,
-                            new PointFloat(textX, textY),
-                            fontPaletteSteps, colorPaletteText, Alignment.Far, Alignment.Far, 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
+                            (new PointFloat(textX, textY)).ToRenderingType(),
+                            fontPaletteSteps, colorPaletteText, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                         t.m_rectFTextMeasured = m_measureString(labelText, fontPaletteSteps);
                         listBatchTexts.Add(t);
                     }
@@ -723,7 +723,7 @@ namespace ElvaRo.WPF.BindableCharting
                         fontPaletteSteps);
                     // Here the final label's position also includes the separator width, because
                     // steps in this path are separated by contourLw.
-                    t2Rect.Location = new PointFloat((int)(textX + rStepWidth + contourLw), (int)(textY));
+                    t2Rect.Location = (new PointFloat((int)(textX + rStepWidth + contourLw), (int)(textY))).ToRenderingType();
                     if ((listPalettes[cPalettes - 1].m_bShowLegendLabel) &&
                         (Intersect(listItemTexts, rectF) == false))
                     {
@@ -739,8 +739,8 @@ namespace ElvaRo.WPF.BindableCharting
                             {
                                 listItemTexts.Add(new TextWithDimensions(labelText, rectF, false));
                                 BatchTextDrawItem t = new BatchTextDrawItem(bs, null, labelText,
-                                    new PointFloat(textX, textY),
-                                    fontPaletteSteps, colorPaletteText, Alignment.Far, Alignment.Far, 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
+                                    (new PointFloat(textX, textY)).ToRenderingType(),
+                                    fontPaletteSteps, colorPaletteText, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                                 t.m_rectFTextMeasured = m_measureString(labelText, fontPaletteSteps);
                                 listBatchTexts.Add(t);
                             }
@@ -762,8 +762,8 @@ namespace ElvaRo.WPF.BindableCharting
                 BatchTextDrawItem t = new BatchTextDrawItem(
                     bs,
                     null, labelText,
-                    new PointFloat((iX + fLeft) - (rectF.Width / 2), iY + pointScaleBoxStartOffset.Y + ciSpace + scaleDim2 + iBorderMargins), fontPaletteSteps,
-                    colorPaletteText, Alignment.Far, Alignment.Far, 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
+                    (new PointFloat((iX + fLeft) - (rectF.Width / 2), iY + pointScaleBoxStartOffset.Y + ciSpace + scaleDim2 + iBorderMargins)).ToRenderingType(), fontPaletteSteps,
+                    colorPaletteText, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                 t.m_rectFTextMeasured = m_measureString(labelText, fontPaletteSteps);
                 listBatchTexts.Add(t);
             }

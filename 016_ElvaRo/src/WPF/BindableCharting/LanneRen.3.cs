@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 m_reGDI.destination = enumDest;
                             }
                             m_reGDI.ClearingColor = m_iColorRenderDeviceClear;
-                            m_reGDI.PrintOffset = new PointFloat(m_rectForVectorPrint.X, m_rectForVectorPrint.Y);
+                            m_reGDI.PrintOffset = (new PointFloat(m_rectForVectorPrint.X, m_rectForVectorPrint.Y)).ToRenderingType();
                             // An explicit GDI trigger re-initialises the existing engine so it
                             // picks up the new destination and file.
                             if (m_bTriggerGDIRender)

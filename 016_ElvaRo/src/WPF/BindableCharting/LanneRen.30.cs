@@ -288,12 +288,12 @@ namespace ElvaRo.WPF.BindableCharting
 						{
 							m_bFirstZoomOnManipulationViewRound = false;
 
-							m_fFirstZoomOnManipulationViewRoundDistance = (float)Math.Sqrt(m_aLastZoomPoints[0].DistanceSquareTo(m_aLastZoomPoints[1]));
+							m_fFirstZoomOnManipulationViewRoundDistance = (float)Math.Sqrt(m_aLastZoomPoints[0].DistanceSquareTo(m_aLastZoomPoints[1].ToRenderingType()));
 							m_fFirstZoomOnManipulationViewRoundScale = (float)viewRound.m_dZoomScale;
 						}
 						else
 						{
-							float fDistanceOfManipulators = (float)Math.Sqrt(m_aLastZoomPoints[0].DistanceSquareTo(m_aLastZoomPoints[1]));
+							float fDistanceOfManipulators = (float)Math.Sqrt(m_aLastZoomPoints[0].DistanceSquareTo(m_aLastZoomPoints[1].ToRenderingType()));
 							// Changes of 2 pixels or less from the starting finger distance are
 							// ignored, so jitter does not rescale the view.
 							if (2 < Math.Abs(fDistanceOfManipulators - m_fFirstZoomOnManipulationViewRoundDistance))

@@ -54,10 +54,10 @@ namespace ElvaRo.WPF.BindableCharting
 			DrawData ddSelectedStateAnchorNib0 = annotation.m_ddSelectedStateAnchorNib0;
 			DrawData[] aSelectedStateResizeNibsDD0 = annotation.m_aSelectedStateResizeNibsDD0;
 
-			PointFloat pnRenderLocationCoord0 = annotation.m_pnRenderLocationCoord0;
+			PointFloat pnRenderLocationCoord0 = annotation.m_pnRenderLocationCoord0.ToChartType();
 			SizeFloat renderFillSize0 = annotation.m_renderFillSize0;
-			PointFloat pnTextLocation0 = annotation.m_pnTextLocation0;
-			PointFloat pnTextAnchor0 = annotation.m_pnTextAnchor0;
+			PointFloat pnTextLocation0 = annotation.m_pnTextLocation0.ToChartType();
+			PointFloat pnTextAnchor0 = annotation.m_pnTextAnchor0.ToChartType();
 
 			bool bAnyBorder = ddBorder0 != null && annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow;
 			bool bAnyFill = (ddFillStencil0 != null) && annotation.IsFilledStyle();
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 				// Render the annotation passing information about which string collection
 				// will be used to render this text.
-				DrawAnnotationTitleAndShadow(annotation, pnTextLocation0, pnTextAnchor0);
+				DrawAnnotationTitleAndShadow(annotation, pnTextLocation0.ToRenderingType(), pnTextAnchor0.ToRenderingType());
 
 				// If layer grouping is being done and layer isn't empty (has contents), add to batch.
 				if(annotation.m_bLayerGrouping)

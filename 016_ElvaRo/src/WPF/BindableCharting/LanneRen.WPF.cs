@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.BindableCharting
                     new ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title,
                                                                     m_title,
                                                                     m_title.m_strTitleText,
-                                                                    m_titlePosition.Location,
+                                                                    m_titlePosition.Location.ToRenderingType(),
                                                                     sharedFontTitle,
                                                                     m_title.m_color,
                                                                     (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextHorizAlign,

@@ -328,20 +328,20 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											ddListLowHigh = m_rd.MakeLineDrawData(drawcolumns, bLowVisibleShiftX, bHighVisibleShiftX,
 												dataBreakingEnabled,
-												(float) lsHighLowLow.m_dWidth, (LinePattern) lsHighLowLow.m_enumPattern, lsHighLowLow.m_iPatternScale,
-												(LineAntialias) lsHighLowLow.m_enumAntiAliasing, lsHighLowLow.m_enumJointMitering, lsHighLowLow.m_color.ToArgb(),
-												(float) lsHighLowHigh.m_dWidth, (LinePattern) lsHighLowHigh.m_enumPattern, lsHighLowHigh.m_iPatternScale,
-												(LineAntialias) lsHighLowHigh.m_enumAntiAliasing, lsHighLowHigh.m_enumJointMitering, lsHighLowHigh.m_color.ToArgb(), nAreaLandmarksFirst);
+												(float) lsHighLowLow.m_dWidth, ((LinePattern) lsHighLowLow.m_enumPattern).ToRenderingType(), lsHighLowLow.m_iPatternScale,
+												((LineAntialias) lsHighLowLow.m_enumAntiAliasing).ToRenderingType(), lsHighLowLow.m_enumJointMitering, lsHighLowLow.m_color.ToArgb(),
+												(float) lsHighLowHigh.m_dWidth, ((LinePattern) lsHighLowHigh.m_enumPattern).ToRenderingType(), lsHighLowHigh.m_iPatternScale,
+												((LineAntialias) lsHighLowHigh.m_enumAntiAliasing).ToRenderingType(), lsHighLowHigh.m_enumJointMitering, lsHighLowHigh.m_color.ToArgb(), nAreaLandmarksFirst);
 										}
 										else
 										{
 											// just one line in this (low line is similar to high)
 											ddListLowHigh = m_rd.MakeLineDrawData(drawcolumns, false, bHighVisibleShiftX,
 												dataBreakingEnabled,
-												1.0f, LinePattern.Solid, 1,
-												LineAntialias.None, LineJointMitering.Mitered, 0,
-												(float) lsHighLowHigh.m_dWidth, (LinePattern) lsHighLowHigh.m_enumPattern, lsHighLowHigh.m_iPatternScale,
-												(LineAntialias) lsHighLowHigh.m_enumAntiAliasing, lsHighLowHigh.m_enumJointMitering, lsHighLowHigh.m_color.ToArgb(), nAreaLandmarksFirst);
+												1.0f, LinePattern.Solid.ToRenderingType(), 1,
+												LineAntialias.None.ToRenderingType(), LineJointMitering.Mitered, 0,
+												(float) lsHighLowHigh.m_dWidth, ((LinePattern) lsHighLowHigh.m_enumPattern).ToRenderingType(), lsHighLowHigh.m_iPatternScale,
+												((LineAntialias) lsHighLowHigh.m_enumAntiAliasing).ToRenderingType(), lsHighLowHigh.m_enumJointMitering, lsHighLowHigh.m_color.ToArgb(), nAreaLandmarksFirst);
 										}
 
 										// These styles are temporary copies and are disposed once
@@ -376,19 +376,19 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											ddListLowHigh = m_rd.MakeLineDrawData(drawcolumns, bLowVisibleShiftX, bHighVisibleShiftX,
 												dataBreakingEnabled,
-												(float) hls.m_lineStyleLow.m_dWidth, (LinePattern) hls.m_lineStyleLow.m_enumPattern, hls.m_lineStyleLow.m_iPatternScale,
-												(LineAntialias) hls.m_lineStyleLow.m_enumAntiAliasing, hls.m_lineStyleLow.m_enumJointMitering, hls.m_lineStyleLow.m_color.ToArgb(),
-												(float) hls.m_lineStyle.m_dWidth, (LinePattern) hls.m_lineStyle.m_enumPattern, hls.m_lineStyle.m_iPatternScale,
-												(LineAntialias) hls.m_lineStyle.m_enumAntiAliasing, hls.m_lineStyle.m_enumJointMitering, hls.m_lineStyle.m_color.ToArgb(), nAreaLandmarksFirst);
+												(float) hls.m_lineStyleLow.m_dWidth, ((LinePattern) hls.m_lineStyleLow.m_enumPattern).ToRenderingType(), hls.m_lineStyleLow.m_iPatternScale,
+												((LineAntialias) hls.m_lineStyleLow.m_enumAntiAliasing).ToRenderingType(), hls.m_lineStyleLow.m_enumJointMitering, hls.m_lineStyleLow.m_color.ToArgb(),
+												(float) hls.m_lineStyle.m_dWidth, ((LinePattern) hls.m_lineStyle.m_enumPattern).ToRenderingType(), hls.m_lineStyle.m_iPatternScale,
+												((LineAntialias) hls.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), hls.m_lineStyle.m_enumJointMitering, hls.m_lineStyle.m_color.ToArgb(), nAreaLandmarksFirst);
 										}
 										else
 										{
 											ddListLowHigh = m_rd.MakeLineDrawData(drawcolumns, false, bHighVisibleShiftX,
 												dataBreakingEnabled,
-												1.0f, LinePattern.Solid, 1,
-												LineAntialias.None, LineJointMitering.Mitered, 0,
-												(float) hls.m_lineStyle.m_dWidth, (LinePattern) hls.m_lineStyle.m_enumPattern, hls.m_lineStyle.m_iPatternScale,
-												(LineAntialias) hls.m_lineStyle.m_enumAntiAliasing, hls.m_lineStyle.m_enumJointMitering, hls.m_lineStyle.m_color.ToArgb(), nAreaLandmarksFirst);
+												1.0f, LinePattern.Solid.ToRenderingType(), 1,
+												LineAntialias.None.ToRenderingType(), LineJointMitering.Mitered, 0,
+												(float) hls.m_lineStyle.m_dWidth, ((LinePattern) hls.m_lineStyle.m_enumPattern).ToRenderingType(), hls.m_lineStyle.m_iPatternScale,
+												((LineAntialias) hls.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), hls.m_lineStyle.m_enumJointMitering, hls.m_lineStyle.m_color.ToArgb(), nAreaLandmarksFirst);
 										}
 
 										// Add data to series
@@ -643,7 +643,7 @@ namespace ElvaRo.WPF.BindableCharting
 											// high markers at arrayOfCoordinates. Both come from
 											// PointsToCoords.
 											m_rd.MakeShapeListDrawData(ref ddShapesLow,
-												paLowHighPositions,
+												paLowHighPositions.ToRenderingType(),
 												pssLowPointsHighlighted.ToPointShapeData(),
 												hls.m_bUserInteraction == false, false,
 												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											DrawData ddShapesHigh = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesHigh,
-												arrayOfCoordinates,
+												arrayOfCoordinates.ToRenderingType(),
 												pssHighPointsHighlighted.ToPointShapeData(),
 												hls.m_bUserInteraction == false, false,
 												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											DrawData ddShapesLow = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesLow,
-												paLowHighPositions,
+												paLowHighPositions.ToRenderingType(),
 												pssLowPointsHighlighted.ToPointShapeData(),
 												hls.m_bUserInteraction == false, false,
 												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
@@ -680,7 +680,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											DrawData ddShapesHigh = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesHigh,
-												arrayOfCoordinates,
+												arrayOfCoordinates.ToRenderingType(),
 												pssHighPointsHighlighted.ToPointShapeData(),
 												hls.m_bUserInteraction == false, false,
 												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											DrawData ddShapesLow = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesLow,
-												paLowHighPositions,
+												paLowHighPositions.ToRenderingType(),
 												pssLow.ToPointShapeData(),
 												hls.m_bUserInteraction == false, false,
 												aiHighShapeColors, enumSeriesColoredPointType);
@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											DrawData ddShapesHigh = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesHigh,
-												arrayOfCoordinates, pssHigh.ToPointShapeData(),
+												arrayOfCoordinates.ToRenderingType(), pssHigh.ToPointShapeData(),
 												hls.m_bUserInteraction == false, false,
 												aiHighShapeColors, enumSeriesColoredPointType);
 
@@ -735,7 +735,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											DrawData ddShapesLow = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesLow,
-												paLowHighPositions, pssLow.ToPointShapeData(),
+												paLowHighPositions.ToRenderingType(), pssLow.ToPointShapeData(),
 												hls.m_bUserInteraction == false, false,
 												aiHighShapeColors, enumSeriesColoredPointType);
 
@@ -746,7 +746,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 											DrawData ddShapesHigh = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesHigh,
-												arrayOfCoordinates, pssHigh.ToPointShapeData(),
+												arrayOfCoordinates.ToRenderingType(), pssHigh.ToPointShapeData(),
 												hls.m_bUserInteraction == false, false,
 												aiHighShapeColors, enumSeriesColoredPointType);
 

@@ -812,9 +812,9 @@ namespace ElvaRo.WPF.BindableCharting
                     BatchTextDrawItem btdi = new BatchTextDrawItem(
                     surfaceSeries.m_title, surfaceSeries.m_title,
                     surfaceSeries.m_title.m_strTitleText,
-                     new PointFloat(pos.X, pos.Y), surfaceSeries.m_title.m_font,
+                     (new PointFloat(pos.X, pos.Y)).ToRenderingType(), surfaceSeries.m_title.m_font,
                     surfaceSeries.m_title.m_color,
-                    Alignment.Center, Alignment.Center, surfaceSeries.m_title.m_dAngle, ref surfaceSeries.m_title.m_rectTextMeasured
+                    Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), surfaceSeries.m_title.m_dAngle, ref surfaceSeries.m_title.m_rectTextMeasured
                     );
                     // Shadow items are added before the text item so the shadow draws underneath
                     // it.
@@ -831,7 +831,7 @@ namespace ElvaRo.WPF.BindableCharting
                     // The background is centred on the anchor and rotated about its centre (0.5,
                     // 0.5) by the title angle, matching the centred text.
                     DrawRectFillRotatedBordered(rect,
-                        new PointFloat(0.5F, 0.5F),
+                        (new PointFloat(0.5F, 0.5F)).ToRenderingType(),
                         surfaceSeries.m_title.m_fill, false,
                         RectangleRD.Empty,
                         surfaceSeries.m_title.m_dAngle,

@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.BindableCharting
 						series.m_title.m_strTitleText,
 						new ElvaRo.RenderingDefinitions.PointFloat(pointBase.X, pointBase.Y),
 						series.m_title.m_font,
-						series.m_title.m_color, Alignment.Center, Alignment.Center,
+						series.m_title.m_color, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(),
 						series.m_title.m_dAngle,
 						ref series.m_title.m_rectTextMeasured);
 

@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.BindableCharting
                     // still active.
                     if ( ri is SeriesPolar.IntensityGridSeriesPolar )
                     {
-                        m_rd.RenderIntensityPolarDrawData( ref (ri as SeriesPolar.IntensityGridSeriesPolar).m_ddIntensity, ( ri as SeriesPolar.IntensityGridSeriesPolar ).m_center, (float)( ri as SeriesPolar.IntensityGridSeriesPolar ).m_fAngleStart, ( ri as SeriesPolar.IntensityGridSeriesPolar ).m_fAngleInc, (float)( ri as SeriesPolar.IntensityGridSeriesPolar ).m_dRadiusInnerPX, ( ri as SeriesPolar.IntensityGridSeriesPolar ).m_fAmplitudeInc );
+                        m_rd.RenderIntensityPolarDrawData( ref (ri as SeriesPolar.IntensityGridSeriesPolar).m_ddIntensity, ( ri as SeriesPolar.IntensityGridSeriesPolar ).m_center.ToRenderingType(), (float)( ri as SeriesPolar.IntensityGridSeriesPolar ).m_fAngleStart, ( ri as SeriesPolar.IntensityGridSeriesPolar ).m_fAngleInc, (float)( ri as SeriesPolar.IntensityGridSeriesPolar ).m_dRadiusInnerPX, ( ri as SeriesPolar.IntensityGridSeriesPolar ).m_fAmplitudeInc );
                     }
 
                     if ( executePalette )

@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.BindableCharting
                          polygonSeries,
                          polyTitle,
                          polyTitle.m_strTitleText,
-                         new PointFloat(pnTitleCenter.X, pnTitleCenter.Y),
+                         (new PointFloat(pnTitleCenter.X, pnTitleCenter.Y)).ToRenderingType(),
                          font,
                          polyTitle.m_color,
                          (ElvaRo.RenderingDefinitions.Alignment)alignHorNew,
@@ -643,7 +643,7 @@ namespace ElvaRo.WPF.BindableCharting
                          ref polyTitle.m_rectTextMeasured
                          );
 
-                                PointFloat pnTitleCenter2 = CalcCenterPointOfBatchTextDrawItem(bti_Temp, m_measureString);
+                                PointFloat pnTitleCenter2 = CalcCenterPointOfBatchTextDrawItem(bti_Temp, m_measureString).ToChartType();
 
                                 RectangleRD rectTitle = new RectangleRD(
                          pnTitleCenter2.X - polyTitle.m_rectTextMeasured.Width / 2, pnTitleCenter2.Y - polyTitle.m_rectTextMeasured.Height / 2,

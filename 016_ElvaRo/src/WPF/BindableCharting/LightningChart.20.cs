@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.BindableCharting
 									stringAlignmentBasedHor = Alignment.Center;
 									stringAlignmentBasedVert = Alignment.Center;
 								}
-								BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, new PointFloat(pointFloat2.X, pointFloat2.Y), font, borderedFilledTitle.m_color, (RenderingDefinitions.Alignment)stringAlignmentBasedHor, (RenderingDefinitions.Alignment)stringAlignmentBasedVert, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectTextMeasured);
+								BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, (new PointFloat(pointFloat2.X, pointFloat2.Y)).ToRenderingType(), font, borderedFilledTitle.m_color, (RenderingDefinitions.Alignment)stringAlignmentBasedHor, (RenderingDefinitions.Alignment)stringAlignmentBasedVert, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectTextMeasured);
 								PointFloat pointFloat3 = LightningChart.CalcCenterPointOfBatchTextDrawItem(batchTextDrawItem, this.m_measureString);
 								// The title rectangle is centred on the point computed from the
 								// alignments and has the measured text size.
@@ -570,11 +570,11 @@ namespace ElvaRo.WPF.BindableCharting
 									RectangleRD clipRect = new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.X, num3, this.m_viewXY.m_drawRoundGraphRectInside.Width, num4);
 									if (seriesBaseXY.m_bLimitYToStackSegment)
 									{
-										LightningChart.DrawRectFillRotatedBordered(rectangleRD, new PointFloat(0.5f, 0.5f), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									else
 									{
-										LightningChart.DrawRectFillRotatedBordered(rectangleRD, new PointFloat(0.5f, 0.5f), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									if (borderedFilledTitle == this.m_viewXY.m_mousedObject.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
 									{
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.BindableCharting
 										// reused. Afterwards only its style fields are refreshed.
 										if (seriesTitle2.m_autoLabelItem == null)
 										{
-											seriesTitle2.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle2, seriesTitle2.m_strTitleText, default(PointFloat), font, seriesTitle2.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle2.m_dAngle, ref aRect));
+											seriesTitle2.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle2, seriesTitle2.m_strTitleText, (default(PointFloat)).ToRenderingType(), font, seriesTitle2.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle2.m_dAngle, ref aRect));
 										}
 										else
 										{
@@ -654,7 +654,7 @@ namespace ElvaRo.WPF.BindableCharting
 									{
 										if (seriesTitle3.m_autoLabelItem == null)
 										{
-											seriesTitle3.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle3, seriesTitle3.m_strTitleText, default(PointFloat), font, seriesTitle3.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle3.m_dAngle, ref aRect));
+											seriesTitle3.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle3, seriesTitle3.m_strTitleText, (default(PointFloat)).ToRenderingType(), font, seriesTitle3.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle3.m_dAngle, ref aRect));
 										}
 										else
 										{

@@ -400,8 +400,8 @@ namespace ElvaRo.WPF.BindableCharting
                                     if (axisX.m_bLabelsVisible)
                                     {
                                         listBatchLabels.Add(new BatchTextDrawItem(axisX.m_majorTickStyle,
-                                            axisX.m_title, strValue, labelLocation, font, colorLabels, Alignment.Center,
-                                            (Alignment)axisX.m_enumLabelsPos, axisX.m_dLabelsAngle, ref rectUnknownDim));
+                                            axisX.m_title, strValue, labelLocation.ToRenderingType(), font, colorLabels, Alignment.Center.ToRenderingType(),
+                                            ((Alignment)axisX.m_enumLabelsPos).ToRenderingType(), axisX.m_dLabelsAngle, ref rectUnknownDim));
                                     }
                                 }
                             }
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.BindableCharting
                             {
                                 sampleColors = axisX.calculateGridColors(divTicks, gridColors, drawTicksAndLabelsMask, m_viewXY, m_iClientSizeH, m_iClientSizeW, axisX.m_majorGrid);
                             }
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref axisX.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, axisX.m_majorGrid), true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, 0, LineJointMitering.Rounded, true, false, sampleColors);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref axisX.m_ddMajorGrid0, MakeGridLinesFromTickCoords(divTicks, true, axisX.m_majorGrid).ToRenderingType(), true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), 0, LineJointMitering.Rounded, true, false, sampleColors);
 
                         }
                         else
@@ -867,8 +867,8 @@ namespace ElvaRo.WPF.BindableCharting
                         // Custom ticks are built as temporary draw data coloured per tick and
                         // disposed right after drawing, so they are not cached.
                         if (axisX.m_bCustomTicksEnabled)
-                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref ddCustomTicks, divTicks, true, 1f, LinePattern.Solid,
-                                    1, LineAntialias.None, 0, LineJointMitering.Rounded, true, false, gridColors);
+                            m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref ddCustomTicks, divTicks.ToRenderingType(), true, 1f, LinePattern.Solid.ToRenderingType(),
+                                    1, LineAntialias.None.ToRenderingType(), 0, LineJointMitering.Rounded, true, false, gridColors);
                         else
                             d1[axisIndex] = m_rd.MakeLineDrawData(divTicks, true, 1f, LinePattern.Solid,
                                     1, LineAntialias.None, axisX.m_majorTickStyle.m_color.ToArgb(), LineJointMitering.Rounded, true);
@@ -1051,7 +1051,7 @@ namespace ElvaRo.WPF.BindableCharting
                     }
 
                     // use drawarea width instead of chart area width
-                    PointFloat p = CalcCenterPointOfBatchTextDrawItem(itTitle, m_measureString);
+                    PointFloat p = CalcCenterPointOfBatchTextDrawItem(itTitle, m_measureString).ToChartType();
                     RectangleRD r = new RectangleRD(p.X - axisX.m_title.m_rectTextMeasured.Width / 2f, p.Y - axisX.m_title.m_rectTextMeasured.Height / 2f, axisX.m_title.m_rectTextMeasured.Width, axisX.m_title.m_rectTextMeasured.Height);
                     // mouse highlight rect
                     axisX.m_title.m_rectDraw = new RectangleRD((int)r.Left, (int)r.Top, (int)r.Width, (int)r.Height);
@@ -1059,7 +1059,7 @@ namespace ElvaRo.WPF.BindableCharting
                     axisX.m_title.UpdateDrawRectWPF();
 
 
-                    DrawRectFillRotatedBordered(r, new PointFloat(0.5f, 0.5f), axisX.m_title.m_fill, false, RectangleRD.Empty, axisX.m_title.m_dAngle, axisX.m_title.m_border.m_style, (float)axisX.m_title.m_border.m_dWidth, axisX.m_title.m_border.m_color1, axisX.m_title.m_border.m_color2, false);
+                    DrawRectFillRotatedBordered(r, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axisX.m_title.m_fill, false, RectangleRD.Empty, axisX.m_title.m_dAngle, axisX.m_title.m_border.m_style, (float)axisX.m_title.m_border.m_dWidth, axisX.m_title.m_border.m_color1, axisX.m_title.m_border.m_color2, false);
                 }
 
                 if (axisX.m_units != null && axisX.m_units.m_bVisible)
@@ -1099,14 +1099,14 @@ namespace ElvaRo.WPF.BindableCharting
                     }
 
                     // use drawarea width instead of chart area width
-                    PointFloat p = CalcCenterPointOfBatchTextDrawItem(itUnits, m_measureString);
+                    PointFloat p = CalcCenterPointOfBatchTextDrawItem(itUnits, m_measureString).ToChartType();
                     RectangleRD r = new RectangleRD(p.X - axisX.m_units.m_rectTextMeasured.Width / 2f, p.Y - axisX.m_units.m_rectTextMeasured.Height / 2f, axisX.m_units.m_rectTextMeasured.Width, axisX.m_units.m_rectTextMeasured.Height);
                     // mouse highlight rect
                     axisX.m_units.m_rectDraw = new RectangleRD((int)r.Left, (int)r.Top, (int)r.Width, (int)r.Height);
 
                     axisX.m_units.UpdateDrawRectWPF();
 
-                    DrawRectFillRotatedBordered(r, new PointFloat(0.5f, 0.5f), axisX.m_units.m_fill, false, RectangleRD.Empty, axisX.m_units.m_dAngle, axisX.m_units.m_border.m_style, (float)axisX.m_units.m_border.m_dWidth, axisX.m_units.m_border.m_color1, axisX.m_units.m_border.m_color2, false);
+                    DrawRectFillRotatedBordered(r, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axisX.m_units.m_fill, false, RectangleRD.Empty, axisX.m_units.m_dAngle, axisX.m_units.m_border.m_style, (float)axisX.m_units.m_border.m_dWidth, axisX.m_units.m_border.m_color1, axisX.m_units.m_border.m_color2, false);
                 }
             }
         }

@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                                                                 if (ddType != m_rd.MakeLineDrawData(ddType,
                                                                                                     ref ls.m_ddLineNewData,
-                                                                                                    canSegmentate ? lp : Tools2D.SeparatePolylineSegmentCoordinates(lp),
+                                                                                                    canSegmentate ? lp : Tools2D.SeparatePolylineSegmentCoordinates(lp.ToRenderingType()),
                                                                                                     isDataDetectionEnabled,
                                                                                                     lwidth,
                                                                                                     (ElvaRo.RenderingDefinitions.LinePattern)ls.m_lineStyle.m_enumPattern,
@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.BindableCharting
                                                                 ps.color3 = point3Color.ToArgb();
                                                                 m_rd.MakeShapeListDrawData(
                                                                         ref ls.m_ddPoints,
-                                                                        points,
+                                                                        points.ToRenderingType(),
                                                                         ps,
                                                                         !ls.m_bUserInteraction,
                                                                         omitInvisible,
@@ -918,7 +918,7 @@ namespace ElvaRo.WPF.BindableCharting
                                                                         rcClip.Width += 1;
                                                                         rcClip.Height += 1;
                                                                         ls.m_aTexturePointPixels = m_rd.CoordsToOnOffPixels(
-                                                                                points, sweepPageIndex, rcClip);
+                                                                                points.ToRenderingType(), sweepPageIndex, rcClip);
                                                                         InternalExtensions.DisposeTexture(this, ref ls.m_texturePointsPixels);
                                                                         ls.m_texturePointsPixels = m_rd.CreateTexture(
                                                                                 ls.m_aTexturePointPixels,
@@ -929,7 +929,7 @@ namespace ElvaRo.WPF.BindableCharting
                                                                 else {
                                                                         m_rd.MakeShapeListDrawData(
                                                                                 ref ls.m_ddPoints,
-                                                                                points,
+                                                                                points.ToRenderingType(),
                                                                                 ls.m_pointStyle.ToPointShapeData(),
                                                                                 !ls.m_bUserInteraction,
                                                                                 omitInvisible,

@@ -722,12 +722,12 @@ namespace ElvaRo.WPF.BindableCharting
                                     colorX = errorBarSetting.m_colorX.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
                                 }
                             }
-                            ddErrorBarsX.Add(m_rd.MakeLineDrawData(xXErrorPoints,
+                            ddErrorBarsX.Add(m_rd.MakeLineDrawData(xXErrorPoints.ToRenderingType(),
                                                                    true,
                                                                    errorBarSetting.m_iXThickness,
-                                                                   LinePattern.Solid,
+                                                                   LinePattern.Solid.ToRenderingType(),
                                                                    1,
-                                                                   LineAntialias.None,
+                                                                   LineAntialias.None.ToRenderingType(),
                                                                    colorX.ToArgb(),
                                                                    LineJointMitering.Rounded, false, false));
                         }
@@ -780,12 +780,12 @@ namespace ElvaRo.WPF.BindableCharting
                             {
                                 ls.m_bIsDrawnHighlighted = false;
                             }
-                            ddErrorBarsY.Add(m_rd.MakeLineDrawData(xYErrorPoints,
+                            ddErrorBarsY.Add(m_rd.MakeLineDrawData(xYErrorPoints.ToRenderingType(),
                             true,
                             errorBarSetting.m_iYThickness,
-                            LinePattern.Solid,
+                            LinePattern.Solid.ToRenderingType(),
                             1,
-                            LineAntialias.None,
+                            LineAntialias.None.ToRenderingType(),
                             colorY.ToArgb(),
                             LineJointMitering.Rounded, false, false));
                         }

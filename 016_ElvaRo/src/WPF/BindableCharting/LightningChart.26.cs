@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.BindableCharting {
                         // GPU path: the band rectangle is written into a cleared stencil, then the
                         // clip areas are removed, so only the uncovered part of the band passes.
                         m_rd.ClearStencil(m_colorStencilClear, 0);
-                        var dd = m_rd.MakeRectListDrawData(rectDraw.ToArray(), ColorRD.White, ColorRD.White, Direction.None, 0, ColorRD.White);
+                        var dd = m_rd.MakeRectListDrawData(rectDraw.ToArray(), ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), 0, ColorRD.White);
                         m_rd.DrawDataAsStencil(dd);
                         DrawData.Dispose(dd);
                         var ddClippedAreas = MakeClipAreasDrawData(band, xAxisMin, xAxisMax, fTop, fHeight);
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.BindableCharting {
                     if (bHasClipAreas) {
                       if (isDXRenderer) {
                         m_rd.ClearStencil(m_colorStencilClear, 0);
-                        var dd = m_rd.MakeRectListDrawData(rectDraw.ToArray(), ColorRD.White, ColorRD.White, Direction.None, 0, ColorRD.White);
+                        var dd = m_rd.MakeRectListDrawData(rectDraw.ToArray(), ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), 0, ColorRD.White);
                         m_rd.DrawDataAsStencil(dd);
                         DrawData.Dispose(dd);
                         // Clip areas for x-bound bands use the full inner graph height as the

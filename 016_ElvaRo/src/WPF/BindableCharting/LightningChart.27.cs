@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.BindableCharting
 					// fraction of its size.
 					PointFloat innerReferenceOffset = new PointFloat(0.5f, 0.5f);
 
-					DrawRectFillRotatedBordered(rectangle, innerReferenceOffset, fill, !useExternalStencil, clipRect, angle,
+					DrawRectFillRotatedBordered(rectangle, innerReferenceOffset.ToRenderingType(), fill, !useExternalStencil, clipRect, angle,
 							BorderType.Inner, borderWidth, colorBorder, colorBorder, useExternalStencil);
 				}
 			}
@@ -377,8 +377,8 @@ namespace ElvaRo.WPF.BindableCharting
 
 			//create it
 			BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem
-					(band, st, st.m_strTitleText, drawLocation, font, st.m_color
-					 , (Alignment)hAlign, (Alignment)vAlign, st.m_dAngle, ref st.m_rectTextMeasured);
+					(band, st, st.m_strTitleText, drawLocation.ToRenderingType(), font, st.m_color
+					 , ((Alignment)hAlign).ToRenderingType(), ((Alignment)vAlign).ToRenderingType(), st.m_dAngle, ref st.m_rectTextMeasured);
 
 			// Only the recoloured copy is drawn. The title's own colour stays unchanged.
 			if (st == m_viewXY.m_mousedObject.Item && st.m_mouseHighlight != MouseHighlight.None)
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 			#region  border + fill
 
-			DrawRectFillRotatedBordered(rectangle, new PointFloat(0.5f, 0.5f), st.m_fill, st.m_bLimitInsideGraphMargins,
+			DrawRectFillRotatedBordered(rectangle, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), st.m_fill, st.m_bLimitInsideGraphMargins,
 					m_viewXY.m_drawRoundGraphRectInside, st.m_dAngle, st.m_border.m_style, (float)st.m_border.m_dWidth,
 					st.m_border.m_color1, st.m_border.m_color2, false);
 

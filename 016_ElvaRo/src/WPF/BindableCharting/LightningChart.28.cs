@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.BindableCharting
 							DrawData.Dispose(barSeries.m_ddBarShadows);
 
 							barSeries.m_ddBarShadows = m_rd.MakeRectListDrawData(rectBarShadowsArray,
-								barSeries.m_shadow.m_color, barSeries.m_shadow.m_color, Direction.None, 0, barSeries.m_shadow.m_color);
+								barSeries.m_shadow.m_color, barSeries.m_shadow.m_color, Direction.None.ToRenderingType(), 0, barSeries.m_shadow.m_color);
 
 							// Shadows are clipped to this axis's segment only when the series asks
 							// for it and the Y axes are Stacked or Segmented. Otherwise the full
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.BindableCharting
 									if (true == isClipped)
 									{
 										DrawData ddClipRect2 = m_rd.MakeRectListDrawData(
-											new RectangleRD[] { rectClip }, ColorRD.White, ColorRD.White, Direction.None, 0, ColorRD.White);
+											new RectangleRD[] { rectClip }, ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), 0, ColorRD.White);
 
 										// Stencil order: the clip rect is marked, then the series
 										// clip areas are removed from it, so shadows do not show
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.BindableCharting
 								if (true == isClipped)
 								{
 									DrawData ddClipRect2 = m_rd.MakeRectListDrawData(
-										new RectangleRD[] { clipRect }, ColorRD.White, ColorRD.White, Direction.None, 0, ColorRD.White);
+										new RectangleRD[] { clipRect }, ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), 0, ColorRD.White);
 
 									m_rd.DrawDataAsStencil(ddClipRect2);
 									m_rd.ClearDataFromStencil(ddClipAreas);
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 									DrawData ddStencil = m_rd.MakeRectListDrawData(
 										barSeries.m_barRenderingData.m_rectangles.ToArray(),
-										ColorRD.White, ColorRD.White, Direction.None, (float)barSeries.m_dBorderWidth, ColorRD.White);
+										ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), (float)barSeries.m_dBorderWidth, ColorRD.White);
 
 									m_rd.DrawDataAsStencil(ddStencil);
 									m_rd.ClearDataFromStencil(ddClipAreas);
@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 								DrawData ddStencil = m_rd.MakeRectListDrawData(
 									barSeries.m_barRenderingData.m_rectangles.ToArray(),
-									ColorRD.White, ColorRD.White, Direction.None, (float)barSeries.m_dBorderWidth, ColorRD.White);
+									ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), (float)barSeries.m_dBorderWidth, ColorRD.White);
 
 								m_rd.DrawDataAsStencil(ddStencil);
 								m_rd.ClearDataFromStencil(ddClipAreas);
@@ -785,14 +785,14 @@ namespace ElvaRo.WPF.BindableCharting
 
 							RectangleRD _tempRect = barSeries.m_aValues[ri].m_rectText;
 							BatchTextDrawItem item = new BatchTextDrawItem(
-								barSeries, null, barSeries.m_aValues[ri].Text, new PointFloat(iPosX, iPosY), font,
+								barSeries, null, barSeries.m_aValues[ri].Text, (new PointFloat(iPosX, iPosY)).ToRenderingType(), font,
 								barSeries.m_labelStyle.m_color,
 								(ElvaRo.RenderingDefinitions.Alignment)enumHorzAlign, (ElvaRo.RenderingDefinitions.Alignment)enumVerAlign,
 								barSeries.m_labelStyle.m_dAngle, ref _tempRect);
 							// The label is placed by the center of its rotated text box. That box
 							// is used to check whether the label is in view and to draw the label
 							// background.
-							PointFloat iCenterPoint = CalcCenterPointOfBatchTextDrawItem(item, m_measureString);
+							PointFloat iCenterPoint = CalcCenterPointOfBatchTextDrawItem(item, m_measureString).ToChartType();
 
 
 							RectangleRD rect = new RectangleRD(

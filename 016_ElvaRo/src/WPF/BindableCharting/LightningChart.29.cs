@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.BindableCharting
             // resources are not left behind each frame.
             DrawData.Dispose(barSeries.m_ddBarShadows);
             barSeries.m_ddBarShadows = m_rd.MakeRectListDrawData(shadowRects, barSeries.m_shadow.m_color, barSeries.m_shadow.m_color,
-              Direction.None, 0.0f, barSeries.m_shadow.m_color);
+              Direction.None.ToRenderingType(), 0.0f, barSeries.m_shadow.m_color);
 
             if (barSeries.m_bLimitYToStackSegment)
             {
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.BindableCharting
                 if (hasClipArea)
                 {
                   DrawData ddAxisStencil = m_rd.MakeRectListDrawData(new RectangleRD[1] { rect1 },
-                  ColorRD.White, ColorRD.White, Direction.None, 0.0f,
+                  ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), 0.0f,
                   ColorRD.White);
                   // The stencil is written with the allowed area first, and then the clip areas
                   // are cut out of it. If the two steps are swapped, the clip areas are
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.BindableCharting
                 if (hasClipArea)
                 {
                   DrawData ddAxisStencil = m_rd.MakeRectListDrawData(new RectangleRD[1] { clipRect },
-                  ColorRD.White, ColorRD.White, Direction.None, 0.0f,
+                  ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), 0.0f,
                   ColorRD.White);
                   m_rd.DrawDataAsStencil(ddAxisStencil);
                   m_rd.ClearDataFromStencil(ddClip);
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.BindableCharting
               if (hasClipArea)
               {
                 DrawData ddAxisStencil = m_rd.MakeRectListDrawData(new RectangleRD[1] { clipRect },
-                  ColorRD.White, ColorRD.White, Direction.None, 0.0f,
+                  ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), 0.0f,
                   ColorRD.White);
                 m_rd.DrawDataAsStencil(ddAxisStencil);
                 m_rd.ClearDataFromStencil(ddClip);
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.BindableCharting
                   m_rd.ClearStencil(m_colorStencilClear);
 
                   DrawData dd = m_rd.MakeRectListDrawData(barSeries.m_barRenderingData.m_rectangles.ToArray(),
-                    ColorRD.White, ColorRD.White, Direction.None, (float)barSeries.m_dBorderWidth,
+                    ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), (float)barSeries.m_dBorderWidth,
                     ColorRD.White);
                   m_rd.DrawDataAsStencil(dd);
                   m_rd.ClearDataFromStencil(ddClip);
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.BindableCharting
                   m_rd.ClearStencil(m_colorStencilClear);
 
                   DrawData dd = m_rd.MakeRectListDrawData(barSeries.m_barRenderingData.m_rectangles.ToArray(),
-                    ColorRD.White, ColorRD.White, Direction.None, (float)barSeries.m_dBorderWidth,
+                    ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), (float)barSeries.m_dBorderWidth,
                     ColorRD.White);
                   m_rd.DrawDataAsStencil(dd);
                   m_rd.ClearDataFromStencil(ddClip);
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.BindableCharting
                 m_rd.ClearStencil(m_colorStencilClear);
 
                 DrawData dd = m_rd.MakeRectListDrawData(barSeries.m_barRenderingData.m_rectangles.ToArray(),
-                ColorRD.White, ColorRD.White, Direction.None, (float)barSeries.m_dBorderWidth,
+                ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), (float)barSeries.m_dBorderWidth,
                 ColorRD.White);
                 m_rd.DrawDataAsStencil(dd);
                 m_rd.ClearDataFromStencil(ddClip);
@@ -696,12 +696,12 @@ namespace ElvaRo.WPF.BindableCharting
               RectangleRD rectText = barSeries.m_aValues[iValueIndex].m_rectText;
 
               var textDrawItem = new BatchTextDrawItem(barSeries, null, barSeries.m_aValues[iValueIndex].Text,
-                new PointFloat(iCenterX, iCenterY),
+                (new PointFloat(iCenterX, iCenterY)).ToRenderingType(),
                 font, barSeries.m_labelStyle.m_color,
                 (RenderingDefinitions.Alignment)enumAlignX, (RenderingDefinitions.Alignment)enumAlignY,
                 barSeries.m_labelStyle.m_dAngle, ref rectText);
 
-              PointFloat dCenter = CalcCenterPointOfBatchTextDrawItem(textDrawItem, m_measureString);
+              PointFloat dCenter = CalcCenterPointOfBatchTextDrawItem(textDrawItem, m_measureString).ToChartType();
               // The culling box is the unrotated text size centered on the rotated anchor's
               // center. It is not the true rotated outline.
               RectangleRD centerRect = new RectangleRD(dCenter.X - rectText.Width / 2, dCenter.Y - rectText.Height / 2, rectText.Width, rectText.Height);

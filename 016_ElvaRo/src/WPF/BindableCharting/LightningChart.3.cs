@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.BindableCharting {
 				color2 = ColorSpectrumArray[num5 + 1];
 				array[0] = new PointFloat(num6, fBottom);
 				array[1] = new PointFloat(num6, fBottom - fScaleH);
-				list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+				list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_enumJointMitering, true, false));
 			}
 			// The horizontal lines are split into pieces of one X step each, so every piece can
 			// have its own spectrum color.
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.BindableCharting {
 					color2 = ColorSpectrumArray[num5 + 1];
 					array[0] = new PointFloat(num9, num8);
 					array[1] = new PointFloat(num9 + fXStep, num8);
-					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+					list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_enumJointMitering, true, false));
 				}
 			}
 			return list;
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.BindableCharting {
 				color2 = ColorSpectrumArray[num4 + 1];
 				array[0] = new PointFloat(fLeft, num6);
 				array[1] = new PointFloat(fLeft + fScaleW, num6);
-				list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+				list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_enumJointMitering, true, false));
 			}
 			for (float num7 = fLeft; num7 < fLeft + fScaleW; num7 += fXStep) {
 				num3 = fTop;
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.BindableCharting {
 					color2 = ColorSpectrumArray[num4 + 1];
 					array[0] = new PointFloat(num7, num8);
 					array[1] = new PointFloat(num7, num8 + fYStep);
-					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+					list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), color.CalculateGradient(color2, gradientValue).ToArgb(), lineStyle.m_enumJointMitering, true, false));
 				}
 			}
 			return list;
@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.BindableCharting {
 					}
 				}
 			}
-			list.Add(m_rd.MakePointDrawData(array, array2));
+			list.Add(m_rd.MakePointDrawData(array.ToRenderingType(), array2));
 			return list;
 		}
 
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.BindableCharting {
 					}
 				}
 			}
-			list.Add(m_rd.MakePointDrawData(array, array2));
+			list.Add(m_rd.MakePointDrawData(array.ToRenderingType(), array2));
 			return list;
 		}
 
@@ -452,13 +452,13 @@ namespace ElvaRo.WPF.BindableCharting {
 						  double percent = 100.0 * num / num2;
 						array[0] = new PointFloat(num4, num5);
 						array[1] = new PointFloat(num4, num5 - fYStep);
-						list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+						list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_enumJointMitering, true, false));
 						num += 1.0;
 					}
 				} else {
 					array[0] = new PointFloat(num4, fBottom);
 					array[1] = new PointFloat(num4, fBottom - fScaleH);
-					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
+					list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
 				}
 			}
 			num = 0.0;
@@ -469,10 +469,10 @@ namespace ElvaRo.WPF.BindableCharting {
 				array[1] = new PointFloat(fLeft + fScaleWidth, num5);
 				if (gradient) {
 					  double percent = 100.0 * num / num2;
-					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+					list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_enumJointMitering, true, false));
 					num += 1.0;
 				} else {
-					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
+					list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
 				}
 			}
 			return list;
@@ -515,13 +515,13 @@ namespace ElvaRo.WPF.BindableCharting {
 						  double percent = 100.0 * num / num4;
 						array[0] = new PointFloat(num3, num2);
 						array[1] = new PointFloat(num3 + fXStep, num2);
-						list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+						list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_enumJointMitering, true, false));
 						num += 1.0;
 					}
 				} else {
 					array[0] = new PointFloat(fLeft, num2);
 					array[1] = new PointFloat(fLeft + fScaleW, num2);
-					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
+					list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
 				}
 			}
 			num = 0.0;
@@ -531,10 +531,10 @@ namespace ElvaRo.WPF.BindableCharting {
 				array[1] = new PointFloat(num5, fTop + fScaleHeight);
 				if (gradient) {
 					    double percent = 100.0 * num / num4;
-					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_enumJointMitering, true, false));
+					list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), second.CalculateGradient(color, percent).ToArgb(), lineStyle.m_enumJointMitering, true, false));
 					num += 1.0;
 				} else {
-					list.Add(m_rd.MakeLineDrawData(array, true, (float) lineStyle.m_dWidth, (LinePattern) lineStyle.m_enumPattern, lineStyle.m_iPatternScale, (LineAntialias) lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
+					list.Add(m_rd.MakeLineDrawData(array.ToRenderingType(), true, (float) lineStyle.m_dWidth, ((LinePattern) lineStyle.m_enumPattern).ToRenderingType(), lineStyle.m_iPatternScale, ((LineAntialias) lineStyle.m_enumAntiAliasing).ToRenderingType(), lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
 				}
 			}
 			return list;

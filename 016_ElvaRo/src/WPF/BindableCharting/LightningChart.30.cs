@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.BindableCharting
 					new BatchTextDrawItem(marker,
                                             null,
 										marker.m_label.m_strTitleText,
-										new PointFloat(drawPointX, drawPointY),
+										(new PointFloat(drawPointX, drawPointY)).ToRenderingType(),
 										marker.m_label.m_font,
 										marker.m_label.m_color,
 										(ElvaRo.RenderingDefinitions.Alignment)horAlign,
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 				titleText.m_rectFTextMeasured = marker.m_label.m_rectTextMeasured;
 
-				PointFloat p_center = CalcCenterPointOfBatchTextDrawItem(titleText, m_measureString);
+				PointFloat p_center = CalcCenterPointOfBatchTextDrawItem(titleText, m_measureString).ToChartType();
 
 				// The fill rectangle is centered on the text's computed center so it matches the
 				// rotated text.
@@ -696,7 +696,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 				DrawRectFillRotatedBordered(
 					drawRect,
-					new PointFloat(0.5f, 0.5f),
+					(new PointFloat(0.5f, 0.5f)).ToRenderingType(),
 					marker.m_label.m_fill,
 					false,
 					RectangleRD.Empty,
@@ -732,7 +732,7 @@ namespace ElvaRo.WPF.BindableCharting
                 
                 float bottom, height;
                 int[] subLineIndexes;
-                PointFloat[] ps = GetCursorDrawDataLinesPoints(symbolData, axisY, x, out bottom, out height, out subLineIndexes);
+                PointFloat[] ps = GetCursorDrawDataLinesPoints(symbolData, axisY, x, out bottom, out height, out subLineIndexes).ToChartType();
 
                 // With exactly one sub line its index is passed directly; otherwise the whole
                 // index array is given to the renderer.
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined,
                                                     ref marker.m_ddCursorTicks,
-                                                    ps,
+                                                    ps.ToRenderingType(),
                                                     true,
                                                     1,
                                                     ElvaRo.RenderingDefinitions.LinePattern.Solid,

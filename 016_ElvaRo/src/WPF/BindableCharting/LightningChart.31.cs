@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.BindableCharting
 										{
 										PointFloat[] acp = m_viewXY.ValuesToCoordsNonDPI(line.m_aaLinePoints[j], top, h, map.m_xAxis.m_dMinimum, map.m_xAxis.m_dMaximum, map.m_xAxis, map.m_yAxis);
 
-										m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData(acp, false, layerLineStyle, true), true);
+										m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData(acp.ToRenderingType(), false, layerLineStyle, true), true);
 
 										}
 									layerLineStyle.m_dWidth = fTempWidthBackup;
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.BindableCharting
 				for (int i = 0; i < iDrawDataCount; i++)
 					{
 
-					wireFrameDrawData = MakePolygonAreaGDI(region.m_listADrawBorderCoords[i], fillWhite);
+					wireFrameDrawData = MakePolygonAreaGDI(region.m_listADrawBorderCoords[i].ToRenderingType(), fillWhite);
 					// SVG output does not use the stencil exclusion. The polygons are kept here
 					// and filled directly with the region color, and holes are not cut out.
 					if (m_dcGDI.m_destination == Destination.FileSVG) 
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.BindableCharting
 					return;
 				for (int i = region.m_listADrawBorderCoords.Count, j = 0; j < i; j++)
 					m_rdGDI.DrawWithDrawData(
-						m_rdGDI.MakeLineDrawData(region.m_listADrawBorderCoords[j], false, lineStyle, true), true);
+						m_rdGDI.MakeLineDrawData(region.m_listADrawBorderCoords[j].ToRenderingType(), false, lineStyle, true), true);
 				}
 			}
 
@@ -806,18 +806,18 @@ namespace ElvaRo.WPF.BindableCharting
 				BatchTextDrawItem drawItem = new BatchTextDrawItem(m_title,
 					m_title,
 					m_title.m_strTitleText,
-					m_titlePosition.Location,
+					m_titlePosition.Location.ToRenderingType(),
 					sfont,
 					m_title.m_color,
-					m_titlePosition.TextHorizAlign,
-					m_titlePosition.TextVertAlign,
+					m_titlePosition.TextHorizAlign.ToRenderingType(),
+					m_titlePosition.TextVertAlign.ToRenderingType(),
 					m_title.m_dAngle,
 					ref m_title.m_rectTextMeasured);
 				drawItem.m_rectFTextMeasured = m_measureString(m_title.m_strTitleText, sfont);
 
 				// Border and background
 
-				PointFloat pfItemCenter = CalcCenterPointOfBatchTextDrawItem(drawItem, m_measureString);
+				PointFloat pfItemCenter = CalcCenterPointOfBatchTextDrawItem(drawItem, m_measureString).ToChartType();
 				RectangleRD rectMarginArea = new RectangleRD(
 					pfItemCenter.X - m_title.m_rectTextMeasured.Width / 2,
 					pfItemCenter.Y - m_title.m_rectTextMeasured.Height / 2,
@@ -826,7 +826,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 				// The background and border are centred on the text center and rotated by the same
 				// angle as the text.
-				DrawRectFillRotatedBorderedGDI(rectMarginArea, new PointFloat(0.5f, 0.5f),
+				DrawRectFillRotatedBorderedGDI(rectMarginArea, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
 					m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle,
 					m_title.m_border.m_style, (float)m_title.m_border.m_dWidth,
 					m_title.m_border.m_color1, m_title.m_border.m_color2);

@@ -25,7 +25,6 @@ using System.Windows.Resources;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable
     {
         #region Non Public Members
@@ -613,7 +612,7 @@ namespace ElvaRo.WPF.BindableCharting
                                             // The dragged branch sets both the anchors and the
                                             // location itself, replacing whatever the alignment
                                             // code produced.
-                                            pnLocation = CalculateDraggedTitleLocationGDI(title, ref anchorY, ref anchorX);
+                                            pnLocation = CalculateDraggedTitleLocationGDI(title, ref anchorY, ref anchorX).ToRenderingType();
                                         }
                                         else if (renderTitleState == RenderTitleState.AutolabelLocked)
                                         {

@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.BindableCharting
 										// The line style passed here may carry the LOD-reduced
 										// width computed above. The original width is put back
 										// right after drawing.
-										Gdi.DrawDataGdi ddLines = m_rdGDI.MakeLineDrawData(points, bDataBreakingEnabled, ls.m_lineStyle, true);
+										Gdi.DrawDataGdi ddLines = m_rdGDI.MakeLineDrawData(points.ToRenderingType(), bDataBreakingEnabled, ls.m_lineStyle, true);
 										if (ddLines != null)
 										{
 											m_rdGDI.DrawWithDrawData(ddLines, true);
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.BindableCharting
 									m_rdGDI.SetClipRect(rectY);
 
 								PointColoringTarget pcTarget = ls is SeriesXY.IPerPointColoredSeries ? ((ls as SeriesXY.IPerPointColoredSeries).PointColoringTaget) : PointColoringTarget.PointColor;
-								m_rdGDI.DrawWithDrawData(m_rdGDI.MakeShapeListDrawData(points, ls.m_pointStyle.ToMarkerSymbolData(), pcTarget, visibleSampleIndexRange), true);
+								m_rdGDI.DrawWithDrawData(m_rdGDI.MakeShapeListDrawData(points.ToRenderingType(), ls.m_pointStyle.ToMarkerSymbolData(), pcTarget, visibleSampleIndexRange), true);
 
 								// restore static cached values if their updating was halted
 								ls.m_iPointsPreviousUpdateLastSampleIndex = iSamplesPointsCache;
@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.BindableCharting
 									}
 								}
 
-								ddsXErrors.Add(m_rdGDI.MakeLineDrawData(errorBarPoints, true, xErrorLineStyle, true));
+								ddsXErrors.Add(m_rdGDI.MakeLineDrawData(errorBarPoints.ToRenderingType(), true, xErrorLineStyle, true));
 
 								xErrorLineStyle.Dispose();
 							}
@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.BindableCharting
 									}
 								}
 
-								ddsYErrors.Add(m_rdGDI.MakeLineDrawData(errorBarPoints, true, yErrorLineStyle, true));
+								ddsYErrors.Add(m_rdGDI.MakeLineDrawData(errorBarPoints.ToRenderingType(), true, yErrorLineStyle, true));
 
 								yErrorLineStyle.Dispose();
 							}

@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.BindableCharting
 							}
 						}
 
-						ElvaRo.RenderingEngines.Gdi.DrawDataGdi drawDataRects = m_rdGDI.MakeRectListDrawData(rects, barSeries.m_shadow.m_color, barSeries.m_shadow.m_color, Direction.None, 0, barSeries.m_shadow.m_color);
+						ElvaRo.RenderingEngines.Gdi.DrawDataGdi drawDataRects = m_rdGDI.MakeRectListDrawData(rects, barSeries.m_shadow.m_color, barSeries.m_shadow.m_color, Direction.None.ToRenderingType(), 0, barSeries.m_shadow.m_color);
 
 						RectangleRD rectClipShadow = clipRect;
 						if (barSeries.m_bLimitYToStackSegment)
@@ -744,10 +744,10 @@ namespace ElvaRo.WPF.BindableCharting
 									// the label is handled.
 									barSeries.m_labelStyle.m_rectTextMeasured = m_measureString(barSeries.m_aValues[iDataPointIndex].Text, fontFont);
 
-									BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(barSeries, null, barSeries.m_aValues[iDataPointIndex].Text, new PointFloat(iTextX, fTextY), fontFont, barSeries.m_labelStyle.m_color, (ElvaRo.RenderingDefinitions.Alignment)enumAlignmentH, (ElvaRo.RenderingDefinitions.Alignment)enumAlignmentV, barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.m_rectTextMeasured);
+									BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(barSeries, null, barSeries.m_aValues[iDataPointIndex].Text, (new PointFloat(iTextX, fTextY)).ToRenderingType(), fontFont, barSeries.m_labelStyle.m_color, (ElvaRo.RenderingDefinitions.Alignment)enumAlignmentH, (ElvaRo.RenderingDefinitions.Alignment)enumAlignmentV, barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.m_rectTextMeasured);
 									batchTextDrawItem.m_rectFTextMeasured = m_measureString(barSeries.m_aValues[iDataPointIndex].Text, fontFont);
 
-									PointFloat ptfCenterPoint = CalcCenterPointOfBatchTextDrawItem(batchTextDrawItem, m_measureString);
+									PointFloat ptfCenterPoint = CalcCenterPointOfBatchTextDrawItem(batchTextDrawItem, m_measureString).ToChartType();
 									RectangleRD rectTextActual = new RectangleRD(ptfCenterPoint.X - rectTextReal.Width / 2, ptfCenterPoint.Y - rectTextReal.Height / 2, rectTextReal.Width, rectTextReal.Height);
 									// The label is skipped if it lies fully outside the clip area
 									// horizontally or outside the client height vertically. The

@@ -121,17 +121,17 @@ namespace ElvaRo.WPF.BindableCharting
             // second set.
             if (sweepPageIndex == 0)
             {
-                pnLocatCoord = annotation.m_pnRenderLocationCoord0;
+                pnLocatCoord = annotation.m_pnRenderLocationCoord0.ToChartType();
                 SizeFill = annotation.m_renderFillSize0;
-                pnTextLoc = annotation.m_pnTextLocation0;
-                pnTextAnchor = annotation.m_pnTextAnchor0;
+                pnTextLoc = annotation.m_pnTextLocation0.ToChartType();
+                pnTextAnchor = annotation.m_pnTextAnchor0.ToChartType();
             }
             else
             {
-                pnLocatCoord = annotation.m_pnRenderLocationCoord1;
+                pnLocatCoord = annotation.m_pnRenderLocationCoord1.ToChartType();
                 SizeFill = annotation.m_renderFillSize1;
-                pnTextLoc = annotation.m_pnTextLocation1;
-                pnTextAnchor = annotation.m_pnTextAnchor1;
+                pnTextLoc = annotation.m_pnTextLocation1.ToChartType();
+                pnTextAnchor = annotation.m_pnTextAnchor1.ToChartType();
             }
 
             if (annotation.m_style != AnnotationStyle.Arrow)
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.BindableCharting
                 annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.m_color;
 
                 DrawRectFillRotatedBorderedGDI(rectBorder,
-                    new PointFloat(0.5f, 0.5f), annotation.m_fillBorder, false, RectangleRD.Empty,
+                    (new PointFloat(0.5f, 0.5f)).ToRenderingType(), annotation.m_fillBorder, false, RectangleRD.Empty,
                     0, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent);
                 
                 m_rdGDI.DisableStencil();
@@ -412,8 +412,8 @@ namespace ElvaRo.WPF.BindableCharting
                             RectangleRD rectRow2 = new RectangleRD(rectRow.Location, rectRow.Size);
                             if (annotation.m_bLayerGrouping)
                             {
-                                batch = new BatchTextDrawItem(annotation, null, sRow, pnTL2, font, annotation.m_textStyle.m_color, Alignment.Center, Alignment.Center, annotation.m_dAngle, ref rectRow2);
-                                batch.m_pnAnchor = pnAnchor_RotatedTextAnchor;
+                                batch = new BatchTextDrawItem(annotation, null, sRow, pnTL2.ToRenderingType(), font, annotation.m_textStyle.m_color, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), annotation.m_dAngle, ref rectRow2);
+                                batch.m_pnAnchor = pnAnchor_RotatedTextAnchor.ToRenderingType();
                                 annotation.m_listBatchTexts.Add(batch);
                             }
                             else
@@ -433,8 +433,8 @@ namespace ElvaRo.WPF.BindableCharting
                                 PointFloat pnTL2 = new PointFloat(pnTL.X + pnBlurX[i], pnTL.Y + pnBlurY[i]);
                                 if (annotation.m_bLayerGrouping)
                                 {
-                                    batch = new BatchTextDrawItem(annotation, null, sRow, pnTL2, font, annotation.m_textStyle.m_color, Alignment.Center, Alignment.Center, annotation.m_dAngle, ref rectRowNew);
-                                    batch.m_pnAnchor = pnAnchor_RotatedTextAnchor;
+                                    batch = new BatchTextDrawItem(annotation, null, sRow, pnTL2.ToRenderingType(), font, annotation.m_textStyle.m_color, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), annotation.m_dAngle, ref rectRowNew);
+                                    batch.m_pnAnchor = pnAnchor_RotatedTextAnchor.ToRenderingType();
                                     annotation.m_listBatchTexts.Add(batch);
                                 }
                                 else
@@ -486,8 +486,8 @@ namespace ElvaRo.WPF.BindableCharting
 
                         if (annotation.m_bLayerGrouping)
                         {
-                            batch = new BatchTextDrawItem(annotation, null, sRow, pnTL, font, annotation.m_textStyle.m_color, Alignment.Center, Alignment.Center, annotation.m_dAngle, ref rectRow);
-                            batch.m_pnAnchor = pnAnchor_RotatedTextAnchor;
+                            batch = new BatchTextDrawItem(annotation, null, sRow, pnTL.ToRenderingType(), font, annotation.m_textStyle.m_color, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), annotation.m_dAngle, ref rectRow);
+                            batch.m_pnAnchor = pnAnchor_RotatedTextAnchor.ToRenderingType();
                             annotation.m_listBatchTexts.Add(batch);
 
                         }
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.BindableCharting
                 band.m_title,
                 band.m_title,
                 band.m_title.m_strTitleText,
-                pnLocRounded, fontTitle, band.m_title.m_color,
+                pnLocRounded.ToRenderingType(), fontTitle, band.m_title.m_color,
                 (ElvaRo.RenderingDefinitions.Alignment)eAlignHoriz,
                 (ElvaRo.RenderingDefinitions.Alignment)eAlignVert,
                 band.m_title.m_dAngle,
@@ -592,7 +592,7 @@ namespace ElvaRo.WPF.BindableCharting
 
             // The background rectangle is centred on the text's actual centre, which takes the
             // alignment and angle into account.
-            PointFloat pnCentroid = CalcCenterPointOfBatchTextDrawItem(batchMainText, m_measureString);
+            PointFloat pnCentroid = CalcCenterPointOfBatchTextDrawItem(batchMainText, m_measureString).ToChartType();
 
             RectangleRD rectBorderRounded = new RectangleRD(
                 pnCentroid.X - band.m_title.m_rectTextMeasured.Width / 2f,
@@ -602,7 +602,7 @@ namespace ElvaRo.WPF.BindableCharting
             // The background and border are drawn before the clip below is set, so the title's
             // clip rectangle does not limit them.
             DrawRectFillRotatedBorderedGDI(rectBorderRounded,
-                new PointFloat(0.50f, 0.50f),
+                (new PointFloat(0.50f, 0.50f)).ToRenderingType(),
                 band.m_title.m_fill, band.m_title.m_bLimitInsideGraphMargins, m_viewXY.m_drawRoundGraphRectInside,
                 band.m_title.m_dAngle, band.m_title.m_border.m_style, (float)band.m_title.m_border.m_dWidth, band.m_title.m_border.m_color1, band.m_title.m_border.m_color2);
 

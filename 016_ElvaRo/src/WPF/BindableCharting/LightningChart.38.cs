@@ -131,8 +131,8 @@ namespace ElvaRo.WPF.BindableCharting
                     fStart += fSpacing;
                 }
 
-                DrawDataGdi dd = m_rdGDI.MakeLineDrawData(aLines, true, (float)er.m_lineStyle.m_dWidth,
-                    (LinePattern)er.m_lineStyle.m_enumPattern, er.m_lineStyle.m_iPatternScale,
+                DrawDataGdi dd = m_rdGDI.MakeLineDrawData(aLines.ToRenderingType(), true, (float)er.m_lineStyle.m_dWidth,
+                    ((LinePattern)er.m_lineStyle.m_enumPattern).ToRenderingType(), er.m_lineStyle.m_iPatternScale,
                     (LineAntialias)er.m_lineStyle.m_enumAntiAliasing, er.m_lineStyle.m_colorInt,
                     er.m_lineStyle.m_enumJointMitering, false, false);
                 // The line segments are built with the full gap width, and only the clip rectangle
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.BindableCharting
                 pnLocation = CalculateDraggedTitleLocationGDI(title, ref enumVA, ref enumHA);
             }
             BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(
-                title, title, title.m_strTitleText, pnLocation, title.m_font, title.m_color,
+                title, title, title.m_strTitleText, pnLocation.ToRenderingType(), title.m_font, title.m_color,
                 (ElvaRo.RenderingDefinitions.Alignment)enumHA, (ElvaRo.RenderingDefinitions.Alignment)enumVA,
                 title.m_dAngle, ref title.m_rectTextMeasured);
 
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(
                                     polygonSeries,
                                     polySeriesTitle, polySeriesTitle.m_strTitleText,
-                                    pnLocation,
+                                    pnLocation.ToRenderingType(),
                                     modifiedFont,
                                     polySeriesTitle.m_color,
                                     (ElvaRo.RenderingDefinitions.Alignment)enumLoHorizAlign,
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 batchTextDrawItem.m_rectFTextMeasured = m_measureString(
                                     polySeriesTitle.m_strTitleText, modifiedFont);
 
-                                PointFloat pnCenterOfMeasure = CalcCenterPointOfBatchTextDrawItem(batchTextDrawItem, m_measureString);
+                                PointFloat pnCenterOfMeasure = CalcCenterPointOfBatchTextDrawItem(batchTextDrawItem, m_measureString).ToChartType();
                                 // The screen rectangle is centred on the computed centre of the
                                 // text item, whatever the alignment, and then truncated to
                                 // integers for hit testing and the locator.
@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.BindableCharting
             List<BatchTextDrawItem> titlesAndUnits = new List<BatchTextDrawItem>(9);
 
             PolygonSeries polygonSeries = btdiText.m_objectRelated as PolygonSeries;
-            PointFloat pnLocation = btdiText.m_pnLocation;
+            PointFloat pnLocation = btdiText.m_pnLocation.ToChartType();
             PolygonSeriesTitle title = polygonSeries.m_title;
             ElvaRo.RenderingDefinitions.Alignment enumLoVertAlign = btdiText.m_enumVerticalAlign;
             ElvaRo.RenderingDefinitions.Alignment enumLoHorizAlign = btdiText.m_enumHorizontalAlign;
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.BindableCharting
             float fY = pnLocation.Y;
             SharedFont fontModified = title.m_fontGDIModified;
             
-            DrawRectFillRotatedBorderedGDI(rectTextMeasured, new PointFloat(0.5f, 0.5f), title.m_fill, false, clipRect,
+            DrawRectFillRotatedBorderedGDI(rectTextMeasured, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), title.m_fill, false, clipRect,
                 title.m_dAngle, title.m_border.m_style,
                 (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
 
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.BindableCharting
                 BatchTextDrawItem batchShadow = new BatchTextDrawItem(
                     polygonSeries,
                     title, title.m_strTitleText,
-                    pnShadow, fontModified, title.m_color,
+                    pnShadow.ToRenderingType(), fontModified, title.m_color,
                     enumLoHorizAlign, enumLoVertAlign, title.m_dAngle, ref rectTmeasured);
                 batchShadow.m_rectFTextMeasured = m_measureString(title.m_strTitleText, fontModified);
                 titlesAndUnits.Add(batchShadow);
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.BindableCharting
                     BatchTextDrawItem batchShadow = new BatchTextDrawItem(
                         polygonSeries,
                         title, title.m_strTitleText,
-                        pnShadow, fontModified, title.m_shadow.m_contrastColor,
+                        pnShadow.ToRenderingType(), fontModified, title.m_shadow.m_contrastColor,
                         enumLoHorizAlign, enumLoVertAlign, title.m_dAngle, ref rectTmeasured);
                     batchShadow.m_rectFTextMeasured = m_measureString(title.m_strTitleText, fontModified);
                     titlesAndUnits.Add(batchShadow);

@@ -851,7 +851,7 @@ namespace ElvaRo.WPF.BindableCharting
 				return;
 			}
 
-			PointFloat pA = CalculatePixelAlignmentOffset(true).ToPointFloatRD();
+			PointFloat pA = CalculatePixelAlignmentOffset(true).ToPointFloatRD().ToChartType();
 			// A NaN offset means layout is not ready yet, so the work is deferred rather than
 			// applying a NaN translation.
 			if (float.IsNaN(pA.X) || float.IsNaN(pA.Y))
@@ -904,7 +904,7 @@ namespace ElvaRo.WPF.BindableCharting
 					failed = true;
 					break;
 				}
-				pA = CalculatePixelAlignmentOffset(false).ToPointFloatRD();
+				pA = CalculatePixelAlignmentOffset(false).ToPointFloatRD().ToChartType();
 			}
 
 			// Still pending without a recorded failure means a transform was only just created

@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.BindableCharting
                         batchAxisLabels.Add(new BatchTextDrawItem(drawItem.labelLocation, null,
                         strValue, drawItem.labelLocation, drawItem.font,
                         drawItem.colorLabels, tickTextAlignment,
-                        Alignment.Center,
+                        Alignment.Center.ToRenderingType(),
                         drawItem.axisY.m_dLabelsAngle,
                         ref drawItem.rectUnknownDim));
                       }
@@ -1029,14 +1029,14 @@ namespace ElvaRo.WPF.BindableCharting
                         drawItem.axisY.m_majorGrid);
                       ddMajorGrid =
                         m_rdGDI.MakeCustomLineDrawData(
-                         MakeGridLinesFromTickCoordsGDI(drawPoints, false),
+                         MakeGridLinesFromTickCoordsGDI(drawPoints.ToChartType(), false),
                          true, lineStyle, false, colors);
                     }
                     else
                     {
                       ddMajorGrid =
                       m_rdGDI.MakeLineDrawData(
-                        MakeGridLinesFromTickCoordsGDI(drawPoints, false),
+                        MakeGridLinesFromTickCoordsGDI(drawPoints.ToChartType(), false),
                         true, lineStyle, false);
                     }
 

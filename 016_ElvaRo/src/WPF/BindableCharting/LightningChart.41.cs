@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.BindableCharting
 			if(title.m_bDraggedByUser)
 			{
 				title.m_rectTextMeasured = m_measureString(title.m_strTitleText, title.m_font);
-				pointFTextLocation = this.CalculateDraggedTitleLocationGDI(title, ref axisTitleAlignmentVertical, ref axisTitleAlignmentHorizontal);
+				pointFTextLocation = this.CalculateDraggedTitleLocationGDI(title, ref axisTitleAlignmentVertical, ref axisTitleAlignmentHorizontal).ToRenderingType();
 			}
 
 			RenderingDefinitions.BatchTextDrawItem textBatchItem = new RenderingDefinitions.BatchTextDrawItem(axisY, title, title.m_strTitleText, pointFTextLocation, title.m_font, title.m_color
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.BindableCharting
 									// The label is measured again after it has been queued, so its
 									// background box is sized to the final text.
 									axisY.m_miniScale.m_labelY.m_rectTextMeasured = m_measureString(strLabelY, axisY.m_miniScale.m_labelY.m_font);
-									PointFloat ptNewTextPosition = this.CalcCenterPointOfBatchTextDrawItem(textBatchItem, m_measureString);
+									PointFloat ptNewTextPosition = this.CalcCenterPointOfBatchTextDrawItem(textBatchItem, m_measureString).ToChartType();
 									RenderingDefinitions.RectangleRD rectDraw = new RenderingDefinitions.RectangleRD(ptNewTextPosition.X - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width/2,
 										ptNewTextPosition.Y - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height/2,
 										axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height);
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.BindableCharting
 					batchListLabels.Add(textBatchItemX);
 
 					axisY.m_miniScale.m_labelX.m_rectTextMeasured = m_rdGDI.MeasureString(strLabelX, axisY.m_miniScale.m_labelX.m_font);
-					PointFloat ptNewTextPositionX = this.CalcCenterPointOfBatchTextDrawItem(textBatchItemX, m_measureString);
+					PointFloat ptNewTextPositionX = this.CalcCenterPointOfBatchTextDrawItem(textBatchItemX, m_measureString).ToChartType();
 					RenderingDefinitions.RectangleRD rectDrawX = new RenderingDefinitions.RectangleRD(ptNewTextPositionX.X - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width/2,
 						ptNewTextPositionX.Y - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height/2,
 						axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height);
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.BindableCharting
 			//Fill
 			if(fill.m_enumStyle != RectFillStyle.None)
 			{
-				this.DrawColoredFillGDI(rect, anchor, (int)angle, fill, true);
+				this.DrawColoredFillGDI(rect, anchor.ToChartType(), (int)angle, fill, true);
 			}
 				
 			//Border

@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.BindableCharting
 						fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient, 
 						dAnglePlusFill);
 				else
-					dataGdi = m_rdGDI.MakeRectangle(a, pointRectCenter, width, height, (float)objectAngle, fill.m_color, fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient);
+					dataGdi = m_rdGDI.MakeRectangle(a.ToRenderingType(), pointRectCenter.ToRenderingType(), width, height, (float)objectAngle, fill.m_color, fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient);
 		    }
 			else
 				dataGdi = m_rdGDI.MakeRectangle(rect, 0, 
@@ -533,11 +533,11 @@ namespace ElvaRo.WPF.BindableCharting
 										                         new BatchTextDrawItem(lb,
 										                                               null,
 										                                               strToDraw,
-										                                               new PointFloat(iTextPositionX, iTextPositionY),
+										                                               (new PointFloat(iTextPositionX, iTextPositionY)).ToRenderingType(),
 										                                               lb.m_renderingSpecs.fontCategory,
 										                                               lb.m_colorCategory,
-										                                               Alignment.Far,
-										                                               Alignment.Far,
+										                                               Alignment.Far.ToRenderingType(),
+										                                               Alignment.Far.ToRenderingType(),
 										                                               0,
 										                                               ref colTitleItems[iCellCollectionTextIndex].m_rectTextMeasured);
 
@@ -758,7 +758,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 					DrawRectFillRotatedBorderedGDI(
 						rectangleInner,
-						rotationAnchor,
+						rotationAnchor.ToRenderingType(),
 						fill,
 						true,
 						RectangleRD.Empty,

@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.BindableCharting
                         ls.m_enumPattern=lineStyle.m_enumPattern;
                         ls.m_dWidth = lineStyle.m_dWidth;
                         ls.m_iPatternScale = lineStyle.m_iPatternScale;
-                        listDds.Add(m_rdGDI.MakeLineDrawData(points, true, ls, false));
+                        listDds.Add(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, ls, false));
                         index++;
                         ls.Dispose();
                     }
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.BindableCharting
                     points[1] = new PointFloat(i, fBottom - fScaleH);
                     // Without a gradient, each vertical line is one segment in the shared line
                     // colour.
-                    listDds.Add(m_rdGDI.MakeLineDrawData(points, true, lineStyle, false));
+                    listDds.Add(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, lineStyle, false));
                 }
             }
             index = 0.0;
@@ -164,13 +164,13 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     double Percent = (100.0 * index)/(iSteps);
                     ls.m_color = colorPrevious.CalculateGradient(color, Percent);
-                    listDds.Add(m_rdGDI.MakeLineDrawData(points, true, ls, false));
+                    listDds.Add(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, ls, false));
                     index++;
                 }
                 else
                 {
                     ls.m_color = lineStyle.m_color;
-                    listDds.Add(m_rdGDI.MakeLineDrawData(points, true, ls, false));
+                    listDds.Add(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, ls, false));
                 }
                 ls.Dispose();
             }
@@ -291,8 +291,8 @@ namespace ElvaRo.WPF.BindableCharting
                     string str = strSeriesTitleArray[iMultipierIndex];
                     listItemTexts.Add(new TextWithDimensions(str, Rectangle.Empty, false));
                     BatchTextDrawItem titleItem = new BatchTextDrawItem(lbSurface, null, str,
-                        new PointFloat(posX + pointTitleStartOffset.X, posY + (iMultipierIndex + iRow) * iRowHeightOnTitle + pointTitleStartOffset.Y), fontSeriesTitle,
-                        colorTitle, Alignment.Far, Alignment.Far, 0, ref listItemTexts[iMultipierIndex].m_rectTextMeasured);
+                        (new PointFloat(posX + pointTitleStartOffset.X, posY + (iMultipierIndex + iRow) * iRowHeightOnTitle + pointTitleStartOffset.Y)).ToRenderingType(), fontSeriesTitle,
+                        colorTitle, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref listItemTexts[iMultipierIndex].m_rectTextMeasured);
                     titleItem.m_rectFTextMeasured = m_measureString(str, fontSeriesTitle);
                     listBatchTexts.Add(titleItem);
                 }
@@ -308,8 +308,8 @@ namespace ElvaRo.WPF.BindableCharting
                     string str = strSeriesTitleArray[iMultipierIndex];
                     listItemTexts.Add(new TextWithDimensions(str, Rectangle.Empty, false));
                     listBatchTexts.Add(new BatchTextDrawItem(lbSurface, null, str,
-                        new PointFloat(posX + (iMultipierIndex + iRow) * iRowHeightOnTitle + pointTitleStartOffset.X,
-                        posY + pointTitleStartOffset.Y), fontSeriesTitle, colorTitle, Alignment.Far, Alignment.Near, 90, ref listItemTexts[iMultipierIndex].m_rectTextMeasured));
+                        (new PointFloat(posX + (iMultipierIndex + iRow) * iRowHeightOnTitle + pointTitleStartOffset.X,
+                        posY + pointTitleStartOffset.Y)).ToRenderingType(), fontSeriesTitle, colorTitle, Alignment.Far.ToRenderingType(), Alignment.Near.ToRenderingType(), 90, ref listItemTexts[iMultipierIndex].m_rectTextMeasured));
                 }
                 #endregion its title
             }
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.BindableCharting
                         string str = strTextUnitsArray[strTextUnitsArray.Length - y - 1];
                         listItemTexts.Add(new TextWithDimensions(str, Rectangle.Empty, false));
 
-                        BatchTextDrawItem xandz = new BatchTextDrawItem(lbSurface, null, str, new PointFloat(posX + xx, posY + yy), fontUnitsText, legendBox.m_colorUnits, Alignment.Far, Alignment.Far, 
+                        BatchTextDrawItem xandz = new BatchTextDrawItem(lbSurface, null, str, (new PointFloat(posX + xx, posY + yy)).ToRenderingType(), fontUnitsText, legendBox.m_colorUnits, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 
                             0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                         xandz.m_rectFTextMeasured = m_measureString(str, fontUnitsText);
                         listBatchTexts.Add(xandz);
@@ -481,8 +481,8 @@ namespace ElvaRo.WPF.BindableCharting
                             listItemTexts.Add(new TextWithDimensions(str, Rectangle.Empty, false));
 
                             listBatchTexts.Add(new BatchTextDrawItem(GetLegendBoxSurface(legendBox), null, str, 
-                                new PointFloat(posX + pointTitleStartOffset.X, posY + (iMultipierIndex + iRow) * iRowHeightOnTitle + pointTitleStartOffset.Y), fontSeriesTitle,
-                                colorTitle, Alignment.Far, Alignment.Far, 0, ref listItemTexts[iMultipierIndex].m_rectTextMeasured));
+                                (new PointFloat(posX + pointTitleStartOffset.X, posY + (iMultipierIndex + iRow) * iRowHeightOnTitle + pointTitleStartOffset.Y)).ToRenderingType(), fontSeriesTitle,
+                                colorTitle, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref listItemTexts[iMultipierIndex].m_rectTextMeasured));
                             iHeight += iRowHeightOnTitle;
                             int k = (int) m_measureString(str, fontSeriesTitle).Width;
                             if (iSeriesTitleMaxW < k)
@@ -513,8 +513,8 @@ namespace ElvaRo.WPF.BindableCharting
                     listItemTexts.Add(new TextWithDimensions(str, Rectangle.Empty, false));
 
 
-                    listBatchTexts.Add(new BatchTextDrawItem(GetLegendBoxSurface(legendBox), null, str, new PointFloat(posX + (iMultipierIndex + iRow) * iRowHeightOnTitle + 
-                        pointTitleStartOffset.X - iRowHeightOnTitle / 2, posY + pointTitleStartOffset.Y), fontSeriesTitle, colorTitle, Alignment.Far, Alignment.Near, 90, 
+                    listBatchTexts.Add(new BatchTextDrawItem(GetLegendBoxSurface(legendBox), null, str, (new PointFloat(posX + (iMultipierIndex + iRow) * iRowHeightOnTitle + 
+                        pointTitleStartOffset.X - iRowHeightOnTitle / 2, posY + pointTitleStartOffset.Y)).ToRenderingType(), fontSeriesTitle, colorTitle, Alignment.Far.ToRenderingType(), Alignment.Near.ToRenderingType(), 90, 
                         ref listItemTexts[iMultipierIndex].m_rectTextMeasured));
 
                     Rectangle tempRect = m_measureString(str, fontSeriesTitle);
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.BindableCharting
                         listItemTexts.Add(new TextWithDimensions(str, Rectangle.Empty, false));
 
                         BatchTextDrawItem underStandingIndexIsMissing = new BatchTextDrawItem(GetLegendBoxSurface(legendBox), null, str,
-                            new PointFloat(posX + xx, posY + yy), fontUnitsText, legendBox.m_colorUnits, Alignment.Far, Alignment.Far, 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
+                            (new PointFloat(posX + xx, posY + yy)).ToRenderingType(), fontUnitsText, legendBox.m_colorUnits, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured);
                         underStandingIndexIsMissing.m_rectFTextMeasured = m_measureString(str, fontUnitsText);
                         listBatchTexts.Add(underStandingIndexIsMissing);
                         yy += size;

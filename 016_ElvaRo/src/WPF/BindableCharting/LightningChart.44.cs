@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.BindableCharting
                 lineStyleStart.m_enumPattern = lineStyle.m_enumPattern;
                 lineStyleStart.m_dWidth = lineStyle.m_dWidth;
                 lineStyleStart.m_iPatternScale = lineStyle.m_iPatternScale;
-                lstDrawDatasLegendBox.Add(m_rdGDI.MakeLineDrawData(pointsStart, true, lineStyleStart, false));
+                lstDrawDatasLegendBox.Add(m_rdGDI.MakeLineDrawData(pointsStart.ToRenderingType(), true, lineStyleStart, false));
                 lineStyleStart.Dispose();
             }
             // Vertical lines are split into fYStep-long pieces so each piece takes the spectrum
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.BindableCharting
                     lineStyleStart.m_enumPattern = lineStyle.m_enumPattern;
                     lineStyleStart.m_dWidth = lineStyle.m_dWidth;
                     lineStyleStart.m_iPatternScale = lineStyle.m_iPatternScale;
-                    lstDrawDatasLegendBox.Add(m_rdGDI.MakeLineDrawData(pointsStart, true, lineStyleStart, false));
+                    lstDrawDatasLegendBox.Add(m_rdGDI.MakeLineDrawData(pointsStart.ToRenderingType(), true, lineStyleStart, false));
                     lineStyleStart.Dispose();
                 }
             }
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.BindableCharting
                         lineStyleStart.m_enumPattern = lineStyle.m_enumPattern;
                         lineStyleStart.m_dWidth = lineStyle.m_dWidth;
                         lineStyleStart.m_iPatternScale = lineStyle.m_iPatternScale;
-                        lstLineDrawDatasLegendBox.Add(m_rdGDI.MakeLineDrawData(pointsFoLineDrawData, true, lineStyleStart, false));
+                        lstLineDrawDatasLegendBox.Add(m_rdGDI.MakeLineDrawData(pointsFoLineDrawData.ToRenderingType(), true, lineStyleStart, false));
                         lineStyleStart.Dispose();
                         fGradient++;
                     }
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     pointsFoLineDrawData[0] = new PointFloat(fLeft, y);
                     pointsFoLineDrawData[1] = new PointFloat(fLeft + fScaleW, y);
-                    lstLineDrawDatasLegendBox.Add(m_rdGDI.MakeLineDrawData(pointsFoLineDrawData, true, lineStyle, false));
+                    lstLineDrawDatasLegendBox.Add(m_rdGDI.MakeLineDrawData(pointsFoLineDrawData.ToRenderingType(), true, lineStyle, false));
                 }
             }
 
@@ -335,12 +335,12 @@ namespace ElvaRo.WPF.BindableCharting
                     lineStyleStart.m_iPatternScale = lineStyle.m_iPatternScale;
                     double pos = 100.0 * fGradient / fRowsMax;
                     lineStyleStart.m_color = colorPalettePrev.CalculateGradient(colorWireframe, pos);
-                    lstLineDrawDatasLegendBox.Add(m_rdGDI.MakeLineDrawData(pointsFoLineDrawData, true, lineStyleStart, false));
+                    lstLineDrawDatasLegendBox.Add(m_rdGDI.MakeLineDrawData(pointsFoLineDrawData.ToRenderingType(), true, lineStyleStart, false));
                     lineStyleStart.Dispose();
                     fGradient++;
                 }
                 else
-                    lstLineDrawDatasLegendBox.Add(m_rdGDI.MakeLineDrawData(pointsFoLineDrawData, true, lineStyle, false));
+                    lstLineDrawDatasLegendBox.Add(m_rdGDI.MakeLineDrawData(pointsFoLineDrawData.ToRenderingType(), true, lineStyle, false));
             }
 
             return lstLineDrawDatasLegendBox;
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.BindableCharting
             }
 
             // Any array entries that the loops leave unset keep their default values.
-            lstDrawDatasLegendBox.Add(m_rdGDI.MakePointDrawData(points, colorsForPoints));
+            lstDrawDatasLegendBox.Add(m_rdGDI.MakePointDrawData(points.ToRenderingType(), colorsForPoints));
             return lstDrawDatasLegendBox;
         }
 
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.BindableCharting
             }
 
             // All dots go into a single point draw data with one colour per point.
-            return new List<DrawDataGdi>(1) { m_rdGDI.MakePointDrawData(points, colorsForPoints) };
+            return new List<DrawDataGdi>(1) { m_rdGDI.MakePointDrawData(points.ToRenderingType(), colorsForPoints) };
         }
         void DrawLegendBoxHorizontalScaleFillGDI(SurfaceFillStyle fillStyle, RectangleRD rect, Fill fill, RectangleRD rect_4)
         {

@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.BindableCharting
                         // because the same style object renders the series in the graph.
                         LineJointMitering lim = pls.m_lineStyle.m_enumJointMitering;
                         pls.m_lineStyle.m_enumJointMitering = LineJointMitering.Mitered;
-                        DrawDataGdi ddGDI = m_rdGDI.MakeLegendIconLineDrawData(iconWidth, new PointFloat[] { new PointFloat(iconX, iconY), new PointFloat(iconX + iconWidth, iconY) }, pls.m_lineStyle);
+                        DrawDataGdi ddGDI = m_rdGDI.MakeLegendIconLineDrawData(iconWidth, (new PointFloat[] { new PointFloat(iconX, iconY), new PointFloat(iconX + iconWidth, iconY) }).ToRenderingType(), pls.m_lineStyle);
                         pls.m_lineStyle.m_enumJointMitering = lim;
                         
                         // A legend area with zero width or height draws nothing. Clipping to the
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                         // Markers are centred horizontally in the icon, at the icon's vertical
                         // midline iconY.
-                        DrawDataGdi ddGDI = m_rdGDI.MakeShapeListDrawData(new PointFloat[]{new PointFloat(iCenterX + iconWidth / 2, iCenterY)},
+                        DrawDataGdi ddGDI = m_rdGDI.MakeShapeListDrawData((new PointFloat[]{new PointFloat(iCenterX + iconWidth / 2, iCenterY)}).ToRenderingType(),
                                                                             pls.m_pointStyle.ToMarkerSymbolData(),
                                                                             PointColoringTarget.Off,
                                                                             null);
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.BindableCharting
                         ls.Color = (System.Windows.Media.Color)block.m_color;
                         ls.AntiAliasing = LineAntialias.Normal;
                         ls.m_enumJointMitering = LineJointMitering.Mitered;
-                        DrawDataGdi ddGDI = m_rdGDI.MakeLegendIconLineDrawData(iconWidth, new PointFloat[] { new PointFloat(iconX, iconY), new PointFloat(iconX + iconWidth, iconY) }, ls);
+                        DrawDataGdi ddGDI = m_rdGDI.MakeLegendIconLineDrawData(iconWidth, (new PointFloat[] { new PointFloat(iconX, iconY), new PointFloat(iconX + iconWidth, iconY) }).ToRenderingType(), ls);
                        
                         // This branch passes false to the client-area calculation, while the other
                         // branches pass true.
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.BindableCharting
                     LineCollection lc = sb as LineCollection;
                     LineJointMitering lim = lc.m_lineStyle.m_enumJointMitering;
                     lc.m_lineStyle.m_enumJointMitering = LineJointMitering.Mitered;
-                    DrawDataGdi ddGDI = m_rdGDI.MakeLegendIconLineDrawData(iconWidth, new PointFloat[] { new PointFloat(iconX, iconY), new PointFloat(iconX + iconWidth, iconY) }, lc.m_lineStyle);
+                    DrawDataGdi ddGDI = m_rdGDI.MakeLegendIconLineDrawData(iconWidth, (new PointFloat[] { new PointFloat(iconX, iconY), new PointFloat(iconX + iconWidth, iconY) }).ToRenderingType(), lc.m_lineStyle);
                     
 
                     RectangleRD rrdLegendArea = CalculateLegendBoxClientAreaRectangle(legendBoxBase, true);
@@ -363,11 +363,11 @@ namespace ElvaRo.WPF.BindableCharting
                                     2,
                                     iconHeight - 1),
                                     ds.m_colorStickUp);
-                            DrawDataGdi ddGDI = m_rdGDI.MakeLineDrawData(new PointFloat[]
+                            DrawDataGdi ddGDI = m_rdGDI.MakeLineDrawData((new PointFloat[]
                                 { new PointFloat(iX - 3, checkBoxY + iconHeight - 6),
                                 new PointFloat(iX, checkBoxY + iconHeight - 6),
                                 new PointFloat(iX + 1, checkBoxY + 9),
-                                new PointFloat(iX + 5, checkBoxY + 9)},
+                                new PointFloat(iX + 5, checkBoxY + 9)}).ToRenderingType(),
                                 true, ls, false);
                             this.m_rdGDI.DrawWithDrawData(ddGDI, true);
 
@@ -380,11 +380,11 @@ namespace ElvaRo.WPF.BindableCharting
                                     ds.m_colorStickDown);
 
                             ls.m_color = ds.m_colorStickDown;
-                            ddGDI = m_rdGDI.MakeLineDrawData(new PointFloat[]
+                            ddGDI = m_rdGDI.MakeLineDrawData((new PointFloat[]
                                 { new PointFloat(iX - 3, checkBoxY + 3),
                                 new PointFloat(iX, checkBoxY + 3),
                                 new PointFloat(iX + 1, checkBoxY + iconHeight - 6),
-                                new PointFloat(iX + 5, checkBoxY + iconHeight - 6)},
+                                new PointFloat(iX + 5, checkBoxY + iconHeight - 6)}).ToRenderingType(),
                                 true, ls, false);
                             this.m_rdGDI.DrawWithDrawData(ddGDI, true);
                             ls.Dispose();
@@ -439,7 +439,7 @@ namespace ElvaRo.WPF.BindableCharting
                                       new PointFloat(iX1, iY0), new PointFloat(iX2, iY2), new PointFloat(iX2, iY1) 
                                     };
                         }
-                        DrawDataGdi ddGDI = m_rdGDI.MakeTriangleDrawData(triangles, hl.m_fill.m_color, false);
+                        DrawDataGdi ddGDI = m_rdGDI.MakeTriangleDrawData(triangles.ToRenderingType(), hl.m_fill.m_color, false);
                         m_rdGDI.DrawWithDrawData(ddGDI, true);
 
                         if (hl.m_bLineVisibleLow)
@@ -452,8 +452,8 @@ namespace ElvaRo.WPF.BindableCharting
                                 // Line widths above 2 are capped at 2 only while the draw data is
                                 // built, then restored, so wide series lines do not fill the icon.
                                 if (2 < fWidth) { hl.m_lineStyleLow.m_dWidth = 2; }
-                                DrawDataGdi ddGDI2 = m_rdGDI.MakeLineDrawData(new PointFloat[]
-                                        { new PointFloat(iX0, iY2), new PointFloat(iX1, iY1b), new PointFloat(iX2, iY1b)},
+                                DrawDataGdi ddGDI2 = m_rdGDI.MakeLineDrawData((new PointFloat[]
+                                        { new PointFloat(iX0, iY2), new PointFloat(iX1, iY1b), new PointFloat(iX2, iY1b)}).ToRenderingType(),
                                         false, hl.m_lineStyleLow, false);
                                 hl.m_lineStyleLow.m_enumJointMitering = lim;
                                 hl.m_lineStyleLow.m_dWidth = fWidth;
@@ -467,8 +467,8 @@ namespace ElvaRo.WPF.BindableCharting
                             if (2 < fWidth) { hl.m_lineStyle.m_dWidth = 2; }
                             hl.m_lineStyle.m_enumJointMitering = LineJointMitering.Mitered;
 
-                            DrawDataGdi ddGDI2 = m_rdGDI.MakeLineDrawData(new PointFloat[]
-                                        { new PointFloat(iX0, iY1a), new PointFloat(iX1, iY0), new PointFloat(iX2, iY1)},
+                            DrawDataGdi ddGDI2 = m_rdGDI.MakeLineDrawData((new PointFloat[]
+                                        { new PointFloat(iX0, iY1a), new PointFloat(iX1, iY0), new PointFloat(iX2, iY1)}).ToRenderingType(),
                                         false, hl.m_lineStyle, false);
                             hl.m_lineStyle.m_enumJointMitering = lim;
                             hl.m_lineStyle.m_dWidth = fWidth;
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.BindableCharting
                             }
                             // The low marker is anchored half an icon below the centre and the
                             // high marker half an icon above it.
-                            DrawDataGdi ddGDI2 = m_rdGDI.MakeShapeListDrawData(new PointFloat[]{new PointFloat(iCenterX0 + iconWidth / 2, iCenterY0 + iconHeight / 2)},
+                            DrawDataGdi ddGDI2 = m_rdGDI.MakeShapeListDrawData((new PointFloat[]{new PointFloat(iCenterX0 + iconWidth / 2, iCenterY0 + iconHeight / 2)}).ToRenderingType(),
                                                                      hl.m_pointStyleLow.ToMarkerSymbolData(),
                                                                      PointColoringTarget.Off,
                                                                      null);
@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 iCenterX1 -= (int)vMove.X;
                                 iCenterY1 += (int)vMove.Y;
                             }
-                            DrawDataGdi ddGDI2 = m_rdGDI.MakeShapeListDrawData(new PointFloat[]{new PointFloat(iCenterX1 + iconWidth / 2, iCenterY1 - iconHeight / 2)},
+                            DrawDataGdi ddGDI2 = m_rdGDI.MakeShapeListDrawData((new PointFloat[]{new PointFloat(iCenterX1 + iconWidth / 2, iCenterY1 - iconHeight / 2)}).ToRenderingType(),
                                                                      hl.m_pointStyleHigh.ToMarkerSymbolData(),
                                                                      PointColoringTarget.Off,
                                                                      null);
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.BindableCharting
                             dPercentage = 100 * ((iY2 - triangles[i].Y) / iconHeight);
                             colors[i] = ps.m_fill.m_color.CalculateGradient(ps.m_fill.m_colorGradient, dPercentage);
                         }
-                        DrawDataGdi ddGDI = m_rdGDI.MakeTriangleDrawData(triangles, ps.m_fill.m_color, false);
+                        DrawDataGdi ddGDI = m_rdGDI.MakeTriangleDrawData(triangles.ToRenderingType(), ps.m_fill.m_color, false);
                         m_rdGDI.DrawWithDrawData(ddGDI, true);
 
                         if (ps.m_bBorderVisible)
@@ -608,8 +608,8 @@ namespace ElvaRo.WPF.BindableCharting
                             ps.m_lineStyle.m_enumJointMitering = LineJointMitering.Mitered;
                             float fWidth = (float)ps.m_lineStyle.m_dWidth;
                             if (2 < fWidth) { ps.m_lineStyle.m_dWidth = 2; }
-                            DrawDataGdi ddGDI2 = m_rdGDI.MakeLineDrawData(new PointFloat[]
-                                    { new PointFloat(iX0, iY2), new PointFloat(iX0, iY1a), new PointFloat(iX1, iY0), new PointFloat(iX2, iY1), new PointFloat(iX2, iY1b), new PointFloat(iX1, iY2), new PointFloat(iX0, iY2)},
+                            DrawDataGdi ddGDI2 = m_rdGDI.MakeLineDrawData((new PointFloat[]
+                                    { new PointFloat(iX0, iY2), new PointFloat(iX0, iY1a), new PointFloat(iX1, iY0), new PointFloat(iX2, iY1), new PointFloat(iX2, iY1b), new PointFloat(iX1, iY2), new PointFloat(iX0, iY2)}).ToRenderingType(),
                                     false, ps.m_lineStyle, false);
                             ps.m_lineStyle.m_enumJointMitering = lim;
                             ps.m_lineStyle.m_dWidth = fWidth;
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.BindableCharting
                     FitTextInRectangle(ref text, font, new delegateMeasureString(m_measureString), ref rrdText, textX);
                 }
                 RectangleRD rrdClip_not = RectangleRD.Empty;
-                BatchTextDrawItem tdi = new BatchTextDrawItem(legendBoxBase, null, text, new PointFloat(textX, textY), font, color, Alignment.Far, Alignment.Far, 0, ref rrdClip_not);
+                BatchTextDrawItem tdi = new BatchTextDrawItem(legendBoxBase, null, text, (new PointFloat(textX, textY)).ToRenderingType(), font, color, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref rrdClip_not);
                 // The text is measured again because FitTextInRectangle may have changed it.
                 tdi.m_rectFTextMeasured = m_measureString(text, font);
                 listBatchTexts.Add(tdi);

@@ -750,8 +750,8 @@ namespace ElvaRo.WPF.BindableCharting
 					 new RectangleRD(iBarX - x, iBarY - x,
 						  (float)(iBarW + (2.0 * addition) + scrollBar.m_lineStyle.m_dWidth),
 						  (float)(iBarH + (2.0 * addition) + scrollBar.m_lineStyle.m_dWidth)),
-					 true, (float)scrollBar.m_lineStyle.m_dWidth, (LinePattern)scrollBar.m_lineStyle.m_enumPattern, scrollBar.m_lineStyle.m_iPatternScale,
-					 (LineAntialias)scrollBar.m_lineStyle.m_enumAntiAliasing, scrollBar.m_lineStyle.m_color.ToArgb(),
+					 true, (float)scrollBar.m_lineStyle.m_dWidth, ((LinePattern)scrollBar.m_lineStyle.m_enumPattern).ToRenderingType(), scrollBar.m_lineStyle.m_iPatternScale,
+					 ((LineAntialias)scrollBar.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), scrollBar.m_lineStyle.m_color.ToArgb(),
 					 scrollBar.m_lineStyle.m_enumJointMitering);
 			}
 
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.BindableCharting
 					scrollBar.m_buttonOptions.m_buttonShape.m_color2 = c1;
 				}
 				PointFloat[] arPoints = new PointFloat[1] { new PointFloat((float)(iBarX + (iButtonXdelta / 2.0)), (float)(iButtonY2 + (iButtonYdelta / 2.0))) };
-				m_rd.MakeShapeListDrawData (ref scrollBar.m_ddButton1,  arPoints, scrollBar.m_buttonOptions.m_buttonShape.ToPointShapeData(), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData (ref scrollBar.m_ddButton1,  arPoints.ToRenderingType(), scrollBar.m_buttonOptions.m_buttonShape.ToPointShapeData(), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.m_color1 = c1;
 				scrollBar.m_buttonOptions.m_buttonShape.m_color2 = c2;
 				if ((scrollBar.m_eState == ScrollBarBase.ScrollBarState.Button2Down) &&
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.BindableCharting
 					scrollBar.m_buttonOptions.m_buttonShape.m_color1 = c2;
 					scrollBar.m_buttonOptions.m_buttonShape.m_color2 = c1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.m_ddButton2 , new PointFloat[1] {new PointFloat((float)(iBarX + iBarW - (iButtonXdelta / 2.0)), (float)(iButtonY2 + (iButtonYdelta / 2.0)))}, scrollBar.m_buttonOptions.m_buttonShape.ToPointShapeData(), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.m_ddButton2 , (new PointFloat[1] {new PointFloat((float)(iBarX + iBarW - (iButtonXdelta / 2.0)), (float)(iButtonY2 + (iButtonYdelta / 2.0)))}).ToRenderingType(), scrollBar.m_buttonOptions.m_buttonShape.ToPointShapeData(), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_buttonShape.m_color1 = c1;
 				scrollBar.m_buttonOptions.m_buttonShape.m_color2 = c2;
 			}
@@ -811,7 +811,7 @@ namespace ElvaRo.WPF.BindableCharting
 							scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
 					}
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.m_ddButton1Icon, new PointFloat[1] {new PointFloat((float)(iBarX + (iButtonXdelta / 2.0) + xAdd), (float)(iButtonY2 + (iButtonYdelta / 2.0) + yAdd))}, scrollBar.m_buttonOptions.m_symbol.ToPointShapeData(), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.m_ddButton1Icon, (new PointFloat[1] {new PointFloat((float)(iBarX + (iButtonXdelta / 2.0) + xAdd), (float)(iButtonY2 + (iButtonYdelta / 2.0) + yAdd))}).ToRenderingType(), scrollBar.m_buttonOptions.m_symbol.ToPointShapeData(), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle = angle;
 				xAdd = yAdd = 0;
 				if (scrollBar.m_eState == ScrollBarBase.ScrollBarState.Button2Down)
@@ -819,7 +819,7 @@ namespace ElvaRo.WPF.BindableCharting
 					xAdd = 1;
 					yAdd = 1;
 				}
-				m_rd.MakeShapeListDrawData(ref scrollBar.m_ddButton2Icon, new PointFloat[1] {new PointFloat((float)(iBarX + iBarW - (iButtonXdelta / 2.0) + xAdd), (float)(iButtonY2 + (iButtonYdelta / 2.0) + yAdd))}, scrollBar.m_buttonOptions.m_symbol.ToPointShapeData(), false, false, null, PointColoringTarget.Off);
+				m_rd.MakeShapeListDrawData(ref scrollBar.m_ddButton2Icon, (new PointFloat[1] {new PointFloat((float)(iBarX + iBarW - (iButtonXdelta / 2.0) + xAdd), (float)(iButtonY2 + (iButtonYdelta / 2.0) + yAdd))}).ToRenderingType(), scrollBar.m_buttonOptions.m_symbol.ToPointShapeData(), false, false, null, PointColoringTarget.Off);
 			}
 
 			if (scrollBar.m_ddScrollThumb == null)
@@ -838,7 +838,7 @@ namespace ElvaRo.WPF.BindableCharting
 				PointFloat[] arPoints = new PointFloat[1] { new PointFloat(iScrollBoxX + (iScrollBoxW / 2), iScrollBoxY + (iScrollBoxH / 2)) };
 				m_rd.MakeShapeListDrawData(
 				    ref scrollBar.m_ddScrollThumb,       
-					arPoints, scrollBar.m_scrollThumbOptions.m_buttonShape.ToPointShapeData(),
+					arPoints.ToRenderingType(), scrollBar.m_scrollThumbOptions.m_buttonShape.ToPointShapeData(),
 					false, false, null, PointColoringTarget.Off);
 				if (bXyz == true)
 				{
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.BindableCharting
 			PointFloat pFill = new PointFloat(0.5F, 0.5F);
 			RectangleRD rectVis = new RectangleRD(iBarX, iBarY, iBarW, iBarH);
 
-			DrawRectFillRotatedBordered(rectVis, pFill, scrollBar.m_backgroundFill, false,
+			DrawRectFillRotatedBordered(rectVis, pFill.ToRenderingType(), scrollBar.m_backgroundFill, false,
 				RectangleRD.Empty, 0,
 				scrollBar.m_border.m_style, (float)scrollBar.m_border.m_dWidth, scrollBar.m_border.m_color1, scrollBar.m_border.m_color2, false);
 

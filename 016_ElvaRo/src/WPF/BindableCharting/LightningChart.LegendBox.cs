@@ -170,11 +170,11 @@ namespace ElvaRo.WPF.BindableCharting
 				// draw below the scale from start
 				posX = iX + fLeft - rectScaleText.Width / 2;
 				posY = iY + pointScaleBoxStartOffset.Y + ciSpace + fScaleSizeDim2 + iOffset;
-				rectScaleText.Location = new PointFloat((int)posX, (int)posY);
+				rectScaleText.Location = (new PointFloat((int)posX, (int)posY)).ToRenderingType();
 				if (palette.m_bShowMinValueLegendLabel) {
 					listItemTexts.Add(new TextWithDimensions(strScaleValue, rectScaleText));
-					listBatchTexts.Add(new BatchTextDrawItem(lbaseSurface, null, strScaleValue, new PointFloat(posX, posY), fontValues, colorText,
-										Alignment.Far, Alignment.Far, 0,
+					listBatchTexts.Add(new BatchTextDrawItem(lbaseSurface, null, strScaleValue, (new PointFloat(posX, posY)).ToRenderingType(), fontValues, colorText,
+										Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0,
 										ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured));
 				}
 			}
@@ -225,13 +225,13 @@ namespace ElvaRo.WPF.BindableCharting
 				rectScaleText = m_measureString(strScaleValue, fontValues);
 				posX = iX + fLeft - rectScaleText.Width / 2;
 				posY = iY + pointScaleBoxStartOffset.Y + ciSpace + fScaleSizeDim2 + iOffset;
-				rectScaleText.Location = new PointFloat((int)posX, (int)posY);
+				rectScaleText.Location = (new PointFloat((int)posX, (int)posY)).ToRenderingType();
 				// and list only intersect free legend box item texts as those matter otherwise overlapping of scale labels is not an issue
 				if (i < iPalettes - 1 && !Intersect(listItemTexts, rectScaleText)) {
 					if (listPalettes[i - 1].m_bShowLegendLabel) {
 						listItemTexts.Add(new TextWithDimensions(strScaleValue, rectScaleText));
-						listBatchTexts.Add(new BatchTextDrawItem(lbaseSurface, null, strScaleValue, new PointFloat(posX, posY), fontValues, colorText,
-											Alignment.Far, Alignment.Far, 0,
+						listBatchTexts.Add(new BatchTextDrawItem(lbaseSurface, null, strScaleValue, (new PointFloat(posX, posY)).ToRenderingType(), fontValues, colorText,
+											Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0,
 											ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured));
 					}
 
@@ -242,14 +242,14 @@ namespace ElvaRo.WPF.BindableCharting
 					RectangleRD rect1 = m_measureString(strScaleString, fontValues);
 					// Predicted position of the final label: one cell width plus one separator to
 					// the right of this label.
-					rect1.Location = new PointFloat((int)(posX + fList + fContourLineWidth), (int)posY);
+					rect1.Location = (new PointFloat((int)(posX + fList + fContourLineWidth), (int)posY)).ToRenderingType();
 					if (listPalettes[i - 1].m_bShowLegendLabel && !Intersect(listItemTexts, rectScaleText))
 					{
 						if (!Intersect(new List<TextWithDimensions>() { new TextWithDimensions(strScaleValue, rectScaleText) }, rect1))
 						{
 							listItemTexts.Add(new TextWithDimensions(strScaleValue, rectScaleText));
-							listBatchTexts.Add(new BatchTextDrawItem(lbaseSurface, null, strScaleValue, new PointFloat(posX, posY), fontValues, colorText,
-												Alignment.Far, Alignment.Far, 0,
+							listBatchTexts.Add(new BatchTextDrawItem(lbaseSurface, null, strScaleValue, (new PointFloat(posX, posY)).ToRenderingType(), fontValues, colorText,
+												Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0,
 												ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured));
 						}
 					}
@@ -296,8 +296,8 @@ namespace ElvaRo.WPF.BindableCharting
 				listItemTexts.Add(new TextWithDimensions(strScaleValue, RectangleRD.Empty));
 				int x = (int)(iX + fLeft - rectScaleText.Width / 2);
 				int y = (int)(iY + pointScaleBoxStartOffset.Y + ciSpace + fScaleSizeDim2 + iOffset);
-				listBatchTexts.Add(new BatchTextDrawItem(lbaseSurface, null, strScaleValue, new PointFloat(x, y), fontValues, colorText,
-											Alignment.Far, Alignment.Far, 0,
+				listBatchTexts.Add(new BatchTextDrawItem(lbaseSurface, null, strScaleValue, (new PointFloat(x, y)).ToRenderingType(), fontValues, colorText,
+											Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0,
 											ref listItemTexts[listItemTexts.Count - 1].m_rectTextMeasured));
 				// let's test whether last item == max value overlaps other text
 				RectangleRD rectTestText = rectScaleText;
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.BindableCharting
 				RectangleRD rectPrevClip = m_rd.GetClipRect();
 				// The border path reaches half a border width past the corners on the horizontal
 				// edges so the corners are fully covered with joints mitered.
-				DrawData drawData = m_rd.MakeLineDrawData(new PointFloat[] {
+				DrawData drawData = m_rd.MakeLineDrawData((new PointFloat[] {
 				new PointFloat(fLeft - fScaleBorderWidth / 2, fTop),
 				new PointFloat(fPixelXMax + fScaleBorderWidth / 2, fTop),
 				new PointFloat(fPixelXMax, fTop),
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.BindableCharting
 				new PointFloat(fLeft - fScaleBorderWidth / 2, fPixelYMax),
 				new PointFloat(fPixelXMax + fScaleBorderWidth / 2, fPixelYMax),
 				new PointFloat(fLeft, fPixelYMax),
-				new PointFloat(fLeft, fTop)}, true, fScaleBorderWidth, LinePattern.Solid, 1, LineAntialias.None, lbaseSurface.m_scaleBorderColor.ToArgb(), LineJointMitering.Mitered, true, false);
+				new PointFloat(fLeft, fTop)}).ToRenderingType(), true, fScaleBorderWidth, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), lbaseSurface.m_scaleBorderColor.ToArgb(), LineJointMitering.Mitered, true, false);
 				m_rd.SetClipRect(rectScale);
 				m_rd.DrawWithDrawData(drawData);
 				DrawData.Dispose(drawData);
@@ -527,8 +527,8 @@ namespace ElvaRo.WPF.BindableCharting
 				if (rectTextDims.Width < rectText.Width) {
 					FitTextInRectangle(ref strText, fontSeriesTitle, m_measureString, ref rectTextDims, iTextX);
 				}
-				listBatchTexts.Add(new BatchTextDrawItem(legendBox, null, strText, new PointFloat(iTextX, iTextY), fontSeriesTitle, colorText,
-																Alignment.Far, Alignment.Far, 0, ref listItemTexts[iText].m_rectTextMeasured));
+				listBatchTexts.Add(new BatchTextDrawItem(legendBox, null, strText, (new PointFloat(iTextX, iTextY)).ToRenderingType(), fontSeriesTitle, colorText,
+																Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0, ref listItemTexts[iText].m_rectTextMeasured));
 			}
 		}
 

@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.BindableCharting
                 smithAxis.m_listRealLabels.Clear();
                 return;
             }
-            PointFloat drawCenter = view.DrawingCenter;
+            PointFloat drawCenter = view.DrawingCenter.ToChartType();
             double d = view.Diameter;
             double dFirstLabelAngle = 0;
             double dInitialAngle = dFirstLabelAngle;
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.BindableCharting
                 view.m_listRoundAxisTitles.AddRange(listBatchTextsTemp);
 
                 PointFloat pfCenter = CalcCenterPointOfBatchTextDrawItem(batchItemText,
-                         m_measureString);
+                         m_measureString).ToChartType();
                 RectangleRD rTitle = new RectangleRD(
                     pfCenter.X - smithAxis.m_title.m_rectTextMeasured.Width / 2,
                     pfCenter.Y - smithAxis.m_title.m_rectTextMeasured.Height / 2,
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.BindableCharting
                 double dRotation = smithAxis.m_title.m_dAngle + MathRoutines.RadiansAsDegrees(dLabelAngle);
 
                 //Draw background.
-                DrawRectFillRotatedBordered(rTitle, new PointFloat(0.5f, 0.5f),
+                DrawRectFillRotatedBordered(rTitle, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
                                             smithAxis.m_title.m_fill, false,
                                             RectangleRD.Empty, dRotation,
                                             smithAxis.m_title.m_border.m_style,
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.BindableCharting
                 view.m_listRoundAxisTitles.AddRange(listBatchTextsTemp);
 
                 PointFloat pfCenter = CalcCenterPointOfBatchTextDrawItem(batchItemText,
-                         m_measureString);
+                         m_measureString).ToChartType();
 
                 RectangleRD r = new RectangleRD(
                     pfCenter.X - smithAxis.m_units.m_rectTextMeasured.Width / 2,
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.BindableCharting
                     + MathRoutines.RadiansAsDegrees(dLabelAngle);
 
                 //Draw background.
-                DrawRectFillRotatedBordered(r, new PointFloat(0.5f, 0.5f),
+                DrawRectFillRotatedBordered(r, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
                                             smithAxis.m_units.m_fill, false,
                                             RectangleRD.Empty, dRotation,
                                             smithAxis.m_units.m_border.m_style,
@@ -205,9 +205,9 @@ namespace ElvaRo.WPF.BindableCharting
                 //draw the main axis
 
                 m_rd.DrawRotatedRectBordered(
-                    drawCenter2, axisLineLocation, axisLineSize,
+                    drawCenter2.ToRenderingType(), axisLineLocation.ToRenderingType(), axisLineSize.ToRenderingType(),
                     colGradient, colGradient,
-                    Direction.None, smithAxis.AmplitudeAxisRenderedAngle,
+                    Direction.None.ToRenderingType(), smithAxis.AmplitudeAxisRenderedAngle,
                     BorderType.Outer, 0f, smithAxis.m_axisColor, smithAxis.m_axisColor);
 
                 //draw the axis anchor
@@ -239,9 +239,9 @@ namespace ElvaRo.WPF.BindableCharting
                     axisLineSize = new SizeFloat(smithAxis.m_rectScaleNibMax.Size.Width, smithAxis.m_rectScaleNibMax.Size.Height);
 
                     m_rd.DrawRotatedRectBordered(
-                        drawCenter, axisLineLocation, axisLineSize,
+                        drawCenter.ToRenderingType(), axisLineLocation.ToRenderingType(), axisLineSize.ToRenderingType(),
                         col, col,
-                        Direction.None, smithAxis.m_dAngleScaleNib,
+                        Direction.None.ToRenderingType(), smithAxis.m_dAngleScaleNib,
                         BorderType.Outer, 1f, smithAxis.m_scaleNib.m_color,
                         smithAxis.m_scaleNib.m_color);
                 }

@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                 DrawRectFillRotatedBorderedGDI(
                     rect,
-                    rotCenter,
+                    rotCenter.ToRenderingType(),
                     label.m_fill,
                     label.m_bLimitInsideGraphMargins,
                     m_viewXY.m_drawRoundGraphRectInside,
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // neither limit is lost.
                 if (bCutEdges)
                 {
-                    RectangleRD rectBounds = m_rd.CalcRotatedRectBoundsRect(new SizeFloat(tx, ty), label.m_dAngle, new PointFloat(rotCenter.X, rotCenter.Y), new PointFloat((float)label.m_pnLocation.X, (float)label.m_pnLocation.Y));
+                    RectangleRD rectBounds = m_rd.CalcRotatedRectBoundsRect((new SizeFloat(tx, ty)).ToRenderingType(), label.m_dAngle, (new PointFloat(rotCenter.X, rotCenter.Y)).ToRenderingType(), (new PointFloat((float)label.m_pnLocation.X, (float)label.m_pnLocation.Y)).ToRenderingType());
                     if (label.m_bLimitInsideGraphMargins)
                         m_rdGDI.SetClipRect(RectangleRD.Intersect(m_rdGDI.GetClipRect(), rectBounds));
                     else

@@ -1048,13 +1048,13 @@ namespace ElvaRo.WPF.BindableCharting
                 int dy1 = Math.Sign( m_aCurrentPoints[ 1 ].Y - m_aLastZoomPoints[ 1 ].Y );
                 if( dx0 != dx1 && dy0 != dy1 )
                 {
-                    m_viewXY.TouchZoom( m_aCurrentPoints[ 0 ], m_aCurrentPoints[ 1 ], dAngleOfTouchPoints );
+                    m_viewXY.TouchZoom( m_aCurrentPoints[ 0 ].ToRenderingType(), m_aCurrentPoints[ 1 ].ToRenderingType(), dAngleOfTouchPoints );
                     bUpdateChart = m_viewXY.m_bAllowRenderingAfterZoomEvent;
                 }
             }
             else
             {
-                m_viewXY.TouchZoom( m_aCurrentPoints[ 0 ], m_aCurrentPoints[ 1 ], dAngleOfTouchPoints );
+                m_viewXY.TouchZoom( m_aCurrentPoints[ 0 ].ToRenderingType(), m_aCurrentPoints[ 1 ].ToRenderingType(), dAngleOfTouchPoints );
                 bUpdateChart = m_viewXY.m_bAllowRenderingAfterZoomEvent;
             }
 

@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.BindableCharting
                 // the shadow at (11, 21).
                 items = new BatchTextDrawItem[1] { new BatchTextDrawItem(
                     masterItem, masterItem.m_titleRelated as TitleBase, masterItem.m_strText,
-                    new PointFloat(masterItem.m_pnLocation.X + m_offset.m_iX, masterItem.m_pnLocation.Y + m_offset.m_iY),
+                    (new PointFloat(masterItem.m_pnLocation.X + m_offset.m_iX, masterItem.m_pnLocation.Y + m_offset.m_iY)).ToRenderingType(),
                     masterItem.m_font, m_color, masterItem.m_enumHorizontalAlign, masterItem.m_enumVerticalAlign,
                     masterItem.m_dAngle, ref masterItem.m_rectFTextMeasured) };
             }
@@ -278,49 +278,49 @@ namespace ElvaRo.WPF.BindableCharting
                 items = new BatchTextDrawItem[8] { 
                     new BatchTextDrawItem(
                     masterItem, masterItem.m_titleRelated as TitleBase, masterItem.m_strText,
-                    new PointFloat(masterItem.m_pnLocation.X + 1, masterItem.m_pnLocation.Y + 1),
+                    (new PointFloat(masterItem.m_pnLocation.X + 1, masterItem.m_pnLocation.Y + 1)).ToRenderingType(),
                     masterItem.m_font, m_contrastColor, masterItem.m_enumHorizontalAlign, masterItem.m_enumVerticalAlign,
                     masterItem.m_dAngle, ref masterItem.m_rectFTextMeasured),
 
                      new BatchTextDrawItem(
                     masterItem, masterItem.m_titleRelated as TitleBase, masterItem.m_strText,
-                    new PointFloat(masterItem.m_pnLocation.X - 1, masterItem.m_pnLocation.Y + 1),
+                    (new PointFloat(masterItem.m_pnLocation.X - 1, masterItem.m_pnLocation.Y + 1)).ToRenderingType(),
                     masterItem.m_font, m_contrastColor, masterItem.m_enumHorizontalAlign, masterItem.m_enumVerticalAlign,
                     masterItem.m_dAngle, ref masterItem.m_rectFTextMeasured),
 
                     new BatchTextDrawItem(
                     masterItem, masterItem.m_titleRelated as TitleBase, masterItem.m_strText,
-                    new PointFloat(masterItem.m_pnLocation.X + 1, masterItem.m_pnLocation.Y - 1),
+                    (new PointFloat(masterItem.m_pnLocation.X + 1, masterItem.m_pnLocation.Y - 1)).ToRenderingType(),
                     masterItem.m_font, m_contrastColor, masterItem.m_enumHorizontalAlign, masterItem.m_enumVerticalAlign,
                     masterItem.m_dAngle, ref masterItem.m_rectFTextMeasured),
 
                     new BatchTextDrawItem(
                     masterItem, masterItem.m_titleRelated as TitleBase, masterItem.m_strText,
-                    new PointFloat(masterItem.m_pnLocation.X - 1, masterItem.m_pnLocation.Y - 1),
+                    (new PointFloat(masterItem.m_pnLocation.X - 1, masterItem.m_pnLocation.Y - 1)).ToRenderingType(),
                     masterItem.m_font, m_contrastColor, masterItem.m_enumHorizontalAlign, masterItem.m_enumVerticalAlign,
                     masterItem.m_dAngle, ref masterItem.m_rectFTextMeasured),
 
                     new BatchTextDrawItem(
                     masterItem, masterItem.m_titleRelated as TitleBase, masterItem.m_strText,
-                    new PointFloat(masterItem.m_pnLocation.X + 1, masterItem.m_pnLocation.Y),
+                    (new PointFloat(masterItem.m_pnLocation.X + 1, masterItem.m_pnLocation.Y)).ToRenderingType(),
                     masterItem.m_font, m_contrastColor, masterItem.m_enumHorizontalAlign, masterItem.m_enumVerticalAlign,
                     masterItem.m_dAngle, ref masterItem.m_rectFTextMeasured),
 
                     new BatchTextDrawItem(
                     masterItem, masterItem.m_titleRelated as TitleBase, masterItem.m_strText,
-                    new PointFloat(masterItem.m_pnLocation.X - 1, masterItem.m_pnLocation.Y),
+                    (new PointFloat(masterItem.m_pnLocation.X - 1, masterItem.m_pnLocation.Y)).ToRenderingType(),
                     masterItem.m_font, m_contrastColor, masterItem.m_enumHorizontalAlign, masterItem.m_enumVerticalAlign,
                     masterItem.m_dAngle, ref masterItem.m_rectFTextMeasured),
 
                     new BatchTextDrawItem(
                     masterItem, masterItem.m_titleRelated as TitleBase, masterItem.m_strText,
-                    new PointFloat(masterItem.m_pnLocation.X, masterItem.m_pnLocation.Y + 1),
+                    (new PointFloat(masterItem.m_pnLocation.X, masterItem.m_pnLocation.Y + 1)).ToRenderingType(),
                     masterItem.m_font, m_contrastColor, masterItem.m_enumHorizontalAlign, masterItem.m_enumVerticalAlign,
                     masterItem.m_dAngle, ref masterItem.m_rectFTextMeasured),
 
                     new BatchTextDrawItem(
                     masterItem, masterItem.m_titleRelated as TitleBase, masterItem.m_strText,
-                    new PointFloat(masterItem.m_pnLocation.X, masterItem.m_pnLocation.Y - 1),
+                    (new PointFloat(masterItem.m_pnLocation.X, masterItem.m_pnLocation.Y - 1)).ToRenderingType(),
                     masterItem.m_font, m_contrastColor, masterItem.m_enumHorizontalAlign, masterItem.m_enumVerticalAlign,
                     masterItem.m_dAngle, ref masterItem.m_rectFTextMeasured)
             };

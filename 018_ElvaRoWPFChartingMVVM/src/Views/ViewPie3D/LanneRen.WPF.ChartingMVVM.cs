@@ -147,9 +147,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             this.m_materialData.amwvx = (float)this.m_power;
             // SetCurrentValue changes the effective value without replacing a local value or
             // binding, so the constructor's colours override the registered metadata defaults.
-            this.SetCurrentValue(AmbientColorProperty, global::tasnc.amwjl(this.m_ambientColor));
-            this.SetCurrentValue(EmissiveColorProperty, global::tasnc.amwjl(this.m_emissiveColor));
-            this.SetCurrentValue(SpecularColorProperty, global::tasnc.amwjl(this.m_specularColor));
+            this.SetCurrentValue(AmbientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(this.m_ambientColor));
+            this.SetCurrentValue(EmissiveColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(this.m_emissiveColor));
+            this.SetCurrentValue(SpecularColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(this.m_specularColor));
             this.SetCurrentValue(SpecularPowerProperty, this.m_power);
         }
         public static readonly DependencyProperty AmbientColorProperty = DependencyProperty.Register(global::tastd.anfys(59700), typeof(global::System.Windows.Media.Color), typeof(MaterialPie3D), new PropertyMetadata(global::System.Windows.Media.Colors.LightGray, new PropertyChangedCallback(OnAmbientColorChanged)));
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         internal static void OnAmbientColorChanged(DependencyObject rdd, DependencyPropertyChangedEventArgs e)
         {
             MaterialPie3D material = (MaterialPie3D)rdd;
-            RenderingDefinitions.ColorRD value = global::tasnc.ToColorRD((global::System.Windows.Media.Color)e.NewValue);
+            RenderingDefinitions.ColorRD value = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((global::System.Windows.Media.Color)e.NewValue);
             // Returns when the converted colour equals the stored one, so neither the render data
             // nor amxoy is touched for an unchanged value.
             if (material.m_ambientColor == value)
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         internal static void OnEmissiveColorChanged(DependencyObject rdd, DependencyPropertyChangedEventArgs e)
         {
             MaterialPie3D material = (MaterialPie3D)rdd;
-            RenderingDefinitions.ColorRD value = global::tasnc.ToColorRD((global::System.Windows.Media.Color)e.NewValue);
+            RenderingDefinitions.ColorRD value = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((global::System.Windows.Media.Color)e.NewValue);
             if (material.m_emissiveColor == value)
             {
                 return;
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         internal static void OnSpecularColorChanged(DependencyObject rdd, DependencyPropertyChangedEventArgs e)
         {
             MaterialPie3D material = (MaterialPie3D)rdd;
-            RenderingDefinitions.ColorRD value = global::tasnc.ToColorRD((global::System.Windows.Media.Color)e.NewValue);
+            RenderingDefinitions.ColorRD value = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((global::System.Windows.Media.Color)e.NewValue);
             if (material.m_specularColor == value)
             {
                 return;

@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 SetChartCursor(MouseCursors.ZoomY);
                 pointerSetToZoom = true;
             }
-            else if (tasnc.IsValidRef(m_chart, false))
+            else if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
             {
                 // With no modifier, only a zoom pointer is reset to Default. Any other pointer is
                 // left as it is.

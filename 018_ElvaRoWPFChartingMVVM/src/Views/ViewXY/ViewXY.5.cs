@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 return false;
             }
-            PointInt position = global::tasnc.amwim(m_chart.amxoj(eventArguments, false), global::tasnn.amutx);
+            PointInt position = ElvaRo.Common.InternalExtensions.InternalExtensions.amwim(m_chart.amxoj(eventArguments, false), global::tasnn.amutx);
             // The converted pointer position is kept in amtbt.amxaz. The zoom center below reads
             // it from there, so it must be stored first.
             m_chart.amxaz = new Double2(position.X, position.Y);
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     zoomVertical = false;
                 }
-                PointInt zoomCenter = global::tasnc.amwim(m_chart.amxaz, global::tasnn.amutx);
+                PointInt zoomCenter = ElvaRo.Common.InternalExtensions.InternalExtensions.amwim(m_chart.amxaz, global::tasnn.amutx);
                 // A locked aspect ratio overrides the modifier keys and the zoom setting, so both
                 // directions always zoom together.
                 if (aspectRatioLocked)

@@ -626,13 +626,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 float endPointX = m_chart.m_iClientSizeW - m_iMarginRight;
                 // For segment 0, when anfig and anfic are set, the X start, end, scale and left
                 // value are taken from them, not from the margins.
-                if (segmentIndex == 0 && axisX.anfig != null && axisX.m_drawingSettings != null) // First segment
+                if (segmentIndex == 0 && axisX.m_activeAxisRange != null && axisX.m_drawingSettings != null) // First segment
                 {
-                    startPointX = (int)axisX.anfig.DrawRectangle.Left;
-                    endPointX = (int)axisX.anfig.DrawRectangle.Right;
+                    startPointX = (int)axisX.m_activeAxisRange.DrawRectangle.Left;
+                    endPointX = (int)axisX.m_activeAxisRange.DrawRectangle.Right;
 
                     rowState.amyjn = axisX.m_drawingSettings.amznp.amznz;
-                    rowState.amyjl = axisX.anfig.Minimum;
+                    rowState.amyjl = axisX.m_activeAxisRange.Minimum;
                 }
                 linearState.anasp = startPointX;
                 // Both the start and the scale are negated for a reversed X axis, so columns run
@@ -699,12 +699,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // anasy holds the right pixel edge used by the reversed row pass. For segment 0 it
                 // comes from anfig.
                 mixedState.anasy = m_chart.m_iClientSizeW - m_iMarginRight;
-                if (segmentIndex == 0 && axisX.anfig != null && axisX.m_drawingSettings != null) // First segment
+                if (segmentIndex == 0 && axisX.m_activeAxisRange != null && axisX.m_drawingSettings != null) // First segment
                 {
-                    mixedState.anasy = axisX.anfig.DrawRectangle.Right;
+                    mixedState.anasy = axisX.m_activeAxisRange.DrawRectangle.Right;
 
                     rowState.amyjn = axisX.m_drawingSettings.amznp.amznz;
-                    rowState.amyjl = axisX.anfig.Minimum;
+                    rowState.amyjl = axisX.m_activeAxisRange.Minimum;
                 }
                 if (axisX.m_bReversed) // Right orientation
                 {
@@ -774,10 +774,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             float endPointX = 0;
             // When anfig is set, its rectangle gives the X pixel edges. The right edge is pulled
             // in by one pixel.
-            if (axisX.anfig != null)
+            if (axisX.m_activeAxisRange != null)
             {
-                startPointX = axisX.anfig.DrawRectangle.Left;
-                endPointX = axisX.anfig.DrawRectangle.Right - 1;
+                startPointX = axisX.m_activeAxisRange.DrawRectangle.Left;
+                endPointX = axisX.m_activeAxisRange.DrawRectangle.Right - 1;
             }
             else
             {
@@ -819,8 +819,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // anfif scale.
             if (axisX.anfiz())
             {
-                minX = axisX.anfig.Minimum;
-                maxX = axisX.anfig.amvfi;
+                minX = axisX.m_activeAxisRange.Minimum;
+                maxX = axisX.m_activeAxisRange.amvfi;
             }
             if (axisX.m_scaleType == ScaleType.Linear && axisY.m_scaleType == ScaleType.Linear)
             {
@@ -906,9 +906,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             // Calculate rescaling factors (from data values to pixels)
             float dbXLength = 0.0f;
-            if (axisX.anfig != null)
+            if (axisX.m_activeAxisRange != null)
             {
-                dbXLength = axisX.anfig.DrawRectangle.Width;
+                dbXLength = axisX.m_activeAxisRange.DrawRectangle.Width;
             }
             else
             {

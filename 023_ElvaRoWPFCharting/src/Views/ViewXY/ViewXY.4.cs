@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 else
                 {
                     AxisX originXAxis = m_zoomingInfo.XAxis;
-                    float originCoord = originXAxis.rjsie(originXAxis.m_dZoomOrigin, false, null);
+                    float originCoord = originXAxis.ValueToCoordPx(originXAxis.m_dZoomOrigin, false, null);
                     bool startBeforeOrigin = m_zoomingInfo.ZoomStart.X < originCoord;
                     // m_zoomingInfo.ZoomCurrent still holds the point stored on the previous call at this step.
                     // It is set to the current point only after the state is chosen, so this side
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     AxisY originYAxis = m_zoomingInfo.StartingYAxis;
                     if (originYAxis != null)
                     {
-                        originY = (int)originYAxis.rjsie(originYAxis.m_dZoomOrigin);
+                        originY = (int)originYAxis.ValueToCoordNonDPI(originYAxis.m_dZoomOrigin);
                     }
                     if (currentX < startX && originY < currentY)
                     {
@@ -345,8 +345,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     halfSpan = axis.m_dMaximum - axis.m_dZoomOrigin;
                 }
             }
-            left = (int)axis.rjsie(axis.m_dZoomOrigin - halfSpan, false, null);
-            right = (int)axis.rjsie(axis.m_dZoomOrigin + halfSpan, false, null);
+            left = (int)axis.ValueToCoordPx(axis.m_dZoomOrigin - halfSpan, false, null);
+            right = (int)axis.ValueToCoordPx(axis.m_dZoomOrigin + halfSpan, false, null);
             ChartTools.rjqru<int>(left, right, out left, out right);
             return true;
         }
@@ -408,8 +408,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 rangeMin = axis.m_dZoomOrigin - halfSpan;
                 rangeMax = axis.m_dZoomOrigin + halfSpan;
             }
-            top = (int)axis.rjsie(rangeMin);
-            bottom = (int)axis.rjsie(rangeMax);
+            top = (int)axis.ValueToCoordNonDPI(rangeMin);
+            bottom = (int)axis.ValueToCoordNonDPI(rangeMax);
             ChartTools.rjqru<int>(top, bottom, out top, out bottom);
             return true;
         }
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             axis = GetZoomingYAxis(startY);
             if (axis != null)
             {
-                int originCoord = (int)axis.rjsie(axis.m_dZoomOrigin);
+                int originCoord = (int)axis.ValueToCoordNonDPI(axis.m_dZoomOrigin);
                 minY = stopY;
                 int span = originCoord - minY;
                 maxY = originCoord + span;

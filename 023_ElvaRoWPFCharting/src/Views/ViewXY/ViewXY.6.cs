@@ -83,8 +83,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 									// If the remembered offset also fails, the pending range from
 									// the previous call is kept, so the axis does not move this
 									// time.
-									newMin = axisX.rjvwr;
-									newMax = axisX.rjvws;
+									newMin = axisX.m_dBeforePanMin;
+									newMax = axisX.m_dBeforePanMax;
 								}
 							}
 							else
@@ -112,8 +112,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								}
 							}
 						}
-						axisX.rjvwr = newMin;
-						axisX.rjvws = newMax;
+						axisX.m_dBeforePanMin = newMin;
+						axisX.m_dBeforePanMax = newMax;
 					}
 				}
 			}
@@ -121,8 +121,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				foreach (AxisX axisX in xAxes)
 				{
-					axisX.rjvwr = axisX.m_dMinimum;
-					axisX.rjvws = axisX.m_dMaximum;
+					axisX.m_dBeforePanMin = axisX.m_dMinimum;
+					axisX.m_dBeforePanMax = axisX.m_dMaximum;
 				}
 			}
 
@@ -146,8 +146,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							double min = axisY.m_dMinimum;
 							double range = axisY.m_dMaximum - axisY.m_dMinimum;
 
-							axisY.rjvwr = min + deltaValue;
-							axisY.rjvws = min + deltaValue + range;
+							axisY.m_dBeforePanMin = min + deltaValue;
+							axisY.m_dBeforePanMax = min + deltaValue + range;
 						}
 						else
 						{
@@ -198,8 +198,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							// maximum.
 							if (!axisY.m_bMinOverMaxLog)
 							{
-								axisY.rjvwr = newMinimum;
-								axisY.rjvws = newMaximum;
+								axisY.m_dBeforePanMin = newMinimum;
+								axisY.m_dBeforePanMax = newMaximum;
 							}
 						}
 					}
@@ -209,8 +209,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			{
 				foreach (AxisY axisY in yAxes)
 				{
-					axisY.rjvwr = axisY.m_dMinimum;
-					axisY.rjvws = axisY.m_dMaximum;
+					axisY.m_dBeforePanMin = axisY.m_dMinimum;
+					axisY.m_dBeforePanMax = axisY.m_dMaximum;
 				}
 			}
 			InvalidateAxisLayout(false);
@@ -260,8 +260,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					info.Axis = axis;
 					info.OldMin = axis.m_dMinimum;
 					info.OldMax = axis.m_dMaximum;
-					info.NewMin = axis.rjvwr;
-					info.NewMax = axis.rjvws;
+					info.NewMin = axis.m_dBeforePanMin;
+					info.NewMax = axis.m_dBeforePanMax;
 					xRanges.Add(info);
 				}
 			}
@@ -276,8 +276,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					info.Axis = axis;
 					info.OldMin = axis.m_dMinimum;
 					info.OldMax = axis.m_dMaximum;
-					info.NewMin = axis.rjvwr;
-					info.NewMax = axis.rjvws;
+					info.NewMin = axis.m_dBeforePanMin;
+					info.NewMax = axis.m_dBeforePanMax;
 					yRanges.Add(info);
 				}
 			}

@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             double blah = 0;
 
-            pointFloat.X = xAxis.rjsie(dX, false);
+            pointFloat.X = xAxis.ValueToCoordPx(dX, false);
             if (yAxis.m_scaleType == ScaleType.Linear)
             {
                 // With a zero range the scale stays 0 and every point lands on the baseline.
@@ -366,11 +366,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // The logarithmic position is the fraction (rjvxv(dY) - rjvwb) / (rjvwa - rjvwb)
                 // of the yHeight - 1 pixel span.
                 if (yAxis.m_bReversed)
-                    pointFloat.Y = yTop + (float)((yAxis.rjvxv(dY) - yAxis.rjvwb) * (yHeight - 1) /
-                        (yAxis.rjvwa - yAxis.rjvwb));
+                    pointFloat.Y = yTop + (float)((yAxis.LogClamp(dY) - yAxis.m_dLogMinimum) * (yHeight - 1) /
+                        (yAxis.m_dLogMaximum - yAxis.m_dLogMinimum));
                 else
-                    pointFloat.Y = yTop + yHeight - 1 - (float)((yAxis.rjvxv(dY) - yAxis.rjvwb) * (yHeight - 1) /
-                        (yAxis.rjvwa - yAxis.rjvwb));
+                    pointFloat.Y = yTop + yHeight - 1 - (float)((yAxis.LogClamp(dY) - yAxis.m_dLogMinimum) * (yHeight - 1) /
+                        (yAxis.m_dLogMaximum - yAxis.m_dLogMinimum));
             }
             return pointFloat;
         }
@@ -430,19 +430,19 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             else
             {
                 // logMax holds the transformed xMin, which is the start of the span.
-                double logMax = xAxis.rjvxv(xMin);
-                double logDiff = xAxis.rjvxv(xMax) - logMax;
+                double logMax = xAxis.LogClamp(xMin);
+                double logDiff = xAxis.LogClamp(xMax) - logMax;
                 if (xAxis.m_bReversed)
                     for (int i = 0; i < count; ++i)
                     {
                         double xVal = intArray[i].X;
-                        pointFloat[i].X = m_Chart.rbixd - m_iMarginRight - (float)((xAxis.rjvxv(xVal) - logMax) * (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / logDiff);
+                        pointFloat[i].X = m_Chart.rbixd - m_iMarginRight - (float)((xAxis.LogClamp(xVal) - logMax) * (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / logDiff);
                     }
                 else
                     for (int i = 0; i < count; ++i)
                     {
                         double xVal = intArray[i].X;
-                        pointFloat[i].X = m_iMarginLeft + (float)((xAxis.rjvxv(xVal) - logMax) * (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / logDiff);
+                        pointFloat[i].X = m_iMarginLeft + (float)((xAxis.LogClamp(xVal) - logMax) * (m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight) / logDiff);
                     }
             }
 
@@ -468,8 +468,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     for (int i = 0; i < count; ++i)
                     {
                         double yVal = intArray[i].Y;
-                        pointFloat[i].Y = yTop + (float)((yAxis.rjvxv(yVal) - yAxis.rjvwb) * (yHeight - 1) /
-                            (yAxis.rjvwa - yAxis.rjvwb));
+                        pointFloat[i].Y = yTop + (float)((yAxis.LogClamp(yVal) - yAxis.m_dLogMinimum) * (yHeight - 1) /
+                            (yAxis.m_dLogMaximum - yAxis.m_dLogMinimum));
                     }
                 }
                 else
@@ -477,8 +477,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     for (int i = 0; i < count; ++i)
                     {
                         double yVal = intArray[i].Y;
-                        pointFloat[i].Y = yTop + yHeight - 1 - (float)((yAxis.rjvxv(yVal) - yAxis.rjvwb) * (yHeight - 1) /
-                            (yAxis.rjvwa - yAxis.rjvwb));
+                        pointFloat[i].Y = yTop + yHeight - 1 - (float)((yAxis.LogClamp(yVal) - yAxis.m_dLogMinimum) * (yHeight - 1) /
+                            (yAxis.m_dLogMaximum - yAxis.m_dLogMinimum));
                     }
                 }
             }
@@ -789,8 +789,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 segWidth = m_Chart.rbixd - 1 - m_iMarginLeft - m_iMarginRight;
             }
-            double xLogMin = xAxis.rjvxv(xMin);
-            double xLogDiff = xAxis.rjvxv(xMax) - xLogMin;
+            double xLogMin = xAxis.LogClamp(xMin);
+            double xLogDiff = xAxis.LogClamp(xMax) - xLogMin;
             // The logarithmic spans are negated for reversed axes to match the start edge the
             // caller picked.
             if (xAxis.m_bReversed)
@@ -798,8 +798,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 xLogDiff = -xLogDiff;
             }
             double yMin = yAxis.m_dMinimum;
-            double yLogMin = yAxis.rjvwb;
-            double yLogDiff = yAxis.rjvwa - yLogMin;
+            double yLogMin = yAxis.m_dLogMinimum;
+            double yLogDiff = yAxis.m_dLogMaximum - yLogMin;
             if (yAxis.m_bReversed)
             {
                 yLogDiff = -yLogDiff;
@@ -815,7 +815,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 else
                 {
-                    output[i].X = xLeft + (float)((xAxis.rjvxv(point[i].X) - xLogMin) * segWidth / xLogDiff);
+                    output[i].X = xLeft + (float)((xAxis.LogClamp(point[i].X) - xLogMin) * segWidth / xLogDiff);
                 }
 
                 if (isLinearY)
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 else
                 {
-                    output[i].Y = yTop - (float)((yAxis.rjvxv(point[i].Y) - yLogMin) * yHeight / yLogDiff);
+                    output[i].Y = yTop - (float)((yAxis.LogClamp(point[i].Y) - yLogMin) * yHeight / yLogDiff);
                 }
 
                 if (round)

@@ -80,6 +80,10 @@ namespace ElvaRo.WinForms.Charting
 
 		[NonSerialized]
 		internal bool m_bItemDragged = false;
+		internal PointDouble2D m_pointMouseMoveValuePosition;
+		internal bool m_bDraggedByUser;
+		internal int m_iMouseMoveOffsetFromDownX;
+		internal int m_iMouseMoveOffsetFromDownY;
 		[NonSerialized]
 		internal AxisX m_ownerAxisX;
 

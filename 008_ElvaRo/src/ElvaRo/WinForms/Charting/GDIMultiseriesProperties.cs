@@ -1,36 +1,10 @@
-// GDIMultiseriesProperties: joined from 016_ElvaRo/src/WPF/BindableCharting/GDIMultiseriesProperties.cs (the bindable flavour's copy); 008 calls it by a scrambled name and holds none.
+// GDIMultiseriesProperties: joined from 016_ElvaRo/src/WPF/BindableCharting/GDIMultiseriesProperties.cs (the bindable flavour's copy); 008 calls it by a scrambled name and holds none. Its PointWithIndex struct is left out: 008 holds one.
 using System;
 using System.ComponentModel;
 using ElvaRo.WinForms.Charting.Axes;
 
 namespace ElvaRo.WinForms.Charting
 {
-	/// <summary>
-	/// Screen point that keeps the index of the source sample it came from.
-	/// </summary>
-	[Serializable]
-	[Description("Point with index to source data point.")]
-	internal struct PointWithIndex
-	{
-		[Description("X value.")]
-		public float X;
-		[Description("Y value.")]
-		public float Y;
-		public int Index;
-
-		public PointWithIndex(float x, float y, int index)
-		{
-			this.X = x;
-			this.Y = y;
-			this.Index = index;
-		}
-
-		public override string ToString()
-		{
-			// Always returns an empty string.
-			return "";
-		}
-	}
 	
 	/// <summary>
 	/// Extra data for multiseries GDI charting with segmented Y axes. Only single instance for all series, but X and Y axes are per series.

@@ -666,7 +666,7 @@ namespace ElvaRo.WinForms.Charting
 						
 						// When natko is set the title position is taken from the axis on every
 						// draw.
-						if (title.natko)
+						if (title.m_bDraggedByUser)
 						{
 							sector.naumr = axPolar.yqngu(title);
 						}

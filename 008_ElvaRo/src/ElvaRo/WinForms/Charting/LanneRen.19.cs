@@ -620,7 +620,7 @@ namespace ElvaRo.WinForms.Charting
 			m_viewXY.natrl = ((m_viewXY.m_listCursors == null) ? 0 : m_viewXY.m_listCursors.Count);
 			m_viewXY.natrk = ((m_viewXY.m_listChartEventMarkers == null) ? 0 : m_viewXY.m_listChartEventMarkers.Count);
 
-			if (m_title != null && m_title.m_bVisible && !m_title.natko && m_title.natzw.Width < 0f)
+			if (m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser && m_title.natzw.Width < 0f)
 			{
 				m_title.natzw = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt);
 			}

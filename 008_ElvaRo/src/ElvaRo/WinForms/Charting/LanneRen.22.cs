@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting {
             // With auto margins, a title aligned to the top (align values 0 to 4) moves the graph
             // top down. A title aligned to the bottom (values 7 to 11) moves the graph bottom up
             // by its height plus 4 pixels.
-            if ((((layout != null) & autoMargins) && (m_title != null)) && (m_title.m_bVisible && !m_title.natko)) {
+            if ((((layout != null) & autoMargins) && (m_title != null)) && (m_title.m_bVisible && !m_title.m_bDraggedByUser)) {
                 // A negative height means the title size hasn't been measured yet.
                 if (m_title.natzw.Height < 0f) {
                     m_title.natzw = ElvaRo.WinForms.Charting.Axes.AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt);
@@ -160,7 +160,7 @@ namespace ElvaRo.WinForms.Charting {
                 float titleHeight = 0f;
                 float bottomMargin = 0f;
 
-                if (((m_title != null) && m_title.m_bVisible) && !m_title.natko) {
+                if (((m_title != null) && m_title.m_bVisible) && !m_title.m_bDraggedByUser) {
                     if (m_title.natzw.Width <= 0f) {
                         m_title.natzw = ElvaRo.WinForms.Charting.Axes.AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt);
                     }
@@ -601,7 +601,7 @@ namespace ElvaRo.WinForms.Charting {
                 }
                 if (((autoMargins && (m_title != null)) && ((m_title.m_bVisible && (m_title.m_enumAlign == ChartTitleAlignment.LeftCenter)) || ((m_title.m_bVisible && (m_title.m_enumAlign == ChartTitleAlignment.RightCenter)))))) {
                     float titleWidth = 0f;
-                    if (((m_title != null) && m_title.m_bVisible) && !m_title.natko) {
+                    if (((m_title != null) && m_title.m_bVisible) && !m_title.m_bDraggedByUser) {
                         m_title.natzw.Width = ChartTools.whyow(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt);
                     }
                     titleWidth = m_title.natzw.Width;

@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting
                         // values and stores them in natkn.
                         axisX.xqrnh((int)(this.lmtdw.xqvox.X + this.m_title.m_rectDraw.Width / 2f), out double xValue, false);
                         axisY.faoyy(this.lmtdw.xqvox.Y + this.m_title.m_rectDraw.Height / 2f, out double yValue);
-                        m_title.natkn = new PointDouble2D(xValue, yValue);
+                        m_title.m_pointMouseMoveValuePosition = new PointDouble2D(xValue, yValue);
                     }
                 }
                 list.Add(titleText);
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Charting
                 this.ibivo(lmtem, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, rectangleRD3, label.m_dAngle, label.m_border.m_style, (float) label.m_border.m_dWidth, label.m_border.m_color1, label.m_border.m_color2, false, false);
                 PointFloat pointFloat = default(PointFloat);
                 PointFloat textAnchor = default(PointFloat);
-                Tools2D.eekcj( new SizeFloat( (float) label.m_size.m_dWidth, (float) label.m_size.m_dHeight ), new PointFloat( (float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY ), anchor, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign, label.m_dAngle, label.m_textStyle.m_iDistance, out pointFloat, out textAnchor );
+                Tools2D.ComputeAlignedPosition( new SizeFloat( (float) label.m_size.m_dWidth, (float) label.m_size.m_dHeight ), new PointFloat( (float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY ), anchor, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign, label.m_dAngle, label.m_textStyle.m_iDistance, out pointFloat, out textAnchor );
                 PointFloat pointFloat2 = new PointFloat( textAnchor.X, textAnchor.Y );
                 // Text is cut to the label edges only when the label angle is an exact multiple of
                 // 90 degrees, for example 0, 90 or -180.
@@ -330,7 +330,7 @@ namespace ElvaRo.WinForms.Charting
             }
             // When natko is set, placement is handed to ibjbl or ibiwr, and none of the margin or
             // padding logic below is applied.
-            if (this.m_title.natko)
+            if (this.m_title.m_bDraggedByUser)
             {
                 if (useAlternate)
                 {

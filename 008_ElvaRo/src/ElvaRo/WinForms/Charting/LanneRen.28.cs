@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Charting
 				horizAlign = Alignment.Center;
 			}
 			PointFloat pointFloat = new PointFloat((float)x, (float)MathRoutines.RoundToInt(y));
-			if (title.natko)
+			if (title.m_bDraggedByUser)
 			{
 				if (useDataPosition)
 				{
@@ -318,7 +318,7 @@ namespace ElvaRo.WinForms.Charting
 				// stored in natkn. Missing axes fall back to the first axis of the view.
 				axisX.xqrnh((int)(pointFloat.X + title.m_rectDraw.Width / 2f), out double dValue, false);
 				axisY.faoyy(pointFloat.Y, out double dValue2);
-				title.natkn = new PointDouble2D(dValue, dValue2);
+				title.m_pointMouseMoveValuePosition = new PointDouble2D(dValue, dValue2);
 			}
 			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.natzp, false);
 			if ((object)title == this.m_viewXY.natom.asmbq && title.m_mouseHighlight != TitleMouseHighlightMode.None)
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting
 				alignment = Alignment.Far;
 			}
 			PointFloat pointFloat = new PointFloat((float)x, (float)MathRoutines.RoundToInt(y));
-			if (title.natko)
+			if (title.m_bDraggedByUser)
 			{
 				if (useDataPosition)
 				{
@@ -399,7 +399,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				axisX.xqrnh((int)pointFloat.X, out double dValue, false);
 				axisY.faoyy(pointFloat.Y, out double dValue2);
-				title.natkn = new PointDouble2D(dValue, dValue2);
+				title.m_pointMouseMoveValuePosition = new PointDouble2D(dValue, dValue2);
 			}
 			BatchTextDrawItem textItem = new BatchTextDrawItem(axis, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)alignment, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.natzp, false);
 			// Data-positioned titles are also collected in positionedItems. The others carry their
@@ -421,14 +421,14 @@ namespace ElvaRo.WinForms.Charting
 		{
 			vertAlign = Alignment.Center;
 			// Default location, used unchanged when ChartTools.whynn(natkn.m_X) returns true.
-			PointFloat result = new PointFloat(title.natkb + title.natkd, title.natkc + title.natke);
-			if (!ChartTools.IsNaN(title.natkn.m_X))
+			PointFloat result = new PointFloat(title.natkb + title.m_iMouseMoveOffsetFromDownX, title.natkc + title.m_iMouseMoveOffsetFromDownY);
+			if (!ChartTools.IsNaN(title.m_pointMouseMoveValuePosition.m_X))
 			{
 				AxisX axisX = title.natkp;
 				AxisY axisY = title.natkq;
 				bool isSeriesTitle = false;
-				float x = title.natkb + title.natkd;
-				float y = title.natkc + title.natke;
+				float x = title.natkb + title.m_iMouseMoveOffsetFromDownX;
+				float y = title.natkc + title.m_iMouseMoveOffsetFromDownY;
 				// Series titles use the series' axes instead of the title's own.
 				if (title.natiw is SeriesBaseXY)
 				{
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (axisY != null)
 				{
-					y = axisY.faozf(title.natkn.m_Y);
+					y = axisY.faozf(title.m_pointMouseMoveValuePosition.m_Y);
 				}
 				title.natkj = y / (float)(this.lmtcs - this.m_viewXY.m_iMarginBottom);
 				if (axisX == null && this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_listXAxes.Count > 0)
@@ -467,7 +467,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else if (isSeriesTitle)
 				{
-					result = new PointFloat(axisX.xqrne(title.natkn.m_X, false, null) - title.natzp.Width / 2f, y);
+					result = new PointFloat(axisX.xqrne(title.m_pointMouseMoveValuePosition.m_X, false, null) - title.natzp.Width / 2f, y);
 				}
 				else
 				{

@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Charting
 					float solveCoord = 0.0f;
 					float cursorCoord = 0.0f;
 
-					if (cursor.natko == true)
+					if (cursor.m_bDraggedByUser == true)
 						cursorCoord = cursor.natkp.xqrng(cursor.m_dXValue, rangeMin, rangeMax);
 					else
 						cursorCoord = axisX.xqrng(cursor.m_dXValue, rangeMin, rangeMax);
@@ -552,7 +552,7 @@ namespace ElvaRo.WinForms.Charting
 								break;
 						}
 
-						if (marker.natko == true)
+						if (marker.m_bDraggedByUser == true)
 						{
 							// In this mode a missing Y axis falls back to the first one, so
 							// m_listYAxes must not be empty.
@@ -562,29 +562,29 @@ namespace ElvaRo.WinForms.Charting
 								if (yAxis == null)
 									yAxis = this.m_viewXY.m_listYAxes[0];
 
-								markerX = axisX.ValueToCoord(marker.natkn.m_X, true);
-								markerY = yAxis.faozf(marker.natkn.m_Y);
+								markerX = axisX.ValueToCoord(marker.m_pointMouseMoveValuePosition.m_X, true);
+								markerY = yAxis.faozf(marker.m_pointMouseMoveValuePosition.m_Y);
 							}
 							else
 							{
 								if (marker.m_bBindToXAxis == true)
 								{
-									markerX = axisX.ValueToCoord(marker.natkn.m_X, true);
+									markerX = axisX.ValueToCoord(marker.m_pointMouseMoveValuePosition.m_X, true);
 								}
 								else
 								{
 									// The offset is subtracted here and added back below. The net
 									// X is natkb + natkd + natzm, and Y works the same way.
-									markerX = marker.natkb + marker.natkd - marker.m_offset.m_iX + marker.natzm;
+									markerX = marker.natkb + marker.m_iMouseMoveOffsetFromDownX - marker.m_offset.m_iX + marker.natzm;
 								}
 								var yAxis = marker.natkq;
 								if (yAxis != null)
 								{
-									markerY = yAxis.faozf(marker.natkn.m_Y);
+									markerY = yAxis.faozf(marker.m_pointMouseMoveValuePosition.m_Y);
 								}
 								else
 								{
-									markerY = marker.natkc + marker.natke - marker.m_offset.m_iY + marker.natzn;
+									markerY = marker.natkc + marker.m_iMouseMoveOffsetFromDownY - marker.m_offset.m_iY + marker.natzn;
 								}
 							}
 						}

@@ -590,7 +590,7 @@ namespace ElvaRo.WinForms.Charting
 										if(isNanEtc != null)
 										{
 											bool intoNonClearPath = false;
-											this.lmtlq.dyckp(intoNonClearPath ? newClusterSource : Tools2D.eekcq(newClusterSource), false, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, LineAntialias.Normal, series.m_lineStyle.natjm, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, false, false, intoNonClearPath ? isNanEtc : Tools2D.eekct(isNanEtc), ref neNewWLPath);
+											this.lmtlq.dyckp(intoNonClearPath ? newClusterSource : Tools2D.SegmentsToLines(newClusterSource), false, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, LineAntialias.Normal, series.m_lineStyle.natjm, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, false, false, intoNonClearPath ? isNanEtc : Tools2D.IndicesToLines(isNanEtc), ref neNewWLPath);
 										}
 										else
 										{

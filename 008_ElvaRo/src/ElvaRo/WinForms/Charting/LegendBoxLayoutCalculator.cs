@@ -1399,7 +1399,7 @@ namespace ElvaRo.WinForms.Charting
 			// first box handled after a resize sees the change.
 			if (chart.lmtdb != chart.Height || chart.lmtda != chart.Width)
 			{
-				if (legendBox.natko)
+				if (legendBox.m_bDraggedByUser)
 				{
 					float dpiFactor = scaleByDpi ? DpiHelper.DpiXFactor : 1f;
 					legendBox.natnk.cyjld = legendBox.natna;
@@ -1414,13 +1414,13 @@ namespace ElvaRo.WinForms.Charting
 				chart.lmtdb = chart.Height;
 				chart.lmtda = chart.Width;
 			}
-			else if (legendBox.natko)
+			else if (legendBox.m_bDraggedByUser)
 			{
 				if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 				{
 					// While dragging, the box goes to the drag anchor plus the mouse delta, and
 					// lmtcq is incremented on each pass.
-					PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.natkd, legendBox.natkc + legendBox.natke);
+					PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.m_iMouseMoveOffsetFromDownX, legendBox.natkc + legendBox.m_iMouseMoveOffsetFromDownY);
 					if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 					{
 						chart.lmtcq++;

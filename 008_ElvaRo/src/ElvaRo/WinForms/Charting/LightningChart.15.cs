@@ -459,7 +459,7 @@ namespace ElvaRo.WinForms.Charting
                                         series.natjj = false;
 
 
-                                    this.m_rd.MakeLineDrawData(ref series.nauis, fixLines ? points : Tools2D.eekcq(points), false, lineWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : Tools2D.eekct(gapIndices), series is FreeformPointLineSeries);
+                                    this.m_rd.MakeLineDrawData(ref series.nauis, fixLines ? points : Tools2D.SegmentsToLines(points), false, lineWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : Tools2D.IndicesToLines(gapIndices), series is FreeformPointLineSeries);
 
                                     // The palette flag is true only when palette use is on and at
                                     // least one palette entry exists.

@@ -97,17 +97,17 @@ namespace ElvaRo.WinForms.Charting
 					// In this branch natkn and the stored offsets give the position. In the other
 					// branch the current screen point is converted back to axis values and stored
 					// in natkn. The offset is subtracted here because it is added back once below.
-					if (item.natko)
+					if (item.m_bDraggedByUser)
 					{
 						if (item.m_bBindToXAxis)
 						{
-							x = (float)xAxis.xqrne(item.natkn.m_X, false, null) - item.m_offset.m_iX;
+							x = (float)xAxis.xqrne(item.m_pointMouseMoveValuePosition.m_X, false, null) - item.m_offset.m_iX;
 						}
 						else
 						{
-							x = item.natkb + item.natkd - item.m_offset.m_iX + item.natzm;
+							x = item.natkb + item.m_iMouseMoveOffsetFromDownX - item.m_offset.m_iX + item.natzm;
 						}
-						y = item.natkc + item.natke - item.m_offset.m_iY + item.natzn;
+						y = item.natkc + item.m_iMouseMoveOffsetFromDownY - item.m_offset.m_iY + item.natzn;
 					}
 					else
 					{
@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Charting
 
 						xax.xqrnh((int)x + item.natzm, out valueConverted, item.m_bClipInsideGraph);
 						yax.faoyy(y, out valueConvertedTwo);
-						item.natkn = new PointDouble2D(valueConverted, valueConvertedTwo);
+						item.m_pointMouseMoveValuePosition = new PointDouble2D(valueConverted, valueConvertedTwo);
 					}
 					x += item.m_offset.m_iX;
 					y += item.m_offset.m_iY;

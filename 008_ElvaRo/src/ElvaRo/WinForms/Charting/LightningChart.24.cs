@@ -31,8 +31,8 @@ namespace ElvaRo.WinForms.Charting
 		private ElvaRo.RenderingDefinitions.PointFloat CalculateTitlePosition(BorderedFilledTitle title, ref Alignment alignmentX, ref Alignment alignmentY)
 		{
 			alignmentX = Alignment.Center;
-			ElvaRo.RenderingDefinitions.PointFloat result = new ElvaRo.RenderingDefinitions.PointFloat(title.natkb + title.natkd, title.natkc + title.natke);
-			if (!ChartTools.IsNaN(title.natkn.m_X))
+			ElvaRo.RenderingDefinitions.PointFloat result = new ElvaRo.RenderingDefinitions.PointFloat(title.natkb + title.m_iMouseMoveOffsetFromDownX, title.natkc + title.m_iMouseMoveOffsetFromDownY);
+			if (!ChartTools.IsNaN(title.m_pointMouseMoveValuePosition.m_X))
 			{
 				// The fallback Y is a fraction of the plot's bottom edge. With a height of 400, a
 				// bottom margin of 50 and natkj of 0.5, it gives 175.
@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					if (series.natkq != null)
 					{
-						positionY = series.natkq.faozf(title.natkn.m_Y);
+						positionY = series.natkq.faozf(title.m_pointMouseMoveValuePosition.m_Y);
 					}
 					else
 					{
@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (lockAutoPosition)
 				{
-					result = new ElvaRo.RenderingDefinitions.PointFloat(xAxis.xqrne(title.natkn.m_X, false, null) - title.natzp.Width / 2f, positionY);
+					result = new ElvaRo.RenderingDefinitions.PointFloat(xAxis.xqrne(title.m_pointMouseMoveValuePosition.m_X, false, null) - title.natzp.Width / 2f, positionY);
 				}
 				else
 				{
@@ -102,9 +102,9 @@ namespace ElvaRo.WinForms.Charting
 							// when one exists, even for series titles.
 							if (this.m_viewXY.m_listYAxes != null && this.m_viewXY.m_listYAxes.Count > 0)
 							{
-								positionY = this.m_viewXY.m_listYAxes[0].faozf(title.natkn.m_Y);
+								positionY = this.m_viewXY.m_listYAxes[0].faozf(title.m_pointMouseMoveValuePosition.m_Y);
 							}
-							result = new ElvaRo.RenderingDefinitions.PointFloat(xAxis.xqrne(title.natkn.m_X, false, null) - title.natzp.Width / 2f, positionY);
+							result = new ElvaRo.RenderingDefinitions.PointFloat(xAxis.xqrne(title.m_pointMouseMoveValuePosition.m_X, false, null) - title.natzp.Width / 2f, positionY);
 						}
 					}
 				}

@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Charting
                         m_rd.SetClipRect(clip);
                         // On screen, the icon is told whether scroll bars exist, through natko or
                         // through scrollBarsShown.
-                        item.whdex(iconX, iconY, iconWidth, iconHeight, legendBox.natko || scrollBarsShown, m_rd, legendBox);
+                        item.whdex(iconX, iconY, iconWidth, iconHeight, legendBox.m_bDraggedByUser || scrollBarsShown, m_rd, legendBox);
                         m_rd.SetClipRect(previousClip);
                     }
                 }

@@ -472,7 +472,7 @@ namespace ElvaRo.WinForms.Charting {
 
             // Manual placement overrides the point computed above and may also change both
             // alignments.
-            if (m_title.natko) {
+            if (m_title.m_bDraggedByUser) {
                 PointFloat manualPoint = this.ibiwr(m_title, ref vertAlign, ref horizAlign);
                 point.X = manualPoint.X;
                 point.Y = manualPoint.Y;
@@ -492,7 +492,7 @@ namespace ElvaRo.WinForms.Charting {
             m_title.natzx = m_title.m_rectDraw;
             // When auto placement is on, the auto label locator only takes the title here and
             // draws it later, so no shadows or fill are drawn in this call.
-            if (autoPlace && !m_title.natko) {
+            if (autoPlace && !m_title.m_bDraggedByUser) {
                 if (bDraw) {
                     this.m_viewXY.m_autoLabelLocator.wuetl(new gtazy(titleText));
                 }

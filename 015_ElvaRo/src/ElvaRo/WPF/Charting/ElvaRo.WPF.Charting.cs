@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Charting
 			global::ElvaRo.RenderingDefinitions.RectangleRD textBounds = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 			// The highlight colour replaces the item colour while the mouse is over the slice
 			// title (if the box allows it) or while the slice is highlighted.
-			if (slice.rbkpi == UserInteractiveObject.InteractionState.IdleOver && m_viewPie3D.m_legendBox3DPie.m_bHighlightSeriesWhenMouseOverTitle || slice.IsHighlighted())
+			if (slice.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && m_viewPie3D.m_legendBox3DPie.m_bHighlightSeriesWhenMouseOverTitle || slice.IsHighlighted())
 			{
 				color = m_viewPie3D.m_legendBox3DPie.rblir;
 			}
@@ -533,7 +533,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						axis.m_title.rbgwz = rbjbe(axis.m_title.m_strTitleText, axis.m_title.rbgjr);
 					}
-					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = rbjsv(view, axis, axis.m_title, center, axis.rbqfe, dAmplitudeAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = rbjsv(view, axis, axis.m_title, center, axis.m_dGridDiameterMax, dAmplitudeAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
 					view.rbmed.AddRange(texts);
 					global::ElvaRo.RenderingDefinitions.PointFloat titleCenter = rbjol(titleText, rbjbe);
 					// The box is centred on the text's anchor point. rbnbe keeps it with each edge
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					// The units are placed with the angular axis angle, while the title uses the
 					// amplitude axis angle.
-					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText = rbjsv(view, axis, axis.m_units, center, axis.rbqfe, dAngularAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText = rbjsv(view, axis, axis.m_units, center, axis.m_dGridDiameterMax, dAngularAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
 					view.rbmed.AddRange(texts);
 					global::ElvaRo.RenderingDefinitions.PointFloat unitsCenter = rbjol(unitsText, rbjbe);
 					global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(unitsCenter.X - axis.m_units.rbgwz.Width / 2f, unitsCenter.Y - axis.m_units.rbgwz.Height / 2f, axis.m_units.rbgwz.Width, axis.m_units.rbgwz.Height);

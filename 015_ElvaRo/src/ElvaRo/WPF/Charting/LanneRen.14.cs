@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting
                 SeriesBaseRound roundSeries = series as SeriesBaseRound;
                 // The highlight colour is used when the item is hovered and hover highlighting is
                 // on, or when the item is highlighted by other means.
-                if (roundSeries.rbkpi == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || roundSeries.IsHighlighted())
+                if (roundSeries.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || roundSeries.IsHighlighted())
                 {
                     color = legendBox.rblir;
                 }
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting
             else if (series is Sector)
             {
                 Sector sector = series as Sector;
-                if (sector.rbkpi == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || sector.IsHighlighted())
+                if (sector.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || sector.IsHighlighted())
                 {
                     color = legendBox.rblir;
                 }

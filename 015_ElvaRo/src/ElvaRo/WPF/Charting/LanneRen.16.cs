@@ -267,11 +267,11 @@ namespace ElvaRo.WPF.Charting
       aa_This.m_rd.EnableAntiAlias(true);
       // The shared batch buffer is reused across calls and is rebuilt only when its first
       // dimension differs from the list length.
-      if (aa_This.rbjft == null || aa_This.rbjft.rbgyf.GetLength(0) != bb_Count)
+      if (aa_This.rbjft == null || aa_This.rbjft.VbSpace.GetLength(0) != bb_Count)
       {
         aa_This.rbjft = new ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties(bb_Count);
       }
-      aa_This.rbjft.rbgys = m_viewXY.m_bUseMultithreadingForBlockSeries;
+      aa_This.rbjft.Multithreading = m_viewXY.m_bUseMultithreadingForBlockSeries;
       ColorRD[] a_Colors = new ColorRD[bb_Count];
       float[][] bb_fpsSegments = new float[bb_Count][];
       double[][,] bb_lfpsYCoords = new double[bb_Count][,];
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.Charting
         // In batch mode the rectangle entry is cleared first, so series skipped below are left
         // with an empty rectangle and do not draw.
         if (!render)
-          aa_This.rbjft.rbgyl[bc_i] = RectangleRD.Empty;
+          aa_This.rbjft.ClipRects[bc_i] = RectangleRD.Empty;
         if (a_Series.m_bVisible)
           if (a_Series.m_iAssignXAxisIndex >= 0)
             if (a_Series.m_iAssignYAxisIndex >= 0)
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting
                   if (a_Series.m_axisX != null)
                     if (ReferenceEquals(a_Series.m_axisX, aa_EventData))
                     {
-                      aa_This.rbjft.rbgyt[bc_i] = is_Visible;
+                      aa_This.rbjft.SetupState[bc_i] = is_Visible;
                       // This indexes the range list with the axis's current range index before
                       // checking that index; the check below only decides whether the Y rectangle
                       // is combined in.
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting
                         // line width and no axis highlight.
                         if (xRenderingRect.Width <= 0f)
                           continue;
-                        aa_This.rbjft.rbgyl[bc_i] = xRenderingRect;
+                        aa_This.rbjft.ClipRects[bc_i] = xRenderingRect;
 
                         #region CalculateStencilMask
                         if (render)
@@ -403,17 +403,17 @@ namespace ElvaRo.WPF.Charting
                         {
                           lineWidth += 2f;
                         }
-                        aa_This.rbjft.rbejy[bc_i] = lineWidth;
+                        aa_This.rbjft.LineWidth[bc_i] = lineWidth;
                         if (render)
                         {
                           m_rd.RenderMultiSeriesDrawData(geometry, rbjft, bc_i);
                         }
                         else
                         {
-                          aa_This.rbjft.rbgyl[bc_i] = xRenderingRect;
-                          aa_This.rbjft.rbgym[bc_i] = pg_Geo;
-                          aa_This.rbjft.rbgyq = aa_This.rbjem;
-                          aa_This.rbjft.rbgyr = aa_This.rbjad;
+                          aa_This.rbjft.ClipRects[bc_i] = xRenderingRect;
+                          aa_This.rbjft.ClipAreas[bc_i] = pg_Geo;
+                          aa_This.rbjft.Fill = aa_This.rbjem;
+                          aa_This.rbjft.StencilClearColor = aa_This.rbjad;
                         }
                         // The clip-area state set above is cleared after the series is drawn, but
                         // only when clip areas were set.

@@ -79,13 +79,13 @@ namespace ElvaRo.WPF.Charting
                     // On a reversed axis the graph's right edge is the start; the width is
                     // measured leftwards to the end value.
                     gapRight = m_viewXY.m_rectGraph.Right - 1f;
-                    gapWidth = (float)(gapRight - axis.GetSampleValue(scaleBreak.m_dEnd, false, null));
+                    gapWidth = (float)(gapRight - axis.ValueToCoordPx(scaleBreak.m_dEnd, false, null));
                     gapLeft = gapRight - gapWidth;
                 }
                 else
                 {
                     gapLeft = m_viewXY.m_rectGraph.X;
-                    gapWidth = (float)(axis.GetSampleValue(scaleBreak.m_dEnd, false, null) - gapLeft);
+                    gapWidth = (float)(axis.ValueToCoordPx(scaleBreak.m_dEnd, false, null) - gapLeft);
                     gapRight = gapLeft + gapWidth;
                 }
             }
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting
             else
             {
                 // Any other horizontal alignment ties the title to a data value on this axis.
-                xPos = (int)axis.GetSampleValue(obj.m_dAlignToValue, false, null);
+                xPos = (int)axis.ValueToCoordPx(obj.m_dAlignToValue, false, null);
                 textAlignHoriz = Alignment.Center;
             }
 
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Charting
                 else if (chartSeriesFound)
                 {
                     // Only series-owned titles follow the X data value; others keep their pixel X.
-                    result = new PointFloat(axisX.GetSampleValue(obj.m_sampleValue.m_X, false, null) - (obj.m_resultDim.Width / 2.0f), offsetY);
+                    result = new PointFloat(axisX.ValueToCoordPx(obj.m_sampleValue.m_X, false, null) - (obj.m_resultDim.Width / 2.0f), offsetY);
                 }
                 else
                 {

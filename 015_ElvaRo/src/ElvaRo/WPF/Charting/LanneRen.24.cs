@@ -718,7 +718,7 @@ namespace ElvaRo.WPF.Charting
             // The title takes the legend's highlight colour when the pointer is over it and
             // highlighting is enabled, or when the series is highlighted. The cast assumes an XY
             // legend box, since a null result would fail here.
-            if (series.rbkpi == UserInteractiveObject.InteractionState.IdleOver && legendBoxXY.m_bHighlightSeriesWhenMouseOverTitle
+            if (series.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBoxXY.m_bHighlightSeriesWhenMouseOverTitle
                 || series.IsHighlighted())
             {
                 color = legendBoxXY.rblir;

@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.Charting
             int m_iNumOfSeries = sharedState.rbkma.Count;
             // The scene data is reused across frames and reallocated only when the series count
             // changes. The per-series arrays below are allocated on every call.
-            if (rbjft == null || rbjft.rbgyf.GetLength(0) != m_iNumOfSeries)
+            if (rbjft == null || rbjft.VbSpace.GetLength(0) != m_iNumOfSeries)
             {
                 rbjft = new BlockSeriesSceneData(m_iNumOfSeries);
             }
@@ -927,8 +927,8 @@ namespace ElvaRo.WPF.Charting
                                         d3temp = currSerie.m_axisY.m_dMinimum;
                                         d4temp = currSerie.m_axisY.m_dMaximum;
                                     }
-                                    rbjft.rbgxy[iSeriesIndex, 0] = d3temp;
-                                    rbjft.rbgxy[iSeriesIndex, 1] = d4temp;
+                                    rbjft.YAxisMinMax[iSeriesIndex, 0] = d3temp;
+                                    rbjft.YAxisMinMax[iSeriesIndex, 1] = d4temp;
                                     float flLineWidthTemp = (float)currSerie.m_dLineWidth;
                                     if (currSerie.IsHighlighted())
                                     {
@@ -936,7 +936,7 @@ namespace ElvaRo.WPF.Charting
                                         // configured line width.
                                         flLineWidthTemp += 2;
                                     }
-                                    rbjft.rbejy[iSeriesIndex] = flLineWidthTemp;
+                                    rbjft.LineWidth[iSeriesIndex] = flLineWidthTemp;
                                     // HDR mode draws each series immediately. Other modes only
                                     // record the clip rectangle and figures, and all series are
                                     // drawn together in one rbhns call with index -1 after the
@@ -947,10 +947,10 @@ namespace ElvaRo.WPF.Charting
                                     }
                                     else
                                     {
-                                        rbjft.rbgyl[iSeriesIndex] = TempRect1;
-                                        rbjft.rbgym[iSeriesIndex] = clipPointFigures;
-                                        rbjft.rbgyq = rbjem;
-                                        rbjft.rbgyr = rbjad;
+                                        rbjft.ClipRects[iSeriesIndex] = TempRect1;
+                                        rbjft.ClipAreas[iSeriesIndex] = clipPointFigures;
+                                        rbjft.Fill = rbjem;
+                                        rbjft.StencilClearColor = rbjad;
                                     }
 
                                     //Restore clipping

@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting
             if (item is IntensitySeriesBase)
             {
                 IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
-                if (intensitySeries.rbkpi == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || intensitySeries.IsHighlighted())
+                if (intensitySeries.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || intensitySeries.IsHighlighted())
                 {
                     titleColor = legendBox.rblir;
                 }
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.Charting
             {
                 ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase surfaceSeries =
                     item as ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase;
-                if (surfaceSeries.rbkpi == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || surfaceSeries.IsHighlighted())
+                if (surfaceSeries.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || surfaceSeries.IsHighlighted())
                 {
                     titleColor = legendBox.rblir;
                 }
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.Charting
             else if (item is RoundItemBase)
             {
                 RoundItemBase roundItem = item as RoundItemBase;
-                if (roundItem.rbkpi == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || roundItem.IsHighlighted())
+                if (roundItem.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || roundItem.IsHighlighted())
                 {
                     titleColor = legendBox.rblir;
                 }

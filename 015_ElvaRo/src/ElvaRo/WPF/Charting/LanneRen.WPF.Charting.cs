@@ -683,7 +683,7 @@ namespace ElvaRo.WPF.Charting
 
                 // Selected annotations and those with the crosshair forced on drop their cached
                 // crosshair so it is rebuilt for the current position.
-                if (item.rbkpi == UserInteractiveObject.InteractionState.Selected || item.m_eTargetCrosshair == TargetCrossHair.On)
+                if (item.m_interactionState == UserInteractiveObject.InteractionState.Selected || item.m_eTargetCrosshair == TargetCrossHair.On)
                 {
                     item.rbqpj = null;
                 }
@@ -705,8 +705,8 @@ namespace ElvaRo.WPF.Charting
                     // With the Default setting, the crosshair is shown only while the annotation
                     // is hovered with the flag set, dragged, selected or released.
                     if (item.m_eTargetCrosshair == TargetCrossHair.On || (item.m_eTargetCrosshair == TargetCrossHair.Default &&
-                        ((item.rbkpl && item.rbkpi == UserInteractiveObject.InteractionState.IdleOver) || item.rbkpi == UserInteractiveObject.InteractionState.Drag ||
-                        item.rbkpi == UserInteractiveObject.InteractionState.Selected || item.rbkpi == UserInteractiveObject.InteractionState.Release)))
+                        ((item.rbkpl && item.m_interactionState == UserInteractiveObject.InteractionState.IdleOver) || item.m_interactionState == UserInteractiveObject.InteractionState.Drag ||
+                        item.m_interactionState == UserInteractiveObject.InteractionState.Selected || item.m_interactionState == UserInteractiveObject.InteractionState.Release)))
                     {
                         // The view's viewport is saved and restored around the crosshair so that
                         // the crosshair is drawn in the view's viewport and the later annotation

@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
                 series.rbmkd(topPix, heightPix, minX, maxX, rbjea.rbibf.rbend, m_viewXY.rblup);
-                series.rbkpk = true;
+                series.m_bCurrentStateChanged = true;
                 int boundsIndex = series.rbnlp();
                 if (series.rbnwq)
                 {
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 // Y values are converted within the series' own segment, so stacked or segmented
                 // axes map into their own band.
-                yConv = series.m_axisY.rblya(yClip, segmentTop, segmentHeight, false);
+                yConv = series.m_axisY.ValuesToCoords(yClip, segmentTop, segmentHeight, false);
                 float y1, y2;
                 for (int k = 0; k < i_yclip; k += 2)
                 {

@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.Charting
 				verticalAlignment = Alignment.Far;
 			}
 
-			if (title.rbkpi == UserInteractiveObject.InteractionState.Drag)
+			if (title.m_interactionState == UserInteractiveObject.InteractionState.Drag)
 			{
 				this.rbixa++;
 			}

@@ -506,14 +506,14 @@ namespace ElvaRo.WPF.Charting
                         {
                             // Blinking line series are freed when shown in the legend, or when
                             // blinking and highlighted.
-                            if (pointLineSeriesBase.m_mouseHighlight == Highlight.Blink && (pointLineSeriesBase.rbkpi != ShowInLegendBox.No || pointLineSeriesBase.IsHighlighted()))
+                            if (pointLineSeriesBase.m_mouseHighlight == Highlight.Blink && (pointLineSeriesBase.m_interactionState != ShowInLegendBox.No || pointLineSeriesBase.IsHighlighted()))
                                 pointLineSeriesBase.FreeDrawData(false);
                         }
                         foreach (HighLowSeriesBase highLowSeriesBase in (IEnumerable<HighLowSeriesBase>) allHighLowSeries)
                         {
                             // `&&` binds tighter than `||`, so a high-low series is freed whenever
                             // it is highlighted, or when it is blinking and shown in the legend.
-                            if (highLowSeriesBase.m_mouseHighlight == Highlight.Blink && highLowSeriesBase.rbkpi != ShowInLegendBox.No || highLowSeriesBase.IsHighlighted())
+                            if (highLowSeriesBase.m_mouseHighlight == Highlight.Blink && highLowSeriesBase.m_interactionState != ShowInLegendBox.No || highLowSeriesBase.IsHighlighted())
                                 highLowSeriesBase.FreeDrawData(false);
                         }
                         this.m_viewXY.rblui.Clear();

@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Charting
 					Array.Resize(ref aiMarginsY, iNumCritsY);
 				}
 
-				afM0y = series.m_axisY.rblya(adCritsY, fYStart, fYEnd, false);
+				afM0y = series.m_axisY.ValuesToCoords(adCritsY, fYStart, fYEnd, false);
 
 				for (int bb = 0; bb < iNumCritsY; bb += 2)
 				{

@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    prevClip = rbjfx.GetClip();
+                    prevClip = rbjfx.rbhmu();
                     rbjfx.rbhmv(clipRect);
                 }
 
@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        prevClip = rbjfx.GetClip();
+                        prevClip = rbjfx.rbhmu();
                         rbjfx.rbhmv(clipRect);
                     }
 
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    ElvaRo.RenderingDefinitions.RectangleRD prevClip = rbjfx.GetClip();
+                    ElvaRo.RenderingDefinitions.RectangleRD prevClip = rbjfx.rbhmu();
                     var drawElements = rbjfx.CreateLines(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(pal_t - border / 2.0f, pal_r)
                                                                         , new ElvaRo.RenderingDefinitions.PointFloat(pal_u + border / 2.0f, pal_r)
                                                                         // Vertical line 1.

@@ -869,8 +869,8 @@ namespace ElvaRo.WPF.Charting
 					{
 						float xMin = axis.ValueToCoord(mb.m_dLongitudeMin, true);
 						float xMax = axis.ValueToCoord(mb.m_dLongitudeMax, true);
-						float yMin = map.m_axisY.rblxx(mb.m_dLatitudeMin);
-						float yMax = map.m_axisY.rblxx(mb.m_dLatitudeMax);
+						float yMin = map.m_axisY.ValueToCoordNonDPI(mb.m_dLatitudeMin);
+						float yMax = map.m_axisY.ValueToCoordNonDPI(mb.m_dLatitudeMax);
 
 						// The values are swapped so that yMin is the larger screen coordinate.
 						// This keeps the height below positive whichever way the latitude axis is

@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting
 					if (series.m_shadow.m_bVisible)
 					{
 						//store clip data
-						RectangleRD clBackup = rbjfx.GetClipRectangle();
+						RectangleRD clBackup = rbjfx.rbhmu();
 						RectangleRD[] shadowRects = new RectangleRD[seriesRectangleCount];
 						RectangleRD rect;
 						for (int count = 0; count < seriesRectangleCount; count++)
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						clipArea = ClipSeriesWithAxisY(series, axisX.m_dMinimum, axisX.m_dMaximum, seriesTop, graphSegmentHeight);
 					}
-					var tbackup = rbjfx.GetClipRectangle();
+					var tbackup = rbjfx.rbhmu();
 					bool highLighted = series.IsHighlighted();
 					if (highLighted)
 					{
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting
 							RectangleRD clipBackup = rbjgb;
 							if (exactPositioning)
 							{
-								clipBackup = rbjfx.GetClipRectangle();
+								clipBackup = rbjfx.rbhmu();
 							}
 
 							List<AreaInfo> drawingInfos = new List<AreaInfo>();

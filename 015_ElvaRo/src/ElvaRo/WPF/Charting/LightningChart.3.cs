@@ -1116,7 +1116,7 @@ namespace ElvaRo.WPF.Charting
 				i_legendBox.m_fill.m_colorGradient;
 
 			// Mouse highlight blink or simple.
-			if (i_legendBox.rbkpi != ChartComponentType.None)
+			if (i_legendBox.m_interactionState != ChartComponentType.None)
 			{
 				if (i_legendBox.m_mouseHighlight == Highlight.Blink)
 				{

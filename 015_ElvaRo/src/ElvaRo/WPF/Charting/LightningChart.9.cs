@@ -212,8 +212,8 @@ namespace ElvaRo.WPF.Charting
                         // end angle, mirrored when the amplitude axis is reversed.
                         bool inRange = !(item.m_centerClipping == CenterClipping.InnerCircle && !axis.m_bAmplitudeReversed && dMaxAngleRad < axis.m_dMinAmplitude) &&
                          !(item.m_centerClipping == CenterClipping.InnerCircle && axis.m_bAmplitudeReversed && dMinAngleRad > axis.m_dMaxAmplitude) &&
-                         !(item.m_centerClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && dMaxAngleRad < (axis.rbqfe / 2.0d) / -dAngleEnd + axis.m_dMaxAmplitude) &&
-                         !(item.m_centerClipping == CenterClipping.Center && axis.m_bAmplitudeReversed && dMinAngleRad > (axis.rbqfe / 2.0d) / dAngleEnd + axis.m_dMinAmplitude);
+                         !(item.m_centerClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && dMaxAngleRad < (axis.m_dGridDiameterMax / 2.0d) / -dAngleEnd + axis.m_dMaxAmplitude) &&
+                         !(item.m_centerClipping == CenterClipping.Center && axis.m_bAmplitudeReversed && dMinAngleRad > (axis.m_dGridDiameterMax / 2.0d) / dAngleEnd + axis.m_dMinAmplitude);
 
                         if (series != null && series.rboas != null && inRange)
                             this.m_rd.DrawWithDrawData(series.rboas);
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Charting
                             bool highlighted = false;
                             // The first sector that takes pointer input becomes the mouse-over
                             // object only if nothing else has claimed it this frame.
-                            if (sector.rbkpi != PointerMode.None && this.m_viewPolar.mibMouseOn.Item == null)
+                            if (sector.m_interactionState != PointerMode.None && this.m_viewPolar.mibMouseOn.Item == null)
                             {
                                 this.m_viewPolar.mibMouseOn.Item = sector;
                             }
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting
                                 sector.rbivr = false;
 
                             // Redraw Sector only when there is a reason
-                            if (sector.rbmdm || sector.rbkpk || highlighted)
+                            if (sector.rbmdm || sector.m_bCurrentStateChanged || highlighted)
                                 sector.rbmkd();
 
                             if (sector.rbobt != null)
@@ -410,8 +410,8 @@ namespace ElvaRo.WPF.Charting
                               !(sector.ClipInsideGraph && axis.m_bAmplitudeReversed && axis.m_ViewBase.rbmeo(new PointFloat(f3, f4), false).rbhtg().rbgwe() > 1.0d) &&
                                 !(sector.CenterClipping == CenterClipping.InnerCircle && !axis.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axis.m_dMinAmplitude) &&
                                 !(sector.CenterClipping == CenterClipping.InnerCircle && axis.m_bAmplitudeReversed && sector.m_dMinAmplitude > axis.m_dMaxAmplitude) &&
-                                !(sector.CenterClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axis.rbqfe / 2.0d / -dAngleEnd + axis.m_dMaxAmplitude) &&
-                                !(sector.CenterClipping == CenterClipping.Center && axis.m_bAmplitudeReversed && sector.m_dMinAmplitude > axis.rbqfe / 2.0d / dAngleEnd + axis.m_dMinAmplitude);
+                                !(sector.CenterClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axis.m_dGridDiameterMax / 2.0d / -dAngleEnd + axis.m_dMaxAmplitude) &&
+                                !(sector.CenterClipping == CenterClipping.Center && axis.m_bAmplitudeReversed && sector.m_dMinAmplitude > axis.m_dGridDiameterMax / 2.0d / dAngleEnd + axis.m_dMinAmplitude);
 
                             if (title.m_bVisible && inRange)
                             {
@@ -518,8 +518,8 @@ namespace ElvaRo.WPF.Charting
                 bool visible = !(marker.ClipInsideGraph && axis.m_ViewBase.rbmeo(position, false).rbhtg().rbgwe() > 1.0d) &&
                     !(marker.m_CenterClipping == CenterClipping.InnerCircle && !axis.m_bAmplitudeReversed && marker.m_dAmplitude < axis.m_dMinAmplitude) &&
                     !(marker.m_CenterClipping == CenterClipping.InnerCircle && axis.m_bAmplitudeReversed && marker.m_dAmplitude > axis.m_dMaxAmplitude) &&
-                    !(marker.m_CenterClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && marker.m_dAmplitude < axis.rbqfe / 2.0d / -dAngleEnd + axis.m_dMaxAmplitude) &&
-                    !(marker.m_CenterClipping == CenterClipping.Center && axis.m_bAmplitudeReversed && marker.m_dAmplitude > axis.rbqfe / 2.0d / dAngleEnd + axis.m_dMinAmplitude);
+                    !(marker.m_CenterClipping == CenterClipping.Center && !axis.m_bAmplitudeReversed && marker.m_dAmplitude < axis.m_dGridDiameterMax / 2.0d / -dAngleEnd + axis.m_dMaxAmplitude) &&
+                    !(marker.m_CenterClipping == CenterClipping.Center && axis.m_bAmplitudeReversed && marker.m_dAmplitude > axis.m_dGridDiameterMax / 2.0d / dAngleEnd + axis.m_dMinAmplitude);
 
                 if (visible)
                 {

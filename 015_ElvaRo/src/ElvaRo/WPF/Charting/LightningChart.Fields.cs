@@ -34,6 +34,10 @@ namespace ElvaRo.WPF.Charting
 		// The XY legend box layout calculator (016's m_legendBoxLayoutCalculator, created with the chart).
 		internal taweo rbjct = new taweo();
 
+		// The colour spectrum that spectrum-coloured lines and dots step through (016's chart holds the same).
+		private static readonly ElvaRo.RenderingDefinitions.ColorRD[] ColorSpectrumArray =
+			new ElvaRo.RenderingDefinitions.ColorRD[] { ElvaRo.RenderingDefinitions.ColorRD.Red, ElvaRo.RenderingDefinitions.ColorRD.Yellow, ElvaRo.RenderingDefinitions.ColorRD.Green, ElvaRo.RenderingDefinitions.ColorRD.Blue, ElvaRo.RenderingDefinitions.ColorRD.Violet };
+
 		// Stencil clear colour (016's m_colorStencilClear) and the blink highlight colour (016's
 		// m_colorBlinkGradient) with its counter, which the blink colouring advances.
 		internal ElvaRo.RenderingDefinitions.ColorRD rbjad = new ElvaRo.RenderingDefinitions.ColorRD(0, 0, 0, 0);

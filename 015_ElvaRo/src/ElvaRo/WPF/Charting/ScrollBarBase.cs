@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.Charting
                 // Stored before the handlers run, so code that reads m_dValue during ValueChanged
                 // sees the new value.
                 scrollBar.m_dValue = value;
-                if (global::jjkrh.mttkf(scrollBar.mtqcj, false))
+                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(scrollBar.mtqcj, false))
                 {
                     scrollBar.mtqcj.mtvej(scrollBar.m_valueChangedHandler, new object[] { scrollBar, null });
                     scrollBar.mtvhe(512, null);
@@ -980,12 +980,12 @@ namespace ElvaRo.WPF.Charting
             // the cached values and the properties agree.
             m_backgroundFill = new Fill(this);
             m_backgroundFill.m_enumStyle = RectFillStyle.ColorOnly;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.mtsnw, global::jjkrh.mttis(DefaultColors.mtulb), ref m_backgroundFill.m_colorUI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.mtuot, global::jjkrh.mttis(DefaultColors.mtulc), ref m_backgroundFill.m_colorGradientUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.mtsnw, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulb), ref m_backgroundFill.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.mtuot, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulc), ref m_backgroundFill.m_colorGradientUI);
             m_backgroundFill.m_dGradientDirection = 90;
             m_backgroundFill.SetCurrentValue(Fill.StyleProperty, m_backgroundFill.m_enumStyle);
-            m_backgroundFill.SetCurrentValue(Fill.ColorProperty, global::jjkrh.mttmc(m_backgroundFill.mtsnw));
-            m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, global::jjkrh.mttmc(m_backgroundFill.mtuot));
+            m_backgroundFill.SetCurrentValue(Fill.ColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_backgroundFill.mtsnw));
+            m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_backgroundFill.mtuot));
             m_backgroundFill.SetCurrentValue(Fill.GradientDirectionProperty, m_backgroundFill.m_dGradientDirection);
             // SetCurrentValue changes the effective value without removing a binding or style on
             // the property.
@@ -997,12 +997,12 @@ namespace ElvaRo.WPF.Charting
             if (m_border != null)
                 m_border.Dispose();
             m_border = new Border(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_border.mtubx, global::jjkrh.mttis(DefaultColors.mtuld), ref m_border.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_border.mtuby, global::jjkrh.mttis(DefaultColors.mtule), ref m_border.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuld), ref m_border.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtule), ref m_border.m_color2UI);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.Outer;
-            m_border.SetCurrentValue(Border.Color1Property, global::jjkrh.mttmc(m_border.mtubx));
-            m_border.SetCurrentValue(Border.Color2Property, global::jjkrh.mttmc(m_border.mtuby));
+            m_border.SetCurrentValue(Border.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_border.mtubx));
+            m_border.SetCurrentValue(Border.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_border.mtuby));
             m_border.SetCurrentValue(Border.WidthProperty, m_border.m_dWidth);
             m_border.SetCurrentValue(Border.StyleProperty, m_border.m_style);
             SetCurrentValue(BorderProperty, m_border);
@@ -1021,7 +1021,7 @@ namespace ElvaRo.WPF.Charting
             m_lineStyle.m_enumPattern = LinePattern.Dot;
             m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, m_lineStyle.m_dWidth);
             m_lineStyle.SetCurrentValue(LineStyle.PatternScaleProperty, m_lineStyle.m_iPatternScale);
-            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, global::jjkrh.mttmc(m_lineStyle.mtsnw));
+            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_lineStyle.mtsnw));
             m_lineStyle.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
             m_lineStyle.SetCurrentValue(LineStyle.PatternProperty, m_lineStyle.m_enumPattern);
             SetCurrentValue(KeyControlFocusProperty, m_lineStyle);
@@ -1074,19 +1074,19 @@ namespace ElvaRo.WPF.Charting
             if (m_buttonOptions != null)
                 m_buttonOptions.Dispose();
             m_buttonOptions = new ScrollButtonOptions(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtwny, global::jjkrh.mttis(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtubx, global::jjkrh.mttis(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtuby, global::jjkrh.mttis(DefaultColors.mtulh), ref m_buttonOptions.m_buttonShape.m_color2UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtubx, global::jjkrh.mttis(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtuby, global::jjkrh.mttis(DefaultColors.mtulk), ref m_buttonOptions.m_symbol.m_color2UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtwny, global::jjkrh.mttis(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtwny, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulh), ref m_buttonOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulk), ref m_buttonOptions.m_symbol.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtwny, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
             m_buttonOptions.m_symbol.m_dBorderWidth = 0;
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.mtwny));
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.mtubx));
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.mtuby));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_buttonOptions.m_symbol.mtubx));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::jjkrh.mttmc(m_buttonOptions.m_symbol.mtuby));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::jjkrh.mttmc(m_buttonOptions.m_symbol.mtwny));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.mtwny));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.mtubx));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.mtuby));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.mtubx));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.mtuby));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.mtwny));
             m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderWidthProperty, m_buttonOptions.m_symbol.m_dBorderWidth);
             SetCurrentValue(ButtonOptionsProperty, m_buttonOptions);
         }
@@ -1097,13 +1097,13 @@ namespace ElvaRo.WPF.Charting
                 m_scrollThumbOptions.Dispose();
             m_scrollThumbOptions = new ScrollThumbOptions(this);
             m_scrollThumbOptions.m_style = ScrollButtonStyle.Rectangle;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtwny, global::jjkrh.mttis(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtubx, global::jjkrh.mttis(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtuby, global::jjkrh.mttis(DefaultColors.mtuln), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtwny, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuln), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
             m_scrollThumbOptions.SetCurrentValue(ScrollThumbOptions.StyleProperty, m_scrollThumbOptions.m_style);
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.mtwny));
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.mtubx));
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.mtuby));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.mtwny));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.mtubx));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.mtuby));
             SetCurrentValue(ScrollThumbOptionsProperty, m_scrollThumbOptions);
         }
 
@@ -1295,7 +1295,7 @@ namespace ElvaRo.WPF.Charting
                         // goes to Minimum.
                         if (newValue > m_dValue)
                             newValue = m_dMinimum;
-                        if (global::jjkrh.mttkf(mtqcj, false))
+                        if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
                         {
                             ScrollEventArgs scrollArgs = new ScrollEventArgs();
                             scrollArgs.NewValue = newValue;
@@ -1340,7 +1340,7 @@ namespace ElvaRo.WPF.Charting
                         // goes to the upper limit.
                         if (newValue < m_dValue)
                             newValue = m_dMaximum - m_dLargeChange + 1;
-                        if (global::jjkrh.mttkf(mtqcj, false))
+                        if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
                         {
                             ScrollEventArgs scrollArgs = new ScrollEventArgs();
                             scrollArgs.NewValue = newValue;
@@ -1448,7 +1448,7 @@ namespace ElvaRo.WPF.Charting
                     // Same upper limit as the buttons: Maximum - LargeChange + 1.
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::jjkrh.mttkf(mtqcj, false))
+                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1532,7 +1532,7 @@ namespace ElvaRo.WPF.Charting
                                 newValue = m_dMaximum;
                             if (newValue > m_dValue)
                                 newValue = m_dMinimum;
-                            if (global::jjkrh.mttkf(mtqcj, false))
+                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
                             {
                                 ScrollEventArgs scrollArgs = new ScrollEventArgs();
                                 scrollArgs.NewValue = newValue;
@@ -1555,7 +1555,7 @@ namespace ElvaRo.WPF.Charting
                                 newValue = m_dMaximum;
                             if (newValue > m_dMaximum - m_dLargeChange + 1)
                                 newValue = m_dMaximum - m_dLargeChange + 1;
-                            if (global::jjkrh.mttkf(mtqcj, false))
+                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
                             {
                                 ScrollEventArgs scrollArgs = new ScrollEventArgs();
                                 scrollArgs.NewValue = newValue;
@@ -1825,7 +1825,7 @@ namespace ElvaRo.WPF.Charting
                         newValue = m_dMaximum;
                     if (newValue > m_dValue)
                         newValue = m_dMinimum;
-                    if (global::jjkrh.mttkf(mtqcj, false))
+                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1850,7 +1850,7 @@ namespace ElvaRo.WPF.Charting
                         newValue = m_dMaximum;
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::jjkrh.mttkf(mtqcj, false))
+                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1875,7 +1875,7 @@ namespace ElvaRo.WPF.Charting
                         newValue = m_dMinimum;
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::jjkrh.mttkf(mtqcj, false))
+                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1900,7 +1900,7 @@ namespace ElvaRo.WPF.Charting
                         newValue = m_dMaximum;
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::jjkrh.mttkf(mtqcj, false))
+                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1932,9 +1932,9 @@ namespace ElvaRo.WPF.Charting
             if (mtucu is LegendBoxBase)
             {
                 if (m_dValue != value)
-                    global::jjkrh.mttkf(mtqcj, false);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false);
             }
-            else if (m_dValue != value && global::jjkrh.mttkf(mtqcj, false))
+            else if (m_dValue != value && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
                 mtqcj.mtvej(m_valueChangedHandler, new object[] { this, null });
         }
 

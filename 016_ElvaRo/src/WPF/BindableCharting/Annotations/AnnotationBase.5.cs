@@ -359,13 +359,13 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 out pnTextAnchor);
 
             if(sweepPageIndex == 0){
-                m_pnTextLocation0 = pnTextLocation;
-                m_pnTextAnchor0 = pnTextAnchor;            
+                m_pnTextLocation0 = pnTextLocation.ToRenderingType();
+                m_pnTextAnchor0 = pnTextAnchor.ToRenderingType();            
             }
             else
             {
-                m_pnTextLocation1 = pnTextLocation;
-                m_pnTextAnchor1 = pnTextAnchor;
+                m_pnTextLocation1 = pnTextLocation.ToRenderingType();
+                m_pnTextAnchor1 = pnTextAnchor.ToRenderingType();
             }
 
 			// Now everything is ready.
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 			// page-0 target, whatever sweep page is being built.
 			if(m_style == AnnotationStyle.Callout){
                 // Check intersections to display arrows in a correct way.
-                PointFloat pnFirstPointFloat = m_pnRenderTargetCoord0;
+                PointFloat pnFirstPointFloat = m_pnRenderTargetCoord0.ToChartType();
 
                 // Edges are tested in a fixed order: corners 0-1, then 2-3, then 0-2, then 1-3.
                 // The first edge crossed by the centre-to-target segment wins, so at most one side
@@ -409,10 +409,10 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                     PointFloat[] aPointFloat = new PointFloat[2];
                     aPointFloat[0] = new PointFloat(aCornerVectors[0].X, aCornerVectors[0].Y);
                     aPointFloat[1] = new PointFloat(aCornerVectors[1].X, aCornerVectors[1].Y);
-                    if (MathRoutines.IntersectsWithAnyLineSegment(pnCenter, pnFirstPointFloat, aPointFloat) == true)
+                    if (MathRoutines.IntersectsWithAnyLineSegment(pnCenter, pnFirstPointFloat.ToRenderingType(), aPointFloat.ToRenderingType()) == true)
                     {
-                        pnA = aPointFloat[0];
-                        pnB = aPointFloat[1];
+                        pnA = aPointFloat[0].ToRenderingType();
+                        pnB = aPointFloat[1].ToRenderingType();
 
                         bIntersectsAnything=true;
                         bIntersectsTop=true;
@@ -424,10 +424,10 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                     PointFloat[] aPointFloat = new PointFloat[2];
                     aPointFloat[0] = new PointFloat(aCornerVectors[2].X, aCornerVectors[2].Y);
                     aPointFloat[1] = new PointFloat(aCornerVectors[3].X, aCornerVectors[3].Y);
-                    if (MathRoutines.IntersectsWithAnyLineSegment(pnCenter, pnFirstPointFloat, aPointFloat) == true)
+                    if (MathRoutines.IntersectsWithAnyLineSegment(pnCenter, pnFirstPointFloat.ToRenderingType(), aPointFloat.ToRenderingType()) == true)
                     {
-                        pnA = aPointFloat[0];
-                        pnB = aPointFloat[1];
+                        pnA = aPointFloat[0].ToRenderingType();
+                        pnB = aPointFloat[1].ToRenderingType();
 
                         bIntersectsAnything = true;
                         bIntersectsBottom = true;
@@ -439,10 +439,10 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                     PointFloat[] aPointFloat = new PointFloat[2];
                     aPointFloat[0] = new PointFloat(aCornerVectors[0].X, aCornerVectors[0].Y);
                     aPointFloat[1] = new PointFloat(aCornerVectors[2].X, aCornerVectors[2].Y);
-                    if (MathRoutines.IntersectsWithAnyLineSegment(pnCenter, pnFirstPointFloat, aPointFloat) == true)
+                    if (MathRoutines.IntersectsWithAnyLineSegment(pnCenter, pnFirstPointFloat.ToRenderingType(), aPointFloat.ToRenderingType()) == true)
                     {
-                        pnA = aPointFloat[0];
-                        pnB = aPointFloat[1];
+                        pnA = aPointFloat[0].ToRenderingType();
+                        pnB = aPointFloat[1].ToRenderingType();
 
                         bIntersectsAnything = true;
                         bIntersectsLeft = true;
@@ -454,10 +454,10 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                     PointFloat[] aPointFloat = new PointFloat[2];
                     aPointFloat[0] = new PointFloat(aCornerVectors[1].X, aCornerVectors[1].Y);
                     aPointFloat[1] = new PointFloat(aCornerVectors[3].X, aCornerVectors[3].Y);
-                    if (MathRoutines.IntersectsWithAnyLineSegment(pnCenter, pnFirstPointFloat, aPointFloat) == true)
+                    if (MathRoutines.IntersectsWithAnyLineSegment(pnCenter, pnFirstPointFloat.ToRenderingType(), aPointFloat.ToRenderingType()) == true)
                     {
-                        pnA = aPointFloat[0];
-                        pnB = aPointFloat[1];
+                        pnA = aPointFloat[0].ToRenderingType();
+                        pnB = aPointFloat[1].ToRenderingType();
 
                         bIntersectsAnything = true;
                         bIntersectsRight = true;
@@ -470,21 +470,21 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 // the target. Squared distances are enough for this comparison.
                 if(bIntersectsBottom | bIntersectsLeft | bIntersectsTop | bIntersectsRight){
 
-                        PointFloat pnI = ChartTools.SolvePointBetweenPoints(pnA, pnB, 0.25f);
-                        PointFloat pnII = ChartTools.SolvePointBetweenPoints(pnA, pnB, 0.5f);
-                        PointFloat pnIII = ChartTools.SolvePointBetweenPoints(pnA, pnB, 0.75f);
+                        PointFloat pnI = ChartTools.SolvePointBetweenPoints(pnA.ToChartType(), pnB.ToChartType(), 0.25f);
+                        PointFloat pnII = ChartTools.SolvePointBetweenPoints(pnA.ToChartType(), pnB.ToChartType(), 0.5f);
+                        PointFloat pnIII = ChartTools.SolvePointBetweenPoints(pnA.ToChartType(), pnB.ToChartType(), 0.75f);
 
                         float fPnI2B = (m_pnRenderTargetCoord0.X - pnI.X)*(m_pnRenderTargetCoord0.X - pnI.X) + (m_pnRenderTargetCoord0.Y - pnI.Y)*(m_pnRenderTargetCoord0.Y - pnI.Y);
                         float fPnIII2B = (m_pnRenderTargetCoord0.X - pnIII.X) * (m_pnRenderTargetCoord0.X - pnIII.X) + (m_pnRenderTargetCoord0.Y - pnIII.Y) * (m_pnRenderTargetCoord0.Y - pnIII.Y);
                         if (fPnI2B < fPnIII2B)
                         {
-                            pnA = pnI;
-                            pnB = pnII;
+                            pnA = pnI.ToRenderingType();
+                            pnB = pnII.ToRenderingType();
                         }
                         else
                         {
-                            pnA = pnII;
-                            pnB = pnIII;
+                            pnA = pnII.ToRenderingType();
+                            pnB = pnIII.ToRenderingType();
                         }
                     
                     }

@@ -246,20 +246,20 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             // half is used.
             if (bCalloutUpperSide || bCalloutLeftSide || bCalloutLowerSide || bCalloutRightSide)
             {
-                var pnP1 = ChartTools.SolvePointBetweenPoints(pnCalloutEdgeP0, pnCalloutEdgeP1, 0.25f);
-                var pnP2 = ChartTools.SolvePointBetweenPoints(pnCalloutEdgeP0, pnCalloutEdgeP1, 0.5f);
-                var pnP3 = ChartTools.SolvePointBetweenPoints(pnCalloutEdgeP0, pnCalloutEdgeP1, 0.75f);
+                var pnP1 = ChartTools.SolvePointBetweenPoints(pnCalloutEdgeP0.ToChartType(), pnCalloutEdgeP1.ToChartType(), 0.25f);
+                var pnP2 = ChartTools.SolvePointBetweenPoints(pnCalloutEdgeP0.ToChartType(), pnCalloutEdgeP1.ToChartType(), 0.5f);
+                var pnP3 = ChartTools.SolvePointBetweenPoints(pnCalloutEdgeP0.ToChartType(), pnCalloutEdgeP1.ToChartType(), 0.75f);
                 var fDistanceToP1 = (m_pnRenderTargetCoord0.X - pnP1.X)*(m_pnRenderTargetCoord0.X - pnP1.X) + (m_pnRenderTargetCoord0.Y - pnP1.Y)*(m_pnRenderTargetCoord0.Y - pnP1.Y);
                 var fDistanceToP3 = (m_pnRenderTargetCoord0.X - pnP3.X)*(m_pnRenderTargetCoord0.X - pnP3.X) + (m_pnRenderTargetCoord0.Y - pnP3.Y)*(m_pnRenderTargetCoord0.Y - pnP3.Y);
                 if (fDistanceToP1 < fDistanceToP3)
                 {
-                    pnCalloutEdgeP0 = pnP1;
-                    pnCalloutEdgeP1 = pnP2;
+                    pnCalloutEdgeP0 = pnP1.ToRenderingType();
+                    pnCalloutEdgeP1 = pnP2.ToRenderingType();
                 }
                 else
                 {
-                    pnCalloutEdgeP0 = pnP2;
-                    pnCalloutEdgeP1 = pnP3;
+                    pnCalloutEdgeP0 = pnP2.ToRenderingType();
+                    pnCalloutEdgeP1 = pnP3.ToRenderingType();
                 }
             }
             #endregion

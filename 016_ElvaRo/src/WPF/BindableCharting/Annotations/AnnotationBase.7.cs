@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 							m_bAllowSecondaryDragging == MultipleMouseMoveObjects.AnchorAndTarget)
 						{
 							if (m_locationCoordSystem == CoordinateSystem.AxisValues)
-								MoveValueLocationByUser(fMouseX, fMouseY, pnLocCoordOnMouseDown.ToPointFloat());
+								MoveValueLocationByUser(fMouseX, fMouseY, pnLocCoordOnMouseDown.ToPointFloat().ToRenderingType());
 							else if (m_locationCoordSystem == CoordinateSystem.Screen)
 							{
 								m_pnLocationScreenCoords.m_dX = m_pnScreenLocationOnMouseDown.X + (fMouseX - m_pnMouseDownCoord.X);
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 							AnchorAdjustedByUserEventArgs args = new AnchorAdjustedByUserEventArgs();
 							args.Annotation = this;
 							args.CancelRendering = bCanceled;
-							args.NewAnchor = new PointFloat((float) m_pnAnchor.m_dX, (float) m_pnAnchor.m_dY);
+							args.NewAnchor = (new PointFloat((float) m_pnAnchor.m_dX, (float) m_pnAnchor.m_dY)).ToChartType();
 							args.OldAnchor = m_pnAnchorOnMouseDown.ToPointFloat();
 							AnchorAdjustedByUser(this, args);
 							bCanceled = args.CancelRendering;

@@ -445,14 +445,14 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 {
                     aDD = new DrawData[] { m_ddFillStencil1, m_ddBorder1, m_ddArrowLineDrawData1, m_ddArrowBeginTip1, m_ddArrowEndTip1 };
                 }
-                pnBodyCenter = m_pnTextLocation0.ToPointFloat();
-                pnBodyAnchor = m_pnTextAnchor0.ToPointFloat();
+                pnBodyCenter = m_pnTextLocation0.ToPointFloat().ToRenderingType();
+                pnBodyAnchor = m_pnTextAnchor0.ToPointFloat().ToRenderingType();
             }
             else
             {
                 aDD = new DrawData[] { m_ddFillStencil1, m_ddBorder1, m_ddArrowLineDrawData1, m_ddArrowBeginTip1, m_ddArrowEndTip1 };
-                pnBodyCenter = m_pnTextLocation1.ToPointFloat();
-                pnBodyAnchor = m_pnTextAnchor1.ToPointFloat();
+                pnBodyCenter = m_pnTextLocation1.ToPointFloat().ToRenderingType();
+                pnBodyAnchor = m_pnTextAnchor1.ToPointFloat().ToRenderingType();
             }
             for (int i = 0; i < aDD.Length; i++)
             {

@@ -810,7 +810,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
             {
                 vLocation = GetTargetCoordinate(xAxisMin, xAxisMax, sweepPageIndex);
-                vLocationTarget = vLocation.ToPointFloat();
+                vLocationTarget = vLocation.ToPointFloat().ToRenderingType();
                 vLocation.Y += (float)m_pnLocationRelativeOffset.Y;
                 vLocation.X += (float)m_pnLocationRelativeOffset.X;
                 m_bLocationInsideXRange = true;

@@ -2170,7 +2170,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				angle += sector.m_dBeginAngle;
 			}
 
-			PointFloat value = ValueToCoord((IPointPolar)new PointPolar(angle.RadToDeg(), title.m_pointMouseMoveValuePosition.m_Y, null), false).RDConv();
+			PointFloat value = ValueToCoord((IPointPolar)new PointPolar(angle.RadToDeg(), title.m_pointMouseMoveValuePosition.m_Y, null), false).RDConv().ToChartType();
 			value.X += title.m_iDraggedOffsetStartX;
 			value.Y += title.m_iDraggedOffsetStartY;
 
@@ -2179,7 +2179,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				value.X += sector.m_title.m_pointOffset.X;
 				value.Y += sector.m_title.m_pointOffset.Y;
 			}
-			return value;
+			return value.ToRenderingType();
 		}
 
 		#endregion

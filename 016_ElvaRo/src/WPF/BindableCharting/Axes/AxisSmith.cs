@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			// The arc radius is stored relative to the tree radius and is scaled to pixels here; a
 			// negative result is made positive by Math.Abs.
 			var rad = line.Arc.Rad * line.Tree.Rad;
-			this.m_chart.m_rd.MakeArcSectorDrawData(halfRad,
+			this.m_chart.m_rd.MakeArcSectorDrawData(halfRad.ToRenderingType(),
 				line.Arc.StartAngle.DegToRad(),
 				line.Arc.EndAngle.DegToRad(),
 				0,
@@ -822,7 +822,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			double fRadiusVal = line.Tree.Rad;
 			double rad = line.Arc.Rad * fRadiusVal;
 			PointFloatRD lineReal = this.m_View.UCValueToCoord(line.LabelPoint, false);
-			PointFloatRD realCenter = this.m_View.UCValueToCoord(line.Arc.Center, false);
+			PointFloatRD realCenter = this.m_View.UCValueToCoord(line.Arc.Center, false).ToRenderingType();
 			PointFloatRD grid2Center = this.m_drawCenter;
 			bool bDrawLabel = true;
 			BatchTextDrawItem label = null;

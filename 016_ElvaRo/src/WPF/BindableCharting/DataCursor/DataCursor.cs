@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor {
       // Results property.
       m_results.SetSubNodeOwners(this);
       m_results.CalculateSize(engine);
-      SizeFloat size = m_results.m_size;
+      SizeFloat size = m_results.m_size.ToRenderingType();
       m_rectResultTable = new RectangleRD(closestScreenPos.X, closestScreenPos.Y - size.Height, size.Width, size.Height);
     }
 
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor {
               ColorRD fillColor = GetLabelFillColor(seriesData.Series);
               AxisRoundBase.RotateAround(pfRotationOrigin, ref pfRectAnchor, rotateAngleAsRads);
               pfRectAnchor += shift;
-              engine.DrawRotatedRectBordered(labelAnchor, pfRectAnchor, colorRectSize, fillColor, fillColor, Direction.None, rotateAngle, BorderType.None, 0f, fillColor, fillColor);
+              engine.DrawRotatedRectBordered(labelAnchor, pfRectAnchor, colorRectSize, fillColor, fillColor, Direction.None.ToRenderingType(), rotateAngle, BorderType.None, 0f, fillColor, fillColor);
             }
             // Draw the series title
             startLocation.X = baseX;

@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
 
             // An amplitude is found for a screen point 40 px plus half the label width beyond the
             // outer grid radius. This puts the angle label's center outside the plot circle.
-            PointPolar ppTemp = axisPolar.CoordToValue(new PointFloat((float)(axisPolar.m_drawCenter.X + radius + 40 + AngleTextSize.Width / 2), axisPolar.m_drawCenter.Y), false);
+            PointPolar ppTemp = axisPolar.CoordToValue((new PointFloat((float)(axisPolar.m_drawCenter.X + radius + 40 + AngleTextSize.Width / 2), axisPolar.m_drawCenter.Y)).ToChartType(), false);
 
             // This is the rim point at the data angle. With a reversed amplitude axis the rim is
             // the minimum amplitude. A NaN result ends the update and leaves the previous draw
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             seriesPointsCombined.Clear();
             foreach (IDataCursor<PointDouble3D> series in cursorSeries)
             {
-                PointDouble3D pd = series.GetNearestDataPoint(location, this, out PointFloat nearestScreenPoint, out float radius);
+                PointDouble3D pd = series.GetNearestDataPoint(location.ToChartType(), this, out PointFloat nearestScreenPoint, out float radius);
                 if (!nearestScreenPoint.IsNaN)
                 {
                     float valueAtPoint = float.NaN;

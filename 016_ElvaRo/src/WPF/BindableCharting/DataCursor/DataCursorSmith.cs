@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             pfRealTextLocation = axis.ValueToCoord(new PointSmith(x, 0, null), false).ToPointFloatRD();
 
             if (pfRealTextLocation.IsNaN) return;
-            PointSmith zeroZeroValue = (m_dataCursorItems.ClosestItem as SeriesBaseSmith).m_axisSmith.CoordToValue(new PointFloat(axis.m_drawCenter.X, axis.m_drawCenter.Y), false);
+            PointSmith zeroZeroValue = (m_dataCursorItems.ClosestItem as SeriesBaseSmith).m_axisSmith.CoordToValue((new PointFloat(axis.m_drawCenter.X, axis.m_drawCenter.Y)).ToChartType(), false);
             axis.m_bDiamAxisLineVisible = true;
 
             // The padding here is the same as for the imaginary label, so both label boxes get the
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
 
             PointFloat[] unUsedPoints = null;
             RectangleRD BloomingBoxUnused = new RectangleRD();
-            PointSmith pstest = axis.CoordToValue(new PointFloat(m_PointTest.X, axis.m_drawCenter.X - (axis.m_drawCenter.X - m_PointTest.X)), false);
+            PointSmith pstest = axis.CoordToValue((new PointFloat(m_PointTest.X, axis.m_drawCenter.X - (axis.m_drawCenter.X - m_PointTest.X))).ToChartType(), false);
             axis.ValueToCoord(pstest, false).ToPointFloatRD();
             // This is the midpoint between the real label position and the right grid edge, used
             // as the circle center. For example, with the label at X 600 and the edge at X 700,
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             // This finds the imaginary-axis value for a point far beyond the right grid edge: 400
             // px plus half the label width. ImgTextSize here still holds the size measured on the
             // previous update, and is zero on the first one.
-            PointSmith imgTextPosPSmith = new PointSmith(axis.CoordToValue(new PointFloat( axis.m_drawCenter.X + (float)maxDiameter + 400 + (ImgTextSize.Width/2), axis.m_drawCenter.Y), false).m_Img,  y, null);
+            PointSmith imgTextPosPSmith = new PointSmith(axis.CoordToValue((new PointFloat( axis.m_drawCenter.X + (float)maxDiameter + 400 + (ImgTextSize.Width/2), axis.m_drawCenter.Y)).ToChartType(), false).m_Img,  y, null);
             pfImgTextLocation = axis.ValueToCoord(imgTextPosPSmith, false).ToPointFloatRD();
             PointFloat pfImg = axis.ValueToCoord(imgTextPosPSmith, false).ToPointFloatRD();
 
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor
             foreach (IDataCursor<PointDouble3D> iseries in list)
             {
                 #region testing the closest data point
-                PointDouble3D CurrentDataPoint = iseries.GetNearestDataPoint(location, this, out PointFloat CurrentPoint, out float Distance);//Keeps the values for the closest items to the mouse
+                PointDouble3D CurrentDataPoint = iseries.GetNearestDataPoint(location.ToChartType(), this, out PointFloat CurrentPoint, out float Distance);//Keeps the values for the closest items to the mouse
                 if (!CurrentPoint.IsNaN)
                 {
                     float colorIndex = float.NaN;

@@ -586,7 +586,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
                     result.Z = dValue;
 
                     distance = 0;
-                    screenCoordinates = m_axisPolar.ValueToCoord(angle, amplitude);
+                    screenCoordinates = m_axisPolar.ValueToCoord(angle, amplitude).ToChartType();
                 }
             }
 

@@ -683,7 +683,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 					double nearestAmplitudeValue;
 					if (SolveNearestDataPointByCoord(pos.X, pos.Y, out nearestAngleValue, out nearestAmplitudeValue))
 					{
-						PointFloat pixelPoint = m_axisPolar.ValueToCoordDouble(nearestAngleValue, nearestAmplitudeValue, false);
+						PointFloat pixelPoint = m_axisPolar.ValueToCoordDouble(nearestAngleValue, nearestAmplitudeValue, false).ToRenderingType();
 						screenCoordinates = new PointFloat(pixelPoint.X, pixelPoint.Y);
 						result = new PointDouble3D(nearestAngleValue, nearestAmplitudeValue, double.NaN);
 						return result;

@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 				// The buffer only grows, so it can be longer than m_aPoints. Only the first
 				// m_iRenderedPointsCount entries are refreshed.
 				if (serie.m_PreCalculatedPF.Length < serie.m_aPoints.Length)
-					serie.m_PreCalculatedPF = new PointFloat[serie.m_aPoints.Length];
+					serie.m_PreCalculatedPF = (new PointFloat[serie.m_aPoints.Length]).ToRenderingType();
 				
 				for (int i = 0; i < m_iRenderedPointsCount; i++)
 				{

@@ -3520,7 +3520,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
                 bool bCrossedXRangeBreak;
                 // Distance to the drawn segment itself. bCrossedXRangeBreak is not used here.
-                UpdateClosestDistance(refPos, ref fClosestDistance, ref screenPosClosest, ref closestValue, x0, y0, x1, y1, axisRange, m_bLimitYToStackSegment, out bCrossedXRangeBreak);
+                UpdateClosestDistance(refPos.ToRenderingType(), ref fClosestDistance, ref screenPosClosest, ref closestValue, x0, y0, x1, y1, axisRange, m_bLimitYToStackSegment, out bCrossedXRangeBreak);
 
                 if (fClosestDistance < fClosestDistance_)
                 {

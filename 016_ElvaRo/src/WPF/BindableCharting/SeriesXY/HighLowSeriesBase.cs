@@ -3153,7 +3153,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         // A point hidden by a clip area is not reported.
         ClipArea clipArea;
-        if (IsClipAreaOverlapping(screenCoordinates, out clipArea))
+        if (IsClipAreaOverlapping(screenCoordinates.ToRenderingType(), out clipArea))
         {
           //Aborted
           return nearestPoint;

@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY {
 				return ret;
 
 			ClipArea clipArea = null;
-			bool overlapping = IsClipAreaOverlapping( refPos, out clipArea );
+			bool overlapping = IsClipAreaOverlapping( refPos.ToRenderingType(), out clipArea );
 			if( overlapping ) {
 				return ret;
 			}

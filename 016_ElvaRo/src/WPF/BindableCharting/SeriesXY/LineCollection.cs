@@ -1192,7 +1192,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // the data point and the snapped pixel, with distance left at float.MaxValue.
             if (!m_bVisible || iPointCount < 1)
             {
-                snappedPosition = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
+                snappedPosition = (new RenderingDefinitions.PointFloat(float.NaN, float.NaN)).ToChartType();
                 return new PointDouble2D(Double.NaN, Double.NaN);
             }
 
@@ -1200,7 +1200,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             XAxisCacheItem xAxisCache = m_axisX.CoordToPixel_hasToBeAccurate((int)position.X, (int)position.Y, iXAxisMatch, false);
             if (xAxisCache == null)
             {
-                snappedPosition = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
+                snappedPosition = (new RenderingDefinitions.PointFloat(float.NaN, float.NaN)).ToChartType();
                 return new PointDouble2D(Double.NaN, Double.NaN);
             }
             // Search area: the X-axis cache strip, clipped vertically to the graph segment between
@@ -1278,7 +1278,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     NearestSegment(position, ref fTrackingSnappedDistanceMin, ref pointTrackedAndSnapped, ref pointTrackedReturned, dX, dY, dX2, dY2, xAxisCache, m_bLimitYToStackSegment, out foundtmp, false);
                 }
             }
-            snappedPosition = pointTrackedAndSnapped;
+            snappedPosition = pointTrackedAndSnapped.ToChartType();
             return pointTrackedReturned;
         }
         #endregion

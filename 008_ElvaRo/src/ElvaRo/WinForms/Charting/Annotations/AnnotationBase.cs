@@ -4825,10 +4825,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
                                         navfo,
                                         navfs,
                                         navfq,
-                                        -natke,
-                                        natkd,
-                                        natke,
-                                        -natkd,
+                                        -m_iMouseMoveOffsetFromDownY,
+                                        m_iMouseMoveOffsetFromDownX,
+                                        m_iMouseMoveOffsetFromDownY,
+                                        -m_iMouseMoveOffsetFromDownX,
                                         false);
                                 }
                                 else
@@ -4840,10 +4840,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
                                         navfp,
                                         navft,
                                         navfr,
-                                        -natke,
-                                        natkd,
-                                        natke,
-                                        -natkd,
+                                        -m_iMouseMoveOffsetFromDownY,
+                                        m_iMouseMoveOffsetFromDownX,
+                                        m_iMouseMoveOffsetFromDownY,
+                                        -m_iMouseMoveOffsetFromDownX,
                                         false);
                                 }
                             }
@@ -4858,8 +4858,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                                 else
                                 if (m_locationCoordSystem == CoordinateSystem.ScreenAbsolute)
                                 {
-                                    m_pnLocationScreenCoords.m_dX = natkd + navhe.X;
-                                    m_pnLocationScreenCoords.m_dY = natke + navhe.Y;
+                                    m_pnLocationScreenCoords.m_dX = m_iMouseMoveOffsetFromDownX + navhe.X;
+                                    m_pnLocationScreenCoords.m_dY = m_iMouseMoveOffsetFromDownY + navhe.Y;
 
                                     if (m_locationScreenCoordinatesChangedByUser != null)
                                     {
@@ -4876,8 +4876,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                                 else
                                 if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                                 {
-                                    m_pnLocationRelativeOffset.m_dY = natke + navhf.Y;
-                                    m_pnLocationRelativeOffset.m_dX = natkd + navhf.X;
+                                    m_pnLocationRelativeOffset.m_dY = m_iMouseMoveOffsetFromDownY + navhf.Y;
+                                    m_pnLocationRelativeOffset.m_dX = m_iMouseMoveOffsetFromDownX + navhf.X;
 
                                     if (m_locationRelativeOffsetChangedByUser != null)
                                     {

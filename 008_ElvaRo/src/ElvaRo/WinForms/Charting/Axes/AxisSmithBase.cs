@@ -950,7 +950,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal override ElvaRo.RenderingDefinitions.PointFloat GetTitlePosition(BorderedFilledTitle title)
         {
             // The title position is treated as a Smith value and converted in pixels, not DIPs.
-            return ChartExtensions.PointRDToPoint(ValueToCoord(new PointSmith(title.natkn.X, title.natkn.Y), false));
+            return ChartExtensions.PointRDToPoint(ValueToCoord(new PointSmith(title.m_pointMouseMoveValuePosition.X, title.m_pointMouseMoveValuePosition.Y), false));
         }
         
         internal override AngularRenderSettings GetAngularRenderingSettings()

@@ -234,7 +234,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             Views.ViewXY.ViewXY viewXY = natiw as Views.ViewXY.ViewXY;
             // Removal from the view's list happens only when dwjyf is set.
-            if (dwjyf && viewXY != null && viewXY.m_listYAxes != null)
+            if (m_bDisposeCompleted && viewXY != null && viewXY.m_listYAxes != null)
                 viewXY.m_listYAxes.Remove((AxisY)node);
         }
 
@@ -1888,6 +1888,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal float ValueToCoordNonDPI(double value) { return ValueToCoordPx(value); }
         internal float anapc(double value) { return ValueToCoordPx(value); }
         internal bool anfjc(float coord, out double value) { return CoordToValue(coord, out value); }
+        internal bool faoyy(float coord, out double value) { return CoordToValue(coord, out value); }
 
         /// <summary>The chart reads the pixel coordinate of a value as faozf.</summary>
         internal float faozf(double value) { return ValueToCoordPx(value); }

@@ -1643,7 +1643,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     internal override void ImplDispose(ChartNode node)
     {
       View3D owner = natiw as View3D;
-      if (dwjyf && owner != null && owner.m_listPointLineSeries3D != null)
+      if (m_bDisposeCompleted && owner != null && owner.m_listPointLineSeries3D != null)
       {
         owner.m_listPointLineSeries3D.Remove((PointLineSeries3D)node);
       }

@@ -101,7 +101,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (m_bDisposeCompleted)
                 {
                     throw new ObjectDisposedException(gtbbp.ljpln(12447), gtbbp.ljpln(12516));
                 }
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (m_bDisposeCompleted)
                 {
                     throw new ObjectDisposedException(gtbbp.ljpln(12490), (gtbbp.ljpln(12346)));
                 }
@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (m_bDisposeCompleted)
                 {
                     throw new ObjectDisposedException(gtbbp.ljpln(12312), gtbbp.ljpln(12402));
                 }
@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (m_bDisposeCompleted)
                 {
                     throw new ObjectDisposedException(gtbbp.ljpln(12383), gtbbp.ljpln(13216));
                 }
@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (m_bDisposeCompleted)
                 {
                     throw new ObjectDisposedException(gtbbp.ljpln(13303), gtbbp.ljpln(13248));
                 }
@@ -177,7 +177,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (m_bDisposeCompleted)
                 {
                     throw new ObjectDisposedException(gtbbp.ljpln(13076), gtbbp.ljpln(13060));
                 }
@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
         public override void InvalidateData()
         {
-            if (dwjyf)
+            if (m_bDisposeCompleted)
             {
                 throw new ObjectDisposedException(gtbbp.ljpln(10736), gtbbp.ljpln(10718));
             }
@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal virtual LineSeriesCoordinateSolveResult inhwv(float x,
             int segmentIndex = -1, bool useDIP = false)
         {
-            if (dwjyf)
+            if (m_bDisposeCompleted)
             {
                 throw new ObjectDisposedException(gtbbp.ljpln(10539), gtbbp.ljpln(10502));
             }
@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 x = DpiHelper.DipToPx(x, true);
             }
             bool bReversedX = natkp.m_bReversed;
-            lock (naukh)
+            lock (m_lockPointsChanged)
             {
                 if (segmentIndex < 0)
                 {
@@ -324,7 +324,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         public override bool IsPositionOver(int x, int y, bool useDIP = true)
         {
-            if (dwjyf)
+            if (m_bDisposeCompleted)
             {
                 throw new ObjectDisposedException(gtbbp.ljpln(10294), gtbbp.ljpln(10278));
             }
@@ -599,7 +599,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (m_bDisposeCompleted)
                 {
                     throw new ObjectDisposedException(gtbbp.ljpln(11479), gtbbp.ljpln(11467));
                 }
@@ -607,7 +607,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (m_bDisposeCompleted)
                 {
                     throw new ObjectDisposedException(gtbbp.ljpln(11307), (gtbbp.ljpln(11291)));
                 }
@@ -631,7 +631,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (m_bDisposeCompleted)
                 {
                     throw new ObjectDisposedException(gtbbp.ljpln(11387), gtbbp.ljpln(12278));
                 }
@@ -639,7 +639,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (m_bDisposeCompleted)
                 {
                     throw new ObjectDisposedException(gtbbp.ljpln(12246), gtbbp.ljpln(12230));
                 }
@@ -656,7 +656,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             get
             {
-                if (dwjyf)
+                if (m_bDisposeCompleted)
                 {
                     throw new ObjectDisposedException(gtbbp.ljpln(12070), gtbbp.ljpln(12041));
                 }
@@ -664,7 +664,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             set
             {
-                if (dwjyf)
+                if (m_bDisposeCompleted)
                 {
                     throw new ObjectDisposedException(gtbbp.ljpln(12137), gtbbp.ljpln(12479));
                 }
@@ -834,7 +834,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal virtual bool uwnvk(int index, out PointDouble2D point)
         {
             point = new PointDouble2D();
-            lock (naukh)
+            lock (m_lockPointsChanged)
             {
                 if (nauby)
                 {
@@ -1256,7 +1256,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (!nauco &&
                 minX == naucc && maxX == naucd && !naucg &&
                 graphWidth == naubr || nauat < 1) return;
-            lock (naukh)
+            lock (m_lockPointsChanged)
             {
                 if (nauby)
                 {
@@ -1607,7 +1607,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         public bool SolveNearestSampleByCoord(int xCoordinate, int yCoordinate, out double nearestSampleXValue, out double nearestSampleYValue, out int nearestIndex)
         {
-            if (dwjyf)
+            if (m_bDisposeCompleted)
             {
                 throw new ObjectDisposedException(gtbbp.ljpln(11732), gtbbp.ljpln(11536));
             }
@@ -1632,7 +1632,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         public override void Clear()
         {
-            if (dwjyf)
+            if (m_bDisposeCompleted)
             {
                 throw new ObjectDisposedException(gtbbp.ljpln(11626), gtbbp.ljpln(11612));
             }
@@ -1646,7 +1646,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         internal virtual void inhxt(bool reset = true)
         {
-            lock (naukh)
+            lock (m_lockPointsChanged)
             {
                 if (nauby)
                 {

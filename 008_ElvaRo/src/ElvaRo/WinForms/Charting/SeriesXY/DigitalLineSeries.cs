@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		internal override void ImplDispose(ChartNode node)
 		{
 			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY viewXY = this.natiw as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
-			if (this.dwjyf && viewXY != null && viewXY.m_listDigitalLineSeries != null)
+			if (this.m_bDisposeCompleted && viewXY != null && viewXY.m_listDigitalLineSeries != null)
 			{
 				viewXY.m_listDigitalLineSeries.Remove((DigitalLineSeries)node);
 			}
@@ -178,8 +178,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <returns>True if trigPosX is valid position, false if limit is reached.</returns>
 		public bool SeekTriggerPos(out double trigPosX, double trigLevel, double seekStartX, double seekEndX, TriggeringEdge edge)
 		{
-			if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
-			lock (naukh)
+			if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
+			lock (m_lockPointsChanged)
 			{
 				if (this.nauby) throw new Exception("Collection has been modified by another thread. Current thread is: " + this.nauct);
 				int iSegmentIndex, iSampleIndex;
@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <returns>True if min max found inside given X range.</returns>
 		public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
 		{
-			if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
+			if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
 			if (this.m_lBitCount < 1)
 			{
 				yMin = double.NaN;
@@ -884,7 +884,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 		[Description("Series bools. Each uint contains 32 bits corresponding to bool.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public uint[][] Digits { set {if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); this.jswhr(value, false); ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, ""); } }
+		public uint[][] Digits { set {if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); this.jswhr(value, false); ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, ""); } }
 		/// <summary>
 		/// Prepare draw data for the data points in the specified range.
 		/// </summary>
@@ -1348,7 +1348,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <returns>True if line hovered on</returns>
 		public override bool IsPositionOver(int x, int y, bool useDIP = true)
 		{
-			if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
+			if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
 			if (useDIP) y = (int)DpiHelper.DipToPx((float)y, false);
 			double vX, vY;
 			if (this.m_Chart != null && this.natkp != null && this.natkq != null && 0 < this.natwq)
@@ -1517,13 +1517,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <returns>Result</returns>
 		internal DigitalLineSeriesCoordinateSolveResult SolveNearestCoordinate(float x, bool useDIP = false)
 		{
-			if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
+			if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
 			if (this.natkp == null || this.natkq == null)
 			{
 				return (new DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound });
 			}
 			if (useDIP) x = DpiHelper.DipToPx(x, true);
-			lock (naukh)
+			lock (m_lockPointsChanged)
 			{
 				List<Lcal> listGraph = natkp.navbq.yxkho;
 				Lcal graphSource = null;
@@ -1708,7 +1708,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <returns>Solving result</returns>
 		public DigitalLineSeriesValueSolveResult SolveYValueAtXValue(double x)
 		{
-			if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
+			if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
 			DigitalLineSeriesValueSolveResult result;
 			result = default(DigitalLineSeriesValueSolveResult);
 			result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
@@ -1721,7 +1721,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				return (result);
 			}
-			lock (naukh)
+			lock (m_lockPointsChanged)
 			{
 				if (this.nauby) throw new Exception("Collection has been modified by another thread. Current thread is: " + this.nauct);
 				if (x < m_dFirstSampleTimeStamp)
@@ -1981,10 +1981,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[Description("Sampling frequency in Hz.")]
 		public double SamplingFrequency
 		{
-			get {if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); return this.m_dSamplingFrequency; }
+			get {if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); return this.m_dSamplingFrequency; }
 			set
 			{
-				if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
+				if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
 				this.m_dSamplingFrequency = value;
 				// XMax is recomputed from the point count and the new frequency so the X range
 				// follows the timing change.
@@ -1998,10 +1998,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[Description("First sample time stamp.")]
 		public double FirstSampleTimeStamp
 		{
-			get {if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); return this.m_dFirstSampleTimeStamp; }
+			get {if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); return this.m_dFirstSampleTimeStamp; }
 			set
 			{
-				if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
+				if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
 				this.m_dFirstSampleTimeStamp = value;
 				this.nauck.XMax = this.m_dFirstSampleTimeStamp + ((this.natwq - 1) / this.m_dSamplingFrequency);
 				ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
@@ -2013,10 +2013,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[Description("Digital Low value.")]
 		public double DigitalLow
 		{
-			get {if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); return this.m_dDigitalLow; }
+			get {if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); return this.m_dDigitalLow; }
 			set
 			{
-				if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
+				if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
 				if (value != this.m_dDigitalLow)
 				{
 					this.m_dDigitalLow = value;
@@ -2030,10 +2030,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[Description("Digital High value.")]
 		public double DigitalHigh
 		{
-			get {if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); return this.m_dDigitalHigh; }
+			get {if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); return this.m_dDigitalHigh; }
 			set
 			{
-				if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
+				if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
 				if (value != this.m_dDigitalHigh)
 				{
 					this.m_dDigitalHigh = value;
@@ -2047,7 +2047,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[Description("Added bit count.")]
 		public long BitCount
 		{
-			get { if (dwjyf) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); return this.m_lBitCount; }
+			get { if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); return this.m_lBitCount; }
 		}
 		#endregion
 	}

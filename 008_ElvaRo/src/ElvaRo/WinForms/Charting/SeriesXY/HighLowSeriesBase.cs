@@ -31,12 +31,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized] internal object naueh; // m_vbPageLowLine0
         [NonSerialized] internal object nauei; // m_vbPageHighLine0
         [NonSerialized] internal float nauev; // m_fScrollModeOldShiftXPoint
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> nauee; // m_ddAreaList1
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naueg; // m_ddAreaList1Reversed
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> nauec; // m_ddLineListHigh1
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> nauea; // m_ddLineListLow1
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> nauem; // m_ddPointsListLow1
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naueo; // m_ddPointsListHigh1
+        internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> nauee { get { return m_fillSegmentsClipped; } } // m_ddAreaList1: this class's m_fillSegmentsClipped
+        internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naueg { get { return m_fillReverseSegmentsClipped; } } // m_ddAreaList1Reversed: this class's m_fillReverseSegmentsClipped
+        internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> nauec { get { return m_highLineSegmentsClipped; } } // m_ddLineListHigh1: this class's m_highLineSegmentsClipped
+        internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> nauea { get { return m_lowLineSegmentsClipped; } } // m_ddLineListLow1: this class's m_lowLineSegmentsClipped
+        internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> nauem { get { return m_lowPointSegmentsClipped; } } // m_ddPointsListLow1: this class's m_lowPointSegmentsClipped
+        internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naueo { get { return m_highPointSegmentsClipped; } } // m_ddPointsListHigh1: this class's m_highPointSegmentsClipped
         // Hooks that the subclasses override; the base does nothing.
         internal virtual void UpdateDrawData() { }
 

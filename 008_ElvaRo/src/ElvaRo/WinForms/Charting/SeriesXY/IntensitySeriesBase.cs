@@ -17,6 +17,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     {
         // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
         [NonSerialized] internal bool[] naucn; // m_aHasPointsChangedSinceLastDrawdataUpdate
+        [NonSerialized] internal System.Collections.Generic.List<gtayy> naugd = new System.Collections.Generic.List<gtayy>(); // m_ddWireframe0 (016's PagedDrawData = gtayy)
+        [NonSerialized] internal System.Collections.Generic.List<gtayy> naugf = new System.Collections.Generic.List<gtayy>(); // m_aDDContourLines0
+        [NonSerialized] internal System.Collections.Generic.List<gtayy> naugh = new System.Collections.Generic.List<gtayy>(); // m_ddNodes0
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData nauge; // m_ddWireframe1
         [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> naugz; // m_aDDContourLabels0
         [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naugg; // m_aDDContourLines1

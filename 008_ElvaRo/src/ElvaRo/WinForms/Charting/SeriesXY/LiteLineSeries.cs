@@ -80,7 +80,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	{
 		set
 		{
-			if (dwjyf)
+			if (m_bDisposeCompleted)
 			{
 				throw new ObjectDisposedException(global::gtbbp.ljpln(14377), global::gtbbp.ljpln(14440));
 			}
@@ -97,7 +97,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	{
 		get
 		{
-			if (dwjyf)
+			if (m_bDisposeCompleted)
 			{
 				throw new ObjectDisposedException(global::gtbbp.ljpln(14409), global::gtbbp.ljpln(15288));
 			}
@@ -113,7 +113,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	{
 		get
 		{
-			if (dwjyf)
+			if (m_bDisposeCompleted)
 			{
 				throw new ObjectDisposedException(global::gtbbp.ljpln(15261), global::gtbbp.ljpln(15351));
 			}
@@ -121,7 +121,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		}
 		set
 		{
-			if (dwjyf)
+			if (m_bDisposeCompleted)
 			{
 				throw new ObjectDisposedException(global::gtbbp.ljpln(15302), global::gtbbp.ljpln(15160));
 			}
@@ -160,7 +160,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	internal override void ImplDispose(ChartNode node)
 	{
 		ViewXY viewXY = natiw as ViewXY;
-		if (dwjyf && viewXY != null && viewXY.m_listLiteLineSeries != null)
+		if (m_bDisposeCompleted && viewXY != null && viewXY.m_listLiteLineSeries != null)
 		{
 			viewXY.m_listLiteLineSeries.Remove((LiteLineSeries)node);
 		}
@@ -213,11 +213,11 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	/// <returns>Whether trigger position was found.</returns>
 	public bool SeekTriggerPos(out double trigPosX, double trigLevel, double seekStartX, double seekEndX, TriggeringEdge edge)
 	{
-		if (dwjyf)
+		if (m_bDisposeCompleted)
 		{
 			throw new ObjectDisposedException(global::gtbbp.ljpln(13860), global::gtbbp.ljpln(13847));
 		}
-		lock (naukh)
+		lock (m_lockPointsChanged)
 		{
 			if (nauby)
 			{
@@ -515,7 +515,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	/// <returns>Returns true if found, false if not (there is no Data points in enough small area).</returns>
 	public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
 	{
-		if (dwjyf)
+		if (m_bDisposeCompleted)
 		{
 			throw new ObjectDisposedException(global::gtbbp.ljpln(14813), global::gtbbp.ljpln(14796));
 		}
@@ -830,7 +830,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	/// <returns>LineSeriesCoordinateSolveStatus enum indicating if data was found (OK) or points are not suitable (NoPointsFound).</returns>
 	public override LineSeriesValueSolveResult SolveYValueAtXValue(double x)
 	{
-		if (dwjyf)
+		if (m_bDisposeCompleted)
 		{
 			throw new ObjectDisposedException(global::gtbbp.ljpln(14681), global::gtbbp.ljpln(14664));
 		}
@@ -841,7 +841,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		{
 			return result;
 		}
-		lock (naukh)
+		lock (m_lockPointsChanged)
 		{
 			if (nauby)
 			{

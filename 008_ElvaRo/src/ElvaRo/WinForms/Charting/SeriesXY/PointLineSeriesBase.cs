@@ -94,6 +94,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized] internal int naugr;
 		/// <summary>Index, X and pixel X up to which the line was built.</summary>
 		[NonSerialized] internal int nauci = -1;
+		/// <summary>Index of the point that the cursor resolver found last; -1 when none.</summary>
+		[NonSerialized] internal int m_iCursorPointIndex = -1;
 		[NonSerialized] internal double nauiy = double.MinValue;
 		[NonSerialized] internal float naucq;
 		/// <summary>Index and X up to which the points were built.</summary>

@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		internal override void ImplDispose(ChartNode parentNode)
 		{
 			Views.ViewXY.ViewXY view = natiw as Views.ViewXY.ViewXY;
-			if (dwjyf && view != null)
+			if (m_bDisposeCompleted && view != null)
 			{
 				if (view.m_listPolygonSeries != null)
 				{
@@ -494,7 +494,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			int n = (points != null) ? points.Length : 0;
 
 			// The lock keeps the draw pass from seeing a new array paired with an old count.
-			lock (naukh)
+			lock (m_lockPointsChanged)
 			{
 				m_aPoints = points;
 				m_bTriangulationPending = true;
@@ -525,7 +525,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (natkq == null || natkp == null || m_Chart.m_viewXY == null || natwq < 1 || !m_bVisible || m_Chart == null) { return; }
 			double StackYMin = natkq.m_dMinimum, StackYMax = natkq.m_dMaximum;
 
-			lock (naukh)
+			lock (m_lockPointsChanged)
 			{
 				//STAT
 
@@ -1725,7 +1725,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					// The cached legend border is rebuilt only when it is missing or the legend
 					// box asks for it.
-					if (nauhk == null || lbbParent.natko)
+					if (nauhk == null || lbbParent.m_bDraggedByUser)
 					{
 						global::ElvaRo.RenderingEngine.DrawData.Dispose(nauhk);
 						ElvaRo.Common.InternalEnums.LineJointMitering zod3 = m_lineStyle.natjn;

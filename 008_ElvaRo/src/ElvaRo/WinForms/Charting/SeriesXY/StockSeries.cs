@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		internal override void ImplDispose(ChartNode parentNode)
 		{
 			Views.ViewXY.ViewXY view = natiw as Views.ViewXY.ViewXY;
-			if (dwjyf && view != null)
+			if (m_bDisposeCompleted && view != null)
 			{
 				if (view.m_listStockStickSeries != null)
 				{

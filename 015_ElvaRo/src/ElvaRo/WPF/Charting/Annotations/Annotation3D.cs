@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // Get prev 3d screen coords of target
                 float prevX = (float)xAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
                 float prevY = (float)yAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
-                float prevZ = (float)zAxis.ValueToPixel(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
+                float prevZ = (float)zAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
 
                 Vector3 prevScreenPos = new Vector3(prevX, prevY, prevZ);
 
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 {
                     m_pnTargetAxisValues.m_dX = xAxis.CoordinateToValue(crosshairHit.X, view.m_dimensions.m_dWidth);
                     m_pnTargetAxisValues.m_dY = yAxis.CoordinateToValue(crosshairHit.Y, view.m_dimensions.m_dHeight);
-                    m_pnTargetAxisValues.m_dZ = zAxis.PixelToValue(crosshairHit.Z, view.m_dimensions.m_dDepth);
+                    m_pnTargetAxisValues.m_dZ = zAxis.CoordinateToValue(crosshairHit.Z, view.m_dimensions.m_dDepth);
                 }
             }
             else
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             // Get prev 3d screen coords of target
             float prevX = (float)xAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
             float prevY = (float)yAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
-            float prevZ = (float)zAxis.ValueToPixel(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
+            float prevZ = (float)zAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
 
             // Ray from camera to the point in the view frustum [to do this, set view rect first]
             Ray camView = view.GetRayToScreen(new Vector2(m_iMouseX, m_iMouseY));
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             // Compute final value in axis values
             m_pnTargetAxisValues.m_dX = xAxis.CoordinateToValue(prevX + worldMoveX, view.m_dimensions.m_dWidth);
             m_pnTargetAxisValues.m_dY = yAxis.CoordinateToValue(prevY + worldMoveY, view.m_dimensions.m_dHeight);
-            m_pnTargetAxisValues.m_dZ = zAxis.PixelToValue(prevZ + worldMoveZ, view.m_dimensions.m_dDepth);
+            m_pnTargetAxisValues.m_dZ = zAxis.CoordinateToValue(prevZ + worldMoveZ, view.m_dimensions.m_dDepth);
 
             // Request render
             HandlePropertyChanged(this, this, 0U, "");
@@ -336,14 +336,14 @@ namespace ElvaRo.WPF.Charting.Annotations
             // Get prev 3d screen coords of target
             float prevX = (float)xAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
             float prevY = (float)yAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
-            float prevZ = (float)zAxis.ValueToPixel(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
+            float prevZ = (float)zAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
 
             float limitXMin = (float)xAxis.ValueToCoordinate(xAxis.m_dMinimum, view.m_dimensions.m_dWidth);
             float limitXMax = (float)xAxis.ValueToCoordinate(xAxis.m_dMaximum, view.m_dimensions.m_dWidth);
             float limitYMin = (float)yAxis.ValueToCoordinate(yAxis.m_dMinimum, view.m_dimensions.m_dHeight);
             float limitYMax = (float)yAxis.ValueToCoordinate(yAxis.m_dMaximum, view.m_dimensions.m_dHeight);
             float limitZMin = (float)zAxis.ValueToCoordinate(zAxis.m_dMinimum, view.m_dimensions.m_dDepth);
-            float limitZMax = (float)zAxis.ValueToPixel(zAxis.m_dMaximum, view.m_dimensions.m_dDepth);
+            float limitZMax = (float)zAxis.ValueToCoordinate(zAxis.m_dMaximum, view.m_dimensions.m_dDepth);
 
             // 3 lines on target pos
             Vector3[] posLines = new Vector3[]
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // Get prev 3d screen coords of target
                 float prevX = (float)xAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dX, view.m_dimensions.m_dWidth);
                 float prevY = (float)yAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dY, view.m_dimensions.m_dHeight);
-                float prevZ = (float)zAxis.ValueToPixel(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
+                float prevZ = (float)zAxis.ValueToCoordinate(m_pnTargetAxisValues.m_dZ, view.m_dimensions.m_dDepth);
 
                 Vector2 screenCoords = view.Project_ModelSpace_To_ScreenSpace(new Vector3(prevX, prevY, prevZ), false);
 
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
                     float x1 = (float)xAxis.ValueToCoordinate(this.m_locationAxisValues.X, view.m_dimensions.m_dWidth);
                     float y1 = (float)yAxis.ValueToCoordinate(this.m_locationAxisValues.Y, view.m_dimensions.m_dHeight);
-                    float z1 = (float)zAxis.ValueToPixel(this.m_locationAxisValues.Z, view.m_dimensions.m_dDepth);
+                    float z1 = (float)zAxis.ValueToCoordinate(this.m_locationAxisValues.Z, view.m_dimensions.m_dDepth);
 
                     Vector2 screenCoords = view.Project_ModelSpace_To_ScreenSpace(new Vector3(x1, y1, z1), false);
 

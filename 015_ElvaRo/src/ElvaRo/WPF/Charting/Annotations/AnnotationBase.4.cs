@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             // using this page's X range. The axis value is also saved.
             if (m_locationCoordSystem == CoordinateSystem.AxisCoordinate && m_axisX != null && m_axisY != null)
             {
-                pnLocationCoord.X = m_axisX.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.X, xAxisMin, xAxisMax);
+                pnLocationCoord.X = m_axisX.ValueToCoordPx(m_pnLocationAsAxisValueForGDI.X, xAxisMin, xAxisMax);
                 pnLocationCoord.Y = m_axisY.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.Y);
                 pnLocationValue.X = m_pnLocationAsAxisValueForGDI.X;
                 pnLocationValue.Y = m_pnLocationAsAxisValueForGDI.Y;

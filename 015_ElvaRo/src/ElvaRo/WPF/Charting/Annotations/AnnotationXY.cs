@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				annotationResizedByUserXYEventArgs.Annotation = this;
 				annotationResizedByUserXYEventArgs.CancelRendering = cancelRendering;
 				annotationResizedByUserXYEventArgs.NewSize = new ElvaRo.WPF.Charting.SizeFloat(newWidth, newHeight);
-				annotationResizedByUserXYEventArgs.OldSize = tawak.rbhru(oldSize);
+				annotationResizedByUserXYEventArgs.OldSize = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSizeFloat(oldSize);
 				annotationResizedByUserXYEventArgs.RadiusValueMax = radiusMax;
 				annotationResizedByUserXYEventArgs.RadiusValueMin = radiusMin;
 				m_resizedByUser(this, annotationResizedByUserXYEventArgs);

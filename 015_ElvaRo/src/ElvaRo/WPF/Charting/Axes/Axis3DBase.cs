@@ -110,11 +110,11 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
 
                 // Free renderer resources:
-                tawak.rbhtc(this.m_drawDataBackgroundReverse);
-                tawak.rbhtc(this.m_drawDataBackground2);
-                tawak.rbhtc(this.m_drawDataBackground3);
-                tawak.rbhtc(this.m_drawDataPath);
-                tawak.rbhtc(this.m_drawDataReversePath);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_drawDataBackgroundReverse);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_drawDataBackground2);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_drawDataBackground3);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_drawDataPath);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_drawDataReversePath);
             }
 
             m_drawDataBackgroundReverse = null;
@@ -267,9 +267,9 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             base.FreeDrawData();
 
-            tawak.rbhtc(this.m_drawDataBackgroundReverse);
-            tawak.rbhtc(this.m_drawDataBackground2);
-            tawak.rbhtc(this.m_drawDataBackground3);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_drawDataBackgroundReverse);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_drawDataBackground2);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_drawDataBackground3);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_drawDataReversePath);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_drawDataPath);
 

@@ -4276,7 +4276,7 @@ namespace ElvaRo.WPF.Charting.Axes
             if (this is AxisX)
             {
                 AxisX x = (this as AxisX);
-                int coord = (int) x.ValueToCoordNonDPI(value);
+                int coord = (int) x.ValueToCoordPx(value);
                 int[] coordArray = new int[2] { coord, coord + 1 };
                 x.CoordsToValues(coordArray, out result);
             }

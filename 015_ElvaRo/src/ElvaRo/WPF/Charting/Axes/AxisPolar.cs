@@ -10,6 +10,9 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.Charting.Axes
 {
+    // The axis draws with the engine: its points are the core's.
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+
     /// <summary>
     /// Polar axis class.
     /// </summary>
@@ -21,7 +24,6 @@ namespace ElvaRo.WPF.Charting.Axes
         internal bool m_bInvalidated;
         internal bool m_bInvalidatedLabel;
         internal bool m_bStyleDepedentParamsValidated;
-        internal double m_fAxisOuterRadius;
 
         // Fields that this class reads and writes and that none of its files declared.
         internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rblgv;
@@ -72,7 +74,7 @@ namespace ElvaRo.WPF.Charting.Axes
             rblgv = null;
 
 
-            double diameter = rbqfe;
+            double diameter = m_dGridDiameterMax;
 
             if (!m_bVisible)
                 return;
@@ -87,7 +89,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // The spacing counts only the ring outside the inner circle, split into
                 // m_iGridDivCount steps. The circles run from the full diameter inward; radius is
                 // half the diameter value.
-                double level = ((rbqfe - (m_innerCircleRadiusPercentage * rbqfe / 100)) / m_iGridDivCount);
+                double level = ((m_dGridDiameterMax - (m_innerCircleRadiusPercentage * m_dGridDiameterMax / 100)) / m_iGridDivCount);
 
                 for (int n = 0; n < m_iGridDivCount; n++)
                 {
@@ -95,8 +97,8 @@ namespace ElvaRo.WPF.Charting.Axes
                     RectangleRD bounds = new RectangleRD();
                     global::ElvaRo.RenderingEngine.DrawData circle = null;
 
-                    m_Chart.m_rd.MakeArcSectorDrawData(rbqfj, 0, 2 * Math.PI, 0, 0, ((rbqfe - n * level) / 2),
-                        m_majorGrid.m_color, m_majorGrid.m_color, m_majorGrid.m_dLineWidth, false, tawak.rbhsc(m_majorGrid.Pattern), m_majorGrid.m_iPatternScale,
+                    m_Chart.m_rd.MakeArcSectorDrawData(m_centerPoint, 0, 2 * Math.PI, 0, 0, ((m_dGridDiameterMax - n * level) / 2),
+                        m_majorGrid.m_color, m_majorGrid.m_color, m_majorGrid.m_dLineWidth, false, ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(m_majorGrid.Pattern), m_majorGrid.m_iPatternScale,
                         ref points, ref bounds, ref circle);
 
                     rblgw.Add(circle);
@@ -109,15 +111,15 @@ namespace ElvaRo.WPF.Charting.Axes
                             // Minor circles fall between one major circle and the next smaller
                             // one. Non-positive diameters are skipped so nothing is drawn at or
                             // past the center.
-                            double r = rbqfe - n * level - minorIndex * minorLevel;
+                            double r = m_dGridDiameterMax - n * level - minorIndex * minorLevel;
                             if (0 < r)
                             {
                                 PointFloat[] minorPoints = null;
                                 RectangleRD minorBounds = new RectangleRD();
                                 global::ElvaRo.RenderingEngine.DrawData minorCircle = null;
 
-                                m_Chart.m_rd.MakeArcSectorDrawData(rbqfj, 0, 2 * Math.PI, 0, 0, r / 2,
-                                    m_minorGrid.m_color, m_minorGrid.m_color, m_minorGrid.m_dLineWidth, false, tawak.rbhsc(m_minorGrid.Pattern), m_minorGrid.m_iPatternScale,
+                                m_Chart.m_rd.MakeArcSectorDrawData(m_centerPoint, 0, 2 * Math.PI, 0, 0, r / 2,
+                                    m_minorGrid.m_color, m_minorGrid.m_color, m_minorGrid.m_dLineWidth, false, ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(m_minorGrid.Pattern), m_minorGrid.m_iPatternScale,
                                     ref minorPoints, ref minorBounds, ref minorCircle);
 
                                 rblgv.Add(minorCircle);
@@ -157,7 +159,7 @@ namespace ElvaRo.WPF.Charting.Axes
             rbgwz = m_Chart.rbjbe(tawgm.rbqwg(75137), rbqch);
             rbqdy(rbgwz.Height);
 
-            double diameter = rbqfe;
+            double diameter = m_dGridDiameterMax;
 
             if (!m_bVisible || diameter < 1)
             {
@@ -182,8 +184,8 @@ namespace ElvaRo.WPF.Charting.Axes
             double amtAxisStep = rng / m_iGridDivCount;
 
             //lines start and end point
-            pointsAmplitude[0] = new PointFloat((float)(rbqfj.X + innerRadius), (float)rbqfj.Y);
-            pointsAmplitude[1] = new PointFloat((float)(rbqfj.X + innerRadius + width), (float)rbqfj.Y);
+            pointsAmplitude[0] = new PointFloat((float)(m_centerPoint.X + innerRadius), (float)m_centerPoint.Y);
+            pointsAmplitude[1] = new PointFloat((float)(m_centerPoint.X + innerRadius + width), (float)m_centerPoint.Y);
             
             rbqfg = new RectangleRD(
                 pointsAmplitude[0].X + (float)width / 2,
@@ -195,18 +197,18 @@ namespace ElvaRo.WPF.Charting.Axes
             double axisAngleRad = m_dAmplitudeAxisRenderedAngleRad;
 
             PointFloat axisLocation = new PointFloat(rbqfg.X, rbqfg.Y);
-            AxisRoundBase.RotatePoint(rbqfj, ref axisLocation, axisAngleRad);
-            rbqfg.Location = axisLocation.ToRenderingType();
+            AxisRoundBase.RotatePoint(m_centerPoint, ref axisLocation, axisAngleRad);
+            rbqfg.Location = axisLocation;
             
             float buttonWidth = (float)m_scaleNib.m_size.m_dWidth;
             float buttonHeight = (float)m_scaleNib.m_size.m_dHeight;
 
             // need to adjust location by some pixels, so nib would be positioned further away from the start
             PointFloat startPoint = new PointFloat(pointsAmplitude[0].X + buttonWidth / 2, pointsAmplitude[0].Y + buttonHeight / 2 - 2);
-            AxisRoundBase.RotatePoint(rbqfj, ref startPoint, axisAngleRad);
+            AxisRoundBase.RotatePoint(m_centerPoint, ref startPoint, axisAngleRad);
             RectangleRD nibBoundsStart = new RectangleRD(startPoint.X, startPoint.Y, buttonWidth, buttonHeight);
             PointFloat endPoint = new PointFloat(pointsAmplitude[1].X - buttonWidth / 2, pointsAmplitude[1].Y + buttonHeight / 2 - 2);
-            AxisRoundBase.RotatePoint(rbqfj, ref endPoint, axisAngleRad);
+            AxisRoundBase.RotatePoint(m_centerPoint, ref endPoint, axisAngleRad);
             RectangleRD nibBoundsEnd = new RectangleRD(endPoint.X, endPoint.Y, buttonWidth, buttonHeight);
 
             // With a reversed amplitude the maximum lies at the inner end, so the two nib bounds
@@ -220,8 +222,8 @@ namespace ElvaRo.WPF.Charting.Axes
             else
                 rbqfh = nibBoundsStart;
             
-            AxisRoundBase.RotatePoint(rbqfj, ref pointsAmplitude[0], axisAngleRad);
-            AxisRoundBase.RotatePoint(rbqfj, ref pointsAmplitude[1], axisAngleRad);
+            AxisRoundBase.RotatePoint(m_centerPoint, ref pointsAmplitude[0], axisAngleRad);
+            AxisRoundBase.RotatePoint(m_centerPoint, ref pointsAmplitude[1], axisAngleRad);
             m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(axisAngleRad);
 
             int index = 0;
@@ -281,10 +283,10 @@ namespace ElvaRo.WPF.Charting.Axes
                         break;
 
                     //calculate axis point, depending on the reversed flag
-                    float reversedPointX = (float)(rbqfj.X + innerRadius + width - index * gap);
-                    float normalPointX = (float)(rbqfj.X + innerRadius + index * gap);
+                    float reversedPointX = (float)(m_centerPoint.X + innerRadius + width - index * gap);
+                    float normalPointX = (float)(m_centerPoint.X + innerRadius + index * gap);
                     axisPointX = m_bAmplitudeReversed ? reversedPointX : normalPointX;
-                    axisPointY = (float)(rbqfj.Y - space);
+                    axisPointY = (float)(m_centerPoint.Y - space);
 
                     if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible)
                     {
@@ -293,8 +295,8 @@ namespace ElvaRo.WPF.Charting.Axes
                         pointsGrid[index * 2 + 1] = new PointFloat(axisPointX, axisPointY + (float)szAm);
 
                         //rotate around axis center
-                        AxisRoundBase.RotatePoint(rbqfj, ref pointsGrid[index * 2], axisAngleRad);     
-                        AxisRoundBase.RotatePoint(rbqfj, ref pointsGrid[index * 2 + 1], axisAngleRad);
+                        AxisRoundBase.RotatePoint(m_centerPoint, ref pointsGrid[index * 2], axisAngleRad);     
+                        AxisRoundBase.RotatePoint(m_centerPoint, ref pointsGrid[index * 2 + 1], axisAngleRad);
                     }
 
                     // draw minor ticks
@@ -304,15 +306,15 @@ namespace ElvaRo.WPF.Charting.Axes
                         float minorPointX;
 
                         if (m_bAmplitudeReversed) minorPointX = axisPointX - axisGap; else minorPointX = axisPointX + axisGap;
-                        float minorPointY = (float)(rbqfj.Y - space_min);
+                        float minorPointY = (float)(m_centerPoint.Y - space_min);
 
                         for (int u = 0; u < m_iMinorDivCount - 1; u++)
                         {
                             pointsMinor[count * 2] = new PointFloat(minorPointX, minorPointY);
                             pointsMinor[count * 2 + 1] = new PointFloat(minorPointX, minorPointY + m_minorTickStyle.m_iLineLength);
 
-                            AxisRoundBase.RotatePoint(rbqfj, ref pointsMinor[count * 2], axisAngleRad);
-                            AxisRoundBase.RotatePoint(rbqfj, ref pointsMinor[count * 2 + 1], axisAngleRad);
+                            AxisRoundBase.RotatePoint(m_centerPoint, ref pointsMinor[count * 2], axisAngleRad);
+                            AxisRoundBase.RotatePoint(m_centerPoint, ref pointsMinor[count * 2 + 1], axisAngleRad);
 
                             if (m_bAmplitudeReversed) minorPointX -= axisGap; else minorPointX += axisGap;
                             count++;
@@ -345,20 +347,20 @@ namespace ElvaRo.WPF.Charting.Axes
                         // the side of the axis away from the ticks, separated from them by
                         // m_dLabelTickGap.
                         PointFloat labelPoint = new PointFloat(axisPointX, (float)(axisPointY + (double)szAm / 2 + (m_dLabelTickGap + labelBounds.Height / 2 + (double)szAm / 2) * dir));
-                        AxisRoundBase.RotatePoint(rbqfj, ref labelPoint, axisAngleRad);
+                        AxisRoundBase.RotatePoint(m_centerPoint, ref labelPoint, axisAngleRad);
 
-                        labelBounds = tawak.rbhsb(labelBounds, labelPoint);
+                        labelBounds = ElvaRo.Common.InternalExtensions.InternalExtensions.Centered(labelBounds, labelPoint);
 
                         double angle = ElvaRo.WPF.Charting.Extensions.Extensions.RadToDeg(axisAngleRad) + m_dAmplitudeLabelsAngle;
-                        labelBounds = m_Chart.m_rd.CalcRotatedRectBoundsRect(labelBounds.Size, angle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelPoint.ToRenderingType());
+                        labelBounds = m_Chart.m_rd.CalcRotatedRectBoundsRect(labelBounds.Size, angle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelPoint);
 
                         //keep the label inside the content area
                         if (!contentBounds.Contains(labelBounds))
                         {
                             RectangleRD innerBounds = new RectangleRD(contentBounds.X + labelBounds.Width / 2, contentBounds.Y + labelBounds.Height / 2, contentBounds.Width - labelBounds.Width, contentBounds.Height - labelBounds.Height);
-                            double distance = Math.Abs(axisPointX - rbqfj.X);
-                            labelPoint = tawak.rbhsu(tawak.rbhss(innerBounds, rbqfj, distance), labelPoint);
-                            angle = ElvaRo.WPF.Charting.Extensions.Extensions.RadToDeg((labelPoint - rbqfj).Angle * -1) + AmplitudeLabelsAngle;
+                            double distance = Math.Abs(axisPointX - m_centerPoint.X);
+                            labelPoint = ElvaRo.Common.InternalExtensions.InternalExtensions.Closest(ElvaRo.Common.InternalExtensions.InternalExtensions.CircleIntersections(innerBounds, m_centerPoint, distance), labelPoint);
+                            angle = ElvaRo.WPF.Charting.Extensions.Extensions.RadToDeg((labelPoint - m_centerPoint).Angle * -1) + AmplitudeLabelsAngle;
                         }
 
                         // Brings the angle into 0..360 even when it is negative, as long as it is
@@ -375,7 +377,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         // Labels take their color from the major grid, so m_majorGrid must be
                         // non-null whenever labels are visible.
                         ColorRD labelColor = this.m_majorGrid.rbivk;
-                        var axLab = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_majorTickStyle, null, str, labelPoint.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(labelFont), labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref labelBounds);
+                        var axLab = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_majorTickStyle, null, str, labelPoint, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(labelFont), labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref labelBounds);
                         rbqee.Add(axLab);
                     }
                 }
@@ -384,18 +386,18 @@ namespace ElvaRo.WPF.Charting.Axes
 
             #region ======= distribute bounds ========
 
-            tawak.rbhtc(rbqfd);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(rbqfd);
             rbqfd = m_Chart.m_rd.MakeLineDrawData(pointsAmplitude, true, (float)m_iAxisThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, rbqbp.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
 
             if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible)
             {
-                tawak.rbhtc(rbqed);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(rbqed);
                 rbqed = m_Chart.m_rd.MakeLineDrawData(pointsGrid, true, (float)m_majorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_majorTickStyle.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             }
 
             if (m_minorTickStyle != null && m_minorTickStyle.m_bVisible)
             {
-                tawak.rbhtc(rbqec);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(rbqec);
                 rbqec = m_Chart.m_rd.MakeLineDrawData(pointsMinor, true, (float)m_minorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_minorTickStyle.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             }
             #endregion

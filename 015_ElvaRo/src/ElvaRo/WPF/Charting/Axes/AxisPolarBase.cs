@@ -695,8 +695,8 @@ namespace ElvaRo.WPF.Charting.Axes
         m_fMouseRelatedPntrStateChanged = true;
       }
 
-      float centerX = m_renderedCenter.X;
-      float centerY = m_renderedCenter.Y;
+      float centerX = m_centerPoint.X;
+      float centerY = m_centerPoint.Y;
 
       // process dragging
       if (m_eInteractionState == InteractionState.Selecting)
@@ -887,7 +887,7 @@ namespace ElvaRo.WPF.Charting.Axes
       PointFloat pointRet;
       pointRet = new PointFloat();
 
-      double renderedCirRad = mrenderedDiameter / 2.0;
+      double renderedCirRad = m_dGridDiameterMax / 2.0;
       float retX;
       float retY;
       double renderedRadiusInner = renderedCirRad * m_innerCircleRadiusPercentage / 100.0;
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.Charting.Axes
       PointFloat pointRet;
       pointRet = new PointFloat();
 
-      double renderedCirRad = mrenderedDiameter / 2.0;
+      double renderedCirRad = m_dGridDiameterMax / 2.0;
       float retX;
       float retY;
       double renderedRadiusInner = renderedCirRad * m_innerCircleRadiusPercentage / 100.0;
@@ -927,7 +927,7 @@ namespace ElvaRo.WPF.Charting.Axes
     /// <param name="renderedRadiusInterval"></param>
     internal void GetRenderedRadiusInnerInterval(out double renderedRadiusInner, out double renderedRadiusInterval)
     {
-      var renderedCirRad = mrenderedDiameter / 2.0;
+      var renderedCirRad = m_dGridDiameterMax / 2.0;
       renderedRadiusInner = renderedCirRad * m_innerCircleRadiusPercentage / 100.0;
       renderedRadiusInterval = (renderedCirRad - renderedRadiusInner) / (m_dMaxAmplitude - m_dMinAmplitude);
     }
@@ -961,8 +961,8 @@ namespace ElvaRo.WPF.Charting.Axes
       // With useDip the device-pixel result is divided by the DPI factors to give
       // device-independent units; otherwise the factors are 1.
       PointFloat pointNewDpi = useDip ? new PointFloat(global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor, global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor) : new PointFloat(1.0f, 1.0f);
-      x = ((float)(m_renderedCenter.X + radius * Math.Cos(calcRenderedCircularAngleRad))) / pointNewDpi.X;
-      y = ((float)(m_renderedCenter.Y - radius * Math.Sin(calcRenderedCircularAngleRad))) / pointNewDpi.Y;
+      x = ((float)(m_centerPoint.X + radius * Math.Cos(calcRenderedCircularAngleRad))) / pointNewDpi.X;
+      y = ((float)(m_centerPoint.Y - radius * Math.Sin(calcRenderedCircularAngleRad))) / pointNewDpi.Y;
 
     }
 
@@ -989,7 +989,7 @@ namespace ElvaRo.WPF.Charting.Axes
       PointPolar pointRet = new PointPolar();
       double angle_rad;
       double amplitudeRet;
-      ToPolarCoord(Coord.X, Coord.Y, mrenderedDiameter / 2.0, out angle_rad, out amplitudeRet, UseDip);
+      ToPolarCoord(Coord.X, Coord.Y, m_dGridDiameterMax / 2.0, out angle_rad, out amplitudeRet, UseDip);
       pointRet.m_dAngle = angle_rad;
       pointRet.Amplitude = amplitudeRet;
       return pointRet;
@@ -1000,7 +1000,7 @@ namespace ElvaRo.WPF.Charting.Axes
     public void CoordToValue(int x, int y, out double angle, out double amplitude, bool UseDip = true)
     {
       double angleRad;
-      ToPolarCoord(x, y, mrenderedDiameter / 2.0, out angleRad, out amplitude, UseDip);
+      ToPolarCoord(x, y, m_dGridDiameterMax / 2.0, out angleRad, out amplitude, UseDip);
       angle = MathRoutines.RadiansAsDegrees(angleRad);
     }
 
@@ -1017,8 +1017,8 @@ namespace ElvaRo.WPF.Charting.Axes
 
       const double twoPi = 2.0 * Math.PI;
 
-      double xs = x * multiplier.X - m_renderedCenter.X;
-      double ys = m_renderedCenter.Y - y * multiplier.Y;
+      double xs = x * multiplier.X - m_centerPoint.X;
+      double ys = m_centerPoint.Y - y * multiplier.Y;
 
       double denominator = Math.Sqrt(xs * xs + ys * ys);
       xs = xs / denominator;

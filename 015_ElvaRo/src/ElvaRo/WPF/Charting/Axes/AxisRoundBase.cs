@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting.Axes
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_angularGridGraphics);
             // rbhtc is passed the ticks graphics without ref, so the field is nulled explicitly
             // below.
-            global::tawak.rbhtc(m_angularTicksGraphics);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_angularTicksGraphics);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_amplitudeAxisGraphics);
 
             this.m_bUpdateMeshedGrid = true;
@@ -1117,6 +1117,10 @@ namespace ElvaRo.WPF.Charting.Axes
         #region Fields
         [NonSerialized]
         internal PointFloatRD m_centerPoint;
+        /// <summary>
+        /// Largest grid diameter that the view lays out for the axis, in pixels; the views set it.
+        /// </summary>
+        internal double m_dGridDiameterMax;
         internal double m_dAmplitudeAxisRenderedAngleRad; //Angle to rotate amplitude axis.
         internal double m_dAngularAxisRenderedAngleRad; //Angle to rotate angular axis.
 
@@ -1295,10 +1299,10 @@ namespace ElvaRo.WPF.Charting.Axes
             var testStruct = GetAngularGridSettings();
 
 
-            global::tawak.rbhtc(m_angularGridGraphics);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_angularGridGraphics);
             m_angularGridGraphics = null;
 
-            global::tawak.rbhtc(m_angularTicksGraphics);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_angularTicksGraphics);
             m_angularTicksGraphics = null;
 
             // Diameter of the amplitude axis with reference to the axis limits and scaling options 
@@ -1562,7 +1566,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         if (customAngle)
                         {
 
-                            PointFloatRD Orurs = global::tawak.rbhsj(textsize);
+                            PointFloatRD Orurs = ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(textsize);
                             double innerRadxur = Orurs.rbgks() / 2;
                             // This is the projection of the rotated label's half-diagonal onto the
                             // radial direction. It pushes a label with a custom rotation out far
@@ -1579,7 +1583,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             // The view is shrunk by the space outside the labels circle, then
                             // inset by half the label size. A label centre that leaves that area
                             // is pulled back along the ray from the centre.
-                            RectangleRD recView = global::tawak.rbhsa(vrect, outerTicksRadiusOffset);
+                            RectangleRD recView = ElvaRo.Common.InternalExtensions.InternalExtensions.ReducedBySize(vrect, outerTicksRadiusOffset);
 
                             // Check if the label rect is now in the view rect
                             if (!recView.Contains(axLabelTitleRect))
@@ -1589,7 +1593,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
                                 if (!recView.Contains(curPoint))
                                 {
-                                    curPoint = global::tawak.rbhsu(global::tawak.rbhst(recView, m_centerPoint, curPoint), curPoint);
+                                    curPoint = ElvaRo.Common.InternalExtensions.InternalExtensions.Closest(ElvaRo.Common.InternalExtensions.InternalExtensions.LineIntersections(recView, m_centerPoint, curPoint), curPoint);
                                     // A pulled-back label is drawn only if it still lies outside
                                     // axisLength. rbgwg is compared with the square of that
                                     // length, so it is read here as a squared distance.

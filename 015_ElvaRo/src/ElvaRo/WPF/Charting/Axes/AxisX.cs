@@ -668,10 +668,10 @@ namespace ElvaRo.WPF.Charting.Axes
 
             global::ElvaRo.RenderingEngine.DrawData.Dispose(m_listDrawData2);
             global::ElvaRo.RenderingEngine.DrawData.Dispose(m_listDrawData4);
-            global::tawak.rbhtc(m_drawData2);
-            global::tawak.rbhtc(m_drawData4);
-            global::tawak.rbhtc(m_drawData1);
-            global::tawak.rbhtc(m_drawData3);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawData2);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawData4);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawData1);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawData3);
             global::ElvaRo.RenderingEngine.DrawData.Dispose(m_listDrawData1);
             global::ElvaRo.RenderingEngine.DrawData.Dispose(m_listDrawData3);
 

@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
             // _chart test below is what stops a series being dropped back onto its own chart.
             foreach (LightningChart otherChart in m_listCharts)
             {
-                PointIntXY mousePoint2 = global::tawak.rbhtz(otherChart.rbjmd(mousePoint3D));
+                PointIntXY mousePoint2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(otherChart.rbjmd(mousePoint3D));
                 if (_view is ElvaRo.WPF.Charting.Views.ViewXY.ViewXY)
                 {
                     ElvaRo.WPF.Charting.Views.ViewXY.ViewXY v = (ElvaRo.WPF.Charting.Views.ViewXY.ViewXY)_view;
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
                 PointFloatXY mousePoint3D = _chart.rbjmc(new PointFloatXY(_point.X, _point.Y));    // Convert to somewhat "value scale" XY point.   
 
                 // Convert relative to the world of "otherChart" rather than current chart where the drag&drop is initiated.
-                PointIntXY pointOther = global::tawak.rbhtz(otherChart.rbjmd(mousePoint3D));
+                PointIntXY pointOther = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(otherChart.rbjmd(mousePoint3D));
                 if (otherChart.IsPositionOver(pointOther.X, pointOther.Y))
                 {
                     bDateTimeChart = true;

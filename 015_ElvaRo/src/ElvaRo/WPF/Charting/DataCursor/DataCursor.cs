@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		{
 			if (tawax.rbhwk == freeMode)
 			{
-				tawak.rbhtc(m_drawData);
-                tawak.rbhtc(m_trackingPointDrawData);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawData);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_trackingPointDrawData);
 				m_drawData = null;
 				m_trackingPointDrawData = null;
 			}
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		{
 			if (!m_bShowTrackingPoint || (null == m_trackingPointStyle.BitmapImage && m_trackingPointStyle.m_enumShape == Shape.Bitmap))
 			{
-				tawak.rbhtc(m_trackingPointDrawData);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_trackingPointDrawData);
 				m_trackingPointDrawData = null;
 				return;
 			}
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				if (m_trackingPointStyle.m_iBitmapResourceIndex < 0 || engine.IsTextureDisposed(m_trackingPointStyle.m_iBitmapResourceIndex))
 				{
-					tawak.rbhtc(m_trackingPointDrawData);
+					ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_trackingPointDrawData);
 					m_trackingPointDrawData = null;
 					m_trackingPointStyle.m_iBitmapResourceIndex = engine.CreateTexture(m_trackingPointStyle.rbikd, m_trackingPointStyle.m_iBitmapAlphaLevel);
                 }
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				if (0 < m_trackingPointStyle.m_iBitmapResourceIndex)
 				{
 					m_trackingPointStyle.rbibq();
-					tawak.rbhtc(m_trackingPointDrawData);
+					ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_trackingPointDrawData);
 					m_trackingPointDrawData = null;
 				}
 			}
@@ -323,24 +323,24 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			// corner). Candidates 1 to 3 shift it by one table height and/or width, so p0 ends up
 			// at another corner of it.
 			m_aRotatingCornerCandidates[0][0] = Axes.AxisRoundBase.RotatePoint(p0, rect.Location, angle);
-			m_aRotatingCornerCandidates[0][1] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrw(rect), angle);
-			m_aRotatingCornerCandidates[0][2] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrx(rect), angle);
-			m_aRotatingCornerCandidates[0][3] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhry(rect), angle);
+			m_aRotatingCornerCandidates[0][1] = Axes.AxisRoundBase.RotatePoint(p0, ElvaRo.Common.InternalExtensions.InternalExtensions.RTC(rect), angle);
+			m_aRotatingCornerCandidates[0][2] = Axes.AxisRoundBase.RotatePoint(p0, ElvaRo.Common.InternalExtensions.InternalExtensions.RBC(rect), angle);
+			m_aRotatingCornerCandidates[0][3] = Axes.AxisRoundBase.RotatePoint(p0, ElvaRo.Common.InternalExtensions.InternalExtensions.LBC(rect), angle);
 
 			m_aRotatingCornerCandidates[1][0] = Axes.AxisRoundBase.RotatePoint(p0, rect.Location + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
-			m_aRotatingCornerCandidates[1][1] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrw(rect) + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
-			m_aRotatingCornerCandidates[1][2] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrx(rect) + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
-			m_aRotatingCornerCandidates[1][3] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhry(rect) + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
+			m_aRotatingCornerCandidates[1][1] = Axes.AxisRoundBase.RotatePoint(p0, ElvaRo.Common.InternalExtensions.InternalExtensions.RTC(rect) + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
+			m_aRotatingCornerCandidates[1][2] = Axes.AxisRoundBase.RotatePoint(p0, ElvaRo.Common.InternalExtensions.InternalExtensions.RBC(rect) + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
+			m_aRotatingCornerCandidates[1][3] = Axes.AxisRoundBase.RotatePoint(p0, ElvaRo.Common.InternalExtensions.InternalExtensions.LBC(rect) + new ElvaRo.RenderingDefinitions.PointFloat(0, rect.Height), angle);
 
 			m_aRotatingCornerCandidates[2][0] = Axes.AxisRoundBase.RotatePoint(p0, rect.Location + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
-			m_aRotatingCornerCandidates[2][1] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrw(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
-			m_aRotatingCornerCandidates[2][2] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrx(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
-			m_aRotatingCornerCandidates[2][3] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhry(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
+			m_aRotatingCornerCandidates[2][1] = Axes.AxisRoundBase.RotatePoint(p0, ElvaRo.Common.InternalExtensions.InternalExtensions.RTC(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
+			m_aRotatingCornerCandidates[2][2] = Axes.AxisRoundBase.RotatePoint(p0, ElvaRo.Common.InternalExtensions.InternalExtensions.RBC(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
+			m_aRotatingCornerCandidates[2][3] = Axes.AxisRoundBase.RotatePoint(p0, ElvaRo.Common.InternalExtensions.InternalExtensions.LBC(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angle);
 
 			m_aRotatingCornerCandidates[3][0] = Axes.AxisRoundBase.RotatePoint(p0, rect.Location + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
-			m_aRotatingCornerCandidates[3][1] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrw(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
-			m_aRotatingCornerCandidates[3][2] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhrx(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
-			m_aRotatingCornerCandidates[3][3] = Axes.AxisRoundBase.RotatePoint(p0, tawak.rbhry(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
+			m_aRotatingCornerCandidates[3][1] = Axes.AxisRoundBase.RotatePoint(p0, ElvaRo.Common.InternalExtensions.InternalExtensions.RTC(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
+			m_aRotatingCornerCandidates[3][2] = Axes.AxisRoundBase.RotatePoint(p0, ElvaRo.Common.InternalExtensions.InternalExtensions.RBC(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
+			m_aRotatingCornerCandidates[3][3] = Axes.AxisRoundBase.RotatePoint(p0, ElvaRo.Common.InternalExtensions.InternalExtensions.LBC(rect) + new ElvaRo.RenderingDefinitions.PointFloat(-rect.Width, 0), angle);
 
 			// First pass: take the first candidate, in order 0 to 3, whose four rotated corners
 			// all lie in the chart area, with one pixel of slack on the left and top. The inner
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 							d = new ElvaRo.RenderingDefinitions.PointFloat(dMargin, -dMargin);
 							break;
 					}
-					rotationCenter = tawak.rbhry(rect);
+					rotationCenter = ElvaRo.Common.InternalExtensions.InternalExtensions.LBC(rect);
 					return d;
 				}
 			}
@@ -446,13 +446,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
 						d = new ElvaRo.RenderingDefinitions.PointFloat(dMargin, -dMargin);
 						break;
 				}
-				rotationCenter = tawak.rbhry(rect);
+				rotationCenter = ElvaRo.Common.InternalExtensions.InternalExtensions.LBC(rect);
 				return d;
 			}
 			else
 			{
 				anchor = new ElvaRo.RenderingDefinitions.PointFloat(0, 1);
-				rotationCenter = tawak.rbhry(rect);
+				rotationCenter = ElvaRo.Common.InternalExtensions.InternalExtensions.LBC(rect);
 				return new ElvaRo.RenderingDefinitions.PointFloat(dMargin, -dMargin);
 			}
 		}

@@ -1333,7 +1333,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			// rebuilt with the new style.
 			if (e == this.m_lineStyle)
 			{
-				tawak.rbhtc(this.rbpiy);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.rbpiy);
 				this.rbpiy = null;
 			}
 

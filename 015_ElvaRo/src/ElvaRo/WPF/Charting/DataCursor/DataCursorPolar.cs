@@ -204,10 +204,10 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // them for reuse.
             if (cleanType == tawax.rbhwk)
             {
-                tawak.rbhtc(m_angleLabelArrow);
-                tawak.rbhtc(m_indicatorShape);
-                tawak.rbhtc(m_amplitudeCircle);
-                tawak.rbhtc(m_angleLine);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_angleLabelArrow);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_indicatorShape);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_amplitudeCircle);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_angleLine);
                 m_angleLabelArrow = null;
                 m_indicatorShape = null;
                 m_amplitudeCircle = null;
@@ -221,10 +221,10 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // nulled. rbngi then has nothing stale to draw.
             if (!m_bShowPolarAxisIndicator || m_DrawData.rblck == null || m_Configure == null)
             {
-                tawak.rbhtc(m_angleLabelArrow);
-                tawak.rbhtc(m_indicatorShape);
-                tawak.rbhtc(m_amplitudeCircle);
-                tawak.rbhtc(m_angleLine);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_angleLabelArrow);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_indicatorShape);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_amplitudeCircle);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_angleLine);
                 m_angleLabelArrow = null;
                 m_indicatorShape = null;
                 m_amplitudeCircle = null;
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 m_seriesColor = (ColorRD)gridColor;
             }
 
-            double halfSize = axis.rbqfe / 2.0;
+            double halfSize = axis.m_dGridDiameterMax / 2.0;
             double angle = m_DrawData.rblcz.X;
             double amplitude = m_DrawData.rblcz.Y;
 
@@ -277,11 +277,11 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // px beyond the axis edge (half the axis size from its center) plus half the label
             // width, and converted back to a polar value. The label then sits at that radius along
             // the hit angle.
-            PointPolar labelValue = axis.CoordToValue(new PointFloat((float)(axis.rbqfj.X + halfSize + 40.0 + m_angleLabelSize.Width / 2f), axis.rbqfj.Y), false);
+            PointPolar labelValue = axis.CoordToValue(new PointFloat((float)(axis.m_centerPoint.X + halfSize + 40.0 + m_angleLabelSize.Width / 2f), axis.m_centerPoint.Y), false);
             // The rim is the outer amplitude limit, which is the minimum when the amplitude axis
             // is reversed. If the angle cannot be mapped, the method returns, and labels and
             // shapes from the previous pass are kept.
-            PointFloat rimPoint = tawak.rbhrr(axis.ValueToCoordDouble(angle, axis.m_bAmplitudeReversed ? axis.m_dMinAmplitude : axis.m_dMaxAmplitude, false));
+            PointFloat rimPoint = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(axis.ValueToCoordDouble(angle, axis.m_bAmplitudeReversed ? axis.m_dMinAmplitude : axis.m_dMaxAmplitude, false));
             if (rimPoint.IsNaN)
             {
                 return;
@@ -290,9 +290,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
             PointPolar anglePosition = new PointPolar(angle, labelValue.Amplitude, null);
             PointPolar rimPosition = new PointPolar(angle, axis.m_bAmplitudeReversed ? axis.m_dMinAmplitude : axis.m_dMaxAmplitude, null);
 
-            m_angleLabelPosition = tawak.rbhrr(axis.ValueToCoord(anglePosition, false));
+            m_angleLabelPosition = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(axis.ValueToCoord(anglePosition, false));
 
-            PointFloat rimLabelPoint = tawak.rbhrr(axis.ValueToCoord(rimPosition, false));
+            PointFloat rimLabelPoint = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(axis.ValueToCoord(rimPosition, false));
 
             // This gives the label rotation in degrees, including the rendered start angle of the
             // axis. For example, angle 30 with a rendered angle of 0 gives 30, or 330 when the
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             m_amplitudeLabelRotation = (axis.AmplitudeAxisRenderedAngle - 90.0) % 360.0;
             PointPolar amplitudePosition = new PointPolar(axis.AmplitudeAxisAngle, amplitude, null);
-            m_amplitudeLabelPosition = tawak.rbhrr(axis.ValueToCoord(amplitudePosition, false));
+            m_amplitudeLabelPosition = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(axis.ValueToCoord(amplitudePosition, false));
 
             string amplitudeText = amplitude.ToString(tawgm.rbqwg(56041));
             RectangleRD amplitudeTextBounds = m_Chart.rbjbe.Invoke(amplitudeText, CreateLabelFont());
@@ -341,10 +341,10 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             // The amplitude circle passes through the mouse, not the hit point. Its radius is the
             // screen distance from the axis center, plus half a pixel.
-            double radius = GetDistance(axis.rbqfj, mousePosition);
+            double radius = GetDistance(axis.m_centerPoint, mousePosition);
             PointFloat[] circlePoints = null;
             RectangleRD circleBounds = default;
-            engine.MakeArcSectorDrawData(axis.rbqfj, 0.0, 2.0 * Math.PI, 0.0, 0.0, radius + 0.5, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_dWidth, false, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_Configure.m_AmplitudeLineStyle.m_enumPattern), m_Configure.m_AmplitudeLineStyle.m_iPatternScale, ref circlePoints, ref circleBounds, ref m_amplitudeCircle);
+            engine.MakeArcSectorDrawData(axis.m_centerPoint, 0.0, 2.0 * Math.PI, 0.0, 0.0, radius + 0.5, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_color, m_Configure.m_AmplitudeLineStyle.m_dWidth, false, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_Configure.m_AmplitudeLineStyle.m_enumPattern), m_Configure.m_AmplitudeLineStyle.m_iPatternScale, ref circlePoints, ref circleBounds, ref m_amplitudeCircle);
             engine.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref m_angleLine, new PointFloat[]
             {
                 new PointFloat(mousePosition.X, mousePosition.Y),

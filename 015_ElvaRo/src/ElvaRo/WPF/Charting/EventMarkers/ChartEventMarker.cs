@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 }
                 if (this.m_symbol != null)
                 {
-                    tawak.rbhug(this.m_symbol, ref this.rbphu);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(this.m_symbol, ref this.rbphu);
                 }
                 return this.rbphu;
             }
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             // Saved to detect whether handling changed X.
             double xValue = this.m_dXValue;
             bool result = base.rbrjg(avwyh, avwyi, avwyj, avwyk, avwyl, avwym);
-            if (this.rbkpi == UserInteractiveObject.InteractionState.Drag)
+            if (this.m_interactionState == UserInteractiveObject.InteractionState.Drag)
             {
                 // An unbound marker follows the mouse through its offset. A bound one converts to
                 // an X value, clipped only by ClipInsideGraph here.
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             if (!this.m_dXValue.Equals(xValue) && this.m_bVisible)
             {
                 result = true;
-                this.rbkpk = true;
+                this.m_bCurrentStateChanged = true;
                 if (this.PositionChanged != null)
                 {
                     PositionChangedChartEventMarkerEventArgs positionChangedChartEventMarkerEventArgs = new PositionChangedChartEventMarkerEventArgs();
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 }
             }
             // Draw data is freed whenever rbkpk is set, including when the base handling set it.
-            if (this.rbkpk)
+            if (this.m_bCurrentStateChanged)
             {
                 this.FreeDrawData(false);
             }

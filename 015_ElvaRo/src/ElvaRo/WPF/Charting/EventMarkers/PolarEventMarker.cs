@@ -33,6 +33,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         [NonSerialized]
         internal double m_dAngle;
         internal int m_iAssignPolarAxisIndex;
+        internal AxisPolar m_axisPolar;
         private double m_dAngleUI;
         internal double m_dAmplitude;
 
@@ -49,7 +50,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         public PolarEventMarker(ViewPolar owner, AxisPolar axis, PointShapeStyle symbol, double angleValue, double amplitude, EventMarkerTitle label, PointInt offset)
             : base(owner)
         {
-            rbkqg = axis;
+            m_axisPolar = axis;
             if (axis != null && owner != null)
                 m_iAssignPolarAxisIndex = owner.m_listAxesPolar.IndexOf(axis);
             Initialize();
@@ -96,7 +97,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 // index (such as -1) is not caught by this check.
                 if (m_Chart.m_viewPolar.m_listAxesPolar.Count <= m_iAssignPolarAxisIndex)
                     m_iAssignPolarAxisIndex = 0;
-                rbkqg = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                m_axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
             }
             return changed;
         }
@@ -106,7 +107,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// </summary>
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
-            if (rbkqg == null)
+            if (m_axisPolar == null)
                 return;
 
             // Any error while snapping or converting is swallowed, so the marker simply stays
@@ -125,10 +126,10 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     case MarkerSnapToType.All:
                         // Snapping to All runs twice. The first search finds the closest series;
                         // the second runs again on that series' axis view.
-                        rbkqg.m_ViewBase.rbrka(new PointFloat(x, y), ref position);
-                        m_iAssignPolarAxisIndex = rbkqg.m_ViewBase.seriesFound.m_iAssignPolarAxisIndex;
-                        rbkqg = rbkqg.m_ViewBase.seriesFound.rbkqg;
-                        rbkqg.m_ViewBase.rbrka(new PointFloat(x, y), ref position);
+                        m_axisPolar.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y), ref position);
+                        m_iAssignPolarAxisIndex = m_axisPolar.m_ViewBase.seriesFound.m_iAssignPolarAxisIndex;
+                        m_axisPolar = m_axisPolar.m_ViewBase.seriesFound.m_axis;
+                        m_axisPolar.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y), ref position);
                         break;
                     default:
                         SeriesBaseRound series = SnapSeries;
@@ -137,15 +138,15 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                         if (series != null && series.AllowMarkerSnapping)
                         {
                             m_iAssignPolarAxisIndex = series.m_iAssignPolarAxisIndex;
-                            rbkqg = series.rbkqg;
+                            m_axisPolar = series.m_axis;
                             double minDist;
-                            position = rbkqg.m_ViewBase.rbrka(new PointFloat(x, y), series, out minDist);
+                            position = m_axisPolar.m_ViewBase.GetNearestDataPointCoord(new PointFloat(x, y), series, out minDist);
                         }
                         break;
                 }
                 // Changes the pixel position into angle and amplitude. The event and notification
                 // fire only when a value actually changes.
-                rbkqg.rbqet(position.X, position.Y, rbkqg.rbqfe / 2, out dAngle, out dAmplitude, false);
+                m_axisPolar.rbqet(position.X, position.Y, m_axisPolar.m_dGridDiameterMax / 2, out dAngle, out dAmplitude, false);
                 if (m_dAngle != dAngle || m_dAmplitude != dAmplitude)
                 {
                     m_dAngle = dAngle;
@@ -214,8 +215,8 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     // Assumes the owner is a ViewPolar. A different owner type throws an
                     // InvalidCastException here.
                     ViewPolar myViewPolar = (ViewPolar)m_Parent;
-                    if (rbkqg != null && myViewPolar != null)
-                        return myViewPolar.m_listAxesPolar.IndexOf(rbkqg);
+                    if (m_axisPolar != null && myViewPolar != null)
+                        return myViewPolar.m_listAxesPolar.IndexOf(m_axisPolar);
                 }
                 return m_iAssignPolarAxisIndex;
             }
@@ -224,17 +225,17 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 ViewPolar viewPolar = (ViewPolar)m_Parent;
                 if (viewPolar != null)
                 {
-                    AxisPolar axisOld = rbkqg;
+                    AxisPolar axisOld = m_axisPolar;
                     // -1 detaches the axis. Values outside -1 to Count-1 throw an exception, and
                     // the field stays unchanged in that case. Without an owner, any value is
                     // stored without checks.
                     if (value == -1)
-                        rbkqg = null;
+                        m_axisPolar = null;
                     else if (value >= 0 && value < viewPolar.m_listAxesPolar.Count)
-                        rbkqg = viewPolar.m_listAxesPolar[value];
+                        m_axisPolar = viewPolar.m_listAxesPolar[value];
                     else
                         throw new Exception(tawgm.rbqwg(55213));
-                    if (rbkqg != axisOld)
+                    if (m_axisPolar != axisOld)
                         OnPropertyChanged(this, this, 0x60, "");
                 }
                 m_iAssignPolarAxisIndex = value;

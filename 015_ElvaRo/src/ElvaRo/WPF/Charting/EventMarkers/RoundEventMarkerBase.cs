@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 if (rbphu == null)
                     rbphu = new tawdz();
-                tawak.rbhug(m_symbol, ref rbphu);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(m_symbol, ref rbphu);
                 return rbphu;
             }
         }

@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 }
-                float testX = m_axisX.xqrne(ptMin.X, false, axisSegmentX);
+                float testX = m_axisX.ValueToCoordPx(ptMin.X, false, axisSegmentX);
                 // A position left of the first sample (right of it on a reversed axis) has no
                 // sample before it.
                 if ((bReversedX && testX < x) || (!bReversedX && x < testX))
@@ -297,10 +297,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 dVal = ptMin.X;
                 double dVal2 = ptMax.X;
-                float dX = m_axisX.xqrne(dVal, false, axisSegmentX);
-                float dX2 = m_axisX.xqrne(dVal2, false, axisSegmentX);
-                float dBottom = m_axisY.faozf(ptMin.Y + m_dOffset);
-                float dBottom2 = m_axisY.faozf(ptMax.Y + m_dOffset);
+                float dX = m_axisX.ValueToCoordPx(dVal, false, axisSegmentX);
+                float dX2 = m_axisX.ValueToCoordPx(dVal2, false, axisSegmentX);
+                float dBottom = m_axisY.ValueToCoordNonDPI(ptMin.Y + m_dOffset);
+                float dBottom2 = m_axisY.ValueToCoordNonDPI(ptMax.Y + m_dOffset);
                 LineSeriesCoordinateSolveResult result = new LineSeriesCoordinateSolveResult();
                 result.SolveStatus = LineSeriesSolveStatus.OK;
                 result.PointCount = 1;
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// first empty block. The cached start must match the cached block.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal virtual bool mjlpl(int index, ref int blockIndex, ref int blockStart, out double value)
+        internal virtual bool GetYValueAtIndex(int index, ref int blockIndex, ref int blockStart, out double value)
         {
             value = 0;
             if (m_iPointCount <= index)
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return base.GetDataPoint(index);
         }
 
-        internal bool inhwe(int index, out double yValue)
+        internal bool GetValueAtIndex(int index, out double yValue)
         {
             yValue = double.NaN;
             if (index < m_iPointCount)
@@ -919,7 +919,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// order.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal void inhwg(ref int binIndex, double x, double y, int lastBinIndex, double x0,
+        internal void UpdateBinPointsAndIncreaseIndex(ref int binIndex, double x, double y, int lastBinIndex, double x0,
             double y0, double x1, double y1, bool keepOrder = false)
         {
             m_iBinIndexActive = binIndex;
@@ -1107,7 +1107,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         naubd = naube = n;
                         naubg = naubh = minX;
                         naubb = m_aSampleIndex[nauba];
-                        mjlpl(n, ref nauba, ref naubb, out dPrevVal); dPrevVal2 = dPrevVal;
+                        GetYValueAtIndex(n, ref nauba, ref naubb, out dPrevVal); dPrevVal2 = dPrevVal;
                         naubf = m_iPointsPerPixel;
                         naubi = Double.NaN;
                     }
@@ -1151,7 +1151,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                 m_iBinIndexActive = nComputed;
                                 naubf = m_iPointsPerPixel;
                                 naubd = naube = end = begin = nauci;
-                                if (mjlpl(nauci, ref nauba, ref naubb, out dPrevVal))
+                                if (GetYValueAtIndex(nauci, ref nauba, ref naubb, out dPrevVal))
                                 {
                                     dPrevVal2 = naubh = naubg = dPrevVal;
                                 }
@@ -1249,7 +1249,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 nauci = -1;
             }
             // Index of the last usable bin slot, used as the wrap target.
-            naubq = m_aBinPoints.GetLength(0) - 1;
+            m_iBinMaxIndex = m_aBinPoints.GetLength(0) - 1;
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual bool uwnvr(double maxX, ref int index, ref int binIndex,
@@ -1557,7 +1557,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     if (naubm)
                     {
-                        lastBin = naubq;
+                        lastBin = m_iBinMaxIndex;
                     }
                     else
                     {
@@ -1845,9 +1845,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     break;
                 }
                 double val1;
-                bool b = mjlpl(i - 1, ref blockIndex, ref nLastCA, out val1);
+                bool b = GetYValueAtIndex(i - 1, ref blockIndex, ref nLastCA, out val1);
                 double val2;
-                bool b2 = mjlpl(i, ref blockIndex, ref nLastCA, out val2);
+                bool b2 = GetYValueAtIndex(i, ref blockIndex, ref nLastCA, out val2);
                 if (b & b2)
                 {
                     if (edge == TriggeringEdge.Positive)
@@ -1955,7 +1955,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [System.NonSerialized]
         internal int naubp;
         [System.NonSerialized]
-        internal int naubq;
+        internal int m_iBinMaxIndex;
         [System.NonSerialized]
         internal int nauci = -1;
         [System.NonSerialized]
@@ -2258,8 +2258,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     x1Value = pair.X;
                     y1Value = pair.Y + m_dOffset;
                 }
-                float x1 = this.m_axisX.xqrne(x1Value, false, valueRange);
-                float y1 = m_axisY.faozf(y1Value);
+                float x1 = this.m_axisX.ValueToCoordPx(x1Value, false, valueRange);
+                float y1 = m_axisY.ValueToCoordNonDPI(y1Value);
                 if (index == lastIndex)
                 {
                     result.X = x1Value;
@@ -2295,8 +2295,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             break;
                         }
-                        float x2 = this.m_axisX.xqrne(x2Value, false, valueRange);
-                        float y2 = this.m_axisY.faozf(y2Value);
+                        float x2 = this.m_axisX.ValueToCoordPx(x2Value, false, valueRange);
+                        float y2 = this.m_axisY.ValueToCoordNonDPI(y2Value);
                         if (bReversed ? (x2 <= x && x <= x1) : (x1 <= x && x <= x2))
                         {
                             if (x1Value == xValue) // on data point

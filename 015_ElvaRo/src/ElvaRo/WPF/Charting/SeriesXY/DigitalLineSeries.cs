@@ -1151,13 +1151,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             if (mmLastSegmentValue)
                             {
                                 m_rectType = OptimizedRectangleTypeEnum.MaxY;
-                                rbnez(ref mmNextMMIndex, lastValT, lastValT3, rbndp, lastValT, m_dDigitalHigh, lastValT3, m_dDigitalHigh, true);
+                                UpdateBinPointsAndIncreaseIndex(ref mmNextMMIndex, lastValT, lastValT3, m_iBinMaxIndex, lastValT, m_dDigitalHigh, lastValT3, m_dDigitalHigh, true);
                                 m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.MaxY;
                             }
                             else
                             {
                                 m_rectType = OptimizedRectangleTypeEnum.MinY;
-                                rbnez(ref mmNextMMIndex, lastValT, lastValT3, rbndp, lastValT, m_dDigitalLow, lastValT3, m_dDigitalLow, true);
+                                UpdateBinPointsAndIncreaseIndex(ref mmNextMMIndex, lastValT, lastValT3, m_iBinMaxIndex, lastValT, m_dDigitalLow, lastValT3, m_dDigitalLow, true);
                                 m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.MinY;
                             }
                         }
@@ -1295,12 +1295,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         if (value)
                         {
                             m_rectType = OptimizedRectangleTypeEnum.MaxY;
-                            rbnez(ref nextRectIndex, m_dRectStartX, m_dMMLastX, rbndp, m_dRectStartX, m_dDigitalHigh, m_dMMLastX, m_dDigitalHigh, true);
+                            UpdateBinPointsAndIncreaseIndex(ref nextRectIndex, m_dRectStartX, m_dMMLastX, m_iBinMaxIndex, m_dRectStartX, m_dDigitalHigh, m_dMMLastX, m_dDigitalHigh, true);
                             m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.MaxY;
                             return;
                         }
                         m_rectType = OptimizedRectangleTypeEnum.MinY;
-                        rbnez(ref nextRectIndex, m_dRectStartX, m_dMMLastX, rbndp, m_dRectStartX, m_dDigitalLow, m_dMMLastX, m_dDigitalLow, true);
+                        UpdateBinPointsAndIncreaseIndex(ref nextRectIndex, m_dRectStartX, m_dMMLastX, m_iBinMaxIndex, m_dRectStartX, m_dDigitalLow, m_dMMLastX, m_dDigitalLow, true);
                         m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.MinY;
                         return;
                     }
@@ -1319,19 +1319,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     m_dLastEdgeX = x;
                     m_rectType = OptimizedRectangleTypeEnum.None;
 
-                    rbnez(ref nextRectIndex, x, x, rbndp, x, m_dDigitalHigh, x, m_dDigitalLow, true);
+                    UpdateBinPointsAndIncreaseIndex(ref nextRectIndex, x, x, m_iBinMaxIndex, x, m_dDigitalHigh, x, m_dDigitalLow, true);
                     m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.None;
                     m_dRectStartX = m_dMMLastX;
 
                     if (value)
                     {
                         m_rectType = OptimizedRectangleTypeEnum.MaxY;
-                        rbnez(ref nextRectIndex, x, m_dMMLastX, rbndp, x, m_dDigitalHigh, m_dMMLastX, m_dDigitalHigh, true);
+                        UpdateBinPointsAndIncreaseIndex(ref nextRectIndex, x, m_dMMLastX, m_iBinMaxIndex, x, m_dDigitalHigh, m_dMMLastX, m_dDigitalHigh, true);
                         m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.MaxY;
                     }
                     else {
                         m_rectType = OptimizedRectangleTypeEnum.MinY;
-                        rbnez(ref nextRectIndex, x, m_dMMLastX, rbndp, x, m_dDigitalLow, m_dMMLastX, m_dDigitalLow, true);
+                        UpdateBinPointsAndIncreaseIndex(ref nextRectIndex, x, m_dMMLastX, m_iBinMaxIndex, x, m_dDigitalLow, m_dMMLastX, m_dDigitalLow, true);
                         m_rectTypes[m_iBinIndexActive] = OptimizedRectangleTypeEnum.MinY;
                     }
                 }
@@ -1348,7 +1348,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                     else {
                         m_aBinPoints[m_iBinIndexActive, RECT_RIGHT] = x;
-                        rbnez(ref nextRectIndex, x, x, rbndp, x, m_dDigitalHigh, x, m_dDigitalLow, true);
+                        UpdateBinPointsAndIncreaseIndex(ref nextRectIndex, x, x, m_iBinMaxIndex, x, m_dDigitalHigh, x, m_dDigitalLow, true);
                     }
                 }
                 else {
@@ -1439,7 +1439,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 --dataBlockIndex;
                 if (dataBlockIndex < 0 && rbndl)
                 {
-                    dataBlockIndex = rbndp;
+                    dataBlockIndex = m_iBinMaxIndex;
                 }
                 if (rbncx <= dataBlockIndex)
                 {
@@ -1455,9 +1455,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                 // Check next rect when hit was in boundary of two rects
                 dataBlockIndex = dataBlockIndex + 2;
-                if (m_iBinIndexActive < dataBlockIndex || rbndp < dataBlockIndex)
+                if (m_iBinIndexActive < dataBlockIndex || m_iBinMaxIndex < dataBlockIndex)
                 {
-                    if (rbndl && rbndp < dataBlockIndex)
+                    if (rbndl && m_iBinMaxIndex < dataBlockIndex)
                     {
                         dataBlockIndex = 0;
                     }

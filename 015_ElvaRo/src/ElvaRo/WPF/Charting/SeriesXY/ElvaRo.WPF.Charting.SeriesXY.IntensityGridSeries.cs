@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         internal unsafe void rbnmd(double positionX, double positionY, int drawIndex, float offsetX, float offsetY)
         {
-            if (m_data == null && rbnnl == null && rbnnm == null || m_data != null && m_data.Length == 0 || (rbnnl != null && rbnnl.Length == 0 || rbnnm != null && rbnnm.Length == 0) || (m_Chart == null || m_Chart.m_rd == null || m_Chart.m_viewXY == null))
+            if (m_data == null && m_aFastValuesData == null && m_aFastColorsData == null || m_data != null && m_data.Length == 0 || (m_aFastValuesData != null && m_aFastValuesData.Length == 0 || m_aFastColorsData != null && m_aFastColorsData.Length == 0) || (m_Chart == null || m_Chart.m_rd == null || m_Chart.m_viewXY == null))
                 return;
             int textureId = m_iLastTexture;
             bool swapDimensions = rbnpb;
@@ -231,18 +231,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     m_aPixels = new byte[byteCount];
                 if (m_fillStyle == IntensityFillStyle.FromSurfacePoints)
                 {
-                    if (rbnnm != null)
+                    if (m_aFastColorsData != null)
                     {
                         if (rbnow == IntensityGridValuesDataOrder.ColumnsRows)
                         {
-                            // In ColumnsRows order each rbnnm[column] is copied whole into one
+                            // In ColumnsRows order each m_aFastColorsData[column] is copied whole into one
                             // contiguous block at byte 4·sizeY·column. The buffer is then
                             // column-major, so the texture is sized sizeY by sizeX and
                             // swapDimensions is set.
                             Parallel.For(0, sizeX, tavrp.rbegm, column =>
                             {
                                 fixed (byte* pixelPtr = m_aPixels)
-                                    Marshal.Copy(rbnnm[column], 0, new IntPtr(pixelPtr + 4 * (sizeY * column)), sizeY);
+                                    Marshal.Copy(m_aFastColorsData[column], 0, new IntPtr(pixelPtr + 4 * (sizeY * column)), sizeY);
                             });
                             swapDimensions = true;
                         }
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             Parallel.For(0, sizeY, tavrp.rbegm, row =>
                             {
                                 fixed (byte* pixelPtr = m_aPixels)
-                                    Marshal.Copy(rbnnm[row], 0, new IntPtr(pixelPtr + 4 * (sizeX * row)), sizeX);
+                                    Marshal.Copy(m_aFastColorsData[row], 0, new IntPtr(pixelPtr + 4 * (sizeX * row)), sizeX);
                             });
                             swapDimensions = false;
                         }
@@ -358,19 +358,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // Values at or above maxValue map to maxColor, values at or below minValue map to 0,
             // and everything in between is scaled and capped.
             float scale = maxColorValue / (maxValue - minValue);
-            if (rbnnl != null)
+            if (m_aFastValuesData != null)
             {
                 int maxColor = (int)((maxValue - minValue) * scale);
                 if (maxColorValue < maxColor)
                     maxColor = (int)maxColorValue;
                 // In both data orders the output is written row-major at 4·(row·sizeX + column).
-                // Only the read order of rbnnl differs: one array per column or one per row.
+                // Only the read order of m_aFastValuesData differs: one array per column or one per row.
                 if (rbnow == IntensityGridValuesDataOrder.ColumnsRows)
                     Parallel.For(0, sizeX, tavrp.rbegm, column =>
                     {
                         fixed (byte* pixelPtr = pixels)
                         {
-                            fixed (double* columnPtr = rbnnl[column])
+                            fixed (double* columnPtr = m_aFastValuesData[column])
                             {
                                 double* valuePtr = columnPtr;
                                 for (int row = 0; row < sizeY; ++row)
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         fixed (byte* pixelPtr = pixels)
                         {
                             int rowOffset = 4 * row * sizeX;
-                            fixed (double* rowPtr = rbnnl[row])
+                            fixed (double* rowPtr = m_aFastValuesData[row])
                             {
                                 double* valuePtr = rowPtr;
                                 for (int column = 0; column < sizeX; ++column)
@@ -528,17 +528,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     firstIndex = m_iCursoredRow;
                     secondIndex = m_iCursoredCol;
                 }
-                if (rbnnl != null)
+                if (m_aFastValuesData != null)
                 {
                     // With jagged values present, FromSurfacePoints updates only the colour and
                     // other fill styles update only the value.
                     if (m_fillStyle == IntensityFillStyle.FromSurfacePoints)
                     {
-                        if (rbnnm != null)
-                            m_colorCursored = (ColorRD)rbnnm[firstIndex][secondIndex];
+                        if (m_aFastColorsData != null)
+                            m_colorCursored = (ColorRD)m_aFastColorsData[firstIndex][secondIndex];
                     }
                     else
-                        m_dCursoredValue = rbnnl[firstIndex][secondIndex];
+                        m_dCursoredValue = m_aFastValuesData[firstIndex][secondIndex];
                 }
                 else
                 {
@@ -549,9 +549,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                     else
                     {
-                        if (rbnnm == null)
+                        if (m_aFastColorsData == null)
                             return;
-                        m_colorCursored = (ColorRD)rbnnm[firstIndex][secondIndex];
+                        m_colorCursored = (ColorRD)m_aFastColorsData[firstIndex][secondIndex];
                         return;
                     }
                 }
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             PointFloat noPoint = new PointFloat(float.NaN, float.NaN);
             PointDouble2D pointDouble2D = new PointDouble2D(double.NaN, double.NaN);
             cursorPoint = noPoint;
-            if (rbnnn == null && !m_bPixelRendering)
+            if (m_renderingPoints == null && !m_bPixelRendering)
                 return pointDouble2D;
             if (rbrmd(mouse, out ClipArea _))
                 return pointDouble2D;
@@ -728,13 +728,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             else
             {
-                // In interpolated mode rbnnn holds screen positions of grid nodes. Horizontal
+                // In interpolated mode m_renderingPoints holds screen positions of grid nodes. Horizontal
                 // extents come from the first and last column of row 0, vertical extents from the
                 // first and last row of column 0.
-                float left = reversedX ? rbnnn[sizeX - 1][0].rbejo : rbnnn[0][0].rbejo;
-                float right = reversedX ? rbnnn[0][0].rbejo : rbnnn[sizeX - 1][0].rbejo;
-                float top = reversedY ? rbnnn[0][0].rbejp : rbnnn[0][sizeY - 1].rbejp;
-                float bottom = reversedY ? rbnnn[0][sizeY - 1].rbejp : rbnnn[0][0].rbejp;
+                float left = reversedX ? m_renderingPoints[sizeX - 1][0].rbejo : m_renderingPoints[0][0].rbejo;
+                float right = reversedX ? m_renderingPoints[0][0].rbejo : m_renderingPoints[sizeX - 1][0].rbejo;
+                float top = reversedY ? m_renderingPoints[0][0].rbejp : m_renderingPoints[0][sizeY - 1].rbejp;
+                float bottom = reversedY ? m_renderingPoints[0][sizeY - 1].rbejp : m_renderingPoints[0][0].rbejp;
                 if (left <= bounds.X && right <= bounds.X || (bounds.Right <= left && bounds.Right <= right || (bounds.Bottom <= top && bounds.Bottom <= bottom || top <= bounds.Y && bottom <= bounds.Y)))
                     return pointDouble2D;
                 // Nodes sit on cell edges, so the span holds sizeX-1 intervals, unlike sizeX in

@@ -1411,7 +1411,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							{
 								if (bCursorTracking == false)
 								{
-									pointBuffer.Add(new PointInt(m_axisX.mtyav(xValue, false, null), m_axisY.mtyav(y)));
+									pointBuffer.Add(new PointInt(m_axisX.ValueToCoordPx(xValue, false, null), m_axisY.ValueToCoordNonDPI(y)));
 								}
 								else
 								{
@@ -1431,7 +1431,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 												pointBuffer.Clear();
 												minDistCursorTracking = nearestX1;
 											}
-											pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.mtyav(y1)));
+											pointBuffer.Add(new PointInt(m_axisX.ValueToCoordPx(x1, false, null), m_axisY.ValueToCoordNonDPI(y1)));
 										}
 									}
 									else if (nearestX2 < nearestX1)
@@ -1443,7 +1443,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 												minDistCursorTracking = nearestX2;
 												pointBuffer.Clear();
 											}
-											pointBuffer.Add(new PointInt(m_axisX.mtyav(x2, false, null), m_axisY.mtyav(y2)));
+											pointBuffer.Add(new PointInt(m_axisX.ValueToCoordPx(x2, false, null), m_axisY.ValueToCoordNonDPI(y2)));
 										}
 									}
 									else
@@ -1459,12 +1459,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 											// rather than twice.
 											if (x1 == x2 && y1 == y2)
 											{
-												pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.mtyav(y1)));
+												pointBuffer.Add(new PointInt(m_axisX.ValueToCoordPx(x1, false, null), m_axisY.ValueToCoordNonDPI(y1)));
 											}
 											else
 											{
-												pointBuffer.Add(new PointInt(m_axisX.mtyav(x1, false, null), m_axisY.mtyav(y1)));
-												pointBuffer.Add(new PointInt(m_axisX.mtyav(x2, false, null), m_axisY.mtyav(y2)));
+												pointBuffer.Add(new PointInt(m_axisX.ValueToCoordPx(x1, false, null), m_axisY.ValueToCoordNonDPI(y1)));
+												pointBuffer.Add(new PointInt(m_axisX.ValueToCoordPx(x2, false, null), m_axisY.ValueToCoordNonDPI(y2)));
 											}
 										}
 									}
@@ -1512,7 +1512,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				// Values are in Log scales, use Coords instead
 				float coordX = m_axisX.ValueToCoord(xValue, true);
-				float coordY = m_axisY.mtyav(yValue);
+				float coordY = m_axisY.ValueToCoordNonDPI(yValue);
 				float coordXpoint, coordYpoint;
 
 				float minDist = float.MaxValue;
@@ -1523,12 +1523,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					if (pointsType == PointsType.Points)
 					{
 						x = m_axisX.ValueToCoord(SeriesPoints[i].X, true);
-						y = m_axisY.mtyav(SeriesPoints[i].Y);
+						y = m_axisY.ValueToCoordNonDPI(SeriesPoints[i].Y);
 					}
 					else
 					{
 						x = m_axisX.ValueToCoord(ErrorPoints[i].X, true);
-						y = m_axisY.mtyav(ErrorPoints[i].Y);
+						y = m_axisY.ValueToCoordNonDPI(ErrorPoints[i].Y);
 					}
 					coordXpoint = x - coordX;
 					coordYpoint = y - coordY;
@@ -3100,7 +3100,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						xCoord = iResult.NearestX;
 						PointDouble2D sep = muein(iResult.MinIndex + iResult.PointCount - 1);
-						yCoordinate = (int)m_axisY.mtyav(sep.Y);
+						yCoordinate = (int)m_axisY.ValueToCoordNonDPI(sep.Y);
 					}
 				}
 			}
@@ -3400,9 +3400,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					continue;
 
 				// Convert data point values to DIP's
-				currentPxSeparated.X = reversedX ? m_axisX.mtyav(sep.X, false, null) + 0.5f - 1 : m_axisX.mtyav(sep.X, false, null) + 0.5f;
+				currentPxSeparated.X = reversedX ? m_axisX.ValueToCoordPx(sep.X, false, null) + 0.5f - 1 : m_axisX.ValueToCoordPx(sep.X, false, null) + 0.5f;
 				if (float.IsNaN(currentPxSeparated.X)) continue;
-				currentPxSeparated.Y = (float)Math.Floor(m_axisY.mtyav(sep.Y) + 0.5f);
+				currentPxSeparated.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(sep.Y) + 0.5f);
 
 				float dist = MathRoutines.mtwka(currentPxSeparated, curPosInDip);
 				if (dist < minDist)
@@ -3572,8 +3572,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		private void EvaluateJunction(double x1, double y1, PointFloat coord, global::jjkut verticalSegment, ref float minDist, ref PointFloat minDistResult, ref PointDouble2D minDistClosestPoint)
 		{
-			float px = m_axisX.mtyav(x1, false, verticalSegment);
-			float py = m_axisY.mtyav(y1);
+			float px = m_axisX.ValueToCoordPx(x1, false, verticalSegment);
+			float py = m_axisY.ValueToCoordNonDPI(y1);
 
 			PointFloat junction = new PointFloat(px, py);
 			float dist = MathRoutines.mtwka(coord, junction);

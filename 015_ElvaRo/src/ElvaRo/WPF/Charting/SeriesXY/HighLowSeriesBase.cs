@@ -26,6 +26,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal int rbnty;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rbnuh;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rbnul;
+		internal global::System.Collections.Generic.List<PagedDrawData> rbnug = new global::System.Collections.Generic.List<PagedDrawData>();
+		internal global::System.Collections.Generic.List<PagedDrawData> rbnuk = new global::System.Collections.Generic.List<PagedDrawData>();
+		internal global::ElvaRo.RenderingEngine.DrawData rbnum;
+		internal global::ElvaRo.RenderingEngine.DrawData rbnui;
 		internal float rbnup;
 		internal int rbnuu;
 		internal int rbnuv;
@@ -1130,13 +1134,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						if (yReversed)
 						{
-							yHighCoord = top + (float)((m_axisY.rbqde(yHigh) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
-							yLowCoord = top + (float)((m_axisY.rbqde(yLow) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
+							yHighCoord = top + (float)((m_axisY.LogClamp(yHigh) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
+							yLowCoord = top + (float)((m_axisY.LogClamp(yLow) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 						}
 						else
 						{
-							yHighCoord = top + height - 1f - (float)((m_axisY.rbqde(yHigh) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
-							yLowCoord = top + height - 1f - (float)((m_axisY.rbqde(yLow) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
+							yHighCoord = top + height - 1f - (float)((m_axisY.LogClamp(yHigh) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
+							yLowCoord = top + height - 1f - (float)((m_axisY.LogClamp(yLow) - m_axisY.m_dLogMinimum) * yRange / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum));
 						}
 					}
 					else if (yReversed)

@@ -75,6 +75,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// Data points, indexed [column, row].
 		/// </summary>
 		internal IntensityPoint[,] m_data;
+		/// <summary>
+		/// Fast data of the pixel rendering: values, and ARGB colours, one array a column or row.
+		/// </summary>
+		internal double[][] m_aFastValuesData;
+		internal int[][] m_aFastColorsData;
 		internal int m_iSizeX;
 		internal int m_iSizeY;
 
@@ -134,6 +139,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		public override void Clear()
 		{
 			m_data = null;
+			m_aFastValuesData = null;
+			m_aFastColorsData = null;
 			FreeDrawData(false);
 		}
 

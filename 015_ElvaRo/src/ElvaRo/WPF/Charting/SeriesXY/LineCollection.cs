@@ -1236,7 +1236,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     // On a reversed X axis the rounded pixel is moved one pixel left so it lines
                     // up with the drawn end.
-                    float fPixelX = (m_axisX.m_bReversed) ? m_axisX.CoordToPixel(dX, false, xAxisCache) + 0.5f - 1 : m_axisX.CoordToPixel(dX, false, xAxisCache) + 0.5f;
+                    float fPixelX = (m_axisX.m_bReversed) ? m_axisX.ValueToCoordPx(dX, false, xAxisCache) + 0.5f - 1 : m_axisX.ValueToCoordPx(dX, false, xAxisCache) + 0.5f;
                     if (float.IsNaN(fPixelX) == false)
                     {
                         RenderingDefinitions.PointFloat posPixelsSnappedToNearestDataPoints_pixels;
@@ -1254,7 +1254,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
 
 
-                    fPixelX = (m_axisX.m_bReversed) ? m_axisX.CoordToPixel(dX2, false, xAxisCache) + 0.5f - 1 : m_axisX.CoordToPixel(dX2, false, xAxisCache) + 0.5f;
+                    fPixelX = (m_axisX.m_bReversed) ? m_axisX.ValueToCoordPx(dX2, false, xAxisCache) + 0.5f - 1 : m_axisX.ValueToCoordPx(dX2, false, xAxisCache) + 0.5f;
                     if (float.IsNaN(fPixelX) == false)
                     {
                         RenderingDefinitions.PointFloat posPixelsSnappedToNearestDataPoints_pixels;

@@ -1815,8 +1815,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					// Only the first break in the range is used for the interpolation.
 					ScaleBreak pb = tmpScaleBreaks[0];
-					float fCoordFrom = m_axisX.ValueToCoordExact(pb.m_dBegin, false, null);
-					float fCoordTo = m_axisX.ValueToCoordExact(pb.m_dEnd, false, null);
+					float fCoordFrom = m_axisX.ValueToCoordPx(pb.m_dBegin, false, null);
+					float fCoordTo = m_axisX.ValueToCoordPx(pb.m_dEnd, false, null);
 					if (m_axisX.m_bReversed)
 					{
 						float from2ToDist = fCoordFrom - fCoordTo;
@@ -2005,7 +2005,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				PointDouble2D highlighterPoint = GetPoint(m_iHighlightedPointIndex);
 
-				float conv = m_axisX.ValueToCoordExact(highlighterPoint.X, false, null);
+				float conv = m_axisX.ValueToCoordPx(highlighterPoint.X, false, null);
 				float tmpy = m_axisY.ValueToCoordExact(highlighterPoint.Y);
 				if (MathRoutines.Distance(new PointFloat(conv, tmpy), HLinternals.BestPoint) < 5f
 				    || HLinternals.BestPoint.Y == tmpy)
@@ -2019,7 +2019,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					// The other end of the matched run is reached through ValidPointCount. The
 					// closer of the two markers to the click wins.
 					highlighterPoint = GetPoint(m_iHighlightedPointIndex + HLinternals.ValidPointCount - 1);
-					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.ValueToCoordExact(highlighterPoint.X, false, null), m_axisY.ValueToCoordExact(highlighterPoint.Y));
+					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.ValueToCoordPx(highlighterPoint.X, false, null), m_axisY.ValueToCoordExact(highlighterPoint.Y));
 					if (MathRoutines.Distance(secondHighlightedPoint, clickedPoint) < distRefFromWaft)
 					{
 						HLinternals.BestPoint = secondHighlightedPoint;

@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				#region
 				int iDrawColor = this.m_lineStyle.m_color.ToArgb();
-				if (this.m_mouseHighlight != ElvaRo.WPF.Charting.Highlight.None && this.rbkpi != 0)
+				if (this.m_mouseHighlight != ElvaRo.WPF.Charting.Highlight.None && this.m_interactionState != 0)
 				{
 					if (this.m_mouseHighlight == ElvaRo.WPF.Charting.Highlight.Simple)
 					{
@@ -877,7 +877,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		// When the highlight state changes, cached shapes are dropped so they are rebuilt with the
 		// highlight or normal border color.
-		if (this.rbkpj != this.rbkpi)
+		if (this.m_enumPrevState != this.m_interactionState)
 		{
 			this.FreeDrawData(false);
 		}

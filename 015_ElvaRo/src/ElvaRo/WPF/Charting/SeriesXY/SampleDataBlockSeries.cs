@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             bool bAscending = !xAxis.m_bReversed;
             double dValue = m_dFirstSampleTimeStamp + (double)m_iDrawStartIndex / m_dSamplingFrequency;
-            firstX = xAxis.ValueToCoordNonDPI(dValue);
+            firstX = xAxis.ValueToCoordPx(dValue);
 
             if (bAscending)
                 return firstX < Single.MaxValue;
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// constant time.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override bool mjlpl(int index, ref int startBlockIndex, ref int indexToBlockStart, out double value)
+        internal override bool GetYValueAtIndex(int index, ref int startBlockIndex, ref int indexToBlockStart, out double value)
         {
             if (m_iPointCount <= index)
             {

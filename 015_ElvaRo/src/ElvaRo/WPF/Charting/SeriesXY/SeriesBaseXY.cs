@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     if (isLineSeries)
                     {
                         PointDouble2D pntArrCoord = GetDataPoint(errDigital.MinIndex);
-                        dy = (int)m_axisY.GetPixelFromValue(pntArrCoord.Y + sbs.m_dOffset);
+                        dy = (int)m_axisY.ValueToCoordNonDPI(pntArrCoord.Y + sbs.m_dOffset);
                     }
                     else
                     {
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             pntArrCoord.Y += sbs.m_dOffset;
                         }
-                        dy = (int)m_axisY.GetPixelFromValue(pntArrCoord.Y);
+                        dy = (int)m_axisY.ValueToCoordNonDPI(pntArrCoord.Y);
                     }
                     else if (preNearestIndex < pointCount - 1)
                     {
@@ -656,9 +656,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             // For digital series, the value of the point nearer in X is used
                             // rather than an interpolated one.
                             if (Math.Abs(pnt1.X - mouseValueX) <= Math.Abs(pnt2.X - mouseValueX))
-                                dy = (int)m_axisY.GetPixelFromValue(pnt1.Y + sbs.m_dOffset);
+                                dy = (int)m_axisY.ValueToCoordNonDPI(pnt1.Y + sbs.m_dOffset);
                             else
-                                dy = (int)m_axisY.GetPixelFromValue(pnt2.Y + sbs.m_dOffset);
+                                dy = (int)m_axisY.ValueToCoordNonDPI(pnt2.Y + sbs.m_dOffset);
                         }
                         else
                         {
@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             pntArrCoord.Y += sbs.m_dOffset;
                         }
-                        dy = (int)m_axisY.GetPixelFromValue(pntArrCoord.Y);
+                        dy = (int)m_axisY.ValueToCoordNonDPI(pntArrCoord.Y);
                     }
                 }
                 else
@@ -711,9 +711,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             // Digital steps hold the earlier value until the next X is reached.
                             if (pnt1.X <= mouseValueX)
-                                dy = (int)m_axisY.GetPixelFromValue(pnt1.Y + sbs.m_dOffset);
+                                dy = (int)m_axisY.ValueToCoordNonDPI(pnt1.Y + sbs.m_dOffset);
                             else
-                                dy = (int)m_axisY.GetPixelFromValue(pnt2.Y + sbs.m_dOffset);
+                                dy = (int)m_axisY.ValueToCoordNonDPI(pnt2.Y + sbs.m_dOffset);
                         }
                         else
                         {
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             pntArrCoord.Y += sbs.m_dOffset;
                         }
-                        dy = (int)m_axisY.GetPixelFromValue(pntArrCoord.Y);
+                        dy = (int)m_axisY.ValueToCoordNonDPI(pntArrCoord.Y);
                     }
                 }
             }
@@ -763,8 +763,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			x1 = m_axisX.ValueToCoordPx( pnt1.X, continuousOverScaleBreak, coord );
 			x2 = m_axisX.ValueToCoordPx( pnt2.X, continuousOverScaleBreak, coord );
-			y1 = m_axisY.GetPixelFromValue( pnt1.Y );
-			y2 = m_axisY.GetPixelFromValue( pnt2.Y );
+			y1 = m_axisY.ValueToCoordNonDPI( pnt1.Y );
+			y2 = m_axisY.ValueToCoordNonDPI( pnt2.Y );
 
 			if ( x2 < x1 )
 			{
@@ -1512,13 +1512,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						!( coordinate.Maximum <= area.m_Begin ) && !( area.m_End <= lastEnd ) )
 					{
 						lastEnd = area.m_End;
-						float	endCoord = m_axisX.ValueToCoordinate( lastEnd, false, coordinate );
+						float	endCoord = m_axisX.ValueToCoordPx( lastEnd, false, coordinate );
 
 						RectangleRD	visibleRect = new RectangleRD();
 						visibleRect.Y = clipRect.Y;
 						visibleRect.Height = clipRect.Height;
 
-						float	beginCoord = m_axisX.ValueToCoordinate( area.m_Begin, false, coordinate );
+						float	beginCoord = m_axisX.ValueToCoordPx( area.m_Begin, false, coordinate );
 
 						if ( reversedX )
 						{
@@ -1564,8 +1564,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 						if ( area.m_ClipDirection == ClipDirection.X )
 						{
-							begin = m_axisX.ValueToCoordinate( area.m_Begin, false, coordinate );
-							tailStart = m_axisX.ValueToCoordinate( area.m_End, false, coordinate );
+							begin = m_axisX.ValueToCoordPx( area.m_Begin, false, coordinate );
+							tailStart = m_axisX.ValueToCoordPx( area.m_End, false, coordinate );
 
 							if ( reversedX )
 							{
@@ -1667,13 +1667,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								!( m_axisY.m_dMaximum <= area.m_Begin ) && !( area.m_End <= lastYEnd ) )
 							{
 								lastYEnd = area.m_End;
-								float	endCoord = m_axisY.GetPixelFromValue( lastYEnd );
+								float	endCoord = m_axisY.ValueToCoordNonDPI( lastYEnd );
 
 								RectangleRD	visibleRect = new RectangleRD();
 								visibleRect.X = coordinate.GraphBounds.Left;
 								visibleRect.Width = coordinate.GraphBounds.Width;
 
-								float	beginCoord = m_axisY.GetPixelFromValue( area.m_Begin );
+								float	beginCoord = m_axisY.ValueToCoordNonDPI( area.m_Begin );
 
 								if ( reversedY )
 								{
@@ -1717,8 +1717,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 							if ( area.m_ClipDirection == ClipDirection.Y )
 							{
-								begin = m_axisY.GetPixelFromValue( area.m_Begin );
-								tailStart = m_axisY.GetPixelFromValue( area.m_End );
+								begin = m_axisY.ValueToCoordNonDPI( area.m_Begin );
+								tailStart = m_axisY.ValueToCoordNonDPI( area.m_End );
 
 								if ( tailStart <= edge && edge <= begin )
 								{
@@ -1861,7 +1861,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				return	float.NaN;
 			}
 
-			float	coordX = m_axisX.ValueToCoordinate( x1, false, coordinate );
+			float	coordX = m_axisX.ValueToCoordPx( x1, false, coordinate );
 
 			if ( float.IsNaN( coordX ) )
 			{
@@ -1871,7 +1871,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			PointFloat	pnt1 = new PointFloat();
 			pnt1.X = (int) coordX;
 
-			coordX = m_axisX.ValueToCoordinate( x2, false, coordinate );
+			coordX = m_axisX.ValueToCoordPx( x2, false, coordinate );
 
 			if ( float.IsNaN( coordX ) )
 			{
@@ -1879,11 +1879,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 
 			// Rounds to the nearest pixel: 12.5 becomes 13 and 12.4 becomes 12.
-			pnt1.Y = (float) Math.Floor( m_axisY.GetPixelFromValue( y1 ) + 0.5 );
+			pnt1.Y = (float) Math.Floor( m_axisY.ValueToCoordNonDPI( y1 ) + 0.5 );
 
 			PointFloat	pnt2 = new PointFloat();
 			pnt2.X = (int) coordX;
-			pnt2.Y = (float) Math.Floor( m_axisY.GetPixelFromValue( y2 ) + 0.5 );
+			pnt2.Y = (float) Math.Floor( m_axisY.ValueToCoordNonDPI( y2 ) + 0.5 );
 
 			RectangleRD	clipRect = coordinate.GraphBounds;
 

@@ -1461,7 +1461,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
         if (axPolar == null)
           axPolar= m_Chart.m_viewPolar.m_listAxesPolar[0];
 
-        axPolar.rbqet(x, y, axPolar.rbqfe / 2, out dX, out dY, false);
+        axPolar.rbqet(x, y, axPolar.m_dGridDiameterMax / 2, out dX, out dY, false);
         }
 
       // With both axes known, the drag position is stored in axis values at the box's top-left

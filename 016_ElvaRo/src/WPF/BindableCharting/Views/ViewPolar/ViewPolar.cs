@@ -19,7 +19,6 @@ using System.Windows;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
 {
-    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     [Serializable]
     [TypeConverter(typeof(GeneralTypeConverter))]
     public class ViewPolar : ViewPolarBase
@@ -686,7 +685,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
         {
             if (m_listAxesPolar != null)
             {
-                PointFloat pfPlotAreaCenter = this.DrawingCenter;
+                PointFloat pfPlotAreaCenter = this.DrawingCenter.ToChartType();
                 double diameter = m_fDiameterNaturalPx * m_dZoomScale;
                 double dInitialDrawDiameter = m_fDiameterNaturalPx * m_dZoomScale;
 
@@ -752,7 +751,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
             }
             // The center is captured before the base update, so the axes are re-centered only when
             // the base layout actually moved it.
-            PointFloat center = DrawingCenter;
+            PointFloat center = DrawingCenter.ToChartType();
 
             base.HandleViewChanged();
 

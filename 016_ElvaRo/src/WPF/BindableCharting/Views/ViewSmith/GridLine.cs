@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
             };
             // Center is set after the initializer because CalcCenter reads Arc.Rad from the new
             // Arc.
-            Arc.Center = CalcCenter();
+            Arc.Center = CalcCenter().ToChartType();
         }
 
         internal double CalcRad()
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
                     // Either start or endpoint going over, but not both
                     if (startPointInside == false || endPointInside == false || labelPointInside == false)
                     {
-                        List<PointFloat> isectPoints = rectView.CircleIntersections(centerPoint, rad, Arc.StartAngle, Arc.EndAngle);
+                        List<PointFloat> isectPoints = rectView.CircleIntersections(centerPoint.ToRenderingType(), rad, Arc.StartAngle, Arc.EndAngle);
 
                         if (startPointInside == false || endPointInside == false)
                         {

@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
             PointFloat min = new PointFloat(), max = min;
             PointFloat pf;
             bool first = true;
-            PointFloat centerP = DrawingCenter;
+            PointFloat centerP = DrawingCenter.ToChartType();
             Double drawingDSq = Math.Pow(m_dContentDiameter/2, 2);
 
             foreach (PointLineSeriesSmith series in m_listSmithLineSeries)
@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
                     foreach (SmithSeriesPoint ss in series.Points)
                     {
                         pf = ((AxisRoundBase) Axis).ValueToCoord(ss, false);
-                        if (series.ClipInsideGraph && pf.DistanceSquareTo(centerP) > drawingDSq)
+                        if (series.ClipInsideGraph && pf.DistanceSquareTo(centerP.ToRenderingType()) > drawingDSq)
                             continue;
 
                         if (first)

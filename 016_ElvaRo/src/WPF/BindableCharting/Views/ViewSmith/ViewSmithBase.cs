@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
         {
           SmithSeriesPoint value = serieSmith.m_aPoints[i];
           bool InWindow = true;
-          PointFloat ucValue = serieSmith.m_axisSmith.ValueToUCValue(value);
+          PointFloat ucValue = serieSmith.m_axisSmith.ValueToUCValue(value).ToRenderingType();
           if (Clip)
           {
             /// <see cref="AxisSmith.AxisScaleCircle"/>.
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
 
           if (InWindow)
           {
-            PointFloat vp = serieSmith.m_axisSmith.m_View.UCValueToCoord(ucValue).RDConv();
+            PointFloat vp = serieSmith.m_axisSmith.m_View.UCValueToCoord(ucValue).RDConv().ToRenderingType();
 
             // The distance is squared, so 3 and 4 pixels apart give 25; no square root is taken.
             double dist = destPoint.DistanceCbSquareTo(vp);
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
         bool bInWindow = true;
 
         // in 2D, this is coordinate
-        PointFloat ucValue = serieSmith.m_axisSmith.ValueToUCValue(sspValue);
+        PointFloat ucValue = serieSmith.m_axisSmith.ValueToUCValue(sspValue).ToRenderingType();
         if (bClip)
         {
           /// <see cref="AxisSmith.AxisScaleCircle"/>.
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
 
         if (bInWindow)
         {
-          PointFloat vp = serieSmith.m_axisSmith.m_View.UCValueToCoord(ucValue).RDConv();
+          PointFloat vp = serieSmith.m_axisSmith.m_View.UCValueToCoord(ucValue).RDConv().ToRenderingType();
 
           double dist = srcPoint.DistanceCbSquareTo(vp);
           // Shared across threads as in FindClosestPoint; it only prunes, and the scan after the

@@ -1373,16 +1373,16 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 						candidatePoint.Y = y;
 						// A spot is accepted only when all four corners of the box are inside the
 						// polygon. The stored candidate is the box centre.
-						if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges))
+						if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges.ToChartType()))
 						{
 							candidatePoint.X = x + fItemWidth;
-							if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges))
+							if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges.ToChartType()))
 							{
 								candidatePoint.Y = y + fItemHeight;
-								if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges))
+								if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges.ToChartType()))
 								{
 									candidatePoint.X = x;
-									if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges))
+									if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges.ToChartType()))
 									{
 										listPotentialLocations.Add(new PointFloat(x + fItemWidth / 2, y + fItemHeight / 2));
 									}
@@ -2348,7 +2348,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 						if (PointInsideGraph(pnLocation) == false)
 							continue;
 
-						BatchTextDrawItem btdiTemp = new BatchTextDrawItem(btdi.m_objectRelated, btdi.m_titleRelated, btdi.m_strText, pnLocation, btdi.m_font, btdi.m_color,
+						BatchTextDrawItem btdiTemp = new BatchTextDrawItem(btdi.m_objectRelated, btdi.m_titleRelated, btdi.m_strText, pnLocation.ToRenderingType(), btdi.m_font, btdi.m_color,
 								ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, btdi.m_dAngle, ref dummy);
 
 						#region save rectangles for internal use (removing singles, tooltips etc)
@@ -2388,7 +2388,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 							if (titleBase.m_fill != null)
 								if (titleBase.m_fill.m_enumStyle != FillStyle.None)
 									m_chart.DrawRectFillRotatedBordered(
-										rectDrawText, new PointFloat(0.5f, 0.5f),
+										rectDrawText, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
 										titleBase.m_fill, true, m_chart.m_viewXY.m_drawRoundGraphRectInside,
 										titleBase.m_dAngle, titleBase.m_border.m_style, (float)titleBase.m_border.m_dWidth,
 										titleBase.m_border.m_color1, titleBase.m_border.m_color2, false);
@@ -2497,7 +2497,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 						if (PointInsideGraph(pnLocation) == false)
 							continue;
 
-						BatchTextDrawItem btdiTemp = new BatchTextDrawItem(btdi.m_objectRelated, btdi.m_titleRelated, btdi.m_strText, pnLocation, btdi.m_font, btdi.m_color,
+						BatchTextDrawItem btdiTemp = new BatchTextDrawItem(btdi.m_objectRelated, btdi.m_titleRelated, btdi.m_strText, pnLocation.ToRenderingType(), btdi.m_font, btdi.m_color,
 								ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, btdi.m_dAngle, ref dummy);
 
 						#region draw batchtext to back
@@ -2519,7 +2519,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 						if (titleBase.m_fill != null)
 							if (titleBase.m_fill.m_enumStyle != FillStyle.None)
 								m_chart.DrawRectFillRotatedBorderedGDI(
-									rectDrawText, new PointFloat(0.5f, 0.5f),
+									rectDrawText, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
 									titleBase.m_fill, true, m_chart.m_viewXY.m_drawRoundGraphRectInside,
 									titleBase.m_dAngle, titleBase.m_border.m_style, (float)titleBase.m_border.m_dWidth,
 									titleBase.m_border.m_color1, titleBase.m_border.m_color2);

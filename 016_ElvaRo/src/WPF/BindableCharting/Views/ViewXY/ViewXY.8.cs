@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                 var yAxes = listZoomedYAxis;
                 foreach (AxisY y in yAxes ?? EmptyList<AxisY>.Value)
                 {
-                    y.TouchZoom(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, pointEnd1, pointEnd2);
+                    y.TouchZoom(m_pnTouchStart1AxisY.ToChartType(), m_pnTouchStart2AxisY.ToChartType(), pointEnd1.ToChartType(), pointEnd2.ToChartType());
                 }
             }
             else if (zoomDir == MultiTouchZoomDirection.Free)
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 
                             if (segmentTop <= yCoord && yCoord <= segmentTop + segmentHeight)
                             {
-                                y.TouchZoom(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, pointEnd1, pointEnd2);
+                                y.TouchZoom(m_pnTouchStart1AxisY.ToChartType(), m_pnTouchStart2AxisY.ToChartType(), pointEnd1.ToChartType(), pointEnd2.ToChartType());
                             }
                             else
                             {
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                     var yAxes = listZoomedYAxis;
                     foreach (AxisY y in yAxes ?? EmptyList<AxisY>.Value)
                     {
-                        y.TouchZoom(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, pointEnd1, pointEnd2);
+                        y.TouchZoom(m_pnTouchStart1AxisY.ToChartType(), m_pnTouchStart2AxisY.ToChartType(), pointEnd1.ToChartType(), pointEnd2.ToChartType());
                     }
                 }
             }
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                         var yAxes = listZoomedYAxis;
                         foreach (AxisY y in yAxes ?? EmptyList<AxisY>.Value)
                         {
-                            y.TouchZoom(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, pointEnd1, pointEnd2);
+                            y.TouchZoom(m_pnTouchStart1AxisY.ToChartType(), m_pnTouchStart2AxisY.ToChartType(), pointEnd1.ToChartType(), pointEnd2.ToChartType());
                         }
                     }
                     else
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 
                                 if (segmentTop <= yCoord && yCoord <= segmentTop + segmentHeight)
                                 {
-                                    y.TouchZoom(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, pointEnd1, pointEnd2);
+                                    y.TouchZoom(m_pnTouchStart1AxisY.ToChartType(), m_pnTouchStart2AxisY.ToChartType(), pointEnd1.ToChartType(), pointEnd2.ToChartType());
                                 }
                                 else
                                 {
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 
                             if (segmentTop <= yCoord && yCoord <= segmentTop + segmentHeight)
                             {
-                                y.TouchZoom(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, pointEnd1, pointEnd2);
+                                y.TouchZoom(m_pnTouchStart1AxisY.ToChartType(), m_pnTouchStart2AxisY.ToChartType(), pointEnd1.ToChartType(), pointEnd2.ToChartType());
                             }
                             else
                             {
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                     var yAxes2 = listZoomedYAxis;
                     foreach (AxisY y in yAxes2 ?? EmptyList<AxisY>.Value)
                     {
-                        y.TouchZoom(m_pnTouchStart1AxisY, m_pnTouchStart2AxisY, pointEnd1, pointEnd2);
+                        y.TouchZoom(m_pnTouchStart1AxisY.ToChartType(), m_pnTouchStart2AxisY.ToChartType(), pointEnd1.ToChartType(), pointEnd2.ToChartType());
                     }
                 }
             }
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
             var yAxes = listYAxes;
             foreach (AxisY y in yAxes ?? EmptyList<AxisY>.Value)
 			{
-                y.TouchZoomInitialize(pointEnd1, pointEnd2);
+                y.TouchZoomInitialize(pointEnd1.ToChartType(), pointEnd2.ToChartType());
 			}
 		}
 

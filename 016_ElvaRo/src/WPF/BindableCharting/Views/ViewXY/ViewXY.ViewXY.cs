@@ -1000,7 +1000,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 
 			// This passes true here and false in ValuesToCoordsNoRound. That flag is the only
 			// difference between the two calls.
-			ValuesToCoordsForMixedScaleAxis(values, graphSegmentHeight - 1, xAxisMin, xAxisMax, xAxis, yAxis, coords,
+			ValuesToCoordsForMixedScaleAxis(values, graphSegmentHeight - 1, xAxisMin, xAxisMax, xAxis, yAxis, coords.ToChartType(),
 				xFactor, yFactor, renderX, renderY, true);
 		}
 
@@ -1069,7 +1069,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			}
 			else
 			{
-				ValuesToCoordsForMixedScaleAxis(values, graphSegmentHeight - 1, xAxisMin, xAxisMax, xAxis, yAxis, coords, xFactor, yFactor, renderXPosition, renderYPosition, false);
+				ValuesToCoordsForMixedScaleAxis(values, graphSegmentHeight - 1, xAxisMin, xAxisMax, xAxis, yAxis, coords.ToChartType(), xFactor, yFactor, renderXPosition, renderYPosition, false);
 			}
 			return coords;
 		}

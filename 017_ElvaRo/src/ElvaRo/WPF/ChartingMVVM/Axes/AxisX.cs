@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		protected virtual void CreateUnits()
 		{
-			m_units = new AxisXTitle(this, global::FontUsage.mtumi);
+			m_units = new AxisXTitle(this, FontUsage.mtumi);
 			m_units.m_strTitleText = "Units";
 			m_units.m_dAngle = 0.0;
 			m_units.m_bVisible = false;

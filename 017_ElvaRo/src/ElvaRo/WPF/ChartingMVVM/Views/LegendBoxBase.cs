@@ -2924,7 +2924,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// </summary>
         private void WPFSeriesTitleFont()
         {
-            m_fontSeriesTitle = global::jjktk.mttta(global::FontUsage.mtunf);
+            m_fontSeriesTitle = global::jjktk.mttta(FontUsage.mtunf);
 
             if (m_fontSeriesTitleRef != null)
             {
@@ -2937,7 +2937,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
         private void WPFUnitsFont()
         {
-            m_fontUnitsText = global::jjktk.mttta(global::FontUsage.mtung);
+            m_fontUnitsText = global::jjktk.mttta(FontUsage.mtung);
 
             if (m_fontUnitsTextRef != null)
             {
@@ -2950,7 +2950,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
         private void WPFValueFont()
         {
-            m_fontValueText = global::jjktk.mttta(global::FontUsage.mtunh);
+            m_fontValueText = global::jjktk.mttta(FontUsage.mtunh);
 
             if (m_fontValueTextRef != null)
             {

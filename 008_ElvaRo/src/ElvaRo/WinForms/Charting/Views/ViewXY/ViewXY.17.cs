@@ -100,7 +100,7 @@ public partial class ViewXY : View2D
   {
    AxisLayout layout;
    layout = natiw as AxisLayout;
-   if (dwjyf && layout != null)
+   if (m_bDisposeCompleted && layout != null)
    {
     if (layout.m_listYAxisSegments != null)
     {
@@ -629,7 +629,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
     // Leaving Manual position clears the flag before the new position is stored, because the check
     // reads the old value.
     if (m_position == LegendBoxPosition.Manual)
-     natko = false;
+     m_bDraggedByUser = false;
     m_position = value;
     // Raises the change notification with code 16, so the legend layout is recomputed.
     ExecPropertyChanged(this, this, 16, "");

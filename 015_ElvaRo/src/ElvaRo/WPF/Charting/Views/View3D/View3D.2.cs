@@ -835,17 +835,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         internal Vector3 Point3DToCoordW(AxisX3D axisX, AxisY3D axisY, AxisZ3D axisZ, double valueOfX, double valueOfY, double valueOfZ)
         {
             return new Vector3(
-                axisX.ConvertValueToPosition(valueOfX, m_dimensions.m_dWidth),
-                axisY.ConvertValueToPosition(valueOfY, m_dimensions.m_dHeight),
-                axisZ.ConvertValueToPosition(valueOfZ, m_dimensions.m_dDepth)
+                axisX.ValueToCoordinate(valueOfX, m_dimensions.m_dWidth),
+                axisY.ValueToCoordinate(valueOfY, m_dimensions.m_dHeight),
+                axisZ.ValueToCoordinate(valueOfZ, m_dimensions.m_dDepth)
                 );
         }
         internal Vector3 Point3DToCoordW(AxisX3D axisX, AxisY3D axisY, AxisZ3D axisZ, PointDouble3D point3d)
         {
             return new Vector3(
-                axisX.ConvertValueToPosition(point3d.X, m_dimensions.m_dWidth),
-                axisY.ConvertValueToPosition(point3d.Y, m_dimensions.m_dHeight),
-                axisZ.ConvertValueToPosition(point3d.Z, m_dimensions.m_dDepth)
+                axisX.ValueToCoordinate(point3d.X, m_dimensions.m_dWidth),
+                axisY.ValueToCoordinate(point3d.Y, m_dimensions.m_dHeight),
+                axisZ.ValueToCoordinate(point3d.Z, m_dimensions.m_dDepth)
                 );
         }
 

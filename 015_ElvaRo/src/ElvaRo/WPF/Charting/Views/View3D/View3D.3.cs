@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 		internal PointDouble3D Convert3DWorldCoordToSeriesValue(AxisX3D axisX, AxisY3D axisY, AxisZ3D axisZ, SharpDX.Vector3 point)
 		{
-			return new PointDouble3D(axisX.GetAxisValue(point.X, m_dimensions.m_dWidth), axisY.GetAxisValue(point.Y, m_dimensions.m_dHeight), axisZ.GetAxisValue(point.Z, m_dimensions.m_dDepth));
+			return new PointDouble3D(axisX.CoordinateToValue(point.X, m_dimensions.m_dWidth), axisY.CoordinateToValue(point.Y, m_dimensions.m_dHeight), axisZ.CoordinateToValue(point.Z, m_dimensions.m_dDepth));
 		}
 
 		/// <summary>
@@ -90,9 +90,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			float viewHeight = chartArea.Height;
 
 			SharpDX.Vector3 point3DScaled = SharpDX.Vector3.TransformCoordinate(new SharpDX.Vector3(
-				series.m_axisX.GetScreenCoord(x, m_dimensions.m_dWidth),
-				series.m_axisY.GetScreenCoord(y, m_dimensions.m_dHeight),
-				series.m_axisZ.GetScreenCoord(z, m_dimensions.m_dDepth)), m_camera.m_world);
+				series.m_axisX.ValueToCoordinate(x, m_dimensions.m_dWidth),
+				series.m_axisY.ValueToCoordinate(y, m_dimensions.m_dHeight),
+				series.m_axisZ.ValueToCoordinate(z, m_dimensions.m_dDepth)), m_camera.m_world);
 
 			//Convert the scaled coordinates to screen coordinates.
 			return new PointInt(MathRoutines.RoundToInt((viewWidth / 2) * point3DScaled.X + viewWidth / 2 + m_iMarginLeft), MathRoutines.RoundToInt(viewHeight / 2 + m_iMarginTop - point3DScaled.Y * viewHeight / 2));
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			float viewLeft = chartArea.Left;
 			float viewTop = chartArea.Top;
 
-			SharpDX.Vector3 point3DScaled = SharpDX.Vector3.TransformCoordinate(new SharpDX.Vector3(XAxis.GetScreenCoord(xAxisValue, m_dimensions.m_dWidth), YAxis.GetScreenCoord(yAxisValue, m_dimensions.m_dHeight), ZAxis.GetScreenCoord(zAxisValue, m_dimensions.m_dDepth)), m_camera.m_world);
+			SharpDX.Vector3 point3DScaled = SharpDX.Vector3.TransformCoordinate(new SharpDX.Vector3(XAxis.ValueToCoordinate(xAxisValue, m_dimensions.m_dWidth), YAxis.ValueToCoordinate(yAxisValue, m_dimensions.m_dHeight), ZAxis.ValueToCoordinate(zAxisValue, m_dimensions.m_dDepth)), m_camera.m_world);
 			// This is the same mapping as for series values, but it is offset by the chart area's
 			// left and top edges instead of the margins.
 			return new PointInt(MathRoutines.RoundToInt((viewWidth / 2) * point3DScaled.X + viewWidth / 2 + viewLeft), MathRoutines.RoundToInt(viewHeight / 2 + viewTop - point3DScaled.Y * viewHeight / 2));
@@ -535,9 +535,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			if (startPoint.X != rbmrt.X || startPoint.Y != rbmrt.Y || startPoint.Z != rbmrt.Z)
 			{
 				//Calculate start point in world coordinates
-				float x = XAxis.GetScreenCoord(startPoint.X, m_dimensions.m_dWidth);
-				float y = YAxis.GetScreenCoord(startPoint.Y, m_dimensions.m_dHeight);
-				float z = ZAxis.GetScreenCoord(startPoint.Z, m_dimensions.m_dDepth);
+				float x = XAxis.ValueToCoordinate(startPoint.X, m_dimensions.m_dWidth);
+				float y = YAxis.ValueToCoordinate(startPoint.Y, m_dimensions.m_dHeight);
+				float z = ZAxis.ValueToCoordinate(startPoint.Z, m_dimensions.m_dDepth);
 
 				SharpDX.Vector3 MoveOr = new SharpDX.Vector3(x, y, z);
 
@@ -555,9 +555,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				if (this.m_planeOnMovePointLast.Intersects(ref this.m_rayOnMovePoint, out this.m_pointIntersectStartW))
 				{
 					//Convert back
-					m_movePointStart.X = XAxis.GetAxisValue(this.m_pointIntersectStartW.X, m_dimensions.m_dWidth);
-					m_movePointStart.Y = YAxis.GetAxisValue(this.m_pointIntersectStartW.Y, m_dimensions.m_dHeight);
-					m_movePointStart.Z = ZAxis.GetAxisValue(this.m_pointIntersectStartW.Z, m_dimensions.m_dDepth);
+					m_movePointStart.X = XAxis.CoordinateToValue(this.m_pointIntersectStartW.X, m_dimensions.m_dWidth);
+					m_movePointStart.Y = YAxis.CoordinateToValue(this.m_pointIntersectStartW.Y, m_dimensions.m_dHeight);
+					m_movePointStart.Z = ZAxis.CoordinateToValue(this.m_pointIntersectStartW.Z, m_dimensions.m_dDepth);
 
 					rbmrt.X = startPoint.X;
 					rbmrt.Y = startPoint.Y;
@@ -623,19 +623,19 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				if (dimension.HasFlag(MovementDimension.X))
 				{
 					//Convert back
-					destination.X += XAxis.GetAxisValue(collisionPoint.X, m_dimensions.m_dWidth) - m_movePointStart.X;
+					destination.X += XAxis.CoordinateToValue(collisionPoint.X, m_dimensions.m_dWidth) - m_movePointStart.X;
 				}
 
 				if (dimension.HasFlag(MovementDimension.Y))
 				{
 					//Convert back
-					destination.Y += YAxis.GetAxisValue(collisionPoint.Y, m_dimensions.m_dHeight) - m_movePointStart.Y;
+					destination.Y += YAxis.CoordinateToValue(collisionPoint.Y, m_dimensions.m_dHeight) - m_movePointStart.Y;
 				}
 
 				if (dimension.HasFlag(MovementDimension.Z))
 				{
 					//Convert back
-					destination.Z += ZAxis.GetAxisValue(collisionPoint.Z, m_dimensions.m_dDepth) - m_movePointStart.Z;
+					destination.Z += ZAxis.CoordinateToValue(collisionPoint.Z, m_dimensions.m_dDepth) - m_movePointStart.Z;
 				}
 
 				// Sometimes the camera angle is so small that rounding errors occur and distance becomes NaN

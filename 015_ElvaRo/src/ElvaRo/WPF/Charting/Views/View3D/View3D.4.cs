@@ -516,13 +516,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 						if (bUpdated)
 						{
-							m_legendBox3D.rbkpj = m_legendBox3D.m_interactionState;
+							m_legendBox3D.m_enumPrevState = m_legendBox3D.m_interactionState;
 							m_legendBox3D.rbljn = true;
 
 							if (mibMouseOn.Item == null)
 								mibMouseOn.Item = m_legendBox3D;
 
-							m_legendBox3D.rbkpk = true;
+							m_legendBox3D.m_bCurrentStateChanged = true;
 
 							return true;
 						}
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 						// stateUpdated sets the legend's rbkpk flag even when some other handler
 						// consumes the event, so the visibility changes are not lost.
 						if (stateUpdated)
-							m_legendBox3D.rbkpk = true;
+							m_legendBox3D.m_bCurrentStateChanged = true;
 
 						return true;
 					}
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					if (HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, m_legendBox3D))
 					{
 						if (stateUpdated)
-							m_legendBox3D.rbkpk = true;
+							m_legendBox3D.m_bCurrentStateChanged = true;
 
 						return true;
 					}

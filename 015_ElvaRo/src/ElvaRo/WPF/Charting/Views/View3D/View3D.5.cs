@@ -460,8 +460,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // give -10..90.
                         if (m_XAxisPrimary3D.m_scaleType == AxisScale.Linear)
                         {
-                            double dZPX = m_XAxisPrimary3D.ValueAtPosition(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
-                            double dZP = m_XAxisPrimary3D.ValueAtPosition(rSP_XZ.X, m_dimensions.m_dWidth);
+                            double dZPX = m_XAxisPrimary3D.CoordinateToValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
+                            double dZP = m_XAxisPrimary3D.CoordinateToValue(rSP_XZ.X, m_dimensions.m_dWidth);
                             double dRangePX = (dZPX - dZP);
                             m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dRangePX,
                                                        m_rangePanOrZoomStartAMax + dRangePX);
@@ -477,8 +477,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                             double minPos = m_XAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartAMin, dMaxLength) + delta.X;
                             double maxPos = m_XAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartAMax, dMaxLength) + delta.X;
 
-                            double localMinRange = m_XAxisPrimary3D.ValueAtPosition(minPos, dMaxLength);
-                            double localMaxRange = m_XAxisPrimary3D.ValueAtPosition(maxPos, dMaxLength);
+                            double localMinRange = m_XAxisPrimary3D.CoordinateToValue(minPos, dMaxLength);
+                            double localMaxRange = m_XAxisPrimary3D.CoordinateToValue(maxPos, dMaxLength);
 
                             if (double.IsInfinity(localMinRange) || localMinRange < m_XAxisPrimary3D.m_dZeroLogClamp)
                                 localMinRange = m_XAxisPrimary3D.m_dZeroLogClamp;
@@ -493,8 +493,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // Same scheme as for X, along the depth, using the B values and delta.Z.
                         if (m_ZAxisPrimary3D.m_scaleType == AxisScale.Linear)
                         {
-                            double dZPZ = m_ZAxisPrimary3D.ValueAtPosition(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
-                            double dZPTemp2 = m_ZAxisPrimary3D.ValueAtPosition(rSP_XZ.Z, m_dimensions.m_dDepth);
+                            double dZPZ = m_ZAxisPrimary3D.CoordinateToValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
+                            double dZPTemp2 = m_ZAxisPrimary3D.CoordinateToValue(rSP_XZ.Z, m_dimensions.m_dDepth);
                             double dRangePZ = (dZPZ - dZPTemp2);
                             m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + dRangePZ,
                                                        m_rangePanOrZoomStartBMax + dRangePZ);
@@ -505,8 +505,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                             double minPos = m_ZAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartBMin, dLength) + delta.Z;
                             double maxPos = m_ZAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartBMax, dLength) + delta.Z;
 
-                            double localMinRange = m_ZAxisPrimary3D.ValueAtPosition(minPos, dLength);
-                            double localMaxRange = m_ZAxisPrimary3D.ValueAtPosition(maxPos, dLength);
+                            double localMinRange = m_ZAxisPrimary3D.CoordinateToValue(minPos, dLength);
+                            double localMaxRange = m_ZAxisPrimary3D.CoordinateToValue(maxPos, dLength);
 
                             if (double.IsInfinity(localMinRange) || localMinRange < m_ZAxisPrimary3D.m_dZeroLogClamp)
                                 localMinRange = m_ZAxisPrimary3D.m_dZeroLogClamp;
@@ -525,8 +525,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (m_XAxisPrimary3D.m_scaleType == AxisScale.Linear)
                         {
-                            double dZPX = m_XAxisPrimary3D.ValueAtPosition(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
-                            double dZP = m_XAxisPrimary3D.ValueAtPosition(rSP_XY.X, m_dimensions.m_dWidth);
+                            double dZPX = m_XAxisPrimary3D.CoordinateToValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
+                            double dZP = m_XAxisPrimary3D.CoordinateToValue(rSP_XY.X, m_dimensions.m_dWidth);
                             double dRangePX = (dZPX - dZP);
 
                             m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dRangePX,
@@ -539,8 +539,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                             double minPos = m_XAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartAMin, dMaxLength) + delta.X;
                             double maxPos = m_XAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartAMax, dMaxLength) + delta.X;
 
-                            double localMinRange = m_XAxisPrimary3D.ValueAtPosition(minPos, dMaxLength);
-                            double localMaxRange = m_XAxisPrimary3D.ValueAtPosition(maxPos, dMaxLength);
+                            double localMinRange = m_XAxisPrimary3D.CoordinateToValue(minPos, dMaxLength);
+                            double localMaxRange = m_XAxisPrimary3D.CoordinateToValue(maxPos, dMaxLength);
 
                             if (double.IsInfinity(localMinRange) || localMinRange < m_XAxisPrimary3D.m_dZeroLogClamp)
                                 localMinRange = m_XAxisPrimary3D.m_dZeroLogClamp;
@@ -554,8 +554,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // Same scheme as for X, along the height, using the B values and delta.Y.
                         if (m_YAxisPrimary3D.m_scaleType == AxisScale.Linear)
                         {
-                            double dZPY = m_YAxisPrimary3D.ValueAtPosition(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
-                            double dZPTemp2 = m_YAxisPrimary3D.ValueAtPosition(rSP_XY.Y, m_dimensions.m_dHeight);
+                            double dZPY = m_YAxisPrimary3D.CoordinateToValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
+                            double dZPTemp2 = m_YAxisPrimary3D.CoordinateToValue(rSP_XY.Y, m_dimensions.m_dHeight);
                             double dRangePY = (dZPY - dZPTemp2);
 
                             m_YAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + dRangePY,
@@ -567,8 +567,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                             double minPos = m_YAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartBMin, dLength) + delta.Y;
                             double maxPos = m_YAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartBMax, dLength) + delta.Y;
 
-                            double localMinRange = m_YAxisPrimary3D.ValueAtPosition(minPos, dLength);
-                            double localMaxRange = m_YAxisPrimary3D.ValueAtPosition(maxPos, dLength);
+                            double localMinRange = m_YAxisPrimary3D.CoordinateToValue(minPos, dLength);
+                            double localMaxRange = m_YAxisPrimary3D.CoordinateToValue(maxPos, dLength);
 
                             if (double.IsInfinity(localMinRange) || localMinRange < m_YAxisPrimary3D.m_dZeroLogClamp)
                                 localMinRange = m_YAxisPrimary3D.m_dZeroLogClamp;
@@ -589,8 +589,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // In YZ pans the A values hold Y and the B values hold Z, matching rbrkl.
                         if (m_YAxisPrimary3D.m_scaleType == AxisScale.Linear)
                         {
-                            double dZPY = m_YAxisPrimary3D.ValueAtPosition(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
-                            double dZP = m_YAxisPrimary3D.ValueAtPosition(rSP_YZ.Y, m_dimensions.m_dHeight);
+                            double dZPY = m_YAxisPrimary3D.CoordinateToValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
+                            double dZP = m_YAxisPrimary3D.CoordinateToValue(rSP_YZ.Y, m_dimensions.m_dHeight);
                             double dRangePY = (dZPY - dZP);
 
                             m_YAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + dRangePY,
@@ -602,8 +602,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                             double minPos = m_YAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartAMin, dLength) + delta.Y;
                             double maxPos = m_YAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartAMax, dLength) + delta.Y;                           
 
-                            double localMinRange = m_YAxisPrimary3D.ValueAtPosition(minPos, dLength);
-                            double localMaxRange = m_YAxisPrimary3D.ValueAtPosition(maxPos, dLength);
+                            double localMinRange = m_YAxisPrimary3D.CoordinateToValue(minPos, dLength);
+                            double localMaxRange = m_YAxisPrimary3D.CoordinateToValue(maxPos, dLength);
 
                             if (double.IsInfinity(localMinRange) || localMinRange <  m_YAxisPrimary3D.m_dZeroLogClamp)
                                 localMinRange = m_YAxisPrimary3D.m_dZeroLogClamp;
@@ -617,8 +617,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         if (m_ZAxisPrimary3D.m_scaleType == AxisScale.Linear)
                         {
-                            double dZPZ = m_ZAxisPrimary3D.ValueAtPosition(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
-                            double dZP = m_ZAxisPrimary3D.ValueAtPosition(rSP_YZ.Z, m_dimensions.m_dDepth);
+                            double dZPZ = m_ZAxisPrimary3D.CoordinateToValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
+                            double dZP = m_ZAxisPrimary3D.CoordinateToValue(rSP_YZ.Z, m_dimensions.m_dDepth);
                             double dRangePZ = (dZPZ - dZP);
 
                             m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + dRangePZ,
@@ -630,8 +630,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                             double minPos = m_ZAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartBMin, dLength) + delta.Z;
                             double maxPos = m_ZAxisPrimary3D.PositionAtValue(m_rangePanOrZoomStartBMax, dLength) + delta.Z;
 
-                            double localMinRange = m_ZAxisPrimary3D.ValueAtPosition(minPos, dLength);
-                            double localMaxRange = m_ZAxisPrimary3D.ValueAtPosition(maxPos, dLength);
+                            double localMinRange = m_ZAxisPrimary3D.CoordinateToValue(minPos, dLength);
+                            double localMaxRange = m_ZAxisPrimary3D.CoordinateToValue(maxPos, dLength);
 
                             if (double.IsInfinity(localMinRange) || localMinRange < m_ZAxisPrimary3D.m_dZeroLogClamp)
                                 localMinRange =m_ZAxisPrimary3D.m_dZeroLogClamp;

@@ -269,12 +269,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                             // the same whichever way the user dragged. Each end is converted from
                             // graph-linear position to axis values using the matching frame
                             // dimension.
-                            m_valueZoomStart.X = m_XAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Min(rbmro.X, rbmrp.X), m_dimensions.m_dWidth);
-                            m_valueZoomStart.Y = m_YAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Min(rbmro.Y, rbmrp.Y), m_dimensions.m_dHeight);
-                            m_valueZoomStart.Z = m_ZAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Min(rbmro.Z, rbmrp.Z), m_dimensions.m_dDepth);
-                            m_valueZoomEnd.X = m_XAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Max(rbmro.X, rbmrp.X), m_dimensions.m_dWidth);
-                            m_valueZoomEnd.Y = m_YAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Max(rbmro.Y, rbmrp.Y), m_dimensions.m_dHeight);
-                            m_valueZoomEnd.Z = m_ZAxisPrimary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Max(rbmro.Z, rbmrp.Z), m_dimensions.m_dDepth);
+                            m_valueZoomStart.X = m_XAxisPrimary3D.CoordinateToValue((float)Math.Min(rbmro.X, rbmrp.X), m_dimensions.m_dWidth);
+                            m_valueZoomStart.Y = m_YAxisPrimary3D.CoordinateToValue((float)Math.Min(rbmro.Y, rbmrp.Y), m_dimensions.m_dHeight);
+                            m_valueZoomStart.Z = m_ZAxisPrimary3D.CoordinateToValue((float)Math.Min(rbmro.Z, rbmrp.Z), m_dimensions.m_dDepth);
+                            m_valueZoomEnd.X = m_XAxisPrimary3D.CoordinateToValue((float)Math.Max(rbmro.X, rbmrp.X), m_dimensions.m_dWidth);
+                            m_valueZoomEnd.Y = m_YAxisPrimary3D.CoordinateToValue((float)Math.Max(rbmro.Y, rbmrp.Y), m_dimensions.m_dHeight);
+                            m_valueZoomEnd.Z = m_ZAxisPrimary3D.CoordinateToValue((float)Math.Max(rbmro.Z, rbmrp.Z), m_dimensions.m_dDepth);
 
                             m_XAxisPrimary3D.SetRange(m_valueZoomStart.X, m_valueZoomEnd.X);
                             m_YAxisPrimary3D.SetRange(m_valueZoomStart.Y, m_valueZoomEnd.Y);
@@ -282,12 +282,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                             // Secondary axes get the same box, converted through their own scales,
                             // so their values stay aligned with the primary axes.
-                            double min = m_XAxisSecondary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Min(rbmro.X, rbmrp.X), m_dimensions.m_dWidth);
-                            double min1 = m_YAxisSecondary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Min(rbmro.Y, rbmrp.Y), m_dimensions.m_dHeight);
-                            double min2 = m_ZAxisSecondary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Min(rbmro.Z, rbmrp.Z), m_dimensions.m_dDepth);
-                            double max = m_XAxisSecondary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Max(rbmro.X, rbmrp.X), m_dimensions.m_dWidth);
-                            double max1 = m_YAxisSecondary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Max(rbmro.Y, rbmrp.Y), m_dimensions.m_dHeight);
-                            double max2 = m_ZAxisSecondary3D.HandleGetScaledPositionFromGraphLinearPosition((float)Math.Max(rbmro.Z, rbmrp.Z), m_dimensions.m_dDepth);
+                            double min = m_XAxisSecondary3D.CoordinateToValue((float)Math.Min(rbmro.X, rbmrp.X), m_dimensions.m_dWidth);
+                            double min1 = m_YAxisSecondary3D.CoordinateToValue((float)Math.Min(rbmro.Y, rbmrp.Y), m_dimensions.m_dHeight);
+                            double min2 = m_ZAxisSecondary3D.CoordinateToValue((float)Math.Min(rbmro.Z, rbmrp.Z), m_dimensions.m_dDepth);
+                            double max = m_XAxisSecondary3D.CoordinateToValue((float)Math.Max(rbmro.X, rbmrp.X), m_dimensions.m_dWidth);
+                            double max1 = m_YAxisSecondary3D.CoordinateToValue((float)Math.Max(rbmro.Y, rbmrp.Y), m_dimensions.m_dHeight);
+                            double max2 = m_ZAxisSecondary3D.CoordinateToValue((float)Math.Max(rbmro.Z, rbmrp.Z), m_dimensions.m_dDepth);
                             m_XAxisSecondary3D.SetRange(min, max);
                             m_YAxisSecondary3D.SetRange(min1, max1);
                             m_ZAxisSecondary3D.SetRange(min2, max2);

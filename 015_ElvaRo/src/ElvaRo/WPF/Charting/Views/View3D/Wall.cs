@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // dWidth is the full wall width; the axis maps the value into that span.
                         // The vertices are then placed at y1 and y2 = -y1, so each line runs the
                         // full height, from +height/2 to -height/2, at the wall's depth z.
-                        dPos = (float)xAxis.GetPositionByAxisValue(dPosition, dWidth);
+                        dPos = (float)xAxis.ValueToCoordinate(dPosition, dWidth);
 
                         lineMajorVerticesX[iArray++] = new Vector3(dPos, y1, z);
                         lineMajorVerticesX[iArray++] = new Vector3(dPos, y2, z);
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         if (xAxis.m_dMinimum <= (dPosition) && (dPosition) <= xAxis.m_dMaximum)
                         {
-                            dPos = (float)xAxis.GetPositionByAxisValue(dPosition, dWidth);
+                            dPos = (float)xAxis.ValueToCoordinate(dPosition, dWidth);
 
                             lineMajorVerticesXSecondary[iArray++] = new Vector3(dPos, y1, z);
                             lineMajorVerticesXSecondary[iArray++] = new Vector3(dPos, y2, z);
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                     if (yAxis.m_dMinimum <= dPosition && dPosition <= yAxis.m_dMaximum)
                     {
-                        dPos = (float)yAxis.GetPositionByAxisValue(dPosition, dHeight);
+                        dPos = (float)yAxis.ValueToCoordinate(dPosition, dHeight);
                         lineMajorVerticesY[iArray++] = new Vector3(x1, dPos, z);
                         lineMajorVerticesY[iArray++] = new Vector3(x2, dPos, z);
 
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         if (yAxis.m_dMinimum <= (dPosition) && (dPosition) <= yAxis.m_dMaximum)
                         {
-                            dPos = (float)yAxis.GetPositionByAxisValue(dPosition, dHeight);
+                            dPos = (float)yAxis.ValueToCoordinate(dPosition, dHeight);
 
                             lineMajorVerticesYSecondary[iArray++] = new Vector3(x1, dPos, z);
                             lineMajorVerticesYSecondary[iArray++] = new Vector3(x2, dPos, z);
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                     if (xAxis.m_dMinimum <= (dPosition) && (dPosition) <= xAxis.m_dMaximum)
                     {
-                        dPos = (float)xAxis.GetPositionByAxisValue(dPosition, dWidth);
+                        dPos = (float)xAxis.ValueToCoordinate(dPosition, dWidth);
                         lineMajorVerticesX[iArray++] = new Vector3(dPos, y, z1);
                         lineMajorVerticesX[iArray++] = new Vector3(dPos, y, z2);
 
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         if (xAxis.m_dMinimum <= (dPosition) && (dPosition) <= xAxis.m_dMaximum)
                         {
-                            dPos = (float)xAxis.GetPositionByAxisValue(dPosition, dWidth);
+                            dPos = (float)xAxis.ValueToCoordinate(dPosition, dWidth);
 
                             lineMajorVerticesXSecondary[iArray++] = new Vector3(dPos, y, z1);
                             lineMajorVerticesXSecondary[iArray++] = new Vector3(dPos, y, z2);
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         // Z values map across the full depth, and each line spans x from -width/2
                         // to +width/2.
-                        dPos = (float)zAxis.GetPositionByAxisValue(dPosition, dDepth);
+                        dPos = (float)zAxis.ValueToCoordinate(dPosition, dDepth);
                         lineMajorVerticesZ[iArray++] = new Vector3(x1, y, dPos);
                         lineMajorVerticesZ[iArray++] = new Vector3(x2, y, dPos);
 
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         if (zAxis.m_dMinimum <= (dPosition) && (dPosition) <= zAxis.m_dMaximum)
                         {
-                            dPos = (float)zAxis.GetPositionByAxisValue(dPosition, dDepth);
+                            dPos = (float)zAxis.ValueToCoordinate(dPosition, dDepth);
 
                             lineMajorVerticesZSecondary[iArray++] = new Vector3(x1, y, dPos);
                             lineMajorVerticesZSecondary[iArray++] = new Vector3(x2, y, dPos);
@@ -799,7 +799,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                     if (yAxis.m_dMinimum <= (dPosition) && (dPosition) <= yAxis.m_dMaximum)
                     {
-                        dPos = (float)yAxis.GetPositionByAxisValue(dPosition, dHeight);
+                        dPos = (float)yAxis.ValueToCoordinate(dPosition, dHeight);
                         lineMajorVerticesY[iArray++] = new Vector3(x, dPos, z1);
                         lineMajorVerticesY[iArray++] = new Vector3(x, dPos, z2);
 
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         if (yAxis.m_dMinimum <= (dPosition) && (dPosition) <= yAxis.m_dMaximum)
                         {
-                            dPos = (float)yAxis.GetPositionByAxisValue(dPosition, dHeight);
+                            dPos = (float)yAxis.ValueToCoordinate(dPosition, dHeight);
 
                             lineMajorVerticesYSecondary[iArray++] = new Vector3(x, dPos, z1);
                             lineMajorVerticesYSecondary[iArray++] = new Vector3(x, dPos, z2);
@@ -877,7 +877,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                     if (zAxis.m_dMinimum <= (dPosition) && (dPosition) <= zAxis.m_dMaximum)
                     {
-                        dPos = (float)zAxis.GetPositionByAxisValue(dPosition, dDepth);
+                        dPos = (float)zAxis.ValueToCoordinate(dPosition, dDepth);
 
                         lineMajorVerticesZ[iArray++] = new Vector3(x, y1, dPos);
                         lineMajorVerticesZ[iArray++] = new Vector3(x, y2, dPos);
@@ -914,7 +914,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         if (zAxis.m_dMinimum <= (dPosition) && (dPosition) <= zAxis.m_dMaximum)
                         {
-                            dPos = (float)zAxis.GetPositionByAxisValue(dPosition, dDepth);
+                            dPos = (float)zAxis.ValueToCoordinate(dPosition, dDepth);
 
                             lineMajorVerticesZSecondary[iArray++] = new Vector3(x, y1, dPos);
                             lineMajorVerticesZSecondary[iArray++] = new Vector3(x, y2, dPos);

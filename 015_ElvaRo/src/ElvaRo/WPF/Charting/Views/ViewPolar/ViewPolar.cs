@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           {
             // The current view center is copied into each axis before its hit test, because the
             // test uses pixel distances from that center.
-            m_listAxesPolar[iAxisIndex].m_pfCenterPx = m_pfCenterPx;
+            m_listAxesPolar[iAxisIndex].m_centerPoint = m_pfCenterPx;
             UserInteractiveObject userInteractive = m_listAxesPolar[iAxisIndex];
             HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, userInteractive);
           }
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             for (int iAxisIndex = nAxes - 1; 0 <= iAxisIndex; iAxisIndex--)
             {
               AxisPolar axis = m_listAxesPolar[iAxisIndex];
-              axis.m_pfCenterPx = m_pfCenterPx;
+              axis.m_centerPoint = m_pfCenterPx;
               axis.OnDeviceButtonClick(
                 eventArguments, eventType, ChartDragEventType.Unknown,
                 false, bIsOutsideGraphArea, false);
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           for (int iAxisIndex = m_listAxesPolar.Count - 1; 0 <= iAxisIndex; iAxisIndex--)
           {
             AxisPolarBase axis = m_listAxesPolar[iAxisIndex];
-            axis.m_pfCenterPx = m_pfCenterPx;
+            axis.m_centerPoint = m_pfCenterPx;
             // The object that is already handled is skipped, so the move is not passed to it a
             // second time.
             if (axis!= mibHandled && HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, axis))
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         {
           // Each axis gets the current center before its radius is calculated. If the base call
           // below moves the center, the axes are synced again afterwards.
-          axis.m_pfCenterPx = center;
+          axis.m_centerPoint = center;
           // Axes are nested from the outside in: each axis shrinks the diameter by the label
           // radius of the previous axis, unless it is set to reuse the previous diameter. The
           // first axis always gets the full zoomed diameter, because prevLabelHeight starts at 0.
@@ -681,10 +681,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
           // The outer radius from the first axis is stored as the view's round diameter and is
           // halved below, so only the first axis in the list sets the size of the graph circle.
           outerRadius = axis.ReCalcAxisRadiusPx(diameter);
-          axis.m_fAxisOuterRadius = outerRadius;
+          axis.m_dGridDiameterMax = outerRadius;
           if (firstAxis)
           {
-            m_fDiameterAxisRoundPx = axis.m_fAxisOuterRadius;
+            m_fDiameterAxisRoundPx = axis.m_dGridDiameterMax;
             firstAxis = false;
           }
 
@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
       if (center1 != m_pfCenterPx && m_listAxesPolar!=null)
         foreach (AxisPolar axis in m_listAxesPolar)
-          axis.m_pfCenterPx = m_pfCenterPx;
+          axis.m_centerPoint = m_pfCenterPx;
 
       // Series data is invalidated after every view change, because the polar-to-pixel mapping
       // depends on the radii and center just recalculated.

@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             double cy = axis.rbqgb.Y;
             // rbqfe is halved to get a radius, and the inner radius is the
             // m_innerCircleRadiusPercentage share of it.
-            double outerRadius = axis.rbqfe / 2;
+            double outerRadius = axis.m_dGridDiameterMax / 2;
             double innerRadius = axis.m_innerCircleRadiusPercentage * outerRadius / 100;
             double dMouseDistance = Math.Sqrt(Math.Pow(cx - iCoordX, 2) + Math.Pow(cy - iCoordY, 2));
             double zoomFactor = 1.1f;

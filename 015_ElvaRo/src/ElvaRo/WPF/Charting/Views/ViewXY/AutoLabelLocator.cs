@@ -1423,10 +1423,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     int iter = 0;
                     for (int i = indexMin; i <= indexMax; i++)
                     {
-                        locations[iter].X = series.m_axisX.ValueToPixelPosition(series.m_aStepValues[i, 0], false, (AxisConversionContext)null);
+                        locations[iter].X = series.m_axisX.ValueToCoordPx(series.m_aStepValues[i, 0], false, (AxisConversionContext)null);
                         locations[iter].Y = series.m_axisY.ValueToCoordNonDPI(series.m_aStepValues[i, 1]);
                         iter++;
-                        locations[iter].X = series.m_axisX.ValueToPixelPosition(series.m_aStepValues[i, 2], false, (AxisConversionContext)null);
+                        locations[iter].X = series.m_axisX.ValueToCoordPx(series.m_aStepValues[i, 2], false, (AxisConversionContext)null);
                         locations[iter].Y = series.m_axisY.ValueToCoordNonDPI(series.m_aStepValues[i, 3]);
                         iter++;
                     }
@@ -1455,7 +1455,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 for (int i = from; i <= to; i++)
                 {
-                    locations[iter].X = series.m_axisX.ValueToPixelPosition(series.GetSampleXAsDouble(i), false, (AxisConversionContext)null);
+                    locations[iter].X = series.m_axisX.ValueToCoordPx(series.GetSampleXAsDouble(i), false, (AxisConversionContext)null);
 
                     double value;
                     if (!series.GetPosition(i, ref position, ref prev, out value))

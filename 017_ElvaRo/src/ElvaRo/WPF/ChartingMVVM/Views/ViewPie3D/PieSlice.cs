@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         [NonSerialized]
         internal double m_dAngleTo;
         [NonSerialized]
-        internal jjkvq m_vp;
+        internal PieSliceDrawData m_vp;
         [NonSerialized]
         internal bool m_mustUpdateMesh = true;
 
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         void Init()
         {
             CreateSubNodes();
-            m_vp = new jjkvq(this);
+            m_vp = new PieSliceDrawData(this);
 
             m_objLegendBoxObject = new LegendBoxObject(this);
         }
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             m_objLegendBoxObject = new LegendBoxObject(this);
             m_mustUpdateMesh = true;
-            m_vp = new jjkvq(this);
+            m_vp = new PieSliceDrawData(this);
 
             m_vAfterExplode = new Vector3(0, 0, 0);
             m_vMidpoint = new Vector3(0, 0, 0);
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // De-serialized instance etc., creates connections.
 
             if (m_vp == null)
-                m_vp = new jjkvq(this);
+                m_vp = new PieSliceDrawData(this);
             if (m_viewPie == null)
             {
                 // Avoid stack overflow.

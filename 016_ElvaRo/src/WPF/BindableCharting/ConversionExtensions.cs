@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.BindableCharting
+{
+    /// <summary>
+    /// Converts this flavour's public points, sizes and enums to the rendering core's internal types of the
+    /// same names where they are handed to the engine, and engine points back. Each enum pair has the same
+    /// members with the same values, so a cast carries them across; points and sizes are copied field-wise.
+    /// </summary>
+    internal static class ConversionExtensions
+    {
+        internal static ElvaRo.RenderingDefinitions.PointFloat ToRenderingType(this PointFloat value)
+        {
+            return new ElvaRo.RenderingDefinitions.PointFloat(value.X, value.Y);
+        }
+        internal static PointFloat ToChartType(this ElvaRo.RenderingDefinitions.PointFloat value)
+        {
+            return new PointFloat(value.X, value.Y);
+        }
+        internal static ElvaRo.RenderingDefinitions.PointFloat[] ToRenderingType(this IList<PointFloat> value)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+            var points = new ElvaRo.RenderingDefinitions.PointFloat[value.Count];
+            for (int i = 0; i < points.Length; i++)
+            {
+                points[i] = new ElvaRo.RenderingDefinitions.PointFloat(value[i].X, value[i].Y);
+            }
+            return points;
+        }
+        internal static PointFloat[] ToChartType(this ElvaRo.RenderingDefinitions.PointFloat[] value)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+            var points = new PointFloat[value.Length];
+            for (int i = 0; i < points.Length; i++)
+            {
+                points[i] = new PointFloat(value[i].X, value[i].Y);
+            }
+            return points;
+        }
+        internal static ElvaRo.RenderingDefinitions.SizeFloat ToRenderingType(this SizeFloat value)
+        {
+            return new ElvaRo.RenderingDefinitions.SizeFloat(value.Width, value.Height);
+        }
+        internal static ElvaRo.RenderingDefinitions.Alignment ToRenderingType(this Alignment value)
+        {
+            return (ElvaRo.RenderingDefinitions.Alignment)(int)value;
+        }
+        internal static ElvaRo.RenderingDefinitions.LineAntialias ToRenderingType(this LineAntialias value)
+        {
+            return (ElvaRo.RenderingDefinitions.LineAntialias)(int)value;
+        }
+        internal static ElvaRo.RenderingDefinitions.LinePattern ToRenderingType(this LinePattern value)
+        {
+            return (ElvaRo.RenderingDefinitions.LinePattern)(int)value;
+        }
+        internal static ElvaRo.RenderingDefinitions.Direction ToRenderingType(this Direction value)
+        {
+            return (ElvaRo.RenderingDefinitions.Direction)(int)value;
+        }
+    }
+}
