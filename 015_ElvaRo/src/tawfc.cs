@@ -109,8 +109,8 @@ internal class tawfc : IDisposable
         tawek.rblhz(this.m_savedGraphFill == null, tawgm.rbqwg(58515));
         if (disposing)
         {
-            tawak.rbhtc(this.m_savedBackgroundFill);
-            tawak.rbhtc(this.m_savedGraphFill);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_savedBackgroundFill);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_savedGraphFill);
             if (this.rbojs != null)
             {
                 this.rbojs.Dispose();
@@ -242,7 +242,7 @@ internal class tawfc : IDisposable
         {
             tawek.rblhz(this.m_savedGraphFill == null, tawgm.rbqwg(58385));
             tawek.rblhz(this.m_savedBackgroundFill == null, tawgm.rbqwg(58385));
-            this.m_chart.rbhth();
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(this.m_chart);
 
             if (!this.rbojj && this.m_chart.m_fillBackground != null)
             {
@@ -273,7 +273,7 @@ internal class tawfc : IDisposable
             // setting is not changed.
             int debuglevel = this.m_chart.rbixa;
             this.m_chart.rbixa = 1;
-            this.m_chart.rbhti(true);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(this.m_chart, true);
             this.m_chart.rbixa = debuglevel;
 
             this.m_chart.rbiwe = true;
@@ -352,13 +352,13 @@ internal class tawfc : IDisposable
                 this.rboji = false;
             }
         }
-        this.m_chart.rbhth();
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(this.m_chart);
         if (this.m_savedGraphFill != null && !this.m_savedGraphFill.rbfhb)
         {
             tawek.rblhz(!object.ReferenceEquals(this.m_chart.m_viewXY.m_fillGraph, this.m_savedGraphFill), tawgm.rbqwg(58322));
             Fill value = (!object.ReferenceEquals(this.m_chart.m_viewXY.m_fillGraph, this.m_savedGraphFill) ? this.m_chart.m_viewXY.m_fillGraph : null);
             this.m_chart.m_viewXY.m_fillGraph = null;
-            tawak.rbhtc(value);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(value);
             this.m_chart.m_viewXY.m_fillGraph = this.m_savedGraphFill;
             this.m_savedGraphFill = null;
         }
@@ -367,7 +367,7 @@ internal class tawfc : IDisposable
             tawek.rblhz(!object.ReferenceEquals(this.m_chart.m_fillBackground, this.m_savedBackgroundFill), tawgm.rbqwg(58322));
             Fill value2 = (!object.ReferenceEquals(this.m_chart.m_fillBackground, this.m_savedBackgroundFill) ? this.m_chart.m_fillBackground : null);
             this.m_chart.m_fillBackground = null;
-            tawak.rbhtc(value2);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(value2);
             this.m_chart.m_fillBackground = this.m_savedBackgroundFill;
             this.m_savedBackgroundFill = null;
         }
@@ -378,7 +378,7 @@ internal class tawfc : IDisposable
             // saved before printing.
             this.m_chart.m_rd.rbraq(this.m_chart.rbixd, this.m_chart.rbixc, this.m_chart.rbjae);
             this.m_chart.rbhtp(false);
-            this.m_chart.rbhti(true);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(this.m_chart, true);
             if (this.rbojn)
             {
                 this.rbojn = false;
@@ -403,7 +403,7 @@ internal class tawfc : IDisposable
         else
         {
             this.m_chart.rbjmy(this.m_dChartWidth, this.m_dChartHeight, true);
-            this.m_chart.rbhti(true);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(this.m_chart, true);
         }
         this.m_graphics.ResetTransform();
         // Clipping is set to the whole paper so that the header, footer and guides may fall

@@ -25,6 +25,7 @@ using Shape = ElvaRo.WPF.ChartingMVVM.Shape;
 using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
 using Cull = ElvaRo.WPF.ChartingMVVM.Cull;
 using PointDouble2D = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 internal class GdiRenderer : IDisposable
 {
@@ -501,7 +502,7 @@ internal class GdiRenderer : IDisposable
     int count = region.Points.Count;
     switch (region.Kind)
     {
-      case RenderPrimitive.PrimitiveKind.amwac:
+      case RenderPrimitive.PrimitiveKind.Polygon:
         // Polygons with fewer than three vertices add nothing to the clip path.
         if (3 <= count)
         {
@@ -516,7 +517,7 @@ internal class GdiRenderer : IDisposable
 
         break;
 
-      case RenderPrimitive.PrimitiveKind.amwab:
+      case RenderPrimitive.PrimitiveKind.Rectangles:
         // Points are read in pairs as opposite corners and normalised to a min/max rectangle,
         // whatever order the corners come in.
         for (int i = 0; i < count; i += 2)
@@ -569,7 +570,7 @@ internal class GdiRenderer : IDisposable
 
         break;
 
-      case RenderPrimitive.PrimitiveKind.amvjl:
+      case RenderPrimitive.PrimitiveKind.Triangles:
         {
           PointF[] triangle = new PointF[3];
           int index = 0;
@@ -604,7 +605,7 @@ internal class GdiRenderer : IDisposable
 
         switch (primitive.Kind)
         {
-          case RenderPrimitive.PrimitiveKind.amszr:
+          case RenderPrimitive.PrimitiveKind.Bitmap:
             for (int i = 0; i < count; i++)
             {
               if (useGraphics)
@@ -642,7 +643,7 @@ internal class GdiRenderer : IDisposable
 
             break;
 
-          case RenderPrimitive.PrimitiveKind.amvji:
+          case RenderPrimitive.PrimitiveKind.Points:
             {
               // Per-point colours are used only when there is exactly one colour per point.
               // Otherwise the shared brush fills every ellipse.
@@ -676,7 +677,7 @@ internal class GdiRenderer : IDisposable
               break;
             }
 
-          case RenderPrimitive.PrimitiveKind.amwaa:
+          case RenderPrimitive.PrimitiveKind.PointsColored:
             {
               SolidBrush pointBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[0]));
               for (int i = 0; i < count; i++)
@@ -697,7 +698,7 @@ internal class GdiRenderer : IDisposable
               break;
             }
 
-          case RenderPrimitive.PrimitiveKind.amvzz:
+          case RenderPrimitive.PrimitiveKind.CustomColoredPoints:
             {
               // colorStep is the number of colours per point and is 0 when there are fewer colours
               // than points. In that case every segment uses colour 0.
@@ -727,7 +728,7 @@ internal class GdiRenderer : IDisposable
               break;
             }
 
-          case RenderPrimitive.PrimitiveKind.amvjj:
+          case RenderPrimitive.PrimitiveKind.Lines:
             {
               bool hasColors = primitive.Colors.Count > 0;
               // Points are taken as start/end pairs, so an odd trailing point would be read past
@@ -754,7 +755,7 @@ internal class GdiRenderer : IDisposable
               break;
             }
 
-          case RenderPrimitive.PrimitiveKind.amvjk:
+          case RenderPrimitive.PrimitiveKind.LineStrip:
             // Polylines with more than 8000 points are split into chunks before drawing. A
             // single-point strip draws nothing.
             if (8000 < count)
@@ -811,7 +812,7 @@ internal class GdiRenderer : IDisposable
 
             break;
 
-          case RenderPrimitive.PrimitiveKind.amwab:
+          case RenderPrimitive.PrimitiveKind.Rectangles:
             for (int i = 0; i < count; i += 2)
             {
               // The rectangle is anchored at the first point and uses absolute sizes, so the first
@@ -848,7 +849,7 @@ internal class GdiRenderer : IDisposable
 
             break;
 
-          case RenderPrimitive.PrimitiveKind.amvjl:
+          case RenderPrimitive.PrimitiveKind.Triangles:
             {
               PointF[] triangle = new PointF[3];
               int index = 0;
@@ -887,7 +888,7 @@ internal class GdiRenderer : IDisposable
               break;
             }
 
-          case RenderPrimitive.PrimitiveKind.amwac:
+          case RenderPrimitive.PrimitiveKind.Polygon:
             if (useGraphics)
             {
               m_graphics.FillPolygon(primitive.FillBrush, ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<PointF>(primitive.Points));
@@ -899,7 +900,7 @@ internal class GdiRenderer : IDisposable
 
             break;
 
-          case RenderPrimitive.PrimitiveKind.amwad:
+          case RenderPrimitive.PrimitiveKind.PolygonListFixed:
             {
               // Each polygon has amvzt vertices. Any trailing vertices that do not fill a whole
               // polygon are ignored.
@@ -1064,7 +1065,7 @@ internal class GdiRenderer : IDisposable
       return null;
     }
 
-    RenderPrimitive line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.amvjk : RenderPrimitive.PrimitiveKind.amvjl);
+    RenderPrimitive line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.LineStrip : RenderPrimitive.PrimitiveKind.Triangles);
     line.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color));
     line.StrokePen.Width = (float)style.m_dWidth;
     line.StrokePen.DashStyle = DashStyle.Custom;
@@ -1082,7 +1083,7 @@ internal class GdiRenderer : IDisposable
       return null;
     }
 
-    RenderPrimitive line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.amvjk : RenderPrimitive.PrimitiveKind.amvjl);
+    RenderPrimitive line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.LineStrip : RenderPrimitive.PrimitiveKind.Triangles);
     line.StrokePen = new Pen(Color.FromArgb(argb));
     line.StrokePen.Width = width;
     line.StrokePen.DashStyle = DashStyle.Custom;
@@ -1102,7 +1103,7 @@ internal class GdiRenderer : IDisposable
 
     // The pen of the newly created primitive is configured directly. No colour is set here,
     // because colours come per segment from amvzl.
-    line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.amvjk : RenderPrimitive.PrimitiveKind.amvjl);
+    line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.LineStrip : RenderPrimitive.PrimitiveKind.Triangles);
     line.StrokePen.Width = width;
     line.StrokePen.DashStyle = DashStyle.Custom;
     ApplyCaps(line.StrokePen, smoothCaps);
@@ -1111,7 +1112,7 @@ internal class GdiRenderer : IDisposable
     int colorCount = colors.Length;
     // The primitive type is switched to per-segment coloured lines, whichever of asStrip was
     // requested.
-    line.Kind = RenderPrimitive.PrimitiveKind.amvzz;
+    line.Kind = RenderPrimitive.PrimitiveKind.CustomColoredPoints;
     line.SecondaryColors = new List<ColorRD>(colorCount);
     for (int i = 0; i < colorCount; i++)
     {
@@ -1128,7 +1129,7 @@ internal class GdiRenderer : IDisposable
       return null;
     }
 
-    RenderPrimitive line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.amvjk : RenderPrimitive.PrimitiveKind.amvjl);
+    RenderPrimitive line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.LineStrip : RenderPrimitive.PrimitiveKind.Triangles);
     line.StrokePen.Width = (float)style.m_dWidth;
     line.StrokePen.DashStyle = DashStyle.Custom;
     ApplyCaps(line.StrokePen, roundCaps);
@@ -1137,7 +1138,7 @@ internal class GdiRenderer : IDisposable
     if (colors != null && colors.Length != 0)
     {
       int colorCount = colors.Length;
-      line.Kind = RenderPrimitive.PrimitiveKind.amvzz;
+      line.Kind = RenderPrimitive.PrimitiveKind.CustomColoredPoints;
       line.SecondaryColors = new List<ColorRD>(colorCount);
       for (int i = 0; i < colorCount; i++)
       {
@@ -1184,7 +1185,7 @@ internal class GdiRenderer : IDisposable
       return null;
     }
 
-    RenderPrimitive fill = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amwac);
+    RenderPrimitive fill = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Polygon);
     fill.StrokePen = null;
     angle %= 360d;
     PointFloat[] corners;
@@ -1194,7 +1195,7 @@ internal class GdiRenderer : IDisposable
     if (angle % 360d == 0d)
     {
       corners = new PointFloat[2];
-      fill.Kind = RenderPrimitive.PrimitiveKind.amwab;
+      fill.Kind = RenderPrimitive.PrimitiveKind.Rectangles;
       corners[0] = new PointFloat(rect.X, rect.Y);
       corners[1] = new PointFloat(rect.Right, rect.Bottom);
       if (color1 != color2)
@@ -1359,15 +1360,15 @@ internal class GdiRenderer : IDisposable
         global::ElvaRo.RenderingDefinitions.SharedFont scaledFont = font;
         // Vector output scales the font by the DPI factor and adds the ascent, because the vector
         // writer positions text at the baseline rather than the top of the cell.
-        if (DpiHelper.amyxn.Y != 1f)
+        if (DpiHelper.DpiFactorReal.Y != 1f)
         {
-          scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.amswc * DpiHelper.amyxn.Y);
+          scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.amswc * DpiHelper.DpiFactorReal.Y);
         }
 
         Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjn(scaledFont);
         // ascent = cell ascent × font height at the reference DPI ÷ line spacing ÷ DPI scale.
-        float ascent = gdiFont.FontFamily.GetCellAscent(gdiFont.Style) * gdiFont.GetHeight(DpiHelper.amyxq.Y)
-          / gdiFont.FontFamily.GetLineSpacing(gdiFont.Style) / DpiHelper.amyxn.Y;
+        float ascent = gdiFont.FontFamily.GetCellAscent(gdiFont.Style) * gdiFont.GetHeight(DpiHelper.SystemDPIReal.Y)
+          / gdiFont.FontFamily.GetLineSpacing(gdiFont.Style) / DpiHelper.DpiFactorReal.Y;
         StringFormat format = StringFormat.GenericTypographic;
         format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
         m_vectorWriter.anggn(text.amvlq, gdiFont, brush, new PointF(-width / 2f, -height / 2f + ascent), format);
@@ -1586,7 +1587,7 @@ internal class GdiRenderer : IDisposable
 
   internal RenderPrimitive CreatePoints(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] pointColors = null)
   {
-    RenderPrimitive shapes = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvji);
+    RenderPrimitive shapes = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Points);
     shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color1));
     tashn<ColorRD> fillColors = (tashn<ColorRD>)style.m_color1;
     tashn<ColorRD> borderColors = (tashn<ColorRD>)style.m_colorBorder;
@@ -1618,7 +1619,7 @@ internal class GdiRenderer : IDisposable
       }
       else
       {
-        shapes.Kind = RenderPrimitive.PrimitiveKind.amvjl;
+        shapes.Kind = RenderPrimitive.PrimitiveKind.Triangles;
         int pointCount = points.Length;
         PointFloat[] centers = new PointFloat[pointCount];
         for (int i = 0; i < pointCount; i++)
@@ -1675,7 +1676,7 @@ internal class GdiRenderer : IDisposable
     {
       if (style.m_dAngle % 360d == 0d)
       {
-        shapes.Kind = RenderPrimitive.PrimitiveKind.amwab;
+        shapes.Kind = RenderPrimitive.PrimitiveKind.Rectangles;
         int pointCount = points.Length;
         float halfWidth = (float)(style.m_dWidth / 2d);
         float halfHeight = (float)(style.m_dHeight / 2d);
@@ -1729,7 +1730,7 @@ internal class GdiRenderer : IDisposable
       }
       else
       {
-        shapes.Kind = RenderPrimitive.PrimitiveKind.amwad;
+        shapes.Kind = RenderPrimitive.PrimitiveKind.PolygonListFixed;
         int pointCount = points.Length;
         float halfWidth = (float)(style.m_dWidth / 2d);
         float halfHeight = (float)(style.m_dHeight / 2d);
@@ -1796,7 +1797,7 @@ internal class GdiRenderer : IDisposable
     }
     else if (style.m_enumShape == Shape.Triangle)
     {
-      shapes.Kind = RenderPrimitive.PrimitiveKind.amvjl;
+      shapes.Kind = RenderPrimitive.PrimitiveKind.Triangles;
       int pointCount = points.Length;
       if (style.m_dBorderWidth <= 0d)
       {
@@ -1981,7 +1982,7 @@ internal class GdiRenderer : IDisposable
           return shapes;
         }
 
-        shapes.Kind = RenderPrimitive.PrimitiveKind.amszr;
+        shapes.Kind = RenderPrimitive.PrimitiveKind.Bitmap;
         shapes.Picture = ChartTools.ConvertImageToFormat32bppArgb(ElvaRo.Common.InternalExtensions.InternalExtensions.amwji(style.m_bitmapImage));
         shapes.Thickness = (float)style.m_dAngle;
         shapes.ScaleX = (float)style.m_dWidth;
@@ -1990,7 +1991,7 @@ internal class GdiRenderer : IDisposable
       }
       else
       {
-        shapes.Kind = RenderPrimitive.PrimitiveKind.amvji;
+        shapes.Kind = RenderPrimitive.PrimitiveKind.Points;
         shapes.ScaleX = (float)style.m_dWidth;
         shapes.ScaleY = (float)style.m_dHeight;
         if (fillColors.amuyw)
@@ -2014,7 +2015,7 @@ internal class GdiRenderer : IDisposable
 
       if (vertices != null)
       {
-        shapes.Kind = RenderPrimitive.PrimitiveKind.amvjl;
+        shapes.Kind = RenderPrimitive.PrimitiveKind.Triangles;
         int vertexCount = vertices.Length;
         PointFloat[] positions = new PointFloat[vertexCount];
         ColorRD[] colors = new ColorRD[vertexCount];
@@ -2049,7 +2050,7 @@ internal class GdiRenderer : IDisposable
 
   internal RenderPrimitive CreateRectangles(RectangleRD[] rects, ColorRD fillColor, ColorRD gradientColor, tasil gradient, float borderWidth, ColorRD borderColor)
   {
-    RenderPrimitive result = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amwab);
+    RenderPrimitive result = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Rectangles);
     result.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(fillColor));
     for (int i = 0; i < rects.Length; i++)
     {
@@ -2077,14 +2078,14 @@ internal class GdiRenderer : IDisposable
       m_vectorWriter.angir((float)(-angle));
       m_vectorWriter.angip(x, y, MatrixOrder.Append);
       global::ElvaRo.RenderingDefinitions.SharedFont scaledFont = font;
-      if (DpiHelper.amyxn.Y != 1f)
+      if (DpiHelper.DpiFactorReal.Y != 1f)
       {
-        scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.amswc * DpiHelper.amyxn.Y);
+        scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.amswc * DpiHelper.DpiFactorReal.Y);
       }
 
       Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjn(scaledFont);
-      float ascent = gdiFont.FontFamily.GetCellAscent(gdiFont.Style) * gdiFont.GetHeight(DpiHelper.amyxq.Y)
-        / gdiFont.FontFamily.GetLineSpacing(gdiFont.Style) / DpiHelper.amyxn.Y;
+      float ascent = gdiFont.FontFamily.GetCellAscent(gdiFont.Style) * gdiFont.GetHeight(DpiHelper.SystemDPIReal.Y)
+        / gdiFont.FontFamily.GetLineSpacing(gdiFont.Style) / DpiHelper.DpiFactorReal.Y;
       offset.Y += ascent;
       StringFormat format = StringFormat.GenericTypographic;
       format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
@@ -2353,7 +2354,7 @@ internal class GdiRenderer : IDisposable
 
   internal void CreateTriangles(ref global::ElvaRo.RenderingEngine.DrawData result, PointFloat[] points, ColorRD color, bool closed)
   {
-    RenderPrimitive triangles = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvjl);
+    RenderPrimitive triangles = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Triangles);
     triangles.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color));
     triangles.StrokePen = null;
     triangles.AddPoints(points);
@@ -2992,7 +2993,7 @@ internal class GdiRenderer : IDisposable
     PointFloat[] vertices = null;
     int pointCount = points.Length;
     int cornerCount = 4;
-    RenderPrimitive result = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvjl);
+    RenderPrimitive result = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Triangles);
     PointFloat[] corners = new PointFloat[cornerCount];
     float halfWidth = (float)(style.m_dWidth / 2d);
     float halfHeight = (float)(style.m_dHeight / 2d);
@@ -3061,7 +3062,7 @@ internal class GdiRenderer : IDisposable
 
   internal RenderPrimitive CreateColoredPoints(PointFloat[] points, ColorRD[] colors)
   {
-    RenderPrimitive result = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amwaa);
+    RenderPrimitive result = new RenderPrimitive(RenderPrimitive.PrimitiveKind.PointsColored);
     if (points != null)
     {
       result.AddPoints(points, colors);
@@ -3077,7 +3078,7 @@ internal class GdiRenderer : IDisposable
       return null;
     }
 
-    RenderPrimitive line = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvjk);
+    RenderPrimitive line = new RenderPrimitive(RenderPrimitive.PrimitiveKind.LineStrip);
     line.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color));
     line.StrokePen.Width = 2f;
     line.StrokePen.DashStyle = DashStyle.Custom;
@@ -3350,7 +3351,7 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  internal void BuildSampledSeries(ref global::ElvaRo.RenderingEngine.DrawData primitive, double[][,] pointData, float[][][] sampleBlocks, double[][][,] pointBlocks, global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties data, tasqv layout)
+  internal void BuildSampledSeries(ref global::ElvaRo.RenderingEngine.DrawData primitive, double[][,] pointData, float[][][] sampleBlocks, double[][][,] pointBlocks, global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties data, AxisValueBuffer layout)
   {
     SeriesArrayPrimitive seriesLines = primitive as SeriesArrayPrimitive;
     if (seriesLines == null)
@@ -3376,7 +3377,7 @@ internal class GdiRenderer : IDisposable
 
     for (int series = 0; series < seriesCount; series++)
     {
-      RenderPrimitive line = new RenderPrimitive(RenderPrimitive.PrimitiveKind.amvjk);
+      RenderPrimitive line = new RenderPrimitive(RenderPrimitive.PrimitiveKind.LineStrip);
       if (sampleBlocks[series] != null)
       {
         ChartPointFloat[] samples = new ChartPointFloat[data.amvmv[series]];
@@ -3459,11 +3460,11 @@ internal class GdiRenderer : IDisposable
     }
   }
 
-  private void AssignSeriesLine(global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties data, tasqv layout, SeriesArrayPrimitive seriesLines, int seriesCount, int series, RenderPrimitive line, ChartPointFloat[] points)
+  private void AssignSeriesLine(global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties data, AxisValueBuffer layout, SeriesArrayPrimitive seriesLines, int seriesCount, int series, RenderPrimitive line, ChartPointFloat[] points)
   {
-    float segmentTop = layout.amzqr[series];
-    float segmentHeight = layout.amzqs[series];
-    PointFloat[] screenPoints = m_chart.m_viewXY.anapd(points, segmentTop, segmentHeight, layout.amzqt[series], layout.amzqu[series], layout.amysn[series], layout.amyso[series]);
+    float segmentTop = layout.m_coordsX[series];
+    float segmentHeight = layout.m_coordsY[series];
+    PointFloat[] screenPoints = m_chart.m_viewXY.anapd(points, segmentTop, segmentHeight, layout.m_valuesX[series], layout.m_valuesY[series], layout.m_axesX[series], layout.m_axesY[series]);
     ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
     line.AddPoints(screenPoints);
     line.StrokePen = new Pen(Color.FromArgb(data.amsyu[series].Color), (float)data.amszk[series]);
@@ -3471,12 +3472,12 @@ internal class GdiRenderer : IDisposable
     seriesLines.SubPrimitives[series] = line;
   }
 
-  private void AssignSeriesLine(global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties data, tasqv layout, SeriesArrayPrimitive seriesLines, int seriesCount, int series, RenderPrimitive line, PointDouble2D[] points)
+  private void AssignSeriesLine(global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties data, AxisValueBuffer layout, SeriesArrayPrimitive seriesLines, int seriesCount, int series, RenderPrimitive line, PointDouble2D[] points)
   {
-    float segmentTop = layout.amzqr[series];
-    float segmentHeight = layout.amzqs[series];
+    float segmentTop = layout.m_coordsX[series];
+    float segmentHeight = layout.m_coordsY[series];
     PointFloat[] screenPoints = new PointFloat[points.Length];
-    m_chart.m_viewXY.anapf(0, points, segmentTop, segmentHeight, layout.amzqt[series], layout.amzqu[series], layout.amysn[series], layout.amyso[series], ref screenPoints);
+    m_chart.m_viewXY.anapf(0, points, segmentTop, segmentHeight, layout.m_valuesX[series], layout.m_valuesY[series], layout.m_axesX[series], layout.m_axesY[series], ref screenPoints);
     ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
     line.AddPoints(screenPoints);
     line.StrokePen = new Pen(Color.FromArgb(data.amsyu[series].Color), (float)data.amszk[series]);
@@ -3484,9 +3485,9 @@ internal class GdiRenderer : IDisposable
     seriesLines.SubPrimitives[series] = line;
   }
 
-  private static void ClampToSegment(tasqv layout, int series, float segmentTop, float segmentHeight, PointFloat[] screenPoints)
+  private static void ClampToSegment(AxisValueBuffer layout, int series, float segmentTop, float segmentHeight, PointFloat[] screenPoints)
   {
-    if (layout.amzqv[series] != LimitYToSegment.ClampToSegment)
+    if (layout.m_limitYToSegment[series] != LimitYToSegment.ClampToSegment)
     {
       return;
     }
@@ -3510,7 +3511,7 @@ internal class GdiRenderer : IDisposable
   {
     shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color1));
     shapes.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color1));
-    shapes.Kind = RenderPrimitive.PrimitiveKind.amvjj;
+    shapes.Kind = RenderPrimitive.PrimitiveKind.Lines;
   }
 
   private static void CreateHollowSideband(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, RenderPrimitive shapes)

@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // The data cursor is drawn only after angep, and only when anfzu returns true and amxet is
       // set.
-      if (rd != null && rd.anfzu() && o3D != null)
+      if (rd != null && rd.IsValidDevice() && o3D != null)
       {
         if (this.amxet)
         {

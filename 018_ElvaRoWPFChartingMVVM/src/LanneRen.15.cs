@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The data cursor is drawn last, over everything else. This happens only when it
                 // is visible and amxet is set; amxaz is converted to float for the position.
-                if (m_rd != null && m_rd.anfzu())
+                if (m_rd != null && m_rd.IsValidDevice())
                 {
                     if (m_viewPolar != null)
                     {

@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				amxfm = true;
 				return;
 			}
-			else if ((m_rd == null) || (!m_rd.IsReady()))
+			else if ((m_rd == null) || (!m_rd.IsValidDevice()))
 			{
 				amxfm = true;
 				return;
@@ -596,12 +596,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// layer is drawn directly each time.
 			if (map.m_drawOptimization == Map.RenderingOptimization.CombinedLayers)
 			{
-				m_rd.SetClipRectangle(m_viewXY.m_rectFQuantityArea);
+				m_rd.SetClipRect(m_viewXY.m_rectFQuantityArea);
 				RenderMapToBackBuffer(map, 0, (map.AreaLayers.Length - 1));
 			}
 			else
 			{
-				m_rd.SetClipRectangle(m_viewXY.QuantityRectangle);
+				m_rd.SetClipRect(m_viewXY.QuantityRectangle);
 				RenderMapLayersDirect(map);
 			}
 			m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.Screen);
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				amxfm = true;
 				return;
 			}
-			else if ((m_rd == null) || (!m_rd.IsReady()))
+			else if ((m_rd == null) || (!m_rd.IsValidDevice()))
 			{
 				amxfm = true;
 				return;
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			bool renderLayers = (map.m_mapType != MapType.None) && (map.AreaLayers != null);
 			if (renderLayers)
 			{
-				m_rd.SetClipRectangle(m_viewXY.QuantityRectangle);
+				m_rd.SetClipRect(m_viewXY.QuantityRectangle);
 				if (map.AxisY.m_bReversed ^ (map.AxisX.m_bReversed))
 				{
 					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.ScreenInverted);
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if (sweepPart == 1)
 						{
 							axis.rectFQuantityOld = m_viewXY.QuantityRectangle;
-							m_rd.SetClipRectangle(axis.rectFQuantityOld);
+							m_rd.SetClipRect(axis.rectFQuantityOld);
 							RenderSeriesForAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, redraw);
 							m_rd.SetClipRect(RectangleRD.Empty);
 						}
@@ -715,7 +715,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							axis.rectFQuantityOld.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.rectFQuantityOld.X;
 							if (axis.rectFQuantityOld.Width > 0f)
 							{
-								m_rd.SetClipRectangle(axis.rectFQuantityOld);
+								m_rd.SetClipRect(axis.rectFQuantityOld);
 								RenderSeriesForAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, scrollingPos, sweepPart, redraw);
 								axis.rectFQuantityOld.Y = 0;
 								axis.rectFQuantityOld.Height = m_iClientSizeH;
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							axis.rectFQuantityNew.Width = newDataEnd - axis.rectFQuantityNew.X;
 							if (axis.rectFQuantityNew.Width > 0f)
 							{
-								m_rd.SetClipRectangle(axis.rectFQuantityNew);
+								m_rd.SetClipRect(axis.rectFQuantityNew);
 								RenderSeriesForAxisX(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, redraw);
 								axis.rectFQuantityNew.Height = m_iClientSizeH;
 								m_rd.SetClipRect(RectangleRD.Empty);
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						// Non-sweeping axes render once over the whole quantity rectangle.
 						axis.rectFQuantityOld = m_viewXY.QuantityRectangle;
-						m_rd.SetClipRectangle(axis.rectFQuantityOld);
+						m_rd.SetClipRect(axis.rectFQuantityOld);
 						RenderSeriesForAxisX(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, redraw);
 						m_rd.SetClipRect(RectangleRD.Empty);
 					}
@@ -760,7 +760,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (renderLayers)
 			{
-				m_rd.SetClipRectangle(m_viewXY.QuantityRectangle);
+				m_rd.SetClipRect(m_viewXY.QuantityRectangle);
 				if (map.AxisY.m_bReversed ^ (map.AxisX.m_bReversed))
 				{
 					m_rd.SetState<CoordinateSystem>(RenderState.CoordinateSystem, CoordinateSystem.ScreenInverted);
@@ -776,7 +776,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void RenderMapLayersDirect(Map map)
 		{
-			if (m_viewXY == null || m_rd == null || !m_rd.IsReady() || map == null)
+			if (m_viewXY == null || m_rd == null || !m_rd.IsValidDevice() || map == null)
 			{
 				return;
 			}
@@ -822,7 +822,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			RenderQuantityArea();
 			m_viewXY.m_rectFQuantityArea = quantityArea;
 			PrepareMapShapes(map);
-			m_rd.SetClipRectangle(m_viewXY.m_rectFQuantityArea);
+			m_rd.SetClipRect(m_viewXY.m_rectFQuantityArea);
 			RenderMapLayers(map, firstLayerIndex, lastLayerIndex);
 			// Intensity series are drawn into the buffer only in CombinedLayers mode with index
 			// -1.
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			if (map.HighlightedArea != null)
 			{
-				m_rd.SetClipRectangle(m_viewXY.QuantityRectangle);
+				m_rd.SetClipRect(m_viewXY.QuantityRectangle);
 				if (map.HighlightedArea is Region)
 				{
 					if (map.m_mouseOverHighLight == Highlight.Blink)

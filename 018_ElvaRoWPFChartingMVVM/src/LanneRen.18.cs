@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // it is used as the clip for strips and grid lines.
                             RectangleRD axisArea = new RectangleRD((float)m_iMarginLeft, fMainTop,
                                 (float)(m_iClientSizeW - m_iMarginLeft - (amxgi)), fMainHeight);
-                            axisArea.amvlm(m_viewXY.analy);
+                            axisArea.amvlm(m_viewXY.m_drawRoundGraphRectInside);
                             if (bUpdateAxisGrid)
                             {
                                 if (axisGridStrips == XYAxisGridStrips.Both || axisGridStrips == XYAxisGridStrips.Y)

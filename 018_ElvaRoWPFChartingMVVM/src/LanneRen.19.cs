@@ -971,7 +971,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else
                 {
                     // A non-sweeping axis uses analy as its clip region.
-                    xAxis.anfhx = m_viewXY.analy;
+                    xAxis.anfhx = m_viewXY.m_drawRoundGraphRectInside;
 
                     List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> items = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 

@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       float borderBottomY = top + offsetY + segmentHeight;
       float borderTopY = top + scaleTop;
       RectangleRD segmentRect = new RectangleRD(scaleX, top + offsetY, scaleWidth, segmentHeight);
-      m_viewXY.analy = new RectangleRD((float)(int)segmentRect.X, (float)(int)segmentRect.Y, (float)(int)segmentRect.Width, (float)(int)segmentRect.Height);
+      m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)(int)segmentRect.X, (float)(int)segmentRect.Y, (float)(int)segmentRect.Width, (float)(int)segmentRect.Height);
       Fill fill = amxsh(fillStyle, palette, steps, baseColor, 0, false, topToBottom);
       float gridWidth = (float)(gridSize.Width);
       float gridHeight = (float)(gridSize.Height);
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           fill.Dispose();
         }
         fill = amxsh(fillStyle, palette, steps, baseColor, stepIndex, false, topToBottom);
-        m_viewXY.analy = new RectangleRD((float)(int)segmentRect.X, (float)(int)segmentRect.Y, (float)(int)segmentRect.Width, (float)(int)segmentRect.Height);
+        m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)(int)segmentRect.X, (float)(int)segmentRect.Y, (float)(int)segmentRect.Width, (float)(int)segmentRect.Height);
         clipRect = segmentRect;
         if (amxzt(legend, ref clipRect, false)) {
           amxlj(fillStyle, segmentRect, fill, clipRect);

@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 
 						RenderObject oRectanglesToDraw = m_rd.CreateRectangles(m_gridStripRects.ToArray(), xAxis.GridStripColor, xAxis.GridStripColor, RectangleBorder.None, 0f, xAxis.GridStripColor);
-						m_rd.Draw(oRectanglesToDraw);
+						m_rd.DrawWithDrawData(oRectanglesToDraw);
 						m_rd.SetClipRect(rdCuttingBound);
 						RenderObject.Release(oRectanglesToDraw);
 					}
@@ -711,11 +711,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 							m_rd.BeginStencil(oClipShape);
 							RenderObject.ReleaseAndClear(ref oClipShape);
 						}
-						m_rd.Draw(xAxis.m_minorGridLines);
+						m_rd.DrawWithDrawData(xAxis.m_minorGridLines);
 					}
 					else
 					{
-						m_rd.Draw(xAxis.m_minorGridLinesPrint);
+						m_rd.DrawWithDrawData(xAxis.m_minorGridLinesPrint);
 					}
 
 					if (clip_params != null)
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							m_rd.BeginStencil(oClipShape);
 							RenderObject.ReleaseAndClear(ref oClipShape);
 						}
-						m_rd.Draw(xAxis.m_majorGridLines);
+						m_rd.DrawWithDrawData(xAxis.m_majorGridLines);
 						if (clip_params != null)
 						{
 							m_rd.EndStencil();
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							m_rd.BeginStencil(oClipShape);
 							RenderObject.ReleaseAndClear(ref oClipShape);
 						}
-						m_rd.Draw(xAxis.m_majorGridLinesPrint);
+						m_rd.DrawWithDrawData(xAxis.m_majorGridLinesPrint);
 						if (clip_params != null)
 						{
 							m_rd.EndStencil();
@@ -838,7 +838,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 
 				xAxis.AxisLineRect = rcAxisLine;
-				m_rd.FillRectangle(rcAxisLine, xAxis.AxisColor);
+				m_rd.DrawRect(rcAxisLine, xAxis.AxisColor);
 
 				// mouse highlight
 				if ((xAxis.HoveredPart == AxisXYBase.HoverPart.Axis || xAxis.DraggedPart == AxisXYBase.DragPart.Axis)
@@ -849,13 +849,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						// Inset by 1 px so the base axis colour stays as a border around the
 						// highlight.
-						m_rd.FillRectangle(new RectangleRD(rcAxisLine.X + 1f, rcAxisLine.Y + 1f, rcAxisLine.Width - 2f, rcAxisLine.Height - 2f),
+						m_rd.DrawRect(new RectangleRD(rcAxisLine.X + 1f, rcAxisLine.Y + 1f, rcAxisLine.Width - 2f, rcAxisLine.Height - 2f),
 							xAxis.AxisColor.Blend(ColorRD.White, 50d));
 					}
 					else if (xAxis.m_mouseHighlight == Highlight.Blink)
 					{
 						m_iBlinkCounter++;
-						m_rd.FillRectangle(new RectangleRD(rcAxisLine.X + 1f, rcAxisLine.Y + 1f, rcAxisLine.Width - 2f, rcAxisLine.Height - 2f),
+						m_rd.DrawRect(new RectangleRD(rcAxisLine.X + 1f, rcAxisLine.Y + 1f, rcAxisLine.Width - 2f, rcAxisLine.Height - 2f),
 							xAxis.AxisColor.Blend(m_blinkColor, 50d));
 					}
 				}
@@ -883,7 +883,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						minorTickCache[iLayoutIndex] = m_rd.CreateLines(minorPoints, true, 1f, LinePattern.Solid, 1, LineEndStyle.None,
 							xAxis.m_minorTickStyle.Color.ToArgb(), LineAntialias.Normal, true, false);
 					}
-					m_rd.Draw(minorTickCache[iLayoutIndex]);
+					m_rd.DrawWithDrawData(minorTickCache[iLayoutIndex]);
 				}
 
 				if (majorTickPoints != null && majorTickPoints.Length != 0
@@ -915,12 +915,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					if (xAxis.m_bCustomTicksEnabled)
 					{
-						m_rd.Draw(oCustomTickLines);
+						m_rd.DrawWithDrawData(oCustomTickLines);
 						GeneralTools.Release(oCustomTickLines);
 					}
 					else
 					{
-						m_rd.Draw(majorTickCache[iLayoutIndex]);
+						m_rd.DrawWithDrawData(majorTickCache[iLayoutIndex]);
 						RenderObject.Release(majorTickCache);
 					}
 				}
@@ -966,7 +966,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					if (bAtMaximum)
 					{
-						m_rd.FillRectangle(xAxis.MaxNibRect, xAxis.m_scaleNib.Color);
+						m_rd.DrawRect(xAxis.MaxNibRect, xAxis.m_scaleNib.Color);
 						if (xAxis.HoveredPart == AxisXYBase.HoverPart.MaximumNib || xAxis.DraggedPart == AxisXYBase.DragPart.MaximumNib)
 						{
 							if (xAxis.m_mouseHighlight == Highlight.Simple)
@@ -985,7 +985,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					if (bAtMinimum)
 					{
-						m_rd.FillRectangle(xAxis.MinNibRect, xAxis.m_scaleNib.Color);
+						m_rd.DrawRect(xAxis.MinNibRect, xAxis.m_scaleNib.Color);
 						if (xAxis.HoveredPart == AxisXYBase.HoverPart.MinimumNib || xAxis.DraggedPart == AxisXYBase.DragPart.MinimumNib)
 						{
 							if (xAxis.m_mouseHighlight == Highlight.Simple)

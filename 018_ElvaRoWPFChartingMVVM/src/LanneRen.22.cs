@@ -142,7 +142,7 @@ public partial class LightningChart : IWeakEventListener
                         if (intensitySeries.ContourLinesRequired())
                         {
                             bAutomask = true;
-                            this.m_rd.SetEffect(cbIntensity);
+                            this.m_rd.CurrentEffectSet(cbIntensity);
                             if (this.m_rd.UniversalProgramBound())
                             {
                             }
@@ -154,7 +154,7 @@ public partial class LightningChart : IWeakEventListener
                         else
                         {
                             bAutomask = false;
-                            this.m_rd.SetEffect(null);
+                            this.m_rd.CurrentEffectSet(null);
                         }
 
                         // Axis references are resolved from the indices only when not yet set.
@@ -1081,15 +1081,15 @@ public partial class LightningChart : IWeakEventListener
                             previousAdressVMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressV);
                             previousBorderColor = m_rd.WLGetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor);
                         }                        
-                        m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.AddressU, SamplerAddressMode.Border);
-                        m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.AddressV, SamplerAddressMode.Border);
-                        m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, 0);
+                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, SamplerAddressMode.Border);
+                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, SamplerAddressMode.Border);
+                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, 0);
                         
                         m_rd.DrawBuffer(gridSeries.m_discreteTriangles);
                                 
-                        m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.AddressU, previousAddressUMode);
-                        m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.AddressV, previousAdressVMode);
-                        m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, previousBorderColor);
+                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, previousAddressUMode);
+                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, previousAdressVMode);
+                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, previousBorderColor);
                         
                         return;
                     }
@@ -1151,15 +1151,15 @@ public partial class LightningChart : IWeakEventListener
                             previousAdressVMode = (SamplerAddressMode)m_rd.GetSamplerState(0, RenderingDefinitions.SamplerState.AddressV);
                             previousBorderColor = m_rd.WLGetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor);
                         }
-                        m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.AddressU, SamplerAddressMode.Border);
-                        m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.AddressV, SamplerAddressMode.Border);
-                        m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, 0);
+                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, SamplerAddressMode.Border);
+                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, SamplerAddressMode.Border);
+                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, 0);
 
                         m_rd.DrawBuffer(gridSeries.m_discreteTriangles2D);
 
-                        m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.AddressU, previousAddressUMode);
-                        m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.AddressV, previousAdressVMode);
-                        m_rd.WLChangeSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, previousBorderColor);
+                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressU, previousAddressUMode);
+                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.AddressV, previousAdressVMode);
+                        m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.BorderColor, previousBorderColor);
 
                         return;
                     }

@@ -864,11 +864,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 									RectangleRD bounds;
 									if ( dataIndex == 0 )
 									{
-										bounds = RectangleRD.amvlm( axisX.anfhx, m_viewXY.analy );
+										bounds = RectangleRD.amvlm( axisX.anfhx, m_viewXY.m_drawRoundGraphRectInside );
 									}
 									else
 									{
-										bounds = RectangleRD.amvlm( axisX.anfhy, m_viewXY.analy );
+										bounds = RectangleRD.amvlm( axisX.anfhy, m_viewXY.m_drawRoundGraphRectInside );
 									}
 									// Grows the area by one pixel each way, e.g. 400x300 becomes
 									// 401x301.

@@ -483,13 +483,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (series.m_bPointsVisibleHigh && series.m_pointStyleHigh != null &&
                                     series.m_pointStyleHigh.m_enumShape == Shape.Bitmap)
                                 {
-                                    if (series.m_pointStyleHigh.m_iTextureNumber < 0 || m_rd.IsTextureLost(series.m_pointStyleHigh.m_iTextureNumber))
+                                    if (series.m_pointStyleHigh.m_iTextureNumber < 0 || m_rd.IsTextureDisposed(series.m_pointStyleHigh.m_iTextureNumber))
                                         series.m_pointStyleHigh.m_iTextureNumber = m_rd.CreateBitmapTexture(series.m_pointStyleHigh.m_bitmapFrame, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
                                 if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null &&
                                     series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
                                 {
-                                    if (series.m_pointStyleLow.m_iTextureNumber < 0 || m_rd.IsTextureLost(series.m_pointStyleLow.m_iTextureNumber))
+                                    if (series.m_pointStyleLow.m_iTextureNumber < 0 || m_rd.IsTextureDisposed(series.m_pointStyleLow.m_iTextureNumber))
                                         series.m_pointStyleLow.m_iTextureNumber = m_rd.CreateBitmapTexture(series.m_pointStyleLow.m_bitmapFrame, series.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
 
@@ -770,7 +770,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void mBeginPersistentLayer(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingLayer layer)
         {
-            if (layer.m_iTextureNumber < 0 || m_rd.IsTextureLost(layer.m_iTextureNumber))
+            if (layer.m_iTextureNumber < 0 || m_rd.IsTextureDisposed(layer.m_iTextureNumber))
             {
                 layer.RecreateTextures();
             }
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // The default target is captured once and reused until it is lost or negative. The
                 // end call switches back to it.
-                if (layer.m_iDefaultRenderTarget < 0 || m_rd.IsTextureLost(layer.m_iDefaultRenderTarget))
+                if (layer.m_iDefaultRenderTarget < 0 || m_rd.IsTextureDisposed(layer.m_iDefaultRenderTarget))
                 {
                     layer.m_iDefaultRenderTarget = m_rd.GetCurrentRenderTarget();
                 }
@@ -797,14 +797,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (layer.m_bClearPending)
                 {
-                    m_rd.ClearRenderTarget(layer.m_clearColor, 0, 0);
+                    m_rd.Clear(layer.m_clearColor, 0, 0);
                     layer.m_bClearPending = false;
                     bTexturesAlreadySet = true;
                 }
                 if (layer.m_bAlphaMultiplyPending)
                 {
                     if (!bTexturesAlreadySet)
-                        m_rd.ClearRenderTarget(layer.m_clearColor, 0, 0);
+                        m_rd.Clear(layer.m_clearColor, 0, 0);
 
                     int iWidth = layer.m_iWidth;
                     int iHeight = layer.m_iHeight;
@@ -814,7 +814,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bool bUseEffect = layer.m_bAlphaMultiplyPending;
                     if (bUseEffect)
                     {
-                        m_rd.SetActiveEffect(m_rd.GetEffect(EffectFlags.BlurEffect, null));
+                        m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BlurEffect, null));
                         if (!m_rd.IsEffectReady())
                         {
                             // Returning leaves m_bAlphaMultiplyPending set, so the fade is
@@ -823,8 +823,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             return;
                         }
 
-                        m_rd.SetEffectTechnique("EffectQuality");
-                        m_rd.BeginEffect();
+                        m_rd.CurrentEffectSetTechnique("EffectQuality");
+                        m_rd.CurrentEffectBegin();
                         m_rd.CurrentEffectSetValue("AlphaFactor", layer.m_fAlphaFactor);
                         m_rd.CurrentEffectCommitChanges();
                         m_rd.CurrentEffectBeginPass(0);
@@ -856,7 +856,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else if (layer.m_bTextureRecreatingCloneFromOldTexture)
                 {
                     if (!bTexturesAlreadySet)
-                        m_rd.ClearRenderTarget(layer.m_clearColor, 0, 0);
+                        m_rd.Clear(layer.m_clearColor, 0, 0);
 
                     m_rd.SetRenderState(RenderAntiAliasing.Off, false);
                     int iWidth = layer.m_iWidth;
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void mBeginPersistentIntensityLayer(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingIntensityLayer layer)
         {
-            if (layer.m_iTextureNumber < 0 || m_rd.IsTextureLost(layer.m_iTextureNumber))
+            if (layer.m_iTextureNumber < 0 || m_rd.IsTextureDisposed(layer.m_iTextureNumber))
             {
                 // Texture size has changed.
                 layer.m_bNotifyEnabled = false;
@@ -899,17 +899,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // A new-trace texture whose size no longer matches amwza by amwyz is released here and
             // recreated below at the current size.
-            if (0 <= layer.m_iNewTraceTexture && !m_rd.IsTextureLost(layer.m_iNewTraceTexture) && !m_rd.IsTextureSizeMatching(layer.m_iNewTraceTexture, m_iClientSizeW, m_iClientSizeH))
+            if (0 <= layer.m_iNewTraceTexture && !m_rd.IsTextureDisposed(layer.m_iNewTraceTexture) && !m_rd.IsTextureSizeMatching(layer.m_iNewTraceTexture, m_iClientSizeW, m_iClientSizeH))
             {
                 ChartUtils.ReleaseTexture(this, ref layer.m_iNewTraceTexture);
             }
 
-            if (layer.m_iNewTraceTexture == -1 || m_rd.IsTextureLost(layer.m_iNewTraceTexture))
+            if (layer.m_iNewTraceTexture == -1 || m_rd.IsTextureDisposed(layer.m_iNewTraceTexture))
             {
                 layer.m_iNewTraceTexture = m_rd.CreateRenderTargetTexture(m_iClientSizeW, m_iClientSizeH);
             }
 
-            if (layer.m_iDefaultRenderTarget == -1 || m_rd.IsTextureLost(layer.m_iDefaultRenderTarget))
+            if (layer.m_iDefaultRenderTarget == -1 || m_rd.IsTextureDisposed(layer.m_iDefaultRenderTarget))
             {
                 layer.m_iDefaultRenderTarget = m_rd.GetCurrentRenderTarget();
             }
@@ -926,7 +926,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The new-trace texture starts from the clear colour every frame, so only series drawn
             // between begin and end reach it.
-            m_rd.ClearRenderTarget(layer.m_clearColor, 0f, 0);
+            m_rd.Clear(layer.m_clearColor, 0f, 0);
         }
 
 
@@ -953,12 +953,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Resizes the encode target the same way as the new-trace texture in the begin
                     // call.
-                    if (0 <= intensityLayer.m_iRenderTargetTexture && !m_rd.IsTextureLost(intensityLayer.m_iRenderTargetTexture) && !m_rd.IsTextureSizeMatching(intensityLayer.m_iRenderTargetTexture, m_iClientSizeW, m_iClientSizeH))
+                    if (0 <= intensityLayer.m_iRenderTargetTexture && !m_rd.IsTextureDisposed(intensityLayer.m_iRenderTargetTexture) && !m_rd.IsTextureSizeMatching(intensityLayer.m_iRenderTargetTexture, m_iClientSizeW, m_iClientSizeH))
                     {
                         ChartUtils.ReleaseTexture(this, ref intensityLayer.m_iRenderTargetTexture);
                     }
 
-                    if (intensityLayer.m_iRenderTargetTexture < 0 || m_rd.IsTextureLost(intensityLayer.m_iRenderTargetTexture))
+                    if (intensityLayer.m_iRenderTargetTexture < 0 || m_rd.IsTextureDisposed(intensityLayer.m_iRenderTargetTexture))
                     {
                         intensityLayer.m_iRenderTargetTexture = m_rd.CreateRenderTargetTexture(m_iClientSizeW, m_iClientSizeH);
                     }
@@ -968,7 +968,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Render the effect onto the current texture.
                         int iPersistentDataArrowEffectNumber = mGetPersistentIntensityEffectNumber();
 
-                        m_rd.SetActiveEffect(m_rd.GetEffect(EffectFlags.PersistentIntensityEffect, new int[] { iPersistentDataArrowEffectNumber }));
+                        m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { iPersistentDataArrowEffectNumber }));
                         // When the effect is not ready, the encode and the swap are skipped, so
                         // the layer keeps the history from the previous frame. The saved viewport
                         // is still restored before leaving.
@@ -978,7 +978,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 ChartUtils.ReleaseTexture(this, ref layer.m_iDefaultRenderTarget);
                             }
-                            m_rd.SetViewport(amxhe);
+                            m_rd.SetViewPort(amxhe);
                             return;
                         }
 
@@ -989,7 +989,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.DisableCustomView(false);
                         }
 
-                        m_rd.ClearRenderTarget(layer.m_clearColor, 0f, 0);
+                        m_rd.Clear(layer.m_clearColor, 0f, 0);
 
                         // old state history texture (persistent indexes).
                         m_rd.SetEffectTexture("TraceIndexDataTex", intensityLayer.m_iTextureNumber);
@@ -998,7 +998,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.SetEffectTexture("NewTraceIndexDataTex", intensityLayer.m_iNewTraceTexture);
 
                         // Parameter settings of "EncodeConstant" and "EncodeFactor".
-                        m_rd.SetEffectTechnique("EncodeConstant");
+                        m_rd.CurrentEffectSetTechnique("EncodeConstant");
                         m_rd.CurrentEffectSetValue("EncodeFactor", (float)intensityLayer.m_dHistoryIntensityFactor);
 
                         // Needs at least one palette step, otherwise the index Count - 1 is -1 and
@@ -1028,7 +1028,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.CurrentEffectSetValue("NewTraceIndex", (float)dTraceIntensity);
 
                         m_rd.CurrentEffectCommitChanges();
-                        m_rd.BeginEffect();
+                        m_rd.CurrentEffectBegin();
 
                         m_rd.CurrentEffectBeginPass(0);
                     }
@@ -1041,7 +1041,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.DisableCustomView(false);
                         }
 
-                        m_rd.ClearRenderTarget(layer.m_clearColor, 0f, 0);
+                        m_rd.Clear(layer.m_clearColor, 0f, 0);
                     }
 
                     if (amxck == 9)
@@ -1091,7 +1091,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // Restores the viewport saved in mBeginPersistentLayerRendering.
-                m_rd.SetViewport(amxhe);
+                m_rd.SetViewPort(amxhe);
             }
         }
     }

@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			// amxzq may change analy. It is put back here and passed to amwbr when it changed.
-			RectangleRD rectOldGraphRect = m_viewXY.analy;
+			RectangleRD rectOldGraphRect = m_viewXY.m_drawRoundGraphRectInside;
 
 			m_rd.EnableAntiAlias(false);
 
@@ -48,10 +48,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				amxzq(iIndex);
 			}
 
-			if (rectOldGraphRect != m_viewXY.analy)
+			if (rectOldGraphRect != m_viewXY.m_drawRoundGraphRectInside)
 			{
-				m_viewXY.analy = rectOldGraphRect;
-				m_rd.MakeRectangle(m_viewXY.analy, 0.0, ColorRD.White, ColorRD.White, ref amxfv);
+				m_viewXY.m_drawRoundGraphRectInside = rectOldGraphRect;
+				m_rd.MakeRectangle(m_viewXY.m_drawRoundGraphRectInside, 0.0, ColorRD.White, ColorRD.White, ref amxfv);
 			}
 			// This always ends with RectangleRD.Empty, whatever rectangle was set before.
 			m_rd.SetClipRect(RectangleRD.Empty);
@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listSeriesDataClippedYOver = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
 
 			RectangleRD rectAtmGraphRect = m_rd.GetClipRect();
-			RectangleRD graphRectYOverride = RectangleRD.amvlm(m_viewXY.analy, rectAtmGraphRect);
+			RectangleRD graphRectYOverride = RectangleRD.amvlm(m_viewXY.m_drawRoundGraphRectInside, rectAtmGraphRect);
 			if (m_viewXY.m_listChartEventMarkers != null)
 			{
 				IList<ElvaRo.WPF.ChartingMVVM.EventMarkers.ChartEventMarker> listMarkers = m_viewXY.m_listChartEventMarkers;

@@ -519,11 +519,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // bLess is true, and m_fill when both or neither are.
                 if (series.m_axisY.m_bReversed ^ bLess) {
                     amxwp(rect, series.m_fillReverse, false,//visRangeChanged
-                          this.m_viewXY.analy);
+                          this.m_viewXY.m_drawRoundGraphRectInside);
                 }
                 else {
                     amxwp(rect, series.m_fill, false,//visRangeChanged
-                          this.m_viewXY.analy);
+                          this.m_viewXY.m_drawRoundGraphRectInside);
                 }
 
                 if(bBlink) {
@@ -581,11 +581,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (series.m_axisY.m_bReversed ^ bLess) {
                     amxwp(rect, series.m_fillReverse, false,//visRangeChanged
-                          this.m_viewXY.analy);
+                          this.m_viewXY.m_drawRoundGraphRectInside);
                 }
                 else {
                     amxwp(rect, series.m_fill, false,//visRangeChanged
-                          this.m_viewXY.analy);
+                          this.m_viewXY.m_drawRoundGraphRectInside);
                 }
             }
 
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 tmpliteFillOverride.m_enumGradientFillType = GradientFill.Solid;
 
                 amxwp(this.m_viewXY.m_drawRoundGraphRect, tmpliteFillOverride, false,//visRangeChanged
-                      this.m_viewXY.analy);
+                      this.m_viewXY.m_drawRoundGraphRectInside);
 
                 tmpliteFillOverride.Dispose();
             }

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_autoLabelLocatorY.AttachXY(m_viewXY, m_rendererContext, m_nChartWidth, m_nChartHeight, 5, borderThickness);
                 // Segment info is fetched again after each layout change: here, after Y layout,
                 // and once the graph area is known.
-                m_viewXY.m_graphSegmentInfo = m_viewXY.GetGraphSegmentInfo();
+                m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
 
                 // A Y axis that points at a segment that does not exist stops the frame. The zero
                 // based index goes into the message, and the finally block still runs.
@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (m_viewXY.m_axisLayout != null)
                     yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
 
-                m_viewXY.m_graphSegmentInfo = m_viewXY.GetGraphSegmentInfo();
+                m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
 
                 DoRenderingJobs_Y_Horizontal_Calculate_Width(m_nXAxesCount, m_nYAxesCount, marginLeft, marginRight, marginTop, marginBottom, yAxesLayout);
 
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 m_rendererContext);
                 m_viewXY.VisualizeAxisArea();
 
-                m_viewXY.m_graphArea = m_viewXY.CalculateGraphArea();
+                m_viewXY.m_drawRoundGraphRectInside = m_viewXY.CalculateGraphArea();
 
                 // The previous frame's rectangles are disposed before being replaced, so each
                 // frame holds only one of each.
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     filledRectLayer.Dispose();
                 }
-                filledRectLayer = m_renderingJob.CreateRectangle(m_viewXY.m_graphArea, 0d,
+                filledRectLayer = m_renderingJob.CreateRectangle(m_viewXY.m_drawRoundGraphRectInside, 0d,
                                                                  ColorRD.White, ColorRD.White, 0d);
 
                 if (filledRectWindow != null)
@@ -156,12 +156,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                                   ColorRD.White,
                                                                                   0d);
                 // A graph area with no width or height ends the frame after flushing resources.
-                if ((m_viewXY.m_graphArea.Width <= 0f) || (m_viewXY.m_graphArea.Height <= 0f))
+                if ((m_viewXY.m_drawRoundGraphRectInside.Width <= 0f) || (m_viewXY.m_drawRoundGraphRectInside.Height <= 0f))
                 {
                     if (_featureNumbers[8] > 0)
                         DoRenderingJobs_LabelLocator_Update();
 
-                    m_viewXY.m_graphArea = m_viewXY.CalculateGraphArea();
+                    m_viewXY.m_drawRoundGraphRectInside = m_viewXY.CalculateGraphArea();
                     // The message is logged only when margins are fixed and the chart is larger
                     // than 1 x 1 px, so a collapsed control does not log.
                     if ((!m_viewXY.m_axisLayout.m_bAutoAdjustMargins) && (1 < m_nChartWidth) && (1 < m_nChartHeight))
@@ -173,15 +173,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     return;
                 }
 
-                m_viewXY.m_graphSegmentInfo = m_viewXY.GetGraphSegmentInfo();
+                m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
                 // Axis counts are kept for comparison on the next frame.
                 m_viewXY.m_iPreviousTimerRoundYAxisCount = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes.Count : 0;
                 m_viewXY.m_iPreviousTimerRoundXAxisCount = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes.Count : 0;
 
-                m_viewXY.m_graphAreaInner.X = m_viewXY.m_graphArea.X;
-                m_viewXY.m_graphAreaInner.Y = m_viewXY.m_graphArea.Y;
-                m_viewXY.m_graphAreaInner.Width = m_viewXY.m_graphArea.Width;
-                m_viewXY.m_graphAreaInner.Height = m_viewXY.m_graphArea.Height;
+                m_viewXY.m_graphAreaInner.X = m_viewXY.m_drawRoundGraphRectInside.X;
+                m_viewXY.m_graphAreaInner.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
+                m_viewXY.m_graphAreaInner.Width = m_viewXY.m_drawRoundGraphRectInside.Width;
+                m_viewXY.m_graphAreaInner.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
 
                 byte[] featureNumbers = _featureNumbers;
                 DoRenderingJobs_Log_CalculateSeriesCount();
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The graph area before the one pixel inset. It is put back only for Offscreen
                 // targets, after series clipping ends.
-                RectangleRD previousGraphAreaRect = m_viewXY.m_graphArea;
+                RectangleRD previousGraphAreaRect = m_viewXY.m_drawRoundGraphRectInside;
 
                 if (m_activeView.m_tbMarginBorder.HasThickness())
                 {
@@ -208,15 +208,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The inner area is inset by one pixel on every side, while the graph area only
                 // moves by one. For example, 60,20,700,500 gives an inner area of 61,21,698,498
                 // and a graph area of 61,21,699,499.
-                m_viewXY.m_graphAreaInner.X = m_viewXY.m_graphArea.X + 1f;
-                m_viewXY.m_graphAreaInner.Y = m_viewXY.m_graphArea.Y + 1f;
-                m_viewXY.m_graphAreaInner.Width = m_viewXY.m_graphArea.Width - 2f;
-                m_viewXY.m_graphAreaInner.Height = m_viewXY.m_graphArea.Height - 2f;
+                m_viewXY.m_graphAreaInner.X = m_viewXY.m_drawRoundGraphRectInside.X + 1f;
+                m_viewXY.m_graphAreaInner.Y = m_viewXY.m_drawRoundGraphRectInside.Y + 1f;
+                m_viewXY.m_graphAreaInner.Width = m_viewXY.m_drawRoundGraphRectInside.Width - 2f;
+                m_viewXY.m_graphAreaInner.Height = m_viewXY.m_drawRoundGraphRectInside.Height - 2f;
 
-                m_viewXY.m_graphArea.X = m_viewXY.m_graphArea.X + 1f;
-                m_viewXY.m_graphArea.Y = m_viewXY.m_graphArea.Y + 1f;
-                m_viewXY.m_graphArea.Width = m_viewXY.m_graphArea.Width - 1f;
-                m_viewXY.m_graphArea.Height = m_viewXY.m_graphArea.Height - 1f;
+                m_viewXY.m_drawRoundGraphRectInside.X = m_viewXY.m_drawRoundGraphRectInside.X + 1f;
+                m_viewXY.m_drawRoundGraphRectInside.Y = m_viewXY.m_drawRoundGraphRectInside.Y + 1f;
+                m_viewXY.m_drawRoundGraphRectInside.Width = m_viewXY.m_drawRoundGraphRectInside.Width - 1f;
+                m_viewXY.m_drawRoundGraphRectInside.Height = m_viewXY.m_drawRoundGraphRectInside.Height - 1f;
 
                 m_renderingJob.SetClip(m_viewXY.m_graphAreaInner);
 
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_renderTarget == RenderTarget.Offscreen)
                 {
-                    m_viewXY.m_graphArea = previousGraphAreaRect;
+                    m_viewXY.m_drawRoundGraphRectInside = previousGraphAreaRect;
                     if (m_activeView.m_tbMarginBorder.HasThickness())
                     {
                         DoRenderingJobs_AfterAxisMarginsSet_Log();
@@ -521,12 +521,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // area's horizontal span. A negative or too large index clips to the whole
                     // area.
                     int segmentIndex = xAxis.m_iGridSegmentIndex;
-                    if (segmentIndex >= 0 && segmentIndex < m_viewXY.m_graphSegmentInfo.SegmentCount)
+                    if (segmentIndex >= 0 && segmentIndex < m_viewXY.m_drawRoundGsdi.SegmentCount)
                     {
                         RectangleRD segmentRect = new RectangleRD(xAxis.m_gridAreaFirst.Left,
-                                                                  m_viewXY.m_graphSegmentInfo.SegmentTops[segmentIndex],
+                                                                  m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex],
                                                                   xAxis.m_gridAreaFirst.Width,
-                                                                  m_viewXY.m_graphSegmentInfo.SegmentBottoms[segmentIndex] - m_viewXY.m_graphSegmentInfo.SegmentTops[segmentIndex]);
+                                                                  m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
                         m_renderingJob.SetClip(segmentRect);
                     }
                     else
@@ -620,12 +620,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     xAxis.m_gridAreaSecond.Width += 1f;
                 }
                 int wh_index1 = xAxis.m_iGridSegmentIndex;
-                if (wh_index1 >= 0 && wh_index1 < m_viewXY.m_graphSegmentInfo.SegmentCount)
+                if (wh_index1 >= 0 && wh_index1 < m_viewXY.m_drawRoundGsdi.SegmentCount)
                 {
                     RectangleRD firstSegmentRect = new RectangleRD(xAxis.m_gridAreaFirst.Left,
-                                                                   m_viewXY.m_graphSegmentInfo.SegmentTops[wh_index1],
+                                                                   m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index1],
                                                                    xAxis.m_gridAreaFirst.Width,
-                                                                   m_viewXY.m_graphSegmentInfo.SegmentBottoms[wh_index1] - m_viewXY.m_graphSegmentInfo.SegmentTops[wh_index1]);
+                                                                   m_viewXY.m_drawRoundGsdi.SegmentBottoms[wh_index1] - m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index1]);
                     m_renderingJob.SetClip(firstSegmentRect);
                 }
                 else
@@ -658,12 +658,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (xAxis.m_gridAreaSecond.Width > 0f)
                 {
                     int wh_index2 = xAxis.m_iGridSegmentIndex;
-                    if (wh_index2 >= 0 && wh_index2 < m_viewXY.m_graphSegmentInfo.SegmentCount)
+                    if (wh_index2 >= 0 && wh_index2 < m_viewXY.m_drawRoundGsdi.SegmentCount)
                     {
                         RectangleRD secondSegmentRect = new RectangleRD(xAxis.m_gridAreaSecond.Left,
-                                                                        m_viewXY.m_graphSegmentInfo.SegmentTops[wh_index2],
+                                                                        m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index2],
                                                                         xAxis.m_gridAreaSecond.Width,
-                                                                        m_viewXY.m_graphSegmentInfo.SegmentBottoms[wh_index2] - m_viewXY.m_graphSegmentInfo.SegmentTops[wh_index2]);
+                                                                        m_viewXY.m_drawRoundGsdi.SegmentBottoms[wh_index2] - m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index2]);
                         m_renderingJob.SetClip(secondSegmentRect);
                     }
                     else
@@ -694,12 +694,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 xAxis.m_gridAreaFirst = CalculateXAxisGridOutLine(xAxis);
                 int wh_index3 = xAxis.m_iGridSegmentIndex;
-                if (wh_index3 >= 0 && wh_index3 < m_viewXY.m_graphSegmentInfo.SegmentCount)
+                if (wh_index3 >= 0 && wh_index3 < m_viewXY.m_drawRoundGsdi.SegmentCount)
                 {
                     RectangleRD segmentRect = new RectangleRD(xAxis.m_gridAreaFirst.Left,
-                                                              m_viewXY.m_graphSegmentInfo.SegmentTops[wh_index3],
+                                                              m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index3],
                                                               xAxis.m_gridAreaFirst.Width,
-                                                              m_viewXY.m_graphSegmentInfo.SegmentBottoms[wh_index3] - m_viewXY.m_graphSegmentInfo.SegmentTops[wh_index3]);
+                                                              m_viewXY.m_drawRoundGsdi.SegmentBottoms[wh_index3] - m_viewXY.m_drawRoundGsdi.SegmentTops[wh_index3]);
                     m_renderingJob.SetClip(segmentRect);
                 }
                 else

@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								graphTop = 0f;
 								axisContext.amykj.GetGraphSegmentTopAndHeight(out graphTop, out segmentHeight);
 								graphRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(m_iMarginLeft, graphTop, m_iClientSizeW - m_iMarginLeft - amxgi, segmentHeight);
-								graphRect.amvlm(m_viewXY.analy);
+								graphRect.amvlm(m_viewXY.m_drawRoundGraphRectInside);
 								tickPointCount = tickPoints.Length;
 								if (drawGrid)
 								{
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												// earlier clip is restored afterwards.
 												global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rdGDI.GetClipRect();
 												m_rdGDI.SetClipRect(graphRect);
-												global::ElvaRo.RenderingEngine.DrawData stripShape = m_rdGDI.CreateRectangles(amxfy.ToArray(), axisContext.amykj.anflq, axisContext.amykj.anflq, tasil.None, 0f, axisContext.amykj.anflq);
+												RenderPrimitive stripShape = m_rdGDI.CreateRectangles(amxfy.ToArray(), axisContext.amykj.anflq, axisContext.amykj.anflq, tasil.None, 0f, axisContext.amykj.anflq);
 												m_rdGDI.DrawPrimitive(stripShape, true);
 												global::ElvaRo.RenderingEngine.DrawData.Dispose(stripShape);
 												m_rdGDI.SetClipRect(previousClip);
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										minorGridStyle.m_enumPattern = axisContext.amykj.m_minorGrid.m_enumPattern;
 										minorGridStyle.m_iPatternScale = axisContext.amykj.m_minorGrid.m_iPatternScale;
 										minorGridStyle.m_dWidth = 1.0;
-										global::ElvaRo.RenderingEngine.DrawData minorGridShape = m_rdGDI.CreateLine(amycm(axisContext.amykj.anfns, false), true, minorGridStyle, false);
+										RenderPrimitive minorGridShape = m_rdGDI.CreateLine(amycm(axisContext.amykj.anfns, false), true, minorGridStyle, false);
 										m_rdGDI.DrawPrimitive(minorGridShape, true);
 										minorGridStyle.Dispose();
 									}
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										majorGridStyle.m_enumPattern = axisContext.amykj.m_majorGrid.m_enumPattern;
 										majorGridStyle.m_iPatternScale = axisContext.amykj.m_majorGrid.m_iPatternScale;
 										majorGridStyle.m_dWidth = 1.0;
-										global::ElvaRo.RenderingEngine.DrawData majorGridShape = null;
+										RenderPrimitive majorGridShape = null;
 										if (axisContext.amykj.m_bCustomTicksEnabled)
 										{
 											int[] gridStyles = null;
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										minorTickLineStyle.m_iPatternScale = 1;
 										minorTickLineStyle.m_dWidth = 1.0;
 										global::ElvaRo.RenderingDefinitions.PointFloat[] minorTickPoints = amxxb(axisContext.amykj.anfns, segmentTop, segmentTop + segmentHeight);
-										global::ElvaRo.RenderingEngine.DrawData minorTickShape = m_rdGDI.CreateLine(minorTickPoints, true, minorTickLineStyle, true);
+										RenderPrimitive minorTickShape = m_rdGDI.CreateLine(minorTickPoints, true, minorTickLineStyle, true);
 										m_rdGDI.DrawPrimitive(minorTickShape, true);
 										minorTickLineStyle.Dispose();
 									}
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										majorTickLineStyle.m_enumPattern = LinePattern.Solid;
 										majorTickLineStyle.m_iPatternScale = 1;
 										majorTickLineStyle.m_dWidth = 1.0;
-										global::ElvaRo.RenderingEngine.DrawData majorTickShape = null;
+										RenderPrimitive majorTickShape = null;
 										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axisContext.amykj.anfmx);
 										if (axisContext.amykj.m_bCustomTicksEnabled)
 										{

@@ -373,13 +373,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             RectangleRD clipRect = stepRect;
             if (amxzt(legendBox, ref clipRect, true))
             {
-                RectangleRD oldView = m_viewXY.analy;
+                RectangleRD oldView = m_viewXY.m_drawRoundGraphRectInside;
                 // m_viewXY.analy is swapped for the step's clip rectangle, truncated to whole
                 // pixels, only while amydq fills the step. It is restored before anything else
                 // draws.
-                m_viewXY.analy = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
+                m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
                 amydq(fillStyle, stepRect, stepFill, stepRect);
-                m_viewXY.analy = oldView;
+                m_viewXY.m_drawRoundGraphRectInside = oldView;
                 RectangleRD oldClip = m_rdGDI.GetClipRect();
                 m_rdGDI.SetClipRect(clipRect);
                 // The grid is drawn with the full scale width, but the clip set just above limits
@@ -438,10 +438,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 clipRect = stepRect;
                 if (amxzt(legendBox, ref clipRect, true))
                 {
-                    RectangleRD oldView = m_viewXY.analy;
-                    m_viewXY.analy = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
+                    RectangleRD oldView = m_viewXY.m_drawRoundGraphRectInside;
+                    m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)((int)clipRect.X), (float)((int)clipRect.Y), (float)((int)clipRect.Width), (float)((int)clipRect.Height));
                     amydq(fillStyle, stepRect, stepFill, stepRect);
-                    m_viewXY.analy = oldView;
+                    m_viewXY.m_drawRoundGraphRectInside = oldView;
                     RectangleRD oldClip = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(clipRect);
                     amydk(series, stepLeft, top, gridWidth, gridHeight, stepWidth, scaleThickness, steps, step);

@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			amyco( rectTemp,
 				pntfAnchorPos,
 				oOveralyLabel.m_fill,
-				oOveralyLabel.m_bLimitInsideGraphMargins, m_viewXY.analy, oOveralyLabel.m_dAngle,
+				oOveralyLabel.m_bLimitInsideGraphMargins, m_viewXY.m_drawRoundGraphRectInside, oOveralyLabel.m_dAngle,
 				oOveralyLabel.m_border.m_style,
 				( float )oOveralyLabel.m_border.m_dWidth,
 				oOveralyLabel.m_border.m_color1,

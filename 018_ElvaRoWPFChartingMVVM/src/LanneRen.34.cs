@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.amxnt();
 
             if (this.m_rd == null
-                || !this.m_rd.anfzu())
+                || !this.m_rd.IsValidDevice())
             {
                 // Whenever the state leaves amygi, amwzy is stopped first so it does not keep
                 // running into the new state.
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (this.m_viewXY != null)
             {
-                this.m_viewXY.analv =
+                this.m_viewXY.m_drawRoundGsdi =
                     this.m_viewXY.GetGraphSegmentInfo();
                 this.m_viewXY.m_drawRoundGraphRect =
                     this.m_viewXY.anabg();

@@ -28,6 +28,7 @@ using global::System.Windows.Threading;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
+	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
 	{
 		private void OnKeyUp(object o, KeyEventArgs e)

@@ -1,5 +1,6 @@
 namespace ElvaRo.WPF.ChartingMVVM
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     using global::System;
     using global::System.Collections.Generic;
     using global::System.Diagnostics;
@@ -493,8 +494,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             info.DpiXFactor = DpiHelper.DpiXFactor;
             info.DpiYFactor = DpiHelper.DpiYFactor;
             // DPI values are truncated, e.g. 143.9 becomes 143.
-            info.DpiX = (int)(DpiHelper.DpiPoint.X);
-            info.DpiY = (int)(DpiHelper.DpiPoint.Y);
+            info.DpiX = (int)(DpiHelper.SystemDPIReal.X);
+            info.DpiY = (int)(DpiHelper.SystemDPIReal.Y);
 
             return info;
         }

@@ -15,6 +15,7 @@ using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
+	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 	/// <summary>
 	/// User control for LightningChart's base type.
 	/// </summary>
@@ -1088,7 +1089,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// <returns>True if chart is using hardware rendering, false if chart is using software rendering.</returns>
 		public bool IsUsingHardwareRendering()
 		{
-			return m_rd != null && m_rd.isUsingHardwareRendering();
+			return m_rd != null && m_rd.IsUsingHardwareRendering();
 		}
 
 		public bool InitializeRenderingDevice(bool force = false)

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 this.m_rd.SetMaterial(this.m_rd.CreateMaterialEffect(RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { maxColorListCount }));
                 // If the material is not ready, the whole call returns before any series is drawn.
-                if (!this.m_rd.IsReady()) 
+                if (!this.m_rd.IsValidDevice()) 
                     return;
 
                 this.m_rd.SetColorField("g_multiColors");

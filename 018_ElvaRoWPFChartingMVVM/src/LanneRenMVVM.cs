@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (!isPolygonSeriesTitle && enumPositioningMethod != tasnl.amwkm)
                                     {
                                         RectangleRD memento_ = m_rd.GetClipRect();
-                                        graphicsSegmentRect = new RectangleRD(m_viewXY.analy.X, top, m_viewXY.analy.Width, height);
+                                        graphicsSegmentRect = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.X, top, m_viewXY.m_drawRoundGraphRectInside.Width, height);
 
                                         // A stack-segment-limited series is always clipped to its
                                         // own segment across the view's width. Otherwise clipping
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         else
                                         {
                                             amxwq(bounds, new pointf(0.5F, 0.5F), currentTitleToDraw.m_fill,
-                                                limitToMargins, m_viewXY.analy, currentTitleToDraw.m_dAngle, currentTitleToDraw.m_border.m_style,
+                                                limitToMargins, m_viewXY.m_drawRoundGraphRectInside, currentTitleToDraw.m_dAngle, currentTitleToDraw.m_border.m_style,
                                                 (float)currentTitleToDraw.m_border.m_dWidth, currentTitleToDraw.m_border.m_color1, currentTitleToDraw.m_border.m_color2,
                                                 false);
                                         }
@@ -739,7 +739,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             referenceSeries.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
                         }
-                        m_rd.SetClipRect(new RectangleRD(m_viewXY.analy.X, top, m_viewXY.analy.Width, height));
+                        m_rd.SetClipRect(new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.X, top, m_viewXY.m_drawRoundGraphRectInside.Width, height));
                         m_rd.DrawRotatedString(seriesLabel);
                     }
                 }
@@ -751,7 +751,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Titles limited inside the graph margins share a single clip to analy, which is
                 // restored afterwards, and the labels are disposed once drawn.
                 RectangleRD memento_ = m_rd.GetClipRect();
-                m_rd.SetClipRect(m_viewXY.analy);
+                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
                 m_rd.DrawRotatedStringBatch(list_titlesInsideGraphMargins, false);
                 m_rd.SetClipRect(memento_);
                 list_titlesInsideGraphMargins.DisposeAllAndClear();

@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         m_rdGDI.SetClipRect(new RenderingDefinitions.RectangleRD(clip.X, segmentTop, clip.Width, segmentHeight));
                                     }
-                                    amyco(bounds, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, limitInsideMargins, m_viewXY.analy, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
+                                    amyco(bounds, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, limitInsideMargins, m_viewXY.m_drawRoundGraphRectInside, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
                                     // When this title is the one held in m_viewXY.anaby.amuyx and
                                     // it has a mouse highlight, its text's amvlw is replaced with
                                     // the result of amxwu.
@@ -717,7 +717,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             owner.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
                         }
-                        m_rdGDI.SetClipRect(new RenderingDefinitions.RectangleRD(m_viewXY.analy.X, top, m_viewXY.analy.Width, height));
+                        m_rdGDI.SetClipRect(new RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.X, top, m_viewXY.m_drawRoundGraphRectInside.Width, height));
                         m_rdGDI.DrawText(text.amvlq, text.m_pnLocation, text.amvmd, text.m_font, text.m_color, text.amvlz, ref text.m_rectFTextMeasured);
                     }
                 }

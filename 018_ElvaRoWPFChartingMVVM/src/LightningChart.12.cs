@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             amxed.amzym(this.m_viewXY, this.amxcp, m_iClientSizeW, m_iClientSizeH, 5, amxbu);
 
             {//Get the segmentation first so that axis LabelIndex m_iGridSegmentIndex properties can be set.
-                this.m_viewXY.analv = this.m_viewXY.GetGraphSegmentInfo();
+                this.m_viewXY.m_drawRoundGsdi = this.m_viewXY.GetGraphSegmentInfo();
             }
 
             //Check for all the Y-axes, has none given an invalid segment index that is out of bounds
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             {//Get the axis gaps needed by the segmentation information. Yes, it must be done twice. For the right segment tops and bottoms.
-                this.m_viewXY.analv = this.m_viewXY.GetGraphSegmentInfo();
+                this.m_viewXY.m_drawRoundGsdi = this.m_viewXY.GetGraphSegmentInfo();
             }
 
 
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
             {
-                this.m_viewXY.analv = this.m_viewXY.GetGraphSegmentInfo();
+                this.m_viewXY.m_drawRoundGsdi = this.m_viewXY.GetGraphSegmentInfo();
             }
             
 
@@ -285,10 +285,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			this.m_viewXY.m_iPreviousTimerRoundXAxisCount = this.m_viewXY.m_listXAxes != null ? this.m_viewXY.m_listXAxes.Count : 0;
 
-			this.m_viewXY.analy.X = this.m_viewXY.m_drawRoundGraphRect.X;
-            this.m_viewXY.analy.Y = this.m_viewXY.m_drawRoundGraphRect.Y;
-            this.m_viewXY.analy.Width = this.m_viewXY.m_drawRoundGraphRect.Width;
-            this.m_viewXY.analy.Height = this.m_viewXY.m_drawRoundGraphRect.Height;
+			this.m_viewXY.m_drawRoundGraphRectInside.X = this.m_viewXY.m_drawRoundGraphRect.X;
+            this.m_viewXY.m_drawRoundGraphRectInside.Y = this.m_viewXY.m_drawRoundGraphRect.Y;
+            this.m_viewXY.m_drawRoundGraphRectInside.Width = this.m_viewXY.m_drawRoundGraphRect.Width;
+            this.m_viewXY.m_drawRoundGraphRectInside.Height = this.m_viewXY.m_drawRoundGraphRect.Height;
 
             amxwn();
 
@@ -301,14 +301,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (this.m_viewXY.m_tbMarginBorder.m_Visible == true)
             {
                 //Border will be drawn/rendered in margins
-                this.m_viewXY.analy.X = this.m_viewXY.m_drawRoundGraphRect.X + 1;
-                this.m_viewXY.analy.Y = this.m_viewXY.m_drawRoundGraphRect.Y + 1;
-                this.m_viewXY.analy.Width = this.m_viewXY.m_drawRoundGraphRect.Width - 2;
-                this.m_viewXY.analy.Height = this.m_viewXY.m_drawRoundGraphRect.Height - 2;
+                this.m_viewXY.m_drawRoundGraphRectInside.X = this.m_viewXY.m_drawRoundGraphRect.X + 1;
+                this.m_viewXY.m_drawRoundGraphRectInside.Y = this.m_viewXY.m_drawRoundGraphRect.Y + 1;
+                this.m_viewXY.m_drawRoundGraphRectInside.Width = this.m_viewXY.m_drawRoundGraphRect.Width - 2;
+                this.m_viewXY.m_drawRoundGraphRectInside.Height = this.m_viewXY.m_drawRoundGraphRect.Height - 2;
             }
             else
             {
-                this.m_viewXY.analy = this.m_viewXY.m_drawRoundGraphRect;
+                this.m_viewXY.m_drawRoundGraphRectInside = this.m_viewXY.m_drawRoundGraphRect;
             }
 
             //Lower border rendering area to border size-1
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 this.m_viewXY.m_autoLabelLocator.anael();
 
-                this.m_rd.SetClipRect(this.m_viewXY.analy);
+                this.m_rd.SetClipRect(this.m_viewXY.m_drawRoundGraphRectInside);
 
                 {//Data grids as tiled layers
                     if (this.m_viewXY.m_listXAxes != null)
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Created once and reused through the ref argument on later passes.
                 if (this.amxfv == null)
                 {
-                    this.m_rd.MakeRectangle(this.m_viewXY.analy, 0, ColorRD.White, ColorRD.White, ref this.amxfv);
+                    this.m_rd.MakeRectangle(this.m_viewXY.m_drawRoundGraphRectInside, 0, ColorRD.White, ColorRD.White, ref this.amxfv);
                 }
 
                 bool anyScrollModeSet = false;
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The flags are cleared only when anfzu reports true and all the listed map parts
                 // exist.
-                if (this.m_rd != null && this.m_rd.anfzu() == true && this.m_viewXY != null && this.m_viewXY.m_listYAxes != null &&
+                if (this.m_rd != null && this.m_rd.IsValidDevice() == true && this.m_viewXY != null && this.m_viewXY.m_listYAxes != null &&
                     this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.m_xAxis != null &&
                     this.m_viewXY.m_map.m_yAxis != null && this.m_viewXY.m_map.andsr != null)
                 {
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // The data cursor is drawn last, at amxaz, so it sits above everything else.
-            if (this.m_rd != null && this.m_rd.anfzu() == true && this.m_viewXY != null && this.m_viewXY.m_dataCursor != null &&
+            if (this.m_rd != null && this.m_rd.IsValidDevice() == true && this.m_viewXY != null && this.m_viewXY.m_dataCursor != null &&
                 this.m_viewXY.m_dataCursor.m_bVisible == true && this.amxet == true)
             {
                 var lol = new PointFloat((float)this.amxaz.X, (float)this.amxaz.Y);
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {//Begin on left and end on right screen
                     // A single sweep part uses the whole series area, grown back by one pixel on
                     // each side when the margin border is shown.
-                    x.anfhx = this.m_viewXY.analy;
+                    x.anfhx = this.m_viewXY.m_drawRoundGraphRectInside;
 
                     if (this.m_viewXY.m_tbMarginBorder.anglv() == true)
                     {
@@ -728,9 +728,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // A valid segment index limits the clip vertically to that segment and
                         // keeps the axis's horizontal span. An out-of-range index falls back to
                         // the whole rectangle.
-                        if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.analv.SegmentCount)
+                        if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.m_drawRoundGsdi.SegmentCount)
                         {
-                            RectangleRD bounds = new RectangleRD(x.anfhx.Left, this.m_viewXY.analv.SegmentTops[segmentIndex], x.anfhx.Width, this.m_viewXY.analv.SegmentBottoms[segmentIndex] - this.m_viewXY.analv.SegmentTops[segmentIndex]);
+                            RectangleRD bounds = new RectangleRD(x.anfhx.Left, this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex], x.anfhx.Width, this.m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
                             this.m_rd.SetClipRect(bounds);
                         }
                         else
@@ -755,17 +755,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // becomes the left edge of the first part.
                     double p = x.m_dScrollPos - n + o;
                     x.anfhx.X = MathRoutines.RoundToInt(x.ValueToCoordNonDPI(p));
-                    x.anfhx.Y = this.m_viewXY.analy.Y; x.anfhx.Height = this.m_viewXY.analy.Height;
+                    x.anfhx.Y = this.m_viewXY.m_drawRoundGraphRectInside.Y; x.anfhx.Height = this.m_viewXY.m_drawRoundGraphRectInside.Height;
                     x.anfhx.Width = m_iClientSizeW - this.m_viewXY.m_iMarginRight - x.anfhx.X - 1;
                     //Clamp to chart area.
                     if (x.m_bReversed == true)
                     {
-                        float newXrx = this.m_viewXY.analy.X;
+                        float newXrx = this.m_viewXY.m_drawRoundGraphRectInside.X;
                         x.anfhx.X = newXrx;
                         x.anfhx.Width = MathRoutines.RoundToInt(x.ValueToCoordNonDPI(p)) - newXrx - 1;
                     }
 
-                    x.anfhx.Y = this.m_viewXY.analy.Y; x.anfhx.Height = this.m_viewXY.analy.Height;
+                    x.anfhx.Y = this.m_viewXY.m_drawRoundGraphRectInside.Y; x.anfhx.Height = this.m_viewXY.m_drawRoundGraphRectInside.Height;
 
                     if (this.m_viewXY.m_tbMarginBorder.anglv() == true)
                     {
@@ -776,7 +776,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         x.anfhx.Width += 1; //Width, erode previous area painted
                     }
 
-                    RectangleRD MarginsRD = this.m_viewXY.analy;
+                    RectangleRD MarginsRD = this.m_viewXY.m_drawRoundGraphRectInside;
 
                     // The gap in pixels, taken from the width between the left and right margins.
                     // With amwza 1000, margins 60 and 40 and a 20 percent gap, iGap is
@@ -825,9 +825,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     {//Possible Segmentation.
                         int segmentIndex = x.m_iGridSegmentIndex;
-                        if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.analv.SegmentCount)
+                        if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.m_drawRoundGsdi.SegmentCount)
                         {
-                            RectangleRD bounds = new RectangleRD(x.anfhx.Left, this.m_viewXY.analv.SegmentTops[segmentIndex], x.anfhx.Width, this.m_viewXY.analv.SegmentBottoms[segmentIndex] - this.m_viewXY.analv.SegmentTops[segmentIndex]);
+                            RectangleRD bounds = new RectangleRD(x.anfhx.Left, this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex], x.anfhx.Width, this.m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
                             this.m_rd.SetClipRect(bounds);
                         }
                         else
@@ -858,9 +858,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     {//Possible Segmentation.
                         int segmentIndex = x.m_iGridSegmentIndex;
-                        if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.analv.SegmentCount)
+                        if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.m_drawRoundGsdi.SegmentCount)
                         {
-                            RectangleRD bounds = new RectangleRD(x.anfhy.Left, this.m_viewXY.analv.SegmentTops[segmentIndex], x.anfhy.Width, this.m_viewXY.analv.SegmentBottoms[segmentIndex] - this.m_viewXY.analv.SegmentTops[segmentIndex]);
+                            RectangleRD bounds = new RectangleRD(x.anfhy.Left, this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex], x.anfhy.Width, this.m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
                             this.m_rd.SetClipRect(bounds);
                         }
                         else
@@ -894,9 +894,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 {//Possible Segmentation.
                     int segmentIndex = x.m_iGridSegmentIndex;
-                    if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.analv.SegmentCount)
+                    if (segmentIndex >= 0 && segmentIndex < this.m_viewXY.m_drawRoundGsdi.SegmentCount)
                     {
-                        RectangleRD bounds = new RectangleRD(x.anfhx.Left, this.m_viewXY.analv.SegmentTops[segmentIndex], x.anfhx.Width, this.m_viewXY.analv.SegmentBottoms[segmentIndex] - this.m_viewXY.analv.SegmentTops[segmentIndex]);
+                        RectangleRD bounds = new RectangleRD(x.anfhx.Left, this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex], x.anfhx.Width, this.m_viewXY.m_drawRoundGsdi.SegmentBottoms[segmentIndex] - this.m_viewXY.m_drawRoundGsdi.SegmentTops[segmentIndex]);
                         this.m_rd.SetClipRect(bounds);
                     }
                     else

@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                   }
                   else
                   {
-                    rdAxesPlottingBand = m_viewXY.analy;
+                    rdAxesPlottingBand = m_viewXY.m_drawRoundGraphRectInside;
                   }
 
                   RectangleRD rdPlottingBand;
@@ -148,8 +148,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     oAxisY.GetGraphSegmentTopAndHeight(out float fSegmentTop, out segmentHeight);
                     if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
                     {
-                      RectangleRD rectangle = new RectangleRD(m_viewXY.analy.Left,
-                          fSegmentTop, m_viewXY.analy.Width, segmentHeight);
+                      RectangleRD rectangle = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left,
+                          fSegmentTop, m_viewXY.m_drawRoundGraphRectInside.Width, segmentHeight);
                       rectangle.amvlm(rdAxesPlottingBand);
                       rdPlottingBand = rectangle;
                     }
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       //update band title position value if auto placement is on
                       if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement == true && oBand.m_title.m_bAutoPlacement == true)
                       {
-                        oBand.anbzu.amvlm(m_viewXY.analy);
+                        oBand.anbzu.amvlm(m_viewXY.m_drawRoundGraphRectInside);
                       }
 
                       // A separate copy, so amvlm on it with analy leaves anbzu unchanged.
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       rectBandPosition.Y = topY;
                       rectBandPosition.Width = oBand.anbzu.Width;
                       rectBandPosition.Height = fHeight;
-                      rectBandPosition.amvlm(m_viewXY.analy);
+                      rectBandPosition.amvlm(m_viewXY.m_drawRoundGraphRectInside);
 
                       List<RectangleRD> listBandSections = new List<RectangleRD>();
 
@@ -559,8 +559,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                       // This first rectangle only decides whether the band is skipped; with auto
                       // placement it is passed through amvlm with rectClip, so it is rebuilt below
                       // before drawing.
-                      RectangleRD sectorCoverageRect1 = new RectangleRD(pixelLeft, m_viewXY.analy.Top - rectExtensionByLineWidth, pixelRight - pixelLeft + 1f,
-                          m_viewXY.analy.Height + rectExtensionByLineWidth * 2f);
+                      RectangleRD sectorCoverageRect1 = new RectangleRD(pixelLeft, m_viewXY.m_drawRoundGraphRectInside.Top - rectExtensionByLineWidth, pixelRight - pixelLeft + 1f,
+                          m_viewXY.m_drawRoundGraphRectInside.Height + rectExtensionByLineWidth * 2f);
 
                       //update band position value if auto placement
                       if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement == true && oBand.m_title.m_bAutoPlacement == true)
@@ -586,8 +586,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                       // Rebuilt from the unclipped pixels, so the fill is drawn at full size and
                       // the plot clip limits it, not the amvlm result above.
-                      sectorCoverageRect1 = new RectangleRD(pixelLeft, m_viewXY.analy.Top - rectExtensionByLineWidth, pixelRight - pixelLeft + 1f,
-                          m_viewXY.analy.Height + rectExtensionByLineWidth * 2f);
+                      sectorCoverageRect1 = new RectangleRD(pixelLeft, m_viewXY.m_drawRoundGraphRectInside.Top - rectExtensionByLineWidth, pixelRight - pixelLeft + 1f,
+                          m_viewXY.m_drawRoundGraphRectInside.Height + rectExtensionByLineWidth * 2f);
                       List<RectangleRD> listBandSections = new List<RectangleRD>();
 
                       listBandSections.Add(sectorCoverageRect1);
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                           m_rd.DrawDataAsStencil(tempGeometry);
 
                           GeometryRD.amuzh(tempGeometry);
-                          GeometryRD plotMatrixGeometry = amxvi(oBand, dMin, dMax, m_viewXY.analy.Top, m_viewXY.analy.Height);
+                          GeometryRD plotMatrixGeometry = amxvi(oBand, dMin, dMax, m_viewXY.m_drawRoundGraphRectInside.Top, m_viewXY.m_drawRoundGraphRectInside.Height);
 
                           m_rd.ClearDataFromStencil(plotMatrixGeometry);
 
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                         {
 
-                          GeometryForCallback listGeometriesForCallback0 = amyce(oBand, dMin, dMax, m_viewXY.analy.Top, m_viewXY.analy.Height);
+                          GeometryForCallback listGeometriesForCallback0 = amyce(oBand, dMin, dMax, m_viewXY.m_drawRoundGraphRectInside.Top, m_viewXY.m_drawRoundGraphRectInside.Height);
 
                           m_rdGDI.ResetClipPaths();
                           m_rdGDI.AddClipRegion(amxhi);

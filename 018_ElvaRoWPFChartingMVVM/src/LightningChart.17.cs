@@ -371,10 +371,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             System.Collections.Generic.List<RectangleRD> listRegions = new System.Collections.Generic.List<RectangleRD>(10);
             if (annotation.m_bLimitInsideGraphMargins) {
                 // Create helper area rectangles from ChartXY margins: screen space pixel dimensions.
-                RectangleRD areaLeft = new RectangleRD(0, 0, m_viewXY.analy.Left, m_iClientSizeH);
-                RectangleRD areaTop = new RectangleRD(m_viewXY.analy.Left, 0, m_viewXY.analy.Width, m_viewXY.analy.Top);
-                RectangleRD areaRight = new RectangleRD(m_viewXY.analy.Right, 0, m_iClientSizeW - m_viewXY.analy.Right, areaLeft.Height);
-                RectangleRD areaBottom = new RectangleRD(0, m_viewXY.analy.Bottom, areaTop.Width, m_iClientSizeH - m_viewXY.analy.Bottom);
+                RectangleRD areaLeft = new RectangleRD(0, 0, m_viewXY.m_drawRoundGraphRectInside.Left, m_iClientSizeH);
+                RectangleRD areaTop = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, 0, m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Top);
+                RectangleRD areaRight = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Right, 0, m_iClientSizeW - m_viewXY.m_drawRoundGraphRectInside.Right, areaLeft.Height);
+                RectangleRD areaBottom = new RectangleRD(0, m_viewXY.m_drawRoundGraphRectInside.Bottom, areaTop.Width, m_iClientSizeH - m_viewXY.m_drawRoundGraphRectInside.Bottom);
                 listRegions.AddRange(new RectangleRD[] { areaLeft, areaTop, areaRight, areaBottom }
                 );
             }
@@ -389,23 +389,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                 } else if (annotation.m_bClipWhenXAxisSweeping) {
                     // Left
                     if (annotation.m_axisX.anfhx.Width <= 0) {
-                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.analy.Left, m_viewXY.analy.Top, annotation.m_axisX.anfhy.Left - m_viewXY.analy.Left, m_viewXY.analy.Height);
-                        RectangleRD clipAreaRight = new RectangleRD(annotation.m_axisX.anfhy.Right, clipAreaLeft.Top, m_viewXY.analy.Right - annotation.m_axisX.anfhy.Right, clipAreaLeft.Height);
+                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Top, annotation.m_axisX.anfhy.Left - m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Height);
+                        RectangleRD clipAreaRight = new RectangleRD(annotation.m_axisX.anfhy.Right, clipAreaLeft.Top, m_viewXY.m_drawRoundGraphRectInside.Right - annotation.m_axisX.anfhy.Right, clipAreaLeft.Height);
                         listRegions.Add(clipAreaLeft);
                         listRegions.Add(clipAreaRight);
                     }
                     // Right
                     else if (annotation.m_axisX.anfhy.Width <= 0) {
-                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.analy.Left, m_viewXY.analy.Top, annotation.m_axisX.anfhx.Left - m_viewXY.analy.Left, m_viewXY.analy.Height);
-                        RectangleRD clipAreaRight = new RectangleRD(annotation.m_axisX.anfhx.Right, clipAreaLeft.Top, m_viewXY.analy.Right - annotation.m_axisX.anfhx.Right, clipAreaLeft.Height);
+                        RectangleRD clipAreaLeft = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Top, annotation.m_axisX.anfhx.Left - m_viewXY.m_drawRoundGraphRectInside.Left, m_viewXY.m_drawRoundGraphRectInside.Height);
+                        RectangleRD clipAreaRight = new RectangleRD(annotation.m_axisX.anfhx.Right, clipAreaLeft.Top, m_viewXY.m_drawRoundGraphRectInside.Right - annotation.m_axisX.anfhx.Right, clipAreaLeft.Height);
                         listRegions.Add(clipAreaLeft);
                         listRegions.Add(clipAreaRight);
                     } else { // Both.
                         if (annotation.m_axisX.m_bReversed) { // Remove area in the middle.
-                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.m_axisX.anfhx.Right, m_viewXY.analy.Top, annotation.m_axisX.anfhy.Left - annotation.m_axisX.anfhx.Right, m_viewXY.analy.Height);
+                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.m_axisX.anfhx.Right, m_viewXY.m_drawRoundGraphRectInside.Top, annotation.m_axisX.anfhy.Left - annotation.m_axisX.anfhx.Right, m_viewXY.m_drawRoundGraphRectInside.Height);
                             listRegions.Add(clipAreaMiddle);
                         } else { // Keep area in the middle.
-                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.m_axisX.anfhy.Right, m_viewXY.analy.Top, annotation.m_axisX.anfhx.Left - annotation.m_axisX.anfhy.Right, m_viewXY.analy.Height);
+                            RectangleRD clipAreaMiddle = new RectangleRD(annotation.m_axisX.anfhy.Right, m_viewXY.m_drawRoundGraphRectInside.Top, annotation.m_axisX.anfhx.Left - annotation.m_axisX.anfhy.Right, m_viewXY.m_drawRoundGraphRectInside.Height);
                             listRegions.Add(clipAreaMiddle);
                         }
                     }

@@ -270,7 +270,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 if (band.m_enumBinding == AxisBinding.XAxis1)
                     m_rd.SetClipRect(new RectangleRD(segmentBounds.X, graphClip.Y, segmentBounds.Width, graphClip.Height));
                 else
-                    m_rd.SetClipRectangle(graphClip);
+                    m_rd.SetClipRect(graphClip);
             }
             else if (band.m_enumBinding == AxisBinding.XAxis1)
             {
@@ -283,7 +283,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
             m_rd.RenderPrimitives(titlePrimitives, false);
             m_viewXY.m_listTitlePrimitives.AddRange(titlePrimitives);
-            m_rd.SetClipRectangle(previousClip);
+            m_rd.SetClipRect(previousClip);
         }
 
         ExtensionsClass.DisposeAllAndClear(titlePrimitives);

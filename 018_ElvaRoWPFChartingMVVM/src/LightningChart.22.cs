@@ -99,10 +99,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						System.Collections.Generic.IList<SeriesXY.PointLineSeriesBase> series = m_viewXY.GetAllLineSeries();
 
-						RectangleRD oldClip = m_rd.GetClipping();
+						RectangleRD oldClip = m_rd.GetClipRect();
 						// Tracking lines and markers are clipped to the plot area. The old clip is
 						// restored once all series are handled.
-						m_rd.SetClipping(m_viewXY.m_drawRoundGraphRect);
+						m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
 
 						bool valueUpdated = false;
 						double lastUpdatedValue = 0;
@@ -454,8 +454,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						if (cur.m_enumStyle == CursorStyle.PointTracking)
 						{
-							RectangleRD oldClip = m_rd.GetClipping();
-							m_rd.SetClipping(m_viewXY.m_drawRoundGraphRect);
+							RectangleRD oldClip = m_rd.GetClipRect();
+							m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
 							// The point-style colours are brightened only for this draw.
 							// GetColoredPointShape reads them, so they must change before it runs
 							// and be restored afterwards, or the highlight would persist into
@@ -532,8 +532,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						if (cur.m_enumStyle == CursorStyle.PointTracking)
 						{
-							RectangleRD oldClip = m_rd.GetClipping();
-							m_rd.SetClipping(m_viewXY.m_drawRoundGraphRect);
+							RectangleRD oldClip = m_rd.GetClipRect();
+							m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
 							bool antialiasing = m_rd.AntiAliasActive();
 							if (antialiasing != cur.m_pointStyle.m_bAntialiasing)
 							{

@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             System.Collections.Generic.IList<ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase> lineSeries = m_viewXY.GetLineSeriesOfAxisX(axisX);
             ElvaRo.RenderingDefinitions.RectangleRD currentClip = m_rdGDI.GetClipRect();
-            global::ElvaRo.RenderingEngine.DrawData clipGeometry = m_rdGDI.CreateRectangle(currentClip, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+            RenderPrimitive clipGeometry = m_rdGDI.CreateRectangle(currentClip, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
             if ((object)m_viewXY.m_axisLayout != null)
             {
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD seriesClip = graphRect;
                             float segmentTop, segmentHeight;
                             axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-                            global::ElvaRo.RenderingEngine.DrawData maskGeometry;
+                            RenderPrimitive maskGeometry;
                             bool showErrorBars;
                             ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries freeformSeries;
                             if (series.m_bLimitYToStackSegment)
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // the clip stays the whole graph rectangle.
                                 if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
                                 {
-                                    ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.analy.Left, segmentTop, m_viewXY.analy.Width, segmentHeight);
+                                    ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, segmentTop, m_viewXY.m_drawRoundGraphRectInside.Width, segmentHeight);
                                     segmentRect.amvlm(graphRect);
                                     seriesClip = segmentRect;
                                 }
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // with X or Y error shown, and amuan above zero.
                                 if (showErrorBars && series.amuan > 0)
                                 {
-                                    System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> errorBars = CreateErrorBarGeometries(series, minX, maxX, 0, minX, 0);
+                                    System.Collections.Generic.List<RenderPrimitive> errorBars = CreateErrorBarGeometries(series, minX, maxX, 0, minX, 0);
                                     // Order matters here: the clip (if clipBeforeMask), then the
                                     // mask set-up (amwbi, the clip geometry through amwbg, the
                                     // mask through amwbk, amwbj), then the clip (if not
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         m_rdGDI.SetClipRect(seriesClip);
                                     }
-                                    m_rdGDI.DrawPrimitive(errorBars);
+                                    m_rdGDI.DrawPrimitives(errorBars);
                                     if (maskGeometry != null)
                                     {
                                         m_rdGDI.ResetClipPaths();
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // m_lineStyle, and the styled value is written back
                                             // after the geometry is drawn.
                                             float originalWidth = (float)series.m_lineStyle.m_dWidth;
-                                            global::ElvaRo.RenderingEngine.DrawData lineGeometry;
+                                            RenderPrimitive lineGeometry;
                                             if ((object)m_renderOptions != null && (object)m_renderOptions.m_renderOptionsViewXY != null && !m_renderOptions.m_renderOptionsViewXY.m_bGDILineSeriesCompression && m_bTriggerGDIRender && points.Length != 0)
                                             {
                                                 // In the GDI path without line compression, the
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float[][][] floatRowSets = new float[seriesCount][][];
             float[][][,] floatGridSets = new float[seriesCount][][,];
             double[][][,] valueGridSets = new double[seriesCount][][,];
-            global::tasqv segmentInfo = new global::tasqv(seriesCount);
+            AxisValueBuffer segmentInfo = new AxisValueBuffer(seriesCount);
             bool clipBeforeMask;
             global::ElvaRo.RenderingEngine.DrawData batch;
             // This loop runs for every series, visible or not, so the arrays and segment slots
@@ -412,13 +412,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 float segmentTop, segmentHeight;
                 blockSeries[index].m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                 amxhc.amsyu[index] = blockSeries[index].m_color;
-                segmentInfo.amzqv[index] = blockSeries[index].m_eLimitYToSegment;
-                segmentInfo.amzqs[index] = segmentHeight;
-                segmentInfo.amzqr[index] = segmentTop;
-                segmentInfo.amysn[index] = blockSeries[index].m_axisX;
-                segmentInfo.amyso[index] = blockSeries[index].m_axisY;
-                segmentInfo.amzqt[index] = minX;
-                segmentInfo.amzqu[index] = maxX;
+                segmentInfo.m_limitYToSegment[index] = blockSeries[index].m_eLimitYToSegment;
+                segmentInfo.m_coordsY[index] = segmentHeight;
+                segmentInfo.m_coordsX[index] = segmentTop;
+                segmentInfo.m_axesX[index] = blockSeries[index].m_axisX;
+                segmentInfo.m_axesY[index] = blockSeries[index].m_axisY;
+                segmentInfo.m_valuesX[index] = minX;
+                segmentInfo.m_valuesY[index] = maxX;
             }
             clipBeforeMask = !(amxhf.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG);
             batch = null;
@@ -449,7 +449,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 float top, height;
                                 axisY.GetGraphSegmentTopAndHeight(out top, out height);
-                                global::ElvaRo.RenderingEngine.DrawData maskGeometry;
+                                RenderPrimitive maskGeometry;
                                 if (series.m_eLimitYToSegment == LimitYToSegment.Clip)
                                 {
                                     if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // false, the current scale-break segment when true.
                                         if (!m_viewXY.Border.m_RenderBehindSeries)
                                         {
-                                            segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.analy.Left, top, m_viewXY.analy.Width, height);
+                                            segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, top, m_viewXY.m_drawRoundGraphRectInside.Width, height);
                                         }
                                         else
                                         {
@@ -573,16 +573,16 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// is empty unless the series is a PointLineSeries or FreeformPointLineSeries with
         /// ErrorPoints type, at least one error direction shown, and at least one point.
         /// </summary>
-        private System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> CreateErrorBarGeometries(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series, double minX, double maxX, int pass, double passStart, int passOption)
+        private System.Collections.Generic.List<RenderPrimitive> CreateErrorBarGeometries(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series, double minX, double maxX, int pass, double passStart, int passOption)
         {
-            System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> result = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>();
+            System.Collections.Generic.List<RenderPrimitive> result = new System.Collections.Generic.List<RenderPrimitive>();
             if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries || (object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
             {
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries pointLineSeries = (object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeries;
                 ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries freeformSeries = (object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries;
                 ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ErrorBarSettings errorBarSettings = null;
-                System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> xErrorGeometries = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>();
-                System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> yErrorGeometries = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>();
+                System.Collections.Generic.List<RenderPrimitive> xErrorGeometries = new System.Collections.Generic.List<RenderPrimitive>();
+                System.Collections.Generic.List<RenderPrimitive> yErrorGeometries = new System.Collections.Generic.List<RenderPrimitive>();
                 bool isErrorPoints = false;
                 if ((object)pointLineSeries != null)
                 {

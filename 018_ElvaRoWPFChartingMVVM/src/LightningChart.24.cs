@@ -88,12 +88,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     continue;
                 }
                 bool reversed = series.m_axisX.m_bReversed;
-                List<global::ElvaRo.RenderingEngine.DrawData> fills = new List<global::ElvaRo.RenderingEngine.DrawData>();
-                List<global::ElvaRo.RenderingEngine.DrawData> reverseFills = new List<global::ElvaRo.RenderingEngine.DrawData>();
-                List<global::ElvaRo.RenderingEngine.DrawData> lowLines = new List<global::ElvaRo.RenderingEngine.DrawData>();
-                List<global::ElvaRo.RenderingEngine.DrawData> highLines = new List<global::ElvaRo.RenderingEngine.DrawData>();
-                List<global::ElvaRo.RenderingEngine.DrawData> lowPoints = new List<global::ElvaRo.RenderingEngine.DrawData>();
-                List<global::ElvaRo.RenderingEngine.DrawData> highPoints = new List<global::ElvaRo.RenderingEngine.DrawData>();
+                List<RenderPrimitive> fills = new List<RenderPrimitive>();
+                List<RenderPrimitive> reverseFills = new List<RenderPrimitive>();
+                List<RenderPrimitive> lowLines = new List<RenderPrimitive>();
+                List<RenderPrimitive> highLines = new List<RenderPrimitive>();
+                List<RenderPrimitive> lowPoints = new List<RenderPrimitive>();
+                List<RenderPrimitive> highPoints = new List<RenderPrimitive>();
                 List<HighLowSeriesBase.enrvr> segments = series.ancjy(minimum, maximum, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, offset, 1, 0d);
                 for (int segmentIndex = 0; segmentIndex < segments.Count; segmentIndex++)
                 {
@@ -102,15 +102,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // evaluated.
                     if (points != null)
                     {
-                        List<global::ElvaRo.RenderingEngine.DrawData> segmentReverseFills = null;
-                        List<global::ElvaRo.RenderingEngine.DrawData> segmentFills = m_rdGDI.CreateHighLowFill(points, series.ancji, series.ancjh, reversed, series.ancjn || series.ancjo, series.m_fill.m_color, series.m_fillReverse.m_color, out segmentReverseFills);
+                        List<RenderPrimitive> segmentReverseFills = null;
+                        List<RenderPrimitive> segmentFills = m_rdGDI.CreateHighLowFill(points, series.ancji, series.ancjh, reversed, series.ancjn || series.ancjo, series.m_fill.m_color, series.m_fillReverse.m_color, out segmentReverseFills);
                         fills.AddRange(segmentFills);
                         reverseFills.AddRange(segmentReverseFills);
                         if (series.m_bLineVisible || series.m_bLineVisibleLow)
                         {
                             bool highLineVisible = series.m_bLineVisible;
                             bool lowLineVisible = series.m_bLineVisibleLow;
-                            List<global::ElvaRo.RenderingEngine.DrawData> lines = m_rdGDI.CreateLine(points, lowLineVisible, highLineVisible, series.m_lineStyleLow, series.m_lineStyle);
+                            List<RenderPrimitive> lines = m_rdGDI.CreateLine(points, lowLineVisible, highLineVisible, series.m_lineStyleLow, series.m_lineStyle);
                             if (lines[0] != null)
                             {
                                 lowLines.Add(lines[0]);
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     segmentBounds.amvlm(graphRect);
                     clipRect = segmentBounds;
                 }
-                global::ElvaRo.RenderingEngine.DrawData mask = null;
+                RenderPrimitive mask = null;
                 if (series.ancwk != null)
                 {
                     mask = amyce(series, minimum, maximum, segmentTop, segmentHeight);
@@ -220,7 +220,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // FillHighLowLimits, with its limit colours and highlight, is not used
                             // here.
                             m_rdGDI.SetClipRect(clipRect);
-                            foreach (global::ElvaRo.RenderingEngine.DrawData fill in fills)
+                            foreach (RenderPrimitive fill in fills)
                             {
                                 fill.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(series.m_fill.m_color));
                             }
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                         {
                             m_rdGDI.SetClipRect(clipRect);
-                            foreach (global::ElvaRo.RenderingEngine.DrawData reverseFill in reverseFills)
+                            foreach (RenderPrimitive reverseFill in reverseFills)
                             {
                                 reverseFill.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(series.m_fillReverse.m_color));
                             }
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // next.
                 if (mask != null)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData maskArea = m_rdGDI.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+                    RenderPrimitive maskArea = m_rdGDI.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
                     m_rdGDI.ResetClipPaths();
                     m_rdGDI.AddClipRegion(maskArea);
                     m_rdGDI.AddExcludedRegion(mask);
@@ -407,12 +407,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rdGDI.AddClipRegion(rect);
         }
 
-        private void AddToMask(List<global::ElvaRo.RenderingEngine.DrawData> shapes)
+        private void AddToMask(List<RenderPrimitive> shapes)
         {
             m_rdGDI.AddClipRegion(shapes);
         }
 
-        private void AddToMask(global::ElvaRo.RenderingEngine.DrawData shape)
+        private void AddToMask(RenderPrimitive shape)
         {
             m_rdGDI.AddClipRegion(shape);
         }

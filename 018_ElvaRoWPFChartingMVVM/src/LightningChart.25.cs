@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     int rectCount = series.m_barRenderingData.amzoh.Count;
                     series.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                     // A clip mask is built only for series whose ancwk is set.
-                    global::ElvaRo.RenderingEngine.DrawData clipMask = null;
+                    RenderPrimitive clipMask = null;
                     if (series.ancwk != null)
                     {
                         clipMask = amyce(series, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             shadowRects[l].Height = barRect.Height;
                         }
 
-                        global::ElvaRo.RenderingEngine.DrawData shadowGeometry = m_rdGDI.CreateRectangles(shadowRects, series.m_shadow.m_color, series.m_shadow.m_color, tasil.None, 0f, series.m_shadow.m_color);
+                        RenderPrimitive shadowGeometry = m_rdGDI.CreateRectangles(shadowRects, series.m_shadow.m_color, series.m_shadow.m_color, tasil.None, 0f, series.m_shadow.m_color);
                         RectangleRD shadowClip;
                         // Shadows use the segment clip only in Stacked layout; the bars below also
                         // use it in Segmented layout.
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     BarSeries series = seriesOnAxis[m];
                     float seriesSegmentTop;
                     series.m_axisY.GetGraphSegmentTopAndHeight(out seriesSegmentTop, out segmentHeight);
-                    global::ElvaRo.RenderingEngine.DrawData clipMask = null;
+                    RenderPrimitive clipMask = null;
                     if (series.ancwk != null)
                     {
                         clipMask = amyce(series, xAxis.m_dMinimum, xAxis.m_dMaximum, seriesSegmentTop, segmentHeight);
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
 
                                     m_rdGDI.SetClipRect(backgroundClip);
-                                    amyco(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.analy, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
+                                    amyco(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
                                 }
 
                                 // Shadow items are added to the list before the label itself.
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         m_rdGDI.SetClipRect(backgroundClip);
-                        amyco(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.analy, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
+                        amyco(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
                         RectangleRD textClip;
                         if (series.m_bLimitYToStackSegment && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
                         {

@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 float graphBottom = graphRect.Bottom;
                 // This graph-area geometry is built once per Y axis and serves as the base that
                 // each series clip is combined with in both passes.
-                global::ElvaRo.RenderingEngine.DrawData graphRegion = m_rdGDI.CreateRectangle(graphRect, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0.0);
+                RenderPrimitive graphRegion = m_rdGDI.CreateRectangle(graphRect, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0.0);
                 YAxesLayout yAxesLayout = YAxesLayout.Layered;
                 if (m_viewXY.m_axisLayout != null)
                     yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int shadowSeriesIndex = 0; shadowSeriesIndex < seriesCount; ++shadowSeriesIndex)
                 {
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries barSeries = axisSeries[shadowSeriesIndex];
-                    global::ElvaRo.RenderingEngine.DrawData seriesClip = (global::ElvaRo.RenderingEngine.DrawData)null;
+                    RenderPrimitive seriesClip = (RenderPrimitive)null;
                     bool hasClip = barSeries.ancwk != null;
                     if (hasClip)
                         seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else
                                 shadowRects[rectIndex].Width = 0.0f;
                         }
-                        global::ElvaRo.RenderingEngine.DrawData shadowGeometry = m_rdGDI.CreateRectangles(shadowRects, barSeries.m_shadow.m_color, barSeries.m_shadow.m_color, global::tasil.None, 0.0f, barSeries.m_shadow.m_color);
+                        RenderPrimitive shadowGeometry = m_rdGDI.CreateRectangles(shadowRects, barSeries.m_shadow.m_color, barSeries.m_shadow.m_color, global::tasil.None, 0.0f, barSeries.m_shadow.m_color);
                         // The segment rectangle replaces the graph rectangle only when the series
                         // limits Y to its segment and the Y axes are Stacked or Segmented.
                         if (barSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int barSeriesIndex = 0; barSeriesIndex < seriesCount; ++barSeriesIndex)
                 {
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries barSeries = axisSeries[barSeriesIndex];
-                    global::ElvaRo.RenderingEngine.DrawData seriesClip = (global::ElvaRo.RenderingEngine.DrawData)null;
+                    RenderPrimitive seriesClip = (RenderPrimitive)null;
                     bool hasClip = barSeries.ancwk != null;
                     if (hasClip)
                         seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     else
                                         m_rdGDI.SetClipRect(labelRect);
-                                    amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.analy, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
+                                    amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
                                 }
                                 // Shadow texts go into the list ahead of the label text, so amwbs
                                 // receives them first.
@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = deferredLabels[deferredIndex];
                         bool restoreClip = deferredRestoreClip[deferredIndex];
                         ElvaRo.RenderingDefinitions.RectangleRD restoredClip = deferredSavedClips[deferredIndex];
-                        global::ElvaRo.RenderingEngine.DrawData seriesClip = (global::ElvaRo.RenderingEngine.DrawData)null;
+                        RenderPrimitive seriesClip = (RenderPrimitive)null;
                         bool hasClip = labelSeries.ancwk != null;
                         if (hasClip)
                         {
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                             m_rdGDI.SetClipRect(labelRect);
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(seriesClip);
-                        amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelSeries.m_labelStyle.m_fill, !labelSeries.m_labelStyle.m_bOutside, m_viewXY.analy, labelSeries.m_labelStyle.m_dAngle, labelSeries.m_labelStyle.m_border.m_style, (float)labelSeries.m_labelStyle.m_border.m_dWidth, labelSeries.m_labelStyle.m_border.m_color1, labelSeries.m_labelStyle.m_border.m_color2);
+                        amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelSeries.m_labelStyle.m_fill, !labelSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, labelSeries.m_labelStyle.m_dAngle, labelSeries.m_labelStyle.m_border.m_style, (float)labelSeries.m_labelStyle.m_border.m_dWidth, labelSeries.m_labelStyle.m_border.m_color1, labelSeries.m_labelStyle.m_border.m_color2);
                         if (labelSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);

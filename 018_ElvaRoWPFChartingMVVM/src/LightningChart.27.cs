@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									}
 									float left = partIndex == 0 ? line.m_axisX.anfhx.Left : line.m_axisX.anfhy.Left, right = partIndex == 0 ? line.m_axisX.anfhx.Right : line.m_axisX.anfhy.Right;
 									bool hasScaleBreak = xAxis.anfiy(partIndex);
-									global::ElvaRo.RenderingEngine.DrawData path = null;
+									RenderPrimitive path = null;
 									lineY = yAxis.anfco(line.m_dValue, segmentTop, segmentHeight);
 									if (xAxis.m_activeAxisRange != null) {
 										if (hasScaleBreak) {
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									if (line.ancwk != null) {
 										m_rdGDI.ResetClipPaths();
 										m_rdGDI.SetClipRegion(lineRect);
-										global::ElvaRo.RenderingEngine.DrawData mask = amyce(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
+										RenderPrimitive mask = amyce(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
 										m_rdGDI.AddExcludedRegion(mask);
 										m_rdGDI.ApplyClipPaths();
 										global::ElvaRo.RenderingEngine.DrawData.Dispose(mask);
@@ -209,14 +209,14 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								if (band.m_enumBinding == AxisBinding.XAxis) {
 									area = graphArea;
 								} else {
-									area = m_viewXY.analy;
+									area = m_viewXY.m_drawRoundGraphRectInside;
 								}
 								ElvaRo.RenderingDefinitions.RectangleRD clipArea = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 								if (yAxis != null && band.m_bLimitYToStackSegment) {
 									float stackTop, stackHeight;
 									yAxis.GetGraphSegmentTopAndHeight(out stackTop, out stackHeight);
 									if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented) {
-										ElvaRo.RenderingDefinitions.RectangleRD stackRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.analy.Left, stackTop, m_viewXY.analy.Width, stackHeight);
+										ElvaRo.RenderingDefinitions.RectangleRD stackRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, stackTop, m_viewXY.m_drawRoundGraphRectInside.Width, stackHeight);
 										stackRect.amvlm(area);
 										clipArea = stackRect;
 									} else {
@@ -291,14 +291,14 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										band.anbzu = new ElvaRo.RenderingDefinitions.RectangleRD(amwzj + 1, bandTop, m_iClientSizeW - amwzk - amwzj - 2, bandBottom - bandTop + 1);
 
 										if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement) {
-											band.anbzu.amvlm(m_viewXY.analy);
+											band.anbzu.amvlm(m_viewXY.m_drawRoundGraphRectInside);
 										}
 										ElvaRo.RenderingDefinitions.RectangleRD sectionRectangle = default(ElvaRo.RenderingDefinitions.RectangleRD);
 										sectionRectangle.X = band.anbzu.X;
 										sectionRectangle.Y = bandTop;
 										sectionRectangle.Width = band.anbzu.Width;
 										sectionRectangle.Height = bandBottom - bandTop + 1;
-										sectionRectangle.amvlm(m_viewXY.analy);
+										sectionRectangle.amvlm(m_viewXY.m_drawRoundGraphRectInside);
 										List<ElvaRo.RenderingDefinitions.RectangleRD> rectangles = new List<ElvaRo.RenderingDefinitions.RectangleRD>();
 										rectangles.Add(sectionRectangle);
 										List<Fill> fills = new List<Fill>();
@@ -308,10 +308,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										}
 										bool hasMask = band.ancwk != null;
 										if (hasMask) {
-											global::ElvaRo.RenderingEngine.DrawData mask = amyce(band, minimum, maximum, segmentTop, segmentHeight);
+											RenderPrimitive mask = amyce(band, minimum, maximum, segmentTop, segmentHeight);
 											// The mask area covers the whole control, from (0,0)
 											// to amwza by amwyz.
-											global::ElvaRo.RenderingEngine.DrawData maskArea = m_rdGDI.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+											RenderPrimitive maskArea = m_rdGDI.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
 											m_rdGDI.ResetClipPaths();
 											m_rdGDI.AddClipRegion(maskArea);
 											m_rdGDI.AddExcludedRegion(mask);
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										// The rectangle reaches borderWidth above and below analy
 										// and is half a pixel wider. Example: Top 50, Height 300
 										// and border 2 give Y 48 and height 304.
-										ElvaRo.RenderingDefinitions.RectangleRD bandRect = new ElvaRo.RenderingDefinitions.RectangleRD(bandLeft, m_viewXY.analy.Top - borderWidth, bandRight - bandLeft + .5f, m_viewXY.analy.Height + borderWidth * 2);
+										ElvaRo.RenderingDefinitions.RectangleRD bandRect = new ElvaRo.RenderingDefinitions.RectangleRD(bandLeft, m_viewXY.m_drawRoundGraphRectInside.Top - borderWidth, bandRight - bandLeft + .5f, m_viewXY.m_drawRoundGraphRectInside.Height + borderWidth * 2);
 										if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement) {
 											bandRect.amvlm(graphArea);
 										}
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										// It is rebuilt from the same values, so the drawn
 										// rectangle does not depend on the amvlm call made above
 										// for the size test.
-										bandRect = new ElvaRo.RenderingDefinitions.RectangleRD(bandLeft, m_viewXY.analy.Top - borderWidth, bandRight - bandLeft + .5f, m_viewXY.analy.Height + borderWidth * 2);
+										bandRect = new ElvaRo.RenderingDefinitions.RectangleRD(bandLeft, m_viewXY.m_drawRoundGraphRectInside.Top - borderWidth, bandRight - bandLeft + .5f, m_viewXY.m_drawRoundGraphRectInside.Height + borderWidth * 2);
 										List<ElvaRo.RenderingDefinitions.RectangleRD> rectangles = new List<ElvaRo.RenderingDefinitions.RectangleRD>();
 										rectangles.Add(bandRect);
 										List<Fill> fills = new List<Fill>();
@@ -405,8 +405,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										}
 										bool hasMask = band.ancwk != null;
 										if (hasMask) {
-											global::ElvaRo.RenderingEngine.DrawData mask = amyce(band, minimum, maximum, m_viewXY.analy.Top, m_viewXY.analy.Height);
-											global::ElvaRo.RenderingEngine.DrawData maskArea = m_rdGDI.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
+											RenderPrimitive mask = amyce(band, minimum, maximum, m_viewXY.m_drawRoundGraphRectInside.Top, m_viewXY.m_drawRoundGraphRectInside.Height);
+											RenderPrimitive maskArea = m_rdGDI.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
 											m_rdGDI.ResetClipPaths();
 											m_rdGDI.AddClipRegion(maskArea);
 											m_rdGDI.AddExcludedRegion(mask);
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// through m_fillBorder inside a block set up with the border path. m_fillBorder's colour
 		/// is overwritten with the border colour on every call.
 		/// </summary>
-		private void amybu(int partIndex, Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData borderPath, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
+		private void amybu(int partIndex, Annotations.AnnotationXY annotation, RenderPrimitive borderPath, global::ElvaRo.RenderingEngine.DrawData clipGeometry) {
 			if (annotation.m_lineStyleBorder.m_color.A == 255) {
 				if (clipGeometry != null) {
 					m_rdGDI.ResetClipPaths(amxbo);

@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The geometry covers the whole unclipped break. Only the clip rectangle set below
                 // trims it to the graph; the line ends are not moved.
-                global::ElvaRo.RenderingEngine.DrawData e = this.m_rdGDI.CreateLine(lineGeometry, true,
+                RenderPrimitive e = this.m_rdGDI.CreateLine(lineGeometry, true,
                     (float)breakRange.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)breakRange.m_lineStyle.m_enumPattern,
                     breakRange.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)breakRange.m_lineStyle.m_enumAntiAliasing,
                     breakRange.m_lineStyle.amyyw, breakRange.m_lineStyle.amyyx, false, false);
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
 
-                    ser.RebuildDrawData(segTop, segmentHeight, xMin, xMax, 0, this.m_viewXY.analy);
+                    ser.RebuildDrawData(segTop, segmentHeight, xMin, xMax, 0, this.m_viewXY.m_drawRoundGraphRectInside);
                     // Series is valid and visible at this point.
 
                     ser.amzbs = true;
@@ -476,11 +476,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (ser.ancwk != null)
                         {
-                            global::ElvaRo.RenderingEngine.DrawData geom1 = this.CreateClipAreaGeometry(ser, xMin, xMax, segTop, segmentHeight);
+                            RenderPrimitive geom1 = this.CreateClipAreaGeometry(ser, xMin, xMax, segTop, segmentHeight);
 
                             // geom0 covers the whole amwza by amwyz area; geom1 holds the clip
                             // bands.
-                            global::ElvaRo.RenderingEngine.DrawData geom0 = this.m_rdGDI.CreateRectangle(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH), 0, ColorRD.White,
+                            RenderPrimitive geom0 = this.m_rdGDI.CreateRectangle(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH), 0, ColorRD.White,
                                 ColorRD.White, 0);
 
                             this.m_rdGDI.ResetClipPaths();
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // below is still placed.
                         if (ser.ancvp != null && 0 < ser.ancvp.Length)
                         {
-                            global::ElvaRo.RenderingEngine.DrawData geom = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwac);
+                            RenderPrimitive geom = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Polygon);
                             geom.AddPoints(ser.ancvp);
                             geom.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(ser.m_fill.m_color));
                             this.m_rdGDI.DrawPrimitive(geom, true);
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Creates clip-area geometry for the series.
         /// </summary>
-        private global::ElvaRo.RenderingEngine.DrawData CreateClipAreaGeometry(SeriesBaseXY ser, double xMin, double xMax, float segTop, float segmentHeight)
+        private RenderPrimitive CreateClipAreaGeometry(SeriesBaseXY ser, double xMin, double xMax, float segTop, float segmentHeight)
         {
             ClipArea[] clipAreas = ser.ancwk;
             // Returns null when there are no clip areas, when either axis is unassigned, or when
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             double yMin = ser.m_axisY.m_dMinimum;
             double yMax = ser.m_axisY.m_dMaximum;
 
-            global::ElvaRo.RenderingEngine.DrawData geom1 = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwab);
+            RenderPrimitive geom1 = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Rectangles);
 
             double[] arrX = new double[clipAreaCount * 2];
             double[] arrY = new double[clipAreaCount * 2];
@@ -1105,7 +1105,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (!bDataOutsideVisible)
                     {
                         // Select geometry for the depth.
-                        global::ElvaRo.RenderingEngine.DrawData geom = null;
+                        RenderPrimitive geom = null;
                         if (depth == 0 && col.ancqh != null)
                         {
                             geom = col.ancqh;
@@ -1129,7 +1129,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Get unit coordinate region.
                                 col.m_axisY.GetGraphSegmentTopAndHeight(out segTop, out segmentHeight);
 
-                                global::ElvaRo.RenderingEngine.DrawData geom1 = this.CreateClipAreaGeometry(col, xMin, xMax, segTop, segmentHeight);
+                                RenderPrimitive geom1 = this.CreateClipAreaGeometry(col, xMin, xMax, segTop, segmentHeight);
 
                                 this.m_rdGDI.AddExcludedRegion(geom1);
                                 this.m_rdGDI.ApplyClipPaths();
@@ -1156,7 +1156,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // LineCollections loop ended
         }
 
-        private global::ElvaRo.RenderingEngine.DrawData CreatePolygonFillGeometry(ElvaRo.RenderingDefinitions.PointFloat[] points, Fill fill)
+        private RenderPrimitive CreatePolygonFillGeometry(ElvaRo.RenderingDefinitions.PointFloat[] points, Fill fill)
         {
             // Null for a missing or empty point array. Otherwise the points are clipped to the
             // margins before filling.
@@ -1165,7 +1165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return null;
             }
 
-            global::ElvaRo.RenderingEngine.DrawData tgeom = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwac);
+            RenderPrimitive tgeom = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Polygon);
 
             ElvaRo.RenderingDefinitions.PointFloat[] inside = this.ClipPointsToGraph(points);
             tgeom.AddPoints(inside);

@@ -10,6 +10,7 @@ using System.Windows.Input;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     public sealed partial class LightningChart :
         System.Windows.Controls.ContentControl,
         System.Windows.IWeakEventListener,
@@ -465,7 +466,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 try
                 {
-                    if (m_rd == null || false == m_rd.anfzu())
+                    if (m_rd == null || false == m_rd.IsValidDevice())
                     {
                         amxmf(); // must continue rendering to ensure that device loosing will be detected, if renderer not created fully.
                         lock (amxbh)
@@ -900,7 +901,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // amxmf. In every other case, including m_rd being null, it is logged.
                     if (ex is NullReferenceException)
                     {
-                        if (m_rd != null && false == m_rd.anfzu())
+                        if (m_rd != null && false == m_rd.IsValidDevice())
                         {
                             amxmf();
                         }

@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// The fill starts one pixel before the origin. For a width of 800 it covers -1
 				// through 800.
 				RectangleRD fillRect = new RectangleRD(-1, -1, (int)(chartRect.Width + 1), (int)(chartRect.Height + 1));
-				RectangleRD savedGraphRect = new RectangleRD(m_viewXY.analy.X, m_viewXY.analy.Y, m_viewXY.analy.Width, m_viewXY.analy.Height);
+				RectangleRD savedGraphRect = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.X, m_viewXY.m_drawRoundGraphRectInside.Y, m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
 				// In amwko mode the transform is reset, so amwzs is filled untransformed, and the
 				// transform is put back afterwards.
 				if (amwyn == ElvaRo.Common.InternalEnums.Destination.Print)
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					FillRectangle(fillRect, m_fillBackground, false);
 				}
 				// analy is restored so the graph rectangle is the same after the background fill.
-				m_viewXY.analy = savedGraphRect;
+				m_viewXY.m_drawRoundGraphRectInside = savedGraphRect;
 			}
 		}
 
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (clipToGraph)
 			{
 				previousClip = m_rdGDI.GetClipRect();
-				m_rdGDI.SetClipRect(m_viewXY.analy);
+				m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 			}
 			PointFloat center = new PointFloat(0.5f, 0.5f);
 			RenderFill(rect, center, 0, fill, true);
@@ -718,7 +718,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			rectCenter.X += (int)rotatedOffset.X;
 			rectCenter.Y -= (int)rotatedOffset.Y;
 			PointFloat gradientCenter = new PointFloat(0.5f, 0.5f);
-			global::ElvaRo.RenderingEngine.DrawData brush = null;
+			RenderPrimitive brush = null;
 			double gradientDirection = fill.m_dGradientDirection % 360;
 			// Both angles are reduced modulo 360. Angle 30 with gradient 350 gives 20. Negative
 			// inputs keep their sign.
@@ -770,13 +770,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			RectangleRD savedGraphRect = new RectangleRD(m_viewXY.analy.X, m_viewXY.analy.Y, m_viewXY.analy.Width, m_viewXY.analy.Height);
+			RectangleRD savedGraphRect = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.X, m_viewXY.m_drawRoundGraphRectInside.Y, m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
 			amxkz();
 			for (int index = 0; index < m_viewXY.m_listLegendBoxes.Count; index++)
 			{
 				amycx(index);
 			}
-			m_viewXY.analy = savedGraphRect;
+			m_viewXY.m_drawRoundGraphRectInside = savedGraphRect;
 			m_rdGDI.SetClipRect(amxhk);
 		}
     }

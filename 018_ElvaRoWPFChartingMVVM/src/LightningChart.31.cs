@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // analy is widened while the panel is drawn and restored at the end. Its copy here
             // truncates each coordinate to an integer.
-            RectangleRD savedArea = new RectangleRD( ( int )m_viewXY.analy.X, ( int )m_viewXY.analy.Y, ( int )m_viewXY.analy.Width, ( int )m_viewXY.analy.Height );
+            RectangleRD savedArea = new RectangleRD( ( int )m_viewXY.m_drawRoundGraphRectInside.X, ( int )m_viewXY.m_drawRoundGraphRectInside.Y, ( int )m_viewXY.m_drawRoundGraphRectInside.Width, ( int )m_viewXY.m_drawRoundGraphRectInside.Height );
             int iWidth = width + padding * 2;
             int iHeight = height + padding * 2;
             int left = x;
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // This rectangle covers the padding on all sides plus the shadow, and it stays in
             // analy only until the panel is drawn.
-            m_viewXY.analy = new RectangleRD( left - padding, top - padding, iWidth, iHeight );
+            m_viewXY.m_drawRoundGraphRectInside = new RectangleRD( left - padding, top - padding, iWidth, iHeight );
             if ( shadow.m_bVisible )
             {
                 // The shadow is drawn before the panel so that the panel's fill and border paint
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             );
             // The earlier area is restored before returning, so the widened area never outlives
             // this call.
-            m_viewXY.analy = savedArea;
+            m_viewXY.m_drawRoundGraphRectInside = savedArea;
             // The returned rectangle and the new clip exclude both padding and shadow. The
             // caller's previous clip is not restored here.
             renderedRect = new RectangleRD( x, y, width, height );

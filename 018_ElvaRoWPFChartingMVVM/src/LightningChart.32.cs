@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (amxzt(legendBox, ref clipRect, true))
             {
                 RectangleRD clipRectInt = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
-                m_viewXY.analy = clipRectInt;
+                m_viewXY.m_drawRoundGraphRectInside = clipRectInt;
                 FillLegendScaleRect(fillStyle, bandRect, fill, clipRectInt);
                 // The value from amwbt is saved and handed back to amwbu after the wireframe, so
                 // the drawing that follows sees it unchanged.
@@ -177,10 +177,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // m_viewXY.analy holds the gap's integer clip only while the gap is filled,
                     // and is restored afterwards.
-                    RectangleRD oldViewRect = m_viewXY.analy;
-                    m_viewXY.analy = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
+                    RectangleRD oldViewRect = m_viewXY.m_drawRoundGraphRectInside;
+                    m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
                     amycu(bandRect, fill, true);
-                    m_viewXY.analy = oldViewRect;
+                    m_viewXY.m_drawRoundGraphRectInside = oldViewRect;
                 }
                 if (reversed)
                 {
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (amxzt(legendBox, ref clipRect, true))
                 {
                     RectangleRD stepClipRectInt = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
-                    m_viewXY.analy = stepClipRectInt;
+                    m_viewXY.m_drawRoundGraphRectInside = stepClipRectInt;
                     FillLegendScaleRect(fillStyle, bandRect, fill, stepClipRectInt);
                     RectangleRD stepOldClip = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(clipRect);
@@ -273,10 +273,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     clipRect = new RectangleRD(bandRect.X, bandRect.Y, bandRect.Width, bandRect.Height);
                     if (amxzt(legendBox, ref clipRect, true))
                     {
-                        RectangleRD stepOldViewRect = m_viewXY.analy;
-                        m_viewXY.analy = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
+                        RectangleRD stepOldViewRect = m_viewXY.m_drawRoundGraphRectInside;
+                        m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
                         amycu(bandRect, fill, true);
-                        m_viewXY.analy = stepOldViewRect;
+                        m_viewXY.m_drawRoundGraphRectInside = stepOldViewRect;
                     }
                 }
                 stepY = offsetY + bandY;

@@ -226,8 +226,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // m_graphArea is replaced by the clipped icon box while the fill renders and
                     // is restored afterwards. Both the swap and the restore happen only when
                     // ClipToLegendView returns true.
-                    ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_graphArea.Location.X, m_viewXY.m_graphArea.Location.Y,
-                        m_viewXY.m_graphArea.Width, m_viewXY.m_graphArea.Height);
+                    ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Location.X, m_viewXY.m_drawRoundGraphRectInside.Location.Y,
+                        m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
 
                     // The box is centred on iIconY. With iIconY 20 and iIconH 16 it spans 12 to
                     // 28.
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // false, the icon is skipped.
                     if (ClipToLegendView(legendView, ref barBox, true))
                     {
-                        m_viewXY.m_graphArea = new ElvaRo.RenderingDefinitions.RectangleRD((int)barBox.X, (int)barBox.Y, (int)barBox.Width, (int)barBox.Height);
+                        m_viewXY.m_drawRoundGraphRectInside = new ElvaRo.RenderingDefinitions.RectangleRD((int)barBox.X, (int)barBox.Y, (int)barBox.Width, (int)barBox.Height);
                         // The fill is inset 3 px on each side, so its width is iIconAreaWidth - 6.
                         RenderFill(new ElvaRo.RenderingDefinitions.RectangleRD(iIconX + 3, iIconRowY, iIconAreaWidth - 6, iIconSize), bs.m_fillLegendIcon, true);
 
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         // This is only reached when m_graphArea was swapped, so it is always put
                         // back here.
-                        m_viewXY.m_graphArea = areaOrg;
+                        m_viewXY.m_drawRoundGraphRectInside = areaOrg;
                     }
                     #endregion
                 }
@@ -280,13 +280,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD barBox = new ElvaRo.RenderingDefinitions.RectangleRD(iIconX, iIconY - iIconH / 2, iIconAreaWidth, iIconH);
                     if (ClipToLegendView(legendView, ref barBox, true))
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_graphArea.Location.X, m_viewXY.m_graphArea.Location.Y,
-                            m_viewXY.m_graphArea.Width, m_viewXY.m_graphArea.Height);
+                        ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Location.X, m_viewXY.m_drawRoundGraphRectInside.Location.Y,
+                            m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
 
-                        m_viewXY.m_graphArea = new ElvaRo.RenderingDefinitions.RectangleRD((int)barBox.X, (int)barBox.Y, (int)barBox.Width, (int)barBox.Height);
+                        m_viewXY.m_drawRoundGraphRectInside = new ElvaRo.RenderingDefinitions.RectangleRD((int)barBox.X, (int)barBox.Y, (int)barBox.Width, (int)barBox.Height);
                         RenderFill(new ElvaRo.RenderingDefinitions.RectangleRD(iIconX + 3, iIconRowY, iIconAreaWidth - 6, iIconSize), bn.m_fillLegendIcon, true);
 
-                        m_viewXY.m_graphArea = areaOrg;
+                        m_viewXY.m_drawRoundGraphRectInside = areaOrg;
                     }
                     #endregion
                 }
@@ -312,10 +312,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD barBox = new ElvaRo.RenderingDefinitions.RectangleRD(iIconX, iIconY - iIconH / 2, iIconAreaWidth, iIconH);
                     if (ClipToLegendView(legendView, ref barBox, true))
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_graphArea.Location.X, m_viewXY.m_graphArea.Location.Y,
-                            m_viewXY.m_graphArea.Width, m_viewXY.m_graphArea.Height);
+                        ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Location.X, m_viewXY.m_drawRoundGraphRectInside.Location.Y,
+                            m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
 
-                        m_viewXY.m_graphArea = new ElvaRo.RenderingDefinitions.RectangleRD((int)barBox.X, (int)barBox.Y, (int)barBox.Width, (int)barBox.Height);
+                        m_viewXY.m_drawRoundGraphRectInside = new ElvaRo.RenderingDefinitions.RectangleRD((int)barBox.X, (int)barBox.Y, (int)barBox.Width, (int)barBox.Height);
 
                         // Two candles share the icon: up on the left half and down from the
                         // centre. With iIconAreaWidth 30 each is 14 wide, starting at iIconX and
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             lineLegend.Dispose();
                         }
 
-                        m_viewXY.m_graphArea = areaOrg;
+                        m_viewXY.m_drawRoundGraphRectInside = areaOrg;
                     }
                     #endregion
                 }
@@ -394,10 +394,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD boxRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconCenterX, iconCenterY, iIconAreaWidth + 2, iIconH + 2);
                     if (ClipToLegendView(legendView, ref boxRect, true))
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_graphArea.Location.X, m_viewXY.m_graphArea.Location.Y,
-                            m_viewXY.m_graphArea.Width, m_viewXY.m_graphArea.Height);
+                        ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Location.X, m_viewXY.m_drawRoundGraphRectInside.Location.Y,
+                            m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
 
-                        m_viewXY.m_graphArea = new ElvaRo.RenderingDefinitions.RectangleRD((int)boxRect.X, (int)boxRect.Y, (int)boxRect.Width, (int)boxRect.Height);
+                        m_viewXY.m_drawRoundGraphRectInside = new ElvaRo.RenderingDefinitions.RectangleRD((int)boxRect.X, (int)boxRect.Y, (int)boxRect.Width, (int)boxRect.Height);
                         PointFloat[] afVISPts = new PointFloat[] { };
                         // Each row of three vertices is one triangle. For HighLowSeries the lower
                         // edge runs through iconLow, so the fill meets the low line. The other
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_renderer.RenderVisual(highPoints, true);
                         }
                         #endregion
-                        m_viewXY.m_graphArea = areaOrg;
+                        m_viewXY.m_drawRoundGraphRectInside = areaOrg;
                     }
                     #endregion
                 }
@@ -573,10 +573,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD boxRect = new ElvaRo.RenderingDefinitions.RectangleRD(iconCenterX, iconCenterY, iIconAreaWidth + 2, iIconH + 2);
                     if (ClipToLegendView(legendView, ref boxRect, true))
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_graphArea.Location.X, m_viewXY.m_graphArea.Location.Y,
-                            m_viewXY.m_graphArea.Width, m_viewXY.m_graphArea.Height);
+                        ElvaRo.RenderingDefinitions.RectangleRD areaOrg = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Location.X, m_viewXY.m_drawRoundGraphRectInside.Location.Y,
+                            m_viewXY.m_drawRoundGraphRectInside.Width, m_viewXY.m_drawRoundGraphRectInside.Height);
 
-                        m_viewXY.m_graphArea = new ElvaRo.RenderingDefinitions.RectangleRD((int)boxRect.X, (int)boxRect.Y, (int)boxRect.Width, (int)boxRect.Height);
+                        m_viewXY.m_drawRoundGraphRectInside = new ElvaRo.RenderingDefinitions.RectangleRD((int)boxRect.X, (int)boxRect.Y, (int)boxRect.Width, (int)boxRect.Height);
 
                         // Four triangles fill the same outline that the border line traces below.
                         // The right edge ends at iconLow.
@@ -609,7 +609,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         #endregion
 
-                        m_viewXY.m_graphArea = areaOrg;
+                        m_viewXY.m_drawRoundGraphRectInside = areaOrg;
                     }
                     #endregion
                 }

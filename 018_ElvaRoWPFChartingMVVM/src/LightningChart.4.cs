@@ -13,6 +13,7 @@ using ElvaRo.WPF.ChartingMVVM.EventMarkers;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>

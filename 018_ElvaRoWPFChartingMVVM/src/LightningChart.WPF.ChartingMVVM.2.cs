@@ -324,8 +324,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // stack segment at anfhz.
                                     if (m_viewXY.Border.m_RenderBehindSeries == false)
                                     {
-                                        rdClinpRect = new RectangleRD(m_viewXY.analy.Left, y,
-                                        m_viewXY.analy.Width, height);
+                                        rdClinpRect = new RectangleRD(m_viewXY.m_drawRoundGraphRectInside.Left, y,
+                                        m_viewXY.m_drawRoundGraphRectInside.Width, height);
                                     }
                                     else //StackSegmentBorder is involved
                                     {
@@ -488,11 +488,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         RectangleRD rdYAxe;
                                         if (graphIndex == 0)
                                         {
-                                            rdYAxe = RectangleRD.amvlm(axisX.anfhx, m_viewXY.analy);
+                                            rdYAxe = RectangleRD.amvlm(axisX.anfhx, m_viewXY.m_drawRoundGraphRectInside);
                                         }
                                         else
                                         {
-                                            rdYAxe = RectangleRD.amvlm(axisX.anfhy, m_viewXY.analy);
+                                            rdYAxe = RectangleRD.amvlm(axisX.anfhy, m_viewXY.m_drawRoundGraphRectInside);
                                         }
 
                                         series.ancti = new PointFloat(rdYAxe.X, rdYAxe.Y);

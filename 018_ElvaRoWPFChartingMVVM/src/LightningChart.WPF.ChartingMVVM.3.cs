@@ -65,11 +65,11 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 		bool renderMap = map.m_mapType != ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.NoMap && map.andsr != null;
 		if (renderMap)
 		{
-			m_rdGDI.SetClipRect(m_viewXY.analy);
+			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 			// Map layers below the intensity-series index are drawn before the axes and series.
 			// Line 159 draws the rest afterwards.
 			amyas(map, 0, m_iRenderIntensitySeriesBeforeLayerIndex - 1);
-			m_rdGDI.SetClipRect(m_viewXY.analy);
+			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 			// The amxvw call may change amwza and amwyz. They are saved here and restored
 			// afterwards, and analx and analv are recomputed from the restored size.
 			int savedWidth = m_iClientSizeW;
@@ -77,7 +77,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			m_iResizeWidth = m_iClientSizeW;
 			m_iResizeHeight = m_iClientSizeH;
 			m_viewXY.m_drawRoundGraphRect = m_viewXY.anabg();
-			m_viewXY.analv = m_viewXY.GetGraphSegmentInfo();
+			m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
 			amxfm = true;
 			amxvw();
 			m_iClientSizeW = savedWidth;
@@ -85,7 +85,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			m_iResizeWidth = m_iClientSizeW;
 			m_iResizeHeight = m_iClientSizeH;
 			m_viewXY.m_drawRoundGraphRect = m_viewXY.anabg();
-			m_viewXY.analv = m_viewXY.GetGraphSegmentInfo();
+			m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
 		}
 		if (m_viewXY.m_listXAxes != null)
 		{
@@ -106,7 +106,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					}
 					if (sweepPart == 1)
 					{
-						axis.anfhx = m_viewXY.analy;
+						axis.anfhx = m_viewXY.m_drawRoundGraphRectInside;
 						m_rdGDI.SetClipRect(axis.anfhx);
 						amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, renderOption);
 						m_rdGDI.SetClipRect(amxhk);
@@ -116,8 +116,8 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					// 100 + 10 = 5.
 					double sweepStart = axis.m_dScrollPos - range + gap;
 					axis.anfhx.X = MathRoutines.RoundToInt(axis.ValueToCoord(sweepStart, bCheckVertical: true));
-					axis.anfhx.Y = m_viewXY.analy.Y;
-					axis.anfhx.Height = m_viewXY.analy.Height;
+					axis.anfhx.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
+					axis.anfhx.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
 					axis.anfhx.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.anfhx.X - 1f;
 					if (axis.anfhx.Width > 0f)
 					{
@@ -128,7 +128,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 						axis.anfhx.Width = m_iClientSizeW - axis.anfhx.X;
 						m_rdGDI.SetClipRect(amxhk);
 					}
-					ElvaRo.RenderingDefinitions.RectangleRD graphArea = m_viewXY.analy;
+					ElvaRo.RenderingDefinitions.RectangleRD graphArea = m_viewXY.m_drawRoundGraphRectInside;
 					axis.anfhy.X = graphArea.X;
 					axis.anfhy.Y = graphArea.Y;
 					axis.anfhy.Height = graphArea.Height;
@@ -154,7 +154,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 				}
 				else
 				{
-					axis.anfhx = m_viewXY.analy;
+					axis.anfhx = m_viewXY.m_drawRoundGraphRectInside;
 					m_rdGDI.SetClipRect(axis.anfhx);
 					amydt(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, renderOption);
 					m_rdGDI.SetClipRect(amxhk);
@@ -163,7 +163,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 		}
 		if (renderMap)
 		{
-			m_rdGDI.SetClipRect(m_viewXY.analy);
+			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 			amxfm = true;
 			amxvw();
 			amyas(map, m_iRenderIntensitySeriesBeforeLayerIndex, map.andsr.Length - 1);
@@ -182,7 +182,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			{
 			}
 			RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
-			m_rdGDI.SetClipRect(m_viewXY.analy);
+			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 			m_viewXY.m_autoLabelLocator.anafo();
 			m_rdGDI.SetClipRect(savedClip);
 		}

@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				WaterfallSeries3D waterfallSeries = series as WaterfallSeries3D;
 				separatorWidth = (float)(waterfallSeries.m_contourLineStyle != WaterfallContourLineType.None ? lineWidth : 0);
 			}
-			global::ElvaRo.RenderingEngine.DrawData gradientShape = new global::ElvaRo.RenderingEngine.DrawData(global::ElvaRo.RenderingEngine.DrawData.sitfw.amwab);
+			RenderPrimitive gradientShape = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Rectangles);
 			PointFloat[] corners = new PointFloat[] { new PointFloat(scaleRect.Location.X, scaleRect.Location.Y), new PointFloat(scaleRect.Right, scaleRect.Bottom) };
 			gradientShape.amvzu(corners);
 			// At least one step is required, because steps[0] and steps[count - 1] are read
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// shapes stays null, and nothing is drawn, when the wireframe type is None or the
 			// series is none of the handled types.
-			List<global::ElvaRo.RenderingEngine.DrawData> shapes = null;
+			List<RenderPrimitive> shapes = null;
 			if (!(series is SurfaceGridSeries3D))
 			{
 				if (!(series is SurfaceMeshSeries3D))
@@ -231,14 +231,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (shapes != null)
 			{
-				foreach (global::ElvaRo.RenderingEngine.DrawData shape in shapes)
+				foreach (RenderPrimitive shape in shapes)
 				{
 					this.m_rdGDI.DrawPrimitive(shape, true);
 				}
 			}
 		}
 
-		private List<global::ElvaRo.RenderingEngine.DrawData> amydl(float x, float y, float width, float height, float stepX, float stepY, LineStyle sourceLineStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
+		private List<RenderPrimitive> amydl(float x, float y, float width, float height, float stepX, float stepY, LineStyle sourceLineStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
 		{
 			// A new LineStyle is built so that the colour changes made here and in amydn do not
 			// touch the series' own wireframe style.
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				lineStyle.m_color = steps[stepIndex].m_color;
 			}
-			List<global::ElvaRo.RenderingEngine.DrawData> shapes = null;
+			List<RenderPrimitive> shapes = null;
 			switch (wireframeType)
 			{
 				case WaterfallWireframeType.Wireframe:
@@ -281,14 +281,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Same mapping as the waterfall overload, but dot types are also handled and amyyx is set
 		/// to global::ElvaRo.RenderingDefinitions.LineJointMitering.amvim.
 		/// </summary>
-		private List<global::ElvaRo.RenderingEngine.DrawData> amydl(float x, float y, float width, float height, float stepX, float stepY, LineStyle sourceLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
+		private List<RenderPrimitive> amydl(float x, float y, float width, float height, float stepX, float stepY, LineStyle sourceLineStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, bool gradient)
 		{
 			LineStyle lineStyle = new LineStyle((IChartNode)null);
 			lineStyle.m_color = sourceLineStyle.m_color;
 			lineStyle.m_enumPattern = sourceLineStyle.m_enumPattern;
 			lineStyle.amyyx = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 			lineStyle.m_dWidth = sourceLineStyle.m_dWidth;
-			List<global::ElvaRo.RenderingEngine.DrawData> shapes = null;
+			List<RenderPrimitive> shapes = null;
 			switch (wireframeType)
 			{
 				case SurfaceWireframeType3D.Dots:
@@ -332,9 +332,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return shapes;
 		}
 
-		private List<global::ElvaRo.RenderingEngine.DrawData> amydm(float x, float y, float width, float height, float stepX, float stepY, SurfaceWireframeType3D wireframeType, LineStyle lineStyle)
+		private List<RenderPrimitive> amydm(float x, float y, float width, float height, float stepX, float stepY, SurfaceWireframeType3D wireframeType, LineStyle lineStyle)
 		{
-			List<global::ElvaRo.RenderingEngine.DrawData> shapes = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			List<RenderPrimitive> shapes = new List<RenderPrimitive>();
 			ColorRD fromColor = ColorRD.Red;
 			ColorRD toColor = ColorRD.Violet;
 			PointFloat[] points = new PointFloat[2];
@@ -403,9 +403,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return shapes;
 		}
 
-		private List<global::ElvaRo.RenderingEngine.DrawData> amydn(float x, float y, float width, float height, float stepX, float stepY, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, LineStyle lineStyle, bool gradient)
+		private List<RenderPrimitive> amydn(float x, float y, float width, float height, float stepX, float stepY, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, LineStyle lineStyle, bool gradient)
 		{
-			List<global::ElvaRo.RenderingEngine.DrawData> shapes = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			List<RenderPrimitive> shapes = new List<RenderPrimitive>();
 			ColorRD endColor = steps[stepIndex].m_color;
 			// The gradient runs from the previous step's colour to this step's colour. Step 0 has
 			// no previous step and uses its own colour at both ends.
@@ -490,9 +490,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return shapes;
 		}
 
-		private List<global::ElvaRo.RenderingEngine.DrawData> amydo(bool byColumns, float x, float y, float width, float height, float stepX, float stepY)
+		private List<RenderPrimitive> amydo(bool byColumns, float x, float y, float width, float height, float stepX, float stepY)
 		{
-			List<global::ElvaRo.RenderingEngine.DrawData> shapes = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			List<RenderPrimitive> shapes = new List<RenderPrimitive>();
 			ColorRD fromColor = ColorRD.Red;
 			ColorRD toColor = ColorRD.Violet;
 			// The column and row counts are truncated, plus one, and give an upper bound for the
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return shapes;
 		}
 
-		private List<global::ElvaRo.RenderingEngine.DrawData> amydp(bool byColumns, float x, float y, float stepX, float stepY, float width, float height, SurfaceWireframeType3D wireframeType, ColorRD dotColor, List<PaletteStep> steps, int stepIndex, bool gradient, bool ascending)
+		private List<RenderPrimitive> amydp(bool byColumns, float x, float y, float stepX, float stepY, float width, float height, SurfaceWireframeType3D wireframeType, ColorRD dotColor, List<PaletteStep> steps, int stepIndex, bool gradient, bool ascending)
 		{
 			ColorRD endColor = steps[stepIndex].m_color;
 			ColorRD startColor = (1 > stepIndex ? endColor : steps[stepIndex - 1].m_color);
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 				}
 			}
-			return new List<global::ElvaRo.RenderingEngine.DrawData>(1)
+			return new List<RenderPrimitive>(1)
 			{
 				this.m_rdGDI.CreateColoredPoints(points, colors)
 			};

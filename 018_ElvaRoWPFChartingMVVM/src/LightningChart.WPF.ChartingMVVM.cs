@@ -132,7 +132,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			amwyn = previousState;
 			// The clip is limited to analy while anafn runs, then restored.
 			RectangleRD previousClip = m_rd.GetClipRect();
-			m_rd.SetClipRect(m_viewXY.analy);
+			m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 			m_viewXY.m_autoLabelLocator.anafn();
 			m_rd.SetClipRect(previousClip);
 		}

@@ -594,7 +594,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             if (m_viewXY.m_fillGraph != null && m_viewXY.m_fillGraph.m_enumStyle != 0)
             {
                 // The fill covers analx but is clipped to analy.
-                amxwp(new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRect.X, m_viewXY.m_drawRoundGraphRect.Y, m_viewXY.m_drawRoundGraphRect.Width, m_viewXY.m_drawRoundGraphRect.Height), m_viewXY.m_fillGraph, clip: true, m_viewXY.analy);
+                amxwp(new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.m_drawRoundGraphRect.X, m_viewXY.m_drawRoundGraphRect.Y, m_viewXY.m_drawRoundGraphRect.Width, m_viewXY.m_drawRoundGraphRect.Height), m_viewXY.m_fillGraph, clip: true, m_viewXY.m_drawRoundGraphRectInside);
             }
         }
     }

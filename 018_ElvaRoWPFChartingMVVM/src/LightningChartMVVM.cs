@@ -7,6 +7,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
+	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 	/// <summary>
 	/// Chart control.
 	/// </summary>
@@ -517,7 +518,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			GraphSegmentInfo segments = m_viewXY.analv;
+			GraphSegmentInfo segments = m_viewXY.m_drawRoundGsdi;
 			bool autoSpace = m_viewXY.m_bAutoSpaceLegendBoxes;
 			int segmentIndex = legendBox.m_iSegmentIndex;
 			YAxesLayout layout = m_viewXY.m_axisLayout.m_YAxesLayout;
@@ -539,11 +540,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				amxlb(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphTopCenter:
-				legendBox.anahs.amvmf = (int)(m_viewXY.analy.X + m_viewXY.analy.Width / 2f - legendBox.anahs.amzld / 2);
+				legendBox.anahs.amvmf = (int)(m_viewXY.m_drawRoundGraphRectInside.X + m_viewXY.m_drawRoundGraphRectInside.Width / 2f - legendBox.anahs.amzld / 2);
 				amxlb(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphTopRight:
-				legendBox.anahs.amvmf = (int)(m_viewXY.analy.Right - legendBox.anahs.amzld);
+				legendBox.anahs.amvmf = (int)(m_viewXY.m_drawRoundGraphRectInside.Right - legendBox.anahs.amzld);
 				amxlb(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphLeftMarginCenter:
@@ -563,11 +564,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				amxlc(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphBottomCenter:
-				legendBox.anahs.amvmf = (int)(m_viewXY.analy.X + m_viewXY.analy.Width / 2f - legendBox.anahs.amzld / 2);
+				legendBox.anahs.amvmf = (int)(m_viewXY.m_drawRoundGraphRectInside.X + m_viewXY.m_drawRoundGraphRectInside.Width / 2f - legendBox.anahs.amzld / 2);
 				amxlc(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphBottomRight:
-				legendBox.anahs.amvmf = (int)(m_viewXY.analy.Right - legendBox.anahs.amzld);
+				legendBox.anahs.amvmf = (int)(m_viewXY.m_drawRoundGraphRectInside.Right - legendBox.anahs.amzld);
 				amxlc(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			}

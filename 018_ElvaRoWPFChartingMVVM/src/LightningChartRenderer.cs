@@ -1,5 +1,6 @@
 namespace ElvaRo.WPF.ChartingMVVM
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     using ElvaRo.Licensing;
     using ElvaRo.RenderingEngine;
     using ElvaRo.RenderingEngine.RenderingEngineBase;
@@ -587,7 +588,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     _msgType = MessageType.EngineMessage;
                     break;
             } // end of switch
-            OnChartMessage(_msgSeverity, _msgType, appMessage.m_strMessage, appMessage.m_strStringParameter, "", false, null);
+            HandleChartMessage(_msgSeverity, _msgType, appMessage.m_strMessage, appMessage.m_strStringParameter, "", false, null);
 
             // some special actions that needs to be done
             if (appMessage.m_messageType == RenderingEngine.RenderingEngineBase.EngineMessageType.FrontBufferAvailable)
@@ -1250,7 +1251,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     long lDurationInMSec = m_sDurationMonitor.ElapsedMilliseconds;
                     if (lDurationInMSec > m_lDurationInMSecMax)
                     {
-                        OnChartMessage(MessageSeverity.Warning, MessageType.BeginUpdateEndUpdateCallCountMismatch, this, string.Format(global::EncodedStrings.Get(9588), m_iBeginUpdateCountPublic, lDurationInMSec), null, false, null);
+                        HandleChartMessage(MessageSeverity.Warning, MessageType.BeginUpdateEndUpdateCallCountMismatch, this, string.Format(global::EncodedStrings.Get(9588), m_iBeginUpdateCountPublic, lDurationInMSec), null, false, null);
                         bCanDevMsgReadyPostToOwner = true;
                     }
                 }

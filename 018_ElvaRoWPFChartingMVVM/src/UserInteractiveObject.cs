@@ -8,6 +8,7 @@ using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     /// <summary>
     /// User interaction base class, handles basic user interactions on some chart object.
     /// </summary>

@@ -8,6 +8,7 @@ using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     /// <summary>
     /// WPF font. Converts WPF font to Winforms font.
     /// </summary>

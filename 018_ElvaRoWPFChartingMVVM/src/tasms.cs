@@ -223,6 +223,10 @@ internal class RenderPrimitive : global::ElvaRo.RenderingEngine.DrawData
 		Rectangles,
 		Text,
 		Bitmap,
+		CustomColoredPoints,
+		PointsColored,
+		Polygon,
+		PolygonListFixed,
 	}
 }
 internal class SeriesArrayPrimitive : RenderPrimitive

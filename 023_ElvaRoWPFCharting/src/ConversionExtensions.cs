@@ -157,5 +157,31 @@ namespace ElvaRo.WPF.Charting
             var c = ConversionRoutines.ToWPFColor(System.Drawing.Color.FromArgb(value));
             return c;
         }
+
+        // The check box with a mark style, as 015's engine copy draws it (tavum.2.cs DrawCheckBox with
+        // CheckmarkStyle). The core's engines draw the frame and the ThickMark mark; the Thin and XMark
+        // marks are drawn here as four triangles at the fractions of the box size that 015's engine uses.
+        internal static void DrawCheckBox(this ElvaRo.RenderingEngine.IRenderingEngine rd, int x, int y, int size, int borderWidth, bool isChecked,
+            ColorRD colorCheckBox, ColorRD colorCheckMark, CheckmarkStyle style)
+        {
+            if (!isChecked || style == CheckmarkStyle.ThickMark)
+            {
+                rd.DrawCheckBox(x, y, size, borderWidth, isChecked, colorCheckBox, colorCheckMark);
+                return;
+            }
+            rd.DrawCheckBox(x, y, size, borderWidth, false, colorCheckBox, colorCheckMark);
+            float[] f = style == CheckmarkStyle.Thin
+                ? new float[] { 0.15f, 0.35f, 0.45f, 0.65f, 0.45f, 0.85f, 0.15f, 0.35f, 0.45f, 0.85f, 0.15f, 0.55f,
+                    0.45f, 0.65f, 0.85f, 0.2f, 0.45f, 0.85f, 0.45f, 0.85f, 0.85f, 0.2f, 0.85f, 0.4f }
+                : new float[] { 0.093f, 0.207f, 0.207f, 0.093f, 0.907f, 0.793f, 0.093f, 0.207f, 0.907f, 0.793f, 0.793f, 0.907f,
+                    0.207f, 0.907f, 0.093f, 0.793f, 0.793f, 0.093f, 0.207f, 0.907f, 0.793f, 0.093f, 0.907f, 0.207f };
+            ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[f.Length / 2];
+            for (int i = 0; i < points.Length; i++)
+                points[i] = new ElvaRo.RenderingDefinitions.PointFloat(x + size * f[2 * i], y + size * f[2 * i + 1]);
+            ElvaRo.RenderingEngine.DrawData mark = null;
+            rd.MakeTriangleListDrawData(ref mark, points, colorCheckMark.ToArgb());
+            rd.DrawWithDrawData(mark);
+            mark.Dispose();
+        }
     }
 }

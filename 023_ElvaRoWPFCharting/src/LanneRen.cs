@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.Charting
             this.rjpdb = true;
             lock (this.rjpel)
             {
-                this.rjpfv--;
+                this.m_iUpdateCount--;
                 // Both pending states, rjqiq and rjqip, become rjqio under the lock.
                 if (this.rjpek == LightningChart.cgyyf.rjqiq || this.rjpek == LightningChart.cgyyf.rjqip)
                 {

@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         internal bool m_Visible = true;
         [NonSerialized]
-        internal ColorRD m_Color = DefaultColors.BorderColor.ToColorRD();
+        internal ColorRD m_Color = DefaultColors.GraphBorder.ToColorRD();
         internal UIColor m_ColorUI;
         public ThinBorder() : this(null, true) { }
         public ThinBorder(IChartNode Owner, bool Visible = true) : base(Owner)
@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.Charting
             m_Visible = Visible;
             // Keeps the WPF color and the rendering color in step. The Color setter uses the same
             // call.
-            ChartTools.SetColorAndUpdateColorRD(ref m_ColorUI, DefaultColors.BorderColor, ref m_Color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_ColorUI, DefaultColors.GraphBorder, ref m_Color);
         }
         internal virtual bool Custom()
         {

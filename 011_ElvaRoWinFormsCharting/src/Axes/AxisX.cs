@@ -2155,7 +2155,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                             firstX = DateTimeToAxisValue(stockSeries2.m_aDataPoints[0].Date);
                         }
                         stockSeries2.DeletePointsBeforeX(minValue, this, true);
-                        stockSeries2.dlkml(firstX, minValue);
+                        stockSeries2.RaiseOldDataDropped(firstX, minValue);
                     }
                 }
                 if (m_Chart.m_viewXY.m_bDropOldEventMarkers)

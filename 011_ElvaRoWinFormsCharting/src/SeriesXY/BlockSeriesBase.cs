@@ -38,6 +38,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         [NonSerialized]
         internal BLOCKDATATYPE[] lockedBlocks;
+        // The largest X removed when RemoveFromHead emptied the series.
+        [NonSerialized]
+        internal double m_maxRemovedX;
         /////////////////////////////////////////////////////////////////////////////////////////////////////////////////
         // Constructors and destructors
 #pragma warning disable 1591
@@ -76,7 +79,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal void SetLockedBlocks(BLOCKDATATYPE[] newLockedBlocks, bool disposeStatistics = false)
         {
             // Free previous block data.
-            FreeBlockDrawData(disposeStatistics);
+            inhxt(disposeStatistics);
 
             lockedBlocks = newLockedBlocks;
 
@@ -113,7 +116,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     if (lockedBlocks[i] != null)
                     {
                         naucj[i] = natwq;
-                        natwq += PointCount(i);
+                        natwq += uwnvl(i);
                         nauat++;
                     }
                 }
@@ -157,13 +160,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (lockedBlocks != null)
             {
                 PointDouble2D prevPt;
-                bool bValueRectInvalidationNeeded = this.m_bValueRectInvalidationNeeded;
-                this.m_bValueRectInvalidationNeeded = false;
-                if (this.TryGetPoint((GetSampleDataCount() - 1), out prevPt))
+                bool bValueRectInvalidationNeeded = this.nauby;
+                this.nauby = false;
+                if (this.uwnvk((GetPointCount() - 1), out prevPt))
                 {
                     nauck.XMax = prevPt.X;
                 }
-                this.m_bValueRectInvalidationNeeded = bValueRectInvalidationNeeded;
+                this.nauby = bValueRectInvalidationNeeded;
             }
         }
 
@@ -239,15 +242,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return natwq;
             }
 
-            lock (this.m_syncRoot)
+            lock (this.m_lockPointsChanged)
             {
                 // Appending while the value rectangle awaits recalculation throws instead of
                 // mixing stale and new ranges.
-                if (this.m_bValueRectInvalidationNeeded)
+                if (this.nauby)
                 {
-                    throw new Exception("Adding blocks is prohibited when value rectangle is invalidated! Call RefreshGraph() first!" + " " + this.m_debugStr);
+                    throw new Exception("Adding blocks is prohibited when value rectangle is invalidated! Call RefreshGraph() first!" + " " + this.nauct);
                 }
-                this.DebugSetStr("BlockSeriesBase.AddBlock", true);
+                this.inhwl("BlockSeriesBase.AddBlock", true);
                 // The count is raised first so that the test below detects a full ring before
                 // anything is written.
                 nauat++;
@@ -343,16 +346,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 nauco = true;
                 // Deferred invalidation is recorded only while the owner is alive and updates are
                 // not suspended.
-                if (global::ChartHelper.IsAlive(m_owner, false) && m_owner.m_iUpdateSuspendCount == 0)
+                if (global::ChartHelper.IsAlive(m_Chart, false) && m_Chart.lmtgv == 0)
                 {
                     naucp = !invalidate;
                 }
-                this.DebugSetStr("BlockSeriesBase.AddBlock", false);
+                this.inhwl("BlockSeriesBase.AddBlock", false);
                 nauck.Reset();
             }
             if (invalidate)
             {
-                SeriesInvalidated(this, this, 0u, "");
+                ExecPropertyChanged(this, this, 0u, "");
             }
             return natwq;
         }
@@ -418,13 +421,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 throw new ObjectDisposedException("BlockXYSeries", "Series has been diposed.");
             }
 
-            lock (this.m_syncRoot)
+            lock (this.m_lockPointsChanged)
             {
-                if (this.m_bValueRectInvalidationNeeded)
+                if (this.nauby)
                 {
-                    throw new Exception("Removing blocks is prohibited when value rectangle is invalidated! Call RefreshGraph() first!" + " " + this.m_debugStr);
+                    throw new Exception("Removing blocks is prohibited when value rectangle is invalidated! Call RefreshGraph() first!" + " " + this.nauct);
                 }
-                this.DebugSetStr("BlockSeriesBase.RemoveFromHead", true);
+                this.inhwl("BlockSeriesBase.RemoveFromHead", true);
                 if (removeCount > 0)
                 {
                     int ixRunBlock = nauar;
@@ -436,7 +439,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         if (this.lockedBlocks[ixRunBlock] != null)
                         {
-                            int blockPoints = PointCount(ixRunBlock);
+                            int blockPoints = uwnvl(ixRunBlock);
                             // Only whole blocks are removed.
                             if (blockPoints > removeCount)
                             {
@@ -477,19 +480,19 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // If no block was removed, the indexes are left unchanged.
                     if (blockCount == nauat)
                     {
-                        this.DebugSetStr("BlockSeriesBase.RemoveFromHead", false);
+                        this.inhwl("BlockSeriesBase.RemoveFromHead", false);
                         return;
                     }
 
                     RemoveAndShiftBlocks(ixRunBlock, iRemovePoints);
                     // The secondary pointer is cleared when its point can no longer be read after
                     // the shift.
-                    if (0 <= nauci && !TryGetPointX(nauci, ref nauba, ref naubb, out pointX))
+                    if (0 <= nauci && !mjlpl(nauci, ref nauba, ref naubb, out pointX))
                     {
                         nauci = -1;
                     }
                 }
-                this.DebugSetStr("BlockSeriesBase.RemoveFromHead", false);
+                this.inhwl("BlockSeriesBase.RemoveFromHead", false);
             }
         }
 

@@ -35,6 +35,10 @@ namespace ElvaRo.RenderingDefinitions
         BlendOperationAlpha,
 
         // Names the engines use.
-        Clipping
+        Clipping,
+
+        // The fixed-function ambient light colour (an ARGB int) that the charts set before lit
+        // drawing; the Direct3D 9 engine hands it to its device like the states above.
+        Ambient
     }
 }

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// anfsi on the side the centre to target line crosses. Both outputs stay null when amtbt
         /// or its amxhg is null.
         /// </summary>
-        private void anfuv(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::tasmu fill, out global::tasmu border)
+        private void anfuv(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out RenderPrimitive fill, out RenderPrimitive border)
         {
             fill = null;
             border = null;
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             global::ElvaRo.RenderingEngine.DrawData primitive = null;
             amtbt.amxhg.CreateTriangles(ref primitive, fillPoints, LRD.ColorRD.FromArgb(anfsy), false);
-            fill = primitive as global::tasmu;
+            fill = primitive as RenderPrimitive;
 
             if (this.m_bBorderVisible)
             {
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// edge, or replaces a whole corner arc with one. Both outputs stay null when amtbt or its
         /// amxhg is null.
         /// </summary>
-        private void anfuw(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::tasmu fill, out global::tasmu border)
+        private void anfuw(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out RenderPrimitive fill, out RenderPrimitive border)
         {
             fill = null;
             border = null;
@@ -711,7 +711,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (fillIndex != fillPointCount) System.Array.Resize(ref fillPoints, fillIndex);
             global::ElvaRo.RenderingEngine.DrawData primitive = null;
             amtbt.amxhg.CreateTriangles(ref primitive, fillPoints, LRD.ColorRD.FromArgb(anfsy), false);
-            fill = primitive as global::tasmu;
+            fill = primitive as RenderPrimitive;
 
             if (this.m_bBorderVisible)
             {
@@ -848,7 +848,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// scaled to width and height, then moved so its centre sits at half size. The fan uses the
         /// center argument as its hub.
         /// </summary>
-        private void anfux(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::tasmu fill, out global::tasmu border)
+        private void anfux(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out RenderPrimitive fill, out RenderPrimitive border)
         {
             fill = null;
             border = null;
@@ -908,7 +908,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (fillIndex != fillPointCount) System.Array.Resize(ref fillPoints, fillIndex);
             global::ElvaRo.RenderingEngine.DrawData primitive = null;
             amtbt.amxhg.CreateTriangles(ref primitive, fillPoints, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(anfsy), false);
-            fill = primitive as global::tasmu;
+            fill = primitive as RenderPrimitive;
 
             if (this.m_bBorderVisible)
             {
@@ -930,7 +930,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Builds a triangle with its apex at corners 0 and 1 and a third point midway between
         /// corners 2 and 3. Both outputs stay null when amtbt or its amxhg is null.
         /// </summary>
-        private void anfuy(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out global::tasmu fill, out global::tasmu border)
+        private void anfuy(SharpDX.Matrix transform, ElvaRo.RenderingDefinitions.PointFloat center, SharpDX.Vector2[] corners, out RenderPrimitive fill, out RenderPrimitive border)
         {
             fill = null;
             border = null;
@@ -957,7 +957,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             global::ElvaRo.RenderingEngine.DrawData primitive = null;
             amtbt.amxhg.CreateTriangles(ref primitive, fillPoints, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(anfsy), false);
-            fill = primitive as global::tasmu;
+            fill = primitive as RenderPrimitive;
 
             if (this.m_bBorderVisible)
             {

@@ -1,5 +1,6 @@
 namespace ElvaRo.WPF.ChartingMVVM.Axes
 {
+	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 	/// <summary>
 	/// Y-axis class.
 	/// </summary>
@@ -1026,7 +1027,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				// if not segmented get segment bounds info from the arrangement
-				global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.GraphSegmentInfo info = m_ownerView.analv;
+				global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.GraphSegmentInfo info = m_ownerView.m_drawRoundGsdi;
 				if (info == null) { return false; }
 				int index = 0;
 				if (m_ownerView.m_axisLayout != null
@@ -1946,7 +1947,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal float ValueToCoordPx(double value)
 		{
 			//some error occured
-			if (m_ownerView == null || m_ownerView.analv == null)
+			if (m_ownerView == null || m_ownerView.m_drawRoundGsdi == null)
 			{
 				return 0;
 			}

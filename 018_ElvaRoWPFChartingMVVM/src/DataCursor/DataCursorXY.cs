@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 m_viewXY.m_xLabelReservedHeight = 0;
                 return;
             }
-            pdb.m_xLabelRect = engine.GetTextSize(pdb.m_sXLabel, labelFont);
+            pdb.m_xLabelRect = engine.MeasureString(pdb.m_sXLabel, labelFont);
             pdb.m_xLabelRect.X = cursorPoint.X;
 
             RectangleRD axisRectX = axisXRef.m_rectLabelFrame;
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             engine.CreateCache(ref pdb.xLabelFillCache, pdb.xFill, fillColor.Color);
 
             // y label
-            pdb.m_yLabelRect = engine.GetTextSize(pdb.m_sYLabel, labelFont);
+            pdb.m_yLabelRect = engine.MeasureString(pdb.m_sYLabel, labelFont);
             pdb.m_yLabelRect.Y = cursorPoint.Y;
 
             RectangleRD axisRectY = axisYRef.m_rectLabelFrame;
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         internal override void DrawCachedPrimitivesToEngine(IRenderingEngine engine)
         {
-            engine.WritePrimitive(m_haircrossCache);
+            engine.DrawWithDrawData(m_haircrossCache);
         }
 
         /// <summary>
@@ -684,12 +684,12 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 axisXVisible = attachedSpline.m_axisX.m_bVisible;
                 axisYVisible = attachedSpline.m_axisY.m_bVisible;
             }
-            if (axisXVisible) engine.WritePrimitive(pdb.xLabelFillCache);
-            if (axisYVisible) engine.WritePrimitive(pdb.yLabelFillCache);
+            if (axisXVisible) engine.DrawWithDrawData(pdb.xLabelFillCache);
+            if (axisYVisible) engine.DrawWithDrawData(pdb.yLabelFillCache);
             if (axisXVisible) engine.DrawRotatedText(pdb.m_sXLabel, pdb.m_xLabelRect.Location, new PointFloat(0.5f, 0.5f), labelFont, pdb.m_yLabelColor, -90, ref pdb.m_xLabelRect);
-            if (axisYVisible) engine.DrawText(pdb.m_sYLabel, pdb.m_yLabelRect.Location, labelFont, pdb.m_yLabelColor, StringAlignment.Near, StringAlignment.Center);
-            if (axisXVisible) engine.WritePrimitive(pdb.xLabelBorderCache);
-            if (axisYVisible) engine.WritePrimitive(pdb.yLabelBorderCache);
+            if (axisYVisible) engine.DrawString(pdb.m_sYLabel, pdb.m_yLabelRect.Location, labelFont, pdb.m_yLabelColor, StringAlignment.Near, StringAlignment.Center);
+            if (axisXVisible) engine.DrawWithDrawData(pdb.xLabelBorderCache);
+            if (axisYVisible) engine.DrawWithDrawData(pdb.yLabelBorderCache);
         }
 
         /// <summary>

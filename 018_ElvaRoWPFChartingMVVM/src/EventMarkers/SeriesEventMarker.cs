@@ -15,6 +15,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
 namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 {
+  using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
   /// <summary>
   /// Event marker that can be attached to a series.
   /// </summary>

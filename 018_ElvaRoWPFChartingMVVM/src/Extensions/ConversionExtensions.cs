@@ -24,6 +24,7 @@ using Point3DWpf = ElvaRo.WPF.ChartingMVVM.PointFloat3D;
 
 namespace ElvaRo.WPF.ChartingMVVM.Extensions
 {
+	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 	internal static class ConversionExtensions
 	{
 		#region Type conversion representations

@@ -9,6 +9,7 @@ using System.Drawing;
 
 namespace ElvaRo.WPF.ChartingMVVM.Extensions
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     public static class Extensions
     {
         /// <summary>

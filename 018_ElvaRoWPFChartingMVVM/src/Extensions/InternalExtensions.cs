@@ -60,6 +60,7 @@ using RectangleFPlat = System.Drawing.RectangleF;
 
 namespace ElvaRo.Common.InternalExtensions
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     internal static class InternalExtensions
     {
         internal static ColorRD ToColorRD(this ColorRD color) { return color; }

@@ -16,6 +16,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
+	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 	///<Summary>
 	/// Base class for point line series.
 	///</Summary>

@@ -14,6 +14,7 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     /// <summary>
     /// Base class for single line series which are progressive by X-value.
     /// </summary>

@@ -11,6 +11,7 @@ using System.Windows;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
+	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 	/// <summary>
 	/// Lite freeform line series. Uses arrays of points as input data: double[N,2]. Can be only used with Linear axis and DirectX11 engine.
 	/// </summary>

@@ -10,6 +10,7 @@ using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views
 {
+	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 	[Serializable]
 	[TypeConverter( typeof( GeneralTypeConverter ) )]
 	[Description( "XY graph view. Allows super-fast data visualization in XY graph." )]

@@ -26,6 +26,7 @@ using System.Runtime.Serialization;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     #region ViewBase
     /// <summary>View base class.</summary>
     [Serializable]

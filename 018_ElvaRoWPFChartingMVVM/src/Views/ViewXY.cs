@@ -887,7 +887,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 base.HandleMarginsChanged();
                 // The segment layout and the selection conversion ratio depend on the margins, so
                 // both are recomputed after the base class has handled the change.
-                analv = GetGraphSegmentInfo();
+                m_drawRoundGsdi = GetGraphSegmentInfo();
                 m_drawRoundGraphRect = RecalculateAxisSelectionConversionRatio();
             }
 

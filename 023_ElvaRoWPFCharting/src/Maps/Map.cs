@@ -341,12 +341,12 @@ namespace ElvaRo.WPF.Charting.Maps
 			OnPropertyChanged(this, this, 1024u, "");
 
 			// MapChanged is raised through rjleg.rjppa even when the name did not change.
-			if(m_mapChanged != null && m_Chart.rjoko(false))
+			if(m_mapChanged != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 			{
 				MapChangedEventArgs args = new MapChangedEventArgs();
 				args.NewMapName = m_strFileName;
 				args.OldMapName = oldName;
-				m_Chart.rjppa(m_mapChanged, this, args);
+				m_Chart.RaiseChartEvent(m_mapChanged, this, args);
 			}
 		}
 
@@ -708,12 +708,12 @@ namespace ElvaRo.WPF.Charting.Maps
 			// All three item events follow the same path: they are raised only with handlers
 			// attached and rjoko(false) true, and the layer index is passed through unchanged.
 			m_ownerView = m_Parent as ViewXY;
-			if(m_overOnMapItem != null && m_Chart.rjoko(false))
+			if(m_overOnMapItem != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 			{
 				MapItemActionEventArgs args = new MapItemActionEventArgs();
 				args.Layer = layer;
 				args.MapItem = mapItem;
-				m_Chart.rjppa(m_overOnMapItem, this, args);
+				m_Chart.RaiseChartEvent(m_overOnMapItem, this, args);
 			}
 		}
 
@@ -723,12 +723,12 @@ namespace ElvaRo.WPF.Charting.Maps
 		internal void OnOverOffMapItem(MapItem mapItem, int layer)
 		{
 			m_ownerView = m_Parent as ViewXY;
-			if(m_overOffMapItem != null && m_Chart.rjoko(false))
+			if(m_overOffMapItem != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 			{
 				MapItemActionEventArgs args = new MapItemActionEventArgs();
 				args.Layer = layer;
 				args.MapItem = mapItem;
-				m_Chart.rjppa(m_overOffMapItem, this, args);
+				m_Chart.RaiseChartEvent(m_overOffMapItem, this, args);
 			}
 		}
 
@@ -738,12 +738,12 @@ namespace ElvaRo.WPF.Charting.Maps
 		internal void OnButtonDownOnMapItem(MapItem mapItem, int layer)
 		{
 			m_ownerView = m_Parent as ViewXY;
-			if(m_buttonDownOnMapItem != null && m_Chart.rjoko(false))
+			if(m_buttonDownOnMapItem != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 			{
 				MapItemActionEventArgs args = new MapItemActionEventArgs();
 				args.Layer = layer;
 				args.MapItem = mapItem;
-				m_Chart.rjppa(m_buttonDownOnMapItem, this, args);
+				m_Chart.RaiseChartEvent(m_buttonDownOnMapItem, this, args);
 			}
 		}
 
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.Charting.Maps
 		if(mapItem==null)return;
 			// The bounding box is passed in (xMin, yMin, xMax, yMax) order. A null item is
 			// ignored.
-			Fit(mapItem.rjuyg, mapItem.rjuyi, mapItem.rjuyh, mapItem.rjuyj);
+			Fit(mapItem.m_dLonMin, mapItem.m_dLatMin, mapItem.m_dLonMax, mapItem.m_dLatMax);
 		}
 
 		/// <summary>
@@ -775,12 +775,12 @@ namespace ElvaRo.WPF.Charting.Maps
 		public void Fit(double xMin, double yMin, double xMax, double yMax)
 		{
 			m_ownerView = m_Parent as ViewXY;
-			if(m_ownerView == null || m_Chart == null || m_ownerView.m_zoomPanOptions == null || m_Chart.rjpce < 2)
+			if(m_ownerView == null || m_Chart == null || m_ownerView.m_zoomPanOptions == null || m_Chart.rbixd < 2)
 			{
 				m_bChartHasFaultySize = true;
 				return;
 			}
-			else if(m_Chart.rjpce == 1000 && firstime)
+			else if(m_Chart.rbixd == 1000 && firstime)
 			{
 				firstime = false;
 				m_bChartHasFaultySize = true;
@@ -800,8 +800,8 @@ namespace ElvaRo.WPF.Charting.Maps
 
 				// Plot area is the chart size minus the view margins. For example, 900 x 500 with
 				// margins 50, 50, 30, 70 gives 800 x 400, so ratio = 2.
-				double graphWidth = m_Chart.rjpce - m_ownerView.m_iMarginLeft - m_ownerView.m_iMarginRight;
-				double graphHeight = m_Chart.rjpcd - m_ownerView.m_iMarginTop - m_ownerView.m_iMarginBottom;
+				double graphWidth = m_Chart.rbixd - m_ownerView.m_iMarginLeft - m_ownerView.m_iMarginRight;
+				double graphHeight = m_Chart.rbixc - m_ownerView.m_iMarginTop - m_ownerView.m_iMarginBottom;
 				double ratio = graphWidth / graphHeight;
 
 				// Manual mode multiplies the pixel ratio by the user's width/height factor.
@@ -826,12 +826,12 @@ namespace ElvaRo.WPF.Charting.Maps
 			}
 			// Both axis ranges are set between rjoku and rjokv. m_bRangeChanged marks the range as
 			// coming from fitting.
-			m_Chart.rjoku();
+			ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_Chart);
 
 			m_axisX.SetRange(xMin, xMax); m_axisY.SetRange(yMin, yMax);
 
 			m_bRangeChanged = true;
-			m_Chart.rjokv(true);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(m_Chart, true);
 		}
 
 		/// <summary>
@@ -873,8 +873,8 @@ namespace ElvaRo.WPF.Charting.Maps
 			double centerX = (m_axisX.m_dMaximum + m_axisX.m_dMinimum) / 2;
 			double centerY = (m_axisY.m_dMaximum + m_axisY.m_dMinimum) / 2;
 			// The item's center is the middle of its bounding box in each direction.
-			double deltaX = (mapItem.rjuyh + mapItem.rjuyg) / 2 - centerX;
-			double deltaY = (mapItem.rjuyj + mapItem.rjuyi) / 2 - centerY;
+			double deltaX = (mapItem.m_dLonMax + mapItem.m_dLonMin) / 2 - centerX;
+			double deltaY = (mapItem.m_dLatMax + mapItem.m_dLatMin) / 2 - centerY;
 			m_axisX.m_dMaximum += deltaX; m_axisX.m_dMinimum += deltaX;
 			m_axisY.m_dMaximum += deltaY; m_axisY.m_dMinimum += deltaY;
 
@@ -1038,13 +1038,13 @@ namespace ElvaRo.WPF.Charting.Maps
 			
 			// LoadError is raised through rjleg.rjppa, and only if handlers exist and rjoko(false)
 			// allows it.
-			if(m_loadError != null && m_Chart.rjoko(false))
+			if(m_loadError != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 			{
 				LoadErrorEventArgs args = new LoadErrorEventArgs();
 				args.Description = description;
 				args.MapName = mapFile;
 				args.ShortError = shortError;
-				m_Chart.rjppa(m_loadError, this, args);
+				m_Chart.RaiseChartEvent(m_loadError, this, args);
 			}
 			return;
 		}
@@ -1247,12 +1247,12 @@ namespace ElvaRo.WPF.Charting.Maps
 				convertedMap.Dispose();
 				// An empty replacement clears the slot between rjoku and rjokv, the same way
 				// ClearLayer does.
-				if(m_Chart.rjoko(false))
+				if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 				{
-					m_Chart.rjoku();
+					ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_Chart);
 					m_aLayers[targetLayerIndex] = null;
 					m_Chart.rjpiq = true;
-					m_Chart.rjokv(true);
+					ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(m_Chart, true);
 				}
 				else m_aLayers[targetLayerIndex] = null;
 				return MapConverter.ConversionResult.SHPFileEmpty;
@@ -1277,12 +1277,12 @@ namespace ElvaRo.WPF.Charting.Maps
 		{
 			// Slot clearing goes between rjoku and rjokv and sets rjpiq whenever rjoko(false)
 			// allows it. Otherwise the slot is set directly.
-			if(m_Chart.rjoko(false))
+			if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 			{
-				m_Chart.rjoku();
+				ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_Chart);
 				m_aLayers[layerIndex] = null;
 				m_Chart.rjpiq = true;
-				m_Chart.rjokv(true);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(m_Chart, true);
 			}
 			else m_aLayers[layerIndex] = null;
 		}
@@ -1366,12 +1366,12 @@ namespace ElvaRo.WPF.Charting.Maps
 					
 					// The layer array is swapped between rjoku and rjokv, and rjpiq is set,
 					// whenever rjoko(false) allows it. Otherwise the array is assigned directly.
-					if(m_Chart.rjoko(false))
+					if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 					{
-						m_Chart.rjoku();
+						ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_Chart);
 						m_aLayers = newLayers;
 						m_Chart.rjpiq = true;
-						m_Chart.rjokv(true);
+						ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(m_Chart, true);
 					}
 					else m_aLayers = newLayers;
 					// An import that produced a layer with no items still inserts it but reports
@@ -1439,12 +1439,12 @@ namespace ElvaRo.WPF.Charting.Maps
 					// their order.
 					layer.m_iPriority = layerIndex;
 
-					if(m_Chart.rjoko(false))
+					if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 					{
-						m_Chart.rjoku();
+						ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_Chart);
 						m_aLayers[layerIndex] = layer;
 						m_Chart.rjpiq = true;
-						m_Chart.rjokv(true);
+						ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(m_Chart, true);
 					}
 					else m_aLayers[layerIndex] = layer;
 					if(layer.m_aMapItems == null || layer.m_aMapItems.Length < 1)
@@ -1734,7 +1734,7 @@ namespace ElvaRo.WPF.Charting.Maps
 			// The item counts as visible when its bounding box overlaps the view box. For example,
 			// an item spanning longitudes 170..185 is visible in a view of -180..180. Edges that
 			// only touch count as visible.
-			mapItem.rjvcm = !(mapItem.rjuyh < m_dViewMinLongitude || mapItem.rjuyj < m_dViewMinLatitude || m_dViewMaxLongitude < mapItem.rjuyg || m_dViewMaxLatitude < mapItem.rjuyi);
+			mapItem.rjvcm = !(mapItem.m_dLonMax < m_dViewMinLongitude || mapItem.m_dLatMax < m_dViewMinLatitude || m_dViewMaxLongitude < mapItem.m_dLonMin || m_dViewMaxLatitude < mapItem.m_dLatMin);
 			// rjvcn is sticky. It is set when an item becomes visible and is never cleared here,
 			// and m_bNeedsUpdate picks it up.
 			mapItem.rjvcn |= (mapItem.rjvcm && !wasVisible);
@@ -2856,12 +2856,12 @@ namespace ElvaRo.WPF.Charting.Maps
 				SetFileName(value);
 				OnPropertyChanged(this, this, 1024u, "");
 
-				if(m_mapChanged != null && m_Chart.rjoko(false))
+				if(m_mapChanged != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 				{
 					MapChangedEventArgs args = new MapChangedEventArgs();
 					args.NewMapName = m_strFileName;
 					args.OldMapName = oldName;
-					m_Chart.rjppa(m_mapChanged, this, args);
+					m_Chart.RaiseChartEvent(m_mapChanged, this, args);
 				}
 			}
 		}

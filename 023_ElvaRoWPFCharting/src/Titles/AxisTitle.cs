@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting.Titles
         {
             // Fills both the UI color and the rendering color from the default, keeping the two in
             // step.
-            ChartTools.SetColorAndUpdateColorRD(ref m_colorUI, DefaultColors.AxisTitleColor, ref m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_colorUI, DefaultColors.AxisTitle, ref m_color);
         }
 
         [OnDeserialized]

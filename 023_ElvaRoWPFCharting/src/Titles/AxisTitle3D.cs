@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting.Titles
             // Dragging is always turned off for 3D axis titles, and the AllowDragging property
             // below is read-only, so the user cannot re-enable it.
             m_bAllowDragging = false;
-            ChartTools.SetColorAndUpdateColorRD(ref m_colorUI, DefaultColors.AxisTitleColor, ref m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_colorUI, DefaultColors.AxisTitle, ref m_color);
         }
         /// <summary>
         /// Set to True, if user can change title position by mouse click and drag inside View3D control. Regardless of this property, user always can move title object programmatically.

@@ -84,12 +84,22 @@ namespace ElvaRo.WPF.BindableCharting
                     (this as IDDContainer).FreeDrawData();
                 m_bIsDisposedByOwner = true;
             }
+
+            ImplDispose(this);
             
             // These references are cleared on both paths, so later messages from this node find no
             // chart and cannot be delivered.
             m_owner = null;
             m_chart = null;
             m_bIsDisposed = true;
+        }
+
+        /// <summary>
+        /// Hook for subclasses (removing the node from its view's list); it runs before the owner and
+        /// chart links are cleared, so both are still readable there.
+        /// </summary>
+        internal virtual void ImplDispose(ChartNode that)
+        {
         }
 
         #region Update / invalidation & "parent" tree interfaces (internal)

@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.BindableCharting
                         // Up or down is picked per point, so one series mixes both colors.
                         lineStyle.m_color = stockSeriesPointCoordinatesArray[i].CloseAboveOpen ? colorStickUp : colorStickDown;
                         lineStyle.m_dWidth = stockSeries.m_iStickWidth;
-                        DrawDataGdi lineDrawData = m_rdGDI.MakeLineDrawData(new PointFloat[] { stockSeriesPointCoordinate.High.ToChartType(), stockSeriesPointCoordinate.Low.ToChartType() }, true, lineStyle, false);
+                        DrawDataGdi lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { stockSeriesPointCoordinate.High.ToChartType(), stockSeriesPointCoordinate.Low.ToChartType() }).ToRenderingType(), true, lineStyle, false);
                         if (preventClippingForSVG)
                         {
                             m_rdGDI.SetClipRect(clipRect);

@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.BindableCharting
                             tickMajor, isLogAxis, axisX.m_iMinorDivCount, fLineYMinorTop, fLineYMinorBottom,
                             left_edge, right_edge, axisX.m_bReversed,
                             axisX.m_dLogBase,
-                            axisX, out tickMinor);
+                            axisX, out tickMinor).ToRenderingType();
                     }
                     else
                     {
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     RenderingDefinitions.PointFloat[] ticksWithin = RemoveTicksOutOfAxisRangeByX(majorAndMinorCoords, left_edge, right_edge);
 
-                    RenderingEngines.Gdi.DrawDataGdi dd = m_rdGDI.MakeLineDrawData(MakeGridLinesFromTickCoords(ticksWithin.ToChartType(), true, axisX.m_minorGrid), true, 1, RenderingDefinitions.LinePattern.Solid, 1, RenderingDefinitions.LineAntialias.None, axisX.m_minorGrid.m_color.ToArgb(),
+                    RenderingEngines.Gdi.DrawDataGdi dd = m_rdGDI.MakeLineDrawData(MakeGridLinesFromTickCoords(ticksWithin.ToChartType(), true, axisX.m_minorGrid).ToRenderingType(), true, 1, RenderingDefinitions.LinePattern.Solid, 1, RenderingDefinitions.LineAntialias.None, axisX.m_minorGrid.m_color.ToArgb(),
                         RenderingDefinitions.LineJointMitering.Rounded, true, false);
 
                     // For a range with its own rectangle, the grid lines are masked by a stencil
@@ -763,12 +763,12 @@ namespace ElvaRo.WPF.BindableCharting
                         int[] pixelColors = axisX.calculateGridColors(majorTickLocationsBeforeFilter, tickColorIndexes,
                                                                      hasLabel, m_viewXY, m_iClientSizeH, m_iClientSizeW, axisX.m_majorGrid);
 
-                        dd = m_rdGDI.MakeCustomLineDrawData(MakeGridLinesFromTickCoordsGDI(ticksWithin.ToChartType(), true), true,
+                        dd = m_rdGDI.MakeCustomLineDrawData(MakeGridLinesFromTickCoordsGDI(ticksWithin.ToChartType(), true).ToRenderingType(), true,
                                                                styleMajorGrid, false, pixelColors);
                     }
                     else
                     {
-                        dd = m_rdGDI.MakeLineDrawData(MakeGridLinesFromTickCoordsGDI(ticksWithin.ToChartType(), true), true, styleMajorGrid, false);
+                        dd = m_rdGDI.MakeLineDrawData(MakeGridLinesFromTickCoordsGDI(ticksWithin.ToChartType(), true).ToRenderingType(), true, styleMajorGrid, false);
                     }
 
 

@@ -1029,14 +1029,14 @@ namespace ElvaRo.WPF.BindableCharting
                         drawItem.axisY.m_majorGrid);
                       ddMajorGrid =
                         m_rdGDI.MakeCustomLineDrawData(
-                         MakeGridLinesFromTickCoordsGDI(drawPoints.ToChartType(), false),
+                         MakeGridLinesFromTickCoordsGDI(drawPoints.ToChartType(), false).ToRenderingType(),
                          true, lineStyle, false, colors);
                     }
                     else
                     {
                       ddMajorGrid =
                       m_rdGDI.MakeLineDrawData(
-                        MakeGridLinesFromTickCoordsGDI(drawPoints.ToChartType(), false),
+                        MakeGridLinesFromTickCoordsGDI(drawPoints.ToChartType(), false).ToRenderingType(),
                         true, lineStyle, false);
                     }
 

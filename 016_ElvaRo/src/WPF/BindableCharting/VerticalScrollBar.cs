@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.BindableCharting {
 			Init();
 		}
 
-		internal override void rbriy(ChartNode node) {
+		internal override void ImplDispose(ChartNode node) {
 			// The bar is removed from the chart's vertical scroll bar list only when rbfhb is set
 			// and the owner chain is complete.
 			if( rbfhb && (rbiko != null) && (rbiko.Chart != null) && (rbiko.Chart.m_listVerticalScrollBars != null) ) {

@@ -23,6 +23,7 @@ using ElvaRo.WPF.ChartingMVVM.Titles;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     /// <summary>
     /// Class representing a 3D view
     /// </summary>

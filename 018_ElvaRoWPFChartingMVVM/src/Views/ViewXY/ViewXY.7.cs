@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // neighbouring segments.
                     if (!bAllAxesZoomed)
                     {
-                        GraphSegmentInfo info = analv;
+                        GraphSegmentInfo info = m_drawRoundGsdi;
                         for (int nSegment = 0; nSegment < info.SegmentCount; ++nSegment)
                         {
                             float top = info.SegmentTops[nSegment];

@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 		internal void anapq()
 		{
-			analv = GetGraphSegmentInfo();
+			m_drawRoundGsdi = GetGraphSegmentInfo();
 		}
 
 		internal int anapr()
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				if (m_zoomPanOptions.m_aspectRatio is object)
 					m_zoomPanOptions.m_aspectRatio.anady();
 
-			analv = GetGraphSegmentInfo();
+			m_drawRoundGsdi = GetGraphSegmentInfo();
 			m_drawRoundGraphRect = anabg();
 
 			// Order matters: segment info and analx are refreshed before the layout steps that

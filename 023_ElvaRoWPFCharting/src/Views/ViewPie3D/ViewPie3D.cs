@@ -1005,8 +1005,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#region Title
 			if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
 			{
-				m_Chart.m_title.rjxkk(eventArguments, eventType, InteractionDrawData.rjona, true, isChartFocused, false);
-				if (m_Chart.m_title.rjrda != UserInteractiveObject.InteractionState.Idle)
+				m_Chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, InteractionDrawData.rjona, true, isChartFocused, false);
+				if (m_Chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 				{
 					mibMouseOn.Item = m_Chart.m_title;
 					return true;
@@ -1084,14 +1084,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 					mibMouseOn.Item = annotation;
 
 					// update state of other annotations
-					if (annotation.rjrdd)
+					if (annotation.m_bSelected)
 					{
 						bool bOtherSelected = false;
 						foreach (Annotation3DPie ann in m_listAnnotations)
 						{
-							if (ann != annotation && ann.rjrdd)
+							if (ann != annotation && ann.m_bSelected)
 							{
-								ann.rjrdd = false;
+								ann.m_bSelected = false;
 								ann.FreeDrawData(DrawData.rjmcw);
 								bOtherSelected = true;
 							}
@@ -1378,7 +1378,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				if (interactiveObject is AnnotationBase)
 				{
 					// do not nil user interactive object, it might require moving outside the chart
-					if (!(interactiveObject as AnnotationBase).rjrdd)
+					if (!(interactiveObject as AnnotationBase).m_bSelected)
 					{
 						mibMouseOn.Item = null;
 					}

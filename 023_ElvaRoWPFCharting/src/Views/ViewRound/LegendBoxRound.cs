@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			// SetColor keeps the UI colour and its rendering copy in step. Assigning only one of
 			// them would leave the renderer out of date.
-			ChartTools.SetColorAndUpdateColorRD(ref this.m_colorCategoryUI, DefaultColors.CategoryColor, ref this.m_colorCategory);
+			ChartTools.SetColorAndUpdateColorRD(ref this.m_colorCategoryUI, DefaultColors.LegendBoxCategory, ref this.m_colorCategory);
 		}
 		
 		#endregion

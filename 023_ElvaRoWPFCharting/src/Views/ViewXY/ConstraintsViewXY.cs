@@ -1070,9 +1070,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// render colors are rebuilt from them at 1030.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_colorX = DefaultColors.ErrorBarColor.ToColorRD();
+        internal ColorRD m_colorX = DefaultColors.ErrorBars.ToColorRD();
         [NonSerialized]
-        internal ColorRD m_colorY = DefaultColors.ErrorBarColor.ToColorRD();
+        internal ColorRD m_colorY = DefaultColors.ErrorBars.ToColorRD();
 
         internal System.Windows.Media.Color m_colorXUI;
         internal System.Windows.Media.Color m_colorYUI;

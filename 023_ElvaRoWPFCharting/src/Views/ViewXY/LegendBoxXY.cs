@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// <summary>
         /// Not serialized; OnDeserialized restores it from m_colorCategoryUI.
         /// </summary>
-        [NonSerialized] internal ColorRD m_colorCategory = DefaultColors.rjqve.ToColorRD();
+        [NonSerialized] internal ColorRD m_colorCategory = DefaultColors.LegendBoxCategory.ToColorRD();
 		internal WpfFont m_fontCategoryRef;
 
 		#endregion

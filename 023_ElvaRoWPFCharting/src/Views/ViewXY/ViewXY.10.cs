@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (iCountAxesY > 0)
                 {
                     // A null annotation list is treated as empty, so no annotation is touched.
-                    foreach (var annotation in this.m_listAnnotations ?? new AnnotationXY[0])
+                    foreach (var annotation in (IList<AnnotationXY>)this.m_listAnnotations ?? new AnnotationXY[0])
                     {
                         var indexY = annotation.m_iAssignYAxisIndex;
                         if (indexY >= 0 && indexY < iCountAxesY)
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 else
                 {
-                    foreach (var annotation in this.m_listAnnotations ?? new AnnotationXY[0])
+                    foreach (var annotation in (IList<AnnotationXY>)this.m_listAnnotations ?? new AnnotationXY[0])
                     {
                         annotation.rjrdx = null;
                     }
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             else
             {
-                foreach (var annotation in this.m_listAnnotations ?? new AnnotationXY[0])
+                foreach (var annotation in (IList<AnnotationXY>)this.m_listAnnotations ?? new AnnotationXY[0])
                 {
                     annotation.rjrdx = null;
                 }
@@ -336,8 +336,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (null != series)
                     {
-                        xtozs.rjorp(ref series.rjtup);
-                        xtozs.rjorp(ref series.rjtuq);
+                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rjtup);
+                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rjtuq);
                         // -1 marks the intensity grid's cached data as invalid after its buffers
                         // are released.
                         series.rjtxv = -1;
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             //Annotation BitmapFill bitmaps
-            foreach (var annotation in this.m_listAnnotations ?? new AnnotationXY[0])
+            foreach (var annotation in (IList<AnnotationXY>)this.m_listAnnotations ?? new AnnotationXY[0])
             {
                 if (null != annotation.m_fill && null != annotation.m_fill.m_bitmapFill)
                 {
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             //AxisX, AxisY title bitmaps....
-            foreach (var axisX in m_listXAxes ?? new AxisX[0])
+            foreach (var axisX in (IList<AxisX>)m_listXAxes ?? new AxisX[0])
             {
                 if (null != axisX.m_title && null != axisX.m_title.m_fill && null != axisX.m_title.m_fill.m_bitmapFill)
                 {
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            foreach (var axisY in m_listYAxes ?? new AxisY[0])
+            foreach (var axisY in (IList<AxisY>)m_listYAxes ?? new AxisY[0])
             {
                 if (null != axisY.m_title && null != axisY.m_title.m_fill && null != axisY.m_title.m_fill.m_bitmapFill)
                 {
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             //Bands
-            foreach (var band in m_listBands ?? new Band[0])
+            foreach (var band in (IList<Band>)m_listBands ?? new Band[0])
             {
                 if (null != band.m_fill && null != band.m_fill.m_bitmapFill)
                 {
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             //EventMarkers
-            foreach (var marker in m_listChartEventMarkers ?? new ChartEventMarker[0])
+            foreach (var marker in (IList<ChartEventMarker>)m_listChartEventMarkers ?? new ChartEventMarker[0])
             {
                 if (null != marker.m_symbol)
                 {
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             //Series
-            foreach (var areaSeries in m_listAreaSeries ?? new AreaSeries[0])
+            foreach (var areaSeries in (IList<AreaSeries>)m_listAreaSeries ?? new AreaSeries[0])
             {
                 if (null != areaSeries.m_title && null != areaSeries.m_title.m_fill &&
                     null != areaSeries.m_title.m_fill.m_bitmapFill)
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            foreach (var barSeries in m_listBarSeries ?? new BarSeries[0])
+            foreach (var barSeries in (IList<BarSeries>)m_listBarSeries ?? new BarSeries[0])
             {
                 if (null != barSeries.m_fill && null != barSeries.m_fill.m_bitmapFill)
                 {
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            foreach (var constantLineSeries in m_listConstantLineSeries ?? new ConstantLine[0])
+            foreach (var constantLineSeries in (IList<ConstantLine>)m_listConstantLineSeries ?? new ConstantLine[0])
             {
                 if (null != constantLineSeries.m_title && null != constantLineSeries.m_title.m_fill &&
                     null != constantLineSeries.m_title.m_fill.m_bitmapFill)
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            foreach (var freeformLineSeries in m_listFreeformPointLineSeries ?? new FreeformPointLineSeries[0])
+            foreach (var freeformLineSeries in (IList<FreeformPointLineSeries>)m_listFreeformPointLineSeries ?? new FreeformPointLineSeries[0])
             {
                 if (null != freeformLineSeries.m_title && null != freeformLineSeries.m_title.m_fill &&
                     null != freeformLineSeries.m_title.m_fill.m_bitmapFill)
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            foreach (var hiLoSeries in m_listHighLowSeries ?? new HighLowSeries[0])
+            foreach (var hiLoSeries in (IList<HighLowSeries>)m_listHighLowSeries ?? new HighLowSeries[0])
             {
                 if (null != hiLoSeries.m_title && null != hiLoSeries.m_title.m_fill &&
                     null != hiLoSeries.m_title.m_fill.m_bitmapFill)
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            foreach (var intensityGridSeries in m_listIntensityGridSeries ?? new IntensityGridSeries[0])
+            foreach (var intensityGridSeries in (IList<IntensityGridSeries>)m_listIntensityGridSeries ?? new IntensityGridSeries[0])
             {
                 if (null != intensityGridSeries.m_title && null != intensityGridSeries.m_title.m_fill
                     && null != intensityGridSeries.m_title.m_fill.m_bitmapFill)
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            foreach (var intensitySeries in m_listIntensityMeshSeries ?? new IntensityMeshSeries[0])
+            foreach (var intensitySeries in (IList<IntensityMeshSeries>)m_listIntensityMeshSeries ?? new IntensityMeshSeries[0])
             {
                 if (null != intensitySeries.m_title && null != intensitySeries.m_title.m_fill &&
                     null != intensitySeries.m_title.m_fill.m_bitmapFill)
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            foreach (var lineCollection in m_listLineCollections ?? new LineCollection[0])
+            foreach (var lineCollection in (IList<LineCollection>)m_listLineCollections ?? new LineCollection[0])
             {
                 if (null != lineCollection.m_title && null != lineCollection.m_title.m_fill &&
                     null != lineCollection.m_title.m_fill.m_bitmapFill)
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            foreach (var lineSeries in m_listPointLineSeries ?? new PointLineSeries[0])
+            foreach (var lineSeries in (IList<PointLineSeries>)m_listPointLineSeries ?? new PointLineSeries[0])
             {
                 if (null != lineSeries.m_title && null != lineSeries.m_title.m_fill &&
                     null != lineSeries.m_title.m_fill.m_bitmapFill)
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            foreach (var polygonSeries in m_listPolygonSeries ?? new PolygonSeries[0])
+            foreach (var polygonSeries in (IList<PolygonSeries>)m_listPolygonSeries ?? new PolygonSeries[0])
             {
                 if (null != polygonSeries.m_fill && null != polygonSeries.m_fill.m_bitmapFill)
                 {
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            foreach (var fastLineSeries in m_listSampleDataSeries ?? new SampleDataSeries[0])
+            foreach (var fastLineSeries in (IList<SampleDataSeries>)m_listSampleDataSeries ?? new SampleDataSeries[0])
             {
                 if (null != fastLineSeries.m_title && null != fastLineSeries.m_title.m_fill &&
                     null != fastLineSeries.m_title.m_fill.m_bitmapFill)
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
             }
 
-            foreach (var sampleDataStockStickSeries in m_listStockStickSeries ?? new StockSeries[0])
+            foreach (var sampleDataStockStickSeries in (IList<StockSeries>)m_listStockStickSeries ?? new StockSeries[0])
             {
                 if (null != sampleDataStockStickSeries.m_title && null != sampleDataStockStickSeries.m_title.m_fill &&
                     null != sampleDataStockStickSeries.m_title.m_fill.m_bitmapFill)

@@ -19,6 +19,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal AxisX m_zoomedXAxis;
         internal ElvaRo.RenderingDefinitions.RectangleRD m_drawRoundGraphRect;
         internal MapItem[][] m_aaDrawMapAreas;
+        [NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddMultiSeriesSampleDataBlockSeries;
+        [NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddMultiSeriesLiteLineSeries;
+        [NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddMultiSeriesFreeformLiteLineSeries;
+        [NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddLiteDigitalLineSeries;
         internal Line[][] m_aaLines;
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             else
             {
-                if (xtoyp.rjoko(m_Chart, false))
+                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                 {
                     // Only a leftover zoom cursor is reset to Default. Any other cursor is left as
                     // it is.
@@ -192,8 +192,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // 2. Handle title click
             if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                m_Chart.m_title.rjxkk(eventArguments, eventType, PositionOverStatus.Unknown, true, bFirstInteraction, false);
-                if (m_Chart.m_title.rjrda != UserInteractiveObject.InteractionState.Idle)
+                m_Chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bFirstInteraction, false);
+                if (m_Chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     mibMouseOn.Item = m_Chart.m_title;
                     return true;
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         m_Chart.rjpyw(acH, eventArguments);
                     }
                     acH.m_bUserInteraction = false;
-                    acH.rjrdd = false;
+                    acH.m_bSelected = false;
                     acH.m_eSelectedState = AnnotationBase.SelectedState.rjopa;
                 }
             }
@@ -460,16 +460,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         mibMouseOn.Item = ac;
                         // Reset other highlight if required
-                        if (ac.rjrdd)
+                        if (ac.m_bSelected)
                         {
                             bool hasChanged = false;
                             foreach (AnnotationXY anno in m_listAnnotations ?? Array.Empty<AnnotationXY>())
                             {
                                 if (anno != ac)
                                 {
-                                    if (anno.rjrdd)
+                                    if (anno.m_bSelected)
                                     {
-                                        anno.rjrdd = false;
+                                        anno.m_bSelected = false;
                                         anno.FreeDrawData(xtozc.rjooa);
                                         hasChanged = true;
                                     }
@@ -739,16 +739,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     {
                         mibMouseOn.Item = ac;
                         // Reset other highlight if required
-                        if (ac.rjrdd)
+                        if (ac.m_bSelected)
                         {
                             bool hasChanged = false;
                             foreach (AnnotationXY anno in m_listAnnotations ?? Array.Empty<AnnotationXY>())
                             {
                                 if (anno != ac)
                                 {
-                                    if (anno.rjrdd)
+                                    if (anno.m_bSelected)
                                     {
-                                        anno.rjrdd = false;
+                                        anno.m_bSelected = false;
                                         anno.FreeDrawData(xtozc.rjooa);
                                         hasChanged = true;
                                     }

@@ -143,8 +143,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
 				m_zoomingInfo.ZoomState=ZoomState.Idle;
             }
-            ChartTools.rjqru<int>(startX, currentX, out m_zoomingInfo.MinX, out m_zoomingInfo.MaxX);
-            ChartTools.rjqru<int>(startY, currentY, out m_zoomingInfo.MinY, out m_zoomingInfo.MaxY);
+            ChartTools.GetMinAndMaxFromValues(startX, currentX, out m_zoomingInfo.MinX, out m_zoomingInfo.MaxX);
+            ChartTools.GetMinAndMaxFromValues(startY, currentY, out m_zoomingInfo.MinY, out m_zoomingInfo.MaxY);
             int minX = m_zoomingInfo.MinX;
             int maxX = m_zoomingInfo.MaxX;
             int minY = m_zoomingInfo.MinY;
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 maxY = startY;
                                 minY = maxY - height;
                             }
-                            ChartTools.rjqrx<int>(m_iMarginLeft - 1, m_Chart.rbixd - m_iMarginRight - 1, ref minX, ref maxX);
+                            ChartTools.LimitMinAndMaxToValues(m_iMarginLeft - 1, m_Chart.rbixd - m_iMarginRight - 1, ref minX, ref maxX);
                         }
                         ClampZoomRectangleVertically(limitInsideGraph, ref minY, ref maxY);
                         break;
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         }
                         if (limitInsideGraph)
                         {
-                            ChartTools.rjqrx<int>(m_iMarginLeft - 1, m_Chart.rbixd - m_iMarginRight - 1, ref minX, ref maxX);
+                            ChartTools.LimitMinAndMaxToValues(m_iMarginLeft - 1, m_Chart.rbixd - m_iMarginRight - 1, ref minX, ref maxX);
                         }
                         break;
                     case RectangleZoomMode.Horizontal:
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         maxY = m_Chart.rbixc - m_iMarginBottom - 1;
                         if (limitInsideGraph)
                         {
-                            ChartTools.rjqrx<int>(m_iMarginLeft - 1, m_Chart.rbixd - m_iMarginRight - 1, ref minX, ref maxX);
+                            ChartTools.LimitMinAndMaxToValues(m_iMarginLeft - 1, m_Chart.rbixd - m_iMarginRight - 1, ref minX, ref maxX);
                         }
                         break;
                     case RectangleZoomMode.Vertical:
@@ -302,13 +302,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (limitInsideGraph)
                 {
-                    ChartTools.rjqrx<int>(m_iMarginTop + 1, m_Chart.rbixc - m_iMarginBottom - 1, ref top, ref bottom);
+                    ChartTools.LimitMinAndMaxToValues(m_iMarginTop + 1, m_Chart.rbixc - m_iMarginBottom - 1, ref top, ref bottom);
                 }
                 return;
             }
             float segmentTop, segmentHeight;
             m_zoomingInfo.StartingYAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-            ChartTools.rjqrx<int>((int)segmentTop, (int)(segmentTop + segmentHeight), ref top, ref bottom);
+            ChartTools.LimitMinAndMaxToValues((int)segmentTop, (int)(segmentTop + segmentHeight), ref top, ref bottom);
         }
         /// <summary>
         /// Builds an X range symmetric about the axis zoom origin, with a half span equal to the
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             left = (int)axis.ValueToCoordPx(axis.m_dZoomOrigin - halfSpan, false, null);
             right = (int)axis.ValueToCoordPx(axis.m_dZoomOrigin + halfSpan, false, null);
-            ChartTools.rjqru<int>(left, right, out left, out right);
+            ChartTools.GetMinAndMaxFromValues(left, right, out left, out right);
             return true;
         }
         /// <summary>
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             top = (int)axis.ValueToCoordNonDPI(rangeMin);
             bottom = (int)axis.ValueToCoordNonDPI(rangeMax);
-            ChartTools.rjqru<int>(top, bottom, out top, out bottom);
+            ChartTools.GetMinAndMaxFromValues(top, bottom, out top, out bottom);
             return true;
         }
         /// <summary>
@@ -645,14 +645,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             AxisY yAxis = null;
             if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.HorizontalAndVertical)
             {
-                ChartTools.rjqru<int>(startX, stopX, out minX, out maxX);
+                ChartTools.GetMinAndMaxFromValues(startX, stopX, out minX, out maxX);
                 reversed = (stopX <= startX);
-                ChartTools.rjqru<int>(startY, stopY, out minY, out maxY);
+                ChartTools.GetMinAndMaxFromValues(startY, stopY, out minY, out maxY);
                 yAxis = GetZoomingYAxis(startY);
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Off)
             {
-                ChartTools.rjqru<int>(startX, stopX, out minX, out maxX);
+                ChartTools.GetMinAndMaxFromValues(startX, stopX, out minX, out maxX);
                 reversed = (stopX <= startX);
                 // Off mode spans the full height, starting at m_iMarginTop.
                 minY = m_iMarginTop;
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Vertical)
             {
-                ChartTools.rjqru<int>(startY, stopY, out minY, out maxY);
+                ChartTools.GetMinAndMaxFromValues(startY, stopY, out minY, out maxY);
                 yAxis = GetZoomingYAxis(startY);
                 // With no zoom Y axis under startY, the height collapses to zero.
                 if (yAxis == null)
@@ -678,17 +678,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutXAxisZoomOrigin)
             {
                 CalculateXZoomOriginRange(startX, stopX, out minX, out maxX);
-                ChartTools.rjqru<int>(startY, stopY, out minY, out maxY);
+                ChartTools.GetMinAndMaxFromValues(startY, stopY, out minY, out maxY);
             }
             else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutYAxisZoomOrigin)
             {
                 CalculateYZoomOriginRange(startY, stopY, out minY, out maxY, out yAxis);
-                ChartTools.rjqru<int>(startX, stopX, out minX, out maxX);
+                ChartTools.GetMinAndMaxFromValues(startX, stopX, out minX, out maxX);
             }
             else // Horizontal etc.
             {
-                ChartTools.rjqru<int>(startX, stopX, out minX, out maxX);
-                ChartTools.rjqru<int>(startY, stopY, out minY, out maxY);
+                ChartTools.GetMinAndMaxFromValues(startX, stopX, out minX, out maxX);
+                ChartTools.GetMinAndMaxFromValues(startY, stopY, out minY, out maxY);
             }
             // The segment clamp applies whenever a zoom Y axis was found in a non-layered layout,
             // independent of the limit option. No Y axis is looked up in Off, Horizontal and
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             else
             {
-                ChartTools.rjqru<int>(startX, stopX, out minX, out maxX);
+                ChartTools.GetMinAndMaxFromValues(startX, stopX, out minX, out maxX);
             }
         }
         /// <summary>
@@ -775,7 +775,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             else
             {
-                ChartTools.rjqru<int>(startY, stopY, out minY, out maxY);
+                ChartTools.GetMinAndMaxFromValues(startY, stopY, out minY, out maxY);
             }
         }
         /// <summary>

@@ -845,8 +845,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (useMarginLimit)
                     {
-                         axisX.FpanStartRangeMinDD = axisX.m_dMinimum;
-                         axisX.FpanStartRangeMaxDD = axisX.m_dMaximum;
+                         axisX.m_dPanStartMin = axisX.m_dMinimum;
+                         axisX.m_dPanStartMax = axisX.m_dMaximum;
                          axisX.FvisiblePanRangeMin = axisX.m_dMinimum;
                          axisX.FvisiblePanRangeMax = axisX.m_dMaximum;
                          axisX.FstartMouseX_DD = mouseLimitWidth;
@@ -862,8 +862,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (useMarginLimit)
                     {
-                         axisY.FpanStartRangeMinDD = axisY.m_dMinimum;
-                         axisY.FpanStartRangeMaxDD = axisY.m_dMaximum;
+                         axisY.m_dPanStartMin = axisY.m_dMinimum;
+                         axisY.m_dPanStartMax = axisY.m_dMaximum;
                          axisY.FvisiblePanRangeMin = axisY.m_dMinimum;
                          axisY.FvisiblePanRangeMax = axisY.m_dMaximum;
                          axisY.FstartMouseX_DD = mouseLimitWidth;
@@ -882,8 +882,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (useMarginLimit)
                     {
-                         m_zoomedXAxis.FpanStartRangeMinDD = m_zoomedXAxis.m_dMinimum;
-                         m_zoomedXAxis.FpanStartRangeMaxDD = m_zoomedXAxis.m_dMaximum;
+                         m_zoomedXAxis.m_dPanStartMin = m_zoomedXAxis.m_dMinimum;
+                         m_zoomedXAxis.m_dPanStartMax = m_zoomedXAxis.m_dMaximum;
                          m_zoomedXAxis.FstartMouseX_DD = mouseLimitWidth;
                          m_zoomedXAxis.FstartMouseY_DD = mouseLimitHeight;
                     }
@@ -893,8 +893,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     if (useMarginLimit)
                     {
-                         m_zoomedYAxis.FpanStartRangeMinDD = m_zoomedYAxis.m_dMinimum;
-                         m_zoomedYAxis.FpanStartRangeMaxDD = m_zoomedYAxis.m_dMaximum;
+                         m_zoomedYAxis.m_dPanStartMin = m_zoomedYAxis.m_dMinimum;
+                         m_zoomedYAxis.m_dPanStartMax = m_zoomedYAxis.m_dMaximum;
                          m_zoomedYAxis.FstartMouseX_DD = mouseLimitWidth;
                          m_zoomedYAxis.FstartMouseY_DD = mouseLimitHeight;
                     }

@@ -19,9 +19,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 			// The counter under the rjpel lock is raised for the whole pan and lowered at the end;
 			// every path past the null check must reach the matching decrement.
-			lock (this.m_Chart.rjpel)
+			lock (this.m_Chart.m_updateLock)
 			{
-				this.m_Chart.rjpfv++;
+				this.m_Chart.m_iUpdateCount++;
 			}
 
 			bool bPanX = ((this.m_zoomPanOptions.m_panDirection == PanDirection.Both) || (this.m_zoomPanOptions.m_panDirection == PanDirection.Horizontal));
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								// maximum by stepping the plot width (control width minus both
 								// margins) in pixels from the clamp's coordinate, so the visible
 								// pixel span stays the same.
-								int maxPos = this.m_Chart.rjpce - m_iMarginRight - m_iMarginLeft;
+								int maxPos = this.m_Chart.rbixd - m_iMarginRight - m_iMarginLeft;
 								axisX.CoordToValue((int)(minPos + maxPos), out newMax, false, true);
 								// m_bMinOverMaxLog is set only when the axis already sat at or
 								// below the clamp before this pan, meaning the user keeps dragging
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 							{
 								newMinimum = axisY.m_dZeroLogClamp;
 								float minPos = axisY.YValueModified(newMinimum);
-								int maxPos = this.m_Chart.rjpcd - m_iMarginBottom - m_iMarginTop;
+								int maxPos = this.m_Chart.rbixc - m_iMarginBottom - m_iMarginTop;
 
 								// Screen Y grows downwards, so on a normal axis the maximum lies
 								// the plot height above the clamp's coordinate, and on a reversed
@@ -226,9 +226,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm = bUseSeriesTitleLocationsFromForm;
 			}
 
-			lock (this.m_Chart.rjpel)
+			lock (this.m_Chart.m_updateLock)
 			{
-				this.m_Chart.rjpfv--;
+				this.m_Chart.m_iUpdateCount--;
 			}
 			return;
 		}
@@ -358,18 +358,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 		{
 			// The counter is raised before the Escape check so that it is always lowered again,
 			// whether or not the action runs.
-			lock (this.m_Chart.rjpel)
+			lock (this.m_Chart.m_updateLock)
 			{
-				this.m_Chart.rjpfv++;
+				this.m_Chart.m_iUpdateCount++;
 			}
 
 			// Skip the action while Escape is held down.
 			if (!System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.Escape))
 				ActionChartHelper(iCoordX, iCoordY, iDeltaX, iDeltaY, bShift, bCtrl, bAlt, bWin);
 
-			lock (this.m_Chart.rjpel)
+			lock (this.m_Chart.m_updateLock)
 			{
-				this.m_Chart.rjpfv--;
+				this.m_Chart.m_iUpdateCount--;
 			}
 		}
 
@@ -776,7 +776,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						}
 
 						// Make change in object visible.
-						this.m_Chart.rjokv(true);
+						global::ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(this.m_Chart, true);
 					}
 				}
 				else		// Aspect ratio control
@@ -906,7 +906,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					}
 
 					// Make change in object visible.
-					this.m_Chart.rjokv(true);
+					global::ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(this.m_Chart, true);
 				}
 			}
 		}

@@ -232,8 +232,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             }
                             else
                             {
-                                a.m_dZoomMin = a.m_dMinimum;
-                                a.m_dZoomMax = a.m_dMaximum;
+                                a.m_dBeforeZoomMin = a.m_dMinimum;
+                                a.m_dBeforeZoomMax = a.m_dMaximum;
                             }
                         }
                     }
@@ -319,8 +319,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 }
                                 else
                                 {
-                                    a.m_dZoomMin = a.m_dMinimum;
-                                    a.m_dZoomMax = a.m_dMaximum;
+                                    a.m_dBeforeZoomMin = a.m_dMinimum;
+                                    a.m_dBeforeZoomMax = a.m_dMaximum;
                                 }
                             }
                         }
@@ -361,8 +361,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 }
                                 else
                                 {
-                                    a.m_dZoomMin = a.m_dMinimum;
-                                    a.m_dZoomMax = a.m_dMaximum;
+                                    a.m_dBeforeZoomMin = a.m_dMinimum;
+                                    a.m_dBeforeZoomMax = a.m_dMaximum;
                                 }
                             }
                         }
@@ -426,8 +426,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (a.m_bZoomingEnabled)
                 {
-                    a.m_dZoomMin = a.m_dMinimum;
-                    a.m_dZoomMax = a.m_dMaximum;
+                    a.m_dBeforeZoomMin = a.m_dMinimum;
+                    a.m_dBeforeZoomMax = a.m_dMaximum;
                 }
             }
         }
@@ -547,13 +547,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (!ya.m_bZoomingEnabled)
                     continue;
 
-                if (ya.m_dZoomMin != ya.m_dMinimum || ya.m_dZoomMax != ya.m_dMaximum)
+                if (ya.m_dBeforeZoomMin != ya.m_dMinimum || ya.m_dBeforeZoomMax != ya.m_dMaximum)
                 {
                     RangeChangeInfo newRange = new RangeChangeInfo
                     {
                         Axis = ya,
-                        NewMin = ya.m_dZoomMin,
-                        NewMax = ya.m_dZoomMax,
+                        NewMin = ya.m_dBeforeZoomMin,
+                        NewMax = ya.m_dBeforeZoomMax,
                         OldMin = ya.m_dMinimum,
                         OldMax = ya.m_dMaximum,
                     };
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (mode != RectangleZoomMode.AboutYAxisZoomOrigin)
                 {
-                    float rectCenterX = xAxis.GetSegmentPixelPosition(xAxis.m_dZoomOrigin, false);
+                    float rectCenterX = xAxis.ValueToCoordPx(xAxis.m_dZoomOrigin, false);
 
                     // When the zoom rectangle is hidden, the drag end is mirrored about the x zoom
                     // origin so the origin stays centered: origin at 300 and end at 340 give right
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 if (mode != RectangleZoomMode.AboutXAxisZoomOrigin)
                 {
-                    float rectCenterY = yAxis.GetSegmentPixelPosition(yAxis.m_dZoomOrigin);
+                    float rectCenterY = yAxis.ValueToCoordNonDPI(yAxis.m_dZoomOrigin);
 
                     // Same mirroring vertically: origin at 200 and end at 150 give bottom 200,
                     // half-height 50, top 100.
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // The rectangle is centered on the x zoom origin; only the vertical extent follows
                 // the drag.
                 case RectangleZoomMode.AboutXAxisZoomOrigin:
-                    rectLeft = (int)(xAxis.GetSegmentPixelPosition(xAxis.m_dZoomOrigin, false) - rectWidth / 2);
+                    rectLeft = (int)(xAxis.ValueToCoordPx(xAxis.m_dZoomOrigin, false) - rectWidth / 2);
                     rectRight = rectLeft + (int)rectWidth;
 
                     if (m_zoomingInfo.ZoomCurrent.Y < m_zoomingInfo.ZoomStart.Y)
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // The rectangle is centered on the y zoom origin; only the horizontal extent
                 // follows the drag.
                 case RectangleZoomMode.AboutYAxisZoomOrigin:
-                    rectTop = (int)(yAxis.GetSegmentPixelPosition(yAxis.m_dZoomOrigin) - rectHeight / 2);
+                    rectTop = (int)(yAxis.ValueToCoordNonDPI(yAxis.m_dZoomOrigin) - rectHeight / 2);
                     rectBottom = rectTop + (int)rectHeight;                    
 
                     if (m_zoomingInfo.ZoomCurrent.X < m_zoomingInfo.ZoomStart.X)
@@ -821,10 +821,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     }
                     break;
                 case RectangleZoomMode.AboutXYZoomOrigin:
-                    rectLeft = (int)(xAxis.GetSegmentPixelPosition(xAxis.m_dZoomOrigin, false) - rectWidth / 2);
+                    rectLeft = (int)(xAxis.ValueToCoordPx(xAxis.m_dZoomOrigin, false) - rectWidth / 2);
                     rectRight = rectLeft + (int)rectWidth;
 
-                    rectTop = (int)(yAxis.GetSegmentPixelPosition(yAxis.m_dZoomOrigin) - rectHeight / 2);
+                    rectTop = (int)(yAxis.ValueToCoordNonDPI(yAxis.m_dZoomOrigin) - rectHeight / 2);
                     rectBottom = rectTop + (int)rectHeight;
                     break;
             }

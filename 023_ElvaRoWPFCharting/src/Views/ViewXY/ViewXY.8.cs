@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // margins and two more pixels.
             if (Margins.Height == 0.0f)
             {
-                gsi.GraphHeight = m_Chart.rjpcd - m_iMarginBottom - m_iMarginTop - 2;
+                gsi.GraphHeight = m_Chart.rbixc - m_iMarginBottom - m_iMarginTop - 2;
             }
             else
             {
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // update opened by rjoku is still closed before returning.
                 if (ratioOpt.m_iXAxisIndex < 0 || m_listXAxes == null || m_listXAxes.Count <= ratioOpt.m_iXAxisIndex || ratioOpt.m_iYAxisIndex < 0 || m_listYAxes == null || m_listYAxes.Count <= ratioOpt.m_iYAxisIndex)
                 {
-                    m_Chart.rjokv(true);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(m_Chart, true);
                     return;
                 }
                 AxisX ax = m_listXAxes != null ? m_listXAxes[ratioOpt.m_iXAxisIndex] : null;
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 double latForRatio = (ay.m_dMaximum + ay.m_dMinimum) / 2.0;  // Latitude for reciprocal stretch.
                 // Plot-area width over height in pixels, with margins excluded. Example: 1000x500
                 // with 100 px left and right margins and 50 px top and bottom gives 800/400 = 2.
-                double aspectRatio = (double)(m_Chart.rjpce - m_iMarginLeft - m_iMarginRight) / (double)(m_Chart.rjpcd - m_iMarginTop - m_iMarginBottom);
+                double aspectRatio = (double)(m_Chart.rbixd - m_iMarginLeft - m_iMarginRight) / (double)(m_Chart.rbixc - m_iMarginTop - m_iMarginBottom);
                 ViewAspectRatio mar = ratioOpt.m_aspectRatio;
 
                 if (mar == ViewAspectRatio.Manual)
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 m_autoLabelLocator.rjsao();
             }
-            m_Chart.rjokv(true);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(m_Chart, true);
         }
         #endregion Public Members
 
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             base.PendingFreeLegendBoxIconData();
             foreach (SeriesBaseXY s in GetAll2DSeries())
             {
-                s.FreeLegendBoxIconData();
+                s.FreeDrawData();
             }
         }
 
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     ax.FreeDrawData();
                 }
             }
-            if (m_Chart.rjoko(false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
                 m_Chart.rjpiq = true;
             }
@@ -562,10 +562,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // next draw.
             if (disposeNative)
             {
-                xtozs.rjorp(ref rjsel);
-                xtozs.rjorp(ref rjsem);
-                xtozs.rjorp(ref rjsen);
-                xtozs.rjorp(ref rjseo);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMultiSeriesSampleDataBlockSeries);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMultiSeriesLiteLineSeries);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMultiSeriesFreeformLiteLineSeries);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLiteDigitalLineSeries);
             }
         }
 
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 se.FreeDrawData(false);
             }
-            if (m_Chart.rjoko(false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
                 m_Chart.rjpiq = true;
             }
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     se.FreeDrawData(false);
                 }
             }
-            if (m_Chart.rjoko(false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
                 m_Chart.rjpiq = true;
             }
@@ -845,21 +845,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     m_listGraphSurfaces.DisposeAllAndClear();
                 }
-                if (rjsel != null)
+                if (m_ddMultiSeriesSampleDataBlockSeries != null)
                 {
-                    rjsel.Dispose();
+                    m_ddMultiSeriesSampleDataBlockSeries.Dispose();
                 }
-                if (rjsem != null)
+                if (m_ddMultiSeriesLiteLineSeries != null)
                 {
-                    rjsem.Dispose();
+                    m_ddMultiSeriesLiteLineSeries.Dispose();
                 }
-                if (rjsen != null)
+                if (m_ddMultiSeriesFreeformLiteLineSeries != null)
                 {
-                    rjsen.Dispose();
+                    m_ddMultiSeriesFreeformLiteLineSeries.Dispose();
                 }
-                if (rjseo != null)
+                if (m_ddLiteDigitalLineSeries != null)
                 {
-                    rjseo.Dispose();
+                    m_ddLiteDigitalLineSeries.Dispose();
                 }
                 if (m_dataCursor != null)
                 {
@@ -888,10 +888,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             m_zoomPanOptions = null;
             m_zoomingInfo = null;
             m_listGraphSurfaces = null;
-            rjsel = null;
-            rjsem = null;
-            rjsen = null;
-            rjseo = null;
+            m_ddMultiSeriesSampleDataBlockSeries = null;
+            m_ddMultiSeriesLiteLineSeries = null;
+            m_ddMultiSeriesFreeformLiteLineSeries = null;
+            m_ddLiteDigitalLineSeries = null;
             m_dataCursor = null;
             m_listImageLayers = null;
 

@@ -86,11 +86,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						// The round counter is raised and lowered under lock so the Y range
 						// changes made by the fit count as one batch. Only axes allowed to
 						// auto-fit are changed, unless the fit targets all Y axes.
-						if (m_Chart.rjoko(false))
+						if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						{
-							lock (m_Chart.rjpel)
+							lock (m_Chart.m_updateLock)
 							{
-								m_Chart.rjpfv++;
+								m_Chart.m_iUpdateCount++;
 							}
 
 							foreach (AxisY axis in m_listYAxes ?? Enumerable.Empty<AxisY>())
@@ -102,9 +102,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 								}
 							}
 
-							lock (m_Chart.rjpel)
+							lock (m_Chart.m_updateLock)
 							{
-								m_Chart.rjpfv--;
+								m_Chart.m_iUpdateCount--;
 							}
 						}
 					}
@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					}
 				}
 
-				if (m_Chart.rjoko(false))
+				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 				{
 					m_Chart.rjpdf = null;
 				}
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						InvalidateCachedMargins();
 						AdjustMargins(false);
 
-						if (m_Chart.rjoko(false))
+						if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						{
 							m_Chart.rjpdf = null;
 						}
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					{
 						InvalidateCachedMargins();
 
-						if (m_Chart.rjoko(false))
+						if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						{
 							m_Chart.rjpdf = null;
 						}
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					InvalidateCachedMargins();
 
-					if (m_Chart.rjoko(false))
+					if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 					{
 						m_Chart.rjpdf = null;
 					}
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					}
 				}
 
-				if (m_Chart.rjoko(false))
+				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 				{
 					m_Chart.rjpdf = null;
 				}
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 			if (oReporter == m_fillGraph)
 			{
-				if (m_Chart.rjoko(false))
+				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 				{
 					m_Chart.rjpiq = true;
 				}
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					if (rjsek != m_axisLayout.m_listYAxisSegments.Count)
 					{
 						rjsek = m_axisLayout.m_listYAxisSegments.Count;
-						if (m_Chart.rjoko(false))
+						if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						{
 							m_Chart.rjolc(false);
 						}
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 			if ((uCode & 16384u) == 16384u)
 			{
-				if (m_Chart.rjoko(false))
+				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 				{
 					m_Chart.rjpiq = true;
 				}
@@ -983,9 +983,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				List<RangeChangeInfo> rangeChangeInfos = rjsey.Pop();
 				if (rangeChangeInfos.Count > 0)
 				{
-					lock (m_Chart.rjpel)
+					lock (m_Chart.m_updateLock)
 					{
-						m_Chart.rjpfv++;
+						m_Chart.m_iUpdateCount++;
 					}
 
 					foreach (RangeChangeInfo zoomInfo in rangeChangeInfos)
@@ -1004,9 +1004,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						this.rjsib();
 					}
 
-					lock (m_Chart.rjpel)
+					lock (m_Chart.m_updateLock)
 					{
-						m_Chart.rjpfv--;
+						m_Chart.m_iUpdateCount--;
 					}
 
 					if (!this.rjseu)

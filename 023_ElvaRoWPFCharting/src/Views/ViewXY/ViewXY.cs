@@ -320,11 +320,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (blsobj != null)
                 {
                     // Make sure the axes are reassigned to new objects if they were created after series were created...
-                    if (blsobj.m_axisX_attached == null)
+                    if (blsobj.m_axisX == null)
                         blsobj.ReAssignView(this);
                     // Axes are matched by reference. If axisX is null, every series that is still
                     // unattached after reassignment is returned.
-                    if (blsobj.m_axisX_attached == axisX)
+                    if (blsobj.m_axisX == axisX)
                         pointlineseriesList.Add(blsobj);
                 }
             }
@@ -387,9 +387,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (iseries != null)
                 {
                     // Make sure the axes are reassigned to new objects if they were created after series were created...
-                    if (iseries.m_axisX_attached == null)
+                    if (iseries.m_axisX == null)
                         iseries.ReAssignView(this);
-                    if (iseries.m_axisX_attached == axisX)
+                    if (iseries.m_axisX == axisX)
                         blockseriesList.Add(iseries);
                 }
             }
@@ -468,9 +468,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (hlseries != null)
                 {
                     // Make sure the axes are reassigned to new objects if they were created after series were created...
-                    if (hlseries.m_axisX_attached == null)
+                    if (hlseries.m_axisX == null)
                         hlseries.ReAssignView(this);
-                    if (hlseries.m_axisX_attached == axisX)
+                    if (hlseries.m_axisX == axisX)
                         blockseriesList.Add(hlseries);
                 }
             }

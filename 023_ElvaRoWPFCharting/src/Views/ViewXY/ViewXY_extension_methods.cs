@@ -37,12 +37,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (zoomfactor < 0.001) zoomfactor = 0.001;
 
                 bool renderingStarted = false;
-                lock (m_Chart.rjpel)
+                lock (m_Chart.m_updateLock)
                 {
                     // The counter is raised for the whole zoom and lowered at the end. rjpmy runs
                     // only when it drops back to zero, so nested calls leave it to the outermost
                     // one.
-                    m_Chart.rjpfv++;
+                    m_Chart.m_iUpdateCount++;
                 }
                 renderingStarted = true;
 
@@ -318,13 +318,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 
 
-                lock (m_Chart.rjpel)
+                lock (m_Chart.m_updateLock)
                 {
-                    m_Chart.rjpfv--;
+                    m_Chart.m_iUpdateCount--;
                 }
 
                 // The count is read after the lock is released.
-                if (m_Chart.rjpfv == 0)
+                if (m_Chart.m_iUpdateCount == 0)
                 {
                     m_Chart.rjpmy();
                 }
@@ -657,9 +657,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             float right = 0;
             if (xAxis.m_activeAxisRange != null)
             {
-                left = xAxis.m_activeAxisRange.rjrnk.Left;
+                left = xAxis.m_activeAxisRange.DrawRectangle.Left;
                 // One is subtracted so right is the last pixel inside the rectangle.
-                right = xAxis.m_activeAxisRange.rjrnk.Right - 1;
+                right = xAxis.m_activeAxisRange.DrawRectangle.Right - 1;
             }
             else
             {
@@ -783,7 +783,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             float segWidth = 0;
             if (xAxis.m_activeAxisRange != null)
             {
-                segWidth = xAxis.m_activeAxisRange.rjrnk.Width;
+                segWidth = xAxis.m_activeAxisRange.DrawRectangle.Width;
             }
             else
             {

@@ -222,9 +222,9 @@ namespace ElvaRo.WinForms.Charting
                     AxisX valueAxisX = null;
                     AxisY valueAxisY = null;
 
-                    if (this.natiw is SeriesBaseXY)
+                    if (this.m_Parent is SeriesBaseXY)
                     {
-                        SeriesBaseXY s = this.natiw as SeriesBaseXY;
+                        SeriesBaseXY s = this.m_Parent as SeriesBaseXY;
                         if (s is Band)
                         {
                             // A Band uses its own X axis only when bound to X values; otherwise
@@ -239,10 +239,10 @@ namespace ElvaRo.WinForms.Charting
                             valueAxisY = s.m_ownerAxisY;
                         }
                     }
-                    else if (this.natiw is AxisX)
-                        valueAxisX = this.natiw as AxisX;
-                    else if (this.natiw is AxisY)
-                        valueAxisY = this.natiw as AxisY;
+                    else if (this.m_Parent is AxisX)
+                        valueAxisX = this.m_Parent as AxisX;
+                    else if (this.m_Parent is AxisY)
+                        valueAxisY = this.m_Parent as AxisY;
                     else
                     {
                         valueAxisX = this.m_ownerAxisX;
@@ -281,12 +281,12 @@ namespace ElvaRo.WinForms.Charting
                 else if (this.m_Chart.m_chartType == ActiveView.ViewPolar)
                 {
                     AxisPolar p = this.m_ownerPolarAxis;
-                    if (this.natiw is AxisPolar)
-                        p = this.natiw as AxisPolar;
-                    else if (this.natiw is RoundItemBase)
-                        p = (this.natiw as RoundItemBase).m_ownerPolarAxis;
-                    else if (this.natiw is Sector)
-                        p = (this.natiw as Sector).m_ownerPolarAxis;
+                    if (this.m_Parent is AxisPolar)
+                        p = this.m_Parent as AxisPolar;
+                    else if (this.m_Parent is RoundItemBase)
+                        p = (this.m_Parent as RoundItemBase).m_ownerPolarAxis;
+                    else if (this.m_Parent is Sector)
+                        p = (this.m_Parent as Sector).m_ownerPolarAxis;
 
                     if (p != null)
                     {
@@ -304,10 +304,10 @@ namespace ElvaRo.WinForms.Charting
 
                         p.tjbpv(x, y, radius, out valX, out valY, false);
 
-                        if (this.natiw is Sector)
+                        if (this.m_Parent is Sector)
                         {
                             // For a Sector, the angle is made relative to its begin angle.
-                            valX -= (this.natiw as Sector).m_dBeginAngle;
+                            valX -= (this.m_Parent as Sector).m_dBeginAngle;
                         }
                     }
                 }
@@ -383,7 +383,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeDraggedEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.ibiic(this.DraggedByUser, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseEvent(this.DraggedByUser, new object[] { this, this.m_tievent.rgtrl }));
 		}
 		#endregion
 

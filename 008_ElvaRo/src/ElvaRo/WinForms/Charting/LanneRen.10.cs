@@ -40,7 +40,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				this.m_rd.DrawWith3DDrawData(this.m_view3D.natxk);
 				this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
-				this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
+				this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
 				this.m_rd.SetMaterial(this.m_view3D.natyp);
 				this.m_rd.DisableAuxDepthStencilSurface();
 				this.m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				rectangle.srrpq(m_view3D);
 				bool stateChanged = false;
-				ibiom(rectangle, ref stateChanged, new DrawData[] { rectangle.natpf }, true);
+				PrepareItemRenderingMode(rectangle, ref stateChanged, new DrawData[] { rectangle.natpf }, true);
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, rectangle.natwi);
 				RectangleFill rectangleFill = rectangle.m_rectangleFill;
 				int alpha = 255;
@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.None);
 					m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.None);
 				}
-				ibion(stateChanged);
+				RestoreOITBlending(stateChanged);
 			}
 			// When the last rectangle drawn ignored depth, depth testing is restored here so later
 			// passes are not drawn without it.
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetTexture(0, -1);
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
-			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
 			m_rd.SetMaterial(m_view3D.natyp);
 			m_rd.DisableAuxDepthStencilSurface();
 			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Charting
 						if (polygon3D.natpf != null)
 						{
 							bool stateChanged = false;
-							ibiom(polygon3D, ref stateChanged, new DrawData[] { polygon3D.natpf, polygon3D.natwp }, true);
+							PrepareItemRenderingMode(polygon3D, ref stateChanged, new DrawData[] { polygon3D.natpf, polygon3D.natwp }, true);
 							polygon3D.uyhpf(this.m_view3D);
 							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, polygon3D.natwi);
 							if (polygon3D.IsHighlighted())
@@ -380,14 +380,14 @@ namespace ElvaRo.WinForms.Charting
 								m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 								m_rd.DrawWith3DDrawData(polygon3D.natpf);
 							}
-							ibion(stateChanged);
+							RestoreOITBlending(stateChanged);
 						}
 					}
 				}
 			}
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
-			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
 			m_rd.SetMaterial(m_view3D.natyp);
 			m_rd.DisableAuxDepthStencilSurface();
 		}
@@ -593,7 +593,7 @@ namespace ElvaRo.WinForms.Charting
 			// loops, so the second loop draws without lighting.
 			this.m_rd.SetMaterial(this.m_view3D.natyp);
 			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
-			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
+			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
 			using (List<WallBase>.Enumerator enumerator = this.m_view3D.natwz.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -650,7 +650,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else
 			{
-				this.ibikr(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, viewport, global::gtbbp.ljpln(83965), null, false, null);
+				this.HandleChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, viewport, global::gtbbp.ljpln(83965), null, false, null);
 				return;
 			}
 			View3DBase activeView;

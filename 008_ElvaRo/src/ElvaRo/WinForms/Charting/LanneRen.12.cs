@@ -41,7 +41,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.SetMaterial(m_view3D.natyp);
 				m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
 				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
-				ibiox(false);
+				SuppressLightningFromEffect(false);
 
 				ElvaRo.RenderingDefinitions.ColorRD selectionColor;
 
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting
 					if (bShaderMode && !m_rd.CurrentEffectLoaded())
 					{
 						m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { effectParam, directionalLightCount, pointLightCount, 0 }));
-						ibiox(false);
+						SuppressLightningFromEffect(false);
 					}
 
 					bool bSharedMesh2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
@@ -113,7 +113,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
-						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 						if (!series.IsHighlighted())
 							m_rd.SetMaterial(m_view3D.natyp);
 						if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else //3D
 					{
-						m_rd.SetLighting(ibios(m_view3D), m_view3D.m_camera.relativeViewPos);
+						m_rd.SetLighting(CreateRELightsList(m_view3D), m_view3D.m_camera.relativeViewPos);
 						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, series.naunj);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Charting
 					// ibiom stores the previous fill state here, and ibion must get it back after
 					// the draw so the pair stays balanced.
 					bool prevFillState = false;
-					ibiom(series, ref prevFillState, new DrawData[] { series.naunv }, true);
+					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { series.naunv }, true);
 
 					ibioh(series);
 					m_rd.DrawWith3DDrawData(series.naunv);
@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.Charting
 
 					// The effect is detached so that the line pass below starts without it.
 					m_rd.CurrentEffectSet(null);
-					ibion(prevFillState);
+					RestoreOITBlending(prevFillState);
 				}
 				//LINES
 				if (series.m_bLineVisible && series.m_lineStyle != null && series.naucv != null)
@@ -220,7 +220,7 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.SetMaterial(m_view3D.natyp);
 
 					bool prevFillState = false;
-					ibiom(series, ref prevFillState, new DrawData[] { series.naucv }, true);
+					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { series.naucv }, true);
 
 					ibioh(series);
 					m_rd.DrawWith3DDrawData(series.naucv);
@@ -290,13 +290,13 @@ namespace ElvaRo.WinForms.Charting
 						m_rd.EnableAntiAlias(true);
 					}
 
-					ibion(prevFillState);
+					RestoreOITBlending(prevFillState);
 				}
 
 				//RESTORE THE PREVIOUS STATES......
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
-				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 
 				m_rd.SetMaterial(m_view3D.natyp);
 
@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Charting
 						pi.X - (float)series.m_title.natzp.Width / 2.0f,
 						pi.Y - (float)series.m_title.natzp.Height / 2.0f,
 						(float)series.m_title.natzp.Width, (float)series.m_title.natzp.Height);
-					ibivo(quad_rect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill,
+					DrawRectFillRotatedBordered(quad_rect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill,
 						false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle,
 						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false, false);
 				}
@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting
 
 				m_rd.CurrentEffectCommitChanges();
 
-				ibiow(m_view3D);
+				SetLightingToBasicEffect(m_view3D);
 			}
 		}
 
@@ -404,7 +404,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			if (m_view3D == null)
 			{
-				ibikr(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, gtbbp.ljpln(84167), null, false, null);
+				HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, gtbbp.ljpln(84167), null, false, null);
 				return;
 			}
 
@@ -433,7 +433,7 @@ namespace ElvaRo.WinForms.Charting
 			mySC = new System.Comparison<ElvaRo.WinForms.Charting.Views.View3D.BarItemDrawData>(CompareBarDepth);
 			allBars.Sort(mySC);
 
-			var lightList = ibios(m_view3D);
+			var lightList = CreateRELightsList(m_view3D);
 			m_rd.SetLighting(lightList, m_view3D.m_camera.relativeViewPos);
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
@@ -486,10 +486,10 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
 					bool prevFillState = false;
-					ibiom(series, ref prevFillState, new DrawData[] { item.dpxlq }, true);
+					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { item.dpxlq }, true);
 					if (item.dpxlq != null)
 						m_rd.DrawWith3DDrawData(item.dpxlq);
-					ibion(prevFillState);
+					RestoreOITBlending(prevFillState);
 
 					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 				}
@@ -554,7 +554,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
-			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 			m_rd.SetMaterial(m_view3D.natyp);
 			m_rd.DisableAuxDepthStencilSurface();
 		} //BarSeries3D
@@ -589,7 +589,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (renderedCount > 0)
 			{
-				var lightList = ibios(m_view3D);
+				var lightList = CreateRELightsList(m_view3D);
 
 				var bShaderMode = m_rd.GetDirectX() == 9;
 				if (bShaderMode)
@@ -693,7 +693,7 @@ namespace ElvaRo.WinForms.Charting
 
 									m_rd.CurrentEffectCommitChanges();
 
-									ibiow(m_view3D);
+									SetLightingToBasicEffect(m_view3D);
 								}
 							}
 							else
@@ -706,7 +706,7 @@ namespace ElvaRo.WinForms.Charting
 
 						bool prevFillState = false;
 						// Textures come from both the fill chain and the wireframe chain.
-						ibiom(item, ref prevFillState, GetMeshModelTextures(item), true);
+						PrepareItemRenderingMode(item, ref prevFillState, GetMeshModelTextures(item), true);
 
 						//render the mesh
 						if (item.natwd != null)
@@ -717,7 +717,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						if (!wireColorM.IsEmpty && item.natwe != null)
 							item.natwe.Material.iljyg.cwyhm = wireColorM;
-						ibion(prevFillState);
+						RestoreOITBlending(prevFillState);
 					}
 				}
 				// Shared states are put back so later passes start from identity, Gouraud shading,

@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Charting
             // back on, so the two calls must stay paired.
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
 
-            ibivo(bounds, new PointFloat(0.5f, 0.5f),
+            DrawRectFillRotatedBordered(bounds, new PointFloat(0.5f, 0.5f),
                 title.m_fill, false, RectangleRD.Empty,
                 title.m_dAngle, title.m_border.m_style,
                 (float) title.m_border.m_dWidth,
@@ -712,7 +712,7 @@ namespace ElvaRo.WinForms.Charting
         {
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, enable);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, enable);
-            ibiox(!enable);
+            SuppressLightningFromEffect(!enable);
         }
 
         /// <summary>
@@ -787,7 +787,7 @@ namespace ElvaRo.WinForms.Charting
                     new gtayr(legendBox, index, lmtgu, width);
             }
 
-            lmtil.twwib(lmtgu, lmtct, lmtcs, index, view, legendBox, offset);
+            m_legendBoxLayoutCalculator.twwib(lmtgu, lmtct, lmtcs, index, view, legendBox, offset);
         }
 
         /// <summary>

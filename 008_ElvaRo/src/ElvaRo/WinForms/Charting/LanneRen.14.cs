@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Index -1 asks for the minimum-value label. It is centred on the bar's left edge and
             // added only when m_bShowMinValueLegendLabel is set.
-            strLabel = lmtil.twwij(item, vrp, -1);
+            strLabel = m_legendBoxLayoutCalculator.twwij(item, vrp, -1);
             float fltX = 0f;
             float fltY = 0f;
             if (!string.IsNullOrEmpty(strLabel))
@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // Label a-1 marks the boundary between steps a-1 and a. It is centred on the left
                 // edge of tone a.
-                strLabel = lmtil.twwij(item, vrp, a - 1);
+                strLabel = m_legendBoxLayoutCalculator.twwij(item, vrp, a - 1);
                 rctTextLabel = lmtgu(strLabel, flLegendTextLabelFont);
 
                 fltX = x + fltLocX - rctTextLabel.Width / 2.0f;
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else if (a == iSteps - 1)
                 {
-                    string strLabel1 = lmtil.twwij(item, vrp, iSteps - 1);
+                    string strLabel1 = m_legendBoxLayoutCalculator.twwij(item, vrp, iSteps - 1);
                     RectangleRD rctTextLabel1 = lmtgu(strLabel1, flLegendTextLabelFont);
 
                     rctTextLabel1.Location = new PointFloat((int)(fltX + fltToneHeight0 + fltFrameThickness), (int)fltY);
@@ -385,7 +385,7 @@ namespace ElvaRo.WinForms.Charting
             // labels that collide with it are removed instead of this one.
             if (listSteps[iSteps - 1].m_bShowLegendLabel)
             {
-                strLabel = lmtil.twwij(item, vrp, iSteps - 1);
+                strLabel = m_legendBoxLayoutCalculator.twwij(item, vrp, iSteps - 1);
                 rctTextLabel = lmtgu(strLabel, flLegendTextLabelFont);
 
                 // This rectangle starts empty; its value is filled in through the vfljj reference
@@ -533,9 +533,9 @@ namespace ElvaRo.WinForms.Charting
             textY = (int)(iy - 1f); //center the text
             // The vertical text position gets a fixed pixel nudge that depends on the overlay
             // renderer's botgm value.
-            if (lmtfo && lmtlp != null)
+            if (lmtfo && m_dcGDI != null)
             {
-                switch (lmtlp.botgm)
+                switch (m_dcGDI.botgm)
                 {
                     case global::ElvaRo.Common.InternalEnums.Destination.FileSVG:
                         textY -= 3;

@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting {
 			RectangleRD rdInnerShow = new RectangleRD(x, y, width,
 				height);
 
-			this.ibivo(rdInnerShow, pnHorizontalAlign, fill, true,
+			this.DrawRectFillRotatedBordered(rdInnerShow, pnHorizontalAlign, fill, true,
 				RectangleRD.Empty, 0.0, borderType, borderWidth, borderColor, borderColor,
 				bDeferred, bDeferred);
 
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting {
 			// reported and drawing stops.
 			if(null == this.m_rd || null == this.m_viewPie3D)
 			{
-				this.ibikr(MessageSeverity.RecoverableError,
+				this.HandleChartMessage(MessageSeverity.RecoverableError,
 					MessageType.NullReference, m_rd, global::gtbbp.ljpln(84965),
 					null, false, null);
 				return;
@@ -485,7 +485,7 @@ namespace ElvaRo.WinForms.Charting {
 			
 			//Draw Legendbox as the last item
 			//to make it be always the topmost graphics.
-			this.lmtil.twwik(this,
+			this.m_legendBoxLayoutCalculator.twwik(this,
 				this.m_viewPie3D.m_legendBox3DPie,
 				aLegendItemCount);
 			this.m_viewPie3D.myxmr(this.m_rd, false);
@@ -592,7 +592,7 @@ namespace ElvaRo.WinForms.Charting {
 
 			#endregion
 			
-			lights = ibios(this.m_viewPie3D);
+			lights = CreateRELightsList(this.m_viewPie3D);
 			m_rd.SetLighting(lights, m_viewPie3D.m_camera.relativeViewPos);
 
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
@@ -830,7 +830,7 @@ namespace ElvaRo.WinForms.Charting {
 					ref lmtkq, ref lmtkr, ref lmtks);
 			
 				//Draw Legendbox before drawing graphics to calculate its width and height.
-				this.lmtil.twwik(this,
+				this.m_legendBoxLayoutCalculator.twwik(this,
 					this.m_viewPolar.m_legendBox, aLegendItemCount);
 
 				this.ibiis();
@@ -878,14 +878,14 @@ namespace ElvaRo.WinForms.Charting {
 					RenderingDefinitions.PointFloat actual =
 						new RenderingDefinitions.PointFloat((float)this.lmtfd.X, (float)this.lmtfd.Y);
 					this.m_viewPolar.m_dataCursor.ChangeParentChartNode(m_viewPolar);
-					this.ibind(this.m_viewPolar.m_dataCursor, actual, false);
+					this.RenderDataCursor(this.m_viewPolar.m_dataCursor, actual, false);
 				}
 
 				this.m_viewPolar.ixkyc();
 			}
 			catch(System.Exception e)
 			{
-				this.ibikr(MessageSeverity.Warning,
+				this.HandleChartMessage(MessageSeverity.Warning,
 					MessageType.DrawingOfImageFailed, this, e.ToString(),
 					e.StackTrace, false, e);
 			}

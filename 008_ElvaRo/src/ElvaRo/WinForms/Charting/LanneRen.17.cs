@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							dTitleAngle = -axPolar.m_title.m_dAngle;
 						}
-						this.ibivo(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAmplitudeAngleRad) + dTitleAngle, axPolar.m_title.m_border.m_style, (float)axPolar.m_title.m_border.m_dWidth, axPolar.m_title.m_border.m_color1, axPolar.m_title.m_border.m_color2, false, false);
+						this.DrawRectFillRotatedBordered(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAmplitudeAngleRad) + dTitleAngle, axPolar.m_title.m_border.m_style, (float)axPolar.m_title.m_border.m_dWidth, axPolar.m_title.m_border.m_color1, axPolar.m_title.m_border.m_color2, false, false);
 						axPolar.m_title.m_dDrawAngle = dTitleAngle;
 					}
 					if (axPolar.m_units != null && axPolar.m_units.m_bVisible)
@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							dUnitsAngle = -axPolar.m_units.m_dAngle;
 						}
-						this.ibivo(rectUnits, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAngularAngleRad) + dUnitsAngle, axPolar.m_units.m_border.m_style, (float)axPolar.m_units.m_border.m_dWidth, axPolar.m_units.m_border.m_color1, axPolar.m_units.m_border.m_color2, false, false);
+						this.DrawRectFillRotatedBordered(rectUnits, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAngularAngleRad) + dUnitsAngle, axPolar.m_units.m_border.m_style, (float)axPolar.m_units.m_border.m_dWidth, axPolar.m_units.m_border.m_color1, axPolar.m_units.m_border.m_color2, false, false);
 						axPolar.m_units.m_dDrawAngle = dUnitsAngle;
 					}
 					// The handle geometry is refreshed only when some form of mouse interaction is
@@ -681,7 +681,7 @@ namespace ElvaRo.WinForms.Charting
 						ElvaRo.RenderingDefinitions.PointFloat titlePos = this.ibimb(textHandle1, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - title.natzp.Width / 2f, titlePos.Y - title.natzp.Height / 2f, title.natzp.Width, title.natzp.Height);
 						title.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)rectTitle.Left, (int)rectTitle.Top, (int)rectTitle.Width, (int)rectTitle.Height);
-						this.ibivo(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false, false);
+						this.DrawRectFillRotatedBordered(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false, false);
 						// Draw all titles I have generated
 						this.m_rd.DrawRotatedStringBatch(listTexts, false);
 					}

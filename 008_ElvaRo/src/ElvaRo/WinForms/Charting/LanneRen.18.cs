@@ -222,7 +222,7 @@ namespace ElvaRo.WinForms.Charting
                 DrawLegendBox(m_viewSmith.m_legendBox, m_viewSmith, measurementModeView, 0, false);
 
                 m_viewSmith.SetMarginTitles(m_title, m_viewSmith.m_legendBox, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
-                this.lmtil.CreateData(this, m_viewSmith.m_legendBox, measurementModeView);
+                this.m_legendBoxLayoutCalculator.CreateData(this, m_viewSmith.m_legendBox, measurementModeView);
 
 
                 this.DrawTitles();

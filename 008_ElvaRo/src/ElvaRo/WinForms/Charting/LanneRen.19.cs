@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting
 			// ibitd returns recalculateStuff, which goes true when axes, series, visibility or the
 			// data cursor changed since the last frame.
 			ibitd(ref anyLogarithmic, ref recalculateStuff, previousXAxisCount, previousYAxisCount, maxYAxisCount, false, out gridLayout, out axisLayout, out bAutoAdjustMargins, out wasAutomatic);
-			lmtil.twwhz(m_viewXY);
+			m_legendBoxLayoutCalculator.twwhz(m_viewXY);
 			// A full margin relayout runs only when something changed under auto margins, when the
 			// auto-margin mode itself toggled, or when the view flagged a change. Otherwise only
 			// the Y axis segment heights are refreshed.
@@ -104,11 +104,11 @@ namespace ElvaRo.WinForms.Charting
 					// This is not an error in first cycle
 					if (1 < lmtct && 1 < lmtcs)
 					{
-						ibikr(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, global::gtbbp.ljpln(84727), "", false, null);
+						HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, global::gtbbp.ljpln(84727), "", false, null);
 					}
 				}
 				// Every early exit after drawing has begun ends with ibitk.
-				ibitk();
+				RestoreYAxisProperties();
 				// Adjusted margins are too big
 				return;
 			}
@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Charting
 			for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
 			{
 				LegendBoxXY obj = m_viewXY.m_listLegendBoxes[i];
-				lmtil.twwik(this, obj, maxYAxisCount);
+				m_legendBoxLayoutCalculator.twwik(this, obj, maxYAxisCount);
 				obj.tyfol(maxYAxisCount);
 			}
 			ibivm();
@@ -131,9 +131,9 @@ namespace ElvaRo.WinForms.Charting
 			m_viewXY.myxmr(m_rd, true);
 			// The same check is repeated later for the map. If it is true here, the frame is ended
 			// before any data is drawn.
-			if (ibiuk())
+			if (UpdateAspectRatioAxisRanges())
 			{
-				ibitk();
+				RestoreYAxisProperties();
 				return;
 			}
 			bool bAnySeriesType = false;
@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Charting
 			if (!bAnySeriesType)
 			{
 				// Nothing to draw because of missing required data.
-				ibitk();
+				RestoreYAxisProperties();
 				return;
 			}
 			#region Draw image layers
@@ -173,24 +173,24 @@ namespace ElvaRo.WinForms.Charting
 				{
 					// The map's pending flag is OR-ed, so a request set earlier is kept until a
 					// completed frame clears it.
-					m_viewXY.m_map.naupz |= ibiuk();
+					m_viewXY.m_map.naupz |= UpdateAspectRatioAxisRanges();
 					m_viewXY.m_map.gxphs();
-					ibiut();
-					ibiuu();
+					CheckMapDDFreeingStatus();
+					RefreshMap();
 				}
 				m_viewXY.m_map.gxphq(lmtct, lmtcs);
-				ibiul(false);
+				DrawMapTileLayers(false);
 				if (m_viewXY.m_map.m_iRenderIntensitySeriesBeforeLayerIndex < 0)
 				{
-					ibivc();
+					DrawMapGeometry();
 				}
 				else
 				{
 					recalculateRectangleDataProjections = false;
-					ibivd(true);
+					DrawMapGeometryWithIntensitySeries(true);
 				}
-				ibiul(true);
-				ibium(true);
+				DrawMapTileLayers(true);
+				DrawMapPoweredByText(true);
 			}
 			if (0 < lmtlf.Count)
 			{
@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Charting
 				AxisX xAxis = m_viewXY.m_listXAxes[l2];
 				bool bScrollingAxis = xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping;
 				anyXAxisScrollEnabled |= xAxis.m_enumScrollMode != XAxisScrollMode.Off;
-				ibiti(recalculateRectangleDataProjections, noScrollingAxis, l2, xAxis, bScrollingAxis, false);
+				RenderPages(recalculateRectangleDataProjections, noScrollingAxis, l2, xAxis, bScrollingAxis, false);
 				if (xAxis.m_triggering != null && xAxis.m_triggering.m_staticXGridMajorOptions != null && xAxis.m_triggering.m_staticXGridMajorOptions.m_bVisible)
 				{
 					if (xAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && !xAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Charting
 
 			// Per-axis flags are cleared only after ibitk, so they were in effect for the whole
 			// drawing pass.
-			ibitk();
+			RestoreYAxisProperties();
 			if (m_viewXY.m_listXAxes != null)
 			{
 				foreach (AxisX a in m_viewXY.m_listXAxes)
@@ -385,7 +385,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetClipRect(fullBounds);
 			if (_featureNumbers[1] > 0)
 			{
-				ibivq();
+				DrawSeriesTitles();
 				ibivt(anyXAxisScrollEnabled);
 			}
 
@@ -426,7 +426,7 @@ namespace ElvaRo.WinForms.Charting
 				for (int l2 = 0; l2 < xAxisCount; l2++)
 				{
 					AxisX xAxis = m_viewXY.m_listXAxes[l2];
-					ibiti(recalculateRectangleDataProjections, noScrollingAxis, l2, xAxis, xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
+					RenderPages(recalculateRectangleDataProjections, noScrollingAxis, l2, xAxis, xAxis.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
 				}
 			}
 			if (_featureNumbers[1] > 0)
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				PointFloat mousePosition = new PointFloat((float)lmtfd.X, (float)lmtfd.Y);
 				m_viewXY.m_dataCursor.ChangeParentChartNode(m_viewXY);
-				ibind(m_viewXY.m_dataCursor, mousePosition, true);
+				RenderDataCursor(m_viewXY.m_dataCursor, mousePosition, true);
 			}
 			ibiko(m_viewXY);
 			m_viewXY.m_bResizing = false;
@@ -652,7 +652,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (axesCountChanged)
 			{
-				ibikl(false);
+				FreeAllDrawData(false);
 			}
 			ibitz();
 			autoAdjustMargins = false;

@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.Charting
             float oldDpi = lmtgq; // old values
 
             lmtgq = ibifg(newDpi.ToInt32());
-            ibihp();
+            UpdateDPI();
 
             bool useNonDefaultNewWindowSize = false;
             if (m_chartOptions != null)
@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Charting
             // compared too, because ibihp can change it even when the DPI stays the same.
             bool queryResize = (lmtgq != oldDpi) || !(oldScale == lmtfy);
 
-            ibikl(true);
+            FreeAllDrawData(true);
             ibijn();
 
             bool invalidate = true;
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Records this control's index before the count is raised. The event is not raised
             // here because construction has not finished yet.
-            lmthv = lmthe;
+            m_iID = lmthe;
             ibifl(lmthe + 1, false);
             lmthd++;
 
@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Timers are created stopped. Only lmtbl, the effect timer and the ones started later
             // run right after construction.
-            ibifo(ref lmtdt, ibilj, 500, false);
+            ibifo(ref m_timerRenderDeviceRecreater, ibilj, 500, false);
 
             ibifo(ref lmtbl, ibilg, 1000, false);
 
@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting
 
             ibifw();
 
-            ibila();
+            FinishDrawChartMain();
 
             lmtfq = false;
             if (m_rd != null)
@@ -193,13 +193,13 @@ namespace ElvaRo.WinForms.Charting
 
             this.HandleCreated += ibigc;
 
-            ibifo(ref lmtdu, ibike, m_renderOptions != null ? m_renderOptions.m_iUpdateOnResizeTimeInterval : WM_ENABLE, false);
+            ibifo(ref m_timerResizeUpdate, ibike, m_renderOptions != null ? m_renderOptions.m_iUpdateOnResizeTimeInterval : WM_ENABLE, false);
 
-            lmtil = new DebugEvents();
+            m_legendBoxLayoutCalculator = new DebugEvents();
 
             // The state is set under the same lock as the update counters before the repaint timer
             // starts.
-            lock (lmtfl)
+            lock (m_renderingStateLock)
                 lmtfk = dgjsy.exluz;
             lmtbl.Start();
 
@@ -207,10 +207,10 @@ namespace ElvaRo.WinForms.Charting
 
             ibifo(ref m_scalingTimer, ibifq, 35, false);
 
-            lmtkm = new();
+            m_listTextsDrawAnnotationsXY = new();
             lmtkn = new Dictionary<int, List<int>>();
 
-            lmthm = new(2);
+            m_touchPointContainer = new(2);
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 foreach (AxisX axis in m_viewXY.m_listXAxes)
                 {
-                    if (axis.natiw != m_viewXY)
+                    if (axis.m_Parent != m_viewXY)
                         axis.ChangeParentChartNode(m_viewXY);
                     if (axis.m_bVisible && axis.m_scalingContinuation != ElvaRo.WinForms.Charting.Scaling.ScalingContinuation.None)
                         axis.ScaleContinuation();
@@ -269,7 +269,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 foreach (AxisY axis in m_viewXY.m_listYAxes)
                 {
-                    if (axis.natiw != m_viewXY)
+                    if (axis.m_Parent != m_viewXY)
                         axis.ChangeParentChartNode(m_viewXY);
                     if (axis.m_bVisible && axis.m_scalingContinuation != ElvaRo.WinForms.Charting.Scaling.ScalingContinuation.None)
                         axis.ScaleContinuation();
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
                 e.Reason == SessionSwitchReason.SessionLock))
             {
                 lmtfr = dgjsz.phltp;
-                lmtdt?.Stop();
+                m_timerRenderDeviceRecreater?.Stop();
                 return;
             }
 
@@ -374,7 +374,7 @@ namespace ElvaRo.WinForms.Charting
                 e.Reason == SessionSwitchReason.SessionUnlock)
             {
                 lmtfr = dgjsz.phlto;
-                ibiib();
+                RecreateRenderDeviceWithTimer();
             }
         }
 
@@ -532,7 +532,7 @@ namespace ElvaRo.WinForms.Charting
 					break;
 			}
 
-			ibikr(eSeverity, eType, message.Source, message.Details, "", false);
+			HandleChartMessage(eSeverity, eType, message.Source, message.Details, "", false);
 
             // A front-buffer change forces a full repaint and skips the generic recovery in ibiib.
             // The state changes only when the engine's xwzeg result matches the event.
@@ -550,8 +550,8 @@ namespace ElvaRo.WinForms.Charting
                 if (!m_rd.xwzeg())
 				{
 				    lmtfr = dgjsz.phltp;
-				    if (lmtdt != null)
-					    lmtdt.Stop();
+				    if (m_timerRenderDeviceRecreater != null)
+					    m_timerRenderDeviceRecreater.Stop();
 				}
                 
                 this.FullRepaint();
@@ -568,7 +568,7 @@ namespace ElvaRo.WinForms.Charting
 				message.MessageType != EngineMessageType.ImagePresentationTimeout &&
 				message.MessageType != EngineMessageType.ShaderLoadingFailed)
 			{
-				ibiib();
+				RecreateRenderDeviceWithTimer();
 			}
 		}
 
@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					m_viewXY.Initialize();
 					m_viewXY.ChangeParentChartNode(this);
-					ibikl();
+					FreeAllDrawData();
 				}
 				catch {}
 
@@ -686,7 +686,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					m_viewPolar.Initialize();
 					m_viewPolar.ChangeParentChartNode(this);
-					ibikl();
+					FreeAllDrawData();
 				}
 				catch (Exception) {}
 
@@ -705,7 +705,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					m_viewSmith.Initialize();
 					m_viewSmith.ChangeParentChartNode(this);
-					ibikl();
+					FreeAllDrawData();
 				}
 				catch (Exception) {}
 
@@ -724,7 +724,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					m_view3D.nihsk();
 					m_view3D.ChangeParentChartNode(this);
-					ibikl();
+					FreeAllDrawData();
 				}
 				catch (Exception) {}
 
@@ -743,7 +743,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					m_viewPie3D.nihsk();
 					m_viewPie3D.ChangeParentChartNode(this);
-					ibikl();
+					FreeAllDrawData();
 				}
 				catch (Exception) {}
 
@@ -799,7 +799,7 @@ namespace ElvaRo.WinForms.Charting
                     ((ElvaRo.RenderingEngine.SharpDXRenderDevice)m_rd).QLAA = (lmtbt is View2D? m_renderOptions.m_LineAAType2D: m_renderOptions.m_LineAAType3D) == LineAntiAliasingType.QLAA;
 
                 ibiik();
-                ibikj();
+                SizeChangedInt();
                 if (lmtlq != null)
                     m_reGDI.gkgky = !(lmtbt is ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase);
             }
@@ -809,7 +809,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			finally
 			{
-				ibikl();
+				FreeAllDrawData();
                 ibigt();
 			}
 
@@ -873,7 +873,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				dgjsy eOldState = lmtfk;
                 ibiia(ElvaRo.RenderingEngine.CustomRenderTargetType.RenderEngine);
-                ibikl(true);
+                FreeAllDrawData(true);
 
                 m_OrgEngine = m_rd;
 				m_rd = m_reGDI;
@@ -892,7 +892,7 @@ namespace ElvaRo.WinForms.Charting
 					m_reGDI.gkglb = ElvaRo.RenderingEngine.CustomRenderTargetType.RenderEngine;
 				}
                 ibiia(ElvaRo.RenderingEngine.CustomRenderTargetType.RenderEngine);
-                ibikl(true);
+                FreeAllDrawData(true);
 
                 m_rd = m_OrgEngine;
 				m_OrgEngine = null;
@@ -943,7 +943,7 @@ namespace ElvaRo.WinForms.Charting
 
 		public int GetBeginUpdateCount() { return lmtgx; }
 		public int GetBeginUpdateCountPublic() { return lmtgv; }
-		public void ResetBeginUpdateCount() { lock (lmtfl) { lmtgx = 0; } }
+		public void ResetBeginUpdateCount() { lock (m_renderingStateLock) { lmtgx = 0; } }
 		/// <summary>
 		/// The public counter lmtgv is kept apart from the internal lmtgx so that internal batches
 		/// do not count toward the long-batch warning in ibigu.
@@ -954,7 +954,7 @@ namespace ElvaRo.WinForms.Charting
 		/// moves lmtfk from exluz to exlva so timer-driven rendering is held off until the matching
 		/// ibigt.
 		/// </summary>
-		internal void ibigs() { lock (lmtfl) { if (lmtfk == dgjsy.exluz) { lmtfk = dgjsy.exlva; } ibigu(); lmtgx++; } }
+		internal void ibigs() { lock (m_renderingStateLock) { if (lmtfk == dgjsy.exluz) { lmtfk = dgjsy.exlva; } ibigu(); lmtgx++; } }
 		public void EndUpdate() { lmtgv--; ibigt(); }
 		/// <summary>
 		/// Closes one ibigs batch. The count drops under the lock and the state only returns to
@@ -963,7 +963,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		internal void ibigt(bool render = true) 
 		{ 
-			lock(lmtfl)
+			lock(m_renderingStateLock)
 			{
 				lmtgx--;
 
@@ -1001,7 +1001,7 @@ namespace ElvaRo.WinForms.Charting
 				long lETime = lmtip.ElapsedMilliseconds;
 				if (lETime > lmtin)
 				{
-					ibikr(MessageSeverity.Warning, ElvaRo.WinForms.Charting.MessageType.BeginUpdateEndUpdateCallCountMismatch, this, string.Format(SL(4005), lmtgv, lETime), null);
+					HandleChartMessage(MessageSeverity.Warning, ElvaRo.WinForms.Charting.MessageType.BeginUpdateEndUpdateCallCountMismatch, this, string.Format(SL(4005), lmtgv, lETime), null);
 					lmtio = true;
 				}
 			}
@@ -1013,7 +1013,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal void ibigv()
         {
-            lmtdw = null; // font, regenerated on demand
+            m_titlePosition = null; // font, regenerated on demand
             if (m_title != null)
             {
                 m_title.natzp = RectangleRD.Empty;  //invalidate title measure

@@ -374,9 +374,9 @@ namespace ElvaRo.WinForms.Charting
 
                         // Each drawn annotation is added to lmtkd at most once, however many
                         // contents it is drawn for.
-                        if (!lmtkd.Contains(anno))
+                        if (!m_listDrawedAnnotations.Contains(anno))
                         {
-                            lmtkd.Add(anno);
+                            m_listDrawedAnnotations.Add(anno);
                         }
                     }
                 }

@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting
 			List<RectType[]> pointList = new List<RectType[]>(count);
 			List<RectangleRD> boundsList = new List<RectangleRD>(count);
 			List<DrawData> clipList = new List<DrawData>(count);
-			bool bSeparateClip = bSecondary && !(lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
+			bool bSeparateClip = bSecondary && !(m_dcGDI.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
 			int seriesIndex = -1;
 			// When Z-ordering is on, series are drawn in ascending ZIndex order from a sorted
 			// copy; seriesIndex counts positions in that drawing order, not in the source list.
@@ -120,7 +120,7 @@ namespace ElvaRo.WinForms.Charting
 					segmentBounds.Intersect(clippingBounds);
 				}
 				yAxis.GetGraphSegmentTopAndHeight(out var fTop, out var fHeight);
-				RectangleRD seriesBounds = ibitq(xAxis, iType, clippingBounds, yAxesLayout, series, segment, segmentCount, fTop, fHeight);
+				RectangleRD seriesBounds = CreateClipRectForBlockSeries(xAxis, iType, clippingBounds, yAxesLayout, series, segment, segmentCount, fTop, fHeight);
 				if (seriesBounds.Width <= 0f) {
 					continue;
 				}
@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Charting
 					if (bUsesVisibilityConnect) {
 						if (bSecondary) {
 							lmtlq.dycmc(lmtfs);
-							lmtlq.dycka(lmtls);
+							lmtlq.dycka(m_ddFillChartStencilGDI);
 							lmtlq.dyckf(clipArea as DrawDataGdi);
 							lmtlq.dycke();
 							object clipObject = clipArea;
@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Charting
 				colorList.Add(vfPaletteColor);
 				if (bUsesVisibilityConnect) {
 					if (bSecondary) {
-						lmtlq.dycmg(dataList, colorList, parameterList, pointList, boundsList, clipList, lmtfs, lmtls, ref m_viewXY.natqn, bSeparateClip, seriesIndex);
+						lmtlq.dycmg(dataList, colorList, parameterList, pointList, boundsList, clipList, lmtfs, m_ddFillChartStencilGDI, ref m_viewXY.natqn, bSeparateClip, seriesIndex);
 						lmtlq.dycla(clippingBounds);
 						lmtlq.dyclz(bVisibilityConnect: false);
 						if (series.m_aClipAreas != null) {
@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting
 			// series index applies.
 			if (!bUsesVisibilityConnect) {
 				if (bSecondary) {
-					lmtlq.dycmg(dataList, colorList, parameterList, pointList, boundsList, clipList, lmtfs, lmtls, ref m_viewXY.natqn, bSeparateClip, -1);
+					lmtlq.dycmg(dataList, colorList, parameterList, pointList, boundsList, clipList, lmtfs, m_ddFillChartStencilGDI, ref m_viewXY.natqn, bSeparateClip, -1);
 				} else {
 					m_rd.qodpe(dataList, colorList, parameterList, pointList, boundsList, clipList, lmtfs, lmtke, ref m_viewXY.natqn, -1);
 				}
@@ -275,11 +275,11 @@ namespace ElvaRo.WinForms.Charting
 					for (int j = 0; j < axisX.navbq.yxkhn.Count; j++) {
 						// navbn holds the current segment index, which other drawing code reads.
 						axisX.navbn = j;
-						ibiwg(axisX, 0.0, 1.0, axisX.navbq.yxkhn[j].oqoio, axisX.navbq.yxkhn[j].oqoip, i, axisX.navbq.yxkhn[j]);
+						DrawXGrid(axisX, 0.0, 1.0, axisX.navbq.yxkhn[j].oqoio, axisX.navbq.yxkhn[j].oqoip, i, axisX.navbq.yxkhn[j]);
 					}
 				} else {
 					axisX.navbn = 0;
-					ibiwg(axisX, 0.0, 1.0, axisX.m_dMinimum, axisX.m_dMaximum, i, null);
+					DrawXGrid(axisX, 0.0, 1.0, axisX.m_dMinimum, axisX.m_dMaximum, i, null);
 				}
 				if (bClipped) {
 					m_rd.SetClipRect(RectangleRD.Empty);
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Charting
 		private void ibitu(AxisX xAxis, double minimum, double maximum, int iType, int iIndex, RectangleRD rtBounds, bool bRenderBehindAxes, bool bBehind, Lcal segment = null)
 		{
 			// Process Annotations in a special way for faster layer grouping.
-			lmtkm.Clear();
+			m_listTextsDrawAnnotationsXY.Clear();
 			foreach (AnnotationXY annotationXY in m_viewXY.m_listAnnotations) {
 				if (annotationXY != null) {
 					annotationXY.ChangeParentChartNode(m_viewXY);
@@ -330,16 +330,16 @@ namespace ElvaRo.WinForms.Charting
 				// collects each such annotation once across calls.
 				if (DrawAnnotation(minimum, maximum, iType, iIndex, rtBounds, annotationXY, segment) != RectangleRD.Empty) {
 					if (annotationXY.m_bLayerGrouping) {
-						lmtkm.AddRange(annotationXY.navgu);
+						m_listTextsDrawAnnotationsXY.AddRange(annotationXY.navgu);
 					}
-					if (!lmtkd.Contains(annotationXY)) {
-						lmtkd.Add(annotationXY);
+					if (!m_listDrawedAnnotations.Contains(annotationXY)) {
+						m_listDrawedAnnotations.Add(annotationXY);
 					}
 				}
 			}
 			// Layer-grouped annotation parts from all matching annotations are submitted in one
 			// call.
-			m_rd.DrawRotatedStringBatch(lmtkm, bVisibilityConnect: false);
+			m_rd.DrawRotatedStringBatch(m_listTextsDrawAnnotationsXY, bVisibilityConnect: false);
 		}
 		#endregion
 		#region Method - GetClipAreaForSeriesCache

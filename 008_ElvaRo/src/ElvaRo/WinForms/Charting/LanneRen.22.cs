@@ -176,11 +176,11 @@ namespace ElvaRo.WinForms.Charting {
                 // The title's align value is read here without a null check, so this block needs
                 // m_title to be set.
                 if ((0 <= ((int)(m_title.m_enumAlign))) && (((int)(m_title.m_enumAlign)) <= 4)) {
-                    if ((m_viewXY.m_bAutoSizeMargins && (lmtil != null)) && (topMargin < (lmtil.eudcs + this.lmtle) + titleHeight)) {
-                        topMargin = (lmtil.eudcs + this.lmtle) + titleHeight;
+                    if ((m_viewXY.m_bAutoSizeMargins && (m_legendBoxLayoutCalculator != null)) && (topMargin < (m_legendBoxLayoutCalculator.eudcs + this.lmtle) + titleHeight)) {
+                        topMargin = (m_legendBoxLayoutCalculator.eudcs + this.lmtle) + titleHeight;
                     }
-                } else if ((m_viewXY.m_bAutoSizeMargins && (lmtil != null)) && (topMargin < (lmtil.eudcs + this.lmtle))) {
-                    topMargin = lmtil.eudcs + this.lmtle;
+                } else if ((m_viewXY.m_bAutoSizeMargins && (m_legendBoxLayoutCalculator != null)) && (topMargin < (m_legendBoxLayoutCalculator.eudcs + this.lmtle))) {
+                    topMargin = m_legendBoxLayoutCalculator.eudcs + this.lmtle;
                 }
                 // The top margin is never smaller than the room taken by the X axes above the
                 // graph.
@@ -190,11 +190,11 @@ namespace ElvaRo.WinForms.Charting {
                 marginTop = (int)topMargin;
                 bottomMargin += bottomExtent;
                 if ((7 <= ((int)(m_title.m_enumAlign))) && (((int)(m_title.m_enumAlign)) <= 11)) {
-                    if ((m_viewXY.m_bAutoSizeMargins && (lmtil != null)) && (bottomMargin < ((lmtil.eudcu + bottomExtent) + titleHeight))) {
-                        bottomMargin = (lmtil.eudcu + bottomExtent) + titleHeight;
+                    if ((m_viewXY.m_bAutoSizeMargins && (m_legendBoxLayoutCalculator != null)) && (bottomMargin < ((m_legendBoxLayoutCalculator.eudcu + bottomExtent) + titleHeight))) {
+                        bottomMargin = (m_legendBoxLayoutCalculator.eudcu + bottomExtent) + titleHeight;
                     }
-                } else if ((m_viewXY.m_bAutoSizeMargins && (lmtil != null)) && (bottomMargin < (lmtil.eudcu + bottomExtent))) {
-                    bottomMargin = lmtil.eudcu + bottomExtent;
+                } else if ((m_viewXY.m_bAutoSizeMargins && (m_legendBoxLayoutCalculator != null)) && (bottomMargin < (m_legendBoxLayoutCalculator.eudcu + bottomExtent))) {
+                    bottomMargin = m_legendBoxLayoutCalculator.eudcu + bottomExtent;
                 }
                 marginBottom = (int)bottomMargin;
                 float labelsTop = 0f;
@@ -250,12 +250,12 @@ namespace ElvaRo.WinForms.Charting {
                 marginTop = m_viewXY.m_iMarginTop + m_viewXY.m_iPaddingTop;
                 marginBottom = m_viewXY.m_iMarginBottom + m_viewXY.m_iPaddingBottom;
                 graphTop = marginTop;
-                if (m_viewXY.m_bAutoSizeMargins && lmtil != null) {
-                    if (marginTop < lmtil.eudcs) {
-                        marginTop = (int)lmtil.eudcs;
+                if (m_viewXY.m_bAutoSizeMargins && m_legendBoxLayoutCalculator != null) {
+                    if (marginTop < m_legendBoxLayoutCalculator.eudcs) {
+                        marginTop = (int)m_legendBoxLayoutCalculator.eudcs;
                     }
-                    if (marginBottom < lmtil.eudcu) {
-                        marginBottom = (int)lmtil.eudcu;
+                    if (marginBottom < m_legendBoxLayoutCalculator.eudcu) {
+                        marginBottom = (int)m_legendBoxLayoutCalculator.eudcu;
                     }
                 }
             }
@@ -397,8 +397,8 @@ namespace ElvaRo.WinForms.Charting {
             anchors.Add(0d); widths.Add(0d); positions.Add(0d);
             anchors.Add(1d); widths.Add(0.0); positions.Add(1d);
             if (m_viewXY.m_bAutoSizeMargins) {
-                if (marginLeft < this.lmtil.eudcv) { marginLeft = (int)this.lmtil.eudcv; }
-                if (marginRight < this.lmtil.eudct) { marginRight = (int)this.lmtil.eudct; }
+                if (marginLeft < this.m_legendBoxLayoutCalculator.eudcv) { marginLeft = (int)this.m_legendBoxLayoutCalculator.eudcv; }
+                if (marginRight < this.m_legendBoxLayoutCalculator.eudct) { marginRight = (int)this.m_legendBoxLayoutCalculator.eudct; }
             }
             this.lmtlg.Clear();
             foreach (Axes.AxisY item in this.lmtlf) {
@@ -628,8 +628,8 @@ namespace ElvaRo.WinForms.Charting {
                     }
                 }
                 if (m_viewXY.m_bAutoSizeMargins) {
-                    marginLeft = marginLeft + (int)lmtil.eudcv;
-                    marginRight = marginRight + (int)lmtil.eudct;
+                    marginLeft = marginLeft + (int)m_legendBoxLayoutCalculator.eudcv;
+                    marginRight = marginRight + (int)m_legendBoxLayoutCalculator.eudct;
                 }
                 marginLeft = marginLeft + m_viewXY.m_iPaddingLeft;
                 marginRight = marginRight + m_viewXY.m_iPaddingRight;
@@ -637,11 +637,11 @@ namespace ElvaRo.WinForms.Charting {
                 marginLeft = m_viewXY.m_margins.Left + m_viewXY.m_iPaddingLeft;
                 marginRight = m_viewXY.m_margins.Right + m_viewXY.m_iPaddingRight;
                 if (m_viewXY.m_bAutoSizeMargins) {
-                    if (marginLeft < (int)this.lmtil.eudcv) {
-                        marginLeft = (int)this.lmtil.eudcv;
+                    if (marginLeft < (int)this.m_legendBoxLayoutCalculator.eudcv) {
+                        marginLeft = (int)this.m_legendBoxLayoutCalculator.eudcv;
                     }
-                    if (marginRight < (int)this.lmtil.eudct) {
-                        marginRight = (int)this.lmtil.eudct;
+                    if (marginRight < (int)this.m_legendBoxLayoutCalculator.eudct) {
+                        marginRight = (int)this.m_legendBoxLayoutCalculator.eudct;
                     }
                 }
             }

@@ -116,17 +116,17 @@ namespace ElvaRo.WinForms.Charting
             else
             {
                 //Else DrawGraphType not Map -> determine one-to-one ratio
-                if (Math.Abs(lmtcy - lmtct) < Math.Abs(lmtcz - lmtcs))
+                if (Math.Abs(m_iLastWidthOnAspectRatio - lmtct) < Math.Abs(m_iLastHeightOnAspectRatio - lmtcs))
                     dNewYSpan = dAxisXDelta / dChartAspectRatio; //Change Y
                 else
                     dNewXSpan = dAxisYDelta * dChartAspectRatio; //Change X
             }
 
             //Remember for next state
-            lmtcy = lmtct;
+            m_iLastWidthOnAspectRatio = lmtct;
             // The last width and height are stored so the next call can tell which dimension the
             // user resized; the branch above changes the axis of the dimension that moved less.
-            lmtcz = lmtcs;
+            m_iLastHeightOnAspectRatio = lmtcs;
 
 
             //Set new Axes span values
@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Charting
             // restored at the end.
             if (!bRenderBelowVectorMap)
             {
-                if (lmtlp.m_enumRenderingEngine == RenderingEngine.RenderingEngine.DirectX)
+                if (m_dcGDI.m_enumRenderingEngine == RenderingEngine.RenderingEngine.DirectX)
                     mxReset = lmtlq.dx.Transform;
                 else
                     mxReset = lmtlq.gdi.Transform;
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (!bRenderBelowVectorMap)
             {
-                if (lmtlp.m_enumRenderingEngine == RenderingEngine.RenderingEngine.DirectX)
+                if (m_dcGDI.m_enumRenderingEngine == RenderingEngine.RenderingEngine.DirectX)
                     lmtlq.dx.Transform = mxReset;
                 else
                     lmtlq.gdi.Transform = mxReset;

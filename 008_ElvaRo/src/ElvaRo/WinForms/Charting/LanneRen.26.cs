@@ -46,9 +46,9 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // The cached layout in lmtdw is only rebuilt when there is none yet or when the
                 // title is the view's asmbq object. Otherwise the earlier layout is reused.
-                if (this.lmtdw == null || (view != null && ((object)m_title == view.natom.asmbq)))
+                if (this.m_titlePosition == null || (view != null && ((object)m_title == view.natom.asmbq)))
                 {
-                    this.lmtdw = this.ibivx(view, this.lmtgt, false);
+                    this.m_titlePosition = this.ibivx(view, this.lmtgt, false);
                 }
                 List<BatchTextDrawItem> list = new List<BatchTextDrawItem>();
                 SharedFont     font = this.m_title.m_font;
@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_title.natzp = this.lmtgt.Invoke(this.m_title.m_strTitleText, font);
                 }
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, lmtdw.xqvox, font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment) lmtdw.xqvow, (ElvaRo.RenderingDefinitions.Alignment) lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, m_titlePosition.xqvox, font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.xqvow, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
                 PointFloat pointFloat = ibimb( titleText, lmtgt );
                 // Centres the title box on the placed point. For example, a point of (200, 30) and
                 // a size of 80 x 20 give the box (160, 20, 80, 20).
@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Charting
                 // natzv keeps the same box with every component truncated to whole pixels. The
                 // fill is drawn with the unrounded box.
                 m_title.m_rectDraw = new RectangleRD( (float)(int)rectangleRD2.Location.X, (float)(int)rectangleRD2.Location.Y, (float)(int)rectangleRD2.Size.Width, (float)(int)rectangleRD2.Size.Height );
-                this.ibivo(rectangleRD2, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float) m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2, false, false);
+                this.DrawRectFillRotatedBordered(rectangleRD2, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float) m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2, false, false);
                 // Shadow items are added to the list before the title text, so the text is drawn
                 // after them and on top.
                 list.AddRange( m_title.m_shadow.pchmz( titleText ) );
@@ -95,8 +95,8 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Converts the title position plus half the rounded box size into axis
                         // values and stores them in natkn.
-                        axisX.xqrnh((int)(this.lmtdw.xqvox.X + this.m_title.m_rectDraw.Width / 2f), out double xValue, false);
-                        axisY.faoyy(this.lmtdw.xqvox.Y + this.m_title.m_rectDraw.Height / 2f, out double yValue);
+                        axisX.xqrnh((int)(this.m_titlePosition.xqvox.X + this.m_title.m_rectDraw.Width / 2f), out double xValue, false);
+                        axisY.faoyy(this.m_titlePosition.xqvox.Y + this.m_title.m_rectDraw.Height / 2f, out double yValue);
                         m_title.m_pointMouseMoveValuePosition = new PointDouble2D(xValue, yValue);
                     }
                 }
@@ -213,7 +213,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // lmtem keeps the label box, centred on m_pnLocation, after the draw.
                 this.lmtem = new RectangleRD( (float)(label.m_pnLocation.m_dX - (double)(num / 2f)), (float)(label.m_pnLocation.m_dY - (double)(num2 / 2f)), num, num2 );
-                this.ibivo(lmtem, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, rectangleRD3, label.m_dAngle, label.m_border.m_style, (float) label.m_border.m_dWidth, label.m_border.m_color1, label.m_border.m_color2, false, false);
+                this.DrawRectFillRotatedBordered(lmtem, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, rectangleRD3, label.m_dAngle, label.m_border.m_style, (float) label.m_border.m_dWidth, label.m_border.m_color1, label.m_border.m_color2, false, false);
                 PointFloat pointFloat = default(PointFloat);
                 PointFloat textAnchor = default(PointFloat);
                 Tools2D.ComputeAlignedPosition( new SizeFloat( (float) label.m_size.m_dWidth, (float) label.m_size.m_dHeight ), new PointFloat( (float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY ), anchor, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign, label.m_dAngle, label.m_textStyle.m_iDistance, out pointFloat, out textAnchor );

@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// Styles other than Fill, the two diagonal ones and None draw nothing and are only
 				// reported as an information message.
-				this.ibikr(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(gtbbp.ljpln(85830), scaleBreak.m_style), "", false, null);
+				this.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(gtbbp.ljpln(85830), scaleBreak.m_style), "", false, null);
 			}
 			this.m_rd.SetClipRect(oldClip);
 		}
@@ -430,9 +430,9 @@ namespace ElvaRo.WinForms.Charting
 				float x = title.natkb + title.m_iMouseMoveOffsetFromDownX;
 				float y = title.natkc + title.m_iMouseMoveOffsetFromDownY;
 				// Series titles use the series' axes instead of the title's own.
-				if (title.natiw is SeriesBaseXY)
+				if (title.m_Parent is SeriesBaseXY)
 				{
-					SeriesBaseXY seriesBaseXY = title.natiw as SeriesBaseXY;
+					SeriesBaseXY seriesBaseXY = title.m_Parent as SeriesBaseXY;
 					axisX = seriesBaseXY.natkp;
 					axisY = seriesBaseXY.natkq;
 					isSeriesTitle = true;

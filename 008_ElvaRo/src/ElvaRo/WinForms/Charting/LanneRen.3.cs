@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Charting
                     lmtfm.Exit();
                     if (lmtfr == dgjsz.phltj)
                     {
-                        ibiib();
+                        RecreateRenderDeviceWithTimer();
                     }
                 }
                 return;
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting
             // Returning true still lets the caller release the monitor.
             if (m_bDisposed || m_bDisposing)
             {
-                ibikr(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, global::gtbbp.ljpln(43950), new System.Diagnostics.StackTrace().ToString());
+                HandleChartMessage(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, global::gtbbp.ljpln(43950), new System.Diagnostics.StackTrace().ToString());
                 return true;
             }
 
@@ -137,14 +137,14 @@ namespace ElvaRo.WinForms.Charting
             // then forces the DPI and size refresh that follows.
             if (lmtfq || lmtfr == dgjsz.phltj)
             {
-                ibila();
+                FinishDrawChartMain();
                 lmtfx = true;
             }
             if (lmtfx)
             {
                 lmtfx = false;
                 ElvaRo.WinForms.Charting.RenderOptions.DpiHelper.yhukn();
-                ibihp();
+                UpdateDPI();
                 lmtbw = true;
             }
             if (lmtgb)
@@ -193,7 +193,7 @@ namespace ElvaRo.WinForms.Charting
                         System.Threading.Monitor.Enter(lockSendError, ref lockTakenSendError);
 
                         state = WM_PAINT;
-                        ibikr(MessageSeverity.Warning, MessageType.LicensingError, global::gtbbp.ljpln(43707), string.Format(global::gtbbp.ljpln(43685), lmtec), "");
+                        HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, global::gtbbp.ljpln(43707), string.Format(global::gtbbp.ljpln(43685), lmtec), "");
 
                     }
                     finally
@@ -220,7 +220,7 @@ namespace ElvaRo.WinForms.Charting
                         System.Threading.Monitor.Enter(lockSendError, ref lockTakenSendError);
 
                         state = WM_PAINT;
-                        ibikr(MessageSeverity.RecoverableError, MessageType.LicensingError, global::gtbbp.ljpln(43707), string.Format(global::gtbbp.ljpln(43669), lmtec), "");
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, global::gtbbp.ljpln(43707), string.Format(global::gtbbp.ljpln(43669), lmtec), "");
 
                     }
                     finally
@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Charting
             else
             {
                 // This branch measures the same 4000 ms window from lmteg instead of lmteh.
-                if (ibihk(ibihj(), lmteg) > 4000)
+                if (ibihk(ibihj(), m_iLicenseWaitStarted) > 4000)
                 {
 
                     object lockSendError = lmted;
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting
                         System.Threading.Monitor.Enter(lockSendError, ref lockTakenSendError);
 
                         state = WM_PAINT;
-                        ibikr(MessageSeverity.Warning, MessageType.LicensingError, global::gtbbp.ljpln(43707), string.Format(global::gtbbp.ljpln(43685), lmtec), "");
+                        HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, global::gtbbp.ljpln(43707), string.Format(global::gtbbp.ljpln(43685), lmtec), "");
 
                     }
                     finally
@@ -259,7 +259,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // A FeatureNumberTraderPro state is cleared back to 0 while still inside the 4000
                 // ms window.
-                if (state == FeatureNumberTraderPro && ibihk(ibihj(), lmteg) < 4000)
+                if (state == FeatureNumberTraderPro && ibihk(ibihj(), m_iLicenseWaitStarted) < 4000)
                 {
                     state = 0;
                 }
@@ -301,10 +301,10 @@ namespace ElvaRo.WinForms.Charting
                                 lmtbt.ChangeParentChartNode(this);
                             }
 
-                            ibikl(true);
+                            FreeAllDrawData(true);
                             if (lmtbw)
                             {
-                                ibiki(lmtcu, lmtcv);
+                                ResizeOnDrawChartMain(lmtcu, lmtcv);
                             }
 
                             if (m_chartType == ActiveView.View2D && m_viewXY != null)
@@ -316,7 +316,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     m_bTriggerGDIRender = false;
 
-                                    object lockRendering = lmtfl;
+                                    object lockRendering = m_renderingStateLock;
                                     bool lockTakenRendering = false;
                                     try
                                     {
@@ -334,9 +334,9 @@ namespace ElvaRo.WinForms.Charting
 
                                     lmtcq = 0;
 
-                                    if (lmtbu && lmths != null)
+                                    if (lmtbu && ImageDrawnOnChart != null)
                                     {
-                                        lmths.Invoke();
+                                        ImageDrawnOnChart.Invoke();
                                     }
 
                                     return true;
@@ -351,15 +351,15 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     xOriginalWidth = lmtct;
                                     yOriginalWidth = lmtcs;
-                                    ibihr();
-                                    ibihq();
+                                    SaveRenderingProperties();
+                                    SetPrintRenderingProperties();
                                 }
 
                                 // The software renderer is reused only while both its renderer
                                 // kind and lmtdp match. Otherwise it is rebuilt.
-                                if (lmtlp == null || lmtlp.botgm != rendererType || lmtlp.botgo != lmtdp)
+                                if (m_dcGDI == null || m_dcGDI.botgm != rendererType || m_dcGDI.botgo != lmtdp)
                                 {
-                                    lmtlp = new global::gtawb(this, rendererType, lmtdp);
+                                    m_dcGDI = new global::gtawb(this, rendererType, lmtdp);
                                 }
 
                                 // Rendering can change the global DPI factors. They are restored
@@ -369,8 +369,8 @@ namespace ElvaRo.WinForms.Charting
                                 float dpiY_cachedX2 = ElvaRo.WinForms.Charting.RenderOptions.DpiHelper.DpiYFactor;
                                 try
                                 {
-                                    ibihs();
-                                    ibizj(lmtlp);
+                                    DrawXYChartGDI();
+                                    ibizj(m_dcGDI);
                                 }
                                 catch (Exception e)
                                 {
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting
                                             ibiku(this, this, 0u, "");
                                             ChartTools.whynr(lmtdp);
 
-                                            object lockRendering = lmtfl;
+                                            object lockRendering = m_renderingStateLock;
                                             bool lockTakenRendering = false;
                                             try
                                             {
@@ -431,12 +431,12 @@ namespace ElvaRo.WinForms.Charting
                                     }
 
                                     m_bTriggerGDIRender = false;
-                                    if (lmtbu && lmths != null)
+                                    if (lmtbu && ImageDrawnOnChart != null)
                                     {
-                                        lmths.Invoke();
+                                        ImageDrawnOnChart.Invoke();
                                     }
 
-                                    ibikl(true);
+                                    FreeAllDrawData(true);
 
                                     // After a software render the renderer kind falls back to
                                     // Form, and a full repaint is queued so the screen is redrawn
@@ -454,8 +454,8 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 if (rendererType == global::ElvaRo.Common.InternalEnums.Destination.Print)
                                 {
-                                    ibihr();
-                                    ibihq();
+                                    SaveRenderingProperties();
+                                    SetPrintRenderingProperties();
                                 }
 
                                 // Round views keep one GDI renderer. After the first frame only
@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
 
                                 m_reGDI.gkglc = m_iColorRenderDeviceClear;
-                                m_reGDI.gkgld = new PointFloat(lmtdn.X, lmtdn.Y);
+                                m_reGDI.gkgld = new PointFloat(m_rectForVectorPrint.X, m_rectForVectorPrint.Y);
                                 if (m_bTriggerGDIRender)
                                 {
                                     m_reGDI.qodcg();
@@ -488,7 +488,7 @@ namespace ElvaRo.WinForms.Charting
                                 // frame.
                                 lmtge = true;
                             }
-                            ibikl(true);
+                            FreeAllDrawData(true);
 
                         }
                     }
@@ -502,7 +502,7 @@ namespace ElvaRo.WinForms.Charting
             int llngDXFrameStart = ibihj();
 
             bool runCustomDirectXRendererFirst = false;
-            object lockRenderingController = lmtfl;
+            object lockRenderingController = m_renderingStateLock;
             bool lockTaken = false;
             try
             {
@@ -529,13 +529,13 @@ namespace ElvaRo.WinForms.Charting
                 // started if it is not running, so recovery is polled.
                 if (lmtfr == dgjsz.phltn)
                 {
-                    if (lmtdt == null)
+                    if (m_timerRenderDeviceRecreater == null)
                     {
-                        ibifo(ref lmtdt, new global::gtaxt(ibilj), 500, true);
+                        ibifo(ref m_timerRenderDeviceRecreater, new global::gtaxt(ibilj), 500, true);
                     }
-                    if (!ChartTools.IsTimerEnabled(lmtdt))
+                    if (!ChartTools.IsTimerEnabled(m_timerRenderDeviceRecreater))
                     {
-                        lmtdt.Start();
+                        m_timerRenderDeviceRecreater.Start();
                     }
                     lmtcq = 0;
                     ibihm();
@@ -658,9 +658,9 @@ namespace ElvaRo.WinForms.Charting
                 // mark cleared and the completion callback called.
                 if (m_rd == null || m_rd.IsUsingHardwareRendering() == false)
                 {
-                    ibiib();
+                    RecreateRenderDeviceWithTimer();
 
-                    object lockRendering2 = lmtfl;
+                    object lockRendering2 = m_renderingStateLock;
                     bool lockTakenRendering2 = false;
                     try
                     {
@@ -677,23 +677,23 @@ namespace ElvaRo.WinForms.Charting
                         }
                     }
 
-                    if (lmtbu && lmths != null)
+                    if (lmtbu && ImageDrawnOnChart != null)
                     {
-                        lmths.Invoke();
+                        ImageDrawnOnChart.Invoke();
                     }
 
                     return true;
                 }
                 // With a working device the recovery poll timer is no longer needed.
-                if (ChartTools.IsTimerEnabled(lmtdt))
+                if (ChartTools.IsTimerEnabled(m_timerRenderDeviceRecreater))
                 {
-                    lmtdt.Stop();
+                    m_timerRenderDeviceRecreater.Stop();
                 }
                 // A failed resize clears the busy mark. Without lmtfo the frame is dropped. With
                 // lmtfo the device is rebuilt as needed and rendering goes on.
-                if (lmtbw && !ibiki(lmtcu, lmtcv))
+                if (lmtbw && !ResizeOnDrawChartMain(lmtcu, lmtcv))
                 {
-                    object lockRendering = lmtfl;
+                    object lockRendering = m_renderingStateLock;
                     bool lockTakenRendering = false;
                     try
                     {
@@ -715,7 +715,7 @@ namespace ElvaRo.WinForms.Charting
 
                     if (m_rd == null)
                     {
-                        ibila();
+                        FinishDrawChartMain();
                     }
                     if (rendererType == global::ElvaRo.Common.InternalEnums.Destination.Print)
                     {
@@ -734,7 +734,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     lmtcq = 0;
 
-                    object lockRendering = lmtfl;
+                    object lockRendering = m_renderingStateLock;
                     bool lockTakenRendering = false;
                     try
                     {
@@ -770,9 +770,9 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     if (m_viewXY.m_map.m_mapType == Map2DType.None)
                                     {
-                                        ibiut();
-                                        ibiuu();
-                                        m_viewXY.m_map.naupz |= ibiuk();
+                                        CheckMapDDFreeingStatus();
+                                        RefreshMap();
+                                        m_viewXY.m_map.naupz |= UpdateAspectRatioAxisRanges();
                                         bool mapWasRerendered = m_viewXY.m_map.gxphq(lmtct, lmtcs);
                                         if (m_viewXY.m_map.toqvm == true && lmtfo == true)
                                         {
@@ -822,7 +822,7 @@ namespace ElvaRo.WinForms.Charting
                 // drawing.
                 if (!m_rd.IsUsingHardwareRendering())
                 {
-                    ibiib();
+                    RecreateRenderDeviceWithTimer();
                     return true;
                 }
                 m_rd.qodpm(m_renderOptions.m_bUseShaderForLinePattern);
@@ -875,7 +875,7 @@ namespace ElvaRo.WinForms.Charting
                                 if (staticFeatureNumbers[3] > 0 || staticFeatureNumbers[16] > 0)
                                 {
                                     lmtbs = m_view3D;
-                                    ibiol();
+                                    Draw3DChart();
                                     m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
                                     if (staticFeatureNumbers[3] < 1)
                                     {
@@ -993,7 +993,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_rd.EndRenderWPF();
 
-                    ibihf(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
+                    RenderCommonFinalObjects(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
                 }
 
                 beginSceneSucceeded = true;
@@ -1021,9 +1021,9 @@ namespace ElvaRo.WinForms.Charting
                       lmtct - lmtkp - lmtkr,
                       lmtcs - lmtkq - lmtks));
                     m_rd.EnableAntiAlias(false);
-                    ibiok();
+                    RenderFinalObjectsForView3D();
 
-                    ibihf(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
+                    RenderCommonFinalObjects(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
 
                     kind = m_rd.EndDrawingFrame(m_bTweakPresentsDisabled, false );
                     lmten.Stop();
@@ -1042,17 +1042,17 @@ namespace ElvaRo.WinForms.Charting
                     break;
                 case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqnf:
                     lmtfr = dgjsz.phltm;
-                    ibiib();
+                    RecreateRenderDeviceWithTimer();
                     break;
                 case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqnh:
-                    ibiib();
+                    RecreateRenderDeviceWithTimer();
                     break;
                 case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqnk:
-                    ibiib();
+                    RecreateRenderDeviceWithTimer();
                     break;
                 case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqng:
                     lmtfr = dgjsz.phltj;
-                    ibiib();
+                    RecreateRenderDeviceWithTimer();
                     break;
                 case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqni:
                     lmtfr = dgjsz.phltl;
@@ -1066,7 +1066,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         lmtfr = dgjsz.phltm;
                     }
-                    ibiib();
+                    RecreateRenderDeviceWithTimer();
                     break;
                 default:
                     throw new System.Exception(global::gtbbp.ljpln(44066));
@@ -1089,11 +1089,11 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (m_rd != null && m_rd.IsUsingHardwareRendering() == false)
                     {
-                        ibiib();
+                        RecreateRenderDeviceWithTimer();
                     }
                     else
                     {
-                        ibikr(MessageSeverity.RecoverableError, MessageType.NullReference, e.Source, e.Message, e.StackTrace, false, e);
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, e.Source, e.Message, e.StackTrace, false, e);
                     }
                 }
                 else if (e is SharpDX.SharpDXException)
@@ -1102,51 +1102,51 @@ namespace ElvaRo.WinForms.Charting
                     global::SharpDX.CompilationException isShaderError = e as global::SharpDX.CompilationException;
                     if (isShaderError != null)
                     {
-                        ibikr(MessageSeverity.RecoverableError, MessageType.ShaderLoadingFailed, isShaderError.Source, isShaderError.Message, e.StackTrace, false, e);
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.ShaderLoadingFailed, isShaderError.Source, isShaderError.Message, e.StackTrace, false, e);
                     }
                     else if (isSharpDX != null && isSharpDX.ResultCode == SharpDX.Result.OutOfMemory)
                     {
-                        ibikr(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, isSharpDX.Source, isSharpDX.Message, e.StackTrace, false, isSharpDX);
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, isSharpDX.Source, isSharpDX.Message, e.StackTrace, false, isSharpDX);
                     }
                     else
                     {
-                        ibikr(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, e.Source, global::gtbbp.ljpln(44148) + e.Message, e.StackTrace, false, e);
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, e.Source, global::gtbbp.ljpln(44148) + e.Message, e.StackTrace, false, e);
                     }
 
-                    ibiib();
+                    RecreateRenderDeviceWithTimer();
                 }
                 else if (e is global::gtaof)
                 {
-                    ibikr(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, e.Source, global::gtbbp.ljpln(44148) + e.Message, e.StackTrace, false, e);
-                    ibiib();
+                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, e.Source, global::gtbbp.ljpln(44148) + e.Message, e.StackTrace, false, e);
+                    RecreateRenderDeviceWithTimer();
                 }
                 else
                 {
-                    ibikr(MessageSeverity.RecoverableError, MessageType.Unknown, e.Source, e.Message, e.StackTrace, false, e);
+                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.Unknown, e.Source, e.Message, e.StackTrace, false, e);
                 }
             }
 
             // Queued events are sent after drawing. The queue lock is held only for each dequeue,
             // so handlers can enqueue more events without deadlock. Disposal stops the loop. Off
             // the UI thread, handlers are posted with BeginInvoke.
-            if (lmtdh != null)
+            if (m_qDelegateEventsAfterDraw != null)
             {
-                bool sendImmediateEvents = lmtdh.Count != 0;
+                bool sendImmediateEvents = m_qDelegateEventsAfterDraw.Count != 0;
                 int sendMaxCount = 0;
                 if (sendImmediateEvents)
                 {
-                    while (lmtdh.Count != 0)
+                    while (m_qDelegateEventsAfterDraw.Count != 0)
                     {
                         if (m_bDisposing || m_bDisposed)
                             break;
                         global::gtayb iae;
 
-                        var go = lmtdh;
+                        var go = m_qDelegateEventsAfterDraw;
                         lockTaken = false;
                         try
                         {
                             System.Threading.Monitor.Enter(go, ref lockTaken);
-                            iae = lmtdh.Dequeue();
+                            iae = m_qDelegateEventsAfterDraw.Dequeue();
                         }
                         finally
                         {
@@ -1183,7 +1183,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         else
                         {
-                            ibikr(MessageSeverity.Warning, MessageType.EventSystemError, this, global::gtbbp.ljpln(44987), "");
+                            HandleChartMessage(MessageSeverity.Warning, MessageType.EventSystemError, this, global::gtbbp.ljpln(44987), "");
                         }
                     }
                 }
@@ -1198,7 +1198,7 @@ namespace ElvaRo.WinForms.Charting
                 lmtdv.Start();
             }
 
-            object lock_fetch_finished = lmtfl;
+            object lock_fetch_finished = m_renderingStateLock;
             lockTaken = false;
             try
             {
@@ -1227,15 +1227,15 @@ namespace ElvaRo.WinForms.Charting
                 lmtfm.Exit();
             }
 
-            ibiic(AfterRendering, new object[] { this, new AfterRenderingEventArgs()
+            RaiseEvent(AfterRendering, new object[] { this, new AfterRenderingEventArgs()
                         {
                             Chart = this
                         } });
 
             m_bTriggerGDIRender = false;
-            if (lmtbu && lmths != null)
+            if (lmtbu && ImageDrawnOnChart != null)
             {
-                lmths.Invoke();
+                ImageDrawnOnChart.Invoke();
             }
 
             // Capture path. The frame state is finished here, and returning false tells ibihh to
@@ -1290,7 +1290,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 lmtjh?.Invoke(this, new CaptureEventArgs(canShowResults, null, global::gtbbp.ljpln(44718)));
 
-                ibikl(false);
+                FreeAllDrawData(false);
 
                 ibjcn();
 
@@ -1298,7 +1298,7 @@ namespace ElvaRo.WinForms.Charting
             }
             ibigq();
 
-            if (lmtgl == false && lmthq != null)
+            if (lmtgl == false && ChartMessage != null)
             {
                 ibikt(lmtgf, lmtgg, lmtgg.ToString(), lmtgi, lmtgj, this, lmtgh, lmtgk, null);
             }

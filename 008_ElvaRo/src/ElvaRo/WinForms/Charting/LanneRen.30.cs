@@ -40,7 +40,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // This reads as (visible and mdmei()) or ibiwy(series). ChangeParentChartNode runs on every
                 // series, including those not drawn.
-                if (series.m_bVisible && series.HasPoints() || ibiwy(series))
+                if (series.m_bVisible && series.HasPoints() || IsAtLeastOneSeriesMarkerVisible(series))
                 {
                     seriesToDraw.Add(series);
                 }
@@ -114,7 +114,7 @@ namespace ElvaRo.WinForms.Charting
             m_rd.CurrentEffectBeginPass(0);
             // When lmtgo is 9 the quad is one pixel smaller in each direction than in the other
             // case. The sprite draw below follows the same rule.
-            if (lmtgo == 9)
+            if (m_iRenderEngine == 9)
             {
                 m_rd.DrawTexture(lmtds, 0, 0, textureWidth - 1, textureHeight - 1);
             }
@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Charting
                         RectangleRD spriteRect = ((areaIndex != 0) ? RectangleRD.Intersect(axisX.navbm, m_viewXY.m_drawRoundGraphRectInside) : RectangleRD.Intersect(axisX.navbl, m_viewXY.m_drawRoundGraphRectInside));
                         series.naujc = new PointFloat(spriteRect.X, spriteRect.Y);
                         lmtfh = !m_rd.IsTextureDisposed(series.m_iPointsResourceId);
-                        if (lmtgo == 9)
+                        if (m_iRenderEngine == 9)
                         {
                             m_rd.DrawTexture(series.m_iPointsResourceId, (int)spriteRect.Left, (int)spriteRect.Top, (int)spriteRect.Width, (int)spriteRect.Height);
                         }

@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (!this.m_rd.qodos() && !this.m_rd.qodot() && 0 <= layer.natpx)
 							{
-								if (this.lmtgo == 9)
+								if (this.m_iRenderEngine == 9)
 								{
 									ChartExtensions.ReleaseRendererObject(this, ref layer.natpx);
 								}
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					// When lmtgo is 9, the draw size is one pixel smaller in each direction. An
 					// 800×600 target is drawn as 799×599.
-					if (this.lmtgo == 9)
+					if (this.m_iRenderEngine == 9)
 					{
 						this.m_rd.DrawTexture(layer.m_texture, 0, 0, x_RenderingTargetWidth - 1, y_RenderingTargetHeight - 1);
 					}
@@ -134,12 +134,12 @@ namespace ElvaRo.WinForms.Charting
 					persistentSeriesRenderingIntensityLayer.m_texture = persistentSeriesRenderingIntensityLayer.natps;
 					persistentSeriesRenderingIntensityLayer.natps = previousTarget;
 				}
-				else if (this.lmtgo == 9)
+				else if (this.m_iRenderEngine == 9)
 				{
 					this.m_rd.EndScene();
 				}
 				this.m_rd.SetRenderTarget(0, ref layer.natpx, false);
-				if (this.lmtgo == 9 && !this.m_rd.qodos() && !this.m_rd.qodot() && 0 <= layer.natpx)
+				if (this.m_iRenderEngine == 9 && !this.m_rd.qodos() && !this.m_rd.qodot() && 0 <= layer.natpx)
 				{
 					ChartExtensions.ReleaseRendererObject(this, ref layer.natpx);
 				}
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting
 					this.m_rd.CurrentEffectBegin();
 					this.m_rd.CurrentEffectBeginPass(0);
 					// Same one-pixel reduction when lmtgo is 9 as in the encode draw.
-					int border = (this.lmtgo == 9) ? 1 : 0;
+					int border = (this.m_iRenderEngine == 9) ? 1 : 0;
 					width = this.lmtct - border;
 					height = this.lmtcs - border;
 					this.m_rd.DrawTexture(target, 0, 0, width, height);
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Charting
 				// already drawn inside the decode effect, so it is skipped here.
 				if (decodeWithAntiAliasing || !useDecode)
 				{
-					int border = (this.lmtgo == 9) ? 1 : 0;
+					int border = (this.m_iRenderEngine == 9) ? 1 : 0;
 					width = this.lmtct - border;
 					height = this.lmtcs - border;
 					this.m_rd.DrawTexture(sourceTarget, 0, 0, width, height);

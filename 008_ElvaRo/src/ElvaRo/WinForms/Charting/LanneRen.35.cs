@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Charting
 
                 #endregion
 
-                lmtil.UpdateLayout(m_viewXY);
+                m_legendBoxLayoutCalculator.UpdateLayout(m_viewXY);
                 // Zero clip height until the graph area is known. It is reinitialised from the
                 // graph area further down.
                 m_viewXY.m_rectChartClip.Height = 0f;
@@ -105,9 +105,9 @@ namespace ElvaRo.WinForms.Charting
                 if (lmtcg == RenderingDeviceType.Gdi)
                 {
                     if (lmtlq.Graphics != null)
-                        lmtlq.Graphics.TranslateTransform(lmtdn.X, (int)lmtdn.Y);
+                        lmtlq.Graphics.TranslateTransform(m_rectForVectorPrint.X, (int)m_rectForVectorPrint.Y);
                     if (lmtlq.RenderTarget != null)
-                        lmtlq.RenderTarget.TranslateTransform((int)lmtdn.X, (int)lmtdn.Y);
+                        lmtlq.RenderTarget.TranslateTransform((int)m_rectForVectorPrint.X, (int)m_rectForVectorPrint.Y);
                 }
                 else
                 {
@@ -126,9 +126,9 @@ namespace ElvaRo.WinForms.Charting
                 // Auxiliary devices are recreated every frame: one sized to the graph area and one
                 // to the whole client size. Any device left from the previous frame is disposed
                 // first.
-                if (lmtls != null)
-                    lmtls.Dispose();
-                lmtls = lmtlq.CreateRenderingDevice(m_viewXY.m_rectGraphArea, 0d, ColorRD.White, ColorRD.White, 0d);
+                if (m_ddFillChartStencilGDI != null)
+                    m_ddFillChartStencilGDI.Dispose();
+                m_ddFillChartStencilGDI = lmtlq.CreateRenderingDevice(m_viewXY.m_rectGraphArea, 0d, ColorRD.White, ColorRD.White, 0d);
 
                 if (lmtlt != null)
                     lmtlt.Dispose();
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting
                 for (int legendBoxIndex = 0; legendBoxIndex < m_viewXY.m_listLegendBoxes.Count; legendBoxIndex++)
                 {
                     LegendBoxXY legendBox = m_viewXY.m_listLegendBoxes[legendBoxIndex];
-                    lmtil.PositionLegendBox(this, legendBox, iBottomMarginUsed);
+                    m_legendBoxLayoutCalculator.PositionLegendBox(this, legendBox, iBottomMarginUsed);
                     legendBox.ArrangeItems(iBottomMarginUsed);
                 }
                 #endregion
@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.Charting
                 // they line up with the final area.
                 for (int legendBoxIndex = 0; legendBoxIndex < m_viewXY.m_listLegendBoxes.Count; legendBoxIndex++)
                 {
-                    lmtil.PositionLegendBox(this, m_viewXY.m_listLegendBoxes[legendBoxIndex], iBottomMarginUsed);
+                    m_legendBoxLayoutCalculator.PositionLegendBox(this, m_viewXY.m_listLegendBoxes[legendBoxIndex], iBottomMarginUsed);
                     m_viewXY.m_listLegendBoxes[legendBoxIndex].ArrangeItems(iBottomMarginUsed);
                 }
                 #endregion
@@ -222,7 +222,7 @@ namespace ElvaRo.WinForms.Charting
                 Matrix originalTransform;
                 // The current transform is captured so map rendering can change it freely; it is
                 // put back afterwards.
-                if (lmtlp.DeviceType == RenderingDeviceType.DirectX)
+                if (m_dcGDI.DeviceType == RenderingDeviceType.DirectX)
                     originalTransform = lmtlq.RenderTarget.Transform;
                 else
                     originalTransform = lmtlq.Graphics.Transform;
@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Charting
 
                     lmtjv = true;
                 }
-                if (lmtlp.DeviceType == RenderingDeviceType.DirectX)
+                if (m_dcGDI.DeviceType == RenderingDeviceType.DirectX)
                     lmtlq.RenderTarget.Transform = originalTransform;
                 else
                     lmtlq.Graphics.Transform = originalTransform;
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting
                     m_reGDI = null;
                 }
 
-                lmtlp = null;
+                m_dcGDI = null;
                 RestoreImageCountInXY(m_viewXY, imageWidth, imageHeight, image3DWidth, image3DHeight);
             }
 

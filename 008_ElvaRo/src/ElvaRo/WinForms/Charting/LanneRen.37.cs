@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 
 							/// Hide cursor if on top of a fake break
-							if (ibiza(trackCoord) == true)
+							if (IsXOutsideViewBounds(trackCoord) == true)
 								continue;
 
 							// This is set even when solving failed. It only records that some
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 
 							/// Hide cursor if on top of a fake break
-							if (ibiza(trackCoord) == true)
+							if (IsXOutsideViewBounds(trackCoord) == true)
 								continue;
 
 							pointFound = true;
@@ -321,7 +321,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 
 						/// Skip the cursor if it is on top of a fake break and no point was tracked
-						if (pointFound == false && ibiza(cursorCoord) == true)
+						if (pointFound == false && IsXOutsideViewBounds(cursorCoord) == true)
 						{
 							this.lmtlq.dycla(savedClip);
 							continue;
@@ -822,7 +822,7 @@ namespace ElvaRo.WinForms.Charting
 				// The background rectangle is centred on the point returned by ibimb.
 				var labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(labelCenter.X - marker.m_label.natzp.Width / 2.0f, labelCenter.Y - marker.m_label.natzp.Height / 2.0f, marker.m_label.natzp.Width, marker.m_label.natzp.Height);
 
-				this.ibjbo(labelRect, 
+				this.DrawRectFillRotatedBorderedGDI(labelRect, 
 					new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), 
 					marker.m_label.m_fill, 
 					false,

@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Charting
 				float top;
 				float height;
 				int[] colorIndices;
-				ElvaRo.RenderingDefinitions.PointFloat[] points = this.ibina(markerData, axisY, axisIndex, out top, out height, out colorIndices);
+				ElvaRo.RenderingDefinitions.PointFloat[] points = this.GetCursorDrawDataLinesPoints(markerData, axisY, axisIndex, out top, out height, out colorIndices);
 				DrawDataGdi path = null;
                 // A single color index takes the one-color path call; any other case goes through
                 // the per-point colored call, which fills path by ref.
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting
 		    }
 			// clipAfter decides whether the rectangle clip is set before or after the series
 			// clip-area region is applied; the same rule is used in every draw routine here.
-			bool clipAfter = !(this.lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
+			bool clipAfter = !(this.m_dcGDI.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
 			//generate ordered enumerable
 			IList<ElvaRo.WinForms.Charting.SeriesXY.StockSeries> neOrderedSeries = new List<ElvaRo.WinForms.Charting.SeriesXY.StockSeries>(neSeriesCount);
 			//if apparently needed, order first by z-index
@@ -271,14 +271,14 @@ namespace ElvaRo.WinForms.Charting
                                     fillBody.m_colorGradient = rgndCoordinates[ tick ].CloseAboveOpen ? originalBrushUp : originalBrushDown;
                                     if ( neSeries.m_style == StockStyle.CandleStick )
                                     {
-										ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.m_drawRoundGraphRectInside, 0d, ChartExtensions.ToBorderKind(neSeries.m_border.m_style), (float)neSeries.m_border.m_dWidth, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
+										DrawRectFillRotatedBorderedGDI(pc.Range, pfBody, fillBody, false, m_viewXY.m_drawRoundGraphRectInside, 0d, ChartExtensions.ToBorderKind(neSeries.m_border.m_style), (float)neSeries.m_border.m_dWidth, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
                                     }
                                     else
                                     {
                                         // The optimized candlestick draws its body with a fixed
                                         // border style and zero width, whatever the series border
                                         // settings are.
-                                        ibjbo(pc.Range, pfBody, fillBody, false, m_viewXY.m_drawRoundGraphRectInside, 0d, BorderType.bvpmd, 0f, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
+                                        DrawRectFillRotatedBorderedGDI(pc.Range, pfBody, fillBody, false, m_viewXY.m_drawRoundGraphRectInside, 0d, BorderType.bvpmd, 0f, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
                                     }
                                     fillBody.m_color = fillBodyColor;
                                     fillBody.m_colorGradient = fillBodyBrushColor;
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
 			// The clip is reset to the control's full clip before the loop; each series part then
 			// sets its own clip.
 			this.lmtlq.dycla(this.lmtlu);
-			bool clipAfter = !(this.lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
+			bool clipAfter = !(this.m_dcGDI.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
 			foreach ( PointLineSeriesBase series in listSerieses )
 			{
                 // Series without an assigned X or Y axis index, or with the nauip flag set, are
@@ -789,7 +789,7 @@ namespace ElvaRo.WinForms.Charting
                 #endregion
             }
             // Define clipping type.
-            bool clipAfter = !(this.lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
+            bool clipAfter = !(this.m_dcGDI.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
             // Transfer to GPU and generate rendering.
             DrawData rendererResult = null;
             // All block data is sent in one batch before the per-series loop, which then only sets
@@ -882,7 +882,7 @@ namespace ElvaRo.WinForms.Charting
 									if( needToInitializeRenderingElements )
 									{
                                         this.lmtlq.dycmc( this.lmtfs );
-                                        this.lmtlq.dycka( this.lmtls );
+                                        this.lmtlq.dycka( this.m_ddFillChartStencilGDI );
 										this.lmtlq.dyckf( neClippingRegion );
                                         this.lmtlq.dycke();
 										object clippingRegionToRelease = neClippingRegion;

@@ -277,7 +277,7 @@ namespace ElvaRo.WinForms.Charting
                 // the range.
                 if (series.natkp != axisX)
                 {
-                    this.ibinc(series, xMin, xMax, segmentIndex, ref yind, ref graphLeft, ref graphRight, out axisX, ref rangeStart, ref rangeEnd, out rangeOffset);
+                    this.GetSeriesXAxisProperties(series, xMin, xMax, segmentIndex, ref yind, ref graphLeft, ref graphRight, out axisX, ref rangeStart, ref rangeEnd, out rangeOffset);
                 }
                 foreach (SeriesEventMarker seriesEventMarker in eventMarkers)
                 {
@@ -329,11 +329,11 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (invalidResolverData)
                 {
-                    this.ibikr(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, "", "", false, null);
+                    this.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, "", "", false, null);
                 }
                 if (notTrackable)
                 {
-                    this.ibikr(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, "", "", false, null);
+                    this.HandleChartMessage(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, "", "", false, null);
                 }
             }
         }
@@ -525,7 +525,7 @@ namespace ElvaRo.WinForms.Charting
                     // fill geometries only build a mask and FillHighLowLimitArea paints rectangles
                     // through it. With PolylineGraphics the same geometries are drawn directly,
                     // each with a solid m_fill brush.
-                    bool fillWithRectangles = this.lmtlp.botgm != Direct3D.Level.PolylineGraphics;
+                    bool fillWithRectangles = this.m_dcGDI.botgm != Direct3D.Level.PolylineGraphics;
                     if (0 < fillGeometries.Count)
                     {
                         if (!useLimitColoring)

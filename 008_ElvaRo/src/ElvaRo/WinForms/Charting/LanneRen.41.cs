@@ -495,7 +495,7 @@ namespace ElvaRo.WinForms.Charting
                 fill.m_color = dely_annotation.m_shadow.natja;
                 fill.m_enumGradientFillType = GradientFill.Solid;
                 
-                ibjbo(
+                DrawRectFillRotatedBorderedGDI(
                     annotationRectangle,
                     dely_annotation.navgn,
                     fill,
@@ -524,7 +524,7 @@ namespace ElvaRo.WinForms.Charting
                 if (dely_annotation.pablr() && dely_annotation.navff != null) {
                     lmtlq.GPU_SetGeometryColor(lmtfs);
                     if (dely_annotation.m_bLimitInsideGraphMargins) {
-                        lmtlq.GPU_SetRenderingMethod(lmtls);
+                        lmtlq.GPU_SetRenderingMethod(m_ddFillChartStencilGDI);
                     }
                     else {
                         lmtlq.GPU_SetRenderingMethod(lmtlt);
@@ -571,7 +571,7 @@ namespace ElvaRo.WinForms.Charting
                         areaSize.Width,
                         areaSize.Height);
 
-                    ibjbo(
+                    DrawRectFillRotatedBorderedGDI(
                         fillRectangle,
                         dely_annotation.navgn,
                         dely_annotation.m_fill,
@@ -670,7 +670,7 @@ namespace ElvaRo.WinForms.Charting
                 // Copying the line color into the border fill makes the fill use the border's
                 // alpha.
                 dele_annotation.m_fillBorder.m_color = dele_annotation.m_lineStyleBorder.natja;        //apply line's alpha to the border fill
-                ibjbo(
+                DrawRectFillRotatedBorderedGDI(
                     eled_border,
                     new PointFloat(0.5f, 0.5f),
                     dele_annotation.m_fillBorder,
@@ -705,7 +705,7 @@ namespace ElvaRo.WinForms.Charting
             if (dely_redRoutines != null) {
                 lmtlq.GPU_SetGeometryColor(lmtfs);           
                 if (delx_annotation.m_bLimitInsideGraphMargins) {
-                    lmtlq.GPU_SetRenderingMethod(lmtls);
+                    lmtlq.GPU_SetRenderingMethod(m_ddFillChartStencilGDI);
                 }
                 else {
                     lmtlq.GPU_SetRenderingMethod(lmtlt);
@@ -1092,7 +1092,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else if (delr_sb.m_style != AxisRangeGapStyle.Empty) {
                 // Any other style except Empty is reported as an information message, not thrown.
-                ibikr(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(Display.s23(3547), delr_sb.m_style), "", false, null);
+                HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(Display.s23(3547), delr_sb.m_style), "", false, null);
             }
         }
         #endregion

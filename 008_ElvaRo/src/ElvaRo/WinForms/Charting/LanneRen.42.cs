@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Charting
                                                              LabelWidth, LabelHeight);
                 // The shadow is drawn before the label so the label covers all of it except the
                 // offset edge.
-                ibjbu(LabelRectangle, AnchorPoint, label.m_dAngle, ShadowFill, true);
+                DrawColoredFillGDI(LabelRectangle, AnchorPoint, label.m_dAngle, ShadowFill, true);
 
                 // The temporary fill is created for each shadow and disposed here, so each call
                 // leaves no fill behind.
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting
                                                   (float)(label.m_pnLocation.m_dY - LabelHeight / 2.0),
                                                   LabelWidth, LabelHeight);
 
-            ibjbo(rdLabel, AnchorPoint, label.m_fill, label.m_bLimitInsideGraphMargins, m_viewXY.m_drawRoundGraphRectInside, label.m_dAngle,
+            DrawRectFillRotatedBorderedGDI(rdLabel, AnchorPoint, label.m_fill, label.m_bLimitInsideGraphMargins, m_viewXY.m_drawRoundGraphRectInside, label.m_dAngle,
                      label.m_border.m_style.PixAlign(), (float)label.m_border.m_dWidth, label.m_border.m_pnColor, label.m_border.m_pnColorHighlight);
 
             //Rotation 
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting
 
             // This renderer mode uses a rectangle 1 px larger on the top and left, and keeps the
             // destination top on the margin itself.
-            if (lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.Print)
+            if (m_dcGDI.botgm == global::ElvaRo.Common.InternalEnums.Destination.Print)
             {
                 rectClip = new RectangleRD(m_viewXY.m_iMarginLeft - 1, m_viewXY.m_iMarginTop - 1,
                     m_iLwidthOld - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight + 1,
@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Charting
                     height - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
             }
 
-            if (lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
+            if (m_dcGDI.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
             {
                 lmtlq.hjsza.tquij(_bmp, rectDest.GraphicsRect(),
                                                                      rectClip.GraphicsRect());

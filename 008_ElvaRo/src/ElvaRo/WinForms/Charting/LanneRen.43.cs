@@ -735,7 +735,7 @@ namespace ElvaRo.WinForms.Charting
         public Bitmap CaptureToBitmap(BitmapAntialiasOptions aaOptions = null)
         {
             // Returns null when this check fails or there is no rendering engine.
-            if (!ibill())
+            if (!CheckDrawingReady())
             {
                 return null;
             }
@@ -794,9 +794,9 @@ namespace ElvaRo.WinForms.Charting
         {
             // The timer is not started while the control is disposing or after it has been
             // disposed.
-            if (!m_bDisposed && !m_bDisposing && lmtdt != null)
+            if (!m_bDisposed && !m_bDisposing && m_timerRenderDeviceRecreater != null)
             {
-                lmtdt.Start();
+                m_timerRenderDeviceRecreater.Start();
             }
         }
 

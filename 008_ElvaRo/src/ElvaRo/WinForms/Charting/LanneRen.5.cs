@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Charting
 				shadowFill.m_color = annotation.m_shadow.natja;
 				shadowFill.m_enumGradientFillType = GradientFill.Solid;
 
-				ibivo(shadowBounds, annotation.navgn, shadowFill, false,
+				DrawRectFillRotatedBordered(shadowBounds, annotation.navgn, shadowFill, false,
 					RectangleRD.Empty, annotation.m_dAngle,
 					BorderType.None, 0.0f,
 					ColorRD.Transparent, ColorRD.Transparent, true, false);
@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Charting
 					center.Y - (size.Height / 2f),
 					size.Width, size.Height);
 
-				ibivo(fillBounds, annotation.navgn, annotation.m_fill, false,
+				DrawRectFillRotatedBordered(fillBounds, annotation.navgn, annotation.m_fill, false,
 					RectangleRD.Empty, annotation.m_dAngle,
 					BorderType.None, 0.0f, ColorRD.Transparent,
 					ColorRD.Transparent, true, false);
@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Charting
 						highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
 						highlightFill.m_enumGradientFillType = GradientFill.Solid;
 
-						ibivo(fillBounds, annotation.navgn, highlightFill, false,
+						DrawRectFillRotatedBordered(fillBounds, annotation.navgn, highlightFill, false,
 							RectangleRD.Empty, annotation.m_dAngle,
 							BorderType.None, 0.0f, ColorRD.Transparent,
 							ColorRD.Transparent, true, false);
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting
 
 				annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.natja;
 
-				ibivo(bounds, new PointFloat(0.5f, 0.5f),
+				DrawRectFillRotatedBordered(bounds, new PointFloat(0.5f, 0.5f),
 					annotation.m_fillBorder, false, RectangleRD.Empty, 0,
 					BorderType.None, 0.0f, ColorRD.Transparent,
 					ColorRD.Transparent, true, false);
@@ -791,7 +791,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			lmtbu = true;
 			ibigv();
-			ibikl(false);
+			FreeAllDrawData(false);
 
 			return margins;
 		}
@@ -828,7 +828,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			lmtbu = false;
 			m_bTriggerGDIRender = false;
-			eqgiw -= ibijc;
+			ImageDrawnOnChart -= ibijc;
 			if (lmtfm.IsHeld)
 				lmtfm.Exit();
 
@@ -841,7 +841,7 @@ namespace ElvaRo.WinForms.Charting
 		private void ibijd()
 		{
 			lmtbu = false;
-			eqgiw -= ibijd;
+			ImageDrawnOnChart -= ibijd;
 			if (lmtfm.IsHeld)
 				lmtfm.Exit();
 
@@ -863,7 +863,7 @@ namespace ElvaRo.WinForms.Charting
 		private void ibije()
 		{
 			lmtbu = false;
-			eqgiw -= ibije;
+			ImageDrawnOnChart -= ibije;
 			if (lmtfm.IsHeld)
 				lmtfm.Exit();
 
@@ -918,7 +918,7 @@ namespace ElvaRo.WinForms.Charting
 				return false;
 			if (width <= 0 || height <= 0)
 				return false;
-			if (!ibill())
+			if (!CheckDrawingReady())
 				return false;
 			int currentWidth = lmtct;
 			int currentHeight = lmtcs;
@@ -949,7 +949,7 @@ namespace ElvaRo.WinForms.Charting
 
 			// ibijc removes itself from eqgiw, so it runs for this export only. It also sets
 			// lmtir, which the wait below tests.
-			eqgiw += ibijc;
+			ImageDrawnOnChart += ibijc;
 			m_rd.PrepareRenderTargetSurfaceForSave(width, height);
 			ibikg(width, height, false);
 

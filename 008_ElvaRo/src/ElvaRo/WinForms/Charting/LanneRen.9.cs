@@ -862,7 +862,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The counter is incremented under lmtfl, once per update, because the flag is set
 				// right after.
-				lock (lmtfl)
+				lock (m_renderingStateLock)
 				{
 					lmtgx++;
 				}
@@ -1031,7 +1031,7 @@ namespace ElvaRo.WinForms.Charting
             // Without force, the device is rebuilt only when ChartExtensions.IsCompatibleDevice rejects the configured
             // device type together with lmtgp.
             if (force || !ChartExtensions.IsCompatibleDevice(m_renderOptions.m_deviceType, lmtgp))
-                ibila();
+                FinishDrawChartMain();
 
 
             // True only when a device exists afterwards and is a different object from the one
@@ -1059,7 +1059,7 @@ namespace ElvaRo.WinForms.Charting
             PixelFormat lastOutputFormat = PixelFormat.None;
             // A frame is written only when ibill() holds, a device exists and the stream is
             // writable.
-            if (ibill() && m_rd is not null && m_streamOutput is not null && m_streamOutput.CanWrite)
+            if (CheckDrawingReady() && m_rd is not null && m_streamOutput is not null && m_streamOutput.CanWrite)
             {
                 var buffer = m_rd.CaptureToByteArray(out lastOutputW, out lastOutputH, out lastOutputFormat);
                 m_streamOutput.Write(buffer, 0, buffer.Length);
@@ -1158,7 +1158,7 @@ namespace ElvaRo.WinForms.Charting
             oo.DpiAware = lmtfw;
             oo.wpfControl = lmtgn;
             oo.sizeDPIFactor = new SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
-            oo.designMode = ibilr();
+            oo.designMode = IsDesignMode();
             return oo;
         }
     }

@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						volumeModel.sppld();
 					}
-					if (volumeModel.natiw != m_view3D)
+					if (volumeModel.m_Parent != m_view3D)
 					{
 						volumeModel.ChangeParentChartNode(m_view3D);
 					}
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Charting
 			if (modelCount > 0)
 			{
 				bool viewChanged = rebuilt;
-				m_rd.SetLighting(ibios(m_view3D), m_view3D.m_camera.relativeViewPos);
+				m_rd.SetLighting(CreateRELightsList(m_view3D), m_view3D.m_camera.relativeViewPos);
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 				// The matrices are cached, so xwzdm sees a change only when the camera moved or a
@@ -240,7 +240,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The wall is attached to the view on first use and rebuilt when natsc is set,
 				// before anything is drawn.
-				if (wall.natiw == null)
+				if (wall.m_Parent == null)
 				{
 					wall.ChangeParentChartNode(m_view3D);
 				}
@@ -259,7 +259,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return;
 			}
-			if (wall.natiw == null)
+			if (wall.m_Parent == null)
 			{
 				wall.ChangeParentChartNode(m_view3D);
 			}
@@ -359,7 +359,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			List<SeriesBase3D> list = m_view3D.GetAll3DSeries();
 			renderItems = new List<BatchTextDrawItem>();
-			RDLight3DList lights = ibios(m_view3D);
+			RDLight3DList lights = CreateRELightsList(m_view3D);
 			m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
 			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
 
@@ -378,9 +378,9 @@ namespace ElvaRo.WinForms.Charting
                         m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
                     }
                     m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
-                    ibiox(false);
+                    SuppressLightningFromEffect(false);
                     List<BatchTextDrawItem> list3 = new List<BatchTextDrawItem>();
-                    ibipw(series3DBase as PointLineSeries3D, out list3, effectFlag0, effectFlag1, effectFlag2);
+                    DrawPointLineSeries(series3DBase as PointLineSeries3D, out list3, effectFlag0, effectFlag1, effectFlag2);
                     renderItems.AddRange(list3);
                     if (lmtji)
                     {
@@ -407,7 +407,7 @@ namespace ElvaRo.WinForms.Charting
                             m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83502), (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
                             m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83475), lmtji ? 1 : 0);
                             m_rd.CurrentEffectCommitChanges();
-                            ibiow(m_view3D);
+                            SetLightingToBasicEffect(m_view3D);
                         }
                     }
                     List<BatchTextDrawItem> list4 = new List<BatchTextDrawItem>();
@@ -416,7 +416,7 @@ namespace ElvaRo.WinForms.Charting
                     // and lights, view and projection are set directly.
                     if (!m_rd.CurrentEffectLoaded())
                     {
-                        ibikr( MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, global::gtbbp.ljpln(83486), "", false, null);
+                        HandleChartMessage( MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, global::gtbbp.ljpln(83486), "", false, null);
                         m_rd.SetLighting(lights, m_view3D.m_camera.relativeViewPos);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
@@ -430,7 +430,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                     }
-                    ibiox(surfaceSeries.m_bSuppressLighting);
+                    SuppressLightningFromEffect(surfaceSeries.m_bSuppressLighting);
                     ibipv(surfaceSeries, out list4);
                     m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                     renderItems.AddRange(list4);
@@ -438,7 +438,7 @@ namespace ElvaRo.WinForms.Charting
                 // Restores defaults after every series so each one starts from the same state.
                 ibioj();
                 m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
-                ibiox(false);
+                SuppressLightningFromEffect(false);
             }
             // Bar series are drawn after all other 3D series.
             list2 = m_view3D.dgndb();
@@ -449,7 +449,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
                 }
                 ibiqf(list2);
-                ibipy(list2);
+                DrawBarSeries3D(list2);
                 if (lmtji)
                 {
                     m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);

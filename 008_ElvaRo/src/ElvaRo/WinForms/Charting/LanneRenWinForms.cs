@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 lmtee = true;
 
-                lmteg = GetTimestampMillis();
+                m_iLicenseWaitStarted = GetTimestampMillis();
                 lmtec = FeatureNumberTraderPro;
             }
             else if (info.Type == ElvaRo.Licensing.DeploymentEventType.NotActivated)

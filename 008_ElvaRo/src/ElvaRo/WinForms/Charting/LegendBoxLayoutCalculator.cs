@@ -854,7 +854,7 @@ namespace ElvaRo.WinForms.Charting
 		private void CalculatePosition(LegendBoxBase legendBox, int width, int height, int margin)
 		{
 			LegendBoxPosition position = legendBox.m_position;
-			ViewBase view = legendBox.natiw as ViewBase;
+			ViewBase view = legendBox.m_Parent as ViewBase;
 			float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1f;
 			// The user offset is divided by the DPI factor before it is applied, so it matches the
 			// unscaled coordinates used for the box.

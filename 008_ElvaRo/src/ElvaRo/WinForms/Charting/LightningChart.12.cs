@@ -674,7 +674,7 @@ namespace ElvaRo.WinForms.Charting
                 // it lies on top. For the other styles the colour goes first.
                 if (fill.m_enumStyle != RectFillStyle.ColorOverBitmap)
                 {
-                    ibihw(rect, 0.00000, fill, true, clip);
+                    DrawColoredFill(rect, 0.00000, fill, true, clip);
                 }
                 if (clip)
                 {
@@ -723,7 +723,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                 {
-                    ibihw(rect, 0.00000, fill, true, clip);
+                    DrawColoredFill(rect, 0.00000, fill, true, clip);
                 }
             }
         }

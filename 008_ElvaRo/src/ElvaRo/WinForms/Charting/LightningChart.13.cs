@@ -35,9 +35,9 @@ namespace ElvaRo.WinForms.Charting
 			if (leftAxis.AssignedPosition(AlignmentHorizontal.Right))
 			{
 				iXRayStart++;
-				if (!bTitleNotLabel && lmtlp != null && lmtlp.m_enumDepthMode != R3DDepthMode.NoZ) iXRayStart += 5;
+				if (!bTitleNotLabel && m_dcGDI != null && m_dcGDI.m_enumDepthMode != R3DDepthMode.NoZ) iXRayStart += 5;
 			}
-			else if (leftAxis.AssignedPosition(AlignmentHorizontal.Left) && !bTitleNotLabel && lmtlp != null && lmtlp.m_enumDepthMode != R3DDepthMode.NoZ)
+			else if (leftAxis.AssignedPosition(AlignmentHorizontal.Left) && !bTitleNotLabel && m_dcGDI != null && m_dcGDI.m_enumDepthMode != R3DDepthMode.NoZ)
 			{
 				iXRayStart += 5;
 			}

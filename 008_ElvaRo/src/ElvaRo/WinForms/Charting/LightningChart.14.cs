@@ -457,11 +457,11 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (logarithmic)
 						{
-							minorTickPoints = ibiyx(majorTickPoints, tickValues, true, state.pwndr.m_iMinorDivCount, (float)minorTickStart, (float)minorTickEnd, state.pwndv, state.pwndw, reversed, state.pwndr.m_dLogBase, state.pwndr, out minorTickValues);
+							minorTickPoints = MakeMinorTicksFromMajorTickCoordsLog(majorTickPoints, tickValues, true, state.pwndr.m_iMinorDivCount, (float)minorTickStart, (float)minorTickEnd, state.pwndv, state.pwndw, reversed, state.pwndr.m_dLogBase, state.pwndr, out minorTickValues);
 						}
 						else
 						{
-							minorTickPoints = ibiyw(tickValues, state.pwndr, state.pwnds, state.pwndt, labelState.txyvu, state.pwndu, (float)minorTickStart, (float)minorTickEnd, state.pwndv, state.pwndw);
+							minorTickPoints = MakeMinorTicksFromMajorTickValuesLinear(tickValues, state.pwndr, state.pwnds, state.pwndt, labelState.txyvu, state.pwndu, (float)minorTickStart, (float)minorTickEnd, state.pwndv, state.pwndw);
 						}
 					}
 				}
@@ -485,7 +485,7 @@ namespace ElvaRo.WinForms.Charting
 							var customTickCount = state.pwndr.nauyg.Count;
 							if (customTickCount > 1)
 							{
-								lmtkg.Clear();
+								m_listGridFillRectsX.Clear();
 								for (var customTickIndex = 0; customTickIndex < customTickCount; customTickIndex++)
 								{
 									var startTick = state.pwndr.nauyg[customTickIndex];
@@ -523,7 +523,7 @@ namespace ElvaRo.WinForms.Charting
 											strip.Height = lmtcs - lmtks - lmtkq;
 											strip.Width = Math.Abs(stripStart - stripEnd);
 											strip.X = Math.Min(stripStart, stripEnd);
-											lmtkg.Add(strip);
+											m_listGridFillRectsX.Add(strip);
 										}
 									}
 								}
@@ -563,7 +563,7 @@ namespace ElvaRo.WinForms.Charting
 							strip.Y = lmtkq;
 							strip.Height = lmtcs - lmtks - lmtkq;
 							var pointPos = firstPoint;
-							lmtkg.Clear();
+							m_listGridFillRectsX.Clear();
 							var left = (int)state.pwndv;
 							var right = (int)state.pwndw;
 							var pointCount = majorTickPoints.Length;
@@ -582,10 +582,10 @@ namespace ElvaRo.WinForms.Charting
 								stripStartX = pointPos < 2 || pointPos > pointCount ? stripEndX - tickSpacing * direction : majorTickPoints[pointPos - 2].X;
 								strip.Width = Math.Abs(stripEndX - stripStartX);
 								strip.X = Math.Min(stripStartX, stripEndX);
-								lmtkg.Add(strip);
+								m_listGridFillRectsX.Add(strip);
 							}
 						}
-						if (0 < lmtkg.Count)
+						if (0 < m_listGridFillRectsX.Count)
 						{
 							if (hardwareRendering)
 							{
@@ -600,7 +600,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									m_rd.SetClipRect(new RenderingDefinitions.RectangleRD(lmtkp, lmtkq, state.pwndu, lmtcs - lmtkq - lmtks));
 								}
-								var stripShape = m_rd.MakeRectListDrawData(lmtkg.ToArray(), state.pwndr.navcu, state.pwndr.navcu, Direction.None, 0f, state.pwndr.navcu);
+								var stripShape = m_rd.MakeRectListDrawData(m_listGridFillRectsX.ToArray(), state.pwndr.navcu, state.pwndr.navcu, Direction.None, 0f, state.pwndr.navcu);
 								m_rd.DrawWithDrawData(stripShape);
 								m_rd.SetClipRect(previousClip);
 								DrawData.Dispose(stripShape);
@@ -616,7 +616,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									lmtlq.dycla(new RenderingDefinitions.RectangleRD(lmtkp, lmtkq, state.pwndu, lmtcs - lmtkq - lmtks));
 								}
-								var stripShape = lmtlq.dyclj(lmtkg.ToArray(), state.pwndr.navcu, state.pwndr.navcu, Direction.None, 0f, state.pwndr.navcu);
+								var stripShape = lmtlq.dyclj(m_listGridFillRectsX.ToArray(), state.pwndr.navcu, state.pwndr.navcu, Direction.None, 0f, state.pwndr.navcu);
 								lmtlq.dyckj(stripShape, true);
 								lmtlq.dycla(previousClip);
 								DrawData.Dispose(stripShape);
@@ -628,7 +628,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (state.pwndr.m_minorGrid != null && state.pwndr.m_minorGrid.m_bVisible && !state.pwndr.m_bCustomTicksEnabled)
 					{
-						var minorGridPoints = ibiwd(minorTickPoints, state.pwndv, state.pwndw);
+						var minorGridPoints = RemoveTicksOutOfAxisRangeByX(minorTickPoints, state.pwndv, state.pwndw);
 						// Hardware grid shapes are cached per cache set and built only when null.
 						// The set-0 cache is released first when xqrnb reports it is stale.
 						if (cacheSet == 0)
@@ -641,7 +641,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbf == null)
 								{
-									m_rd.MakeLineDrawData(ref state.pwndr.navbf, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
+									m_rd.MakeLineDrawData(ref state.pwndr.navbf, MakeGridLinesFromTickCoords(minorGridPoints, true, state.pwndr.m_minorGrid),
 										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
 										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(),
 										ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
@@ -656,7 +656,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else
 							{
-								var gridShape = lmtlq.dycko(ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
+								var gridShape = lmtlq.dycko(MakeGridLinesFromTickCoords(minorGridPoints, true, state.pwndr.m_minorGrid),
 									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.None,
 									state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
 								if (segment != null)
@@ -676,14 +676,14 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbh == null)
 								{
-									m_rd.MakeLineDrawData(ref state.pwndr.navbh, ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
+									m_rd.MakeLineDrawData(ref state.pwndr.navbh, MakeGridLinesFromTickCoords(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
 										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbh);
 							}
 							else
 							{
-								var gridShape = lmtlq.dycko(ibiyz(minorGridPoints, true, state.pwndr.m_minorGrid),
+								var gridShape = lmtlq.dycko(MakeGridLinesFromTickCoords(minorGridPoints, true, state.pwndr.m_minorGrid),
 									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.None,
 									state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
 								lmtlq.dyckj(gridShape, true);
@@ -706,7 +706,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// The major grid span is widened by half a pixel on each side so lines at
 						// the exact ends are kept.
-						var majorGridPoints = ibiwd(majorTickPoints, state.pwndv - 0.5f, state.pwndw + 0.5f);
+						var majorGridPoints = RemoveTicksOutOfAxisRangeByX(majorTickPoints, state.pwndv - 0.5f, state.pwndw + 0.5f);
 						if (cacheSet == 0)
 						{
 							if (hardwareRendering)
@@ -726,14 +726,14 @@ namespace ElvaRo.WinForms.Charting
 											lineColors = state.pwndr.hadfu(majorGridPoints, tickColors, tickGridVisible, lmtcs, lmtct, state.pwndr.m_majorGrid);
 										}
 										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
-											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
+											MakeGridLinesFromTickCoords(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
 											LineAntialias.None,
 											gridColor, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, lineColors, true);
 									}
 									else
 									{
 										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
-											ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
+											MakeGridLinesFromTickCoords(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
 											LineAntialias.None,
 											gridColor, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
 									}
@@ -790,7 +790,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbi == null)
 								{
-									m_rd.MakeLineDrawData(ref state.pwndr.navbi, ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
+									m_rd.MakeLineDrawData(ref state.pwndr.navbi, MakeGridLinesFromTickCoords(majorGridPoints, true, state.pwndr.m_majorGrid),
 										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.None,
 										state.pwndr.m_majorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
 								}
@@ -808,7 +808,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else
 							{
-								var gridShape = lmtlq.dycko(ibiyz(majorGridPoints, true, state.pwndr.m_majorGrid),
+								var gridShape = lmtlq.dycko(MakeGridLinesFromTickCoords(majorGridPoints, true, state.pwndr.m_majorGrid),
 									true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.None,
 									state.pwndr.m_majorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
 								if (segment != null)
@@ -930,7 +930,7 @@ namespace ElvaRo.WinForms.Charting
 						// the clipped points differ from one segment to the next.
 						if (minorTickCache[axisIndex] == null || segment != null)
 						{
-							var points = ibiwd(minorTickPoints, state.pwndv, state.pwndw);
+							var points = RemoveTicksOutOfAxisRangeByX(minorTickPoints, state.pwndv, state.pwndw);
 							if (minorTickCache[axisIndex] != null)
 							{
 								DrawData.Dispose(minorTickCache[axisIndex]);
@@ -942,7 +942,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else
 					{
-						var points = ibiwd(minorTickPoints, state.pwndv, state.pwndw);
+						var points = RemoveTicksOutOfAxisRangeByX(minorTickPoints, state.pwndv, state.pwndw);
 						var shape = lmtlq.dycko(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None,
 							state.pwndr.m_minorTickStyle.natja.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
 						lmtlq.dyckj(shape, true);
@@ -972,7 +972,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						if (majorTickCache[axisIndex] == null)
 						{
-							var points = ibiwd(majorTickPoints, state.pwndv, state.pwndw);
+							var points = RemoveTicksOutOfAxisRangeByX(majorTickPoints, state.pwndv, state.pwndw);
 							if (state.pwndr.m_bCustomTicksEnabled)
 							{
 								// Custom-coloured major ticks are built into a temporary shape
@@ -1006,7 +1006,7 @@ namespace ElvaRo.WinForms.Charting
 						tickLineStyle.m_iPatternScale = 1;
 						tickLineStyle.m_dWidth = 1;
 						DrawDataGdi tickShape = null;
-						var points = ibiwd(majorTickPoints, lmtkp, lmtct - lmtkr);
+						var points = RemoveTicksOutOfAxisRangeByX(majorTickPoints, lmtkp, lmtct - lmtkr);
 						if (state.pwndr.m_bCustomTicksEnabled)
 						{
 							lmtlq.dyckp(points, true, 1f, LinePattern.Solid, 1, LineAntialias.None, 0, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, tickColors,
@@ -1218,7 +1218,7 @@ namespace ElvaRo.WinForms.Charting
 						state.pwndr.m_title.natzp = lmtgt(state.pwndr.m_title.m_strTitleText, state.pwndr.m_title.m_font);
 					}
 					BatchTextDrawItem titleItem;
-					titleItem = ibiwp(state.pwndr, state.pwndr.m_title, titleY, ref titleItems, hardwareRendering, false);
+					titleItem = DrawXAxisTitle(state.pwndr, state.pwndr.m_title, titleY, ref titleItems, hardwareRendering, false);
 					if (hardwareRendering)
 					{
 						renderedTitles.Add(titleItem);
@@ -1236,13 +1236,13 @@ namespace ElvaRo.WinForms.Charting
 
 					if (hardwareRendering)
 					{
-						ibivo(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_title.m_fill, false,
+						DrawRectFillRotatedBordered(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_title.m_fill, false,
 							RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_title.m_dAngle, state.pwndr.m_title.m_border.m_style,
 							(float)state.pwndr.m_title.m_border.m_dWidth, state.pwndr.m_title.m_border.m_color1, state.pwndr.m_title.m_border.m_color2, false, false);
 					}
 					else
 					{
-						ibjbo(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_title.m_fill, false,
+						DrawRectFillRotatedBorderedGDI(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_title.m_fill, false,
 							RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_title.m_dAngle, ChartExtensions.ToBorderKind(state.pwndr.m_title.m_border.m_style),
 							(float)state.pwndr.m_title.m_border.m_dWidth, state.pwndr.m_title.m_border.m_color1, state.pwndr.m_title.m_border.m_color2);
 					}
@@ -1277,7 +1277,7 @@ namespace ElvaRo.WinForms.Charting
 						state.pwndr.m_units.natzp = lmtgt(state.pwndr.m_units.m_strTitleText, state.pwndr.m_units.m_font);
 					}
 					BatchTextDrawItem unitsItem;
-					unitsItem = ibiwp(state.pwndr, state.pwndr.m_units, titleY, ref titleItems, hardwareRendering, true);
+					unitsItem = DrawXAxisTitle(state.pwndr, state.pwndr.m_units, titleY, ref titleItems, hardwareRendering, true);
 					if (hardwareRendering)
 					{
 						renderedTitles.Add(unitsItem);
@@ -1296,14 +1296,14 @@ namespace ElvaRo.WinForms.Charting
 					state.pwndr.m_units.m_rectDraw = new RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
 					if (hardwareRendering)
 					{
-						ibivo(unitsRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_units.m_fill,
+						DrawRectFillRotatedBordered(unitsRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_units.m_fill,
 							false, RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_units.m_dAngle,
 							state.pwndr.m_units.m_border.m_style, (float)state.pwndr.m_units.m_border.m_dWidth,
 							state.pwndr.m_units.m_border.m_color1, state.pwndr.m_units.m_border.m_color2, false, false);
 					}
 					else
 					{
-						ibjbo(unitsRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_units.m_fill,
+						DrawRectFillRotatedBorderedGDI(unitsRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_units.m_fill,
 							false, RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_units.m_dAngle,
 							ChartExtensions.ToBorderKind(state.pwndr.m_units.m_border.m_style), (float)state.pwndr.m_units.m_border.m_dWidth,
 							state.pwndr.m_units.m_border.m_color1, state.pwndr.m_units.m_border.m_color2);

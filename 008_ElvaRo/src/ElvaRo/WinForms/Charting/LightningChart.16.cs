@@ -194,7 +194,7 @@ namespace ElvaRo.WinForms.Charting
                                     // The palette colours are set up for the series' own Y axis
                                     // before the fill and lines, and are released again after the
                                     // lower fill.
-                                    ibixg(series.natkq, series.m_palette);
+                                    InitializeMultiColorPaletteShader(series.natkq, series.m_palette);
                                     m_rd.CurrentEffectBegin();
                                     m_rd.CurrentEffectBeginPass(0);
                                 }

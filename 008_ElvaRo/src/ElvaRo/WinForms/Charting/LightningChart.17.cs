@@ -689,7 +689,7 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.SetRenderTarget(0, ref layer.m_texture, false);
                 // With lmtgo 9 xwziy(false) is called, and the old texture copies end one pixel
                 // short in each axis.
-                if (lmtgo == 9)
+                if (m_iRenderEngine == 9)
                 {
                     m_rd.StartDrawingFrame(false);
                 }
@@ -741,7 +741,7 @@ namespace ElvaRo.WinForms.Charting
                     // xwzim for kexwb is turned off only around the old texture draw, and restored
                     // afterwards.
                     m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, false);
-                    if (lmtgo == 9)
+                    if (m_iRenderEngine == 9)
                     {
                         m_rd.DrawTexture(layer.m_oldTexture, 0, 0, iBorderOffset - 1, iBorderOffset2 - 1);
                     }
@@ -770,7 +770,7 @@ namespace ElvaRo.WinForms.Charting
                         m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, false);
                         int iBorderOffset = layer.m_iWidth;
                         int iBorderOffset2 = layer.m_iHeight;
-                        if (lmtgo == 9)
+                        if (m_iRenderEngine == 9)
                         {
                             m_rd.DrawTexture(layer.m_oldTexture, 0, 0, iBorderOffset - 1, iBorderOffset2 - 1);
                         }
@@ -823,7 +823,7 @@ namespace ElvaRo.WinForms.Charting
             }
             m_rd.SetRenderTarget(0, ref layer.natpr, false);
             // Stored on the layer so later drawing can tell whether lmtgo was 9 at begin time.
-            layer.m_bUseBeginSceneEndScene = (lmtgo == 9);
+            layer.m_bUseBeginSceneEndScene = (m_iRenderEngine == 9);
             if (layer.m_bUseBeginSceneEndScene)
             {
                 m_rd.StartDrawingFrame(false);

@@ -287,7 +287,7 @@ public sealed partial class LightningChart : UserControl
 					ColorRD savedGradientColor = fill.m_colorGradient;
 					fill.m_color = (point.CloseAboveOpen ? series.naulf : series.naulh);
 					fill.m_colorGradient = (point.CloseAboveOpen ? series.naulg : series.nauli);
-					ibivo(point.Range, origo, fill, left: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null, shadow: false);
+					DrawRectFillRotatedBordered(point.Range, origo, fill, left: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null, shadow: false);
 					fill.m_color = savedColor;
 					fill.m_colorGradient = savedGradientColor;
 				}
@@ -371,7 +371,7 @@ public sealed partial class LightningChart : UserControl
 				{
 					series.natjj = false;
 				}
-				ibivo(range, barOrigo, barFill, left: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null, shadow: false);
+				DrawRectFillRotatedBordered(range, barOrigo, barFill, left: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null, shadow: false);
 				barFill.m_color = savedBarColor;
 				barFill.m_colorGradient = savedBarGradientColor;
 			}
@@ -604,7 +604,7 @@ public sealed partial class LightningChart : UserControl
 		{
 			yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
 		}
-		bool overlayActive = !secondaryPass && lmtlp != null && !(lmtlp.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
+		bool overlayActive = !secondaryPass && m_dcGDI != null && !(m_dcGDI.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
 		if (m_viewXY.m_listBands != null)
 		{
 			IEnumerable<ElvaRo.WinForms.Charting.SeriesXY.Band> source = ((!m_viewXY.m_bApplyZIndex) ? ((IEnumerable<ElvaRo.WinForms.Charting.SeriesXY.Band>)m_viewXY.m_listBands) : ((IEnumerable<ElvaRo.WinForms.Charting.SeriesXY.Band>)Enumerable.ToList(Enumerable.OrderBy(m_viewXY.m_listBands, (ElvaRo.WinForms.Charting.SeriesXY.Band j) => j.m_iZIndex))));

@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Charting
 				// marker.
 				if ((object)series.natkp != (object)clipAroundThis)
 				{
-					ibinc(series, minimum, maximum, renderPass, ref graphWidth, ref clipX, ref clipY, out clipAroundThis, ref min, ref max, out markerAreaX);
+					GetSeriesXAxisProperties(series, minimum, maximum, renderPass, ref graphWidth, ref clipX, ref clipY, out clipAroundThis, ref min, ref max, out markerAreaX);
 				}
 
 				foreach (ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker markerRender in markers)
@@ -374,9 +374,9 @@ namespace ElvaRo.WinForms.Charting
 				// Hover and tracking problems are collected over all markers and reported at most
 				// once per call.
 				if (hovering)
-					ibikr(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, gtbbp.ljpln(87755), "", false, null);
+					HandleChartMessage(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, gtbbp.ljpln(87755), "", false, null);
 				if (problemFound)
-					ibikr(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, gtbbp.ljpln(88532), "", false, null);
+					HandleChartMessage(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, gtbbp.ljpln(88532), "", false, null);
 				
 			}
 		}
@@ -655,7 +655,7 @@ namespace ElvaRo.WinForms.Charting
 				// The border rectangle is centered on the point that ibimb returns.
 				ElvaRo.RenderingDefinitions.RectangleRD rekt = new RectangleRD(pointVals.X - marker.m_label.natzp.Width / 2, pointVals.Y - marker.m_label.natzp.Height / 2, marker.m_label.natzp.Width, marker.m_label.natzp.Height);
 
-				ibivo(
+				DrawRectFillRotatedBordered(
 					rekt,
 					new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
 					marker.m_label.m_fill,
@@ -686,7 +686,7 @@ namespace ElvaRo.WinForms.Charting
 				marker.sqdeb = x;
 				float top, height;
 				int[] indices;
-				var hLinVertices = ibina(style, yAxis, x, out top, out height, out indices);
+				var hLinVertices = GetCursorDrawDataLinesPoints(style, yAxis, x, out top, out height, out indices);
 				// A single index uses the scalar overload and anything else passes the whole index
 				// array.
 				if (indices != null && indices.Length == 1)

@@ -679,11 +679,11 @@ namespace ElvaRo.WinForms.Charting
                         if (pointFound && minDist != xDistOld)
                         {
                             cursor.SetXDistToNeighbour(minDist);
-                            if (lmtdh != null)
+                            if (m_qDelegateEventsAfterDraw != null)
                             {
-                                lock (lmtdh)
+                                lock (m_qDelegateEventsAfterDraw)
                                 {
-                                    cursor.AddToSeriesData(lmtdh, minDist);
+                                    cursor.AddToSeriesData(m_qDelegateEventsAfterDraw, minDist);
                                 }
                             }
                         }

@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 this.lmtjv = true;
                 bFirstIteration = true;
-                this.ibiuu();
+                this.RefreshMap();
             }
 
             if (map.naupq == null)
@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Charting
             if (bFirstIteration == false)
             {
                 this.lmtjv = true;
-                this.ibiuu();
+                this.RefreshMap();
             }
 
             int iSerieseBeforeLayerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting
               this.m_viewXY.m_drawRoundGsdi = this.m_viewXY.GetGraphSegmentInfo();
 
               this.lmtjv = true;
-              this.ibiuu();
+              this.RefreshMap();
               this.lmtct = ipre;
               this.lmtcs = jpre;
               this.lmtcu = this.lmtct;
@@ -207,7 +207,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 this.lmtlq.dycla(this.m_viewXY.m_drawRoundGraphRectInside);
                 this.lmtjv = true;
-                this.ibiuu();
+                this.RefreshMap();
                 this.ibizw(map, iSerieseBeforeLayerIndex, map.naupq.Length - 1);
             }
         }
@@ -246,23 +246,23 @@ namespace ElvaRo.WinForms.Charting
             {
                 this.lmtlq.dycla(this.lmtlu);
                 var titlePosition = new ChartTitlePosition();
-                lmtdw = ibivx(view, lmtgt, true);
-                titlePosition.xqvox = new ElvaRo.RenderingDefinitions.PointFloat(lmtdw.xqvox.X, lmtdw.xqvox.Y);
-                titlePosition.xqvow = lmtdw.xqvow;
-                titlePosition.xqvov = lmtdw.xqvov;
+                m_titlePosition = ibivx(view, lmtgt, true);
+                titlePosition.xqvox = new ElvaRo.RenderingDefinitions.PointFloat(m_titlePosition.xqvox.X, m_titlePosition.xqvox.Y);
+                titlePosition.xqvow = m_titlePosition.xqvow;
+                titlePosition.xqvov = m_titlePosition.xqvov;
                 List<BatchTextDrawItem> textItems = new List<BatchTextDrawItem>();
                 ElvaRo.RenderingDefinitions.RectangleRD prevTextRect = m_title.natzp;
                 // natzp temporarily holds the measured size of the title text. Its previous value
                 // is put back once the title is drawn.
                 m_title.natzp = lmtgt.Invoke(m_title.m_strTitleText, m_title.m_font);
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, lmtdw.xqvox, m_title.m_font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)lmtdw.xqvow, (ElvaRo.RenderingDefinitions.Alignment)lmtdw.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.xqvox, m_title.m_font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.xqvow, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
                 titleText.m_rectFTextMeasured = m_title.natzp;
                 ElvaRo.RenderingDefinitions.PointFloat titleCenter = ibimb(titleText, lmtgt);
                 // The title rectangle is the measured size centred on the computed title centre.
                 ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(titleCenter.X - m_title.natzp.Width / 2F, titleCenter.Y - m_title.natzp.Height / 2F, m_title.natzp.Width, m_title.natzp.Height);
                 // The anchor (0.5, 0.5) is the rectangle's centre, which the fill and border use
                 // when rotated by the title angle.
-                this.ibjbo(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5F, 0.5F),
+                this.DrawRectFillRotatedBorderedGDI(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5F, 0.5F),
                               m_title.m_fill,
                               false,
                               ElvaRo.RenderingDefinitions.RectangleRD.Empty,
@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Charting
 
                 this.lmtlq.dyckv(textItems);
                 m_title.natzp = prevTextRect;
-                this.lmtdw = null;
+                this.m_titlePosition = null;
             }
         }
         #endregion methods

@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting
 			// When ClipOrder is not AreaFirst, the rectangle clip is pushed before the series
 			// clip-area combination. Otherwise it is pushed after it. The shadow and bar passes
 			// both follow this order.
-			bool clipRectFirst = lmtlp.ClipOrder != ClipOrder.AreaFirst;
+			bool clipRectFirst = m_dcGDI.ClipOrder != ClipOrder.AreaFirst;
 			for (int yAxisIndx = 0; yAxisIndx < yAxisCount; yAxisIndx++)
 			{
 				AxisY yAxis = m_viewXY.m_listYAxes[yAxisIndx];
@@ -688,7 +688,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							clipArea = CreateClipAreaFromSeriesClip(matchedBarSeries, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
 							lmtlq.BeginClipCombination();
-							lmtlq.SetBaseClipArea(lmtls);
+							lmtlq.SetBaseClipArea(m_ddFillChartStencilGDI);
 							lmtlq.IntersectClipArea(clipArea);
 							lmtlq.EndClipCombination();
 						}

@@ -115,7 +115,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                                 // For every renderer except OpenGL_3_0, the scissor is set before
                                 // the stencil is prepared; for OpenGL_3_0 it is set after. Keep
                                 // this order when changing the stencil steps.
-                                bool performScissorTest = !(lmtlp.m_eRenderer == Renderer.OpenGL_3_0);
+                                bool performScissorTest = !(m_dcGDI.m_eRenderer == Renderer.OpenGL_3_0);
                                 if (performScissorTest)
                                 {
                                     lmtlq.SetScissorRectangle(rectangle);
@@ -524,7 +524,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 
             // As for polygon series, the scissor is set before the stencil step for every renderer
             // except OpenGL_3_0.
-            bool useStencil = !(lmtlp.m_eRenderer == Renderer.OpenGL_3_0);
+            bool useStencil = !(m_dcGDI.m_eRenderer == Renderer.OpenGL_3_0);
             lmtlq.SetScissorRectangle(lmtlu);
             foreach (LineCollection lc in m_viewXY.m_bApplyZIndex ? m_viewXY.m_listLineCollections.OrderBy(line => line.m_iZPosition).ToList() : m_viewXY.m_listLineCollections)
             {

@@ -43,9 +43,9 @@ namespace ElvaRo.WinForms.Charting
 					xAxis = this.m_viewXY.m_listXAxes[0];
 				}
 				bool lockAutoPosition = false;
-				if (title.natiw is SeriesBaseXY)
+				if (title.m_Parent is SeriesBaseXY)
 				{
-					SeriesBaseXY series = title.natiw as SeriesBaseXY;
+					SeriesBaseXY series = title.m_Parent as SeriesBaseXY;
 					if (series.natkp != null)
 					{
 						xAxis = series.natkp;
@@ -288,7 +288,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (axis.m_scaleType == ScaleType.Logarithmic)
 				{
-					this.ibikr(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, "MiniScales on logarithmic scales are not supported. Note: This can be made anyway by creating your own data transformation method. See OnDataPointAdd event, or data adding methods.", "", false, null);
+					this.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, "MiniScales on logarithmic scales are not supported. Note: This can be made anyway by creating your own data transformation method. See OnDataPointAdd event, or data adding methods.", "", false, null);
 				}
 				else
 				{
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (xAxis.m_scaleType == ScaleType.Logarithmic)
 				{
-					this.ibikr(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, "MiniScales on logarithmic scales are not supported. Note: This can be made anyway by creating your own data transformation method. See OnDataPointAdd event, or data adding methods.", "", false, null);
+					this.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, "MiniScales on logarithmic scales are not supported. Note: This can be made anyway by creating your own data transformation method. See OnDataPointAdd event, or data adding methods.", "", false, null);
 				}
 				else
 				{
@@ -609,7 +609,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					System.Drawing.Drawing2D.Matrix transform = this.lmtlq.hjsyz.Transform;
 					this.lmtlq.hjsyz.ResetTransform();
-					this.ibivn(this.lmtdn, this.m_fillBackground, false, default(ElvaRo.RenderingDefinitions.RectangleRD), false, true);
+					this.ibivn(this.m_rectForVectorPrint, this.m_fillBackground, false, default(ElvaRo.RenderingDefinitions.RectangleRD), false, true);
 					this.lmtlq.hjsyz.Transform = transform;
 				}
 				else

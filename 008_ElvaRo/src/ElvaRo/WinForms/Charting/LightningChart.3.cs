@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting
 					
 			PointFloat lptOrg = new PointFloat(0.5f, 0.5f);
 			RectangleRD rectScrollbar = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
-			ibivo(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
+			DrawRectFillRotatedBordered(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
 				ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, scrollBar.m_border.m_style, 
 				(float)scrollBar.m_border.m_dWidth, 
 				scrollBar.m_border.m_color1,
@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.DrawWithDrawData(scrollBar.natlk);
 			PointFloat lptOrg = new PointFloat(0.5f, 0.5f);
 			RectangleRD rectScrollbar = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
-			ibivo(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
+			DrawRectFillRotatedBordered(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
 				ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, scrollBar.m_border.m_style, 
 				(float)scrollBar.m_border.m_dWidth, 
 				scrollBar.m_border.m_color1,
@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Charting
 			m_lastMessageType = type;
 			// With a handler, the message is raised first and may still be thrown below. Without
 			// one, it is stored, and Critical or higher always throws.
-			if (lmthq != null)
+			if (ChartMessage != null)
 			{
 				RaiseChartMessage(severity, type, gtazj.ekhtl<MessageType>(type), details, stackTrace, this, source, DateTime.Now, internalError);
 			}
@@ -571,7 +571,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 		private void RaiseChartMessage(MessageSeverity severity, MessageType type, string description, string details, string stackTrace, LightningChart chart, object source, DateTime timeStamp, Exception internalError = null)
 		{
-			if (lmthq == null || m_chartOptions == null)
+			if (ChartMessage == null || m_chartOptions == null)
 			{
 				return;
 			}
@@ -599,7 +599,7 @@ namespace ElvaRo.WinForms.Charting
 				TimeStamp = timeStamp,
 				InternalError = internalError
 			};
-			lmthq(chartMessageInfo);
+			ChartMessage(chartMessageInfo);
 			// This is set only after the handler returns. If the handler throws, it is not set.
 			lmtgl = true;
 		}

@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Charting
             // outputs stay null.
             if (m_view3D == null)
             {
-                ibikr(MessageSeverity.Debug, MessageType.NullReference, m_view3D, global::gtbbp.ljpln(83765), null, false, null);
+                HandleChartMessage(MessageSeverity.Debug, MessageType.NullReference, m_view3D, global::gtbbp.ljpln(83765), null, false, null);
                 return;
             }
 
@@ -1778,7 +1778,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // Minor positions are derived from the major positions just computed. Minor
                     // ticks are never built when custom ticks are enabled.
-                    axis.nauxb = ibipj(axis.nauya, axis);
+                    axis.nauxb = MakeMinorTicksFromMajorTicks(axis.nauya, axis);
 
                     // lArrayIndex is reused as the minor count, and lintLength as the minor write
                     // index starting again at 0.
@@ -2061,7 +2061,7 @@ namespace ElvaRo.WinForms.Charting
                     axis.m_title.natzp.Height / 2f,
                     axis.m_title.natzp.Width, axis.m_title.natzp.Height);
 
-                ibivo(h, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false,
+                DrawRectFillRotatedBordered(h, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false,
                     RectangleRD.Empty, axis.nauxc.m_dAngle, axis.m_title.m_border.m_style,
                     (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1,
                     axis.m_title.m_border.m_color2, false, false);
@@ -2079,7 +2079,7 @@ namespace ElvaRo.WinForms.Charting
                 RectangleRD h = new RectangleRD(axis.nauxd.m_pnLocation.X - axis.m_units.natzp.Width / 2f, axis.nauxd.m_pnLocation.Y -
                     axis.m_units.natzp.Height / 2f, axis.m_units.natzp.Width, axis.m_units.natzp.Height);
 
-                ibivo(h, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false,
+                DrawRectFillRotatedBordered(h, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false,
                     RectangleRD.Empty, axis.nauxd.m_dAngle, axis.m_units.m_border.m_style,
                     (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1,
                     axis.m_units.m_border.m_color2, false, false);

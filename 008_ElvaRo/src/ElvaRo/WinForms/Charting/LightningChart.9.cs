@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting
             // Index -1 asks for the minimum-value label. It is placed at the bar's bottom edge, or
             // at its top edge when the bar is reversed, and only if the palette shows the minimum
             // label.
-            label = lmtil.twwij(item, palette, -1);
+            label = m_legendBoxLayoutCalculator.twwij(item, palette, -1);
 
             float labelX = barX + barWidth + borderWidth + labelOffset;
             float labelY = 0;
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // The label between rows belongs to the upper bound of the previous step, so index
                 // - 1 is used. The label is centred on the separator line.
-                label = lmtil.twwij(item, palette, index - 1);
+                label = m_legendBoxLayoutCalculator.twwij(item, palette, index - 1);
 
                 labelRect = lmtgu(label, labelFont);
 
@@ -559,7 +559,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // For the last step boundary, the label is dropped when it would collide with
                     // the position of the final maximum label, which sits near the end of the bar.
-                    string lastLabel = lmtil.twwij(item, palette, count - 1);
+                    string lastLabel = m_legendBoxLayoutCalculator.twwij(item, palette, count - 1);
                     RectangleRD lastLabelRect = lmtgu(lastLabel, labelFont);
                     float lastLabelY = (top + baseY + labelOffset);
                     if (reversed)
@@ -643,7 +643,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (steps[count - 1].m_bShowLegendLabel)
             {
-                label = lmtil.twwij(item, palette, count - 1);
+                label = m_legendBoxLayoutCalculator.twwij(item, palette, count - 1);
 
                 labelRect = lmtgu(label, labelFont);
 

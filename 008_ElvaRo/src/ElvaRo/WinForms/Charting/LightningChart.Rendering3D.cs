@@ -294,7 +294,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_rd != null && m_rd.IsUsingHardwareRendering() && m_view3D != null && lmtjb)
             {
                 ElvaRo.RenderingDefinitions.PointFloat cursorPoint = new ElvaRo.RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
-                ibind(m_view3D.m_dataCursor, cursorPoint, false);
+                RenderDataCursor(m_view3D.m_dataCursor, cursorPoint, false);
             }
         }
 
@@ -328,7 +328,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             m_rd.EndRenderWPF();
-            ibipt();
+            SetDefaultBlendProperties();
 
             // Checked again because the calls just above can change the renderer, view or camera.
             if (m_rd == null || m_view3D == null || m_view3D.m_camera == null)
@@ -347,7 +347,7 @@ namespace ElvaRo.WinForms.Charting
             int legendOffset = ibihg();
             ibiqo(m_view3D.m_legendBox3D, m_view3D, legendOffset, 0, false);
             m_view3D.myxne(m_title, m_view3D.m_legendBox3D, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
-            lmtil.twwik(this, m_view3D.m_legendBox3D, legendOffset);
+            m_legendBoxLayoutCalculator.twwik(this, m_view3D.m_legendBox3D, legendOffset);
 
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 foreach (ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D series in m_view3D.m_listPointLineSeries3D)
                 {
-                    if (series.natiw == null || series.m_Chart == null)
+                    if (series.m_Parent == null || series.m_Chart == null)
                     {
                         series.ChangeParentChartNode(m_view3D);
                     }
@@ -464,7 +464,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83100), (float)(-m_view3D.m_dimensions.m_dDepth / 2d));
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83073), lmtji ? 1 : 0);
                     m_rd.CurrentEffectCommitChanges();
-                    ibiow(m_view3D);
+                    SetLightingToBasicEffect(m_view3D);
                 }
             }
             else
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting
             m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
             m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 
-            ibipb();
+            DrawFrameBox();
 
             List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> overlayPrimitives;
             ibipe(out overlayPrimitives);
@@ -496,7 +496,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-            ibipc(false);
+            DrawWalls(false);
 
             // Walls and overlays are drawn before clipping starts. From here, series and models
             // are clipped to the view box when axis-range clipping is on.
@@ -514,14 +514,14 @@ namespace ElvaRo.WinForms.Charting
 
             List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> seriesPrimitives = null;
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-            ibipt();
+            SetDefaultBlendProperties();
 
             if (_featureNumbers[3] > 0)
             {
-                ibiqa(MeshModelRenderingOrder.BeforeSeries);
+                DrawMeshModels(MeshModelRenderingOrder.BeforeSeries);
                 seriesPrimitives = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                ibips(out seriesPrimitives, maxPaletteSteps, directionalLightCount, pointLightCount);
-                ibiqa(MeshModelRenderingOrder.AfterSeries);
+                DrawSeries3D(out seriesPrimitives, maxPaletteSteps, directionalLightCount, pointLightCount);
+                DrawMeshModels(MeshModelRenderingOrder.AfterSeries);
                 m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
             }
 
@@ -541,8 +541,8 @@ namespace ElvaRo.WinForms.Charting
             if (_featureNumbers[3] > 0)
             {
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-                ibior();
-                ibiot();
+                DrawRectangles3D();
+                DrawPolygons3D();
             }
 
             // Clipping is turned off again before the second wall pass and everything after it, so
@@ -553,11 +553,11 @@ namespace ElvaRo.WinForms.Charting
             }
 
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-            ibipc(true);
+            DrawWalls(true);
 
             if (_featureNumbers[3] > 0)
             {
-                ibiop();
+                DrawZoomBox();
             }
 
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
@@ -576,7 +576,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (_featureNumbers[16] > 0)
             {
-                ibipn();
+                DrawVolumeModels();
             }
 
             m_rd.SetViewPort(previousViewport);
@@ -587,7 +587,7 @@ namespace ElvaRo.WinForms.Charting
             lmtjm = seriesPrimitives;
             lmtjn = overlayPrimitives;
 
-            ibipt();
+            SetDefaultBlendProperties();
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
             m_rd.EndRenderWPF();
 
@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 ElvaRo.RenderingDefinitions.PointFloat cursorPoint = new ElvaRo.RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
                 m_view3D.m_dataCursor.hmhmx(0, directionalLightCount, pointLightCount);
-                ibind(m_view3D.m_dataCursor, cursorPoint, false);
+                RenderDataCursor(m_view3D.m_dataCursor, cursorPoint, false);
             }
 
             m_view3D.ysdal();
@@ -697,7 +697,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (applySettings)
             {
-                ibipu(item);
+                EnableOITRendering(item);
             }
         }
 
@@ -748,7 +748,7 @@ namespace ElvaRo.WinForms.Charting
             direction.Normalize();
             SharpDX.Vector3 origin = nearWorld + direction * 100f;
 
-            ElvaRo.RenderingDefinitions.RDLight3DList lights = ibios(lmtbs);
+            ElvaRo.RenderingDefinitions.RDLight3DList lights = CreateRELightsList(lmtbs);
             m_rd.SetLighting(lights, lmtbs.m_camera.relativeViewPos);
             ibiqn(false);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);

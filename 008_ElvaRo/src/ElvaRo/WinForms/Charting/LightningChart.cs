@@ -46,7 +46,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// Returns false before any render state is touched when ibill fails or the name is
 			// null or empty.
-			if (!ibill()) return false;
+			if (!CheckDrawingReady()) return false;
 
 			if (fileName == null || fileName.Length == 0) return false;
 
@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting
 			catch (Exception e)
 			{
 				ibijl(previousUpdateType);
-				ibikr(MessageSeverity.Warning, MessageType.SaveToFileFailed, this, global::gtbbp.ljpln(46860)/* "Save to file failed." */, e.StackTrace, true, e);
+				HandleChartMessage(MessageSeverity.Warning, MessageType.SaveToFileFailed, this, global::gtbbp.ljpln(46860)/* "Save to file failed." */, e.StackTrace, true, e);
 				return false;
 			}
 
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						lmtfq = true;
 						ibihh();
-						ibikr
+						HandleChartMessage
 						(
 							MessageSeverity.Debug,
 							MessageType.EngineReinitialization,
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting
 
 						if (!m_rd.IsUsingHardwareRendering())
 						{
-							ibikr(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, global::gtbbp.ljpln(46626)/* "Native engine is lost, can't complete operation." */, new System.Diagnostics.StackTrace().ToString(), false, null);
+							HandleChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, global::gtbbp.ljpln(46626)/* "Native engine is lost, can't complete operation." */, new System.Diagnostics.StackTrace().ToString(), false, null);
 							return false;
 						}
 					}
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						ChartTools.whynr(fileName);
 
-						ibilp(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, fileName);	//Emf
+						Export(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, fileName);	//Emf
 
 						// ibijj has to run after ibilp so that it patches the finished file.
 						ibijj(fileName);
@@ -155,7 +155,7 @@ namespace ElvaRo.WinForms.Charting
 
 						ChartTools.whynr(fileName);
 
-						ibilp(global::ElvaRo.Common.InternalEnums.Destination.FileSVG, fileName);	//Svg
+						Export(global::ElvaRo.Common.InternalEnums.Destination.FileSVG, fileName);	//Svg
 
 						return true;
 					}
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			catch (Exception e)
 			{
-				ibikr(MessageSeverity.Warning, MessageType.SaveToFileFailed, this, global::gtbbp.ljpln(46658)/* "Save to file failed. " */, e.StackTrace, true, e);
+				HandleChartMessage(MessageSeverity.Warning, MessageType.SaveToFileFailed, this, global::gtbbp.ljpln(46658)/* "Save to file failed. " */, e.StackTrace, true, e);
 			}
 			finally
 			{
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting
 		void ibijg()
 		{
 			// Only reports the problem, and the caller decides whether to stop.
-			ibikr
+			HandleChartMessage
 			(
 				MessageSeverity.RecoverableError,
 				MessageType.InvalidSaveFileFormat,
@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>True if save operation was done succesfully, false otherwise.</returns>
 		public bool SaveToStream(System.IO.Stream stream, TargetImageFormat format, BitmapAntialiasOptions antialiasOptions)
 		{
-			if (!ibill())
+			if (!CheckDrawingReady())
 				return false;
 
 			if (stream == null) return false;
@@ -393,7 +393,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					lmtfq = true;
 					ibihh();
-					ibikr
+					HandleChartMessage
 					(
 						MessageSeverity.Debug,
 						MessageType.EngineReinitialization,
@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting
 
 					if (!m_rd.IsUsingHardwareRendering())
 					{
-						ibikr(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, global::gtbbp.ljpln(47405)/* "Native engine is lost, can't complete operation." */, new System.Diagnostics.StackTrace().ToString(), false, null);
+						HandleChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, global::gtbbp.ljpln(47405)/* "Native engine is lost, can't complete operation." */, new System.Diagnostics.StackTrace().ToString(), false, null);
 						return false;
 					}
 				}
@@ -464,7 +464,7 @@ namespace ElvaRo.WinForms.Charting
 								if (copy != null)
 									copy.Dispose();
 
-								ibikr
+								HandleChartMessage
 								(
 									MessageSeverity.RecoverableError,
 									MessageType.Unknown,
@@ -488,7 +488,7 @@ namespace ElvaRo.WinForms.Charting
 					else
 					{
 						ibijl(previousUpdateType);
-						ibikr(MessageSeverity.RecoverableError, MessageType.NullReference, this, global::gtbbp.ljpln(47268), new System.Diagnostics.StackTrace().ToString(), false, null);
+						HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, this, global::gtbbp.ljpln(47268), new System.Diagnostics.StackTrace().ToString(), false, null);
 						return false;
 					}
 				}
@@ -505,7 +505,7 @@ namespace ElvaRo.WinForms.Charting
 						if (format == TargetImageFormat.Emf)
 						{
 							// Emf.
-							ibilp(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, tempFile);
+							Export(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, tempFile);
 
 							ibijj(tempFile);
 						}
@@ -520,7 +520,7 @@ namespace ElvaRo.WinForms.Charting
 								return false;
 							}
 
-							ibilp(global::ElvaRo.Common.InternalEnums.Destination.FileSVG, tempFile);
+							Export(global::ElvaRo.Common.InternalEnums.Destination.FileSVG, tempFile);
 						}
 
 						//read back into to strm
@@ -611,7 +611,7 @@ namespace ElvaRo.WinForms.Charting
 			if (!ibijm(format))
 				return false;
 
-			if (!ibill())
+			if (!CheckDrawingReady())
 				return false;
 
 			// The requested size is compared with lmtct and lmtcs. If it already matches, the
@@ -660,11 +660,11 @@ namespace ElvaRo.WinForms.Charting
 
 			// ibijd is attached before the size change below, so it is in place for any render
 			// that the change starts.
-			eqgiw += ibijd;
+			ImageDrawnOnChart += ibijd;
 
 			// xwzht and ibikg both take the new size and run under lmtfl, so they are applied as
 			// one step with respect to other holders of that lock.
-			lock (lmtfl)
+			lock (m_renderingStateLock)
 			{
 				m_rd.PrepareRenderTargetSurfaceForSave(width, height);
 
@@ -698,7 +698,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// All out values are always assigned. On failure width and height are -1, the format
 			// is PixelFormat.Undefined, and null is returned.
-			if(ibill() && m_rd!= null)
+			if(CheckDrawingReady() && m_rd!= null)
 			{ 
 				PixelFormat pixelFormat;
 				var data = m_rd.CaptureToByteArray(out width, out height, out pixelFormat);
@@ -816,7 +816,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>True if save operation was done succesfully, false otherwise. If setting ImageFormat to EMF (ClipboardImageFormat) then also returns false after successful save since the method used to determine when the image is captured helps to determine also the successfullness of the save process.</returns>
 		public bool CopyToClipboard(ClipboardImageFormat format, BitmapAntialiasOptions antialiasOptions)
 		{
-			if (!ibill())
+			if (!CheckDrawingReady())
 				return false;
 
 			// Bitmap formats are rendered into this memory stream by SaveToStream and loaded back
@@ -854,7 +854,7 @@ namespace ElvaRo.WinForms.Charting
 					ibijb(out previousUpdateType);
 
 					string tempFile = System.IO.Path.GetTempFileName();
-					ibilp(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, tempFile);
+					Export(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, tempFile);
 
 					bool copied = ibijh(tempFile);
 
@@ -887,7 +887,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			if (width <= 0 || height <= 0) return false;
 
-			if (!ibill())
+			if (!CheckDrawingReady())
 				return false;
 
 			int originalWidth = lmtct;
@@ -931,9 +931,9 @@ namespace ElvaRo.WinForms.Charting
 			var drawOptimization = m_viewXY.m_map.m_drawOptimization;
 			m_viewXY.m_map.m_drawOptimization = Maps.Map.RenderingOptimization.None;
 
-			eqgiw += ibije;
+			ImageDrawnOnChart += ibije;
 
-			lock (lmtfl)
+			lock (m_renderingStateLock)
 			{
 				m_rd.PrepareRenderTargetSurfaceForSave(width, height);
 				ibikg(width, height, false);
@@ -1006,7 +1006,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The UpdatePixelAlignment() should not at this time to be turned on
 				m_bWasCorrectOnLastRun = false;
-				ibikr(MessageSeverity.Warning, MessageType.Unknown, this, global::gtbbp.ljpln(48080)/* "LightningChart.OnPaint: UpdatePixelAligment() MUST be false now!" */, new System.Diagnostics.StackTrace().ToString(), false, null);
+				HandleChartMessage(MessageSeverity.Warning, MessageType.Unknown, this, global::gtbbp.ljpln(48080)/* "LightningChart.OnPaint: UpdatePixelAligment() MUST be false now!" */, new System.Diagnostics.StackTrace().ToString(), false, null);
 			}
 		}
 		
@@ -1034,8 +1034,8 @@ namespace ElvaRo.WinForms.Charting
 			{
 				lmtfw = dpiScaled;
 				lmtfx = true;
-				ibikr(MessageSeverity.Warning, MessageType.EngineReinitialization, this, global::gtbbp.ljpln(47931)/* "Reinitializing native engine because Windows display scaling setting has changed." */, null, false, null);
-				ibiib();
+				HandleChartMessage(MessageSeverity.Warning, MessageType.EngineReinitialization, this, global::gtbbp.ljpln(47931)/* "Reinitializing native engine because Windows display scaling setting has changed." */, null, false, null);
+				RecreateRenderDeviceWithTimer();
 				return;
 			}
 			else
@@ -1141,7 +1141,7 @@ namespace ElvaRo.WinForms.Charting
 			var key = ChartExtensions.KeysToKeyCode(eventArgs.KeyCode);
 
 			if (m_bDisposed) return;
-			var modifiers = ibilk();
+			var modifiers = GetModifierKeys();
 
 			// Only ViewXY, View3D and ViewPie3D receive keys, while every scroll bar receives them
 			// whatever the view.
@@ -1215,7 +1215,7 @@ namespace ElvaRo.WinForms.Charting
 			var key = ChartExtensions.KeysToKeyCode(eventArgs.KeyCode);
 
 			if (m_bDisposed) return;
-			var modifiers = ibilk();
+			var modifiers = GetModifierKeys();
 
 			// Mirrors OnKeyDown, with gtawq.huwue in place of gtawq.huwud.
 			if (m_chartType == ActiveView.ViewXY)

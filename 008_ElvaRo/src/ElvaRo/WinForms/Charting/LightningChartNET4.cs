@@ -299,7 +299,7 @@ namespace ElvaRo.WinForms.Charting {
                 if (!outside || angle != 0.0) {
                     Fill fill = fills[i];
                     PointFloat origin = new PointFloat(0.5f, 0.5f);
-                    this.ibivo(rect, origin, fill, !bFillRect, clip, angle, borderType, borderWidth, borderColor, borderColor, bFillRect, false);
+                    this.DrawRectFillRotatedBordered(rect, origin, fill, !bFillRect, clip, angle, borderType, borderWidth, borderColor, borderColor, bFillRect, false);
                 }
             }
         }
@@ -505,7 +505,7 @@ namespace ElvaRo.WinForms.Charting {
                 texts.AddRange(shadowTexts);
                 texts.Add(titleText);
                 if (bDraw) {
-                    this.ibivo(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, false, false);
+                    this.DrawRectFillRotatedBordered(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, false, false);
                     // The renderer clip is saved and set back after drawing, so the title's own
                     // clip does not affect later drawing.
                     RectangleRD previousClip = this.m_rd.GetClipRect();
@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting {
                     this.m_viewXY.natqu.AddRange(texts);
                     this.m_rd.SetClipRect(previousClip);
                 } else {
-                    this.ibjbo(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, m_title.m_dAngle, ChartExtensions.ToBorderKind(m_title.m_border.m_style), (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
+                    this.DrawRectFillRotatedBorderedGDI(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, m_title.m_dAngle, ChartExtensions.ToBorderKind(m_title.m_border.m_style), (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
                     RectangleRD previousClip2 = this.lmtlq.dyckz();
                     if (m_title.m_bLimitInsideGraphMargins) {
                         RectangleRD graphArea2 = this.m_viewXY.m_drawRoundGraphRect;

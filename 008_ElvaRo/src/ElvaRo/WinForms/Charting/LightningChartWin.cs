@@ -224,7 +224,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			{
 				DrawDataGdi clipPath = ibjbf(band, minimum, maximum, top, height);
 				lmtlq.dyckd();
-				lmtlq.dyckc(lmtls);
+				lmtlq.dyckc(m_ddFillChartStencilGDI);
 				lmtlq.dyckf(clipPath);
 				lmtlq.dycke();
 				DrawData.Dispose(clipPath);
@@ -408,7 +408,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				ibjcv(band, ref top, ref height);
 				DrawDataGdi clipPath = ibjbf(band, minimum, maximum, top, height);
 				lmtlq.dyckd();
-				lmtlq.dyckc(lmtls);
+				lmtlq.dyckc(m_ddFillChartStencilGDI);
 				lmtlq.dyckf(clipPath);
 				lmtlq.dycke();
 				DrawData.Dispose(clipPath);
@@ -664,7 +664,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			Fill fill = new Fill((IChartNode)null);
 			fill.m_color = annotation.m_shadow.natja;
 			fill.m_enumGradientFillType = GradientFill.Solid;
-			ibivo(shadowRect, annotation.navgn, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
+			DrawRectFillRotatedBordered(shadowRect, annotation.navgn, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
 			m_rd.DisableLights();
 			m_rd.EnableAntiAlias(false);
 			fill.Dispose();
@@ -754,7 +754,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 						m_fill.m_enumStyle = RectFillStyle.ColorOnly;
 					}
 					m_rd.ClearDataFromStencil(scaleBreakClip);
-					ibivo(fillRect, annotation.navgn, m_fill, true, clipRect, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
+					DrawRectFillRotatedBordered(fillRect, annotation.navgn, m_fill, true, clipRect, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
 					if (centeredBitmap)
 					{
 						RectangleRD bitmapRect = ((pass != 0) ? annotation.navgt : annotation.navgs);
@@ -788,7 +788,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 							fill2.m_color = ColorRD.FromArgb(100, highlightColor);
 							fill2.m_enumStyle = RectFillStyle.ColorOnly;
 							fill2.m_enumGradientFillType = GradientFill.Solid;
-							ibivo(fillRect, annotation.navgn, fill2, true, clipRect, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
+							DrawRectFillRotatedBordered(fillRect, annotation.navgn, fill2, true, clipRect, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
 							fill2.Dispose();
 						}
 					}

@@ -325,7 +325,7 @@ namespace ElvaRo.WinForms.Charting
         internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs pievent, UserInteractiveDeviceEventType enumInputWhat, gtaws eCallerType, bool bOverPaddle, bool bFireHighlightEvent, bool resizeRequest)
 		{
 			// Returns false before touching any state when natiw, natiy or its m_rd is null.
-			if(this.natiw == null || this.m_Chart == null || this.m_Chart.m_rd == null) return false;
+			if(this.m_Parent == null || this.m_Chart == null || this.m_Chart.m_rd == null) return false;
 			this.m_tievent = pievent;
 			this.m_enumInputWhat = enumInputWhat;
 
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// Handlers receive this object and m_tievent.rgtrl, invoked through natiy.ibiic,
 				// whose result is returned.
-				return this.m_Chart.ibiic(this.MouseOverOn, new object[] { this, this.m_tievent.rgtrl });
+				return this.m_Chart.RaiseEvent(this.MouseOverOn, new object[] { this, this.m_tievent.rgtrl });
 			}
 			return false;
 		}
@@ -701,7 +701,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					((IHighlightingItemInt)this).InvokeHighlightedStateChangedEvent(HighlightStateSource.Hover);
 				}
-				return this.m_Chart.ibiic(this.MouseOverOff, new object[] { this, this.m_tievent.rgtrl });
+				return this.m_Chart.RaiseEvent(this.MouseOverOff, new object[] { this, this.m_tievent.rgtrl });
 			}
 			return false;
 		}
@@ -712,7 +712,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonDownEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.ibiic(this.MouseDown, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseEvent(this.MouseDown, new object[] { this, this.m_tievent.rgtrl }));
 		}
 
 		/// <summary>
@@ -721,7 +721,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonClickEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.ibiic(this.MouseClick, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseEvent(this.MouseClick, new object[] { this, this.m_tievent.rgtrl }));
 		}
 
 		/// <summary>
@@ -730,7 +730,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonUpEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.ibiic(this.MouseUp, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseEvent(this.MouseUp, new object[] { this, this.m_tievent.rgtrl }));
 		}
 
 		/// <summary>
@@ -739,7 +739,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonDoubleClickEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.ibiic(this.MouseDoubleClick, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseEvent(this.MouseDoubleClick, new object[] { this, this.m_tievent.rgtrl }));
 		}
 
         /// <summary>

@@ -658,6 +658,16 @@ namespace ElvaRo.Common.InternalExtensions
                 }
             }
         }
+
+        // The form that 015's tawak.rbhti(true) and 023's rjokv(true) call (016's chart method
+        // EndUpdateInternal(bool enableRepaint)): the outermost end redraws when repaint is allowed.
+        static internal void EndUpdateInternal(this LightningChart chart, bool enableRepaint)
+        {
+            EndUpdateInternal(chart);
+            if (chart != null && enableRepaint && chart.m_iUpdateCount == 0)
+                chart.RequestInvalidate();
+        }
+
         #endregion Utilities Extensions
 
         #region Array Extensions

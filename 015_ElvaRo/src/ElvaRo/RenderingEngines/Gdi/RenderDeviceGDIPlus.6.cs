@@ -10,6 +10,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+using ArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;
 using BitmapFillLayout = ElvaRo.WPF.Charting.BitmapFillLayout;
 using Direction = ElvaRo.WPF.Charting.Direction;
 using GradientFillPoint = ElvaRo.WPF.Charting.GradientFillPoint;

@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.Charting
 					// font change needs the cache to be reset.
 					if (axis.m_title.rbgwz == global::ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 					{
-						axis.m_title.rbgwz = rbjbe(axis.m_title.m_strTitleText, axis.m_title.rbgjr);
+						axis.m_title.rbgwz = rbjbe(axis.m_title.m_strTitleText, axis.m_title.m_font);
 					}
 					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = rbjsv(view, axis, axis.m_title, center, axis.m_dGridDiameterMax, dAmplitudeAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
 					view.rbmed.AddRange(texts);
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (axis.m_units.rbgwz == global::ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 					{
-						axis.m_units.rbgwz = rbjbe(axis.m_units.m_strTitleText, axis.m_units.rbgjr);
+						axis.m_units.rbgwz = rbjbe(axis.m_units.m_strTitleText, axis.m_units.m_font);
 					}
 					// The units are placed with the angular axis angle, while the title uses the
 					// amplitude axis angle.
@@ -578,17 +578,17 @@ namespace ElvaRo.WPF.Charting
 				if (axis.m_bDiamAxisLineVisible)
 				{
 					m_rd.EnableAntiAlias(axis.m_bAntialiasing);
-					if (axis.rbqed != null)
+					if (axis.m_ddMajorAxisTicks != null)
 					{
-						m_rd.DrawWithDrawData(axis.rbqed);
+						m_rd.DrawWithDrawData(axis.m_ddMajorAxisTicks);
 					}
-					if (axis.rbqec != null)
+					if (axis.m_ddMinorTicks != null)
 					{
-						m_rd.DrawWithDrawData(axis.rbqec);
+						m_rd.DrawWithDrawData(axis.m_ddMinorTicks);
 					}
-					if (axis.rbqfd != null)
+					if (axis.m_ddAxis != null)
 					{
-						m_rd.DrawWithDrawData(axis.rbqfd);
+						m_rd.DrawWithDrawData(axis.m_ddAxis);
 					}
 					global::ElvaRo.RenderingDefinitions.PointFloat origin = new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
 					global::ElvaRo.RenderingDefinitions.PointFloat amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfg.X, axis.rbqfg.Y);
@@ -666,9 +666,9 @@ namespace ElvaRo.WPF.Charting
 				}
 				// Tick texts and then title and unit texts are drawn after the axis lines and
 				// nibs, so they stay readable above them.
-				if (axis.rbqee != null && 0 < axis.rbqee.Count)
+				if (axis.m_textList != null && 0 < axis.m_textList.Count)
 				{
-					m_rd.DrawRotatedStringBatch(axis.rbqee, false);
+					m_rd.DrawRotatedStringBatch(axis.m_textList, false);
 				}
 				if (0 < texts.Count)
 				{

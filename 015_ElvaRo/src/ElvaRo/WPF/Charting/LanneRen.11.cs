@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.Charting
 					else
 					{
 						series.rbivr = true;
-						vAppColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
+						vAppColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 					}
 					// The highlight color is mixed into this material property with an amount of
 					// 50.0.
@@ -801,9 +801,9 @@ namespace ElvaRo.WPF.Charting
 					// clears it.
 					if (series.m_title.rbgwz.IsEmpty)
 					{
-						series.m_title.rbgwz = rbjbe(series.m_title.m_strTitleText, series.m_title.rbgjr);
+						series.m_title.rbgwz = rbjbe(series.m_title.m_strTitleText, series.m_title.m_font);
 					}
-					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(titlePoint.X, titlePoint.Y), series.m_title.rbgjr, series.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.rbgwz);
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(titlePoint.X, titlePoint.Y), series.m_title.m_font, series.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.rbgwz);
 					// Shadow labels go into the list ahead of the title label.
 					titleLabels.AddRange(series.m_title.m_shadow.rblgf(titleLabel));
 					titleLabels.Add(titleLabel);

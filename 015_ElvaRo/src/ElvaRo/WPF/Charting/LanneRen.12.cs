@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Charting {
                         }
                         else if (series.m_mouseHighlight == Highlight.Simple) {
                             series.rbivr = true;
-                            highlightColor = DefaultColors.rbipu.ToColorRD();
+                            highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                         }
                         else {
                             series.rbivr = false;
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting {
                             effectenabled = true;
                         }
                         else if (series.m_mouseHighlight == Highlight.Simple) {
-                            highlightColor = highlightColor.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50);
+                            highlightColor = highlightColor.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
                             effectenabled = true;
                         }
                     }
@@ -303,11 +303,11 @@ namespace ElvaRo.WPF.Charting {
                     // The measured size is cached in rbgwz and passed by reference. It is measured
                     // only when empty.
                     if (series.m_title.rbgwz.IsEmpty) {
-                        series.m_title.rbgwz = this.rbjbe(series.m_title.m_strTitleText, series.m_title.rbgjr);
+                        series.m_title.rbgwz = this.rbjbe(series.m_title.m_strTitleText, series.m_title.m_font);
                     }
 
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawinfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText,
-                        new ElvaRo.RenderingDefinitions.PointFloat(screenpos.X, screenpos.Y), series.m_title.rbgjr, series.m_title.m_color,
+                        new ElvaRo.RenderingDefinitions.PointFloat(screenpos.X, screenpos.Y), series.m_title.m_font, series.m_title.m_color,
                         global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle,
                         ref series.m_title.rbgwz);
 
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.Charting {
                         }
                         else {
                             series.rbivr = true;
-                            highlightColor = DefaultColors.rbipu.ToColorRD();
+                            highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                         }
 
                         material.rbihq = material.rbihq.rbhbi(highlightColor, 50);
@@ -619,7 +619,7 @@ namespace ElvaRo.WPF.Charting {
                     }
 
                     if (model.IsHighlighted()) {
-                        highlightColor = DefaultColors.rbipu.ToColorRD();
+                        highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                         if (model.m_mouseHighlight == Highlight.Blink) {
                             rbixa++;
                             highlightColor = rbiwi;

@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.Charting
             {
                 location = axis.rbrnh(title);
             }
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location.ToRenderingType(), title.rbgjr, title.m_color, alignSecond, alignFirst, angleDeg, ref title.rbgwz);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location.ToRenderingType(), title.m_font, title.m_color, alignSecond, alignFirst, angleDeg, ref title.rbgwz);
             // Highlight color applies only while this title is the object under the mouse and has
             // a highlight effect.
             if (view.mibMouseOn.Item == (object)title && title.m_mouseHighlight != MouseOverEffect.NoEffect)

@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
         	// measured.
         	if (roundSeriesTitle.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
             {
-        	    roundSeriesTitle.rbgwz = rbjbe.Invoke(roundSeriesTitle.m_strTitleText, roundSeriesTitle.rbgjr);
+        	    roundSeriesTitle.rbgwz = rbjbe.Invoke(roundSeriesTitle.m_strTitleText, roundSeriesTitle.m_font);
         	}
         	ElvaRo.RenderingDefinitions.PointFloat position = new ElvaRo.RenderingDefinitions.PointFloat(point.X + roundSeriesTitle.m_pointOffset.m_iX, point.Y + roundSeriesTitle.m_pointOffset.m_iY);
         	global::ElvaRo.RenderingDefinitions.Alignment alignHorizontal = global::ElvaRo.RenderingDefinitions.Alignment.Center;
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting
             {
         	    position = axis.rbrnh(roundSeriesTitle);
         	}
-        	global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(roundSeriesTitle, roundSeriesTitle, roundSeriesTitle.m_strTitleText, position, roundSeriesTitle.rbgjr, roundSeriesTitle.m_color, alignHorizontal, alignVertical, roundSeriesTitle.m_dAngle, ref roundSeriesTitle.rbgwz);
+        	global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(roundSeriesTitle, roundSeriesTitle, roundSeriesTitle.m_strTitleText, position, roundSeriesTitle.m_font, roundSeriesTitle.m_color, alignHorizontal, alignVertical, roundSeriesTitle.m_dAngle, ref roundSeriesTitle.rbgwz);
         	if (view.mibMouseOn.Item == roundSeriesTitle && roundSeriesTitle.m_mouseHighlight != 0)
             {
         	    titleElement.m_color = rbjwa(roundSeriesTitle);
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.Charting
             ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[]{from, to};
             // The line object is created, drawn and disposed at once, so no guide line is kept
             // between frames.
-            global::ElvaRo.RenderingEngine.DrawData line = m_rd.MakeLineDrawData(points, false, 5f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.Normal, color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
+            global::ElvaRo.RenderingEngine.DrawData line = m_rd.MakeLineDrawData(points, false, 5f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.Normal, color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false);
             m_rd.DrawWithDrawData(line);
             line.Dispose();
         }
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (axis.m_title.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
                 {
-                    axis.m_title.rbgwz = rbjbe.Invoke(axis.m_title.m_strTitleText, axis.m_title.rbgjr);
+                    axis.m_title.rbgwz = rbjbe.Invoke(axis.m_title.m_strTitleText, axis.m_title.m_font);
                 }
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = rbjsv(view, axis, axis.m_title, center, radius, angle, 0d, ref titleElements);
                 view.rbmed.AddRange(titleElements);
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.Charting
             {
                 if (axis.m_units.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
                 {
-                    axis.m_units.rbgwz = rbjbe.Invoke(axis.m_units.m_strTitleText, axis.m_units.rbgjr);
+                    axis.m_units.rbgwz = rbjbe.Invoke(axis.m_units.m_strTitleText, axis.m_units.m_font);
                 }
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsElement = rbjsv(view, axis, axis.m_units, center, radius, angle, 0d, ref titleElements);
                 // The same list already holds the title elements when the title is visible, so

@@ -394,7 +394,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 {
                     this.m_rd.SetClipRect(xAxis.m_rectPrimaryRange);
                 }
-                xAxis.rbqio = 0;
+                xAxis.m_iVisibleRangeIndex0 = 0;
                 // If page 0 has no width, its series are skipped and only its annotations are
                 // drawn. The last argument is then true, so it picks the annotations rendered
                 // behind axes; in an annotations-only pass it is false.
@@ -494,14 +494,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             RectangleRD segmentArea;
             if (pageIndex == 0)
             {
-                xAxis.rbqio = i;
+                xAxis.m_iVisibleRangeIndex0 = i;
                 // In segmented mode each segment gets its own rectangle. The vertical extent
                 // always comes from rbqim, even on page 1.
                 segmentArea = ((!segmented) ? xAxis.m_rectPrimaryRange : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.m_rectPrimaryRange.Height));
             }
             else
             {
-                xAxis.rbqip = i;
+                xAxis.m_iVisibleRangeIndex1 = i;
                 segmentArea = ((!segmented) ? xAxis.m_rectSecondaryRange : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.m_rectPrimaryRange.Height));
             }
             // The segment is taken again for this page and index after the area has been computed
@@ -618,12 +618,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             RectangleRD segmentArea;
             if (pageIndex == 0)
             {
-                xAxis.rbqio = i;
+                xAxis.m_iVisibleRangeIndex0 = i;
                 segmentArea = ((!segmented) ? xAxis.m_rectPrimaryRange : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.m_rectPrimaryRange.Height));
             }
             else
             {
-                xAxis.rbqip = i;
+                xAxis.m_iVisibleRangeIndex1 = i;
                 segmentArea = ((!segmented) ? xAxis.m_rectSecondaryRange : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.m_rectPrimaryRange.Height));
             }
             // Each segment is drawn with its own range (rbgqo..rbgqp) and the area computed above.

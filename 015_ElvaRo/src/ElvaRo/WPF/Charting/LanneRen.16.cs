@@ -343,11 +343,11 @@ namespace ElvaRo.WPF.Charting
                       // This indexes the range list with the axis's current range index before
                       // checking that index; the check below only decides whether the Y rectangle
                       // is combined in.
-                      AxisRange dataRange_ = aa_EventData.m_segments.ListVisibleRangePage0[aa_EventData.rbqio];
+                      AxisRange dataRange_ = aa_EventData.m_segments.ListVisibleRangePage0[aa_EventData.m_iVisibleRangeIndex0];
                       RectangleRD bb_xYRenderingRectCopy = dataRange_.DrawRectangle;
 
                       int ci = aa_EventData.m_segments.ListVisibleRangePage0.Count;
-                      if (0 <= aa_EventData.rbqio && aa_EventData.rbqio < ci)
+                      if (0 <= aa_EventData.m_iVisibleRangeIndex0 && aa_EventData.m_iVisibleRangeIndex0 < ci)
                       {
                         bb_xYRenderingRectCopy.Intersect(yAxisRenderingInfo);
                       }
@@ -471,9 +471,9 @@ namespace ElvaRo.WPF.Charting
       }
       if (aa_iDir == 0)
       {
-        if (0 <= aa_EventData.rbqio)
+        if (0 <= aa_EventData.m_iVisibleRangeIndex0)
         {
-          if (aa_EventData.rbqio < aa_xAxisIndexCount)
+          if (aa_EventData.m_iVisibleRangeIndex0 < aa_xAxisIndexCount)
           {
             RectangleRD a_XYRendRect = aa_xRenderingInformation.DrawRectangle;
             a_XYRendRect.Intersect(xRenderingRect);
@@ -620,11 +620,11 @@ namespace ElvaRo.WPF.Charting
                     if ((1 <= aa_Series.rbndn) || isVisible)
                     {
                       #region xSegmentAndRepeat
-                      AxisRange dataRange_ = aa_EventData.m_segments.ListVisibleRangePage0[aa_EventData.rbqio];
+                      AxisRange dataRange_ = aa_EventData.m_segments.ListVisibleRangePage0[aa_EventData.m_iVisibleRangeIndex0];
                       RectangleRD xYRenderingRectCopy_ = dataRange_.DrawRectangle;
 
                       int subSegmentCount = aa_EventData.m_segments.ListVisibleRangePage0.Count;
-                      if (0 <= aa_EventData.rbqio && aa_EventData.rbqio < subSegmentCount)
+                      if (0 <= aa_EventData.m_iVisibleRangeIndex0 && aa_EventData.m_iVisibleRangeIndex0 < subSegmentCount)
                       {
                         xYRenderingRectCopy_.Intersect(yAxisRenderingInfo);
                       }
@@ -841,13 +841,13 @@ namespace ElvaRo.WPF.Charting
         {
           for (int rangeIndex = 0; rangeIndex < xAxis.m_segments.ListVisibleRangePage0.Count; rangeIndex++)
           {
-            xAxis.rbqio = rangeIndex;
+            xAxis.m_iVisibleRangeIndex0 = rangeIndex;
             this.rbjwm(xAxis, 0, 1, xAxis.m_segments.ListVisibleRangePage0[rangeIndex].Minimum, xAxis.m_segments.ListVisibleRangePage0[rangeIndex].Maximum, axisIndex, xAxis.m_segments.ListVisibleRangePage0[rangeIndex]);
           }
         }
         else
         {
-          xAxis.rbqio = 0;
+          xAxis.m_iVisibleRangeIndex0 = 0;
           this.rbjwm(xAxis, 0, 1, xAxis.m_dMinimum, xAxis.m_dMaximum, axisIndex, null);
         }
         if (clipSet)

@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.Charting
                                         // edge still shows.
                                         if (constantLine.m_bLimitYToStackSegment)
                                         {
-                                            global::ElvaRo.RenderingDefinitions.SharedFont constantLineFont = constantLineTitle.rbgjr;
+                                            global::ElvaRo.RenderingDefinitions.SharedFont constantLineFont = constantLineTitle.m_font;
 
                                             // The text size is measured once and cached in rbgwz.
                                             // The Empty check is what triggers measurement, and
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.Charting
                                         }
                                     }
 
-                                    global::ElvaRo.RenderingDefinitions.SharedFont titleFont = title.rbgjr;
+                                    global::ElvaRo.RenderingDefinitions.SharedFont titleFont = title.m_font;
 
                                     if (title.rbgwz == RectangleRD.Empty)
                                     {

@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.Charting
             else
             {
                 // Any other vertical alignment ties the title to a data value on this axis.
-                yPos = axis.GetSampleValue(obj.m_dAlignToValue);
+                yPos = axis.ValueToCoordNonDPI(obj.m_dAlignToValue);
                 textAlignVert = Alignment.Center;
             }
 
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (axisY != null)
                 {
-                    offsetY = axisY.GetSampleValue(obj.m_sampleValue.m_Y);
+                    offsetY = axisY.ValueToCoordNonDPI(obj.m_sampleValue.m_Y);
                 }
                 // Keeps the vertical place as a fraction of the height above the bottom margin.
                 obj.m_fObjectAttachedVertToViewRatio = offsetY / (rbixc - m_viewXY.m_iMarginBottom);

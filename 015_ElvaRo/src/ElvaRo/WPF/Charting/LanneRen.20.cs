@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Charting {
             // A scroll condition on the primary viewport, when the axis value checked here is not
             // negative, flags that viewport for a full rebuild instead of a shift of the cached
             // geometry.
-            if (xAxis.HasScaleBreaksInRange(viewportIndex) && viewportIndex == 0 && !(xAxis.rbqio < 0)) series.rbnem[viewportIndex] = true;
+            if (xAxis.HasScaleBreaksInRange(viewportIndex) && viewportIndex == 0 && !(xAxis.m_iVisibleRangeIndex0 < 0)) series.rbnem[viewportIndex] = true;
             bool rebuild = series.rbnem[viewportIndex];
             int setIndex = series.rbnps();
             if (viewportIndex == 0) {
@@ -286,8 +286,8 @@ namespace ElvaRo.WPF.Charting {
                             fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(rbiwi, 50);
                         } else {
                             series.rbivr = true;
-                            fill.m_color = fill.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50);
-                            fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50);
+                            fill.m_color = fill.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+                            fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
                         }
                     } else series.rbivr = false;
                     FillShape(bodyRect, origin, fill, true, graphArea, 0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting {
                                     if (viewportIndex == 0) line.rbnbe = new RectangleRD(rbixo, (int)(y - line.m_lineStyle.m_dWidth / 2), rbixd - rbixo - rbixp, (int)line.m_lineStyle.m_dWidth);
                                     else line.rbnbe = new RectangleRD(rbixo, (int)(y - line.m_lineStyle.m_dWidth / 2), rbixd - rbixo - rbixp, (int)line.m_lineStyle.m_dWidth);
                                     if (line.IsHighlighted()) {
-                                        ElvaRo.RenderingDefinitions.ColorRD highlightColor = DefaultColors.rbipu.ToColorRD();
+                                        ElvaRo.RenderingDefinitions.ColorRD highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                                         float extraWidth = 0;
                                         // A highlighted line is drawn 2 px wider with a 50% blend
                                         // toward the highlight colour.
@@ -393,19 +393,19 @@ namespace ElvaRo.WPF.Charting {
                                             extraWidth = 2;
                                         } else {
                                             line.rbivr = true;
-                                            highlightColor = DefaultColors.rbipu.ToColorRD();
+                                            highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                                             extraWidth = 2;
                                         }
                                         line.rbnfn = m_rd.MakeLineDrawData(new PointFloat[] {
                                             new PointFloat(rbjex, y),
                                             new PointFloat(rbixd - rbjez, y)
-                                        }, false, (float)(line.m_lineStyle.m_dWidth + extraWidth), line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).ToArgb(), line.m_lineStyle.m_dashStyle, true, false, true);
+                                        }, false, (float)(line.m_lineStyle.m_dWidth + extraWidth), line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).ToArgb(), line.m_lineStyle.m_dashStyle, true, false);
                                     } else {
                                         line.rbivr = false;
                                         line.rbnfn = m_rd.MakeLineDrawData(new PointFloat[] {
                                             new PointFloat(rbjex, y),
                                             new PointFloat(rbixd - rbjez, y)
-                                        }, false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.ToArgb(), line.m_lineStyle.m_dashStyle, true, false, true);
+                                        }, false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.ToArgb(), line.m_lineStyle.m_dashStyle, true, false);
                                     }
                                 }
                                 // The clip rectangle keeps the graph's vertical extent but uses
@@ -564,9 +564,9 @@ namespace ElvaRo.WPF.Charting {
                                             band.m_fill.m_bitmapFill.rbijz = band.m_fill.m_bitmapFill.rbijz.CalculateGradient(rbiwi, 40);
                                             rbixa++;
                                         } else {
-                                            band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 40);
-                                            band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 40);
-                                            band.m_fill.m_bitmapFill.rbijz = band.m_fill.m_bitmapFill.rbijz.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 40);
+                                            band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 40);
+                                            band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 40);
+                                            band.m_fill.m_bitmapFill.rbijz = band.m_fill.m_bitmapFill.rbijz.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 40);
                                         }
                                     } else band.rbivr = false;
                                     // Without band clipping, the clip on the offscreen target is

@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting {
         /// pass, so the main text drawn in the second pass sits on top of every shadow.
         /// </summary>
         private void RenderAnnotationText(ElvaRo.WPF.Charting.Annotations.AnnotationBase annotation, ElvaRo.RenderingDefinitions.PointFloat location, ElvaRo.RenderingDefinitions.PointFloat anchor) {
-            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.rbgjr;
+            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.m_font;
             // The origin is truncated to whole pixels, and rotation pivots on it.
             ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat((int)location.X, (int)location.Y);
             ElvaRo.RenderingDefinitions.PointFloat rowPosition;
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Charting {
                 throw new System.ArgumentException(global::tawgm.rbqwg(79386));
             }
             target.rbqtp(false);
-            ElvaRo.RenderingDefinitions.RectangleRD textRect = annotation.rbgwz;
+            ElvaRo.RenderingDefinitions.RectangleRD textRect = annotation.m_rectTextMeasured;
             // Shifts the text box so the anchor point lands on the location. An anchor of (0.5,
             // 0.5) gives no shift, and an anchor of (0, 0) moves the centre by half the width and
             // half the height. For example, a 100×20 box gets a shift of (50, 10).
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.Charting {
             x += title.m_offset.m_iX;
             y += title.m_offset.m_iY;
             position = new ElvaRo.RenderingDefinitions.PointFloat(x, y);
-            font = title.rbgjr;
+            font = title.m_font;
             // The text size is measured only once. The cached size is reused until something
             // resets it to Empty.
             if (title.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty) {

@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.Charting
 								for (Int32 x8 = 0; x8 < iFillColorsCount; x8++)
 								{
 									// The Blink colours are blended toward rbiwi, while Simple
-									// blends toward DefaultColors.rbipu, each at 50.
+									// blends toward DefaultColors.SimpleHighlightGradient, each at 50.
 									barSeries.rbncd.rbkzy[x8].m_color = colorFillBase.CalculateGradient(rbiwi, 50d);
 									barSeries.rbncd.rbkzy[x8].rbive = colorFillSecBase.CalculateGradient(rbiwi, 50d);
 									barSeries.rbncd.rbkzy[x8].m_bitmapFill.rbijz = colorBitmapTint.CalculateGradient(rbiwi, 50d);
@@ -344,9 +344,9 @@ namespace ElvaRo.WPF.Charting
 							{
 								for (Int32 x8 = 0; x8 < iFillColorsCount; x8++)
 								{
-									barSeries.rbncd.rbkzy[x8].m_color = colorFillBase.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50d);
-									barSeries.rbncd.rbkzy[x8].rbive = colorFillSecBase.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50d);
-									barSeries.rbncd.rbkzy[x8].m_bitmapFill.rbijz = colorBitmapTint.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50d);
+									barSeries.rbncd.rbkzy[x8].m_color = colorFillBase.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50d);
+									barSeries.rbncd.rbkzy[x8].rbive = colorFillSecBase.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50d);
+									barSeries.rbncd.rbkzy[x8].m_bitmapFill.rbijz = colorBitmapTint.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50d);
 									barSeries.rbncd.rbkzy[x8].m_enumGradientFillType = gradFillBase;
 								}
 							}

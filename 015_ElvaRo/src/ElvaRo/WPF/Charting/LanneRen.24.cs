@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.Charting
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeries.rbnki);
                                 highLowSeries.rbnki = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(centerX, lowerQuarter), new PointFloat(right, lowerQuarter) }, false, (float)highLowSeries.m_lineStyleLow.m_dWidth,
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(highLowSeries.m_lineStyleLow.m_enumPattern), highLowSeries.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeries.m_lineStyleLow.m_enumAntiAliasing,
-                                    highLowSeries.m_lineStyleLow.m_color.ToArgb(), highLowSeries.m_lineStyleLow.m_dashStyle, true, false, true);                                    
+                                    highLowSeries.m_lineStyleLow.m_color.ToArgb(), highLowSeries.m_lineStyleLow.m_dashStyle, true, false);                                    
                                 highLowSeries.m_lineStyleLow.m_dashStyle = savedDirection;
                                 highLowSeries.m_lineStyleLow.m_dWidth = savedWidth;
                             }
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.Charting
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeries.rbnek);
                                 highLowSeries.rbnek = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY) }, false, (float)highLowSeries.m_lineStyle.m_dWidth,
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(highLowSeries.m_lineStyle.m_enumPattern), highLowSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeries.m_lineStyle.m_enumAntiAliasing,
-                                    highLowSeries.m_lineStyle.m_color.ToArgb(), highLowSeries.m_lineStyle.m_dashStyle, true, false, true);                                    
+                                    highLowSeries.m_lineStyle.m_color.ToArgb(), highLowSeries.m_lineStyle.m_dashStyle, true, false);                                    
                                 highLowSeries.m_lineStyle.m_dashStyle = savedDirection;
                                 highLowSeries.m_lineStyle.m_dWidth = savedWidth;
                             }
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.Charting
                                     }
                                     polygonSeries.rbnqw = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY), new PointFloat(right, lowerQuarter), new PointFloat(centerX, bottom), new PointFloat(left, bottom) }, false, (float)polygonSeries.m_lineStyle.m_dWidth,
                                         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(polygonSeries.m_lineStyle.m_enumPattern), polygonSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)polygonSeries.m_lineStyle.m_enumAntiAliasing,
-                                        polygonSeries.m_lineStyle.m_color.ToArgb(), polygonSeries.m_lineStyle.m_dashStyle, true, false, true);                                    
+                                        polygonSeries.m_lineStyle.m_color.ToArgb(), polygonSeries.m_lineStyle.m_dashStyle, true, false);                                    
                                     polygonSeries.m_lineStyle.m_dashStyle = savedDirection;
                                     polygonSeries.m_lineStyle.m_dWidth = savedWidth;
                                 }

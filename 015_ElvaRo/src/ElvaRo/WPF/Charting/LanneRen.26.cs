@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting
 									{
 										// Measures the text only once, on first use, then caches
 										// the extent in rbgwz.
-										global::ElvaRo.RenderingDefinitions.SharedFont font = borderedFilledTitle.rbgjr;
+										global::ElvaRo.RenderingDefinitions.SharedFont font = borderedFilledTitle.m_font;
 										if (borderedFilledTitle.rbgwz == RectangleRD.Empty)
 										{
 											borderedFilledTitle.rbgwz = this.rbjbe(borderedFilledTitle.m_strTitleText, font);
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.Charting
 								// Titles are drawn at 90% of their font size. The measured extent
 								// for the scaled font replaces rbgwz only while drawing; it is put
 								// back from savedExtent afterwards.
-								global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new global::ElvaRo.RenderingDefinitions.SharedFont(borderedFilledTitle.rbgjr, borderedFilledTitle.rbgjr.rbegt * 0.9f);
+								global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new global::ElvaRo.RenderingDefinitions.SharedFont(borderedFilledTitle.m_font, borderedFilledTitle.m_font.rbegt * 0.9f);
 								RectangleRD savedExtent = borderedFilledTitle.rbgwz;
 								borderedFilledTitle.rbgwz = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
 								if (placement == ElvaRo.WPF.Charting.TitlePlacement.UserPositioned)

@@ -193,9 +193,9 @@ namespace ElvaRo.WPF.Charting
                         RectangleRD defaultRenderArea = rectDefaultRenderArea;
                         // In pass 0, the area is intersected with the current scroll section's
                         // rectangle. The rbqio range check guards the rbkze list index.
-                        if (renderPass == 0 & flag4 && 0 <= axisX.rbqio && axisX.rbqio < axisX.m_segments.ListVisibleRangePage0.Count)
+                        if (renderPass == 0 & flag4 && 0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < axisX.m_segments.ListVisibleRangePage0.Count)
                         {
-                            RectangleRD rgClip = axisX.m_segments.ListVisibleRangePage0[axisX.rbqio].DrawRectangle;
+                            RectangleRD rgClip = axisX.m_segments.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0].DrawRectangle;
                             rgClip.Intersect(defaultRenderArea);
                             defaultRenderArea = rgClip;
                         }
@@ -467,9 +467,9 @@ namespace ElvaRo.WPF.Charting
                                     if (renderPass == 0)
                                     {
                                         int count = axisX.m_segments.ListVisibleRangePage0.Count;
-                                        if (0 <= axisX.rbqio && axisX.rbqio < count)
+                                        if (0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < count)
                                         {
-                                            RenderAreaRect sectionArea = axisX.m_segments.ListVisibleRangePage0[axisX.rbqio];
+                                            RenderAreaRect sectionArea = axisX.m_segments.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
                                             RectangleRD rgClip = sectionArea.rbkzt;
                                             // A series continuous over a scale break gets the
                                             // section clip widened by that break's gap, so the
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.Charting
                         if (seriesAxisY != null && currSerie.m_axisX != null)
                         {
                             //We assume that SerieYAxis belongs to the series we are rendering.
-                            RenderAreaRect rrectInitial = axisX.m_segments.ListVisibleRangePage0[axisX.rbqio];
+                            RenderAreaRect rrectInitial = axisX.m_segments.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
                             int sectionCount = axisX.m_segments.ListVisibleRangePage0.Count;
 
                             RectangleRD TempRect1 = RenderArea5;
@@ -877,7 +877,7 @@ namespace ElvaRo.WPF.Charting
                                         TempRect1 = rdSegment;
                                     }
                                 }
-                                if (sharedState.rbkmb == 0 && 0 <= axisX.rbqio && axisX.rbqio < sectionCount)
+                                if (sharedState.rbkmb == 0 && 0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < sectionCount)
                                 {
                                     RectangleRD rgClip = rrectInitial.rbkzt;
                                     rgClip.Intersect(TempRect1);

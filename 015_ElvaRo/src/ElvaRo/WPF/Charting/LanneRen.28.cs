@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                lineStyle.m_color = lineStyle.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50.0);
+                                lineStyle.m_color = lineStyle.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50.0);
                             }
                         }
                         // The style is disposed right after the primitive is built, so the
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                lineStyle2.m_color = lineStyle2.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50.0);
+                                lineStyle2.m_color = lineStyle2.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50.0);
                             }
                         }
                         yErrorPrimitives.Add(this.rbjfx.rbhmo(yLines.ToRenderingType(), true, lineStyle2, true));
@@ -507,9 +507,9 @@ namespace ElvaRo.WPF.Charting
                             // When the current scale break segment index is valid, clipping to the
                             // scale break applies on pass 0 only, and it replaces the segment clip
                             // set above.
-                            if (passIndex == 0 && axisX.HasScaleBreaksInRange(passIndex) && 0 <= axisX.rbqio && axisX.rbqio < axisX.m_segments.ListVisibleRangePage0.Count)
+                            if (passIndex == 0 && axisX.HasScaleBreaksInRange(passIndex) && 0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < axisX.m_segments.ListVisibleRangePage0.Count)
                             {
-                                AxisRange scaleBreakSegment = axisX.m_segments.ListVisibleRangePage0[axisX.rbqio];
+                                AxisRange scaleBreakSegment = axisX.m_segments.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
                                 RectangleRD breakRect = scaleBreakSegment.DrawRectangle;
                                 if (highLowSeriesBase.m_bContinuousOverScaleBreak && 0 <= scaleBreakSegment.ScaleBreakIndex)
                                 {

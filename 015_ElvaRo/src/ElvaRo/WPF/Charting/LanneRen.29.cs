@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         // In blink mode each fill's colour, second colour and
                                         // texture colour is blended 50 with rbiwi. Simple mode
-                                        // blends them with DefaultColors.rbipu instead.
+                                        // blends them with DefaultColors.SimpleHighlightGradient instead.
                                         seriesBar.rbncd.rbkzy[fillIndex].m_color =
                                             fillColorOriginal.CalculateGradient(rbiwi, 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].rbive =
@@ -354,11 +354,11 @@ namespace ElvaRo.WPF.Charting
                                     for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                     {
                                         seriesBar.rbncd.rbkzy[fillIndex].m_color =
-                                            fillColorOriginal.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
+                                            fillColorOriginal.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].rbive =
-                                            gradientColor2_original.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
+                                            gradientColor2_original.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].m_bitmapFill.rbijz =
-                                            textureColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
+                                            textureColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                         seriesBar.rbncd.rbkzy[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
                                     }
                                 }
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.Charting
                         if (seriesBar.m_labelStyle.m_bVisible && seriesBar.m_aValues[rectIndex].Text != null
                             && 0 < seriesBar.m_aValues[rectIndex].Text.Length)
                         {
-                            global::ElvaRo.RenderingDefinitions.SharedFont style = seriesBar.m_labelStyle.rbgjr;
+                            global::ElvaRo.RenderingDefinitions.SharedFont style = seriesBar.m_labelStyle.m_font;
                             // The measured text size is cached on the value. It is measured again
                             // only when the cache is empty or the style's rbegt differs from the
                             // stored rbkuf.

@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.Charting
             LegendBoxSurfaces surfaces = rbjjn(legendBox);
             string[] titleLines = title.m_strTitleText.Split(new char[1] { Convert.ToChar(10) });
             global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.rbljs;
-            int lineHeight = (int)rbjbe(titleLines[0], title.rbgjr).Height;
+            int lineHeight = (int)rbjbe(titleLines[0], title.m_font).Height;
             int firstRow = titleRows - titleLines.Length;
             ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? rbjke(item, legendBox.rbliu) : legendBox.rbliu;
             // The highlight colour is used when the series is highlighted, or when it is hovered

@@ -71,65 +71,65 @@ namespace ElvaRo.WPF.Charting
 			// Default palette. Any theme other than SkyBlue or LightGray that gets this far keeps
 			// these values. The series color list comes from rbirz; the two named themes swap in
 			// rbhwi.
-			ElvaRo.RenderingDefinitions.ColorRD[] custom = DefaultColors.rbirz.rbhtq();
+			ElvaRo.RenderingDefinitions.ColorRD[] custom = DefaultColors.SeriesForBlackBackground.rbhtq();
 			ElvaRo.RenderingDefinitions.ColorRD backgroundColor = DefaultColors.rbiqs.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD backgroundColor2 = DefaultColors.rbiqt.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD titleColor = DefaultColors.rbiqv.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD borderColor = DefaultColors.rbiqw.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD axisColor = DefaultColors.rbhgm.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD axisTextColor = DefaultColors.rbiqu.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD borderColor2 = DefaultColors.rbiqc.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD majorGridColor = DefaultColors.rbipw.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD polarAxisTextColor = DefaultColors.rbiqd.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD polarTickColor = DefaultColors.rbipx.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD polarMajorGridColor = DefaultColors.rbipy.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD polarMinorGridColor = DefaultColors.rbipz.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD polarAxisColor = DefaultColors.rbiqx.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD annotationLineColor = DefaultColors.rbiqb.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD borderColor2 = DefaultColors.AxisTitle.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD majorGridColor = DefaultColors.XAxis.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD polarAxisTextColor = DefaultColors.PolarAxis.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD polarTickColor = DefaultColors.YAxis.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD polarMajorGridColor = DefaultColors.AxisNibs2D.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD polarMinorGridColor = DefaultColors.AxisNibs3D.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD polarAxisColor = DefaultColors.AxisMajorDivTick.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD annotationLineColor = DefaultColors.AxisMajorDivTick3D.ToColorRD();
 			ElvaRo.RenderingDefinitions.ColorRD annotationArrowColor = DefaultColors.rbiqr.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD annotationColorBack1 = DefaultColors.rbire.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD annotationColorBack2 = DefaultColors.rbirf.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD annotationColorBack = DefaultColors.rbirh.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD annotationTextColor = DefaultColors.rbiri.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD legendBoxBackgroundColor = DefaultColors.rbirj.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD legendBoxBackgroundColor2 = DefaultColors.rbiqg.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD legendBoxTitleColor = DefaultColors.rbiqh.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD legendBoxBorderColor = DefaultColors.rbiql.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD legendBoxCategoryColor = DefaultColors.rbiqn.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD legendBoxShadowColor = DefaultColors.rbiqm.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD legendBoxItemColor = DefaultColors.rbiqj.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD legendBoxValueText = DefaultColors.rbiqk.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD legendBoxUnitText = DefaultColors.rbiqi.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD annotationColorBack1 = DefaultColors.AnnotationBorder.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD annotationColorBack2 = DefaultColors.AnnotationArrow.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD annotationColorBack = DefaultColors.AnnotFill.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD annotationTextColor = DefaultColors.AnnotFillGradient.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD legendBoxBackgroundColor = DefaultColors.Annottext.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD legendBoxBackgroundColor2 = DefaultColors.LegendBox.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD legendBoxTitleColor = DefaultColors.LegendBoxGradient.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD legendBoxBorderColor = DefaultColors.LegendBoxBorder.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD legendBoxCategoryColor = DefaultColors.LegendBoxCategory.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD legendBoxShadowColor = DefaultColors.LegendBoxText.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD legendBoxItemColor = DefaultColors.LegendBoxCheckBox.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD legendBoxValueText = DefaultColors.LegendBoxCheckMark.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD legendBoxUnitText = DefaultColors.LegendBoxShadow.ToColorRD();
 			// scrollBarBG1 and scrollBarBG2 start with the same default, rbirk. Despite their
 			// names, both are used below only for legend-box series value and unit text, not for
 			// scroll bars.
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarBG1 = DefaultColors.rbirk.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarBG2 = DefaultColors.rbirk.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarBorder = DefaultColors.rbirg.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarBG1 = DefaultColors.LegendBoxValueLabels.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarBG2 = DefaultColors.LegendBoxValueLabels.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarBorder = DefaultColors.LineSeriesCursor.ToColorRD();
 			// buttonBackgroundColor and thumbBackground, along with their "2" twins, color the
 			// zoom and zoom-out rectangles in the XY, polar and Smith views. They are not applied
 			// to any button or thumb.
-			ElvaRo.RenderingDefinitions.ColorRD buttonBackgroundColor = DefaultColors.rbiqo.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD buttonBackgroundColor2 = DefaultColors.rbiqo.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD thumbBackground = DefaultColors.rbiqp.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD thumbBackground2 = DefaultColors.rbiqp.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD buttonBackgroundColor = DefaultColors.ZoomRectangle.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD buttonBackgroundColor2 = DefaultColors.ZoomRectangle.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD thumbBackground = DefaultColors.ZoomRectangleFill.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD thumbBackground2 = DefaultColors.ZoomRectangleFill.ToColorRD();
 			// buttonSymbolColor is the color that every series color is blended with when
 			// useLowOpacityLines is set. It is not applied to any symbol.
 			ElvaRo.RenderingDefinitions.ColorRD buttonSymbolColor = ElvaRo.RenderingDefinitions.ColorRD.White;
-			ElvaRo.RenderingDefinitions.ColorRD scrollButtonSymbol = DefaultColors.rbirm.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonBorder = DefaultColors.rbirn.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonBackground = DefaultColors.rbiro.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonBackground2 = DefaultColors.rbirp.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbBorder = DefaultColors.rbirq.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbBackground = DefaultColors.rbirr.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbBackground2 = DefaultColors.rbirs.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonSymbol1 = DefaultColors.rbirt.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonSymbol2 = DefaultColors.rbiru.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollButtonSymbolBorder = DefaultColors.rbirv.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbButtonBorder = DefaultColors.rbirw.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbButtonBackground = DefaultColors.rbirx.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbButtonBackground2 = DefaultColors.rbiry.ToColorRD();
-			ElvaRo.RenderingDefinitions.ColorRD dataCursorTextColor = DefaultColors.rbipn.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollButtonSymbol = DefaultColors.ScrollBar_BackgroundFill_Color.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonBorder = DefaultColors.ScrollBar_BackgroundFill_GradientColor.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonBackground = DefaultColors.ScrollBar_Border_Color1.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonBackground2 = DefaultColors.ScrollBar_Border_Color2.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbBorder = DefaultColors.ScrollBar_ButtonOptions_BorderColor.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbBackground = DefaultColors.ScrollBar_ButtonOptions_Color1.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbBackground2 = DefaultColors.ScrollBar_ButtonOptions_Color2.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonSymbol1 = DefaultColors.ScrollBar_ButtonOptions_Icon_BorderColor.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonSymbol2 = DefaultColors.ScrollBar_ButtonOptions_Icon_Color1.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollButtonSymbolBorder = DefaultColors.ScrollBar_ButtonOptions_Icon_Color2.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbButtonBorder = DefaultColors.ScrollBar_ScrollThumbOptions_BorderColor.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbButtonBackground = DefaultColors.ScrollBar_ScrollThumbOptions_Color1.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbButtonBackground2 = DefaultColors.ScrollBar_ScrollThumbOptions_Color2.ToColorRD();
+			ElvaRo.RenderingDefinitions.ColorRD dataCursorTextColor = DefaultColors.DataCursorTableText.ToColorRD();
 			// Passed to rbiox as the second argument when the fill of each polar area series is
 			// derived.
 			int pieBrightnessModifier = 160;
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.Charting
 
 			if (theme == ColorTheme.SkyBlue)
 			{
-				custom = DefaultColors.rbhwi.rbhtq();
+				custom = DefaultColors.Series.rbhtq();
 				backgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
 				backgroundColor2 = ElvaRo.RenderingDefinitions.ColorRD.SteelBlue;
 				// Derived from the two background colors through rbhbi, with 10 and 30. The
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			else if (theme == ColorTheme.LightGray)
 			{
-				custom = DefaultColors.rbhwi.rbhtq();
+				custom = DefaultColors.Series.rbhtq();
 				backgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
 				backgroundColor2 = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(210, 210, 210);
 				// The rbhbi call runs on White, and backgroundColor is also White. The title color

@@ -790,7 +790,7 @@ namespace ElvaRo.WPF.Charting
 				return false;
 			}
 			IRenderingEngine previousDevice = m_rd;
-			if (force || !ChartUtils.AreDeviceTypesEqual(m_renderOptions.m_deviceType, m_currentDeviceType))
+			if (force || !IsDeviceTypeIncluded(m_renderOptions.m_deviceType, m_currentDeviceType))
 			{
 				CreateRenderingDevice();
 			}

@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.Charting
 	using SharpDX.Direct3D11;
 	using SharpDX.DXGI;
 using ElvaRo.RenderingDefinitions;
-	using ItemInfo = ElvaRo.WPF.Charting.Drawing.ItemInfo;
+	using ItemInfo = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 
 	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
 	{
@@ -24,7 +24,7 @@ using ElvaRo.RenderingDefinitions;
 		/// items, then zoom-bar items and view titles. With no axis visible it is an empty list,
 		/// never null.
 		/// </summary>
-		private void rbjqp(out List<ElvaRo.WPF.Charting.Drawing.ItemInfo> items)
+		private void rbjqp(out List<ItemInfo> items)
 		{
 			// The camera view and transform are handed to m_rd before any axis items are built,
 			// and the rendering mode stays DrawFrameBuffer for the whole gathering pass.
@@ -50,7 +50,7 @@ using ElvaRo.RenderingDefinitions;
 			{
 				// Any of the five results may come back null; each is merged only when present, so
 				// an axis can add some groups and not others.
-				this.rbjqt(this.m_view3D.m_XAxisPrimary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
+				this.GenerateAxisMesh3D(this.m_view3D.m_XAxisPrimary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
 
 				if (tickLineGraph != null)
 					gridGraph.AddRange(tickLineGraph);
@@ -70,7 +70,7 @@ using ElvaRo.RenderingDefinitions;
 
 			if (this.m_view3D.m_XAxisSecondary3D.m_bVisible)
 			{
-				this.rbjqt(this.m_view3D.m_XAxisSecondary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
+				this.GenerateAxisMesh3D(this.m_view3D.m_XAxisSecondary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
 
 				if (tickLineGraph != null)
 					gridGraph.AddRange(tickLineGraph);
@@ -91,7 +91,7 @@ using ElvaRo.RenderingDefinitions;
 			//AxisY3D
 			if (this.m_view3D.m_YAxisPrimary3D.m_bVisible)
 			{
-				this.rbjqt(this.m_view3D.m_YAxisPrimary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
+				this.GenerateAxisMesh3D(this.m_view3D.m_YAxisPrimary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
 
 				if (tickLineGraph != null)
 					gridGraph.AddRange(tickLineGraph);
@@ -111,7 +111,7 @@ using ElvaRo.RenderingDefinitions;
 
 			if (this.m_view3D.m_YAxisSecondary3D.m_bVisible)
 			{
-				this.rbjqt(this.m_view3D.m_YAxisSecondary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
+				this.GenerateAxisMesh3D(this.m_view3D.m_YAxisSecondary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
 
 				if (tickLineGraph != null)
 					gridGraph.AddRange(tickLineGraph);
@@ -132,7 +132,7 @@ using ElvaRo.RenderingDefinitions;
 			//AxisZ3D
 			if (this.m_view3D.m_ZAxisPrimary3D.m_bVisible)
 			{
-				this.rbjqt(this.m_view3D.m_ZAxisPrimary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
+				this.GenerateAxisMesh3D(this.m_view3D.m_ZAxisPrimary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
 
 				if (tickLineGraph != null)
 					gridGraph.AddRange(tickLineGraph);
@@ -152,7 +152,7 @@ using ElvaRo.RenderingDefinitions;
 
 			if (this.m_view3D.m_ZAxisSecondary3D.m_bVisible)
 			{
-				this.rbjqt(this.m_view3D.m_ZAxisSecondary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
+				this.GenerateAxisMesh3D(this.m_view3D.m_ZAxisSecondary3D, out tickLineGraph, out insideDataView, out titleGraph, out viewTitle, out zoomBarItems);
 
 				if (tickLineGraph != null)
 					gridGraph.AddRange(tickLineGraph);

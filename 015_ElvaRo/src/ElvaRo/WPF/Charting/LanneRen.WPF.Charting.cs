@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else if (item.m_mouseHighlight == Highlight.Simple)
                     {
-                        highlightColor = DefaultColors.rbipu.ToColorRD();
+                        highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                     }
                     var highlightMaterial = new ElvaRo.RenderingEngine.RenderingEngineBase.MaterialRD();
                     highlightMaterial.rbgzq = material.rbgzq;
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else if (item.m_mouseHighlight == Highlight.Simple)
                             {
-                                highlightColor = DefaultColors.rbipu.ToColorRD();
+                                highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                             }
                             var highlightMaterial = new ElvaRo.RenderingEngine.RenderingEngineBase.MaterialRD();
                             highlightMaterial.rbgzq = material.rbgzq;

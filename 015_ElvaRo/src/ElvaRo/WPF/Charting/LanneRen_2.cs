@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting
                         posX += title.m_offset.m_iX;
                         posY += title.m_offset.m_iY;
                         position = new ElvaRo.RenderingDefinitions.PointFloat(posX, posY);
-                        global::ElvaRo.RenderingDefinitions.SharedFont font = title.rbgjr;
+                        global::ElvaRo.RenderingDefinitions.SharedFont font = title.m_font;
                         // The size is measured only when it is empty. rbkbk resets it to empty
                         // after drawing, so each frame measures again.
                         if (title.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
@@ -879,11 +879,11 @@ namespace ElvaRo.WPF.Charting
             {
                 // With rbkqd set, the size is measured first, because rbkbp needs it to compute
                 // the position.
-                title.rbgwz = rbjbe(title.m_strTitleText, title.rbgjr);
+                title.rbgwz = rbjbe(title.m_strTitleText, title.m_font);
                 position = rbkbp(title, ref vertAlign, ref horizAlign);
             }
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY, title, title.m_strTitleText, position, title.rbgjr, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.rbgwz);
-            titleText.m_rectFTextMeasured = rbjbe(title.m_strTitleText, title.rbgjr);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY, title, title.m_strTitleText, position, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.rbgwz);
+            titleText.m_rectFTextMeasured = rbjbe(title.m_strTitleText, title.m_font);
             // The shadow texts are added before the title, so the title is drawn on top.
             texts.AddRange(title.m_shadow.rblgf(titleText));
             texts.Add(titleText);

@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.Charting
 		/// Returns false without invoking anything when there is no handler or rbiwd is null.
 		/// Otherwise it returns true, whether the call was queued or made now.
 		/// </summary>
-		internal bool RaiseChartEvent(Delegate handler, object[] args)
+		internal bool RaiseChartEvent(Delegate handler, params object[] args)
 		{
 			bool flag = handler == null || this.rbiwd == null;
 			bool result;
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.Charting
 			// get the border image or the shadow.
 			bool flag = texture != null && annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow;
 			bool flag2 = rect != null && annotation.IsFilledStyle();
-			global::ElvaRo.RenderingEngine.DrawData texture2 = annotation.rbqpy;
+			global::ElvaRo.RenderingEngine.DrawData texture2 = annotation.m_ddShadowFillStencil0;
 			bool m_bVisible = annotation.m_shadow.m_bVisible;
 			if (m_bVisible)
 			{
@@ -963,7 +963,7 @@ namespace ElvaRo.WPF.Charting
 					bool flag17 = annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple;
 					if (flag17)
 					{
-						ElvaRo.RenderingDefinitions.ColorRD color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
+						ElvaRo.RenderingDefinitions.ColorRD color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 						bool flag18 = annotation.m_mouseHighlight == Highlight.Blink;
 						if (flag18)
 						{
@@ -976,7 +976,7 @@ namespace ElvaRo.WPF.Charting
 							bool flag19 = annotation.m_mouseHighlight == Highlight.Simple;
 							if (flag19)
 							{
-								color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
+								color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 							}
 						}
 						Fill fill2 = new Fill(null);
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			// Handles are drawn when rbkpl holds or rbqqu is not rbqus. The value 50 is the
 			// highlight amount passed to each handle.
-			bool flag21 = annotation.m_bSelected || annotation.rbqqu != AnnotationBase.rgdbe.rbqus;
+			bool flag21 = annotation.m_bSelected || annotation.m_eMouseOverState != AnnotationBase.MouseOverState.Annotation;
 			if (flag21)
 			{
 				this.m_rd.EnableAntiAlias(true);
@@ -1101,13 +1101,13 @@ namespace ElvaRo.WPF.Charting
 			if (flag)
 			{
 				global::ElvaRo.RenderingEngine.DrawData highlighted = null;
-				bool flag2 = annotation.rbqqq == AnnotationBase.rgdbd.rbqup || annotation.rbqqu == AnnotationBase.rgdbe.rbquu;
+				bool flag2 = annotation.m_eSelectedState == AnnotationBase.SelectedState.Rotating || annotation.rbqqu == AnnotationBase.MouseOverState.RotateNib;
 				if (flag2)
 				{
 					bool flag3 = annotation.m_mouseHighlight == Highlight.Simple;
 					if (flag3)
 					{
-						highlighted = this.m_rd.MakeHighlightedTriangleDrawData(endHandle, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), highlightAmount);
+						highlighted = this.m_rd.MakeHighlightedTriangleDrawData(endHandle, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), highlightAmount);
 					}
 					else
 					{
@@ -1140,13 +1140,13 @@ namespace ElvaRo.WPF.Charting
 					global::ElvaRo.RenderingEngine.DrawData highlighted2 = null;
 					// A handle in the list is highlighted when all of them are selected (rbquo),
 					// or when its position matches rbqqs while rbqqu is rbqut.
-					bool flag7 = annotation.rbqqq == AnnotationBase.rgdbd.rbquo || (annotation.rbqqs == num && annotation.rbqqu == AnnotationBase.rgdbe.rbqut);
+					bool flag7 = annotation.m_eSelectedState == AnnotationBase.SelectedState.Resizing || (annotation.rbqqs == num && annotation.rbqqu == AnnotationBase.MouseOverState.ResizeNib);
 					if (flag7)
 					{
 						bool flag8 = annotation.m_mouseHighlight == Highlight.Simple;
 						if (flag8)
 						{
-							highlighted2 = this.m_rd.MakeHighlightedTriangleDrawData(handleImage, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), highlightAmount);
+							highlighted2 = this.m_rd.MakeHighlightedTriangleDrawData(handleImage, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), highlightAmount);
 						}
 						else
 						{

@@ -192,8 +192,8 @@ namespace ElvaRo.WPF.Charting
 				// Half of the preferred size in pixels is turned into an axis value, and that
 				// value is then rounded to the nearest 1, 2 or 5 multiple. For example, a
 				// preferred width of 100 px starts from the value that covers 50 px.
-				axisY.m_miniScale.rblsk = m_viewXY.rblyd(axisX, (int)axisY.m_miniScale.m_preferredSize.m_dWidth / 2, 0);
-				axisY.m_miniScale.rblsl = this.m_viewXY.rblyd(axisY, 0, (int)axisY.m_miniScale.m_preferredSize.m_dHeight / 2);
+				axisY.m_miniScale.rblsk = m_viewXY.PixelRangeToValueRange(axisX, (int)axisY.m_miniScale.m_preferredSize.m_dWidth / 2, 0);
+				axisY.m_miniScale.rblsl = this.m_viewXY.PixelRangeToValueRange(axisY, 0, (int)axisY.m_miniScale.m_preferredSize.m_dHeight / 2);
 				// The Y axis usually grows upward, so a positive pixel step can map to a negative
 				// value. The sign is dropped here so the rounding works on a positive range.
 				if (axisY.m_miniScale.rblsl < 0.0)
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting
 							enumAlign = Alignment.Near;
 							yLabelPosY = scaleY + (float)scaleHeight;
 						}
-						Font fontY = axisY.m_miniScale.m_labelY.rbgjr;
+						Font fontY = axisY.m_miniScale.m_labelY.m_font;
 						Label item = new Label(axisY.m_miniScale.m_labelY, null, yLabelText, new PointFloat((float)yLabelPosX, yLabelPosY), fontY, axisY.m_miniScale.m_labelY.m_color, enumAlign2, enumAlign, axisY.m_miniScale.m_labelY.m_dAngle, ref axisY.m_miniScale.m_labelY.rbgwz);
 
                         labels.AddRange(axisY.m_miniScale.m_labelY.m_shadow.rblgf(item));
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.Charting
 						// The label size is measured after the Label object has been created. The
 						// label background rectangle below is centred on the aligned label
 						// position, using this new size.
-						axisY.m_miniScale.m_labelY.rbgwz = this.rbjbe.Invoke(yLabelText, axisY.m_miniScale.m_labelY.rbgjr);
+						axisY.m_miniScale.m_labelY.rbgwz = this.rbjbe.Invoke(yLabelText, axisY.m_miniScale.m_labelY.m_font);
 						PointFloat alignmentPosition = this.rbjol(item, this.rbjbe);
 						RectangleRD rectangleRD = new RectangleRD(alignmentPosition.X - axisY.m_miniScale.m_labelY.rbgwz.Width / 2f, alignmentPosition.Y - axisY.m_miniScale.m_labelY.rbgwz.Height / 2f, axisY.m_miniScale.m_labelY.rbgwz.Width, axisY.m_miniScale.m_labelY.rbgwz.Height);
 						this.RenderBorderedFill(rectangleRD, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelY.m_dAngle, axisY.m_miniScale.m_labelY.m_border.m_style, (float)axisY.m_miniScale.m_labelY.m_border.m_dWidth ,axisY.m_miniScale.m_labelY.m_border.m_color1, axisY.m_miniScale.m_labelY.m_border.m_color2);
@@ -409,12 +409,12 @@ namespace ElvaRo.WPF.Charting
 					{
 						xLabelPosY = barY + (float)axisY.m_miniScale.m_iThickness + (float)axisY.m_miniScale.m_labelX.m_iDistance;
 					}
-					Font fontX = axisY.m_miniScale.m_labelX.rbgjr;
+					Font fontX = axisY.m_miniScale.m_labelX.m_font;
 					Label item2 = new Label(axisY.m_miniScale.m_labelX, null, xLabelText, new PointFloat((float)xLabelPosX, xLabelPosY), fontX, axisY.m_miniScale.m_labelX.m_color, enumAlign, alignment, axisY.m_miniScale.m_labelX.m_dAngle, ref axisY.m_miniScale.m_labelX.rbgwz);
 
                     labels.AddRange(axisY.m_miniScale.m_labelX.m_shadow.rblgf(item2));
 					labels.Add(item2);
-					axisY.m_miniScale.m_labelX.rbgwz = this.rbjfx.rbhne(xLabelText, axisY.m_miniScale.m_labelX.rbgjr);
+					axisY.m_miniScale.m_labelX.rbgwz = this.rbjfx.rbhne(xLabelText, axisY.m_miniScale.m_labelX.m_font);
 					PointFloat alignmentPosition2 = this.rbjol(item2, this.rbjbe);
 					RectangleRD rectangleRD2 = new RectangleRD(alignmentPosition2.X - axisY.m_miniScale.m_labelX.rbgwz.Width / 2f, alignmentPosition2.Y - axisY.m_miniScale.m_labelX.rbgwz.Height / 2f, axisY.m_miniScale.m_labelX.rbgwz.Width, axisY.m_miniScale.m_labelX.rbgwz.Height);
 					this.RenderBorderedFill(rectangleRD2, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style, (float)axisY.m_miniScale.m_labelX.m_border.m_dWidth ,axisY.m_miniScale.m_labelX.m_border.m_color1, axisY.m_miniScale.m_labelX.m_border.m_color2);

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.Charting
                         else
                         {
                             smithLineSeries.rbivr = true;
-                            blendColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
+                            blendColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                         }
                         // The highlight colour is a 50/50 blend of the series' own line colour
                         // with either the blink colour or the default highlight colour. It is

@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.Charting
 					if (yAxis.m_bVisible)
 					{
 						string strLabelRangeTest =
-						  yAxis.m_bAutoFormatLabels ? ElvaRo.WPF.Charting.Axes.AxisBase.rbqdk(yAxis.m_dMaximum - yAxis.m_dMinimum) :
+						  yAxis.m_bAutoFormatLabels ? ElvaRo.WPF.Charting.Axes.AxisBase.GetTimeFormatByVisibleRange(yAxis.m_dMaximum - yAxis.m_dMinimum) :
 							yAxis.m_strLabelsTimeFormat;
 						string strYLabelMax, strYLabelMin;
 

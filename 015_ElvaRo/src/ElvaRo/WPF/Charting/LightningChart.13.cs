@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting
 									// With segmented drawing in mode 0 and a non-negative rbqio on
 									// the X axis, the cached geometry is always rebuilt, even if
 									// nothing else asks for it.
-									if (!recompute && segmented && mode == 0 && 0 <= axisX.rbqio)
+									if (!recompute && segmented && mode == 0 && 0 <= axisX.m_iVisibleRangeIndex0)
 									{
 										recompute = true;
 									}
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting
 											// 2.
 											bool drawAsBorder = title.m_border.m_style == global::ElvaRo.WPF.Charting.BorderType.Outer;
 											float rdWidth = (float)title.m_border.m_dWidth;
-											global::ElvaRo.RenderingDefinitions.SharedFont font = title.rbgjr;
+											global::ElvaRo.RenderingDefinitions.SharedFont font = title.m_font;
 											// The measured text rectangle is cached in rbgwz and
 											// measured only while it is still Empty, so later
 											// frames reuse that size.
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting
 			float x = position.X;
 			float y = position.Y;
 			global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.GetClipRect();
-			global::ElvaRo.RenderingDefinitions.SharedFont font = title.rbgjr;
+			global::ElvaRo.RenderingDefinitions.SharedFont font = title.m_font;
 			if (series.m_bLimitYToStackSegment)
 			{
 				global::ElvaRo.RenderingDefinitions.RectangleRD segmentRect = default(global::ElvaRo.RenderingDefinitions.RectangleRD);
@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.Charting
 									collection.rbivr = false;
 								}
 								bool forceUpdate = false;
-								if (segmented && mode == 0 && 0 <= axisX.rbqio)
+								if (segmented && mode == 0 && 0 <= axisX.m_iVisibleRangeIndex0)
 								{
 									forceUpdate = true;
 								}

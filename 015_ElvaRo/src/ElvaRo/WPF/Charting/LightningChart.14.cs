@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting
                             if (!(num3 < m_viewXY.rblup.Left) && !(m_viewXY.rblup.Right < num3) &&
                                 !(num4 < m_viewXY.rblup.Top) && !(m_viewXY.rblup.Bottom < num4))
                             {
-                                global::ElvaRo.RenderingDefinitions.SharedFont shadow = mapItemTitle.rbgjr;
+                                global::ElvaRo.RenderingDefinitions.SharedFont shadow = mapItemTitle.m_font;
                                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(city2, mapItemTitle, city2.m_strName, new ElvaRo.RenderingDefinitions.PointFloat(num3, num4), shadow, mapItemTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, mapItemTitle.m_dAngle, ref city2.rbkue);
                                 // The label size is measured once per city and cached; the shadow
                                 // widens it by the offset for a drop shadow or by 2 pixels for
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting
                     if (title != null)
                     {
                         flag4 = title.m_bVisible;
-                        itemText = title.rbgjr;
+                        itemText = title.m_font;
                         black = title.m_color;
                     }
                     if ((flag4 && line.Name != null) && (0 < line.Name.Length))
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.Charting
                     for (int k = 0; k < num9; k++)
                     {
                         line.rbmjj[k] = this.m_rd.MakeLineDrawData(list[k], false, (float)style.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(style.m_enumPattern), 
-                            style.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)style.m_enumAntiAliasing, style.m_color.ToArgb(), style.m_dashStyle, true, false, false);
+                            style.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)style.m_enumAntiAliasing, style.m_color.ToArgb(), style.m_dashStyle, true, false);
                     }
 
                     // Restores the saved width so the next line, and later passes, scale from the

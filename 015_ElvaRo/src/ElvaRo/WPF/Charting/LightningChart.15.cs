@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.Charting
             {
                 titleStyle = map.m_lakeOptions.m_itemNameTextStyle;
                 bShowTitle = titleStyle.m_bVisible;
-                titleFont = titleStyle.rbgjr;
+                titleFont = titleStyle.m_font;
                 titleColor = titleStyle.m_color;
                 titleAngle = titleStyle.m_dAngle;
             }
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.Charting
             {
                 titleStyle = map.m_landOptions.m_itemNameTextStyle;
                 bShowTitle = titleStyle.m_bVisible;
-                titleFont = titleStyle.rbgjr;
+                titleFont = titleStyle.m_font;
                 titleColor = titleStyle.m_color;
                 titleAngle = titleStyle.m_dAngle;
             }
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     titleStyle = map.m_otherOptions.m_itemNameTextStyle;
                     bShowTitle = titleStyle.m_bVisible;
-                    titleFont = titleStyle.rbgjr;
+                    titleFont = titleStyle.m_font;
                     titleColor = titleStyle.m_color;
                     titleAngle = titleStyle.m_dAngle;
                 }
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (screenPoints != null)
                                     {
-                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_dashStyle, true, false, false));
+                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.m_color.ToArgb(), lineStyle.m_dashStyle, true, false));
                                         region.rboxs.Add(screenPoints.ToChartType());
                                     }
                                     bChanges |= true;

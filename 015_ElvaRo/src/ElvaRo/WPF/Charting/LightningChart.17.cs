@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
                             axisX.m_rectSecondaryRange.Y = 0f;
                             axisX.m_rectSecondaryRange.Height = (float)rbixc;
                             // The second pass starts its own index count from zero.
-                            axisX.rbqip = 0;
+                            axisX.m_iVisibleRangeIndex1 = 0;
                             if (useRenderingEngine)
                             {
                                 m_rd.SetClipRect(axisX.m_rectSecondaryRange);
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.Charting
                         for (int segmentIndex = 0; segmentIndex < axisX.m_segments.ListVisibleRangePage0.Count; segmentIndex++)
                         {
                             var segment = axisX.m_segments.ListVisibleRangePage0[segmentIndex];
-                            axisX.rbqio = segmentIndex;
+                            axisX.m_iVisibleRangeIndex0 = segmentIndex;
                             rbjwr(axisX, 0, 1, axisPosition, m_viewXY.rbluo.Height, axisIndex, segment.Minimum, segment.Maximum,
                                 settingC, axisState, settingA, settingB, true, ref items, ref commonLabels, ref secondaryLabels, useRenderingEngine,
                                 segment);

@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (useEffect)
                                 {
-                                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80892), ColorConversion.rbhdc(DefaultColors.rbipu.ToColorRD()));
+                                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80892), ColorConversion.rbhdc(DefaultColors.SimpleHighlightGradient.ToColorRD()));
                                     m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80865), 0.5f);
                                     m_rd.CurrentEffectCommitChanges();
                                     m_rd.CurrentEffectBeginPass(highlightPass);

@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.Charting
             // This reads rbkqe, which at this point is the same axis as axisX, because the lookup
             // above stores into it.
             bool bReversed = series.m_axisX.m_bReversed;
-            if (axisX.HasScaleBreaksInRange(segmentIndex) && axisX.m_listScaleBreaks != null && 0 < axisX.m_listScaleBreaks.Count && segmentIndex == 0 && 0 <= axisX.rbqio)
+            if (axisX.HasScaleBreaksInRange(segmentIndex) && axisX.m_listScaleBreaks != null && 0 < axisX.m_listScaleBreaks.Count && segmentIndex == 0 && 0 <= axisX.m_iVisibleRangeIndex0)
             {
                 series.m_aHasPointsChangedSinceLastDrawdataUpdate[segmentIndex] = true;
             }
@@ -228,10 +228,10 @@ namespace ElvaRo.WPF.Charting
                                         }
                                         else
                                         {
-                                            lineStyle.m_color = series.m_lineStyle.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50.0);
+                                            lineStyle.m_color = series.m_lineStyle.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50.0);
                                             if (lineStyle2 != null)
                                             {
-                                                lineStyle2.m_color = series.m_lineStyleLow.m_color.CalculateGradient(DefaultColors.rbipu.ToColorRD(), 50.0);
+                                                lineStyle2.m_color = series.m_lineStyleLow.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50.0);
                                             }
                                         }
                                         List<global::ElvaRo.RenderingEngine.DrawData> list2 = null;
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.Charting
                                     // The steady highlight blends with a fixed default colour.
                                     // Blink uses rbiwi and advances rbixa, matching the line
                                     // highlight.
-                                    int highlightColor = ExtensionsClass.rbhbh(DefaultColors.rbipu);
+                                    int highlightColor = ExtensionsClass.rbhbh(DefaultColors.SimpleHighlightGradient);
                                     if (series.m_mouseHighlight == Highlight.Blink)
                                     {
                                         this.rbixa++;

@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting
                         GradientFill m_enumGradientFillType = series3.m_fill.m_enumGradientFillType;
 
                         // Blink tints with rbiwi and advances rbixa on every draw while
-                        // highlighted. Simple tints with DefaultColors.rbipu. Both mix 50.0 from
+                        // highlighted. Simple tints with DefaultColors.SimpleHighlightGradient. Both mix 50.0 from
                         // the untinted base colors saved above, so repeated frames do not compound
                         // the tint. Any other mode leaves the fills as they are.
                         if (barHighlighted)
@@ -308,11 +308,11 @@ namespace ElvaRo.WPF.Charting
                             {
                                 for (int n = 0; n < fillCount; n++)
                                 {
-                                    series3.rbncd.rbkzy[n].m_color = mColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
-                                    series3.rbncd.rbkzy[n].rbive = gradientColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
+                                    series3.rbncd.rbkzy[n].m_color = mColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series3.rbncd.rbkzy[n].rbive = gradientColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     if (series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        series3.rbncd.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50.0);
+                                        series3.rbncd.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     }
                                     series3.rbncd.rbkzy[n].m_enumGradientFillType = m_enumGradientFillType;
                                 }
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.Charting
                             m_rd.SetClipRect(graphRect);
                         }
                         List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                        global::ElvaRo.RenderingDefinitions.SharedFont labelFont = series3.m_labelStyle.rbgjr;
+                        global::ElvaRo.RenderingDefinitions.SharedFont labelFont = series3.m_labelStyle.m_font;
                         // The measured text rectangle is cached on the value together with the
                         // font's rbegt. It is measured again only when the cache is empty or the
                         // font key differs.

@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Charting
 					ElvaRo.RenderingDefinitions.ColorRD savedColor3 = style.m_color3;
 					ElvaRo.RenderingDefinitions.ColorRD savedColor4 = style.rbkqy;
 					ElvaRo.RenderingDefinitions.ColorRD savedColor5 = style.rbkqz;
-					ElvaRo.RenderingDefinitions.ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
+					ElvaRo.RenderingDefinitions.ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 					if (marker.m_mouseHighlight == Highlight.Blink) {
 						// Each blinking marker advances the counter and uses the current blink
 						// color in place of the default highlight color.
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.Charting
 					labelY += flagOffsetY;
 					labelX += flagOffsetX;
 				}
-				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.rbgjr, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment) horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) vertAlignment, marker.m_label.m_dAngle, ref marker.m_label.rbgwz);
+				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.m_font, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment) horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) vertAlignment, marker.m_label.m_dAngle, ref marker.m_label.rbgwz);
 				if (marker.m_label.m_shadow != null) {
 					labelTexts.AddRange(marker.m_label.m_shadow.rblgf(labelText));
 				}
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.Charting
 				// The measured label size is cached in rbgwz and measured again only while it is
 				// Empty.
 				if (marker.m_label.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty) {
-					marker.m_label.rbgwz = rbjbe(marker.m_label.m_strTitleText, marker.m_label.rbgjr);
+					marker.m_label.rbgwz = rbjbe(marker.m_label.m_strTitleText, marker.m_label.m_font);
 				}
 				labelText.m_rectFTextMeasured = marker.m_label.rbgwz;
 				ElvaRo.RenderingDefinitions.PointFloat labelCenter = rbjol(labelText, rbjbe);

@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.Charting
 
                     // The segment index of part 0 is reset before the parts are drawn. The loops
                     // below set it again for each segment.
-                    axis.rbqio = 0;
+                    axis.m_iVisibleRangeIndex0 = 0;
                     // When part 1 has no width, only its annotations are drawn. Otherwise the
                     // annotations go through the behind-axes flag set to the opposite of
                     // annotationsOnly.
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						// The segment index is recorded per part (rbqio for part 0, rbqip for part
 						// 1), so the code called below knows which segment is active.
-						axis.rbqio = i;
+						axis.m_iVisibleRangeIndex0 = i;
 						if (isSplitAreaActive)
 						{
 							// Segment X limits
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					else
 					{
-						axis.rbqip = i;
+						axis.m_iVisibleRangeIndex1 = i;
 						if (isSplitAreaActive)
 						{
 							// Segment X limits
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.Charting
 					ElvaRo.RenderingDefinitions.RectangleRD rect;
 					if (part == 0)
 					{
-						axis.rbqio = i;
+						axis.m_iVisibleRangeIndex0 = i;
 						if (isSplitAreaActive)
 						{
 							// Segment X limits
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					else // part == 1
 					{
-						axis.rbqip = i;
+						axis.m_iVisibleRangeIndex1 = i;
 						if (isSplitAreaActive)
 						{
 							// Segment X limits
@@ -631,13 +631,13 @@ namespace ElvaRo.WPF.Charting
 				{
 					for (int j = 0; j < a.m_segments.ListVisibleRangePage0.Count; j++)
 					{
-						a.rbqio = j;
+						a.m_iVisibleRangeIndex0 = j;
 						this.rbkbg(a, 0, 1, a.m_segments.ListVisibleRangePage0[j].Minimum, a.m_segments.ListVisibleRangePage0[j].Maximum, i, a.m_segments.ListVisibleRangePage0[j]);
 					}
 				}
 				else 
 				{
-					a.rbqio = 0;
+					a.m_iVisibleRangeIndex0 = 0;
 					this.rbkbg(a, 0, 1, a.m_dMinimum, a.m_dMaximum, i, null);
 				}
                 if (doSegmentedXArea)

@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.Charting
 					ElvaRo.RenderingDefinitions.ColorRD savedColor3 = shapeStyle.m_color3;
 					ElvaRo.RenderingDefinitions.ColorRD savedColor4 = shapeStyle.rbkqy;
 					ElvaRo.RenderingDefinitions.ColorRD savedColor5 = shapeStyle.rbkqz;
-					ElvaRo.RenderingDefinitions.ColorRD white = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
+					ElvaRo.RenderingDefinitions.ColorRD white = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 					if (marker.m_mouseHighlight == Highlight.Blink)
 					{
 						this.rbixa++;
@@ -770,8 +770,8 @@ namespace ElvaRo.WPF.Charting
 					labelY += (float)flagOffsetY;
 					labelX += (float)flagOffsetX;
 				}
-				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.rbgjr, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)enumHorizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)enumVerticalAlignment, marker.m_label.m_dAngle, ref marker.m_label.rbgwz);
-				labelItem.m_rectFTextMeasured = this.rbjbe(marker.m_label.m_strTitleText, marker.m_label.rbgjr);
+				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.m_font, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)enumHorizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)enumVerticalAlignment, marker.m_label.m_dAngle, ref marker.m_label.rbgwz);
+				labelItem.m_rectFTextMeasured = this.rbjbe(marker.m_label.m_strTitleText, marker.m_label.m_font);
 				if (marker.m_label.m_shadow != null)
 				{
 					labels.AddRange(marker.m_label.m_shadow.rblgf(labelItem));
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.Charting
 				labels.Add(labelItem);
 				// The size stored on the label is measured with a font scaled to 90%. That size
 				// then sets the background rectangle centred on the label's anchor.
-				global::ElvaRo.RenderingDefinitions.SharedFont labelFont = new global::ElvaRo.RenderingDefinitions.SharedFont(marker.m_label.rbgjr, marker.m_label.rbgjr.rbegt * 0.9f);
+				global::ElvaRo.RenderingDefinitions.SharedFont labelFont = new global::ElvaRo.RenderingDefinitions.SharedFont(marker.m_label.m_font, marker.m_label.m_font.rbegt * 0.9f);
 				marker.m_label.rbgwz = this.rbjbe(marker.m_label.m_strTitleText, labelFont);
 				ElvaRo.RenderingDefinitions.PointFloat labelCenter = this.rbjol(labelItem, this.rbjbe);
 				ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)labelCenter.X - (double)marker.m_label.rbgwz.Width / 2.0), (float)((double)labelCenter.Y - (double)marker.m_label.rbgwz.Height / 2.0), marker.m_label.rbgwz.Width, marker.m_label.rbgwz.Height);

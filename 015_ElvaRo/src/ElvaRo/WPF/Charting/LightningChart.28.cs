@@ -308,9 +308,9 @@ namespace ElvaRo.WPF.Charting
 							{
 								for (int i = 0; i < bCount; i++)
 								{
-									series.m_renderGraphData.m_fAreas[i].m_color = backupStartColor.ChangeBrightnessRelative(DefaultColors.SimpleHighlight.ToColorRD(), 50d);
-									series.m_renderGraphData.m_fAreas[i].m_endColor = backupEndColor.ChangeBrightnessRelative(DefaultColors.SimpleHighlight.ToColorRD(), 50d);
-									series.m_renderGraphData.m_fAreas[i].m_bitmapFill.m_color = backupBitmapFill.ChangeBrightnessRelative(DefaultColors.SimpleHighlight.ToColorRD(), 50d);
+									series.m_renderGraphData.m_fAreas[i].m_color = backupStartColor.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
+									series.m_renderGraphData.m_fAreas[i].m_endColor = backupEndColor.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
+									series.m_renderGraphData.m_fAreas[i].m_bitmapFill.m_color = backupBitmapFill.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
 									series.m_renderGraphData.m_fAreas[i].m_enumGradientFillType = oldgf;
 								}
 							}

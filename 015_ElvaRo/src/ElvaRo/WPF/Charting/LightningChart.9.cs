@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting
                             else if (item.m_mouseHighlight == Highlight.Simple)
                             {
                                 item.rbivr = true;
-                                highlightColor = DefaultColors.rbipu.ToColorRD();
+                                highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                             }
                             else
                             {
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> saTextForRender = this.m_viewPolar.rbmee;
 
-                                global::ElvaRo.RenderingDefinitions.SharedFont font = title.rbgjr;
+                                global::ElvaRo.RenderingDefinitions.SharedFont font = title.m_font;
 
 
                                 // Title text size is measured once and cached until rbgwz is reset

@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.Charting
                 hasErrorBars = freeformSeries.m_errorBarSettings.m_bShowXError || freeformSeries.m_errorBarSettings.m_bShowYError;
             }
             // Forcing marks only segment 0 as changed, and only when rbqio is not negative.
-            if (forceUpdate && segment == 0 && 0 <= xAxis.rbqio)
+            if (forceUpdate && segment == 0 && 0 <= xAxis.m_iVisibleRangeIndex0)
             {
                 series.m_aHasPointsChangedSinceLastDrawdataUpdate[segment] = true;
             }
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.Charting
                                         }
                                         else if (series.m_mouseHighlight == Highlight.Simple)
                                         {
-                                            lineColor = series.m_lineStyle.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50).rbhbh();
+                                            lineColor = series.m_lineStyle.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50).rbhbh();
                                             lineWidth = (float)(series.m_lineStyle.m_dWidth + 2.0);
                                             series.rbivr = true;
                                         }
@@ -833,7 +833,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
+                                    highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                                 }
 
                                 color1 = series.m_pointStyle.m_color1RD.CalculateGradient(highlightColor, 50);

@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				else if (m.m_mouseHighlight == Highlight.Simple)
 				{
-					colorNew = DefaultColors.rbipu.ToColorRD();
+					colorNew = DefaultColors.SimpleHighlightGradient.ToColorRD();
 				}
 
 				RenderingEngineBase.jjbmh rem = new RenderingEngineBase.jjbmh();
@@ -70,14 +70,14 @@ namespace ElvaRo.WPF.Charting
 			// Size is measured only while empty, so callers that change the text must reset it
 			// first.
 			if (title.rbgwz == RectangleRD.Empty)
-			{ title.rbgwz = rbjbe(title.m_strTitleText, title.rbgjr); }
+			{ title.rbgwz = rbjbe(title.m_strTitleText, title.m_font); }
 
 			List<RenderingEngineBase.jkwrj> rtd = new List<RenderingEngineBase.jkwrj>();
 
 			// move text onto given position
 			RenderingDefinitions.PointFloat p = new RenderingDefinitions.PointFloat(posn.X, posn.Y);
 			RenderingEngineBase.jkwrj lc = new RenderingEngineBase.jkwrj(title, title, title.m_strTitleText, p, 
-				title.rbgjr, title.m_color, LabelAlignment.Center, LabelAlignment.Center, title.m_dAngle, ref title.rbgwz);
+				title.m_font, title.m_color, LabelAlignment.Center, LabelAlignment.Center, title.m_dAngle, ref title.rbgwz);
 
 			if (title == rbiwc.mibMouseOn.Item && title.m_mouseHighlight != Highlight.OFF)
 			{
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					itemPie.rbivr = (itemPie.m_mouseHighlight != Highlight.OFF);
 
-					ColorRD colorFrame = DefaultColors.rbipu.ToColorRD();
+					ColorRD colorFrame = DefaultColors.SimpleHighlightGradient.ToColorRD();
 					if (itemPie.m_bBlinkOnMouseOver)
 					{
 						rbixa++;

@@ -33,6 +33,7 @@ namespace ElvaRo.WPF.Charting
 			m_renderOptions = new Views.RenderOptionsCommon(this);
 			m_chartOptions = new ChartOptions(this);
 			m_fillBackground = new Fill(this);
+			m_title = new Titles.ChartTitle(this);
 		}
 
 		/// <summary>XY view.</summary>
@@ -49,6 +50,53 @@ namespace ElvaRo.WPF.Charting
 
 		/// <summary>3D pie view.</summary>
 		public ViewPie3D ViewPie3D { get { return m_viewPie3D; } }
+
+		/// <summary>The view that is shown.</summary>
+		public ActiveView ActiveView
+		{
+			get { return m_chartType; }
+			set
+			{
+				if (m_chartType != value)
+				{
+					m_chartType = value;
+					RequestInvalidate();
+				}
+			}
+		}
+
+		/// <summary>Rendering options: device type, anti-aliasing, fonts.</summary>
+		public Views.RenderOptionsCommon ChartRenderOptions { get { return m_renderOptions; } }
+
+		/// <summary>Chart options.</summary>
+		public ChartOptions Options { get { return m_chartOptions; } }
+
+		/// <summary>The fill behind the views.</summary>
+		public Fill ChartBackground { get { return m_fillBackground; } }
+
+		/// <summary>The chart title.</summary>
+		public Titles.ChartTitle Title { get { return m_title; } }
+
+		/// <summary>The chart's name.</summary>
+		public string ChartName { get; set; }
+
+		/// <summary>
+		/// The colour theme; a new theme is applied to every view (as 016's ColorThemeChanged:
+		/// setting the same theme again keeps colours set by hand).
+		/// </summary>
+		public ColorTheme ColorTheme
+		{
+			get { return rbked; }
+			set
+			{
+				if (rbked != value)
+				{
+					rbked = value;
+					rbjog(value);
+					RequestInvalidate();
+				}
+			}
+		}
 
 		/// <summary>
 		/// Starts a batch of changes: the chart is not redrawn until the matching EndUpdate.

@@ -123,7 +123,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             // A highlighted line is drawn 2 pixels wider and in a 50% blend of its
                             // own colour with the highlight colour.
                             if (constantLine.IsHighlighted()) {
-                                ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu)
+                                ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient)
                                     ;
                                 float extraWidth = 0;
                                 if (constantLine.m_mouseHighlight == Highlight.Blink) {
@@ -328,11 +328,11 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // the shadow offset.
             if (annotation.m_style != AnnotationStyle.Arrow) {
                 if (annotation.m_shadow.m_bVisible) {
-                    if (annotation.rbqqn != null) {
+                    if (annotation.m_ddGDIShadowFillStencil != null) {
                         ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - size.Width / 2 + annotation.m_shadow.m_offset.m_iX, center.Y - size.Height / 2 + annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
                         this.rbjfx.rbhmv(textArea);
                         this.rbjfx.rbhmh();
-                        this.rbkav(annotation.rbqqn);
+                        this.rbkav(annotation.m_ddGDIShadowFillStencil);
 
                         this.rbjfx.rbhnq(clipRegion);
 
@@ -351,13 +351,13 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 }
             }
 
-            if (annotation.rbqqi != null) {
+            if (annotation.m_ddGDIArrowLineDrawData != null) {
                 this.rbjfx.rbhmv(backgroundArea);
                 // When the fill geometry exists, the background layer is masked by a margin
                 // rectangle and the fill geometry together with any clip region.
                 // ReleaseAnnotationClip pops that layer only when a fill or clip was actually
                 // pushed.
-                if (annotation.IsFilledStyle() && annotation.rbqqm != null) {
+                if (annotation.IsFilledStyle() && annotation.m_ddGDIFillStencil != null) {
                     this.rbjfx.rbhmh(this.rbjad);
                     if (annotation.m_bLimitInsideGraphMargins) {
                         this.rbjfx.rbhmg(this.rbjfz);
@@ -365,7 +365,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     else {
                         this.rbjfx.rbhmg(this.rbjga);
                     }
-                    this.rbjfx.rbhnq(annotation.rbqqm);
+                    this.rbjfx.rbhnq(annotation.m_ddGDIFillStencil);
 
                     this.rbjfx.rbhnq(clipRegion);
 
@@ -374,25 +374,25 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 else {
                     this.ApplyAnnotationClip(annotation, clipRegion);
                 }
-                this.rbjfx.rbhme(annotation.rbqqi);
-                if (annotation.rbqqj != null) {
-                    this.rbjfx.rbhme(annotation.rbqqj);
+                this.rbjfx.rbhme(annotation.m_ddGDIArrowLineDrawData);
+                if (annotation.m_ddGDIArrowBeginTip != null) {
+                    this.rbjfx.rbhme(annotation.m_ddGDIArrowBeginTip);
                 }
-                if (annotation.rbqqk != null) {
-                    this.rbjfx.rbhme(annotation.rbqqk);
+                if (annotation.m_ddGDIArrowEndTip != null) {
+                    this.rbjfx.rbhme(annotation.m_ddGDIArrowEndTip);
                 }
-                this.ReleaseAnnotationClip(annotation.rbqqm, clipRegion);
+                this.ReleaseAnnotationClip(annotation.m_ddGDIFillStencil, clipRegion);
             }
 
             this.rbjfx.rbhmv(textArea);
             // With break clipping active, the fill, border and text are drawn only when the
             // annotation flag allows drawing across the break.
             if (!clipOnScaleBreak || annotation.rbquy) {
-                if (annotation.rbqqm != null) {
+                if (annotation.m_ddGDIFillStencil != null) {
                     if (annotation.m_fill.m_enumStyle != RectFillStyle.None) {
                         if (annotation.IsFilledStyle()) {
                             this.rbjfx.rbhmh();
-                            this.rbkav(annotation.rbqqm);
+                            this.rbkav(annotation.m_ddGDIFillStencil);
 
                             this.rbjfx.rbhnq(clipRegion);
                             this.rbjfx.rbhmi();
@@ -414,8 +414,8 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     }
                 }
 
-                if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow && annotation.rbqql != null) {
-                    this.RenderAnnotationBorder(pass, annotation, annotation.rbqql, clipRegion);
+                if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow && annotation.m_ddGDIBorder != null) {
+                    this.RenderAnnotationBorder(pass, annotation, annotation.m_ddGDIBorder, clipRegion);
                 }
 
                 if (annotation.m_textStyle.m_bVisible) {
@@ -511,7 +511,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     private void RenderAnnotationText(ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, ElvaRo.RenderingDefinitions.PointFloat textLocation, ElvaRo.RenderingDefinitions.PointFloat textAnchor) {
         // Position is truncated to whole pixels so text lands on pixel boundaries.
         ElvaRo.RenderingDefinitions.PointFloat location = new ElvaRo.RenderingDefinitions.PointFloat((int)textLocation.X, (int)textLocation.Y);
-        global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.rbgjr;
+        global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.m_font;
         annotation.rbqtp(true);
         ElvaRo.RenderingDefinitions.PointFloat rowPosition;
         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;

@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.Charting
        tmpRect = new ElvaRo.RenderingDefinitions.RectangleRD(m_viewXY.rblup.Left, yGraphSegment_Top, m_viewXY.rblup.Width, yGraphSegment_Height);
       else //behind series - clip to segment area.
       {
-       AxisRange clippingSeg = axisX.m_segments.ListVisibleRangePage0[axisX.rbqio];
+       AxisRange clippingSeg = axisX.m_segments.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
        tmpRect = new ElvaRo.RenderingDefinitions.RectangleRD(clippingSeg.DrawRectangle.X, yGraphSegment_Top, clippingSeg.DrawRectangle.Width, yGraphSegment_Height);
       }
       tmpRect.Intersect(yRect);
@@ -327,9 +327,9 @@ namespace ElvaRo.WPF.Charting
      if (mode == 0)
      {
       int axisSegmentCount = axisX.m_segments.ListVisibleRangePage0.Count;
-      if (0 <= axisX.rbqio && axisX.rbqio < axisSegmentCount)
+      if (0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < axisSegmentCount)
       {
-       AxisRange seg = axisX.m_segments.ListVisibleRangePage0[axisX.rbqio];
+       AxisRange seg = axisX.m_segments.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
        ElvaRo.RenderingDefinitions.RectangleRD tmpRect = seg.DrawRectangle;
        // When the line runs continuously across a scale break, the segment is widened by the break
        // gap. On a reversed axis the segment is also shifted left by that gap, so the widening

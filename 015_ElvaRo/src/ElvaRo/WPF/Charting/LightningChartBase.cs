@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting
                         // while its height is below 1.
                         if (textSize.Height < 1)
                         {
-                            textSize = m_rd.MeasureString(band.m_title.m_strTitleText, band.m_title.rbgjr);
+                            textSize = m_rd.MeasureString(band.m_title.m_strTitleText, band.m_title.m_font);
                             band.m_title.rbgwz = textSize;
                         }
                         if (tmpRects[0].Height < textSize.Height * 2)
@@ -411,7 +411,7 @@ namespace ElvaRo.WPF.Charting
                         // Unlike the Y-axis band, the cache is tested on Width.
                         if (textSize.Width < 1)
                         {
-                            textSize = m_rd.MeasureString(band.m_title.m_strTitleText, band.m_title.rbgjr);
+                            textSize = m_rd.MeasureString(band.m_title.m_strTitleText, band.m_title.m_font);
                             band.m_title.rbgwz = textSize;
                         }
                         // The strip is widened to twice the text height. Width 10 and text height
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.Charting
                 textPoint1 = annotation.m_pnTextLocation0;
                 textPoint2 = annotation.m_pnTextAnchor0;
 
-                shadowArea = annotation.rbqpy;
+                shadowArea = annotation.m_ddShadowFillStencil0;
                 arrowLine = annotation.m_ddArrowLineDrawData0;
                 arrowHead1 = annotation.m_ddArrowBeginTip0;
                 arrowHead2 = annotation.m_ddArrowEndTip0;
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.Charting
                 textPoint1 = annotation.m_pnTextLocation1;
                 textPoint2 = annotation.m_pnTextAnchor1;
 
-                shadowArea = annotation.rbqpz;
+                shadowArea = annotation.m_ddShadowFillStencil1;
                 arrowLine = annotation.m_ddArrowLineDrawData1;
                 arrowHead1 = annotation.m_ddArrowBeginTip1;
                 arrowHead2 = annotation.m_ddArrowEndTip1;
@@ -879,7 +879,7 @@ namespace ElvaRo.WPF.Charting
                         if ((((int)annotation.m_interactionState != (int)Highlight.None && annotation.m_bSelected) || annotation.rbivs) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple))
 #pragma warning restore 618
                         {
-                            ElvaRo.RenderingDefinitions.ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
+                            ElvaRo.RenderingDefinitions.ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 #pragma warning disable 618
                             if (annotation.m_mouseHighlight == Highlight.Blink)
 #pragma warning restore 618
@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.Charting
                             else if (annotation.m_mouseHighlight == Highlight.Simple)
 #pragma warning restore 618
                             {
-                                highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu);
+                                highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             }
                             ElvaRo.WPF.Charting.Fill highlightFill = new ElvaRo.WPF.Charting.Fill((IChartNode)null);
                             // An alpha of 100 out of 255 lets the fill show through the highlight.
@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 // Handles are drawn when rbkpl is set or the clip state is anything but Inside.
                 // The draw area is set again before each handle kind.
-                if (annotation.m_bSelected || annotation.rbqqu != RectangleClipState.Inside)
+                if (annotation.m_bSelected || annotation.m_eMouseOverState != RectangleClipState.Inside)
                 {
                     m_rd.EnableAntiAlias(true);
                     var handlesClipped = rbjyj(annotation, fillClip);

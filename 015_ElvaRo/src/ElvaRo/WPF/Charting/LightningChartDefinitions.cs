@@ -186,12 +186,12 @@ namespace ElvaRo.WPF.Charting
             {
                 if (!axis.m_bCustomTicksEnabled)
                 {
-                    tickValues = axis.m_segments.ListVisibleRangePage0[axis.rbqio].MajorTicks;
+                    tickValues = axis.m_segments.ListVisibleRangePage0[axis.m_iVisibleRangeIndex0].MajorTicks;
                 }
             }
             else if (!axis.m_bCustomTicksEnabled && 0 < axis.m_segments.ListVisibleRangePage1.Count)
             {
-                tickValues = axis.m_segments.ListVisibleRangePage1[axis.rbqip].MajorTicks;
+                tickValues = axis.m_segments.ListVisibleRangePage1[axis.m_iVisibleRangeIndex1].MajorTicks;
             }
             valueFormat = axis.rbqls;
             state.rbklk = axis.rbqlt;
@@ -721,11 +721,11 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             gridColors = axis.rbqmn(majorGridPoints, customTickColors, customTickFlags, rbixc, rbixd, axis.m_majorGrid);
                                         }
-                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid0, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, gridColors, true);
+                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid0, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, gridColors);
                                     }
                                     else
                                     {
-                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid0, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+                                        m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_ddMajorGrid0, rbjzj(majorGridPoints.ToRenderingType(), true, axis.m_majorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePatternDense(axis.m_majorGrid.m_enumPattern), axis.m_majorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                     }
                                 }
                                 if (segment != null)
@@ -905,7 +905,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(minorTickCache[axisIndex]);
                             }
-                            minorTickCache[axisIndex] = m_rd.MakeLineDrawData(minorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+                            minorTickCache[axisIndex] = m_rd.MakeLineDrawData(minorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                         }
                         m_rd.DrawWithDrawData(minorTickCache[axisIndex]);
                     }
@@ -935,11 +935,11 @@ namespace ElvaRo.WPF.Charting
                             PointFloat[] majorPoints = rbjwj(majorTickPoints, state.rbklg, state.rbklh);
                             if (axis.m_bCustomTicksEnabled)
                             {
-                                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref customMajorTicks, majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customTickColors, true);
+                                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref customMajorTicks, majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customTickColors);
                             }
                             else
                             {
-                                majorTickCache[axisIndex] = m_rd.MakeLineDrawData(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+                                majorTickCache[axisIndex] = m_rd.MakeLineDrawData(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                             }
                         }
                         if (axis.m_bCustomTicksEnabled)
@@ -1164,7 +1164,7 @@ namespace ElvaRo.WPF.Charting
                     // Text size is measured only while rbgwz is Empty, and then reused.
                     if (axis.m_title.rbgwz == RectangleRD.Empty)
                     {
-                        axis.m_title.rbgwz = rbjbe(axis.m_title.m_strTitleText, axis.m_title.rbgjr);
+                        axis.m_title.rbgwz = rbjbe(axis.m_title.m_strTitleText, axis.m_title.m_font);
                     }
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = CreateTitleAxisXIfNeeded(axis, axis.m_title, titleY, ref titleLabels, hardware, false);
                     if (hardware)
@@ -1216,7 +1216,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (axis.m_units.rbgwz == RectangleRD.Empty)
                     {
-                        axis.m_units.rbgwz = rbjbe(axis.m_units.m_strTitleText, axis.m_units.rbgjr);
+                        axis.m_units.rbgwz = rbjbe(axis.m_units.m_strTitleText, axis.m_units.m_font);
                     }
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsLabel = CreateTitleAxisXIfNeeded(axis, axis.m_units, titleY, ref titleLabels, hardware, true);
                     if (hardware)

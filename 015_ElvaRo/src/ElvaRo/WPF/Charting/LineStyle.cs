@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.Charting
 		/// cache are rebuilt from it.
 		/// </summary>
 		[NonSerialized()]
-		internal ColorRD m_color = (ColorRD)DefaultColors.rbirz[0];
+		internal ColorRD m_color = (ColorRD)DefaultColors.SeriesForBlackBackground[0];
 		internal System.Windows.Media.Color m_colorUI;
 
 

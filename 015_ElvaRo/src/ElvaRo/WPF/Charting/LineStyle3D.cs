@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting
 			}
 		}
 		[NonSerialized()]
-		internal ColorRD m_color = DefaultColors.rbirz[0].ToColorRD();
+		internal ColorRD m_color = DefaultColors.SeriesForBlackBackground[0].ToColorRD();
 		internal System.Windows.Media.Color m_colorUI;
 
 		/// <summary>
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.Charting
 		#region Keeping up to date "cached" forms for better rendering performance
 
 		[NonSerialized()]
-		internal int m_iColorCached = ExtensionsClass.rbhbh(DefaultColors.rbirz[0]);
+		internal int m_iColorCached = ExtensionsClass.rbhbh(DefaultColors.SeriesForBlackBackground[0]);
 		[NonSerialized()]
 		internal global::ElvaRo.RenderingDefinitions.LineJointMitering m_dashStyle;
 
@@ -271,13 +271,13 @@ namespace ElvaRo.WPF.Charting
 			}
 		}
 		[NonSerialized()]
-		internal ColorRD m_color = DefaultColors.rbiqo.ToColorRD();
+		internal ColorRD m_color = DefaultColors.ZoomRectangle.ToColorRD();
 		internal System.Windows.Media.Color m_colorUI;
 
 		#region Keeping up to date "cached" forms for better rendering performance
 
 		[NonSerialized()]
-		internal int m_iColorCached = ExtensionsClass.rbhbh(DefaultColors.rbiqo);
+		internal int m_iColorCached = ExtensionsClass.rbhbh(DefaultColors.ZoomRectangle);
 
 		#endregion
 

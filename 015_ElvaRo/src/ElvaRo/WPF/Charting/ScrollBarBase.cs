@@ -980,8 +980,8 @@ namespace ElvaRo.WPF.Charting
             // the cached values and the properties agree.
             m_backgroundFill = new Fill(this);
             m_backgroundFill.m_enumStyle = RectFillStyle.ColorOnly;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.mtsnw, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulb), ref m_backgroundFill.m_colorUI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.mtuot, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulc), ref m_backgroundFill.m_colorGradientUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.mtsnw, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_BackgroundFill_Color), ref m_backgroundFill.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.mtuot, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_BackgroundFill_GradientColor), ref m_backgroundFill.m_colorGradientUI);
             m_backgroundFill.m_dGradientDirection = 90;
             m_backgroundFill.SetCurrentValue(Fill.StyleProperty, m_backgroundFill.m_enumStyle);
             m_backgroundFill.SetCurrentValue(Fill.ColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_backgroundFill.mtsnw));
@@ -997,8 +997,8 @@ namespace ElvaRo.WPF.Charting
             if (m_border != null)
                 m_border.Dispose();
             m_border = new Border(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_border.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuld), ref m_border.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_border.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtule), ref m_border.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_Border_Color1), ref m_border.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_Border_Color2), ref m_border.m_color2UI);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.Outer;
             m_border.SetCurrentValue(Border.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_border.mtubx));
@@ -1074,12 +1074,12 @@ namespace ElvaRo.WPF.Charting
             if (m_buttonOptions != null)
                 m_buttonOptions.Dispose();
             m_buttonOptions = new ScrollButtonOptions(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtwny, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulh), ref m_buttonOptions.m_buttonShape.m_color2UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulk), ref m_buttonOptions.m_symbol.m_color2UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtwny, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtwny, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_BorderColor), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Color1), ref m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Color2), ref m_buttonOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color1), ref m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color2), ref m_buttonOptions.m_symbol.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtwny, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Icon_BorderColor), ref m_buttonOptions.m_symbol.m_colorBorderUI);
             m_buttonOptions.m_symbol.m_dBorderWidth = 0;
             m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.mtwny));
             m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.mtubx));
@@ -1097,9 +1097,9 @@ namespace ElvaRo.WPF.Charting
                 m_scrollThumbOptions.Dispose();
             m_scrollThumbOptions = new ScrollThumbOptions(this);
             m_scrollThumbOptions.m_style = ScrollButtonStyle.Rectangle;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtwny, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuln), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtwny, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ScrollThumbOptions_BorderColor), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color1), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color2), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
             m_scrollThumbOptions.SetCurrentValue(ScrollThumbOptions.StyleProperty, m_scrollThumbOptions.m_style);
             m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.mtwny));
             m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.mtubx));

@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting
 			if (font.m_Parent is Titles.TitleBase)
 			{
 				Titles.TitleBase title = font.m_Parent as Titles.TitleBase;
-				title.rbgjr = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(title.m_fontRef);
+				title.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(title.m_fontRef);
 				title.rbnbf = new RenderingDefinitions.SizeFloat(-1f, -1f);
 				title.rbgwz = RenderingDefinitions.RectangleRD.Empty;
 				if (title.m_Parent is SeriesXY.BarSeries)
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting
 			else if (font.m_Parent is Annotations.AnnotationTextStyle)
 			{
 				Annotations.AnnotationTextStyle textStyle = font.m_Parent as Annotations.AnnotationTextStyle;
-				textStyle.rbgjr = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textStyle.rbqux);
+				textStyle.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textStyle.FontInternal);
 				if (textStyle.m_Parent is Annotations.AnnotationBase)
 					(textStyle.m_Parent as Annotations.AnnotationBase).FreeDrawData(tawax.rbfla);
 			}

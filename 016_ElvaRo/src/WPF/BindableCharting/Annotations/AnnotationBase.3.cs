@@ -131,9 +131,9 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                         if (bArrow1 || bArrow2 || bArrow3 || bArrow4)
                         {
                             //make 'mouth'
-                            PointFloat pn25 = ChartTools.SolvePointBetweenPoints(pnArrow1Cross.ToChartType(), pnArrow2Cross.ToChartType(), 0.25f);
-                            PointFloat pn50 = ChartTools.SolvePointBetweenPoints(pnArrow1Cross.ToChartType(), pnArrow2Cross.ToChartType(), 0.5f);
-                            PointFloat pn75 = ChartTools.SolvePointBetweenPoints(pnArrow1Cross.ToChartType(), pnArrow2Cross.ToChartType(), 0.75f);
+                            PointFloat pn25 = ChartTools.SolvePointBetweenPoints(pnArrow1Cross.ToChartType(), pnArrow2Cross.ToChartType(), 0.25f).ToRenderingType();
+                            PointFloat pn50 = ChartTools.SolvePointBetweenPoints(pnArrow1Cross.ToChartType(), pnArrow2Cross.ToChartType(), 0.5f).ToRenderingType();
+                            PointFloat pn75 = ChartTools.SolvePointBetweenPoints(pnArrow1Cross.ToChartType(), pnArrow2Cross.ToChartType(), 0.75f).ToRenderingType();
 
                             //calc distances from target coord.
                             float f25 = (pnRenderTargetCoord.X - pn25.X) * (pnRenderTargetCoord.X - pn25.X) + (pnRenderTargetCoord.Y - pn25.Y) * (pnRenderTargetCoord.Y - pn25.Y);

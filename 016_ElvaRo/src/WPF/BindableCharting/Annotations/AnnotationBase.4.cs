@@ -324,9 +324,9 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             // squared, so no square root is needed.
             if (bTipInside2 || bTipInside3 || bTipInside0 || bTipInside1)
             {
-                PointFloat pn_bubble_TIP0First = ChartTools.SolvePointBetweenPoints(pn_bubble_TIP0.ToChartType(), pn_bubble_TIP1.ToChartType(), 0.25f);
-                PointFloat pn_bubble_TIP0Middle = ChartTools.SolvePointBetweenPoints(pn_bubble_TIP0.ToChartType(), pn_bubble_TIP1.ToChartType(), 0.5f);
-                PointFloat pn_bubble_TIP0Bot = ChartTools.SolvePointBetweenPoints(pn_bubble_TIP0.ToChartType(), pn_bubble_TIP1.ToChartType(), 0.75f);
+                PointFloat pn_bubble_TIP0First = ChartTools.SolvePointBetweenPoints(pn_bubble_TIP0.ToChartType(), pn_bubble_TIP1.ToChartType(), 0.25f).ToRenderingType();
+                PointFloat pn_bubble_TIP0Middle = ChartTools.SolvePointBetweenPoints(pn_bubble_TIP0.ToChartType(), pn_bubble_TIP1.ToChartType(), 0.5f).ToRenderingType();
+                PointFloat pn_bubble_TIP0Bot = ChartTools.SolvePointBetweenPoints(pn_bubble_TIP0.ToChartType(), pn_bubble_TIP1.ToChartType(), 0.75f).ToRenderingType();
 
                 float X0Dist = (pnRenderTargetCoord.X - pn_bubble_TIP0First.X) * (pnRenderTargetCoord.X - pn_bubble_TIP0First.X)
                      + (pnRenderTargetCoord.Y - pn_bubble_TIP0First.Y) * (pnRenderTargetCoord.Y - pn_bubble_TIP0First.Y);

@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 
 namespace ElvaRo.WPF.BindableCharting.Axes
 {
+    using PointDouble2D = ElvaRo.RenderingDefinitions.PointDouble2D;
     /// <summary>
     /// X axis class.
     /// </summary>

@@ -11,6 +11,7 @@ using ElvaRo.WPF.BindableCharting.TypeConverters;
 
 namespace ElvaRo.WPF.BindableCharting.Maps
 {
+    using PointDouble2D = ElvaRo.RenderingDefinitions.PointDouble2D;
 	/// <summary>
 	/// Stencil area used to mask in/out areas when drawing data.
 	/// </summary>

@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             Construct();
         }
 
-		internal override void rbriy(ChartNode obj)
+		internal override void ImplDispose(ChartNode obj)
 		{
 			if (m_bAttachedToViewer && m_ownerView != null && m_ownerView.Chart != null && m_ownerView.Chart.m_viewXY.m_listBarSeries != null)
 			{

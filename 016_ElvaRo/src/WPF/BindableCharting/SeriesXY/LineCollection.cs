@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         #endregion
 
         #region Event handlers
-        internal override void rbriy(ChartNode node)
+        internal override void ImplDispose(ChartNode node)
         {
             // A disposed series removes itself from the owning view's list of line collections, so
             // the view no longer draws it.

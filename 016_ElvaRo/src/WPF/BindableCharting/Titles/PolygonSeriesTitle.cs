@@ -14,6 +14,7 @@ using System.Runtime.Serialization;
 
 namespace ElvaRo.WPF.BindableCharting.Titles
 {
+    using PointDouble2D = ElvaRo.RenderingDefinitions.PointDouble2D;
     /// <summary>
     /// Title for a polygon series. It starts hidden. Its alignment, offset, margin limiting and
     /// placement settings are dependency properties, and the change callbacks copy them into the m_

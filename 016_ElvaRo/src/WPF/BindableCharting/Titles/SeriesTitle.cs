@@ -13,6 +13,7 @@ using ElvaRo.WPF.BindableCharting.SeriesXY;
 using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WPF.BindableCharting.Titles
 {
+    using PointDouble2D = ElvaRo.RenderingDefinitions.PointDouble2D;
     /// <summary>
     /// Series title class. It's a base class for most of series titles.
     /// </summary>

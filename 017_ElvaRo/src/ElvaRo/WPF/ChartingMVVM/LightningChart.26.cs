@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float[][][,] drawDataPositions2 = new float[seriesCount][][,];
             double[][][,] drawDataSpans = new double[seriesCount][][,];
 
-            jjkuy groupingData = new jjkuy(seriesCount);
+            AxisValueBuffer groupingData = new AxisValueBuffer(seriesCount);
 
             bool xAssignAsFreePos = true;
 
@@ -722,15 +722,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 mtuzs.mtpzj[bLine] = currentSeries.mtsnw;
 
                 //clip area
-                groupingData.mtxbg[bLine] = currentSeries.m_eLimitYToSegment;
-                groupingData.mtxbd[bLine] = markerHeight;
-                groupingData.mtxbc[bLine] = markerTop;
+                groupingData.m_limitYToSegment[bLine] = currentSeries.m_eLimitYToSegment;
+                groupingData.m_coordsY[bLine] = markerHeight;
+                groupingData.m_coordsX[bLine] = markerTop;
 
-                groupingData.mtujl[bLine] = currentSeries.mtwmv;
-                groupingData.mtujm[bLine] = currentSeries.mtwmw;
+                groupingData.m_axesX[bLine] = currentSeries.mtwmv;
+                groupingData.m_axesY[bLine] = currentSeries.mtwmw;
 
-                groupingData.mtxbe[bLine] = graphForceToValueStart;
-                groupingData.mtxbf[bLine] = graphForceToValueStop;
+                groupingData.m_valuesX[bLine] = graphForceToValueStart;
+                groupingData.m_valuesY[bLine] = graphForceToValueStop;
             }
 
             bool clipCalculatedToSegment = (mtuzv.mttbd != jjkrr.mttnl);

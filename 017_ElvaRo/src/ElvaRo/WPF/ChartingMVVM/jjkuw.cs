@@ -12,6 +12,7 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     /// <summary>
     /// Internal data of a point shape style.
     /// </summary>

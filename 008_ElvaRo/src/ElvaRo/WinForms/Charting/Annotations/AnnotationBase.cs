@@ -1334,15 +1334,15 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         internal bool pabli(ElvaRo.WinForms.Charting.Views.ViewBase view)
         {
-            if (natiw != null
+            if (m_Parent != null
             && view != null
-            && natiw != view)
+            && m_Parent != view)
             {
                 throw new ChartException(this, MessageType.InvalidOwnerViewForItem, "Ensure that Graphic  items are used with their respective View, see MSDN.\r\ne.g. ..ViewXY.Annotations & ViewPie.Annotations", true);
             }
-            return natiw != null
+            return m_Parent != null
             && view != null
-            && natiw == view
+            && m_Parent == view
             && ConvertTools.IsValid(m_Chart, false);
         }
 
@@ -1609,7 +1609,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             RD.PointFloat textLocation;
             RD.PointFloat textLocationBeforeAngle;
 
-            GeometryTools.eekcj(
+            GeometryTools.ComputeAlignedPosition(
                                size,
                                location,
                                new RD.PointFloat((float)m_pnAnchor.m_dX, (float)m_pnAnchor.m_dY),
@@ -1778,7 +1778,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 toRight.Y = rightMiddle.Y - center.Y;
             }
 
-            float horizontalRatio = GeometryTools.eekck(toTarget, toRight);
+            float horizontalRatio = GeometryTools.ProjectionFactor(toTarget, toRight);
 
             SharpDX.Vector2 topMiddle;
             {
@@ -1792,7 +1792,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 toTop.Y = topMiddle.Y - center.Y;
             }
 
-            float verticalRatio = GeometryTools.eekck(toTarget, toTop);
+            float verticalRatio = GeometryTools.ProjectionFactor(toTarget, toTop);
 
             {
                 float halfWidth = size.Width / 2f;
@@ -2043,7 +2043,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     new RD.PointFloat(corners[0].X, corners[0].Y),
                     new RD.PointFloat(corners[1].X, corners[1].Y)
                     };
-                    if (MathRoutines.npnyu(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         calloutStart = edge[0];
                         calloutEnd = edge[1];
@@ -2058,7 +2058,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     new RD.PointFloat(corners[2].X, corners[2].Y),
                     new RD.PointFloat(corners[3].X, corners[3].Y)
                     };
-                    if (MathRoutines.npnyu(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         calloutStart = edge[0];
                         calloutEnd = edge[1];
@@ -2073,7 +2073,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     new RD.PointFloat(corners[0].X, corners[0].Y),
                     new RD.PointFloat(corners[2].X, corners[2].Y)
                     };
-                    if (MathRoutines.npnyu(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         calloutStart = edge[0];
                         calloutEnd = edge[1];
@@ -2088,7 +2088,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     new RD.PointFloat(corners[1].X, corners[1].Y),
                     new RD.PointFloat(corners[3].X, corners[3].Y)
                     };
-                    if (MathRoutines.npnyu(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         calloutStart = edge[0];
                         calloutEnd = edge[1];
@@ -2104,9 +2104,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 || onTop
                 || onRight)
                 {
-                    RD.PointFloat quarter = ChartTools.whymu(calloutStart, calloutEnd, 0.25f);
-                    RD.PointFloat middle = ChartTools.whymu(calloutStart, calloutEnd, 0.5f);
-                    RD.PointFloat threeQuarters = ChartTools.whymu(calloutStart, calloutEnd, 0.75f);
+                    RD.PointFloat quarter = ChartTools.SolvePointBetweenPoints(calloutStart, calloutEnd, 0.25f);
+                    RD.PointFloat middle = ChartTools.SolvePointBetweenPoints(calloutStart, calloutEnd, 0.5f);
+                    RD.PointFloat threeQuarters = ChartTools.SolvePointBetweenPoints(calloutStart, calloutEnd, 0.75f);
                     float distanceQuarter = (target.X - quarter.X) * (target.X - quarter.X)
                          + (target.Y - quarter.Y) * (target.Y - quarter.Y);
                     float distanceThreeQuarters = (target.X - threeQuarters.X) * (target.X - threeQuarters.X)
@@ -2538,7 +2538,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         new RD.PointFloat(topEdgeLeft.X, topEdgeLeft.Y),
                         new RD.PointFloat(topEdgeRight.X, topEdgeRight.Y)
                     };
-                    if (MathRoutines.npnyu(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         calloutStart = edge[0];
                         calloutEnd = edge[1];
@@ -2553,7 +2553,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         new RD.PointFloat(bottomEdgeLeft.X, bottomEdgeLeft.Y),
                         new RD.PointFloat(bottomEdgeRight.X, bottomEdgeRight.Y)
                     };
-                    if (MathRoutines.npnyu(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         calloutStart = edge[0];
                         calloutEnd = edge[1];
@@ -2568,7 +2568,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         new RD.PointFloat(leftEdgeTop.X, leftEdgeTop.Y),
                         new RD.PointFloat(leftEdgeBottom.X, leftEdgeBottom.Y)
                     };
-                    if (MathRoutines.npnyu(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         calloutStart = edge[0];
                         calloutEnd = edge[1];
@@ -2583,7 +2583,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         new RD.PointFloat(rightEdgeTop.X, rightEdgeTop.Y),
                         new RD.PointFloat(rightEdgeBottom.X, rightEdgeBottom.Y)
                     };
-                    if (MathRoutines.npnyu(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         calloutStart = edge[0];
                         calloutEnd = edge[1];
@@ -2595,8 +2595,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // arc is hit, its entire arc is replaced by the pointer.
                 if (!found)
                 {
-                    RD.PointFloat[] arc = GeometryTools.eekcl(arcTopLeft);
-                    if (MathRoutines.npnyu(center, target, arc))
+                    RD.PointFloat[] arc = GeometryTools.ToPointFloats(arcTopLeft);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         calloutStart = arc[0];
                         calloutEnd = arc[arcLength - 1];
@@ -2606,8 +2606,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 if (!found)
                 {
-                    RD.PointFloat[] arc = GeometryTools.eekcl(arcBottomLeft);
-                    if (MathRoutines.npnyu(center, target, arc))
+                    RD.PointFloat[] arc = GeometryTools.ToPointFloats(arcBottomLeft);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         calloutStart = arc[0];
                         calloutEnd = arc[arcLength - 1];
@@ -2617,8 +2617,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 if (!found)
                 {
-                    RD.PointFloat[] arc = GeometryTools.eekcl(arcTopRight);
-                    if (MathRoutines.npnyu(center, target, arc))
+                    RD.PointFloat[] arc = GeometryTools.ToPointFloats(arcTopRight);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         calloutStart = arc[0];
                         calloutEnd = arc[arcLength - 1];
@@ -2628,8 +2628,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 if (!found)
                 {
-                    RD.PointFloat[] arc = GeometryTools.eekcl(arcBottomRight);
-                    if (MathRoutines.npnyu(center, target, arc))
+                    RD.PointFloat[] arc = GeometryTools.ToPointFloats(arcBottomRight);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         calloutStart = arc[0];
                         calloutEnd = arc[arcLength - 1];
@@ -2643,9 +2643,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             || onTop
             || onRight)
             {
-                RD.PointFloat quarterPoint = ChartTools.whymu(calloutStart, calloutEnd, 0.25f);
-                RD.PointFloat middlePoint = ChartTools.whymu(calloutStart, calloutEnd, 0.5f);
-                RD.PointFloat threeQuarterPoint = ChartTools.whymu(calloutStart, calloutEnd, 0.75f);
+                RD.PointFloat quarterPoint = ChartTools.SolvePointBetweenPoints(calloutStart, calloutEnd, 0.25f);
+                RD.PointFloat middlePoint = ChartTools.SolvePointBetweenPoints(calloutStart, calloutEnd, 0.5f);
+                RD.PointFloat threeQuarterPoint = ChartTools.SolvePointBetweenPoints(calloutStart, calloutEnd, 0.75f);
                 float distanceQuarter = (target.X - quarterPoint.X) * (target.X - quarterPoint.X)
                             + (target.Y - quarterPoint.Y) * (target.Y - quarterPoint.Y);
                 float distanceThreeQuarters = (target.X - threeQuarterPoint.X) * (target.X - threeQuarterPoint.X)
@@ -3293,7 +3293,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             RD.PointFloat textLocation, textLocationBeforeAngle;
 
-            GeometryTools.eekcj(
+            GeometryTools.ComputeAlignedPosition(
                 size,
                 location,
                 new RD.PointFloat((float)m_pnAnchor.m_dX, (float)m_pnAnchor.m_dY),
@@ -3470,7 +3470,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         new RD.PointFloat(topEdgeLeft.X, topEdgeLeft.Y),
                         new RD.PointFloat(topEdgeRight.X, topEdgeRight.Y)
                     };
-                    if (MathRoutines.npnyu(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         calloutStart = edge[0];
                         calloutEnd = edge[1];
@@ -3485,7 +3485,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         new RD.PointFloat(bottomEdgeLeft.X, bottomEdgeLeft.Y),
                         new RD.PointFloat(bottomEdgeRight.X, bottomEdgeRight.Y)
                     };
-                    if (MathRoutines.npnyu(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         calloutStart = edge[0];
                         calloutEnd = edge[1];
@@ -3500,7 +3500,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         new RD.PointFloat(leftEdgeTop.X, leftEdgeTop.Y),
                         new RD.PointFloat(leftEdgeBottom.X, leftEdgeBottom.Y)
                     };
-                    if (MathRoutines.npnyu(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         calloutStart = edge[0];
                         calloutEnd = edge[1];
@@ -3515,7 +3515,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         new RD.PointFloat(rightEdgeTop.X, rightEdgeTop.Y),
                         new RD.PointFloat(rightEdgeBottom.X, rightEdgeBottom.Y)
                     };
-                    if (MathRoutines.npnyu(center, target, edge))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, edge))
                     {
                         calloutStart = edge[0];
                         calloutEnd = edge[1];
@@ -3525,8 +3525,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 if (!found)
                 {
-                    RD.PointFloat[] arc = GeometryTools.eekcl(arcTopLeft);
-                    if (MathRoutines.npnyu(center, target, arc))
+                    RD.PointFloat[] arc = GeometryTools.ToPointFloats(arcTopLeft);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         calloutStart = arc[0];
                         calloutEnd = arc[arcLength - 1];
@@ -3536,8 +3536,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 if (!found)
                 {
-                    RD.PointFloat[] arc = GeometryTools.eekcl(arcBottomLeft);
-                    if (MathRoutines.npnyu(center, target, arc))
+                    RD.PointFloat[] arc = GeometryTools.ToPointFloats(arcBottomLeft);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         calloutStart = arc[0];
                         calloutEnd = arc[arcLength - 1];
@@ -3547,8 +3547,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 if (!found)
                 {
-                    RD.PointFloat[] arc = GeometryTools.eekcl(arcTopRight);
-                    if (MathRoutines.npnyu(center, target, arc))
+                    RD.PointFloat[] arc = GeometryTools.ToPointFloats(arcTopRight);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         calloutStart = arc[0];
                         calloutEnd = arc[arcLength - 1];
@@ -3558,8 +3558,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 if (!found)
                 {
-                    RD.PointFloat[] arc = GeometryTools.eekcl(arcBottomRight);
-                    if (MathRoutines.npnyu(center, target, arc))
+                    RD.PointFloat[] arc = GeometryTools.ToPointFloats(arcBottomRight);
+                    if (MathRoutines.IntersectsWithAnyLineSegment(center, target, arc))
                     {
                         calloutStart = arc[0];
                         calloutEnd = arc[arcLength - 1];
@@ -3573,9 +3573,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             || onTop
             || onRight)
             {
-                RD.PointFloat quarterPoint = ChartTools.whymu(calloutStart, calloutEnd, 0.25f);
-                RD.PointFloat middlePoint = ChartTools.whymu(calloutStart, calloutEnd, 0.5f);
-                RD.PointFloat threeQuarterPoint = ChartTools.whymu(calloutStart, calloutEnd, 0.75f);
+                RD.PointFloat quarterPoint = ChartTools.SolvePointBetweenPoints(calloutStart, calloutEnd, 0.25f);
+                RD.PointFloat middlePoint = ChartTools.SolvePointBetweenPoints(calloutStart, calloutEnd, 0.5f);
+                RD.PointFloat threeQuarterPoint = ChartTools.SolvePointBetweenPoints(calloutStart, calloutEnd, 0.75f);
                 float distanceQuarter = (navgh.X - quarterPoint.X) * (navgh.X - quarterPoint.X)
                     + (navgh.Y - quarterPoint.Y) * (navgh.Y - quarterPoint.Y);
                 float distanceThreeQuarters = (navgh.X - threeQuarterPoint.X) * (navgh.X - threeQuarterPoint.X)
@@ -4284,7 +4284,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // This modifier snaps rotation to 15° steps and makes resizes keep proportions or stay
             // symmetric.
-            bool constrained = (m_Chart.ibilk() & InteractionModifiers.Shift) != 0;
+            bool constrained = (m_Chart.GetModifierKeys() & InteractionModifiers.Shift) != 0;
 
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool buttonsPressed = args.weggq();
@@ -4694,8 +4694,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         SharpDX.Vector2 fromBottomLeft;
                         fromBottomLeft.X = anchorX - corners[2].X;
                         fromBottomLeft.Y = anchorY - corners[2].Y;
-                        float relativeX = GeometryTools.eekck(fromBottomLeft, bottomEdge);
-                        float relativeY = GeometryTools.eekck(fromBottomLeft, leftEdge);
+                        float relativeX = GeometryTools.ProjectionFactor(fromBottomLeft, bottomEdge);
+                        float relativeY = GeometryTools.ProjectionFactor(fromBottomLeft, leftEdge);
                         // The anchor is the pointer position projected onto the body's bottom and
                         // left edges. Y is flipped because the left edge vector points upward from
                         // the bottom-left corner.
@@ -5120,7 +5120,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             SharpDX.Vector2 corrected;
             corrected.X = centerToPosition.X - buttonDownOffset.X;
             corrected.Y = centerToPosition.Y - buttonDownOffset.Y;
-            float ratio = GeometryTools.eekck(corrected, centerToEdge);
+            float ratio = GeometryTools.ProjectionFactor(corrected, centerToEdge);
             return halfSize * (ratio - 1f);
         }
 
@@ -5142,7 +5142,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             SharpDX.Vector2 corrected;
             corrected.X = centerToPosition.X - buttonDownOffset.X;
             corrected.Y = centerToPosition.Y - buttonDownOffset.Y;
-            float ratio = GeometryTools.eekck(corrected, centerToCorner);
+            float ratio = GeometryTools.ProjectionFactor(corrected, centerToCorner);
             return halfDiagonal * (ratio - 1f);
         }
 
@@ -5241,7 +5241,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // pablk.
             if (this.m_textStyle.m_bVisible
             && this is AnnotationXY
-            && GeometryTools.eekcp(new PointFloat(x, y), pnLoc, pnLocBeforeAngle, new SizeFloat(natzp.Width, natzp.Height), m_dAngle))
+            && GeometryTools.IsInsideBox(new PointFloat(x, y), pnLoc, pnLocBeforeAngle, new SizeFloat(natzp.Width, natzp.Height), m_dAngle))
             {
                 return true;
             }
@@ -5703,7 +5703,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                             rejected = true;
                             if (ConvertTools.IsValid(this.m_Chart, false))
                             {
-                                this.m_Chart.ibikr(
+                                this.m_Chart.HandleChartMessage(
                                     MessageSeverity.Warning,
                                     MessageType.InvalidPropertySetting,
                                     this,
@@ -5751,7 +5751,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                             rejected = true;
                             if (ConvertTools.IsValid(this.m_Chart, false))
                             {
-                                this.m_Chart.ibikr(
+                                this.m_Chart.HandleChartMessage(
                                     MessageSeverity.Warning,
                                     MessageType.InvalidPropertySetting,
                                     this,
@@ -6015,7 +6015,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                             rejected = true;
                             if (ConvertTools.IsValid(this.m_Chart, false))
                             {
-                                this.m_Chart.ibikr(
+                                this.m_Chart.HandleChartMessage(
                                     MessageSeverity.Information,
                                     MessageType.InvalidPropertySetting,
                                     this,

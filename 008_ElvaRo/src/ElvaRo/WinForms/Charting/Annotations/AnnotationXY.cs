@@ -565,9 +565,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (natkp != null && amzcq != null)
                 {
                     double d10 = natkp.anfif.vuomg;
-                    double d1 = m_Chart.amwza;
+                    double d1 = m_Chart.lmtct;
                     double d2 = m_Chart.lmtkp;
-                    double d3 = m_Chart.amwza - m_Chart.lmtkr;
+                    double d3 = m_Chart.lmtct - m_Chart.lmtkr;
                     double d4 = natkp.m_dLogMinimum;
                     double d5 = natkp.m_dLogMinimum;
                     // When the X axis has a display block, its pixel span and value span replace
@@ -698,12 +698,12 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // than the graph ends up aligned to the right or bottom margin.
                 if (x00 < m_Chart.m_viewXY.m_iMarginLeft)
                     tmp.X = m_Chart.m_viewXY.m_iMarginLeft + width / 2 + 1 + ax;
-                if (m_Chart.amwza - m_Chart.m_viewXY.m_iMarginRight < x11)
-                    tmp.X = m_Chart.amwza - m_Chart.m_viewXY.m_iMarginRight - width / 2 - 1 + ax;
+                if (m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight < x11)
+                    tmp.X = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight - width / 2 - 1 + ax;
                 if (y00 < m_Chart.m_viewXY.m_iMarginTop)
                     tmp.Y = m_Chart.m_viewXY.m_iMarginTop + height / 2 + 1 + ay;
-                if (m_Chart.amwyz - m_Chart.m_viewXY.m_iMarginBottom < y11)
-                    tmp.Y = m_Chart.amwyz - m_Chart.m_viewXY.m_iMarginBottom - height / 2 - 1 + ay;
+                if (m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom < y11)
+                    tmp.Y = m_Chart.lmtcs - m_Chart.m_viewXY.m_iMarginBottom - height / 2 - 1 + ay;
 
                 // In target-relative mode the clamped position is written back as a new offset, so
                 // the annotation stays where it was clamped on the next pass.
@@ -826,18 +826,18 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 case AnnotationXYSizing.Automatic:
                     // The text is measured only once, when the bounds are still empty and a
                     // renderer exists.
-                    if (m_textStyle.m_bVisible && amvlr.IsEmpty && m_Chart.m_rd != null)
+                    if (m_textStyle.m_bVisible && natzp.IsEmpty && m_Chart.m_rd != null)
                     {
                         anfuj(false);
                     }
                     if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                     {
-                        anfvf(amvlr, ref size);
+                        anfvf(natzp, ref size);
                     }
                     else
                     {
-                        size.Width = amvlr.Width + 2 * m_iAutoSizePadding;
-                        size.Height = amvlr.Height + 2 * m_iAutoSizePadding;
+                        size.Width = natzp.Width + 2 * m_iAutoSizePadding;
+                        size.Height = natzp.Height + 2 * m_iAutoSizePadding;
                     }
                     // A drop shadow adds its offset on one side. A high-contrast outline adds 2
                     // pixels to each dimension.
@@ -883,18 +883,18 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else if (m_sizing == AnnotationXYSizing.Automatic)
             {
-                if (amvlr.IsEmpty && m_Chart.lmtlq != null)
+                if (natzp.IsEmpty && m_Chart.lmtlq != null)
                 {
                     anfuj(true);
                 }
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    anfvf(amvlr, ref size);
+                    anfvf(natzp, ref size);
                 }
                 else
                 {
-                    size.Width = amvlr.Width + 2 * m_iAutoSizePadding;
-                    size.Height = amvlr.Height + 2 * m_iAutoSizePadding;
+                    size.Width = natzp.Width + 2 * m_iAutoSizePadding;
+                    size.Height = natzp.Height + 2 * m_iAutoSizePadding;
                 }
                 if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
                 {
@@ -927,14 +927,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
             if (anakm == null)
                 return false;
             float a = anakm.m_iMarginLeft, b = anakm.m_iMarginTop,
-                c = m_Chart.amwza - anakm.m_iMarginRight, d = m_Chart.amwyz - anakm.m_iMarginBottom;
+                c = m_Chart.lmtct - anakm.m_iMarginRight, d = m_Chart.lmtcs - anakm.m_iMarginBottom;
             if (clipMode == 2)
             {
                 if (natkp == null)
                     return false;
                 if (sweepPageIndex == 0)
                 {
-                    a = natkp.anfhx.Left; c = natkp.anfhx.Right;
+                    a = natkp.navbl.Left; c = natkp.navbl.Right;
                 }
                 else
                 {
@@ -955,9 +955,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (!m_bClipWhenXAxisSweeping || clipMode < 2)
                 {
-                    a = 0; c = m_Chart.amwza;
+                    a = 0; c = m_Chart.lmtct;
                 }
-                b = 0; d = m_Chart.amwyz;
+                b = 0; d = m_Chart.lmtcs;
             }
             // Without an X axis both limits are negative infinity.
             double p = natkp != null ? natkp.m_dMinimum : double.NegativeInfinity,
@@ -1037,8 +1037,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else
             {
-                e.X = 0; e.Y = 0; e.Width = m_Chart.amwza;
-                e.Height = m_Chart.amwyz;
+                e.X = 0; e.Y = 0; e.Width = m_Chart.lmtct;
+                e.Height = m_Chart.lmtcs;
                 if (e.Contains(apn2))
                     return true;
                 avs[0].X = e.X; avs[0].Y = e.Y;
@@ -1051,7 +1051,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 avs[7].X = avs[0].X; avs[7].Y = avs[0].Y;
             }
             // Last test: whether the line from the box to the target crosses the area edges.
-            return MathRoutines.npnyu(apn, apn2, avs);
+            return MathRoutines.IntersectsWithAnyLineSegment(apn, apn2, avs);
         }
 
         /// <summary>
@@ -1138,9 +1138,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 delta = anfrr;
             else if (sweepPageIndex == 1)
                 delta = anfrs;
-            if (natkp.anfjc(amzbz + (int)delta.X, out d, false) == true)
+            if (natkp.anfjc(m_iMouseMoveOffsetFromDownX + (int)delta.X, out d, false) == true)
                 m_locationAxisValues.m_dX = d;
-            if (amzcq.anfjc(amzca + delta.Y, out d) == true)
+            if (amzcq.anfjc(m_iMouseMoveOffsetFromDownY + delta.Y, out d) == true)
                 m_locationAxisValues.m_dY = d;
             m_locationAxisValues.amymx();
         }

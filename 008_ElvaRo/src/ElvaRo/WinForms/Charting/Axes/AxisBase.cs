@@ -175,6 +175,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         internal double m_dZeroLogClamp = 1e-50;
 
+        // Draw data must be rebuilt (016 m_bIsDrawDataDirty); the chart clears it after the rebuild.
+        [NonSerialized]
+        internal bool natsc = true;
+
         internal double m_dLogBase = 10;
 
         internal const double d_dLabelTicksGapDefault2D = 5.0;
@@ -4270,6 +4274,17 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return this.FormatValueLabel(this, args);
             }
             return "";
+        }
+
+        /// <summary>
+        /// The FormatValueLabel handler's text, or without a handler the value in the given formats.
+        /// needsFallback tells that the handler gave no text.
+        /// </summary>
+        internal string DoFormatLabelValue(double value, string formatStringTime, string formatStringValue, out bool needsFallback)
+        {
+            string text = FormatValueLabel != null ? DoFormatLabelValue(value) : FormatAxisValue(value, formatStringTime, formatStringValue, true);
+            needsFallback = string.IsNullOrEmpty(text);
+            return text;
         }
 
         /// <summary>

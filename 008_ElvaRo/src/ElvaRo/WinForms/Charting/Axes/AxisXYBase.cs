@@ -246,6 +246,12 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal bool m_bScrollingNow;
         internal bool navbp { get { return m_bScrollingNow; } set { m_bScrollingNow = value; } }
 
+        // First and last bar group of the chart's last bar layout on this axis (null when it made none).
+        [NonSerialized]
+        internal BarGroup navbj;
+        [NonSerialized]
+        internal BarGroup navbk;
+
         /// <summary>
         /// Range that a zoom revert returns to.
         /// </summary>

@@ -22,6 +22,15 @@ namespace ElvaRo.WinForms.Charting.Axes
     {
         // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
         [NonSerialized] internal bool navdt; // m_bCachedTopAndHeight
+        [NonSerialized] internal string navcq; // m_strCreatedTickTextFormat
+        [NonSerialized] internal string navcr; // m_strCreatedTimeFormat
+        // The label time and number formats in use (Construct_ starts them from the label formats).
+        [NonSerialized] internal string nauzd;
+        [NonSerialized] internal string nauzc;
+        // The format that the chart picks for this axis's labels (LanneRen.22).
+        [NonSerialized] internal string navdw;
+        // The bar groups of the chart's last bar layout on this axis.
+        [NonSerialized] internal List<BarGroup> navde;
         #region Public properties
 
         /// <summary>
@@ -232,7 +241,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         internal override void ywnjt(ChartNode node)
         {
-            Views.ViewXY.ViewXY viewXY = natiw as Views.ViewXY.ViewXY;
+            Views.ViewXY.ViewXY viewXY = m_Parent as Views.ViewXY.ViewXY;
             // Removal from the view's list happens only when dwjyf is set.
             if (m_bDisposeCompleted && viewXY != null && viewXY.m_listYAxes != null)
                 viewXY.m_listYAxes.Remove((AxisY)node);
@@ -403,7 +412,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal bool IsAlignmentTheAutomaticPlacementSide(AlignmentHorizontal align)
         {
-            Views.ViewXY.ViewXY view = natiw as Views.ViewXY.ViewXY;
+            Views.ViewXY.ViewXY view = m_Parent as Views.ViewXY.ViewXY;
             if (view == null || view.m_axisLayout == null)
                 return false;
 
@@ -479,7 +488,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // measured (not negative) and the active format string is non-empty.
                 calcLabels &= this.m_fValueLabelMaxSize >= 0;
 
-                calcLabels &= nnmeg() ? !String.IsNullOrEmpty(this.nauzd) : !String.IsNullOrEmpty(this.nauzc);
+                calcLabels &= IsLabelTimeFormat() ? !String.IsNullOrEmpty(this.nauzd) : !String.IsNullOrEmpty(this.nauzc);
             }
             return calcLabels;
         }
@@ -528,16 +537,16 @@ namespace ElvaRo.WinForms.Charting.Axes
                 this.strSelectedAutoFormat = formatString;
 
                 this.navcq = formatString;
-                if (this.nnmeg())
+                if (this.IsLabelTimeFormat())
                     this.navcr = this.nauzd;
             }
             else
             {
                 // With auto formatting off, the user formats are used directly, and the selected
-                // format follows the time or number format depending on nnmeg.
+                // format follows the time or number format depending on IsLabelTimeFormat.
                 this.navcq = m_strLabelsNumberFormat;
                 this.navcr = m_strLabelsTimeFormat;
-                if (this.nnmeg())
+                if (this.IsLabelTimeFormat())
                     this.strSelectedAutoFormat = this.nauzd;
                 else
                     this.strSelectedAutoFormat = m_strLabelsNumberFormat;
@@ -557,7 +566,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             double step = CalculateStep(height, out steps, measureString);
 
             // determine the text format
-            return nnmep(step, m_dMinimum, m_dMaximum, out selectedFormat);
+            return CalculateTicksFromMinStep(step, m_dMinimum, m_dMaximum, out selectedFormat);
         }
 
         internal (int, int) CalculateAxisGap(bool returnSubGap)
@@ -682,7 +691,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// <summary> This method calculates and returns the step for major ticks and gridlines. </summary>
         internal double CalculateStep(float height, out Int32 steps, global::ElvaRo.WinForms.Charting.LightningChart.dgjsu measureString)
         {
-            string formatString = nnmeg() ? this.nauzd : this.nauzc;
+            string formatString = IsLabelTimeFormat() ? this.nauzd : this.nauzc;
             int stepCount;
             double step;
 
@@ -711,7 +720,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     double newStep = 0;
                     CalculateAutolabelsFormat((m_dMaximum - m_dMinimum) / divCount, ref newFormat, ref newStep, double.NaN);
                     formatString = newFormat;
-                    if (nnmeg())
+                    if (IsLabelTimeFormat())
                         this.navcr = newFormat;
                     else
                         this.navcq = newFormat;
@@ -2087,7 +2096,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 isMajorTickVisible = m_majorTickStyle.m_bVisible;
             }
             if (m_bCustomTicksEnabled == true)
-                tickHalfSize = nnmfe();
+                tickHalfSize = GetCustomAxisMaxTickLength();
 
             float minorTickHalfSize = 0;
             bool isMinorTickVisible = false;
@@ -2261,21 +2270,21 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                 }
 
-                // Endpoint labels use their own formats for the exact minimum and maximum. nnmfg
+                // Endpoint labels use their own formats for the exact minimum and maximum. FormatAxisValue
                 // is used when the normal formatting asks for a fallback.
                 if (m_bEndPointLabelsVisible)
                 {
                     bool needsFallback;
-                    string endFormat = nnmfb(m_dMinimum);
+                    string endFormat = GetAxisEndPointLabelFormat(m_dMinimum);
                     string labelText = DoFormatLabelValue(m_dMinimum, timeFormat, endFormat, out needsFallback);
                     if (needsFallback)
-                        labelText = nnmfg(m_dMinimum, timeFormat, endFormat);
+                        labelText = FormatAxisValue(m_dMinimum, timeFormat, endFormat);
                     maxLabelWidth = Math.Max(maxLabelWidth, AxisBase.CalculateSizeOfString(labelText, textInfo, m_dLabelsAngle, measureString).Width);
 
-                    endFormat = nnmfb(m_dMaximum);
+                    endFormat = GetAxisEndPointLabelFormat(m_dMaximum);
                     labelText = DoFormatLabelValue(m_dMaximum, timeFormat, endFormat, out needsFallback);
                     if (needsFallback)
-                        labelText = nnmfg(m_dMaximum, timeFormat, endFormat);
+                        labelText = FormatAxisValue(m_dMaximum, timeFormat, endFormat);
                     maxLabelWidth = Math.Max(maxLabelWidth, AxisBase.CalculateSizeOfString(labelText, textInfo, m_dLabelsAngle, measureString).Width);
                     anyLabel = true;
                 }
@@ -2345,7 +2354,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     values = CalculateMajorTicksLog();
                     if (m_bAutoFormatLabels)
                     {
-                        autoFormat = nnmet();
+                        autoFormat = CalculateAutolabelsFormatForLogAxis();
                         if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
                             timeFormat = autoFormat;
                         else
@@ -2389,7 +2398,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             if (m_bZoomingEnabled)
             {
-                hadfs();
+                TouchZoomStart();
                 float minimumCoord = ValueToCoordPx(m_dStoredMin);
                 // Records which finger started nearer the pixel of m_dStoredMin. UpdateTouchZoom later
                 // anchors the zoom on that finger.
@@ -2498,12 +2507,12 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
 
                 // A collapsed or inverted result is widened by cdMinRange. If the sum still rounds
-                // to the minimum (large magnitudes), nnmdv gets a final chance to separate them.
+                // to the minimum (large magnitudes), FixMinMaxValues gets a final chance to separate them.
                 if (m_dBeforeZoomMax <= m_dBeforeZoomMin)
                     m_dBeforeZoomMax = m_dBeforeZoomMin + cdMinRange;
 
                 if (m_dBeforeZoomMax == m_dBeforeZoomMin)
-                    AxisBase.nnmdv(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
+                    AxisBase.FixMinMaxValues(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
             }
         }
 

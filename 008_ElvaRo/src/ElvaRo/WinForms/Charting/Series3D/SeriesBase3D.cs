@@ -27,6 +27,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 	]
 	public abstract partial class SeriesBase3D : TransparencyRenderItem, ILegendBoxObjectContainer, IDataCursor<PointDouble3D>, IVisible, ILegendBoxItem
 	{
+		[NonSerialized] internal bool natsc = true; // m_bIsDrawDataDirty
 		// Hooks that the subclasses override; the base does nothing.
 		internal virtual void andbq() { }
 		internal virtual PointDouble3D whdfg(int index) { return default; }

@@ -15,7 +15,6 @@ namespace ElvaRo.WinForms.Charting.Series3D
     public abstract class SurfaceSeries3DBase : SeriesBase3D
     {
         // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
-        [NonSerialized] internal bool natsc; // m_bIsDrawDataDirty
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData nauoh; // m_ddSurface
         [NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD naupd; // m_colorContourLine
         [NonSerialized] internal object nauot; // m_vbStaticWireframe

@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             natkq = axisY;
             natkp = axisX;
-            opjyn(owner);
+            AssignHighlightingToProperAxis(owner);
             Construct();
         }
         protected override void Construct()
@@ -2033,7 +2033,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         void ILegendBoxItem.whdex(int x, int y, int width, int height,
             bool rebuild, IRenderingEngine engine, Views.LegendBoxBase legendBox)
         {
-            if (!(natiw is ViewXY)) return;
+            if (!(m_Parent is ViewXY)) return;
             if (m_bVisible)
             {
                 if (naucl == null || rebuild)
@@ -2058,7 +2058,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         void ILegendBoxItem.whdey(int x, int y, int width, int height,
             gtawf graphics, Views.LegendBoxBase legendBox)
         {
-            if (!(natiw is ViewXY)) return;
+            if (!(m_Parent is ViewXY)) return;
             if (m_bVisible)
             {
                 LineStyle lineStyle = new LineStyle((IChartNode)null);
@@ -2108,7 +2108,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Rounding up on a reversed axis makes truncation pick the pixel on the same side as
             // on a normal axis.
             natkp.xqrnh(bReversed ? ((int)(x + 1.0)) : ((int)x), out xValue, false);
-            ViewXY viewXY = this.natiw as ViewXY;
+            ViewXY viewXY = this.m_Parent as ViewXY;
             int segmentIndex = this.natkp.xqrmz(x);
             if (segmentIndex < 0)
             {

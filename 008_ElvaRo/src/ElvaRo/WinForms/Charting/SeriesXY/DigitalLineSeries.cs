@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		internal override void ImplDispose(ChartNode node)
 		{
-			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY viewXY = this.natiw as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
+			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY viewXY = this.m_Parent as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
 			if (this.m_bDisposeCompleted && viewXY != null && viewXY.m_listDigitalLineSeries != null)
 			{
 				viewXY.m_listDigitalLineSeries.Remove((DigitalLineSeries)node);
@@ -1801,7 +1801,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				coordinate = new ElvaRo.RenderingDefinitions.PointFloat(float.NaN, float.NaN);
 				return (new PointDouble2D(double.NaN, double.NaN));
 			}
-			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY viewXY = this.natiw as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
+			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY viewXY = this.m_Parent as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
 			float yTop;
 			float graphHeight;
 			this.natkq.GetGraphSegmentTopAndHeight(out yTop, out graphHeight);

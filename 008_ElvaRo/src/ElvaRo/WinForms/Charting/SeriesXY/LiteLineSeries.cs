@@ -159,7 +159,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 
 	internal override void ImplDispose(ChartNode node)
 	{
-		ViewXY viewXY = natiw as ViewXY;
+		ViewXY viewXY = m_Parent as ViewXY;
 		if (m_bDisposeCompleted && viewXY != null && viewXY.m_listLiteLineSeries != null)
 		{
 			viewXY.m_listLiteLineSeries.Remove((LiteLineSeries)node);

@@ -282,7 +282,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		internal override void ImplDispose(ChartNode parentNode)
 		{
-			Views.ViewXY.ViewXY view = natiw as Views.ViewXY.ViewXY;
+			Views.ViewXY.ViewXY view = m_Parent as Views.ViewXY.ViewXY;
 			if (m_bDisposeCompleted && view != null)
 			{
 				if (view.m_listPolygonSeries != null)
@@ -304,7 +304,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
 			this.natkq = axisY; this.natkp = axisX;
 
-			opjyn(owner);
+			AssignHighlightingToProperAxis(owner);
 			Construct();
 		}
 

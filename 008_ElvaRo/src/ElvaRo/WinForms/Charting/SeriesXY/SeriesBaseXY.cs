@@ -1591,6 +1591,32 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             SignalSeriesRendering(ref cancel);
         }
 
+        /// <summary>
+        /// Stores the indices of the series' axes in the view's axis lists (joined from 015's SeriesBaseXY).
+        /// </summary>
+        internal void AssignHighlightingToProperAxis(Views.ViewXY.ViewXY v)
+        {
+            if (m_axisY != null && v.m_listYAxes != null)
+            {
+                int index = v.m_listYAxes.IndexOf(m_axisY);
+
+                if (0 <= index)
+                {
+                    this.m_iAssignYAxisIndex = index;
+                }
+            }
+
+            if (m_axisX != null && v.m_listXAxes != null)
+            {
+                int index = v.m_listXAxes.IndexOf(m_axisX);
+
+                if (0 <= index)
+                {
+                    this.m_iAssignXAxisIndex = index;
+                }
+            }
+        }
+
         /// <summary>The chart's name for ChartOwnerAndValidXAndYAxes.</summary>
         internal bool opjyo(ViewBase ownerViewBaseTarget)
         {

@@ -461,5 +461,31 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 
 		#endregion
+
+		#region old data dropped
+
+		/// <summary>
+		/// The delegate to use for handlers that receive the OldDataDropped event.
+		/// </summary>
+		public delegate void OldDataDroppedEventHandler(object sender, OldDataDroppedStockSeriesEventArgs e);
+
+		/// <summary>
+		/// Occurs when the X axis's scrolling has dropped old data points (AxisX calls RaiseOldDataDropped).
+		/// </summary>
+		public event OldDataDroppedEventHandler OldDataDropped;
+
+		internal void RaiseOldDataDropped(double existingMinX, double droppedBeforeX)
+		{
+			if (OldDataDropped != null)
+			{
+				OldDataDroppedStockSeriesEventArgs args = new OldDataDroppedStockSeriesEventArgs();
+				args.DroppedBeforeX = droppedBeforeX;
+				args.ExistingDataPointMinX = existingMinX;
+				args.Series = this;
+				OldDataDropped(this, args);
+			}
+		}
+
+		#endregion
 	}
 }

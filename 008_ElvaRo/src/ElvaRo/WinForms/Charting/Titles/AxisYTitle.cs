@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         private void SetHorizontalAlign(YAxisTitleAlignmentHorizontal align)
         {
             m_enumHorizAlign = align;
-            AxisY axisY = this.natiw as AxisY;
+            AxisY axisY = this.m_Parent as AxisY;
             if (axisY != null)
             {
                 axisY.navdh = axisY.faozq();

@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             double R, Angle;
             // Coordinates are cut to whole pixels before conversion, so fractional positions lose
             // up to one pixel.
-            m_axis.CartesianToPolar((int)Coords.X, (int)Coords.Y, dOuterRadius, out Angle, out R);
+            m_axis.ToPolarCoord((int)Coords.X, (int)Coords.Y, dOuterRadius, out Angle, out R);
 
             m_locationAxisValues.m_dAngle = Angle;
             m_locationAxisValues.Amplitude = R;
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 // The new position is the location at button-down plus the mouse travel since
                 // then. For example, a press at (100,50) and a drag to (110,45) move the location
                 // by (+10,-5).
-                m_axis.CartesianToPolar((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownCoord.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownCoord.Y)), dOuterRadius, out Angle, out R);
+                m_axis.ToPolarCoord((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownCoord.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownCoord.Y)), dOuterRadius, out Angle, out R);
 
                 m_locationAxisValues.m_dAngle = Angle;
                 m_locationAxisValues.Amplitude = R;
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 double R, Angle;
                 // Converts the current render location plus the render offset back into axis
                 // values, so axis-value locations follow the rendered box.
-                m_axis.CartesianToPolar(m_iRenderLocationX + (int)newLocationOffset.X, m_iRenderLocationY + (int)newLocationOffset.Y, dOuterRadius, out Angle, out R);
+                m_axis.ToPolarCoord(m_iRenderLocationX + (int)newLocationOffset.X, m_iRenderLocationY + (int)newLocationOffset.Y, dOuterRadius, out Angle, out R);
 
                 m_locationAxisValues.m_dAngle = Angle;
                 m_locationAxisValues.Amplitude = R;
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                     // Subtracting the grab offset stops the target jumping to the cursor when it
                     // is grabbed off-center. The last argument differs from the location paths and
                     // is passed on to the axis conversion.
-                    m_axis.CartesianToPolar((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), dOuterRadius, out Angle, out R, false);
+                    m_axis.ToPolarCoord((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), dOuterRadius, out Angle, out R, false);
 
                     m_pnTargetAxisValues.m_dAngle = Angle;
                     m_pnTargetAxisValues.Amplitude = R;

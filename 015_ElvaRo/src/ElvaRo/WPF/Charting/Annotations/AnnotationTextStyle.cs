@@ -15,6 +15,11 @@ namespace ElvaRo.WPF.Charting.Annotations
     {
         internal TextShadow m_shadow;
         private WpfFont m_ifontRef;
+        /// <summary>
+        /// The engine font made from the font; rebuilt when the font changes, read when the text is measured and drawn.
+        /// </summary>
+        [NonSerialized]
+        internal global::ElvaRo.RenderingDefinitions.SharedFont m_font;
         internal Color m_colorUI;
         /// <summary>
         /// The font construction is not serialized and is rebuilt from the font in OnDeserialized.
@@ -103,6 +108,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 this.FontInternal.Dispose();
             }
             this.FontInternal = this.m_fontConstruction.ConstructWPF_Font(this);
+            this.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(this.FontInternal);
         }
 
         private void CreateShadow()

@@ -613,8 +613,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 				}
 				else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
 				{
-					m_pnLocationRelativeOffset.m_dX = rbqsm.X + offset.X;
-					m_pnLocationRelativeOffset.m_dY = rbqsm.Y + offset.Y;
+					m_pnLocationRelativeOffset.m_dX = m_pnRelativeOffsetOnMouseDown.X + offset.X;
+					m_pnLocationRelativeOffset.m_dY = m_pnRelativeOffsetOnMouseDown.Y + offset.Y;
 				}
 			}
 			else if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
@@ -983,18 +983,18 @@ namespace ElvaRo.WPF.Charting.Annotations
 				break;
 			case AnnotationXYSizing.Automatic:
 				// The text is measured lazily, only when needed and a renderer exists.
-				if (m_textStyle.m_bVisible && rbgwz.IsEmpty && m_Chart.m_rd != null)
+				if (m_textStyle.m_bVisible && m_rectTextMeasured.IsEmpty && m_Chart.m_rd != null)
 				{
 					rbqtp(onPrimaryFactory: false);
 				}
 				if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
 				{
-					rbqul(rbgwz, ref result);
+					rbqul(m_rectTextMeasured, ref result);
 				}
 				else
 				{
-					result.Width = rbgwz.Width + (float)(2 * m_iAutoSizePadding);
-					result.Height = rbgwz.Height + (float)(2 * m_iAutoSizePadding);
+					result.Width = m_rectTextMeasured.Width + (float)(2 * m_iAutoSizePadding);
+					result.Height = m_rectTextMeasured.Height + (float)(2 * m_iAutoSizePadding);
 				}
 				// A drop shadow adds its offset to the size, and a high-contrast shadow adds 1
 				// pixel on each side.
@@ -1045,18 +1045,18 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			else if (m_sizing == AnnotationXYSizing.Automatic)
 			{
-				if (rbgwz.IsEmpty && m_Chart.rbjfx != null)
+				if (m_rectTextMeasured.IsEmpty && m_Chart.rbjfx != null)
 				{
 					rbqtp(onPrimaryFactory: true);
 				}
 				if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
 				{
-					rbqul(rbgwz, ref result);
+					rbqul(m_rectTextMeasured, ref result);
 				}
 				else
 				{
-					result.Width = rbgwz.Width + (float)(2 * m_iAutoSizePadding);
-					result.Height = rbgwz.Height + (float)(2 * m_iAutoSizePadding);
+					result.Width = m_rectTextMeasured.Width + (float)(2 * m_iAutoSizePadding);
+					result.Height = m_rectTextMeasured.Height + (float)(2 * m_iAutoSizePadding);
 				}
 				if (m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
 				{
@@ -1316,18 +1316,18 @@ namespace ElvaRo.WPF.Charting.Annotations
 					// conversion leaves the previous X value.
 					if (m_axisX.HasEnabledScaleBreaks())
 					{
-						m_locationAxisValues.m_dX = m_axisX.rbqkk((int)(pnRenderLocationCoordOnButtonDown.X + (x - rbqrb.X)));
+						m_locationAxisValues.m_dX = m_axisX.rbqkk((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)));
 					}
 					else
 					{
-						m_axisX.CoordToValuePx((int)(pnRenderLocationCoordOnButtonDown.X + (x - rbqrb.X)), out m_locationAxisValues.m_dX);
+						m_axisX.CoordToValuePx((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)), out m_locationAxisValues.m_dX);
 					}
 				}
 				if (m_axisY != null)
 				{
 					// The position is the render location at button down plus the mouse movement
 					// since then, so the grab point inside the box does not jump to the cursor.
-					m_axisY.CoordToValueNonDPI(pnRenderLocationCoordOnButtonDown.Y + (y - rbqrb.Y), out m_locationAxisValues.m_dY);
+					m_axisY.CoordToValueNonDPI(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnMouseDownCoord.Y), out m_locationAxisValues.m_dY);
 				}
 			}
 		}
@@ -1367,11 +1367,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 			// pages apply no offset.
 			if (sweepPageIndex <= 0)
 			{
-				offset = rbqqx;
+				offset = m_pnRenderLocationCoordOnMouseDown0;
 			}
 			else if (sweepPageIndex == 1)
 			{
-				offset = rbqqy;
+				offset = m_pnRenderLocationCoordOnMouseDown1;
 			}
 			if (m_axisX.CoordToValuePx(rbkpr + (int)offset.X, out var value))
 			{
@@ -1730,34 +1730,34 @@ namespace ElvaRo.WPF.Charting.Annotations
 				{
 					m_axisX.CoordToValuePx((int)location.X, out var value);
 					m_axisY.CoordToValueNonDPI(location.Y, out var value2);
-					rbqsj.X = value;
-					rbqsj.Y = value2;
+					m_pnLocationAsAxisValueForGDI.X = value;
+					m_pnLocationAsAxisValueForGDI.Y = value2;
 				}
 				if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
 				{
 					m_axisX.CoordToValuePx((int)target.X, out var value3);
-					rbqsk.X = value3;
+					m_pnTargetLocationAsAxisValueForGDI.X = value3;
 					m_axisY.CoordToValueNonDPI(target.Y, out var value4);
-					rbqsk.Y = value4;
+					m_pnTargetLocationAsAxisValueForGDI.Y = value4;
 				}
 				return;
 			}
 			if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
 			{
-				location.X = m_axisX.ValueToCoordPx(rbqsj.X);
-				location.Y = m_axisY.ValueToCoordNonDPI(rbqsj.Y);
+				location.X = m_axisX.ValueToCoordPx(m_pnLocationAsAxisValueForGDI.X);
+				location.Y = m_axisY.ValueToCoordNonDPI(m_pnLocationAsAxisValueForGDI.Y);
 			}
 			else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
 			{
 				m_axisX.CoordToValuePx((int)target.X, out var value5);
-				rbqsk.X = value5;
+				m_pnTargetLocationAsAxisValueForGDI.X = value5;
 				m_axisY.CoordToValueNonDPI(target.Y, out var value6);
-				rbqsk.Y = value6;
+				m_pnTargetLocationAsAxisValueForGDI.Y = value6;
 			}
 			if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
 			{
-				target.X = m_axisX.ValueToCoordPx(rbqsk.X);
-				target.Y = m_axisY.ValueToCoordNonDPI(rbqsk.Y);
+				target.X = m_axisX.ValueToCoordPx(m_pnTargetLocationAsAxisValueForGDI.X);
+				target.Y = m_axisY.ValueToCoordNonDPI(m_pnTargetLocationAsAxisValueForGDI.Y);
 			}
 		}
 	}

@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             base.Construct();
 
-            ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.rbipx, ref rbqbp);
+            ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.YAxis, ref rbqbp);
             m_dAxisThickness = 0.5;
             m_alignment = AxisAlignment3D.Outside;
             m_dMinimum = 0;
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_title = new AxisTitle3D(this, tawcm.rbism);
             m_title.m_strTitleText = tawgm.rbqwg(54888);
             m_title.m_dAngle = 0.0f;
-            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, DefaultColors.rbiqc, ref m_title.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
             ColorRD shadowColor = m_title.m_color.CalculateGradient(new ColorRD(200, 0, 0, 0), 50.0f);
             ChartTools.SetColorAndUpdateColorRD(ref m_title.m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(shadowColor), ref m_title.m_shadow.m_color);
             m_title.m_shadow.m_style = TextShadowStyle.Off;
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_title.m_shadow.m_offset.m_iY = 1;
             m_title.m_bVisible = true;
             m_title.m_alignment = AxisTitleAlignment3D.OutsideCenter;
-            m_title.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_title.rbgjr, m_title);
+            m_title.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_title.m_font, m_title);
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_units.m_dDistanceToAxis = 8.0f;
             m_units.m_strTitleText = tawgm.rbqwg(54055);
             m_units.m_alignment = AxisTitleAlignment3D.OutsideEnd;
-            ChartTools.SetColorAndUpdateColorRD(ref m_units.m_colorUI, DefaultColors.rbiqa, ref m_units.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
             m_units.m_shadow.m_style = TextShadowStyle.Off;
         }
 
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             m_majorGrid.m_bVisible = true;
             this.m_majorGrid.m_enumPattern = LinePattern.Solid;
-            var gridColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(DefaultColors.rbiqb.A / 4, DefaultColors.rbiqb.R, DefaultColors.rbiqb.G, DefaultColors.rbiqb.B));
+            var gridColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 4, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B));
             ChartTools.SetColorAndUpdateColorRD(ref m_majorGrid.m_colorUI, gridColor, ref m_majorGrid.m_color);
         }
 
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             m_minorGrid.m_bVisible = true;
             this.m_minorGrid.m_enumPattern = LinePattern.Solid;
-            System.Windows.Media.Color GridColor = (System.Windows.Media.Color)ColorRD.FromArgb(DefaultColors.rbiqb.A / 8, DefaultColors.rbiqb.R, DefaultColors.rbiqb.G, DefaultColors.rbiqb.B);
+            System.Windows.Media.Color GridColor = (System.Windows.Media.Color)ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 8, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B);
             ChartTools.SetColorAndUpdateColorRD(ref m_minorGrid.m_colorUI, GridColor, ref m_minorGrid.m_color);
         }
 

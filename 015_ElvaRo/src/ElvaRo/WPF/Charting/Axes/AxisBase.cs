@@ -4266,6 +4266,18 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         /// <summary>
+        /// The FormatValueLabel handler's text, or without a handler the value in the given formats
+        /// (008's DoFormatLabelValue, under the name AxisX calls). needsFallback tells that the
+        /// handler gave no text.
+        /// </summary>
+        internal string FormatAxisValue(double value, string formatStringTime, string formatStringValue, out bool needsFallback)
+        {
+            string text = FormatValueLabel != null ? DoFormatLabelValue(value) : FormatAxisValue(value, formatStringTime, formatStringValue, true);
+            needsFallback = string.IsNullOrEmpty(text);
+            return text;
+        }
+
+        /// <summary>
         /// Measures the value width of one pixel at value. That width drives the auto format, so
         /// end-point labels get a precision of one pixel. Axes other than AxisX and AxisY measure a
         /// width of 0.

@@ -34,6 +34,13 @@ namespace ElvaRo.WPF.Charting.Axes
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqfh;
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqfi;
 
+        // Draw data of the amplitude axis line and of its major and minor ticks, and the amplitude
+        // labels (016's names): built here, drawn by the chart.
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddAxis;
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddMajorAxisTicks;
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddMinorTicks;
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_textList = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+
         /// <summary>
         /// Creates new Polar axis.
         /// </summary>
@@ -147,9 +154,9 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             // The buffered shapes of earlier builds are released first. This holds even on the
             // early returns below, so a hidden or too small axis draws nothing stale.
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbqfd);
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbqed);
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbqec);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMajorAxisTicks);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMinorTicks);
 
             if (CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_View))
                 return;
@@ -227,7 +234,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(axisAngleRad);
 
             int index = 0;
-            rbqee.DisposeAllAndClear();
+            m_textList.DisposeAllAndClear();
             float axisPointX = 0;
             float axisPointY = 0;
 
@@ -378,7 +385,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         // non-null whenever labels are visible.
                         ColorRD labelColor = this.m_majorGrid.rbivk;
                         var axLab = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_majorTickStyle, null, str, labelPoint, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(labelFont), labelColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref labelBounds);
-                        rbqee.Add(axLab);
+                        m_textList.Add(axLab);
                     }
                 }
             }
@@ -386,19 +393,19 @@ namespace ElvaRo.WPF.Charting.Axes
 
             #region ======= distribute bounds ========
 
-            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(rbqfd);
-            rbqfd = m_Chart.m_rd.MakeLineDrawData(pointsAmplitude, true, (float)m_iAxisThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, rbqbp.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddAxis);
+            m_ddAxis = m_Chart.m_rd.MakeLineDrawData(pointsAmplitude, true, (float)m_iAxisThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, rbqbp.rbhbh(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
 
             if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible)
             {
-                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(rbqed);
-                rbqed = m_Chart.m_rd.MakeLineDrawData(pointsGrid, true, (float)m_majorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_majorTickStyle.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddMajorAxisTicks);
+                m_ddMajorAxisTicks = m_Chart.m_rd.MakeLineDrawData(pointsGrid, true, (float)m_majorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_majorTickStyle.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
             }
 
             if (m_minorTickStyle != null && m_minorTickStyle.m_bVisible)
             {
-                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(rbqec);
-                rbqec = m_Chart.m_rd.MakeLineDrawData(pointsMinor, true, (float)m_minorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_minorTickStyle.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddMinorTicks);
+                m_ddMinorTicks = m_Chart.m_rd.MakeLineDrawData(pointsMinor, true, (float)m_minorTickStyle.TickMarkWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_minorTickStyle.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
             }
             #endregion
 

@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting.Axes
     {
       m_majorTickStyle = new AxisTickStyleRound(this);
       m_majorTickStyle.m_iLineLength = 8;
-      ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, DefaultColors.TickColor, ref m_majorTickStyle.m_color);
+      ChartTools.SetColorAndUpdateColorRD(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_color);
       m_majorTickStyle.m_enumAlignment = Alignment.Near;
     }
 

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.Charting.Axes
         #region Fields
 
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD m_axisColor = (ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.rbiqd; // Color of the axis lines. 
+        internal ElvaRo.RenderingDefinitions.ColorRD m_axisColor = (ElvaRo.RenderingDefinitions.ColorRD)DefaultColors.PolarAxis; // Color of the axis lines. 
 
         internal bool m_bAutoFormatLabels = true; // If true, the labels are formatted automatically.
         internal int m_iAxisThickness = 4; // Thickness of this axis.
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_title = new RoundAxisTitle(this, tawcm.rbisj);
             m_title.m_strTitleText = tawgm.rbqwg(54149);
             m_title.m_dAngle = 0;
-            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, DefaultColors.rbiqc, ref m_title.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
             // The title colour is replaced by the default blended with a semi-transparent black at
             // a factor of 50.
             var sd = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_title.m_color.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 50.0));
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_units = new RoundAxisTitle(this, tawcm.rbisq);
             m_units.m_strTitleText = tawgm.rbqwg(54089);
             m_units.m_dAngle = 90;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_units.m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbiqe), ref m_units.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_units.m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.PolarAxisUnits), ref m_units.m_colorUI);
             m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.m_iRadialOffsetPercentage = 100;
             m_units.m_iRadialOffsetPixels = 25;
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_gridOptionsAngular = new GridOptionsAngular(this);
 
             // The angular grid uses the default colour at one third of its alpha.
-            Color tempColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(DefaultColors.rbiqx.A / 3, DefaultColors.rbiqx.R, DefaultColors.rbiqx.G, DefaultColors.rbiqx.B));
+            Color tempColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A / 3, DefaultColors.AxisMajorDivTick.R, DefaultColors.AxisMajorDivTick.G, DefaultColors.AxisMajorDivTick.B));
             ChartTools.SetColorAndUpdateColorRD(ref m_gridOptionsAngular.m_colorUI, tempColor, ref m_gridOptionsAngular.m_color);
             m_gridOptionsAngular.m_enumPattern = LinePattern.Solid;
         }
@@ -1620,7 +1620,7 @@ namespace ElvaRo.WPF.Charting.Axes
             if (testStruct.TicksVisible)
             {
 
-                var tempbugsheetGrid = m_Chart.m_rd.MakeLineDrawData(gridLinesPoints, true, testStruct.TickWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, testStruct.TickColor, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+                var tempbugsheetGrid = m_Chart.m_rd.MakeLineDrawData(gridLinesPoints, true, testStruct.TickWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, testStruct.TickColor, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
                 var tempbugsheetTick = tempbugsheetGrid;
                 if ((tempbugsheetTick == null) && (tempbugsheetGrid != null))
                     throw new ArgumentException(tawgm.rbqwg(53961));
@@ -1631,7 +1631,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             if (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible)
             {
-                m_angularGridGraphics = m_Chart.m_rd.MakeLineDrawData(outerTicks, true, (float)m_gridOptionsAngular.m_dLineWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_gridOptionsAngular.m_enumPattern), m_gridOptionsAngular.m_iPatternScale, ElvaRo.RenderingDefinitions.LineAntialias.None, m_gridOptionsAngular.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+                m_angularGridGraphics = m_Chart.m_rd.MakeLineDrawData(outerTicks, true, (float)m_gridOptionsAngular.m_dLineWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_gridOptionsAngular.m_enumPattern), m_gridOptionsAngular.m_iPatternScale, ElvaRo.RenderingDefinitions.LineAntialias.None, m_gridOptionsAngular.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
             }
 
             // The flag is cleared last. An early return, for example on an invalid view, leaves

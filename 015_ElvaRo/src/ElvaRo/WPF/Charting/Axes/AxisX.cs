@@ -20,8 +20,6 @@ namespace ElvaRo.WPF.Charting.Axes
     public class AxisX : AxisXYBase
     {
         // Fields that this class reads and writes and that none of its files declared.
-        internal int rbqio;
-        internal int rbqip;
         internal bool rbqiq;
         internal int rbqjc;
         internal double rbqlu;
@@ -300,7 +298,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_units.m_strTitleText = "Units";
             m_units.m_dAngle = 0.0;
             m_units.m_bVisible = false;
-            ChartTools.SetColorAndUpdateColorRD(ref m_units.m_colorUI, DefaultColors.rbiqa, ref m_units.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
             m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
             m_units.m_enumHorizAlign = XAxisTitleAlignmentHorizontal.Right;
@@ -542,7 +540,7 @@ namespace ElvaRo.WPF.Charting.Axes
         double CalculateAutoDivSpacing(int graphWidth, double minimum, double maximum)
         {
             double range = maximum - minimum;
-            string format = rbqcw() ? AxisBase.rbqdk(range) : rbqcv();
+            string format = IsLabelTimeFormat() ? AxisBase.GetTimeFormatByVisibleRange(range) : GetDefaultLabelFormat();
             bool simpleFormat;
             string minLabel = FormatAxisValue(minimum, format, format, out simpleFormat);
             string maxLabel = FormatAxisValue(maximum, format, format, out simpleFormat);
@@ -573,7 +571,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 // The remainder of the minimum over the spacing gives the offset of the first
                 // label, which is used to test the labels near the start of the range.
                 double offset = minimum % spacing;
-                if (!rbqcw())
+                if (!IsLabelTimeFormat())
                 {
                     double value1 = minimum - offset;
                     double value2 = value1 + spacing;
@@ -643,9 +641,9 @@ namespace ElvaRo.WPF.Charting.Axes
                 spacing = rbqdh(spacing, magnitude);
                 // A whole-number step between 1 and 1e12 on a plain numeric axis goes back to the
                 // default format, dropping any decimals added above.
-                if (1.0 <= spacing && spacing <= maxSpacing && !rbqcw() && !rbqcx())
+                if (1.0 <= spacing && spacing <= maxSpacing && !IsLabelTimeFormat() && !rbqcx())
                 {
-                    format = rbqcv();
+                    format = GetDefaultLabelFormat();
                 }
             }
             // rbqar receives the padded label width that the final spacing was based on.
@@ -1894,8 +1892,8 @@ namespace ElvaRo.WPF.Charting.Axes
                                 AxisX temporaryXAxis_ = new AxisX(null);
                                 temporaryXAxis_.m_dMinimum = barMinimum;
                                 temporaryXAxis_.m_dMaximum = barMaximum;
-                                barMinimum -= m_Chart.m_viewXY.rblyd(temporaryXAxis_, leftExtent, 0, -1, -1.0);
-                                barMaximum += m_Chart.m_viewXY.rblyd(temporaryXAxis_, rightExtent, 0, -1, -1.0);
+                                barMinimum -= m_Chart.m_viewXY.PixelRangeToValueRange(temporaryXAxis_, leftExtent, 0, -1, -1.0);
+                                barMaximum += m_Chart.m_viewXY.PixelRangeToValueRange(temporaryXAxis_, rightExtent, 0, -1, -1.0);
                                 temporaryXAxis_.Dispose();
                             }
                         }
@@ -2501,7 +2499,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         for (int i = 0; i < count; i++)
                         {
                             double value = m_aMajorGrid[i];
-                            string label = rbqdp(value, m_segments.PageSettings0.TimeFormat, m_segments.PageSettings0.TickTextFormat, out simpleFormat);
+                            string label = FormatAxisValue(value, m_segments.PageSettings0.TimeFormat, m_segments.PageSettings0.TickTextFormat, out simpleFormat);
                             if (!string.IsNullOrEmpty(label))
                             {
                                 m_listLabelWidths.Add(MeasureLabel(label));
@@ -2511,12 +2509,12 @@ namespace ElvaRo.WPF.Charting.Axes
                         {
                             // Both end labels are formatted with the format for the minimum, so
                             // they match each other.
-                            string endLabel = rbqdp(minimum, m_segments.PageSettings0.TimeFormat, rbqdr(minimum), out simpleFormat);
+                            string endLabel = FormatAxisValue(minimum, m_segments.PageSettings0.TimeFormat, GetAxisEndPointLabelFormat(minimum), out simpleFormat);
                             if (!string.IsNullOrEmpty(endLabel))
                             {
                                 m_listLabelWidths.Insert(0, MeasureLabel(endLabel));
                             }
-                            endLabel = rbqdp(maximum, m_segments.PageSettings0.TimeFormat, rbqdr(minimum), out simpleFormat);
+                            endLabel = FormatAxisValue(maximum, m_segments.PageSettings0.TimeFormat, GetAxisEndPointLabelFormat(minimum), out simpleFormat);
                             if (!string.IsNullOrEmpty(endLabel))
                             {
                                 m_listLabelWidths.Add(MeasureLabel(endLabel));
@@ -2535,7 +2533,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (m_title.rbnbf.Width < 0f)
                 {
-                    m_title.rbnbf = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.rbgjr, m_title.m_dAngle, measureText);
+                    m_title.rbnbf = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, measureText);
                 }
                 m_fTitleHeight = m_title.rbnbf.Height;
             }
@@ -2547,7 +2545,7 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (m_units.rbnbf.Width < 0f)
                 {
-                    m_units.rbnbf = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.rbgjr, m_units.m_dAngle, measureText);
+                    m_units.rbnbf = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, measureText);
                 }
                 m_fUnitsHeight = m_units.rbnbf.Height;
             }
@@ -2730,7 +2728,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else if (m_bCustomTicksEnabled && 0 < m_listSortedCustomAxisTicks.Count)
             {
-                List<CustomAxisTick> ticks = rbqba;
+                CustomAxisTickCollection ticks = m_listSortedCustomTicks;
                 int tickCount = ticks.Count;
                 double[] tickValues = new double[tickCount];
                 double tickValue;
@@ -2958,7 +2956,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 int colorIndex = 0;
                 if (forTicks)
                 {
-                    List<CustomAxisTick> ticks = rbqba;
+                    CustomAxisTickCollection ticks = m_listSortedCustomTicks;
                     int tickCount = ticks.Count;
                     double[] tickValues = new double[tickCount];
                     visible = new bool[tickCount];
@@ -2996,7 +2994,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 }
                 else
                 {
-                    List<CustomAxisTick> gridTicks = rbqbb;
+                    CustomAxisTickCollection gridTicks = m_listSortedCustomGrids;
                     int gridCount = gridTicks.Count;
                     lengths = new double[gridCount];
                     double[] gridValues = new double[gridCount];
@@ -3086,7 +3084,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 m_segments.PageSettings0.TimeFormat = rbqbz;
                 if (m_bAutoFormatLabels)
                 {
-                    if (rbqcw())
+                    if (IsLabelTimeFormat())
                     {
                         m_segments.PageSettings0.AutoLabelsFormat = rbqbz;
                     }
@@ -3730,7 +3728,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 CreateSegments(m_dMinimum, m_dMaximum, out scaleBreaks, out valueRange, out totalGap);
                 global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ScaleBreak>(scaleBreaks);
                 // rbqln is the value change for one pixel of plot width, with the gaps excluded.
-                rbqln = view.rblyd(this, 100, 100, (int)(m_Chart.rbkeb - gapsWidth), valueRange) / 100.0;
+                rbqln = view.PixelRangeToValueRange(this, 100, 100, (int)(m_Chart.rbkeb - gapsWidth), valueRange) / 100.0;
                 offset = rbqln * delta;
                 bool minimumHandled = false;
                 if (minimumBreak != null)
@@ -3865,7 +3863,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else
             {
-                rbqln = view.rblyd(this, 100, 100, m_Chart.rbixd - 1 - m_Chart.rbjex - m_Chart.rbjez, -1.0) / 100.0;
+                rbqln = view.PixelRangeToValueRange(this, 100, 100, m_Chart.rbixd - 1 - m_Chart.rbjex - m_Chart.rbjez, -1.0) / 100.0;
                 offset = rbqln * delta;
             }
             if (minimumBreak == null && maximumBreak == null)
@@ -4280,11 +4278,11 @@ namespace ElvaRo.WPF.Charting.Axes
                 {
                     for (int i = 0; i < values.Length; i++)
                     {
-                        for (int j = 0; j < rbqba.Count; j++)
+                        for (int j = 0; j < m_listSortedCustomTicks.Count; j++)
                         {
-                            if (rbqba[j].AxisValue == values[i])
+                            if (m_listSortedCustomTicks[j].AxisValue == values[i])
                             {
-                                m_listLabelWidths.Add(m_Chart.rbjbe.Invoke(rbqba[j].m_strText, m_labelsFont).Width);
+                                m_listLabelWidths.Add(m_Chart.rbjbe.Invoke(m_listSortedCustomTicks[j].m_strText, m_labelsFont).Width);
                                 break;
                             }
                         }
@@ -4294,7 +4292,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 for (int k = 0; k < values.Length; k++)
                 {
                     bool simpleFormat;
-                    string label = rbqdp(values[k], formatInfo.TimeFormat, formatInfo.TickTextFormat, out simpleFormat);
+                    string label = FormatAxisValue(values[k], formatInfo.TimeFormat, formatInfo.TickTextFormat, out simpleFormat);
                     m_listLabelWidths.Add(m_Chart.rbjbe.Invoke(label, m_labelsFont).Width);
                 }
             }
@@ -4755,7 +4753,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             base.Construct();
 
-            ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.rbipw, ref rbqbp);
+            ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.XAxis, ref rbqbp);
 
             m_valueType = AxisValueType.Number;
             m_cursorNibScaleDrag = MouseCursors.SizeWE;

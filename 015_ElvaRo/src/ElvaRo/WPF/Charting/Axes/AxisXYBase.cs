@@ -133,6 +133,15 @@ namespace ElvaRo.WPF.Charting.Axes
         internal AxisRange m_activeAxisRange;
 
         /// <summary>
+        /// Index of the visible range of sweep page 0 / 1 in m_segments.ListVisibleRangePage0/1 that the chart is drawing now.
+        /// </summary>
+        [System.NonSerialized]
+        internal int m_iVisibleRangeIndex0;
+
+        [System.NonSerialized]
+        internal int m_iVisibleRangeIndex1;
+
+        /// <summary>
         /// Label format and scale of the sweep page that the chart is drawing now, set by the chart.
         /// </summary>
         [System.NonSerialized]

@@ -55,15 +55,15 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		#region Initialization
 		private void InitializeDefaults()
 		{
-			m_trackingPointStyle = new PointShapeStyle(this, Shape.Rectangle, DefaultColors.rbipj, DefaultColors.rbipk, DefaultColors.rbipl, DefaultColors.rbipf, 10, 10, 1, 45, 1, GradientFillPoint.Solid, Direction.None, null);
+			m_trackingPointStyle = new PointShapeStyle(this, Shape.Rectangle, DefaultColors.DataCursorFill1, DefaultColors.DataCursorFill2, DefaultColors.DataCursorFill3, DefaultColors.DataCursorBorder, 10, 10, 1, 45, 1, GradientFillPoint.Solid, Direction.None, null);
 			m_labelBorderStyle = new Border(this);
-            m_labelBorderStyle.m_color1UI = DefaultColors.rbipf;
+            m_labelBorderStyle.m_color1UI = DefaultColors.DataCursorBorder;
 			m_labelBorderStyle.m_color1 = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_labelBorderStyle.m_color1UI);
 			m_labelBorderStyle.m_dWidth = 2;
 			m_labelFontRD = tawcn.rbibu(tawcm.rbiuj);
 			m_labelFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_labelFontRD, this);
 			m_labelFill = new Fill(this);
-            m_labelFill.m_colorUI = DefaultColors.rbipm;
+            m_labelFill.m_colorUI = DefaultColors.DataCursorLabelFill1;
 			m_labelFill.m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_labelFill.m_colorUI);
 			m_bShowHaircross = true;
 			m_bShowLabels = true;

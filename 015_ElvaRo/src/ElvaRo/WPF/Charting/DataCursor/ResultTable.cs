@@ -530,21 +530,21 @@ namespace ElvaRo.WPF.Charting.DataCursor
             // Defaults are a solid colour-only background, a 2-wide border with BorderType.None,
             // and padding of 2 on all sides.
             m_backGround = new Fill(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref this.m_backGround.m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipi), ref this.m_backGround.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_backGround.m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableBack), ref this.m_backGround.m_colorUI);
             m_backGround.m_enumStyle = RectFillStyle.ColorOnly;
             m_backGround.m_enumGradientFillType = GradientFill.Solid;
             m_border = new Border(this);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.None;
-            ChartTools.SetColorAndUpdateColorWPF(ref this.m_border.m_color1, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipg), ref this.m_border.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref this.m_border.m_color2, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbiph), ref this.m_border.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_border.m_color1, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableBorder1), ref this.m_border.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_border.m_color2, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableBorder2), ref this.m_border.m_color2UI);
             m_padding = new System.Windows.Thickness(2);
             m_titleRenderFont = global::tawcn.rbibu(global::tawcm.rbiuk);
             m_titleFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_titleRenderFont, this);
             m_dataRowRenderFont = global::tawcn.rbibu(global::tawcm.rbiul);
             m_dataRowFont = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_dataRowRenderFont, this);
             m_groups = new List<ResultGroup>();
-            ChartTools.SetColorAndUpdateColorWPF(ref this.m_textColor, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipn), ref this.m_textColorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_textColor, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableText), ref this.m_textColorUI);
             this.UpdateDefaults();
         }
 

@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 }
                 // Changes the pixel position into angle and amplitude. The event and notification
                 // fire only when a value actually changes.
-                m_axisPolar.rbqet(position.X, position.Y, m_axisPolar.m_dGridDiameterMax / 2, out dAngle, out dAmplitude, false);
+                m_axisPolar.ToPolarCoord(position.X, position.Y, m_axisPolar.m_dGridDiameterMax / 2, out dAngle, out dAmplitude, false);
                 if (m_dAngle != dAngle || m_dAmplitude != dAmplitude)
                 {
                     m_dAngle = dAngle;

@@ -1922,7 +1922,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 				for (int i = 0; i < m_arrayScreenCoordinateValuesWithIndexes.Count; i++)
 				{
 					PointFloat pt = new PointFloat(m_arrayScreenCoordinateValuesWithIndexes[i].coordXY.X, m_arrayScreenCoordinateValuesWithIndexes[i].coordXY.Y);
-					float pointDistance = MathRoutines.PointDistance(inputPoint, pt);
+					float pointDistance = MathRoutines.DistanceOfPoints(inputPoint, pt);
 					if (pointDistance < distance)
 					{
 						distance = pointDistance;
@@ -2051,7 +2051,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 						}
 						if (float.IsNaN(segmentDistance))
 						{
-							segmentDistance = MathRoutines.PointDistance(inputPoint, segmentStart);
+							segmentDistance = MathRoutines.DistanceOfPoints(inputPoint, segmentStart);
 							if (segmentDistance < distance)
 							{
 								distance = segmentDistance;
@@ -2060,7 +2060,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 								m_trackedPointIndex = i - 1;
 								isOnLine = false;
 							}
-							segmentDistance = MathRoutines.PointDistance(inputPoint, segmentEnd);
+							segmentDistance = MathRoutines.DistanceOfPoints(inputPoint, segmentEnd);
 							if (segmentDistance < distance)
 							{
 								distance = segmentDistance;

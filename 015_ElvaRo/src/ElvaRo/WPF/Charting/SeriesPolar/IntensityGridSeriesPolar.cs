@@ -119,23 +119,23 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// </summary>
 		internal void UpdateRenderParameters()
 		{
-			m_centerPoint = rbkqg.rbqgb;
-			m_dHalfSize = rbkqg.rbqfe / 2.0;
+			m_centerPoint = m_axis.rbqgb;
+			m_dHalfSize = m_axis.rbqfe / 2.0;
 			double num;
 			double num2;
-			if (rbkqg.m_bReversed)
+			if (m_axis.m_bReversed)
 			{
-				num = -m_dBeginAngleRad + rbkqg.m_dAngularAxisRenderedAngleRad;
-				num2 = -m_dEndAngleRad + rbkqg.m_dAngularAxisRenderedAngleRad;
+				num = -m_dBeginAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
+				num2 = -m_dEndAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
 			}
 			else
 			{
-				num = m_dBeginAngleRad + rbkqg.m_dAngularAxisRenderedAngleRad;
-				num2 = m_dEndAngleRad + rbkqg.m_dAngularAxisRenderedAngleRad;
+				num = m_dBeginAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
+				num2 = m_dEndAngleRad + m_axis.m_dAngularAxisRenderedAngleRad;
 			}
 			m_fStartAngleRad = (float)num;
-			m_dMinRadius = m_centerPoint.rbgwf(rbkqg.rbqes(num, m_dMinAmplitude, false));
-			m_dMaxRadius = m_centerPoint.rbgwf(rbkqg.rbqes(num, m_dMaxAmplitude, false));
+			m_dMinRadius = m_centerPoint.rbgwf(m_axis.rbqes(num, m_dMinAmplitude, false));
+			m_dMaxRadius = m_centerPoint.rbgwf(m_axis.rbqes(num, m_dMaxAmplitude, false));
 			if (m_data != null)
 			{
 				int num3 = m_data.GetLength(0) - 1;
@@ -152,11 +152,11 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// </summary>
 		internal override void UpdateValue(double value)
 		{
-			if (rbkqg == null || m_Chart == null)
+			if (m_axis == null || m_Chart == null)
 			{
 				return;
 			}
-			if (rbkqg.rbqfe < 1.0)
+			if (m_axis.rbqfe < 1.0)
 			{
 				return;
 			}
@@ -207,9 +207,9 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			bool flag = base.SetNewParent(owner);
 			ViewPolar viewPolar = owner as ViewPolar;
 			// Binds to the polar axis by index only once, and only while no axis is assigned yet.
-			if (viewPolar != null && rbkqg == null && m_Chart.rbhtb(false) && 0 <= m_iAssignPolarAxisIndex)
+			if (viewPolar != null && m_axis == null && m_Chart.rbhtb(false) && 0 <= m_iAssignPolarAxisIndex)
 			{
-				rbkqg = viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+				m_axis = viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
 				flag = true;
 			}
 			return flag;
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			{
 				return result;
 			}
-			PointPolar pointPolar = rbkqg.CoordToValue(coord.rbfms(), false);
+			PointPolar pointPolar = m_axis.CoordToValue(coord.rbfms(), false);
 			double dAngularCoordRad = pointPolar.rbkqw.DegToRad();
 			double rbkqv = pointPolar.rbkqv;
 			if (m_dBeginAngleRad <= dAngularCoordRad && dAngularCoordRad <= m_dEndAngleRad && m_dMinAmplitude <= rbkqv && rbkqv <= m_dMaxAmplitude)
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 					distance = 0f;
 					m_iCursorAngleIndex = num5;
 					m_iCursorAmplitudeIndex = num7;
-					nearestCoord = rbkqg.rbqes(dAngularCoordRad, rbkqv, false);
+					nearestCoord = m_axis.rbqes(dAngularCoordRad, rbkqv, false);
 				}
 			}
 			return result;

@@ -810,7 +810,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                             // point wins.
                             ptNearestPixelLocation = new ElvaRo.WPF.Charting.PointFloat(ptScreenLocationParam.X, ptScreenLocationParam.Y);
                             xyzNearestData = new PointDouble3D(tempPolarPoints[i].m_Angle, tempPolarPoints[i].m_Amplitude, double.NaN);
-                            fMinTotalDistance = MathRoutines.DistanceBetweenPointsSize(ptScreenLocationParam, ptNearestPixelLocation);
+                            fMinTotalDistance = MathRoutines.DistanceOfPoints(ptScreenLocationParam, ptNearestPixelLocation);
                             bLabelPointMatch = true;
                             m_iNearestIndex = i;
                         }
@@ -834,8 +834,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                         var p1 = m_PreCalculatedPF[m];
                         var p2 = m_PreCalculatedPF[m + 1];
 
-                        float fDistance1 = MathRoutines.DistanceBetweenPointsSize(p1, ptScreenLocationParam);
-                        float fDistance2 = MathRoutines.DistanceBetweenPointsSize(p2, ptScreenLocationParam);
+                        float fDistance1 = MathRoutines.DistanceOfPoints(p1, ptScreenLocationParam);
+                        float fDistance2 = MathRoutines.DistanceOfPoints(p2, ptScreenLocationParam);
 
                         if(fDistance1 <= fMinTotalDistance)
                         {
@@ -878,8 +878,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                         }
                         else
                         {
-                            float fDistancep1ToMouseCursor = MathRoutines.DistanceBetweenPointsSize(p1, ptScreenLocationParam);
-                            float fDistancep2ToMouseCursor = MathRoutines.DistanceBetweenPointsSize(p2, ptScreenLocationParam);
+                            float fDistancep1ToMouseCursor = MathRoutines.DistanceOfPoints(p1, ptScreenLocationParam);
+                            float fDistancep2ToMouseCursor = MathRoutines.DistanceOfPoints(p2, ptScreenLocationParam);
 
                             if(fDistancep1ToMouseCursor <= fMinTotalDistance)
                             {

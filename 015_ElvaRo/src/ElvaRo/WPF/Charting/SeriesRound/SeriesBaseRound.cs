@@ -264,8 +264,8 @@ namespace ElvaRo.WPF.Charting.SeriesRound
                 int i = 0;
                 while (i < m_iPointCount)
                 {
-                    if (rbkqg != null)
-                        series.m_PreCalculatedPF[i] = (rbkqg.ValueToCoord(series.m_aPoints[i], true)).rbhrr();
+                    if (m_axis != null)
+                        series.m_PreCalculatedPF[i] = (m_axis.ValueToCoord(series.m_aPoints[i], true)).rbhrr();
                     i++;
                 }
                 this.rbmdm = true;
@@ -367,8 +367,8 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             // never hit.
             if (this is SeriesBasePolar)
                 if ((this as SeriesBasePolar).CenterClipping == CenterClipping.InnerCircle)
-                    if (!rbkqg.m_bAmplitudeReversed && rbkqg.CoordToValue(new PointFloat(x, y), true).Amplitude < rbkqg.m_dMinAmplitude ||
-                        rbkqg.m_bAmplitudeReversed && rbkqg.CoordToValue(new PointFloat(x, y), true).Amplitude > rbkqg.m_dMaxAmplitude)
+                    if (!m_axis.m_bAmplitudeReversed && m_axis.CoordToValue(new PointFloat(x, y), true).Amplitude < m_axis.m_dMinAmplitude ||
+                        m_axis.m_bAmplitudeReversed && m_axis.CoordToValue(new PointFloat(x, y), true).Amplitude > m_axis.m_dMaxAmplitude)
                         return false;
 
             // Markers are tested first, then lines, then area fill.

@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
             if (m_bLineVisible)
                 rboas = m_Chart.m_rd.MakeLineDrawData(points, false, (float)m_lineStyle.m_dWidth + fGridWidth,
                     m_lineStyle.m_enumPattern.ToRDLinePattern(), m_lineStyle.m_iPatternScale,
-                    (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), m_lineStyle.m_dashStyle, true, false, false);
+                    (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_color.ToArgb(), m_lineStyle.m_dashStyle, true, false);
 
 
             //Create points
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                         highlightColor = m_Chart.rbiwi;
                     }
                     else
-                        highlightColor = DefaultColors.rbipu.ToColorRD();
+                        highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
 
                     // The highlighted marker is 2 units larger each way, and every fill color is
                     // blended 50 with the highlight color.

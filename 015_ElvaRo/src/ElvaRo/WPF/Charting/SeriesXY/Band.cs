@@ -871,21 +871,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							if (m_bUseLimits)
 							{
 								float originalLength = oldCoordEnd - oldCoordBegin;
-								double newCoordBegin = m_axisY.GetValueAtCoord(oldCoordBegin + diffInCurMousePosFromBegMousePos, top, height);
-								double newCoordEnd = m_axisY.GetValueAtCoord(oldCoordEnd + diffInCurMousePosFromBegMousePos, top, height);
+								double newCoordBegin = m_axisY.CoordToValue(oldCoordBegin + diffInCurMousePosFromBegMousePos, top, height);
+								double newCoordEnd = m_axisY.CoordToValue(oldCoordEnd + diffInCurMousePosFromBegMousePos, top, height);
 								if (m_dValueBegin < m_dValueEnd)
 								{
 									if (newCoordBegin < m_dMinLimit)
 									{
 										newBegin = m_dMinLimit;
 										float coordBegin = m_Chart.m_viewXY.AxisValueToRelative(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y + originalLength;
-										newEnd = m_axisY.GetValueAtCoord(coordBegin, top, height);
+										newEnd = m_axisY.CoordToValue(coordBegin, top, height);
 									}
 									else if (newCoordEnd > m_dMaxLimit)
 									{
 										newEnd = m_dMaxLimit;
 										float coordEnd = m_Chart.m_viewXY.AxisValueToRelative(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y - originalLength;
-										newBegin = m_axisY.GetValueAtCoord(coordEnd, top, height);
+										newBegin = m_axisY.CoordToValue(coordEnd, top, height);
 									}
 									else
 									{
@@ -899,13 +899,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 									{
 										newBegin = m_dMaxLimit;
 										float coordBegin = m_Chart.m_viewXY.AxisValueToRelative(0, m_dMaxLimit, top, height, m_axisX, m_axisY).Y + originalLength;
-										newEnd = m_axisY.GetValueAtCoord(coordBegin, top, height);
+										newEnd = m_axisY.CoordToValue(coordBegin, top, height);
 									}
 									else if (newCoordEnd < m_dMinLimit)
 									{
 										newEnd = m_dMinLimit;
 										float coordEnd = m_Chart.m_viewXY.AxisValueToRelative(0, m_dMinLimit, top, height, m_axisX, m_axisY).Y - originalLength;
-										newBegin = m_axisY.GetValueAtCoord(coordEnd, top, height);
+										newBegin = m_axisY.CoordToValue(coordEnd, top, height);
 									}
 									else
 									{
@@ -916,8 +916,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							}
 							else
 							{
-                                newBegin = m_axisY.GetValueAtCoord(oldCoordBegin + diffInCurMousePosFromBegMousePos, top, height);
-                                newEnd = m_axisY.GetValueAtCoord(oldCoordEnd + diffInCurMousePosFromBegMousePos, top, height);
+                                newBegin = m_axisY.CoordToValue(oldCoordBegin + diffInCurMousePosFromBegMousePos, top, height);
+                                newEnd = m_axisY.CoordToValue(oldCoordEnd + diffInCurMousePosFromBegMousePos, top, height);
 							}
 						}
 					}

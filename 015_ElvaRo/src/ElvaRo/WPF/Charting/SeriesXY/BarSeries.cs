@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// Both axis values are read once up front; valueX drives the horizontal case and the
 			// reported X of vertical bars, valueY drives the vertical case.
 			m_axisX.GetValueByPixel((int)point.X, out var valueX, false);
-			m_axisY.GetValueByPixel(point.Y, out var valueY);
+			m_axisY.CoordToValueNonDPI(point.Y, out var valueY);
 			var isHorizontal = (m_Parent as Views.ViewXY.ViewXY).m_barViewOptions.m_orientation == BarsOrientation.Horizontal;
 			double bestValue = double.NaN;
 			// Squared pixel distance from the cursor to the nearest bar edge seen so far, shared
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					// Horizontal: X is the snapped bar value and Y follows the cursor position.
 					pointOut.X = bestValue;
 					bestHighlightPoint.Y = point.Y;
-					m_axisY.GetValueByPixel(bestHighlightPoint.Y, out var val);
+					m_axisY.CoordToValueNonDPI(bestHighlightPoint.Y, out var val);
 					pointOut.Y = val;
 				}
 				else

@@ -175,6 +175,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
         /// <summary>
+        /// Number of points that lie before xValue, which DeletePointsBeforeX drops (016 BlockSeriesBase's
+        /// slot; each series overrides it).
+        /// </summary>
+        internal virtual int CalculatePointsToDelete(double xValue)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
         /// Frees allocated resources used in drawing.
         /// </summary>
         internal override void FreeCachedResources()
@@ -430,7 +439,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
                 // A redraw request is flagged only when the chart's fit view setting is 0, and
                 // only when the caller did not ask for an axis range update.
-                if (ChartHelpers.IsValid(m_Chart, false) && m_Chart.m_enumFitView == 0)
+                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_enumFitView == 0)
                 {
                     m_bReql = !updateAxisRange;
                 }
@@ -897,7 +906,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 bChanged |= m_title.AttachToChart(this);
             }
 
-            if (ChartHelpers.IsValid(m_Chart, false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             { // Attach to a chart.
                 // Axes not set directly are looked up by their stored index once a valid chart is
                 // available. A missing axis list leaves the axis null.
@@ -1169,7 +1178,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 newcursor = MouseCursors.Default;
             }
 
-            if (ChartHelpers.IsValid(m_Chart, false) && m_Chart.m_viewXY != null)
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
             {
                 m_Chart.m_viewXY.SetChartCursor(newcursor);    // Sets cursor of chart window.                
             }

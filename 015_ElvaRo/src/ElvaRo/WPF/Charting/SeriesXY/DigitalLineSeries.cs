@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     _ = m_Chart.rbiwi;
                     return;
                 }
-                DefaultColors.rbipu.ToColorRD();
+                DefaultColors.SimpleHighlightGradient.ToColorRD();
             }
         }
 
@@ -552,14 +552,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
 		/// <summary>Don't use</summary>
-		override internal int rbrlt(double xValue)
+		override internal int CalculatePointsToDelete(double xValue)
         {
             return -1;
         }
 
         #region IDataReader Members
 
-        double IDataReader.rbrly(int index)
+        double IDataReader.getX(int index)
         {
             PointDouble2D pt;
             if (rbnsm(index, out pt))
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
         }
 
-        double IDataReader.rbrlz(int index)
+        double IDataReader.getY(int index)
         {
             double yVal;
             if (rbnex(index, out yVal))
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             var centerCoord = (int)m_axisX.ValueToCoordPx((xMin + xMax) / 2d, false, (AxisRange)null);
             AxisRange gew;
-            if (!m_axisX.HasEnabledScaleBreaks() || !m_axisX.rbqjo(centerCoord, segmentIndex, out gew))
+            if (!m_axisX.HasEnabledScaleBreaks() || !m_axisX.FindSegmentAtCoord(centerCoord, segmentIndex, out gew))
             {
                 gew = m_axisX.m_activeAxisRange;
             }
@@ -1826,7 +1826,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             var mx = mouse.X;    // Mouse x
 
             // Get right graph segment index from mouse location in the horizontal axis
-            var axisSegmentNdx = m_axisX.rbqjn(mx);
+            var axisSegmentNdx = m_axisX.GetRangeIndexAt(mx);
             if (axisSegmentNdx < 0)
             {
                 coord = new PointFloat(float.NaN, float.NaN);
@@ -1835,7 +1835,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             var chart = m_Parent as ViewXY;
             m_axisY.GetGraphSegmentTopAndHeight(out float axisYGraphTop, out float axisYGraphHeight);
 
-            RectangleRD axisRect = m_axisX.rbqkg((int)mx, (int)mouse.Y, axisSegmentNdx, true).rbkzt;
+            RectangleRD axisRect = m_axisX.FindSegment((int)mx, (int)mouse.Y, axisSegmentNdx, true).rbkzt;
             var yCoord = (m_eLimitYToSegment != YLimitToSegment.None) || m_bLimitYToStackSegment;
             // Use only single segment of axis, if wanted.
             if (yCoord) {
@@ -1877,7 +1877,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 else {
                     m_axisX.CoordToValuePx((int)mx - 1, out x1, false);
                 }
-                var stack = m_axisX.rbqkg((int)mx, (int)mouse.Y, axisSegmentNdx, false);
+                var stack = m_axisX.FindSegment((int)mx, (int)mouse.Y, axisSegmentNdx, false);
                 if (stack is null || m_nMMCount < 1) {
                     coord = new PointFloat(float.NaN, float.NaN);
                     return new PointDouble2D(double.NaN, double.NaN);

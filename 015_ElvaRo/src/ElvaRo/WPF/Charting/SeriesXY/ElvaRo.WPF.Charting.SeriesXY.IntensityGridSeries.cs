@@ -502,10 +502,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     return;
                 System.Collections.Generic.List<RectangleRD> rectangles = rbnmb;
                 // A short list grows by one entry; otherwise the entry at rbkqe.rbqio is replaced.
-                if (rectangles.Count < m_axisX.rbqio + 1)
+                if (rectangles.Count < m_axisX.m_iVisibleRangeIndex0 + 1)
                     rectangles.Add(rectangleRd);
                 else
-                    rectangles[m_axisX.rbqio] = rectangleRd;
+                    rectangles[m_axisX.m_iVisibleRangeIndex0] = rectangleRd;
             }
             else
                 rbnmc = rectangleRd;
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return pointDouble2D;
             if (rbrmd(mouse, out ClipArea _))
                 return pointDouble2D;
-            int segmentIndex = m_axisX.rbqjn(mouse.X);
+            int segmentIndex = m_axisX.GetRangeIndexAt(mouse.X);
             if (segmentIndex < 0)
                 return pointDouble2D;
             if (!rbnyh(mouse.X, segmentIndex, out AxisRange segment))

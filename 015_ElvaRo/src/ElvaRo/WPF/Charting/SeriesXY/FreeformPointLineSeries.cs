@@ -1,7 +1,7 @@
 // FreeformPointLineSeries: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/FreeformPointLineSeries.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
-    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using PointFloat = ElvaRo.WPF.Charting.PointFloat;
     using PointDouble2D = ElvaRo.WPF.Charting.PointDouble2D;
     using PointInt = ElvaRo.WPF.Charting.PointInt;
 	using System;
@@ -36,7 +36,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal int rbnhz;
 
 		// Fields that this class reads and writes and that none of its files declared.
-		internal int mtrbu;
 		internal int mtzrn;
 		internal bool mtzrt;
 		internal float mtzrv;
@@ -128,11 +127,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[Description("Gets or sets point count limit. This is a dependency property.")]
 		public int PointCountLimit { get { return (int)this.GetValue(PointCountLimitProperty); } set { this.SetValue(PointCountLimitProperty, value); } }
 		public static readonly DependencyProperty PointCountLimitProperty =
-			ChartNode.mtucz<int, FreeformPointLineSeries>(
+			ChartNode.RegisterDependencyProperty<int, FreeformPointLineSeries>(
 				"PointCountLimit", // Name
 				100, // Default value
 				new PropertyChangedCallback(FreeformPointLineSeries.PointCountLimitChangedCallback), // Callback
-				new ChartNode.cxqgz(FreeformPointLineSeries.PointCountMinValueCoerce), // Coerce callback
+				new ChartNode.CoerceChartNodeCallback(FreeformPointLineSeries.PointCountMinValueCoerce), // Coerce callback
 				null // Validate callback
 			);
 
@@ -146,7 +145,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				typeof(FreeformPointLineSeries), // Owner class type
 				new PropertyMetadata(
 						0, // Default value
-						new PropertyChangedCallback(UserInteractiveObject.mtwms) // Callback
+						new PropertyChangedCallback(UserInteractiveObject.VisibleChanged) // Callback
 					)
 			);
 
@@ -165,10 +164,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[Description("Cursor tracking enabled. This is a dependency property.")]
 		public bool CursorTrackEnabled { get { return (bool)this.GetValue(CursorTrackEnabledProperty); } set { this.SetValue(CursorTrackEnabledProperty, value); } }
 		public static readonly DependencyProperty CursorTrackEnabledProperty =
-			ChartNode.mtucz<bool, FreeformPointLineSeries>(
+			ChartNode.RegisterDependencyProperty<bool, FreeformPointLineSeries>(
 				"CursorTrackEnabled", // Name
 				true, // Default value
-				new PropertyChangedCallback(UserInteractiveObject.mtwmr), // Callback
+				new PropertyChangedCallback(UserInteractiveObject.EnableCursorTrackingChanged), // Callback
 				null, // Coerce callback
 				null // Validate callback
 			);
@@ -245,8 +244,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// When mtqxf holds and the chart is reachable, this series is removed from the view's
 			// freeform series list. Every link in the chain is checked, because a detached node
 			// may have no owner or chart.
-			if (mtqxf && mtucu != null && mtucu.Chart != null && mtucu.Chart.m_viewXY.m_listFreeformPointLineSeries != null)
-				mtucu.Chart.m_viewXY.m_listFreeformPointLineSeries.Remove((FreeformPointLineSeries)node);
+			if (m_bIsDisposedByOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listFreeformPointLineSeries != null)
+				m_Parent.Chart.m_viewXY.m_listFreeformPointLineSeries.Remove((FreeformPointLineSeries)node);
 		}
 
 		protected override void Dispose(bool disposing)
@@ -281,8 +280,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			lock (m_lockPointsChanged)
 			{
 				m_aPoints = points;
-				mtrbu = count;
-				// mtrbu is set before LimitPointCount, which reads it, and set again afterwards
+				m_iPointCount = count;
+				// m_iPointCount is set before LimitPointCount, which reads it, and set again afterwards
 				// because a shrink can lower the count to the limit.
 				if (m_bPointCountLimitEnabled && count > m_iPointCountLimit)
 				{
@@ -292,7 +291,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_bPointsCreatedByDesignerRandomizer = false;
 				muakl = 0;
 				muakm = 0;
-				mtrbu = count;
+				m_iPointCount = count;
 				muaji = count;
 				m_stat.Reset();
 			}
@@ -304,9 +303,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// Switching the point type restores the count last saved for that type, so each array
 			// keeps its own length across a switch.
 			if (pointsType == PointsType.ErrorPoints)
-				mtrbu = muajj;
+				m_iPointCount = muajj;
 			else if (pointsType == PointsType.Points)
-				mtrbu = muaji;
+				m_iPointCount = muaji;
 			m_stat.Reset();
 		}
 
@@ -316,7 +315,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			lock (m_lockPointsChanged)
 			{
 				m_aPointsWithErrors = points;
-				mtrbu = count;
+				m_iPointCount = count;
 				if (m_bPointCountLimitEnabled && count > m_iPointCountLimit)
 				{
 					LimitPointCount(true);
@@ -325,7 +324,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				muakl = 0;
 				muakm = 0;
 				m_bPointsCreatedByDesignerRandomizer = false;
-				mtrbu = count;
+				m_iPointCount = count;
 				muajj = count;
 				m_stat.Reset();
 			}
@@ -378,7 +377,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (fplSeries.m_aPoints == newPoints) return;
 			fplSeries.SetPointsInternal(newPoints);
 			fplSeries.muejy();
-			fplSeries.mtvhe(32u, null);
+			fplSeries.SetProperty(32u, null);
 		}
 
 		private static void PointsWithErrorsChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -390,7 +389,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (fplSeries.m_aPointsWithErrors == newPoints) return;
 			fplSeries.SetPointsWithErrorsInternal(newPoints);
 			fplSeries.muejy();
-			fplSeries.mtvhe(32u, null);
+			fplSeries.SetProperty(32u, null);
 		}
 
 		internal static void PointsTypeChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -398,7 +397,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			FreeformPointLineSeries fplSeries = d as FreeformPointLineSeries;
 			PointsType newValue = (PointsType)e.NewValue;
 			fplSeries.SetPointsTypeInternal(newValue);
-			fplSeries.mtvhe(32u, null);
+			fplSeries.SetProperty(32u, null);
 		}
 
 		internal static void OnErrorBarsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -409,14 +408,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// rewired.
 			if (fplSeries.m_errorBarSettings == newValue) return;
 			fplSeries.SetErrorBarsInternal(newValue);
-			fplSeries.mtvhe(32u, null);
+			fplSeries.SetProperty(32u, null);
 		}
 
 		internal static void PointCountLimitEnabledChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			FreeformPointLineSeries pls = (FreeformPointLineSeries)d;
 			pls.SetPointCountLimitEnabledInternal((bool)e.NewValue);
-			pls.mtvhe(32u, null);
+			pls.SetProperty(32u, null);
 		}
 
 		internal static void PointCountLimitChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -424,7 +423,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			FreeformPointLineSeries pls = (FreeformPointLineSeries)d;
 			var iValue = (int)e.NewValue;
 			pls.SetPointCountLimitInternal(iValue);
-			pls.mtvhe(32u, null);
+			pls.SetProperty(32u, null);
 		}
 
 		internal static void IndividualPointColoringChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -433,7 +432,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			var value = (PointColoringTarget)e.NewValue;
 			if (fps.m_eColoringSource == value) return;
 			fps.m_eColoringSource = value;
-			fps.mtvhe(0u, null);
+			fps.SetProperty(0u, null);
 		}
 
 		/// <summary>
@@ -458,18 +457,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		
 		/// <summary>
 		/// Returns the newest point, or a default point when the series is empty. Without wrapping
-		/// the newest point is at mtrbu - 1. Once wrapped, it is the slot just before the oldest
+		/// the newest point is at m_iPointCount - 1. Once wrapped, it is the slot just before the oldest
 		/// index.
 		/// </summary>
 		public SeriesPoint GetLastPoint()
 		{
 			SeriesPoint point = new SeriesPoint();
-			if (mtrbu > 0)
+			if (m_iPointCount > 0)
 			{
 				if (m_iIndexOfFirstPointInArray == 0)
 				{
-					point.X = m_aPoints[mtrbu - 1].X;
-					point.Y = m_aPoints[mtrbu - 1].Y;
+					point.X = m_aPoints[m_iPointCount - 1].X;
+					point.Y = m_aPoints[m_iPointCount - 1].Y;
 				}
 				else
 				{
@@ -487,14 +486,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			xMax = 0;
 
 			// An empty series reports no range and leaves both outputs at 0.
-			if (mtrbu <= 0) return false;
+			if (m_iPointCount <= 0) return false;
 			double min = double.MaxValue;
 			double max = double.MinValue;
 
 			double x;
 			if (m_pointsType == PointsType.Points)
 			{
-				for (int i = 0; i < mtrbu; i++)
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					x = m_aPoints[i].X;
 					// Points equal to the data breaking value are line breaks, not data, so they
@@ -507,7 +506,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			else
 			{
-				for (int i = 0; i < mtrbu; i++)
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					x = m_aPointsWithErrors[i].X;
 					if (x > max) max = x;
@@ -566,7 +565,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							}
 							catch (OutOfMemoryException ex)
 							{
-								if (global::jjkrh.mttkf(m_Chart, false))
+								if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 									m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to limit series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 								return;
 							}
@@ -586,27 +585,27 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						{
 							// The limit was already on and the ring never wrapped, so the points
 							// are in order from slot 0. Up to limit of the newest points, ending
-							// at mtrbu, are kept.
-							if (m_iIndexOfFirstPointInArray == 0 && mtrbu < existingPointCount)
+							// at m_iPointCount, are kept.
+							if (m_iIndexOfFirstPointInArray == 0 && m_iPointCount < existingPointCount)
 							{
 								if (m_pointsType == PointsType.Points)
 								{
-									if (mtrbu > 0)
+									if (m_iPointCount > 0)
 									{
-										if (mtrbu <= m_iPointCountLimit)
-											Array.Copy(m_aPoints, 0, spArray, 0, mtrbu);
+										if (m_iPointCount <= m_iPointCountLimit)
+											Array.Copy(m_aPoints, 0, spArray, 0, m_iPointCount);
 										else
-											Array.Copy(m_aPoints, mtrbu - m_iPointCountLimit, spArray, 0, m_iPointCountLimit);
+											Array.Copy(m_aPoints, m_iPointCount - m_iPointCountLimit, spArray, 0, m_iPointCountLimit);
 									}
 								}
 								else
 								{
-									if (mtrbu > 0)
+									if (m_iPointCount > 0)
 									{
-										if (mtrbu <= m_iPointCountLimit)
-											Array.Copy(m_aPointsWithErrors, 0, sepArray, 0, mtrbu);
+										if (m_iPointCount <= m_iPointCountLimit)
+											Array.Copy(m_aPointsWithErrors, 0, sepArray, 0, m_iPointCount);
 										else
-											Array.Copy(m_aPointsWithErrors, mtrbu - m_iPointCountLimit, sepArray, 0, m_iPointCountLimit);
+											Array.Copy(m_aPointsWithErrors, m_iPointCount - m_iPointCountLimit, sepArray, 0, m_iPointCountLimit);
 									}
 								}
 							}
@@ -615,7 +614,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								// The ring has wrapped, so the points just before the oldest index
 								// are the newest. Up to limit of them go to the end of the new
 								// array, and the front slots are filled from the points ending at
-								// mtrbu. Example: with limit 4 and oldest index 2, old slots 0..1
+								// m_iPointCount. Example: with limit 4 and oldest index 2, old slots 0..1
 								// become new slots 2..3.
 								int iNewPrepend = m_iIndexOfFirstPointInArray;
 								int iPrepend = 0;
@@ -631,9 +630,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								{
 									int iLastCount = m_iPointCountLimit - iPrepend;
 									if (m_pointsType == PointsType.Points)
-										Array.Copy(m_aPoints, mtrbu - iLastCount, spArray, 0, iLastCount);
+										Array.Copy(m_aPoints, m_iPointCount - iLastCount, spArray, 0, iLastCount);
 									else
-										Array.Copy(m_aPointsWithErrors, mtrbu - iLastCount, sepArray, 0, iLastCount);
+										Array.Copy(m_aPointsWithErrors, m_iPointCount - iLastCount, sepArray, 0, iLastCount);
 								}
 							}
 
@@ -647,13 +646,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							m_aPoints = spArray;
 							m_aPointsWithErrors = sepArray;
 							if (spArray != null)
-								mtrbu = spArray.Length;
+								m_iPointCount = spArray.Length;
 							else
-								mtrbu = sepArray.Length;
+								m_iPointCount = sepArray.Length;
 						}
 
 						// The stored count never exceeds the limit after a shrink.
-						mtrbu = Math.Min(mtrbu, m_iPointCountLimit);
+						m_iPointCount = Math.Min(m_iPointCount, m_iPointCountLimit);
 						
 							if (bUpdateValueBinding)
 							{
@@ -666,7 +665,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					}
 					else if (existingPointCount < m_iPointCountLimit)
 					{
-						if (m_iIndexOfFirstPointInArray == 0 && mtrbu < existingPointCount)
+						if (m_iIndexOfFirstPointInArray == 0 && m_iPointCount < existingPointCount)
 						{
 							// Points are located at the beginning of array, only the storage capacity changes
 							if (m_pointsType == PointsType.Points)
@@ -704,20 +703,20 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								}
 								catch (OutOfMemoryException ex)
 								{
-									if (global::jjkrh.mttkf(m_Chart, false))
+									if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 										m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 									return;
 								}
 							}
 
-							// Unrolls the ring: points from the oldest index to mtrbu come first,
-							// then slots 0 up to the oldest index. Example: with mtrbu 5 and
+							// Unrolls the ring: points from the oldest index to m_iPointCount come first,
+							// then slots 0 up to the oldest index. Example: with m_iPointCount 5 and
 							// oldest index 3, the order becomes slots 3, 4, 0, 1, 2.
-							int iNewAppendCount = mtrbu - m_iIndexOfFirstPointInArray;
+							int iNewAppendCount = m_iPointCount - m_iIndexOfFirstPointInArray;
 							if (m_pointsType == PointsType.Points)
 							{
 								Array.Copy(m_aPoints, m_iIndexOfFirstPointInArray, spArray, 0, iNewAppendCount);
-								Array.Copy(m_aPoints, 0, spArray, iNewAppendCount, mtrbu - iNewAppendCount);
+								Array.Copy(m_aPoints, 0, spArray, iNewAppendCount, m_iPointCount - iNewAppendCount);
 
 								m_aPoints = spArray;
 								UpdatePointsBinding();
@@ -725,7 +724,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							else
 							{
 								Array.Copy(m_aPointsWithErrors, m_iIndexOfFirstPointInArray, sepArray, 0, iNewAppendCount);
-								Array.Copy(m_aPointsWithErrors, 0, sepArray, iNewAppendCount, mtrbu - iNewAppendCount);
+								Array.Copy(m_aPointsWithErrors, 0, sepArray, iNewAppendCount, m_iPointCount - iNewAppendCount);
 
 								m_aPointsWithErrors = sepArray;
 								UpdatePointsWithErrorsBinding();
@@ -762,19 +761,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						}
 						catch (OutOfMemoryException ex)
 						{
-							if (global::jjkrh.mttkf(m_Chart, false))
+							if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 								m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 							return;
 						}
 					}
 
-					// Same unroll as the capacity change: oldest through mtrbu first, then the
+					// Same unroll as the capacity change: oldest through m_iPointCount first, then the
 					// wrapped front part.
-					int iNewAppendCount = mtrbu - m_iIndexOfFirstPointInArray;
+					int iNewAppendCount = m_iPointCount - m_iIndexOfFirstPointInArray;
 					if (m_pointsType == PointsType.Points)
 					{
 						Array.Copy(m_aPoints, m_iIndexOfFirstPointInArray, spArray, 0, iNewAppendCount);
-						Array.Copy(m_aPoints, 0, spArray, iNewAppendCount, mtrbu - iNewAppendCount);
+						Array.Copy(m_aPoints, 0, spArray, iNewAppendCount, m_iPointCount - iNewAppendCount);
 
 						m_aPoints = spArray;
 						UpdatePointsBinding();
@@ -782,7 +781,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					else
 					{
 						Array.Copy(m_aPointsWithErrors, m_iIndexOfFirstPointInArray, sepArray, 0, iNewAppendCount);
-						Array.Copy(m_aPointsWithErrors, 0, sepArray, iNewAppendCount, mtrbu - iNewAppendCount);
+						Array.Copy(m_aPointsWithErrors, 0, sepArray, iNewAppendCount, m_iPointCount - iNewAppendCount);
 
 						m_aPointsWithErrors = sepArray;
 						UpdatePointsWithErrorsBinding();
@@ -805,15 +804,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (m_pointsType != ElvaRo.WPF.Charting.PointsType.Points)
 			{
-				if (global::jjkrh.mttkf(m_Chart, false))
+				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 					m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.Charting.PointsType.Points.", "", false, null);
-				return mtrbu;
+				return m_iPointCount;
 			}
 			// Empty or null inputs add nothing and return the current count.
 			if (xValues == null || xValues.Length == 0 || yValues == null || yValues.Length == 0)
-				return mtrbu;
+				return m_iPointCount;
 
-			if (xValues == null || yValues == null) return mtrbu;
+			if (xValues == null || yValues == null) return m_iPointCount;
 			int xValuesLength = xValues.Length;
 			int yValuesLength = yValues.Length;
 			int newPointCount = xValuesLength;
@@ -835,9 +834,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				catch (OutOfMemoryException ex)
 				{
-					if (global::jjkrh.mttkf(m_Chart, false))
+					if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
-					return mtrbu;
+					return m_iPointCount;
 				}
 			}
 
@@ -856,12 +855,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (m_pointsType != ElvaRo.WPF.Charting.PointsType.ErrorPoints)
 			{
-				if (global::jjkrh.mttkf(m_Chart, false))
+				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 					m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.Charting.PointsType.ErrorPoints.", "", false, null);
-				return mtrbu;
+				return m_iPointCount;
 			}
 			if (points == null || points.Length == 0)
-				return mtrbu;
+				return m_iPointCount;
 			lock (m_lockPointsChanged)
 			{
 				if (m_bPointCountLimitEnabled)
@@ -872,7 +871,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						// Replace all points with new points
 						Array.Copy(points, newPointCount - m_iPointCountLimit, m_aPointsWithErrors, 0, m_iPointCountLimit);
-						mtrbu = m_iPointCountLimit;
+						m_iPointCount = m_iPointCountLimit;
 						m_iIndexOfFirstPointInArray = 0;
 					}
 					else
@@ -881,7 +880,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						int iStartIndex;
 						int iOldAppendCount = newPointCount;
 						bool bAppendToArrayEnd = true;
-						if (mtrbu == m_iPointCountLimit)
+						if (m_iPointCount == m_iPointCountLimit)
 						{
 							if (m_iPointCountLimit - m_iIndexOfFirstPointInArray < iOldAppendCount)
 							{
@@ -903,13 +902,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							// one. Example: with limit 5, count 3 and 4 new points, 2 points fill
 							// slots 3..4 and the count becomes 5. The other 2 points wrap into
 							// slots 0..1, and the oldest index becomes 2.
-							int iTillEnd = m_iPointCountLimit - mtrbu;
+							int iTillEnd = m_iPointCountLimit - m_iPointCount;
 							if (iTillEnd < iOldAppendCount)
 							{
 								iOldAppendCount = iTillEnd;
 								bAppendToArrayEnd = false;
 							}
-							iStartIndex = mtrbu;
+							iStartIndex = m_iPointCount;
 						}
 
 						if (m_aPointsWithErrors == null)
@@ -918,8 +917,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							Array.Resize<SeriesErrorPoint>(ref m_aPointsWithErrors, m_iPointCountLimit);
 
 						Array.Copy(points, 0, m_aPointsWithErrors, iStartIndex, iOldAppendCount);
-						mtrbu += iOldAppendCount;
-						if (mtrbu > m_iPointCountLimit) mtrbu = m_iPointCountLimit;
+						m_iPointCount += iOldAppendCount;
+						if (m_iPointCount > m_iPointCountLimit) m_iPointCount = m_iPointCountLimit;
 
 						// The wrapped part of the batch overwrites the oldest slots from 0 upward.
 						// The oldest index moves past the slots just written so the ring order
@@ -937,10 +936,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					// No point count limit.
 					if (m_aPointsWithErrors == null)
 						m_aPointsWithErrors = new SeriesErrorPoint[0];
-					if ((mtrbu + points.Length) > m_aPointsWithErrors.Length)
+					if ((m_iPointCount + points.Length) > m_aPointsWithErrors.Length)
 					{
 						// Resize arrays
-						int newCount = 6 * (mtrbu + points.Length) / 4;//1.50
+						int newCount = 6 * (m_iPointCount + points.Length) / 4;//1.50
 						SeriesErrorPoint[] newErrorpoints = null;
 						try
 						{
@@ -955,27 +954,27 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							}
 							catch (OutOfMemoryException ex)
 							{
-								if (global::jjkrh.mttkf(m_Chart, false))
+								if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 									m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
-								return mtrbu;
+								return m_iPointCount;
 							}
 						}
 
-						Array.Copy(m_aPointsWithErrors, newErrorpoints, mtrbu);
+						Array.Copy(m_aPointsWithErrors, newErrorpoints, m_iPointCount);
 						m_aPointsWithErrors = newErrorpoints;
 					}
 
 					// Set new points
-					Array.Copy(points, 0, m_aPointsWithErrors, mtrbu, points.Length);
-					mtrbu += points.Length;
-					m_stat.PointCount = mtrbu;
+					Array.Copy(points, 0, m_aPointsWithErrors, m_iPointCount, points.Length);
+					m_iPointCount += points.Length;
+					m_stat.PointCount = m_iPointCount;
 				}
-				muajj = mtrbu;
+				muajj = m_iPointCount;
 			}
 			// In sweeping scroll mode, once the scroll position is past the axis maximum, the main
 			// draw data is not marked as changed. The other draw data always is.
 			bool bHasScrolled = false;
-			if (global::jjkrh.mttkf(m_Chart, false) && m_axisX != null)
+			if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_axisX != null)
 			{
 				bHasScrolled = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
 			}
@@ -989,9 +988,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			SetValue(PointsWithErrorsProperty, m_aPointsWithErrors);
 
             if (invalidateChart)
-                muegl(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
 
-            return mtrbu;
+            return m_iPointCount;
 		}
 		/// <summary> Adds points to series. </summary>
 		/// <param name="points"> points </param>
@@ -1000,9 +999,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (m_pointsType != ElvaRo.WPF.Charting.PointsType.Points)
 			{
-				if (global::jjkrh.mttkf(m_Chart, false))
+				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 					m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.Charting.PointsType.Points.", "", false, null);
-				return mtrbu;
+				return m_iPointCount;
 			}
 			lock (m_lockPointsChanged)
 			{
@@ -1014,7 +1013,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						// Replace all points with new points
 						Array.Copy(points, newPointCount - m_iPointCountLimit, m_aPoints, 0, m_iPointCountLimit);
-						mtrbu = m_iPointCountLimit;
+						m_iPointCount = m_iPointCountLimit;
 						m_iIndexOfFirstPointInArray = 0;
 					}
 					else
@@ -1023,7 +1022,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						int iStartIndex;
 						int iOldAppendCount = newPointCount;
 						bool bAppendToArrayEnd = true;
-						if (mtrbu == m_iPointCountLimit)
+						if (m_iPointCount == m_iPointCountLimit)
 						{
 							if (m_iPointCountLimit - m_iIndexOfFirstPointInArray < iOldAppendCount)
 							{
@@ -1041,13 +1040,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						{
 							// Free slots left before the ring is full. Points beyond that number
 							// wrap to slot 0 and overwrite the oldest entries.
-							int iTillEnd = m_iPointCountLimit - mtrbu;
+							int iTillEnd = m_iPointCountLimit - m_iPointCount;
 							if (iTillEnd < iOldAppendCount)
 							{
 								iOldAppendCount = iTillEnd;
 								bAppendToArrayEnd = false;
 							}
-							iStartIndex = mtrbu;
+							iStartIndex = m_iPointCount;
 						}
 
 						if (m_aPoints == null)
@@ -1056,8 +1055,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							Array.Resize<SeriesPoint>(ref m_aPoints, m_iPointCountLimit);
 
 						Array.Copy(points, 0, m_aPoints, iStartIndex, iOldAppendCount);
-						mtrbu += iOldAppendCount;
-						if (mtrbu > m_iPointCountLimit) mtrbu = m_iPointCountLimit;
+						m_iPointCount += iOldAppendCount;
+						if (m_iPointCount > m_iPointCountLimit) m_iPointCount = m_iPointCountLimit;
 
 						if (bAppendToArrayEnd == false)
 						{
@@ -1069,10 +1068,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				else
 				{
-					if ((mtrbu + points.Length) > m_aPoints.Length)
+					if ((m_iPointCount + points.Length) > m_aPoints.Length)
 					{
 						// Resize arrays
-						int newCount = 6 * (mtrbu + points.Length) / 4;//1.50
+						int newCount = 6 * (m_iPointCount + points.Length) / 4;//1.50
 						SeriesPoint[] newPoints = null;
 						try
 						{
@@ -1087,24 +1086,24 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							}
 							catch (OutOfMemoryException ex)
 							{
-								if (global::jjkrh.mttkf(m_Chart, false))
+								if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 									m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
-								return mtrbu;
+								return m_iPointCount;
 							}
 						}
 
-						Array.Copy(m_aPoints, newPoints, mtrbu);
+						Array.Copy(m_aPoints, newPoints, m_iPointCount);
 						m_aPoints = newPoints;
 					}
 					// Set new points
-					Array.Copy(points, 0, m_aPoints, mtrbu, points.Length);
-					mtrbu += points.Length;
-					m_stat.PointCount = mtrbu;
+					Array.Copy(points, 0, m_aPoints, m_iPointCount, points.Length);
+					m_iPointCount += points.Length;
+					m_stat.PointCount = m_iPointCount;
 				}
-				muaji = mtrbu;
+				muaji = m_iPointCount;
 			}
 			bool bHasScrolled = false;
-			if (global::jjkrh.mttkf(m_Chart, false) && m_axisX != null)
+			if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_axisX != null)
 			{
 				bHasScrolled = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
 			}
@@ -1113,25 +1112,25 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			mtzrt = true;
 			// The count and the points are pushed to their properties after the lock is released,
 			// so change callbacks do not run while muano is held.
-			SetValue(PointCountProperty, mtrbu);
+			SetValue(PointCountProperty, m_iPointCount);
 			SetValue(PointsProperty, m_aPoints);
 
             if (invalidateChart)
-                muegl(this, this, 0u, "");
+                OnPropertyChanged(this, this, 0u, "");
 
-            return mtrbu;
+            return m_iPointCount;
 		}
 
 		public override void InvalidateData()
 		{
 			m_stat.Reset();
-			m_stat.PointCount = mtrbu;
-			m_stat.VisiblePointCount = mtrbu;
+			m_stat.PointCount = m_iPointCount;
+			m_stat.VisiblePointCount = m_iPointCount;
 			int length = m_aPoints.Length;
 			if (m_pointsType == ElvaRo.WPF.Charting.PointsType.ErrorPoints)
 				length = m_aPointsWithErrors.Length;
 			// For an empty series the statistics keep the values just set by Reset.
-			if (mtrbu > 0)
+			if (m_iPointCount > 0)
 			{
 				if (m_pointsType == ElvaRo.WPF.Charting.PointsType.Points)
 				{
@@ -1140,7 +1139,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					double ymax = double.MinValue;
 					double xmin = double.MaxValue;
 					double xmax = double.MinValue;
-					for (int i = 0; i < mtrbu; i++)
+					for (int i = 0; i < m_iPointCount; i++)
 					{
 						// Reads in ring order, from the oldest slot, taking the remainder by the
 						// array length so a wrapped buffer is visited oldest to newest.
@@ -1169,7 +1168,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					double ymax = double.MinValue;
 					double xmin = double.MaxValue;
 					double xmax = double.MinValue;
-					for (int i = 0; i < mtrbu; i++)
+					for (int i = 0; i < m_iPointCount; i++)
 					{
 						sp = m_aPointsWithErrors[(m_iIndexOfFirstPointInArray + i) % length];
 						if (xmax < sp.X)
@@ -1197,8 +1196,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			lock (m_lockPointsChanged)
 			{
-				double[] xValues = new double[mtrbu];
-				for (int i = 0; i < mtrbu; i++)
+				double[] xValues = new double[m_iPointCount];
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					xValues[i] = m_aPoints[i].X;
 				}
@@ -1210,8 +1209,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			lock (m_lockPointsChanged)
 			{
-				double[] yValues = new double[mtrbu];
-				for (int i = 0; i < mtrbu; i++)
+				double[] yValues = new double[m_iPointCount];
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					yValues[i] = m_aPoints[i].Y;
 				}
@@ -1221,7 +1220,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		public void SetXValue(int index, double xValue)
 		{
-			if (index < mtrbu && index >= 0)
+			if (index < m_iPointCount && index >= 0)
 			{
 				lock (m_lockPointsChanged)
 				{
@@ -1232,7 +1231,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		public void SetYValue(int index, double yValue)
 		{
-			if (index < mtrbu && index >= 0)
+			if (index < m_iPointCount && index >= 0)
 			{
 				lock (m_lockPointsChanged)
 				{
@@ -1267,7 +1266,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					else
 						m_aPointsWithErrors = new SeriesErrorPoint[0];
 				}
-				mtrbu = 0;
+				m_iPointCount = 0;
 			}
 			SetCurrentValue(PointsProperty, m_aPoints);
 			SetCurrentValue(PointsWithErrorsProperty, m_aPointsWithErrors);
@@ -1291,7 +1290,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// afterwards sets both bounds.
 			m_stat.XMax = double.MinValue;
 			m_stat.XMin = double.MaxValue;
-			muegl(this, this, 0u, "");
+			OnPropertyChanged(this, this, 0u, "");
 		}
 		public bool SolveNearestDataPointByCoord(int xCoordinate, int yCoordinate, out double nearestPointXValue, out double nearestPointYValue, out int nearestIndex)
 		{
@@ -1330,7 +1329,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			nearestIndex = -1;
 			nearestPointXValue = 0;
 			nearestPointYValue = 0;
-			int iValuesCount = mtrbu;
+			int iValuesCount = m_iPointCount;
 			if (m_axisX == null || m_axisY == null || m_Chart == null || m_Chart.m_viewXY == null)
 				return false;
 			// On linear axes the search works in values. On any log axis it works in screen
@@ -1481,7 +1480,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					// Pixels per X unit across the plot width without margins. Scaling both axes
 					// to pixels makes the distance match the screen. Example: 800 wide with 50 and
 					// 50 margins over the range 0..70 gives 10 pixels per unit.
-					double dWidthMult = (double)(m_Chart.mturc - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
+					double dWidthMult = (double)(m_Chart.m_iClientSizeW - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
 
 					float top, height;
 					m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
@@ -1568,7 +1567,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (useDIP)
 				x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
 			// Returns an empty list when the coordinate is outside the area this series can solve.
-			if (!muaol((int)x, mtrbu, m_dataBreaking, false))
+			if (!CoordOfPointIsInRange((int)x, m_iPointCount, m_dataBreaking, false))
 				return NormalsPointIndexes;
 
 			PointFloat[] PointFloats = null;
@@ -1854,7 +1853,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "Cannot solve values when value axes references are null", "", false, null);
 				return NormalsPointIndexes;
 			}
-			if (mtrbu < 1)
+			if (m_iPointCount < 1)
 			{
 				m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "Series does not contain any points.", "", false, null);
 				return NormalsPointIndexes;
@@ -2070,7 +2069,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal override List<PointFloat[]> GetLineCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] triggerInfo, bool bHasToExportData, out List<int[]> dataPoints, bool bOptimizePointLinesBetweenValueLimits = true)
 		{
 			triggerInfo = new int[0]; dataPoints = null;
-			if (m_axisY == null || m_axisX == null || m_Chart == null || mtrbu < 2)
+			if (m_axisY == null || m_axisX == null || m_Chart == null || m_iPointCount < 2)
 				return null;
 			float top;
 			float baseHeight;
@@ -2100,15 +2099,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				yLengthMult = verticalAreaHeight / (yMaxRange - yMinRange);
 
 			// Manual scroll modifiers: use the X axis viewport modifiers instead of regular scrolling
-			if (passIndex == 0 && m_axisX.mudds(passIndex) && m_axisX.mudcu != null && m_axisX.mudcy != null)
+			if (passIndex == 0 && m_axisX.HasScaleBreaksInRange(passIndex) && m_axisX.m_segments != null && m_axisX.m_activeAxisRange != null)
 			{
 				mustUseManualScrolling = true;
-				horizontalMin = m_axisX.mudcy.mtwyo.Left;
-				horizontalSpan = m_axisX.mudcy.mtwyo.Right;
-				xLengthMult = m_axisX.mudcu.mtwyb.mtwyk;
-				horizontalAreaWidth = m_axisX.mudcy.mtwyo.Width;
-				xRangeMin = m_axisX.mudcy.mtsha;
-				xRangeMax = m_axisX.mudcy.mtshb;
+				horizontalMin = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+				horizontalSpan = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+				xLengthMult = m_axisX.m_segments.PageSettings0.XFactor;
+				horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+				xRangeMin = m_axisX.m_activeAxisRange.Minimum;
+				xRangeMax = m_axisX.m_activeAxisRange.Maximum;
 			}
 			bool areaYLogarithmic = m_axisY.m_scaleType == ScaleType.Logarithmic;
 			bool areaXLogarithmic = m_axisX.m_scaleType == ScaleType.Logarithmic;
@@ -2125,14 +2124,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// slot, so the previous pass output is cleared.
 			if (m_bPointCountLimitEnabled)
 			{
-				pointCount = mtrbu;
+				pointCount = m_iPointCount;
 				firstPointIndex = m_iIndexOfFirstPointInArray;
 
 				if (passIndex == 0)
 					foreach (global::jjkuv drawInfo in muajx)
 						drawInfo.mtqts();
 				else
-					global::ElvaRo.RenderingEngine.DrawData.mtsbk(muajy);
+					global::ElvaRo.RenderingEngine.DrawData.Dispose(muajy);
 				m_stat.XMax = double.MinValue;
 				m_stat.XMin = double.MaxValue;
 				m_stat.VisibleYMin = double.MaxValue;
@@ -2142,12 +2141,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				if (passIndex == 0)
 				{
-					pointCount = mtrbu - m_iLineStartIndexMain;
+					pointCount = m_iPointCount - m_iLineStartIndexMain;
 					firstPointIndex = m_iLineStartIndexMain;
 				}
 				else
 				{
-					pointCount = mtrbu - m_iLineStartIndexOther;
+					pointCount = m_iPointCount - m_iLineStartIndexOther;
 					firstPointIndex = m_iLineStartIndexOther;
 				}
 			}
@@ -2157,7 +2156,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if (mustUseManualScrolling)
 			{
 				firstPointIndex = 0;
-				pointCount = mtrbu;
+				pointCount = m_iPointCount;
 			}
 
 			// Fewer than 3 new points: start one index earlier so the new run shares its first
@@ -2177,7 +2176,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// When line breaking is active, every accepted point after the first is written twice.
 			// The chunk then holds start and end pairs for each segment, so the arrays are sized
 			// for twice the point count.
-			bool mayDuplicateDataPoints = mualb();
+			bool mayDuplicateDataPoints = IsDataBreakingEnabled();
 			PointFloat[] result = null;
 			int[] pointLocations = null;
 			try
@@ -2215,7 +2214,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				catch (OutOfMemoryException ex)
 				{
-					if (global::jjkrh.mttkf(m_Chart, false))
+					if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return null;
 				}
@@ -2238,9 +2237,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			for (int pointIndex = 0; pointIndex < pointCount; pointIndex++)
 			{
-				// Ring read with the remainder by mtrbu. With the limit on, firstPointIndex is the
+				// Ring read with the remainder by m_iPointCount. With the limit on, firstPointIndex is the
 				// oldest slot, so the line is drawn oldest to newest.
-				orbitIndex = (pointIndex + firstPointIndex) % mtrbu;
+				orbitIndex = (pointIndex + firstPointIndex) % m_iPointCount;
 				mtzrn = orbitIndex;
 				if (orbitIndex < pointCountInList)
 				{ 
@@ -2261,7 +2260,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					// 2-stop breaking requires duplication of split datapoint.
 					bool triggersBreakingValue = false;
-					if (m_dataBreaking.mtuir) // NaN
+					if (m_dataBreaking.m_bValueIsNaN) // NaN
 					{
 						if (ChartTools.IsNaN(xValueActual) || ChartTools.IsNaN(yValueActual)) triggersBreakingValue = true;
 					}
@@ -2307,7 +2306,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								}
 								catch (OutOfMemoryException ex)
 								{
-									if (global::jjkrh.mttkf(m_Chart, false))
+									if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 										m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 									return null;
 								}
@@ -2412,7 +2411,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 			}
 
-			if (mtrbu > 0)
+			if (m_iPointCount > 0)
 				m_stat.StatDataValid = true;
 			else
 				m_stat.StatDataValid = false;
@@ -2439,18 +2438,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					mtzrv = (float)(horizontalMin + (xRangeMax - xRangeMin) * xLengthMult);
 			}
 			m_stat.VisiblePointCount += pointCount;
-			m_stat.PointCount = mtrbu;
+			m_stat.PointCount = m_iPointCount;
 			// Without the limit, the next pass resumes at the last point drawn, not after it, so
 			// the new run shares its first point and the line stays continuous.
 			if (m_bPointCountLimitEnabled == false)
 			{
 				if (passIndex == 0)
 				{
-					m_iLineStartIndexMain = mtrbu - 1;
+					m_iLineStartIndexMain = m_iPointCount - 1;
 				}
 				else
 				{
-					m_iLineStartIndexOther = mtrbu - 1;
+					m_iLineStartIndexOther = m_iPointCount - 1;
 				}
 			}
 
@@ -2503,7 +2502,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal override PointFloat[] GetPointCoordinates(double xRangeMin, double xRangeMax, int width, int graphXRegionMin, int graphXRegionMax, int passIndex, double minY, int height, double xOffset, out int[] pointColors)
 		{
 			pointColors = new int[0];
-			if (m_axisY == null || m_axisX == null || m_Chart == null || mtrbu == 0)
+			if (m_axisY == null || m_axisX == null || m_Chart == null || m_iPointCount == 0)
 				return null;
 			int[] colors = pointColors;
 
@@ -2526,15 +2525,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					yLengthMult = (baseHeight - 1f) / (yMaxRange - yMinRange);
 
 				// - Manual scroll modifiers -
-				bool bScrollModifiersActive = m_axisX.mudds(passIndex);
-				if (passIndex == 0 && m_axisX.m_segments != null && 0 < m_axisX.m_segments.Count && m_axisX.mudcy != null && m_axisX.mudcu != null)
+				bool bScrollModifiersActive = m_axisX.HasScaleBreaksInRange(passIndex);
+				if (passIndex == 0 && m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count && m_axisX.m_activeAxisRange != null && m_axisX.m_segments != null)
 				{
-					horizontalMin = m_axisX.mudcy.mtwyo.Left;
-					horizontalSpan = m_axisX.mudcy.mtwyo.Right;
-					xLengthMult = m_axisX.mudcu.mtwyb.mtwyk;
-					horizontalAreaWidth = m_axisX.mudcy.mtwyo.Width;
-					xRangeMin = m_axisX.mudcy.mtsha;
-					xRangeMax = m_axisX.mudcy.mtshb;
+					horizontalMin = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+					horizontalSpan = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+					xLengthMult = m_axisX.m_segments.PageSettings0.XFactor;
+					horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+					xRangeMin = m_axisX.m_activeAxisRange.Minimum;
+					xRangeMax = m_axisX.m_activeAxisRange.Maximum;
 				}
 				bool areaXReversed = m_axisX.m_bReversed;
 				bool areaYReversed = m_axisY.m_bReversed;
@@ -2547,13 +2546,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// pass maintains them.
 				if (m_bPointCountLimitEnabled)
 				{
-					pointCount = mtrbu;
+					pointCount = m_iPointCount;
 					chunkStartIndex = m_iIndexOfFirstPointInArray;
 
 					if (passIndex == 0)
 						global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::jjkuv>(muakb);
 					else
-						global::ElvaRo.RenderingEngine.DrawData.mtsbk(muakc);
+						global::ElvaRo.RenderingEngine.DrawData.Dispose(muakc);
 					if (m_bLineVisible == false)
 					{
 						m_stat.XMax = double.MinValue;
@@ -2566,12 +2565,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (passIndex == 0)
 					{
-						pointCount = mtrbu - m_iPointStartIndexMain;
+						pointCount = m_iPointCount - m_iPointStartIndexMain;
 						chunkStartIndex = m_iPointStartIndexMain;
 					}
 					else
 					{
-						pointCount = mtrbu - m_iPointStartIndexOther;
+						pointCount = m_iPointCount - m_iPointStartIndexOther;
 						chunkStartIndex = m_iPointStartIndexOther;
 					}
 				}
@@ -2596,7 +2595,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					}
 					catch (OutOfMemoryException ex)
 					{
-						if (global::jjkrh.mttkf(m_Chart, false))
+						if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 							m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 						return null;
 					}
@@ -2613,12 +2612,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// The parallel loop is used only without line breaking, because every input index
 				// then maps to its own output slot. With breaking, skipped points compact the
 				// output through the shared counter z, which needs the sequential loop.
-				if (!mualb())
+				if (!IsDataBreakingEnabled())
 				{
 					// No line breaking: convert all points in parallel
-					Parallel.For(0, pointCount, global::jjkim.mtpwk, index =>
+					Parallel.For(0, pointCount, global::ElvaRo.LCMultiThreading.Options, index =>
 					{
-						int orbitIndex = (index + chunkStartIndex) % mtrbu;
+						int orbitIndex = (index + chunkStartIndex) % m_iPointCount;
 						double xValue, yValue;
 						if (m_pointsType == PointsType.Points)
 						{
@@ -2676,7 +2675,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					int z = 0;
 					for (int index = 0; index < pointCount; index++)
 					{
-						int orbitIndex = (index + chunkStartIndex) % mtrbu;
+						int orbitIndex = (index + chunkStartIndex) % m_iPointCount;
 						double xValueActual, yValueActual;
 						if (m_pointsType == PointsType.Points)
 						{
@@ -2694,7 +2693,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						}
 
 						// Break line
-						if (m_dataBreaking.mtuir) // NaN
+						if (m_dataBreaking.m_bValueIsNaN) // NaN
 						{
 							if (ChartTools.IsNaN(xValueActual) || ChartTools.IsNaN(yValueActual)) continue;
 						}
@@ -2755,13 +2754,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					}
 				}
 
-				if (mtrbu > 0)
+				if (m_iPointCount > 0)
 					m_stat.StatDataValid = true;
 				else
 					m_stat.StatDataValid = false;
 
 				m_stat.VisiblePointCount += pointCount;
-				m_stat.PointCount = mtrbu;
+				m_stat.PointCount = m_iPointCount;
 				// Unless scroll modifiers are active, the next pass converts all points again from
 				// slot 0.
 				if (bScrollModifiersActive == false)
@@ -2790,7 +2789,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			if (m_axisY == null || m_axisX == null || m_Chart == null)
 				return null;
-			if (mtrbu == 0)
+			if (m_iPointCount == 0)
 				return null;
 			#region Variable initializations -----------------------------------------------------------------------------------------------
 
@@ -2811,15 +2810,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				yLengthMult = (baseHeight - 1f) / (yMaxRange - yMinRange);
 
 			// - Manual scroll modifiers -
-			m_axisX.mudds(passIndex);
-			if (passIndex == 0 && m_axisX.m_segments != null && 0 < m_axisX.m_segments.Count && m_axisX.mudcy != null && m_axisX.mudcu != null)
+			m_axisX.HasScaleBreaksInRange(passIndex);
+			if (passIndex == 0 && m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count && m_axisX.m_activeAxisRange != null && m_axisX.m_segments != null)
 			{
-				horizontalMin = m_axisX.mudcy.mtwyo.Left;
-				horizontalSpan = m_axisX.mudcy.mtwyo.Right;
-				xLengthMult = m_axisX.mudcu.mtwyb.mtwyk;
-				horizontalAreaWidth = m_axisX.mudcy.mtwyo.Width;
-				xRangeMin = m_axisX.mudcy.mtsha;
-				xRangeMax = m_axisX.mudcy.mtshb;
+				horizontalMin = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+				horizontalSpan = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+				xLengthMult = m_axisX.m_segments.PageSettings0.XFactor;
+				horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+				xRangeMin = m_axisX.m_activeAxisRange.Minimum;
+				xRangeMax = m_axisX.m_activeAxisRange.Maximum;
 			}
 
 			bool areaXReversed = m_axisX.m_bReversed;
@@ -2829,7 +2828,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			int chunkStartIndex = 0;
 			if (m_bPointCountLimitEnabled)
 			{
-				pointCount = mtrbu;
+				pointCount = m_iPointCount;
 				chunkStartIndex = m_iIndexOfFirstPointInArray;
 
 				if (passIndex == 0)
@@ -2854,12 +2853,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				if (passIndex == 0)
 				{
-					pointCount = mtrbu - m_iErrorStartIndexMain;
+					pointCount = m_iPointCount - m_iErrorStartIndexMain;
 					chunkStartIndex = m_iErrorStartIndexMain;
 				}
 				else
 				{
-					pointCount = mtrbu - m_iErrorStartIndexOther;
+					pointCount = m_iPointCount - m_iErrorStartIndexOther;
 					chunkStartIndex = m_iErrorStartIndexOther;
 				}
 			}
@@ -2881,7 +2880,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				catch (OutOfMemoryException ex)
 				{
-					if (global::jjkrh.mttkf(m_Chart, false))
+					if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
 						m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data error points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return null;
 				}
@@ -2901,7 +2900,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			for (int i = 0; i < pointCount; i++)
 			{
-				orbitingIndex = (i + chunkStartIndex) % mtrbu;
+				orbitingIndex = (i + chunkStartIndex) % m_iPointCount;
 				x1 = m_aPointsWithErrors[orbitingIndex].X;
 				if (areaXLogarithmic == true)
 				{
@@ -2983,21 +2982,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (y1 > m_stat.VisibleYMax) m_stat.VisibleYMax = y1;
 			}
 
-			if (mtrbu > 0)
+			if (m_iPointCount > 0)
 				m_stat.StatDataValid = true;
 			else
 				m_stat.StatDataValid = false;
 			m_stat.VisiblePointCount += pointCount;
-			m_stat.PointCount = mtrbu;
+			m_stat.PointCount = m_iPointCount;
 
-			// The next pass for this pass index starts at mtrbu, after all points converted here.
+			// The next pass for this pass index starts at m_iPointCount, after all points converted here.
 			if (passIndex == 0)
 			{
-				m_iErrorStartIndexMain = mtrbu;
+				m_iErrorStartIndexMain = m_iPointCount;
 			}
 			else
 			{
-				m_iErrorStartIndexOther = mtrbu;
+				m_iErrorStartIndexOther = m_iPointCount;
 			}
 
 			#endregion
@@ -3024,15 +3023,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return base.GetDataPoint(param1);
 		}
 
-		internal override int mtzzm(ref float xCoord, bool fRoundedCoord, LineSeriesCoordinateSolveResult iResult, DigitalLineSeriesCoordinateSolveResult iResultDigital, bool bCalledForDataCursor, double firstPtX, double ptLimRight, global::jjkut yArea = null)
+		internal override int GetDownBelowMouseX(ref float xCoord, bool fRoundedCoord, LineSeriesCoordinateSolveResult iResult, DigitalLineSeriesCoordinateSolveResult iResultDigital, bool bCalledForDataCursor, double firstPtX, double ptLimRight, AxisRange yArea = null)
 		{
 			if (yArea != null)
 			{
-				firstPtX = yArea.mtsha;
-				ptLimRight = yArea.mtshb;
+				firstPtX = yArea.Minimum;
+				ptLimRight = yArea.Maximum;
 			}
 
-			int pointCount = mueim();
+			int pointCount = GetPointCount();
 			int yCoordinate = 0;
 			if (bCalledForDataCursor)
 			{
@@ -3057,9 +3056,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					}
 					else
 					{
-						sep1 = muein(iResult.MinIndex - 1);
-						sep2 = muein(iResult.MinIndex);
-						muanw(sep1, sep2, m_bContinuousOverScaleBreak, out xSpan, out ySpan, out coordX1, out coordX2, out coordY1, out coordY2, yArea);
+						sep1 = GetDataPoint(iResult.MinIndex - 1);
+						sep2 = GetDataPoint(iResult.MinIndex);
+						CalcX1X2Y1Y2(sep1, sep2, m_bContinuousOverScaleBreak, out xSpan, out ySpan, out coordX1, out coordX2, out coordY1, out coordY2, yArea);
 						// For a segment under one pixel wide, the slope would be huge. The middle
 						// of the two Y values is used instead.
 						if (-1f < xSpan && xSpan < 1f)
@@ -3084,9 +3083,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					int i = iResult.MinIndex + iResult.PointCount - 1;
 					if (i < pointCount - 1)
 					{
-						sep1 = muein(i);
-						sep2 = muein(i + 1);
-						muanw(sep1, sep2, m_bContinuousOverScaleBreak, out xSpan, out ySpan, out coordX1, out coordX2, out coordY1, out coordY2, yArea);
+						sep1 = GetDataPoint(i);
+						sep2 = GetDataPoint(i + 1);
+						CalcX1X2Y1Y2(sep1, sep2, m_bContinuousOverScaleBreak, out xSpan, out ySpan, out coordX1, out coordX2, out coordY1, out coordY2, yArea);
 						if (-1f < xSpan && xSpan < 1f)
 						{
 							yCoordinate = (int)(coordY2 + (coordX2 - xCoord) / xSpan * ySpan);
@@ -3099,7 +3098,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					else
 					{
 						xCoord = iResult.NearestX;
-						PointDouble2D sep = muein(iResult.MinIndex + iResult.PointCount - 1);
+						PointDouble2D sep = GetDataPoint(iResult.MinIndex + iResult.PointCount - 1);
 						yCoordinate = (int)m_axisY.ValueToCoordNonDPI(sep.Y);
 					}
 				}
@@ -3123,7 +3122,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_iErrorStartIndexMain = 0; m_iErrorStartIndexOther = 0;
 			m_iPointStartIndexMain = 0; m_iPointStartIndexOther = 0;
 			m_iReservedDrawIndex0 = 0; m_iReservedDrawIndex1 = 0;
-			global::ElvaRo.RenderingEngine.DrawData.mtsbk(m_errorDrawDataMain); global::ElvaRo.RenderingEngine.DrawData.mtsbk(m_errorDrawDataOther); global::ElvaRo.RenderingEngine.DrawData.mtsbk(m_errorLineDataMain); global::ElvaRo.RenderingEngine.DrawData.mtsbk(m_errorLineDataOther);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(m_errorDrawDataMain); global::ElvaRo.RenderingEngine.DrawData.Dispose(m_errorDrawDataOther); global::ElvaRo.RenderingEngine.DrawData.Dispose(m_errorLineDataMain); global::ElvaRo.RenderingEngine.DrawData.Dispose(m_errorLineDataOther);
 
 			base.FreeDrawData(fFinal);
 		}
@@ -3131,7 +3130,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		public override bool LoadFromCSV(string file, SeparatorCSV separator)
 		{
 			char csvCharSeparator;
-			bool bSuccess = ChartTools.mtuex(file);
+			bool bSuccess = ChartTools.FileExists(file);
 			if (bSuccess == false)
 				return false;
 
@@ -3143,7 +3142,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (m_pointsType == PointsType.Points)
 				{
 					var points = new List<SeriesPoint>();
-					if (ChartTools.mtufa(file, separator, lineArgs => {
+					if (ChartTools.ReadCsvFile(file, separator, lineArgs => {
 
 						var values = lineArgs.Split(csvCharSeparator);
 						// A point line is accepted only with exactly four fields, and only the
@@ -3152,8 +3151,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						if (values.Length != 4) return false;
 
 						var point = new SeriesPoint();
-						point.X = muaoc(values[0]);
-						point.Y = muaoc(values[1]);
+						point.X = ConvertStringToDouble(values[0]);
+						point.Y = ConvertStringToDouble(values[1]);
 						points.Add(point);
 
 						return true;
@@ -3163,7 +3162,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				else
 				{
 					var points = new List<SeriesErrorPoint>();
-					if (ChartTools.mtufa(file, separator, lineArgs =>
+					if (ChartTools.ReadCsvFile(file, separator, lineArgs =>
 					{
 						var values = lineArgs.Split(csvCharSeparator);
 						// An error point line needs exactly six fields: X, Y, then the X minus, X
@@ -3171,12 +3170,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						if (values.Length != 6) return false;
 
 						SeriesErrorPoint point = new SeriesErrorPoint();
-						point.X = muaoc(values[0]);
-						point.Y = muaoc(values[1]);
-						point.ErrorXMinus = muaoc(values[2]);
-						point.ErrorXPlus = muaoc(values[3]);
-						point.ErrorYMinus = muaoc(values[4]);
-						point.ErrorYPlus = muaoc(values[5]);
+						point.X = ConvertStringToDouble(values[0]);
+						point.Y = ConvertStringToDouble(values[1]);
+						point.ErrorXMinus = ConvertStringToDouble(values[2]);
+						point.ErrorXPlus = ConvertStringToDouble(values[3]);
+						point.ErrorYMinus = ConvertStringToDouble(values[4]);
+						point.ErrorYPlus = ConvertStringToDouble(values[5]);
 						points.Add(point);
 						return true;
 					}).Item1)
@@ -3196,7 +3195,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// even when the ring has wrapped.
 			int sep_count = m_aPoints.Length;
 			bool f = false;
-			ChartTools.mtuey(file);
+			ChartTools.TryDelete(file);
 
 			#region write
 			using (StreamWriter file_writer = File.CreateText(file))
@@ -3212,7 +3211,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					file_writer.WriteLine("X" + charSeparator + " Y");
 
 					string line;
-					for (int i = 0; i < mtrbu; i++)
+					for (int i = 0; i < m_iPointCount; i++)
 					{
 						sep = m_aPoints[(m_iIndexOfFirstPointInArray + i) % sep_count];
 						line = string.Format("{0}{1}{2}", ChartTools.DoubleValueToLineCSV(sep.X, charDelimiter), charSeparator, ChartTools.DoubleValueToLineCSV(sep.Y, charDelimiter));
@@ -3230,7 +3229,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					file_writer.WriteLine("X" + charSeparator + " Y" + charSeparator + "XErrorMinus" + charSeparator + "XErrorPlus" + charSeparator + "YErrorMinus" + charSeparator + "YErrorPlus");
 
 					string line;
-					for (int i = 0; i < mtrbu; i++)
+					for (int i = 0; i < m_iPointCount; i++)
 					{
 						sep = m_aPointsWithErrors[(m_iIndexOfFirstPointInArray + i) % errorPointCount];
 						line = string.Format("{0}{1}{2}{3}{4}{5}{6}{7}{8}{9}{10}", ChartTools.DoubleValueToLineCSV(sep.X, charDelimiter), charSeparator,
@@ -3275,7 +3274,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					yMax = valueMax;
 					return false;
 				}
-				for (int i = 0; i < mtrbu; i++)
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					var x = m_aPoints[i].X;
 					// Only points inside the inclusive X range count. With ignoreZeros, Y values
@@ -3298,7 +3297,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					yMax = valueMax;
 					return false;
 				}
-				for (int i = 0; i < mtrbu; i++)
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					var x = m_aPointsWithErrors[i].X;
 					if (!(xRangeMin <= x && x <= xRangeMax)) continue;
@@ -3331,7 +3330,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					yMax = valueMax;
 					return false;
 				}
-				for (int i = 0; i < mtrbu; i++)
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					var x = m_aPoints[i].X;
 					if (!(xRangeMin <= x && x <= xRangeMax)) continue;
@@ -3354,7 +3353,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					yMax = valueMax;
 					return false;
 				}
-				for (int i = 0; i < mtrbu; i++)
+				for (int i = 0; i < m_iPointCount; i++)
 				{
 					var x = m_aPointsWithErrors[i].X;
 					if (!(xRangeMin <= x && x <= xRangeMax)) continue;
@@ -3376,7 +3375,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// Finds the stored point whose pixel position is nearest to the given pixel. Returns NaN
 		/// values when nothing qualifies.
 		/// </summary>
-		internal override PointDouble2D muehy(int sX, int sY, out PointFloat coord)
+		internal override PointDouble2D GetNearestDataPoint(int sX, int sY, out PointFloat coord)
 		{
 			PointFloat curPosInDip = new PointFloat(sX, sY);
 
@@ -3389,10 +3388,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			double minY = m_axisY.m_dMinimum;
 			double maxY = m_axisY.m_dMaximum;
 			bool reversedX = m_axisX.m_bReversed;
-			for (int pointIndex = 0; pointIndex < mtrbu; pointIndex++)
+			for (int pointIndex = 0; pointIndex < m_iPointCount; pointIndex++)
 			{
 				// - Data samples
-				PointDouble2D sep = muein(pointIndex);
+				PointDouble2D sep = GetDataPoint(pointIndex);
 
 				// When Y is limited to the stack segment, points outside the Y axis range cannot
 				// be picked.
@@ -3404,7 +3403,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (float.IsNaN(currentPxSeparated.X)) continue;
 				currentPxSeparated.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(sep.Y) + 0.5f);
 
-				float dist = MathRoutines.mtwka(currentPxSeparated, curPosInDip);
+				float dist = MathRoutines.RelativeDistanceOfPoints(currentPxSeparated, curPosInDip);
 				if (dist < minDist)
 				{
 					minDist = dist;
@@ -3421,7 +3420,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			distance = float.MaxValue;
 			// Tracking disabled, a hidden series or an empty series gives NaN results and a
 			// maximum distance.
-			if (!m_bEnableCursorTracking || !m_bVisible || mtrbu < 1)
+			if (!m_bEnableCursorTracking || !m_bVisible || m_iPointCount < 1)
 			{
 				pxPositionNearestShape = new PointFloat(float.NaN, float.NaN);
 				return new PointDouble2D(double.NaN, double.NaN);
@@ -3430,17 +3429,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			// In snap mode, or when no line is drawn, only the data points themselves are
 			// candidates.
 			if (owner.m_bSnapToNearestDataPoint || m_bLineVisible == false)
-				return muehy((int)coord.X, (int)coord.Y, out pxPositionNearestShape);
+				return GetNearestDataPoint((int)coord.X, (int)coord.Y, out pxPositionNearestShape);
 
-			int horizontalSegment = m_axisX.muddq(coord.X);
-			global::jjkut verticalSegment = m_axisX.FindSegment((int)coord.X, (int)coord.Y, horizontalSegment, false);
+			int horizontalSegment = m_axisX.GetRangeIndexAt(coord.X);
+			AxisRange verticalSegment = m_axisX.FindSegment((int)coord.X, (int)coord.Y, horizontalSegment, false);
 			if (verticalSegment == null)
 			{
 				pxPositionNearestShape = new PointFloat(float.NaN, float.NaN);
 				return new PointDouble2D(double.NaN, double.NaN);
 			}
 
-			PointDouble2D firstStackValue = muein(0);
+			PointDouble2D firstStackValue = GetDataPoint(0);
 			double x1 = firstStackValue.X;
 			double y1 = firstStackValue.Y;
 
@@ -3456,14 +3455,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			// - Series data breaking settings
 			bool hasVisibleDataBreaking = m_dataBreaking != null && m_dataBreaking.m_bEnabled;
-			bool isDataBreakingArbitary = hasVisibleDataBreaking && m_dataBreaking.mtuir;
+			bool isDataBreakingArbitary = hasVisibleDataBreaking && m_dataBreaking.m_bValueIsNaN;
 			double breakingValue = hasVisibleDataBreaking ? m_dataBreaking.m_dValue : 0; // If no visible data-breaking, unused value
 			// Walks consecutive pairs. x1 and y1 always carry the previous point forward,
 			// including on every early continue.
-			for (int pointIndex = 1; pointIndex < mtrbu; pointIndex++)
+			for (int pointIndex = 1; pointIndex < m_iPointCount; pointIndex++)
 			{
 				// - Data samples
-				PointDouble2D sep = muein(pointIndex);
+				PointDouble2D sep = GetDataPoint(pointIndex);
 				double x2 = sep.X;
 				double y2 = sep.Y;
 				if (m_bLimitYToStackSegment == true)
@@ -3536,7 +3535,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// - Line evaluation
 				// Solves nearest point on segment from x1,y1 to x2,y2 to the coordinate
 				bool bOutOfBounds;
-				muaoj(coord, ref minDist, ref minDistResult, ref minDistClosestPoint, x1, y1, x2, y2, verticalSegment, m_bLimitYToStackSegment, out bOutOfBounds, false);
+				SolveNearestPointOnLine(coord, ref minDist, ref minDistResult, ref minDistClosestPoint, x1, y1, x2, y2, verticalSegment, m_bLimitYToStackSegment, out bOutOfBounds, false);
 
 				// - Junction evaluation
 				if (minDist < oldMinDist)
@@ -3570,13 +3569,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// Tests one data point as a candidate on its own, by pixel distance from the cursor. It
 		/// replaces the best result only when strictly nearer.
 		/// </summary>
-		private void EvaluateJunction(double x1, double y1, PointFloat coord, global::jjkut verticalSegment, ref float minDist, ref PointFloat minDistResult, ref PointDouble2D minDistClosestPoint)
+		private void EvaluateJunction(double x1, double y1, PointFloat coord, AxisRange verticalSegment, ref float minDist, ref PointFloat minDistResult, ref PointDouble2D minDistClosestPoint)
 		{
 			float px = m_axisX.ValueToCoordPx(x1, false, verticalSegment);
 			float py = m_axisY.ValueToCoordNonDPI(y1);
 
 			PointFloat junction = new PointFloat(px, py);
-			float dist = MathRoutines.mtwka(coord, junction);
+			float dist = MathRoutines.RelativeDistanceOfPoints(coord, junction);
 			if (dist < minDist)
 			{
 				minDist = dist;

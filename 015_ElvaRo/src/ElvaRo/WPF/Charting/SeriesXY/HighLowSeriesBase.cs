@@ -525,8 +525,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				m_title.m_fontRef.Dispose();
 			}
-			m_title.rbgjr = tawcn.rbibu(tawcm.rbitd);
-			m_title.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_title.rbgjr, m_title);
+			m_title.m_font = tawcn.rbibu(tawcm.rbitd);
+			m_title.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_title.m_font, m_title);
 			ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 		}
 
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				// the right.
 				var usePrevious = (solveResult.NearestX < coordX && m_axisX.m_bReversed) || (coordX < solveResult.NearestX && !m_axisX.m_bReversed);
 				var segmentIndex = m_axisX.GetRangeIndexAt(coordX);
-				var segment = m_axisX.rbqkg((int)coordX, 0, segmentIndex, true);
+				var segment = m_axisX.FindSegment((int)coordX, 0, segmentIndex, true);
 				if (usePrevious)
 				{
 					var previousIndex = solveResult.MinIndex - 1;
@@ -2550,7 +2550,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return rbnkc.Count - 1;
 		}
 
-		double IDataReader.rbrly(int index)
+		double IDataReader.getX(int index)
 		{
 			if (m_points != null && 0 <= index && index < m_points.Length)
 			{
@@ -2559,7 +2559,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return double.NaN;
 		}
 
-		double IDataReader.rbrlz(int index)
+		double IDataReader.getY(int index)
 		{
 			if (m_points != null && 0 <= index && index < m_points.Length)
 			{
@@ -2666,7 +2666,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			PointDouble2D result = new PointDouble2D(double.NaN, double.NaN);
 			var solveResult = SolveYCoordAtXCoord(position.X);
 			var segmentIndex = m_axisX.GetRangeIndexAt(position.X);
-			var segment = m_axisX.rbqkg((int)position.X, 0, segmentIndex, true);
+			var segment = m_axisX.FindSegment((int)position.X, 0, segmentIndex, true);
 			if (solveResult.SolveStatus == LineSeriesSolveStatus.OK && segment != null)
 			{
 				float coordX = position.X;

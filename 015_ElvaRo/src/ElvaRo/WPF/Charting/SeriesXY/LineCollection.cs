@@ -1243,7 +1243,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         posPixelsSnappedToNearestDataPoints_pixels.X = (int)fPixelX;
                         posPixelsSnappedToNearestDataPoints_pixels.Y = (float)Math.Floor(m_axisY.CoordToPixelWithinSegment(dY) + 0.5);
 
-                        float fDistancePixels = MathRoutines.PointDistance(position, posPixelsSnappedToNearestDataPoints_pixels);
+                        float fDistancePixels = MathRoutines.DistanceOfPoints(position, posPixelsSnappedToNearestDataPoints_pixels);
                         if (fDistancePixels <= fTrackingSnappedDistanceMin)
                         {
                             fTrackingSnappedDistanceMin = fDistancePixels;
@@ -1261,7 +1261,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         posPixelsSnappedToNearestDataPoints_pixels.X = (int)fPixelX;
                         posPixelsSnappedToNearestDataPoints_pixels.Y = (float)Math.Floor(m_axisY.CoordToPixelWithinSegment(dY2) + 0.5);
 
-                        float fDistancePixels = MathRoutines.PointDistance(position, posPixelsSnappedToNearestDataPoints_pixels);
+                        float fDistancePixels = MathRoutines.DistanceOfPoints(position, posPixelsSnappedToNearestDataPoints_pixels);
                         if (fDistancePixels <= fTrackingSnappedDistanceMin)
                         {
                             fTrackingSnappedDistanceMin = fDistancePixels;

@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
           if (!this.GetPointAt(index, ref pointBlockIndex, ref blockLengthAdd, out coords))
             break;
           PointFloat screenPoint = view.ValuesToCoord(coords.X, coords.Y, graphTop, graphHeight, this.m_axisX, this.m_axisY);
-          float distance = MathRoutines.Distance(screenPoint, cursorPoint);
+          float distance = MathRoutines.DistanceOfPoints(screenPoint, cursorPoint);
           if (distance < nearest)
           {
             nearest = distance;

@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return m_nPointBlockSampleIndexFirst[globalBlockIndex] + localBlockIndex;
 		}
 
-		internal override int GetPointIndex(double x)
+		internal override int CalculatePointsToDelete(double x)
 		{
 			int p, localInBlock;
 			return GetPointIndex(x, out p, out localInBlock);

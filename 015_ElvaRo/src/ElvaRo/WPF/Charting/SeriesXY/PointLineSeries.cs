@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                = DependencyProperty.Register("CursorTrackEnabled",
                                              typeof(bool),
                                              typeof(PointLineSeries),
-                                             new PropertyMetadata(true, UserInteractiveObject.CursorTrackEnabledPropertyChanged));
+                                             new PropertyMetadata(true, UserInteractiveObject.EnableCursorTrackingChanged));
         internal static void IndividualPointColoringPropertyChanged(DependencyObject obj,
             DependencyPropertyChangedEventArgs e)
         {
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (m_pointsType != PointsType.Points)
             {
-                if (ChartNode.CCheck(m_Chart, false))
+                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                 {
                     m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.Points before adding data points.",
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_Chart, false))
+                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                             {
                                 m_Chart.OnChartMessage(
                                     MessageSeverity.RecoverableError,
@@ -765,7 +765,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
             }
             bool bVisibilityWorkaround = false;
-            if (ChartNode.CCheck(m_Chart, false)
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false)
                 && m_axisX != null)
             {
                 bVisibilityWorkaround = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
             m_bHasPointsChangedSinceLastRegress = true;
             m_bRegressionDataMustBeCalculated = true;
-            if (ChartNode.CCheck(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
             {
                 // This applies only when statistics auto calculation is off. An append that does
                 // not invalidate the chart skips the next draw-data update, so many silent appends
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (m_pointsType != PointsType.ErrorPoints)
             {
-                if (ChartNode.CCheck(m_Chart, false))
+                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                 {
                     m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "Try assigning the type PointsType.ErrorPoints before adding data points.",
@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_Chart, false))
+                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                             {
                                 m_Chart.OnChartMessage(
                                     MessageSeverity.RecoverableError,
@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
             }
             bool bVisibilityWorkaround = false;
-            if (ChartNode.CCheck(m_Chart, false)
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false)
                 && m_axisX != null)
             {
                 bVisibilityWorkaround = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
             m_bHasPointsChangedSinceLastRegress = true;
             m_bRegressionDataMustBeCalculated = true;
-            if (ChartNode.CCheck(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_enumStatAutoCalcLevel == StatisticsAutoCalculationLevel.Off)
             {
                 m_bDataRegisterSkipNextDrawdataUpdate = !invalidateChart;
             }
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (m_pointsType != PointsType.Points)
             {
-                if (ChartNode.CCheck(m_Chart, false))
+                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                 {
                     m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
                         "To use this method, try changing PointsType to PointsType.Points.",
@@ -925,7 +925,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 catch (OutOfMemoryException ex)
                 {
-                    if (ChartNode.CCheck(m_Chart, false))
+                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                     {
                         m_Chart.OnChartMessage(
                             MessageSeverity.RecoverableError,
@@ -1087,7 +1087,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_Chart, false))
+                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                             {
                                 m_Chart.OnChartMessage(
                                     MessageSeverity.RecoverableError,
@@ -1129,7 +1129,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            if (ChartNode.CCheck(m_Chart, false))
+                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                             {
                                 m_Chart.OnChartMessage(
                                    MessageSeverity.RecoverableError,
@@ -1488,6 +1488,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_aXMarkerFillGeometries.DisposeAllAndClear();
             m_aXMarkerPenGeometriesSecondIndex.DisposeAllAndClear();
             m_aXMarkerFillGeometriesSecondIndex.DisposeAllAndClear();
+            lock (m_lockCursorResolverData)
+            {
+                m_lineSegments_XPrimary.Clear();
+                m_lineSegments_XSecondary.Clear();
+            }
         }
 
         public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
@@ -2028,16 +2033,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <returns>True if the loading was succesful</returns>
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (!ChartTools.CheckFileExists(file))
+            if (!ChartTools.FileExists(file))
             {
                 return false;
             }
             char cSep1;
             char cSep2;
-            ChartTools.Separator2CharactersNoExcel(separator, out cSep1, out cSep2);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cSep1, out cSep2);
             List<SeriesPoint> aPtList = new List<SeriesPoint>();
             List<SeriesErrorPoint> aPtList2 = new List<SeriesErrorPoint>();
-            ChartTools.CsvLineHandler updateValuesWithRow = null;
+            ChartTools.CsvLineReader updateValuesWithRow = null;
             if (m_pointsType == PointsType.Points)
             {
                 updateValuesWithRow = (s) =>
@@ -2072,7 +2077,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     return true;
                 };
             }
-            if (ChartTools.ReadLinesFromCSVFile(file, separator, updateValuesWithRow).Item1)
+            if (ChartTools.ReadCsvFile(file, separator, updateValuesWithRow).Item1)
             {
                 if (m_pointsType == PointsType.Points)
                 {
@@ -2106,15 +2111,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     char cSep1;
                     char cSep2;
-                    ChartTools.Separator2CharactersNoExcel(separator, out cSep1, out cSep2);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cSep1, out cSep2);
                     if (m_points != null)
                     {
                         fu_cWriter.WriteLine("X" + cSep1.ToString() + "Y");
                         for (int i = 0; i < m_iPointsArrayUsedSize; i++)
                         {
                             string str = string.Format("{0}" + cSep1.ToString() + "{1}",
-                                ChartTools.FormatDoubleForExport(m_points[i].X, cSep2),
-                                ChartTools.FormatDoubleForExport(m_points[i].Y, cSep2)
+                                ChartTools.DoubleValueToLineCSV(m_points[i].X, cSep2),
+                                ChartTools.DoubleValueToLineCSV(m_points[i].Y, cSep2)
                                 );
                             fu_cWriter.WriteLine(str);
                         }
@@ -2125,7 +2130,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     SeriesErrorPoint fu_pterr;
                     char cSep1;
                     char cSep2;
-                    ChartTools.Separator2CharactersNoExcel(separator, out cSep1, out cSep2);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cSep1, out cSep2);
                     fu_cWriter.WriteLine("X" + cSep1.ToString()
                         + "Y" + cSep1.ToString()
                         + "X error minus" + cSep1.ToString()
@@ -2138,12 +2143,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         string str = string.Format("{0}" + cSep1.ToString() 
                             + "{1}" + cSep1.ToString() 
                             + "{2}" + cSep1.ToString() + "{3}" + cSep1.ToString() + "{4}" + cSep1.ToString() + "{5}",
-                            ChartTools.FormatDoubleForExport(fu_pterr.X, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.Y, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.ErrorXMinus, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.ErrorXPlus, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.ErrorYMinus, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.ErrorYPlus, cSep2)
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.X, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.Y, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.ErrorXMinus, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.ErrorXPlus, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.ErrorYMinus, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.ErrorYPlus, cSep2)
                             );
                         fu_cWriter.WriteLine(str);
                     }
@@ -2153,7 +2158,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return bRet;
         }
 
-        double IDataReader.GetValueX(int index)
+        double IDataReader.getX(int index)
         {
             if (m_pointsType == PointsType.Points)
             {
@@ -2171,7 +2176,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             return m_pointsWithErrors[index].X;
         }
-        double IDataReader.GetValueY(int index)
+        double IDataReader.getY(int index)
         {
             if (m_pointsType == PointsType.Points)
             {
@@ -2197,7 +2202,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (bBreakingEnabled)
                 {
-                    if (m_dataBreaking.m_bBreakInValues)
+                    if (m_dataBreaking.m_bValueIsNaN)
                     {
                         if (double.IsNaN(m_points[index].X) || double.IsNaN(m_points[index].Y))
                         {
@@ -2215,7 +2220,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (bBreakingEnabled)
                 {
-                    if (m_dataBreaking.m_bBreakInValues)
+                    if (m_dataBreaking.m_bValueIsNaN)
                     {
                         if (double.IsNaN(m_pointsWithErrors[index].X) || double.IsNaN(m_pointsWithErrors[index].Y))
                         {
@@ -2311,7 +2316,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (m_pointsType == PointsType.Points)
                 {
-                    if (m_dataBreaking.m_bBreakInValues)
+                    if (m_dataBreaking.m_bValueIsNaN)
                     {
                         int index = m_iPointsArrayUsedSize - 1;
                         fu_dRight = m_points[index].X;
@@ -2335,7 +2340,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 else
                 {
-                    if (m_dataBreaking.m_bBreakInValues)
+                    if (m_dataBreaking.m_bValueIsNaN)
                     {
                         int index = m_iPointsArrayUsedSize - 1;
                         fu_dRight = m_pointsWithErrors[index].X;
@@ -2450,7 +2455,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// it records so the next call can continue from there. callId 1 uses the second index set.
         /// Only callId 0 uses scale-break segments.
         /// </summary>
-        internal override PointFloat[] GetDrawData(double beginView, double endView, int totalWidth, int marginLeft,
+        internal override PointFloat[] GetPointCoordinates(double beginView, double endView, int totalWidth, int marginLeft,
             int marginRight, int callId, double drawFromX, int pointsBefore, double xOffset, out int[] pointColors)
         {
             pointColors = new int[0];
@@ -2497,15 +2502,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 dYConversion = dYPixelRange / (dYMax - dYMin);
             }
-            if (callId == 0 && m_axisX.m_activeSegment != null && m_axisX.m_scaleBreakLayout != null)
+            if (callId == 0 && m_axisX.m_activeAxisRange != null && m_axisX.m_segments != null)
             {
                 bScaleBreaksActive = true;
-                dChartXPos_Min = m_axisX.m_activeSegment.m_screenRect.Left;
-                dChartXPos_Max = m_axisX.m_activeSegment.m_screenRect.Right;
-                dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
-                dChartWidth = m_axisX.m_activeSegment.m_screenRect.Width;
-                beginView = m_axisX.m_activeSegment.m_dMin;
-                endView = m_axisX.m_activeSegment.m_dMax;
+                dChartXPos_Min = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+                dChartXPos_Max = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+                dXConversion = m_axisX.m_segments.PageSettings0.XFactor;
+                dChartWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+                beginView = m_axisX.m_activeAxisRange.Minimum;
+                endView = m_axisX.m_activeAxisRange.Maximum;
             }
             int iStartIndex = -1;
             PointFloat[] aPtFu = null;
@@ -2553,7 +2558,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // When the axis asks for a reseek, the stored progress is discarded and the search
                 // starts again from the view begin. It starts one point earlier so that a point
                 // landing exactly on the boundary is kept.
-                if (m_axisX.NeedsRangeReseek(callId))
+                if (m_axisX.HasScaleBreaksInRange(callId))
                 {
                     iStartIndex = SeekVisibleRangeStartPointIndex(beginView, 0 < iStartIndex ? iStartIndex - 1 : 0);
                 }
@@ -2654,7 +2659,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // pixel, which leaves a gap in the line.
                     if (bDataBreakEnabled)
                     {
-                        if (m_dataBreaking.m_bBreakInValues)
+                        if (m_dataBreaking.m_bValueIsNaN)
                         {
                             if (ChartTools.IsNaN(dX) || ChartTools.IsNaN(dY))
                             {
@@ -2676,13 +2681,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         // kept as pending for the next pass.
                         if (m_bContinuousOverScaleBreak && endView < dX)
                         {
-                            int iNextSegment = m_axisX.m_iActiveSegmentIndex + 1;
-                            if (m_axisX.m_scaleBreakLayout != null && iNextSegment < m_axisX.m_scaleBreakLayout.m_aSegments.Count)
+                            int iNextSegment = m_axisX.m_iVisibleRangeIndex0 + 1;
+                            if (m_axisX.m_segments != null && iNextSegment < m_axisX.m_segments.ListVisibleRangePage0.Count)
                             {
-                                ScaleBreakSegment nextSegment = m_axisX.m_scaleBreakLayout.m_aSegments[iNextSegment];
+                                AxisRange nextSegment = m_axisX.m_segments.ListVisibleRangePage0[iNextSegment];
                                 double dSavedBeginView = beginView;
                                 double dSavedX = dX;
-                                beginView = nextSegment.m_dMin;
+                                beginView = nextSegment.Minimum;
                                 int iNextIndex = SeekVisibleRangeStartPointIndex(beginView, i);
                                 if (i <= iNextIndex)
                                 {
@@ -2690,10 +2695,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                                     double dSavedXPosMin = dChartXPos_Min;
                                     double dSavedXPosMax = dChartXPos_Max;
                                     double dSavedWidth = dChartWidth;
-                                    endView = nextSegment.m_dMax;
-                                    dChartXPos_Min = nextSegment.m_screenRect.Left;
-                                    dChartXPos_Max = nextSegment.m_screenRect.Right;
-                                    dChartWidth = nextSegment.m_screenRect.Width;
+                                    endView = nextSegment.Maximum;
+                                    dChartXPos_Min = nextSegment.DrawRectangle.Left;
+                                    dChartXPos_Max = nextSegment.DrawRectangle.Right;
+                                    dChartWidth = nextSegment.DrawRectangle.Width;
                                     if (m_pointsType == PointsType.Points)
                                     {
                                         dX = m_points[iNextIndex].X;
@@ -2882,17 +2887,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // resolver's lock.
                     lock (m_lockCursorResolverData)
                     {
-                        PixelColumnStatusSet<PixelColumnStatus> statusSet = new PixelColumnStatusSet<PixelColumnStatus>();
-                        statusSet.m_aStatuses = aStatusArray;
-                        statusSet.m_fMinX = (float)dChartXPos_Min;
-                        statusSet.m_fMaxX = (float)dChartXPos_Max;
+                        LineSeriesLineSegment<LineSeriesAxisPoint> statusSet = new LineSeriesLineSegment<LineSeriesAxisPoint>();
+                        statusSet.m_axisPoints = System.Array.ConvertAll(aStatusArray, st => new LineSeriesAxisPoint { m_axisPoint = st.m_iOrgPixelVal, m_axisTop = st.m_dMinPixelVal, m_axisBottom = st.m_dMaxPixelVal, m_sampleIndex = st.m_iDataSetIndex, m_dataPointCount = st.m_iCount });
+                        statusSet.m_lfPageMin = (float)dChartXPos_Min;
+                        statusSet.m_lfPageMax = (float)dChartXPos_Max;
                         if (callId == 1)
                         {
-                            m_aGeometrySegmentPixelValuesByXAxisValueSecondIndex.Add(statusSet);
+                            m_lineSegments_XSecondary.Add(statusSet);
                         }
                         else
                         {
-                            m_aGeometrySegmentPixelValuesByXAxisValue.Add(statusSet);
+                            m_lineSegments_XPrimary.Add(statusSet);
                         }
                     }
                 }
@@ -2939,14 +2944,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 dYConversion = (fPoHe - 1f) / (dYMax - dYMin);
             }
-            if (callId == 0 && m_axisX.m_activeSegment != null && m_axisX.m_scaleBreakLayout != null)
+            if (callId == 0 && m_axisX.m_activeAxisRange != null && m_axisX.m_segments != null)
             {
-                dChartXPos_Min = m_axisX.m_activeSegment.m_screenRect.Left;
-                dChartXPos_Max = m_axisX.m_activeSegment.m_screenRect.Right;
-                dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
-                dChartWidth = m_axisX.m_activeSegment.m_screenRect.Width;
-                beginView = m_axisX.m_activeSegment.m_dMin;
-                endView = m_axisX.m_activeSegment.m_dMax;
+                dChartXPos_Min = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+                dChartXPos_Max = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+                dXConversion = m_axisX.m_segments.PageSettings0.XFactor;
+                dChartWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+                beginView = m_axisX.m_activeAxisRange.Minimum;
+                endView = m_axisX.m_activeAxisRange.Maximum;
             }
             int iStartIndex = -1;
             SeriesErrorPoint[] aResult = null;

@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (m_lineStyle != null)
 					m_lineStyle.Dispose();
 
-				if (m_drawDataCacheKey != null && ChartUtils.IsUsable(m_Chart, false) && m_Chart.m_rd != null)
+				if (m_drawDataCacheKey != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_rd != null)
 					m_Chart.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
 
 				if (m_pointStyle != null)
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_bIncrementalDrawActive = false;
 			if (m_drawDataCacheKey != null)
 			{
-				if (ChartUtils.IsUsable(m_Chart, false) && m_Chart.m_rd != null)
+				if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_rd != null)
 					m_Chart.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
 				m_drawDataCacheKey = null;
 			}
@@ -904,7 +904,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			else
 			{
 				#region Highlight using exact coordinates
-				float fCoordX = m_axisX.ValueToCoord(x, true), fCoordY = m_axisY.ValueToCoordFloat(y);
+				float fCoordX = m_axisX.ValueToCoord(x, true), fCoordY = m_axisY.ValueToCoordNonDPI(y);
 				float curDY;
 				float fCurrDist2, fMinDist2 = float.MaxValue;
 				float fCenterXi = 0, fCenterYi = 0;
@@ -913,12 +913,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					if (pointsType == PointsType.SeriesPoint)
 					{
 						fCenterXi = m_axisX.ValueToCoord(seriesPoints[pi].X, true);
-						fCenterYi = m_axisY.ValueToCoordFloat(seriesPoints[pi].Y);
+						fCenterYi = m_axisY.ValueToCoordNonDPI(seriesPoints[pi].Y);
 					}
 					else
 					{
 						fCenterXi = m_axisX.ValueToCoord(errorPoints[pi].X, true);
-						fCenterYi = m_axisY.ValueToCoordFloat(errorPoints[pi].Y);
+						fCenterYi = m_axisY.ValueToCoordNonDPI(errorPoints[pi].Y);
 					}
 					float dxi = fCenterXi - fCoordX;
 					curDY = fCenterYi - fCoordY;
@@ -2006,21 +2006,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				PointDouble2D highlighterPoint = GetPoint(m_iHighlightedPointIndex);
 
 				float conv = m_axisX.ValueToCoordPx(highlighterPoint.X, false, null);
-				float tmpy = m_axisY.ValueToCoordExact(highlighterPoint.Y);
-				if (MathRoutines.Distance(new PointFloat(conv, tmpy), HLinternals.BestPoint) < 5f
+				float tmpy = m_axisY.ValueToCoordNonDPI(highlighterPoint.Y);
+				if (MathRoutines.DistanceOfPoints(new PointFloat(conv, tmpy), HLinternals.BestPoint) < 5f
 				    || HLinternals.BestPoint.Y == tmpy)
 				{
 					HLinternals.BestPoint.X = wPoint.X;
 					HLinternals.BestPoint.Y = tmpy;
-					float distRefFromWaft = MathRoutines.Distance(HLinternals.BestPoint, clickedPoint);
+					float distRefFromWaft = MathRoutines.DistanceOfPoints(HLinternals.BestPoint, clickedPoint);
 
 					best_x = highlighterPoint.X;
 					best_y = highlighterPoint.Y;
 					// The other end of the matched run is reached through ValidPointCount. The
 					// closer of the two markers to the click wins.
 					highlighterPoint = GetPoint(m_iHighlightedPointIndex + HLinternals.ValidPointCount - 1);
-					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.ValueToCoordPx(highlighterPoint.X, false, null), m_axisY.ValueToCoordExact(highlighterPoint.Y));
-					if (MathRoutines.Distance(secondHighlightedPoint, clickedPoint) < distRefFromWaft)
+					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.ValueToCoordPx(highlighterPoint.X, false, null), m_axisY.ValueToCoordNonDPI(highlighterPoint.Y));
+					if (MathRoutines.DistanceOfPoints(secondHighlightedPoint, clickedPoint) < distRefFromWaft)
 					{
 						HLinternals.BestPoint = secondHighlightedPoint;
 						best_x = highlighterPoint.X;

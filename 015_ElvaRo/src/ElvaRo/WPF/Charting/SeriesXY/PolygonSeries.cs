@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (this.m_mouseHighlight == ElvaRo.WPF.Charting.Highlight.Simple)
 					{
-						iDrawColor = this.m_lineStyle.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.rbipu), 50).rbhbh();
+						iDrawColor = this.m_lineStyle.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50).rbhbh();
 					}
 					else
 					{
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						this.m_lineStyle.m_iPatternScale,
 						(ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
-						this.m_lineStyle.m_dashStyle, true, false, false);
+						this.m_lineStyle.m_dashStyle, true, false);
 					this.rbnwk[iWhichRect].AddDrawData(strip);
 
 					// highlight strip: same shape as the border, 1 px wide
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						this.m_lineStyle.m_iPatternScale,
 						(ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
-						this.m_lineStyle.m_dashStyle, true, false, false);
+						this.m_lineStyle.m_dashStyle, true, false);
 					this.rbnwm[iWhichRect].AddDrawData(strip);
 					#endregion
 				}
@@ -584,14 +584,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						this.m_lineStyle.m_iPatternScale,
 						(ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
-						this.m_lineStyle.m_dashStyle, true, false, false);
+						this.m_lineStyle.m_dashStyle, true, false);
 					this.rbnwn = m_Chart.m_rd.MakeLineDrawData(this.rbnwt, false,
 						1f,
 						ElvaRo.RenderingDefinitions.LinePattern.Solid,
 						this.m_lineStyle.m_iPatternScale,
 						(ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyle.m_enumAntiAliasing,
 						iDrawColor,
-						this.m_lineStyle.m_dashStyle, true, false, false);
+						this.m_lineStyle.m_dashStyle, true, false);
 					#endregion
 				}
 				#endregion

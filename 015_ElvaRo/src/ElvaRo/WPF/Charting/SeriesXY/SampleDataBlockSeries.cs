@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return firstX > Single.MinValue;
         }
 
-        internal override void UpdateStatXMax()
+        internal override void OnXrangeUpdated()
         {
             m_stat.XMax = m_dFirstSampleTimeStamp + (m_iPointCount - 1) / m_dSamplingFrequency;
         }

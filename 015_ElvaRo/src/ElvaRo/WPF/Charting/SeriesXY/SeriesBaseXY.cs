@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			{
 				// While attached, this reports the live position of the axis in the view. It is -1
 				// if the axis is no longer in the list.
-				if ( ObjectValidator.IsValid( m_Chart, false ) && m_axisY != null )
+				if ( global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef( m_Chart, false ) && m_axisY != null )
 				{
 					return m_Chart.m_viewXY.m_listYAxes.IndexOf( m_axisY );
 				}
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			get
 			{
-				if ( ObjectValidator.IsValid( m_Chart, false ) && m_axisX != null )
+				if ( global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef( m_Chart, false ) && m_axisX != null )
 				{
 					return m_Chart.m_viewXY.m_listXAxes.IndexOf( m_axisX );
 				}
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		private bool AssignHighlightingToProperYAxis( int index )
 		{
-			if ( ObjectValidator.IsValid( m_Chart, false ) )
+			if ( global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef( m_Chart, false ) )
 			{
 				AxisY	oldAxis = m_axisY;
 
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		private bool AssignHighlightingToProperXAxis( int index )
 		{
-			if ( ObjectValidator.IsValid( m_Chart, false ) )
+			if ( global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef( m_Chart, false ) )
 			{
 				AxisX	oldAxis = m_axisX;
 
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal virtual int	GetDownBelowMouseX( ref float mouseX, bool isLineSeries,
 			LineSeriesCoordinateSolveResult err, DigitalLineSeriesCoordinateSolveResult errDigital, 
 			bool highlightOnLine,
-			double oldMinX, double oldMaxX, References.XAxisReference coordinate = null )
+			double oldMinX, double oldMaxX, AxisRange coordinate = null )
 		{
 			float	nearestX; 
 			float	nearestYTop; 
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// Converts both points to pixels and orders them left to right, so dX is never negative.
 		/// </summary>
 		internal void CalcX1X2Y1Y2( PointDouble2D pnt1, PointDouble2D pnt2, bool continuousOverScaleBreak, out float dX, out float dY, 
-			out float x1, out float x2, out float y1, out float y2, References.XAxisReference coord = null )
+			out float x1, out float x2, out float y1, out float y2, AxisRange coord = null )
 		{
 			x1 = m_axisX.ValueToCoordPx( pnt1.X, continuousOverScaleBreak, coord );
 			x2 = m_axisX.ValueToCoordPx( pnt2.X, continuousOverScaleBreak, coord );
@@ -1033,7 +1033,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			ViewXY	view = m_Parent as ViewXY;
 
-			if ( view != null && ObjectValidator.IsValid( m_Chart, false ) )
+			if ( view != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef( m_Chart, false ) )
 			{
 				if ( y < view.m_iMarginTop || 
 					m_Chart.ClientHeight - view.m_iMarginBottom < y ||
@@ -1395,8 +1395,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							nearestIndex = secondIndex;
 						}
 
-						float	distanceToFirst = MathRoutines.Distance( pnt1, projection );
-						float	distanceToSecond = MathRoutines.Distance( pnt2, projection );
+						float	distanceToFirst = MathRoutines.DistanceOfPoints( pnt1, projection );
+						float	distanceToSecond = MathRoutines.DistanceOfPoints( pnt2, projection );
 						float	totalDistance = distanceToFirst + distanceToSecond;
 						// Ratio of the distance to pnt2 over the segment length. A projection one
 						// quarter of the way from pnt1 gives 0.75.
@@ -1413,7 +1413,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// as a single pair.
 		/// </summary>
 		internal List< PointFloat > ClipLineToVisibleAreas( PointFloat pnt1, PointFloat pnt2, RectangleRD clipRect, 
-			References.XAxisReference coordinate, int segmentIndex )
+			AxisRange coordinate, int segmentIndex )
 		{
 			HighlightLineNearest	nearest = new HighlightLineNearest();
 			List< PointFloat >		lines = new List< PointFloat >();
@@ -1670,8 +1670,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								float	endCoord = m_axisY.ValueToCoordNonDPI( lastYEnd );
 
 								RectangleRD	visibleRect = new RectangleRD();
-								visibleRect.X = coordinate.GraphBounds.Left;
-								visibleRect.Width = coordinate.GraphBounds.Width;
+								visibleRect.X = coordinate.DrawRectangle.Left;
+								visibleRect.Width = coordinate.DrawRectangle.Width;
 
 								float	beginCoord = m_axisY.ValueToCoordNonDPI( area.m_Begin );
 
@@ -1737,8 +1737,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						if ( edgeInsideClip )
 						{
 							RectangleRD	tailRect = new RectangleRD();
-							tailRect.X = coordinate.GraphBounds.Left;
-							tailRect.Width = coordinate.GraphBounds.Width;
+							tailRect.X = coordinate.DrawRectangle.Left;
+							tailRect.Width = coordinate.DrawRectangle.Width;
 
 							if ( reversedY )
 							{
@@ -1762,8 +1762,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						else if ( !float.IsNaN( tailStart ) )
 						{
 							RectangleRD	tailRect = new RectangleRD();
-							tailRect.X = coordinate.GraphBounds.Left;
-							tailRect.Width = coordinate.GraphBounds.Width;
+							tailRect.X = coordinate.DrawRectangle.Left;
+							tailRect.Width = coordinate.DrawRectangle.Width;
 
 							if ( reversedY )
 							{
@@ -1850,7 +1850,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// improves.
 		/// </summary>
 		internal float SolveNearestPointOnLine( PointFloat mousePoint, ref float minDistance, ref PointFloat nearestPoint, ref PointDouble2D nearestValue,
-			double x1, double y1, double x2, double y2, References.XAxisReference coordinate, bool limitToStackSegment, 
+			double x1, double y1, double x2, double y2, AxisRange coordinate, bool limitToStackSegment, 
 			out bool nearerToFirst, bool highlightOnLine = true )
 		{
 			nearerToFirst = true;
@@ -1885,7 +1885,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			pnt2.X = (int) coordX;
 			pnt2.Y = (float) Math.Floor( m_axisY.ValueToCoordNonDPI( y2 ) + 0.5 );
 
-			RectangleRD	clipRect = coordinate.GraphBounds;
+			RectangleRD	clipRect = coordinate.DrawRectangle;
 
 			if ( limitToStackSegment )
 			{
@@ -1952,7 +1952,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						double	valueX;
 						m_axisX.CoordToValuePx( (int) nearestPoint.X, out valueX, false );
 						double	valueY;
-						m_axisY.GetPixelToValue( nearestPoint.Y, out valueY );
+						m_axisY.CoordToValueNonDPI( nearestPoint.Y, out valueY );
 						nearestValue.X = valueX;
 						nearestValue.Y = valueY;
 					}
@@ -2039,8 +2039,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 								nearestPoint.Y = lineY;
 							}
 
-							float	distanceToFirst = MathRoutines.Distance( pnt1, nearestPoint );
-							float	distanceToSecond = MathRoutines.Distance( pnt2, nearestPoint );
+							float	distanceToFirst = MathRoutines.DistanceOfPoints( pnt1, nearestPoint );
+							float	distanceToSecond = MathRoutines.DistanceOfPoints( pnt2, nearestPoint );
 							float	totalDistance = distanceToFirst + distanceToSecond;
 							// This ratio is measured from the first end, the opposite of the one
 							// in SolveNearestPointOnSegments.
@@ -2061,7 +2061,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				m_axisX.CoordToValuePx( (int) nearestPoint.X, out valueX, false );
 				nearestValue.X = valueX;
 				double	valueY;
-				m_axisY.GetPixelToValue( nearestPoint.Y, out valueY );
+				m_axisY.CoordToValueNonDPI( nearestPoint.Y, out valueY );
 				nearestValue.Y = valueY;
 			}
 
@@ -2152,7 +2152,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				throw new ChartException( this, MessageType.InvalidOwnerViewForItem, "The series assigned to another view.", true );
 			}
 
-			return	m_Parent != null && m_Parent == view && ObjectValidator.IsValid( m_Chart, false ) && m_axisX != null && m_axisY != null;
+			return	m_Parent != null && m_Parent == view && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef( m_Chart, false ) && m_axisX != null && m_axisY != null;
 		}
 
 		/// <summary>
@@ -2174,7 +2174,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		{
 			double	axisX, axisY;
 			m_axisX.CoordToValuePx( (int) clickedPoint.X, out axisX, false );
-			m_axisY.GetPixelToValue( clickedPoint.Y, out axisY );
+			m_axisY.CoordToValueNonDPI( clickedPoint.Y, out axisY );
 
 			if ( m_aClipAreas != null )
 			{
@@ -2196,7 +2196,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return	false;
 		}
 
-		internal bool CoordinateInRangeExactly( float mouseX, int	pointCount, out References.XAxisReference coordinate )
+		internal bool CoordinateInRangeExactly( float mouseX, int	pointCount, out AxisRange coordinate )
 		{
 			coordinate = m_axisX.GetCoordinateReferenceExactly( (int) mouseX, 0, pointCount, true );
 

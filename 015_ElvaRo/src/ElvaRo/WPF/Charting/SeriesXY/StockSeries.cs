@@ -1,6 +1,6 @@
 // StockSeries: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/StockSeries.cs (written there from its
 // callers; no flavour holds an original), made to this flavour: WPF colours, this flavour's base members.
-// The drawing state that the chart keeps on the series (LightningChart.21, LanneRen.20/.27) is not joined yet.
+// The drawing state that the chart keeps on the series (LanneRen.20/.24/.27) is in StockSeries.Rendering.cs.
 using System;
 using System.ComponentModel;
 using System.Windows.Media;
@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	/// </summary>
 	[Serializable]
 	[Description("Stock series. Open, high, low and close values as candle sticks or bars.")]
-	public class StockSeries : SeriesBaseXY
+	public partial class StockSeries : SeriesBaseXY
 	{
 		#region fields
 

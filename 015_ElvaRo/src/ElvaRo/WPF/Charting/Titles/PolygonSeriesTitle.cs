@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting.Titles
             else
             {
                 amzco = false;
-                amzcn = new PointDouble2D(Double.NaN, Double.NaN);
+                m_pointMouseMoveValuePosition = new PointDouble2D(Double.NaN, Double.NaN);
             }
         }
         #endregion --- [Public PROPERTIES] ---

@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 {
                     m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(y, out y2, false);
                 }
-                amzcn = new PointDouble2D(x2, y2);
+                m_pointMouseMoveValuePosition = new PointDouble2D(x2, y2);
             }
             else
             {

@@ -1,4 +1,3 @@
-using ElvaRo.Common.InternalExtensions;
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
@@ -211,22 +210,22 @@ public class LegendBoxBase : DraggableObject
   [NonSerialized] internal ColorRD m_colorHighlightSeriesTitle                = ColorRD.Yellow;
   internal        System.Windows.Media.Color m_colorHighlightSeriesTitleUI;
 
-  [NonSerialized] internal ColorRD m_colorBorder          = ((System.Windows.Media.Color)DefaultColors.rbiql).ToColorRD();
+  [NonSerialized] internal ColorRD m_colorBorder          = ((System.Windows.Media.Color)DefaultColors.LegendBoxBorder).ToColorRD();
   internal System.Windows.Media.Color m_colorBorderUI;
 
-  [NonSerialized] internal ColorRD m_colorCheckBox       = ((System.Windows.Media.Color)DefaultColors.rbiqj).ToColorRD();
+  [NonSerialized] internal ColorRD m_colorCheckBox       = ((System.Windows.Media.Color)DefaultColors.LegendBoxCheckBox).ToColorRD();
   internal System.Windows.Media.Color m_colorCheckBoxUI;
 
-  [NonSerialized] internal ColorRD m_colorCheckMark        = ((System.Windows.Media.Color)DefaultColors.rbiqk).ToColorRD();
+  [NonSerialized] internal ColorRD m_colorCheckMark        = ((System.Windows.Media.Color)DefaultColors.LegendBoxCheckMark).ToColorRD();
   internal System.Windows.Media.Color m_colorCheckMarkUI;
 
-  [NonSerialized] internal ColorRD m_colorSeriesTitle    = ((System.Windows.Media.Color)DefaultColors.rbiqm).ToColorRD();
+  [NonSerialized] internal ColorRD m_colorSeriesTitle    = ((System.Windows.Media.Color)DefaultColors.LegendBoxText).ToColorRD();
   internal System.Windows.Media.Color m_colorSeriesTitleUI;
 
-  [NonSerialized] internal ColorRD m_colorSeriesValue      = ((System.Windows.Media.Color)DefaultColors.rbiqm).ToColorRD();
+  [NonSerialized] internal ColorRD m_colorSeriesValue      = ((System.Windows.Media.Color)DefaultColors.LegendBoxText).ToColorRD();
   internal System.Windows.Media.Color m_colorSeriesValueUI;
 
-  [NonSerialized] internal ColorRD m_colorUnits        = ((System.Windows.Media.Color)DefaultColors.rbiqm).ToColorRD();
+  [NonSerialized] internal ColorRD m_colorUnits        = ((System.Windows.Media.Color)DefaultColors.LegendBoxText).ToColorRD();
   internal System.Windows.Media.Color m_colorUnitsUI;
 
   internal int m_iLegendBoxCheckBoxSizeBase = 15;
@@ -642,8 +641,8 @@ public class LegendBoxBase : DraggableObject
       m_fill.Dispose();
 
     m_fill= new Fill(this);
-    ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, DefaultColors.rbiqg, ref m_fill.m_color);
-    ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, DefaultColors.rbiqh, ref m_fill.m_colorGradient);
+    ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, DefaultColors.LegendBox, ref m_fill.m_color);
+    ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, DefaultColors.LegendBoxGradient, ref m_fill.m_colorGradient);
     }
   #endregion
 
@@ -669,7 +668,7 @@ public class LegendBoxBase : DraggableObject
       m_shadow.Dispose();
 
     m_shadow= new Shadow(this);
-    ChartTools.SetColorAndUpdateColorRD(ref m_shadow.m_colorUI, DefaultColors.rbiqi, ref m_shadow.m_color);
+    ChartTools.SetColorAndUpdateColorRD(ref m_shadow.m_colorUI, DefaultColors.LegendBoxShadow, ref m_shadow.m_color);
 
     m_shadow.m_offset.m_iX= 2;
     m_shadow.m_offset.m_iY= 2;
@@ -1435,7 +1434,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
     double   dX= x,
             dY= y;
     // Marks a drag in progress; OnPropertyChanged then copies the offset into the stored position.
-    rbkqd= true;
+    m_bDraggedByUser= true;
 
     if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
       {
@@ -1461,7 +1460,7 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
         if (axPolar == null)
           axPolar= m_Chart.m_viewPolar.m_listAxesPolar[0];
 
-        axPolar.rbqet(x, y, axPolar.m_dGridDiameterMax / 2, out dX, out dY, false);
+        axPolar.ToPolarCoord(x, y, axPolar.m_dGridDiameterMax / 2, out dX, out dY, false);
         }
 
       // With both axes known, the drag position is stored in axis values at the box's top-left
@@ -1587,7 +1586,7 @@ private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingConte
 				}
 
     // After a drag has started, the stored position follows the offset.
-    if (rbkqd)
+    if (m_bDraggedByUser)
       {
       m_iPositionX = m_offset.X;
       m_iPositionY = m_offset.Y;
@@ -1932,7 +1931,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       renderEngine.MakeShapeListDrawData(ref hsb.rbksd, 
         new PointFloat[] { new PointFloat(x + iButtonW / 2.0f, yButton + iButtonH / 2.0f) }, 
-        hsb.m_buttonOptions.m_buttonShape.ToPointShapeData(), 
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_buttonOptions.m_buttonShape), 
         false, 
         false, 
         null,
@@ -1949,7 +1948,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       renderEngine.MakeShapeListDrawData(ref hsb.rbkse,
         new PointFloat[] { new PointFloat(x + width - iButtonW / 2.0f, yButton + iButtonH / 2.0f) },
-        hsb.m_buttonOptions.m_buttonShape.ToPointShapeData(),
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_buttonOptions.m_buttonShape),
         false, 
         false, 
         null,
@@ -1983,7 +1982,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       renderEngine.MakeShapeListDrawData(ref hsb.rbksf,
         new PointFloat[] { new PointFloat(x + iButtonW / 2.0f + o, yButton + iButtonH / 2.0f + q) }, 
-        hsb.m_buttonOptions.m_symbol.ToPointShapeData(), 
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_buttonOptions.m_symbol), 
         false, 
         false,
         null,
@@ -2001,7 +2000,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       renderEngine.MakeShapeListDrawData(ref hsb.rbksg,
         new PointFloat[] { new PointFloat(x + width - iButtonW / 2.0f + o, yButton + iButtonH / 2.0f + q) }, 
-        hsb.m_buttonOptions.m_symbol.ToPointShapeData(), 
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_buttonOptions.m_symbol), 
         false, 
         false, 
         null,
@@ -2023,7 +2022,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       renderEngine.MakeShapeListDrawData(ref hsb.rbksh, 
         new PointFloat[] { new PointFloat(offsetX + length / 2, offsetY + bY1 / 2) }, 
-        hsb.m_scrollThumbOptions.m_buttonShape.ToPointShapeData(),
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_scrollThumbOptions.m_buttonShape),
         false, 
         false, 
         null,
@@ -2210,7 +2209,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksd, 
         new PointFloat[] { new PointFloat( x + width / 2.0f, y + iButtonH / 2.0f) }, 
-        m_verticalScrollBar.m_buttonOptions.m_buttonShape.ToPointShapeData(),
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape),
         false, 
         false, 
         null,
@@ -2227,7 +2226,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbkse, 
         new PointFloat[] { new PointFloat(x + width / 2.0f, offsetY + iButtonH / 2.0f) }, 
-        m_verticalScrollBar.m_buttonOptions.m_buttonShape.ToPointShapeData(),
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape),
         false, 
         false, 
         null,
@@ -2258,7 +2257,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksf, 
         new PointFloat[1] { new PointFloat(x + width / 2.0f + dx, y + iButtonH / 2.0f + dy) }, 
-        m_verticalScrollBar.m_buttonOptions.m_symbol.ToPointShapeData(), 
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), 
         false, 
         false, 
         null,
@@ -2276,7 +2275,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksg, 
         new PointFloat[] { new PointFloat(x + width / 2.0f + dx, offsetY + iButtonH / 2.0f + dy) }, 
-        m_verticalScrollBar.m_buttonOptions.m_symbol.ToPointShapeData(), 
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), 
         false, 
         false, 
         null,
@@ -2298,7 +2297,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksh, 
         new PointFloat[] { new PointFloat(offsetX + width / 2.0f, yThumb + thumbLength / 2) }, 
-        m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.ToPointShapeData(), 
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), 
         false, 
         false, 
         null,

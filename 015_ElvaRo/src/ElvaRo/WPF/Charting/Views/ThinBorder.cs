@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.Charting.Views
 			m_Visible = Visible;
 			// The WPF color and the render color are kept paired. SetColor writes both from the
 			// default border color.
-			ChartTools.SetColorAndUpdateColorRD(ref m_ColorUI, DefaultColors.BorderThin, ref m_Color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_ColorUI, DefaultColors.GraphBorder, ref m_Color);
 		}
 		#endregion
 
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.Charting.Views
 		internal bool m_Visible = true;
 		internal int m_iWidth = 1;
 		[NonSerialized]
-		internal ColorRD m_Color = DefaultColors.BorderThin.ToColorRD();
+		internal ColorRD m_Color = DefaultColors.GraphBorder.ToColorRD();
 		#endregion
 
 		internal virtual bool IsHighlighted()

@@ -41,8 +41,8 @@ namespace ElvaRo.WPF.Charting.Views
 
 			m_fillGraph = new Fill(this);
 			// The fill's WPF and render color fields are set as pairs so they stay consistent.
-			ChartTools.SetColorAndUpdateColorRD(ref m_fillGraph.m_colorUI, DefaultColors.Background2DUI, ref m_fillGraph.m_color);
-			ChartTools.SetColorAndUpdateColorRD(ref m_fillGraph.m_colorGradientUI, DefaultColors.Background2DGradientUI, ref m_fillGraph.m_colorGradient);
+			ChartTools.SetColorAndUpdateColorRD(ref m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref m_fillGraph.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref m_fillGraph.m_colorGradient);
 			m_fillGraph.m_enumGradientFillType = GradientFill.Linear;
 		}
 		#endregion

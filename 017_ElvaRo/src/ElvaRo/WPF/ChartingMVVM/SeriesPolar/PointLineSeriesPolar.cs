@@ -4,6 +4,7 @@ using System.Windows;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 {
+	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 	/// <summary>
 	/// Point line series for polar chart.
 	/// </summary>

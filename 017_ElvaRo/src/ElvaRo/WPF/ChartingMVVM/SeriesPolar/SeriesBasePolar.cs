@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     // reloaded before the point definition is built.
                     if(m_pointStyle.m_iBitmapImageIndex < 0 || true == m_chart.m_rd.IsD2DBitmapDisposed(m_pointStyle.m_iBitmapImageIndex))
                     {
-                        m_pointStyle.m_iBitmapImageIndex = m_chart.m_rd.LoadImageBitmap(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
+                        m_pointStyle.m_iBitmapImageIndex = m_chart.m_rd.CreateTexture(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
                     }
                 }
 
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 // can also apply the image's own size.
                 if(m_pointStyle.Shape == Shape.Bitmap && info.imageIndex < 0 && m_pointStyle.m_bmpImage != null)
                 {
-                    info.imageIndex = m_chart.m_rd.LoadImageBitmap(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
+                    info.imageIndex = m_chart.m_rd.CreateTexture(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
 
                     if(m_pointStyle.m_bUseImageSize)
                     {

@@ -1,5 +1,6 @@
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     using System;
     using System.ComponentModel;
     using System.Runtime.CompilerServices;
@@ -389,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         #region Series public interface
 
-        internal override double muejh(int dataArrayIndex)
+        internal override double GetBlockLastX(int dataArrayIndex)
         {
             Int64 totalBits = m_aSampleIndex[dataArrayIndex] * 32L;
             if (totalBits < 0)
@@ -404,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Gets the number of values in the first data array.
         /// </summary>
         /// <returns>number of values on the buffer</returns>
-        internal override int mueji()
+        internal override int GetOldestBlockPointCount()
         {
             return m_aaSamples[m_iStartBlockIndexForAllData].Length;
         }
@@ -426,9 +427,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Move all series data structures, so that i-th in buffer becomes 0-th.
         /// </summary>
         /// <param name="i">number of buffers by which to shift the series</param>
-        internal override void muejn(int i)
+        internal override void ReindexAfterDrop(int i)
         {
-            base.muejn(i);
+            base.ReindexAfterDrop(i);
             Int64 precededBits = i * 32L;
             m_lActualBitCount -= precededBits;
             m_dFirstSampleTimeStamp += precededBits / m_dSamplingFrequency;
@@ -577,7 +578,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         /// <param name="xValue">x value</param>
         /// <returns>not implemented, returns -1</returns>
-        internal override int muejm(double xValue)
+        internal override int GetBlockIndexAt(double xValue)
         {
             return -1;
         }
@@ -1371,7 +1372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
-        internal override void muejl()
+        internal override void UpdateXMax()
         {
             if (m_aaSamples != null)
             {

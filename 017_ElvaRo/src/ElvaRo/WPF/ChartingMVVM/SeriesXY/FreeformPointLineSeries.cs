@@ -1,5 +1,6 @@
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
+	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 	using System;
 	using System.Collections.Generic;
 	using System.ComponentModel;

@@ -4,6 +4,7 @@ using System.Runtime.Serialization;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     /// <summary>
     /// Band series between YHigh and YLow per point. m_points may be longer than the data; only the
     /// first mtrbu entries are in use. The binary searches, the first/last min-max reads and the
@@ -434,8 +435,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Otherwise, anything still held goes to LightningChart.mtvjh.
             if (jjkrh.mttkf(m_chart, false) && m_chart.m_rd != null)
             {
-                m_chart.m_rd.mtqit(ref m_vbPageLowLine0);
-                m_chart.m_rd.mtqit(ref m_vbPageHighLine0);
+                m_chart.m_rd.DisposeVertexBuffer(ref m_vbPageLowLine0);
+                m_chart.m_rd.DisposeVertexBuffer(ref m_vbPageHighLine0);
             }
             else if (HasUnreleasedDeviceResources())
             {

@@ -1207,8 +1207,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       bool isDirectX = renderingEngine.GetRenderingType() == RenderingType.DirectX;
       if (isDirectX)
       {
-        renderingEngine.SetEffect(renderingEngine.GetEffect(EffectFlags.BasicEffect, new int[] { 1, 0, 0, 0 }));
-        if (renderingEngine.BeginEffect())
+        renderingEngine.CurrentEffectSet(renderingEngine.LoadEffect(EffectFlags.BasicEffect, new int[] { 1, 0, 0, 0 }));
+        if (renderingEngine.CurrentEffectBegin())
         {
           renderingEngine.SetTechnique("ImageTechnique");
           renderingEngine.SetCurrentToDefault();

@@ -27,6 +27,7 @@ using ParallelSettings = global::jjkim;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     /// <summary>
     /// Line collection. Just a bunch of lines, going from point A to B. This is not a polyline.
     /// </summary>

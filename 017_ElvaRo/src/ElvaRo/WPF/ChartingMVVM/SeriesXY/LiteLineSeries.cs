@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       return this.GetSeriesDataPointFromIndex(index).m_X;
     }
 
-    internal override Double muejh(Int32 blockIndex)
+    internal override Double GetBlockLastX(Int32 blockIndex)
     {
       var array = this.m_aaSamples[blockIndex];
       return array[array.GetLength(0) - 1, 0];
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       return block.GetLength(0);
     }
 
-    internal override Int32 muejm(Double x)
+    internal override Int32 GetBlockIndexAt(Double x)
     {
       return this.FindBlockForX(x, out _, out _);
     }
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       return this.m_iActualPointCount;
     }
 
-    internal override Int32 mueji()
+    internal override Int32 GetOldestBlockPointCount()
     {
       var count = this.GetBlockLength(this.m_iStartBlockIndexForAllData);
       // When mtzrm is set, the counters mtzqj and mtzqi are shifted down by the row count of the

@@ -1967,9 +1967,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     // The bitmap symbol is reloaded into the engine when mtqro is negative or when
                     // mtrqc returns true for it.
-                    if (scrollBar.m_buttonOptions.m_symbol.m_texture < 0 || engine.mtrqc(scrollBar.m_buttonOptions.m_symbol.m_texture))
+                    if (scrollBar.m_buttonOptions.m_symbol.m_texture < 0 || engine.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.m_texture))
                     {
-                        scrollBar.m_buttonOptions.m_symbol.m_texture = engine.mtqig(scrollBar.m_buttonOptions.m_symbol.mtubm, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                        scrollBar.m_buttonOptions.m_symbol.m_texture = engine.CreateTexture(scrollBar.m_buttonOptions.m_symbol.mtubm, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
 
@@ -2238,9 +2238,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
                 {
-                    if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture < 0 || engine.mtrqc(m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture))
+                    if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture < 0 || engine.IsTextureDisposed(m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture))
                     {
-                        m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture = engine.mtqig(m_verticalScrollBar.m_buttonOptions.m_symbol.mtubm, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+                        m_verticalScrollBar.m_buttonOptions.m_symbol.m_texture = engine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.mtubm, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
                     }
                 }
 

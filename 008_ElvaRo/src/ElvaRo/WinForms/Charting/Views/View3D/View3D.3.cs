@@ -398,7 +398,7 @@ using SCG = System.Collections.Generic;
     internal float[,] dgnea(SurfacePoint[,] points, SeriesBase3D series)
     {
       // Returns null while natiw is unset. Callers must treat null as "nothing to draw yet".
-      if (this.natiw == null)
+      if (this.m_Parent == null)
       {
         return null;
       }
@@ -448,7 +448,7 @@ using SCG = System.Collections.Generic;
     internal Vector3[][] dgneb(SurfacePoint[,] points, SeriesBase3D series)
     {
       // Returns null while natiw is unset.
-      if (this.natiw == null)
+      if (this.m_Parent == null)
       {
         return null;
       }
@@ -799,7 +799,7 @@ using SCG = System.Collections.Generic;
         this.m_bSortingDirty = true;
         if (this.natub != null)
         {
-          this.m_Chart.ibiic(this.natub, new object[] {this.m_camera, this, this.natiw});
+          this.m_Chart.RaiseEvent(this.natub, new object[] {this.m_camera, this, this.m_Parent});
         }
       }
 
@@ -810,8 +810,8 @@ using SCG = System.Collections.Generic;
         if (this.natuc != null)
         {
           // The natuc handler receives width, height and depth followed by the view and natiw.
-          this.m_Chart.ibiic(this.natuc,
-            new object[] {this.m_dimensions.m_dWidth, this.m_dimensions.m_dHeight, this.m_dimensions.m_dDepth, this, this.natiw});
+          this.m_Chart.RaiseEvent(this.natuc,
+            new object[] {this.m_dimensions.m_dWidth, this.m_dimensions.m_dHeight, this.m_dimensions.m_dDepth, this, this.m_Parent});
         }
       }
 

@@ -99,7 +99,7 @@ public partial class ViewXY : View2D
   internal override void ImplDispose(ChartNode node)
   {
    AxisLayout layout;
-   layout = natiw as AxisLayout;
+   layout = m_Parent as AxisLayout;
    if (m_bDisposeCompleted && layout != null)
    {
     if (layout.m_listYAxisSegments != null)
@@ -386,7 +386,7 @@ public partial class ViewXY : View2D
      case RectangleZoomMode.Horizontal:
      case RectangleZoomMode.Vertical:
       if (m_Chart != null)
-       m_Chart.ibikr(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "Rectangle zoom in only one direction doesn't change the aspect ratio.", null, false, null);
+       m_Chart.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "Rectangle zoom in only one direction doesn't change the aspect ratio.", null, false, null);
       break;
     }
    }

@@ -262,11 +262,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // No axis handled the wheel => default action: zooming
             base.WheelScrolled(eventArguments, chart);
 
-            ElvaRo.Common.InternalEnums.ModKeys modifiers = m_Chart.ibilk();
+            ElvaRo.Common.InternalEnums.ModKeys modifiers = m_Chart.GetModifierKeys();
             nihoq(modifiers);
             bool aspect_ratio_locked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != GraphViewTwoDimen.AspectRatioValue.Free;
-            bool constrained_modifier_pressed = (m_zoomPanOptions.m_bShiftEnabled) && ((m_Chart.ibilk() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0);
-            bool unconstrained_modifier_pressed = (m_zoomPanOptions.m_bCtrlEnabled) && ((m_Chart.ibilk() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0);
+            bool constrained_modifier_pressed = (m_zoomPanOptions.m_bShiftEnabled) && ((m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0);
+            bool unconstrained_modifier_pressed = (m_zoomPanOptions.m_bCtrlEnabled) && ((m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0);
 
             // The view-wide wheel zoom runs only when natiy.lmtdo is null and Delta is non-zero.
             if ((m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Disabled) &&

@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// Not serialized. It is rebuilt from m_colorCategoryUI in onDeserialized.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_colorCategory = DefaultColors.BackgroundMain.ToLeviathanColor();
+        internal ColorRD m_colorCategory = DefaultColors.LegendBoxCategory.ToLeviathanColor();
 
         /// <summary>
         /// Not serialized. The category texts are reset to empty after deserialization.
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// This is a dependency property.
         /// </summary>
         public static readonly DependencyProperty CategoryColorProperty =
-            DependencyProperty.Register("CategoryColor", typeof(Color), typeof(LegendBox3D), new PropertyMetadata(DefaultColors.BackgroundMain, CategoryColorPropertyChangedCallback));
+            DependencyProperty.Register("CategoryColor", typeof(Color), typeof(LegendBox3D), new PropertyMetadata(DefaultColors.LegendBoxCategory, CategoryColorPropertyChangedCallback));
 
         #endregion
 

@@ -890,14 +890,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// raised.
 			lock (base.m_Chart.rbizw)
 			{
-				base.m_Chart.rbjbh++;
+				base.m_Chart.m_iUpdateCount++;
 			}
 			axis.SetRange(new_min, new_min + range);
 			// rbqdo receives the range as it was before the pan.
 			axis.rbqdo(current_min, current_max);
 			lock (base.m_Chart.rbizw)
 			{
-				base.m_Chart.rbjbh--;
+				base.m_Chart.m_iUpdateCount--;
 			}
 		}
 	}

@@ -118,14 +118,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 // decrement each take the lock on rbemg.rbizw, so updates made from other threads
                 // are not lost. Keep the decrement after SetRange so the count returns to its
                 // earlier value.
-                m_Chart.rbjbh++;
+                m_Chart.m_iUpdateCount++;
             }
 
             axis.SetRange(dNMin, dNMax);
 
             lock (m_Chart.rbizw)
             {
-                m_Chart.rbjbh--;
+                m_Chart.m_iUpdateCount--;
             }
 
         }

@@ -89,9 +89,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		internal CustomDoublePoints m_wallGridStrips = CustomDoublePoints.UnitsNone;
 
 		[NonSerialized]
-		internal ColorRD m_colorWallGridDim1 = DefaultColors.GridStripColor1.ToColorRD();
+		internal ColorRD m_colorWallGridDim1 = DefaultColors.WallGridStrip1.ToColorRD();
 		[NonSerialized]
-		internal ColorRD m_colorWallGridDim2 = DefaultColors.GridStripColor2.ToColorRD();
+		internal ColorRD m_colorWallGridDim2 = DefaultColors.WallGridStrip2.ToColorRD();
 
 
 		/// <summary>
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		private void ConstructMaterial()
 		{
 			m_material = new Material3D( this );
-			m_material.SetColor( DefaultColors.AxisWallColor );
+			m_material.SetColor( DefaultColors.Walls );
 		}
 
 

@@ -24,7 +24,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		internal double m_dWheelAreaThickness = 2;
 		internal Color m_colorZoomBoxUI;
 		[NonSerialized]
-		internal ColorRD m_colorZoomBox = DefaultColors.ColorZoom.ToColorRD();
+		internal ColorRD m_colorZoomBox = DefaultColors.ZoomRectangleFill.ToColorRD();
 		internal LineStyle3DZoomBox m_lineStyleEdgeZoomIn;
 		internal LineStyle3DZoomBox m_lineStyleEdgeZoomOut;
 		internal bool m_bLimitZoomInsideGraph = true;
@@ -72,9 +72,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// The zoom-in and zoom-out line styles are owned by this object and both start with
 			// the zoom box frame default color.
 			m_lineStyleEdgeZoomIn = new LineStyle3DZoomBox(this);
-			ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleEdgeZoomIn.m_color, DefaultColors.ColorZoomBoxFrame.ToColorRD(), ref m_lineStyleEdgeZoomIn.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleEdgeZoomIn.m_color, DefaultColors.ZoomRectangle.ToColorRD(), ref m_lineStyleEdgeZoomIn.m_colorUI);
 			m_lineStyleEdgeZoomOut = new LineStyle3DZoomBox(this);
-			ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleEdgeZoomOut.m_color, DefaultColors.ColorZoomBoxFrame.ToColorRD(), ref m_lineStyleEdgeZoomOut.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleEdgeZoomOut.m_color, DefaultColors.ZoomRectangle.ToColorRD(), ref m_lineStyleEdgeZoomOut.m_colorUI);
 			InitRectangleZoomingThreshold();
 
 			// The WPF color is derived from the render color so the serialized UI value matches

@@ -633,8 +633,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
         protected void WheelZoomOnAxis(bool zoomIn, AxisPolar axis, int iCoordX, int iCoordY)
         {
-            double cx = axis.rbqgb.X;
-            double cy = axis.rbqgb.Y;
+            double cx = axis.CenterPoint.X;
+            double cy = axis.CenterPoint.Y;
             // rbqfe is halved to get a radius, and the inner radius is the
             // m_innerCircleRadiusPercentage share of it.
             double outerRadius = axis.m_dGridDiameterMax / 2;
@@ -646,12 +646,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             // 90.9 on zoom in and 110 on zoom out.
             double tmpSpan = zoomIn ? dAmpSpan / zoomFactor : dAmpSpan * zoomFactor;
             double x, y;
-            axis.rbqet(iCoordX, iCoordY, outerRadius, out x, out y, false);
+            axis.ToPolarCoord(iCoordX, iCoordY, outerRadius, out x, out y, false);
             double temp;
             // The counter is raised under the shared lock before SetRange and lowered after it, so
             // code reading it sees the range change as in progress for its whole duration.
             lock (m_Chart.rbizw)
-            { m_Chart.rbjbh++; }
+            { m_Chart.m_iUpdateCount++; }
             // temp is the mouse's relative position between the outer edge (0) and the inner
             // circle (1), so the new range is split around amplitude y in the proportion temp.
             // Example: outer radius 100, inner radius 20, mouse at distance 60 gives temp = 40/80
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             // from the lower end.
             axis.SetRange(y - tmpSpan * (1 - temp), y + tmpSpan * temp);
             lock (m_Chart.rbizw)
-            { m_Chart.rbjbh--; }
+            { m_Chart.m_iUpdateCount--; }
         }
 
 

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			ViewBase.MarginsProperty.OverrideMetadata(typeof(ViewRoundBase), new PropertyMetadata(
 				new Thickness(10d, 30d, 10d, 10d),
 				new PropertyChangedCallback(ViewBase.mtxnz),
-				new CoerceValueCallback(new ChartNode.cxqgz(ViewBase.mtxoa).Invoke)));
+				new CoerceValueCallback(new ChartNode.CoerceChartNodeCallback(ViewBase.mtxoa).Invoke)));
 		}
 
 		/// <summary>
@@ -240,8 +240,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				this.m_fillGraph.Dispose();
 			}
 			this.m_fillGraph=new Fill((IChartNode)this);
-			ChartTools.mtufp(ref this.m_fillGraph.m_colorUI, DefaultColors.mtukk, ref this.m_fillGraph.m_color);
-			ChartTools.mtufp(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.mtukl, ref this.m_fillGraph.m_colorGradient);
+			ChartTools.mtufp(ref this.m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref this.m_fillGraph.m_color);
+			ChartTools.mtufp(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref this.m_fillGraph.m_colorGradient);
 			this.m_fillGraph.m_enumGradientFillType=GradientFill.Radial;
 			this.m_fillGraph.SetCurrentValue(Fill.ColorProperty, this.m_fillGraph.m_colorUI);
 			this.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, this.m_fillGraph.m_colorGradientUI);
@@ -633,14 +633,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		internal void mtyad(int startX, int startY, int stopX, int stopY)
 		{
-			lock (this.m_Chart.mtutv)
+			lock (this.m_Chart.m_updateLock)
 			{
-				this.m_Chart.mtuvg++;
+				this.m_Chart.m_iUpdateCount++;
 			}
 			this.Zoom(startX, startY, stopX, stopY);
-			lock (this.m_Chart.mtutv)
+			lock (this.m_Chart.m_updateLock)
 			{
-				this.m_Chart.mtuvg--;
+				this.m_Chart.m_iUpdateCount--;
 			}
 		}
 
@@ -681,20 +681,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			if (this.m_pucZoomCenter!=center || factor!=this.m_dZoomScale)
 			{
-				lock (this.m_Chart.mtutv)
+				lock (this.m_Chart.m_updateLock)
 				{
-					this.m_Chart.mtuvg++;
+					this.m_Chart.m_iUpdateCount++;
 				}
 				if (this.SetZoomCenter(center, true) | this.SetZoomScale(this.m_dZoomScale * factor, true))
 				{
 					this.HandleViewChanged();
 				}
-				lock (this.m_Chart.mtutv)
+				lock (this.m_Chart.m_updateLock)
 				{
-					this.m_Chart.mtuvg--;
+					this.m_Chart.m_iUpdateCount--;
 				}
 			}
-			if (this.m_Chart.mtuvg==0 && this.m_bViewDirty)
+			if (this.m_Chart.m_iUpdateCount==0 && this.m_bViewDirty)
 			{
 				this.m_Chart.mtvci();
 			}
@@ -726,20 +726,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			if (this.m_pucZoomCenter!=center || zoomScale!=this.m_dZoomScale)
 			{
-				lock (this.m_Chart.mtutv)
+				lock (this.m_Chart.m_updateLock)
 				{
-					this.m_Chart.mtuvg++;
+					this.m_Chart.m_iUpdateCount++;
 				}
 				if (this.SetZoomCenter(center, true) | this.SetZoomScale(zoomScale, true))
 				{
 					this.HandleViewChanged();
 				}
-				lock (this.m_Chart.mtutv)
+				lock (this.m_Chart.m_updateLock)
 				{
-					this.m_Chart.mtuvg--;
+					this.m_Chart.m_iUpdateCount--;
 				}
 			}
-			if (this.m_Chart.mtuvg==0 && this.m_bViewDirty)
+			if (this.m_Chart.m_iUpdateCount==0 && this.m_bViewDirty)
 			{
 				this.m_Chart.mtvci();
 			}
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				this.HandleViewChanged();
 			}
-			if (this.m_Chart.mtuvg==0 && this.m_bViewDirty)
+			if (this.m_Chart.m_iUpdateCount==0 && this.m_bViewDirty)
 			{
 				this.m_Chart.mtvci();
 			}
@@ -1196,7 +1196,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						startZoom=false;
 					}
 					annotationXY.m_bUserInteraction=false;
-					annotationXY.mtwlz=false;
+					annotationXY.m_bSelected=false;
 					annotationXY.mudmh=ElvaRo.WPF.Charting.Annotations.AnnotationBase.lbsgh.mttov;
 				}
 				if (startZoom)
@@ -1466,7 +1466,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			int y=(int)position.Y;
 			if (this.m_Chart.m_title!=null && this.m_Chart.m_title.m_bVisible && this.m_Chart.m_title.m_bUserInteraction)
 			{
-				this.m_Chart.m_title.muegv(eventArguments, eventType, jjkro.mttmw, true, outsideGraph, false);
+				this.m_Chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, true, outsideGraph, false);
 				if (this.m_Chart.m_title.mtwlw!=0)
 				{
 					this.mibMouseOn.Item=this.m_Chart.m_title;
@@ -1529,22 +1529,22 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					this.mibMouseOn.Item=annotationRound;
 					// Selecting an annotation deselects every other selected annotation. When at
 					// least one was deselected, a change notification is raised once for the view.
-					if (annotationRound.mtwlz)
+					if (annotationRound.m_bSelected)
 					{
 						bool deselected=false;
 						foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound other in this.GetAnnotations(false))
 						{
-							if (other==annotationRound || !other.mtwlz)
+							if (other==annotationRound || !other.m_bSelected)
 							{
 								continue;
 							}
-							other.mtwlz=false;
+							other.m_bSelected=false;
 							other.FreeDrawData(jjkru.mtrbe);
 							deselected=true;
 						}
 						if (deselected)
 						{
-							this.muegl(this, this, (uint)0, "");
+							this.OnPropertyChanged(this, this, (uint)0, "");
 						}
 					}
 					return true;
@@ -1877,12 +1877,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				}
 				else
 				{
-					global::ElvaRo.RenderingEngine.DrawData.mtsbk(this.mtxmm);
+					global::ElvaRo.RenderingEngine.DrawData.Dispose(this.mtxmm);
 					this.mtxmk=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
 					this.mtxml=RD_DX::RectangleRD.Empty;
 					this.mtxmm=this.m_Chart.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.mtssf(), zoomPanOptions.m_zoomRectLine.mtwja);
 				}
-				((IChartNodeInt)this.m_Chart).muegl(this, this, 0u, "");
+				((IChartNodeInt)this.m_Chart).OnPropertyChanged(this, this, 0u, "");
 				return true;
 			}
 			// The pan starts only after the cursor has moved at least the pan threshold on either
@@ -2134,13 +2134,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			else if (!outerOnly && innerCircle)
 			{
-				outerRadius=(axis as AxisPolar).mucyh * (axis as AxisPolar).InnerCircleRadiusPercentage / 200d;
+				outerRadius=(axis as AxisPolar).m_dGridDiameterMax * (axis as AxisPolar).InnerCircleRadiusPercentage / 200d;
 				innerRadius=outerRadius;
 			}
 			else
 			{
 				outerRadius=this.mtyiv / 2;
-				innerRadius=(innerCircle ? this.mtyiv / 2 - (axis as AxisPolar).mucyh * (axis as AxisPolar).InnerCircleRadiusPercentage / 200d : outerRadius);
+				innerRadius=(innerCircle ? this.mtyiv / 2 - (axis as AxisPolar).m_dGridDiameterMax * (axis as AxisPolar).InnerCircleRadiusPercentage / 200d : outerRadius);
 			}
 			// The angle range 0 to 2π makes a full circle. When the inner and outer radii are
 			// equal, the shape is a filled disc rather than a ring.
@@ -2263,17 +2263,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 						}
 						if (restore)
 						{
-							lock (this.m_Chart.mtutv)
+							lock (this.m_Chart.m_updateLock)
 							{
-								this.m_Chart.mtuvg++;
+								this.m_Chart.m_iUpdateCount++;
 							}
 							if (this.SetZoomCenter(state.Center, false) | this.SetZoomScale((double)state.Scale, true))
 							{
 								this.HandleViewChanged();
 							}
-							lock (this.m_Chart.mtutv)
+							lock (this.m_Chart.m_updateLock)
 							{
-								this.m_Chart.mtuvg--;
+								this.m_Chart.m_iUpdateCount--;
 							}
 						}
 					}
@@ -2508,7 +2508,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			if (viewRoundBase.m_legendBox!=mNewValue || mNewValue==null)
 			{
 				viewRoundBase.SetLegendBox(mNewValue);
-				viewRoundBase.mtvhe((uint)0, null);
+				viewRoundBase.SetProperty((uint)0, null);
 			}
 		}
 
@@ -2539,7 +2539,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				}
 				if (viewRoundBase.m_bViewDirty)
 				{
-					viewRoundBase.mtvhe((uint)0, null);
+					viewRoundBase.SetProperty((uint)0, null);
 				}
 			}
 		}
@@ -2557,7 +2557,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				viewRoundBase.HandleMarginsChanged();
 				changeFlags=(uint)1024;
 			}
-			viewRoundBase.mtvhe(changeFlags, null);
+			viewRoundBase.SetProperty(changeFlags, null);
 		}
 
 		/// <summary>
@@ -2574,7 +2574,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			if (viewRoundBase.m_bViewDirty)
 			{
-				viewRoundBase.mtvhe((uint)0, null);
+				viewRoundBase.SetProperty((uint)0, null);
 			}
 		}
 

@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // the same instance and returns early, without signalling the owner during
             // construction.
             this.m_lineStyle = new LineStyle(this);
-            ChartTools.CalculateColorsForPrimitive(ref this.m_lineStyle.m_color, DefaultColors.SeriesForBlackBackGround.Cursor, ref this.m_lineStyle.m_colorUI);
+            ChartTools.CalculateColorsForPrimitive(ref this.m_lineStyle.m_color, DefaultColors.SeriesForBlackBackground.Cursor, ref this.m_lineStyle.m_colorUI);
             this.m_lineStyle.m_dWidth = 5;
             this.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, this.m_lineStyle.m_colorUI);
             this.m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, this.m_lineStyle.m_dWidth);

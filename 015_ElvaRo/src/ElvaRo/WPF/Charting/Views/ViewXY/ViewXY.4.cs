@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         if (HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverActiveArea, annotationXYTemp)) bShouldServiceZoomingActions = false;
                         annotationXYTemp.m_bUserInteraction = false;
                         annotationXYTemp.rbkpl = false;
-                        annotationXYTemp.rbqqq = AnnotationBase.rgdbd.rbhxp;
+                        annotationXYTemp.rbqqq = AnnotationBase.SelectedState.Idle;
                     }
                     if (bShouldServiceZoomingActions)
                     {

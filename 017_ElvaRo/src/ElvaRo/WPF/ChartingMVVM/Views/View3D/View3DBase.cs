@@ -13,6 +13,7 @@ using SharpDX;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     /// <summary>
     /// 3D view base class.
     /// </summary>

@@ -2167,7 +2167,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				return;
 			}
-			this.m_chart.m_rd.mttdv(clip);
+			this.m_chart.m_rd.SetClipRect(clip);
 		}
 
 		public override string ToString()

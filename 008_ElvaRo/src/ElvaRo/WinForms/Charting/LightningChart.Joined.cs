@@ -1,0 +1,7839 @@
+// Pieces of the chart class that no 008 or 011 piece holds, joined from 016's copy of the same chart
+// (016_ElvaRo/src/WPF/BindableCharting, the file named above each member), names pointed at this flavour's.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WinForms.Charting.Annotations;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.Series3D;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Titles;
+using ElvaRo.WinForms.Charting.Views;
+using ElvaRo.WinForms.Charting.Views.View3D;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+
+namespace ElvaRo.WinForms.Charting
+{
+    public sealed partial class LightningChart
+    {
+        // from 016 LightningChart.Messages.cs (HandleChartMessage)
+        /// <summary>
+        /// Stores the message as the last one and passes it to the ChartMessage handlers when its
+        /// severity reaches ChartMessageMinimumLevel. With no handler, the frame end passes it on
+        /// later. A chart exception is thrown when forceThrow is set, or for a Critical message when
+        /// ThrowChartExceptions is on.
+        /// </summary>
+        internal void HandleChartMessage(MessageSeverity severity, MessageType type, object source, string details = "",
+            string stackTrace = null, bool forceThrow = false, Exception exception = null)
+        {
+            if (stackTrace == null)
+                stackTrace = new StackTrace().ToString();
+            lmtgf = severity;
+            lmtgg = type;
+            lmtgh = source;
+            lmtgi = details;
+            lmtgj = stackTrace;
+            m_dateTimeLastError = DateTime.Now;
+            m_bLastErrorHandled = false;
+
+            ChartMessageInfo info = MakeChartMessageInfo(severity, type, type.ToString(), details, stackTrace, this, source, m_dateTimeLastError, exception);
+            if (m_chartOptions == null || severity >= m_chartOptions.m_eChartMessageMinimumLevel)
+            {
+                if (ChartMessage != null)
+                {
+                    ChartMessage(info);
+                    m_bLastErrorHandled = true;
+                }
+            }
+            else
+            {
+                m_bLastErrorHandled = true;
+            }
+            if (forceThrow || (severity >= MessageSeverity.Critical && m_chartOptions != null && m_chartOptions.m_bThrowOnError))
+            {
+                throw new ChartException(this, info, true);
+            }
+        }
+
+        // from 016 LightningChart.Fields.cs (m_legendBoxLayoutCalculator)
+        internal ElvaRo.WinForms.Charting.Views.LegendBoxLayoutCalculator m_legendBoxLayoutCalculator;
+
+        // from 016 LightningChart.Fields.cs (m_dcGDI)
+        internal DeviceContext m_dcGDI;
+
+        // from 016 LanneRen.19.cs (DrawRectFillRotatedBordered)
+        /// <summary>
+        /// The draw order here is the color fill, then the bitmap, then the color for
+        /// ColorOverBitmap, and the border last so it lies on top. With useExternalStencil set,
+        /// DrawColoredFill is told not to manage the stencil itself. fill must not be null.
+        /// </summary>
+        internal void DrawRectFillRotatedBordered(
+            ElvaRo.RenderingDefinitions.RectangleRD rect,
+             ElvaRo.RenderingDefinitions.PointFloat anchor, Fill fill,
+            bool clip, ElvaRo.RenderingDefinitions.RectangleRD clipRect, double angle,
+            BorderType borderType, float borderWidth, ElvaRo.RenderingDefinitions.ColorRD colorBorderStart, ElvaRo.RenderingDefinitions.ColorRD colorBorderStop,
+            bool useExternalStencil)
+        {
+            if (m_rd == null)
+            {
+                return;
+            }
+
+            // With no fill, a call returns early only when it has no border to draw either.
+            if (fill.m_enumStyle == RectFillStyle.None)
+            {
+                if (borderType == BorderType.None || borderWidth <= 0)
+                {
+                    return;
+                }
+            }
+
+            ElvaRo.RenderingDefinitions.RectangleRD rectClipSave = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+
+            if (clip)
+            {
+                rectClipSave = m_rd.GetClipRect();
+                m_rd.SetClipRect(clipRect);
+            }
+
+            if ((fill.m_enumStyle != RectFillStyle.None) && (fill.m_enumStyle != RectFillStyle.ColorOverBitmap))
+            {
+                DrawColoredFill(rect, anchor, angle, fill, true, !useExternalStencil);
+            }
+
+            ElvaRo.RenderingDefinitions.SizeFloat dSize = new ElvaRo.RenderingDefinitions.SizeFloat(rect.Width, rect.Height);
+
+            if (borderType != BorderType.None && 0 < borderWidth)
+            {
+                // An inner border needs at least a 1-pixel size for the bitmap area. For example,
+                // a 0.5 by 20 rectangle becomes 1 by 20.
+                if (borderType == BorderType.Inner)
+                {
+                    if (rect.Width < 1.0f && rect.Height < 1.0f)
+                    {
+                        dSize = new ElvaRo.RenderingDefinitions.SizeFloat(1.0f, 1.0f);
+                    }
+                    else if (rect.Width < 1.0f)
+                    {
+                        dSize = new ElvaRo.RenderingDefinitions.SizeFloat(1.0f, rect.Height);
+                    }
+                    else if (rect.Height < 1.0f)
+                    {
+                        dSize = new ElvaRo.RenderingDefinitions.SizeFloat(rect.Width, 1.0f);
+                    }
+                }
+            }
+
+            if (clip)
+            {
+                m_rd.SetClipRect(rectClipSave);
+            }
+
+            if (fill.m_enumStyle == RectFillStyle.Bitmap || fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
+            {
+                if (fill.m_bitmapFill != null)
+                {
+                    ElvaRo.RenderingDefinitions.RectangleRD rectBitmapClipSave = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                    if (clip)
+                    {
+                        rectBitmapClipSave = m_rd.GetClipRect();
+                        m_rd.SetClipRect(clipRect);
+                    }
+
+                    if (fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.m_texture))
+                    {
+                        fill.m_bitmapFill.m_texture = m_rd.CreateTexture(fill.m_bitmapFill.m_bitmapData, fill.m_bitmapFill.m_iImageAlpha);
+                    }
+
+
+                    // Unlike DrawRectFill, the filter falls back to Point sampling when smoothing
+                    // is off. After the draw it is reset only when smoothing was applied.
+                    if (fill.m_bitmapSmoothingFilter != TextureFilter.None && m_renderOptions.m_uiAntiAliasLevel !=0)
+                    {
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, (ElvaRo.RenderingDefinitions.TextureFilter) fill.m_bitmapSmoothingFilter);
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, (ElvaRo.RenderingDefinitions.TextureFilter) fill.m_bitmapSmoothingFilter);
+                    }
+                    else
+                    {
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Point);
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Point);
+                    }
+
+                    float fBitmapOverBorderInset = 0.0f;
+                    // With an inner border, the bitmap is inset by the border width so the border
+                    // does not hide it.
+                    if (borderType == BorderType.Inner)
+                    {
+                        fBitmapOverBorderInset = borderWidth;
+                    }
+
+                    // Tiled-original bitmaps are centered on the anchor point, turned by the
+                    // angle, and moved by whole pixels so tiles stay pixel-aligned. With anchor
+                    // (0, 0), dir is (0.5 × width, -0.5 × height) before rotation.
+                    if (fill.m_bitmapFill.m_enumLayout == BitmapFillLayout.TiledOriginal)
+                    {
+                        ElvaRo.RenderingDefinitions.PointFloat cs = new ElvaRo.RenderingDefinitions.PointFloat(rect.X + rect.Width / 2.0f, rect.Y + rect.Height / 2.0f);
+                        ElvaRo.RenderingDefinitions.PointFloat dir = new ElvaRo.RenderingDefinitions.PointFloat((0.5f - anchor.X) * rect.Width, (anchor.Y - 0.5f) * rect.Height);
+                        ElvaRo.RenderingDefinitions.PointFloat rotPt = MathRoutines.Rotate(new ElvaRo.RenderingDefinitions.PointFloat(dir.X, dir.Y), MathRoutines.DegreesAsRadians(angle));
+                        cs.X += (int)rotPt.X;
+                        cs.Y -= (int)rotPt.Y;
+
+                        lmtfh = m_rd.DrawRotatedTexturedRect(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), cs, dSize, fill.m_bitmapFill.m_texture, (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,  fill.m_bitmapFill.m_imageTintColor, angle, fBitmapOverBorderInset);
+
+                    }
+                    else
+                    {
+                        ElvaRo.RenderingDefinitions.PointFloat cs = new ElvaRo.RenderingDefinitions.PointFloat(rect.X + rect.Width / 2.0f, rect.Y + rect.Height / 2.0f);
+                        lmtfh = m_rd.DrawRotatedTexturedRect(new ElvaRo.RenderingDefinitions.PointFloat(anchor.X, anchor.Y), cs, dSize, fill.m_bitmapFill.m_texture, 
+                            (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, angle, fBitmapOverBorderInset);
+                    }
+
+
+
+                    if (fill.m_bitmapSmoothingFilter != TextureFilter.None && m_renderOptions.m_uiAntiAliasLevel !=0)
+                    {
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+                    }
+                    if (clip)
+                    {
+                        m_rd.SetClipRect(rectBitmapClipSave);
+                    }
+                }
+
+            }
+            if ((fill.m_enumStyle == RectFillStyle.ColorOverBitmap))
+            {
+                DrawColoredFill(rect, anchor, angle, fill, true, !useExternalStencil);
+            }
+
+            if (borderType != BorderType.None && 0 < borderWidth)
+            {
+                m_rd.DrawRotatedBorder(rect, new ElvaRo.RenderingDefinitions.PointFloat(anchor.X, anchor.Y), angle, (ElvaRo.RenderingDefinitions.BorderType)borderType, borderWidth, colorBorderStart, colorBorderStop);
+            }
+
+
+
+        }
+
+        // from 016 GCF.LanneRen.cs (ColorSpectrumArray)
+        // cached color spectrum
+        private static readonly ColorRD[] ColorSpectrumArray =
+            new ColorRD[] { ColorRD.Red, ColorRD.Yellow, ColorRD.Green, ColorRD.Blue, ColorRD.Violet };
+
+        // from 016 LightningChart.Fields.cs (m_titlePosition)
+        internal ChartTitlePosition m_titlePosition;
+
+        // from 016 LightningChart.14.cs (EnableOITRendering)
+		private void EnableOITRendering(TransparencyRenderItem chartItem)
+		{
+			// The region covers the full client area.
+			var oitRegion = new RectangleRD(0, 0, lmtct, lmtcs);
+			var useApproximation = chartItem.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation;
+			m_rd.PrepareRenderWithBlendOIT(oitRegion, useApproximation);
+			// Sticky flag: it becomes true only when the approximation shader is chosen and is
+			// never cleared here, so one approximating item marks the whole pass.
+			lmtcr |= useApproximation;
+		}
+
+        // from 016 LightningChart.5.cs (FreeAllDrawData)
+		/// <summary>
+		/// Called when chart, view, device or something similar needs DD updates.
+		/// </summary>
+		/// <param name="engineChanging">Used to tell, if Reset() or Flip() is called from SwitchRenderingEngine() </param>
+		internal void FreeAllDrawData(bool engineChanging = false)
+		{
+			// Each notice holds its own draw data, which must be freed with the rest so it is
+			// rebuilt after a device or size change.
+			if (_licensingNag != null)
+			{
+				((IDDContainer)_licensingNag).FreeDrawData();
+			}
+			if (_academicNag != null)
+			{
+				((IDDContainer)_academicNag).FreeDrawData();
+			}
+			if (_evaluationNag != null)
+			{
+				((IDDContainer)_evaluationNag).FreeDrawData();
+			}
+			if (_subscriptionExpiredNag != null)
+			{
+				((IDDContainer)_subscriptionExpiredNag).FreeDrawData();
+			}
+			if (_trialTimeAllmostOverNag != null)
+			{
+				((IDDContainer)_trialTimeAllmostOverNag).FreeDrawData();
+			}
+			if (m_view3D != null)
+			{
+				// The reason tells the view whether the rendering engine itself is being replaced,
+				// in which case engine-bound resources must go too.
+				m_view3D.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+			}
+			if (m_viewXY != null)
+			{
+				m_viewXY.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_viewXY.FreeStaticXGridDrawData();
+				
+				m_viewXY.FreeAllLegendBoxIconData();
+				m_viewXY.PendingFreeLegendBoxIconData();
+				m_viewXY.FreeAxesDrawData();
+				m_viewXY.pjpjq();
+				if (m_viewXY.m_map != null)
+				{
+					m_viewXY.m_map.FreeDrawData(true);
+				}
+				// Marks map data for rebuilding on the next draw.
+				lmtjv = true;
+                if (m_viewXY.m_listPersistentRenderingLayers != null)
+                {
+                    foreach (ElvaRo.WinForms.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase persistentDrawLayer in m_viewXY.m_listPersistentRenderingLayers ?? EmptyList<ElvaRo.WinForms.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase>.Value)
+                    {
+                        // Layers are disposed without being removed from the list, so they stay
+                        // registered and are recreated on the next draw.
+                        persistentDrawLayer.DisposeWithoutRemoving();
+                    }
+                }
+			}
+			if (m_viewPolar != null)
+			{
+				m_viewPolar.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_viewPolar.FreeAllLegendBoxIconData();
+				m_viewPolar.PendingFreeLegendBoxIconData();
+			}
+			if (m_viewSmith != null)
+			{
+				m_viewSmith.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_viewSmith.FreeAllLegendBoxIconData();
+				m_viewSmith.PendingFreeLegendBoxIconData();
+			}
+			if (m_viewPie3D != null)
+			{
+				m_viewPie3D.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_viewPie3D.FreeAllLegendBoxIconData();
+				m_viewPie3D.PendingFreeLegendBoxIconData();
+			}
+			FreeAllSeriesDrawData();
+			FreeScrollBarDrawData();
+			FreeAllFillDrawData();
+			ibigv();
+
+			if (m_title != null)
+			{
+				m_title.FreeDrawData();
+			}
+			if (0 <= lmtds)
+			{
+				InternalExtensions.DisposeTexture(this, ref lmtds);
+			}
+			// Fill, stencil and test pattern survive an ordinary free and are released only when
+			// the engine changes.
+			if (engineChanging)
+			{
+				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddFillWholeArea);
+				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtke);
+				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddDrawTestPattern);
+			}
+			ElvaRo.RenderingEngine.DrawData.Dispose(m_listCityShapeDrawData);
+
+			if (_evaluationNag != null && _evaluationNag._label != null && _evaluationNag._label.m_fill != null)
+			{
+				_evaluationNag._label.m_fill.FreeDrawData();
+			}
+
+			if (m_annotationMapPowered != null)
+			{
+				m_annotationMapPowered.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.None);
+			}
+
+			// Needs to be done when 3D is using a Pie device.
+			// Pie text can persist only if it is removed from both vector and bitmap devices.
+			if (m_rd != null)
+			{
+				if (m_rd.GetDirectX() == FeatureNumberViewPie3D)
+				{
+					(m_rd as ElvaRo.RenderingEngine11.RenderingEngine11).ClearAllTextBuffers();
+				}
+			}
+		}
+
+        // from 016 LightningChart.Fields.cs (m_renderingStateLock)
+        internal readonly object m_renderingStateLock = new object();
+
+        // from 016 LanneRen.4.cs (RecreateRenderDeviceWithTimer)
+        /// <summary>
+        /// Initiates DeviceState to 'DeviceState.DeviceNotAvailableWaitingCreationOnTimer', initialize & enables privately owned m_timerRenderDeviceRecreater of LanneRen instance.
+        /// </summary>
+        /// <remarks>
+        /// Info :
+        ///  1) Gives opportunity to LC's inner Engine(_rd) objects to be flushed for next possible render device creation if available
+        ///  (For example, in the case of connecting remote station due to RDP; creation might be attempted till the connection of same remote station's connection(credentials, etc) is finalized.)
+        ///  2) 'DrawingStateCheck' method & 'm_timerRenderDeviceRecreater' handlers uses/resets its functionality according to the updated states.
+        /// </remarks>
+        internal void RecreateRenderDeviceWithTimer()
+        {
+            if (m_bDisposed)
+            {
+                return;
+            }
+
+            // A recreate attempt is already waiting on the timer, so calling again would restart
+            // it.
+            if (ChartTools.IsTimerEnabled(m_timerRenderDeviceRecreater))
+            {
+                // Wait until timer is ready
+                return;
+            }
+
+            // The original engine is the same object as the current one, so it must not be swapped
+            // in and disposed below.
+            if (m_OrgEngine == m_rd && m_rd != null)
+            {
+                m_OrgEngine = null; // Another control may be using same engine
+            }
+
+            {
+                // Flush resources here since they are probably lost already
+                if (m_OrgEngine != null)
+                {
+                    // Flush resources
+                    FreeAllDrawData(false);
+
+                    // The current engine is swapped back to the original one. The replaced engine
+                    // is disposed only after the delegates have been updated, so nothing still
+                    // points at it.
+                    IRenderingEngine TmpRD = m_rd;
+                    m_rd = m_OrgEngine;
+                    m_OrgEngine = null;
+
+                    UpdateEngineDelegates(null);
+
+                    TmpRD.Dispose();
+                }
+            }
+
+            lock (m_renderingStateLock)
+            {
+                // A frame caught mid-draw is put back to enabled, so that drawing is not stuck in
+                // the drawing state.
+                if (lmtfk == dgjsy.Drawing)
+                {
+                    lmtfk = dgjsy.DrawingEnabled;
+                }
+            }
+
+            CheckVisualErrorReport();
+
+            // The timer is started only once per wait. The state change below stops repeated calls
+            // from queuing more starts.
+            if (lmtfr != dgjsz.DeviceNotAvailableWaitingCreationOnTimer)
+            {
+                // The timer is started through the dispatcher, so it starts on the control's UI
+                // thread. The state is set straight away, before that start has happened.
+                this.Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    if (m_timerRenderDeviceRecreater != null)
+                    {
+                        m_timerRenderDeviceRecreater.Start();
+                    }
+                }));
+                lmtfr = dgjsz.DeviceNotAvailableWaitingCreationOnTimer;
+            }
+        }
+
+        // from 016 LightningChart.41.cs (DrawRectFillRotatedBorderedGDI)
+		internal void DrawRectFillRotatedBorderedGDI(RenderingDefinitions.RectangleRD rect, RenderingDefinitions.PointFloat anchor, Fill fill, 
+			bool clip, RenderingDefinitions.RectangleRD rectClip, double angle, BorderType borderType, float borderWidth, 
+			RenderingDefinitions.ColorRD colorBorderStart, RenderingDefinitions.ColorRD colorBorderStop)
+		{
+			if(lmtlq == null)
+				return;
+
+            // Nothing is drawn when there is no fill and the border is either absent or has no
+            // width.
+            if((fill.m_enumStyle == RectFillStyle.None) && ((borderType == BorderType.None) || (borderWidth <= 0.0f)))
+				return;
+
+			// The existing clip rectangle is saved only when clipping is requested, and it is
+			// restored after the fill and border are drawn.
+			RenderingDefinitions.RectangleRD rectClipPrev = lmtlu;
+
+			//Set clipping
+			if(clip)
+			{
+				rectClipPrev = this.lmtlq.GetClipRect();
+				this.lmtlq.SetClipRect(rectClip);
+			}
+
+			//Fill
+			if(fill.m_enumStyle != RectFillStyle.None)
+			{
+				this.DrawColoredFillGDI(rect, anchor.ToChartType(), (int)angle, fill, true);
+			}
+				
+			//Border
+			RenderingDefinitions.SizeFloat sizeRotatedBitmap = new RenderingDefinitions.SizeFloat(rect.Width , rect.Height);
+			if(borderType != BorderType.None && 0 < borderWidth)
+			{
+				this.lmtlq.DrawRotatedBorder(rect, anchor, angle, borderType, borderWidth, colorBorderStart, colorBorderStop);
+				if(borderType == BorderType.Inner)
+				{
+					// An Inner border needs a bitmap size of at least 1 in each dimension, so any
+					// size below 1 is raised to 1.
+					if(rect.Width < 1 && rect.Height < 1)
+						sizeRotatedBitmap = new RenderingDefinitions.SizeFloat(1, 1);
+					else if(rect.Width < 1)
+						sizeRotatedBitmap = new RenderingDefinitions.SizeFloat(1, rect.Height);
+					else if(rect.Height < 1)
+						sizeRotatedBitmap = new RenderingDefinitions.SizeFloat(rect.Width, 1);
+				}
+			}
+
+			// Clipping is restored before the bitmap pass. That pass sets the clip again, using
+			// the restored previous clip rather than rectClip.
+			if(clip)	//Restore clipping
+				this.lmtlq.SetClipRect(rectClipPrev);
+
+			if(fill.m_enumStyle == RectFillStyle.Bitmap)
+			{
+				RenderingDefinitions.RectangleRD rectClipPrev_b = RenderingDefinitions.RectangleRD.Empty;
+
+				//Set clipping
+				if(clip)
+				{
+					rectClipPrev_b = this.lmtlq.GetClipRect();
+					this.lmtlq.SetClipRect(rectClipPrev);
+				}
+
+				float offsetDist = 0;
+				// With an Inner border, the bitmap is inset by the border width so it does not
+				// cover the border.
+				if(borderType == BorderType.Inner)
+					offsetDist = borderWidth; //Bitmap fill doesn't overlay border
+
+                if (fill.m_bitmapFill.m_enumLayout == BitmapFillLayout.Stretch)
+				{
+					RenderingDefinitions.PointFloat pointFRotationCenter = new RenderingDefinitions.PointFloat(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
+                    //First make rotation center point so that negative rotation is positive in C# y-axis space
+					RenderingDefinitions.PointFloat pointFMoveBecauseOfNegativeRotation = new RenderingDefinitions.PointFloat((0.5f - anchor.X) * rect.Width, (anchor.Y - 0.5f) * rect.Height);
+					//Rotate
+					RenderingDefinitions.PointFloat pointFRotMove = MathRoutines.Rotate(new RenderingDefinitions.PointFloat(pointFMoveBecauseOfNegativeRotation.X, pointFMoveBecauseOfNegativeRotation.Y), MathRoutines.DegreesAsRadians(angle));
+					pointFRotationCenter.X += (int)pointFRotMove.X;
+					pointFRotationCenter.Y -= (int)pointFRotMove.Y;
+					this.lmtlq.DrawRotatedTexturedRect(new RenderingDefinitions.PointFloat(0.5f, 0.5f), pointFRotationCenter, 
+						sizeRotatedBitmap, fill.m_bitmapFill, angle, offsetDist);
+				}
+				else
+				{
+					RenderingDefinitions.PointFloat pointRotationCenter = new RenderingDefinitions.PointFloat(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
+					this.lmtlq.DrawRotatedTexturedRect(anchor, pointRotationCenter, sizeRotatedBitmap, fill.m_bitmapFill, angle, offsetDist);
+				}
+				if(clip)	//Restore again
+					this.lmtlq.SetClipRect(rectClipPrev_b);
+			}
+
+		}
+
+        // from 016 LightningChart.Fields.cs (m_ddFillChartStencilGDI)
+        internal DrawDataGdi m_ddFillChartStencilGDI;
+
+        // from 016 LightningChart.Fields.cs (m_iRenderEngine)
+        internal int m_iRenderEngine;
+
+        // from 016 LightningChart.Fields.cs (m_timerRenderDeviceRecreater)
+        private System.Windows.Threading.DispatcherTimer m_timerRenderDeviceRecreater;
+
+        // from 016 LanneRen.4.cs (RaiseEvent)
+        /// <summary>
+        /// Internal function that raises a event with parameters in a delegate array (from a Delegate event)
+        /// This is a helper function to easily call multiple event handlers
+        /// </summary>
+        /// <param name="eventDelegate">Delegate event </param>
+        /// <param name="paramsArray">array of object parameters like : new object[] {sender, e}</param>
+        internal bool RaiseEvent(Delegate eventDelegate, object[] paramsArray)
+        {
+            // Nothing is raised while there is no active view. In that case the caller gets false.
+            if (eventDelegate == null || lmtbt == null)
+                return false;
+
+            // With after-draw raising turned on, the event is only queued here and the call still
+            // returns true. The queue is locked because other code may empty it while drawing.
+            if (m_chartOptions != null && m_chartOptions.m_bRaiseEventsAfterDraw && m_qDelegateEventsAfterDraw != null)
+            {
+                lock (m_qDelegateEventsAfterDraw)
+                {
+                    m_qDelegateEventsAfterDraw.Enqueue(new DelegateListEntry(eventDelegate, paramsArray));
+                }
+            }
+            else
+            {
+                // Each handler is called on its own, so an exception in one handler does not stop
+                // the others from running.
+                Delegate[] invokeList = eventDelegate.GetInvocationList();
+                int invokeListLength = 0;
+
+                if (invokeList != null)
+                {
+                    invokeListLength = invokeList.Length;
+                }
+
+
+                for (int i = 0; i < invokeListLength; i++)
+                {
+                    try
+                    {
+                        MethodInfo m = invokeList[i].Method;
+                        object t = invokeList[i].Target;
+
+                        // A static handler is called with a null target. An instance handler with
+                        // no target is reported and skipped.
+                        if (m != null && m.IsStatic)
+                        {
+                            m.Invoke(null, paramsArray);
+                        }
+                        else if (m == null || t == null)
+                        {
+                            // Possibly null target
+                            HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EventSystemError, "Problem with calling an event", "Event delegate did not contain all the necessary information. Skipped handling of the given event", new StackTrace().ToString());
+                            continue;
+                        }
+                        else
+                        {
+                            m.Invoke(t, paramsArray);
+                        }
+                    }
+                    catch (System.Reflection.TargetInvocationException)
+                    {
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EventSystemError, "Problem with catching an exception on event handler", "An exception was thrown by LanneRen but it was not caught or handled correctly.", new StackTrace().ToString(), false);
+                    }
+                }
+            }
+            return true;
+        }
+
+        // from 016 LightningChart.4.cs (SetCursor)
+		internal void SetCursor(System.Windows.Input.Cursor cursor)
+		{
+			// Assigning only when the value differs avoids needless cursor updates.
+			if (Cursor != cursor)
+				Cursor = cursor;
+		}
+
+        // from 016 LightningChart.6.cs (CheckDrawingReady)
+        private bool CheckDrawingReady()
+        {
+            if (m_renderOptions == null)
+            {
+                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, "Trying to render image without proper rendering options defined. This is not allowed. Please define RenderingOptions variable properly.", new StackTrace().ToString(), false);
+                return false;
+            }
+
+            if (m_renderOptions.m_deviceType == RendererDeviceType.None)
+            {
+                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, "Trying to explicitly render image (printing, copying image to clipboard etc.) with device type selection set to \"None\". As no device is selected to be used, no rendering can be done. Please select proper engine type from RenderingOptions.", new StackTrace().ToString(), false);
+                return false;
+            }
+
+            if (m_rd == null)
+            {
+                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, "Trying to explicitly render image (printing, copying image to clipboard etc.) without valid device. Without valid device no rendering can be done. Device could be currently reinitializing so the problem might subside by retrying later. ChartMessage event should contain other warnings about not being able to initialize the engine or GetLastEngineInitResults() method can be used to find out why engine initialization failed.", new StackTrace().ToString(), false);
+                return false;
+            }
+            return true;
+        }
+
+        // from 016 LightningChart.Fields.cs (ImageDrawnOnChart)
+        /// <summary> Raised when a captured frame has been drawn; the save, copy and print paths take the image then. </summary>
+        internal event ImageDrawnHandler ImageDrawnOnChart;
+
+        // from 016 LightningChart.Fields.cs (m_qDelegateEventsAfterDraw)
+        /// <summary> Event calls made after the frame is drawn, when RaiseEventsAfterDraw is on. </summary>
+        internal System.Collections.Generic.Queue<DelegateListEntry> m_qDelegateEventsAfterDraw = new System.Collections.Generic.Queue<DelegateListEntry>();
+
+        // from 016 LightningChart.Markers.X.cs (MakeGridLinesFromTickCoords)
+        private PointFloat[] MakeGridLinesFromTickCoords(PointFloat[] tickPoints, bool isXAxis, GridOptions gridOptions)
+        {
+            // Empty client size gives no room for a grid, so nothing is built.
+            if (tickPoints == null || lmtct <= 0 || lmtcs <= 0)
+                return null;
+
+            int tickPointsCount = tickPoints.Length;
+
+            // values
+            float start = 0;
+            float end = 0;
+
+            // X-axis grid lines are vertical and span top to bottom margins. Y-axis lines are
+            // horizontal and span left to right margins.
+            if (isXAxis)
+            {
+                start = m_viewXY.m_iMarginTop;
+                end = lmtcs - m_viewXY.m_iMarginBottom;
+            }
+            else
+            {
+                start = m_viewXY.m_iMarginLeft;
+                end = lmtct - m_viewXY.m_iMarginRight;
+            }
+
+            int lineCount = 1;
+            int spaceLength = 5;
+            int repeatCount = 1;
+            float[] pattern;
+
+            // Each pattern is a list of start/end offsets within one repeat of length spaceLength.
+            // The repeat count is rounded up so the last repeat reaches the far edge; a 103-pixel
+            // span with spaceLength 10 gives 11 repeats.
+            if (gridOptions.m_enumPattern == LinePattern.Dash)
+            {
+                lineCount = 1;
+                spaceLength *= gridOptions.m_iPatternScale;
+                repeatCount = (int)(System.Math.Ceiling((end - start) / spaceLength));
+
+                pattern = new float[lineCount * 2];
+
+                //Solid
+                pattern[0] = 0;
+                // A dash covers the first half of each repeat, so a scale of 1 gives 2.5 pixels on
+                // and 2.5 off within a 5-pixel repeat.
+                pattern[1] = spaceLength * 0.5f;
+            }
+            else if (gridOptions.m_enumPattern == LinePattern.Dot)
+            {
+                lineCount = 1;
+                spaceLength = 4;
+                spaceLength *= gridOptions.m_iPatternScale;
+                repeatCount = (int)(System.Math.Ceiling((end - start) / spaceLength));
+
+                pattern = new float[lineCount * 2];
+
+                //Solid
+                pattern[0] = 0;
+                pattern[1] = spaceLength * 0.2f;
+            }
+            else if (gridOptions.m_enumPattern == LinePattern.DashDot)
+            {
+                lineCount = 2;
+                spaceLength *= gridOptions.m_iPatternScale;
+                repeatCount = (int)(System.Math.Ceiling((end - start) / spaceLength));
+
+                pattern = new float[lineCount * 2];
+
+                //Solid 1
+                pattern[0] = 0;
+                // Dash-dot draws a long dash over 0-40% of the repeat and a short one over 65-75%;
+                // two segments per repeat, so lineCount is 2.
+                pattern[1] = spaceLength * 0.40f;
+
+                //Solid 2
+                pattern[2] = spaceLength * (0.65f);
+                pattern[3] = spaceLength * (0.75f);
+            }
+            else if (gridOptions.m_enumPattern == LinePattern.SmallDot)
+            {
+                lineCount = 1;
+                spaceLength = 2;
+                spaceLength *= gridOptions.m_iPatternScale;
+                repeatCount = (int)(System.Math.Ceiling((end - start) / spaceLength));
+
+                pattern = new float[lineCount * 2];
+
+                //Solid
+                pattern[0] = 0;
+                pattern[1] = spaceLength * 0.5f;
+            }
+            else
+            {
+                // Any other pattern is drawn as one solid segment across the whole span.
+                lineCount = 1;
+                repeatCount = 1;
+
+                pattern = new float[lineCount * 2];
+
+                //Solid
+                pattern[0] = 0;
+                pattern[1] = (end - start);
+            }
+
+            int count = repeatCount * lineCount;
+            int majorPointIterationCount = tickPointsCount / 2;
+
+            PointFloat[] gridPoints = null;
+
+            // A zero product skips allocation and the method returns null, for instance when the
+            // pattern scale makes repeatCount zero.
+            if (majorPointIterationCount != 0 && majorPointIterationCount * count * 2 > 0)
+            {
+                // Two points for each segment of each repeat on each tick line.
+                gridPoints = new PointFloat[majorPointIterationCount * count * 2];
+
+                int iAddrGridPoints = 0;
+                // Create linestyle from pattern.
+                for (int ma = 0; ma < tickPointsCount; ma += 2)
+                {
+                    for (int repeat = 0; repeat < repeatCount; repeat++)
+                    {
+                        for (int i = 0; i < lineCount * 2; i += 2)
+                        {
+                            if (isXAxis)
+                            {
+                                gridPoints[iAddrGridPoints].X = tickPoints[ma].X;
+                                // Offsets are rounded to whole pixels so dashes line up with pixel
+                                // boundaries. Segments are not clipped to end, so the last repeat
+                                // may overshoot the plot edge by up to one pattern length.
+                                gridPoints[iAddrGridPoints++].Y = start + repeat * spaceLength + (float)ChartTools.RoundToNearestInterval(pattern[i], 1);
+
+                                gridPoints[iAddrGridPoints].X = tickPoints[ma].X;
+                                gridPoints[iAddrGridPoints++].Y = start + repeat * spaceLength + (float)ChartTools.RoundToNearestInterval(pattern[i + 1], 1);
+                            }
+                            else
+                            {
+                                gridPoints[iAddrGridPoints].X = start + repeat * spaceLength + (float)ChartTools.RoundToNearestInterval(pattern[i], 1);
+                                gridPoints[iAddrGridPoints++].Y = tickPoints[ma].Y;
+
+                                gridPoints[iAddrGridPoints].X = start + repeat * spaceLength + (float)ChartTools.RoundToNearestInterval(pattern[i + 1], 1);
+                                gridPoints[iAddrGridPoints++].Y = tickPoints[ma].Y;
+                            }
+                        }
+                    }
+                }
+            }
+
+            return gridPoints;
+        }
+
+        // from 016 LightningChart.9.cs (CreateRELightsList)
+		/// <summary>
+		/// Builds the renderer light list from the enabled lights and recounts them on the chart:
+		/// SunLight counts as directional, every other type as a point light. Both counters are
+		/// zeroed first, so each call reflects only the current list.
+		/// </summary>
+		internal static RDLight3DList CreateRELightsList(View3DBase view)
+		{
+			var list = new RDLight3DList();
+			view.m_chart.m_iEnabledDirectionalLightCount = view.m_chart.m_iEnabledPointLightCount = 0;
+			if (view.m_listLights != null)
+			{
+				foreach (var light in view.m_listLights)
+				{
+					if (light.m_bEnabled)
+					{
+						var pt3D_target = new ElvaRo.RenderingDefinitions.PointDouble3D(light.m_target.X, light.m_target.Y, light.m_target.Z);
+						var pt3D_loc = new ElvaRo.RenderingDefinitions.PointDouble3D(light.m_location.X, light.m_location.Y, light.m_location.Z);
+						
+						list.Add(new ElvaRo.RenderingDefinitions.Light3D(light.m_bEnabled, (ElvaRo.RenderingDefinitions.LightType)light.m_type, light.m_ambientColor, light.m_diffuseColor, light.m_specularColor, pt3D_target, light.m_bLocationFromCamera, pt3D_loc, light.m_dSpotlightDistribution, light.m_dSpotlightConeAngle, light.m_dAttn0, light.m_dAttn1, light.m_dAttn2));
+
+						if (light.m_type == LightType.SunLight)
+							view.m_chart.m_iEnabledDirectionalLightCount++;
+						else
+							view.m_chart.m_iEnabledPointLightCount++;
+					}
+				}
+			}
+
+			return list;
+		}
+
+        // from 016 LanneRen.7.cs (SetTheme)
+        /// <summary>
+        /// Recolors the control and every non-null view from one theme. SetCurrentValue is used
+        /// throughout, so bindings and styles on these properties stay in place while the value
+        /// changes. ThemeChanged is set only when the method runs to its end. The dynamic themes
+        /// return early and never reach it.
+        /// </summary>
+        private void SetTheme(ColorTheme theme)
+        {
+            // Each named theme goes to SetDynamicTheme and returns at once. None of the palette
+            // code below runs for it, and ThemeChanged is left as it was.
+            if (theme == ColorTheme.CustomDynamicTheme) { SetDynamicTheme(CustomDynamicTheme); return; }
+            else if (theme == ColorTheme.Magma) { SetDynamicTheme(RedMagmaTheme); return; }
+            else if (theme == ColorTheme.TurquoiseHexagon) { SetDynamicTheme(TurquoiseHexagon); return; }
+            else if (theme == ColorTheme.Paper) { SetDynamicTheme(Paper); return; }
+            else if (theme == ColorTheme.Auroras) { SetDynamicTheme(Auroras); return; }
+            else if (theme == ColorTheme.BrushedMetal) { SetDynamicTheme(BrushedMetal); return; }
+            else if (theme == ColorTheme.RedCarbon) { SetDynamicTheme(RedCarbon); return; }
+            else if (theme == ColorTheme.WorldCyberSpace) { SetDynamicTheme(WorldCyberSpace); return; }
+
+            // These are the defaults, used for any theme that is neither SkyBlue nor LightGray.
+            // The default series palette is the one meant for a black background. The two light
+            // themes replace it with DefaultColors.Series.
+            ColorRD[] Series = DefaultColors.SeriesForBlackBackground.ToArray<ColorRD>();
+            ColorRD Background = DefaultColors.Background.ToColorRD();
+            ColorRD BackgroundGradient = DefaultColors.BackgroundGradient.ToColorRD();
+            ColorRD GraphBackground = DefaultColors.GraphBackground.ToColorRD();
+            ColorRD GraphBackgroundGradient = DefaultColors.GraphBackgroundGradient.ToColorRD();
+            ColorRD Title = DefaultColors.Title.ToColorRD();
+            ColorRD GraphBorder = DefaultColors.GraphBorder.ToColorRD();
+            ColorRD AxisTitle = DefaultColors.AxisTitle.ToColorRD();
+            ColorRD XAxis = DefaultColors.XAxis.ToColorRD();
+            ColorRD YAxis = DefaultColors.YAxis.ToColorRD();
+            ColorRD PolarAxis = DefaultColors.PolarAxis.ToColorRD();
+            // AxisTitleRound starts from the YAxis default, not from AxisTitle. The 3D view uses
+            // it as the axis line color.
+            ColorRD AxisTitleRound = DefaultColors.YAxis.ToColorRD();
+            ColorRD AxisNibs2D = DefaultColors.AxisNibs2D.ToColorRD();
+            ColorRD AxisNibs3D = DefaultColors.AxisNibs3D.ToColorRD();
+            ColorRD AxisMajorDivTick = DefaultColors.AxisMajorDivTick.ToColorRD();
+            ColorRD AxisMajorDivTick3D = DefaultColors.AxisMajorDivTick3D.ToColorRD();
+            ColorRD AxisLabels = DefaultColors.AxisLabels.ToColorRD();
+            ColorRD AnnotationBorder = DefaultColors.AnnotationBorder.ToColorRD();
+            ColorRD AnnotationArrow = DefaultColors.AnnotationArrow.ToColorRD();
+            ColorRD AnnotFill = DefaultColors.AnnotFill.ToColorRD();
+            ColorRD AnnotFillGradient = DefaultColors.AnnotFillGradient.ToColorRD();
+            ColorRD Annottext = DefaultColors.Annottext.ToColorRD();
+            ColorRD LegendBox = DefaultColors.LegendBox.ToColorRD();
+            ColorRD LegendBoxGradient = DefaultColors.LegendBoxGradient.ToColorRD();
+            ColorRD LegendBoxBorder = DefaultColors.LegendBoxBorder.ToColorRD();
+            ColorRD LegendBoxCategory = DefaultColors.LegendBoxCategory.ToColorRD();
+            ColorRD LegendBoxText = DefaultColors.LegendBoxText.ToColorRD();
+            ColorRD LegendBoxCheckBox = DefaultColors.LegendBoxCheckBox.ToColorRD();
+            ColorRD LegendBoxCheckMark = DefaultColors.LegendBoxCheckMark.ToColorRD();
+            ColorRD LegendBoxShadow = DefaultColors.LegendBoxShadow.ToColorRD();
+            ColorRD LegendBoxValueLabels = DefaultColors.LegendBoxValueLabels.ToColorRD();
+            // LegendUnits shares the value-label default. The two zoom line colors share one
+            // default, and so do the two zoom fill colors. Change them apart only by giving each
+            // its own source.
+            ColorRD LegendUnits = DefaultColors.LegendBoxValueLabels.ToColorRD();
+            ColorRD LineCursor = DefaultColors.LineSeriesCursor.ToColorRD();
+            ColorRD ZoomLine = DefaultColors.ZoomRectangle.ToColorRD();
+            ColorRD ZoomOutLine = DefaultColors.ZoomRectangle.ToColorRD();
+            ColorRD ZoomFill = DefaultColors.ZoomRectangleFill.ToColorRD();
+            ColorRD ZoomOutFill = DefaultColors.ZoomRectangleFill.ToColorRD();
+            // This color is also the blend target for series colors whenever useGradient is set,
+            // not only the pie background. Changing it shifts every series hue in the light
+            // themes.
+            ColorRD ViewPie3DBackground = ColorRD.White;
+            ColorRD ScrollBar_BackgroundColor1 = DefaultColors.ScrollBar_BackgroundFill_Color.ToColorRD();
+            ColorRD ScrollBar_BackgroundColor2 = DefaultColors.ScrollBar_BackgroundFill_GradientColor.ToColorRD();
+            ColorRD ScrollBar_Border_Color1 = DefaultColors.ScrollBar_Border_Color1.ToColorRD();
+            ColorRD ScrollBar_Border_Color2 = DefaultColors.ScrollBar_Border_Color2.ToColorRD();
+            ColorRD ScrollBar_ButtonOptions_BorderColor = DefaultColors.ScrollBar_ButtonOptions_BorderColor.ToColorRD();
+            ColorRD ScrollBar_ButtonOptions_Color1 = DefaultColors.ScrollBar_ButtonOptions_Color1.ToColorRD();
+            ColorRD ScrollBar_ButtonOptions_Color2 = DefaultColors.ScrollBar_ButtonOptions_Color2.ToColorRD();
+            ColorRD ScrollBar_ButtonOptions_Icon_BorderColor = DefaultColors.ScrollBar_ButtonOptions_Icon_BorderColor.ToColorRD();
+            ColorRD ScrollBar_ButtonOptions_Icon_Color1 = DefaultColors.ScrollBar_ButtonOptions_Icon_Color1.ToColorRD();
+            ColorRD ScrollBar_ButtonOptions_Icon_Color2 = DefaultColors.ScrollBar_ButtonOptions_Icon_Color2.ToColorRD();
+            ColorRD ScrollBar_ScrollThumbOptions_BorderColor = DefaultColors.ScrollBar_ScrollThumbOptions_BorderColor.ToColorRD();
+            ColorRD ScrollBar_ScrollThumbOptions_Color1 = DefaultColors.ScrollBar_ScrollThumbOptions_Color1.ToColorRD();
+            ColorRD ScrollBar_ScrollThumbOptions_Color2 = DefaultColors.ScrollBar_ScrollThumbOptions_Color2.ToColorRD();
+            ColorRD DataCursorTableText = DefaultColors.DataCursorTableText.ToColorRD();
+            // alpha is used only for the polar area fills further down, as the opacity given to
+            // AddAlpha.
+            int alpha = WM_NCMOUSEMOVE;
+            // When false, series get the raw palette colors. Both light themes set it to true,
+            // which softens every series color halfway toward ViewPie3DBackground.
+            bool useGradient = false;
+            // A fresh Wall3DColors supplies the 3D wall materials for every theme reaching this
+            // point. No theme branch changes them.
+            var wc = new Wall3DColors();
+
+            if (theme == ColorTheme.SkyBlue)
+            {
+                Series = DefaultColors.Series.ToArray<ColorRD>();
+                Background = ColorRD.White;
+                BackgroundGradient = ColorRD.SteelBlue;
+                // The plot area is a light tint of the steel-blue outer gradient, at weights 10
+                // and 30, so it stays lighter than the surrounding background.
+                GraphBackground = ColorRD.White.CalculateGradient(BackgroundGradient, 10);
+                GraphBackgroundGradient = ColorRD.White.CalculateGradient(BackgroundGradient, 30);
+                Title = ColorRD.White;
+                GraphBorder = ColorRD.DarkBlue;
+                AxisTitle = ColorRD.RoyalBlue;
+                XAxis = ColorRD.RoyalBlue;
+                YAxis = ColorRD.DodgerBlue;
+                AxisTitleRound = ColorRD.RoyalBlue;
+                PolarAxis = ColorRD.RoyalBlue;
+                // Major ticks are black at alpha 200. The minor tick and grid colors further down
+                // take their alpha from this value.
+                AxisMajorDivTick = ColorRD.FromArgb(200, 0, 0, 0);
+                AxisMajorDivTick3D = ColorRD.FromArgb(200, 0, 0, 0);
+                AxisLabels = ColorRD.MidnightBlue;
+                AxisNibs2D = ColorRD.AliceBlue;
+                AxisNibs3D = ColorRD.AliceBlue;
+                AnnotationArrow = ColorRD.DarkBlue;
+                AnnotationBorder = ColorRD.DarkBlue;
+                AnnotFill = ColorRD.SkyBlue;
+                AnnotFillGradient = ColorRD.MidnightBlue;
+                Annottext = ColorRD.White;
+                LegendBox = ColorRD.DodgerBlue;
+                LegendBoxGradient = ColorRD.MidnightBlue;
+                LegendBoxBorder = ColorRD.FromArgb(WM_NCMOUSEMOVE, 0, 0, 200);
+                LegendBoxCategory = ColorRD.Cyan;
+                LegendBoxText = ColorRD.AliceBlue;
+                LegendBoxCheckBox = ColorRD.MidnightBlue;
+                LegendBoxCheckMark = ColorRD.Aqua;
+                LegendBoxShadow = ColorRD.FromArgb(WM_NCMOUSEMOVE, 0, 0, SWP_SHOWWINDOW);
+                LegendBoxValueLabels = ColorRD.AliceBlue;
+                LegendUnits = ColorRD.AliceBlue;
+
+                LineCursor = ColorRD.FromArgb(120,ColorRD.Navy);
+
+                ZoomLine = ColorRD.FromArgb(200,0,0,100);
+                ZoomOutLine = ColorRD.FromArgb(200, 0, 0, 100);
+                ZoomFill = ColorRD.FromArgb(30,0,192,0xFF);
+                ZoomOutFill = ColorRD.FromArgb(30,0,192,0xFF);
+                ViewPie3DBackground = ColorRD.MidnightBlue;
+                useGradient = true;
+
+                ScrollBar_BackgroundColor1 = ColorRD.White;
+                ScrollBar_BackgroundColor2 = ColorRD.SteelBlue;
+                ScrollBar_Border_Color1 = ColorRD.SteelBlue;
+                ScrollBar_Border_Color2 = ColorRD.LightSteelBlue;
+                ScrollBar_ButtonOptions_BorderColor = ColorRD.LightSteelBlue;
+                ScrollBar_ButtonOptions_Color1 = ColorRD.White;
+                ScrollBar_ButtonOptions_Color2 = ColorRD.SteelBlue;
+                ScrollBar_ButtonOptions_Icon_BorderColor = ColorRD.LightSteelBlue;
+                ScrollBar_ButtonOptions_Icon_Color1 = ColorRD.Black;
+                ScrollBar_ButtonOptions_Icon_Color2 = ColorRD.SteelBlue;
+                ScrollBar_ScrollThumbOptions_BorderColor = ColorRD.LightSteelBlue;
+                ScrollBar_ScrollThumbOptions_Color1 = ColorRD.White;
+                ScrollBar_ScrollThumbOptions_Color2 = ColorRD.SteelBlue;
+                DataCursorTableText = ColorRD.AliceBlue;
+            }
+            else if (theme == ColorTheme.LightGray)
+            {
+                Series = DefaultColors.Series.ToArray<ColorRD>();
+                Background = ColorRD.White;
+                BackgroundGradient = ColorRD.FromArgb(210, 210, 210);
+                // The start color blends white with Background, which is already white here, so it
+                // comes out white unless CalculateGradient does more than blend. The end color is
+                // a 50-weight blend toward light gray.
+                GraphBackground = ColorRD.White.CalculateGradient(Background, 10);
+                GraphBackgroundGradient = ColorRD.White.CalculateGradient(BackgroundGradient, 50);
+                Title = ColorRD.DarkGray;
+                GraphBorder = ColorRD.DimGray;
+                AxisTitle = ColorRD.DarkGray; 
+                XAxis = ColorRD.FromArgb(WM_NCMOUSEMOVE, WM_NCMOUSEMOVE, WM_NCMOUSEMOVE);
+                YAxis = ColorRD.FromArgb(180, 180, 180);
+                AxisTitleRound = ColorRD.FromArgb(WM_NCMOUSEMOVE, WM_NCMOUSEMOVE, WM_NCMOUSEMOVE);
+                PolarAxis = ColorRD.FromArgb(WM_NCMOUSEMOVE, WM_NCMOUSEMOVE, WM_NCMOUSEMOVE);
+                AxisMajorDivTick = ColorRD.FromArgb(200, 0, 0, 0);
+                AxisMajorDivTick3D = ColorRD.FromArgb(200, 0, 0, 0);
+                AxisLabels = ColorRD.FromArgb(50,50,50);
+                AxisNibs2D = ColorRD.DimGray;
+                AxisNibs3D = ColorRD.DimGray;
+                AnnotationArrow = ColorRD.FromArgb(100, 100, 100);
+                AnnotationBorder = ColorRD.FromArgb(100, 100, 100);
+                AnnotFill = ColorRD.FromArgb(200, 200, 200);
+                AnnotFillGradient = ColorRD.FromArgb(150, 150, 150);
+                Annottext = ColorRD.Black;
+                LegendBox = ColorRD.WhiteSmoke;
+                LegendBoxGradient = ColorRD.Gainsboro;
+                LegendBoxBorder = ColorRD.FromArgb(WM_NCMOUSEMOVE, 150, 150, 150);
+                LegendBoxCategory = ColorRD.Black;
+                LegendBoxText = ColorRD.FromArgb(30,30,30);
+                LegendBoxCheckBox = ColorRD.Black;
+                LegendBoxCheckMark = ColorRD.DimGray;
+                LegendBoxShadow = ColorRD.FromArgb(WM_NCMOUSEMOVE, 0, 0, 0);
+                LegendBoxValueLabels = ColorRD.Black;
+                LegendUnits = ColorRD.Black;
+                
+                LineCursor = ColorRD.FromArgb(120, ColorRD.FromArgb(40, 40, 40));
+
+                ZoomLine = ColorRD.FromArgb(200, 50, 50, 50);
+                ZoomOutLine = ColorRD.FromArgb(200, 50, 50, 50);
+                ZoomFill = ColorRD.FromArgb(30, 50, 50, 50);
+                ZoomOutFill = ColorRD.FromArgb(30, 50, 50, 50);
+                ViewPie3DBackground = ColorRD.DarkGray;
+                useGradient = true;
+
+                ScrollBar_BackgroundColor1 = ColorRD.White;
+                ScrollBar_BackgroundColor2 = ColorRD.DarkGray;
+                ScrollBar_Border_Color1 = ColorRD.DarkGray;
+                ScrollBar_Border_Color2 = ColorRD.LightGray;
+                ScrollBar_ButtonOptions_BorderColor = ColorRD.LightGray;
+                ScrollBar_ButtonOptions_Color1 = ColorRD.White;
+                ScrollBar_ButtonOptions_Color2 = ColorRD.DarkGray;
+                ScrollBar_ButtonOptions_Icon_BorderColor = ColorRD.Silver;
+                ScrollBar_ButtonOptions_Icon_Color1 = ColorRD.Black;
+                ScrollBar_ButtonOptions_Icon_Color2 = ColorRD.DarkGray;
+                ScrollBar_ScrollThumbOptions_BorderColor = ColorRD.LightGray;
+                ScrollBar_ScrollThumbOptions_Color1 = ColorRD.White;
+                ScrollBar_ScrollThumbOptions_Color2 = ColorRD.DarkGray;
+
+                DataCursorTableText = ColorRD.FromArgb(30, 30, 30);
+
+            }
+
+            // These colors reuse the major tick RGB with reduced alpha. With A = 200 the minor
+            // tick gets 100, the major grid 50, and the minor grid 100 / 4 = 25. Integer division
+            // rounds down.
+            ColorRD AnnotationText2 = ColorRD.FromArgb(AxisMajorDivTick.A / 2, AxisMajorDivTick.R, AxisMajorDivTick.G, AxisMajorDivTick.B);
+            ColorRD AnnotationGridMajorColor = ColorRD.FromArgb(AxisMajorDivTick.A / 4, AxisMajorDivTick.R, AxisMajorDivTick.G, AxisMajorDivTick.B);
+            ColorRD AnnotationGridMinorColor = ColorRD.FromArgb(AnnotationText2.A / 4, AnnotationText2.R, AnnotationText2.G, AnnotationText2.B);
+            // Same reduction for 3D, taken from AxisMajorDivTick3D, so the 2D and 3D alphas can be
+            // tuned apart.
+            ColorRD AnnotationText3D2 = ColorRD.FromArgb(AxisMajorDivTick3D.A / 2, AxisMajorDivTick3D.R, AxisMajorDivTick3D.G, AxisMajorDivTick3D.B);
+            ColorRD AnnotationGridMajorColor3D = ColorRD.FromArgb(AxisMajorDivTick3D.A / 4, AxisMajorDivTick3D.R, AxisMajorDivTick3D.G, AxisMajorDivTick3D.B);
+            ColorRD AnnotationGridMinorColor3D = ColorRD.FromArgb(AnnotationText3D2.A / 4, AnnotationText3D2.R, AnnotationText3D2.G, AnnotationText3D2.B);
+
+            // The title and the outer background are shared by every view, so they are set before
+            // the per-view blocks.
+            m_title.Color = Title.ToColor();
+            m_fillBackground.Color = Background.ToColor();
+            m_fillBackground.GradientColor = BackgroundGradient.ToColor();
+
+            if (m_viewXY != null)
+            {
+                // Many members below are used without a null check: tick styles, grids, titles,
+                // scale nibs, m_tbMarginBorder and m_listSampleDataBlockSeries. The method assumes
+                // the view has created them.
+                Views.ViewXY.ViewXY v = m_viewXY;
+                if (v.m_fillGraph != null)
+                {
+                    v.m_fillGraph.Color = GraphBackground.ToColor();
+                    v.m_fillGraph.GradientColor = GraphBackgroundGradient.ToColor();
+                }
+                v.m_tbMarginBorder.Color = GraphBorder.ToColor();
+                if (v.m_zoomPanOptions != null)
+                {
+                    if (v.m_zoomPanOptions.m_zoomRectLine != null) v.m_zoomPanOptions.m_zoomRectLine.Color = ZoomLine.ToColor();
+                    if (v.m_zoomPanOptions.m_zoomOutRectLine != null) v.m_zoomPanOptions.m_zoomOutRectLine.Color = ZoomOutLine.ToColor();
+                    if (v.m_zoomPanOptions.m_zoomRectFill != null) v.m_zoomPanOptions.m_zoomRectFill.Color = ZoomFill.ToColor();
+                    if (v.m_zoomPanOptions.m_zoomOutRectFill != null) v.m_zoomPanOptions.m_zoomOutRectFill.Color = ZoomOutFill.ToColor();
+                }
+                // A null axis list counts as empty, so the loop simply does nothing.
+                foreach (Axes.AxisX a in v.m_listXAxes ?? EmptyList<Axes.AxisX>.Value)
+                {
+                    a.m_title.Color = AxisTitle.ToColor();
+                    a.m_majorTickStyle.Color = AxisMajorDivTick.ToColor();
+                    a.m_minorTickStyle.Color = AnnotationText2.ToColor();
+                    a.m_majorGrid.Color = AnnotationGridMajorColor.ToColor();
+                    a.m_minorGrid.Color = AnnotationGridMinorColor.ToColor();
+                    a.LabelsColor = AxisLabels.ToColor();
+                    a.AxisColor = XAxis.ToColor();
+                    a.m_scaleNib.Color = AxisNibs2D.ToColor();
+                }
+                // Y axes get XAxis as their axis color, not YAxis, so the YAxis value set by the
+                // themes is not used here.
+                foreach (Axes.AxisY a in v.m_listYAxes ?? EmptyList<Axes.AxisY>.Value)
+                {
+                    a.m_title.Color = AxisTitle.ToColor();
+                    a.m_majorTickStyle.Color = AxisMajorDivTick.ToColor();
+                    a.m_minorTickStyle.Color = AnnotationText2.ToColor();
+                    a.m_majorGrid.Color = AnnotationGridMajorColor.ToColor();
+                    a.m_minorGrid.Color = AnnotationGridMinorColor.ToColor();
+                    a.LabelsColor = AxisLabels.ToColor();
+                    a.SetCurrentValue(Axes.AxisBase.AxisColorProperty,XAxis.ToColor());
+                    a.m_scaleNib.Color = AxisNibs2D.ToColor();
+                }
+                foreach (Views.ViewXY.LineSeriesCursor c in v.m_listCursors ?? EmptyList<Views.ViewXY.LineSeriesCursor>.Value)
+                {
+                    c.m_lineStyle.Color = LineCursor.ToColor();
+                }
+                // XY annotations get only border, arrow and fill colors. The fill gradient and
+                // text colors are left as they are.
+                foreach (Annotations.AnnotationXY a in v.m_listAnnotations ?? EmptyList<Annotations.AnnotationXY>.Value)
+                {
+                    a.m_lineStyleBorder.Color = AnnotationBorder.ToColor();
+                    a.m_lineStyleArrow.Color = AnnotationArrow.ToColor();
+                    a.m_fill.Color = AnnotFill.ToColor();
+                }                
+                // line series
+                int i2 = 0;
+                foreach (SeriesXY.PointLineSeriesBase s in v.GetAllLineSeries())
+                {
+                    if (useGradient) s.m_lineStyle.Color = Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToColor();
+                    else s.m_lineStyle.Color = Series[i2 % Series.Length].ToColor();
+                    i2++;
+                }
+                // block series
+                i2 = 0;
+                // m_listSampleDataBlockSeries is enumerated without a null fallback, unlike the
+                // lists above. It must not be null here.
+                foreach (SeriesXY.SampleDataBlockSeries s in v.m_listSampleDataBlockSeries)
+                {
+                    if (useGradient) s.Color = Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToColor();
+                    else s.Color = Series[i2 % Series.Length].ToColor();
+                    i2++;
+                }
+                // line collection
+                i2 = 0;
+                foreach (SeriesXY.LineCollection s in v.GetAllLineCollectionSeries())
+                {
+                    if (useGradient) s.m_lineStyle.Color = Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToColor();
+                    else s.m_lineStyle.Color = Series[i2 % Series.Length].ToColor();
+                    i2++;
+                }
+                //high-low series
+                i2 = 0;
+                foreach (SeriesXY.HighLowSeriesBase s in v.GetAllHighLowSeries())
+                {
+                    if (useGradient) s.m_lineStyle.Color = Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToColor();
+                    else s.m_lineStyle.Color = Series[i2 % Series.Length].ToColor();
+                    // The fill is derived from the line color that was just set: darker at weight
+                    // 20 for the start and lighter at weight 40 for the end. The line color must
+                    // therefore be assigned first, and the fill follows the theme blend.
+                    s.m_fill.Color = s.m_lineStyle.natja.CalculateGradient(ColorRD.Black, 20).ToColor();
+                    s.m_fill.GradientColor = s.m_lineStyle.natja.CalculateGradient(ColorRD.White, 40).ToColor();
+                    i2++;
+                }
+                // bar series
+                i2 = 0;
+                foreach (SeriesXY.BarSeries s in v.m_listBarSeries ?? EmptyList<SeriesXY.BarSeries>.Value)
+                {
+                    if (useGradient)
+                    {
+                        // With gradients on, the bar color is first softened toward
+                        // ViewPie3DBackground and then shaded toward black or white. With
+                        // gradients off, only the black and white shading is applied.
+                        s.m_fill.Color = Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).CalculateGradient(ColorRD.Black, 20).ToColor();
+                        s.m_fill.GradientColor = Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).CalculateGradient(ColorRD.White, 40).ToColor();
+                    }
+                    else
+                    {
+                        s.m_fill.Color = Series[i2 % Series.Length].CalculateGradient(ColorRD.Black, 20).ToColor();
+                        s.m_fill.GradientColor = Series[i2 % Series.Length].CalculateGradient(ColorRD.White, 40).ToColor();
+                    }
+                    i2++;
+                }
+                // constant line series
+                i2 = 0;
+                foreach (SeriesXY.ConstantLine s in v.m_listConstantLineSeries)
+                {
+                    // Constant lines are always darkened at weight 20 on top of the palette color,
+                    // so they stand apart from ordinary line series in the same slot.
+                    if (useGradient) s.m_lineStyle.Color = Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).CalculateGradient(ColorRD.Black, 20).ToColor();
+                    else s.m_lineStyle.Color = Series[i2 % Series.Length].CalculateGradient(ColorRD.Black, 20).ToColor();
+                    i2++;
+                }
+                // legend box
+                foreach (Views.ViewXY.LegendBoxXY lb in v.m_listLegendBoxes ?? EmptyList<Views.ViewXY.LegendBoxXY>.Value)
+                {
+                    // Null entries in the legend list are skipped, unlike in the other lists.
+                    if (lb != null)
+                    {
+                        lb.m_fill.Color = LegendBox.ToColor();
+                        lb.m_fill.GradientColor = LegendBoxGradient.ToColor();
+                        lb.BorderColor = LegendBoxBorder.ToColor();
+                        lb.CategoryColor = LegendBoxCategory.ToColor();
+                        lb.SeriesTitleColor = LegendBoxText.ToColor();
+                        lb.CheckBoxColor = LegendBoxCheckBox.ToColor();
+                        lb.CheckMarkColor = LegendBoxCheckMark.ToColor();
+                        lb.m_shadow.Color = LegendBoxShadow.ToColor();
+                        lb.ValueLabelColor = LegendBoxValueLabels.ToColor();
+                        lb.UnitsColor = LegendUnits.ToColor();
+                    }
+                }
+                // DataCursor
+                if (v.m_dataCursor != null && v.m_dataCursor.m_results != null)
+                {
+                    v.m_dataCursor.m_results.SetTextColor(DataCursorTableText.ToColor());
+                }
+            }
+            if (m_view3D != null)
+            {
+                Views.View3D.View3D v = m_view3D;
+                // Wall materials always come from the new default Wall3DColors, whatever the
+                // theme, and are set before the axes are recolored.
+                ibima(v,wc.Ambient,wc.Diffuse,wc.Emissive,wc.Specular,(float)wc.SpecularPower,wc.GridStrip1,wc.GridStrip2);
+                foreach (Axes.Axis3DBase a in v.GetAxes())
+                {
+                    // The 3D axis line uses AxisTitleRound, which the light themes set to the
+                    // round-view axis color.
+                    a.AxisColor = AxisTitleRound.ToColor();
+                    a.m_title.Color = AxisTitle.ToColor();
+                    a.m_majorTickStyle.Color = AxisMajorDivTick3D.ToColor();
+                    a.m_minorTickStyle.Color = AnnotationText3D2.ToColor();
+                    a.m_majorGrid.Color = AnnotationGridMajorColor3D.ToColor();
+                    a.m_minorGrid.Color = AnnotationGridMinorColor3D.ToColor();
+                    a.LabelsColor = AxisLabels.ToColor();
+                    a.m_axisDragNib.Color = AxisNibs3D.ToColor();
+                }
+                foreach (Annotations.Annotation3D a in v.m_listAnnotations)
+                {
+                    a.m_lineStyleBorder.Color = AnnotationBorder.ToColor();
+                    a.m_lineStyleArrow.Color = AnnotationArrow.ToColor();
+                    a.m_fill.Color = AnnotFill.ToColor();
+                    a.m_fill.GradientColor = AnnotFillGradient.ToColor();
+                    a.m_textStyle.Color = Annottext.ToColor();
+                }
+                // m_legendBox3D is used without a null check, unlike the legend boxes of the other
+                // views.
+                v.m_legendBox3D.m_fill.Color = LegendBox.ToColor();
+                v.m_legendBox3D.m_fill.GradientColor = LegendBoxGradient.ToColor();
+                v.m_legendBox3D.BorderColor = LegendBoxBorder.ToColor();
+                v.m_legendBox3D.CategoryColor = LegendBoxCategory.ToColor();
+                v.m_legendBox3D.SeriesTitleColor = LegendBoxText.ToColor();
+                v.m_legendBox3D.CheckBoxColor = LegendBoxCheckBox.ToColor();
+                v.m_legendBox3D.CheckMarkColor = LegendBoxCheckMark.ToColor();
+                v.m_legendBox3D.m_shadow.Color = LegendBoxShadow.ToColor();
+                v.m_legendBox3D.ValueLabelColor = LegendBoxValueLabels.ToColor();
+                v.m_legendBox3D.UnitsColor = LegendUnits.ToColor();
+            }
+
+            // The polar and Smith views share these values. Nib and units on the Smith chart take
+            // the polar axis color, and the polar major tick color name has no use below.
+            ColorRD PolarAxisNib = PolarAxis;
+            ColorRD PolarAxisMajorTick = AxisLabels;
+            ColorRD PolarGridMajor = PolarAxis;
+            // Grid alpha halves at each step. With gridMajAlpha = a, gridMajAlpha2 is a / 2 and
+            // gridMinAlpha is a / 4, all by integer division.
+            int gridMajAlpha = WM_NCMOUSEMOVE;
+            int gridMajAlpha2 = gridMajAlpha / 2;
+            int gridMinAlpha = gridMajAlpha2 / 2;
+            if (m_viewPolar != null)
+            {
+                Views.ViewPolar.ViewPolar p = m_viewPolar;
+                if (p.m_fillGraph != null)
+                {
+                    p.m_fillGraph.Color = GraphBackground.ToColor();
+                    p.m_fillGraph.GradientColor = GraphBackgroundGradient.ToColor();
+                }
+                // When the round zoom options exist, their four members are used without
+                // individual null checks, unlike in the XY view.
+                ZoomPanOptionsRound o = p.GetZoomPanOptions();
+                if (o != null)
+                {
+                    o.m_zoomRectLine.Color = ZoomLine.ToColor();
+                    o.m_zoomOutRectLine.Color = ZoomOutLine.ToColor();
+                    o.m_zoomRectFill.Color = ZoomFill.ToColor();
+                    o.m_zoomOutRectFill.Color = ZoomOutFill.ToColor();
+                }
+                foreach (Annotations.AnnotationPolar a in p.m_listAnnotations)
+                {
+                    a.m_lineStyleBorder.Color = AnnotationBorder.ToColor();
+                    a.m_lineStyleArrow.Color = AnnotationArrow.ToColor();
+                    a.m_fill.Color = AnnotFill.ToColor();
+                    a.m_fill.GradientColor = AnnotFillGradient.ToColor();
+                    a.m_textStyle.Color = Annottext.ToColor();
+                }
+                foreach (Axes.AxisPolar a in p.Axes)
+                {
+                    a.AxisColor = PolarAxis.ToColor();
+                    a.m_gridOptionsAngular.LabelsColor = AxisLabels.ToColor();
+                    // The angular grid and major grid use half alpha, the major tick full alpha,
+                    // the minor tick half, and the minor grid a quarter. This way the ticks stay
+                    // stronger than the grid lines.
+                    a.m_gridOptionsAngular.Color = AddAlphaRD(PolarGridMajor, gridMajAlpha2).ToColor();
+                    a.m_title.Color = PolarAxis.ToColor();
+                    // The scale nib is a 30-weight lightening of the axis color, so it stays
+                    // visible against the axis line.
+                    a.m_scaleNib.Color = PolarAxis.CalculateGradient(ColorRD.White, 30).ToColor();
+                    a.m_units.Color = AxisTitle.ToColor();
+                    a.m_majorTickStyle.Color = AddAlphaRD(PolarGridMajor, gridMajAlpha).ToColor();
+                    a.m_minorTickStyle.Color = AddAlphaRD(PolarGridMajor, gridMajAlpha/2).ToColor();
+                    // Labels of both radial grids take the axis color, not AxisLabels, while the
+                    // angular grid labels use AxisLabels.
+                    a.m_majorGrid.LabelsColor = PolarAxis.ToColor();
+                    a.m_minorGrid.LabelsColor = PolarAxis.ToColor();
+                    a.m_majorGrid.Color = AddAlphaRD(PolarGridMajor, gridMajAlpha2).ToColor();
+                    a.m_minorGrid.Color = AddAlphaRD(PolarGridMajor, gridMajAlpha/4).ToColor();
+                }
+                // point line series
+                int l = 0;
+                foreach (SeriesPolar.PointLineSeriesPolar l2 in p.PointLineSeries)
+                {
+                    if (useGradient) l2.m_lineStyle.Color = Series[l % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToColor();
+                    else l2.m_lineStyle.Color = Series[l % Series.Length].ToColor();
+                    l++;
+                }
+                // area series polar collection
+                Views.ViewPolar.AreaSeriesPolarCollection a2 = p.m_listAreaSeriesPolar;
+                // The area series use their own index i rather than the line series counter, so
+                // area series 0 also starts at palette color 0. The fill is the raw palette color
+                // with alpha applied and ignores useGradient. The outline is a 30-weight
+                // lightening toward white.
+                for (int i = 0; i < a2.Count; i++)
+                {
+                    // The fill goes through the platform Color type and ToCurrentPlat, not through
+                    // ToPlatColor like the other properties.
+                    a2[i].FillColor = AddAlpha((System.Windows.Media.Color)Series[i % Series.Length], alpha).ToCurrentPlat();
+                    a2[i].m_lineStyle.Color = Series[i % Series.Length].CalculateGradient(ColorRD.White,30).ToColor();
+                }
+                // legend box
+                var l3 = p.m_legendBox;
+                // The polar legend gets no value-label or units color.
+                if (l3 != null)
+                {
+                    l3.m_fill.Color = LegendBox.ToColor();
+                    l3.m_fill.GradientColor = LegendBoxGradient.ToColor();
+                    l3.BorderColor = LegendBoxBorder.ToColor();
+                    l3.CategoryColor = LegendBoxCategory.ToColor();
+                    l3.SeriesTitleColor = LegendBoxText.ToColor();
+                    l3.CheckBoxColor = LegendBoxCheckBox.ToColor();
+                    l3.CheckMarkColor = LegendBoxCheckMark.ToColor();
+                    l3.m_shadow.Color = LegendBoxShadow.ToColor();
+                }
+            }
+            if (m_viewSmith != null)
+            {
+                Views.ViewSmith.ViewSmith v = m_viewSmith;
+                if (v.m_fillGraph != null)
+                {
+                    v.m_fillGraph.Color = GraphBackground.ToColor();
+                    v.m_fillGraph.GradientColor = GraphBackgroundGradient.ToColor();
+                }
+                ZoomPanOptionsRound o = v.GetZoomPanOptions();
+                if (o != null)
+                {
+                    o.m_zoomRectLine.Color = ZoomLine.ToColor();
+                    o.m_zoomOutRectLine.Color = ZoomOutLine.ToColor();
+                    o.m_zoomRectFill.Color = ZoomFill.ToColor();
+                    o.m_zoomOutRectFill.Color = ZoomOutFill.ToColor();
+                }
+                // Axes
+                v.m_Axis.m_GridOptionsReal.Color = AddAlphaRD(PolarGridMajor, gridMajAlpha2).ToColor();
+                v.m_Axis.m_gridOptionsAngular.Color = AddAlphaRD(PolarGridMajor, gridMajAlpha2).ToColor();
+                v.m_Axis.m_gridOptionsAngular.LabelsColor = AxisLabels.ToColor();
+                v.m_Axis.m_AngularTickStyle.Color = AddAlphaRD(PolarGridMajor, gridMajAlpha).ToColor();
+                v.m_Axis.m_GridOptionsReal.LabelsColor = AxisLabels.ToColor();
+                v.m_Axis.m_GridOptionsImg.LabelsColor = AxisLabels.ToColor();
+                v.m_Axis.m_GridOptionsImg.Color = AddAlphaRD(PolarGridMajor, gridMajAlpha2).ToColor();
+                v.m_Axis.m_units.Color = PolarAxisNib.ToColor();
+                v.m_Axis.AxisColor = PolarAxisNib.ToColor();
+                // Annotations
+                foreach (Annotations.AnnotationSmith a in m_viewSmith.m_listAnnotations)
+                {
+                    a.m_lineStyleBorder.Color = AnnotationBorder.ToColor();
+                    a.m_lineStyleArrow.Color = AnnotationArrow.ToColor();
+                    a.m_fill.Color = AnnotFill.ToColor();
+                    a.m_fill.GradientColor = AnnotFillGradient.ToColor();
+                    a.m_textStyle.Color = Annottext.ToColor();
+                }
+                // The Smith legend gets no category, value-label or units color.
+                if (v.m_legendBox != null)
+                {
+                    v.m_legendBox.m_fill.Color = LegendBox.ToColor();
+                    v.m_legendBox.m_fill.GradientColor = LegendBoxGradient.ToColor();
+                    v.m_legendBox.BorderColor = LegendBoxBorder.ToColor();
+                    v.m_legendBox.SeriesTitleColor = LegendBoxText.ToColor();
+                    v.m_legendBox.CheckBoxColor = LegendBoxCheckBox.ToColor();
+                    v.m_legendBox.CheckMarkColor = LegendBoxCheckMark.ToColor();
+                    v.m_legendBox.m_shadow.Color = LegendBoxShadow.ToColor();
+                }
+            }
+            if (m_viewPie3D != null)
+            {
+                Views.ViewPie3D.ViewPie3D v = m_viewPie3D;
+                // The outer null check already excludes a null list, so the empty-list fallback
+                // inside it never applies.
+                if (v.m_listAnnotations != null)
+                {
+                    foreach (Annotations.Annotation3DPie a in v.m_listAnnotations ?? EmptyList<Annotations.Annotation3DPie>.Value)
+                    {
+                        a.m_lineStyleBorder.Color = AnnotationBorder.ToColor();
+                        a.m_lineStyleArrow.Color = AnnotationArrow.ToColor();
+                        a.m_fill.Color = AnnotFill.ToColor();
+                        a.m_fill.GradientColor = AnnotFillGradient.ToColor();
+                        a.m_textStyle.Color = Annottext.ToColor();
+                    }
+                }
+                int l = 0;
+                if (v.m_listPieItems != null)
+                {
+                    // Pie slices take palette colors in list order, repeating modulo
+                    // Series.Length. They are softened toward ViewPie3DBackground, which for the
+                    // light themes is also the pie background color.
+                    foreach (var p in v.m_listPieItems ?? EmptyList<Charting.Views.ViewPie3D.PieSlice>.Value)
+                    {
+                        if (useGradient) p.Color = Series[l % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToColor();
+                        else p.Color = Series[l % Series.Length].ToColor();
+                        l++;
+                    }
+                }
+                if (v.m_legendBox3DPie != null)
+                {
+                    v.m_legendBox3DPie.m_fill.Color = LegendBox.ToColor();
+                    v.m_legendBox3DPie.m_fill.GradientColor = LegendBoxGradient.ToColor();
+                    v.m_legendBox3DPie.BorderColor = LegendBoxBorder.ToColor();
+                    v.m_legendBox3DPie.SeriesTitleColor = LegendBoxText.ToColor();
+                    v.m_legendBox3DPie.CheckBoxColor = LegendBoxCheckBox.ToColor();
+                    v.m_legendBox3DPie.CheckMarkColor = LegendBoxCheckMark.ToColor();
+                    v.m_legendBox3DPie.m_shadow.Color = LegendBoxShadow.ToColor();
+                    v.m_legendBox3DPie.ValueLabelColor = LegendBoxValueLabels.ToColor();
+                    v.m_legendBox3DPie.UnitsColor = LegendUnits.ToColor();
+                }
+            }
+
+            
+            // Scroll bars belong to the control, not to a view, so they are recolored whatever
+            // views exist. Both scroll bar lists must not be null.
+            foreach (Views.HorizontalScrollBar bar in m_listHorizontalScrollBars)
+            {
+                bar.m_backgroundFill.Color = ScrollBar_BackgroundColor1.ToColor();
+                bar.m_backgroundFill.GradientColor = ScrollBar_BackgroundColor2.ToColor();
+                bar.m_border.Color1 = ScrollBar_Border_Color1.ToColor();
+                bar.m_border.Color2 = ScrollBar_Border_Color2.ToColor();
+                bar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.BorderColorProperty, ScrollBar_ButtonOptions_BorderColor.ToColor());
+                bar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color1Property, ScrollBar_ButtonOptions_Color1.ToColor());
+                bar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color2Property, ScrollBar_ButtonOptions_Color2.ToColor());
+                // The button symbol gets the icon colors, while the button shape behind it gets
+                // the button colors. Keep the two groups apart.
+                bar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color1Property, ScrollBar_ButtonOptions_Icon_Color1.ToColor());
+                bar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color2Property, ScrollBar_ButtonOptions_Icon_Color2.ToColor());
+                bar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.BorderColorProperty, ScrollBar_ButtonOptions_Icon_BorderColor.ToColor());
+                bar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.BorderColorProperty, ScrollBar_ScrollThumbOptions_BorderColor.ToColor());
+                bar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color1Property, ScrollBar_ScrollThumbOptions_Color1.ToColor());
+                bar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color2Property, ScrollBar_ScrollThumbOptions_Color2.ToColor());
+            }
+            foreach (Views.VerticalScrollBar bar in m_listVerticalScrollBars)
+            {
+                bar.m_backgroundFill.Color = ScrollBar_BackgroundColor1.ToColor();
+                bar.m_backgroundFill.GradientColor = ScrollBar_BackgroundColor2.ToColor();
+                bar.m_border.Color1 = ScrollBar_Border_Color1.ToColor();
+                bar.m_border.Color2 = ScrollBar_Border_Color2.ToColor();
+                bar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.BorderColorProperty, ScrollBar_ButtonOptions_BorderColor.ToColor());
+                bar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color1Property, ScrollBar_ButtonOptions_Color1.ToColor());
+                bar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color2Property, ScrollBar_ButtonOptions_Color2.ToColor());
+                bar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color1Property, ScrollBar_ButtonOptions_Icon_Color1.ToColor());
+                bar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color2Property, ScrollBar_ButtonOptions_Icon_Color2.ToColor());
+                bar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.BorderColorProperty, ScrollBar_ButtonOptions_Icon_BorderColor.ToColor());
+                bar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.BorderColorProperty, ScrollBar_ScrollThumbOptions_BorderColor.ToColor());
+                bar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color1Property, ScrollBar_ScrollThumbOptions_Color1.ToColor());
+                bar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<System.Windows.Shapes.Shape>.Color2Property, ScrollBar_ScrollThumbOptions_Color2.ToColor());
+            }
+
+            // Recorded last, so that on an early exception the stored theme does not claim a
+            // palette that was only partly applied.
+            ThemeChanged = theme;        
+        }
+
+        // from 016 LightningChart.Fields.cs (m_listGridFillRectsX)
+        internal System.Collections.Generic.List<RectangleRD> m_listGridFillRectsX = new System.Collections.Generic.List<RectangleRD>();
+
+        // from 016 LightningChart.Fields.cs (m_rectForVectorPrint)
+        internal RectangleRD m_rectForVectorPrint;
+
+        // from 016 LanneRenBack.cs (RestoreOITBlending)
+        /// <summary>
+        /// This undoes EnableOITRendering only when the shader approximation was used, and must be
+        /// paired with PrepareItemRenderingMode.
+        /// </summary>
+        private void RestoreOITBlending(bool usedOITBlending)
+        {
+            if (usedOITBlending)
+            {
+                this.m_rd.RestoreFromBlendOITRendering();
+            }
+        }
+
+        // from 016 LanneRenBack.cs (PrepareItemRenderingMode)
+        /// <summary>
+        /// Prepares one transparent item for drawing. ShaderApproximation only sets
+        /// usedOITBlending, so the caller must later call RestoreOITBlending. OrderingTriangles
+        /// sorts each item's triangles back to front from the camera once, then clears the flag, so
+        /// moving the camera does not sort again until the flag is set again. Null entries in the
+        /// draw data are skipped.
+        /// </summary>
+        private void PrepareItemRenderingMode(TransparencyRenderItem item, ref bool usedOITBlending, DrawData[] listDrawData, bool enableOIT = true)
+        {
+            switch (item.m_transparencyRenderMode)
+            {
+                case TransparencyRenderMode.ShaderApproximation: { usedOITBlending = true; break; }
+                case TransparencyRenderMode.Unordered: { break; }
+                case TransparencyRenderMode.OrderingTriangles:
+                    {
+                        if (item.m_bRequireOrderingOfTriangles)
+                        {
+                            foreach (var dd in listDrawData)
+                            {
+                                if (dd != null)
+                                {
+                                    m_rd.Order3DTriangles(dd, this.m_view3D.m_camera.m_vLocation);
+                                }
+                            }
+
+                            item.m_bRequireOrderingOfTriangles = false;
+                        }
+                        break;
+                    }
+            }
+
+            if (enableOIT)
+            {
+                this.EnableOITRendering(item);
+            }
+        }
+
+        // from 016 LanneRen.20.cs (RemoveTicksOutOfAxisRangeByX)
+        /// <summary>
+        /// Same as the Y filter but tests X, with bounds in either order and inclusive ends.
+        /// </summary>
+        private PointFloat[] RemoveTicksOutOfAxisRangeByX(PointFloat[] ticks, float xMinCoord, float xMaxCoord)
+        {
+            if (xMinCoord > xMaxCoord)
+            {
+                float tmp = xMaxCoord;
+                xMaxCoord = xMinCoord;
+                xMinCoord = tmp;
+            }
+
+            PointFloat[] newTicks = new PointFloat[ticks.Length];
+            int ticksCount = ticks.Length;
+            int newTicksCount = 0;
+
+            for (int index = 0; index < ticksCount; index++)
+            {
+                if (xMinCoord <= ticks[index].X && ticks[index].X <= xMaxCoord)
+                {
+                    newTicks[newTicksCount++] = ticks[index];
+                }
+            }
+
+            Array.Resize<PointFloat>(ref newTicks, newTicksCount);
+            return newTicks;
+        }
+
+        // from 016 LanneRen.17.cs (RefreshMap)
+        /// <summary>
+        /// If the Chart or the Axes are changed in Size the Map DrawingData needs to be resized.
+        /// </summary>
+        private void RefreshMap()
+        {
+            if (m_viewXY == null) // before MoveAndSizeChanged has been called
+            {
+                lmtjv = true;
+                return;
+            }
+            var map = m_viewXY.m_map;
+            if (map != null)
+            {
+                map.SetSubNodeOwners(m_viewXY);
+            }
+            // Owners are set even when nothing is rebuilt. The rebuild runs only for an actual map
+            // whose data is marked dirty.
+            if (map == null || map.m_mapType == MapType.NoMap || lmtjv == false)
+            {
+                return;
+            }
+
+            // All lists built by an earlier rebuild are cleared first, and the disposable ones are
+            // disposed. This happens even when the axis check below returns early, so stale names
+            // and shapes are never left behind.
+            m_viewXY.m_aaDrawMapAreas = null;
+            map.m_mouseOverMapItem = null;
+            m_listMapItemNames.DisposeAllAndClear();
+            m_listMapItemNameRectangles.Clear();
+            m_listMapItemNameRectangleAngles.Clear();
+            m_listMapItemNameShadows.DisposeAllAndClear();
+            m_listMapItemNameRectangleLayers.Clear();
+            m_listCityShapeDrawData.DisposeAllAndClear();
+            m_listMapItemTitles.Clear();
+
+            var xAxesCount = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0;
+            var yAxesCount = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
+            // The map's axis indexes must fall inside the current axis lists. If they do not, the
+            // map stays empty after the clearing above.
+            if (xAxesCount <= 0 || yAxesCount <= 0 || xAxesCount <= map.m_iXAxisIndex || yAxesCount <= map.m_iYAxisIndex)
+            {
+                return;
+            }
+
+            map.natwa = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[map.m_iXAxisIndex] : null;
+            map.natwb = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes[map.m_iYAxisIndex] : null;
+            var yAxis = map.natwb;
+            float graphSegmentTop, graphSegmentHeight;
+            yAxis.GetGraphSegmentTopAndHeight(out graphSegmentTop, out graphSegmentHeight);
+
+            // The map file is not read again while panning, which keeps panning from doing
+            // repeated reads.
+            if (m_viewXY.anabi != ZoomPanState2D.Panning)
+            {
+                map.Read(true);
+            }
+
+            // A negative value means no surface geometry is held, so a texture is disposed only
+            // when one exists.
+            if (0 <= map.m_surfaceGeometry)
+            {
+                this.DisposeTexture(ref map.m_surfaceGeometry);
+            }
+
+            map.m_dMaxVisibleLongitude = map.natwa.m_dMaximum;
+            map.m_dMinVisibleLongitude = map.natwa.m_dMinimum;
+            map.m_dMinVisibleLatitude = yAxis.m_dMinimum;
+            map.m_dMaxVisibleLatitude = yAxis.m_dMaximum;
+
+            var xAxis = map.natwa;
+            double xMinimum = xAxis.m_dMinimum;
+            double xMaximum = xAxis.m_dMaximum;
+            double yMinimum = yAxis.m_dMinimum;
+            double yMaximum = yAxis.m_dMaximum;
+
+            MapItem[][] mapItemsOfLayers = map.GetVisibleMapItems();
+            if (mapItemsOfLayers == null)
+            {
+                return;
+            }
+            var layersLength = mapItemsOfLayers.Length;
+            m_viewXY.m_aaDrawMapAreas = new MapItem[layersLength][];
+            m_viewXY.m_aaLines = new Line[layersLength][];
+
+            var popCatCount = map.m_cityOptions.m_listPopulationCategories.Count;
+            // City locations are grouped per population category across all layers. Each category
+            // later becomes one shape draw data.
+            var listPCcityLocationsOfLayers = new List<PointFloat>[popCatCount];
+            for (int catI = 0; catI < popCatCount; ++catI)
+            {
+                listPCcityLocationsOfLayers[catI] = new List<PointFloat>(200);
+            }
+
+            for (int layerI = 0; layerI < layersLength; ++layerI)
+            {
+                if (mapItemsOfLayers[layerI] == null)
+                {
+                    continue;
+                }
+
+                if (!map.naupq[layerI].m_bVisible)
+                {
+                    continue;
+                }
+
+                bool useAnimations = true;
+                int nOfMapItemsInLayer = mapItemsOfLayers[layerI].Length;
+                var listRegions = new List<Region>(nOfMapItemsInLayer);
+                var listCities = new List<City>(nOfMapItemsInLayer);
+                var listLines = new List<Line>(nOfMapItemsInLayer);
+
+                for (int mapItemI = 0; mapItemI < nOfMapItemsInLayer; ++mapItemI)
+                {
+                    var mapItem = mapItemsOfLayers[layerI][mapItemI];
+                    if (mapItem is Region)
+                    {
+                        RefreshRegionDrawData(layerI, map, yAxis, graphSegmentTop, graphSegmentHeight, xMinimum, xMaximum, yMinimum, yMaximum, listRegions, ref useAnimations, mapItem as Region);
+                    }
+                    else if (mapItem is City && map.m_cityOptions.m_cityType != CityOptions.CityType.NoCities)
+                    {
+                        listCities.Add(mapItem as City);
+                    }
+                    else if (mapItem is Line)
+                    {
+                        listLines.Add(mapItem as Line);
+                    }
+                }
+
+                m_viewXY.m_aaDrawMapAreas[layerI] = listRegions.ToArray();
+                m_viewXY.m_aaLines[layerI] = RefreshMapLineDrawData(layerI, map, yAxis, graphSegmentTop, graphSegmentHeight, xMinimum,
+                                xMaximum, yMinimum, yMaximum, listLines, ref useAnimations);
+
+                // CITIES
+
+                if ((map.m_cityOptions.m_cityType != CityOptions.CityType.NoCities) && (0 < listCities.Count))
+                {
+                    // cities are sorted by Population and the Population Categories are constructed to match that order
+                    int nOfMapItemsInVisibleLayer = listCities.Count;
+                    // The sort order matters. The Major check below uses break, which relies on
+                    // populations going down so that every city after the first small one is small
+                    // too.
+                    listCities.Sort(map.CompareCity);
+
+                    // Make city locations in a float array. (We use floats because ValuesToCoords return a floats array.) 
+                    PointFloat[] aLocations = new PointFloat[nOfMapItemsInVisibleLayer];
+                    for (int cityI = 0; cityI < nOfMapItemsInVisibleLayer; ++cityI)
+                    {
+                        aLocations[cityI] = listCities[cityI].Location.ToPointFloat();
+                    }
+                    PointFloat[] aGraphCoordinates = m_viewXY.ValuesToCoordsNonDPI(aLocations, graphSegmentTop, graphSegmentHeight, xMinimum, xMaximum, xAxis, yAxis);
+
+                    // cities are drawn in order (reverse)
+                    var listOfPopulationCategories = map.m_cityOptions.m_listPopulationCategories;
+                    map.m_aDrawnCities = listCities.ToArray();
+                    for (int cityI = 0; cityI < nOfMapItemsInVisibleLayer; ++cityI)
+                    {
+                        var map_item = listCities[cityI];
+
+                        if (map.m_cityOptions.m_cityType == CityOptions.CityType.Major &&
+                            map_item.m_uiPopulation < map.m_cityOptions.m_uiMajorCityPopulation)
+                        {
+                            break;
+                        }
+
+                        MapItemTitle mapItemTitle = null;
+                        // Categories are searched from the last one backwards, and the first whose
+                        // MinPopulation the city reaches is taken. This assumes categories are
+                        // listed in rising order of minimum population. A city below every minimum
+                        // gets no title and is skipped.
+                        int catI = listOfPopulationCategories.Count - 1;
+                        for (; catI >= 0; --catI)
+                        {
+                            if (listOfPopulationCategories[catI].MinPopulation <= map_item.Population)
+                            {
+                                mapItemTitle = listOfPopulationCategories[catI].m_cityTitle;
+                                mapItemTitle.SetSubNodeOwners(map.m_cityOptions.m_listPopulationCategories[catI]);
+                                break;
+                            }
+                        }
+                        if (mapItemTitle == null || !mapItemTitle.m_bVisible)
+                        {
+                            continue;
+                        }
+
+                        // If the city is over the Area selection, don't draw it.
+                        float xF = aGraphCoordinates[cityI].X;
+                        float yF = aGraphCoordinates[cityI].Y;
+                        var outsideChart = m_viewXY.m_drawRoundGraphRectInside;
+                        // Cities whose projected point falls outside the drawn graph rectangle get
+                        // no name and no marker.
+                        if ((xF < outsideChart.Left) ||
+                        (outsideChart.Right < xF) ||
+                        (yF < outsideChart.Top) ||
+                        (outsideChart.Bottom < yF))
+                        {
+                            continue;
+                        }
+
+                        // GET THE NAME
+                        var cityName = map_item.m_strName;
+                        // PREPARE NAME FOR DRAW
+                        var font = mapItemTitle.m_font;
+
+                        var b = new BatchTextDrawItem(map_item, mapItemTitle, cityName, (new PointFloat(xF, yF)).ToRenderingType(), font, mapItemTitle.m_color, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), mapItemTitle.m_dAngle, ref map_item.m_rectText);
+                        // The text is measured only when marked invalid, and the result is cached
+                        // in the city. A drop shadow widens the box by the absolute shadow offset,
+                        // and a high-contrast outline adds 2, one pixel per side. For example, a
+                        // 40x12 text with offset (3, -2) gives 43x14.
+                        if (map_item.m_bInvalidateNameTextRectangle)
+                        {
+                            map_item.m_bInvalidateNameTextRectangle = false;
+                            map_item.m_rectText = lmtgt(b.m_strText, b.m_font);
+                            if (mapItemTitle.m_shadow.m_style == TextShadowStyle.DropShadow)
+                            {
+                                map_item.m_rectText.Size = new SizeFloat(map_item.m_rectText.Width + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iX), map_item.m_rectText.Height + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iY));
+                            }
+                            else if (mapItemTitle.m_shadow.m_style == TextShadowStyle.HighContrast)
+                            {
+                                map_item.m_rectText.Size = (new SizeFloat(map_item.m_rectText.Width + 2, map_item.m_rectText.Height + 2)).ToRenderingType();
+                            }
+                            b.m_rectFTextMeasured = map_item.m_rectText;
+                        }
+                        // The box is placed above the point and centred on it horizontally. For a
+                        // 40x12 box at (100, 80) it spans x 80 to 120 and y 68 to 80. The text
+                        // anchor moves up by half the height so the name sits in that box.
+                        map_item.m_rectText.Location = (new PointFloat(0, 0)).ToRenderingType();
+                        map_item.m_rectText.Offset(xF - map_item.m_rectText.Width / 2, yF - map_item.m_rectText.Height);
+                        b.m_pnLocation.Y -= map_item.m_rectText.Height / 2;
+
+                        m_listMapItemNames.Add(b);
+                        m_listMapItemNameRectangles.Add(map_item.m_rectText);
+                        m_listMapItemNameRectangleAngles.Add(0);
+                        m_listMapItemNameShadows.Add(mapItemTitle.m_shadow);
+                        m_listMapItemNameRectangleLayers.Add(layerI);
+                        // Marker positions are truncated to whole pixels.
+                        listPCcityLocationsOfLayers[catI].Add(new PointFloat((int)xF, (int)yF));
+                        m_listMapItemTitles.Add(mapItemTitle);
+                    }
+                }
+            }
+
+            // The location lists are stored even when they are empty. Draw data is made only for
+            // categories that have at least one city.
+            if (map.m_cityOptions.m_cityType != CityOptions.CityType.NoCities)
+            {
+                map.nvkji = listPCcityLocationsOfLayers;
+
+                for (int catI = 0; catI < popCatCount; ++catI)
+                {
+                    PointShapeStyle pointShape = map.m_cityOptions.m_listPopulationCategories[catI].m_pointStyle;
+                    if (0 < listPCcityLocationsOfLayers[catI].Count)
+                    {
+                        DrawData ddCities = null;
+                        m_rd.MakeShapeListDrawData(ref ddCities, listPCcityLocationsOfLayers[catI].ToArray(), pointShape.ToPointShapeData(), !map.m_bMouseInteraction, false);
+                        m_listCityShapeDrawData.Add(ddCities);
+                    }
+                }
+            }
+
+            // The client size is saved before this work and written back afterwards, so the map
+            // refresh leaves it unchanged.
+            var oldMngW = lmtct;
+            var oldMngH = lmtcs;
+
+            // invalidate the stencils of the intensity series
+            if (m_viewXY.m_listIntensityGridSeries != null && m_viewXY.m_listIntensityGridSeries.Count > 0)
+            {
+                var nGridSeries = m_viewXY.m_listIntensityGridSeries.Count;
+                for (int gridSeriesI = 0; gridSeriesI < nGridSeries; ++gridSeriesI)
+                {
+                    m_viewXY.m_listIntensityGridSeries[gridSeriesI].InvalidateStencil();
+                } // each GridSeries of the chart
+            }
+            if (m_viewXY.m_listIntensityMeshSeries != null && 0 < m_viewXY.m_listIntensityMeshSeries.Count)
+            {
+                var nMeshSeries = m_viewXY.m_listIntensityMeshSeries.Count;
+                for (int meshSeriesI = 0; meshSeriesI < nMeshSeries; ++meshSeriesI)
+                {
+                    m_viewXY.m_listIntensityMeshSeries[meshSeriesI].InvalidateStencil();
+                } // each MeshSeries of the chart
+            } // if a chart has MeshSeries
+
+            //in refresh map clientsize may not be assigned so  we use old value 
+            lmtct = oldMngW;
+            lmtcs = oldMngH;
+        }
+
+        // from 016 LightningChart.13.cs (SetSurfacePaletteToShaderByFill)
+		private void SetSurfacePaletteToShaderByFill(ValueRangePalette palette)
+		{
+			if (palette == null)
+			{
+				return;
+			}
+
+			int maxContourPaletteStepCount = 0;
+			// The sorted, scaled cache is rebuilt whenever its count no longer matches the step
+			// list. A null step list counts as zero steps.
+			if (palette.m_listSortedScaledPaletteSteps.Count != (palette.m_listSteps != null ? palette.m_listSteps.Count : 0))
+			{
+				palette.UpdateSortedScaledPalette();
+			}
+			int validItemCount = palette.m_listSortedScaledPaletteSteps.Count;
+			for (int i = 0; i < validItemCount; i++)
+			{
+				// Each step sets its end value and its color in parallel shader arrays by index.
+				// The entry count tells the shader how many entries are valid.
+				m_rd.CurrentEffectSetValue("ContourPaletteEntryEndValue[" + i.ToString() + "]", (float)palette.m_listSortedScaledPaletteSteps[i].m_dMaxValue);
+				m_rd.CurrentEffectSetValue("ContourPaletteEntryColor[" + i.ToString() + "]", palette.m_listSortedScaledPaletteSteps[i].m_color.ToRawColor4());
+				maxContourPaletteStepCount++;
+			}
+
+			m_rd.CurrentEffectSetValue("ContourPaletteEntryCount", maxContourPaletteStepCount);
+			// The changes are committed immediately so the shader sees the palette before the next
+			// draw.
+			m_rd.CurrentEffectCommitChanges();
+		}
+
+        // from 016 LightningChart.9.cs (SuppressLightningFromEffect)
+		/// <summary>
+		/// Does nothing when no renderer or effect is loaded; otherwise the specular term is
+		/// switched off while suppress is true.
+		/// </summary>
+		internal void SuppressLightningFromEffect(bool suppress)
+		{
+			if (m_rd == null || !m_rd.CurrentEffectLoaded())
+				return;
+
+			m_rd.CurrentEffectSetValue("SpecularEnabled", !suppress);
+		}
+
+        // from 016 LightningChart.6.cs (GetModifierKeys)
+        internal ElvaRo.Common.InternalEnums.ModKeys GetModifierKeys()
+        {
+            return System.Windows.Input.Keyboard.Modifiers.ToModKeys();
+        }
+
+        // from 016 LightningChart.6.cs (Export)
+        private void Export(ElvaRo.Common.InternalEnums.Destination destination, string fileName)
+        {
+            if (!CheckDrawingReady())
+                return;
+
+            // Export swaps the rendering state, update counter and destination filename under the
+            // rendering lock, so a concurrent render cannot see the half-switched state;
+            // everything changed here is restored before the lock is released.
+            lock (m_renderingStateLock)
+            {
+                //Temporarily switch to main-thread external rendering target without threading.
+                RenderingState stateBackup = lmtfk;
+                // The BeginUpdate/EndUpdate nesting count is saved and zeroed so the forced render
+                // below is not suppressed by an update block the caller still has open; it is put
+                // back unchanged afterwards.
+                int iCount = lmtgx;
+                lmtfk = dgjsy.DrawingEnabled;
+                lmtgx=0;
+                lmtfo = true;
+                //Save export destination.
+                lmtcg = destination;
+                string fileNameBackup = lmtdp;
+                lmtdp = fileName;
+                // The GDI render trigger plus the export flag make the next property-change driven
+                // render go to the export destination instead of the screen.
+                m_bTriggerGDIRender = true;
+                
+                // This call performs the render synchronously on the calling thread, which is why
+                // the state can be restored immediately after it returns. If it throws, the
+                // restore lines below are skipped and the chart keeps the export state.
+                ChildPropertyChanged(this, this, 1024u, "");
+
+                //Restore state and end update.
+                lmtfo = false;
+                // m_destinationGDI and m_bTriggerGDIRender are not restored here; only the
+                // rendering state, update count, filename and export flag are.
+                lmtfk = stateBackup;
+                lmtgx = iCount;
+                lmtdp = fileNameBackup;
+            }
+        }
+
+        // from 016 LightningChart.Fields.cs (m_listTextsDrawAnnotationsXY)
+        internal System.Collections.Generic.List<RenderingDefinitions.BatchTextDrawItem> m_listTextsDrawAnnotationsXY;
+
+        // from 016 LightningChart.Fields.cs (m_listDrawedAnnotations)
+        internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listDrawedAnnotations = new System.Collections.Generic.List<Annotations.AnnotationXY>();
+
+        // from 016 LightningChart.Messages.cs (ChartMessage)
+        /// <summary>
+        /// Chart message: information, warnings and errors that the chart handles itself.
+        /// </summary>
+        [Description("Chart message: information, warnings and errors that the chart handles itself.")]
+        public event ChartMessageHandler ChartMessage;
+
+        // from 016 LanneRen.14.cs (RestoreYAxisProperties)
+        /// <summary>
+        /// Runs only once per request: the flag is cleared before the visible Y axes restore their
+        /// stored positioning settings.
+        /// </summary>
+        private void RestoreYAxisProperties()
+        {
+	        if(lmtlj)
+	        {
+		        lmtlj = false;
+
+		        for(int nAxisIndex = 0; nAxisIndex < m_iVisibleYAxisCount; nAxisIndex++)
+						m_listVisibleYAxes[nAxisIndex].RestoreStoredPositioningSettings();
+	        }
+        }
+
+        // from 016 LightningChart.9.cs (SetLightingToBasicEffect)
+		/// <summary>
+		/// Writes enabled lights into the shader arrays by running index, then the counts, and
+		/// commits. Sun lights get a normalised direction from location to target; if location and
+		/// target coincide the vector is zero before Normalize. With no lights both counts are
+		/// written as zero.
+		/// </summary>
+		internal void SetLightingToBasicEffect(View3DBase view)
+		{
+			int iDirectionalLightCount = 0, iPointLightCount = 0;
+			m_iEnabledDirectionalLightCount = m_iEnabledPointLightCount = 0;
+
+			if (view.m_listLights != null)
+			{
+				foreach (var light in view.m_listLights)
+				{
+					if (light.m_bEnabled)
+					{
+						if (light.m_type == LightType.SunLight)
+						{
+							Vector3 pt = new Vector3((float)light.m_location.X, (float)light.m_location.Y, (float)light.m_location.Z);
+							// A light taken from the camera uses the camera position instead of
+							// its own location, so its direction follows the view.
+							if (light.m_bLocationFromCamera)
+								pt = view.m_camera.m_vLocation;
+
+							Vector3 tg = new Vector3((float)light.m_target.X - pt.X, (float)light.m_target.Y - pt.Y, (float)light.m_target.Z - pt.Z);
+							tg.Normalize();
+
+							m_rd.CurrentEffectSetValue("DirectionalLightDirection[" + iDirectionalLightCount + "]", tg);
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("DirectionalLightDiffuseColor[" + iDirectionalLightCount + "]", light.m_diffuseColor.ToRawColor4());
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("DirectionalLightSpecularColor[" + iDirectionalLightCount + "]", light.m_specularColor.ToRawColor4());
+							++iDirectionalLightCount;
+						}
+						if (light.m_type == LightType.PointOfLight)
+						{
+							Vector3 pt = new Vector3((float)light.m_location.m_dX, (float)light.m_location.m_dY, (float)light.m_location.m_dZ);
+							if (light.m_bLocationFromCamera)
+								pt = view.m_camera.m_vLocation;
+
+							m_rd.CurrentEffectSetValue("PointLightPosition[" + iPointLightCount + "]", pt);
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("PointLightDiffuseColor[" + iPointLightCount + "]", light.m_diffuseColor.ToRawColor4());
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("PointLightSpecularColor[" + iPointLightCount + "]", light.m_specularColor.ToRawColor4());
+							m_rd.CurrentEffectSetValue("PointLightAttn012[" + iPointLightCount + "]", new Vector3((float)light.m_dAttn0, (float)light.m_dAttn1, (float)light.m_dAttn2));
+							++iPointLightCount;
+						}
+					}
+				}
+			}
+
+			m_rd.CurrentEffectSetValue("DirectionalLightCount", iDirectionalLightCount);
+			m_rd.CurrentEffectSetValue("PointLightCount", iPointLightCount);
+			m_rd.CurrentEffectCommitChanges();
+
+			m_iEnabledDirectionalLightCount = iDirectionalLightCount;
+			m_iEnabledPointLightCount = iPointLightCount;
+		}
+
+        // from 016 LanneRen.8.cs (RenderDataCursor)
+        void RenderDataCursor(ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor,  ElvaRo.RenderingDefinitions.PointFloat refLocation, bool isViewXY = false)
+        {
+            if (isViewXY)
+            {
+                // The running maximum label sizes are updated before the visibility check, so they
+                // are tracked even when no cursor is drawn.
+                if (m_viewXY.m_iLastXAxisLabelHeightMax < m_viewXY.m_iLastXAxisLabelHeight)
+                    m_viewXY.m_iLastXAxisLabelHeightMax = m_viewXY.m_iLastXAxisLabelHeight;
+                if (m_viewXY.m_iLastYAxisLabelWidthMax < m_viewXY.m_iLastYAxisLabelWidth)
+                    m_viewXY.m_iLastYAxisLabelWidthMax = m_viewXY.m_iLastYAxisLabelWidth;
+            }
+            
+            if (cursor == null || !cursor.IsVisible())
+                return;
+            // A cursor with no owner is adopted by this chart before its sub-nodes take the same
+            // owner.
+            if (cursor.m_owner == null)
+                cursor.m_owner = this;
+            cursor.SetSubNodeOwners(cursor.m_owner);
+            cursor.UpdateRenderingData(m_rd, refLocation);
+            cursor.Render(m_rd);
+        }
+
+        // from 016 LanneRen.3.cs (FinishDrawChartMain)
+        /// <summary>
+        /// Resets the frame state flags and releases the rendering lock at the end of a frame.
+        /// </summary>
+        private void FinishDrawChartMain()
+        {
+            // Runs on every exit path that reaches it. It may release a lock taken by another
+            // call, which the device-unavailable path above relies on.
+            lmtbw = false;
+            m_bWaitingForFrame = false;
+            if (lmtfk == dgjsy.Drawing)
+                lmtfk = dgjsy.DrawingEnabled;
+            if (lmtfm.IsHeld)
+            {
+                lmtfm.Exit();
+            }
+            // Refreshes the auto-fit timer for ViewXY after every frame, including skipped ones.
+            if (m_chartType == ActiveView.ViewXY)
+                RefreshAutoFitTimerStatusForViewXY();
+        }
+
+        // from 016 GCF.LanneRen.cs (DeploymentKey)
+        /// <summary>
+        /// DeploymentKey starts empty and HasDeploymentKeyChanged starts false. Every chart shares
+        /// these two fields, so reads and writes of them should hold DeploymentKeyLock.
+        /// </summary>
+        private static string DeploymentKey = string.Empty;
+
+        // from 016 LightningChart.Fields.cs (m_iLicenseWaitStarted)
+        internal int m_iLicenseWaitStarted;
+
+        // from 016 LightningChart.Markers.X.cs (IsXOutsideViewBounds)
+        private bool IsXOutsideViewBounds(float xValue)
+        {
+            // The bounds are inclusive: a value exactly on either margin counts as inside.
+            return xValue < m_viewXY.m_iMarginLeft ||
+                xValue > lmtct - m_viewXY.m_iMarginRight;
+        }
+
+        // from 016 LightningChart.19.cs (UpdateAspectRatioAxisRanges)
+        private bool UpdateAspectRatioAxisRanges()
+        {
+            if (m_viewXY != null && m_viewXY.m_zoomPanOptions != null && m_viewXY.m_zoomPanOptions.m_aspectRatio != null)
+            {
+                AspectRatioOptions aspectRatioOptions = m_viewXY.m_zoomPanOptions.m_aspectRatio;
+                if (aspectRatioOptions.m_aspectRatio != ViewAspectRatio.Unconstrained &&
+                    0 <= aspectRatioOptions.m_iXAxisIndex && aspectRatioOptions.m_iXAxisIndex < (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0) &&
+                    0 <= aspectRatioOptions.m_iYAxisIndex && aspectRatioOptions.m_iYAxisIndex < (m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0))
+                {
+                    AxisX axisX = m_viewXY.m_listXAxes[aspectRatioOptions.m_iXAxisIndex];
+                    AxisY axisY = m_viewXY.m_listYAxes[aspectRatioOptions.m_iYAxisIndex];
+                    double dYMidLatitude = (axisY.m_dMaximum + axisY.m_dMinimum) / 2.0;
+
+                    // calculate one pixel aspect ratio of the client
+                    double xWPerPixel = ((double)(lmtct - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2.0)) /
+                        ((double)(lmtcs - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2.0));
+
+                    // calculate aspect ratio
+                    if (aspectRatioOptions.m_aspectRatio == ViewAspectRatio.Manual)
+                        xWPerPixel = aspectRatioOptions.m_dManualAspectRatioWH * xWPerPixel;
+                    else if (aspectRatioOptions.m_aspectRatio == ViewAspectRatio.AutoLatitude)
+                        xWPerPixel = Map.CalcAutolatitudeAspectRatio(xWPerPixel, dYMidLatitude);
+
+                    // calculate new axis ranges
+                    double dLenX = axisX.m_dMaximum - axisX.m_dMinimum;
+                    double dLenY = axisY.m_dMaximum - axisY.m_dMinimum;
+                    double dXMid = (axisX.m_dMaximum + axisX.m_dMinimum) / 2.0;
+                    double dYLenIfXWasAdjusted = dLenX;
+                    double dXLenIfYWasAdjusted = dLenY;
+
+                    Map map = m_viewXY.m_map;
+
+                    bool bMapZoomOutForce = (map != null && map.m_mapType != AvailableMaps.None && map.m_bZoomOut);
+
+                    if ((m_viewXY.anabi == ZoomPanState2D.Panning || axisY.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingAxis) || bMapZoomOutForce)
+                    {
+                        // zoom or pan w/handle : apply aspect ratio to the biggest limit so that the 
+                        // view always kind of stays inside the proposed range.
+                        if (map != null)
+                        {
+                            if (bMapZoomOutForce)
+                            {
+                                dYLenIfXWasAdjusted = dLenX;
+                                dXLenIfYWasAdjusted = dLenY;
+                                map.m_bZoomOut = false;
+                            }
+                            else if (xWPerPixel < 1.0)
+                                dXLenIfYWasAdjusted = dLenX / xWPerPixel;
+                            else
+                                dYLenIfXWasAdjusted = dLenY * xWPerPixel;
+                        }
+                    }
+                    else // between above 2 special cases, adjust smaller limit
+                        if (Math.Abs(m_iLastWidthOnAspectRatio - lmtct) < Math.Abs(m_iLastHeightOnAspectRatio - lmtcs))
+                            dXLenIfYWasAdjusted = dLenX / xWPerPixel;
+                        else
+                            dYLenIfXWasAdjusted = dLenY * xWPerPixel;
+                    m_iLastWidthOnAspectRatio = lmtct;
+                    m_iLastHeightOnAspectRatio = lmtcs;
+
+                    bool bXToBeChanged = axisX.m_dMaximum != dXMid + dYLenIfXWasAdjusted / 2.0 || axisX.m_dMinimum != dXMid - dYLenIfXWasAdjusted / 2.0;
+                    bool bYToBeChanged = axisY.m_dMaximum != dYMidLatitude + dXLenIfYWasAdjusted / 2.0 || axisY.m_dMinimum != dYMidLatitude - dXLenIfYWasAdjusted / 2.0;
+
+                    // assign new values to axis ranges
+                    if (bXToBeChanged)
+                    {
+                        axisX.FreeDrawData();
+                        axisX.m_dMaximum = dXMid + dYLenIfXWasAdjusted / 2.0;
+                        axisX.m_dMinimum = dXMid - dYLenIfXWasAdjusted / 2.0;
+                        axisX.Maximum = axisX.m_dMaximum;
+                        axisX.Minimum = axisX.m_dMinimum;
+                    }
+
+                    if (bYToBeChanged)
+                    {
+                        axisY.FreeDrawData();
+                        axisY.m_dMaximum = dYMidLatitude + dXLenIfYWasAdjusted / 2.0;
+                        axisY.m_dMinimum = dYMidLatitude - dXLenIfYWasAdjusted / 2.0;
+                    }
+
+                    bool bEventResultX = false;
+                    if (bXToBeChanged)
+                        axisX.RaiseRangeChangedEvent(ref bEventResultX);
+                    bool bEventResultY = false;
+                    if (bYToBeChanged)
+                        axisY.RaiseRangeChangedEvent(ref bEventResultY);
+                    return bEventResultX | bEventResultY;
+                }
+            }
+            return false;
+        }
+
+        // from 016 LightningChart.14.cs (SetDefaultBlendProperties)
+		private void SetDefaultBlendProperties()
+		{
+			m_rd.PrepareRenderWithBlendOIT(
+				new RectangleRD(0, 0, lmtct, lmtcs),
+				false);
+			// Separate alpha blending is off, but the alpha channel is given the same settings
+			// below.
+			m_rd.SetRenderState(RenderState.SeparateAlphaBlendEnable, false);
+			m_rd.SetRenderState(RenderState.AlphaBlendEnable, true);
+			m_rd.SetRenderState(RenderState.BlendOperation, BlendOperation.Add);
+			m_rd.SetRenderState(RenderState.BlendOperationAlpha, BlendOperation.Add);
+			// Source factor One with destination InverseSourceAlpha expects colors already
+			// multiplied by alpha; straight-alpha colors would come out too bright.
+			m_rd.SetRenderState(RenderState.SourceBlend, BlendOption.One);
+			m_rd.SetRenderState(RenderState.SourceBlendAlpha, BlendOption.One);
+			m_rd.SetRenderState(RenderState.DestinationBlendAlpha, BlendOption.InverseSourceAlpha);
+			m_rd.SetRenderState(RenderState.DestinationBlend, BlendOption.InverseSourceAlpha);
+		}
+
+        // from 016 GCF.LanneRen.cs (HasDeploymentKeyChanged)
+        private static bool HasDeploymentKeyChanged = false;
+
+        // from 016 LightningChart.Fields.cs (m_iLastHeightOnAspectRatio)
+        internal int m_iLastHeightOnAspectRatio;
+
+        // from 016 LightningChart.Fields.cs (m_iLastWidthOnAspectRatio)
+        internal int m_iLastWidthOnAspectRatio;
+
+        // from 016 LanneRen.21.cs (DrawXAxisTitle)
+    private BatchTextDrawItem DrawXAxisTitle(AxisX axisX, AxisXTitle title, float lineY, ref List<BatchTextDrawItem> listBatchTitlesAndUnits, bool isUnits = false)
+    {
+      float verticalAlignmentPixelValue;
+      int horizontalAlignmentPixelValue;
+      Alignment verticalAlignment, horizontalAlignment;
+
+      if (title.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
+      {
+        verticalAlignmentPixelValue = lineY + title.m_iDistanceFromAxis + 1;
+        verticalAlignment = Alignment.Far;
+
+        if (isUnits && title.m_border != null && title.m_border.m_style == BorderType.Outer)
+          verticalAlignmentPixelValue = verticalAlignmentPixelValue + (float)title.m_border.m_dWidth;
+      }
+      else if (title.m_enumVertAlign == XAxisTitleAlignmentVertical.Center)
+      {
+        verticalAlignmentPixelValue = lineY;
+        verticalAlignment = Alignment.Center;
+      }
+      else
+      {
+        verticalAlignmentPixelValue = lineY - title.m_iDistanceFromAxis - 1;
+        verticalAlignment = Alignment.Near;
+
+        if (isUnits && title.m_border != null && title.m_border.m_style == BorderType.Outer)
+          verticalAlignmentPixelValue = verticalAlignmentPixelValue - (float)title.m_border.m_dWidth;
+      }
+
+      if (title.m_enumHorizAlign == XAxisTitleAlignmentHorizontal.Left)
+      {
+        horizontalAlignmentPixelValue = m_viewXY.m_iMarginLeft + 1;
+        horizontalAlignment = Alignment.Far;
+        if (isUnits && title.m_border != null && title.m_border.m_style == BorderType.Outer)
+          horizontalAlignmentPixelValue = horizontalAlignmentPixelValue + (int)title.m_border.m_dWidth;
+      }
+      else if (title.m_enumHorizAlign == XAxisTitleAlignmentHorizontal.Center)
+      {
+        horizontalAlignmentPixelValue = (m_viewXY.m_iMarginLeft + lmtct - m_viewXY.m_iMarginRight) / 2;
+        horizontalAlignment = Alignment.Center;
+      }
+      else if (title.m_enumHorizAlign == XAxisTitleAlignmentHorizontal.Right)
+      {
+        horizontalAlignmentPixelValue = lmtct - m_viewXY.m_iMarginRight - 1;
+        horizontalAlignment = Alignment.Near;
+        if (isUnits && title.m_border != null && title.m_border.m_style == BorderType.Outer)
+          horizontalAlignmentPixelValue = horizontalAlignmentPixelValue - (int)title.m_border.m_dWidth;
+      }
+      else
+      {
+        horizontalAlignmentPixelValue = (int)axisX.ValueToCoordNonDPI(title.m_dAlignToValue, false);
+        horizontalAlignment = Alignment.Center;
+      }
+
+      PointFloat textPosition = new PointFloat(horizontalAlignmentPixelValue, MathRoutines.RoundToInt(verticalAlignmentPixelValue));
+
+      if (title.m_bDraggedByUser)
+      {
+        var pos = CalculateDraggedTitleLocation(title, out verticalAlignment, out horizontalAlignment);
+
+        textPosition.X = pos.X;
+        textPosition.Y = pos.Y;
+      }
+
+      AxisX axisXtoUse = title.m_axisX;
+      AxisY axisYtoUse = title.m_axisY;
+      if (axisXtoUse == null)
+        axisXtoUse = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[0] : null;
+      if (axisYtoUse == null)
+        axisYtoUse = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes[0] : null;
+
+      double axisVal;
+
+      axisXtoUse.CoordToValueNonDPI((int)(textPosition.X + title.m_rectDraw.Width / 2), out axisVal, false);
+
+      double valueY;
+      axisYtoUse.CoordToValueNonDPI((float)textPosition.Y, out valueY);
+
+      title.m_pointMouseMoveValuePosition = new PointDouble2D(axisVal, valueY);
+
+      BatchTextDrawItem item = new BatchTextDrawItem(title, title, title.m_strTitleText, textPosition.ToRenderingType(), title.m_font,
+        title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment,
+        (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, title.m_dAngle, ref title.m_rectTextMeasured);
+      if (title == m_viewXY.m_mousedObject.Item)
+      {
+        if (title.m_mouseHighlight != MouseOverHighlightMode.None)
+          item.m_color = ibivs(title);
+      }
+
+      listBatchTitlesAndUnits.AddRange(title.m_shadow.MakeShadowBatchTextDrawItems(item));
+
+      listBatchTitlesAndUnits.Add(item);
+
+      return item;
+    }
+
+        // from 016 LanneRen.20.cs (DrawXGrid)
+        /// <summary>
+        /// Draws only the grid lines by calling the axis drawer with the label lists left null.
+        /// Nothing is drawn when the major grid is hidden or missing.
+        /// </summary>
+        private void DrawXGrid(AxisX axisX, int pageIndex, int pageCount, double xAxisMin, double xAxisMax, int axisIndex, AxisRange axisRange)
+        {
+            if (axisX.m_majorGrid == null || !axisX.m_majorGrid.m_bVisible) return;
+
+            bool applyStencilMinor = false, drawLines = true;
+            List<BatchTextDrawItem> batchListLabels = null, batchListGuideText = null, batchListScaleBreakText = null;
+
+            // Anti-aliasing is toggled on then off, leaving it off for the grid lines. The first
+            // call still runs any side effect it has in the renderer.
+            m_rd.EnableAntiAlias(true);
+            m_rd.EnableAntiAlias(false);
+            ibiwl(axisX, pageIndex, pageCount, m_viewXY.m_iMarginTop, m_viewXY.m_drawRoundGraphRect.Height,
+                axisIndex, xAxisMin, xAxisMax, false, false, applyStencilMinor, drawLines,
+                false, ref batchListLabels, ref batchListGuideText, ref batchListScaleBreakText, axisRange);
+
+            // With a scale break, the grid draw data built here is thrown away. The grids are
+            // drawn elsewhere, but the text uses the full-page scale break calculation.
+            if (axisRange != null && 0 <= axisRange.ScaleBreakIndex)
+            {
+                //grids have been drawn outherwise but text must be drawn using scale break full page calculation
+                if (axisX.m_ddMajorGrid0 != null)
+                {
+                    RenderingEngine.DrawData.DisposeAndNull(ref axisX.m_ddMajorGrid0);
+                }
+                if (axisX.m_ddMajorGrid1 != null)
+                {
+                    RenderingEngine.DrawData.DisposeAndNull(ref axisX.m_ddMajorGrid1);
+                }
+            }
+        }
+
+        // from 016 LanneRen.17.cs (CheckMapDDFreeingStatus)
+        private void CheckMapDDFreeingStatus()
+        {
+            // With no view yet, the map is only marked dirty so it gets handled once the view
+            // exists.
+            if (m_viewXY == null) // before MoveAndSizeChanged has been called
+            {
+                lmtjv = true;
+                return;
+            }
+            var map = m_viewXY.m_map;
+            if (map != null)
+            {
+                // Freeing that was requested earlier is carried out here, and the flag is reset so
+                // the freeing happens only once per request.
+                if (map.m_bFreeAllDrawDataCalled)
+                {
+                    map.FreeDrawDataActual();
+                    map.m_bFreeAllDrawDataCalled = false;
+                }
+            }
+        }
+
+        // from 016 LightningChart.19.cs (DrawMapTileLayers)
+        private void DrawMapTileLayers(bool bAbove)
+        {
+            if (m_viewXY != null && m_viewXY.m_map != null && m_viewXY.m_map.m_listTileLayers != null && m_viewXY.m_map.m_listTileLayers.Count > 0)
+            {
+                TextureAddress addrU = TextureAddress.Wrap;
+                TextureAddress addrV = TextureAddress.Wrap;
+
+                bool bSamplerChanged = false;
+                if (m_rd.SupportGettingSamplerState())
+                {
+                    addrU = (TextureAddress)m_rd.GetSamplerState(0, SamplerState.AddressU);
+                    addrV = (TextureAddress)m_rd.GetSamplerState(0, SamplerState.AddressV);
+                    bSamplerChanged = true;
+                }
+                m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Clamp);
+                m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.Clamp);
+
+                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+
+                int handle = m_rd.LoadEffect(EffectFlags.BlurEffect, null);
+
+                m_rd.CurrentEffectSet(handle);
+                m_rd.CurrentEffectSetTechnique("MultiplyAlpha");
+                foreach (TileLayer tileLayer in m_viewXY.m_map.m_listTileLayers)
+                {
+                    if (tileLayer.m_bVisible && tileLayer.m_bAboveVectorMap == bAbove && tileLayer.HasLicenseData())
+                    {
+                        bool bUseAlpha = tileLayer.m_iAlphaLevel < 255;
+                        if (bUseAlpha)
+                        {
+                            m_rd.CurrentEffectBegin();
+                            m_rd.CurrentEffectSetValue("AlphaFactor", tileLayer.m_iAlphaLevel / 255f);
+                            m_rd.CurrentEffectCommitChanges();
+                            m_rd.CurrentEffectBeginPass(0);
+                        }
+
+                        tileLayer.Draw(true);
+
+                        if (bUseAlpha)
+                        {
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
+                        }
+                    }
+                }
+
+                if (bSamplerChanged)
+                {
+                    m_rd.SetSamplerState(0, SamplerState.AddressU, addrU);
+                    m_rd.SetSamplerState(0, SamplerState.AddressV, addrV);
+                }
+            }
+        }
+
+        // from 016 LanneRen.14.cs (RenderPages)
+        private void RenderPages(bool bDrawIntensitySeries, bool bDrawAllXGridsInBackgroundOrFront, int iXIndex, AxisX axisX, bool bSweep, bool justRenderAnnotationsOnFront = false)
+        {
+	        int nSweepingPages = 1;
+	        if(bSweep == true)
+	        {
+		        double axisintervallength = (axisX.m_dMaximum - axisX.m_dMinimum);
+		        double intervalgap        = (axisX.m_dSweepingGapPercents*axisintervallength)/100.0;
+		        // Two pages are needed once the scroll position passes the maximum minus the gap.
+		        // For example, minimum 0, maximum 100 and a 10% gap give a gap of 10, so a scroll
+		        // position of 95 (> 90) splits the display into page 0 (new data) and page 1 (old
+		        // data).
+		        if(axisX.m_dScrollPos > ((axisX.m_dMaximum - intervalgap)))
+		        {
+			        nSweepingPages = 2;
+		        }
+
+		        if(nSweepingPages == 1)
+		        {
+			        axisX.navbl = m_viewXY.m_drawRoundGraphRectInside;
+
+			        if(m_viewXY.m_tbMarginBorder.RenderBehindSeriesEnabled())
+			        {
+				        axisX.navbl.X -= 1;
+				        axisX.navbl.Y -= 1;
+				        axisX.navbl.Width  += 2;
+				        axisX.navbl.Height += 2;
+			        }
+
+			        int nsp = 0;
+
+			        int nXSegActive = axisX.m_iGridSegmentIndex;
+			        if(0 <= nXSegActive && nXSegActive < m_viewXY.m_drawRoundGsdi.SegmentCount)
+			        {
+				        RectangleRD rect = new RectangleRD(axisX.navbl.Left, m_viewXY.m_drawRoundGsdi.SegmentTops[nXSegActive],
+                            axisX.navbl.Width, m_viewXY.m_drawRoundGsdi.SegmentBottoms[nXSegActive] - m_viewXY.m_drawRoundGsdi.SegmentTops[nXSegActive]);
+                        m_rd.SetClipRect(rect);
+			        }
+			        else
+                        m_rd.SetClipRect(axisX.navbl);
+                    if(justRenderAnnotationsOnFront)
+                        ibitu(axisX, 0, 1, axisX.navbq.ListVisibleRangePage0, false, false);
+                    else
+			            RenderSweepPages(nsp, 1, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.ListVisibleRangePage0);
+                }
+		        else
+		        {
+			        // Axis value where page 0 starts: scroll position minus one interval plus the
+			        // gap. With the numbers above, 95 - 100 + 10 = 5.
+			        double pos = axisX.m_dScrollPos - axisintervallength + intervalgap;
+
+			        axisX.navbl.X = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(pos, false));
+			        axisX.navbl.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
+			        axisX.navbl.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
+			        // The width runs to the right edge of the client area, less the right margin
+			        // and one pixel, so page 0 never extends past the client area.
+			        axisX.navbl.Width  = lmtct - m_viewXY.m_iMarginRight - axisX.navbl.X - 1; //Don't ever go out of client area
+
+
+			        // On a reversed axis, page 0 lies on the left side instead. It starts at the
+			        // graph's left edge and ends one pixel before the coordinate of pos.
+			        if(axisX.m_bReversed)
+			        {
+				        float X = m_viewXY.m_drawRoundGraphRectInside.X;
+				        axisX.navbl.X = X;
+				        float right = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(pos, false)) - 1;
+				        axisX.navbl.Width = right - X;
+			        }
+
+			        axisX.navbl.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
+			        axisX.navbl.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
+
+			        if(m_viewXY.m_tbMarginBorder.RenderBehindSeriesEnabled())
+			        {
+				        axisX.navbl.Y -= 1;
+				        axisX.navbl.Height += 2;
+				        axisX.navbl.Width += 1;
+			        }
+
+			        RectangleRD graphRectInside = m_viewXY.m_drawRoundGraphRectInside;
+			        
+			        // The gap in pixels comes from the client width between the margins. For
+			        // example, a client width of 1000, margins of 60 and 40, and a 10% gap give
+			        // RoundToInt(900 * 10 / 100) = 90.
+			        int nGap = MathRoutines.RoundToInt( ((lmtct - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight)*axisX.m_dSweepingGapPercents)/100.0);
+			        
+			        if(axisX.m_bReversed)
+			        {		
+				        // nP is the coordinate of the value one full interval behind the scroll
+				        // position. That is where page 1 (the older data) begins or ends.
+				        int nP = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(axisX.m_dScrollPos - axisintervallength, false));
+				        axisX.navbm.X = nP;
+				        // If page 1 would start within one gap of the left edge, its width is
+				        // capped at the graph width minus the gap. Otherwise it runs from nP to
+				        // the graph's right edge.
+				        if(nP - nGap < graphRectInside.Left )
+				        {
+					        axisX.navbm.Width = (graphRectInside.Right - graphRectInside.Left) - nGap;
+				        }
+				        else
+				        {
+					        axisX.navbm.Width = graphRectInside.Right - nP;
+				        }
+			        }
+			        else
+			        {
+				        
+				        int nP = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(axisX.m_dScrollPos - axisintervallength, false));
+				        axisX.navbm.X = graphRectInside.X;
+				        // If the gap after nP would reach past the right margin, page 1's start is
+				        // pushed right by the overflow. This keeps the gap between the pages
+				        // visible. For example, nP 900, gap 90 and a limit of 960 shift the start
+				        // right by 30.
+				        if(nP + nGap > lmtct - m_viewXY.m_iMarginRight)
+				        {
+					        axisX.navbm.X += (nP + nGap) - (lmtct - m_viewXY.m_iMarginRight);
+				        }
+				        // The width can become zero or negative when the shift reaches nP. Later
+				        // steps treat a width of zero or less as nothing to draw.
+				        axisX.navbm.Width = nP - axisX.navbm.X;
+			        }
+
+			        axisX.navbm.Y = graphRectInside.Y;
+			        axisX.navbm.Height = graphRectInside.Height;
+
+			        // When the margin border renders behind series, page 1 grows by one pixel on
+			        // the left, top and bottom so the border line is not clipped away.
+			        if(m_viewXY.m_tbMarginBorder.RenderBehindSeriesEnabled())
+			        {
+				        axisX.navbm.X -= 1;
+				        axisX.navbm.Y -= 1;
+				        axisX.navbm.Height += 2;
+				        axisX.navbm.Width += 1;
+			        }
+
+			        int nXSegActive = axisX.m_iGridSegmentIndex;
+			        if(0 <= nXSegActive && nXSegActive < m_viewXY.m_drawRoundGsdi.SegmentCount)
+			        {
+				        RectangleRD rect = new RectangleRD(axisX.navbl.Left, m_viewXY.m_drawRoundGsdi.SegmentTops[nXSegActive],
+                            axisX.navbl.Width, m_viewXY.m_drawRoundGsdi.SegmentBottoms[nXSegActive] - m_viewXY.m_drawRoundGsdi.SegmentTops[nXSegActive]);
+				        m_rd.SetClipRect(rect);
+			        }
+			        else
+				        m_rd.SetClipRect(axisX.navbl);
+
+			        // The visible range index for page 0 is reset before page 0 is rendered.
+			        // RenderSweepPages and RenderAnnotations set it again for each range.
+			        axisX.navbn = 0;
+                        
+
+			        // An empty page 0 still gets its annotations. When this is not the front-only
+			        // pass, the last argument asks for the annotations drawn behind the axes.
+			        if(justRenderAnnotationsOnFront || axisX.navbl.Width <= 0)
+			        {
+				        ibitu(axisX, 0, 2, axisX.navbq.ListVisibleRangePage0, false, !justRenderAnnotationsOnFront);
+			        }
+			        else
+			        {
+				        RenderSweepPages(0, 2, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.ListVisibleRangePage0);
+			        }
+
+			        // After page 0 is drawn, its stored clip rectangle is stretched to the full
+			        // client height. Page 1 is then drawn, and the rectangle is left in this state
+			        // after the method returns.
+			        axisX.navbl.Y = 0;
+			        axisX.navbl.Height = lmtcs;
+
+			        // The clip is cleared between the pages so page 1 does not inherit page 0's
+			        // clip rectangle.
+			        m_rd.SetClipRect(RectangleRD.Empty);
+
+			        int nSeg2 = axisX.m_iGridSegmentIndex;
+			        if(0 <= nSeg2 && nSeg2 < m_viewXY.m_drawRoundGsdi.SegmentCount)
+			        {
+				        RectangleRD rect = new RectangleRD(axisX.navbm.Left, m_viewXY.m_drawRoundGsdi.SegmentTops[nSeg2],
+                            axisX.navbm.Width, m_viewXY.m_drawRoundGsdi.SegmentBottoms[nSeg2] - m_viewXY.m_drawRoundGsdi.SegmentTops[nSeg2]);
+				        m_rd.SetClipRect(rect);
+			        }
+			        else if(0 < axisX.navbm.Width)
+			        {
+				        m_rd.SetClipRect(axisX.navbm);
+			        }
+
+			        if (justRenderAnnotationsOnFront || axisX.navbm.Width <= 0)
+			        {
+				        ibitu(axisX, 1, 2, axisX.navbq.ListVisibleRangePage1, false, !justRenderAnnotationsOnFront);
+			        }
+			        else if (0 < axisX.navbm.Width)
+			        {
+				        RenderSweepPages(1, 2, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.ListVisibleRangePage1);
+			        }
+
+			        // As with page 0, page 1's stored clip rectangle is left at full client height
+			        // after drawing.
+			        axisX.navbm.Height = lmtcs;
+
+			        m_rd.SetClipRect(RectangleRD.Empty);
+		        }
+	        }
+	        else
+	        {
+		        // Without sweeping there is one page, and its clip rectangle comes from the axis's
+		        // initial clipping rectangle.
+		        axisX.navbl = ibitt(axisX);
+
+		        int nSegInd = axisX.m_iGridSegmentIndex;
+		        // With a valid grid segment index, the clip is narrowed vertically to that
+		        // segment's top and bottom while keeping the page's horizontal extent.
+		        if(0 <= nSegInd && nSegInd < m_viewXY.m_drawRoundGsdi.SegmentCount)
+		        {
+			        RectangleRD rect = new RectangleRD(axisX.navbl.Left, m_viewXY.m_drawRoundGsdi.SegmentTops[nSegInd],
+                        axisX.navbl.Width, m_viewXY.m_drawRoundGsdi.SegmentBottoms[nSegInd] - m_viewXY.m_drawRoundGsdi.SegmentTops[nSegInd]);
+			        m_rd.SetClipRect(rect);
+		        }
+		        else
+			        m_rd.SetClipRect(axisX.navbl);
+
+				if (axisX.navbq.ListVisibleRangePage0 != null && 0 < axisX.navbq.ListVisibleRangePage0.Count)
+				{
+					// The rendering calls overwrite the chart and view margins with each visible
+					// range's bounds, so the margins are saved here and restored afterwards.
+					int nSaved0 = m_iMarginLeft, nSaved1 = lmtkr, nSaved2 = m_viewXY.m_iMarginLeft, nSaved3 = m_viewXY.m_iMarginRight;
+
+					if(justRenderAnnotationsOnFront)
+					{
+						ibitu(axisX, 0, 1, axisX.navbq.ListVisibleRangePage0, false, false);
+					}
+					else
+					{
+						RenderSweepPages(0, 1, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.ListVisibleRangePage0);
+					}
+
+					m_iMarginLeft = nSaved0; lmtkr = nSaved1; m_viewXY.m_iMarginLeft = nSaved2; m_viewXY.m_iMarginRight = nSaved3;
+				}
+	        }
+
+	        // The clip is always cleared on exit so later drawing is not limited to the last page.
+	        m_rd.SetClipRect(RectangleRD.Empty);
+        }
+
+        // from 016 LightningChart.17.cs (DrawMeshModels)
+        //-------------------- for MESH MODELS ---------------------(START)
+        private void DrawMeshModels(MeshModelRenderingOrder renderingOrder) {
+            // Two passes over the list: this first pass rebuilds stale draw data and counts models
+            // of the requested order, so the shared effect, lighting and sampler setup below runs
+            // only when at least one model will be drawn.
+            System.Collections.Generic.List<MeshModel> modelList = m_view3D.GetAllMeshModels();
+            int countInRenderingOrder = 0;
+            foreach (MeshModel model in modelList) {
+                if (model != null && model.m_bVisible && model.m_meshModelRenderingOrder == renderingOrder) {
+                    // Draw data is rebuilt when flagged dirty or when the mesh or its draw data is
+                    // missing; owners are set first so the rebuild can use the view this model
+                    // belongs to.
+                    if (model.m_bIsDrawDataDirty || model.m_mesh == null || model.m_mesh.DrawData == null) {
+                        model.SetSubNodeOwners(m_view3D);
+                        model.RebuildDrawData();
+                    }
+                    countInRenderingOrder++;
+                }
+            }
+
+            // With zero matching models the method leaves all render state untouched, including
+            // the current effect.
+            if (countInRenderingOrder > 0) {
+                RDLight3DList relightList = this.CreateRELightsList(m_view3D);
+
+                // Under DirectX 9 the basic effect is loaded with the enabled directional and
+                // point light counts; other versions clear the current effect and rely on the
+                // fixed lighting set below.
+                if (m_rd.GetDirectX() == 9) {
+                    m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, this.m_iEnabledDirectionalLightCount, this.m_iEnabledPointLightCount, 0 }));
+                    if (m_rd.CurrentEffectLoaded()) {
+                        m_rd.CurrentEffectSetTechnique("BasicEffect");
+                        m_rd.CurrentEffectSetValue("ShaderIndex", 23);
+                    }
+                }
+                else {
+                    m_rd.CurrentEffectSet(null);
+                }
+                m_rd.SetLighting(relightList, m_view3D.m_camera.m_vLocation);
+
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Anisotropic);
+                m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
+
+                foreach (MeshModel model in modelList) {
+                    // This pass has no null check on the model, unlike the first pass, and
+                    // additionally skips models whose mesh is still null after the rebuild.
+                    if (model.m_bVisible && model.m_meshModelRenderingOrder == renderingOrder && model.m_mesh != null) {
+                        // Ambient and specular default to white and keep those values when fill is
+                        // off; they feed the DiffuseColor and SpecularColor effect values for
+                        // textured models.
+                        ElvaRo.RenderingDefinitions.ColorRD new_ambient = ElvaRo.RenderingDefinitions.ColorRD.White;
+                        ElvaRo.RenderingDefinitions.ColorRD new_specular = ElvaRo.RenderingDefinitions.ColorRD.White;
+
+                        // Empty marks "nothing saved", so the restore steps after drawing run only
+                        // for colors actually captured here.
+                        ElvaRo.RenderingDefinitions.ColorRD old_emissive = ElvaRo.RenderingDefinitions.ColorRD.Empty;
+                        ElvaRo.RenderingDefinitions.ColorRD new_emissive_wireframe = ElvaRo.RenderingDefinitions.ColorRD.Empty;
+                        ElvaRo.RenderingDefinitions.ColorRD new_emissive = ElvaRo.RenderingDefinitions.ColorRD.Empty;
+                        ElvaRo.RenderingDefinitions.ColorRD new_highlight_emissive = ElvaRo.RenderingDefinitions.ColorRD.Empty;
+
+                        // Texture addressing is set per model on all three axes from the model's
+                        // wrap mode, so one model's wrap setting does not carry over to the next.
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (ElvaRo.RenderingDefinitions.TextureAddress)model.m_textureWrapMode);
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (ElvaRo.RenderingDefinitions.TextureAddress)model.m_textureWrapMode);
+                        m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (ElvaRo.RenderingDefinitions.TextureAddress)model.m_textureWrapMode);
+
+                        m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, model.m_cull);
+
+                        // The fill emissive color is captured before drawing so it can be written
+                        // back afterwards.
+                        if (model.m_bRenderFill && model.m_mesh != null) {
+                            // Save changed colors for restore
+                            old_emissive = model.m_mesh.Material.material.m_emissiveColor;
+
+                            new_specular = model.m_mesh.Material.material.m_specularColor;
+                            new_ambient = model.m_mesh.Material.material.m_diffuseColor;
+                        }
+
+                        // Wireframe data is created lazily, only when wireframe rendering is
+                        // enabled for this model.
+                        if (model.m_bRenderWireframe) {
+                            // Create wireframe for mesh model drawing if needed
+                            model.CreateWireframeData();
+                            // Save changed colors for restore
+                            if (model.m_meshWireframe != null) {
+                                new_emissive_wireframe = model.m_meshWireframe.Material.material.m_emissiveColor;
+                            }
+                        }
+                        // Add highlighting effect to rendering material if needed
+                        if (model.IsHighlighted()) {
+                            if (model.m_mouseHighlight == Highlight.Blink) {
+                                // Blink highlighting counts as an active effect on every draw,
+                                // which keeps the blink animation running.
+                                lmtcq++;
+                                new_highlight_emissive = this.lmtby;
+                            }
+                            else {
+                                new_highlight_emissive = DefaultColors.SimpleHighlightGradient.ToColorRD();
+                            }
+                            if (model.m_mesh != null) {
+                                new_emissive = model.m_mesh.Material.material.m_emissiveColor.CalculateGradient(new_highlight_emissive, 25d);
+                            }
+                        }
+
+                        // Under DirectX 9 only textured models use the effect; untextured ones
+                        // clear it and draw with the fixed state.
+                        if (m_rd.GetDirectX() == 9) {
+                            if (model.m_bitmapData != null) {
+                                // The effect may have been cleared by an earlier untextured model
+                                // in this loop, so it is reloaded before use.
+                                if (!m_rd.CurrentEffectLoaded())
+                                    m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { 0, this.m_iEnabledDirectionalLightCount, this.m_iEnabledPointLightCount, 0 }));
+
+                                if (m_rd.CurrentEffectLoaded()) {
+                                    m_rd.CurrentEffectSetTechnique("BasicEffect");
+                                    m_rd.CurrentEffectSetValue("ShaderIndex", 24);
+                                    m_rd.CurrentEffectSetValue("VSShaderIndex", 9);
+                                    m_rd.CurrentEffectSetValue("Alpha", 1.0f);
+
+                                    m_rd.CurrentEffectSetValue("DiffuseColor", new_ambient.ToRawColor4());
+                                    m_rd.CurrentEffectSetValue("SpecularColor", new_specular.ToRawColor4());
+                                    m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.m_viewAndProjMtx);
+                                    m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.m_vLocation);
+
+                                    // The minimum corners are half the view dimensions, negated,
+                                    // because the 3D box is centered at the origin; a width of 200
+                                    // gives XMin -100.
+                                    m_rd.CurrentEffectSetValue("XMin", (float)(-m_view3D.m_dimensions.m_dWidth / 2));
+                                    m_rd.CurrentEffectSetValue("YMin", (float)(-m_view3D.m_dimensions.m_dHeight / 2));
+                                    m_rd.CurrentEffectSetValue("ZMin", (float)(-m_view3D.m_dimensions.m_dDepth / 2));
+
+                                    // Clipping against the axis ranges is passed to the shader as
+                                    // 1 or 0.
+                                    m_rd.CurrentEffectSetValue("ClipEnable", (this.lmtji == true ? 1 : 0));
+                                    m_rd.CurrentEffectCommitChanges();
+
+                                    // Effect lighting is set after committing the other values so
+                                    // the shader gets this view's lights.
+                                    SetLightingToBasicEffect(m_view3D);
+                                }
+                            }
+                            else {
+                                m_rd.CurrentEffectSet(null);
+                            }
+                        }
+
+                        // Each model supplies its own world matrix; it is reset to identity after
+                        // the loop so later drawing is unaffected.
+                        m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, model.m_worldTransformMatrice);
+                        bool dirtyBit_oldBlendingEnabled = false;
+                        // The fill and wireframe draw data go to the blending setup together; a
+                        // missing mesh or wireframe passes null in its slot.
+                        PrepareItemRenderingMode(model, ref dirtyBit_oldBlendingEnabled, new ElvaRo.RenderingEngine.DrawData[] { model.m_mesh != null ? model.m_mesh.DrawData : null, model.m_meshWireframe != null ? model.m_meshWireframe.DrawData : null }, true);
+
+                        if (model.m_mesh != null) {
+                            m_rd.DrawEngineMesh(model.m_mesh, model.m_meshWireframe, model.m_bRenderFill, model.m_bRenderWireframe, (ElvaRo.RenderingDefinitions.Cull)model.m_cull, model.m_shadeMode.ToEngineShadeMode(), new_emissive);
+
+                            // Restore things that are changed
+                            if (!old_emissive.IsEmpty) {
+                                model.m_mesh.Material.material.m_emissiveColor = old_emissive;
+                            }
+                        }
+                        if (!new_emissive_wireframe.IsEmpty
+                            && model.m_meshWireframe != null) {
+                            model.m_meshWireframe.Material.material.m_emissiveColor = new_emissive_wireframe;
+                        }
+                        // Blending state changed by the preparation step is restored for every
+                        // model, whether or not its mesh was drawn.
+                        this.RestoreOITBlending(dirtyBit_oldBlendingEnabled);
+                    }
+                }
+
+                // Shared state is returned to defaults so later 3D drawing starts from identity
+                // world, Gouraud shading, no culling, an empty material and no effect.
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
+                m_rd.SetMaterial(m_view3D.m_materialNone);
+
+                m_rd.CurrentEffectSet(null);
+
+            }
+        }
+
+        // from 016 LightningChart.9.cs (DrawWalls)
+		/// <summary>
+		/// Walls nearer than the series bounding box are drawn in the pass where closerThanSeries
+		/// is true, the rest in the other pass, so each wall is drawn exactly once across the two
+		/// calls.
+		/// </summary>
+		private void DrawWalls(bool closerThanSeries)
+		{
+			if (m_view3D.m_listWallsSorted == null || m_view3D.m_listWallsSorted.Count < 1)
+				return;
+
+			var Lights = CreateRELightsList(m_view3D);
+			m_rd.SetLighting(Lights, m_view3D.m_camera.m_vLocation);
+			m_rd.SetRenderState(RenderState.SpecularEnable, true);
+
+			foreach (WallBase wall in m_view3D.m_listWallsSorted)
+			{
+				if (closerThanSeries)
+				{
+					// Fully transparent walls skip their surface but still get their grids drawn
+					// in the second loop.
+					if (wall.m_fClosestVertexDistanceSq < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !wall.m_bFullTransparent)
+						DrawWall(wall);
+				}
+				else
+				{
+					if (wall.m_fClosestVertexDistanceSq >= m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !wall.m_bFullTransparent)
+						DrawWall(wall);
+				}
+			}
+
+			// Grids are drawn with no material and no specular, after all wall surfaces, so grid
+			// lines lie on top of every wall in this pass.
+			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.SetRenderState(RenderState.SpecularEnable, false);
+			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
+
+			foreach (WallBase wall in m_view3D.m_listWallsSorted)
+			{
+				if (closerThanSeries)
+				{
+					if (wall.m_fClosestVertexDistanceSq < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+						DrawWallGrids(wall);
+				}
+				else
+				{
+					if (wall.m_fClosestVertexDistanceSq >= m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+						DrawWallGrids(wall);
+				}
+			}
+
+			m_rd.DisableLights();
+		}
+
+        // from 016 LanneRen.8.cs (GetSeriesXAxisProperties)
+        internal static void GetSeriesXAxisProperties(
+            ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY ls,
+            double xAxisMin, double xAxisMax,
+            int sweepPageIndex,
+            ref int iGraphWidth, ref float fLeftEdge, ref float fRightEdge,
+            out ElvaRo.WinForms.Charting.Axes.AxisX axisX,
+            ref double dLogMin, ref double dLogMax, out double dXFactor)
+        {
+            axisX = ls.m_axisX;
+            if (axisX.m_scaleType == ScaleType.Logarithmic)
+            {
+                // Logarithmic axes clamp the limits through LogClamp, so later log calculations
+                // get usable values.
+                dLogMin = axisX.LogClamp(xAxisMin);
+                dLogMax = axisX.LogClamp(xAxisMax);
+            }
+
+            AxisPageSettings ps;
+            if (sweepPageIndex == 0)
+                ps = axisX.m_drawingSettings.PageSettings0;
+            else
+                ps = axisX.m_drawingSettings.PageSettings1;
+            if (axisX.m_activeAxisRange != null)
+            {
+                // The left edge comes from the active range. The right edge keeps the caller's
+                // value only if it is already left of the range's right edge. Otherwise it uses
+                // the range edge plus 0.5, and the width is truncated to whole pixels.
+                fLeftEdge = (int)axisX.m_activeAxisRange.DrawRectangle.Left;
+                fRightEdge = (int)((fRightEdge < axisX.m_activeAxisRange.DrawRectangle.Right) ?
+                    fRightEdge : axisX.m_activeAxisRange.DrawRectangle.Right + 0.5f);
+                iGraphWidth = (int)(fRightEdge - fLeftEdge);
+            }
+
+            dXFactor = ps.XFactor;
+        }
+
+        // from 016 LanneRen.8.cs (GetCursorDrawDataLinesPoints)
+        ElvaRo.RenderingDefinitions.PointFloat[] GetCursorDrawDataLinesPoints(MarkerSymbolData symbolData, ElvaRo.WinForms.Charting.Axes.AxisY axisY, int x, out float fTopY, out float fSegmentHeight, out int[] aColor)
+        {
+            axisY.GetGraphSegmentTopAndHeight(out fTopY, out fSegmentHeight);
+            int iColorData = symbolData.m_color1.ToArgb();
+            aColor = null;
+            double[] dMajorValues = null;
+            bool[] abLabelsToBeDrawn = null; double[] adLabelValues = null; int[] aiColors = null;
+            double dTickUnit = 0.0;
+                
+            bool bHaveMinor;
+            ElvaRo.RenderingDefinitions.PointFloat[] pts;
+            int j;
+            if (axisY.m_bCustomTicksEnabled)
+                dMajorValues = axisY.CalculateTickMajor(ref abLabelsToBeDrawn, ref adLabelValues, ref aiColors, false, true, ref dTickUnit);
+            else
+            {
+                string strFormat = "";
+                string strFormatComment = "";
+                string iUnderScript = "";
+                dMajorValues = axisY.CalculateLabelTextFormatAndMajorGridValues(fSegmentHeight,
+                    ref strFormat, ref strFormatComment, ref iUnderScript, lmtgt);
+            }
+
+            bHaveMinor = ((axisY.m_minorGrid != null && axisY.m_minorGrid.m_bVisible) ||
+                (axisY.m_minorTickStyle != null && axisY.m_minorTickStyle.m_bVisible)) && !axisY.m_bCustomTicksEnabled && axisY.m_aMinorTickPoints != null;
+
+            pts = null;
+
+            bool bTopAndBottomTickAdded = false;
+            j = 0;
+            if (dMajorValues != null && dMajorValues.Length > 0)
+            {
+                // The array holds two points for the full-height top/bottom line, two points per
+                // major tick (left and right ends), and one point per minor tick point. Five major
+                // values and no minor ticks give 5*2+2 = 12 points.
+                pts = new ElvaRo.RenderingDefinitions.PointFloat[dMajorValues.Length * 2 + 2 + (axisY.m_aMinorTickPoints != null? axisY.m_aMinorTickPoints.Length : 0)];
+                int iMajorTickSmallHalf = axisY.m_majorTickStyle.m_iLineLength / 2;
+                // Every major tick extends at least one pixel to each side of x, even when the
+                // tick length is 0 or 1.
+                if (iMajorTickSmallHalf < 1) iMajorTickSmallHalf = 1;
+
+                // With custom ticks there is one colour per point. Otherwise a single colour is
+                // used for the whole line batch.
+                if (axisY.m_bCustomTicksEnabled)
+                {
+                    aColor = new int[pts.Length];
+                }
+                else
+                {
+                    aColor = new int[1] { iColorData };
+                }
+
+                if (axisY.m_bCustomTicksEnabled)
+                    aColor[j] = iColorData;
+                pts[j].X = (float)x;
+                pts[j++].Y = (float)fTopY;
+                if (axisY.m_bCustomTicksEnabled)
+                    aColor[j] = iColorData;
+                pts[j].X = (float)x;
+                pts[j++].Y = (float)(fTopY + fSegmentHeight);
+                bTopAndBottomTickAdded = true;
+                for (int i = 0; i < dMajorValues.Length; i++)
+                {
+                    pts[j].X = (float)x - iMajorTickSmallHalf;
+                    pts[j].Y = MathRoutines.RoundToInt(axisY.ValueToCoord(dMajorValues[i], fTopY, fSegmentHeight));
+                    j++;
+                    pts[j].X = x + iMajorTickSmallHalf;
+                    pts[j].Y = pts[j-1].Y;
+                    j++;
+                    if (axisY.m_bCustomTicksEnabled)
+                    {
+                        // Per-tick colours are copied only when there are exactly two colours per
+                        // major value. Otherwise the slots keep the default value of 0.
+                        if (aiColors != null && dMajorValues.Length * 2 == aiColors.Length)
+                        {
+                            aColor[2 + i*2] = aiColors[i*2];
+                            aColor[2 + i*2+1] = aiColors[i*2+1];
+                        }
+                    }
+
+                }
+            }
+            else
+            {
+                pts = new ElvaRo.RenderingDefinitions.PointFloat[2  + (axisY.m_aMinorTickPoints != null ? axisY.m_aMinorTickPoints.Length : 0)];
+                if (axisY.m_bCustomTicksEnabled)
+                {
+                    aColor = new int[pts.Length];
+                }
+                else
+                {
+                    aColor = new int[1] { iColorData };
+                }
+            }
+                
+            if (bHaveMinor)
+            {
+                // The top and bottom vertical line is added only once. It is emitted here when
+                // there were no major values but minor ticks exist.
+                if (!bTopAndBottomTickAdded)
+                {
+                    if (axisY.m_bCustomTicksEnabled)
+                        aColor[j] = iColorData;
+                    pts[j].X = (float)x;
+                    pts[j++].Y = (float)fTopY;
+                    if (axisY.m_bCustomTicksEnabled)
+                        aColor[j] = iColorData;
+                    pts[j].X = (float)x;
+                    pts[j++].Y = (float)(fTopY + fSegmentHeight);
+                    bTopAndBottomTickAdded = true;
+                }
+                int iMinLeft = x - axisY.m_minorTickStyle.m_iLineLength/2;
+                int iMinRight = x + axisY.m_minorTickStyle.m_iLineLength/2;
+                // Minor tick points come in left/right pairs, so one tick is emitted for each
+                // pair.
+                for (int i = 0; i < axisY.m_aMinorTickPoints.Length / 2; i++)
+                {
+                    pts[j].X = (float)iMinLeft;
+                    pts[j].Y = axisY.m_aMinorTickPoints[i*2].Y;
+                    if (axisY.m_bCustomTicksEnabled)
+                        aColor[2 + j] = iColorData;
+                    j++;
+                    pts[j].X = (float)iMinRight;
+                    pts[j].Y = axisY.m_aMinorTickPoints[i*2+1].Y;
+                    if (axisY.m_bCustomTicksEnabled)
+                        aColor[2 + j] = iColorData;
+                    j++;
+                }
+            }
+
+            // This guarantees the vertical line even when there are no major values and no minor
+            // ticks, so pts always contains at least two points.
+            if (!bTopAndBottomTickAdded)
+            {
+                if (axisY.m_bCustomTicksEnabled)
+                    aColor[j] = iColorData;
+                pts[j].X = (float)x;
+                pts[j++].Y = (float)fTopY;
+                if (axisY.m_bCustomTicksEnabled)
+                    aColor[j] = iColorData;
+                pts[j].X = (float)x;
+                pts[j++].Y = (float)(fTopY + fSegmentHeight);
+                bTopAndBottomTickAdded = true;
+            }
+
+            return pts;
+        }
+
+        // from 016 LightningChart.5.cs (ResizeOnDrawChartMain)
+		internal bool ResizeOnDrawChartMain(int width, int height)
+		{
+			// The next frame is treated as a first draw, so every cached item is rebuilt at the
+			// new size.
+			m_bDrawingFirstTime = true;
+			FreeAllDrawData(
+                engineChanging: false);
+			//remember resized width and height
+			lmtct = width;
+			lmtcs = height;
+
+			CreateWpfImageAndSetControlContent();
+
+			// The client size and the image are updated even while disposing or constructing, but
+			// the device is not touched in those states.
+			if (m_bDisposing || m_bConstructorRunning)
+			{
+				return false;
+			}
+
+            bool bResizeFailed = false;
+            // A swap chain cannot be resized to zero width or height, so when either dimension is
+            // zero every device and view reset is skipped and only the remembered client size and
+            // the image content change.
+            bool bNonEmptyArea = width != 0 && height != 0; //fix for SharpDX.SharpDXException: HRESULT: [0x887A0001], Module: [Unknown], ApiCode: [DXGI_ERROR_INVALID_CALL/InvalidCall], Message: Unknown , when other dimension is 0 with D3D11
+            if (bNonEmptyArea)
+            {
+                // Persistent layer textures are saved before the device reset so their content can
+                // outlive the new back buffer.
+                ibixt();
+
+                // Full-area fill, stencil and enhanced anti-aliasing target depend on the client
+                // size, so they are released before the reset recreates them.
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddFillWholeArea);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtke);
+                InternalExtensions.DisposeTexture(this, ref lmtds);
+
+                if (m_rd != null)		//if device exists
+                {
+                    FreeDeviceRecreateDirectXObjects(FreeDrawDataReason.Resize);
+
+                    try
+                    {
+                        // A false return means the device could not take the new size; it is
+                        // dropped and creation is deferred through the pending flag rather than
+                        // retried here.
+                        if (!m_rd.ResetDevice(width, height, m_bIsXP)) //resetDevice
+                        {
+                            DisposeDevices(true);
+                            lmtfq = true;
+                        }
+                        else
+                        {
+                            if (m_rd != null)
+                            {
+                                m_rd.SetSizeChanged(true);
+                            }
+                            UpdateDPI();
+                        }
+                    }
+                    catch (SharpDX.SharpDXException ex)
+                    {
+                        // Out-of-memory is reported as a recoverable error before the device is
+                        // rebuilt; every other DirectX failure is recovered silently the same way.
+                        if (ex.ResultCode == SharpDX.ResultCode.OutOfMemory)
+                        {
+                            HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex.Source, ex.Message, ex.StackTrace, false, ex);
+                        }
+                        DisposeDevices(true);
+                        RecreateRenderDeviceWithTimer();
+                        bResizeFailed = true;
+                    }
+                    catch
+                    {
+                        //Free devices and create them again
+                        DisposeDevices(true);
+                        RecreateRenderDeviceWithTimer();
+                        bResizeFailed = true;
+                    }
+                }
+                if (m_reGDI != null)
+                {
+                    m_reGDI.ResetDevice(width, height, m_bIsXP);
+                }
+                ibigv();
+                if (m_viewXY != null)
+                {
+                    // Automatic margins are recalculated because they depend on the new client
+                    // size.
+                    lmtbx = true;
+                    m_viewXY.Resize();
+                }
+
+                SizeChangedInt(); // reset other views
+            }
+
+            // A failed reset leaves the resize pending so it is attempted again; a successful one
+            // clears the flag even if it was set earlier.
+            lmtbw = bResizeFailed;
+			// The caller is told to finish the flip only when the reset succeeded and the device
+			// is fully available, not merely available while occluded.
+			bool bResizePerformedCallFlipFinishedWhenCompleted = !bResizeFailed && lmtfr == dgjsz.DeviceAvailable;
+
+			return bResizePerformedCallFlipFinishedWhenCompleted;
+
+		}
+
+        // from 016 LightningChart.cs (DrawColoredFill)
+        /// <summary>
+        /// Draws the fill.
+        /// </summary>
+        internal void DrawColoredFill(ElvaRo.RenderingDefinitions.RectangleRD rect, ElvaRo.RenderingDefinitions.PointFloat anchor, double objectAngle, Fill fill, bool bRectangle, bool enableStencil)
+        {
+            // A missing fill, or one with style None, draws nothing. In that case no draw data is
+            // built and no stencil state is touched.
+            if (fill == null || fill.m_enumStyle == SolidGradient.None)
+            {
+                return;
+            }
+
+            float w = rect.Width;
+            float h = rect.Height;
+            ElvaRo.RenderingDefinitions.PointFloat anchorStencil = anchor;
+
+            // With a stencil, the shape (a rectangle, or an ellipse or circle when bRectangle is
+            // false) is drawn into the stencil buffer first. The fill drawn afterwards is then
+            // clipped to that shape.
+            if (enableStencil)
+            {
+                // The stencil shape's centre is moved by the rotated anchor offset so that it
+                // matches the rotated object. The offset is truncated to whole pixels.
+                ElvaRo.RenderingDefinitions.PointFloat ctrStencil =
+                    new ElvaRo.RenderingDefinitions.PointFloat((rect.X + rect.Width / 2.0f), (rect.Y + rect.Height / 2.0f));
+
+                //Anchor point considering state of the art angle.
+                ElvaRo.RenderingDefinitions.PointFloat relPointStencil =
+                    new ElvaRo.RenderingDefinitions.PointFloat((0.5f - anchor.X) * w, (anchor.Y - 0.5f) * h);
+
+                ElvaRo.RenderingDefinitions.PointFloat relPointStencilRotated =
+                    MathRoutines.Rotate(new ElvaRo.RenderingDefinitions.PointFloat(relPointStencil.X, relPointStencil.Y), MathRoutines.DegreesAsRadians(objectAngle));
+
+                ctrStencil.X = ctrStencil.X + (int)relPointStencilRotated.X;
+                ctrStencil.Y = ctrStencil.Y - (int)relPointStencilRotated.Y;
+                ElvaRo.RenderingDefinitions.PointFloat anchorComponentStencil =
+                    new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+
+                if (bRectangle)
+                {
+                    // An axis-aligned, centre-anchored rectangle can use the simpler rectangle
+                    // overload. Every other case needs the centre, size and angle overload.
+                    if ((objectAngle % 90 == 0) && anchor.X == 0.5 && anchor.Y == 0.5)
+                    {
+                        ElvaRo.RenderingDefinitions.RectangleRD rectStencil = rect;
+
+                        m_rd.MakeRectangle(rectStencil, objectAngle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
+                    }
+                    else
+                    {
+
+                        m_rd.MakeRectangle(anchorComponentStencil, ctrStencil, w, h, (float)objectAngle, ColorRD.White, ColorRD.White,
+                            ref fill.m_ddStencil);
+                    }
+                }
+                else
+                {
+                    // A non-rectangular stencil is a full circle sized to the smaller side, so it
+                    // fits inside the rectangle.
+                    float minDimension = w < h ? w : h;
+
+                    if (fill.m_enumGradientFillType == GradientFill.RadialStretched)
+                    {
+                        // Scaling both axes by √2 makes the ellipse pass through the rectangle's
+                        // corners, so the stretched radial shape covers it. For example, w = 100
+                        // gives 142. These enlarged w and h also carry into the fill step below.
+                        w = (float)(w * Math.Sqrt(2)) + 1;
+                        h = (float)(h * Math.Sqrt(2)) + 1;
+                        m_rd.MakeEllipseSectorDrawData(ctrStencil, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(objectAngle),
+                             w, h, fill.m_color, fill.m_colorGradient, minDimension, ref fill.m_ddStencil);
+                    }
+                    else
+                    {
+                        ElvaRo.RenderingDefinitions.PointFloat[] texCoords = null;
+                        ElvaRo.RenderingDefinitions.RectangleRD texRect = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, 0, 0);
+
+
+                        m_rd.MakeCircleSectorDrawData(ctrStencil, 0, Math.PI * 2, 0, 0, minDimension / 2.0f,
+                                 fill.m_color, fill.m_colorGradient, minDimension / 2 + 1f, ref texCoords, ref texRect, ref fill.m_ddStencil);
+                    }
+                }
+                // The stencil is cleared before the new shape is written, so a shape left from an
+                // earlier fill cannot affect this clip.
+                m_rd.ClearStencil(lmtfs, 0);
+                m_rd.DrawDataAsStencil(fill.m_ddStencil);
+            }
+            // The fill centre starts at the rectangle centre. Gradient types then shift it by the
+            // anchor, just as the stencil was shifted.
+            ElvaRo.RenderingDefinitions.PointFloat ctr =
+                new ElvaRo.RenderingDefinitions.PointFloat(rect.X + rect.Width / 2.0f, rect.Y + rect.Height / 2.0f);
+            float fillW = rect.Width;
+            float fillH = rect.Height;
+
+            switch (fill.m_enumGradientFillType)
+            {
+                case GradientFill.None:
+                    break;
+                case GradientFill.RadialPerpendicularStretched:
+                case GradientFill.Linear:
+                case GradientFill.Cylindrical:
+                case GradientFill.RadialStretched:
+                    {
+                        ElvaRo.RenderingDefinitions.PointFloat ctrComponent =
+                            new ElvaRo.RenderingDefinitions.PointFloat((0.5f - anchor.X) * w, (anchor.Y - 0.5f) * h);
+
+                        ElvaRo.RenderingDefinitions.PointFloat ctrPointRotated =
+                            MathRoutines.Rotate(new ElvaRo.RenderingDefinitions.PointFloat(ctrComponent.X, ctrComponent.Y), MathRoutines.DegreesAsRadians(objectAngle));
+
+                        ctr.X = ctr.X + (int)ctrPointRotated.X;
+                        ctr.Y = ctr.Y - (int)ctrPointRotated.Y;
+                        // After the centre has been moved to the anchored position, the shape is
+                        // built centre-anchored. Keeping the original anchor would apply the
+                        // offset twice.
+                        anchor.X = 0.5f;
+                        anchor.Y = 0.5f;
+                        double angConvUsed = 0.0f;
+                        double gradWithAngle = 0.0f;
+                        if (fill.m_enumGradientFillType == GradientFill.Cylindrical || fill.m_enumGradientFillType == GradientFill.Linear)
+                        { // Cylindrical support for vertical. 
+                            // A square non-rectangular shape skips the enlargement and keeps the
+                            // rectangle size, so fillW and fillH stay at rect.Width and
+                            // rect.Height and the gradient angle stays 0.
+                            if (bRectangle == true || (rect.Width != rect.Height))
+                            {
+
+                                float width = rect.Width;
+                                float height = rect.Height;
+                                angConvUsed = fill.m_dGradientDirection % 360;
+                                gradWithAngle = (objectAngle % 360 + angConvUsed) % 360;
+                                w = rect.Width;
+                                h = rect.Height;
+
+                                // The % operator keeps the sign in C#, so a negative direction is
+                                // brought into 0–360. For example, −30 becomes 330.
+                                if (angConvUsed < 0)
+                                {
+                                    angConvUsed = angConvUsed + 360;
+                                }
+
+                                // The angle is folded into 0–90, and width and height are swapped
+                                // for quadrants rotated a quarter turn. This lets one sin/cos
+                                // formula give the bounding box. For example, 120 becomes 30 with
+                                // the sides swapped.
+                                if (angConvUsed > 90 && angConvUsed <= 180)
+                                {
+                                    float h2 = height;
+                                    height = width;
+                                    width = h2;
+                                    angConvUsed = angConvUsed - 90;
+                                }
+                                else if (angConvUsed > 180 && angConvUsed <= 270)
+                                {
+                                    angConvUsed = angConvUsed - 180;
+                                }
+                                else if (angConvUsed > 270 && angConvUsed <= 360)
+                                {
+                                    float h2 = height;
+                                    height = width;
+                                    width = h2;
+                                    angConvUsed = angConvUsed - 270;
+                                }
+
+                                angConvUsed = MathRoutines.DegreesAsRadians(angConvUsed);
+                                double sin = Math.Sin(angConvUsed);
+                                double cos = Math.Cos(angConvUsed);
+                                // This is the bounding box of the rectangle rotated by the folded
+                                // angle, so the gradient quad covers it completely. For example, w
+                                // = 100, h = 50 at 30° gives fillW = ceil(86.6 + 25) = 112 and
+                                // fillH = ceil(50 + 43.3) = 94.
+                                fillW = (int)Math.Ceiling(width * cos + height * sin);
+                                fillH = (int)Math.Ceiling(width * sin + height * cos);
+
+                            }
+                        }
+                        if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
+                        {
+                            // The cylinder gets the gradient colour at both edges and the main
+                            // colour in the middle.
+                            m_rd.MakeCylinder(new ElvaRo.RenderingDefinitions.PointFloat(anchor.X, anchor.Y), ctr, fillW, fillH,
+                               (float)gradWithAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+                        }
+                        else if (fill.m_enumGradientFillType == GradientFill.Linear)
+                        {
+                            m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.PointFloat(anchor.X, anchor.Y), ctr, fillW, fillH, (float)gradWithAngle, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+                        }
+                        else
+                        {
+                            float minRectDimension = w < h ? w : h;
+
+                            // For a rectangle, the radial fill uses the diagonal plus 2 px so that
+                            // the circle reaches every corner. For example, w = 30, h = 40 gives
+                            // 50 + 2 = 52.
+                            if (bRectangle)
+                            { // ... pie. calculate diagonal lenght for rectangle
+                                minRectDimension = (int)Math.Sqrt(w * w + h * h) // take the diagonal lenght 
+                                    + 2;                                         // fill "1"px bigger area than rectangle diagonal
+                            }
+
+                            if (fill.m_enumGradientFillType == GradientFill.RadialStretched)
+                            {
+                                w = (int)(w * Math.Sqrt(2)) + 1;
+                                h = (int)(h * Math.Sqrt(2)) + 1;
+                                m_rd.MakeEllipseSectorDrawData(ctr, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(objectAngle),
+                                     w, h, fill.m_color, fill.m_colorGradient, minRectDimension, ref fill.m_ddFill);
+                            }
+                            else
+                            {
+                                ElvaRo.RenderingDefinitions.PointFloat[] texCoords = null;
+                                ElvaRo.RenderingDefinitions.RectangleRD texRect = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, 0, 0);
+
+
+                                // The radius is half the chosen dimension. The extra pixel in the
+                                // outer value extends the gradient slightly past the edge.
+                                m_rd.MakeCircleSectorDrawData(ctr, 0, Math.PI * 2, 0, 0, minRectDimension / 2,
+                                         fill.m_color, fill.m_colorGradient, (minRectDimension / 2) + 1, ref texCoords, ref texRect,
+                                        ref fill.m_ddFill);
+                            }
+                        }
+                        break;
+                    }
+            }
+            // A fill without a gradient is a solid rectangle in the main colour, using the same
+            // overload choice as the stencil.
+            if (fill.m_enumGradientFillType == GradientFill.None)
+            {
+                if (objectAngle % 90 == 0 && anchor.X == 0.5 && anchor.Y == 0.5)
+                {
+                    m_rd.MakeRectangle(rect, objectAngle, fill.m_color, fill.m_color, ref fill.m_ddFill);
+                }
+                else
+                {
+                    m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.PointFloat(anchor.X, anchor.Y), ctr, w, h, (float)objectAngle, fill.m_color, fill.m_color,
+                       ref fill.m_ddFill);
+                }
+            }
+            // Draw data may stay null if no branch built it, so drawing is skipped in that case.
+            if (fill.m_ddFill != null)
+            {
+                m_rd.DrawWithDrawData(fill.m_ddFill);
+            }
+
+            // The stencil is disabled after drawing so that later primitives are not clipped to
+            // this fill's shape.
+            if (enableStencil)
+            {
+                m_rd.DisableStencil();
+            }
+        }
+
+        // from 016 LightningChart.cs (DrawColoredFill)
+        /// <summary>
+        /// Draws the fill.
+        /// </summary>
+        internal void DrawColoredFill(ElvaRo.RenderingDefinitions.RectangleRD rect, double objectAngle, Fill fill, bool bRectangle, bool enableStencil)
+        {
+            if (fill == null || fill.m_enumStyle == SolidGradient.None)
+            {
+                return;
+            }
+
+            float w = rect.Width;
+            float h = rect.Height;
+
+            if (enableStencil)
+            {
+                ElvaRo.RenderingDefinitions.PointFloat ctrStencil =
+                    new ElvaRo.RenderingDefinitions.PointFloat((rect.X + rect.Width / 2.0f), (rect.Y + rect.Height / 2.0f));
+
+                ElvaRo.RenderingDefinitions.PointFloat anchorStencil =
+                    new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+
+                if (bRectangle)
+                {
+                    // With no anchor, only the angle decides whether the simple axis-aligned
+                    // rectangle overload can be used.
+                    if ((objectAngle % 90 == 0))
+                    {
+                        ElvaRo.RenderingDefinitions.RectangleRD rectStencil = rect;
+
+                        m_rd.MakeRectangle(rectStencil, objectAngle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
+                    }
+                    else
+                    {
+
+                        m_rd.MakeRectangle(anchorStencil, ctrStencil, w, h, (float)objectAngle, ColorRD.White, ColorRD.White,
+                            ref fill.m_ddStencil);
+                    }
+                }
+                else
+                {
+                    float minDimension = w < h ? w : h;
+
+                    if (fill.m_enumGradientFillType == GradientFill.RadialStretched)
+                    {
+                        w = (float)(w * Math.Sqrt(2)) + 1;
+                        h = (float)(h * Math.Sqrt(2)) + 1;
+                        m_rd.MakeEllipseSectorDrawData(ctrStencil, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(objectAngle),
+                             w, h, fill.m_color, fill.m_colorGradient, minDimension, ref fill.m_ddStencil);
+                    }
+                    else
+                    {
+                        ElvaRo.RenderingDefinitions.PointFloat[] texCoords = null;
+                        ElvaRo.RenderingDefinitions.RectangleRD texRect = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, 0, 0);
+
+
+                        m_rd.MakeCircleSectorDrawData(ctrStencil, 0, Math.PI * 2, 0, 0, minDimension / 2.0f,
+                                 fill.m_color, fill.m_colorGradient, minDimension / 2 + 1f, ref texCoords, ref texRect, ref fill.m_ddStencil);
+                    }
+                }
+                m_rd.ClearStencil(lmtfs, 0);
+                m_rd.DrawDataAsStencil(fill.m_ddStencil);
+            }
+
+            ElvaRo.RenderingDefinitions.PointFloat ctr =
+                    new ElvaRo.RenderingDefinitions.PointFloat(rect.X + rect.Width / 2.0f, rect.Y + rect.Height / 2.0f);
+
+            // w and h are reset because the RadialStretched stencil branch may have enlarged them
+            // by √2.
+            w = rect.Width;
+            h = rect.Height;
+
+            float width2 = rect.Width;
+            float height2 = rect.Height;
+            // Despite their names, scaledH starts as the width and scaledW as the height. They are
+            // used as the width and height arguments below, and imgCtr is built from them.
+            float scaledH = width2;
+            float scaledW = height2;
+            ElvaRo.RenderingDefinitions.PointFloat imgCtr =
+                new ElvaRo.RenderingDefinitions.PointFloat(rect.X + scaledH / 2.0f, rect.Y + scaledW / 2.0f);
+
+            // The direction is taken modulo 360 before adding the object angle, so their sum is
+            // reduced again. For example, an object at 350° with a 20° direction gives 10°.
+            double gradientAngle = fill.m_dGradientDirection % 360;
+            double gradWithAngle = (objectAngle % 360 + gradientAngle) % 360;
+
+            // The same folding and bounding-box rule as the anchored overload applies. For
+            // example, 100 × 50 at 30° gives 112 × 94.
+            if (bRectangle == true || (rect.Width != rect.Height))
+            {
+                if (gradientAngle < 0)
+                {
+                    gradientAngle = gradientAngle + 360;
+                }
+
+                if (gradientAngle > 90 && gradientAngle <= 180)
+                {
+                    float h2 = height2;
+                    height2 = width2;
+                    width2 = h2;
+                    gradientAngle = gradientAngle - 90;
+                }
+                else if (gradientAngle > 180 && gradientAngle <= 270)
+                {
+                    gradientAngle = gradientAngle - 180;
+                }
+                else if (gradientAngle > 270 && gradientAngle <= 360)
+                {
+                    float h2 = height2;
+                    height2 = width2;
+                    width2 = h2;
+                    gradientAngle = gradientAngle - 270;
+                }
+
+                gradientAngle = MathRoutines.DegreesAsRadians(gradientAngle);
+                double sin = Math.Sin(gradientAngle);
+                double cos = Math.Cos(gradientAngle);
+                scaledH = (int)Math.Ceiling(width2 * cos + height2 * sin);
+                scaledW = (int)Math.Ceiling(width2 * sin + height2 * cos);
+            }
+            else
+            { // rectangle is a circle
+                // For a circle, the bounding box does not change with angle, so only the unit
+                // conversion is done.
+                gradientAngle = MathRoutines.DegreesAsRadians(gradientAngle);
+            }
+
+            switch (fill.m_enumGradientFillType)
+            {
+                case GradientFill.None:
+                    break;
+                case GradientFill.RadialPerpendicularStretched:
+                case GradientFill.Linear:
+                case GradientFill.Cylindrical:
+                case GradientFill.RadialStretched:
+                    {
+                        ElvaRo.RenderingDefinitions.PointFloat anchorComponent = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+                        if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
+                        {
+                            // The cylinder and linear fills are centred on imgCtr, the rectangle's
+                            // own centre, with the enlarged bounding size.
+                            m_rd.MakeCylinder(anchorComponent, imgCtr, scaledH, scaledW, (float)gradWithAngle, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+                        }
+                        else if (fill.m_enumGradientFillType == GradientFill.Linear)
+                        {
+                            m_rd.MakeRectangle(anchorComponent, imgCtr, scaledH, scaledW, (float)gradWithAngle, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+                        }
+                        else
+                        {
+                            // The radial types use the original size, or the diagonal plus 2 for
+                            // rectangles, just as in the anchored overload.
+                            float minRectDimension = w < h ? w : h;
+
+                            if (bRectangle)
+                            { // ... pie. calculate diagonal lenght for rectangle
+                                minRectDimension = (int)Math.Sqrt(w * w + h * h) // take the diagonal lenght 
+                                    + 2;                                         // fill "1"px bigger area than rectangle diagonal
+                            }
+
+                            if (fill.m_enumGradientFillType == GradientFill.RadialStretched)
+                            {
+                                w = (int)(w * Math.Sqrt(2)) + 1;
+                                h = (int)(h * Math.Sqrt(2)) + 1;
+                                m_rd.MakeEllipseSectorDrawData(ctr, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(objectAngle),
+                                     w, h, fill.m_color, fill.m_colorGradient, minRectDimension, ref fill.m_ddFill);
+                            }
+                            else
+                            {
+                                ElvaRo.RenderingDefinitions.PointFloat[] texCoords = null;
+                                ElvaRo.RenderingDefinitions.RectangleRD texRect = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, 0, 0);
+
+
+                                m_rd.MakeCircleSectorDrawData(ctr, 0, Math.PI * 2, 0, 0, minRectDimension / 2,
+                                         fill.m_color, fill.m_colorGradient, (minRectDimension / 2) + 1, ref texCoords, ref texRect,
+                                        ref fill.m_ddFill);
+                            }
+                        }
+                        break;
+                    }
+            }
+            if (fill.m_enumGradientFillType == GradientFill.None)
+            {
+                if (objectAngle % 90 == 0)
+                {
+                    m_rd.MakeRectangle(rect, objectAngle, fill.m_color, fill.m_color, ref fill.m_ddFill);
+                }
+                else
+                {
+                    ElvaRo.RenderingDefinitions.PointFloat anchorComponent = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+                    m_rd.MakeRectangle(anchorComponent, ctr, w, h, (float)objectAngle, fill.m_color, fill.m_color, ref fill.m_ddFill);
+                }
+            }
+            if (fill.m_ddFill != null)
+            {
+                m_rd.DrawWithDrawData(fill.m_ddFill);
+            }
+            if (enableStencil)
+            {
+                m_rd.DisableStencil();
+            }
+        }
+
+        // from 016 LightningChart.cs (SaveRenderingProperties)
+        /// <summary>
+        /// Stores the current margins as a rectangle so RestoreRenderingProperties can put them
+        /// back after printing changes the layout.
+        /// </summary>
+        private void SaveRenderingProperties()
+        {
+            m_formPadding.X = m_viewXY.m_iMarginLeft;
+            m_formPadding.Y = m_viewXY.m_iMarginTop;
+            m_formPadding.Width = lmtct - (m_viewXY.m_iMarginLeft) - (m_viewXY.m_iMarginLeft);
+            m_formPadding.Height = lmtcs - (m_viewXY.m_iMarginTop) - (m_viewXY.m_iMarginBottom);
+        }
+
+        // from 016 LightningChart.cs (SetPrintRenderingProperties)
+        /// <summary>
+        /// Printing uses the vector print rectangle as the client size. The resize target is set to
+        /// the same values so that SizeChangedInt lays out for the print area.
+        /// </summary>
+        private void SetPrintRenderingProperties()
+        {
+            lmtct = (int)m_rectForVectorPrint.Width;
+            lmtcs = (int)m_rectForVectorPrint.Height;
+            lmtcu = lmtct;
+            lmtcv = lmtcs;
+            SizeChangedInt();
+        }
+
+        // from 016 LightningChart.cs (UpdateDPI)
+        internal void UpdateDPI()
+        {
+            // Awareness must be set before reading the system DPI, because the factors depend on
+            // it.
+            DpiHelper.DpiAware = lmtfw;
+            DpiHelper.UpdateDpiFromSystem();
+
+            m_fDPIXCoeff = DpiHelper.DpiXFactor;
+            m_fDPIYCoeff = DpiHelper.DpiYFactor;
+            // With no rendering device yet, the factors cannot be pushed. The flag records that
+            // the device must be told once it exists.
+            if (m_rd != null)
+            {
+                m_rd.SetDpiFactor(m_fDPIXCoeff, m_fDPIYCoeff, lmtfw);
+            }
+            else
+            {
+                lmtfx = true;
+            }
+        }
+
+        // from 016 LanneRen.2.cs (RenderCommonFinalObjects)
+        private void RenderCommonFinalObjects(bool licenseOk, int licenseStatus, int alfErrorLevel, string licenseFeatureError, bool frameRateLicenseLimited)
+        {
+
+            // draw the chart if license was ok
+            if (licenseOk)
+            {
+                if (this.m_listHorizontalScrollBars != null)
+                {
+                    foreach (HorizontalScrollBar scroll in this.m_listHorizontalScrollBars)
+                    {
+                        this.DrawScrollBar(scroll);
+                    }
+                }
+                if (this.m_listVerticalScrollBars != null)
+                {
+                    foreach (VerticalScrollBar scroll in this.m_listVerticalScrollBars)
+                    {
+                        this.DrawVerticalScrollBar(scroll);
+                    }
+                }
+
+                this.ibivr(this.lmtbt);
+            }
+
+            // Zoom-rectangle drawing is turned off before the overlays, whatever the licence
+            // result.
+            this.m_rd.ZoomRectEnabled = false;
+
+            if (this.m_chartOptions.m_bShowDebugData)
+            {
+                this.DrawDebugData();
+            }
+
+            bool academicLicense = (this.lmthp != null) ? (this.lmthp.IsAcademic) : (false);
+
+            // The status is compared as an int, so any value outside the known cases falls to
+            // default and shows the evaluation notice.
+            switch (licenseStatus)
+            {
+                case (int)LicenseStatus.NoLicense:
+                    this.DrawLicensingNag(AlfErrorMessageToString(AlfErrorLevel.NoLicenseAvailable));
+                    break;
+
+                case (int)LicenseStatus.ValidLicense:
+
+                    StringBuilder strbld = null;
+
+                    if (alfErrorLevel > 0)
+                    {
+                        // A Debugger level is suppressed only when the licence explicitly waives
+                        // the debugger restriction. Every other positive level is shown.
+                        if (alfErrorLevel != (int)AlfErrorLevel.Debugger ||
+                           (this.lmthp == null ||
+                            !this.lmthp.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense))
+                        {
+                            strbld = new StringBuilder();
+                            strbld.Append(AlfErrorMessageToString((AlfErrorLevel)alfErrorLevel));
+                        }
+                    }
+
+                    // The messages are joined with a line break, in this order: error level,
+                    // feature error, frame-rate limit. All of them share one notice.
+                    if (licenseFeatureError != null)
+                    {
+                        if (strbld == null)
+                        {
+                            strbld = new StringBuilder();
+                            strbld.Append(licenseFeatureError);
+                        }
+                        else
+                        {
+                            strbld.AppendLine();
+                            strbld.Append(licenseFeatureError);
+                        }
+                    }
+
+                    if (frameRateLicenseLimited)
+                    {
+                        if (strbld == null)
+                        {
+                            strbld = new StringBuilder();
+                        }
+                        else
+                        {
+                            strbld.AppendLine();
+                        }
+                        strbld.Append(LightningChart.m_strLimitedFrameRate);
+                    }
+
+                    // Only one notice is drawn. A combined licence message takes priority over
+                    // subscription-ended, which takes priority over academic.
+                    if (strbld != null)
+                    {
+                        //if any of the above is drawn
+                        this.DrawLicensingNag(strbld.ToString());
+                    }
+                    else if (this.lmtgr)
+                    {
+                        this.DrawSubscriptionEndedNag();
+                    }
+                    else if (academicLicense)
+                    {
+                        this.DrawAcademicNag();
+                    }
+
+                    break;
+
+                case (int)LicenseStatus.LicensedToEvaluation:
+                    if (alfErrorLevel > 0)
+                    {
+                        // show license information for any error level
+                        this.DrawLicensingNag(AlfErrorMessageToString((AlfErrorLevel)alfErrorLevel));
+                    }
+                    else
+                    {
+                        this.DrawEvaluationNag();
+
+                        // query evaluation license remaining time every 12 hours to reduce DLL calls
+                        int iTickCount = ibihj();
+
+                        // 3600000 * 12 is 43,200,000 ms, i.e. 12 hours. A zero last tick count
+                        // means the remaining days have never been read, so the first evaluation
+                        // frame always queries them.
+                        if (3600000 * 12 < ibihk(iTickCount, this.m_iLastTickCountForEvalLicense) ||
+                            this.m_iLastTickCountForEvalLicense == 0)
+                        {
+                            this.m_iLastTickCountForEvalLicense = iTickCount;
+                            ElvaRo.Licensing.LicenseHandler lh = new LicenseHandler();
+                            m_iLastRemainingUsageDaysForEvalLicense = lh.GetLicenseInfo().RemainingUsageDays;
+                        }
+
+                        // At 5 or fewer remaining days, the more urgent notice variant is used.
+                        if (this.m_iLastRemainingUsageDaysForEvalLicense <= 5)
+                        {
+                            this.DrawTrialAllmostOverNag(
+                                String.Format("Trial expiring in {0} days. Please click this or go to https://portal.chartvendor.example/ to get a license.", this.m_iLastRemainingUsageDaysForEvalLicense)
+                                , true);
+                        }
+                        else
+                        {
+                            this.DrawTrialAllmostOverNag(
+                                String.Format("Trial period left {0} days. Please click this or contact LanneRen tech support if you have any question.", this.m_iLastRemainingUsageDaysForEvalLicense)
+                                , false);
+                        }
+                    }
+
+                    break;
+
+                default:
+                    this.DrawEvaluationNag();
+                    break;
+            }
+
+            this.DrawHintTexts();
+        }
+
+        // from 016 LightningChart.6.cs (MeasureText)
+        /// <summary>
+        /// Measures text. Works from UI thread.
+        /// </summary>
+        /// <param name="text">Text to be measured</param>
+        /// <param name="font">WpfFont where to measure</param>
+        /// <returns>Resulting PointInt</returns>
+        public PointInt MeasureText(string text, WpfFont font)
+        {
+            if (m_rd == null || lmtgt == null || !CheckDrawingReady())
+                return new PointInt(0, 0);
+
+            ElvaRo.RenderingDefinitions.RectangleRD rRes =
+                m_rd.MeasureString(text, font.ToSharedFont());
+            // Divides device pixels by the DPI coefficients to get device-independent units, e.g.
+            // a width of 150 px at a coefficient of 1.5 gives 100; the result is truncated toward
+            // zero.
+            return new PointInt((int)(rRes.Width / m_fDPIXCoeff), (int)(rRes.Height / m_fDPIYCoeff));
+        }
+
+        // from 016 GCF.LanneRen.cs (DeploymentKeyLock)
+        /// <summary>
+        /// Because this lock object is static, one lock guards the key for all chart instances in
+        /// the process.
+        /// </summary>
+        private static object DeploymentKeyLock = new object();
+
+        // from 016 GCF.LanneRen.cs (m_iEngineInitFailCountLimit)
+        /// <summary>
+        /// Engine initialisation stops being retried after 10 failed attempts.
+        /// </summary>
+        private static readonly int m_iEngineInitFailCountLimit = 10;
+
+        // from 016 LightningChart.Fields.cs (m_fDPIYCoeff)
+        internal float m_fDPIYCoeff;
+
+        // from 016 LanneRen.12.cs (m_fDPIXCoeff)
+        /// <summary>
+        /// X DPI coefficient to compensate scaling, e.g. 150px font should be 112px font in 96 DPI system.
+        /// Interop cache.
+        /// Updated based on DpiScale const.
+        /// </summary>
+        [NonSerialized]
+        internal float m_fDPIXCoeff = 1f;
+
+        // from 016 GCF.LanneRen.cs (m_KeyDebugZoom)
+        /// <summary>
+        /// The Alt key is the default modifier for debug zoom, and it is shared by all instances.
+        /// </summary>
+        internal static ModKeys m_KeyDebugZoom = ModKeys.Alt;
+
+        // from 016 LightningChart.Fields.cs (m_iID)
+        internal int m_iID;
+
+        // from 016 LightningChart.Fields.cs (m_touchPointContainer)
+        internal TouchPointContainer m_touchPointContainer;
+
+        // from 016 LightningChart.Fields.cs (m_timerResizeUpdate)
+        internal System.Windows.Threading.DispatcherTimer m_timerResizeUpdate;
+
+        // from 016 LightningChart.42.cs (DrawColoredFillGDI)
+		private void DrawColoredFillGDI(RectangleRD rect, PointFloat anchor, double objectAngle, Fill fill, bool bRectangle)
+		{
+			PointFloat pointRectCenter = new PointFloat(rect.X + rect.Width / 2.0f, rect.Y + rect.Height / 2.0f);
+			float width = rect.Width;
+			float height = rect.Height;
+
+			// Pointoffset from the rectangle's center
+			PointFloat pointFAnchorCenterOffset = anchor;
+			// Example: anchor (0.5,0.5) gives offset (0,0). Anchor (0,1) on a 100x40 rect gives
+			// (50,20), with X measured rightwards and Y upwards, which is why Y is subtracted
+			// below.
+			PointFloat pointFFillOffset = new PointFloat(( 0.50f - anchor.X)*width, (anchor.Y - 0.50f)*height);
+			// The offset of the anchor from the centre is rotated by the object angle, so a
+			// non-centre anchor still moves the fill along the rotated axes. The casts below
+			// truncate it to whole pixels.
+			PointFloat pointFTrueFillOffset = MathRoutines.Rotate(new PointFloat(pointFFillOffset.X, pointFFillOffset.Y), -MathRoutines.DegreesAsRadians(-objectAngle));
+			pointRectCenter.X += (int)pointFTrueFillOffset.X;
+			pointRectCenter.Y -= (int)pointFTrueFillOffset.Y;
+
+			PointFloat a = new PointFloat(0.5f, 0.5f);
+			DrawDataGdi dataGdi = null;
+			// The gradient angle is reduced modulo 360 and added to the object's own rotation. C#
+			// % keeps the sign, so negative angles stay negative, for example -30.
+			double dAngle = fill.m_dGradientDirection % 360.0;
+
+			// Total rectangle rotation angle
+			double dAnglePlusFill = (objectAngle % 360.0 + dAngle) % 360.0;
+
+		    if(bRectangle)
+			{
+				// The axis-aligned overload takes the gradient angle but no anchor. It is used
+				// only when the rotation is a multiple of 90 degrees and the anchor is the exact
+				// centre. Every other case goes through the centre-point overload, which takes no
+				// gradient angle.
+				if(objectAngle % 90.0 == 0 && pointFAnchorCenterOffset.X == 0.5 && pointFAnchorCenterOffset.Y == 0.5)
+					dataGdi = lmtlq.MakeRectangle(rect, 
+						objectAngle, 
+						fill.m_color, 
+						fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient, 
+						dAnglePlusFill);
+				else
+					dataGdi = lmtlq.MakeRectangle(a.ToRenderingType(), pointRectCenter.ToRenderingType(), width, height, (float)objectAngle, fill.m_color, fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient);
+		    }
+			else
+				dataGdi = lmtlq.MakeRectangle(rect, 0, 
+					fill.m_color, 
+					fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient, 
+					dAnglePlusFill);
+
+			lmtlq.DrawWithDrawData(dataGdi, true);
+		}
+
+        // from 016 LightningChart.Markers.X.cs (MakeMinorTicksFromMajorTickCoordsLog)
+        private PointFloat[] MakeMinorTicksFromMajorTickCoordsLog(PointFloat[] majorTickCoords, double[] majorTickValues, bool isXAxis, int minorDivCount,
+            float edge1, float edge2, float segmentLimit1, float segmentLimit2, bool axisReversed, double logBase, Axes.AxisBase axis,
+            out double[] minorTickValues)
+        {
+            // Each major tick is a line of two points, so the tick count is half the coordinate
+            // count.
+            int majorTickCount = majorTickCoords.Length / 2;
+            if (majorTickCount == 0)
+            {
+                minorTickValues = null;
+                return null;
+            }
+
+            // Same capacity rule as the linear case: (majors - 1) gaps plus two edge spans of
+            // minorDivCount. Here k runs from 0, so every loop can write minorDivCount ticks, and
+            // the major tick positions themselves are emitted again as minor ticks.
+            int minorTicksMax = (majorTickCount - 1) * minorDivCount + 2 * minorDivCount;
+            PointFloat[] points = new PointFloat[2 * minorTicksMax]; //2 points per line
+            minorTickValues = new double[minorTicksMax];
+            int index = 0;
+
+            float tickCoord;
+            double tickDiff, tickValue;
+
+            Axes.AxisX x_axis = null; Axes.AxisY y_axis = null;
+            if(isXAxis)
+                x_axis = axis as Axes.AxisX;
+            else
+                y_axis = axis as Axes.AxisY;
+
+            //minor tick maker
+            for (int i = 0; i < majorTickCount - 1; i++)
+            {
+                // On a log axis the step is linear inside one decade. From 10 to 100 with 9
+                // divisions the step is 10, giving 10, 20 ... 90.
+                tickDiff = (majorTickValues[i + 1] - majorTickValues[i]) / minorDivCount;
+                tickValue = majorTickValues[i];
+
+                if (isXAxis)
+                {
+                    for (int k = 0; k < minorDivCount; k++)
+                    {
+                        tickCoord = x_axis.ValueToCoordNonDPI(tickValue, false, null);
+
+                        if (segmentLimit1 <= tickCoord && tickCoord <= segmentLimit2)
+                        {
+                            points[index].X = tickCoord;
+                            points[index].Y = edge1;
+                            points[index + 1].X = tickCoord;
+                            points[index + 1].Y = edge2;
+
+                            // index advances two points per tick, so index / 2 keeps
+                            // minorTickValues aligned with the point pairs.
+                            minorTickValues[index / 2] = tickValue;
+
+                            index += 2;
+                        }
+
+                        tickValue += tickDiff;
+                    }
+                }
+                else //Y axis
+                {
+                    for (int k = 0; k < minorDivCount; k++)
+                    {
+                        // The Y conversion receives the segment start and its length, so the Y
+                        // test below uses the same segment as the conversion.
+                        tickCoord = y_axis.ValueToCoord(tickValue, segmentLimit1, segmentLimit2 - segmentLimit1);
+
+                        if (segmentLimit1 <= tickCoord && tickCoord <= segmentLimit2)
+                        {
+                            points[index].X = edge1;
+                            points[index].Y = tickCoord;
+                            points[index + 1].X = edge2;
+                            points[index + 1].Y = tickCoord;
+
+                            minorTickValues[index / 2] = tickValue;
+
+                            index += 2;
+                        }
+
+                        tickValue += tickDiff;
+                    }
+                }
+            }
+
+            //low end case
+            tickValue = majorTickValues[0];
+            // Below the first major the span runs down to major / logBase. With major 10, base 10
+            // and 9 divisions the step is (10 - 1) / 9 = 1, giving 10, 9, 8 ... 2.
+            tickDiff = (majorTickValues[0] - majorTickValues[0] / logBase) / minorDivCount;
+
+            for (int k = 0; k < minorDivCount; k++)
+            {
+                if (isXAxis)
+                {
+                    tickCoord = x_axis.ValueToCoordNonDPI(tickValue, false, null);
+                    if (segmentLimit1 <= tickCoord && tickCoord <= segmentLimit2)
+                    {
+                        points[index].X = tickCoord;
+                        points[index].Y = edge1;
+                        points[index + 1].X = tickCoord;
+                        points[index + 1].Y = edge2;
+                        minorTickValues[index / 2] = tickValue;
+
+                        index += 2;
+                    }
+                }
+                else //Y axis
+                {
+                    tickCoord = y_axis.ValueToCoord(tickValue, segmentLimit1, segmentLimit2 - segmentLimit1);
+                    if (segmentLimit1 <= tickCoord && tickCoord <= segmentLimit2)
+                    {
+                        points[index].X = edge1;
+                        points[index].Y = tickCoord;
+                        points[index + 1].X = edge2;
+                        points[index + 1].Y = tickCoord;
+                        minorTickValues[index / 2] = tickValue;
+
+                        index += 2;
+                    }
+                }
+
+                tickValue -= tickDiff;
+            }
+
+            //high end case
+            int last_major = majorTickCount - 1;
+            tickValue = majorTickValues[last_major];
+            // Above the last major the span runs up to major * logBase. With major 100, base 10
+            // and 9 divisions the step is 100, giving 100, 200 ... 900.
+            tickDiff = (majorTickValues[last_major] * logBase - majorTickValues[last_major]) / minorDivCount;
+
+            for (int k = 0; k < minorDivCount; k++)
+            {
+                if (isXAxis)
+                {
+                    tickCoord = x_axis.ValueToCoordNonDPI(tickValue, false, null);
+                    if (segmentLimit1 <= tickCoord && tickCoord <= segmentLimit2)
+                    {
+                        points[index].X = tickCoord;
+                        points[index].Y = edge1;
+                        points[index + 1].X = tickCoord;
+                        points[index + 1].Y = edge2;
+                        minorTickValues[index / 2] = tickValue;
+
+                        index += 2;
+                    }
+                }
+                else //Y axis
+                {
+                    tickCoord = y_axis.ValueToCoord(tickValue, segmentLimit1, segmentLimit2 - segmentLimit1);
+                    if (segmentLimit1 <= tickCoord && tickCoord <= segmentLimit2)
+                    {
+                        points[index].X = edge1;
+                        points[index].Y = tickCoord;
+                        points[index + 1].X = edge2;
+                        points[index + 1].Y = tickCoord;
+                        minorTickValues[index / 2] = tickValue;
+
+                        index += 2;
+                    }
+                }
+
+                tickValue += tickDiff;
+            }
+
+            // Both arrays are trimmed together so the values stay paired one to one with the point
+            // pairs.
+            if (index < minorTicksMax * 2)
+            {
+                Array.Resize<PointFloat>(ref points, index);
+                Array.Resize<double>(ref minorTickValues, index / 2);
+            }
+
+            return points;
+        }
+
+        // from 016 LightningChart.Markers.X.cs (MakeMinorTicksFromMajorTickValuesLinear)
+        private PointFloat[] MakeMinorTicksFromMajorTickValuesLinear(double[] majorTickValues, Axes.AxisXYBase axis, double axisMin, double axisMax, double xFactor, double width, float edge1, float edge2, float segmentLimit1, float segmentLimit2)
+        {
+            Axes.AxisX x_axis = axis as Axes.AxisX;
+            Axes.AxisY y_axis = axis as Axes.AxisY;
+
+            bool bReversed = axis.m_bReversed;
+
+            float currentSegmentLimit1 = segmentLimit1;
+            float currentSegmentLimit2 = segmentLimit2;
+
+            // The limits are swapped only for the clipping tests below; coordinate conversion
+            // keeps the unswapped pair in currentSegmentLimit1/2. On a reversed axis the lower
+            // edge of the range lies at the larger coordinate.
+            if (bReversed)
+            {
+                float swap = segmentLimit1;
+                segmentLimit1 = segmentLimit2;
+                segmentLimit2 = swap;
+            }
+
+            int divCount = axis.m_iMinorDivCount;
+
+            int iMajorTicks = majorTickValues.Length;
+            if (iMajorTicks == 0)
+                return null;
+
+            // Capacity covers (majors - 1) gaps plus two edge spans of divCount each. With 5
+            // majors and divCount 4 that is 4*4 + 8 = 24 ticks, 48 points. Each edge loop writes
+            // at most divCount - 1, so this never overflows.
+            int iMinorTicksMax = (iMajorTicks - 1) * divCount + 2 * divCount;
+            PointFloat[] points = new PointFloat[2 * iMinorTicksMax]; //2 points per line
+
+            int index = 0;
+
+            double tickValue1 = majorTickValues[0];
+            // With a single major tick there is no neighbour to measure, so the axis major step
+            // stands in for the spacing.
+            double tickValue2 = tickValue1 + axis.m_dMajorDivMagnitude;
+            if (1 < iMajorTicks)
+                tickValue2 = majorTickValues[1];
+
+            double tickDiff = (tickValue2 - tickValue1) / divCount;
+
+            // major tick case
+            for (int i = 0; i < iMajorTicks - 1; i++)
+            {
+                tickValue1 = majorTickValues[i];
+                tickValue2 = majorTickValues[i + 1];
+
+                tickDiff = (tickValue2 - tickValue1) / divCount;
+
+                // k starts at 1 and stops before divCount so the major ticks themselves are not
+                // repeated as minor ticks. divCount 4 gives three minor ticks per gap.
+                for (int k = 1; k < divCount; k++)
+                {
+                    double value = tickValue1 + (tickDiff * k);
+
+                    if (null != x_axis)
+                    {
+                        float coord = MathRoutines.RoundToInt((float)x_axis.ValueToCoordNonDPId(axisMin, 0.0, 0.0, value, xFactor, width, currentSegmentLimit1, currentSegmentLimit2));
+                        points[index].X = coord;
+                        points[index].Y = edge1;
+                        points[index + 1].X = coord;
+                        points[index + 1].Y = edge2;
+                    }
+                    else
+                    {
+                        float coord = MathRoutines.RoundToInt((float)y_axis.ValueToCoordNonDPI(value));
+                        points[index].X = edge1;
+                        points[index].Y = coord;
+                        points[index + 1].X = edge2;
+                        points[index + 1].Y = coord;
+                    }
+
+                    index += 2;
+                }
+            }
+
+            //lower case
+            tickValue1 = majorTickValues[0];
+            // The spacing below the first major is taken from the first gap, so ticks below it
+            // continue with the same step.
+            tickValue2 = tickValue1 + axis.m_dMajorDivMagnitude;
+            if (1 < iMajorTicks)
+                tickValue2 = majorTickValues[1];
+
+            tickDiff = (tickValue2 - tickValue1) / divCount;
+
+            for (int k = 1; k < divCount; k++)
+            {
+                // Values run downwards from the first major. Only those landing on the visible
+                // side of the lower limit are kept; for X that is segmentLimit1, for Y
+                // segmentLimit2, because screen Y grows downwards.
+                double value = tickValue1 - (tickDiff * k);
+
+                if (null != x_axis)
+                {
+                    float coord = MathRoutines.RoundToInt((float)x_axis.ValueToCoordNonDPId(axisMin, 0.0, 0.0, value, xFactor, width, currentSegmentLimit1, currentSegmentLimit2));
+
+                    if ((coord >= segmentLimit1 && !bReversed)
+                        || (coord <= segmentLimit1 && bReversed))
+                    {
+                        points[index].X = coord;
+                        points[index].Y = edge1;
+                        points[index + 1].X = coord;
+                        points[index + 1].Y = edge2;
+
+                        index += 2;
+                    }
+                }
+                else
+                {
+                    float coord = MathRoutines.RoundToInt((float)y_axis.ValueToCoordNonDPI(value));
+
+                    if ((coord <= segmentLimit2 && !bReversed)
+                        || (coord >= segmentLimit2 && bReversed))
+                    {
+                        points[index].X = edge1;
+                        points[index].Y = coord;
+                        points[index + 1].X = edge2;
+                        points[index + 1].Y = coord;
+
+                        index += 2;
+                    }
+                }
+            }
+
+            //upper case
+            tickValue1 = majorTickValues[iMajorTicks - 1];
+
+            for (int k = 1; k < divCount; k++)
+            {
+                double value = tickValue1 + (tickDiff * k);
+
+                if (null != x_axis)
+                {
+                    float coord = MathRoutines.RoundToInt((float)x_axis.ValueToCoordNonDPId(axisMin, 0.0, 0.0, value, xFactor, width, currentSegmentLimit1, currentSegmentLimit2));
+
+                    if ((coord <= segmentLimit2 && !bReversed)
+                        || (coord >= segmentLimit2 && bReversed))
+                    {
+                        points[index].X = coord;
+                        points[index].Y = edge1;
+                        points[index + 1].X = coord;
+                        points[index + 1].Y = edge2;
+
+                        index += 2;
+                    }
+                }
+                else
+                {
+                    float coord = MathRoutines.RoundToInt((float)y_axis.ValueToCoordNonDPI(value));
+
+                    if ((coord >= segmentLimit1 && !bReversed)
+                        || (coord <= segmentLimit1 && bReversed))
+                    {
+                        points[index].X = edge1;
+                        points[index].Y = coord;
+                        points[index + 1].X = edge2;
+                        points[index + 1].Y = coord;
+
+                        index += 2;
+                    }
+                }
+            }
+
+            // The buffer is sized for every possible tick, but edge ticks outside the segment are
+            // skipped, so it is trimmed to the pairs actually written; callers get exactly two
+            // points per minor tick.
+            if (index < iMinorTicksMax * 2)
+                Array.Resize<PointFloat>(ref points, index);
+
+            return points;
+        }
+
+        // from 016 LightningChart.Funcs.Render.cs (InitializeMultiColorPaletteShader)
+        private void InitializeMultiColorPaletteShader(AxisY axisY, ValueRangePalette palette)
+        {
+            // A logarithmic axis with a non-gradient palette uses the linear paletted shaders.
+            // Only gradients have logarithmic variants.
+            LineSeriesShaderIndex lineSeriesShaderIndex = dgjth.LinearPalettedShaderYAxisNonReversed;
+            if (axisY.m_scaleType == AxisScaleType.Linear)
+            {
+                if (palette.m_type == PaletteType.Gradient)
+                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.LinearGradientShaderYAxisReversed : dgjth.LinearGradientShaderYAxisNonReversed;
+                else
+                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.LinearPalettedShaderYAxisReversed : dgjth.LinearPalettedShaderYAxisNonReversed;
+            }
+            else //if logarithmic
+            {
+                if (palette.m_type == PaletteType.Gradient)
+                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.LogGradientShaderYAxisReversed : dgjth.LogGradientShaderYAxisNonReversed;
+                else
+                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.LinearPalettedShaderYAxisReversed : dgjth.LinearPalettedShaderYAxisNonReversed;
+            }
+
+            // With no sorted steps, the shader index and range are not set, so the effect keeps
+            // its previous values.
+            if (palette.m_listSortedScaledPaletteSteps.Count < 1)
+                return;
+
+            SetMultiColorPaletteToShader(axisY, palette, false);
+
+            m_rd.CurrentEffectSetValue("ShaderIndex", (int)lineSeriesShaderIndex);
+            // The palette spans from its minimum value to the end of its last sorted step, in
+            // non-DPI screen Y.
+            float minCoord = axisY.ValueToCoordNonDPI(palette.m_dMinValue);
+            float maxCoord = axisY.ValueToCoordNonDPI(palette.m_listSortedScaledPaletteSteps[palette.m_listSortedScaledPaletteSteps.Count - 1].m_dMaxValue);
+            m_rd.CurrentEffectSetValue("PaletteMinYCoordinate", minCoord);
+            m_rd.CurrentEffectSetValue("PaletteMaxYCoordinate", maxCoord);
+            m_rd.CurrentEffectCommitChanges();
+        }
+
+        // from 016 LightningChart.Funcs.Render.cs (IsAtLeastOneSeriesMarkerVisible)
+        /// <summary>
+        /// A null marker list counts as no visible markers.
+        /// </summary>
+        bool IsAtLeastOneSeriesMarkerVisible(PointLineSeriesBase series)
+        {
+            int cnt = series.m_listSeriesEventMarkers != null ? series.m_listSeriesEventMarkers.Count : 0;
+            for (int i = 0; i < cnt; i++)
+                if (series.m_listSeriesEventMarkers[i].m_bVisible)
+                    return true;
+            return false;
+        }
+
+        // from 016 LanneRen.21.cs (SetIntensityPaletteToShaderByWireFrame)
+    private void SetIntensityPaletteToShaderByWireFrame(IntensitySeriesBase series)
+    {
+      int count = 0; bool usePalette = false;
+      if (series.m_wireframeType == SurfaceWireframeType.WireframePalettedByValue)
+        usePalette = true;
+      if (usePalette)
+      {
+        int paletteCount = series.m_palette.m_listSortedScaledPaletteSteps.Count;
+        for (int i = 0; i < paletteCount; i++)
+        {
+          m_rd.CurrentEffectSetValue("ContourPaletteEntryEndValue[" + i.ToString() + "]", (float)series.m_palette.m_listSortedScaledPaletteSteps[i].m_dMaxValue);
+          m_rd.CurrentEffectSetValue("ContourPaletteEntryColor[" + i.ToString() + "]", series.m_palette.m_listSortedScaledPaletteSteps[i].m_color.ToRawColor4());
+          count++;
+        }
+
+        m_rd.CurrentEffectSetValue("ContourPaletteEntryCount", count);
+        m_rd.CurrentEffectCommitChanges();
+      }
+    }
+
+        // from 016 LightningChart.20.cs (DrawSeriesTitles)
+		/// <summary>
+		/// Builds, clips and draws the titles of every visible series, grouped per Y axis. It also
+		/// keeps the auto label locator in step: placed titles are registered as fixed obstacles,
+		/// and free auto-placed titles are handed over as movable items.
+		/// </summary>
+		private void DrawSeriesTitles()
+		{
+			float num;
+			float num2;
+			PointFloat pointFloat2 = new PointFloat(0f, 0f);
+			// Titles are sorted into three lists by clipping mode. Titles that are not clipped,
+			// titles clipped to the graph area and titles clipped to their own stacked Y segment
+			// are each drawn in a separate pass after the loop.
+			List<BatchTextDrawItem> lbtitemsNone = new List<BatchTextDrawItem>();
+			List<BatchTextDrawItem> lbtitemsClipped = new List<BatchTextDrawItem>();
+			List<BatchTextDrawItem> lbtitemsYed = new List<BatchTextDrawItem>();
+			List<BatchTextDrawItem> list = lbtitemsNone;
+			Alignment stringAlignmentBasedVert = Alignment.Center;
+			Alignment stringAlignmentBasedHor = Alignment.Center;
+			// The list of titles drawn in the previous pass is emptied first, so titles of series
+			// that are now hidden or skipped do not stay in it.
+			this.m_viewXY.m_listSeriesTitles.DisposeAllAndClear<BatchTextDrawItem>();
+			if (this.m_viewXY.m_listYAxes != null)
+			{
+				foreach (AxisY axisY in this.m_viewXY.m_listYAxes ?? EmptyList<AxisY>.Value)
+				{
+					IList<SeriesBaseXY> seriesOfAxisY = this.m_viewXY.GetSeriesOfAxisY(axisY);
+					float num3;
+					float num4;
+					// num3 and num4 are the top and height of this axis' graph segment. They are
+					// used for vertical alignment, for the value-to-coordinate conversion and for
+					// stack segment clipping.
+					axisY.GetGraphSegmentTopAndHeight(out num3, out num4);
+					foreach (SeriesBaseXY seriesBaseXY in seriesOfAxisY)
+					{
+						BorderedFilledTitle borderedFilledTitle = null;
+						bool limitTitleToinsideGraphMargins = true;
+						if (seriesBaseXY.m_bVisible)
+						{
+							// A series whose owner, chart or axes are not set gets them reassigned
+							// before its axes are used below.
+							if (!seriesBaseXY.opjyo(this.m_viewXY))
+							{
+								seriesBaseXY.SetSubNodeOwners(this.m_viewXY);
+							}
+							// A series without an assigned X or Y axis index is skipped without
+							// drawing its title.
+							if (seriesBaseXY.m_iAssignXAxisIndex < 0 || seriesBaseXY.m_iAssignYAxisIndex < 0)
+							{
+								continue;
+							}
+							if (!this.m_viewXY.CheckAndUpdateSeriesXAxis(seriesBaseXY))
+							{
+								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for series when trying to draw titles.", false);
+							}
+							if (!this.m_viewXY.CheckAndUpdateSeriesYAxis(seriesBaseXY))
+							{
+								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for series when trying to draw titles.", false);
+							}
+							bool flag = false;
+							RenderTitleState renderTitleState = RenderTitleState.DoNotRender;
+							// Series kinds that share the SeriesTitle layout: the position comes
+							// from alignment within the margins and the axis segment.
+							if (seriesBaseXY is PointLineSeriesBase || seriesBaseXY is BarSeries || seriesBaseXY is StockSeries || seriesBaseXY is IntensitySeriesBase || seriesBaseXY is LineCollection || seriesBaseXY is BlockSeriesBase)
+							{
+								SeriesTitle seriesTitle = null;
+								if (seriesBaseXY is PointLineSeriesBase)
+								{
+									seriesTitle = ((PointLineSeriesBase)seriesBaseXY).m_title;
+								}
+								else if (seriesBaseXY is BarSeries)
+								{
+									seriesTitle = ((BarSeries)seriesBaseXY).m_title;
+								}
+								else if (seriesBaseXY is StockSeries)
+								{
+									seriesTitle = ((StockSeries)seriesBaseXY).m_title;
+								}
+								else if (seriesBaseXY is IntensitySeriesBase)
+								{
+									seriesTitle = ((IntensitySeriesBase)seriesBaseXY).m_title;
+								}
+								else if (seriesBaseXY is LineCollection)
+								{
+									seriesTitle = ((LineCollection)seriesBaseXY).m_title;
+								}
+								else if (seriesBaseXY is BlockSeriesBase)
+								{
+									seriesTitle = ((BlockSeriesBase)seriesBaseXY).m_title;
+								}
+								// Stack segment clipping takes priority over the title's own
+								// graph-margin clipping when the list is chosen.
+								if (seriesBaseXY.m_bLimitYToStackSegment)
+								{
+									list = lbtitemsYed;
+								}
+								else if (seriesTitle.m_bLimitInsideGraphMargins)
+								{
+									list = lbtitemsClipped;
+								}
+								else
+								{
+									list = lbtitemsNone;
+								}
+								// A hidden title still feeds the series' points to the auto label
+								// locator when auto placement is on. Auto-placed titles of other
+								// series then avoid these points. Bar, stock and intensity series
+								// add nothing here.
+								if (!seriesTitle.m_bVisible)
+								{
+									if (!this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+									{
+										continue;
+									}
+									if (seriesBaseXY is PointLineSeriesBase)
+									{
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as PointLineSeriesBase);
+										continue;
+									}
+									if (seriesBaseXY is LineCollection)
+									{
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as LineCollection);
+										continue;
+									}
+									if (!(seriesBaseXY is BlockSeriesBase))
+									{
+										continue;
+									}
+									this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as BlockSeriesBase);
+									continue;
+								}
+								else
+								{
+									borderedFilledTitle = seriesTitle;
+									limitTitleToinsideGraphMargins = seriesTitle.m_bLimitInsideGraphMargins;
+									// Priority order: a user drag overrides auto placement, and
+									// auto placement applies only when it is enabled both on the
+									// chart and on the title.
+									if (seriesTitle.m_bDraggedByUser)
+									{
+										renderTitleState = RenderTitleState.MovedByUser;
+									}
+									else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+									{
+										if (seriesTitle.m_bAutoPlacement)
+										{
+											if (seriesTitle.m_bLockAutoPosition)
+											{
+												renderTitleState = RenderTitleState.AutolabelLocked;
+											}
+											else
+											{
+												renderTitleState = RenderTitleState.AutolabelFree;
+											}
+										}
+										else
+										{
+											renderTitleState = RenderTitleState.Location;
+										}
+									}
+									else
+									{
+										renderTitleState = RenderTitleState.Location;
+									}
+								}
+								if (renderTitleState == RenderTitleState.Location)
+								{
+									// With an outer border, the anchor is moved inward by the
+									// border width, so the border stays inside the margin or
+									// segment edge.
+									bool flag2 = seriesTitle.m_border.m_style == BorderType.Outer;
+									float num5 = (float)seriesTitle.m_border.m_dWidth;
+									limitTitleToinsideGraphMargins = seriesTitle.m_bLimitInsideGraphMargins;
+									num2 = 0f;
+									num = 0f;
+									if (seriesTitle.m_enumHorizAlign == AlignmentHorizontal.Left)
+									{
+										// The one-pixel inset keeps the title off the left margin
+										// line. Far alignment makes the text extend to the right
+										// of the anchor.
+										num2 = (float)(this.m_viewXY.m_iMarginLeft + 1);
+										if (flag2)
+										{
+											num2 += num5;
+										}
+										stringAlignmentBasedHor = Alignment.Far;
+									}
+									else if (seriesTitle.m_enumHorizAlign == AlignmentHorizontal.Center)
+									{
+										// This is integer division, so the center is truncated.
+										// For example, margins of 50 and 30 on a client width of
+										// 801 give (50 + 801 - 30) / 2 = 410.
+										num2 = (float)((this.m_viewXY.m_iMarginLeft + this.lmtct - this.m_viewXY.m_iMarginRight) / 2);
+										stringAlignmentBasedHor = Alignment.Center;
+									}
+									else
+									{
+										num2 = (float)(this.lmtct - this.m_viewXY.m_iMarginRight - 1);
+										if (flag2)
+										{
+											num2 -= num5;
+										}
+										stringAlignmentBasedHor = Alignment.Near;
+									}
+									if (seriesTitle.m_enumVertAlign == AlignmentVertical.Top)
+									{
+										num = num3;
+										if (flag2)
+										{
+											num += num5;
+										}
+										stringAlignmentBasedVert = Alignment.Far;
+									}
+									else if (seriesTitle.m_enumVertAlign == AlignmentVertical.Center)
+									{
+										// For a polygon series centred horizontally, num is left
+										// unchanged, so it keeps whatever value it had before.
+										if (!(seriesBaseXY is PolygonSeries) || seriesTitle.m_enumHorizAlign != AlignmentHorizontal.Center)
+										{
+											// This is the vertical middle of the segment. For
+											// example, a top of 100 and a height of 200 give 200.
+											num = (num3 + num3 + num4) / 2f;
+										}
+										stringAlignmentBasedVert = Alignment.Center;
+									}
+									else
+									{
+										num = num3 + num4;
+										if (flag2)
+										{
+											num -= num5;
+										}
+										stringAlignmentBasedVert = Alignment.Near;
+									}
+									// The user offset is applied after alignment, so it shifts the
+									// aligned anchor point rather than replacing it.
+									num2 += (float)seriesTitle.m_offset.m_iX;
+									num += (float)seriesTitle.m_offset.m_iY;
+									if (seriesTitle.m_shadow.m_style == TextShadowStyle.DropShadow)
+									{
+										new PointFloat(num2 + (float)seriesTitle.m_shadow.m_offset.m_iX, num + (float)seriesTitle.m_shadow.m_offset.m_iY);
+									}
+									else if (seriesTitle.m_shadow.m_style == TextShadowStyle.HighContrast)
+									{
+										new PointFloat(num2, num);
+									}
+									pointFloat2 = new PointFloat(num2, num);
+								}
+							}
+							else if (seriesBaseXY is PolygonSeries)
+							{
+								// flag marks polygon and band titles. For these, the draw
+								// rectangle is not recomputed here and nothing is drawn or queued
+								// in this method. Only the locator bookkeeping below runs.
+								flag = true;
+								renderTitleState = RenderTitleState.DoNotRender;
+								PolygonSeriesTitle title = (seriesBaseXY as PolygonSeries).m_title;
+								if (!title.m_bVisible)
+								{
+									continue;
+								}
+								borderedFilledTitle = title;
+								if (title.m_bDraggedByUser)
+								{
+									renderTitleState = RenderTitleState.MovedByUser;
+								}
+								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+								{
+									if (title.m_bAutoPlacement)
+									{
+										if (title.m_bLockAutoPosition)
+										{
+											renderTitleState = RenderTitleState.AutolabelLocked;
+										}
+										else
+										{
+											renderTitleState = RenderTitleState.AutolabelFree;
+										}
+									}
+									else
+									{
+										renderTitleState = RenderTitleState.Location;
+									}
+								}
+								else
+								{
+									renderTitleState = RenderTitleState.Location;
+								}
+							}
+							else if (seriesBaseXY is ConstantLine)
+							{
+								ConstantLine constantLine = seriesBaseXY as ConstantLine;
+								SeriesTitle title2 = constantLine.m_title;
+								if (!title2.m_bVisible)
+								{
+									continue;
+								}
+								if (seriesBaseXY.m_bLimitYToStackSegment)
+								{
+									list = lbtitemsYed;
+								}
+								else if (title2.m_bLimitInsideGraphMargins)
+								{
+									list = lbtitemsClipped;
+								}
+								else
+								{
+									list = lbtitemsNone;
+								}
+								borderedFilledTitle = title2;
+								limitTitleToinsideGraphMargins = title2.m_bLimitInsideGraphMargins;
+								if (title2.m_bDraggedByUser)
+								{
+									renderTitleState = RenderTitleState.MovedByUser;
+								}
+								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+								{
+									if (title2.m_bAutoPlacement)
+									{
+										if (title2.m_bLockAutoPosition)
+										{
+											renderTitleState = RenderTitleState.AutolabelLocked;
+										}
+										else
+										{
+											renderTitleState = RenderTitleState.AutolabelFree;
+										}
+									}
+									else
+									{
+										renderTitleState = RenderTitleState.Location;
+									}
+								}
+								else
+								{
+									renderTitleState = RenderTitleState.Location;
+								}
+								if (renderTitleState == RenderTitleState.Location)
+								{
+									if (title2.m_enumHorizAlign == AlignmentHorizontal.Left)
+									{
+										num2 = (float)(this.m_viewXY.m_iMarginLeft + 1);
+										if (title2.m_border.m_style == BorderType.Outer)
+										{
+											num2 += (float)title2.m_border.m_dWidth;
+										}
+										stringAlignmentBasedHor = Alignment.Far;
+									}
+									else if (title2.m_enumHorizAlign == AlignmentHorizontal.Center)
+									{
+										num2 = (float)((this.m_viewXY.m_iMarginLeft + this.lmtct - this.m_viewXY.m_iMarginRight) / 2);
+										stringAlignmentBasedHor = Alignment.Center;
+									}
+									else
+									{
+										num2 = (float)(this.lmtct - this.m_viewXY.m_iMarginRight - 1);
+										if (title2.m_border.m_style == BorderType.Outer)
+										{
+											num2 -= (float)title2.m_border.m_dWidth;
+										}
+										stringAlignmentBasedHor = Alignment.Near;
+									}
+									// The vertical anchor is the line's Y value converted to a
+									// pixel row within the segment, rounded to a whole pixel.
+									num = (float)MathRoutines.RoundToInt(constantLine.m_axisY.ValueToCoord(constantLine.m_dValue, num3, num4));
+									if (title2.m_enumVertAlign == AlignmentVertical.Top)
+									{
+										// Near and Far are used the opposite way from the series
+										// titles above. A Top title therefore sits on the line
+										// rather than above the segment top.
+										stringAlignmentBasedVert = Alignment.Near;
+										if (title2.m_border.m_style == BorderType.Outer)
+										{
+											num += (float)title2.m_border.m_dWidth;
+										}
+									}
+									else if (title2.m_enumVertAlign == AlignmentVertical.Center)
+									{
+										stringAlignmentBasedVert = Alignment.Center;
+									}
+									else
+									{
+										stringAlignmentBasedVert = Alignment.Far;
+										if (title2.m_border.m_style == BorderType.Outer)
+										{
+											num -= (float)title2.m_border.m_dWidth;
+										}
+									}
+									// A title whose line lies more than half the text height
+									// outside its stacked segment is skipped. Without this check
+									// it would be drawn in a segment it does not belong to.
+									if (constantLine.m_bLimitYToStackSegment)
+									{
+										SharedFont font = borderedFilledTitle.m_font;
+										// An empty measured rectangle means the text has not been
+										// measured yet. The measurement is cached on the title.
+										if (borderedFilledTitle.m_rectTextMeasured == RectangleRD.Empty)
+										{
+											borderedFilledTitle.m_rectTextMeasured = this.lmtgt(borderedFilledTitle.m_strTitleText, font);
+										}
+										float x = borderedFilledTitle.m_rectTextMeasured.Height / 2f;
+										if (num < num3 - x || num3 + num4 + x < num)
+										{
+											continue;
+										}
+									}
+									num2 += (float)title2.m_offset.m_iX;
+									num += (float)title2.m_offset.m_iY;
+									if (title2.m_shadow.m_style == TextShadowStyle.DropShadow)
+									{
+										new PointFloat(num2 + (float)title2.m_shadow.m_offset.m_iX, num + (float)title2.m_shadow.m_offset.m_iY);
+									}
+									else if (title2.m_shadow.m_style == TextShadowStyle.HighContrast)
+									{
+										new PointFloat(num2, num);
+									}
+									pointFloat2 = new PointFloat(num2, num);
+								}
+							}
+							else if (seriesBaseXY is Band)
+							{
+								flag = true;
+								SeriesTitle title3 = (seriesBaseXY as Band).m_title;
+								if (!title3.m_bVisible)
+								{
+									continue;
+								}
+								borderedFilledTitle = title3;
+								if (title3.m_bDraggedByUser)
+								{
+									renderTitleState = RenderTitleState.MovedByUser;
+								}
+								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+								{
+									if (title3.m_bAutoPlacement)
+									{
+										if (title3.m_bLockAutoPosition)
+										{
+											renderTitleState = RenderTitleState.AutolabelLocked;
+										}
+										else
+										{
+											renderTitleState = RenderTitleState.AutolabelFree;
+										}
+									}
+									else
+									{
+										renderTitleState = RenderTitleState.Location;
+									}
+								}
+								else
+								{
+									renderTitleState = RenderTitleState.Location;
+								}
+							}
+							if (borderedFilledTitle != null && borderedFilledTitle.m_bVisible)
+							{
+								// A dragged title no longer takes part in auto placement. Its
+								// series points are registered instead, so other titles avoid
+								// them.
+								if (renderTitleState == RenderTitleState.MovedByUser && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+								{
+									this.m_viewXY.m_autoLabelLocator.RemoveTitle(borderedFilledTitle);
+									if (seriesBaseXY is PointLineSeriesBase)
+									{
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as PointLineSeriesBase);
+									}
+									else if (seriesBaseXY is LineCollection)
+									{
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as LineCollection);
+									}
+									else if (seriesBaseXY is BlockSeriesBase)
+									{
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as BlockSeriesBase);
+									}
+								}
+								SharedFont font = borderedFilledTitle.m_font;
+								if (borderedFilledTitle.m_rectTextMeasured == RectangleRD.Empty)
+								{
+									borderedFilledTitle.m_rectTextMeasured = this.lmtgt(borderedFilledTitle.m_strTitleText, font);
+								}
+								// The DirectX-space rectangle saved from the last pass is restored
+								// into m_rectDraw before position calculations that may read it.
+								if (borderedFilledTitle.m_rectDrawDX != RectangleRD.Empty)
+								{
+									borderedFilledTitle.m_rectDraw = borderedFilledTitle.m_rectDrawDX;
+								}
+								if (renderTitleState == RenderTitleState.MovedByUser)
+								{
+									pointFloat2 = this.CalculateDraggedTitleLocation(borderedFilledTitle, ref stringAlignmentBasedVert, ref stringAlignmentBasedHor);
+									new PointFloat(pointFloat2.X + (float)borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat2.Y + (float)borderedFilledTitle.m_shadow.m_offset.m_iY);
+								}
+								else if (renderTitleState == RenderTitleState.AutolabelLocked)
+								{
+									// A locked auto label keeps its stored data-value position.
+									// The position is converted to pixels on every pass and
+									// truncated to whole pixels, so the title follows zoom and
+									// pan.
+									pointFloat2.X = (float)((int)seriesBaseXY.m_axisX.ValueToCoordNonDPI(borderedFilledTitle.m_pointLockedValuePosition.X, false, null));
+									pointFloat2.Y = (float)((int)seriesBaseXY.m_axisY.ValueToCoord(borderedFilledTitle.m_pointLockedValuePosition.Y, num3, num4));
+									stringAlignmentBasedHor = Alignment.Center;
+									stringAlignmentBasedVert = Alignment.Center;
+								}
+								BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, (new PointFloat(pointFloat2.X, pointFloat2.Y)).ToRenderingType(), font, borderedFilledTitle.m_color, (RenderingDefinitions.Alignment)stringAlignmentBasedHor, (RenderingDefinitions.Alignment)stringAlignmentBasedVert, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectTextMeasured);
+								PointFloat pointFloat3 = LightningChart.ibimb(batchTextDrawItem, this.lmtgt);
+								// The title rectangle is centred on the point computed from the
+								// alignments and has the measured text size.
+								RectangleRD rectangleRD = new RectangleRD(pointFloat3.X - borderedFilledTitle.m_rectTextMeasured.Width / 2f, pointFloat3.Y - borderedFilledTitle.m_rectTextMeasured.Height / 2f, borderedFilledTitle.m_rectTextMeasured.Width, borderedFilledTitle.m_rectTextMeasured.Height);
+								if (!flag)
+								{
+									// The draw rectangle is truncated to whole pixels. A copy is
+									// kept in m_rectDrawDX for the next pass.
+									borderedFilledTitle.m_rectDraw = new RectangleRD((float)((int)rectangleRD.Left), (float)((int)rectangleRD.Top), (float)((int)rectangleRD.Width), (float)((int)rectangleRD.Height));
+									borderedFilledTitle.UpdateDrawRectWPF();
+									borderedFilledTitle.m_rectDrawDX = borderedFilledTitle.m_rectDraw;
+								}
+								// Free auto labels are not drawn here, because the locator places
+								// them later. Only their queue item is set to null.
+								if (!flag && renderTitleState != RenderTitleState.AutolabelFree)
+								{
+									this.m_rd.GetClipRect();
+									// The clip rectangle spans the graph width and only this axis'
+									// segment. It is used only for titles limited to the stack
+									// segment.
+									RectangleRD clipRect = new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.X, num3, this.m_viewXY.m_drawRoundGraphRectInside.Width, num4);
+									if (seriesBaseXY.m_bLimitYToStackSegment)
+									{
+										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+									}
+									else
+									{
+										LightningChart.DrawRectFillRotatedBordered(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+									}
+									if (borderedFilledTitle == this.m_viewXY.m_mousedObject.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
+									{
+										batchTextDrawItem.m_color = LightningChart.ibivs(borderedFilledTitle);
+									}
+									// Shadow items are added before the text item, so they are
+									// drawn underneath it.
+									list.AddRange(borderedFilledTitle.m_shadow.MakeShadowBatchTextDrawItems(batchTextDrawItem));
+									list.Add(batchTextDrawItem);
+								}
+								else
+								{
+									batchTextDrawItem = null;
+								}
+								AutoLabelItem autoLabelItem = null;
+								RectangleRD aRect = new RectangleRD(borderedFilledTitle.m_rectDraw.X, borderedFilledTitle.m_rectDraw.Y, borderedFilledTitle.m_rectDraw.Width, borderedFilledTitle.m_rectDraw.Height);
+								if (seriesBaseXY is PointLineSeriesBase || seriesBaseXY is BarSeries || seriesBaseXY is StockSeries || seriesBaseXY is IntensitySeriesBase || seriesBaseXY is LineCollection || seriesBaseXY is BlockSeriesBase)
+								{
+									SeriesTitle seriesTitle2 = null;
+									if (seriesBaseXY is PointLineSeriesBase)
+									{
+										seriesTitle2 = ((PointLineSeriesBase)seriesBaseXY).m_title;
+									}
+									else if (seriesBaseXY is BarSeries)
+									{
+										seriesTitle2 = ((BarSeries)seriesBaseXY).m_title;
+									}
+									else if (seriesBaseXY is StockSeries)
+									{
+										seriesTitle2 = ((StockSeries)seriesBaseXY).m_title;
+									}
+									else if (seriesBaseXY is IntensitySeriesBase)
+									{
+										seriesTitle2 = ((IntensitySeriesBase)seriesBaseXY).m_title;
+									}
+									else if (seriesBaseXY is LineCollection)
+									{
+										seriesTitle2 = ((LineCollection)seriesBaseXY).m_title;
+									}
+									else if (seriesBaseXY is BlockSeriesBase)
+									{
+										seriesTitle2 = ((BlockSeriesBase)seriesBaseXY).m_title;
+									}
+									if (renderTitleState == RenderTitleState.AutolabelFree || renderTitleState == RenderTitleState.AutolabelLocked)
+									{
+										// The auto label item is created once per title and
+										// reused. Afterwards only its style fields are refreshed.
+										if (seriesTitle2.m_autoLabelItem == null)
+										{
+											seriesTitle2.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle2, seriesTitle2.m_strTitleText, (default(PointFloat)).ToRenderingType(), font, seriesTitle2.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle2.m_dAngle, ref aRect));
+										}
+										else
+										{
+											seriesTitle2.m_autoLabelItem.m_drawItem.m_color = seriesTitle2.m_color;
+											seriesTitle2.m_autoLabelItem.m_drawItem.m_dAngle = seriesTitle2.m_dAngle;
+											seriesTitle2.m_autoLabelItem.m_drawItem.m_font = font;
+											seriesTitle2.m_autoLabelItem.m_drawItem.m_objectRelated = seriesBaseXY;
+											seriesTitle2.m_autoLabelItem.m_drawItem.m_strText = seriesTitle2.m_strTitleText;
+											seriesTitle2.m_autoLabelItem.m_drawItem.m_titleRelated = seriesTitle2;
+											// An unlocked item has its solved position and
+											// candidate list reset, so the locator places it again
+											// from scratch. A locked item keeps its values.
+											if (!seriesTitle2.m_bLockAutoPosition)
+											{
+												seriesTitle2.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(double.NaN, double.NaN, null);
+												seriesTitle2.m_autoLabelItem.m_aAvailableLocations = null;
+											}
+										}
+										autoLabelItem = seriesTitle2.m_autoLabelItem;
+									}
+								}
+								else if (seriesBaseXY is ConstantLine)
+								{
+									ConstantLine constantLine2 = seriesBaseXY as ConstantLine;
+									SeriesTitle seriesTitle3 = constantLine2.m_title;
+									if (renderTitleState == RenderTitleState.AutolabelFree || renderTitleState == RenderTitleState.AutolabelLocked)
+									{
+										if (seriesTitle3.m_autoLabelItem == null)
+										{
+											seriesTitle3.m_autoLabelItem = new AutoLabelItem(new BatchTextDrawItem(seriesBaseXY, seriesTitle3, seriesTitle3.m_strTitleText, (default(PointFloat)).ToRenderingType(), font, seriesTitle3.m_color, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, seriesTitle3.m_dAngle, ref aRect));
+										}
+										else
+										{
+											seriesTitle3.m_autoLabelItem.m_drawItem.m_color = seriesTitle3.m_color;
+											seriesTitle3.m_autoLabelItem.m_drawItem.m_dAngle = seriesTitle3.m_dAngle;
+											seriesTitle3.m_autoLabelItem.m_drawItem.m_font = font;
+											seriesTitle3.m_autoLabelItem.m_drawItem.m_objectRelated = seriesBaseXY;
+											seriesTitle3.m_autoLabelItem.m_drawItem.m_strText = seriesTitle3.m_strTitleText;
+											seriesTitle3.m_autoLabelItem.m_drawItem.m_titleRelated = seriesTitle3;
+											if (!seriesTitle3.m_bLockAutoPosition)
+											{
+												seriesTitle3.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(double.NaN, double.NaN, null);
+												seriesTitle3.m_autoLabelItem.m_aAvailableLocations = null;
+											}
+										}
+										autoLabelItem = seriesTitle3.m_autoLabelItem;
+									}
+								}
+								if (renderTitleState == RenderTitleState.AutolabelFree)
+								{
+									if (autoLabelItem != null)
+									{
+										this.m_viewXY.m_autoLabelLocator.AddItem(autoLabelItem);
+									}
+								}
+								else if (batchTextDrawItem != null)
+								{
+									// Titles placed in this pass become fixed obstacles for the
+									// locator. They are also recorded as the drawn titles of this
+									// pass.
+									this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(batchTextDrawItem);
+									this.m_viewXY.m_listSeriesTitles.Add(batchTextDrawItem);
+								}
+							}
+						}
+						else
+						{
+							// For a hidden series, its title is taken out of auto placement so it
+							// no longer blocks other labels.
+							BorderedFilledTitle borderedFilledTitle2 = null;
+							if (seriesBaseXY is PointLineSeriesBase)
+							{
+								borderedFilledTitle2 = ((PointLineSeriesBase)seriesBaseXY).m_title;
+							}
+							else if (seriesBaseXY is BarSeries)
+							{
+								borderedFilledTitle2 = ((BarSeries)seriesBaseXY).m_title;
+							}
+							else if (seriesBaseXY is StockSeries)
+							{
+								borderedFilledTitle2 = ((StockSeries)seriesBaseXY).m_title;
+							}
+							else if (seriesBaseXY is IntensitySeriesBase)
+							{
+								borderedFilledTitle2 = ((IntensitySeriesBase)seriesBaseXY).m_title;
+							}
+							else if (seriesBaseXY is ConstantLine)
+							{
+								borderedFilledTitle2 = (seriesBaseXY as ConstantLine).m_title;
+							}
+							else if (seriesBaseXY is Band)
+							{
+								borderedFilledTitle2 = (seriesBaseXY as Band).m_title;
+							}
+							else if (seriesBaseXY is PolygonSeries)
+							{
+								borderedFilledTitle2 = (seriesBaseXY as PolygonSeries).m_title;
+							}
+							else if (seriesBaseXY is LineCollection)
+							{
+								borderedFilledTitle2 = (seriesBaseXY as LineCollection).m_title;
+							}
+							else if (seriesBaseXY is BlockSeriesBase)
+							{
+								borderedFilledTitle2 = (seriesBaseXY as BlockSeriesBase).m_title;
+							}
+							if (borderedFilledTitle2 != null)
+							{
+								this.m_viewXY.m_autoLabelLocator.RemoveTitle(borderedFilledTitle2);
+							}
+						}
+					}
+				}
+			}
+			if (lbtitemsNone.Count > 0)
+			{
+				this.m_rd.DrawRotatedStringBatch(lbtitemsNone, false);
+				lbtitemsNone.DisposeAllAndClear<BatchTextDrawItem>();
+			}
+			if (lbtitemsYed.Count > 0)
+			{
+				// Each stacked title gets the clip rectangle of its own Y segment. The previous
+				// clip rectangle is restored after the loop.
+				RectangleRD clipRect = this.m_rd.GetClipRect();
+				foreach (BatchTextDrawItem batchTextDrawItem2 in lbtitemsYed)
+				{
+					SeriesTitle seriesTitle4 = batchTextDrawItem2.m_titleRelated as SeriesTitle;
+					SeriesBaseXY seriesBaseXY2 = seriesTitle4.m_owner as SeriesBaseXY;
+					if (seriesBaseXY2 != null)
+					{
+						// If the series has no Y axis, the fallback clip height is the full area
+						// between the top and bottom margins.
+						float num7 = (float)this.m_viewXY.m_iMarginTop;
+						float num8 = (float)(this.lmtcs - this.m_viewXY.m_iMarginTop - this.m_viewXY.m_iMarginBottom);
+						if (seriesBaseXY2.m_axisY != null)
+						{
+							seriesBaseXY2.m_axisY.GetGraphSegmentTopAndHeight(out num7, out num8);
+						}
+						this.m_rd.SetClipRect(new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.X, num7, this.m_viewXY.m_drawRoundGraphRectInside.Width, num8));
+						this.m_rd.DrawRotatedString(batchTextDrawItem2);
+					}
+				}
+				this.m_rd.SetClipRect(clipRect);
+				lbtitemsYed.DisposeAllAndClear<BatchTextDrawItem>();
+			}
+			if (lbtitemsClipped.Count > 0)
+			{
+				// The previous clip rectangle is saved and restored around this batch, so later
+				// drawing is not limited to the graph area.
+				RectangleRD clipRect2 = this.m_rd.GetClipRect();
+				this.m_rd.SetClipRect(this.m_viewXY.m_drawRoundGraphRectInside);
+				this.m_rd.DrawRotatedStringBatch(lbtitemsClipped, false);
+				this.m_rd.SetClipRect(clipRect2);
+				lbtitemsClipped.DisposeAllAndClear<BatchTextDrawItem>();
+			}
+		}
+
+        // from 016 LanneRen.18.cs (DrawMapGeometryWithIntensitySeries)
+        private void DrawMapGeometryWithIntensitySeries(bool hasOverlappingScaleBreak)
+        {
+            if (m_viewXY == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            if (m_rd == null
+                || !m_rd.IsValidDevice())
+            {
+                lmtjv = true;
+                return;
+            }
+
+            if (m_viewXY.m_listXAxes == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            if (m_viewXY.m_listYAxes == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            Map map = m_viewXY.m_map;
+
+            if (map == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            if (map.m_mapType == Map.MapType.None)
+            {
+                return;
+            }
+
+            if (map.m_aLayers == null)
+            {
+                lmtjv = true;
+                RefreshMap();
+            }
+
+            if (map.m_aLayers == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            if (map.m_xAxis == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            if (map.m_yAxis == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            // Layers at order positions below this index are drawn into the cached image under the
+            // intensity series, and the rest are drawn straight over it afterwards. With -1 the
+            // cached part is empty and every layer goes on top.
+            int intensitySeriesBeforeLayer = map.m_iRenderIntensitySeriesBeforeLayerIndex;
+            bool drawMap = map.m_mapType != Map.MapType.None && map.m_aLayers != null;
+
+            if (drawMap)
+            {
+                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+
+                // When exactly one axis is reversed the mirrored triangles change winding, so
+                // culling is switched off or they would disappear; with both or neither reversed
+                // the winding is kept.
+                if (map.m_yAxis.m_bReversed ^ map.m_xAxis.m_bReversed)
+                {
+                    m_rd.SetRenderState(RenderState.CullMode, Cull.None);
+                }
+                else
+                {
+                    m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+                }
+
+                DrawMapAsCached(map, 0, intensitySeriesBeforeLayer - 1);
+
+                m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+            }
+
+            if (m_viewXY.m_listXAxes != null)
+            {
+                foreach (AxisX axisX in m_viewXY.m_listXAxes ?? EmptyList<AxisX>.Value)
+                {
+                    if (axisX.m_enumScrollMode == XAxisScrollMode.Sweeping)
+                    {
+                        int iSweepPages = 1;
+
+                        double dRange = axisX.m_dMaximum - axisX.m_dMinimum;
+                        double dGap = axisX.m_dSweepingGapPercents * dRange / 100.0;
+                        // When the scroll position is within the gap of the maximum, the sweep
+                        // wraps and two pages are drawn. For range 100 and a 10 % gap, any scroll
+                        // position past maximum − 10 gives two pages.
+                        if (axisX.m_dScrollPos > axisX.m_dMaximum - dGap)
+                        {
+                            iSweepPages = 2;
+                        }
+
+                        if (iSweepPages == 1)
+                        {
+                            //Draw one time only
+                            axisX.navbl = m_viewXY.m_drawRoundGraphRectInside;
+                            m_rd.SetClipRect(axisX.navbl);
+
+                            DrawIntensitySeries(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, axisX.m_dMinimum, iSweepPages, hasOverlappingScaleBreak);
+
+                            m_rd.SetClipRect(RectangleRD.Empty);
+                        }
+                        else
+                        {
+                            //Draw twice: here 0 is the left page
+                            double dScrollPosLeft = axisX.m_dScrollPos - dRange + dGap;
+                            axisX.navbl.X = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(dScrollPosLeft, false, null));
+                            axisX.navbl.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
+                            axisX.navbl.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
+                            axisX.navbl.Width = lmtct - m_viewXY.m_iMarginRight - axisX.navbl.X;
+
+                            // A width of zero or less means the page is off screen, so it is
+                            // skipped with its clip left unset.
+                            if (axisX.navbl.Width > 0)
+                            {
+                                m_rd.SetClipRect(axisX.navbl);
+
+                                DrawIntensitySeries(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, dScrollPosLeft, iSweepPages, hasOverlappingScaleBreak);
+
+                                // After drawing, the page 0 clip is widened to the full client
+                                // height and right edge; other code may read this rectangle later.
+                                axisX.navbl.Y = 0;
+                                axisX.navbl.Height = lmtcs;
+                                axisX.navbl.Width = lmtct - axisX.navbl.X;
+
+                                m_rd.SetClipRect(RectangleRD.Empty);
+                            }
+
+                            //Draw twice: here 1 is the right page
+                            RectangleRD rectangleRD = m_viewXY.m_drawRoundGraphRectInside;
+                            axisX.navbm.X = rectangleRD.X;
+                            axisX.navbm.Y = rectangleRD.Y;
+                            axisX.navbm.Height = rectangleRD.Height;
+
+                            // The right page ends at the pixel for scrollPos − range; if that plus
+                            // the gap width runs past the right margin, the page's left edge is
+                            // pushed right by the overflow so the gap stays clear.
+                            int tempScrollLeft = MathRoutines.RoundToInt(axisX.ValueToCoordNonDPI(axisX.m_dScrollPos - dRange, false, null));
+                            int tempGapWidth = MathRoutines.RoundToInt(((lmtct - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axisX.m_dSweepingGapPercents) / 100);
+                            if (tempScrollLeft + tempGapWidth > (lmtct - m_viewXY.m_iMarginRight))
+                            {
+                                axisX.navbm.X = axisX.navbm.X + (tempScrollLeft + tempGapWidth - (lmtct - m_viewXY.m_iMarginRight));
+                            }
+
+                            axisX.navbm.Width = tempScrollLeft - axisX.navbm.X;
+
+                            if (axisX.navbm.Width > 0)
+                            {
+                                m_rd.SetClipRect(axisX.navbm);
+
+                                // The right page shows values one range later, so its minimum and
+                                // maximum are moved by dRange.
+                                DrawIntensitySeries(axisX, axisX.m_dMinimum + dRange, axisX.m_dMaximum + dRange, 1, axisX.m_dMinimum + dRange, iSweepPages, hasOverlappingScaleBreak);
+
+                                axisX.navbm.Height = lmtcs;
+
+                                m_rd.SetClipRect(RectangleRD.Empty);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        axisX.navbl = m_viewXY.m_drawRoundGraphRectInside;
+                        m_rd.SetClipRect(axisX.navbl);
+
+                        DrawIntensitySeries(axisX, axisX.m_dMinimum, axisX.m_dMaximum, 0, axisX.m_dMinimum, 1, hasOverlappingScaleBreak);
+
+                        m_rd.SetClipRect(RectangleRD.Empty);
+                    }
+                }
+            }
+
+            if (drawMap)
+            {
+                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+
+                if (map.m_yAxis.m_bReversed ^ map.m_xAxis.m_bReversed)
+                {
+                    m_rd.SetRenderState(RenderState.CullMode, Cull.None);
+                }
+                else
+                {
+                    m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+                }
+
+                DrawMapToCurrentSurface(map, intensitySeriesBeforeLayer, map.m_aLayers.Length - 1);
+                DrawHighlightedMapItem(map);
+            }
+        }
+
+        // from 016 LanneRen.18.cs (DrawMapGeometry)
+        private void DrawMapGeometry()
+        {
+            // Each early return sets the dirty flag so the map is built again once the missing
+            // part exists.
+            if (m_viewXY == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            if (m_rd == null
+                || !m_rd.IsValidDevice())
+            {
+                lmtjv = true;
+                return;
+            }
+
+            if (m_viewXY.m_listXAxes == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            if (m_viewXY.m_listYAxes == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            Map map = m_viewXY.m_map;
+
+            if (map == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            // A map of type None is not a failure, so the dirty flag is left as it is.
+            if (map.m_mapType == Map.MapType.None)
+            {
+                return;
+            }
+
+            // Layers are missing, so the map is rebuilt once; the second check stops if that still
+            // gave no layers.
+            if (map.m_aLayers == null)
+            {
+                lmtjv = true;
+                RefreshMap();
+            }
+
+            if (map.m_aLayers == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            if (map.m_xAxis == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            if (map.m_yAxis == null)
+            {
+                lmtjv = true;
+                return;
+            }
+
+            // Here only the Y axis decides culling, unlike the intensity path, which looks at both
+            // axes.
+            if (map.m_yAxis.m_bReversed)
+            {
+                m_rd.SetRenderState(RenderState.CullMode, Cull.None);
+            }
+            else
+            {
+                m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+            }
+
+            if (map.m_drawOptimization == Map.RenderingOptimization.CombinedLayers)
+            {
+                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
+                DrawMapAsCached(map, 0, map.m_aLayers.Length - 1);
+            }
+            else
+            {
+                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+                DrawMapAsNonOptimized(map);
+            }
+
+            // Culling is set back to counterclockwise so later drawing starts from the default
+            // state.
+            m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+        }
+
+        // from 016 LightningChart.19.cs (DrawMapPoweredByText)
+        private void DrawMapPoweredByText()
+        {
+            bool bSatelliteData = false, bStreetData = false;
+            if (m_viewXY != null && m_viewXY.m_map != null && m_viewXY.m_map.m_listTileLayers.Count > 0)
+            {
+                foreach (TileLayer tileLayer in m_viewXY.m_map.m_listTileLayers)
+                {
+                    if (tileLayer.m_bVisible && tileLayer.HasLicenseData())
+                    {
+                        if (tileLayer.m_layerType == TileLayer.LayerType.Satellite)
+                            bSatelliteData = true;
+                        else if (tileLayer.m_layerType == TileLayer.LayerType.Street)
+                            bStreetData = true;
+                    }
+                }
+            }
+            if (bSatelliteData || bStreetData)
+            {
+                string strMapPowered = "";
+
+                var copyrightInformation = m_viewXY.m_map.GetCopyrightForAllLayers();
+
+                if (bSatelliteData && !bStreetData)
+                    strMapPowered = "Satellite data " + copyrightInformation.Item1;
+                if (bStreetData)
+                {
+                    if (bSatelliteData)
+                        strMapPowered = "Street/Satellite data " + copyrightInformation.Item1;
+                    else
+                        strMapPowered = "Street data " + copyrightInformation.Item1;
+                }
+
+                m_listMapPoweredLinks.Clear();
+                if (!string.IsNullOrEmpty(copyrightInformation.Item3))
+                    m_listMapPoweredLinks.AddRange(copyrightInformation.Item3.Split('\n'));
+
+                m_annotationMapPowered.m_strText = strMapPowered;
+
+                if (m_annotationMapPowered != null)
+                {
+                    if (m_annotationMapPowered.m_textStyle.m_fontRef != null)
+                        m_annotationMapPowered.m_textStyle.m_fontRef.Dispose();
+
+                    m_annotationMapPowered.m_textStyle.m_font = DefaultFonts.Create(FontUsage.AnnotationMapPowered);
+                    m_annotationMapPowered.m_textStyle.m_fontRef = m_annotationMapPowered.m_textStyle.m_font.ToPlatFont(null);
+                    m_annotationMapPowered.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
+                    m_annotationMapPowered.m_sizing = AnnotationXYSizing.ScreenCoordinates;
+                    m_annotationMapPowered.m_shadow.m_bVisible = false;
+                    m_annotationMapPowered.m_textStyle.m_color = ColorRD.Black;
+                    m_annotationMapPowered.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
+                    m_annotationMapPowered.m_textStyle.m_shadow.m_contrastColor = ColorRD.FromArgb(100, 255, 255, 255);
+                    m_annotationMapPowered.m_bAllowDragging = false;
+                    m_annotationMapPowered.m_bUserInteraction = false;
+                    m_annotationMapPowered.m_fill.m_enumStyle = RectFillStyle.None;
+                    m_annotationMapPowered.m_bBorderVisible = false;
+                    m_annotationMapPowered.m_lineStyleArrow.m_color = ColorRD.Transparent;
+                    m_annotationMapPowered.m_axisX = (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[0] : null);
+                    this.m_annotationMapPowered.SetSubNodeOwners(m_viewXY);
+                }
+
+                RectangleRD textRect = lmtgt(m_annotationMapPowered.m_strText, m_annotationMapPowered.m_textStyle.m_font);
+
+                m_annotationMapPowered.m_sizeScreenCoords = new SizeDoubleXY(m_annotationMapPowered,
+                                                                             (textRect.Width + 5),
+                                                                             (textRect.Height + 5));
+
+                float fMapPoweredX =
+                    (float)(this.lmtct - this.m_viewXY.m_iMarginRight - this.m_annotationMapPowered.m_sizeScreenCoords.m_dWidth / 2.0 - 5);
+
+                float fMapPoweredY = this.lmtcs - this.m_viewXY.m_iMarginBottom - textRect.Height / 2.0f - 5;
+
+                m_annotationMapPowered.m_pnLocationScreenCoords = new PointDoubleXY(m_annotationMapPowered, fMapPoweredX, fMapPoweredY);
+                m_annotationMapPowered.m_aIsDrawDataDirty[0] = true;
+                DrawAnnotation(m_annotationMapPowered.m_axisX.m_dMinimum,
+                               m_annotationMapPowered.m_axisX.m_dMaximum,
+                               0, 1, RectangleRD.Empty, m_annotationMapPowered, null);
+            }
+        }
+
+        // from 016 LanneRen.15.cs (CreateClipRectForBlockSeries)
+        /// <summary>
+        /// Narrows the axis clip to the Y axis's segment when the series is limited to its segment
+        /// and the layout is stacked or segmented. The segment spans either the inner graph width
+        /// or the visible range's width, depending on whether the border renders behind series. On
+        /// sweep page 0 with a valid visible-range index, the result is also intersected with that
+        /// range's rectangle. A width of zero or less means there is nothing to draw.
+        /// </summary>
+        private RectangleRD CreateClipRectForBlockSeries(AxisX axisX, int sweepPageIndex, RectangleRD rectClipOrig, YAxesLayout yAxesLayout, BlockSeriesBase ls,
+                                                         AxisRange axisRange, int iVisibleRangeCount, float fSegmentTop, float fSegmentHeight)
+        {
+            RectangleRD rectClip = rectClipOrig;
+
+            if (ls.m_eLimitYToSegment == LimitYToSegment.Clip || ls.m_bLimitYToStackSegment)
+            {
+                if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
+                {
+                    RectangleRD rectClipInter;
+
+                    if (!m_viewXY.Border.m_RenderBehindSeries)
+                    {
+                        rectClipInter = new RectangleRD(
+                            m_viewXY.m_drawRoundGraphRectInside.Left, fSegmentTop,
+                            m_viewXY.m_drawRoundGraphRectInside.Width, fSegmentHeight);
+                    }
+                    else
+                    {
+                        rectClipInter = new RectangleRD(axisRange.DrawRectangle.X, fSegmentTop,
+                            axisRange.DrawRectangle.Width, fSegmentHeight);
+                    }
+
+                    rectClipInter.Intersect(rectClipOrig);
+                    rectClip = rectClipInter;
+                }
+            }
+
+            if (sweepPageIndex == 0 && 0 <= axisX.navbn && axisX.navbn < iVisibleRangeCount)
+            {
+                RectangleRD rectClipWithVisibleRange = axisRange.DrawRectangle;
+                rectClipWithVisibleRange.Intersect(rectClip);
+                rectClip = rectClipWithVisibleRange;
+            }
+
+            return rectClip;
+        }
+
+        // from 016 LightningChart.16.cs (DrawBarSeries3D)
+#pragma warning restore CS0219
+
+
+
+		/// <summary>
+		/// Gathers the bar items of all visible series, rebuilds any data marked dirty, and draws
+		/// the bars farthest first. Each bar can then get a value label and a title. Shared render
+		/// state is reset at the end.
+		/// </summary>
+		private void DrawBarSeries3D(List<BarSeries3D> seriesList)
+		{
+			if (m_view3D == null)
+			{
+				this.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, "Drawing of BarSeries3D failed due to null reference.", null, false);
+				return;
+			}
+			List<BarItemDrawData> listBarItemDrawData = new List<BarItemDrawData>();
+
+			foreach (BarSeries3D item in seriesList)
+			{
+				if (item.m_bVisible == true)
+				{
+					if (item.natsc == true)
+					{
+						if (item != null) item.SetSubNodeOwners(m_view3D);
+						item.anbbk();
+					}
+
+					// A hidden series adds no items, so its bars, labels and titles are all
+					// skipped.
+					listBarItemDrawData.AddRange(item.m_listBarItemDrawData);
+				}
+			}
+
+			foreach (BarItemDrawData b in listBarItemDrawData)
+			{
+				b.CalculateDistanceToCamera(m_view3D.m_camera.m_vLocation);
+			}
+
+			// most distant bars need to be drawn first
+			Comparison<BarItemDrawData> comparison = new Comparison<BarItemDrawData>(CompareBarItemDrawData);
+			// Sorting farthest first lets translucent bars blend over the bars behind them. The
+			// distances must be computed in the loop above before this sort runs.
+			listBarItemDrawData.Sort(comparison);
+
+			RDLight3DList rdLight3dlist = CreateRELightsList(m_view3D);
+			m_rd.SetLighting(rdLight3dlist, m_view3D.m_camera.m_vLocation);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
+			m_view3D.UpdateAspectRatio();
+			RectangleRD rectMarginArea = m_view3D.m_rectfMarginArea;
+			m_rd.SetClipRect(rectMarginArea);
+
+			foreach (BarItemDrawData item in listBarItemDrawData)
+			{
+				BarSeries3D bs = item.m_barSeries;
+
+				// The viewport is set again for every bar because the label and title drawing
+				// below switches it to the full client area.
+				m_rd.SetViewPort(rectMarginArea);
+				// bars
+				m_rd.SetTransform(TransformState.World, item.m_worldTransformMatrix);
+
+				if (item.m_ddDrawData != null)
+				{
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+
+
+					// Highlight
+					ElvaRo.RenderingEngine.RenderingEngineBase.Material currentMaterial = bs.m_material.m_material;
+					if (item.m_barSeries.IsHighlighted() == true)
+					{
+						ColorRD cSeriesHighLight;
+
+						if (item.m_barSeries.m_mouseHighlight == Highlight.Blink)
+						{
+							bs.m_bIsDrawnHighlighted = true;
+							++lmtcq;
+							cSeriesHighLight = this.lmtby;
+						}
+						else
+						{
+							bs.m_bIsDrawnHighlighted = true;
+							cSeriesHighLight = DefaultColors.SimpleHighlightGradient.ToColorRD();
+						}
+						// The emissive color of the series material is changed here and never
+						// restored in this method. Highlighting therefore changes the stored
+						// material.
+						currentMaterial.m_emissiveColor = currentMaterial.m_emissiveColor.CalculateGradient(cSeriesHighLight, 50);
+					}
+					else
+					{
+						bs.m_bIsDrawnHighlighted = false;
+					}
+
+					m_rd.SetMaterial(currentMaterial);
+					m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.UseZBuffer);
+					m_rd.SetRenderState(RenderState.SpecularEnable, true);
+					bool blendingEnabled = false;
+					PrepareItemRenderingMode(bs, ref blendingEnabled, new DrawData[] { item.m_ddDrawData }, true);
+					if (item.m_ddDrawData != null) m_rd.DrawWith3DDrawData(item.m_ddDrawData);
+					RestoreOITBlending(blendingEnabled);
+
+					m_rd.SetRenderState(RenderState.SpecularEnable, false);
+				}
+
+				if (item.m_valueAsString != null)
+				{
+					// value label
+					m_view3D.UpdateAspectRatio();
+					// Labels and titles are anchored at the screen projection of the bar's
+					// bounding box maximum corner.
+					SDX.Vector2 vScreenBar = m_view3D.Convert3DWorldCoordToScreenCoord(item.m_boundingBox.Maximum);
+					// One label style is shared by every bar in the series. Its text is replaced
+					// with each bar's value just before that bar's label is drawn.
+					bs.m_valueLabelStyle.m_strTitleText = item.m_valueAsString;
+					// Text is drawn with Gouraud shading. When the view uses flat shading, flat is
+					// restored after the text is drawn.
+					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
+					m_rd.SetViewPort(new RectangleRD(0, 0, this.lmtct, this.lmtcs));
+					m_view3D.UpdateAspectRatio();
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					this.ibiqd(new PointFloat(vScreenBar.X, vScreenBar.Y), bs.m_valueLabelStyle);
+					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
+
+					// After the label is drawn, the aspect ratio and the view-projection matrix
+					// are refreshed for the next bar.
+					m_view3D.UpdateAspectRatio();
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+				}
+
+				if (item.m_title != null && item.m_title.m_bVisible == true)
+				{
+					// title
+					m_view3D.UpdateAspectRatio();
+					SDX.Vector2 vScreenBar = m_view3D.Convert3DWorldCoordToScreenCoord(item.m_boundingBox.Maximum);
+					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
+					m_rd.SetViewPort(new RectangleRD(0, 0, this.lmtct, this.lmtcs));
+					m_view3D.UpdateAspectRatio();
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					ibiqd(new PointFloat(vScreenBar.X, vScreenBar.Y), item.m_title);
+					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
+
+					m_view3D.UpdateAspectRatio();
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+				}
+			}
+
+			if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
+
+			if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
+			m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.UseZBuffer);
+			m_rd.SetTransform(TransformState.World, m_mtxIdentity);
+			m_rd.SetRenderState(RenderState.SpecularEnable, false);
+			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
+			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.DisableLights();
+		}
+
+        // from 016 LightningChart.16.cs (DrawPointLineSeries)
+		/// <summary>
+		/// Drawing of PointLineSeries3D
+		/// </summary>
+		private void DrawPointLineSeries(PointLineSeries3D series, out List<BatchTextDrawItem> listTitles,
+		int maxContourPaletteStepCount, int directionalLightCount, int pointLightCount)
+		{
+			listTitles = new List<BatchTextDrawItem>();
+
+			if (series.m_bVisible == true)
+			{
+				if (series.natsc == true)
+				{
+					if (series != null) series.SetSubNodeOwners(m_view3D);
+					series.RebuildDrawData();
+					// force re-measure
+					series.m_title.m_rectTextMeasured = RectangleRD.Empty;
+				}
+
+
+				bool bHasTransformMatricesForPoints = (series.m_aWorldTransformMatrices != null && series.m_aWorldTransformMatrices.Length > 0);
+
+
+				m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
+				m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+
+
+				// DRAW POINTS
+				m_rd.SetMaterial(m_view3D.m_materialNone);
+				m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.UseZBuffer);
+				m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+
+				this.SuppressLightningFromEffect(false);
+
+				if (series.m_bPointsVisible == true && series.m_pointStyle != null)
+				{
+
+					bool bDirectX9Used = m_rd.GetDirectX() == 9;
+
+					// The Direct3D 9 path draws through an effect, so one is loaded here if none
+					// is current. After loading, lighting suppression is applied again.
+					if (bDirectX9Used == true && m_rd.CurrentEffectLoaded() == false)
+					{
+						m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.BasicEffect, maxContourPaletteStepCount, directionalLightCount, pointLightCount, 0));
+
+						this.SuppressLightningFromEffect(false);
+					}
+
+					bool bIsShape2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
+
+					// This may be a reference to the series' own material and not a copy. The
+					// emissive color is therefore backed up here and put back after the draw, so
+					// the highlight does not build up frame after frame.
+					ElvaRo.RenderingEngine.RenderingEngineBase.Material materialLocal = series.m_material.m_material;
+					ColorRD colorBackup = materialLocal.m_emissiveColor;
+
+					// Set emissive color for highlight and restore if needed.
+					ColorRD cPointHighlight;
+					if (series.IsHighlighted() == true)
+					{
+						if (series.m_mouseHighlight == Highlight.Blink)
+						{
+							series.m_bIsDrawnHighlighted = true;
+
+							// Each blinking item raises the active effect count, which keeps
+							// further frames coming while a blink is on screen. The count is
+							// raised once per drawn series per frame.
+							lmtcq++;
+							cPointHighlight = this.lmtby;
+						}
+						else if (series.m_mouseHighlight == Highlight.Simple)
+						{
+							series.m_bIsDrawnHighlighted = true;
+							cPointHighlight = DefaultColors.SimpleHighlightGradient.ToColorRD();
+						}
+						else{
+							series.m_bIsDrawnHighlighted = false;
+							cPointHighlight = materialLocal.m_emissiveColor;
+						}
+
+						// Blends the emissive color halfway toward the highlight color. With Blink
+						// that color is the current blink gradient, so the result changes every
+						// frame. In the remaining highlight case the color is blended with itself
+						// and stays the same.
+						materialLocal.m_emissiveColor = materialLocal.m_emissiveColor.CalculateGradient(cPointHighlight, 50);
+						if (bDirectX9Used == false) m_rd.SetMaterial(materialLocal);
+					}
+					else
+					{
+						series.m_bIsDrawnHighlighted = false;
+						// A series that is not highlighted has its stored emissive color cleared
+						// to transparent black.
+						materialLocal.m_emissiveColor = ColorRD.FromArgb(0, 0, 0, 0);
+						if (bDirectX9Used == false)
+						{
+							// With per point colors the vertex colors carry the color, so a white
+							// diffuse material is used to leave them unchanged. Only the specular
+							// color comes from the series.
+							if (series.m_bIndividualPointColors == true && series.m_pointsType != PointsType3D.CompactPoints)
+							{
+								m_view3D.m_materialDiffuseWhite.m_specularColor = materialLocal.m_specularColor;
+								m_rd.SetMaterial(m_view3D.m_materialDiffuseWhite);
+							}
+							else
+							{
+								m_rd.SetMaterial(materialLocal);
+							}
+						}
+					}
+
+					if (bIsShape2D == false)
+					{
+						m_rd.SetLighting(CreateRELightsList(m_view3D), m_view3D.m_camera.m_vLocation);
+						m_rd.SetRenderState(RenderState.AlphaBlendEnable, series.m_bHasAlphaColorWithCompactColoredPoints);
+						m_rd.SetTransform(TransformState.World, m_mtxIdentity);
+						m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+					}
+					else
+					{
+						m_rd.SetTransform(TransformState.World, m_mtxIdentity);
+						m_rd.SetRenderState(RenderState.SpecularEnable, false);
+						m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
+
+						if (series.IsHighlighted() == false) m_rd.SetMaterial(m_view3D.m_materialNone);
+
+						if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
+						{
+							if (series.m_pointStyle.m_shape2D.m_bAntialiasing == true)
+							{
+								m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
+								m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
+							}
+							else
+							{
+								m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.None);
+								m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.None);
+							}
+						}
+
+						m_rd.SetRenderState(RenderState.CullMode, Cull.None);
+					}
+
+					m_rd.SetRenderState(RenderState.SpecularEnable, !bIsShape2D);
+					
+					if (bDirectX9Used == true)
+					{
+						// Effect parameters must be set and committed before Begin and BeginPass.
+						// Each Begin is matched by End after the draw.
+						SetupD9ForPLS3DPointRendering(series, maxContourPaletteStepCount, directionalLightCount, pointLightCount, materialLocal);
+						m_rd.CurrentEffectBegin();
+						m_rd.CurrentEffectBeginPass(0);
+					}
+
+					bool blendingEnabled = false;
+					PrepareItemRenderingMode(series, ref blendingEnabled, new DrawData[] { series.m_ddPointsOptimized }, true);
+					m_rd.DrawWith3DDrawData(series.m_ddPointsOptimized);
+
+					if (bDirectX9Used == true)
+					{
+						m_rd.CurrentEffectEndPass();
+						m_rd.CurrentEffectEnd();
+
+						// Clears the effect's emissive color so that a highlight does not carry
+						// over to items drawn later with the same effect.
+						m_rd.CurrentEffectSetValue("EmissiveColor", ColorRD.FromArgb(0, 0, 0, 0).ToRawColor4());
+					} 
+
+					if (bIsShape2D == true)
+					{
+						m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+					}
+					else
+					{
+						// Restores the emissive color only on the 3D shape path. On the 2D shape
+						// path the emissive color set above is left in the series material.
+						materialLocal.m_emissiveColor = colorBackup;
+
+						m_rd.SetRenderState(RenderState.AlphaBlendEnable, true);
+					}
+
+					// Drops the current effect. The line and title drawing below does not use the
+					// point effect.
+					m_rd.CurrentEffectSet(null);
+					
+					RestoreOITBlending(blendingEnabled);
+				}
+				// Points end
+
+				// DRAW LINES
+				if (series.m_bLineVisible == true && series.m_lineStyle != null && series.m_ddLine != null)
+				{
+					// Set color for highlight if needed.
+
+					bool blink = false;
+					ColorRD colorLineHighlight = series.m_lineStyle.m_color;
+					if (m_view3D.m_mousedObject.Item == series || series.IsHighlighted() == true)
+					{
+						if (series.m_mouseHighlight == Highlight.Blink)
+						{
+							lmtcq++;
+							colorLineHighlight = this.lmtby;
+							blink = true;
+						}
+						else if (series.m_mouseHighlight == Highlight.Simple)
+						{
+							colorLineHighlight = colorLineHighlight.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+							blink = true;
+						}
+					}
+
+					ColorRD colorLineBackup = series.m_lineStyle.m_color;
+					if (blink == true)
+					{
+						// Recolors the line vertices in place for the highlight. The same draw
+						// data has to be recolored back or rebuilt after drawing.
+						m_rd.ChangeVerticeColors3D(series.m_ddLine, colorLineHighlight);
+					}
+
+					m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+					ElvaRo.RenderingEngine.RenderingEngineBase.Material material = new ElvaRo.RenderingEngine.RenderingEngineBase.Material();
+					material.m_ambientColor = series.m_material.m_material.m_ambientColor;
+					material.m_diffuseColor = colorLineHighlight;
+					material.m_specularColor = series.m_material.m_material.m_specularColor;
+					material.m_emissiveColor = series.m_material.m_material.m_emissiveColor;
+					material.m_fSpecularPower = series.m_material.m_material.m_fSpecularPower;
+
+					bool enableShading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
+
+					this.ibiqn(enableShading);
+					
+					m_rd.SetMaterial(m_view3D.m_materialNone);
+
+					bool blendingEnabled = false;
+					PrepareItemRenderingMode(series, ref blendingEnabled, new DrawData[] { series.m_ddLine }, true);
+					this.m_rd.DrawWith3DDrawData(series.m_ddLine);
+
+					if (blink == true)
+					{
+						if (series.m_bMultiColorLine == true)
+						{
+							// point color highlights are not supported, regenerate default ones
+							series.FreeDrawData();
+						}
+						else
+						{
+							m_rd.ChangeVerticeColors3D(series.m_ddLine, colorLineBackup);
+						}
+					}
+
+					// Joint meshes are drawn only for non-optimized solid lines that have joint
+					// transforms. This if has no braces, so it controls the whole if/else that
+					// follows.
+					if(series.m_lineStyle.m_enumLineOptimization != LineOptimization.Optimized && series.m_lineStyle.m_enumPattern == LinePattern.Solid &&
+						series.m_aWorldTransformMatricesForLineIntersectionPoints != null && series.m_aWorldTransformMatricesForLineIntersectionPoints.Length > 0
+					  )
+					if(series.m_bMultiColorLine == true)
+					{
+						for (int i = 0; i < series.m_aWorldTransformMatricesForLineIntersectionPoints.Length; i++)
+						{
+							m_rd.SetTransform(TransformState.World, series.m_aWorldTransformMatricesForLineIntersectionPoints[i]);
+
+							// The joint at position i takes its color from the point whose index
+							// is stored in m_aCoordsW[i]. So m_aCoordsW must hold at least as many
+							// entries as there are joint matrices.
+							int iPointIndex = series.m_aCoordsW[i].Index;
+
+							if (blink == true)
+							{
+								material.m_diffuseColor = colorLineHighlight;
+							}
+							else if (series.m_pointsType == PointsType3D.IndividualPointStyles)
+							{
+								material.m_diffuseColor = series.m_points[iPointIndex].Color.ToColorRD();
+							}
+							else if (series.m_pointsType == PointsType3D.CompactPointsColor)
+							{
+								material.m_diffuseColor = ColorRD.FromArgb(series.m_pointsCompactColored[iPointIndex].Color);
+							}
+							m_rd.SetMaterial(m_view3D.m_materialNone);
+
+							m_rd.ChangeVerticeColors3D(series.m_meshLineIntersectionPoint, material.m_diffuseColor);
+							m_rd.DrawMesh(series.m_meshLineIntersectionPoint);
+						}
+					}
+					else
+					{
+						if (blink == true)
+						{
+							// The one shared joint mesh is recolored once for all joints, then set
+							// back to the line color after the loop.
+							m_rd.ChangeVerticeColors3D(series.m_meshLineIntersectionPoint, colorLineHighlight);
+						}
+						for (int i = 0; i < series.m_aWorldTransformMatricesForLineIntersectionPoints.Length; i++)
+						{
+							m_rd.SetTransform(TransformState.World, series.m_aWorldTransformMatricesForLineIntersectionPoints[i]);
+							m_rd.DrawMesh(series.m_meshLineIntersectionPoint);
+						}
+						if (blink == true)
+						{
+							m_rd.ChangeVerticeColors3D(series.m_meshLineIntersectionPoint, series.m_lineStyle.m_color);
+						}
+					}
+
+					if (series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal)
+					{
+						m_rd.EnableAntiAlias(true);
+					}
+
+					RestoreOITBlending(blendingEnabled);
+				}
+				// Line end
+
+				m_rd.SetTransform(TransformState.World, m_mtxIdentity);
+				m_rd.SetRenderState(RenderState.SpecularEnable, false);
+				m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
+				m_rd.SetMaterial(m_view3D.m_materialNone);
+
+				// Title
+				if (series.m_title.m_bVisible == true && string.IsNullOrEmpty(series.m_title.m_strTitleText) == false)
+				{
+					SDX.Vector2 vScreenBase = m_view3D.Convert3DWorldCoordToScreenCoord(
+						new SDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z));
+					// The screen position is truncated to whole pixels before the text is centered
+					// on it.
+					PointInt pointBase = new PointInt((int)vScreenBase.X, (int)vScreenBase.Y);
+
+					// An empty measured rectangle means measuring is needed. It is reset whenever
+					// the draw data is rebuilt.
+					if (series.m_title.m_rectTextMeasured.IsEmpty == true)
+					{
+						series.m_title.m_rectTextMeasured = this.lmtgt(
+							series.m_title.m_strTitleText, series.m_title.m_font);
+					}
+
+					BatchTextDrawItem titleItem = new BatchTextDrawItem(
+						series.m_title, series.m_title,
+						series.m_title.m_strTitleText,
+						new ElvaRo.RenderingDefinitions.PointFloat(pointBase.X, pointBase.Y),
+						series.m_title.m_font,
+						series.m_title.m_color, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(),
+						series.m_title.m_dAngle,
+						ref series.m_title.m_rectTextMeasured);
+
+					// Shadow items are added before the title so that the title is drawn on top of
+					// its shadow.
+					listTitles.AddRange(series.m_title.m_shadow.MakeShadowBatchTextDrawItems(titleItem));
+					listTitles.Add(titleItem);
+
+					this.m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.UseZBuffer);
+					// The background rectangle is centered on the anchor point. Example: a 40x10
+					// text at (100,50) covers x 80..120 and y 45..55.
+					RectangleRD rectText = new RectangleRD(
+						pointBase.X - series.m_title.m_rectTextMeasured.Width / 2,
+						pointBase.Y - series.m_title.m_rectTextMeasured.Height / 2,
+						series.m_title.m_rectTextMeasured.Width,
+						series.m_title.m_rectTextMeasured.Height);
+
+					DrawRectFillRotatedBordered(rectText, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5F), series.m_title.m_fill, false, RectangleRD.Empty,
+						series.m_title.m_dAngle,
+						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2,
+						false);
+				}
+
+				m_rd.DisableLights();
+			}
+		}
+
+        // from 016 LightningChart.13.cs (DrawSeries3D)
+		private void DrawSeries3D(out System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> seriesTitles, int maxContourPaletteStepCount, int directionalLightCount, int pointLightCount)
+		{
+			System.Collections.Generic.List<ElvaRo.WinForms.Charting.Series3D.SeriesBase3D> series3D = m_view3D.GetAll3DSeries();
+			seriesTitles = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+			RDLight3DList rdLightList = CreateRELightsList(m_view3D);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, BlendOperation.Add);
+			foreach (ElvaRo.WinForms.Charting.Series3D.SeriesBase3D s3d in series3D)
+			{
+				s3d.SetSubNodeOwners(m_view3D);
+				m_rd.SetLighting(rdLightList, m_view3D.m_camera.m_vLocation);
+
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
+				if (s3d is ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D)
+				{
+					// When drawing is clipped to the axis range, culling is turned off so faces
+					// cut open by the clip planes stay visible. Counterclockwise culling is
+					// restored afterward.
+					if (lmtji)
+					{
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
+					}
+
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+
+					SuppressLightningFromEffect(false);
+
+					System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTitles = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+					DrawPointLineSeries((s3d as ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D), out listTitles, maxContourPaletteStepCount, directionalLightCount, pointLightCount);
+					seriesTitles.AddRange(listTitles);
+
+					if (lmtji)
+					{
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
+					}
+				}
+				else if (s3d is ElvaRo.WinForms.Charting.Series3D.SurfaceSeries3DBase)
+				{
+					// The basic effect is loaded lazily on the first surface series and then
+					// reused by the series that follow.
+					if (m_rd.CurrentEffectLoaded() == false)
+					{
+						m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, maxContourPaletteStepCount, directionalLightCount, pointLightCount, 0));
+						if (m_rd.CurrentEffectLoaded())
+						{
+							m_rd.CurrentEffectSetTechnique("BasicEffect");
+							m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.m_viewAndProjMtx);
+							m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.m_vLocation);
+							m_rd.CurrentEffectSetValue("ShaderIndex", 0);
+							//Clip planes
+							m_rd.CurrentEffectSetValue("XMin", (float)-m_view3D.m_dimensions.m_dWidth / 2.0f);
+							m_rd.CurrentEffectSetValue("YMin", (float)-m_view3D.m_dimensions.m_dHeight / 2.0f);
+							m_rd.CurrentEffectSetValue("ZMin", (float)-m_view3D.m_dimensions.m_dDepth / 2.0f);
+							m_rd.CurrentEffectSetValue("ClipEnable", lmtji == true ? 1 : 0);
+							//Commit all changes
+							m_rd.CurrentEffectCommitChanges();
+							SetLightingToBasicEffect(m_view3D);
+						}
+					}
+
+					System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTitles = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
+
+					// If the effect cannot load, the series falls back to fixed-function lighting
+					// and transforms, and an informational message is reported.
+					if (!m_rd.CurrentEffectLoaded())
+					{
+						HandleChartMessage(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, "Surface series can't be drawn with all visual effects.", "", false);
+						m_rd.SetLighting(rdLightList, m_view3D.m_camera.m_vLocation);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+					}
+
+					ElvaRo.WinForms.Charting.Series3D.SurfaceSeries3DBase surfaceSeries = s3d as ElvaRo.WinForms.Charting.Series3D.SurfaceSeries3DBase;
+					if (surfaceSeries.m_bDisableZTest)
+					{
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
+					}
+					else
+					{
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+					}
+					SuppressLightningFromEffect(surfaceSeries.m_bSuppressLighting);
+					ibipv(surfaceSeries, out listTitles);
+
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
+					seriesTitles.AddRange(listTitles);
+				}
+
+				// The Z test and lighting are reset after each series, so one surface's
+				// DisableZTest or SuppressLighting does not carry over to the next.
+				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+				SuppressLightningFromEffect(false);
+			}
+
+			// Bar series require particular intervening logic, draw all in one function call.
+			System.Collections.Generic.List<ElvaRo.WinForms.Charting.Series3D.BarSeries3D> seriesWithBars = m_view3D.GetAllBarSeries();
+			if (seriesWithBars.Count > 0)
+			{
+				if (lmtji)
+				{
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
+				}
+
+				ibiqf(seriesWithBars);
+				DrawBarSeries3D(seriesWithBars);
+
+				if (lmtji)
+				{
+					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
+				}
+			}
+		}
+
+        // from 016 LightningChart.13.cs (DrawVolumeModels)
+		private void DrawVolumeModels()
+		{
+			System.Collections.Generic.List<ElvaRo.WinForms.Charting.Views.View3D.VolumeModel> volumeModels = m_view3D.GetAllVolumeModels();
+			int visibleItemCount = 0;
+			bool lightingPropertiesDirty = false;
+			foreach (ElvaRo.WinForms.Charting.Views.View3D.VolumeModel volumeModel in volumeModels)
+			{
+				if (volumeModel.m_bVisible)
+				{
+					// While the mouse is over a highlightable model, darkness is lowered by 0.1
+					// per channel only for the rebuild. The original value is restored right
+					// after, so the change does not accumulate across frames.
+					bool bSetTransparentDarkness = m_view3D.m_mousedObject.Item == volumeModel && volumeModel.m_mouseHighlight != MouseHighlight.None;
+					PointRGB currentDarkness = volumeModel.Darkness;
+					if (bSetTransparentDarkness)
+					{
+						volumeModel.Darkness = new PointRGB(currentDarkness.R - 0.1f, currentDarkness.G - 0.1f, currentDarkness.B - 0.1f);
+					}
+					if (volumeModel.m_bIsDrawDataDirty || volumeModel.m_volume == null)
+					{
+						// A rebuilt volume needs its lighting re-sent, so the rebuild is
+						// remembered for the draw pass below.
+						lightingPropertiesDirty = true;
+						if (volumeModel != null)
+						{
+							volumeModel.SetSubNodeOwners(m_view3D);
+						}
+						volumeModel.RebuildDrawVolume();
+						if (bSetTransparentDarkness)
+						{
+							if (volumeModel.Darkness != null)
+								volumeModel.Darkness.Dispose();
+							volumeModel.Darkness = currentDarkness;
+						}
+					}
+					if (volumeModel.m_volume != null)
+					{
+						visibleItemCount++;
+					}
+				}
+			}
+			if (visibleItemCount > 0)
+			{
+				bool lightingDirty = lightingPropertiesDirty;
+				m_rd.SetLighting(CreateRELightsList(m_view3D), m_view3D.m_camera.m_vLocation);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+				// Lighting is also marked dirty when the view or projection matrix changed since
+				// the last draw. The cached matrices are updated here.
+				if (m_view3D.m_camera.m_viewMtx != m_oldView || m_view3D.m_camera.m_projectionMtx != m_oldProjection)
+				{
+					m_oldView = m_view3D.m_camera.m_viewMtx;
+					m_oldProjection = m_view3D.m_camera.m_projectionMtx;
+					lightingDirty = true;
+				}
+
+				foreach (ElvaRo.WinForms.Charting.Views.View3D.VolumeModel volumeModel in volumeModels)
+				{
+					if (volumeModel.m_volume == null)
+					{
+						continue;
+					}
+					// This assignment stores the OIT flag on the volume and also reads it into
+					// useOIT. The chart-level flag only accumulates to true across the models in a
+					// frame.
+					bool useOIT = volumeModel.m_volume.m_bUseOITRendering = volumeModel.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation;
+					lmtcr |= useOIT;
+					m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, volumeModel.m_worldTransformMatrice);
+					m_rd.DrawVolume(volumeModel.m_volume, lightingDirty);
+				}
+				// The world transform is reset to identity so later draws are not left with the
+				// last volume's transform.
+				m_rd.SetTransform(RenderingDefinitions.TransformState.World, m_mtxIdentity);
+			}
+		}
+
+        // from 016 LightningChart.13.cs (MakeMinorTicksFromMajorTicks)
+		private double[] MakeMinorTicksFromMajorTicks(double[] majorTickValues, ElvaRo.WinForms.Charting.Axes.Axis3DBase axis)
+		{
+			// A null list or a single major tick returns an empty array, because at least two
+			// majors are needed to derive any spacing.
+			if (majorTickValues == null)
+			{
+				return new double[] { };
+			}
+
+			int majorTickCount = majorTickValues.Length;
+			if (majorTickCount < 2)
+			{
+				return new double[] { };
+			}
+
+			// Room is reserved for MinorDivCount ticks inside each of the count-1 major intervals
+			// plus one more interval's worth below the first and above the last major tick.
+			// Example: 5 majors with 4 divisions gives 4*4 + 2*4 = 24 slots; the array is trimmed
+			// to the filled count at the end.
+			int minorTickCount = (majorTickCount - 1) * axis.m_iMinorDivCount + 2 * axis.m_iMinorDivCount;
+			double[] minorTickValues = new double[minorTickCount];
+
+			int index = 0;
+			double tickValue;
+			double increment = 0;
+			double lastTickValue;
+
+			// When major ticks are visible, j starts at 1 so no minor tick is placed on a major
+			// tick position. Each interval then yields MinorDivCount-1 values instead of
+			// MinorDivCount.
+			int addValue = 0;
+			if (axis.m_majorTickStyle != null && axis.m_majorTickStyle.m_bVisible == true)
+			{
+				addValue = 1;
+			}
+
+			for (int i = 0; i < majorTickCount - 1; i++)
+			{
+				lastTickValue = majorTickValues[i];
+				// The step is linear within each interval. With majors 0 and 10 and 5 divisions,
+				// the minor ticks fall at 2, 4, 6 and 8, plus 0 when major ticks are hidden.
+				increment = (majorTickValues[i + 1] - lastTickValue) / axis.m_iMinorDivCount;
+				for (int j = addValue; j < axis.m_iMinorDivCount; j++)
+				{
+					tickValue = lastTickValue + j * increment;
+					minorTickValues[index] = tickValue;
+					index++;
+				}
+			}
+
+			// On a logarithmic scale the spacing below the first major is taken as a fraction of
+			// that major's value. Using the first interval's linear width would place ticks at
+			// non-positive values there.
+			if (axis.m_scaleType == ScaleType.Logarithmic)
+			{
+				increment = majorTickValues[0] / axis.m_iMinorDivCount;
+			}
+			else
+			{
+				increment = (majorTickValues[1] - majorTickValues[0]) / axis.m_iMinorDivCount;
+			}
+
+			for (int i = 0; i < axis.m_iMinorDivCount; i++)
+			{
+				// These ticks run downward from the first major: first minus one step, then minus
+				// two steps, and so on. Values below the axis minimum are dropped, so fewer than
+				// MinorDivCount may be added.
+				tickValue = majorTickValues[0] - increment - i * increment;
+				if (tickValue >= axis.m_dMinimum)
+				{
+					minorTickValues[index] = tickValue;
+					index++;
+				}
+			}
+
+			if (axis.m_scaleType == ScaleType.Logarithmic)
+			{
+				// On a log scale the spacing past the last major spreads one decade, last value
+				// times the log base, over MinorDivCount steps. Example: last major 100, base 10
+				// and 10 divisions gives a step of 100.
+				increment = majorTickValues[majorTickCount - 1] * axis.m_dLogBase / axis.m_iMinorDivCount;
+			}
+			else
+			{
+				increment = (majorTickValues[majorTickCount - 1] - majorTickValues[majorTickCount - 2]) / axis.m_iMinorDivCount;
+			}
+
+			// This loop starts at addValue for the same reason as the interval loop. With visible
+			// major ticks it skips a tick that would sit on the last major. Values beyond the axis
+			// maximum are dropped.
+			for (int i = addValue; i < axis.m_iMinorDivCount; i++)
+			{
+				tickValue = majorTickValues[majorTickCount - 1] + i * increment;
+				if (tickValue <= axis.m_dMaximum)
+				{
+					minorTickValues[index] = tickValue;
+					index++;
+				}
+			}
+
+			// Index can never exceed minorTickCount, so this condition always holds and the array
+			// is always shrunk to the number of ticks actually written.
+			if (index < minorTickCount * 2)
+			{
+				Array.Resize(ref minorTickValues, index);
+			}
+			return minorTickValues;
+		}
+
+        // from 016 LightningChart.9.cs (DrawFrameBox)
+		private void DrawFrameBox()
+		{
+			if (m_view3D != null)
+			{
+				m_view3D.DrawFrameBox();
+			}
+		}
+
+        // from 016 LightningChart.9.cs (DrawPolygons3D)
+		private void DrawPolygons3D()
+		{
+			var polygons3DTransparent = new List<Polygon3D>();
+			var polygons3DOpaque = new List<Polygon3D>();
+
+			if (m_view3D.m_listPolygons != null)
+			{
+				foreach (var polygon in m_view3D.m_listPolygons)
+				{
+					if (polygon.m_bVisible)
+					{
+						if (polygon.m_material.m_material.m_diffuseColor.A < 255)
+							polygons3DTransparent.Add(polygon);
+						else
+							polygons3DOpaque.Add(polygon);
+					}
+				}
+			}
+
+			if (polygons3DTransparent.Count + polygons3DOpaque.Count < 1)
+				return;
+
+			var Lights = CreateRELightsList(m_view3D);
+			m_rd.SetLighting(Lights, m_view3D.m_camera.m_vLocation);
+
+			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
+			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+
+			m_rd.SetRenderState(RenderState.SpecularEnable, true);
+			m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Wrap);
+			m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.Wrap);
+			m_rd.SetSamplerState(0, SamplerState.AddressW, TextureAddress.Wrap);
+			m_rd.EnableAntiAlias(true);
+
+			m_rd.SetTexture(0, -1);
+
+			int loopCount = 2;
+			// Two passes, opaque then transparent; transparent polygons are not sorted by distance
+			// here, only by list order.
+			for (int loop = 0; loop < loopCount; loop++)
+			{
+				// loop == 0 draw opaque polygons
+				// loop == 1 draw transparent polygons
+				List<Polygon3D> polygons3D;
+				if (loop == 0)
+					polygons3D = polygons3DOpaque;
+				else // loop == 1
+					polygons3D = polygons3DTransparent;
+
+				foreach (var polygon in polygons3D)
+				{
+					if (polygon.m_bIsDrawDataDirty)
+						polygon.RebuildDrawData();
+
+					// A polygon whose draw data is still null after a rebuild is skipped, so it
+					// has no material or transform set.
+					if (polygon.m_dd != null)
+					{
+						bool bOITBlending = false;
+						PrepareItemRenderingMode(polygon, ref bOITBlending, new [] { polygon.m_dd, polygon.m_ddClockwise }, true);
+
+						polygon.CalculateWorldTransformMatrix(m_view3D);
+						m_rd.SetTransform(TransformState.World, polygon.natwi);
+
+						if (polygon.IsHighlighted())
+						{
+							var originalMaterial = polygon.m_material.m_material;
+							var highlightColor = originalMaterial.m_emissiveColor;
+							if (polygon.m_mouseHighlight == Highlight.Blink)
+							{
+								++lmtcq;
+								highlightColor = lmtby;
+							}
+							else if (polygon.m_mouseHighlight == Highlight.Simple)
+							{
+								highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
+							}
+
+							// Apply highlight colors to original material.
+							var newMaterial = default(RenderingEngineBase.Material);
+							newMaterial.m_ambientColor = originalMaterial.m_ambientColor;
+							newMaterial.m_diffuseColor = originalMaterial.m_diffuseColor;
+							newMaterial.m_emissiveColor = newMaterial.m_emissiveColor.CalculateGradient(highlightColor, 50);
+							newMaterial.m_fSpecularPower = originalMaterial.m_fSpecularPower;
+							newMaterial.m_specularColor = originalMaterial.m_specularColor;
+
+							m_rd.SetMaterial(newMaterial);
+						}
+						else
+						{
+							m_rd.SetMaterial(polygon.m_material.m_material);
+						}
+
+						// The clockwise mesh is drawn with clockwise culling and the main mesh
+						// with counter-clockwise culling, so each draw shows one winding of the
+						// polygon; the cull mode stays counter-clockwise once the method ends.
+						if (polygon.m_ddClockwise != null)
+						{
+							m_rd.SetRenderState(RenderState.CullMode, Cull.Clockwise);
+							m_rd.DrawWith3DDrawData(polygon.m_ddClockwise);
+						}
+
+						if (polygon.m_dd != null)
+						{
+							m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+							m_rd.DrawWith3DDrawData(polygon.m_dd);
+						}
+
+						RestoreOITBlending(bOITBlending);
+					}
+				}
+			}
+
+			m_rd.SetTransform(TransformState.World, m_mtxIdentity);
+			m_rd.SetRenderState(RenderState.SpecularEnable, false);
+			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
+			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.DisableLights();
+		}
+
+        // from 016 LightningChart.9.cs (DrawRectangles3D)
+		private void DrawRectangles3D()
+		{
+			int rectCount = 0;
+			var rectangles3DTransparent = new List<Rectangle3D>(m_view3D.m_listRectangles != null ? m_view3D.m_listRectangles.Count : 0);
+			var rectangles3DOpaque = new List<Rectangle3D>(m_view3D.m_listRectangles != null ? m_view3D.m_listRectangles.Count : 0);
+
+			if (m_view3D.m_listRectangles != null)
+			{
+				foreach (var rectangle in m_view3D.m_listRectangles)
+				{
+					if (rectangle.m_bVisible)
+					{
+						// A rectangle counts as transparent when either its diffuse alpha or its
+						// image alpha is below 255, so a fully opaque colour with a faded image is
+						// still sorted and drawn after the opaque ones.
+						if (rectangle.m_rectangleFill.m_material.DiffuseColor.A < 255 || rectangle.m_rectangleFill.m_iImageAlpha < 255)
+							rectangles3DTransparent.Add(rectangle);
+						else
+							rectangles3DOpaque.Add(rectangle);
+
+						// Owners are set before the rebuild because the rebuilt draw data depends
+						// on the view that holds the rectangle.
+						if (rectangle.m_bIsDrawDataDirty)
+						{
+							rectangle.SetSubNodeOwners(m_view3D);
+							rectangle.RebuildDrawData();
+						}
+
+						rectCount++;
+					}
+				}
+			}
+
+			// With no visible rectangles the method returns before any lighting or render state is
+			// changed, so there is nothing to restore.
+			if (rectCount == 0)
+				return;
+
+			var Lights = CreateRELightsList(m_view3D);
+			m_rd.SetLighting(Lights, m_view3D.m_camera.m_vLocation);
+
+			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
+			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+
+			m_rd.SetRenderState(RenderState.SpecularEnable, true);
+			// Culling is switched off so rectangles show from both sides; it is set back to
+			// counter-clockwise at the end.
+			m_rd.SetRenderState(RenderState.CullMode, Cull.None);
+			m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Wrap);
+			m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.Wrap);
+			m_rd.SetSamplerState(0, SamplerState.AddressW, TextureAddress.Wrap);
+			m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
+			m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
+			m_rd.EnableAntiAlias(true);
+
+			// Sort the rectangles closest distance from camera to rectangle center.
+			var comparer = new Comparison<Rectangle3D>((rectangle1, rectangle2) => CompareRectangle3DClosestDistance(rectangle1, rectangle2));
+			// Farthest first: the comparer returns 1 when the first rectangle is nearer, so nearer
+			// transparent rectangles blend over farther ones.
+			rectangles3DTransparent.Sort(comparer);
+			// Opaque rectangles are drawn before all transparent ones so that blended surfaces
+			// have the opaque depth and colour already in the target behind them.
+			rectangles3DOpaque.AddRange(rectangles3DTransparent);
+			foreach (var rectangle in rectangles3DOpaque)
+			{
+				rectangle.CalculateWorldTransformMatrix(m_view3D);
+				bool bOITBlending = false;
+				PrepareItemRenderingMode(rectangle, ref bOITBlending, new [] { rectangle.m_dd }, true);
+				m_rd.SetTransform(TransformState.World, rectangle.m_worldTransformMatrice);
+			
+				var fill = rectangle.m_rectangleFill;
+				int iImageAlpha = 255;
+				if (fill.m_bUseImage)
+				{
+					m_rd.SetRenderState(RenderState.AlphaBlendEnable, true);
+					m_rd.SetRenderState(RenderState.SourceBlendAlpha, BlendOption.SourceAlpha);
+					m_rd.SetRenderState(RenderState.DestinationBlendAlpha, BlendOption.InverseSourceAlpha);
+					m_rd.SetRenderState(RenderState.BlendOperationAlpha, BlendOperation.Add);
+					m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.Linear);
+					m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.Linear);
+
+					// The texture is created lazily and rebuilt whenever the renderer reports it
+					// disposed, for example after the device has been reset; a negative handle
+					// means none was created yet.
+					if (fill.m_image != null && (fill.m_texture < 0 || m_rd.IsTextureDisposed(fill.m_texture)))
+						fill.m_texture = m_rd.CreateTexture(fill.m_bitmapData, fill.m_iImageAlpha);
+
+					m_rd.SetTexture(0, fill.m_texture);
+
+					iImageAlpha = fill.m_iImageAlpha;
+				}
+				else
+				{
+					m_rd.SetTexture(0, -1);
+				}
+
+				if (rectangle.IsHighlighted())
+				{
+					var originalMaterial = fill.m_material.m_material;
+					ColorRD highlightColor = originalMaterial.m_emissiveColor;
+					if (rectangle.m_mouseHighlight == Highlight.Blink)
+					{
+						// Each blinking item drawn in this frame raises the active effect count,
+						// so one blinking rectangle adds one per frame.
+						++lmtcq;
+						highlightColor = lmtby;
+					}
+					else if (rectangle.m_mouseHighlight == Highlight.Simple)
+					{
+						highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
+					}
+
+					// Apply highlight colors to original material.
+					var newMaterial = default(RenderingEngineBase.Material);
+					newMaterial.m_ambientColor = originalMaterial.m_ambientColor;
+					newMaterial.m_diffuseColor = originalMaterial.m_diffuseColor;
+					// The gradient starts from the emissive colour of the new default material,
+					// not the original one, and the highlight colour is mixed into it at 50.
+					newMaterial.m_emissiveColor = newMaterial.m_emissiveColor.CalculateGradient(highlightColor, 50);
+					newMaterial.m_fSpecularPower = originalMaterial.m_fSpecularPower;
+					newMaterial.m_specularColor = originalMaterial.m_specularColor;
+
+					// With an image fill the diffuse alpha is replaced by the image alpha, so the
+					// highlighted material fades with the texture.
+					if (iImageAlpha < 255)
+						newMaterial.m_diffuseColor = ColorRD.FromArgb(iImageAlpha, newMaterial.m_diffuseColor);
+					
+					m_rd.SetMaterial(newMaterial);
+				}
+				else 
+				{
+					// Only the diffuse colour is saved here; it is put back once SetMaterial has
+					// been called, so the image alpha never stays written into the shared fill
+					// material between frames.
+					var originalMaterial = fill.m_material.m_material.m_diffuseColor;
+					if (iImageAlpha < 255)
+						fill.m_material.m_material.m_diffuseColor = ColorRD.FromArgb(iImageAlpha, fill.m_material.m_material.m_diffuseColor);
+					
+					m_rd.SetMaterial(fill.m_material.m_material);
+
+					fill.m_material.m_material.m_diffuseColor = originalMaterial;
+				}
+
+				m_rd.DrawWith3DDrawData(rectangle.m_dd);
+
+				if (fill.m_bUseImage)
+				{
+					// Filtering is turned off again after an image rectangle, because these
+					// sampler states persist and would otherwise carry over to items drawn after
+					// it.
+					m_rd.SetSamplerState(0, SamplerState.MinFilter, TextureFilter.None);
+					m_rd.SetSamplerState(0, SamplerState.MagFilter, TextureFilter.None);
+				}
+
+				RestoreOITBlending(bOITBlending);
+			}
+
+			// Texture, world transform, specular, ambient, material, lights and cull mode are all
+			// put back to their defaults so that later drawing passes do not inherit the rectangle
+			// settings.
+			m_rd.SetTexture(0, -1);
+			m_rd.SetTransform(TransformState.World, m_mtxIdentity);
+			m_rd.SetRenderState(RenderState.SpecularEnable, false);
+			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
+			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.DisableLights();
+			m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
+		}
+
+        // from 016 LanneRenBack.cs (DrawZoomBox)
+        /// <summary>
+        /// Draws the zoom rectangle as a lit, double-sided box. Culling is turned off so that faces
+        /// seen from inside still show. The fill is skipped when its alpha is zero, but the edge is
+        /// always drawn. Specular, ambient, material, lights and culling are reset afterwards so
+        /// they do not carry over into later draws.
+        /// </summary>
+        private void DrawZoomBox()
+        {
+            if (m_view3D == null || m_view3D.m_eZoomBoxStyle == eZoomBoxStyle.None) return;
+
+            if (m_view3D.m_ddZoomBox != null)
+            {
+                RDLight3DList relights = CreateRELightsList(m_view3D);
+                m_rd.SetLighting(relights, m_view3D.m_camera.m_vLocation);
+                m_rd.SetTransform(RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
+                m_rd.SetTransform(RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                m_rd.SetTransform(RenderingDefinitions.TransformState.World, SharpDX.Matrix.Identity);
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.SpecularEnable, true);
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.CullMode, RenderingDefinitions.Cull.None);
+                var tmp_material = new RenderingEngineBase.Material
+                {
+                    m_diffuseColor = m_view3D.m_zoomPanOptions.m_colorZoomBox,
+                };
+
+                m_rd.SetMaterial(tmp_material);
+                if (m_view3D.m_zoomPanOptions.m_colorZoomBox.A > 0)
+                {
+                    m_rd.DrawWith3DDrawData(m_view3D.m_ddZoomBox);
+                }
+
+                m_rd.DrawWith3DDrawData(m_view3D.m_ddZoomBoxEdge);
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.SpecularEnable, false);
+
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.Ambient,
+                                      RenderingDefinitions.ColorRD.Black.ToArgb());
+                m_rd.SetMaterial(m_view3D.m_materialNone);
+                m_rd.DisableLights();
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.CullMode, RenderingDefinitions.Cull.Counterclockwise);
+            }
+        }
+
+        // from 016 LanneRenBack.cs (Draw3DChart)
+        /// <summary>
+        /// Renders one frame of the 3D view. The order is fixed: background, frame and axes, sorted
+        /// walls, clipped series and models, front walls, zoom box, orientation arrows, volume
+        /// models, then the overlay text and data cursor. Several steps reset the viewport and
+        /// matrices that an earlier step changed, so moving a step can leave it drawing with
+        /// another step's state.
+        /// </summary>
+        private void Draw3DChart()
+        {
+            // The cached title and axis text lists are cleared first, so that an early return
+            // below leaves no text from an earlier frame to be drawn again.
+            if (lmtjm != null)
+            {
+                lmtjm.Clear();
+            }
+
+            if (lmtjn != null)
+            {
+                lmtjn.Clear();
+            }
+
+            // Nothing is drawn unless the engine, the view and every sub-object used below are
+            // present. The feature table is indexed later without a length check, so it must also
+            // be set.
+            if (m_rd == null || this.m_view3D == null || this.m_view3D.m_dimensions == null || this.m_view3D.m_camera == null
+                || this.m_view3D.m_zoomPanOptions == null || this.m_view3D.m_orientationArrowsOptions == null
+                || this.m_view3D.XAxisPrimary3D == null || this.m_view3D.YAxisPrimary3D == null || this.m_view3D.ZAxisPrimary3D == null
+                || _featureNumbers == null
+                )
+            {
+                return;
+            }
+
+            // Initialize the draw mode.
+            m_rd.InitializeXYDraw();
+            // Reset alpha blending properties
+            SetDefaultBlendProperties();
+            // The engine and camera are checked again after InitializeXYDraw and
+            // SetDefaultBlendProperties have run.
+            if (m_rd == null || this.m_view3D == null || this.m_view3D.m_camera == null)
+            {
+                return;
+            }
+
+              
+            // Owner links are set again on each frame, so sub-nodes attached since the last frame
+            // have a valid owner before they are used.
+            this.m_view3D.SetSubNodeOwners(this);
+            // Legend box icon data queued for release is freed here, on the render path, and the
+            // flag is cleared so this runs once for each request.
+            if (this.m_view3D.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
+            {
+                this.m_view3D.PendingFreeLegendBoxIconData();
+                this.m_view3D.m_enumFreeDrawDataTypeTarget &= ~ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon;
+            }
+
+            // Disable Z-buffer
+            m_rd.SetRenderState(RenderingDefinitions.RenderState.ZEnable, RenderingDefinitions.ZBufferType.DontUseZBuffer);
+            // 09-12-2017: Set shade mode to Gouraud
+            m_rd.SetRenderState(RenderingDefinitions.RenderState.ShadeMode, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
+
+            // An empty clip rectangle is set so the background fills the whole client area,
+            // margins included.
+            Rectangle4F rectOrigViewPort = Rectangle4F.Empty;
+            m_rd.SetClipRect(rectOrigViewPort);
+            ibiis();
+
+            LegendBox3DRenderingSpecs legendBoxRenderingSpecs = m_view3D.CalculateLegendBoxRenderingSpecs(this.m_fDPIXCoeff, this.lmtgt);
+
+            m_rd.SetMargins(m_view3D.m_iMarginLeft,
+                              m_view3D.m_iMarginTop,
+                              m_view3D.m_iMarginRight,
+                              m_view3D.m_iMarginBottom);
+            // The Z-buffer is turned on only after the background, so the background writes no
+            // depth that could hide the 3D content.
+            m_rd.SetRenderState(RenderingDefinitions.RenderState.ZEnable, RenderingDefinitions.ZBufferType.UseZBuffer);
+
+            var rectClipWithMargins = m_view3D.m_rectfMarginArea;
+            // SetViewPort returns the viewport it replaced. That full-area viewport is restored
+            // later for the orientation arrows and for the 2D overlay pass.
+            rectOrigViewPort = m_rd.SetViewPort(rectClipWithMargins);
+            m_rd.SetClipRect(rectClipWithMargins);
+
+            m_view3D.UpdateAspectRatio();
+            m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
+            m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+
+            m_rd.EnableAntiAlias(true);
+
+            // A null series list counts as zero series.
+            int iSurfaceGridSeries = (m_view3D.m_listSurfaceGridSeries3D != null) ? m_view3D.m_listSurfaceGridSeries3D.Count : 0;
+            int iSurfaceMeshSeries = (m_view3D.m_listSurfaceMeshSeries3D != null) ? m_view3D.m_listSurfaceMeshSeries3D.Count : 0;
+            int iWaterfallSeries = (m_view3D.m_listWaterfallSeries3D != null) ? m_view3D.m_listWaterfallSeries3D.Count : 0;
+
+            bool bAnySurfaceSeries = (iSurfaceGridSeries > 0 || iSurfaceMeshSeries > 0 || iWaterfallSeries > 0);
+
+            // Compact colored point series use the palette shader, so they count as surface series
+            // when choosing the effect. The loop stops at the first one found. Because of that
+            // break, owner links are not set on the series that come after it.
+            if (m_view3D.m_listPointLineSeries3D != null && 0 < m_view3D.m_listPointLineSeries3D.Count)
+            {
+                foreach (var scatterSeries in m_view3D.m_listPointLineSeries3D)
+                {
+                    if (scatterSeries.m_owner == null || scatterSeries.m_chart == null)
+                    {
+                        scatterSeries.SetSubNodeOwners(m_view3D);
+                    }
+
+                    if (scatterSeries.m_pointsType == PointsType3D.CompactPointsColor)
+                    {
+                        bAnySurfaceSeries = true;
+                        break;
+                    }
+                }
+            }
+
+            var listSurfaces = m_view3D.GetAll3DSurfaceSeries();
+
+            int iMaxPaletteSteps = 0;
+            foreach (var ss3d in listSurfaces)
+            {
+                // The palette step count is the step count plus one, and a palette with no step
+                // list counts as 1. For example, 4 steps give 5. The largest value across all
+                // surfaces sizes the shader.
+                int iPaletteSteps = (ss3d.m_palette.m_listSteps != null) ? ss3d.m_palette.m_listSteps.Count + 1 : 1;
+                if (iPaletteSteps > iMaxPaletteSteps)
+                {
+                    iMaxPaletteSteps = iPaletteSteps;
+                }
+            }
+
+            int iPointLights = 0;
+            int iPointOfLights = 0;
+            int iNumTotalLights = 0;
+            // Only enabled lights are counted and given an owner. Both counts feed the effect load
+            // and the data cursor. iNumTotalLights stays 0 here.
+            if (m_view3D.m_listLights != null)            
+            {
+                foreach (var light in m_view3D.m_listLights ?? EmptyList<Light3D>.Value)
+                {
+                    {
+                        if (light.m_bEnabled)
+                        {
+                            var obj = light;
+                            if (obj != null)
+                            {
+                                light.SetSubNodeOwners(m_view3D);
+                            }
+
+                            if (light.m_type == LightType.PointsLight)
+                            {
+                                iPointLights++;
+                            }
+                            else if (light.m_type == LightType.PointOfLight)
+                            {
+                                iPointOfLights++;
+                            }
+                        }
+                    }
+                }
+            }
+
+            this.lmtji = m_view3D.m_bClipDrawingOnAxesRange;
+
+            {
+                // Auto-fit writes its size and center into all three primary axes before anything
+                // is drawn, so walls, axes and series in this frame all use the fitted ranges.
+                if (m_view3D.m_zoomPanOptions.m_bAutoFit)
+                {
+                    PointDouble3D size, center;
+                    if (m_view3D.m_zoomPanOptions.GetAutoFitRange(out size, out center))
+                    {
+                        this.m_view3D.XAxisPrimary3D.SetRange(size.X, center.X);
+                        this.m_view3D.YAxisPrimary3D.SetRange(size.Y, center.Y);
+                        this.m_view3D.ZAxisPrimary3D.SetRange(size.Z, center.Z);
+                    }
+                }
+
+                if (bAnySurfaceSeries)
+                {
+                    
+                    // The effect is loaded with the palette size and the light counts as
+                    // parameters, so a change in these counts may give a different effect.
+                    m_rd.CurrentEffectSet(m_rd.LoadEffect(RenderingDefinitions.EffectFlags.BasicEffect, new int[] { iMaxPaletteSteps, iPointLights, iPointOfLights, iNumTotalLights }));
+                    if (m_rd.CurrentEffectLoaded())
+                    {
+                        m_rd.CurrentEffectSetTechnique("BasicEffect");
+                        m_rd.CurrentEffectSetValue<SharpDX.Matrix>("WorldViewProjection", this.m_view3D.m_camera.m_viewAndProjMtx);
+                        m_rd.CurrentEffectSetValue<SharpDX.Vector3>("EyePosition", this.m_view3D.m_camera.m_vLocation);
+
+
+                        m_rd.CurrentEffectSetValue("ShaderIndex", 0);
+                        // The minimum corners are half of each dimension, negated, which puts the
+                        // 3D box centered on the origin. For example, a width of 200 gives XMin =
+                        // -100.
+                        m_rd.CurrentEffectSetValue("XMin", (float)(-this.m_view3D.m_dimensions.m_dWidth / 2));
+                        m_rd.CurrentEffectSetValue("YMin", (float)(-this.m_view3D.m_dimensions.m_dHeight / 2));
+                        m_rd.CurrentEffectSetValue("ZMin", (float)(-this.m_view3D.m_dimensions.m_dDepth / 2));
+                        m_rd.CurrentEffectSetValue("ClipEnable", (this.lmtji ? 1 : 0));
+                        m_rd.CurrentEffectCommitChanges();       
+                        SetLightingToBasicEffect(m_view3D);                        
+                    }
+                }
+                else
+                {
+                    // With no surface-type series the effect is cleared, so the rest of the frame
+                    // draws with no effect set.
+                    m_rd.CurrentEffectSet(null);
+                }
+
+                
+                // These settings blend with premultiplied alpha (source One, destination
+                // InverseSourceAlpha) for the frame box and axes.
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.BlendOperation, RenderingDefinitions.BlendOperation.Add);
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.BlendOperationAlpha, RenderingDefinitions.BlendOperation.Add);
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.SourceBlend, RenderingDefinitions.BlendOption.One);
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.SourceBlendAlpha, RenderingDefinitions.BlendOption.One);
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.DestinationBlend, RenderingDefinitions.BlendOption.InverseSourceAlpha);
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.DestinationBlendAlpha, RenderingDefinitions.BlendOption.InverseSourceAlpha);
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.AlphaBlendEnable, true);
+                m_rd.SetTransform(RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.m_viewMtx);
+                m_rd.SetTransform(RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.m_projectionMtx);
+
+                DrawFrameBox();
+                List<RenderingDefinitions.BatchTextDrawItem> batdisAxes;
+                ibipe(out batdisAxes);
+
+                // After the axes, the source factor changes to SourceAlpha, so walls, series and
+                // models blend with straight (non-premultiplied) alpha.
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.SourceBlend, RenderingDefinitions.BlendOption.SourceAlpha);
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.DestinationBlend, RenderingDefinitions.BlendOption.InverseSourceAlpha);
+
+                // Walls are re-sorted only when marked dirty. On other frames the sorted list from
+                // an earlier frame is reused.
+                if (m_view3D.m_bSortingDirty)
+                {
+                    // This is the squared distance from the camera to the nearest inside corner of
+                    // the box. Squared values avoid a square root, and SortVisibleWalls gets the
+                    // value in the same squared units.
+                    m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = float.MaxValue;
+                    float fBoundingDistanceSq = float.MaxValue;
+                    var corners = Get3DViewInsideCorners();
+                    int m = corners.Length;
+                    for (int i = 0; i < m; ++i)
+                    {
+                        fBoundingDistanceSq = (float)SharpDX.Vector3.DistanceSquared(corners[i], m_view3D.m_camera.m_vLocation);
+                        if (fBoundingDistanceSq < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+                        {
+                            m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = fBoundingDistanceSq;
+                        }
+                    }
+
+                    // Only visible walls are added. Their draw data is rebuilt before sorting, so
+                    // the sort works on current geometry.
+                    List<WallBase> listTempDrawDataSorting = new List<WallBase>();
+                    if (m_view3D.m_wallBack != null && m_view3D.m_wallBack.m_bVisible)
+                    {
+                        m_view3D.m_wallBack.SetSubNodeOwners(m_view3D);
+                        listTempDrawDataSorting.Add(m_view3D.m_wallBack);
+                        if (m_view3D.m_wallBack.m_bIsDrawDataDirty)
+                        {
+                            m_view3D.m_wallBack.RebuildDrawData();
+                        }
+                    }
+                    if (m_view3D.m_wallFront != null && m_view3D.m_wallFront.m_bVisible)
+                    {
+                        m_view3D.m_wallFront.SetSubNodeOwners(m_view3D);
+                        listTempDrawDataSorting.Add(m_view3D.m_wallFront);
+                        if (m_view3D.m_wallFront.m_bIsDrawDataDirty)
+                        {
+                            m_view3D.m_wallFront.RebuildDrawData();
+                        }
+                    }
+                    if (m_view3D.m_wallBottom != null && m_view3D.m_wallBottom.m_bVisible)
+                    {
+                        m_view3D.m_wallBottom.SetSubNodeOwners(m_view3D);
+                        listTempDrawDataSorting.Add(m_view3D.m_wallBottom);
+                        if (m_view3D.m_wallBottom.m_bIsDrawDataDirty)
+                        {
+                            m_view3D.m_wallBottom.RebuildDrawData();
+                        }
+                    }
+                    if (m_view3D.m_wallTop != null && m_view3D.m_wallTop.m_bVisible)
+                    {
+                        m_view3D.m_wallTop.SetSubNodeOwners(m_view3D);
+                        listTempDrawDataSorting.Add(m_view3D.m_wallTop);
+                        if (m_view3D.m_wallTop.m_bIsDrawDataDirty)
+                        {
+                            m_view3D.m_wallTop.RebuildDrawData();
+                        }
+                    }
+                    if (m_view3D.m_wallLeft != null && m_view3D.m_wallLeft.m_bVisible)
+                    {
+                        m_view3D.m_wallLeft.SetSubNodeOwners(m_view3D);
+                        listTempDrawDataSorting.Add(m_view3D.m_wallLeft);
+                        if (m_view3D.m_wallLeft.m_bIsDrawDataDirty)
+                        {
+                            m_view3D.m_wallLeft.RebuildDrawData();
+                        }
+                    }
+                    if (m_view3D.m_wallRight != null && m_view3D.m_wallRight.m_bVisible)
+                    {
+                        m_view3D.m_wallRight.SetSubNodeOwners(m_view3D);
+                        listTempDrawDataSorting.Add(m_view3D.m_wallRight);
+                        if (m_view3D.m_wallRight.m_bIsDrawDataDirty)
+                        {
+                            m_view3D.m_wallRight.RebuildDrawData();
+                        }
+                    }
+                    m_view3D.m_listWallsSorted = SortVisibleWalls(listTempDrawDataSorting, m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
+                    m_view3D.m_bSortingDirty = false;
+                }
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.Lighting, true);
+                // DrawWalls(false) and DrawWalls(true) are called before and after the series, so
+                // the sorted walls can be split between the two calls, one drawn before the series
+                // and one after.
+                DrawWalls(false);
+
+               
+
+                // Six planes bound the centered box at plus and minus half of each dimension. Each
+                // vector keeps points where the normal's dot product plus the distance is at least
+                // zero. For example, plane 0 (-1,0,0,w/2) keeps x ≤ w/2. The mask 0x3F turns on
+                // all six planes.
+                if (this.lmtji)
+                {
+                    m_rd.SetClipPlane(0, new SharpDX.Mathematics.Interop.RawVector4(-1, 0, 0, (float)(this.m_view3D.m_dimensions.m_dWidth / 2)));
+                    m_rd.SetClipPlane(1, new SharpDX.Mathematics.Interop.RawVector4(1, 0, 0, (float)(this.m_view3D.m_dimensions.m_dWidth / 2)));
+                    m_rd.SetClipPlane(2, new SharpDX.Mathematics.Interop.RawVector4(0, 0, -1, (float)(this.m_view3D.m_dimensions.m_dDepth / 2)));
+                    m_rd.SetClipPlane(3, new SharpDX.Mathematics.Interop.RawVector4(0, 0, 1, (float)(this.m_view3D.m_dimensions.m_dDepth / 2)));
+                    m_rd.SetClipPlane(4, new SharpDX.Mathematics.Interop.RawVector4(0, -1, 0, (float)(this.m_view3D.m_dimensions.m_dHeight / 2)));
+                    m_rd.SetClipPlane(5, new SharpDX.Mathematics.Interop.RawVector4(0, 1, 0, (float)(this.m_view3D.m_dimensions.m_dHeight / 2)));
+                    int clippingPlanes =
+                        (1 << 0) | // plane 0
+                        (1 << 1) | // plane 1
+                        (1 << 2) | // plane 2
+                        (1 << 3) | // plane 3
+                        (1 << 4) | // plane 4
+                        (1 << 5); // plane 5
+
+                    m_rd.SetRenderState(RenderingDefinitions.RenderState.ClipPlaneEnable, clippingPlanes);
+                }
+                else
+                {
+                    // The planes are turned off explicitly so that planes left on from an earlier
+                    // frame do not clip.
+                    m_rd.SetRenderState(RenderingDefinitions.RenderState.ClipPlaneEnable, 0);
+                }
+
+                List<RenderingDefinitions.BatchTextDrawItem> batdisSeries = null;
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.Lighting, true);
+                // A feature count of zero skips series and mesh drawing. batdisSeries then stays
+                // null, and that null is stored as the cached title list.
+                if (_featureNumbers[(int)ElvaRo.Common.InternalEnums.FeatureFamilyNumbers.Surface] > 0)
+                {
+                    // Mesh models are drawn in two passes around the series, as set by each
+                    // model's rendering order.
+                    DrawMeshModels(MeshModelRenderingOrder.BeforeSeries);
+
+                    batdisSeries = new List<RenderingDefinitions.BatchTextDrawItem>();
+                    DrawSeries3D(out batdisSeries, iMaxPaletteSteps, iPointLights, iPointOfLights);
+
+                    DrawMeshModels(MeshModelRenderingOrder.AfterSeries);
+                    // The Z-buffer is turned on again because series drawing may have turned it
+                    // off.
+                    m_rd.SetRenderState(RenderingDefinitions.RenderState.ZEnable, RenderingDefinitions.ZBufferType.UseZBuffer);
+                }
+
+                // Reset material right away
+
+                if (m_rd.CurrentEffectLoaded())
+                {
+                    // Material colors are reset to white diffuse, black emissive and white
+                    // specular, so objects drawn after the series do not take on the last series'
+                    // material.
+                    m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("DiffuseColor", new SharpDX.Mathematics.Interop.RawColor4(1, 1, 1, 1)); // Color4F.White
+                    m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("EmissiveColor", new SharpDX.Mathematics.Interop.RawColor4(0, 0, 0, 1)); // Color4F.Black
+                    m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("SpecularColor", new SharpDX.Mathematics.Interop.RawColor4(1, 1, 1, 1)); // Color4F.White
+                    m_rd.CurrentEffectCommitChanges();
+                }
+
+                // The viewport, clip rectangle and matrix are set again because series drawing may
+                // have changed them.
+                m_rd.SetViewPort(rectClipWithMargins);
+                m_rd.SetClipRect(rectClipWithMargins);
+                m_view3D.UpdateAspectRatio();
+                m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+
+                if (_featureNumbers[(int)ElvaRo.Common.InternalEnums.FeatureFamilyNumbers.Surface] > 0)
+                {
+                    m_rd.SetRenderState(RenderingDefinitions.RenderState.Lighting, true);
+                    DrawRectangles3D();
+                    DrawPolygons3D();
+                }
+
+                // Clipping ends before the front walls, zoom box and arrows, so they are drawn in
+                // full even when they lie outside the axis ranges.
+                if (this.lmtji)
+                {
+                    m_rd.SetRenderState(RenderingDefinitions.RenderState.ClipPlaneEnable, 0);
+                }
+
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.Lighting, true);
+
+                DrawWalls(true);
+
+                if (_featureNumbers[(int)ElvaRo.Common.InternalEnums.FeatureFamilyNumbers.Surface] > 0)
+                {
+                    DrawZoomBox();
+                }
+
+                // The arrows are drawn on the full, unclipped viewport with no Z-buffer, at a
+                // fixed screen corner.
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.ZEnable, RenderingDefinitions.ZBufferType.DontUseZBuffer);
+
+                m_rd.SetViewPort(rectOrigViewPort);
+                m_rd.SetClipRect(Rectangle4F.Empty);
+
+                if (m_view3D.m_orientationArrowsOptions.m_bArrowVisible)
+                {
+                    Draw3DOrientationArrows();
+                }
+
+
+                // The margin viewport is restored for the volume models, with counterclockwise
+                // culling set after the arrows.
+                m_rd.SetViewPort(rectClipWithMargins);
+                m_rd.SetClipRect(rectClipWithMargins);
+                m_view3D.UpdateAspectRatio();
+                // 09.12.2017: override culling
+                m_rd.SetRenderState(RenderingDefinitions.RenderState.CullMode, RenderingDefinitions.Cull.Counterclockwise);
+
+                if (_featureNumbers[(int)ElvaRo.Common.InternalEnums.FeatureFamilyNumbers.VolumeModel] > 0)
+                {
+                    DrawVolumeModels();
+                }
+
+                m_rd.SetViewPort(rectOrigViewPort);
+                // The rectangles, text lists and legend specs are cached for
+                // RenderFinalObjectsForView3D and later 2D passes.
+                lmtjk = rectClipWithMargins;
+                lmtjl = rectOrigViewPort;
+                lmtjm = batdisSeries;
+                lmtjn = batdisAxes;
+                m_legendBoxRenderingSpecsForView3D = legendBoxRenderingSpecs;
+
+
+                m_rd.InitializeXYDraw();
+                // When shader-approximated transparency was used, the final overlay objects are
+                // not drawn here.
+                if (!lmtcr)
+                {
+                    this.RenderFinalObjectsForView3D();
+                }
+                if (m_rd != null && m_rd.IsValidDevice() && m_view3D != null)
+                {
+                    // The data cursor is drawn only while the mouse is over the control, at the
+                    // last coordinate recorded from the pointing device.
+                    if (lmtjb)
+                    {
+                        RenderingDefinitions.PointFloat ptFMousePos = new RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
+                        m_view3D.m_dataCursor.Set3DRenderingProperties(0, iPointLights, iPointOfLights);
+                        RenderDataCursor(m_view3D.m_dataCursor, ptFMousePos, false);
+                    }
+                }
+                m_view3D.UpdateAspectRatio();
+                // The aspect ratio is updated before the margin change event, so handlers see
+                // values that match this frame.
+                m_view3D.FireMarginChangeEvent();
+            }
+        }
+
+        // from 016 LanneRen.8.cs (RenderFinalObjectsForView3D)
+        void RenderFinalObjectsForView3D()
+        {
+            // Redraw marginal edge to ensure the (unexplainable) fact that series points sometimes slightly
+            // (less than 1-2 pixels) out of bounds dont overlap the margin edge.
+            m_view3D.DrawMarginEdge();
+
+            // make sure axis labels and SeriesTiltles are clipped at marging edge
+            m_view3D.UpdateAspectRatio();
+            // The margin clip must be active before the title and label batches are drawn, so that
+            // text is cut at the margin edge.
+            m_rd.SetClipRect(lmtjk);
+
+            // draw series titles
+            if (lmtjm != null) m_rd.DrawRotatedStringBatch(lmtjm, false);
+
+            // draw axis labels & titles
+            m_rd.DrawRotatedStringBatch(lmtjn, false);
+            // Dispose descriptors so that no font-descriptors are leaving if checking with SGM reference check functionality.
+            lmtjm.DisposeAllAndClear();
+            
+            // reset: separate ranges may use different clip-rect and the region outside margin edge is inside the ranges
+            m_view3D.UpdateAspectRatio();
+            // The clip is cleared before annotations are drawn, because separate ranges may use
+            // their own clip rectangles outside the margin.
+            m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+
+            DrawAnnotations3D(lmtjl);
+            
+            m_view3D.UpdateAspectRatio();
+            // The legend box is drawn only when this feature count is positive.
+            if (_featureNumbers[10] > 0)
+                DrawLegendBox3D(m_legendBoxRenderingSpecsForView3D);
+
+            // The data cursor needs a valid device and the XY view. It is drawn only while the
+            // mouse is over the chart, at the last interaction point.
+            if (m_rd != null && m_rd.IsValidDevice() && m_viewXY != null)
+            {
+                if (lmtjb)
+                {
+                    var refPoint = new ElvaRo.RenderingDefinitions.PointFloat(
+                        (float)lmtfd.X ,
+                        (float)lmtfd.Y);
+                    RenderDataCursor(m_view3D.m_dataCursor, refPoint, true);
+                }
+            }
+        }
+
+        // from 016 LightningChart.6.cs (IsDesignMode)
+        internal bool IsDesignMode()
+        {
+            // Any call from a thread other than the dispatcher's is treated as design mode as
+            // well.
+            return !Dispatcher.CheckAccess() || DesignerProperties.GetIsInDesignMode(this);
+        }
+
+        // from 016 LightningChart.5.cs (SizeChangedInt)
+		void SizeChangedInt()
+		{
+			lmtbw = true;
+			if (lmtbt != null)
+				lmtbt.SizeChanged(lmtcu, lmtcv);
+		}
+
+        // from 016 LightningChartWPFdotNET4.cs (DrawXYChartGDI)
+        /// <summary>
+        /// Draws the XY view through the GDI+ render device for print, SVG export or bitmap
+        /// targets. The order matters: layout (margins, axis sizes, legends), then clearing or
+        /// transform, then background, maps, grids behind series, series pages, grids in front,
+        /// axes, titles, legends and notices. The finally block always runs the finalization step,
+        /// including on every early return.
+        /// </summary>
+        private void DrawXYChartGDI(DeviceContext context)
+        {
+            if (m_viewXY == null)
+                return;
+
+            // Sub-node owners are set before the axis lists are read, so the nodes created or
+            // replaced since the last frame point back to this chart.
+            m_viewXY.SetSubNodeOwners(this);
+
+            // Nothing can be laid out without at least one X axis and one Y axis.
+            if (m_viewXY.m_listXAxes == null || m_viewXY.m_listXAxes.Count < 1 ||
+                m_viewXY.m_listYAxes == null || m_viewXY.m_listYAxes.Count < 1)
+                return;
+
+            ChartUpdateTypes enumUpdateType;
+            ibijb(out enumUpdateType);
+
+            if (m_renderOptions != null)
+                m_renderOptions.UpdateType = enumUpdateType;
+
+            ibigv();
+
+            // The previous destination is kept so the finalization step can use it, while
+            // m_destinationGDI takes the new context's destination for this frame.
+            Destination destinationGDI = lmtcg;
+            try
+            {
+                lmtlq = new RenderDeviceGDIPlus(context, this);
+                UpdateEngineDelegates(lmtlq);
+                lmtcg = context.m_destination;
+
+                if (m_viewXY.m_autoLabelLocator != null)
+                    m_viewXY.m_autoLabelLocator.m_bRecalculate = true;
+
+                // Bitmaps are not embedded in SVG output on this path.
+                lmtlq.m_bExportBitmapsWithSVG = false;
+
+                lmtlu = RectangleRD.Empty;
+
+                ClearMarginSourceObjectData();
+
+                // The title height is measured once and cached. A negative value means it has not
+                // been measured yet. A title dragged by the user keeps its own placement.
+                if (m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser && m_title.m_fAxisTitleSize < 0.0f)
+                    m_title.m_fAxisTitleSize = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt).Height;
+
+
+                // The margins are truncated to whole pixels and written to both the locals and the
+                // view, because the axis and margin code reads them from the view.
+                int iMarginLeft = m_viewXY.m_iMarginLeft = (int)m_viewXY.m_margins.Left;
+                int iMarginRight = m_viewXY.m_iMarginRight = (int)m_viewXY.m_margins.Right;
+                int iMarginTop = m_viewXY.m_iMarginTop = (int)m_viewXY.m_margins.Top;
+                int iMarginBottom = m_viewXY.m_iMarginBottom = (int)m_viewXY.m_margins.Bottom;
+
+                m_viewXY.CalculateXAxisHeights(lmtct - m_iMarginLeft - lmtkr, lmtgt);
+                // Y axis widths are computed here and again after the Y axis caches are reset
+                // below. The second pass runs after automatic margins are known.
+                m_viewXY.CalculateYAxisWidths(lmtct - m_iMarginLeft - lmtkr, lmtgt);
+
+                this.m_legendBoxLayoutCalculator.CalculateLegendBoxesLayouts(m_viewXY, lmtgt, this.lmtct, this.lmtcs, 5, this.m_fDPIXCoeff);
+
+
+                m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+
+
+                // A non-negative return is the index of a Y axis with an invalid segment, which
+                // aborts the frame.
+                int iSegIndex = m_viewXY.YAxisSegmentCheckAndUpdate();
+                if (iSegIndex >= 0)
+                    throw new ChartException(this, MessageType.InvalidSegmentForYAxis, "Y-axis index: " + iSegIndex.ToString(), false);
+
+                YAxesLayout enumYAxesLayout = YAxesLayout.Layered;
+                if (m_viewXY.m_axisLayout != null)
+                    enumYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+
+                m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+                CalculateAutomaticMarginsForViewXY(m_iVisibleXAxisCount, m_iVisibleYAxisCount, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, enumYAxesLayout);
+
+                this.lmtbx = true;
+
+                // For print, the drawing is shifted to the print rectangle, truncated to whole
+                // pixels. On other targets the device is cleared and any old transform is removed.
+                if (lmtcg == Destination.Print)
+                {
+                    if (lmtlq.m_graphics != null)
+                        lmtlq.m_graphics.TranslateTransform(m_rectForVectorPrint.X, (float)((int)m_rectForVectorPrint.Y));
+                    if (lmtlq.m_graphicsSVG != null)
+                        lmtlq.m_graphicsSVG.TranslateTransform((float)(int)m_rectForVectorPrint.X, (float)((int)m_rectForVectorPrint.Y));
+                }
+                else
+                {
+                    lmtlq.SetClipRect(lmtlu);
+
+                    lmtlq.Clear(m_iColorRenderDeviceClear);
+
+                    if (lmtlq.m_graphics != null)
+                        lmtlq.m_graphics.ResetTransform();
+
+                    if (lmtlq.m_graphicsSVG != null)
+                        lmtlq.m_graphicsSVG.ResetTransform();
+                }
+
+
+                if (m_viewXY.m_listYAxes != null)
+                {
+                    foreach (AxisY obj in m_viewXY.m_listYAxes ?? EmptyList<AxisY>.Value)
+                    {
+                        // Cached Y axis layout values are dropped so they are recomputed with the
+                        // margins of this frame. Custom ticks keep their grid.
+                        obj.navdt = false;
+                        obj.m_iLabelsDimensionsOnAxis = -1;
+						if (!obj.m_bCustomTicksEnabled)
+							obj.m_aCreatedMajorGrid = null;
+					}
+				}
+
+				m_viewXY.CalculateYAxisWidths(lmtct - m_iMarginLeft - lmtkr, lmtgt);
+
+                m_viewXY.UpdateYAxisTopAndHeight();
+
+                m_viewXY.m_drawRoundGraphRect = m_viewXY.GetMarginsRectNonDPI();
+
+
+                // The stencil rectangles are remade every frame, because the graph and client
+                // sizes can change. The old ones are disposed first.
+                if (m_ddFillChartStencilGDI != null)
+                    m_ddFillChartStencilGDI.Dispose();
+
+                m_ddFillChartStencilGDI = lmtlq.MakeRectangle(m_viewXY.m_drawRoundGraphRect, 0.0, ColorRD.White, ColorRD.White, 0.0);
+
+                if (m_ddFillWholeAreaGDI != null)
+                    m_ddFillWholeAreaGDI.Dispose();
+
+                m_ddFillWholeAreaGDI = lmtlq.MakeRectangle(new RectangleRD(0.0f, 0.0f, (float)lmtct, (float)lmtcs), 0.0, ColorRD.White, ColorRD.White, 0.0);
+
+                // A zero or negative graph area cannot be drawn. The legend can still be drawn,
+                // and the message is shown only when margins are not automatic and the control has
+                // a real size.
+                if (m_viewXY.m_drawRoundGraphRect.Width <= 0.0f || m_viewXY.m_drawRoundGraphRect.Height <= 0.0f)
+                {
+                    if (this._featureNumbers[8] > 0)
+                        DrawLegendBoxViewXYGDI();
+
+                    m_viewXY.m_drawRoundGraphRect = m_viewXY.GetMarginsRectNonDPI();
+
+                    if (!m_viewXY.m_axisLayout.m_bAutoAdjustMargins && 1 < lmtct && 1 < lmtcs)
+                        HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "The margins rectangle size is negative. Can't render ViewXY. Check margins.", "", false, null);
+
+                    RestoreYAxisProperties();
+                    return;
+                }
+
+                m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
+                m_viewXY.m_iPreviousTimerRoundYAxisCount = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
+                m_viewXY.m_iPreviousTimerRoundXAxisCount = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0;
+
+                m_viewXY.m_drawRoundGraphRectInside.X = m_viewXY.m_drawRoundGraphRect.X;
+                m_viewXY.m_drawRoundGraphRectInside.Y = m_viewXY.m_drawRoundGraphRect.Y;
+                m_viewXY.m_drawRoundGraphRectInside.Width = m_viewXY.m_drawRoundGraphRect.Width;
+                m_viewXY.m_drawRoundGraphRectInside.Height = m_viewXY.m_drawRoundGraphRect.Height;
+
+                byte[] aFeatureNumbers = this._featureNumbers;
+                DrawBackgroundGDI();
+
+                // If neither feature is enabled, only the background and the notice are drawn.
+                if (aFeatureNumbers[8] <= 0 && aFeatureNumbers[9] <= 0)
+                {
+                    DrawChartGdiNagAndFinalization(destinationGDI, true);
+                    RestoreYAxisProperties();
+                    return;
+                }
+
+                DrawGraphBackgroundGDI();
+
+                RectangleRD rectRoundGraphRectFrame = m_viewXY.m_drawRoundGraphRect;
+
+                if (lmtbt.m_tbMarginBorder.ThinBorderVisible())
+                    DrawGraphBorderGDI();
+
+                // The inside rectangle is inset by one pixel on each side, so series do not cover
+                // the thin frame. The graph rectangle moves by one pixel but shrinks by only one.
+                // The frame copy saved above is put back for print.
+                m_viewXY.m_drawRoundGraphRectInside.X = m_viewXY.m_drawRoundGraphRect.X + 1.0f;
+                m_viewXY.m_drawRoundGraphRectInside.Y = m_viewXY.m_drawRoundGraphRect.Y + 1.0f;
+                m_viewXY.m_drawRoundGraphRectInside.Width = m_viewXY.m_drawRoundGraphRect.Width - 2.0f;
+                m_viewXY.m_drawRoundGraphRectInside.Height = m_viewXY.m_drawRoundGraphRect.Height - 2.0f;
+                m_viewXY.m_drawRoundGraphRect.X = m_viewXY.m_drawRoundGraphRect.X + 1.0f;
+                m_viewXY.m_drawRoundGraphRect.Y = m_viewXY.m_drawRoundGraphRect.Y + 1.0f;
+                m_viewXY.m_drawRoundGraphRect.Width = m_viewXY.m_drawRoundGraphRect.Width - 1.0f;
+                m_viewXY.m_drawRoundGraphRect.Height = m_viewXY.m_drawRoundGraphRect.Height - 1.0f;
+
+                lmtlq.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+
+                // The transform is saved before the map drawing, which may change it, and is
+                // restored afterwards.
+                System.Drawing.Drawing2D.Matrix matrixGDIOrig = null;
+                if (m_dcGDI.m_destination == Destination.FileSVG)
+                    matrixGDIOrig = lmtlq.m_graphicsSVG.Transform;
+                else
+                    matrixGDIOrig = lmtlq.m_graphics.Transform;
+
+
+                // A true result ends this frame early, after restoring the Y axis settings.
+                if (UpdateAspectRatioAxisRanges())
+                {
+                    RestoreYAxisProperties();
+                    return;
+                }
+
+
+                bool bVisibleDrawingData = false;
+                if (m_viewXY.m_listXAxes != null)
+                {
+                    foreach (AxisX axisX in m_viewXY.m_listXAxes ?? EmptyList<AxisX>.Value)
+                    {
+                        axisX.CalculateRenderSettingsAndVisibleStencil(lmtct, lmtcs, m_iMarginLeft, lmtkq, lmtkr, lmtks);
+                        if (axisX.navbq.ListVisibleRangePage0 != null && 0 < axisX.navbq.ListVisibleRangePage0.Count)
+                            bVisibleDrawingData = true;
+                    }
+                }
+
+                // If no X axis has a visible range on page 0, there is nothing to draw.
+                if (!bVisibleDrawingData)
+                {
+                    RestoreYAxisProperties();
+                    return;
+                }
+
+
+                bool bDrawIntensitySeries = true;
+
+                if (m_viewXY.m_map != null && this._featureNumbers[9] > 0)
+                {
+                    CheckMapDDFreeingStatus();
+                    this.lmtjv = true;
+                    RefreshMap();
+                    DrawMapTileLayersGDI(false);
+
+                    // A non-negative index means intensity series are drawn between map layers, so
+                    // the normal intensity pass is switched off.
+                    if (m_viewXY.m_map.m_iRenderIntensitySeriesBeforeLayerIndex < 0)
+                    {
+                        DrawMapGeometryGDI();
+                    }
+                    else
+                    {
+                        bDrawIntensitySeries = false;
+                        DrawMapGeometryWithIntensitySeriesGDI(true);
+                    }
+
+                    DrawMapTileLayersGDI(true);
+                    DrawMapPoweredByTextGDI();
+                    this.lmtjv = true;
+                }
+
+                if (m_dcGDI.m_destination == Destination.FileSVG)
+                    lmtlq.m_graphicsSVG.Transform = matrixGDIOrig;
+                else
+                    lmtlq.m_graphics.Transform = matrixGDIOrig;
+
+                lmtlq.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+
+                if (m_viewXY.m_listXAxes != null)
+                {
+                    foreach (AxisX axisX in m_viewXY.m_listXAxes ?? EmptyList<AxisX>.Value)
+                    {
+                        if (axisX.m_enumScrollMode == XAxisScrollMode.Triggering && axisX.m_triggering.m_staticXGridMajorOptions.m_bVisible)
+                        {
+                            if (axisX.m_triggering.m_staticXGridMinorOptions.m_bVisible && axisX.m_triggering.m_staticXGridMinorOptions.m_bBehind)
+                                DrawStaticXGridMinorGDI(axisX);
+
+                            if (axisX.m_triggering.m_staticXGridMajorOptions.m_bBehind)
+                                DrawStaticXGridMajorGDI(axisX);
+                        }
+
+                        if (bDrawIntensitySeries == false && this._featureNumbers[9] > 0)
+                            DrawMapPointsGDI(axisX);
+                    }
+                }
+
+
+
+                // Sweeping axes draw their own grids per page, so the batch X grid drawing is used
+                // only when no axis sweeps.
+                bool bDrawAllXGridsInBackgroundOrFront = true;
+                int iXCount = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0;
+                for (int i = 0; i < iXCount; i++)
+                {
+                    if (m_viewXY.m_listXAxes[i].m_enumScrollMode == XAxisScrollMode.Sweeping)
+                        bDrawAllXGridsInBackgroundOrFront = false;
+                }
+
+                if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.BackOfSeries)
+                {
+                    if (bDrawAllXGridsInBackgroundOrFront)
+                        DrawXAxisGridsInBatchGDI(iXCount);
+
+                    DrawYAxesGDI(false, true);
+                }
+
+                // Bands and constant lines are marked as first-rendered again, because they may be
+                // drawn once per page.
+                if (m_viewXY.m_listBands != null)
+                {
+                    foreach (Band band in m_viewXY.m_listBands ?? EmptyList<Band>.Value)
+                        band.nauag = true;
+                }
+
+                if (m_viewXY.m_listConstantLineSeries != null)
+                {
+                    foreach (ConstantLine constantLine in m_viewXY.m_listConstantLineSeries ?? EmptyList<ConstantLine>.Value)
+                        constantLine.m_bFirstRender = true;
+                }
+
+                UpdateRenderedAnnotationLists();
+
+                lmtde = m_iMarginLeft;
+                lmtdf = lmtkr;
+
+
+                // First pass: series and grids per axis, then static trigger grids drawn in front
+                // of series.
+                for (int iXIndex = 0; iXIndex < iXCount; iXIndex++)
+                {
+                    AxisX axisX = m_viewXY.m_listXAxes[iXIndex];
+
+                    if (axisX != null)
+                        axisX.SetSubNodeOwners(m_viewXY);
+
+                    bool bSweep = axisX.m_enumScrollMode == XAxisScrollMode.Sweeping;
+                    RenderPagesGDI(bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, bSweep);
+
+                    if (axisX.m_triggering != null && axisX.m_triggering.m_staticXGridMajorOptions != null && axisX.m_triggering.m_staticXGridMajorOptions.m_bVisible)
+                    {
+                        if (axisX.m_triggering.m_staticXGridMinorOptions.m_bVisible && !axisX.m_triggering.m_staticXGridMinorOptions.m_bBehind)
+                            DrawStaticXGridMinorGDI(axisX);
+
+                        if (!axisX.m_triggering.m_staticXGridMajorOptions.m_bBehind)
+                            DrawStaticXGridMajorGDI(axisX);
+                    }
+                }
+
+                if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
+                {
+                    DrawXAxisGridsInBatchGDI(iXCount);
+                    DrawYAxesGDI(false, true);
+                }
+
+                ibjae();
+                DrawYAxesGDI(true, false);
+
+                // Y axis positions that were changed temporarily for layout are restored once per
+                // frame.
+                if (lmtlj)
+                {
+                    lmtlj = false;
+                    for (int i = 0; i < m_iVisibleYAxisCount; i++)
+                    {
+                        AxisY axisY = m_listVisibleYAxes[i];
+                        axisY.RestoreStoredPositioningSettings();
+                    }
+                }
+
+
+                RectangleRD curClip = lmtlq.GetClipRect();
+
+                if (lmtcg == Destination.Print)
+                {
+                    m_viewXY.m_drawRoundGraphRect = rectRoundGraphRectFrame;
+                    if (lmtbt.m_tbMarginBorder.ThinBorderVisible())
+                        DrawGraphBorderGDI();
+                }
+
+                lmtlq.SetClipRect(lmtlu);
+
+                if (aFeatureNumbers[8] > 0)
+                {
+                    DrawSeriesTitlesGDI();
+                    DrawAutoLocatedSeriesTitlesGDI();
+                }
+
+                // Second pass: only front annotations, drawn after the axes and titles so they sit
+                // on top.
+                for (int iXIndex = 0; iXIndex < iXCount; iXIndex++)
+                {
+                    AxisX axisX = m_viewXY.m_listXAxes[iXIndex];
+                    RenderPagesGDI(bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.m_enumScrollMode == XAxisScrollMode.Sweeping, true);
+                }
+
+                if (m_viewXY.m_listPolygonSeries != null)
+                {
+                    foreach (PolygonSeries polygonSeries in m_viewXY.m_listPolygonSeries ?? EmptyList<PolygonSeries>.Value)
+                        polygonSeries.FreeDrawData(false);
+                }
+
+                if (aFeatureNumbers[8] > 0)
+                {
+                    // The legend layout is computed again, because the series drawing may have
+                    // changed legend content.
+                    this.m_legendBoxLayoutCalculator.CalculateLegendBoxesLayouts(m_viewXY, lmtgt, this.lmtct, this.lmtcs, 5, this.m_fDPIXCoeff);
+                    DrawLegendBoxViewXYGDI();
+
+                    DrawTitleGDI(m_viewXY);
+                }
+
+                if (this.lmthp.Status == 1)
+                {
+                    if (lmtgr)
+                        DrawSubscriptionEndedNagGdi();
+                    else if (lmthp.IsAcademic)
+                        DrawAcademicNagGdi();
+                }
+                else if (this.lmthp.Status == 2)
+                    DrawEvaluationNagGdi();
+            }
+            finally
+            {
+                DrawChartGdiNagAndFinalization(destinationGDI, false);
+            }
+        }
+
+        // from 016 LanneRen.cs (SystemEvents_SessionSwitch)
+        private void SystemEvents_SessionSwitch(object sender, Microsoft.Win32.SessionSwitchEventArgs e)
+        {
+            // Session changes are ignored in headless mode, which has no on-screen device.
+            if (!lmtga)
+            {
+                if (e.Reason == Microsoft.Win32.SessionSwitchReason.ConsoleDisconnect ||
+                    e.Reason == Microsoft.Win32.SessionSwitchReason.RemoteDisconnect ||
+                    e.Reason == Microsoft.Win32.SessionSwitchReason.SessionLogoff ||
+                    e.Reason == Microsoft.Win32.SessionSwitchReason.SessionLock)
+                {
+                    // When the session is gone the device cannot be recreated, so the retry timer
+                    // is stopped rather than left to keep failing.
+                    lmtfr = dgjsz.DeviceNotAvailableSessionInvalid;
+                    if (m_timerRenderDeviceRecreater != null)
+                    {
+                        m_timerRenderDeviceRecreater.Stop();
+                    }
+                }
+                else if (e.Reason == Microsoft.Win32.SessionSwitchReason.ConsoleConnect ||
+                    e.Reason == Microsoft.Win32.SessionSwitchReason.RemoteConnect ||
+                    e.Reason == Microsoft.Win32.SessionSwitchReason.SessionLogon ||
+                    e.Reason == Microsoft.Win32.SessionSwitchReason.SessionUnlock)
+                {
+                    // When the session is back the vendor ID is reset to 0 and recreation is
+                    // retried through the timer.
+                    lmtfr = dgjsz.DeviceNotAvailableSessionValid;
+                    if (m_rd != null)
+                    {
+                        m_rd.SetRemoteDeskTopVendorId(0);
+                    }
+                    RecreateRenderDeviceWithTimer();
+                }
+            }
+        }
+
+        // from 016 GCF.LanneRen.cs (LC_NAME)
+        // Internal field
+
+
+        internal static string LC_NAME = "LanneRen® .NET";
+
+        // from 016 LightningChart.7.cs (GetBackgroundImage)
+        /// <summary>
+        /// Maps a theme's background enum to an embedded picture; Custom returns the user-supplied
+        /// picture and any other value returns null.
+        /// </summary>
+        private BitmapFrame GetBackgroundImage(DynamicBackgroundImage dynamicBackgroundImage)
+        {
+            if (dynamicBackgroundImage == DynamicBackgroundImage.BrickWall)
+            {
+                return GetImage("BrickWall");
+            }
+            else if (dynamicBackgroundImage == DynamicBackgroundImage.Magma)
+            {
+                return GetImage("Magma");
+            }
+            else if (dynamicBackgroundImage == DynamicBackgroundImage.TurquoiseHexagon)
+            {
+                return GetImage("turquoiseHexagon");
+            }
+            else if (dynamicBackgroundImage == DynamicBackgroundImage.Auroras)
+            {
+                return GetImage("AurorasByPT");
+            }
+            else if (dynamicBackgroundImage == DynamicBackgroundImage.BrushedMetal)
+            {
+                return GetImage("brushed_metal");
+            }
+            else if (dynamicBackgroundImage == DynamicBackgroundImage.Paper)
+            {
+                return GetImage("paper");
+            }
+            else if (dynamicBackgroundImage == DynamicBackgroundImage.RedCarbon)
+            {
+                return GetImage("red_carbon");
+            }
+            else if (dynamicBackgroundImage == DynamicBackgroundImage.WorldCyberSpace)
+            {
+                return GetImage("WorldCyberSpace");
+            }
+            else if (dynamicBackgroundImage == DynamicBackgroundImage.Custom)
+            {
+                // Returns whatever the custom theme holds, which may be null.
+                return m_CustomDynamicTheme.CustomDynamicBackgroundImage;
+            }
+            return null;
+        }
+
+        // from 016 LightningChart.6.cs (CustomDynamicTheme)
+        public ThemeBasics CustomDynamicTheme
+        {
+            set 
+            {
+                m_CustomDynamicTheme = value;
+                // The assigned theme and the dynamic theme are both tagged as custom, so a null
+                // value throws here.
+                m_CustomDynamicTheme.tag = ColorTheme.CustomDynamicTheme;
+                m_DynamicTheme.tag = ColorTheme.CustomDynamicTheme;
+            }
+            get
+            {
+                return m_CustomDynamicTheme;
+            }
+        }
+    }
+}

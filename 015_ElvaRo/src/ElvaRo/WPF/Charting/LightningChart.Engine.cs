@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+
+namespace ElvaRo.WPF.Charting
+{
+	// The creation of the chart's engine (m_rd). InitializeRenderingDevice (LanneRen.8) calls
+	// CreateRenderingDevice and compares m_currentDeviceType, GetLastEngineInitResults (LightningChart.5)
+	// copies rbjby and RenderOptionsCommon reads ActiveDeviceType; no copy of the chart declares them
+	// (016 calls the method RecreateRenderDevice and holds none). The attempt follows the MVVM
+	// flavour's engineInit (018 LanneRen.5): the candidates in the order the device type gives, the
+	// first whose Initialize returns true is kept, each failed one is disposed, every attempt is
+	// recorded, and a RenderDeviceCreateFailed message tells that none could be made. The engines are
+	// the core's: RenderingEngine11 (Direct3D 11, WARP for software) and RenderingEngine9; whether
+	// Direct3D is there is the core's Initialize's answer.
+	public sealed partial class LightningChart
+	{
+		// The device type of the engine in m_rd (016's m_deviceTypeCurrent).
+		internal RendererDeviceType m_currentDeviceType = RendererDeviceType.None;
+
+		// What the last creation tried and how each attempt ended.
+		internal List<EngineInitResult> rbjby = new List<EngineInitResult>();
+
+		/// <summary>
+		/// The device type of the engine in use; None when there is none.
+		/// </summary>
+		public RendererDeviceType ActiveDeviceType
+		{
+			get { return m_currentDeviceType; }
+		}
+
+		private static RendererDeviceType[] GetDeviceCandidates(RendererDeviceType requested)
+		{
+			switch (requested)
+			{
+				case RendererDeviceType.Auto:
+				case RendererDeviceType.AutoPreferD11:
+					return new[] { RendererDeviceType.HardwareOnlyD11, RendererDeviceType.SoftwareOnlyD11, RendererDeviceType.HardwareOnlyD9, RendererDeviceType.SoftwareOnlyD9 };
+				case RendererDeviceType.AutoPreferD9:
+					return new[] { RendererDeviceType.HardwareOnlyD9, RendererDeviceType.SoftwareOnlyD9, RendererDeviceType.HardwareOnlyD11, RendererDeviceType.SoftwareOnlyD11 };
+				case RendererDeviceType.None:
+					return new RendererDeviceType[0];
+				default:
+					return new[] { requested };
+			}
+		}
+
+		// Whether the requested device type admits the engine's type (016's IsIncluded over this
+		// flavour's enum): None and the Auto types admit any engine, the others only their own.
+		internal static bool IsDeviceTypeIncluded(RendererDeviceType requested, RendererDeviceType active)
+		{
+			if (requested == RendererDeviceType.None)
+			{
+				return active != RendererDeviceType.None;
+			}
+			return Array.IndexOf(GetDeviceCandidates(requested), active) >= 0;
+		}
+
+		private void CreateRenderingDevice()
+		{
+			if (m_renderOptions == null)
+			{
+				return;
+			}
+			if (m_rd != null)
+			{
+				IRenderingEngine previous = m_rd;
+				m_rd = null;
+				m_OrgEngine = null;
+				previous.Dispose();
+			}
+			m_currentDeviceType = RendererDeviceType.None;
+			rbjby = new List<EngineInitResult>();
+
+			EngineInitSettings settings = ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineInitSettings(m_renderOptions);
+			settings.wpfControl = true;
+			settings.HeadlessMode = m_bHeadlessMode;
+			settings.sizeDPIFactor = new ElvaRo.RenderingDefinitions.SizeFloat((float)global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor, (float)global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
+			settings.designMode = System.ComponentModel.DesignerProperties.GetIsInDesignMode(this);
+
+			RendererDeviceType[] candidates = GetDeviceCandidates(m_renderOptions.m_deviceType);
+			foreach (RendererDeviceType candidate in candidates)
+			{
+				bool d11 = candidate == RendererDeviceType.HardwareOnlyD11 || candidate == RendererDeviceType.SoftwareOnlyD11;
+				bool hardware = candidate == RendererDeviceType.HardwareOnlyD11 || candidate == RendererDeviceType.HardwareOnlyD9;
+				IRenderingEngine engine = null;
+				bool inited = false;
+				List<Exception> exceptions = new List<Exception>();
+				try
+				{
+					engine = d11 ? (IRenderingEngine)new global::ElvaRo.RenderingEngine11.RenderingEngine11() : new global::ElvaRo.RenderingEngine9.RenderingEngine9();
+					settings.deviceType = hardware ? DeviceType.Hardware : DeviceType.Software;
+					inited = engine.Initialize(this, settings);
+				}
+				catch (Exception ex)
+				{
+					exceptions.Add(ex);
+					inited = false;
+				}
+				if (engine != null && engine.GetInitException() != null)
+				{
+					exceptions.AddRange(engine.GetInitException());
+				}
+				rbjby.Add(new EngineInitResult(candidate, inited, exceptions, new List<EngineWarning>()));
+				if (inited)
+				{
+					m_rd = engine;
+					m_currentDeviceType = candidate;
+					break;
+				}
+				if (engine != null)
+				{
+					engine.Dispose();
+				}
+			}
+
+			if (m_rd == null && candidates.Length > 0)
+			{
+				OnChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, EngineInitResultsToString(rbjby));
+			}
+		}
+	}
+}
