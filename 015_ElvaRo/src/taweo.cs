@@ -318,7 +318,7 @@ internal class taweo
         ElvaRo.WPF.Charting.PointInt scaleLocation = default(ElvaRo.WPF.Charting.PointInt);
         ElvaRo.WPF.Charting.PointInt unitsLocation = default(ElvaRo.WPF.Charting.PointInt);
         global::ElvaRo.RenderingDefinitions.SharedFont categoryFont = legendBoxXY.rblru;
-        global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBoxXY.rbljs;
+        global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBoxXY.m_fontUnitsText;
         global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBoxXY.rbljr;
         // The base 4 px gap is scaled by the DPI factor. At scale 1.5 it is 6 px.
         int spacing = (int)(4f * scale);
@@ -609,7 +609,7 @@ internal class taweo
         System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesList = view.rblvy(index);
         global::ElvaRo.RenderingDefinitions.SharedFont itemFont = legendBoxXY.rbljq;
         global::ElvaRo.RenderingDefinitions.SharedFont categoryFont = legendBoxXY.rblru;
-        _ = legendBoxXY.rbljs;
+        _ = legendBoxXY.m_fontUnitsText;
         _ = legendBoxXY.rbljr;
         if (((object)view.rblur) == null)
         {
@@ -663,7 +663,7 @@ internal class taweo
         {
             if (legendBoxXY.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
             {
-                ElvaRo.WPF.Charting.PointInt dragPosition = new ElvaRo.WPF.Charting.PointInt(legendBoxXY.rbkpp + legendBoxXY.rbkpr, legendBoxXY.rbkpq + legendBoxXY.rbkps);
+                ElvaRo.WPF.Charting.PointInt dragPosition = new ElvaRo.WPF.Charting.PointInt(legendBoxXY.m_itemDragStartX + legendBoxXY.m_itemDragOffsetX, legendBoxXY.m_itemDragStartY + legendBoxXY.m_itemDragOffsetY);
                 // The drop point is stored as a fraction of the plot's right and bottom edges.
                 // Example: X 300 in an 800 px chart with a 100 px right margin gives 300 / 700 ≈
                 // 0.43.
@@ -1982,7 +1982,7 @@ internal class taweo
     {
         int itemWidth = spacing;
         global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBox.rbljr;
-        global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.rbljs;
+        global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
         int scaleSize = 0;
         bool horizontal = legendBox.m_layout == ElvaRo.WPF.Charting.LegendBoxLayout.Horizontal || legendBox.m_layout == ElvaRo.WPF.Charting.LegendBoxLayout.HorizontalRowSpan;
         if (((object)scaleSettings) != null && scaleSettings.m_bVisible)
@@ -2210,7 +2210,7 @@ internal class taweo
             if (scaleItem is ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase)
             {
                 ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase surfaceSeries3DBase = scaleItem as ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase;
-                ElvaRo.WPF.Charting.Axes.AxisBase axis = surfaceSeries3DBase.rbmov;
+                ElvaRo.WPF.Charting.Axes.AxisBase axis = surfaceSeries3DBase.m_axisY;
                 text = axis.FormatAxisValue(value, axis.m_strLabelsTimeFormat, axis.m_strLabelsNumberFormat, out bool _);
             }
             else
@@ -2407,7 +2407,7 @@ internal class taweo
         {
             if (legendBox.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
             {
-                ElvaRo.WPF.Charting.PointInt dragPosition = new ElvaRo.WPF.Charting.PointInt(legendBox.rbkpp + legendBox.rbkpr, legendBox.rbkpq + legendBox.rbkps);
+                ElvaRo.WPF.Charting.PointInt dragPosition = new ElvaRo.WPF.Charting.PointInt(legendBox.m_itemDragStartX + legendBox.m_itemDragOffsetX, legendBox.m_itemDragStartY + legendBox.m_itemDragOffsetY);
                 if (legendBox.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
                 {
                     chart.rbixa++;

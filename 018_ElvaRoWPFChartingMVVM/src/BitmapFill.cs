@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// The UI colour is derived from the render colour, which starts as white, so both
 			// default to white.
-			m_imageTintColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_imageTintColor);
+			m_imageTintColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_imageTintColor);
 
 			// Pushing the field values into the properties makes the properties match the fields
 			// from the start.

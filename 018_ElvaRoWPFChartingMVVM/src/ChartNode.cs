@@ -105,6 +105,24 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
+        /// Invalidation without dirty flags (the form that most property setters call).
+        /// </summary>
+        internal void InvalidateChart()
+        {
+            InvalidateChart(0, null);
+        }
+
+        /// <summary>
+        /// Announces a change of this node with its dirty flags: the change travels up the owner
+        /// chain to the chart, whose change handler repaints (after 016's ChartNode.InvalidateChart).
+        /// </summary>
+        internal virtual void InvalidateChart(uint flags, string param = null)
+        {
+            if (!m_bIsDisposed)
+                ChildPropertyChanged(this, this, flags, param);
+        }
+
+        /// <summary>
         /// The interface's fourth member is the owner setter in every flavour (SetNewParent,
         /// ChangeParentChartNode, SetSubNodeOwners); 018's Tile implements it so. It forwards to anglb.
         /// </summary>

@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             InitFont();
             // InitColor fills both m_colorUI and m_colorRD, so the two colour fields start out in
             // step.
-            InitColor(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(ColorRD.Black));
+            InitColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.Black));
 
             // -- need to set dependency prop's --
             // -- current values -- //

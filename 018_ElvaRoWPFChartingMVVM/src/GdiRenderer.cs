@@ -659,7 +659,7 @@ internal class GdiRenderer : IDisposable
               {
                 if (perPointColors)
                 {
-                  pointBrush.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[i]);
+                  pointBrush.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.Colors[i]);
                 }
 
                 float x = primitive.Points[i].X - primitive.ScaleX / 2f;
@@ -679,10 +679,10 @@ internal class GdiRenderer : IDisposable
 
           case RenderPrimitive.PrimitiveKind.PointsColored:
             {
-              SolidBrush pointBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[0]));
+              SolidBrush pointBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.Colors[0]));
               for (int i = 0; i < count; i++)
               {
-                pointBrush.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[i]);
+                pointBrush.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.Colors[i]);
                 float x = primitive.Points[i].X - primitive.ScaleX / 2f;
                 float y = primitive.Points[i].Y - primitive.ScaleY / 2f;
                 if (useGraphics)
@@ -711,7 +711,7 @@ internal class GdiRenderer : IDisposable
               {
                 if (i < primitive.SecondaryColors.Count)
                 {
-                  primitive.StrokePen.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.SecondaryColors[i * colorStep]);
+                  primitive.StrokePen.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.SecondaryColors[i * colorStep]);
                   PointF start = new PointF(points[i].X, points[i].Y);
                   PointF end = new PointF(points[i + 1].X, points[i + 1].Y);
                   if (useGraphics)
@@ -737,7 +737,7 @@ internal class GdiRenderer : IDisposable
               {
                 if (hasColors)
                 {
-                  primitive.StrokePen.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[i]);
+                  primitive.StrokePen.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.Colors[i]);
                 }
 
                 PointF start = new PointF(primitive.Points[i].X, primitive.Points[i].Y);
@@ -826,7 +826,7 @@ internal class GdiRenderer : IDisposable
                 RectangleF rect = new RectangleF(primitive.Points[i].X, primitive.Points[i].Y, width, height);
                 if (0 < primitive.Colors.Count)
                 {
-                  Brush rectBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[i]));
+                  Brush rectBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.Colors[i]));
                   if (useGraphics)
                   {
                     m_graphics.FillRectangle(rectBrush, rect);
@@ -865,7 +865,7 @@ internal class GdiRenderer : IDisposable
 
                 if (0 < primitive.Colors.Count)
                 {
-                  SolidBrush triangleBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[index - 1]));
+                  SolidBrush triangleBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.Colors[index - 1]));
                   if (useGraphics)
                   {
                     m_graphics.FillPolygon(triangleBrush, triangle);
@@ -891,11 +891,11 @@ internal class GdiRenderer : IDisposable
           case RenderPrimitive.PrimitiveKind.Polygon:
             if (useGraphics)
             {
-              m_graphics.FillPolygon(primitive.FillBrush, ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<PointF>(primitive.Points));
+              m_graphics.FillPolygon(primitive.FillBrush, ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<PointF>(primitive.Points));
             }
             else if (useWriter)
             {
-              m_vectorWriter.angjg(primitive.FillBrush, ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<PointF>(primitive.Points));
+              m_vectorWriter.angjg(primitive.FillBrush, ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<PointF>(primitive.Points));
             }
 
             break;
@@ -907,7 +907,7 @@ internal class GdiRenderer : IDisposable
               int polygonCount = primitive.Points.Count / primitive.Index;
               int start = 0;
               PointF[] polygon = new PointF[primitive.Index];
-              PointF[] allPoints = ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<PointF>(primitive.Points);
+              PointF[] allPoints = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<PointF>(primitive.Points);
               SolidBrush polygonBrush = null;
               Color brushColor = Color.Black;
               for (int i = 0; i < polygonCount; i++)
@@ -917,9 +917,9 @@ internal class GdiRenderer : IDisposable
                 {
                   // A new brush is created only when the colour changes between consecutive
                   // polygons.
-                  if (polygonBrush == null || brushColor != ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[start]))
+                  if (polygonBrush == null || brushColor != ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.Colors[start]))
                   {
-                    brushColor = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(primitive.Colors[start]);
+                    brushColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(primitive.Colors[start]);
                     polygonBrush = new SolidBrush(brushColor);
                   }
 
@@ -1066,7 +1066,7 @@ internal class GdiRenderer : IDisposable
     }
 
     RenderPrimitive line = new RenderPrimitive(asStrip ? RenderPrimitive.PrimitiveKind.LineStrip : RenderPrimitive.PrimitiveKind.Triangles);
-    line.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color));
+    line.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(style.m_color));
     line.StrokePen.Width = (float)style.m_dWidth;
     line.StrokePen.DashStyle = DashStyle.Custom;
     ApplyCaps(line.StrokePen, roundCaps);
@@ -1147,7 +1147,7 @@ internal class GdiRenderer : IDisposable
     }
     else
     {
-      line.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color));
+      line.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(style.m_color));
     }
 
     // Returns null when no colour array was supplied, even though a plain pen was created.
@@ -1203,18 +1203,18 @@ internal class GdiRenderer : IDisposable
         // Gradient angles are negated because screen Y grows downward.
         LinearGradientBrush gradient = new LinearGradientBrush(
           ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd(new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height)),
-          ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color1),
-          ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color2),
+          ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1),
+          ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color2),
           -(float)gradientAngle);
         ColorBlend blend = new ColorBlend(2);
-        blend.Colors = new Color[] { ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color2) };
+        blend.Colors = new Color[] { ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color2) };
         blend.Positions = new float[] { 0f, 1f };
         gradient.InterpolationColors = blend;
         fill.FillBrush = gradient;
       }
       else
       {
-        fill.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color1));
+        fill.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1));
       }
     }
     else
@@ -1250,16 +1250,16 @@ internal class GdiRenderer : IDisposable
         float boundsHeight = Math.Max(Math.Max(Math.Max(corners[0].Y, corners[1].Y), corners[2].Y), corners[3].Y) - minY;
         RectangleF bounds = new RectangleF(minX, minY, boundsWidth, boundsHeight);
         float brushAngle = (float)MathRoutines.RadiansAsDegrees(angle);
-        LinearGradientBrush gradient = new LinearGradientBrush(bounds, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color2), brushAngle);
+        LinearGradientBrush gradient = new LinearGradientBrush(bounds, ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color2), brushAngle);
         ColorBlend blend = new ColorBlend(2);
-        blend.Colors = new Color[] { ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color2) };
+        blend.Colors = new Color[] { ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color2) };
         blend.Positions = new float[] { 0f, 1f };
         gradient.InterpolationColors = blend;
         fill.FillBrush = gradient;
       }
       else
       {
-        fill.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color1));
+        fill.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1));
       }
     }
 
@@ -1288,7 +1288,7 @@ internal class GdiRenderer : IDisposable
 
     foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text in texts)
     {
-      Brush brush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(text.m_color));
+      Brush brush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(text.m_color));
       RectangleRD textBounds = MeasureText(text.amvlq, text.m_font);
       float width = textBounds.Width;
       float height = textBounds.Height;
@@ -1365,7 +1365,7 @@ internal class GdiRenderer : IDisposable
           scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.amswc * DpiHelper.DpiFactorReal.Y);
         }
 
-        Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjn(scaledFont);
+        Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(scaledFont);
         // ascent = cell ascent × font height at the reference DPI ÷ line spacing ÷ DPI scale.
         float ascent = gdiFont.FontFamily.GetCellAscent(gdiFont.Style) * gdiFont.GetHeight(DpiHelper.SystemDPIReal.Y)
           / gdiFont.FontFamily.GetLineSpacing(gdiFont.Style) / DpiHelper.DpiFactorReal.Y;
@@ -1385,7 +1385,7 @@ internal class GdiRenderer : IDisposable
         m_graphics.TranslateTransform(text.m_pnLocation.X + shiftX, text.m_pnLocation.Y + shiftY, MatrixOrder.Append);
         StringFormat format = StringFormat.GenericTypographic;
         format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
-        m_graphics.DrawString(text.amvlq, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjn(font), brush, new PointF(-width / 2f, -height / 2f), format);
+        m_graphics.DrawString(text.amvlq, ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(font), brush, new PointF(-width / 2f, -height / 2f), format);
         m_graphics.Transform = saved;
       }
     }
@@ -1588,7 +1588,7 @@ internal class GdiRenderer : IDisposable
   internal RenderPrimitive CreatePoints(PointFloat[] points, global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, PointColoringTarget coloringTarget = PointColoringTarget.Off, int[] pointColors = null)
   {
     RenderPrimitive shapes = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Points);
-    shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color1));
+    shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(style.m_color1));
     tashn<ColorRD> fillColors = (tashn<ColorRD>)style.m_color1;
     tashn<ColorRD> borderColors = (tashn<ColorRD>)style.m_colorBorder;
     bool hollowShape = false;
@@ -1887,7 +1887,7 @@ internal class GdiRenderer : IDisposable
     {
       if (!fillColors.amuyw)
       {
-        shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk((ColorRD)fillColors));
+        shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor((ColorRD)fillColors));
       }
 
       tasjr[] vertices = null;
@@ -2051,7 +2051,7 @@ internal class GdiRenderer : IDisposable
   internal RenderPrimitive CreateRectangles(RectangleRD[] rects, ColorRD fillColor, ColorRD gradientColor, tasil gradient, float borderWidth, ColorRD borderColor)
   {
     RenderPrimitive result = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Rectangles);
-    result.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(fillColor));
+    result.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(fillColor));
     for (int i = 0; i < rects.Length; i++)
     {
       result.AddPoints(RectangleCorners(rects[i]));
@@ -2070,7 +2070,7 @@ internal class GdiRenderer : IDisposable
     PointF offset = new PointF(
       MathRoutines.RoundToInt(-origin.X * width),
       MathRoutines.RoundToInt(-origin.Y * height));
-    Brush brush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color));
+    Brush brush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color));
 
     if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
     {
@@ -2083,7 +2083,7 @@ internal class GdiRenderer : IDisposable
         scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.amswc * DpiHelper.DpiFactorReal.Y);
       }
 
-      Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjn(scaledFont);
+      Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(scaledFont);
       float ascent = gdiFont.FontFamily.GetCellAscent(gdiFont.Style) * gdiFont.GetHeight(DpiHelper.SystemDPIReal.Y)
         / gdiFont.FontFamily.GetLineSpacing(gdiFont.Style) / DpiHelper.DpiFactorReal.Y;
       offset.Y += ascent;
@@ -2100,7 +2100,7 @@ internal class GdiRenderer : IDisposable
     m_graphics.TranslateTransform(x, y, MatrixOrder.Append);
     StringFormat stringFormat = StringFormat.GenericTypographic;
     stringFormat.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
-    m_graphics.DrawString(text, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjn(font), brush, offset, stringFormat);
+    m_graphics.DrawString(text, ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(font), brush, offset, stringFormat);
     m_graphics.Transform = savedTransform;
   }
 
@@ -2355,7 +2355,7 @@ internal class GdiRenderer : IDisposable
   internal void CreateTriangles(ref global::ElvaRo.RenderingEngine.DrawData result, PointFloat[] points, ColorRD color, bool closed)
   {
     RenderPrimitive triangles = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Triangles);
-    triangles.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(color));
+    triangles.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color));
     triangles.StrokePen = null;
     triangles.AddPoints(points);
     result = triangles;
@@ -2515,7 +2515,7 @@ internal class GdiRenderer : IDisposable
       return bounds;
     }
 
-    Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjn(font);
+    Font gdiFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSystemDrawingFont(font);
     StringFormat format = StringFormat.GenericTypographic;
     format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
     if (m_graphics != null)
@@ -3079,7 +3079,7 @@ internal class GdiRenderer : IDisposable
     }
 
     RenderPrimitive line = new RenderPrimitive(RenderPrimitive.PrimitiveKind.LineStrip);
-    line.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color));
+    line.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(style.m_color));
     line.StrokePen.Width = 2f;
     line.StrokePen.DashStyle = DashStyle.Custom;
     line.StrokePen.EndCap = LineCap.Flat;
@@ -3509,8 +3509,8 @@ internal class GdiRenderer : IDisposable
 
   private static void PrepareHollowShape(global::ElvaRo.WPF.ChartingMVVM.MarkerSymbolData style, RenderPrimitive shapes)
   {
-    shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color1));
-    shapes.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(style.m_color1));
+    shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(style.m_color1));
+    shapes.StrokePen = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(style.m_color1));
     shapes.Kind = RenderPrimitive.PrimitiveKind.Lines;
   }
 

@@ -110,7 +110,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         ColorRD legendShadowColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 40.0);
         ColorRD valueLabelColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 60.0);
         ColorRD unitsColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 80.0);
-        m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(titleColor));
+        m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(titleColor));
         // A theme without a dynamic background image clears any image currently set. The fill
         // style changes only when an image is set; otherwise the current style stays.
         if (theme.DynamicBackgroundImage != default)
@@ -123,8 +123,8 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         {
             m_fillBackground.m_bitmapFill.SetCurrentValue(BitmapFill.ImageProperty, null);
         }
-        m_fillBackground.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(backgroundColor));
-        m_fillBackground.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(backgroundGradientColor));
+        m_fillBackground.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(backgroundColor));
+        m_fillBackground.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(backgroundGradientColor));
         // The background gradient direction is fixed at 45.0 for every theme.
         m_fillBackground.SetCurrentValue(Fill.GradientDirectionProperty, 45.0);
         // Each view block runs only when that view exists, and each view is coloured independently
@@ -135,16 +135,16 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // The graph fill may be null, so it is coloured only when present.
             if (viewXY.m_fillGraph != null)
             {
-                viewXY.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(graphBackgroundColor));
-                viewXY.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(graphBackgroundGradientColor));
+                viewXY.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphBackgroundColor));
+                viewXY.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphBackgroundGradientColor));
             }
-            viewXY.m_tbMarginBorder.SetCurrentValue(ThinBorder.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(borderColor));
+            viewXY.m_tbMarginBorder.SetCurrentValue(ThinBorder.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(borderColor));
             if (viewXY.m_zoomPanOptions != null)
             {
-                viewXY.m_zoomPanOptions.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(zoomRectLineColor));
-                viewXY.m_zoomPanOptions.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(zoomOutRectLineColor));
-                viewXY.m_zoomPanOptions.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(zoomRectFillColor));
-                viewXY.m_zoomPanOptions.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(zoomOutRectFillColor));
+                viewXY.m_zoomPanOptions.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectLineColor));
+                viewXY.m_zoomPanOptions.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomOutRectLineColor));
+                viewXY.m_zoomPanOptions.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectFillColor));
+                viewXY.m_zoomPanOptions.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomOutRectFillColor));
             }
             if (viewXY.m_listXAxes != null)
             {
@@ -153,7 +153,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 // palette[i] needs the generated palette to hold at least Count entries. When
                 // amyfq is set, the colours come from amxif; otherwise amxie derives them from
                 // paletteBaseColor.
-                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, viewXY.m_listXAxes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, viewXY.m_listXAxes.Count, paletteBaseColor));
+                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listXAxes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listXAxes.Count, paletteBaseColor));
                 for (int i = 0; i < viewXY.m_listXAxes.Count; i++)
                 {
                     ColorRD axisLineColor = axisColor;
@@ -173,20 +173,20 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         }
                         tickColor = labelColor.amvqe(axisLineColor, 50.0);
                     }
-                    viewXY.m_listXAxes[i].SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(labelColor));
-                    viewXY.m_listXAxes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor));
-                    viewXY.m_listXAxes[i].SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor));
+                    viewXY.m_listXAxes[i].SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(labelColor));
+                    viewXY.m_listXAxes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
+                    viewXY.m_listXAxes[i].SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
                     // Drag nibs are the axis colour lightened 30.0 toward white.
-                    viewXY.m_listXAxes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor.amvqe(ColorRD.White, 30.0)));
-                    viewXY.m_listXAxes[i].m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, majorTickAlpha)));
-                    viewXY.m_listXAxes[i].m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha)));
-                    viewXY.m_listXAxes[i].m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha)));
-                    viewXY.m_listXAxes[i].m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha / 2)));
+                    viewXY.m_listXAxes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.amvqe(ColorRD.White, 30.0)));
+                    viewXY.m_listXAxes[i].m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, majorTickAlpha)));
+                    viewXY.m_listXAxes[i].m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
+                    viewXY.m_listXAxes[i].m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
+                    viewXY.m_listXAxes[i].m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha / 2)));
                 }
             }
             if (viewXY.m_listYAxes != null)
             {
-                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, viewXY.m_listYAxes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, viewXY.m_listYAxes.Count, paletteBaseColor));
+                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listYAxes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listYAxes.Count, paletteBaseColor));
                 for (int i = 0; i < viewXY.m_listYAxes.Count; i++)
                 {
                     ColorRD axisLineColor = axisColor;
@@ -201,14 +201,14 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         }
                         tickColor = labelColor.amvqe(axisLineColor, 50.0);
                     }
-                    viewXY.m_listYAxes[i].SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor));
-                    viewXY.m_listYAxes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor));
-                    viewXY.m_listYAxes[i].SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor));
-                    viewXY.m_listYAxes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor.amvqe(ColorRD.White, 30.0)));
-                    viewXY.m_listYAxes[i].m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, majorTickAlpha)));
-                    viewXY.m_listYAxes[i].m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha)));
-                    viewXY.m_listYAxes[i].m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha)));
-                    viewXY.m_listYAxes[i].m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha / 2)));
+                    viewXY.m_listYAxes[i].SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
+                    viewXY.m_listYAxes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
+                    viewXY.m_listYAxes[i].SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
+                    viewXY.m_listYAxes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.amvqe(ColorRD.White, 30.0)));
+                    viewXY.m_listYAxes[i].m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, majorTickAlpha)));
+                    viewXY.m_listYAxes[i].m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
+                    viewXY.m_listYAxes[i].m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
+                    viewXY.m_listYAxes[i].m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha / 2)));
                 }
             }
             if (viewXY.m_listAnnotations != null)
@@ -217,11 +217,11 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 IList<AnnotationXY> listAnnotations = viewXY.m_listAnnotations;
                 foreach (AnnotationXY item in listAnnotations ?? ((IEnumerable<AnnotationXY>)Array.Empty<AnnotationXY>()))
                 {
-                    item.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationBorderColor));
-                    item.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationArrowColor));
-                    item.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationFillColor));
-                    item.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationFillGradientColor));
-                    item.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationTextColor));
+                    item.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
+                    item.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
+                    item.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                    item.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                    item.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                 }
             }
             IList<IntensitySeriesBase> allIntensitySeries = viewXY.GetAllIntensitySeries();
@@ -241,7 +241,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 allIntensitySeries[i].SetCurrentValue(IntensitySeriesBase.ValueRangePaletteProperty, rangePalette);
             }
             IList<PointLineSeriesBase> allLineSeries = viewXY.GetAllLineSeries();
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, allLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, allLineSeries.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, allLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, allLineSeries.Count, paletteBaseColor));
             for (int i = 0; i < allLineSeries.Count; i++)
             {
                 // Built the same way as the intensity series palettes, one new palette per line
@@ -255,21 +255,21 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 }
                 // Points use the palette entry mixed toward gradientTargetColor by the theme's
                 // gradient strength, while the line itself uses the plain entry.
-                allLineSeries[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i].amvqe(gradientTargetColor, gradientStrength)));
+                allLineSeries[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(gradientTargetColor, gradientStrength)));
                 allLineSeries[i].SetCurrentValue(PointLineSeriesBase.ValueRangePaletteProperty, rangePalette);
-                allLineSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
+                allLineSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
                 // Error bars and series event markers are coloured only for
                 // FreeformPointLineSeries. The error bars use the entry lightened toward white by
                 // the gradient strength. The markers are filled with the point colour at alpha 180
                 // and bordered with the same colour.
                 if (allLineSeries[i] is FreeformPointLineSeries)
                 {
-                    (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.SetCurrentValue(ErrorBarSettings.XColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i].amvqe(ColorRD.White, gradientStrength)));
-                    (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.SetCurrentValue(ErrorBarSettings.YColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i].amvqe(ColorRD.White, gradientStrength)));
+                    (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.SetCurrentValue(ErrorBarSettings.XColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, gradientStrength)));
+                    (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.SetCurrentValue(ErrorBarSettings.YColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, gradientStrength)));
                     for (int marker = 0; marker < allLineSeries[i].m_listSeriesEventMarkers.Count; marker++)
                     {
                         allLineSeries[i].m_listSeriesEventMarkers[marker].m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.Color1Property, amxib(palette[i].amvqe(gradientTargetColor, gradientStrength), 180));
-                        allLineSeries[i].m_listSeriesEventMarkers[marker].m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i].amvqe(gradientTargetColor, gradientStrength)));
+                        allLineSeries[i].m_listSeriesEventMarkers[marker].m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(gradientTargetColor, gradientStrength)));
                     }
                 }
             }
@@ -292,7 +292,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 (renderingLayers[i] as PersistentSeriesRenderingIntensityLayer).SetCurrentValue(PersistentSeriesRenderingIntensityLayer.ValueRangePaletteProperty, rangePalette);
             }
             IList<PolygonSeries> listPolygonSeries = viewXY.m_listPolygonSeries;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, listPolygonSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, listPolygonSeries.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listPolygonSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listPolygonSeries.Count, paletteBaseColor));
             for (int i = 0; i < listPolygonSeries.Count; i++)
             {
                 listPolygonSeries[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, amxib(palette[i].amvqe(gradientTargetColor, gradientStrength), alphaLevel));
@@ -300,46 +300,46 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             // Sample data block series take the plain palette entry, with no gradient mix or
             // alpha.
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, viewXY.m_listSampleDataBlockSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, viewXY.m_listSampleDataBlockSeries.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listSampleDataBlockSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listSampleDataBlockSeries.Count, paletteBaseColor));
             for (int i = 0; i < viewXY.m_listSampleDataBlockSeries.Count; i++)
             {
-                viewXY.m_listSampleDataBlockSeries[i].SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
+                viewXY.m_listSampleDataBlockSeries[i].SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
             }
             // Line collections, digital lines and lite series below follow the same plain-entry
             // rule.
             IList<LineCollection> allLineCollectionSeries = viewXY.GetAllLineCollectionSeries();
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, allLineCollectionSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, allLineCollectionSeries.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, allLineCollectionSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, allLineCollectionSeries.Count, paletteBaseColor));
             for (int i = 0; i < allLineCollectionSeries.Count; i++)
             {
-                allLineCollectionSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
+                allLineCollectionSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
             }
             IList<DigitalLineSeries> listDigitalLineSeries = viewXY.m_listDigitalLineSeries;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, listDigitalLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, listDigitalLineSeries.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listDigitalLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listDigitalLineSeries.Count, paletteBaseColor));
             for (int i = 0; i < listDigitalLineSeries.Count; i++)
             {
-                listDigitalLineSeries[i].SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
+                listDigitalLineSeries[i].SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
             }
             IList<LiteFreeformLineSeries> listLiteFreeformLineSeries = viewXY.m_listLiteFreeformLineSeries;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, listLiteFreeformLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, listLiteFreeformLineSeries.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listLiteFreeformLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listLiteFreeformLineSeries.Count, paletteBaseColor));
             for (int i = 0; i < listLiteFreeformLineSeries.Count; i++)
             {
-                listLiteFreeformLineSeries[i].SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
+                listLiteFreeformLineSeries[i].SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
             }
             IList<LiteLineSeries> listLiteLineSeries = viewXY.m_listLiteLineSeries;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, listLiteLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, listLiteLineSeries.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listLiteLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listLiteLineSeries.Count, paletteBaseColor));
             for (int i = 0; i < listLiteLineSeries.Count; i++)
             {
-                listLiteLineSeries[i].SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
+                listLiteLineSeries[i].SetCurrentValue(BlockSeriesBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
             }
             // Bands take the palette entry mixed toward gradientTargetColor.
             BandCollection bands = viewXY.Bands;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, bands.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, bands.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, bands.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, bands.Count, paletteBaseColor));
             for (int i = 0; i < bands.Count; i++)
             {
-                bands[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i].amvqe(gradientTargetColor, gradientStrength)));
+                bands[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(gradientTargetColor, gradientStrength)));
             }
             IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, allHighLowSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, allHighLowSeries.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, allHighLowSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, allHighLowSeries.Count, paletteBaseColor));
             for (int i = 0; i < allHighLowSeries.Count; i++)
             {
                 // Built the same way as the intensity series palettes, one new palette per
@@ -357,46 +357,46 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 // mixed toward white, both at the theme's alphaLevel.
                 if (allHighLowSeries[i] is AreaSeries)
                 {
-                    (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i].amvqe(ColorRD.White, gradientStrength)));
+                    (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, gradientStrength)));
                 }
                 if (allHighLowSeries[i] is HighLowSeries)
                 {
-                    allHighLowSeries[i].m_fillReverse.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxia(palette[i].amvqe(ColorRD.Black, gradientStrength), alphaLevel)));
-                    allHighLowSeries[i].m_fillReverse.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxia(palette[i].amvqe(ColorRD.White, gradientStrength), alphaLevel)));
-                    allHighLowSeries[i].m_lineStyleLow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxia(palette[i], alphaLevel)));
+                    allHighLowSeries[i].m_fillReverse.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxia(palette[i].amvqe(ColorRD.Black, gradientStrength), alphaLevel)));
+                    allHighLowSeries[i].m_fillReverse.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxia(palette[i].amvqe(ColorRD.White, gradientStrength), alphaLevel)));
+                    allHighLowSeries[i].m_lineStyleLow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxia(palette[i], alphaLevel)));
                 }
                 allHighLowSeries[i].SetCurrentValue(PointLineSeriesBase.ValueRangePaletteProperty, rangePalette);
-                allHighLowSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
-                allHighLowSeries[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(palette[i].amvqe(ColorRD.Black, gradientStrength), alphaLevel)));
-                allHighLowSeries[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(palette[i].amvqe(ColorRD.White, gradientStrength), alphaLevel)));
+                allHighLowSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
+                allHighLowSeries[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(palette[i].amvqe(ColorRD.Black, gradientStrength), alphaLevel)));
+                allHighLowSeries[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(palette[i].amvqe(ColorRD.White, gradientStrength), alphaLevel)));
             }
             if (viewXY.m_listBarSeries != null)
             {
-                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, viewXY.m_listBarSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, viewXY.m_listBarSeries.Count, paletteBaseColor));
+                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listBarSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listBarSeries.Count, paletteBaseColor));
                 for (int i = 0; i < viewXY.m_listBarSeries.Count; i++)
                 {
                     // Bar fills run from the entry mixed toward black to the entry mixed toward
                     // white, by the gradient strength.
-                    viewXY.m_listBarSeries[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i].amvqe(ColorRD.Black, gradientStrength)));
-                    viewXY.m_listBarSeries[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i].amvqe(ColorRD.White, gradientStrength)));
+                    viewXY.m_listBarSeries[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.Black, gradientStrength)));
+                    viewXY.m_listBarSeries[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, gradientStrength)));
                 }
             }
             if (viewXY.m_listConstantLineSeries != null)
             {
-                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, viewXY.m_listConstantLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, viewXY.m_listConstantLineSeries.Count, paletteBaseColor));
+                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewXY.m_listConstantLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewXY.m_listConstantLineSeries.Count, paletteBaseColor));
                 for (int i = 0; i < viewXY.m_listConstantLineSeries.Count; i++)
                 {
                     // Constant lines use the entry darkened toward black by the gradient strength.
-                    viewXY.m_listConstantLineSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i].amvqe(ColorRD.Black, gradientStrength)));
+                    viewXY.m_listConstantLineSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.Black, gradientStrength)));
                 }
             }
             if (viewXY.m_listCursors != null)
             {
                 // Cursors always take their colours from amxig, whatever amyfq is.
-                palette = ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxig(theme, viewXY.m_listCursors.Count));
+                palette = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxig(theme, viewXY.m_listCursors.Count));
                 for (int i = 0; i < viewXY.m_listCursors.Count; i++)
                 {
-                    viewXY.m_listCursors[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
+                    viewXY.m_listCursors[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
                 }
             }
             if (viewXY.m_listChartEventMarkers != null)
@@ -405,17 +405,17 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 // otherwise they all share MarkerSingleColor.
                 if (theme.MultiColorSeries)
                 {
-                    palette = ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxig(theme, viewXY.m_listChartEventMarkers.Count));
+                    palette = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxig(theme, viewXY.m_listChartEventMarkers.Count));
                     for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++)
                     {
-                        viewXY.m_listChartEventMarkers[i].m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
+                        viewXY.m_listChartEventMarkers[i].m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
                     }
                 }
                 else
                 {
                     for (int i = 0; i < viewXY.m_listChartEventMarkers.Count; i++)
                     {
-                        viewXY.m_listChartEventMarkers[i].m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(clrMarkerPointer));
+                        viewXY.m_listChartEventMarkers[i].m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(clrMarkerPointer));
                     }
                 }
             }
@@ -426,16 +426,16 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     // Null entries in the legend box list are skipped.
                     if (viewXY.m_listLegendBoxes[i] != null)
                     {
-                        viewXY.m_listLegendBoxes[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendFillColor));
-                        viewXY.m_listLegendBoxes[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendFillGradientColor));
-                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendBorderColor));
-                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxXY.CategoryColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendCategoryColor));
-                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendTextColor));
-                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(checkBoxColor));
-                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(checkMarkColor));
-                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(valueLabelColor));
-                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(unitsColor));
-                        viewXY.m_listLegendBoxes[i].m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendShadowColor));
+                        viewXY.m_listLegendBoxes[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillColor));
+                        viewXY.m_listLegendBoxes[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillGradientColor));
+                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBorderColor));
+                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxXY.CategoryColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendCategoryColor));
+                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendTextColor));
+                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(checkBoxColor));
+                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(checkMarkColor));
+                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(valueLabelColor));
+                        viewXY.m_listLegendBoxes[i].SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(unitsColor));
+                        viewXY.m_listLegendBoxes[i].m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendShadowColor));
                     }
                 }
             }
@@ -450,7 +450,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             View3D view3D = m_view3D;
             // 3D axes follow the same multi-colour and alpha rules as the XY axes.
             List<Axis3DBase> axes = view3D.GetAxes();
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, axes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, axes.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, axes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, axes.Count, paletteBaseColor));
             for (int i = 0; i < axes.Count; i++)
             {
                 ColorRD axisLineColor = axisColor;
@@ -465,20 +465,20 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     }
                     tickColor = labelColor.amvqe(axisLineColor, 50.0);
                 }
-                axes[i].m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, majorTickAlpha)));
-                axes[i].m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha)));
-                axes[i].SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor));
-                axes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor));
-                axes[i].m_axisDragNib.SetCurrentValue(AxisDragNib3D.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor.amvqe(ColorRD.White, 30.0)));
-                axes[i].SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(labelColor));
-                axes[i].m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha)));
-                axes[i].m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha / 2)));
+                axes[i].m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, majorTickAlpha)));
+                axes[i].m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
+                axes[i].SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
+                axes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
+                axes[i].m_axisDragNib.SetCurrentValue(AxisDragNib3D.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.amvqe(ColorRD.White, 30.0)));
+                axes[i].SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(labelColor));
+                axes[i].m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
+                axes[i].m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha / 2)));
             }
             // Wall colours come from View3DWallsColoring; the back wall's current material value
             // is passed along with them.
             amxqd(view3D, theme.View3DWallsColoring.Ambient, theme.View3DWallsColoring.Diffuse, theme.View3DWallsColoring.Emissive, theme.View3DWallsColoring.Specular, view3D.m_wallBack.m_material.m_material.amwvx, theme.View3DWallsColoring.GridStrip1, theme.View3DWallsColoring.GridStrip2);
             List<SeriesBase3D> all3DSeries = view3D.GetAll3DSeries();
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, all3DSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, all3DSeries.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, all3DSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, all3DSeries.Count, paletteBaseColor));
             // Bar and point-line series keep separate counters, so each kind takes palette entries
             // from index 0 in its own order. For series [bar, line, bar], the bars get palette[0]
             // and palette[1] and the line gets palette[0]. The palette is sized to all 3D series,
@@ -489,14 +489,14 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             {
                 if (all3DSeries[i] is BarSeries3D)
                 {
-                    (all3DSeries[i] as BarSeries3D).m_material.SetCurrentValue(Material3D.DiffuseColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[barIndex]));
+                    (all3DSeries[i] as BarSeries3D).m_material.SetCurrentValue(Material3D.DiffuseColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[barIndex]));
                     barIndex++;
                     continue;
                 }
                 if (all3DSeries[i] is PointLineSeries3D)
                 {
-                    (all3DSeries[i] as PointLineSeries3D).m_lineStyle.SetCurrentValue(LineStyle3D.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[lineIndex]));
-                    (all3DSeries[i] as PointLineSeries3D).m_material.SetCurrentValue(Material3D.DiffuseColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[lineIndex]));
+                    (all3DSeries[i] as PointLineSeries3D).m_lineStyle.SetCurrentValue(LineStyle3D.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[lineIndex]));
+                    (all3DSeries[i] as PointLineSeries3D).m_material.SetCurrentValue(Material3D.DiffuseColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[lineIndex]));
                     lineIndex++;
                     continue;
                 }
@@ -542,13 +542,13 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // 3D polygons and rectangles each get a palette sized to their own collection. The
             // theme's alphaLevel is applied before conversion by ToCurrentPlat.
             Polygon3DCollection polygons = view3D.Polygons;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, polygons.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, polygons.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, polygons.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, polygons.Count, paletteBaseColor));
             for (int i = 0; i < polygons.Count; i++)
             {
                 polygons[i].m_material.SetCurrentValue(Material3D.DiffuseColorProperty, ExtensionsClass.ToCurrentPlat(amxib(palette[i], alphaLevel)));
             }
             Rectangle3DCollection rectangles = view3D.Rectangles;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, rectangles.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, rectangles.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, rectangles.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, rectangles.Count, paletteBaseColor));
             for (int i = 0; i < rectangles.Count; i++)
             {
                 rectangles[i].m_rectangleFill.m_material.SetCurrentValue(Material3D.DiffuseColorProperty, ExtensionsClass.ToCurrentPlat(amxib(palette[i], alphaLevel)));
@@ -556,57 +556,57 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             Annotation3DCollection annotations3D = view3D.m_listAnnotations;
             for (int i = 0; i < annotations3D.Count; i++)
             {
-                annotations3D[i].m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationBorderColor));
-                annotations3D[i].m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationArrowColor));
-                annotations3D[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationFillColor));
-                annotations3D[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationFillGradientColor));
-                annotations3D[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationTextColor));
+                annotations3D[i].m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
+                annotations3D[i].m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
+                annotations3D[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                annotations3D[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                annotations3D[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
-            view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendFillColor));
-            view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendFillGradientColor));
-            view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendBorderColor));
-            view3D.m_legendBox3D.SetCurrentValue(LegendBox3D.CategoryColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendCategoryColor));
-            view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendTextColor));
-            view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(checkBoxColor));
-            view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(checkMarkColor));
-            view3D.m_legendBox3D.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendShadowColor));
-            view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(valueLabelColor));
-            view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(unitsColor));
+            view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillColor));
+            view3D.m_legendBox3D.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillGradientColor));
+            view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBorderColor));
+            view3D.m_legendBox3D.SetCurrentValue(LegendBox3D.CategoryColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendCategoryColor));
+            view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendTextColor));
+            view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(checkBoxColor));
+            view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(checkMarkColor));
+            view3D.m_legendBox3D.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendShadowColor));
+            view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(valueLabelColor));
+            view3D.m_legendBox3D.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(unitsColor));
         }
         if (m_viewPolar != null)
         {
             ViewPolar viewPolar = m_viewPolar;
             if (viewPolar.m_fillGraph != null)
             {
-                viewPolar.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(graphBackgroundColor));
-                viewPolar.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(graphBackgroundGradientColor));
+                viewPolar.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphBackgroundColor));
+                viewPolar.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphBackgroundGradientColor));
             }
             // Polar zoom options come from angmo and may be null.
             ZoomPanOptionsRound zoomPanOptionsPolar = viewPolar.angmo();
             if (zoomPanOptionsPolar != null)
             {
-                zoomPanOptionsPolar.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(zoomRectLineColor));
-                zoomPanOptionsPolar.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(zoomOutRectLineColor));
-                zoomPanOptionsPolar.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(zoomRectFillColor));
-                zoomPanOptionsPolar.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(zoomOutRectFillColor));
+                zoomPanOptionsPolar.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectLineColor));
+                zoomPanOptionsPolar.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomOutRectLineColor));
+                zoomPanOptionsPolar.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectFillColor));
+                zoomPanOptionsPolar.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomOutRectFillColor));
             }
             AreaSeriesPolarCollection areaSeriesPolar = viewPolar.m_listAreaSeriesPolar;
             PointLineSeriesPolarCollection polarLineSeries = viewPolar.m_listPolarLineSeries;
             // Area and line series get separately generated palettes, so both collections start
             // from the first entry of a fresh palette.
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, areaSeriesPolar.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, areaSeriesPolar.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, areaSeriesPolar.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, areaSeriesPolar.Count, paletteBaseColor));
             for (int i = 0; i < areaSeriesPolar.Count; i++)
             {
                 // The area fill uses the palette entry at alphaLevel; the outline is the entry
                 // lightened toward white by the gradient strength.
                 areaSeriesPolar[i].SetCurrentValue(AreaSeriesPolar.FillColorProperty, ExtensionsClass.ToCurrentPlat(amxib(palette[i], alphaLevel)));
-                areaSeriesPolar[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i].amvqe(ColorRD.White, gradientStrength)));
+                areaSeriesPolar[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, gradientStrength)));
             }
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, polarLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, polarLineSeries.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, polarLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, polarLineSeries.Count, paletteBaseColor));
             for (int i = 0; i < polarLineSeries.Count; i++)
             {
-                polarLineSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
-                polarLineSeries[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i].amvqe(ColorRD.White, gradientStrength)));
+                polarLineSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
+                polarLineSeries[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, gradientStrength)));
                 // Each polar line series gets its own copy of the theme's custom palette, built as
                 // in the XY view.
                 ValueRangePalette rangePalette = new ValueRangePalette();
@@ -621,20 +621,20 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             PolarEventMarkerCollection polarEventMarkers = viewPolar.m_listEventMarkers;
             // The palette is built even when MultiColorSeries is off; each marker then uses
             // MarkerSingleColor instead.
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, polarEventMarkers.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, polarEventMarkers.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, polarEventMarkers.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, polarEventMarkers.Count, paletteBaseColor));
             for (int i = 0; i < polarEventMarkers.Count; i++)
             {
                 if (theme.MultiColorSeries)
                 {
-                    polarEventMarkers[i].m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
+                    polarEventMarkers[i].m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
                 }
                 else
                 {
-                    polarEventMarkers[i].m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(clrMarkerPointer));
+                    polarEventMarkers[i].m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(clrMarkerPointer));
                 }
             }
             SectorCollection sectors = viewPolar.m_listSectors;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, sectors.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, sectors.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, sectors.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, sectors.Count, paletteBaseColor));
             for (int i = 0; i < sectors.Count; i++)
             {
                 // With MultiColorSeries off, every sector uses SectorSingleColor. alphaLevel
@@ -650,13 +650,13 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             for (int i = 0; i < viewPolar.m_listAnnotations.Count; i++)
             {
-                viewPolar.m_listAnnotations[i].m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationBorderColor));
-                viewPolar.m_listAnnotations[i].m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationArrowColor));
-                viewPolar.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationFillColor));
-                viewPolar.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationFillGradientColor));
-                viewPolar.m_listAnnotations[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationTextColor));
+                viewPolar.m_listAnnotations[i].m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
+                viewPolar.m_listAnnotations[i].m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
+                viewPolar.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                viewPolar.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                viewPolar.m_listAnnotations[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, viewPolar.Axes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, viewPolar.Axes.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewPolar.Axes.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewPolar.Axes.Count, paletteBaseColor));
             // This loop runs to palette.Length, not Axes.Count. It relies on the generated palette
             // holding exactly one entry per polar axis.
             for (int i = 0; i < palette.Length; i++)
@@ -673,33 +673,33 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     }
                     tickColor = labelColor.amvqe(axisLineColor, 50.0);
                 }
-                viewPolar.Axes[i].SetCurrentValue(AxisRoundBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor));
-                viewPolar.Axes[i].m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(labelColor));
-                viewPolar.Axes[i].m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha)));
-                viewPolar.Axes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor));
-                viewPolar.Axes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor.amvqe(ColorRD.White, 30.0)));
-                viewPolar.Axes[i].m_units.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(axisLineColor));
-                viewPolar.Axes[i].m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, majorTickAlpha)));
-                viewPolar.Axes[i].m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha)));
+                viewPolar.Axes[i].SetCurrentValue(AxisRoundBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
+                viewPolar.Axes[i].m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(labelColor));
+                viewPolar.Axes[i].m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
+                viewPolar.Axes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
+                viewPolar.Axes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.amvqe(ColorRD.White, 30.0)));
+                viewPolar.Axes[i].m_units.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
+                viewPolar.Axes[i].m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, majorTickAlpha)));
+                viewPolar.Axes[i].m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
                 // Polar grids carry a label colour as well as a line colour. Major grid lines use
                 // alpha 80 and minor ones 40.
-                viewPolar.Axes[i].m_majorGrid.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(labelColor));
-                viewPolar.Axes[i].m_minorGrid.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(labelColor));
-                viewPolar.Axes[i].m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha)));
-                viewPolar.Axes[i].m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(tickColor, minorTickAlpha / 2)));
+                viewPolar.Axes[i].m_majorGrid.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(labelColor));
+                viewPolar.Axes[i].m_minorGrid.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(labelColor));
+                viewPolar.Axes[i].m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
+                viewPolar.Axes[i].m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha / 2)));
             }
             if (viewPolar.m_legendBox != null)
             {
-                viewPolar.m_legendBox.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendFillColor));
-                viewPolar.m_legendBox.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendFillGradientColor));
-                viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendBorderColor));
-                viewPolar.m_legendBox.SetCurrentValue(LegendBoxPolar.CategoryColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendCategoryColor));
-                viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(valueLabelColor));
-                viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(checkBoxColor));
-                viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(checkMarkColor));
-                viewPolar.m_legendBox.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendShadowColor));
-                viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(valueLabelColor));
-                viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(unitsColor));
+                viewPolar.m_legendBox.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillColor));
+                viewPolar.m_legendBox.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillGradientColor));
+                viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBorderColor));
+                viewPolar.m_legendBox.SetCurrentValue(LegendBoxPolar.CategoryColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendCategoryColor));
+                viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(valueLabelColor));
+                viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(checkBoxColor));
+                viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(checkMarkColor));
+                viewPolar.m_legendBox.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendShadowColor));
+                viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(valueLabelColor));
+                viewPolar.m_legendBox.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(unitsColor));
             }
         }
         if (m_viewSmith != null)
@@ -707,44 +707,44 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             ViewSmith viewSmith = m_viewSmith;
             if (viewSmith.m_fillGraph != null)
             {
-                viewSmith.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(graphBackgroundColor));
-                viewSmith.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(graphBackgroundGradientColor));
+                viewSmith.m_fillGraph.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphBackgroundColor));
+                viewSmith.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(graphBackgroundGradientColor));
             }
             // Smith zoom options come from angmo and may be null.
             ZoomPanOptionsRound zoomPanOptionsSmith = viewSmith.angmo();
             if (zoomPanOptionsSmith != null)
             {
-                zoomPanOptionsSmith.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(zoomRectLineColor));
-                zoomPanOptionsSmith.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(zoomOutRectLineColor));
-                zoomPanOptionsSmith.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(zoomRectFillColor));
-                zoomPanOptionsSmith.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(zoomOutRectFillColor));
+                zoomPanOptionsSmith.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectLineColor));
+                zoomPanOptionsSmith.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomOutRectLineColor));
+                zoomPanOptionsSmith.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomRectFillColor));
+                zoomPanOptionsSmith.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(zoomOutRectFillColor));
             }
             for (int i = 0; i < viewSmith.m_listAnnotations.Count; i++)
             {
-                viewSmith.m_listAnnotations[i].m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationBorderColor));
-                viewSmith.m_listAnnotations[i].m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationArrowColor));
-                viewSmith.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationFillColor));
-                viewSmith.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationFillGradientColor));
-                viewSmith.m_listAnnotations[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationTextColor));
+                viewSmith.m_listAnnotations[i].m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
+                viewSmith.m_listAnnotations[i].m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
+                viewSmith.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                viewSmith.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                viewSmith.m_listAnnotations[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
             List<SeriesBaseRound> smithSeriesList = viewSmith.angmm();
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, smithSeriesList.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, smithSeriesList.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, smithSeriesList.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, smithSeriesList.Count, paletteBaseColor));
             for (int i = 0; i < smithSeriesList.Count; i++)
             {
-                smithSeriesList[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
+                smithSeriesList[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
                 // Smith point colours are lightened by a fixed 20.0, not by the theme's gradient
                 // strength.
-                smithSeriesList[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i].amvqe(ColorRD.White, 20.0)));
+                smithSeriesList[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, 20.0)));
             }
             SmithEventMarkerCollection smithEventMarkers = viewSmith.m_listEventMarkers;
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, smithEventMarkers.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, smithEventMarkers.Count, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, smithEventMarkers.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, smithEventMarkers.Count, paletteBaseColor));
             for (int i = 0; i < smithEventMarkers.Count; i++)
             {
-                smithEventMarkers[i].m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(palette[i]));
+                smithEventMarkers[i].m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
             }
             // The Smith view has a single axis, so a one-entry palette supplies its multi-colour
             // axis colour.
-            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, 1)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, 1, paletteBaseColor));
+            palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, 1)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, 1, paletteBaseColor));
             ColorRD smithAxisColor = axisColor;
             ColorRD smithLabelColor = axisTitleColor;
             ColorRD smithTickColor = axisColor;
@@ -758,26 +758,26 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 smithTickColor = smithLabelColor.amvqe(smithAxisColor, 50.0);
             }
             // The real, imaginary and angular grids use alpha 80, and the angular ticks use 160.
-            viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(smithTickColor, minorTickAlpha)));
-            viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(smithTickColor, minorTickAlpha)));
-            viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(smithLabelColor));
-            viewSmith.m_Axis.m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(smithTickColor, majorTickAlpha)));
-            viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(smithLabelColor));
-            viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(smithLabelColor));
-            viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(amxhz(smithTickColor, minorTickAlpha)));
-            viewSmith.m_Axis.m_units.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(smithAxisColor));
-            viewSmith.m_Axis.SetCurrentValue(AxisRoundBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(smithAxisColor));
+            viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(smithTickColor, minorTickAlpha)));
+            viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(smithTickColor, minorTickAlpha)));
+            viewSmith.m_Axis.m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithLabelColor));
+            viewSmith.m_Axis.m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(smithTickColor, majorTickAlpha)));
+            viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithLabelColor));
+            viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithLabelColor));
+            viewSmith.m_Axis.m_GridOptionsImg.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(smithTickColor, minorTickAlpha)));
+            viewSmith.m_Axis.m_units.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithAxisColor));
+            viewSmith.m_Axis.SetCurrentValue(AxisRoundBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(smithAxisColor));
             if (viewSmith.m_legendBox != null)
             {
-                viewSmith.m_legendBox.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendFillColor));
-                viewSmith.m_legendBox.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendFillGradientColor));
-                viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendBorderColor));
-                viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(valueLabelColor));
-                viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(checkBoxColor));
-                viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(checkMarkColor));
-                viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(valueLabelColor));
-                viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(unitsColor));
-                viewSmith.m_legendBox.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendShadowColor));
+                viewSmith.m_legendBox.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillColor));
+                viewSmith.m_legendBox.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillGradientColor));
+                viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBorderColor));
+                viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(valueLabelColor));
+                viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(checkBoxColor));
+                viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(checkMarkColor));
+                viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(valueLabelColor));
+                viewSmith.m_legendBox.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(unitsColor));
+                viewSmith.m_legendBox.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendShadowColor));
             }
         }
         if (m_viewPie3D != null)
@@ -788,16 +788,16 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 IList<Annotation3DPie> pieAnnotations = viewPie3D.m_listAnnotations;
                 foreach (Annotation3DPie item in pieAnnotations ?? ((IEnumerable<Annotation3DPie>)Array.Empty<Annotation3DPie>()))
                 {
-                    item.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationBorderColor));
-                    item.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationArrowColor));
-                    item.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationFillColor));
-                    item.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationFillGradientColor));
-                    item.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(annotationTextColor));
+                    item.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
+                    item.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationArrowColor));
+                    item.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillColor));
+                    item.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
+                    item.m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
                 }
             }
             if (viewPie3D.m_listPieItems != null)
             {
-                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxif(theme, viewPie3D.m_listPieItems.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.amwid<ColorRD>(amxie(theme, viewPie3D.m_listPieItems.Count, paletteBaseColor));
+                palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, viewPie3D.m_listPieItems.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, viewPie3D.m_listPieItems.Count, paletteBaseColor));
                 for (int i = 0; i < viewPie3D.m_listPieItems.Count; i++)
                 {
                     // Pie slices take palette entries at alphaLevel, one per slice in list order.
@@ -806,50 +806,50 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             if (viewPie3D.m_legendBox3DPie != null)
             {
-                viewPie3D.m_legendBox3DPie.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendFillColor));
-                viewPie3D.m_legendBox3DPie.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendFillGradientColor));
-                viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendBorderColor));
-                viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendTextColor));
-                viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(checkBoxColor));
-                viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(checkMarkColor));
-                viewPie3D.m_legendBox3DPie.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(legendShadowColor));
-                viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(valueLabelColor));
-                viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(unitsColor));
+                viewPie3D.m_legendBox3DPie.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillColor));
+                viewPie3D.m_legendBox3DPie.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendFillGradientColor));
+                viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendBorderColor));
+                viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.SeriesTitleColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendTextColor));
+                viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.CheckBoxColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(checkBoxColor));
+                viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.CheckMarkColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(checkMarkColor));
+                viewPie3D.m_legendBox3DPie.m_shadow.SetCurrentValue(Shadow.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(legendShadowColor));
+                viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.ValueLabelColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(valueLabelColor));
+                viewPie3D.m_legendBox3DPie.SetCurrentValue(LegendBoxBase.UnitsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(unitsColor));
             }
         }
         // Scroll bars are recoloured whether or not any view exists. Horizontal and vertical bars
         // get identical colours.
         foreach (HorizontalScrollBar scrollBar in m_listHorizontalScrollBars)
         {
-            scrollBar.m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(scrollBackColor));
-            scrollBar.m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(scrollBackGradientColor));
-            scrollBar.m_border.SetCurrentValue(Border.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(scrollBorderColor1));
-            scrollBar.m_border.SetCurrentValue(Border.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(scrollBorderColor2));
-            scrollBar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(buttonBorderColor));
-            scrollBar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(buttonColor1));
-            scrollBar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(buttonColor2));
-            scrollBar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(symbolColor1));
-            scrollBar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(symbolColor2));
-            scrollBar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(symbolBorderColor));
-            scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(thumbBorderColor));
-            scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(thumbColor1));
-            scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(thumbColor2));
+            scrollBar.m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBackColor));
+            scrollBar.m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBackGradientColor));
+            scrollBar.m_border.SetCurrentValue(Border.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBorderColor1));
+            scrollBar.m_border.SetCurrentValue(Border.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBorderColor2));
+            scrollBar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(buttonBorderColor));
+            scrollBar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(buttonColor1));
+            scrollBar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(buttonColor2));
+            scrollBar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(symbolColor1));
+            scrollBar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(symbolColor2));
+            scrollBar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(symbolBorderColor));
+            scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(thumbBorderColor));
+            scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(thumbColor1));
+            scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(thumbColor2));
         }
         foreach (VerticalScrollBar scrollBar in m_listVerticalScrollBars)
         {
-            scrollBar.m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(scrollBackColor));
-            scrollBar.m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(scrollBackGradientColor));
-            scrollBar.m_border.SetCurrentValue(Border.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(scrollBorderColor1));
-            scrollBar.m_border.SetCurrentValue(Border.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(scrollBorderColor2));
-            scrollBar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(buttonBorderColor));
-            scrollBar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(buttonColor1));
-            scrollBar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(buttonColor2));
-            scrollBar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(symbolColor1));
-            scrollBar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(symbolColor2));
-            scrollBar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(symbolBorderColor));
-            scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(thumbBorderColor));
-            scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(thumbColor1));
-            scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(thumbColor2));
+            scrollBar.m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBackColor));
+            scrollBar.m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBackGradientColor));
+            scrollBar.m_border.SetCurrentValue(Border.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBorderColor1));
+            scrollBar.m_border.SetCurrentValue(Border.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(scrollBorderColor2));
+            scrollBar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(buttonBorderColor));
+            scrollBar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(buttonColor1));
+            scrollBar.m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(buttonColor2));
+            scrollBar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(symbolColor1));
+            scrollBar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(symbolColor2));
+            scrollBar.m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(symbolBorderColor));
+            scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(thumbBorderColor));
+            scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(thumbColor1));
+            scrollBar.m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(thumbColor2));
         }
     }
 }

@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rdGDI.SetClipRect(clipRect);
                             foreach (RenderPrimitive fill in fills)
                             {
-                                fill.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(series.m_fill.m_color));
+                                fill.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(series.m_fill.m_color));
                             }
                             m_rdGDI.DrawPrimitives(fills);
                         }
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rdGDI.SetClipRect(clipRect);
                             foreach (RenderPrimitive reverseFill in reverseFills)
                             {
-                                reverseFill.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(series.m_fillReverse.m_color));
+                                reverseFill.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(series.m_fillReverse.m_color));
                             }
                             m_rdGDI.DrawPrimitives(reverseFills);
                         }

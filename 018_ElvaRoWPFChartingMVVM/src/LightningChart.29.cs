@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             RenderPrimitive geom = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Polygon);
                             geom.AddPoints(ser.ancvp);
-                            geom.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(ser.m_fill.m_color));
+                            geom.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(ser.m_fill.m_color));
                             this.m_rdGDI.DrawPrimitive(geom, true);
                             // The border is drawn after the fill, so it stays on top of it.
                             if (ser.m_bBorderVisible)
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             ElvaRo.RenderingDefinitions.PointFloat[] inside = this.ClipPointsToGraph(points);
             tgeom.AddPoints(inside);
-            tgeom.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(fill.m_color));
+            tgeom.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(fill.m_color));
         
             return tgeom;
         }

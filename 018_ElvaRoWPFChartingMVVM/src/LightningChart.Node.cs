@@ -80,5 +80,16 @@ namespace ElvaRo.WPF.ChartingMVVM
             if ((eventNumber & 32768u) != 32768u)
                 requestUpdate();
         }
+
+        /// <summary>
+        /// Renders the chart and refreshes the screen (017 LanneRen.6.cs mtvhe); timer callbacks that
+        /// arrive during or after disposal are ignored.
+        /// </summary>
+        internal void InvalidateChart(object state = null)
+        {
+            if (m_bDisposing || m_bDisposed)
+                return;
+            requestUpdate();
+        }
     }
 }

@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// At least one step is required, because steps[0] and steps[count - 1] are read
 			// unconditionally.
 			int count = steps.Count;
-			LinearGradientBrush gradientBrush = new LinearGradientBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd(scaleRect), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(steps[0].m_color), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(steps[count - 1].m_color), 0f);
+			LinearGradientBrush gradientBrush = new LinearGradientBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd(scaleRect), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(steps[0].m_color), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(steps[count - 1].m_color), 0f);
 			gradientBrush.WrapMode = System.Drawing.Drawing2D.WrapMode.TileFlipX;
 			ColorBlend colorBlend = new ColorBlend(count);
 			float offsetX = (float)position.X;
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			double minValue = palette.m_dMinValue;
 			for (int i = 0; i < count; i++)
 			{
-				colorBlend.Colors[i] = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjk(steps[i].m_color);
+				colorBlend.Colors[i] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(steps[i].m_color);
 				colorBlend.Positions[i] = (float)((steps[i].m_dMaxValue - minValue) / valueRange);
 				string text = palette.m_dMinValue.ToString(valueFormat);
 				if (0 < i)

@@ -391,11 +391,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void UpdateUIColors()
         {
-            m_color1UI         = m_color1RD.amwjl();
-            m_color2UI         = m_color2RD.amwjl();
-            m_color3UI         = m_color3RD.amwjl();
-            m_colorBitmapImageTintUI = m_colorBitmapImageTintRD.amwjl();
-            m_colorBorderUI    = m_colorBorderRD.amwjl();
+            m_color1UI         = m_color1RD.ToPlatColor();
+            m_color2UI         = m_color2RD.ToPlatColor();
+            m_color3UI         = m_color3RD.ToPlatColor();
+            m_colorBitmapImageTintUI = m_colorBitmapImageTintRD.ToPlatColor();
+            m_colorBorderUI    = m_colorBorderRD.ToPlatColor();
         }
 
         internal void UpdateRenderingColors()

@@ -108,12 +108,12 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         protected virtual void UpdateAxesFromOwner()
         {
-            if (nvjep == null)
+            if (m_Parent == null)
             {
                 return;
             }
 
-            View3D view3D = nvjep as View3D;
+            View3D view3D = m_Parent as View3D;
 
             if (m_xAxisBinding == Axis3DBinding.Primary)
             {
@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             get
             {
-                return nvjep as View3D;
+                return m_Parent as View3D;
             }
         }
 
@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                View3D view3D = nvjep as View3D;
+                View3D view3D = m_Parent as View3D;
                 if (CheckIfInvalidRefAndComplain(view3D))
                 {
                     return;
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             m_dragDirection.Normalize();
 
-            View3D view3D = nvjep as View3D;
+            View3D view3D = m_Parent as View3D;
             if (CheckIfInvalidRefAndComplain(view3D))
             {
                 return;
@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         internal override void wpahl()
         {
-            View3D view3D = nvjep as View3D;
+            View3D view3D = m_Parent as View3D;
 
             var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
             var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
@@ -323,11 +323,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                if (nvjep == null)
+                if (m_Parent == null)
                 {
                     return (new PointFloat(0, 0));
                 }
-                View3D view3D = nvjep as View3D;
+                View3D view3D = m_Parent as View3D;
                 var targetX = natwa.udaui(m_pnTargetAxisValues.m_dX, view3D.m_dimensions.m_dWidth);
                 var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
                 var targetZ = natwc.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             PointFloat result;
             result.X = 0;
             result.Y = 0;
-            if (nvjep == null)
+            if (m_Parent == null)
             {
                 return new PointFloat();
             }
@@ -356,9 +356,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             if (m_locationCoordSystem == CoordinateSystem.AxisValues)
             {
                 // If the owner is not a View3DBase, the method falls through and returns (0, 0).
-                if (nvjep is View3DBase)
+                if (m_Parent is View3DBase)
                 {
-                    View3DBase view3DBase = nvjep as View3DBase;
+                    View3DBase view3DBase = m_Parent as View3DBase;
                     var x = natwa.udaui(m_locationAxisValues.X, view3DBase.m_dimensions.m_dWidth);
                     var y = natwb.udaui(m_locationAxisValues.Y, view3DBase.m_dimensions.m_dHeight);
                     var z = natwc.udaui(m_locationAxisValues.Z, view3DBase.m_dimensions.m_dDepth);
@@ -489,7 +489,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
                 // Without an owner view only the binding is stored. The axis is resolved when the
                 // annotation is attached to an owner.
-                View3D view3D = nvjep as View3D;
+                View3D view3D = m_Parent as View3D;
 
                 if (view3D != null)
                 {
@@ -517,7 +517,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 m_yAxisBinding = value;
-                View3D view3D = nvjep as View3D;
+                View3D view3D = m_Parent as View3D;
 
                 if (view3D != null)
                 {
@@ -545,7 +545,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             set
             {
                 m_zAxisBinding = value;
-                View3D view3D = nvjep as View3D;
+                View3D view3D = m_Parent as View3D;
 
                 if (view3D != null)
                 {

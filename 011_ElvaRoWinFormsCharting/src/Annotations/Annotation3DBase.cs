@@ -24,6 +24,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
     [ComponentModel.Description("Annotation base class for 3D views.")]
     public class Annotation3DBase : AnnotationBase
     {
+        // The owning 3D view (set by the constructors and on a parent change).
+        [NonSerialized]
+        internal View3DBase m_owner;
         // Hooks that the subclasses override; the base does nothing.
         internal virtual void wpahl() { }
         internal virtual void xqmdd(ref bool vooav) { }
@@ -564,7 +567,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
         void init()
         {
-            ChartTools.SetColor(ref m_lineStyleTargetCrosshair.m_color, 
+            ChartTools.AssignColorUI(ref m_lineStyleTargetCrosshair.m_color, 
                 ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Yellow),
                 ref m_lineStyleTargetCrosshair.m_colorUI);
         }

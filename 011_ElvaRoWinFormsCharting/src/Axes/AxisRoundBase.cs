@@ -1228,7 +1228,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					CreateLabelsFont();
 				}
-				if (nvjep != null && m_Chart.oapfv != null)
+				if (m_Parent != null && m_Chart.oapfv != null)
 				{
 					m_iLabelHeight = (int) m_Chart.oapfv(ElvaRo.WinForms.Charting.Axes.AxisRoundBase.csLabelsTestString, m_labelsFont).Height;
 				}

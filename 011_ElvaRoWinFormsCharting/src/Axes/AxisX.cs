@@ -2635,7 +2635,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             if (m_bZoomingEnabled)
             {
-                ViewXY viewXY = (nvjep as ViewXY);
+                ViewXY viewXY = (m_Parent as ViewXY);
                 double range;
                 if (m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
                 {

@@ -491,7 +491,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             if (f == null) { return null; }
             // The copy shares the source's owner, but gets its own bitmap fill when the source has
             // one.
-            EventMarkerFill fill = new EventMarkerFill(f.nvjep as IChartNode);
+            EventMarkerFill fill = new EventMarkerFill(f.m_Parent as IChartNode);
             if (f.m_bitmapFill != null) { fill.m_bitmapFill = BitmapFill.Copy(f.m_bitmapFill, forceInstantiate); }
             ChartTools.Check(ref fill.m_colorRD, f.m_colorRD, ref fill.m_colorUI);
             // The gradient colour is rebuilt from the source's UI colour, while the main colour is

@@ -35,7 +35,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		{
 			this.natwb = axisY;
 			this.natwa = axisX;
-			this.natpu = this.nvjep as ViewXY;
+			this.natpu = this.m_Parent as ViewXY;
 			if (this.natpu != null
 				&& this.natpu.m_zoomPanOptions != null
 				&& this.m_mapType != MapType.Off
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 			this.m_strFileName = this.m_mapType.ToString();
 
-			this.natpu = this.nvjep as ViewXY;
+			this.natpu = this.m_Parent as ViewXY;
 			if (this.natpu != null
 				&& this.natpu.m_zoomPanOptions != null
 				&& this.m_mapType != MapType.Off
@@ -391,7 +391,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			this.naupr = -180;
 			this.naups = +180;
 
-			this.natpu = this.nvjep as ViewXY;
+			this.natpu = this.m_Parent as ViewXY;
 			if (this.natpu != null
 				&& this.natpu.m_zoomPanOptions != null
 				&& this.m_mapType != MapType.Off
@@ -566,7 +566,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		private void SetYAxisIndex(int index)
 		{
-			this.natpu = this.nvjep as ViewXY;
+			this.natpu = this.m_Parent as ViewXY;
 			if (this.natpu != null && this.natpu.m_listYAxes != null && this.natpu.m_listYAxes.Count > 0)
 			{
 				if (index >= 0 && index < this.natpu.m_listYAxes.Count)
@@ -590,7 +590,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		private void SetXAxisIndex(int index)
 		{
-			this.natpu = this.nvjep as ViewXY;
+			this.natpu = this.m_Parent as ViewXY;
 			if (this.natpu != null && this.natpu.m_listXAxes != null && this.natpu.m_listXAxes.Count > 0)
 			{
 				if (index >= 0 && index < this.natpu.m_listXAxes.Count)
@@ -1165,7 +1165,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		public void Fit()
 		{
-			this.natpu = this.nvjep as ViewXY;
+			this.natpu = this.m_Parent as ViewXY;
 			if (this.natpu != null)
             {
                 this.natpu.ZoomToFit();
@@ -1177,7 +1177,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		/// </summary>
 		public void Fit(double xMin, double yMin, double xMax, double yMax)
 		{
-			this.natpu = this.nvjep as ViewXY;
+			this.natpu = this.m_Parent as ViewXY;
 			// Fitting needs a ViewXY owner with zoom options and a chart at least 2 pixels wide.
 			// Otherwise the call is only marked with m_bChartHasFaultySize and nothing changes.
 			if (this.natpu == null || this.m_Chart == null || this.natpu.m_zoomPanOptions == null || this.m_Chart.lmtct < 2)
@@ -2346,7 +2346,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// </summary>
         internal void sqryz(MapItem mapItem, int layer)
         {
-            this.natpu = this.nvjep as ViewXY;
+            this.natpu = this.m_Parent as ViewXY;
             if (this.m_handlerOverOnMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
@@ -2358,7 +2358,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal void sqrza(MapItem mapItem, int layer)
         {
-            this.natpu = this.nvjep as ViewXY;
+            this.natpu = this.m_Parent as ViewXY;
             if (this.m_handlerOverOffMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
@@ -2370,7 +2370,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal void sqrzb(MapItem mapItem, int layer)
         {
-            this.natpu = this.nvjep as ViewXY;
+            this.natpu = this.m_Parent as ViewXY;
             if (this.m_handlerButtonDownOnMapItem != null && global::tcwxo.ErrorOccuredCheckSkipMany(this.m_Chart, false))
             {
                 MapItemActionEventArgs a = new MapItemActionEventArgs();
@@ -3552,7 +3552,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             bool changed = base.ChangeParentChartNode(owner);
             if (changed)
             {
-                this.natpu = this.nvjep as ViewXY;
+                this.natpu = this.m_Parent as ViewXY;
                 // The owner is assumed to be a ViewXY. With any other owner, this line throws.
                 if (this.natpu.m_listYAxes != null && this.natpu.m_listYAxes.Count > 0)
                 {

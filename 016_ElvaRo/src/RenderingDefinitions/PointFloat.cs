@@ -38,6 +38,16 @@ namespace ElvaRo.RenderingDefinitions
             return !(a == b);
         }
 
+        public static PointFloat operator +(PointFloat a, PointFloat b)
+        {
+            return new PointFloat(a.X + b.X, a.Y + b.Y);
+        }
+
+        public static PointFloat operator -(PointFloat a, PointFloat b)
+        {
+            return new PointFloat(a.X - b.X, a.Y - b.Y);
+        }
+
         public static PointFloat operator /(PointFloat point, float divisor)
         {
             return new PointFloat(point.X / divisor, point.Y / divisor);

@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// those calls raise then finds an equal field and returns without calling amxoy.
 			m_iLineLength = 5;
 			m_enumAlignment = Alignment.Near;
-			SetColor(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(ElvaRo.RenderingDefinitions.ColorRD.White));
+			SetColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.White));
 			SetCurrentValue(LineLengthProperty, m_iLineLength);
 			SetCurrentValue(AlignmentProperty, m_enumAlignment);
 			SetCurrentValue(ColorProperty, m_colorUI);

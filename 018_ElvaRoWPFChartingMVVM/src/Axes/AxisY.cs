@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_cachedValueType = global::ElvaRo.WPF.ChartingMVVM.AxisValueType.DateTime;
 			m_dCachedLabelsAngle = double.MaxValue;
 
-			m_units.m_colorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_units.m_color);
+			m_units.m_colorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_units.m_color);
 		} // OnDeserialized
 
 		#endregion

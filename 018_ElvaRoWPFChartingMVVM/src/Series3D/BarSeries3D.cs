@@ -468,13 +468,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_valueLabelStyle.SetCurrentValue(TitleBase.VisibleProperty, m_valueLabelStyle.m_bVisible);
             m_valueLabelStyle.SetCurrentValue(TitleBase.TextProperty, m_valueLabelStyle.m_strTitleText);
             m_valueLabelStyle.SetCurrentValue(TitleBase.AngleProperty, m_valueLabelStyle.m_dAngle);
-            m_valueLabelStyle.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_valueLabelStyle.m_color));
+            m_valueLabelStyle.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_valueLabelStyle.m_color));
             m_valueLabelStyle.m_border.SetCurrentValue(Border.StyleProperty, m_valueLabelStyle.m_border.m_style);
             m_valueLabelStyle.m_border.SetCurrentValue(Border.WidthProperty, m_valueLabelStyle.m_border.m_dWidth);
             m_valueLabelStyle.m_fill.SetCurrentValue(Fill.StyleProperty, m_valueLabelStyle.m_fill.m_enumStyle);
             m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientFillProperty, m_valueLabelStyle.m_fill.m_enumGradientFillType);
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_valueLabelStyle.m_fill.m_color));
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_valueLabelStyle.m_fill.m_colorGradient));
+            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_valueLabelStyle.m_fill.m_color));
+            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_valueLabelStyle.m_fill.m_colorGradient));
             m_valueLabelStyle.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_valueLabelStyle.m_shadow.m_style);
             SetCurrentValue(ValueLabelSettingsProperty, m_valueLabelStyle);
         }
@@ -495,8 +495,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_title.m_strTitleText = "";
             m_title.SetCurrentValue(TitleBase.VisibleProperty, m_title.m_bVisible);
             m_title.SetCurrentValue(TitleBase.AngleProperty, m_title.m_dAngle);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_title.m_color));
-            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_title.m_shadow.m_color));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_title.m_color));
+            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_title.m_shadow.m_color));
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_title.m_shadow.m_offset.m_iX);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_title.m_shadow.m_offset.m_iY);
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);

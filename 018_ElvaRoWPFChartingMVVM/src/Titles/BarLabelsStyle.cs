@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			// is null.
 			CreateOffset();
 
-			base.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(m_color));
+			base.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color));
 			base.SetCurrentValue(AngleProperty, m_dAngle);
 		}
 

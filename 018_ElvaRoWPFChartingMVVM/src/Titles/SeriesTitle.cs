@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             SetCurrentValue(VisibleProperty, m_bVisible);
             SetCurrentValue(TextProperty, m_strTitleText);
             SetCurrentValue(AngleProperty, m_dAngle);
-            SetCurrentValue(ColorProperty, m_color.amwjl());
+            SetCurrentValue(ColorProperty, m_color.ToPlatColor());
             SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
             SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);
         }

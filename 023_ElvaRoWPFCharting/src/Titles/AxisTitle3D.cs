@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.Charting.Titles
             {
                 m_alignment = value;
                 // Alignment changes notify the owner so the 3D view redoes its layout.
-                NotifyChange(this, this, (uint)0, "");
+                OnPropertyChanged(this, this, (uint)0, "");
             }
             get
             {
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 // The distance is not range-checked, so zero and negative values are accepted and
                 // passed to the layout as they are.
                 m_dDistanceToAxis = value;
-                NotifyChange(this, this, (uint)0, "");
+                OnPropertyChanged(this, this, (uint)0, "");
             }
             get
             {
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting.Titles
                 m_bAllowUpsideDown = value;
                 // A change notification is raised so the title is laid out again with or without
                 // flipping.
-                NotifyChange(this, this, (uint)0, "");
+                OnPropertyChanged(this, this, (uint)0, "");
             }
             get
             {

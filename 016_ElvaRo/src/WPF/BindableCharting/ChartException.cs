@@ -64,6 +64,14 @@ namespace ElvaRo.WPF.BindableCharting
             }
         }
 
+        /// <summary>
+        /// The form that most throw sites call: without the chart and system details.
+        /// </summary>
+        internal ChartException(Object obj, MessageType messageType, string details)
+            : this(obj, messageType, details, false)
+        {
+        }
+
         private void GatherAvailableDetails(Object obj)
         {
             LightningChart chart = null;

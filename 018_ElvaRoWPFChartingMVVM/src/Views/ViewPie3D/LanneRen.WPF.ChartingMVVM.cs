@@ -147,9 +147,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             this.m_materialData.amwvx = (float)this.m_power;
             // SetCurrentValue changes the effective value without replacing a local value or
             // binding, so the constructor's colours override the registered metadata defaults.
-            this.SetCurrentValue(AmbientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(this.m_ambientColor));
-            this.SetCurrentValue(EmissiveColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(this.m_emissiveColor));
-            this.SetCurrentValue(SpecularColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjl(this.m_specularColor));
+            this.SetCurrentValue(AmbientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_ambientColor));
+            this.SetCurrentValue(EmissiveColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_emissiveColor));
+            this.SetCurrentValue(SpecularColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_specularColor));
             this.SetCurrentValue(SpecularPowerProperty, this.m_power);
         }
         public static readonly DependencyProperty AmbientColorProperty = DependencyProperty.Register(global::tastd.anfys(59700), typeof(global::System.Windows.Media.Color), typeof(MaterialPie3D), new PropertyMetadata(global::System.Windows.Media.Colors.LightGray, new PropertyChangedCallback(OnAmbientColorChanged)));

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_size = sizeDoubleXyz;
             if (m_size != null)
             {
-                m_size.Update(this);
+                m_size.SetNewParent(this);
             }
             else
             {
@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_rotation = pointDoubleXyz;
             if (m_rotation != null)
             {
-                m_rotation.Update(this);
+                m_rotation.SetNewParent(this);
             }
             else
             {
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_position = value;
             if (m_position != null)
             {
-                m_position.Update(this);
+                m_position.SetNewParent(this);
             }
             else
             {
@@ -337,17 +337,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 // Chart is used here without a null check, so loading through a constructor
                 // without a chart depends on no exception being raised.
-                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     "The Volume image is too large to be rendered by GPU.", "", false, e);
             }
             catch (FileNotFoundException e)
             {
-                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Requested file was not found.", "", false, e);
             }
             catch (DirectoryNotFoundException e)
             {
-                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Requested file was not found.", "", false, e);
             }
         }
@@ -394,22 +394,22 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             catch (OutOfMemoryException e)
             {
-                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     "The Volume Image is too large to be rendered by GPU.", e.StackTrace, false, e);
             }
             catch (FileNotFoundException e)
             {
-                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Requested path was not found.", e.StackTrace, false, e);
             }
             catch (DirectoryNotFoundException e)
             {
-                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
+                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelNotFound, this,
                     "Requested path was not found.", e.StackTrace, false, e);
             }
             catch (Exception e)
             {
-                m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                     e.Message, e.StackTrace, false, e);
             }
         }
@@ -462,13 +462,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_ClipColorRange = false;
 
             m_ColorRangeToClip = new RangeRGB(this, new PointRGB(0, 0, 0), new PointRGB(0, 0, 0));
-            m_ColorRangeToClip.Update(this);
+            m_ColorRangeToClip.SetNewParent(this);
 
             m_sliceRange = new RangeXYZ(this, new PointDoubleXYZ(0, 0, 0), new PointDoubleXYZ(1, 1, 1));
-            m_sliceRange.Update(this);
+            m_sliceRange.SetNewParent(this);
 
             m_threshold = new RangeRGB(this, new PointRGB(0.1f, 0.1f, 0.1f), new PointRGB(1, 1, 1));
-            m_threshold.Update(this);
+            m_threshold.SetNewParent(this);
 
             m_samplingRateOptions = new SamplingRateOptions()
             {
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 TargetFPS = 20,
                 SamplingRateRange = new RangeInt(128, 512)
             };
-            m_samplingRateOptions.Update(this);
+            m_samplingRateOptions.SetNewParent(this);
 
             m_rayFunction = RayFunction.Isosurface;
             m_voluneModelOptionsChanged = true;
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         int maximumSide = m_Chart.m_rd.GetMaximumDimensions();
                         if (maximumSide < m_width || maximumSide < m_height)
                         {
-                            m_Chart.ChartException(MessageSeverity.Warning, MessageType.VolumeModelError, this,
+                            m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.VolumeModelError, this,
                                 "The Volume Image is too large to be rendered by GPU.", "", false, null);
                         }
                        else if (m_vmImage != null)
@@ -699,16 +699,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     m_Chart.m_rd.SetVolumeModelBrightness(m_vmImage, (float)m_brightness.m_dR, (float)m_brightness.m_dG, (float)m_brightness.m_dB);
                     m_Chart.m_rd.SetVolumeModelRayFunction(m_vmImage, m_rayFunction);
                     m_Chart.m_rd.SetVolumeModelDarkness(m_vmImage, (float)m_darkness.m_dR, (float)m_darkness.m_dG, (float)m_darkness.m_dB);
-                    m_Chart.m_rd.SetVolumeModelSliceRange(m_vmImage, (float)m_sliceRange.m_rangeMin.m_dX, (float)m_sliceRange.m_rangeMin.m_dY, (float)m_sliceRange.m_rangeMin.m_dZ, (float)m_sliceRange.m_rangeMax.m_dX, (float)m_sliceRange.m_rangeMax.m_dY, (float)m_sliceRange.m_rangeMax.m_dZ);
-                    m_Chart.m_rd.SetVolumeModelThresholdRange(m_vmImage, (float)m_threshold.m_rangeMin.m_dR, (float)m_threshold.m_rangeMin.m_dG, (float)m_threshold.m_rangeMin.m_dB, (float)m_threshold.m_rangeMax.m_dR, (float)m_threshold.m_rangeMax.m_dG, (float)m_threshold.m_rangeMax.m_dB);
-                    m_Chart.m_rd.SetVolumeModelClipRange(m_vmImage, (float)m_ColorRangeToClip.m_rangeMin.m_dR, (float)m_ColorRangeToClip.m_rangeMin.m_dG, (float)m_ColorRangeToClip.m_rangeMin.m_dB, (float)m_ColorRangeToClip.m_rangeMax.m_dR, (float)m_ColorRangeToClip.m_rangeMax.m_dG, (float)m_ColorRangeToClip.m_rangeMax.m_dB,m_ClipColorRange);
+                    m_Chart.m_rd.SetVolumeModelSliceRange(m_vmImage, (float)m_sliceRange.m_min.m_dX, (float)m_sliceRange.m_min.m_dY, (float)m_sliceRange.m_min.m_dZ, (float)m_sliceRange.m_max.m_dX, (float)m_sliceRange.m_max.m_dY, (float)m_sliceRange.m_max.m_dZ);
+                    m_Chart.m_rd.SetVolumeModelThresholdRange(m_vmImage, (float)m_threshold.m_min.m_dR, (float)m_threshold.m_min.m_dG, (float)m_threshold.m_min.m_dB, (float)m_threshold.m_max.m_dR, (float)m_threshold.m_max.m_dG, (float)m_threshold.m_max.m_dB);
+                    m_Chart.m_rd.SetVolumeModelClipRange(m_vmImage, (float)m_ColorRangeToClip.m_min.m_dR, (float)m_ColorRangeToClip.m_min.m_dG, (float)m_ColorRangeToClip.m_min.m_dB, (float)m_ColorRangeToClip.m_max.m_dR, (float)m_ColorRangeToClip.m_max.m_dG, (float)m_ColorRangeToClip.m_max.m_dB,m_ClipColorRange);
                     m_Chart.m_rd.SetVolumeModelOpacity(m_vmImage, m_opacity);
                     m_Chart.m_rd.SetVolumeModelSmoothness(m_vmImage, m_smoothness);
                     m_Chart.m_rd.SetVolumeModelEmptySpaceSkipping(m_vmImage, m_emptySpaceSkipping);
                 }
                 catch (Exception e)
                 {
-                    m_Chart.ChartException(MessageSeverity.RecoverableError, MessageType.VolumeModelError, this, "DrawVolumeModel failed.", e.StackTrace, false, e);
+                    m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.VolumeModelError, this, "DrawVolumeModel failed.", e.StackTrace, false, e);
                 }
 
                 // Prepare matrix for use in model interaction (mouse hover + tooltip)
@@ -862,15 +862,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (m_Parent is View3D)
             {
                 //Slice out volume box, and calculate from there coordinates for disk slices box
-                float offsetX = (float)(m_sliceRange.m_rangeMin.m_dX + (m_sliceRange.m_rangeMax.m_dX - m_sliceRange.m_rangeMin.m_dX) / 2 - 0.5);
-                float offsetY = (float)(m_sliceRange.m_rangeMin.m_dY + (m_sliceRange.m_rangeMax.m_dY - m_sliceRange.m_rangeMin.m_dY) / 2 - 0.5);
-                float offsetZ = (float)(m_sliceRange.m_rangeMin.m_dZ + (m_sliceRange.m_rangeMax.m_dZ - m_sliceRange.m_rangeMin.m_dZ) / 2 - 0.5);
+                float offsetX = (float)(m_sliceRange.m_min.m_dX + (m_sliceRange.m_max.m_dX - m_sliceRange.m_min.m_dX) / 2 - 0.5);
+                float offsetY = (float)(m_sliceRange.m_min.m_dY + (m_sliceRange.m_max.m_dY - m_sliceRange.m_min.m_dY) / 2 - 0.5);
+                float offsetZ = (float)(m_sliceRange.m_min.m_dZ + (m_sliceRange.m_max.m_dZ - m_sliceRange.m_min.m_dZ) / 2 - 0.5);
                 float centerX = (float)(offsetX * m_size.m_dWidth);
                 float centerY = (float)(offsetY * m_size.m_dHeight);
                 float centerZ = (float)(offsetZ * m_size.m_dDepth);
                 // Box extents are the sliced fraction times the model size. Example: a range of
                 // 0.2..0.6 with a width of 100 gives 40.
-                ElvaRo.RenderingDefinitions.SizeFloat3D boxDims = new ElvaRo.RenderingDefinitions.SizeFloat3D((float)((m_sliceRange.m_rangeMax.m_dX - m_sliceRange.m_rangeMin.m_dX)*m_size.m_dWidth), (float)((m_sliceRange.m_rangeMax.m_dY - m_sliceRange.m_rangeMin.m_dY) * m_size.m_dHeight), (float)((m_sliceRange.m_rangeMax.m_dZ - m_sliceRange.m_rangeMin.m_dZ) * m_size.m_dDepth));
+                ElvaRo.RenderingDefinitions.SizeFloat3D boxDims = new ElvaRo.RenderingDefinitions.SizeFloat3D((float)((m_sliceRange.m_max.m_dX - m_sliceRange.m_min.m_dX)*m_size.m_dWidth), (float)((m_sliceRange.m_max.m_dY - m_sliceRange.m_min.m_dY) * m_size.m_dHeight), (float)((m_sliceRange.m_max.m_dZ - m_sliceRange.m_min.m_dZ) * m_size.m_dDepth));
 
                 AABBox3dFloat _box = new AABBox3dFloat(new PointFloat3D(centerX, centerY, centerZ), boxDims);
                 Matrix matRotation = Matrix.RotationYawPitchRoll((float)(Math.PI * m_rotation.m_dY / 180),
@@ -924,52 +924,52 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             if (m_size != null)
             {
-                bChanged |= m_size.Update(this);
+                bChanged |= m_size.SetNewParent(this);
             }
 
             if (m_rotation != null)
             {
-                bChanged |= m_rotation.Update(this);
+                bChanged |= m_rotation.SetNewParent(this);
             }
 
             if (m_position != null)
             {
-                bChanged |= m_position.Update(this);
+                bChanged |= m_position.SetNewParent(this);
             }
 
             if (m_brightness != null)
             {
-                bChanged |= m_brightness.Update(this);
+                bChanged |= m_brightness.SetNewParent(this);
             }
 
             if (m_darkness != null)
             {
-                bChanged |= m_darkness.Update(this);
+                bChanged |= m_darkness.SetNewParent(this);
             }
 
             if (m_ColorRangeToClip != null)
             {
-                bChanged |= m_ColorRangeToClip.Update(this);
+                bChanged |= m_ColorRangeToClip.SetNewParent(this);
             }
 
             if (m_sliceRange != null)
             {
-                bChanged |= m_sliceRange.Update(this);
+                bChanged |= m_sliceRange.SetNewParent(this);
             }
 
             if (m_threshold != null)
             {
-                bChanged |= m_threshold.Update(this);
+                bChanged |= m_threshold.SetNewParent(this);
             }
 
             if (m_samplingRateOptions != null)
             {
-                bChanged |= m_samplingRateOptions.Update(this);
+                bChanged |= m_samplingRateOptions.SetNewParent(this);
             }
 
             if (m_position != null)
             {
-                bChanged |= m_position.Update(this);
+                bChanged |= m_position.SetNewParent(this);
             }
 
             return bChanged;
@@ -1073,7 +1073,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 // fails and is reported as a recoverable error.
                 if (m_samplingRateOptions != null)
                 {
-                    m_samplingRateOptions.Update(this);
+                    m_samplingRateOptions.SetNewParent(this);
                 }
 
                 m_voluneModelOptionsChanged = true;
@@ -1102,7 +1102,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_brightness = value;
                 if (m_brightness != null)
                 {
-                    m_brightness.Update(this);
+                    m_brightness.SetNewParent(this);
                 }
 
                 m_voluneModelOptionsChanged = true;
@@ -1119,7 +1119,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_darkness = value;
                 if (m_darkness != null)
                 {
-                    m_darkness.Update(this);
+                    m_darkness.SetNewParent(this);
                 }
 
                 m_voluneModelOptionsChanged = true;
@@ -1136,7 +1136,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_ColorRangeToClip = value;
                 if (m_ColorRangeToClip != null)
                 {
-                    m_ColorRangeToClip.Update(this);
+                    m_ColorRangeToClip.SetNewParent(this);
                 }
 
                 m_voluneModelOptionsChanged = true;
@@ -1165,7 +1165,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_sliceRange = value;
                 if (m_sliceRange != null)
                 {
-                    m_sliceRange.Update(this);
+                    m_sliceRange.SetNewParent(this);
                 }
 
                 m_voluneModelOptionsChanged = true;
@@ -1182,7 +1182,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_threshold = value;
                 if (m_threshold != null)
                 {
-                    m_threshold.Update(this);
+                    m_threshold.SetNewParent(this);
                 }
 
                 m_voluneModelOptionsChanged = true;

@@ -871,7 +871,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#region Legend box
 			if (m_legendBox3DPie != null && m_legendBox3DPie.m_bVisible && m_legendBox3DPie.m_bUserInteraction)
 			{
-				if (iMouseX >= m_legendBox3DPie.rjrty.X && iMouseX <= m_legendBox3DPie.rjrty.Right && iMouseY >= m_legendBox3DPie.rjrty.Y && iMouseY <= m_legendBox3DPie.rjrty.Bottom)
+				if (iMouseX >= m_legendBox3DPie.m_rectLegendBox.X && iMouseX <= m_legendBox3DPie.m_rectLegendBox.Right && iMouseY >= m_legendBox3DPie.m_rectLegendBox.Y && iMouseY <= m_legendBox3DPie.m_rectLegendBox.Bottom)
 				{
 					m_legendBox3DPie.rjruc = null;
 					m_legendBox3DPie.rjrud = null;
@@ -1031,7 +1031,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#region Legend box
 			if (m_legendBox3DPie != null && m_legendBox3DPie.m_bVisible && m_legendBox3DPie.m_bUserInteraction)
 			{
-				if (iMouseX >= m_legendBox3DPie.rjrty.X && iMouseX <= m_legendBox3DPie.rjrty.Right && iMouseY >= m_legendBox3DPie.rjrty.Y && iMouseY <= m_legendBox3DPie.rjrty.Bottom)
+				if (iMouseX >= m_legendBox3DPie.m_rectLegendBox.X && iMouseX <= m_legendBox3DPie.m_rectLegendBox.Right && iMouseY >= m_legendBox3DPie.m_rectLegendBox.Y && iMouseY <= m_legendBox3DPie.m_rectLegendBox.Bottom)
 				{
 					m_legendBox3DPie.rjruc = null;
 					m_legendBox3DPie.rjrud = null;
@@ -1178,7 +1178,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#region Legend box
 			if (m_legendBox3DPie != null && m_legendBox3DPie.m_bVisible && m_legendBox3DPie.m_bUserInteraction)
 			{
-				if (iMouseX >= m_legendBox3DPie.rjrty.X && iMouseX <= m_legendBox3DPie.rjrty.Right && iMouseY >= m_legendBox3DPie.rjrty.Y && iMouseY <= m_legendBox3DPie.rjrty.Bottom)
+				if (iMouseX >= m_legendBox3DPie.m_rectLegendBox.X && iMouseX <= m_legendBox3DPie.m_rectLegendBox.Right && iMouseY >= m_legendBox3DPie.m_rectLegendBox.Y && iMouseY <= m_legendBox3DPie.m_rectLegendBox.Bottom)
 				{
 					m_legendBox3DPie.rjruc = null;
 					m_legendBox3DPie.rjrud = null;

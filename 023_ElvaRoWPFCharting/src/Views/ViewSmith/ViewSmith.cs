@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         /// <summary>
         /// Free draw data related to data cursor.
         /// </summary>
-        internal override void FreeDrawDataCursors(bool pixelChangeOnly = false)
+        internal override void FreeDataCursorDrawData(bool pixelChangeOnly = false)
         {
             if (m_dataCursor != null) m_dataCursor.FreeDrawData(pixelChangeOnly ? FreeDrawDataLevel.PixelChange : FreeDrawDataLevel.All);
         }

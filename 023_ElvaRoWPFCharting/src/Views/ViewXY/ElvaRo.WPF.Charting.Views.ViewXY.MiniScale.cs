@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_bVisible = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 // Updates m_colorUI and keeps m_color matching it.
                 ChartTools.SetColorAndUpdateColorRD(ref this.m_colorUI, value, ref this.m_color);
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_enumDirection = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_bShowX = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_bShowY = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // A null value does not leave the property empty: SetPreferredSize creates a new
                 // 60 by 60 size.
                 this.SetPreferredSize(value);
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (value < 1) value = 1;
                 if (value > 20) value = 20;
                 this.m_iThickness = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_enumVertAlign = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_enumHorizAlign = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // Null is replaced with a new (0, 0) offset, so the getter never returns null
                 // after this setter.
                 this.SetOffset(value);
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // Unlike Offset and PreferredSize, a null label is stored as null here and is only
                 // recreated on the next SetOwner.
                 this.SetLabelX(value);
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.SetLabelY(value);
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 

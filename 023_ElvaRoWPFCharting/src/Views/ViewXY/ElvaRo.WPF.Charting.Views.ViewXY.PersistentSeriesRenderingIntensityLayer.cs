@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         public void Clear()
         {
-            if (this.m_ownerView != null && m_ownerView.m_Chart.IsOnline(false) && m_ownerView.m_Chart.m_rd != null)
+            if (this.m_ownerView != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_ownerView.m_Chart, false) && m_ownerView.m_Chart.m_rd != null)
             {
                 LightningChart view = this.m_ownerView.m_Chart;
                 IRenderingEngine rd = view.m_rd;
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             type |= 64u;
             if (this.m_ownerView != null)
             {
-                this.m_ownerView.NotifyChange(this, source, type, propertyName);
+                this.m_ownerView.OnPropertyChanged(this, source, type, propertyName);
             }
         }
         #endregion
@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 SetValueRangePalette(value);
-                this.NotifyChange(this, this, 32u, "");
+                this.OnPropertyChanged(this, this, 32u, "");
             }
         }
 
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_strLegendBoxValuesFormat = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_strUnitsText = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_valueType = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 SetTitle(value);
-                this.NotifyChange(this, this, 16u, "");
+                this.OnPropertyChanged(this, this, 16u, "");
             }
         }
 
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_bShowTextInLegendBox = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 

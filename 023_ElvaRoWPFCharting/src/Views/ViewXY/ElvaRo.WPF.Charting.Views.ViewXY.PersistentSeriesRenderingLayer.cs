@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (this.m_Chart != null && this.m_Chart.m_useGDI != LightningChart.WelveLio.GDIPlus) return;
             if (0 <= this.m_oldDataClipRect 
                 && this.m_ownerView != null
-                && m_ownerView.m_Chart.IsOnline(false)
+                && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_ownerView.m_Chart, false)
                 && m_ownerView.m_Chart.m_rd != null)
             {
                 // Backup old rendering texture.

@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 m_Chart.RemoveTextureReference(ref m_oldDataClipRect);
             }
-            if (m_Chart.IsOnline(false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
                 m_iWidth = m_Chart.m_iDataRectWidth;
                 m_iHeight = m_Chart.m_iDataRectHeight;
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         internal void CalcOldSizeAndPosition()
         {
-            if (0 <= m_oldDataClipRect && m_Chart.IsOnline(false) && m_Chart.m_rd != null)
+            if (0 <= m_oldDataClipRect && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_rd != null)
             {
                 m_oldAABB = m_Chart.m_rd.GetRectangleAABB(m_oldDataClipRect);
             }
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
         internal void NotifyActiveViewDataChange()
         {
-            if (m_Chart.IsOnline(false)) {
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false)) {
                 m_Chart.PerformRender();
             }
         }
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_bAntiAliasing = value;
-                if (this.m_ownerView != null && m_ownerView.m_Chart.IsOnline(false))
+                if (this.m_ownerView != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_ownerView.m_Chart, false))
                 {
                     this.m_ownerView.m_Chart.PerformRender();
                 }

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_bGDILineSeriesCompression = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_enhancedAA = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 

@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             set
             {
                 this.m_RenderBehindSeries = value;
-                this.NotifyChange(this, this, 0u, "");
+                this.OnPropertyChanged(this, this, 0u, "");
             }
         }
 

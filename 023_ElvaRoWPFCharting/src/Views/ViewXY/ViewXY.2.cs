@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     LegendBoxXY ls = m_listLegendBoxes[ilbi];
 
-                    if (iX >= ls.rjrty.X && iX <= ls.rjrty.Right && iY >= ls.rjrty.Y && iY <= ls.rjrty.Bottom)
+                    if (iX >= ls.m_rectLegendBox.X && iX <= ls.m_rectLegendBox.Right && iY >= ls.m_rectLegendBox.Y && iY <= ls.m_rectLegendBox.Bottom)
                     {
                         System.Collections.Generic.IList<Charting.SeriesXY.SeriesBaseXY> a = GetAll2DSeries();
 

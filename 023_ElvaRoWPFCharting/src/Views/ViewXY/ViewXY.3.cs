@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 						LegendBoxXY legendBox = m_listLegendBoxes[a];
 						if(legendBox != null && legendBox.m_bVisible && legendBox.m_bUserInteraction) {
 							// The hit test includes the Right and Bottom edges.
-							if(mouseX >= legendBox.rjrty.X && mouseX <= legendBox.rjrty.Right && mouseY >= legendBox.rjrty.Y && mouseY <= legendBox.rjrty.Bottom) {
+							if(mouseX >= legendBox.m_rectLegendBox.X && mouseX <= legendBox.m_rectLegendBox.Right && mouseY >= legendBox.m_rectLegendBox.Y && mouseY <= legendBox.m_rectLegendBox.Bottom) {
 
 								IList<SeriesBaseXY> listSeries = GetAll2DSeries();
 

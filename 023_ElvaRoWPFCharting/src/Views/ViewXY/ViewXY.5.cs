@@ -348,9 +348,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 if (axis is AxisX axisX && axisX.IsPixelBasedPanning())
                 {
-                    int diff = directionSign * (m_Chart.m_width - m_iMarginLeft - m_iMarginRight - 2) / 100;
+                    int diff = directionSign * (m_Chart.rbixd - m_iMarginLeft - m_iMarginRight - 2) / 100;
                     min = axisX.PixelToValue(m_iMarginLeft + diff);
-                    max = axisX.PixelToValue(m_Chart.m_width - m_iMarginRight + diff);
+                    max = axisX.PixelToValue(m_Chart.rbixd - m_iMarginRight + diff);
                 }
                 else
                 {
@@ -408,9 +408,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (!double.IsNaN(mouseValue))
                 {
-                    int graphSegmentLength = m_Chart.m_width - m_iMarginRight - m_iMarginLeft;
+                    int graphSegmentLength = m_Chart.rbixd - m_iMarginRight - m_iMarginLeft;
                     int graphSegmentDeltaLeft = pMouseCoord - m_iMarginLeft;
-                    int graphSegmentDeltaRight = m_Chart.m_width - m_iMarginRight - pMouseCoord;
+                    int graphSegmentDeltaRight = m_Chart.rbixd - m_iMarginRight - pMouseCoord;
 
                     if (axis.IsPolar(0))
                     {
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (!double.IsNaN(mouseValue))
                 { 
                     int graphSegmentDeltaLeft = pMouseCoord - m_iMarginLeft;
-                    int graphSegmentDeltaRight = m_Chart.m_width - m_iMarginRight - pMouseCoord;
+                    int graphSegmentDeltaRight = m_Chart.rbixd - m_iMarginRight - pMouseCoord;
 
                     double zooma = (pDirection ? 1.0 / mZoomFactor : mZoomFactor);
                     double hajaL = zooma * graphSegmentDeltaLeft;
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (map.m_bMouseInteraction == false)
                 return false;
 
-            if (mx < m_iMarginLeft || mx > m_Chart.m_width - m_iMarginRight
+            if (mx < m_iMarginLeft || mx > m_Chart.rbixd - m_iMarginRight
                 || my < m_iMarginTop || my > m_Chart.m_height - m_iMarginBottom)
                 return false;
 

@@ -839,7 +839,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// This converts a pixel length into a value length on the axis. The result is negative for
         /// reversed axes, and 0 for other axis types.
         /// </summary>
-        internal double rjsik(AxisXYBase yxAxis, int editorWidth, int editorHeight, int branchOriginX = -1, double range = -1)
+        internal double PixelRangeToValueRange(AxisXYBase yxAxis, int editorWidth, int editorHeight, int branchOriginX = -1, double range = -1)
         {
             double difference = 0;
 

@@ -15,7 +15,11 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.View3D;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
+using System.ComponentModel;
+using ElvaRo.Common.InternalEnums;
+using ElvaRo.RenderingEngines.Gdi;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using RDLight3DList = ElvaRo.WPF.BindableCharting.RDLight3DList;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -61,10 +65,10 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // from 016 LightningChart.Fields.cs (m_legendBoxLayoutCalculator)
-        internal ElvaRo.WinForms.Charting.Views.LegendBoxLayoutCalculator m_legendBoxLayoutCalculator;
+        internal LegendBoxLayoutCalculator m_legendBoxLayoutCalculator;
 
         // from 016 LightningChart.Fields.cs (m_dcGDI)
-        internal DeviceContext m_dcGDI;
+        internal global::gtawb m_dcGDI;
 
         // from 016 LanneRen.19.cs (DrawRectFillRotatedBordered)
         /// <summary>
@@ -422,9 +426,9 @@ namespace ElvaRo.WinForms.Charting
             {
                 // A frame caught mid-draw is put back to enabled, so that drawing is not stuck in
                 // the drawing state.
-                if (lmtfk == dgjsy.Drawing)
+                if (lmtfk == dgjsy.exlvc)
                 {
-                    lmtfk = dgjsy.DrawingEnabled;
+                    lmtfk = dgjsy.exluz;
                 }
             }
 
@@ -432,7 +436,7 @@ namespace ElvaRo.WinForms.Charting
 
             // The timer is started only once per wait. The state change below stops repeated calls
             // from queuing more starts.
-            if (lmtfr != dgjsz.DeviceNotAvailableWaitingCreationOnTimer)
+            if (lmtfr != dgjsz.phltn)
             {
                 // The timer is started through the dispatcher, so it starts on the control's UI
                 // thread. The state is set straight away, before that start has happened.
@@ -443,7 +447,7 @@ namespace ElvaRo.WinForms.Charting
                         m_timerRenderDeviceRecreater.Start();
                     }
                 }));
-                lmtfr = dgjsz.DeviceNotAvailableWaitingCreationOnTimer;
+                lmtfr = dgjsz.phltn;
             }
         }
 
@@ -467,8 +471,8 @@ namespace ElvaRo.WinForms.Charting
 			//Set clipping
 			if(clip)
 			{
-				rectClipPrev = this.lmtlq.GetClipRect();
-				this.lmtlq.SetClipRect(rectClip);
+				rectClipPrev = this.lmtlq.dyckz();
+				this.lmtlq.dycla(rectClip);
 			}
 
 			//Fill
@@ -481,7 +485,7 @@ namespace ElvaRo.WinForms.Charting
 			RenderingDefinitions.SizeFloat sizeRotatedBitmap = new RenderingDefinitions.SizeFloat(rect.Width , rect.Height);
 			if(borderType != BorderType.None && 0 < borderWidth)
 			{
-				this.lmtlq.DrawRotatedBorder(rect, anchor, angle, borderType, borderWidth, colorBorderStart, colorBorderStop);
+				this.lmtlq.dyclc(rect, anchor, angle, borderType, borderWidth, colorBorderStart, colorBorderStop);
 				if(borderType == BorderType.Inner)
 				{
 					// An Inner border needs a bitmap size of at least 1 in each dimension, so any
@@ -498,7 +502,7 @@ namespace ElvaRo.WinForms.Charting
 			// Clipping is restored before the bitmap pass. That pass sets the clip again, using
 			// the restored previous clip rather than rectClip.
 			if(clip)	//Restore clipping
-				this.lmtlq.SetClipRect(rectClipPrev);
+				this.lmtlq.dycla(rectClipPrev);
 
 			if(fill.m_enumStyle == RectFillStyle.Bitmap)
 			{
@@ -507,8 +511,8 @@ namespace ElvaRo.WinForms.Charting
 				//Set clipping
 				if(clip)
 				{
-					rectClipPrev_b = this.lmtlq.GetClipRect();
-					this.lmtlq.SetClipRect(rectClipPrev);
+					rectClipPrev_b = this.lmtlq.dyckz();
+					this.lmtlq.dycla(rectClipPrev);
 				}
 
 				float offsetDist = 0;
@@ -526,16 +530,16 @@ namespace ElvaRo.WinForms.Charting
 					RenderingDefinitions.PointFloat pointFRotMove = MathRoutines.Rotate(new RenderingDefinitions.PointFloat(pointFMoveBecauseOfNegativeRotation.X, pointFMoveBecauseOfNegativeRotation.Y), MathRoutines.DegreesAsRadians(angle));
 					pointFRotationCenter.X += (int)pointFRotMove.X;
 					pointFRotationCenter.Y -= (int)pointFRotMove.Y;
-					this.lmtlq.DrawRotatedTexturedRect(new RenderingDefinitions.PointFloat(0.5f, 0.5f), pointFRotationCenter, 
+					this.lmtlq.dyclt(new RenderingDefinitions.PointFloat(0.5f, 0.5f), pointFRotationCenter, 
 						sizeRotatedBitmap, fill.m_bitmapFill, angle, offsetDist);
 				}
 				else
 				{
 					RenderingDefinitions.PointFloat pointRotationCenter = new RenderingDefinitions.PointFloat(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
-					this.lmtlq.DrawRotatedTexturedRect(anchor, pointRotationCenter, sizeRotatedBitmap, fill.m_bitmapFill, angle, offsetDist);
+					this.lmtlq.dyclt(anchor, pointRotationCenter, sizeRotatedBitmap, fill.m_bitmapFill, angle, offsetDist);
 				}
 				if(clip)	//Restore again
-					this.lmtlq.SetClipRect(rectClipPrev_b);
+					this.lmtlq.dycla(rectClipPrev_b);
 			}
 
 		}
@@ -650,6 +654,8 @@ namespace ElvaRo.WinForms.Charting
 
         // from 016 LightningChart.Fields.cs (ImageDrawnOnChart)
         /// <summary> Raised when a captured frame has been drawn; the save, copy and print paths take the image then. </summary>
+        // from 016 LightningChart.Fields.cs (ImageDrawnHandler)
+        internal delegate void ImageDrawnHandler();
         internal event ImageDrawnHandler ImageDrawnOnChart;
 
         // from 016 LightningChart.Fields.cs (m_qDelegateEventsAfterDraw)
@@ -1936,7 +1942,7 @@ namespace ElvaRo.WinForms.Charting
                 // below is not suppressed by an update block the caller still has open; it is put
                 // back unchanged afterwards.
                 int iCount = lmtgx;
-                lmtfk = dgjsy.DrawingEnabled;
+                lmtfk = dgjsy.exluz;
                 lmtgx=0;
                 lmtfo = true;
                 //Save export destination.
@@ -1986,7 +1992,7 @@ namespace ElvaRo.WinForms.Charting
 	        {
 		        lmtlj = false;
 
-		        for(int nAxisIndex = 0; nAxisIndex < m_iVisibleYAxisCount; nAxisIndex++)
+		        for(int nAxisIndex = 0; nAxisIndex < lmtlb; nAxisIndex++)
 						m_listVisibleYAxes[nAxisIndex].RestoreStoredPositioningSettings();
 	        }
         }
@@ -2083,8 +2089,8 @@ namespace ElvaRo.WinForms.Charting
             // call, which the device-unavailable path above relies on.
             lmtbw = false;
             m_bWaitingForFrame = false;
-            if (lmtfk == dgjsy.Drawing)
-                lmtfk = dgjsy.DrawingEnabled;
+            if (lmtfk == dgjsy.exlvc)
+                lmtfk = dgjsy.exluz;
             if (lmtfm.IsHeld)
             {
                 lmtfm.Exit();
@@ -2307,10 +2313,10 @@ namespace ElvaRo.WinForms.Charting
 
       double axisVal;
 
-      axisXtoUse.CoordToValueNonDPI((int)(textPosition.X + title.m_rectDraw.Width / 2), out axisVal, false);
+      axisXtoUse.anfjc((int)(textPosition.X + title.m_rectDraw.Width / 2), out axisVal, false);
 
       double valueY;
-      axisYtoUse.CoordToValueNonDPI((float)textPosition.Y, out valueY);
+      axisYtoUse.anfjc((float)textPosition.Y, out valueY);
 
       title.m_pointMouseMoveValuePosition = new PointDouble2D(axisVal, valueY);
 
@@ -2485,9 +2491,9 @@ namespace ElvaRo.WinForms.Charting
 			        else
                         m_rd.SetClipRect(axisX.navbl);
                     if(justRenderAnnotationsOnFront)
-                        ibitu(axisX, 0, 1, axisX.navbq.ListVisibleRangePage0, false, false);
+                        ibitu(axisX, 0, 1, axisX.navbq.vumsz, false, false);
                     else
-			            RenderSweepPages(nsp, 1, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.ListVisibleRangePage0);
+			            RenderSweepPages(nsp, 1, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.vumsz);
                 }
 		        else
 		        {
@@ -2598,11 +2604,11 @@ namespace ElvaRo.WinForms.Charting
 			        // pass, the last argument asks for the annotations drawn behind the axes.
 			        if(justRenderAnnotationsOnFront || axisX.navbl.Width <= 0)
 			        {
-				        ibitu(axisX, 0, 2, axisX.navbq.ListVisibleRangePage0, false, !justRenderAnnotationsOnFront);
+				        ibitu(axisX, 0, 2, axisX.navbq.vumsz, false, !justRenderAnnotationsOnFront);
 			        }
 			        else
 			        {
-				        RenderSweepPages(0, 2, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.ListVisibleRangePage0);
+				        RenderSweepPages(0, 2, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.vumsz);
 			        }
 
 			        // After page 0 is drawn, its stored clip rectangle is stretched to the full
@@ -2629,11 +2635,11 @@ namespace ElvaRo.WinForms.Charting
 
 			        if (justRenderAnnotationsOnFront || axisX.navbm.Width <= 0)
 			        {
-				        ibitu(axisX, 1, 2, axisX.navbq.ListVisibleRangePage1, false, !justRenderAnnotationsOnFront);
+				        ibitu(axisX, 1, 2, axisX.navbq.vumta, false, !justRenderAnnotationsOnFront);
 			        }
 			        else if (0 < axisX.navbm.Width)
 			        {
-				        RenderSweepPages(1, 2, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.ListVisibleRangePage1);
+				        RenderSweepPages(1, 2, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.vumta);
 			        }
 
 			        // As with page 0, page 1's stored clip rectangle is left at full client height
@@ -2661,22 +2667,22 @@ namespace ElvaRo.WinForms.Charting
 		        else
 			        m_rd.SetClipRect(axisX.navbl);
 
-				if (axisX.navbq.ListVisibleRangePage0 != null && 0 < axisX.navbq.ListVisibleRangePage0.Count)
+				if (axisX.navbq.vumsz != null && 0 < axisX.navbq.vumsz.Count)
 				{
 					// The rendering calls overwrite the chart and view margins with each visible
 					// range's bounds, so the margins are saved here and restored afterwards.
-					int nSaved0 = m_iMarginLeft, nSaved1 = lmtkr, nSaved2 = m_viewXY.m_iMarginLeft, nSaved3 = m_viewXY.m_iMarginRight;
+					int nSaved0 = lmtkp, nSaved1 = lmtkr, nSaved2 = m_viewXY.m_iMarginLeft, nSaved3 = m_viewXY.m_iMarginRight;
 
 					if(justRenderAnnotationsOnFront)
 					{
-						ibitu(axisX, 0, 1, axisX.navbq.ListVisibleRangePage0, false, false);
+						ibitu(axisX, 0, 1, axisX.navbq.vumsz, false, false);
 					}
 					else
 					{
-						RenderSweepPages(0, 1, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.ListVisibleRangePage0);
+						RenderSweepPages(0, 1, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.vumsz);
 					}
 
-					m_iMarginLeft = nSaved0; lmtkr = nSaved1; m_viewXY.m_iMarginLeft = nSaved2; m_viewXY.m_iMarginRight = nSaved3;
+					lmtkp = nSaved0; lmtkr = nSaved1; m_viewXY.m_iMarginLeft = nSaved2; m_viewXY.m_iMarginRight = nSaved3;
 				}
 	        }
 
@@ -2949,17 +2955,17 @@ namespace ElvaRo.WinForms.Charting
 
             AxisPageSettings ps;
             if (sweepPageIndex == 0)
-                ps = axisX.m_drawingSettings.PageSettings0;
+                ps = axisX.navbq.PageSettings0;
             else
-                ps = axisX.m_drawingSettings.PageSettings1;
-            if (axisX.m_activeAxisRange != null)
+                ps = axisX.navbq.PageSettings1;
+            if (axisX.navbu != null)
             {
                 // The left edge comes from the active range. The right edge keeps the caller's
                 // value only if it is already left of the range's right edge. Otherwise it uses
                 // the range edge plus 0.5, and the width is truncated to whole pixels.
-                fLeftEdge = (int)axisX.m_activeAxisRange.DrawRectangle.Left;
-                fRightEdge = (int)((fRightEdge < axisX.m_activeAxisRange.DrawRectangle.Right) ?
-                    fRightEdge : axisX.m_activeAxisRange.DrawRectangle.Right + 0.5f);
+                fLeftEdge = (int)axisX.navbu.DrawRectangle.Left;
+                fRightEdge = (int)((fRightEdge < axisX.navbu.DrawRectangle.Right) ?
+                    fRightEdge : axisX.navbu.DrawRectangle.Right + 0.5f);
                 iGraphWidth = (int)(fRightEdge - fLeftEdge);
             }
 
@@ -3217,7 +3223,7 @@ namespace ElvaRo.WinForms.Charting
             lmtbw = bResizeFailed;
 			// The caller is told to finish the flip only when the reset succeeded and the device
 			// is fully available, not merely available while occluded.
-			bool bResizePerformedCallFlipFinishedWhenCompleted = !bResizeFailed && lmtfr == dgjsz.DeviceAvailable;
+			bool bResizePerformedCallFlipFinishedWhenCompleted = !bResizeFailed && lmtfr == dgjsz.phltk;
 
 			return bResizePerformedCallFlipFinishedWhenCompleted;
 
@@ -7309,7 +7315,7 @@ namespace ElvaRo.WinForms.Charting
         /// axes, titles, legends and notices. The finally block always runs the finalization step,
         /// including on every early return.
         /// </summary>
-        private void DrawXYChartGDI(DeviceContext context)
+        private void DrawXYChartGDI(global::gtawb context)
         {
             if (m_viewXY == null)
                 return;
@@ -7363,10 +7369,10 @@ namespace ElvaRo.WinForms.Charting
                 int iMarginTop = m_viewXY.m_iMarginTop = (int)m_viewXY.m_margins.Top;
                 int iMarginBottom = m_viewXY.m_iMarginBottom = (int)m_viewXY.m_margins.Bottom;
 
-                m_viewXY.CalculateXAxisHeights(lmtct - m_iMarginLeft - lmtkr, lmtgt);
+                m_viewXY.CalculateXAxisHeights(lmtct - lmtkp - lmtkr, lmtgt);
                 // Y axis widths are computed here and again after the Y axis caches are reset
                 // below. The second pass runs after automatic margins are known.
-                m_viewXY.CalculateYAxisWidths(lmtct - m_iMarginLeft - lmtkr, lmtgt);
+                m_viewXY.CalculateYAxisWidths(lmtct - lmtkp - lmtkr, lmtgt);
 
                 this.m_legendBoxLayoutCalculator.CalculateLegendBoxesLayouts(m_viewXY, lmtgt, this.lmtct, this.lmtcs, 5, this.m_fDPIXCoeff);
 
@@ -7385,7 +7391,7 @@ namespace ElvaRo.WinForms.Charting
                     enumYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
 
                 m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
-                CalculateAutomaticMarginsForViewXY(m_iVisibleXAxisCount, m_iVisibleYAxisCount, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, enumYAxesLayout);
+                CalculateAutomaticMarginsForViewXY(m_iVisibleXAxisCount, lmtlb, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, enumYAxesLayout);
 
                 this.lmtbx = true;
 
@@ -7393,22 +7399,22 @@ namespace ElvaRo.WinForms.Charting
                 // pixels. On other targets the device is cleared and any old transform is removed.
                 if (lmtcg == Destination.Print)
                 {
-                    if (lmtlq.m_graphics != null)
-                        lmtlq.m_graphics.TranslateTransform(m_rectForVectorPrint.X, (float)((int)m_rectForVectorPrint.Y));
-                    if (lmtlq.m_graphicsSVG != null)
-                        lmtlq.m_graphicsSVG.TranslateTransform((float)(int)m_rectForVectorPrint.X, (float)((int)m_rectForVectorPrint.Y));
+                    if (lmtlq.hjsyz != null)
+                        lmtlq.hjsyz.TranslateTransform(m_rectForVectorPrint.X, (float)((int)m_rectForVectorPrint.Y));
+                    if (lmtlq.hjsza != null)
+                        lmtlq.hjsza.TranslateTransform((float)(int)m_rectForVectorPrint.X, (float)((int)m_rectForVectorPrint.Y));
                 }
                 else
                 {
-                    lmtlq.SetClipRect(lmtlu);
+                    lmtlq.dycla(lmtlu);
 
                     lmtlq.Clear(m_iColorRenderDeviceClear);
 
-                    if (lmtlq.m_graphics != null)
-                        lmtlq.m_graphics.ResetTransform();
+                    if (lmtlq.hjsyz != null)
+                        lmtlq.hjsyz.ResetTransform();
 
-                    if (lmtlq.m_graphicsSVG != null)
-                        lmtlq.m_graphicsSVG.ResetTransform();
+                    if (lmtlq.hjsza != null)
+                        lmtlq.hjsza.ResetTransform();
                 }
 
 
@@ -7425,7 +7431,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 				}
 
-				m_viewXY.CalculateYAxisWidths(lmtct - m_iMarginLeft - lmtkr, lmtgt);
+				m_viewXY.CalculateYAxisWidths(lmtct - lmtkp - lmtkr, lmtgt);
 
                 m_viewXY.UpdateYAxisTopAndHeight();
 
@@ -7500,15 +7506,15 @@ namespace ElvaRo.WinForms.Charting
                 m_viewXY.m_drawRoundGraphRect.Width = m_viewXY.m_drawRoundGraphRect.Width - 1.0f;
                 m_viewXY.m_drawRoundGraphRect.Height = m_viewXY.m_drawRoundGraphRect.Height - 1.0f;
 
-                lmtlq.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+                lmtlq.dycla(m_viewXY.m_drawRoundGraphRectInside);
 
                 // The transform is saved before the map drawing, which may change it, and is
                 // restored afterwards.
                 System.Drawing.Drawing2D.Matrix matrixGDIOrig = null;
                 if (m_dcGDI.m_destination == Destination.FileSVG)
-                    matrixGDIOrig = lmtlq.m_graphicsSVG.Transform;
+                    matrixGDIOrig = lmtlq.hjsza.Transform;
                 else
-                    matrixGDIOrig = lmtlq.m_graphics.Transform;
+                    matrixGDIOrig = lmtlq.hjsyz.Transform;
 
 
                 // A true result ends this frame early, after restoring the Y axis settings.
@@ -7524,8 +7530,8 @@ namespace ElvaRo.WinForms.Charting
                 {
                     foreach (AxisX axisX in m_viewXY.m_listXAxes ?? EmptyList<AxisX>.Value)
                     {
-                        axisX.CalculateRenderSettingsAndVisibleStencil(lmtct, lmtcs, m_iMarginLeft, lmtkq, lmtkr, lmtks);
-                        if (axisX.navbq.ListVisibleRangePage0 != null && 0 < axisX.navbq.ListVisibleRangePage0.Count)
+                        axisX.CalculateRenderSettingsAndVisibleStencil(lmtct, lmtcs, lmtkp, lmtkq, lmtkr, lmtks);
+                        if (axisX.navbq.vumsz != null && 0 < axisX.navbq.vumsz.Count)
                             bVisibleDrawingData = true;
                     }
                 }
@@ -7565,11 +7571,11 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 if (m_dcGDI.m_destination == Destination.FileSVG)
-                    lmtlq.m_graphicsSVG.Transform = matrixGDIOrig;
+                    lmtlq.hjsza.Transform = matrixGDIOrig;
                 else
-                    lmtlq.m_graphics.Transform = matrixGDIOrig;
+                    lmtlq.hjsyz.Transform = matrixGDIOrig;
 
-                lmtlq.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+                lmtlq.dycla(m_viewXY.m_drawRoundGraphRectInside);
 
                 if (m_viewXY.m_listXAxes != null)
                 {
@@ -7625,7 +7631,7 @@ namespace ElvaRo.WinForms.Charting
 
                 UpdateRenderedAnnotationLists();
 
-                lmtde = m_iMarginLeft;
+                lmtde = lmtkp;
                 lmtdf = lmtkr;
 
 
@@ -7665,7 +7671,7 @@ namespace ElvaRo.WinForms.Charting
                 if (lmtlj)
                 {
                     lmtlj = false;
-                    for (int i = 0; i < m_iVisibleYAxisCount; i++)
+                    for (int i = 0; i < lmtlb; i++)
                     {
                         AxisY axisY = m_listVisibleYAxes[i];
                         axisY.RestoreStoredPositioningSettings();
@@ -7673,7 +7679,7 @@ namespace ElvaRo.WinForms.Charting
                 }
 
 
-                RectangleRD curClip = lmtlq.GetClipRect();
+                RectangleRD curClip = lmtlq.dyckz();
 
                 if (lmtcg == Destination.Print)
                 {
@@ -7682,7 +7688,7 @@ namespace ElvaRo.WinForms.Charting
                         DrawGraphBorderGDI();
                 }
 
-                lmtlq.SetClipRect(lmtlu);
+                lmtlq.dycla(lmtlu);
 
                 if (aFeatureNumbers[8] > 0)
                 {
@@ -7743,7 +7749,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // When the session is gone the device cannot be recreated, so the retry timer
                     // is stopped rather than left to keep failing.
-                    lmtfr = dgjsz.DeviceNotAvailableSessionInvalid;
+                    lmtfr = dgjsz.phltp;
                     if (m_timerRenderDeviceRecreater != null)
                     {
                         m_timerRenderDeviceRecreater.Stop();
@@ -7756,7 +7762,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // When the session is back the vendor ID is reset to 0 and recreation is
                     // retried through the timer.
-                    lmtfr = dgjsz.DeviceNotAvailableSessionValid;
+                    lmtfr = dgjsz.phlto;
                     if (m_rd != null)
                     {
                         m_rd.SetRemoteDeskTopVendorId(0);

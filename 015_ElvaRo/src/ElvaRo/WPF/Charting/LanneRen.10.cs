@@ -323,7 +323,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 		/// </summary>
 		private List<ElvaRo.WPF.Charting.Views.View3D.WallBase> SortWalls(List<ElvaRo.WPF.Charting.Views.View3D.WallBase> lstWalls, float fov)
 		{
-			SharpDX.Vector3 vCam = m_view3D.m_camera.rbmlk;
+			SharpDX.Vector3 vCam = m_view3D.m_camera.cameraLocation;
 
 			foreach (ElvaRo.WPF.Charting.Views.View3D.WallBase w in lstWalls)
 			{
@@ -393,16 +393,16 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			if (volumeCount > 0)
 			{
 				bool bCameraStateChanged = bPreDrawerStateChanged;
-                m_rd.SetLighting(RDLight3DList(m_view3D), m_view3D.m_camera.rbmlk);
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+                m_rd.SetLighting(RDLight3DList(m_view3D), m_view3D.m_camera.cameraLocation);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 
 				// Camera matrices are cached so the render call can skip work when neither view
 				// nor projection changed since the last frame.
-				if (m_view3D.m_camera.rbmli != m_oldView || m_view3D.m_camera.rbmll != m_oldProjection)
+				if (m_view3D.m_camera.viewMatrix != m_oldView || m_view3D.m_camera.projMatrix != m_oldProjection)
 				{
-					m_oldView = m_view3D.m_camera.rbmli;
-					m_oldProjection = m_view3D.m_camera.rbmll;
+					m_oldView = m_view3D.m_camera.viewMatrix;
+					m_oldProjection = m_view3D.m_camera.projMatrix;
 					bCameraStateChanged = true;
 				}
 
@@ -565,7 +565,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			foreach (ElvaRo.WPF.Charting.Series3D.SeriesBase3D a in m_seriesList)
 			{
 				a.SetNewParent(m_view3D);
-				m_rd.SetLighting(l, m_view3D.m_camera.rbmlk);
+				m_rd.SetLighting(l, m_view3D.m_camera.cameraLocation);
 				// Depth buffering is re-enabled for each series because earlier series may have
 				// changed it.
 				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true); //just to make sure that zbuffer is in the default state
@@ -599,7 +599,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(53052));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(53024), m_view3D.m_camera.rbmls);
-							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52956), m_view3D.m_camera.rbmlk);
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52956), m_view3D.m_camera.cameraLocation);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52928), 0);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52980), (float)(-m_view3D.m_dimensions.m_dWidth / 2));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52977), (float)(-m_view3D.m_dimensions.m_dHeight / 2));
@@ -618,9 +618,9 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					{
 						OnChartMessage(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this,
 							"Shader support required is not available to render series effect", string.Empty, false, null);
-						m_rd.SetLighting(l, m_view3D.m_camera.rbmlk);
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+						m_rd.SetLighting(l, m_view3D.m_camera.cameraLocation);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 					}
 					ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase surf = a as ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase;
 					// Disabling the depth test lets the surface draw regardless of what is already

@@ -35,15 +35,15 @@ namespace ElvaRo.WPF.Charting
 			if (series.m_bVisible)
 			{
 				// Any of these three being null forces the rebuild below through rbmdm.
-				if ((object)series.rbmou == null)
+				if ((object)series.m_axisX == null)
 				{
 					series.rbmdm = true;
 				}
-				if ((object)series.rbmov == null)
+				if ((object)series.m_axisY == null)
 				{
 					series.rbmdm = true;
 				}
-				if ((object)series.rbmow == null)
+				if ((object)series.m_axisZ == null)
 				{
 					series.rbmdm = true;
 				}
@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.Charting
 					series.rbmkd();
 					// Clearing the title rectangle makes the title be measured again further down
 					// after every rebuild.
-					series.m_title.rbgwz = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+					series.m_title.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 				}
 				RDLight3DList lights = rbjqd(m_view3D);
 				ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh material = series.m_material.rbmjf;
@@ -109,16 +109,16 @@ namespace ElvaRo.WPF.Charting
 				// 100, zone range 2, rbmov span 50 gives 4, and half of it (2) goes to the shader.
 				// Equal minimum and maximum make this an infinite or NaN double rather than
 				// throwing.
-				double vValueRange = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.rbmov.m_dMaximum - series.rbmov.m_dMinimum);
+				double vValueRange = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.m_axisY.m_dMaximum - series.m_axisY.m_dMinimum);
 				rbjrt(series);
 				// With suppressed lighting, null is passed instead of the light list.
 				if (!series.m_bSuppressLighting)
 				{
-					m_rd.SetLighting(lights, m_view3D.m_camera.rbmlk);
+					m_rd.SetLighting(lights, m_view3D.m_camera.cameraLocation);
 				}
 				else
 				{
-					m_rd.SetLighting(null, m_view3D.m_camera.rbmlk);
+					m_rd.SetLighting(null, m_view3D.m_camera.cameraLocation);
 				}
 				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 				bool vInSeries = false;
@@ -450,8 +450,8 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 2);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
-							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 							m_rd.CurrentEffectCommitChanges();
 							// rbofu switches this state to rbgqw only for the wireframe draw and
 							// back to rbgqx right after it.
@@ -483,8 +483,8 @@ namespace ElvaRo.WPF.Charting
 					}
 					else
 					{
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 						if (series.rbofu)
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
@@ -515,8 +515,8 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 20);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 2);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 							m_rd.CurrentEffectCommitChanges();
 							if (series.rbofu)
 							{
@@ -546,10 +546,10 @@ namespace ElvaRo.WPF.Charting
 					{
 						if (!series.m_bSuppressLighting)
 						{
-							m_rd.SetLighting(lights, m_view3D.m_camera.rbmlk);
+							m_rd.SetLighting(lights, m_view3D.m_camera.cameraLocation);
 						}
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 						if (series.rbofu)
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
@@ -603,8 +603,8 @@ namespace ElvaRo.WPF.Charting
 							}
 						}
 						rbjrh(series);
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 						if (series.rbofu)
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
@@ -682,8 +682,8 @@ namespace ElvaRo.WPF.Charting
 							}
 						}
 						rbjrh(series);
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 						if (series.rbofu)
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
@@ -731,8 +731,8 @@ namespace ElvaRo.WPF.Charting
 				// Contour meshes are drawn only if they exist and at least one contour mode is on.
 				if (series.rbofi != null && (drawContours | vApproximate | paletteContours))
 				{
-					m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-					m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+					m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+					m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 					rbjsc(false);
 					rbjrk(series);
 					for (int i = 0; i < series.rbofi.Length; i++)
@@ -799,17 +799,17 @@ namespace ElvaRo.WPF.Charting
 					PointInt titlePoint = new PointInt((int)titleScreenPoint.X, (int)titleScreenPoint.Y);
 					// The measured size is cached in rbgwz and reused until the next rebuild
 					// clears it.
-					if (series.m_title.rbgwz.IsEmpty)
+					if (series.m_title.m_rectTextMeasured.IsEmpty)
 					{
-						series.m_title.rbgwz = rbjbe(series.m_title.m_strTitleText, series.m_title.m_font);
+						series.m_title.m_rectTextMeasured = rbjbe(series.m_title.m_strTitleText, series.m_title.m_font);
 					}
-					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(titlePoint.X, titlePoint.Y), series.m_title.m_font, series.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.rbgwz);
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(titlePoint.X, titlePoint.Y), series.m_title.m_font, series.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectTextMeasured);
 					// Shadow labels go into the list ahead of the title label.
 					titleLabels.AddRange(series.m_title.m_shadow.rblgf(titleLabel));
 					titleLabels.Add(titleLabel);
 					// Centres the title rectangle on the projected point. Example: point (300,
 					// 200) and size 80x20 give (260, 190, 80, 20).
-					ElvaRo.RenderingDefinitions.RectangleRD vRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)titlePoint.X - (float)series.m_title.rbgwz.Width / 2f, (float)titlePoint.Y - (float)series.m_title.rbgwz.Height / 2f, series.m_title.rbgwz.Width, series.m_title.rbgwz.Height);
+					ElvaRo.RenderingDefinitions.RectangleRD vRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)titlePoint.X - (float)series.m_title.m_rectTextMeasured.Width / 2f, (float)titlePoint.Y - (float)series.m_title.m_rectTextMeasured.Height / 2f, series.m_title.m_rectTextMeasured.Width, series.m_title.m_rectTextMeasured.Height);
 					FillShape(vRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
 				}
 			}

@@ -28,11 +28,11 @@ namespace ElvaRo.WPF.Charting {
                 if (series.rbmdm) {
                     series?.SetNewParent(this.m_view3D);
                     series.rbmkd();
-                    series.m_title.rbgwz = RectangleRD.Empty;
+                    series.m_title.m_rectTextMeasured = RectangleRD.Empty;
                 }
                 // set camera matrices
-                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
                 m_rd.SetMaterial(m_view3D.rbmxs);
                 // set culling
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting {
                         m_rd.SetRenderState<global::ElvaRo.RenderingDefinitions.Cull>(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
                     }
                     else {
-                        m_rd.SetLighting(rbjqd(m_view3D), m_view3D.m_camera.rbmlk);
+                        m_rd.SetLighting(rbjqd(m_view3D), m_view3D.m_camera.cameraLocation);
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, series.rbocv);
                         // remove transformation matrix
                         m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
@@ -302,14 +302,14 @@ namespace ElvaRo.WPF.Charting {
                     PointInt screenpos = new PointInt((int)v2position.X, (int)v2position.Y);
                     // The measured size is cached in rbgwz and passed by reference. It is measured
                     // only when empty.
-                    if (series.m_title.rbgwz.IsEmpty) {
-                        series.m_title.rbgwz = this.rbjbe(series.m_title.m_strTitleText, series.m_title.m_font);
+                    if (series.m_title.m_rectTextMeasured.IsEmpty) {
+                        series.m_title.m_rectTextMeasured = this.rbjbe(series.m_title.m_strTitleText, series.m_title.m_font);
                     }
 
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem drawinfo = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText,
                         new ElvaRo.RenderingDefinitions.PointFloat(screenpos.X, screenpos.Y), series.m_title.m_font, series.m_title.m_color,
                         global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle,
-                        ref series.m_title.rbgwz);
+                        ref series.m_title.m_rectTextMeasured);
 
                     // first, all drop shadow, then the actual object
                     titleDrawInfos.AddRange(series.m_title.m_shadow.rblgf(drawinfo));
@@ -320,10 +320,10 @@ namespace ElvaRo.WPF.Charting {
 
                     // set title area and draw
                     RectangleRD corners = new RectangleRD(
-                                screenpos.X - series.m_title.rbgwz.Width / 2,
-                                screenpos.Y - series.m_title.rbgwz.Height / 2,
-                                series.m_title.rbgwz.Width,
-                                series.m_title.rbgwz.Height);
+                                screenpos.X - series.m_title.m_rectTextMeasured.Width / 2,
+                                screenpos.Y - series.m_title.m_rectTextMeasured.Height / 2,
+                                series.m_title.m_rectTextMeasured.Width,
+                                series.m_title.m_rectTextMeasured.Height);
                     // The title rectangle is centered on the projected point. For example, an 80
                     // by 20 title at (200, 100) gives the rectangle (160, 90, 80, 20).
                     FillShape(corners, new PointFloat(0.5f, 0.5f),
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting {
                 bool sprite2DEnabled = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
                 m_rd.CurrentEffectSetTechnique(global::tawgm.rbqwg(54085));
                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54129), m_view3D.m_camera.rbmls);
-                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54125), m_view3D.m_camera.rbmlk);
+                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54125), m_view3D.m_camera.cameraLocation);
                 if (sprite2DEnabled) {
                     if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap) {
                         m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54033), 16);
@@ -415,15 +415,15 @@ namespace ElvaRo.WPF.Charting {
             // Each bar's depth rbmjn is worked out from the current camera matrix here. This has
             // to happen before the sort, or the sort would order the bars by stale depths.
             foreach (global::taweu bar in bars) {
-                bar.rbmjp(m_view3D.m_camera.rbmlk);
+                bar.rbmjp(m_view3D.m_camera.cameraLocation);
             }
             Comparison<global::taweu> comparison = new Comparison<global::taweu>(this.CompareBarsByDepth);
             // Farthest bars come first, so nearer bars are drawn over the ones behind them.
             bars.Sort(comparison);
             ElvaRo.RenderingEngine.RDLight3DList rdLights = this.rbjqd(this.m_view3D);
-            m_rd.SetLighting(rdLights, m_view3D.m_camera.rbmlk);
-            m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-            m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+            m_rd.SetLighting(rdLights, m_view3D.m_camera.cameraLocation);
+            m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+            m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
             m_view3D.rblpu();
             ElvaRo.RenderingDefinitions.RectangleRD viewport = m_view3D.rblof;
@@ -548,9 +548,9 @@ namespace ElvaRo.WPF.Charting {
                 if (model == null || !model.m_bVisible || model.m_meshModelRenderingOrder != renderingOrder) {
                     continue;
                 }
-                if (model.rbmdm || model.rbmox == null || model.rbmox.rbgjc == null) {
+                if (model.m_bIsDrawDataDirty || model.m_mesh == null || model.m_mesh.rbgjc == null) {
                     model.SetNewParent(m_view3D);
-                    model.rbmkd();
+                    model.RebuildDrawData();
                 }
                 count++;
             }
@@ -571,10 +571,10 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.CurrentEffectSet(null);
                 }
 
-                m_rd.SetLighting(lights, m_view3D.m_camera.rbmlk);
+                m_rd.SetLighting(lights, m_view3D.m_camera.cameraLocation);
 
-                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 
                 // border color for clamp mode
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.Charting {
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 
                 foreach (MeshModel model in models) {
-                    if (!model.m_bVisible || model.m_meshModelRenderingOrder != renderingOrder || model.rbmox == null) {
+                    if (!model.m_bVisible || model.m_meshModelRenderingOrder != renderingOrder || model.m_mesh == null) {
                         continue;
                     }
                     // set material
@@ -597,17 +597,17 @@ namespace ElvaRo.WPF.Charting {
 
                     RenderingDefinitions.ColorRD highlightColor;
 
-                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (global::ElvaRo.RenderingDefinitions.TextureAddress)model.rbmor);
-                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (global::ElvaRo.RenderingDefinitions.TextureAddress)model.rbmor);
-                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (global::ElvaRo.RenderingDefinitions.TextureAddress)model.rbmor);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (global::ElvaRo.RenderingDefinitions.TextureAddress)model.m_textureWrapMode);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (global::ElvaRo.RenderingDefinitions.TextureAddress)model.m_textureWrapMode);
+                    m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (global::ElvaRo.RenderingDefinitions.TextureAddress)model.m_textureWrapMode);
 
                     // restore culling
                     m_rd.SetRenderState<Cull>(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, model.m_cull);
                     // get material colors
-                    if (model.m_bRenderFill && model.rbmox != null) {
-                        highlighttempcolor = model.rbmox.rbibe.rbiay.rbihq;
-                        origambcolor = model.rbmox.rbibe.rbiay.rbgzs;
-                        origcolor = model.rbmox.rbibe.rbiay.rbgzr;
+                    if (model.m_bRenderFill && model.m_mesh != null) {
+                        highlighttempcolor = model.m_mesh.rbibe.rbiay.rbihq;
+                        origambcolor = model.m_mesh.rbibe.rbiay.rbgzs;
+                        origcolor = model.m_mesh.rbibe.rbiay.rbgzr;
                     }
                     // get wireframe ambient color
                     if (model.m_bRenderWireframe) {
@@ -624,8 +624,8 @@ namespace ElvaRo.WPF.Charting {
                             rbixa++;
                             highlightColor = rbiwi;
                         }
-                        if (model.rbmox != null) {
-                            selectioncolor = model.rbmox.rbibe.rbiay.rbihq.rbhbi(highlightColor, 25);
+                        if (model.m_mesh != null) {
+                            selectioncolor = model.m_mesh.rbibe.rbiay.rbihq.rbhbi(highlightColor, 25);
                         }
                     }
                     // update effect constants for textured models
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.Charting {
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77775),
                                     origambcolor.rbhdc());
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77821), m_view3D.m_camera.rbmls);
-                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77801), m_view3D.m_camera.rbmlk);
+                                m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77801), m_view3D.m_camera.cameraLocation);
                                 // These are negative half extents, as in rbjrn.
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77720), (float)-m_view3D.m_dimensions.m_dWidth / 2);
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77701), (float)-m_view3D.m_dimensions.m_dHeight / 2);
@@ -663,13 +663,13 @@ namespace ElvaRo.WPF.Charting {
                     bool hasTransparentColor = false;
                     // The transparency check covers both fill and wireframe data, passing null for
                     // whichever is absent.
-                    this.rbjpx(model, ref hasTransparentColor, new global::ElvaRo.RenderingEngine.DrawData[] { model.rbmox != null ? model.rbmox.rbgjc : null, model.rbmoy != null ? model.rbmoy.rbgjc : null }, true);
+                    this.rbjpx(model, ref hasTransparentColor, new global::ElvaRo.RenderingEngine.DrawData[] { model.m_mesh != null ? model.m_mesh.rbgjc : null, model.rbmoy != null ? model.rbmoy.rbgjc : null }, true);
 
                     // fill
-                    if (model.rbmox != null) {
+                    if (model.m_mesh != null) {
                         // selectioncolor stays Empty unless the model is highlighted.
                         m_rd.rbqzx(
-                            model.rbmox,
+                            model.m_mesh,
                             model.rbmoy,
                             model.m_bRenderFill,
                             model.m_bRenderWireframe,
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.Charting {
                             selectioncolor);
 
                         if (!highlighttempcolor.IsEmpty) {
-                            model.rbmox.rbibe.rbiay.rbihq = highlighttempcolor;
+                            model.m_mesh.rbibe.rbiay.rbihq = highlighttempcolor;
                         }
                     }
 

@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.Charting
             ElvaRo.WPF.Charting.Views.ViewPolar.LegendBoxPolar polar = this.m_viewPolar.m_legendBox as ElvaRo.WPF.Charting.Views.ViewPolar.LegendBoxPolar;
             // Check box size follows the base size times the rbjaj scale; the cast truncates, so
             // base 12 at scale 1.5 gives 18 and at 1.3 gives 15.
-            polar.rbljo = (int)(polar.m_iLegendBoxCheckBoxSizeBase * this.rbjaj);
+            polar.m_iLegendBoxCheckBoxSize = (int)(polar.m_iLegendBoxCheckBoxSizeBase * this.rbjaj);
             if ((object)polar != null)
             {
                 polar.SetNewParent(this.m_viewPolar);
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.rbkxj, markerX, markerY, polar.rbljo, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
+                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.rbkxj, markerX, markerY, polar.m_iLegendBoxCheckBoxSize, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
                                 }
                             }
                             if (advanceItem)
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting
                     // Texts are drawn after all markers so they sit on top, and only inside a
                     // non-empty legend area; a zero-sized area skips the texts while markers are
                     // already drawn.
-                    RectangleRD legendArea = this.rbjze(polar, false);
+                    RectangleRD legendArea = this.GetLegendContentRectangle(polar, false);
                     if ((legendArea.Height > 0f) && (legendArea.Width > 0f))
                     {
                         // The previous clip is restored so later chart drawing is not cut to the
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.rbkxj, markerX, markerY, polar.rbljo, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
+                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.rbkxj, markerX, markerY, polar.m_iLegendBoxCheckBoxSize, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
                                 }
                             }
                             if (advanceItem)
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting
                             entryIndex++;
                         }
                     }
-                    RectangleRD legendArea = this.rbjze(polar, false);
+                    RectangleRD legendArea = this.GetLegendContentRectangle(polar, false);
                     if ((legendArea.Height > 0f) && (legendArea.Width > 0f))
                     {
                         RectangleRD previousClip = this.m_rd.GetClipRect();
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.Charting
             {
                 location = axis.rbrnh(title);
             }
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location.ToRenderingType(), title.m_font, title.m_color, alignSecond, alignFirst, angleDeg, ref title.rbgwz);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem text = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location.ToRenderingType(), title.m_font, title.m_color, alignSecond, alignFirst, angleDeg, ref title.m_rectTextMeasured);
             // Highlight color applies only while this title is the object under the mouse and has
             // a highlight effect.
             if (view.mibMouseOn.Item == (object)title && title.m_mouseHighlight != MouseOverEffect.NoEffect)

@@ -247,9 +247,9 @@ namespace ElvaRo.WPF.Charting
         	List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> seriesTitleElements = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
         	// Text size is measured once and cached; an empty rectangle marks it as not yet
         	// measured.
-        	if (roundSeriesTitle.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+        	if (roundSeriesTitle.m_rectTextMeasured == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
             {
-        	    roundSeriesTitle.rbgwz = rbjbe.Invoke(roundSeriesTitle.m_strTitleText, roundSeriesTitle.m_font);
+        	    roundSeriesTitle.m_rectTextMeasured = rbjbe.Invoke(roundSeriesTitle.m_strTitleText, roundSeriesTitle.m_font);
         	}
         	ElvaRo.RenderingDefinitions.PointFloat position = new ElvaRo.RenderingDefinitions.PointFloat(point.X + roundSeriesTitle.m_pointOffset.m_iX, point.Y + roundSeriesTitle.m_pointOffset.m_iY);
         	global::ElvaRo.RenderingDefinitions.Alignment alignHorizontal = global::ElvaRo.RenderingDefinitions.Alignment.Center;
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting
             {
         	    position = axis.rbrnh(roundSeriesTitle);
         	}
-        	global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(roundSeriesTitle, roundSeriesTitle, roundSeriesTitle.m_strTitleText, position, roundSeriesTitle.m_font, roundSeriesTitle.m_color, alignHorizontal, alignVertical, roundSeriesTitle.m_dAngle, ref roundSeriesTitle.rbgwz);
+        	global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(roundSeriesTitle, roundSeriesTitle, roundSeriesTitle.m_strTitleText, position, roundSeriesTitle.m_font, roundSeriesTitle.m_color, alignHorizontal, alignVertical, roundSeriesTitle.m_dAngle, ref roundSeriesTitle.m_rectTextMeasured);
         	if (view.mibMouseOn.Item == roundSeriesTitle && roundSeriesTitle.m_mouseHighlight != 0)
             {
         	    titleElement.m_color = rbjwa(roundSeriesTitle);
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.Charting
         	seriesTitleElements.AddRange(roundSeriesTitle.m_shadow.rblgf(titleElement));
         	seriesTitleElements.Add(titleElement);
         	ElvaRo.RenderingDefinitions.PointFloat center = rbjol(titleElement, rbjbe);
-        	ElvaRo.RenderingDefinitions.RectangleRD rCenter = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - roundSeriesTitle.rbgwz.Width / 2f, center.Y - roundSeriesTitle.rbgwz.Height / 2f, roundSeriesTitle.rbgwz.Width, roundSeriesTitle.rbgwz.Height);
+        	ElvaRo.RenderingDefinitions.RectangleRD rCenter = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - roundSeriesTitle.m_rectTextMeasured.Width / 2f, center.Y - roundSeriesTitle.m_rectTextMeasured.Height / 2f, roundSeriesTitle.m_rectTextMeasured.Width, roundSeriesTitle.m_rectTextMeasured.Height);
         	// The title box is stored as whole pixels, truncated toward zero.
         	roundSeriesTitle.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)rCenter.Left, (int)rCenter.Top, (int)rCenter.Width, (int)rCenter.Height);
         	FillShape(rCenter, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), roundSeriesTitle.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, roundSeriesTitle.m_dAngle, roundSeriesTitle.m_border.m_style, (float)roundSeriesTitle.m_border.m_dWidth, roundSeriesTitle.m_border.m_color1, roundSeriesTitle.m_border.m_color2, false);
@@ -492,14 +492,14 @@ namespace ElvaRo.WPF.Charting
             Double angle = startAngle + rotation;
             if (axis.m_title != null && axis.m_title.m_bVisible)
             {
-                if (axis.m_title.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+                if (axis.m_title.m_rectTextMeasured == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
                 {
-                    axis.m_title.rbgwz = rbjbe.Invoke(axis.m_title.m_strTitleText, axis.m_title.m_font);
+                    axis.m_title.m_rectTextMeasured = rbjbe.Invoke(axis.m_title.m_strTitleText, axis.m_title.m_font);
                 }
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = rbjsv(view, axis, axis.m_title, center, radius, angle, 0d, ref titleElements);
                 view.rbmed.AddRange(titleElements);
                 ElvaRo.RenderingDefinitions.PointFloat titlePosition = rbjol(titleElement, rbjbe);
-                ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(titlePosition.X - axis.m_title.rbgwz.Width / 2f, titlePosition.Y - axis.m_title.rbgwz.Height / 2f, axis.m_title.rbgwz.Width, axis.m_title.rbgwz.Height);
+                ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(titlePosition.X - axis.m_title.m_rectTextMeasured.Width / 2f, titlePosition.Y - axis.m_title.m_rectTextMeasured.Height / 2f, axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
                 axis.m_title.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
                 Double titleAngle = axis.m_title.m_dAngle;
                 // The angle is stored in degrees, so the radian axis angle is converted before it
@@ -510,16 +510,16 @@ namespace ElvaRo.WPF.Charting
             }
             if (axis.m_units != null && axis.m_units.m_bVisible)
             {
-                if (axis.m_units.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+                if (axis.m_units.m_rectTextMeasured == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
                 {
-                    axis.m_units.rbgwz = rbjbe.Invoke(axis.m_units.m_strTitleText, axis.m_units.m_font);
+                    axis.m_units.m_rectTextMeasured = rbjbe.Invoke(axis.m_units.m_strTitleText, axis.m_units.m_font);
                 }
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsElement = rbjsv(view, axis, axis.m_units, center, radius, angle, 0d, ref titleElements);
                 // The same list already holds the title elements when the title is visible, so
                 // they are added to the view a second time here.
                 view.rbmed.AddRange(titleElements);
                 ElvaRo.RenderingDefinitions.PointFloat unitsPosition = rbjol(unitsElement, rbjbe);
-                ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new ElvaRo.RenderingDefinitions.RectangleRD(unitsPosition.X - axis.m_units.rbgwz.Width / 2f, unitsPosition.Y - axis.m_units.rbgwz.Height / 2f, axis.m_units.rbgwz.Width, axis.m_units.rbgwz.Height);
+                ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new ElvaRo.RenderingDefinitions.RectangleRD(unitsPosition.X - axis.m_units.m_rectTextMeasured.Width / 2f, unitsPosition.Y - axis.m_units.m_rectTextMeasured.Height / 2f, axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
                 axis.m_units.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
                 Double unitsAngle = axis.m_units.m_dAngle + MathRoutines.RadiansAsDegrees(angle);
                 FillShape(unitsRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, unitsAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);

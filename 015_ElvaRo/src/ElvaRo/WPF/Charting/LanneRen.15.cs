@@ -148,7 +148,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         this.m_viewXY.rblux = ((this.m_viewXY.m_listChartEventMarkers != null) ? this.m_viewXY.m_listChartEventMarkers.Count : 0);
         if (this.m_title != null && this.m_title.m_bVisible && !this.m_title.rbkqd && this.m_title.rbnbf.Width < 0f)
         {
-            this.m_title.rbnbf = AxisBase.CalculateSizeOfString(this.m_title.m_strTitleText, this.m_title.rbgjr, this.m_title.m_dAngle, this.rbjbe);
+            this.m_title.rbnbf = AxisBase.CalculateSizeOfString(this.m_title.m_strTitleText, this.m_title.m_font, this.m_title.m_dAngle, this.rbjbe);
         }
         bool listsChanged = false;
         int yAxisCount = (this.m_viewXY.m_listYAxes != null) ? this.m_viewXY.m_listYAxes.Count : 0;

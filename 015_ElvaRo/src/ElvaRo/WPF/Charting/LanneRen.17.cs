@@ -75,10 +75,10 @@ namespace ElvaRo.WPF.Charting
 
 
                                 //Validates the series. Throws exception if something is wrong (series has incorrect AxisX or AxisY).
-                                if (!m_viewXY.rblyt(series))//check io series AxisX
+                                if (!m_viewXY.AssignSeriesXAxis(series))//check io series AxisX
                                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(73812), false);
 
-                                if (!m_viewXY.rblyu(series))//check io series AxisY
+                                if (!m_viewXY.AssignSeriesYAxis(series))//check io series AxisY
                                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(73768), false);
 
                                 bool isAreaTitle = false;
@@ -460,12 +460,12 @@ namespace ElvaRo.WPF.Charting
                                             // The text size is measured once and cached in rbgwz.
                                             // The Empty check is what triggers measurement, and
                                             // rbgwz is reused at line 481.
-                                            if (constantLineTitle.rbgwz == RectangleRD.Empty)
+                                            if (constantLineTitle.m_rectTextMeasured == RectangleRD.Empty)
                                             {
-                                                constantLineTitle.rbgwz = rbjbe.Invoke(constantLineTitle.m_strTitleText, constantLineFont);
+                                                constantLineTitle.m_rectTextMeasured = rbjbe.Invoke(constantLineTitle.m_strTitleText, constantLineFont);
                                             }
 
-                                            float halfHeight = constantLineTitle.rbgwz.Height / 2f;
+                                            float halfHeight = constantLineTitle.m_rectTextMeasured.Height / 2f;
 
                                             // For example, with a half height of 10, a segmentTop
                                             // of 50 and a segmentHeight of 200, the title is kept
@@ -551,9 +551,9 @@ namespace ElvaRo.WPF.Charting
 
                                     global::ElvaRo.RenderingDefinitions.SharedFont titleFont = title.m_font;
 
-                                    if (title.rbgwz == RectangleRD.Empty)
+                                    if (title.m_rectTextMeasured == RectangleRD.Empty)
                                     {
-                                        title.rbgwz = rbjbe.Invoke(title.m_strTitleText, titleFont);
+                                        title.m_rectTextMeasured = rbjbe.Invoke(title.m_strTitleText, titleFont);
                                     }
 
                                     // A previously stored rectangle in rbnbg is restored into
@@ -584,12 +584,12 @@ namespace ElvaRo.WPF.Charting
                                     }
 
                                     //Create drawing object for series title
-                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleObject = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, titlePosition.ToRenderingType(), titleFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)alignVertical, title.m_dAngle, ref title.rbgwz);
+                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleObject = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, titlePosition.ToRenderingType(), titleFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)alignVertical, title.m_dAngle, ref title.m_rectTextMeasured);
                                     // The rectangle is built around the computed centre rather
                                     // than the anchor, so alignment and angle are already taken
                                     // into account.
                                     PointFloat center = rbjol(titleObject, rbjbe);
-                                    RectangleRD titleRect = new RectangleRD(center.X - title.rbgwz.Width / 2f, center.Y - title.rbgwz.Height / 2f, title.rbgwz.Width, title.rbgwz.Height);
+                                    RectangleRD titleRect = new RectangleRD(center.X - title.m_rectTextMeasured.Width / 2f, center.Y - title.m_rectTextMeasured.Height / 2f, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
 
                                     if (!isAreaTitle)
                                     {

@@ -60,15 +60,15 @@ namespace ElvaRo.WPF.Charting
   
                 List<TextPaintCommand> listPaintCommands = new List<TextPaintCommand>();
 
-                TextStyleRD vTextStyle = (m_title.rbgjr);
+                TextStyleRD vTextStyle = (m_title.m_font);
               
                 // The text size is measured only when it is empty, and the value is passed by ref
                 // into the paint command. Clearing rbgwz elsewhere forces a new measurement.
-                if (m_title.rbgwz == RenderingDefinitions.RectangleRD.Empty)
-                    m_title.rbgwz = rbjbe(m_title.m_strTitleText, vTextStyle);
+                if (m_title.m_rectTextMeasured == RenderingDefinitions.RectangleRD.Empty)
+                    m_title.m_rectTextMeasured = rbjbe(m_title.m_strTitleText, vTextStyle);
 
                 TextPaintCommand titleCommand = new TextPaintCommand(m_title, m_title, m_title.m_strTitleText,
-                    rbiyg.rbhvx, vTextStyle, m_title.m_color, (TextAlignmentRD)rbiyg.rbkvr, (TextAlignmentRD)rbiyg.rbkvq, m_title.m_dAngle, ref m_title.rbgwz);
+                    rbiyg.rbhvx, vTextStyle, m_title.m_color, (TextAlignmentRD)rbiyg.rbkvr, (TextAlignmentRD)rbiyg.rbkvq, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
             
                 // The returned point is used as the centre of the title box. The rectangle below
                 // extends half the measured width and height around it, for example a centre of
@@ -76,9 +76,9 @@ namespace ElvaRo.WPF.Charting
                 RenderingDefinitions.PointFloat pointFloat =  rbjol(titleCommand, rbjbe);
 
                 RenderingDefinitions.RectangleRD rectangleRD = new RenderingDefinitions.RectangleRD(
-                 pointFloat.X - (m_title.rbgwz.Width / 2),
-                 pointFloat.Y - (m_title.rbgwz.Height / 2),
-                 m_title.rbgwz.Width, m_title.rbgwz.Height);
+                 pointFloat.X - (m_title.m_rectTextMeasured.Width / 2),
+                 pointFloat.Y - (m_title.m_rectTextMeasured.Height / 2),
+                 m_title.m_rectTextMeasured.Width, m_title.m_rectTextMeasured.Height);
                 if (m_title != null)
                 {
                     // The stored rectangle is truncated to whole pixels, while the float rectangle
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting
                          // stored title size, which is the centre of the title in pixels.
                          axisX.CoordToValuePx((int)(rbiyg.rbhvx.X + (m_title.rbnbe.Width / 2f)), out userX, false);
                          axisY.CoordToValueNonDPI((rbiyg.rbhvx.Y + (m_title.rbnbe.Height / 2f)), out userY);
-                        m_title.rbkqc = new PointDouble2D(userX, userY);
+                        m_title.m_pointMouseMoveValuePosition = new PointDouble2D(userX, userY);
                     }
                 }
 
@@ -426,14 +426,14 @@ namespace ElvaRo.WPF.Charting
             int axisSpace = 0;
             int tickSpace = 0;
             float halfTitleHeight = 0f;
-            TextStyleRD vTextStyle = this.m_title.rbgjr;
+            TextStyleRD vTextStyle = this.m_title.m_font;
             // A zero height counts as not measured, so the title is measured again.
-            if (this.m_title.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty || this.m_title.rbgwz.Height == 0)
+            if (this.m_title.m_rectTextMeasured == ElvaRo.RenderingDefinitions.RectangleRD.Empty || this.m_title.m_rectTextMeasured.Height == 0)
             {
-                this.m_title.rbgwz = measureText(this.m_title.m_strTitleText, vTextStyle);
+                this.m_title.m_rectTextMeasured = measureText(this.m_title.m_strTitleText, vTextStyle);
             }
 
-            halfTitleHeight = (int)this.m_title.rbgwz.Height / 2f;
+            halfTitleHeight = (int)this.m_title.m_rectTextMeasured.Height / 2f;
 
 
             // Alignment values 0 to 4 are treated as top placements and values 7 to 11 as bottom
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                     titleY = this.m_title.rbgwz.Height / 2f;
+                     titleY = this.m_title.m_rectTextMeasured.Height / 2f;
                 }
             }
             else if ((((int)this.m_title.m_enumAlign) >= 7) && (((int)this.m_title.m_enumAlign) <= 11))
@@ -610,7 +610,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    titleY = (float)(rbixc - (this.m_title.rbgwz.Height / 2));
+                    titleY = (float)(rbixc - (this.m_title.m_rectTextMeasured.Height / 2));
                 }
             }
             else

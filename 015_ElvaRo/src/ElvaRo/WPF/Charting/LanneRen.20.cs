@@ -50,28 +50,28 @@ namespace ElvaRo.WPF.Charting {
             // A scroll condition on the primary viewport, when the axis value checked here is not
             // negative, flags that viewport for a full rebuild instead of a shift of the cached
             // geometry.
-            if (xAxis.HasScaleBreaksInRange(viewportIndex) && viewportIndex == 0 && !(xAxis.m_iVisibleRangeIndex0 < 0)) series.rbnem[viewportIndex] = true;
-            bool rebuild = series.rbnem[viewportIndex];
-            int setIndex = series.rbnps();
+            if (xAxis.HasScaleBreaksInRange(viewportIndex) && viewportIndex == 0 && !(xAxis.m_iVisibleRangeIndex0 < 0)) series.m_aRebuildDrawData[viewportIndex] = true;
+            bool rebuild = series.m_aRebuildDrawData[viewportIndex];
+            int setIndex = series.GetGeometryPageIndex();
             if (viewportIndex == 0) {
                 // The primary viewport keeps geometry per data set; an empty or null first entry
                 // in the up or down lists, or in the body list when the body is cached, means no
                 // usable cache exists and forces a rebuild.
-                if (series.rbnzc[setIndex].rblaf.Count + series.rbnzb[setIndex].rblaf.Count < 1 || (0 < series.rbnzc[setIndex].rblaf.Count && series.rbnzc[setIndex].rblaf[0] == null) || (0 < series.rbnzb[setIndex].rblaf.Count && series.rbnzb[setIndex].rblaf[0] == null) || 
-                    (series.rbnzr && series.m_style == StockStyle.OptimizedCandleStick && (series.rbnzd[setIndex].rblaf.Count < 1 || series.rbnzd[setIndex].rblaf[0] == null)) || (series.rbnzr && series.m_style != StockStyle.OptimizedCandleStick && (series.rbnzd[setIndex].rblaf.Count < 1 || series.rbnzd[setIndex].rblaf[0] == null))) {
+                if (series.m_aStickDownGeometries[setIndex].rblaf.Count + series.m_aStickUpGeometries[setIndex].rblaf.Count < 1 || (0 < series.m_aStickDownGeometries[setIndex].rblaf.Count && series.m_aStickDownGeometries[setIndex].rblaf[0] == null) || (0 < series.m_aStickUpGeometries[setIndex].rblaf.Count && series.m_aStickUpGeometries[setIndex].rblaf[0] == null) || 
+                    (series.DrawsBodies && series.m_style == StockStyle.OptimizedCandleStick && (series.m_aBodyGeometries[setIndex].rblaf.Count < 1 || series.m_aBodyGeometries[setIndex].rblaf[0] == null)) || (series.DrawsBodies && series.m_style != StockStyle.OptimizedCandleStick && (series.m_aBodyGeometries[setIndex].rblaf.Count < 1 || series.m_aBodyGeometries[setIndex].rblaf[0] == null))) {
                     rebuild = true;
                 }
-            } else if (series.rbnzf.Count + series.rbnze.Count < 1 || series.rbnzr && series.m_style == StockStyle.OptimizedCandleStick && series.rbnzg.Count < 1) rebuild = true;
+            } else if (series.m_aStickDownGeometriesSecondIndex.Count + series.m_aStickUpGeometriesSecondIndex.Count < 1 || series.DrawsBodies && series.m_style == StockStyle.OptimizedCandleStick && series.m_aBodyGeometriesSecondIndex.Count < 1) rebuild = true;
             double lastPointValue = -1;
             bool dataBehind = false;
             // When the latest data point lies beyond the value the cache was built for, the cache
             // is behind the data. The build end is then pulled back to that cached value and the
             // shift is measured against the previous maximum rather than the previous value.
-            if (xAxis.rbqiq && 0 < series.rbnyt) {
-                lastPointValue = xAxis.DateTimeToAxisValue(series.m_aDataPoints[series.rbnyt - 1].Date);
-                if (series.rbnzn < lastPointValue) {
+            if (xAxis.rbqiq && 0 < series.m_iDataCount) {
+                lastPointValue = xAxis.DateTimeToAxisValue(series.m_aDataPoints[series.m_iDataCount - 1].Date);
+                if (series.m_dBuiltToX < lastPointValue) {
                     dataBehind = true;
-                    endValue = series.rbnzn;
+                    endValue = series.m_dBuiltToX;
                 }
             }
             // The highlight state is captured before drawing so that the draw pass and later mouse
@@ -83,37 +83,37 @@ namespace ElvaRo.WPF.Charting {
             // geometry was built for, so the next call can detect whether data has moved ahead of
             // it.
             if (rebuild || dataBehind) {
-                series.rbnzs = endValue;
-                series.rbnem[viewportIndex] = false;
+                series.m_dRebuildFromX = endValue;
+                series.m_aRebuildDrawData[viewportIndex] = false;
                 int startIndex = 0;
                 double previousValue = 0;
                 if (viewportIndex == 0) {
                     startIndex = 0;
-                    previousValue = series.rbnzn;
+                    previousValue = series.m_dBuiltToX;
                 } else if (viewportIndex == 1) {
                     startIndex = 0;
-                    previousValue = series.rbnzo;
+                    previousValue = series.m_dBuiltToXSecondIndex;
                 }
                 double offset = 0;
-                ElvaRo.RenderingDefinitions.StockSeriesPointCoordinates[] newCoordinates = series.rbnlj(minimum, maximum, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, viewportIndex, endValue, startIndex, offset);
+                ElvaRo.RenderingDefinitions.StockSeriesPointCoordinates[] newCoordinates = series.GetPointCoordinates(minimum, maximum, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, viewportIndex, endValue, startIndex, offset);
                 double currentValue = 0;
-                if (viewportIndex == 0) currentValue = series.rbnzn;
-                else currentValue = series.rbnzo;
+                if (viewportIndex == 0) currentValue = series.m_dBuiltToX;
+                else currentValue = series.m_dBuiltToXSecondIndex;
                 // A shift is only computed for a scrolling axis that has a valid previous value.
                 // double.MinValue marks that no previous value has been recorded yet.
                 if (xAxis.rbqiq && previousValue != double.MinValue && xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
                     // The shift is the pixel distance between two axis values. For example, if the
                     // previous value maps to 500 px and the current one to 480 px, the cached
                     // geometry moves by 20 px.
-                    if (dataBehind) shift = xAxis.ValueToCoordPx(series.rbntw, false, null) - xAxis.ValueToCoordPx(maximum, false, null);
+                    if (dataBehind) shift = xAxis.ValueToCoordPx(series.m_dPreviousMaxX, false, null) - xAxis.ValueToCoordPx(maximum, false, null);
                     else shift = xAxis.ValueToCoordPx(previousValue, false, null) - xAxis.ValueToCoordPx(currentValue, false, null);
                 }
                 // The new coordinates are handed over by ref, so the series receives this array as
                 // its new cached coordinates.
-                if (newCoordinates != null) series.rblad(viewportIndex, ref newCoordinates);
+                if (newCoordinates != null) series.AddDrawData(viewportIndex, ref newCoordinates);
             } else if (xAxis.rbqiq) {
                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
-                    shift = xAxis.ValueToCoordPx(series.rbntw, false, null) - xAxis.ValueToCoordPx(maximum, false, null);
+                    shift = xAxis.ValueToCoordPx(series.m_dPreviousMaxX, false, null) - xAxis.ValueToCoordPx(maximum, false, null);
                     shift = CorrectMarkerSizeNoVsync(series, shift);
                 }
                 shiftOnly = true;
@@ -127,57 +127,57 @@ namespace ElvaRo.WPF.Charting {
             if (viewportIndex == 0) {
                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
                     if (shiftOnly) {
-                        upGeometry = m_rd.ShiftDataX(series.rbnzb[setIndex].rblaf, shift);
-                        downGeometry = m_rd.ShiftDataX(series.rbnzc[setIndex].rblaf, shift);
-                        bodyGeometry = m_rd.ShiftDataX(series.rbnzd[setIndex].rblaf, shift);
-                        coordinates = series.rbnzh[setIndex][0];
+                        upGeometry = m_rd.ShiftDataX(series.m_aStickUpGeometries[setIndex].rblaf, shift);
+                        downGeometry = m_rd.ShiftDataX(series.m_aStickDownGeometries[setIndex].rblaf, shift);
+                        bodyGeometry = m_rd.ShiftDataX(series.m_aBodyGeometries[setIndex].rblaf, shift);
+                        coordinates = series.m_aCoordinates[setIndex][0];
                         // The coordinate cache is cleared after its first array is taken out; the
                         // shifted array is added back at the end of this branch, so only one entry
                         // remains.
-                        series.rbnzh.Clear();
-                        series.rboan(ref coordinates, shift);
+                        series.m_aCoordinates.Clear();
+                        series.ShiftCoordinates(ref coordinates, shift);
                     } else {
                         // If the previous maximum is already past the new one, the geometry was
                         // built for the current range, so no translation is applied.
-                        if (series.rbntw > maximum) shift = 0;
-                        upGeometry = m_rd.CombineDrawData(series.rbnzb[setIndex].rblaf, shift, true);
-                        downGeometry = m_rd.CombineDrawData(series.rbnzc[setIndex].rblaf, shift, true);
-                        bodyGeometry = m_rd.CombineDrawData(series.rbnzd[setIndex].rblaf, shift, true);
-                        coordinates = series.rboao(series.rbnzh[setIndex], shift);
+                        if (series.m_dPreviousMaxX > maximum) shift = 0;
+                        upGeometry = m_rd.CombineDrawData(series.m_aStickUpGeometries[setIndex].rblaf, shift, true);
+                        downGeometry = m_rd.CombineDrawData(series.m_aStickDownGeometries[setIndex].rblaf, shift, true);
+                        bodyGeometry = m_rd.CombineDrawData(series.m_aBodyGeometries[setIndex].rblaf, shift, true);
+                        coordinates = series.JoinCoordinates(series.m_aCoordinates[setIndex], shift);
                     }
-                    series.rboam(shift);
+                    series.ShiftBuiltRange(shift);
                 } else {
-                    upGeometry = m_rd.CombineDrawData(series.rbnzb[setIndex].rblaf, false, true);
-                    downGeometry = m_rd.CombineDrawData(series.rbnzc[setIndex].rblaf, false, true);
-                    bodyGeometry = m_rd.CombineDrawData(series.rbnzd[setIndex].rblaf, false, true);
-                    coordinates = series.rboao(series.rbnzh[setIndex], shift);
+                    upGeometry = m_rd.CombineDrawData(series.m_aStickUpGeometries[setIndex].rblaf, false, true);
+                    downGeometry = m_rd.CombineDrawData(series.m_aStickDownGeometries[setIndex].rblaf, false, true);
+                    bodyGeometry = m_rd.CombineDrawData(series.m_aBodyGeometries[setIndex].rblaf, false, true);
+                    coordinates = series.JoinCoordinates(series.m_aCoordinates[setIndex], shift);
                 }
                 // Null results are not stored, which leaves the existing list entry unchanged.
-                if (upGeometry != null) series.rbnzb[setIndex].rblad(upGeometry);
-                if (downGeometry != null) series.rbnzc[setIndex].rblad(downGeometry);
-                if (bodyGeometry != null) series.rbnzd[setIndex].rblad(bodyGeometry);
-                if (coordinates != null) series.rbnzh[setIndex].Add(coordinates);
+                if (upGeometry != null) series.m_aStickUpGeometries[setIndex].rblad(upGeometry);
+                if (downGeometry != null) series.m_aStickDownGeometries[setIndex].rblad(downGeometry);
+                if (bodyGeometry != null) series.m_aBodyGeometries[setIndex].rblad(bodyGeometry);
+                if (coordinates != null) series.m_aCoordinates[setIndex].Add(coordinates);
             } else {
                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
-                    upGeometry = m_rd.CombineDrawData(series.rbnze, shift, true);
-                    downGeometry = m_rd.CombineDrawData(series.rbnzf, shift, true);
-                    bodyGeometry = m_rd.CombineDrawData(series.rbnzg, shift, true);
-                    series.rboam(shift);
-                    coordinates = series.rboao(series.rbnzi, shift);
+                    upGeometry = m_rd.CombineDrawData(series.m_aStickUpGeometriesSecondIndex, shift, true);
+                    downGeometry = m_rd.CombineDrawData(series.m_aStickDownGeometriesSecondIndex, shift, true);
+                    bodyGeometry = m_rd.CombineDrawData(series.m_aBodyGeometriesSecondIndex, shift, true);
+                    series.ShiftBuiltRange(shift);
+                    coordinates = series.JoinCoordinates(series.m_aCoordinatesSecondIndex, shift);
                 } else {
-                    upGeometry = m_rd.CombineDrawData(series.rbnze, false, true);
-                    downGeometry = m_rd.CombineDrawData(series.rbnzf, false, true);
-                    bodyGeometry = m_rd.CombineDrawData(series.rbnzg, false, true);
-                    coordinates = series.rboao(series.rbnzi, shift);
+                    upGeometry = m_rd.CombineDrawData(series.m_aStickUpGeometriesSecondIndex, false, true);
+                    downGeometry = m_rd.CombineDrawData(series.m_aStickDownGeometriesSecondIndex, false, true);
+                    bodyGeometry = m_rd.CombineDrawData(series.m_aBodyGeometriesSecondIndex, false, true);
+                    coordinates = series.JoinCoordinates(series.m_aCoordinatesSecondIndex, shift);
                 }
-                if (upGeometry != null) series.rbnze.Add(upGeometry);
-                if (downGeometry != null) series.rbnzf.Add(downGeometry);
-                if (bodyGeometry != null) series.rbnzg.Add(bodyGeometry);
-                if (coordinates != null) series.rbnzi.Add(coordinates);
+                if (upGeometry != null) series.m_aStickUpGeometriesSecondIndex.Add(upGeometry);
+                if (downGeometry != null) series.m_aStickDownGeometriesSecondIndex.Add(downGeometry);
+                if (bodyGeometry != null) series.m_aBodyGeometriesSecondIndex.Add(bodyGeometry);
+                if (coordinates != null) series.m_aCoordinatesSecondIndex.Add(coordinates);
             }
             // The current maximum is remembered because the next call measures its scroll shift
             // from it.
-            series.rbntw = maximum;
+            series.m_dPreviousMaxX = maximum;
         }
         /**
          * 	<summary>
@@ -210,21 +210,21 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.SetClipRect(segmentArea);
                 } else m_rd.SetClipRect(graphArea);
             } else m_rd.SetClipRect(graphArea);
-            setIndex = series.rbnps();
+            setIndex = series.GetGeometryPageIndex();
             if (viewportIndex == 0) {
                 // The up and down geometries are drawn first, so the candle bodies drawn after
                 // them are painted on top.
-                if (0 < series.rbnzb.Count && 0 < series.rbnzb[setIndex].rblaf.Count) m_rd.DrawWithDrawData(series.rbnzb[setIndex].rblaf[0]);
-                if (0 < series.rbnzc.Count && 0 < series.rbnzc[setIndex].rblaf.Count) m_rd.DrawWithDrawData(series.rbnzc[setIndex].rblaf[0]);
+                if (0 < series.m_aStickUpGeometries.Count && 0 < series.m_aStickUpGeometries[setIndex].rblaf.Count) m_rd.DrawWithDrawData(series.m_aStickUpGeometries[setIndex].rblaf[0]);
+                if (0 < series.m_aStickDownGeometries.Count && 0 < series.m_aStickDownGeometries[setIndex].rblaf.Count) m_rd.DrawWithDrawData(series.m_aStickDownGeometries[setIndex].rblaf[0]);
             } else {
-                if (0 < series.rbnze.Count) m_rd.DrawWithDrawData(series.rbnze[0]);
-                if (0 < series.rbnzf.Count) m_rd.DrawWithDrawData(series.rbnzf[0]);
+                if (0 < series.m_aStickUpGeometriesSecondIndex.Count) m_rd.DrawWithDrawData(series.m_aStickUpGeometriesSecondIndex[0]);
+                if (0 < series.m_aStickDownGeometriesSecondIndex.Count) m_rd.DrawWithDrawData(series.m_aStickDownGeometriesSecondIndex[0]);
             }
-            if (series.rbnzr) {
+            if (series.DrawsBodies) {
                 if (series.m_style == StockStyle.CandleStick) {
                     global::ElvaRo.RenderingDefinitions.StockSeriesPointCoordinates[] coordinates = null;
-                    if (viewportIndex == 0 && 0 < series.rbnzh.Count && 0 < series.rbnzh[setIndex].Count) coordinates = series.rbnzh[setIndex][0];
-                    else if (viewportIndex == 1 && 0 < series.rbnzi.Count) coordinates = series.rbnzi[0];
+                    if (viewportIndex == 0 && 0 < series.m_aCoordinates.Count && 0 < series.m_aCoordinates[setIndex].Count) coordinates = series.m_aCoordinates[setIndex][0];
+                    else if (viewportIndex == 1 && 0 < series.m_aCoordinatesSecondIndex.Count) coordinates = series.m_aCoordinatesSecondIndex[0];
                     if (coordinates == null) return;
                     for (int count = coordinates.Length, index = 0; index < count; index++) {
                         ElvaRo.RenderingDefinitions.StockSeriesPointCoordinates point = coordinates[index];
@@ -235,8 +235,8 @@ namespace ElvaRo.WPF.Charting {
                         Fill fill = point.CloseAboveOpen ? series.m_fillUp : series.m_fillDown;
                         ElvaRo.RenderingDefinitions.ColorRD oldColor = fill.m_color;
                         ElvaRo.RenderingDefinitions.ColorRD oldGradientColor = fill.m_colorGradient;
-                        fill.m_color = point.CloseAboveOpen ? series.rbnzj : series.rbnzl;
-                        fill.m_colorGradient = point.CloseAboveOpen ? series.rbnzk : series.rbnzm;
+                        fill.m_color = point.CloseAboveOpen ? series.m_colorBodyUp : series.m_colorBodyDown;
+                        fill.m_colorGradient = point.CloseAboveOpen ? series.m_colorBodyUpGradient : series.m_colorBodyDownGradient;
                         FillShape(point.Range, origin, fill, true, graphArea, 0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
                         fill.m_color = oldColor;
                         fill.m_colorGradient = oldGradientColor;
@@ -246,14 +246,14 @@ namespace ElvaRo.WPF.Charting {
                     // The optimized style draws every body as a single cached geometry instead of
                     // one rectangle per point.
                     if (viewportIndex == 0) {
-                        if (0 < series.rbnzd.Count && 0 < series.rbnzd[setIndex].rblaf.Count) m_rd.DrawWithDrawData(series.rbnzd[setIndex].rblaf[0]);
-                    } else if (0 < series.rbnzg.Count) m_rd.DrawWithDrawData(series.rbnzg[0]);
+                        if (0 < series.m_aBodyGeometries.Count && 0 < series.m_aBodyGeometries[setIndex].rblaf.Count) m_rd.DrawWithDrawData(series.m_aBodyGeometries[setIndex].rblaf[0]);
+                    } else if (0 < series.m_aBodyGeometriesSecondIndex.Count) m_rd.DrawWithDrawData(series.m_aBodyGeometriesSecondIndex[0]);
                     return;
                 }
             } else {
                 ElvaRo.RenderingDefinitions.StockSeriesPointCoordinates[] coordinates = null;
-                if (viewportIndex == 0 && 0 < series.rbnzh.Count && 0 < series.rbnzh[setIndex].Count) coordinates = series.rbnzh[setIndex][0];
-                else if (viewportIndex == 1 && 0 < series.rbnzi.Count) coordinates = series.rbnzi[0];
+                if (viewportIndex == 0 && 0 < series.m_aCoordinates.Count && 0 < series.m_aCoordinates[setIndex].Count) coordinates = series.m_aCoordinates[setIndex][0];
+                else if (viewportIndex == 1 && 0 < series.m_aCoordinatesSecondIndex.Count) coordinates = series.m_aCoordinatesSecondIndex[0];
                 if (coordinates == null) return;
                 for (int count = coordinates.Length, index = 0; index < count; index++) {
                     ElvaRo.RenderingDefinitions.StockSeriesPointCoordinates point = coordinates[index];
@@ -266,14 +266,14 @@ namespace ElvaRo.WPF.Charting {
                     // example, a range with X=10 and Width=8 and a width value of 4 becomes X=12
                     // and Width=4. The per-point arrays must hold at least as many entries as the
                     // coordinates array.
-                    bodyRect.X += bodyRect.Width / 2.0f - series.rbnzt[index] / 2.0f;
-                    bodyRect.Width = series.rbnzt[index];
+                    bodyRect.X += bodyRect.Width / 2.0f - series.m_afItemWidths[index] / 2.0f;
+                    bodyRect.Width = series.m_afItemWidths[index];
                     if (point.CloseAboveOpen) {
-                        fill.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.rbnzw[index]);
-                        fill.m_colorGradient = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.rbnzx[index]);
+                        fill.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.m_aiColorBodyUp[index]);
+                        fill.m_colorGradient = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.m_aiColorBodyUpGradient[index]);
                     } else {
-                        fill.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.rbnzy[index]);
-                        fill.m_colorGradient = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.rbnzz[index]);
+                        fill.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.m_aiColorBodyDown[index]);
+                        fill.m_colorGradient = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.m_aiColorBodyDownGradient[index]);
                     }
                     // Highlighting blends the per-point colour 50% toward the blink or default
                     // highlight colour. The blink path also advances the blink counter so the
@@ -331,9 +331,9 @@ namespace ElvaRo.WPF.Charting {
                     if (!line.AssignHighlightingToProperAxis(m_viewXY)) line.SetNewParent(m_viewXY);
                     // Axis indices are validated before the X axis match, so an invalid assignment
                     // throws even for lines that belong to another X axis.
-                    if (!m_viewXY.rblyt(line)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.AtLeastOneAssignedAxisIndexOfConstantLineIsInvalid, false);
+                    if (!m_viewXY.AssignSeriesXAxis(line)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.AtLeastOneAssignedAxisIndexOfConstantLineIsInvalid, false);
                     if (object.ReferenceEquals(line.m_axisX, xAxis)) {
-                        if (!m_viewXY.rblyu(line)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.ConstantLineIndicesAreInvalid, false);
+                        if (!m_viewXY.AssignSeriesYAxis(line)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.ConstantLineIndicesAreInvalid, false);
                         // Lines marked as behind are drawn in layer Zero, and all other lines are
                         // drawn in layer First.
                         if ((line.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.Zero) || (!line.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.First)) {
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.Charting {
                         else if (!band.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.Zero) continue;
                         if ((band.m_axisX == null && band.m_enumBinding == AxisBinding.XAxis) || (band.m_axisY == null && band.m_enumBinding == AxisBinding.YAxis)) band.SetNewParent(m_viewXY);
                         if (object.ReferenceEquals(band.m_axisX, xAxis)) {
-                            if (band.m_enumBinding == AxisBinding.XAxis && !m_viewXY.rblyt(band)) {
+                            if (band.m_enumBinding == AxisBinding.XAxis && !m_viewXY.AssignSeriesXAxis(band)) {
                                 rbixd = savedWidth;
                                 rbjex = savedMarginLeft;
                                 rbjez = savedMarginRight;
@@ -519,10 +519,10 @@ namespace ElvaRo.WPF.Charting {
                             // visible range. Bands bound to Y are always drawn, because they span
                             // the X range.
                             if (band.m_enumBinding != AxisBinding.XAxis || (object.ReferenceEquals(band.m_axisX, xAxis) && !(maximum < begin) && !(end < minimum))) {
-                                if (!m_viewXY.rblyt(band)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.AtLeastOneAxisIndexOfXAxisBandIsInvalid, false);
-                                if (!m_viewXY.rblyu(band)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.BandIndicesAreInvalid, false);
+                                if (!m_viewXY.AssignSeriesXAxis(band)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.AtLeastOneAxisIndexOfXAxisBandIsInvalid, false);
+                                if (!m_viewXY.AssignSeriesYAxis(band)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.BandIndicesAreInvalid, false);
                                 if (band.m_enumBinding == AxisBinding.YAxis) {
-                                    if (!m_viewXY.rblyu(band)) {
+                                    if (!m_viewXY.AssignSeriesYAxis(band)) {
                                         rbixd = savedWidth;
                                         rbjex = savedMarginLeft;
                                         rbjez = savedMarginRight;

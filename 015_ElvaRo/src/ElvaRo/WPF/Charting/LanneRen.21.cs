@@ -449,8 +449,8 @@ namespace ElvaRo.WPF.Charting {
             font = title.m_font;
             // The text size is measured only once. The cached size is reused until something
             // resets it to Empty.
-            if (title.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty) {
-                title.rbgwz = rbjbe.Invoke(title.m_strTitleText, font);
+            if (title.m_rectTextMeasured == ElvaRo.RenderingDefinitions.RectangleRD.Empty) {
+                title.m_rectTextMeasured = rbjbe.Invoke(title.m_strTitleText, font);
             }
             // A manually placed title replaces the computed position and may change both
             // alignments.
@@ -460,13 +460,13 @@ namespace ElvaRo.WPF.Charting {
                 position.Y = manualPosition.Y;
             }
             items = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(band, title, title.m_strTitleText, position, font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.rbgwz);
+            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(band, title, title.m_strTitleText, position, font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.m_rectTextMeasured);
             // Only the title currently highlighted by the mouse gets the highlight colour.
             if (title == m_viewXY.mibMouseOn.Item && title.m_mouseHighlight != MouseOverHighlight.None) {
                 textItem.m_color = rbjwa(title);
             }
             textCenter = rbjol(textItem, rbjbe);
-            titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(textCenter.X - title.rbgwz.Width / 2f, textCenter.Y - title.rbgwz.Height / 2f, title.rbgwz.Width, title.rbgwz.Height);
+            titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(textCenter.X - title.m_rectTextMeasured.Width / 2f, textCenter.Y - title.m_rectTextMeasured.Height / 2f, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
             // The stored title rectangle is truncated to whole pixels.
             title.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);
             title.rbnbg = title.rbnbe;

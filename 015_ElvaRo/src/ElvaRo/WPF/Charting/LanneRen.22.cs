@@ -65,11 +65,11 @@ namespace ElvaRo.WPF.Charting
 						barSeries.SetNewParent(m_viewXY);
 					// Both checks throw rather than skip, so a series bound to an invalid axis
 					// stops the render.
-					if (!m_viewXY.rblyt(barSeries))
+					if (!m_viewXY.AssignSeriesXAxis(barSeries))
 						throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(79413), false);
 					if (barSeries.m_axisX == axisXSecondary)
 					{
-						if (!m_viewXY.rblyu(barSeries))
+						if (!m_viewXY.AssignSeriesYAxis(barSeries))
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(79304), false);
 						if (barSeries.m_axisY == axisYSecondary && barSeries.m_aValues != null)
 						{
@@ -88,8 +88,8 @@ namespace ElvaRo.WPF.Charting
 									// Fill values of XsAsDoubles array with index of values.
 									barSeries.UpdateVisibleBars(rectGraphBounds);
 									// Clear previous render parameters.
-									barSeries.rbncd.m_rectangles.Clear();
-									barSeries.rbncd.rbkzz.Clear();
+									barSeries.m_BarSeriesDrawData.m_rectangles.Clear();
+									barSeries.m_BarSeriesDrawData.rbkzz.Clear();
 								}
 								// Calculate maximal samples in bar series.
 								Int32 barSeriesSamples = barSeries.m_aValues.Length;

@@ -310,18 +310,18 @@ namespace ElvaRo.WPF.Charting
 
                     // The up and down fills are copied once each and stretched when they are
                     // bitmaps.
-                    if (stockSeries.rbnyu == null)
+                    if (stockSeries.m_fillUpIcon == null)
                     {
-                        stockSeries.rbnyu = Fill.rbikj(stockSeries.m_fillUp, true);
-                        if (stockSeries.rbnyu.m_enumStyle == RectFillStyle.Bitmap)
-                            stockSeries.rbnyu.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+                        stockSeries.m_fillUpIcon = Fill.rbikj(stockSeries.m_fillUp, true);
+                        if (stockSeries.m_fillUpIcon.m_enumStyle == RectFillStyle.Bitmap)
+                            stockSeries.m_fillUpIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                     }
 
-                    if (stockSeries.rbnyv == null)
+                    if (stockSeries.m_fillDownIcon == null)
                     {
-                        stockSeries.rbnyv = Fill.rbikj(stockSeries.m_fillDown, true);
-                        if (stockSeries.rbnyv.m_enumStyle == RectFillStyle.Bitmap)
-                            stockSeries.rbnyv.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+                        stockSeries.m_fillDownIcon = Fill.rbikj(stockSeries.m_fillDown, true);
+                        if (stockSeries.m_fillDownIcon.m_enumStyle == RectFillStyle.Bitmap)
+                            stockSeries.m_fillDownIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                     }
 
                     RectangleRD iconRect = new RectangleRD(iconX, iconY - iconHeight / 2, iconWidth, iconHeight);
@@ -335,16 +335,16 @@ namespace ElvaRo.WPF.Charting
                             RectangleRD stickRect = new RectangleRD(iconX + iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1, checkBoxY - 2, stockSeries.m_iStickWidth, iconHeight - 1);
                             if (ClipToLegendContent(legendBox, ref stickRect, false))
                             {
-                                m_rd.DrawRect(stickRect, stockSeries.rbnyq);
+                                m_rd.DrawRect(stickRect, stockSeries.m_colorStickUp);
                             }
-                            FillShape(new RectangleRD(iconX, iconY - iconHeight / 3 - 1, bodyWidth, 3 * iconHeight / 4), stockSeries.rbnyu, true, iconRect);
+                            FillShape(new RectangleRD(iconX, iconY - iconHeight / 3 - 1, bodyWidth, 3 * iconHeight / 4), stockSeries.m_fillUpIcon, true, iconRect);
 
                             stickRect = new RectangleRD(iconX + iconWidth - iconWidth / 4 - stockSeries.m_iStickWidth / 2 - 1, checkBoxY - 2, stockSeries.m_iStickWidth, iconHeight - 1);
                             if (ClipToLegendContent(legendBox, ref stickRect, false))
                             {
-                                m_rd.DrawRect(stickRect, stockSeries.rbnyr);
+                                m_rd.DrawRect(stickRect, stockSeries.m_colorStickDown);
                             }
-                            FillShape(new RectangleRD(iconX + iconWidth / 2, iconY - iconHeight / 3 - 1, bodyWidth, 3 * iconHeight / 4), stockSeries.rbnyv, true, iconRect);
+                            FillShape(new RectangleRD(iconX + iconWidth / 2, iconY - iconHeight / 3 - 1, bodyWidth, 3 * iconHeight / 4), stockSeries.m_fillDownIcon, true, iconRect);
                         }
                         else
                         {
@@ -355,11 +355,11 @@ namespace ElvaRo.WPF.Charting
                             RectangleRD stickRect = new RectangleRD(stickX, checkBoxY - 2, 2, iconHeight - 1);
                             if (ClipToLegendContent(legendBox, ref stickRect, false))
                             {
-                                m_rd.DrawRect(stickRect, stockSeries.rbnyq);
+                                m_rd.DrawRect(stickRect, stockSeries.m_colorStickUp);
                             }
                             global::ElvaRo.RenderingEngine.DrawData ticks = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + iconHeight - 6), new PointFloat(stickX, checkBoxY + iconHeight - 6),
                                 new PointFloat(stickX+1, checkBoxY +  9), new PointFloat(stickX + 5, checkBoxY + 9)}, true, 2, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
-                                stockSeries.rbnyq.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true);
+                                stockSeries.m_colorStickUp.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true);
                             RectangleRD previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(ticks);
@@ -370,11 +370,11 @@ namespace ElvaRo.WPF.Charting
                             stickRect = new RectangleRD(stickX, checkBoxY - 2, 2, iconHeight - 1);
                             if (ClipToLegendContent(legendBox, ref stickRect, false))
                             {
-                                m_rd.DrawRect(stickRect, stockSeries.rbnyr);
+                                m_rd.DrawRect(stickRect, stockSeries.m_colorStickDown);
                             }
                             ticks = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + 3), new PointFloat(stickX, checkBoxY + 3),
                                 new PointFloat(stickX+1, checkBoxY +  iconHeight - 6), new PointFloat(stickX + 5, checkBoxY + iconHeight - 6)}, true, 2, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, 
-                                global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.rbnyr.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true);
+                                global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.m_colorStickDown.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true);
                             previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(ticks);

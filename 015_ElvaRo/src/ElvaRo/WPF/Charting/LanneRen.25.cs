@@ -739,19 +739,19 @@ namespace ElvaRo.WPF.Charting
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			// The title rectangle is replaced by the measured text size while drawing and restored
 			// at the end, so the stored value is unchanged after the call.
-			RectangleRD top = this.m_title.rbgwz;
-			this.m_title.rbgwz = this.rbjbe(this.m_title.m_strTitleText, this.m_title.rbgjr);
+			RectangleRD top = this.m_title.m_rectTextMeasured;
+			this.m_title.m_rectTextMeasured = this.rbjbe(this.m_title.m_strTitleText, this.m_title.rbgjr);
 			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem
-				(this.m_title, this.m_title, this.m_title.m_strTitleText, this.rbiyg.rbhvx, this.m_title.rbgjr, this.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.rbkvr, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.rbkvq, this.m_title.m_dAngle, ref this.m_title.rbgwz);
-			titleText.m_rectFTextMeasured = this.m_title.rbgwz;
+				(this.m_title, this.m_title, this.m_title.m_strTitleText, this.rbiyg.rbhvx, this.m_title.m_font, this.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.rbkvr, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.rbkvq, this.m_title.m_dAngle, ref this.m_title.m_rectTextMeasured);
+			titleText.m_rectFTextMeasured = this.m_title.m_rectTextMeasured;
 			PointFloat top2 = this.rbjol(titleText, this.rbjbe);
 			// The background box is centered on the computed title position.
-			RectangleRD top3 = new RectangleRD(top2.X - this.m_title.rbgwz.Width / 2f, top2.Y - this.m_title.rbgwz.Height / 2f, this.m_title.rbgwz.Width, this.m_title.rbgwz.Height);
-			this.rbkbs(top3, new PointFloat(0.5f, 0.5f), this.m_title.m_fill, false, RectangleRD.Empty, this.m_title.m_dAngle, this.m_title.m_border.m_style, (float)this.m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2);
+			RectangleRD top3 = new RectangleRD(top2.X - this.m_title.m_rectTextMeasured.Width / 2f, top2.Y - this.m_title.m_rectTextMeasured.Height / 2f, this.m_title.m_rectTextMeasured.Width, this.m_title.m_rectTextMeasured.Height);
+			this.RenderBorderedFill(top3, new PointFloat(0.5f, 0.5f), this.m_title.m_fill, false, RectangleRD.Empty, this.m_title.m_dAngle, this.m_title.m_border.m_style, (float)this.m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2);
 			list.AddRange(this.m_title.m_shadow.rblgf(titleText));
 			list.Add(titleText);
 			rbjfx.rbhmr(list);
-			this.m_title.rbgwz = top;
+			this.m_title.m_rectTextMeasured = top;
 			this.rbiyg = null;
 		}
 	}

@@ -52,11 +52,11 @@ namespace ElvaRo.WPF.Charting
 							}
 							// Both axis checks throw rather than skip, so one series bound to a
 							// missing axis stops the whole title pass for this frame.
-							if (!this.m_viewXY.rblyt(seriesBaseXY))
+							if (!this.m_viewXY.AssignSeriesXAxis(seriesBaseXY))
 							{
 								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(78394), false);
 							}
-							if (!this.m_viewXY.rblyu(seriesBaseXY))
+							if (!this.m_viewXY.AssignSeriesYAxis(seriesBaseXY))
 							{
 								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(78329), false);
 							}
@@ -378,11 +378,11 @@ namespace ElvaRo.WPF.Charting
 										// Measures the text only once, on first use, then caches
 										// the extent in rbgwz.
 										global::ElvaRo.RenderingDefinitions.SharedFont font = borderedFilledTitle.m_font;
-										if (borderedFilledTitle.rbgwz == RectangleRD.Empty)
+										if (borderedFilledTitle.m_rectTextMeasured == RectangleRD.Empty)
 										{
-											borderedFilledTitle.rbgwz = this.rbjbe(borderedFilledTitle.m_strTitleText, font);
+											borderedFilledTitle.m_rectTextMeasured = this.rbjbe(borderedFilledTitle.m_strTitleText, font);
 										}
-										float halfHeight = borderedFilledTitle.rbgwz.Height / 2f;
+										float halfHeight = borderedFilledTitle.m_rectTextMeasured.Height / 2f;
 										// Drops the title once the line is more than half a text
 										// height outside its segment. Example: segmentTop 100,
 										// height 200 and text height 16 keep titleY between 92 and
@@ -462,8 +462,8 @@ namespace ElvaRo.WPF.Charting
 								// for the scaled font replaces rbgwz only while drawing; it is put
 								// back from savedExtent afterwards.
 								global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new global::ElvaRo.RenderingDefinitions.SharedFont(borderedFilledTitle.m_font, borderedFilledTitle.m_font.rbegt * 0.9f);
-								RectangleRD savedExtent = borderedFilledTitle.rbgwz;
-								borderedFilledTitle.rbgwz = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
+								RectangleRD savedExtent = borderedFilledTitle.m_rectTextMeasured;
+								borderedFilledTitle.m_rectTextMeasured = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
 								if (placement == ElvaRo.WPF.Charting.TitlePlacement.UserPositioned)
 								{
 									pointFloat = this.rbkbp(borderedFilledTitle, ref vertAlignment, ref horizAlignment);
@@ -479,12 +479,12 @@ namespace ElvaRo.WPF.Charting
 									horizAlignment = Alignment.Center;
 									vertAlignment = Alignment.Center;
 								}
-								global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleRect = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, pointFloat.ToRenderingType(), titleFont, borderedFilledTitle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlignment, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.rbgwz);
+								global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleRect = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, pointFloat.ToRenderingType(), titleFont, borderedFilledTitle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlignment, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectTextMeasured);
 								titleRect.m_rectFTextMeasured = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
 								PointFloat alignmentPoint = rbjol(titleRect, this.rbjbe);
 								// rbjol gives the rectangle centre. The bounds are laid out around
 								// it using the scaled-font extent.
-								RectangleRD titleBounds = new RectangleRD(alignmentPoint.X - borderedFilledTitle.rbgwz.Width / 2f, alignmentPoint.Y - borderedFilledTitle.rbgwz.Height / 2f, borderedFilledTitle.rbgwz.Width, borderedFilledTitle.rbgwz.Height);
+								RectangleRD titleBounds = new RectangleRD(alignmentPoint.X - borderedFilledTitle.m_rectTextMeasured.Width / 2f, alignmentPoint.Y - borderedFilledTitle.m_rectTextMeasured.Height / 2f, borderedFilledTitle.m_rectTextMeasured.Width, borderedFilledTitle.m_rectTextMeasured.Height);
 								// Bounds are truncated to whole pixels and kept on the title,
 								// because the layout entry below is built from them.
 								borderedFilledTitle.rbnbe = new RectangleRD((float)((int)titleBounds.Left), (float)((int)titleBounds.Top), (float)((int)titleBounds.Width), (float)((int)titleBounds.Height));
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.Charting
 								}
 								// Puts the caller's extent back, so the 90% measurement doesn't
 								// take the place of the full-size extent kept on the title.
-								borderedFilledTitle.rbgwz = savedExtent;
+								borderedFilledTitle.m_rectTextMeasured = savedExtent;
 								tawew treeEdge = null;
 								RectangleRD boundsRect = new RectangleRD(borderedFilledTitle.rbnbe.Location, borderedFilledTitle.rbnbe.Size);
 								if (seriesBaseXY is SeriesXY.PointLineSeriesBase || seriesBaseXY is SeriesXY.BarSeries || seriesBaseXY is SeriesXY.StockSeries || seriesBaseXY is SeriesXY.IntensitySeriesBase || seriesBaseXY is SeriesXY.LineCollection || seriesBaseXY is SeriesXY.BlockSeriesBase)

@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.Charting
                 if ( stockSeries.m_bVisible
                     && stockSeries.m_axisX == axisX
                     && stockSeries.m_axisY != null
-                    && stockSeries.m_bBehindLineSeries == behindLineSeries && stockSeries.rbnyt != 0)
+                    && stockSeries.m_bBehindLineSeries == behindLineSeries && stockSeries.m_iDataCount != 0)
 				{
 					//Get AxisY index.
 					int iAxisYIndex = ( m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf( stockSeries.m_axisY ) : -1 );
@@ -204,20 +204,20 @@ namespace ElvaRo.WPF.Charting
                         // coordinates starting at this section's minimum with a fresh marker index
                         // (-1). They are restored right after, so the series' own state is
                         // unchanged for later passes.
-                        double Xsave = stockSeries.rbnzn;
-                        stockSeries.rbnzn = minimum;
-                        int iPointMarkersIndexOffsetSave = stockSeries.rbnzp;
-                        stockSeries.rbnzp = -1;
+                        double Xsave = stockSeries.m_dBuiltToX;
+                        stockSeries.m_dBuiltToX = minimum;
+                        int iPointMarkersIndexOffsetSave = stockSeries.m_iFirstCoordinateIndex;
+                        stockSeries.m_iFirstCoordinateIndex = -1;
                         StockSeriesPointCoordinates[] stockSeriesPointCoordinatesArray = stockSeries.
-                            rbnlj(minimum, maximum, this.rbixd, 
+                            GetPointCoordinates(minimum, maximum, this.rbixd, 
                             m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minimum, 0, 0);
-                        stockSeries.rbnzn = Xsave;
-                        stockSeries.rbnzp = iPointMarkersIndexOffsetSave;
+                        stockSeries.m_dBuiltToX = Xsave;
+                        stockSeries.m_iFirstCoordinateIndex = iPointMarkersIndexOffsetSave;
                         if (stockSeriesPointCoordinatesArray != null)
                         {
                             //Save original values.
-                            ColorRD colorSave = stockSeries.rbnyq;
-                            ColorRD color1Save = stockSeries.rbnyr;
+                            ColorRD colorSave = stockSeries.m_colorStickUp;
+                            ColorRD color1Save = stockSeries.m_colorStickDown;
                             ColorRD bodyUpColorSave = stockSeries.m_fillUp.m_color;
                             ColorRD bodyDownColorSave = stockSeries.m_fillDown.m_color;
                             ColorRD uniformBodyColorUpSave = stockSeries.m_fillUp.m_colorGradient;
@@ -435,11 +435,11 @@ namespace ElvaRo.WPF.Charting
                             {
                                 pointLineSeriesBase.SetNewParent(m_viewXY);
                             }
-                            if (!m_viewXY.rblyt((SeriesBaseXY)pointLineSeriesBase))
+                            if (!m_viewXY.AssignSeriesXAxis((SeriesBaseXY)pointLineSeriesBase))
                             {
                                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, Localization.GetString(78264), false);
                             }
-                            if (!m_viewXY.rblyu((SeriesBaseXY)pointLineSeriesBase))
+                            if (!m_viewXY.AssignSeriesYAxis((SeriesBaseXY)pointLineSeriesBase))
                             {
                                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, Localization.GetString(78202), false);
                             }

@@ -208,11 +208,11 @@ namespace ElvaRo.WPF.Charting
             {
                 series.SetNewParent(this.m_viewXY);
             }
-            if (!this.m_viewXY.rblyt(series))
+            if (!this.m_viewXY.AssignSeriesXAxis(series))
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(78116), false);
             }
-            if (!this.m_viewXY.rblyu(series))
+            if (!this.m_viewXY.AssignSeriesYAxis(series))
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(78056), false);
             }
@@ -400,11 +400,11 @@ namespace ElvaRo.WPF.Charting
                         {
                             highLowSeriesBase.SetNewParent(this.m_viewXY);
                         }
-                        if (!this.m_viewXY.rblyt(highLowSeriesBase))
+                        if (!this.m_viewXY.AssignSeriesXAxis(highLowSeriesBase))
                         {
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(69495), false);
                         }
-                        if (!this.m_viewXY.rblyu(highLowSeriesBase))
+                        if (!this.m_viewXY.AssignSeriesYAxis(highLowSeriesBase))
                         {
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(69431), false);
                         }

@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             // A visible bar series that fails rblyt stops the whole draw with an
                             // exception. It is not skipped.
-                            if (!m_viewXY.rblyt(barSeries))
+                            if (!m_viewXY.AssignSeriesXAxis(barSeries))
                             {
                                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(69195), false);
                             }
@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting
                             // are collected. Series on other axes wait for their own pass.
                             if (barSeries.m_axisX == axisX)
                             {
-                                if (!m_viewXY.rblyu(barSeries))
+                                if (!m_viewXY.AssignSeriesYAxis(barSeries))
                                 {
                                     throw new ChartException(
                                         this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(69134), false);
@@ -155,11 +155,11 @@ namespace ElvaRo.WPF.Charting
                         RectangleRD rect = rbjfx.rbhmu();
                         // A new array of RectangleRD starts with all fields zero, so entries left
                         // untouched stay empty.
-                        RectangleRD[] arectShadow = new RectangleRD[seriesShadow.rbncd.m_rectangles.Count];
+                        RectangleRD[] arectShadow = new RectangleRD[seriesShadow.m_BarSeriesDrawData.m_rectangles.Count];
                         {
-                            for (int rectIndex = 0; rectIndex < seriesShadow.rbncd.m_rectangles.Count; rectIndex++)
+                            for (int rectIndex = 0; rectIndex < seriesShadow.m_BarSeriesDrawData.m_rectangles.Count; rectIndex++)
                             {
-                                RectangleRD rectSource = seriesShadow.rbncd.m_rectangles[rectIndex];
+                                RectangleRD rectSource = seriesShadow.m_BarSeriesDrawData.m_rectangles[rectIndex];
                                 // The test treats a bar and its offset shadow as one span, so a
                                 // shadow is kept if either the bar or its shadow overlaps the
                                 // graph rectangle. For example, a bar ending at Right = left - 2
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting
                         // series' bars are drawn.
                         clipGeometry = rbkbj(seriesBar, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                     }
-                    int rectCount = seriesBar.rbncd.m_rectangles.Count;
+                    int rectCount = seriesBar.m_BarSeriesDrawData.m_rectangles.Count;
                     // The clip rectangle in effect before this series is saved, and restored after
                     // its bars and labels are done.
                     RectangleRD clipRectBackup = rbjfx.rbhmu();
@@ -303,23 +303,23 @@ namespace ElvaRo.WPF.Charting
                         {
                             // The per-rectangle fill list grows to match the rectangle count. Each
                             // new entry is made from the series fill through Fill.rbikj.
-                            while (seriesBar.rbncd.rbkzy.Count < rectCount)
+                            while (seriesBar.m_BarSeriesDrawData.rbkzy.Count < rectCount)
                             {
-                                seriesBar.rbncd.rbkzy.Add(Fill.HandleFill(seriesBar.m_fill, true));
+                                seriesBar.m_BarSeriesDrawData.rbkzy.Add(Fill.HandleFill(seriesBar.m_fill, true));
                             }
                         }
                         {
-                            if (seriesBar.rbncd.rbkzy.Count > seriesBar.rbncd.m_rectangles.Count)
+                            if (seriesBar.m_BarSeriesDrawData.rbkzy.Count > seriesBar.m_BarSeriesDrawData.m_rectangles.Count)
                             {
-                                for (int fillIndex = seriesBar.rbncd.m_rectangles.Count; fillIndex < seriesBar.rbncd.rbkzy.Count; fillIndex++)
+                                for (int fillIndex = seriesBar.m_BarSeriesDrawData.m_rectangles.Count; fillIndex < seriesBar.m_BarSeriesDrawData.rbkzy.Count; fillIndex++)
                                 {
-                                    seriesBar.rbncm(seriesBar.rbncd.m_rectangles.Count,
-                                        seriesBar.rbncd.rbkzy.Count - seriesBar.rbncd.m_rectangles.Count);
+                                    seriesBar.rbncm(seriesBar.m_BarSeriesDrawData.m_rectangles.Count,
+                                        seriesBar.m_BarSeriesDrawData.rbkzy.Count - seriesBar.m_BarSeriesDrawData.m_rectangles.Count);
                                 }
                             }
                             // fillCount is read after the list is resized, so the highlight and
                             // restore loops walk exactly the current fills.
-                            int fillCount = seriesBar.rbncd.rbkzy.Count;
+                            int fillCount = seriesBar.m_BarSeriesDrawData.rbkzy.Count;
                             // The series fill's colours, texture colour, gradient direction and
                             // gradient type are captured here, before any highlight changes. The
                             // restore step further down puts the colours back from these values.
@@ -340,40 +340,40 @@ namespace ElvaRo.WPF.Charting
                                         // In blink mode each fill's colour, second colour and
                                         // texture colour is blended 50 with rbiwi. Simple mode
                                         // blends them with DefaultColors.SimpleHighlightGradient instead.
-                                        seriesBar.rbncd.rbkzy[fillIndex].m_color =
+                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_color =
                                             fillColorOriginal.CalculateGradient(rbiwi, 50.0);
-                                        seriesBar.rbncd.rbkzy[fillIndex].rbive =
+                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].rbive =
                                             gradientColor2_original.CalculateGradient(rbiwi, 50.0);
-                                        seriesBar.rbncd.rbkzy[fillIndex].m_bitmapFill.rbijz =
+                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_bitmapFill.rbijz =
                                             textureColor.CalculateGradient(rbiwi, 50.0);
-                                        seriesBar.rbncd.rbkzy[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
+                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
                                     }
                                 }
                                 else if (seriesBar.m_mouseHighlight == Highlight.Simple)
                                 {
                                     for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                     {
-                                        seriesBar.rbncd.rbkzy[fillIndex].m_color =
+                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_color =
                                             fillColorOriginal.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                        seriesBar.rbncd.rbkzy[fillIndex].rbive =
+                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].rbive =
                                             gradientColor2_original.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                        seriesBar.rbncd.rbkzy[fillIndex].m_bitmapFill.rbijz =
+                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_bitmapFill.rbijz =
                                             textureColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                        seriesBar.rbncd.rbkzy[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
+                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
                                     }
                                 }
                             }
                             {
                                 // Each fill's gradient direction is backed up here, before some of
                                 // them are overridden for this draw only.
-                                int directionCount = seriesBar.rbncd.rbkzy.Count;
+                                int directionCount = seriesBar.m_BarSeriesDrawData.rbkzy.Count;
                                 List<double> listAngleBackups = null;
                                 if (0 < directionCount)
                                 {
                                     listAngleBackups = new List<double>(directionCount);
                                     for (int angleIndex = 0; angleIndex < directionCount; angleIndex++)
                                     {
-                                        listAngleBackups.Add(seriesBar.rbncd.rbkzy[angleIndex].m_dGradientDirection);
+                                        listAngleBackups.Add(seriesBar.m_BarSeriesDrawData.rbkzy[angleIndex].m_dGradientDirection);
                                     }
                                     for (int angleIndex = 0; angleIndex < directionCount; angleIndex++)
                                     {
@@ -381,9 +381,9 @@ namespace ElvaRo.WPF.Charting
                                         // direction is mirrored from the series fill's original
                                         // direction. For example, 90 becomes 270 and 450 becomes
                                         // 270. Because C# % keeps the sign, -90 becomes 450.
-                                        if (seriesBar.rbncd.rbkzx[angleIndex] < 0)
+                                        if (seriesBar.m_BarSeriesDrawData.rbkzx[angleIndex] < 0)
                                         {
-                                            seriesBar.rbncd.rbkzy[angleIndex].m_dGradientDirection =
+                                            seriesBar.m_BarSeriesDrawData.rbkzy[angleIndex].m_dGradientDirection =
                                                 360 - (gradientDirectionOriginal % 360);
                                         }
                                     }
@@ -452,8 +452,8 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 // Bars are drawn with a border taken from rbkqy, so a highlighted
                                 // series shows the darkened border set above.
-                                DrawBarRectangles(seriesBar.rbncd.m_rectangles,
-                                    seriesBar.rbncd.rbkzy, 0,
+                                DrawBarRectangles(seriesBar.m_BarSeriesDrawData.m_rectangles,
+                                    seriesBar.m_BarSeriesDrawData.rbkzy, 0,
                                     (float)seriesBar.m_dBorderWidth,
                                     seriesBar.m_colorBorderRD, false);
                                 if (hasClipAreas)
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     for (int angleIndex = 0; angleIndex < directionCount; angleIndex++)
                                     {
-                                        seriesBar.rbncd.rbkzy[angleIndex].m_dGradientDirection = listAngleBackups[angleIndex];
+                                        seriesBar.m_BarSeriesDrawData.rbkzy[angleIndex].m_dGradientDirection = listAngleBackups[angleIndex];
                                     }
                                 }
                             }
@@ -478,9 +478,9 @@ namespace ElvaRo.WPF.Charting
                                 seriesBar.m_fill.m_colorGradient = gradientColor2_original;
                                 for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                 {
-                                    seriesBar.rbncd.rbkzy[fillIndex].m_color = fillColorOriginal;
-                                    seriesBar.rbncd.rbkzy[fillIndex].rbive = gradientColor2_original;
-                                    seriesBar.rbncd.rbkzy[fillIndex].m_bitmapFill.rbijz = textureColor;
+                                    seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_color = fillColorOriginal;
+                                    seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].rbive = gradientColor2_original;
+                                    seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_bitmapFill.rbijz = textureColor;
                                 }
                             }
                         }
@@ -495,10 +495,10 @@ namespace ElvaRo.WPF.Charting
                     // placed before FreeDrawData runs at the end of the series.
                     for (int rectIndex = 0; rectIndex < rectCount; rectIndex++)
                     {
-                        RectangleRD rectBar = seriesBar.rbncd.m_rectangles[rectIndex];
+                        RectangleRD rectBar = seriesBar.m_BarSeriesDrawData.m_rectangles[rectIndex];
                         // rbkzz maps a rectangle to its value index. A negative entry falls back
                         // to the rectangle's own index.
-                        int valueIndex = seriesBar.rbncd.rbkzz[rectIndex];
+                        int valueIndex = seriesBar.m_BarSeriesDrawData.rbkzz[rectIndex];
                         if (valueIndex < 0)
                         {
                             valueIndex = rectIndex;
@@ -750,8 +750,8 @@ namespace ElvaRo.WPF.Charting
                             // measured again for this text. rbgwz is put back once the label is
                             // processed.
                             var tempTextSizeBackup = seriesBar.m_aValues[valueIndex].rbkue;
-                            var measureSizeBackup = seriesBar.m_labelStyle.rbgwz;
-                            seriesBar.m_labelStyle.rbgwz = rbjbe(
+                            var measureSizeBackup = seriesBar.m_labelStyle.m_rectTextMeasured;
+                            seriesBar.m_labelStyle.m_rectTextMeasured = rbjbe(
                                 seriesBar.m_aValues[valueIndex].Text, style);
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem cachedDrawNormal =
                                 new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.Charting
                                 seriesBar.m_labelStyle.m_color,
                                 (global::ElvaRo.RenderingDefinitions.Alignment)alignHorizontal, (global::ElvaRo.RenderingDefinitions.Alignment)alignVertical,
                                 seriesBar.m_labelStyle.m_dAngle,
-                                ref seriesBar.m_labelStyle.rbgwz);
+                                ref seriesBar.m_labelStyle.m_rectTextMeasured);
                             cachedDrawNormal.m_rectFTextMeasured =
                                 rbjbe(
                                     seriesBar.m_aValues[valueIndex].Text, style);
@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.Charting
                                         listDrawColoredInterpolatedText);
                                 }
                             }
-                            seriesBar.m_labelStyle.rbgwz = measureSizeBackup;
+                            seriesBar.m_labelStyle.m_rectTextMeasured = measureSizeBackup;
                             if (inStackSegment)
                             {
                                 // This restores the clip saved for segment-aligned labels, so the

@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.Charting
             // The center at (0.5, 0.5) places any gradient's focus in the middle of the rectangle.
             var center = new PointFloat(0.5f, 0.50f);
             RectangleRD rect = new RectangleRD((float)x, (float)y, (float)width, (float)height);
-            this.rbkbs(rect, center, fill, true,
+            this.RenderBorderedFill(rect, center, fill, true,
                 RectangleRD.Empty, 0,
                 BorderType.Inner, borderWidth, borderColor, borderColor);
             this.m_viewXY.rblup = previousArea;

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.Charting
             // Lines are split on LF only. Split always returns at least one element, so
             // titleLines[0] exists even for an empty title.
             string[] titleLines = title.m_strTitleText.Split(new char[1] { Convert.ToChar(10) });
-            global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.rbljs;
+            global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
             int scaleLabelHeight = (int)rbjbe(tawgm.rbqwg(68511), legendBox.rbljr).Height;
             RectangleRD lineBounds = rbjbe(titleLines[0], titleFont);
             int lineHeight = (int)lineBounds.Height;
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting
             }
             LegendBoxSurfaces surfaces = rbjjn(legendBox);
             string[] titleLines = title.m_strTitleText.Split(new char[1] { Convert.ToChar(10) });
-            global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.rbljs;
+            global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
             int lineHeight = (int)rbjbe(titleLines[0], title.m_font).Height;
             int firstRow = titleRows - titleLines.Length;
             ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? rbjke(item, legendBox.rbliu) : legendBox.rbliu;

@@ -324,20 +324,20 @@ namespace ElvaRo.WPF.Charting
                     var iStock = series as ElvaRo.WPF.Charting.SeriesXY.StockSeries;
                     // Both the up fill and the down fill are cached once, in the same way as the
                     // bar fill.
-                    if (iStock.rbnyu == null)
+                    if (iStock.m_fillUpIcon == null)
                     {
-                        iStock.rbnyu = Fill.rbikj(iStock.m_fillUp, true);
-                        if (iStock.rbnyu.m_enumStyle == RectFillStyle.Bitmap)
+                        iStock.m_fillUpIcon = Fill.rbikj(iStock.m_fillUp, true);
+                        if (iStock.m_fillUpIcon.m_enumStyle == RectFillStyle.Bitmap)
                         {
-                            iStock.rbnyu.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+                            iStock.m_fillUpIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                         }
                     }
-                    if (iStock.rbnyv == null)
+                    if (iStock.m_fillDownIcon == null)
                     {
-                        iStock.rbnyv = Fill.rbikj(iStock.m_fillDown, true);
-                        if (iStock.rbnyv.m_enumStyle == RectFillStyle.Bitmap)
+                        iStock.m_fillDownIcon = Fill.rbikj(iStock.m_fillDown, true);
+                        if (iStock.m_fillDownIcon.m_enumStyle == RectFillStyle.Bitmap)
                         {
-                            iStock.rbnyv.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+                            iStock.m_fillDownIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                         }
                     }
                     var area = new RectangleRD(iIconX, iIconY - iIconHeight / 2, iIconWidth, iIconHeight);
@@ -354,22 +354,22 @@ namespace ElvaRo.WPF.Charting
                             // width, each centred on its stick width.
                             rbjfx.rbhmw(
                                 new RectangleRD(iIconX + iIconWidth / 4 - iStock.m_iStickWidth / 2 - 1, iItemY - 2, iStock.m_iStickWidth, iIconHeight - 1),
-                                iStock.rbnyq);
+                                iStock.m_colorStickUp);
                             rbkby(
                                 new RectangleRD(iIconX, iIconY - iIconHeight / 3 - 1, width, 3 * iIconHeight / 4),
-                                iStock.rbnyu, true);
+                                iStock.m_fillUpIcon, true);
                             rbjfx.rbhmw(
                                 new RectangleRD(iIconX + iIconWidth - iIconWidth / 4 - iStock.m_iStickWidth / 2 - 1, iItemY - 2, iStock.m_iStickWidth, iIconHeight - 1),
-                                iStock.rbnyr);
+                                iStock.m_colorStickDown);
                             rbkby(
                                 new RectangleRD(iIconX + iIconWidth / 2, iIconY - iIconHeight / 3 - 1, width, 3 * iIconHeight / 4),
-                                iStock.rbnyv, true);
+                                iStock.m_fillDownIcon, true);
                         }
                         // Candlestick style bars
                         else
                         {
                             var cndlLineStyle = new LineStyle((IChartNode)null);
-                            cndlLineStyle.m_color = iStock.rbnyq;
+                            cndlLineStyle.m_color = iStock.m_colorStickUp;
                             cndlLineStyle.m_dWidth = 2;
                             // Candlestick sticks are 2 px wide and sit at the same quarter
                             // positions. The first tick path runs from a low left tick to a high
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting
                             var ln = iIconX + iIconWidth / 4 - 2;
                             rbjfx.rbhmw(
                                 new RectangleRD(ln, iItemY - 2, 2, iIconHeight - 1),
-                                iStock.rbnyq);
+                                iStock.m_colorStickUp);
 
                             var candlePath = rbjfx.rbhmo(
                                     new[] {
@@ -391,9 +391,9 @@ namespace ElvaRo.WPF.Charting
                             ln = iIconX + iIconWidth - iIconWidth / 4 - 2;
                             rbjfx.rbhmw(
                                 new RectangleRD(ln, iItemY - 2, 2, iIconHeight - 1),
-                                iStock.rbnyr);
+                                iStock.m_colorStickDown);
 
-                            cndlLineStyle.m_color = iStock.rbnyr;
+                            cndlLineStyle.m_color = iStock.m_colorStickDown;
                             // The second candle reuses the line style with the other colour, so
                             // the colour must be set before this path is built.
                             candlePath = rbjfx.rbhmo(

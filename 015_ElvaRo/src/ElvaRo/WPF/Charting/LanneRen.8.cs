@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.Charting
 			IRenderingEngine previousDevice = m_rd;
 			if (force || !IsDeviceTypeIncluded(m_renderOptions.m_deviceType, m_currentDeviceType))
 			{
-				CreateRenderingDevice();
+				RecreateRenderDevice();
 			}
 			// Reports true only when a device exists and differs from the one before the call.
 			return m_rd != null && !ReferenceEquals(previousDevice, m_rd);

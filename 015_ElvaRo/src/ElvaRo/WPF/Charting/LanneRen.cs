@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     m_lockRender.Exit();
                     if (m_status == LightningChart.ChartStatus.Null)
-                        CreateRenderingDevice();
+                        RecreateRenderDevice();
                 }
                 return;
             }
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting
                 // With no valid device, a new one is requested and this frame is skipped.
                 if (m_rd == null || !m_rd.IsValidDevice())
                 {
-                    CreateRenderingDevice();
+                    RecreateRenderDevice();
 
                     lock (m_renderStateLock)
                     {
@@ -702,20 +702,20 @@ namespace ElvaRo.WPF.Charting
                 if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_LOST)
                 {
                     m_status = LightningChart.ChartStatus.DeviceLost;
-                    CreateRenderingDevice();
+                    RecreateRenderDevice();
                 }
                 else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_HUNG)
                 {
-                    CreateRenderingDevice();
+                    RecreateRenderDevice();
                 }
                 else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DRIVER_INTERNAL_ERROR)
                 {
-                    CreateRenderingDevice();
+                    RecreateRenderDevice();
                 }
                 else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_REMOVED)
                 {
                     m_status = LightningChart.ChartStatus.DeviceReset;
-                    CreateRenderingDevice();
+                    RecreateRenderDevice();
                 }
                 else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_NOT_RESET)
                 {
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.Charting
                     // Set again so that RecreateRenderDevice starts from RecreatePending whatever
                     // OnChartSizeChanged left.
                     m_status = LightningChart.ChartStatus.RecreatePending;
-                    CreateRenderingDevice();
+                    RecreateRenderDevice();
                 }
                 else if (ereo == ElvaRo.RenderingDefinitions.RESULT.DEVICE_RESET)
                 {
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting
                         m_status = LightningChart.ChartStatus.DeviceReset;
                     else
                         m_status = LightningChart.ChartStatus.DeviceLost;
-                    CreateRenderingDevice();
+                    RecreateRenderDevice();
                 }
                 else if (ereo != ElvaRo.RenderingDefinitions.RESULT.OK)
                 {
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.Charting
                     // A null reference together with an invalid device is treated as device loss
                     // and only triggers recreation.
                     if (m_rd != null && !m_rd.IsValidDevice())
-                        CreateRenderingDevice();
+                        RecreateRenderDevice();
                     else
                         OnChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, ex.Source, ex.Message, ex.StackTrace, false, ex);
                 }
@@ -768,12 +768,12 @@ namespace ElvaRo.WPF.Charting
                         OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex2.Source, ex2.Message, ex.StackTrace, false, ex2);
                     else
                         OnChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, "I co, ty nam zrobisz: " + ex.Message, ex.StackTrace, false, ex);
-                    CreateRenderingDevice();
+                    RecreateRenderDevice();
                 }
                 else if (ex is RenderDeviceException)
                 {
                     OnChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, "I co, ty nam zrobisz: " + ex.Message, ex.StackTrace, false, ex);
-                    CreateRenderingDevice();
+                    RecreateRenderDevice();
                 }
                 else
                 {
@@ -799,9 +799,9 @@ namespace ElvaRo.WPF.Charting
                     if (use1)
                         m_lastMessageType = MessageType.Unknown;
                     else if (ex1 is SharpDX.SharpDXException)
-                        CreateRenderingDevice();
+                        RecreateRenderDevice();
                     else if (m_status != LightningChart.ChartStatus.RecreatePending)
-                        CreateRenderingDevice();
+                        RecreateRenderDevice();
                 }
             }
 

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting
 		private PointFloat CalculateTitlePosition(BorderedFilledTitle title, ref Alignment horizontalAlignment, ref Alignment verticalAlignment)
 		{
 			horizontalAlignment = Alignment.Center;
-			PointFloat alignment = new PointFloat(title.rbkpp + title.rbkpr, title.rbkpq + title.rbkps); // result unit
+			PointFloat alignment = new PointFloat(title.m_itemDragStartX + title.m_itemDragOffsetX, title.m_itemDragStartY + title.m_itemDragOffsetY); // result unit
 			if (!ChartTools.rbimf(title.rbkqc.m_X))
 			{
 

@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.Charting
                                 break;
                         }
                     }
-                    RectangleRD rect = this.rbjze(legendBox, false);
+                    RectangleRD rect = this.GetLegendContentRectangle(legendBox, false);
                     // Legend shapes are drawn only when the legend rectangle has a positive size.
                     // The shapes are clipped to that rectangle, and the previous clip is restored
                     // afterwards.
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting
                                 break;
                         }
                     }
-                    RectangleRD rect = this.rbjze(legendBox, false);
+                    RectangleRD rect = this.GetLegendContentRectangle(legendBox, false);
                     if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
                     {
                         RectangleRD rectangleRd = this.m_rd.GetClipRect();

@@ -26,11 +26,11 @@ namespace ElvaRo.WPF.Charting
             {
                 series.SetNewParent(m_viewXY);
             }
-            if (!m_viewXY.rblyt(series))
+            if (!m_viewXY.AssignSeriesXAxis(series))
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80083), false);
             }
-            if (!m_viewXY.rblyu(series))
+            if (!m_viewXY.AssignSeriesYAxis(series))
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80024), false);
             }

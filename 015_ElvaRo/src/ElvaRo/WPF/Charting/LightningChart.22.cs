@@ -58,13 +58,13 @@ namespace ElvaRo.WPF.Charting
 
                     // The first check applies to every visible series. The second applies only to
                     // series bound to this X axis.
-                    if (!m_viewXY.rblyt(value))
+                    if (!m_viewXY.AssignSeriesXAxis(value))
                     {
                         throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79235));
                     }
                     if (value.m_axisX == axisX)
                     {
-                        if (!m_viewXY.rblyu(value))
+                        if (!m_viewXY.AssignSeriesYAxis(value))
                         {
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79169));
                         }
@@ -81,10 +81,10 @@ namespace ElvaRo.WPF.Charting
                                 if (clearRectangles)
                                 {
                                     value.UpdateVisibleBars(graphRect);
-                                    if (value.rbncd != null)
+                                    if (value.m_BarSeriesDrawData != null)
                                     {
-                                        value.rbncd.m_rectangles.Clear();
-                                        value.rbncd.rbkzz.Clear();
+                                        value.m_BarSeriesDrawData.m_rectangles.Clear();
+                                        value.m_BarSeriesDrawData.rbkzz.Clear();
                                     }
                                 }
                                 int valueCount = value.m_aValues.Length;
@@ -125,11 +125,11 @@ namespace ElvaRo.WPF.Charting
                     // filled in the second pass. So no shadow is painted over a bar of another
                     // series.
                     series2.UpdateVisibleBars(graphRect);
-                    if (series2.rbncd == null)
+                    if (series2.m_BarSeriesDrawData == null)
                     {
                         return;
                     }
-                    int rectCount = series2.rbncd.m_rectangles.Count;
+                    int rectCount = series2.m_BarSeriesDrawData.m_rectangles.Count;
                     series2.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out height);
                     global::ElvaRo.RenderingEngine.DrawData clipMask = null;
                     // A clip mask is built only when m_aClipAreas is set, from the visible range
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting
                         RectangleRD[] shadowRects = new RectangleRD[rectCount];
                         for (int index = 0; index < rectCount; index++)
                         {
-                            RectangleRD rect = series2.rbncd.m_rectangles[index];
+                            RectangleRD rect = series2.m_BarSeriesDrawData.m_rectangles[index];
                             // A shadow is kept when the bar and its offset copy together reach
                             // into the graph rectangle. For example, with a bar Right of 95, an
                             // offset X of +10 and graphLeft of 100, max(105, 95) = 105 is not
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Charting
                     // The highlight state found this frame is stored on the series in rbivr.
                     series3.rbivr = barHighlighted;
 
-                    int rectCount = series3.rbncd.m_rectangles.Count;
+                    int rectCount = series3.m_BarSeriesDrawData.m_rectangles.Count;
                     if (0 < rectCount)
                     {
                         ColorRD bitmapColor = ColorRD.White;
@@ -268,18 +268,18 @@ namespace ElvaRo.WPF.Charting
                         // The fill list is grown to one entry per rectangle, each built by
                         // Fill.rbikj from the series fill. Entries beyond the rectangle count are
                         // dropped through rbncm, so fill n always belongs to rectangle n.
-                        while (series3.rbncd.rbkzy.Count < rectCount)
+                        while (series3.m_BarSeriesDrawData.rbkzy.Count < rectCount)
                         {
-                            series3.rbncd.rbkzy.Add(Fill.HandleFill(series3.m_fill, true));
+                            series3.m_BarSeriesDrawData.rbkzy.Add(Fill.HandleFill(series3.m_fill, true));
                         }
-                        if (series3.rbncd.rbkzy.Count > series3.rbncd.m_rectangles.Count)
+                        if (series3.m_BarSeriesDrawData.rbkzy.Count > series3.m_BarSeriesDrawData.m_rectangles.Count)
                         {
-                            for (int extraIndex = series3.rbncd.m_rectangles.Count; extraIndex < series3.rbncd.rbkzy.Count; extraIndex++)
+                            for (int extraIndex = series3.m_BarSeriesDrawData.m_rectangles.Count; extraIndex < series3.m_BarSeriesDrawData.rbkzy.Count; extraIndex++)
                             {
-                                series3.rbncm(series3.rbncd.m_rectangles.Count, series3.rbncd.rbkzy.Count - series3.rbncd.m_rectangles.Count);
+                                series3.rbncm(series3.m_BarSeriesDrawData.m_rectangles.Count, series3.m_BarSeriesDrawData.rbkzy.Count - series3.m_BarSeriesDrawData.m_rectangles.Count);
                             }
                         }
-                        int fillCount = series3.rbncd.rbkzy.Count;
+                        int fillCount = series3.m_BarSeriesDrawData.rbkzy.Count;
                         ColorRD mColor = series3.m_fill.m_color;
                         ColorRD gradientColor = series3.m_fill.m_colorGradient;
                         GradientFill m_enumGradientFillType = series3.m_fill.m_enumGradientFillType;
@@ -295,26 +295,26 @@ namespace ElvaRo.WPF.Charting
                                 rbixa++;
                                 for (int n = 0; n < fillCount; n++)
                                 {
-                                    series3.rbncd.rbkzy[n].m_color = mColor.CalculateGradient(rbiwi, 50.0);
-                                    series3.rbncd.rbkzy[n].rbive = gradientColor.CalculateGradient(rbiwi, 50.0);
+                                    series3.m_BarSeriesDrawData.rbkzy[n].m_color = mColor.CalculateGradient(rbiwi, 50.0);
+                                    series3.m_BarSeriesDrawData.rbkzy[n].rbive = gradientColor.CalculateGradient(rbiwi, 50.0);
                                     if (series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        series3.rbncd.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(rbiwi, 50.0);
+                                        series3.m_BarSeriesDrawData.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(rbiwi, 50.0);
                                     }
-                                    series3.rbncd.rbkzy[n].m_enumGradientFillType = m_enumGradientFillType;
+                                    series3.m_BarSeriesDrawData.rbkzy[n].m_enumGradientFillType = m_enumGradientFillType;
                                 }
                             }
                             else if (series3.m_mouseHighlight == Highlight.Simple)
                             {
                                 for (int n = 0; n < fillCount; n++)
                                 {
-                                    series3.rbncd.rbkzy[n].m_color = mColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    series3.rbncd.rbkzy[n].rbive = gradientColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series3.m_BarSeriesDrawData.rbkzy[n].m_color = mColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series3.m_BarSeriesDrawData.rbkzy[n].rbive = gradientColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     if (series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        series3.rbncd.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                        series3.m_BarSeriesDrawData.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     }
-                                    series3.rbncd.rbkzy[n].m_enumGradientFillType = m_enumGradientFillType;
+                                    series3.m_BarSeriesDrawData.rbkzy[n].m_enumGradientFillType = m_enumGradientFillType;
                                 }
                             }
                         }
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.Charting
                                 // Here the mask outline is built from the bar rectangles
                                 // themselves, with the series border width, rather than from the
                                 // whole drawing area.
-                                global::ElvaRo.RenderingEngine.DrawData camera3 = m_rd.MakeRectListDrawData(series3.rbncd.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)series3.m_dBorderWidth, ColorRD.White);
+                                global::ElvaRo.RenderingEngine.DrawData camera3 = m_rd.MakeRectListDrawData(series3.m_BarSeriesDrawData.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)series3.m_dBorderWidth, ColorRD.White);
                                 m_rd.DrawDataAsStencil(camera3);
                                 m_rd.ClearDataFromStencil(clipMask2);
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(camera3);
@@ -342,13 +342,13 @@ namespace ElvaRo.WPF.Charting
                             if (useClipRectangles)
                             {
                                 m_rd.ClearStencil(rbjad, 0);
-                                global::ElvaRo.RenderingEngine.DrawData camera4 = m_rd.MakeRectListDrawData(series3.rbncd.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)series3.m_dBorderWidth, ColorRD.White);
+                                global::ElvaRo.RenderingEngine.DrawData camera4 = m_rd.MakeRectListDrawData(series3.m_BarSeriesDrawData.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)series3.m_dBorderWidth, ColorRD.White);
                                 m_rd.DrawDataAsStencil(camera4);
                                 m_rd.ClearDataFromStencil(clipMask2);
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(camera4);
                             }
                         }
-                        rbjyo(series3.rbncd.m_rectangles, series3.rbncd.rbkzy, 0, (float)series3.m_dBorderWidth, series3.m_colorBorderRD, useClipRectangles);
+                        rbjyo(series3.m_BarSeriesDrawData.m_rectangles, series3.m_BarSeriesDrawData.rbkzy, 0, (float)series3.m_dBorderWidth, series3.m_colorBorderRD, useClipRectangles);
                         if (useClipRectangles)
                         {
                             m_rd.DisableStencil();
@@ -362,9 +362,9 @@ namespace ElvaRo.WPF.Charting
                             series3.m_fill.m_colorGradient = gradientColor;
                             for (int n = 0; n < fillCount; n++)
                             {
-                                series3.rbncd.rbkzy[n].m_color = mColor;
-                                series3.rbncd.rbkzy[n].rbive = gradientColor;
-                                series3.rbncd.rbkzy[n].m_bitmapFill.rbijz = bitmapColor;
+                                series3.m_BarSeriesDrawData.rbkzy[n].m_color = mColor;
+                                series3.m_BarSeriesDrawData.rbkzy[n].rbive = gradientColor;
+                                series3.m_BarSeriesDrawData.rbkzy[n].m_bitmapFill.rbijz = bitmapColor;
                             }
                         }
                     }
@@ -373,11 +373,11 @@ namespace ElvaRo.WPF.Charting
                     global::ElvaRo.RenderingEngine.DrawData.Dispose(clipMask2);
                     for (int rectIndex = 0; rectIndex < rectCount; rectIndex++)
                     {
-                        RectangleRD barRect = series3.rbncd.m_rectangles[rectIndex];
+                        RectangleRD barRect = series3.m_BarSeriesDrawData.m_rectangles[rectIndex];
                         // rbkzz maps each rectangle to the index of its value. A negative entry
                         // means the rectangle index is the value index, so rbkzz[3] = -1 reads
                         // value 3.
-                        int valueIndex = series3.rbncd.rbkzz[rectIndex];
+                        int valueIndex = series3.m_BarSeriesDrawData.rbkzz[rectIndex];
                         if (valueIndex < 0)
                         {
                             valueIndex = rectIndex;

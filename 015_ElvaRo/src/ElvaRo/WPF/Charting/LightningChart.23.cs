@@ -63,11 +63,11 @@ namespace ElvaRo.WPF.Charting
 							if (item.m_bBindToXAxis) {
 								// The offset is subtracted here because it is added back below for
 								// both branches; without this the offset would be applied twice.
-								markerX = xAxis.ValueToCoordPx(item.rbkqc.m_X, false, null) - item.m_offset.m_iX;
+								markerX = xAxis.ValueToCoordPx(item.m_pointMouseMoveValuePosition.m_X, false, null) - item.m_offset.m_iX;
 							} else {
-								markerX = item.rbkpp + item.rbkpr - item.m_offset.m_iX + item.rbnat;
+								markerX = item.m_itemDragStartX + item.m_itemDragOffsetX - item.m_offset.m_iX + item.rbnat;
 							}
-							markerY = item.rbkpq + item.rbkps - item.m_offset.m_iY + item.rbnau;
+							markerY = item.m_itemDragStartY + item.m_itemDragOffsetY - item.m_offset.m_iY + item.rbnau;
 						} else {
 							double xValue;
 							double yValue;
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.Charting
 							if (markerYAxis == null) { markerYAxis = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes[0] : null; }
 							markerXAxis.CoordToValuePx((int) markerX + item.rbnat, out xValue, item.m_bClipInsideGraph);
 							markerYAxis.CoordToValueNonDPI(markerY, out yValue);
-							item.rbkqc = new PointDouble2D(xValue, yValue);
+							item.m_pointMouseMoveValuePosition = new PointDouble2D(xValue, yValue);
 						}
 						// The offset is applied after the data-value round trip, so rbkqc holds
 						// the position without the offset.
@@ -166,8 +166,8 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		private void RenderSeriesEventMarkers(double minimum, double maximum, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, int renderPass, int seriesIndex) {
 			if (!series.AssignHighlightingToProperAxis(m_viewXY)) { series.SetNewParent(m_viewXY); }
-			if (!m_viewXY.rblyt(series)) { throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79111), false); }
-			if (!m_viewXY.rblyu(series)) { throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79049), false); }
+			if (!m_viewXY.AssignSeriesXAxis(series)) { throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79111), false); }
+			if (!m_viewXY.AssignSeriesYAxis(series)) { throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79049), false); }
 			if (series.m_axisY == null || series.m_axisX == null) { return; }
 			float segmentTop;
 			float segmentHeight;
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting
 		/// the rbimf check skip everything, including the hit-test bounds.
 		/// </summary>
 		private void RenderEventMarker<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int renderPass, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts, bool clipHorizontally, bool labelOption, AxisRange clipArea = null) where TStyle : ChartNode {
-			if (ChartTools.rbimf(x) || ChartTools.rbimf(y)) { return; }
+			if (ChartTools.IsNaN(x) || ChartTools.IsNaN(y)) { return; }
 			tawdz style = marker.rbrpa;
 			float lineWidth = (float) style.rblau;
 			m_rd.EnableAntiAlias(style.rblat);
@@ -444,22 +444,22 @@ namespace ElvaRo.WPF.Charting
 					labelY += flagOffsetY;
 					labelX += flagOffsetX;
 				}
-				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.m_font, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment) horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) vertAlignment, marker.m_label.m_dAngle, ref marker.m_label.rbgwz);
+				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.m_font, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment) horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) vertAlignment, marker.m_label.m_dAngle, ref marker.m_label.m_rectTextMeasured);
 				if (marker.m_label.m_shadow != null) {
 					labelTexts.AddRange(marker.m_label.m_shadow.rblgf(labelText));
 				}
 				labelTexts.Add(labelText);
 				// The measured label size is cached in rbgwz and measured again only while it is
 				// Empty.
-				if (marker.m_label.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty) {
-					marker.m_label.rbgwz = rbjbe(marker.m_label.m_strTitleText, marker.m_label.m_font);
+				if (marker.m_label.m_rectTextMeasured == ElvaRo.RenderingDefinitions.RectangleRD.Empty) {
+					marker.m_label.m_rectTextMeasured = rbjbe(marker.m_label.m_strTitleText, marker.m_label.m_font);
 				}
-				labelText.m_rectFTextMeasured = marker.m_label.rbgwz;
+				labelText.m_rectFTextMeasured = marker.m_label.m_rectTextMeasured;
 				ElvaRo.RenderingDefinitions.PointFloat labelCenter = rbjol(labelText, rbjbe);
 				// The label rectangle is centered on the anchor point that rbjol computes from the
 				// alignment. It is used for the label fill and border, and its integer copy in
 				// rbnbe is kept on the label.
-				ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(labelCenter.X - marker.m_label.rbgwz.Width / 2f, labelCenter.Y - marker.m_label.rbgwz.Height / 2f, (float) marker.m_label.rbgwz.Width, (float) marker.m_label.rbgwz.Height);
+				ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(labelCenter.X - marker.m_label.m_rectTextMeasured.Width / 2f, labelCenter.Y - marker.m_label.m_rectTextMeasured.Height / 2f, (float) marker.m_label.m_rectTextMeasured.Width, (float) marker.m_label.m_rectTextMeasured.Height);
 				FillShape(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), marker.m_label.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float) marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2, labelOption);
 				marker.m_label.rbnbe.X = (int) labelRect.X;
 				marker.m_label.rbnbe.Y = (int) labelRect.Y;

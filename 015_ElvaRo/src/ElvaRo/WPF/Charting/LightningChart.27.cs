@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Charting
 						// moved onto the nearer edge of a scale break that contains it. For
 						// example, with a break from 10 to 20 and a value of 12, the break begins
 						// at 10, so the cursor lands there. At an exact tie the end edge wins.
-						if (ChartTools.rbimf(xCoord) && lineSeriesCursor.m_axisX.HasScaleBreaksInRange(segment))
+						if (ChartTools.IsNaN(xCoord) && lineSeriesCursor.m_axisX.HasScaleBreaksInRange(segment))
 						{
 							ElvaRo.WPF.Charting.Axes.ScaleBreak scaleBreak = lineSeriesCursor.m_axisX.FindScaleBreakAt(lineSeriesCursor.m_dXValue);
 							if (scaleBreak != null)
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.Charting
 						// Everything below runs only when the coordinate is not flagged by the
 						// check. A cursor whose value still cannot be placed draws nothing, and
 						// its hit list is still cleared.
-						if (!ChartTools.rbimf(xCoord))
+						if (!ChartTools.IsNaN(xCoord))
 						{
 							// The series are searched when the cursor uses a tracking style or
 							// snaps to points. The crosshairs and points are clipped to the graph
@@ -561,27 +561,27 @@ namespace ElvaRo.WPF.Charting
 								{
 									axisY = this.m_viewXY.m_listYAxes[0];
 								}
-								markerX = xAxis.ValueToCoord(chartEventMarker.rbkqc.m_X, true);
-								markerY = axisY.ValueToCoordNonDPI(chartEventMarker.rbkqc.m_Y);
+								markerX = xAxis.ValueToCoord(chartEventMarker.m_pointMouseMoveValuePosition.m_X, true);
+								markerY = axisY.ValueToCoordNonDPI(chartEventMarker.m_pointMouseMoveValuePosition.m_Y);
 							}
 							else
 							{
 								if (chartEventMarker.m_bBindToXAxis)
 								{
-									markerX = xAxis.ValueToCoord(chartEventMarker.rbkqc.m_X, true);
+									markerX = xAxis.ValueToCoord(chartEventMarker.m_pointMouseMoveValuePosition.m_X, true);
 								}
 								else
 								{
-									markerX = (float)(chartEventMarker.rbkpp + chartEventMarker.rbkpr - chartEventMarker.m_offset.m_iX + chartEventMarker.rbnat);
+									markerX = (float)(chartEventMarker.m_itemDragStartX + chartEventMarker.m_itemDragOffsetX - chartEventMarker.m_offset.m_iX + chartEventMarker.rbnat);
 								}
 								ElvaRo.WPF.Charting.Axes.AxisY axisY2 = chartEventMarker.m_axisY;
 								if (axisY2 != null)
 								{
-									markerY = axisY2.ValueToCoordNonDPI(chartEventMarker.rbkqc.m_Y);
+									markerY = axisY2.ValueToCoordNonDPI(chartEventMarker.m_pointMouseMoveValuePosition.m_Y);
 								}
 								else
 								{
-									markerY = (float)(chartEventMarker.rbkpq + chartEventMarker.rbkps - chartEventMarker.m_offset.m_iY + chartEventMarker.rbnau);
+									markerY = (float)(chartEventMarker.m_itemDragStartY + chartEventMarker.m_itemDragOffsetY - chartEventMarker.m_offset.m_iY + chartEventMarker.rbnau);
 								}
 							}
 						}
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		private void rbkam<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int pass, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels, bool clipToRange) where TStyle : ChartNode
 		{
-			if (ChartTools.rbimf(x) || ChartTools.rbimf(y))
+			if (ChartTools.IsNaN(x) || ChartTools.IsNaN(y))
 			{
 				return;
 			}
@@ -770,7 +770,7 @@ namespace ElvaRo.WPF.Charting
 					labelY += (float)flagOffsetY;
 					labelX += (float)flagOffsetX;
 				}
-				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.m_font, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)enumHorizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)enumVerticalAlignment, marker.m_label.m_dAngle, ref marker.m_label.rbgwz);
+				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.m_font, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)enumHorizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)enumVerticalAlignment, marker.m_label.m_dAngle, ref marker.m_label.m_rectTextMeasured);
 				labelItem.m_rectFTextMeasured = this.rbjbe(marker.m_label.m_strTitleText, marker.m_label.m_font);
 				if (marker.m_label.m_shadow != null)
 				{
@@ -780,10 +780,10 @@ namespace ElvaRo.WPF.Charting
 				// The size stored on the label is measured with a font scaled to 90%. That size
 				// then sets the background rectangle centred on the label's anchor.
 				global::ElvaRo.RenderingDefinitions.SharedFont labelFont = new global::ElvaRo.RenderingDefinitions.SharedFont(marker.m_label.m_font, marker.m_label.m_font.rbegt * 0.9f);
-				marker.m_label.rbgwz = this.rbjbe(marker.m_label.m_strTitleText, labelFont);
+				marker.m_label.m_rectTextMeasured = this.rbjbe(marker.m_label.m_strTitleText, labelFont);
 				ElvaRo.RenderingDefinitions.PointFloat labelCenter = this.rbjol(labelItem, this.rbjbe);
-				ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)labelCenter.X - (double)marker.m_label.rbgwz.Width / 2.0), (float)((double)labelCenter.Y - (double)marker.m_label.rbgwz.Height / 2.0), marker.m_label.rbgwz.Width, marker.m_label.rbgwz.Height);
-				this.rbkbs(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), marker.m_label.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float)marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2);
+				ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)labelCenter.X - (double)marker.m_label.m_rectTextMeasured.Width / 2.0), (float)((double)labelCenter.Y - (double)marker.m_label.m_rectTextMeasured.Height / 2.0), marker.m_label.m_rectTextMeasured.Width, marker.m_label.m_rectTextMeasured.Height);
+				this.RenderBorderedFill(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), marker.m_label.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float)marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2);
 			}
 		}
     }

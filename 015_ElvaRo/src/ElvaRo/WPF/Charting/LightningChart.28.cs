@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.Charting
 								{
 									// Rectangles left over from the previous frame are cleared
 									// before the layout fills them again.
-									series.m_renderGraphData.m_rectangles.Clear();
+									series.m_BarSeriesDrawData.m_rectangles.Clear();
 									selectedBarSeries.Add(series);
 
 									// The longest value array sets how many bar positions the
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting
 				// Draw shadows
 				foreach (BarSeries series in (m_viewXY.m_bApplyZIndex ? selectedBarSeries.OrderBy(s => s.m_iZIndex).ToList() : selectedBarSeries))
 				{
-					int seriesRectangleCount = series.m_renderGraphData.m_rectangles.Count;
+					int seriesRectangleCount = series.m_BarSeriesDrawData.m_rectangles.Count;
 					// The series' own Y axis segment is read again here, because top may still
 					// hold another axis's value.
 					series.m_axisY.GetGraphSegmentTopAndHeight(out top, out graphSegmentHeight);
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.Charting
 						RectangleRD rect;
 						for (int count = 0; count < seriesRectangleCount; count++)
 						{
-							rect = series.m_renderGraphData.m_rectangles[count];
+							rect = series.m_BarSeriesDrawData.m_rectangles[count];
 							float offsetX = series.m_shadow.m_offset.m_iX;
 							float offsetY = series.m_shadow.m_offset.m_iY;
 							// A shadow is kept if either the bar or its offset copy overlaps the
@@ -258,27 +258,27 @@ namespace ElvaRo.WPF.Charting
 						series.m_highLightColor.ChangeBrightnessRelative(ColorRD.Black, 50d);
 					}
 					series.m_bIsSeriesCurrentlyHighlighted = highLighted;
-					int seriesRectangleCount = series.m_renderGraphData.m_rectangles.Count;
+					int seriesRectangleCount = series.m_BarSeriesDrawData.m_rectangles.Count;
 
 					if (seriesRectangleCount > 0)
 					{
 						//ensure there are enough bar fills
-						while (series.m_renderGraphData.m_fAreas.Count < seriesRectangleCount)
+						while (series.m_BarSeriesDrawData.m_fAreas.Count < seriesRectangleCount)
 						{
-							series.m_renderGraphData.m_fAreas.Add(Fill.CloneWithoutGradientStops(series.m_fill, true));
+							series.m_BarSeriesDrawData.m_fAreas.Add(Fill.CloneWithoutGradientStops(series.m_fill, true));
 						}
 
 						// Extra fills beyond the rectangle count are removed, so that both lists
 						// end up the same length.
-						if (series.m_renderGraphData.m_fAreas.Count > series.m_renderGraphData.m_rectangles.Count)
+						if (series.m_BarSeriesDrawData.m_fAreas.Count > series.m_BarSeriesDrawData.m_rectangles.Count)
 						{
-							for (int i = series.m_renderGraphData.m_rectangles.Count; i < series.m_renderGraphData.m_fAreas.Count; i++)
+							for (int i = series.m_BarSeriesDrawData.m_rectangles.Count; i < series.m_BarSeriesDrawData.m_fAreas.Count; i++)
 							{
-								series.RemoveBarFill(series.m_renderGraphData.m_rectangles.Count, series.m_renderGraphData.m_fAreas.Count - series.m_renderGraphData.m_rectangles.Count);
+								series.RemoveBarFill(series.m_BarSeriesDrawData.m_rectangles.Count, series.m_BarSeriesDrawData.m_fAreas.Count - series.m_BarSeriesDrawData.m_rectangles.Count);
 							}
 						}
 
-						int bCount = series.m_renderGraphData.m_fAreas.Count;
+						int bCount = series.m_BarSeriesDrawData.m_fAreas.Count;
 
 						// The original colors are saved so that highlight tinting can be undone
 						// after drawing. Otherwise the brightening would build up from frame to
@@ -298,20 +298,20 @@ namespace ElvaRo.WPF.Charting
 								rbixa++;
 								for (int i = 0; i < bCount; i++)
 								{
-									series.m_renderGraphData.m_fAreas[i].m_color = backupStartColor.ChangeBrightnessRelative(rbiwi, 50d);
-									series.m_renderGraphData.m_fAreas[i].m_endColor = backupEndColor.ChangeBrightnessRelative(rbiwi, 50d);
-									series.m_renderGraphData.m_fAreas[i].m_bitmapFill.m_color = backupBitmapFill.ChangeBrightnessRelative(rbiwi, 50d);
-									series.m_renderGraphData.m_fAreas[i].m_enumGradientFillType = oldgf;
+									series.m_BarSeriesDrawData.m_fAreas[i].m_color = backupStartColor.ChangeBrightnessRelative(rbiwi, 50d);
+									series.m_BarSeriesDrawData.m_fAreas[i].m_endColor = backupEndColor.ChangeBrightnessRelative(rbiwi, 50d);
+									series.m_BarSeriesDrawData.m_fAreas[i].m_bitmapFill.m_color = backupBitmapFill.ChangeBrightnessRelative(rbiwi, 50d);
+									series.m_BarSeriesDrawData.m_fAreas[i].m_enumGradientFillType = oldgf;
 								}
 							}
 							else if (series.m_mouseHighlight == Highlight.Simple)
 							{
 								for (int i = 0; i < bCount; i++)
 								{
-									series.m_renderGraphData.m_fAreas[i].m_color = backupStartColor.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
-									series.m_renderGraphData.m_fAreas[i].m_endColor = backupEndColor.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
-									series.m_renderGraphData.m_fAreas[i].m_bitmapFill.m_color = backupBitmapFill.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
-									series.m_renderGraphData.m_fAreas[i].m_enumGradientFillType = oldgf;
+									series.m_BarSeriesDrawData.m_fAreas[i].m_color = backupStartColor.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
+									series.m_BarSeriesDrawData.m_fAreas[i].m_endColor = backupEndColor.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
+									series.m_BarSeriesDrawData.m_fAreas[i].m_bitmapFill.m_color = backupBitmapFill.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
+									series.m_BarSeriesDrawData.m_fAreas[i].m_enumGradientFillType = oldgf;
 								}
 							}
 						}
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.Charting
 
 						// Fill and rectangle counts match at this point, so each bar gets its own
 						// fill.
-						DrawBarFills(series.m_renderGraphData.m_rectangles, series.m_renderGraphData.m_fAreas, 0, (float)series.m_dBorderWidth, series.m_highLightColor, false);
+						DrawBarFills(series.m_BarSeriesDrawData.m_rectangles, series.m_BarSeriesDrawData.m_fAreas, 0, (float)series.m_dBorderWidth, series.m_highLightColor, false);
 
 						// color restoration
 						if (highLighted)
@@ -354,9 +354,9 @@ namespace ElvaRo.WPF.Charting
 
 							for (int i = 0; i < bCount; i++)
 							{
-								series.m_renderGraphData.m_fAreas[i].m_color = backupStartColor;
-								series.m_renderGraphData.m_fAreas[i].m_endColor = backupEndColor;
-								series.m_renderGraphData.m_fAreas[i].m_bitmapFill.m_color = backupBitmapFill;
+								series.m_BarSeriesDrawData.m_fAreas[i].m_color = backupStartColor;
+								series.m_BarSeriesDrawData.m_fAreas[i].m_endColor = backupEndColor;
+								series.m_BarSeriesDrawData.m_fAreas[i].m_bitmapFill.m_color = backupBitmapFill;
 							}
 						}
 					}
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting
 					// draw bar labels
 					for (int i = 0; i < seriesRectangleCount; i++)
 					{
-						RectangleRD barArea = series.m_renderGraphData.m_rectangles[i];
+						RectangleRD barArea = series.m_BarSeriesDrawData.m_rectangles[i];
 
 						// Bars narrower than one unit get no label. This also skips the
 						// out-of-view shadow placeholders' counterpart bars with zero width.
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.Charting
 							continue;
 						// A negative label index means the label uses the bar's own position as
 						// the value index.
-						int valueIndex = series.m_renderGraphData.labelindices[i];
+						int valueIndex = series.m_BarSeriesDrawData.labelindices[i];
 						if (valueIndex < 0)
 							valueIndex = i;
 						if (series.m_labelStyle.m_bVisible && series.m_aValues[valueIndex].Text != null && series.m_aValues[valueIndex].Text.Length > 0)

@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.Charting
             {
                 series.SetNewParent(m_viewXY);
             }
-            if (!m_viewXY.rblyt(series))
+            if (!m_viewXY.AssignSeriesXAxis(series))
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80468), false);
             }
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
             {
                 return;
             }
-            if (!m_viewXY.rblyu(series))
+            if (!m_viewXY.AssignSeriesYAxis(series))
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80490), false);
             }
@@ -528,14 +528,14 @@ namespace ElvaRo.WPF.Charting
 
                                     if (segment == 0)
                                     {
-                                        previousFormat = 0 < series.rbnug[layerIndex].rblaf.Count ? m_rd.rbrei(series.rbnug[layerIndex].rblaf[0]) : default(global::ElvaRo.RenderingDefinitions.LineDrawDataType);
+                                        previousFormat = 0 < series.rbnug[layerIndex].rblaf.Count ? m_rd.GetDDType(series.rbnug[layerIndex].rblaf[0]) : default(global::ElvaRo.RenderingDefinitions.LineDrawDataType);
                                     }
                                     else
                                     {
                                         if (series.rbnuh != null &&
                                             0 < series.rbnuh.Count)
                                         {
-                                            previousFormat = m_rd.rbrei(series.rbnuh[0]);
+                                            previousFormat = m_rd.GetDDType(series.rbnuh[0]);
                                         }
                                     }
 
@@ -1029,17 +1029,17 @@ namespace ElvaRo.WPF.Charting
             {
                 return;
             }
-            if (series.rbnyt == 0)
+            if (series.m_iDataCount == 0)
             {
                 return;
             }
 
-            if (!m_viewXY.rblyt(series))
+            if (!m_viewXY.AssignSeriesXAxis(series))
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80425), false);
             }
 
-            if (!m_viewXY.rblyu(series))
+            if (!m_viewXY.AssignSeriesYAxis(series))
             {
                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80363), false);
             }

@@ -5,15 +5,15 @@ using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.WPF.Charting
 {
-	// The creation of the chart's engine (m_rd). InitializeRenderingDevice (LanneRen.8) calls
-	// CreateRenderingDevice and compares m_currentDeviceType, GetLastEngineInitResults (LightningChart.5)
-	// copies rbjby and RenderOptionsCommon reads ActiveDeviceType; no copy of the chart declares them
-	// (016 calls the method RecreateRenderDevice and holds none). The attempt follows the MVVM
-	// flavour's engineInit (018 LanneRen.5): the candidates in the order the device type gives, the
-	// first whose Initialize returns true is kept, each failed one is disposed, every attempt is
-	// recorded, and a RenderDeviceCreateFailed message tells that none could be made. The engines are
-	// the core's: RenderingEngine11 (Direct3D 11, WARP for software) and RenderingEngine9; whether
-	// Direct3D is there is the core's Initialize's answer.
+	// The creation of the chart's engine (m_rd). InitializeRenderingDevice (LanneRen.8) and LanneRen
+	// call RecreateRenderDevice (016 calls it so too and holds none); LanneRen.8 compares
+	// m_currentDeviceType, GetLastEngineInitResults (LightningChart.5) copies rbjby and
+	// RenderOptionsCommon reads ActiveDeviceType; no copy of the chart declares them. The attempt
+	// follows the MVVM flavour's engineInit (018 LanneRen.5): the candidates in the order the device
+	// type gives, the first whose Initialize returns true is kept, each failed one is disposed, every
+	// attempt is recorded, and a RenderDeviceCreateFailed message tells that none could be made. The
+	// engines are the core's: RenderingEngine11 (Direct3D 11, WARP for software) and RenderingEngine9;
+	// whether Direct3D is there is the core's Initialize's answer.
 	public sealed partial class LightningChart
 	{
 		// The device type of the engine in m_rd (016's m_deviceTypeCurrent).
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Charting
 			return Array.IndexOf(GetDeviceCandidates(requested), active) >= 0;
 		}
 
-		private void CreateRenderingDevice()
+		private void RecreateRenderDevice()
 		{
 			if (m_renderOptions == null)
 			{

@@ -24,6 +24,9 @@ namespace ElvaRo.WPF.Charting
 		// The 3D view being drawn (m_view3D or m_viewPie3D), set when the active view binds its renderers.
 		internal View3DBase rbiwc;
 
+		// The active view (016's m_activeView), set with the chart type.
+		internal ViewBase rbiwd;
+
 		// Graph margins: left and top beside the declared right and bottom (rbjez, rbjfa).
 		internal int rbjex;
 		internal int rbjey;

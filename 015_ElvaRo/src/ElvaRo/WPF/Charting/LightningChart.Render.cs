@@ -69,15 +69,15 @@ namespace ElvaRo.WPF.Charting
 		{
 			// Size is measured only while empty, so callers that change the text must reset it
 			// first.
-			if (title.rbgwz == RectangleRD.Empty)
-			{ title.rbgwz = rbjbe(title.m_strTitleText, title.m_font); }
+			if (title.m_rectTextMeasured == RectangleRD.Empty)
+			{ title.m_rectTextMeasured = rbjbe(title.m_strTitleText, title.m_font); }
 
 			List<RenderingEngineBase.jkwrj> rtd = new List<RenderingEngineBase.jkwrj>();
 
 			// move text onto given position
 			RenderingDefinitions.PointFloat p = new RenderingDefinitions.PointFloat(posn.X, posn.Y);
 			RenderingEngineBase.jkwrj lc = new RenderingEngineBase.jkwrj(title, title, title.m_strTitleText, p, 
-				title.m_font, title.m_color, LabelAlignment.Center, LabelAlignment.Center, title.m_dAngle, ref title.rbgwz);
+				title.m_font, title.m_color, LabelAlignment.Center, LabelAlignment.Center, title.m_dAngle, ref title.m_rectTextMeasured);
 
 			if (title == rbiwc.mibMouseOn.Item && title.m_mouseHighlight != Highlight.OFF)
 			{
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting
 			rtd.Add(lc);
 
 			RenderingDefinitions.PointFloat pf = this.rbjol(lc, rbjbe);
-			RectangleRD rect = new RectangleRD(pf.X - title.rbgwz.Width / 2, pf.Y - title.rbgwz.Height / 2,  title.rbgwz.Width,  title.rbgwz.Height);
+			RectangleRD rect = new RectangleRD(pf.X - title.m_rectTextMeasured.Width / 2, pf.Y - title.m_rectTextMeasured.Height / 2,  title.m_rectTextMeasured.Width,  title.m_rectTextMeasured.Height);
 
 			// for tooltip checking
 			title.rbnbe.X = (int)rect.Location.X;
@@ -767,8 +767,8 @@ namespace ElvaRo.WPF.Charting
 
 		private void RenderPieSlices()
 		{
-			m_rd.SetTransform(rdt.rbgpq, m_viewPie3D.m_camera.rbmli);
-			m_rd.SetTransform(rdt.rbgpr, m_viewPie3D.m_camera.rbmll);
+			m_rd.SetTransform(rdt.rbgpq, m_viewPie3D.m_camera.viewMatrix);
+			m_rd.SetTransform(rdt.rbgpr, m_viewPie3D.m_camera.projMatrix);
 
 			// The wireframe flag is read before drawing; when set, depth is cleared again after
 			// the edges.
@@ -835,7 +835,7 @@ namespace ElvaRo.WPF.Charting
 				if (itemPie.rbmka)
 				{ itemPie.RecalculatePie(sumAngle, angleEnd, width, height, depth); }
 
-				itemPie.rbmjz.rbmjp(m_viewPie3D.m_camera.rbmlk);
+				itemPie.rbmjz.rbmjp(m_viewPie3D.m_camera.cameraLocation);
 				listDistanceSorter.Add(itemPie.rbmjz);
 
 				// end angle is new start angle
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.Charting
 			listDistanceSorter.Sort(new Comparison<PieItemAssistData>(CompareBackToFront));
 
 			RDLight3DList lights = rbjqd(m_viewPie3D);
-			m_rd.SetLighting(lights, m_viewPie3D.m_camera.rbmlk);
+			m_rd.SetLighting(lights, m_viewPie3D.m_camera.cameraLocation);
 			m_rd.SetRenderState(RDE.SpecularHighlight, true);
 
 			int cSorted = listDistanceSorter.Count;
@@ -972,7 +972,7 @@ namespace ElvaRo.WPF.Charting
 				String strTitleText = itemPie.m_title.m_strTitleText;
 
 				// recalculate title size
-				itemPie.m_title.rbgwz = RectangleRD.Empty;
+				itemPie.m_title.m_rectTextMeasured = RectangleRD.Empty;
 
 
 				// Value and percent styles overwrite the title text only for this draw; the user
@@ -1016,11 +1016,11 @@ namespace ElvaRo.WPF.Charting
 			int iFront1, iFront2 = 0;
 
 
-			scalar1 = Vector3.Dot(idrPieItemAD.m_pointCenterRotated, m_viewPie3D.m_camera.rbmlk);
-			scalar2 = Vector3.Dot(idrPieItemAD2.m_pointCenterRotated, m_viewPie3D.m_camera.rbmlk);
+			scalar1 = Vector3.Dot(idrPieItemAD.m_pointCenterRotated, m_viewPie3D.m_camera.cameraLocation);
+			scalar2 = Vector3.Dot(idrPieItemAD2.m_pointCenterRotated, m_viewPie3D.m_camera.cameraLocation);
 
-			scalar3 = Vector3.Dot(idrPieItemAD.m_pointCenterTop, m_viewPie3D.m_camera.rbmlk);
-			scalar4 = Vector3.Dot(idrPieItemAD2.m_pointCenterTop, m_viewPie3D.m_camera.rbmlk);
+			scalar3 = Vector3.Dot(idrPieItemAD.m_pointCenterTop, m_viewPie3D.m_camera.cameraLocation);
+			scalar4 = Vector3.Dot(idrPieItemAD2.m_pointCenterTop, m_viewPie3D.m_camera.cameraLocation);
 
 			iBack1 = (0 < scalar1) ? 1 : 0;
 			iBack2 = (0 < scalar2) ? 1 : 0;

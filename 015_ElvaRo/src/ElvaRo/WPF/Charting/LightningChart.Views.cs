@@ -34,6 +34,41 @@ namespace ElvaRo.WPF.Charting
 			m_chartOptions = new ChartOptions(this);
 			m_fillBackground = new Fill(this);
 			m_title = new Titles.ChartTitle(this);
+			SetActiveView(m_chartType);
+		}
+
+		// The view objects of the chart type (016's SetActiveView): rbiwd the active view, rbiwc the 3D view
+		// that 3D drawing uses (the 3D view itself for the 2D views).
+		private void SetActiveView(ActiveView value)
+		{
+			m_chartType = value;
+			switch (value)
+			{
+				case ActiveView.View3D:
+					rbiwc = m_view3D;
+					rbiwd = m_view3D;
+					break;
+				case ActiveView.ViewPie3D:
+					rbiwc = m_viewPie3D;
+					rbiwd = m_viewPie3D;
+					break;
+				case ActiveView.ViewXY:
+					rbiwc = m_view3D;
+					rbiwd = m_viewXY;
+					break;
+				case ActiveView.ViewPolar:
+					rbiwc = m_view3D;
+					rbiwd = m_viewPolar;
+					break;
+				case ActiveView.ViewSmith:
+					rbiwc = m_view3D;
+					rbiwd = m_viewSmith;
+					break;
+				default:
+					rbiwc = m_view3D;
+					rbiwd = null;
+					break;
+			}
 		}
 
 		/// <summary>XY view.</summary>
@@ -59,7 +94,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				if (m_chartType != value)
 				{
-					m_chartType = value;
+					SetActiveView(value);
 					RequestInvalidate();
 				}
 			}

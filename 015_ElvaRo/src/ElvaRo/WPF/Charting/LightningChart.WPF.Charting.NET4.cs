@@ -340,7 +340,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         Fill shadowFill = new Fill((IChartNode)null);
                         shadowFill.m_color = annotation.m_shadow.m_color;
                         shadowFill.m_enumGradientFillType = GradientFill.Solid;
-                        this.rbkbs(
+                        this.RenderBorderedFill(
                             shadowRect,
                             annotation.m_pnRenderFillAnchor,
                             shadowFill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
@@ -398,7 +398,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             this.rbjfx.rbhmi();
                             ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - size.Width / 2, center.Y - size.Height / 2, size.Width, size.Height);
 
-                            this.rbkbs(
+                            this.RenderBorderedFill(
                                 fillRect,
                                 annotation.m_pnRenderFillAnchor,
                                 annotation.m_fill,
@@ -472,7 +472,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // The border fill takes the border line colour on every draw, so the colour set on the
             // fill itself is overwritten.
             annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.m_color;
-            this.rbkbs(borderRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5F, 0.5F), annotation.m_fillBorder, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
+            this.RenderBorderedFill(borderRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5F, 0.5F), annotation.m_fillBorder, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
             this.rbjfx.rbhmk();
         }
     }

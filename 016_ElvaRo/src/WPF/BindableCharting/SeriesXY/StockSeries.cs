@@ -21,10 +21,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 		internal SeriesTitle m_title;
 		/// <summary>
-		/// Data points; m_iDataCount is their count.
+		/// Data points; m_iActualDataCount is their count.
 		/// </summary>
 		internal StockSeriesData[] m_aDataPoints = new StockSeriesData[0];
-		internal int m_iDataCount = 0;
+		internal int m_iActualDataCount = 0;
 		internal Fill m_fillUp;
 		internal Fill m_fillDown;
 		internal Border m_border;
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				m_aDataPoints = value ?? new StockSeriesData[0];
-				m_iDataCount = m_aDataPoints.Length;
+				m_iActualDataCount = m_aDataPoints.Length;
 				InvalidateChart(0x20, "");
 			}
 		}
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		[Browsable(false)]
 		public int DataCount
 		{
-			get { return m_iDataCount; }
+			get { return m_iActualDataCount; }
 		}
 
 		/// <summary>
@@ -400,11 +400,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			}
 			// The array holds exactly the data, so DataPoints returns no unused entries; callers
 			// write into it in place (the last bar's update) and then call InvalidateData.
-			StockSeriesData[] grown = new StockSeriesData[m_iDataCount + points.Length];
-			Array.Copy(m_aDataPoints, grown, m_iDataCount);
+			StockSeriesData[] grown = new StockSeriesData[m_iActualDataCount + points.Length];
+			Array.Copy(m_aDataPoints, grown, m_iActualDataCount);
 			m_aDataPoints = grown;
-			Array.Copy(points, 0, m_aDataPoints, m_iDataCount, points.Length);
-			m_iDataCount += points.Length;
+			Array.Copy(points, 0, m_aDataPoints, m_iActualDataCount, points.Length);
+			m_iActualDataCount += points.Length;
 			if (invalidateChart)
 			{
 				InvalidateChart(0x20, "");
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		public override void Clear()
 		{
 			m_aDataPoints = new StockSeriesData[0];
-			m_iDataCount = 0;
+			m_iActualDataCount = 0;
 			FreeDrawData(false);
 		}
 
@@ -425,12 +425,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		{
 			xMin = 0;
 			xMax = 0;
-			if (m_iDataCount == 0 || m_axisX == null)
+			if (m_iActualDataCount == 0 || m_axisX == null)
 			{
 				return false;
 			}
 			xMin = m_axisX.DateTimeToAxisValue(m_aDataPoints[0].Date);
-			xMax = m_axisX.DateTimeToAxisValue(m_aDataPoints[m_iDataCount - 1].Date);
+			xMax = m_axisX.DateTimeToAxisValue(m_aDataPoints[m_iActualDataCount - 1].Date);
 			return true;
 		}
 
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				return false;
 			}
 			bool bFound = false;
-			for (int i = 0; i < m_iDataCount; i++)
+			for (int i = 0; i < m_iActualDataCount; i++)
 			{
 				double x = m_axisX.DateTimeToAxisValue(m_aDataPoints[i].Date);
 				if (x < xRangeMin || x > xRangeMax)
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				return false;
 			}
 			float halfWidth = Math.Max(m_iItemWidth, m_iStickWidth) / 2f;
-			for (int i = 0; i < m_iDataCount; i++)
+			for (int i = 0; i < m_iActualDataCount; i++)
 			{
 				float x = m_axisX.ValueToCoord(m_axisX.DateTimeToAxisValue(m_aDataPoints[i].Date), false);
 				if (Math.Abs(x - m_iMouseX) > halfWidth)
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		public void DeletePointsBeforeX(double xLimit, Axes.AxisX axisX, bool compactMemory)
 		{
 			int iDelete = 0;
-			while (iDelete < m_iDataCount && axisX.DateTimeToAxisValue(m_aDataPoints[iDelete].Date) < xLimit)
+			while (iDelete < m_iActualDataCount && axisX.DateTimeToAxisValue(m_aDataPoints[iDelete].Date) < xLimit)
 			{
 				iDelete++;
 			}
@@ -518,10 +518,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			{
 				return;
 			}
-			StockSeriesData[] kept = new StockSeriesData[m_iDataCount - iDelete];
+			StockSeriesData[] kept = new StockSeriesData[m_iActualDataCount - iDelete];
 			Array.Copy(m_aDataPoints, iDelete, kept, 0, kept.Length);
 			m_aDataPoints = kept;
-			m_iDataCount = kept.Length;
+			m_iActualDataCount = kept.Length;
 			m_iClosestIndex = -1;
 			InvalidateChart(0x20, "");
 		}

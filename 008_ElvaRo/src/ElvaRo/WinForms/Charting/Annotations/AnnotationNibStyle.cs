@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         void SetColor(ref System.Windows.Media.Color col, System.Windows.Media.Color value, ref ColorRD clr)
         {
- 	        ChartTools.SetColor(ref col, value, ref clr);
+ 	        ChartTools.AssignColorUI(ref col, value, ref clr);
             m_iAlpha = clr.A;
         }
         /// <summary>

@@ -26,6 +26,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 	[Description("Base class for polar axes.")]
 	public class AxisPolarBase : AxisRoundBase
 	{
+		// What a mouse drag on the axis moves: the axis, the circumference or one end of the scale.
+		internal enum State { Idle, DragAxis, DragCircumference, DragScaleMin, DragScaleMax }
+
+		[NonSerialized]
+		internal State m_state = State.Idle;
+
 		#region Exposed dependency properties
 		/// <summary>
 		/// Inner margin. This is a dependency property.
@@ -858,7 +864,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private void CreateMajorTickStyle()
 		{
 			m_majorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 8};
-			ChartTools.SetColor(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_color);
+			ChartTools.AssignColorUI(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.natja);
 			m_majorTickStyle.m_enumAlignment = Alignment.Near;
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_majorTickStyle.m_iLineLength);
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -874,8 +880,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_minorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 6};
 
 			// Minor ticks use the major tick colour at half alpha.
-			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_color.A / 2, (int)m_majorTickStyle.m_color.R, (int)m_majorTickStyle.m_color.G, (int)m_majorTickStyle.m_color.B)).ToPlatColor();
-			ChartTools.SetColor(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.m_color);
+			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.natja.A / 2, (int)m_majorTickStyle.natja.R, (int)m_majorTickStyle.natja.G, (int)m_majorTickStyle.natja.B)).ToPlatColor();
+			ChartTools.AssignColorUI(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.natja);
 			m_minorTickStyle.m_enumAlignment = Alignment.Near;
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_minorTickStyle.m_iLineLength);
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);
@@ -891,8 +897,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_majorGrid = new GridOptionsRound((IChartNode) this);
 
 			// The major grid uses the major tick colour at quarter alpha.
-			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.m_color.A / 4, (int)m_majorTickStyle.m_color.R, (int)m_majorTickStyle.m_color.G, (int)m_majorTickStyle.m_color.B)).ToPlatColor();
-			ChartTools.SetColor(ref m_majorGrid.m_colorUI, halfAlphaColor, ref m_majorGrid.m_color);
+			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.natja.A / 4, (int)m_majorTickStyle.natja.R, (int)m_majorTickStyle.natja.G, (int)m_majorTickStyle.natja.B)).ToPlatColor();
+			ChartTools.AssignColorUI(ref m_majorGrid.m_colorUI, halfAlphaColor, ref m_majorGrid.m_color);
 			m_majorGrid.m_enumPattern = LinePattern.Dot;
 			m_majorGrid.m_iPatternScale = 2;
 			m_majorGrid.m_bVisible = true;
@@ -911,8 +917,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_minorGrid = new GridOptionsRound((IChartNode) this);
 
 			// The minor grid is derived from the minor tick colour, not the major one.
-			Color halfAlphaColor = (new ColorRD((byte)(m_minorTickStyle.m_color.A / 4), m_minorTickStyle.m_color.R, m_minorTickStyle.m_color.G, m_minorTickStyle.m_color.B)).ToPlatColor();
-			ChartTools.SetColor(ref m_minorGrid.m_colorUI, halfAlphaColor, ref m_minorGrid.m_color);
+			Color halfAlphaColor = (new ColorRD((byte)(m_minorTickStyle.natja.A / 4), m_minorTickStyle.natja.R, m_minorTickStyle.natja.G, m_minorTickStyle.natja.B)).ToPlatColor();
+			ChartTools.AssignColorUI(ref m_minorGrid.m_colorUI, halfAlphaColor, ref m_minorGrid.m_color);
 			m_minorGrid.m_enumPattern = LinePattern.Dot;
 			m_minorGrid.m_iPatternScale = 1;
 			m_minorGrid.m_bVisible = true;
@@ -2187,7 +2193,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				TicksVisible = m_bAngularTicksVisible,
 				TickLineWidth = m_majorTickStyle != null ? m_majorTickStyle.TickMarkWidth : 1,
-				TickColor = m_majorTickStyle != null ? m_majorTickStyle.m_color.ToArgb() : 0,
+				TickColor = m_majorTickStyle != null ? m_majorTickStyle.natja.ToArgb() : 0,
 				TickLength = m_majorTickStyle != null ? m_majorTickStyle.m_iLineLength : 5,
 				GridLengthFactor = m_innerCircleRadiusPercentage / 200f,
 				ClampLabelsToView = true,

@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             m_cityTitle = new MapItemTitle( this, sealed_namespace.NodeFlags.MA );
 
-            ChartTools.SetColor( ref m_cityTitle.m_color, ColorRD.Black, ref m_cityTitle.m_colorUI );
+            ChartTools.AssignColor( ref m_cityTitle.m_color, ColorRD.Black, ref m_cityTitle.m_colorUI );
         }
 
         /// <summary>

@@ -799,7 +799,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     // divided by the visible series count, and the bar sits in the middle of lane
                     // andci. With a Z range of 0..10 and 4 series, lane 2 is centred at 0 + 1.25 +
                     // 2*2.5 = 6.25.
-                    z = anbik.m_dMinimum + seriesDepth / 2.0 + andci * seriesDepth;
+                    z = m_ZAxis.m_dMinimum + seriesDepth / 2.0 + andci * seriesDepth;
                     baseY = m_dBaseLevel;
                     break;
                 case BarViewGrouping3D.GroupedIndexed:
@@ -816,7 +816,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         double num7 = m_aValues[valueIndex].amzix.amzka * view.m_dimensions.m_dWidth / seriesMaxValueCount;
                         groupStep = num6 * worldPerPixel;
                         groupOffset = (groupSpacing / 2.0 + m_dBarWidth / 2.0 + m_aValues[valueIndex].amziv + m_aValues[valueIndex].amziu * barSpacing) * worldPerPixel;
-                        x = anbii.m_dMinimum + groupOffset + num7 * worldPerPixel;
+                        x = m_XAxis.m_dMinimum + groupOffset + num7 * worldPerPixel;
                         barWidth = (float)m_dBarWidth;
                         baseY = m_dBaseLevel;
                         break;
@@ -837,7 +837,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         groupOffset = num8 + num7 / 2.0;
                         // Here the group is chosen by the value index itself, not by a stored
                         // group index.
-                        x = anbii.m_dMinimum + groupOffset + (double)valueIndex * groupStep + barStep * m_aValues[valueIndex].amziu;
+                        x = m_XAxis.m_dMinimum + groupOffset + (double)valueIndex * groupStep + barStep * m_aValues[valueIndex].amziu;
                         barWidth = (float)num4;
                         baseY = m_dBaseLevel;
                         break;
@@ -888,7 +888,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 ElvaRo.RenderingEngine.DrawData.Dispose(item2.naupl);
             }
             andcf.Clear();
-            if (anbii == null || anbij == null || anbik == null)
+            if (m_XAxis == null || m_YAxis == null || m_ZAxis == null)
             {
                 anbjg();
             }
@@ -904,12 +904,12 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 // direction; each bar below also builds its own.
                 natwd = m_Chart.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
             }
-            double num2 = anbii.m_dMaximum - anbii.m_dMinimum;
+            double num2 = m_XAxis.m_dMaximum - m_XAxis.m_dMinimum;
             float num4 = (float)m_dBarWidth;
             float num5 = (float)m_dBarDepth;
             double num6 = view3D.m_barViewOptions.m_iBarSeriesVisibleCount;
             double num7 = view3D.m_barViewOptions.m_iBarSeriesMaxValueCount;
-            double num8 = (anbik.m_dMaximum - anbik.m_dMinimum) / num6;
+            double num8 = (m_ZAxis.m_dMaximum - m_ZAxis.m_dMinimum) / num6;
             // World units per pixel along X, used to turn pixel layout values into axis units.
             double num10 = num2 / (double)view3D.m_dimensions.m_dWidth;
             double num11 = view3D.m_barViewOptions.m_dBarSpacing;
@@ -922,7 +922,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     case BarViewGrouping3D.Manhattan:
                         {
                             global::tasrn barDrawData3D4 = new global::tasrn(this, BarDrawItemType3D.Title);
-                            SharpDX.Vector3 vector5 = view3D.anboq(anbii.m_dMaximum, m_dBaseLevel, anbik.m_dMinimum + num8 / 2.0 + (double)andci * num8, this);
+                            SharpDX.Vector3 vector5 = view3D.anboq(m_XAxis.m_dMaximum, m_dBaseLevel, m_ZAxis.m_dMinimum + num8 / 2.0 + (double)andci * num8, this);
                             SharpDX.Vector3 position = new SharpDX.Vector3((float)(vector5.X + m_title.m_worldOffset.X), (float)(vector5.Y + m_title.m_worldOffset.Y), (float)(vector5.Z + m_title.m_worldOffset.Z));
                             barDrawData3D4.anbcx.Minimum = position;
                             barDrawData3D4.anbcx.Maximum = position;
@@ -936,7 +936,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                             global::tasrn barDrawData3D3 = new global::tasrn(this, BarDrawItemType3D.Title);
                             // Stacked titles are placed at the middle height of the first bar, so
                             // this needs at least one value and a non-null first entry.
-                            SharpDX.Vector3 vector4 = view3D.anboq(anbii.m_dMinimum, m_dBaseLevel + m_aValues[0].amziw + m_aValues[0].Y / 2.0, anbik.m_dMinimum, this);
+                            SharpDX.Vector3 vector4 = view3D.anboq(m_XAxis.m_dMinimum, m_dBaseLevel + m_aValues[0].amziw + m_aValues[0].Y / 2.0, m_ZAxis.m_dMinimum, this);
                             SharpDX.Vector3 position2 = new SharpDX.Vector3((float)(vector4.X + m_title.m_worldOffset.X), (float)(vector4.Y + m_title.m_worldOffset.Y), (float)(vector4.Z + m_title.m_worldOffset.Z));
                             barDrawData3D3.anbcx.Minimum = position2;
                             barDrawData3D3.anbcx.Maximum = position2;
@@ -948,7 +948,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         {
                             global::tasrn barDrawData3D = new global::tasrn(this, BarDrawItemType3D.Title);
                             double num13 = m_dBaseLevel + m_aValues[0].amziw * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].amzix.amzkc + m_aValues[0].Y * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].amzix.amzkc / 2.0;
-                            SharpDX.Vector3 vector3 = view3D.anboq(anbii.m_dMinimum, num13, anbik.m_dMinimum, this);
+                            SharpDX.Vector3 vector3 = view3D.anboq(m_XAxis.m_dMinimum, num13, m_ZAxis.m_dMinimum, this);
                             SharpDX.Vector3 position3 = new SharpDX.Vector3((float)(vector3.X + m_title.m_worldOffset.X), (float)(vector3.Y + m_title.m_worldOffset.Y), (float)(vector3.Z + m_title.m_worldOffset.Z));
                             barDrawData3D.anbcx.Minimum = position3;
                             barDrawData3D.anbcx.Maximum = position3;
@@ -975,7 +975,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     if (grouping == BarViewGrouping3D.GroupedByXValue || grouping == BarViewGrouping3D.GroupedIndexed || grouping == BarViewGrouping3D.GroupedIndexedFitWidth)
                     {
                         global::tasrn barDrawData3D5 = new global::tasrn(this, BarDrawItemType3D.Title, i);
-                        SharpDX.Vector3 vector6 = view3D.anboq(x, anbij.m_dMinimum, anbik.m_dMinimum, this);
+                        SharpDX.Vector3 vector6 = view3D.anboq(x, m_YAxis.m_dMinimum, m_ZAxis.m_dMinimum, this);
                         SharpDX.Vector3 position4 = new SharpDX.Vector3((float)(vector6.X + m_title.m_worldOffset.X), (float)(vector6.Y + m_title.m_worldOffset.Y), (float)(vector6.Z + m_title.m_worldOffset.Z));
                         barDrawData3D5.anbcx.Minimum = position4;
                         barDrawData3D5.anbcx.Maximum = position4;
@@ -1015,11 +1015,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
                             // Ellipsoid height comes from the axis-mapped base and top; the unit
                             // sphere is scaled into width, that height and depth and then moved to
                             // the bar's centre.
-                            double num17 = anbij.cakwa(baseY, view3D.m_dimensions.m_dHeight);
-                            double num16 = anbij.cakwa(y + baseY, view3D.m_dimensions.m_dHeight);
+                            double num17 = m_YAxis.AxisValueToCoord(baseY, view3D.m_dimensions.m_dHeight);
+                            double num16 = m_YAxis.AxisValueToCoord(y + baseY, view3D.m_dimensions.m_dHeight);
                             float num14 = (float)(num17 + (num16 - num17) / 2.0);
-                            float x1 = anbii.cakwa(x, view3D.m_dimensions.m_dWidth);
-                            float z1 = anbik.cakwa(z, view3D.m_dimensions.m_dDepth);
+                            float x1 = m_XAxis.AxisValueToCoord(x, view3D.m_dimensions.m_dWidth);
+                            float z1 = m_ZAxis.AxisValueToCoord(z, view3D.m_dimensions.m_dDepth);
                             SharpDX.Vector3 vector7 = new SharpDX.Vector3(x1, num14, z1);
                             barDrawData3D.anbcx.Minimum = view3D.anboq(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.anbcx.Maximum = view3D.anboq(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
@@ -1043,10 +1043,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     // Z; hit testing uses this box, not the mesh.
                     barDrawData3D.anbcx.Minimum = view3D.anboq(x, baseY, z, this) - new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
                     barDrawData3D.anbcx.Maximum = view3D.anboq(x, y + baseY, z, this) + new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
-                    double num18 = anbij.cakwa(baseY, view3D.m_dimensions.m_dHeight);
-                    float num19 = (float)(num18 + (anbij.cakwa(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
-                    float x2 = anbii.cakwa(x, view3D.m_dimensions.m_dWidth);
-                    float z2 = anbik.cakwa(z, view3D.m_dimensions.m_dDepth);
+                    double num18 = m_YAxis.AxisValueToCoord(baseY, view3D.m_dimensions.m_dHeight);
+                    float num19 = (float)(num18 + (m_YAxis.AxisValueToCoord(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
+                    float x2 = m_XAxis.AxisValueToCoord(x, view3D.m_dimensions.m_dWidth);
+                    float z2 = m_ZAxis.AxisValueToCoord(z, view3D.m_dimensions.m_dDepth);
                     SharpDX.Vector3 vector8 = new SharpDX.Vector3(x2, (float)num19, z2);
                     barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector8);
                     barDrawData3D.anbcw = SharpDX.Matrix.Identity;
@@ -1081,8 +1081,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
         private ElvaRo.RenderingEngine.DrawData CreateSimpleBar(double yValue, double baseLevel, float width, float depth)
         {
             View3D view3D = amynb as View3D;
-            double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             // Mesh height is the distance between the axis-mapped base and top, so bars below the
             // base level get a positive height too.
             float num3 = (float)Math.Abs(num2 - num);
@@ -1094,8 +1094,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             // Bevel size is CornerPercentage of the bar width: 25 percent of width 2 gives 0.5.
             float bevel = (float)m_dCornerPercentage * width / 100f;
             View3D view3D = amynb as View3D;
-            double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             return m_Chart.m_rd.angbt(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl);
         }
@@ -1103,8 +1103,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
         private ElvaRo.RenderingEngine.DrawData CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
         {
             View3D view3D = amynb as View3D;
-            double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             // Round shapes use half the width as radius; the depth argument is not used for them.
             return m_Chart.m_rd.angbr(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl);
@@ -1113,8 +1113,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
         private ElvaRo.RenderingEngine.DrawData CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
         {
             View3D view3D = amynb as View3D;
-            double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             return m_Chart.m_rd.angbs(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl, reversed);
         }
@@ -1123,8 +1123,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
             View3D view3D = amynb as View3D;
             float num = (float)m_dCornerPercentage * width / 100f;
-            double num2 = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num3 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num3 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num4 = (float)Math.Abs(num3 - num2);
             return m_Chart.m_rd.angbq(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl);
         }
@@ -1132,8 +1132,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
         private ElvaRo.RenderingEngine.DrawData CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
         {
             View3D view3D = amynb as View3D;
-            double num = anbij.cakwa(baseLevel, view3D.m_dimensions.m_dHeight);
-            double num2 = anbij.cakwa(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
+            double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
+            double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             return m_Chart.m_rd.angbu(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl, reversed);
         }
@@ -1289,8 +1289,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 float num = (float)m_dBarWidth;
                 double m_iBarSeriesVisibleCount = view3D.m_barViewOptions.m_iBarSeriesVisibleCount;
                 double m_iBarSeriesMaxValueCount = view3D.m_barViewOptions.m_iBarSeriesMaxValueCount;
-                double num2 = (anbik.m_dMaximum - anbik.m_dMinimum) / m_iBarSeriesVisibleCount;
-                double num3 = (anbii.m_dMaximum - anbii.m_dMinimum) / (double)view3D.m_dimensions.m_dWidth;
+                double num2 = (m_ZAxis.m_dMaximum - m_ZAxis.m_dMinimum) / m_iBarSeriesVisibleCount;
+                double num3 = (m_XAxis.m_dMaximum - m_XAxis.m_dMinimum) / (double)view3D.m_dimensions.m_dWidth;
                 double m_dBarSpacing = view3D.m_barViewOptions.m_dBarSpacing;
                 double groupSpacing = 0.0;
                 double barStep = 0.0;

@@ -83,9 +83,9 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			ViewPolar viewPolar = node as ViewPolar;
 			// The axis is resolved from m_iAssignPolarAxisIndex only once, when no axis is
 			// assigned yet and the owner view has active graphics.
-			if (viewPolar != null && m_refAssignedAxisPolar == null && ViewTools.ValidateAngularViewActiveGraphics(m_refDxOwnerview, false) && m_iAssignPolarAxisIndex >= 0)
+			if (viewPolar != null && m_axisPolar == null && ViewTools.ValidateAngularViewActiveGraphics(m_refDxOwnerview, false) && m_iAssignPolarAxisIndex >= 0)
 			{
-				m_refAssignedAxisPolar = viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+				m_axisPolar = viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
 				result = true;
 			}
 			return result;
@@ -156,23 +156,23 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		/// </summary>
 		internal void WorldObjectModified()
 		{
-			m_ptfTranslationXYStart = m_refAssignedAxisPolar.RenderedCenter;
-			m_dTranslationXYDims = (double)m_refAssignedAxisPolar.RenderedDiameter * 0.5;
+			m_ptfTranslationXYStart = m_axisPolar.RenderedCenter;
+			m_dTranslationXYDims = (double)m_axisPolar.RenderedDiameter * 0.5;
 			double renderedEndAngle = 0.0;
 			double renderedBeginAngle;
-			if (m_refAssignedAxisPolar.m_bReversed)
+			if (m_axisPolar.m_bReversed)
 			{
-				renderedBeginAngle = 0.0 - m_dBeginAngle + m_refAssignedAxisPolar.m_dAngularAxisRenderedAngleRad;
-				renderedEndAngle = 0.0 - m_dEndAngle + m_refAssignedAxisPolar.m_dAngularAxisRenderedAngleRad;
+				renderedBeginAngle = 0.0 - m_dBeginAngle + m_axisPolar.m_dAngularAxisRenderedAngleRad;
+				renderedEndAngle = 0.0 - m_dEndAngle + m_axisPolar.m_dAngularAxisRenderedAngleRad;
 			}
 			else
 			{
-				renderedBeginAngle = m_dBeginAngle + m_refAssignedAxisPolar.m_dAngularAxisRenderedAngleRad;
-				renderedEndAngle = m_dEndAngle + m_refAssignedAxisPolar.m_dAngularAxisRenderedAngleRad;
+				renderedBeginAngle = m_dBeginAngle + m_axisPolar.m_dAngularAxisRenderedAngleRad;
+				renderedEndAngle = m_dEndAngle + m_axisPolar.m_dAngularAxisRenderedAngleRad;
 			}
 			m_fDxRenderedBeginAngle = (float)renderedBeginAngle;
-			m_dMinRadius = m_ptfTranslationXYStart.DistanceTo(m_refAssignedAxisPolar.ValueToCoord(renderedBeginAngle, m_dMinAmplitude, false));
-			m_dMaxRadius = m_ptfTranslationXYStart.DistanceTo(m_refAssignedAxisPolar.ValueToCoord(renderedBeginAngle, m_dMaxAmplitude, false));
+			m_dMinRadius = m_ptfTranslationXYStart.DistanceTo(m_axisPolar.ValueToCoord(renderedBeginAngle, m_dMinAmplitude, false));
+			m_dMaxRadius = m_ptfTranslationXYStart.DistanceTo(m_axisPolar.ValueToCoord(renderedBeginAngle, m_dMaxAmplitude, false));
 			if (m_arrDataIntensities2Dim != null)
 			{
 				int angleSteps = m_arrDataIntensities2Dim.GetLength(0) - 1;
@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		internal override void OnRangeChanged(double fts)
 		{
 			// Skips work until the axis has been rendered at least one pixel wide.
-			if (m_refAssignedAxisPolar == null || m_refDxOwnerview == null || m_refAssignedAxisPolar.RenderedDiameter < 1.0)
+			if (m_axisPolar == null || m_refDxOwnerview == null || m_axisPolar.RenderedDiameter < 1.0)
 			{
 				return;
 			}
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			{
 				return result;
 			}
-			PointPolar polarValue = m_refAssignedAxisPolar.CoordToValue(ViewTools.ToPointDouble(coord), false);
+			PointPolar polarValue = m_axisPolar.CoordToValue(ViewTools.ToPointDouble(coord), false);
 			// Assumes CoordToValue reports the angle in degrees; the range checks work in radians.
 			double angle = polarValue.Angle.DegToRad();
 			double amplitude = polarValue.Amplitude;
@@ -303,7 +303,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 					dist = 0f;
 					m_refDxAngleDataIndexHit = angleIndex;
 					m_refDxAmplitudeDataIndexHit = amplitudeIndex;
-					dataCoord = m_refAssignedAxisPolar.ValueToCoord(angle, amplitude, false);
+					dataCoord = m_axisPolar.ValueToCoord(angle, amplitude, false);
 				}
 			}
 			return result;

@@ -161,10 +161,10 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             // inspection stops and reports no change.
             if (m_iAssignPolarAxisIndex >= 0 && m_axisPolar == null)
             {
-                if (m_viewPolar == null)
+                if (m_Chart == null)
                     return false;
                 m_bNeedDrawData = true;
-                m_axisPolar = m_viewPolar.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                m_axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 changed = true;
             }
 
@@ -462,9 +462,9 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         }
         public override void SetProperCursor()
         {
-            if (State == InteractionState.Drag)
+            if (m_eInteraction == InteractionState.Drag)
                 SetChartCursor(MouseCursors.Hand);
-            else if (State == InteractionState.Resize)
+            else if (m_eInteraction == InteractionState.Resize)
                 SetChartCursor(MouseCursors.HSplit);
             else
             {
@@ -475,14 +475,14 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             // Without a view, renderer or axis context, or when clipped with ClipInsideGraph on,
             // the sector drops to Idle and does not react to the mouse.
-            if (m_viewPolar == null || m_viewPolar.m_rd == null || ClipInsideGraph && isClipped)
+            if (m_Chart == null || m_Chart.m_rd == null || ClipInsideGraph && isClipped)
             {
-                State = InteractionState.Idle;
+                m_eInteraction = InteractionState.Idle;
                 return false;
             }
             base.ProcessUserInteraction(e , eventType, hitTest, shiftPressed, isClipped, bDisableInteractivity);
 
-            if (State == InteractionState.Selecting)
+            if (m_eInteraction == InteractionState.Selecting)
             {
                 double dAmplitude;
                 // On selection, save the mouse angle and both sector angles. The drag applies each
@@ -492,7 +492,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 m_dDragOld_BeginAngle = m_dBeginAngle;
                 m_dDragOld_EndAngle = m_dEndAngle;
             }
-            else if (State == InteractionState.Drag)
+            else if (m_eInteraction == InteractionState.Drag)
             {
                 double dAngle = 0, dAmplitude;
                 m_axisPolar.AbsImageCoordsAsPolarXY(m_iMouseBeginX, m_iMouseBeginY, m_axisPolar.m_dRadiusPix / 2, out dAngle, out dAmplitude, false);
@@ -510,22 +510,22 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 m_bNeedRedraw = true;
 
             }
-            else if (State == InteractionState.Release && !m_bClick)
+            else if (m_eInteraction == InteractionState.Release && !m_bClick)
             {
-                State = InteractionState.Idle;
+                m_eInteraction = InteractionState.Idle;
             }
             if (!shiftPressed)
                 SetProperCursor();
-            if (m_stateOld != State)
+            if (m_stateOld != m_eInteraction)
                 m_bNeedRedraw = true;
 
             // Reports a handled event only when the interaction state changed during this call.
-            return m_stateOld != State;
+            return m_stateOld != m_eInteraction;
         }
 
         internal void FinishInteraction()
         {
-            State = InteractionState.Idle;
+            m_eInteraction = InteractionState.Idle;
         }
 
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
@@ -616,7 +616,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
         internal void DrawSectorData()
         {
-            if (m_axisPolar == null || m_viewPolar==null)
+            if (m_axisPolar == null || m_Chart==null)
                 return;
             
             if (m_axisPolar.m_dRadiusPix < 1)
@@ -760,13 +760,13 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             ColorRD colorFill = m_fill.m_intPtrColor;
             // Any non-idle interaction state replaces the fill color with the highlight color.
             // Blink also advances the view's blink counter on each draw.
-            if (State != InteractionState.Idle)
+            if (m_eInteraction != InteractionState.Idle)
             {
 
                 if (m_mouseHighlight == Highlight.Blink)
                 {
-                    m_viewPolar.m_iBlinkCounter++;
-                    colorFill = m_viewPolar.m_colorBlinkHighlight;
+                    m_Chart.m_iBlinkCounter++;
+                    colorFill = m_Chart.m_colorBlinkHighlight;
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
                 {
@@ -790,17 +790,17 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 {
 
                     RectangleRD recTemp = new RectangleRD();
-                    m_viewPolar.m_rd.GraphicsClosedPath(m_pointFloatCenter, dAngleFrom, dAngleTo, dAngleOut, dAngleIn, dRadiusIn, colorFill, colorFill,
+                    m_Chart.m_rd.GraphicsClosedPath(m_pointFloatCenter, dAngleFrom, dAngleTo, dAngleOut, dAngleIn, dRadiusIn, colorFill, colorFill,
                         dRadiusIn - dRadiusOut, ref pointRd, ref recTemp, ref m_intPtrFill);
 
 
                     PointFloat[] tempArray = null;
-                    m_viewPolar.m_rd.GraphicsClosedPath(m_pointFloatCenter, dAngleFrom, dAngleTo, dAngleOut, dAngleIn, first_pres_x, colorFill, colorFill,
+                    m_Chart.m_rd.GraphicsClosedPath(m_pointFloatCenter, dAngleFrom, dAngleTo, dAngleOut, dAngleIn, first_pres_x, colorFill, colorFill,
                        dRingWidth, ref tempArray, ref m_rectangleRD, ref m_intPtrFill);
 
                 }
                 else
-                    m_viewPolar.m_rd.GraphicsClosedPath(m_pointFloatCenter, dAngleFrom, dAngleTo, dAngleOut, dAngleIn, first_pres_x, colorFill ,colorFill,
+                    m_Chart.m_rd.GraphicsClosedPath(m_pointFloatCenter, dAngleFrom, dAngleTo, dAngleOut, dAngleIn, first_pres_x, colorFill ,colorFill,
                         dRingWidth, ref pointRd, ref m_rectangleRD, ref m_intPtrFill);
             }
             #endregion
@@ -818,7 +818,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                         {
                             // Opened path in same points which were in closed path because mitered joins can not be knew if it is opened or close
 
-                            m_intPtrBorder = m_viewPolar.m_rd.GraphicsOpenPath(pointRd, false, (float)dBorderWidth, 
+                            m_intPtrBorder = m_Chart.m_rd.GraphicsOpenPath(pointRd, false, (float)dBorderWidth, 
                               DevicesDependentGraphics.GridPatternToDashPattern(m_lineStyleBorder.m_enumPattern), 
                               m_lineStyleBorder.m_iPatternScale, (RenderingAntiAliasing)m_lineStyleBorder.m_enumAntiAliasing,
                               m_lineStyleBorder.m_intPtrColor.Get(), m_lineStyleBorder.m_intPtrThickness, true, false, true);
@@ -841,7 +841,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             //Angle to point X at text area margin
             double a1 = (dAngleFrom + (dAngleTo - dAngleFrom) / 2) % (Math.PI * 2);
-            RectangleRD rec = m_viewPolar.m_measureTextSize(m_title.m_strTitleText, m_title.m_intPtrFontUI);
+            RectangleRD rec = m_Chart.m_measureTextSize(m_title.m_strTitleText, m_title.m_intPtrFontUI);
             
             float addX = 0, addY = 0;
             addX = m_pointFloatCenter.X + (int)(dRadiusIn * m_title.m_iRadialOffsetPercentage / 100.0 * Math.Cos(a1));
@@ -957,7 +957,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
         UserInteractiveObject.InteractionState ILegendBoxItem.InteractionState
         {
-            get { return State; }
+            get { return m_eInteraction; }
         }
 
         bool ILegendBoxItem.HasWireframeEnabled
@@ -1019,7 +1019,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             if (LightningChart.TranslateCoordinates(legendBase, ref rec, false))
             {
                 // The icon rectangle is inset by 3 pixels on each side horizontally.
-                m_viewPolar.Rendering_DrawBrushRectangle(new RectangleRD(x1 + 3, (int)rec.Y, width - 6, height), m_fillLegendIcon, true, rec, false, false);
+                m_Chart.Rendering_DrawBrushRectangle(new RectangleRD(x1 + 3, (int)rec.Y, width - 6, height), m_fillLegendIcon, true, rec, false, false);
             }
         }
         void ILegendBoxItem.whdey(int x1, int y1, int width, int height, gtawf halign, LegendBoxBase legendBase)
@@ -1068,8 +1068,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                     // setter does nothing while the sector has no chart.
                     if (value == -1)
                         m_axisPolar = null;
-                    else if (value >= 0 && value < m_viewPolar.m_viewPolar.m_listAxesPolar.Count)
-                        m_axisPolar = m_viewPolar.m_viewPolar.m_listAxesPolar[value];
+                    else if (value >= 0 && value < m_Chart.m_viewPolar.m_listAxesPolar.Count)
+                        m_axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[value];
                     else
                     {
                         throw (new Exception(LocalizationManager.m_polarView_IndexError));
@@ -1235,7 +1235,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             get { return m_iLegendBoxOrderIndex; }
             // Reordering requires an attached view, because the legend box is modified through it.
-            set { m_iLegendBoxOrderIndex = value; m_viewPolar.m_viewPolar.m_legendBox.Modify(); ExecPropertyChanged(this, this, Const.ACTION_SHOW_IN_LEGEND_BOX_STATE_CHANGED, ""); }
+            set { m_iLegendBoxOrderIndex = value; m_Chart.m_viewPolar.m_legendBox.Modify(); ExecPropertyChanged(this, this, Const.ACTION_SHOW_IN_LEGEND_BOX_STATE_CHANGED, ""); }
         }
 
 

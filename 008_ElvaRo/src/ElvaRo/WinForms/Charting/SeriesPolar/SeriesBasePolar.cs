@@ -51,11 +51,11 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         /// </summary>
         protected SeriesBasePolar(ViewPolar owner, AxisPolar axisPolar): base(owner)
         {
-            _axisPolar = axisPolar;
+            m_axisPolar = axisPolar;
 
             if(axisPolar != null && owner != null)
             {
-                // This index is kept so that CheckAxes can re-resolve _axisPolar later by
+                // This index is kept so that CheckAxes can re-resolve m_axisPolar later by
                 // position.
                 m_iAssignPolarAxisIndex = owner.m_listAxesPolar.IndexOf(axisPolar);
             }
@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             // Lazily binds the axis from the owner view when no axis reference exists yet. An
             // index of -1 means the series is deliberately unassigned.
-            if(_axisPolar == null && m_Chart != null && 0 <= m_iAssignPolarAxisIndex)
+            if(m_axisPolar == null && m_Chart != null && 0 <= m_iAssignPolarAxisIndex)
             {
                 ViewPolar view = owner as ViewPolar;
 
@@ -89,21 +89,21 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 {
                     // This assumes the index is within view.m_listAxesPolar. Unlike the later
                     // lookup, there is no Count check here.
-                    _axisPolar = view.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                    m_axisPolar = view.m_listAxesPolar[m_iAssignPolarAxisIndex];
                     bAxisCheckOK = true;
                 }
             }
 
 
             // Both sides of the comparison below read the same field, so the first clause is
-            // always false. Reassignment therefore happens only when _axisPolar is still null.
+            // always false. Reassignment therefore happens only when m_axisPolar is still null.
             IChartNodeInt tAxisOwner = _xAxisCartesian;
 
 
             // If assigned axis index has been changed via PPT or Win Forms assign property and it does not match with the axis reference it dos not related to it. 
             // Let it make re-assign:
 
-            if( (m_iAssignPolarAxisIndex >= 0 && tAxisOwner != _xAxisCartesian) || _axisPolar == null)
+            if( (m_iAssignPolarAxisIndex >= 0 && tAxisOwner != _xAxisCartesian) || m_axisPolar == null)
             {
                 if(m_Chart == null)
                 {
@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                     // whatever base.CheckAxes returned.
                     if(m_Chart.m_viewPolar.m_listAxesPolar != null && m_Chart.m_viewPolar.m_listAxesPolar.Count > m_iAssignPolarAxisIndex)
                     {
-                        _axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
+                        m_axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                         bAxisCheckOK = true;
                     }
                 }
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             // Without an axis or styles nothing can be drawn. In that case the previous graphics
             // and m_PreCalculatedPF are left untouched.
-            if(_axisPolar == null || m_lineStyle == null || m_pointStyle == null || m_title == null)
+            if(m_axisPolar == null || m_lineStyle == null || m_pointStyle == null || m_title == null)
             {
                 return;
             }
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             RenderingDefinitions.PointFloat[] tempPolarPointsF = null;
 
 
-            _axisPolar.GetChartCalculationInfo(out double dXScreenCalcMult, out double dYScreenCalcMult);
+            m_axisPolar.GetChartCalculationInfo(out double dXScreenCalcMult, out double dYScreenCalcMult);
 
 
             // Check if the line is closed or the series is an area
@@ -239,20 +239,20 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 // Center clipping when amplitude is not reversed. Amplitudes below the max
                 // amplitude offset by half the plot margin (converted to data units through the
                 // screen multiplier) are drawn at that boundary amplitude instead.
-                if(m_centerClipping != ElvaRo.WinForms.Charting.CenterClipping.Off && !_axisPolar.AmplitudeReversed && (currentPoint.Amplitude < (_axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + _axisPolar.m_dMaxAmplitude)))
+                if(m_centerClipping != ElvaRo.WinForms.Charting.CenterClipping.Off && !m_axisPolar.AmplitudeReversed && (currentPoint.Amplitude < (m_axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + m_axisPolar.m_dMaxAmplitude)))
                 {
                     // The clipped position goes only into the drawing buffer. m_PreCalculatedPF[i]
                     // keeps its earlier value for clipped points, so the cursor does not track
                     // them at the clipped spot.
-                    _axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, _axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + _axisPolar.m_dMaxAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, m_axisPolar.m_dPlotMargin / 2.0 / -dYScreenCalcMult + m_axisPolar.m_dMaxAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                 }
-                else if(m_centerClipping != ElvaRo.WinForms.Charting.CenterClipping.Off && _axisPolar.AmplitudeReversed && currentPoint.Amplitude > (_axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + _axisPolar.m_dMinAmplitude))
+                else if(m_centerClipping != ElvaRo.WinForms.Charting.CenterClipping.Off && m_axisPolar.AmplitudeReversed && currentPoint.Amplitude > (m_axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + m_axisPolar.m_dMinAmplitude))
                 {
-                    _axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, _axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + _axisPolar.m_dMinAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, m_axisPolar.m_dPlotMargin / 2.0 / dYScreenCalcMult + m_axisPolar.m_dMinAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                 }
                 else
                 {
-                    _axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, currentPoint.Amplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, currentPoint.Amplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
                     m_PreCalculatedPF[i].X = x;
                     m_PreCalculatedPF[i].Y = y;
                 }
@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             if(isArea)
             {
-                m_aSeriesSurfaceGraphics = m_Chart.m_rd.MakeSeriesSurface(_axisPolar.m_fZLineCoord, tempPolarPointsF, (this as AreaSeriesPolar).m_bGround, _axisPolar.m_bReversed);
+                m_aSeriesSurfaceGraphics = m_Chart.m_rd.MakeSeriesSurface(m_axisPolar.m_fZLineCoord, tempPolarPointsF, (this as AreaSeriesPolar).m_bGround, m_axisPolar.m_bReversed);
             }
 
 
@@ -451,7 +451,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             // Delegates the search to the polar view. Both outputs are NaN when the series has no
             // axis or view.
-            AxisPolar angleAxis = _axisPolar;
+            AxisPolar angleAxis = m_axisPolar;
             ViewRoundBase polarView = null;
             if(angleAxis != null)
             {
@@ -775,7 +775,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 {
                     if(SolveNearestDataPointByCoord((double)ptScreenLocationParam.X, (double)ptScreenLocationParam.Y, out double newNearestRelativeX, out double newNearestRelativeY))
                     {
-                        var scr = _axisPolar.ValueToCoordDouble(newNearestRelativeX, newNearestRelativeY, false);
+                        var scr = m_axisPolar.ValueToCoordDouble(newNearestRelativeX, newNearestRelativeY, false);
                         ptNearestPixelLocation = new RenderingDefinitions.PointFloat(scr.X, scr.Y);
                         xyzNearestData = new PointDouble3D(newNearestRelativeX, newNearestRelativeY, double.NaN);
                         return xyzNearestData;
@@ -904,7 +904,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             // the vertex index, or -1 after a segment projection.
             if(fMinTotalDistance < float.MaxValue)
             {
-                var cdc = _axisPolar.CoordToValue(ptNearestPixelLocation.ToPointFloat(), false);
+                var cdc = m_axisPolar.CoordToValue(ptNearestPixelLocation.ToPointFloat(), false);
                 xyzNearestData = new PointDouble3D(cdc.Angle, cdc.Amplitude, iPointIndex);
             }
 
@@ -971,15 +971,15 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             if(polarseries.m_Chart != null)
             {
-                AxisPolar originalAxis = polarseries._axisPolar;
+                AxisPolar originalAxis = polarseries.m_axisPolar;
 
                 if(polarseries.m_iAssignPolarAxisIndex == -1)
                 {
-                    polarseries._axisPolar = null;
+                    polarseries.m_axisPolar = null;
                 }
                 else if(polarseries.m_iAssignPolarAxisIndex >= 0 && polarseries.m_iAssignPolarAxisIndex < polarseries.m_Chart.m_viewPolar.m_listAxesPolar.Count)
                 {
-                    polarseries._axisPolar = polarseries.m_Chart.m_viewPolar.m_listAxesPolar[polarseries.m_iAssignPolarAxisIndex];
+                    polarseries.m_axisPolar = polarseries.m_Chart.m_viewPolar.m_listAxesPolar[polarseries.m_iAssignPolarAxisIndex];
                 }
                 else
                 {
@@ -988,7 +988,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                     throw new Exception("PolarSeries2D.AssignPolarAxisIndexProperty changed: this PolarSeries2D object does not have a valid AxisPolar index. Index assignment failed.");
                 }
 
-                if(polarseries._axisPolar != originalAxis)
+                if(polarseries.m_axisPolar != originalAxis)
                 {
                     // A change notification fires only when the resolved axis reference actually
                     // changed.

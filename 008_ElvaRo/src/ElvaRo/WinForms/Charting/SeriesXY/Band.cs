@@ -88,8 +88,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // The default fill is semi-transparent (alpha 150 out of 255), shading from silver to
             // gray, so series behind it stay visible.
-            ChartTools.SetColor(ref m_fill.m_color, ColorRD.FromArgb(150, ColorRD.Silver), ref m_fill.m_colorUI);
-            ChartTools.SetColor(ref m_fill.m_gradientColor, ColorRD.FromArgb(150, ColorRD.Gray), ref m_fill.m_colorGradientUI);
+            ChartTools.AssignColor(ref m_fill.m_color, ColorRD.FromArgb(150, ColorRD.Silver), ref m_fill.m_colorUI);
+            ChartTools.AssignColor(ref m_fill.m_gradientColor, ColorRD.FromArgb(150, ColorRD.Gray), ref m_fill.m_colorGradientUI);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_title.m_strTitleText = StringResources.Get(9410);
             m_title.m_enumHorizAlign = AlignmentHorizontal.Right;
             m_title.m_enumVertAlign = AlignmentVertical.Top;
-            ChartTools.SetColor(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.AssignColor(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
             m_title.m_bAllowDragging = false;
         }
 

@@ -852,6 +852,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             return false;
         }
+        /// <summary>
+        /// The X of the last point of a block; each block series overrides it.
+        /// </summary>
+        internal virtual double uwnvw(int blockIndex)
+        {
+            throw new NotSupportedException();
+        }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual int uwnvl(int blockIndex)
         {

@@ -323,7 +323,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		/// <param name="segmentIndex">Data segment index.</param>
 		/// <returns>Time stamp of the last bit in the segment</returns>
-		internal override double GetPointY(int segmentIndex)
+		internal override double uwnvw(int segmentIndex)
 		{
 			// The segment start bit index is negative for an unused segment, which reports
 			// MaxValue so it never falls inside a time range.
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (iBitIndex < 0)
 				return double.MaxValue;
 			else
-				return m_dFirstSampleTimeStamp + ((iBitIndex + (this.naucu[segmentIndex].Length * 32L) - 1) / m_dSamplingFrequency);
+				return m_dFirstSampleTimeStamp + ((iBitIndex + (this.lockedBlocks[segmentIndex].Length * 32L) - 1) / m_dSamplingFrequency);
 		}
 		/// <summary>
 		/// Length of one data segment.
@@ -339,16 +339,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <returns>Length of one data segment</returns>
 		internal override int GetPointCount()
 		{
-			return (this.naucu[this.nauar].Length);
+			return (this.lockedBlocks[this.nauar].Length);
 		}
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		internal long GetSegmentBitLength(int segmentIndex)
 		{
 			// An unallocated segment has zero bit length; TryGetBit and TryGetPoint stop walking
 			// when they reach one.
-			if (this.naucu[segmentIndex] == null)
+			if (this.lockedBlocks[segmentIndex] == null)
 				return 0;
-			return (this.naucu[segmentIndex].Length * 32L);
+			return (this.lockedBlocks[segmentIndex].Length * 32L);
 		}
 		/// <summary>
 		/// Removes specified number of segments.
@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		internal override double uwnvm(int segmentIndex, int valueIndex)
 		{
-			return (this.naucu[segmentIndex][valueIndex]);
+			return (this.lockedBlocks[segmentIndex][valueIndex]);
 		}
 		/// <summary>
 		/// Get point at specified index for digital line series.
@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
 			// Bit n of the whole series lives at bit n mod 32 of its uint, least significant bit
 			// first.
-			bool value = ((this.naucu[segmentIndex][valueIndex] & (1 << (int)(bitIndex % 32L))) != 0);
+			bool value = ((this.lockedBlocks[segmentIndex][valueIndex] & (1 << (int)(bitIndex % 32L))) != 0);
 
 			if (value)
 			{
@@ -424,7 +424,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		internal override void uwnvt()
 		{
 			base.uwnvt(); //base invalidates graph
-			this.naucu = new uint[this.nauaq][];
+			this.lockedBlocks = new uint[this.nauaq][];
 		}
 		/// <summary>
 		/// Get earliest timestamp.
@@ -492,7 +492,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				return 0;
 			}
-			uint[] ints = this.naucu[segmentIndex];
+			uint[] ints = this.lockedBlocks[segmentIndex];
 			long indexOfLastBit = (iIndex + (ints.Length * 32L) - 1);
 			double fTs2 = this.GetTimeStamp(indexOfLastBit);
 			// Times at or after the segment's last bit clamp to that last bit.
@@ -518,7 +518,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (this.GetTimeStamp(this.m_lBitCount - 1) < x)
 			{
 				segmentIndex = (this.inhwd());
-				valueIndex = this.naucu[segmentIndex].Length - 1;
+				valueIndex = this.lockedBlocks[segmentIndex].Length - 1;
 				return (this.m_lBitCount - 1);
 			}
 			int min = this.nauar;
@@ -712,7 +712,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					// uint within the segment is the bit offset divided by 32; the bit within the
 					// uint is the absolute index mod 32, which matches because segment starts are
 					// multiples of 32.
-					uint dataItem = this.naucu[testSegmentIndex][(bitIndex - segmentStart) / 32];
+					uint dataItem = this.lockedBlocks[testSegmentIndex][(bitIndex - segmentStart) / 32];
 					int indexInItem = (int)(bitIndex % 32);
 					value = ((dataItem & (1 << indexInItem)) == 0) ? false : true;
 					return true;
@@ -828,9 +828,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			valueIndex = (int)((bitIndex - (this.naucj[segmentIndex] * 32L)) / 32);
 			// The uint index is clamped into the segment so a bit past its end still returns a
 			// valid position.
-			if (this.naucu[segmentIndex].Length <= valueIndex)
+			if (this.lockedBlocks[segmentIndex].Length <= valueIndex)
 			{
-				valueIndex = (int)(this.naucu[segmentIndex].Length - 1);
+				valueIndex = (int)(this.lockedBlocks[segmentIndex].Length - 1);
 			}
 			if (valueIndex < 0)
 			{
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						{
 							endSegIndex = (this.nauaq - 1);
 						}
-						endSampleIdx = this.naucu[endSegIndex].Length - 1;
+						endSampleIdx = this.lockedBlocks[endSegIndex].Length - 1;
 						maxBitIndex = 31;
 					}
 					else
@@ -1042,7 +1042,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					{
 						// On a fresh start the level of the start bit seeds the previous value so
 						// the first real edge is detected correctly.
-						prevValue = (this.naucu[wantedEndSegIndex][wantedEndValueIndex] & (1 << wantedEndBitIndex)) != 0;
+						prevValue = (this.lockedBlocks[wantedEndSegIndex][wantedEndValueIndex] & (1 << wantedEndBitIndex)) != 0;
 					}
 
 					double X = this.m_dFirstSampleTimeStamp + (((this.naucj[wantedEndSegIndex] + wantedEndValueIndex) * 32L) + wantedEndBitIndex) / m_dSamplingFrequency;
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					{
 						wantedEndBitIndex = 0;
 						wantedEndValueIndex++;
-						if (this.naucu[wantedEndSegIndex].Length <= wantedEndValueIndex)
+						if (this.lockedBlocks[wantedEndSegIndex].Length <= wantedEndValueIndex)
 						{
 							wantedEndValueIndex = 0;
 							wantedEndSegIndex++;
@@ -1106,12 +1106,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							{
 								segIndex = 0;
 							}
-							int maxValueIndex = (segIndex != endSegIndex) ? this.naucu[segIndex].Length - 1 : endSampleIdx;
+							int maxValueIndex = (segIndex != endSegIndex) ? this.lockedBlocks[segIndex].Length - 1 : endSampleIdx;
 							for (int valueIndex = wantedEndValueIndex; valueIndex <= maxValueIndex; valueIndex++)
 							{
 								int maxBitIdx = (segIndex == endSegIndex && valueIndex == endSampleIdx) ? maxBitIndex : 31;
 								double fSegmentStartTs = this.m_dFirstSampleTimeStamp + (((this.naucj[segIndex] + valueIndex) * 32.0) / m_dSamplingFrequency);
-								uint allBits = this.naucu[segIndex][valueIndex];
+								uint allBits = this.lockedBlocks[segIndex][valueIndex];
 								bool value = (allBits == uint.MaxValue);
 								// A whole uint of all zeros or all ones has no edge, so it is
 								// added as a single step at its start instead of 32.
@@ -1328,7 +1328,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		internal override void mjlqe()
 		{
-			if (this.naucu != null && 0 < this.m_lBitCount)
+			if (this.lockedBlocks != null && 0 < this.m_lBitCount)
 			{
 				// The modified-by-another-thread flag is cleared around the last point lookup and
 				// then restored.
@@ -1476,7 +1476,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
 			//get time stamp...
 			double X = this.m_dFirstSampleTimeStamp + ((this.naucj[segmentIndex] * 32L) / m_dSamplingFrequency);
-			uint value = this.naucu[segmentIndex][valueIndex];
+			uint value = this.lockedBlocks[segmentIndex][valueIndex];
 			double Y;
 			// A whole uint is shown as Low only if all 32 bits are zero, otherwise High; the X is
 			// the segment start, not the uint's own time.

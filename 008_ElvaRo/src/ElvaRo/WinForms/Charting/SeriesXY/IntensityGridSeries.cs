@@ -564,7 +564,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             // Negative indices mean no cell has been picked yet, so the previous picked value and
             // colour stay unchanged.
-            if (ancmg < 0 || ancmh < 0)
+            if (m_iCursoredCol < 0 || m_iCursoredRow < 0)
             {
                 return;
             }
@@ -575,12 +575,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // In pixel rendering the picked cell indices come straight from the cursor; with
                 // RowsColumns order the jagged arrays are indexed row first, so the two indices
                 // are swapped before lookup.
-                int             i = ancmg;
-                int             k = ancmh;
+                int             i = m_iCursoredCol;
+                int             k = m_iCursoredRow;
                 if (ancnm == IntensityGridValuesDataOrder.RowsColumns)
                 {
-                    i = ancmh;
-                    k = ancmg;
+                    i = m_iCursoredRow;
+                    k = m_iCursoredCol;
                 }
                 if (ancmb != null)
                 {
@@ -624,13 +624,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // r0/r2 are the two neighbouring column indices and r1/r3 the two neighbouring row
                 // indices of the picked cell; they are swapped below when an axis is reversed so
                 // that the triangle split matches the on-screen orientation.
-                int                     r0 = ancmg, r1 = ancmh + 1, r2 = ancmg + 1, r3 = ancmh;
+                int                     r0 = m_iCursoredCol, r1 = m_iCursoredRow + 1, r2 = m_iCursoredCol + 1, r3 = m_iCursoredRow;
                 // fXLambda and fYLambda are the cell width and height in screen units; x and y are
                 // the cursor offset inside the cell, built from the fractions ancml and ancmm.
-                float                   fXLambda = ancmi;
-                float                   fYLambda = ancmj;
-                float                   x = ancmi * ancml;
-                float                   y = ancmj * ancmm;
+                float                   fXLambda = m_fCursoredCellWidth;
+                float                   fYLambda = m_fCursoredCellHeight;
+                float                   x = m_fCursoredCellWidth * ancml;
+                float                   y = m_fCursoredCellHeight * ancmm;
                                            
                 // The diagonal of the cell flips when exactly one axis is reversed, so the two
                 // triangle layouts are chosen by XOR of the reversal flags, not by either flag
@@ -638,17 +638,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 bool                    bColumnsRows = (natkp.m_bReversed ^ amzcq.m_bReversed);
                 if (natkp.m_bReversed)
                 {
-                    r0 = ancmg + 1;
-                    r2 = ancmg;
+                    r0 = m_iCursoredCol + 1;
+                    r2 = m_iCursoredCol;
                     // With a reversed X axis the in-cell fraction is measured from the other side,
                     // so it is mirrored as 1 - fraction.
-                    x = ancmi * (1 - ancml);
+                    x = m_fCursoredCellWidth * (1 - ancml);
                 }
                 if (amzcq.m_bReversed)
                 {
-                    r1 = ancmh;
-                    r3 = ancmh + 1;
-                    y = ancmj * (1 - ancmm);
+                    r1 = m_iCursoredRow;
+                    r3 = m_iCursoredRow + 1;
+                    y = m_fCursoredCellHeight * (1 - ancmm);
                 }
                 // Clamp neighbour indices to the last grid index so the cell at the far edge
                 // reuses its own row or column instead of reading past the array.
@@ -816,53 +816,53 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // Cell width in screen units and the cell under the cursor. Example: left 100,
                     // right 300, 10 columns gives 20 px cells; a cursor at 165 falls in cell 3
                     // with its centre at 170.
-                    ancmi = (left - right) / m_iSizeX;
-                    ancmg = (int)((left - ptCursor.X) * iSizeX / (left - right));
+                    m_fCursoredCellWidth = (left - right) / m_iSizeX;
+                    m_iCursoredCol = (int)((left - ptCursor.X) * iSizeX / (left - right));
                     // Clamped so a cursor exactly on the far edge or just outside still maps to
                     // the first or last cell.
-                    if (iSizeX <= ancmg) ancmg = iSizeX - 1;
-                    if (ancmg < 0) ancmg = 0;
+                    if (iSizeX <= m_iCursoredCol) m_iCursoredCol = iSizeX - 1;
+                    if (m_iCursoredCol < 0) m_iCursoredCol = 0;
 
-                    ptScreen.X = left - ancmi * ancmg + ancmi / 2;
+                    ptScreen.X = left - m_fCursoredCellWidth * m_iCursoredCol + m_fCursoredCellWidth / 2;
                 }
                 else
                 {
-                    ancmi = (right - left) / m_iSizeX;
-                    ancmg = (int)((ptCursor.X - left) * iSizeX / (right - left));
-                    if (iSizeX <= ancmg) ancmg = iSizeX - 1;
-                    if (ancmg < 0) ancmg = 0;
+                    m_fCursoredCellWidth = (right - left) / m_iSizeX;
+                    m_iCursoredCol = (int)((ptCursor.X - left) * iSizeX / (right - left));
+                    if (iSizeX <= m_iCursoredCol) m_iCursoredCol = iSizeX - 1;
+                    if (m_iCursoredCol < 0) m_iCursoredCol = 0;
 
-                    ptScreen.X = left + ancmi * ancmg + ancmi / 2;
+                    ptScreen.X = left + m_fCursoredCellWidth * m_iCursoredCol + m_fCursoredCellWidth / 2;
                 }
 
                 if (revY)
                 {
                     // Y grows downwards on screen, so with a non-reversed Y axis the cell index is
                     // counted from the bottom edge upwards.
-                    ancmj = (top - bottom) / m_iSizeY;
-                    ancmh = (int)((ptCursor.Y - bottom) * iSizeY / (top - bottom));
-                    if (iSizeY <= ancmh) ancmh = iSizeY - 1;
-                    if (ancmh < 0) ancmh = 0;
+                    m_fCursoredCellHeight = (top - bottom) / m_iSizeY;
+                    m_iCursoredRow = (int)((ptCursor.Y - bottom) * iSizeY / (top - bottom));
+                    if (iSizeY <= m_iCursoredRow) m_iCursoredRow = iSizeY - 1;
+                    if (m_iCursoredRow < 0) m_iCursoredRow = 0;
 
-                    ptScreen.Y = bottom + ancmj * ancmh + ancmj / 2;
+                    ptScreen.Y = bottom + m_fCursoredCellHeight * m_iCursoredRow + m_fCursoredCellHeight / 2;
                 }
                 else
                 {
-                    ancmj = (bottom - top) / m_iSizeY;
-                    ancmh = (int)((bottom - ptCursor.Y) * iSizeY / (bottom - top));
-                    if (iSizeY <= ancmh) ancmh = iSizeY - 1;
-                    if (ancmh < 0) ancmh = 0;
+                    m_fCursoredCellHeight = (bottom - top) / m_iSizeY;
+                    m_iCursoredRow = (int)((bottom - ptCursor.Y) * iSizeY / (bottom - top));
+                    if (iSizeY <= m_iCursoredRow) m_iCursoredRow = iSizeY - 1;
+                    if (m_iCursoredRow < 0) m_iCursoredRow = 0;
 
-                    ptScreen.Y = bottom - ancmj * ancmh - ancmj / 2;
+                    ptScreen.Y = bottom - m_fCursoredCellHeight * m_iCursoredRow - m_fCursoredCellHeight / 2;
                 }
 
-                if (ancmg == iSizeX)
+                if (m_iCursoredCol == iSizeX)
                 {
-                    ptScreen.X -= ancmi;
+                    ptScreen.X -= m_fCursoredCellWidth;
                 }
-                if (ancmh == iSizeY)
+                if (m_iCursoredRow == iSizeY)
                 {
-                    ptScreen.Y += ancmj;
+                    ptScreen.Y += m_fCursoredCellHeight;
                 }
 
                 if(dataCursor.m_bSnapToNearestDataPoint)
@@ -905,35 +905,35 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // Surface rendering places points on cell corners, so the span is divided by size
                 // - 1 intervals rather than size cells. Example: width 200 px and 11 points give
                 // 20 px intervals.
-                ancmg = revX ? (int)((right - ptCursor.X) * (iSizeX - 1) / (right - left)) : (int)((ptCursor.X - left) * (iSizeX - 1) / (right - left));
-                ancmh = revY ? (int)((ptCursor.Y - bottom) * (iSizeY - 1) / (top - bottom)) : (int)((top - ptCursor.Y) * (iSizeY - 1) / (top - bottom));
+                m_iCursoredCol = revX ? (int)((right - ptCursor.X) * (iSizeX - 1) / (right - left)) : (int)((ptCursor.X - left) * (iSizeX - 1) / (right - left));
+                m_iCursoredRow = revY ? (int)((ptCursor.Y - bottom) * (iSizeY - 1) / (top - bottom)) : (int)((top - ptCursor.Y) * (iSizeY - 1) / (top - bottom));
 
-                if (ancmg < 0) ancmg = 0;
-                if (ancmh < 0) ancmh = 0;
-                if (iSizeX <= ancmg) ancmg = iSizeX - 1;
-                if (iSizeY <= ancmh) ancmh = iSizeY - 1;
+                if (m_iCursoredCol < 0) m_iCursoredCol = 0;
+                if (m_iCursoredRow < 0) m_iCursoredRow = 0;
+                if (iSizeX <= m_iCursoredCol) m_iCursoredCol = iSizeX - 1;
+                if (iSizeY <= m_iCursoredRow) m_iCursoredRow = iSizeY - 1;
 
                 // Interval size between neighbouring grid points in screen units, needed below for
                 // the in-cell fractions.
-                ancmi = (right - left) / (m_iSizeX - 1);
-                ancmj = (top - bottom) / (m_iSizeY - 1);
+                m_fCursoredCellWidth = (right - left) / (m_iSizeX - 1);
+                m_fCursoredCellHeight = (top - bottom) / (m_iSizeY - 1);
 
                 double                  x, y;
                 if (revX)
                 {
-                    natkp.anfjc((int)(right - ancmg * ancmi), out x, false);
+                    natkp.anfjc((int)(right - m_iCursoredCol * m_fCursoredCellWidth), out x, false);
                 }
                 else
                 {
-                    natkp.anfjc((int)(ancmg * ancmi + left), out x, false);
+                    natkp.anfjc((int)(m_iCursoredCol * m_fCursoredCellWidth + left), out x, false);
                 }
                 if (revY)
                 {
-                    amzcq.anfjc(ancmh * ancmj - bottom, out y);
+                    amzcq.anfjc(m_iCursoredRow * m_fCursoredCellHeight - bottom, out y);
                 }
                 else
                 {
-                    amzcq.anfjc(top - ancmh * ancmj, out y);
+                    amzcq.anfjc(top - m_iCursoredRow * m_fCursoredCellHeight, out y);
                 }
 
                 ptScreen.X = natkp.anapc(x, false, null);
@@ -953,19 +953,19 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         // Fraction of the way across the current interval, between 0 and 1.
                         // Example: 20 px intervals with the cursor 47 px from the edge give 7 / 20
                         // = 0.35.
-                        ancml = ((right - ptCursor.X) % ancmi) / ancmi;
+                        ancml = ((right - ptCursor.X) % m_fCursoredCellWidth) / m_fCursoredCellWidth;
                     }
                     else
                     {
-                        ancml = ((ptCursor.X - left) % ancmi) / ancmi;
+                        ancml = ((ptCursor.X - left) % m_fCursoredCellWidth) / m_fCursoredCellWidth;
                     }
                     if (revY)
                     {
-                        ancmm = ((ptCursor.Y - bottom) % ancmj) / ancmj;
+                        ancmm = ((ptCursor.Y - bottom) % m_fCursoredCellHeight) / m_fCursoredCellHeight;
                     }
                     else
                     {
-                        ancmm = ((top - ptCursor.Y) % ancmj) / ancmj;
+                        ancmm = ((top - ptCursor.Y) % m_fCursoredCellHeight) / m_fCursoredCellHeight;
                     }
 
                     // Now the picked point. 

@@ -26,6 +26,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> nauha; // m_aDDContourLabels1
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData naugi; // m_ddNodes1
         [NonSerialized] internal int naugr; // m_iVertexStrideSize
+        // Grid size and the cursor state (joined from 016's IntensitySeriesBase, "Cursor and rendering state").
+        internal int m_iSizeX;
+        internal int m_iSizeY;
+        [NonSerialized] internal ElvaRo.RenderingDefinitions.PointFloat[][] m_renderingPoints;
+        internal int m_iCursoredCol = -1;
+        internal int m_iCursoredRow = -1;
+        internal float m_fCursoredCellWidth;
+        internal float m_fCursoredCellHeight;
+        internal double m_dCursoredValue;
+        internal ElvaRo.RenderingDefinitions.ColorRD m_colorCursored;
         /// <summary>
         /// Series title.
         /// </summary>

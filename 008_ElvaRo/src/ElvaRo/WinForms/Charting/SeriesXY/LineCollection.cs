@@ -252,8 +252,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public LineCollection(ViewXY owner, AxisX axisX, AxisY axisY)
           : base(owner)
         {
-            mtwmw = axisY;
-            mtwmv = axisX;
+            m_axisY = axisY;
+            m_axisX = axisX;
 
             muans(owner);
 
@@ -752,8 +752,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Only segments inside the X range of the axis segment under the pointer are
             // considered. Without such a range the cursor gets NaN, just as it does for an empty
             // or hidden series.
-            int segmentIndex = mtwmv.muddq(position.X);
-            AxisSegmentRange range = mtwmv.mudej((int)position.X, (int)position.Y, segmentIndex, false);
+            int segmentIndex = m_axisX.muddq(position.X);
+            AxisSegmentRange range = m_axisX.mudej((int)position.X, (int)position.Y, segmentIndex, false);
             if (range == null)
             {
                 nearestCoord = new PointFloat(float.NaN, float.NaN);
@@ -782,8 +782,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     // Adds 0.5 and truncates to round the value to the nearest pixel column. On a
                     // reversed axis one pixel is taken off so the pixel matches the drawn line.
-                    float coordX = mtwmv.mtyav(ax, false, range) + 0.5f;
-                    if (mtwmv.m_bReversed)
+                    float coordX = m_axisX.mtyav(ax, false, range) + 0.5f;
+                    if (m_axisX.m_bReversed)
                     {
                         coordX -= 1f;
                     }
@@ -793,7 +793,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         PointFloat pointA;
                         pointA.X = (int)coordX;
-                        pointA.Y = (float)Math.Floor(mtwmw.mtyav(ay) + 0.5);
+                        pointA.Y = (float)Math.Floor(m_axisY.mtyav(ay) + 0.5);
                         float distA = MathRoutines.mtwka(position, pointA);
                         // Uses <= so that when distances tie, the later end point wins. B is
                         // tested after A, so B wins over A of the same segment.
@@ -806,8 +806,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                     }
 
-                    coordX = mtwmv.mtyav(bx, false, range) + 0.5f;
-                    if (mtwmv.m_bReversed)
+                    coordX = m_axisX.mtyav(bx, false, range) + 0.5f;
+                    if (m_axisX.m_bReversed)
                     {
                         coordX -= 1f;
                     }
@@ -815,7 +815,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         PointFloat pointB;
                         pointB.X = (int)coordX;
-                        pointB.Y = (float)Math.Floor(mtwmw.mtyav(by) + 0.5);
+                        pointB.Y = (float)Math.Floor(m_axisY.mtyav(by) + 0.5);
                         float distB = MathRoutines.mtwka(position, pointB);
                         if (distB <= minDistance)
                         {
@@ -845,7 +845,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         internal void mtyqa(double minX, double maxX, int yAxisIndex)
         {
-            if (m_Chart == null || m_Chart.m_rd == null || mtwmv == null || mtwmw == null)
+            if (m_Chart == null || m_Chart.m_rd == null || m_axisX == null || m_axisY == null)
             {
                 return;
             }
@@ -893,8 +893,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (m_bLimitYToStackSegment &&
                     ((m_aLineSegments[i].AX < minX && m_aLineSegments[i].BX <= minX) ||
                     (maxX < m_aLineSegments[i].AX && maxX < m_aLineSegments[i].BX) ||
-                    (m_aLineSegments[i].AY < mtwmw.m_dMinimum && m_aLineSegments[i].BY < mtwmw.m_dMinimum) ||
-                    (mtwmw.m_dMaximum < m_aLineSegments[i].AY && mtwmw.m_dMaximum < m_aLineSegments[i].BY) ||
+                    (m_aLineSegments[i].AY < m_axisY.m_dMinimum && m_aLineSegments[i].BY < m_axisY.m_dMinimum) ||
+                    (m_axisY.m_dMaximum < m_aLineSegments[i].AY && m_axisY.m_dMaximum < m_aLineSegments[i].BY) ||
                     ((m_aLineSegments[i].AX == m_aLineSegments[i].BX) &&
                      (m_aLineSegments[i].AY == m_aLineSegments[i].BY))))
                 {
@@ -931,10 +931,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // draw line
             float topDIP = 0;
             float heightDIP = 0;
-            mtwmw.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
+            m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
 
             ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
-              minX, maxX, mtwmv, mtwmw, ref aPointsCoords);
+              minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
             // Finds the buffer group for the current X axis segment, or creates one. Each X axis
             // segment keeps its own group of line buffers.
@@ -943,7 +943,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 for (int i = 0; i < muafu.Count; i++)
                 {
-                    if (muafu[i].jdtso(mtwmv.mudcy))
+                    if (muafu[i].jdtso(m_axisX.mudcy))
                     {
                         index = i;
                         break;
@@ -953,7 +953,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (index < 0)
             {
-                muafu.Add(new VariableBufferGroup(mtwmv.mudcy));
+                muafu.Add(new VariableBufferGroup(m_axisX.mudcy));
                 index = muafu.Count - 1;
             }
 
@@ -1072,7 +1072,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         public IntList GetSegmentsAtPoint(double x, double y, bool useDIP = true)
         {
-            if (mtwmv == null || mtwmw == null)
+            if (m_axisX == null || m_axisY == null)
             {
                 return null;
             }
@@ -1084,14 +1084,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // Convert point coord to value, to prevent convert segments coord to points.
             double dx = 0;
-            mtwmv.CoordToValue((int)x, out dx, false, useDIP);
+            m_axisX.CoordToValue((int)x, out dx, false, useDIP);
             double dy = 0;
-            mtwmw.CoordToValue((float)y, out dy, useDIP);
+            m_axisY.CoordToValue((float)y, out dy, useDIP);
 
             int count = m_aLineSegments.Length;
             float topDIP;
             float heightDIP;
-            mtwmw.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
+            m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
             IntList indexHits = new IntList();
             PointFloat po = new PointFloat((float)x, (float)y);
             if (useDIP)
@@ -1116,8 +1116,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     double ay = m_aLineSegments[i].AY;
                     double bx = m_aLineSegments[i].BX;
                     double by = m_aLineSegments[i].BY;
-                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, mtwmv, mtwmw);
-                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, mtwmv, mtwmw);
+                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
                     // optimized filtering
                     if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
                         (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
@@ -1150,8 +1150,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     double ay = m_aLineSegments[i].AY;
                     double bx = m_aLineSegments[i].BX;
                     double by = m_aLineSegments[i].BY;
-                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, mtwmv, mtwmw);
-                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, mtwmv, mtwmw);
+                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
                     // optimized filtering
                     if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
                         (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
@@ -1272,10 +1272,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             ViewXY ev = (ViewXY)mtucu;
             float topDIP = 0;
             float heightDIP = 0;
-            mtwmw.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
+            m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
             PointFloat[] aPointsCoords = new PointFloat[aPoints.Length];
             ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
-              minX, maxX, mtwmv, mtwmw, ref aPointsCoords);
+              minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
             // Create segment marker collection.
             if (IsHighlighted())

@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			AddDataBlock(data, false);
 			// The limiter runs only when the total goes above the limit. At exactly the limit,
 			// nothing is dropped.
-			if (m_bPointCountLimitEnabled && m_iPointCountLimit < m_iTotalPointCount)
+			if (m_bPointCountLimitEnabled && m_iPointCountLimit < natwq)
 			{
 				ApplyPointCountLimit();
 			}
@@ -186,7 +186,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				ExecPropertyChanged(this, this, 0u, "");
 			}
-			return m_iTotalPointCount;
+			return natwq;
 		}
 
 		/// <summary>
@@ -208,9 +208,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
 			get
 			{
-				int block = m_iFirstBlock;
-				int blockStart = m_aiBlockOffsets[block];
-				if (TryGetPoint(index, ref block, ref blockStart, out PointDouble2D point))
+				int block = nauar;
+				int blockStart = naucj[block];
+				if (uwnvk(index, ref block, ref blockStart, out PointDouble2D point))
 				{
 					return point;
 				}
@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			LiteFreeformLineSeries series = (LiteFreeformLineSeries)d;
 			double[][,] blocks = (double[][,])e.NewValue;
 			// Assigning the same array instance again is ignored.
-			if (series.m_aBlocks == blocks)
+			if (series.lockedBlocks == blocks)
 			{
 				return;
 			}
@@ -234,12 +234,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				// The X range is taken from the first X of the first block and the last X of the
 				// last block, so every block is expected to be non-empty and the data to run in X
 				// order for this to match the real extremes.
-				series.m_statistics.XMin = blocks[0][0, 0];
+				series.nauck.XMin = blocks[0][0, 0];
 				// With blocks of lengths 3 and 5, XMax is read from blocks[1][4, 0].
-				series.m_statistics.XMax = blocks[blocks.GetLength(0) - 1][blocks[blocks.GetLength(0) - 1].GetLength(0) - 1, 0];
+				series.nauck.XMax = blocks[blocks.GetLength(0) - 1][blocks[blocks.GetLength(0) - 1].GetLength(0) - 1, 0];
 			}
 			// The point count property is kept in step with the new blocks.
-			series.SetCurrentValue(PointCountProperty, series.m_iTotalPointCount);
+			series.SetCurrentValue(PointCountProperty, series.natwq);
 			series.MarkDirty(32u, null);
 		}
 
@@ -293,7 +293,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		internal override void UpdatePointCountProperty()
 		{
-			SetValue(PointCountProperty, m_iTotalPointCount);
+			SetValue(PointCountProperty, natwq);
 		}
 
 		internal override double uwnvv(double xMin, double xMax, float width)
@@ -306,23 +306,23 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		internal override int uwnvl(int block)
 		{
-			if (m_aBlocks[block] == null)
+			if (lockedBlocks[block] == null)
 			{
 				return 0;
 			}
-			return m_aBlocks[block].GetLength(0);
+			return lockedBlocks[block].GetLength(0);
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		internal override double uwnvm(int block, int index)
 		{
-			return m_aBlocks[block][index, 1];
+			return lockedBlocks[block][index, 1];
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		internal override PointDouble2D uwnvp(int block, int index)
 		{
-			return new PointDouble2D(m_aBlocks[block][index, 0], m_aBlocks[block][index, 1]);
+			return new PointDouble2D(lockedBlocks[block][index, 0], lockedBlocks[block][index, 1]);
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -338,7 +338,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		internal override void CreateBlockStorage()
 		{
 			base.CreateBlockStorage();
-			m_aBlocks = new double[m_iBlockCapacity][,];
+			lockedBlocks = new double[nauaq][,];
 		}
 
 		internal override double GetPointY(int index)
@@ -361,7 +361,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		internal override int uwnvu(double x, out int block, out int index)
 		{
-			block = m_iFirstBlock;
+			block = nauar;
 			index = 0;
 			return 0;
 		}
@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
 		{
-			if (m_bDisposed)
+			if (m_bIsDisposed)
 			{
 				throw new ObjectDisposedException("LiteFreeformLineSeries.GetMinMaxFromXRange", "GetMinMaxFromXRange called on disposed object.");
 			}
@@ -384,10 +384,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			int iNextBlock = 0;
 			int index = 0;
 			int i = 0;
-			while (i < m_iTotalPointCount)
+			while (i < natwq)
 			{
 				PointDouble2D point;
-				if (TryGetPoint(i, ref iNextBlock, ref index, out point))
+				if (uwnvk(i, ref iNextBlock, ref index, out point))
 				{
 					double x = point.X;
 					if (xRangeMin <= x && x <= xRangeMax)
@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
 			point = new PointDouble2D(double.NaN, double.NaN);
 			// Indices at or past the total count fail at once, without walking the blocks.
-			if (m_iTotalPointCount <= index)
+			if (natwq <= index)
 			{
 				return false;
 			}
@@ -441,7 +441,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				}
 				blockStart += length;
 				currentBlock++;
-				if (m_iBlockCapacity <= currentBlock)
+				if (nauaq <= currentBlock)
 				{
 					currentBlock = 0;
 				}
@@ -468,11 +468,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 			// The offset is anchored on the X of the first point in the first block, so that block
 			// must hold at least one point.
-			offset = uwnvo(m_graphArea.ViewportWidth, widthRatio, left, m_aBlocks[m_iFirstBlock][0, 0], xMin, xMax - xMin, 0f);
+			offset = uwnvo(m_graphArea.ViewportWidth, widthRatio, left, lockedBlocks[nauar][0, 0], xMin, xMax - xMin, 0f);
 			m_iRenderFirstIndex = 0;
 			// All points are always rendered, starting from index 0. No visible-range culling is
 			// done here.
-			m_iRenderCount = m_iTotalPointCount;
+			m_iRenderCount = natwq;
 		}
 
 		internal override void FillRenderBuffers(double xMin, double xMax, int firstIndex, int lastIndex, ref ColorRD[] colors, ref float[][] values, ref double[][,] points, ref float[][][] valueBlocks, ref float[][][,] floatPointBlocks, ref double[][][,] doublePointBlocks, int segment, bool reversed, SeriesRenderData renderData, bool highlighted, int slot)
@@ -493,37 +493,37 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				floatPointBlocks[slot] = null;
 				// The live block array is handed over as it is, and the first block index tells
 				// the renderer where the ring starts.
-				doublePointBlocks[slot] = m_aBlocks;
+				doublePointBlocks[slot] = lockedBlocks;
 			}
-			renderData.FirstBlockIndices[slot] = m_iFirstBlock;
+			renderData.FirstBlockIndices[slot] = nauar;
 			renderData.Offsets[slot, 0] = m_dRenderOffset;
 		}
 
 		public override bool GetXMinMax(out double xMin, out double xMax)
 		{
-			if (0 < m_iTotalPointCount)
+			if (0 < natwq)
 			{
 				// Cached statistics are returned when they are valid. Otherwise one full pass
 				// computes them and marks them valid.
-				if (m_statistics.StatDataValid)
+				if (nauck.StatDataValid)
 				{
-					xMin = m_statistics.XMin;
-					xMax = m_statistics.XMax;
+					xMin = nauck.XMin;
+					xMax = nauck.XMax;
 					return true;
 				}
-				if (0 < m_iTotalPointCount)
+				if (0 < natwq)
 				{
-					int iNextBlock = m_iFirstBlock;
+					int iNextBlock = nauar;
 					int index = 0;
 					PointDouble2D point;
-					TryGetPoint(0, ref iNextBlock, ref index, out point);
+					uwnvk(0, ref iNextBlock, ref index, out point);
 					xMin = point.X;
 					xMax = point.X;
 					double yMin = point.Y;
 					double yMax = point.Y;
-					for (int i = 1; i < m_iTotalPointCount; i++)
+					for (int i = 1; i < natwq; i++)
 					{
-						if (!TryGetPoint(i, ref iNextBlock, ref index, out point))
+						if (!uwnvk(i, ref iNextBlock, ref index, out point))
 						{
 							break;
 						}
@@ -544,8 +544,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							yMax = point.Y;
 						}
 					}
-					m_statistics.XMin = xMin;
-					m_statistics.XMax = xMax;
+					nauck.XMin = xMin;
+					nauck.XMax = xMax;
 					// Visible Y is clamped to the Y axis minimum and maximum before it is stored.
 					if (yMin < m_axisY.m_dMinimum)
 					{
@@ -555,9 +555,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					{
 						yMax = m_axisY.m_dMaximum;
 					}
-					m_statistics.VisibleYMin = yMin;
-					m_statistics.VisibleYMax = yMax;
-					m_statistics.StatDataValid = true;
+					nauck.VisibleYMin = yMin;
+					nauck.VisibleYMax = yMax;
+					nauck.StatDataValid = true;
 					return true;
 				}
 			}
@@ -599,14 +599,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <returns></returns>
 		public override LineSeriesValueSolveResult SolveYValueAtXValue(double x)
 		{
-			if (m_bDisposed)
+			if (m_bIsDisposed)
 			{
 				throw new ObjectDisposedException("LiteFreeformLineSeries.SolveYValueAtXValue", "SolveYValueAtXValue called on disposed object.");
 			}
 			LineSeriesValueSolveResult result = default(LineSeriesValueSolveResult);
 			result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
 			result.NearestX = double.NaN;
-			if (m_axisX == null || m_iTotalPointCount < 1)
+			if (m_axisX == null || natwq < 1)
 			{
 				return result;
 			}
@@ -620,18 +620,18 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				}
 				// X values before the first stored point or after the last stored point give
 				// NoPointsFound.
-				if (x < m_aBlocks[m_iFirstBlock][0, 0])
+				if (x < lockedBlocks[nauar][0, 0])
 				{
 					return result;
 				}
 				// The block storage is a ring. For example, first block 6, count 3 and capacity 8
 				// give 8, which wraps to 0.
-				int lastBlock = m_iFirstBlock + m_iBlockCount - 1;
-				if (m_iBlockCapacity <= lastBlock)
+				int lastBlock = nauar + m_iBlockCount - 1;
+				if (nauaq <= lastBlock)
 				{
-					lastBlock -= m_iBlockCapacity;
+					lastBlock -= nauaq;
 				}
-				if (m_aBlocks[lastBlock][m_aBlocks[lastBlock].GetLength(0) - 1, 0] < x)
+				if (lockedBlocks[lastBlock][lockedBlocks[lastBlock].GetLength(0) - 1, 0] < x)
 				{
 					return result;
 				}
@@ -651,7 +651,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					result.YMin = (result.YMax = point.Y);
 					return result;
 				}
-				if (index + 1 < m_iTotalPointCount)
+				if (index + 1 < natwq)
 				{
 					PointDouble2D nextPoint = GetPointAt(index + 1);
 					// A NaN X in the next point is treated as a gap. The current Y is held, with
@@ -695,15 +695,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		public override bool SolveNearestSampleByValue(double xValue, double yValue, out double nearestSampleXValue, out double nearestSampleYValue, out int nearestIndex)
 		{
-			int iNextBlock = m_iFirstBlock;
-			int index = m_aiBlockOffsets[iNextBlock];
+			int iNextBlock = nauar;
+			int index = naucj[iNextBlock];
 			double nearestDistance = double.MaxValue;
 			nearestSampleXValue = (nearestSampleYValue = double.NaN);
 			nearestIndex = -1;
-			for (int i = 0; i < m_iTotalPointCount; i++)
+			for (int i = 0; i < natwq; i++)
 			{
 				PointDouble2D point;
-				if (!TryGetPoint(i, ref iNextBlock, ref index, out point))
+				if (!uwnvk(i, ref iNextBlock, ref index, out point))
 				{
 					break;
 				}
@@ -732,7 +732,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <returns></returns>
 		public override bool IsPositionOver(int x, int y, bool useDIP = true)
 		{
-			if (m_bDisposed)
+			if (m_bIsDisposed)
 			{
 				throw new ObjectDisposedException("LiteFreeformLineSeries.IsPositionOver", "IsPositionOver called on disposed object.");
 			}
@@ -740,9 +740,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				y = (int)DpiHelper.DipToPx((float)y, useVerticalDpi: false);
 			}
-			if (m_graphArea != null && m_axisX != null && m_axisY != null && m_axisX.CoordToValue(x, out var value, false, useDIP) && 1 < m_iTotalPointCount)
+			if (m_graphArea != null && m_axisX != null && m_axisY != null && m_axisX.CoordToValue(x, out var value, false, useDIP) && 1 < natwq)
 			{
-				int iNextBlock = m_iFirstBlock;
+				int iNextBlock = nauar;
 				int index = 0;
 				m_axisY.CoordToValue(y, out var value2, useDIP);
 				m_axisY.GetGraphSegmentTopAndHeight(out var top, out var height);
@@ -764,7 +764,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					yTolerance = 0.0 - yTolerance;
 				}
-				if (TryGetPoint(0, ref iNextBlock, ref index, out var previous))
+				if (uwnvk(0, ref iNextBlock, ref index, out var previous))
 				{
 					// The Y offset of the series is added, so hit testing matches the shifted line
 					// that is drawn.
@@ -772,9 +772,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					bool previousCoordValid = true;
 					double minX = previous.X;
 					double minY = previous.Y;
-					for (int i = 1; i < m_iTotalPointCount; i++)
+					for (int i = 1; i < natwq; i++)
 					{
-						TryGetPoint(i, ref iNextBlock, ref index, out var current);
+						uwnvk(i, ref iNextBlock, ref index, out var current);
 						if (!previousCoordValid)
 						{
 							// The screen coordinate of the previous point is computed again only
@@ -826,13 +826,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			// The drop count is the overshoot: with 12000 points and a limit of 10000, 2000 old
 			// points are requested for removal. Because data is stored in whole blocks, more
 			// points than the limit may remain.
-			DropOldData(double.NaN, m_iTotalPointCount - m_iPointCountLimit, true);
+			DropOldData(double.NaN, natwq - m_iPointCountLimit, true);
 		}
 
 		PointDouble2D IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat mousePosition, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat nearestCoord, out float distance)
 		{
 			distance = float.MaxValue;
-			if (m_bEnableCursorTracking && m_bVisible && m_iTotalPointCount >= 1)
+			if (m_bEnableCursorTracking && m_bVisible && natwq >= 1)
 			{
 				// A position outside every X graph segment yields a NaN point and a NaN
 				// coordinate.
@@ -855,9 +855,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (cursor.m_bSnapToNearestDataPoint)
 				{
 					int pointIndex = 0;
-					int block = m_iFirstBlock;
-					int blockStart = m_aiBlockOffsets[pointIndex];
-					while (TryGetPoint(pointIndex, ref block, ref blockStart, out var point))
+					int block = nauar;
+					int blockStart = naucj[pointIndex];
+					while (uwnvk(pointIndex, ref block, ref blockStart, out var point))
 					{
 						PointFloat pointCoord = view.ValueToCoordinate(point.X, point.Y, top, height, m_axisX, m_axisY);
 						float pointDistance = MathRoutines.Distance(pointCoord, mousePosition);
@@ -873,15 +873,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				else
 				{
 					AxisSegmentArea area = m_axisX.GetSegmentArea((int)mousePosition.X, (int)mousePosition.Y, segmentIndex, pbFullX: false);
-					if (area == null || m_iTotalPointCount < 1)
+					if (area == null || natwq < 1)
 					{
 						nearestCoord = new PointFloat(float.NaN, float.NaN);
 						return new PointDouble2D(double.NaN, double.NaN);
 					}
-					int block = m_iFirstBlock;
-					int blockStart = m_aiBlockOffsets[block];
-					int lastIndex = m_iTotalPointCount - 1;
-					if (TryGetPoint(0, ref block, ref blockStart, out var first))
+					int block = nauar;
+					int blockStart = naucj[block];
+					int lastIndex = natwq - 1;
+					if (uwnvk(0, ref block, ref blockStart, out var first))
 					{
 						double pdXValue = first.X;
 						double pdYValue = first.Y;
@@ -889,7 +889,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						// the mouse position.
 						for (int j = 1; j <= lastIndex; j++)
 						{
-							if (!TryGetPoint(j, ref block, ref blockStart, out var current))
+							if (!uwnvk(j, ref block, ref blockStart, out var current))
 							{
 								break;
 							}

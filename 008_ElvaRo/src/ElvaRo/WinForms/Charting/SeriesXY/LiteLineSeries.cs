@@ -295,9 +295,9 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		return pointsPerPixel;
 	}
 
-	internal override double GetPointY(int block)
+	internal override double uwnvw(int block)
 	{
-		double[,] data = naucu[block];
+		double[,] data = lockedBlocks[block];
 		return data[data.GetLength(0) - 1, 0];
 	}
 
@@ -317,9 +317,9 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
 	internal override int uwnvl(int block)
 	{
-		if (naucu[block] != null)
+		if (lockedBlocks[block] != null)
 		{
-			return naucu[block].GetLength(0);
+			return lockedBlocks[block].GetLength(0);
 		}
 		return 0;
 	}
@@ -334,13 +334,13 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
 	internal override double uwnvm(int block, int index)
 	{
-		return naucu[block][index, 1];
+		return lockedBlocks[block][index, 1];
 	}
 
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
 	internal override PointDouble2D uwnvp(int block, int index)
 	{
-		return new PointDouble2D(naucu[block][index, 0], naucu[block][index, 1]);
+		return new PointDouble2D(lockedBlocks[block][index, 0], lockedBlocks[block][index, 1]);
 	}
 
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -356,7 +356,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	internal override void uwnvt()
 	{
 		base.uwnvt();
-		naucu = new double[nauaq][,];
+		lockedBlocks = new double[nauaq][,];
 	}
 
 	internal override double GetPointY(int index)
@@ -383,7 +383,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 
 	internal int uwnvh(int block, double x)
 	{
-		double[,] array = naucu[block];
+		double[,] array = lockedBlocks[block];
 		// Binary search within one block for the last sample whose X is below x. It returns 0 if x
 		// is at or before the first X, and the last index if x is past every X. It requires X to
 		// be ascending inside the block.
@@ -424,9 +424,9 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 			indexInBlock = 0;
 			return 0;
 		}
-		int lastIndex = naucu[high].GetLength(0) - 1;
+		int lastIndex = lockedBlocks[high].GetLength(0) - 1;
 		// An x beyond the newest sample is clamped to the last stored sample.
-		if (naucu[high][lastIndex, 0] < x)
+		if (lockedBlocks[high][lastIndex, 0] < x)
 		{
 			block = high;
 			indexInBlock = lastIndex;
@@ -436,7 +436,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		// search is narrowed to the half of the ring whose first X is not above x.
 		if (high < low)
 		{
-			if (naucu[0][0, 0] <= x)
+			if (lockedBlocks[0][0, 0] <= x)
 			{
 				low = 0;
 			}
@@ -448,7 +448,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		while (low < high)
 		{
 			int middle = low + (high - low + 1) / 2;
-			if (naucu[middle][0, 0] < x)
+			if (lockedBlocks[middle][0, 0] < x)
 			{
 				low = middle;
 			}
@@ -547,7 +547,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 		{
 			return false;
 		}
-		if (naucu[block] == null)
+		if (lockedBlocks[block] == null)
 		{
 			return false;
 		}
@@ -781,7 +781,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 			pointArrays[seriesIndex] = null;
 			floatBlocks[seriesIndex] = null;
 			floatPointBlocks[seriesIndex] = null;
-			pointBlocks[seriesIndex] = naucu;
+			pointBlocks[seriesIndex] = lockedBlocks;
 		}
 		renderData.AxisFactor[seriesIndex, 0] = nauce;
 	}
@@ -790,11 +790,11 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	{
 		if (0 < natwq)
 		{
-			xMin = naucu[nauar][0, 0];
+			xMin = lockedBlocks[nauar][0, 0];
 			// The newest live block is found by ring arithmetic from the oldest block (nauar) and
 			// the live block count (nauat).
 			int lastBlock = (nauar + nauat - 1) % nauaq;
-			xMax = naucu[lastBlock][naucu[lastBlock].GetLength(0) - 1, 0];
+			xMax = lockedBlocks[lastBlock][lockedBlocks[lastBlock].GetLength(0) - 1, 0];
 			return true;
 		}
 		xMax = (xMin = 0.0);
@@ -848,12 +848,12 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 				throw new Exception(global::gtbbp.ljpln(14488) + nauct);
 			}
 			// x outside the stored X range gives NoPointsFound, so no value is extrapolated.
-			if (x < naucu[nauar][0, 0])
+			if (x < lockedBlocks[nauar][0, 0])
 			{
 				return result;
 			}
 			int lastBlock = inhwd();
-			if (naucu[lastBlock][naucu[lastBlock].GetLength(0) - 1, 0] < x)
+			if (lockedBlocks[lastBlock][lockedBlocks[lastBlock].GetLength(0) - 1, 0] < x)
 			{
 				return result;
 			}

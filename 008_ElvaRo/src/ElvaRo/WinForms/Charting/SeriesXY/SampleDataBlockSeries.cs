@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // end. Example: first 0, 1000 points, 100 Hz gives XMax 9.99; at 200 Hz it becomes
             // 4.995. Zero points give first minus one interval. A zero rate yields an infinite or
             // NaN XMax here, since nothing rejects it.
-            sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
+            sds.nauck.XMax = sds.m_dFirstSampleTimeStamp + (sds.natwq - 1) / sds.m_dSamplingFrequency;
             sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
         }
 
@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             sds.m_dFirstSampleTimeStamp = dNewV;
             // XMax moves by the same offset as the first time stamp. Example: first 1, 100 points,
             // 10 Hz gives 1 + 99/10 = 10.9.
-            sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
+            sds.nauck.XMax = sds.m_dFirstSampleTimeStamp + (sds.natwq - 1) / sds.m_dSamplingFrequency;
             sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
         }
 
@@ -97,15 +97,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             float[][] fSamples = (float[][])e.NewValue;
             // This is a reference comparison. Setting the same jagged array again after editing
             // its contents in place does not reload the data.
-            if (sds.m_aaSamples == fSamples)
+            if (sds.lockedBlocks == fSamples)
             {
                 return;
             }
             sds.SetSeriesData(fSamples, false);
-            sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
+            sds.nauck.XMax = sds.m_dFirstSampleTimeStamp + (sds.natwq - 1) / sds.m_dSamplingFrequency;
             // SetCurrentValue keeps any binding on PointCount in place while publishing the new
             // count.
-            sds.SetCurrentValue(PointCountProperty, sds.m_iActualPointCount);
+            sds.SetCurrentValue(PointCountProperty, sds.natwq);
             sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
         }
 
@@ -264,8 +264,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // Lookup starts at the first block that holds live data, using that block's stored
                 // start index. The walk through blocks wraps around the circular buffer from
                 // there.
-                int iIndex = m_iStartBlockIndexForAllData;
-                int nIndexToBlockStart = m_aSampleIndex[iIndex];
+                int iIndex = nauar;
+                int nIndexToBlockStart = naucj[iIndex];
                 if (GetPointAtIndex(index, ref iIndex, ref nIndexToBlockStart, out PointDouble2D value))
                 {
                     return value;
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         internal override void UpdatePointCountBindableProperty()
         {
-            SetValue(PointCountProperty, m_iActualPointCount);
+            SetValue(PointCountProperty, natwq);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -292,13 +292,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             // Precondition: the block slot must be filled; an empty slot throws a
             // NullReferenceException here.
-            return m_aaSamples[blockIndex].GetLength(0);
+            return lockedBlocks[blockIndex].GetLength(0);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal override double uwnvm(int blockIndex, int subindex)
         {
-            return m_aaSamples[blockIndex][subindex];
+            return lockedBlocks[blockIndex][subindex];
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -306,7 +306,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             // Block start index plus offset gives the global sample index, which the sampling rate
             // converts to x.
-            return new PointDouble2D(GetPointY(m_aSampleIndex[blockIndex] + subIndex), GetYValue(blockIndex, subIndex));
+            return new PointDouble2D(GetPointY(naucj[blockIndex] + subIndex), GetYValue(blockIndex, subIndex));
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -323,7 +323,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             base.CreateEmptyDataArray();
             // One slot per block of capacity; slots stay null until data is added.
-            m_aaSamples = new float[m_iBlockCapacity][];
+            lockedBlocks = new float[nauaq][];
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         internal override int uwnvu(double x, out int blockIndex, out int indexAtBlock)
         {
-            blockIndex = m_iStartBlockIndexForAllData;
+            blockIndex = nauar;
             indexAtBlock = 0;
 
             if (x < m_dFirstSampleTimeStamp)
@@ -372,9 +372,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // The count check skips clamping on an empty series, so block lookup decides, and -1
             // results if no block holds the index.
-            if (0 < m_iActualPointCount && m_iActualPointCount <= index)
+            if (0 < natwq && natwq <= index)
             {
-                return m_iActualPointCount - 1;
+                return natwq - 1;
             }
 
             if (FindBlockIndexes(index, out blockIndex, out indexAtBlock))
@@ -420,7 +420,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         int IDataReader.ycjja()
         {
-            return m_iActualPointCount;
+            return natwq;
         }
 
         /// <summary>
@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         internal override void mjlqa(out float yOffset, out float yFactor)
         {
-            if (!m_bRenderingDataPacked)
+            if (!nauch)
             {
                 m_axisY.GetGraphSegmentTopAndHeight(out float fStart, out float fHeight);
                 double dMin = m_axisY.Minimum;
@@ -485,9 +485,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // x before the first sample maps to the first live bin. No bins yet maps to 0 before
             // the base lookup runs.
             if (x < m_dFirstSampleTimeStamp)
-                return m_iBinStartIndexForAllData;
+                return naubj;
             
-            if(m_aBinPoints == null)
+            if(naubk == null)
                 return 0;
             
             return base.GetBinIndex(x);
@@ -504,9 +504,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Truncation means below one sample per pixel the value becomes 0, so callers must
             // handle the unbinned case.
             int iNewPointsPerPixel = (int)dRealPointsPerPixel;
-            if (iNewPointsPerPixel != m_iPointsPerPixel)
+            if (iNewPointsPerPixel != naubw)
             {
-                m_iPointsPerPixel = iNewPointsPerPixel;
+                naubw = iNewPointsPerPixel;
             }
 
             return dRealPointsPerPixel;
@@ -521,7 +521,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns>The sampled value as float</returns>
         public float GetSampleAtIndex(int index)
         {
-            if (IsDisposed)
+            if (m_bIsDisposed)
             {
                 throw new ObjectDisposedException("SampleDataBlockSeries", "Calling GetSampleAtIndex() on disposed item.");
             }
@@ -541,12 +541,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // lies past the last sample. The result is clamped to 0..count-1.
             int iStartIndex = 0;
 
-            if (m_iActualPointCount == 0)
+            if (natwq == 0)
             {
                 return -1;
             }
 
-            if (m_dFirstSampleTimeStamp + ((double)m_iActualPointCount - 1) / m_dSamplingFrequency < startXValue)
+            if (m_dFirstSampleTimeStamp + ((double)natwq - 1) / m_dSamplingFrequency < startXValue)
             {
                 return -1;
             }
@@ -559,9 +559,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 return 0;
             }
-            else if (m_iActualPointCount-1 <= iStartIndex)
+            else if (natwq-1 <= iStartIndex)
             {
-                return m_iActualPointCount-1;
+                return natwq-1;
             }
             return iStartIndex;
         }
@@ -578,7 +578,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns>True if found, false if not found</returns>
         public bool SeekTriggerPos(out double trigPosX, double trigLevel, double seekStartX, double seekEndX, TriggeringEdge edge)
         {
-            if (IsDisposed)
+            if (m_bIsDisposed)
             {
                 throw new ObjectDisposedException("SampleDataBlockSeries", "Calling SeekTriggerPos() on disposed item.");
             }
@@ -638,7 +638,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax,
             bool ignoreZeros)
         {
-            if (IsDisposed)
+            if (m_bIsDisposed)
             {
                 throw new ObjectDisposedException("SampleDataBlockSeries", "Calling GetMinMaxFromXRange() on disposed item.");
             }
@@ -657,13 +657,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // The end is the start plus the range in samples, held in long so a wide range times a
             // high rate cannot overflow int. Example: start 100, range 2 s, 50 Hz gives end 200.
             long endIndex = startIndex + (long)((xRangeMax - xRangeMin) * m_dSamplingFrequency);
-            if (m_iActualPointCount - 1 < endIndex)
+            if (natwq - 1 < endIndex)
             {
-                endIndex = m_iActualPointCount - 1;
+                endIndex = natwq - 1;
             }
             // The block cursor is carried across iterations so each lookup continues from the
             // previous block instead of rescanning.
-            int iBlockIndex = m_iStartBlockIndexForAllData;
+            int iBlockIndex = nauar;
             int nIndexToBlockStart = 0; // Irrelevant here
 
             for (long i = startIndex; i <= endIndex; i++)
@@ -705,7 +705,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public bool GetMinMaxFromXRangeIgnoreValue(out double yMin, out double yMax, double xRangeMin, double xRangeMax,
             double dIgnoreValue)
         {
-            if (IsDisposed)
+            if (m_bIsDisposed)
             {
                 throw new ObjectDisposedException("SampleDataBlockSeries", "Calling GetMinMaxFromXRangeIgnoreValue() on disposed item.");
             }
@@ -718,11 +718,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             double maxValue = Double.MinValue;
             double yvalue;
             long endIndex = startIndex + (long)((xRangeMax - xRangeMin) * m_dSamplingFrequency);
-            if (m_iActualPointCount - 1 < endIndex)
+            if (natwq - 1 < endIndex)
             {
-                endIndex = m_iActualPointCount - 1;
+                endIndex = natwq - 1;
             }
-            int iBlockIndex = m_iStartBlockIndexForAllData;
+            int iBlockIndex = nauar;
             int nIndexToBlockStart = 0; // Irrelevant here
 
             for (long i = startIndex; i <= endIndex; i++)
@@ -765,7 +765,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             bool bAscending = !xAxis.m_bReversed;
-            double dValue = m_dFirstSampleTimeStamp + (double)m_iDrawStartIndex / m_dSamplingFrequency;
+            double dValue = m_dFirstSampleTimeStamp + (double)nauay / m_dSamplingFrequency;
             firstX = xAxis.ValueToCoordNonDPI(dValue);
 
             if (bAscending)
@@ -776,7 +776,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         internal override void UpdateStatXMax()
         {
-            m_stat.XMax = m_dFirstSampleTimeStamp + (m_iActualPointCount - 1) / m_dSamplingFrequency;
+            nauck.XMax = m_dFirstSampleTimeStamp + (natwq - 1) / m_dSamplingFrequency;
         }
 
         internal override int CalculatePointsToDelete(double xValue)
@@ -784,7 +784,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Zero when the cut lies at or before the first sample or the series is empty.
             // Example: first 2, 10 Hz, x 2.55 gives 5 points.
             int iPointsToDelete = 0;
-            if (m_dFirstSampleTimeStamp < xValue && m_iActualPointCount > 0)
+            if (m_dFirstSampleTimeStamp < xValue && natwq > 0)
             {
                 iPointsToDelete = (int)((xValue - m_dFirstSampleTimeStamp) * m_dSamplingFrequency);
             }
@@ -812,13 +812,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // range does not keep spanning dropped data.
             if (m_axisX != null && m_axisX.m_dMinimum < m_dFirstSampleTimeStamp)
             {
-                m_stat.Reset();
+                nauck.Reset();
             }
 
-            if (m_iActualPointCount > 0)
+            if (natwq > 0)
             {
-                m_stat.XMin = m_dFirstSampleTimeStamp;
-                m_stat.XMax = m_dFirstSampleTimeStamp + (m_iActualPointCount - 1) / m_dSamplingFrequency;
+                nauck.XMin = m_dFirstSampleTimeStamp;
+                nauck.XMax = m_dFirstSampleTimeStamp + (natwq - 1) / m_dSamplingFrequency;
             }
         }
         #endregion
@@ -831,14 +831,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal override bool mjlpl(int index, ref int startBlockIndex, ref int indexToBlockStart, out double value)
         {
-            if (m_iActualPointCount <= index)
+            if (natwq <= index)
             {
                 value = 0;
                 return false;
             }
 
             int iBlockIndex = startBlockIndex;
-            int iCurrentBlockLength = m_aaSamples[iBlockIndex].Length;
+            int iCurrentBlockLength = lockedBlocks[iBlockIndex].Length;
 
             // An empty or zero-length block ends the walk, marking the end of live data.
             while (0 < iCurrentBlockLength)
@@ -846,18 +846,18 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (index < indexToBlockStart + iCurrentBlockLength)
                 {
                     startBlockIndex = iBlockIndex;
-                    value = m_aaSamples[iBlockIndex][index - indexToBlockStart];
+                    value = lockedBlocks[iBlockIndex][index - indexToBlockStart];
                     return true;
                 }
                 indexToBlockStart = indexToBlockStart + iCurrentBlockLength;
                 iBlockIndex++;
 
                 // The block array is a ring, so the index wraps to 0 past capacity.
-                if (m_iBlockCapacity <= iBlockIndex)
+                if (nauaq <= iBlockIndex)
                 {
                     iBlockIndex = 0;
                 }
-                iCurrentBlockLength = m_aaSamples[iBlockIndex].Length;
+                iCurrentBlockLength = lockedBlocks[iBlockIndex].Length;
             }
             value = 0;
             return false;
@@ -880,16 +880,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // A bin with no remaining count starts fresh with the current points-per-pixel.
             if (remainingPointCountInBin <= 0)
             {
-                remainingPointCountInBin = this.m_iRemainingPointCountInBin = this.m_iPointsPerPixel;
+                remainingPointCountInBin = this.m_iRemainingPointCountInBin = this.naubw;
             }
             double xFirst = xValue;
             allSamplesRead = false;
-            while (xValue <= axisMax && srcIndex < m_iActualPointCount)
+            while (xValue <= axisMax && srcIndex < natwq)
             {
                 for (int i = 0; i < remainingPointCountInBin; i++)
                 {
                     //read Y
-                    if (mjlpl(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double yValue))
+                    if (mjlpl(srcIndex, ref this.nauba, ref this.naubb, out double yValue))
                     {
                         // Because of else-if, a sample that raises the high is never tested as a
                         // new low. This is exact only while high and low start from one shared
@@ -935,13 +935,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                                                 xFirstRaw, highY, xLastRaw, lowY, false);
                 if (this.m_iRemainingPointCountInBin == 0)
                 {
-                    if (mjlpl(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double y))
+                    if (mjlpl(srcIndex, ref this.nauba, ref this.naubb, out double y))
                     {
                         lowY = highY = y;
                         xValue = GetPointY(srcIndex);
                         indexOfLow = indexOfHigh = srcIndex;
-                        remainingPointCountInBin = this.m_iRemainingPointCountInBin = this.m_iPointsPerPixel;
-                        this.m_iBinIndexActive = dstBinPointIndex;
+                        remainingPointCountInBin = this.m_iRemainingPointCountInBin = this.naubw;
+                        this.naubn = dstBinPointIndex;
                         srcIndex++;
                         continue;
                     }
@@ -977,9 +977,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // Packed mode hands over resampled bins. Unpacked mode passes the raw float blocks for
             // the renderer to scale itself. Only one source is set per series.
-            if (m_bRenderingDataPacked)
+            if (nauch)
             {
-                aaResampledDoubleData[seriesIndex] = m_aBinPoints;
+                aaResampledDoubleData[seriesIndex] = naubk;
                 aaaSeriesOrigDataFloatSampleBlocks[seriesIndex] = null;
                 aaaSeriesOrigDataFloatPointBlocks[seriesIndex] = null;
                 aaaSeriesOrigDataDoublePointBlocks[seriesIndex] = null;
@@ -987,7 +987,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             else
             {
                 aaResampledDoubleData[seriesIndex] = null;
-                aaaSeriesOrigDataFloatSampleBlocks[seriesIndex] = m_aaSamples;
+                aaaSeriesOrigDataFloatSampleBlocks[seriesIndex] = lockedBlocks;
                 aaaSeriesOrigDataFloatPointBlocks[seriesIndex] = null;
                 aaaSeriesOrigDataDoublePointBlocks[seriesIndex] = null;
             }
@@ -1016,7 +1016,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns>LineSeriesQueryResult object</returns>
         public override LineSeriesValueSolveResult SolveYValueAtXValue(double x)
         {
-            if (IsDisposed)
+            if (m_bIsDisposed)
             {
                 throw new ObjectDisposedException("SampleDataBlockSeries", "Calling SolveYValueAtXValue() on disposed item.");
             }
@@ -1030,7 +1030,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // No interpolation is tried outside the first-to-last sample span; NoPointsFound is
             // returned.
-            if (m_iActualPointCount < 1 || x < m_dFirstSampleTimeStamp || m_dFirstSampleTimeStamp + ((double)m_iActualPointCount -1) / m_dSamplingFrequency < x)
+            if (natwq < 1 || x < m_dFirstSampleTimeStamp || m_dFirstSampleTimeStamp + ((double)natwq -1) / m_dSamplingFrequency < x)
             {
                 return lsqr;//no point match
             }
@@ -1059,10 +1059,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     int indexLocal = index;
                     int indexLocal2 = indexLocal + 1;
 
-                    if (0 <= indexLocal && indexLocal2 < m_iActualPointCount)
+                    if (0 <= indexLocal && indexLocal2 < natwq)
                     {
-                        int iBlockIndex = m_iStartBlockIndexForAllData;
-                        int nIndexToBlockStart = m_aSampleIndex[iBlockIndex];
+                        int iBlockIndex = nauar;
+                        int nIndexToBlockStart = naucj[iBlockIndex];
                         mjlpl(indexLocal, ref iBlockIndex, ref nIndexToBlockStart, out yVal1);
                         mjlpl(indexLocal2, ref iBlockIndex, ref nIndexToBlockStart, out double yVal2);
                         double deltaY = yVal2 - yVal1;
@@ -1089,7 +1089,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                 // Reached when neighbours share a pixel or when index is the last sample with no
                 // successor.
-                if (0 <= index && index < m_iActualPointCount)
+                if (0 <= index && index < natwq)
                 {
                     if (yVal1 == float.MaxValue)
                     {
@@ -1117,7 +1117,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns>True if nearest point was found, otherwise false</returns>
         public override bool SolveNearestSampleByValue(double xValue, double yValue, out double nearestSampleXValue, out double nearestSampleYValue, out int nearestIndex)
         {
-            if (IsDisposed)
+            if (m_bIsDisposed)
             {
                 throw new ObjectDisposedException("SampleDataBlockSeries", "Calling SolveNearestSampleByValue() on disposed item.");
             }
@@ -1131,8 +1131,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             float distanceY;
             double nearestDist;
 
-            float[][] aaXYPoints = m_aaSamples;
-            int maxpoints = m_iActualPointCount;
+            float[][] aaXYPoints = lockedBlocks;
+            int maxpoints = natwq;
 
             if (m_axisX == null || m_axisY == null || m_Chart == null || m_Chart.m_viewXY == null)
             {
@@ -1224,7 +1224,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </example>
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (IsDisposed)
+            if (m_bIsDisposed)
             {
                 throw new ObjectDisposedException("SampleDataBlockSeries", "Calling LoadFromCSV() on disposed item.");
             }
@@ -1296,12 +1296,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </example>
         public override bool SaveToCSV(string file, SeparatorCSV separator)
         {
-            if (IsDisposed)
+            if (m_bIsDisposed)
             {
                 throw new ObjectDisposedException("SampleDataBlockSeries", "Calling SaveToCSV() on disposed item.");
             }
 
-            float[][] data = m_aaSamples;
+            float[][] data = lockedBlocks;
             bool bSaveSuccess = false;
             // The file is deleted first so CreateText starts a new file even when data is empty;
             // only the header-less empty file then results.
@@ -1313,7 +1313,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 char cfloatPoint;
                 ChartTools.GetCSVSeparatorChars(separator, out cValueSepar, out cfloatPoint);
 
-                if (m_iActualPointCount > 0)
+                if (natwq > 0)
                 {
                     sw.WriteLine("X" + cValueSepar + "Y");
                     string line;
@@ -1324,7 +1324,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // matches the ring only when data begins at block 0.
                     int blockIndex = 0;
                     int subIndex = 0;
-                    for (int i=0; i < m_iActualPointCount; i++)
+                    for (int i=0; i < natwq; i++)
                     {
                         x = m_dFirstSampleTimeStamp + i / m_dSamplingFrequency;
                         line = String.Format("{0}" + cValueSepar + "{1}", ChartTools.FormatValueForCSV(x, cfloatPoint),
@@ -1371,7 +1371,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns>False if search is not successful, otherwise true if minimum and maximum values are found.</returns>
         public override bool GetXMinMax(out double xMin, out double xMax)
         {
-            if (IsDisposed)
+            if (m_bIsDisposed)
             {
                 throw new ObjectDisposedException("SampleDataBlockSeries", "Calling GetMinMax() on disposed item.");
             }
@@ -1379,14 +1379,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             xMin = 0;
             xMax = 0;
 
-            if (m_iActualPointCount <= 0)
+            if (natwq <= 0)
             {
                 return false;
             }
 
             xMin = m_dFirstSampleTimeStamp;
             // Last sample x. Example: first 1, 11 points, 5 Hz gives xMax 3.
-            xMax = m_dFirstSampleTimeStamp + (m_iActualPointCount - 1) / m_dSamplingFrequency;
+            xMax = m_dFirstSampleTimeStamp + (natwq - 1) / m_dSamplingFrequency;
 
             return true;
         }

@@ -1373,11 +1373,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 			{
 				offset = m_pnRenderLocationCoordOnMouseDown1;
 			}
-			if (m_axisX.CoordToValuePx(rbkpr + (int)offset.X, out var value))
+			if (m_axisX.CoordToValuePx(m_itemDragOffsetX + (int)offset.X, out var value))
 			{
 				m_locationAxisValues.m_dX = value;
 			}
-			if (m_axisY.CoordToValueNonDPI(rbkps + offset.Y, out var value2))
+			if (m_axisY.CoordToValueNonDPI(m_itemDragOffsetY + offset.Y, out var value2))
 			{
 				m_locationAxisValues.m_dY = value2;
 			}

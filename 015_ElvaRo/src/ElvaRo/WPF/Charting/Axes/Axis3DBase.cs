@@ -1768,7 +1768,7 @@ namespace ElvaRo.WPF.Charting.Axes
             mouseDownValue = 0;
             mouseValue = 0;
 
-            Ray downRay = view.CreatePickRay(new Vector2(this.rbkpn, this.rbkpo));
+            Ray downRay = view.CreatePickRay(new Vector2(this.m_iMouseX, this.m_iMouseY));
 
             Vector3 downPos = new Vector3();
             Vector3 curPos = new Vector3();
@@ -1834,13 +1834,13 @@ namespace ElvaRo.WPF.Charting.Axes
         internal void GetDragValues(int x, int y, double min, double max, out double mouseDownValue, out double mouseValue)
         {
             // Save old values.
-            int oldDownX = this.rbkpn;
-            int oldDownY = this.rbkpo;
+            int oldDownX = this.m_iMouseX;
+            int oldDownY = this.m_iMouseY;
             // The view's mouse-down position and the given range stand in for the drag origin
             // during this conversion. The stored down coordinates are restored afterwards; the
             // range and mouse fields are not.
-            this.rbkpn = this.m_Chart.rbiwc.m_pnMouseDownCoord.X;
-            this.rbkpo = this.m_Chart.rbiwc.m_pnMouseDownCoord.Y;
+            this.m_iMouseX = this.m_Chart.rbiwc.m_pnMouseDownCoord.X;
+            this.m_iMouseY = this.m_Chart.rbiwc.m_pnMouseDownCoord.Y;
 
             this.m_iMouseX = x;
             this.m_iMouseY = y;
@@ -1852,8 +1852,8 @@ namespace ElvaRo.WPF.Charting.Axes
             this.GetMouseDragValues(ref ray, this.m_Chart.rbiwc, out mouseDownValue, out mouseValue);
 
             // Restore old values.
-            this.rbkpn = oldDownX;
-            this.rbkpo = oldDownY;
+            this.m_iMouseX = oldDownX;
+            this.m_iMouseY = oldDownY;
         }
 
         /// <summary>

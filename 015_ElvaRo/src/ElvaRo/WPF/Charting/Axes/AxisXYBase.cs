@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal virtual void PanLinear(ElvaRo.WPF.Charting.Views.ViewXY.ViewXY view, int moveDelta, ref int panStartCoord, int currentCoord, int lengthPx, ref double newMinimum, ref double newMaximum, double range)
         {
-            double deltaValue = view.rjsik(this, moveDelta, moveDelta, -1, range);
+            double deltaValue = view.PixelRangeToValueRange(this, moveDelta, moveDelta, -1, range);
             newMinimum = m_dPanStartMin + deltaValue;
             if (m_bMouseDragSnapToDiv)
             {

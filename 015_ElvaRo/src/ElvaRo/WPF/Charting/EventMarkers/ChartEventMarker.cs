@@ -298,8 +298,8 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
         protected override void SetItemDragStartPosition()
         {
-            this.rbkpp = this.rbkpn;
-            this.rbkpq = this.rbkpo;
+            this.m_itemDragStartX = this.m_iMouseX;
+            this.m_itemDragStartY = this.m_iMouseY;
             AxisX axisX = this.m_axisX;
             ViewXY viewXY = this.m_Chart.m_viewXY;
             if (axisX == null && viewXY.m_listXAxes != null)
@@ -308,8 +308,8 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             }
             // Offset from rbkpn to the symbol center, truncated to int. Example: rbphx 100.7,
             // width 10, rbkpn 103 gives (int)105.7 - 103 = 2.
-            this.rbnat = (int)(this.rbphx + this.m_symbol.Width / 2.0) - this.rbkpn;
-            this.rbnau = (int)(this.rbphy + this.m_symbol.Height / 2.0) - this.rbkpo;
+            this.rbnat = (int)(this.rbphx + this.m_symbol.Width / 2.0) - this.m_iMouseX;
+            this.rbnau = (int)(this.rbphy + this.m_symbol.Height / 2.0) - this.m_iMouseY;
         }
 
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 }
                 else if (this.m_axisX != null)
                 {
-                    this.m_axisX.CoordToValuePx(this.rbkpn + this.rbnat + this.rbkpr, out this.m_dXValue, this.m_bClipInsideGraph);
+                    this.m_axisX.CoordToValuePx(this.m_iMouseX + this.rbnat + this.m_itemDragOffsetX, out this.m_dXValue, this.m_bClipInsideGraph);
                 }
             }
             // Equals treats NaN to NaN as no change, so no event fires then.

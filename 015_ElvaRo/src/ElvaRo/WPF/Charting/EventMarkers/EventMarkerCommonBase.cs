@@ -367,20 +367,20 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             base.SetItemDragStartPosition();
             // Keeps the initial drag coordinates as the reference for later moves.
-            rbkpp = rbkpn;
-            rbkpq = rbkpo;
+            m_itemDragStartX = m_iMouseX;
+            m_itemDragStartY = m_iMouseY;
             // Flag-like symbols keep X at the anchor and shift Y by the full height. Other symbols
             // use the centre. Example: a 10×10 rectangle at (100,50) grabbed at (96,47) gives
             // (4+5, 3+5) = (9, 8).
             if (rbrmt())
             {
-                rbnat = rbphx - rbkpn;
-                rbnau = (int)(rbphy - rbkpo + rbrmv());
+                rbnat = rbphx - m_iMouseX;
+                rbnau = (int)(rbphy - m_iMouseY + rbrmv());
             }
             else
             {
-                rbnat = (int)(rbphx - rbkpn + rbrmu() / 2);
-                rbnau = (int)(rbphy - rbkpo + rbrmv() / 2);
+                rbnat = (int)(rbphx - m_iMouseX + rbrmu() / 2);
+                rbnau = (int)(rbphy - m_iMouseY + rbrmv() / 2);
             }
 
             //Sets binding collection invalid

@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                 return false;
             }
 
-            rbkpm = args;
+            m_userInteractiveDeviceEventArgs = args;
             m_userInteractiveDeviceEventType = evntType;
 
             var mousePos = m_Chart.rjped;

@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 // Bitmap markers get a new bitmap handle when none has been created yet or when
                 // rbfzx returns true for the current one.
                 if (m_pointStyle.m_enumShape == Shape.Bitmap && (m_pointStyle.m_iBitmapResourceIndex < 0 || m_Chart.m_rd.IsTextureDisposed(m_pointStyle.m_iBitmapResourceIndex)))
-                    m_pointStyle.m_iBitmapResourceIndex = m_Chart.m_rd.rbesd(m_pointStyle.rbikd, m_pointStyle.m_iBitmapAlphaLevel);
+                    m_pointStyle.m_iBitmapResourceIndex = m_Chart.m_rd.CreateTexture(m_pointStyle.rbikd, m_pointStyle.m_iBitmapAlphaLevel);
 
                 if (IsHighlighted())
                 {

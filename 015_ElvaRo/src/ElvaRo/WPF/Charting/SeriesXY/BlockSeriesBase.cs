@@ -1122,7 +1122,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         naubu = m_Chart.m_viewXY.m_iMarginLeft;
                         if (bReversedX)
                         {
-                            naubu = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight;
+                            naubu = m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight;
                         }
                     }
                     GetSeriesXFromIndex(n);
@@ -1730,10 +1730,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             bool grabVisible, out float offsetX, out float scaleX)
         {
             offsetX = 0;
-            float widthRatio = (float)m_Chart.ibitf() / (float)m_Chart.lmtct;
+            float widthRatio = (float)m_Chart.ibitf() / (float)m_Chart.rbixd;
             if (!nauch)
             {
-                scaleX = uwnvn(widthRatio, maxX - minX, m_Chart.lmtct);
+                scaleX = uwnvn(widthRatio, maxX - minX, m_Chart.rbixd);
                 double val = minX, val2 = maxX;
                 if (grabVisible)
                 {
@@ -1759,17 +1759,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     float yReference = m_Chart.lmtkp;
                     if (reversedY)
                     {
-                        yReference = m_Chart.lmtct - m_Chart.lmtkr;
+                        yReference = m_Chart.rbixd - m_Chart.lmtkr;
                         scaleX = -scaleX;
                         widthRatio = -widthRatio;
                     }
-                    offsetX = uwnvo(m_Chart.lmtct, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
+                    offsetX = uwnvo(m_Chart.rbixd, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
                     return;
                 }
             }
             else
             {
-                scaleX = inhxh(m_Chart.lmtct);
+                scaleX = inhxh(m_Chart.rbixd);
                 if (!naubc) inhwk(minX);
                 if (m_iBinCountToRender <= 0) return;
                 double firstBinX = m_aBinPoints[m_iBinStartIndexForAllData, 0];
@@ -1784,11 +1784,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 float yReference2 = m_Chart.lmtkp;
                 if (reversedY)
                 {
-                    yReference2 = m_Chart.lmtct - m_Chart.lmtkr;
+                    yReference2 = m_Chart.rbixd - m_Chart.lmtkr;
                     scaleX = -scaleX;
                     widthRatio = -widthRatio;
                 }
-                offsetX = inhxi(m_Chart.lmtct, widthRatio, yReference2, firstBinX, minX, xRange);
+                offsetX = inhxi(m_Chart.rbixd, widthRatio, yReference2, firstBinX, minX, xRange);
             }
         }
         #region --- Internal ---

@@ -310,13 +310,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (0 <= existingTextureId)
                 {
                     if (swapDimensions)
-                        m_Chart.m_rd.rbeuv(existingTextureId, m_aPixels, sizeY, sizeX);
+                        m_Chart.m_rd.SetTextureBytes(existingTextureId, m_aPixels, sizeY, sizeX);
                     else
-                        m_Chart.m_rd.rbeuv(existingTextureId, m_aPixels, sizeX, sizeY);
+                        m_Chart.m_rd.SetTextureBytes(existingTextureId, m_aPixels, sizeX, sizeY);
                     textureId = existingTextureId;
                 }
                 else
-                    textureId = swapDimensions ? m_Chart.m_rd.rbesd(m_aPixels, sizeY, sizeX) : m_Chart.m_rd.rbesd(m_aPixels, sizeX, sizeY);
+                    textureId = swapDimensions ? m_Chart.m_rd.CreateTexture(m_aPixels, sizeY, sizeX) : m_Chart.m_rd.CreateTexture(m_aPixels, sizeX, sizeY);
                 m_iLastTexture = textureId;
                 rbnpb = swapDimensions;
             }
@@ -338,9 +338,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 else
                     bottom += LightningChart.rbjao;
                 if (drawIndex == 0)
-                    m_Chart.m_rd.rbqyo(ref rbnlu, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
+                    m_Chart.m_rd.MakeRectangleTextureDrawData(ref rbnlu, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
                 else
-                    m_Chart.m_rd.rbqyo(ref rbnlv, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
+                    m_Chart.m_rd.MakeRectangleTextureDrawData(ref rbnlv, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
             }
             // Only a texture created during this call is passed to rbhtj. When the cached id was
             // reused, existingTextureId is non-negative and this is skipped.

@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.Charting.Titles
 		/// Inherited from base class.
 		/// </summary>
 		public AxisXTitle()
-			: this(null, taspf.amyvj)
+			: this(null, FontUsage.AxisXTitle)
 		{
 		}
 
@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.Charting.Titles
 		/// Inherited from base class.
 		/// </summary>
 		public AxisXTitle(IChartNode owner)
-			: this(owner, taspf.amyvj)
+			: this(owner, FontUsage.AxisXTitle)
         {
 		}
 
@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.Charting.Titles
 		/// Inherited from base class.
 		/// <para>Only constructor is public, rest are internal.</para>
 		/// </summary>
-		internal AxisXTitle(IChartNode owner, taspf defaults)
+		internal AxisXTitle(IChartNode owner, FontUsage defaults)
 			: base(owner, defaults)
         {
 			amwbd();
@@ -63,12 +63,12 @@ namespace ElvaRo.WPF.Charting.Titles
 				m_fontRef.Dispose();
 			}
 
-			m_font = taspg.amwqd(taspf.amyvj);
-			m_fontRef = tasnc.amtqa(m_font, this);
+			m_font = DefaultFonts.Create(FontUsage.AxisXTitle);
+			m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
 
 			// The shadow colour is derived from black with alpha 200 through amvqe and amwjl.
 			// amypp stores it in both m_shadow.m_colorUI and m_shadow.amvlw.
-			ChartTools.amypp(ref m_shadow.m_colorUI, tasnc.amwjl(m_color.amvqe(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color.CalculateGradient(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
 			m_shadow.m_style = TextShadowStyle.DropShadow;
 			// The offset fields are set directly here, and amymx is called later after the other
 			// shadow values have been pushed.
@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.Charting.Titles
 			base.SetCurrentValue(TitleBase.ColorProperty, m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
-			m_shadow.m_offset.amymx();
+			m_shadow.m_offset.updatePropertyValues();
 			base.SetCurrentValue(TitleBase.VisibleProperty, m_bVisible);
 			base.SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);
 			base.SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);

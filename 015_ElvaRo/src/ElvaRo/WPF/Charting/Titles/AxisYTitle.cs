@@ -20,14 +20,14 @@ namespace ElvaRo.WPF.Charting.Titles
 		/// Inherited from base class.
 		/// </summary>
 		public AxisYTitle()
-			: this(null, taspf.amyvl)
+			: this(null, FontUsage.AxisYTitle)
         {
 		}
 		/// <summary>
 		/// Inherited from base class.
 		/// </summary>
 		public AxisYTitle(IChartNode owner)
-			: this(owner, taspf.amyvl)
+			: this(owner, FontUsage.AxisYTitle)
         {
 		}
 
@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.Charting.Titles
 		/// Inherited from base class.
 		/// <para>Only constructor is public, rest are internal.</para>
 		/// </summary>
-		internal AxisYTitle(IChartNode owner, taspf defaults)
+		internal AxisYTitle(IChartNode owner, FontUsage defaults)
 			: base(owner, defaults)
         {
 			anbyj();
@@ -59,12 +59,12 @@ namespace ElvaRo.WPF.Charting.Titles
 				m_fontRef.Dispose();
 			}
 
-			m_font = taspg.amwqd(taspf.amyvl);
-			m_fontRef = tasnc.amtqa(m_font, this);
+			m_font = DefaultFonts.Create(FontUsage.AxisYTitle);
+			m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
 
 			// This is the same shadow colour derivation as the X title: black with alpha 200,
 			// passed through amvqe with 90.
-			ChartTools.amypp(ref m_shadow.m_colorUI, tasnc.amwjl(m_color.amvqe(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color.CalculateGradient(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
 			m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_shadow.m_offset.m_iX = 1;
 			m_shadow.m_offset.m_iY = 1;
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.Charting.Titles
 			base.SetCurrentValue(TitleBase.ColorProperty, m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_colorUI);
 			m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
-			m_shadow.m_offset.amymx();
+			m_shadow.m_offset.updatePropertyValues();
 			base.SetCurrentValue(DistanceToAxisProperty, m_iDistanceFromAxis);
 			base.SetCurrentValue(HorizontalAlignProperty, m_enumHorizAlign);
 			base.SetCurrentValue(VerticalAlignProperty, m_enumVertAlign);

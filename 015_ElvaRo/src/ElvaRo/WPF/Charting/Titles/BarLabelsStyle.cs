@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting.Titles
 			// is null.
 			CreateOffset();
 
-			base.SetCurrentValue(TitleBase.ColorProperty, tasnc.amwjl(m_color));
+			base.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color));
 			base.SetCurrentValue(AngleProperty, m_dAngle);
 		}
 
@@ -101,8 +101,8 @@ namespace ElvaRo.WPF.Charting.Titles
 				m_fontRef.Dispose();
 			}
 
-			m_font = taspg.amwqd(taspf.amyvn);
-			m_fontRef = tasnc.amtqa(m_font, this);
+			m_font = DefaultFonts.Create(FontUsage.amyvn);
+			m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
 
 			base.SetCurrentValue(TitleBase.FontProperty, m_fontRef);
 		}

@@ -84,12 +84,12 @@ namespace ElvaRo.WPF.Charting.Titles
 
         //Constructor
         public BorderedFilledTitle(IChartNode owner)
-            : this(owner, FreezableType.BorderedFilledTitle)
+            : this(owner, FontUsage.Default)
         {
         }
 
         //Internal constructor
-        internal BorderedFilledTitle(IChartNode _owner, FreezableType _type)
+        internal BorderedFilledTitle(IChartNode _owner, FontUsage _type)
             : base(_owner, _type)
         {
             // CreateFill and CreateBorder are virtual, so a subclass override runs here, before

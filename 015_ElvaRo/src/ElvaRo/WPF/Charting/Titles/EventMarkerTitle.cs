@@ -58,18 +58,18 @@ namespace ElvaRo.WPF.Charting.Titles
         #region Constructors, destructor
         //Constructor. Parameterless version.
         public EventMarkerTitle()
-            : this(null, FreezableType.EventMarkerTitle)
+            : this(null, FontUsage.Default)
         {
         }
 
         //Constructor
         public EventMarkerTitle(IChartNode owner)
-            : this(owner, FreezableType.EventMarkerTitle)
+            : this(owner, FontUsage.Default)
         {
         }
 
         //Internal constructor.
-        internal EventMarkerTitle(IChartNode _owner, FreezableType _type)
+        internal EventMarkerTitle(IChartNode _owner, FontUsage _type)
             : base(_owner, _type)
         {
             // Rebuilds the font from m_fontUI and round-trips m_color so that m_colorUI matches
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.Charting.Titles
             TextShadow shadow)
             : base(owner)
         {
-            // This goes through base(owner), so FreezableType.BorderedFilledTitle is passed down
+            // This goes through base(owner), so FontUsage.Default is passed down
             // and the internal constructor above is skipped.
             m_strTitleText = text;
             m_enumVertAlign = vertAlign;

@@ -48,15 +48,15 @@ namespace ElvaRo.WPF.Charting.Titles
 
         //Constructor
         public MiniScaleTitle(IChartNode owner)
-            : base(owner, FreezableType.MiniScaleTitle)
+            : base(owner, FontUsage.Default)
         {
-            // Both public constructors pass FreezableType.MiniScaleTitle. The parameterless
+            // Both public constructors pass FontUsage.Default. The parameterless
             // constructor reaches this one with a null owner.
             ConstructInternal();
         }
 
         //Internal constructor.
-        internal MiniScaleTitle(IChartNode _owner, FreezableType _type)
+        internal MiniScaleTitle(IChartNode _owner, FontUsage _type)
             : base(_owner, _type)
         {
             ConstructInternal();

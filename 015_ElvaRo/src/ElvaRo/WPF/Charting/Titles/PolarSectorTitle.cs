@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting.Titles
         /// Create sector title with given owner.
         /// </summary>
         /// <param name="owner">Title owner.</param>
-        public PolarSectorTitle(IChartNode owner) : this(owner, taspf.amyvp) { }
+        public PolarSectorTitle(IChartNode owner) : this(owner, FontUsage.PolarSectorTitle) { }
         #endregion --- [public MEMBER VARIABLES] ---
 
         #region --- [internal MEMBER VARIABLES] ---
@@ -61,9 +61,9 @@ namespace ElvaRo.WPF.Charting.Titles
         #region --- [MISC. FUNCTIONS] ---
         /// <summary>
         /// Both public constructors end up here. The parameterless one passes a null owner, and
-        /// both pass taspf.amyvp as font info.
+        /// both pass FontUsage.PolarSectorTitle as font info.
         /// </summary>
-        internal PolarSectorTitle(IChartNode owner, taspf fiFontInfo) : base(owner, fiFontInfo)
+        internal PolarSectorTitle(IChartNode owner, FontUsage fiFontInfo) : base(owner, fiFontInfo)
         {
             InitializeClass();
         }

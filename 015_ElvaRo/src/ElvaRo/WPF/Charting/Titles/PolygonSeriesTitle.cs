@@ -109,9 +109,9 @@ namespace ElvaRo.WPF.Charting.Titles
 
         #region --- [MISC. FUNCTIONS] ---
         /// <summary>
-        /// Uses taspf.amyvy, the same font info that CreateFont passes to taspg.amwqd.
+        /// Uses FontUsage.PolygonSeriesTitle, the same font info that CreateFont passes to taspg.amwqd.
         /// </summary>
-        public PolygonSeriesTitle(IChartNode owner) : base(owner, taspf.amyvy)
+        public PolygonSeriesTitle(IChartNode owner) : base(owner, FontUsage.PolygonSeriesTitle)
         {
             InitializeClass();
         }
@@ -124,8 +124,8 @@ namespace ElvaRo.WPF.Charting.Titles
         [System.Runtime.Serialization.OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            m_color = tasnc.amwga(m_colorUI);
-            m_font = tasnc.amwjm(m_fontRef);
+            m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
+            m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontRef);
         }
         #endregion --- [Serialization] ---
         /// <summary>
@@ -180,8 +180,8 @@ namespace ElvaRo.WPF.Charting.Titles
         {
             if (m_fontRef != null)
                 m_fontRef.Dispose();
-            m_font = taspg.amwqd(taspf.amyvy);
-            m_fontRef = tasnc.amtqa(m_font, this);
+            m_font = DefaultFonts.Create(FontUsage.PolygonSeriesTitle);
+            m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
             SetCurrentValue(TitleBase.FontProperty, m_fontRef);
         }
 

@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.Charting.Titles
         {
         }
 
-        internal RoundAxisTitle(IChartNode owner, taspf fiFontInfo) : base(owner, fiFontInfo)
+        internal RoundAxisTitle(IChartNode owner, FontUsage fiFontInfo) : base(owner, fiFontInfo)
         {
         }
 

@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting.Titles
         /// Create series title with given owner.
         /// </summary>
         /// <param name="owner">Title owner.</param>
-        public RoundSeriesTitle(IChartNode owner) : this(owner, taspf.amyvq) { }
+        public RoundSeriesTitle(IChartNode owner) : this(owner, FontUsage.SeriesBaseRoundTitle) { }
         #endregion --- [public MEMBER VARIABLES] ---
 
         #region --- [internal MEMBER VARIABLES] ---
@@ -49,9 +49,9 @@ namespace ElvaRo.WPF.Charting.Titles
 
         #region --- [MISC. FUNCTIONS] ---
         /// <summary>
-        /// Both public constructors end up here, using taspf.amyvq as font info.
+        /// Both public constructors end up here, using FontUsage.SeriesBaseRoundTitle as font info.
         /// </summary>
-        internal RoundSeriesTitle(IChartNode owner, taspf fiFontInfo) : base(owner, fiFontInfo)
+        internal RoundSeriesTitle(IChartNode owner, FontUsage fiFontInfo) : base(owner, fiFontInfo)
         {
             InitializeClass();
         }

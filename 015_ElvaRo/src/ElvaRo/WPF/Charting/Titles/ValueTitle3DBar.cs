@@ -41,12 +41,12 @@ namespace ElvaRo.WPF.Charting.Titles
         /// <summary>
         /// Constructor with owner information.
         /// </summary>
-        public ValueTitle3DBar(IChartNode owner) : this(owner, ComponentFont.PointValue) { }
+        public ValueTitle3DBar(IChartNode owner) : this(owner, FontUsage.BarSeries3DLabels) { }
 
         /// <summary>
         /// Constructor with owner and component font information.
         /// </summary>
-        internal ValueTitle3DBar(IChartNode owner, ComponentFont fontUsage) : base(owner, fontUsage)
+        internal ValueTitle3DBar(IChartNode owner, FontUsage fontUsage) : base(owner, fontUsage)
         {
             // Runs after the base constructor, so m_worldOffset exists when construction ends.
             m_construct();
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.Charting.Titles
             m_worldOffset = newOffset;
             if (m_worldOffset != null)
             {
-                m_worldOffset.ysrit(this);
+                m_worldOffset.SetNewParent(this);
             }
             else
             {
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Charting.Titles
         public PointDoubleXYZ WorldOffset
         {
             get { return m_worldOffset; }
-            set { m_ioSetWorldOffset(value); ysris(this, this); }
+            set { m_ioSetWorldOffset(value); OnPropertyChanged(this, this, 0, null); }
         }
     }
 }

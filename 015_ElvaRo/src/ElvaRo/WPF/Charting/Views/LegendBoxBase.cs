@@ -232,7 +232,7 @@ public class LegendBoxBase : DraggableObject
 
   /// <summary>Calculated rect for legend box.</summary>
   [NonSerialized]internal RectangleRD m_rectLegendBox;
-  internal ElvaRo.RenderingDefinitions.CheckmarkStyle m_checkMarkStyle;
+  internal CheckmarkStyle m_checkMarkStyle;
 
   [NonSerialized] internal object m_checkBoxObject;
   [NonSerialized] internal object m_titleObject;
@@ -1346,9 +1346,9 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
 
 	// The raw device arguments are stored before raising, so handlers and later processing see the
 	// same instance.
-	rbkpm = args;
+	m_userInteractiveDeviceEventArgs = args;
 	var e= new SeriesTitleUserActionEventArgs();
-	e.UserEventArguments= rbkpm;
+	e.UserEventArguments= m_userInteractiveDeviceEventArgs;
 	e.Series= m_titleObject as UserInteractiveObject;
 
 	if (eventType == UserInteractiveDeviceEventType.ButtonDown)
@@ -1419,11 +1419,11 @@ internal bool RaiseSeriesTitleEvent(UserInteractiveDeviceEventType eventType, Us
   protected override void SetItemDragStartPosition()
     {
     // Drag starts from the current box corner, with no accumulated movement.
-    rbkpp= (int) m_rectLegendBox.Location.X;
-    rbkpq= (int) m_rectLegendBox.Location.Y;
+    m_itemDragStartX= (int) m_rectLegendBox.Location.X;
+    m_itemDragStartY= (int) m_rectLegendBox.Location.Y;
 
-    rbkpr= 0;
-    rbkps= 0;
+    m_itemDragOffsetX= 0;
+    m_itemDragOffsetY= 0;
     }
   #endregion
 

@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.Charting.Views
 				// title box; edges count as inside.
 				if(parElement.m_bHighlightSeriesWhenMouseOverTitle &&
 					xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom &&
-					m_view.m_pnMouseCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseCoord.Y <= m_rectTitleBox.Bottom)
+					m_view.m_pnLastMouseMove.X >= m_rectTitleBox.X && m_view.m_pnLastMouseMove.X <= m_rectTitleBox.Right && m_view.m_pnLastMouseMove.Y >= m_rectTitleBox.Y && m_view.m_pnLastMouseMove.Y <= m_rectTitleBox.Bottom)
 				{
 					m_view.m_Chart.UserInteraction.MouseElement = parElement;
 					parElement.m_obj = m_obj;
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting.Views
 
 				if(parElement.m_bHighlightSeriesWhenMouseOverTitle &&
 					xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom &&
-					m_view.m_pnMouseCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseCoord.Y <= m_rectTitleBox.Bottom)
+					m_view.m_pnLastMouseMove.X >= m_rectTitleBox.X && m_view.m_pnLastMouseMove.X <= m_rectTitleBox.Right && m_view.m_pnLastMouseMove.Y >= m_rectTitleBox.Y && m_view.m_pnLastMouseMove.Y <= m_rectTitleBox.Bottom)
 				{
 					m_view.m_Chart.UserInteraction.MouseElement = parElement;
 					parElement.m_obj = m_obj;
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.Charting.Views
 
 				if(parElement.m_bHighlightSeriesWhenMouseOverTitle &&
 					xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom &&
-					m_view.m_pnMouseCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseCoord.Y <= m_rectTitleBox.Bottom)
+					m_view.m_pnLastMouseMove.X >= m_rectTitleBox.X && m_view.m_pnLastMouseMove.X <= m_rectTitleBox.Right && m_view.m_pnLastMouseMove.Y >= m_rectTitleBox.Y && m_view.m_pnLastMouseMove.Y <= m_rectTitleBox.Bottom)
 				{
 					m_view.m_Chart.UserInteraction.MouseElement = parElement;
 					parElement.m_obj = m_obj;
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting.Views
 
 				if(parElement.m_bHighlightSeriesWhenMouseOverTitle &&
 					xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom &&
-					m_view.m_pnMouseCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseCoord.Y <= m_rectTitleBox.Bottom)
+					m_view.m_pnLastMouseMove.X >= m_rectTitleBox.X && m_view.m_pnLastMouseMove.X <= m_rectTitleBox.Right && m_view.m_pnLastMouseMove.Y >= m_rectTitleBox.Y && m_view.m_pnLastMouseMove.Y <= m_rectTitleBox.Bottom)
 				{
 					m_view.m_Chart.UserInteraction.MouseElement = parElement;
 					parElement.m_obj = m_obj;
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.Charting.Views
 
 				if(parElement.m_bHighlightSeriesWhenMouseOverTitle &&
 					xMouse >= m_rectTitleBox.X && xMouse <= m_rectTitleBox.Right && yMouse >= m_rectTitleBox.Y && yMouse <= m_rectTitleBox.Bottom && 
-					m_view.m_pnMouseCoord.X >= m_rectTitleBox.X && m_view.m_pnMouseCoord.X <= m_rectTitleBox.Right && m_view.m_pnMouseCoord.Y >= m_rectTitleBox.Y && m_view.m_pnMouseCoord.Y <= m_rectTitleBox.Bottom)
+					m_view.m_pnLastMouseMove.X >= m_rectTitleBox.X && m_view.m_pnLastMouseMove.X <= m_rectTitleBox.Right && m_view.m_pnLastMouseMove.Y >= m_rectTitleBox.Y && m_view.m_pnLastMouseMove.Y <= m_rectTitleBox.Bottom)
 				{
 					m_view.m_Chart.UserInteraction.MouseElement = parElement;
 					parElement.m_obj = m_obj;

@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.Charting.Views
 				if (m_Chart.ActiveView is View2D && m_Chart.m_rd != null && m_Chart.m_rd.GetDirectX() == 11)
 				{
 					(m_Chart.m_rd as RendererDX11).QLAA = m_LineAAType2D == LineAntiAliasingType.QLAA;
-					m_Chart.RequestUpdate();
+					m_Chart.RequestInvalidate();
 				}
 			}
 		}
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.Charting.Views
 				if (!(m_Chart.ActiveView is View2D) && m_Chart.m_rd != null && m_Chart.m_rd.GetDirectX() == 11)
 				{
 					(m_Chart.m_rd as RendererDX11).QLAA = m_LineAAType3D == LineAntiAliasingType.QLAA;
-					m_Chart.RequestUpdate();
+					m_Chart.RequestInvalidate();
 				}
 			}
 		}
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting.Views
 				if (m_Chart.m_rd is RendererDX11)
 				{
 					(m_Chart.m_rd as RendererDX11).LineOffset = ChartHelpers.ToDevicePoint(m_LineOffset);
-					m_Chart.RequestUpdate();
+					m_Chart.RequestInvalidate();
 				}
 			}
 		}
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting.Views
 				// presentation mode.
 				m_Chart.FreeResources();
 				m_Chart.m_rd.SetVSync(m_bVSync);
-				m_Chart.RequestUpdate();
+				m_Chart.RequestInvalidate();
 			}
 		}
 
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting.Views
 			m_renderOptionsViewXY = options;
 			if (m_renderOptionsViewXY != null)
 			{
-				m_renderOptionsViewXY.SetOwners(this);
+				m_renderOptionsViewXY.SetNewParent(this);
 				return;
 			}
 			// Assigning null replaces the options with a fresh default instance, so ViewXY never
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting.Views
 				requireUpdate = true;
 			}
 			if (requireUpdate)
-				m_Chart.RequestUpdate();
+				m_Chart.RequestInvalidate();
 
 			m_bRenderOptionsAlreadySetToDevice = true;
 		}
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting.Views
 
 			// ViewXY rendering options...
 			if (m_renderOptionsViewXY != null)
-				result |= m_renderOptionsViewXY.SetOwners(this);
+				result |= m_renderOptionsViewXY.SetNewParent(this);
 
 			// Check if settings should be applied to active rendering device...
 			if (!m_bRenderOptionsAlreadySetToDevice)

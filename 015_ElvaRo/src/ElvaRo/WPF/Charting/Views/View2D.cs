@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.Charting.Views
 			m_fillGraph = value;
 
 			if (m_fillGraph != null)
-				m_fillGraph.SetOwners(this);
+				m_fillGraph.SetNewParent(this);
 		}
 
 		/// <summary>
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.Charting.Views
 			bool result = base.SetNewParent(_owner);
 
 			if (m_fillGraph != null)
-				result |= m_fillGraph.SetOwners(this);
+				result |= m_fillGraph.SetNewParent(this);
 
 			return result;
 		}

@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_size = pSize;
             if (m_size != null)
             {
-                m_size.ConnectObservers(this);
+                m_size.SetNewParent(this);
 
             }
             else
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_rotation = rotation;
             if (m_rotation != null)
             {
-                m_rotation.ConnectObservers(this);
+                m_rotation.SetNewParent(this);
             }
             else
             {
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_shape2D = shape2D;
             if (m_shape2D != null)
             {
-                m_shape2D.ConnectObservers(this);
+                m_shape2D.SetNewParent(this);
             }
             else
             {
@@ -317,15 +317,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             bool ret = base.SetNewParent(owner);
             if (m_size != null)
             {
-                ret |= m_size.ConnectObservers(this);
+                ret |= m_size.SetNewParent(this);
             }
             if (m_rotation != null)
             {
-                ret |= m_rotation.ConnectObservers(this);
+                ret |= m_rotation.SetNewParent(this);
             }
             if (m_shape2D != null)
             {
-                ret |= m_shape2D.ConnectObservers(this);
+                ret |= m_shape2D.SetNewParent(this);
             }
             return ret; // indicate parent we connected some property, or changed 
         }

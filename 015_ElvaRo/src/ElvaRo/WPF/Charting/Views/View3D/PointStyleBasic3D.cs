@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_size = isize;
             if (m_size != null)
             {
-                m_size.InternalSetHost(this);
+                m_size.SetNewParent(this);
             }
             else
             {
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_rotation = irotation;
             if (m_rotation != null)
             {
-                m_rotation.InternalSetHost(this);
+                m_rotation.SetNewParent(this);
             }
             else
             {
@@ -234,15 +234,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             bool bModified = base.SetNewParent(ihost);
             if (m_size != null)
             {
-                bModified |= m_size.InternalSetHost(this);
+                bModified |= m_size.SetNewParent(this);
             }
             if (m_rotation != null)
             {
-                bModified |= m_rotation.InternalSetHost(this);
+                bModified |= m_rotation.SetNewParent(this);
             }
             if (m_material != null)
             {
-                bModified |= m_material.InternalSetHost(this);
+                bModified |= m_material.SetNewParent(this);
             }
             return bModified;
         }

@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_center = value;
 			if (null != m_center)
 			{
-				m_center.NotifyOwner(this);
+				m_center.SetNewParent(this);
 			}
 			else
 			{
@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_rotation = value;
 			if (null != m_rotation)
 			{
-				m_rotation.NotifyOwner(this);
+				m_rotation.SetNewParent(this);
 			}
 			else
 			{
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_rectangleFill = value;
 			if (null != m_rectangleFill)
 			{
-				m_rectangleFill.NotifyOwner(this);
+				m_rectangleFill.SetNewParent(this);
 			}
 			else
 			{
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_size = value;
 			if (null != m_size)
 			{
-				m_size.NotifyOwner(this);
+				m_size.SetNewParent(this);
 			}
 			else
 			{
@@ -409,30 +409,30 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			base.OnPropertyChanged(sender, value, type, errorInfo);
 		}
 		
-		internal override Boolean NotifyOwner(IChartNodeInt owner)
+		internal override Boolean SetNewParent(IChartNodeInt owner)
 		{
 			// A successful owner change forces a rebuild, because render data belongs to the
 			// renderer of the new owner.
-			Boolean result = base.NotifyOwner(owner);
+			Boolean result = base.SetNewParent(owner);
 			if (result)
 			{
 				shouldUpdate = true;
 			}
 			if (null != m_center)
 			{
-				result |= m_center.NotifyOwner(this);
+				result |= m_center.SetNewParent(this);
 			}
 			if (null != m_rotation)
 			{
-				result |= m_rotation.NotifyOwner(this);
+				result |= m_rotation.SetNewParent(this);
 			}
 			if (null != m_rectangleFill)
 			{
-				result |= m_rectangleFill.NotifyOwner(this);
+				result |= m_rectangleFill.SetNewParent(this);
 			}
 			if (null != m_size)
 			{
-				result |= m_size.NotifyOwner(this);
+				result |= m_size.SetNewParent(this);
 			}
 			// The axes are rebound to the new owner's primary or secondary axes.
 			UpdateBinding();

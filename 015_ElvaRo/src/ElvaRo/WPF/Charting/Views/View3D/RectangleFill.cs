@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_material = value;
 			if (null != m_material)
 			{
-				m_material.NotifyOwner(this);
+				m_material.SetNewParent(this);
 			}
 			else
 			{

@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // and re-enters the callback.
             m_dimensions = value;
             if (m_dimensions != null)
-                m_dimensions.SetParent(this);
+                m_dimensions.SetNewParent(this);
             else
                 CreateDimensions();
             m_bSortingDirtyInternal = true;
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_tbMarginBorder = value;
             //Set or create default if null
             if (m_tbMarginBorder != null)
-                m_tbMarginBorder.SetParent(this);
+                m_tbMarginBorder.SetNewParent(this);
             else
                 CreateDefaultMarginBorder();
         }
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // Assigning null creates a new default camera instead of leaving the view without one.
             m_camera = value;
             if (m_camera != null)
-                m_camera.SetParent(this);
+                m_camera.SetNewParent(this);
             else
                 CreateCamera();
         }
@@ -392,11 +392,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             // Projection scaling needs positive heights for the chart, back area and zoom area.
             // Otherwise the camera keeps its previous scaling.
-            if (m_camera != null && OwnerChart != null && 0 < OwnerChart.PixelHeight && 0 < m_areaBackRectangle.Height && 0 < m_zoomAreaRectangle.Height)
+            if (m_camera != null && OwnerChart != null && 0 < OwnerChart.rbixc && 0 < m_areaBackRectangle.Height && 0 < m_zoomAreaRectangle.Height)
             {
                 float fRenderControlAspectRatio = 1f;
-                if (OwnerChart != null && OwnerChart.PixelHeight > 0)
-                    fRenderControlAspectRatio = OwnerChart.PixelWidth / (float)OwnerChart.PixelHeight;
+                if (OwnerChart != null && OwnerChart.rbixc > 0)
+                    fRenderControlAspectRatio = OwnerChart.rbixd / (float)OwnerChart.rbixc;
 
                 float fAreaBackAspectRatio = 1;
                 if (m_areaBackRectangle.Height > 0f)
@@ -885,8 +885,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         internal Vector2 Convert3DWorldCoordToScreenCoordVector(Vector3 vPosition, bool bToDip = false)
         {
             Vector2 vScreenPoint;
-            float fGraphAreaWidth = OwnerChart.PixelWidth - m_iMarginLeft - m_iMarginRight;
-            float fGraphAreaHeight = OwnerChart.PixelHeight - m_iMarginTop - m_iMarginBottom;
+            float fGraphAreaWidth = OwnerChart.rbixd - m_iMarginLeft - m_iMarginRight;
+            float fGraphAreaHeight = OwnerChart.rbixc - m_iMarginTop - m_iMarginBottom;
             float fMarginLeft = m_iMarginLeft;
             float fMarginTop = m_iMarginTop;
             Vector3 transformedWorldPos = Vector3.TransformCoordinate(vPosition, m_camera.m_matViewProjection);
@@ -914,8 +914,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Vector2 tVector2f;
             Vector3 vTransformed;
             Vector3.TransformCoordinate(ref vPosition, ref m_camera.m_matViewProjection, out vTransformed);
-            float fHalfWidth = OwnerChart.PixelWidth / 2f;
-            float fHalfHeight = OwnerChart.PixelHeight / 2f;
+            float fHalfWidth = OwnerChart.rbixd / 2f;
+            float fHalfHeight = OwnerChart.rbixc / 2f;
             // Unlike the screen conversion, this ignores the margins and maps onto the whole chart
             // pixel size.
             tVector2f = new Vector2(fHalfWidth + fHalfWidth * vTransformed.X, fHalfHeight - (vTransformed.Y * fHalfHeight));
@@ -1676,12 +1676,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (m_listLights != null)
             {
                 foreach (Light3D light in m_listLights)
-                    bChanged |= light.SetParent(this);
+                    bChanged |= light.SetNewParent(this);
             }
             if (m_dimensions != null)
-                bChanged |= m_dimensions.SetParent(this);
+                bChanged |= m_dimensions.SetNewParent(this);
             if (m_camera != null)
-                bChanged |= m_camera.SetParent(this);
+                bChanged |= m_camera.SetNewParent(this);
             return bChanged;
         }
 
@@ -1736,7 +1736,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         private double GetRotationRate()
         {
             if (OwnerChart != null)
-                return 360d / OwnerChart.PixelHeight * GetRotationSensitivity() * Math.PI / 180d;
+                return 360d / OwnerChart.rbixc * GetRotationSensitivity() * Math.PI / 180d;
             // This fallback is used only when there is no owner chart.
             return 0.007853981633974483;
         }
@@ -1760,7 +1760,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (ChartReference == null)
                 return false;
             // Bounds are inclusive, so a position on the chart edge counts as over the graph.
-            return 0d <= coord.X && coord.X <= OwnerChart.PixelWidth && 0d <= coord.Y && coord.Y <= OwnerChart.PixelHeight;
+            return 0d <= coord.X && coord.X <= OwnerChart.rbixd && 0d <= coord.Y && coord.Y <= OwnerChart.rbixc;
         }
 
         /// <summary>
@@ -1822,8 +1822,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Vector3 vCurrent = new Vector3();
             float fLeft = m_iMarginLeft;
             float fTop = m_iMarginTop;
-            float fWidth = OwnerChart.PixelWidth - fLeft - m_iMarginRight;
-            float fHeight = OwnerChart.PixelHeight - fTop - m_iMarginBottom;
+            float fWidth = OwnerChart.rbixd - fLeft - m_iMarginRight;
+            float fHeight = OwnerChart.rbixc - fTop - m_iMarginBottom;
 
             if (m_camera.m_eProjection == ProjectionType.Orthographic || m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
             {

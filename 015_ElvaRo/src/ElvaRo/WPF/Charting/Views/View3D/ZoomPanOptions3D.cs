@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				// The new style is re-parented to this object so its changes notify this options
 				// node.
-				this.m_lineStyleEdgeZoomIn.mfIntSetOwner(this);
+				this.m_lineStyleEdgeZoomIn.SetNewParent(this);
 				return true;
 			}
 			else
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			this.m_lineStyleEdgeZoomOut = aValue;
 			if(this.m_lineStyleEdgeZoomOut != null)
 			{
-				this.m_lineStyleEdgeZoomOut.mfIntSetOwner(this);
+				this.m_lineStyleEdgeZoomOut.SetNewParent(this);
 				return true;
 			}
 			else
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			this.m_rectangleZoomingThreshold = aValue;
 			if(this.m_rectangleZoomingThreshold != null)
 			{
-				this.m_rectangleZoomingThreshold.mfIntSetOwner(this);
+				this.m_rectangleZoomingThreshold.SetNewParent(this);
 				return;
 			}
 

@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				this.m_fillGraph.mtuov();
 			}
-			jjkrh.mttkg(this.m_contentMask);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_contentMask);
 			this.m_contentMask=null;
 			this.mtyjd.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>();
 			base.FreeDrawData();
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 		}
 
-		internal override void mtveg(bool creatingDeviceOrDisposing=false)
+		internal override void FreeAllSeriesDrawData(bool creatingDeviceOrDisposing=false)
 		{
 			foreach (RoundItemBase b in this.GetChildsList())
 			{
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			// so an unchanged count skips this work.
 			if (count!=this.m_iItemCount)
 			{
-				this.mtveg(false);
+				this.FreeAllSeriesDrawData(false);
 				if (this.m_legendBox!=null && this.m_legendBox.m_bVisible)
 				{
 					this.muehf();
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			// size, plus the graph offset and half the graph extent rescaled. Example: graph 800
 			// wide at X offset 0, cursor X 400, factor 2. Relative = 0.5 and scaled = 400, so 400
 			// − 200 + 0 + 800/800·400/2 = 400, which keeps the cursor column fixed.
-			RD_DX::PointFloat center=point - offset + jjkrh.mttiy(this.mtxnc) / graphSize * scaledSize + jjkrh.mttjm(this.mtxnc) / graphSize * scaledSize / 2f;
+			RD_DX::PointFloat center=point - offset + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.mtxnc) / graphSize * scaledSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.mtxnc) / graphSize * scaledSize / 2f;
 			this.ZoomRelative(this.mtyjr(center, false), factor);
 		}
 
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			RD_DX::PointFloat relative=point / graphSize;
 			RD_DX::PointFloat scaledSize=graphSize / (float)zoomScale;
 			RD_DX::PointFloat offset=relative * scaledSize;
-			RD_DX::PointFloat center=point - offset + jjkrh.mttiy(this.mtxnc) / graphSize * scaledSize + jjkrh.mttjm(this.mtxnc) / graphSize * scaledSize / 2f;
+			RD_DX::PointFloat center=point - offset + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.mtxnc) / graphSize * scaledSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.mtxnc) / graphSize * scaledSize / 2f;
 			this.ZoomAbsolute(this.mtyjr(center, false), zoomScale);
 		}
 		private void ZoomAbsolute(PointUnitCircle center, double zoomScale)
@@ -755,8 +755,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			MathRoutines.MakeRectPositive(ref rect);
 			RD_DX::PointFloat graphSize=this.mtxoc;
-			RD_DX::PointFloat rectSize=jjkrh.mttjm(rect);
-			RD_DX::PointFloat center=jjkrh.mttiy(rect) + jjkrh.mttiy(this.mtxnc) / graphSize * rectSize + jjkrh.mttjm(this.mtxnc) / graphSize * rectSize / 2f;
+			RD_DX::PointFloat rectSize=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(rect);
+			RD_DX::PointFloat center=ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(rect) + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.mtxnc) / graphSize * rectSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.mtxnc) / graphSize * rectSize / 2f;
 			PointUnitCircle pointUnitCircle=this.mtyjr(center, false);
 			this.m_Chart.mttkl();
 			// The | operator is used so that both the center and the scale are applied, even when
@@ -976,14 +976,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			if ((flags & 1024) == 1024)
 			{
 				this.muehf();
-				this.mtveg(false);
+				this.FreeAllSeriesDrawData(false);
 				this.mtybf(jjkru.mttnt);
 				this.mtvef();
 			}
 			else if ((flags & 1) == 1)
 			{
 				this.muehf();
-				this.mtveg(false);
+				this.FreeAllSeriesDrawData(false);
 			}
 			// A round axis title change is treated as flag 16, so every round item refreshes its
 			// layout.
@@ -1030,7 +1030,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		internal override void SetViewSize(int width, int height)
 		{
 			this.mtvef();
-			this.mtveg(false);
+			this.FreeAllSeriesDrawData(false);
 			base.SetViewSize(width, height);
 		}
 
@@ -1364,7 +1364,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			double zoomFactor=zoomPanOptions.m_dZoomFactor;
 			if (zoomPanOptions.m_mouseWheelZooming && this.m_Chart.mturx==null && eventArguments.Delta!=0)
 			{
-				PointInt position=jjkrh.mttld(new RD_DX::Double2(eventArguments.Position.X, eventArguments.Position.Y), jjkrs.mtrvz);
+				PointInt position=ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(new RD_DX::Double2(eventArguments.Position.X, eventArguments.Position.Y), jjkrs.mtrvz);
 				if (eventArguments.Delta > 0)
 				{
 					double factorIn=1 + zoomFactor * (double)eventArguments.Delta / 1000;
@@ -1846,8 +1846,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				this.FreeZoomDrawData();
 				RectangleXYF rectangleXYF=new RectangleXYF((float)this.m_ptZoomStart.X, (float)this.m_ptZoomStart.Y, (float)(this.m_ptZoomEnd.X - this.m_ptZoomStart.X), (float)(this.m_ptZoomEnd.Y - this.m_ptZoomStart.Y));
 				this.NormalizeZoomRectangle(ref rectangleXYF);
-				RD_DX::PointFloat topLeft=jjkrh.mttiy(rectangleXYF);
-				RD_DX::PointFloat bottomRight=jjkrh.mttja(rectangleXYF);
+				RD_DX::PointFloat topLeft=ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(rectangleXYF);
+				RD_DX::PointFloat bottomRight=ElvaRo.Common.InternalExtensions.InternalExtensions.RBC(rectangleXYF);
 				float left=topLeft.X;
 				float right=bottomRight.X;
 				float top=topLeft.Y;
@@ -1870,8 +1870,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					RD_DX::PointFloat[] crossPoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(left, bottom) };
 					RD_DX::PointFloat[] framePoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(left, bottom), new RD_DX::PointFloat(left, top) };
 					this.FreeZoomDrawData();
-					this.mtxmn=this.m_Chart.m_rd.mudwd(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
-					this.mtxmm=this.m_Chart.m_rd.mudwd(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
+					this.mtxmn=this.m_Chart.m_rd.mudwd(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
+					this.mtxmm=this.m_Chart.m_rd.mudwd(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
 					this.mtxmk=RD_DX::RectangleRD.Empty;
 					this.mtxml=new RD_DX::RectangleRD(framePoints[0].X, System.Math.Min(crossPoints[0].Y, crossPoints[1].Y), crossPoints[1].X - crossPoints[0].X, System.Math.Abs(crossPoints[1].Y - crossPoints[0].Y));
 				}
@@ -1880,7 +1880,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					global::ElvaRo.RenderingEngine.DrawData.Dispose(this.mtxmm);
 					this.mtxmk=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
 					this.mtxml=RD_DX::RectangleRD.Empty;
-					this.mtxmm=this.m_Chart.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.mtssf(), zoomPanOptions.m_zoomRectLine.mtwja);
+					this.mtxmm=this.m_Chart.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.mtssf(), zoomPanOptions.m_zoomRectLine.mtwja);
 				}
 				((IChartNodeInt)this.m_Chart).OnPropertyChanged(this, this, 0u, "");
 				return true;
@@ -2387,10 +2387,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		public void ZoomToLabelsArea()
 		{
-			RD_DX::PointFloat padding=jjkrh.mttlg(this.GetZoomPadding());
+			RD_DX::PointFloat padding=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeAsRDPF(this.GetZoomPadding());
 			double zoomScale=(double)System.Math.Min(this.mtxnc.Size.Width - padding.X, this.mtxnc.Size.Height - padding.Y) / (double)this.m_fDiameterNaturalPx;
 			double radius=this.CalcRadius(zoomScale);
-			RD_DX::PointFloat offset=jjkrh.mttjn(this.mtxnc) - jjkrh.mttjn(this.mtxnd);
+			RD_DX::PointFloat offset=ElvaRo.Common.InternalExtensions.InternalExtensions.CenterWithOffset(this.mtxnc) - ElvaRo.Common.InternalExtensions.InternalExtensions.CenterWithOffset(this.mtxnd);
 			offset.Y = offset.Y * -1;
 			RD_DX::PointFloat center=offset / (float)radius;
 			this.SetZoomScale((double)((float)zoomScale), true);
@@ -2431,7 +2431,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			BeforePanningEventHandler handler=this.BeforePanning;
 			if (handler!=null)
 			{
-				BeforePanningRoundEventArgs args = new BeforePanningRoundEventArgs(){Cancel = false,NewValue = NewCenter,OldValue = this.CoordsToUCValue(jjkrh.mttjf(this.mtykg), false)};
+				BeforePanningRoundEventArgs args = new BeforePanningRoundEventArgs(){Cancel = false,NewValue = NewCenter,OldValue = this.CoordsToUCValue(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(this.mtykg), false)};
 				handler(this, args);
 				return args.Cancel;
 			}
@@ -2443,7 +2443,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			PannedEventHandler handler=this.Panned;
 			if (handler!=null)
 			{
-				PannedRoundEventArgs args = new PannedRoundEventArgs(){CancelRendering = false,NewValue = this.CoordsToUCValue(jjkrh.mttjf(this.mtykg), false),OldValue = OldCenter};
+				PannedRoundEventArgs args = new PannedRoundEventArgs(){CancelRendering = false,NewValue = this.CoordsToUCValue(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(this.mtykg), false),OldValue = OldCenter};
 				handler(this, args);
 				return args.CancelRendering;
 			}
