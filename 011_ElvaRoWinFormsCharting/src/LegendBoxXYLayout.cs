@@ -596,7 +596,7 @@ internal class LegendBoxXYLayout
 				PointInt position = GetLegendBoxPosition(legendBox.m_position, m_view, 0, 0, 0, legendBox.m_shadow, legendBox.m_renderingVariables.m_iHeight, legendBox.m_renderingVariables.cyjlg, m_chartWidth, m_chartHeight);
 				x = position.X;
 				y = position.Y;
-				LightningChart chart = m_view.nvjep as LightningChart;
+				LightningChart chart = m_view.m_Parent as LightningChart;
 				// A visible chart title along the same edge moves top boxes down and bottom boxes
 				// up by the title extent, so the two do not overlap.
 				if (chart != null && chart.m_title != null && chart.m_title.m_bVisible)
@@ -650,10 +650,10 @@ internal class LegendBoxXYLayout
 		{
 			// Uses the box's own view here, whereas the resize branch above uses the layout's
 			// view.
-			PointInt position = GetLegendBoxPosition(legendBox.m_position, legendBox.nvjep as ViewBase, 0, 0, 0, legendBox.m_shadow, legendBox.m_renderingVariables.m_iHeight, legendBox.m_renderingVariables.cyjlg, m_chartWidth, m_chartHeight);
+			PointInt position = GetLegendBoxPosition(legendBox.m_position, legendBox.m_Parent as ViewBase, 0, 0, 0, legendBox.m_shadow, legendBox.m_renderingVariables.m_iHeight, legendBox.m_renderingVariables.cyjlg, m_chartWidth, m_chartHeight);
 			x = position.X;
 			y = position.Y;
-			LightningChart chart = m_view.nvjep as LightningChart;
+			LightningChart chart = m_view.m_Parent as LightningChart;
 			if (chart != null && chart.m_title != null && chart.m_title.m_bVisible)
 			{
 				if (legendBox.m_position == LegendBoxPosition.TopLeft || legendBox.m_position == LegendBoxPosition.TopCenter || legendBox.m_position == LegendBoxPosition.TopRight)
@@ -2362,7 +2362,7 @@ internal class LegendBoxXYLayout
 			}
 			else
 			{
-				ViewBase view = legendBox.nvjep as ViewBase;
+				ViewBase view = legendBox.m_Parent as ViewBase;
 				// With auto margins, room for the box plus 8 is reserved in its view before it is
 				// positioned.
 				if (view.m_bAutoSizeMargins)
@@ -2371,7 +2371,7 @@ internal class LegendBoxXYLayout
 					int spaceY = height + 8;
 					view.sdrlz(spaceX, spaceY, legendBox);
 				}
-				PointInt position = GetLegendBoxPosition(legendBox.m_position, legendBox.nvjep as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.lmtct, chart.lmtcs);
+				PointInt position = GetLegendBoxPosition(legendBox.m_position, legendBox.m_Parent as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.lmtct, chart.lmtcs);
 				x = position.X;
 				y = position.Y;
 			}
@@ -2400,14 +2400,14 @@ internal class LegendBoxXYLayout
 		}
 		else
 		{
-			ViewBase view = legendBox.nvjep as ViewBase;
+			ViewBase view = legendBox.m_Parent as ViewBase;
 			if (view.m_bAutoSizeMargins)
 			{
 				int spaceX = width + 8;
 				int spaceY = height + 8;
 				view.sdrlz(spaceX, spaceY, legendBox);
 			}
-			PointInt position = GetLegendBoxPosition(legendBox.m_position, legendBox.nvjep as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.lmtct, chart.lmtcs);
+			PointInt position = GetLegendBoxPosition(legendBox.m_position, legendBox.m_Parent as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow, width, height, chart.lmtct, chart.lmtcs);
 			x = position.X;
 			y = position.Y;
 		}

@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting
 				m_staticXGridMajorOptions.m_enumPattern = LinePattern.Dot;
 				m_staticXGridMajorOptions.m_iPatternScale = 2;
 				m_staticXGridMajorOptions.m_bVisible = false;
-				ChartTools.SetColor( ref m_staticXGridMajorOptions.m_colorRD, ColorRD.FromArgb(160, ColorRD.Orange), ref m_staticXGridMajorOptions.m_colorUI );
+				ChartTools.AssignColorUI( ref m_staticXGridMajorOptions.m_colorRD, ColorRD.FromArgb(160, ColorRD.Orange), ref m_staticXGridMajorOptions.m_colorUI );
 			}
 			#endregion
 		}
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting
 				m_staticXGridMinorOptions.m_enumPattern = LinePattern.Dot;
 				m_staticXGridMinorOptions.m_iPatternScale = 1;
 				m_staticXGridMinorOptions.m_bVisible = false;
-				ChartTools.SetColor( ref m_staticXGridMinorOptions.m_colorRD, ColorRD.FromArgb(50, ColorRD.Orange), ref m_staticXGridMinorOptions.m_colorUI );
+				ChartTools.AssignColorUI( ref m_staticXGridMinorOptions.m_colorRD, ColorRD.FromArgb(50, ColorRD.Orange), ref m_staticXGridMinorOptions.m_colorUI );
 			}
 			#endregion
 		}

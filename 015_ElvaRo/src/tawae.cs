@@ -890,11 +890,11 @@ internal class tawae : IDisposable
                     case tawab.hsgym.rbhla:
                         if (toGraphics)
                         {
-                            rbhlj.FillPolygon(primitive.rbhkm, tawak.rbhtq<PointF>(primitive.rbhkh));
+                            rbhlj.FillPolygon(primitive.rbhkm, ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<PointF>(primitive.rbhkh));
                         }
                         else if (toSvg)
                         {
-                            rbhlk.rbrgx(primitive.rbhkm, tawak.rbhtq<PointF>(primitive.rbhkh));
+                            rbhlk.rbrgx(primitive.rbhkm, ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<PointF>(primitive.rbhkh));
                         }
                         break;
                     // rbhlb holds several polygons of rbhkr points each, stored back to back. Any
@@ -904,7 +904,7 @@ internal class tawae : IDisposable
                             int polygonCount = primitive.rbhkh.Count / primitive.rbhkr;
                             int offset = 0;
                             PointF[] polygon = new PointF[primitive.rbhkr];
-                            PointF[] allPoints = tawak.rbhtq<PointF>(primitive.rbhkh);
+                            PointF[] allPoints = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<PointF>(primitive.rbhkh);
                             SolidBrush polygonBrush = null;
                             System.Drawing.Color brushColor = System.Drawing.Color.Black;
                             for (int i = 0; i < polygonCount; i++)
@@ -1850,14 +1850,14 @@ internal class tawae : IDisposable
     /// Builds one primitive holding a marker of the style's shape at every point. Optional
     /// per-point ARGB colours replace the fill or the border colour, depending on coloringTarget.
     /// </summary>
-    internal tawab rbhmy(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle,
+    internal tawab rbhmy(ElvaRo.RenderingDefinitions.PointFloat[] points, ElvaRo.WPF.Charting.MarkerSymbolData shapeStyle,
         ElvaRo.WPF.Charting.PointColoringTarget coloringTarget = ElvaRo.WPF.Charting.PointColoringTarget.Off,
         int[] pointColors = null)
     {
         tawab primitive = new tawab(tawab.hsgym.rbgup);
         primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         tavuu<ColorRD> fillColors = (tavuu<ColorRD>)shapeStyle.m_color1;
-        tavuu<ColorRD> borderColors = (tavuu<ColorRD>)shapeStyle.rbkqy;
+        tavuu<ColorRD> borderColors = (tavuu<ColorRD>)shapeStyle.m_colorBorder;
         bool hollowShape = false;
         // Per-point colours apply only when a target is set and the colour array is non-empty.
         // Otherwise every marker uses the style's colours.
@@ -1881,15 +1881,15 @@ internal class tawae : IDisposable
                     break;
             }
         }
-        if (shapeStyle.rblap == ElvaRo.WPF.Charting.Shape.Circle)
+        if (shapeStyle.m_enumShape == ElvaRo.WPF.Charting.Shape.Circle)
         {
             // A circle with no border is a plain ellipse primitive. A circle with a border becomes
             // triangles: a fill template and a border template, copied to each point.
-            float borderWidth = (float)shapeStyle.rblan;
+            float borderWidth = (float)shapeStyle.m_dBorderWidth;
             if (borderWidth <= 0f)
             {
-                primitive.rbhkp = (float)shapeStyle.rblag;
-                primitive.rbhkq = (float)shapeStyle.rblah;
+                primitive.rbhkp = (float)shapeStyle.m_dWidth;
+                primitive.rbhkq = (float)shapeStyle.m_dHeight;
                 primitive.rbhks(points, (ColorRD[])fillColors);
             }
             else
@@ -1899,8 +1899,8 @@ internal class tawae : IDisposable
                 {
                     new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f)
                 };
-                float width = (float)shapeStyle.rblag;
-                float height = (float)shapeStyle.rblah;
+                float width = (float)shapeStyle.m_dWidth;
+                float height = (float)shapeStyle.m_dHeight;
                 float angle = (float)shapeStyle.m_dAngle;
                 ColorRD firstFillColor = fillColors[0];
                 SharpDX.Vector2[] outline;
@@ -1910,9 +1910,9 @@ internal class tawae : IDisposable
                 ElvaRo.RenderingDefinitions.PointFloatColored[] fillVertices = tawcb.rberh(new ElvaRo.RenderingDefinitions.PointFloat[]
                 {
                     new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f)
-                }, (float)shapeStyle.rblag, (float)shapeStyle.rblah, (float)shapeStyle.m_dAngle,
+                }, (float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight, (float)shapeStyle.m_dAngle,
                     shapeStyle.m_color1.rbhbh(), shapeStyle.m_color2.rbhbh(),
-                    borderWidth, (tavvv)shapeStyle.rblam, outline);
+                    borderWidth, (tavvv)shapeStyle.m_enumGradientFill, outline);
                 // Each point gets the fill vertices followed by its border vertices, so the border
                 // triangles are drawn over the fill.
                 ElvaRo.RenderingDefinitions.PointFloat[] vertices = new ElvaRo.RenderingDefinitions.PointFloat[
@@ -1939,7 +1939,7 @@ internal class tawae : IDisposable
                 primitive.rbhks(vertices, vertexColors);
             }
         }
-        else if (shapeStyle.rblap == ElvaRo.WPF.Charting.Shape.Rectangle)
+        else if (shapeStyle.m_enumShape == ElvaRo.WPF.Charting.Shape.Rectangle)
         {
             // An unrotated rectangle is stored as corner pairs for rbhkz. A rotated one becomes
             // four-point polygons for rbhlb.
@@ -1947,9 +1947,9 @@ internal class tawae : IDisposable
             {
                 primitive.rbhkk = tawab.hsgym.rbhkz;
                 int pointCount = points.Length;
-                float halfWidth = (float)(shapeStyle.rblag / 2.0);
-                float halfHeight = (float)(shapeStyle.rblah / 2.0);
-                int border = (int)shapeStyle.rblan;
+                float halfWidth = (float)(shapeStyle.m_dWidth / 2.0);
+                float halfHeight = (float)(shapeStyle.m_dHeight / 2.0);
+                int border = (int)shapeStyle.m_dBorderWidth;
                 for (int i = 0; i < pointCount; i++)
                 {
                     // The coordinates are truncated to whole pixels so the fill and its four
@@ -2022,9 +2022,9 @@ internal class tawae : IDisposable
             {
                 primitive.rbhkk = tawab.hsgym.rbhlb;
                 int pointCount = points.Length;
-                float halfWidth = (float)(shapeStyle.rblag / 2.0);
-                float halfHeight = (float)(shapeStyle.rblah / 2.0);
-                float border = (float)shapeStyle.rblan;
+                float halfWidth = (float)(shapeStyle.m_dWidth / 2.0);
+                float halfHeight = (float)(shapeStyle.m_dHeight / 2.0);
+                float border = (float)shapeStyle.m_dBorderWidth;
                 double radians = ElvaRo.WPF.Charting.MathRoutines.DegreesAsRadians(-shapeStyle.m_dAngle);
                 ElvaRo.WPF.Charting.PointFloat[] corners = new ElvaRo.WPF.Charting.PointFloat[]
                 {
@@ -2088,14 +2088,14 @@ internal class tawae : IDisposable
                 }
             }
         }
-        else if (shapeStyle.rblap == ElvaRo.WPF.Charting.Shape.Triangle)
+        else if (shapeStyle.m_enumShape == ElvaRo.WPF.Charting.Shape.Triangle)
         {
             primitive.rbhkk = tawab.hsgym.rbgus;
             int pointCount = points.Length;
-            if (shapeStyle.rblan <= 0.0)
+            if (shapeStyle.m_dBorderWidth <= 0.0)
             {
-                float halfWidth = (float)(shapeStyle.rblag / 2.0);
-                float halfHeight = (float)(shapeStyle.rblah / 2.0);
+                float halfWidth = (float)(shapeStyle.m_dWidth / 2.0);
+                float halfHeight = (float)(shapeStyle.m_dHeight / 2.0);
                 double radians = ElvaRo.WPF.Charting.MathRoutines.DegreesAsRadians(-shapeStyle.m_dAngle);
                 ElvaRo.WPF.Charting.PointFloat leftCorner = ElvaRo.WPF.Charting.MathRoutines.Rotate(
                     new ElvaRo.WPF.Charting.PointFloat(-halfWidth, halfHeight), radians);
@@ -2119,12 +2119,12 @@ internal class tawae : IDisposable
             {
                 int cornerCount = 3;
                 SharpDX.Vector2 up = new SharpDX.Vector2(0f, -1f);
-                float border = (float)shapeStyle.rblan;
+                float border = (float)shapeStyle.m_dBorderWidth;
                 // This factor sets the radius of the three corners placed on a circle for the
                 // given width and height.
                 float scale = 0.63661975f;
-                SharpDX.Matrix outerScaling = SharpDX.Matrix.Scaling((float)((shapeStyle.rblag + border * 2f) * scale), (float)((shapeStyle.rblah + border * 2f) * scale), 0f);
-                SharpDX.Matrix innerScaling = SharpDX.Matrix.Scaling((float)(shapeStyle.rblag * scale), (float)(shapeStyle.rblah * scale), 0f);
+                SharpDX.Matrix outerScaling = SharpDX.Matrix.Scaling((float)((shapeStyle.m_dWidth + border * 2f) * scale), (float)((shapeStyle.m_dHeight + border * 2f) * scale), 0f);
+                SharpDX.Matrix innerScaling = SharpDX.Matrix.Scaling((float)(shapeStyle.m_dWidth * scale), (float)(shapeStyle.m_dHeight * scale), 0f);
                 SharpDX.Matrix rotation = SharpDX.Matrix.RotationZ((float)(-shapeStyle.m_dAngle * Math.PI / 180.0));
                 SharpDX.Vector2[] outerCorners = new SharpDX.Vector2[cornerCount];
                 SharpDX.Vector2[] innerCorners = new SharpDX.Vector2[cornerCount];
@@ -2203,7 +2203,7 @@ internal class tawae : IDisposable
             ElvaRo.RenderingDefinitions.ArgbColorArray color1 = (ElvaRo.RenderingDefinitions.ArgbColorArray)shapeStyle.m_color1.rbhbh();
             ElvaRo.RenderingDefinitions.ArgbColorArray color2 = (ElvaRo.RenderingDefinitions.ArgbColorArray)shapeStyle.m_color2.rbhbh();
             ElvaRo.RenderingDefinitions.ArgbColorArray color3 = (ElvaRo.RenderingDefinitions.ArgbColorArray)shapeStyle.m_color3.rbhbh();
-            ElvaRo.RenderingDefinitions.ArgbColorArray borderColor = (ElvaRo.RenderingDefinitions.ArgbColorArray)shapeStyle.rbkqy.rbhbh();
+            ElvaRo.RenderingDefinitions.ArgbColorArray borderColor = (ElvaRo.RenderingDefinitions.ArgbColorArray)shapeStyle.m_colorBorder.rbhbh();
             if (usePointColors)
             {
                 switch (coloringTarget)
@@ -2222,29 +2222,29 @@ internal class tawae : IDisposable
                         break;
                 }
             }
-            switch (shapeStyle.rblap)
+            switch (shapeStyle.m_enumShape)
             {
                 case ElvaRo.WPF.Charting.Shape.Cross:
                     shapeVertices = tawcb.rberi(
                         shapePoints,
-                        (float)shapeStyle.rblag, (float)shapeStyle.rblah,
+                        (float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight,
                         (float)shapeStyle.m_dAngle, color1, color2, borderColor,
-                        (float)shapeStyle.rblan, (tavvv)shapeStyle.rblam);
+                        (float)shapeStyle.m_dBorderWidth, (tavvv)shapeStyle.m_enumGradientFill);
                     break;
                 case ElvaRo.WPF.Charting.Shape.CrossAim:
                     shapeVertices = tawcb.rberf(
                         shapePoints,
-                        (float)shapeStyle.rblag, (float)shapeStyle.rblah, (float)shapeStyle.m_dAngle, color1,
+                        (float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight, (float)shapeStyle.m_dAngle, color1,
                         color2, borderColor,
-                        (float)shapeStyle.rblan, (tavvv)shapeStyle.rblam);
+                        (float)shapeStyle.m_dBorderWidth, (tavvv)shapeStyle.m_enumGradientFill);
                     break;
                 case ElvaRo.WPF.Charting.Shape.Flag:
                 case ElvaRo.WPF.Charting.Shape.FlagLightning:
                     shapeVertices = tawcb.rbidp(
                         shapePoints,
-                        (float)shapeStyle.rblag, (float)shapeStyle.rblah, (float)shapeStyle.m_dAngle, color1, color2,
+                        (float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight, (float)shapeStyle.m_dAngle, color1, color2,
                         color3, borderColor,
-                        (float)shapeStyle.rblan, (float)shapeStyle.rblau, (tavvw)shapeStyle.rblap, (tavvv)shapeStyle.rblam);
+                        (float)shapeStyle.m_dBorderWidth, (float)shapeStyle.m_dBodyThickness, (tavvw)shapeStyle.m_enumShape, (tavvv)shapeStyle.m_enumGradientFill);
                     break;
                 // Hollow shapes become line lists from an outline template and set the pen and
                 // brush themselves.
@@ -2277,7 +2277,7 @@ internal class tawae : IDisposable
                     hollowShape = true;
                     break;
                 case ElvaRo.WPF.Charting.Shape.Bitmap:
-                    if (shapeStyle.rbkre == null)
+                    if (shapeStyle.m_bitmapImage == null)
                     {
                         if (rbemg != null)
                         {
@@ -2292,10 +2292,10 @@ internal class tawae : IDisposable
                     primitive.rbhkk = tawab.hsgym.rbekd;
                     // The image is converted to 32-bit ARGB so transparency survives the rotated
                     // DrawImage.
-                    primitive.rbhkn = ElvaRo.WPF.Charting.ChartTools.ConvertImageToFormat32bppArgb(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBitmap(shapeStyle.rbkre));
+                    primitive.rbhkn = ElvaRo.WPF.Charting.ChartTools.ConvertImageToFormat32bppArgb(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBitmap(shapeStyle.m_bitmapImage));
                     primitive.rbhko = (float)shapeStyle.m_dAngle;
-                    primitive.rbhkp = (float)shapeStyle.rblag;
-                    primitive.rbhkq = (float)shapeStyle.rblah;
+                    primitive.rbhkp = (float)shapeStyle.m_dWidth;
+                    primitive.rbhkq = (float)shapeStyle.m_dHeight;
                     primitive.rbhks(points);
                     break;
                 case ElvaRo.WPF.Charting.Shape.Hexagon:
@@ -2304,8 +2304,8 @@ internal class tawae : IDisposable
                 // Any shape not handled above is drawn as an ellipse marker at the style's size.
                 default:
                     primitive.rbhkk = tawab.hsgym.rbgup;
-                    primitive.rbhkp = (float)shapeStyle.rblag;
-                    primitive.rbhkq = (float)shapeStyle.rblah;
+                    primitive.rbhkp = (float)shapeStyle.m_dWidth;
+                    primitive.rbhkq = (float)shapeStyle.m_dHeight;
                     if (fillColors.rbgkp)
                     {
                         primitive.rbhks(points, (ColorRD[])fillColors);
@@ -2346,7 +2346,7 @@ internal class tawae : IDisposable
     /// point with its colours.
     /// </summary>
     private void rbetg(ElvaRo.RenderingDefinitions.PointFloat[] points, ElvaRo.RenderingDefinitions.ArgbColorArray color1, ElvaRo.RenderingDefinitions.ArgbColorArray color2,
-        ElvaRo.RenderingDefinitions.ArgbColorArray borderColor, tawdz shapeStyle, tawab primitive, bool usePointColors)
+        ElvaRo.RenderingDefinitions.ArgbColorArray borderColor, ElvaRo.WPF.Charting.MarkerSymbolData shapeStyle, tawab primitive, bool usePointColors)
     {
         primitive.rbhkk = tawab.hsgym.rbgtf;
         uint[] fillIndices;
@@ -2355,9 +2355,9 @@ internal class tawae : IDisposable
         // Colour indices 1 and 2 are placeholders in the template. rbeti swaps them for each
         // point's actual colours.
         ElvaRo.RenderingDefinitions.PointFloatColored[] fillVertices = rbeqz(
-            new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f), (float)shapeStyle.rblag, (float)shapeStyle.rblah,
-            (float)shapeStyle.m_dAngle, 1, 2, (float)shapeStyle.rblan, 0, (tavvv)shapeStyle.rblam,
-            (ElvaRo.RenderingDefinitions.Direction)shapeStyle.rblal, out fillIndices, out borderVertices, out borderIndices);
+            new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f), (float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight,
+            (float)shapeStyle.m_dAngle, 1, 2, (float)shapeStyle.m_dBorderWidth, 0, (tavvv)shapeStyle.m_enumGradientFill,
+            (ElvaRo.RenderingDefinitions.Direction)shapeStyle.m_enumLinearGradientDirection, out fillIndices, out borderVertices, out borderIndices);
         ElvaRo.RenderingDefinitions.PointFloatColored[] fillTriangles = rbeth(fillVertices, fillIndices);
         ElvaRo.RenderingDefinitions.PointFloatColored[] borderTriangles = rbeth(borderVertices, borderIndices);
         ElvaRo.RenderingDefinitions.PointFloatColored[] templateTriangles = new ElvaRo.RenderingDefinitions.PointFloatColored[fillTriangles.Length + borderTriangles.Length];
@@ -3068,9 +3068,9 @@ internal class tawae : IDisposable
     /// Draws one marker at whole-pixel coordinates and disposes it straight away. A bitmap shape is
     /// drawn directly, with its top-left at the point.
     /// </summary>
-    internal void rbhnf(tawdz shapeStyle, int x, int y)
+    internal void rbhnf(ElvaRo.WPF.Charting.MarkerSymbolData shapeStyle, int x, int y)
     {
-        if (shapeStyle.rblap == ElvaRo.WPF.Charting.Shape.Bitmap)
+        if (shapeStyle.m_enumShape == ElvaRo.WPF.Charting.Shape.Bitmap)
         {
             Matrix savedTransform = rbhlj.Transform;
             float offsetX = rbhlj.Transform.OffsetX;
@@ -3078,7 +3078,7 @@ internal class tawae : IDisposable
             rbhlj.Transform = new Matrix();
             rbhlj.RotateTransform(-(float)shapeStyle.m_dAngle);
             rbhlj.TranslateTransform(x + offsetX, y + offsetY, MatrixOrder.Append);
-            rbhlj.DrawImage(tawbh.rbhyo(shapeStyle.rbkre), 0, 0, shapeStyle.rbkra, shapeStyle.rbkrb);
+            rbhlj.DrawImage(tawbh.rbhyo(shapeStyle.m_bitmapImage), 0, 0, shapeStyle.m_iBitmapImageWidth, shapeStyle.m_iBitmapImageHeight);
             rbhlj.Transform = savedTransform;
             return;
         }
@@ -3151,24 +3151,24 @@ internal class tawae : IDisposable
                 startArrowPrimitives.Add(rbhnb(arrowPoints, arrowColor, false));
                 if (startArrow == ElvaRo.WPF.Charting.ArrowStyle.Caliper)
                 {
-                    tawdz caliperStyle = new tawdz
+                    ElvaRo.WPF.Charting.MarkerSymbolData caliperStyle = new ElvaRo.WPF.Charting.MarkerSymbolData
                     {
-                        rblat = false,
-                        rbkre = null,
-                        rblaq = 255,
-                        rblas = false,
+                        m_bAntialiasing = false,
+                        m_bitmapImage = null,
+                        m_iBitmapAlphaLevel = 255,
+                        m_bUseImageSize = false,
                         m_color1 = lineStyle.m_color,
                         m_color2 = lineStyle.m_color,
                         m_color3 = lineStyle.m_color,
-                        rbkqy = lineStyle.m_color,
-                        rblam = ElvaRo.WPF.Charting.GradientFillPoint.Solid,
-                        rblal = ElvaRo.WPF.Charting.Direction.None,
-                        rblap = ElvaRo.WPF.Charting.Shape.Rectangle,
+                        m_colorBorder = lineStyle.m_color,
+                        m_enumGradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid,
+                        m_enumLinearGradientDirection = ElvaRo.WPF.Charting.Direction.None,
+                        m_enumShape = ElvaRo.WPF.Charting.Shape.Rectangle,
                         m_dAngle = (float)ElvaRo.WPF.Charting.MathRoutines.RadiansAsDegrees(-direction),
-                        rblau = 1.0,
-                        rblan = 0.0,
-                        rblah = arrowWidth,
-                        rblag = 1.0
+                        m_dBodyThickness = 1.0,
+                        m_dBorderWidth = 0.0,
+                        m_dHeight = arrowWidth,
+                        m_dWidth = 1.0
                     };
                     startArrowPrimitives.Add(rbhmy(new ElvaRo.RenderingDefinitions.PointFloat[] { points[0] }, caliperStyle,
                         ElvaRo.WPF.Charting.PointColoringTarget.Off, null));
@@ -3177,24 +3177,24 @@ internal class tawae : IDisposable
         }
         else if (startArrow == ElvaRo.WPF.Charting.ArrowStyle.Circle)
         {
-            tawdz circleStyle = new tawdz
+            ElvaRo.WPF.Charting.MarkerSymbolData circleStyle = new ElvaRo.WPF.Charting.MarkerSymbolData
             {
-                rblat = false,
-                rbkre = null,
-                rblaq = 255,
-                rblas = false,
+                m_bAntialiasing = false,
+                m_bitmapImage = null,
+                m_iBitmapAlphaLevel = 255,
+                m_bUseImageSize = false,
                 m_color1 = lineStyle.m_color,
                 m_color2 = lineStyle.m_color,
                 m_color3 = lineStyle.m_color,
-                rbkqy = lineStyle.m_color,
-                rblam = ElvaRo.WPF.Charting.GradientFillPoint.Solid,
-                rblal = ElvaRo.WPF.Charting.Direction.None,
-                rblap = ElvaRo.WPF.Charting.Shape.Circle,
+                m_colorBorder = lineStyle.m_color,
+                m_enumGradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid,
+                m_enumLinearGradientDirection = ElvaRo.WPF.Charting.Direction.None,
+                m_enumShape = ElvaRo.WPF.Charting.Shape.Circle,
                 m_dAngle = 0.0,
-                rblau = 1.0,
-                rblan = 0.0,
-                rblah = lineStyle.m_dWidth * 3.0,
-                rblag = lineStyle.m_dWidth * 3.0
+                m_dBodyThickness = 1.0,
+                m_dBorderWidth = 0.0,
+                m_dHeight = lineStyle.m_dWidth * 3.0,
+                m_dWidth = lineStyle.m_dWidth * 3.0
             };
             startArrowPrimitives = new List<tawab>();
             startArrowPrimitives.Add(rbhmy(new ElvaRo.RenderingDefinitions.PointFloat[] { points[0] }, circleStyle,
@@ -3202,24 +3202,24 @@ internal class tawae : IDisposable
         }
         else if (startArrow == ElvaRo.WPF.Charting.ArrowStyle.Square)
         {
-            tawdz squareStyle = new tawdz
+            ElvaRo.WPF.Charting.MarkerSymbolData squareStyle = new ElvaRo.WPF.Charting.MarkerSymbolData
             {
-                rblat = false,
-                rbkre = null,
-                rblaq = 255,
-                rblas = false,
+                m_bAntialiasing = false,
+                m_bitmapImage = null,
+                m_iBitmapAlphaLevel = 255,
+                m_bUseImageSize = false,
                 m_color1 = lineStyle.m_color,
                 m_color2 = lineStyle.m_color,
                 m_color3 = lineStyle.m_color,
-                rbkqy = lineStyle.m_color,
-                rblam = ElvaRo.WPF.Charting.GradientFillPoint.Solid,
-                rblal = ElvaRo.WPF.Charting.Direction.None,
-                rblap = ElvaRo.WPF.Charting.Shape.Rectangle,
+                m_colorBorder = lineStyle.m_color,
+                m_enumGradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid,
+                m_enumLinearGradientDirection = ElvaRo.WPF.Charting.Direction.None,
+                m_enumShape = ElvaRo.WPF.Charting.Shape.Rectangle,
                 m_dAngle = 0.0,
-                rblau = 1.0,
-                rblan = 0.0,
-                rblah = lineStyle.m_dWidth * 3.0,
-                rblag = lineStyle.m_dWidth * 3.0
+                m_dBodyThickness = 1.0,
+                m_dBorderWidth = 0.0,
+                m_dHeight = lineStyle.m_dWidth * 3.0,
+                m_dWidth = lineStyle.m_dWidth * 3.0
             };
             startArrowPrimitives = new List<tawab>();
             startArrowPrimitives.Add(rbhmy(new ElvaRo.RenderingDefinitions.PointFloat[] { points[0] }, squareStyle,
@@ -3268,24 +3268,24 @@ internal class tawae : IDisposable
                 endArrowPrimitives.Add(rbhnb(arrowPoints, arrowColor, false));
                 if (endArrow == ElvaRo.WPF.Charting.ArrowStyle.Caliper)
                 {
-                    tawdz caliperStyle = new tawdz
+                    ElvaRo.WPF.Charting.MarkerSymbolData caliperStyle = new ElvaRo.WPF.Charting.MarkerSymbolData
                     {
-                        rblat = false,
-                        rbkre = null,
-                        rblaq = 255,
-                        rblas = false,
+                        m_bAntialiasing = false,
+                        m_bitmapImage = null,
+                        m_iBitmapAlphaLevel = 255,
+                        m_bUseImageSize = false,
                         m_color1 = lineStyle.m_color,
                         m_color2 = lineStyle.m_color,
                         m_color3 = lineStyle.m_color,
-                        rbkqy = lineStyle.m_color,
-                        rblam = ElvaRo.WPF.Charting.GradientFillPoint.Solid,
-                        rblal = ElvaRo.WPF.Charting.Direction.None,
-                        rblap = ElvaRo.WPF.Charting.Shape.Rectangle,
+                        m_colorBorder = lineStyle.m_color,
+                        m_enumGradientFill = ElvaRo.WPF.Charting.GradientFillPoint.Solid,
+                        m_enumLinearGradientDirection = ElvaRo.WPF.Charting.Direction.None,
+                        m_enumShape = ElvaRo.WPF.Charting.Shape.Rectangle,
                         m_dAngle = ElvaRo.WPF.Charting.MathRoutines.RadiansAsDegrees(-direction) + 180.0,
-                        rblau = 1.0,
-                        rblan = 0.0,
-                        rblah = arrowWidth,
-                        rblag = 1.0
+                        m_dBodyThickness = 1.0,
+                        m_dBorderWidth = 0.0,
+                        m_dHeight = arrowWidth,
+                        m_dWidth = 1.0
                     };
                     endArrowPrimitives.Add(rbhmy(new ElvaRo.RenderingDefinitions.PointFloat[] { points[count - 1] }, caliperStyle,
                         ElvaRo.WPF.Charting.PointColoringTarget.Off, null));
@@ -3294,7 +3294,7 @@ internal class tawae : IDisposable
         }
         else if (endArrow == ElvaRo.WPF.Charting.ArrowStyle.Circle)
         {
-            tawdz circleStyle = new tawdz(lineStyle.m_color, ElvaRo.WPF.Charting.GradientFillPoint.Solid, ElvaRo.WPF.Charting.Shape.Circle,
+            ElvaRo.WPF.Charting.MarkerSymbolData circleStyle = new ElvaRo.WPF.Charting.MarkerSymbolData(lineStyle.m_color, ElvaRo.WPF.Charting.GradientFillPoint.Solid, ElvaRo.WPF.Charting.Shape.Circle,
                 lineStyle.m_dWidth * 3.0, lineStyle.m_dWidth * 3.0);
             endArrowPrimitives = new List<tawab>();
             endArrowPrimitives.Add(rbhmy(new ElvaRo.RenderingDefinitions.PointFloat[] { points[count - 1] }, circleStyle,
@@ -3302,7 +3302,7 @@ internal class tawae : IDisposable
         }
         else if (endArrow == ElvaRo.WPF.Charting.ArrowStyle.Square)
         {
-            tawdz squareStyle = new tawdz(lineStyle.m_color, ElvaRo.WPF.Charting.GradientFillPoint.Solid,
+            ElvaRo.WPF.Charting.MarkerSymbolData squareStyle = new ElvaRo.WPF.Charting.MarkerSymbolData(lineStyle.m_color, ElvaRo.WPF.Charting.GradientFillPoint.Solid,
                 ElvaRo.WPF.Charting.Shape.Rectangle,
                 lineStyle.m_dWidth * 3.0, lineStyle.m_dWidth * 3.0);
             endArrowPrimitives = new List<tawab>();
@@ -3362,11 +3362,11 @@ internal class tawae : IDisposable
                         if (imageHeight < height || imageWidth < width)
                         {
                             rbhlk.rbrgh(width / imageWidth, height / imageHeight);
-                            rbhlk.rbrhg(ElvaRo.WPF.Charting.ConversionRoutines.rbioq(bitmapFill.rbijy), drawX, drawY, imageWidth, imageHeight);
+                            rbhlk.rbrhg(ElvaRo.WPF.Charting.ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.rbijy), drawX, drawY, imageWidth, imageHeight);
                         }
                         else
                         {
-                            rbhlk.rbrhg(ElvaRo.WPF.Charting.ConversionRoutines.rbioq(bitmapFill.rbijy), drawX, drawY, width, height);
+                            rbhlk.rbrhg(ElvaRo.WPF.Charting.ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.rbijy), drawX, drawY, width, height);
                         }
                         rbhlk.rbhdj = savedMatrix;
                     }
@@ -3381,11 +3381,11 @@ internal class tawae : IDisposable
                         if (imageHeight < height || imageWidth < width)
                         {
                             rbhlj.ScaleTransform(width / imageWidth, height / imageHeight);
-                            rbhlj.DrawImage(ElvaRo.WPF.Charting.ConversionRoutines.rbioq(bitmapFill.rbijy), drawX, drawY, imageWidth, imageHeight);
+                            rbhlj.DrawImage(ElvaRo.WPF.Charting.ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.rbijy), drawX, drawY, imageWidth, imageHeight);
                         }
                         else
                         {
-                            rbhlj.DrawImage(ElvaRo.WPF.Charting.ConversionRoutines.rbioq(bitmapFill.rbijy), drawX, drawY, width, height);
+                            rbhlj.DrawImage(ElvaRo.WPF.Charting.ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.rbijy), drawX, drawY, width, height);
                         }
                         rbhlj.Transform = savedTransform;
                     }
@@ -3405,7 +3405,7 @@ internal class tawae : IDisposable
                         rbhlk.rbhdj = new Matrix();
                         rbhlk.rbrgi((float)(-angle));
                         rbhlk.rbrgg(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
-                        rbhlk.rbrhg(ElvaRo.WPF.Charting.ConversionRoutines.rbioq(bitmapFill.rbijy), drawX, drawY, drawWidth, drawHeight);
+                        rbhlk.rbrhg(ElvaRo.WPF.Charting.ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.rbijy), drawX, drawY, drawWidth, drawHeight);
                         rbhlk.rbhdj = savedMatrix;
                     }
                     else
@@ -3416,7 +3416,7 @@ internal class tawae : IDisposable
                         rbhlj.Transform = new Matrix();
                         rbhlj.RotateTransform((float)(-angle));
                         rbhlj.TranslateTransform(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
-                        rbhlj.DrawImage(ElvaRo.WPF.Charting.ConversionRoutines.rbioq(bitmapFill.rbijy), drawX, drawY, drawWidth, drawHeight);
+                        rbhlj.DrawImage(ElvaRo.WPF.Charting.ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.rbijy), drawX, drawY, drawWidth, drawHeight);
                         rbhlj.Transform = savedTransform;
                     }
                     break;
@@ -3473,7 +3473,7 @@ internal class tawae : IDisposable
                             rbhlk.rbrgg(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
                             for (int k = 0; k < tileCount; k++)
                             {
-                                rbhlk.rbrhg(ElvaRo.WPF.Charting.ConversionRoutines.rbioq(bitmapFill.rbijy), tileOrigins[k].X, tileOrigins[k].Y, imageWidth, imageHeight);
+                                rbhlk.rbrhg(ElvaRo.WPF.Charting.ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.rbijy), tileOrigins[k].X, tileOrigins[k].Y, imageWidth, imageHeight);
                             }
                             rbhlk.rbhdj = savedMatrix;
                         }
@@ -3487,7 +3487,7 @@ internal class tawae : IDisposable
                             rbhlj.TranslateTransform(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
                             for (int k = 0; k < tileCount; k++)
                             {
-                                rbhlj.DrawImage(ElvaRo.WPF.Charting.ConversionRoutines.rbioq(bitmapFill.rbijy), tileOrigins[k].X, tileOrigins[k].Y, imageWidth, imageHeight);
+                                rbhlj.DrawImage(ElvaRo.WPF.Charting.ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.rbijy), tileOrigins[k].X, tileOrigins[k].Y, imageWidth, imageHeight);
                             }
                             rbhlj.Transform = savedTransform;
                         }
@@ -3509,7 +3509,7 @@ internal class tawae : IDisposable
                     rbhni(width, height, ref sourceLeft, ref sourceTop, ref sourceRight, ref sourceBottom, imageWidth, imageHeight);
                     RectangleF sourceRect = new RectangleF(sourceLeft * imageWidth, sourceTop * imageHeight,
                         (sourceRight - sourceLeft) * imageWidth, (sourceBottom - sourceTop) * imageHeight);
-                    Image image = ElvaRo.WPF.Charting.ConversionRoutines.rbioq(bitmapFill.rbijy);
+                    Image image = ElvaRo.WPF.Charting.ConversionRoutines.BitmapFrameToWinFormsImage(bitmapFill.rbijy);
                     if (rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
                     {
                         Matrix savedMatrix = rbhlk.rbhdj;
@@ -4129,86 +4129,86 @@ internal class tawae : IDisposable
         container.rbhlg[seriesIndex] = linePrimitive;
     }
 
-    private static void rbevi(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
+    private static void rbevi(ElvaRo.RenderingDefinitions.PointFloat[] points, ElvaRo.WPF.Charting.MarkerSymbolData shapeStyle, tawab primitive)
     {
         primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
-        ElvaRo.RenderingEngine.RenderingEngineBase.rbieu((float)shapeStyle.rblag, (float)shapeStyle.rblah, (float)shapeStyle.m_dAngle, out outline, out visible);
+        ElvaRo.RenderingEngine.RenderingEngineBase.rbieu((float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight, (float)shapeStyle.m_dAngle, out outline, out visible);
         ElvaRo.RenderingDefinitions.PointFloat[] linePoints = rbevj(points, outline, visible);
         primitive.rbhks(linePoints);
     }
 
-    private static void rbevh(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
+    private static void rbevh(ElvaRo.RenderingDefinitions.PointFloat[] points, ElvaRo.WPF.Charting.MarkerSymbolData shapeStyle, tawab primitive)
     {
         primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
-        ElvaRo.RenderingEngine.RenderingEngineBase.rbiev((float)shapeStyle.rblag, (float)shapeStyle.rblah, (float)shapeStyle.m_dAngle, out outline, out visible);
+        ElvaRo.RenderingEngine.RenderingEngineBase.rbiev((float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight, (float)shapeStyle.m_dAngle, out outline, out visible);
         ElvaRo.RenderingDefinitions.PointFloat[] linePoints = rbevj(points, outline, visible);
         primitive.rbhks(linePoints);
     }
 
-    private void rbevg(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
+    private void rbevg(ElvaRo.RenderingDefinitions.PointFloat[] points, ElvaRo.WPF.Charting.MarkerSymbolData shapeStyle, tawab primitive)
     {
         primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
-        ElvaRo.RenderingEngine.RenderingEngineBase.rbiet((float)shapeStyle.rblag, (float)shapeStyle.rblah, (float)shapeStyle.m_dAngle, out outline, out visible);
+        ElvaRo.RenderingEngine.RenderingEngineBase.rbiet((float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight, (float)shapeStyle.m_dAngle, out outline, out visible);
         ElvaRo.RenderingDefinitions.PointFloat[] linePoints = rbevj(points, outline, visible);
         primitive.rbhks(linePoints.ToArray());
     }
 
-    private static void rbevc(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
+    private static void rbevc(ElvaRo.RenderingDefinitions.PointFloat[] points, ElvaRo.WPF.Charting.MarkerSymbolData shapeStyle, tawab primitive)
     {
         primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
-        ElvaRo.RenderingEngine.RenderingEngineBase.rbiep((float)shapeStyle.rblag, (float)shapeStyle.rblah, (float)shapeStyle.m_dAngle, out outline, out visible);
+        ElvaRo.RenderingEngine.RenderingEngineBase.rbiep((float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight, (float)shapeStyle.m_dAngle, out outline, out visible);
         ElvaRo.RenderingDefinitions.PointFloat[] linePoints = rbevj(points, outline, visible);
         primitive.rbhks(linePoints);
     }
 
-    private static void rbevd(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
+    private static void rbevd(ElvaRo.RenderingDefinitions.PointFloat[] points, ElvaRo.WPF.Charting.MarkerSymbolData shapeStyle, tawab primitive)
     {
         primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
-        ElvaRo.RenderingEngine.RenderingEngineBase.rbier((float)shapeStyle.rblag, (float)shapeStyle.rblah, (float)shapeStyle.m_dAngle, out outline, out visible);
+        ElvaRo.RenderingEngine.RenderingEngineBase.rbier((float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight, (float)shapeStyle.m_dAngle, out outline, out visible);
         ElvaRo.RenderingDefinitions.PointFloat[] linePoints = rbevj(points, outline, visible);
         primitive.rbhks(linePoints);
     }
 
-    private static void rbeve(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
+    private static void rbeve(ElvaRo.RenderingDefinitions.PointFloat[] points, ElvaRo.WPF.Charting.MarkerSymbolData shapeStyle, tawab primitive)
     {
         primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
-        ElvaRo.RenderingEngine.RenderingEngineBase.rbies((float)shapeStyle.rblag, (float)shapeStyle.rblah, (float)shapeStyle.m_dAngle, out outline, out visible);
+        ElvaRo.RenderingEngine.RenderingEngineBase.rbies((float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight, (float)shapeStyle.m_dAngle, out outline, out visible);
         ElvaRo.RenderingDefinitions.PointFloat[] linePoints = rbevj(points, outline, visible);
         primitive.rbhks(linePoints);
     }
 
-    private static void rbevf(ElvaRo.RenderingDefinitions.PointFloat[] points, tawdz shapeStyle, tawab primitive)
+    private static void rbevf(ElvaRo.RenderingDefinitions.PointFloat[] points, ElvaRo.WPF.Charting.MarkerSymbolData shapeStyle, tawab primitive)
     {
         primitive.rbhkm = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkl = new Pen(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(shapeStyle.m_color1));
         primitive.rbhkk = tawab.hsgym.rbguq;
         SharpDX.Vector2[] outline;
         bool[] visible;
-        ElvaRo.RenderingEngine.RenderingEngineBase.rbieq((float)shapeStyle.rblag, (float)shapeStyle.rblah, (float)shapeStyle.m_dAngle, out outline, out visible);
+        ElvaRo.RenderingEngine.RenderingEngineBase.rbieq((float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight, (float)shapeStyle.m_dAngle, out outline, out visible);
         ElvaRo.RenderingDefinitions.PointFloat[] linePoints = rbevj(points, outline, visible);
         primitive.rbhks(linePoints);
     }

@@ -108,7 +108,7 @@ internal class taweo
             }
             // The check box size is rescaled on every layout, so a DPI change takes effect without
             // rebuilding the box.
-            view.m_listLegendBoxes[i].rbljo = (int)((float)view.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * scale);
+            view.m_listLegendBoxes[i].m_iCheckBoxSize = (int)((float)view.m_listLegendBoxes[i].m_iLegendBoxCheckBoxSizeBase * scale);
             // Every box is measured before any is positioned. Positioning and margin sums need the
             // final sizes of all boxes.
             MeasureLegendBox(i, measureText, width, height, padding, scale);
@@ -333,7 +333,7 @@ internal class taweo
         {
             // Check boxes and icons are square at the scaled check box size, so a row must be at
             // least that plus the spacing tall.
-            itemHeight = System.Math.Max(itemHeight, legendBoxXY.rbljo + spacing);
+            itemHeight = System.Math.Max(itemHeight, legendBoxXY.m_iCheckBoxSize + spacing);
         }
         // The persistent layer list may be null before the first render; an empty list lets the
         // loops below run without null checks.
@@ -438,7 +438,7 @@ internal class taweo
             }
             else if (legendBoxXY.m_bShowCheckboxes)
             {
-                titleLocation.X = legendBoxXY.rbljo + 8;
+                titleLocation.X = legendBoxXY.m_iCheckBoxSize + 8;
                 titleLocation.Y = itemHeight / 2 - textHeight / 2;
             }
         }
@@ -628,10 +628,10 @@ internal class taweo
         if (lastHeight != height || lastWidth != width)
         {
             // A box the user has placed keeps its stored pixel position across chart resizes.
-            if (legendBoxXY.rbkqd)
+            if (legendBoxXY.m_bDraggedByUser)
             {
-                x = legendBoxXY.rbljf;
-                y = legendBoxXY.rblje;
+                x = legendBoxXY.m_iPositionX;
+                y = legendBoxXY.m_iPositionY;
             }
             else
             {
@@ -659,7 +659,7 @@ internal class taweo
             lastHeight = height;
             lastWidth = width;
         }
-        else if (legendBoxXY.rbkqd)
+        else if (legendBoxXY.m_bDraggedByUser)
         {
             if (legendBoxXY.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
             {
@@ -679,8 +679,8 @@ internal class taweo
             }
             else
             {
-                x = legendBoxXY.rbljf;
-                y = legendBoxXY.rblje;
+                x = legendBoxXY.m_iPositionX;
+                y = legendBoxXY.m_iPositionY;
             }
             legendBoxXY.m_offset.m_iX = x;
             legendBoxXY.m_offset.m_iY = y;
@@ -703,8 +703,8 @@ internal class taweo
                 }
             }
         }
-        legendBoxXY.rbljf = x;
-        legendBoxXY.rblje = y;
+        legendBoxXY.m_iPositionX = x;
+        legendBoxXY.m_iPositionY = y;
         // A size change since the last layout triggers the view's update call. The new size is
         // then stored for the next comparison.
         if (legendBoxXY.rblrr.rbkwp != legendBoxXY.rbljg || legendBoxXY.rblrr.rbkwq != legendBoxXY.rbljh)
@@ -978,7 +978,7 @@ internal class taweo
                 int entryWidth = 4;
                 if (legendBox.m_bShowCheckboxes)
                 {
-                    entryWidth += legendBox.rbljo + 4;
+                    entryWidth += legendBox.m_iCheckBoxSize + 4;
                 }
                 if (legendBox.m_bShowIcons)
                 {
@@ -1009,7 +1009,7 @@ internal class taweo
                     {
                         if (legendBox.m_bShowCheckboxes)
                         {
-                            layerWidth = legendBox.rbljo + 4;
+                            layerWidth = legendBox.m_iCheckBoxSize + 4;
                         }
                         // With the title on top, the layer is as wide as its title or as its scale
                         // plus widest label, whichever is larger, plus 4. The check box width
@@ -1020,7 +1020,7 @@ internal class taweo
                     {
                         if (legendBox.m_bShowCheckboxes)
                         {
-                            layerWidth += legendBox.rbljo;
+                            layerWidth += legendBox.m_iCheckBoxSize;
                         }
                         // With a side title, the rotated title height, half of the first and last
                         // label, and the scale length all lie side by side.
@@ -1117,7 +1117,7 @@ internal class taweo
                 }
                 if (legendBox.m_bShowCheckboxes)
                 {
-                    entryWidth += legendBox.rbljo + 4;
+                    entryWidth += legendBox.m_iCheckBoxSize + 4;
                 }
                 if (legendBox.m_bShowIcons)
                 {
@@ -1176,7 +1176,7 @@ internal class taweo
                         {
                             // With the title on top, the lead is the larger of the check box and
                             // half the min label, since both take the same left space.
-                            layerWidth = System.Math.Max(legendBox.rbljo, minLabelWidth / 2) + 4;
+                            layerWidth = System.Math.Max(legendBox.m_iCheckBoxSize, minLabelWidth / 2) + 4;
                         }
                         // Width picks the larger of scale plus labels and title. When the title is
                         // even narrower than the bare scale, a further 4 px gap goes between scale
@@ -1189,7 +1189,7 @@ internal class taweo
                         titleExtent = System.Math.Max(titleExtent, minLabelWidth / 2);
                         if (legendBox.m_bShowCheckboxes)
                         {
-                            titleExtent = System.Math.Max(titleExtent, legendBox.rbljo);
+                            titleExtent = System.Math.Max(titleExtent, legendBox.m_iCheckBoxSize);
                         }
                         layerWidth += titleExtent + scaleSize + 4 + widestLabel + 4;
                     }
@@ -1247,7 +1247,7 @@ internal class taweo
             // headers then line up with scale titles that sit after a check box.
             if (legendBox.m_bShowCheckboxes && 0 < scaleItems.Count)
             {
-                checkboxWidth = legendBox.rbljo + 4;
+                checkboxWidth = legendBox.m_iCheckBoxSize + 4;
             }
             if (state.MaxCategoryWidth < legendBox.rblrr.rbkxh)
             {
@@ -1553,9 +1553,9 @@ internal class taweo
         }
         // A scale entry is at least check box size plus twice the spacing tall, so the check box
         // always fits.
-        if (legendBox.m_bShowCheckboxes && scaleItemHeight < legendBox.rbljo + spacing * 2)
+        if (legendBox.m_bShowCheckboxes && scaleItemHeight < legendBox.m_iCheckBoxSize + spacing * 2)
         {
-            scaleItemHeight = legendBox.rbljo + spacing * 2;
+            scaleItemHeight = legendBox.m_iCheckBoxSize + spacing * 2;
         }
     }
 
@@ -1604,10 +1604,10 @@ internal class taweo
                     // The larger of check box and half-first-label sets the left gap, since both
                     // take the same space. The flags keep that shift from being applied twice by
                     // the icon branch.
-                    if ((float)(firstLabelWidth / 2) < (float)legendBox.rbljo)
+                    if ((float)(firstLabelWidth / 2) < (float)legendBox.m_iCheckBoxSize)
                     {
-                        titleLocation.X += legendBox.rbljo + 4;
-                        scaleLocation.X += legendBox.rbljo + 4;
+                        titleLocation.X += legendBox.m_iCheckBoxSize + 4;
+                        scaleLocation.X += legendBox.m_iCheckBoxSize + 4;
                         checkboxOffsetAdded = true;
                     }
                     else
@@ -1619,7 +1619,7 @@ internal class taweo
                 }
                 if (legendBox.m_bShowIcons)
                 {
-                    if ((float)(firstLabelWidth / 2) < (float)legendBox.rbljo)
+                    if ((float)(firstLabelWidth / 2) < (float)legendBox.m_iCheckBoxSize)
                     {
                         if (!checkboxOffsetAdded && legendBox.m_bShowCheckboxes)
                         {
@@ -1643,8 +1643,8 @@ internal class taweo
             {
                 if (legendBox.m_bShowCheckboxes && !checkboxOffsetAdded)
                 {
-                    titleLocation.X += legendBox.rbljo + 4;
-                    scaleLocation.X += legendBox.rbljo + 4;
+                    titleLocation.X += legendBox.m_iCheckBoxSize + 4;
+                    scaleLocation.X += legendBox.m_iCheckBoxSize + 4;
                 }
                 unitsLocation = new ElvaRo.WPF.Charting.PointInt(scaleLocation.X + scaleSizeX + scaleBorder + 4, scaleLocation.Y);
             }
@@ -1675,8 +1675,8 @@ internal class taweo
                 scaleLocation.X += 4;
                 if (legendBox.m_bShowCheckboxes)
                 {
-                    titleLocation.X += legendBox.rbljo + 4;
-                    scaleLocation.X += legendBox.rbljo + 4;
+                    titleLocation.X += legendBox.m_iCheckBoxSize + 4;
+                    scaleLocation.X += legendBox.m_iCheckBoxSize + 4;
                 }
                 if (legendBox.rbrji())
                 {
@@ -1690,8 +1690,8 @@ internal class taweo
                 scaleLocation = new ElvaRo.WPF.Charting.PointInt(4, 8);
                 if (legendBox.m_bShowCheckboxes)
                 {
-                    scaleLocation.X += legendBox.rbljo + 8 + titleWidth;
-                    titleLocation.X += legendBox.rbljo + 4;
+                    scaleLocation.X += legendBox.m_iCheckBoxSize + 8 + titleWidth;
+                    titleLocation.X += legendBox.m_iCheckBoxSize + 4;
                 }
                 else
                 {
@@ -2018,7 +2018,7 @@ internal class taweo
             {
                 if (legendBox.m_bShowCheckboxes)
                 {
-                    itemWidth += legendBox.rbljo + spacing;
+                    itemWidth += legendBox.m_iCheckBoxSize + spacing;
                 }
                 itemWidth += (int)titleSize.Height;
                 itemWidth = itemWidth + spacing + scaleSize + spacing;
@@ -2034,7 +2034,7 @@ internal class taweo
             {
                 if (legendBox.m_bShowCheckboxes)
                 {
-                    itemWidth += legendBox.rbljo + spacing;
+                    itemWidth += legendBox.m_iCheckBoxSize + spacing;
                 }
                 itemWidth = itemWidth + (int)titleSize.Height + spacing;
                 itemWidth = itemWidth + scaleSize + spacing;
@@ -2058,7 +2058,7 @@ internal class taweo
                 {
                     // In horizontal layout the left lead is the larger of the check box and half
                     // the min label.
-                    itemWidth = ((!((float)(minLabelWidth / 2) < (float)legendBox.rbljo)) ? (itemWidth + minLabelWidth / 2 + spacing) : (itemWidth + legendBox.rbljo + spacing));
+                    itemWidth = ((!((float)(minLabelWidth / 2) < (float)legendBox.m_iCheckBoxSize)) ? (itemWidth + minLabelWidth / 2 + spacing) : (itemWidth + legendBox.m_iCheckBoxSize + spacing));
                 }
                 else
                 {
@@ -2067,7 +2067,7 @@ internal class taweo
             }
             else if (legendBox.m_bShowCheckboxes)
             {
-                itemWidth += legendBox.rbljo + spacing;
+                itemWidth += legendBox.m_iCheckBoxSize + spacing;
             }
             // When the title is narrower than the scale, the scale and labels set the width.
             // Otherwise the title and scale compete, and the wider one wins.
@@ -2380,10 +2380,10 @@ internal class taweo
         // Positions are recomputed only when the chart's size differs from the last stored size.
         if (chart.rbixl != chart.ActualHeight || chart.rbixk != chart.ActualWidth)
         {
-            if (legendBox.rbkqd)
+            if (legendBox.m_bDraggedByUser)
             {
-                x = legendBox.rbljf;
-                y = legendBox.rblje;
+                x = legendBox.m_iPositionX;
+                y = legendBox.m_iPositionY;
             }
             else
             {
@@ -2403,7 +2403,7 @@ internal class taweo
             chart.rbixl = chart.ActualHeight;
             chart.rbixk = chart.ActualWidth;
         }
-        else if (legendBox.rbkqd)
+        else if (legendBox.m_bDraggedByUser)
         {
             if (legendBox.m_interactionState == ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState.Drag)
             {
@@ -2417,8 +2417,8 @@ internal class taweo
             }
             else
             {
-                x = legendBox.rbljf;
-                y = legendBox.rblje;
+                x = legendBox.m_iPositionX;
+                y = legendBox.m_iPositionY;
             }
             legendBox.m_offset.X = x;
             legendBox.m_offset.Y = y;
@@ -2436,8 +2436,8 @@ internal class taweo
             x = position.X;
             y = position.Y;
         }
-        legendBox.rbljf = x;
-        legendBox.rblje = y;
+        legendBox.m_iPositionX = x;
+        legendBox.m_iPositionY = y;
         if (width != legendBox.rbljg || height != legendBox.rbljh)
         {
             legendBox.rbljy();

@@ -123,6 +123,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
+        /// InvalidateChart with typed flags (the form that Light3D and Material3D call).
+        /// </summary>
+        internal void InvalidateInt(InvalidateChartFlags flags, string param)
+        {
+            InvalidateChart((uint)flags, param);
+        }
+
+        /// <summary>
         /// The interface's fourth member is the owner setter in every flavour (SetNewParent,
         /// ChangeParentChartNode, SetSubNodeOwners); 018's Tile implements it so. It forwards to anglb.
         /// </summary>

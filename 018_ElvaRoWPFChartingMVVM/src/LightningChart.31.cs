@@ -30,10 +30,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             amxla( legendBoxXY );
-            int left = legendBoxXY.anahs.amvmf;
-            int top = legendBoxXY.anahs.amzlc;
+            int left = legendBoxXY.m_layoutResult.m_iX;
+            int top = legendBoxXY.m_layoutResult.m_iY;
             // The stored offset is applied only when amzco is false and an offset exists.
-            // Otherwise the box stays at the position held in anahs.
+            // Otherwise the box stays at the position held in m_layoutResult.
             if ( !legendBoxXY.m_bDraggedByUser
                 && legendBoxXY.m_offset != null )
             {
@@ -42,19 +42,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Contents start this far inside the box edge, which is the border width plus amzlf.
-            int inset = legendBoxXY.m_iBorderWidth + legendBoxXY.anahs.amzlf;
-            amxma( legendBoxXY, left, top, legendBoxXY.anahs.amzld, legendBoxXY.anahs.amzle, inset, true );
+            int inset = legendBoxXY.m_iBorderWidth + legendBoxXY.m_layoutResult.m_iTitlesMargin;
+            amxma( legendBoxXY, left, top, legendBoxXY.m_layoutResult.Width, legendBoxXY.m_layoutResult.Height, inset, true );
             // With no series of either kind, only the frame drawn above appears.
-            if ( ( legendBoxXY.anahs.amzmg != null && legendBoxXY.anahs.amzmg.Count > 0 )
-                || ( legendBoxXY.anahs.amzmh != null && legendBoxXY.anahs.amzmh.Count > 0 ) )
+            if ( ( legendBoxXY.m_layoutResult.m_listSeries != null && legendBoxXY.m_layoutResult.m_listSeries.Count > 0 )
+                || ( legendBoxXY.m_layoutResult.m_listIntensityLayers != null && legendBoxXY.m_layoutResult.m_listIntensityLayers.Count > 0 ) )
             {
                 // This stays true when no non-intensity series is shown in this box, including
                 // when only intensity series qualify. Only the horizontal layout passes it on; the
                 // vertical layout passes hasIntensitySeries in the same position.
                 bool noRegularSeries = true;
-                if ( legendBoxXY.anahs.amzmg != null )
+                if ( legendBoxXY.m_layoutResult.m_listSeries != null )
                 {
-                    foreach ( SeriesBaseXY series in legendBoxXY.anahs.amzmg )
+                    foreach ( SeriesBaseXY series in legendBoxXY.m_layoutResult.m_listSeries )
                     {
                         if ( !( series is IntensitySeriesBase ) )
                         {
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 string title = "";
                 if ( legendBoxXY.m_enumCategorization == LegendBoxCategorization.SeriesType )
                 {
-                    amxzs( ref legendBoxXY.anahs, items, itemSources, legendBoxIndex );
+                    amxzs( ref legendBoxXY.m_layoutResult, items, itemSources, legendBoxIndex );
                 }
                 else if ( legendBoxXY.m_enumCategorization == LegendBoxCategorization.YAxes )
                 {
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // At most one header is added per axis, and only when some series on
                             // that axis is shown in this box. The break prevents a second header
                             // for the same axis.
-                            foreach ( SeriesBaseXY series in legendBoxXY.anahs.amzmg )
+                            foreach ( SeriesBaseXY series in legendBoxXY.m_layoutResult.m_listSeries )
                             {
                                 if ( axisIndex == series.m_iAssignYAxisIndex
                                     && series.m_bShowInLegendBox && series.m_iLegendBoxIndex == legendBoxIndex )
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // With no categorization the list is flat: one entry per series that andce
                     // accepts, followed by the intensity layers, with no headers.
-                    foreach ( SeriesBaseXY series in legendBoxXY.anahs.amzmg )
+                    foreach ( SeriesBaseXY series in legendBoxXY.m_layoutResult.m_listSeries )
                     {
                         if ( series.andce( out title ) )
                         {
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 int itemIndex = 0;
                 int sourceIndex = 0;
-                bool hasIntensitySeries = legendBoxXY.anahs.amzmh != null && legendBoxXY.anahs.amzmh.Count > 0;
+                bool hasIntensitySeries = legendBoxXY.m_layoutResult.m_listIntensityLayers != null && legendBoxXY.m_layoutResult.m_listIntensityLayers.Count > 0;
                 bool showIntensityScale = hasIntensitySeries && legendBoxXY.m_legendBoxIntensityScale.m_bVisible;
                 if ( legendBoxXY.m_layout == LegendBoxLayout.Vertical
                     || legendBoxXY.m_layout == LegendBoxLayout.HorizontalRowSpan )
@@ -175,9 +175,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // In the vertical layouts the inner index j advances first, which is the
                     // reverse of the nesting used in the horizontal branch.
-                    for ( int i = 0; i < legendBoxXY.anahs.amzlg; i++ )
+                    for ( int i = 0; i < legendBoxXY.m_layoutResult.m_iRowCount; i++ )
                     {
-                        for ( int j = 0; j < legendBoxXY.anahs.amzli; j++ )
+                        for ( int j = 0; j < legendBoxXY.m_layoutResult.m_iColumnCount; j++ )
                         {
                             // Rendering stops as soon as either list runs out, so a header that
                             // comes after the last source is not drawn. The break leaves only the
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if ( items[ itemIndex ].amzjf )
                             {
                                 amxlp( legendBoxXY, left, top, j, i,
-                                    legendBoxXY.anahs.amzlj, legendBoxXY.anahs.amzlh, horizontalOffsetValue, verticalOffsetValue, inset, legendBoxXY.anahs.amzlw,
+                                    legendBoxXY.m_layoutResult.m_iColumnWidth, legendBoxXY.m_layoutResult.m_iRowHeight, horizontalOffsetValue, verticalOffsetValue, inset, legendBoxXY.m_layoutResult.m_fontCategory,
                                     legendBoxXY.anahr, items, itemIndex, out advanceSource, renderItems );
                             }
                             else
@@ -214,16 +214,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
 
                                 amxld( legendBoxXY, left, top, inset, horizontalOffsetValue, verticalOffsetValue,
-                                    i, j, legendBoxXY.anahs.amzlh, legendBoxXY.anahs.amzlj, legendBoxXY.anahs.amzlk,
+                                    i, j, legendBoxXY.m_layoutResult.m_iRowHeight, legendBoxXY.m_layoutResult.m_iColumnWidth, legendBoxXY.m_layoutResult.m_iTitleTextHeight,
                                     showIntensityScale, hasIntensitySeries,
-                                    out var checkboxX, out var checkboxY, out var itemX, out var itemY, out var symbolX, out var symbolY, out var scaleX, out var scaleY, ref legendBoxXY.anahs.amzma );
+                                    out var checkboxX, out var checkboxY, out var itemX, out var itemY, out var symbolX, out var symbolY, out var scaleX, out var scaleY, ref legendBoxXY.m_layoutResult.m_ptTitlePos );
                                 // Only grid and mesh intensity series get a colour scale. Any
                                 // other source, including other intensity series types, is drawn
                                 // as a regular entry through amydr.
                                 if ( source is IntensityGridSeries || source is IntensityMeshSeries )
                                 {
                                     IntensitySeriesBase intensitySeries = source as IntensitySeriesBase;
-                                    amydh( scaleX, scaleY, itemX, itemY, intensitySeries, legendBoxXY.anahs.amzlx, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.ancmn, IntensityMeshSeries.ancll( intensitySeries ), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strLegendBoxValuesFormat, intensitySeries.m_strUnitsText, 4, legendBoxXY.anahs.amzll, ref legendBoxXY.anahs.amzma, ref legendBoxXY.anahs.amzmb, ref legendBoxXY.anahs.amzmc, items, renderItems, legendBoxXY );
+                                    amydh( scaleX, scaleY, itemX, itemY, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.ancmn, IntensityMeshSeries.ancll( intensitySeries ), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strLegendBoxValuesFormat, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
                                 }
                                 else if ( source is PersistentSeriesRenderingIntensityLayer )
                                 {
@@ -231,12 +231,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // Layers have no visibility flag, contour width or fill style
                                     // of their own, so fixed values stand in for those series
                                     // properties.
-                                    amydh( scaleX, scaleY, itemX, itemY, intensityLayer, legendBoxXY.anahs.amzlx, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.anbyr, intensityLayer.m_palette, intensityLayer.m_strLegendBoxValuesFormat, intensityLayer.m_strUnitsText, 4, legendBoxXY.anahs.amzll, ref legendBoxXY.anahs.amzma, ref legendBoxXY.anahs.amzmb, ref legendBoxXY.anahs.amzmc, items, renderItems, legendBoxXY );
+                                    amydh( scaleX, scaleY, itemX, itemY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.anbyr, intensityLayer.m_palette, intensityLayer.m_strLegendBoxValuesFormat, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
                                 }
                                 else
                                 {
                                     amydr( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].amvlq, baseColor,
-                                        legendBoxXY.anahs.amzlx, itemX, itemY, legendBoxXY.amzvu, symbolX, symbolY,
+                                        legendBoxXY.m_layoutResult.m_fontSeriesTitle, itemX, itemY, legendBoxXY.amzvu, symbolX, symbolY,
                                         legendBoxXY.amzvf, legendBoxXY.amzvg, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
                                 }
                             }
@@ -275,9 +275,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                     // Here k steps along X by amzlj and l steps along Y by amzlh. Because l is the
                     // inner loop, the grid fills column by column.
-                    for ( int k = 0; k < legendBoxXY.anahs.amzli; k++ )
+                    for ( int k = 0; k < legendBoxXY.m_layoutResult.m_iColumnCount; k++ )
                     {
-                        for ( int l = 0; l < legendBoxXY.anahs.amzlg; l++ )
+                        for ( int l = 0; l < legendBoxXY.m_layoutResult.m_iRowCount; l++ )
                         {
                             if ( itemIndex >= items.Count || sourceIndex >= itemSources.Count )
                             {
@@ -297,9 +297,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 // Example: left 100, inset 5, k 2, amzlj 80 and scroll 30 give 100
                                 // + 5 + 160 - 30 = 235.
-                                int textX = left + inset + k * legendBoxXY.anahs.amzlj - horizontalOffsetValue;
-                                int textY = top + inset + l * legendBoxXY.anahs.amzlh - verticalOffsetValue;
-                                RectangleRD textBounds = amxcp.Invoke( itemText, legendBoxXY.anahs.amzlw );
+                                int textX = left + inset + k * legendBoxXY.m_layoutResult.m_iColumnWidth - horizontalOffsetValue;
+                                int textY = top + inset + l * legendBoxXY.m_layoutResult.m_iRowHeight - verticalOffsetValue;
+                                RectangleRD textBounds = amxcp.Invoke( itemText, legendBoxXY.m_layoutResult.m_fontCategory );
                                 RectangleRD clippedBounds = new RectangleRD( textX, textY, textBounds.Width, textBounds.Height );
                                 // A false result means the text lies outside the box and is
                                 // skipped. Because bDoNotModify is false, clippedBounds may come
@@ -309,13 +309,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     //Shorten the text to fit into the boundaries
                                     if ( clippedBounds.Width < textBounds.Width )
                                     {
-                                        amxzr( ref itemText, legendBoxXY.anahs.amzlw, amxcp.Invoke, ref clippedBounds, textX );
+                                        amxzr( ref itemText, legendBoxXY.m_layoutResult.m_fontCategory, amxcp.Invoke, ref clippedBounds, textX );
                                     }
 
                                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem( legendBoxXY, null,
                                         itemText,
                                         new PointFloat( textX, textY ),
-                                        legendBoxXY.anahs.amzlw,
+                                        legendBoxXY.m_layoutResult.m_fontCategory,
                                         legendBoxXY.anahr,
                                         global::ElvaRo.RenderingDefinitions.Alignment.Far,
                                         global::ElvaRo.RenderingDefinitions.Alignment.Far,
@@ -340,27 +340,27 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
 
                                 amxle( legendBoxXY, left, top, inset, horizontalOffsetValue, verticalOffsetValue,
-                                    l, k, legendBoxXY.anahs.amzlh, legendBoxXY.anahs.amzlj, legendBoxXY.anahs.amzlk,
+                                    l, k, legendBoxXY.m_layoutResult.m_iRowHeight, legendBoxXY.m_layoutResult.m_iColumnWidth, legendBoxXY.m_layoutResult.m_iTitleTextHeight,
                                     showIntensityScale, noRegularSeries,
                                     out var checkboxX, out var checkboxY, out var itemX, out var itemY, out var symbolX, out var symbolY,
-                                    out var scaleX, out var scaleY, ref legendBoxXY.anahs.amzma );
+                                    out var scaleX, out var scaleY, ref legendBoxXY.m_layoutResult.m_ptTitlePos );
                                 if ( source is IntensityGridSeries || source is IntensityMeshSeries )
                                 {
                                     IntensitySeriesBase intensitySeries = source as IntensitySeriesBase;
                                     // The scale title is suppressed for entries in the horizontal
                                     // layout.
-                                    amydg( scaleX, scaleY, intensitySeries, legendBoxXY.anahs.amzlx, legendBoxXY.anahs.amzln, bDrawScaleTitle: false, itemX, itemY,
-                                        intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.ancmn, IntensityMeshSeries.ancll( intensitySeries ), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.anahs.amzll, ref legendBoxXY.anahs.amzma, ref legendBoxXY.anahs.amzmb, ref legendBoxXY.anahs.amzmc, items, renderItems, legendBoxXY );
+                                    amydg( scaleX, scaleY, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2, bDrawScaleTitle: false, itemX, itemY,
+                                        intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.ancmn, IntensityMeshSeries.ancll( intensitySeries ), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
                                 }
                                 else if ( source is PersistentSeriesRenderingIntensityLayer )
                                 {
                                     PersistentSeriesRenderingIntensityLayer intensityLayer = source as PersistentSeriesRenderingIntensityLayer;
-                                    amydg( scaleX, scaleY, intensityLayer, legendBoxXY.anahs.amzlx, legendBoxXY.anahs.amzln, bDrawScaleTitle: false, itemX, itemY, bVisible: true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.anbyr, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.anahs.amzll, ref legendBoxXY.anahs.amzma, ref legendBoxXY.anahs.amzmb, ref legendBoxXY.anahs.amzmc, items, renderItems, legendBoxXY );
+                                    amydg( scaleX, scaleY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2, bDrawScaleTitle: false, itemX, itemY, bVisible: true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.anbyr, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
                                 }
                                 else
                                 {
                                     amydr( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].amvlq, baseColor,
-                                        legendBoxXY.anahs.amzlx, itemX, itemY, legendBoxXY.amzvu, symbolX, symbolY,
+                                        legendBoxXY.m_layoutResult.m_fontSeriesTitle, itemX, itemY, legendBoxXY.amzvu, symbolX, symbolY,
                                         legendBoxXY.amzvf, legendBoxXY.amzvg, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
                                 }
                             }

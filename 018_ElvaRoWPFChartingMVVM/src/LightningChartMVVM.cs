@@ -428,10 +428,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					case LegendBoxPosition.GraphLeftMarginCenter:
 						// Each left box overwrites leftStart, so the last one in the list wins,
 						// while leftEnd keeps the largest amvmf + amzld.
-						leftStart = legendBox.anahs.amvmf;
-						if (leftEnd < legendBox.anahs.amvmf + legendBox.anahs.amzld)
+						leftStart = legendBox.m_layoutResult.m_iX;
+						if (leftEnd < legendBox.m_layoutResult.m_iX + legendBox.m_layoutResult.Width)
 						{
-							leftEnd = legendBox.anahs.amvmf + legendBox.anahs.amzld;
+							leftEnd = legendBox.m_layoutResult.m_iX + legendBox.m_layoutResult.Width;
 						}
 						continue;
 					case LegendBoxPosition.TopCenter:
@@ -440,10 +440,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					case LegendBoxPosition.TopRight:
 					case LegendBoxPosition.RightCenter:
 					case LegendBoxPosition.BottomRight:
-						rightEnd = legendBox.anahs.amvmf + legendBox.anahs.amzld;
-						if (legendBox.anahs.amvmf < rightStart)
+						rightEnd = legendBox.m_layoutResult.m_iX + legendBox.m_layoutResult.Width;
+						if (legendBox.m_layoutResult.m_iX < rightStart)
 						{
-							rightStart = legendBox.anahs.amvmf;
+							rightStart = legendBox.m_layoutResult.m_iX;
 						}
 						continue;
 					case LegendBoxPosition.GraphRightMarginCenter:
@@ -452,9 +452,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// A right-margin-centre box is anchored to amwza - 1. rightStart is lowered so
 					// that amzld fits before that edge.
 					rightEnd = m_iClientSizeW - 1;
-					if (rightEnd - legendBox.anahs.amzld < rightStart)
+					if (rightEnd - legendBox.m_layoutResult.Width < rightStart)
 					{
-						rightStart = rightEnd - legendBox.anahs.amzld;
+						rightStart = rightEnd - legendBox.m_layoutResult.Width;
 					}
 				}
 			}
@@ -478,14 +478,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 					switch (box.m_alignmentInVerticalMargin)
 					{
 					case AlignmentInVerticalMargin.Left:
-						box.anahs.amvmf = leftStart;
+						box.m_layoutResult.m_iX = leftStart;
 						break;
 					case AlignmentInVerticalMargin.Center:
 						// For example, a column from 10 to 110 with amzld 40 gives 60 - 20 = 40.
-						box.anahs.amvmf = leftCenter - box.anahs.amzld / 2;
+						box.m_layoutResult.m_iX = leftCenter - box.m_layoutResult.Width / 2;
 						break;
 					case AlignmentInVerticalMargin.Right:
-						box.anahs.amvmf = leftEnd - box.anahs.amzld;
+						box.m_layoutResult.m_iX = leftEnd - box.m_layoutResult.Width;
 						break;
 					}
 					break;
@@ -496,13 +496,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					switch (box.m_alignmentInVerticalMargin)
 					{
 					case AlignmentInVerticalMargin.Left:
-						box.anahs.amvmf = rightStart;
+						box.m_layoutResult.m_iX = rightStart;
 						break;
 					case AlignmentInVerticalMargin.Center:
-						box.anahs.amvmf = rightCenter - box.anahs.amzld / 2;
+						box.m_layoutResult.m_iX = rightCenter - box.m_layoutResult.Width / 2;
 						break;
 					case AlignmentInVerticalMargin.Right:
-						box.anahs.amvmf = rightEnd - box.anahs.amzld;
+						box.m_layoutResult.m_iX = rightEnd - box.m_layoutResult.Width;
 						break;
 					}
 					break;
@@ -531,44 +531,44 @@ namespace ElvaRo.WPF.ChartingMVVM
 			switch (legendBox.m_position)
 			{
 			case LegendBoxPosition.GraphTopLeft:
-				legendBox.anahs.amvmf = (int)amxhb + 1;
+				legendBox.m_layoutResult.m_iX = (int)amxhb + 1;
 				// The box is never placed left of one pixel inside the left margin.
-				if (legendBox.anahs.amvmf < m_viewXY.m_iMarginLeft + 1)
+				if (legendBox.m_layoutResult.m_iX < m_viewXY.m_iMarginLeft + 1)
 				{
-					legendBox.anahs.amvmf = m_viewXY.m_iMarginLeft + 1;
+					legendBox.m_layoutResult.m_iX = m_viewXY.m_iMarginLeft + 1;
 				}
 				amxlb(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphTopCenter:
-				legendBox.anahs.amvmf = (int)(m_viewXY.m_drawRoundGraphRectInside.X + m_viewXY.m_drawRoundGraphRectInside.Width / 2f - legendBox.anahs.amzld / 2);
+				legendBox.m_layoutResult.m_iX = (int)(m_viewXY.m_drawRoundGraphRectInside.X + m_viewXY.m_drawRoundGraphRectInside.Width / 2f - legendBox.m_layoutResult.Width / 2);
 				amxlb(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphTopRight:
-				legendBox.anahs.amvmf = (int)(m_viewXY.m_drawRoundGraphRectInside.Right - legendBox.anahs.amzld);
+				legendBox.m_layoutResult.m_iX = (int)(m_viewXY.m_drawRoundGraphRectInside.Right - legendBox.m_layoutResult.Width);
 				amxlb(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphLeftMarginCenter:
 				// The box is centred on the segment's vertical middle. For example, top 100,
 				// bottom 300 and amzle 40 give 180.
-				legendBox.anahs.amzlc = (int)((segments.SegmentTops[segmentIndex] + segments.SegmentBottoms[segmentIndex]) / 2f - legendBox.anahs.amzle / 2);
+				legendBox.m_layoutResult.m_iY = (int)((segments.SegmentTops[segmentIndex] + segments.SegmentBottoms[segmentIndex]) / 2f - legendBox.m_layoutResult.Height / 2);
 				break;
 			case LegendBoxPosition.GraphRightMarginCenter:
-				legendBox.anahs.amzlc = (int)((segments.SegmentTops[segmentIndex] + segments.SegmentBottoms[segmentIndex]) / 2f - legendBox.anahs.amzle / 2);
+				legendBox.m_layoutResult.m_iY = (int)((segments.SegmentTops[segmentIndex] + segments.SegmentBottoms[segmentIndex]) / 2f - legendBox.m_layoutResult.Height / 2);
 				break;
 			case LegendBoxPosition.GraphBottomLeft:
-				legendBox.anahs.amvmf = (int)amxhb + 1;
-				if (legendBox.anahs.amvmf < m_viewXY.m_iMarginLeft + 1)
+				legendBox.m_layoutResult.m_iX = (int)amxhb + 1;
+				if (legendBox.m_layoutResult.m_iX < m_viewXY.m_iMarginLeft + 1)
 				{
-					legendBox.anahs.amvmf = m_viewXY.m_iMarginLeft + 1;
+					legendBox.m_layoutResult.m_iX = m_viewXY.m_iMarginLeft + 1;
 				}
 				amxlc(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphBottomCenter:
-				legendBox.anahs.amvmf = (int)(m_viewXY.m_drawRoundGraphRectInside.X + m_viewXY.m_drawRoundGraphRectInside.Width / 2f - legendBox.anahs.amzld / 2);
+				legendBox.m_layoutResult.m_iX = (int)(m_viewXY.m_drawRoundGraphRectInside.X + m_viewXY.m_drawRoundGraphRectInside.Width / 2f - legendBox.m_layoutResult.Width / 2);
 				amxlc(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			case LegendBoxPosition.GraphBottomRight:
-				legendBox.anahs.amvmf = (int)(m_viewXY.m_drawRoundGraphRectInside.Right - legendBox.anahs.amzld);
+				legendBox.m_layoutResult.m_iX = (int)(m_viewXY.m_drawRoundGraphRectInside.Right - legendBox.m_layoutResult.Width);
 				amxlc(legendBox, segments, autoSpace, segmentIndex, layout);
 				break;
 			}
@@ -576,65 +576,65 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void amxlb(LegendBoxXY legendBox, GraphSegmentInfo segments, bool autoSpace, int segmentIndex, YAxesLayout layout)
 		{
-			legendBox.anahs.amzlc = (int)segments.SegmentTops[segmentIndex];
+			legendBox.m_layoutResult.m_iY = (int)segments.SegmentTops[segmentIndex];
 			if (autoSpace)
 			{
 				// With autoSpace the box sits above the segment in the gap. For example, top 100,
 				// amzle 30, gap 10 and border 1 give 64. The first segment or a Layered view gives
 				// 69, because no gap half lies above it.
-				legendBox.anahs.amzlc -= legendBox.anahs.amzle + m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
+				legendBox.m_layoutResult.m_iY -= legendBox.m_layoutResult.Height + m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 				if (layout == YAxesLayout.Layered || segmentIndex == 0)
 				{
-					legendBox.anahs.amzlc += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+					legendBox.m_layoutResult.m_iY += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
 				}
 			}
 			else if (segmentIndex == 0)
 			{
-				legendBox.anahs.amzlc++;
+				legendBox.m_layoutResult.m_iY++;
 			}
 			// This tests the unclamped m_iSegmentIndex, not segmentIndex.
 			if (legendBox.m_alignmentInSegmentGap == Alignment.Near && layout != YAxesLayout.Layered)
 			{
-				legendBox.anahs.amzlc += legendBox.m_iBorderWidth;
+				legendBox.m_layoutResult.m_iY += legendBox.m_iBorderWidth;
 				if (0 < legendBox.m_iSegmentIndex)
 				{
-					legendBox.anahs.amzlc += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+					legendBox.m_layoutResult.m_iY += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
 				}
 			}
 		}
 
 		private void amxlc(LegendBoxXY legendBox, GraphSegmentInfo segments, bool autoSpace, int segmentIndex, YAxesLayout layout)
 		{
-			legendBox.anahs.amzlc = (int)segments.SegmentBottoms[segmentIndex];
+			legendBox.m_layoutResult.m_iY = (int)segments.SegmentBottoms[segmentIndex];
 			if (autoSpace)
 			{
 				// With autoSpace the box starts half a gap plus the border below the segment. Near
 				// alignment undoes this, and the last segment gives back the half gap.
-				legendBox.anahs.amzlc += m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
+				legendBox.m_layoutResult.m_iY += m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 				if (layout != YAxesLayout.Layered)
 				{
 					if (legendBox.m_alignmentInSegmentGap == Alignment.Near)
 					{
-						legendBox.anahs.amzlc -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
+						legendBox.m_layoutResult.m_iY -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 					}
 					else if ((layout == YAxesLayout.Segmented && legendBox.m_iSegmentIndex == m_viewXY.m_axisLayout.m_listYAxisSegments.Count - 1) || (layout == YAxesLayout.Stacked && legendBox.m_iSegmentIndex == m_viewXY.m_listYAxes.Count - 1))
 					{
-						legendBox.anahs.amzlc -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+						legendBox.m_layoutResult.m_iY -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
 					}
 				}
 				else
 				{
-					legendBox.anahs.amzlc -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+					legendBox.m_layoutResult.m_iY -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
 				}
 			}
 			else
 			{
 				// Without autoSpace the box is drawn inside the segment, m_iHeight above its
 				// bottom.
-				legendBox.anahs.amzlc -= legendBox.m_iHeight;
+				legendBox.m_layoutResult.m_iY -= legendBox.m_iHeight;
 				if (layout != YAxesLayout.Layered && segmentIndex == m_viewXY.m_listYAxes.Count - 1)
 				{
-					legendBox.anahs.amzlc--;
+					legendBox.m_layoutResult.m_iY--;
 				}
 			}
 		}

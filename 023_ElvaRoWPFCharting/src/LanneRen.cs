@@ -16,8 +16,6 @@ namespace ElvaRo.WPF.Charting
     /// <summary>
     /// Chart control.
     /// </summary>
-    [DescriptionAttribute("Chart control.")]
-    [DefaultProperty("ChartBackground")]
     public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region Overriden, - mouse input handling overrides

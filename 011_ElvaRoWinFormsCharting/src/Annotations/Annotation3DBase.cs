@@ -323,7 +323,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             szFloatTot.Width = 0;
             szFloatTot.Height = 0;
 
-            if (_renderEngineDX == null) return szFloatTot;
+            if (m_Chart == null) return szFloatTot;
 
             if (m_sizing == Annotation3DSizing.ScreenCoordinates)
             {
@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (m_textStyle.Visible && m_szTextMeasured.IsEmpty)
                 {
-                    if (_renderEngineDX.m_rd != null) m_szTextMeasured = _renderEngineDX.MeasureTextRenderSize(m_strText, m_textStyle.m_font);
+                    if (m_Chart.m_rd != null) m_szTextMeasured = m_Chart.MeasureTextRenderSize(m_strText, m_textStyle.m_font);
                 }
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (m_szTextMeasured.IsEmpty)
                 {
-                    if (_renderEngineDX.m_rd != null) m_szTextMeasured = _renderEngineDX.MeasureTextRenderSize(m_strText, m_textStyle.m_font);
+                    if (m_Chart.m_rd != null) m_szTextMeasured = m_Chart.MeasureTextRenderSize(m_strText, m_textStyle.m_font);
                 }
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
@@ -641,7 +641,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 SharpDX.Vector2 ptScrRel = viewPie3D.Axis3DValueToScreenRelative(ptArray[ptIndex], false);
                 pts[ptIndex] = new PointFloat(ptScrRel.X, ptScrRel.Y);
             }
-            _crosshairRenderer = viewPie3D._renderEngineDX.m_rd.CreateNewLineSeriesTypeDrawDataByMethodType(
+            _crosshairRenderer = viewPie3D.m_Chart.m_rd.CreateNewLineSeriesTypeDrawDataByMethodType(
                 pts, true, 
                 (float)this.m_lineStyleTargetCrosshair.m_dWidth, (LineCapRD)m_lineStyleTargetCrosshair.m_enumPattern,
                 m_lineStyleTargetCrosshair.m_iPatternScale, (ALineAntialiasingMethodRD)m_lineStyleTargetCrosshair.m_enumAntiAliasing,
@@ -660,7 +660,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 SharpDX.Vector3 ptRst = new SharpDX.Vector3((float)this.m_pnTargetAxisValues.m_dX,
                                                             (float)this.m_pnTargetAxisValues.m_dY,
                                                             (float)this.m_pnTargetAxisValues.m_dZ);
-                viewPie3D._renderEngineDX.m_viewProjValues = viewPie3D._renderEngineDX.m_viewPie3D;
+                viewPie3D.m_Chart.m_viewProjValues = viewPie3D.m_Chart.m_viewPie3D;
                 SharpDX.Ray ray = viewPie3D.screenToRay(new SharpDX.Vector2(x, y));
                 m_ptMouseDirection = new SharpDX.Vector3(ray.Direction.X, ray.Direction.Y, ray.Direction.Z);
                 m_ptMouseDirection.Normalize();

@@ -27,6 +27,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
 	public class AnnotationSmith : AnnotationRound
 	{
 		#region Class public
+		// The Smith axis the annotation belongs to (set by the constructor, else the view's axis).
+		[NonSerialized]
+		internal AxisSmith m_firstAxis;
+
 
 		internal PointSmith
 			m_locationAxisValues = null;

@@ -32,7 +32,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// </summary>
 		internal void CreateGridLines()
 		{
-			if (CheckIfInvalidRefAndComplain(m_csRenderer) || CheckIfInvalidRefAndComplain(m_csRenderer.m_rd))
+			if (CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_Chart.m_rd))
 				return;
 
 			m_majorGridCircles.DisposeAllAndClear(); m_majorGridCircles = null;
@@ -61,7 +61,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 					// Circle i is drawn at half of (m_dRadius - i * dxInner), since m_dRadius is
 					// handled as a diameter. With the numbers above, the radii are 100, 77.5, 55
 					// and 32.5.
-					m_csRenderer.m_rd.MakeCircleOuterLine(this.m_screenCenter, 0, 2 * Math.PI, 0, 0, (this.m_dRadius - i * dxInner) / 2, this.m_majorGrid.m_ColorRd, this.m_majorGrid.m_ColorRd, this.m_majorGrid.m_dLineWidth,
+					m_Chart.m_rd.MakeCircleOuterLine(this.m_screenCenter, 0, 2 * Math.PI, 0, 0, (this.m_dRadius - i * dxInner) / 2, this.m_majorGrid.m_ColorRd, this.m_majorGrid.m_ColorRd, this.m_majorGrid.m_dLineWidth,
 																				 false, DasPattern2pattern(m_majorGrid.Pattern), m_majorGrid.m_iPatternScale, out dummy_, out Wrap, out ellipseGdiP);
 					m_majorGridCircles.Add(ellipseGdiP);
 
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 								RectangleRD Wrap2 = new RectangleRD();
 								IDisposable ellipseGdiP2 = null;
 
-								m_csRenderer.m_rd.MakeCircleOuterLine(this.m_screenCenter, 0, 2 * Math.PI, 0, 0, radius / 2, this.m_minorGrid.m_ColorRd, this.m_minorGrid.m_ColorRd, this.m_minorGrid.m_dLineWidth,
+								m_Chart.m_rd.MakeCircleOuterLine(this.m_screenCenter, 0, 2 * Math.PI, 0, 0, radius / 2, this.m_minorGrid.m_ColorRd, this.m_minorGrid.m_ColorRd, this.m_minorGrid.m_dLineWidth,
 																						  false, DasPattern2pattern(m_minorGrid.Pattern), m_minorGrid.m_iPatternScale, out Get, out Wrap2, out ellipseGdiP2);
 
 								m_minorGridCircles.Add(ellipseGdiP2);
@@ -119,12 +119,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 			MyDisposer.DisposeAndCleanAndMakeNull(ref m_majorTickLines);
 			MyDisposer.DisposeAndCleanAndMakeNull(ref m_minorTickLines);
 
-			if (CheckIfInvalidRefAndComplain(m_csRenderer) || CheckIfInvalidRefAndComplain(m_View))
+			if (CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_View))
 				return;
 
 			// Label height is measured on fixed sample text so the reserved axis size does not
 			// depend on the actual label values.
-			m_sampleTextRect = m_csRenderer.m_defineTextSize("Sample", m_amplitudeLabelFont);
+			m_sampleTextRect = m_Chart.m_defineTextSize("Sample", m_amplitudeLabelFont);
 
 			InternalDefineScaleNib(m_sampleTextRect.Height);
 
@@ -338,7 +338,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 						}
 
 						var font = m_amplitudeLabelFont;
-						var label = m_csRenderer.m_defineTextSize(valueAsString, font);
+						var label = m_Chart.m_defineTextSize(valueAsString, font);
 						// Label center: half the tick length to the tick midpoint, then the gap,
 						// half the label height and half the tick length again, on the side set by
 						// tickSignMultiple.
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 						
 						//And finally, rotate the label as it need.
 						var angle = ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(axisAngleRad) + m_dAmplitudeLabelsAngle;
-						label = m_csRenderer.m_rd.MatrixRotateRect(label.Size, angle, new PointFloat(.5f, .5f), pos);
+						label = m_Chart.m_rd.MatrixRotateRect(label.Size, angle, new PointFloat(.5f, .5f), pos);
 
 						// A label outside the visible area is pulled toward the center along its
 						// circle of radius r, and its angle is recomputed from the new position.
@@ -385,13 +385,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// Make a plot of this axis
 			MyDisposer.DisposeAndCleanAndMakeNull(ref m_axisLine);
 			m_axisLine =
-				m_csRenderer.m_rd.CreateLinesCap(m_axisLinePoints, true, this.m_iAxisThickness, LineCapRD.DefaultAnchor, 1, GradientDirection.LeftToRight,
+				m_Chart.m_rd.CreateLinesCap(m_axisLinePoints, true, this.m_iAxisThickness, LineCapRD.DefaultAnchor, 1, GradientDirection.LeftToRight,
 											   this.m_colors.D3.GetColArrayOfLineCapBevel(), Transparency.Opaque, true, false);
 
 			if (m_majorTickStyle != null && m_majorTickStyle.m_bVisible == true)
 			{
 				MyDisposer.DisposeAndCleanAndMakeNull(ref m_majorTickLines);
-				m_majorTickLines = m_csRenderer.m_rd.CreateLinesCap(tickMarkPoints, true, (float)m_majorTickStyle.TickMarkWidth,
+				m_majorTickLines = m_Chart.m_rd.CreateLinesCap(tickMarkPoints, true, (float)m_majorTickStyle.TickMarkWidth,
 														LineCapRD.DefaultAnchor,
 														1,
 														GradientDirection.LeftToRight,
@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			if (this.m_minorTickStyle != null && this.m_minorTickStyle.m_bVisible)
 			{
 				MyDisposer.DisposeAndCleanAndMakeNull(ref m_minorTickLines);
-				m_minorTickLines = m_csRenderer.m_rd.CreateLinesCap(minorTickMarkPoints, true, (float)this.m_minorTickStyle.TickMarkWidth,
+				m_minorTickLines = m_Chart.m_rd.CreateLinesCap(minorTickMarkPoints, true, (float)this.m_minorTickStyle.TickMarkWidth,
 																		LineCapRD.DefaultAnchor,
 																		1,
 																		GradientDirection.LeftToRight,

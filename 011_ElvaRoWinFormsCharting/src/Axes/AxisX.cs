@@ -210,8 +210,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else
             {
-                m_measureInfo.vumtb.wpasc = Strings.ljpln(50942);
-                m_measureInfo.vumtc.wpasc = Strings.ljpln(50942);
+                m_measureInfo.vumtb.wpasc = gtbbp.ljpln(50942);
+                m_measureInfo.vumtc.wpasc = gtbbp.ljpln(50942);
             }
             if (!string.IsNullOrEmpty(m_strLabelsTimeFormat))
             {
@@ -220,8 +220,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else
             {
-                m_measureInfo.vumtb.wpasd = Strings.ljpln(50930);
-                m_measureInfo.vumtc.wpasd = Strings.ljpln(50930);
+                m_measureInfo.vumtb.wpasd = gtbbp.ljpln(50930);
+                m_measureInfo.vumtc.wpasd = gtbbp.ljpln(50930);
             }
         }
 
@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             // The units caption starts hidden, unrotated, without shadow, bottom-right aligned and
             // 25 pixels from the axis.
             m_units = new AxisXTitle(this, UIElementType.AxisXUnits);
-            m_units.m_strTitleText = Strings.ljpln(50923);
+            m_units.m_strTitleText = gtbbp.ljpln(50923);
             m_units.m_dAngle = 0.0;
             m_units.m_bVisible = false;
             ChartTools.cyjff(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
@@ -535,16 +535,16 @@ namespace ElvaRo.WinForms.Charting.Axes
                     catch
                     {
                     }
-                    text = Strings.ljpln(50885) + dateTime.ToString(format);
+                    text = gtbbp.ljpln(50885) + dateTime.ToString(format);
                 }
             }
             else if (m_valueType == AxisValueType.Number)
             {
-                text = m_dMaximum.ToString(Strings.ljpln(50956));
+                text = m_dMaximum.ToString(gtbbp.ljpln(50956));
             }
             else
             {
-                text = FormatAxisValue(m_dMaximum, "", Strings.ljpln(50945), true);
+                text = FormatAxisValue(m_dMaximum, "", gtbbp.ljpln(50945), true);
             }
             // With no chart owner or renderer there is nothing to measure with, so a fixed 20 px
             // height is returned.
@@ -1200,7 +1200,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
             }
 
-            return (float)ValueToCoordConversion(m_dMinimum, nvkrd, nvkrc, xValue, pixelsPerValue, interval, m_Chart.m_viewXY.m_iMarginLeft, m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight);
+            return (float)ValueToCoordConversion(m_dMinimum, m_dLogMinimum, m_dLogMaximum, xValue, pixelsPerValue, interval, m_Chart.m_viewXY.m_iMarginLeft, m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight);
         }
 
         /// <summary>
@@ -1646,32 +1646,32 @@ namespace ElvaRo.WinForms.Charting.Axes
 
                             if (hasBarsetsInYaxis)
                             {
-                                if (axis.nvktv != null)
+                                if (axis.navbj != null)
                                 {
                                     int temp = 0;
                                     if (barOptions.m_enumStacking == BarsStacking.SideBySide)
                                     {
-                                        temp = axis.nvktv.LastIndex + (axis.nvktv.Values.Count - 1) * barOptions.m_iBarSpacing;
+                                        temp = axis.navbj.LastIndex + (axis.navbj.Values.Count - 1) * barOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        temp = axis.nvktv.LastIndex;
+                                        temp = axis.navbj.LastIndex;
                                     }
                                     if (temp > leftExtent)
                                     {
                                         leftExtent = temp;
                                     }
                                 }
-                                if (axis.nvktw != null)
+                                if (axis.navbk != null)
                                 {
                                     int temp = 0;
                                     if (barOptions.m_enumStacking == BarsStacking.SideBySide)
                                     {
-                                        temp = axis.nvktw.LastIndex + (axis.nvktw.Values.Count - 1) * barOptions.m_iBarSpacing;
+                                        temp = axis.navbk.LastIndex + (axis.navbk.Values.Count - 1) * barOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        temp = axis.nvktw.LastIndex;
+                                        temp = axis.navbk.LastIndex;
                                     }
                                     if (temp > rightExtent)
                                     {
@@ -2283,7 +2283,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (m_title.nvjuc < 0f)
                 {
-                    m_title.nvjuc = AxisBase.rimyq(m_title.m_strTitleText, m_title.nvjet, m_title.m_dAngle, sizeCalculation).Height;
+                    m_title.nvjuc = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.nvjet, m_title.m_dAngle, sizeCalculation).Height;
                     // The title gets extra padding that grows with the log of its font size.
                     m_title.nvjud = (float)Math.Log(m_title.nvjet.Size, 10.0) * 5f;
                     m_title.nvjuc += m_title.nvjud;
@@ -2298,7 +2298,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (m_units.nvjuc < 0f)
                 {
-                    m_units.nvjuc = AxisBase.rimyq(m_units.m_strTitleText, m_units.nvjet, m_units.m_dAngle, sizeCalculation).Height;
+                    m_units.nvjuc = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.nvjet, m_units.m_dAngle, sizeCalculation).Height;
                 }
                 m_unitsSize = m_units.nvjuc;
             }
@@ -2532,7 +2532,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (m_bCustomTicksEnabled && 0 < nvkrk.Count)
                 {
-                    List<CustomAxisTick> listCustomTicks = nvkri;
+                    List<CustomAxisTick> listCustomTicks = m_listSortedCustomTicks;
                     int customTicksCount = listCustomTicks.Count;
                     double[] valArray = new double[customTicksCount];
                     int valueCount = 0;
@@ -2715,7 +2715,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         }
                     }
                     m_dZoomTo = Math.Pow(m_dLogBase, logMin);
-                    m_dZoomFrom = Math.Pow(m_dLogBase, nvkrd + newRange);
+                    m_dZoomFrom = Math.Pow(m_dLogBase, m_dLogMinimum + newRange);
                 }
                 // A reversed or empty result is widened by the minimum range.
                 if (m_dZoomFrom <= m_dZoomTo)
@@ -2732,7 +2732,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// <exclude/>
         public override string ToString()
         {
-            return Strings.ljpln(51008);
+            return gtbbp.ljpln(51008);
         }
 
         /// <summary>
@@ -2783,7 +2783,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 int colorIndex = 0;
                 if (ticks)
                 {
-                    List<CustomAxisTick> tickList = nvkri;
+                    List<CustomAxisTick> tickList = m_listSortedCustomTicks;
                     int count = tickList.Count;
                     double[] values = new double[count];
                     visible = new bool[count];
@@ -3060,8 +3060,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 float areaHeight = height;
                 float areaTop = 0f;
                 double currentValue = m_dMinimum;
-                double currentLog = nvkrd = nnmeo(m_dMinimum);
-                double maxLog = nvkrc = nnmeo(m_dMaximum);
+                double currentLog = m_dLogMinimum = nnmeo(m_dMinimum);
+                double maxLog = m_dLogMaximum = nnmeo(m_dMaximum);
                 int searchIndex = 0;
                 CalculateAreasForScaleBreaks1(width, ref leftStart, ref rightEnd, areaHeight, areaTop, ref currentValue, ref currentLog, maxLog, ref searchIndex, m_measureInfo.vumtb.wpasf, m_measureInfo.vumsz);
                 // The width left after the leading segment is what the remaining segments divide
@@ -3322,13 +3322,13 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         // A break that runs past the maximum counts only for the part of its gap
                         // that is visible.
-                        divisionGap = divisionGap + (axisMaxX - scaleBreak.m_dBegin) / scaleBreak.nvkwi * scaleBreak.m_dGap;
+                        divisionGap = divisionGap + (axisMaxX - scaleBreak.m_dBegin) / scaleBreak.m_dRangeLength * scaleBreak.m_dGap;
                     }
                     list.Add(item2);
                 }
                 else
                 {
-                    divisionGap = divisionGap + (scaleBreak.m_dEnd - axisMinX) / scaleBreak.nvkwi * scaleBreak.m_dGap;
+                    divisionGap = divisionGap + (scaleBreak.m_dEnd - axisMinX) / scaleBreak.m_dRangeLength * scaleBreak.m_dGap;
                 }
                 value = scaleBreak.m_dEnd;
                 for (int i = 1; i < extraScaleBreaks.Count; i++)
@@ -3598,7 +3598,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     if (!m_measureInfo.vumtd)
                     {
                         m_measureInfo.vumtd = true;
-                        newMinimum = m_dPanStartMinimum + deltaValue;
+                        newMinimum = m_dPanStartMin + deltaValue;
                         if (m_bMouseDragSnapToDiv)
                         {
                             newMinimum = ChartTools.RoundToNearestInterval(newMinimum, m_dMajorDivMagnitude);
@@ -3621,8 +3621,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                     // Inside a break, pixels map at break length over gap width instead of the
                     // normal scale.
-                    double offset = m_panOffsetBegin + beginBreak.nvkwi / beginBreak.m_dGap * dragPx;
-                    newMinimum = m_dPanStartMinimum + offset;
+                    double offset = m_panOffsetBegin + beginBreak.m_dRangeLength / beginBreak.m_dGap * dragPx;
+                    newMinimum = m_dPanStartMin + offset;
                     newMinimum = AdjustScaleBreakMovementByMouse(newMinimum, beginBreak, beginGap);
                     if (m_bMouseDragSnapToDiv)
                     {
@@ -3631,11 +3631,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                     beginAdjusted = true;
                     if (endBreak == null)
                     {
-                        newMaximum = m_dPanStartMaximum + deltaValue;
+                        newMaximum = m_dPanStartMax + deltaValue;
                         if (beginBreak.m_dEnd < newMinimum || newMaximum < beginBreak.m_dBegin)
                         {
-                            m_dPanStartMinimum = newMinimum;
-                            m_dPanStartMaximum = newMaximum;
+                            m_dPanStartMin = newMinimum;
+                            m_dPanStartMax = newMaximum;
                             m_panOffsetBegin = deltaValue;
                             view.m_pointPanStart.X = panStartCoord = currentCoord;
                             m_measureInfo.vumtd = false;
@@ -3647,8 +3647,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     newMinimum = m_dMinimum;
                     newMaximum = m_dMaximum;
-                    m_dPanStartMinimum = newMinimum;
-                    m_dPanStartMaximum = newMaximum;
+                    m_dPanStartMin = newMinimum;
+                    m_dPanStartMax = newMaximum;
                     m_panOffsetBegin = deltaValue;
                     view.m_pointPanStart.X = panStartCoord = currentCoord;
                     m_measureInfo.vumtd = false;
@@ -3664,7 +3664,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         m_measureInfo.vumte = true;
                         if (!beginAdjusted)
                         {
-                            newMinimum = m_dPanStartMinimum + deltaValue;
+                            newMinimum = m_dPanStartMin + deltaValue;
                         }
                         newMaximum = newMinimum + (m_dMaximum - m_dMinimum);
                         if (m_bMouseDragSnapToDiv)
@@ -3680,8 +3680,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         dragPxEnd = -dragPxEnd;
                     }
-                    double offsetEnd = m_panOffsetEnd + endBreak.nvkwi / endBreak.m_dGap * dragPxEnd;
-                    newMaximum = m_dPanStartMaximum + offsetEnd;
+                    double offsetEnd = m_panOffsetEnd + endBreak.m_dRangeLength / endBreak.m_dGap * dragPxEnd;
+                    newMaximum = m_dPanStartMax + offsetEnd;
                     newMaximum = AdjustScaleBreakMovementByMouse2(newMaximum, endBreak, endGap);
                     if (m_bMouseDragSnapToDiv)
                     {
@@ -3691,7 +3691,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         if (!beginAdjusted)
                         {
-                            newMinimum = m_dPanStartMinimum + deltaValue;
+                            newMinimum = m_dPanStartMin + deltaValue;
                         }
                         if (m_bMouseDragSnapToDiv)
                         {
@@ -3699,8 +3699,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                         }
                         if (endBreak.m_dEnd < newMaximum || newMaximum < endBreak.m_dBegin)
                         {
-                            m_dPanStartMinimum = newMinimum;
-                            m_dPanStartMaximum = newMaximum;
+                            m_dPanStartMin = newMinimum;
+                            m_dPanStartMax = newMaximum;
                             m_panOffsetEnd = deltaValue;
                             view.m_pointPanStart.X = panStartCoord = currentCoord;
                             m_measureInfo.vumte = false;
@@ -3710,8 +3710,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else if (m_measureInfo.vumte)
                 {
-                    m_dPanStartMinimum = m_dMinimum;
-                    m_dPanStartMaximum = m_dMaximum;
+                    m_dPanStartMin = m_dMinimum;
+                    m_dPanStartMax = m_dMaximum;
                     panStartCoord = currentCoord;
                     view.m_pointPanStart.X = currentCoord;
                     m_measureInfo.vumte = false;
@@ -3730,7 +3730,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 m_measureInfo.vumtd = false;
                 m_measureInfo.vumte = false;
-                newMinimum = m_dPanStartMinimum + deltaValue;
+                newMinimum = m_dPanStartMin + deltaValue;
                 if (m_bMouseDragSnapToDiv)
                 {
                     newMinimum = ChartTools.RoundToNearestInterval(newMinimum, m_dMajorDivMagnitude);
@@ -3834,11 +3834,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                 ScaleBreak scaleBreak = m_listScaleBreaks[idx];
                 if (precedingArea != null)
                 {
-                    return scaleBreak.m_dBegin + (coord - precedingArea.oqoit.Right) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                    return scaleBreak.m_dBegin + (coord - precedingArea.oqoit.Right) * scaleBreak.m_dRangeLength / scaleBreak.m_dGap;
                 }
                 // Before the first segment the value runs back through the break that comes before
                 // it.
-                return m_measureInfo.vumsz[0].oqoio - (m_measureInfo.vumsz[0].oqoit.X - coord) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                return m_measureInfo.vumsz[0].oqoio - (m_measureInfo.vumsz[0].oqoit.X - coord) * scaleBreak.m_dRangeLength / scaleBreak.m_dGap;
             }
             double pixelsPerValue = m_measureInfo.vumtb.wpasf;
             Lcal edgeArea = null;
@@ -3873,7 +3873,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     position -= scaleBreak.m_dGap;
                     if (position <= coord)
                     {
-                        return scaleBreak.m_dBegin + (coord - position) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                        return scaleBreak.m_dBegin + (coord - position) * scaleBreak.m_dRangeLength / scaleBreak.m_dGap;
                     }
                     idx--;
                     position -= (scaleBreak.m_dBegin - m_listScaleBreaks[idx].m_dEnd) * pixelsPerValue;
@@ -3886,7 +3886,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 position -= scaleBreak.m_dGap;
                 if (position <= coord)
                 {
-                    return scaleBreak.m_dBegin + (coord - position) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                    return scaleBreak.m_dBegin + (coord - position) * scaleBreak.m_dRangeLength / scaleBreak.m_dGap;
                 }
                 return scaleBreak.m_dBegin - (position - coord) / pixelsPerValue;
             }
@@ -3919,7 +3919,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (coord <= nextPosition + nextBreak.m_dGap)
                 {
-                    return nextBreak.m_dBegin + (coord - nextPosition) * nextBreak.nvkwi / nextBreak.m_dGap;
+                    return nextBreak.m_dBegin + (coord - nextPosition) * nextBreak.m_dRangeLength / nextBreak.m_dGap;
                 }
                 nextPosition += nextBreak.m_dGap;
                 idx++;
@@ -3932,7 +3932,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             if (coord < nextPosition + nextBreak.m_dGap)
             {
-                return nextBreak.m_dBegin + (coord - nextPosition) * nextBreak.nvkwi / nextBreak.m_dGap;
+                return nextBreak.m_dBegin + (coord - nextPosition) * nextBreak.m_dRangeLength / nextBreak.m_dGap;
             }
             nextPosition += nextBreak.m_dGap;
             return nextBreak.m_dEnd + (coord - nextPosition) / pixelsPerValue;
@@ -3972,7 +3972,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                             }
                         }
                         scaleBreak = m_listScaleBreaks[idx];
-                        return scaleBreak.m_dEnd - (coord - area.oqoit.Right) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                        return scaleBreak.m_dEnd - (coord - area.oqoit.Right) * scaleBreak.m_dRangeLength / scaleBreak.m_dGap;
                     }
                 }
                 Lcal lastArea = m_measureInfo.vumsz[m_measureInfo.vumsz.Count - 1];
@@ -3982,7 +3982,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     return lastArea.oqoip + (coord - lastArea.oqoit.X) / m_measureInfo.vumtb.wpasf;
                 }
                 scaleBreak = m_listScaleBreaks[idx];
-                return scaleBreak.m_dBegin + (lastArea.oqoit.Left - coord) * scaleBreak.nvkwi / scaleBreak.m_dGap;
+                return scaleBreak.m_dBegin + (lastArea.oqoit.Left - coord) * scaleBreak.m_dRangeLength / scaleBreak.m_dGap;
             }
             Lcal edgeArea = null;
             if (coord < areaStart)
@@ -4017,7 +4017,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     position -= scaleBreak2.m_dGap;
                     if (position <= coord)
                     {
-                        return scaleBreak2.m_dEnd - (coord - position) * scaleBreak2.nvkwi / scaleBreak2.m_dGap;
+                        return scaleBreak2.m_dEnd - (coord - position) * scaleBreak2.m_dRangeLength / scaleBreak2.m_dGap;
                     }
                     idx++;
                     position -= (m_listScaleBreaks[idx].m_dBegin - scaleBreak2.m_dEnd) * pixelsPerValue;
@@ -4030,7 +4030,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 position -= scaleBreak2.m_dGap;
                 if (position <= coord)
                 {
-                    return scaleBreak2.m_dEnd - (coord - position) * scaleBreak2.nvkwi / scaleBreak2.m_dGap;
+                    return scaleBreak2.m_dEnd - (coord - position) * scaleBreak2.m_dRangeLength / scaleBreak2.m_dGap;
                 }
                 return scaleBreak2.m_dEnd + (position - coord) / pixelsPerValue;
             }
@@ -4067,7 +4067,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 nextPosition += scaleBreak3.m_dGap;
                 if (coord <= nextPosition)
                 {
-                    return scaleBreak3.m_dBegin + (nextPosition - coord) * scaleBreak3.nvkwi / scaleBreak3.m_dGap;
+                    return scaleBreak3.m_dBegin + (nextPosition - coord) * scaleBreak3.m_dRangeLength / scaleBreak3.m_dGap;
                 }
                 idx--;
                 nextPosition += (scaleBreak3.m_dBegin - m_listScaleBreaks[idx].m_dEnd) * pixelsPerValue;
@@ -4080,7 +4080,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             nextPosition += scaleBreak3.m_dGap;
             if (coord < nextPosition)
             {
-                return scaleBreak3.m_dBegin + (nextPosition - coord) * scaleBreak3.nvkwi / scaleBreak3.m_dGap;
+                return scaleBreak3.m_dBegin + (nextPosition - coord) * scaleBreak3.m_dRangeLength / scaleBreak3.m_dGap;
             }
             return scaleBreak3.m_dBegin - (coord - nextPosition) / pixelsPerValue;
         }
@@ -4146,14 +4146,14 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // before any state changes; the mode field stays as it was when this throws.
                 if (value != XAxisScrollMode.None && m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Logarithmic)
                 {
-                    throw new Exception(Strings.ljpln(51113));
+                    throw new Exception(gtbbp.ljpln(51113));
                 }
                 // Scale breaks and real-time scrolling are mutually exclusive, so switching to any
                 // scroll mode with an enabled break throws instead of silently ignoring the
                 // breaks.
                 if (HasScales() && value != XAxisScrollMode.None)
                 {
-                    throw new Exception(Strings.ljpln(51176));
+                    throw new Exception(gtbbp.ljpln(51176));
                 }
                 m_enumScrollMode = value;
                 // Re-assigning the current scroll position runs the new mode's scroll logic at
@@ -4181,7 +4181,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     m_bAllowMouseScaling = false;
                     if (value)
                     {
-                        throw new Exception(Strings.ljpln(51260));
+                        throw new Exception(gtbbp.ljpln(51260));
                     }
                 }
                 else
@@ -4615,11 +4615,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // once.
                 if (m_enumScrollMode != XAxisScrollMode.None)
                 {
-                    throw new Exception(Strings.ljpln(51323));
+                    throw new Exception(gtbbp.ljpln(51323));
                 }
                 if (m_scaleType != ElvaRo.WinForms.Charting.ScaleType.Linear)
                 {
-                    throw new Exception(Strings.ljpln(51276));
+                    throw new Exception(gtbbp.ljpln(51276));
                 }
                 m_listScaleBreaksFromUser = value;
                 if (m_listScaleBreaksFromUser != null)
@@ -4691,7 +4691,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 return rectangleRD.Height;
             }
-            m_fCachedExtent = Math.Max(m_fCachedExtent, AxisBase.rimyq(text, labelFont, m_dLabelsAngle, sizeCalculation).Height);
+            m_fCachedExtent = Math.Max(m_fCachedExtent, AxisBase.CalculateSizeOfString(text, labelFont, m_dLabelsAngle, sizeCalculation).Height);
             return AxisX.CalculateClientWidth(text, labelFont, m_dLabelsAngle, sizeCalculation);
         }
 

@@ -605,9 +605,9 @@ namespace ElvaRo.WinForms.Charting.Views
 
         internal void xychl()
         {
-            if (nvjep is ViewBase)
+            if (m_Parent is ViewBase)
             {
-                (nvjep as ViewBase).sdrmf();
+                (m_Parent as ViewBase).sdrmf();
             }
         }
 
@@ -1384,7 +1384,7 @@ namespace ElvaRo.WinForms.Charting.Views
         internal override void ExecPropertyChanged(object sender, object source, uint changeFlags, string
         propertyName)
         {
-            if (nvjep != null)
+            if (m_Parent != null)
             {
                 if (!m_bAutoSize)
                 {

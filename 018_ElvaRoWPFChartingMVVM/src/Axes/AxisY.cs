@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WPF.ChartingMVVM.Axes
 {
 	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;

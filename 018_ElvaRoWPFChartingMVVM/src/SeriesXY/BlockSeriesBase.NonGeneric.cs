@@ -53,8 +53,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public BlockSeriesBase(ViewXY owner, AxisX axisX, AxisY axisY)
             : base(owner)
         {
-            natkq = axisY;
-            natkp = axisX;
+            m_axisY = axisY;
+            m_axisX = axisX;
             opjyn(owner);
             Construct();
         }
@@ -62,10 +62,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             base.Construct();
             CreateTitle();
-            nauat = 0;
-            natwq = 0;
-            natja = ColorRD.Yellow;
-            m_colorRef = gtawl.cwndq(natja);
+            m_iBlocksInUseCount = 0;
+            m_iActualPointCount = 0;
+            m_color = ColorRD.Yellow;
+            m_colorRef = gtawl.cwndq(m_color);
         }
         protected override void CreateTitle()
         {
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 throw new ObjectDisposedException(gtbbp.ljpln(10736), gtbbp.ljpln(10718));
             }
-            naucg = true;
+            m_bRefreshAllDDFromBlocks = true;
             base.InvalidateData();
         }
         /// <summary>
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 throw new ObjectDisposedException(gtbbp.ljpln(10539), gtbbp.ljpln(10502));
             }
-            if (natkp == null || natkq == null || natwq < 1)
+            if (m_axisX == null || m_axisY == null || m_iActualPointCount < 1)
             {
                 return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
             }
@@ -235,14 +235,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
             }
-            bool bReversedX = natkp.m_bReversed;
-            lock (naukh)
+            bool bReversedX = m_axisX.m_bReversed;
+            lock (m_lockPointsChanged)
             {
                 if (segmentIndex < 0)
                 {
-                    segmentIndex = natkp.xqrmz(x);
+                    segmentIndex = m_axisX.xqrmz(x);
                 }
-                List<gtayw> listSegmentsX = (segmentIndex == 0) ? natkp.navbq.yxkhn : natkp.navbq.yxkho;
+                List<gtayw> listSegmentsX = (segmentIndex == 0) ? m_axisX.navbq.yxkhn : m_axisX.navbq.yxkho;
                 gtayw axisSegmentX = null;
                 for (int nn = 0; nn < listSegmentsX.Count; nn++)
                 {
@@ -257,17 +257,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 }
                 double dVal, dMinVal, dMaxVal;
-                natkp.xqrnh(MathRoutines.RoundToInt(x), out dVal, false);
-                int min = nauar;
+                m_axisX.xqrnh(MathRoutines.RoundToInt(x), out dVal, false);
+                int min = m_iStartBlockIndexForAllData;
                 int nMin = 0, max;
                 int nResult = FindBlockForX(dVal, out min, out nMin);
-                max = naucj[min];
+                max = m_aSampleIndex[min];
                 PointDouble2D ptMin, ptMax;
                 if (!TryGetPoint(nResult, ref min, ref max, out ptMin))
                 {
                     return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 }
-                float testX = natkp.xqrne(ptMin.X, false, axisSegmentX);
+                float testX = m_axisX.xqrne(ptMin.X, false, axisSegmentX);
                 // A position left of the first sample (right of it on a reversed axis) has no
                 // sample before it.
                 if ((bReversedX && testX < x) || (!bReversedX && x < testX))
@@ -295,10 +295,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 dVal = ptMin.X;
                 double dVal2 = ptMax.X;
-                float dX = natkp.xqrne(dVal, false, axisSegmentX);
-                float dX2 = natkp.xqrne(dVal2, false, axisSegmentX);
-                float dBottom = natkq.faozf(ptMin.Y + m_dOffset);
-                float dBottom2 = natkq.faozf(ptMax.Y + m_dOffset);
+                float dX = m_axisX.xqrne(dVal, false, axisSegmentX);
+                float dX2 = m_axisX.xqrne(dVal2, false, axisSegmentX);
+                float dBottom = m_axisY.faozf(ptMin.Y + m_dOffset);
+                float dBottom2 = m_axisY.faozf(ptMax.Y + m_dOffset);
                 LineSeriesCoordinateSolveResult result = new LineSeriesCoordinateSolveResult();
                 result.SolveStatus = LineSeriesSolveStatus.OK;
                 result.PointCount = 1;
@@ -337,34 +337,34 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)y, false);
             }
             double dVal;
-            if (natiy != null && natkp != null && natkq != null && 0 < natwq)
+            if (m_chart != null && m_axisX != null && m_axisY != null && 0 < m_iActualPointCount)
             {
-                if (natkp.CoordToValue(x, out dVal, false, useDIP))
+                if (m_axisX.CoordToValue(x, out dVal, false, useDIP))
                 {
-                    natkp.CoordsToValues(new int[]{ (int)natkp.navbu.oqoit.Left,
-                        (int)natkp.navbu.oqoit.Right }, out double[] hitVals, false);
+                    m_axisX.CoordsToValues(new int[]{ (int)m_axisX.navbu.oqoit.Left,
+                        (int)m_axisX.navbu.oqoit.Right }, out double[] hitVals, false);
                     // Converts the pixel tolerance to axis units: units per pixel of the axis
                     // times half of (width + 2).
                     double dCompensate = (hitVals[1] - hitVals[0]) /
-                        natkp.navbu.oqoit.Width * (m_dLineWidth + 2) / 2;
+                        m_axisX.navbu.oqoit.Width * (m_dLineWidth + 2) / 2;
                     if (dVal < mjlpm() - dCompensate)
                     {
                         return false;
                     }
-                    if (uwnwb(natwq - 1) + dCompensate < dVal)
+                    if (uwnwb(m_iActualPointCount - 1) + dCompensate < dVal)
                     {
                         return false;
                     }
                     int min;
                     int nextmin;
                     int result = FindBlockForX(dVal, out min, out nextmin);
-                    if (result < 0 || natwq <= result)
+                    if (result < 0 || m_iActualPointCount <= result)
                     {
                         return false;
                     }
-                    nextmin = naucj[min];
-                    float dWidth = (float)natiy.ibitf();
-                    ComputeRenderStartX(natkp.m_dMinimum, natkp.m_dMaximum, dWidth);
+                    nextmin = m_aSampleIndex[min];
+                    float dWidth = (float)m_chart.ibitf();
+                    ComputeRenderStartX(m_axisX.m_dMinimum, m_axisX.m_dMaximum, dWidth);
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
                     if (useDIP)
                     {
@@ -379,14 +379,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         TryGetPoint(result, ref min, ref nextmin, out var pt);
                         float dPointDistance = float.MaxValue;
                         float dPrevDistance = float.MaxValue;
-                        PointFloat ptCoord = new PointFloat(natkp.ValueToCoord(pt.X, useDIP), natkq.ValueToCoord(pt.Y + m_dOffset, useDIP));
+                        PointFloat ptCoord = new PointFloat(m_axisX.ValueToCoord(pt.X, useDIP), m_axisY.ValueToCoord(pt.Y + m_dOffset, useDIP));
                         int nResult = result;
                         while (0 < result && dPointDistance <= dPrevDistance)
                         {
-                            min = nauar;
-                            nextmin = naucj[min];
+                            min = m_iStartBlockIndexForAllData;
+                            nextmin = m_aSampleIndex[min];
                             TryGetPoint(result, ref min, ref nextmin, out var pt2);
-                            PointFloat ptCoord2 = new PointFloat(natkp.ValueToCoord(pt2.X, useDIP), natkq.ValueToCoord(pt2.Y + m_dOffset, useDIP));
+                            PointFloat ptCoord2 = new PointFloat(m_axisX.ValueToCoord(pt2.X, useDIP), m_axisY.ValueToCoord(pt2.Y + m_dOffset, useDIP));
                             dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptCoord, ptCoord2, ptTarget);
                             if (dPointDistance <= dDistance)
                             {
@@ -401,13 +401,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             ptCoord = ptCoord2;
                         }
                         result = nResult;
-                        min = nauar;
-                        nextmin = naucj[min];
-                        while (result + 1 < natwq)
+                        min = m_iStartBlockIndexForAllData;
+                        nextmin = m_aSampleIndex[min];
+                        while (result + 1 < m_iActualPointCount)
                         {
                             TryGetPoint(result, ref min, ref nextmin, out var pt2);
-                            PointFloat ptCoord2 = new PointFloat(natkp.ValueToCoord(pt2.X, useDIP), 
-                                natkq.ValueToCoord(pt2.Y + m_dOffset, useDIP));
+                            PointFloat ptCoord2 = new PointFloat(m_axisX.ValueToCoord(pt2.X, useDIP), 
+                                m_axisY.ValueToCoord(pt2.Y + m_dOffset, useDIP));
                             dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptCoord, ptCoord2, ptTarget);
                             if (dPointDistance <= dDistance)
                             {
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         // Binned mode tests the min/max segments of the bins instead of the
                         // samples.
-                        if (naubk != null)
+                        if (m_aBinPoints != null)
                         {
                             if (IsPositionOverBins(mjlpw(dVal), ptTarget, useDIP))
                             {
@@ -444,11 +444,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal bool inhvz(int binIndex)
         {
-            if (binIndex < 0 || naubk == null || naubk.GetLength(0) <= binIndex)
+            if (binIndex < 0 || m_aBinPoints == null || m_aBinPoints.GetLength(0) <= binIndex)
             {
                 return false;
             }
-            return naubm || (naubj <= binIndex && !(binIndex > naubn));
+            return m_bBinDataWrapped || (m_iBinStartIndexForAllData <= binIndex && !(binIndex > m_iBinIndexActive));
         }
         /// <summary>
         /// Colors are stored only as a System.Drawing.Color, so the render color is rebuilt from it
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [OnDeserialized]
         void RestoreAfterDeserialization(StreamingContext context)
         {
-            natja = gtawl.cwndp(m_colorRef);
+            m_color = gtawl.cwndp(m_colorRef);
             naucr = -1;
         }
         /// <summary>
@@ -477,8 +477,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (inhvz(binIndex))
             {
                 bHasC0 = true;
-                ptC0 = new PointFloat(natkp.ValueToCoord(naubk[binIndex, BIN_X0], useDIP), natkq.ValueToCoord(naubk[binIndex, BIN_Y0] + m_dOffset, useDIP));
-                ptC1 = new PointFloat(natkp.ValueToCoord(naubk[binIndex, BIN_X1], useDIP), natkq.ValueToCoord(naubk[binIndex, BIN_Y1] + m_dOffset, useDIP));
+                ptC0 = new PointFloat(m_axisX.ValueToCoord(m_aBinPoints[binIndex, BIN_X0], useDIP), m_axisY.ValueToCoord(m_aBinPoints[binIndex, BIN_Y0] + m_dOffset, useDIP));
+                ptC1 = new PointFloat(m_axisX.ValueToCoord(m_aBinPoints[binIndex, BIN_X1], useDIP), m_axisY.ValueToCoord(m_aBinPoints[binIndex, BIN_Y1] + m_dOffset, useDIP));
                 dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC0, ptC1, target);
                 if (dPointDistance <= m_dLineWidth / 2 + 1)
                 {
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool bHadC0 = bHasC0;
             while (inhvz(binIndex) && dPointDistance <= dPrevDistance)
             {
-                PointFloat ptC3 = new PointFloat(natkp.ValueToCoord(naubk[binIndex, BIN_X1], useDIP), natkq.ValueToCoord(naubk[binIndex, BIN_Y1] + m_dOffset, useDIP));
+                PointFloat ptC3 = new PointFloat(m_axisX.ValueToCoord(m_aBinPoints[binIndex, BIN_X1], useDIP), m_axisY.ValueToCoord(m_aBinPoints[binIndex, BIN_Y1] + m_dOffset, useDIP));
                 if (bHasC0)
                 {
                     dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC0, ptC3, target);
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                     dMinDistance = dPointDistance;
                 }
-                PointFloat ptC1_ = new PointFloat(natkp.ValueToCoord(naubk[binIndex, BIN_X0], useDIP), natkq.ValueToCoord(naubk[binIndex, BIN_Y0] + m_dOffset, useDIP));
+                PointFloat ptC1_ = new PointFloat(m_axisX.ValueToCoord(m_aBinPoints[binIndex, BIN_X0], useDIP), m_axisY.ValueToCoord(m_aBinPoints[binIndex, BIN_Y0] + m_dOffset, useDIP));
                 dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC3, ptC1_, target);
                 if (dPointDistance <= m_dLineWidth / 2 + 1)
                 {
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             dPointDistance = dPrevDistance = dMinDistance;
             while (inhvz(binIndex) && dPointDistance <= dPrevDistance)
             {
-                PointFloat ptC2_ = new PointFloat(natkp.ValueToCoord(naubk[binIndex, BIN_X0], useDIP), natkq.ValueToCoord(naubk[binIndex, BIN_Y0] + m_dOffset, useDIP));
+                PointFloat ptC2_ = new PointFloat(m_axisX.ValueToCoord(m_aBinPoints[binIndex, BIN_X0], useDIP), m_axisY.ValueToCoord(m_aBinPoints[binIndex, BIN_Y0] + m_dOffset, useDIP));
                 if (bHasC0)
                 {
                     dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC1, ptC2_, target);
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                     dMinDistance = dPointDistance;
                 }
-                PointFloat ptC3_ = new PointFloat(natkp.ValueToCoord(naubk[binIndex, BIN_X1], useDIP), natkq.ValueToCoord(naubk[binIndex, BIN_Y1] + m_dOffset, useDIP));
+                PointFloat ptC3_ = new PointFloat(m_axisX.ValueToCoord(m_aBinPoints[binIndex, BIN_X1], useDIP), m_axisY.ValueToCoord(m_aBinPoints[binIndex, BIN_Y1] + m_dOffset, useDIP));
                 dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptC2_, ptC3_, target);
                 if (dPointDistance <= m_dLineWidth / 2 + 1)
                 {
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal virtual bool mjlpl(int index, ref int blockIndex, ref int blockStart, out double value)
         {
             value = 0;
-            if (natwq <= index)
+            if (m_iActualPointCount <= index)
             {
                 return false;
             }
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 blockStart += count;
                 block++;
-                if (nauaq <= block)
+                if (m_iBlockCapacity <= block)
                 {
                     block = 0;
                 }
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     throw new ObjectDisposedException(gtbbp.ljpln(12246), gtbbp.ljpln(12230));
                 }
                 m_colorRef = value;
-                natja = gtawl.cwndp(m_colorRef);
+                m_color = gtawl.cwndp(m_colorRef);
                 yyekb(this, this, 96u, "");
             }
         }
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         internal override int GetPointCount()
         {
-            return natwq;
+            return m_iActualPointCount;
         }
         /// <summary>
         /// Index of the last filled block in the circular block list, wrapping past the capacity;
@@ -705,10 +705,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal int inhwd()
         {
-            int n = nauar + nauat - 1;
-            if (nauaq <= n)
+            int n = m_iStartBlockIndexForAllData + m_iBlocksInUseCount - 1;
+            if (m_iBlockCapacity <= n)
             {
-                n -= nauaq;
+                n -= m_iBlockCapacity;
             }
             return n;
         }
@@ -725,7 +725,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal bool inhwe(int index, out double yValue)
         {
             yValue = double.NaN;
-            if (index < natwq)
+            if (index < m_iActualPointCount)
             {
                 PointDouble2D pt = uqrxl(index);
                 yValue = pt.Y;
@@ -741,8 +741,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             blockIndex = -1;
             indexInBlock = -1;
-            int min = nauar;
-            int max = (min + nauat - 1) % nauaq;
+            int min = m_iStartBlockIndexForAllData;
+            int max = (min + m_iBlocksInUseCount - 1) % m_iBlockCapacity;
             if (max < 0) return false;
             // When the filled blocks wrap around the end of the table, the start indices are no
             // longer sorted as a whole, so the search is limited to the sorted run that can hold
@@ -750,30 +750,30 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (max < min)
             {
                 // Circular buffer
-                if (naucj[0] <= index && index < naucj[max] + GetBlockLength(max))
+                if (m_aSampleIndex[0] <= index && index < m_aSampleIndex[max] + GetBlockLength(max))
                 {
                     min = 0;
                 }
-                else if (naucj[min] <= index && index < naucj[nauaq - 1] + GetBlockLength(nauaq - 1))
+                else if (m_aSampleIndex[min] <= index && index < m_aSampleIndex[m_iBlockCapacity - 1] + GetBlockLength(m_iBlockCapacity - 1))
                 {
-                    max = nauaq - 1;
+                    max = m_iBlockCapacity - 1;
                 }
                 else if (max < min)
                 {
                     // Critical area
-                    if (naucj[0] <= index && index < naucj[max] + GetBlockLength(max))
+                    if (m_aSampleIndex[0] <= index && index < m_aSampleIndex[max] + GetBlockLength(max))
                     {
                         min = 0;
                     }
-                    else if (naucj[min] <= index && index < naucj[nauaq - 1] + GetBlockLength(nauaq - 1))
+                    else if (m_aSampleIndex[min] <= index && index < m_aSampleIndex[m_iBlockCapacity - 1] + GetBlockLength(m_iBlockCapacity - 1))
                     {
-                        max = nauaq - 1;
+                        max = m_iBlockCapacity - 1;
                     }
                 }
             }
             // BinarySearch returns the bitwise complement of the insertion point on a miss; one
             // less than that is the block whose start precedes the index.
-            int n = System.Array.BinarySearch(naucj, min, max - min + 1, index);
+            int n = System.Array.BinarySearch(m_aSampleIndex, min, max - min + 1, index);
             if (n < 0)
             {
                 n = ~n;
@@ -790,11 +790,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (max + 1 == n)
                     {
                         // Last is smaller
-                        if (index < naucj[max] + GetBlockLength(max))
+                        if (index < m_aSampleIndex[max] + GetBlockLength(max))
                         {
                             // Is in range
                             blockIndex = max;
-                            indexInBlock = index - naucj[blockIndex];
+                            indexInBlock = index - m_aSampleIndex[blockIndex];
                             return true;
                         }
                         else
@@ -804,24 +804,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         }
                     }
                     blockIndex = n;
-                    indexInBlock = index - naucj[blockIndex];
+                    indexInBlock = index - m_aSampleIndex[blockIndex];
                     return true;
                 }
             }
             else
             {
                 blockIndex = n;
-                indexInBlock = index - naucj[blockIndex];
+                indexInBlock = index - m_aSampleIndex[blockIndex];
                 return true;
             }
             // Reached only when the index is below the first start in range; the linear scan
             // checks each block's end.
             for (n = min; n <= max; n++)
             {
-                if (0 <= index && index < naucj[n] + GetBlockLength(n))
+                if (0 <= index && index < m_aSampleIndex[n] + GetBlockLength(n))
                 {
                     blockIndex = n;
-                    indexInBlock = index - naucj[blockIndex];
+                    indexInBlock = index - m_aSampleIndex[blockIndex];
                     return true;
                 }
             }
@@ -833,18 +833,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         internal virtual double inhxa()
         {
-            return uwnwb(natwq - 1);
+            return uwnwb(m_iActualPointCount - 1);
         }
         internal virtual bool TryGetPoint(int index, out PointDouble2D point)
         {
             point = new PointDouble2D();
-            lock (naukh)
+            lock (m_lockPointsChanged)
             {
                 if (nauby)
                 {
                     throw new Exception(gtbbp.ljpln(11172) + nauct);
                 }
-                if (natwq <= index)
+                if (m_iActualPointCount <= index)
                 {
                     return false;
                 }
@@ -915,37 +915,37 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal void inhwg(ref int binIndex, double x, double y, int lastBinIndex, double x0,
             double y0, double x1, double y1, bool keepOrder = false)
         {
-            naubn = binIndex;
+            m_iBinIndexActive = binIndex;
             naubl[binIndex, BIN_X0] = x;
             naubl[binIndex, BIN_Y0] = y;
             if (x0 < x1 || keepOrder)
             {
-                naubk[binIndex, BIN_X0] = x0;
-                naubk[binIndex, BIN_Y0] = y0;
-                naubk[binIndex, BIN_X1] = x1;
-                naubk[binIndex, BIN_Y1] = y1;
+                m_aBinPoints[binIndex, BIN_X0] = x0;
+                m_aBinPoints[binIndex, BIN_Y0] = y0;
+                m_aBinPoints[binIndex, BIN_X1] = x1;
+                m_aBinPoints[binIndex, BIN_Y1] = y1;
             }
             else
             {
-                naubk[binIndex, BIN_X0] = x1;
-                naubk[binIndex, BIN_Y0] = y1;
-                naubk[binIndex, BIN_X1] = x0;
-                naubk[binIndex, BIN_Y1] = y0;
+                m_aBinPoints[binIndex, BIN_X0] = x1;
+                m_aBinPoints[binIndex, BIN_Y0] = y1;
+                m_aBinPoints[binIndex, BIN_X1] = x0;
+                m_aBinPoints[binIndex, BIN_Y1] = y0;
             }
             // Past the last slot the write wraps to zero and the ring counts as full from then on.
             if (lastBinIndex < ++binIndex)
             {
                binIndex = 0;
-                naubm = true;
+                m_bBinDataWrapped = true;
             }
             // Once the ring is full and the write reaches the oldest bin, the oldest bin moves
             // forward one slot (wrapping), so the newest bin always overwrites the oldest one.
-            if (naubm && naubj == binIndex)
+            if (m_bBinDataWrapped && m_iBinStartIndexForAllData == binIndex)
             {
-                naubj = binIndex + 1;
-                if (lastBinIndex < naubj)
+                m_iBinStartIndexForAllData = binIndex + 1;
+                if (lastBinIndex < m_iBinStartIndexForAllData)
                 {
-                    naubj = 0;
+                    m_iBinStartIndexForAllData = 0;
                 }
             }
         }
@@ -963,10 +963,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual void inhxl(double minX, double maxX, float graphWidth, bool grabVisible)
         {
-            if (nauau == nauaq)
+            if (m_iFirstNewBlockIndex == m_iBlockCapacity)
             {
-                nauau = 0;
-                naucg = true;
+                m_iFirstNewBlockIndex = 0;
+                m_bRefreshAllDDFromBlocks = true;
             }
             if (grabVisible)
             {
@@ -984,15 +984,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 // Without grabbing, the last block to draw is the one before the write position,
                 // wrapping to the final block when that is zero.
-                nauav = nauas - 1;
-                if (nauav < 0) nauav = nauaq - 1;
+                nauav = m_iNextBlockAddIndex - 1;
+                if (nauav < 0) nauav = m_iBlockCapacity - 1;
                 // No new blocks since the last upload and no pending full resend: the limits stay
                 // as they are.
-                if (nauau == nauas && !naucg) return;
+                if (m_iFirstNewBlockIndex == m_iNextBlockAddIndex && !m_bRefreshAllDDFromBlocks) return;
             }
-            if (naucg)
+            if (m_bRefreshAllDDFromBlocks)
             {
-                nauau = nauar;
+                m_iFirstNewBlockIndex = m_iStartBlockIndexForAllData;
             }
             naucc = minX;
             naucd = maxX;
@@ -1006,14 +1006,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal void inhwh(bool forceUpdate, double minX, double maxX,
             float graphWidth, int refreshLevel, int renderPass, int seriesIndex)
         {
-            if (naubk == null)
+            if (m_aBinPoints == null)
             {
                 naubp = 0;
                 nauci = -1;
             }
             // Same width and range as last time with a valid resume index: only the live-bin count
             // needs refreshing.
-            if (!nauco && graphWidth == naubr && naubk != null && naubz == minX &&
+            if (!nauco && graphWidth == naubr && m_aBinPoints != null && naubz == minX &&
                 nauca == maxX && 0 <= nauci)
             {
                 inhwk(minX);
@@ -1023,8 +1023,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 // In the second render pass, when the view lies before the scroll position, the
                 // existing bins are kept.
-                if (renderPass == 2 && refreshLevel == 0 && maxX < natkp.m_dScrollPos && graphWidth == naubr &&
-                    naubk != null && 0 <= nauci)
+                if (renderPass == 2 && refreshLevel == 0 && maxX < m_axisX.m_dScrollPos && graphWidth == naubr &&
+                    m_aBinPoints != null && 0 <= nauci)
                 {
                     inhwk(minX);
                     return;
@@ -1040,7 +1040,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         int firstIndex = FindBlockForX(minX, out var blockIndex, out var indexInBlock);
                         // If the first visible sample is older than the oldest bin, the bins no
                         // longer cover the view and must be rebuilt.
-                        if (uwnwb(firstIndex) < naubl[naubj, BIN_X0])
+                        if (uwnwb(firstIndex) < naubl[m_iBinStartIndexForAllData, BIN_X0])
                         {
                             bForceRefresh = (refreshLevel == 0);
                         }
@@ -1048,11 +1048,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             // Outside sweeping mode, a newest bin that ends before the last
                             // visible sample also forces a rebuild.
-                            if (!natkp.navbp && !nauco && natkp.m_enumScrollMode != XAxisScrollMode.Sweeping)
+                            if (!m_axisX.navbp && !nauco && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
                                 int lastIndex = FindBlockForX(maxX, out blockIndex, out indexInBlock);
                                 double dLastX = uwnwb(lastIndex);
-                                if (naubl[naubn, BIN_Y0] < dLastX)
+                                if (naubl[m_iBinIndexActive, BIN_Y0] < dLastX)
                                 {
                                     bForceRefresh = (refreshLevel == 0);
                                 }
@@ -1074,7 +1074,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         double deltaerror = Math.Max(d1error, d2error);
                         bCheckScrollPos = dMovementAbs <= deltaerror;
                     }
-                    if (bForceRefresh || !bCheckScrollPos || naubt != natkp.m_bReversed ||
+                    if (bForceRefresh || !bCheckScrollPos || naubt != m_axisX.m_bReversed ||
                         (minX < naucc && refreshLevel == 0))
                     {
                         nauci = -1;
@@ -1083,25 +1083,25 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // Full restart: remembers the width, scroll mode and axis direction used,
                     // empties the ring and seeds the running min and max from the first visible
                     // sample.
-                    if (bForceRefresh || (refreshLevel == 0 && (0 > nauci || graphWidth != naubr || natkp.m_enumScrollMode != naubs)))
+                    if (bForceRefresh || (refreshLevel == 0 && (0 > nauci || graphWidth != naubr || m_axisX.m_enumScrollMode != naubs)))
                     {
                         bBegin = true;
                         naubr = graphWidth;
-                        naubs = natkp.m_enumScrollMode;
-                        naubt = natkp.m_bReversed;
+                        naubs = m_axisX.m_enumScrollMode;
+                        naubt = m_axisX.m_bReversed;
                         naubp = 0;
-                        naubj = 0;
-                        naubn = naubj;
-                        naubm = false;
-                        naubo = 0;
-                        naucg = true;
-                        n = FindBlockForX(minX, out nauba, out _);
+                        m_iBinStartIndexForAllData = 0;
+                        m_iBinIndexActive = m_iBinStartIndexForAllData;
+                        m_bBinDataWrapped = false;
+                        m_iBinCountToRender = 0;
+                        m_bRefreshAllDDFromBlocks = true;
+                        n = FindBlockForX(minX, out m_iStartBlockIndexForReader, out _);
                         nauci = -1;
                         naubd = naube = n;
                         naubg = naubh = minX;
-                        naubb = naucj[nauba];
-                        mjlpl(n, ref nauba, ref naubb, out dPrevVal); dPrevVal2 = dPrevVal;
-                        naubf = naubw;
+                        m_iIndexToBlockStartForReader = m_aSampleIndex[m_iStartBlockIndexForReader];
+                        mjlpl(n, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dPrevVal); dPrevVal2 = dPrevVal;
+                        naubf = m_iPointsPerPixel;
                         naubi = Double.NaN;
                     }
                     if (refreshLevel == 0)
@@ -1109,24 +1109,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         naubz = minX;
                         nauca = maxX;
                     }
-                    bool bReversedX = natkp.m_bReversed;
+                    bool bReversedX = m_axisX.m_bReversed;
                     if (refreshLevel == 0)
                     {
-                        naubu = natiy.m_viewXY.m_iMarginLeft;
+                        naubu = m_chart.m_viewXY.m_iMarginLeft;
                         if (bReversedX)
                         {
-                            naubu = natiy.lmtct - natiy.m_viewXY.m_iMarginRight;
+                            naubu = m_chart.lmtct - m_chart.m_viewXY.m_iMarginRight;
                         }
                     }
                     uwnwb(n);
-                    int begin = n, end = n, length = naubk.GetLength(0) - 1, nComputed = naubn;
+                    int begin = n, end = n, length = m_aBinPoints.GetLength(0) - 1, nComputed = m_iBinIndexActive;
                     // Resuming: if every sample is already binned, nothing is added. If the last
                     // bin was complete, a new bin is opened at the next slot, wrapping to zero and
                     // marking the ring full. Otherwise the partial bin's min, max and bounds are
                     // restored.
                     if (1 <= nauci)
                     {
-                        if (nauci == natwq)
+                        if (nauci == m_iActualPointCount)
                         {
                             inhwk(minX);
                             return;
@@ -1139,12 +1139,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                 if (nComputed == length + 1)
                                 {
                                     nComputed = 0;
-                                    naubm = true;
+                                    m_bBinDataWrapped = true;
                                 }
-                                naubn = nComputed;
-                                naubf = naubw;
+                                m_iBinIndexActive = nComputed;
+                                naubf = m_iPointsPerPixel;
                                 naubd = naube = end = begin = nauci;
-                                if (mjlpl(nauci, ref nauba, ref naubb, out dPrevVal))
+                                if (mjlpl(nauci, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dPrevVal))
                                 {
                                     dPrevVal2 = naubh = naubg = dPrevVal;
                                 }
@@ -1195,13 +1195,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         // again next time. If that moves before the cached block start, the cached
                         // block steps back too (never past the first block).
                         nauci = n - 1;
-                        if (nauci < naubb)
+                        if (nauci < m_iIndexToBlockStartForReader)
                         {
-                            if (nauba != nauar)
+                            if (m_iStartBlockIndexForReader != m_iStartBlockIndexForAllData)
                             {
-                                nauba--;
+                                m_iStartBlockIndexForReader--;
                             }
-                            naubb = naucj[nauba];
+                            m_iIndexToBlockStartForReader = m_aSampleIndex[m_iStartBlockIndexForReader];
                         }
                     }
                     // The live-bin count is refreshed only when a new bin was written.
@@ -1218,31 +1218,31 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Capacity is three bins per pixel, rounded down to an even number; 801 pixels give
             // 2402 bins.
             int length = (int)(graphWidth * 3) & ~1;
-            if (naubk == null)
+            if (m_aBinPoints == null)
             {
-                naubk = new double[length, 4];
+                m_aBinPoints = new double[length, 4];
                 naubl = new double[length, 2];
                 nauci = -1;
             }
-            else if (naubk.GetLength(0) < length)
+            else if (m_aBinPoints.GetLength(0) < length)
             {
                 double[,] array = new double[length, 4], array2 = new double[length, 2];
-                for (int i = 0; i < naubk.GetLength(0); i++)
+                for (int i = 0; i < m_aBinPoints.GetLength(0); i++)
                 {
-                    array[i, 0] = naubk[i, 0];
-                    array[i, 1] = naubk[i, 1];
-                    array[i, 2] = naubk[i, 2];
-                    array[i, 3] = naubk[i, 3];
+                    array[i, 0] = m_aBinPoints[i, 0];
+                    array[i, 1] = m_aBinPoints[i, 1];
+                    array[i, 2] = m_aBinPoints[i, 2];
+                    array[i, 3] = m_aBinPoints[i, 3];
                     array2[i, 0] = naubl[i, 0];
                     array2[i, 1] = naubl[i, 1];
                 }
-                naubk = array;
+                m_aBinPoints = array;
                 naubl = array2;
-                naubm = false;
+                m_bBinDataWrapped = false;
                 nauci = -1;
             }
             // Index of the last usable bin slot, used as the wrap target.
-            naubq = naubk.GetLength(0) - 1;
+            m_iBinMaxIndex = m_aBinPoints.GetLength(0) - 1;
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual bool uwnvr(double maxX, ref int index, ref int binIndex,
@@ -1258,9 +1258,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // width, no pending invalidation); an empty series (no filled blocks) also returns at
             // once.
             if (!nauco &&
-                minX == naucc && maxX == naucd && !naucg &&
-                graphWidth == naubr || nauat < 1) return;
-            lock (naukh)
+                minX == naucc && maxX == naucd && !m_bRefreshAllDDFromBlocks &&
+                graphWidth == naubr || m_iBlocksInUseCount < 1) return;
+            lock (m_lockPointsChanged)
             {
                 if (nauby)
                 {
@@ -1269,14 +1269,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (refreshLevel == 0)
                 {
                     ComputeRenderStartX(minX, maxX, graphWidth);
-                    nauce = natkp.navbt.vuomg;
+                    nauce = m_axisX.navbt.vuomg;
                 }
-                natkq.GetGraphSegmentTopAndHeight(out var yTop, out var yHeight);
-                naucf = yHeight / (natkq.m_dMaximum - natkq.m_dMinimum);
+                m_axisY.GetGraphSegmentTopAndHeight(out var yTop, out var yHeight);
+                naucf = yHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
                 // Bin width is the integer number of X units per pixel. While it is at most the
                 // threshold the raw samples are drawn directly; above it the data is reduced into
                 // bins of min/max pairs.
-                if (0 < naubw && naubw <= naubx)
+                if (0 < m_iPointsPerPixel && m_iPointsPerPixel <= naubx)
                 {
                     // Switching between raw and binned mode invalidates the resume index so the
                     // next pass starts over.
@@ -1291,7 +1291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     // A non-positive bin width is forced to one so the binning loop always
                     // advances.
-                    if (naubw < 0) naubw = 1;
+                    if (m_iPointsPerPixel < 0) m_iPointsPerPixel = 1;
                     if (!nauch)
                     {
                         nauch = true;
@@ -1308,7 +1308,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             int graphWidth, bool reversedY, gtatg renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
         {
             naubc = false;
-            if (natiy == null || natiy.m_viewXY == null || natkp == null || natkq == null)
+            if (m_chart == null || m_chart.m_viewXY == null || m_axisX == null || m_axisY == null)
             {
                 transforms[seriesIndex] = new float[4];
                 return;
@@ -1320,14 +1320,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             else if (m_bGrabVisible != grabVisible)
             {
                 m_bGrabVisible = grabVisible;
-                naucg = true;
+                m_bRefreshAllDDFromBlocks = true;
             }
-            if (m_bVisible && 0 < natwq)
+            if (m_bVisible && 0 < m_iActualPointCount)
             {
                 // If the requested maximum X lies at or before the oldest kept bin, the stored
                 // bins cannot cover the view and a rebuild is forced.
-                bool bForceRefresh = (naubk != null && maxX <= naubk[naubj, BIN_X0]);
-                if (nauco || naucg || refreshLevel == 1 || graphWidth != naubr || !(natkp.m_enumScrollMode == naubs) || bForceRefresh || natkp.m_bReversed != naubt)
+                bool bForceRefresh = (m_aBinPoints != null && maxX <= m_aBinPoints[m_iBinStartIndexForAllData, BIN_X0]);
+                if (nauco || m_bRefreshAllDDFromBlocks || refreshLevel == 1 || graphWidth != naubr || !(m_axisX.m_enumScrollMode == naubs) || bForceRefresh || m_axisX.m_bReversed != naubt)
                 {
                     ywedz(seriesIndex, forceUpdate, graphWidth, minX, maxX, refreshLevel, renderPass, grabVisible);
                 }
@@ -1335,8 +1335,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     if (m_mouseHighlight == Highlight.Blink)
                     {
-                        natiy.lmtcq++;
-                        colors[seriesIndex] = natiy.lmtby;
+                        m_chart.lmtcq++;
+                        colors[seriesIndex] = m_chart.lmtby;
                     }
                     else
                     {
@@ -1345,7 +1345,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    colors[seriesIndex] = natja;
+                    colors[seriesIndex] = m_color;
                 }
                 inhxw(minX, maxX, reversedY, grabVisible, out var offsetX, out var scaleX);
                 mjlqa(out var offsetY, out var scaleY);
@@ -1361,20 +1361,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 transforms[seriesIndex] = new float[4];
                 nauaz = 0;
-                naubo = 0;
+                m_iBinCountToRender = 0;
             }
             // Binned mode hands the bin ring to the renderer: vertex count is two per bin, and the
             // oldest and newest bin slots tell it where the ring starts and wraps.
             if (nauch)
             {
-                bins[seriesIndex] = naubk;
+                bins[seriesIndex] = m_aBinPoints;
                 renderData.npywh[seriesIndex] = false;
-                renderData.npyvz[seriesIndex] = naubo * 2;
+                renderData.npyvz[seriesIndex] = m_iBinCountToRender * 2;
                 renderData.npywi[seriesIndex] = false;
-                renderData.npywd[seriesIndex] = naubj;
-                renderData.npywe[seriesIndex] = naubj;
-                renderData.npywf[seriesIndex] = naubn;
-                renderData.npyvx[seriesIndex, 0] = ((naubk != null) ? naubk[naubj, 0] : minX);
+                renderData.npywd[seriesIndex] = m_iBinStartIndexForAllData;
+                renderData.npywe[seriesIndex] = m_iBinStartIndexForAllData;
+                renderData.npywf[seriesIndex] = m_iBinIndexActive;
+                renderData.npyvx[seriesIndex, 0] = ((m_aBinPoints != null) ? m_aBinPoints[m_iBinStartIndexForAllData, 0] : minX);
                 renderData.npywm[seriesIndex] = 0;
                 renderData.npywl[seriesIndex] = renderData.npyvz[seriesIndex];
                 renderData.npywn = true;
@@ -1383,24 +1383,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 bins[seriesIndex] = null;
                 renderData.npywh[seriesIndex] = (this is SampleDataBlockSeries);
-                renderData.npyvz[seriesIndex] = natwq;
+                renderData.npyvz[seriesIndex] = m_iActualPointCount;
                 renderData.npywi[seriesIndex] = grabVisible;
                 renderData.npywd[seriesIndex] = nauaw;
-                renderData.npywe[seriesIndex] = nauau;
+                renderData.npywe[seriesIndex] = m_iFirstNewBlockIndex;
                 renderData.npywf[seriesIndex] = nauav;
                 renderData.npyvx[seriesIndex, 0] = minX;
                 renderData.npywm[seriesIndex] = nauax;
                 renderData.npywl[seriesIndex] = nauaz;
-                renderData.npywn = naucg;
+                renderData.npywn = m_bRefreshAllDDFromBlocks;
                 // In raw mode the render state is consumed here: the upload position catches up to
                 // the write position and the pending-change flags clear, so the next frame only
                 // sends new samples.
-                nauau = nauas;
-                naucg = false;
+                m_iFirstNewBlockIndex = m_iNextBlockAddIndex;
+                m_bRefreshAllDDFromBlocks = false;
                 nauco = false;
                 naubc = true;
             }
-            renderData.npyvx[seriesIndex, 1] = natkq.m_dMinimum;
+            renderData.npyvx[seriesIndex, 1] = m_axisY.m_dMinimum;
             renderData.npyvy[seriesIndex, 0] = nauce;
             renderData.npyvy[seriesIndex, 1] = naucf;
             // With clamping, the limits are the Y axis range; in raw sample mode they stay in axis
@@ -1409,12 +1409,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (renderData.npywh[seriesIndex])
                 {
-                    renderData.npyvw[seriesIndex, 0] = natkq.m_dMinimum;
-                    renderData.npyvw[seriesIndex, 1] = natkq.m_dMaximum;
+                    renderData.npyvw[seriesIndex, 0] = m_axisY.m_dMinimum;
+                    renderData.npyvw[seriesIndex, 1] = m_axisY.m_dMaximum;
                     return;
                 }
                 renderData.npyvw[seriesIndex, 0] = -m_dOffset * naucf;
-                renderData.npyvw[seriesIndex, 1] = (natkq.m_dMaximum - natkq.m_dMinimum) * naucf;
+                renderData.npyvw[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * naucf;
                 return;
             }
             else
@@ -1431,17 +1431,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal virtual int mjlpw(double x)
         {
-            if (naubk == null)
+            if (m_aBinPoints == null)
             {
                 return -1;
             }
             // Binary search between naubj and naubn
-            int min = naubj, max = naubn;
-            if (x <= naubk[min, BIN_X0])
+            int min = m_iBinStartIndexForAllData, max = m_iBinIndexActive;
+            if (x <= m_aBinPoints[min, BIN_X0])
             {
                 return min;
             }
-            if (naubk[max, BIN_X1] <= x)
+            if (m_aBinPoints[max, BIN_X1] <= x)
             {
                 return max;
             }
@@ -1450,13 +1450,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (max < min)
             {
                 // Critical area
-                if (naubk[0, BIN_X0] <= x && x < naubk[max, BIN_X0])
+                if (m_aBinPoints[0, BIN_X0] <= x && x < m_aBinPoints[max, BIN_X0])
                 {
                     min = 0;
                 }
                 else
                 {
-                    max = naubk.GetLength(0) - 1;
+                    max = m_aBinPoints.GetLength(0) - 1;
                 }
             }
             while (min < max)
@@ -1464,7 +1464,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // Rounds the midpoint up so that setting min to n always makes progress and the
                 // loop ends.
                 int n = (min + max + 1) / 2;
-                if (x < naubk[n, BIN_X0])
+                if (x < m_aBinPoints[n, BIN_X0])
                 {
                     max = n - 1;
                 }
@@ -1480,8 +1480,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal virtual void CreateBlockStorage()
         {
-            nauaq = ciSampleBlocksInitCount;
-            naucj = new int[nauaq];
+            m_iBlockCapacity = ciSampleBlocksInitCount;
+            m_aSampleIndex = new int[m_iBlockCapacity];
         }
 
         internal virtual int FindBlockForX(double x, out int blockIndex, out int indexInBlock)
@@ -1504,7 +1504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             double pointsPerPixel = (maxX - minX) / graphWidth;
             int pointsPerPixelInt = (int)pointsPerPixel;
             if (pointsPerPixelInt < 1) pointsPerPixelInt = 1;
-            if (pointsPerPixelInt != naubw) naubw = pointsPerPixelInt;
+            if (pointsPerPixelInt != m_iPointsPerPixel) m_iPointsPerPixel = pointsPerPixelInt;
             return pointsPerPixel;
         }
         internal bool inhwj(double minX, double maxX)
@@ -1521,7 +1521,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             continue;
                         }
                         if ((eventMarker.m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue) &&
-                            ((eventMarker.m_dYValue < natkq.m_dMinimum) || (natkq.m_dMaximum < eventMarker.m_dYValue)))
+                            ((eventMarker.m_dYValue < m_axisY.m_dMinimum) || (m_axisY.m_dMaximum < eventMarker.m_dYValue)))
                         {
                             continue;
                         }
@@ -1540,17 +1540,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal void inhwk(double minX)
         {
-            if (naubk == null) return;
+            if (m_aBinPoints == null) return;
             naubc = true;
-            int lastBin = naubn;
-            if (naubf == naubw)
+            int lastBin = m_iBinIndexActive;
+            if (naubf == m_iPointsPerPixel)
             {
                 lastBin--;
                 if (lastBin < 0)
                 {
-                    if (naubm)
+                    if (m_bBinDataWrapped)
                     {
-                        lastBin = naubq;
+                        lastBin = m_iBinMaxIndex;
                     }
                     else
                     {
@@ -1561,13 +1561,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Counts bins from oldest to newest, adding the array length when the ring has
             // wrapped. For example with 1200 slots, oldest at 1000 and newest at 99, the count is
             // 1200 - 1000 + 99 + 1 = 300.
-            if (naubj <= lastBin)
+            if (m_iBinStartIndexForAllData <= lastBin)
             {
-                naubo = lastBin - naubj + 1;
+                m_iBinCountToRender = lastBin - m_iBinStartIndexForAllData + 1;
             }
             else
             {
-                naubo = naubk.GetLength(0) - naubj + lastBin + 1;
+                m_iBinCountToRender = m_aBinPoints.GetLength(0) - m_iBinStartIndexForAllData + lastBin + 1;
             }
             nauay = mjlpw(minX);
         }
@@ -1576,7 +1576,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             base.FreeDrawData(freeAll);
             if (freeAll)
             {
-                naubk = null;
+                m_aBinPoints = null;
                 naubl = null;
                 if (m_listSeriesEventMarkers != null && 0 < m_listSeriesEventMarkers.Count)
                 {
@@ -1591,8 +1591,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 naucm.Dispose();
                 naucm = null;
             }
-            naucg = true;
-            nauau = nauar;
+            m_bRefreshAllDDFromBlocks = true;
+            m_iFirstNewBlockIndex = m_iStartBlockIndexForAllData;
         }
         internal void inhwl(string operation, bool busy)
         {
@@ -1618,15 +1618,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             nearestIndex = -1;
             nearestSampleXValue = 0;
             nearestSampleYValue = 0;
-            if (natkp == null || natkq == null)
+            if (m_axisX == null || m_axisY == null)
             {
                 return false;
             }
 
             double xValue;
             double yValue;
-            bool tr1 = natkp.CoordToValue(xCoordinate, out xValue, false, true);
-            bool tr2 = natkq.CoordToValue(yCoordinate, out yValue, true);
+            bool tr1 = m_axisX.CoordToValue(xCoordinate, out xValue, false, true);
+            bool tr2 = m_axisY.CoordToValue(yCoordinate, out yValue, true);
             if (!tr1 || !tr2)
             {
                 return false;
@@ -1650,29 +1650,29 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal virtual void inhxt(bool reset = true)
         {
-            lock (naukh)
+            lock (m_lockPointsChanged)
             {
                 if (nauby)
                 {
                     throw new Exception(gtbbp.ljpln(11426));
                 }
                 inhwl(gtbbp.ljpln(11495), true);
-                natwq = 0;
-                naubn = -1;
-                naubj = 0;
-                naubo = 0;
+                m_iActualPointCount = 0;
+                m_iBinIndexActive = -1;
+                m_iBinStartIndexForAllData = 0;
+                m_iBinCountToRender = 0;
                 naubp = 0;
-                naubm = false;
-                nauau = 0;
+                m_bBinDataWrapped = false;
+                m_iFirstNewBlockIndex = 0;
                 nauci = -1;
-                nauar = 0;
-                nauba = 0;
-                naubb = 0;
-                nauat = 0;
-                nauas = 0;
-                nauck.Reset();
-                nauck.PointCount = natwq;
-                nauck.StatDataValid = false;
+                m_iStartBlockIndexForAllData = 0;
+                m_iStartBlockIndexForReader = 0;
+                m_iIndexToBlockStartForReader = 0;
+                m_iBlocksInUseCount = 0;
+                m_iNextBlockAddIndex = 0;
+                m_stat.Reset();
+                m_stat.PointCount = m_iActualPointCount;
+                m_stat.StatDataValid = false;
                 if (reset)
                 {
                     CreateBlockStorage();
@@ -1685,7 +1685,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         internal override long opkac()
         {
-            return natwq;
+            return m_iActualPointCount;
         }
         /// <summary>
         /// Maps the Y axis segment to clip space, where the viewport height spans 2 units. The
@@ -1694,17 +1694,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal virtual void mjlqa(out float offsetY, out float scaleY)
         {
-            natkq.GetGraphSegmentTopAndHeight(out var coordinateMin, out var heightCoord);
-            _ = natkq.Minimum;
-            _ = natkq.Maximum;
+            m_axisY.GetGraphSegmentTopAndHeight(out var coordinateMin, out var heightCoord);
+            _ = m_axisY.Minimum;
+            _ = m_axisY.Maximum;
             // A height below one pixel is treated as one.
             if (heightCoord < 1)
             {
                 heightCoord = 1;
             }
-            scaleY = 2 / natiy.lmtcs;
+            scaleY = 2 / m_chart.lmtcs;
             float dBottomStay = coordinateMin;
-            if (natkq.m_bReversed)
+            if (m_axisY.m_bReversed)
             {
                 scaleY = -scaleY;
             }
@@ -1712,7 +1712,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 dBottomStay += heightCoord;
             }
-            offsetY = 1 - (dBottomStay) / natiy.lmtcs * 2 + (float)(m_dOffset * naucf * scaleY);
+            offsetY = 1 - (dBottomStay) / m_chart.lmtcs * 2 + (float)(m_dOffset * naucf * scaleY);
         }
 
         /// <summary>
@@ -1723,10 +1723,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool grabVisible, out float offsetX, out float scaleX)
         {
             offsetX = 0;
-            float widthRatio = (float)natiy.ibitf() / (float)natiy.lmtct;
+            float widthRatio = (float)m_chart.ibitf() / (float)m_chart.lmtct;
             if (!nauch)
             {
-                scaleX = uwnvn(widthRatio, maxX - minX, natiy.lmtct);
+                scaleX = uwnvn(widthRatio, maxX - minX, m_chart.lmtct);
                 double val = minX, val2 = maxX;
                 if (grabVisible)
                 {
@@ -1742,46 +1742,46 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // One extra sample on each side keeps the lines to off-screen neighbours drawn;
                 // the count is capped at the samples that remain.
                 nauaz = max - min + 2;
-                if (natwq <= min + nauaz - 1)
+                if (m_iActualPointCount <= min + nauaz - 1)
                 {
-                    nauaz = natwq - min;
+                    nauaz = m_iActualPointCount - min;
                 }
                 if (0 < nauaz)
                 {
                     double firstX = uwnwb(min);
-                    float yReference = natiy.lmtkp;
+                    float yReference = m_chart.lmtkp;
                     if (reversedY)
                     {
-                        yReference = natiy.lmtct - natiy.lmtkr;
+                        yReference = m_chart.lmtct - m_chart.lmtkr;
                         scaleX = -scaleX;
                         widthRatio = -widthRatio;
                     }
-                    offsetX = CalculateDeviceX(natiy.lmtct, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
+                    offsetX = CalculateDeviceX(m_chart.lmtct, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
                     return;
                 }
             }
             else
             {
-                scaleX = inhxh(natiy.lmtct);
+                scaleX = inhxh(m_chart.lmtct);
                 if (!naubc) inhwk(minX);
-                if (naubo <= 0) return;
-                double firstBinX = naubk[naubj, 0];
+                if (m_iBinCountToRender <= 0) return;
+                double firstBinX = m_aBinPoints[m_iBinStartIndexForAllData, 0];
                 nauay = 0;
-                nauaz = naubo;
+                nauaz = m_iBinCountToRender;
                 if (grabVisible)
                 {
                     // With visible grabbing two vertices are counted per bin.
                     nauaz *= 2;
                 }
                 double xRange = maxX - minX;
-                float yReference2 = natiy.lmtkp;
+                float yReference2 = m_chart.lmtkp;
                 if (reversedY)
                 {
-                    yReference2 = natiy.lmtct - natiy.lmtkr;
+                    yReference2 = m_chart.lmtct - m_chart.lmtkr;
                     scaleX = -scaleX;
                     widthRatio = -widthRatio;
                 }
-                offsetX = inhxi(natiy.lmtct, widthRatio, yReference2, firstBinX, minX, xRange);
+                offsetX = inhxi(m_chart.lmtct, widthRatio, yReference2, firstBinX, minX, xRange);
             }
         }
         #region --- Internal ---
@@ -1793,7 +1793,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                return m_title.natja;
+                return m_title.m_color;
             }
         }
 
@@ -1811,7 +1811,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal override ColorRD ycqvl()
         {
-            return natja;
+            return m_color;
         }
         #endregion
 
@@ -1825,8 +1825,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal bool inhwm(out double triggerX, int startIndex, int blockIndex,
             double level, double minX, double maxX, TriggeringEdge edge)
         {
-            int nLastCA = naucj[blockIndex];
-            for (int i = startIndex + 1; i < natwq; i++)
+            int nLastCA = m_aSampleIndex[blockIndex];
+            for (int i = startIndex + 1; i < m_iActualPointCount; i++)
             {
                 double dX = uwnwb(i);
                 if (dX < minX)
@@ -1888,8 +1888,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 point2.X, index2, 1, cursorPoint, ref pointFloat, ref bestCA, ref bestIntersectionIndex, ref distance);
             if (0 <= bestCA)
             {
-                natkp.xqrnh((int)pointFloat.X, out double nn, false);
-                natkq.faoyy(pointFloat.Y, out double nn2);
+                m_axisX.xqrnh((int)pointFloat.X, out double nn, false);
+                m_axisY.faoyy(pointFloat.Y, out double nn2);
                 value = new PointDouble2D(nn, nn2);
                 return pointFloat;
             }
@@ -1908,7 +1908,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [System.NonSerialized]
         internal float naubv;
         [System.NonSerialized]
-        internal int naubw;
+        internal int m_iPointsPerPixel;
         [System.NonSerialized]
         internal int naubx = 3;
         [System.NonSerialized]
@@ -1920,7 +1920,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [System.NonSerialized]
         internal double nauca;
         [System.NonSerialized]
-        internal int natwq;
+        internal int m_iActualPointCount;
         [System.NonSerialized]
         internal double naucb = double.MinValue;
         [System.NonSerialized]
@@ -1934,29 +1934,29 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [System.NonSerialized]
         internal bool nauch;
         [System.NonSerialized]
-        internal int[] naucj;
+        internal int[] m_aSampleIndex;
         [System.NonSerialized]
-        internal double[,] naubk;
+        internal double[,] m_aBinPoints;
         [System.NonSerialized]
         internal double[,] naubl;
         [System.NonSerialized]
-        internal bool naubm;
+        internal bool m_bBinDataWrapped;
         [System.NonSerialized]
-        internal int naubn;
+        internal int m_iBinIndexActive;
         [System.NonSerialized]
-        internal int naubo;
+        internal int m_iBinCountToRender;
         [System.NonSerialized]
         internal int naubp;
         [System.NonSerialized]
-        internal int naubq;
+        internal int m_iBinMaxIndex;
         [System.NonSerialized]
         internal int nauci = -1;
         [System.NonSerialized]
-        internal LineSeriesStat nauck;
+        internal LineSeriesStat m_stat;
         [System.NonSerialized]
         internal float naubr = float.MinValue;
         [System.NonSerialized]
-        internal bool naucg = true;
+        internal bool m_bRefreshAllDDFromBlocks = true;
         [System.NonSerialized]
         internal gtanv naucl;
         [System.NonSerialized]
@@ -1975,17 +1975,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         private bool m_bGrabVisible;
         internal double m_dLineWidth = 1;
         [NonSerialized]
-        internal ColorRD natja;
+        internal ColorRD m_color;
         [NonSerialized]
-        internal int nauaq;
+        internal int m_iBlockCapacity;
         [NonSerialized]
-        internal int nauar;
+        internal int m_iStartBlockIndexForAllData;
         [NonSerialized]
-        internal int nauas;
+        internal int m_iNextBlockAddIndex;
         [NonSerialized]
-        internal int nauat;
+        internal int m_iBlocksInUseCount;
         [NonSerialized]
-        internal int nauau;
+        internal int m_iFirstNewBlockIndex;
         [NonSerialized]
         internal int nauav;
         [NonSerialized]
@@ -1997,9 +1997,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [NonSerialized]
         internal int nauaz;
         [NonSerialized]
-        internal int nauba;
+        internal int m_iStartBlockIndexForReader;
         [NonSerialized]
-        internal int naubb;
+        internal int m_iIndexToBlockStartForReader;
         [NonSerialized]
         internal bool naubc;
         [NonSerialized]
@@ -2015,7 +2015,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [NonSerialized]
         internal double naubi = double.NaN;
         [NonSerialized]
-        internal int naubj;
+        internal int m_iBinStartIndexForAllData;
         internal const int ciSampleBlocksInitCount = 1000;
         internal SeriesEventMarkerList m_listSeriesEventMarkers = new SeriesEventMarkerList();
         internal LimitYToSegment m_eLimitYToSegment;
@@ -2037,7 +2037,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         void ILegendBoxItem.whdex(int x, int y, int width, int height,
             bool rebuild, IRenderingEngine engine, Views.LegendBoxBase legendBox)
         {
-            if (!(natiw is ViewXY)) return;
+            if (!(m_owner is ViewXY)) return;
             if (m_bVisible)
             {
                 if (naucl == null || rebuild)
@@ -2047,7 +2047,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         new PointFloat(x, y),
                         new PointFloat(x + width, y)
-                    }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, natja.ivhfw(), gtasd.nkutr, true, false);
+                    }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, m_color.ivhfw(), gtasd.nkutr, true, false);
                 }
                 RectangleRD clientRD = LightningChart.ibiqr(legendBox, false);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
@@ -2062,13 +2062,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         void ILegendBoxItem.whdey(int x, int y, int width, int height,
             ElvaRo.RenderingEngines.Gdi.RenderDeviceGDIPlus graphics, Views.LegendBoxBase legendBox)
         {
-            if (!(natiw is ViewXY)) return;
+            if (!(m_owner is ViewXY)) return;
             if (m_bVisible)
             {
                 LineStyle lineStyle = new LineStyle((IChartNode)null);
                 lineStyle.Width = m_dLineWidth;
                 lineStyle.Pattern = LinePattern.Solid;
-                lineStyle.Color = (System.Drawing.Color)natja;
+                lineStyle.Color = (System.Drawing.Color)m_color;
                 lineStyle.AntiAliasing = LineAntialias.Normal;
                 lineStyle.natjn = gtasd.nkutr;
                 ElvaRo.RenderingEngines.Gdi.DrawDataGdi line = graphics.MakeLegendIconLineDrawData(width, new PointFloat[2]
@@ -2101,19 +2101,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         PointDouble2D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat cursorPoint, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out PointFloat snappedPoint, out float distance)
         {
             distance = float.MaxValue;
-            if (!m_bEnableCursorTracking || !m_bVisible || natwq < 1)
+            if (!m_bEnableCursorTracking || !m_bVisible || m_iActualPointCount < 1)
             {
                 snappedPoint = new PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
             }
             float x = cursorPoint.X;
-            bool bReversed = natkp.m_bReversed;
+            bool bReversed = m_axisX.m_bReversed;
             double xValue;
             // Rounding up on a reversed axis makes truncation pick the pixel on the same side as
             // on a normal axis.
-            natkp.xqrnh(bReversed ? ((int)(x + 1.0)) : ((int)x), out xValue, false);
-            ViewXY viewXY = this.natiw as ViewXY;
-            int segmentIndex = this.natkp.xqrmz(x);
+            m_axisX.xqrnh(bReversed ? ((int)(x + 1.0)) : ((int)x), out xValue, false);
+            ViewXY viewXY = this.m_owner as ViewXY;
+            int segmentIndex = this.m_axisX.xqrmz(x);
             if (segmentIndex < 0)
             {
                 snappedPoint = new PointFloat(float.NaN, float.NaN);
@@ -2121,8 +2121,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             float segmentTop;
             float segmentHeight;
-            this.natkq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-            RectangleRD area = this.natkp.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true).oqoit;
+            this.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+            RectangleRD area = this.m_axisX.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true).oqoit;
             bool bClampY = this.m_eLimitYToSegment != LimitYToSegment.NoClamping;
             if (bClampY)
             {
@@ -2135,12 +2135,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (cursor.m_bSnapToNearestDataPoint)
             {
                 int i = this.FindBlockForX(xValue, out int minIndex, out int minNextIndex);
-                int nextminnext = this.naucj[minIndex];
+                int nextminnext = this.m_aSampleIndex[minIndex];
                 int iBack = i - 1;
                 while (this.TryGetPoint(i, ref minIndex, ref nextminnext, out var pt))
                 {
                     pt.Y += m_dOffset;
-                    var ptCoordDataPoint = viewXY.nihqp(pt.X, pt.Y, segmentTop, segmentHeight, this.natkp, this.natkq);
+                    var ptCoordDataPoint = viewXY.nihqp(pt.X, pt.Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
                     if (!area.cqfcy(ptCoordDataPoint))
                     {
                         i += 1;
@@ -2170,7 +2170,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     var pt = this.uqrxl(iBack);
                     pt.m_Y += m_dOffset;
-                    var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.natkp, this.natkq);
+                    var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
                     if (!area.cqfcy(ptCoordDataPoint))
                     {
                         iBack -= 1;
@@ -2197,14 +2197,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                gtayw valueRange = this.natkp.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true);
+                gtayw valueRange = this.m_axisX.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true);
                 if (valueRange == null)
                 {
                     snappedPoint = new PointFloat(float.NaN, float.NaN);
                     return new PointDouble2D(double.NaN, double.NaN);
                 }
-                int blockIndex = nauar;
-                int lastBin = (this.naubk != null) ? this.naubk.GetLength(0) - 1 : -1;
+                int blockIndex = m_iStartBlockIndexForAllData;
+                int lastBin = (this.m_aBinPoints != null) ? this.m_aBinPoints.GetLength(0) - 1 : -1;
                 int index;
                 int lastIndex;
                 double x1Value, y1Value;
@@ -2215,14 +2215,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     index = this.mjlpw(xValue) - 1;
                     if (index < 0)
                     {
-                        if (this.naubm) index = lastBin;
+                        if (this.m_bBinDataWrapped) index = lastBin;
                         else index = 0;
                     }
-                    lastIndex = naubn;
+                    lastIndex = m_iBinIndexActive;
                     if (index == lastIndex || lastBin == lastIndex)
                     {
-                        x1Value = this.naubk[index, BIN_X0];
-                        y1Value = this.naubk[index, BIN_Y0] + m_dOffset;
+                        x1Value = this.m_aBinPoints[index, BIN_X0];
+                        y1Value = this.m_aBinPoints[index, BIN_Y0] + m_dOffset;
                         opjzg(cursorPoint, ref minDistance, ref ptClosestSnappedDataPoint, ref result, x1Value, y1Value, x1Value, y1Value, valueRange, bClampY, out _, true);
                         snappedPoint = ptClosestSnappedDataPoint;
                         return new PointDouble2D(x1Value, y1Value);
@@ -2232,14 +2232,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     index = this.FindBlockForX(xValue, out blockIndex, out _);
                     if (index < 0) index = 0;
-                    lastIndex = this.natwq - 1;
+                    lastIndex = this.m_iActualPointCount - 1;
                 }
-                int blockStart = this.naucj[blockIndex];
+                int blockStart = this.m_aSampleIndex[blockIndex];
                 PointDouble2D pair;
                 if (this.nauch)
                 {
-                    x1Value = this.naubk[index, BIN_X0];
-                    y1Value = this.naubk[index, BIN_Y0] + m_dOffset;
+                    x1Value = this.m_aBinPoints[index, BIN_X0];
+                    y1Value = this.m_aBinPoints[index, BIN_Y0] + m_dOffset;
                 }
                 else
                 {
@@ -2251,8 +2251,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     x1Value = pair.X;
                     y1Value = pair.Y + m_dOffset;
                 }
-                float x1 = this.natkp.xqrne(x1Value, false, valueRange);
-                float y1 = natkq.faozf(y1Value);
+                float x1 = this.m_axisX.xqrne(x1Value, false, valueRange);
+                float y1 = m_axisY.faozf(y1Value);
                 if (index == lastIndex)
                 {
                     result.X = x1Value;
@@ -2268,12 +2268,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         if (this.nauch)
                         {
                             // On reaching the end of a full ring the walk wraps to slot zero.
-                            if (lastBin <= index && this.naubm)
+                            if (lastBin <= index && this.m_bBinDataWrapped)
                             {
                                 index = 0;
                             }
-                            x2Value = this.naubk[index, BIN_X1];
-                            y2Value = this.naubk[index, BIN_Y1] + m_dOffset;
+                            x2Value = this.m_aBinPoints[index, BIN_X1];
+                            y2Value = this.m_aBinPoints[index, BIN_Y1] + m_dOffset;
                         }
                         else
                         {
@@ -2288,8 +2288,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             break;
                         }
-                        float x2 = this.natkp.xqrne(x2Value, false, valueRange);
-                        float y2 = this.natkq.faozf(y2Value);
+                        float x2 = this.m_axisX.xqrne(x2Value, false, valueRange);
+                        float y2 = this.m_axisY.faozf(y2Value);
                         if (bReversed ? (x2 <= x && x <= x1) : (x1 <= x && x <= x2))
                         {
                             if (x1Value == xValue) // on data point

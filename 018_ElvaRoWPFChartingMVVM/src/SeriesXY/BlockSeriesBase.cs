@@ -75,11 +75,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_blocks = new BLOCKDATATYPE[ciSampleBlocksInitCount];
 
             // Initial items.
-            m_blockIndices = new int[ciSampleBlocksInitCount];
+            m_aSampleIndex = new int[ciSampleBlocksInitCount];
 
             // The cached length must follow the array, because the ring code wraps on this value
             // instead of the array's length.
-            m_iBlocksLength = m_blocks.GetLength(0);
+            m_iBlockCapacity = m_blocks.GetLength(0);
         }
 
         /// <summary>
@@ -97,9 +97,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // The next block is written right after the counted blocks. This assumes the given
             // array is filled from slot 0 without gaps.
-            m_iEndBlock = m_iBlockCount;
+            m_iNextBlockAddIndex = m_iBlocksInUseCount;
             // A null array gives length 0.
-            m_iBlocksLength = (blocks != null) ? blocks.GetLength(0) : 0;
+            m_iBlockCapacity = (blocks != null) ? blocks.GetLength(0) : 0;
         }
 
         /// <summary>
@@ -109,24 +109,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // Counts are rebuilt from scratch. Empty slots are skipped, so offsets count only the
             // points in non-empty blocks, in array order.
-            m_iPointCount = 0;
-            m_iBlockCount = 0;
+            m_iActualPointCount = 0;
+            m_iBlocksInUseCount = 0;
             if (m_blocks != null)
             {
                 // The offset array must match the block array length so it can be indexed by the
                 // same slot numbers.
-                if (m_blockIndices == null || m_blockIndices.Length != m_blocks.GetLength(0))
+                if (m_aSampleIndex == null || m_aSampleIndex.Length != m_blocks.GetLength(0))
                 {
-                    m_blockIndices = new int[m_blocks.GetLength(0)];
+                    m_aSampleIndex = new int[m_blocks.GetLength(0)];
                 }
 
                 for (int iIndex = 0; iIndex < m_blocks.GetLength(0); iIndex++)
                 {
                     if (m_blocks[iIndex] != null)
                     {
-                        m_blockIndices[iIndex] = m_iPointCount;
-                        m_iPointCount += CalculateBlockPointCount(iIndex);
-                        m_iBlockCount++;
+                        m_aSampleIndex[iIndex] = m_iActualPointCount;
+                        m_iActualPointCount += CalculateBlockPointCount(iIndex);
+                        m_iBlocksInUseCount++;
                     }
                 }
             }
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             base.FreeDrawData(assigned);
             // The draw data is reset after the base class frees its part.
-            m_drawData.Reset();
+            m_stat.Reset();
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_bRenderingActive = false;
                 if (GetDataBlockLastPos(BlockCount() - 1, out pointTemp))
                 {
-                    m_drawData.XMax = pointTemp.X;
+                    m_stat.XMax = pointTemp.X;
                 }
                 m_bRenderingActive = bRenderingActive;
             }
@@ -208,6 +208,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             throw new NotImplementedException();
         }
 
+        // Joined from 017's copy of this class (DigitalLineSeries and LiteLineSeries override them).
+        internal virtual double GetBlockLastX(int blockIndex)
+        {
+            throw new NotImplementedException(jjkxj.mudtt(55172));
+        }
+
+        internal virtual int GetOldestBlockPointCount()
+        {
+            throw new NotImplementedException(jjkxj.mudtt(55189));
+        }
+
         /// <summary>
         /// Updates internal states for RemoveMany. Called from RemoveMany.
         /// </summary>
@@ -218,32 +229,32 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Offsets are rebased so the new start block begins at 0. Example: offsets 0, 100, 250
             // with the first block removed become 0, 150 for the remaining blocks.
             int blockIndex = newStartBlock;
-            int zeroIndexOffset = m_blockIndices[blockIndex];
-            for (int i = 0; i < m_iBlockCount; i++)
+            int zeroIndexOffset = m_aSampleIndex[blockIndex];
+            for (int i = 0; i < m_iBlocksInUseCount; i++)
             { // Minimum index will be zero. Cannot be less than zero.
-                m_blockIndices[blockIndex++] -= zeroIndexOffset;
-                if (m_iBlocksLength <= blockIndex)
+                m_aSampleIndex[blockIndex++] -= zeroIndexOffset;
+                if (m_iBlockCapacity <= blockIndex)
                 { // Cycling positions.
                     blockIndex = 0;
                 }
             }
             // Continuing around the ring from the last used block, every unused slot gets index
             // -1.
-            for (int i = m_iBlockCount; i < m_iBlocksLength; i++)
+            for (int i = m_iBlocksInUseCount; i < m_iBlockCapacity; i++)
             { // Rest should be equal to -1.
-                m_blockIndices[blockIndex++] = -1;
-                if (m_iBlocksLength <= blockIndex)
+                m_aSampleIndex[blockIndex++] = -1;
+                if (m_iBlockCapacity <= blockIndex)
                 { // Cycling positions.
                     blockIndex = 0;
                 }
             }
-            m_iStartBlock = newStartBlock;
+            m_iStartBlockIndexForAllData = newStartBlock;
             // The last rendered block restarts at the new start block.
-            m_iLastBlock = m_iStartBlock;
-            m_iPointCount -= removedPointCount;
+            m_iLastBlock = m_iStartBlockIndexForAllData;
+            m_iActualPointCount -= removedPointCount;
 
             m_bReset = true;
-            m_drawData.PointCount = m_iPointCount;
+            m_stat.PointCount = m_iActualPointCount;
 
             // The buffer offset moves back by the removed points. If it falls below zero, -1 marks
             // that there is no buffered position.
@@ -263,10 +274,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             // Keep also other indexes synced...
-            m_iLastBlockStopX = m_iStartBlock;
+            m_iLastBlockStopX = m_iStartBlockIndexForAllData;
             // The X-stop tracking is reset to the new start block and its offset, which is 0 after
             // rebasing.
-            m_iLastBlockStopXindex = m_blockIndices[m_iLastBlockStopX];
+            m_iLastBlockStopXindex = m_aSampleIndex[m_iLastBlockStopX];
         }
 
         /// <summary>
@@ -289,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (block == null || GetBlockDataPointCount(block) == 0)
             {
                 // Null or empty blocks are ignored, and the point count stays the same.
-                return m_iPointCount;
+                return m_iActualPointCount;
             }
             lock (m_oPointCountLock)
             {
@@ -301,28 +312,28 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 TraceSection("blockadd1", true);
 
-                m_iBlockCount++;
+                m_iBlocksInUseCount++;
                 // The slot after the previous array end, where blocks moved out of the
                 // wrapped-around front are placed if the array grows.
-                int iBlockIndex = m_iBlocksLength;
+                int iBlockIndex = m_iBlockCapacity;
                 bool extendArray = false;
 
                 // BLOCKArray extension test.
-                if (m_iBlocksLength < m_iBlockCount)
+                if (m_iBlockCapacity < m_iBlocksInUseCount)
                 {   // Array resize, if block count exceeds the block array size.
                     // Growing by ciSampleBlocksInitCount slots at the end. The ring is then made
                     // contiguous again by moving the blocks stored before m_iStartBlock behind the
                     // old end. Example: with length 4, start 2 and all slots full, adding a block
                     // resizes to 8 and moves slots 0 and 1 to slots 4 and 5.
                     extendArray = true;
-                    m_iBlocksLength += ciSampleBlocksInitCount;
-                    Array.Resize(ref m_blocks, m_iBlocksLength);
-                    Array.Resize(ref m_blockIndices, m_iBlocksLength);
+                    m_iBlockCapacity += ciSampleBlocksInitCount;
+                    Array.Resize(ref m_blocks, m_iBlockCapacity);
+                    Array.Resize(ref m_aSampleIndex, m_iBlockCapacity);
 
                     // Move the blocks before the start behind the previous end of the array.
-                    for (int i = 0; i <= m_iStartBlock - 1; i++)
+                    for (int i = 0; i <= m_iStartBlockIndexForAllData - 1; i++)
                     {
-                        if (m_iBlocksLength <= iBlockIndex)
+                        if (m_iBlockCapacity <= iBlockIndex)
                         {
                             iBlockIndex = 0;
                         }
@@ -335,71 +346,71 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             break;
                         }
                         m_blocks[iBlockIndex] = m_blocks[i];
-                        m_blockIndices[iBlockIndex] = m_blockIndices[i];
+                        m_aSampleIndex[iBlockIndex] = m_aSampleIndex[i];
                         iBlockIndex++;
                         // Vacated slots are set back to empty with index -1, the same state
                         // OnDataRemoved gives unused slots.
                         m_blocks[i] = default(BLOCKDATATYPE);
-                        m_blockIndices[i] = -1;
+                        m_aSampleIndex[i] = -1;
                     }
 
                     // Update other indexes...
-                    if (m_iEndBlock <= m_iStartBlock)
+                    if (m_iNextBlockAddIndex <= m_iStartBlockIndexForAllData)
                     {
-                        m_iEndBlock += m_iBlocksLength - ciSampleBlocksInitCount;
-                        if (m_iBlocksLength <= m_iEndBlock)
+                        m_iNextBlockAddIndex += m_iBlockCapacity - ciSampleBlocksInitCount;
+                        if (m_iBlockCapacity <= m_iNextBlockAddIndex)
                         {
-                            m_iEndBlock %= m_iBlocksLength;
+                            m_iNextBlockAddIndex %= m_iBlockCapacity;
                         }
                     }
                     // The X-stop block is kept in step with the moved blocks in the same way as
                     // the end block.
-                    if (m_iLastBlockStopX < m_iStartBlock)
+                    if (m_iLastBlockStopX < m_iStartBlockIndexForAllData)
                     {
-                        m_iLastBlockStopX += m_iBlocksLength - ciSampleBlocksInitCount;
-                        if (m_iBlocksLength <= m_iLastBlockStopX)
+                        m_iLastBlockStopX += m_iBlockCapacity - ciSampleBlocksInitCount;
+                        if (m_iBlockCapacity <= m_iLastBlockStopX)
                         {
-                            m_iLastBlockStopX %= m_iBlocksLength;
+                            m_iLastBlockStopX %= m_iBlockCapacity;
                         }
                     }
-                    if ((m_iLastBlock < m_iStartBlock) && (ciSampleBlocksInitCount < (m_iBlocksLength - ciSampleBlocksInitCount)))
+                    if ((m_iLastBlock < m_iStartBlockIndexForAllData) && (ciSampleBlocksInitCount < (m_iBlockCapacity - ciSampleBlocksInitCount)))
                     {
-                        m_iLastBlock += m_iBlocksLength - ciSampleBlocksInitCount;
-                        if (m_iBlocksLength <= m_iLastBlock)
+                        m_iLastBlock += m_iBlockCapacity - ciSampleBlocksInitCount;
+                        if (m_iBlockCapacity <= m_iLastBlock)
                         {
-                            m_iLastBlock %= m_iBlocksLength;
+                            m_iLastBlock %= m_iBlockCapacity;
                         }
                     }
                 }
                 // The end index wraps to slot 0 when it reaches the array length, which keeps the
                 // storage circular.
-                if (m_iEndBlock == m_iBlocksLength)
+                if (m_iNextBlockAddIndex == m_iBlockCapacity)
                 {
-                    m_iEndBlock = 0;
+                    m_iNextBlockAddIndex = 0;
                 }
 
                 // An occupied target slot means the ring is full at this position. The block is
                 // not stored and -1 is returned.
-                if (m_blocks[m_iEndBlock] != null)
+                if (m_blocks[m_iNextBlockAddIndex] != null)
                 {
                     // BLOCK is not NULL.
                     return -1;
                 }
-                m_blocks[m_iEndBlock] = block;
+                m_blocks[m_iNextBlockAddIndex] = block;
 
                 // Block beginning index.
-                m_blockIndices[m_iEndBlock++] = m_iPointCount;
+                m_aSampleIndex[m_iNextBlockAddIndex++] = m_iActualPointCount;
 
                 // Reaching the start again while free slots remain is only logged. No shifting is
                 // done here.
-                if (m_iEndBlock == m_iStartBlock && m_iBlockCount < m_iBlocksLength)
+                if (m_iNextBlockAddIndex == m_iStartBlockIndexForAllData && m_iBlocksInUseCount < m_iBlockCapacity)
                 {
                     string currTime = DateTime.Now.ToString();
-                    Console.WriteLine(currTime + ", round done, extendArray: " + extendArray.ToString() + ", curStartBlock: " + m_iEndBlock.ToString() + ", curEndBlock: " + m_iStartBlock.ToString() + ", m_BlockCount: " + m_iBlockCount.ToString() + ", blocksLength: " + m_iBlocksLength.ToString() + ". Not shifting!");
+                    Console.WriteLine(currTime + ", round done, extendArray: " + extendArray.ToString() + ", curStartBlock: " + m_iNextBlockAddIndex.ToString() + ", curEndBlock: " + m_iStartBlockIndexForAllData.ToString() + ", m_BlockCount: " + m_iBlocksInUseCount.ToString() + ", blocksLength: " + m_iBlockCapacity.ToString() + ". Not shifting!");
                 }
 
                 // Recalculate PointCount.
-                m_iPointCount += GetBlockDataPointCount(block);
+                m_iActualPointCount += GetBlockDataPointCount(block);
 
                 // Must run after m_iPointCount includes the new block, so the last block's final X
                 // becomes the draw data maximum.
@@ -417,7 +428,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 SetLastPointIndexes();
                 TraceSection("blockadd1", false);
-                m_drawData.Reset();
+                m_stat.Reset();
             }
 
             // The view notification is sent after the lock is released.
@@ -425,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 NotifyViewUpdated(this, this, 0u, "");
             }
-            return m_iPointCount;
+            return m_iActualPointCount;
         }
 
         /// <summary>
@@ -439,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // the data, which breaks in the debugger.
             bool isNext = m_blocks[0] != null;
             int breaks = 0;
-            for (int i = 1; i < m_iBlocksLength; i++)
+            for (int i = 1; i < m_iBlockCapacity; i++)
             {
                 if (m_blocks[i] != null)
                 {
@@ -473,14 +484,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // The number of non-empty slots must equal m_iBlockCount. A mismatch breaks in the
             // debugger.
             int count = 0;
-            for (int i = 0; i < m_iBlocksLength; i++)
+            for (int i = 0; i < m_iBlockCapacity; i++)
             {
                 if (m_blocks[i] != null)
                 {
                     count++;
                 }
             }
-            if (count != m_iBlockCount)
+            if (count != m_iBlocksInUseCount)
             {
                 System.Diagnostics.Debugger.Break();
             }
@@ -515,9 +526,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 TraceSection("RemoveMany", true);
                 if (0 < noOfPoints)
                 {
-                    int block = m_iStartBlock;
+                    int block = m_iStartBlockIndexForAllData;
                     int removedPointCount = 0;
-                    int blockCount = m_iBlockCount;
+                    int blockCount = m_iBlocksInUseCount;
                     double dataStopX;
                     // Only whole blocks are removed. A block larger than the remaining count stops
                     // the loop and stays intact. Example: removing 150 points from blocks of 100
@@ -535,16 +546,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             else
                             {
                                 m_blocks[block] = default(BLOCKDATATYPE);
-                                m_blockIndices[block] = -1;
+                                m_aSampleIndex[block] = -1;
 
                                 // One block less to count with.
-                                m_iBlockCount--;
+                                m_iBlocksInUseCount--;
                                 removedPointCount += blockPointCount;
                                 noOfPoints -= blockPointCount;
 
                                 // Try next block
                                 block++;
-                                if (block == m_iBlocksLength)
+                                if (block == m_iBlockCapacity)
                                 {
                                     block = 0;
                                 }
@@ -553,24 +564,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         else
                         {
                             // No more data: reset to empty.
-                            m_iBlockCount = 0;
+                            m_iBlocksInUseCount = 0;
                             block = 0;
-                            m_iEndBlock = 0;
-                            removedPointCount = m_iPointCount;
+                            m_iNextBlockAddIndex = 0;
+                            removedPointCount = m_iActualPointCount;
                             m_iBufferOffsetStart = -1;
                             m_dRemoveX = x;
                             break;
                         }
                         // Coming back to the start block means one full circle is done, so the
                         // loop stops.
-                        if (block == m_iStartBlock)
+                        if (block == m_iStartBlockIndexForAllData)
                         {
                             break;
                         }
                     }
                     // If the block count did not change, nothing was removed and no indexes are
                     // touched.
-                    if (blockCount == m_iBlockCount)
+                    if (blockCount == m_iBlocksInUseCount)
                     {
                         TraceSection("RemoveMany", false);
                         return;
@@ -599,7 +610,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 throw new ObjectDisposedException("BlockSeriesBase", "Tried to access disposed object BlockSeriesBase.");
             }
-            return m_iPointCount;
+            return m_iActualPointCount;
         }
     }
 

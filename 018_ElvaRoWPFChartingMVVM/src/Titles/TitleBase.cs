@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// <summary>
         /// Title color.
         /// </summary>
-        internal Color m_colorUI;
+        internal System.Windows.Media.Color m_colorUI;
         /// <summary>
         /// Text to display.
         /// </summary>

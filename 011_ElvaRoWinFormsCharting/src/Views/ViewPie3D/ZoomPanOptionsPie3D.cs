@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		/// <returns>	True if a range was found. </returns>
 		public bool GetAutoFitRange(out PointDouble3D minimum, out PointDouble3D maximum)
 		{
-			if (nvjep == null)
+			if (m_Parent == null)
 			{
 				// With no owner the range is inverted (minimum MaxValue, maximum MinValue), so any
 				// later Min/Max merge against it takes the other operand.

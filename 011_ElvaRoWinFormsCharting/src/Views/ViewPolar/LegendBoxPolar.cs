@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			get { return m_colorCategoryUI; }
 			set
 			{
-				ChartTools.SetColor(ref m_colorCategoryUI, value, ref m_colorCategoryLog);
+				ChartTools.AssignColorUI(ref m_colorCategoryUI, value, ref m_colorCategoryLog);
 				ExecPropertyChanged(this, this, JustDrawType.None, "");
 			}
 		}

@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// Color.
         /// </summary>
         [System.ComponentModel.Description("Color.")]
-        public System.Drawing.Color Color { get { return m_colorUI; } set { ChartTools.SetColor(ref m_colorUI, value, ref m_c); ExecPropertyChanged(this, this, 0, ""); } }
+        public System.Drawing.Color Color { get { return m_colorUI; } set { ChartTools.AssignColorUI(ref m_colorUI, value, ref m_c); ExecPropertyChanged(this, this, 0, ""); } }
 
         /// <summary>
         /// Y line direction.

@@ -31,6 +31,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 		internal AlignmentInVerticalMargin m_alignmentInVerticalMargin = ElvaRo.WPF.ChartingMVVM.AlignmentInVerticalMargin.Center;
 
+		[NonSerialized]
+		internal LegendBoxXYLayoutResult m_layoutResult;
+
 		/// <summary>
 		/// Handlers are not serialized, so a deserialized legend starts with no subscribers.
 		/// </summary>

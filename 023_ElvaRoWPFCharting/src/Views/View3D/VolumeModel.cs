@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         }
                        else if (m_vmImage != null)
                         {
-                            m_Chart.m_rd.ReloadVolumeModelImage(m_vmImage, m_imgData, m_width, m_height, m_amountOfSlices);
+                            m_Chart.m_rd.UpdateVolume(m_vmImage, m_imgData, m_width, m_height, m_amountOfSlices);
                         }
                         else
                         {
@@ -695,16 +695,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // All render options are pushed on every draw, not only when the
                     // options-changed flag is set, so the GPU side always mirrors the current
                     // property values.
-                    m_Chart.m_rd.SetVolumeModelSamplingOptions(m_vmImage, m_samplingRateOptions.m_enabled, m_samplingRateOptions.m_manualSamplingRate,m_samplingRateOptions.m_targetFPS, m_samplingRateOptions.SamplingRateRange.Start, m_samplingRateOptions.SamplingRateRange.End,m_samplingRateOptions.m_inerthness);
-                    m_Chart.m_rd.SetVolumeModelBrightness(m_vmImage, (float)m_brightness.m_dR, (float)m_brightness.m_dG, (float)m_brightness.m_dB);
-                    m_Chart.m_rd.SetVolumeModelRayFunction(m_vmImage, m_rayFunction);
-                    m_Chart.m_rd.SetVolumeModelDarkness(m_vmImage, (float)m_darkness.m_dR, (float)m_darkness.m_dG, (float)m_darkness.m_dB);
-                    m_Chart.m_rd.SetVolumeModelSliceRange(m_vmImage, (float)m_sliceRange.m_min.m_dX, (float)m_sliceRange.m_min.m_dY, (float)m_sliceRange.m_min.m_dZ, (float)m_sliceRange.m_max.m_dX, (float)m_sliceRange.m_max.m_dY, (float)m_sliceRange.m_max.m_dZ);
-                    m_Chart.m_rd.SetVolumeModelThresholdRange(m_vmImage, (float)m_threshold.m_min.m_dR, (float)m_threshold.m_min.m_dG, (float)m_threshold.m_min.m_dB, (float)m_threshold.m_max.m_dR, (float)m_threshold.m_max.m_dG, (float)m_threshold.m_max.m_dB);
-                    m_Chart.m_rd.SetVolumeModelClipRange(m_vmImage, (float)m_ColorRangeToClip.m_min.m_dR, (float)m_ColorRangeToClip.m_min.m_dG, (float)m_ColorRangeToClip.m_min.m_dB, (float)m_ColorRangeToClip.m_max.m_dR, (float)m_ColorRangeToClip.m_max.m_dG, (float)m_ColorRangeToClip.m_max.m_dB,m_ClipColorRange);
-                    m_Chart.m_rd.SetVolumeModelOpacity(m_vmImage, m_opacity);
-                    m_Chart.m_rd.SetVolumeModelSmoothness(m_vmImage, m_smoothness);
-                    m_Chart.m_rd.SetVolumeModelEmptySpaceSkipping(m_vmImage, m_emptySpaceSkipping);
+                    m_Chart.m_rd.UpdateVolumeSamplingRateOptions(m_vmImage, m_samplingRateOptions.m_enabled, m_samplingRateOptions.m_manualSamplingRate,m_samplingRateOptions.m_targetFPS, m_samplingRateOptions.SamplingRateRange.Start, m_samplingRateOptions.SamplingRateRange.End,m_samplingRateOptions.m_inerthness);
+                    m_Chart.m_rd.UpdateVolumeBrtightness(m_vmImage, (float)m_brightness.m_dR, (float)m_brightness.m_dG, (float)m_brightness.m_dB);
+                    m_Chart.m_rd.UpdateVolumeRayFunction(m_vmImage, m_rayFunction);
+                    m_Chart.m_rd.UpdateVolumeDarkness(m_vmImage, (float)m_darkness.m_dR, (float)m_darkness.m_dG, (float)m_darkness.m_dB);
+                    m_Chart.m_rd.UpdateVolumeSliceRange(m_vmImage, (float)m_sliceRange.m_min.m_dX, (float)m_sliceRange.m_min.m_dY, (float)m_sliceRange.m_min.m_dZ, (float)m_sliceRange.m_max.m_dX, (float)m_sliceRange.m_max.m_dY, (float)m_sliceRange.m_max.m_dZ);
+                    m_Chart.m_rd.UpdateVolumeThreashold(m_vmImage, (float)m_threshold.m_min.m_dR, (float)m_threshold.m_min.m_dG, (float)m_threshold.m_min.m_dB, (float)m_threshold.m_max.m_dR, (float)m_threshold.m_max.m_dG, (float)m_threshold.m_max.m_dB);
+                    m_Chart.m_rd.UpdateColorToClip(m_vmImage, (float)m_ColorRangeToClip.m_min.m_dR, (float)m_ColorRangeToClip.m_min.m_dG, (float)m_ColorRangeToClip.m_min.m_dB, (float)m_ColorRangeToClip.m_max.m_dR, (float)m_ColorRangeToClip.m_max.m_dG, (float)m_ColorRangeToClip.m_max.m_dB,m_ClipColorRange);
+                    m_Chart.m_rd.UpdateVolumeOpacity(m_vmImage, m_opacity);
+                    m_Chart.m_rd.UpdateVolumeSmoothness(m_vmImage, m_smoothness);
+                    m_Chart.m_rd.UpdateVolumeEmptySpaceSkippingSamplingRate(m_vmImage, m_emptySpaceSkipping);
                 }
                 catch (Exception e)
                 {

@@ -964,7 +964,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 					rjtfc = new PointInt(iMouseX, iMouseY);
 
 					m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
-					m_vPanZoomStartCamLocation = m_camera.rjsta;
+					m_vPanZoomStartCamLocation = m_camera.cameraLocation;
 					rjtff = m_camera.rjssy;
 					rjtfg = m_camera.rjstb;
 
@@ -980,7 +980,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 					rjtfc = new PointInt(iMouseX, iMouseY);
 
 					m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
-					m_vPanZoomStartCamLocation = m_camera.rjsta;
+					m_vPanZoomStartCamLocation = m_camera.cameraLocation;
 					rjtff = m_camera.rjssy;
 					rjtfg = m_camera.rjstb;
 				}

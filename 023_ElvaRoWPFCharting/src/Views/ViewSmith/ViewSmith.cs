@@ -761,12 +761,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                 ii.m_iRowMaxWidth = (int)ii.m_fRowH + 4;
                 ii.m_iCols = len;
                 ii.m_iRows = 1;
-                if (ii.m_iRowMaxWidth * len > chart.ClientWidth &&
+                if (ii.m_iRowMaxWidth * len > chart.rbixd &&
                     (box.m_layout == LegendBoxLayout.HorizontalRowSpan ))
                 {
                     // Rows are the total width over client width, rounded up; for example 10 items
                     // of 50 px in 200 px give ceil(500/200) = 3 rows.
-                    ii.m_iRows = (int)Math.Ceiling(ii.m_iRowMaxWidth * (float)len / chart.ClientWidth);
+                    ii.m_iRows = (int)Math.Ceiling(ii.m_iRowMaxWidth * (float)len / chart.rbixd);
                     if (ii.m_iRows > len)
                         ii.m_iRows = len;
                     // Columns are items per row rounded down, and rows grow until all items fit:
@@ -798,11 +798,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                     // Row count is the summed column width over one column width; int division
                     // drops any remainder.
                     ii.m_iRows = (int)(len / (float)ii.m_iColW);
-                    if (len > chart.ClientHeight && box.m_layout == LegendBoxLayout.VerticalColumnSpan)
+                    if (len > chart.rbixc && box.m_layout == LegendBoxLayout.VerticalColumnSpan)
                     {
                         // Columns are the total length over client height, rounded up, and grow
                         // until rows by columns covers every item.
-                        ii.m_iCols = (int)Math.Ceiling(len / (float)chart.ClientHeight);
+                        ii.m_iCols = (int)Math.Ceiling(len / (float)chart.rbixc);
                         ii.m_iRows = (int)(len / (float)ii.m_iCols / ii.m_iColW);
                         if (0 < ii.m_iRows)
                             while (ii.m_iCols * ii.m_iRows < len / ii.m_iColW)

@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (null != annotation.m_fill && null != annotation.m_fill.m_bitmapFill)
                 {
-                    annotation.m_fill.m_bitmapFill.rjokw();
+                    annotation.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (null != axisX.m_title && null != axisX.m_title.m_fill && null != axisX.m_title.m_fill.m_bitmapFill)
                 {
-                    axisX.m_title.m_fill.m_bitmapFill.rjokw();
+                    axisX.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (null != axisY.m_title && null != axisY.m_title.m_fill && null != axisY.m_title.m_fill.m_bitmapFill)
                 {
-                    axisY.m_title.m_fill.m_bitmapFill.rjokw();
+                    axisY.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -376,12 +376,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (null != band.m_fill && null != band.m_fill.m_bitmapFill)
                 {
-                    band.m_fill.m_bitmapFill.rjokw();
+                    band.m_fill.m_bitmapFill.DisposeTexture();
                 }
 
                 if (null != band.m_title && null != band.m_title.m_fill && null != band.m_title.m_fill.m_bitmapFill)
                 {
-                    band.m_title.m_fill.m_bitmapFill.rjokw();
+                    band.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (null != areaSeries.m_title && null != areaSeries.m_title.m_fill &&
                     null != areaSeries.m_title.m_fill.m_bitmapFill)
                 {
-                    areaSeries.m_title.m_fill.m_bitmapFill.rjokw();
+                    areaSeries.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -408,13 +408,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (null != barSeries.m_fill && null != barSeries.m_fill.m_bitmapFill)
                 {
-                    barSeries.m_fill.m_bitmapFill.rjokw();
+                    barSeries.m_fill.m_bitmapFill.DisposeTexture();
                 }
 
                 if (null != barSeries.m_title && null != barSeries.m_title.m_fill &&
                     null != barSeries.m_title.m_fill.m_bitmapFill)
                 {
-                    barSeries.m_title.m_fill.m_bitmapFill.rjokw();
+                    barSeries.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (null != constantLineSeries.m_title && null != constantLineSeries.m_title.m_fill &&
                     null != constantLineSeries.m_title.m_fill.m_bitmapFill)
                 {
-                    constantLineSeries.m_title.m_fill.m_bitmapFill.rjokw();
+                    constantLineSeries.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (null != freeformLineSeries.m_title && null != freeformLineSeries.m_title.m_fill &&
                     null != freeformLineSeries.m_title.m_fill.m_bitmapFill)
                 {
-                    freeformLineSeries.m_title.m_fill.m_bitmapFill.rjokw();
+                    freeformLineSeries.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (null != hiLoSeries.m_title && null != hiLoSeries.m_title.m_fill &&
                     null != hiLoSeries.m_title.m_fill.m_bitmapFill)
                 {
-                    hiLoSeries.m_title.m_fill.m_bitmapFill.rjokw();
+                    hiLoSeries.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (null != intensityGridSeries.m_title && null != intensityGridSeries.m_title.m_fill
                     && null != intensityGridSeries.m_title.m_fill.m_bitmapFill)
                 {
-                    intensityGridSeries.m_title.m_fill.m_bitmapFill.rjokw();
+                    intensityGridSeries.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (null != intensitySeries.m_title && null != intensitySeries.m_title.m_fill &&
                     null != intensitySeries.m_title.m_fill.m_bitmapFill)
                 {
-                    intensitySeries.m_title.m_fill.m_bitmapFill.rjokw();
+                    intensitySeries.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (null != lineCollection.m_title && null != lineCollection.m_title.m_fill &&
                     null != lineCollection.m_title.m_fill.m_bitmapFill)
                 {
-                    lineCollection.m_title.m_fill.m_bitmapFill.rjokw();
+                    lineCollection.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (null != lineSeries.m_title && null != lineSeries.m_title.m_fill &&
                     null != lineSeries.m_title.m_fill.m_bitmapFill)
                 {
-                    lineSeries.m_title.m_fill.m_bitmapFill.rjokw();
+                    lineSeries.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -485,13 +485,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 if (null != polygonSeries.m_fill && null != polygonSeries.m_fill.m_bitmapFill)
                 {
-                    polygonSeries.m_fill.m_bitmapFill.rjokw();
+                    polygonSeries.m_fill.m_bitmapFill.DisposeTexture();
                 }
 
                 if (null != polygonSeries.m_title && null != polygonSeries.m_title.m_fill &&
                     null != polygonSeries.m_title.m_fill.m_bitmapFill)
                 {
-                    polygonSeries.m_title.m_fill.m_bitmapFill.rjokw();
+                    polygonSeries.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -500,7 +500,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (null != fastLineSeries.m_title && null != fastLineSeries.m_title.m_fill &&
                     null != fastLineSeries.m_title.m_fill.m_bitmapFill)
                 {
-                    fastLineSeries.m_title.m_fill.m_bitmapFill.rjokw();
+                    fastLineSeries.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
 
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 if (null != sampleDataStockStickSeries.m_title && null != sampleDataStockStickSeries.m_title.m_fill &&
                     null != sampleDataStockStickSeries.m_title.m_fill.m_bitmapFill)
                 {
-                    sampleDataStockStickSeries.m_title.m_fill.m_bitmapFill.rjokw();
+                    sampleDataStockStickSeries.m_title.m_fill.m_bitmapFill.DisposeTexture();
                 }
             }
         }

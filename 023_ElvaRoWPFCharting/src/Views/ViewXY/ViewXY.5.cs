@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         if (series.FstateMouseOver == UserInteractiveObject.InteractionState.Drag)
                         {
                             // Series is being dragged over the axis.
-                            if (axisX.m_bAllowSeriesDragDrop && axisX.FdropZoneState == AxisXYBase.DropZoneState.Over && axisX != series.FaxisX)
+                            if (axisX.m_bAllowSeriesDragDrop && axisX.FdropZoneState == AxisXYBase.DropZoneState.Over && axisX != series.m_axisX)
                                 dropAllowed = true;
                             else
                                 dropForbidden = true;
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                                         for (int n = 0; n < nn; n++)
                                         {
-                                            if (m_Chart.m_rd.IsPointOverRenderDataXY(l.m_lineData[n], x, y)
+                                            if (m_Chart.m_rd.IsMouseOverDrawData(l.m_lineData[n], x, y)
                                                 && map.m_aLayers[i] != null)
                                             {
                                                 map.m_mouseOverMapItem = l;
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                                             if (r.Left <= x && x <= r.Right && r.Top <= y && y <= r.Bottom)
                                             {
-                                                if (m_Chart.m_rd.IsPointOverRenderDataXY(region.m_renderShape, x, y)
+                                                if (m_Chart.m_rd.IsMouseOverDrawData(region.m_renderShape, x, y)
                                                     && map.m_aLayers[i] != null)
                                                 {
                                                     map.m_mouseOverMapItem = region;

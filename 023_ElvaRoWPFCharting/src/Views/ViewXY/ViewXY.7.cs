@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         private void handleFreeZoomLock()
         {
-            if (Utils.Convert.IsWeakReferenceAlive(m_Chart, false))
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
                 if (rjsev)
                 {
@@ -676,8 +676,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             // The graph area is the control size less the margins and two more pixels. A zero
             // height here gives an infinite ratio.
-            double actualGraphWidth = m_Chart.m_iActualWidth - m_iMarginLeft - m_iMarginRight - 2;
-            double actualGraphHeight = m_Chart.m_iActualHeight - m_iMarginTop - m_iMarginBottom - 2;
+            double actualGraphWidth = m_Chart.rbixd - m_iMarginLeft - m_iMarginRight - 2;
+            double actualGraphHeight = m_Chart.rbixc - m_iMarginTop - m_iMarginBottom - 2;
             double xyGraphAspectRatio = actualGraphWidth / actualGraphHeight;
 
             double rectWidth = rectRight - rectLeft;
@@ -844,15 +844,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     rectBottom = rectTop + (int)rectHeight;
                 }
 
-                if ((m_Chart.m_iActualWidth - m_iMarginRight - 1) < rectRight)
+                if ((m_Chart.rbixd - m_iMarginRight - 1) < rectRight)
                 {
-                    rectRight = m_Chart.m_iActualWidth - m_iMarginRight - 1;
+                    rectRight = m_Chart.rbixd - m_iMarginRight - 1;
                     rectLeft = rectRight - (int)rectWidth;
                 }
 
-                if ((m_Chart.m_iActualHeight - m_iMarginBottom - 1) < rectBottom)
+                if ((m_Chart.rbixc - m_iMarginBottom - 1) < rectBottom)
                 {
-                    rectBottom = m_Chart.m_iActualHeight - m_iMarginBottom - 1;
+                    rectBottom = m_Chart.rbixc - m_iMarginBottom - 1;
                     rectTop = rectBottom - (int)rectHeight;
                 }
             }
@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         [Description("Zooms in by factor.")]
         public void ZoomByFactor(PointInt zoomCenterCoord, double zoomFactor, bool zoomX, bool zoomY, bool UseDIP = true)
         {
-            if (Utils.Convert.IsWeakReferenceAlive(m_Chart, false))
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
                 m_Chart.Lock();
             }

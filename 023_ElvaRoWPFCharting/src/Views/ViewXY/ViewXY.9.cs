@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					}
 					else if (oReporter is BarSeries)
 					{
-						FreeBarDrawData();
+						FreeDrawData();
 					}
 					else if (oReporter is Band)
 					{
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			}
 			else if (oReporter is BarViewOptions)
 			{
-				FreeBarDrawData();
+				FreeDrawData();
 			}
 			else if (oReporter is LegendBoxBase)
 			{
@@ -886,7 +886,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 			InvalidateCachedMargins();
 			this.ResetAxisBarOffsets();
-			this.FreeBarDrawData();
+			this.FreeDrawData();
 			this.FreeAllLegendBoxIconData();
 			this.AdjustMargins(false);
 			this.rjsio(Annotations.AnnotationAxisInvalidationType.Reset);

@@ -84,6 +84,8 @@ namespace ElvaRo.WinForms.Charting
 		internal bool m_bDraggedByUser;
 		internal int m_iMouseMoveOffsetFromDownX;
 		internal int m_iMouseMoveOffsetFromDownY;
+		// The polar axis of a polar item (016 DraggableObject.m_axisPolar).
+		internal Axes.AxisPolar m_axisPolar = null;
 		[NonSerialized]
 		internal AxisX m_ownerAxisX;
 

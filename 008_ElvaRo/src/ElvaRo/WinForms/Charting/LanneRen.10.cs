@@ -419,12 +419,12 @@ namespace ElvaRo.WinForms.Charting
 
 		private int CompareRectanglesByDistance(Rectangle3D first, Rectangle3D second)
 		{
-			float x = first.m_xAxis.cakwa(first.m_center.X, this.m_view3D.m_dimensions.m_dWidth);
-			float y = first.m_yAxis.cakwa(first.m_center.Y, this.m_view3D.m_dimensions.m_dHeight);
-			float z = first.m_zAxis.cakwa(first.m_center.Z, this.m_view3D.m_dimensions.m_dDepth);
-			float x2 = second.m_xAxis.cakwa(second.m_center.X, this.m_view3D.m_dimensions.m_dWidth);
-			float y2 = second.m_yAxis.cakwa(second.m_center.Y, this.m_view3D.m_dimensions.m_dHeight);
-			float z2 = second.m_zAxis.cakwa(second.m_center.Z, this.m_view3D.m_dimensions.m_dDepth);
+			float x = first.m_xAxis.AxisValueToCoord(first.m_center.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y = first.m_yAxis.AxisValueToCoord(first.m_center.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z = first.m_zAxis.AxisValueToCoord(first.m_center.Z, this.m_view3D.m_dimensions.m_dDepth);
+			float x2 = second.m_xAxis.AxisValueToCoord(second.m_center.X, this.m_view3D.m_dimensions.m_dWidth);
+			float y2 = second.m_yAxis.AxisValueToCoord(second.m_center.Y, this.m_view3D.m_dimensions.m_dHeight);
+			float z2 = second.m_zAxis.AxisValueToCoord(second.m_center.Z, this.m_view3D.m_dimensions.m_dDepth);
 			SharpDX.Vector3 firstPosition = new SharpDX.Vector3(x, y, z);
 			SharpDX.Vector3 secondPosition = new SharpDX.Vector3(x2, y2, z2);
 			float firstDistance = SharpDX.Vector3.Distance(this.m_view3D.m_camera.relativeViewPos, firstPosition);
@@ -687,7 +687,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						annotation3DBase.wpahl();
 					}
-					if (annotation3DBase.m_eTargetCrosshair == TargetCrossHair.On || (annotation3DBase.m_eTargetCrosshair == TargetCrossHair.Auto && ((annotation3DBase.natjs && annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver) || annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Drag || annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Selected || annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Release)))
+					if (annotation3DBase.m_eTargetCrosshair == TargetCrossHair.On || (annotation3DBase.m_eTargetCrosshair == TargetCrossHair.Auto && ((annotation3DBase.m_bSelected && annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver) || annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Drag || annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Selected || annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Release)))
 					{
 						// The crosshair is drawn inside the view's own rectangle, then the
 						// viewport and camera projection are restored for the annotation drawing

@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting {
 						false == seriesXY.natjk)
 					{
 						((IHighlightingItemInt)seriesXY).iuxwl(false);
-						legendBox.natjr = true;
+						legendBox.m_bFireUserInteractiveEvent = true;
 					}
 				}
 				// When callers pass false, the interaction state is kept, so a second list sharing

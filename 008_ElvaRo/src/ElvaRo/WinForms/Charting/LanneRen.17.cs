@@ -564,7 +564,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					// The animation is updated when the sector asked for a redraw last frame, when
 					// natjr is set, or while it is highlighted.
-					if (sector.natsc || sector.natjr || bItemNeededRedraw)
+					if (sector.natsc || sector.m_bFireUserInteractiveEvent || bItemNeededRedraw)
 					{
 						// Update animation
 						sector.tmmte();

@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Charting
 					ColorRD.Transparent, true, false);
 
 				// && binds tighter than ||, so natjk alone is enough to draw the highlight.
-				if (annotation.m_eInteraction != Interactable.No && annotation.natjs ||
+				if (annotation.m_eInteraction != Interactable.No && annotation.m_bSelected ||
 					annotation.natjk)
 				{
 					if (annotation.m_mouseHighlight == Highlight.Blink ||
@@ -409,7 +409,7 @@ namespace ElvaRo.WinForms.Charting
 					layerItems.AddRange(annotation.navgu);
 			}
 
-			if (annotation.natjs || annotation.navfn != 0)
+			if (annotation.m_bSelected || annotation.navfn != 0)
 			{
 				m_rd.EnableAntiAlias(true);
 				if (firstHandlePath != null)

@@ -62,7 +62,7 @@ namespace ElvaRo.WinForms.Charting
             // rebuilds on every call, so lmtcq advances and the highlight colour is reapplied each
             // time.
             bool forceRedraw = false;
-            if (axis.natsc || axis.nauww == null || (axis.m_title != null && axis.m_title.natjr) ||
+            if (axis.natsc || axis.nauww == null || (axis.m_title != null && axis.m_title.m_bFireUserInteractiveEvent) ||
                 (axis.m_bUserInteraction && axis.m_mouseHighlight == Highlight.Blink))
                 forceRedraw = true;
 
@@ -1557,7 +1557,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Only the shift along the axis's own dimension changes per tick. The
                         // other two keep the corner values set in the location branch.
-                        prlabelaxisshift = axis.cakwa(ldbDivPos, lRangeLength);
+                        prlabelaxisshift = axis.AxisValueToCoord(ldbDivPos, lRangeLength);
 
                         if (axis.m_dimension == AxisDimension3D.X)
                         {
@@ -1799,7 +1799,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             // Same mapping and shift rule as for major ticks, using the minor
                             // start and end points.
-                            prlabelaxisshift = axis.cakwa(temp, lRangeLength);
+                            prlabelaxisshift = axis.AxisValueToCoord(temp, lRangeLength);
 
                             if (axis.m_dimension == AxisDimension3D.X)
                             {
@@ -1989,7 +1989,7 @@ namespace ElvaRo.WinForms.Charting
                 // Clears the title flag that can force a rebuild.
                 if (axis.m_title != null)
                 {
-                    axis.m_title.natjr = false;
+                    axis.m_title.m_bFireUserInteractiveEvent = false;
                 }
             }
 

@@ -254,25 +254,25 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// Each notice holds its own draw data, which must be freed with the rest so it is
 			// rebuilt after a device or size change.
-			if (_licensingNag != null)
+			if (lmtea != null)
 			{
-				((IDDContainer)_licensingNag).FreeDrawData();
+				((IDDContainer)lmtea).FreeDrawData();
 			}
-			if (_academicNag != null)
+			if (lmtdx != null)
 			{
-				((IDDContainer)_academicNag).FreeDrawData();
+				((IDDContainer)lmtdx).FreeDrawData();
 			}
-			if (_evaluationNag != null)
+			if (lmtdy != null)
 			{
-				((IDDContainer)_evaluationNag).FreeDrawData();
+				((IDDContainer)lmtdy).FreeDrawData();
 			}
-			if (_subscriptionExpiredNag != null)
+			if (lmtdz != null)
 			{
-				((IDDContainer)_subscriptionExpiredNag).FreeDrawData();
+				((IDDContainer)lmtdz).FreeDrawData();
 			}
-			if (_trialTimeAllmostOverNag != null)
+			if (lmtej != null)
 			{
-				((IDDContainer)_trialTimeAllmostOverNag).FreeDrawData();
+				((IDDContainer)lmtej).FreeDrawData();
 			}
 			if (m_view3D != null)
 			{
@@ -346,9 +346,9 @@ namespace ElvaRo.WinForms.Charting
 			}
 			ElvaRo.RenderingEngine.DrawData.Dispose(m_listCityShapeDrawData);
 
-			if (_evaluationNag != null && _evaluationNag._label != null && _evaluationNag._label.m_fill != null)
+			if (lmtdy != null && lmtdy._label != null && lmtdy._label.m_fill != null)
 			{
-				_evaluationNag._label.m_fill.FreeDrawData();
+				lmtdy._label.m_fill.FreeDrawData();
 			}
 
 			if (m_annotationMapPowered != null)
@@ -857,14 +857,14 @@ namespace ElvaRo.WinForms.Charting
         {
             // Each named theme goes to SetDynamicTheme and returns at once. None of the palette
             // code below runs for it, and ThemeChanged is left as it was.
-            if (theme == ColorTheme.CustomDynamicTheme) { SetDynamicTheme(CustomDynamicTheme); return; }
-            else if (theme == ColorTheme.Magma) { SetDynamicTheme(RedMagmaTheme); return; }
-            else if (theme == ColorTheme.TurquoiseHexagon) { SetDynamicTheme(TurquoiseHexagon); return; }
-            else if (theme == ColorTheme.Paper) { SetDynamicTheme(Paper); return; }
-            else if (theme == ColorTheme.Auroras) { SetDynamicTheme(Auroras); return; }
-            else if (theme == ColorTheme.BrushedMetal) { SetDynamicTheme(BrushedMetal); return; }
-            else if (theme == ColorTheme.RedCarbon) { SetDynamicTheme(RedCarbon); return; }
-            else if (theme == ColorTheme.WorldCyberSpace) { SetDynamicTheme(WorldCyberSpace); return; }
+            if (theme == ColorTheme.CustomDynamicTheme) { ApplyTheme(CustomDynamicTheme); return; }
+            else if (theme == ColorTheme.Magma) { ApplyTheme(RedMagmaTheme); return; }
+            else if (theme == ColorTheme.TurquoiseHexagon) { ApplyTheme(TurquoiseHexagon); return; }
+            else if (theme == ColorTheme.Paper) { ApplyTheme(Paper); return; }
+            else if (theme == ColorTheme.Auroras) { ApplyTheme(Auroras); return; }
+            else if (theme == ColorTheme.BrushedMetal) { ApplyTheme(BrushedMetal); return; }
+            else if (theme == ColorTheme.RedCarbon) { ApplyTheme(RedCarbon); return; }
+            else if (theme == ColorTheme.WorldCyberSpace) { ApplyTheme(WorldCyberSpace); return; }
 
             // These are the defaults, used for any theme that is neither SkyBlue nor LightGray.
             // The default series palette is the one meant for a black background. The two light
@@ -3761,7 +3761,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (this.m_chartOptions.m_bShowDebugData)
             {
-                this.DrawDebugData();
+                this.ibiim();
             }
 
             bool academicLicense = (this.lmthp != null) ? (this.lmthp.IsAcademic) : (false);
@@ -3771,7 +3771,7 @@ namespace ElvaRo.WinForms.Charting
             switch (licenseStatus)
             {
                 case (int)LicenseStatus.NoLicense:
-                    this.DrawLicensingNag(AlfErrorMessageToString(AlfErrorLevel.NoLicenseAvailable));
+                    this.ibiio(AlfErrorMessageToString(AlfErrorLevel.NoLicenseAvailable));
                     break;
 
                 case (int)LicenseStatus.ValidLicense:
@@ -3825,15 +3825,15 @@ namespace ElvaRo.WinForms.Charting
                     if (strbld != null)
                     {
                         //if any of the above is drawn
-                        this.DrawLicensingNag(strbld.ToString());
+                        this.ibiio(strbld.ToString());
                     }
                     else if (this.lmtgr)
                     {
-                        this.DrawSubscriptionEndedNag();
+                        this.ibiir();
                     }
                     else if (academicLicense)
                     {
-                        this.DrawAcademicNag();
+                        this.ibiin();
                     }
 
                     break;
@@ -3842,11 +3842,11 @@ namespace ElvaRo.WinForms.Charting
                     if (alfErrorLevel > 0)
                     {
                         // show license information for any error level
-                        this.DrawLicensingNag(AlfErrorMessageToString((AlfErrorLevel)alfErrorLevel));
+                        this.ibiio(AlfErrorMessageToString((AlfErrorLevel)alfErrorLevel));
                     }
                     else
                     {
-                        this.DrawEvaluationNag();
+                        this.ibiip();
 
                         // query evaluation license remaining time every 12 hours to reduce DLL calls
                         int iTickCount = ibihj();
@@ -3865,13 +3865,13 @@ namespace ElvaRo.WinForms.Charting
                         // At 5 or fewer remaining days, the more urgent notice variant is used.
                         if (this.m_iLastRemainingUsageDaysForEvalLicense <= 5)
                         {
-                            this.DrawTrialAllmostOverNag(
+                            this.ibiiq(
                                 String.Format("Trial expiring in {0} days. Please click this or go to https://portal.chartvendor.example/ to get a license.", this.m_iLastRemainingUsageDaysForEvalLicense)
                                 , true);
                         }
                         else
                         {
-                            this.DrawTrialAllmostOverNag(
+                            this.ibiiq(
                                 String.Format("Trial period left {0} days. Please click this or contact LanneRen tech support if you have any question.", this.m_iLastRemainingUsageDaysForEvalLicense)
                                 , false);
                         }
@@ -3880,11 +3880,11 @@ namespace ElvaRo.WinForms.Charting
                     break;
 
                 default:
-                    this.DrawEvaluationNag();
+                    this.ibiip();
                     break;
             }
 
-            this.DrawHintTexts();
+            this.ibiil();
         }
 
         // from 016 LightningChart.6.cs (MeasureText)
@@ -5370,7 +5370,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
                 }
 
-                DrawMapToCurrentSurface(map, intensitySeriesBeforeLayer, map.m_aLayers.Length - 1);
+                ibivh(map, intensitySeriesBeforeLayer, map.m_aLayers.Length - 1);
                 DrawHighlightedMapItem(map);
             }
         }
@@ -7778,12 +7778,22 @@ namespace ElvaRo.WinForms.Charting
 
         internal static string LC_NAME = "LanneRen® .NET";
 
+        // from 016 InternalEnums.cs (RenderTitleState): nothing in this flavour holds it
+        internal enum RenderTitleState
+        {
+            DoNotRender,        // Title state is set off
+            MovedByUser,        // Title has been dragged
+            Location,           // Using Index/Span settings
+            AutolabelLocked,    // Auto label locked over axis and graph
+            AutolabelFree,      // AutoLabel free
+        }
+
         // from 016 LightningChart.7.cs (GetBackgroundImage)
         /// <summary>
         /// Maps a theme's background enum to an embedded picture; Custom returns the user-supplied
         /// picture and any other value returns null.
         /// </summary>
-        private BitmapFrame GetBackgroundImage(DynamicBackgroundImage dynamicBackgroundImage)
+        private System.Drawing.Image GetBackgroundImage(DynamicBackgroundImage dynamicBackgroundImage)
         {
             if (dynamicBackgroundImage == DynamicBackgroundImage.BrickWall)
             {
@@ -7823,6 +7833,38 @@ namespace ElvaRo.WinForms.Charting
                 return m_CustomDynamicTheme.CustomDynamicBackgroundImage;
             }
             return null;
+        }
+
+        // from 016 LightningChart.7.cs (GetImage): the picture is a System.Drawing image here, as the
+        // WinForms bitmap fill takes it.
+        private System.Drawing.Image GetImage(String ImageToFind)
+        {
+            String ImageName = "";
+
+            var _assembly = System.Reflection.Assembly.GetExecutingAssembly();
+            String[] ImageNames = _assembly.GetManifestResourceNames();
+            foreach (String str in ImageNames)
+            {
+                if (str.Contains(ImageToFind))
+                {
+                    ImageName = str;
+                    break;
+                }
+            }
+
+            // No matching resource gives null rather than throwing, same as an unmapped enum
+            // value.
+            if (string.IsNullOrEmpty(ImageName))
+            {
+                return null;
+            }
+
+            // The bitmap is copied so that it does not hold the stream, which is disposed here.
+            using (var _imageStream = _assembly.GetManifestResourceStream(ImageName))
+            using (var image = System.Drawing.Image.FromStream(_imageStream))
+            {
+                return new System.Drawing.Bitmap(image);
+            }
         }
 
         // from 016 LightningChart.6.cs (CustomDynamicTheme)

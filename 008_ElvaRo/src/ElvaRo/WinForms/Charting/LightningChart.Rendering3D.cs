@@ -142,12 +142,12 @@ namespace ElvaRo.WinForms.Charting
             double height = m_view3D.m_dimensions.m_dHeight;
             double depth = m_view3D.m_dimensions.m_dDepth;
 
-            float x1 = xAxis.cakwa(bounds.dpuma, width);
-            float x2 = xAxis.cakwa(bounds.dpumb, width);
-            float y1 = yAxis.cakwa(bounds.dpumc, height);
-            float y2 = yAxis.cakwa(bounds.dpumd, height);
-            float z1 = zAxis.cakwa(bounds.dpume, depth);
-            float z2 = zAxis.cakwa(bounds.dpumf, depth);
+            float x1 = xAxis.AxisValueToCoord(bounds.dpuma, width);
+            float x2 = xAxis.AxisValueToCoord(bounds.dpumb, width);
+            float y1 = yAxis.AxisValueToCoord(bounds.dpumc, height);
+            float y2 = yAxis.AxisValueToCoord(bounds.dpumd, height);
+            float z1 = zAxis.AxisValueToCoord(bounds.dpume, depth);
+            float z2 = zAxis.AxisValueToCoord(bounds.dpumf, depth);
 
             // Min and max are taken again after conversion because an axis can map a larger value
             // to a smaller coordinate.

@@ -768,7 +768,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 						lmtfh = m_rd.DrawRotatedTexturedRect(pixelAlignedRect, bitmapRect, m_fill.m_bitmapFill.natip, (gtasc)m_fill.m_bitmapFill.m_enumLayout, m_fill.m_bitmapFill.m_iImageWidth, m_fill.m_bitmapFill.m_iImageHeight, m_fill.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);
 					}
 					m_fill.m_enumStyle = enumStyle;
-					if ((annotation.m_eInteraction != gtaxf.jhawe && annotation.natjs) || annotation.natjk)
+					if ((annotation.m_eInteraction != gtaxf.jhawe && annotation.m_bSelected) || annotation.natjk)
 					{
 						if (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)
 						{
@@ -818,7 +818,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 					m_rd.DisableLights();
 				}
 			}
-			if (annotation.natjs || annotation.navfn != gtaxf.jhawe)
+			if (annotation.m_bSelected || annotation.navfn != gtaxf.jhawe)
 			{
 				m_rd.EnableAntiAlias(true);
 				bool handlesClipped = ApplyAnnotationClip(annotation, scaleBreakClip);

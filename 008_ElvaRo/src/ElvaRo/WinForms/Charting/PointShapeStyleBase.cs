@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // SetColor gets both the UI and the rendering fields by ref, so the two stay
                 // paired.
-                ChartTools.SetColor(ref m_color1UI, value, ref m_color1);
+                ChartTools.AssignColorUI(ref m_color1UI, value, ref m_color1);
                 NotifyOwnerOfModification(this, this);
             }
             get { return m_color1UI; }
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting
         {
             set
             {
-                ChartTools.SetColor(ref m_color2UI, value, ref m_color2);
+                ChartTools.AssignColorUI(ref m_color2UI, value, ref m_color2);
                 NotifyOwnerOfModification(this, this);
             }
             get { return m_color2UI; }
@@ -453,7 +453,7 @@ namespace ElvaRo.WinForms.Charting
         {
             set
             {
-                ChartTools.SetColor(ref m_color3UI, value, ref m_color3);
+                ChartTools.AssignColorUI(ref m_color3UI, value, ref m_color3);
                 NotifyOwnerOfModification(this, this);
             }
             get { return m_color3UI; }
@@ -528,7 +528,7 @@ namespace ElvaRo.WinForms.Charting
         {
             set
             {
-                ChartTools.SetColor(ref m_colorBorderUI, value, ref m_colorBorder);
+                ChartTools.AssignColorUI(ref m_colorBorderUI, value, ref m_colorBorder);
                 NotifyOwnerOfModification(this, this);
             }
             get { return m_colorBorderUI; }
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting
         {
             set
             {
-                ChartTools.SetColor(ref m_colorBitmapImageTintUI, value, ref m_colorBitmapImageTint);
+                ChartTools.AssignColorUI(ref m_colorBitmapImageTintUI, value, ref m_colorBitmapImageTint);
                 NotifyOwnerOfModification(this, this);
             }
             get { return m_colorBitmapImageTintUI; }

@@ -141,6 +141,8 @@ namespace ElvaRo.WinForms.Charting
 		internal bool m_bFireUserInteractiveEvent = true;
 		[NonSerialized]
 		internal bool m_bButtonEventOver;
+		// Whether the item is selected (016 UserInteractiveObject.m_bSelected).
+		internal bool m_bSelected;
 		[NonSerialized]
 		internal UserInteractiveDeviceEventArgs m_tievent;
 		[NonSerialized]

@@ -579,7 +579,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         // with no points.
                         if (pointStyle.m_bitmapImage == null)
                         {
-                            m_chart?.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this,
+                            m_chart?.OnChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this,
                                     "Point style defines bitmap but no bitmap is provided", new StackTrace().ToString());
                             return drawData;
                         }

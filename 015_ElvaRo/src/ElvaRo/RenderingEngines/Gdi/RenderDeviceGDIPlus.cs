@@ -184,7 +184,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         if (m_bitmap != null) m_bitmap.Dispose();
                         // The image is drawn in memory at the client size and is written to
                         // m_fileName only in Flush.
-                        m_bitmap = new Bitmap(m_dc.m_chart.m_iClientSizeW, m_dc.m_chart.m_iClientSizeH);
+                        m_bitmap = new Bitmap(m_dc.m_chart.rbixd, m_dc.m_chart.rbixc);
                         m_graphics = Graphics.FromImage(m_bitmap);
                     }
                     else
@@ -204,7 +204,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
                             //Dispose the bitmap
                             if (m_bitmap != null) m_bitmap.Dispose();
-                            m_bitmap = new Bitmap(m_dc.m_chart.m_iClientSizeW, m_dc.m_chart.m_iClientSizeH);
+                            m_bitmap = new Bitmap(m_dc.m_chart.rbixd, m_dc.m_chart.rbixc);
 
                             if (m_g != null)
                             {
@@ -234,7 +234,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
                             //Dispose the bitmap
                             if (m_bitmap != null) m_bitmap.Dispose();
-                            m_bitmap = new Bitmap(m_dc.m_chart.m_iClientSizeW, m_dc.m_chart.m_iClientSizeH);
+                            m_bitmap = new Bitmap(m_dc.m_chart.rbixd, m_dc.m_chart.rbixc);
 
                             if (m_g != null)
                             {
@@ -262,7 +262,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         if (m_fileName != null)
                         {
                             // create an instance of the graphics class 
-                            m_graphicsSVG = new SvgGraphics(m_chart.m_iClientSizeW, m_chart.m_iClientSizeH);
+                            m_graphicsSVG = new SvgGraphics(m_chart.rbixd, m_chart.rbixc);
                         }
                         else
                         {
@@ -273,20 +273,20 @@ namespace ElvaRo.RenderingEngines.Gdi
                 case Destination.Form:
                     
                     //exists something suggesting normal interactive rendering
-                    if (m_dc.m_chart.m_activeView != null && m_dc.m_chart.m_activeView is WPF.Charting.Views.View2D)
+                    if (m_dc.m_chart.rbiwd != null && m_dc.m_chart.rbiwd is WPF.Charting.Views.View2D)
                     {
-                        WPF.Charting.Views.View2D view2D = m_dc.m_chart.m_activeView as WPF.Charting.Views.View2D;
+                        WPF.Charting.Views.View2D view2D = m_dc.m_chart.rbiwd as WPF.Charting.Views.View2D;
                         bool bResizing = view2D.m_bResizing;
                         //Check that the bitmap is at least the current size, otherwise create a new bitmap
-                        if ((view2D.m_bitmapForm == null || view2D.m_bitmapForm.Width != m_dc.m_chart.m_iClientSizeW ||
-                            !(view2D.m_bitmapForm.Height == m_dc.m_chart.m_iClientSizeH)))
+                        if ((view2D.m_bitmapForm == null || view2D.m_bitmapForm.Width != m_dc.m_chart.rbixd ||
+                            !(view2D.m_bitmapForm.Height == m_dc.m_chart.rbixc)))
                         {
                             if (view2D.m_bitmapForm != null)
                             {
                                 view2D.m_bitmapForm.Dispose();
                                 view2D.m_bitmapForm = null;
                             }
-                            view2D.m_bitmapForm = new Bitmap(m_dc.m_chart.m_iClientSizeW, m_dc.m_chart.m_iClientSizeH);
+                            view2D.m_bitmapForm = new Bitmap(m_dc.m_chart.rbixd, m_dc.m_chart.rbixc);
                         }
 
                         //Create a memory graphics from the bitmap
@@ -395,7 +395,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                         {
                             //Dont size check here. It causes trouble.
                             WPF.Charting.LightningChart chart = m_dc.m_chart;
-                            WPF.Charting.Views.View2D view2D = chart.m_activeView as WPF.Charting.Views.View2D;
+                            WPF.Charting.Views.View2D view2D = chart.rbiwd as WPF.Charting.Views.View2D;
                             Bitmap bitmapForm = null;
                             if (view2D != null)
                             {
@@ -735,8 +735,8 @@ namespace ElvaRo.RenderingEngines.Gdi
                                 // 50 points give iDivider 2, and the segment starting at point j
                                 // uses colour 2j. Points are read in pairs as line segments.
                                 int iDivider = dd.m_customcolors.Count / count;
-                                int width = m_dc.m_chart.m_iClientSizeW;
-                                int height = m_dc.m_chart.m_iClientSizeH;
+                                int width = m_dc.m_chart.rbixd;
+                                int height = m_dc.m_chart.rbixc;
 
 
                                 RD.PointFloat[] dotData = dd.m_points.ToArray();
@@ -1025,7 +1025,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 if (Marshal.GetHRForException(ex).Equals(hrOverflow) ||
                     Marshal.GetHRForException(ex).Equals(hrFail))
                 {
-                    m_chart.HandleChartMessage(WPF.Charting.MessageSeverity.Information, WPF.Charting.MessageType.DrawingOfImageFailed, this, "Points are very far. Please unzoom a bit and retry.", ex.StackTrace, false, ex);
+                    m_chart.OnChartMessage(WPF.Charting.MessageSeverity.Information, WPF.Charting.MessageType.DrawingOfImageFailed, this, "Points are very far. Please unzoom a bit and retry.", ex.StackTrace, false, ex);
                 }
             }
             // This runs after a caught exception too. After this call the brush and pen of dd are

@@ -47,6 +47,44 @@ namespace ElvaRo.WPF.Charting
         internal static readonly string nCycle_bug_text_warning;
 
         /// <summary>
+        /// Puts the two values in order: the smaller to min, the larger to max.
+        /// </summary>
+        internal static void GetMinAndMaxFromValues(double value1, double value2, out double min, out double max)
+        {
+            if (value1 <= value2)
+            {
+                min = value1;
+                max = value2;
+            }
+            else
+            {
+                min = value2;
+                max = value1;
+            }
+        }
+
+        internal static void GetMinAndMaxFromValues(int value1, int value2, out int min, out int max)
+        {
+            min = Math.Min(value1, value2);
+            max = Math.Max(value1, value2);
+        }
+
+        /// <summary>
+        /// Keeps min and max inside the limits.
+        /// </summary>
+        internal static void LimitMinAndMaxToValues(int lowLimit, int highLimit, ref int min, ref int max)
+        {
+            if (min < lowLimit)
+            {
+                min = lowLimit;
+            }
+            if (max > highLimit)
+            {
+                max = highLimit;
+            }
+        }
+
+        /// <summary>
         /// Copies the three option values into a new object before passing it on, so the engine
         /// never receives the caller's instance. With null options the provider comes back without
         /// antialiasing.

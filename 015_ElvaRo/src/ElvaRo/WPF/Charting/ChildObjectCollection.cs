@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Charting
                 // Falls back to treating the owner itself as the chart when it is not a ChartNode
                 // or the node has no chart yet; with neither, the warning is dropped.
                 if (chart == null) { chart = m_ownerWeakReference?.Target as LightningChart; }
-                chart?.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, String.Format("Trying to add 'null' to collection at index: {0}.", resultIndex));
+                chart?.OnChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, String.Format("Trying to add 'null' to collection at index: {0}.", resultIndex));
             }
         }
 

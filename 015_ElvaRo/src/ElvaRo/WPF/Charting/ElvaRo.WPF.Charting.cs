@@ -103,7 +103,6 @@ namespace ElvaRo.WPF.Charting
 		internal int rbiyu;
 		internal int rbiyv;
 		internal global::System.Windows.Media.Visual rbizh;
-		internal bool rbizy;
 		internal bool rbjai;
 		internal float rbjaj;
 		internal float rbjak;

@@ -491,7 +491,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			for (int ii = plt.rblhf.Count, i = 0; i < ii; i++)
 			{
 				m_rd.CurrentEffectSetValue("ColorSteps" + i.ToString() + ".m_upToValue", (float)plt.rblhf[i].m_dMaxValue);
-				m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("ColorSteps" + i.ToString() + ".m_color", tavxs.rbhdc(plt.rblhf[i].m_color));
+				m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("ColorSteps" + i.ToString() + ".m_color", ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(plt.rblhf[i].m_color));
 				paletteStepCount++;
 			}
 
@@ -541,7 +541,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				for (int ii = surf.m_palette.rblhf.Count, i = 0; i < ii; i++)
 				{
 					m_rd.CurrentEffectSetValue("ColorSteps" + i.ToString() + ".m_upToValue", (float)surf.m_palette.rblhf[i].m_dMaxValue);
-					m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("ColorSteps" + i.ToString() + ".m_color", tavxs.rbhdc(surf.m_palette.rblhf[i].m_color));
+					m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("ColorSteps" + i.ToString() + ".m_color", ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(surf.m_palette.rblhf[i].m_color));
 					paletteStepCount++;
 				}
 				// A separate counter variable is used here, and no commit call follows, unlike the

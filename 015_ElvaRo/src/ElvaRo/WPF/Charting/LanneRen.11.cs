@@ -88,9 +88,9 @@ namespace ElvaRo.WPF.Charting
 				m_rd.SetMaterial(m_view3D.rbmxs);
 				if (shadersEnabled)
 				{
-					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52812), tavxs.rbhdc(material.rbgzr));
-					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52849), tavxs.rbhdc(material.rbihq));
-					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52839), tavxs.rbhdc(material.rbgzs));
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52812), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.rbgzr));
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52849), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.rbihq));
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52839), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.rbgzs));
 					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52757), material.rbihr);
 					// Negative half extents of the scene box. Example: width 200 gives -100.
 					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52763), (float)((0.0 - m_view3D.m_dimensions.m_dWidth) / 2.0));
@@ -102,9 +102,9 @@ namespace ElvaRo.WPF.Charting
 					m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 0);
 					m_rd.CurrentEffectCommitChanges();
 				}
-				bool drawContours = series.rbrml();
-				bool paletteContours = series.rbrmm();
-				bool vApproximate = series.rbrmo();
+				bool drawContours = series.isContourLinesOn();
+				bool paletteContours = series.isContourLinesOnNonFast();
+				bool vApproximate = series.usesPaletteForContourLinesNonFast();
 				// Scales the fast contour zone from value units to scene height. Example: height
 				// 100, zone range 2, rbmov span 50 gives 4, and half of it (2) goes to the shader.
 				// Equal minimum and maximum make this an infinite or NaN double rather than
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 							rbjrg(series.m_palette);
-							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbogc));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							if (!drawContours)
 							{
@@ -201,8 +201,8 @@ namespace ElvaRo.WPF.Charting
 						if (shadersEnabled)
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
-							m_rd.CurrentEffectSetValue(tawgm.rbqwg(50980), tavxs.rbhdc(series.rbnnx));
-							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(50980), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbnnx));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbogc));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							rbjrg(series.m_palette);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51629), (float)(series.m_dColorSaturation / 100.0));
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 							rbjrg(series.m_palette);
-							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbogc));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							if (drawContours)
 							{
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 							rbjrg(series.m_palette);
-							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbogc));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							// An empty palette falls back to mode 1, the same mode as no fill
 							// without contours.
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 							rbjrg(series.m_palette);
-							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbogc));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							// PalettedByValue differs from PalettedByY only in this value of 3.
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 3);
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
 							rbjrg(series.m_palette);
-							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), tavxs.rbhdc(series.rbogc));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51606), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbogc));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51591), (float)(vValueRange / 2.0));
 							if (!drawContours)
 							{
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					// Lines wider than 1.0 need the shader path. Without shaders, nothing is drawn
 					// for this wireframe.
-					if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.rbrmk())
+					if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.surfaceHasWireframe())
 					{
 						if (shadersEnabled)
 						{
@@ -449,13 +449,13 @@ namespace ElvaRo.WPF.Charting
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51641), 19);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 2);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49750), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_lineStyleWireframe.m_color));
 							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 							m_rd.CurrentEffectCommitChanges();
 							// rbofu switches this state to rbgqw only for the wireframe draw and
 							// back to rbgqx right after it.
-							if (series.rbofu)
+							if (series.m_bDrawWireframeThrough)
 							{
 								m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 							}
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.Charting
 							}
 							m_rd.CurrentEffectEndPass();
 							m_rd.CurrentEffectEnd();
-							if (series.rbofu)
+							if (series.m_bDrawWireframeThrough)
 							{
 								m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 							}
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
-						if (series.rbofu)
+						if (series.m_bDrawWireframeThrough)
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.DrawWith3DDrawData(series.rbofh);
 						}
-						if (series.rbofu)
+						if (series.m_bDrawWireframeThrough)
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 						}
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				else if (rbjrx(series))
 				{
-					if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.rbrmk())
+					if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.surfaceHasWireframe())
 					{
 						if (shadersEnabled)
 						{
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.Charting
 							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 							m_rd.CurrentEffectCommitChanges();
-							if (series.rbofu)
+							if (series.m_bDrawWireframeThrough)
 							{
 								m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 							}
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.Charting
 							}
 							m_rd.CurrentEffectEndPass();
 							m_rd.CurrentEffectEnd();
-							if (series.rbofu)
+							if (series.m_bDrawWireframeThrough)
 							{
 								m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 							}
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting
 						}
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
-						if (series.rbofu)
+						if (series.m_bDrawWireframeThrough)
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.DrawWith3DDrawData(series.rbofh);
 						}
-						if (series.rbofu)
+						if (series.m_bDrawWireframeThrough)
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 						}
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.Charting
 					if (shadersEnabled)
 					{
 						m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
-						if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.rbrmk())
+						if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.surfaceHasWireframe())
 						{
 							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
 							{
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.Charting
 							}
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 2);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49750), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_lineStyleWireframe.m_color));
 						}
 						else
 						{
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.Charting
 						rbjrh(series);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
-						if (series.rbofu)
+						if (series.m_bDrawWireframeThrough)
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.Charting
 						}
 						m_rd.CurrentEffectEndPass();
 						m_rd.CurrentEffectEnd();
-						if (series.rbofu)
+						if (series.m_bDrawWireframeThrough)
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 						}
@@ -647,7 +647,7 @@ namespace ElvaRo.WPF.Charting
 					if (shadersEnabled)
 					{
 						m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(51701));
-						if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.rbrmk())
+						if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.surfaceHasWireframe())
 						{
 							if (series.m_palette.m_type == SurfaceColorPaletteType.Color)
 							{
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.Charting
 							}
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(51655), 4);
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49915), (float)series.m_lineStyleWireframe.m_dWidth);
-							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49750), tavxs.rbhdc(series.m_lineStyleWireframe.m_color));
+							m_rd.CurrentEffectSetValue(tawgm.rbqwg(49750), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_lineStyleWireframe.m_color));
 						}
 						else
 						{
@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.Charting
 						rbjrh(series);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
-						if (series.rbofu)
+						if (series.m_bDrawWireframeThrough)
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.Charting
 						}
 						m_rd.CurrentEffectEndPass();
 						m_rd.CurrentEffectEnd();
-						if (series.rbofu)
+						if (series.m_bDrawWireframeThrough)
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 						}
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.Charting
 				// shader-drawn lines skip it.
 				if (rbjrw(series) || rbjrx(series))
 				{
-					if (!(series.m_lineStyleWireframe.m_dWidth > 1.0) || !series.rbrmk())
+					if (!(series.m_lineStyleWireframe.m_dWidth > 1.0) || !series.surfaceHasWireframe())
 					{
 						m_rd.DisableLights();
 					}

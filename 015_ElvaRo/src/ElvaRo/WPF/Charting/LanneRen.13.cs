@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
             PointFloat location = new PointFloat(x, y);
             // When rbkqd is set, rbrnh supplies the location and the computed position is dropped,
             // though the angle still applies.
-            if (title.rbkqd)
+            if (title.m_bDraggedByUser)
             {
                 location = axis.rbrnh(title);
             }

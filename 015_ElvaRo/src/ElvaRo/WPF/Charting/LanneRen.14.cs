@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.Charting
                         // Cached icon objects are rebuilt when missing, when the legend box flag
                         // forces it, or when either scroll bar is away from zero, because the
                         // cached geometry was built at the unscrolled position.
-                        if (roundSeries.rboau == null || viewRound.m_legendBox.rbkqd || scrolled)
+                        if (roundSeries.rboau == null || viewRound.m_legendBox.m_bDraggedByUser || scrolled)
                         {
                             m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconY), iconWidth, iconHeight, 0f, (series as AreaSeriesPolar).rbobc, (series as AreaSeriesPolar).rbobc, ref roundSeries.rboau);
         		        }
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting
         		    }
         		    if (roundSeries.m_bLineVisible)
                     {
-        		        if (roundSeries.rbnek == null || viewRound.m_legendBox.rbkqd || scrolled)
+        		        if (roundSeries.rbnek == null || viewRound.m_legendBox.m_bDraggedByUser || scrolled)
                         {
         		            // The old line object is released before a new one is assigned to the
         		            // same field, so the cached line is replaced rather than stacked.
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.Charting
                             }
                         }
                         ElvaRo.RenderingDefinitions.RectangleRD pointRect;
-        		        if (roundSeries.rbnum == null || viewRound.m_legendBox.rbkqd || scrolled)
+        		        if (roundSeries.rbnum == null || viewRound.m_legendBox.m_bDraggedByUser || scrolled)
                         {
         		            float pointWidth = (float)roundSeries.m_pointStyle.m_dWidth;
         		            float pointHeight = (float)roundSeries.m_pointStyle.m_dHeight;
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting
                 else if (series is Sector)
                 {
                     Sector sector = series as Sector;
-                    if (sector.m_fillLegendIcon == null || viewRound.m_legendBox.rbkqd || scrolled)
+                    if (sector.m_fillLegendIcon == null || viewRound.m_legendBox.m_bDraggedByUser || scrolled)
                     {
                         // The previous icon fill is disposed before it is replaced so each sector
                         // holds only one legend icon fill at a time.
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.Charting
         	global::ElvaRo.RenderingDefinitions.Alignment alignVertical = global::ElvaRo.RenderingDefinitions.Alignment.Center;
         	// When the flag is set the axis supplies the title position and the item anchor plus
         	// offset is ignored.
-        	if (roundSeriesTitle.rbkqd)
+        	if (roundSeriesTitle.m_bDraggedByUser)
             {
         	    position = axis.rbrnh(roundSeriesTitle);
         	}

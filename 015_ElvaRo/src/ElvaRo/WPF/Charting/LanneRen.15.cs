@@ -146,7 +146,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         this.m_viewXY.rbltn = ((this.m_viewXY.m_listAnnotations != null) ? this.m_viewXY.m_listAnnotations.Count : 0);
         this.m_viewXY.rbluy = ((this.m_viewXY.m_listCursors != null) ? this.m_viewXY.m_listCursors.Count : 0);
         this.m_viewXY.rblux = ((this.m_viewXY.m_listChartEventMarkers != null) ? this.m_viewXY.m_listChartEventMarkers.Count : 0);
-        if (this.m_title != null && this.m_title.m_bVisible && !this.m_title.rbkqd && this.m_title.rbnbf.Width < 0f)
+        if (this.m_title != null && this.m_title.m_bVisible && !this.m_title.m_bDraggedByUser && this.m_title.rbnbf.Width < 0f)
         {
             this.m_title.rbnbf = AxisBase.CalculateSizeOfString(this.m_title.m_strTitleText, this.m_title.m_font, this.m_title.m_dAngle, this.rbjbe);
         }

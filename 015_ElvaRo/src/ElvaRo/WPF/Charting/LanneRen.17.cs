@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.Charting
 
                                         limitInsideMargins = seriesTitle.m_bLimitInsideGraphMargins;//limit inside graph margins?
                                         //Determine placement to series that uses graph area
-                                        if (seriesTitle.rbkqd)
+                                        if (seriesTitle.m_bDraggedByUser)
                                         {
                                             placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
                                         }
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.Charting
 
                                     title = polygonTitle;
 
-                                    if (polygonTitle.rbkqd)
+                                    if (polygonTitle.m_bDraggedByUser)
                                     {
                                         placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
                                     }
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.Charting
                                     title = constantLineTitle;
                                     limitInsideMargins = constantLineTitle.m_bLimitInsideGraphMargins;//limit inside graph margins?
                                     //Determine placement to series that uses graph area
-                                    if (constantLineTitle.rbkqd)
+                                    if (constantLineTitle.m_bDraggedByUser)
                                     {
                                         placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
                                     }
@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.Charting
                                     title = bandTitle;
 
                                     //Determine placement to series that uses graph area
-                                    if (bandTitle.rbkqd)
+                                    if (bandTitle.m_bDraggedByUser)
                                     {
                                         placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
                                     }
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.Charting
                                         titleObject = null;
                                     }
 
-                                    tawew autoPlacedItem = null;
+                                    ElvaRo.WPF.Charting.Titles.AutoLabelItem autoPlacedItem = null;
 
                                     RectangleRD titleBounds = new RectangleRD(
                                         title.rbnbe.X, title.rbnbe.Y, title.rbnbe.Width, title.rbnbe.Height);
@@ -684,20 +684,20 @@ namespace ElvaRo.WPF.Charting
                                             // and then reused. On later passes only its display
                                             // properties are refreshed, so any position state it
                                             // holds survives.
-                                            if (seriesTitle.rbnay == null)
+                                            if (seriesTitle.m_autoLabelItem == null)
                                             {
                                                 // titleBounds is passed by `ref`, so the new item
                                                 // works from this pass's measured rectangle.
-                                                seriesTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, seriesTitle, seriesTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, seriesTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, seriesTitle.m_dAngle, ref titleBounds));
+                                                seriesTitle.m_autoLabelItem = new ElvaRo.WPF.Charting.Titles.AutoLabelItem(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, seriesTitle, seriesTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, seriesTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, seriesTitle.m_dAngle, ref titleBounds));
                                             }
                                             else
                                             {
-                                                seriesTitle.rbnay.rbnaf.m_color = seriesTitle.m_color;
-                                                seriesTitle.rbnay.rbnaf.m_dAngle = seriesTitle.m_dAngle;
-                                                seriesTitle.rbnay.rbnaf.rbgjr = titleFont;
-                                                seriesTitle.rbnay.rbnaf.rbgxh = series;
-                                                seriesTitle.rbnay.rbnaf.rbgwy = seriesTitle.m_strTitleText;
-                                                seriesTitle.rbnay.rbnaf.rbgxi = seriesTitle;
+                                                seriesTitle.m_autoLabelItem.m_drawItem.m_color = seriesTitle.m_color;
+                                                seriesTitle.m_autoLabelItem.m_drawItem.m_dAngle = seriesTitle.m_dAngle;
+                                                seriesTitle.m_autoLabelItem.m_drawItem.rbgjr = titleFont;
+                                                seriesTitle.m_autoLabelItem.m_drawItem.rbgxh = series;
+                                                seriesTitle.m_autoLabelItem.m_drawItem.rbgwy = seriesTitle.m_strTitleText;
+                                                seriesTitle.m_autoLabelItem.m_drawItem.rbgxi = seriesTitle;
 
                                                 // An unlocked title has its stored position reset to
                                                 // NaN and its related state cleared. This makes the
@@ -705,13 +705,13 @@ namespace ElvaRo.WPF.Charting
                                                 // keeps its previous spot.
                                                 if (!seriesTitle.m_bLockAutoPosition)
                                                 {
-                                                    seriesTitle.rbnay.rbnai = new PointDouble2D(double.NaN, double.NaN);
-                                                    seriesTitle.rbnay.rbnak = null;
+                                                    seriesTitle.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(double.NaN, double.NaN);
+                                                    seriesTitle.m_autoLabelItem.m_aAvailableLocations = null;
                                                 }
                                             }
 
                                             //add rendered item
-                                            autoPlacedItem = seriesTitle.rbnay;
+                                            autoPlacedItem = seriesTitle.m_autoLabelItem;
                                         }
                                     }
                                     else if (series is ConstantLine)
@@ -722,28 +722,28 @@ namespace ElvaRo.WPF.Charting
 
                                         if (placement == ElvaRo.WPF.Charting.TitlePlacement.Auto || placement == ElvaRo.WPF.Charting.TitlePlacement.AutoLocked)
                                         {
-                                            if (constantLineTitle.rbnay == null)
+                                            if (constantLineTitle.m_autoLabelItem == null)
                                             {
-                                                constantLineTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, constantLineTitle, constantLineTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, constantLineTitle.m_dAngle, ref titleBounds));
+                                                constantLineTitle.m_autoLabelItem = new ElvaRo.WPF.Charting.Titles.AutoLabelItem(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, constantLineTitle, constantLineTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, constantLineTitle.m_dAngle, ref titleBounds));
                                             }
                                             else
                                             {
-                                                constantLineTitle.rbnay.rbnaf.m_color = constantLineTitle.m_color;
-                                                constantLineTitle.rbnay.rbnaf.m_dAngle = constantLineTitle.m_dAngle;
-                                                constantLineTitle.rbnay.rbnaf.rbgjr = titleFont;
-                                                constantLineTitle.rbnay.rbnaf.rbgxh = series;
-                                                constantLineTitle.rbnay.rbnaf.rbgwy = constantLineTitle.m_strTitleText;
-                                                constantLineTitle.rbnay.rbnaf.rbgxi = constantLineTitle;
+                                                constantLineTitle.m_autoLabelItem.m_drawItem.m_color = constantLineTitle.m_color;
+                                                constantLineTitle.m_autoLabelItem.m_drawItem.m_dAngle = constantLineTitle.m_dAngle;
+                                                constantLineTitle.m_autoLabelItem.m_drawItem.rbgjr = titleFont;
+                                                constantLineTitle.m_autoLabelItem.m_drawItem.rbgxh = series;
+                                                constantLineTitle.m_autoLabelItem.m_drawItem.rbgwy = constantLineTitle.m_strTitleText;
+                                                constantLineTitle.m_autoLabelItem.m_drawItem.rbgxi = constantLineTitle;
 
                                                 if (!constantLineTitle.m_bLockAutoPosition)
                                                 {
-                                                    constantLineTitle.rbnay.rbnai = new PointDouble2D(double.NaN, double.NaN);
-                                                    constantLineTitle.rbnay.rbnak = null;
+                                                    constantLineTitle.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(double.NaN, double.NaN);
+                                                    constantLineTitle.m_autoLabelItem.m_aAvailableLocations = null;
                                                 }
                                             }
 
                                             //add rendered item
-                                            autoPlacedItem = constantLineTitle.rbnay;
+                                            autoPlacedItem = constantLineTitle.m_autoLabelItem;
                                         }
                                     }
 

@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.Charting
                     double userX;
                     double userY;
 
-                    Axes.AxisX axisX =  m_title.rbkqe;
+                    Axes.AxisX axisX =  m_title.m_axisX;
 
                     // When the title has no X axis of its own, the first X axis of the view is
                     // used. The same applies to the Y axis below.
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Charting
                         axisX = viewXY.m_listXAxes[0];
 	                }
 
-                    Axes.AxisY axisY = m_title.rbkqf;
+                    Axes.AxisY axisY = m_title.m_axisY;
                     if (axisY == null && viewXY.m_listYAxes != null && viewXY.m_listYAxes.Count > 0)
                     {
                         axisY = viewXY.m_listYAxes[0];
@@ -720,7 +720,7 @@ namespace ElvaRo.WPF.Charting
 
             // When rbkqd is set, the location and both alignments from rbjwx replace everything
             // calculated above.
-            if (this.m_title.rbkqd)
+            if (this.m_title.m_bDraggedByUser)
             {
                 PointFloat location = rbjwx(this.m_title, ref bounds.rbkvq, ref bounds.rbkvr);
                 bounds.rbhvx.X = location.X;

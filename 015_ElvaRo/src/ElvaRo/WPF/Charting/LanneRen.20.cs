@@ -57,8 +57,8 @@ namespace ElvaRo.WPF.Charting {
                 // The primary viewport keeps geometry per data set; an empty or null first entry
                 // in the up or down lists, or in the body list when the body is cached, means no
                 // usable cache exists and forces a rebuild.
-                if (series.m_aStickDownGeometries[setIndex].rblaf.Count + series.m_aStickUpGeometries[setIndex].rblaf.Count < 1 || (0 < series.m_aStickDownGeometries[setIndex].rblaf.Count && series.m_aStickDownGeometries[setIndex].rblaf[0] == null) || (0 < series.m_aStickUpGeometries[setIndex].rblaf.Count && series.m_aStickUpGeometries[setIndex].rblaf[0] == null) || 
-                    (series.DrawsBodies && series.m_style == StockStyle.OptimizedCandleStick && (series.m_aBodyGeometries[setIndex].rblaf.Count < 1 || series.m_aBodyGeometries[setIndex].rblaf[0] == null)) || (series.DrawsBodies && series.m_style != StockStyle.OptimizedCandleStick && (series.m_aBodyGeometries[setIndex].rblaf.Count < 1 || series.m_aBodyGeometries[setIndex].rblaf[0] == null))) {
+                if (series.m_aStickDownGeometries[setIndex].ListDrawData.Count + series.m_aStickUpGeometries[setIndex].ListDrawData.Count < 1 || (0 < series.m_aStickDownGeometries[setIndex].ListDrawData.Count && series.m_aStickDownGeometries[setIndex].ListDrawData[0] == null) || (0 < series.m_aStickUpGeometries[setIndex].ListDrawData.Count && series.m_aStickUpGeometries[setIndex].ListDrawData[0] == null) || 
+                    (series.DrawsBodies && series.m_style == StockStyle.OptimizedCandleStick && (series.m_aBodyGeometries[setIndex].ListDrawData.Count < 1 || series.m_aBodyGeometries[setIndex].ListDrawData[0] == null)) || (series.DrawsBodies && series.m_style != StockStyle.OptimizedCandleStick && (series.m_aBodyGeometries[setIndex].ListDrawData.Count < 1 || series.m_aBodyGeometries[setIndex].ListDrawData[0] == null))) {
                     rebuild = true;
                 }
             } else if (series.m_aStickDownGeometriesSecondIndex.Count + series.m_aStickUpGeometriesSecondIndex.Count < 1 || series.DrawsBodies && series.m_style == StockStyle.OptimizedCandleStick && series.m_aBodyGeometriesSecondIndex.Count < 1) rebuild = true;
@@ -127,9 +127,9 @@ namespace ElvaRo.WPF.Charting {
             if (viewportIndex == 0) {
                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
                     if (shiftOnly) {
-                        upGeometry = m_rd.ShiftDataX(series.m_aStickUpGeometries[setIndex].rblaf, shift);
-                        downGeometry = m_rd.ShiftDataX(series.m_aStickDownGeometries[setIndex].rblaf, shift);
-                        bodyGeometry = m_rd.ShiftDataX(series.m_aBodyGeometries[setIndex].rblaf, shift);
+                        upGeometry = m_rd.ShiftDataX(series.m_aStickUpGeometries[setIndex].ListDrawData, shift);
+                        downGeometry = m_rd.ShiftDataX(series.m_aStickDownGeometries[setIndex].ListDrawData, shift);
+                        bodyGeometry = m_rd.ShiftDataX(series.m_aBodyGeometries[setIndex].ListDrawData, shift);
                         coordinates = series.m_aCoordinates[setIndex][0];
                         // The coordinate cache is cleared after its first array is taken out; the
                         // shifted array is added back at the end of this branch, so only one entry
@@ -140,22 +140,22 @@ namespace ElvaRo.WPF.Charting {
                         // If the previous maximum is already past the new one, the geometry was
                         // built for the current range, so no translation is applied.
                         if (series.m_dPreviousMaxX > maximum) shift = 0;
-                        upGeometry = m_rd.CombineDrawData(series.m_aStickUpGeometries[setIndex].rblaf, shift, true);
-                        downGeometry = m_rd.CombineDrawData(series.m_aStickDownGeometries[setIndex].rblaf, shift, true);
-                        bodyGeometry = m_rd.CombineDrawData(series.m_aBodyGeometries[setIndex].rblaf, shift, true);
+                        upGeometry = m_rd.CombineDrawData(series.m_aStickUpGeometries[setIndex].ListDrawData, shift, true);
+                        downGeometry = m_rd.CombineDrawData(series.m_aStickDownGeometries[setIndex].ListDrawData, shift, true);
+                        bodyGeometry = m_rd.CombineDrawData(series.m_aBodyGeometries[setIndex].ListDrawData, shift, true);
                         coordinates = series.JoinCoordinates(series.m_aCoordinates[setIndex], shift);
                     }
                     series.ShiftBuiltRange(shift);
                 } else {
-                    upGeometry = m_rd.CombineDrawData(series.m_aStickUpGeometries[setIndex].rblaf, false, true);
-                    downGeometry = m_rd.CombineDrawData(series.m_aStickDownGeometries[setIndex].rblaf, false, true);
-                    bodyGeometry = m_rd.CombineDrawData(series.m_aBodyGeometries[setIndex].rblaf, false, true);
+                    upGeometry = m_rd.CombineDrawData(series.m_aStickUpGeometries[setIndex].ListDrawData, false, true);
+                    downGeometry = m_rd.CombineDrawData(series.m_aStickDownGeometries[setIndex].ListDrawData, false, true);
+                    bodyGeometry = m_rd.CombineDrawData(series.m_aBodyGeometries[setIndex].ListDrawData, false, true);
                     coordinates = series.JoinCoordinates(series.m_aCoordinates[setIndex], shift);
                 }
                 // Null results are not stored, which leaves the existing list entry unchanged.
-                if (upGeometry != null) series.m_aStickUpGeometries[setIndex].rblad(upGeometry);
-                if (downGeometry != null) series.m_aStickDownGeometries[setIndex].rblad(downGeometry);
-                if (bodyGeometry != null) series.m_aBodyGeometries[setIndex].rblad(bodyGeometry);
+                if (upGeometry != null) series.m_aStickUpGeometries[setIndex].AddDrawData(upGeometry);
+                if (downGeometry != null) series.m_aStickDownGeometries[setIndex].AddDrawData(downGeometry);
+                if (bodyGeometry != null) series.m_aBodyGeometries[setIndex].AddDrawData(bodyGeometry);
                 if (coordinates != null) series.m_aCoordinates[setIndex].Add(coordinates);
             } else {
                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
@@ -214,8 +214,8 @@ namespace ElvaRo.WPF.Charting {
             if (viewportIndex == 0) {
                 // The up and down geometries are drawn first, so the candle bodies drawn after
                 // them are painted on top.
-                if (0 < series.m_aStickUpGeometries.Count && 0 < series.m_aStickUpGeometries[setIndex].rblaf.Count) m_rd.DrawWithDrawData(series.m_aStickUpGeometries[setIndex].rblaf[0]);
-                if (0 < series.m_aStickDownGeometries.Count && 0 < series.m_aStickDownGeometries[setIndex].rblaf.Count) m_rd.DrawWithDrawData(series.m_aStickDownGeometries[setIndex].rblaf[0]);
+                if (0 < series.m_aStickUpGeometries.Count && 0 < series.m_aStickUpGeometries[setIndex].ListDrawData.Count) m_rd.DrawWithDrawData(series.m_aStickUpGeometries[setIndex].ListDrawData[0]);
+                if (0 < series.m_aStickDownGeometries.Count && 0 < series.m_aStickDownGeometries[setIndex].ListDrawData.Count) m_rd.DrawWithDrawData(series.m_aStickDownGeometries[setIndex].ListDrawData[0]);
             } else {
                 if (0 < series.m_aStickUpGeometriesSecondIndex.Count) m_rd.DrawWithDrawData(series.m_aStickUpGeometriesSecondIndex[0]);
                 if (0 < series.m_aStickDownGeometriesSecondIndex.Count) m_rd.DrawWithDrawData(series.m_aStickDownGeometriesSecondIndex[0]);
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting {
                     // The optimized style draws every body as a single cached geometry instead of
                     // one rectangle per point.
                     if (viewportIndex == 0) {
-                        if (0 < series.m_aBodyGeometries.Count && 0 < series.m_aBodyGeometries[setIndex].rblaf.Count) m_rd.DrawWithDrawData(series.m_aBodyGeometries[setIndex].rblaf[0]);
+                        if (0 < series.m_aBodyGeometries.Count && 0 < series.m_aBodyGeometries[setIndex].ListDrawData.Count) m_rd.DrawWithDrawData(series.m_aBodyGeometries[setIndex].ListDrawData[0]);
                     } else if (0 < series.m_aBodyGeometriesSecondIndex.Count) m_rd.DrawWithDrawData(series.m_aBodyGeometriesSecondIndex[0]);
                     return;
                 }

@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.Charting {
             }
             // A manually placed title replaces the computed position and may change both
             // alignments.
-            if (title.rbkqd) {
+            if (title.m_bDraggedByUser) {
                 ElvaRo.RenderingDefinitions.PointFloat manualPosition = rbjwx(title, ref vertAlign, ref horizAlign);
                 position.X = manualPosition.X;
                 position.Y = manualPosition.Y;
@@ -472,9 +472,9 @@ namespace ElvaRo.WPF.Charting {
             title.rbnbg = title.rbnbe;
             // An automatically placed title is handed to the label locator instead of being drawn
             // here. Without a render device, nothing is drawn at all on this path.
-            if (autoPlace && !title.rbkqd) {
+            if (autoPlace && !title.m_bDraggedByUser) {
                 if (useRenderDevice) {
-                    m_viewXY.m_autoLabelLocator.rbhzp(new global::tawew(textItem));
+                    m_viewXY.m_autoLabelLocator.rbhzp(new ElvaRo.WPF.Charting.Titles.AutoLabelItem(textItem));
                     return;
                 }
             } else {

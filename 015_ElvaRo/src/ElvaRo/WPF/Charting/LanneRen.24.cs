@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Charting
                         // The cached icon geometry is rebuilt when none exists, when the legend
                         // sets rbkqd, or when either scrollbar is active, since the icon position
                         // then changes with scrolling. Otherwise the cached geometry is reused.
-                        if (pointLineSeries.rbnek == null || legendBox.rbkqd || recreate)
+                        if (pointLineSeries.rbnek == null || legendBox.m_bDraggedByUser || recreate)
                         {
                             // The previous geometry is released before it is replaced so that it
                             // is not leaked.
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.Charting
                                 pointLineSeries.m_pointStyle.rbkrd = m_rd.CreateTexture(pointLineSeries.m_pointStyle.rbikd, pointLineSeries.m_pointStyle.m_iBitmapAlphaLevel);
                             }
                         }
-                        if (pointLineSeries.rbnum == null || legendBox.rbkqd || recreate)
+                        if (pointLineSeries.rbnum == null || legendBox.m_bDraggedByUser || recreate)
                         {
                             // The point style belongs to the series and is shared with the plot,
                             // so width, height and border width are shrunk only while the icon
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting
                     BlockSeriesBase blockSeries = series as BlockSeriesBase;
                     if (blockSeries.m_bVisible)
                     {
-                        if (blockSeries.rbnek == null || legendBox.rbkqd || recreate)
+                        if (blockSeries.rbnek == null || legendBox.m_bDraggedByUser || recreate)
                         {
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref blockSeries.rbnek);
 
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting
                 else if (series is LineCollection)
                 {
                     LineCollection lineCollection = series as LineCollection;
-                    if (lineCollection.rbnga == null || legendBox.rbkqd || recreate)
+                    if (lineCollection.rbnga == null || legendBox.m_bDraggedByUser || recreate)
                     {
                         // The collection's drawing direction is set to rbgtu while the horizontal
                         // icon line is built, then restored so the series itself still uses its
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.Charting
                 else if (series is ConstantLine)
                 {
                     ConstantLine constantLine = series as ConstantLine;
-                    if (constantLine.rbnek == null || legendBox.rbkqd || recreate)
+                    if (constantLine.rbnek == null || legendBox.m_bDraggedByUser || recreate)
                     {
                         global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = constantLine.m_lineStyle.m_dashStyle;
                         float savedWidth = (float)constantLine.m_lineStyle.m_dWidth;
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting
                     // exists or when rbkqd is set, unlike the line icons, whose rebuild is also
                     // triggered by the scrollbars. The previous copy and its bitmap fill are
                     // disposed before they are replaced.
-                    if (barSeries.m_fillLegendIcon == null || legendBox.rbkqd)
+                    if (barSeries.m_fillLegendIcon == null || legendBox.m_bDraggedByUser)
                     {
                         if (barSeries.m_fillLegendIcon != null) barSeries.m_fillLegendIcon.Dispose();
 
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             global::ElvaRo.RenderingEngine.DrawData ticks = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + iconHeight - 6), new PointFloat(stickX, checkBoxY + iconHeight - 6),
                                 new PointFloat(stickX+1, checkBoxY +  9), new PointFloat(stickX + 5, checkBoxY + 9)}, true, 2, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
-                                stockSeries.m_colorStickUp.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true);
+                                stockSeries.m_colorStickUp.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true);
                             RectangleRD previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(ticks);
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             ticks = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(stickX - 3, checkBoxY + 3), new PointFloat(stickX, checkBoxY + 3),
                                 new PointFloat(stickX+1, checkBoxY +  iconHeight - 6), new PointFloat(stickX + 5, checkBoxY + iconHeight - 6)}, true, 2, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, 
-                                global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.m_colorStickDown.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true);
+                                global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.m_colorStickDown.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true);
                             previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(ticks);
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.Charting
                         // capped at 2 pixels while the icon is built.
                         if (highLowSeries.m_bLineVisibleLow && series is HighLowSeries)
                         {
-                            if (highLowSeries.rbnki == null || legendBox.rbkqd || recreate)
+                            if (highLowSeries.rbnki == null || legendBox.m_bDraggedByUser || recreate)
                             {
                                 global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = highLowSeries.m_lineStyleLow.m_dashStyle;
                                 highLowSeries.m_lineStyleLow.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (highLowSeries.m_bLineVisible)
                         {
-                            if (highLowSeries.rbnek == null || legendBox.rbkqd || recreate)
+                            if (highLowSeries.rbnek == null || legendBox.m_bDraggedByUser || recreate)
                             {
                                 global::ElvaRo.RenderingDefinitions.LineJointMitering savedDirection = highLowSeries.m_lineStyle.m_dashStyle;
                                 float savedWidth = (float)highLowSeries.m_lineStyle.m_dWidth;
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.Charting
                                     highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
                             }
-                            if (highLowSeries.rbnkj == null || legendBox.rbkqd || recreate)
+                            if (highLowSeries.rbnkj == null || legendBox.m_bDraggedByUser || recreate)
                             {
                                 float savedWidth = (float)highLowSeries.m_pointStyleLow.m_dWidth;
                                 float savedHeight = (float)highLowSeries.m_pointStyleLow.m_dHeight;
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.Charting
                                     highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
                             }
-                            if (highLowSeries.rbnum == null || legendBox.rbkqd || recreate)
+                            if (highLowSeries.rbnum == null || legendBox.m_bDraggedByUser || recreate)
                             {
                                 float savedWidth = (float)highLowSeries.m_pointStyleHigh.m_dWidth;
                                 float savedHeight = (float)highLowSeries.m_pointStyleHigh.m_dHeight;
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.Charting
                             // The border is rebuilt only when none exists or when rbkqd is set; an
                             // active scrollbar does not trigger it. The outline closes by
                             // returning to its first point.
-                            if (polygonSeries.rbnqw == null || legendBox.rbkqd)
+                            if (polygonSeries.rbnqw == null || legendBox.m_bDraggedByUser)
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(polygonSeries.rbnqw);
                                 {
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.Charting
                     ImageLayer imageLayer = series as ImageLayer;
                     // The image layer builds its own icon points and colours, and they are cached
                     // until rbkqd is set.
-                    if (imageLayer.rbnga == null || legendBox.rbkqd)
+                    if (imageLayer.rbnga == null || legendBox.m_bDraggedByUser)
                     {
                         imageLayer.rbngk(iconX, iconY, iconWidth, iconHeight, out var imagePoints, out var imageColors);
                         m_rd.MakeTriangleDrawData(ref imageLayer.rbnga, imagePoints, imageColors, false);

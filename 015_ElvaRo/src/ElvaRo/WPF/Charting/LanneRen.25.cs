@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.Charting
 			for (int category = 0; category < categoryCount; category = category + 1)
 			{
 				global::tawab points = rbjfx.rbhmy(this.m_viewXY.m_map.rbosg[category].ToArray(),
-					global::tawak.rbhug(this.m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[category].m_pointStyle),
+					ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(this.m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[category].m_pointStyle),
 					PointColoringTarget.Off, null);
 				rbjfx.rbhme(points, true);
 			}

@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting
 								// on, rbhvx for titles without auto placement, rbhvy for locked
 								// positions and rbhvz for free ones; rbhvx when the locator is
 								// off.
-								if (seriesTitle.rbkqd)
+								if (seriesTitle.m_bDraggedByUser)
 								{
 									placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
 								}
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.Charting
 									continue;
 								}
 								borderedFilledTitle = polygonTitle;
-								if (polygonTitle.rbkqd)
+								if (polygonTitle.m_bDraggedByUser)
 								{
 									placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
 								}
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.Charting
 								}
 								borderedFilledTitle = lineTitle;
 								limitInsideMargins = lineTitle.m_bLimitInsideGraphMargins;
-								if (lineTitle.rbkqd)
+								if (lineTitle.m_bDraggedByUser)
 								{
 									placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
 								}
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.Charting
 									continue;
 								}
 								borderedFilledTitle = bandTitle;
-								if (bandTitle.rbkqd)
+								if (bandTitle.m_bDraggedByUser)
 								{
 									placement = ElvaRo.WPF.Charting.TitlePlacement.UserPositioned;
 								}
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Charting
 								// Puts the caller's extent back, so the 90% measurement doesn't
 								// take the place of the full-size extent kept on the title.
 								borderedFilledTitle.m_rectTextMeasured = savedExtent;
-								tawew treeEdge = null;
+								ElvaRo.WPF.Charting.Titles.AutoLabelItem treeEdge = null;
 								RectangleRD boundsRect = new RectangleRD(borderedFilledTitle.rbnbe.Location, borderedFilledTitle.rbnbe.Size);
 								if (seriesBaseXY is SeriesXY.PointLineSeriesBase || seriesBaseXY is SeriesXY.BarSeries || seriesBaseXY is SeriesXY.StockSeries || seriesBaseXY is SeriesXY.IntensitySeriesBase || seriesBaseXY is SeriesXY.LineCollection || seriesBaseXY is SeriesXY.BlockSeriesBase)
 								{
@@ -559,29 +559,29 @@ namespace ElvaRo.WPF.Charting
 									// keeps the bounds from when it was first built.
 									if (placement == ElvaRo.WPF.Charting.TitlePlacement.Auto || placement == ElvaRo.WPF.Charting.TitlePlacement.AutoLocked)
 									{
-										if (autoTitle.rbnay == null)
+										if (autoTitle.m_autoLabelItem == null)
 										{
-											autoTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, autoTitle, autoTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, autoTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, autoTitle.m_dAngle, ref boundsRect));
+											autoTitle.m_autoLabelItem = new ElvaRo.WPF.Charting.Titles.AutoLabelItem(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, autoTitle, autoTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, autoTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, autoTitle.m_dAngle, ref boundsRect));
 										}
 										else
 										{
-											autoTitle.rbnay.rbnaf.m_color = autoTitle.m_color;
-											autoTitle.rbnay.rbnaf.m_dAngle = autoTitle.m_dAngle;
-											autoTitle.rbnay.rbnaf.rbgjr = titleFont;
-											autoTitle.rbnay.rbnaf.rbgxh = seriesBaseXY;
-											autoTitle.rbnay.rbnaf.rbgwy = autoTitle.m_strTitleText;
-											autoTitle.rbnay.rbnaf.rbgxi = autoTitle;
+											autoTitle.m_autoLabelItem.m_drawItem.m_color = autoTitle.m_color;
+											autoTitle.m_autoLabelItem.m_drawItem.m_dAngle = autoTitle.m_dAngle;
+											autoTitle.m_autoLabelItem.m_drawItem.rbgjr = titleFont;
+											autoTitle.m_autoLabelItem.m_drawItem.rbgxh = seriesBaseXY;
+											autoTitle.m_autoLabelItem.m_drawItem.rbgwy = autoTitle.m_strTitleText;
+											autoTitle.m_autoLabelItem.m_drawItem.rbgxi = autoTitle;
 											// A title that isn't locked has its solved position
 											// reset to NaN and its link cleared, so the locator
 											// places it again from scratch. A locked one keeps its
 											// earlier solution.
 											if (!autoTitle.m_bLockAutoPosition)
 											{
-												autoTitle.rbnay.rbnai = new PointDouble2D(Double.NaN, Double.NaN);
-												autoTitle.rbnay.rbnak = null;
+												autoTitle.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(Double.NaN, Double.NaN);
+												autoTitle.m_autoLabelItem.m_aAvailableLocations = null;
 											}
 										}
-										treeEdge = autoTitle.rbnay;
+										treeEdge = autoTitle.m_autoLabelItem;
 									}
 								}
 								else if (seriesBaseXY is SeriesXY.ConstantLine)
@@ -589,25 +589,25 @@ namespace ElvaRo.WPF.Charting
 									Titles.SeriesTitle constantLineTitle = (seriesBaseXY as SeriesXY.ConstantLine).m_title;
 									if (placement == ElvaRo.WPF.Charting.TitlePlacement.Auto || placement == ElvaRo.WPF.Charting.TitlePlacement.AutoLocked)
 									{
-										if (constantLineTitle.rbnay == null)
+										if (constantLineTitle.m_autoLabelItem == null)
 										{
-											constantLineTitle.rbnay = new tawew(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, constantLineTitle, constantLineTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, constantLineTitle.m_dAngle, ref boundsRect));
+											constantLineTitle.m_autoLabelItem = new ElvaRo.WPF.Charting.Titles.AutoLabelItem(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, constantLineTitle, constantLineTitle.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(), titleFont, constantLineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, constantLineTitle.m_dAngle, ref boundsRect));
 										}
 										else
 										{
-											constantLineTitle.rbnay.rbnaf.m_color = constantLineTitle.m_color;
-											constantLineTitle.rbnay.rbnaf.m_dAngle = constantLineTitle.m_dAngle;
-											constantLineTitle.rbnay.rbnaf.rbgjr = titleFont;
-											constantLineTitle.rbnay.rbnaf.rbgxh = seriesBaseXY;
-											constantLineTitle.rbnay.rbnaf.rbgwy = constantLineTitle.m_strTitleText;
-											constantLineTitle.rbnay.rbnaf.rbgxi = constantLineTitle;
+											constantLineTitle.m_autoLabelItem.m_drawItem.m_color = constantLineTitle.m_color;
+											constantLineTitle.m_autoLabelItem.m_drawItem.m_dAngle = constantLineTitle.m_dAngle;
+											constantLineTitle.m_autoLabelItem.m_drawItem.rbgjr = titleFont;
+											constantLineTitle.m_autoLabelItem.m_drawItem.rbgxh = seriesBaseXY;
+											constantLineTitle.m_autoLabelItem.m_drawItem.rbgwy = constantLineTitle.m_strTitleText;
+											constantLineTitle.m_autoLabelItem.m_drawItem.rbgxi = constantLineTitle;
 											if (!constantLineTitle.m_bLockAutoPosition)
 											{
-												constantLineTitle.rbnay.rbnai = new PointDouble2D(Double.NaN, Double.NaN);
-												constantLineTitle.rbnay.rbnak = null;
+												constantLineTitle.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(Double.NaN, Double.NaN);
+												constantLineTitle.m_autoLabelItem.m_aAvailableLocations = null;
 											}
 										}
-										treeEdge = constantLineTitle.rbnay;
+										treeEdge = constantLineTitle.m_autoLabelItem;
 									}
 								}
 								// Free titles go to the locator as entries it may move. Drawn

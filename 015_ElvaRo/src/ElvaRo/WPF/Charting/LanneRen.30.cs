@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.Charting
             // The checkbox size is rescaled on every call, even when the box is hidden, so it
             // always matches the current scale factor.
             LegendBoxXY legendBox = m_viewXY.m_listLegendBoxes[index];
-            legendBox.rbljo = (int)(legendBox.m_iLegendBoxCheckBoxSizeBase * this.rbjaj);
+            legendBox.m_iCheckBoxSize = (int)(legendBox.m_iLegendBoxCheckBoxSizeBase * this.rbjaj);
 
             // Draw legend box only if it is visible.
             if (!legendBox.m_bVisible) return;
@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting
             int boxY = legendBox.rblrr.rbkwo;
 
             // If legend box is positioned differently than default, apply offset.
-            if (!legendBox.rbkqd)
+            if (!legendBox.m_bDraggedByUser)
             {
                 if (legendBox.m_offset != null)
                 {
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                     rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.rblrr.rbkxj, checkBoxX, checkBoxY,
-                                    legendBox.rbljo, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.rblrr.rbkwt, legendBox.m_bShowCheckboxes, ref textItems);
+                                    legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.rblrr.rbkwt, legendBox.m_bShowCheckboxes, ref textItems);
                             }
                             if (advanceSeries)
                                 seriesIndex++;
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                     rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.rblrr.rbkxj, checkBoxX, checkBoxY,
-                                    legendBox.rbljo, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.rblrr.rbkwt, legendBox.m_bShowCheckboxes, ref textItems);
+                                    legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.rblrr.rbkwt, legendBox.m_bShowCheckboxes, ref textItems);
                             }
                             if (advanceSeries) seriesIndex++;
 

@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting
                         var aPointsLegendItemPath = rbjfx.rbhmy(new[]
                         {
                             new PointFloat(pointIconX + iIconWidth/2, pointIconY)
-                        }, tawak.rbhug(pls.m_pointStyle),
+                        }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(pls.m_pointStyle),
                             PointColoringTarget.Off, null);
 
                         // The original marker size and border are restored before rendering, so
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.Charting
                             var aPointsLegendItemPath = rbjfx.rbhmy(new[]
                             {
                                 new PointFloat(pointIconX + iIconWidth/2, pointIconY+iIconHeight/2)
-                            }, tawak.rbhug(iHighLow.m_pointStyleLow),
+                            }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(iHighLow.m_pointStyleLow),
                                 PointColoringTarget.Off, null);
 
                             iHighLow.m_pointStyleLow.m_dWidth = width;
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.Charting
                             var aPointsLegendItemPath = rbjfx.rbhmy(new[]
                             {
                                 new PointFloat(pointIconX + iIconWidth/2, pointIconY-iIconHeight/2)
-                            }, tawak.rbhug(iHighLow.m_pointStyleHigh),
+                            }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(iHighLow.m_pointStyleHigh),
                                 PointColoringTarget.Off, null);
 
                             iHighLow.m_pointStyleHigh.m_dWidth = width;

@@ -10,6 +10,14 @@ namespace ElvaRo.WPF.Charting
 
     public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, global::System.IDisposable
     {
+        // RequestInvalidate's InvalidateVisual lands here: the pending request is taken and a frame rendered.
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            base.OnRender(drawingContext);
+            m_bInvalidatePending = false;
+            UpdateChartNow();
+        }
+
         /// <summary>
         /// Renders a chart frame, or schedules one when the frame interval has not yet elapsed.
         /// </summary>
@@ -361,12 +369,12 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (waitMode == FrameWaitMode.Timer)
                     {
-                        // Timer mode returns and leaves the frame to OnFrameTimerTick.
+                        // Timer mode returns and leaves the frame to DelayedDraw.
                         // m_bRenderScheduled keeps UpdateChartNow from rendering before then
                         // unless m_bImmediateRender is set.
                         m_bRenderScheduled = true;
-                        CreateTimer(ref m_frameTimer, new NoArgumentEventHandler(OnFrameTimerTick), iWait, false);
-                        m_frameTimer.Start();
+                        CreateTimer(ref rbiwa, new NoArgumentEventHandler(DelayedDraw), iWait, false);
+                        rbiwa.Start();
                         OnFrameSkipped();
                         return true;
                     }

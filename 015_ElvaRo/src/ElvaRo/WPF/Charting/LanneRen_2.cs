@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Charting
                         // added straight to the label list.
                         if (autoPlace == true && !title.rbkqd)
                         {
-                            m_viewXY.m_autoLabelLocator.rbhzp(new global::tawew(titleText));
+                            m_viewXY.m_autoLabelLocator.rbhzp(new global::ElvaRo.WPF.Charting.Titles.AutoLabelItem(titleText));
                         }
                         else
                         {

@@ -311,10 +311,10 @@ namespace ElvaRo.WPF.Charting
                 // the render mode is set per pass below. For example, a zone range of 4 uploads 2.
                 if (useEffect)
                 {
-                    m_rd.CurrentEffectSetTechnique(TopShaderTask.rbqwg(80992));
-                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80912), ColorConversion.rbhdc(series.rbnnx));
-                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80903), ColorConversion.rbhdc(series.m_contourLineStyle.m_color));
-                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80944), (float)(series.m_dFastContourZoneRange / 2));
+                    m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(80992));
+                    m_rd.CurrentEffectSetValue(tawgm.rbqwg(80912), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.rbnnx));
+                    m_rd.CurrentEffectSetValue(tawgm.rbqwg(80903), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_contourLineStyle.m_color));
+                    m_rd.CurrentEffectSetValue(tawgm.rbqwg(80944), (float)(series.m_dFastContourZoneRange / 2));
                 }
 
                 // Cross triangulating adds a second pass (pass 1). Pixel rendering on a grid
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting
                         rbjwy(series.m_palette, pass == 1);
                     }
 
-                    IntensityRenderMode renderMode = IntensityRenderMode.rbkgt;
+                    IntensityEffectShaderIndex renderMode = IntensityEffectShaderIndex.Original;
 
                     if (pixelRendering)
                     {
@@ -376,11 +376,11 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (series.m_palette.m_type == PaletteType.ColorsByIndex)
                             {
-                                renderMode = IntensityRenderMode.rbkhm;
+                                renderMode = IntensityEffectShaderIndex.PixelMapPaletted;
                             }
                             else
                             {
-                                renderMode = IntensityRenderMode.rbkhn;
+                                renderMode = IntensityEffectShaderIndex.PixelMapSmoothPaletted;
                             }
                         }
 
@@ -390,8 +390,8 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (setTextures)
                             {
-                                m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80942), gridSeries.rbnly);
-                                m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80863), gridSeries.rbnlz);
+                                m_rd.CurrentEffectSetValue(tawgm.rbqwg(80942), gridSeries.rbnly);
+                                m_rd.CurrentEffectSetValue(tawgm.rbqwg(80863), gridSeries.rbnlz);
                             }
                         }
                     }
@@ -399,28 +399,28 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (pass == 0)
                         {
-                            renderMode = IntensityRenderMode.rbkgx;
+                            renderMode = IntensityEffectShaderIndex.NoFillNoContourLine;
 
                             if (series.m_contourLineType == ContourLineTypeXY.FastColorZones)
                             {
-                                renderMode = IntensityRenderMode.rbkgy;
+                                renderMode = IntensityEffectShaderIndex.NoFillSolidContourLine;
                             }
                             else if (series.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
                             {
-                                renderMode = IntensityRenderMode.rbkgz;
+                                renderMode = IntensityEffectShaderIndex.NoFillPalettedContourLine;
                             }
                         }
                         else
                         {
-                            renderMode = IntensityRenderMode.rbkha;
+                            renderMode = IntensityEffectShaderIndex.NoFillNoContourLineADiv2;
 
                             if (series.m_contourLineType == ContourLineTypeXY.FastColorZones)
                             {
-                                renderMode = IntensityRenderMode.rbkhb;
+                                renderMode = IntensityEffectShaderIndex.NoFillSolidContourLineADiv2;
                             }
                             else if (series.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
                             {
-                                renderMode = IntensityRenderMode.rbkhc;
+                                renderMode = IntensityEffectShaderIndex.NoFillPalettedContourLineADiv2;
                             }
                         }
                     }
@@ -428,42 +428,42 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (series.m_palette.m_type == PaletteType.Gradient)
                         {
-                            renderMode = IntensityRenderMode.rbkhj;
+                            renderMode = IntensityEffectShaderIndex.SmoothPalettedFillNoContourLine;
 
                             if (series.m_contourLineType == ContourLineTypeXY.FastColorZones)
                             {
-                                renderMode = IntensityRenderMode.rbkhk;
+                                renderMode = IntensityEffectShaderIndex.SmoothPalettedFillSolidContourLine;
                             }
                             else if (series.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
                             {
-                                renderMode = IntensityRenderMode.rbkhl;
+                                renderMode = IntensityEffectShaderIndex.SmoothPalettedFillPalettedContourLine;
                             }
                         }
                         else
                         {
-                            renderMode = IntensityRenderMode.rbkhg;
+                            renderMode = IntensityEffectShaderIndex.PalettedFillNoContourLine;
 
                             if (series.m_contourLineType == ContourLineTypeXY.FastColorZones)
                             {
-                                renderMode = IntensityRenderMode.rbkhh;
+                                renderMode = IntensityEffectShaderIndex.PalettedFillSolidContourLine;
                             }
                             else if (series.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
                             {
-                                renderMode = IntensityRenderMode.rbkhi;
+                                renderMode = IntensityEffectShaderIndex.PalettedFillPalettedContourLine;
                             }
                         }
                     }
                     else if (series.m_fillStyle == IntensityFillStyle.Toned)
                     {
-                        renderMode = IntensityRenderMode.rbkhd;
+                        renderMode = IntensityEffectShaderIndex.SolidFillNoContourLine;
 
                         if (series.m_contourLineType == ContourLineTypeXY.FastColorZones)
                         {
-                            renderMode = IntensityRenderMode.rbkhe;
+                            renderMode = IntensityEffectShaderIndex.SolidFillSolidContourLine;
                         }
                         else if (series.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
                         {
-                            renderMode = IntensityRenderMode.rbkhf;
+                            renderMode = IntensityEffectShaderIndex.SolidFillPalettedContourLine;
                         }
                     }
                     else if (series.m_fillStyle == IntensityFillStyle.GridColor)
@@ -471,17 +471,17 @@ namespace ElvaRo.WPF.Charting
                         // GridColor fill is drawn only when one of the fast zone contour types
                         // needs it; otherwise skipDraw stays true. skipDraw is never reset inside
                         // the loop, so it then also holds for later passes.
-                        renderMode = IntensityRenderMode.rbkgu;
+                        renderMode = IntensityEffectShaderIndex.TransparentFillNoContourLine;
                         skipDraw = true;
 
                         if (series.m_contourLineType == ContourLineTypeXY.FastColorZones)
                         {
-                            renderMode = IntensityRenderMode.rbkgv;
+                            renderMode = IntensityEffectShaderIndex.TransparentFillSolidContourLine;
                             skipDraw = false;
                         }
                         else if (series.m_contourLineType == ContourLineTypeXY.FastPalettedZones)
                         {
-                            renderMode = IntensityRenderMode.rbkgw;
+                            renderMode = IntensityEffectShaderIndex.TransparentFillPalettedContourLine;
                             skipDraw = false;
                         }
                     }
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting
                     // shader pass begins.
                     if (useEffect)
                     {
-                        m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80840), (int)renderMode);
+                        m_rd.CurrentEffectSetValue(tawgm.rbqwg(80840), (int)renderMode);
                         m_rd.CurrentEffectCommitChanges();
                     }
 
@@ -559,10 +559,10 @@ namespace ElvaRo.WPF.Charting
 
                                 if (useEffect)
                                 {
-                                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80892), ColorConversion.rbhdc(rbiwi));
+                                    m_rd.CurrentEffectSetValue(tawgm.rbqwg(80892), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(rbiwi));
                                     // The highlight color is blended at half strength, 0.5, over
                                     // the fill drawn just before.
-                                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80865), 0.5f);
+                                    m_rd.CurrentEffectSetValue(tawgm.rbqwg(80865), 0.5f);
                                     m_rd.CurrentEffectCommitChanges();
                                     m_rd.CurrentEffectBeginPass(highlightPass);
                                 }
@@ -578,8 +578,8 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (useEffect)
                                 {
-                                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80892), ColorConversion.rbhdc(DefaultColors.SimpleHighlightGradient.ToColorRD()));
-                                    m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80865), 0.5f);
+                                    m_rd.CurrentEffectSetValue(tawgm.rbqwg(80892), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(DefaultColors.SimpleHighlightGradient.ToColorRD()));
+                                    m_rd.CurrentEffectSetValue(tawgm.rbqwg(80865), 0.5f);
                                     m_rd.CurrentEffectCommitChanges();
                                     m_rd.CurrentEffectBeginPass(highlightPass);
                                 }
@@ -645,15 +645,15 @@ namespace ElvaRo.WPF.Charting
                     // otherwise. Without rbrdr they are drawn with no shader set.
                     if (m_rd.CurrentEffectLoaded())
                     {
-                        m_rd.CurrentEffectSetTechnique(TopShaderTask.rbqwg(80992));
+                        m_rd.CurrentEffectSetTechnique(tawgm.rbqwg(80992));
 
                         if (series.m_palette.m_type == PaletteType.ColorsByIndex)
                         {
-                            m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80840), 13);
+                            m_rd.CurrentEffectSetValue(tawgm.rbqwg(80840), 13);
                         }
                         else
                         {
-                            m_rd.CurrentEffectSetValue(TopShaderTask.rbqwg(80840), 16);
+                            m_rd.CurrentEffectSetValue(tawgm.rbqwg(80840), 16);
                         }
 
                         rbjwz(series);
@@ -1174,6 +1174,34 @@ namespace ElvaRo.WPF.Charting
             }
 
             return false;
+        }
+        /// <summary>
+        /// Shader index of the intensity effect, handed to the shader as an int: the values are
+        /// consecutive from 0 in declaration order, so the order must not change.
+        /// </summary>
+        internal enum IntensityEffectShaderIndex
+        {
+            Original,
+            TransparentFillNoContourLine,
+            TransparentFillSolidContourLine,
+            TransparentFillPalettedContourLine,
+            NoFillNoContourLine,
+            NoFillSolidContourLine,
+            NoFillPalettedContourLine,
+            NoFillNoContourLineADiv2,
+            NoFillSolidContourLineADiv2,
+            NoFillPalettedContourLineADiv2,
+            SolidFillNoContourLine,
+            SolidFillSolidContourLine,
+            SolidFillPalettedContourLine,
+            PalettedFillNoContourLine,
+            PalettedFillSolidContourLine,
+            PalettedFillPalettedContourLine,
+            SmoothPalettedFillNoContourLine,
+            SmoothPalettedFillSolidContourLine,
+            SmoothPalettedFillPalettedContourLine,
+            PixelMapPaletted,
+            PixelMapSmoothPaletted
         }
     }
 }

@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             // Both outcomes leave num4 at 0. Only a non-zero segment with no
                             // stored point data uses 1.
-                            if (0 < series.rbnuk.Count && series.rbnuk[segment].rblaf.Count == 0)
+                            if (0 < series.rbnuk.Count && series.rbnuk[segment].ListDrawData.Count == 0)
                             {
                                 num4 = 0;
                             }
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Charting
                                             {
                                                 for (int j = 0; j < array8.Length; j++)
                                                 {
-                                                    highBlender.rbewi.rbkmk[j] = tawak.rbhuj(highBlender.rbewi.rbkmk[j], highBlender.rbkmi, 50.0);
+                                                    highBlender.rbewi.rbkmk[j] = ElvaRo.Common.InternalExtensions.InternalExtensions.CalculateGradientColor(highBlender.rbewi.rbkmk[j], highBlender.rbkmi, 50.0);
                                                 }
                                             }
                                         }
@@ -440,9 +440,9 @@ namespace ElvaRo.WPF.Charting
                                         // while rbkrc is always set to false on the temporary
                                         // style.
                                         pointShapeStyle3.rbkrc = false;
-                                        pointShapeStyle3.rbkre = pointShapeStyle2.rbkre;
-                                        pointShapeStyle3.rbkra = pointShapeStyle2.rbkra;
-                                        pointShapeStyle3.rbkrb = pointShapeStyle2.rbkrb;
+                                        pointShapeStyle3.m_bitmapImage = pointShapeStyle2.m_bitmapImage;
+                                        pointShapeStyle3.m_iBitmapWidth = pointShapeStyle2.m_iBitmapWidth;
+                                        pointShapeStyle3.m_iBitmapHeight = pointShapeStyle2.m_iBitmapHeight;
                                         pointShapeStyle3.m_iBitmapResourceIndex = pointShapeStyle2.m_iBitmapResourceIndex;
                                         pointShapeStyle3.rbkqz = pointShapeStyle2.rbkqz.CalculateGradient((ColorRD)highlightColor, 50.0);
                                     }
@@ -467,14 +467,14 @@ namespace ElvaRo.WPF.Charting
                                             {
                                                 for (int k = 0; k < array8.Length; k++)
                                                 {
-                                                    lowBlender.rbewk.rbkml[k] = tawak.rbhuj(lowBlender.rbewk.rbkml[k], lowBlender.rbkmi, 50.0);
+                                                    lowBlender.rbewk.rbkml[k] = ElvaRo.Common.InternalExtensions.InternalExtensions.CalculateGradientColor(lowBlender.rbewk.rbkml[k], lowBlender.rbkmi, 50.0);
                                                 }
                                             }
                                         }
                                         pointShapeStyle4.rbkrc = false;
-                                        pointShapeStyle4.rbkre = pointShapeStyle.rbkre;
-                                        pointShapeStyle4.rbkra = pointShapeStyle.rbkra;
-                                        pointShapeStyle4.rbkrb = pointShapeStyle.rbkrb;
+                                        pointShapeStyle4.m_bitmapImage = pointShapeStyle.m_bitmapImage;
+                                        pointShapeStyle4.m_iBitmapWidth = pointShapeStyle.m_iBitmapWidth;
+                                        pointShapeStyle4.m_iBitmapHeight = pointShapeStyle.m_iBitmapHeight;
                                         pointShapeStyle4.m_iBitmapResourceIndex = pointShapeStyle.m_iBitmapResourceIndex;
                                         pointShapeStyle4.rbkqz = pointShapeStyle.rbkqz.CalculateGradient((ColorRD)highlightColor, 50.0);
                                     }

@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.Charting
 						// position. In the other branch the screen position computed above is
 						// converted back into axis values and stored in rbkqc, so both forms stay
 						// in step.
-						if (item.rbkqd) {
+						if (item.m_bDraggedByUser) {
 							if (item.m_bBindToXAxis) {
 								// The offset is subtracted here because it is added back below for
 								// both branches; without this the offset would be applied twice.
@@ -286,19 +286,19 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		private void RenderEventMarker<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int renderPass, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts, bool clipHorizontally, bool labelOption, AxisRange clipArea = null) where TStyle : ChartNode {
 			if (ChartTools.IsNaN(x) || ChartTools.IsNaN(y)) { return; }
-			tawdz style = marker.rbrpa;
-			float lineWidth = (float) style.rblau;
-			m_rd.EnableAntiAlias(style.rblat);
-			Shape shape = style.rblap;
+			MarkerSymbolData style = marker.rbrpa;
+			float lineWidth = (float) style.m_dBodyThickness;
+			m_rd.EnableAntiAlias(style.m_bAntialiasing);
+			Shape shape = style.m_enumShape;
 			// The horizontal cull uses half the marker width, so a marker that sticks partly into
 			// the graph area is still drawn.
-			if (clipHorizontally == false || (x + style.rblag / 2.0 >= m_viewXY.m_iMarginLeft && x - style.rblag / 2.0 <= rbixd - m_viewXY.m_iMarginRight)) {
+			if (clipHorizontally == false || (x + style.m_dWidth / 2.0 >= m_viewXY.m_iMarginLeft && x - style.m_dWidth / 2.0 <= rbixd - m_viewXY.m_iMarginRight)) {
 				if (shape == Shape.Bitmap) {
 					// The bitmap resource is created again when no id exists yet (negative) or
 					// when the renderer reports the stored id through rbfzx.
 					if (marker.rbrpb < 0 || m_rd.IsTextureDisposed(marker.rbrpb)) {
-						if (style.rbkre != null) {
-							marker.rbrpb = m_rd.CreateTexture(style.rbkre, style.rblaq);
+						if (style.m_bitmapImage != null) {
+							marker.rbrpb = m_rd.CreateTexture(style.m_bitmapImage, style.m_iBitmapAlphaLevel);
 						}
 					}
 				}
@@ -312,8 +312,8 @@ namespace ElvaRo.WPF.Charting
 					ElvaRo.RenderingDefinitions.ColorRD savedColor1 = style.m_color1;
 					ElvaRo.RenderingDefinitions.ColorRD savedColor2 = style.m_color2;
 					ElvaRo.RenderingDefinitions.ColorRD savedColor3 = style.m_color3;
-					ElvaRo.RenderingDefinitions.ColorRD savedColor4 = style.rbkqy;
-					ElvaRo.RenderingDefinitions.ColorRD savedColor5 = style.rbkqz;
+					ElvaRo.RenderingDefinitions.ColorRD savedColor4 = style.m_colorBorder;
+					ElvaRo.RenderingDefinitions.ColorRD savedColor5 = style.m_colorBitmapImageTint;
 					ElvaRo.RenderingDefinitions.ColorRD highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 					if (marker.m_mouseHighlight == Highlight.Blink) {
 						// Each blinking marker advances the counter and uses the current blink
@@ -321,16 +321,16 @@ namespace ElvaRo.WPF.Charting
 						rbixa++;
 						highlightColor = rbiwi;
 					}
-					style.m_color1 = style.m_color1.rbhbi(highlightColor, 50.0);
-					style.m_color2 = style.m_color2.rbhbi(highlightColor, 50.0);
-					style.m_color3 = style.m_color3.rbhbi(highlightColor, 50.0);
-					style.rbkqy = style.rbkqy.rbhbi(highlightColor, 50.0);
-					style.rbkqz = style.rbkqz.rbhbi(highlightColor, 50.0);
+					style.m_color1 = style.m_color1.CalculateGradient(highlightColor, 50.0);
+					style.m_color2 = style.m_color2.CalculateGradient(highlightColor, 50.0);
+					style.m_color3 = style.m_color3.CalculateGradient(highlightColor, 50.0);
+					style.m_colorBorder = style.m_colorBorder.CalculateGradient(highlightColor, 50.0);
+					style.m_colorBitmapImageTint = style.m_colorBitmapImageTint.CalculateGradient(highlightColor, 50.0);
 					tavxn shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.rbrpb);
 					m_rd.UpdatePointShapeDrawData(ref marker.rbfid, pixelX, pixelY, shapeParams);
 					marker.rbpia = pixelX;
 					marker.rbpib = pixelY;
-					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker) { RenderSeriesMarkerVerticalLine(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, style, marker.rbkqf, pixelX); }
+					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker) { RenderSeriesMarkerVerticalLine(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, style, marker.m_axisY, pixelX); }
 					if (marker.rbfid != null) {
 						if (shape == Shape.Bitmap) {
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
@@ -342,8 +342,8 @@ namespace ElvaRo.WPF.Charting
 					style.m_color1 = savedColor1;
 					style.m_color2 = savedColor2;
 					style.m_color3 = savedColor3;
-					style.rbkqy = savedColor4;
-					style.rbkqz = savedColor5;
+					style.m_colorBorder = savedColor4;
+					style.m_colorBitmapImageTint = savedColor5;
 					shapeParams.color1 = savedColor1.ToArgb();
 					shapeParams.color2 = savedColor2.ToArgb();
 					shapeParams.color3 = savedColor3.ToArgb();
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting
 						marker.rbphz.rbhax.X = pixelX;
 						marker.rbphz.rbhax.Y = pixelY;
 					}
-					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker) { RenderSeriesMarkerVerticalLine(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, style, marker.rbkqf, pixelX); }
+					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker) { RenderSeriesMarkerVerticalLine(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, style, marker.m_axisY, pixelX); }
 					if (marker.rbfid != null) {
 						if (shape == Shape.Bitmap) {
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
@@ -389,14 +389,14 @@ namespace ElvaRo.WPF.Charting
 			// Flag shapes are drawn to the upper right of the anchor point. Their bounds and
 			// labels are shifted by half the height upward and by half the width plus half the
 			// line width to the right.
-			int flagOffsetY = -((int) (style.rblah / 2.0));
-			int flagOffsetX = (int) (style.rblag / 2.0 + lineWidth / 2.0);
-			float borderPadding = (float) style.rblan;
+			int flagOffsetY = -((int) (style.m_dHeight / 2.0));
+			int flagOffsetX = (int) (style.m_dWidth / 2.0 + lineWidth / 2.0);
+			float borderPadding = (float) style.m_dBorderWidth;
 			ElvaRo.RenderingDefinitions.RectangleRD markerBounds;
 			if (shape == Shape.Flag || shape == Shape.FlagLightning) {
-				markerBounds = new ElvaRo.RenderingDefinitions.RectangleRD((float) (x + flagOffsetX - style.rblag / 2.0 - borderPadding), (float) (y + flagOffsetY - style.rblah / 2.0 - borderPadding), (float) (style.rblag + 2.0 * borderPadding), (float) (style.rblah + 2.0 * borderPadding));
+				markerBounds = new ElvaRo.RenderingDefinitions.RectangleRD((float) (x + flagOffsetX - style.m_dWidth / 2.0 - borderPadding), (float) (y + flagOffsetY - style.m_dHeight / 2.0 - borderPadding), (float) (style.m_dWidth + 2.0 * borderPadding), (float) (style.m_dHeight + 2.0 * borderPadding));
 			} else {
-				markerBounds = new ElvaRo.RenderingDefinitions.RectangleRD((float) (x - style.rblag / 2.0 - borderPadding), (float) (y - style.rblah / 2.0 - borderPadding), (float) (style.rblag + 2.0 * borderPadding), (float) (style.rblah + 2.0 * borderPadding));
+				markerBounds = new ElvaRo.RenderingDefinitions.RectangleRD((float) (x - style.m_dWidth / 2.0 - borderPadding), (float) (y - style.m_dHeight / 2.0 - borderPadding), (float) (style.m_dWidth + 2.0 * borderPadding), (float) (style.m_dHeight + 2.0 * borderPadding));
 			}
 			// Pass 1 always stores its bounds. In pass 0 a chart marker that clips to its X range,
 			// when a clip area is given, stores bounds only if they pass the rbgws test against
@@ -422,25 +422,25 @@ namespace ElvaRo.WPF.Charting
 				float labelDistance = marker.m_label.m_iDistance;
 				if (marker.m_label.m_enumVertAlign == AlignmentVertical.Bottom) {
 					vertAlignment = Alignment.Far;
-					labelY = (int) (y + style.rblah / 2.0 + labelDistance);
+					labelY = (int) (y + style.m_dHeight / 2.0 + labelDistance);
 				} else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Center) {
 					vertAlignment = Alignment.Center;
 				} else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Top) {
 					vertAlignment = Alignment.Near;
-					labelY = (int) (y - style.rblah / 2.0 - labelDistance);
+					labelY = (int) (y - style.m_dHeight / 2.0 - labelDistance);
 				}
 				if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Left) {
 					horizAlignment = Alignment.Near;
-					labelX = (int) (x - style.rblag / 2.0 - labelDistance);
+					labelX = (int) (x - style.m_dWidth / 2.0 - labelDistance);
 				} else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Center) {
 					horizAlignment = Alignment.Center;
 				} else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Right) {
 					horizAlignment = Alignment.Far;
-					labelX = (int) (x + style.rblag / 2.0 + labelDistance);
+					labelX = (int) (x + style.m_dWidth / 2.0 + labelDistance);
 				}
 				if (shape == Shape.Flag || shape == Shape.FlagLightning) {
-					flagOffsetY = -((int) (style.rblah / 2.0));
-					flagOffsetX = (int) (style.rblag / 2.0 + lineWidth / 2.0);
+					flagOffsetY = -((int) (style.m_dHeight / 2.0));
+					flagOffsetX = (int) (style.m_dWidth / 2.0 + lineWidth / 2.0);
 					labelY += flagOffsetY;
 					labelX += flagOffsetX;
 				}
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.Charting
 			}
 		}
 
-		private void RenderSeriesMarkerVerticalLine(ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker marker, tawdz style, ElvaRo.WPF.Charting.Axes.AxisY yAxis, int x) {
+		private void RenderSeriesMarkerVerticalLine(ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker marker, MarkerSymbolData style, ElvaRo.WPF.Charting.Axes.AxisY yAxis, int x) {
 			// -1000 marks that no vertical line was drawn; it is replaced by the pixel X only when
 			// a line is drawn.
 			marker.rbpij = -1000;

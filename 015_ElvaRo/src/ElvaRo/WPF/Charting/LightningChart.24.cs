@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.Charting
             // checkbox size is rescaled before the visibility check, so it stays current even
             // while the box is hidden.
             LegendBoxXY legendBoxXY = this.m_viewXY.m_listLegendBoxes[index];
-            legendBoxXY.rbljo = (int)(legendBoxXY.m_iLegendBoxCheckBoxSizeBase * this.rbjaj);
+            legendBoxXY.m_iCheckBoxSize = (int)(legendBoxXY.m_iLegendBoxCheckBoxSizeBase * this.rbjaj);
             if (!legendBoxXY.m_bVisible)
             {
                 return;
@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting
             int y = legendBoxXY.rblrr.rbkwo;
             // The offset applies only when rbkqd is false and an offset object exists. Otherwise
             // the box is drawn at its computed position.
-            if (!legendBoxXY.rbkqd && legendBoxXY.m_offset != null)
+            if (!legendBoxXY.m_bDraggedByUser && legendBoxXY.m_offset != null)
             {
                 x += legendBoxXY.m_offset.X;
                 y += legendBoxXY.m_offset.Y;
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.rblrr.rbkxj, titleX, titleY, legendBoxXY.rbljo, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.rblrr.rbkwt, legendBoxXY.m_bShowCheckboxes, ref drawItems);
+                                    this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.rblrr.rbkxj, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.rblrr.rbkwt, legendBoxXY.m_bShowCheckboxes, ref drawItems);
                                 }
                             }
                             if (advance)
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.rblrr.rbkxj, titleX, titleY, legendBoxXY.rbljo, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.rblrr.rbkwt, legendBoxXY.m_bShowCheckboxes, ref verticalDrawItems);
+                                this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.rblrr.rbkxj, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.rblrr.rbkwt, legendBoxXY.m_bShowCheckboxes, ref verticalDrawItems);
                             }
                         }
                         if (advance)

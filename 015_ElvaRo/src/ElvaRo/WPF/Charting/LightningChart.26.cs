@@ -556,9 +556,9 @@ namespace ElvaRo.WPF.Charting
 
                 // The three lite series lists are wrapped by tawak.rbhsn before they are drawn, in
                 // this fixed order.
-                this.rbkaq(global::tawak.rbhsn(this.m_viewXY.m_listSampleDataBlockSeries), axis, min, max, part, partCount);
-                this.rbkaq(global::tawak.rbhsn(this.m_viewXY.m_listLiteLineSeries), axis, min, max, part, partCount);
-                this.rbkaq(global::tawak.rbhsn(this.m_viewXY.m_listLiteFreeformLineSeries), axis, min, max, part, partCount);
+                this.rbkaq(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBlockSeriesList(this.m_viewXY.m_listSampleDataBlockSeries), axis, min, max, part, partCount);
+                this.rbkaq(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBlockSeriesList(this.m_viewXY.m_listLiteLineSeries), axis, min, max, part, partCount);
+                this.rbkaq(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBlockSeriesList(this.m_viewXY.m_listLiteFreeformLineSeries), axis, min, max, part, partCount);
                 this.rbjub(axis, min, max, part, partCount, true);
 
                 this.rbkao(axis, min, max, part, origin, partCount, false);

@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						float cursorCoord = 0f;
 						float xCoord;
-						if (lineSeriesCursor.rbkqd)
+						if (lineSeriesCursor.m_bDraggedByUser)
 						{
 							xCoord = lineSeriesCursor.m_axisX.ValueToCoordPx(lineSeriesCursor.m_dXValue, coordArgA, coordArgB);
 						}
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.Charting
 									lineSeriesCursor.m_pointStyle.rbkqz = ElvaRo.RenderingDefinitions.ColorRD.Gray;
 									foreach (ElvaRo.RenderingDefinitions.PointInt point in trackPoints)
 									{
-										this.rbjfx.rbhnf(global::tawak.rbhug(lineSeriesCursor.m_pointStyle), point.X, point.Y);
+										this.rbjfx.rbhnf(ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(lineSeriesCursor.m_pointStyle), point.X, point.Y);
 									}
 									lineSeriesCursor.m_pointStyle.m_color1RD = savedColor1;
 									lineSeriesCursor.m_pointStyle.m_color2RD = savedColor2;
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.Charting
 									this.rbjfx.rbhmv(this.m_viewXY.rbluo);
 									foreach (ElvaRo.RenderingDefinitions.PointInt point2 in trackPoints)
 									{
-										this.rbjfx.rbhnf(global::tawak.rbhug(lineSeriesCursor.m_pointStyle), point2.X, point2.Y);
+										this.rbjfx.rbhnf(ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(lineSeriesCursor.m_pointStyle), point2.X, point2.Y);
 									}
 									this.rbjfx.rbhmv(savedClip2);
 								}
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.Charting
 						// point, and a missing Y axis falls back to the first Y axis. In other
 						// modes, pixel positions are used where no axis applies. These include the
 						// offset, which is subtracted there because it is added back just below.
-						if (chartEventMarker.rbkqd)
+						if (chartEventMarker.m_bDraggedByUser)
 						{
 							if (this.rbiwq == global::ElvaRo.Common.InternalEnums.Destination.Print)
 							{
@@ -641,23 +641,23 @@ namespace ElvaRo.WPF.Charting
 			{
 				return;
 			}
-			global::tawdz shapeStyle = marker.rbrpa;
-			float bodyThickness = (float)shapeStyle.rblau;
+			MarkerSymbolData shapeStyle = marker.rbrpa;
+			float bodyThickness = (float)shapeStyle.m_dBodyThickness;
 			// With range clipping on, the shape is drawn only if some part of its width overlaps
 			// the plot between the margins. The hit rectangle and label are still produced when
 			// the shape is skipped.
-			if (!clipToRange || (double)x + (double)shapeStyle.rblag / 2.0 >= (double)this.m_viewXY.m_iMarginLeft && (double)x - (double)shapeStyle.rblag / 2.0 <= (double)(this.rbixd - this.m_viewXY.m_iMarginRight))
+			if (!clipToRange || (double)x + (double)shapeStyle.m_dWidth / 2.0 >= (double)this.m_viewXY.m_iMarginLeft && (double)x - (double)shapeStyle.m_dWidth / 2.0 <= (double)(this.rbixd - this.m_viewXY.m_iMarginRight))
 			{
 				int xPixel = MathRoutines.RoundToInt((double)x);
-				if (shapeStyle.rblap == Shape.Bitmap && shapeStyle.rbkre != null)
+				if (shapeStyle.m_enumShape == Shape.Bitmap && shapeStyle.m_bitmapImage != null)
 				{
 					// Bitmap shapes are drawn stretched to the shape size, rotated about their
 					// centre, and the temporary fill is disposed afterwards.
 					BitmapFill bitmapFill = new BitmapFill(null);
-					bitmapFill.rbikd = shapeStyle.rbkre;
+					bitmapFill.rbikd = shapeStyle.m_bitmapImage;
 					bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
 					bitmapFill.rbijz = ElvaRo.RenderingDefinitions.ColorRD.White;
-					this.rbjfx.rbhnh(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new ElvaRo.RenderingDefinitions.PointFloat(x, y), new ElvaRo.RenderingDefinitions.SizeFloat((float)shapeStyle.rblag, (float)shapeStyle.rblah), bitmapFill, (float)shapeStyle.m_dAngle, 0f);
+					this.rbjfx.rbhnh(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new ElvaRo.RenderingDefinitions.PointFloat(x, y), new ElvaRo.RenderingDefinitions.SizeFloat((float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight), bitmapFill, (float)shapeStyle.m_dAngle, 0f);
 					bitmapFill.Dispose();
 				}
 				else if (marker.rbkpi != ChartEventMarkerColorShift.None)
@@ -668,52 +668,52 @@ namespace ElvaRo.WPF.Charting
 					ElvaRo.RenderingDefinitions.ColorRD savedColor1 = shapeStyle.m_color1;
 					ElvaRo.RenderingDefinitions.ColorRD savedColor2 = shapeStyle.m_color2;
 					ElvaRo.RenderingDefinitions.ColorRD savedColor3 = shapeStyle.m_color3;
-					ElvaRo.RenderingDefinitions.ColorRD savedColor4 = shapeStyle.rbkqy;
-					ElvaRo.RenderingDefinitions.ColorRD savedColor5 = shapeStyle.rbkqz;
+					ElvaRo.RenderingDefinitions.ColorRD savedColor4 = shapeStyle.m_colorBorder;
+					ElvaRo.RenderingDefinitions.ColorRD savedColor5 = shapeStyle.m_colorBitmapImageTint;
 					ElvaRo.RenderingDefinitions.ColorRD white = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 					if (marker.m_mouseHighlight == Highlight.Blink)
 					{
 						this.rbixa++;
 						white = this.rbiwi;
 					}
-					shapeStyle.m_color1 = shapeStyle.m_color1.rbhbi(white, 50.0);
-					shapeStyle.m_color2 = shapeStyle.m_color2.rbhbi(white, 50.0);
-					shapeStyle.m_color3 = shapeStyle.m_color3.rbhbi(white, 50.0);
-					shapeStyle.rbkqy = shapeStyle.rbkqy.rbhbi(white, 50.0);
-					shapeStyle.rbkqz = shapeStyle.rbkqz.rbhbi(white, 50.0);
+					shapeStyle.m_color1 = shapeStyle.m_color1.CalculateGradient(white, 50.0);
+					shapeStyle.m_color2 = shapeStyle.m_color2.CalculateGradient(white, 50.0);
+					shapeStyle.m_color3 = shapeStyle.m_color3.CalculateGradient(white, 50.0);
+					shapeStyle.m_colorBorder = shapeStyle.m_colorBorder.CalculateGradient(white, 50.0);
+					shapeStyle.m_colorBitmapImageTint = shapeStyle.m_colorBitmapImageTint.CalculateGradient(white, 50.0);
 					this.rbjfx.rbhnf(shapeStyle, xPixel, MathRoutines.RoundToInt((double)y));
 					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker)
 					{
-						this.rbkan(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, shapeStyle, marker.rbkqf, xPixel);
+						this.rbkan(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, shapeStyle, marker.m_axisY, xPixel);
 					}
 					shapeStyle.m_color1 = savedColor1;
 					shapeStyle.m_color2 = savedColor2;
 					shapeStyle.m_color3 = savedColor3;
-					shapeStyle.rbkqy = savedColor4;
-					shapeStyle.rbkqz = savedColor5;
+					shapeStyle.m_colorBorder = savedColor4;
+					shapeStyle.m_colorBitmapImageTint = savedColor5;
 				}
 				else
 				{
 					this.rbjfx.rbhnf(shapeStyle, xPixel, MathRoutines.RoundToInt((double)y));
 					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker)
 					{
-						this.rbkan(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, shapeStyle, marker.rbkqf, xPixel);
+						this.rbkan(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, shapeStyle, marker.m_axisY, xPixel);
 					}
 				}
 			}
 			// A flag is anchored at its pole, so its hit rectangle and label are moved by half the
 			// width plus half the body thickness to the right, and by half the height upward.
-			int flagOffsetY = -(int)(shapeStyle.rblah / 2.0);
-			int flagOffsetX = (int)((double)shapeStyle.rblag / 2.0 + (double)bodyThickness / 2.0);
-			float borderWidth = (float)shapeStyle.rblan;
+			int flagOffsetY = -(int)(shapeStyle.m_dHeight / 2.0);
+			int flagOffsetX = (int)((double)shapeStyle.m_dWidth / 2.0 + (double)bodyThickness / 2.0);
+			float borderWidth = (float)shapeStyle.m_dBorderWidth;
 			ElvaRo.RenderingDefinitions.RectangleRD markerRect;
-			if (shapeStyle.rblap == Shape.Flag || shapeStyle.rblap == Shape.FlagLightning)
+			if (shapeStyle.m_enumShape == Shape.Flag || shapeStyle.m_enumShape == Shape.FlagLightning)
 			{
-				markerRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)x + (double)flagOffsetX - (double)shapeStyle.rblag / 2.0 - (double)borderWidth), (float)((double)y + (double)flagOffsetY - (double)shapeStyle.rblah / 2.0 - (double)borderWidth), (float)((double)shapeStyle.rblag + 2.0 * (double)borderWidth), (float)((double)shapeStyle.rblah + 2.0 * (double)borderWidth));
+				markerRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)x + (double)flagOffsetX - (double)shapeStyle.m_dWidth / 2.0 - (double)borderWidth), (float)((double)y + (double)flagOffsetY - (double)shapeStyle.m_dHeight / 2.0 - (double)borderWidth), (float)((double)shapeStyle.m_dWidth + 2.0 * (double)borderWidth), (float)((double)shapeStyle.m_dHeight + 2.0 * (double)borderWidth));
 			}
 			else
 			{
-				markerRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)x - (double)shapeStyle.rblag / 2.0 - (double)borderWidth), (float)((double)y - (double)shapeStyle.rblah / 2.0 - (double)borderWidth), (float)((double)shapeStyle.rblag + 2.0 * (double)borderWidth), (float)((double)shapeStyle.rblah + 2.0 * (double)borderWidth));
+				markerRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)x - (double)shapeStyle.m_dWidth / 2.0 - (double)borderWidth), (float)((double)y - (double)shapeStyle.m_dHeight / 2.0 - (double)borderWidth), (float)((double)shapeStyle.m_dWidth + 2.0 * (double)borderWidth), (float)((double)shapeStyle.m_dHeight + 2.0 * (double)borderWidth));
 			}
 			// Pass 1 stores the rectangle in a separate slot. All other passes, including the 0
 			// used here, write to the other slot.
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.Charting
 				if (marker.m_label.m_enumVertAlign == AlignmentVertical.Bottom)
 				{
 					enumVerticalAlignment = Alignment.Far;
-					labelY = (float)(int)((double)y + (double)shapeStyle.rblah / 2.0 + (double)labelDistance);
+					labelY = (float)(int)((double)y + (double)shapeStyle.m_dHeight / 2.0 + (double)labelDistance);
 				}
 				else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Center)
 				{
@@ -747,12 +747,12 @@ namespace ElvaRo.WPF.Charting
 				else if (marker.m_label.m_enumVertAlign == AlignmentVertical.Top)
 				{
 					enumVerticalAlignment = Alignment.Near;
-					labelY = (float)(int)((double)y - (double)shapeStyle.rblah / 2.0 - (double)labelDistance);
+					labelY = (float)(int)((double)y - (double)shapeStyle.m_dHeight / 2.0 - (double)labelDistance);
 				}
 				if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
 					enumHorizontalAlignment = Alignment.Near;
-					labelX = (float)(int)((double)x - (double)shapeStyle.rblag / 2.0 - (double)labelDistance);
+					labelX = (float)(int)((double)x - (double)shapeStyle.m_dWidth / 2.0 - (double)labelDistance);
 				}
 				else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Center)
 				{
@@ -761,12 +761,12 @@ namespace ElvaRo.WPF.Charting
 				else if (marker.m_label.m_enumHorizAlign == AlignmentHorizontal.Right)
 				{
 					enumHorizontalAlignment = Alignment.Far;
-					labelX = (float)(int)((double)x + (double)shapeStyle.rblag / 2.0 + (double)labelDistance);
+					labelX = (float)(int)((double)x + (double)shapeStyle.m_dWidth / 2.0 + (double)labelDistance);
 				}
-				if (shapeStyle.rblap == Shape.Flag || shapeStyle.rblap == Shape.FlagLightning)
+				if (shapeStyle.m_enumShape == Shape.Flag || shapeStyle.m_enumShape == Shape.FlagLightning)
 				{
-					flagOffsetY = -(int)(shapeStyle.rblah / 2.0);
-					flagOffsetX = (int)((double)shapeStyle.rblag / 2.0 + (double)bodyThickness / 2.0);
+					flagOffsetY = -(int)(shapeStyle.m_dHeight / 2.0);
+					flagOffsetX = (int)((double)shapeStyle.m_dWidth / 2.0 + (double)bodyThickness / 2.0);
 					labelY += (float)flagOffsetY;
 					labelX += (float)flagOffsetX;
 				}

@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.Charting
                                         }
                                         else if (series.m_mouseHighlight == Highlight.Simple)
                                         {
-                                            lineColor = series.m_lineStyle.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50).rbhbh();
+                                            lineColor = series.m_lineStyle.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50).ToArgb();
                                             lineWidth = (float)(series.m_lineStyle.m_dWidth + 2.0);
                                             series.rbivr = true;
                                         }
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         for (int k = 0; k < colorWork.rbexc.Length; k++)
                                         {
-                                            colorWork.rbexc[k] = global::tawak.rbhuj(colorWork.rbexc[k], colorWork.rbkmi, 50);
+                                            colorWork.rbexc[k] = ElvaRo.Common.InternalExtensions.InternalExtensions.CalculateGradientColor(colorWork.rbexc[k], colorWork.rbkmi, 50);
                                         }
                                     }
                                 }

@@ -16,8 +16,6 @@ namespace ElvaRo.WPF.Charting
 		internal IRenderingEngine m_OrgEngine;
 		internal bool m_bDisposed;
 		internal bool m_bDisposing;
-		internal int m_iClientSizeH = 0;
-		internal int m_iClientSizeW = 0;
 		private SharpDX.Matrix m_mtxIdentity = SharpDX.Matrix.Identity;
 		internal ScrollBarBase m_activeScrollBar;
 
@@ -62,6 +60,61 @@ namespace ElvaRo.WPF.Charting
 
 		// The common properties of the multi-series (block) rendering, rebuilt when the series count changes.
 		internal ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties rbjft;
+
+		// The chart's scroll bars (016's m_listHorizontalScrollBars/m_listVerticalScrollBars), and the
+		// axis indices of each segment, rebuilt with the axis layout (016's m_dictAxisSegments).
+		internal HorizontalScrollBarList m_listHorizontalScrollBars = new HorizontalScrollBarList();
+		internal VerticalScrollBarList m_listVerticalScrollBars = new VerticalScrollBarList();
+		internal System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>> rbjev = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>>();
+
+		// Heights of the visible X axes in layout order (016's m_listXAxisHeight) and the extra bottom
+		// margin that the axis layout collects from them.
+		internal System.Collections.Generic.List<float> rbjfc = new System.Collections.Generic.List<float>();
+		internal float rbjfm;
+
+		// The frame loop's starts (016's DrawChart/DrawChartDelayed/DrawChartFromDealayedSystem): the
+		// timer of a frame put off to its interval (016's m_tDrawTimer), the queued-frame guard and
+		// priority, and the delegate that thread-safe updates invoke on the dispatcher.
+		private System.Windows.Threading.DispatcherTimer rbiwa;
+		internal bool m_bInDelayedDraw;
+		private System.Windows.Threading.DispatcherPriority m_priorityTimer = System.Windows.Threading.DispatcherPriority.Normal;
+		private System.Action rbiwp => UpdateChartNow;
+
+		internal delegate void NoArgumentEventHandler(object sender, System.EventArgs e);
+
+		// The frame loop's state (UpdateChartNow): the device state of the chart, the XY view's render
+		// state, the render lock (016's m_spinLockAllowRendering), the lock of the state, the frame
+		// timing, the no-wait nesting and the forced immediate render. No other copy declares them.
+		internal enum ChartStatus { Null, Running, DeviceLost, DeviceResetPending, DeviceReset, RecreatePending, Disposed }
+		internal enum ViewXYRenderState { Idle, Rendering, Suspended, Stopped }
+		internal ChartStatus m_status = ChartStatus.Null;
+		internal ViewXYRenderState m_viewXYRenderState = ViewXYRenderState.Idle;
+		internal System.Threading.SpinLock m_lockRender = new System.Threading.SpinLock(false);
+		internal readonly object m_renderStateLock = new object();
+		internal System.Diagnostics.Stopwatch m_swMeasureRenderTime = new System.Diagnostics.Stopwatch();
+		internal int m_iNoWaitCount;
+		internal bool m_bImmediateRender;
+
+		// The update type of the render options; Sync without them (016's CurrentChartUpdateType).
+		private ChartUpdateTypes GetUpdateType()
+		{
+			if (m_renderOptions == null)
+				return ChartUpdateTypes.Sync;
+			return m_renderOptions.UpdateType;
+		}
+
+		/// <summary>
+		/// Replaces the timer with a new dispatcher timer that calls the handler every intervalInMs
+		/// (016's SetupTimer); the old one is stopped. The caller starts it.
+		/// </summary>
+		private void CreateTimer(ref System.Windows.Threading.DispatcherTimer timer, NoArgumentEventHandler handler, int intervalInMs, bool runOnce)
+		{
+			if (timer != null)
+				timer.Stop();
+			timer = new System.Windows.Threading.DispatcherTimer();
+			timer.Tick += new System.EventHandler(handler);
+			timer.Interval = new System.TimeSpan(intervalInMs * System.TimeSpan.TicksPerMillisecond);
+		}
 
 		/// <summary>
 		/// Points the text measurer at the active engine, or at the GDI engine when one is given; with

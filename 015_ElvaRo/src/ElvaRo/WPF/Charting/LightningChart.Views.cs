@@ -37,6 +37,22 @@ namespace ElvaRo.WPF.Charting
 			SetActiveView(m_chartType);
 		}
 
+		/// <summary>
+		/// The chart's horizontal scroll bars.
+		/// </summary>
+		public HorizontalScrollBarList HorizontalScrollBars
+		{
+			get { return m_listHorizontalScrollBars; }
+		}
+
+		/// <summary>
+		/// The chart's vertical scroll bars.
+		/// </summary>
+		public VerticalScrollBarList VerticalScrollBars
+		{
+			get { return m_listVerticalScrollBars; }
+		}
+
 		// The view objects of the chart type (016's SetActiveView): rbiwd the active view, rbiwc the 3D view
 		// that 3D drawing uses (the 3D view itself for the 2D views).
 		private void SetActiveView(ActiveView value)

@@ -244,8 +244,8 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         internal void RestrictView()
         {
-            // Nothing is redrawn while rbjbh is negative.
-            if (rbjbh >= 0)
+            // Nothing is redrawn while m_iUpdateCount is negative.
+            if (m_iUpdateCount >= 0)
             {
                 // Async updates go through the coalescing adapter. Thread-safe updates draw
                 // synchronously through the dispatcher. Otherwise this method draws directly on
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.Charting
                     return;
                 }
 
-                Draw();
+                UpdateChartNow();
             }
         }
 
@@ -455,8 +455,8 @@ namespace ElvaRo.WPF.Charting
         {
             // The timer is stopped before drawing so it fires once per due frame.
             rbiwa.Stop();
-            rbizy = false;
-            Draw();
+            m_bRenderScheduled = false;
+            UpdateChartNow();
         }
 
         /// <summary>
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.Charting
 
             // The delegate is cached so repeated requests do not allocate.
             if (rbjbr == null)
-                rbjbr = new Action(Draw);
+                rbjbr = new Action(UpdateChartNow);
 
             Dispatcher.BeginInvoke(rbjbr, m_priorityTimer, null);
         }

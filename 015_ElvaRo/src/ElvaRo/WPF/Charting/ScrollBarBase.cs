@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting
         /// Dependency object that is used to register RepeatIntervalMsProperty and callbacks.
         /// </summary>
         public static readonly System.Windows.DependencyProperty RepeatIntervalMsProperty =
-            ChartNode.mtucz<int, ScrollBarBase>(
+            ChartNode.RegisterDependencyProperty<int, ScrollBarBase>(
             "RepeatIntervalMs",
             100,
             OnRepeatIntervalMsChanged,
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             scrollBar.m_bVisible = (bool)e.NewValue;
 
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             scrollBar.m_bEnabled = (bool)e.NewValue;
 
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         /// <summary>
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.Charting
         /// Dependency object that is used to register MinimumProperty and callbacks.
         /// </summary>
         public static readonly System.Windows.DependencyProperty MinimumProperty =
-            ChartNode.mtucz<double, ScrollBarBase>(
+            ChartNode.RegisterDependencyProperty<double, ScrollBarBase>(
             "Minimum",
             0.0,
             OnMinimumChanged,
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting
             // back to 50.
             scrollBar.m_dMinimum = value;
             scrollBar.CoerceValue(MaximumProperty);
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         /// <summary>
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.Charting
         /// Dependency object that is used to register MaximumProperty and callbacks.
         /// </summary>
         public static readonly System.Windows.DependencyProperty MaximumProperty =
-            ChartNode.mtucz<double, ScrollBarBase>(
+            ChartNode.RegisterDependencyProperty<double, ScrollBarBase>(
             "Maximum",
             100.0,
             OnMaximumChanged,
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             scrollBar.m_dMaximum = value;
             scrollBar.CoerceValue(MinimumProperty);
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         /// <summary>
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
         /// Dependency object that is used to register ValueProperty and callbacks.
         /// </summary>
         public static readonly System.Windows.DependencyProperty ValueProperty =
-            ChartNode.mtucz<double, ScrollBarBase>(
+            ChartNode.RegisterDependencyProperty<double, ScrollBarBase>(
             "Value",
             0.0,
             OnValueChanged,
@@ -474,10 +474,10 @@ namespace ElvaRo.WPF.Charting
                 // Stored before the handlers run, so code that reads m_dValue during ValueChanged
                 // sees the new value.
                 scrollBar.m_dValue = value;
-                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(scrollBar.mtqcj, false))
+                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(scrollBar.m_Chart, false))
                 {
-                    scrollBar.mtqcj.mtvej(scrollBar.m_valueChangedHandler, new object[] { scrollBar, null });
-                    scrollBar.mtvhe(512, null);
+                    scrollBar.m_Chart.RaiseChartEvent(scrollBar.m_valueChangedHandler, new object[] { scrollBar, null });
+                    scrollBar.SetProperty(512, null);
                 }
             }
         }
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.Charting
         /// Dependency object that is used to register SmallChangeProperty and callbacks.
         /// </summary>
         public static readonly System.Windows.DependencyProperty SmallChangeProperty =
-            ChartNode.mtucz<double, ScrollBarBase>(
+            ChartNode.RegisterDependencyProperty<double, ScrollBarBase>(
             "SmallChange",
             1.0,
             OnSmallChangeChanged,
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.Charting
             if (scrollBar.m_dSmallChange == value)
                 return;
             scrollBar.m_dSmallChange = value;
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         /// <summary>
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.Charting
         /// Dependency object that is used to register LargeChangeProperty and callbacks.
         /// </summary>
         public static readonly System.Windows.DependencyProperty LargeChangeProperty =
-            ChartNode.mtucz<double, ScrollBarBase>(
+            ChartNode.RegisterDependencyProperty<double, ScrollBarBase>(
             "LargeChange",
             10.0,
             OnLargeChangeChanged,
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting
             if (scrollBar.m_dLargeChange == value)
                 return;
             scrollBar.m_dLargeChange = value;
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         /// <summary>
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.Charting
             if (scrollBar.m_backgroundFill == fill && fill != null)
                 return;
             scrollBar.SetBackgroundFill(fill);
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         /// <summary>
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.Charting
             if (!scrollBar.m_bKeyControlEnabled)
             {
                 scrollBar.m_bHasKeyFocus = false;
-                scrollBar.mtvhe(512, null);
+                scrollBar.SetProperty(512, null);
             }
         }
 
@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.Charting
             if (scrollBar.m_lineStyle == lineStyle && lineStyle != null)
                 return;
             scrollBar.SetKeyControlFocus(lineStyle);
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         /// <summary>
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.Charting
             if (scrollBar.m_size == size)
                 return;
             scrollBar.SetSize(size);
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         /// <summary>
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.Charting
             if (scrollBar.m_offset == offset && offset != null)
                 return;
             scrollBar.SetOffset(offset);
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         /// <summary>
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting
             if (scrollBar.m_border == border && border != null)
                 return;
             scrollBar.SetBorder(border);
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         /// <summary>
@@ -758,7 +758,7 @@ namespace ElvaRo.WPF.Charting
             if (scrollBar.m_buttonOptions == options && options != null)
                 return;
             scrollBar.SetButtonOptions(options);
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         /// <summary>
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.Charting
             if (scrollBar.m_scrollThumbOptions == options && options != null)
                 return;
             scrollBar.SetScrollThumbOptions(options);
-            scrollBar.mtvhe(512, null);
+            scrollBar.SetProperty(512, null);
         }
 
         #endregion
@@ -980,12 +980,12 @@ namespace ElvaRo.WPF.Charting
             // the cached values and the properties agree.
             m_backgroundFill = new Fill(this);
             m_backgroundFill.m_enumStyle = RectFillStyle.ColorOnly;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.mtsnw, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_BackgroundFill_Color), ref m_backgroundFill.m_colorUI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.mtuot, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_BackgroundFill_GradientColor), ref m_backgroundFill.m_colorGradientUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.m_color, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_BackgroundFill_Color), ref m_backgroundFill.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_backgroundFill.m_colorGradient, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_BackgroundFill_GradientColor), ref m_backgroundFill.m_colorGradientUI);
             m_backgroundFill.m_dGradientDirection = 90;
             m_backgroundFill.SetCurrentValue(Fill.StyleProperty, m_backgroundFill.m_enumStyle);
-            m_backgroundFill.SetCurrentValue(Fill.ColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_backgroundFill.mtsnw));
-            m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_backgroundFill.mtuot));
+            m_backgroundFill.SetCurrentValue(Fill.ColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_backgroundFill.m_color));
+            m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_backgroundFill.m_colorGradient));
             m_backgroundFill.SetCurrentValue(Fill.GradientDirectionProperty, m_backgroundFill.m_dGradientDirection);
             // SetCurrentValue changes the effective value without removing a binding or style on
             // the property.
@@ -997,12 +997,12 @@ namespace ElvaRo.WPF.Charting
             if (m_border != null)
                 m_border.Dispose();
             m_border = new Border(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_border.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_Border_Color1), ref m_border.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_border.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_Border_Color2), ref m_border.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color1, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_Border_Color1), ref m_border.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color2, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_Border_Color2), ref m_border.m_color2UI);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.Outer;
-            m_border.SetCurrentValue(Border.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_border.mtubx));
-            m_border.SetCurrentValue(Border.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_border.mtuby));
+            m_border.SetCurrentValue(Border.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_border.m_color1));
+            m_border.SetCurrentValue(Border.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_border.m_color2));
             m_border.SetCurrentValue(Border.WidthProperty, m_border.m_dWidth);
             m_border.SetCurrentValue(Border.StyleProperty, m_border.m_style);
             SetCurrentValue(BorderProperty, m_border);
@@ -1015,13 +1015,13 @@ namespace ElvaRo.WPF.Charting
             m_lineStyle = new LineStyle(this);
             m_lineStyle.m_dWidth = 1;
             m_lineStyle.m_iPatternScale = 1;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyle.mtsnw, ColorRD.Black, ref m_lineStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_enumAntiAliasing = LineAntialias.None;
-            m_lineStyle.mtwja = global::jjkna.mtski;
+            m_lineStyle.m_dashStyle = global::jjkna.mtski;
             m_lineStyle.m_enumPattern = LinePattern.Dot;
             m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, m_lineStyle.m_dWidth);
             m_lineStyle.SetCurrentValue(LineStyle.PatternScaleProperty, m_lineStyle.m_iPatternScale);
-            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_lineStyle.mtsnw));
+            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_lineStyle.m_color));
             m_lineStyle.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
             m_lineStyle.SetCurrentValue(LineStyle.PatternProperty, m_lineStyle.m_enumPattern);
             SetCurrentValue(KeyControlFocusProperty, m_lineStyle);
@@ -1074,19 +1074,19 @@ namespace ElvaRo.WPF.Charting
             if (m_buttonOptions != null)
                 m_buttonOptions.Dispose();
             m_buttonOptions = new ScrollButtonOptions(this);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtwny, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_BorderColor), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Color1), ref m_buttonOptions.m_buttonShape.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Color2), ref m_buttonOptions.m_buttonShape.m_color2UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color1), ref m_buttonOptions.m_symbol.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color2), ref m_buttonOptions.m_symbol.m_color2UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.mtwny, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Icon_BorderColor), ref m_buttonOptions.m_symbol.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.m_colorBorderRD, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_BorderColor), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.m_color1RD, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Color1), ref m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_buttonShape.m_color2RD, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Color2), ref m_buttonOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.m_color1RD, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color1), ref m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.m_color2RD, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Icon_Color2), ref m_buttonOptions.m_symbol.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_buttonOptions.m_symbol.m_colorBorderRD, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ButtonOptions_Icon_BorderColor), ref m_buttonOptions.m_symbol.m_colorBorderUI);
             m_buttonOptions.m_symbol.m_dBorderWidth = 0;
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.mtwny));
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.mtubx));
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.mtuby));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.mtubx));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.mtuby));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.mtwny));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_colorBorderRD));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_color1RD));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_color2RD));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_color1RD));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_color2RD));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_colorBorderRD));
             m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderWidthProperty, m_buttonOptions.m_symbol.m_dBorderWidth);
             SetCurrentValue(ButtonOptionsProperty, m_buttonOptions);
         }
@@ -1097,13 +1097,13 @@ namespace ElvaRo.WPF.Charting
                 m_scrollThumbOptions.Dispose();
             m_scrollThumbOptions = new ScrollThumbOptions(this);
             m_scrollThumbOptions.m_style = ScrollButtonStyle.Rectangle;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtwny, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ScrollThumbOptions_BorderColor), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtubx, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color1), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.mtuby, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color2), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.m_colorBorderRD, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ScrollThumbOptions_BorderColor), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.m_color1RD, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color1), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_scrollThumbOptions.m_buttonShape.m_color2RD, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBar_ScrollThumbOptions_Color2), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
             m_scrollThumbOptions.SetCurrentValue(ScrollThumbOptions.StyleProperty, m_scrollThumbOptions.m_style);
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.mtwny));
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.mtubx));
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.mtuby));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_colorBorderRD));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_color1RD));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_color2RD));
             SetCurrentValue(ScrollThumbOptionsProperty, m_scrollThumbOptions);
         }
 
@@ -1227,7 +1227,7 @@ namespace ElvaRo.WPF.Charting
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_thumbGeometry);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_focusGeometry);
             if (m_backgroundFill != null)
-                m_backgroundFill.mtuov();
+                m_backgroundFill.Dispose();
         }
 
         #endregion
@@ -1283,7 +1283,7 @@ namespace ElvaRo.WPF.Charting
                         m_changedByUser = ChangedByUser.buttonUpClicked; // clicked
                         // A click gives the bar key focus, unless key control is off or the owner
                         // is a LegendBoxBase.
-                        m_bHasKeyFocus = !(mtucu is LegendBoxBase) && m_bKeyControlEnabled;
+                        m_bHasKeyFocus = !(m_Parent is LegendBoxBase) && m_bKeyControlEnabled;
                         // Small step toward Minimum. Value 5 with SmallChange 1 gives 4. Value 0.5
                         // gives 0.
                         double newValue = m_dValue - m_dSmallChange;
@@ -1295,7 +1295,7 @@ namespace ElvaRo.WPF.Charting
                         // goes to Minimum.
                         if (newValue > m_dValue)
                             newValue = m_dMinimum;
-                        if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
+                        if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                         {
                             ScrollEventArgs scrollArgs = new ScrollEventArgs();
                             scrollArgs.NewValue = newValue;
@@ -1305,7 +1305,7 @@ namespace ElvaRo.WPF.Charting
                             // Value itself. If it did and the owner is not a LegendBoxBase, the
                             // handler's value is kept.
                             RaiseScroll(scrollArgs);
-                            if (!(mtucu is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
+                            if (!(m_Parent is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
                             {
                                 newValue = m_dValue;
                             }
@@ -1328,7 +1328,7 @@ namespace ElvaRo.WPF.Charting
                     if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
                     {
                         m_changedByUser = ChangedByUser.buttonDownClicked; // clicked
-                        m_bHasKeyFocus = !(mtucu is LegendBoxBase) && m_bKeyControlEnabled;
+                        m_bHasKeyFocus = !(m_Parent is LegendBoxBase) && m_bKeyControlEnabled;
                         // Small step upward. The upper limit is Maximum - LargeChange + 1: with
                         // Maximum 100 and LargeChange 10, the value stops at 91.
                         double newValue = m_dValue + m_dSmallChange;
@@ -1340,14 +1340,14 @@ namespace ElvaRo.WPF.Charting
                         // goes to the upper limit.
                         if (newValue < m_dValue)
                             newValue = m_dMaximum - m_dLargeChange + 1;
-                        if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
+                        if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                         {
                             ScrollEventArgs scrollArgs = new ScrollEventArgs();
                             scrollArgs.NewValue = newValue;
                             scrollArgs.OldValue = m_dValue;
                             scrollArgs.Type = ScrollBarScrollType.SmallIncrement;
                             RaiseScroll(scrollArgs);
-                            if (!(mtucu is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
+                            if (!(m_Parent is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
                             {
                                 newValue = m_dValue;
                             }
@@ -1369,7 +1369,7 @@ namespace ElvaRo.WPF.Charting
                     // at what value.
                     if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
                     {
-                        m_bHasKeyFocus = !(mtucu is LegendBoxBase) && m_bKeyControlEnabled;
+                        m_bHasKeyFocus = !(m_Parent is LegendBoxBase) && m_bKeyControlEnabled;
                         mtwlw = UserInteractiveObject.InteractionState.Drag;
                         m_dragStartPosition.X = m_iMouseX;
                         m_dragStartPosition.Y = m_iMouseY;
@@ -1448,7 +1448,7 @@ namespace ElvaRo.WPF.Charting
                     // Same upper limit as the buttons: Maximum - LargeChange + 1.
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
+                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1459,7 +1459,7 @@ namespace ElvaRo.WPF.Charting
                         // m_iDragCorrection so later moves in this drag keep the handler's offset.
                         // Example: computed 30, handler sets 35, so the correction grows by 5.
                         // Only the whole part of the difference is kept.
-                        if (!(mtucu is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
+                        if (!(m_Parent is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
                         {
                             m_iDragCorrection += (int)(m_dValue - newValue);
                             newValue = m_dValue;
@@ -1486,7 +1486,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if (mtwlw == UserInteractiveObject.InteractionState.Selecting)
                     {
-                        m_bHasKeyFocus = !(mtucu is LegendBoxBase) && m_bKeyControlEnabled;
+                        m_bHasKeyFocus = !(m_Parent is LegendBoxBase) && m_bKeyControlEnabled;
                         m_changedByUser = ChangedByUser.scrollAreaClicked; // clicked
                         int trackLength;
                         if (isVertical)
@@ -1532,14 +1532,14 @@ namespace ElvaRo.WPF.Charting
                                 newValue = m_dMaximum;
                             if (newValue > m_dValue)
                                 newValue = m_dMinimum;
-                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
+                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                             {
                                 ScrollEventArgs scrollArgs = new ScrollEventArgs();
                                 scrollArgs.NewValue = newValue;
                                 scrollArgs.OldValue = m_dValue;
                                 scrollArgs.Type = ScrollBarScrollType.LargeDecrement;
                                 RaiseScroll(scrollArgs);
-                                if (!(mtucu is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
+                                if (!(m_Parent is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
                                     newValue = m_dValue;
                             }
                         }
@@ -1555,14 +1555,14 @@ namespace ElvaRo.WPF.Charting
                                 newValue = m_dMaximum;
                             if (newValue > m_dMaximum - m_dLargeChange + 1)
                                 newValue = m_dMaximum - m_dLargeChange + 1;
-                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
+                            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                             {
                                 ScrollEventArgs scrollArgs = new ScrollEventArgs();
                                 scrollArgs.NewValue = newValue;
                                 scrollArgs.OldValue = m_dValue;
                                 scrollArgs.Type = ScrollBarScrollType.LargeIncrement;
                                 RaiseScroll(scrollArgs);
-                                if (!(mtucu is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
+                                if (!(m_Parent is LegendBoxBase) && m_dValue != scrollArgs.OldValue)
                                     newValue = m_dValue;
                             }
                         }
@@ -1679,7 +1679,7 @@ namespace ElvaRo.WPF.Charting
                 m_lastScrollEventArgs.NewValue = args.NewValue;
                 m_lastScrollEventArgs.OldValue = args.OldValue;
                 m_lastScrollEventArgs.Type = args.Type;
-                mtqcj.mtvej(m_scrollHandler, new object[] { this, args });
+                m_Chart.RaiseChartEvent(m_scrollHandler, new object[] { this, args });
             }
         }
 
@@ -1687,7 +1687,7 @@ namespace ElvaRo.WPF.Charting
         {
             // Acts only when the pointer is over the bar and the state is not Idle. A negative
             // delta steps down by WheelChange; zero or positive steps up.
-            if (mtqcj == null)
+            if (m_Chart == null)
                 return;
             PointInt position = new PointInt(
                 (int)args.Position.X, (int)args.Position.Y);
@@ -1736,9 +1736,9 @@ namespace ElvaRo.WPF.Charting
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
             // m_buttonState is reset first, so a miss always leaves it at none. It also stays none
-            // when mtqcj or its m_rd is missing.
+            // when m_Chart or its m_rd is missing.
             m_buttonState = ScrollBarButtonState.none;
-            if (mtqcj == null || mtqcj.m_rd == null)
+            if (m_Chart == null || m_Chart.m_rd == null)
             {
                 return false;
             }
@@ -1748,17 +1748,17 @@ namespace ElvaRo.WPF.Charting
 
             // The buttons and the thumb are tested before the bounds rectangle because they lie
             // inside it. The rectangle test includes its edges.
-            if (mtqcj.m_rd.mueay(m_upButtonGeometry, x, y))
+            if (m_Chart.m_rd.mueay(m_upButtonGeometry, x, y))
             {
                 m_buttonState = ScrollBarButtonState.upButton;
                 return true;
             }
-            else if (mtqcj.m_rd.mueay(m_downButtonGeometry, x, y))
+            else if (m_Chart.m_rd.mueay(m_downButtonGeometry, x, y))
             {
                 m_buttonState = ScrollBarButtonState.downButton;
                 return true;
             }
-            else if (mtqcj.m_rd.mueay(m_thumbGeometry, x, y))
+            else if (m_Chart.m_rd.mueay(m_thumbGeometry, x, y))
             {
                 m_buttonState = ScrollBarButtonState.scrollBox;
                 return true;
@@ -1797,7 +1797,7 @@ namespace ElvaRo.WPF.Charting
             muegv(args, UserInteractiveDeviceEventType.ButtonDown, global::jjkro.mttmw, true, false, false);
             // A change notification is sent only while a gesture is still running.
             if (m_changedByUser != ChangedByUser.none)
-                muegl(this, this, 512, "");
+                OnPropertyChanged(this, this, 512, "");
             m_repeatTimer.Interval = new TimeSpan(0, 0, 0, 0, m_iRepeatIntervalMs);
         }
 
@@ -1825,7 +1825,7 @@ namespace ElvaRo.WPF.Charting
                         newValue = m_dMaximum;
                     if (newValue > m_dValue)
                         newValue = m_dMinimum;
-                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
+                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1850,7 +1850,7 @@ namespace ElvaRo.WPF.Charting
                         newValue = m_dMaximum;
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
+                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1875,7 +1875,7 @@ namespace ElvaRo.WPF.Charting
                         newValue = m_dMinimum;
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
+                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1900,7 +1900,7 @@ namespace ElvaRo.WPF.Charting
                         newValue = m_dMaximum;
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
+                    if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1916,7 +1916,7 @@ namespace ElvaRo.WPF.Charting
             }
             // A notification is sent only when a key was handled.
             if (handled)
-                muegl(this, this, 512, "");
+                OnPropertyChanged(this, this, 512, "");
         }
 
         private void SetValueInternal(double value)
@@ -1929,13 +1929,13 @@ namespace ElvaRo.WPF.Charting
                 value = m_dMaximum;
             m_dValue = value;
             SetCurrentValue(ValueProperty, m_dValue);
-            if (mtucu is LegendBoxBase)
+            if (m_Parent is LegendBoxBase)
             {
                 if (m_dValue != value)
-                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false);
             }
-            else if (m_dValue != value && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(mtqcj, false))
-                mtqcj.mtvej(m_valueChangedHandler, new object[] { this, null });
+            else if (m_dValue != value && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
+                m_Chart.RaiseChartEvent(m_valueChangedHandler, new object[] { this, null });
         }
 
         #endregion

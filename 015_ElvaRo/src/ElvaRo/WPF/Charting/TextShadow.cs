@@ -185,6 +185,38 @@ namespace ElvaRo.WPF.Charting
 			SetContrastColor(m_contrastColorUI);
 		}
 
+		/// <summary>
+		/// The shadow items of a master text item (016's MakeShadowBatchTextDrawItems): for a drop shadow one
+		/// copy shifted by DropOffset in the shadow colour, for high contrast eight copies one unit around the
+		/// master in the contrast colour; none for any other style.
+		/// </summary>
+		internal BatchTextDrawItem[] MakeShadowBatchTextDrawItems(BatchTextDrawItem masterItem)
+		{
+			int[] offsets;
+			ColorRD color;
+			if (m_style == TextShadowStyle.DropShadow)
+			{
+				offsets = new int[] { m_offset.m_iX, m_offset.m_iY };
+				color = m_color;
+			}
+			else if (m_style == TextShadowStyle.HighContrast)
+			{
+				offsets = new int[] { 1, 1, -1, 1, 1, -1, -1, -1, 1, 0, -1, 0, 0, 1, 0, -1 };
+				color = m_contrastColor;
+			}
+			else
+				return new BatchTextDrawItem[0];
+			BatchTextDrawItem[] items = new BatchTextDrawItem[offsets.Length / 2];
+			for (int i = 0; i < items.Length; i++)
+			{
+				items[i] = new BatchTextDrawItem(masterItem, masterItem.m_titleRelated as Titles.TitleBase, masterItem.m_strText,
+					new ElvaRo.RenderingDefinitions.PointFloat(masterItem.m_pnLocation.X + offsets[2 * i], masterItem.m_pnLocation.Y + offsets[2 * i + 1]),
+					masterItem.m_font, color, masterItem.m_enumHorizontalAlign, masterItem.m_enumVerticalAlign,
+					masterItem.m_dAngle, ref masterItem.m_rectFTextMeasured);
+			}
+			return items;
+		}
+
 		internal override bool SetNewParent(IChartNodeInt owner)
 		{
 			bool bChanged = base.SetNewParent(owner);

@@ -1248,7 +1248,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// Maps a value against an explicit min and max instead of the axis range, ignoring scale
         /// breaks.
         /// </summary>
-        internal float ValueToCoordNoXRL(double xValue, double minVal, double maxVal)
+        internal float ValueToCoordNonDPI(double xValue, double minVal, double maxVal)
         {
             if (m_scaleType == ElvaRo.WPF.BindableCharting.ScaleType.Linear)
             {

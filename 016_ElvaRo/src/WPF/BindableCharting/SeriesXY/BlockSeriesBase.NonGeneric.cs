@@ -67,8 +67,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             CreateTitle();
             m_iBlocksInUseCount = 0;
             m_iActualPointCount = 0;
-            natja = ColorRD.Yellow;
-            m_colorRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(natja);
+            m_color = ColorRD.Yellow;
+            m_colorRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color);
+            SetCurrentValue(TitleProperty, m_title);
         }
         protected override void CreateTitle()
         {
@@ -106,23 +107,16 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.ComponentModel.Description("Offset y value. This is added to each data value when rendering.")]
         public double OffsetY
         {
-            get
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(12447), StringTable.Get(12516));
-                }
-                return m_dOffset;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(12490), (StringTable.Get(12346)));
-                }
-                m_dOffset = value;
-                InvalidateChart(0u, "");
-            }
+            get { return (double)GetValue(OffsetYProperty); }
+            set { SetValue(OffsetYProperty, value); }
+        }
+        public static readonly System.Windows.DependencyProperty OffsetYProperty =
+            System.Windows.DependencyProperty.Register("OffsetY", typeof(double), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(0.0, OffsetYChanged));
+        internal static void OffsetYChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.m_dOffset = (double)e.NewValue;
+            impl.InvalidateChart(0u, "");
         }
         /// <summary>
         /// Series event markers.
@@ -130,43 +124,42 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.ComponentModel.Description("Series event markers.")]
         public SeriesEventMarkerList SeriesEventMarkers
         {
-            get
+            get { return (SeriesEventMarkerList)GetValue(SeriesEventMarkersProperty); }
+            set { SetValue(SeriesEventMarkersProperty, value); }
+        }
+        public static readonly System.Windows.DependencyProperty SeriesEventMarkersProperty =
+            System.Windows.DependencyProperty.Register("SeriesEventMarkers", typeof(SeriesEventMarkerList), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata((SeriesEventMarkerList)null, SeriesEventMarkersChanged));
+        internal static void SeriesEventMarkersChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            // The outgoing markers are disposed before replacing the list. A null assignment
+            // is stored as an empty list, so the field is never left null.
+            var value = (SeriesEventMarkerList)e.NewValue;
+            if (impl.m_listSeriesEventMarkers == value)
+                return;
+            if (impl.m_listSeriesEventMarkers != null)
             {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(12312), StringTable.Get(12402));
-                }
-                return m_listSeriesEventMarkers;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(12383), StringTable.Get(13216));
-                }
-                // The outgoing markers are disposed before replacing the list. A null assignment
-                // is stored as an empty list, so the field is never left null.
-                foreach (SeriesEventMarker oldMarker in m_listSeriesEventMarkers)
+                foreach (SeriesEventMarker oldMarker in impl.m_listSeriesEventMarkers)
                 {
                     oldMarker.Dispose();
                 }
-                m_listSeriesEventMarkers = value;
-                if (m_listSeriesEventMarkers != null)
+            }
+            impl.m_listSeriesEventMarkers = value;
+            if (impl.m_listSeriesEventMarkers != null)
+            {
+                foreach (SeriesEventMarker eventMarker in impl.m_listSeriesEventMarkers)
                 {
-                    foreach (SeriesEventMarker eventMarker in m_listSeriesEventMarkers)
+                    if (eventMarker != null)
                     {
-                        if (eventMarker != null)
-                        {
-                            eventMarker.SetSubNodeOwners(this);
-                        }
+                        eventMarker.SetSubNodeOwners(impl);
                     }
                 }
-                else
-                {
-                    m_listSeriesEventMarkers = new SeriesEventMarkerList();
-                }
-                InvalidateChart(0u, "");
             }
+            else
+            {
+                impl.m_listSeriesEventMarkers = new SeriesEventMarkerList();
+            }
+            impl.InvalidateChart(0u, "");
         }
         /// <summary>
         /// Tells how often the source data is cleared when using X axis scroll mode.
@@ -174,24 +167,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.ComponentModel.Description("Tells how often the source data is cleared when using X axis scroll mode.")]
         public int ScrollModePointsKeepLevel
         {
-            get
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(13303), StringTable.Get(13248));
-                }
-                return m_iScrollModePointsKeepLevel;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(13076), StringTable.Get(13060));
-                }
-                // Clamps the keep level to 1..100.
-                ChartTools.whyoe<int>(1, 100, ref value, ref value);
-                m_iScrollModePointsKeepLevel = value;
-            }
+            get { return (int)GetValue(ScrollModePointsKeepLevelProperty); }
+            set { SetValue(ScrollModePointsKeepLevelProperty, value); }
+        }
+        public static readonly System.Windows.DependencyProperty ScrollModePointsKeepLevelProperty =
+            System.Windows.DependencyProperty.Register("ScrollModePointsKeepLevel", typeof(int), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(5, ScrollModePointsKeepLevelChanged, CoerceScrollModePointsKeepLevel));
+        internal static void ScrollModePointsKeepLevelChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.m_iScrollModePointsKeepLevel = (int)e.NewValue;
         }
         /// <summary>
         /// DataCursor tracking enabled.
@@ -199,15 +183,16 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.ComponentModel.Description("DataCursor tracking enabled.")]
         public bool CursorTrackEnabled
         {
-            get
-            {
-                return m_bEnableCursorTracking;
-            }
-            set
-            {
-                m_bEnableCursorTracking = value;
-                InvalidateChart(0u, "");
-            }
+            get { return (bool)GetValue(CursorTrackEnabledProperty); }
+            set { SetValue(CursorTrackEnabledProperty, value); }
+        }
+        public static readonly System.Windows.DependencyProperty CursorTrackEnabledProperty =
+            System.Windows.DependencyProperty.Register("CursorTrackEnabled", typeof(bool), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(true, CursorTrackEnabledChanged));
+        internal static void CursorTrackEnabledChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.m_bEnableCursorTracking = (bool)e.NewValue;
+            impl.InvalidateChart(0u, "");
         }
         public override void InvalidateData()
         {
@@ -223,7 +208,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// one. NoPointsFound is returned when there are no axes or samples, when x is outside
         /// every segment, or when x is before the first sample or at the last one.
         /// </summary>
-        internal virtual LineSeriesCoordinateSolveResult inhwv(float x,
+        internal virtual LineSeriesCoordinateSolveResult SolveYCoordAtXCoordInt(float x,
             int segmentIndex = -1, bool useDIP = false)
         {
             if (IsDisposed)
@@ -431,7 +416,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         // samples.
                         if (m_aBinPoints != null)
                         {
-                            if (IsPositionOverBins(mjlpw(dVal), ptTarget, useDIP))
+                            if (IsPositionOverBins(GetBinIndex(dVal), ptTarget, useDIP))
                             {
                                 return true;
                             }
@@ -454,13 +439,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             return m_bBinDataWrapped || (m_iBinStartIndexForAllData <= binIndex && !(binIndex > m_iBinIndexActive));
         }
         /// <summary>
-        /// Colors are stored only as a System.Drawing.Color, so the render color is rebuilt from it
+        /// Colors are stored only as a UI color, so the render color is rebuilt from it
         /// after deserialization.
         /// </summary>
         [OnDeserialized]
         void RestoreAfterDeserialization(StreamingContext context)
         {
-            natja = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorRef);
+            m_color = ElvaRo.RenderingDefinitions.MediaColorExtensions.ToColorRD(m_colorRef);
             naucr = -1;
         }
         /// <summary>
@@ -560,10 +545,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
             return false;
         }
-        internal LineSeriesCoordinateSolveResult inhwc(float x, int segmentIndex,
+        internal LineSeriesCoordinateSolveResult SolveYCoordAtXCoord(float x, int segmentIndex,
             int reserved = -1)
         {
-            return inhwv(x, segmentIndex, false);
+            return SolveYCoordAtXCoordInt(x, segmentIndex, false);
         }
         /// <summary>
         /// Walks forward from a cached block and its start index to the block holding index,
@@ -604,56 +589,49 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.ComponentModel.Description("Width of line.")]
         public double Width
         {
-            get
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(11479), StringTable.Get(11467));
-                }
-                return m_dLineWidth;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(11307), (StringTable.Get(11291)));
-                }
-                // Widths below one pixel are raised to one.
-                if (value < 1)
-                {
-                    m_dLineWidth = 1;
-                }
-                else
-                {
-                    m_dLineWidth = value;
-                }
-                InvalidateChart(96u, "");
-            }
+            get { return (double)GetValue(WidthProperty); }
+            set { SetValue(WidthProperty, value); }
+        }
+
+        /// <summary>
+        /// Clamps the keep level to 1..100.
+        /// </summary>
+        private static object CoerceScrollModePointsKeepLevel(System.Windows.DependencyObject d, object value)
+        {
+            return Math.Max(1, Math.Min(100, (int)value));
+        }
+        /// <summary>
+        /// Widths below one pixel are raised to one.
+        /// </summary>
+        private static object CoerceWidth(System.Windows.DependencyObject d, object value)
+        {
+            return (double)value < 1 ? 1.0 : value;
+        }
+        public static readonly System.Windows.DependencyProperty WidthProperty =
+            System.Windows.DependencyProperty.Register("Width", typeof(double), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(1.0, WidthChanged, CoerceWidth));
+        internal static void WidthChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.m_dLineWidth = (double)e.NewValue;
+            impl.InvalidateChart(96u, "");
         }
         /// <summary>
         /// The line color.
         /// </summary>
         [System.ComponentModel.Description("Line color.")]
-        public System.Drawing.Color Color
+        public System.Windows.Media.Color Color
         {
-            get
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(11387), StringTable.Get(12278));
-                }
-                return m_colorRef;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(12246), StringTable.Get(12230));
-                }
-                m_colorRef = value;
-                natja = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorRef);
-                InvalidateChart(96u, "");
-            }
+            get { return (System.Windows.Media.Color)GetValue(ColorProperty); }
+            set { SetValue(ColorProperty, value); }
+        }
+        public static readonly System.Windows.DependencyProperty ColorProperty =
+            System.Windows.DependencyProperty.Register("Color", typeof(System.Windows.Media.Color), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(System.Windows.Media.Colors.Yellow, ColorChanged));
+        internal static void ColorChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.m_colorRef = (System.Windows.Media.Color)e.NewValue;
+            impl.m_color = ElvaRo.RenderingDefinitions.MediaColorExtensions.ToColorRD(impl.m_colorRef);
+            impl.InvalidateChart(96u, "");
         }
         /// <summary>
         /// Series title.
@@ -661,27 +639,20 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.ComponentModel.Description("Series title.")]
         public SeriesTitle Title
         {
-            get
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(12070), StringTable.Get(12041));
-                }
-                return m_title;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(12137), StringTable.Get(12479));
-                }
-                inhvy(value);
-                InvalidateChart(0u, "");
-            }
+            get { return (SeriesTitle)GetValue(TitleProperty); }
+            set { SetValue(TitleProperty, value); }
+        }
+        public static readonly System.Windows.DependencyProperty TitleProperty =
+            System.Windows.DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata((SeriesTitle)null, TitleChanged));
+        internal static void TitleChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.inhvy((SeriesTitle)e.NewValue);
+            impl.InvalidateChart(0u, "");
         }
         internal double m_dOffset;
 
-        internal override bool GetXAxisUnitScaleExtension(out string titleText)
+        internal override bool IsTitleShownInLegendBox(out string titleText)
         {
             if (m_title == null)
             {
@@ -694,7 +665,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
             return m_bShowInLegendBox;
         }
-        internal override SeriesTitle GetLegendBoxText()
+        internal override SeriesTitle GetTitle()
         {
             return m_title;
         }
@@ -715,14 +686,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
             return n;
         }
-        internal override PointDouble2D GetDataPoint(int index)
+        internal override PointDouble2D GetSeriesDataPointFromIndex(int index)
         {
             PointDouble2D pt;
-            if (0 <= index && index < whdff() && GetPointAtIndex(index, out pt))
+            if (0 <= index && index < GetPointCount() && GetPointAtIndex(index, out pt))
             {
                 return pt;
             }
-            return base.GetDataPoint(index);
+            return base.GetSeriesDataPointFromIndex(index);
         }
 
         internal bool GetValueAtIndex(int index, out double yValue)
@@ -730,7 +701,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             yValue = double.NaN;
             if (index < m_iActualPointCount)
             {
-                PointDouble2D pt = uqrxl(index);
+                PointDouble2D pt = GetSeriesDataPointFromIndex(index);
                 yValue = pt.Y;
                 return true;
             }
@@ -1353,10 +1324,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 }
                 else
                 {
-                    colors[seriesIndex] = natja;
+                    colors[seriesIndex] = m_color;
                 }
                 inhxw(minX, maxX, reversedY, grabVisible, out var offsetX, out var scaleX);
-                mjlqa(out var offsetY, out var scaleY);
+                CalculateYFactorAndOffset(out var offsetY, out var scaleY);
                 transforms[seriesIndex] = new float[]
                 {
                     offsetX,
@@ -1437,7 +1408,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// the bin ring between the oldest and newest bin. Returns -1 before any bins exist; values
         /// outside the live range snap to the first or last bin.
         /// </summary>
-        internal virtual int mjlpw(double x)
+        internal virtual int GetBinIndex(double x)
         {
             if (m_aBinPoints == null)
             {
@@ -1486,7 +1457,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// <summary>
         /// Allocates the start-index table at the initial block capacity.
         /// </summary>
-        internal virtual void uwnvt()
+        /// <summary>
+        /// Pushes the point count into the subclass's bindable PointCount property.
+        /// </summary>
+        internal virtual void UpdatePointCountBindableProperty()
+        {
+        }
+        internal virtual void CreateEmptyDataArray()
         {
             m_iBlockCapacity = ciSampleBlocksInitCount;
             m_aSampleIndex = new int[m_iBlockCapacity];
@@ -1577,7 +1554,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 m_iBinCountToRender = m_aBinPoints.GetLength(0) - m_iBinStartIndexForAllData + lastBin + 1;
             }
-            nauay = mjlpw(minX);
+            nauay = GetBinIndex(minX);
         }
         internal override void FreeDrawData(bool freeAll = false)
         {
@@ -1683,7 +1660,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 m_stat.StatDataValid = false;
                 if (reset)
                 {
-                    uwnvt();
+                    CreateEmptyDataArray();
                 }
                 inhwl(StringTable.Get(11495), false);
             }
@@ -1691,7 +1668,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             naucn[1] = true;
             FreeDrawData(reset);
         }
-        internal override long opkac()
+        internal override long GetPointCountLong()
         {
             return m_iActualPointCount;
         }
@@ -1700,7 +1677,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// bottom of the segment is the reference, or the top when the axis is reversed and the
         /// scale is negated. The offset value is added in pixels.
         /// </summary>
-        internal virtual void mjlqa(out float offsetY, out float scaleY)
+        internal virtual void CalculateYFactorAndOffset(out float offsetY, out float scaleY)
         {
             m_axisY.GetGraphSegmentTopAndHeight(out var coordinateMin, out var heightCoord);
             _ = m_axisY.Minimum;
@@ -1793,19 +1770,19 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
         }
         #region --- Internal ---
-        internal override ColorRD GetLegendBoxColor()
+        internal override ColorRD GetTitleTextColor()
         {
             if (m_title == null)
             {
-                return base.GetLegendBoxColor();
+                return base.GetTitleTextColor();
             }
             else
             {
-                return m_title.natja;
+                return m_title.m_color;
             }
         }
 
-        internal override String GetTitleTextParameters()
+        internal override String GetTitleText()
         {
             if (m_title == null)
             {
@@ -1817,9 +1794,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
         }
 
-        internal override ColorRD GetTitleColor()
+        internal override ColorRD GetDataCursorLabelColor()
         {
-            return natja;
+            return m_color;
         }
         #endregion
 
@@ -1983,7 +1960,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         private bool m_bGrabVisible;
         internal double m_dLineWidth = 1;
         [NonSerialized]
-        internal ColorRD natja;
+        internal ColorRD m_color;
         [NonSerialized]
         internal int m_iBlockCapacity;
         [NonSerialized]
@@ -2030,7 +2007,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         #region --- Title, ITitled ---
         internal SeriesTitle m_title;
-        internal System.Drawing.Color m_colorRef;
+        internal System.Windows.Media.Color m_colorRef;
 
         #region --- ILegendBoxItem ---
 
@@ -2055,7 +2032,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     {
                         new PointFloat(x, y),
                         new PointFloat(x + width, y)
-                    }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, natja.ivhfw(), gtasd.nkutr, true, false);
+                    }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, m_color.ivhfw(), gtasd.nkutr, true, false);
                 }
                 RectangleRD clientRD = LightningChart.GetLegendContentRectangle(legendBox, false);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
@@ -2076,7 +2053,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 LineStyle lineStyle = new LineStyle((IChartNode)null);
                 lineStyle.Width = m_dLineWidth;
                 lineStyle.Pattern = LinePattern.Solid;
-                lineStyle.Color = (System.Drawing.Color)natja;
+                lineStyle.Color = m_colorRef;
                 lineStyle.AntiAliasing = LineAntialias.Normal;
                 lineStyle.natjn = gtasd.nkutr;
                 ElvaRo.RenderingEngines.Gdi.DrawDataGdi line = graphics.MakeLegendIconLineDrawData(width, new PointFloat[2]
@@ -2176,7 +2153,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 }
                 while (0 <= iBack)
                 {
-                    var pt = this.uqrxl(iBack);
+                    var pt = this.GetSeriesDataPointFromIndex(iBack);
                     pt.m_Y += m_dOffset;
                     var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
                     if (!area.cqfcy(ptCoordDataPoint))
@@ -2220,7 +2197,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 {
                     // Starts one bin before the bin under the cursor so the segment entering it is
                     // considered, wrapping to the last slot when the ring is full.
-                    index = this.mjlpw(xValue) - 1;
+                    index = this.GetBinIndex(xValue) - 1;
                     if (index < 0)
                     {
                         if (this.m_bBinDataWrapped) index = lastBin;

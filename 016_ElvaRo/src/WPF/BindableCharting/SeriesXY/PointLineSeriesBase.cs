@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		#endregion
 
 		///<inheritdoc/>
-		internal override bool GetLegendTitle(out string title)
+		internal override bool IsTitleShownInLegendBox(out string title)
 		{
 			if (m_title == null)
 			{
@@ -571,13 +571,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		}
 
 		///<inheritdoc/>
-		internal override ColorRD GetTitleColor()
+		internal override ColorRD GetTitleTextColor()
 		{
 			return m_title.m_color;
 		}
 
 		///<inheritdoc/>
-		internal override SeriesTitle GetLegendBoxText()
+		internal override SeriesTitle GetTitle()
 		{
 			return m_title;
 		}
@@ -1087,9 +1087,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			base.OnPropertyChanged(sender, member, modifyFlags, strMember);
 		}
 
-		internal override bool SetNewParent(IChartNodeInt sender)
+		internal override bool SetSubNodeOwners(IChartNodeInt sender)
 		{
-			bool changed = base.SetNewParent(sender);
+			bool changed = base.SetSubNodeOwners(sender);
 
 			if (m_lineStyle == null)
 				CreateLineStyle();
@@ -1485,7 +1485,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		/// to the highlighted point, and a highlighted point blends toward the next color by its
 		/// fraction. The line color is the final fallback.
 		/// </summary>
-		internal override ColorRD GetCursorColor()
+		internal override ColorRD GetDataCursorLabelColor()
 		{
 			if (m_bUsePalette && m_palette != null)
 			{

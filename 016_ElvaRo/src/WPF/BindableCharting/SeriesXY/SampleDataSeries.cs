@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         #region Queries
 
-        internal override PointDouble2D GetDataPoint(int index)
+        internal override PointDouble2D GetSeriesDataPointFromIndex(int index)
         {
             if (index < 0 || index >= m_iSampleCount)
             {

@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			InvalidateChart(0x20, "");
 		}
 
-		internal override SeriesTitle GetLegendBoxText()
+		internal override SeriesTitle GetTitle()
 		{
 			return m_title;
 		}

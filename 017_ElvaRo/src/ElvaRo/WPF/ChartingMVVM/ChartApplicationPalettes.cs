@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The render font is derived here because the Font callback returns early when
             // ApplyValues sets this same non-null object. That early return means the callback
             // would never derive it.
-            this.m_renderFont = jjkrh.mttmd(m_font);
+            this.m_renderFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_font);
             this._SetChartMessageAsCustomMessage = auto;
             this._customMessageSeverity = severity;
             this.m_offset = offset;
@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // The render font comes first because m_font is derived from it.
             this.m_renderFont = jjktk.mttta(this.m_defaultFontSize);
-            this.m_font = jjkrh.mtqrg(this.m_renderFont, this);
+            this.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(this.m_renderFont, this);
             this.SetCurrentValue(FontProperty, m_font);
         }
 
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // previous font.
             if (options.m_font != null)
             {
-                options.m_renderFont = jjkrh.mttmd(options.m_font);
+                options.m_renderFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(options.m_font);
             }
 
             options.InvalidateChart(0U, null);

@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // SetColor must run first so that ApplyDefaults pushes the default colour into
             // ColorProperty rather than the unset m_colorUI.
-            SetColor(m_color.mttmc());
+            SetColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color));
             ApplyDefaults();
         }
 
@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal void SetColor(System.Windows.Media.Color color)
         {
             m_colorUI = color;
-            m_color = m_colorUI.mttis();
+            m_color = m_colorUI.ToColorRD();
             m_iColor = m_color.Color;
         }
 

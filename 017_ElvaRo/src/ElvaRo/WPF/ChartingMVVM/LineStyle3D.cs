@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Only Color is pushed with SetCurrentValue. The other properties start from their
             // registered defaults, which must stay equal to the field initializers: width 1.0,
             // Normal, Solid, pattern scale 1.
-            SetColor(m_color.mttmc());
+            SetColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color));
             this.SetCurrentValue(ColorProperty, m_colorUI);
         }
 
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         [System.Runtime.Serialization.OnDeserialized]
         internal void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
-            m_color = m_colorUI.mttis();
+            m_color = m_colorUI.ToColorRD();
             m_iColor = m_color.Color;
             m_lineState = jjkna.mtski;
         }
@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void SetColor(System.Windows.Media.Color color)
         {
             m_colorUI = color;
-            m_color = m_colorUI.mttis();
+            m_color = m_colorUI.ToColorRD();
             m_iColor = m_color.Color;
         }
 

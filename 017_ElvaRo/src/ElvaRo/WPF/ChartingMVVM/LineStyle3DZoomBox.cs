@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public LineStyle3DZoomBox(IChartNode owner) : base(owner)
         {
-            SetColor(m_color.mttmc());
+            SetColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color));
             // Without this line Color would read the registered default rather than the mtukd
             // colour held in the fields.
             this.SetCurrentValue(ColorProperty, m_colorUI);
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void SetColor(System.Windows.Media.Color color)
         {
             m_colorUI = color;
-            m_color = m_colorUI.mttis();
+            m_color = m_colorUI.ToColorRD();
             m_iColor = m_color.Color;
         }
 

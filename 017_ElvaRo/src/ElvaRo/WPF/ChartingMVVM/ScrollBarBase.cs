@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Stored before the handlers run, so code that reads m_dValue during ValueChanged
                 // sees the new value.
                 scrollBar.m_dValue = value;
-                if (global::jjkrh.mttkf(scrollBar.m_chart, false))
+                if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(scrollBar.m_chart, false))
                 {
                     scrollBar.m_chart.RaiseEvent(scrollBar.m_valueChangedHandler, new object[] { scrollBar, null });
                     scrollBar.InvalidateChart(512, null);
@@ -973,12 +973,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the cached values and the properties agree.
             m_backgroundFill = new Fill(this);
             m_backgroundFill.m_enumStyle = RectFillStyle.ColorOnly;
-            ChartTools.SetColorRD(ref m_backgroundFill.m_color, global::jjkrh.mttis(DefaultColors.mtulb), ref m_backgroundFill.m_colorUI);
-            ChartTools.SetColorRD(ref m_backgroundFill.m_colorGradient, global::jjkrh.mttis(DefaultColors.mtulc), ref m_backgroundFill.m_colorGradientUI);
+            ChartTools.SetColorRD(ref m_backgroundFill.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulb), ref m_backgroundFill.m_colorUI);
+            ChartTools.SetColorRD(ref m_backgroundFill.m_colorGradient, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulc), ref m_backgroundFill.m_colorGradientUI);
             m_backgroundFill.m_dGradientDirection = 90;
             m_backgroundFill.SetCurrentValue(Fill.StyleProperty, m_backgroundFill.m_enumStyle);
-            m_backgroundFill.SetCurrentValue(Fill.ColorProperty, global::jjkrh.mttmc(m_backgroundFill.m_color));
-            m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, global::jjkrh.mttmc(m_backgroundFill.m_colorGradient));
+            m_backgroundFill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_backgroundFill.m_color));
+            m_backgroundFill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_backgroundFill.m_colorGradient));
             m_backgroundFill.SetCurrentValue(Fill.GradientDirectionProperty, m_backgroundFill.m_dGradientDirection);
             // SetCurrentValue changes the effective value without removing a binding or style on
             // the property.
@@ -990,12 +990,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_border != null)
                 m_border.Dispose();
             m_border = new Border(this);
-            ChartTools.SetColorRD(ref m_border.m_color1, global::jjkrh.mttis(DefaultColors.mtuld), ref m_border.m_color1UI);
-            ChartTools.SetColorRD(ref m_border.m_color2, global::jjkrh.mttis(DefaultColors.mtule), ref m_border.m_color2UI);
+            ChartTools.SetColorRD(ref m_border.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuld), ref m_border.m_color1UI);
+            ChartTools.SetColorRD(ref m_border.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtule), ref m_border.m_color2UI);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.Outer;
-            m_border.SetCurrentValue(Border.Color1Property, global::jjkrh.mttmc(m_border.m_color1));
-            m_border.SetCurrentValue(Border.Color2Property, global::jjkrh.mttmc(m_border.m_color2));
+            m_border.SetCurrentValue(Border.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_border.m_color1));
+            m_border.SetCurrentValue(Border.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_border.m_color2));
             m_border.SetCurrentValue(Border.WidthProperty, m_border.m_dWidth);
             m_border.SetCurrentValue(Border.StyleProperty, m_border.m_style);
             SetCurrentValue(BorderProperty, m_border);
@@ -1014,7 +1014,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_lineStyle.m_enumPattern = LinePattern.Dot;
             m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, m_lineStyle.m_dWidth);
             m_lineStyle.SetCurrentValue(LineStyle.PatternScaleProperty, m_lineStyle.m_iPatternScale);
-            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, global::jjkrh.mttmc(m_lineStyle.m_color));
+            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_lineStyle.m_color));
             m_lineStyle.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
             m_lineStyle.SetCurrentValue(LineStyle.PatternProperty, m_lineStyle.m_enumPattern);
             SetCurrentValue(KeyControlFocusProperty, m_lineStyle);
@@ -1067,19 +1067,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_buttonOptions != null)
                 m_buttonOptions.Dispose();
             m_buttonOptions = new ScrollButtonOptions(this);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.mtwny, global::jjkrh.mttis(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_color1, global::jjkrh.mttis(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_color2, global::jjkrh.mttis(DefaultColors.mtulh), ref m_buttonOptions.m_buttonShape.m_color2UI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_color1, global::jjkrh.mttis(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_color2, global::jjkrh.mttis(DefaultColors.mtulk), ref m_buttonOptions.m_symbol.m_color2UI);
-            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.mtwny, global::jjkrh.mttis(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.mtwny, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulf), ref m_buttonOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulg), ref m_buttonOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_buttonShape.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulh), ref m_buttonOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulj), ref m_buttonOptions.m_symbol.m_color1UI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulk), ref m_buttonOptions.m_symbol.m_color2UI);
+            ChartTools.SetColorRD(ref m_buttonOptions.m_symbol.mtwny, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuli), ref m_buttonOptions.m_symbol.m_colorBorderUI);
             m_buttonOptions.m_symbol.m_dBorderWidth = 0;
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.mtwny));
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.m_color1));
-            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::jjkrh.mttmc(m_buttonOptions.m_buttonShape.m_color2));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_buttonOptions.m_symbol.m_color1));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::jjkrh.mttmc(m_buttonOptions.m_symbol.m_color2));
-            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::jjkrh.mttmc(m_buttonOptions.m_symbol.mtwny));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.mtwny));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_color1));
+            m_buttonOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_buttonShape.m_color2));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_color1));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.m_color2));
+            m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_buttonOptions.m_symbol.mtwny));
             m_buttonOptions.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.BorderWidthProperty, m_buttonOptions.m_symbol.m_dBorderWidth);
             SetCurrentValue(ButtonOptionsProperty, m_buttonOptions);
         }
@@ -1090,13 +1090,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_scrollThumbOptions.Dispose();
             m_scrollThumbOptions = new ScrollThumbOptions(this);
             m_scrollThumbOptions.m_style = ScrollButtonStyle.Rectangle;
-            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.mtwny, global::jjkrh.mttis(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
-            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_color1, global::jjkrh.mttis(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
-            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_color2, global::jjkrh.mttis(DefaultColors.mtuln), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
+            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.mtwny, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtull), ref m_scrollThumbOptions.m_buttonShape.m_colorBorderUI);
+            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtulm), ref m_scrollThumbOptions.m_buttonShape.m_color1UI);
+            ChartTools.SetColorRD(ref m_scrollThumbOptions.m_buttonShape.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuln), ref m_scrollThumbOptions.m_buttonShape.m_color2UI);
             m_scrollThumbOptions.SetCurrentValue(ScrollThumbOptions.StyleProperty, m_scrollThumbOptions.m_style);
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.mtwny));
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.m_color1));
-            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, global::jjkrh.mttmc(m_scrollThumbOptions.m_buttonShape.m_color2));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.mtwny));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_color1));
+            m_scrollThumbOptions.m_buttonShape.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_scrollThumbOptions.m_buttonShape.m_color2));
             SetCurrentValue(ScrollThumbOptionsProperty, m_scrollThumbOptions);
         }
 
@@ -1288,7 +1288,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // goes to Minimum.
                         if (newValue > m_dValue)
                             newValue = m_dMinimum;
-                        if (global::jjkrh.mttkf(m_chart, false))
+                        if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                         {
                             ScrollEventArgs scrollArgs = new ScrollEventArgs();
                             scrollArgs.NewValue = newValue;
@@ -1333,7 +1333,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // goes to the upper limit.
                         if (newValue < m_dValue)
                             newValue = m_dMaximum - m_dLargeChange + 1;
-                        if (global::jjkrh.mttkf(m_chart, false))
+                        if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                         {
                             ScrollEventArgs scrollArgs = new ScrollEventArgs();
                             scrollArgs.NewValue = newValue;
@@ -1441,7 +1441,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Same upper limit as the buttons: Maximum - LargeChange + 1.
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::jjkrh.mttkf(m_chart, false))
+                    if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1525,7 +1525,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 newValue = m_dMaximum;
                             if (newValue > m_dValue)
                                 newValue = m_dMinimum;
-                            if (global::jjkrh.mttkf(m_chart, false))
+                            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                             {
                                 ScrollEventArgs scrollArgs = new ScrollEventArgs();
                                 scrollArgs.NewValue = newValue;
@@ -1548,7 +1548,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 newValue = m_dMaximum;
                             if (newValue > m_dMaximum - m_dLargeChange + 1)
                                 newValue = m_dMaximum - m_dLargeChange + 1;
-                            if (global::jjkrh.mttkf(m_chart, false))
+                            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                             {
                                 ScrollEventArgs scrollArgs = new ScrollEventArgs();
                                 scrollArgs.NewValue = newValue;
@@ -1818,7 +1818,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         newValue = m_dMaximum;
                     if (newValue > m_dValue)
                         newValue = m_dMinimum;
-                    if (global::jjkrh.mttkf(m_chart, false))
+                    if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1843,7 +1843,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         newValue = m_dMaximum;
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::jjkrh.mttkf(m_chart, false))
+                    if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1868,7 +1868,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         newValue = m_dMinimum;
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::jjkrh.mttkf(m_chart, false))
+                    if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1893,7 +1893,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         newValue = m_dMaximum;
                     if (newValue > m_dMaximum - m_dLargeChange + 1)
                         newValue = m_dMaximum - m_dLargeChange + 1;
-                    if (global::jjkrh.mttkf(m_chart, false))
+                    if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                     {
                         ScrollEventArgs scrollArgs = new ScrollEventArgs();
                         scrollArgs.NewValue = newValue;
@@ -1925,9 +1925,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_owner is LegendBoxBase)
             {
                 if (m_dValue != value)
-                    global::jjkrh.mttkf(m_chart, false);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false);
             }
-            else if (m_dValue != value && global::jjkrh.mttkf(m_chart, false))
+            else if (m_dValue != value && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                 m_chart.RaiseEvent(m_valueChangedHandler, new object[] { this, null });
         }
 

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void OnDropColorPropertyChanged_Raw(System.Windows.Media.Color c)
 		{
 			m_colorUI = c;
-			m_dropColorRD = jjkrh.mttis(m_colorUI);
+			m_dropColorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
 		}
 
 		#endregion
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void OnContrastColorPropertyChanged_Raw(System.Windows.Media.Color c)
 		{
 			m_contrastColorUI = c;
-			m_contrastColorRD = jjkrh.mttis(m_contrastColorUI);
+			m_contrastColorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_contrastColorUI);
 		}
 
 		#endregion
@@ -290,8 +290,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			ResetDropOffset();
 			// The UI colors are derived from the rendering defaults, so the dependency property
 			// defaults declared above are overwritten at construction.
-			m_colorUI = jjkrh.mttmc(m_dropColorRD);
-			m_contrastColorUI = jjkrh.mttmc(m_contrastColorRD);
+			m_colorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_dropColorRD);
+			m_contrastColorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_contrastColorRD);
 			this.SetCurrentValue(DropColorProperty, m_colorUI);
 			this.SetCurrentValue(ContrastColorProperty, m_contrastColorUI);
 		}

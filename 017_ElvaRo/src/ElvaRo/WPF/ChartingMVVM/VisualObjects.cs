@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalExtensions;
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -245,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The color exists only as the int in m_iColor, so every read and write goes through
 			// that int form. Because this is a struct, setting PointColor on a copy, such as an
 			// element read from a List, leaves the stored element unchanged.
-			get { return ElvaRo.RenderingDefinitions.ColorRD.FromArgb( m_iColor ).mttmc();  }
+			get { return ElvaRo.RenderingDefinitions.ColorRD.FromArgb( m_iColor ).ToPlatColor();  }
 			set { m_iColor = value.mtssf(); }
 		}
 		/// <summary>

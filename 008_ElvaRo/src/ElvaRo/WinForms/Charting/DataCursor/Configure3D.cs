@@ -233,8 +233,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         {
             // The colour is stored as ColorRD and converted on each get and set. Whether a round
             // trip returns an identical Color depends on those Global conversions.
-            set { m_XAxisArrowBackground = Global.UColorToColorRD(value); }
-            get { return Global.ColorRDToColor(m_XAxisArrowBackground); }
+            set { m_XAxisArrowBackground = ChartExtensions.ColorToRD(value); }
+            get { return ChartExtensions.ToColor(m_XAxisArrowBackground); }
         }
 
         /// <name>Configure3D.ZAxisArrowBackground</name>
@@ -244,8 +244,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color ZAxisArrowBackground
         {
-            set { m_ZAxisArrowBackground = Global.UColorToColorRD(value); }
-            get { return Global.ColorRDToColor(m_ZAxisArrowBackground); }
+            set { m_ZAxisArrowBackground = ChartExtensions.ColorToRD(value); }
+            get { return ChartExtensions.ToColor(m_ZAxisArrowBackground); }
         }
 
         /// <name>Configure3D.YAxisArrowBackground</name>
@@ -255,8 +255,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color YAxisArrowBackground
         {
-            set { m_YAxisArrowBackground = Global.UColorToColorRD(value); }
-            get { return Global.ColorRDToColor(m_YAxisArrowBackground); }
+            set { m_YAxisArrowBackground = ChartExtensions.ColorToRD(value); }
+            get { return ChartExtensions.ToColor(m_YAxisArrowBackground); }
         }
 
         #endregion

@@ -219,8 +219,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color AmplitudeLabelBackground
         {
-            get { return Global.ColorRDToColor(m_AmplitudeLabelBackground); }
-            set { m_AmplitudeLabelBackground = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_AmplitudeLabelBackground); }
+            set { m_AmplitudeLabelBackground = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigurePolar.AngleLabelBorderColor</name>
@@ -230,8 +230,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color AngleLabelBorderColor
         {
-            get { return Global.ColorRDToColor(m_AngleLabelBorderColor); }
-            set { m_AngleLabelBorderColor = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_AngleLabelBorderColor); }
+            set { m_AngleLabelBorderColor = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigurePolar.AmplitudeLabelBorderColor</name>
@@ -241,8 +241,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color AmplitudeLabelBorderColor
         {
-            get { return Global.ColorRDToColor(m_AmplitudeLabelBorderColor); }
-            set { m_AmplitudeLabelBorderColor = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_AmplitudeLabelBorderColor); }
+            set { m_AmplitudeLabelBorderColor = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigurePolar.AmplitudeLineStyle</name>
@@ -276,8 +276,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color AmplitudeLabelForeground
         {
-            get { return Global.ColorRDToColor(m_AmplitudeLabelForeground); }
-            set { m_AmplitudeLabelForeground = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_AmplitudeLabelForeground); }
+            set { m_AmplitudeLabelForeground = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigurePolar.AngleLabelBackground</name>
@@ -287,8 +287,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color AngleLabelBackground
         {
-            get { return Global.ColorRDToColor(m_AngleLabelBackground); }
-            set { m_AngleLabelBackground = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_AngleLabelBackground); }
+            set { m_AngleLabelBackground = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigurePolar.AngleLabelForeground</name>
@@ -298,8 +298,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color AngleLabelForeground
         {
-            get { return Global.ColorRDToColor(m_AngleLabelForeground); }
-            set { m_AngleLabelForeground = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_AngleLabelForeground); }
+            set { m_AngleLabelForeground = ChartExtensions.ColorToRD(value); }
         }
         #endregion
     }

@@ -217,8 +217,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color ImaginaryLabelBackground
         {
-            get { return Global.ColorRDToColor(m_ImgLabelBackground); }
-            set { m_ImgLabelBackground = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_ImgLabelBackground); }
+            set { m_ImgLabelBackground = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigureSmith.RealBorderColor</name>
@@ -228,8 +228,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color RealBorderColor
         {
-            get { return Global.ColorRDToColor(m_RealLabelBorderColor); }
-            set { m_RealLabelBorderColor = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_RealLabelBorderColor); }
+            set { m_RealLabelBorderColor = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigureSmith.ImaginaryBorderColor</name>
@@ -239,8 +239,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color ImaginaryBorderColor
         {
-            get { return Global.ColorRDToColor(m_ImgLabelBorderColor); }
-            set { m_ImgLabelBorderColor = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_ImgLabelBorderColor); }
+            set { m_ImgLabelBorderColor = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigureSmith.ImaginaryLineStyle</name>
@@ -274,8 +274,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color ImaginaryLabelForeground
         {
-            get { return Global.ColorRDToColor(m_ImgLabelForeground); }
-            set { m_ImgLabelForeground = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_ImgLabelForeground); }
+            set { m_ImgLabelForeground = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigureSmith.RealLabelBackground</name>
@@ -285,8 +285,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color RealLabelBackground
         {
-            get { return Global.ColorRDToColor(m_RealLabelBackground); }
-            set { m_RealLabelBackground = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_RealLabelBackground); }
+            set { m_RealLabelBackground = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigureSmith.RealLabelForeground</name>
@@ -296,8 +296,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color RealLabelForeground
         {
-            get { return Global.ColorRDToColor(m_RealLabelForeground); }
-            set { m_RealLabelForeground = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_RealLabelForeground); }
+            set { m_RealLabelForeground = ChartExtensions.ColorToRD(value); }
         }
 
         #endregion

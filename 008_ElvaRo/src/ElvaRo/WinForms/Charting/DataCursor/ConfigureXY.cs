@@ -197,8 +197,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color XAxisLabelBackground
         {
-            get { return Global.ColorRDToColor(m_XAxisLabelBackground); }
-            set { m_XAxisLabelBackground = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_XAxisLabelBackground); }
+            set { m_XAxisLabelBackground = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigureXY.XAxisLabelBorderColor</name>
@@ -208,8 +208,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color XAxisLabelBorderColor
         {
-            get { return Global.ColorRDToColor(m_XAxisLabelBorderColor); }
-            set { m_XAxisLabelBorderColor = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_XAxisLabelBorderColor); }
+            set { m_XAxisLabelBorderColor = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigureXY.YAxisLabelBorderColor</name>
@@ -219,8 +219,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color YAxisLabelBorderColor
         {
-            get { return Global.ColorRDToColor(m_YAxisLabelBorderColor); }
-            set { m_YAxisLabelBorderColor = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_YAxisLabelBorderColor); }
+            set { m_YAxisLabelBorderColor = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigureXY.XAxisLabelForeground</name>
@@ -230,8 +230,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color XAxisLabelForeground
         {
-            get { return Global.ColorRDToColor(m_XAxisLabelForeground); }
-            set { m_XAxisLabelForeground = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_XAxisLabelForeground); }
+            set { m_XAxisLabelForeground = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigureXY.YAxisLabelBackground</name>
@@ -241,8 +241,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color YAxisLabelBackground
         {
-            get { return Global.ColorRDToColor(m_YAxisLabelBackground); }
-            set { m_YAxisLabelBackground = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_YAxisLabelBackground); }
+            set { m_YAxisLabelBackground = ChartExtensions.ColorToRD(value); }
         }
 
         /// <name>ConfigureXY.YAxisLabelForeground</name>
@@ -252,8 +252,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// </summary>
         public Color YAxisLabelForeground
         {
-            get { return Global.ColorRDToColor(m_YAxisLabelForeground); }
-            set { m_YAxisLabelForeground = Global.UColorToColorRD(value); }
+            get { return ChartExtensions.ToColor(m_YAxisLabelForeground); }
+            set { m_YAxisLabelForeground = ChartExtensions.ColorToRD(value); }
         }
 
         #endregion

@@ -21,6 +21,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         #region Data
 
         internal int m_iAssignXAxisIndex;
+        // The X axis the marker is bound to (the one at m_iAssignXAxisIndex; 016 m_axisOfMarkerX).
+        [NonSerialized]
+        internal ElvaRo.WinForms.Charting.Axes.AxisX m_axisX;
         internal double m_dXValue;
         internal bool m_bBindToXAxis = true;
         internal bool m_bClipInsideXRange = true;
@@ -199,7 +202,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             m_iMapStartLocation = m_iMapLocation;
             m_iMapStartLocationY = m_iMapLocationY;
             AxisX axisX = m_axisX;
-            ViewXY view = m_chartCtrl.m_viewXY;
+            ViewXY view = m_Chart.m_viewXY;
 
             if (axisX == null && view.m_listXAxes != null)
             {
@@ -228,15 +231,15 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             // Dragging needs a valid chart and an XY view; without them the drag position is left
             // unchanged.
-            if (!ChartInternalTools.IsChartValid(m_chartCtrl, false))
+            if (!ChartInternalTools.IsChartValid(m_Chart, false))
                 return;
 
-            if (m_chartCtrl.m_viewXY == null)
+            if (m_Chart.m_viewXY == null)
                 return; // XY-view needs to be set
 
             AxisX axisX = m_axisX;
             AxisY axisY = m_axisY;
-            ViewXY view = m_chartCtrl.m_viewXY;
+            ViewXY view = m_Chart.m_viewXY;
 
 
             // Check if assigned X axis exists, if not take the first one.
@@ -278,10 +281,10 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     // Keeps y1 between the top margin and the chart height minus the bottom
                     // margin. With a height of 400, a bottom margin of 30 and y1 = 390, y1 becomes
                     // 370.
-                    if (y1 < m_chartCtrl.m_viewXY.m_iMarginTop)
-                        y1 = m_chartCtrl.m_viewXY.m_iMarginTop;
-                    else if ((m_chartCtrl.m_iChartHeight - m_chartCtrl.m_viewXY.m_iMarginBottom) < y1)
-                        y1 = m_chartCtrl.m_iChartHeight - m_chartCtrl.m_viewXY.m_iMarginBottom;
+                    if (y1 < m_Chart.m_viewXY.m_iMarginTop)
+                        y1 = m_Chart.m_viewXY.m_iMarginTop;
+                    else if ((m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom) < y1)
+                        y1 = m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom;
                 }
 
                 axisY.PixelToValue(y1, out dY);
@@ -364,11 +367,11 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // index is inside the view's current X-axis list; an out-of-range index leaves the
             // axis null.
             if (m_axisX == null && m_bBindToXAxis
-                && ChartInternalTools.IsChartValid(m_chartCtrl, false)
-                && m_chartCtrl.m_viewXY != null && m_chartCtrl.m_viewXY.m_listXAxes != null
-                && m_iAssignXAxisIndex >= 0 && m_iAssignXAxisIndex < m_chartCtrl.m_viewXY.m_listXAxes.Count)
+                && ChartInternalTools.IsChartValid(m_Chart, false)
+                && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null
+                && m_iAssignXAxisIndex >= 0 && m_iAssignXAxisIndex < m_Chart.m_viewXY.m_listXAxes.Count)
             {
-                m_axisX = m_chartCtrl.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
+                m_axisX = m_Chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex];
             }
 
             return bRet;
@@ -450,8 +453,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             get
             {
                 // Get the index in X-axis array
-                if (ChartInternalTools.IsChartValid(m_chartCtrl, false) && m_axisX != null)
-                    return m_chartCtrl.m_viewXY.m_listXAxes.IndexOf(m_axisX);
+                if (ChartInternalTools.IsChartValid(m_Chart, false) && m_axisX != null)
+                    return m_Chart.m_viewXY.m_listXAxes.IndexOf(m_axisX);
 
                 // Return internal property value instead
                 return m_iAssignXAxisIndex;
@@ -460,7 +463,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             {
                 // Before the chart is valid the index is stored without range checking, and
                 // CheckAssignedXY resolves it later.
-                if (ChartInternalTools.IsChartValid(m_chartCtrl, false))
+                if (ChartInternalTools.IsChartValid(m_Chart, false))
                 {
                     AxisX OldAxisX = m_axisX;
 
@@ -468,8 +471,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     // throws.
                     if (value == -1)
                         m_axisX = null;
-                    else if (value >= 0 && value < m_chartCtrl.m_viewXY.m_listXAxes.Count)
-                        m_axisX = m_chartCtrl.m_viewXY.m_listXAxes[value];
+                    else if (value >= 0 && value < m_Chart.m_viewXY.m_listXAxes.Count)
+                        m_axisX = m_Chart.m_viewXY.m_listXAxes[value];
                     else
                         throw new Exception(StringTable.Get(33329));
 
@@ -525,7 +528,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                     // PositionChanged is raised only when the marker belongs to a valid chart; the
                     // value is stored either way.
-                    if (ChartInternalTools.IsChartValid(m_chartCtrl, false))
+                    if (ChartInternalTools.IsChartValid(m_Chart, false))
                         if (PositionChanged != null)
                         {
                             PositionChangedChartEventMarkerEventArgs cee = new PositionChangedChartEventMarkerEventArgs();

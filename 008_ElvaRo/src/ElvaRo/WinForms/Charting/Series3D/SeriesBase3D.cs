@@ -156,10 +156,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		{
 			// Without a chart node, the axes keep their current values. If the node is not a
 			// View3D, the cast gives null and the next lines throw.
-			if ( this.m_ChartNode == null )
+			if ( this.m_Parent == null )
 				return;
 
-			View3D view = this.m_ChartNode as View3D;
+			View3D view = this.m_Parent as View3D;
 
 			if( this.m_xAxisBinding == Axis3DBinding.Primary )
 				this.m_XAxis = view.m_XAxisPrimary3D;
@@ -294,7 +294,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			this.m_xAxisBinding = b;
 			// With no owning view, only the binding is stored. The axis is resolved later when the
 			// chart nodes are pulled.
-			View3D view = this.m_ChartNode as View3D;
+			View3D view = this.m_Parent as View3D;
 			if ( view != null )
 			{
 				if ( m_xAxisBinding == Axis3DBinding.Primary )
@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		private void SetYAxisBinding( Axis3DBinding b )
 		{
 			this.m_yAxisBinding = b;
-			View3D view = this.m_ChartNode as View3D;
+			View3D view = this.m_Parent as View3D;
 			if ( view != null )
 			{
 				if ( m_yAxisBinding == Axis3DBinding.Primary )
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		private void SetZAxisBinding( Axis3DBinding b )
 		{
 			this.m_zAxisBinding = b;
-			View3D view = this.m_ChartNode as View3D;
+			View3D view = this.m_Parent as View3D;
 			if ( view != null )
 			{
 				if ( m_zAxisBinding == Axis3DBinding.Primary )
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		{
 			get
 			{
-				return this.m_ChartNode as View3D;
+				return this.m_Parent as View3D;
 			}
 		}
 
@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		{
 			// This reads the view on each call and does not use the cached axis fields. It throws
 			// if the series has no View3D owner.
-			View3D view = (m_ChartNode as View3D);
+			View3D view = (m_Parent as View3D);
 			if ( this.m_xAxisBinding == Axis3DBinding.Primary )
 				return view.m_XAxisPrimary3D;
 			return view.m_XAxisSecondary3D;
@@ -483,7 +483,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
 		public Axis3DBase GetYAxis()
 		{
-			View3D view = (m_ChartNode as View3D);
+			View3D view = (m_Parent as View3D);
 			if ( this.m_yAxisBinding == Axis3DBinding.Primary )
 				return view.m_YAxisPrimary3D;
 			return view.m_YAxisSecondary3D;
@@ -491,7 +491,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
 		public Axis3DBase GetZAxis()
 		{
-			View3D view = (m_ChartNode as View3D);
+			View3D view = (m_Parent as View3D);
 			if ( this.m_zAxisBinding == Axis3DBinding.Primary )
 				return view.m_ZAxisPrimary3D;
 			return view.m_ZAxisSecondary3D;
@@ -536,16 +536,16 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			// change, even if the state was something else before.
 			if ( !base.m_bUserInteraction ) 
 			{
-				m_currState = UserInteractiveObject.InteractionState.Idle;
+				m_eInteraction = UserInteractiveObject.InteractionState.Idle;
 				return false;
 			}
 
-			if ( m_ChartNode == null || m_renderingEngine == null || m_renderingEngine.m_rd == null )
+			if ( m_Parent == null || m_Chart == null || m_Chart.m_rd == null )
 				return false;
   
 			m_currEventArgs	= args;
 			m_currEventType = eventType;
-			Double2 d = m_renderingEngine.mouse;
+			Double2 d = m_Chart.mouse;
 			int mouseX = (int)d.X;
 			int mouseY = (int)d.Y;
 
@@ -560,12 +560,12 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			}
 			else
 			{
-				m_prevX = m_lastX;
-				m_prevY = m_lastY;
+				m_prevX = m_iMouseX;
+				m_prevY = m_iMouseY;
 			}
-			m_lastX	= mouseX;
-			m_lastY	= mouseY;
-			m_oldState = m_currState;
+			m_iMouseX	= mouseX;
+			m_iMouseY	= mouseY;
+			m_oldState = m_eInteraction;
 
 			// The default value and apois set the hover state without testing the ray. Only apoit
 			// calls IsPositionOver.
@@ -576,7 +576,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			if ( overMode == gtaws.apoit )
 			{
 				float t = 0;
-				m_bIsAffected = IsPositionOver( m_lastX, m_lastY, pickRay, out t );
+				m_bIsAffected = IsPositionOver( m_iMouseX, m_iMouseY, pickRay, out t );
 			}
 				
 
@@ -587,9 +587,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
 			// Besides the returned value, this records whether the interaction state changed
 			// during this event.
-			m_somethingDirty |= ( m_oldState == m_currState )? false : true;
+			m_somethingDirty |= ( m_oldState == m_eInteraction )? false : true;
 
-			return m_oldState != m_currState;
+			return m_oldState != m_eInteraction;
 		}
 
 		/// <summary>
@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
 		public override bool IsPositionOver( int x, int y, bool useDIP = false )
 		{
-			if ( m_renderingEngine == null || m_renderingEngine.m_lightweightBase == null || m_renderingEngine.m_rd == null )
+			if ( m_Chart == null || m_Chart.m_lightweightBase == null || m_Chart.m_rd == null )
 				return false;
 
 			float toen = 0;
@@ -616,7 +616,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			// so the ray and the hit test use the same pixel position.
 			if ( useDIP )
 				UserInteractiveObject.ConvertDipToPixels( ref x, ref y );
-			return IsPositionOver( x, y, m_renderingEngine.m_lightweightBase.CreatePickRay( new SharpDX.Vector2( x, y ) ), out toen );
+			return IsPositionOver( x, y, m_Chart.m_lightweightBase.CreatePickRay( new SharpDX.Vector2( x, y ) ), out toen );
 		}
 
 		/// <summary>
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		{
 			get
 			{
-				return m_currState;
+				return m_eInteraction;
 			}
 		}
 

@@ -14,6 +14,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     [Description("Base class of the 3D surface series.")]
     public abstract class SurfaceSeries3DBase : SeriesBase3D
     {
+        internal SurfaceWireframeType3D m_wireframeType = SurfaceWireframeType3D.Wireframe; // as 016's SurfaceSeries3DBase
         // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData nauoh; // m_ddSurface
         [NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD naupd; // m_colorContourLine

@@ -446,7 +446,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // hover test reports no border.
                 if (m_lastDeviceEventArgs != null)
                 {
-                    CheckBorderHit(m_iCurrentX, m_iCurrentY, ref bResult, ref bResult2);
+                    CheckBorderHit(m_iMouseX, m_iMouseY, ref bResult, ref bResult2);
                 }
                 else
                 {
@@ -587,7 +587,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // It is the border width but at least 5. Example: a 3 px move plus a 3 px move gives
             // 6, which exceeds 5, so dragging starts.
             int iMinDist = m_dBorderWidth > 5.0 ? (int)m_dBorderWidth : 5;
-            if (m_bAllowMoveByUser && m_eInteraction == UserInteractiveObject.InteractionState.Selecting && EventType == UserInteractiveDeviceEventType.Moved && iMinDist < Math.Abs(m_iStartX - m_iCurrentX) + Math.Abs(m_iStartY - m_iCurrentY))
+            if (m_bAllowMoveByUser && m_eInteraction == UserInteractiveObject.InteractionState.Selecting && EventType == UserInteractiveDeviceEventType.Moved && iMinDist < Math.Abs(m_iMouseXClick - m_iMouseX) + Math.Abs(m_iMouseYClick - m_iMouseY))
             {
                 m_eInteraction = UserInteractiveObject.InteractionState.Drag;
                 SetItemDragStartPosition();
@@ -595,7 +595,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // Resize wins over drag when the press started on a border. It runs after the drag
             // check, so the same event can move the state from Drag to Resize.
-            if (m_bAllowResizeByUser && this.IsOverBorder(m_iStartX, m_iStartY) != OverBorderStatus.None && m_eInteraction == UserInteractiveObject.InteractionState.Selecting && iMinDist < Math.Abs(m_iStartX - m_iCurrentX) + Math.Abs(m_iStartY - m_iCurrentY))
+            if (m_bAllowResizeByUser && this.IsOverBorder(m_iMouseXClick, m_iMouseYClick) != OverBorderStatus.None && m_eInteraction == UserInteractiveObject.InteractionState.Selecting && iMinDist < Math.Abs(m_iMouseXClick - m_iMouseX) + Math.Abs(m_iMouseYClick - m_iMouseY))
             {
                 SetItemDragStartPosition();
                 m_eInteraction = UserInteractiveObject.InteractionState.Resize;
@@ -604,7 +604,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             #region border touch check
             if (m_eInteraction == UserInteractiveObject.InteractionState.Resize)
             {
-                this.CheckBorderHit(m_iStartX, m_iStartY, ref bResult, ref bResult2);
+                this.CheckBorderHit(m_iMouseXClick, m_iMouseYClick, ref bResult, ref bResult2);
                 m_bIsOverBorder = bResult | bResult2;
                 if (m_bIsOverBorder)
                 {
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // selecting, drag and resize.
             if (m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_eInteraction != UserInteractiveObject.InteractionState.Selecting && m_eInteraction != UserInteractiveObject.InteractionState.Drag && m_eInteraction != UserInteractiveObject.InteractionState.Resize)
             {
-                this.CheckBorderHit(m_iCurrentX, m_iCurrentY, ref bResult, ref bResult2);
+                this.CheckBorderHit(m_iMouseX, m_iMouseY, ref bResult, ref bResult2);
             }
             #endregion
 
@@ -629,7 +629,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // Runs only on the first event after entering Drag or Resize. The values at the
                 // press are stored here, and every later offset is applied to these stored values,
                 // not to the current ones, so moves never build up rounding error.
-                if (m_prevInteractionState != m_eInteraction)
+                if (m_eInteractionPrev != m_eInteraction)
                 {
                     ret = true;
 
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             // On a linear Y axis, screen Y grows downward, so the value offset is
                             // subtracted. The X branch adds its offset instead.
-                            double dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisY, 0, m_iCurrentY - m_iStartY, -1, -1.0);
+                            double dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisY, 0, m_iMouseY - m_iMouseYClick, -1, -1.0);
 
                             double valueR = m_dValueEnd - m_dValueBegin;
 
@@ -747,7 +747,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                             float dOffset2 = m_Chart.m_viewXY.ValuesToCoords(0, m_dValueEndClickTemp, top, height, m_axisX, m_axisY).Y;
 
-                            int diff = m_iCurrentY - m_iStartY;
+                            int diff = m_iMouseY - m_iMouseYClick;
 
                             if (m_bUseLimits)
                             {
@@ -815,16 +815,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         // GetAbsoluteIndex instead of a continuous pixel-to-value distance.
                         if (m_axisX.m_appearanceTicks != null && m_axisX.m_appearanceTicks.Count > 0)
                         {
-                            double coordEnd = m_axisX.GetAbsoluteIndex(m_iCurrentX);
+                            double coordEnd = m_axisX.GetAbsoluteIndex(m_iMouseX);
                             double coordStart = 0;
                             {
-                                coordStart = m_axisX.GetAbsoluteIndex(m_iStartX);
+                                coordStart = m_axisX.GetAbsoluteIndex(m_iMouseXClick);
                             }
                             dOffset = coordEnd - coordStart;
                         }
                         else
                         {
-                            dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisX, m_iCurrentX - m_iStartX, 0, -1, -1.0);
+                            dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisX, m_iMouseX - m_iMouseXClick, 0, -1, -1.0);
                         }
 
                         double valueR = m_dValueEnd - m_dValueBegin;
@@ -871,7 +871,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     else
                     {
-                        int diff = m_iCurrentX - m_iStartX;
+                        int diff = m_iMouseX - m_iMouseXClick;
 
                         float fposStart = m_axisX.ValueToCoord(m_dValueBeginClickTemp, false);
                         float fposEnd = m_axisX.ValueToCoord(m_dValueEndClickTemp, false);
@@ -960,7 +960,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         if (m_axisY.m_scaleType == ScaleType.Linear)
                         {
-                            double dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisY, 0, m_iCurrentY - m_iStartY, -1, -1.0);
+                            double dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisY, 0, m_iMouseY - m_iMouseYClick, -1, -1.0);
 
                             if (m_bIsOverBegin)
                             {
@@ -978,7 +978,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             // On a non-linear scale, resizing puts the grabbed edge straight at
                             // the pointer's value and does not add a pixel offset.
-                            m_axisY.CoordToValue(m_iCurrentY, out double newCoordValue, false);
+                            m_axisY.CoordToValue(m_iMouseY, out double newCoordValue, false);
 
                             if (m_bIsOverBegin)
                             {
@@ -997,7 +997,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         if (m_axisX.m_appearanceTicks != null && m_axisX.m_appearanceTicks.Count > 0)
                         {
-                            double newCoordValue = m_axisX.GetAbsoluteIndex(m_iCurrentX);
+                            double newCoordValue = m_axisX.GetAbsoluteIndex(m_iMouseX);
                             if (!double.IsNaN(newCoordValue))
                             {
                                 if (m_bIsOverBegin)
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // The pixel difference here is start minus current, the reverse of the
                             // Y branch, so subtracting the offset again moves the edge in the
                             // pointer's direction.
-                            double dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisX, m_iStartX - m_iCurrentX, 0, -1, -1.0);
+                            double dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisX, m_iMouseXClick - m_iMouseX, 0, -1, -1.0);
 
                             if (m_bIsOverBegin)
                             {
@@ -1029,7 +1029,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     else
                     {
-                        m_axisX.CoordToValue(m_iCurrentX, out double newCoordValue, false, false);
+                        m_axisX.CoordToValue(m_iMouseX, out double newCoordValue, false, false);
 
                         if (!double.IsNaN(newCoordValue))
                         {
@@ -1054,7 +1054,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // Records that the state changed during this event; the flag is set here and never
             // cleared in this method.
-            if (m_prevInteractionState != m_eInteraction)
+            if (m_eInteractionPrev != m_eInteraction)
             {
                 m_bStateChanged = true;
             }
@@ -1213,7 +1213,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // A press that enters Selecting or Resize straight from hover, with no
                     // modifier key, is reported as a button-down. Later Resize events are reported
                     // as resizes.
-                    if (m_prevInteractionState == UserInteractiveObject.InteractionState.IdleOver && m_eventModifier == UserInteractiveDeviceEventModifier.None)
+                    if (m_eInteractionPrev == UserInteractiveObject.InteractionState.IdleOver && m_eventModifier == UserInteractiveDeviceEventModifier.None)
                     {
                         retVal = this.InvokeButtonDownEvent();
                     }
@@ -1222,7 +1222,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 else if (m_eInteraction == UserInteractiveObject.InteractionState.Resize)
                 {
                     #region begin check
-                    if (m_prevInteractionState == UserInteractiveObject.InteractionState.IdleOver && m_eventModifier == UserInteractiveDeviceEventModifier.None)
+                    if (m_eInteractionPrev == UserInteractiveObject.InteractionState.IdleOver && m_eventModifier == UserInteractiveDeviceEventModifier.None)
                     {
                         retVal = this.InvokeButtonDownEvent();
                     }

@@ -1330,7 +1330,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             { // add possible segment edges
                                 if (!limitToStackSegment)
                                 {
-                                    proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordSegmented(xValue, false, null), this.m_axisY.ValueToCoordL(y)));
+                                    proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(xValue, false, null), this.m_axisY.ValueToCoordL(y)));
                                 } else
                                 {
                                     double first = (fFirstPointX - xValue) * (fFirstPointX - xValue);
@@ -1347,7 +1347,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                                 proposedPoints.Clear();
                                                 minDistProposed = first;
                                             }
-                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordSegmented(fFirstPointX, false, null), this.m_axisY.ValueToCoordL(fFirstPointY)));
+                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fFirstPointX, false, null), this.m_axisY.ValueToCoordL(fFirstPointY)));
                                         }
                                     }
                                     else if (second < first)
@@ -1359,7 +1359,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                                 minDistProposed = second;
                                                 proposedPoints.Clear();
                                             }
-                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordSegmented(fSecondPointX, false, null), this.m_axisY.ValueToCoordL(fSecondPointY)));
+                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fSecondPointX, false, null), this.m_axisY.ValueToCoordL(fSecondPointY)));
                                         }
                                     }
                                     else if (first <= minDistProposed)
@@ -1372,11 +1372,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                         
                                         if (fFirstPointX == fSecondPointX && fFirstPointY == fSecondPointY)
                                         { // on top of one another
-                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordSegmented(fFirstPointX, false, null), this.m_axisY.ValueToCoordL(fFirstPointY)));
+                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fFirstPointX, false, null), this.m_axisY.ValueToCoordL(fFirstPointY)));
                                         } else 
                                         { //side by side
-                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordSegmented(fFirstPointX, false, null), this.m_axisY.ValueToCoordL(fFirstPointY)));
-                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordSegmented(fSecondPointX, false, null), this.m_axisY.ValueToCoordL(fSecondPointY)));
+                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fFirstPointX, false, null), this.m_axisY.ValueToCoordL(fFirstPointY)));
+                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fSecondPointX, false, null), this.m_axisY.ValueToCoordL(fSecondPointY)));
                                         }
                                     }
                                 }
@@ -3217,7 +3217,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     // A half-pixel offset centres the coordinate. A reversed axis shifts it one
                     // pixel further left.
-                    coord.X = reverseX ? m_axisX.ValueToCoordSegmented(point.m_X, false, null) + 0.5f - 1f : m_axisX.ValueToCoordSegmented(point.m_X, false, null) + 0.5f;
+                    coord.X = reverseX ? m_axisX.ValueToCoordF(point.m_X, false, null) + 0.5f - 1f : m_axisX.ValueToCoordF(point.m_X, false, null) + 0.5f;
                     if (!float.IsNaN(coord.X))
                     {
                         coord.Y = (float)Math.Floor((double)(m_axisY.ValueToCoordL(point.m_Y) + 0.5f));
@@ -3366,7 +3366,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         private void p_updateOutputPointValue(double x, double y, ElvaRo.RenderingDefinitions.PointFloat startPoint, XAxisSegment segment, ref float minDist, ref ElvaRo.RenderingDefinitions.PointFloat nearestCoord, ref PointDouble2D nearestPoint)
         {
-            float coordX = m_axisX.ValueToCoordSegmented(x, false, segment);
+            float coordX = m_axisX.ValueToCoordF(x, false, segment);
             float coordY = m_axisY.ValueToCoordL(y);
             ElvaRo.RenderingDefinitions.PointFloat coord = new ElvaRo.RenderingDefinitions.PointFloat(coordX, coordY);
             float dist = MathRoutines.Distance(startPoint, coord);

@@ -754,7 +754,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             PointFloat[] highPoints = null;
             bool useIndividualColors = m_enumIndividualPointColoring != PointColoringTarget.Off;
 
-            lock (m_lock_access_to_points)
+            lock (m_lockPointsChanged)
             {
                 double rangeStartX = Math.Max(minX, autorangeMinX);
                 if (m_points[m_iPointCount - 1].X < rangeStartX)
@@ -1552,7 +1552,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				return result;
 			}
 			result.SolveStatus = LineSeriesSolveStatus.OK;
-			lock (m_lock_access_to_points)
+			lock (m_lockPointsChanged)
 			{
 				while (true)
 				{
@@ -1929,7 +1929,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         public void DeletePointsBeforeX(double xValue)
         {
-            lock (m_lock_access_to_points)
+            lock (m_lockPointsChanged)
             {
                 // If nothing lies before xValue, or the series is empty, the method returns and
                 // the buffer is not touched.
@@ -3066,7 +3066,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
 			base.Clear();
 
-			lock (m_lock_access_to_points)
+			lock (m_lockPointsChanged)
 			{
 				// Clearing replaces the point buffer. Scroll and draw indices are reset so that
 				// the next draw starts from index 0.

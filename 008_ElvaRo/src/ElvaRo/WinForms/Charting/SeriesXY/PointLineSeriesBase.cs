@@ -943,7 +943,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			else
 			{
 				float fRefX = m_xAxis.ValueToCoord(dX, true);
-				float fRefY = m_yAxis.ValueToCoordF(dY);
+				float fRefY = m_yAxis.ValueToCoordPx(dY);
 				float fMinSqDist = float.MaxValue;
 
 				for (int i = 0; i < iPointCount; i++)
@@ -953,12 +953,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					if (bStandardPoints)
 					{
 						fPointX = m_xAxis.ValueToCoord(aPoints[i].X, true);
-						fPointY = m_yAxis.ValueToCoordF(aPoints[i].Y);
+						fPointY = m_yAxis.ValueToCoordPx(aPoints[i].Y);
 					}
 					else
 					{
 						fPointX = m_xAxis.ValueToCoord(aErrorPoints[i].X, true);
-						fPointY = m_yAxis.ValueToCoordF(aErrorPoints[i].Y);
+						fPointY = m_yAxis.ValueToCoordPx(aErrorPoints[i].Y);
 					}
 
 					float fDx = fPointX - fRefX;
@@ -1689,9 +1689,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				}
 
 				double _dMin;
-				m_xAxis.CoordToValueInternal((int)fLeftXBound, out _dMin, false);
+				m_xAxis.CoordToValuePx((int)fLeftXBound, out _dMin, false);
 				double _dMax;
-				m_xAxis.CoordToValueInternal((int)fRightXBound, out _dMax, false);
+				m_xAxis.CoordToValuePx((int)fRightXBound, out _dMax, false);
 				// Pixel-to-value conversion on a reversed axis gives the bounds in the opposite
 				// order, so they are swapped to keep min below max for the break query.
 				if (m_xAxis.m_bReversed)
@@ -1704,8 +1704,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (scaleBreaks != null && 0 < scaleBreaks.Count)
 				{
 					ScaleBreak sb = scaleBreaks[0];
-					float fSBMin = m_xAxis.ValueToCoordInternal(sb.m_dBegin, false, null);
-					float fSBMax = m_xAxis.ValueToCoordInternal(sb.m_dEnd, false, null);
+					float fSBMin = m_xAxis.ValueToCoordF(sb.m_dBegin, false, null);
+					float fSBMax = m_xAxis.ValueToCoordF(sb.m_dEnd, false, null);
 					if (m_xAxis.m_bReversed)
 					{
 						float fSBDelta = fSBMin - fSBMax;
@@ -1718,7 +1718,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						float fPercentage = (pFoundPoint.X - fSBMin) / fSBDelta;
 						dFoundPoint_X = sb.m_dBegin + fPercentage * sb.m_dValueSpan;
 					}
-					this.m_yAxis.CoordToValueInternal(pFoundPoint.Y, out dFoundPoint_Y);
+					this.m_yAxis.CoordToValue(pFoundPoint.Y, out dFoundPoint_Y);
 				}
 				else
 				{
@@ -1734,8 +1734,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				dFoundPoint_Y = double.NaN;
 				if (!float.IsNaN(fRightXBound))
 				{
-					this.m_xAxis.CoordToValueInternal((int)pFoundPoint.X, out dFoundPoint_X, false);
-					this.m_yAxis.CoordToValueInternal(pFoundPoint.Y, out dFoundPoint_Y);
+					this.m_xAxis.CoordToValuePx((int)pFoundPoint.X, out dFoundPoint_X, false);
+					this.m_yAxis.CoordToValue(pFoundPoint.Y, out dFoundPoint_Y);
 				}
 			}
 		}
@@ -1927,8 +1927,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				PointDouble2D point = this.GetDataPoint(this.m_iCursorPointIndex);
 
-				float fXCoord = this.m_xAxis.ValueToCoordInternal(point.m_X, false, null);
-				float fYCoord = this.m_yAxis.ValueToCoordInternal(point.m_Y);
+				float fXCoord = this.m_xAxis.ValueToCoordF(point.m_X, false, null);
+				float fYCoord = this.m_yAxis.ValueToCoordPx(point.m_Y);
 				// Within 5 px of the nearest data point, or on its exact Y, the cursor snaps
 				// vertically to that point's value while keeping the mouse X. The previous data
 				// point is then checked and taken instead if it lies closer to the mouse.
@@ -1944,7 +1944,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 					// get the previous point
 					point = this.GetDataPoint(this.m_iCursorPointIndex + state.FoundOffset - 1);
-					PointFloat _ptOldRenderedPoint = new PointFloat(this.m_xAxis.ValueToCoordInternal(point.m_X, false, null), this.m_yAxis.ValueToCoordInternal(point.m_Y));
+					PointFloat _ptOldRenderedPoint = new PointFloat(this.m_xAxis.ValueToCoordF(point.m_X, false, null), this.m_yAxis.ValueToCoordPx(point.m_Y));
 					if (MathRoutines.Distance(_ptOldRenderedPoint, ptMouse) < fDistanceOfPreviousRenderedPoint)
 					{
 						state.FoundPoint = _ptOldRenderedPoint;
@@ -1954,8 +1954,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				}
 				else
 				{
-					this.m_xAxis.CoordToValueInternal((int)state.FoundPoint.X, out pX, false);
-					this.m_yAxis.CoordToValueInternal(state.FoundPoint.Y, out pP);
+					this.m_xAxis.CoordToValuePx((int)state.FoundPoint.X, out pX, false);
+					this.m_yAxis.CoordToValue(state.FoundPoint.Y, out pP);
 				}
 			}
 			else

@@ -1066,7 +1066,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         PointDouble2D geta = GetPoint(digitalSolve.MinIndex);
                         // In the opposite branches blockSeries is dereferenced without a null
                         // check, unlike the non-opposite branches.
-                        value = (int)yAxis.GetPixelCoordinate(geta.m_Y + blockSeries.m_dOffset);
+                        value = (int)yAxis.ValueToCoordPx(geta.m_Y + blockSeries.m_dOffset);
                     }
                     else
                     {
@@ -1085,7 +1085,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             temp5.m_Y += blockSeries.m_dOffset;
                         }
-                        value = (int)yAxis.GetPixelCoordinate(temp5.m_Y);
+                        value = (int)yAxis.ValueToCoordPx(temp5.m_Y);
                     }
                     else if (leftSegmentIndex < xAxisDataPointAmount - 1)
                     {
@@ -1097,11 +1097,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // the closer X value is taken without interpolation.
                             if (Math.Abs(p1.m_X - xAxisDataPointXValue) <= Math.Abs(p2.m_X - xAxisDataPointXValue))
                             {
-                                value = (int)yAxis.GetPixelCoordinate(p1.m_Y + blockSeries.m_dOffset);
+                                value = (int)yAxis.ValueToCoordPx(p1.m_Y + blockSeries.m_dOffset);
                             }
                             else
                             {
-                                value = (int)yAxis.GetPixelCoordinate(p2.m_Y + blockSeries.m_dOffset);
+                                value = (int)yAxis.ValueToCoordPx(p2.m_Y + blockSeries.m_dOffset);
                             }
                         }
                         else
@@ -1147,7 +1147,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             temp5.m_Y += blockSeries.m_dOffset;
                         }
-                        value = (int)yAxis.GetPixelCoordinate(temp5.m_Y);
+                        value = (int)yAxis.ValueToCoordPx(temp5.m_Y);
                     }
                 }
                 else
@@ -1164,11 +1164,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // The step is still at p1's level until the cursor's data X passes p1.
                             if (p1.m_X <= xAxisDataPointXValue)
                             {
-                                value = (int)yAxis.GetPixelCoordinate(p1.m_Y + blockSeries.m_dOffset);
+                                value = (int)yAxis.ValueToCoordPx(p1.m_Y + blockSeries.m_dOffset);
                             }
                             else
                             {
-                                value = (int)yAxis.GetPixelCoordinate(p2.m_Y + blockSeries.m_dOffset);
+                                value = (int)yAxis.ValueToCoordPx(p2.m_Y + blockSeries.m_dOffset);
                             }
                         }
                         else
@@ -1201,7 +1201,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             temp5.m_Y += blockSeries.m_dOffset;
                         }
-                        value = (int)yAxis.GetPixelCoordinate(temp5.m_Y);
+                        value = (int)yAxis.ValueToCoordPx(temp5.m_Y);
                     }
                 }
             }
@@ -1221,8 +1221,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             rectLeft = xAxis.GetPixelCoordinate(p1.m_X, ContinuousOverScaleBreak, scaleBreakInfo);
             rectRight = xAxis.GetPixelCoordinate(p2.m_X, ContinuousOverScaleBreak, scaleBreakInfo);
-            rectTop = yAxis.GetPixelCoordinate(p1.m_Y);
-            rectBottom = yAxis.GetPixelCoordinate(p2.m_Y);
+            rectTop = yAxis.ValueToCoordPx(p1.m_Y);
+            rectBottom = yAxis.ValueToCoordPx(p2.m_Y);
 
             if (rectRight < rectLeft)
             {
@@ -2522,13 +2522,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                             yMinimum = clipArea.m_End;
 
-                            float yf = yAxis.GetPixelCoordinate(yMinimum);
+                            float yf = yAxis.ValueToCoordPx(yMinimum);
 
                             var clipRect = new RectangleRD();
 
                             clipRect.X = scaleBreakInfo.oqoit.Left;
                             clipRect.Width = scaleBreakInfo.oqoit.Width;
-                            float yp = yAxis.GetPixelCoordinate(clipArea.m_Begin);
+                            float yp = yAxis.ValueToCoordPx(clipArea.m_Begin);
 
                             if (yaxis_rev)
                             {
@@ -2578,8 +2578,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                                 if (clipArea.m_ClipDirection == ClipDirection.Y)
                                 {
-                                    clipTop = yAxis.GetPixelCoordinate(clipArea.m_Begin);
-                                    tmpPixelY = yAxis.GetPixelCoordinate(clipArea.m_End);
+                                    clipTop = yAxis.ValueToCoordPx(clipArea.m_Begin);
+                                    tmpPixelY = yAxis.ValueToCoordPx(clipArea.m_End);
 
                                     if (tmpPixelY <= limit && limit <= clipTop)
                                     {
@@ -2804,11 +2804,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // y is rounded half up to whole pixels, and x is truncated toward zero, to match the
             // drawn line.
-            temp1.Y = (float)System.Math.Floor(yAxis.GetPixelCoordinate(point1Y) + 0.5);
+            temp1.Y = (float)System.Math.Floor(yAxis.ValueToCoordPx(point1Y) + 0.5);
 
             PointFloat temp2;
             temp2.X = (int)left;
-            temp2.Y = (float)System.Math.Floor(yAxis.GetPixelCoordinate(point2Y) + 0.5);
+            temp2.Y = (float)System.Math.Floor(yAxis.ValueToCoordPx(point2Y) + 0.5);
 
             RectangleRD area = scaleBreakInfo.oqoit;
 

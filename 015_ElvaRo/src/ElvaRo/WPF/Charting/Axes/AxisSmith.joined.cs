@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				throw new ArgumentException("Content diameter not calculated yet! Can not rebuild grid!");
 			}
-			if (!m_bVisible || CheckIfInvalidRefAndComplain(m_chart) || CheckIfInvalidRefAndComplain(m_chart.m_measureString) || CheckIfInvalidRefAndComplain(m_chart.m_rd))
+			if (!m_bVisible || CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_Chart.m_measureString) || CheckIfInvalidRefAndComplain(m_Chart.m_rd))
 			{
 				return;
 			}
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				iTickLength = this.m_AngularTickStyle.m_iLineLength;
 			}
 
-			var testSize = m_chart.m_measureString.Invoke("M555M", this.m_labelsFont);
+			var testSize = m_Chart.m_measureString.Invoke("M555M", this.m_labelsFont);
 			var constraint = this.m_View.ViewSize;
 			var vr = this.m_ViewBase.m_rectfMarginArea;
 
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				double iLineWidth = this.m_iAxisThickness;
 				// The outer circle radius adds the line width so the stroke lies outside the
 				// content area.
-				this.m_chart.m_rd.MakeCircleSectorDrawData(this.m_drawCenter, 0, 2 * Math.PI, 0, 0, dViewDiameter / 2 + iLineWidth, this.m_axisColor, this.m_axisColor, this.m_iAxisThickness, ref points, ref areaReal, ref this.m_ddOuterCircle);
+				this.m_Chart.m_rd.MakeCircleSectorDrawData(this.m_centerPoint, 0, 2 * Math.PI, 0, 0, dViewDiameter / 2 + iLineWidth, this.m_axisColor, this.m_axisColor, this.m_iAxisThickness, ref points, ref areaReal, ref this.m_ddOuterCircle);
 			}
 			double[] CircleRadiusesImg, CircleRadiusesReal;
 			PointFloatRD[] CircleCenterPointsImg, CircleCenterPointsReal;
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			// The arc radius is stored relative to the tree radius and is scaled to pixels here; a
 			// negative result is made positive by Math.Abs.
 			var rad = line.Arc.Rad * line.Tree.Rad;
-			this.m_chart.m_rd.MakeArcSectorDrawData(halfRad.ToRenderingType(),
+			this.m_Chart.m_rd.MakeArcSectorDrawData(halfRad.ToRenderingType(),
 				line.Arc.StartAngle.DegToRad(),
 				line.Arc.EndAngle.DegToRad(),
 				0,
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				fRadiusVal = NormRealToRad(Value, URad);
 				// Real circles all touch the rightmost point of the chart, so each center lies its
 				// radius to the left of that point.
-				tmpArcCenter = new PointFloatRD((float)(m_drawCenter.X + URad - fRadiusVal), (float)m_drawCenter.Y);
+				tmpArcCenter = new PointFloatRD((float)(m_centerPoint.X + URad - fRadiusVal), (float)m_centerPoint.Y);
 				ptRealCenter2 = NormValueToUCValue(new PointSmith(Value, 0, false, null)) * (float)URad;
 
 				CircleRad = fRadiusVal;
@@ -570,7 +570,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				fRadiusVal = (NormImgToRad(Value, 1d) * URad);
 				// Img circles are centered on the vertical line through the rightmost point,
 				// offset by their signed radius, so negative values lie on the other side.
-				tmpArcCenter = new PointFloatRD((float)(m_drawCenter.X + URad), (float)(m_drawCenter.Y - fRadiusVal));
+				tmpArcCenter = new PointFloatRD((float)(m_centerPoint.X + URad), (float)(m_centerPoint.Y - fRadiusVal));
 				if (fRadiusVal < 0)
 				{
 					CircleRad = -1 * fRadiusVal;
@@ -616,7 +616,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			RectangleRD measures = default(RectangleRD);
 			if (bDrawLabel)
 			{
-				ptRealCenter = ptRealCenter2.ToPointFloatRD() + m_drawCenter;
+				ptRealCenter = ptRealCenter2.ToPointFloatRD() + m_centerPoint;
 				double fLblBaselineAngle = 0;
 				var color = lineStyle.m_color.ToArgb();
 				labelCenter = ptRealCenter;
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.Charting.Axes
 						sLabel = eventArgs.RealValueAsString;
 					}
 				}
-				var tmpSizeD = this.m_chart.m_measureString.Invoke(sLabel, labelsFont);
+				var tmpSizeD = this.m_Chart.m_measureString.Invoke(sLabel, labelsFont);
 				if (axisDirection == AxisDirection.Real)
 				{
 					// for real{ vertical}
@@ -652,11 +652,11 @@ namespace ElvaRo.WPF.Charting.Axes
 				else
 				{
 					// for imag {vertial}
-					fLblBaselineAngle = (Math.Atan2(-1 * fRadiusVal - (ptRealCenter.Y - m_drawCenter.Y), ptRealCenter.X - m_drawCenter.X - (URad))).RadToDeg();
+					fLblBaselineAngle = (Math.Atan2(-1 * fRadiusVal - (ptRealCenter.Y - m_centerPoint.Y), ptRealCenter.X - m_centerPoint.X - (URad))).RadToDeg();
 					// The label is turned a quarter turn toward the baseline angle, so it lies
 					// across the arc rather than along it.
 					fTotalAngle = fLblBaselineAngle + (90 * (fLblBaselineAngle > 0 ? -1 : 1));
-					measures = this.m_chart.m_rd.CalcRotatedRectBoundsRect(tmpSizeD.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), labelCenter);
+					measures = this.m_Chart.m_rd.CalcRotatedRectBoundsRect(tmpSizeD.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), labelCenter);
 
 					var extension = (measures.SizeToPF() / 2).Length();
 					var mult = 1 * (ptRealCenter2.Y > 0 ? 1 : -1);
@@ -674,22 +674,22 @@ namespace ElvaRo.WPF.Charting.Axes
 					labelCenter = ViewRect.ReducedBySize(tmpSizeD.Center().Length()).CircleIntersections(tmpArcCenter, Math.Abs(fRadiusVal)).Closest(labelCenter);
 					fLblBaselineAngle = (Math.Atan2(-1 * (labelCenter.Y - tmpArcCenter.Y), labelCenter.X - tmpArcCenter.X)).RadToDeg();
 					fTotalAngle = fLblBaselineAngle + (90 * (fLblBaselineAngle > 0 ? -1 : 1));
-					measures = this.m_chart.m_rd.CalcRotatedRectBoundsRect(tmpSizeD.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), labelCenter);
+					measures = this.m_Chart.m_rd.CalcRotatedRectBoundsRect(tmpSizeD.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), labelCenter);
 					labelCenter = measures.LTC();
 					// A moved label is dropped when it lands outside the chart circle.
-					bDrawLabel = labelCenter.DistanceCbSquareTo(base.m_drawCenter) < URad * URad;
+					bDrawLabel = labelCenter.DistanceCbSquareTo(base.m_centerPoint) < URad * URad;
 				}
 			}
 
 			PointFloatRD[] points1 = null;
 			RectangleRD area1 = default(RectangleRD);
-			this.m_chart.m_rd.MakeArcSectorDrawData(tmpArcCenter, fAngleStart.DegToRad(), fAngleEnd.DegToRad(), 0, 0, Math.Abs(fRadiusVal), lineStyle.m_color, lineStyle.m_color, lineStyle.m_dWidth, false, lineStyle.Pattern.RDConv(), lineStyle.m_iPatternScale, ref points1, ref area1, ref DD);
+			this.m_Chart.m_rd.MakeArcSectorDrawData(tmpArcCenter, fAngleStart.DegToRad(), fAngleEnd.DegToRad(), 0, 0, Math.Abs(fRadiusVal), lineStyle.m_color, lineStyle.m_color, lineStyle.m_dWidth, false, lineStyle.Pattern.RDConv(), lineStyle.m_iPatternScale, ref points1, ref area1, ref DD);
 
 			if (bDrawLabel)
 			{
 				// The label box passed on is the unrotated text size, not the rotated bounds
 				// computed above.
-				measures = this.m_chart.m_measureString.Invoke(sLabel, labelsFont);
+				measures = this.m_Chart.m_measureString.Invoke(sLabel, labelsFont);
 				var bt = new BatchTextDrawItem(
 				this.m_AngularTickStyle,
 				null,
@@ -824,13 +824,13 @@ namespace ElvaRo.WPF.Charting.Axes
 			double rad = line.Arc.Rad * fRadiusVal;
 			PointFloatRD lineReal = this.m_View.UCValueToCoord(line.LabelPoint, false);
 			PointFloatRD realCenter = this.m_View.UCValueToCoord(line.Arc.Center, false).ToRenderingType();
-			PointFloatRD grid2Center = this.m_drawCenter;
+			PointFloatRD grid2Center = this.m_centerPoint;
 			bool bDrawLabel = true;
 			BatchTextDrawItem label = null;
 			RectangleRD measures;
 			double fLblBaselineAngle;
 			double fTotalAngle;
-			var tmpSize = this.m_chart.m_measureString.Invoke(labelText, labelsFont);
+			var tmpSize = this.m_Chart.m_measureString.Invoke(labelText, labelsFont);
 			if (line.Type == Views.ViewSmith.GridLineType.Real)
 			{
 				// for real{ vertical}
@@ -843,9 +843,9 @@ namespace ElvaRo.WPF.Charting.Axes
 			else
 			{
 				// for imag {vertial}
-				fLblBaselineAngle = (Math.Atan2(-1 * rad - (lineReal.Y - m_drawCenter.Y), lineReal.X - m_drawCenter.X - fRadiusVal)).RadToDeg();
+				fLblBaselineAngle = (Math.Atan2(-1 * rad - (lineReal.Y - m_centerPoint.Y), lineReal.X - m_centerPoint.X - fRadiusVal)).RadToDeg();
 				fTotalAngle = fLblBaselineAngle + (90 * (fLblBaselineAngle > 0 ? -1 : 1));
-				measures = this.m_chart.m_rd.CalcRotatedRectBoundsRect(tmpSize.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), lineReal);
+				measures = this.m_Chart.m_rd.CalcRotatedRectBoundsRect(tmpSize.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), lineReal);
 
 				var extension = (measures.SizeToPF() / 2).Length();
 				// The push direction depends on which side of the real axis the circle point lies,
@@ -865,17 +865,17 @@ namespace ElvaRo.WPF.Charting.Axes
 				fLblBaselineAngle = realCenter.AngleToPoint(labelCenter, false).RadToDeg() * -1;
 				fTotalAngle = fLblBaselineAngle + (90 * (fLblBaselineAngle > 0 ? -1 : 1));
 				// The label is dropped when its moved position falls outside the chart circle.
-				bDrawLabel = labelCenter.DistanceCbSquareTo(this.m_drawCenter) < fRadiusVal * fRadiusVal;
+				bDrawLabel = labelCenter.DistanceCbSquareTo(this.m_centerPoint) < fRadiusVal * fRadiusVal;
 				if (bDrawLabel == true)
 				{
-					measures = this.m_chart.m_rd.CalcRotatedRectBoundsRect(tmpSize.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), labelCenter);
+					measures = this.m_Chart.m_rd.CalcRotatedRectBoundsRect(tmpSize.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), labelCenter);
 					labelCenter = measures.LTC();
 				}
 			}
 
 			if (bDrawLabel == true)
 			{
-				this.m_chart.m_measureString.Invoke(labelText, labelsFont);
+				this.m_Chart.m_measureString.Invoke(labelText, labelsFont);
 
 				label = new BatchTextDrawItem(
 					line,
@@ -897,23 +897,23 @@ namespace ElvaRo.WPF.Charting.Axes
 		void DrawLine(PointFloatRD pfa, PointFloatRD pfb, ColorRD color)
 		{
 			var lineDd = MakeDebugLineDD(pfa, pfb, color);
-			m_View.m_chart.m_rd.DrawWithDrawData(lineDd);
+			m_View.m_Chart.m_rd.DrawWithDrawData(lineDd);
 			lineDd.Dispose();
 		}
 		DrawData MakeDebugLineDD(PointFloatRD pfa, PointFloatRD pfb, ColorRD color)
 		{
 			var points = new PointFloatRD[] { pfa, pfb };
-			var lineDd = m_View.m_chart.m_rd.MakeLineDrawData(points, false, 5f, LinePattern.Solid, 1, LineAntialias.Normal, color.ToArgb(), LineJointMitering.Mitered, false, false);
+			var lineDd = m_View.m_Chart.m_rd.MakeLineDrawData(points, false, 5f, LinePattern.Solid, 1, LineAntialias.Normal, color.ToArgb(), LineJointMitering.Mitered, false, false);
 			return lineDd;
 		}
 
 		internal virtual void RebuildAxisDrawData()
 		{
-			if (CheckIfInvalidRefAndComplain(m_chart) || CheckIfInvalidRefAndComplain(m_View))
+			if (CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_View))
 			{
 				return;
 			}
-			var testSize = m_chart.m_measureString.Invoke("M555", m_labelsFont);
+			var testSize = m_Chart.m_measureString.Invoke("M555", m_labelsFont);
 			double dViewDiameter = m_dGridDiameterMax;
 			if (!m_bVisible || dViewDiameter < 1)
 				return;
@@ -923,12 +923,12 @@ namespace ElvaRo.WPF.Charting.Axes
 			double fDiagonalDistance = 0;
 			// A zero div count makes the step infinite.
 			double fStep = fInnerViewDiameter / m_iGridDivCount;
-			pointsWhole[0] = new PointFloatRD((float)(m_drawCenter.X - fInnerViewDiameter / 2), (float)m_drawCenter.Y);
-			pointsWhole[1] = new PointFloatRD((float)(m_drawCenter.X + fInnerViewDiameter / 2), (float)m_drawCenter.Y);
+			pointsWhole[0] = new PointFloatRD((float)(m_centerPoint.X - fInnerViewDiameter / 2), (float)m_centerPoint.Y);
+			pointsWhole[1] = new PointFloatRD((float)(m_centerPoint.X + fInnerViewDiameter / 2), (float)m_centerPoint.Y);
 			m_rectAxisLine = new RectangleRD(pointsWhole[0].X + (float)(fInnerViewDiameter / 2), pointsWhole[0].Y, (float)fInnerViewDiameter, (float)m_iAxisThickness);
 			PointFloatRD lineStart = new PointFloatRD(m_rectAxisLine.X, m_rectAxisLine.Y);
 			// The rotation distance is always 0 here, so the rotation leaves the point unchanged.
-			AxisRoundBase.RotateAround(m_drawCenter, ref lineStart, fDiagonalDistance);
+			AxisRoundBase.RotateAround(m_centerPoint, ref lineStart, fDiagonalDistance);
 			m_rectAxisLine.Location = new PointFloatRD(lineStart.X, lineStart.Y);
 			float fScaleNibWidth = (float)m_scaleNib.m_size.m_dWidth;
 			float fScaleNibHeight = (float)m_scaleNib.m_size.m_dHeight;
@@ -936,13 +936,13 @@ namespace ElvaRo.WPF.Charting.Axes
 			// The scale nib is centered on the right end of the axis, 2 pixels off vertical
 			// center.
 			PointFloatRD scaleNibPoint = new PointFloatRD(pointsWhole[1].X - fScaleNibWidth / 2, pointsWhole[1].Y + fScaleNibHeight / 2 - 2);
-			AxisRoundBase.RotateAround(m_drawCenter, ref scaleNibPoint, fDiagonalDistance);
+			AxisRoundBase.RotateAround(m_centerPoint, ref scaleNibPoint, fDiagonalDistance);
 			m_rectScaleNibMax = new RectangleRD(scaleNibPoint.X, scaleNibPoint.Y, fScaleNibWidth, fScaleNibHeight);
 			this.m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(fDiagonalDistance);
 
 			// The old axis draw data is released before it is replaced so it is not leaked.
 			m_ddAxis.NullSafeDispose();
-			m_ddAxis = m_chart.m_rd.MakeLineDrawData(pointsWhole, true, (float)m_iAxisThickness, LinePattern.Solid, 1, LineAntialias.None, m_axisColor.ToArgb(), LineJointMitering.Mitered, true, false);
+			m_ddAxis = m_Chart.m_rd.MakeLineDrawData(pointsWhole, true, (float)m_iAxisThickness, LinePattern.Solid, 1, LineAntialias.None, m_axisColor.ToArgb(), LineJointMitering.Mitered, true, false);
 
 			m_bIsAxisDrawDataDirty = false;
 		}

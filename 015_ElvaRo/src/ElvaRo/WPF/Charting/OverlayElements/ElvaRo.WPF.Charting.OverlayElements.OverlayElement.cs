@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.Charting.OverlayElements
 		{
 			if (this.m_fill != null)
 			{
-				this.m_fill.rbivg();
+				this.m_fill.Dispose();
 				if (this.m_fill.m_bitmapFill != null)
 				{
 					this.m_fill.m_bitmapFill.DisposeTexture();

@@ -1480,7 +1480,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					// Pixels per X unit across the plot width without margins. Scaling both axes
 					// to pixels makes the distance match the screen. Example: 800 wide with 50 and
 					// 50 margins over the range 0..70 gives 10 pixels per unit.
-					double dWidthMult = (double)(m_Chart.m_iClientSizeW - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
+					double dWidthMult = (double)(m_Chart.rbixd - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
 
 					float top, height;
 					m_axisY.GetGraphSegmentTopAndHeight(out top, out height);

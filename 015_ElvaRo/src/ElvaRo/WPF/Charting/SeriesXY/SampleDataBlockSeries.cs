@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (fHeight < 1) {
                     fHeight = 1;
                 }
-                float pixelSizeInRange = fHeight / m_Chart.m_iClientSizeH;
+                float pixelSizeInRange = fHeight / m_Chart.rbixc;
                 // The factor of 2 maps a fraction of the height onto the 2-unit span of device
                 // space. The axis range must be non-zero.
                 yFactor = 2 * (float)(pixelSizeInRange / (dMax - dMin));
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
                 // The series offset is subtracted from the minimum so values shifted by m_dOffset
                 // land at the right height.
-                yOffset = 1 - ((float)fTop / m_Chart.m_iClientSizeH) * 2 - (float)(dMin - m_dOffset) * yFactor;
+                yOffset = 1 - ((float)fTop / m_Chart.rbixc) * 2 - (float)(dMin - m_dOffset) * yFactor;
             }
             else
             {
@@ -1156,7 +1156,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // through the axes so log spacing is measured on screen.
             if (m_axisX.m_scaleType == ScaleType.Linear && m_axisY.m_scaleType == ScaleType.Linear)
             {
-                double chartWidthXAxis = m_Chart.m_iClientSizeW - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right;
+                double chartWidthXAxis = m_Chart.rbixd - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right;
                 // Pixels per x unit across the plot width inside the margins, so x and y distances
                 // are comparable.
                 double xFactor = chartWidthXAxis / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);

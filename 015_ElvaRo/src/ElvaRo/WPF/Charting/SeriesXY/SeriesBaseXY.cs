@@ -1036,9 +1036,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			if ( view != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef( m_Chart, false ) )
 			{
 				if ( y < view.m_iMarginTop || 
-					m_Chart.ClientHeight - view.m_iMarginBottom < y ||
+					m_Chart.rbixc - view.m_iMarginBottom < y ||
 					x < view.m_iMarginLeft || 
-					m_Chart.ClientWidth - view.m_iMarginRight < x )
+					m_Chart.rbixd - view.m_iMarginRight < x )
 					return	false;
 			}
 
@@ -2214,19 +2214,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 			if ( !repeatPointCount && ChartTools.IsNaN( mouseX ) )
 			{
-				m_Chart.DispatchError( MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "The points must not include NaN.", "", false, null );
+				m_Chart.OnChartMessage( MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "The points must not include NaN.", "", false, null );
 				return	false;
 			}
 
 			if ( m_axisX == null || m_axisY == null )
 			{
-				m_Chart.DispatchError( MessageSeverity.Warning, MessageType.NullReference, this, "The data does not add because the X axis or Y axis is not valid.", "", false, null );
+				m_Chart.OnChartMessage( MessageSeverity.Warning, MessageType.NullReference, this, "The data does not add because the X axis or Y axis is not valid.", "", false, null );
 				return	false;
 			}
 
 			if ( pointCount < 1 )
 			{
-				m_Chart.DispatchError( MessageSeverity.Information, MessageType.RequirementsNotMet, this, "The point count of the data should be upper than 0.", "", false, null );
+				m_Chart.OnChartMessage( MessageSeverity.Information, MessageType.RequirementsNotMet, this, "The point count of the data should be upper than 0.", "", false, null );
 				return	false;
 			}
 

@@ -21,6 +21,10 @@ namespace ElvaRo.WPF.Charting.Titles
         internal float m_fObjectAttachedHorizToViewRatio;
         internal float m_fObjectAttachedVertToViewRatio;
 
+        //Label that the automatic title placement (AutoLabelLocator) moves for this title (016's field)
+        [NonSerialized]
+        internal AutoLabelItem m_autoLabelItem;
+
         #region DP
         //BorderProperty
         public static readonly DependencyProperty BorderProperty =

@@ -185,6 +185,8 @@ public class LegendBoxBase : DraggableObject
   internal PointIntXY m_offset;
   internal LegendBoxPosition m_position = LegendBoxPosition.BottomRight;
   internal LegendBoxLayout m_layout;
+  // Measured layout of the box (015 src/LegendBoxStructs.cs; the 3D/XY/pie/polar views build its subclasses), read by the chart's legend drawing.
+  [NonSerialized] internal global::LegendBoxLayout m_layoutInfo;
   internal bool m_bUseSeriesTitlesColors;
   internal Fill m_fill;
   internal Shadow m_shadow;
@@ -1179,7 +1181,7 @@ internal void RequestViewUpdate() {
   internal virtual void FreeDrawData()
     {
     if (m_fill != null)
-      m_fill.rbivg();
+      m_fill.Dispose();
     }
   #endregion
 
@@ -1770,12 +1772,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     if (m_horizontalScrollBar != null)
       {
       if (changed)
-        m_horizontalScrollBar.rbivg();
+        m_horizontalScrollBar.Dispose();
       }
     if (m_verticalScrollBar != null)
       {
       if (changed)
-        m_verticalScrollBar.rbivg();
+        m_verticalScrollBar.Dispose();
       }
 
     // The last flag tells the base class whether the pointer is on a resize border, so it can
@@ -1824,7 +1826,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
     // Cached draw data is freed on every call, so the items are rebuilt below from the current
     // geometry.
-    m_horizontalScrollBar.rbivg();
+    m_horizontalScrollBar.Dispose();
 
     // The bar still exists when hidden; it is just not drawn.
     if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.None || m_scrollBarVisibility == LegendBoxScrollBarVisibility.Vertical)
@@ -2086,7 +2088,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     if (m_verticalScrollBar == null)
       return;
 
-    m_verticalScrollBar.rbivg();
+    m_verticalScrollBar.Dispose();
 
     if (m_scrollBarVisibility == LegendBoxScrollBarVisibility.None || m_scrollBarVisibility == LegendBoxScrollBarVisibility.Horizontal)
       return;

@@ -3342,7 +3342,7 @@ namespace ElvaRo.WPF.Charting.Views
                     }
 
                     PointInt pointLegendBoxLocation = CalculateLegendBoxPosition(legendBox.m_position, legendBox.m_owner as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow,
-                                                                                 iW, iH, chart.m_iClientSizeW, chart.m_iClientSizeH);
+                                                                                 iW, iH, chart.rbixd, chart.rbixc);
                     iX = pointLegendBoxLocation.X;
                     iY = pointLegendBoxLocation.Y;
                 }
@@ -3391,7 +3391,7 @@ namespace ElvaRo.WPF.Charting.Views
                     }
 
                     PointInt pointLegendBoxLocation = CalculateLegendBoxPosition(legendBox.m_position, legendBox.m_owner as ViewBase, legendBox.m_offset.m_iX, legendBox.m_offset.m_iY, 0, legendBox.m_shadow,
-                                                                                 iW, iH, chart.m_iClientSizeW, chart.m_iClientSizeH);
+                                                                                 iW, iH, chart.rbixd, chart.rbixc);
                     iX = pointLegendBoxLocation.X;
                     iY = pointLegendBoxLocation.Y;
                 }

@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting.Views
             }
 
             bool same = false;
-            if (this.h_iViewDataCache == null)
+            if (this.m_Chart == null)
             {
                 return same;
             }
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting.Views
             m_mibMouseOnPrevious = mibMouseOn.Item;
             // The animation request counter is raised for the whole dispatch and lowered again
             // before the refresh decision. The lock is the same render lock that the chart uses.
-            lock (m_Chart.m_objRenderLock)
+            lock (m_Chart.m_updateLock)
             {
                 m_Chart.m_iAnimationRequestCounter++;
             }
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.Charting.Views
                 }
             }
 
-            lock (m_Chart.m_objRenderLock)
+            lock (m_Chart.m_updateLock)
             {
                 m_Chart.m_iAnimationRequestCounter--;
             }
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.Charting.Views
                     if (mibMouseOnNew is AxisY)
                     {
                         AxisY axisY = mibMouseOnNew as AxisY;
-                        if (axisY != seriesBaseXY.m_oAxisYAssigned && axisY.m_bAllowSeriesDragDrop &&
+                        if (axisY != seriesBaseXY.m_axisY && axisY.m_bAllowSeriesDragDrop &&
                             axisY.m_eDragDropState == AxisXYBase.DragDropState.SeriesOver &&
                             seriesBaseXY.m_bDisableDragging == false)
                         {
@@ -772,7 +772,7 @@ namespace ElvaRo.WPF.Charting.Views
                     else if (mibMouseOnNew is AxisX)
                     {
                         AxisX axisX = mibMouseOnNew as AxisX;
-                        if (axisX != seriesBaseXY.m_oAxisXAssigned && axisX.m_bAllowSeriesDragDrop &&
+                        if (axisX != seriesBaseXY.m_axisX && axisX.m_bAllowSeriesDragDrop &&
                             axisX.m_eDragDropState == AxisXYBase.DragDropState.SeriesOver &&
                             seriesBaseXY.m_bDisableDragging == false)
                         {
@@ -957,7 +957,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// </summary>
         protected virtual bool HandleHorizontalScrollBarsDeviceMove(UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea, UserInteractiveObject mibHandled)
         {
-            if (this.h_iViewDataCache != null)
+            if (this.m_Chart != null)
             {
                 if (OwnerChart.m_listHorizontalScrollBars != null)
                 {
@@ -982,7 +982,7 @@ namespace ElvaRo.WPF.Charting.Views
 
         protected virtual bool HandleVerticalScrollBarsDeviceMove(UserInteractiveDeviceEventArgs eventArguments, bool bIsOutsideGraphArea, UserInteractiveObject mibHandled)
         {
-            if (this.h_iViewDataCache != null)
+            if (this.m_Chart != null)
             {
                 if (OwnerChart.m_listVerticalScrollBars != null)
                 {
@@ -1016,7 +1016,7 @@ namespace ElvaRo.WPF.Charting.Views
         }
         protected void HandleHorizontalScrollBarsDeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea, ref bool mousedObjectFirst, ref bool exit)
         {
-            if (this.h_iViewDataCache != null)
+            if (this.m_Chart != null)
             {
                 if (OwnerChart.m_listHorizontalScrollBars != null)
                 {
@@ -1048,7 +1048,7 @@ namespace ElvaRo.WPF.Charting.Views
 
         protected void HandleVerticalScrollBarsDeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea, ref bool mousedObjectFirst, ref bool exit)
         {
-            if (this.h_iViewDataCache != null)
+            if (this.m_Chart != null)
             {
                 if (OwnerChart.m_listVerticalScrollBars != null)
                 {
@@ -1071,7 +1071,7 @@ namespace ElvaRo.WPF.Charting.Views
 
         protected bool HandleHorizontalScrollBarsDeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
         {
-            if (h_iViewDataCache != null)
+            if (m_Chart != null)
             {
                 if (OwnerChart.m_listHorizontalScrollBars != null)
                 {
@@ -1138,7 +1138,7 @@ namespace ElvaRo.WPF.Charting.Views
 
         protected bool HandleVerticalScrollBarsDeviceButtonClicked(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
         {
-            if (h_iViewDataCache != null)
+            if (m_Chart != null)
             {
                 if (OwnerChart.m_listVerticalScrollBars != null)
                 {
@@ -1273,7 +1273,7 @@ namespace ElvaRo.WPF.Charting.Views
 
         protected bool HandleHorizontalScrollBarsDeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
         {
-            if (h_iViewDataCache != null)
+            if (m_Chart != null)
             {
                 if (OwnerChart.m_listHorizontalScrollBars != null)
                 {
@@ -1297,7 +1297,7 @@ namespace ElvaRo.WPF.Charting.Views
         }
         protected bool HandleVerticalScrollBarsDeviceButtonDown(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
         {
-            if (this.h_iViewDataCache != null)
+            if (this.m_Chart != null)
             {
                 if (OwnerChart.m_listVerticalScrollBars != null)
                 {

@@ -389,11 +389,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					m_material.Dispose();
 				}
-				jjkrh.mttkg(m_drawObject3);
-				jjkrh.mttkg(m_drawObject1);
-				jjkrh.mttkg(m_drawObject2);
-				jjkrh.mttkg(m_drawObject4);
-				jjkrh.mttkg(m_drawObject5);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawObject3);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawObject1);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawObject2);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawObject4);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawObject5);
 			}
 			m_drawObject3 = null;
 			m_drawObject1 = null;
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_title.m_dAngle = 0.0;
 			ChartTools.SetColor(ref m_title.m_colorUI, DefaultColors.mtujr, ref m_title.m_color);
 			ColorRD colorRD = m_title.m_color.mtssg(new ColorRD(200, 0, 0, 0), 50.0);
-            ChartTools.SetColor(ref m_title.m_shadow.m_colorUI, jjkrh.mttmc(colorRD), ref m_title.m_shadow.m_color);
+            ChartTools.SetColor(ref m_title.m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorRD), ref m_title.m_shadow.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			base.CreateMajorGrid();
 			m_majorGrid.m_bVisible = true;
 			m_majorGrid.m_enumPattern = LinePattern.Solid;
-			System.Windows.Media.Color color = jjkrh.mttmc(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 4, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B));
+			System.Windows.Media.Color color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 4, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B));
             ChartTools.SetColor(ref m_majorGrid.m_colorUI, color, ref m_majorGrid.m_color);
             m_majorGrid.SetCurrentValue(GridOptions.VisibleProperty, m_majorGrid.m_bVisible);
             m_majorGrid.SetCurrentValue(GridOptions.PatternProperty, m_majorGrid.m_enumPattern);
@@ -525,9 +525,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal override void FreeDrawData()
 		{
 			base.FreeDrawData();
-			jjkrh.mttkg(m_drawObject3);
-			jjkrh.mttkg(m_drawObject1);
-			jjkrh.mttkg(m_drawObject2);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawObject3);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawObject1);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_drawObject2);
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject5);
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject4);
 			m_drawObject3 = null;
@@ -1822,7 +1822,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		protected override void Construct()
 		{
 			base.Construct();
-            mucsd = jjkrh.mttis(DefaultColors.mtujm);
+            mucsd = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtujm);
 			m_dAxisThickness = 0.5;
 			m_alignment = AxisAlignment3D.Outside;
 			m_dMinimum = 0.0;
@@ -1832,7 +1832,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			CreateTitle();
 			CreateUnits();
 			CreateDragNib();
-            SetCurrentValue(AxisBase.AxisColorProperty, jjkrh.mttmc(mucsd));
+            SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mucsd));
             SetCurrentValue(AxisBase.AxisThicknessProperty, m_dAxisThickness);
             SetCurrentValue(AxisBase.MinimumProperty, m_dMinimum);
             SetCurrentValue(AxisBase.MaximumProperty, m_dMaximum);

@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalExtensions;
 using System;
 using System.Collections.Generic;
 using System.Security.Permissions;
@@ -53,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     global::ElvaRo.RenderingEngine.DrawData handle = null;
                     // The radius passed is half of the remaining diameter, so mucyh is treated as
                     // a diameter here.
-                    m_chart.m_rd.mudxw(this.m_drawCenter, 0d, Math.PI * 2.0, 0d, 0d, ((m_dGridDiameterMax - (double)divIndex * radiusProtion) / 2d), this.m_majorGrid.m_color, this.m_majorGrid.m_color, this.m_majorGrid.m_dLineWidth, false, this.m_majorGrid.Pattern.mttjf(), this.m_majorGrid.m_iPatternScale, ref p_tempPnts, ref rect, ref handle);
+                    m_chart.m_rd.mudxw(this.m_drawCenter, 0d, Math.PI * 2.0, 0d, 0d, ((m_dGridDiameterMax - (double)divIndex * radiusProtion) / 2d), this.m_majorGrid.m_color, this.m_majorGrid.m_color, this.m_majorGrid.m_dLineWidth, false, this.m_majorGrid.Pattern.RDConv(), this.m_majorGrid.m_iPatternScale, ref p_tempPnts, ref rect, ref handle);
                     this.mtxdh.Add(handle);
                     if (this.m_minorGrid != null && this.m_minorGrid.m_bVisible) {
                         double minorDivRadiusDiff = radiusProtion / (double)this.m_iMinorDivCount;
@@ -66,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                                 PointFloat[] p_tempPnts2 = null;
                                 RectangleRD rect2 = default(RectangleRD);
                                 global::ElvaRo.RenderingEngine.DrawData handle2 = null;
-                                m_chart.m_rd.mudxw(this.m_drawCenter, 0d, Math.PI * 2.0, 0d, 0d, ((double)(tempRadius) / 2d), this.m_minorGrid.m_color, this.m_minorGrid.m_color, this.m_minorGrid.m_dLineWidth, false, this.m_minorGrid.Pattern.mttjf(), this.m_minorGrid.m_iPatternScale, ref p_tempPnts2, ref rect2, ref handle2);
+                                m_chart.m_rd.mudxw(this.m_drawCenter, 0d, Math.PI * 2.0, 0d, 0d, ((double)(tempRadius) / 2d), this.m_minorGrid.m_color, this.m_minorGrid.m_color, this.m_minorGrid.m_dLineWidth, false, this.m_minorGrid.Pattern.RDConv(), this.m_minorGrid.m_iPatternScale, ref p_tempPnts2, ref rect2, ref handle2);
                                 this.mtxdg.Add(handle2);
                             }
                         }
@@ -250,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                         RectangleRD labelRect = this.m_chart.mtuvd(text, font);
                         ElvaRo.RenderingDefinitions.PointFloat labelLoc = new ElvaRo.RenderingDefinitions.PointFloat(_axLabelX, (float)(_axLabelY + lenMajorT / 2 + (this.m_dLabelTickGap + labelRect.Height / 2d + lenMajorT / 2) * direction));
                         RotateAround(m_drawCenter, ref labelLoc, angle);
-                        labelRect = labelRect.mttje(labelLoc);
+                        labelRect = labelRect.Centered(labelLoc);
                         double angleLocal = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.RadToDeg(angle) + this.m_dAmplitudeLabelsAngle;
                         labelRect = this.m_chart.m_rd.muefg(labelRect.Size, angleLocal, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelLoc);
                         // When the rotated label leaves the viewport, it is moved back inside a
@@ -260,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                         if (!viewPort.Contains(labelRect)) {
                             RectangleRD newVp = new ElvaRo.RenderingDefinitions.RectangleRD(viewPort.X + labelRect.Width / 2, viewPort.Y + labelRect.Height / 2, viewPort.Width - labelRect.Width, viewPort.Height - labelRect.Height);
                             double distance0 = Math.Abs(_axLabelX - m_drawCenter.X);
-                            var adjustedLabelLochere = jjkrh.mttjw(newVp, m_drawCenter, distance0);
+                            var adjustedLabelLochere = ElvaRo.Common.InternalExtensions.InternalExtensions.CircleIntersections(newVp, m_drawCenter, distance0);
                             labelLoc = adjustedLabelLochere.mttjy(labelLoc);
                             angleLocal = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.RadToDeg((labelLoc - m_drawCenter).Angle * -1d) + AmplitudeLabelsAngle;
                         }
@@ -274,7 +275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             angleLocal = (angleLocal + 180) % 360;
                         }
                         var col = m_majorGrid.mtupg;
-                        BatchTextDrawItem ovho = new BatchTextDrawItem(m_majorTickStyle, null, text, labelLoc, font.mttlb(), col, jjkmq.mtsix, jjkmq.mtsix, angleLocal, ref labelRect);
+                        BatchTextDrawItem ovho = new BatchTextDrawItem(m_majorTickStyle, null, text, labelLoc, font.ToRDSharedFont(), col, jjkmq.mtsix, jjkmq.mtsix, angleLocal, ref labelRect);
                         this.mucws.Add(ovho);
                     }
                     _axLabelDrawCounter++;

@@ -575,10 +575,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			base.FreeDrawData();
 			global::ElvaRo.RenderingEngine.DrawData.Dispose(mudcg);
 			global::ElvaRo.RenderingEngine.DrawData.Dispose(mudci);
-			jjkrh.mttkg(mudck);
-			jjkrh.mttkg(mudcm);
-			jjkrh.mttkg(mudcj);
-			jjkrh.mttkg(mudcl);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(mudck);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(mudcm);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(mudcj);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(mudcl);
 			global::ElvaRo.RenderingEngine.DrawData.Dispose(mudcf);
 			global::ElvaRo.RenderingEngine.DrawData.Dispose(mudch);
 			if (m_title != null)
@@ -4726,7 +4726,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			CreateTriggering();
 			CreateTitle();
 			CreateUnits();
-			SetCurrentValue(AxisBase.AxisColorProperty, jjkrh.mttmc(mucsd));
+			SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mucsd));
 			SetCurrentValue(AxisX.ValueTypeProperty, m_valueType);
 			// Initial field values are pushed into the dependency properties so that the
 			// properties and fields start out equal.

@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar viewPolar = owner as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
 			// The axis is taken from the owner's list only once, while none is assigned, and only
 			// for a non-negative m_iAssignPolarAxisIndex, which must lie within m_listAxesPolar.
-			if (viewPolar != null && this.mtwmx == null && global::jjkrh.mttkf(this.m_chart, false) && 0 <= this.m_iAssignPolarAxisIndex)
+			if (viewPolar != null && this.mtwmx == null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_chart, false) && 0 <= this.m_iAssignPolarAxisIndex)
 			{
 				this.mtwmx = viewPolar.m_listAxesPolar[this.m_iAssignPolarAxisIndex];
 				changed = true;

@@ -254,10 +254,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             m_dAxisRadius = -1;
             muasz = new PointFloat();
             mtyio = new LegendBoxObject(this);
-            m_title.m_color = jjkrh.mttis(m_title.m_colorUI);
-            m_title.m_shadow.m_color = jjkrh.mttis(m_title.m_shadow.m_colorUI);
-            m_fill.m_color = jjkrh.mttis(m_fill.m_colorUI);
-            m_fill.m_colorGradient = jjkrh.mttis(m_fill.m_colorGradientUI);
+            m_title.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_title.m_colorUI);
+            m_title.m_shadow.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_title.m_shadow.m_colorUI);
+            m_fill.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_fill.m_colorUI);
+            m_fill.m_colorGradient = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_fill.m_colorGradientUI);
         }
         /// <summary>
         /// Clean Up.
@@ -439,8 +439,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             m_title.SetCurrentValue(Titles.TitleBase.VisibleProperty, m_title.m_bVisible);
             m_title.SetCurrentValue(Titles.TitleBase.TextProperty, m_title.m_strTitleText);
             m_title.SetCurrentValue(Titles.TitleBase.AngleProperty, m_title.m_dAngle);
-            m_title.SetCurrentValue(Titles.TitleBase.ColorProperty, jjkrh.mttmc(m_title.m_color));
-            m_title.m_shadow.SetCurrentValue(TextShadow.ContrastColorProperty, jjkrh.mttmc(m_title.m_shadow.m_color));
+            m_title.SetCurrentValue(Titles.TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_title.m_color));
+            m_title.m_shadow.SetCurrentValue(TextShadow.ContrastColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_title.m_shadow.m_color));
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_title.m_shadow.m_offset.m_iX);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_title.m_shadow.m_offset.m_iY);
@@ -451,10 +451,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             if (m_fill != null)
                 m_fill.Dispose();
             m_fill = new Fill(this);
-            ChartTools.SetColor(ref m_fill.m_colorUI, jjkrh.mttmc(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_color);
-            ChartTools.SetColor(ref m_fill.m_colorGradientUI, jjkrh.mttmc(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_colorGradient);
+            ChartTools.SetColor(ref m_fill.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_color);
+            ChartTools.SetColor(ref m_fill.m_colorGradientUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_colorGradient);
             m_fill.m_enumGradientFillType = GradientFill.Solid;
-            m_fill.SetCurrentValue(Fill.ColorProperty, jjkrh.mttmc(m_fill.m_color));
+            m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_fill.m_color));
             m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);
             m_fill.SetCurrentValue(Fill.GradientFillProperty, m_fill.m_enumGradientFillType);
             SetCurrentValue(FillProperty, m_fill);
@@ -1290,7 +1290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                         colorAct = m_chart.mtuqh;
                         break;
                     case Highlight.Simple:
-                        colorAct = jjkrh.mttis(DefaultColors.mtujj);
+                        colorAct = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtujj);
                         break;
                 }
             }
@@ -1330,7 +1330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 {
                     if (!mtwmx.m_bAmplitudeReversed || m_dMinAmplitude <= minAmplitude)
                     {
-                        muatc = m_chart.m_rd.MakeLineDrawData(ptsBorder, false, (float)width, jjkrh.mttmf(m_lineStyleBorder.m_enumPattern),
+                        muatc = m_chart.m_rd.MakeLineDrawData(ptsBorder, false, (float)width, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern),
                             m_lineStyleBorder.m_iPatternScale, (LineAntialias)this.m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.mtssf(), m_lineStyleBorder.mtwja, true, false, true);
                     }
                     else

@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             m_barRenderingData = new jjkuu(this);
 
-            m_colorBorderUI = jjkrh.mttmc(mtwny);
+            m_colorBorderUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mtwny);
             SetCurrentValue(BarSeries.BorderColorProperty, m_colorBorderUI);
             CreateFill();
             CreateShadow();
@@ -187,8 +187,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_fill.Dispose();
             
             m_fill = new Fill(this);
-            ChartTools.SetColorRD(ref m_fill.m_color, jjkrh.mttis(DefaultColors.mtukn), ref m_fill.m_colorUI);
-            ChartTools.SetColorRD(ref m_fill.m_colorGradient, jjkrh.mttis(DefaultColors.mtukn), ref m_fill.m_colorGradientUI);
+            ChartTools.SetColorRD(ref m_fill.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtukn), ref m_fill.m_colorUI);
+            ChartTools.SetColorRD(ref m_fill.m_colorGradient, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtukn), ref m_fill.m_colorGradientUI);
             m_fill.SetCurrentValue(Fill.ColorProperty, m_fill.m_colorUI);
             m_fill.SetCurrentValue(Fill.GradientColorProperty, m_fill.m_colorGradientUI);
             SetCurrentValue(FillProperty, m_fill);
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         private void SetBorderColor(System.Windows.Media.Color color)
         {
             m_colorBorderUI = color;
-            mtwny = jjkrh.mttis(m_colorBorderUI);
+            mtwny = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorBorderUI);
         }
 
         #endregion

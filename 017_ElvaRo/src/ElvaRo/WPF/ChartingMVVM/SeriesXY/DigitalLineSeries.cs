@@ -13,7 +13,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     using Osa = global::tasqq;
     using PIDV_DigitalLineSeriesDrawType = global::jjknj;
     using StringTable = global::jjkxj;
-    using HighlightUtils = global::jjkrh;
+    using HighlightUtils = ElvaRo.Common.InternalExtensions.InternalExtensions;
     using PointDouble2D = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
 
     /// <summary>
@@ -427,9 +427,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Move all series data structures, so that i-th in buffer becomes 0-th.
         /// </summary>
         /// <param name="i">number of buffers by which to shift the series</param>
-        internal override void ReindexAfterDrop(int i)
+        internal override void OnDataRemoved(int newStartBlock, int i)
         {
-            base.ReindexAfterDrop(i);
+            base.OnDataRemoved(newStartBlock, i);
             Int64 precededBits = i * 32L;
             m_lActualBitCount -= precededBits;
             m_dFirstSampleTimeStamp += precededBits / m_dSamplingFrequency;
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (m_mouseHighlight == ElvaRo.WPF.ChartingMVVM.Highlight.Blink)
                     return;
-                HighlightUtils.mttis(DefaultColors.mtujj);
+                HighlightUtils.ToColorRD(DefaultColors.mtujj);
             }
         }
 
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         /// <param name="xValue">x value</param>
         /// <returns>not implemented, returns -1</returns>
-        internal override int GetBlockIndexAt(double xValue)
+        internal override int FindLastBlockIndex(double xValue)
         {
             return -1;
         }
@@ -1372,7 +1372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
-        internal override void UpdateXMax()
+        internal override void OnXrangeUpdated()
         {
             if (m_aaSamples != null)
             {

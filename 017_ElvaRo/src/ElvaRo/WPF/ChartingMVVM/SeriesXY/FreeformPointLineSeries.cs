@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							}
 							catch (OutOfMemoryException ex)
 							{
-								if (global::jjkrh.mttkf(m_chart, false))
+								if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 									m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to limit series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 								return;
 							}
@@ -680,7 +680,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								}
 								catch (OutOfMemoryException ex)
 								{
-									if (global::jjkrh.mttkf(m_chart, false))
+									if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 										m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 									return;
 								}
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						}
 						catch (OutOfMemoryException ex)
 						{
-							if (global::jjkrh.mttkf(m_chart, false))
+							if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 								m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to reorganize series FreeformPointLineSeries.", ex.StackTrace, false, ex);
 							return;
 						}
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			if (m_pointsType != ElvaRo.WPF.ChartingMVVM.PointsType.Points)
 			{
-				if (global::jjkrh.mttkf(m_chart, false))
+				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 					m_chart.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.Points.", "", false, null);
 				return m_iActualPointCount;
 			}
@@ -811,7 +811,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 				catch (OutOfMemoryException ex)
 				{
-					if (global::jjkrh.mttkf(m_chart, false))
+					if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 						m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return m_iActualPointCount;
 				}
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			if (m_pointsType != ElvaRo.WPF.ChartingMVVM.PointsType.ErrorPoints)
 			{
-				if (global::jjkrh.mttkf(m_chart, false))
+				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 					m_chart.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.ErrorPoints.", "", false, null);
 				return m_iActualPointCount;
 			}
@@ -931,7 +931,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							}
 							catch (OutOfMemoryException ex)
 							{
-								if (global::jjkrh.mttkf(m_chart, false))
+								if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 									m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 								return m_iActualPointCount;
 							}
@@ -951,7 +951,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// In sweeping scroll mode, once the scroll position is past the axis maximum, the main
 			// draw data is not marked as changed. The other draw data always is.
 			bool bHasScrolled = false;
-			if (global::jjkrh.mttkf(m_chart, false) && m_axisX != null)
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_axisX != null)
 			{
 				bHasScrolled = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
 			}
@@ -976,7 +976,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			if (m_pointsType != ElvaRo.WPF.ChartingMVVM.PointsType.Points)
 			{
-				if (global::jjkrh.mttkf(m_chart, false))
+				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 					m_chart.mtucv(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this, "Function AddPoints for a FreeformPointLineSeries should be called with parameter data of type ElvaRo.WPF.ChartingMVVM.PointsType.Points.", "", false, null);
 				return m_iActualPointCount;
 			}
@@ -1063,7 +1063,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							}
 							catch (OutOfMemoryException ex)
 							{
-								if (global::jjkrh.mttkf(m_chart, false))
+								if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 									m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 								return m_iActualPointCount;
 							}
@@ -1080,7 +1080,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				muaji = m_iActualPointCount;
 			}
 			bool bHasScrolled = false;
-			if (global::jjkrh.mttkf(m_chart, false) && m_axisX != null)
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_axisX != null)
 			{
 				bHasScrolled = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
 			}
@@ -2191,7 +2191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 				catch (OutOfMemoryException ex)
 				{
-					if (global::jjkrh.mttkf(m_chart, false))
+					if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 						m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return null;
 				}
@@ -2283,7 +2283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 								}
 								catch (OutOfMemoryException ex)
 								{
-									if (global::jjkrh.mttkf(m_chart, false))
+									if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 										m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 									return null;
 								}
@@ -2572,7 +2572,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					}
 					catch (OutOfMemoryException ex)
 					{
-						if (global::jjkrh.mttkf(m_chart, false))
+						if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 							m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 						return null;
 					}
@@ -2857,7 +2857,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 				catch (OutOfMemoryException ex)
 				{
-					if (global::jjkrh.mttkf(m_chart, false))
+					if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 						m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory while trying to allocate memory for new data error points in FreeformPointLineSeries.", ex.StackTrace, false, ex);
 					return null;
 				}

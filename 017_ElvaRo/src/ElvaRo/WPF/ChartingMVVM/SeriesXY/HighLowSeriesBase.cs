@@ -44,19 +44,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         private void SetDeceedColorUI(System.Windows.Media.Color color)
         {
             m_colorDeceedUI = color;
-            m_colorDeceed = jjkrh.mttis(m_colorDeceedUI);
+            m_colorDeceed = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorDeceedUI);
         }
 
         private void SetExceedColorUI(System.Windows.Media.Color color)
         {
             m_colorExceedUI = color;
-            m_colorExceed = jjkrh.mttis(m_colorExceedUI);
+            m_colorExceed = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorExceedUI);
         }
 
         private void SetSimpleHighlightColorUI(System.Windows.Media.Color color)
         {
             m_colorSimpleHighlightUI = color;
-            m_colorSimpleHighlight = jjkrh.mttis(m_colorSimpleHighlightUI);
+            m_colorSimpleHighlight = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorSimpleHighlightUI);
         }
 
         /// <summary>
@@ -65,16 +65,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         private void SyncUIColors()
         {
-            m_colorDeceedUI = jjkrh.mttmc(m_colorDeceed);
-            m_colorExceedUI = jjkrh.mttmc(m_colorExceed);
-            m_colorSimpleHighlightUI = jjkrh.mttmc(m_colorSimpleHighlight);
+            m_colorDeceedUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorDeceed);
+            m_colorExceedUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorExceed);
+            m_colorSimpleHighlightUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorSimpleHighlight);
         }
 
         private void SyncRenderColors()
         {
-            m_colorDeceed = jjkrh.mttis(m_colorDeceedUI);
-            m_colorExceed = jjkrh.mttis(m_colorExceedUI);
-            m_colorSimpleHighlight = jjkrh.mttis(m_colorSimpleHighlightUI);
+            m_colorDeceed = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorDeceedUI);
+            m_colorExceed = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorExceedUI);
+            m_colorSimpleHighlight = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorSimpleHighlightUI);
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             m_fill = new Fill(this);
             ChartTools.SetColorRD(ref m_fill.m_color, ElvaRo.RenderingDefinitions.ColorRD.Yellow, ref m_fill.m_colorUI);
-            m_fill.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Fill.ColorProperty, jjkrh.mttmc(m_fill.m_color));
+            m_fill.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_fill.m_color));
             SetCurrentValue(FillProperty, m_fill);
         }
 
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             m_fillReverse = new Fill(this);
             ChartTools.SetColorRD(ref m_fillReverse.m_color, ElvaRo.RenderingDefinitions.ColorRD.Purple, ref m_fillReverse.m_colorUI);
-            m_fillReverse.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Fill.ColorProperty, jjkrh.mttmc(m_fillReverse.m_color));
+            m_fillReverse.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_fillReverse.m_color));
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             ChartTools.SetColorRD(ref m_lineStyle.m_color, ElvaRo.RenderingDefinitions.ColorRD.Lime, ref m_lineStyle.m_colorUI);
             m_lineStyle.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.LineStyle.WidthProperty, m_lineStyle.m_dWidth);
             m_lineStyle.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
-            m_lineStyle.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.LineStyle.ColorProperty, jjkrh.mttmc(m_lineStyle.m_color));
+            m_lineStyle.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_lineStyle.m_color));
         }
 
         /// <summary>
@@ -135,14 +135,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             m_title.m_font = jjktk.mttta(FontUsage.mtums);
-            m_title.m_fontRef = jjkrh.mtqrg(m_title.m_font, m_title);
+            m_title.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_title.m_font, m_title);
             ChartTools.SetColorRD(ref m_title.m_color, ElvaRo.RenderingDefinitions.ColorRD.Black, ref m_title.m_colorUI);
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
             m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.TitleBase.TextProperty, m_title.m_strTitleText);
             m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
             m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
             m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.TitleBase.FontProperty, m_title.m_fontRef);
-            m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.TitleBase.ColorProperty, jjkrh.mttmc(m_title.m_color));
+            m_title.SetCurrentValue(ElvaRo.WPF.ChartingMVVM.Titles.TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_title.m_color));
             SetCurrentValue(PointLineSeriesBase.TitleProperty, m_title);
         }
 
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             global::ElvaRo.RenderingEngine.DrawData.Dispose(mtzyw);
             // Device objects are released through the renderer only while mtqcj is usable.
             // Otherwise, anything still held goes to LightningChart.mtvjh.
-            if (jjkrh.mttkf(m_chart, false) && m_chart.m_rd != null)
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_chart.m_rd != null)
             {
                 m_chart.m_rd.DisposeVertexBuffer(ref m_vbPageLowLine0);
                 m_chart.m_rd.DisposeVertexBuffer(ref m_vbPageHighLine0);
@@ -551,23 +551,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         /// <summary>
-        /// Only bitmap fills holding a non-negative mtqro are passed to jjkrh.mttkn.
+        /// Only bitmap fills holding a non-negative mtqro are passed to ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture.
         /// </summary>
         internal void mtzzo()
         {
             if (m_fill != null && m_fill.m_bitmapFill != null && 0 <= m_fill.m_bitmapFill.m_texture)
             {
-                jjkrh.mttkn(m_chart, ref m_fill.m_bitmapFill.m_texture);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_fill.m_bitmapFill.m_texture);
             }
 
             if (m_fillReverse != null && m_fillReverse.m_bitmapFill != null && 0 <= m_fillReverse.m_bitmapFill.m_texture)
             {
-                jjkrh.mttkn(m_chart, ref m_fillReverse.m_bitmapFill.m_texture);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_fillReverse.m_bitmapFill.m_texture);
             }
 
             if (m_fillLegendIcon != null && m_fillLegendIcon.m_bitmapFill != null && 0 <= m_fillLegendIcon.m_bitmapFill.m_texture)
             {
-                jjkrh.mttkn(m_chart, ref m_fillLegendIcon.m_bitmapFill.m_texture);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_fillLegendIcon.m_bitmapFill.m_texture);
             }
         }
 
@@ -2156,7 +2156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY view = m_owner as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY;
-            if (view != null && jjkrh.mttkf(m_chart, false))
+            if (view != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
             {
                 if (y < view.m_iMarginTop || m_chart.m_iClientSizeH - view.m_iMarginBottom < y || x < view.m_iMarginLeft || m_chart.m_iClientSizeW - view.m_iMarginRight < x)
                 {
@@ -2345,7 +2345,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                     catch (OutOfMemoryException ex)
                     {
-                        if (jjkrh.mttkf(m_chart, false))
+                        if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                         {
                             m_chart.mtucv(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, jjkxj.mudtt(56377), ex.StackTrace, false, ex);
                         }
@@ -2785,7 +2785,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             HighLowSeriesBase s = (HighLowSeriesBase)d;
 
-            ElvaRo.RenderingDefinitions.ColorRD value = jjkrh.mttis((System.Windows.Media.Color)e.NewValue);
+            ElvaRo.RenderingDefinitions.ColorRD value = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((System.Windows.Media.Color)e.NewValue);
 
             if (s.m_colorExceed == value)
             {
@@ -2800,7 +2800,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             HighLowSeriesBase s = (HighLowSeriesBase)d;
 
-            ElvaRo.RenderingDefinitions.ColorRD value = jjkrh.mttis((System.Windows.Media.Color)e.NewValue);
+            ElvaRo.RenderingDefinitions.ColorRD value = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((System.Windows.Media.Color)e.NewValue);
 
             if (s.m_colorDeceed == value)
             {
@@ -2860,7 +2860,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             HighLowSeriesBase s = (HighLowSeriesBase)d;
 
-            ElvaRo.RenderingDefinitions.ColorRD value = jjkrh.mttis((System.Windows.Media.Color)e.NewValue);
+            ElvaRo.RenderingDefinitions.ColorRD value = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((System.Windows.Media.Color)e.NewValue);
 
             if (s.m_colorSimpleHighlight == value)
             {

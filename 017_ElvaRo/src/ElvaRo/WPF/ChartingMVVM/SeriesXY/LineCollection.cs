@@ -19,7 +19,7 @@ using System.Threading.Tasks;
 using VariableBuffer = global::ElvaRo.RenderingEngine.DrawData;
 using VariableBufferGroup = global::ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 using SegmentMarkerCollection = global::jjkqy;
-using RenderHelper = global::jjkrh;
+using RenderHelper = ElvaRo.Common.InternalExtensions.InternalExtensions;
 using Pattern = global::jjkmw;
 using AntiAliasing = global::LineAntialias;
 using AxisSegmentRange = global::tasqq;
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOff);
                 VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOn);
                 m_listPointsCacheHighlightOff.DisposeAllAndClear();
-                RenderHelper.mttkg(m_bufContextStrokeHighlightOff);
+                RenderHelper.NullSafeDispose(m_bufContextStrokeHighlightOff);
                 VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOn);
                 if (m_polyLineHighlightOff != null)
                 {
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             ChartTools.SetColorRD(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_dWidth = 2;
             m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
-            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, RenderHelper.mttmc(m_lineStyle.m_color));
+            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, RenderHelper.ToPlatColor(m_lineStyle.m_color));
             m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, m_lineStyle.m_dWidth);
             m_lineStyle.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
 
@@ -978,7 +978,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // draw line
             if (IsHighlighted())
             {
-                RenderHelper.mttis(DefaultColors.mtujj);
+                RenderHelper.ToColorRD(DefaultColors.mtujj);
 
                 // Highlighted segments are drawn 2 units wider than the line style width.
                 float dx = 0;
@@ -988,7 +988,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    RenderHelper.mttis(DefaultColors.mtujj);
+                    RenderHelper.ToColorRD(DefaultColors.mtujj);
                     dx = 2;
                 }
 
@@ -1296,7 +1296,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Create segment marker collection.
             if (IsHighlighted())
             {
-                ColorRD c = RenderHelper.mttis(DefaultColors.mtujj);
+                ColorRD c = RenderHelper.ToColorRD(DefaultColors.mtujj);
                 float extraThickness = 0;
 
                 if (m_mouseHighlight == Highlight.Blink)
@@ -1306,7 +1306,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
                 {
-                    c = RenderHelper.mttis(DefaultColors.mtujj);
+                    c = RenderHelper.ToColorRD(DefaultColors.mtujj);
                     extraThickness = 2;
                 }
                 else

@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           return;
         }
 
-        jjkrh.mttis(DefaultColors.mtujj);
+        ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtujj);
       }
     }
 
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       return block.GetLength(0);
     }
 
-    internal override Int32 GetBlockIndexAt(Double x)
+    internal override Int32 FindLastBlockIndex(Double x)
     {
       return this.FindBlockForX(x, out _, out _);
     }

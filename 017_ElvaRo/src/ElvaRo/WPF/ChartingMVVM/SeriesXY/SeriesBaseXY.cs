@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 			}
 
-			return m_owner != null && m_owner == view && jjkrh.mttkf(m_chart, false) && m_axisX != null && m_axisY != null;
+			return m_owner != null && m_owner == view && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_axisX != null && m_axisY != null;
 		}
 
 		/// <summary>
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// </summary>
 		private bool AssignYAxis(int index)
 		{
-			if (jjkrh.mttkf(m_chart, false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
 				AxisY axisBefore = m_axisY;
 				if (index == -1)
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		private bool AssignXAxis(int index)
 		{
-			if (jjkrh.mttkf(m_chart, false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
 				AxisX xAxisBefore = m_axisX;
 				if (index == -1)
@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			SeriesBaseXY ser = (SeriesBaseXY)d;
 			int propVal = (int)baseValue;
 
-			if (jjkrh.mttkf(ser.m_chart, false) && ser.m_chart.m_viewXY != null && 0 <= propVal)
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(ser.m_chart, false) && ser.m_chart.m_viewXY != null && 0 <= propVal)
 			{
 				// The value is clamped to the last axis index. With no axis list, it clamps to -1.
 				int count = ser.m_chart.m_viewXY.m_listYAxes != null ? ser.m_chart.m_viewXY.m_listYAxes.Count - 1 : -1;
@@ -795,7 +795,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			SeriesBaseXY ser = (SeriesBaseXY)d;
 			int propVal = (int)baseValue;
 
-			if (jjkrh.mttkf(ser.m_chart, false) && ser.m_chart.m_viewXY != null && 0 <= propVal)
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(ser.m_chart, false) && ser.m_chart.m_viewXY != null && 0 <= propVal)
 			{
 				int count = ser.m_chart.m_viewXY.m_listXAxes != null ? ser.m_chart.m_viewXY.m_listXAxes.Count - 1 : -1;
 				if (count < propVal)
@@ -1125,7 +1125,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 
 			var view = m_owner as Views.ViewXY.ViewXY;
-			if (view != null && jjkrh.mttkf(m_chart, false))
+			if (view != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
 				// Positions in the view margins, outside the plot area, are not over the series.
 				if (y < view.m_iMarginTop || m_chart.m_iClientSizeH - view.m_iMarginBottom < y ||

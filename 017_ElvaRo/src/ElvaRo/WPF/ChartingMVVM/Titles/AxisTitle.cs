@@ -75,7 +75,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             runtimeDistanceFromAxis = 10;
             // The converted colour is not serialized and is rebuilt here from the UI colour.
-            m_color = jjkrh.mttis(m_colorUI);
+            m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
         }
 
         /// <summary>

@@ -741,12 +741,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// step through ChartTools.mtufp, and OnDeserialized rebuilds them because they are not
         /// serialized.
         /// </summary>
-        [NonSerialized] internal ColorRD mtwny = jjkrh.mttis(DefaultColors.mtuka);
-        [NonSerialized] internal ColorRD mtxfs = jjkrh.mttis(DefaultColors.mtujy);
-        [NonSerialized] internal ColorRD mtxft = jjkrh.mttis(DefaultColors.mtujz);
-        [NonSerialized] internal ColorRD mtxfu = jjkrh.mttis(DefaultColors.mtukb);
-        [NonSerialized] internal ColorRD mtxfv = jjkrh.mttis(DefaultColors.mtukb);
-        [NonSerialized] internal ColorRD mtxfw = jjkrh.mttis(DefaultColors.mtukb);
+        [NonSerialized] internal ColorRD mtwny = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtuka);
+        [NonSerialized] internal ColorRD mtxfs = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtujy);
+        [NonSerialized] internal ColorRD mtxft = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtujz);
+        [NonSerialized] internal ColorRD mtxfu = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtukb);
+        [NonSerialized] internal ColorRD mtxfv = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtukb);
+        [NonSerialized] internal ColorRD mtxfw = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtukb);
 
         /// <summary>Checkbox border width.</summary>
         [NonSerialized] internal int mtxfy = 3;
@@ -840,13 +840,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
 
             // The WPF colour fields are derived from the render colours so both sides start equal.
-            m_colorHighlightSeriesTitleUI = jjkrh.mttmc(mtxfr);
-            m_colorBorderUI = jjkrh.mttmc(mtwny);
-            m_colorCheckBoxUI = jjkrh.mttmc(mtxfs);
-            m_colorCheckMarkUI = jjkrh.mttmc(mtxft);
-            m_colorSeriesTitleUI = jjkrh.mttmc(mtxfu);
-            m_colorSeriesValueUI = jjkrh.mttmc(mtxfv);
-            m_colorUnitsUI = jjkrh.mttmc(mtxfw);
+            m_colorHighlightSeriesTitleUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mtxfr);
+            m_colorBorderUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mtwny);
+            m_colorCheckBoxUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mtxfs);
+            m_colorCheckMarkUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mtxft);
+            m_colorSeriesTitleUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mtxfu);
+            m_colorSeriesValueUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mtxfv);
+            m_colorUnitsUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mtxfw);
 
             // SetCurrentValue keeps any binding or local value in place. The change callbacks then
             // find the field already equal and return without requesting a redraw.
@@ -1055,7 +1055,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // when mttkf accepts mtqcj.
                 if (m_pendingHandlers != null)
                 {
-                    if (jjkrh.mttkf(m_chart, false))
+                    if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
                     {
                         m_pendingHandlers.mtwpl(m_chart);
                     }
@@ -1374,7 +1374,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // position fields, and mtxhi clears the flag when leaving Manual position.
             mtwmu = true;
 
-            if (jjkrh.mttkf(m_chart, false))
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
             {
                 AxisX axisX = m_axisX;
                 AxisY axisY = m_axisY;
@@ -1443,9 +1443,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // Non-serialized fields come back as zero or null after deserialization, because field
             // initializers do not run. They are reset here and the render fonts rebuilt from their
             // WPF references.
-            m_fontSeriesTitle = jjkrh.mttmd(m_fontSeriesTitleRef);
-            m_fontUnitsText = jjkrh.mttmd(m_fontUnitsTextRef);
-            m_fontValueText = jjkrh.mttmd(m_fontValueTextRef);
+            m_fontSeriesTitle = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontSeriesTitleRef);
+            m_fontUnitsText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontUnitsTextRef);
+            m_fontValueText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontValueTextRef);
 
             // The handle is cleared so no resize continues from the saved state.
             mtxgk = woamt.mtrbe;
@@ -1457,13 +1457,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             // Render colours are rebuilt from the serialized WPF colours, the reverse of the step
             // in Initialize.
-            mtxfr = jjkrh.mttis(m_colorHighlightSeriesTitleUI);
-            mtwny = jjkrh.mttis(m_colorBorderUI);
-            mtxfs = jjkrh.mttis(m_colorCheckBoxUI);
-            mtxft = jjkrh.mttis(m_colorCheckMarkUI);
-            mtxfu = jjkrh.mttis(m_colorSeriesTitleUI);
-            mtxfv = jjkrh.mttis(m_colorSeriesValueUI);
-            mtxfw = jjkrh.mttis(m_colorUnitsUI);
+            mtxfr = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorHighlightSeriesTitleUI);
+            mtwny = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorBorderUI);
+            mtxfs = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorCheckBoxUI);
+            mtxft = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorCheckMarkUI);
+            mtxfu = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorSeriesTitleUI);
+            mtxfv = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorSeriesValueUI);
+            mtxfw = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUnitsUI);
         }
         #endregion
 
@@ -1927,7 +1927,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
-                engine.MakeShapeListDrawData(ref scrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f, buttonY + buttonHeight / 2f) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f, buttonY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 scrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
                 scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
@@ -1938,7 +1938,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
-                engine.MakeShapeListDrawData(ref scrollBar.mtwpz, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f, buttonY + buttonHeight / 2f) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.mtwpz, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f, buttonY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 scrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
                 scrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
@@ -1973,7 +1973,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     }
                 }
 
-                engine.MakeShapeListDrawData(ref scrollBar.mtwqa, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.mtwqa, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 
                 // The first arrow is drawn rotated by 180 degrees. The stored angle is restored
                 // before the second arrow, so the options are never left rotated.
@@ -1986,7 +1986,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     shiftX = 1; shiftY = 1;
                 }
 
-                engine.MakeShapeListDrawData(ref scrollBar.mtwqb, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, jjkrh.mttlf(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.mtwqb, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
             }
             // "thumb" -button refreshing
             if (scrollBar.mtwqc == null)
@@ -2005,7 +2005,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 // The thumb centre uses integer halves of its length and height, so odd sizes
                 // round down.
-                engine.MakeShapeListDrawData(ref scrollBar.mtwqc, new PointFloat[] { new PointFloat(thumbX + thumbLength / 2, thumbY + thumbHeight / 2) }, jjkrh.mttlf(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.mtwqc, new PointFloat[] { new PointFloat(thumbX + thumbLength / 2, thumbY + thumbHeight / 2) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 if (tmpBoolean_isMouseOver)
                 {
@@ -2185,7 +2185,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 global::ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.mtwqd);
 
-                m_verticalScrollBar.mtwqd = engine.muefp(new RectangleRD(xpos - centerCorrectionX, ypos - centerCorrectionX, (float)(dWidth + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(dY + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, jjkrh.mttmf(m_verticalScrollBar.m_lineStyle.m_enumPattern), m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.m_color.mtssf(), m_verticalScrollBar.m_lineStyle.mtwja);
+                m_verticalScrollBar.mtwqd = engine.muefp(new RectangleRD(xpos - centerCorrectionX, ypos - centerCorrectionX, (float)(dWidth + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(dY + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_verticalScrollBar.m_lineStyle.m_enumPattern), m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.m_color.mtssf(), m_verticalScrollBar.m_lineStyle.mtwja);
             }
 
             //////////////////////////////
@@ -2202,7 +2202,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, topButtonPosY + buttonHeight / 2f) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, topButtonPosY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
@@ -2213,7 +2213,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpz, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, bottombuttonPosY + buttonHeight / 2f) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpz, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, bottombuttonPosY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = tmpColor_buttonColor;
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = tmpColor_mouseOverColor;
@@ -2244,7 +2244,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     }
                 }
 
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqa, new PointFloat[] { new PointFloat(xpos + dWidth / 2f + shiftX, topButtonPosY + buttonHeight / 2f + shiftY) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqa, new PointFloat[] { new PointFloat(xpos + dWidth / 2f + shiftX, topButtonPosY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 
                 // The stored angle is restored after the rotated first arrow, as in the horizontal
                 // bar.
@@ -2257,7 +2257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     shiftX = 1; shiftY = 1;
                 }
 
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqb, new PointFloat[] { new PointFloat(xpos + dWidth / 2f + shiftX, bottombuttonPosY + buttonHeight / 2f + shiftY) }, jjkrh.mttlf(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqb, new PointFloat[] { new PointFloat(xpos + dWidth / 2f + shiftX, bottombuttonPosY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
             }
             // "thumb" -button refreshing
             if (m_verticalScrollBar.mtwqc == null)
@@ -2272,7 +2272,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2 = tmpColor_buttonColor;
                 }
 
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqc, new PointFloat[] { new PointFloat(thumbX + dWidth / 2f, thumbY + thumbHeight / 2) }, jjkrh.mttlf(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqc, new PointFloat[] { new PointFloat(thumbX + dWidth / 2f, thumbY + thumbHeight / 2) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
 
                 if (tmpBoolean_isMouseOver)
                 {
@@ -2683,7 +2683,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             legendBox.m_fontSeriesTitleRef = font;
 
-            legendBox.m_fontSeriesTitle = jjkrh.mttmd(legendBox.m_fontSeriesTitleRef);
+            legendBox.m_fontSeriesTitle = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendBox.m_fontSeriesTitleRef);
 
             // The new font is parented to this box so its changes reach it.
             if (font != null)
@@ -2724,7 +2724,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             legendBox.m_fontValueTextRef = font;
 
-            legendBox.m_fontValueText = jjkrh.mttmd(legendBox.m_fontValueTextRef);
+            legendBox.m_fontValueText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendBox.m_fontValueTextRef);
 
             if (font != null)
             {
@@ -2764,7 +2764,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             legendBox.m_fontUnitsTextRef = font;
 
-            legendBox.m_fontUnitsText = jjkrh.mttmd(legendBox.m_fontUnitsTextRef);
+            legendBox.m_fontUnitsText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendBox.m_fontUnitsTextRef);
             legendBox.InvalidateChart(16u, null);
         }
 
@@ -2931,7 +2931,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 m_fontSeriesTitleRef.Dispose();
             }
 
-            m_fontSeriesTitleRef = jjkrh.mtqrg(m_fontSeriesTitle, this);
+            m_fontSeriesTitleRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontSeriesTitle, this);
             this.SetCurrentValue(SeriesTitleFontProperty, m_fontSeriesTitleRef);
         }
 
@@ -2944,7 +2944,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 m_fontUnitsTextRef.Dispose();
             }
 
-            m_fontUnitsTextRef = jjkrh.mtqrg(m_fontUnitsText, this);
+            m_fontUnitsTextRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontUnitsText, this);
             this.SetCurrentValue(UnitsFontProperty, m_fontUnitsTextRef);
         }
 
@@ -2957,7 +2957,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 m_fontValueTextRef.Dispose();
             }
 
-            m_fontValueTextRef = jjkrh.mtqrg(m_fontValueText, this);
+            m_fontValueTextRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontValueText, this);
             this.SetCurrentValue(ValueLabelFontProperty, m_fontValueTextRef);
         }
         #endregion

@@ -155,8 +155,8 @@ using SCG = System.Collections.Generic;
       float height = r.Height;
       float left = r.Left;
       float top = r.Top;
-      var vectorTransformed = Vector3.TransformCoordinate(new Vector3(axisX.cakwa(x, this.m_dimensions.m_dWidth), 
-        axisY.cakwa(y, this.m_dimensions.m_dHeight), axisZ.cakwa(z, this.m_dimensions.m_dDepth)), this.m_camera.matViewProjection);
+      var vectorTransformed = Vector3.TransformCoordinate(new Vector3(axisX.AxisValueToCoord(x, this.m_dimensions.m_dWidth), 
+        axisY.AxisValueToCoord(y, this.m_dimensions.m_dHeight), axisZ.AxisValueToCoord(z, this.m_dimensions.m_dDepth)), this.m_camera.matViewProjection);
       // The same mapping as ConvertSeriesValueToScreenCoord, but offset by the model rectangle's
       // Left and Top instead of the margins.
       return new PointInt(MathRoutines.RoundToInt(width / 2 * vectorTransformed.X + width / 2 + left),
@@ -559,9 +559,9 @@ using SCG = System.Collections.Generic;
       // after axis, wall or camera changes.
       if (startPoint.X != this.natxr.X || startPoint.Y != this.natxr.Y || startPoint.Z != this.natxr.Z)
       {
-        float startX = axisX.cakwa(startPoint.X, this.m_dimensions.m_dWidth);
-        float startY = axisY.cakwa(startPoint.Y, this.m_dimensions.m_dHeight);
-        float startZ = axisZ.cakwa(startPoint.Z, this.m_dimensions.m_dDepth);
+        float startX = axisX.AxisValueToCoord(startPoint.X, this.m_dimensions.m_dWidth);
+        float startY = axisY.AxisValueToCoord(startPoint.Y, this.m_dimensions.m_dHeight);
+        float startZ = axisZ.AxisValueToCoord(startPoint.Z, this.m_dimensions.m_dDepth);
         Vector3 start = new Vector3(startX, startY, startZ);
         PointInt iniScreenPoint = this.dgndv(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
         this.natxu = this.ysdax(new Vector2(iniScreenPoint.X, iniScreenPoint.Y));

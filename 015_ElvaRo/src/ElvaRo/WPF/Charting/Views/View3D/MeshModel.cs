@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_size.SetNewParent(this);
             else
                 CreateSize();
-            ChildPropertyChanged(this, this, 0u, "");
+            OnPropertyChanged(this, this, 0u, "");
         }
 
         /// <summary>
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_rotation.SetNewParent(this);
             else
                 CreateRotation();
-            ChildPropertyChanged(this, this, 0u, "");
+            OnPropertyChanged(this, this, 0u, "");
         }
 
         /// <summary>
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_position.SetNewParent(this);
             else
                 CreatePosition();
-            ChildPropertyChanged(this, this, 0u, "");
+            OnPropertyChanged(this, this, 0u, "");
         }
 
         /// <summary>
@@ -784,7 +784,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_xAxis = o.m_XAxisPrimary3D;
             else
                 m_xAxis = o.m_XAxisSecondary3D;
-            ChildPropertyChanged(this, this, 96u, "");
+            OnPropertyChanged(this, this, 96u, "");
         }
 
         /// <summary>
@@ -801,7 +801,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_yAxis = o.m_YAxisPrimary3D;
             else
                 m_yAxis = o.m_YAxisSecondary3D;
-            ChildPropertyChanged(this, this,
+            OnPropertyChanged(this, this,
                 4192u,
                 "");
         }
@@ -820,7 +820,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_zAxis = o.m_ZAxisPrimary3D;
             else
                 m_zAxis = o.m_ZAxisSecondary3D;
-            ChildPropertyChanged(this, this, 96u, "");
+            OnPropertyChanged(this, this, 96u, "");
         }
 
         private void SetModelFileName(string value) => m_strModelFileName = value;
@@ -871,7 +871,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_bIsDrawDataDirty = true;
             // ChildPropertyChanged runs RebuildDrawData, so the mesh is rebuilt from the new bytes
             // right away when a chart is attached.
-            ChildPropertyChanged(this, this, 1024u, "");
+            OnPropertyChanged(this, this, 1024u, "");
         }
 
         /// <summary>

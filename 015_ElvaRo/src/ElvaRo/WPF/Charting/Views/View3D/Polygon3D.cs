@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_rotation = value;
 			if (m_rotation != null)
 			{
-				m_rotation.InternalSetOwner(this);
+				m_rotation.SetNewParent(this);
 			}
 			else
 			{
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_material = value;
 			if (m_material != null)
 			{
-				m_material.InternalSetOwner(this);
+				m_material.SetNewParent(this);
 			}
 			else
 			{
@@ -941,7 +941,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				// The rotation is re-parented to this polygon, and any owner change forces the
 				// series matrix to be recalculated.
-				bChanged |= m_rotation.InternalSetOwner(this);
+				bChanged |= m_rotation.SetNewParent(this);
 			}
 			if (bChanged)
 			{
@@ -1059,7 +1059,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_iMouseX = iMouseX;
 			m_iMouseY = iMouseY;
 
-			m_previousInteractionState = m_interactionState;
+			m_enumPrevState = m_interactionState;
 
 			if (eventSource == InteractionEventSource.Enter)
 			{
@@ -1087,9 +1087,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				HandleNotOver();
 			}
 
-			m_bHasChangedState = m_bHasChangedState || !(m_previousInteractionState == m_interactionState);
+			m_bHasChangedState = m_bHasChangedState || !(m_enumPrevState == m_interactionState);
 			// Returns true only when the interaction state changed during this event.
-			return !(m_previousInteractionState == m_interactionState);
+			return !(m_enumPrevState == m_interactionState);
 		}
 
 		public override string ToString()

@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_iMouseX = x;
 			m_iMouseY = y;
 			
-			m_previousInteractionState = m_interactionState;
+			m_enumPrevState = m_interactionState;
 			// IsOver and IsOverNoActivation force the result without testing; only IsOverCheckZ
 			// performs the ray test. Any other value keeps the previous m_isOver.
 			if (overCheck == InteractionOverCheck.IsOver)
@@ -541,8 +541,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				HandleNotOver();
 			}
-			m_stateChanged |= !(m_previousInteractionState == m_interactionState);
-			return !(m_previousInteractionState == m_interactionState);
+			m_stateChanged |= !(m_enumPrevState == m_interactionState);
+			return !(m_enumPrevState == m_interactionState);
 		}
 		
 		/// <summary>

@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             foreach (MeshModel item in m_listMeshModels)
             {
-                item.m_bTransparent_forRendering = item.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                item.m_bRequireOrderingOfTriangles = item.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
             }
 
             foreach (Polygon3D item in m_listPolygons)

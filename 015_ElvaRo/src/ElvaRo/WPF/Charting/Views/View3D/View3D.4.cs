@@ -888,14 +888,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// The counter rbjbh is raised under the rbizw lock around SetRange and rbqdo and
 			// lowered afterwards. The two changes must stay paired, otherwise the counter is left
 			// raised.
-			lock (base.m_Chart.rbizw)
+			lock (base.m_Chart.m_updateLock)
 			{
 				base.m_Chart.m_iUpdateCount++;
 			}
 			axis.SetRange(new_min, new_min + range);
 			// rbqdo receives the range as it was before the pan.
 			axis.rbqdo(current_min, current_max);
-			lock (base.m_Chart.rbizw)
+			lock (base.m_Chart.m_updateLock)
 			{
 				base.m_Chart.m_iUpdateCount--;
 			}

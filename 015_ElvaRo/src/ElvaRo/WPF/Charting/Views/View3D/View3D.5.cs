@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             // Apply values
 
-            lock(m_Chart.rbizw)
+            lock(m_Chart.m_updateLock)
             {
                 // rbemg.rbjbh is raised only for the duration of SetRange. The increment and the
                 // decrement each take the lock on rbemg.rbizw, so updates made from other threads
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             axis.SetRange(dNMin, dNMax);
 
-            lock (m_Chart.rbizw)
+            lock (m_Chart.m_updateLock)
             {
                 m_Chart.m_iUpdateCount--;
             }

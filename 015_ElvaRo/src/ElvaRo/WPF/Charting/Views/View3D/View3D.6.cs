@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                     // rbivg runs even when a fill has no bitmap fill. Annotation fills are handled
                     // the same way.
-                    axis.m_title.m_fill.rbivg();
+                    axis.m_title.m_fill.Dispose();
                 }
             }
 
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         if (annotation.m_fill.m_bitmapFill != null)
                             annotation.m_fill.m_bitmapFill.DisposeTexture();
 
-                        annotation.m_fill.rbivg();
+                        annotation.m_fill.Dispose();
                     }
 
                 }

@@ -519,8 +519,8 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             // The back wall's two grid colours are exchanged. The first is saved here because the
             // next call overwrites it before it is written into the second.
-            ColorRD colorWallGridTemp = m_wallBack.rbmzi;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.rbmzi, m_wallBack.rbmzj, ref m_wallBack.m_colorWallGridDim1UI);
+            ColorRD colorWallGridTemp = m_wallBack.m_colorWallGridDim1;
+            ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim1, m_wallBack.rbmzj, ref m_wallBack.m_colorWallGridDim1UI);
             ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.rbmzj, colorWallGridTemp, ref m_wallBack.m_colorWallGridDim2UI);
             m_wallBack.m_wallGridStrips = global::tawan.rbhvl;
             _walls_2d.Add(m_wallBack);
@@ -534,15 +534,15 @@ Vector3 _mouseDownPointWorld = new Vector3();
             }
 
             // m_wallBack must already exist when this runs; see Initialize.
-            ColorRD colorWallGridTemp = m_wallBack.rbmzi;
+            ColorRD colorWallGridTemp = m_wallBack.m_colorWallGridDim1;
 
             m_wallFront = new WallXY(this, WallType.Front);
             m_wallFront.m_bVisible = true;
 
             // Same exchange of the two grid colours as on the back wall, using this wall's own
             // first colour.
-            colorWallGridTemp = m_wallFront.rbmzi;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.rbmzi, m_wallFront.rbmzj, ref m_wallFront.m_colorWallGridDim1UI);
+            colorWallGridTemp = m_wallFront.m_colorWallGridDim1;
+            ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim1, m_wallFront.rbmzj, ref m_wallFront.m_colorWallGridDim1UI);
             ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.rbmzj, colorWallGridTemp, ref m_wallFront.m_colorWallGridDim2UI);
             m_wallFront.m_wallGridStrips = global::tawan.rbhvl;
             _walls_2d.Add(m_wallFront);

@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return false;
             if (m_camera == null)
                 return false;
-            return (wall.m_bVisible && !wall.IsHiddenFrom(m_camera.CameraPosition));
+            return (wall.m_bVisible && !wall.IsHiddenFrom(m_camera.cameraLocation));
         }
 
         #region Point/Vector Utilities
@@ -818,7 +818,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             // The result is moved along the unit direction to the camera, so the distance is in
             // world units whatever the camera distance.
-            Vector3 tVector = m_camera.CameraPosition - point;
+            Vector3 tVector = m_camera.cameraLocation - point;
             tVector.Normalize();
             return point + tVector * distance;
         }
@@ -826,7 +826,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// <summary>Returns the point moved towards the camera by the given distance.</summary>
         internal PointFloat3D MoveTowardsCamera(PointFloat3D point, float distance)
         {
-            Vector3 tVector = m_camera.CameraPosition - Utils.ToVector3(point);
+            Vector3 tVector = m_camera.cameraLocation - ElvaRo.Common.InternalExtensions.InternalExtensions.ToVector3(point);
             tVector.Normalize();
             return point + Utils.ToPointFloat3D(tVector * distance);
         }
@@ -838,7 +838,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Vector3[] tVectorArray = new Vector3[iMaxCount];
             for (int i = 0; i < iMaxCount; ++i)
             {
-                Vector3 tVector = m_camera.CameraPosition - points[i];
+                Vector3 tVector = m_camera.cameraLocation - points[i];
                 tVector.Normalize();
                 tVectorArray[i] = points[i] + tVector * distance;
             }
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             float fGraphAreaHeight = OwnerChart.rbixc - m_iMarginTop - m_iMarginBottom;
             float fMarginLeft = m_iMarginLeft;
             float fMarginTop = m_iMarginTop;
-            Vector3 transformedWorldPos = Vector3.TransformCoordinate(vPosition, m_camera.m_matViewProjection);
+            Vector3 transformedWorldPos = Vector3.TransformCoordinate(vPosition, m_camera.viewPerspMatrix);
             float fGraphAreaLeft = fMarginLeft + fGraphAreaWidth / 2f;
             float fGraphAreaTop = fMarginTop + fGraphAreaHeight / 2f;
             // This maps normalized device coordinates in the range -1..1 into the graph area
@@ -913,7 +913,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             Vector2 tVector2f;
             Vector3 vTransformed;
-            Vector3.TransformCoordinate(ref vPosition, ref m_camera.m_matViewProjection, out vTransformed);
+            Vector3.TransformCoordinate(ref vPosition, ref m_camera.viewPerspMatrix, out vTransformed);
             float fHalfWidth = OwnerChart.rbixd / 2f;
             float fHalfHeight = OwnerChart.rbixc / 2f;
             // Unlike the screen conversion, this ignores the margins and maps onto the whole chart
@@ -1034,8 +1034,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 l4.m_colAmbientColor = ColorRD.Black;
                 l4.m_bEnabled = true;
                 l4.SetCurrentValue(Light3D.TypeProperty, l4.m_type);
-                l4.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l4.m_colDiffuseColor));
-                l4.SetCurrentValue(Light3D.AmbientColorProperty, Utils.ToMediaColor(l4.m_colAmbientColor));
+                l4.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l4.m_colDiffuseColor));
+                l4.SetCurrentValue(Light3D.AmbientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l4.m_colAmbientColor));
                 l4.SetCurrentValue(Light3D.EnabledProperty, l4.m_bEnabled);
                 m_listLights.Add(l4);
             }
@@ -1055,8 +1055,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 l5.SetCurrentValue(Light3D.TypeProperty, l5.m_type);
                 l5.SetCurrentValue(Light3D.LocationFromCameraProperty, l5.m_bLocationFromCamera);
                 l5.SetCurrentValue(Light3D.EnabledProperty, l5.m_bEnabled);
-                l5.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l5.m_colDiffuseColor));
-                l5.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l5.m_colSpecularColor));
+                l5.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l5.m_colDiffuseColor));
+                l5.SetCurrentValue(Light3D.SpecularColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l5.m_colSpecularColor));
                 l5.SetCurrentValue(Light3D.AttenuationConstantProperty, l5.m_dAttn0);
                 l5.SetCurrentValue(Light3D.AttenuationLinearProperty, l5.m_dAttn1);
                 l5.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l5.m_dAttn2);
@@ -1075,8 +1075,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 l6.SetCurrentValue(Light3D.TypeProperty, l6.m_type);
                 l6.SetCurrentValue(Light3D.LocationFromCameraProperty, l6.m_bLocationFromCamera);
                 l6.SetCurrentValue(Light3D.EnabledProperty, l6.m_bEnabled);
-                l6.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l6.m_colDiffuseColor));
-                l6.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l6.m_colSpecularColor));
+                l6.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l6.m_colDiffuseColor));
+                l6.SetCurrentValue(Light3D.SpecularColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l6.m_colSpecularColor));
                 l6.SetCurrentValue(Light3D.AttenuationConstantProperty, l6.m_dAttn0);
                 l6.SetCurrentValue(Light3D.AttenuationLinearProperty, l6.m_dAttn1);
                 l6.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l6.m_dAttn2);
@@ -1095,8 +1095,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 l7.SetCurrentValue(Light3D.TypeProperty, l7.m_type);
                 l7.SetCurrentValue(Light3D.LocationFromCameraProperty, l7.m_bLocationFromCamera);
                 l7.SetCurrentValue(Light3D.EnabledProperty, l7.m_bEnabled);
-                l7.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l7.m_colDiffuseColor));
-                l7.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l7.m_colSpecularColor));
+                l7.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l7.m_colDiffuseColor));
+                l7.SetCurrentValue(Light3D.SpecularColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l7.m_colSpecularColor));
                 l7.SetCurrentValue(Light3D.AttenuationConstantProperty, l7.m_dAttn0);
                 l7.SetCurrentValue(Light3D.AttenuationLinearProperty, l7.m_dAttn1);
                 l7.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l7.m_dAttn2);
@@ -1118,8 +1118,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 l8.SetCurrentValue(Light3D.TypeProperty, l8.m_type);
                 l8.SetCurrentValue(Light3D.LocationFromCameraProperty, l8.m_bLocationFromCamera);
                 l8.SetCurrentValue(Light3D.EnabledProperty, l8.m_bEnabled);
-                l8.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l8.m_colDiffuseColor));
-                l8.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l8.m_colSpecularColor));
+                l8.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l8.m_colDiffuseColor));
+                l8.SetCurrentValue(Light3D.SpecularColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l8.m_colSpecularColor));
                 l8.SetCurrentValue(Light3D.AttenuationConstantProperty, l8.m_dAttn0);
                 l8.SetCurrentValue(Light3D.AttenuationLinearProperty, l8.m_dAttn1);
                 l8.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l8.m_dAttn2);
@@ -1138,8 +1138,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 l9.SetCurrentValue(Light3D.TypeProperty, l9.m_type);
                 l9.SetCurrentValue(Light3D.LocationFromCameraProperty, l9.m_bLocationFromCamera);
                 l9.SetCurrentValue(Light3D.EnabledProperty, l9.m_bEnabled);
-                l9.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l9.m_colDiffuseColor));
-                l9.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l9.m_colSpecularColor));
+                l9.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l9.m_colDiffuseColor));
+                l9.SetCurrentValue(Light3D.SpecularColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l9.m_colSpecularColor));
                 l9.SetCurrentValue(Light3D.AttenuationConstantProperty, l9.m_dAttn0);
                 l9.SetCurrentValue(Light3D.AttenuationLinearProperty, l9.m_dAttn1);
                 l9.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l9.m_dAttn2);
@@ -1158,8 +1158,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 l10.SetCurrentValue(Light3D.TypeProperty, l10.m_type);
                 l10.SetCurrentValue(Light3D.LocationFromCameraProperty, l10.m_bLocationFromCamera);
                 l10.SetCurrentValue(Light3D.EnabledProperty, l10.m_bEnabled);
-                l10.SetCurrentValue(Light3D.DiffuseColorProperty, Utils.ToMediaColor(l10.m_colDiffuseColor));
-                l10.SetCurrentValue(Light3D.SpecularColorProperty, Utils.ToMediaColor(l10.m_colSpecularColor));
+                l10.SetCurrentValue(Light3D.DiffuseColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l10.m_colDiffuseColor));
+                l10.SetCurrentValue(Light3D.SpecularColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(l10.m_colSpecularColor));
                 l10.SetCurrentValue(Light3D.AttenuationConstantProperty, l10.m_dAttn0);
                 l10.SetCurrentValue(Light3D.AttenuationLinearProperty, l10.m_dAttn1);
                 l10.SetCurrentValue(Light3D.AttenuationQuadraticProperty, l10.m_dAttn2);
@@ -1352,10 +1352,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             Vector3 vUnprojectedPointA;
             // Screen depth 0 maps to the near plane and 1 to the far plane. The ray direction
             // below is the near-to-far vector and is not normalized.
-            Vector3.Unproject(ref vPointA, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.m_matViewProjection, out vUnprojectedPointA);
+            Vector3.Unproject(ref vPointA, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.viewPerspMatrix, out vUnprojectedPointA);
 
             Vector3 vUnprojectedPointB;
-            Vector3.Unproject(ref vPointB, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.m_matViewProjection, out vUnprojectedPointB);
+            Vector3.Unproject(ref vPointB, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.viewPerspMatrix, out vUnprojectedPointB);
 
             return new Ray(vUnprojectedPointA, vUnprojectedPointB - vUnprojectedPointA);
         }
@@ -1431,7 +1431,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (CheckIfInvalidRefAndComplain(m_camera))
                 return;
 
-            Matrix tViewMatrix = m_camera.ViewMatrix;
+            Matrix tViewMatrix = m_camera.viewMatrix;
             Vector3 vRight = Utils.AsVector3(tViewMatrix.Column1);
             Vector3 vUp = Utils.AsVector3(tViewMatrix.Column2);
             Vector3 vForward = Utils.AsVector3(tViewMatrix.Column3);
@@ -1444,7 +1444,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 -vUp
             };
 
-            Vector3 vTarget = Utils.ToVector3(m_camera.m_target);
+            Vector3 vTarget = ElvaRo.Common.InternalExtensions.InternalExtensions.ToVector3(m_camera.m_target);
 
             float[] fResult;
             if (!TryCalcHitDistances(directions, out fResult))
@@ -1517,12 +1517,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // The field of view comes from the projection scale: fov = 2·atan(1/M11). Example: M11
             // = 1 gives 2·45° = 90°.
-            float fHorizontalFov = (float)(2d * Math.Atan(1f / m_camera.ProjectionMatrix.M11));
-            float fVerticalFov = (float)(2d * Math.Atan(1f / m_camera.ProjectionMatrix.M22));
+            float fHorizontalFov = (float)(2d * Math.Atan(1f / m_camera.projMatrix.M11));
+            float fVerticalFov = (float)(2d * Math.Atan(1f / m_camera.projMatrix.M22));
 
-            Vector3 vForward = (Vector3)m_camera.ViewMatrix.Column3;
-            Vector3 vUp = (Vector3)m_camera.ViewMatrix.Column2;
-            Vector3 vRight = (Vector3)m_camera.ViewMatrix.Column1;
+            Vector3 vForward = (Vector3)m_camera.viewMatrix.Column3;
+            Vector3 vUp = (Vector3)m_camera.viewMatrix.Column2;
+            Vector3 vRight = (Vector3)m_camera.viewMatrix.Column1;
 
             Quaternion qLeft = Quaternion.RotationAxis(vUp, -fHorizontalFov / 2f);
             Quaternion qRight = Quaternion.RotationAxis(vUp, fHorizontalFov / 2f);
@@ -1549,7 +1549,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             float fDistRight = result[2];
             float fDistBottom = result[3];
 
-            Vector3 vTarget = Utils.ToVector3(m_camera.m_target);
+            Vector3 vTarget = ElvaRo.Common.InternalExtensions.InternalExtensions.ToVector3(m_camera.m_target);
 
             Vector3 vPointRight, vPointLeft, vPointTop, vPointBottom;
             Thickness zoomPadding = GetZoomPadding();
@@ -1713,9 +1713,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // The camera state is captured at drag start. Pan deltas are applied relative to this
             // snapshot, not cumulatively.
             m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
-            m_vPanZoomStartCamLocation = m_camera.CameraPosition;
-            m_matPanZoomStartCamRotation = m_camera.ViewMatrix;
-            m_matPanZoomStartProjection = m_camera.ProjectionMatrix;
+            m_vPanZoomStartCamLocation = m_camera.cameraLocation;
+            m_matPanZoomStartCamRotation = m_camera.viewMatrix;
+            m_matPanZoomStartProjection = m_camera.projMatrix;
         }
 
         /// <summary>

@@ -225,11 +225,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// These calls are made on every buffer without a null check, even though
 			// UpdateIndexBuffer can leave them null. A rebuild is flagged afterwards so the
 			// buffers get recreated.
-			m_rdWallShape.Destroy();
-			m_rdWallGridDim1.Destroy();
-			m_rdWallGridDim2.Destroy();
-			m_rdWallGridDim1Second.Destroy();
-			m_rdWallGridDim2Second.Destroy();
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_rdWallShape);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_rdWallGridDim1);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_rdWallGridDim2);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_rdWallGridDim1Second);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_rdWallGridDim2Second);
 
 			m_rdWallShape = null;
 			m_rdWallGridDim1 = null;
@@ -251,11 +251,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				// missing broker leaves nothing to draw or hit-test.
 				m_boxBound = new BoundingBox();
 
-				m_rdWallShape.Destroy();
-				m_rdWallGridDim1.Destroy();
-				m_rdWallGridDim1Second.Destroy();
-				m_rdWallGridDim2.Destroy();
-				m_rdWallGridDim2Second.Destroy();
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_rdWallShape);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_rdWallGridDim1);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_rdWallGridDim1Second);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_rdWallGridDim2);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_rdWallGridDim2Second);
 
 				m_rdWallShape = null;
 				m_rdWallGridDim1 = null;
@@ -791,7 +791,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 										  new Vector3( vWorldWallCenter.X + ( fWidth / 2 ), vWorldWallCenter.Y + ( fHeight / 2 ), vWorldWallCenter.Z + ( fDepth / 2 ) ) );
 
 			int iDummy = 0;
-			int nColor = btMaterial.ARGB;
+			int nColor = btMaterial.ToArgb();
 			//
 			// Back wall?
 			//
@@ -1188,10 +1188,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			int lenX = gridX.Length;
 			int lenY = gridY.Length;
-			int cA = this.m_material.m_color.ARGB;
-			int cC1 = m_colorWallGridDim1.ARGB;
-			int cC2 = m_colorWallGridDim2.ARGB;
-			int cC3 = this.m_colorWallGridDim1.Blend( m_colorWallGridDim2, 50 ).ARGB;
+			int cA = this.m_material.m_color.ToArgb();
+			int cC1 = m_colorWallGridDim1.ToArgb();
+			int cC2 = m_colorWallGridDim2.ToArgb();
+			int cC3 = this.m_colorWallGridDim1.CalculateGradient( m_colorWallGridDim2, 50 ).ARGB;
 			int nColor = 0;
 			PointFloat3DNormal[] normalArr = new PointFloat3DNormal[ ( lenX ) * ( lenY ) * 6 ];
 			int dummy = 0;
@@ -1265,10 +1265,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			int lenX = gridX.Length;
 			int lenZ = gridZ.Length;
-			int cA = this.m_material.m_color.ARGB;
-			int cC1 = m_colorWallGridDim1.ARGB;
-			int cC2 = m_colorWallGridDim2.ARGB;
-			int cC3 = this.m_colorWallGridDim1.Blend( m_colorWallGridDim2, 50 ).ARGB;
+			int cA = this.m_material.m_color.ToArgb();
+			int cC1 = m_colorWallGridDim1.ToArgb();
+			int cC2 = m_colorWallGridDim2.ToArgb();
+			int cC3 = this.m_colorWallGridDim1.CalculateGradient( m_colorWallGridDim2, 50 ).ARGB;
 			int nColor = 0;
 			PointFloat3DNormal[] normalArr = new PointFloat3DNormal[ ( lenX ) * ( lenZ ) * 6 ];
 			int dummy = 0;
@@ -1337,10 +1337,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			int lenX = gridX.Length;
 			int lenY = gridY.Length;
-			int cA = this.m_material.m_color.ARGB;
-			int cC1 = m_colorWallGridDim1.ARGB;
-			int cC2 = m_colorWallGridDim2.ARGB;
-			int cC3 = this.m_colorWallGridDim1.Blend( m_colorWallGridDim2, 50 ).ARGB;
+			int cA = this.m_material.m_color.ToArgb();
+			int cC1 = m_colorWallGridDim1.ToArgb();
+			int cC2 = m_colorWallGridDim2.ToArgb();
+			int cC3 = this.m_colorWallGridDim1.CalculateGradient( m_colorWallGridDim2, 50 ).ARGB;
 			int nColor = 0;
 			PointFloat3DNormal[] normalArr = new PointFloat3DNormal[ ( lenX ) * ( lenY ) * 6 ];
 			int nDummy = 0;

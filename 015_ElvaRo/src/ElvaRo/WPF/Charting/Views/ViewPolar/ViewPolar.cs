@@ -829,14 +829,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
     /// <summary>
     /// Frees image views.
     /// </summary>
-    internal override void FreeImageViews()
+    internal override void FreeAllBitmapFillTextures()
     {
       if (m_listAnnotations != null)
         foreach (AnnotationPolar annotation in m_listAnnotations)
         {
           if (annotation.m_fill != null)
           if (annotation.m_fill.m_bitmapFill != null)
-            annotation.m_fill.m_bitmapFill.FreeImageView();
+            annotation.m_fill.m_bitmapFill.DisposeTexture();
         }
       if (m_listEventMarkers != null)
         foreach (PolarEventMarker evemarker in m_listEventMarkers)
@@ -847,22 +847,22 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       {
         if (sector.m_fill != null)
         if (sector.m_fill.m_bitmapFill != null)
-          sector.m_fill.m_bitmapFill.FreeImageView();
+          sector.m_fill.m_bitmapFill.DisposeTexture();
       }
       if (m_listAreaSeriesPolar != null)
         foreach (AreaSeriesPolar series in m_listAreaSeriesPolar)
           if (series.m_title != null)
             if (series.m_title.m_fill != null)
               if (series.m_title.m_fill.m_bitmapFill != null)
-                series.m_title.m_fill.m_bitmapFill.FreeImageView();
+                series.m_title.m_fill.m_bitmapFill.DisposeTexture();
       if (m_listPolarLineSeries != null)
         foreach (PointLineSeriesPolar series in m_listPolarLineSeries)
           if (series.m_title != null)
             if (series.m_title.m_fill != null)
               if (series.m_title.m_fill.m_bitmapFill != null)
-                series.m_title.m_fill.m_bitmapFill.FreeImageView();
+                series.m_title.m_fill.m_bitmapFill.DisposeTexture();
 
-      base.FreeImageViews();
+      base.FreeAllBitmapFillTextures();
     }
 
     /// <summary>
@@ -1130,13 +1130,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         viewLayout.ColCount = allCatItemCount;
         viewLayout.ItemsPerColRow = 1;
 
-        if (viewLayout.CanvasWidth * allCatItemCount > lc.m_iCanvasWidth && lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
+        if (viewLayout.CanvasWidth * allCatItemCount > lc.rbixd && lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
         { //fit items in multiple rows if necessary
           // This branch runs only for a horizontal row span whose total width exceeds the canvas
           // width. Example: 10 items at 100 px on a 400 px canvas give ceil(1000/400) = 3 rows and
           // floor(10/3) = 3 columns. Rows are then increased until columns × rows is at least 10,
           // here 4, which gives 3 × 4 = 12.
-          viewLayout.ItemsPerColRow = (int) Math.Ceiling(((float)viewLayout.CanvasWidth * (float)allCatItemCount / lc.m_iCanvasWidth));
+          viewLayout.ItemsPerColRow = (int) Math.Ceiling(((float)viewLayout.CanvasWidth * (float)allCatItemCount / lc.rbixd));
           if (viewLayout.ItemsPerColRow > allCatItemCount)
             viewLayout.ItemsPerColRow = allCatItemCount;
 
@@ -1244,12 +1244,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
         //fit items to columns
         viewLayout.ItemsPerColRow = (int)((float)allItemsHeight / (float)viewLayout.CanvasHeight);
-        if (allItemsHeight > lc.m_iCanvasHeight && lb.m_layout == LegendBoxLayout.VerticalColumnSpan)
+        if (allItemsHeight > lc.rbixc && lb.m_layout == LegendBoxLayout.VerticalColumnSpan)
         {
           // A vertical column span that is too tall is split into enough columns to fit the canvas
           // height. Columns are then added until they hold every item. Example: 900 px on a 400 px
           // canvas gives 3 columns.
-          viewLayout.ColCount = (int) Math.Ceiling((float) allItemsHeight/(float) lc.m_iCanvasHeight);
+          viewLayout.ColCount = (int) Math.Ceiling((float) allItemsHeight/(float) lc.rbixc);
           viewLayout.ItemsPerColRow = (int) ((float) allItemsHeight/(float) viewLayout.ColCount/viewLayout.CanvasHeight);
           while (viewLayout.ItemsPerColRow > 0)
           {

@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 if (m_listSectors != null)
                     foreach (Sector s in m_listSectors)
                         if (s.m_axisPolar == eventGenerator)
-                            s.rbivg();
+                            s.Dispose();
             if (((dwMsgCode & (uint)ChartMessageCode.Axis_AmpTicksChanged) == (uint)ChartMessageCode.Axis_AmpTicksChanged) ||
                 ((dwMsgCode & (uint)ChartMessageCode.Axis_AmpRangeWillChange) == (uint)ChartMessageCode.Axis_AmpRangeWillChange))
                 if (m_listSectors != null)
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                         s.rbobv();
             if (eventGenerator is Sector &&
                 ((dwMsgCode & (uint)ChartMessageCode.Element_PositionChange) == (uint)ChartMessageCode.Element_PositionChange))
-                ((Sector)eventGenerator).rbivg();
+                ((Sector)eventGenerator).Dispose();
             base.OnPropertyChanged(eventGenerator, caller, dwMsgCode, strDescription);
         }
 
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                                 series2D.m_bVisible = !series2D.m_bVisible;
                             }
 
-                            series2D.rbivg();
+                            series2D.Dispose();
 
                             bExit = true;
                             bKeepLooking = false;
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             double temp;
             // The counter is raised under the shared lock before SetRange and lowered after it, so
             // code reading it sees the range change as in progress for its whole duration.
-            lock (m_Chart.rbizw)
+            lock (m_Chart.m_updateLock)
             { m_Chart.m_iUpdateCount++; }
             // temp is the mouse's relative position between the outer edge (0) and the inner
             // circle (1), so the new range is split around amplitude y in the proportion temp.
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             // The interval is tmpSpan wide whatever temp is, with y placed at fraction (1 - temp)
             // from the lower end.
             axis.SetRange(y - tmpSpan * (1 - temp), y + tmpSpan * temp);
-            lock (m_Chart.rbizw)
+            lock (m_Chart.m_updateLock)
             { m_Chart.m_iUpdateCount--; }
         }
 

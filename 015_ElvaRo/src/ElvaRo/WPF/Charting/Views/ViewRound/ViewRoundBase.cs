@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.CreateZoomPanOptions();
 			if (this.m_Chart!=null)
 			{
-				this.mtwrs(this.m_Chart.m_iClientSizeW, this.m_Chart.m_iClientSizeH);
+				this.mtwrs(this.m_Chart.rbixd, this.m_Chart.rbixc);
 			}
 			else
 			{
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			if (this.m_fillGraph!=null)
 			{
-				this.m_fillGraph.mtuov();
+				this.m_fillGraph.Dispose();
 			}
 			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_contentMask);
 			this.m_contentMask=null;
@@ -384,11 +384,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				if (zoomPanOptions.ZoomOutRectFill!=null)
 				{
-					zoomPanOptions.ZoomOutRectFill.mtuov();
+					zoomPanOptions.ZoomOutRectFill.Dispose();
 				}
 				if (zoomPanOptions.ZoomRectFill!=null)
 				{
-					zoomPanOptions.ZoomRectFill.mtuov();
+					zoomPanOptions.ZoomRectFill.Dispose();
 				}
 			}
 			base.FreeZoomDrawData();
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				this.m_Chart.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 				if (firstAttach)
 				{
-					this.mtwrs(this.m_Chart.m_iClientSizeW, this.m_Chart.m_iClientSizeH);
+					this.mtwrs(this.m_Chart.rbixd, this.m_Chart.rbixc);
 					this.ResetZoom(true);
 				}
 			}
@@ -1870,8 +1870,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					RD_DX::PointFloat[] crossPoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(left, bottom) };
 					RD_DX::PointFloat[] framePoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(left, bottom), new RD_DX::PointFloat(left, top) };
 					this.FreeZoomDrawData();
-					this.mtxmn=this.m_Chart.m_rd.mudwd(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
-					this.mtxmm=this.m_Chart.m_rd.mudwd(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
+					this.mtxmn=this.m_Chart.m_rd.mudwd(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_dashStyle, true, false, true);
+					this.mtxmm=this.m_Chart.m_rd.mudwd(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_dashStyle, true, false, true);
 					this.mtxmk=RD_DX::RectangleRD.Empty;
 					this.mtxml=new RD_DX::RectangleRD(framePoints[0].X, System.Math.Min(crossPoints[0].Y, crossPoints[1].Y), crossPoints[1].X - crossPoints[0].X, System.Math.Abs(crossPoints[1].Y - crossPoints[0].Y));
 				}
@@ -1880,7 +1880,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					global::ElvaRo.RenderingEngine.DrawData.Dispose(this.mtxmm);
 					this.mtxmk=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
 					this.mtxml=RD_DX::RectangleRD.Empty;
-					this.mtxmm=this.m_Chart.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.mtssf(), zoomPanOptions.m_zoomRectLine.mtwja);
+					this.mtxmm=this.m_Chart.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (jjkmx)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.mtssf(), zoomPanOptions.m_zoomRectLine.m_dashStyle);
 				}
 				((IChartNodeInt)this.m_Chart).OnPropertyChanged(this, this, 0u, "");
 				return true;

@@ -85,21 +85,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         public bool Enabled
         {
             get { return m_bEnableSeriesTitleAutoPlacement; }
-            set { m_bEnableSeriesTitleAutoPlacement = value; OnNodeChanged(this, this, 0u, ""); }
+            set { m_bEnableSeriesTitleAutoPlacement = value; OnPropertyChanged(this, this, 0u, ""); }
         }
 
         [Description("Enable crossing point search. Disabling this increases performance, but decreases quality, if data seems to overlap visually.")]
         public bool SearchCrossingPoint
         {
             get { return m_bSearchCrossingPoint; }
-            set { m_bSearchCrossingPoint = value; OnNodeChanged(this, this, 0u, ""); }
+            set { m_bSearchCrossingPoint = value; OnPropertyChanged(this, this, 0u, ""); }
         }
 
         [Description("Enable checking of label overlap with series data. Disabling this increases performance, but decreases quality.")]
         public bool CheckSeriesDataOverlapping
         {
             get { return m_bCheckSeriesDataOverlapping; }
-            set { m_bCheckSeriesDataOverlapping = value; OnNodeChanged(this, this, 0u, ""); }
+            set { m_bCheckSeriesDataOverlapping = value; OnPropertyChanged(this, this, 0u, ""); }
         }
 
         [Description("Maximum number of candidate locations for title. Reducing this would result faster location calculation.")]
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             get { return m_uMaxLocationCandidates; }
             // Zero is ignored, so at least one candidate is always kept. The change notification
             // is still raised.
-            set { if (value > 0) m_uMaxLocationCandidates = value; OnNodeChanged(this, this, 0u, ""); }
+            set { if (value > 0) m_uMaxLocationCandidates = value; OnPropertyChanged(this, this, 0u, ""); }
         }
 
         [Description("Enable auto location with maximum distance calculation. If not applied, speeds things up a bit.")]
@@ -116,14 +116,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             get { return m_bCalculateMaxDistance; }
             // This is the only option setter that also forces a recalculation.
-            set { m_bCalculateMaxDistance = value; m_bRecalculate = true; OnNodeChanged(this, this, 0u, ""); }
+            set { m_bCalculateMaxDistance = value; m_bRecalculate = true; OnPropertyChanged(this, this, 0u, ""); }
         }
 
         [Description("Use series title locations as shown on form. May cause minor overlapping.")]
         public bool UseSeriesTitleLocationsFromForm
         {
             get { return m_bUseSeriesTitleLocationsFromForm; }
-            set { m_bUseSeriesTitleLocationsFromForm = value; OnNodeChanged(this, this, 0u, ""); }
+            set { m_bUseSeriesTitleLocationsFromForm = value; OnPropertyChanged(this, this, 0u, ""); }
         }
 
         #endregion
@@ -1412,7 +1412,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             if (series.m_bIsStepMode)
             {
-                if (series.m_aStepValues != null)
+                if (series.m_aBinPoints != null)
                 {
                     int indexMin = series.FindStepIndex(series.m_axisX.m_dMinimum);
                     int indexMax = series.FindStepIndex(series.m_axisX.m_dMaximum);
@@ -1423,11 +1423,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     int iter = 0;
                     for (int i = indexMin; i <= indexMax; i++)
                     {
-                        locations[iter].X = series.m_axisX.ValueToCoordPx(series.m_aStepValues[i, 0], false, (AxisConversionContext)null);
-                        locations[iter].Y = series.m_axisY.ValueToCoordNonDPI(series.m_aStepValues[i, 1]);
+                        locations[iter].X = series.m_axisX.ValueToCoordPx(series.m_aBinPoints[i, 0], false, (AxisConversionContext)null);
+                        locations[iter].Y = series.m_axisY.ValueToCoordNonDPI(series.m_aBinPoints[i, 1]);
                         iter++;
-                        locations[iter].X = series.m_axisX.ValueToCoordPx(series.m_aStepValues[i, 2], false, (AxisConversionContext)null);
-                        locations[iter].Y = series.m_axisY.ValueToCoordNonDPI(series.m_aStepValues[i, 3]);
+                        locations[iter].X = series.m_axisX.ValueToCoordPx(series.m_aBinPoints[i, 2], false, (AxisConversionContext)null);
+                        locations[iter].Y = series.m_axisY.ValueToCoordNonDPI(series.m_aBinPoints[i, 3]);
                         iter++;
                     }
                     return locations;
@@ -2265,7 +2265,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             if (m_bUseSeriesTitleLocationsFromForm && !Double.IsNaN(lli.m_ptLocation.m_X) && !Double.IsNaN(lli.m_ptLocation.m_Y))
                                 activecoords = new PointFloat(usedAxisX.ValueToCoord(lli.m_ptLocation.m_X, true), usedAxisY.ValueToCoordNonDPI(lli.m_ptLocation.m_Y));
                             else if (title.IsMouseInside)
-                                activecoords = new PointFloat(usedAxisX.ValueToCoord(title.m_ptMousePositionAxisValues.m_X, true), usedAxisY.ValueToCoordNonDPI(title.m_ptMousePositionAxisValues.m_Y));
+                                activecoords = new PointFloat(usedAxisX.ValueToCoord(title.m_pointMouseMoveValuePosition.m_X, true), usedAxisY.ValueToCoordNonDPI(title.m_pointMouseMoveValuePosition.m_Y));
                             else if (lockedTitleBase)
                                 activecoords = new PointFloat(usedAxisX.ValueToCoord(offset.X, true), usedAxisY.ValueToCoordNonDPI(offset.Y));
                         }

@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 return false;
             }
-            if (jjkrh.mttkf(m_chart, false))
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
             {
                 if (m_chart.m_rd != null && m_chart.m_rd.mueaz(m_dd, x, y, ray, m_hitTestPositions, m_hitTestNormals, out distance, out hitPoint, false))
                 {

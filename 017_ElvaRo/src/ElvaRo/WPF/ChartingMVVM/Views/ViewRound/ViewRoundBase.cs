@@ -1,3 +1,4 @@
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
@@ -254,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			if (disposing)
 			{
 				this.FreeDrawData();
-				if (jjkrh.mttkf(this.m_chart, false))
+				if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_chart, false))
 				{
 					this.m_chart.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 				}
@@ -321,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				this.m_fillGraph.mtuov();
 			}
-			jjkrh.mttkg(this.m_contentMask);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(this.m_contentMask);
 			this.m_contentMask=null;
 			this.mtyjd.DisposeAllAndClear<global::ElvaRo.RenderingEngine.DrawData>();
 			base.FreeDrawData();
@@ -399,12 +400,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			// This is true only when moving from no chart to a chart. Only then are the size and
 			// zoom reset, so reparenting between charts keeps the current zoom.
 			bool firstAttach=(parent==null ? false : this.m_chart==null);
-			if (jjkrh.mttkf(this.m_chart, false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_chart, false))
 			{
 				this.m_chart.RenderingEngineChanged-=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 			}
 			bool changed=base.SetSubNodeOwners(parent);
-			if (jjkrh.mttkf(this.m_chart, false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_chart, false))
 			{
 				this.m_chart.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 				if (firstAttach)
@@ -662,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			// size, plus the graph offset and half the graph extent rescaled. Example: graph 800
 			// wide at X offset 0, cursor X 400, factor 2. Relative = 0.5 and scaled = 400, so 400
 			// − 200 + 0 + 800/800·400/2 = 400, which keeps the cursor column fixed.
-			RD_DX::PointFloat center=point - offset + jjkrh.LTC(this.m_rectfMarginArea) / graphSize * scaledSize + jjkrh.SizeToPF(this.m_rectfMarginArea) / graphSize * scaledSize / 2f;
+			RD_DX::PointFloat center=point - offset + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.m_rectfMarginArea) / graphSize * scaledSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.m_rectfMarginArea) / graphSize * scaledSize / 2f;
 			this.ZoomRelative(this.CoordsToUCValue(center, false), factor);
 		}
 
@@ -713,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			RD_DX::PointFloat relative=point / graphSize;
 			RD_DX::PointFloat scaledSize=graphSize / (float)zoomScale;
 			RD_DX::PointFloat offset=relative * scaledSize;
-			RD_DX::PointFloat center=point - offset + jjkrh.LTC(this.m_rectfMarginArea) / graphSize * scaledSize + jjkrh.SizeToPF(this.m_rectfMarginArea) / graphSize * scaledSize / 2f;
+			RD_DX::PointFloat center=point - offset + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.m_rectfMarginArea) / graphSize * scaledSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.m_rectfMarginArea) / graphSize * scaledSize / 2f;
 			this.ZoomAbsolute(this.CoordsToUCValue(center, false), zoomScale);
 		}
 		private void ZoomAbsolute(PointUnitCircle center, double zoomScale)
@@ -749,14 +750,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			MathRoutines.mtwko(ref rect);
 			RD_DX::PointFloat graphSize=this.mtxoc;
-			RD_DX::PointFloat rectSize=jjkrh.SizeToPF(rect);
-			RD_DX::PointFloat center=jjkrh.LTC(rect) + jjkrh.LTC(this.m_rectfMarginArea) / graphSize * rectSize + jjkrh.SizeToPF(this.m_rectfMarginArea) / graphSize * rectSize / 2f;
+			RD_DX::PointFloat rectSize=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(rect);
+			RD_DX::PointFloat center=ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(rect) + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.m_rectfMarginArea) / graphSize * rectSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.m_rectfMarginArea) / graphSize * rectSize / 2f;
 			PointUnitCircle pointUnitCircle=this.CoordsToUCValue(center, false);
-			this.m_chart.mttkl();
+			this.m_chart.BeginUpdateInternal();
 			// The | operator is used so that both the center and the scale are applied, even when
 			// the center does not change.
 			bool changed=this.SetZoomCenter(pointUnitCircle, true) | this.SetZoomScale((float)System.Math.Abs(graphSize.X * this.m_dZoomScale / rect.Width), true);
-			this.m_chart.mttkm(true);
+			this.m_chart.EndUpdateInternal(true);
 			if (changed)
 			{
 				this.HandleViewChanged();
@@ -1840,8 +1841,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.FreeZoomDrawData();
 				RectangleXYF rectangleXYF=new RectangleXYF((float)this.m_ptZoomStart.X, (float)this.m_ptZoomStart.Y, (float)(this.m_ptZoomEnd.X - this.m_ptZoomStart.X), (float)(this.m_ptZoomEnd.Y - this.m_ptZoomStart.Y));
 				this.NormalizeZoomRectangle(ref rectangleXYF);
-				RD_DX::PointFloat topLeft=jjkrh.LTC(rectangleXYF);
-				RD_DX::PointFloat bottomRight=jjkrh.mttja(rectangleXYF);
+				RD_DX::PointFloat topLeft=ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(rectangleXYF);
+				RD_DX::PointFloat bottomRight=ElvaRo.Common.InternalExtensions.InternalExtensions.RBC(rectangleXYF);
 				float left=topLeft.X;
 				float right=bottomRight.X;
 				float top=topLeft.Y;
@@ -1864,8 +1865,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					RD_DX::PointFloat[] crossPoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(left, bottom) };
 					RD_DX::PointFloat[] framePoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(left, bottom), new RD_DX::PointFloat(left, top) };
 					this.FreeZoomDrawData();
-					this.mtxmn=this.m_chart.m_rd.MakeLineDrawData(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
-					this.mtxmm=this.m_chart.m_rd.MakeLineDrawData(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
+					this.mtxmn=this.m_chart.m_rd.MakeLineDrawData(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
+					this.mtxmm=this.m_chart.m_rd.MakeLineDrawData(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.mtwja, true, false, true);
 					this.mtxmk=RD_DX::RectangleRD.Empty;
 					this.mtxml=new RD_DX::RectangleRD(framePoints[0].X, System.Math.Min(crossPoints[0].Y, crossPoints[1].Y), crossPoints[1].X - crossPoints[0].X, System.Math.Abs(crossPoints[1].Y - crossPoints[0].Y));
 				}
@@ -1874,7 +1875,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					global::ElvaRo.RenderingEngine.DrawData.Dispose(this.mtxmm);
 					this.mtxmk=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
 					this.mtxml=RD_DX::RectangleRD.Empty;
-					this.mtxmm=this.m_chart.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, jjkrh.mttmf(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.mtssf(), zoomPanOptions.m_zoomRectLine.mtwja);
+					this.mtxmm=this.m_chart.m_rd.muefp(this.mtxmk, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.mtssf(), zoomPanOptions.m_zoomRectLine.mtwja);
 				}
 				((IChartNodeInt)this.m_chart).ChildPropertyChanged(this, this, 0u, "");
 				return true;
@@ -2381,7 +2382,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		public void ZoomToLabelsArea()
 		{
-			RD_DX::PointFloat padding=jjkrh.mttlg(this.GetZoomPadding());
+			RD_DX::PointFloat padding=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeAsRDPF(this.GetZoomPadding());
 			double zoomScale=(double)System.Math.Min(this.m_rectfMarginArea.Size.Width - padding.X, this.m_rectfMarginArea.Size.Height - padding.Y) / (double)this.m_fDiameterNaturalPx;
 			double radius=this.CalcRadius(zoomScale);
 			RD_DX::PointFloat offset=jjkrh.mttjn(this.m_rectfMarginArea) - jjkrh.mttjn(this.mtxnd);
@@ -2425,7 +2426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			BeforePanningEventHandler handler=this.BeforePanning;
 			if (handler!=null)
 			{
-				BeforePanningRoundEventArgs args = new BeforePanningRoundEventArgs(){Cancel = false,NewValue = NewCenter,OldValue = this.CoordsToUCValue(jjkrh.mttjf(this.DrawingCenter), false)};
+				BeforePanningRoundEventArgs args = new BeforePanningRoundEventArgs(){Cancel = false,NewValue = NewCenter,OldValue = this.CoordsToUCValue(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(this.DrawingCenter), false)};
 				handler(this, args);
 				return args.Cancel;
 			}
@@ -2437,7 +2438,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			PannedEventHandler handler=this.Panned;
 			if (handler!=null)
 			{
-				PannedRoundEventArgs args = new PannedRoundEventArgs(){CancelRendering = false,NewValue = this.CoordsToUCValue(jjkrh.mttjf(this.DrawingCenter), false),OldValue = OldCenter};
+				PannedRoundEventArgs args = new PannedRoundEventArgs(){CancelRendering = false,NewValue = this.CoordsToUCValue(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(this.DrawingCenter), false),OldValue = OldCenter};
 				handler(this, args);
 				return args.CancelRendering;
 			}

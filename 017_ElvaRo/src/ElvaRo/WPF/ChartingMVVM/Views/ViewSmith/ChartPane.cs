@@ -210,7 +210,7 @@ internal class axis_smith_grid
 
         if (this.LineType == axis_smith_grid_line.mtylb)
         {
-            this.EdgePoint = jjkrh.mttjf(this.Owner.Axis.mudbo(new PointDouble(0, this.Value)));
+            this.EdgePoint = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(this.Owner.Axis.mudbo(new PointDouble(0, this.Value)));
             if (cicenter.IsNaN)
             {
                 cicenter = new PointFloat(1, 0);
@@ -334,7 +334,7 @@ internal class axis_smith_grid
             {
                 if (isstartinside == false || isstopinside == false || iscenterinside == false)
                 {
-                    List<PointFloat> intersections = jjkrh.mttjw(area, _tfrom, radius, this.Geometry.mtylc, this.Geometry.mtyle);
+                    List<PointFloat> intersections = ElvaRo.Common.InternalExtensions.InternalExtensions.CircleIntersections(area, _tfrom, radius, this.Geometry.mtylc, this.Geometry.mtyle);
                     if (isstartinside == false || isstopinside == false)
                     {
                         // Without any crossing, an end point outside the area means the whole arc
@@ -404,7 +404,7 @@ internal class axis_smith_grid
     }
     internal axis_smith_grid AddChild(double value, int level)
     {
-        axis_smith_grid child = new axis_smith_grid(Owner, jjkrh.mttkj(this.LineType), this, value, level);
+        axis_smith_grid child = new axis_smith_grid(Owner, ElvaRo.Common.InternalExtensions.InternalExtensions.Inverse(this.LineType), this, value, level);
         AddChild(child);
         return child;
     }
@@ -669,9 +669,9 @@ internal class axis_smith_grid_system
     {
         List<axis_smith_grid> gridLines = new List<axis_smith_grid>();
 
-        if (ExtraLines[jjkrh.mttki(lineType)] != null)
+        if (ExtraLines[ElvaRo.Common.InternalExtensions.InternalExtensions.Int(lineType)] != null)
         {
-            foreach (var customLine in ExtraLines[jjkrh.mttki(lineType)])
+            foreach (var customLine in ExtraLines[ElvaRo.Common.InternalExtensions.InternalExtensions.Int(lineType)])
             {
                 var line = new axis_smith_grid(this, lineType, null, Axis.NormImg(customLine.Value));
 
@@ -696,7 +696,7 @@ internal class axis_smith_grid_system
 
     internal void Register(axis_smith_grid line)
     {
-        this.Lines[jjkrh.mttki(line.LineType)].Add(line);
+        this.Lines[ElvaRo.Common.InternalExtensions.InternalExtensions.Int(line.LineType)].Add(line);
     }
     internal void Arrange(RectangleRD area)
     {
@@ -776,7 +776,7 @@ internal class axis_smith_grid_system
                 int _v = this.Lines[l].Count - 1;
                 var cur_wi = this.Lines[l][_v];
 
-                List<axis_smith_grid> wis = this.Lines[jjkrh.mttkh(cur_wi.LineType)];
+                List<axis_smith_grid> wis = this.Lines[ElvaRo.Common.InternalExtensions.InternalExtensions.InverseInt(cur_wi.LineType)];
                 int i = 0;
 
                 axis_smith_grid wii = null;
@@ -789,7 +789,7 @@ internal class axis_smith_grid_system
                 {
                     wii = wis[i];
 
-                    p_grid = jjkrh.mttjf(wii.GetCoordAtValue(nOrigin)); //grid pozicija
+                    p_grid = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(wii.GetCoordAtValue(nOrigin)); //grid pozicija
                     if (wii.Parent == null)
                     {
                         break;
@@ -813,7 +813,7 @@ internal class axis_smith_grid_system
                         min = this.m_gridSpacing / this.m_spacingDivisor * 0.5 - this.m_spacingMargin;
                     }
 
-                    PointFloat p_dom = jjkrh.mttjf(cur_wi.GetCoordAtValue(wii.Value)); //domaca pozicija
+                    PointFloat p_dom = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(cur_wi.GetCoordAtValue(wii.Value)); //domaca pozicija
                     if (p_grid.mtsmw(p_dom) < min)
                     {
                         break;
@@ -821,11 +821,11 @@ internal class axis_smith_grid_system
                 }
 
                 // index to value
-                ChartPointFloat p_grid_round = jjkrh.mttjf(p_grid);
+                ChartPointFloat p_grid_round = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(p_grid);
                 this.Axis.m_View.CoordsToUCValue(ref p_grid_round, false);
 
-                var _new = new axis_smith_grid(this, jjkrh.mttkj(wii.LineType), wii, nOrigin, c_main_label);
-                _new.AnchorPoint = jjkrh.mttjf(p_grid_round);
+                var _new = new axis_smith_grid(this, ElvaRo.Common.InternalExtensions.InternalExtensions.Inverse(wii.LineType), wii, nOrigin, c_main_label);
+                _new.AnchorPoint = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(p_grid_round);
                 _new.Title = title;
 
                 // A child of a line of the first kind also gets a mirrored twin. The new line must
@@ -871,7 +871,7 @@ internal class axis_smith_grid_system
 
         PointFloat offsetPosition = this.Axis.m_View.UCValueToCoord(lastResistance.EdgePoint, false) + direction;
 
-        double offsetValue = this.Axis.NormImg(this.Axis.CoordToValue(jjkrh.mttjf(offsetPosition), false).ImgValue);
+        double offsetValue = this.Axis.NormImg(this.Axis.CoordToValue(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(offsetPosition), false).ImgValue);
         next = Math.Max(next, offsetValue);
         return next;
     }

@@ -1,0 +1,35 @@
+using System;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// Change flags that chart nodes pass to InvalidateChart (declared nowhere in this flavour; the
+	/// values as in 016's copy of the enum). Data and Layout carry the bits that the round views'
+	/// ChildPropertyChanged tests; Default is the plain redraw of the parameterless InvalidateChart(),
+	/// which 016's Light3D and Material3D call where this flavour's pass Default.
+	/// </summary>
+	[Flags]
+	internal enum InvalidateChartFlags : uint
+	{
+		/// <summary>
+		/// A plain redraw.
+		/// </summary>
+		NoFlags = 0,
+		/// <summary>
+		/// The flags of InvalidateChart() with no arguments: a plain redraw.
+		/// </summary>
+		Default = NoFlags,
+		/// <summary>
+		/// Axis data changed: draw data of the axis and of the items bound to it is rebuilt.
+		/// </summary>
+		Data = 128,
+		/// <summary>
+		/// Axis range or layout changed: all draw data of the view is rebuilt.
+		/// </summary>
+		Layout = 1024,
+		/// <summary>
+		/// An event handler asked to skip rendering for this change.
+		/// </summary>
+		CancelRendering = 32768,
+	}
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+
+namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
+{
+	/// <summary>
+	/// Layout of an XY legend box for one frame, held in LegendBoxXY.m_layoutResult: the layout
+	/// calculator fills it (position, size, rows and columns, title and scale positions, the series
+	/// and intensity layers shown), the chart's legend drawing and the MVVM docking read it.
+	/// Declared nowhere in this flavour; the members are those that its callers set and read.
+	/// </summary>
+	internal struct LegendBoxXYLayoutResult
+	{
+		internal int m_iX;
+		internal int m_iY;
+		internal int Width;
+		internal int Height;
+		/// <summary> Space between the border and the items. </summary>
+		internal int m_iTitlesMargin;
+		internal int m_iRowCount;
+		internal int m_iRowHeight;
+		internal int m_iColumnCount;
+		internal int m_iColumnWidth;
+		internal int m_iTitleTextHeight;
+		internal int m_iTitleLineCount;
+		internal int m_iMinCategoryWidth;
+		internal int m_iTitleSizeDim2;
+		internal RectangleRD m_rectCaptionFreeformLines, m_rectCaptionPointLines, m_rectCaptionSampleData,
+			m_rectCaptionSampleDataBlocks, m_rectCaptionConstantLines, m_rectCaptionBars, m_rectCaptionBands,
+			m_rectCaptionAreas, m_rectCaptionHighLows, m_rectCaptionIntensityGrids, m_rectCaptionIntensityMeshes,
+			m_rectCaptionPolygons, m_rectCaptionStock, m_rectCaptionLineCollections, m_rectCaptionPersistenceLayers;
+		internal SharedFont m_fontCategory;
+		internal SharedFont m_fontSeriesTitle;
+		internal PointInt m_ptTitlePos;
+		internal PointInt m_ptScalePos;
+		internal PointInt m_ptTextsPos;
+		internal IList<SeriesBaseXY> m_listSeries;
+		internal List<object> m_listIntensityLayers;
+	}
+}
