@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			// A failed axis check throws instead of returning, unlike the null-axis cases below.
-			if ( !m_viewXY.anapy( series ) )
+			if ( !m_viewXY.CheckAndUpdateSeriesXAxis( series ) )
 			{
 				throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77614), false );
 			}
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 
-			if ( !m_viewXY.anapz( series ) )
+			if ( !m_viewXY.CheckAndUpdateSeriesYAxis( series ) )
 			{
 				throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77676), false );
 			}
@@ -1023,11 +1023,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 
-			if ( !m_viewXY.anapy( series ) )
+			if ( !m_viewXY.CheckAndUpdateSeriesXAxis( series ) )
 			{
 				throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(76963), false );
 			}
-			if ( !m_viewXY.anapz( series ) )
+			if ( !m_viewXY.CheckAndUpdateSeriesYAxis( series ) )
 			{
 				throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77037), false );
 			}

@@ -237,12 +237,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 				series.SetSubNodeOwners(m_viewXY);
 			}
 
-			if (!m_viewXY.anapy(series))
+			if (!m_viewXY.CheckAndUpdateSeriesXAxis(series))
 			{
 				throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(75807));
 			}
 
-			if (!m_viewXY.anapz(series))
+			if (!m_viewXY.CheckAndUpdateSeriesYAxis(series))
 			{
 				throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(75841));
 			}

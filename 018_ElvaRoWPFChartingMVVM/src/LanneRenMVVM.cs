@@ -72,11 +72,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // instead.
                             if (currentSeries.m_iAssignXAxisIndex >= 0 && currentSeries.m_iAssignYAxisIndex >= 0)
                             {
-                                if (!m_viewXY.anapy(currentSeries))
+                                if (!m_viewXY.CheckAndUpdateSeriesXAxis(currentSeries))
                                 {
                                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(78679));
                                 }
-                                if (!m_viewXY.anapz(currentSeries))
+                                if (!m_viewXY.CheckAndUpdateSeriesYAxis(currentSeries))
                                 {
                                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(77974));
                                 }

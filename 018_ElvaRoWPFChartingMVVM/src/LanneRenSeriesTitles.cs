@@ -54,11 +54,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Only visible series are checked. A throw here abandons every text
                             // collected so far, because the lists are drawn only after both loops
                             // finish.
-                            if (!m_viewXY.anapy(series))
+                            if (!m_viewXY.CheckAndUpdateSeriesXAxis(series))
                             {
                                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(75531), false);
                             }
-                            if (!m_viewXY.anapz(series))
+                            if (!m_viewXY.CheckAndUpdateSeriesYAxis(series))
                             {
                                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(75594), false);
                             }

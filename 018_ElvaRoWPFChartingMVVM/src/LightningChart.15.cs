@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					line.SetSubNodeOwners(m_viewXY);
 				}
-				if (!m_viewXY.anapy(line))
+				if (!m_viewXY.CheckAndUpdateSeriesXAxis(line))
 				{
 					throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(76376), false);
 				}
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					continue;
 				}
-				if (!m_viewXY.anapz(line))
+				if (!m_viewXY.CheckAndUpdateSeriesYAxis(line))
 				{
 					throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(76702), false);
 				}

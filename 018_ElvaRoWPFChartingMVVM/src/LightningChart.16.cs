@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
               if (oBand.m_enumBinding == AxisBinding.XAxis &&
 
-                  !(m_viewXY.anapy((SeriesBaseXY)oBand)))
+                  !(m_viewXY.CheckAndUpdateSeriesXAxis((SeriesBaseXY)oBand)))
               {
                 // Restore before throwing so a failed pass leaves width and margins as they were
                 // on entry.
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Check that the band is associated with a valid Y axis
                 if (oBand.m_enumBinding == AxisBinding.YAxis &&
 
-                    !(m_viewXY.anapz((SeriesBaseXY)oBand)))
+                    !(m_viewXY.CheckAndUpdateSeriesYAxis((SeriesBaseXY)oBand)))
                 {
                   m_iClientSizeW = iWidthBackup;
                   m_iMarginLeft = iMarginLeftBackup;

@@ -73,11 +73,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     // A series whose X or Y axis index does not resolve in this view stops
                     // rendering with a ChartException, not a logged message.
-                    if (!m_viewXY.anapy((ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY)series))
+                    if (!m_viewXY.CheckAndUpdateSeriesXAxis((ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY)series))
                     {
                         throw new ChartException((object)this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74889), false);
                     }
-                    if (!m_viewXY.anapz((ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY)series))
+                    if (!m_viewXY.CheckAndUpdateSeriesYAxis((ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY)series))
                     {
                         throw new ChartException((object)this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74955), false);
                     }
@@ -748,11 +748,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 series.SetSubNodeOwners(m_viewXY);
             }
-            if (!m_viewXY.anapy(series))
+            if (!m_viewXY.CheckAndUpdateSeriesXAxis(series))
             {
                 throw new ChartException((object)this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74805), false);
             }
-            if (!m_viewXY.anapz(series))
+            if (!m_viewXY.CheckAndUpdateSeriesYAxis(series))
             {
                 throw new ChartException((object)this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74873), false);
             }

@@ -65,13 +65,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     series.SetSubNodeOwners(m_viewXY);
                 }
-                if (!m_viewXY.anapy((SeriesBaseXY)series))
+                if (!m_viewXY.CheckAndUpdateSeriesXAxis((SeriesBaseXY)series))
                 {
                     // A series that fails either check throws, and the remaining series of this
                     // axis are not drawn.
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74432), false);
                 }
-                if (!m_viewXY.anapz((SeriesBaseXY)series))
+                if (!m_viewXY.CheckAndUpdateSeriesYAxis((SeriesBaseXY)series))
                 {
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74240), false);
                 }

@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         barSeries?.SetSubNodeOwners(m_viewXY);
                         // A visible series that fails this check throws and aborts the whole
                         // render, so series after it are not drawn.
-                        if (!m_viewXY.anapy(barSeries))
+                        if (!m_viewXY.CheckAndUpdateSeriesXAxis(barSeries))
                         {
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(74304), false);
                         }
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (barSeries.m_axisX == xAxis)
                         {
                             // Checked only for series bound to this X axis.
-                            if (!m_viewXY.anapz(barSeries))
+                            if (!m_viewXY.CheckAndUpdateSeriesYAxis(barSeries))
                             {
                                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(74630), false);
                             }

@@ -59,11 +59,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // The series' X axis is validated before it is compared with axisX.
                             // The Y axis is checked only for series on this X axis. Either failure
                             // throws.
-                            if (!m_viewXY.anapy(series))
+                            if (!m_viewXY.CheckAndUpdateSeriesXAxis(series))
                                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74692), false);
                             if (series.m_axisX == axisX)
                             {
-                                if (!m_viewXY.anapz(series))
+                                if (!m_viewXY.CheckAndUpdateSeriesYAxis(series))
                                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(74527), false);
                                 if (series.m_axisY == yAxis)
                                 {

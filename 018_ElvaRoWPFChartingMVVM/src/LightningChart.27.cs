@@ -27,11 +27,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						}
 						// This check runs for every visible line. The anapz check below runs only
 						// for lines on this x axis.
-						if (!m_viewXY.anapy(line)) {
+						if (!m_viewXY.CheckAndUpdateSeriesXAxis(line)) {
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(74578), false);
 						}
 						if (line.m_axisX == xAxis) {
-							if (!m_viewXY.anapz(line)) {
+							if (!m_viewXY.CheckAndUpdateSeriesYAxis(line)) {
 								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(73872), false);
 							}
 							// Behind lines draw only in layer 0 and the rest only in layer
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						if (band.m_axisX == null && band.m_enumBinding == AxisBinding.XAxis || band.m_axisY == null && band.m_enumBinding == AxisBinding.YAxis) {
 							band.SetSubNodeOwners(m_viewXY);
 						}
-						if (band.m_enumBinding == AxisBinding.XAxis && !m_viewXY.anapy(band)) {
+						if (band.m_enumBinding == AxisBinding.XAxis && !m_viewXY.CheckAndUpdateSeriesXAxis(band)) {
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(73942), false);
 						}
 						// Begin and end are ordered only for the range tests. Drawing below uses
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 								continue;
 							}
 						}
-						if (band.m_enumBinding == AxisBinding.YAxis && !m_viewXY.anapz(band)) {
+						if (band.m_enumBinding == AxisBinding.YAxis && !m_viewXY.CheckAndUpdateSeriesYAxis(band)) {
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(73973), false);
 						}
 						Axes.AxisY yAxis = band.m_axisY;

@@ -365,14 +365,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     // Check axes validity
-                    if (!this.m_viewXY.anapy(ser))
+                    if (!this.m_viewXY.CheckAndUpdateSeriesXAxis(ser))
                     {
                         // An invalid axis index stops the whole rendering with a ChartException
                         // instead of skipping the series.
                         throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
                         tastd.anfys(73786), false);
                     }
-                    if (!this.m_viewXY.anapz(ser))
+                    if (!this.m_viewXY.CheckAndUpdateSeriesYAxis(ser))
                     {
                         throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
                         tastd.anfys(73828), false);
@@ -1007,14 +1007,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     continue;
                 }
                 // Check axes validity
-                if (!m_viewXY.anapy(col))
+                if (!m_viewXY.CheckAndUpdateSeriesXAxis(col))
                 {
                     // The axis check runs before the visibility check, so an invalid index throws
                     // even for a hidden collection.
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
                     tastd.anfys(74150), false);
                 }
-                if (!m_viewXY.anapz(col))
+                if (!m_viewXY.CheckAndUpdateSeriesYAxis(col))
                 {
                     throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
                     tastd.anfys(74209), false);

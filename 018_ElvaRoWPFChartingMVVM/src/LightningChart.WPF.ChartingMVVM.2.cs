@@ -271,11 +271,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if ((series.m_iAssignXAxisIndex >= 0) && (series.m_iAssignYAxisIndex >= 0))
                     {
                         if (!series.ancws(m_viewXY)) { series.SetSubNodeOwners(m_viewXY); }
-                        if (!m_viewXY.anapy(series))
+                        if (!m_viewXY.CheckAndUpdateSeriesXAxis(series))
                         {
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(77418));
                         }
-                        if (!m_viewXY.anapz(series))
+                        if (!m_viewXY.CheckAndUpdateSeriesYAxis(series))
                         {
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(77780));
                         }

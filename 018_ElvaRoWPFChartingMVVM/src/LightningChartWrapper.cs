@@ -72,14 +72,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         // This check runs for every visible series, including those bound to
                         // another X axis, so a bad index on any of them throws.
-                        if (m_viewXY.anapy(serie) == false)
+                        if (m_viewXY.CheckAndUpdateSeriesXAxis(serie) == false)
                         {
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
                                 StringTable.ChartExceptionInvalidAxisIndexForSeries, false);
                         }
                         if (serie.m_axisX == axisX)
                         {
-                            if (m_viewXY.anapz(serie) == false)
+                            if (m_viewXY.CheckAndUpdateSeriesYAxis(serie) == false)
                             {
                                 throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
                                     StringTable.ChartExceptionInvalidAxisIndexForSeries, false);

@@ -52,7 +52,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 	        Axis,
 	        Circle,
 	        ScaleNib,
-	        Title
+	        Title,
+	        ScaleNibMax
 	    }
 
 	    #endregion
@@ -458,10 +459,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_title = new ElvaRo.WinForms.Charting.Titles.RoundAxisTitle(this, tcwyr.hjswb);
 			m_title.m_strTitleText = "Axis";
 			m_title.m_dAngle = 0;
-			ChartTools.cyjff(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
+			ChartTools.AssignColorUI(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
 			// The title colour is derived from the default title colour with a dark tint applied.
 			Color cl=tcwxo.hqdsy(m_title.m_color.vhurk(ColorRD.FromArgb(200, 0, 0, 0), 50));
-			ChartTools.cyjff(ref m_title.m_colorUI,cl, ref m_title.m_color);
+			ChartTools.AssignColorUI(ref m_title.m_colorUI,cl, ref m_title.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -508,7 +509,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_gridOptionsAngular = new GridOptionsAngular(this);
 			// The default grid colour is the major tick colour at one third of its alpha.
 			Color cl = tcwxo.hqdsy(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick.A/3, DefaultColors.AxisMajorDivTick.R, DefaultColors.AxisMajorDivTick.G, DefaultColors.AxisMajorDivTick.B));
-			ChartTools.cyjff(ref m_gridOptionsAngular.m_colorUI, cl, ref m_gridOptionsAngular.m_color);
+			ChartTools.AssignColorUI(ref m_gridOptionsAngular.m_colorUI, cl, ref m_gridOptionsAngular.m_color);
 			m_gridOptionsAngular.m_enumPattern = LinePattern.Solid;
 		}
 		#endregion

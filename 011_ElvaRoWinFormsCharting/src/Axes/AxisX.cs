@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_units.m_strTitleText = gtbbp.ljpln(50923);
             m_units.m_dAngle = 0.0;
             m_units.m_bVisible = false;
-            ChartTools.cyjff(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
+            ChartTools.AssignColorUI(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
             m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
             m_units.m_enumHorizAlign = XAxisTitleAlignmentHorizontal.Right;            
@@ -642,7 +642,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 // DIP coordinates are scaled to device pixels first, because all stored geometry
                 // is in pixels.
-                xCoord = (int)(xCoord * m_Chart.oapfa);
+                xCoord = (int)(xCoord * m_Chart.m_fDPIXCoeff);
             }
             int areaLeft = m_Chart.m_viewXY.m_iMarginLeft;
             int areaRight = m_Chart.lmtct - m_Chart.m_viewXY.m_iMarginRight;
@@ -879,11 +879,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return false;
             }
 
-            if (m_Chart.oapfa != 1.0f && UseDIP)
+            if (m_Chart.m_fDPIXCoeff != 1.0f && UseDIP)
             {
                 xCoords = (int[])xCoords.Clone();
                 int pCount = xCoords.Length;
-                var DIP = m_Chart.oapfa;
+                var DIP = m_Chart.m_fDPIXCoeff;
 
                 Parallel.For(0, pCount, new ParallelOptions { MaxDegreeOfParallelism = Environment.ProcessorCount }, i =>
                 {
@@ -1149,7 +1149,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                             Lcal area = m_measureInfo.vumsz[i];
                             // Looks for the segment that starts right after this break; the
                             // segment before it is the one the break's gap follows.
-                            if ((0 <= area.oqois) && (area.oqois == scaleBreak.nvkwh))
+                            if ((0 <= area.oqois) && (area.oqois == scaleBreak.m_iIndex))
                             {
                                 idx = i - 1;
                                 break;
@@ -1326,7 +1326,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 }
                                 else
                                 {
-                                    coords[i] /= m_Chart.oapfa;
+                                    coords[i] /= m_Chart.m_fDPIXCoeff;
                                     break;
                                 }
                             }
@@ -1357,7 +1357,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         }
                         if (UseDIP)
                         {
-                            coords[j] /= m_Chart.oapfa;
+                            coords[j] /= m_Chart.m_fDPIXCoeff;
                         }
                     }
                 }
@@ -1382,7 +1382,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 }
                                 else
                                 {
-                                    coords[k] /= m_Chart.oapfa;
+                                    coords[k] /= m_Chart.m_fDPIXCoeff;
                                     break;
                                 }
                             }
@@ -1407,7 +1407,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         }
                         if (UseDIP)
                         {
-                            coords[l] /= m_Chart.oapfa;
+                            coords[l] /= m_Chart.m_fDPIXCoeff;
                         }
                     }
                 }
@@ -1853,7 +1853,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 for (int index = ((m_Chart.m_viewXY.m_listChartEventMarkers != null) ? m_Chart.m_viewXY.m_listChartEventMarkers.Count : 0) - 1; index >= 0; index--)
                 {
                     ChartEventMarker chartEventMarker = m_Chart.m_viewXY.m_listChartEventMarkers[index];
-                    if (chartEventMarker.natkp == this && chartEventMarker.m_dXValue < minValue)
+                    if (chartEventMarker.m_axisX == this && chartEventMarker.m_dXValue < minValue)
                     {
                         m_Chart.m_viewXY.m_listChartEventMarkers[index].Dispose();
                         m_Chart.m_viewXY.m_listChartEventMarkers.RemoveAt(index);
@@ -2281,14 +2281,14 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             if (m_title != null && m_title.m_bVisible)
             {
-                if (m_title.nvjuc < 0f)
+                if (m_title.m_fCachedSize < 0f)
                 {
-                    m_title.nvjuc = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.nvjet, m_title.m_dAngle, sizeCalculation).Height;
+                    m_title.m_fCachedSize = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, sizeCalculation).Height;
                     // The title gets extra padding that grows with the log of its font size.
-                    m_title.nvjud = (float)Math.Log(m_title.nvjet.Size, 10.0) * 5f;
-                    m_title.nvjuc += m_title.nvjud;
+                    m_title.m_fLayoutValue = (float)Math.Log(m_title.m_font.Size, 10.0) * 5f;
+                    m_title.m_fCachedSize += m_title.m_fLayoutValue;
                 }
-                m_titleSize = m_title.nvjuc;
+                m_titleSize = m_title.m_fCachedSize;
             }
             else
             {
@@ -2296,11 +2296,11 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             if (m_units != null && m_units.m_bVisible)
             {
-                if (m_units.nvjuc < 0f)
+                if (m_units.m_fCachedSize < 0f)
                 {
-                    m_units.nvjuc = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.nvjet, m_units.m_dAngle, sizeCalculation).Height;
+                    m_units.m_fCachedSize = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, sizeCalculation).Height;
                 }
-                m_unitsSize = m_units.nvjuc;
+                m_unitsSize = m_units.m_fCachedSize;
             }
             else
             {
@@ -2380,22 +2380,22 @@ namespace ElvaRo.WinForms.Charting.Axes
                         bool outermost = (((axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.AllTop || axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.AllBottom) && axisIndex == 0) || (axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.TopThenBottom && axisIndex == 0 || axisLayout.m_XAxisAutoPlacement == XAxisAutoPlacement.BottomThenTop && axisIndex == 1));
                         if (m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Top)
                         {
-                            size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.nvjuc);
+                            size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.m_fCachedSize);
                         }
                         else if (m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Center)
                         {
                             if (outermost)
                             {
-                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.nvjuc / 2f);
+                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.m_fCachedSize / 2f);
                             }
                             else
                             {
-                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.nvjuc);
+                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.m_fCachedSize);
                             }
                         }
                         else if (m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom && !outermost)
                         {
-                            size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.nvjuc);
+                            size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.m_fCachedSize);
                         }
                     }
                     else
@@ -2405,23 +2405,23 @@ namespace ElvaRo.WinForms.Charting.Axes
                         {
                             if (!outermost)
                             {
-                                size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.nvjuc);
+                                size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.m_fCachedSize);
                             }
                         }
                         else if (m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Center)
                         {
                             if (outermost)
                             {
-                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.nvjuc / 2f);
+                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.m_fCachedSize / 2f);
                             }
                             else
                             {
-                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.nvjuc);
+                                size = Math.Max(size, majorTickLength + m_dLabelTickGap + m_title.m_fCachedSize);
                             }
                         }
                         else if (m_title.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
                         {
-                            size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.nvjuc);
+                            size = Math.Max(size, m_title.m_iDistanceFromAxis + m_title.m_fCachedSize);
                         }
                     }
                 }
@@ -2530,7 +2530,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else
             {
-                if (m_bCustomTicksEnabled && 0 < nvkrk.Count)
+                if (m_bCustomTicksEnabled && 0 < m_listSortedCustomAxisTicks.Count)
                 {
                     List<CustomAxisTick> listCustomTicks = m_listSortedCustomTicks;
                     int customTicksCount = listCustomTicks.Count;
@@ -2614,19 +2614,19 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             if (m_bZoomingEnabled)
             {
-                svngc();
+                TouchZoomStart();
                 if (HasScales())
                 {
-                    float coord = ValueToCoordF(nvkvd, true, null);
-                    nvkvg = Math.Abs(coord - panCurrentPoint.X) < Math.Abs(coord - panStartPoint.X);
-                    nvkvh = CoordToBeginAxisValue((int)panStartPoint.X);
-                    nvkvi = CoordToBeginAxisValue((int)panCurrentPoint.X);
+                    float coord = ValueToCoordF(m_dStoredMin, true, null);
+                    navcy = Math.Abs(coord - panCurrentPoint.X) < Math.Abs(coord - panStartPoint.X);
+                    m_dTouchV1 = CoordToBeginAxisValue((int)panStartPoint.X);
+                    m_dTouchV2 = CoordToBeginAxisValue((int)panCurrentPoint.X);
                     return;
                 }
-                float coord2 = ValueToCoordF(nvkvd, false, null);
-                nvkvg = Math.Abs(coord2 - panCurrentPoint.X) < Math.Abs(coord2 - panStartPoint.X);
-                CoordToValuePx((int)panStartPoint.X, out nvkvh, false);
-                CoordToValuePx((int)panCurrentPoint.X, out nvkvi, false);
+                float coord2 = ValueToCoordF(m_dStoredMin, false, null);
+                navcy = Math.Abs(coord2 - panCurrentPoint.X) < Math.Abs(coord2 - panStartPoint.X);
+                CoordToValuePx((int)panStartPoint.X, out m_dTouchV1, false);
+                CoordToValuePx((int)panCurrentPoint.X, out m_dTouchV2, false);
             }
         }
 
@@ -2639,11 +2639,11 @@ namespace ElvaRo.WinForms.Charting.Axes
                 double range;
                 if (m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
                 {
-                    range = nvkve - nvkvd;
+                    range = m_dStoredMax - m_dStoredMin;
                 }
                 else
                 {
-                    range = Math.Log(nvkve, m_dLogBase) - Math.Log(nvkvd, m_dLogBase);
+                    range = Math.Log(m_dStoredMax, m_dLogBase) - Math.Log(m_dStoredMin, m_dLogBase);
                 }
                 double panLength = Math.Abs(panStartPoint.X - panCurrentPoint.X);
                 double zoomLength = Math.Abs(zoomRectStartPoint.X - zoomRectEndpoint.X);
@@ -2664,28 +2664,28 @@ namespace ElvaRo.WinForms.Charting.Axes
                     if (m_bReversed)
                     {
                         double rightEdge = m_Chart.lmtct - viewXY.m_iMarginRight - 1.0;
-                        if (nvkvg)
+                        if (navcy)
                         {
-                            m_dZoomTo = (panCurrentPoint.X - rightEdge + pixelsPerValue * nvkvi) / pixelsPerValue;
+                            m_dBeforeZoomMin = (panCurrentPoint.X - rightEdge + pixelsPerValue * m_dTouchV2) / pixelsPerValue;
                         }
                         else
                         {
-                            m_dZoomTo = (panStartPoint.X - rightEdge + pixelsPerValue * nvkvh) / pixelsPerValue;
+                            m_dBeforeZoomMin = (panStartPoint.X - rightEdge + pixelsPerValue * m_dTouchV1) / pixelsPerValue;
                         }
                     }
                     else
                     {
                         double leftEdge = viewXY.m_iMarginLeft + 1.0;
-                        if (nvkvg)
+                        if (navcy)
                         {
-                            m_dZoomTo = (leftEdge + pixelsPerValue * nvkvi - panCurrentPoint.X) / pixelsPerValue;
+                            m_dBeforeZoomMin = (leftEdge + pixelsPerValue * m_dTouchV2 - panCurrentPoint.X) / pixelsPerValue;
                         }
                         else
                         {
-                            m_dZoomTo = (leftEdge + pixelsPerValue * nvkvh - panStartPoint.X) / pixelsPerValue;
+                            m_dBeforeZoomMin = (leftEdge + pixelsPerValue * m_dTouchV1 - panStartPoint.X) / pixelsPerValue;
                         }
                     }
-                    m_dZoomFrom = m_dZoomTo + newRange;
+                    m_dBeforeZoomMax = m_dBeforeZoomMin + newRange;
                 }
                 else
                 {
@@ -2693,38 +2693,38 @@ namespace ElvaRo.WinForms.Charting.Axes
                     if (m_bReversed)
                     {
                         double rightEdge = m_Chart.lmtct - viewXY.m_iMarginRight - 1.0;
-                        if (nvkvg)
+                        if (navcy)
                         {
-                            logMin = newRange * (panCurrentPoint.X - rightEdge + widthPx * Math.Log(nvkvi, m_dLogBase) / newRange) / widthPx;
+                            logMin = newRange * (panCurrentPoint.X - rightEdge + widthPx * Math.Log(m_dTouchV2, m_dLogBase) / newRange) / widthPx;
                         }
                         else
                         {
-                            logMin = newRange * (panStartPoint.X - rightEdge + widthPx * Math.Log(nvkvh, m_dLogBase) / newRange) / widthPx;
+                            logMin = newRange * (panStartPoint.X - rightEdge + widthPx * Math.Log(m_dTouchV1, m_dLogBase) / newRange) / widthPx;
                         }
                     }
                     else
                     {
                         double leftEdge = viewXY.m_iMarginLeft + 1.0;
-                        if (nvkvg)
+                        if (navcy)
                         {
-                            logMin = newRange * (panCurrentPoint.X - leftEdge - widthPx * Math.Log(nvkvi, m_dLogBase) / newRange) / (0.0 - widthPx);
+                            logMin = newRange * (panCurrentPoint.X - leftEdge - widthPx * Math.Log(m_dTouchV2, m_dLogBase) / newRange) / (0.0 - widthPx);
                         }
                         else
                         {
-                            logMin = newRange * (panStartPoint.X - leftEdge - widthPx * Math.Log(nvkvh, m_dLogBase) / newRange) / (0.0 - widthPx);
+                            logMin = newRange * (panStartPoint.X - leftEdge - widthPx * Math.Log(m_dTouchV1, m_dLogBase) / newRange) / (0.0 - widthPx);
                         }
                     }
-                    m_dZoomTo = Math.Pow(m_dLogBase, logMin);
-                    m_dZoomFrom = Math.Pow(m_dLogBase, m_dLogMinimum + newRange);
+                    m_dBeforeZoomMin = Math.Pow(m_dLogBase, logMin);
+                    m_dBeforeZoomMax = Math.Pow(m_dLogBase, m_dLogMinimum + newRange);
                 }
                 // A reversed or empty result is widened by the minimum range.
-                if (m_dZoomFrom <= m_dZoomTo)
+                if (m_dBeforeZoomMax <= m_dBeforeZoomMin)
                 {
-                    m_dZoomFrom = m_dZoomTo + cdMinRange;
+                    m_dBeforeZoomMax = m_dBeforeZoomMin + cdMinRange;
                 }
-                if (m_dZoomFrom == m_dZoomTo)
+                if (m_dBeforeZoomMax == m_dBeforeZoomMin)
                 {
-                    AxisBase.rimxj(ref m_dZoomTo, ref m_dZoomFrom, true);
+                    AxisBase.FixMinMaxValues(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
                 }
             }
         }
@@ -2819,7 +2819,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else
                 {
-                    List<CustomAxisTick> gridList = nvkrj;
+                    List<CustomAxisTick> gridList = m_listSortedCustomGrids;
                     int count2 = gridList.Count;
                     lengths = new double[count2];
                     double[] values2 = new double[count2];
@@ -3241,8 +3241,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 bool insideAtBegin = false;
                 bool insideAtEnd = false;
-                float gap = extraScaleBreaks[i].hxmxe(axisMin, out insideAtBegin);
-                float gap2 = extraScaleBreaks[i].hxmxf(axisMax, out insideAtEnd);
+                float gap = extraScaleBreaks[i].GetRemainingGap(axisMin, out insideAtBegin);
+                float gap2 = extraScaleBreaks[i].GetPassedGap(axisMax, out insideAtEnd);
                 if (m_bReversed)
                 {
                     if (scaleBreakEndGap < gap)
@@ -3265,7 +3265,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         scaleBreakEndGap = gap2;
                     }
                 }
-                if (extraScaleBreaks[i].hxmxd(axisMin, axisMax) && !insideAtBegin && !insideAtEnd)
+                if (extraScaleBreaks[i].IsWithin(axisMin, axisMax) && !insideAtBegin && !insideAtEnd)
                 {
                     gaps += (float)extraScaleBreaks[i].m_dGap;
                 }
@@ -3308,7 +3308,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 Lcal item2 = new Lcal();
                 if (value < dBegin)
                 {
-                    item2.oqois = scaleBreak.nvkwh;
+                    item2.oqois = scaleBreak.m_iIndex;
                     item2.oqoio = value;
                     item2.oqoip = dBegin;
                     item2.oqoiq = nnmeo(item2.oqoio);
@@ -3337,7 +3337,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     dBegin = scaleBreak.m_dBegin;
                     double dEnd = scaleBreak.m_dEnd;
                     item2 = new Lcal();
-                    item2.oqois = scaleBreak.nvkwh;
+                    item2.oqois = scaleBreak.m_iIndex;
                     item2.oqoio = value;
                     item2.oqoiq = nnmeo(item2.oqoio);
                     if (dEnd <= axisMaxX)
@@ -3345,7 +3345,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         item2.oqoip = dBegin;
                         item2.oqoir = nnmeo(item2.oqoip);
                         lineOfSight = lineOfSight + (dBegin - value);
-                        divisionGap = divisionGap + m_listScaleBreaks[scaleBreak.nvkwh].m_dGap;
+                        divisionGap = divisionGap + m_listScaleBreaks[scaleBreak.m_iIndex].m_dGap;
                     }
                     else
                     {
@@ -3421,7 +3421,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 coveredEnd = scaleBreak.m_dEnd;
                             }
                         }
-                        list.Add(scaleBreak.hxmxc());
+                        list.Add(scaleBreak.CreateCopy());
                     }
                 }
                 if (0 < list.Count)
@@ -3452,12 +3452,12 @@ namespace ElvaRo.WinForms.Charting.Axes
                         }
                         if (assignIndices)
                         {
-                            list[index].nvkwh = index;
+                            list[index].m_iIndex = index;
                             foreach (ScaleBreak scaleBreak2 in m_listScaleBreaksFromUser)
                             {
-                                if (scaleBreak2.hxmxg(list[index]))
+                                if (scaleBreak2.IsSameRange(list[index]))
                                 {
-                                    scaleBreak2.nvkwh = list[index].nvkwh;
+                                    scaleBreak2.m_iIndex = list[index].m_iIndex;
                                 }
                             }
                         }
@@ -3465,9 +3465,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                         {
                             foreach (ScaleBreak scaleBreak2 in m_listScaleBreaksFromUser)
                             {
-                                if (scaleBreak2.hxmxg(list[index]))
+                                if (scaleBreak2.IsSameRange(list[index]))
                                 {
-                                    list[index].nvkwh = scaleBreak2.nvkwh;
+                                    list[index].m_iIndex = scaleBreak2.m_iIndex;
                                 }
                             }
                         }
@@ -3494,13 +3494,13 @@ namespace ElvaRo.WinForms.Charting.Axes
                 if (!(scaleBreak.m_dGap <= 0.0) && !(scaleBreak.m_dEnd <= scaleBreak.m_dBegin) && scaleBreak.m_bEnabled)
                 {
                     bool valueInsideOfBreak = false;
-                    float result = scaleBreak.hxmxe(m_dMinimum, out valueInsideOfBreak);
+                    float result = scaleBreak.GetRemainingGap(m_dMinimum, out valueInsideOfBreak);
                     if (0f < result)
                     {
                         scaleBreakMin = scaleBreak;
                         scaleBreakBeginGap = result;
                     }
-                    result = scaleBreak.hxmxf(m_dMaximum, out valueInsideOfBreak);
+                    result = scaleBreak.GetPassedGap(m_dMaximum, out valueInsideOfBreak);
                     if (0f < result)
                     {
                         scaleBreakMax = scaleBreak;
@@ -3535,7 +3535,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                             }
                             return lcal;
                         }
-                        if (lcal.oqoit.jowil(screenX, screenY))
+                        if (lcal.oqoit.Contains(screenX, screenY))
                         {
                             return lcal;
                         }
@@ -4541,7 +4541,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             base.Construct();
 
-            ChartTools.cyjff(ref m_axisColorUI, DefaultColors.XAxis, ref nvkrn);
+            ChartTools.AssignColorUI(ref m_axisColorUI, DefaultColors.XAxis, ref nvkrn);
             m_valueType = AxisValueType.Number;
             /* set mouse cursor shape to be cursor for the east-west direction */
             m_cursorNibScaleDrag = MouseCursors.SizeWE;

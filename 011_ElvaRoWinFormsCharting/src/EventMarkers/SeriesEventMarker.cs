@@ -341,9 +341,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
 			#region Create symbol
 			m_symbol = new SeriesMarkerPointShapeStyle(this);					
-			ChartTools.cyjff(ref m_symbol.m_color1UI, Color.Red,    ref m_symbol.m_color1);
-			ChartTools.cyjff(ref m_symbol.m_color2UI, Color.Black,  ref m_symbol.m_color2);
-			ChartTools.cyjff(ref m_symbol.m_color3UI, Color.Yellow, ref m_symbol.m_color3);
+			ChartTools.AssignColorUI(ref m_symbol.m_color1UI, Color.Red,    ref m_symbol.m_color1);
+			ChartTools.AssignColorUI(ref m_symbol.m_color2UI, Color.Black,  ref m_symbol.m_color2);
+			ChartTools.AssignColorUI(ref m_symbol.m_color3UI, Color.Yellow, ref m_symbol.m_color3);
 			m_symbol.m_enumLinearGradientDirection = Direction.Right;
 			m_symbol.m_enumShape = SeriesMarkerPointShape.Rectangle;
 			m_symbol.m_dHeight = 10;

@@ -2242,8 +2242,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_landOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_landOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxt);
-            this.m_landOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_landOptions.m_itemNameTextStyle.nvjet, this.m_landOptions.m_itemNameTextStyle);
+            this.m_landOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxt);
+            this.m_landOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_landOptions.m_itemNameTextStyle.m_font, this.m_landOptions.m_itemNameTextStyle);
             ChartTools.AssignColor(ref this.m_landOptions.m_lineStyle.natja, Map.ColorBorder, ref this.m_landOptions.m_lineStyle.m_colorUI);
             this.m_landOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
             // Land borders are 1.8 wide and antialiased. Lake borders are hidden by default.
@@ -2264,8 +2264,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_lakeOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_lakeOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxu);
-            this.m_lakeOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_lakeOptions.m_itemNameTextStyle.nvjet, this.m_lakeOptions.m_itemNameTextStyle);
+            this.m_lakeOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxu);
+            this.m_lakeOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_lakeOptions.m_itemNameTextStyle.m_font, this.m_lakeOptions.m_itemNameTextStyle);
             this.m_lakeOptions.m_bShowLine = false;
             ChartTools.AssignColor(ref this.m_lakeOptions.m_lineStyle.natja, Map.ColorLakeFill2, ref this.m_lakeOptions.m_lineStyle.m_colorUI);
         }
@@ -2286,8 +2286,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_riverOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_riverOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxv);
-            this.m_riverOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_riverOptions.m_itemNameTextStyle.nvjet, this.m_riverOptions.m_itemNameTextStyle);
+            this.m_riverOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxv);
+            this.m_riverOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_riverOptions.m_itemNameTextStyle.m_font, this.m_riverOptions.m_itemNameTextStyle);
         }
 
         void CreateDefaultRoadOptions()
@@ -2305,8 +2305,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_roadOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_roadOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxw);
-            this.m_roadOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_roadOptions.m_itemNameTextStyle.nvjet, this.m_roadOptions.m_itemNameTextStyle);
+            this.m_roadOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxw);
+            this.m_roadOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_roadOptions.m_itemNameTextStyle.m_font, this.m_roadOptions.m_itemNameTextStyle);
             // The shadow colors are semi-transparent white (alpha 60 and 200) so road labels stay
             // readable over dark lines.
             ChartTools.AssignColor(
@@ -2330,8 +2330,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 this.m_otherOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
-            this.m_otherOptions.m_itemNameTextStyle.nvjet = global::gtaxp.bnqlm(global::tcwyr.hjsxx);
-            this.m_otherOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_otherOptions.m_itemNameTextStyle.nvjet, this.m_otherOptions.m_itemNameTextStyle);
+            this.m_otherOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxx);
+            this.m_otherOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_otherOptions.m_itemNameTextStyle.m_font, this.m_otherOptions.m_itemNameTextStyle);
             this.m_otherOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
             ChartTools.AssignColor(ref this.m_otherOptions.m_fill.m_color, Map.ColorOthersRegion1, ref this.m_otherOptions.m_fill.m_colorUI);
             ChartTools.AssignColor(ref this.m_otherOptions.m_fill.m_colorGradient, Map.ColorOthersRegion2, ref this.m_otherOptions.m_fill.m_colorGradientUI);

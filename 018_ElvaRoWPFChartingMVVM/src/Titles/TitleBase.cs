@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// <summary>
         /// Sets the given color to member objects.
         /// </summary>
-        private void m_ioSetColor(Color newColor)
+        private void m_ioSetColor(System.Windows.Media.Color newColor)
         {
             this.m_colorUI = newColor;
             m_color = m_colorUI.hqdsx();
@@ -368,8 +368,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// Gets and sets the title color.
         /// </summary>
         [Description("Color.")]
-        [DefaultValue(typeof(Color), "Black")]
-        public Color Color
+        [DefaultValue(typeof(System.Windows.Media.Color), "Black")]
+        public System.Windows.Media.Color Color
         {
             get
             {

@@ -16,7 +16,6 @@ using System.Xml.Serialization;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
         #region static Methods
@@ -81,7 +80,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// kept. The bounds may come in either order, since screen Y can grow downward, so they are
         /// swapped first. The result can be empty, and the order of the kept ticks is preserved.
         /// </summary>
-        private PointFloat[] RemoveTicksOutOfAxisRangeByY(PointFloat[] ticks, float yMinCoord, float yMaxCoord)
+        private RenderingDefinitions.PointFloat[] RemoveTicksOutOfAxisRangeByY(RenderingDefinitions.PointFloat[] ticks, float yMinCoord, float yMaxCoord)
         {
             if (yMinCoord > yMaxCoord)
             {
@@ -91,7 +90,7 @@ namespace ElvaRo.WPF.BindableCharting
             }
 
             // Sized for the worst case where all ticks are kept, then trimmed to the kept count.
-            PointFloat[] newTicks = new PointFloat[ticks.Length];
+            RenderingDefinitions.PointFloat[] newTicks = new RenderingDefinitions.PointFloat[ticks.Length];
             int ticksCount = ticks.Length;
             int newTicksCount = 0;
 
@@ -103,14 +102,14 @@ namespace ElvaRo.WPF.BindableCharting
                 }
             }
 
-            Array.Resize<PointFloat>(ref newTicks, newTicksCount);
+            Array.Resize<RenderingDefinitions.PointFloat>(ref newTicks, newTicksCount);
             return newTicks;
         }
 
         /// <summary>
         /// Same as the Y filter but tests X, with bounds in either order and inclusive ends.
         /// </summary>
-        private PointFloat[] RemoveTicksOutOfAxisRangeByX(PointFloat[] ticks, float xMinCoord, float xMaxCoord)
+        private RenderingDefinitions.PointFloat[] RemoveTicksOutOfAxisRangeByX(RenderingDefinitions.PointFloat[] ticks, float xMinCoord, float xMaxCoord)
         {
             if (xMinCoord > xMaxCoord)
             {
@@ -119,7 +118,7 @@ namespace ElvaRo.WPF.BindableCharting
                 xMinCoord = tmp;
             }
 
-            PointFloat[] newTicks = new PointFloat[ticks.Length];
+            RenderingDefinitions.PointFloat[] newTicks = new RenderingDefinitions.PointFloat[ticks.Length];
             int ticksCount = ticks.Length;
             int newTicksCount = 0;
 
@@ -131,7 +130,7 @@ namespace ElvaRo.WPF.BindableCharting
                 }
             }
 
-            Array.Resize<PointFloat>(ref newTicks, newTicksCount);
+            Array.Resize<RenderingDefinitions.PointFloat>(ref newTicks, newTicksCount);
             return newTicks;
         }
 
@@ -378,7 +377,7 @@ namespace ElvaRo.WPF.BindableCharting
                         SharedFont font = axisY.m_miniScale.m_labelY.m_font;
 
                         BatchTextDrawItem item = new BatchTextDrawItem(axisY.m_miniScale.m_labelY, null, valueStr,
-                            new PointFloat(xPointLabel, yPointLabel), font, axisY.m_miniScale.m_labelY.m_color,
+                            (new PointFloat(xPointLabel, yPointLabel)).ToRenderingType(), font, axisY.m_miniScale.m_labelY.m_color,
                             (ElvaRo.RenderingDefinitions.Alignment)TextAlignVertical,
                             (ElvaRo.RenderingDefinitions.Alignment)TextAlignHorizontal,
                             axisY.m_miniScale.m_labelY.m_dAngle,
@@ -392,7 +391,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                         //draw textBorderAndFill
 
-                        PointFloat centerPoint = CalcCenterPointOfBatchTextDrawItem(item, m_measureString);
+                        PointFloat centerPoint = CalcCenterPointOfBatchTextDrawItem(item, m_measureString).ToChartType();
 
                         //measure it and draw rect with border and fill
                         RectangleRD rect = new RectangleRD(centerPoint.X - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width / 2f,
@@ -480,7 +479,7 @@ namespace ElvaRo.WPF.BindableCharting
                     SharedFont font = axisY.m_miniScale.m_labelX.m_font;
 
                     BatchTextDrawItem item = new BatchTextDrawItem(axisY.m_miniScale.m_labelX, null, valueStr,
-                        new PointFloat(xPointLabel, yPointLabel), font, axisY.m_miniScale.m_labelX.m_color,
+                        (new PointFloat(xPointLabel, yPointLabel)).ToRenderingType(), font, axisY.m_miniScale.m_labelX.m_color,
                         (ElvaRo.RenderingDefinitions.Alignment)TextAlignVertical,
                         (ElvaRo.RenderingDefinitions.Alignment)TextAlignHorizontal,
                         axisY.m_miniScale.m_labelX.m_dAngle,
@@ -494,7 +493,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     //draw textBorderAndFill
 
-                    PointFloat centerPoint = CalcCenterPointOfBatchTextDrawItem(item, m_measureString);
+                    PointFloat centerPoint = CalcCenterPointOfBatchTextDrawItem(item, m_measureString).ToChartType();
 
                     //measure it and draw rect with border and fill
                     RectangleRD rect = new RectangleRD(centerPoint.X - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width / 2f,

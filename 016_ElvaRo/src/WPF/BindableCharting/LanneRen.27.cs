@@ -533,11 +533,11 @@ namespace ElvaRo.WPF.BindableCharting
                             fill.m_colorGradient = stockSeriesPointCoordinatesArray[i].CloseAboveOpen ? colorGradient : colorGradientDown;
                             if (stockSeries.m_style == StockStyle.CandleStick)
                             {
-                                this.DrawRectFillRotatedBorderedGDI(stockSeriesPointCoordinate.Range, pointFloat, fill, false, this.m_viewXY.m_drawRoundGraphRectInside, 0.0, stockSeries.m_border.m_style, (float)stockSeries.m_border.m_dWidth, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
+                                this.DrawRectFillRotatedBorderedGDI(stockSeriesPointCoordinate.Range, pointFloat.ToRenderingType(), fill, false, this.m_viewXY.m_drawRoundGraphRectInside, 0.0, stockSeries.m_border.m_style, (float)stockSeries.m_border.m_dWidth, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
                             }
                             else
                             {
-                                this.DrawRectFillRotatedBorderedGDI(stockSeriesPointCoordinate.Range, pointFloat, fill, false, this.m_viewXY.m_drawRoundGraphRectInside, 0.0, BorderType.None, 0f, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
+                                this.DrawRectFillRotatedBorderedGDI(stockSeriesPointCoordinate.Range, pointFloat.ToRenderingType(), fill, false, this.m_viewXY.m_drawRoundGraphRectInside, 0.0, BorderType.None, 0f, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
                             }
                             fill.m_color = savedColor;
                             fill.m_colorGradient = savedColorGradient;

@@ -646,10 +646,10 @@ namespace ElvaRo.WPF.BindableCharting
                                         fHighlightWidthExtra = 2.0f;
                                     }
 
-                                    DD = m_rdGDI.MakeLineDrawData(new PointFloat[] { new PointFloat(m_iMarginLeft, yValueCoord), 
-                                                           new PointFloat(m_iClientSizeW-m_iMarginRight, yValueCoord) },
+                                    DD = m_rdGDI.MakeLineDrawData((new PointFloat[] { new PointFloat(m_iMarginLeft, yValueCoord), 
+                                                           new PointFloat(m_iClientSizeW-m_iMarginRight, yValueCoord) }).ToRenderingType(),
                                             false, (float)(constantLineSeries.m_lineStyle.m_dWidth + fHighlightWidthExtra),
-                                            (LinePattern)constantLineSeries.m_lineStyle.m_enumPattern,
+                                            ((LinePattern)constantLineSeries.m_lineStyle.m_enumPattern).ToRenderingType(),
                                             constantLineSeries.m_lineStyle.m_iPatternScale,
                                             (LineAntialias)constantLineSeries.m_lineStyle.m_enumAntiAliasing,
                                             constantLineSeries.m_lineStyle.m_color.CalculateGradient(colorRDHighlightEnd, (50.0)).ToArgb(),
@@ -659,10 +659,10 @@ namespace ElvaRo.WPF.BindableCharting
                                 else
                                 {
                                     constantLineSeries.m_bIsDrawnHighlighted = false;
-                                    DD = m_rdGDI.MakeLineDrawData(new PointFloat[] { new PointFloat(m_iMarginLeft, yValueCoord), 
-                                                           new PointFloat(m_iClientSizeW-m_iMarginRight, yValueCoord) },
+                                    DD = m_rdGDI.MakeLineDrawData((new PointFloat[] { new PointFloat(m_iMarginLeft, yValueCoord), 
+                                                           new PointFloat(m_iClientSizeW-m_iMarginRight, yValueCoord) }).ToRenderingType(),
                                             false, (float)constantLineSeries.m_lineStyle.m_dWidth,
-                                            (LinePattern)constantLineSeries.m_lineStyle.m_enumPattern,
+                                            ((LinePattern)constantLineSeries.m_lineStyle.m_enumPattern).ToRenderingType(),
                                             constantLineSeries.m_lineStyle.m_iPatternScale,
                                             (LineAntialias)constantLineSeries.m_lineStyle.m_enumAntiAliasing,
                                             constantLineSeries.m_lineStyle.m_color.ToArgb(),

@@ -17,11 +17,6 @@ using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting
 {
-    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
-    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
-    using Direction = ElvaRo.RenderingDefinitions.Direction;
-    using BorderType = ElvaRo.RenderingDefinitions.BorderType;
-    using Alignment = ElvaRo.RenderingDefinitions.Alignment;
     /// <summary>
     /// Chart control.
     /// </summary>
@@ -38,7 +33,7 @@ namespace ElvaRo.WPF.BindableCharting
             if ( m_viewPolar.m_listAxesPolar == null || m_viewPolar.m_listAxesPolar.Count < 1 ) return;
 
             ViewPolar viewItem = this.m_viewPolar;
-            PointFloat drawCenter = viewItem.DrawingCenter;
+            PointFloat drawCenter = viewItem.DrawingCenter.ToChartType();
 
             // Titles are collected fresh every frame, so the list is cleared before any axis adds
             // to it. Without this the list would grow by one set of titles per redraw.
@@ -88,7 +83,7 @@ namespace ElvaRo.WPF.BindableCharting
                     // The background box is centred on the text's actual centre, not on its anchor
                     // point. For example, a centre of (200, 150) with a 40x12 text gives a box
                     // from (180, 144) to (220, 156).
-                    PointFloat tcen = CalcCenterPointOfBatchTextDrawItem( ti, m_measureString );
+                    PointFloat tcen = CalcCenterPointOfBatchTextDrawItem( ti, m_measureString ).ToChartType();
                     RectangleRD rr = new RectangleRD( tcen.X - axisItem.m_title.m_rectTextMeasured.Width / 2f, tcen.Y - axisItem.m_title.m_rectTextMeasured.Height / 2f,
                                                     axisItem.m_title.m_rectTextMeasured.Width, axisItem.m_title.m_rectTextMeasured.Height );
 
@@ -133,7 +128,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     viewItem.m_listRoundAxisTitles.AddRange( roundAxisTitleTextDrawList );
 
-                    PointFloat tcen = CalcCenterPointOfBatchTextDrawItem( ti, m_measureString );
+                    PointFloat tcen = CalcCenterPointOfBatchTextDrawItem( ti, m_measureString ).ToChartType();
                     RectangleRD rr = new RectangleRD( tcen.X - axisItem.m_units.m_rectTextMeasured.Width / 2f, tcen.Y - axisItem.m_units.m_rectTextMeasured.Height / 2f,
                                                     axisItem.m_units.m_rectTextMeasured.Width, axisItem.m_units.m_rectTextMeasured.Height );
 
@@ -220,7 +215,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     // The axis bar uses the amplitude axis angle. The nibs below use their own
                     // angle, m_dAngleScaleNib.
-                    m_rd.DrawRotatedRectBordered( center, position, size, enabledColor, enabledColor, Direction.None, axisItem.AmplitudeAxisRenderedAngle, BorderType.Outer, 0f, axisItem.m_axisColor, axisItem.m_axisColor );
+                    m_rd.DrawRotatedRectBordered( center.ToRenderingType(), position.ToRenderingType(), size.ToRenderingType(), enabledColor, enabledColor, Direction.None.ToRenderingType(), axisItem.AmplitudeAxisRenderedAngle, BorderType.Outer, 0f, axisItem.m_axisColor, axisItem.m_axisColor );
 
                     if ( axisItem.m_bAllowMouseScaling )
                     {
@@ -239,7 +234,7 @@ namespace ElvaRo.WPF.BindableCharting
                             enabledColor = axisItem.m_scaleNib.m_color.CalculateGradient( ColorRD.Black, (double)50 );
                         }
 
-                        m_rd.DrawRotatedRectBordered( center, position, size, enabledColor, enabledColor, Direction.None, axisItem.m_dAngleScaleNib, BorderType.Outer, 1f, axisItem.m_scaleNib.m_color, axisItem.m_scaleNib.m_color );
+                        m_rd.DrawRotatedRectBordered( center.ToRenderingType(), position.ToRenderingType(), size.ToRenderingType(), enabledColor, enabledColor, Direction.None.ToRenderingType(), axisItem.m_dAngleScaleNib, BorderType.Outer, 1f, axisItem.m_scaleNib.m_color, axisItem.m_scaleNib.m_color );
 
                         // Max scale nib
                         position = new PointFloat( axisItem.m_rectScaleNibMax.Left, axisItem.m_rectScaleNibMax.Top );
@@ -256,7 +251,7 @@ namespace ElvaRo.WPF.BindableCharting
                         // Size is set after the colour is chosen, but before the draw call, so the
                         // max nib keeps its own dimensions.
                         size = new SizeFloat( axisItem.m_rectScaleNibMax.Size.Width, axisItem.m_rectScaleNibMax.Size.Height );
-                        m_rd.DrawRotatedRectBordered( center, position, size, enabledColor, enabledColor, Direction.None, axisItem.m_dAngleScaleNib, BorderType.Outer, 1f, axisItem.m_scaleNib.m_color, axisItem.m_scaleNib.m_color );
+                        m_rd.DrawRotatedRectBordered( center.ToRenderingType(), position.ToRenderingType(), size.ToRenderingType(), enabledColor, enabledColor, Direction.None.ToRenderingType(), axisItem.m_dAngleScaleNib, BorderType.Outer, 1f, axisItem.m_scaleNib.m_color, axisItem.m_scaleNib.m_color );
                     }
                 }	// if(AxisLineVisible)
 
@@ -765,7 +760,7 @@ namespace ElvaRo.WPF.BindableCharting
                                             
                                                 BatchTextDrawItem chartTitle = new BatchTextDrawItem( sectorItem, title, title.m_strTitleText, sectorItem.m_titleStartLocation,
                                                                                                         font, title.m_color,
-                                                                                                        Alignment.Center, Alignment.Center, title.m_dAngle, ref title.m_rectTextMeasured );
+                                                                                                        Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), title.m_dAngle, ref title.m_rectTextMeasured );
 		                                if( m_viewPolar.m_mousedObject.Item == title && title.m_mouseHighlight != Highlight.NoEffect )
 		                                {
 		                                    chartTitle.m_color = this.MouseTitleHighlightColor( title );
@@ -775,7 +770,7 @@ namespace ElvaRo.WPF.BindableCharting
 		                                // is drawn underneath it.
 		                                labelDrawList.AddRange( title.m_shadow.MakeShadowBatchTextDrawItems( chartTitle ) );
 		                                labelDrawList.Add( chartTitle );
-		                                PointFloat tcen = CalcCenterPointOfBatchTextDrawItem( chartTitle, m_measureString );
+		                                PointFloat tcen = CalcCenterPointOfBatchTextDrawItem( chartTitle, m_measureString ).ToChartType();
 
 		                                RectangleRD rr = new RectangleRD( tcen.X - title.m_rectTextMeasured.Width / 2f, tcen.Y - title.m_rectTextMeasured.Height / 2f,
 		                                                                        title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height );

@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.BindableCharting
                     // readable in the legend. The original width is restored right after the draw
                     // data is built.
                     cl.m_lineStyle.m_dWidth = iconHeight / 4;
-                    DrawDataGdi ddGDI = m_rdGDI.MakeLegendIconLineDrawData(iconWidth, new PointFloat[] { new PointFloat(iconX, iconY), new PointFloat(iconX + iconWidth, iconY) }, cl.m_lineStyle);
+                    DrawDataGdi ddGDI = m_rdGDI.MakeLegendIconLineDrawData(iconWidth, (new PointFloat[] { new PointFloat(iconX, iconY), new PointFloat(iconX + iconWidth, iconY) }).ToRenderingType(), cl.m_lineStyle);
                     cl.m_lineStyle.m_enumJointMitering = lim;
                     cl.m_lineStyle.m_dWidth = fWidth;
                     

@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 return;
             }
-            PointFloat drawCoords = marker.m_pointCoords + marker.m_offset.ToPF();
+            PointFloat drawCoords = (marker.m_pointCoords + marker.m_offset.ToPF()).ToChartType();
 
             // CoordsToUCValue maps the screen point to chart value space; a squared length above
             // 1.0 means the point lies outside the unit circle, so a clipped marker there is

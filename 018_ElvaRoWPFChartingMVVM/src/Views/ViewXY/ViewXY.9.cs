@@ -496,12 +496,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					if (!series.ancws(this)) series.SetSubNodeOwners(this);
 					// A series with a bad axis index throws ChartException instead of being
 					// skipped, so one bad series stops the whole pass.
-					if (!anapy(series))
+					if (!CheckAndUpdateSeriesXAxis(series))
 						throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(65143), false);
 
 					if (series.m_axisX is object && series.m_iAssignXAxisIndex >= 0)
 					{
-						if (!anapz(series))
+						if (!CheckAndUpdateSeriesYAxis(series))
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tastd.anfys(65500), false);
 
 						if (series.m_axisY is object && series.m_iAssignYAxisIndex >= 0)

@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 // These run even when the new collection is null, so they must tolerate a view
                 // with no Y axes.
-                view.anapz();
+                view.CheckAndUpdateSeriesYAxis();
                 view.anaqb();
                 view.InvalidateChart(0, null);
             }
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (view.m_chart != null)
                         view.m_chart.amxmo();
                 }
-                view.anapy();
+                view.CheckAndUpdateSeriesXAxis();
 
                 view.InvalidateChart(0, null);
             }

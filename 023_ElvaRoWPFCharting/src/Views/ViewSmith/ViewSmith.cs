@@ -183,20 +183,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
         #endregion
 
         #region Default
-        internal override bool Default(IChartNodeInt parent)
+        internal override bool SetNewParent(IChartNodeInt parent)
         {
             var origParent = (IChartNodeInt)this.ChartRef;
-            // The parent is read before base.Default so that a change of chart can be detected
+            // The parent is read before base.SetNewParent so that a change of chart can be detected
             // afterwards.
-            bool bPropertiesChanged = base.Default(parent);
+            bool bPropertiesChanged = base.SetNewParent(parent);
 
             bool bParentChanged = (origParent != this.ChartRef);
 
             if (m_Axis != null)
-                bPropertiesChanged |= m_Axis.Default(this);
+                bPropertiesChanged |= m_Axis.SetNewParent(this);
 
             if (m_ZoomCenter != null)
-                bPropertiesChanged |= m_ZoomCenter.Default(this);
+                bPropertiesChanged |= m_ZoomCenter.SetNewParent(this);
 
             // View geometry depends on the owning chart, so it is recomputed only when the parent
             // actually changed.
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                     ForceViewZoomCenter(zoomCenter);
 
 
-                zoomCenter.Default(this);
+                zoomCenter.SetNewParent(this);
                 m_ZoomCenter = zoomCenter;
             }
         }
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                 m_dataCursor.Dispose();
             m_dataCursor = dataCursor;
             if (m_dataCursor != null)
-                m_dataCursor.Default(this);
+                m_dataCursor.SetNewParent(this);
         }
 
         internal override ElvaRo.WPF.Charting.DataCursor.DataCursor GetActiveDataCursor()
@@ -859,7 +859,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
                     m_Axis.Dispose();
                 m_Axis = value;
                 if (m_Axis != null)
-                    m_Axis.Default(this);
+                    m_Axis.SetNewParent(this);
                 else
                     m_Axis = new AxisSmith(this);
                 SyncProperties(this, this, 0, string.Empty);

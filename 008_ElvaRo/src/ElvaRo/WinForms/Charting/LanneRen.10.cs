@@ -41,7 +41,7 @@ namespace ElvaRo.WinForms.Charting
 				this.m_rd.DrawWith3DDrawData(this.m_view3D.natxk);
 				this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 				this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
-				this.m_rd.SetMaterial(this.m_view3D.natyp);
+				this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
 				this.m_rd.DisableAuxDepthStencilSurface();
 				this.m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 			}
@@ -240,7 +240,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
-			m_rd.SetMaterial(m_view3D.natyp);
+			m_rd.SetMaterial(m_view3D.m_materialDefault);
 			m_rd.DisableAuxDepthStencilSurface();
 			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 		}
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
-			m_rd.SetMaterial(m_view3D.natyp);
+			m_rd.SetMaterial(m_view3D.m_materialDefault);
 			m_rd.DisableAuxDepthStencilSurface();
 		}
 
@@ -591,7 +591,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// The view's default material and the lighting-off state are restored between the two
 			// loops, so the second loop draws without lighting.
-			this.m_rd.SetMaterial(this.m_view3D.natyp);
+			this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
 			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
 			using (List<WallBase>.Enumerator enumerator = this.m_view3D.natwz.GetEnumerator())
@@ -693,7 +693,7 @@ namespace ElvaRo.WinForms.Charting
 						// viewport and camera projection are restored for the annotation drawing
 						// that follows.
 						RectangleRD viewRectangle = view.m_rectfMarginArea;
-						view.ysdal();
+						view.CalcCameraProjectionScaling();
 						this.m_rd.PrepareFor3D(false);
 						this.m_rd.qodnp(view.m_camera.matViewProjection);
 						this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, SharpDX.Matrix.Identity);
@@ -701,7 +701,7 @@ namespace ElvaRo.WinForms.Charting
 						this.m_rd.SetViewPort(viewRectangle);
 						this.m_rd.DrawWithDrawData(annotation3DBase.navef);
 						this.m_rd.SetViewPort(viewport);
-						view.ysdal();
+						view.CalcCameraProjectionScaling();
 						this.m_rd.qodnp(view.m_camera.matViewProjection);
 						this.m_rd.EndRenderWPF();
 					}

@@ -84,7 +84,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 }
                 // The view material is the default for every pass. Only the bitmap branch switches
                 // away from it, and it restores it afterwards.
-                m_rd.SetMaterial(m_view3D.natyp);
+                m_rd.SetMaterial(m_view3D.m_materialDefault);
                 if (directX11)
                 {
                     m_rd.CurrentEffectSetValue("AmbientColor", gtatt.asgdw(material.m_diffuseColor));
@@ -200,7 +200,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             // material, so later passes do not sample this bitmap.
                             m_rd.CurrentEffectSetTexture("SpecularTexture", -1);
                             m_rd.SetTexture(0, -1);
-                            m_rd.SetMaterial(m_view3D.natyp);
+                            m_rd.SetMaterial(m_view3D.m_materialDefault);
                         }
                     }
                     else if (series.m_fillStyle == SurfaceFillStyle.Toned)

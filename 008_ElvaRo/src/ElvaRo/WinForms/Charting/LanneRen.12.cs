@@ -32,13 +32,13 @@ namespace ElvaRo.WinForms.Charting
 					series.illcs();
 					// Clearing the cached title rectangle makes it be measured again at 272 after
 					// the series is rebuilt.
-					series.m_title.natzp = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+					series.m_title.m_rectText = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 				}
 
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
-				m_rd.SetMaterial(m_view3D.natyp);
+				m_rd.SetMaterial(m_view3D.m_materialDefault);
 				m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
 				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 				SuppressLightningFromEffect(false);
@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Charting
 						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 						if (!series.IsHighlighted())
-							m_rd.SetMaterial(m_view3D.natyp);
+							m_rd.SetMaterial(m_view3D.m_materialDefault);
 						if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
 						{
 							if (series.m_pointStyle.m_shape2D.m_bAntialiasing)
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Charting
 					bool shading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
 					ibiqn(shading);
 
-					m_rd.SetMaterial(m_view3D.natyp);
+					m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 					bool prevFillState = false;
 					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { series.naucv }, true);
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Charting
 								else if (series.m_pointsType == PointsType3D.CompactPointsColor)
 									pc_material.m_diffuseColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(series.m_pointsCompactColored[pointIndex].Color);
 
-								m_rd.SetMaterial(m_view3D.natyp);
+								m_rd.SetMaterial(m_view3D.m_materialDefault);
 								m_rd.ChangeVerticeColors3D(series.nauns, pc_material.m_diffuseColor);
 
 								m_rd.DrawMesh(series.nauns);
@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 
-				m_rd.SetMaterial(m_view3D.natyp);
+				m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 				if (series.m_title.m_bVisible && !String.IsNullOrEmpty(series.m_title.m_strTitleText))
 				{
@@ -307,14 +307,14 @@ namespace ElvaRo.WinForms.Charting
 					var tpos = m_view3D.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
 					var pi = new ElvaRo.RenderingDefinitions.PointInt((int)tpos.X, (int)tpos.Y);
 
-					if (series.m_title.natzp.IsEmpty)
+					if (series.m_title.m_rectText.IsEmpty)
 					{
-						series.m_title.natzp = lmtgt(series.m_title.m_strTitleText, series.m_title.m_font);
+						series.m_title.m_rectText = lmtgt(series.m_title.m_strTitleText, series.m_title.m_font);
 					}
 
 					var title_geom = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText,
 						new ElvaRo.RenderingDefinitions.PointFloat(pi.X, pi.Y), series.m_title.m_font, series.m_title.m_color,
-						ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.natzp, false);
+						ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText, false);
 
 					// Shadow geometries are added before the title, so they come first in the
 					// list.
@@ -326,9 +326,9 @@ namespace ElvaRo.WinForms.Charting
 					// The quad is centred on the anchor. A 80 by 20 title at (200, 100) gives the
 					// rectangle (160, 90, 80, 20), rotated about its centre.
 					var quad_rect = new ElvaRo.RenderingDefinitions.RectangleRD(
-						pi.X - (float)series.m_title.natzp.Width / 2.0f,
-						pi.Y - (float)series.m_title.natzp.Height / 2.0f,
-						(float)series.m_title.natzp.Width, (float)series.m_title.natzp.Height);
+						pi.X - (float)series.m_title.m_rectText.Width / 2.0f,
+						pi.Y - (float)series.m_title.m_rectText.Height / 2.0f,
+						(float)series.m_title.m_rectText.Width, (float)series.m_title.m_rectText.Height);
 					DrawRectFillRotatedBordered(quad_rect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill,
 						false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle,
 						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false, false);
@@ -440,7 +440,7 @@ namespace ElvaRo.WinForms.Charting
 
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
-			m_view3D.ysdal();
+			m_view3D.CalcCameraProjectionScaling();
 			var lastRect = m_view3D.m_rectfMarginArea;
 			// The view is set up once here; lastRect is what each bar restores.
 			m_rd.SetClipRect(lastRect);
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting
 				//VALUE LABLES
 				if (item.dpxlm != null)
 				{
-					m_view3D.ysdal();
+					m_view3D.CalcCameraProjectionScaling();
 					var coord3d = m_view3D.Convert3DWorldCoordToScreenCoord(item.dpxlr.Maximum, false);
 					// The shared value-label style takes each bar's text in turn, so afterwards it
 					// holds the last labelled bar's text.
@@ -511,7 +511,7 @@ namespace ElvaRo.WinForms.Charting
 					// lastRect for the next bar.
 					m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, (float)lmtct, (float)lmtcs));
 
-					m_view3D.ysdal();
+					m_view3D.CalcCameraProjectionScaling();
 
 					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
 					ibiqd(new PointFloat(coord3d.X, coord3d.Y), series.m_valueLabelStyle);
@@ -519,13 +519,13 @@ namespace ElvaRo.WinForms.Charting
 					if (m_view3D.m_bUseFlatShading)
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Flat));
 
-					m_view3D.ysdal();
+					m_view3D.CalcCameraProjectionScaling();
 					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
 				}
 
 				if (item.dpxln != null && item.dpxln.m_bVisible)
 				{
-					m_view3D.ysdal();
+					m_view3D.CalcCameraProjectionScaling();
 					var coord3d = m_view3D.Convert3DWorldCoordToScreenCoord(item.dpxlr.Maximum, false);
 
 					if (m_view3D.m_bUseFlatShading)
@@ -533,14 +533,14 @@ namespace ElvaRo.WinForms.Charting
 
 					m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, (float)lmtct, (float)lmtcs));
 
-					m_view3D.ysdal();
+					m_view3D.CalcCameraProjectionScaling();
 					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
 					ibiqd(new PointFloat(coord3d.X, coord3d.Y), item.dpxln);
 
 					if (m_view3D.m_bUseFlatShading)
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Flat));
 
-					m_view3D.ysdal();
+					m_view3D.CalcCameraProjectionScaling();
 					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
 				}
 			}
@@ -555,7 +555,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
-			m_rd.SetMaterial(m_view3D.natyp);
+			m_rd.SetMaterial(m_view3D.m_materialDefault);
 			m_rd.DisableAuxDepthStencilSurface();
 		} //BarSeries3D
 
@@ -726,7 +726,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
 				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
-				m_rd.SetMaterial(m_view3D.natyp);
+				m_rd.SetMaterial(m_view3D.m_materialDefault);
 				m_rd.CurrentEffectSet(null);
 			}
 		}

@@ -55,9 +55,9 @@ namespace ElvaRo.WinForms.Charting
         {
             // The title is measured once and cached in natzp; while the cached size is non-empty,
             // later calls reuse it instead of measuring again.
-            if (title.natzp == RectangleRD.Empty)
+            if (title.m_rectText == RectangleRD.Empty)
             {
-                title.natzp =
+                title.m_rectText =
                     lmtgt.Invoke(title.m_strTitleText, title.m_font);
             }
 
@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Charting
                 title.m_strTitleText, textPosition,
                 title.m_font,
                 title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center,
-                title.m_dAngle, ref title.natzp, false);
+                title.m_dAngle, ref title.m_rectText, false);
 
             if (title == lmtbs.natom.asmbq &&
                 title.m_mouseHighlight != Highlight.None)
@@ -87,9 +87,9 @@ namespace ElvaRo.WinForms.Charting
             PointFloat center = ibimb(text, lmtgt);
 
             RectangleRD bounds = new RectangleRD(
-                center.X - title.natzp.Width / 2f,
-                center.Y - title.natzp.Height / 2f, title.natzp.Width,
-                title.natzp.Height);
+                center.X - title.m_rectText.Width / 2f,
+                center.Y - title.m_rectText.Height / 2f, title.m_rectText.Width,
+                title.m_rectText.Height);
 
             // The stored bounds are truncated to whole pixels. For example, X 10.8 becomes 10, and
             // width 40.9 becomes 40.

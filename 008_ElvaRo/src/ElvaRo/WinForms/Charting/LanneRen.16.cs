@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting {
 			rd = m_rd.SetViewPort(rdlegend);
 
 			m_rd.SetClipRect(rdlegend);
-			this.m_viewPie3D.ysdal();
+			this.m_viewPie3D.CalcCameraProjectionScaling();
 			m_rd.PrepareFor3D(false);
 			m_rd.qodnp(m_viewPie3D.m_camera.matViewProjection);
 			m_rd.EnableAntiAlias(true);
@@ -650,7 +650,7 @@ namespace ElvaRo.WinForms.Charting {
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, this.m_mtxIdentity);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
-			m_rd.SetMaterial(this.m_viewPie3D.natyp);
+			m_rd.SetMaterial(this.m_viewPie3D.m_materialDefault);
 
 			m_rd.DisableAuxDepthStencilSurface();
 
@@ -661,7 +661,7 @@ namespace ElvaRo.WinForms.Charting {
 			// The viewport is reset to the whole control before the 2D titles are placed.
 			m_rd.SetViewPort(new RectangleRD(0f, 0f, lmtct, lmtcs));
 
-			this.m_viewPie3D.ysdal();
+			this.m_viewPie3D.CalcCameraProjectionScaling();
 			//Reset world matrix
 			m_rd.qodnp(m_viewPie3D.m_camera.matViewProjection);
 
@@ -698,7 +698,7 @@ namespace ElvaRo.WinForms.Charting {
 					fromWorld = item.m_title.m_worldOffset.m_dZ;
 					dockPosition.Z += (float)fromWorld;
 
-					this.m_viewPie3D.ysdal();
+					this.m_viewPie3D.CalcCameraProjectionScaling();
 
 					//Visible Titles
 					SharpDX.Vector2 mapped = this.lmtbs.Convert3DWorldCoordToScreenCoord(dockPosition, false);
@@ -710,7 +710,7 @@ namespace ElvaRo.WinForms.Charting {
 					string temporaryTitle = item.m_title.m_strTitleText;
 
 					//Update title rectangle to be 2D location
-					item.m_title.natzp = RectangleRD.Empty;
+					item.m_title.m_rectText = RectangleRD.Empty;
 
 					if(PieTitleStyle.Values == this.m_viewPie3D.m_titlesStyle)
 					{
@@ -731,7 +731,7 @@ namespace ElvaRo.WinForms.Charting {
 				}
 			} // for(int i = 0; i < aLength; i++ )
 
-			this.m_viewPie3D.ysdal();
+			this.m_viewPie3D.CalcCameraProjectionScaling();
 			m_rd.qodnp(m_viewPie3D.m_camera.matViewProjection);
 		}
 

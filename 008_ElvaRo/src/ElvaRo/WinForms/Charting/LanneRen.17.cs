@@ -51,14 +51,14 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// The text size is measured once and cached; an empty rectangle means not
 						// measured yet.
-						if (axPolar.m_title.natzp == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+						if (axPolar.m_title.m_rectText == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 						{
-							axPolar.m_title.natzp = this.lmtgt(axPolar.m_title.m_strTitleText, axPolar.m_title.m_font);
+							axPolar.m_title.m_rectText = this.lmtgt(axPolar.m_title.m_strTitleText, axPolar.m_title.m_font);
 						}
 						ElvaRo.RenderingEngine.ICoreText titleText = this.ibisn(view, axPolar, axPolar.m_title, centerPoint, axPolar.navaf, dAmplitudeAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
 						view.natsv.AddRange(listTexts);
 						ElvaRo.RenderingDefinitions.PointFloat titlePos = this.ibimb(titleText, this.lmtgt);
-						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - axPolar.m_title.natzp.Width / 2, titlePos.Y - axPolar.m_title.natzp.Height / 2, axPolar.m_title.natzp.Width, axPolar.m_title.natzp.Height);
+						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - axPolar.m_title.m_rectText.Width / 2, titlePos.Y - axPolar.m_title.m_rectText.Height / 2, axPolar.m_title.m_rectText.Width, axPolar.m_title.m_rectText.Height);
 						// The stored hit rectangle is truncated to whole pixels, so 10.7 becomes
 						// 10.
 						axPolar.m_title.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD(((int)rectTitle.Left), ((int)rectTitle.Top), ((int)rectTitle.Width), ((int)rectTitle.Height));
@@ -74,14 +74,14 @@ namespace ElvaRo.WinForms.Charting
 					}
 					if (axPolar.m_units != null && axPolar.m_units.m_bVisible)
 					{
-						if (axPolar.m_units.natzp == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+						if (axPolar.m_units.m_rectText == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 						{
-							axPolar.m_units.natzp = this.lmtgt(axPolar.m_units.m_strTitleText, axPolar.m_units.m_font);
+							axPolar.m_units.m_rectText = this.lmtgt(axPolar.m_units.m_strTitleText, axPolar.m_units.m_font);
 						}
 						ElvaRo.RenderingEngine.ICoreText unitsText = this.ibisn(view, axPolar, axPolar.m_units, centerPoint, axPolar.navaf, dAngularAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
 						view.natsv.AddRange(listTexts);
 						ElvaRo.RenderingDefinitions.PointFloat unitsPos = this.ibimb(unitsText, this.lmtgt);
-						ElvaRo.RenderingDefinitions.RectangleRD rectUnits = new RectangleRD(unitsPos.X - axPolar.m_units.natzp.Width / 2, unitsPos.Y - axPolar.m_units.natzp.Height / 2, axPolar.m_units.natzp.Width, axPolar.m_units.natzp.Height);
+						ElvaRo.RenderingDefinitions.RectangleRD rectUnits = new RectangleRD(unitsPos.X - axPolar.m_units.m_rectText.Width / 2, unitsPos.Y - axPolar.m_units.m_rectText.Height / 2, axPolar.m_units.m_rectText.Width, axPolar.m_units.m_rectText.Height);
 						axPolar.m_units.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD(((int)rectUnits.Left), ((int)rectUnits.Top), ((int)rectUnits.Width), ((int)rectUnits.Height));
 						double dUnitsAngle = axPolar.m_units.m_dAngle;
 						if (axPolar.m_bReversed)
@@ -659,9 +659,9 @@ namespace ElvaRo.WinForms.Charting
 
 						ElvaRo.WinForms.Charting.Fonts.FontProperies titleFont = title.m_font;
 						
-						if (title.natzp == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+						if (title.m_rectText == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 						{
-							title.natzp = this.lmtgt(title.m_strTitleText, titleFont);
+							title.m_rectText = this.lmtgt(title.m_strTitleText, titleFont);
 						}
 						
 						// When natko is set the title position is taken from the axis on every
@@ -670,7 +670,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							sector.naumr = axPolar.yqngu(title);
 						}
-						ElvaRo.RenderingEngine.ICoreText textHandle1 = new ElvaRo.WinForms.Charting.Titles.CoreText(sector, title, title.m_strTitleText, sector.naumr, titleFont, title.m_color, ElvaRo.RenderingDefinitions.PointFloat.Empty, ElvaRo.RenderingDefinitions.PointFloat.Empty, title.m_dAngle, ref title.natzp, false);
+						ElvaRo.RenderingEngine.ICoreText textHandle1 = new ElvaRo.WinForms.Charting.Titles.CoreText(sector, title, title.m_strTitleText, sector.naumr, titleFont, title.m_color, ElvaRo.RenderingDefinitions.PointFloat.Empty, ElvaRo.RenderingDefinitions.PointFloat.Empty, title.m_dAngle, ref title.m_rectText, false);
 
 						if (this.m_viewPolar.natom.asmbq == title && title.m_mouseHighlight != Highlight.None)
 						{
@@ -679,7 +679,7 @@ namespace ElvaRo.WinForms.Charting
 						listTexts.AddRange(title.m_shadow.pchmz(textHandle1));
 						listTexts.Add(textHandle1);
 						ElvaRo.RenderingDefinitions.PointFloat titlePos = this.ibimb(textHandle1, this.lmtgt);
-						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - title.natzp.Width / 2f, titlePos.Y - title.natzp.Height / 2f, title.natzp.Width, title.natzp.Height);
+						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - title.m_rectText.Width / 2f, titlePos.Y - title.m_rectText.Height / 2f, title.m_rectText.Width, title.m_rectText.Height);
 						title.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)rectTitle.Left, (int)rectTitle.Top, (int)rectTitle.Width, (int)rectTitle.Height);
 						this.DrawRectFillRotatedBordered(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false, false);
 						// Draw all titles I have generated

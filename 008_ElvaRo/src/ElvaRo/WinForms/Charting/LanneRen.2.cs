@@ -1016,7 +1016,7 @@ namespace ElvaRo.WinForms.Charting
             m_titlePosition = null; // font, regenerated on demand
             if (m_title != null)
             {
-                m_title.natzp = RectangleRD.Empty;  //invalidate title measure
+                m_title.m_rectText = RectangleRD.Empty;  //invalidate title measure
                 m_title.natzw = new SizeFloat(-1, -1);
             }
         }

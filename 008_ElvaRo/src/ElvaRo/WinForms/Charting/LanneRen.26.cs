@@ -54,15 +54,15 @@ namespace ElvaRo.WinForms.Charting
                 SharedFont     font = this.m_title.m_font;
                 // The measured title size is cached in natzp and only measured when it is still
                 // empty.
-                if (m_title.natzp == RectangleRD.Empty)
+                if (m_title.m_rectText == RectangleRD.Empty)
                 {
-                    m_title.natzp = this.lmtgt.Invoke(this.m_title.m_strTitleText, font);
+                    m_title.m_rectText = this.lmtgt.Invoke(this.m_title.m_strTitleText, font);
                 }
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, m_titlePosition.xqvox, font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.xqvow, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, m_titlePosition.xqvox, font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.xqvow, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.xqvov, m_title.m_dAngle, ref m_title.m_rectText, false);
                 PointFloat pointFloat = ibimb( titleText, lmtgt );
                 // Centres the title box on the placed point. For example, a point of (200, 30) and
                 // a size of 80 x 20 give the box (160, 20, 80, 20).
-                RectangleRD rectangleRD2 = new RectangleRD( pointFloat.X - m_title.natzp.Width / 2f, pointFloat.Y - m_title.natzp.Height / 2f + 0f, m_title.natzp.Width, m_title.natzp.Height );
+                RectangleRD rectangleRD2 = new RectangleRD( pointFloat.X - m_title.m_rectText.Width / 2f, pointFloat.Y - m_title.m_rectText.Height / 2f + 0f, m_title.m_rectText.Width, m_title.m_rectText.Height );
                 // natzv keeps the same box with every component truncated to whole pixels. The
                 // fill is drawn with the unrounded box.
                 m_title.m_rectDraw = new RectangleRD( (float)(int)rectangleRD2.Location.X, (float)(int)rectangleRD2.Location.Y, (float)(int)rectangleRD2.Size.Width, (float)(int)rectangleRD2.Size.Height );
@@ -386,14 +386,14 @@ namespace ElvaRo.WinForms.Charting
             float y = 0f;
             SharedFont font = m_title.m_font;
             // A zero height counts as not measured, so the title is measured again.
-            if (m_title.natzp == RectangleRD.Empty || m_title.natzp.Height == 0f)
+            if (m_title.m_rectText == RectangleRD.Empty || m_title.m_rectText.Height == 0f)
             {
-                m_title.natzp = measure.Invoke(m_title.m_strTitleText, font);
+                m_title.m_rectText = measure.Invoke(m_title.m_strTitleText, font);
             }
             // The height is truncated before it is halved, so 21.7 gives 10.5. Top alignments
             // centre the title half a height below the top edge, bottom ones half a height above
             // lmtcs, and the rest at half of lmtcs.
-            float num8 = (int)m_title.natzp.Height / 2f;
+            float num8 = (int)m_title.m_rectText.Height / 2f;
             ChartTitleAlignment align = m_title.m_enumAlign;
             if (align == ChartTitleAlignment.TopLeft || align == ChartTitleAlignment.TopLeftMargin || align == ChartTitleAlignment.TopCenter || align == ChartTitleAlignment.TopRightMargin || align == ChartTitleAlignment.TopRight)
             {

@@ -320,7 +320,7 @@ namespace ElvaRo.WinForms.Charting
 				axisY.faoyy(pointFloat.Y, out double dValue2);
 				title.m_pointMouseMoveValuePosition = new PointDouble2D(dValue, dValue2);
 			}
-			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.natzp, false);
+			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.m_rectText, false);
 			if ((object)title == this.m_viewXY.natom.asmbq && title.m_mouseHighlight != TitleMouseHighlightMode.None)
 			{
 				textItem.m_color = this.ibivs(title);
@@ -381,7 +381,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
-					title.natzp = this.lmtgt(title.m_strTitleText, title.m_font);
+					title.m_rectText = this.lmtgt(title.m_strTitleText, title.m_font);
 					pointFloat = this.ibjbl(title, ref align, ref alignment);
 				}
 			}
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting
 				axisY.faoyy(pointFloat.Y, out double dValue2);
 				title.m_pointMouseMoveValuePosition = new PointDouble2D(dValue, dValue2);
 			}
-			BatchTextDrawItem textItem = new BatchTextDrawItem(axis, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)alignment, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.natzp, false);
+			BatchTextDrawItem textItem = new BatchTextDrawItem(axis, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)alignment, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.m_rectText, false);
 			// Data-positioned titles are also collected in positionedItems. The others carry their
 			// measured size in osovb.
 			if (useDataPosition)
@@ -452,7 +452,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					title.natkf = x / (float)this.m_viewXY.m_iMarginLeft;
 					title.natkg = true;
-					result = new PointFloat(title.natkf * (float)this.m_viewXY.m_iMarginLeft - title.natzp.Width / 2f, y);
+					result = new PointFloat(title.natkf * (float)this.m_viewXY.m_iMarginLeft - title.m_rectText.Width / 2f, y);
 				}
 				else if ((float)(this.lmtct - this.m_viewXY.m_iMarginRight) < x)
 				{
@@ -463,22 +463,22 @@ namespace ElvaRo.WinForms.Charting
 					float distance = x - (float)this.lmtct + (float)this.m_viewXY.m_iMarginRight;
 					title.natkf = distance / (float)this.m_viewXY.m_iMarginRight;
 					title.natkh = true;
-					result = new PointFloat((float)(this.lmtct - this.m_viewXY.m_iMarginRight) + title.natkf * (float)this.m_viewXY.m_iMarginRight - title.natzp.Width / 2f, y);
+					result = new PointFloat((float)(this.lmtct - this.m_viewXY.m_iMarginRight) + title.natkf * (float)this.m_viewXY.m_iMarginRight - title.m_rectText.Width / 2f, y);
 				}
 				else if (isSeriesTitle)
 				{
-					result = new PointFloat(axisX.xqrne(title.m_pointMouseMoveValuePosition.m_X, false, null) - title.natzp.Width / 2f, y);
+					result = new PointFloat(axisX.xqrne(title.m_pointMouseMoveValuePosition.m_X, false, null) - title.m_rectText.Width / 2f, y);
 				}
 				else
 				{
-					result = new PointFloat(x - title.natzp.Width / 2f, y);
+					result = new PointFloat(x - title.m_rectText.Width / 2f, y);
 				}
 			}
 			// Rotated titles get half the width back and are centred, while unrotated ones use
 			// Far. The natzm and natzn offsets are applied in every case.
 			if (title.m_dAngle % 360.0 != 0.0)
 			{
-				result.X += title.natzp.Width / 2f;
+				result.X += title.m_rectText.Width / 2f;
 				horizAlign = Alignment.Center;
 			}
 			else

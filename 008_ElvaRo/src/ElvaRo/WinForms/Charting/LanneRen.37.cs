@@ -802,7 +802,7 @@ namespace ElvaRo.WinForms.Charting
 					(ElvaRo.RenderingDefinitions.Alignment)horizAlign,
 					(ElvaRo.RenderingDefinitions.Alignment)vertAlign,
 					marker.m_label.m_dAngle,
-					ref marker.m_label.natzp, false);
+					ref marker.m_label.m_rectText, false);
 				// osovb is measured with the label's own font. natzp is re-measured at 90% size
 				// and used for the background rectangle.
 				labelRender.m_rectFTextMeasured = this.lmtgt(marker.m_label.m_strTitleText, marker.m_label.m_font);
@@ -815,12 +815,12 @@ namespace ElvaRo.WinForms.Charting
 				labels.Add(labelRender);
 
 				var measureFont = new SharedFont(marker.m_label.m_font, marker.m_label.m_font.Size * 0.9f);
-				marker.m_label.natzp = this.lmtgt(marker.m_label.m_strTitleText, measureFont);
+				marker.m_label.m_rectText = this.lmtgt(marker.m_label.m_strTitleText, measureFont);
 
 				var labelCenter = ibimb(labelRender, this.lmtgt);
 
 				// The background rectangle is centred on the point returned by ibimb.
-				var labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(labelCenter.X - marker.m_label.natzp.Width / 2.0f, labelCenter.Y - marker.m_label.natzp.Height / 2.0f, marker.m_label.natzp.Width, marker.m_label.natzp.Height);
+				var labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(labelCenter.X - marker.m_label.m_rectText.Width / 2.0f, labelCenter.Y - marker.m_label.m_rectText.Height / 2.0f, marker.m_label.m_rectText.Width, marker.m_label.m_rectText.Height);
 
 				this.DrawRectFillRotatedBorderedGDI(labelRect, 
 					new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), 

@@ -564,13 +564,13 @@ namespace ElvaRo.WinForms.Charting
                         SharedFont labelFont = new SharedFont(series.m_labelStyle.m_font, series.m_labelStyle.m_font.Size * 0.9f);
                         // natzp is replaced by the measured text size for the bounds computation.
                         // It is put back after the label is queued or drawn.
-                        RectangleRD savedBoundingRect = series.m_labelStyle.natzp;
-                        series.m_labelStyle.natzp = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
-                        BatchTextDrawItem textItem = new BatchTextDrawItem(series, null, series.m_aValues[labelIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.natzp, false);
+                        RectangleRD savedBoundingRect = series.m_labelStyle.m_rectText;
+                        series.m_labelStyle.m_rectText = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
+                        BatchTextDrawItem textItem = new BatchTextDrawItem(series, null, series.m_aValues[labelIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.m_rectText, false);
                         textItem.m_rectFTextMeasured = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
                         PointFloat labelCenter = ibimb(textItem, lmtgt);
                         // The bounds are natzp's size centred on the point that ibimb returns.
-                        RectangleRD labelBounds = new RectangleRD(labelCenter.X - series.m_labelStyle.natzp.Width / 2f, labelCenter.Y - series.m_labelStyle.natzp.Height / 2f, series.m_labelStyle.natzp.Width, series.m_labelStyle.natzp.Height);
+                        RectangleRD labelBounds = new RectangleRD(labelCenter.X - series.m_labelStyle.m_rectText.Width / 2f, labelCenter.Y - series.m_labelStyle.m_rectText.Height / 2f, series.m_labelStyle.m_rectText.Width, series.m_labelStyle.m_rectText.Height);
                         float rightLimit = lmtct;
                         float leftLimit = m_viewXY.m_iMarginLeft;
                         // When a segment area is given, its oqoit edges replace the control's left
@@ -642,7 +642,7 @@ namespace ElvaRo.WinForms.Charting
                                 lmtlq.dyckv(textItems);
                             }
 
-                            series.m_labelStyle.natzp = savedBoundingRect;
+                            series.m_labelStyle.m_rectText = savedBoundingRect;
                         }
 
                         if (limitToSegment)

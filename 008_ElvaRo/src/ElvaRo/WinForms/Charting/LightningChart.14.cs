@@ -1213,9 +1213,9 @@ namespace ElvaRo.WinForms.Charting
 					}
 					// The title text size is measured once and reused until it is cleared back to
 					// Empty.
-					if (state.pwndr.m_title.natzp == RenderingDefinitions.RectangleRD.Empty)
+					if (state.pwndr.m_title.m_rectText == RenderingDefinitions.RectangleRD.Empty)
 					{
-						state.pwndr.m_title.natzp = lmtgt(state.pwndr.m_title.m_strTitleText, state.pwndr.m_title.m_font);
+						state.pwndr.m_title.m_rectText = lmtgt(state.pwndr.m_title.m_strTitleText, state.pwndr.m_title.m_font);
 					}
 					BatchTextDrawItem titleItem;
 					titleItem = DrawXAxisTitle(state.pwndr, state.pwndr.m_title, titleY, ref titleItems, hardwareRendering, false);
@@ -1230,7 +1230,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 
 					var titleCenter = ibimb(titleItem, lmtgt);
-					var titleRect = new RenderingDefinitions.RectangleRD(titleCenter.X - state.pwndr.m_title.natzp.Width / 2, titleCenter.Y - state.pwndr.m_title.natzp.Height / 2, state.pwndr.m_title.natzp.Width, state.pwndr.m_title.natzp.Height);
+					var titleRect = new RenderingDefinitions.RectangleRD(titleCenter.X - state.pwndr.m_title.m_rectText.Width / 2, titleCenter.Y - state.pwndr.m_title.m_rectText.Height / 2, state.pwndr.m_title.m_rectText.Width, state.pwndr.m_title.m_rectText.Height);
 					// The title's hit rectangle is stored in whole pixels.
 					state.pwndr.m_title.m_rectDraw = new RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
 
@@ -1272,9 +1272,9 @@ namespace ElvaRo.WinForms.Charting
 						}
 						state.pwndr.m_units.m_iDistanceFromAxis = 0;
 					}
-					if (state.pwndr.m_units.natzp == RenderingDefinitions.RectangleRD.Empty)
+					if (state.pwndr.m_units.m_rectText == RenderingDefinitions.RectangleRD.Empty)
 					{
-						state.pwndr.m_units.natzp = lmtgt(state.pwndr.m_units.m_strTitleText, state.pwndr.m_units.m_font);
+						state.pwndr.m_units.m_rectText = lmtgt(state.pwndr.m_units.m_strTitleText, state.pwndr.m_units.m_font);
 					}
 					BatchTextDrawItem unitsItem;
 					unitsItem = DrawXAxisTitle(state.pwndr, state.pwndr.m_units, titleY, ref titleItems, hardwareRendering, true);
@@ -1290,8 +1290,8 @@ namespace ElvaRo.WinForms.Charting
 						unitsItem.m_color = ibivs(state.pwndr.m_units);
 					}
 					var unitsCenter = ibimb(unitsItem, lmtgt);
-					var unitsRect = new RenderingDefinitions.RectangleRD(unitsCenter.X - state.pwndr.m_units.natzp.Width / 2, unitsCenter.Y -
-						state.pwndr.m_units.natzp.Height / 2, state.pwndr.m_units.natzp.Width, state.pwndr.m_units.natzp.Height);
+					var unitsRect = new RenderingDefinitions.RectangleRD(unitsCenter.X - state.pwndr.m_units.m_rectText.Width / 2, unitsCenter.Y -
+						state.pwndr.m_units.m_rectText.Height / 2, state.pwndr.m_units.m_rectText.Width, state.pwndr.m_units.m_rectText.Height);
 
 					state.pwndr.m_units.m_rectDraw = new RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
 					if (hardwareRendering)

@@ -632,7 +632,7 @@ namespace ElvaRo.WinForms.Charting
 					(ElvaRo.RenderingDefinitions.Alignment)horizAlignment,
 					(ElvaRo.RenderingDefinitions.Alignment)vertAlignment,
 					marker.m_label.m_dAngle,
-					ref marker.m_label.natzp, false
+					ref marker.m_label.m_rectText, false
 					);
 
 				// Shadow items are added ahead of the label item in the list.
@@ -643,17 +643,17 @@ namespace ElvaRo.WinForms.Charting
 				items.Add(labelItem);
 
 				// The label size is measured only while the cached rectangle is still empty.
-				if (marker.m_label.natzp == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+				if (marker.m_label.m_rectText == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 				{
-					marker.m_label.natzp = lmtgt(marker.m_label.m_strTitleText, marker.m_label.m_font);
+					marker.m_label.m_rectText = lmtgt(marker.m_label.m_strTitleText, marker.m_label.m_font);
 				}
 
-				labelItem.m_rectFTextMeasured = marker.m_label.natzp;
+				labelItem.m_rectFTextMeasured = marker.m_label.m_rectText;
 
 				var pointVals = ibimb(labelItem, lmtgt);
 
 				// The border rectangle is centered on the point that ibimb returns.
-				ElvaRo.RenderingDefinitions.RectangleRD rekt = new RectangleRD(pointVals.X - marker.m_label.natzp.Width / 2, pointVals.Y - marker.m_label.natzp.Height / 2, marker.m_label.natzp.Width, marker.m_label.natzp.Height);
+				ElvaRo.RenderingDefinitions.RectangleRD rekt = new RectangleRD(pointVals.X - marker.m_label.m_rectText.Width / 2, pointVals.Y - marker.m_label.m_rectText.Height / 2, marker.m_label.m_rectText.Width, marker.m_label.m_rectText.Height);
 
 				DrawRectFillRotatedBordered(
 					rekt,

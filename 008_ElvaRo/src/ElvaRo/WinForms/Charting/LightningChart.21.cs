@@ -251,15 +251,15 @@ namespace ElvaRo.WinForms.Charting
                 titlePosition.xqvow = m_titlePosition.xqvow;
                 titlePosition.xqvov = m_titlePosition.xqvov;
                 List<BatchTextDrawItem> textItems = new List<BatchTextDrawItem>();
-                ElvaRo.RenderingDefinitions.RectangleRD prevTextRect = m_title.natzp;
+                ElvaRo.RenderingDefinitions.RectangleRD prevTextRect = m_title.m_rectText;
                 // natzp temporarily holds the measured size of the title text. Its previous value
                 // is put back once the title is drawn.
-                m_title.natzp = lmtgt.Invoke(m_title.m_strTitleText, m_title.m_font);
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.xqvox, m_title.m_font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.xqvow, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.xqvov, m_title.m_dAngle, ref m_title.natzp, false);
-                titleText.m_rectFTextMeasured = m_title.natzp;
+                m_title.m_rectText = lmtgt.Invoke(m_title.m_strTitleText, m_title.m_font);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.xqvox, m_title.m_font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.xqvow, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.xqvov, m_title.m_dAngle, ref m_title.m_rectText, false);
+                titleText.m_rectFTextMeasured = m_title.m_rectText;
                 ElvaRo.RenderingDefinitions.PointFloat titleCenter = ibimb(titleText, lmtgt);
                 // The title rectangle is the measured size centred on the computed title centre.
-                ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(titleCenter.X - m_title.natzp.Width / 2F, titleCenter.Y - m_title.natzp.Height / 2F, m_title.natzp.Width, m_title.natzp.Height);
+                ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(titleCenter.X - m_title.m_rectText.Width / 2F, titleCenter.Y - m_title.m_rectText.Height / 2F, m_title.m_rectText.Width, m_title.m_rectText.Height);
                 // The anchor (0.5, 0.5) is the rectangle's centre, which the fill and border use
                 // when rotated by the title angle.
                 this.DrawRectFillRotatedBorderedGDI(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5F, 0.5F),
@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Charting
                 textItems.Add(titleText);
 
                 this.lmtlq.dyckv(textItems);
-                m_title.natzp = prevTextRect;
+                m_title.m_rectText = prevTextRect;
                 this.m_titlePosition = null;
             }
         }

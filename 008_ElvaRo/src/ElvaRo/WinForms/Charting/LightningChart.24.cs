@@ -80,7 +80,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (lockAutoPosition)
 				{
-					result = new ElvaRo.RenderingDefinitions.PointFloat(xAxis.xqrne(title.m_pointMouseMoveValuePosition.m_X, false, null) - title.natzp.Width / 2f, positionY);
+					result = new ElvaRo.RenderingDefinitions.PointFloat(xAxis.xqrne(title.m_pointMouseMoveValuePosition.m_X, false, null) - title.m_rectText.Width / 2f, positionY);
 				}
 				else
 				{
@@ -88,13 +88,13 @@ namespace ElvaRo.WinForms.Charting
 					// left margin of 60, natkf of 0.5 and a title width of 40, x = 30 - 20 = 10.
 					if (title.natkg)
 					{
-						result = new ElvaRo.RenderingDefinitions.PointFloat(title.natkf * this.m_viewXY.m_iMarginLeft - title.natzp.Width / 2f, positionY);
+						result = new ElvaRo.RenderingDefinitions.PointFloat(title.natkf * this.m_viewXY.m_iMarginLeft - title.m_rectText.Width / 2f, positionY);
 					}
 					else
 					{
 						if (title.natkh)
 						{
-							result = new ElvaRo.RenderingDefinitions.PointFloat(this.lmtct - this.m_viewXY.m_iMarginRight + title.natkf * this.m_viewXY.m_iMarginRight - title.natzp.Width / 2f, positionY);
+							result = new ElvaRo.RenderingDefinitions.PointFloat(this.lmtct - this.m_viewXY.m_iMarginRight + title.natkf * this.m_viewXY.m_iMarginRight - title.m_rectText.Width / 2f, positionY);
 						}
 						else
 						{
@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								positionY = this.m_viewXY.m_listYAxes[0].faozf(title.m_pointMouseMoveValuePosition.m_Y);
 							}
-							result = new ElvaRo.RenderingDefinitions.PointFloat(xAxis.xqrne(title.m_pointMouseMoveValuePosition.m_X, false, null) - title.natzp.Width / 2f, positionY);
+							result = new ElvaRo.RenderingDefinitions.PointFloat(xAxis.xqrne(title.m_pointMouseMoveValuePosition.m_X, false, null) - title.m_rectText.Width / 2f, positionY);
 						}
 					}
 				}
@@ -114,7 +114,7 @@ namespace ElvaRo.WinForms.Charting
 			// centre.
 			if (title.m_dAngle % 360.0 != 0.0)
 			{
-				result.X += (float)(title.natzp.Width / 2f);
+				result.X += (float)(title.m_rectText.Width / 2f);
 				alignmentY = Alignment.Center;
 			}
 			else
@@ -340,15 +340,15 @@ namespace ElvaRo.WinForms.Charting
 							}
 						}
 						SharedFont font = axis.m_miniScale.m_labelY.m_font;
-						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.natzp, false);
+						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.m_rectText, false);
 						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelY.m_shadow.pchmz(item));
 						textItems.Add(item);
 						// The label size is measured again after the text item is built, and the
 						// background box below uses this new size, centred on the point the item
 						// resolves to.
-						axis.m_miniScale.m_labelY.natzp = this.lmtgt.Invoke(text, axis.m_miniScale.m_labelY.m_font);
+						axis.m_miniScale.m_labelY.m_rectText = this.lmtgt.Invoke(text, axis.m_miniScale.m_labelY.m_font);
 						ElvaRo.RenderingDefinitions.PointFloat center = this.ibimb(item, this.lmtgt);
-						ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - axis.m_miniScale.m_labelY.natzp.Width / 2f, center.Y - axis.m_miniScale.m_labelY.natzp.Height / 2f, axis.m_miniScale.m_labelY.natzp.Width, axis.m_miniScale.m_labelY.natzp.Height);
+						ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - axis.m_miniScale.m_labelY.m_rectText.Width / 2f, center.Y - axis.m_miniScale.m_labelY.m_rectText.Height / 2f, axis.m_miniScale.m_labelY.m_rectText.Width, axis.m_miniScale.m_labelY.m_rectText.Height);
 						this.RenderRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_miniScale.m_labelY.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, axis.m_miniScale.m_labelY.m_dAngle, ChartExtensions.ToBorderKind(axis.m_miniScale.m_labelY.m_border.m_style), (float)axis.m_miniScale.m_labelY.m_border.m_dWidth, axis.m_miniScale.m_labelY.m_border.m_color1, axis.m_miniScale.m_labelY.m_border.m_color2);
 					}
 				}
@@ -424,12 +424,12 @@ namespace ElvaRo.WinForms.Charting
 							}
 						}
 						SharedFont font = axis.m_miniScale.m_labelX.m_font;
-						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.natzp, false);
+						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.m_rectText, false);
 						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelX.m_shadow.pchmz(item));
 						textItems.Add(item);
-						axis.m_miniScale.m_labelX.natzp = this.lmtlq.dyclq(text, axis.m_miniScale.m_labelX.m_font);
+						axis.m_miniScale.m_labelX.m_rectText = this.lmtlq.dyclq(text, axis.m_miniScale.m_labelX.m_font);
 						ElvaRo.RenderingDefinitions.PointFloat center = this.ibimb(item, this.lmtgt);
-						ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - axis.m_miniScale.m_labelX.natzp.Width / 2f, center.Y - axis.m_miniScale.m_labelX.natzp.Height / 2f, axis.m_miniScale.m_labelX.natzp.Width, axis.m_miniScale.m_labelX.natzp.Height);
+						ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - axis.m_miniScale.m_labelX.m_rectText.Width / 2f, center.Y - axis.m_miniScale.m_labelX.m_rectText.Height / 2f, axis.m_miniScale.m_labelX.m_rectText.Width, axis.m_miniScale.m_labelX.m_rectText.Height);
 						this.RenderRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_miniScale.m_labelX.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, axis.m_miniScale.m_labelX.m_dAngle, ChartExtensions.ToBorderKind(axis.m_miniScale.m_labelX.m_border.m_style), (float)axis.m_miniScale.m_labelX.m_border.m_dWidth, axis.m_miniScale.m_labelX.m_border.m_color1, axis.m_miniScale.m_labelX.m_border.m_color2);
 					}
 				}

@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Charting
             // The same setting is switched to dlhno at the end of the method, so everything
             // between runs with dlhnm.
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
-            m_rd.SetMaterial(lmtbs.natyp);
+            m_rd.SetMaterial(lmtbs.m_materialDefault);
             System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> list1, list2, list3, list4;
             System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> textLists, crosshairTextLists;
             ElvaRo.RenderingDefinitions.BatchTextDrawItem slAxis, slCrosshair;

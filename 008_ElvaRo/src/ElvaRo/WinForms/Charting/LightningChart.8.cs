@@ -1542,7 +1542,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
 
-                    m_view3D.ysdal();
+                    m_view3D.CalcCameraProjectionScaling();
 
                     m_rd.qodnp(m_view3D.m_camera.matViewProjection);
                 }
@@ -1743,7 +1743,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
 
-                    m_view3D.ysdal();
+                    m_view3D.CalcCameraProjectionScaling();
 
                     m_rd.qodnp(m_view3D.m_camera.matViewProjection);
                 }
@@ -1881,29 +1881,29 @@ namespace ElvaRo.WinForms.Charting
                     // The text size is measured once and cached in natzp. It is reused until natzp
                     // is reset to RectangleRD.Empty, so a text or font change needs that reset to
                     // be remeasured.
-                    if (axis.m_title.natzp == RectangleRD.Empty)
+                    if (axis.m_title.m_rectText == RectangleRD.Empty)
                     {
-                        axis.m_title.natzp = lmtgt.Invoke(axis.m_title.m_strTitleText, axis.m_title.m_font);
+                        axis.m_title.m_rectText = lmtgt.Invoke(axis.m_title.m_strTitleText, axis.m_title.m_font);
                     }
 
                     SharpDX.Vector2 center = lmtbs.Convert3DWorldCoordToScreenCoord(lAxisTitleStartCorner, false);
                     PointFloat lcenter = new PointFloat(center.X, center.Y);
                     axis.nauxc = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText,
                       lcenter, axis.m_title.m_font, axis.m_title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center,
-                      ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref axis.m_title.natzp, false);
+                      ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref axis.m_title.m_rectText, false);
 
                     axis.m_title.natzl = angle;
 
                     // natzv is the integer rectangle centred on the projected anchor. Example:
                     // centre (200, 150) with size 80 x 20 gives (160, 140, 80, 20). The int cast
                     // truncates toward zero.
-                    axis.m_title.m_rectDraw.X = (int)(lcenter.X - axis.m_title.natzp.Width / 2.0f);
+                    axis.m_title.m_rectDraw.X = (int)(lcenter.X - axis.m_title.m_rectText.Width / 2.0f);
 
-                    axis.m_title.m_rectDraw.Y = (int)(lcenter.Y - axis.m_title.natzp.Height / 2.0f);
+                    axis.m_title.m_rectDraw.Y = (int)(lcenter.Y - axis.m_title.m_rectText.Height / 2.0f);
 
-                    axis.m_title.m_rectDraw.Width = (int)axis.m_title.natzp.Width;
+                    axis.m_title.m_rectDraw.Width = (int)axis.m_title.m_rectText.Width;
 
-                    axis.m_title.m_rectDraw.Height = (int)axis.m_title.natzp.Height;
+                    axis.m_title.m_rectDraw.Height = (int)axis.m_title.m_rectText.Height;
 
                     // Shadow entries are generated from the title label and kept with it until the
                     // next rebuild.
@@ -1954,16 +1954,16 @@ namespace ElvaRo.WinForms.Charting
                     }
 
                     // Same one-time size measurement and caching as for the title.
-                    if (axis.m_units.natzp == RectangleRD.Empty)
+                    if (axis.m_units.m_rectText == RectangleRD.Empty)
                     {
-                        axis.m_units.natzp = lmtgt.Invoke(axis.m_units.m_strTitleText, axis.m_units.m_font);
+                        axis.m_units.m_rectText = lmtgt.Invoke(axis.m_units.m_strTitleText, axis.m_units.m_font);
                     }
 
                     SharpDX.Vector2 center = lmtbs.Convert3DWorldCoordToScreenCoord(lAxisUnitsStartCorner, false);
                     PointFloat lcenter = new PointFloat(center.X, center.Y);
                     axis.nauxd = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText,
                       lcenter, axis.m_units.m_font, axis.m_units.m_color, ElvaRo.RenderingDefinitions.Alignment.Center,
-                      ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref axis.m_units.natzp, false);
+                      ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref axis.m_units.m_rectText, false);
                     axis.nauxf = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
                     axis.nauxf.AddRange(axis.m_units.m_shadow.pchmz(axis.nauxd));
@@ -2057,9 +2057,9 @@ namespace ElvaRo.WinForms.Charting
 
                 // The box is centred on the label point using the cached text size. Example:
                 // centre (200, 150) and size 80 x 20 give a box starting at (160, 140).
-                RectangleRD h = new RectangleRD(axis.nauxc.m_pnLocation.X - axis.m_title.natzp.Width / 2f, axis.nauxc.m_pnLocation.Y -
-                    axis.m_title.natzp.Height / 2f,
-                    axis.m_title.natzp.Width, axis.m_title.natzp.Height);
+                RectangleRD h = new RectangleRD(axis.nauxc.m_pnLocation.X - axis.m_title.m_rectText.Width / 2f, axis.nauxc.m_pnLocation.Y -
+                    axis.m_title.m_rectText.Height / 2f,
+                    axis.m_title.m_rectText.Width, axis.m_title.m_rectText.Height);
 
                 DrawRectFillRotatedBordered(h, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false,
                     RectangleRD.Empty, axis.nauxc.m_dAngle, axis.m_title.m_border.m_style,
@@ -2076,8 +2076,8 @@ namespace ElvaRo.WinForms.Charting
 
                 lbReturn1 = true;
 
-                RectangleRD h = new RectangleRD(axis.nauxd.m_pnLocation.X - axis.m_units.natzp.Width / 2f, axis.nauxd.m_pnLocation.Y -
-                    axis.m_units.natzp.Height / 2f, axis.m_units.natzp.Width, axis.m_units.natzp.Height);
+                RectangleRD h = new RectangleRD(axis.nauxd.m_pnLocation.X - axis.m_units.m_rectText.Width / 2f, axis.nauxd.m_pnLocation.Y -
+                    axis.m_units.m_rectText.Height / 2f, axis.m_units.m_rectText.Width, axis.m_units.m_rectText.Height);
 
                 DrawRectFillRotatedBordered(h, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false,
                     RectangleRD.Empty, axis.nauxd.m_dAngle, axis.m_units.m_border.m_style,

@@ -20,6 +20,8 @@ using ElvaRo.Common.InternalEnums;
 using ElvaRo.RenderingEngines.Gdi;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 using RDLight3DList = ElvaRo.WPF.BindableCharting.RDLight3DList;
+using Vector3 = SharpDX.Vector3;
+using StackTrace = System.Diagnostics.StackTrace;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -1542,7 +1544,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 if (dd != null)
                                 {
-                                    m_rd.Order3DTriangles(dd, this.m_view3D.m_camera.m_vLocation);
+                                    m_rd.Order3DTriangles(dd, this.m_view3D.m_camera.relativeViewPos);
                                 }
                             }
 
@@ -2021,7 +2023,7 @@ namespace ElvaRo.WinForms.Charting
 							// A light taken from the camera uses the camera position instead of
 							// its own location, so its direction follows the view.
 							if (light.m_bLocationFromCamera)
-								pt = view.m_camera.m_vLocation;
+								pt = view.m_camera.relativeViewPos;
 
 							Vector3 tg = new Vector3((float)light.m_target.X - pt.X, (float)light.m_target.Y - pt.Y, (float)light.m_target.Z - pt.Z);
 							tg.Normalize();
@@ -2035,7 +2037,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							Vector3 pt = new Vector3((float)light.m_location.m_dX, (float)light.m_location.m_dY, (float)light.m_location.m_dZ);
 							if (light.m_bLocationFromCamera)
-								pt = view.m_camera.m_vLocation;
+								pt = view.m_camera.relativeViewPos;
 
 							m_rd.CurrentEffectSetValue("PointLightPosition[" + iPointLightCount + "]", pt);
 							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>("PointLightDiffuseColor[" + iPointLightCount + "]", light.m_diffuseColor.ToRawColor4());
@@ -2322,7 +2324,7 @@ namespace ElvaRo.WinForms.Charting
 
       BatchTextDrawItem item = new BatchTextDrawItem(title, title, title.m_strTitleText, textPosition.ToRenderingType(), title.m_font,
         title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment,
-        (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, title.m_dAngle, ref title.m_rectTextMeasured);
+        (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, title.m_dAngle, ref title.m_rectText);
       if (title == m_viewXY.m_mousedObject.Item)
       {
         if (title.m_mouseHighlight != MouseOverHighlightMode.None)
@@ -2341,7 +2343,7 @@ namespace ElvaRo.WinForms.Charting
         /// Draws only the grid lines by calling the axis drawer with the label lists left null.
         /// Nothing is drawn when the major grid is hidden or missing.
         /// </summary>
-        private void DrawXGrid(AxisX axisX, int pageIndex, int pageCount, double xAxisMin, double xAxisMax, int axisIndex, AxisRange axisRange)
+        private void DrawXGrid(AxisX axisX, int pageIndex, int pageCount, double xAxisMin, double xAxisMax, int axisIndex, Lcal axisRange)
         {
             if (axisX.m_majorGrid == null || !axisX.m_majorGrid.m_bVisible) return;
 
@@ -2358,7 +2360,7 @@ namespace ElvaRo.WinForms.Charting
 
             // With a scale break, the grid draw data built here is thrown away. The grids are
             // drawn elsewhere, but the text uses the full-page scale break calculation.
-            if (axisRange != null && 0 <= axisRange.ScaleBreakIndex)
+            if (axisRange != null && 0 <= axisRange.oqois)
             {
                 //grids have been drawn outherwise but text must be drawn using scale break full page calculation
                 if (axisX.m_ddMajorGrid0 != null)
@@ -2729,10 +2731,10 @@ namespace ElvaRo.WinForms.Charting
                 else {
                     m_rd.CurrentEffectSet(null);
                 }
-                m_rd.SetLighting(relightList, m_view3D.m_camera.m_vLocation);
+                m_rd.SetLighting(relightList, m_view3D.m_camera.relativeViewPos);
 
-                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
-                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
@@ -2818,8 +2820,8 @@ namespace ElvaRo.WinForms.Charting
 
                                     m_rd.CurrentEffectSetValue("DiffuseColor", new_ambient.ToRawColor4());
                                     m_rd.CurrentEffectSetValue("SpecularColor", new_specular.ToRawColor4());
-                                    m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.m_viewAndProjMtx);
-                                    m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.m_vLocation);
+                                    m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.matViewProjection);
+                                    m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.relativeViewPos);
 
                                     // The minimum corners are half the view dimensions, negated,
                                     // because the 3D box is centered at the origin; a width of 200
@@ -2874,7 +2876,7 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
-                m_rd.SetMaterial(m_view3D.m_materialNone);
+                m_rd.SetMaterial(m_view3D.m_materialDefault);
 
                 m_rd.CurrentEffectSet(null);
 
@@ -2893,7 +2895,7 @@ namespace ElvaRo.WinForms.Charting
 				return;
 
 			var Lights = CreateRELightsList(m_view3D);
-			m_rd.SetLighting(Lights, m_view3D.m_camera.m_vLocation);
+			m_rd.SetLighting(Lights, m_view3D.m_camera.relativeViewPos);
 			m_rd.SetRenderState(RenderState.SpecularEnable, true);
 
 			foreach (WallBase wall in m_view3D.m_listWallsSorted)
@@ -2914,7 +2916,7 @@ namespace ElvaRo.WinForms.Charting
 
 			// Grids are drawn with no material and no specular, after all wall surfaces, so grid
 			// lines lie on top of every wall in this pass.
-			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.SetMaterial(m_view3D.m_materialDefault);
 			m_rd.SetRenderState(RenderState.SpecularEnable, false);
 			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
 
@@ -2963,9 +2965,9 @@ namespace ElvaRo.WinForms.Charting
                 // The left edge comes from the active range. The right edge keeps the caller's
                 // value only if it is already left of the range's right edge. Otherwise it uses
                 // the range edge plus 0.5, and the width is truncated to whole pixels.
-                fLeftEdge = (int)axisX.navbu.DrawRectangle.Left;
-                fRightEdge = (int)((fRightEdge < axisX.navbu.DrawRectangle.Right) ?
-                    fRightEdge : axisX.navbu.DrawRectangle.Right + 0.5f);
+                fLeftEdge = (int)axisX.navbu.oqoit.Left;
+                fRightEdge = (int)((fRightEdge < axisX.navbu.oqoit.Right) ?
+                    fRightEdge : axisX.navbu.oqoit.Right + 0.5f);
                 iGraphWidth = (int)(fRightEdge - fLeftEdge);
             }
 
@@ -3941,8 +3943,11 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.Fields.cs (m_iID)
         internal int m_iID;
 
-        // from 016 LightningChart.Fields.cs (m_touchPointContainer)
-        internal TouchPointContainer m_touchPointContainer;
+        // from 016 LightningChart.Fields.cs (m_annotationMapPowered)
+        internal Annotations.AnnotationXY m_annotationMapPowered;
+
+        // from 016 LightningChart.Fields.cs (m_touchPointContainer; its TouchPointContainer is 008 TouchPointCollection)
+        internal TouchPointCollection m_touchPointContainer;
 
         // from 016 LightningChart.Fields.cs (m_timerResizeUpdate)
         internal System.Windows.Threading.DispatcherTimer m_timerResizeUpdate;
@@ -4488,7 +4493,7 @@ namespace ElvaRo.WinForms.Charting
 								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for series when trying to draw titles.", false);
 							}
 							bool flag = false;
-							RenderTitleState renderTitleState = RenderTitleState.DoNotRender;
+							_AutoPlacementStatus renderTitleState = _AutoPlacementStatus.NORM;
 							// Series kinds that share the SeriesTitle layout: the position comes
 							// from alignment within the margins and the axis segment.
 							if (seriesBaseXY is PointLineSeriesBase || seriesBaseXY is BarSeries || seriesBaseXY is StockSeries || seriesBaseXY is IntensitySeriesBase || seriesBaseXY is LineCollection || seriesBaseXY is BlockSeriesBase)
@@ -4568,7 +4573,7 @@ namespace ElvaRo.WinForms.Charting
 									// chart and on the title.
 									if (seriesTitle.m_bDraggedByUser)
 									{
-										renderTitleState = RenderTitleState.MovedByUser;
+										renderTitleState = _AutoPlacementStatus.NORMAUTO;
 									}
 									else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 									{
@@ -4576,24 +4581,24 @@ namespace ElvaRo.WinForms.Charting
 										{
 											if (seriesTitle.m_bLockAutoPosition)
 											{
-												renderTitleState = RenderTitleState.AutolabelLocked;
+												renderTitleState = _AutoPlacementStatus.LOCKED;
 											}
 											else
 											{
-												renderTitleState = RenderTitleState.AutolabelFree;
+												renderTitleState = _AutoPlacementStatus.ON;
 											}
 										}
 										else
 										{
-											renderTitleState = RenderTitleState.Location;
+											renderTitleState = _AutoPlacementStatus.OFF;
 										}
 									}
 									else
 									{
-										renderTitleState = RenderTitleState.Location;
+										renderTitleState = _AutoPlacementStatus.OFF;
 									}
 								}
-								if (renderTitleState == RenderTitleState.Location)
+								if (renderTitleState == _AutoPlacementStatus.OFF)
 								{
 									// With an outer border, the anchor is moved inward by the
 									// border width, so the border stays inside the margin or
@@ -4683,7 +4688,7 @@ namespace ElvaRo.WinForms.Charting
 								// rectangle is not recomputed here and nothing is drawn or queued
 								// in this method. Only the locator bookkeeping below runs.
 								flag = true;
-								renderTitleState = RenderTitleState.DoNotRender;
+								renderTitleState = _AutoPlacementStatus.NORM;
 								PolygonSeriesTitle title = (seriesBaseXY as PolygonSeries).m_title;
 								if (!title.m_bVisible)
 								{
@@ -4692,7 +4697,7 @@ namespace ElvaRo.WinForms.Charting
 								borderedFilledTitle = title;
 								if (title.m_bDraggedByUser)
 								{
-									renderTitleState = RenderTitleState.MovedByUser;
+									renderTitleState = _AutoPlacementStatus.NORMAUTO;
 								}
 								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 								{
@@ -4700,21 +4705,21 @@ namespace ElvaRo.WinForms.Charting
 									{
 										if (title.m_bLockAutoPosition)
 										{
-											renderTitleState = RenderTitleState.AutolabelLocked;
+											renderTitleState = _AutoPlacementStatus.LOCKED;
 										}
 										else
 										{
-											renderTitleState = RenderTitleState.AutolabelFree;
+											renderTitleState = _AutoPlacementStatus.ON;
 										}
 									}
 									else
 									{
-										renderTitleState = RenderTitleState.Location;
+										renderTitleState = _AutoPlacementStatus.OFF;
 									}
 								}
 								else
 								{
-									renderTitleState = RenderTitleState.Location;
+									renderTitleState = _AutoPlacementStatus.OFF;
 								}
 							}
 							else if (seriesBaseXY is ConstantLine)
@@ -4741,7 +4746,7 @@ namespace ElvaRo.WinForms.Charting
 								limitTitleToinsideGraphMargins = title2.m_bLimitInsideGraphMargins;
 								if (title2.m_bDraggedByUser)
 								{
-									renderTitleState = RenderTitleState.MovedByUser;
+									renderTitleState = _AutoPlacementStatus.NORMAUTO;
 								}
 								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 								{
@@ -4749,23 +4754,23 @@ namespace ElvaRo.WinForms.Charting
 									{
 										if (title2.m_bLockAutoPosition)
 										{
-											renderTitleState = RenderTitleState.AutolabelLocked;
+											renderTitleState = _AutoPlacementStatus.LOCKED;
 										}
 										else
 										{
-											renderTitleState = RenderTitleState.AutolabelFree;
+											renderTitleState = _AutoPlacementStatus.ON;
 										}
 									}
 									else
 									{
-										renderTitleState = RenderTitleState.Location;
+										renderTitleState = _AutoPlacementStatus.OFF;
 									}
 								}
 								else
 								{
-									renderTitleState = RenderTitleState.Location;
+									renderTitleState = _AutoPlacementStatus.OFF;
 								}
-								if (renderTitleState == RenderTitleState.Location)
+								if (renderTitleState == _AutoPlacementStatus.OFF)
 								{
 									if (title2.m_enumHorizAlign == AlignmentHorizontal.Left)
 									{
@@ -4824,11 +4829,11 @@ namespace ElvaRo.WinForms.Charting
 										SharedFont font = borderedFilledTitle.m_font;
 										// An empty measured rectangle means the text has not been
 										// measured yet. The measurement is cached on the title.
-										if (borderedFilledTitle.m_rectTextMeasured == RectangleRD.Empty)
+										if (borderedFilledTitle.m_rectText == RectangleRD.Empty)
 										{
-											borderedFilledTitle.m_rectTextMeasured = this.lmtgt(borderedFilledTitle.m_strTitleText, font);
+											borderedFilledTitle.m_rectText = this.lmtgt(borderedFilledTitle.m_strTitleText, font);
 										}
-										float x = borderedFilledTitle.m_rectTextMeasured.Height / 2f;
+										float x = borderedFilledTitle.m_rectText.Height / 2f;
 										if (num < num3 - x || num3 + num4 + x < num)
 										{
 											continue;
@@ -4858,7 +4863,7 @@ namespace ElvaRo.WinForms.Charting
 								borderedFilledTitle = title3;
 								if (title3.m_bDraggedByUser)
 								{
-									renderTitleState = RenderTitleState.MovedByUser;
+									renderTitleState = _AutoPlacementStatus.NORMAUTO;
 								}
 								else if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 								{
@@ -4866,21 +4871,21 @@ namespace ElvaRo.WinForms.Charting
 									{
 										if (title3.m_bLockAutoPosition)
 										{
-											renderTitleState = RenderTitleState.AutolabelLocked;
+											renderTitleState = _AutoPlacementStatus.LOCKED;
 										}
 										else
 										{
-											renderTitleState = RenderTitleState.AutolabelFree;
+											renderTitleState = _AutoPlacementStatus.ON;
 										}
 									}
 									else
 									{
-										renderTitleState = RenderTitleState.Location;
+										renderTitleState = _AutoPlacementStatus.OFF;
 									}
 								}
 								else
 								{
-									renderTitleState = RenderTitleState.Location;
+									renderTitleState = _AutoPlacementStatus.OFF;
 								}
 							}
 							if (borderedFilledTitle != null && borderedFilledTitle.m_bVisible)
@@ -4888,7 +4893,7 @@ namespace ElvaRo.WinForms.Charting
 								// A dragged title no longer takes part in auto placement. Its
 								// series points are registered instead, so other titles avoid
 								// them.
-								if (renderTitleState == RenderTitleState.MovedByUser && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+								if (renderTitleState == _AutoPlacementStatus.NORMAUTO && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 								{
 									this.m_viewXY.m_autoLabelLocator.RemoveTitle(borderedFilledTitle);
 									if (seriesBaseXY is PointLineSeriesBase)
@@ -4905,9 +4910,9 @@ namespace ElvaRo.WinForms.Charting
 									}
 								}
 								SharedFont font = borderedFilledTitle.m_font;
-								if (borderedFilledTitle.m_rectTextMeasured == RectangleRD.Empty)
+								if (borderedFilledTitle.m_rectText == RectangleRD.Empty)
 								{
-									borderedFilledTitle.m_rectTextMeasured = this.lmtgt(borderedFilledTitle.m_strTitleText, font);
+									borderedFilledTitle.m_rectText = this.lmtgt(borderedFilledTitle.m_strTitleText, font);
 								}
 								// The DirectX-space rectangle saved from the last pass is restored
 								// into m_rectDraw before position calculations that may read it.
@@ -4915,12 +4920,12 @@ namespace ElvaRo.WinForms.Charting
 								{
 									borderedFilledTitle.m_rectDraw = borderedFilledTitle.m_rectDrawDX;
 								}
-								if (renderTitleState == RenderTitleState.MovedByUser)
+								if (renderTitleState == _AutoPlacementStatus.NORMAUTO)
 								{
 									pointFloat2 = this.CalculateDraggedTitleLocation(borderedFilledTitle, ref stringAlignmentBasedVert, ref stringAlignmentBasedHor);
 									new PointFloat(pointFloat2.X + (float)borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat2.Y + (float)borderedFilledTitle.m_shadow.m_offset.m_iY);
 								}
-								else if (renderTitleState == RenderTitleState.AutolabelLocked)
+								else if (renderTitleState == _AutoPlacementStatus.LOCKED)
 								{
 									// A locked auto label keeps its stored data-value position.
 									// The position is converted to pixels on every pass and
@@ -4931,11 +4936,11 @@ namespace ElvaRo.WinForms.Charting
 									stringAlignmentBasedHor = Alignment.Center;
 									stringAlignmentBasedVert = Alignment.Center;
 								}
-								BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, (new PointFloat(pointFloat2.X, pointFloat2.Y)).ToRenderingType(), font, borderedFilledTitle.m_color, (RenderingDefinitions.Alignment)stringAlignmentBasedHor, (RenderingDefinitions.Alignment)stringAlignmentBasedVert, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectTextMeasured);
+								BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, (new PointFloat(pointFloat2.X, pointFloat2.Y)).ToRenderingType(), font, borderedFilledTitle.m_color, (RenderingDefinitions.Alignment)stringAlignmentBasedHor, (RenderingDefinitions.Alignment)stringAlignmentBasedVert, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectText);
 								PointFloat pointFloat3 = LightningChart.ibimb(batchTextDrawItem, this.lmtgt);
 								// The title rectangle is centred on the point computed from the
 								// alignments and has the measured text size.
-								RectangleRD rectangleRD = new RectangleRD(pointFloat3.X - borderedFilledTitle.m_rectTextMeasured.Width / 2f, pointFloat3.Y - borderedFilledTitle.m_rectTextMeasured.Height / 2f, borderedFilledTitle.m_rectTextMeasured.Width, borderedFilledTitle.m_rectTextMeasured.Height);
+								RectangleRD rectangleRD = new RectangleRD(pointFloat3.X - borderedFilledTitle.m_rectText.Width / 2f, pointFloat3.Y - borderedFilledTitle.m_rectText.Height / 2f, borderedFilledTitle.m_rectText.Width, borderedFilledTitle.m_rectText.Height);
 								if (!flag)
 								{
 									// The draw rectangle is truncated to whole pixels. A copy is
@@ -4946,7 +4951,7 @@ namespace ElvaRo.WinForms.Charting
 								}
 								// Free auto labels are not drawn here, because the locator places
 								// them later. Only their queue item is set to null.
-								if (!flag && renderTitleState != RenderTitleState.AutolabelFree)
+								if (!flag && renderTitleState != _AutoPlacementStatus.ON)
 								{
 									this.m_rd.GetClipRect();
 									// The clip rectangle spans the graph width and only this axis'
@@ -5003,7 +5008,7 @@ namespace ElvaRo.WinForms.Charting
 									{
 										seriesTitle2 = ((BlockSeriesBase)seriesBaseXY).m_title;
 									}
-									if (renderTitleState == RenderTitleState.AutolabelFree || renderTitleState == RenderTitleState.AutolabelLocked)
+									if (renderTitleState == _AutoPlacementStatus.ON || renderTitleState == _AutoPlacementStatus.LOCKED)
 									{
 										// The auto label item is created once per title and
 										// reused. Afterwards only its style fields are refreshed.
@@ -5035,7 +5040,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									ConstantLine constantLine2 = seriesBaseXY as ConstantLine;
 									SeriesTitle seriesTitle3 = constantLine2.m_title;
-									if (renderTitleState == RenderTitleState.AutolabelFree || renderTitleState == RenderTitleState.AutolabelLocked)
+									if (renderTitleState == _AutoPlacementStatus.ON || renderTitleState == _AutoPlacementStatus.LOCKED)
 									{
 										if (seriesTitle3.m_autoLabelItem == null)
 										{
@@ -5058,7 +5063,7 @@ namespace ElvaRo.WinForms.Charting
 										autoLabelItem = seriesTitle3.m_autoLabelItem;
 									}
 								}
-								if (renderTitleState == RenderTitleState.AutolabelFree)
+								if (renderTitleState == _AutoPlacementStatus.ON)
 								{
 									if (autoLabelItem != null)
 									{
@@ -5561,7 +5566,7 @@ namespace ElvaRo.WinForms.Charting
         /// range's rectangle. A width of zero or less means there is nothing to draw.
         /// </summary>
         private RectangleRD CreateClipRectForBlockSeries(AxisX axisX, int sweepPageIndex, RectangleRD rectClipOrig, YAxesLayout yAxesLayout, BlockSeriesBase ls,
-                                                         AxisRange axisRange, int iVisibleRangeCount, float fSegmentTop, float fSegmentHeight)
+                                                         Lcal axisRange, int iVisibleRangeCount, float fSegmentTop, float fSegmentHeight)
         {
             RectangleRD rectClip = rectClipOrig;
 
@@ -5579,8 +5584,8 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else
                     {
-                        rectClipInter = new RectangleRD(axisRange.DrawRectangle.X, fSegmentTop,
-                            axisRange.DrawRectangle.Width, fSegmentHeight);
+                        rectClipInter = new RectangleRD(axisRange.oqoit.X, fSegmentTop,
+                            axisRange.oqoit.Width, fSegmentHeight);
                     }
 
                     rectClipInter.Intersect(rectClipOrig);
@@ -5590,7 +5595,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (sweepPageIndex == 0 && 0 <= axisX.navbn && axisX.navbn < iVisibleRangeCount)
             {
-                RectangleRD rectClipWithVisibleRange = axisRange.DrawRectangle;
+                RectangleRD rectClipWithVisibleRange = axisRange.oqoit;
                 rectClipWithVisibleRange.Intersect(rectClip);
                 rectClip = rectClipWithVisibleRange;
             }
@@ -5635,7 +5640,7 @@ namespace ElvaRo.WinForms.Charting
 
 			foreach (BarItemDrawData b in listBarItemDrawData)
 			{
-				b.CalculateDistanceToCamera(m_view3D.m_camera.m_vLocation);
+				b.CalculateDistanceToCamera(m_view3D.m_camera.relativeViewPos);
 			}
 
 			// most distant bars need to be drawn first
@@ -5645,11 +5650,11 @@ namespace ElvaRo.WinForms.Charting
 			listBarItemDrawData.Sort(comparison);
 
 			RDLight3DList rdLight3dlist = CreateRELightsList(m_view3D);
-			m_rd.SetLighting(rdLight3dlist, m_view3D.m_camera.m_vLocation);
-			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
-			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+			m_rd.SetLighting(rdLight3dlist, m_view3D.m_camera.relativeViewPos);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
-			m_view3D.UpdateAspectRatio();
+			m_view3D.CalcCameraProjectionScaling();
 			RectangleRD rectMarginArea = m_view3D.m_rectfMarginArea;
 			m_rd.SetClipRect(rectMarginArea);
 
@@ -5665,7 +5670,7 @@ namespace ElvaRo.WinForms.Charting
 
 				if (item.m_ddDrawData != null)
 				{
-					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 
 
 					// Highlight
@@ -5709,7 +5714,7 @@ namespace ElvaRo.WinForms.Charting
 				if (item.m_valueAsString != null)
 				{
 					// value label
-					m_view3D.UpdateAspectRatio();
+					m_view3D.CalcCameraProjectionScaling();
 					// Labels and titles are anchored at the screen projection of the bar's
 					// bounding box maximum corner.
 					SDX.Vector2 vScreenBar = m_view3D.Convert3DWorldCoordToScreenCoord(item.m_boundingBox.Maximum);
@@ -5720,31 +5725,31 @@ namespace ElvaRo.WinForms.Charting
 					// restored after the text is drawn.
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
 					m_rd.SetViewPort(new RectangleRD(0, 0, this.lmtct, this.lmtcs));
-					m_view3D.UpdateAspectRatio();
-					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					m_view3D.CalcCameraProjectionScaling();
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 					this.ibiqd(new PointFloat(vScreenBar.X, vScreenBar.Y), bs.m_valueLabelStyle);
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
 
 					// After the label is drawn, the aspect ratio and the view-projection matrix
 					// are refreshed for the next bar.
-					m_view3D.UpdateAspectRatio();
-					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					m_view3D.CalcCameraProjectionScaling();
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 				}
 
 				if (item.m_title != null && item.m_title.m_bVisible == true)
 				{
 					// title
-					m_view3D.UpdateAspectRatio();
+					m_view3D.CalcCameraProjectionScaling();
 					SDX.Vector2 vScreenBar = m_view3D.Convert3DWorldCoordToScreenCoord(item.m_boundingBox.Maximum);
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
 					m_rd.SetViewPort(new RectangleRD(0, 0, this.lmtct, this.lmtcs));
-					m_view3D.UpdateAspectRatio();
-					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					m_view3D.CalcCameraProjectionScaling();
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 					ibiqd(new PointFloat(vScreenBar.X, vScreenBar.Y), item.m_title);
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
 
-					m_view3D.UpdateAspectRatio();
-					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					m_view3D.CalcCameraProjectionScaling();
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 				}
 			}
 
@@ -5755,7 +5760,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetTransform(TransformState.World, m_mtxIdentity);
 			m_rd.SetRenderState(RenderState.SpecularEnable, false);
 			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
-			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.SetMaterial(m_view3D.m_materialDefault);
 			m_rd.DisableLights();
 		}
 
@@ -5775,19 +5780,19 @@ namespace ElvaRo.WinForms.Charting
 					if (series != null) series.SetSubNodeOwners(m_view3D);
 					series.RebuildDrawData();
 					// force re-measure
-					series.m_title.m_rectTextMeasured = RectangleRD.Empty;
+					series.m_title.m_rectText = RectangleRD.Empty;
 				}
 
 
 				bool bHasTransformMatricesForPoints = (series.m_aWorldTransformMatrices != null && series.m_aWorldTransformMatrices.Length > 0);
 
 
-				m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-				m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+				m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+				m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
 
 
 				// DRAW POINTS
-				m_rd.SetMaterial(m_view3D.m_materialNone);
+				m_rd.SetMaterial(m_view3D.m_materialDefault);
 				m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.UseZBuffer);
 				m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 
@@ -5871,7 +5876,7 @@ namespace ElvaRo.WinForms.Charting
 
 					if (bIsShape2D == false)
 					{
-						m_rd.SetLighting(CreateRELightsList(m_view3D), m_view3D.m_camera.m_vLocation);
+						m_rd.SetLighting(CreateRELightsList(m_view3D), m_view3D.m_camera.relativeViewPos);
 						m_rd.SetRenderState(RenderState.AlphaBlendEnable, series.m_bHasAlphaColorWithCompactColoredPoints);
 						m_rd.SetTransform(TransformState.World, m_mtxIdentity);
 						m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
@@ -5882,7 +5887,7 @@ namespace ElvaRo.WinForms.Charting
 						m_rd.SetRenderState(RenderState.SpecularEnable, false);
 						m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
 
-						if (series.IsHighlighted() == false) m_rd.SetMaterial(m_view3D.m_materialNone);
+						if (series.IsHighlighted() == false) m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 						if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
 						{
@@ -5989,7 +5994,7 @@ namespace ElvaRo.WinForms.Charting
 
 					this.ibiqn(enableShading);
 					
-					m_rd.SetMaterial(m_view3D.m_materialNone);
+					m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 					bool blendingEnabled = false;
 					PrepareItemRenderingMode(series, ref blendingEnabled, new DrawData[] { series.m_ddLine }, true);
@@ -6037,7 +6042,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								material.m_diffuseColor = ColorRD.FromArgb(series.m_pointsCompactColored[iPointIndex].Color);
 							}
-							m_rd.SetMaterial(m_view3D.m_materialNone);
+							m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 							m_rd.ChangeVerticeColors3D(series.m_meshLineIntersectionPoint, material.m_diffuseColor);
 							m_rd.DrawMesh(series.m_meshLineIntersectionPoint);
@@ -6074,7 +6079,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.SetTransform(TransformState.World, m_mtxIdentity);
 				m_rd.SetRenderState(RenderState.SpecularEnable, false);
 				m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
-				m_rd.SetMaterial(m_view3D.m_materialNone);
+				m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 				// Title
 				if (series.m_title.m_bVisible == true && string.IsNullOrEmpty(series.m_title.m_strTitleText) == false)
@@ -6087,9 +6092,9 @@ namespace ElvaRo.WinForms.Charting
 
 					// An empty measured rectangle means measuring is needed. It is reset whenever
 					// the draw data is rebuilt.
-					if (series.m_title.m_rectTextMeasured.IsEmpty == true)
+					if (series.m_title.m_rectText.IsEmpty == true)
 					{
-						series.m_title.m_rectTextMeasured = this.lmtgt(
+						series.m_title.m_rectText = this.lmtgt(
 							series.m_title.m_strTitleText, series.m_title.m_font);
 					}
 
@@ -6100,7 +6105,7 @@ namespace ElvaRo.WinForms.Charting
 						series.m_title.m_font,
 						series.m_title.m_color, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(),
 						series.m_title.m_dAngle,
-						ref series.m_title.m_rectTextMeasured);
+						ref series.m_title.m_rectText);
 
 					// Shadow items are added before the title so that the title is drawn on top of
 					// its shadow.
@@ -6111,10 +6116,10 @@ namespace ElvaRo.WinForms.Charting
 					// The background rectangle is centered on the anchor point. Example: a 40x10
 					// text at (100,50) covers x 80..120 and y 45..55.
 					RectangleRD rectText = new RectangleRD(
-						pointBase.X - series.m_title.m_rectTextMeasured.Width / 2,
-						pointBase.Y - series.m_title.m_rectTextMeasured.Height / 2,
-						series.m_title.m_rectTextMeasured.Width,
-						series.m_title.m_rectTextMeasured.Height);
+						pointBase.X - series.m_title.m_rectText.Width / 2,
+						pointBase.Y - series.m_title.m_rectText.Height / 2,
+						series.m_title.m_rectText.Width,
+						series.m_title.m_rectText.Height);
 
 					DrawRectFillRotatedBordered(rectText, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5F), series.m_title.m_fill, false, RectangleRD.Empty,
 						series.m_title.m_dAngle,
@@ -6137,7 +6142,7 @@ namespace ElvaRo.WinForms.Charting
 			foreach (ElvaRo.WinForms.Charting.Series3D.SeriesBase3D s3d in series3D)
 			{
 				s3d.SetSubNodeOwners(m_view3D);
-				m_rd.SetLighting(rdLightList, m_view3D.m_camera.m_vLocation);
+				m_rd.SetLighting(rdLightList, m_view3D.m_camera.relativeViewPos);
 
 				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
 				if (s3d is ElvaRo.WinForms.Charting.Series3D.PointLineSeries3D)
@@ -6173,8 +6178,8 @@ namespace ElvaRo.WinForms.Charting
 						if (m_rd.CurrentEffectLoaded())
 						{
 							m_rd.CurrentEffectSetTechnique("BasicEffect");
-							m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.m_viewAndProjMtx);
-							m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.m_vLocation);
+							m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.matViewProjection);
+							m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.relativeViewPos);
 							m_rd.CurrentEffectSetValue("ShaderIndex", 0);
 							//Clip planes
 							m_rd.CurrentEffectSetValue("XMin", (float)-m_view3D.m_dimensions.m_dWidth / 2.0f);
@@ -6195,9 +6200,9 @@ namespace ElvaRo.WinForms.Charting
 					if (!m_rd.CurrentEffectLoaded())
 					{
 						HandleChartMessage(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, "Surface series can't be drawn with all visual effects.", "", false);
-						m_rd.SetLighting(rdLightList, m_view3D.m_camera.m_vLocation);
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+						m_rd.SetLighting(rdLightList, m_view3D.m_camera.relativeViewPos);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 					}
 
 					ElvaRo.WinForms.Charting.Series3D.SurfaceSeries3DBase surfaceSeries = s3d as ElvaRo.WinForms.Charting.Series3D.SurfaceSeries3DBase;
@@ -6286,15 +6291,15 @@ namespace ElvaRo.WinForms.Charting
 			if (visibleItemCount > 0)
 			{
 				bool lightingDirty = lightingPropertiesDirty;
-				m_rd.SetLighting(CreateRELightsList(m_view3D), m_view3D.m_camera.m_vLocation);
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
-				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+				m_rd.SetLighting(CreateRELightsList(m_view3D), m_view3D.m_camera.relativeViewPos);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 				// Lighting is also marked dirty when the view or projection matrix changed since
 				// the last draw. The cached matrices are updated here.
-				if (m_view3D.m_camera.m_viewMtx != m_oldView || m_view3D.m_camera.m_projectionMtx != m_oldProjection)
+				if (m_view3D.m_camera.matView != m_oldView || m_view3D.m_camera.matProjection != m_oldProjection)
 				{
-					m_oldView = m_view3D.m_camera.m_viewMtx;
-					m_oldProjection = m_view3D.m_camera.m_projectionMtx;
+					m_oldView = m_view3D.m_camera.matView;
+					m_oldProjection = m_view3D.m_camera.matProjection;
 					lightingDirty = true;
 				}
 
@@ -6461,10 +6466,10 @@ namespace ElvaRo.WinForms.Charting
 				return;
 
 			var Lights = CreateRELightsList(m_view3D);
-			m_rd.SetLighting(Lights, m_view3D.m_camera.m_vLocation);
+			m_rd.SetLighting(Lights, m_view3D.m_camera.relativeViewPos);
 
-			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
 
 			m_rd.SetRenderState(RenderState.SpecularEnable, true);
 			m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Wrap);
@@ -6554,7 +6559,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetTransform(TransformState.World, m_mtxIdentity);
 			m_rd.SetRenderState(RenderState.SpecularEnable, false);
 			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
-			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.SetMaterial(m_view3D.m_materialDefault);
 			m_rd.DisableLights();
 		}
 
@@ -6598,10 +6603,10 @@ namespace ElvaRo.WinForms.Charting
 				return;
 
 			var Lights = CreateRELightsList(m_view3D);
-			m_rd.SetLighting(Lights, m_view3D.m_camera.m_vLocation);
+			m_rd.SetLighting(Lights, m_view3D.m_camera.relativeViewPos);
 
-			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
 
 			m_rd.SetRenderState(RenderState.SpecularEnable, true);
 			// Culling is switched off so rectangles show from both sides; it is set back to
@@ -6723,7 +6728,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetTransform(TransformState.World, m_mtxIdentity);
 			m_rd.SetRenderState(RenderState.SpecularEnable, false);
 			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
-			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.SetMaterial(m_view3D.m_materialDefault);
 			m_rd.DisableLights();
 			m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 		}
@@ -6742,9 +6747,9 @@ namespace ElvaRo.WinForms.Charting
             if (m_view3D.m_ddZoomBox != null)
             {
                 RDLight3DList relights = CreateRELightsList(m_view3D);
-                m_rd.SetLighting(relights, m_view3D.m_camera.m_vLocation);
-                m_rd.SetTransform(RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
-                m_rd.SetTransform(RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                m_rd.SetLighting(relights, m_view3D.m_camera.relativeViewPos);
+                m_rd.SetTransform(RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                m_rd.SetTransform(RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                 m_rd.SetTransform(RenderingDefinitions.TransformState.World, SharpDX.Matrix.Identity);
                 m_rd.SetRenderState(RenderingDefinitions.RenderState.SpecularEnable, true);
                 m_rd.SetRenderState(RenderingDefinitions.RenderState.CullMode, RenderingDefinitions.Cull.None);
@@ -6764,7 +6769,7 @@ namespace ElvaRo.WinForms.Charting
 
                 m_rd.SetRenderState(RenderingDefinitions.RenderState.Ambient,
                                       RenderingDefinitions.ColorRD.Black.ToArgb());
-                m_rd.SetMaterial(m_view3D.m_materialNone);
+                m_rd.SetMaterial(m_view3D.m_materialDefault);
                 m_rd.DisableLights();
                 m_rd.SetRenderState(RenderingDefinitions.RenderState.CullMode, RenderingDefinitions.Cull.Counterclockwise);
             }
@@ -6854,9 +6859,9 @@ namespace ElvaRo.WinForms.Charting
             rectOrigViewPort = m_rd.SetViewPort(rectClipWithMargins);
             m_rd.SetClipRect(rectClipWithMargins);
 
-            m_view3D.UpdateAspectRatio();
+            m_view3D.CalcCameraProjectionScaling();
             m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
-            m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+            m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 
             m_rd.EnableAntiAlias(true);
 
@@ -6958,8 +6963,8 @@ namespace ElvaRo.WinForms.Charting
                     if (m_rd.CurrentEffectLoaded())
                     {
                         m_rd.CurrentEffectSetTechnique("BasicEffect");
-                        m_rd.CurrentEffectSetValue<SharpDX.Matrix>("WorldViewProjection", this.m_view3D.m_camera.m_viewAndProjMtx);
-                        m_rd.CurrentEffectSetValue<SharpDX.Vector3>("EyePosition", this.m_view3D.m_camera.m_vLocation);
+                        m_rd.CurrentEffectSetValue<SharpDX.Matrix>("WorldViewProjection", this.m_view3D.m_camera.matViewProjection);
+                        m_rd.CurrentEffectSetValue<SharpDX.Vector3>("EyePosition", this.m_view3D.m_camera.relativeViewPos);
 
 
                         m_rd.CurrentEffectSetValue("ShaderIndex", 0);
@@ -6991,8 +6996,8 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.SetRenderState(RenderingDefinitions.RenderState.DestinationBlend, RenderingDefinitions.BlendOption.InverseSourceAlpha);
                 m_rd.SetRenderState(RenderingDefinitions.RenderState.DestinationBlendAlpha, RenderingDefinitions.BlendOption.InverseSourceAlpha);
                 m_rd.SetRenderState(RenderingDefinitions.RenderState.AlphaBlendEnable, true);
-                m_rd.SetTransform(RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.m_viewMtx);
-                m_rd.SetTransform(RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.m_projectionMtx);
+                m_rd.SetTransform(RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.matView);
+                m_rd.SetTransform(RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.matProjection);
 
                 DrawFrameBox();
                 List<RenderingDefinitions.BatchTextDrawItem> batdisAxes;
@@ -7016,7 +7021,7 @@ namespace ElvaRo.WinForms.Charting
                     int m = corners.Length;
                     for (int i = 0; i < m; ++i)
                     {
-                        fBoundingDistanceSq = (float)SharpDX.Vector3.DistanceSquared(corners[i], m_view3D.m_camera.m_vLocation);
+                        fBoundingDistanceSq = (float)SharpDX.Vector3.DistanceSquared(corners[i], m_view3D.m_camera.relativeViewPos);
                         if (fBoundingDistanceSq < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
                         {
                             m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = fBoundingDistanceSq;
@@ -7156,8 +7161,8 @@ namespace ElvaRo.WinForms.Charting
                 // have changed them.
                 m_rd.SetViewPort(rectClipWithMargins);
                 m_rd.SetClipRect(rectClipWithMargins);
-                m_view3D.UpdateAspectRatio();
-                m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+                m_view3D.CalcCameraProjectionScaling();
+                m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 
                 if (_featureNumbers[(int)ElvaRo.Common.InternalEnums.FeatureFamilyNumbers.Surface] > 0)
                 {
@@ -7199,7 +7204,7 @@ namespace ElvaRo.WinForms.Charting
                 // culling set after the arrows.
                 m_rd.SetViewPort(rectClipWithMargins);
                 m_rd.SetClipRect(rectClipWithMargins);
-                m_view3D.UpdateAspectRatio();
+                m_view3D.CalcCameraProjectionScaling();
                 // 09.12.2017: override culling
                 m_rd.SetRenderState(RenderingDefinitions.RenderState.CullMode, RenderingDefinitions.Cull.Counterclockwise);
 
@@ -7236,7 +7241,7 @@ namespace ElvaRo.WinForms.Charting
                         RenderDataCursor(m_view3D.m_dataCursor, ptFMousePos, false);
                     }
                 }
-                m_view3D.UpdateAspectRatio();
+                m_view3D.CalcCameraProjectionScaling();
                 // The aspect ratio is updated before the margin change event, so handlers see
                 // values that match this frame.
                 m_view3D.FireMarginChangeEvent();
@@ -7251,7 +7256,7 @@ namespace ElvaRo.WinForms.Charting
             m_view3D.DrawMarginEdge();
 
             // make sure axis labels and SeriesTiltles are clipped at marging edge
-            m_view3D.UpdateAspectRatio();
+            m_view3D.CalcCameraProjectionScaling();
             // The margin clip must be active before the title and label batches are drawn, so that
             // text is cut at the margin edge.
             m_rd.SetClipRect(lmtjk);
@@ -7265,14 +7270,14 @@ namespace ElvaRo.WinForms.Charting
             lmtjm.DisposeAllAndClear();
             
             // reset: separate ranges may use different clip-rect and the region outside margin edge is inside the ranges
-            m_view3D.UpdateAspectRatio();
+            m_view3D.CalcCameraProjectionScaling();
             // The clip is cleared before annotations are drawn, because separate ranges may use
             // their own clip rectangles outside the margin.
             m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 
             DrawAnnotations3D(lmtjl);
             
-            m_view3D.UpdateAspectRatio();
+            m_view3D.CalcCameraProjectionScaling();
             // The legend box is drawn only when this feature count is positive.
             if (_featureNumbers[10] > 0)
                 DrawLegendBox3D(m_legendBoxRenderingSpecsForView3D);
@@ -7778,14 +7783,15 @@ namespace ElvaRo.WinForms.Charting
 
         internal static string LC_NAME = "LanneRen® .NET";
 
-        // from 016 InternalEnums.cs (RenderTitleState): nothing in this flavour holds it
-        internal enum RenderTitleState
+        // from 016 InternalEnums.cs (RenderTitleState), under the name and member names that 008's
+        // LanneRen.25.cs gives it; members in 016's order.
+        private enum _AutoPlacementStatus
         {
-            DoNotRender,        // Title state is set off
-            MovedByUser,        // Title has been dragged
-            Location,           // Using Index/Span settings
-            AutolabelLocked,    // Auto label locked over axis and graph
-            AutolabelFree,      // AutoLabel free
+            NORM,               // Title state is set off
+            NORMAUTO,           // Title has been dragged
+            OFF,                // Using Index/Span settings
+            LOCKED,             // Auto label locked over axis and graph
+            ON,                 // AutoLabel free
         }
 
         // from 016 LightningChart.7.cs (GetBackgroundImage)

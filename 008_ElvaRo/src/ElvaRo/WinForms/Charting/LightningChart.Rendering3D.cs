@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting
         private void RenderCachedView3D()
         {
             m_view3D.myxmr(m_rd, false);
-            m_view3D.ysdal();
+            m_view3D.CalcCameraProjectionScaling();
 
             m_rd.SetClipRect(lmtjk);
             if (lmtjm != null)
@@ -281,10 +281,10 @@ namespace ElvaRo.WinForms.Charting
             m_rd.DrawRotatedStringBatch(lmtjn, false);
             ExtensionsClass.DisposeAllAndClear<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(lmtjm);
 
-            m_view3D.ysdal();
+            m_view3D.CalcCameraProjectionScaling();
             m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
             ibipd(lmtjl);
-            m_view3D.ysdal();
+            m_view3D.CalcCameraProjectionScaling();
 
             if (_featureNumbers[3] > 0)
             {
@@ -361,7 +361,7 @@ namespace ElvaRo.WinForms.Charting
             ElvaRo.RenderingDefinitions.RectangleRD viewRect = m_view3D.m_rectfMarginArea;
             previousViewport = m_rd.SetViewPort(viewRect);
             m_rd.SetClipRect(viewRect);
-            m_view3D.ysdal();
+            m_view3D.CalcCameraProjectionScaling();
 
             m_view3D.m_camera.kaymj();
             m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
@@ -535,7 +535,7 @@ namespace ElvaRo.WinForms.Charting
 
             m_rd.SetViewPort(viewRect);
             m_rd.SetClipRect(viewRect);
-            m_view3D.ysdal();
+            m_view3D.CalcCameraProjectionScaling();
             m_rd.qodnp(m_view3D.m_camera.matViewProjection);
 
             if (_featureNumbers[3] > 0)
@@ -571,7 +571,7 @@ namespace ElvaRo.WinForms.Charting
 
             m_rd.SetViewPort(viewRect);
             m_rd.SetClipRect(viewRect);
-            m_view3D.ysdal();
+            m_view3D.CalcCameraProjectionScaling();
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 
             if (_featureNumbers[16] > 0)
@@ -605,7 +605,7 @@ namespace ElvaRo.WinForms.Charting
                 RenderDataCursor(m_view3D.m_dataCursor, cursorPoint, false);
             }
 
-            m_view3D.ysdal();
+            m_view3D.CalcCameraProjectionScaling();
             m_view3D.myxmo();
             ibiko(m_view3D);
         }

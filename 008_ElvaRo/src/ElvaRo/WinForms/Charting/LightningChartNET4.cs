@@ -466,8 +466,8 @@ namespace ElvaRo.WinForms.Charting {
             SharedFont textStyle = m_title.m_font;
             // The text size is measured only once, then cached; an empty rect means it still has
             // to be measured.
-            if (m_title.natzp == RectangleRD.Empty) {
-                m_title.natzp = this.lmtgt(m_title.m_strTitleText, textStyle);
+            if (m_title.m_rectText == RectangleRD.Empty) {
+                m_title.m_rectText = this.lmtgt(m_title.m_strTitleText, textStyle);
             }
 
             // Manual placement overrides the point computed above and may also change both
@@ -479,13 +479,13 @@ namespace ElvaRo.WinForms.Charting {
             }
 
             List<BatchTextDrawItem> texts = new List<BatchTextDrawItem>();
-            BatchTextDrawItem titleText = new BatchTextDrawItem(band, m_title, m_title.m_strTitleText, point, textStyle, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)vertAlign, m_title.m_dAngle, ref m_title.natzp, false);
+            BatchTextDrawItem titleText = new BatchTextDrawItem(band, m_title, m_title.m_strTitleText, point, textStyle, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)vertAlign, m_title.m_dAngle, ref m_title.m_rectText, false);
             if (object.ReferenceEquals(m_title, this.m_viewXY.natom.asmbq) && m_title.m_mouseHighlight != 0) {
                 titleText.m_color = this.ibivs(m_title);
             }
 
             PointFloat center = this.ibimb(titleText, this.lmtgt);
-            RectangleRD titleRect = new RectangleRD(center.X - m_title.natzp.Width / 2f, center.Y - m_title.natzp.Height / 2f, m_title.natzp.Width, m_title.natzp.Height);
+            RectangleRD titleRect = new RectangleRD(center.X - m_title.m_rectText.Width / 2f, center.Y - m_title.m_rectText.Height / 2f, m_title.m_rectText.Width, m_title.m_rectText.Height);
             // Coordinates are truncated to whole pixels for the stored title rect, which serves as
             // hit and layout area.
             m_title.m_rectDraw = new RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);

@@ -196,13 +196,13 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				{
 					// Measures the title lazily. A height below 1 means it has not been measured
 					// yet.
-					if (band.m_title.natzp.Height < 1f)
+					if (band.m_title.m_rectText.Height < 1f)
 					{
-						band.m_title.natzp = lmtgt(band.m_title.m_strTitleText, band.m_title.m_font);
+						band.m_title.m_rectText = lmtgt(band.m_title.m_strTitleText, band.m_title.m_font);
 					}
-					if (regionRects[0].Height < band.m_title.natzp.Height * 2f)
+					if (regionRects[0].Height < band.m_title.m_rectText.Height * 2f)
 					{
-						float extra = band.m_title.natzp.Height * 2f - regionRects[0].Height;
+						float extra = band.m_title.m_rectText.Height * 2f - regionRects[0].Height;
 						regionRects[0].Y -= extra;
 						// Grows the height by twice the shift so the region stays centred. The
 						// extra 4 pixels add a small margin.
@@ -378,16 +378,16 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				RectangleRD[] regionRects = rects.ToArray();
 				if (band.m_title != null && band.m_title.m_bVisible && !string.IsNullOrEmpty(band.m_title.m_strTitleText))
 				{
-					if (band.m_title.natzp.Width < 1f)
+					if (band.m_title.m_rectText.Width < 1f)
 					{
-						band.m_title.natzp = lmtgt(band.m_title.m_strTitleText, band.m_title.m_font);
+						band.m_title.m_rectText = lmtgt(band.m_title.m_strTitleText, band.m_title.m_font);
 					}
 					// The vertical band widens its clip region by the title height, which suits a
 					// title drawn rotated along the band. The 4-pixel margin goes only to the
 					// left.
-					if (regionRects[0].Width < band.m_title.natzp.Height * 2f)
+					if (regionRects[0].Width < band.m_title.m_rectText.Height * 2f)
 					{
-						float extra = band.m_title.natzp.Height * 2f - regionRects[0].Width;
+						float extra = band.m_title.m_rectText.Height * 2f - regionRects[0].Width;
 						regionRects[0].X -= extra + 4f;
 						regionRects[0].Width += extra * 2f;
 					}

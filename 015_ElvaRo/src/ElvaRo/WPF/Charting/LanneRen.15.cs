@@ -532,9 +532,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                         this.rbjyl(this.m_viewXY.m_listXAxes[0].m_dMinimum, this.m_viewXY.m_listXAxes[0].m_dMaximum, pageIndex, pageCount, segmentArea, annotation, null);
                     }
                     // Every annotation drawn in this frame is recorded in rbjel, once each.
-                    if (!this.rbjel.Contains(annotation))
+                    if (!this.m_listDrawedAnnotations.Contains(annotation))
                     {
-                        this.rbjel.Add(annotation);
+                        this.m_listDrawedAnnotations.Add(annotation);
                     }
                 }
             }

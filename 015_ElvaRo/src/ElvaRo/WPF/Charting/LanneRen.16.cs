@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.Charting
                             rbjfx.rbhmg(rbjfz);
                             // The selection renderer needs the clip geometry as the derived type;
                             // the cast gives null if it is another type.
-                            var clipGeometry = pg_Geo as tawab;
+                            var clipGeometry = pg_Geo as Primitives.tawab;
                             rbjfx.rbhmj(clipGeometry);
                             rbjfx.rbhmi();
                             object geometryObject = pg_Geo;
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.Charting
     /// </summary>
     private void rbjtt(AxisX xAxis, double yMinView, double yMaxView, int dir, int phase, RectangleRD renderRect, bool renderBehindAxes, bool behind, AxisRange rangeInfo = null)
     {
-      this.rbjeu.Clear();
+      this.m_listTextsDrawAnnotationsXY.Clear();
       foreach (AnnotationXY annotationXY in this.m_viewXY.m_listAnnotations)
       {
         // The refresh is skipped for a null entry, but the visibility check just below still reads
@@ -885,16 +885,16 @@ namespace ElvaRo.WPF.Charting
           {
             if (annotationXY.m_bLayerGrouping)
             {
-              this.rbjeu.AddRange(annotationXY.m_listBatchTexts);
+              this.m_listTextsDrawAnnotationsXY.AddRange(annotationXY.m_listBatchTexts);
             }
-            if (!this.rbjel.Contains(annotationXY))
+            if (!this.m_listDrawedAnnotations.Contains(annotationXY))
             {
-              this.rbjel.Add(annotationXY);
+              this.m_listDrawedAnnotations.Add(annotationXY);
             }
           }
         }
       }
-      this.m_rd.DrawRotatedStringBatch(this.rbjeu, false);
+      this.m_rd.DrawRotatedStringBatch(this.m_listTextsDrawAnnotationsXY, false);
     }
   }
 }

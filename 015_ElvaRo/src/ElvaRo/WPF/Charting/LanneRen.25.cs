@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting
 					(rbixd - this.m_viewXY.m_iMarginRight - 1,
 						left2, paperWidth + left -
 						this.m_viewXY.m_iMarginRight + 1f, paperHeight);
-				List<tawab> list = new List<tawab>();
+				List<Primitives.tawab> list = new List<Primitives.tawab>();
 				list.Add(this.rbjfx.rbhmq(top2, 0.0,
 					ColorRD.White, ColorRD.White, 0.0));
 				list.Add(this.rbjfx.rbhmq(top3, 0.0,
@@ -323,9 +323,9 @@ namespace ElvaRo.WPF.Charting
 				fill2.m_color = ColorRD.White;
 				fill2.m_enumStyle = RectFillStyle.ColorOnly;
 				int count = region.rboxs.Count;
-				tawab element = null;
+				Primitives.tawab element = null;
 				
-				List<tawab> fillSurface = new List<tawab>(count);
+				List<Primitives.tawab> fillSurface = new List<Primitives.tawab>(count);
 				for (int iFill = 0; iFill < count; ++iFill)
 				{
 					element = this.rbkbm(region.rboxs[iFill].ToRenderingType(), fill2);
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			for (int category = 0; category < categoryCount; category = category + 1)
 			{
-				global::tawab points = rbjfx.rbhmy(this.m_viewXY.m_map.rbosg[category].ToArray(),
+				Primitives.tawab points = rbjfx.rbhmy(this.m_viewXY.m_map.rbosg[category].ToArray(),
 					ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(this.m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[category].m_pointStyle),
 					PointColoringTarget.Off, null);
 				rbjfx.rbhme(points, true);

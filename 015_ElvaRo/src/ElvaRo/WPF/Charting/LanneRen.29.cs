@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting
                 float bottom = rectGraph.Bottom;
                 float left = rectGraph.Left;
                 float right = rectGraph.Right;
-                tawab blueColorDX = rbjfx.rbhmq(rectGraph, 0.0,
+                Primitives.tawab blueColorDX = rbjfx.rbhmq(rectGraph, 0.0,
                     ColorRD.White, ColorRD.White, 0.0);
                 YAxesLayout enumYAxesLayout = YAxesLayout.Layered;
                 if (m_viewXY.m_axisLayout != null)
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting
                 foreach (ElvaRo.WPF.Charting.SeriesXY.BarSeries seriesShadow in (m_viewXY.m_bApplyZIndex ?
                      (from s in seriesList orderby s.m_zIndex select s).ToList<ElvaRo.WPF.Charting.SeriesXY.BarSeries>() : seriesList))
                 {
-                    tawab clipGeometry = null;
+                    Primitives.tawab clipGeometry = null;
                     bool hasClipAreas = seriesShadow.m_aClipAreas != null;
                     if (hasClipAreas)
                     {
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting
                             }
                         }
                         // The shadow uses one solid colour for all its rectangles.
-                        tawab shadowColorDX = rbjfx.rbhmz(arectShadow, seriesShadow.m_shadow.m_color,
+                        Primitives.tawab shadowColorDX = rbjfx.rbhmz(arectShadow, seriesShadow.m_shadow.m_color,
                             seriesShadow.m_shadow.m_color, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, seriesShadow.m_shadow.m_color);
                         // Limiting to the stack segment only matters for stacked or segmented Y
                         // layouts. With layered axes, the whole graph rectangle is used.
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting
                 foreach (ElvaRo.WPF.Charting.SeriesXY.BarSeries seriesBar in (m_viewXY.m_bApplyZIndex ?
                      (from s in seriesList orderby s.m_zIndex select s).ToList<ElvaRo.WPF.Charting.SeriesXY.BarSeries>() : seriesList))
                 {
-                    tawab clipGeometry = null;
+                    Primitives.tawab clipGeometry = null;
                     bool hasClipAreas = seriesBar.m_aClipAreas != null;
                     if (hasClipAreas)
                     {
@@ -897,7 +897,7 @@ namespace ElvaRo.WPF.Charting
                             listDrawLabelsAfterRect_clippingRect[labelIndex];
                         // Each deferred label pushes its own clip-area layer and pops it at the
                         // end of the same pass.
-                        tawab clipGeometry = null;
+                        Primitives.tawab clipGeometry = null;
                         bool hasClipAreas = seriesDeferred.m_aClipAreas != null;
                         if (hasClipAreas)
                         {

@@ -647,7 +647,7 @@ namespace ElvaRo.WPF.Charting
                 this.m_rd.SetRenderTarget(0, ref layer.rbfbk, false);
                 // When rbjaz is 9, rbrar(false) is called after binding the layer target. rbjaz 9
                 // also changes the copy extent below.
-                if (this.rbjaz == 9)
+                if (this.m_iRenderEngine == 9)
                 {
                     this.m_rd.StartDrawingFrame(false);
                 }
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     // rbhnr(rbglu) is turned off only for the copy and restored right after.
                     this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, false);
-                    if (this.rbjaz == 9)
+                    if (this.m_iRenderEngine == 9)
                     {
                         // When rbjaz is 9, the copy covers one pixel less in width and height than
                         // the layer size.
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.Charting
                     this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, false);
                     int m_iWidth = layer.m_iWidth;
                     int m_iHeight = layer.m_iHeight;
-                    if (this.rbjaz == 9)
+                    if (this.m_iRenderEngine == 9)
                     {
                         this.m_rd.DrawTexture(layer.m_oldTexture, 0, 0, m_iWidth - 1, m_iHeight - 1);
                     }
@@ -772,7 +772,7 @@ namespace ElvaRo.WPF.Charting
             this.m_rd.SetRenderTarget(0, ref layer.rblsy, false);
             // The rbjaz 9 case is recorded on the layer so the matching rbrar(false) pairing is
             // known later.
-            layer.m_bUseBeginSceneEndScene = (this.rbjaz == 9);
+            layer.m_bUseBeginSceneEndScene = (this.m_iRenderEngine == 9);
             if (layer.m_bUseBeginSceneEndScene)
             {
                 this.m_rd.StartDrawingFrame(false);

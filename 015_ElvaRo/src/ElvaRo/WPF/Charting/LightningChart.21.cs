@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting
                         if (!m_rd.IsDeviceAvailable())
                         {
                             if ((!m_rd.IsColoringPersistent()) && (!m_rd.IsColoringAmbient()))
-                                if ((layer.m_rtargetOutput >= 0) && (rbjaz == 9))
+                                if ((layer.m_rtargetOutput >= 0) && (m_iRenderEngine == 9))
                                     SeriesComponentHelper.ReleaseSizeHelperMem(this, ref layer.m_rtargetOutput);
 
                             m_rd.SetClipRect(rbjfv);
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.Charting
 
                     // When rbjaz is 9 the texture is drawn one pixel smaller in each direction;
                     // ResetIntensitySizeInGPU applies the same one-pixel margin.
-                    if (rbjaz == 9)
+                    if (m_iRenderEngine == 9)
                         m_rd.DrawTexture(layer.m_lastRenderTarget, 0, 0, width - 1, height - 1);
                     else
                         m_rd.DrawTexture(layer.m_lastRenderTarget, 0, 0, width, height);
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
                     pLayer.m_lastRenderTarget = pLayer.m_renderTargetIntensity;
                     pLayer.m_renderTargetIntensity = tmp;
                 }
-                else if (rbjaz == 9)
+                else if (m_iRenderEngine == 9)
                 {
                     m_rd.EndScene();
                 }
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.Charting
                 // intensity layer.
                 m_rd.SetRenderTarget(0, ref layer.m_rtargetOutput, false);
 
-                if ((rbjaz == 9) && !m_rd.IsColoringPersistent() && !m_rd.IsColoringAmbient())
+                if ((m_iRenderEngine == 9) && !m_rd.IsColoringPersistent() && !m_rd.IsColoringAmbient())
                     if (0 <= layer.m_rtargetOutput)
                         SeriesComponentHelper.ReleaseSizeHelperMem(this, ref layer.m_rtargetOutput);
 
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.ActivateEffect();
                     m_rd.CurrentEffectBeginPass(0);
 
-                    int myMargin = (rbjaz == 9) ? 1 : 0;
+                    int myMargin = (m_iRenderEngine == 9) ? 1 : 0;
                     width = rbixd - myMargin;
                     height = rbixc - myMargin;
 
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.Charting
                 // the decode pass already drew the result, so nothing more is drawn.
                 if (bAAAfter || !bUseDecode)
                 {
-                    int myMargin = (rbjaz == 9) ? 1 : 0;
+                    int myMargin = (m_iRenderEngine == 9) ? 1 : 0;
                     width = rbixd - myMargin;
                     height = rbixc - myMargin;
 

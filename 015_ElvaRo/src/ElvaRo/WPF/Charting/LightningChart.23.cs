@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.Charting
 					style.m_color3 = style.m_color3.CalculateGradient(highlightColor, 50.0);
 					style.m_colorBorder = style.m_colorBorder.CalculateGradient(highlightColor, 50.0);
 					style.m_colorBitmapImageTint = style.m_colorBitmapImageTint.CalculateGradient(highlightColor, 50.0);
-					tavxn shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.rbrpb);
+					ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.rbrpb);
 					m_rd.UpdatePointShapeDrawData(ref marker.rbfid, pixelX, pixelY, shapeParams);
 					marker.rbpia = pixelX;
 					marker.rbpib = pixelY;
@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.Charting
 					// when its pixel position has changed. Otherwise the cached geometry is drawn
 					// as it is.
 					if (marker.rbfid == null || marker.rbfid.rbiaf || marker.rbpia != pixelX || marker.rbpib != pixelY) {
-						tavxn shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.rbrpb);
+						ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.rbrpb);
 						// When the new parameters pass the rbejs test against the previous ones,
 						// the old pixel position is passed along with rbhbe set, so the renderer
 						// can move the existing shape instead of rebuilding it.

@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.Charting
 								lineStyle.m_dWidth = lineSeriesCursor.m_lineStyle.m_dWidth;
 								lineStyle.m_iPatternScale = lineSeriesCursor.m_lineStyle.m_iPatternScale;
 								float lineX = (float)(lineSeriesCursor.rblsb.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
-								global::tawab lineGeometry = this.rbjfx.rbhmo(new ElvaRo.RenderingDefinitions.PointFloat[]
+								Primitives.tawab lineGeometry = this.rbjfx.rbhmo(new ElvaRo.RenderingDefinitions.PointFloat[]
 								{
 									new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Top),
 									new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Bottom)
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Charting
 							else
 							{
 								float lineX2 = (float)(lineSeriesCursor.rblsb.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
-								global::tawab lineGeometry2 = this.rbjfx.rbhmo(new ElvaRo.RenderingDefinitions.PointFloat[]
+								Primitives.tawab lineGeometry2 = this.rbjfx.rbhmo(new ElvaRo.RenderingDefinitions.PointFloat[]
 								{
 									new ElvaRo.RenderingDefinitions.PointFloat(lineX2, lineSeriesCursor.rblsb.Top),
 									new ElvaRo.RenderingDefinitions.PointFloat(lineX2, lineSeriesCursor.rblsb.Bottom)

@@ -860,7 +860,7 @@ namespace ElvaRo.WPF.Charting
                                     }
                                 }
 
-                                global::tavxn pointStyle = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(series.m_pointStyle);
+                                ElvaRo.RenderingDefinitions.PointShapeData pointStyle = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(series.m_pointStyle);
                                 pointStyle.color1 = color1.ToArgb();
                                 pointStyle.color2 = color2.ToArgb();
                                 pointStyle.color3 = color3.ToArgb();

@@ -68,6 +68,21 @@ namespace ElvaRo.WPF.Charting
 			set { SetDropOffset(value); StatusChanged(this, this, 0u, ""); }
 		}
 
+		// The dependency properties that the titles push their shadow defaults through (SetCurrentValue, as
+		// 016's TextShadow): each change runs the property's own setter.
+		public static readonly System.Windows.DependencyProperty DropColorProperty =
+			RegisterDependencyProperty<System.Windows.Media.Color, TextShadow>("DropColor", System.Windows.Media.Color.FromArgb(160, 0, 0, 0),
+				(d, e) => ((TextShadow)d).DropColor = (System.Windows.Media.Color)e.NewValue);
+		public static readonly System.Windows.DependencyProperty ContrastColorProperty =
+			RegisterDependencyProperty<System.Windows.Media.Color, TextShadow>("ContrastColor", System.Windows.Media.Color.FromArgb(100, 255, 255, 255),
+				(d, e) => ((TextShadow)d).ContrastColor = (System.Windows.Media.Color)e.NewValue);
+		public static readonly System.Windows.DependencyProperty StyleProperty =
+			RegisterDependencyProperty<TextShadowStyle, TextShadow>("Style", TextShadowStyle.DropShadow,
+				(d, e) => ((TextShadow)d).Style = (TextShadowStyle)e.NewValue);
+		public static readonly System.Windows.DependencyProperty DropOffsetProperty =
+			RegisterDependencyProperty<PointIntXY, TextShadow>("DropOffset", null,
+				(d, e) => ((TextShadow)d).DropOffset = (PointIntXY)e.NewValue);
+
 		#region Life cycle
 
 		/// <summary>

@@ -11,6 +11,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
+using SolveYCoordAtXCoordDelegate = ElvaRo.WPF.BindableCharting.LightningChart.SolveYCoordAtXCoordDelegate;
 
 namespace ElvaRo.WPF.BindableCharting.EventMarkers
 {

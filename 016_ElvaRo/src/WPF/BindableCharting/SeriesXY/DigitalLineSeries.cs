@@ -1563,7 +1563,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     if (!GetPointAtIndex(lDataPointIndex, ref iStartBlockIndex, ref iStartIndex, out pointTemp, limitToStackSegment, false))
                         break;
 
-                    PointFloat screenValue = owner.ValueToCoordNonDPI(pointTemp.m_X, pointTemp.m_Y, fAxisTop, fAxisHeight, m_axisX, m_axisY);
+                    PointFloat screenValue = owner.ValueToCoordNonDPI(pointTemp.m_X, pointTemp.m_Y, fAxisTop, fAxisHeight, m_axisX, m_axisY).ToChartType();
                     float tempDistance = MathRoutines.DistanceOfPoints(screenValue, refPos);
 
                     if (tempDistance < distanceSqr)
@@ -1614,7 +1614,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
                         if (lastIndex <= nearestIndex) // if last point
                         {
-                            PointFloat screenV = owner.ValueToCoordNonDPI(prevX0, prevY0, fAxisTop, fAxisHeight, m_axisX, m_axisY);
+                            PointFloat screenV = owner.ValueToCoordNonDPI(prevX0, prevY0, fAxisTop, fAxisHeight, m_axisX, m_axisY).ToChartType();
                             if (Math.Abs(x - screenV.X) < 2)
                             {
                                 float tempDist = refPos.Y - screenV.Y;

@@ -1745,31 +1745,31 @@ namespace ElvaRo.WinForms.Charting.Axes
 			base.InteractiveDeviceStateChanged(eventArgs, eventType, overStatus, true, bIsOutsideGraphArea, isCursorInsideResizingMargin);
 
 			// Secondary attempt
-			m_prevMouseOverState = m_mouseOverState;
-			m_mouseOverState = MouseOverState.Free;
+			m_mouseOverStateCurrent = m_mouseOverState;
+			m_mouseOverState = MouseOverState.None;
 			if (!bIsOutsideGraphArea)
 			{
 				// Scale nibs are tested before the axis line and the circumference, so they win
 				// where the areas overlap.
 				if (m_bAllowMouseScaling && DevicePositionOverScaleNib(m_rectScaleNibMin, eventArgs))
 				{
-					m_mouseOverState = MouseOverState.OverScaleNibMin;
+					m_mouseOverState = MouseOverState.ScaleNib;
 				}
 				else if (m_bAllowMouseScaling && DevicePositionOverScaleNib(m_rectScaleNibMax, eventArgs))
 				{
-					m_mouseOverState = MouseOverState.OverScaleNibMax;
+					m_mouseOverState = MouseOverState.ScaleNibMax;
 				}
 				else if (m_bDiamAxisLineVisible && PositionOverlapAxis(m_iMouseX, m_iMouseY))
 				{
-					m_mouseOverState = MouseOverState.OverAxis;
+					m_mouseOverState = MouseOverState.Axis;
 				}
 				else if (m_bAngularAxisCircleVisible && PositionOverlapCircumference(m_iMouseX, m_iMouseY))
 				{
-					m_mouseOverState = MouseOverState.OverCircumference;
+					m_mouseOverState = MouseOverState.Circle;
 				}
 			}
 
-			if (m_mouseOverState != MouseOverState.Free)
+			if (m_mouseOverState != MouseOverState.None)
 			{
 				HandleOver();
 			}
@@ -1779,13 +1779,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 
 			// The pointer is over an interactive part while no drag is active.
-			if (m_mouseOverState != MouseOverState.Free && m_eInteraction == InteractionState.Idle)
+			if (m_mouseOverState != MouseOverState.None && m_eInteraction == InteractionState.Idle)
 			{
 				m_eInteraction = InteractionState.IdleOver;
 			}
 
 			// Determine what to draw
-			if (m_prevMouseOverState != m_mouseOverState)
+			if (m_mouseOverStateCurrent != m_mouseOverState)
 			{
 				m_bRefreshDraw = true;
 			}
@@ -1819,7 +1819,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 					switch (m_mouseOverState)
 					{
-						case MouseOverState.OverAxis:
+						case MouseOverState.Axis:
 							if (m_bAllowMouseScrolling)
 							{
 								m_state = State.DragAxis;
@@ -1830,10 +1830,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 								m_dMaxAmplitudeOnStart = m_dMaxAmplitude;
 							}
 							break;
-						case MouseOverState.OverCircumference:
+						case MouseOverState.Circle:
 							m_state = State.DragCircumference;
 							break;
-						case MouseOverState.OverScaleNibMin:
+						case MouseOverState.ScaleNib:
 							if (m_bAllowMouseScaling)
 							{
 								m_state = State.DragScaleMin;
@@ -1841,7 +1841,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 								m_dMaxAmplitudeOnStart = m_dMaxAmplitude;
 							}
 							break;
-						case MouseOverState.OverScaleNibMax:
+						case MouseOverState.ScaleNibMax:
 							if (m_bAllowMouseScaling)
 							{
 								m_state = State.DragScaleMax;
@@ -1945,7 +1945,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			if (m_eInteraction == InteractionState.Release)
 			{
 				// After a release, the state stays until the pointer leaves every part.
-				if (m_mouseOverState == MouseOverState.Free)
+				if (m_mouseOverState == MouseOverState.None)
 				{
 					m_eInteraction = InteractionState.Idle;
 				}
@@ -1954,7 +1954,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				// Any other state ends an active drag.
 				m_state = State.Idle;
-				if (m_mouseOverState == MouseOverState.Free)
+				if (m_mouseOverState == MouseOverState.None)
 				{
 					m_eInteraction = InteractionState.Idle;
 				}

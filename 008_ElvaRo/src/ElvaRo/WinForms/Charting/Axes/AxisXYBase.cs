@@ -281,6 +281,13 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal bool navcy { get { return m_bReverseTouchMinMax; } set { m_bReverseTouchMinMax = value; } }
 
         /// <summary>
+        /// Largest label extent across the axis, measured with the labels; -1 (or 0) asks for a new
+        /// measure (read and reset by AxisX and the view's layout).
+        /// </summary>
+        [NonSerialized]
+        internal float m_fCachedExtent = -1f;
+
+        /// <summary>
         /// Screen areas of the axis, stored when the axis is drawn, for the mouse.
         /// </summary>
         [NonSerialized]

@@ -369,7 +369,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 m_aValues = new BarSeriesValue[0];
             }
 
-            NotifyChange(this, this, ActionsInvalidate.RecalculateData, "");
+            ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.InvalidateData), "");
         }
 
         /// <summary>
@@ -669,7 +669,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (invalidateChart)
             {
-                NotifyChange(this, this, ActionsInvalidate.RecalculateData, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.InvalidateData), "");
             }
 
             return bChanged;
@@ -902,7 +902,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (invalidateChart)
             {
-                NotifyChange(this, this, ActionsInvalidate.RecalculateData, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.InvalidateData), "");
             }
 
             // This read happens outside the lock, so a concurrent add can make the returned index
@@ -939,7 +939,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (invalidateChart)
             {
-                NotifyChange(this, this, ActionsInvalidate.RecalculateData, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.InvalidateData), "");
             }
 
             return bChanged;
@@ -1355,7 +1355,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 SetTitle(value);
-                NotifyChange(this, this, ActionsInvalidate.None, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.None), "");
             }
         }
 
@@ -1374,7 +1374,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 SetFill(value);
                 // Changing the fill, the border width or the border colour recreates graphics as
                 // well as recalculating data, because all of these affect the drawn bars.
-                NotifyChange(this, this, ActionsInvalidate.RecalculateData | ActionsInvalidate.RecreateGraphics, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.InvalidateData | NotifyPropertyFlags.LegendBox), "");
             }
         }
 
@@ -1391,7 +1391,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 SetLabelStyle(value);
-                NotifyChange(this, this, ActionsInvalidate.None, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.None), "");
             }
         }
 
@@ -1418,7 +1418,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     value = 10.0;
                 }
                 m_dBorderWidth = value;
-                NotifyChange(this, this, ActionsInvalidate.RecalculateData | ActionsInvalidate.RecreateGraphics, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.InvalidateData | NotifyPropertyFlags.LegendBox), "");
             }
         }
 
@@ -1437,7 +1437,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // The UI colour and its buffered render colour are kept in step by SetBorderColor.
                 // Assigning one field alone would desynchronise them.
                 SetBorderColor(value);
-                NotifyChange(this, this, ActionsInvalidate.RecalculateData | ActionsInvalidate.RecreateGraphics, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.InvalidateData | NotifyPropertyFlags.LegendBox), "");
             }
         }
 
@@ -1454,7 +1454,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 SetShadow(value);
-                NotifyChange(this, this, ActionsInvalidate.None, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.None), "");
             }
         }
 
@@ -1478,7 +1478,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // Any explicit assignment marks the values as user data, not designer-generated.
                 m_bValuesCreatedByDesignerRandomizer = false;
 
-                NotifyChange(this, this, ActionsInvalidate.RecalculateData, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.InvalidateData), "");
             }
         }
 
@@ -1499,7 +1499,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     value = 1;
 
                 m_iBarThickness = value;
-                NotifyChange(this, this, ActionsInvalidate.RecalculateData, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.InvalidateData), "");
             }
         }
 
@@ -1516,7 +1516,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 m_dBaseLevel = value;
-                NotifyChange(this, this, ActionsInvalidate.RecalculateData, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.InvalidateData), "");
             }
         }
 
@@ -1533,7 +1533,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             set
             {
                 m_bEnableCursorTracking = value;
-                NotifyChange(this, this, ActionsInvalidate.None, "");
+                ExecPropertyChanged(this, this, (uint)(NotifyPropertyFlags.None), "");
             }
         }
 

@@ -409,7 +409,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                                                             m_rectangleFill.m_iTileCountWidth,
                                                             m_rectangleFill.m_iTileCountHeight,
                                                             m_rectangleFill.m_material.m_color,
-                                                            view.m_camera.m_viewProjection,
+                                                            view.m_camera.matViewProjection,
                                                             ref m_rectangleFill.m_idMaterialID,
                                                             ref m_model);
 

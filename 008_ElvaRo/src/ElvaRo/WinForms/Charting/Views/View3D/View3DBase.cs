@@ -416,7 +416,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 if (m_zoomAreaRectangle.Height > 0f)
                     fGridScreenAspectRatio = m_zoomAreaRectangle.Width / m_zoomAreaRectangle.Height;
 
-                m_camera.CalcCameraProjectionScaling(fRenderControlAspectRatio, fAreaBackAspectRatio, fGridScreenAspectRatio);
+                m_camera.SetViewportScaling(fRenderControlAspectRatio, fAreaBackAspectRatio, fGridScreenAspectRatio);
             }
         }
 
@@ -431,7 +431,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return false;
             if (m_camera == null)
                 return false;
-            return (wall.m_bVisible && !wall.IsHiddenFrom(m_camera.CameraPosition));
+            return (wall.m_bVisible && !wall.IsHiddenFrom(m_camera.relativeViewPos));
         }
 
         #region Point/Vector Utilities
@@ -828,7 +828,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // The result is moved along the unit direction to the camera, so the distance is in
             // world units whatever the camera distance.
-            Vector3 tVector = m_camera.CameraPosition - point;
+            Vector3 tVector = m_camera.relativeViewPos - point;
             tVector.Normalize();
             return point + tVector * distance;
         }
@@ -836,7 +836,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <summary>Returns the point moved towards the camera by the given distance.</summary>
         internal PointFloat3D MoveTowardsCamera(PointFloat3D point, float distance)
         {
-            Vector3 tVector = m_camera.CameraPosition - Utils.ToVector3(point);
+            Vector3 tVector = m_camera.relativeViewPos - Utils.ToVector3(point);
             tVector.Normalize();
             return point + Utils.ToPointFloat3D(tVector * distance);
         }
@@ -848,7 +848,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Vector3[] tVectorArray = new Vector3[iMaxCount];
             for (int i = 0; i < iMaxCount; ++i)
             {
-                Vector3 tVector = m_camera.CameraPosition - points[i];
+                Vector3 tVector = m_camera.relativeViewPos - points[i];
                 tVector.Normalize();
                 tVectorArray[i] = points[i] + tVector * distance;
             }
@@ -899,7 +899,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             float fGraphAreaHeight = OwnerChart.PixelHeight - m_iMarginTop - m_iMarginBottom;
             float fMarginLeft = m_iMarginLeft;
             float fMarginTop = m_iMarginTop;
-            Vector3 transformedWorldPos = Vector3.TransformCoordinate(vPosition, m_camera.m_matViewProjection);
+            Vector3 transformedWorldPos = Vector3.TransformCoordinate(vPosition, m_camera.matViewProjection);
             float fGraphAreaLeft = fMarginLeft + fGraphAreaWidth / 2f;
             float fGraphAreaTop = fMarginTop + fGraphAreaHeight / 2f;
             // This maps normalized device coordinates in the range -1..1 into the graph area
@@ -923,7 +923,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             Vector2 tVector2f;
             Vector3 vTransformed;
-            Vector3.TransformCoordinate(ref vPosition, ref m_camera.m_matViewProjection, out vTransformed);
+            Vector3.TransformCoordinate(ref vPosition, ref m_camera.matViewProjection, out vTransformed);
             float fHalfWidth = OwnerChart.PixelWidth / 2f;
             float fHalfHeight = OwnerChart.PixelHeight / 2f;
             // Unlike the screen conversion, this ignores the margins and maps onto the whole chart
@@ -1362,10 +1362,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Vector3 vUnprojectedPointA;
             // Screen depth 0 maps to the near plane and 1 to the far plane. The ray direction
             // below is the near-to-far vector and is not normalized.
-            Vector3.Unproject(ref vPointA, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.m_matViewProjection, out vUnprojectedPointA);
+            Vector3.Unproject(ref vPointA, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.matViewProjection, out vUnprojectedPointA);
 
             Vector3 vUnprojectedPointB;
-            Vector3.Unproject(ref vPointB, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.m_matViewProjection, out vUnprojectedPointB);
+            Vector3.Unproject(ref vPointB, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.matViewProjection, out vUnprojectedPointB);
 
             return new Ray(vUnprojectedPointA, vUnprojectedPointB - vUnprojectedPointA);
         }
@@ -1441,7 +1441,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (CheckIfInvalidRefAndComplain(m_camera))
                 return;
 
-            Matrix tViewMatrix = m_camera.ViewMatrix;
+            Matrix tViewMatrix = m_camera.matView;
             Vector3 vRight = Utils.AsVector3(tViewMatrix.Column1);
             Vector3 vUp = Utils.AsVector3(tViewMatrix.Column2);
             Vector3 vForward = Utils.AsVector3(tViewMatrix.Column3);
@@ -1527,12 +1527,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The field of view comes from the projection scale: fov = 2·atan(1/M11). Example: M11
             // = 1 gives 2·45° = 90°.
-            float fHorizontalFov = (float)(2d * Math.Atan(1f / m_camera.ProjectionMatrix.M11));
-            float fVerticalFov = (float)(2d * Math.Atan(1f / m_camera.ProjectionMatrix.M22));
+            float fHorizontalFov = (float)(2d * Math.Atan(1f / m_camera.matProjection.M11));
+            float fVerticalFov = (float)(2d * Math.Atan(1f / m_camera.matProjection.M22));
 
-            Vector3 vForward = (Vector3)m_camera.ViewMatrix.Column3;
-            Vector3 vUp = (Vector3)m_camera.ViewMatrix.Column2;
-            Vector3 vRight = (Vector3)m_camera.ViewMatrix.Column1;
+            Vector3 vForward = (Vector3)m_camera.matView.Column3;
+            Vector3 vUp = (Vector3)m_camera.matView.Column2;
+            Vector3 vRight = (Vector3)m_camera.matView.Column1;
 
             Quaternion qLeft = Quaternion.RotationAxis(vUp, -fHorizontalFov / 2f);
             Quaternion qRight = Quaternion.RotationAxis(vUp, fHorizontalFov / 2f);
@@ -1723,9 +1723,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The camera state is captured at drag start. Pan deltas are applied relative to this
             // snapshot, not cumulatively.
             m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
-            m_vPanZoomStartCamLocation = m_camera.CameraPosition;
-            m_matPanZoomStartCamRotation = m_camera.ViewMatrix;
-            m_matPanZoomStartProjection = m_camera.ProjectionMatrix;
+            m_vPanZoomStartCamLocation = m_camera.relativeViewPos;
+            m_matPanZoomStartCamRotation = m_camera.matView;
+            m_matPanZoomStartProjection = m_camera.matProjection;
         }
 
         /// <summary>

@@ -283,11 +283,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         // The floor and ceiling grow by the thickness of each neighbouring wall
                         // that is shown, so the corners close; a wall hidden by auto-hide leaves
                         // no gap to fill.
-                        if (viewInternal.m_wallFront != null && viewInternal.m_wallFront.m_bVisible && !viewInternal.m_wallFront.WallHideTest(viewInternal.m_camera.m_vPositionAbsolute))
+                        if (viewInternal.m_wallFront != null && viewInternal.m_wallFront.m_bVisible && !viewInternal.m_wallFront.WallHideTest(viewInternal.m_camera.relativeViewPos))
                         {
                             minX -= (float)viewInternal.m_wallFront.m_dThickness;
                         }
-                        if (viewInternal.m_wallBack != null && viewInternal.m_wallBack.m_bVisible && !viewInternal.m_wallBack.WallHideTest(viewInternal.m_camera.m_vPositionAbsolute))
+                        if (viewInternal.m_wallBack != null && viewInternal.m_wallBack.m_bVisible && !viewInternal.m_wallBack.WallHideTest(viewInternal.m_camera.relativeViewPos))
                         {
                             maxX += (float)viewInternal.m_wallBack.m_dThickness;
                         }
@@ -297,11 +297,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         // only shifts the box by half the added thickness.
                         m_vOffset.Z = (maxX + minX) / 2;
 
-                        if (viewInternal.m_wallLeft != null && viewInternal.m_wallLeft.m_bVisible && !viewInternal.m_wallLeft.WallHideTest(viewInternal.m_camera.m_vPositionAbsolute))
+                        if (viewInternal.m_wallLeft != null && viewInternal.m_wallLeft.m_bVisible && !viewInternal.m_wallLeft.WallHideTest(viewInternal.m_camera.relativeViewPos))
                         {
                             minZ -= (float)viewInternal.m_wallLeft.m_dThickness;
                         }
-                        if (viewInternal.m_wallRight != null && viewInternal.m_wallRight.m_bVisible && !viewInternal.m_wallRight.WallHideTest(viewInternal.m_camera.m_vPositionAbsolute))
+                        if (viewInternal.m_wallRight != null && viewInternal.m_wallRight.m_bVisible && !viewInternal.m_wallRight.WallHideTest(viewInternal.m_camera.relativeViewPos))
                         {
                             maxZ += (float)viewInternal.m_wallRight.m_dThickness;
                         }
@@ -316,11 +316,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         float minX = -lengthX / 2;
                         float maxX = lengthX / 2;
 
-                        if (viewInternal.m_wallLeft != null && viewInternal.m_wallLeft.m_bVisible && !viewInternal.m_wallLeft.WallHideTest(viewInternal.m_camera.m_vPositionAbsolute))
+                        if (viewInternal.m_wallLeft != null && viewInternal.m_wallLeft.m_bVisible && !viewInternal.m_wallLeft.WallHideTest(viewInternal.m_camera.relativeViewPos))
                         {
                             minX -= (float)viewInternal.m_wallLeft.m_dThickness;
                         }
-                        if (viewInternal.m_wallRight != null && viewInternal.m_wallRight.m_bVisible && !viewInternal.m_wallRight.WallHideTest(viewInternal.m_camera.m_vPositionAbsolute))
+                        if (viewInternal.m_wallRight != null && viewInternal.m_wallRight.m_bVisible && !viewInternal.m_wallRight.WallHideTest(viewInternal.m_camera.relativeViewPos))
                         {
                             maxX += (float)viewInternal.m_wallRight.m_dThickness;
                         }
@@ -2109,7 +2109,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // moved into view space and compared with the view axis.
                     v2CalibratedCameraNormal = new Vector3(0, 0, -1);
 
-                    cameraNormal = Vector3.TransformNormal(cameraNormal, view.m_camera.m_matView);
+                    cameraNormal = Vector3.TransformNormal(cameraNormal, view.m_camera.matView);
                 }
                 else
                 {

@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
     /// Validates the view.
     /// </summary>
     /// <returns>True if redraw is needed.</returns>
-    internal override bool ValidateView()
+    internal override bool UpdateViewItemCount()
     {
       bool bChanged = false;
 
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         CheckAxisCountState();
       }
 
-      if (base.ValidateView())
+      if (base.UpdateViewItemCount())
         bChanged = true;
 
       // Moused objects are revalidated after validation, because axes or series under the pointer
