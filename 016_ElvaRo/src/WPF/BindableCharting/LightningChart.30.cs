@@ -732,7 +732,7 @@ namespace ElvaRo.WPF.BindableCharting
                 
                 float bottom, height;
                 int[] subLineIndexes;
-                PointFloat[] ps = GetCursorDrawDataLinesPoints(symbolData, axisY, x, out bottom, out height, out subLineIndexes).ToChartType();
+                RenderingDefinitions.PointFloat[] ps = GetCursorDrawDataLinesPoints(symbolData, axisY, x, out bottom, out height, out subLineIndexes);
 
                 // With exactly one sub line its index is passed directly; otherwise the whole
                 // index array is given to the renderer.
@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined,
                                                     ref marker.m_ddCursorTicks,
-                                                    ps.ToRenderingType(),
+                                                    ps,
                                                     true,
                                                     1,
                                                     ElvaRo.RenderingDefinitions.LinePattern.Solid,

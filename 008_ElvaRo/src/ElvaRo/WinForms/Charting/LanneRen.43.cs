@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 m_colorTheme = value;
-                ibilv(value);
+                ApplyColorTheme(value);
                 ibiku(this, this, 1024u, "");
             }
         }

@@ -37,42 +37,42 @@ namespace ElvaRo.WinForms.Charting
             // those themes.
             if (theme == ColorTheme.CustomDynamicTheme)
             {
-                SetTheme(CustomDynamicTheme);
+                ApplyTheme(CustomDynamicTheme);
                 return;
             }
             else if (theme == ColorTheme.Magma)
             {
-                SetTheme(RedMagmaTheme);
+                ApplyTheme(RedMagmaTheme);
                 return;
             }
             else if (theme == ColorTheme.TurquoiseHexagon)
             {
-                SetTheme(TurquoiseHexagon);
+                ApplyTheme(TurquoiseHexagon);
                 return;
             }
             else if (theme == ColorTheme.Paper)
             {
-                SetTheme(Paper);
+                ApplyTheme(Paper);
                 return;
             }
             else if (theme == ColorTheme.Auroras)
             {
-                SetTheme(Auroras);
+                ApplyTheme(Auroras);
                 return;
             }
             else if (theme == ColorTheme.BrushedMetal)
             {
-                SetTheme(BrushedMetal);
+                ApplyTheme(BrushedMetal);
                 return;
             }
             else if (theme == ColorTheme.RedCarbon)
             {
-                SetTheme(RedCarbon);
+                ApplyTheme(RedCarbon);
                 return;
             }
             else if (theme == ColorTheme.WorldCyberSpace)
             {
-                SetTheme(WorldCyberSpace);
+                ApplyTheme(WorldCyberSpace);
                 return;
             }
 

@@ -131,7 +131,7 @@ namespace ElvaRo.WinForms.Charting
             // place.
             if (theme.DynamicBackgroundImage != 0)
             {
-                m_fillBackground.m_bitmapFill.Image = GetBackgroundImage(theme.DynamicBackgroundImage);
+                m_fillBackground.m_bitmapFill.Image = GetDynamicsBackgroundImage(theme.DynamicBackgroundImage);
                 m_fillBackground.m_bitmapFill.m_enumLayout = theme.DynamicBackgroundLayout;
                 m_fillBackground.m_enumStyle = theme.DynamicBackgroundFillStyle;
             }

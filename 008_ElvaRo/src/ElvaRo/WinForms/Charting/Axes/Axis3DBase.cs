@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		{
 			get
 			{
-				return mtucu as View3DBase;
+				return m_Parent as View3DBase;
 			}
 		}
 
@@ -426,9 +426,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_title = new AxisTitle3D(this, jjktj.mtumb);
 			m_title.m_strTitleText = "";
 			m_title.m_dAngle = 0.0;
-			ChartTools.mtufp(ref m_title.m_colorUI, DefaultColors.mtujr, ref m_title.mtsnw);
-			ColorRD colorRD = m_title.mtsnw.ivhfx(new ColorRD(200, 0, 0, 0), 50.0);
-            ChartTools.mtufp(ref m_title.m_shadow.m_colorUI, jjkrh.mttmc(colorRD), ref m_title.m_shadow.mtsnw);
+			ChartTools.AssignColorUI(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
+			ColorRD colorRD = m_title.m_color.ivhfx(new ColorRD(200, 0, 0, 0), 50.0);
+            ChartTools.AssignColorUI(ref m_title.m_shadow.m_colorUI, jjkrh.mttmc(colorRD), ref m_title.m_shadow.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_units.m_dDistanceToAxis = 8.0;
 			m_units.m_strTitleText = "";
 			m_units.m_alignment = AxisTitleAlignment3D.OutsideEnd;
-			ChartTools.mtufp(ref m_units.m_colorUI, DefaultColors.mtujp, ref m_units.mtsnw);
+			ChartTools.AssignColorUI(ref m_units.m_colorUI, DefaultColors.mtujp, ref m_units.m_color);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.SetCurrentValue(TitleBase.VisibleProperty, m_units.m_bVisible);
             m_units.SetCurrentValue(TitleBase.AngleProperty, m_units.m_dAngle);
@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		protected override void CreateMajorTickStyle()
 		{
 			base.CreateMajorTickStyle();
-            ChartTools.mtufp(ref m_majorTickStyle.m_colorUI, System.Windows.Media.Colors.Black, ref m_majorTickStyle.mtsnw);
+            ChartTools.AssignColorUI(ref m_majorTickStyle.m_colorUI, System.Windows.Media.Colors.Black, ref m_majorTickStyle.m_color);
 			m_majorTickStyle.m_iLineLength = 2;
 			m_majorTickStyle.m_enumAlignment = Alignment.Far;
             m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		protected override void CreateMinorTickStyle()
 		{
 			base.CreateMinorTickStyle();
-            ChartTools.mtufp(ref m_minorTickStyle.m_colorUI, System.Windows.Media.Colors.DarkGray, ref m_minorTickStyle.mtsnw);
+            ChartTools.AssignColorUI(ref m_minorTickStyle.m_colorUI, System.Windows.Media.Colors.DarkGray, ref m_minorTickStyle.m_color);
 			m_minorTickStyle.m_iLineLength = 1;
 			m_minorTickStyle.m_enumAlignment = Alignment.Far;
             m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);
@@ -495,8 +495,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			base.CreateMajorGrid();
 			m_majorGrid.m_bVisible = true;
 			m_majorGrid.m_enumPattern = LinePattern.Solid;
-			System.Windows.Media.Color color = jjkrh.mttmc(ColorRD.FromArgb(DefaultColors.mtujq.A / 4, DefaultColors.mtujq.R, DefaultColors.mtujq.G, DefaultColors.mtujq.B));
-            ChartTools.mtufp(ref m_majorGrid.m_colorUI, color, ref m_majorGrid.mtsnw);
+			System.Windows.Media.Color color = jjkrh.mttmc(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 4, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B));
+            ChartTools.AssignColorUI(ref m_majorGrid.m_colorUI, color, ref m_majorGrid.m_color);
             m_majorGrid.SetCurrentValue(GridOptions.VisibleProperty, m_majorGrid.m_bVisible);
             m_majorGrid.SetCurrentValue(GridOptions.PatternProperty, m_majorGrid.m_enumPattern);
             m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, m_majorGrid.m_colorUI);
@@ -507,8 +507,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			base.CreateMinorGrid();
 			m_minorGrid.m_bVisible = true;
 			m_minorGrid.m_enumPattern = LinePattern.Solid;
-			System.Windows.Media.Color color = (System.Windows.Media.Color)ColorRD.FromArgb(DefaultColors.mtujq.A / 8, DefaultColors.mtujq.R, DefaultColors.mtujq.G, DefaultColors.mtujq.B);
-            ChartTools.mtufp(ref m_minorGrid.m_colorUI, color, ref m_minorGrid.mtsnw);
+			System.Windows.Media.Color color = (System.Windows.Media.Color)ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 8, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B);
+            ChartTools.AssignColorUI(ref m_minorGrid.m_colorUI, color, ref m_minorGrid.m_color);
             m_minorGrid.SetCurrentValue(GridOptions.VisibleProperty, m_minorGrid.m_bVisible);
             m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, m_minorGrid.m_colorUI);
             m_minorGrid.SetCurrentValue(GridOptions.PatternProperty, m_minorGrid.m_enumPattern);
@@ -610,7 +610,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal double CoordToAxisValue(double coord, double size)
 		{
 			double valuePerUnit = 0.0;
-			if (m_scaleType == AxisScaleType.Linear)
+			if (m_scaleType == ScaleType.Linear)
 			{
 				double range = m_dMaximum - m_dMinimum;
 				if (size != 0.0)
@@ -628,11 +628,11 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		public double World3DCoordToValue(float coord)
 		{
-			if (mtucu == null || !(mtucu is View3D))
+			if (m_Parent == null || !(m_Parent is View3D))
 			{
 				return double.NaN;
 			}
-			View3D view3D = mtucu as View3D;
+			View3D view3D = m_Parent as View3D;
 			if (view3D.m_dimensions == null)
 			{
 				return double.NaN;
@@ -654,11 +654,11 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		public float ValueTo3DWorldCoord(double value)
 		{
-			if (mtucu == null || !(mtucu is View3D))
+			if (m_Parent == null || !(m_Parent is View3D))
 			{
 				return float.NaN;
 			}
-			View3D view3D = mtucu as View3D;
+			View3D view3D = m_Parent as View3D;
 			if (view3D.m_dimensions == null)
 			{
 				return float.NaN;
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// </summary>
 		private double CoordToLogAxisValue(double coord, double size)
 		{
-			double logMinimum = muctq(m_dMinimum);
+			double logMinimum = LogClamp(m_dMinimum);
 			double logRange = m_dLogMaximum - m_dLogMinimum;
 			if (m_bReversed)
 			{
@@ -702,7 +702,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal float AxisValueToCoord(double value, double size)
 		{
 			double unitsPerValue = 0.0;
-			if (m_scaleType == AxisScaleType.Linear)
+			if (m_scaleType == ScaleType.Linear)
 			{
 				if (m_dMaximum - m_dMinimum != 0.0)
 				{
@@ -733,7 +733,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				coords = new float[values.Length];
 			}
-			if (m_scaleType == AxisScaleType.Linear)
+			if (m_scaleType == ScaleType.Linear)
 			{
 				double unitsPerValue = 0.0;
 				if (m_dMaximum - m_dMinimum != 0.0)
@@ -782,7 +782,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				coords = new float[conversion.RowCount, conversion.ColumnCount];
 			}
 			conversion.Result = coords;
-			if (m_scaleType == AxisScaleType.Linear)
+			if (m_scaleType == ScaleType.Linear)
 			{
 				conversion.Scale = 0.0;
 				if (m_dMaximum - m_dMinimum != 0.0)
@@ -830,11 +830,11 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             if (m_bReversed)
             {
-                result = (float)(size / 2.0 - (muctq(value) - m_dLogMinimum) * size / (m_dLogMaximum - m_dLogMinimum));
+                result = (float)(size / 2.0 - (LogClamp(value) - m_dLogMinimum) * size / (m_dLogMaximum - m_dLogMinimum));
             }
             else
             {
-                result = (float)(-size / 2.0 + (muctq(value) - m_dLogMinimum) * size / (m_dLogMaximum - m_dLogMinimum));
+                result = (float)(-size / 2.0 + (LogClamp(value) - m_dLogMinimum) * size / (m_dLogMaximum - m_dLogMinimum));
             }
             return result;
         }
@@ -1016,12 +1016,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         public List<WallBase> GetGridWalls()
         {
-            if (mtucu == null)
+            if (m_Parent == null)
             {
                 return null;
             }
             List<WallBase> list = new List<WallBase>();
-            View3D view3D = mtucu as View3D;
+            View3D view3D = m_Parent as View3D;
             foreach (WallBase wall in view3D.mtzam)
             {
                 if ((object)wall.mtzkn() == this)
@@ -1074,7 +1074,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_dragMode == DragMode.ScaleMinimum)
             {
                 m_eInteraction = UserInteractiveObject.InteractionState.Drag;
-                if (m_scaleType == AxisScaleType.Linear)
+                if (m_scaleType == ScaleType.Linear)
                 {
                     if (GetDragValues(ref ray, view, out startValue, out currentValue))
                     {
@@ -1127,7 +1127,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             else if (m_dragMode == DragMode.ScaleMaximum)
             {
                 m_eInteraction = UserInteractiveObject.InteractionState.Drag;
-                if (m_scaleType == AxisScaleType.Linear)
+                if (m_scaleType == ScaleType.Linear)
                 {
                     if (GetDragValues(ref ray, view, out startValue, out currentValue))
                     {
@@ -1190,7 +1190,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 double newMinimum = oldMinimum;
                 double newMaximum = oldMaximum;
                 bool clamped = false;
-                if (m_scaleType == AxisScaleType.Linear)
+                if (m_scaleType == ScaleType.Linear)
                 {
                     // On a linear scale, GetDragValues converts both ray hits with the drag-start
                     // range, so delta is a value difference in the original scale. For example,
@@ -1214,7 +1214,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else
                 {
-                    SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
+                    SharpDX.Ray startRay = view.CreatePickRay(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
                     SharpDX.Vector3 startPoint;
                     m_dragPlane.Intersects(ref startRay, out startPoint);
                     SharpDX.Vector3 currentPoint;
@@ -1320,7 +1320,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         private double GetDraggedLogValue(View3DBase view, SharpDX.Ray ray, double startValue)
         {
-            SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
+            SharpDX.Ray startRay = view.CreatePickRay(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
             m_dragPlane.Intersects(ref startRay, out var startPoint);
             m_dragPlane.Intersects(ref ray, out var currentPoint);
             double coord = 0.0;
@@ -1376,7 +1376,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             currentValue = 0.0;
             // The start ray comes from mtwmb/mtwmc, not m_iDragStartX/Y. CalculateDragValues swaps
             // those fields for this reason.
-            SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(natjz, natka));
+            SharpDX.Ray startRay = view.CreatePickRay(new SharpDX.Vector2(natjz, natka));
             SharpDX.Vector3 startPoint;
             startPoint = default(SharpDX.Vector3);
             SharpDX.Vector3 currentPoint;
@@ -1581,7 +1581,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 return mucrn;
             }
-            if (m_scaleType == AxisScaleType.Linear)
+            if (m_scaleType == ScaleType.Linear)
             {
                 double[] array = new double[m_iGridDivCount + 1];
                 double step = (m_dMaximum - m_dMinimum) / (double)m_iGridDivCount;
@@ -1714,7 +1714,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				axis3DBase.m_alignment = axisAlignment;
 				axis3DBase.FreeDrawData();
-				axis3DBase.mtvhe(0u, null);
+				axis3DBase.InvalidateChart(0u, null);
 			}
 		}
 
@@ -1727,7 +1727,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			if (axis3DBase.m_title != title || title == null)
 			{
 				axis3DBase.SetTitle(title);
-				axis3DBase.mtvhe(0u, null);
+				axis3DBase.InvalidateChart(0u, null);
 			}
 		}
 
@@ -1738,7 +1738,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			if (axis3DBase.m_units != units || units == null)
 			{
 				axis3DBase.SetUnits(units);
-				axis3DBase.mtvhe(0u, null);
+				axis3DBase.InvalidateChart(0u, null);
 			}
 		}
 
@@ -1749,7 +1749,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			if (axis3DBase.m_bReversed != value)
 			{
 				axis3DBase.m_bReversed = value;
-				axis3DBase.mtvhe(2048u, null);
+				axis3DBase.InvalidateChart(2048u, null);
 			}
 		}
 
@@ -1760,7 +1760,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			if (axis3DBase.m_material != material)
 			{
 				axis3DBase.SetMaterial(material);
-				axis3DBase.mtvhe(0u, null);
+				axis3DBase.InvalidateChart(0u, null);
 			}
 		}
 
@@ -1771,7 +1771,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (axis3DBase.m_axisDragNib != dragNib)
             {
                 axis3DBase.SetDragNib(dragNib);
-                axis3DBase.mtvhe(0u, null);
+                axis3DBase.InvalidateChart(0u, null);
             }
         }
 
@@ -1782,7 +1782,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (axis3DBase.m_bAllowMouseScaling != flag)
             {
                 axis3DBase.m_bAllowMouseScaling = flag;
-                axis3DBase.mtvhe(0u, null);
+                axis3DBase.InvalidateChart(0u, null);
             }
         }
 
@@ -1793,7 +1793,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (axis3DBase.m_bAllowMouseScrolling != flag)
             {
                 axis3DBase.m_bAllowMouseScrolling = flag;
-                axis3DBase.mtvhe(0u, null);
+                axis3DBase.InvalidateChart(0u, null);
             }
         }
 
@@ -1811,7 +1811,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     axis3DBase.m_bKeepDivCount = false;
                     axis3DBase.SetCurrentValue(AxisBase.KeepDivCountOnRangeChangeProperty, false);
                 }
-                axis3DBase.mtvhe(0u, null);
+                axis3DBase.InvalidateChart(0u, null);
             }
 
         }

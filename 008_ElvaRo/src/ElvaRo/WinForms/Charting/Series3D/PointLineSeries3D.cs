@@ -1203,7 +1203,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         return;
       }
 
-      if (natwa == null || natwb == null || natwc == null)
+      if (m_XAxis == null || m_YAxis == null || m_ZAxis == null)
       {
         whdei();
       }
@@ -1789,7 +1789,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       }
 
       // Prepare data conversion
-      if (natwa == null || natwb == null || natwc == null)
+      if (m_XAxis == null || m_YAxis == null || m_ZAxis == null)
       {
         whdei();
       }
@@ -2157,9 +2157,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
           continue;
         }
-        points.Add(new SharpDX.Vector3(natwa.ValueTo3DWorldCoord(pntRealValue.X),
-          natwb.ValueTo3DWorldCoord(pntRealValue.Y),
-          natwc.ValueTo3DWorldCoord(pntRealValue.Z)));
+        points.Add(new SharpDX.Vector3(m_XAxis.ValueTo3DWorldCoord(pntRealValue.X),
+          m_YAxis.ValueTo3DWorldCoord(pntRealValue.Y),
+          m_ZAxis.ValueTo3DWorldCoord(pntRealValue.Z)));
       }
     }
 
@@ -3172,7 +3172,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     {
       get
       {
-        return natwb.m_units;
+        return m_YAxis.m_units;
       }
     }
 
@@ -3181,7 +3181,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     {
       get
       {
-        return natwb.m_units.m_strTitleText;
+        return m_YAxis.m_units.m_strTitleText;
       }
     }
 

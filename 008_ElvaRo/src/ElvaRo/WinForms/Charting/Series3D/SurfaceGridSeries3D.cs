@@ -187,19 +187,19 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             // The axis links are used below to transform Y values and are given the new X range,
             // so they are created here if they are missing.
-            if (m_caLinkWorldX == null || m_caLinkWorldY == null || m_caLinkWorldZ == null)
+            if (m_XAxis == null || m_YAxis == null || m_ZAxis == null)
                 _createAxisLinks();
 
             // The axis range and the series range are set separately. This lets the axis scroll
             // ahead of the data, for example axis 10..110 while the series covers 0..100.
-            m_caLinkWorldX.m_dMinimum = newXAxisMin;
-            m_caLinkWorldX.m_dMaximum = newXAxisMax;
+            m_XAxis.m_dMinimum = newXAxisMin;
+            m_XAxis.m_dMaximum = newXAxisMax;
             m_dXMin = newSeriesXMin;
             m_dXMax = newSeriesXMax;
 
             // Cached draw data on the X axis link depends on the old range, so it is released
             // before the next paint.
-            m_caLinkWorldX.FreeDrawData();
+            m_XAxis.FreeDrawData();
 
             var sizeX = this.m_iSizeX;
             var sizeZ = this.m_iSizeZ;
@@ -260,14 +260,14 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 // Two sets of heights in screen space are prepared: the new column alone, and the
                 // whole shifted grid. The engine can use either one when updating the buffers.
-                m_caLinkWorldY.CalcPointsHeightRevArrF(columnValuesY, view.m_dimensions.m_dHeight, ref m_columnPointsTransformed);
-                m_caLinkWorldY.CalcPointsHeightRevArr2F(this.m_data, view.m_dimensions.m_dHeight, ref m_gridPointsTransformed);
+                m_YAxis.CalcPointsHeightRevArrF(columnValuesY, view.m_dimensions.m_dHeight, ref m_columnPointsTransformed);
+                m_YAxis.CalcPointsHeightRevArr2F(this.m_data, view.m_dimensions.m_dHeight, ref m_gridPointsTransformed);
 
                 // Normals flip when the bottom side is lit, and flip again on a reversed Z axis.
                 // Both together cancel out.
                 bool normalsReversed = !this.m_bTopSurfaceLighted;
 
-                if (this.m_caLinkWorldZ.m_bReversed)
+                if (this.m_ZAxis.m_bReversed)
                     normalsReversed = !normalsReversed;
 
                 // will be calculated if is needed in the engine
@@ -324,19 +324,19 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 return SurfaceGridInsertResult.ContourLinesInUse;
 
 
-            if (m_caLinkWorldX == null ||
-                m_caLinkWorldY == null ||
-                m_caLinkWorldZ == null)
+            if (m_XAxis == null ||
+                m_YAxis == null ||
+                m_ZAxis == null)
                 _createAxisLinks();
 
             // The Z axis range moves here, and the series keeps its own Z range so the axis can
             // scroll independently of the data.
-            m_caLinkWorldZ.m_dMinimum = newZAxisMin;
-            m_caLinkWorldZ.m_dMaximum = newZAxisMax;
+            m_ZAxis.m_dMinimum = newZAxisMin;
+            m_ZAxis.m_dMaximum = newZAxisMax;
             m_dZMin = newSeriesZMin;
             m_dZMax = newSeriesZMax;
 
-            m_caLinkWorldZ.FreeDrawData();
+            m_ZAxis.FreeDrawData();
 
             var sizeX = this.m_iSizeX;
             var sizeZ = this.m_iSizeZ;
@@ -394,7 +394,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 bool normalsReversed = !this.m_bTopSurfaceLighted;
 
-                if (this.m_caLinkWorldZ.m_bReversed)
+                if (this.m_ZAxis.m_bReversed)
                     normalsReversed = !normalsReversed;
 
 
@@ -402,7 +402,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 // the reference is written back and no buffers are updated.
                 if (rend.DoesDataSatisfyRenderingType(newProcessing))
                 {
-                    this.m_caLinkWorldY.CalcPointsHeightRevArrF(rowValuesY, view.m_dimensions.m_dHeight, ref m_columnPointsTransformed);
+                    this.m_YAxis.CalcPointsHeightRevArrF(rowValuesY, view.m_dimensions.m_dHeight, ref m_columnPointsTransformed);
 
                     // If the engine could release the old buffers, they are created again in full
                     // with the new row. Otherwise only one row is patched in the existing buffers.
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         for (var ix = 0; ix < sizeX; ix++)
                         {
                             columnPointsTransformed[ix] =
-                                this.m_caLinkWorldY.CalcPointHeightRevF(this.m_data[ix, oneLayerZIndex].Y, view.m_dimensions.m_dHeight);
+                                this.m_YAxis.CalcPointHeightRevF(this.m_data[ix, oneLayerZIndex].Y, view.m_dimensions.m_dHeight);
                         }
 
 

@@ -1330,7 +1330,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             { // add possible segment edges
                                 if (!limitToStackSegment)
                                 {
-                                    proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(xValue, false, null), this.m_axisY.ValueToCoordL(y)));
+                                    proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(xValue, false, null), this.m_axisY.ValueToCoordNonDPI(y)));
                                 } else
                                 {
                                     double first = (fFirstPointX - xValue) * (fFirstPointX - xValue);
@@ -1347,7 +1347,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                                 proposedPoints.Clear();
                                                 minDistProposed = first;
                                             }
-                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fFirstPointX, false, null), this.m_axisY.ValueToCoordL(fFirstPointY)));
+                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fFirstPointX, false, null), this.m_axisY.ValueToCoordNonDPI(fFirstPointY)));
                                         }
                                     }
                                     else if (second < first)
@@ -1359,7 +1359,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                                 minDistProposed = second;
                                                 proposedPoints.Clear();
                                             }
-                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fSecondPointX, false, null), this.m_axisY.ValueToCoordL(fSecondPointY)));
+                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fSecondPointX, false, null), this.m_axisY.ValueToCoordNonDPI(fSecondPointY)));
                                         }
                                     }
                                     else if (first <= minDistProposed)
@@ -1372,11 +1372,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                         
                                         if (fFirstPointX == fSecondPointX && fFirstPointY == fSecondPointY)
                                         { // on top of one another
-                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fFirstPointX, false, null), this.m_axisY.ValueToCoordL(fFirstPointY)));
+                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fFirstPointX, false, null), this.m_axisY.ValueToCoordNonDPI(fFirstPointY)));
                                         } else 
                                         { //side by side
-                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fFirstPointX, false, null), this.m_axisY.ValueToCoordL(fFirstPointY)));
-                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fSecondPointX, false, null), this.m_axisY.ValueToCoordL(fSecondPointY)));
+                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fFirstPointX, false, null), this.m_axisY.ValueToCoordNonDPI(fFirstPointY)));
+                                            proposedPoints.Add(new PointInt(this.m_axisX.ValueToCoordF(fSecondPointX, false, null), this.m_axisY.ValueToCoordNonDPI(fSecondPointY)));
                                         }
                                     }
                                 }
@@ -1424,7 +1424,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // For non-linear axes, the distance is measured in screen coordinates, which the
                 // log scaling makes non-uniform in value.
                 float coordValX = this.m_axisX.ValueToCoord(xValue,true);
-                float coordValY = this.m_axisY.ValueToCoordL(yValue);
+                float coordValY = this.m_axisY.ValueToCoordNonDPI(yValue);
                 float tmp, dist;
                 float minDist = float.MaxValue;
                 float coordCurrPointX = 0;
@@ -1434,11 +1434,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     if (currentType == PointsType.Points)
                     {
                         coordCurrPointX = this.m_axisX.ValueToCoord(aPoints[i].X,true);
-                        coordCurrPointY = this.m_axisY.ValueToCoordL(aPoints[i].Y);
+                        coordCurrPointY = this.m_axisY.ValueToCoordNonDPI(aPoints[i].Y);
                     }else 
                     {
                         coordCurrPointX = this.m_axisX.ValueToCoord(aErrorPoints[i].X,true);
-                        coordCurrPointY = this.m_axisY.ValueToCoordL(aErrorPoints[i].Y);
+                        coordCurrPointY = this.m_axisY.ValueToCoordNonDPI(aErrorPoints[i].Y);
                     }
                     tmp = (coordCurrPointX - coordValX);
                     dist = (coordCurrPointY - coordValY);
@@ -2884,7 +2884,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         xCoord = lsrLineCoordSolve.NearestX;
                         PointDouble2D p = GetPoint(lsrLineCoordSolve.MinIndex + lsrLineCoordSolve.PointCount - 1);
-                        coordResultIndex = (int)m_axisY.ValueToCoordL(p.m_Y);
+                        coordResultIndex = (int)m_axisY.ValueToCoordNonDPI(p.m_Y);
                     }
 				}
 			}else
@@ -3220,7 +3220,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     coord.X = reverseX ? m_axisX.ValueToCoordF(point.m_X, false, null) + 0.5f - 1f : m_axisX.ValueToCoordF(point.m_X, false, null) + 0.5f;
                     if (!float.IsNaN(coord.X))
                     {
-                        coord.Y = (float)Math.Floor((double)(m_axisY.ValueToCoordL(point.m_Y) + 0.5f));
+                        coord.Y = (float)Math.Floor((double)(m_axisY.ValueToCoordNonDPI(point.m_Y) + 0.5f));
                         float dist = MathRoutines.Distance(coord, mousePoint);
                         if (dist < minDist)
                         {
@@ -3367,7 +3367,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         private void p_updateOutputPointValue(double x, double y, ElvaRo.RenderingDefinitions.PointFloat startPoint, XAxisSegment segment, ref float minDist, ref ElvaRo.RenderingDefinitions.PointFloat nearestCoord, ref PointDouble2D nearestPoint)
         {
             float coordX = m_axisX.ValueToCoordF(x, false, segment);
-            float coordY = m_axisY.ValueToCoordL(y);
+            float coordY = m_axisY.ValueToCoordNonDPI(y);
             ElvaRo.RenderingDefinitions.PointFloat coord = new ElvaRo.RenderingDefinitions.PointFloat(coordX, coordY);
             float dist = MathRoutines.Distance(startPoint, coord);
             if (dist < minDist)

@@ -13,6 +13,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {
     using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
     using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
     public partial class ViewXY : View2D
     {
         #region UserInteraction
