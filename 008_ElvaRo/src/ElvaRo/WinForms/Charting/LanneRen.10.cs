@@ -650,7 +650,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else
 			{
-				this.HandleChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, viewport, global::gtbbp.ljpln(83965), null, false, null);
+				this.ReportChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, viewport, global::gtbbp.ljpln(83965), null, false, null);
 				return;
 			}
 			View3DBase activeView;

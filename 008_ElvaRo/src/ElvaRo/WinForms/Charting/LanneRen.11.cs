@@ -136,7 +136,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         if (series.m_bitmapFill != null && series.m_bitmapFill.m_image != null && directX11)
                         {
                             m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
-                            SetSurfacePaletteToShaderByFill(series.m_palette);
+                            SetPaletteShaderParameters(series.m_palette);
                             // In the shader fill branches, SpecularColor and SpecularExponent are
                             // overwritten with naupd and half the zone height. The material values
                             // set before are replaced for these passes.
@@ -189,7 +189,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             }
                             m_rd.CurrentEffectBegin();
                             m_rd.CurrentEffectBeginPass(0);
-                            EnableOITRendering(series);
+                            SetTransparencyRenderTarget(series);
                             if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                             {
                                 m_rd.DrawWith3DDrawData(series.nauoh);
@@ -211,7 +211,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.CurrentEffectSetValue("ReflectedVectorInHG", gtatt.asgdw(series.naufy));
                             m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
-                            SetSurfacePaletteToShaderByFill(series.m_palette);
+                            SetPaletteShaderParameters(series.m_palette);
                             m_rd.CurrentEffectSetValue("ColorSaturation", (float)(series.m_dColorSaturation / 100.0));
                             // Contours change the option here only when the palette has steps.
                             // With an empty palette, option 7 is used even if contours were asked
@@ -234,7 +234,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.CurrentEffectCommitChanges();
                             m_rd.CurrentEffectBegin();
                             m_rd.CurrentEffectBeginPass(0);
-                            EnableOITRendering(series);
+                            SetTransparencyRenderTarget(series);
                             if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                             {
                                 m_rd.DrawWith3DDrawData(series.nauoh);
@@ -252,7 +252,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         if (directX11)
                         {
                             m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
-                            SetSurfacePaletteToShaderByFill(series.m_palette);
+                            SetPaletteShaderParameters(series.m_palette);
                             m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             if (showContours)
@@ -274,7 +274,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.CurrentEffectCommitChanges();
                             m_rd.CurrentEffectBegin();
                             m_rd.CurrentEffectBeginPass(0);
-                            EnableOITRendering(series);
+                            SetTransparencyRenderTarget(series);
                             if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                             {
                                 m_rd.DrawWith3DDrawData(series.nauoh);
@@ -292,7 +292,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         if (directX11)
                         {
                             m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
-                            SetSurfacePaletteToShaderByFill(series.m_palette);
+                            SetPaletteShaderParameters(series.m_palette);
                             m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             // With an empty palette, option 1 is used, the same code NoFill uses
@@ -332,7 +332,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.CurrentEffectCommitChanges();
                             m_rd.CurrentEffectBegin();
                             m_rd.CurrentEffectBeginPass(0);
-                            EnableOITRendering(series);
+                            SetTransparencyRenderTarget(series);
                             if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                             {
                                 m_rd.DrawWith3DDrawData(series.nauoh);
@@ -350,7 +350,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         if (directX11)
                         {
                             m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
-                            SetSurfacePaletteToShaderByFill(series.m_palette);
+                            SetPaletteShaderParameters(series.m_palette);
                             m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             // Same option table as PalettedByY. The only difference is
@@ -391,7 +391,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.CurrentEffectCommitChanges();
                             m_rd.CurrentEffectBegin();
                             m_rd.CurrentEffectBeginPass(0);
-                            EnableOITRendering(series);
+                            SetTransparencyRenderTarget(series);
                             if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                             {
                                 m_rd.DrawWith3DDrawData(series.nauoh);
@@ -409,7 +409,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         if (directX11)
                         {
                             m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
-                            SetSurfacePaletteToShaderByFill(series.m_palette);
+                            SetPaletteShaderParameters(series.m_palette);
                             m_rd.CurrentEffectSetValue("SpecularColor", gtatt.asgdw(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             if (!showContours)
@@ -428,7 +428,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.CurrentEffectCommitChanges();
                             m_rd.CurrentEffectBegin();
                             m_rd.CurrentEffectBeginPass(0);
-                            EnableOITRendering(series);
+                            SetTransparencyRenderTarget(series);
                             if (!m_rd.DrawWithVertexAndIndexBufferData3D(series.nauoh))
                             {
                                 m_rd.DrawWith3DDrawData(series.nauoh);
@@ -476,7 +476,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                             m_rd.CurrentEffectBegin();
                             m_rd.CurrentEffectBeginPass(0);
-                            EnableOITRendering(series);
+                            SetTransparencyRenderTarget(series);
                             if (series.nauot != null)
                             {
                                 m_rd.xwzdq(series.nauoi, series.nauou);
@@ -502,7 +502,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-                        EnableOITRendering(series);
+                        SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
                             m_rd.xwzdq(series.nauoi, series.nauou);
@@ -539,7 +539,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                             m_rd.CurrentEffectBegin();
                             m_rd.CurrentEffectBeginPass(0);
-                            EnableOITRendering(series);
+                            SetTransparencyRenderTarget(series);
                             if (series.nauot != null)
                             {
                                 m_rd.xwzdq(series.nauoi, series.nauou);
@@ -571,7 +571,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-                        EnableOITRendering(series);
+                        SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
                             m_rd.xwzdq(series.nauoi, series.nauou);
@@ -633,7 +633,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         m_rd.CurrentEffectCommitChanges();
                         m_rd.CurrentEffectBegin();
                         m_rd.CurrentEffectBeginPass(0);
-                        EnableOITRendering(series);
+                        SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
                             m_rd.xwzdq(series.nauoi, series.nauou);
@@ -651,7 +651,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     }
                     else
                     {
-                        EnableOITRendering(series);
+                        SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
                             m_rd.xwzdq(series.nauoi, series.nauou);
@@ -714,7 +714,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         m_rd.CurrentEffectCommitChanges();
                         m_rd.CurrentEffectBegin();
                         m_rd.CurrentEffectBeginPass(0);
-                        EnableOITRendering(series);
+                        SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
                             m_rd.xwzdq(series.nauoi, series.nauou);
@@ -733,7 +733,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     else
                     {
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
-                        EnableOITRendering(series);
+                        SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
                             m_rd.xwzdq(series.nauoi, series.nauou);
@@ -760,7 +760,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     // Contour lines are drawn with ibiqn false, and the flag is set again before
                     // the next series.
                     ibiqn(val: false);
-                    EnableOITRendering(series);
+                    SetTransparencyRenderTarget(series);
                     for (int i = 0; i < series.nauoj.Length; i++)
                     {
                         DrawData gObject = series.nauoj[i];

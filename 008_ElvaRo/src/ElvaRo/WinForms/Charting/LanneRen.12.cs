@@ -41,7 +41,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.SetMaterial(m_view3D.m_materialDefault);
 				m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
 				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
-				SuppressLightningFromEffect(false);
+				SetShaderSwitch(false);
 
 				ElvaRo.RenderingDefinitions.ColorRD selectionColor;
 
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting
 					if (bShaderMode && !m_rd.CurrentEffectLoaded())
 					{
 						m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { effectParam, directionalLightCount, pointLightCount, 0 }));
-						SuppressLightningFromEffect(false);
+						SetShaderSwitch(false);
 					}
 
 					bool bSharedMesh2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting
 
 				m_rd.CurrentEffectCommitChanges();
 
-				SetLightingToBasicEffect(m_view3D);
+				SetShaderLights(m_view3D);
 			}
 		}
 
@@ -404,7 +404,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			if (m_view3D == null)
 			{
-				HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, gtbbp.ljpln(84167), null, false, null);
+				ReportChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, m_rd, gtbbp.ljpln(84167), null, false, null);
 				return;
 			}
 
@@ -693,7 +693,7 @@ namespace ElvaRo.WinForms.Charting
 
 									m_rd.CurrentEffectCommitChanges();
 
-									SetLightingToBasicEffect(m_view3D);
+									SetShaderLights(m_view3D);
 								}
 							}
 							else

@@ -712,7 +712,7 @@ namespace ElvaRo.WinForms.Charting
         {
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, enable);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, enable);
-            SuppressLightningFromEffect(!enable);
+            SetShaderSwitch(!enable);
         }
 
         /// <summary>

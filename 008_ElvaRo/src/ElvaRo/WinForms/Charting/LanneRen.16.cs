@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting {
 			// reported and drawing stops.
 			if(null == this.m_rd || null == this.m_viewPie3D)
 			{
-				this.HandleChartMessage(MessageSeverity.RecoverableError,
+				this.ReportChartMessage(MessageSeverity.RecoverableError,
 					MessageType.NullReference, m_rd, global::gtbbp.ljpln(84965),
 					null, false, null);
 				return;
@@ -885,7 +885,7 @@ namespace ElvaRo.WinForms.Charting {
 			}
 			catch(System.Exception e)
 			{
-				this.HandleChartMessage(MessageSeverity.Warning,
+				this.ReportChartMessage(MessageSeverity.Warning,
 					MessageType.DrawingOfImageFailed, this, e.ToString(),
 					e.StackTrace, false, e);
 			}

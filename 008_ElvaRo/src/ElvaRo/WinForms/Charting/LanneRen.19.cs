@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Charting
 					// This is not an error in first cycle
 					if (1 < lmtct && 1 < lmtcs)
 					{
-						HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, global::gtbbp.ljpln(84727), "", false, null);
+						ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, global::gtbbp.ljpln(84727), "", false, null);
 					}
 				}
 				// Every early exit after drawing has begun ends with ibitk.
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Charting
 					m_viewXY.m_map.naupz |= UpdateAspectRatioAxisRanges();
 					m_viewXY.m_map.gxphs();
 					CheckMapDDFreeingStatus();
-					RefreshMap();
+					UpdateMapData();
 				}
 				m_viewXY.m_map.gxphq(lmtct, lmtcs);
 				DrawMapTileLayers(false);

@@ -532,7 +532,7 @@ namespace ElvaRo.WinForms.Charting
 					break;
 			}
 
-			HandleChartMessage(eSeverity, eType, message.Source, message.Details, "", false);
+			ReportChartMessage(eSeverity, eType, message.Source, message.Details, "", false);
 
             // A front-buffer change forces a full repaint and skips the generic recovery in ibiib.
             // The state changes only when the engine's xwzeg result matches the event.
@@ -1001,7 +1001,7 @@ namespace ElvaRo.WinForms.Charting
 				long lETime = lmtip.ElapsedMilliseconds;
 				if (lETime > lmtin)
 				{
-					HandleChartMessage(MessageSeverity.Warning, ElvaRo.WinForms.Charting.MessageType.BeginUpdateEndUpdateCallCountMismatch, this, string.Format(SL(4005), lmtgv, lETime), null);
+					ReportChartMessage(MessageSeverity.Warning, ElvaRo.WinForms.Charting.MessageType.BeginUpdateEndUpdateCallCountMismatch, this, string.Format(SL(4005), lmtgv, lETime), null);
 					lmtio = true;
 				}
 			}

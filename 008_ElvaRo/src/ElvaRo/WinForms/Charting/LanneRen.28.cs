@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// Styles other than Fill, the two diagonal ones and None draw nothing and are only
 				// reported as an information message.
-				this.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(gtbbp.ljpln(85830), scaleBreak.m_style), "", false, null);
+				this.ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(gtbbp.ljpln(85830), scaleBreak.m_style), "", false, null);
 			}
 			this.m_rd.SetClipRect(oldClip);
 		}

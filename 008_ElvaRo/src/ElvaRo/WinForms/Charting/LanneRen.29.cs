@@ -484,7 +484,7 @@ namespace ElvaRo.WinForms.Charting {
 										else {
 											this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86428), 16);
 										}
-										SetIntensityPaletteToShaderByWireFrame(intensityGridSeries);
+										SetWireframePaletteShaderValues(intensityGridSeries);
 										this.m_rd.CurrentEffectBegin();
 										this.m_rd.CurrentEffectBeginPass(0);
 										if (iPass == 0 && intensityGridSeries.naugd.Count > 0 && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {

@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting
             // Returning true still lets the caller release the monitor.
             if (m_bDisposed || m_bDisposing)
             {
-                HandleChartMessage(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, global::gtbbp.ljpln(43950), new System.Diagnostics.StackTrace().ToString());
+                ReportChartMessage(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, global::gtbbp.ljpln(43950), new System.Diagnostics.StackTrace().ToString());
                 return true;
             }
 
@@ -193,7 +193,7 @@ namespace ElvaRo.WinForms.Charting
                         System.Threading.Monitor.Enter(lockSendError, ref lockTakenSendError);
 
                         state = WM_PAINT;
-                        HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, global::gtbbp.ljpln(43707), string.Format(global::gtbbp.ljpln(43685), lmtec), "");
+                        ReportChartMessage(MessageSeverity.Warning, MessageType.LicensingError, global::gtbbp.ljpln(43707), string.Format(global::gtbbp.ljpln(43685), lmtec), "");
 
                     }
                     finally
@@ -220,7 +220,7 @@ namespace ElvaRo.WinForms.Charting
                         System.Threading.Monitor.Enter(lockSendError, ref lockTakenSendError);
 
                         state = WM_PAINT;
-                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, global::gtbbp.ljpln(43707), string.Format(global::gtbbp.ljpln(43669), lmtec), "");
+                        ReportChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, global::gtbbp.ljpln(43707), string.Format(global::gtbbp.ljpln(43669), lmtec), "");
 
                     }
                     finally
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting
                         System.Threading.Monitor.Enter(lockSendError, ref lockTakenSendError);
 
                         state = WM_PAINT;
-                        HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, global::gtbbp.ljpln(43707), string.Format(global::gtbbp.ljpln(43685), lmtec), "");
+                        ReportChartMessage(MessageSeverity.Warning, MessageType.LicensingError, global::gtbbp.ljpln(43707), string.Format(global::gtbbp.ljpln(43685), lmtec), "");
 
                     }
                     finally
@@ -771,7 +771,7 @@ namespace ElvaRo.WinForms.Charting
                                     if (m_viewXY.m_map.m_mapType == Map2DType.None)
                                     {
                                         CheckMapDDFreeingStatus();
-                                        RefreshMap();
+                                        UpdateMapData();
                                         m_viewXY.m_map.naupz |= UpdateAspectRatioAxisRanges();
                                         bool mapWasRerendered = m_viewXY.m_map.gxphq(lmtct, lmtcs);
                                         if (m_viewXY.m_map.toqvm == true && lmtfo == true)
@@ -1093,7 +1093,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     else
                     {
-                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, e.Source, e.Message, e.StackTrace, false, e);
+                        ReportChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, e.Source, e.Message, e.StackTrace, false, e);
                     }
                 }
                 else if (e is SharpDX.SharpDXException)
@@ -1102,27 +1102,27 @@ namespace ElvaRo.WinForms.Charting
                     global::SharpDX.CompilationException isShaderError = e as global::SharpDX.CompilationException;
                     if (isShaderError != null)
                     {
-                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.ShaderLoadingFailed, isShaderError.Source, isShaderError.Message, e.StackTrace, false, e);
+                        ReportChartMessage(MessageSeverity.RecoverableError, MessageType.ShaderLoadingFailed, isShaderError.Source, isShaderError.Message, e.StackTrace, false, e);
                     }
                     else if (isSharpDX != null && isSharpDX.ResultCode == SharpDX.Result.OutOfMemory)
                     {
-                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, isSharpDX.Source, isSharpDX.Message, e.StackTrace, false, isSharpDX);
+                        ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, isSharpDX.Source, isSharpDX.Message, e.StackTrace, false, isSharpDX);
                     }
                     else
                     {
-                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, e.Source, global::gtbbp.ljpln(44148) + e.Message, e.StackTrace, false, e);
+                        ReportChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, e.Source, global::gtbbp.ljpln(44148) + e.Message, e.StackTrace, false, e);
                     }
 
                     RecreateRenderDeviceWithTimer();
                 }
                 else if (e is global::gtaof)
                 {
-                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, e.Source, global::gtbbp.ljpln(44148) + e.Message, e.StackTrace, false, e);
+                    ReportChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, e.Source, global::gtbbp.ljpln(44148) + e.Message, e.StackTrace, false, e);
                     RecreateRenderDeviceWithTimer();
                 }
                 else
                 {
-                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.Unknown, e.Source, e.Message, e.StackTrace, false, e);
+                    ReportChartMessage(MessageSeverity.RecoverableError, MessageType.Unknown, e.Source, e.Message, e.StackTrace, false, e);
                 }
             }
 
@@ -1183,7 +1183,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         else
                         {
-                            HandleChartMessage(MessageSeverity.Warning, MessageType.EventSystemError, this, global::gtbbp.ljpln(44987), "");
+                            ReportChartMessage(MessageSeverity.Warning, MessageType.EventSystemError, this, global::gtbbp.ljpln(44987), "");
                         }
                     }
                 }
@@ -1227,7 +1227,7 @@ namespace ElvaRo.WinForms.Charting
                 lmtfm.Exit();
             }
 
-            RaiseEvent(AfterRendering, new object[] { this, new AfterRenderingEventArgs()
+            RaiseChartEvent(AfterRendering, new object[] { this, new AfterRenderingEventArgs()
                         {
                             Chart = this
                         } });

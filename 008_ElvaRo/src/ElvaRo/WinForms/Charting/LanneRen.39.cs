@@ -329,11 +329,11 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (invalidResolverData)
                 {
-                    this.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, "", "", false, null);
+                    this.ReportChartMessage(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, "", "", false, null);
                 }
                 if (notTrackable)
                 {
-                    this.HandleChartMessage(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, "", "", false, null);
+                    this.ReportChartMessage(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, "", "", false, null);
                 }
             }
         }

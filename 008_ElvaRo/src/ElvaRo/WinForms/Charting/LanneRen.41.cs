@@ -1092,7 +1092,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else if (delr_sb.m_style != AxisRangeGapStyle.Empty) {
                 // Any other style except Empty is reported as an information message, not thrown.
-                HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(Display.s23(3547), delr_sb.m_style), "", false, null);
+                ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(Display.s23(3547), delr_sb.m_style), "", false, null);
             }
         }
         #endregion

@@ -378,9 +378,9 @@ namespace ElvaRo.WinForms.Charting
                         m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
                     }
                     m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
-                    SuppressLightningFromEffect(false);
+                    SetShaderSwitch(false);
                     List<BatchTextDrawItem> list3 = new List<BatchTextDrawItem>();
-                    DrawPointLineSeries(series3DBase as PointLineSeries3D, out list3, effectFlag0, effectFlag1, effectFlag2);
+                    RenderPointLineSeries3D(series3DBase as PointLineSeries3D, out list3, effectFlag0, effectFlag1, effectFlag2);
                     renderItems.AddRange(list3);
                     if (lmtji)
                     {
@@ -407,7 +407,7 @@ namespace ElvaRo.WinForms.Charting
                             m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83502), (float)(-m_view3D.m_dimensions.m_dDepth / 2.0));
                             m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83475), lmtji ? 1 : 0);
                             m_rd.CurrentEffectCommitChanges();
-                            SetLightingToBasicEffect(m_view3D);
+                            SetShaderLights(m_view3D);
                         }
                     }
                     List<BatchTextDrawItem> list4 = new List<BatchTextDrawItem>();
@@ -416,7 +416,7 @@ namespace ElvaRo.WinForms.Charting
                     // and lights, view and projection are set directly.
                     if (!m_rd.CurrentEffectLoaded())
                     {
-                        HandleChartMessage( MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, global::gtbbp.ljpln(83486), "", false, null);
+                        ReportChartMessage( MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, global::gtbbp.ljpln(83486), "", false, null);
                         m_rd.SetLighting(lights, m_view3D.m_camera.relativeViewPos);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
@@ -430,7 +430,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                     }
-                    SuppressLightningFromEffect(surfaceSeries.m_bSuppressLighting);
+                    SetShaderSwitch(surfaceSeries.m_bSuppressLighting);
                     ibipv(surfaceSeries, out list4);
                     m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                     renderItems.AddRange(list4);
@@ -438,7 +438,7 @@ namespace ElvaRo.WinForms.Charting
                 // Restores defaults after every series so each one starts from the same state.
                 ibioj();
                 m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
-                SuppressLightningFromEffect(false);
+                SetShaderSwitch(false);
             }
             // Bar series are drawn after all other 3D series.
             list2 = m_view3D.dgndb();
@@ -449,7 +449,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
                 }
                 ibiqf(list2);
-                DrawBarSeries3D(list2);
+                RenderBarSeries3D(list2);
                 if (lmtji)
                 {
                     m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);

@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						else
 						{
-							minorTickPoints = MakeMinorTicksFromMajorTickValuesLinear(tickValues, state.pwndr, state.pwnds, state.pwndt, labelState.txyvu, state.pwndu, (float)minorTickStart, (float)minorTickEnd, state.pwndv, state.pwndw);
+							minorTickPoints = CreateMinorTickPoints(tickValues, state.pwndr, state.pwnds, state.pwndt, labelState.txyvu, state.pwndu, (float)minorTickStart, (float)minorTickEnd, state.pwndv, state.pwndw);
 						}
 					}
 				}
@@ -641,7 +641,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbf == null)
 								{
-									m_rd.MakeLineDrawData(ref state.pwndr.navbf, MakeGridLinesFromTickCoords(minorGridPoints, true, state.pwndr.m_minorGrid),
+									m_rd.MakeLineDrawData(ref state.pwndr.navbf, GenerateDashedGridLinesData(minorGridPoints, true, state.pwndr.m_minorGrid),
 										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
 										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(),
 										ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
@@ -656,7 +656,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else
 							{
-								var gridShape = lmtlq.dycko(MakeGridLinesFromTickCoords(minorGridPoints, true, state.pwndr.m_minorGrid),
+								var gridShape = lmtlq.dycko(GenerateDashedGridLinesData(minorGridPoints, true, state.pwndr.m_minorGrid),
 									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.None,
 									state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
 								if (segment != null)
@@ -676,14 +676,14 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbh == null)
 								{
-									m_rd.MakeLineDrawData(ref state.pwndr.navbh, MakeGridLinesFromTickCoords(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
+									m_rd.MakeLineDrawData(ref state.pwndr.navbh, GenerateDashedGridLinesData(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
 										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbh);
 							}
 							else
 							{
-								var gridShape = lmtlq.dycko(MakeGridLinesFromTickCoords(minorGridPoints, true, state.pwndr.m_minorGrid),
+								var gridShape = lmtlq.dycko(GenerateDashedGridLinesData(minorGridPoints, true, state.pwndr.m_minorGrid),
 									true, 1f, ChartExtensions.ToLineDash(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale, LineAntialias.None,
 									state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
 								lmtlq.dyckj(gridShape, true);
@@ -726,14 +726,14 @@ namespace ElvaRo.WinForms.Charting
 											lineColors = state.pwndr.hadfu(majorGridPoints, tickColors, tickGridVisible, lmtcs, lmtct, state.pwndr.m_majorGrid);
 										}
 										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
-											MakeGridLinesFromTickCoords(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
+											GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
 											LineAntialias.None,
 											gridColor, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, lineColors, true);
 									}
 									else
 									{
 										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
-											MakeGridLinesFromTickCoords(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
+											GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
 											LineAntialias.None,
 											gridColor, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
 									}
@@ -790,7 +790,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbi == null)
 								{
-									m_rd.MakeLineDrawData(ref state.pwndr.navbi, MakeGridLinesFromTickCoords(majorGridPoints, true, state.pwndr.m_majorGrid),
+									m_rd.MakeLineDrawData(ref state.pwndr.navbi, GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid),
 										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.None,
 										state.pwndr.m_majorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false, true);
 								}
@@ -808,7 +808,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 							else
 							{
-								var gridShape = lmtlq.dycko(MakeGridLinesFromTickCoords(majorGridPoints, true, state.pwndr.m_majorGrid),
+								var gridShape = lmtlq.dycko(GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid),
 									true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.None,
 									state.pwndr.m_majorGrid.m_color.ToArgb(), ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, true, false);
 								if (segment != null)

@@ -374,9 +374,9 @@ namespace ElvaRo.WinForms.Charting
 				// Hover and tracking problems are collected over all markers and reported at most
 				// once per call.
 				if (hovering)
-					HandleChartMessage(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, gtbbp.ljpln(87755), "", false, null);
+					ReportChartMessage(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, gtbbp.ljpln(87755), "", false, null);
 				if (problemFound)
-					HandleChartMessage(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, gtbbp.ljpln(88532), "", false, null);
+					ReportChartMessage(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, gtbbp.ljpln(88532), "", false, null);
 				
 			}
 		}

@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 this.lmtjv = true;
                 bFirstIteration = true;
-                this.RefreshMap();
+                this.UpdateMapData();
             }
 
             if (map.naupq == null)
@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Charting
             if (bFirstIteration == false)
             {
                 this.lmtjv = true;
-                this.RefreshMap();
+                this.UpdateMapData();
             }
 
             int iSerieseBeforeLayerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting
               this.m_viewXY.m_drawRoundGsdi = this.m_viewXY.GetGraphSegmentInfo();
 
               this.lmtjv = true;
-              this.RefreshMap();
+              this.UpdateMapData();
               this.lmtct = ipre;
               this.lmtcs = jpre;
               this.lmtcu = this.lmtct;
@@ -207,7 +207,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 this.lmtlq.dycla(this.m_viewXY.m_drawRoundGraphRectInside);
                 this.lmtjv = true;
-                this.RefreshMap();
+                this.UpdateMapData();
                 this.ibizw(map, iSerieseBeforeLayerIndex, map.naupq.Length - 1);
             }
         }

@@ -288,7 +288,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (axis.m_scaleType == ScaleType.Logarithmic)
 				{
-					this.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, "MiniScales on logarithmic scales are not supported. Note: This can be made anyway by creating your own data transformation method. See OnDataPointAdd event, or data adding methods.", "", false, null);
+					this.ReportChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, "MiniScales on logarithmic scales are not supported. Note: This can be made anyway by creating your own data transformation method. See OnDataPointAdd event, or data adding methods.", "", false, null);
 				}
 				else
 				{
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (xAxis.m_scaleType == ScaleType.Logarithmic)
 				{
-					this.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, "MiniScales on logarithmic scales are not supported. Note: This can be made anyway by creating your own data transformation method. See OnDataPointAdd event, or data adding methods.", "", false, null);
+					this.ReportChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this, "MiniScales on logarithmic scales are not supported. Note: This can be made anyway by creating your own data transformation method. See OnDataPointAdd event, or data adding methods.", "", false, null);
 				}
 				else
 				{

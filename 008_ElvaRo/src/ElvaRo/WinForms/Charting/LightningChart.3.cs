@@ -472,7 +472,7 @@ namespace ElvaRo.WinForms.Charting
 			// Storing a message without a handler resets it to false.
 			return lmtgl;
 		}
-		internal void ReportChartMessage(MessageSeverity severity, MessageType type, object source, string details, string stackTrace, bool throwException, Exception internalError = null)
+		internal void ReportChartMessage(MessageSeverity severity, MessageType type, object source, string details, string stackTrace, bool throwException = false, Exception internalError = null)
 		{
 			m_lastMessageType = type;
 			// With a handler, the message is raised first and may still be thrown below. Without

@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Charting
             // outputs stay null.
             if (m_view3D == null)
             {
-                HandleChartMessage(MessageSeverity.Debug, MessageType.NullReference, m_view3D, global::gtbbp.ljpln(83765), null, false, null);
+                ReportChartMessage(MessageSeverity.Debug, MessageType.NullReference, m_view3D, global::gtbbp.ljpln(83765), null, false, null);
                 return;
             }
 
@@ -1778,7 +1778,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // Minor positions are derived from the major positions just computed. Minor
                     // ticks are never built when custom ticks are enabled.
-                    axis.nauxb = MakeMinorTicksFromMajorTicks(axis.nauya, axis);
+                    axis.nauxb = CreateMinorTickValues(axis.nauya, axis);
 
                     // lArrayIndex is reused as the minor count, and lintLength as the minor write
                     // index starting again at 0.

@@ -196,18 +196,6 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.Fields.cs (m_titlePosition)
         internal ChartTitlePosition m_titlePosition;
 
-        // from 016 LightningChart.14.cs (EnableOITRendering)
-		private void EnableOITRendering(TransparencyRenderItem chartItem)
-		{
-			// The region covers the full client area.
-			var oitRegion = new RectangleRD(0, 0, lmtct, lmtcs);
-			var useApproximation = chartItem.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation;
-			m_rd.PrepareRenderWithBlendOIT(oitRegion, useApproximation);
-			// Sticky flag: it becomes true only when the approximation shader is chosen and is
-			// never cleared here, so one approximating item marks the whole pass.
-			lmtcr |= useApproximation;
-		}
-
         // from 016 LightningChart.5.cs (FreeAllDrawData)
 		/// <summary>
 		/// Called when chart, view, device or something similar needs DD updates.
@@ -260,7 +248,7 @@ namespace ElvaRo.WinForms.Charting
 				lmtjv = true;
                 if (m_viewXY.m_listPersistentRenderingLayers != null)
                 {
-                    foreach (ElvaRo.WinForms.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase persistentDrawLayer in m_viewXY.m_listPersistentRenderingLayers ?? EmptyList<ElvaRo.WinForms.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase>.Value)
+                    foreach (ElvaRo.WinForms.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase persistentDrawLayer in m_viewXY.m_listPersistentRenderingLayers ?? Enumerable.Empty<ElvaRo.WinForms.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase>())
                     {
                         // Layers are disposed without being removed from the list, so they stay
                         // registered and are recreated on the next draw.
@@ -529,19 +517,19 @@ namespace ElvaRo.WinForms.Charting
         {
             if (m_renderOptions == null)
             {
-                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, "Trying to render image without proper rendering options defined. This is not allowed. Please define RenderingOptions variable properly.", new StackTrace().ToString(), false);
+                ReportChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, "Trying to render image without proper rendering options defined. This is not allowed. Please define RenderingOptions variable properly.", new StackTrace().ToString(), false);
                 return false;
             }
 
             if (m_renderOptions.m_deviceType == RendererDeviceType.None)
             {
-                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, "Trying to explicitly render image (printing, copying image to clipboard etc.) with device type selection set to \"None\". As no device is selected to be used, no rendering can be done. Please select proper engine type from RenderingOptions.", new StackTrace().ToString(), false);
+                ReportChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, "Trying to explicitly render image (printing, copying image to clipboard etc.) with device type selection set to \"None\". As no device is selected to be used, no rendering can be done. Please select proper engine type from RenderingOptions.", new StackTrace().ToString(), false);
                 return false;
             }
 
             if (m_rd == null)
             {
-                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, "Trying to explicitly render image (printing, copying image to clipboard etc.) without valid device. Without valid device no rendering can be done. Device could be currently reinitializing so the problem might subside by retrying later. ChartMessage event should contain other warnings about not being able to initialize the engine or GetLastEngineInitResults() method can be used to find out why engine initialization failed.", new StackTrace().ToString(), false);
+                ReportChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, "Trying to explicitly render image (printing, copying image to clipboard etc.) without valid device. Without valid device no rendering can be done. Device could be currently reinitializing so the problem might subside by retrying later. ChartMessage event should contain other warnings about not being able to initialize the engine or GetLastEngineInitResults() method can be used to find out why engine initialization failed.", new StackTrace().ToString(), false);
                 return false;
             }
             return true;
@@ -642,7 +630,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (enableOIT)
             {
-                this.EnableOITRendering(item);
+                this.SetTransparencyRenderTarget(item);
             }
         }
 
@@ -1621,7 +1609,7 @@ namespace ElvaRo.WinForms.Charting
                         // rebuilt; every other DirectX failure is recovered silently the same way.
                         if (ex.ResultCode == SharpDX.ResultCode.OutOfMemory)
                         {
-                            HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex.Source, ex.Message, ex.StackTrace, false, ex);
+                            ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex.Source, ex.Message, ex.StackTrace, false, ex);
                         }
                         DisposeDevices(true);
                         RecreateRenderDeviceWithTimer();
@@ -2691,7 +2679,7 @@ namespace ElvaRo.WinForms.Charting
 			this.m_viewXY.m_listSeriesTitles.DisposeAllAndClear<BatchTextDrawItem>();
 			if (this.m_viewXY.m_listYAxes != null)
 			{
-				foreach (AxisY axisY in this.m_viewXY.m_listYAxes ?? EmptyList<AxisY>.Value)
+				foreach (AxisY axisY in this.m_viewXY.m_listYAxes ?? Enumerable.Empty<AxisY>())
 				{
 					IList<SeriesBaseXY> seriesOfAxisY = this.m_viewXY.GetSeriesOfAxisY(axisY);
 					float num3;
@@ -3450,7 +3438,7 @@ namespace ElvaRo.WinForms.Charting
             if (map.m_aLayers == null)
             {
                 lmtjv = true;
-                RefreshMap();
+                UpdateMapData();
             }
 
             if (map.m_aLayers == null)
@@ -3500,7 +3488,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (m_viewXY.m_listXAxes != null)
             {
-                foreach (AxisX axisX in m_viewXY.m_listXAxes ?? EmptyList<AxisX>.Value)
+                foreach (AxisX axisX in m_viewXY.m_listXAxes ?? Enumerable.Empty<AxisX>())
                 {
                     if (axisX.m_enumScrollMode == XAxisScrollMode.Sweeping)
                     {
@@ -3663,7 +3651,7 @@ namespace ElvaRo.WinForms.Charting
             if (map.m_aLayers == null)
             {
                 lmtjv = true;
-                RefreshMap();
+                UpdateMapData();
             }
 
             if (map.m_aLayers == null)
@@ -3837,15 +3825,6 @@ namespace ElvaRo.WinForms.Charting
             return rectClip;
         }
 
-        // from 016 LightningChart.9.cs (DrawFrameBox)
-		private void DrawFrameBox()
-		{
-			if (m_view3D != null)
-			{
-				m_view3D.DrawFrameBox();
-			}
-		}
-
         // from 016 LanneRenBack.cs (Draw3DChart)
         /// <summary>
         /// Renders one frame of the 3D view. The order is fixed: background, frame and axes, sorted
@@ -3883,7 +3862,7 @@ namespace ElvaRo.WinForms.Charting
             // Initialize the draw mode.
             m_rd.InitializeXYDraw();
             // Reset alpha blending properties
-            SetDefaultBlendProperties();
+            ResetRenderStates();
             // The engine and camera are checked again after InitializeXYDraw and
             // SetDefaultBlendProperties have run.
             if (m_rd == null || this.m_view3D == null || this.m_view3D.m_camera == null)
@@ -3985,7 +3964,7 @@ namespace ElvaRo.WinForms.Charting
             // and the data cursor. iNumTotalLights stays 0 here.
             if (m_view3D.m_listLights != null)            
             {
-                foreach (var light in m_view3D.m_listLights ?? EmptyList<Light3D>.Value)
+                foreach (var light in (IEnumerable<Views.View3D.Light3D>)m_view3D.m_listLights ?? Enumerable.Empty<Views.View3D.Light3D>())
                 {
                     {
                         if (light.m_bEnabled)
@@ -4047,7 +4026,7 @@ namespace ElvaRo.WinForms.Charting
                         m_rd.CurrentEffectSetValue("ZMin", (float)(-this.m_view3D.m_dimensions.m_dDepth / 2));
                         m_rd.CurrentEffectSetValue("ClipEnable", (this.lmtji ? 1 : 0));
                         m_rd.CurrentEffectCommitChanges();       
-                        SetLightingToBasicEffect(m_view3D);                        
+                        SetShaderLights(m_view3D);                        
                     }
                 }
                 else
@@ -4070,7 +4049,7 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.SetTransform(RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.matView);
                 m_rd.SetTransform(RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.matProjection);
 
-                DrawFrameBox();
+                RefreshView3D();
                 List<RenderingDefinitions.BatchTextDrawItem> batdisAxes;
                 ibipe(out batdisAxes);
 
@@ -4163,7 +4142,7 @@ namespace ElvaRo.WinForms.Charting
                 // DrawWalls(false) and DrawWalls(true) are called before and after the series, so
                 // the sorted walls can be split between the two calls, one drawn before the series
                 // and one after.
-                DrawWalls(false);
+                RenderWalls(false);
 
                
 
@@ -4204,12 +4183,12 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // Mesh models are drawn in two passes around the series, as set by each
                     // model's rendering order.
-                    DrawMeshModels(MeshModelRenderingOrder.BeforeSeries);
+                    RenderMeshModels(MeshModelRenderingOrder.BeforeSeries);
 
                     batdisSeries = new List<RenderingDefinitions.BatchTextDrawItem>();
-                    DrawSeries3D(out batdisSeries, iMaxPaletteSteps, iPointLights, iPointOfLights);
+                    RenderSeries3D(out batdisSeries, iMaxPaletteSteps, iPointLights, iPointOfLights);
 
-                    DrawMeshModels(MeshModelRenderingOrder.AfterSeries);
+                    RenderMeshModels(MeshModelRenderingOrder.AfterSeries);
                     // The Z-buffer is turned on again because series drawing may have turned it
                     // off.
                     m_rd.SetRenderState(RenderingDefinitions.RenderState.ZEnable, RenderingDefinitions.ZBufferType.UseZBuffer);
@@ -4238,8 +4217,8 @@ namespace ElvaRo.WinForms.Charting
                 if (_featureNumbers[(int)ElvaRo.Common.InternalEnums.FeatureFamilyNumbers.Surface] > 0)
                 {
                     m_rd.SetRenderState(RenderingDefinitions.RenderState.Lighting, true);
-                    DrawRectangles3D();
-                    DrawPolygons3D();
+                    RenderRectangles3D();
+                    RenderPolygons3D();
                 }
 
                 // Clipping ends before the front walls, zoom box and arrows, so they are drawn in
@@ -4251,11 +4230,11 @@ namespace ElvaRo.WinForms.Charting
 
                 m_rd.SetRenderState(RenderingDefinitions.RenderState.Lighting, true);
 
-                DrawWalls(true);
+                RenderWalls(true);
 
                 if (_featureNumbers[(int)ElvaRo.Common.InternalEnums.FeatureFamilyNumbers.Surface] > 0)
                 {
-                    DrawZoomBox();
+                    RenderZoomBox3D();
                 }
 
                 // The arrows are drawn on the full, unclipped viewport with no Z-buffer, at a
@@ -4281,7 +4260,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (_featureNumbers[(int)ElvaRo.Common.InternalEnums.FeatureFamilyNumbers.VolumeModel] > 0)
                 {
-                    DrawVolumeModels();
+                    RenderVolumeModels();
                 }
 
                 m_rd.SetViewPort(rectOrigViewPort);
@@ -4496,7 +4475,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (m_viewXY.m_listYAxes != null)
                 {
-                    foreach (AxisY obj in m_viewXY.m_listYAxes ?? EmptyList<AxisY>.Value)
+                    foreach (AxisY obj in m_viewXY.m_listYAxes ?? Enumerable.Empty<AxisY>())
                     {
                         // Cached Y axis layout values are dropped so they are recomputed with the
                         // margins of this frame. Custom ticks keep their grid.
@@ -4537,7 +4516,7 @@ namespace ElvaRo.WinForms.Charting
                     m_viewXY.m_drawRoundGraphRect = m_viewXY.GetMarginsRectNonDPI();
 
                     if (!m_viewXY.m_axisLayout.m_bAutoAdjustMargins && 1 < lmtct && 1 < lmtcs)
-                        HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "The margins rectangle size is negative. Can't render ViewXY. Check margins.", "", false, null);
+                        ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "The margins rectangle size is negative. Can't render ViewXY. Check margins.", "", false, null);
 
                     RestoreYAxisProperties();
                     return;
@@ -4604,7 +4583,7 @@ namespace ElvaRo.WinForms.Charting
                 bool bVisibleDrawingData = false;
                 if (m_viewXY.m_listXAxes != null)
                 {
-                    foreach (AxisX axisX in m_viewXY.m_listXAxes ?? EmptyList<AxisX>.Value)
+                    foreach (AxisX axisX in m_viewXY.m_listXAxes ?? Enumerable.Empty<AxisX>())
                     {
                         axisX.CalculateRenderSettingsAndVisibleStencil(lmtct, lmtcs, lmtkp, lmtkq, lmtkr, lmtks);
                         if (axisX.navbq.vumsz != null && 0 < axisX.navbq.vumsz.Count)
@@ -4626,7 +4605,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     CheckMapDDFreeingStatus();
                     this.lmtjv = true;
-                    RefreshMap();
+                    UpdateMapData();
                     DrawMapTileLayersGDI(false);
 
                     // A non-negative index means intensity series are drawn between map layers, so
@@ -4655,7 +4634,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (m_viewXY.m_listXAxes != null)
                 {
-                    foreach (AxisX axisX in m_viewXY.m_listXAxes ?? EmptyList<AxisX>.Value)
+                    foreach (AxisX axisX in m_viewXY.m_listXAxes ?? Enumerable.Empty<AxisX>())
                     {
                         if (axisX.m_enumScrollMode == XAxisScrollMode.Triggering && axisX.m_triggering.m_staticXGridMajorOptions.m_bVisible)
                         {
@@ -4695,13 +4674,13 @@ namespace ElvaRo.WinForms.Charting
                 // drawn once per page.
                 if (m_viewXY.m_listBands != null)
                 {
-                    foreach (Band band in m_viewXY.m_listBands ?? EmptyList<Band>.Value)
+                    foreach (Band band in m_viewXY.m_listBands ?? Enumerable.Empty<Band>())
                         band.nauag = true;
                 }
 
                 if (m_viewXY.m_listConstantLineSeries != null)
                 {
-                    foreach (ConstantLine constantLine in m_viewXY.m_listConstantLineSeries ?? EmptyList<ConstantLine>.Value)
+                    foreach (ConstantLine constantLine in m_viewXY.m_listConstantLineSeries ?? Enumerable.Empty<ConstantLine>())
                         constantLine.m_bFirstRender = true;
                 }
 
@@ -4782,7 +4761,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (m_viewXY.m_listPolygonSeries != null)
                 {
-                    foreach (PolygonSeries polygonSeries in m_viewXY.m_listPolygonSeries ?? EmptyList<PolygonSeries>.Value)
+                    foreach (PolygonSeries polygonSeries in m_viewXY.m_listPolygonSeries ?? Enumerable.Empty<PolygonSeries>())
                         polygonSeries.FreeDrawData(false);
                 }
 

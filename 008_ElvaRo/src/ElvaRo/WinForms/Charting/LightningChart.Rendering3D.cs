@@ -328,7 +328,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             m_rd.EndRenderWPF();
-            SetDefaultBlendProperties();
+            ResetRenderStates();
 
             // Checked again because the calls just above can change the renderer, view or camera.
             if (m_rd == null || m_view3D == null || m_view3D.m_camera == null)
@@ -464,7 +464,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83100), (float)(-m_view3D.m_dimensions.m_dDepth / 2d));
                     m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83073), lmtji ? 1 : 0);
                     m_rd.CurrentEffectCommitChanges();
-                    SetLightingToBasicEffect(m_view3D);
+                    SetShaderLights(m_view3D);
                 }
             }
             else
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting
             m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
             m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 
-            DrawFrameBox();
+            RefreshView3D();
 
             List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> overlayPrimitives;
             ibipe(out overlayPrimitives);
@@ -496,7 +496,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-            DrawWalls(false);
+            RenderWalls(false);
 
             // Walls and overlays are drawn before clipping starts. From here, series and models
             // are clipped to the view box when axis-range clipping is on.
@@ -514,14 +514,14 @@ namespace ElvaRo.WinForms.Charting
 
             List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> seriesPrimitives = null;
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-            SetDefaultBlendProperties();
+            ResetRenderStates();
 
             if (_featureNumbers[3] > 0)
             {
-                DrawMeshModels(MeshModelRenderingOrder.BeforeSeries);
+                RenderMeshModels(MeshModelRenderingOrder.BeforeSeries);
                 seriesPrimitives = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                DrawSeries3D(out seriesPrimitives, maxPaletteSteps, directionalLightCount, pointLightCount);
-                DrawMeshModels(MeshModelRenderingOrder.AfterSeries);
+                RenderSeries3D(out seriesPrimitives, maxPaletteSteps, directionalLightCount, pointLightCount);
+                RenderMeshModels(MeshModelRenderingOrder.AfterSeries);
                 m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
             }
 
@@ -541,8 +541,8 @@ namespace ElvaRo.WinForms.Charting
             if (_featureNumbers[3] > 0)
             {
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-                DrawRectangles3D();
-                DrawPolygons3D();
+                RenderRectangles3D();
+                RenderPolygons3D();
             }
 
             // Clipping is turned off again before the second wall pass and everything after it, so
@@ -553,11 +553,11 @@ namespace ElvaRo.WinForms.Charting
             }
 
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, true);
-            DrawWalls(true);
+            RenderWalls(true);
 
             if (_featureNumbers[3] > 0)
             {
-                DrawZoomBox();
+                RenderZoomBox3D();
             }
 
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
@@ -576,7 +576,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (_featureNumbers[16] > 0)
             {
-                DrawVolumeModels();
+                RenderVolumeModels();
             }
 
             m_rd.SetViewPort(previousViewport);
@@ -587,7 +587,7 @@ namespace ElvaRo.WinForms.Charting
             lmtjm = seriesPrimitives;
             lmtjn = overlayPrimitives;
 
-            SetDefaultBlendProperties();
+            ResetRenderStates();
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
             m_rd.EndRenderWPF();
 
@@ -697,7 +697,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (applySettings)
             {
-                EnableOITRendering(item);
+                SetTransparencyRenderTarget(item);
             }
         }
 

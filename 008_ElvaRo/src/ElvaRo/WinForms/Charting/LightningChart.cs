@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting
 			catch (Exception e)
 			{
 				ibijl(previousUpdateType);
-				HandleChartMessage(MessageSeverity.Warning, MessageType.SaveToFileFailed, this, global::gtbbp.ljpln(46860)/* "Save to file failed." */, e.StackTrace, true, e);
+				ReportChartMessage(MessageSeverity.Warning, MessageType.SaveToFileFailed, this, global::gtbbp.ljpln(46860)/* "Save to file failed." */, e.StackTrace, true, e);
 				return false;
 			}
 
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						lmtfq = true;
 						ibihh();
-						HandleChartMessage
+						ReportChartMessage
 						(
 							MessageSeverity.Debug,
 							MessageType.EngineReinitialization,
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting
 
 						if (!m_rd.IsUsingHardwareRendering())
 						{
-							HandleChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, global::gtbbp.ljpln(46626)/* "Native engine is lost, can't complete operation." */, new System.Diagnostics.StackTrace().ToString(), false, null);
+							ReportChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, global::gtbbp.ljpln(46626)/* "Native engine is lost, can't complete operation." */, new System.Diagnostics.StackTrace().ToString(), false, null);
 							return false;
 						}
 					}
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			catch (Exception e)
 			{
-				HandleChartMessage(MessageSeverity.Warning, MessageType.SaveToFileFailed, this, global::gtbbp.ljpln(46658)/* "Save to file failed. " */, e.StackTrace, true, e);
+				ReportChartMessage(MessageSeverity.Warning, MessageType.SaveToFileFailed, this, global::gtbbp.ljpln(46658)/* "Save to file failed. " */, e.StackTrace, true, e);
 			}
 			finally
 			{
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting
 		void ibijg()
 		{
 			// Only reports the problem, and the caller decides whether to stop.
-			HandleChartMessage
+			ReportChartMessage
 			(
 				MessageSeverity.RecoverableError,
 				MessageType.InvalidSaveFileFormat,
@@ -393,7 +393,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					lmtfq = true;
 					ibihh();
-					HandleChartMessage
+					ReportChartMessage
 					(
 						MessageSeverity.Debug,
 						MessageType.EngineReinitialization,
@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting
 
 					if (!m_rd.IsUsingHardwareRendering())
 					{
-						HandleChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, global::gtbbp.ljpln(47405)/* "Native engine is lost, can't complete operation." */, new System.Diagnostics.StackTrace().ToString(), false, null);
+						ReportChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, global::gtbbp.ljpln(47405)/* "Native engine is lost, can't complete operation." */, new System.Diagnostics.StackTrace().ToString(), false, null);
 						return false;
 					}
 				}
@@ -464,7 +464,7 @@ namespace ElvaRo.WinForms.Charting
 								if (copy != null)
 									copy.Dispose();
 
-								HandleChartMessage
+								ReportChartMessage
 								(
 									MessageSeverity.RecoverableError,
 									MessageType.Unknown,
@@ -488,7 +488,7 @@ namespace ElvaRo.WinForms.Charting
 					else
 					{
 						ibijl(previousUpdateType);
-						HandleChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, this, global::gtbbp.ljpln(47268), new System.Diagnostics.StackTrace().ToString(), false, null);
+						ReportChartMessage(MessageSeverity.RecoverableError, MessageType.NullReference, this, global::gtbbp.ljpln(47268), new System.Diagnostics.StackTrace().ToString(), false, null);
 						return false;
 					}
 				}
@@ -1006,7 +1006,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The UpdatePixelAlignment() should not at this time to be turned on
 				m_bWasCorrectOnLastRun = false;
-				HandleChartMessage(MessageSeverity.Warning, MessageType.Unknown, this, global::gtbbp.ljpln(48080)/* "LightningChart.OnPaint: UpdatePixelAligment() MUST be false now!" */, new System.Diagnostics.StackTrace().ToString(), false, null);
+				ReportChartMessage(MessageSeverity.Warning, MessageType.Unknown, this, global::gtbbp.ljpln(48080)/* "LightningChart.OnPaint: UpdatePixelAligment() MUST be false now!" */, new System.Diagnostics.StackTrace().ToString(), false, null);
 			}
 		}
 		
@@ -1034,7 +1034,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				lmtfw = dpiScaled;
 				lmtfx = true;
-				HandleChartMessage(MessageSeverity.Warning, MessageType.EngineReinitialization, this, global::gtbbp.ljpln(47931)/* "Reinitializing native engine because Windows display scaling setting has changed." */, null, false, null);
+				ReportChartMessage(MessageSeverity.Warning, MessageType.EngineReinitialization, this, global::gtbbp.ljpln(47931)/* "Reinitializing native engine because Windows display scaling setting has changed." */, null, false, null);
 				RecreateRenderDeviceWithTimer();
 				return;
 			}

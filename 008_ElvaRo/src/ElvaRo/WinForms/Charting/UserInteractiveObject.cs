@@ -686,7 +686,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// Handlers receive this object and m_tievent.rgtrl, invoked through natiy.ibiic,
 				// whose result is returned.
-				return this.m_Chart.RaiseEvent(this.MouseOverOn, new object[] { this, this.m_tievent.rgtrl });
+				return this.m_Chart.RaiseChartEvent(this.MouseOverOn, new object[] { this, this.m_tievent.rgtrl });
 			}
 			return false;
 		}
@@ -703,7 +703,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					((IHighlightingItemInt)this).InvokeHighlightedStateChangedEvent(HighlightStateSource.Hover);
 				}
-				return this.m_Chart.RaiseEvent(this.MouseOverOff, new object[] { this, this.m_tievent.rgtrl });
+				return this.m_Chart.RaiseChartEvent(this.MouseOverOff, new object[] { this, this.m_tievent.rgtrl });
 			}
 			return false;
 		}
@@ -714,7 +714,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonDownEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseEvent(this.MouseDown, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.MouseDown, new object[] { this, this.m_tievent.rgtrl }));
 		}
 
 		/// <summary>
@@ -723,7 +723,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonClickEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseEvent(this.MouseClick, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.MouseClick, new object[] { this, this.m_tievent.rgtrl }));
 		}
 
 		/// <summary>
@@ -732,7 +732,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonUpEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseEvent(this.MouseUp, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.MouseUp, new object[] { this, this.m_tievent.rgtrl }));
 		}
 
 		/// <summary>
@@ -741,7 +741,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Returns true if event invocation is not cancelled.</returns>
         protected virtual bool InvokeButtonDoubleClickEvent()
 		{
-			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseEvent(this.MouseDoubleClick, new object[] { this, this.m_tievent.rgtrl }));
+			return (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.RaiseChartEvent(this.MouseDoubleClick, new object[] { this, this.m_tievent.rgtrl }));
 		}
 
         /// <summary>

@@ -1031,7 +1031,7 @@ namespace ElvaRo.WinForms.Charting
 				int genericFailureHResult = -2147467259;
 				if (Marshal.GetHRForException(ex).Equals(overflowHResult) || Marshal.GetHRForException(ex).Equals(genericFailureHResult))
 				{
-					this.m_chart.HandleChartMessage(MessageSeverity.Information, MessageType.DrawingOfImageFailed, this, gtbbp.ljpln(28499), ex.StackTrace, false, ex);
+					this.m_chart.ReportChartMessage(MessageSeverity.Information, MessageType.DrawingOfImageFailed, this, gtbbp.ljpln(28499), ex.StackTrace, false, ex);
 				}
 			}
 			// Brush and pen disposal runs outside the try block, so it happens even when drawing
@@ -2647,7 +2647,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (this.m_chart != null)
 						{
-							this.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, gtbbp.ljpln(29769), new StackTrace().ToString(), false, null);
+							this.m_chart.ReportChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, gtbbp.ljpln(29769), new StackTrace().ToString(), false, null);
 						}
 						// A bitmap shape without an image is reported as a warning and returns the
 						// geometry with no points, so nothing is drawn.

@@ -5703,7 +5703,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                             rejected = true;
                             if (ConvertTools.IsValid(this.m_Chart, false))
                             {
-                                this.m_Chart.HandleChartMessage(
+                                this.m_Chart.ReportChartMessage(
                                     MessageSeverity.Warning,
                                     MessageType.InvalidPropertySetting,
                                     this,
@@ -5751,7 +5751,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                             rejected = true;
                             if (ConvertTools.IsValid(this.m_Chart, false))
                             {
-                                this.m_Chart.HandleChartMessage(
+                                this.m_Chart.ReportChartMessage(
                                     MessageSeverity.Warning,
                                     MessageType.InvalidPropertySetting,
                                     this,
@@ -6015,7 +6015,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                             rejected = true;
                             if (ConvertTools.IsValid(this.m_Chart, false))
                             {
-                                this.m_Chart.HandleChartMessage(
+                                this.m_Chart.ReportChartMessage(
                                     MessageSeverity.Information,
                                     MessageType.InvalidPropertySetting,
                                     this,

@@ -3171,7 +3171,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
                     if (m_Chart != null && m_bCustomTicksEnabled == false)
                     {
-                        m_Chart.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "AutoDivSpacing is not set and division count is about to exceed graph space. Reducing division. Consider using AutoDivSpacing or DivisionReduction.", null, false, null);
+                        m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "AutoDivSpacing is not set and division count is about to exceed graph space. Reducing division. Consider using AutoDivSpacing or DivisionReduction.", null, false, null);
                     }
                 }
             }

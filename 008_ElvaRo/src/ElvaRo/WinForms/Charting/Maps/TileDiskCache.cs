@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                             m_strLastFetchFailedPath = m_strPathWithBackslash;
                             if (m_tileLayer != null)
                             {
-                                if (m_tileLayer.m_Chart.IsValidRef(false)) { m_tileLayer.m_Chart.HandleChartMessage(MessageSeverity.Information, MessageType.SaveToFileFailed, m_tileLayer, "Could not save map tile to cache. Please update cache folder.", ex.StackTrace, false, ex); }
+                                if (m_tileLayer.m_Chart.IsValidRef(false)) { m_tileLayer.m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.SaveToFileFailed, m_tileLayer, "Could not save map tile to cache. Please update cache folder.", ex.StackTrace, false, ex); }
                             }
                         }
                         finally

@@ -720,7 +720,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
           if (value == PointsType3D.CompactPoints && m_bIndividualPointColors)
           {
-            m_Chart.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting,
+            m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting,
               this, "Individual point colors are possible only with Point and CompactPointsColor structures.", "", false, null);
           }
         }
@@ -760,7 +760,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         if (value && m_pointsType == PointsType3D.CompactPoints)
         {
-          m_Chart.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting,
+          m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting,
             this, "Individual point colors are possible only with Point and CompactPointsColor structures.", "", false, null);
         }
       }
@@ -874,7 +874,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         if (ChartExtensions.IsValid(m_Chart, false))
         {
-          m_Chart.HandleChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+          m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
           "Use PointsCompact property to add points of this structure type. Points property can be used to add points for Points structure data type only.",
           "", false, null);
         }
@@ -912,7 +912,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
               if (ChartExtensions.IsValid(m_Chart, false))
               {
-                m_Chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
+                m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
                 "Can't allocate memory for new data points. Out of memory?",
                 exmem.StackTrace, false, exmem);
               }
@@ -959,7 +959,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         if (ChartExtensions.IsValid(m_Chart, false))
         {
-          m_Chart.HandleChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+          m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
           "Use Points property to add points of this structure type. PointsCompact property can be used to add points for CompactPoints structure data type only.",
           "", false, null);
         }
@@ -992,7 +992,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
               if (ChartExtensions.IsValid(m_Chart, false))
               {
-                m_Chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
+                m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
                 "Can't allocate memory for new data points. Out of memory?",
                 exmem.StackTrace, false, exmem);
               }
@@ -1033,7 +1033,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         if (ChartExtensions.IsValid(m_Chart, false))
         {
-          m_Chart.HandleChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
+          m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.DataPointTypeMismatch, this,
           "Use Points property to add points of this structure type. PointsCompactColored property can be used to add points for CompactPointsColor structure data type only.",
           "", false, null);
         }
@@ -1068,7 +1068,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
               if (ChartExtensions.IsValid(m_Chart, false))
               {
-                m_Chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
+                m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this,
                 "Can't allocate memory for new data points. Out of memory?",
                 exmem.StackTrace, false, exmem);
               }
@@ -2913,7 +2913,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       catch (Exception ex)
       {
         context.Success = false;
-        this.m_Chart.HandleChartMessage(MessageSeverity.Information, MessageType.LoadingFromFileFailed, this, "Unexpected error occurred while loading PointLine series from csv: " + ex.ToString(), ex.StackTrace, false, ex);
+        this.m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.LoadingFromFileFailed, this, "Unexpected error occurred while loading PointLine series from csv: " + ex.ToString(), ex.StackTrace, false, ex);
       }
 
       // Data is replaced only after the whole file parses. Assigning through the properties also

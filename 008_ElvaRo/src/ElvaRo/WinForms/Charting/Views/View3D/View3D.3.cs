@@ -799,7 +799,7 @@ using SCG = System.Collections.Generic;
         this.m_bSortingDirty = true;
         if (this.natub != null)
         {
-          this.m_Chart.RaiseEvent(this.natub, new object[] {this.m_camera, this, this.m_Parent});
+          this.m_Chart.RaiseChartEvent(this.natub, new object[] {this.m_camera, this, this.m_Parent});
         }
       }
 
@@ -810,7 +810,7 @@ using SCG = System.Collections.Generic;
         if (this.natuc != null)
         {
           // The natuc handler receives width, height and depth followed by the view and natiw.
-          this.m_Chart.RaiseEvent(this.natuc,
+          this.m_Chart.RaiseChartEvent(this.natuc,
             new object[] {this.m_dimensions.m_dWidth, this.m_dimensions.m_dHeight, this.m_dimensions.m_dDepth, this, this.m_Parent});
         }
       }

@@ -386,7 +386,7 @@ public partial class ViewXY : View2D
      case RectangleZoomMode.Horizontal:
      case RectangleZoomMode.Vertical:
       if (m_Chart != null)
-       m_Chart.HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "Rectangle zoom in only one direction doesn't change the aspect ratio.", null, false, null);
+       m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "Rectangle zoom in only one direction doesn't change the aspect ratio.", null, false, null);
       break;
     }
    }
