@@ -69,7 +69,7 @@ internal class LegendBoxXYLayout
 
 	internal float ExtraSpace;
 
-	public void Arrange(ViewXY view, LightningChart.delegateMeasureString measureText, double width, double height, int margin, float scale)
+	public void Arrange(ViewXY view, LightningChart.dgjsu measureText, double width, double height, int margin, float scale)
 	{
 		m_view = view;
 		if (m_view.m_listLegendBoxes == null || m_view.m_listLegendBoxes.Count < 1)
@@ -259,7 +259,7 @@ internal class LegendBoxXYLayout
 	/// returns false for a null box or a hidden box. A hidden box still gets a fresh nvjjy, so
 	/// later readers never see the previous layout.
 	/// </summary>
-	private bool MeasureLegendBox(int legendBoxIndex, LightningChart.delegateMeasureString measureText, double width, double height, int margin, float scale)
+	private bool MeasureLegendBox(int legendBoxIndex, LightningChart.dgjsu measureText, double width, double height, int margin, float scale)
 	{
 		m_chartWidth = (int)width;
 		m_chartHeight = (int)height;
@@ -554,7 +554,7 @@ internal class LegendBoxXYLayout
 	/// Works out the box's pixel position and also its position in axis values. Positions are
 	/// recomputed only when the chart size changed or the box is not user placed.
 	/// </summary>
-	private void PositionLegendBox(int legendBoxIndex, LightningChart.delegateMeasureString measureText, double width, double height, int margin)
+	private void PositionLegendBox(int legendBoxIndex, LightningChart.dgjsu measureText, double width, double height, int margin)
 	{
 		m_chartWidth = (int)width;
 		m_chartHeight = (int)height;
@@ -682,7 +682,7 @@ internal class LegendBoxXYLayout
 			legendBox.natnb = legendBox.m_renderingVariables.m_iHeight;
 			legendBox.natnc = legendBox.m_renderingVariables.cyjlg;
 		}
-		AxisX axisX = legendBox.natkp;
+		AxisX axisX = legendBox.m_axisX;
 		AxisY axisY = legendBox.nvjga;
 		// Boxes without their own axes fall back to the first X and Y axis.
 		if (axisX == null)
@@ -769,7 +769,7 @@ internal class LegendBoxXYLayout
 	/// Counts Y axes that have at least one series for this box and widens maxTitleWidth to the
 	/// widest of their titles. Axes with no matching series add nothing.
 	/// </summary>
-	private static int CountYAxisTitles(ViewXY view, LightningChart.delegateMeasureString measureText, SharedFont font, int legendBoxIndex, ref int maxTitleWidth)
+	private static int CountYAxisTitles(ViewXY view, LightningChart.dgjsu measureText, SharedFont font, int legendBoxIndex, ref int maxTitleWidth)
 	{
 		int count = 0;
 		int yAxisIndex = -1;
@@ -798,7 +798,7 @@ internal class LegendBoxXYLayout
 	/// and lay them in one row unless spanning. Vertical layouts sum row heights and split into
 	/// columns only when spanning.
 	/// </summary>
-	private static void MeasureItems(LegendBoxXY legendBox, ViewXY view, int width, int height, IList<SeriesBaseXY> seriesList, LightningChart.delegateMeasureString measureText, int scaleItemWidth, SharedFont itemFont, SharedFont categoryFont, int rowHeight, List<object> intensityItems, int layerCount, int legendBoxIndex, ref int columns, ref int rows, ref int columnWidth)
+	private static void MeasureItems(LegendBoxXY legendBox, ViewXY view, int width, int height, IList<SeriesBaseXY> seriesList, LightningChart.dgjsu measureText, int scaleItemWidth, SharedFont itemFont, SharedFont categoryFont, int rowHeight, List<object> intensityItems, int layerCount, int legendBoxIndex, ref int columns, ref int rows, ref int columnWidth)
 	{
 		// Starts at int.MinValue so the first measured item always wins. The Math.Max with the
 		// initial width of 1 below keeps the result at least 1.
@@ -1233,7 +1233,7 @@ internal class LegendBoxXYLayout
 	/// sets the item width and height. The ref values carry across items, so each call can only
 	/// grow them.
 	/// </summary>
-	internal static void MeasureIntensityScale(LegendBoxBase legendBox, LegendBoxSurfaces scale, bool noOtherSeries, LegendBoxLayout layout, int spacing, SharedFont titleFont, SharedFont unitsFont, SharedFont valueFont, int scaleBorder, object series, ValueRangePalette palette, BorderedFilledTitle title, string unitsText, LightningChart.delegateMeasureString measureText, ref int titleWidth, ref int titleHeight, ref int unitsWidth, ref int unitsHeight, ref int maxMinLabelWidth, ref int labelHeight, ref int minLabelWidth, ref int maxLastLabelWidth, ref int minLabelHeight, ref int lastLabelWidth, ref float itemWidth, ref int itemHeight, ref int titleLineCount)
+	internal static void MeasureIntensityScale(LegendBoxBase legendBox, LegendBoxSurfaces scale, bool noOtherSeries, LegendBoxLayout layout, int spacing, SharedFont titleFont, SharedFont unitsFont, SharedFont valueFont, int scaleBorder, object series, ValueRangePalette palette, BorderedFilledTitle title, string unitsText, LightningChart.dgjsu measureText, ref int titleWidth, ref int titleHeight, ref int unitsWidth, ref int unitsHeight, ref int maxMinLabelWidth, ref int labelHeight, ref int minLabelWidth, ref int maxLastLabelWidth, ref int minLabelHeight, ref int lastLabelWidth, ref float itemWidth, ref int itemHeight, ref int titleLineCount)
 	{
 		string[] titleLines = title.m_strTitleText.Split(new char[]
 		{
@@ -1511,7 +1511,7 @@ internal class LegendBoxXYLayout
 	/// Places the title, colour bar and units inside one item, relative to the box's top-left
 	/// corner. All three are shifted by the border width at the end.
 	/// </summary>
-	internal static void LayoutIntensityScale(LegendBoxBase legendBox, LegendBoxSurfaces scale, int titleWidth, int titleHeight, int unitsWidth, int unitsHeight, int maxMinLabelWidth, int labelHeight, int minLabelWidth, int maxLastLabelWidth, int minLabelHeight, int lastLabelWidth, float itemWidth, int itemHeight, bool hasLabels, SharedFont unitsFont, int scaleBorder, LightningChart.delegateMeasureString measureText, ref PointInt titlePosition, ref PointInt scalePosition, ref PointInt unitsPosition)
+	internal static void LayoutIntensityScale(LegendBoxBase legendBox, LegendBoxSurfaces scale, int titleWidth, int titleHeight, int unitsWidth, int unitsHeight, int maxMinLabelWidth, int labelHeight, int minLabelWidth, int maxLastLabelWidth, int minLabelHeight, int lastLabelWidth, float itemWidth, int itemHeight, bool hasLabels, SharedFont unitsFont, int scaleBorder, LightningChart.dgjsu measureText, ref PointInt titlePosition, ref PointInt scalePosition, ref PointInt unitsPosition)
 	{
 		LegendBoxLayout layout = legendBox.m_layout;
 		int scaleHeight = 0;
@@ -1903,7 +1903,7 @@ internal class LegendBoxXYLayout
 		return new PointInt(x, y);
 	}
 
-	internal static void MeasureIntensityItemWidth(LegendBoxBase legendBox, LegendBoxSurfaces scale, bool noOtherSeries, int spacing, LightningChart.delegateMeasureString measureText, ref float maxWidth, object series, ValueRangePalette palette, string unitsText, ref RectangleRD titleRect)
+	internal static void MeasureIntensityItemWidth(LegendBoxBase legendBox, LegendBoxSurfaces scale, bool noOtherSeries, int spacing, LightningChart.dgjsu measureText, ref float maxWidth, object series, ValueRangePalette palette, string unitsText, ref RectangleRD titleRect)
 	{
 		// Width is the sum of gaps, check box, title extent, scale, labels, units and icon,
 		// whichever apply. It only ever raises maxWidth.
@@ -2094,7 +2094,7 @@ internal class LegendBoxXYLayout
 	/// label shows. The ref values are written only when labels exist and there is at least one
 	/// step.
 	/// </summary>
-	internal static bool MeasurePaletteLabels(LightningChart.delegateMeasureString measureText, object series, ValueRangePalette palette, SharedFont font, ref int minLabelWidth, ref int lastLabelWidth, ref int widestLabel)
+	internal static bool MeasurePaletteLabels(LightningChart.dgjsu measureText, object series, ValueRangePalette palette, SharedFont font, ref int minLabelWidth, ref int lastLabelWidth, ref int widestLabel)
 	{
 		bool hasLabels = HasPaletteLabels(palette);
 		if (hasLabels && palette != null && 0 < palette.m_listSortedPaletteStepsForLegendBox.Count)

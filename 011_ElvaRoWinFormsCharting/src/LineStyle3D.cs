@@ -92,10 +92,10 @@ namespace ElvaRo.WinForms.Charting
         {
             
             LineStyle temp = new LineStyle();
-            ChartTools.CopyColor(ref temp.m_colorRD, s.m_colorRD, ref temp.m_colorUI);
+            ChartTools.CopyColor(ref temp.natja, s.m_colorRD, ref temp.m_colorUI);
             // ARGB is recomputed from the copied rendering color instead of copied from the source
             // cache.
-            temp.m_iARGB = temp.m_colorRD.Color;
+            temp.m_iARGB = temp.natja.Color;
             temp.m_enumAntiAliasing = s.m_enumAntiAliasing;
             temp.m_renderingObject = s.m_renderingObject;
             temp.m_enumPattern = s.m_enumPattern;

@@ -188,8 +188,8 @@ internal class taweo
         {
             // Top and bottom boxes reserve their outer height including the border on both sides.
             // Left and right boxes reserve only the measured width, without a border.
-            int boxHeight = legendBox.rblrr.rbkwq + legendBox.m_iBorderWidth * 2;
-            _ = legendBox.rblrr.rbkwp;
+            int boxHeight = legendBox.m_layoutInfo.Height + legendBox.m_iBorderWidth * 2;
+            _ = legendBox.m_layoutInfo.Width;
             _ = legendBox.m_iBorderWidth;
             switch (legendBox.m_position)
             {
@@ -210,27 +210,27 @@ internal class taweo
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.LeftCenter:
-                if (rbllk < (float)legendBox.rblrr.rbkwp)
+                if (rbllk < (float)legendBox.m_layoutInfo.Width)
                 {
-                    rbllk = legendBox.rblrr.rbkwp;
+                    rbllk = legendBox.m_layoutInfo.Width;
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.GraphLeftMarginCenter:
-                if (hasGraphMargins && rbllk < (float)legendBox.rblrr.rbkwp)
+                if (hasGraphMargins && rbllk < (float)legendBox.m_layoutInfo.Width)
                 {
-                    rbllk = legendBox.rblrr.rbkwp;
+                    rbllk = legendBox.m_layoutInfo.Width;
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.RightCenter:
-                if (rblli < (float)legendBox.rblrr.rbkwp)
+                if (rblli < (float)legendBox.m_layoutInfo.Width)
                 {
-                    rblli = legendBox.rblrr.rbkwp;
+                    rblli = legendBox.m_layoutInfo.Width;
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.GraphRightMarginCenter:
-                if (hasGraphMargins && rblli < (float)legendBox.rblrr.rbkwp)
+                if (hasGraphMargins && rblli < (float)legendBox.m_layoutInfo.Width)
                 {
-                    rblli = legendBox.rblrr.rbkwp;
+                    rblli = legendBox.m_layoutInfo.Width;
                 }
                 continue;
             case ElvaRo.WPF.Charting.LegendBoxPosition.GraphTopLeft:
@@ -299,11 +299,11 @@ internal class taweo
             return false;
         }
         global::ElvaRo.RenderingDefinitions.SharedFont itemFont = legendBoxXY.rbljq;
-        int textHeight = tawdo.rbkxr(itemFont, measureText);
+        int textHeight = global::LegendBoxLayout.MeasureTextHeight(itemFont, measureText);
         // A fresh measurement record is made even for hidden boxes. The margin pass reads its size
         // fields, and hidden boxes are returned before those fields are set, so their sizes come
         // from this new record.
-        legendBoxXY.rblrr = new tawdp(legendBoxXY, measureText, scale, textHeight);
+        legendBoxXY.m_layoutInfo = new global::LegendBoxXYLayout(legendBoxXY, measureText, scale, textHeight);
         if (!legendBoxXY.m_bVisible)
         {
             return false;
@@ -327,7 +327,7 @@ internal class taweo
         // category header text. The 4 px scale-dependent spacing is dropped in this case.
         if (legendBoxXY.m_enumCategorization != 0)
         {
-            itemHeight = System.Math.Max(textHeight, tawdo.rbkxr(categoryFont, measureText));
+            itemHeight = System.Math.Max(textHeight, global::LegendBoxLayout.MeasureTextHeight(categoryFont, measureText));
         }
         if (legendBoxXY.m_bShowCheckboxes || legendBoxXY.m_bShowIcons)
         {
@@ -578,18 +578,18 @@ internal class taweo
         }
         legendBoxXY.m_iHeight = boxHeight;
         legendBoxXY.m_iWidth = boxWidth;
-        legendBoxXY.rblrr.rbkwp = boxWidth;
-        legendBoxXY.rblrr.rbkwq = boxHeight;
-        legendBoxXY.rblrr.rbkwu = columnCount;
-        legendBoxXY.rblrr.rbkws = rowCount;
-        legendBoxXY.rblrr.rbkwt = itemHeight;
-        legendBoxXY.rblrr.rbkwv = columnWidth;
-        legendBoxXY.rblrr.rbkww = textHeight;
-        legendBoxXY.rblrr.rbkwx = titleLineCount;
-        legendBoxXY.rblrr.rbkwz = titleHeight;
-        legendBoxXY.rblrr.rbkxn = scaleLocation;
-        legendBoxXY.rblrr.rbkxm = titleLocation;
-        legendBoxXY.rblrr.rbkxo = unitsLocation;
+        legendBoxXY.m_layoutInfo.Width = boxWidth;
+        legendBoxXY.m_layoutInfo.Height = boxHeight;
+        legendBoxXY.m_layoutInfo.ColumnCount = columnCount;
+        legendBoxXY.m_layoutInfo.RowCount = rowCount;
+        legendBoxXY.m_layoutInfo.ItemHeight = itemHeight;
+        legendBoxXY.m_layoutInfo.ColumnWidth = columnWidth;
+        legendBoxXY.m_layoutInfo.TextHeight = textHeight;
+        legendBoxXY.m_layoutInfo.rbkwx = titleLineCount;
+        legendBoxXY.m_layoutInfo.TitleHeight = titleHeight;
+        legendBoxXY.m_layoutInfo.rbkxn = scaleLocation;
+        legendBoxXY.m_layoutInfo.rbkxm = titleLocation;
+        legendBoxXY.m_layoutInfo.rbkxo = unitsLocation;
         return true;
     }
 
@@ -637,7 +637,7 @@ internal class taweo
             {
                 // The margin passed is 0, so docked boxes touch the chart edge, moved in only by
                 // their shadow offset.
-                ElvaRo.WPF.Charting.PointInt position = rbllw(legendBoxXY.m_position, view, 0, 0, 0, legendBoxXY.m_shadow, legendBoxXY.rblrr.rbkwp, legendBoxXY.rblrr.rbkwq, chartWidth, chartHeight);
+                ElvaRo.WPF.Charting.PointInt position = rbllw(legendBoxXY.m_position, view, 0, 0, 0, legendBoxXY.m_shadow, legendBoxXY.m_layoutInfo.Width, legendBoxXY.m_layoutInfo.Height, chartWidth, chartHeight);
                 x = position.X;
                 y = position.Y;
                 ElvaRo.WPF.Charting.LightningChart chart = view.m_Parent as ElvaRo.WPF.Charting.LightningChart;
@@ -687,7 +687,7 @@ internal class taweo
         }
         else
         {
-            ElvaRo.WPF.Charting.PointInt position = rbllw(legendBoxXY.m_position, legendBoxXY.m_Parent as ElvaRo.WPF.Charting.Views.ViewBase, 0, 0, 0, legendBoxXY.m_shadow, legendBoxXY.rblrr.rbkwp, legendBoxXY.rblrr.rbkwq, chartWidth, chartHeight);
+            ElvaRo.WPF.Charting.PointInt position = rbllw(legendBoxXY.m_position, legendBoxXY.m_Parent as ElvaRo.WPF.Charting.Views.ViewBase, 0, 0, 0, legendBoxXY.m_shadow, legendBoxXY.m_layoutInfo.Width, legendBoxXY.m_layoutInfo.Height, chartWidth, chartHeight);
             x = position.X;
             y = position.Y;
             ElvaRo.WPF.Charting.LightningChart chart = view.m_Parent as ElvaRo.WPF.Charting.LightningChart;
@@ -707,11 +707,11 @@ internal class taweo
         legendBoxXY.m_iPositionY = y;
         // A size change since the last layout triggers the view's update call. The new size is
         // then stored for the next comparison.
-        if (legendBoxXY.rblrr.rbkwp != legendBoxXY.rbljg || legendBoxXY.rblrr.rbkwq != legendBoxXY.rbljh)
+        if (legendBoxXY.m_layoutInfo.Width != legendBoxXY.rbljg || legendBoxXY.m_layoutInfo.Height != legendBoxXY.rbljh)
         {
             view.rbrjq();
-            legendBoxXY.rbljg = legendBoxXY.rblrr.rbkwp;
-            legendBoxXY.rbljh = legendBoxXY.rblrr.rbkwq;
+            legendBoxXY.rbljg = legendBoxXY.m_layoutInfo.Width;
+            legendBoxXY.rbljh = legendBoxXY.m_layoutInfo.Height;
         }
         ElvaRo.WPF.Charting.Axes.AxisX axisX = legendBoxXY.m_axisX;
         ElvaRo.WPF.Charting.Axes.AxisY axisY = legendBoxXY.m_axisY;
@@ -730,13 +730,13 @@ internal class taweo
         // The top-left corner is also stored in axis values.
         legendBoxXY.rbkqc = new ElvaRo.WPF.Charting.PointDouble2D(xValue, yValue);
 
-        legendBoxXY.rblrr.rbklp = x;
-        legendBoxXY.rblrr.rbkwo = y;
-        legendBoxXY.rblrr.rbkwr = padding;
-        legendBoxXY.rblrr.rbkxs = seriesList;
-        legendBoxXY.rblrr.rbkxt = scaleItems;
-        legendBoxXY.rblrr.rbkxi = categoryFont;
-        legendBoxXY.rblrr.rbkxj = itemFont;
+        legendBoxXY.m_layoutInfo.rbklp = x;
+        legendBoxXY.m_layoutInfo.rbkwo = y;
+        legendBoxXY.m_layoutInfo.Padding = padding;
+        legendBoxXY.m_layoutInfo.rbkxs = seriesList;
+        legendBoxXY.m_layoutInfo.rbkxt = scaleItems;
+        legendBoxXY.m_layoutInfo.CategoryFont = categoryFont;
+        legendBoxXY.m_layoutInfo.rbkxj = itemFont;
     }
 
     /// <summary>
@@ -778,7 +778,7 @@ internal class taweo
                 {
                     if (freeformSeries.m_bShowInLegendBox && freeformSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17214), legendBox.rblrr, ref legendBox.rblrr.rbkxu, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17214), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxu, ref state.ItemCount);
                         break;
                     }
                 }
@@ -787,7 +787,7 @@ internal class taweo
             {
                 if (pointLineSeries.m_bShowInLegendBox && pointLineSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17197), legendBox.rblrr, ref legendBox.rblrr.rbkxv, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17197), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxv, ref state.ItemCount);
                     break;
                 }
             }
@@ -797,7 +797,7 @@ internal class taweo
                 {
                     if (sampleDataSeries.m_bShowInLegendBox && sampleDataSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17105), legendBox.rblrr, ref legendBox.rblrr.rbkxw, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17105), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxw, ref state.ItemCount);
                         break;
                     }
                 }
@@ -808,7 +808,7 @@ internal class taweo
                 {
                     if (sampleDataBlockSeries.m_bShowInLegendBox && sampleDataBlockSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17093), legendBox.rblrr, ref legendBox.rblrr.rbkxx, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17093), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxx, ref state.ItemCount);
                         break;
                     }
                 }
@@ -817,7 +817,7 @@ internal class taweo
             {
                 if (constantLineSeries.m_bShowInLegendBox && constantLineSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(16633), legendBox.rblrr, ref legendBox.rblrr.rbkxy, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(16633), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxy, ref state.ItemCount);
                     break;
                 }
             }
@@ -827,7 +827,7 @@ internal class taweo
                 {
                     if (barSeries.m_bShowInLegendBox && barSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(16616), legendBox.rblrr, ref legendBox.rblrr.rbkxz, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(16616), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxz, ref state.ItemCount);
                         break;
                     }
                 }
@@ -838,7 +838,7 @@ internal class taweo
                 {
                     if (band.m_bShowInLegendBox && band.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24304), legendBox.rblrr, ref legendBox.rblrr.rbkya, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24304), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkya, ref state.ItemCount);
                         break;
                     }
                 }
@@ -847,7 +847,7 @@ internal class taweo
             {
                 if (areaSeries.m_bShowInLegendBox && areaSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24318), legendBox.rblrr, ref legendBox.rblrr.rbkyb, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24318), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyb, ref state.ItemCount);
                     break;
                 }
             }
@@ -855,7 +855,7 @@ internal class taweo
             {
                 if (highLowSeries.m_bShowInLegendBox && highLowSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24292), legendBox.rblrr, ref legendBox.rblrr.rbkyc, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24292), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyc, ref state.ItemCount);
                     break;
                 }
             }
@@ -865,7 +865,7 @@ internal class taweo
                 {
                     if (intensityGridSeries.m_bShowInLegendBox && intensityGridSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24303), legendBox.rblrr, ref legendBox.rblrr.rbkyd, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24303), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyd, ref state.ItemCount);
                         break;
                     }
                 }
@@ -874,7 +874,7 @@ internal class taweo
             {
                 if (intensityMeshSeries.m_bShowInLegendBox && intensityMeshSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24223), legendBox.rblrr, ref legendBox.rblrr.rbkye, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24223), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkye, ref state.ItemCount);
                     break;
                 }
             }
@@ -884,7 +884,7 @@ internal class taweo
                 {
                     if (polygonSeries.m_bShowInLegendBox && polygonSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24200), legendBox.rblrr, ref legendBox.rblrr.rbkyf, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24200), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyf, ref state.ItemCount);
                         break;
                     }
                 }
@@ -895,7 +895,7 @@ internal class taweo
                 {
                     if (stockSeries.m_bShowInLegendBox && stockSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24241), legendBox.rblrr, ref legendBox.rblrr.rbkyg, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24241), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyg, ref state.ItemCount);
                         break;
                     }
                 }
@@ -906,7 +906,7 @@ internal class taweo
                 {
                     if (lineCollection.m_bShowInLegendBox && lineCollection.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24255), legendBox.rblrr, ref legendBox.rblrr.rbkyj, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24255), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyj, ref state.ItemCount);
                         break;
                     }
                 }
@@ -917,7 +917,7 @@ internal class taweo
                 {
                     if (liteLineSeries.m_bShowInLegendBox && liteLineSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24171), legendBox.rblrr, ref legendBox.rblrr.rbkyl, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24171), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyl, ref state.ItemCount);
                         break;
                     }
                 }
@@ -928,7 +928,7 @@ internal class taweo
                 {
                     if (liteFreeformSeries.m_bShowInLegendBox && liteFreeformSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24078), legendBox.rblrr, ref legendBox.rblrr.rbkym, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24078), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkym, ref state.ItemCount);
                         break;
                     }
                 }
@@ -939,7 +939,7 @@ internal class taweo
                 {
                     if (digitalLineSeries.m_bShowInLegendBox && digitalLineSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24096), legendBox.rblrr, ref legendBox.rblrr.rbkyn, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24096), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyn, ref state.ItemCount);
                         break;
                     }
                 }
@@ -949,7 +949,7 @@ internal class taweo
                 ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer intensityLayer = layerBase as ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer;
                 if (intensityLayer != null && intensityLayer.m_bShowTextInLegendBox)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24028), legendBox.rblrr, ref legendBox.rblrr.rbkyh, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24028), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyh, ref state.ItemCount);
                     break;
                 }
             }
@@ -1052,9 +1052,9 @@ internal class taweo
             }
             // A category width kept in the measurement record from earlier counts toward the
             // column width as well.
-            if (state.MaxCategoryWidth < legendBox.rblrr.rbkxh)
+            if (state.MaxCategoryWidth < legendBox.m_layoutInfo.rbkxh)
             {
-                state.MaxCategoryWidth = legendBox.rblrr.rbkxh;
+                state.MaxCategoryWidth = legendBox.m_layoutInfo.rbkxh;
             }
             // The column width is the widest of entries, headers and scale entries, and never less
             // than the width passed in, so all columns are the same width.
@@ -1249,9 +1249,9 @@ internal class taweo
             {
                 checkboxWidth = legendBox.m_iCheckBoxSize + 4;
             }
-            if (state.MaxCategoryWidth < legendBox.rblrr.rbkxh)
+            if (state.MaxCategoryWidth < legendBox.m_layoutInfo.rbkxh)
             {
-                state.MaxCategoryWidth = legendBox.rblrr.rbkxh;
+                state.MaxCategoryWidth = legendBox.m_layoutInfo.rbkxh;
             }
             columnWidth = (int)System.Math.Max((float)columnWidth, maxWidth);
             columnWidth = System.Math.Max(columnWidth, minItemWidth);

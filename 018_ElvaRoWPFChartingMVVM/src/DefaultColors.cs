@@ -287,8 +287,8 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// Both border colours come from the same call with the same arguments, so they start out
     /// equal.
     /// </summary>
-    internal static readonly ColorRD ScrollBarBorderColor1 = ColorRD.Orange.amvqe(ColorRD.Black, 70);
-    internal static readonly ColorRD ScrollBarBorderColor2 = ColorRD.Orange.amvqe(ColorRD.Black, 70);
+    internal static readonly ColorRD ScrollBarBorderColor1 = ColorRD.Orange.CalculateGradient(ColorRD.Black, 70);
+    internal static readonly ColorRD ScrollBarBorderColor2 = ColorRD.Orange.CalculateGradient(ColorRD.Black, 70);
     internal static readonly ColorRD ScrollBarButtonBorderColor = ColorRD.FromArgb(200, ColorRD.Black);
     /// <summary>
     /// Buttons and the thumb shade from near-white (240, 240, 240) down to dark grey (100, 100,

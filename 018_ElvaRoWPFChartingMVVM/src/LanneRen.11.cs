@@ -794,7 +794,7 @@ namespace ElvaRo.WPF.ChartingMVVM
           var hiData = new RenderingEngineBase.smchy();
           hiData.amvoj = chyData.amvoj;
           hiData.amvok = chyData.amvok;
-          hiData.amwvw = hiData.amwvw.amvqe(color, 50);
+          hiData.amwvw = hiData.amwvw.CalculateGradient(color, 50);
           hiData.amwvx = chyData.amwvx;
           hiData.amvol = chyData.amvol;
 

@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							RenderingEngineBase.SharpMateral finalMat = default(RenderingEngineBase.SharpMateral);
 							finalMat.m_fSpecularFactor = temp2.m_fSpecularFactor;
 							finalMat.m_uiDiffuseColor = temp2.m_uiDiffuseColor;
-							finalMat.m_uiEmissiveColor = finalMat.m_uiEmissiveColor.amvqe(eColor, 50d);
+							finalMat.m_uiEmissiveColor = finalMat.m_uiEmissiveColor.CalculateGradient(eColor, 50d);
 							finalMat.m_uiSpecularColor = temp2.m_uiSpecularColor;
 							finalMat.m_uiAmbientColor = temp2.m_uiAmbientColor;
 							m_rd.SetMaterial(finalMat);

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						colorToSet = DefaultColors.amysl.ToColorRD();
 					}
 					// The highlight colour is mixed into amwvw with a factor of 50.
-					matParams.amwvw = matParams.amwvw.amvqe (colorToSet, 50d);
+					matParams.amwvw = matParams.amwvw.CalculateGradient (colorToSet, 50d);
 				}
 				else {
 					series.amyys = false;

@@ -568,18 +568,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (axisPolar.m_mouseHighlight == Highlight.Simple)
                             {
-                                clrNib = axisPolar.anexv.amvqe(ColorRD.White,
+                                clrNib = axisPolar.anexv.CalculateGradient(ColorRD.White,
                                     50);
                             }
                             else
                             {
                                 amwyx++;
-                                clrNib = axisPolar.anexv.amvqe(amwyf, 50);
+                                clrNib = axisPolar.anexv.CalculateGradient(amwyf, 50);
                             }
                         }
                         else
                         {
-                            clrNib = axisPolar.anexv.amvqe(ColorRD.Black,
+                            clrNib = axisPolar.anexv.CalculateGradient(ColorRD.Black,
                                 50);
                         }
 
@@ -605,11 +605,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                  (axisPolar.m_mouseOverState == AxisRoundBase.mbjvf.anffg &&
                                   axisPolar.m_state == AxisRoundBase.mbjve.mboum)))
                             {
-                                clrNib = axisPolar.m_scaleNib.m_color.amvqe(ColorRD.White, 50);
+                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
                             }
                             else
                             {
-                                clrNib = axisPolar.m_scaleNib.m_color.amvqe(ColorRD.Black, 50);
+                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
                             }
 
                             m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
@@ -626,11 +626,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                  (axisPolar.m_mouseOverState == AxisRoundBase.mbjvf.anffh &&
                                   axisPolar.m_state == AxisRoundBase.mbjve.mboum)))
                             {
-                                clrNib = axisPolar.m_scaleNib.m_color.amvqe(ColorRD.White, 50);
+                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
                             }
                             else
                             {
-                                clrNib = axisPolar.m_scaleNib.m_color.amvqe(ColorRD.Black, 50);
+                                clrNib = axisPolar.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
                             }
 
                             // The second nib's size comes from anfdu and is set after its colour
@@ -734,14 +734,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (series.IsHighlighted())
                                 {
                                     ((AreaSeriesPolar) series).andbc =
-                                        currentColor.amvqe(currentdHighlightColor, 50);
+                                        currentColor.CalculateGradient(currentdHighlightColor, 50);
                                 }
                             }
                             else
                             {
                                 if (series.IsHighlighted())
                                 {
-                                    series.m_lineStyle.m_color = currentColor.amvqe(currentdHighlightColor, 50);
+                                    series.m_lineStyle.m_color = currentColor.CalculateGradient(currentdHighlightColor, 50);
                                 }
                             }
                         }
@@ -830,10 +830,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ColorRD tval = series.m_palette.amztj[i].m_color;
                                 if (bBlink)
                                 {
-                                    // While blinking, each step colour goes through amvqe with the
+                                    // While blinking, each step colour goes through CalculateGradient with the
                                     // highlight colour and 50, the same way the line colour does
                                     // above.
-                                    tval = tval.amvqe(currentdHighlightColor, 50);
+                                    tval = tval.CalculateGradient(currentdHighlightColor, 50);
                                 }
 
 

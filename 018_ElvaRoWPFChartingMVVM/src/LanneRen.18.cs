@@ -818,7 +818,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     this.m_rd.DrawRect(new RectangleRD(tempRectangleRD.X + 1,
                                         tempRectangleRD.Y + 1, tempRectangleRD.Width - 2,
                                         tempRectangleRD.Height - 2),
-                                        axisState.amykj.anexv.amvqe(
+                                        axisState.amykj.anexv.CalculateGradient(
                                             RenderingDefinitions.ColorRD.White, 50));
                                 }
                                 else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
@@ -827,7 +827,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     this.m_rd.DrawRect(new RectangleRD(tempRectangleRD.X + 1,
                                         tempRectangleRD.Y + 1, tempRectangleRD.Width - 2,
                                         tempRectangleRD.Height - 2),
-                                        axisState.amykj.anexv.amvqe(amwyf, 50));
+                                        axisState.amykj.anexv.CalculateGradient(amwyf, 50));
                                 }
                             }
 
@@ -903,19 +903,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 this.m_rd.DrawRect(axisState.amykj.anfdu, axisState.amykj.m_scaleNib.m_color);
 
                                 ColorRD
-                                    cj = axisState.amykj.m_scaleNib.m_color.amvqe(ColorRD.Black, 50);
+                                    cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
                                 if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.jvupz
                                         .anexe ||
                                     axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.jvupx.anfmr)
                                 {
                                     if (axisState.amykj.m_mouseHighlight == Highlight.Simple)
                                     {
-                                        cj = axisState.amykj.m_scaleNib.m_color.amvqe(ColorRD.White, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
                                     }
                                     else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
                                     {
                                         amwyx++;
-                                        cj = axisState.amykj.m_scaleNib.m_color.amvqe(amwyf, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(amwyf, 50);
                                     }
                                 }
 
@@ -937,18 +937,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 // The color is reset so a highlight on the first nib does not
                                 // carry over to the second.
-                                cj = axisState.amykj.m_scaleNib.m_color.amvqe(ColorRD.Black, 50);
+                                cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
                                 if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.jvupz.anexd ||
                                     axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.jvupx.anfmq)
                                 {
                                     if (axisState.amykj.m_mouseHighlight == Highlight.Simple)
                                     {
-                                        cj = axisState.amykj.m_scaleNib.m_color.amvqe(ColorRD.White, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
                                     }
                                     else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
                                     {
                                         amwyx++;
-                                        cj = axisState.amykj.m_scaleNib.m_color.amvqe(amwyf, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(amwyf, 50);
                                     }
                                 }
 

@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // amwyx counts blink draws and grows on every
                                             // highlighted redraw.
                                             amwyx++;
-                                            lineColor = series.m_lineStyle.m_color.amvqe( amwyf, 50 ).amvqd();
+                                            lineColor = series.m_lineStyle.m_color.CalculateGradient( amwyf, 50 ).amvqd();
                                             // Highlight widens the line by 2, e.g. width 1 draws
                                             // as 3, and mixes the colour at 50 with the highlight
                                             // colour.
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                         else if ( series.m_mouseHighlight == Highlight.Simple )
                                         {
-                                            lineColor = series.m_lineStyle.m_color.amvqe( ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.amysl ), 50 ).amvqd();
+                                            lineColor = series.m_lineStyle.m_color.CalculateGradient( ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.amysl ), 50 ).amvqd();
                                             lineWidth = ( (float)series.m_lineStyle.m_dWidth + 2.0f );
                                             series.amyys = true;
                                         }
@@ -826,9 +826,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 								{
 									highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.amysl );
 								}
-								color = series.m_pointStyle.m_color1.amvqe( highlightColor, 50 );
-								gradientColor = series.m_pointStyle.m_color2.amvqe( highlightColor, 50 );
-								borderColor = series.m_pointStyle.amzds.amvqe( highlightColor, 50 );
+								color = series.m_pointStyle.m_color1.CalculateGradient( highlightColor, 50 );
+								gradientColor = series.m_pointStyle.m_color2.CalculateGradient( highlightColor, 50 );
+								borderColor = series.m_pointStyle.amzds.CalculateGradient( highlightColor, 50 );
 
 								if ( colorizeArg != PointColoringTarget.Off )
 								{

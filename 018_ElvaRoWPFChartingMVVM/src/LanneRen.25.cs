@@ -507,11 +507,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 						colorToAddTempFinner = amwyf;
 					}
 
-					pointShapeStyle.m_color1 = pointShapeStyle.m_color1.amvqe(colorToAddTempFinner, 50);
-					pointShapeStyle.m_color2 = pointShapeStyle.m_color2.amvqe(colorToAddTempFinner, 50);
-					pointShapeStyle.m_color3 = pointShapeStyle.m_color3.amvqe(colorToAddTempFinner, 50);
-					pointShapeStyle.m_colorBorder = pointShapeStyle.m_colorBorder.amvqe(colorToAddTempFinner, 50);
-					pointShapeStyle.amzdt = pointShapeStyle.amzdt.amvqe(colorToAddTempFinner, 50);
+					pointShapeStyle.m_color1 = pointShapeStyle.m_color1.CalculateGradient(colorToAddTempFinner, 50);
+					pointShapeStyle.m_color2 = pointShapeStyle.m_color2.CalculateGradient(colorToAddTempFinner, 50);
+					pointShapeStyle.m_color3 = pointShapeStyle.m_color3.CalculateGradient(colorToAddTempFinner, 50);
+					pointShapeStyle.m_colorBorder = pointShapeStyle.m_colorBorder.CalculateGradient(colorToAddTempFinner, 50);
+					pointShapeStyle.amzdt = pointShapeStyle.amzdt.CalculateGradient(colorToAddTempFinner, 50);
 
 					global::taskg shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.amwio(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
 					m_rd.UpdatePointShapeDrawData(ref marker.m_dd, iFX, iFY, shapeParams);

@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // 100 at the top. Example: with top 4, bottom 16 and iconHeight 12, an
                             // upperQuarter point at y 7 gets 100·9/12 = 75.
                             double percent = (double)(100f * ((float)(bottom - (int)points[i].Y) / (float)iconHeight));
-                            colors[i] = highLowSeriesBase.m_fill.m_color.amvqe(highLowSeriesBase.m_fill.m_colorGradient, percent);
+                            colors[i] = highLowSeriesBase.m_fill.m_color.CalculateGradient(highLowSeriesBase.m_fill.m_colorGradient, percent);
                         }
                         bool previousState = m_rd.AntiAliasActive();
                         m_rd.EnableAntiAlias(true);
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         for (int j = 0; j < count; j++)
                         {
                             double percent = (double)(100f * ((float)(bottom - (int)points[j].Y) / (float)iconHeight));
-                            colors[j] = polygonSeries.m_fill.m_color.amvqe(polygonSeries.m_fill.m_colorGradient, percent);
+                            colors[j] = polygonSeries.m_fill.m_color.CalculateGradient(polygonSeries.m_fill.m_colorGradient, percent);
                         }
                         bool previousState = m_rd.AntiAliasActive();
                         m_rd.EnableAntiAlias(true);

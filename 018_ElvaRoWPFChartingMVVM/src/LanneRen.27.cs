@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     ColorRD rgbColor;
                     if (cursor.m_bHairCrossColorMixing) {
-                        rgbColor = cursor.m_lineStyle.m_color.amvqe(seriesColor, 40);
+                        rgbColor = cursor.m_lineStyle.m_color.CalculateGradient(seriesColor, 40);
                     }
                     else {
                         rgbColor = cursor.m_lineStyle.m_color;
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     ColorRD rgbColor;
                     if (cursor.m_bHairCrossColorMixing) {
-                        rgbColor = cursor.m_lineStyle.m_color.amvqe(seriesColor, 40);
+                        rgbColor = cursor.m_lineStyle.m_color.CalculateGradient(seriesColor, 40);
                     }
                     else {
                         rgbColor = cursor.m_lineStyle.m_color;

@@ -102,14 +102,14 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         // toward black. The gradient colour comes from LegendFillGradientColor darkened by the
         // theme's gradient strength.
         ColorRD legendFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor);
-        ColorRD legendFillGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillGradientColor).amvqe(ColorRD.Black, theme.GradientStrength);
-        ColorRD legendBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 80.0);
-        ColorRD legendCategoryColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 40.0);
-        ColorRD checkBoxColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.Black, 100.0);
+        ColorRD legendFillGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillGradientColor).CalculateGradient(ColorRD.Black, theme.GradientStrength);
+        ColorRD legendBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).CalculateGradient(ColorRD.White, 80.0);
+        ColorRD legendCategoryColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).CalculateGradient(ColorRD.White, 40.0);
+        ColorRD checkBoxColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).CalculateGradient(ColorRD.Black, 100.0);
         ColorRD checkMarkColor = ColorRD.White;
-        ColorRD legendShadowColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 40.0);
-        ColorRD valueLabelColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 60.0);
-        ColorRD unitsColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).amvqe(ColorRD.White, 80.0);
+        ColorRD legendShadowColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).CalculateGradient(ColorRD.White, 40.0);
+        ColorRD valueLabelColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).CalculateGradient(ColorRD.White, 60.0);
+        ColorRD unitsColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(theme.LegendFillColor).CalculateGradient(ColorRD.White, 80.0);
         m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(titleColor));
         // A theme without a dynamic background image clears any image currently set. The fill
         // style changes only when an image is set; otherwise the current style stays.
@@ -166,18 +166,18 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         // only when ForceLabelsWhite is off. Ticks are a 50.0 mix of label and
                         // axis colour, so with white labels they fall between white and the axis
                         // colour.
-                        axisLineColor = palette[i].amvqe(zoomRectColor, 50.0);
+                        axisLineColor = palette[i].CalculateGradient(zoomRectColor, 50.0);
                         if (!theme.ForceLabelsWhite)
                         {
                             labelColor = axisLineColor;
                         }
-                        tickColor = labelColor.amvqe(axisLineColor, 50.0);
+                        tickColor = labelColor.CalculateGradient(axisLineColor, 50.0);
                     }
                     viewXY.m_listXAxes[i].SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(labelColor));
                     viewXY.m_listXAxes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
                     viewXY.m_listXAxes[i].SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
                     // Drag nibs are the axis colour lightened 30.0 toward white.
-                    viewXY.m_listXAxes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.amvqe(ColorRD.White, 30.0)));
+                    viewXY.m_listXAxes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.CalculateGradient(ColorRD.White, 30.0)));
                     viewXY.m_listXAxes[i].m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, majorTickAlpha)));
                     viewXY.m_listXAxes[i].m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
                     viewXY.m_listXAxes[i].m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
@@ -194,17 +194,17 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     ColorRD tickColor = axisColor;
                     if (theme.MultiColorAxis)
                     {
-                        axisLineColor = palette[i].amvqe(zoomRectColor, 50.0);
+                        axisLineColor = palette[i].CalculateGradient(zoomRectColor, 50.0);
                         if (!theme.ForceLabelsWhite)
                         {
                             labelColor = axisLineColor;
                         }
-                        tickColor = labelColor.amvqe(axisLineColor, 50.0);
+                        tickColor = labelColor.CalculateGradient(axisLineColor, 50.0);
                     }
                     viewXY.m_listYAxes[i].SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
                     viewXY.m_listYAxes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
                     viewXY.m_listYAxes[i].SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
-                    viewXY.m_listYAxes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.amvqe(ColorRD.White, 30.0)));
+                    viewXY.m_listYAxes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.CalculateGradient(ColorRD.White, 30.0)));
                     viewXY.m_listYAxes[i].m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, majorTickAlpha)));
                     viewXY.m_listYAxes[i].m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
                     viewXY.m_listYAxes[i].m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
@@ -255,7 +255,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 }
                 // Points use the palette entry mixed toward gradientTargetColor by the theme's
                 // gradient strength, while the line itself uses the plain entry.
-                allLineSeries[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(gradientTargetColor, gradientStrength)));
+                allLineSeries[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(gradientTargetColor, gradientStrength)));
                 allLineSeries[i].SetCurrentValue(PointLineSeriesBase.ValueRangePaletteProperty, rangePalette);
                 allLineSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
                 // Error bars and series event markers are coloured only for
@@ -264,12 +264,12 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 // and bordered with the same colour.
                 if (allLineSeries[i] is FreeformPointLineSeries)
                 {
-                    (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.SetCurrentValue(ErrorBarSettings.XColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, gradientStrength)));
-                    (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.SetCurrentValue(ErrorBarSettings.YColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, gradientStrength)));
+                    (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.SetCurrentValue(ErrorBarSettings.XColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(ColorRD.White, gradientStrength)));
+                    (allLineSeries[i] as FreeformPointLineSeries).m_errorBarSettings.SetCurrentValue(ErrorBarSettings.YColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(ColorRD.White, gradientStrength)));
                     for (int marker = 0; marker < allLineSeries[i].m_listSeriesEventMarkers.Count; marker++)
                     {
-                        allLineSeries[i].m_listSeriesEventMarkers[marker].m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.Color1Property, amxib(palette[i].amvqe(gradientTargetColor, gradientStrength), 180));
-                        allLineSeries[i].m_listSeriesEventMarkers[marker].m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(gradientTargetColor, gradientStrength)));
+                        allLineSeries[i].m_listSeriesEventMarkers[marker].m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.Color1Property, amxib(palette[i].CalculateGradient(gradientTargetColor, gradientStrength), 180));
+                        allLineSeries[i].m_listSeriesEventMarkers[marker].m_symbol.SetCurrentValue(PointShapeStyleBase<SeriesMarkerPointShape>.BorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(gradientTargetColor, gradientStrength)));
                     }
                 }
             }
@@ -295,7 +295,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, listPolygonSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, listPolygonSeries.Count, paletteBaseColor));
             for (int i = 0; i < listPolygonSeries.Count; i++)
             {
-                listPolygonSeries[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, amxib(palette[i].amvqe(gradientTargetColor, gradientStrength), alphaLevel));
+                listPolygonSeries[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, amxib(palette[i].CalculateGradient(gradientTargetColor, gradientStrength), alphaLevel));
                 listPolygonSeries[i].m_fill.SetCurrentValue(Fill.ColorProperty, amxib(palette[i], alphaLevel));
             }
             // Sample data block series take the plain palette entry, with no gradient mix or
@@ -336,7 +336,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, bands.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, bands.Count, paletteBaseColor));
             for (int i = 0; i < bands.Count; i++)
             {
-                bands[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(gradientTargetColor, gradientStrength)));
+                bands[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(gradientTargetColor, gradientStrength)));
             }
             IList<HighLowSeriesBase> allHighLowSeries = viewXY.GetAllHighLowSeries();
             palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, allHighLowSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, allHighLowSeries.Count, paletteBaseColor));
@@ -357,18 +357,18 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 // mixed toward white, both at the theme's alphaLevel.
                 if (allHighLowSeries[i] is AreaSeries)
                 {
-                    (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, gradientStrength)));
+                    (allHighLowSeries[i] as AreaSeries).m_pointStyleHigh.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(ColorRD.White, gradientStrength)));
                 }
                 if (allHighLowSeries[i] is HighLowSeries)
                 {
-                    allHighLowSeries[i].m_fillReverse.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxia(palette[i].amvqe(ColorRD.Black, gradientStrength), alphaLevel)));
-                    allHighLowSeries[i].m_fillReverse.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxia(palette[i].amvqe(ColorRD.White, gradientStrength), alphaLevel)));
+                    allHighLowSeries[i].m_fillReverse.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxia(palette[i].CalculateGradient(ColorRD.Black, gradientStrength), alphaLevel)));
+                    allHighLowSeries[i].m_fillReverse.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxia(palette[i].CalculateGradient(ColorRD.White, gradientStrength), alphaLevel)));
                     allHighLowSeries[i].m_lineStyleLow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxia(palette[i], alphaLevel)));
                 }
                 allHighLowSeries[i].SetCurrentValue(PointLineSeriesBase.ValueRangePaletteProperty, rangePalette);
                 allHighLowSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
-                allHighLowSeries[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(palette[i].amvqe(ColorRD.Black, gradientStrength), alphaLevel)));
-                allHighLowSeries[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(palette[i].amvqe(ColorRD.White, gradientStrength), alphaLevel)));
+                allHighLowSeries[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(palette[i].CalculateGradient(ColorRD.Black, gradientStrength), alphaLevel)));
+                allHighLowSeries[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(palette[i].CalculateGradient(ColorRD.White, gradientStrength), alphaLevel)));
             }
             if (viewXY.m_listBarSeries != null)
             {
@@ -377,8 +377,8 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 {
                     // Bar fills run from the entry mixed toward black to the entry mixed toward
                     // white, by the gradient strength.
-                    viewXY.m_listBarSeries[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.Black, gradientStrength)));
-                    viewXY.m_listBarSeries[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, gradientStrength)));
+                    viewXY.m_listBarSeries[i].m_fill.SetCurrentValue(Fill.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(ColorRD.Black, gradientStrength)));
+                    viewXY.m_listBarSeries[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(ColorRD.White, gradientStrength)));
                 }
             }
             if (viewXY.m_listConstantLineSeries != null)
@@ -387,7 +387,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 for (int i = 0; i < viewXY.m_listConstantLineSeries.Count; i++)
                 {
                     // Constant lines use the entry darkened toward black by the gradient strength.
-                    viewXY.m_listConstantLineSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.Black, gradientStrength)));
+                    viewXY.m_listConstantLineSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(ColorRD.Black, gradientStrength)));
                 }
             }
             if (viewXY.m_listCursors != null)
@@ -458,18 +458,18 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 ColorRD tickColor = axisColor;
                 if (theme.MultiColorAxis)
                 {
-                    axisLineColor = palette[i].amvqe(zoomRectColor, 50.0);
+                    axisLineColor = palette[i].CalculateGradient(zoomRectColor, 50.0);
                     if (!theme.ForceLabelsWhite)
                     {
                         labelColor = axisLineColor;
                     }
-                    tickColor = labelColor.amvqe(axisLineColor, 50.0);
+                    tickColor = labelColor.CalculateGradient(axisLineColor, 50.0);
                 }
                 axes[i].m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, majorTickAlpha)));
                 axes[i].m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
                 axes[i].SetCurrentValue(AxisBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
                 axes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
-                axes[i].m_axisDragNib.SetCurrentValue(AxisDragNib3D.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.amvqe(ColorRD.White, 30.0)));
+                axes[i].m_axisDragNib.SetCurrentValue(AxisDragNib3D.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.CalculateGradient(ColorRD.White, 30.0)));
                 axes[i].SetCurrentValue(AxisBase.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(labelColor));
                 axes[i].m_majorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
                 axes[i].m_minorGrid.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha / 2)));
@@ -600,13 +600,13 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 // The area fill uses the palette entry at alphaLevel; the outline is the entry
                 // lightened toward white by the gradient strength.
                 areaSeriesPolar[i].SetCurrentValue(AreaSeriesPolar.FillColorProperty, ExtensionsClass.ToCurrentPlat(amxib(palette[i], alphaLevel)));
-                areaSeriesPolar[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, gradientStrength)));
+                areaSeriesPolar[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(ColorRD.White, gradientStrength)));
             }
             palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, polarLineSeries.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, polarLineSeries.Count, paletteBaseColor));
             for (int i = 0; i < polarLineSeries.Count; i++)
             {
                 polarLineSeries[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
-                polarLineSeries[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, gradientStrength)));
+                polarLineSeries[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(ColorRD.White, gradientStrength)));
                 // Each polar line series gets its own copy of the theme's custom palette, built as
                 // in the XY view.
                 ValueRangePalette rangePalette = new ValueRangePalette();
@@ -666,18 +666,18 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 ColorRD tickColor = axisColor;
                 if (theme.MultiColorAxis)
                 {
-                    axisLineColor = palette[i].amvqe(zoomRectColor, 50.0);
+                    axisLineColor = palette[i].CalculateGradient(zoomRectColor, 50.0);
                     if (!theme.ForceLabelsWhite)
                     {
                         labelColor = axisLineColor;
                     }
-                    tickColor = labelColor.amvqe(axisLineColor, 50.0);
+                    tickColor = labelColor.CalculateGradient(axisLineColor, 50.0);
                 }
                 viewPolar.Axes[i].SetCurrentValue(AxisRoundBase.AxisColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
                 viewPolar.Axes[i].m_gridOptionsAngular.SetCurrentValue(GridOptionsRound.LabelsColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(labelColor));
                 viewPolar.Axes[i].m_gridOptionsAngular.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
                 viewPolar.Axes[i].m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
-                viewPolar.Axes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.amvqe(ColorRD.White, 30.0)));
+                viewPolar.Axes[i].m_scaleNib.SetCurrentValue(AxisDragNib.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor.CalculateGradient(ColorRD.White, 30.0)));
                 viewPolar.Axes[i].m_units.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisLineColor));
                 viewPolar.Axes[i].m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, majorTickAlpha)));
                 viewPolar.Axes[i].m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(tickColor, minorTickAlpha)));
@@ -734,7 +734,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 smithSeriesList[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i]));
                 // Smith point colours are lightened by a fixed 20.0, not by the theme's gradient
                 // strength.
-                smithSeriesList[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].amvqe(ColorRD.White, 20.0)));
+                smithSeriesList[i].m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(palette[i].CalculateGradient(ColorRD.White, 20.0)));
             }
             SmithEventMarkerCollection smithEventMarkers = viewSmith.m_listEventMarkers;
             palette = theme.amyfq ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, smithEventMarkers.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, smithEventMarkers.Count, paletteBaseColor));
@@ -750,12 +750,12 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             ColorRD smithTickColor = axisColor;
             if (theme.MultiColorAxis)
             {
-                smithAxisColor = palette[0].amvqe(zoomRectColor, 50.0);
+                smithAxisColor = palette[0].CalculateGradient(zoomRectColor, 50.0);
                 if (!theme.ForceLabelsWhite)
                 {
                     smithLabelColor = smithAxisColor;
                 }
-                smithTickColor = smithLabelColor.amvqe(smithAxisColor, 50.0);
+                smithTickColor = smithLabelColor.CalculateGradient(smithAxisColor, 50.0);
             }
             // The real, imaginary and angular grids use alpha 80, and the angular ticks use 160.
             viewSmith.m_Axis.m_GridOptionsReal.SetCurrentValue(GridOptions.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(amxhz(smithTickColor, minorTickAlpha)));

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         // In the fallback branch rhs equals amwvw, so the blend combines the
                         // colour with itself.
-                        material.amwvw = material.amwvw.amvqe(rhs, 50.0);
+                        material.amwvw = material.amwvw.CalculateGradient(rhs, 50.0);
                         if (!useEffect)
                         {
                             this.m_rd.SetMaterial(material);
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else if (series.m_mouseHighlight == Highlight.Simple)
                         {
-                            lineColor = lineColor.amvqe(Extensions.ToColorRD(DefaultColors.amysl), 50.0);
+                            lineColor = lineColor.CalculateGradient(Extensions.ToColorRD(DefaultColors.amysl), 50.0);
                             highlighted = true;
                         }
                     }
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 barSeries.amyys = true;
                                 rhs = Extensions.ToColorRD(DefaultColors.amysl);
                             }
-                            material.amwvw = material.amwvw.amvqe(rhs, 50.0);
+                            material.amwvw = material.amwvw.CalculateGradient(rhs, 50.0);
                         }
                         else
                         {
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // highlights use 50.0. highlightFillColor stays Empty when the mesh is not
                         // highlighted.
                         if (meshModel.m_mesh != null)
-                            highlightFillColor = meshModel.m_mesh.amwpn.amwph.amwvw.amvqe(emmlDColor, 25.0);
+                            highlightFillColor = meshModel.m_mesh.amwpn.amwph.amwvw.CalculateGradient(emmlDColor, 25.0);
                     }
                     // The fill and wireframe colours captured above are written back after angck.
                     // This keeps the stored amwph.amwvw values as they were before the call. Each
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else if (meshModel.m_mouseHighlight == Highlight.Simple)
                     rhs = Extensions.ToColorRD(DefaultColors.amysl);
-                withoutLight.amwvw = material.amwvw.amvqe(rhs, 50.0);
+                withoutLight.amwvw = material.amwvw.CalculateGradient(rhs, 50.0);
                 withoutLight.amwvx = material.amwvx;
                 withoutLight.amvol = material.amvol;
                 return withoutLight;

@@ -416,13 +416,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     series.amyys = true;
                                     amwyx++;
 
-                                    error_color = error_bar_settings.anahg.amvqe(amwyf, 50);
+                                    error_color = error_bar_settings.anahg.CalculateGradient(amwyf, 50);
                                 }
                                 else
                                 {
                                     series.amyys = true;
 
-                                    error_color = error_bar_settings.anahg.amvqe(Utils.ToColorRD(DefaultColors.amysl), 50);
+                                    error_color = error_bar_settings.anahg.CalculateGradient(Utils.ToColorRD(DefaultColors.amysl), 50);
                                 }
                             }
 
@@ -490,13 +490,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     series.amyys = true;
                                     amwyx++;
 
-                                    error_color = error_color.amvqe(amwyf, 50);
+                                    error_color = error_color.CalculateGradient(amwyf, 50);
                                 }
                                 else
                                 {
                                     series.amyys = true;
 
-                                    error_color = error_color.amvqe(Utils.ToColorRD(DefaultColors.amysl), 50);
+                                    error_color = error_color.CalculateGradient(Utils.ToColorRD(DefaultColors.amysl), 50);
                                 }
                             }
                             else

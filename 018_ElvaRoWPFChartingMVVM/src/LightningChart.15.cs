@@ -166,14 +166,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 							series.amyys = true;
 							// The amwyx counter goes up once for every candle drawn in blink mode.
 							amwyx++;
-							fill.m_color = fill.m_color.amvqe(amwyf, 50.0);
-							fill.m_colorGradient = fill.m_colorGradient.amvqe(amwyf, 50.0);
+							fill.m_color = fill.m_color.CalculateGradient(amwyf, 50.0);
+							fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(amwyf, 50.0);
 						}
 						else
 						{
 							series.amyys = true;
-							fill.m_color = fill.m_color.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
-							fill.m_colorGradient = fill.m_colorGradient.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+							fill.m_color = fill.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+							fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
 						}
 					}
 					else
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							new PointFloat(m_iMarginLeft, lineY),
 							new PointFloat(m_iClientSizeW - amxgi, lineY)
-						}, bContinuous: false, (float)((double)extraWidth + line.m_lineStyle.m_dWidth), line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.amvqe(highlightColor, 50.0).amvqd(), line.m_lineStyle.amyyx, true, false);
+						}, bContinuous: false, (float)((double)extraWidth + line.m_lineStyle.m_dWidth), line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50.0).amvqd(), line.m_lineStyle.amyyx, true, false);
 					}
 					else
 					{

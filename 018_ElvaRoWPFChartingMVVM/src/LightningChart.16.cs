@@ -177,18 +177,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (oBand.m_mouseHighlight == Highlight.Blink)
                     {
                       oBand.amyys = true;
-                      oBand.m_fill.m_color = oBand.m_fill.m_color.amvqe(amwyf, 40d);
-                      oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.amvqe(amwyf, 40d);
-                      oBand.m_fill.m_bitmapFill.amylq = oBand.m_fill.m_bitmapFill.amylq.amvqe(amwyf, 40d);
+                      oBand.m_fill.m_color = oBand.m_fill.m_color.CalculateGradient(amwyf, 40d);
+                      oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.CalculateGradient(amwyf, 40d);
+                      oBand.m_fill.m_bitmapFill.amylq = oBand.m_fill.m_bitmapFill.amylq.CalculateGradient(amwyf, 40d);
 
                       amwyx++;
                     }
                     else
                     {
                       oBand.amyys = true;
-                      oBand.m_fill.m_color = oBand.m_fill.m_color.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
-                      oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
-                      oBand.m_fill.m_bitmapFill.amylq = oBand.m_fill.m_bitmapFill.amylq.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
+                      oBand.m_fill.m_color = oBand.m_fill.m_color.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
+                      oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
+                      oBand.m_fill.m_bitmapFill.amylq = oBand.m_fill.m_bitmapFill.amylq.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
                     }
                   }
                   else

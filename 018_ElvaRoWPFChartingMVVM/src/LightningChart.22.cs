@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									ColorRD colr;
 									if (cur.m_bHairCrossColorMixing)
 									{
-										colr = cur.m_lineStyle.m_color.amvqe(bs.m_lineStyle.m_color, 40.0);
+										colr = cur.m_lineStyle.m_color.CalculateGradient(bs.m_lineStyle.m_color, 40.0);
 									}
 									else
 									{
@@ -424,12 +424,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						if (cur.m_mouseHighlight == Highlight.Simple)
 						{
-							chooseColor = cur.m_lineStyle.m_color.amvqe(ColorRD.FromArgb((int)cur.m_lineStyle.m_color.A, ColorRD.White), 50);
+							chooseColor = cur.m_lineStyle.m_color.CalculateGradient(ColorRD.FromArgb((int)cur.m_lineStyle.m_color.A, ColorRD.White), 50);
 						}
 						else if (cur.m_mouseHighlight == Highlight.Blink)
 						{
 							amwyx++;
-							chooseColor = cur.m_lineStyle.m_color.amvqe(amwyf, 50);
+							chooseColor = cur.m_lineStyle.m_color.CalculateGradient(amwyf, 50);
 						}
 
 						const float HALF = 0.5f;
@@ -466,10 +466,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 							ColorRD shpClrNeg = cur.m_pointStyle.m_clrShapeColorNeg;
 							ColorRD shpLineClrNeg = cur.m_pointStyle.m_clrShapeLineColorNeg;
 
-							cur.m_pointStyle.m_clrColor = cur.m_pointStyle.m_clrColor.amvqe(ColorRD.FromArgb((int)cur.m_pointStyle.m_clrColor.A, ColorRD.White), 50);
-							cur.m_pointStyle.m_clrFillColorNeg = cur.m_pointStyle.m_clrFillColorNeg.amvqe(ColorRD.FromArgb((int)cur.m_pointStyle.m_clrFillColorNeg.A, ColorRD.White), 50);
-							cur.m_pointStyle.m_clrLineColorNeg = cur.m_pointStyle.m_clrLineColorNeg.amvqe(ColorRD.FromArgb((int)cur.m_pointStyle.m_clrLineColorNeg.A, ColorRD.White), 50);
-							cur.m_pointStyle.m_clrShapeColorNeg = cur.m_pointStyle.m_clrShapeColorNeg.amvqe(ColorRD.FromArgb((int)cur.m_pointStyle.m_clrShapeColorNeg.A, ColorRD.White), 50);
+							cur.m_pointStyle.m_clrColor = cur.m_pointStyle.m_clrColor.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_clrColor.A, ColorRD.White), 50);
+							cur.m_pointStyle.m_clrFillColorNeg = cur.m_pointStyle.m_clrFillColorNeg.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_clrFillColorNeg.A, ColorRD.White), 50);
+							cur.m_pointStyle.m_clrLineColorNeg = cur.m_pointStyle.m_clrLineColorNeg.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_clrLineColorNeg.A, ColorRD.White), 50);
+							cur.m_pointStyle.m_clrShapeColorNeg = cur.m_pointStyle.m_clrShapeColorNeg.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_clrShapeColorNeg.A, ColorRD.White), 50);
 							cur.m_pointStyle.m_clrShapeLineColorNeg = ColorRD.Gray;
 
 

@@ -670,11 +670,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
                                     amwyx++;
-                                    xErrorLineStyle.m_color = xErrorLineStyle.m_color.amvqe(amwyf, 50d);
+                                    xErrorLineStyle.m_color = xErrorLineStyle.m_color.CalculateGradient(amwyf, 50d);
                                 }
                                 else
                                 {
-                                    xErrorLineStyle.m_color = xErrorLineStyle.m_color.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50d);
+                                    xErrorLineStyle.m_color = xErrorLineStyle.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50d);
                                 }
                             }
                             xErrorGeometries.Add(m_rdGDI.CreateLine(xErrorPoints, true, xErrorLineStyle, true));
@@ -720,11 +720,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
                                     amwyx++;
-                                    yErrorLineStyle.m_color = yErrorLineStyle.m_color.amvqe(amwyf, 50d);
+                                    yErrorLineStyle.m_color = yErrorLineStyle.m_color.CalculateGradient(amwyf, 50d);
                                 }
                                 else
                                 {
-                                    yErrorLineStyle.m_color = yErrorLineStyle.m_color.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50d);
+                                    yErrorLineStyle.m_color = yErrorLineStyle.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50d);
                                 }
                             }
                             yErrorGeometries.Add(m_rdGDI.CreateLine(yErrorPoints, true, yErrorLineStyle, true));

@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     _ = series.amzdr;
                     if (highlighted)
                     {
-                        series.amzdr.amvqe(ColorRD.Black, 50.0);
+                        series.amzdr.CalculateGradient(ColorRD.Black, 50.0);
                     }
 
                     // Stores the highlight state that was used for this draw.
@@ -270,9 +270,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Per-bar fills are changed for this draw only; the block
                                     // after drawing writes back the saved colours.
-                                    series.m_barRenderingData.amzoj[f].m_color = fillColor.amvqe(amwyf, 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor.amvqe(amwyf, 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint.amvqe(amwyf, 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_color = fillColor.CalculateGradient(amwyf, 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor.CalculateGradient(amwyf, 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint.CalculateGradient(amwyf, 50.0);
                                     series.m_barRenderingData.amzoj[f].m_enumGradientFillType = gradientType;
                                 }
                             }
@@ -280,9 +280,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 for (int f = 0; f < fillCount; f++)
                                 {
-                                    series.m_barRenderingData.amzoj[f].m_color = fillColor.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_color = fillColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
                                     series.m_barRenderingData.amzoj[f].m_enumGradientFillType = gradientType;
                                 }
                             }

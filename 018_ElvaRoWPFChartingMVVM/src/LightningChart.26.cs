@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         bool highlighted = barSeries.IsHighlighted();
                         if (highlighted)
-                            barSeries.amzdr.amvqe(ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+                            barSeries.amzdr.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
                         barSeries.amyys = highlighted;
                         // Each bar needs its own fill. Missing fills are appended as copies built
                         // from the series fill.
@@ -233,9 +233,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 for (int k = 0; k < fillCount; ++k)
                                 {
                                     // Blink blends every per-bar colour halfway toward amwyf.
-                                    barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.amvqe(amwyf, 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.amvqe(amwyf, 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.amvqe(amwyf, 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.CalculateGradient(amwyf, 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.CalculateGradient(amwyf, 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(amwyf, 50.0);
                                     barSeries.m_barRenderingData.amzoj[k].m_enumGradientFillType = gradientType;
                                 }
                             }
@@ -245,9 +245,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Simple highlight blends halfway toward the default highlight
                                     // colour.
-                                    barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.amvqe(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
+                                    barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amysl), 50.0);
                                     barSeries.m_barRenderingData.amzoj[k].m_enumGradientFillType = gradientType;
                                 }
                             }

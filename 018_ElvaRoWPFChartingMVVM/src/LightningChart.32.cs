@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Vertical line
                 LineStyle lineStyle = new LineStyle(null);
-                lineStyle.m_color = startColor.amvqe(endColor, percent);
+                lineStyle.m_color = startColor.CalculateGradient(endColor, percent);
                 lineStyle.m_enumAntiAliasing = wireframeLineStyle.m_enumAntiAliasing;
                 lineStyle.amyyx = wireframeLineStyle.amyyx;
                 lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Horizontal lines
                     LineStyle lineStyle2 = new LineStyle(null);
-                    lineStyle2.m_color = startColor.amvqe(endColor, segmentPercent);
+                    lineStyle2.m_color = startColor.CalculateGradient(endColor, segmentPercent);
                     lineStyle2.m_enumAntiAliasing = wireframeLineStyle.m_enumAntiAliasing;
                     lineStyle2.amyyx = wireframeLineStyle.amyyx;
                     lineStyle2.m_enumPattern = wireframeLineStyle.m_enumPattern;
@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         points[0] = new PointFloat(lineX, lineY);
                         points[1] = new PointFloat(lineX, lineY - stepY);
                         LineStyle lineStyle = new LineStyle(null);
-                        lineStyle.m_color = bottomColor.amvqe(topColor, percent);
+                        lineStyle.m_color = bottomColor.CalculateGradient(topColor, percent);
                         lineStyle.m_enumAntiAliasing = wireframeLineStyle.m_enumAntiAliasing;
                         lineStyle.amyyx = wireframeLineStyle.amyyx;
                         lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
@@ -767,7 +767,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     double rowPercent = 100.0 * lineIndex / lineCount;
 
-                    lineStyle2.m_color = bottomColor.amvqe(topColor, rowPercent);
+                    lineStyle2.m_color = bottomColor.CalculateGradient(topColor, rowPercent);
                     list.Add(m_rdGDI.CreateLine(points, polygon: true, lineStyle2, checkLineVisibility: false));
                     lineIndex += 1.0;
                 }

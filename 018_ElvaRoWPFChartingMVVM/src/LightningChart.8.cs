@@ -490,7 +490,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
         // A highlighted slice is blended 50 toward the highlight color, or toward the blink color
         // when blinking is on. amwyx advances once for each blinking slice drawn.
-        material.amwvw = material.amwvw.amvqe(colorRd, 50.0);
+        material.amwvw = material.amwvw.CalculateGradient(colorRd, 50.0);
       }
       else
         slice.amyys = false;

@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				points[0] = new PointFloat(x, lineY);
 				points[1] = new PointFloat(x + width, lineY);
 				LineStyle rowLineStyle = new LineStyle((IChartNode)null);
-				rowLineStyle.m_color = fromColor.amvqe(toColor, percent);
+				rowLineStyle.m_color = fromColor.CalculateGradient(toColor, percent);
 				rowLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
 				rowLineStyle.amyyx = lineStyle.amyyx;
 				rowLineStyle.m_enumPattern = lineStyle.m_enumPattern;
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					points[0] = new PointFloat(lineX, segmentY);
 					points[1] = new PointFloat(lineX, segmentY + stepY);
 					LineStyle segmentLineStyle = new LineStyle((IChartNode)null);
-					segmentLineStyle.m_color = fromColor.amvqe(toColor, segmentPercent);
+					segmentLineStyle.m_color = fromColor.CalculateGradient(toColor, segmentPercent);
 					segmentLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
 					segmentLineStyle.amyyx = lineStyle.amyyx;
 					segmentLineStyle.m_enumPattern = lineStyle.m_enumPattern;
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						points[0] = new PointFloat(segmentX, lineY);
 						points[1] = new PointFloat(segmentX + stepX, lineY);
 						LineStyle segmentLineStyle = new LineStyle((IChartNode)null);
-						segmentLineStyle.m_color = startColor.amvqe(endColor, percent);
+						segmentLineStyle.m_color = startColor.CalculateGradient(endColor, percent);
 						segmentLineStyle.m_enumAntiAliasing = lineStyle.m_enumAntiAliasing;
 						segmentLineStyle.amyyx = lineStyle.amyyx;
 						segmentLineStyle.m_enumPattern = lineStyle.m_enumPattern;
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					columnLineStyle.m_dWidth = lineStyle.m_dWidth;
 					columnLineStyle.m_iPatternScale = lineStyle.m_iPatternScale;
 					double columnPercent = (double)(100 * segment / segmentCount);
-					columnLineStyle.m_color = startColor.amvqe(endColor, columnPercent);
+					columnLineStyle.m_color = startColor.CalculateGradient(endColor, columnPercent);
 					shapes.Add(this.m_rdGDI.CreateLine(points, true, columnLineStyle, false));
 					columnLineStyle.Dispose();
 					segment++;
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						double percent = (double)(((dotY - bandStart) / bandHeight * 100f));
 						fromColor = LightningChart.ColorSpectrumArray[band];
 						toColor = LightningChart.ColorSpectrumArray[band + 1];
-						colors[index] = fromColor.amvqe(toColor, percent);
+						colors[index] = fromColor.CalculateGradient(toColor, percent);
 						points[index++] = new PointFloat(x + dotX + stepX / 2f, y + dotY + stepY / 2f);
 					}
 				}
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						double percent = (double)(((dotX - bandStart) / bandWidth * 100f));
 						fromColor = LightningChart.ColorSpectrumArray[band];
 						toColor = LightningChart.ColorSpectrumArray[band + 1];
-						colors[index] = fromColor.amvqe(toColor, percent);
+						colors[index] = fromColor.CalculateGradient(toColor, percent);
 						points[index++] = new PointFloat(x + dotX + stepX / 2f, y + dotY - stepY / 2f);
 					}
 				}
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// Example: rows 5 gives 0, 20, 40, 60 and 80 % from startColor to
 							// endColor, one value per row.
 							double percent = (double)(100 * line / rows);
-							currentColor = startColor.amvqe(endColor, percent);
+							currentColor = startColor.CalculateGradient(endColor, percent);
 							line++;
 						}
 						for (float dotX = 0f; dotX < width; dotX += stepX)
@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if (gradient)
 						{
 							double percent = (double)(100 * line / rows);
-							currentColor = startColor.amvqe(endColor, percent);
+							currentColor = startColor.CalculateGradient(endColor, percent);
 							line++;
 						}
 						for (float dotX = 0f; dotX < width; dotX += stepX)
@@ -627,7 +627,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (gradient)
 					{
 						double percent = 100 * line / columns;
-						currentColor = startColor.amvqe(endColor, percent);
+						currentColor = startColor.CalculateGradient(endColor, percent);
 						line++;
 					}
 					for (float dotY = 0f; dotY < height; dotY += stepY)

@@ -107,7 +107,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		if (title.m_mouseHighlight == Highlight.Blink)
 		{
 			amwyx++;
-			return title.m_color.amvqe(amwyf, 50.0);
+			return title.m_color.CalculateGradient(amwyf, 50.0);
 		}
 		// Inverting a colour near mid grey gives almost the same colour; (128, 128, 128) would
 		// become (127, 127, 127). So white is returned when all channels lie within 5 of red and

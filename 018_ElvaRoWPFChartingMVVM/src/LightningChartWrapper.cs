@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         bool highlightChanged = currentBarSeries.IsHighlighted();
                         _ = currentBarSeries.amzdr;
                         if (highlightChanged)
-                            currentBarSeries.amzdr.amvqe(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
+                            currentBarSeries.amzdr.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 
 
                         currentBarSeries.amyys = highlightChanged;
@@ -371,9 +371,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Every fill gets the blended series-level color, so per-fill
                                     // colors are replaced while the series is highlighted.
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_color = color.amvqe(amwyf, 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2.amvqe(amwyf, 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill.amvqe(amwyf, 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_color = color.CalculateGradient(amwyf, 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2.CalculateGradient(amwyf, 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill.CalculateGradient(amwyf, 50);
                                     currentBarSeries.m_barRenderingData.amzoj[j].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }
@@ -382,9 +382,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Simple highlight, by blending with the highlight color
                                 for (int j = 0; j < iFillCount; ++j)
                                 {
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_color = color.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill.amvqe(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_color = color.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
                                     currentBarSeries.m_barRenderingData.amzoj[j].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }

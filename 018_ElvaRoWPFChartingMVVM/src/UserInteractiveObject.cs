@@ -30,9 +30,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Both states start as Idle and are reset to Idle after deserialization.
         /// </summary>
         [NonSerialized]
-        internal InteractionState m_currentState;
+        internal InteractionState m_interactionState;
         [NonSerialized]
-        internal InteractionState m_lastState;
+        internal InteractionState m_enumPrevState;
 
         /// <summary>
         /// Holds the result of the last ProcessEvent call.
@@ -77,17 +77,17 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// and m_iMouseY.
         /// </summary>
         [NonSerialized]
-        internal int m_iSelectingMouseX;
+        internal int m_iMouseDownX;
         [NonSerialized]
-        internal int m_iSelectingMouseY;
+        internal int m_iMouseDownY;
         [NonSerialized]
-        internal int m_itemDragOffsetX;
+        internal int m_iMouseMoveOffsetFromDownX;
         [NonSerialized]
-        internal int m_itemDragOffsetY;
+        internal int m_iMouseMoveOffsetFromDownY;
         [NonSerialized]
-        internal int m_itemDragStartX;
+        internal int m_iDragStartItemPositionX;
         [NonSerialized]
-        internal int m_itemDragStartY;
+        internal int m_iDragStartItemPositionY;
 
         [NonSerialized]
         internal bool m_bMouseIsOver;
@@ -206,8 +206,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // The fields below are not serialized, and field initializers do not run on
             // deserialization, so the idle states and the NaN drag offsets are restored here.
-            m_currentState = InteractionState.Idle;
-            m_lastState = InteractionState.Idle;
+            m_interactionState = InteractionState.Idle;
+            m_enumPrevState = InteractionState.Idle;
             _itemDragOffsetX0 = float.NaN;
             _itemDragOffsetY0 = float.NaN;
         }
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             return false;
         }
 
-        internal static void ConvertIntPairToPx(ref int x, ref int y)
+        internal static void ConvertDIPsToPixels(ref int x, ref int y)
         {
             // The cast drops any fraction of the converted value, so a result of 13.75 becomes 13.
             x = (int)DpiHelper.DipToPx(x, true);
@@ -272,12 +272,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The state before this event is kept so that IsInteractionStateChanged and
             // InvokeEvent can detect transitions.
-            m_lastState = m_currentState;
+            m_enumPrevState = m_interactionState;
 
             // user interaction not allowed --> return
             if (!m_bUserInteraction)
             {
-                m_currentState = InteractionState.Idle;
+                m_interactionState = InteractionState.Idle;
                 return false;
             }
             // Read forces the pointer to count as over and ForceOff as outside; any other event
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         internal bool IsInteractionStateChanged()
         {
-            if (m_lastState != m_currentState)
+            if (m_enumPrevState != m_interactionState)
             {
                 // A highlighting item reports a change only while its highlight is not None, so a
                 // state change on an item that is not highlighted is not reported.
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Drag, resize and rotate count as a change on every event, even when the state is
             // unchanged, so each pointer move while dragging is passed on for handling.
-            return (m_currentState == InteractionState.Drag || m_currentState == InteractionState.Resize || m_currentState== InteractionState.Rotate);
+            return (m_interactionState == InteractionState.Drag || m_interactionState == InteractionState.Resize || m_interactionState== InteractionState.Rotate);
         }
 
         protected virtual void HandleOver()
@@ -344,23 +344,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The press position is recorded only on ButtonDown and is the origin for a
                     // later drag.
-                    m_iSelectingMouseX = m_iMouseX;
-                    m_iSelectingMouseY = m_iMouseY;
-                    m_currentState = InteractionState.Selecting;
+                    m_iMouseDownX = m_iMouseX;
+                    m_iMouseDownY = m_iMouseY;
+                    m_interactionState = InteractionState.Selecting;
                 }
                 else if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonClicked)
                 {
-                    m_currentState = InteractionState.Selected;
+                    m_interactionState = InteractionState.Selected;
                     m_bKeepCurrentState = true;
                 }
                 else if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
                 {
-                    m_currentState = InteractionState.Open;
+                    m_interactionState = InteractionState.Open;
                     m_bKeepCurrentState = true;
                 }
                 else if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonUp)
                 {
-                    m_currentState = InteractionState.Release;
+                    m_interactionState = InteractionState.Release;
                     m_bKeepCurrentState = true;
                 }
             }
@@ -368,23 +368,23 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonDown)
                 {
-                    m_iSelectingMouseX = m_iMouseX;
-                    m_iSelectingMouseY = m_iMouseY;
-                    m_currentState = InteractionState.ContextMenuSelecting;
+                    m_iMouseDownX = m_iMouseX;
+                    m_iMouseDownY = m_iMouseY;
+                    m_interactionState = InteractionState.ContextMenuSelecting;
                 }
                 else if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonClicked)
                 {
-                    m_currentState = InteractionState.ContextMenuSelected;
+                    m_interactionState = InteractionState.ContextMenuSelected;
                     m_bKeepCurrentState = true;
                 }
                 else if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
                 {
-                    m_currentState = InteractionState.ContextMenuOpen;
+                    m_interactionState = InteractionState.ContextMenuOpen;
                     m_bKeepCurrentState = true;
                 }
                 else if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonUp)
                 {
-                    m_currentState = InteractionState.ContextMenuRelease;
+                    m_interactionState = InteractionState.ContextMenuRelease;
                     m_bKeepCurrentState = true;
                 }
             }
@@ -392,39 +392,39 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonDown)
                 {
-                    m_iSelectingMouseX = m_iMouseX;
-                    m_iSelectingMouseY = m_iMouseY;
-                    m_currentState = InteractionState.OtherUserInteractiveDeviceButtonSelecting;
+                    m_iMouseDownX = m_iMouseX;
+                    m_iMouseDownY = m_iMouseY;
+                    m_interactionState = InteractionState.OtherUserInteractiveDeviceButtonSelecting;
                 }
                 else if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonClicked)
                 {
-                    m_currentState = InteractionState.OtherUserInteractiveDeviceButtonSelected;
+                    m_interactionState = InteractionState.OtherUserInteractiveDeviceButtonSelected;
                     m_bKeepCurrentState = true;
                 }
                 else if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
                 {
-                    m_currentState = InteractionState.OtherUserInteractiveDeviceButtonOpen;
+                    m_interactionState = InteractionState.OtherUserInteractiveDeviceButtonOpen;
                     m_bKeepCurrentState = true;
                 }
                 else if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonUp)
                 {
-                    m_currentState = InteractionState.OtherUserInteractiveDeviceButtonRelease;
+                    m_interactionState = InteractionState.OtherUserInteractiveDeviceButtonRelease;
                     m_bKeepCurrentState = true;
                 }
             }
             // Only Idle is promoted; Selected, Open or Release from an earlier event stays while
             // the pointer remains over the object with no button event.
-            if (m_currentState == InteractionState.Idle)
+            if (m_interactionState == InteractionState.Idle)
             {
-                m_currentState = InteractionState.IdleOver;
+                m_interactionState = InteractionState.IdleOver;
             }
             
             if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.Moved)
             {
                 // Only the primary Release is cleared here; the context menu and other button
                 // release states stay until another event changes them.
-                if (m_currentState == InteractionState.Release)
-                    m_currentState = InteractionState.IdleOver; // when no button is down, remove the state 'release'
+                if (m_interactionState == InteractionState.Release)
+                    m_interactionState = InteractionState.IdleOver; // when no button is down, remove the state 'release'
             }
         }
 
@@ -432,17 +432,17 @@ namespace ElvaRo.WPF.ChartingMVVM
         protected virtual void HandleNotOver()
         {
             // An active selecting or dragging state is kept until a button is pressed or released
-            if (!(m_currentState == InteractionState.Selecting || 
-                m_currentState == InteractionState.ContextMenuSelecting || 
-                m_currentState == InteractionState.OtherUserInteractiveDeviceButtonSelecting ||
-                m_currentState == InteractionState.Drag ||
-                m_currentState == InteractionState.Resize ||
-                m_currentState == InteractionState.Rotate) ||
+            if (!(m_interactionState == InteractionState.Selecting || 
+                m_interactionState == InteractionState.ContextMenuSelecting || 
+                m_interactionState == InteractionState.OtherUserInteractiveDeviceButtonSelecting ||
+                m_interactionState == InteractionState.Drag ||
+                m_interactionState == InteractionState.Resize ||
+                m_interactionState == InteractionState.Rotate) ||
                 (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonUp) || (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonDown))
             {
                 // Reached for any state that is not an active selection, drag, resize or rotate,
                 // and for every ButtonUp or ButtonDown off the object.
-                m_currentState = InteractionState.Idle;
+                m_interactionState = InteractionState.Idle;
 
                 // The keep flag is cleared only by button events; a plain move off the object
                 // leaves it set.
@@ -456,10 +456,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // The offset is the press position minus the current position. Pressed at (100, 50)
             // and now at (110, 45), the offset is (-10, 5) and the start is (100, 50).
-            m_itemDragOffsetX = m_iSelectingMouseX - m_iMouseX;
-            m_itemDragOffsetY = m_iSelectingMouseY - m_iMouseY;
-            m_itemDragStartX = m_iSelectingMouseX;
-            m_itemDragStartY = m_iSelectingMouseY;
+            m_iMouseMoveOffsetFromDownX = m_iMouseDownX - m_iMouseX;
+            m_iMouseMoveOffsetFromDownY = m_iMouseDownY - m_iMouseY;
+            m_iDragStartItemPositionX = m_iMouseDownX;
+            m_iDragStartItemPositionY = m_iMouseDownY;
         }
 
 
@@ -468,15 +468,15 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public virtual void SetProperCursor()
         {
-            if (m_currentState == InteractionState.Selecting)
+            if (m_interactionState == InteractionState.Selecting)
             {
                 SetChartCursor(MouseCursors.Hand);
             }
-            else if (m_currentState == InteractionState.IdleOver)
+            else if (m_interactionState == InteractionState.IdleOver)
             {
                 SetChartCursor(MouseCursors.Default);
             }
-            else if (m_currentState == InteractionState.Release)
+            else if (m_interactionState == InteractionState.Release)
             {
                 SetChartCursor(MouseCursors.Default);
             }
@@ -503,12 +503,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal override bool RaiseUserInteractiveDeviceEvent()
         {
             bool returnValue = false;
-            switch (m_currentState)
+            switch (m_interactionState)
             {
                 case InteractionState.IdleOver:
                     // MouseOverOn is raised only when coming from Idle; returning to IdleOver from
                     // Release or a click state raises nothing.
-                    if (m_lastState == InteractionState.Idle)
+                    if (m_enumPrevState == InteractionState.Idle)
                         returnValue = InvokeOverOnEvent();
                     break;
 
@@ -518,21 +518,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // MouseDown is raised only on the ButtonDown event that enters a selecting
                     // state; a further ButtonDown while already in any selecting state raises
                     // nothing.
-                    if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonDown && m_lastState != InteractionState.Selecting && m_lastState != InteractionState.ContextMenuSelecting && m_lastState != InteractionState.OtherUserInteractiveDeviceButtonSelecting)
+                    if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonDown && m_enumPrevState != InteractionState.Selecting && m_enumPrevState != InteractionState.ContextMenuSelecting && m_enumPrevState != InteractionState.OtherUserInteractiveDeviceButtonSelecting)
                         returnValue = InvokeButtonDownEvent();
                     break;
 
                 case InteractionState.Release:
                 case InteractionState.ContextMenuRelease:
                 case InteractionState.OtherUserInteractiveDeviceButtonRelease:
-                    if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonUp && m_lastState != InteractionState.Release && m_lastState != InteractionState.ContextMenuRelease && m_lastState != InteractionState.OtherUserInteractiveDeviceButtonRelease)
+                    if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonUp && m_enumPrevState != InteractionState.Release && m_enumPrevState != InteractionState.ContextMenuRelease && m_enumPrevState != InteractionState.OtherUserInteractiveDeviceButtonRelease)
                         returnValue = InvokeButtonUpEvent();
                     break;
 
                 case InteractionState.Selected:
                 case InteractionState.ContextMenuSelected:
                 case InteractionState.OtherUserInteractiveDeviceButtonSelected:
-                    if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonClicked && m_lastState != InteractionState.Selected && m_lastState != InteractionState.ContextMenuSelected && m_lastState != InteractionState.OtherUserInteractiveDeviceButtonSelected)
+                    if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonClicked && m_enumPrevState != InteractionState.Selected && m_enumPrevState != InteractionState.ContextMenuSelected && m_enumPrevState != InteractionState.OtherUserInteractiveDeviceButtonSelected)
                         returnValue = InvokeButtonClickEvent();
                     break;
 
@@ -545,11 +545,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         returnValue = InvokeButtonDoubleClickEvent();
                     break;
             }
-            if (returnValue == false && m_currentState == InteractionState.Idle)
+            if (returnValue == false && m_interactionState == InteractionState.Idle)
             {
                 // MouseOverOff is raised when the pointer leaves any non-idle state and no other
                 // event was raised for this pass.
-                if ((m_lastState != InteractionState.Idle) || (m_bKeepCurrentState && m_lastState != m_currentState))
+                if ((m_enumPrevState != InteractionState.Idle) || (m_bKeepCurrentState && m_enumPrevState != m_interactionState))
                     returnValue = InvokeOverOffEvent();
             }
             return returnValue;

@@ -169,9 +169,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 var targetY = natwb.udaui(m_pnTargetAxisValues.m_dY, view3D.m_dimensions.m_dHeight);
                 var targetZ = natwc.udaui(m_pnTargetAxisValues.m_dZ, view3D.m_dimensions.m_dDepth);
                 var targetPoint = new SharpDX.Vector3(targetX, targetY, targetZ);
-                view3D.ysdal();
+                view3D.CalcCameraProjectionScaling();
                 var ray = view3D.kisow(new SharpDX.Vector2(x, y));
-                view3D.ysdal();
+                view3D.CalcCameraProjectionScaling();
                 m_dragDirection = new SharpDX.Vector3(ray.Direction.X, ray.Direction.Y, ray.Direction.Z);
                 var distance = SharpDX.Vector3.Distance(targetPoint, view3D.m_camera.nvjor);
                 m_dragDirection.Normalize();

@@ -725,9 +725,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// measured yet, and OnDeserialized resets it to force a new measurement.
 			if (m_rectLabelMeasure.Height == 0f)
 			{
-				if (m_labelsFont != null && m_Chart.m_rd != null && m_Chart.oapfv != null)
+				if (m_labelsFont != null && m_Chart.m_rd != null && m_Chart.lmtgt != null)
 				{
-					m_rectLabelMeasure = m_Chart.oapfv(tcxcn.ljpln(50070), m_labelsFont);
+					m_rectLabelMeasure = m_Chart.lmtgt(tcxcn.ljpln(50070), m_labelsFont);
 				}
 				else
 				{
@@ -772,7 +772,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		internal void UpdateLabelHeight()
 		{
-			m_iLabelHeight = (int)m_Chart.oapfv(tcxcn.ljpln(50068), m_labelsFont).Height;
+			m_iLabelHeight = (int)m_Chart.lmtgt(tcxcn.ljpln(50068), m_labelsFont).Height;
 		}
 
         internal void PosAngularTicks(bool forceAngle = false)
@@ -1229,9 +1229,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					CreateLabelsFont();
 				}
-				if (m_Parent != null && m_Chart.oapfv != null)
+				if (m_Parent != null && m_Chart.lmtgt != null)
 				{
-					m_iLabelHeight = (int) m_Chart.oapfv(ElvaRo.WinForms.Charting.Axes.AxisRoundBase.csLabelsTestString, m_labelsFont).Height;
+					m_iLabelHeight = (int) m_Chart.lmtgt(ElvaRo.WinForms.Charting.Axes.AxisRoundBase.csLabelsTestString, m_labelsFont).Height;
 				}
 				ExecPropertyChanged(this, this, 0x00000400, "");
 			}
@@ -1271,7 +1271,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			double circumference = 1;
 
 			SharedFont labelsFont = m_labelsFont;
-			RectangleRD textRect = m_Chart.oapfv(tcxcn.ljpln(50063), labelsFont);
+			RectangleRD textRect = m_Chart.lmtgt(tcxcn.ljpln(50063), labelsFont);
 			m_rectLabelMeasure = textRect;
 
 			if (m_tickMarkLocation == RoundGridTickmarkLocation.Inside)
@@ -1512,7 +1512,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 							
 						}
 
-						RectangleRD textRectSingle = m_Chart.oapfv(strLabel, labelsFont);
+						RectangleRD textRectSingle = m_Chart.lmtgt(strLabel, labelsFont);
 						ElvaRo.RenderingDefinitions.SizeFloat textSize = textRectSingle.Size;
 						// These bounds are taken around pt while pt is still at its default value,
 						// before the label position is set. Only their size matters for the clamp

@@ -561,11 +561,11 @@ namespace ElvaRo.WinForms.Charting.Axes
             // Both branches make the same call; the DIP choice has no effect here.
             if (useDip)
             {
-                bounds = m_Chart.oapfv.Invoke(text, nvksc);
+                bounds = m_Chart.lmtgt.Invoke(text, nvksc);
             }
             else
             {
-                bounds = m_Chart.oapfv.Invoke(text, nvksc);
+                bounds = m_Chart.lmtgt.Invoke(text, nvksc);
             }
             return (int)Math.Ceiling((double)tcxam.hqdak(bounds, m_dLabelsAngle, direction));
         }
@@ -1683,8 +1683,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 AxisX axisX = new AxisX(null);
                                 axisX.m_dMinimum = barMin;
                                 axisX.m_dMaximum = barMax;
-                                barMin -= m_Chart.m_viewXY.GetDistance(axisX, leftExtent, 0, -1, -1.0);
-                                barMax += m_Chart.m_viewXY.GetDistance(axisX, rightExtent, 0, -1, -1.0);
+                                barMin -= m_Chart.m_viewXY.ValueCoordTransformationByLength(axisX, leftExtent, 0, -1, -1.0);
+                                barMax += m_Chart.m_viewXY.ValueCoordTransformationByLength(axisX, rightExtent, 0, -1, -1.0);
                                 axisX.Dispose();
                             }
                         }
@@ -2971,7 +2971,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
                 m_measureInfo.vumtb.wpasd = m_strLabelsTimeFormat;
                 area.oqoiv = GetDivLabelValuesByDivSpacing(m_dMinimum, m_dMaximum, 0, (int)area.oqoit.Width);
-                GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, m_Chart.oapfv, (int)area.oqoit.Width, true);
+                GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, m_Chart.lmtgt, (int)area.oqoit.Width, true);
                 // The pixel scale uses the width minus one pixel, like the value-to-coordinate
                 // conversions.
                 m_measureInfo.vumtb.wpasf = (width - 1 - marginLeft - marginRight) / range;
@@ -2989,7 +2989,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     splitArea.oqoiv = GetDivLabelValuesByDivSpacing(splitArea.oqoio, splitArea.oqoip, 1, (int)splitArea.oqoit.Width);
                     m_clientSize = -1f;
                     m_fCachedExtent = -1f;
-                    GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, m_Chart.oapfv, (int)area.oqoit.Width, false);
+                    GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), area.oqoio, area.oqoip, m_Chart.lmtgt, (int)area.oqoit.Width, false);
                     m_measureInfo.vumtc.wpasc = m_measureInfo.vumtb.wpasc;
                     m_measureInfo.vumtc.wpasd = m_measureInfo.vumtb.wpasd;
                     m_measureInfo.vumtc.wpasf = m_measureInfo.vumtb.wpasf;
@@ -3086,7 +3086,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     widestArea.oqoiv = GetDivLabelValuesByDivSpacing(widestArea.oqoio, widestArea.oqoip, 0, (int)widestArea.oqoit.Width);
                     m_clientSize = -1f;
                     m_fCachedExtent = -1f;
-                    GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), widestArea.oqoio, widestArea.oqoip, m_Chart.oapfv, (int)widestArea.oqoit.Width, true);
+                    GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), widestArea.oqoio, widestArea.oqoip, m_Chart.lmtgt, (int)widestArea.oqoit.Width, true);
                 }
                 foreach (Lcal otherArea in m_measureInfo.vumsz)
                 {
@@ -3095,7 +3095,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         m_clientSize = -1f;
                         m_fCachedExtent = -1f;
-                        GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), otherArea.oqoio, otherArea.oqoip, m_Chart.oapfv, (int)otherArea.oqoit.Width, false);
+                        GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), otherArea.oqoio, otherArea.oqoip, m_Chart.lmtgt, (int)otherArea.oqoit.Width, false);
                         if (!m_bCustomTicksEnabled)
                         {
                             otherArea.oqoiv = GetDivLabelValuesByDivSpacing(otherArea.oqoio, otherArea.oqoip, 0, (int)otherArea.oqoit.Width);
@@ -3129,7 +3129,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 m_clientSize = -1f;
                 m_fCachedExtent = -1f;
-                GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_Chart.oapfv, (int)singleArea.oqoit.Width, true);
+                GetClientSize(m_Chart.m_viewXY.m_axisLayout, m_Chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_Chart.lmtgt, (int)singleArea.oqoit.Width, true);
                 m_measureInfo.vumsz.Add(singleArea);
             }
             if (extraScaleBreaks != null)
@@ -3590,7 +3590,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 GetAreasForYLabelsAndXTicksForBrokenAxis(m_dMinimum, m_dMaximum, out extraScaleBreaks, out visibleRange, out gapsTotal);
                 ExtensionsClass.DisposeAllAndClear(extraScaleBreaks);
                 // The value per pixel excludes the break gaps from the width.
-                nvkuv = view.GetDistance(this, 100, 100, (int)(m_Chart.ylcyv - gaps), visibleRange) / 100.0;
+                nvkuv = view.ValueCoordTransformationByLength(this, 100, 100, (int)(m_Chart.ylcyv - gaps), visibleRange) / 100.0;
                 deltaValue = nvkuv * delta;
                 bool beginAdjusted = false;
                 if (beginBreak != null)
@@ -3723,7 +3723,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else
             {
-                nvkuv = view.GetDistance(this, 100, 100, m_Chart.lmtct - 1 - m_Chart.lmtkp - m_Chart.lmtkr, -1.0) / 100.0;
+                nvkuv = view.ValueCoordTransformationByLength(this, 100, 100, m_Chart.lmtct - 1 - m_Chart.lmtkp - m_Chart.lmtkr, -1.0) / 100.0;
                 deltaValue = nvkuv * delta;
             }
             if (beginBreak == null && endBreak == null)

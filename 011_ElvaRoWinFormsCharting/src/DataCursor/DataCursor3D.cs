@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             m_view3D.ResetLighting();
 
             renderingEngine.SetFlatShading(m_view3D.m_bUseFlatShading);
-            renderingEngine.SetViewMatrix(m_view3D.m_camera.m_matView);
+            renderingEngine.SetViewMatrix(m_view3D.m_camera.matView);
             renderingEngine.SetSceneMatrix(true);
             renderingEngine.SetEffectParam(EffectParam.RasterizerCull, Cull.None);
 
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             if (forHdrColor)
             {
                 List<Polygon3DcontourData> matrixes = LightningChart.GetTransforms(m_view3D);
-                renderingEngine.BindBasicEffectConstantBufferMatrixData(matrixes, m_view3D.m_camera.m_vecPosition);
+                renderingEngine.BindBasicEffectConstantBufferMatrixData(matrixes, m_view3D.m_camera.relativeViewPos);
             }
 
             m_Chart.ForceDefaultBindings(!forHdrColor);
@@ -350,8 +350,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             if (renderingEngine.HasValidEffectGenericParams())
             {
                 renderingEngine.SetInterfaceId( Strings.csLSE_INTERFACE_ID_BASIC_EFFECT_DLL);
-                renderingEngine.SetEffectVariable( Strings.csLA_VIEW, m_view3D.m_camera.m_matView);
-                renderingEngine.SetEffectVariable( Strings.csLA_PROJ, m_view3D.m_camera.m_vecPosition);
+                renderingEngine.SetEffectVariable( Strings.csLA_VIEW, m_view3D.m_camera.matView);
+                renderingEngine.SetEffectVariable( Strings.csLA_PROJ, m_view3D.m_camera.relativeViewPos);
                 renderingEngine.SetEffectVariable( Strings.csLA_SELECTION_STATE, 0);
                 renderingEngine.SetEffectVariable( Strings.csLA_VISIBLE_FACE, 0);
                 renderingEngine.SetEffectVariable( Strings.csLA_INDIVIDUAL_COLOR, ExportUtilities.ColorToRawColor4(childColor));
@@ -458,7 +458,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             List<IDataCursor<PointDouble3D>> dataCursorListTies = new List<IDataCursor<PointDouble3D>>(10);
 
             float fCameraToTargetDistance = float.MaxValue;
-            Vector3 vecCameraPosition = m_view3D.m_camera.m_vecPosition;
+            Vector3 vecCameraPosition = m_view3D.m_camera.relativeViewPos;
 
             foreach (IDataCursor<PointDouble3D> node in dataCursorList)
             {

@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
 
             if (m_bLineVisible)
             {
-                m_polylineMainIDs = m_Chart.m_rd.CreatePolyLine(coords, false, (float)m_lineStyle.m_dWidth + lineHighlightOffset, (LinePatternRD)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (LineAntialiasRD)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_colorRD.ColorToInt32(), m_lineStyle.m_iAlphaLevel, true, false);
+                m_polylineMainIDs = m_Chart.m_rd.CreatePolyLine(coords, false, (float)m_lineStyle.m_dWidth + lineHighlightOffset, (LinePatternRD)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (LineAntialiasRD)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ColorToInt32(), m_lineStyle.m_iAlphaLevel, true, false);
             }
 
             #endregion //LineStyle

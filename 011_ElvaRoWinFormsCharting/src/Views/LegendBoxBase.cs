@@ -1293,7 +1293,7 @@ namespace ElvaRo.WinForms.Charting.Views
             m_bDraggedByUser = true;
             if (global::tcwxo.ErrorOccuredCheckSkipMany(m_Chart, false))
             {
-                AxisX axisX = natkp;
+                AxisX axisX = m_axisX;
                 AxisY axisY = nvjga;
                 if (m_Chart.m_chartType == ActiveView.ViewXY)
                 {

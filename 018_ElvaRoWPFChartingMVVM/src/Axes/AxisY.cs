@@ -1920,7 +1920,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <returns>Y-coordinate value.</returns>
 		public float ValueToCoord(double value, bool useDIP = true)
 		{
-			float px = ValueToCoordPx(value);
+			float px = ValueToCoordNonDPI(value);
 			return useDIP ? global::ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.PxToDip(px, true) : px;
 		} // ValueToCoord
 
@@ -1936,7 +1936,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// Floor(x + 0.5) rounds halves upward: 2.5 gives 3 and -2.5 gives -2, unlike
 			// Math.Round's default half-to-even.
-			return (float)(global::System.Math.Floor(ValueToCoordPx(value) + 0.5));
+			return (float)(global::System.Math.Floor(ValueToCoordNonDPI(value) + 0.5));
 		} // ValueToCoordRounded
 
 		/// <summary>
@@ -1945,7 +1945,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// </summary>
 		/// <param name="value">Value along axis.</param>
 		/// <returns>Y-coordinate value.</returns>
-		internal float ValueToCoordPx(double value)
+		internal float ValueToCoordNonDPI(double value)
 		{
 			//some error occured
 			if (m_ownerView == null || m_ownerView.m_drawRoundGsdi == null)
@@ -1956,7 +1956,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			float segmentTop, segmentHeight;
 			GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 			return ValueToCoordInternal(value, segmentTop, segmentHeight);
-		} // ValueToCoordPx
+		} // ValueToCoordNonDPI
 
 		/// <summary>
 		/// Converts value array on axis to Y-coordinate value array.
@@ -2464,11 +2464,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					bool allowed = false;
 					if (tickStrings.Count > 0)
 					{
-						float firstTickY = ValueToCoordPx(ticks[0]);
+						float firstTickY = ValueToCoordNonDPI(ticks[0]);
 						// allowed is true when the first tick lies within one label height of the
 						// minimum's pixel row. Only otherwise, and only when nearby major ticks
 						// are not preferred, is the minimum's own label measured.
-						allowed = this.ValueToCoordPx(m_dMinimum) - maxLabelHeight <= firstTickY;
+						allowed = this.ValueToCoordNonDPI(m_dMinimum) - maxLabelHeight <= firstTickY;
 					}
 
 					// if labels should be positioned over major ticks then use the colliding labels
@@ -2494,11 +2494,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					allowed = false;
 					if (tickStrings.Count > 0)
 					{
-						float lastTickY = ValueToCoordPx(ticks[ticks.Length - 1]);
+						float lastTickY = ValueToCoordNonDPI(ticks[ticks.Length - 1]);
 						// allowed is true when the last tick lies within one label height of the
 						// maximum's pixel row. Only otherwise, and only when nearby major ticks
 						// are not preferred, is the maximum's own label measured.
-						allowed = this.ValueToCoordPx(m_dMaximum) + maxLabelHeight >= lastTickY;
+						allowed = this.ValueToCoordNonDPI(m_dMaximum) + maxLabelHeight >= lastTickY;
 					}
 
 					// if labels should be positioned over major ticks then use the colliding labels
@@ -2690,7 +2690,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				this.anfmg();
 
 				float dCalcAxisCoord1 =
-					ValueToCoordPx(m_dStoredMin);
+					ValueToCoordNonDPI(m_dStoredMin);
 
 				#endregion
 

@@ -65,9 +65,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			m_font = DefaultFonts.Create(FontUsage.AxisXTitle);
 			m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
 
-			// The shadow colour is derived from black with alpha 200 through amvqe and amwjl.
+			// The shadow colour is derived from black with alpha 200 through CalculateGradient and amwjl.
 			// amypp stores it in both m_shadow.m_colorUI and m_shadow.amvlw.
-			ChartTools.SetColor(ref m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color.amvqe(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
+			ChartTools.SetColor(ref m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color.CalculateGradient(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
 			m_shadow.m_style = TextShadowStyle.DropShadow;
 			// The offset fields are set directly here, and amymx is called later after the other
 			// shadow values have been pushed.

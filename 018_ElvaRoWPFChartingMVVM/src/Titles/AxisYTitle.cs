@@ -59,8 +59,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 			m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
 
 			// This is the same shadow colour derivation as the X title: black with alpha 200,
-			// passed through amvqe with 90.
-			ChartTools.SetColor(ref m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color.amvqe(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
+			// passed through CalculateGradient with 90.
+			ChartTools.SetColor(ref m_shadow.m_colorUI, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color.CalculateGradient(RenderingDefinitions.ColorRD.FromArgb(200, 0, 0, 0), 90)), ref m_shadow.m_color);
 			m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_shadow.m_offset.m_iX = 1;
 			m_shadow.m_offset.m_iY = 1;

@@ -1,20 +1,13 @@
-// TitleBase: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/TitleBase.cs (the 015_ElvaRo flavour's copy); 017 and 018 hold none.
-// Adapted to this flavour: namespace ElvaRo.WPF.ChartingMVVM, and the base-class members under the names that 017/018 use (anglb).
-// TitleBase: joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/TitleBase.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none.
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/TitleBase.cs (this flavour holds no copy), adapted to ElvaRo.WPF.ChartingMVVM.
-// TitleBase: joined from 011_ElvaRoWinFormsCharting/src/Titles/TitleBase.cs (the 011_ElvaRoWinFormsCharting flavour's copy); 015 and 023 hold none.
+// TitleBase: copied from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/TitleBase.cs (the WPF flavour's copy, joined there from
+// 016_ElvaRo's bindable TitleBase), adapted to ElvaRo.WPF.ChartingMVVM and this flavour's ChartNode names (SetSubNodeOwners,
+// InvalidateChart); 016's SetItemDragStartPosition override kept, as this flavour's UserInteractiveObject declares it.
 using System;
-using System.Drawing;
-using System.Drawing.Drawing2D;
-using System.Drawing.Imaging;
-using System.Drawing.Text;
-using System.Runtime.Serialization;
-using System.Windows.Forms;
 using System.ComponentModel;
+using System.Runtime.Serialization;
+using System.Windows;
+using System.Windows.Media;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.WPF.ChartingMVVM.Views;
-using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 
 namespace ElvaRo.WPF.ChartingMVVM.Titles
@@ -27,23 +20,41 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
     [TypeConverter(typeof(GeneralTypeConverter))]
     public abstract class TitleBase : DraggableObject
     {
+        #region Dependency properties
+        /// <summary> Title text dependency property. </summary>
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TitleBase), new PropertyMetadata("", OnTextChanged));
+        /// <summary> Title color dependency property. </summary>
+        public static readonly DependencyProperty ColorProperty = DependencyProperty.Register("Color", typeof(Color), typeof(TitleBase), new PropertyMetadata(Colors.White, OnColorChanged));
+        /// <summary> Rotation angle dependency property. </summary>
+        public static readonly DependencyProperty AngleProperty = DependencyProperty.Register("Angle", typeof(double), typeof(TitleBase), new PropertyMetadata(0.0, OnAngleChanged));
+        /// <summary> Font dependency property. </summary>
+        public static readonly DependencyProperty FontProperty = DependencyProperty.Register("Font", typeof(WpfFont), typeof(TitleBase), new PropertyMetadata(null, OnFontChanged));
+        /// <summary> Visibility dependency property. </summary>
+        public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register("Visible", typeof(bool), typeof(TitleBase), new PropertyMetadata(true, OnVisibleChanged));
+        /// <summary> Shadow dependency property. </summary>
+        public static readonly DependencyProperty ShadowProperty = DependencyProperty.Register("Shadow", typeof(TextShadow), typeof(TitleBase), new PropertyMetadata(null, OnShadowChanged));
+        #endregion
+
         /// <summary>
         /// Title rectangle, recalculated for each graphics context.
         /// </summary>
         [NonSerialized] internal RectangleRD m_rectDraw = RectangleRD.Empty;
         /// <summary>
-        /// Title rectangle, recalculated for each graphics context.
-        /// Same as m_rectDraw but as a serializable rectangle.
+        /// Title rectangle of the last Direct3D pass; the chart restores m_rectDraw from it.
+        /// </summary>
+        [NonSerialized] internal RectangleRD m_rectDrawDX = RectangleRD.Empty;
+        /// <summary>
+        /// Title rectangle as a serializable rectangle (DrawRectangle), updated by UpdateDrawRectWPF.
         /// </summary>
         internal RectangleXY m_rectDrawUI;
         /// <summary>
-        /// Title color, from base colors.
+        /// Title color, rendering form.
         /// </summary>
-        [NonSerialized] internal ColorRD m_color = DefaultColors.Title.hqdsx();
+        [NonSerialized] internal ColorRD m_color = ColorRD.White;
         /// <summary>
         /// Title color.
         /// </summary>
-        internal System.Windows.Media.Color m_colorUI;
+        internal Color m_colorUI = Colors.White;
         /// <summary>
         /// Text to display.
         /// </summary>
@@ -62,41 +73,44 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// </summary>
         [NonSerialized] internal float m_fCachedSize = -1;
         /// <summary>
-        /// Font, from base ones.
+        /// Measured title size that the chart lays the title out with; -1 when it must be measured again.
         /// </summary>
-        [NonSerialized] internal FontRD m_font;
+        [NonSerialized] internal float m_fAxisTitleSize = -1;
         /// <summary>
-        /// Not serialized; OnDeserialized rebuilds it from m_rectDrawUI.
+        /// Size increment that a top-aligned X-axis title is moved up by.
         /// </summary>
-        [NonSerialized] internal RectangleRD m_rectPlacement = RectangleRD.Empty;
+        [NonSerialized] internal float m_fAxisTitleSizeInc;
+        /// <summary>
+        /// Font, rendering form.
+        /// </summary>
+        [NonSerialized] internal SharedFont m_font;
         /// <summary>
         /// Font.
         /// </summary>
-        internal Font m_fontRef;
+        internal WpfFont m_fontRef;
         /// <summary>
-        /// Cached text rectangle.
+        /// Cached measured text rectangle; empty when it must be measured again.
         /// </summary>
-        [NonSerialized] internal RectangleRD m_rectText = RectangleRD.Empty;
+        [NonSerialized] internal RectangleRD m_rectTextMeasured = RectangleRD.Empty;
         /// <summary>
         /// CreateFont derives the default font from this usage, so a null Font assignment falls
         /// back to the font for this usage.
         /// </summary>
-        internal ComponentFont m_fontUsage = ComponentFont.Default;
+        internal FontUsage m_fontUsage = FontUsage.Default;
+
         /// <summary>
         /// Dummy constructor.
         /// </summary>
-        public TitleBase() : this(null, ComponentFont.Default) { }
+        public TitleBase() : this(null, FontUsage.Default) { }
         /// <summary>
         /// Dummy constructor.
         /// </summary>
-        public TitleBase(IChartNode owner) : this(owner, ComponentFont.Default) { }
+        public TitleBase(IChartNode owner) : this(owner, FontUsage.Default) { }
         /// <summary>
         /// Constructor.
         /// </summary>
-        internal TitleBase(IChartNode owner, ComponentFont fontUsage) : base(owner)
+        internal TitleBase(IChartNode owner, FontUsage fontUsage) : base(owner)
         {
-            this.m_colorUI = m_color.hqdsy();
-            this.m_rectDrawUI = ChartTools.cyjfh(m_rectDraw);
             // Must be assigned before m_construct, because CreateFont reads it.
             m_fontUsage = fontUsage;
             m_construct();
@@ -106,12 +120,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// </summary>
         private void m_construct()
         {
-            this.CreateShadow();
+            CreateShadow();
             CreateFont();
-            // Refresh the serializable copies so they match m_rectDraw and m_color as they stand
-            // after construction.
-            this.m_rectDrawUI = ChartTools.cyjfh(m_rectDraw);
-            this.m_colorUI = m_color.hqdsy();
+            m_colorUI = m_color.ToPlatColor();
+            UpdateDrawRectWPF();
+            SetCurrentValue(ColorProperty, m_colorUI);
         }
         /// <summary>
         /// Creates title shadow object.
@@ -125,20 +138,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 m_shadow.Dispose();
             }
             m_shadow = new TextShadow(this);
+            SetCurrentValue(ShadowProperty, m_shadow);
         }
         /// <summary>
         /// Creates title label font.
         /// </summary>
         protected virtual void CreateFont()
         {
-            m_ioCreateFont(m_fontUsage.bnqlm());
+            m_ioCreateFont(DefaultFonts.Create(m_fontUsage));
         }
         /// <summary>
         /// Initialize with specified font.
         /// </summary>
-        internal void m_ioCreateFont(FontRD newFont)
+        internal void m_ioCreateFont(SharedFont newFont)
         {
-            // The title owns the Font in m_fontRef; the old one is disposed before a new one is
+            // The title owns the font in m_fontRef; the old one is disposed before a new one is
             // derived from newFont.
             if (m_fontRef != null)
             {
@@ -146,15 +160,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                 m_fontRef = null;
             }
             m_font = newFont;
-            m_fontRef = m_font.hqdst(this);
+            m_fontRef = m_font.ToPlatFont(this);
+            SetCurrentValue(FontProperty, m_fontRef);
         }
         /// <summary>
         /// Sets the given color to member objects.
         /// </summary>
-        private void m_ioSetColor(System.Windows.Media.Color newColor)
+        private void m_ioSetColor(Color newColor)
         {
-            this.m_colorUI = newColor;
-            m_color = m_colorUI.hqdsx();
+            m_colorUI = newColor;
+            m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
+        }
+        /// <summary>
+        /// Copies the draw rectangle to the serializable one that DrawRectangle returns.
+        /// </summary>
+        internal void UpdateDrawRectWPF()
+        {
+            m_rectDrawUI = new RectangleXY((int)m_rectDraw.Left, (int)m_rectDraw.Top, (int)m_rectDraw.Width, (int)m_rectDraw.Height);
         }
         #region IDisposable
         /// <summary>
@@ -163,10 +185,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            // Disposing unmanaged resources
             if (disposing)
             {
-                // Managed
                 if (m_fontRef != null)
                 {
                     m_fontRef.Dispose();
@@ -176,7 +196,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                     m_shadow.Dispose();
                 }
             }
-            // Unmanaged or common - always disposed
             m_fontRef = null;
             m_font = null;
             m_shadow = null;
@@ -184,40 +203,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         }
         #endregion
         /// <summary>
-        /// Setter for member. Manages disposition if required.
-        /// </summary>
-        private void m_ioSetShadow(TextShadow newShadow)
-        {
-            // Re-assigning the current shadow keeps it from being disposed. A null value is
-            // replaced by a new default shadow, so m_shadow is not left null here.
-            if (m_shadow != newShadow && m_shadow != null)
-            {
-                m_shadow.Dispose();
-            }
-            m_shadow = newShadow;
-            if (m_shadow != null)
-            {
-                m_shadow.ysrit(this);
-            }
-            else
-            {
-                CreateShadow();
-            }
-        }
-        /// <summary>
         /// Method is called after deserialization.
         /// </summary>
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
             // Rebuilds the non-serialized state from serialized fields: cached sizes are reset for
-            // recalculation, the font is derived from m_fontRef and both rectangles from
-            // m_rectDrawUI.
+            // recalculation, the font is derived from m_fontRef and the rectangle from m_rectDrawUI.
             m_fCachedSize = -1.0f;
-            m_rectPlacement = ChartTools.cyjfi(m_rectDrawUI);
-            m_rectText = RectangleRD.Empty;
-            m_font = m_fontRef.hqdsr();
-            m_rectDraw = ChartTools.cyjfi(m_rectDrawUI);
+            m_rectTextMeasured = RectangleRD.Empty;
+            m_font = m_fontRef.ToSharedFont();
+            m_rectDraw = new RectangleRD(m_rectDrawUI.X, m_rectDrawUI.Y, m_rectDrawUI.Width, m_rectDrawUI.Height);
             // Passing the stored color back restores m_color, which is not serialized.
             m_ioSetColor(m_colorUI);
         }
@@ -230,32 +226,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         /// <returns>True if point is over object, false if not.</returns>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            // Update coordinates as DIP - device independent pixels (96dpi)?
-            if (useDIP) UserInteractiveObject.eimbi(ref x, ref y);
+            if (useDIP) UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             // For a rotated title the point is rotated by the angle around the centre of
-            // m_rectDraw, so the axis-aligned test below applies to the rotated text. An angle of
-            // 0 skips this.
+            // m_rectDraw, so the axis-aligned test below applies to the rotated text.
             if (m_dAngle != 0)
             {
-                // Adjust coordinates by rotating the point -angle.
                 float cx = (m_rectDraw.Left + m_rectDraw.Right) / 2;
                 float cy = (m_rectDraw.Top + m_rectDraw.Bottom) / 2;
-                // Move origin to the center of the text.
-                PointFloat center = new PointFloat(x - cx, y - cy);
-                // Rotate the origin by -Angle
-                PointFloat rotated = MathRoutines.kjldk(center, MathRoutines.DegreesAsRadians(m_dAngle));
-                // Restore the rotated origin (point) back
+                PointFloat rotated = MathRoutines.Rotate(new PointFloat(x - cx, y - cy), MathRoutines.DegreesAsRadians(m_dAngle));
                 x = (int)(rotated.X + cx);
                 y = (int)(rotated.Y + cy);
             }
-
             // An empty draw rectangle, as before drawing or after FreeDrawData, never counts as a
             // hit. Points on the edges count as inside.
-            if (m_rectDraw != RectangleRD.Empty && m_rectDraw.Left <= x && x <= m_rectDraw.Right && m_rectDraw.Top <= y && y <= m_rectDraw.Bottom)
-            {
-                return true;
-            }
-            return false;
+            return m_rectDraw != RectangleRD.Empty && m_rectDraw.Left <= x && x <= m_rectDraw.Right && m_rectDraw.Top <= y && y <= m_rectDraw.Bottom;
         }
         /// <summary>
         /// Sets start position for moving the item as current mouse position.
@@ -267,32 +251,30 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // start position is kept.
             if (m_rectDraw != RectangleRD.Empty)
             {
-                nvjfm = (int)m_rectDraw.Left;
-                nvjfn = (int)(m_rectDraw.Top + m_rectDraw.Height / 2);
+                m_iDragStartItemPositionX = (int)m_rectDraw.Left;
+                m_iDragStartItemPositionY = (int)(m_rectDraw.Top + m_rectDraw.Height / 2);
             }
-            nvjfo = 0;
-            nvjfp = 0;
+            m_iMouseMoveOffsetFromDownX = 0;
+            m_iMouseMoveOffsetFromDownY = 0;
         }
         /// <summary>
-        /// Adjusts title color, font.
+        /// Rebuilds a disposed title and hands the owner on to the shadow and the font.
         /// </summary>
-        internal override bool SetSubNodeOwners(IChartNodeInt node)
+        internal override bool SetSubNodeOwners(IChartNodeInt ownerNode)
         {
-            bool modified = base.SetSubNodeOwners(node);
-            // Without a shadow the object is rebuilt in full and reported as modified. When the
-            // shadow's mtcbd flag is set, false is returned even if the base reported a change.
+            bool modified = base.SetSubNodeOwners(ownerNode);
             if (m_shadow == null)
             {
                 m_construct();
                 modified = true;
             }
-            else if (m_shadow.mtcbd == true)
-            {
-                modified = false;
-            }
             else
             {
-                modified |= m_shadow.ysrit(this);
+                modified |= m_shadow.SetSubNodeOwners(this);
+            }
+            if (m_fontRef != null)
+            {
+                modified |= m_fontRef.SetSubNodeOwners(this);
             }
             return modified;
         }
@@ -304,126 +286,173 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // With the draw rectangle empty, IsPositionOver returns false until the title is laid
             // out again.
             m_rectDraw = RectangleRD.Empty;
-            m_rectText = RectangleRD.Empty;
+            m_rectTextMeasured = RectangleRD.Empty;
         }
+
+        #region Change callbacks
+        internal static void OnTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TitleBase title = (TitleBase)d;
+            string text = (string)e.NewValue;
+            if (title.m_strTitleText == text)
+                return;
+            title.m_strTitleText = text;
+            title.m_rectTextMeasured = RectangleRD.Empty;
+            title.m_fCachedSize = -1.0f;
+            title.InvalidateChart(65552u, null);
+        }
+
+        internal static void OnColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TitleBase title = (TitleBase)d;
+            Color color = (Color)e.NewValue;
+            if (title.m_colorUI == color)
+                return;
+            title.m_ioSetColor(color);
+            title.InvalidateChart(0u, null);
+        }
+
+        internal static void OnAngleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TitleBase title = (TitleBase)d;
+            double angle = (double)e.NewValue;
+            if (title.m_dAngle == angle)
+                return;
+            title.m_dAngle = angle;
+            title.m_rectTextMeasured = RectangleRD.Empty;
+            title.m_fCachedSize = -1.0f;
+            title.InvalidateChart(65536u, null);
+        }
+
+        internal static void OnFontChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TitleBase title = (TitleBase)d;
+            WpfFont font = (WpfFont)e.NewValue;
+            // CreateFont passes the instance it has just stored.
+            if ((object)title.m_fontRef == font && font != null)
+                return;
+            // An assigned font becomes owned by the title; null restores the default font for
+            // m_fontUsage.
+            if (title.m_fontRef != null && title.m_fontRef != font)
+            {
+                title.m_fontRef.Dispose();
+            }
+            title.m_fontRef = font;
+            if (font == null)
+            {
+                title.CreateFont();
+            }
+            else
+            {
+                title.m_font = font.ToSharedFont();
+            }
+            // Force re-layout of title and adjustments if needed
+            title.m_rectTextMeasured = RectangleRD.Empty;
+            title.m_fCachedSize = -1.0f;
+            title.InvalidateChart(65536u, null);
+        }
+
+        internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TitleBase title = (TitleBase)d;
+            bool visible = (bool)e.NewValue;
+            if (title.m_bVisible == visible)
+                return;
+            title.m_bVisible = visible;
+            title.InvalidateChart(65536u, null);
+        }
+
+        internal static void OnShadowChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            TitleBase title = (TitleBase)d;
+            TextShadow shadow = (TextShadow)e.NewValue;
+            if (title.m_shadow == shadow)
+                return;
+            // Re-assigning the current shadow keeps it from being disposed. A null value is
+            // replaced by a new default shadow, so m_shadow is not left null here.
+            if (title.m_shadow != null)
+            {
+                title.m_shadow.Dispose();
+            }
+            title.m_shadow = shadow;
+            if (shadow != null)
+            {
+                shadow.SetSubNodeOwners(title);
+            }
+            else
+            {
+                title.CreateShadow();
+            }
+            title.InvalidateChart(0u, null);
+        }
+        #endregion
+
+        #region Properties
         /// <summary>
-        /// Gets and sets whether the title is visible.
+        /// Gets or sets whether the title is visible. This is a dependency property.
         /// </summary>
-        [DefaultValue(true)]
-        [Description("Is title visible or not.")]
+        [Description("Is title visible or not. This is a dependency property.")]
         public bool Visible
         {
-            get { return m_bVisible; }
-            // Visible, Font and Angle pass 65536, Text passes 65552, and Color and Shadow pass 0.
-            set { m_bVisible = value; ysris(this, this, 65536); }
+            get { return (bool)GetValue(VisibleProperty); }
+            set { SetValue(VisibleProperty, value); }
         }
 
         /// <summary>
-        /// The font used to display the text of the title.
+        /// Gets or sets the font of the title text. This is a dependency property.
         /// </summary>
-        [Description("Title font.")]
-        public Font Font
+        [Description("Title font. This is a dependency property.")]
+        public WpfFont Font
         {
-            get
-            {
-                // Created from m_font on first read when no Font object is held.
-                if (m_fontRef == null)
-                {
-                    m_fontRef = m_font.hqdst(this);
-                }
-                return m_fontRef;
-            }
-            set
-            {
-                // An assigned Font becomes owned by the title: the previous one is disposed unless
-                // the same instance is assigned again. Null restores the default font for
-                // m_fontUsage.
-                if (m_fontRef != null && m_fontRef != value)
-                {
-                    m_fontRef.Dispose();
-                }
-                m_fontRef = value;
-                if (m_fontRef == null)
-                {
-                    CreateFont();
-                }
-                else
-                {
-                    m_font = m_fontRef.hqdsr();
-                }
-                // Force re-layout of title and adjustments if needed
-                m_rectText = RectangleRD.Empty;
-                m_fCachedSize = -1.0f;
-                ysris(this, this, 65536);
-            }
+            get { return (WpfFont)GetValue(FontProperty); }
+            set { SetValue(FontProperty, value); }
         }
 
         /// <summary>
         /// Returns drawing rectangle of title object (read only).
         /// </summary>
         [Description("Title draw rectangle (read only).")]
-        public RectangleXY DrawRectangle { get { return ChartTools.cyjfh(m_rectDraw); } }
+        public RectangleXY DrawRectangle { get { return m_rectDrawUI; } }
 
         /// <summary>
-        /// Gets and sets the title color.
+        /// Gets or sets the title color. This is a dependency property.
         /// </summary>
-        [Description("Color.")]
-        [DefaultValue(typeof(System.Windows.Media.Color), "Black")]
-        public System.Windows.Media.Color Color
+        [Description("Color. This is a dependency property.")]
+        public Color Color
         {
-            get
-            {
-                return m_colorUI;
-            }
-            set
-            {
-                m_ioSetColor(value);
-                ysris(this, this, 0);
-            }
+            get { return (Color)GetValue(ColorProperty); }
+            set { SetValue(ColorProperty, value); }
         }
 
         /// <summary>
-        /// Title shadow.
+        /// Gets or sets the title shadow. This is a dependency property.
         /// </summary>
-        [Description("Shadow below the text.")]
+        [Description("Shadow below the text. This is a dependency property.")]
         public TextShadow Shadow
         {
-            get { return m_shadow; }
-            set { m_ioSetShadow(value); ysris(this, this, 0); }
+            get { return (TextShadow)GetValue(ShadowProperty); }
+            set { SetValue(ShadowProperty, value); }
         }
 
         /// <summary>
-        /// Gets and sets title rotation angle.
+        /// Gets or sets title rotation angle. This is a dependency property.
         /// </summary>
-        [Description("Text rotation angle, in degrees.\nThe rotation is applied around text center point.")]
-        [DefaultValue(typeof(double), "0")]
+        [Description("Text rotation angle, in degrees.\nThe rotation is applied around text center point. This is a dependency property.")]
         public double Angle
         {
-            get { return m_dAngle; }
-            set
-            {
-                // The angle changes the laid-out size, so the cached size is invalidated.
-                m_dAngle = value;
-                m_fCachedSize = -1.0f;
-                ysris(this, this, 65536);
-            }
+            get { return (double)GetValue(AngleProperty); }
+            set { SetValue(AngleProperty, value); }
         }
 
         /// <summary>
-        /// Gets and sets the title itself.
+        /// Gets or sets title text. This is a dependency property.
         /// </summary>
-        [DefaultValue("Title")]
-        [Description("Title text.")]
+        [Description("Title text. This is a dependency property.")]
         public string Text
         {
-            get { return m_strTitleText; }
-            set
-            {
-                m_strTitleText = value;
-                m_rectText = RectangleRD.Empty;
-                m_fCachedSize = -1.0f;
-                ysris(this, this, 65552);
-            }
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
         }
+        #endregion
     }
 }

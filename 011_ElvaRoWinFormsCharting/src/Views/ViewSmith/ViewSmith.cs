@@ -288,7 +288,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 		protected override void UserDeviceCheckStarting()
 		{
 			// m_Axis is assumed not null here; the constructor and the Axis setter keep that true.
-			m_Axis.m_mouseOverState = AxisRoundBase.AxisMouseOverState.None;
+			m_Axis.m_mouseOverState = AxisRoundBase.MouseOverState.None;
 			base.UserDeviceCheckStarting();
 		}
 
@@ -385,7 +385,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				m_Axis.HandleDeviceButtonAction(eventArguments, eventType, Tsw.DeviceChecking.DeviceUsage.Click, false, bIsOutsideGraphArea, false);
 				// The axis is made the active object only when the click left it in a non-None
 				// mouse-over state.
-				if (m_Axis.m_eMouseOverState != AxisRoundBase.AxisMouseOverState.None)
+				if (m_Axis.m_mouseOverState != AxisRoundBase.MouseOverState.None)
 				{
 					m_interactNode.m_objectUnderUse = m_Axis;
 					return true;

@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
     {
     }
      
-    public LegendBoxLayoutInfo(LegendBoxBase legendBox, LightningChart.delegateMeasureString measurer, float scale)
+    public LegendBoxLayoutInfo(LegendBoxBase legendBox, LightningChart.dgjsu measurer, float scale)
     {
       // Adds 8 pixels of padding to the measured title height: a 14 pixel font gives a row height
       // of 22.
@@ -91,14 +91,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
       Margin = legendBox.m_iBorderWidth + 5;
     }
 
-    internal static int GetFontHeight(SharedFont font, LightningChart.delegateMeasureString measurer)
+    internal static int GetFontHeight(SharedFont font, LightningChart.dgjsu measurer)
     {
       // Measures the fixed sample "M_g" so the height covers both capitals and descenders,
       // whatever the actual text.
       return (int)measurer.Invoke("M_g", font).Height;
     }
 
-    internal static int GetTextHeight(SharedFont font, LightningChart.delegateMeasureString measurer, string text)
+    internal static int GetTextHeight(SharedFont font, LightningChart.dgjsu measurer, string text)
     {
       // Null or empty text is measured with the sample "Qx", so an empty label still gets a
       // non-zero height.
@@ -149,7 +149,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
     public bool ShowDigitalSeries;
 
-    public LegendBoxXYLayoutInfo(LegendBoxXY legendBox, LightningChart.delegateMeasureString measurer, float scale)
+    public LegendBoxXYLayoutInfo(LegendBoxXY legendBox, LightningChart.dgjsu measurer, float scale)
       : base(legendBox, measurer, scale)
     {
       CategoryFont = legendBox.nvjkb;
@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
     public bool ShowIcons;
 
-    public LegendBox3DLayoutInfo(LegendBox3D legendBox, LightningChart.delegateMeasureString measurer, float scale) : base(legendBox, measurer, scale)
+    public LegendBox3DLayoutInfo(LegendBox3D legendBox, LightningChart.dgjsu measurer, float scale) : base(legendBox, measurer, scale)
     {
       CategoryFont = legendBox.nvjkb;
 
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 {
   internal class LegendBoxPie3DLayoutInfo : ViewXY.LegendBoxLayoutInfo
   {
-    public LegendBoxPie3DLayoutInfo(LegendBoxPie3D legendBox, LightningChart.delegateMeasureString measurer, float scale) : base(legendBox, measurer, scale)
+    public LegendBoxPie3DLayoutInfo(LegendBoxPie3D legendBox, LightningChart.dgjsu measurer, float scale) : base(legendBox, measurer, scale)
     {
       // This view always lays out as one row, one column and one group.
       RowCount = 1;
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
     public bool ShowValues = true;
 
-    public LegendBoxPolarLayoutInfo(LegendBoxPolar legendBox, LightningChart.delegateMeasureString measurer, float scale) : base(legendBox, measurer, scale)
+    public LegendBoxPolarLayoutInfo(LegendBoxPolar legendBox, LightningChart.dgjsu measurer, float scale) : base(legendBox, measurer, scale)
     {
       CategoryFont = legendBox.nvjkb;
 

@@ -87,10 +87,10 @@ namespace ElvaRo.WinForms.Charting
 		// The polar axis of a polar item (016 DraggableObject.m_axisPolar).
 		internal Axes.AxisPolar m_axisPolar = null;
 		[NonSerialized]
-		internal AxisX m_ownerAxisX;
+		internal AxisX m_axisX;
 
 		[NonSerialized]
-		internal AxisY m_ownerAxisY;
+		internal AxisY m_axisY;
 
 		[NonSerialized]
 		internal AxisPolar m_ownerPolarAxis;
@@ -118,8 +118,8 @@ namespace ElvaRo.WinForms.Charting
         {
             this.DraggedByUser = null;
             this.m_ownerPolarAxis = null;
-            this.m_ownerAxisX = null;
-            this.m_ownerAxisY = null;
+            this.m_axisX = null;
+            this.m_axisY = null;
             this.m_ownerAxisSmith = null;
             
             base.Dispose(disposing);
@@ -232,13 +232,13 @@ namespace ElvaRo.WinForms.Charting
                             // A Band uses its own X axis only when bound to X values; otherwise
                             // the first X axis of the view is used.
                             if ((s as Band).m_enumBinding == Band.Binding.XValues)
-                                valueAxisX = s.m_ownerAxisX;
-                            valueAxisY = s.m_ownerAxisY;
+                                valueAxisX = s.m_axisX;
+                            valueAxisY = s.m_axisY;
                         }
                         else
                         {
-                            valueAxisX = s.m_ownerAxisX;
-                            valueAxisY = s.m_ownerAxisY;
+                            valueAxisX = s.m_axisX;
+                            valueAxisY = s.m_axisY;
                         }
                     }
                     else if (this.m_Parent is AxisX)
@@ -247,8 +247,8 @@ namespace ElvaRo.WinForms.Charting
                         valueAxisY = this.m_Parent as AxisY;
                     else
                     {
-                        valueAxisX = this.m_ownerAxisX;
-                        valueAxisY = this.m_ownerAxisY;
+                        valueAxisX = this.m_axisX;
+                        valueAxisY = this.m_axisY;
                     }
 
                     // Falls back to the first axis of the view. If either axis is still null, no

@@ -123,7 +123,7 @@ namespace ElvaRo.WinForms.Charting
 						if (axPolar.m_bUserInteraction && axPolar.m_mouseHighlight != Highlight.None &&
 							(
 							axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvu ||
-							(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.mqdyn && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye && axPolar.m_bAllowMouseScrolling)
+							(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.Axis && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye && axPolar.m_bAllowMouseScrolling)
 							))
 						{
 							if (axPolar.m_mouseHighlight == Highlight.Simple)
@@ -153,7 +153,7 @@ namespace ElvaRo.WinForms.Charting
 							if (axPolar.m_bUserInteraction &&
 								(
 								axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvw ||
-								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.mqdyp && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
+								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNib && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
 							{
 								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 							}
@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting
 							if (axPolar.m_bUserInteraction &&
 								(
 								axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvx ||
-								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.mqdyq && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
+								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNibMax && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
 							{
 								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 							}

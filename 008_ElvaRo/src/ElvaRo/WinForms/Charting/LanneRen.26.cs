@@ -79,8 +79,8 @@ namespace ElvaRo.WinForms.Charting
                 if (view != null && (object)view is ViewXY )
                 {
                     ViewXY viewXY = (ViewXY)view;
-                    AxisX  axisX = this.m_title.natkp;
-                    AxisY  axisY = this.m_title.natkq;
+                    AxisX  axisX = this.m_title.m_axisX;
+                    AxisY  axisY = this.m_title.m_axisY;
                     // A title without its own axes falls back to the first X and Y axes of the
                     // view. If either is still missing, natkn is left unchanged.
                     if (axisX == null && viewXY.m_listXAxes != null && viewXY.m_listXAxes.Count > 0)

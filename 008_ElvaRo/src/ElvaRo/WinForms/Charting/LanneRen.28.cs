@@ -304,8 +304,8 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (useDataPosition)
 			{
-				AxisX axisX = title.natkp;
-				AxisY axisY = title.natkq;
+				AxisX axisX = title.m_axisX;
+				AxisY axisY = title.m_axisY;
 				if (axisX == null)
 				{
 					axisX = ((this.m_viewXY.m_listXAxes != null) ? this.m_viewXY.m_listXAxes[0] : null);
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (useDataPosition)
 			{
-				AxisX axisX = title.natkp;
+				AxisX axisX = title.m_axisX;
 				AxisY axisY = axis;
 				if (axisX == null)
 				{
@@ -424,8 +424,8 @@ namespace ElvaRo.WinForms.Charting
 			PointFloat result = new PointFloat(title.natkb + title.m_iMouseMoveOffsetFromDownX, title.natkc + title.m_iMouseMoveOffsetFromDownY);
 			if (!ChartTools.IsNaN(title.m_pointMouseMoveValuePosition.m_X))
 			{
-				AxisX axisX = title.natkp;
-				AxisY axisY = title.natkq;
+				AxisX axisX = title.m_axisX;
+				AxisY axisY = title.m_axisY;
 				bool isSeriesTitle = false;
 				float x = title.natkb + title.m_iMouseMoveOffsetFromDownX;
 				float y = title.natkc + title.m_iMouseMoveOffsetFromDownY;

@@ -32,12 +32,12 @@ namespace ElvaRo.WinForms.Charting
 
 				// An unresolved axis binding is filled from m_listXAxes when the index is in
 				// range; otherwise natkp stays null and the cursor is not drawn.
-				if (cursor.natkp == null && cursor.m_iAssignXAxisIndex >= 0)
+				if (cursor.m_axisX == null && cursor.m_iAssignXAxisIndex >= 0)
 				{
 
 					if (cursor.m_iAssignXAxisIndex < ((this.m_viewXY.m_listXAxes != null) ? this.m_viewXY.m_listXAxes.Count : 0))
 					{ 
-						cursor.natkp = this.m_viewXY.m_listXAxes[cursor.m_iAssignXAxisIndex];
+						cursor.m_axisX = this.m_viewXY.m_listXAxes[cursor.m_iAssignXAxisIndex];
 					}
 				}
 
@@ -45,13 +45,13 @@ namespace ElvaRo.WinForms.Charting
 				float borderWidth;
 				ElvaRo.RenderingDefinitions.RectangleRD hoverRect;
 
-				if (cursor.Visible == true && cursor.natkp == axisX)
+				if (cursor.Visible == true && cursor.m_axisX == axisX)
 				{
 					float solveCoord = 0.0f;
 					float cursorCoord = 0.0f;
 
 					if (cursor.m_bDraggedByUser == true)
-						cursorCoord = cursor.natkp.xqrng(cursor.m_dXValue, rangeMin, rangeMax);
+						cursorCoord = cursor.m_axisX.xqrng(cursor.m_dXValue, rangeMin, rangeMax);
 					else
 						cursorCoord = axisX.xqrng(cursor.m_dXValue, rangeMin, rangeMax);
 
@@ -62,15 +62,15 @@ namespace ElvaRo.WinForms.Charting
 
 					/// A cursor inside a scale break is moved to the nearer edge of the break
 					if (ChartTools.IsNaN(cursorCoord) == true
-						&& cursor.natkp.xqrnb(segmentIndex) == true)
+						&& cursor.m_axisX.xqrnb(segmentIndex) == true)
 					{ 
-						var scaleBreak = cursor.natkp.xqroa(cursor.m_dXValue);
+						var scaleBreak = cursor.m_axisX.xqroa(cursor.m_dXValue);
 						if (scaleBreak != null)
 						{
 							if (Math.Abs(scaleBreak.m_dBegin - cursor.m_dXValue) < Math.Abs(scaleBreak.m_dEnd - cursor.m_dXValue))
-								cursorCoord = cursor.natkp.xqrne(scaleBreak.m_dBegin, false, null);
+								cursorCoord = cursor.m_axisX.xqrne(scaleBreak.m_dBegin, false, null);
 							else
-								cursorCoord = cursor.natkp.xqrne(scaleBreak.m_dEnd, false, null);
+								cursorCoord = cursor.m_axisX.xqrne(scaleBreak.m_dEnd, false, null);
 						}
 					}
 
@@ -505,7 +505,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				foreach (var marker in this.m_viewXY.m_listChartEventMarkers)
 				{
-					if (marker.natkp == null && marker.m_bBindToXAxis == true)
+					if (marker.m_axisX == null && marker.m_bBindToXAxis == true)
 					{
 						marker.ChangeParentChartNode(this.m_viewXY);
 					}
@@ -516,7 +516,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							// Markers bound to another axis, or rejected by xqrog, are skipped
 							// before any position work.
-							if (marker.natkp != axisX || ElvaRo.WinForms.Charting.Axes.AxisX.xqrog(axisX, 0, marker.m_dXValue, marker.m_bClipInsideXRange) == false)
+							if (marker.m_axisX != axisX || ElvaRo.WinForms.Charting.Axes.AxisX.xqrog(axisX, 0, marker.m_dXValue, marker.m_bClipInsideXRange) == false)
 								continue;
 
 							markerX = axisX.xqrng(marker.m_dXValue, rangeMin, rangeMax);
@@ -558,7 +558,7 @@ namespace ElvaRo.WinForms.Charting
 							// m_listYAxes must not be empty.
 							if (this.lmtcg == global::ElvaRo.Common.InternalEnums.Destination.Print)
 							{
-								var yAxis = marker.natkq;
+								var yAxis = marker.m_axisY;
 								if (yAxis == null)
 									yAxis = this.m_viewXY.m_listYAxes[0];
 
@@ -577,7 +577,7 @@ namespace ElvaRo.WinForms.Charting
 									// X is natkb + natkd + natzm, and Y works the same way.
 									markerX = marker.natkb + marker.m_iMouseMoveOffsetFromDownX - marker.m_offset.m_iX + marker.natzm;
 								}
-								var yAxis = marker.natkq;
+								var yAxis = marker.m_axisY;
 								if (yAxis != null)
 								{
 									markerY = yAxis.faozf(marker.m_pointMouseMoveValuePosition.m_Y);
@@ -695,7 +695,7 @@ namespace ElvaRo.WinForms.Charting
 					var seriesMarker = (object)marker as ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker;
 					if (seriesMarker != null)
 					{
-						this.ibjah(seriesMarker, symbol, marker.natkq, symbolX);
+						this.ibjah(seriesMarker, symbol, marker.m_axisY, symbolX);
 					}
 
 					symbol.ifikk = savedColor1;
@@ -711,7 +711,7 @@ namespace ElvaRo.WinForms.Charting
 					var seriesMarker = (object)marker as ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker;
 					if (seriesMarker != null)
 					{
-						this.ibjah(seriesMarker, symbol, marker.natkq, symbolX);
+						this.ibjah(seriesMarker, symbol, marker.m_axisY, symbolX);
 					}
 				}
 			}

@@ -156,7 +156,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (viewXY.m_zoomPanOptions.m_zoomRectLine != null)
                     {
-                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomRectLine.m_colorRD, zoomRectLineColor, ref viewXY.m_zoomPanOptions.m_zoomRectLine.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomRectLine.natja, zoomRectLineColor, ref viewXY.m_zoomPanOptions.m_zoomRectLine.m_colorUI);
                     }
                     if (viewXY.m_zoomPanOptions.m_zoomRectFill != null)
                     {
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (viewXY.m_zoomPanOptions.m_zoomOutRectLine != null)
                     {
-                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomOutRectLine.m_colorRD, zoomOutRectLineColor, ref viewXY.m_zoomPanOptions.m_zoomOutRectLine.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_zoomPanOptions.m_zoomOutRectLine.natja, zoomOutRectLineColor, ref viewXY.m_zoomPanOptions.m_zoomOutRectLine.m_colorUI);
                     }
                     if (viewXY.m_zoomPanOptions.m_zoomOutRectFill != null)
                     {
@@ -252,8 +252,8 @@ namespace ElvaRo.WinForms.Charting
                 {
                     foreach (AnnotationXY annotation in viewXY.m_listAnnotations)
                     {
-                        ChartTools.AssignColor(ref annotation.m_lineStyleBorder.m_colorRD, annotationBorderColor, ref annotation.m_lineStyleBorder.m_colorUI);
-                        ChartTools.AssignColor(ref annotation.m_lineStyleArrow.m_colorRD, annotationArrowColor, ref annotation.m_lineStyleArrow.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_lineStyleBorder.natja, annotationBorderColor, ref annotation.m_lineStyleBorder.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_lineStyleArrow.natja, annotationArrowColor, ref annotation.m_lineStyleArrow.m_colorUI);
                         ChartTools.AssignColor(ref annotation.m_fill.m_color, annotationFillColor, ref annotation.m_fill.m_colorUI);
                         ChartTools.AssignColor(ref annotation.m_fill.m_colorGradientRD, annotationFillGradientColor, ref annotation.m_fill.m_colorGradientUI);
                         ChartTools.AssignColor(ref annotation.m_textStyle.m_colorRD, annotationTextColor, ref annotation.m_textStyle.m_colorUI);
@@ -499,7 +499,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Constant lines take the generated colour mixed toward black by
                         // GradientStrength.
-                        ChartTools.AssignColor(ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorRD, colors[i].CalculateGradient(ColorRD.Black, gradientStrength), ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listConstantLineSeries[i].m_lineStyle.natja, colors[i].CalculateGradient(ColorRD.Black, gradientStrength), ref viewXY.m_listConstantLineSeries[i].m_lineStyle.m_colorUI);
                     }
                 }
                 // Cursors always take CreateCursorColors, whatever UsePalette and MultiColorAxis
@@ -509,7 +509,7 @@ namespace ElvaRo.WinForms.Charting
                     colors = CreateCursorColors(theme, viewXY.m_listCursors.Count).ToTypedArray();
                     for (int i = 0; i < viewXY.m_listCursors.Count; i++)
                     {
-                        ChartTools.AssignColor(ref viewXY.m_listCursors[i].m_lineStyle.m_colorRD, colors[i], ref viewXY.m_listCursors[i].m_lineStyle.m_colorUI);
+                        ChartTools.AssignColor(ref viewXY.m_listCursors[i].m_lineStyle.natja, colors[i], ref viewXY.m_listCursors[i].m_lineStyle.m_colorUI);
                     }
                 }
                 // With MultiColorSeries, chart event markers take cursor colours for both symbol
@@ -705,8 +705,8 @@ namespace ElvaRo.WinForms.Charting
                 List<Annotation3D> listAnnotations = view3D.m_listAnnotations;
                 for (int i = 0; i < listAnnotations.Count; i++)
                 {
-                    ChartTools.AssignColor(ref listAnnotations[i].m_lineStyleBorder.m_colorRD, annotationBorderColor, ref listAnnotations[i].m_lineStyleBorder.m_colorUI);
-                    ChartTools.AssignColor(ref listAnnotations[i].m_lineStyleArrow.m_colorRD, annotationArrowColor, ref listAnnotations[i].m_lineStyleArrow.m_colorUI);
+                    ChartTools.AssignColor(ref listAnnotations[i].m_lineStyleBorder.natja, annotationBorderColor, ref listAnnotations[i].m_lineStyleBorder.m_colorUI);
+                    ChartTools.AssignColor(ref listAnnotations[i].m_lineStyleArrow.natja, annotationArrowColor, ref listAnnotations[i].m_lineStyleArrow.m_colorUI);
                     ChartTools.AssignColor(ref listAnnotations[i].m_fill.m_color, annotationFillColor, ref listAnnotations[i].m_fill.m_colorUI);
                     ChartTools.AssignColor(ref listAnnotations[i].m_fill.m_colorGradientRD, annotationFillGradientColor, ref listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref listAnnotations[i].m_textStyle.m_colorUI);
@@ -735,7 +735,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (zoomOptions.m_zoomRectLine != null)
                     {
-                        ChartTools.AssignColor(ref zoomOptions.m_zoomRectLine.m_colorRD, zoomRectLineColor, ref zoomOptions.m_zoomRectLine.m_colorUI);
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomRectLine.natja, zoomRectLineColor, ref zoomOptions.m_zoomRectLine.m_colorUI);
                     }
                     if (zoomOptions.m_zoomRectFill != null)
                     {
@@ -743,7 +743,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (zoomOptions.m_zoomOutRectLine != null)
                     {
-                        ChartTools.AssignColor(ref zoomOptions.m_zoomOutRectLine.m_colorRD, zoomOutRectLineColor, ref zoomOptions.m_zoomOutRectLine.m_colorUI);
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomOutRectLine.natja, zoomOutRectLineColor, ref zoomOptions.m_zoomOutRectLine.m_colorUI);
                     }
                     if (zoomOptions.m_zoomOutRectFill != null)
                     {
@@ -775,7 +775,7 @@ namespace ElvaRo.WinForms.Charting
                     // The area fill uses the theme alpha level. The outline is the same colour
                     // mixed toward white.
                     ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_fillColorRD, (ColorRD)WithAlpha((Color)colors[i], alphaLevel), ref listAreaSeriesPolar[i].m_fillColorUI);
-                    ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_lineStyle.m_colorRD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
+                    ChartTools.AssignColor(ref listAreaSeriesPolar[i].m_lineStyle.natja, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref listAreaSeriesPolar[i].m_lineStyle.m_colorUI);
                 }
                 if (theme.UsePalette)
                 {
@@ -787,7 +787,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < listPolarLineSeries.Count; i++)
                 {
-                    ChartTools.AssignColor(ref listPolarLineSeries[i].m_lineStyle.m_colorRD, colors[i], ref listPolarLineSeries[i].m_lineStyle.m_colorUI);
+                    ChartTools.AssignColor(ref listPolarLineSeries[i].m_lineStyle.natja, colors[i], ref listPolarLineSeries[i].m_lineStyle.m_colorUI);
                     ChartTools.AssignColor(ref listPolarLineSeries[i].m_pointStyle.m_color1RD, colors[i].CalculateGradient(ColorRD.White, gradientStrength), ref listPolarLineSeries[i].m_pointStyle.m_color1UI);
                     ValueRangePalette palette = new ValueRangePalette();
                     palette.m_listSteps.Clear();
@@ -844,8 +844,8 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < viewPolar.m_listAnnotations.Count; i++)
                 {
-                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_colorRD, annotationBorderColor, ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
-                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_colorRD, annotationArrowColor, ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.natja, annotationBorderColor, ref viewPolar.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
+                    ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.natja, annotationArrowColor, ref viewPolar.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_color, annotationFillColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorUI);
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientRD, annotationFillGradientColor, ref viewPolar.m_listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref viewPolar.m_listAnnotations[i].m_textStyle.m_colorUI);
@@ -917,7 +917,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (zoomOptions.m_zoomRectLine != null)
                     {
-                        ChartTools.AssignColor(ref zoomOptions.m_zoomRectLine.m_colorRD, zoomRectLineColor, ref zoomOptions.m_zoomRectLine.m_colorUI);
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomRectLine.natja, zoomRectLineColor, ref zoomOptions.m_zoomRectLine.m_colorUI);
                     }
                     if (zoomOptions.m_zoomRectFill != null)
                     {
@@ -925,7 +925,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (zoomOptions.m_zoomOutRectLine != null)
                     {
-                        ChartTools.AssignColor(ref zoomOptions.m_zoomOutRectLine.m_colorRD, zoomOutRectLineColor, ref zoomOptions.m_zoomOutRectLine.m_colorUI);
+                        ChartTools.AssignColor(ref zoomOptions.m_zoomOutRectLine.natja, zoomOutRectLineColor, ref zoomOptions.m_zoomOutRectLine.m_colorUI);
                     }
                     if (zoomOptions.m_zoomOutRectFill != null)
                     {
@@ -934,8 +934,8 @@ namespace ElvaRo.WinForms.Charting
                 }
                 for (int i = 0; i < viewSmith.m_listAnnotations.Count; i++)
                 {
-                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_colorRD, annotationBorderColor, ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
-                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_colorRD, annotationArrowColor, ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.natja, annotationBorderColor, ref viewSmith.m_listAnnotations[i].m_lineStyleBorder.m_colorUI);
+                    ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.natja, annotationArrowColor, ref viewSmith.m_listAnnotations[i].m_lineStyleArrow.m_colorUI);
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_color, annotationFillColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorUI);
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientRD, annotationFillGradientColor, ref viewSmith.m_listAnnotations[i].m_fill.m_colorGradientUI);
                     ChartTools.AssignColor(ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorRD, annotationTextColor, ref viewSmith.m_listAnnotations[i].m_textStyle.m_colorUI);
@@ -956,7 +956,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (list[i] is SeriesBaseRound seriesBaseRound)
                     {
-                        ChartTools.AssignColor(ref seriesBaseRound.m_lineStyle.m_colorRD, colors[i], ref seriesBaseRound.m_lineStyle.m_colorUI);
+                        ChartTools.AssignColor(ref seriesBaseRound.m_lineStyle.natja, colors[i], ref seriesBaseRound.m_lineStyle.m_colorUI);
                         ChartTools.AssignColor(ref seriesBaseRound.m_pointStyle.m_color1RD, colors[i].CalculateGradient(ColorRD.White, 20.0), ref seriesBaseRound.m_pointStyle.m_color1UI);
                     }
                 }
@@ -1027,8 +1027,8 @@ namespace ElvaRo.WinForms.Charting
                 {
                     foreach (Annotation3DPie annotation in viewPie3D.m_listAnnotations)
                     {
-                        ChartTools.AssignColor(ref annotation.m_lineStyleBorder.m_colorRD, annotationBorderColor, ref annotation.m_lineStyleBorder.m_colorUI);
-                        ChartTools.AssignColor(ref annotation.m_lineStyleArrow.m_colorRD, annotationArrowColor, ref annotation.m_lineStyleArrow.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_lineStyleBorder.natja, annotationBorderColor, ref annotation.m_lineStyleBorder.m_colorUI);
+                        ChartTools.AssignColor(ref annotation.m_lineStyleArrow.natja, annotationArrowColor, ref annotation.m_lineStyleArrow.m_colorUI);
                         ChartTools.AssignColor(ref annotation.m_fill.m_color, annotationFillColor, ref annotation.m_fill.m_colorUI);
                         ChartTools.AssignColor(ref annotation.m_fill.m_colorGradientRD, annotationFillGradientColor, ref annotation.m_fill.m_colorGradientUI);
                         ChartTools.AssignColor(ref annotation.m_textStyle.m_colorRD, annotationTextColor, ref annotation.m_textStyle.m_colorUI);

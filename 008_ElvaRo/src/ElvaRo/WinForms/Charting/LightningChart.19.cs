@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting
 				foreach (ElvaRo.WinForms.Charting.EventMarkers.ChartEventMarker item in m_viewXY.m_listChartEventMarkers)
 				{
 					// A chart marker bound to the X axis gets its axis resolved here on first use.
-					if (item.natkp == null && item.m_bBindToXAxis)
+					if (item.m_axisX == null && item.m_bBindToXAxis)
 						item.ChangeParentChartNode(m_viewXY);
 					if (item.m_bVisible == false)
 						continue;
@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// Each call renders only markers bound to this X axis that pass the xqrog
 						// test, so with several X axes every marker is drawn once.
-						if ((object)item.natkp != (object)xAxis || ElvaRo.WinForms.Charting.Axes.AxisX.xqrog(xAxis, 0, item.m_dXValue, item.m_bClipInsideXRange) == false)
+						if ((object)item.m_axisX != (object)xAxis || ElvaRo.WinForms.Charting.Axes.AxisX.xqrog(xAxis, 0, item.m_dXValue, item.m_bClipInsideXRange) == false)
 							continue;
 						x = xAxis.xqrng(item.m_dXValue, minimum, maximum);
 					}
@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Charting
 						double valueConvertedTwo;
 
 						ElvaRo.WinForms.Charting.Axes.AxisX xax = xAxis;
-						ElvaRo.WinForms.Charting.Axes.AxisY yax = item.natkq;
+						ElvaRo.WinForms.Charting.Axes.AxisY yax = item.m_axisY;
 
 						// A missing axis falls back to the first axis in the view's list.
 						if (xax == null)
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Charting
 					marker.nautu = pixelX;
 					marker.nautv = pixelY;
 					if (marker is ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)
-						RenderSeriesMarkerLine((ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)(object)marker, style, marker.natkq, pixelX);
+						RenderSeriesMarkerLine((ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)(object)marker, style, marker.m_axisY, pixelX);
 					if (marker.natpf != null)
 					{
 						if (shape == Shape.Bitmap)
@@ -502,7 +502,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 
 					if (marker is ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)
-						RenderSeriesMarkerLine((ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)(object)marker, style, marker.natkq, pixelX);
+						RenderSeriesMarkerLine((ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker)(object)marker, style, marker.m_axisY, pixelX);
 
 					// render the shape
 					if (marker.natpf != null)

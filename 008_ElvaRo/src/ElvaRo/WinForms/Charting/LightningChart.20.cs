@@ -473,11 +473,11 @@ namespace ElvaRo.WinForms.Charting
                 // Lazily binds the cursor to its X axis by index when no axis object is set. An
                 // out-of-range index leaves it unbound, and the cursor is then skipped by the axis
                 // comparison below.
-                if (cursor.natkp == null && cursor.m_iAssignXAxisIndex >= 0)
+                if (cursor.m_axisX == null && cursor.m_iAssignXAxisIndex >= 0)
                 {
                     if (cursor.m_iAssignXAxisIndex < (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0))
                     {
-                        cursor.natkp = m_viewXY.m_listXAxes[cursor.m_iAssignXAxisIndex];
+                        cursor.m_axisX = m_viewXY.m_listXAxes[cursor.m_iAssignXAxisIndex];
                     }
                 }
 
@@ -487,7 +487,7 @@ namespace ElvaRo.WinForms.Charting
                 float tmCursorPosition;
                 RectangleRD tmRectangle;
 
-                if (cursor.Visible && cursor.natkp == axis)
+                if (cursor.Visible && cursor.m_axisX == axis)
                 {
                     // Calculate X position for cursor
                     float tmPosx = axis.RelativeValueToCoord(cursor.m_dXValue, axisMinimum, axisMaximum);
@@ -495,18 +495,18 @@ namespace ElvaRo.WinForms.Charting
                     // A value inside a scale break has no valid coordinate. The cursor is moved to
                     // whichever break edge is closer in value. For example, a value of 12 in a
                     // break from 10 to 20 is drawn at 10.
-                    if (ChartTools.IsInvalidCoordinate(tmPosx) && cursor.natkp.HasActiveScaleBreaks(cursorInsetPixels))
+                    if (ChartTools.IsInvalidCoordinate(tmPosx) && cursor.m_axisX.HasActiveScaleBreaks(cursorInsetPixels))
                     {
-                        ScaleBreak scaleBreak = cursor.natkp.GetScaleBreakAtValue(cursor.m_dXValue);
+                        ScaleBreak scaleBreak = cursor.m_axisX.GetScaleBreakAtValue(cursor.m_dXValue);
                         if (scaleBreak != null)
                         {
                             if (Math.Abs(scaleBreak.m_dBegin - cursor.m_dXValue) < Math.Abs(scaleBreak.m_dEnd - cursor.m_dXValue))
                             {
-                                tmPosx = cursor.natkp.RelativeValueToCoord(scaleBreak.m_dBegin, false);
+                                tmPosx = cursor.m_axisX.RelativeValueToCoord(scaleBreak.m_dBegin, false);
                             }
                             else
                             {
-                                tmPosx = cursor.natkp.RelativeValueToCoord(scaleBreak.m_dEnd, false);
+                                tmPosx = cursor.m_axisX.RelativeValueToCoord(scaleBreak.m_dEnd, false);
                             }
                         }
                     }

@@ -531,7 +531,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                         // segment. This requires m_listXAxes to hold at least one axis.
                         this.rbjyl(this.m_viewXY.m_listXAxes[0].m_dMinimum, this.m_viewXY.m_listXAxes[0].m_dMaximum, pageIndex, pageCount, segmentArea, annotation, null);
                     }
-                    // Every annotation drawn in this frame is recorded in rbjel, once each.
+                    // Every annotation drawn in this frame is recorded in m_listDrawedAnnotations, once each.
                     if (!this.m_listDrawedAnnotations.Contains(annotation))
                     {
                         this.m_listDrawedAnnotations.Add(annotation);

@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.Charting
       }
       bool render = false;
       long processedDataPointsCount;
-      if (!m_viewXY.rblyo(aa_dYMinView, aa_dYMaxView, aa_IsSelection ? (IDisposable)rbjfx : m_rd, aa_iDir, aa_iPhase, m_viewXY.m_listDigitalLineSeries.ConvertAll<BlockSeriesBase>((DigitalLineSeries x) => x), out render,
+      if (!m_viewXY.rblyo(aa_dYMinView, aa_dYMaxView, aa_IsSelection ? (IDisposable)m_rdGDI : m_rd, aa_iDir, aa_iPhase, m_viewXY.m_listDigitalLineSeries.ConvertAll<BlockSeriesBase>((DigitalLineSeries x) => x), out render,
           out processedDataPointsCount))
         return;
 
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.Charting
       #region CalculateDataOfSeries
       if (aa_IsSelection)
       {
-        rbjfx.rbhnn(true);
+        m_rdGDI.EnableAntiAlias(true);
       }
       else
       {
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.Charting
       List<global::ElvaRo.RenderingEngine.DrawData> pg_Geos = new List<global::ElvaRo.RenderingEngine.DrawData>(bb_Count);
       // Rasterizing applies only to selection, when the selection renderer's mode is not the given
       // one; it decides whether the clip is set before or after the clip-area step.
-      bool rasterize = aa_IsSelection && (rbjfw.rbhkf != ElvaRo.Common.InternalEnums.Destination.FileSVG);
+      bool rasterize = aa_IsSelection && (rbjfw.m_destination != ElvaRo.Common.InternalEnums.Destination.FileSVG);
       // The position counter counts every series in drawing order, including skipped ones, and is
       // passed to the immediate draw calls.
       int si = -1;
@@ -643,7 +643,7 @@ namespace ElvaRo.WPF.Charting
                         if (!aa_IsSelection)
                           m_rd.SetClipRect(xRenderingRect);
                         else
-                          rbjfx.rbhmv(xRenderingRect);
+                          m_rdGDI.SetClipRect(xRenderingRect);
                       }
                       else
                         xRenderingRects.Add(xRenderingRect);
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.Charting
                       #endregion xSegmentAndRepeat
                       if (render & rasterize)
                       {
-                        rbjfx.rbhmv(xRenderingRect);
+                        m_rdGDI.SetClipRect(xRenderingRect);
                       }
 
                       #region CalculateClipAreaGeometry
@@ -673,13 +673,13 @@ namespace ElvaRo.WPF.Charting
                           }
                           else
                           {
-                            rbjfx.rbhmh(rbjad);
-                            rbjfx.rbhmg(rbjfz);
+                            m_rdGDI.ClearStencil(rbjad);
+                            m_rdGDI.DrawDataAsStencil(rbjfz);
                             // The selection renderer needs the clip geometry as the derived type;
                             // the cast gives null if it is another type.
-                            var clipGeometry = pg_Geo as Primitives.tawab;
-                            rbjfx.rbhmj(clipGeometry);
-                            rbjfx.rbhmi();
+                            var clipGeometry = pg_Geo as global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
+                            m_rdGDI.ExcludeDrawDataFromStencil(clipGeometry);
+                            m_rdGDI.ApplyStencil();
                             object geometryObject = pg_Geo;
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref geometryObject);
                           }
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.Charting
 
                       if (render & !rasterize)
                       {
-                        rbjfx.rbhmv(xRenderingRect);
+                        m_rdGDI.SetClipRect(xRenderingRect);
                       }
 
                       ColorRD colorToUse = aa_Series.m_color;
@@ -746,14 +746,14 @@ namespace ElvaRo.WPF.Charting
                       {
                         if (aa_IsSelection)
                         {
-                          rbjfx.rbhnt(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjfz,
+                          m_rdGDI.RenderRectangles(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjfz,
                                     ref m_viewXY.rblub,
                                     rasterize, si
                                     );
-                          rbjfx.rbhmv(yAxisRenderingInfo);
-                          rbjfx.rbhnn(false);
+                          m_rdGDI.SetClipRect(yAxisRenderingInfo);
+                          m_rdGDI.EnableAntiAlias(false);
                           if (aa_Series.m_aClipAreas != null)
-                            rbjfx.rbhmk();
+                            m_rdGDI.DisableStencil();
                         }
                         else
                         {
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.Charting
       {
         if (aa_IsSelection)
         {
-          rbjfx.rbhnt(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjfz,
+          m_rdGDI.RenderRectangles(bb_fpsYCoordsSegments, colors, a_parameters, segmentInfos, xRenderingRects, pg_Geos, rbjad, rbjfz,
                     ref m_viewXY.rblub,
                     rasterize, -1
                     );
@@ -806,8 +806,8 @@ namespace ElvaRo.WPF.Charting
 
       if (aa_IsSelection)
       {
-        rbjfx.rbhmv(RectangleRD.Empty);
-        rbjfx.rbhnn(false);
+        m_rdGDI.SetClipRect(RectangleRD.Empty);
+        m_rdGDI.EnableAntiAlias(false);
       }
       else
       {

@@ -147,15 +147,15 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             if (series is PointLineSeriesBase)
                                             {
-                                                this.m_viewXY.m_autoLabelLocator.rblqd(series as PointLineSeriesBase);
+                                                this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(series as PointLineSeriesBase);
                                             }
                                             else if (series is LineCollection)
                                             {
-                                                this.m_viewXY.m_autoLabelLocator.rblqd(series as LineCollection);
+                                                this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(series as LineCollection);
                                             }
                                             else if (series is BlockSeriesBase)
                                             {
-                                                this.m_viewXY.m_autoLabelLocator.rblqd(series as BlockSeriesBase);
+                                                this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(series as BlockSeriesBase);
                                             }
                                         }
                                         // `continue` skips drawing and auto-placement registration
@@ -537,15 +537,15 @@ namespace ElvaRo.WPF.Charting
 
                                         if (series is PointLineSeriesBase)
                                         {
-                                            this.m_viewXY.m_autoLabelLocator.rblqd(series as PointLineSeriesBase);
+                                            this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(series as PointLineSeriesBase);
                                         }
                                         else if (series is LineCollection)
                                         {
-                                            this.m_viewXY.m_autoLabelLocator.rblqd(series as LineCollection);
+                                            this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(series as LineCollection);
                                         }
                                         else if (series is BlockSeriesBase)
                                         {
-                                            this.m_viewXY.m_autoLabelLocator.rblqd(series as BlockSeriesBase);
+                                            this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(series as BlockSeriesBase);
                                         }
                                     }
 
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         if (autoPlacedItem != null)
                                         {
-                                            this.m_viewXY.m_autoLabelLocator.rbhzp(autoPlacedItem);
+                                            this.m_viewXY.m_autoLabelLocator.Add(autoPlacedItem);
                                         }
                                     }
                                     else if (titleObject != null)

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting
 
         public void HighqualityFontConflictCheck()
         {
-            if (m_renderOptions != null && m_renderOptions.m_fontsQuality == FontsRenderingQuality.High && m_fillBackground != null && m_fillBackground.m_color.A == 0 && rbjaz == FeatureNumberViewPie3D)
+            if (m_renderOptions != null && m_renderOptions.m_fontsQuality == FontsRenderingQuality.High && m_fillBackground != null && m_fillBackground.m_color.A == 0 && m_iRenderEngine == FeatureNumberViewPie3D)
             {
                 if (!rbjce)
                 {
@@ -147,13 +147,13 @@ namespace ElvaRo.WPF.Charting
 			m_viewXY.m_iMarginTop = (int)rbiwz.Top;
 			m_viewXY.m_iMarginRight = (int)rbiwz.Right;
 			m_viewXY.m_iMarginBottom = (int)rbiwz.Bottom;
-			if (rbjfx != null)
+			if (m_rdGDI != null)
 			{
-				if (rbjfx.rbhlj != null)
+				if (m_rdGDI.m_graphics != null)
 				{
-					rbjfx.rbhlj.ResetTransform();
+					m_rdGDI.m_graphics.ResetTransform();
 				}
-				rbjfx.rbhmv(RectangleRD.Empty);
+				m_rdGDI.SetClipRect(RectangleRD.Empty);
 			}
             rbjnb();
 		}
@@ -550,28 +550,28 @@ namespace ElvaRo.WPF.Charting
 				case LegendBoxPosition.GraphLeftMarginCenter:
 					// leftMarginLeft takes the X of the last visible left box, while
 					// leftMarginRight keeps the largest right edge seen.
-					leftMarginLeft = legendBoxXY.rblrr.rbklp;
-					if (leftMarginRight < legendBoxXY.rblrr.rbklp + legendBoxXY.rblrr.rbkwp)
+					leftMarginLeft = legendBoxXY.m_layoutInfo.rbklp;
+					if (leftMarginRight < legendBoxXY.m_layoutInfo.rbklp + legendBoxXY.m_layoutInfo.Width)
 					{
-						leftMarginRight = legendBoxXY.rblrr.rbklp + legendBoxXY.rblrr.rbkwp;
+						leftMarginRight = legendBoxXY.m_layoutInfo.rbklp + legendBoxXY.m_layoutInfo.Width;
 					}
 					break;
 				case LegendBoxPosition.TopRight:
 				case LegendBoxPosition.RightCenter:
 				case LegendBoxPosition.BottomRight:
-					rightMarginRight = legendBoxXY.rblrr.rbklp + legendBoxXY.rblrr.rbkwp;
-					if (legendBoxXY.rblrr.rbklp < rightMarginLeft)
+					rightMarginRight = legendBoxXY.m_layoutInfo.rbklp + legendBoxXY.m_layoutInfo.Width;
+					if (legendBoxXY.m_layoutInfo.rbklp < rightMarginLeft)
 					{
-						rightMarginLeft = legendBoxXY.rblrr.rbklp;
+						rightMarginLeft = legendBoxXY.m_layoutInfo.rbklp;
 					}
 					break;
 				case LegendBoxPosition.GraphRightMarginCenter:
 					// The right edge for this position is the last pixel column of the control,
 					// not the box's own X.
 					rightMarginRight = rbixd - 1;
-					if (rightMarginRight - legendBoxXY.rblrr.rbkwp < rightMarginLeft)
+					if (rightMarginRight - legendBoxXY.m_layoutInfo.Width < rightMarginLeft)
 					{
-						rightMarginLeft = rightMarginRight - legendBoxXY.rblrr.rbkwp;
+						rightMarginLeft = rightMarginRight - legendBoxXY.m_layoutInfo.Width;
 					}
 					break;
 				}
@@ -597,15 +597,15 @@ namespace ElvaRo.WPF.Charting
 					switch (legendBox.m_alignmentInVerticalMargin)
 					{
 					case AlignmentInVerticalMargin.Left:
-						legendBox.rblrr.rbklp = leftMarginLeft;
+						legendBox.m_layoutInfo.rbklp = leftMarginLeft;
 						break;
 					case AlignmentInVerticalMargin.Center:
 						// For a span of 10..110 and a box width of 40, the center is 60 and X
 						// becomes 40.
-						legendBox.rblrr.rbklp = leftMarginCenter - legendBox.rblrr.rbkwp / 2;
+						legendBox.m_layoutInfo.rbklp = leftMarginCenter - legendBox.m_layoutInfo.Width / 2;
 						break;
 					case AlignmentInVerticalMargin.Right:
-						legendBox.rblrr.rbklp = leftMarginRight - legendBox.rblrr.rbkwp;
+						legendBox.m_layoutInfo.rbklp = leftMarginRight - legendBox.m_layoutInfo.Width;
 						break;
 					}
 					break;
@@ -616,13 +616,13 @@ namespace ElvaRo.WPF.Charting
 					switch (legendBox.m_alignmentInVerticalMargin)
 					{
 					case AlignmentInVerticalMargin.Left:
-						legendBox.rblrr.rbklp = rightMarginLeft;
+						legendBox.m_layoutInfo.rbklp = rightMarginLeft;
 						break;
 					case AlignmentInVerticalMargin.Center:
-						legendBox.rblrr.rbklp = rightMarginCenter - legendBox.rblrr.rbkwp / 2;
+						legendBox.m_layoutInfo.rbklp = rightMarginCenter - legendBox.m_layoutInfo.Width / 2;
 						break;
 					case AlignmentInVerticalMargin.Right:
-						legendBox.rblrr.rbklp = rightMarginRight - legendBox.rblrr.rbkwp;
+						legendBox.m_layoutInfo.rbklp = rightMarginRight - legendBox.m_layoutInfo.Width;
 						break;
 					}
 					break;
@@ -652,111 +652,111 @@ namespace ElvaRo.WPF.Charting
 			switch (lbxy.m_position)
 			{
 			case LegendBoxPosition.GraphTopLeft:
-				lbxy.rblrr.rbklp = (int)rbjfs + 1;
+				lbxy.m_layoutInfo.rbklp = (int)rbjfs + 1;
 				// The box is never placed closer than one pixel inside the left margin.
-				if (lbxy.rblrr.rbklp < m_viewXY.m_iMarginLeft + 1)
+				if (lbxy.m_layoutInfo.rbklp < m_viewXY.m_iMarginLeft + 1)
 				{
-					lbxy.rblrr.rbklp = m_viewXY.m_iMarginLeft + 1;
+					lbxy.m_layoutInfo.rbklp = m_viewXY.m_iMarginLeft + 1;
 				}
 				PlaceLegendBoxAtSegmentTop(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphTopCenter:
-				lbxy.rblrr.rbklp = (int)(m_viewXY.rblup.X + m_viewXY.rblup.Width / 2f - (float)(lbxy.rblrr.rbkwp / 2));
+				lbxy.m_layoutInfo.rbklp = (int)(m_viewXY.rblup.X + m_viewXY.rblup.Width / 2f - (float)(lbxy.m_layoutInfo.Width / 2));
 				PlaceLegendBoxAtSegmentTop(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphTopRight:
-				lbxy.rblrr.rbklp = (int)(m_viewXY.rblup.Right - (float)lbxy.rblrr.rbkwp);
+				lbxy.m_layoutInfo.rbklp = (int)(m_viewXY.rblup.Right - (float)lbxy.m_layoutInfo.Width);
 				PlaceLegendBoxAtSegmentTop(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphLeftMarginCenter:
 				// For a segment from 100 to 300 and a box height of 40, the top is 200 - 20 = 180.
-				lbxy.rblrr.rbkwo = (int)((graphSegmentInfo.SegmentTops[segmentIndex] + graphSegmentInfo.SegmentBottoms[segmentIndex]) / 2f - (float)(lbxy.rblrr.rbkwq / 2));
+				lbxy.m_layoutInfo.rbkwo = (int)((graphSegmentInfo.SegmentTops[segmentIndex] + graphSegmentInfo.SegmentBottoms[segmentIndex]) / 2f - (float)(lbxy.m_layoutInfo.Height / 2));
 				break;
 			case LegendBoxPosition.GraphBottomLeft:
-				lbxy.rblrr.rbklp = (int)rbjfs + 1;
-				if (lbxy.rblrr.rbklp < m_viewXY.m_iMarginLeft + 1)
+				lbxy.m_layoutInfo.rbklp = (int)rbjfs + 1;
+				if (lbxy.m_layoutInfo.rbklp < m_viewXY.m_iMarginLeft + 1)
 				{
-					lbxy.rblrr.rbklp = m_viewXY.m_iMarginLeft + 1;
+					lbxy.m_layoutInfo.rbklp = m_viewXY.m_iMarginLeft + 1;
 				}
 				PlaceLegendBoxAtSegmentBottom(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphBottomCenter:
-				lbxy.rblrr.rbklp = (int)(m_viewXY.rblup.X + m_viewXY.rblup.Width / 2f - (float)(lbxy.rblrr.rbkwp / 2));
+				lbxy.m_layoutInfo.rbklp = (int)(m_viewXY.rblup.X + m_viewXY.rblup.Width / 2f - (float)(lbxy.m_layoutInfo.Width / 2));
 				PlaceLegendBoxAtSegmentBottom(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphBottomRight:
-				lbxy.rblrr.rbklp = (int)(m_viewXY.rblup.Right - (float)lbxy.rblrr.rbkwp);
+				lbxy.m_layoutInfo.rbklp = (int)(m_viewXY.rblup.Right - (float)lbxy.m_layoutInfo.Width);
 				PlaceLegendBoxAtSegmentBottom(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphRightMarginCenter:
-				lbxy.rblrr.rbkwo = (int)((graphSegmentInfo.SegmentTops[segmentIndex] + graphSegmentInfo.SegmentBottoms[segmentIndex]) / 2f - (float)(lbxy.rblrr.rbkwq / 2));
+				lbxy.m_layoutInfo.rbkwo = (int)((graphSegmentInfo.SegmentTops[segmentIndex] + graphSegmentInfo.SegmentBottoms[segmentIndex]) / 2f - (float)(lbxy.m_layoutInfo.Height / 2));
 				break;
 			}
 		}
 
 		private void PlaceLegendBoxAtSegmentTop(LegendBoxXY legendBox, GraphSegmentInfo segmentInfo, bool autoSpace, int segmentIndex, YAxesLayout yAxesLayout)
 		{
-			legendBox.rblrr.rbkwo = (int)segmentInfo.SegmentTops[segmentIndex];
+			legendBox.m_layoutInfo.rbkwo = (int)segmentInfo.SegmentTops[segmentIndex];
 			if (autoSpace)
 			{
 				// The box is lifted above the segment top by its height, half the gap and its
 				// border. For top 100, height 30, gap 10 and border 2 this gives 63. Segment 0 or
 				// Layered adds the half gap back, giving 68. An odd gap loses a pixel, e.g. 7 / 2
 				// = 3.
-				legendBox.rblrr.rbkwo -= legendBox.rblrr.rbkwq + m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
+				legendBox.m_layoutInfo.rbkwo -= legendBox.m_layoutInfo.Height + m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 				if (yAxesLayout == YAxesLayout.Layered || segmentIndex == 0)
 				{
-					legendBox.rblrr.rbkwo += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+					legendBox.m_layoutInfo.rbkwo += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
 				}
 			}
 			else if (segmentIndex == 0)
 			{
-				legendBox.rblrr.rbkwo++;
+				legendBox.m_layoutInfo.rbkwo++;
 			}
 			if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.AtTop && yAxesLayout != YAxesLayout.Layered)
 			{
-				legendBox.rblrr.rbkwo += legendBox.m_iBorderWidth;
+				legendBox.m_layoutInfo.rbkwo += legendBox.m_iBorderWidth;
 				// This uses the box's own m_iSegmentIndex, not the clamped segmentIndex.
 				if (0 < legendBox.m_iSegmentIndex)
 				{
-					legendBox.rblrr.rbkwo += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+					legendBox.m_layoutInfo.rbkwo += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
 				}
 			}
 		}
 
 		private void PlaceLegendBoxAtSegmentBottom(LegendBoxXY legendBox, GraphSegmentInfo segmentInfo, bool autoSpace, int segmentIndex, YAxesLayout yAxesLayout)
 		{
-			legendBox.rblrr.rbkwo = (int)segmentInfo.SegmentBottoms[segmentIndex];
+			legendBox.m_layoutInfo.rbkwo = (int)segmentInfo.SegmentBottoms[segmentIndex];
 			if (autoSpace)
 			{
 				// The box sits below the segment bottom by half the gap plus its border, e.g.
 				// bottom 300 with gap 10 and border 2 gives 307. AtTop alignment takes this back
 				// so the box starts at the bottom line.
-				legendBox.rblrr.rbkwo += m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
+				legendBox.m_layoutInfo.rbkwo += m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 				if (yAxesLayout != YAxesLayout.Layered)
 				{
 					if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.AtTop)
 					{
-						legendBox.rblrr.rbkwo -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
+						legendBox.m_layoutInfo.rbkwo -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 					}
 					else if ((yAxesLayout == YAxesLayout.Segmented && legendBox.m_iSegmentIndex == m_viewXY.m_axisLayout.m_listYAxisSegments.Count - 1) || (yAxesLayout == YAxesLayout.Stacked && legendBox.m_iSegmentIndex == m_viewXY.m_listYAxes.Count - 1))
 					{
-						legendBox.rblrr.rbkwo -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+						legendBox.m_layoutInfo.rbkwo -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
 					}
 				}
 				else
 				{
-					legendBox.rblrr.rbkwo -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+					legendBox.m_layoutInfo.rbkwo -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
 				}
 			}
 			else
 			{
 				// Without auto spacing the box's bottom edge lands on the segment bottom. On the
 				// last Y axis it moves one more pixel up, except in Layered.
-				legendBox.rblrr.rbkwo -= legendBox.m_iHeight;
+				legendBox.m_layoutInfo.rbkwo -= legendBox.m_iHeight;
 				if (yAxesLayout != YAxesLayout.Layered && segmentIndex == m_viewXY.m_listYAxes.Count - 1)
 				{
-					legendBox.rblrr.rbkwo--;
+					legendBox.m_layoutInfo.rbkwo--;
 				}
 			}
 		}

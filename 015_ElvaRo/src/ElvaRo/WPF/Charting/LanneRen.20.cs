@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.Charting {
             if ((object)m_viewXY.m_axisLayout != null) layout = m_viewXY.m_axisLayout.m_YAxesLayout;
             // An offscreen clip target is used only when clipping is off and the target exists in
             // a usable state.
-            bool useClipTarget = !clipBands && null != rbjfw && !(rbjfw.rbhkf == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
+            bool useClipTarget = !clipBands && null != rbjfw && !(rbjfw.m_destination == global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
             if (m_viewXY.m_listBands != null) {
                 foreach (ElvaRo.WPF.Charting.SeriesXY.Band band in (m_viewXY.m_bApplyZIndex ? m_viewXY.m_listBands.OrderBy(item => item.m_iZIndex).ToList() : m_viewXY.m_listBands)) {
                     if (band.m_bVisible) {
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.Charting {
                                     } else band.rbivr = false;
                                     // Without band clipping, the clip on the offscreen target is
                                     // reset to empty before drawing.
-                                    if (!clipBands) rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                                    if (!clipBands) m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                                     if (band.m_enumBinding == AxisBinding.YAxis) rbjyh(band, clipBands, xAxis, layer, minimum, maximum, viewportIndex, clipArea, scale, useClipTarget, yAxis, clipRect);
                                     else rbjyi(band, clipBands, xAxis, layer, minimum, maximum, viewportIndex, clipArea, scale, useClipTarget, clipRect);
                                     if (band.rbivr) {

@@ -97,13 +97,13 @@ namespace ElvaRo.WPF.Charting {
                     masks.Add(new ElvaRo.RenderingDefinitions.RectangleRD(segment.DrawRectangle.Right, 0f, (float)rbixd, (float)rbixc));
                 }
             }
-            // The same mask rectangles go either to the render device m_rd or to rbjfx, depending
+            // The same mask rectangles go either to the render device m_rd or to m_rdGDI, depending
             // on useRenderDevice.
             if (0 < masks.Count) {
                 if (useRenderDevice) {
                     return m_rd.MakeRectListDrawData(masks.ToArray(), ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
                 }
-                return rbjfx.rbhmz(masks.ToArray(), ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
+                return m_rdGDI.MakeRectListDrawData(masks.ToArray(), ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.White);
             }
             return null;
         }
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.Charting {
             // here. Without a render device, nothing is drawn at all on this path.
             if (autoPlace && !title.m_bDraggedByUser) {
                 if (useRenderDevice) {
-                    m_viewXY.m_autoLabelLocator.rbhzp(new ElvaRo.WPF.Charting.Titles.AutoLabelItem(textItem));
+                    m_viewXY.m_autoLabelLocator.Add(new ElvaRo.WPF.Charting.Titles.AutoLabelItem(textItem));
                     return;
                 }
             } else {
@@ -508,22 +508,22 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.SetClipRect(previousClip);
                 } else {
                     rbkbs(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, title.m_bLimitInsideGraphMargins, m_viewXY.rblup, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
-                    ElvaRo.RenderingDefinitions.RectangleRD previousClip = rbjfx.rbhmu();
+                    ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rdGDI.GetClipRect();
                     if (title.m_bLimitInsideGraphMargins) {
                         ElvaRo.RenderingDefinitions.RectangleRD graphArea = m_viewXY.rbluo;
                         if (band.m_enumBinding == AxisBinding.YAxis) {
-                            rbjfx.rbhmv(graphArea);
+                            m_rdGDI.SetClipRect(graphArea);
                         } else {
-                            rbjfx.rbhmv(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, graphArea.Y, graphRect.Width, graphArea.Height));
+                            m_rdGDI.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, graphArea.Y, graphRect.Width, graphArea.Height));
                         }
                     } else if (band.m_enumBinding == AxisBinding.XAxis) {
-                        rbjfx.rbhmv(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, 0f, graphRect.Width, (float)rbixc));
+                        m_rdGDI.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.X, 0f, graphRect.Width, (float)rbixc));
                     } else {
-                        rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                        m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }
-                    rbjfx.rbhmr(items);
+                    m_rdGDI.DrawRotatedStringBatch(items);
                     m_viewXY.rblui.AddRange(items);
-                    rbjfx.rbhmv(previousClip);
+                    m_rdGDI.SetClipRect(previousClip);
                 }
                 // The text items are disposed after drawing, although the same items were also
                 // added to rblui.

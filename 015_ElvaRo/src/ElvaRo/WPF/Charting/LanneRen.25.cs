@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.Charting
 			// render map regions / lines
 			//
 
-			this.rbjfx.rbhmv(this.m_viewXY.rblup);
+			this.m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 
 			int len = map.m_aLayers.Length;
 
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting
 								{
 									PointFloat[] pointFloats = this.m_viewXY.rblxy(line.rboro[k], top,
 										height, map.m_axisX.m_dMinimum, map.m_axisX.m_dMaximum, map.m_axisX, map.m_axisY);
-									rbjfx.rbhme(rbjfx.rbhmo(pointFloats.ToRenderingType(), false, lineStyle, true), true);
+									m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData(pointFloats.ToRenderingType(), false, lineStyle, true), true);
 								}
 								lineStyle.m_dWidth = orgw;
 							}
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting
 			if (region.rboxs == null || region.rboxs.Count == 0) {
 				return;
 			}
-			this.rbjfx.rbhmv(this.m_viewXY.rblup);
+			this.m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 			
 			float top = 0, height = 0;
 			map.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.Charting
 					fill = (ElvaRo.WPF.Charting.Fill)region.m_fillArea;
 				}
 
-				rbjfx.rbhmh();
+				m_rdGDI.ClearStencil();
 
 				// The four white rectangles cover the paper outside the graph margins (top,
 				// bottom, left and right strips), each one pixel into the margin, so a fill cannot
@@ -308,14 +308,14 @@ namespace ElvaRo.WPF.Charting
 					(rbixd - this.m_viewXY.m_iMarginRight - 1,
 						left2, paperWidth + left -
 						this.m_viewXY.m_iMarginRight + 1f, paperHeight);
-				List<Primitives.tawab> list = new List<Primitives.tawab>();
-				list.Add(this.rbjfx.rbhmq(top2, 0.0,
+				List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> list = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
+				list.Add(this.m_rdGDI.MakeRectangle(top2, 0.0,
 					ColorRD.White, ColorRD.White, 0.0));
-				list.Add(this.rbjfx.rbhmq(top3, 0.0,
+				list.Add(this.m_rdGDI.MakeRectangle(top3, 0.0,
 					ColorRD.White, ColorRD.White, 0.0));
-				list.Add(this.rbjfx.rbhmq(top4, 0.0,
+				list.Add(this.m_rdGDI.MakeRectangle(top4, 0.0,
 					ColorRD.White, ColorRD.White, 0.0));
-				list.Add(this.rbjfx.rbhmq(top5, 0.0,
+				list.Add(this.m_rdGDI.MakeRectangle(top5, 0.0,
 					ColorRD.White, ColorRD.White, 0.0));
 
 
@@ -323,13 +323,13 @@ namespace ElvaRo.WPF.Charting
 				fill2.m_color = ColorRD.White;
 				fill2.m_enumStyle = RectFillStyle.ColorOnly;
 				int count = region.rboxs.Count;
-				Primitives.tawab element = null;
+				global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi element = null;
 				
-				List<Primitives.tawab> fillSurface = new List<Primitives.tawab>(count);
+				List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> fillSurface = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>(count);
 				for (int iFill = 0; iFill < count; ++iFill)
 				{
 					element = this.rbkbm(region.rboxs[iFill].ToRenderingType(), fill2);
-					if (rbjfw.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
+					if (rbjfw.m_destination == ElvaRo.Common.InternalEnums.Destination.FileSVG)
 					{
 						fillSurface.Add(element);
 					}
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting
 					// are added to the drawing directly.
 					if (!region.rboxq[iFill])
 					{
-						this.rbjfx.rbhmf(element);
+						this.m_rdGDI.AddDrawDataToStencil(element);
 					}
 					else
 					{
@@ -346,14 +346,14 @@ namespace ElvaRo.WPF.Charting
 				}
 				// In the rbhwf mode, each shape is filled with a solid brush in the region's own
 				// fill color; the fill chosen from the layer options is not applied there.
-				if (rbjfw.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
+				if (rbjfw.m_destination == ElvaRo.Common.InternalEnums.Destination.FileSVG)
 				{
-					this.rbjfx.rbhmi();
+					this.m_rdGDI.ApplyStencil();
 					System.Drawing.Brush gdiBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(region.m_fillArea.m_color));
 					foreach (var surface in fillSurface)
 					{
 						surface.rbhkm = gdiBrush;
-						rbjfx.rbhme(surface, true);
+						m_rdGDI.DrawWithDrawData(surface, true);
 					}
 				}
 
@@ -362,9 +362,9 @@ namespace ElvaRo.WPF.Charting
 					int j2 = list.Count;
 					for (int j3 = 0; j3 < j2; ++j3)
 					{
-						this.rbjfx.rbhmj(list[j3]);
+						this.m_rdGDI.ExcludeDrawDataFromStencil(list[j3]);
 					}
-					this.rbjfx.rbhmi();
+					this.m_rdGDI.ApplyStencil();
 					RectangleRD j4 = new RectangleRD((float)region.DrawMinX, (float)region.DrawMinY,
 						(float)(region.DrawMaxX - region.DrawMinX), (float)(region.DrawMaxY - region.DrawMinY));
 					// The fill is painted over the region's bounding box only when the box has a
@@ -372,12 +372,12 @@ namespace ElvaRo.WPF.Charting
 					if (0f < j4.Width && 0f < j4.Height)
 					{
 						this.RenderFill(j4, fill, false);
-						rbjfx.rbhmh();
+						m_rdGDI.ClearStencil();
 					}
 				}
 				fill2.Dispose();
 
-				rbjfx.rbhmv(m_viewXY.rblup);
+				m_rdGDI.SetClipRect(m_viewXY.rblup);
 			}
 
 			//
@@ -400,8 +400,8 @@ namespace ElvaRo.WPF.Charting
 			for (int i = 0; i < col; ++i)
 			{
 				RegionShape boxes = region.rboxs[i];
-				var outline = rbjfx.rbhmo(boxes, false, lineStyle2, true);
-					rbjfx.rbhme(outline, true);
+				var outline = m_rdGDI.MakeLineDrawData(boxes, false, lineStyle2, true);
+					m_rdGDI.DrawWithDrawData(outline, true);
 			}
 		}
 
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.Charting
 
 		private void rbkaf(Map map)
 		{
-			rbjfx.rbhmv(this.m_viewXY.rblup);
+			m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 			int categoryCount = this.m_viewXY.m_map.m_cityOptions.m_listPopulationCategories.Count;
 			// Without city point data, no category points are drawn.
 			if (null == this.m_viewXY.m_map.rbosg)
@@ -436,10 +436,10 @@ namespace ElvaRo.WPF.Charting
 			}
 			for (int category = 0; category < categoryCount; category = category + 1)
 			{
-				Primitives.tawab points = rbjfx.rbhmy(this.m_viewXY.m_map.rbosg[category].ToArray(),
+				global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi points = m_rdGDI.MakeShapeListDrawData(this.m_viewXY.m_map.rbosg[category].ToArray(),
 					ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(this.m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[category].m_pointStyle),
 					PointColoringTarget.Off, null);
-				rbjfx.rbhme(points, true);
+				m_rdGDI.DrawWithDrawData(points, true);
 			}
 
 			int labelCount = rbjee.Count;
@@ -494,9 +494,9 @@ namespace ElvaRo.WPF.Charting
 					if (map.rbosr.Count > 0)
 					{
 						// Shadows are drawn before their labels so the labels stay on top.
-						rbjfx.rbhmr(map.rbosr);
+						m_rdGDI.DrawRotatedStringBatch(map.rbosr);
 					}
-					rbjfx.rbhmr(map.rbosq);
+					m_rdGDI.DrawRotatedStringBatch(map.rbosq);
 				}
 			}
 			else
@@ -512,9 +512,9 @@ namespace ElvaRo.WPF.Charting
 
 				if (0 < shadowLabels.Count)
 				{
-					rbjfx.rbhmr(shadowLabels);
+					m_rdGDI.DrawRotatedStringBatch(shadowLabels);
 				}
-				rbjfx.rbhmr(this.rbjee);
+				m_rdGDI.DrawRotatedStringBatch(this.rbjee);
 			}
 		}
 
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.Charting
 				this.rbjed = true;
 				return;
 			}
-			if (this.rbjfx == null || this.rbjfx.rbhlj == null)
+			if (this.m_rdGDI == null || this.m_rdGDI.m_graphics == null)
 			{
 				this.rbjed = true;
 				return;
@@ -588,9 +588,9 @@ namespace ElvaRo.WPF.Charting
 			bool flag2 = map.m_mapType != Map.MapType.World && map.m_aLayers != null;
 			if (flag2)
 			{
-				rbjfx.rbhmv(this.m_viewXY.rblup);
+				m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 				this.rbkac(map, 0, layerIndex - 1);
-				this.rbjfx.rbhmv(this.m_viewXY.rblup);
+				this.m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 				int width = rbixd;
 				int height = rbixc;
 				// rbjvd may change the size fields, so they are saved, the layout is rebuilt, and
@@ -632,9 +632,9 @@ namespace ElvaRo.WPF.Charting
 						if (pass == 1)
 						{
 							current.m_rectPrimaryRange = this.m_viewXY.rblup;
-							rbjfx.rbhmv(current.m_rectPrimaryRange);
+							m_rdGDI.SetClipRect(current.m_rectPrimaryRange);
 							this.rbkcx(current, current.m_dMinimum, current.m_dMaximum, 0, current.m_dMinimum, pass, renderOption);
-							this.rbjfx.rbhmv(this.rbjgb);
+							this.m_rdGDI.SetClipRect(this.rbjgb);
 						}
 						else
 						{
@@ -649,12 +649,12 @@ namespace ElvaRo.WPF.Charting
 							current.m_rectPrimaryRange.Width = this.rbixd - this.m_viewXY.m_iMarginRight - current.m_rectPrimaryRange.X - 1f;
 							if (current.m_rectPrimaryRange.Width > 0f)
 							{
-								this.rbjfx.rbhmv(current.m_rectPrimaryRange);
+								this.m_rdGDI.SetClipRect(current.m_rectPrimaryRange);
 								this.rbkcx(current, current.m_dMinimum, current.m_dMaximum, 0, sweepStart, pass, renderOption);
 								current.m_rectPrimaryRange.Y = 0f;
 								current.m_rectPrimaryRange.Height = (float)this.rbixc;
 								current.m_rectPrimaryRange.Width = (float)this.rbixd - current.m_rectPrimaryRange.X;
-								this.rbjfx.rbhmv(this.rbjgb);
+								this.m_rdGDI.SetClipRect(this.rbjgb);
 							}
 
 							RectangleRD graphRect = this.m_viewXY.rblup;
@@ -675,20 +675,20 @@ namespace ElvaRo.WPF.Charting
 							current.m_rectSecondaryRange.Width = scrollCoord - current.m_rectSecondaryRange.X;
 							if (current.m_rectSecondaryRange.Width > 0f)
 							{
-								this.rbjfx.rbhmv(current.m_rectSecondaryRange);
+								this.m_rdGDI.SetClipRect(current.m_rectSecondaryRange);
 								this.rbkcx(current, current.m_dMinimum + range, current.m_dMaximum + range, 1,
 									current.m_dMinimum + range, pass, renderOption);
 								current.m_rectSecondaryRange.Height = this.rbixc;
-								this.rbjfx.rbhmv(this.rbjgb);
+								this.m_rdGDI.SetClipRect(this.rbjgb);
 							}
 						}
 					}
 					else
 					{
 						current.m_rectPrimaryRange = this.m_viewXY.rblup;
-						rbjfx.rbhmv(current.m_rectPrimaryRange);
+						m_rdGDI.SetClipRect(current.m_rectPrimaryRange);
 						this.rbkcx(current, current.m_dMinimum, current.m_dMaximum, 0, current.m_dMinimum, 1, renderOption);
-						this.rbjfx.rbhmv(this.rbjgb);
+						this.m_rdGDI.SetClipRect(this.rbjgb);
 					}
 				}
 			}
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				return;
 			}
-			rbjfx.rbhmv(this.m_viewXY.rblup);
+			m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 			rbjed = true;
 			this.rbjvd();
 			this.rbkac(map, layerIndex, map.m_aLayers.Length - 1);
@@ -720,10 +720,10 @@ namespace ElvaRo.WPF.Charting
 				}
 				// The caller's clip is restored after the titles are drawn inside the graph
 				// rectangle.
-				RectangleRD currentClip = rbjfx.rbhmu();
-				rbjfx.rbhmv(this.m_viewXY.rblup);
+				RectangleRD currentClip = m_rdGDI.GetClipRect();
+				m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 				this.m_viewXY.m_autoLabelLocator.rblre();
-				rbjfx.rbhmv(currentClip);
+				m_rdGDI.SetClipRect(currentClip);
 			}
 		}
 
@@ -734,7 +734,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				return;
 			}
-			rbjfx.rbhmv(this.rbjgb);
+			m_rdGDI.SetClipRect(this.rbjgb);
 			this.rbiyg = this.rbkcy(view);
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> list = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			// The title rectangle is replaced by the measured text size while drawing and restored
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.Charting
 			this.RenderBorderedFill(top3, new PointFloat(0.5f, 0.5f), this.m_title.m_fill, false, RectangleRD.Empty, this.m_title.m_dAngle, this.m_title.m_border.m_style, (float)this.m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2);
 			list.AddRange(this.m_title.m_shadow.rblgf(titleText));
 			list.Add(titleText);
-			rbjfx.rbhmr(list);
+			m_rdGDI.DrawRotatedStringBatch(list);
 			this.m_title.m_rectTextMeasured = top;
 			this.rbiyg = null;
 		}

@@ -114,15 +114,15 @@ namespace ElvaRo.WPF.Charting
 									{
 										if (seriesBaseXY is SeriesXY.PointLineSeriesBase)
 										{
-											this.m_viewXY.m_autoLabelLocator.rblqd(seriesBaseXY as SeriesXY.PointLineSeriesBase);
+											this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(seriesBaseXY as SeriesXY.PointLineSeriesBase);
 										}
 										else if (seriesBaseXY is SeriesXY.LineCollection)
 										{
-											this.m_viewXY.m_autoLabelLocator.rblqd(seriesBaseXY as SeriesXY.LineCollection);
+											this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(seriesBaseXY as SeriesXY.LineCollection);
 										}
 										else if (seriesBaseXY is SeriesXY.BlockSeriesBase)
 										{
-											this.m_viewXY.m_autoLabelLocator.rblqd(seriesBaseXY as SeriesXY.BlockSeriesBase);
+											this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(seriesBaseXY as SeriesXY.BlockSeriesBase);
 										}
 									}
 									continue;
@@ -447,15 +447,15 @@ namespace ElvaRo.WPF.Charting
 									this.m_viewXY.m_autoLabelLocator.rblrf(borderedFilledTitle);
 									if (seriesBaseXY is SeriesXY.PointLineSeriesBase)
 									{
-										this.m_viewXY.m_autoLabelLocator.rblqd(seriesBaseXY as SeriesXY.PointLineSeriesBase);
+										this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(seriesBaseXY as SeriesXY.PointLineSeriesBase);
 									}
 									else if (seriesBaseXY is SeriesXY.LineCollection)
 									{
-										this.m_viewXY.m_autoLabelLocator.rblqd(seriesBaseXY as SeriesXY.LineCollection);
+										this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(seriesBaseXY as SeriesXY.LineCollection);
 									}
 									else if (seriesBaseXY is SeriesXY.BlockSeriesBase)
 									{
-										this.m_viewXY.m_autoLabelLocator.rblqd(seriesBaseXY as SeriesXY.BlockSeriesBase);
+										this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(seriesBaseXY as SeriesXY.BlockSeriesBase);
 									}
 								}
 								// Titles are drawn at 90% of their font size. The measured extent
@@ -493,14 +493,14 @@ namespace ElvaRo.WPF.Charting
 								// locator to be placed.
 								if (!skipRendering && placement != ElvaRo.WPF.Charting.TitlePlacement.Auto)
 								{
-									savedClip = this.rbjfx.rbhmu();
+									savedClip = this.m_rdGDI.GetClipRect();
 									if (seriesBaseXY.m_bLimitYToStackSegment)
 									{
 										// Clips the background to this series' segment vertically
 										// while keeping the current horizontal clip. The clip is
 										// restored straight after, because the text is drawn later
 										// with its own clip.
-										this.rbjfx.rbhmv(new RectangleRD(savedClip.X, segmentTop, savedClip.Width, segmentHeight));
+										this.m_rdGDI.SetClipRect(new RectangleRD(savedClip.X, segmentTop, savedClip.Width, segmentHeight));
 									}
 									this.RenderBorderedFill(titleBounds, new PointFloat(0.5f, 0.5f), borderedFilledTitle.m_fill, limitInsideMargins, this.m_viewXY.rblup, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2);
 									// The highlight colour changes only the text that is queued,
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.Charting
 									}
 									if (seriesBaseXY.m_bLimitYToStackSegment)
 									{
-										this.rbjfx.rbhmv(savedClip);
+										this.m_rdGDI.SetClipRect(savedClip);
 									}
 									// Shadow entries go in before the text so the shadow is drawn
 									// underneath it.
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.Charting
 								{
 									if (treeEdge != null)
 									{
-										this.m_viewXY.m_autoLabelLocator.rbhzp(treeEdge);
+										this.m_viewXY.m_autoLabelLocator.Add(treeEdge);
 									}
 								}
 								else if (titleRect != null)
@@ -677,14 +677,14 @@ namespace ElvaRo.WPF.Charting
 			}
 			if (titleRects.Count > 0)
 			{
-				this.rbjfx.rbhmr(titleRects);
+				this.m_rdGDI.DrawRotatedStringBatch(titleRects);
 			}
 			if (segmentClippedRects.Count > 0)
 			{
 				// Each segment-limited title is clipped to its own axis segment across the full
 				// graph width. When the series has no Y axis, the area between the top and bottom
 				// margins is used instead.
-				RectangleRD savedSegmentClip = this.rbjfx.rbhmu();
+				RectangleRD savedSegmentClip = this.m_rdGDI.GetClipRect();
 				foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem segmentRect in segmentClippedRects)
 				{
 					SeriesXY.SeriesBaseXY rectSeries = segmentRect.m_objectRelated as SeriesXY.SeriesBaseXY;
@@ -696,20 +696,20 @@ namespace ElvaRo.WPF.Charting
 						{
 							rectSeries.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
 						}
-						this.rbjfx.rbhmv(new RectangleRD(this.m_viewXY.rblup.X, top, this.m_viewXY.rblup.Width, height));
-						this.rbjfx.rbhms(segmentRect.m_strText, segmentRect.m_pnLocation, segmentRect.m_pnAnchor, segmentRect.m_enumHorizontalAlign, segmentRect.m_enumVerticalAlign, segmentRect.m_font, segmentRect.m_color, segmentRect.m_dAngle, ref segmentRect.m_rectFTextMeasured);
+						this.m_rdGDI.SetClipRect(new RectangleRD(this.m_viewXY.rblup.X, top, this.m_viewXY.rblup.Width, height));
+						this.m_rdGDI.DrawRotatedAnchoredString(segmentRect.m_strText, segmentRect.m_pnLocation, segmentRect.m_pnAnchor, segmentRect.m_enumHorizontalAlign, segmentRect.m_enumVerticalAlign, segmentRect.m_font, segmentRect.m_color, segmentRect.m_dAngle, ref segmentRect.m_rectFTextMeasured);
 					}
 				}
-				this.rbjfx.rbhmv(savedSegmentClip);
+				this.m_rdGDI.SetClipRect(savedSegmentClip);
 			}
 			if (marginClippedRects.Count > 0)
 			{
-				RectangleRD savedMarginClip = this.rbjfx.rbhmu();
+				RectangleRD savedMarginClip = this.m_rdGDI.GetClipRect();
 				// Margin-limited titles are drawn in one batch under the rbluo clip. The earlier
 				// clip is restored afterwards.
-				this.rbjfx.rbhmv(this.m_viewXY.rbluo);
-				this.rbjfx.rbhmr(marginClippedRects);
-				this.rbjfx.rbhmv(savedMarginClip);
+				this.m_rdGDI.SetClipRect(this.m_viewXY.rbluo);
+				this.m_rdGDI.DrawRotatedStringBatch(marginClippedRects);
+				this.m_rdGDI.SetClipRect(savedMarginClip);
 			}
 		}
 	}

@@ -60,17 +60,17 @@ namespace ElvaRo.WPF.Charting
                 // still read pointFigures[0], so the array is expected to be non-empty.
                 if (pointFigures != null && pointFigures.Length == 1)
                 {
-                    pointFiguresData = rbjfx.rbhmo(aPoints, true, 1.0f, RenderMode.LineStrip, 1, DataUploadMethod.UploadStagedImmutableLimitedLifetime, pointFigures[0], Usage.WriteOnly, false, false);
+                    pointFiguresData = m_rdGDI.MakeLineDrawData(aPoints, true, 1.0f, RenderMode.LineStrip, 1, DataUploadMethod.UploadStagedImmutableLimitedLifetime, pointFigures[0], Usage.WriteOnly, false, false);
                 }
                 else
                 {
-                    rbjfx.rbhmo(aPoints, true, 1.0f, RenderMode.LineStrip, 1, DataUploadMethod.UploadStagedImmutableLimitedLifetime, pointFigures[0], Usage.WriteOnly, false, false, pointFigures, ref pointFiguresData);
+                    m_rdGDI.MakeLineDrawData(aPoints, true, 1.0f, RenderMode.LineStrip, 1, DataUploadMethod.UploadStagedImmutableLimitedLifetime, pointFigures[0], Usage.WriteOnly, false, false, pointFigures, ref pointFiguresData);
                 }
 
                 // The current clip rectangle is captured so it can be restored after the marker is
                 // drawn. Without the restore, later drawing would stay clipped to the marker's
                 // segment.
-                RectangleRD rdPrev = rbjfx.rbhmu();
+                RectangleRD rdPrev = m_rdGDI.GetClipRect();
                 // By default the marker clips to the Y segment, starting one pixel right of rbjex
                 // and using rbjtp() as the width.
                 RectangleRD rdOver = new RectangleRD(this.rbjex + 1, flSegmentTop, this.rbjtp(), flSegmentHeight);
@@ -81,9 +81,9 @@ namespace ElvaRo.WPF.Charting
                     rdOver.X = eventMarker.m_axisX.m_activeAxisRange.DrawRectangle.Left;
                     rdOver.Width = eventMarker.m_axisX.m_activeAxisRange.DrawRectangle.Width;
                 }
-                rbjfx.rbhmv(rdOver);
-                rbjfx.rbhme(pointFiguresData, true);
-                rbjfx.rbhmv(rdPrev);
+                m_rdGDI.SetClipRect(rdOver);
+                m_rdGDI.DrawWithDrawData(pointFiguresData, true);
+                m_rdGDI.SetClipRect(rdPrev);
                 // The figure data is disposed right after drawing, because it is created fresh on
                 // every call.
                 pointFiguresData.Dispose();
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting
         
         void rbkao(AxisX axisX, double minimum, double maximum, int renderPass, double xOffset, int sectionIndex, bool behindLineSeries)
         {
-            if (rbjfx == null)
+            if (m_rdGDI == null)
             {
                 return;
             }
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting
             bool flag4 = axisX.HasScaleBreaksInRange(renderPass);
             // A full-area rectangle figure. Together with the series clip figures it forms the
             // stencil for per-series clip areas.
-            SceneRenderPointFiguresData pointFiguresData1 = rbjfx.rbhmq(rectDefaultRenderArea, 0.0, ColorRD.White, ColorRD.White, 0.0);
+            SceneRenderPointFiguresData pointFiguresData1 = m_rdGDI.MakeRectangle(rectDefaultRenderArea, 0.0, ColorRD.White, ColorRD.White, 0.0);
             // Layered is assumed when no axis layout object exists. This is the layout that
             // ignores the stack-segment limit below.
             YAxesLayout yAxesLayout_temp = YAxesLayout.Layered;
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
             // Any quality other than Normal sets the scissor rectangle before the stencil clip is
             // applied; Normal sets it after. The same ordering rule is repeated in every render
             // method here.
-            bool flagOptimalRendering = rbjfw.rbhkf != RenderQuality.Normal;
+            bool flagOptimalRendering = rbjfw.m_destination != RenderQuality.Normal;
 
             //Render stock stick series
             IList<StockSeries> m_listStockStickSeriesToRender = new List<StockSeries>( m_iSeriesCount );
@@ -260,11 +260,11 @@ namespace ElvaRo.WPF.Charting
                                 // The High-to-Low vertical stick is created before the scissor and
                                 // stencil are set, and drawn after them, following the
                                 // quality-dependent ordering.
-                                SceneRenderPointFiguresData lineStockStickPointFiguresData = rbjfx.rbhmo(line3Points.ToRenderingType(), true, m_lineStyleStockStick, false);
+                                SceneRenderPointFiguresData lineStockStickPointFiguresData = m_rdGDI.MakeLineDrawData(line3Points.ToRenderingType(), true, m_lineStyleStockStick, false);
                                 
                                 if (flagOptimalRendering)
                                 {
-                                    rbjfx.rbhmv(defaultRenderArea);
+                                    m_rdGDI.SetClipRect(defaultRenderArea);
                                 }
 
                                 if (clipPointFigures != null)
@@ -273,17 +273,17 @@ namespace ElvaRo.WPF.Charting
                                     // marks the full area, the clip figures are applied, and rbhmi
                                     // enables the test. This repeats for every point because the
                                     // scissor call may sit between these steps.
-                                    rbjfx.rbhmh();
-                                    rbjfx.rbhmf(pointFiguresData1);
-                                    rbjfx.rbhmj(clipPointFigures);
-                                    rbjfx.rbhmi();
+                                    m_rdGDI.ClearStencil();
+                                    m_rdGDI.AddDrawDataToStencil(pointFiguresData1);
+                                    m_rdGDI.ExcludeDrawDataFromStencil(clipPointFigures);
+                                    m_rdGDI.ApplyStencil();
                                 }
                                 
                                 if (!flagOptimalRendering)
                                 {
-                                    rbjfx.rbhmv(defaultRenderArea);
+                                    m_rdGDI.SetClipRect(defaultRenderArea);
                                 }
-                                rbjfx.rbhme(lineStockStickPointFiguresData, true);
+                                m_rdGDI.DrawWithDrawData(lineStockStickPointFiguresData, true);
                                 
                                 if ( stockSeries.m_style == StockStyle.CandleStick ||
                                  stockSeries.m_style == StockStyle.OptimizedCandleStick )
@@ -338,8 +338,8 @@ namespace ElvaRo.WPF.Charting
                                     // they form the vertical stick.
                                     PointFloat m_ptLeftTickStock1 = new PointFloat(stockPointTemp.Low.X, stockPointTemp.Range.Bottom);
                                     line3Points = new PointFloat[] { m_ptLeftTickStock0, m_ptLeftTickStock1 };
-                                    lineStockStickPointFiguresData = rbjfx.rbhmo(line3Points.ToRenderingType(), true, m_lineStyleStockStick, false);
-                                    rbjfx.rbhme(lineStockStickPointFiguresData, true);
+                                    lineStockStickPointFiguresData = m_rdGDI.MakeLineDrawData(line3Points.ToRenderingType(), true, m_lineStyleStockStick, false);
+                                    m_rdGDI.DrawWithDrawData(lineStockStickPointFiguresData, true);
                                     #endregion
 
                                     #region Renders Bar Stock rightTicks
@@ -350,8 +350,8 @@ namespace ElvaRo.WPF.Charting
                                         m_ptRightTickStock1.X = stockPointTemp.Range.Left;
                                     }
                                     line3Points = new PointFloat[] { m_ptRightTickStock0, m_ptRightTickStock1 };
-                                    lineStockStickPointFiguresData = rbjfx.rbhmo(line3Points.ToRenderingType(), true, m_lineStyleStockStick, false);
-                                    rbjfx.rbhme(lineStockStickPointFiguresData, true);
+                                    lineStockStickPointFiguresData = m_rdGDI.MakeLineDrawData(line3Points.ToRenderingType(), true, m_lineStyleStockStick, false);
+                                    m_rdGDI.DrawWithDrawData(lineStockStickPointFiguresData, true);
                                     #endregion
                                 }
                                 else
@@ -364,8 +364,8 @@ namespace ElvaRo.WPF.Charting
                                     }
                                     PointFloat m_ptLeftTickStock1 = new PointFloat( stockPointTemp.High.X, stockPointTemp.Range.Top );
                                     line3Points = new PointFloat[]{m_ptLeftTickStock0, m_ptLeftTickStock1};
-                                    lineStockStickPointFiguresData = rbjfx.rbhmo( line3Points.ToRenderingType(), true, m_lineStyleStockStick, false );
-                                    rbjfx.rbhme( lineStockStickPointFiguresData, true ); 
+                                    lineStockStickPointFiguresData = m_rdGDI.MakeLineDrawData( line3Points.ToRenderingType(), true, m_lineStyleStockStick, false );
+                                    m_rdGDI.DrawWithDrawData( lineStockStickPointFiguresData, true ); 
                                     #endregion
 
                                     #region Renders Bar Stock rightTicks
@@ -376,8 +376,8 @@ namespace ElvaRo.WPF.Charting
                                         m_ptRightTickStock1.X = stockPointTemp.Range.Left;
                                     }
                                     line3Points = new PointFloat[]{m_ptRightTickStock0, m_ptRightTickStock1};
-                                    lineStockStickPointFiguresData = rbjfx.rbhmo( line3Points.ToRenderingType(), true, m_lineStyleStockStick, false );
-                                    rbjfx.rbhme( lineStockStickPointFiguresData, true ); 
+                                    lineStockStickPointFiguresData = m_rdGDI.MakeLineDrawData( line3Points.ToRenderingType(), true, m_lineStyleStockStick, false );
+                                    m_rdGDI.DrawWithDrawData( lineStockStickPointFiguresData, true ); 
                                     #endregion 
                                 }
                             }
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting
 
         void rbkap(AxisX axisX, double minimum, double maximum, int renderPass, double xOffset, int sectionIndex)
         {
-            if (rbjfx == null)
+            if (m_rdGDI == null)
             {
                 return;
             }
@@ -403,8 +403,8 @@ namespace ElvaRo.WPF.Charting
             // Only line series bound to this X axis are visited. The stencil reference figure is
             // built from the current clip rectangle, not from the axis area.
             IList<PointLineSeriesBase> m_listPointLineSeriesToRender = m_viewXY.GetLineSeriesOfAxisX(axisX);
-            RectangleRD rectDefaultRenderArea = rbjfx.rbhmu();
-            SceneRenderPointFiguresData notSpecifiedPointFiguresData = rbjfx.rbhmq(rectDefaultRenderArea, 0.0, ColorRD.White, ColorRD.White, 0.0);
+            RectangleRD rectDefaultRenderArea = m_rdGDI.GetClipRect();
+            SceneRenderPointFiguresData notSpecifiedPointFiguresData = m_rdGDI.MakeRectangle(rectDefaultRenderArea, 0.0, ColorRD.White, ColorRD.White, 0.0);
             YAxesLayout yAxesLayout_temp = YAxesLayout.Layered;
             if (m_viewXY.m_axisLayout != null)
             {
@@ -414,9 +414,9 @@ namespace ElvaRo.WPF.Charting
             RectangleRD defaultRenderArea = renderPass == 0 ? axisX.m_rectPrimaryRange : axisX.m_rectSecondaryRange;
             // rbjgb is set as the scissor before any series is drawn; each series then narrows it
             // to rdTemp.
-            rbjfx.rbhmv(rbjgb);
+            m_rdGDI.SetClipRect(rbjgb);
 
-            bool flagOptimalRendering = rbjfw.rbhkf != RenderQuality.Normal;
+            bool flagOptimalRendering = rbjfw.m_destination != RenderQuality.Normal;
 
             foreach (PointLineSeriesBase pointLineSeriesBase in m_listPointLineSeriesToRender)
             {
@@ -526,26 +526,26 @@ namespace ElvaRo.WPF.Charting
                                             List<SceneRenderPointFiguresData> pointFiguresData = CreateErrorBarPrimitives(pointLineSeriesBase, minimum, maximum, 0, minimum, 0);
                                             if (flagOptimalRendering)
                                             {
-                                                rbjfx.rbhmv(rdTemp);
+                                                m_rdGDI.SetClipRect(rdTemp);
                                             }
                                             if (clipPointFigures != null)
                                             {
-                                                rbjfx.rbhmh();
-                                                rbjfx.rbhmf(notSpecifiedPointFiguresData);
-                                                rbjfx.rbhmj(clipPointFigures);
-                                                rbjfx.rbhmi();
+                                                m_rdGDI.ClearStencil();
+                                                m_rdGDI.AddDrawDataToStencil(notSpecifiedPointFiguresData);
+                                                m_rdGDI.ExcludeDrawDataFromStencil(clipPointFigures);
+                                                m_rdGDI.ApplyStencil();
                                             }
                                             if (!flagOptimalRendering)
                                             {
-                                                rbjfx.rbhmv(rdTemp);
+                                                m_rdGDI.SetClipRect(rdTemp);
                                             }
-                                            rbjfx.rbhme(pointFiguresData);
+                                            m_rdGDI.DrawWithDrawData(pointFiguresData);
                                             // The stencil is reset after the error bars so the
                                             // line pass starts clean. It then reapplies the same
                                             // clip.
                                             if (clipPointFigures != null)
                                             {
-                                                rbjfx.rbhmh();
+                                                m_rdGDI.ClearStencil();
                                             }
                                         }
                                         #endregion
@@ -597,18 +597,18 @@ namespace ElvaRo.WPF.Charting
                                             }
                                             if (flagOptimalRendering)
                                             {
-                                                rbjfx.rbhmv(rdTemp);
+                                                m_rdGDI.SetClipRect(rdTemp);
                                             }
                                             if (clipPointFigures != null)
                                             {
-                                                rbjfx.rbhmh();
-                                                rbjfx.rbhmf(notSpecifiedPointFiguresData);
-                                                rbjfx.rbhmj(clipPointFigures);
-                                                rbjfx.rbhmi();
+                                                m_rdGDI.ClearStencil();
+                                                m_rdGDI.AddDrawDataToStencil(notSpecifiedPointFiguresData);
+                                                m_rdGDI.ExcludeDrawDataFromStencil(clipPointFigures);
+                                                m_rdGDI.ApplyStencil();
                                             }
                                             if (!flagOptimalRendering)
                                             {
-                                                rbjfx.rbhmv(rdTemp);
+                                                m_rdGDI.SetClipRect(rdTemp);
                                             }
                                             for (int i1 = 0; i1 < pointsData.Count; i1++)
                                             {
@@ -642,10 +642,10 @@ namespace ElvaRo.WPF.Charting
                                                             pointLineSeriesBase.m_lineStyle.m_dWidth = 0.05;
                                                         }
                                                     }
-                                                    SceneRenderPointFiguresData finalPointFiguresData = rbjfx.rbhmo(aPoints.ToRenderingType(), false, pointLineSeriesBase.m_lineStyle, true);
+                                                    SceneRenderPointFiguresData finalPointFiguresData = m_rdGDI.MakeLineDrawData(aPoints.ToRenderingType(), false, pointLineSeriesBase.m_lineStyle, true);
                                                     if (finalPointFiguresData != null)
                                                     {
-                                                        rbjfx.rbhme(finalPointFiguresData, true);
+                                                        m_rdGDI.DrawWithDrawData(finalPointFiguresData, true);
                                                         // The configured width is restored only after a
                                                         // successful draw. If rbhmo returns null, the
                                                         // reduced width stays on the line style.
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.Charting
                                         // rbhmk is always called after the line block, whether or
                                         // not lines were drawn. It is paired with the clip setup
                                         // above.
-                                        rbjfx.rbhmk();
+                                        m_rdGDI.DisableStencil();
 
                                         if (pointLineSeriesBase.m_bPointsVisible && pointLineSeriesBase.m_iPointCount > 0)
                                         {
@@ -693,24 +693,24 @@ namespace ElvaRo.WPF.Charting
                                                  1, (double)pointLineSeriesBase.rbnuq, out pointFigures);
                                             if (flagOptimalRendering)
                                             {
-                                                rbjfx.rbhmv(rdTemp);
+                                                m_rdGDI.SetClipRect(rdTemp);
                                             }
                                             if (clipPointFigures != null)
                                             {
-                                                rbjfx.rbhmh();
-                                                rbjfx.rbhmf(notSpecifiedPointFiguresData);
-                                                rbjfx.rbhmj(clipPointFigures);
-                                                rbjfx.rbhmi();
+                                                m_rdGDI.ClearStencil();
+                                                m_rdGDI.AddDrawDataToStencil(notSpecifiedPointFiguresData);
+                                                m_rdGDI.ExcludeDrawDataFromStencil(clipPointFigures);
+                                                m_rdGDI.ApplyStencil();
                                             }
                                             if (!flagOptimalRendering)
                                             {
-                                                rbjfx.rbhmv(rdTemp);
+                                                m_rdGDI.SetClipRect(rdTemp);
                                             }
                                             // Series without per-point coloring color the point
                                             // fill by default.
                                             PointColoringTarget pointColoringTaget = pointLineSeriesBase is IPerPointColoredSeries ? (PointColoringTarget)(pointLineSeriesBase as IPerPointColoredSeries).PointColoringTaget : PointColoringTarget.PointFill;
-                                            SceneRenderPointFiguresData finalPointFiguresData = rbjfx.rbhmy(points, PointStyleSpec.rbhug(pointLineSeriesBase.m_pointStyle), pointColoringTaget, pointFigures);
-                                            rbjfx.rbhme(finalPointFiguresData, true);
+                                            SceneRenderPointFiguresData finalPointFiguresData = m_rdGDI.MakeShapeListDrawData(points, PointStyleSpec.rbhug(pointLineSeriesBase.m_pointStyle), pointColoringTaget, pointFigures);
+                                            m_rdGDI.DrawWithDrawData(finalPointFiguresData, true);
                                             pointLineSeriesBase.rbnty = iLineStartPointsIndexSave;
                                             pointLineSeriesBase.rbntv = dLineStartXSave;
                                         }
@@ -719,8 +719,8 @@ namespace ElvaRo.WPF.Charting
                                         // both the line and point passes that used them.
                                         DirectXEngine.rbgkz(clipPointFigures);
                                         rbkas(minimum, maximum, pointLineSeriesBase, 0);
-                                        rbjfx.rbhmh();
-                                        rbjfx.rbhmk();
+                                        m_rdGDI.ClearStencil();
+                                        m_rdGDI.DisableStencil();
                                         // VisibleXMin records this pass's minimum and is
                                         // overwritten by each later pass.
                                         pointLineSeriesBase.m_stat.VisibleXMin = minimum;
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.Charting
             // rblyo decides whether block series are drawn at all and reports HDR mode and an
             // alpha value. When it returns false, nothing is drawn and render state is not
             // changed.
-            if (!m_viewXY.rblyo<BlockSeriesBase>(sharedState.rbkoa, sharedState.rbkob, rbjfx, sharedState.rbkmb, sharedState.rbkoc, sharedState.rbkma, out m_bIsInHDRMode, out m_llAlpha))
+            if (!m_viewXY.rblyo<BlockSeriesBase>(sharedState.rbkoa, sharedState.rbkob, m_rdGDI, sharedState.rbkmb, sharedState.rbkoc, sharedState.rbkma, out m_bIsInHDRMode, out m_llAlpha))
             {
                 return;
             }
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.Charting
 
             // rbhnn is toggled here and set to false at the end. This brackets the block series
             // drawing.
-            rbjfx.rbhnn(!rbjfx.rbhnm());
+            m_rdGDI.EnableAntiAlias(!m_rdGDI.AntiAliasActive());
             sharedState.rbkoi = rbjtp();
             sharedState.rbkoj = axisX.m_bReversed;
 
@@ -822,10 +822,10 @@ namespace ElvaRo.WPF.Charting
                 }
             }
 
-            bool flagOptimalRendering = rbjfw.rbhkf != RenderQuality.Normal;
+            bool flagOptimalRendering = rbjfw.m_destination != RenderQuality.Normal;
 
             DirectXEngine m_blockSeriesDataBuffer = null;
-            rbjfx.rbhnu(ref m_blockSeriesDataBuffer, sharedState.rbkoe, sharedState.rbkof, sharedState.rbkoh, rbjft, sharedState.rbkol);
+            m_rdGDI.UpdateMultiSeriesDrawData(ref m_blockSeriesDataBuffer, sharedState.rbkoe, sharedState.rbkof, sharedState.rbkoh, rbjft, sharedState.rbkol);
             #endregion
 
             int iSeriesIndex = -1;
@@ -888,7 +888,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (m_bIsInHDRMode && flagOptimalRendering)
                                     {
-                                        rbjfx.rbhmv(TempRect1);
+                                        m_rdGDI.SetClipRect(TempRect1);
                                     }
 
                                     object obTemp;
@@ -903,18 +903,18 @@ namespace ElvaRo.WPF.Charting
                                         // scene data and used by the batched draw at the end.
                                         if (m_bIsInHDRMode)
                                         {
-                                            rbjfx.rbhmh(rbjad);
+                                            m_rdGDI.ClearStencil(rbjad);
 
-                                            rbjfx.rbhmg(rbjfz);
-                                            rbjfx.rbhmj(clipPointFigures);
-                                            rbjfx.rbhmi();
+                                            m_rdGDI.DrawDataAsStencil(rbjfz);
+                                            m_rdGDI.ExcludeDrawDataFromStencil(clipPointFigures);
+                                            m_rdGDI.ApplyStencil();
                                             obTemp = clipPointFigures;
                                             DirectXEngine.rbiae(ref obTemp);
                                         }
                                     }
                                     if (m_bIsInHDRMode && !flagOptimalRendering)
                                     {
-                                        rbjfx.rbhmv(TempRect1);
+                                        m_rdGDI.SetClipRect(TempRect1);
                                     }
 
                                     // With no clamping, the Y limits are the full double range.
@@ -943,7 +943,7 @@ namespace ElvaRo.WPF.Charting
                                     // loop.
                                     if (m_bIsInHDRMode)
                                     {
-                                        rbjfx.rbhns(m_blockSeriesDataBuffer, rbjft, flagOptimalRendering, iSeriesIndex);
+                                        m_rdGDI.RenderMultiSeriesDrawData(m_blockSeriesDataBuffer, rbjft, flagOptimalRendering, iSeriesIndex);
                                     }
                                     else
                                     {
@@ -956,7 +956,7 @@ namespace ElvaRo.WPF.Charting
                                     //Restore clipping
                                     if (currSerie.m_aClipAreas != null)
                                     {
-                                        rbjfx.rbhmk();
+                                        m_rdGDI.DisableStencil();
                                     }
 
                                     if (m_bIsInHDRMode)
@@ -971,15 +971,15 @@ namespace ElvaRo.WPF.Charting
             }
             if (!m_bIsInHDRMode)
             {
-                rbjfx.rbhns(m_blockSeriesDataBuffer, rbjft, flagOptimalRendering, -1);
+                m_rdGDI.RenderMultiSeriesDrawData(m_blockSeriesDataBuffer, rbjft, flagOptimalRendering, -1);
             }
             // The full pass area is restored as the scissor. Culling is then reset to
             // counter-clockwise with the default state, so later drawing is not affected by block
             // series settings.
-            rbjfx.rbhmv(RenderArea5);
+            m_rdGDI.SetClipRect(RenderArea5);
 
-            rbjfx.rbhnn(false);
-            rbjfx.rbhnr(RenderDefaults.rbglp, Cull.CounterClockwise);
+            m_rdGDI.EnableAntiAlias(false);
+            m_rdGDI.SetRenderState(RenderDefaults.rbglp, Cull.CounterClockwise);
         }
 
         #endregion

@@ -23,16 +23,16 @@ namespace ElvaRo.WPF.Charting
         /// other series type, a series whose points type is not ErrorPoints, or settings with both
         /// X and Y error hidden give an empty list.
         /// </summary>
-        private List<tawab> CreateErrorBarPrimitives(PointLineSeriesBase series, double minX, double maxX, int passIndex, double resolution, int stride)
+        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> CreateErrorBarPrimitives(PointLineSeriesBase series, double minX, double maxX, int passIndex, double resolution, int stride)
         {
-            List<tawab> primitives = new List<tawab>();
+            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> primitives = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
             if (series is PointLineSeries || series is FreeformPointLineSeries)
             {
                 PointLineSeries pointLineSeries = series as PointLineSeries;
                 FreeformPointLineSeries freeformPointLineSeries = series as FreeformPointLineSeries;
                 ElvaRo.WPF.Charting.Views.ViewXY.ErrorBarSettings errorBarSettings = null;
-                List<tawab> xErrorPrimitives = new List<tawab>();
-                List<tawab> yErrorPrimitives = new List<tawab>();
+                List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> xErrorPrimitives = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
+                List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> yErrorPrimitives = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
                 bool hasErrorPoints = false;
                 if (pointLineSeries != null)
                 {
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         // The style is disposed right after the primitive is built, so the
                         // primitive has to take what it needs from the style during the call.
-                        xErrorPrimitives.Add(this.rbjfx.rbhmo(xLines.ToRenderingType(), true, lineStyle, true));
+                        xErrorPrimitives.Add(this.m_rdGDI.MakeLineDrawData(xLines.ToRenderingType(), true, lineStyle, true));
                         lineStyle.Dispose();
                     }
                     if (errorBarSettings.m_bShowYError && errorPoints != null && 0 < count)
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting
                                 lineStyle2.m_color = lineStyle2.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50.0);
                             }
                         }
-                        yErrorPrimitives.Add(this.rbjfx.rbhmo(yLines.ToRenderingType(), true, lineStyle2, true));
+                        yErrorPrimitives.Add(this.m_rdGDI.MakeLineDrawData(yLines.ToRenderingType(), true, lineStyle2, true));
                         lineStyle2.Dispose();
                     }
                 }
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.Charting
                     // order of the markers in the list has no effect on clipping.
                     if (!seriesEventMarker.m_bClipInsideGraph)
                     {
-                        this.rbjfx.rbhmv(RectangleRD.Empty);
+                        this.m_rdGDI.SetClipRect(RectangleRD.Empty);
                         this.rbkam<SeriesMarkerPointShapeStyle>(markerX, markerY, seriesEventMarker, passIndex, ref unclippedMarkers, false);
                         if (canReverse)
                         {
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        this.rbjfx.rbhmv(clipRectangle);
+                        this.m_rdGDI.SetClipRect(clipRectangle);
                         this.rbkam<SeriesMarkerPointShapeStyle>(markerX, markerY, seriesEventMarker, passIndex, ref clippedMarkers, false);
                         if (canReverse)
                         {
@@ -333,13 +333,13 @@ namespace ElvaRo.WPF.Charting
             // Unclipped markers are drawn before clipped ones, so clipped markers end up on top.
             if (0 < unclippedMarkers.Count)
             {
-                this.rbjfx.rbhmv(RectangleRD.Empty);
-                this.rbjfx.rbhmr(unclippedMarkers);
+                this.m_rdGDI.SetClipRect(RectangleRD.Empty);
+                this.m_rdGDI.DrawRotatedStringBatch(unclippedMarkers);
             }
             if (clippedMarkers.Count > 0)
             {
-                this.rbjfx.rbhmv(clipRectangle);
-                this.rbjfx.rbhmr(clippedMarkers);
+                this.m_rdGDI.SetClipRect(clipRectangle);
+                this.m_rdGDI.DrawRotatedStringBatch(clippedMarkers);
             }
             // The two notices are raised at most once per call, however many markers set the
             // flags.
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void DrawHighLowSeries(AxisX axisX, double minX, double maxX, int passIndex, double resolution, int stride, bool drawHidden)
         {
-            if (this.rbjfx == null)
+            if (this.m_rdGDI == null)
             {
                 return;
             }
@@ -421,12 +421,12 @@ namespace ElvaRo.WPF.Charting
                         {
                             // The reversed flag is taken from rbkqe, not from rbkqf.
                             bool isAxisReversed = highLowSeriesBase.m_axisX.m_bReversed;
-                            List<tawab> fillPrimitives = new List<tawab>();
-                            List<tawab> reverseFillPrimitives = new List<tawab>();
-                            List<tawab> lowLinePrimitives = new List<tawab>();
-                            List<tawab> highLinePrimitives = new List<tawab>();
-                            List<tawab> lowPointPrimitives = new List<tawab>();
-                            List<tawab> highPointPrimitives = new List<tawab>();
+                            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> fillPrimitives = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
+                            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> reverseFillPrimitives = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
+                            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> lowLinePrimitives = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
+                            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> highLinePrimitives = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
+                            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> lowPointPrimitives = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
+                            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> highPointPrimitives = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
                             // Primitives are first gathered for all segments of the series and
                             // then drawn by kind, so all fills are drawn below all lines and
                             // points.
@@ -438,18 +438,18 @@ namespace ElvaRo.WPF.Charting
                                     tavxe[] segmentPoints = segments[k].rbnlr;
                                     if (segmentPoints != null)
                                     {
-                                        List<tawab> reverseFillItems;
+                                        List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> reverseFillItems;
                                         // The fill and reverse fill for each segment are built
                                         // together. The reverse fill list comes back through the
                                         // out parameter.
-                                        List<tawab> fillItems = rbjfx.rbhna(segmentPoints, highLowSeriesBase.rbnkr, highLowSeriesBase.rbnkq, isAxisReversed, highLowSeriesBase.rbnkw || highLowSeriesBase.rbnkx, highLowSeriesBase.m_fill.m_color, highLowSeriesBase.m_fillReverse.m_color, out reverseFillItems);
+                                        List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> fillItems = m_rdGDI.MakeHighLowAreaStencilDrawData(segmentPoints, highLowSeriesBase.rbnkr, highLowSeriesBase.rbnkq, isAxisReversed, highLowSeriesBase.rbnkw || highLowSeriesBase.rbnkx, highLowSeriesBase.m_fill.m_color, highLowSeriesBase.m_fillReverse.m_color, out reverseFillItems);
                                         fillPrimitives.AddRange(fillItems);
                                         reverseFillPrimitives.AddRange(reverseFillItems);
                                         if (highLowSeriesBase.m_bLineVisible || highLowSeriesBase.m_bLineVisibleLow)
                                         {
                                             bool highLineVisible = highLowSeriesBase.m_bLineVisible;
                                             bool lowLineVisible = highLowSeriesBase.m_bLineVisibleLow;
-                                            List<tawab> linePrimitives = this.rbjfx.rbhmo(segmentPoints, lowLineVisible, highLineVisible, highLowSeriesBase.m_lineStyleLow, highLowSeriesBase.m_lineStyle);
+                                            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> linePrimitives = this.m_rdGDI.MakeLineDrawData(segmentPoints, lowLineVisible, highLineVisible, highLowSeriesBase.m_lineStyleLow, highLowSeriesBase.m_lineStyle);
                                             // The result holds the low line at index 0 and the
                                             // high line at index 1; either entry can be null when
                                             // that line is hidden.
@@ -480,11 +480,11 @@ namespace ElvaRo.WPF.Charting
                                                 PointColoringTarget pointColoringTarget = (highLowSeriesBase != null) ? ((IPerPointColoredSeries)highLowSeriesBase).PointColoringTaget : PointColoringTarget.Opacity;
                                                 if (lowStyle != null)
                                                 {
-                                                    lowPointPrimitives.Add(this.rbjfx.rbhmy(lowPoints, lowStyle.rbhug(), pointColoringTarget, pointIndices));
+                                                    lowPointPrimitives.Add(this.m_rdGDI.MakeShapeListDrawData(lowPoints, lowStyle.rbhug(), pointColoringTarget, pointIndices));
                                                 }
                                                 if (highStyle != null)
                                                 {
-                                                    highPointPrimitives.Add(this.rbjfx.rbhmy(highPoints, highStyle.rbhug(), pointColoringTarget, pointIndices));
+                                                    highPointPrimitives.Add(this.m_rdGDI.MakeShapeListDrawData(highPoints, highStyle.rbhug(), pointColoringTarget, pointIndices));
                                                 }
                                             }
                                         }
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.Charting
                                 breakRect.Intersect(graphRect);
                                 clipRect = breakRect;
                             }
-                            tawab clipAreaMask = null;
+                            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipAreaMask = null;
                             if (highLowSeriesBase.m_aClipAreas != null)
                             {
                                 clipAreaMask = this.rbkbj(highLowSeriesBase, minX, maxX, top, height);
@@ -540,43 +540,43 @@ namespace ElvaRo.WPF.Charting
                             // full-area fill through FillHighLowArea, or the fill primitives
                             // themselves redrawn with a solid brush. The order of the clip setting
                             // calls differs between the two ways.
-                            bool directXPlotSupportRenderingBug = !(this.rbjfw.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG);
+                            bool directXPlotSupportRenderingBug = !(this.rbjfw.m_destination == ElvaRo.Common.InternalEnums.Destination.FileSVG);
                             if (0 < fillPrimitives.Count)
                             {
                                 if (!hasLimits)
                                 {
-                                    this.rbjfx.rbhmv(clipRect);
-                                    this.rbjfx.rbhme(fillPrimitives);
+                                    this.m_rdGDI.SetClipRect(clipRect);
+                                    this.m_rdGDI.DrawWithDrawData(fillPrimitives);
                                 }
                                 else
                                 {
                                     if (directXPlotSupportRenderingBug)
                                     {
-                                        this.rbjfx.rbhmv(clipRect);
+                                        this.m_rdGDI.SetClipRect(clipRect);
                                     }
                                     // rbhmh and rbhmi bracket the mask drawing; both the fill
                                     // shapes and the clip area mask have to be drawn between them.
-                                    this.rbjfx.rbhmh();
+                                    this.m_rdGDI.ClearStencil();
                                     this.DrawMaskShape(fillPrimitives);
                                     if (clipAreaMask != null)
                                     {
-                                        this.rbjfx.rbhmj(clipAreaMask);
+                                        this.m_rdGDI.ExcludeDrawDataFromStencil(clipAreaMask);
                                     }
-                                    this.rbjfx.rbhmi();
+                                    this.m_rdGDI.ApplyStencil();
                                     if (directXPlotSupportRenderingBug)
                                     {
                                         this.FillHighLowArea(highLowSeriesBase, false);
                                     }
                                     else
                                     {
-                                        this.rbjfx.rbhmv(clipRect);
-                                        foreach (tawab fillPrimitive in fillPrimitives)
+                                        this.m_rdGDI.SetClipRect(clipRect);
+                                        foreach (global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi fillPrimitive in fillPrimitives)
                                         {
                                             // The fill color replaces each primitive's brush
                                             // before the primitives are drawn under the mask.
                                             fillPrimitive.rbhkm = new System.Drawing.SolidBrush(highLowSeriesBase.m_fill.m_color.ToWinFormsColor());
                                         }
-                                        this.rbjfx.rbhme(fillPrimitives);
+                                        this.m_rdGDI.DrawWithDrawData(fillPrimitives);
                                     }
                                 }
                             }
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.Charting
                             // the normal fill is not applied to the reverse fill.
                             if (hasLimits)
                             {
-                                this.rbjfx.rbhmk();
+                                this.m_rdGDI.DisableStencil();
                             }
                             // The reverse fill follows the same steps as the normal fill, with
                             // reverseFill passed as true and the reverse fill color used.
@@ -592,78 +592,78 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if (!hasLimits)
                                 {
-                                    this.rbjfx.rbhmv(clipRect);
-                                    this.rbjfx.rbhme(reverseFillPrimitives);
+                                    this.m_rdGDI.SetClipRect(clipRect);
+                                    this.m_rdGDI.DrawWithDrawData(reverseFillPrimitives);
                                 }
                                 else
                                 {
                                     if (directXPlotSupportRenderingBug)
                                     {
-                                        this.rbjfx.rbhmv(clipRect);
+                                        this.m_rdGDI.SetClipRect(clipRect);
                                     }
-                                    this.rbjfx.rbhmh();
+                                    this.m_rdGDI.ClearStencil();
                                     this.DrawMaskShape(reverseFillPrimitives);
                                     if (clipAreaMask != null)
                                     {
-                                        this.rbjfx.rbhmj(clipAreaMask);
+                                        this.m_rdGDI.ExcludeDrawDataFromStencil(clipAreaMask);
                                     }
-                                    this.rbjfx.rbhmi();
+                                    this.m_rdGDI.ApplyStencil();
                                     if (directXPlotSupportRenderingBug)
                                     {
                                         this.FillHighLowArea(highLowSeriesBase, true);
                                     }
                                     else
                                     {
-                                        this.rbjfx.rbhmv(clipRect);
-                                        foreach (tawab reverseFillPrimitive in reverseFillPrimitives)
+                                        this.m_rdGDI.SetClipRect(clipRect);
+                                        foreach (global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi reverseFillPrimitive in reverseFillPrimitives)
                                         {
                                             reverseFillPrimitive.rbhkm = new System.Drawing.SolidBrush(highLowSeriesBase.m_fillReverse.m_color.ToWinFormsColor());
                                         }
-                                        this.rbjfx.rbhme(reverseFillPrimitives);
+                                        this.m_rdGDI.DrawWithDrawData(reverseFillPrimitives);
                                     }
                                 }
                             }
                             if (hasLimits)
                             {
-                                this.rbjfx.rbhmk();
+                                this.m_rdGDI.DisableStencil();
                             }
                             if (directXPlotSupportRenderingBug)
                             {
-                                this.rbjfx.rbhmv(clipRect);
+                                this.m_rdGDI.SetClipRect(clipRect);
                             }
                             // The mask for the lines and points is a white rectangle over the
                             // whole control with the clip areas added to it.
                             if (clipAreaMask != null)
                             {
-                                tawab fullAreaMask = this.rbjfx.rbhmq(new RectangleRD(0f, 0f, (float)this.rbixd, (float)this.rbixc), 0.0, ColorRD.White, ColorRD.White, 0.0);
-                                this.rbjfx.rbhmh();
-                                this.rbjfx.rbhmf(fullAreaMask);
-                                this.rbjfx.rbhmj(clipAreaMask);
-                                this.rbjfx.rbhmi();
+                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi fullAreaMask = this.m_rdGDI.MakeRectangle(new RectangleRD(0f, 0f, (float)this.rbixd, (float)this.rbixc), 0.0, ColorRD.White, ColorRD.White, 0.0);
+                                this.m_rdGDI.ClearStencil();
+                                this.m_rdGDI.AddDrawDataToStencil(fullAreaMask);
+                                this.m_rdGDI.ExcludeDrawDataFromStencil(clipAreaMask);
+                                this.m_rdGDI.ApplyStencil();
                             }
                             if (!directXPlotSupportRenderingBug)
                             {
-                                this.rbjfx.rbhmv(clipRect);
+                                this.m_rdGDI.SetClipRect(clipRect);
                             }
                             // Lines and points are drawn after the fills, so they stay on top. The
                             // low line and low points go before the high ones.
                             if (0 < lowLinePrimitives.Count)
                             {
-                                this.rbjfx.rbhme(lowLinePrimitives);
+                                this.m_rdGDI.DrawWithDrawData(lowLinePrimitives);
                             }
                             if (0 < highLinePrimitives.Count)
                             {
-                                this.rbjfx.rbhme(highLinePrimitives);
+                                this.m_rdGDI.DrawWithDrawData(highLinePrimitives);
                             }
                             if (highLowSeriesBase.m_bPointsVisibleLow || highLowSeriesBase.m_bPointsVisibleHigh)
                             {
                                 if (0 < lowPointPrimitives.Count)
                                 {
-                                    this.rbjfx.rbhme(lowPointPrimitives);
+                                    this.m_rdGDI.DrawWithDrawData(lowPointPrimitives);
                                 }
                                 if (0 < highPointPrimitives.Count)
                                 {
-                                    this.rbjfx.rbhme(highPointPrimitives);
+                                    this.m_rdGDI.DrawWithDrawData(highPointPrimitives);
                                 }
                             }
                             // Event markers are drawn for pass 0 whatever passIndex is.
@@ -674,8 +674,8 @@ namespace ElvaRo.WPF.Charting
             }
             // After all series, any mask is cleared and the clip is reset to the whole control, so
             // later drawing is not cut off.
-            this.rbjfx.rbhmk();
-            this.rbjfx.rbhmv(new RectangleRD(0f, 0f, (float)this.rbixd, (float)this.rbixc));
+            this.m_rdGDI.DisableStencil();
+            this.m_rdGDI.SetClipRect(new RectangleRD(0f, 0f, (float)this.rbixd, (float)this.rbixc));
         }
 
         /// <summary>
@@ -737,12 +737,12 @@ namespace ElvaRo.WPF.Charting
                     // The bands above and below the limits overlap the limit line by half a pixel,
                     // so no gap shows. On a reversed Y axis the high band runs down to the bottom
                     // and the low band runs up to the top.
-                    this.rbjfx.rbhmw(new RectangleRD((float)left, highLimitY - 0.5f, (float)(right - left), (float)bottom - highLimitY + 1f), series.rbnju);
-                    this.rbjfx.rbhmw(new RectangleRD((float)left, (float)top, (float)(right - left), lowLimitY - (float)top + 0.5f), series.rbnjv);
+                    this.m_rdGDI.DrawRect(new RectangleRD((float)left, highLimitY - 0.5f, (float)(right - left), (float)bottom - highLimitY + 1f), series.rbnju);
+                    this.m_rdGDI.DrawRect(new RectangleRD((float)left, (float)top, (float)(right - left), lowLimitY - (float)top + 0.5f), series.rbnjv);
                     return;
                 }
-                this.rbjfx.rbhmw(new RectangleRD((float)left, (float)top, (float)(right - left), highLimitY - (float)top + 0.5f), series.rbnju);
-                this.rbjfx.rbhmw(new RectangleRD((float)left, lowLimitY - 0.5f, (float)(right - left), (float)bottom - lowLimitY + 1f), series.rbnjv);
+                this.m_rdGDI.DrawRect(new RectangleRD((float)left, (float)top, (float)(right - left), highLimitY - (float)top + 0.5f), series.rbnju);
+                this.m_rdGDI.DrawRect(new RectangleRD((float)left, lowLimitY - 0.5f, (float)(right - left), (float)bottom - lowLimitY + 1f), series.rbnjv);
                 return;
             }
             else
@@ -760,17 +760,17 @@ namespace ElvaRo.WPF.Charting
 
         private void DrawMaskShape(RectangleRD rect)
         {
-            this.rbjfx.rbhmf(rect);
+            this.m_rdGDI.AddDrawDataToStencil(rect);
         }
 
-        private void DrawMaskShape(List<tawab> primitives)
+        private void DrawMaskShape(List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> primitives)
         {
-            this.rbjfx.rbhmf(primitives);
+            this.m_rdGDI.AddDrawDataToStencil(primitives);
         }
 
-        private void DrawMaskShape(tawab primitive)
+        private void DrawMaskShape(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi primitive)
         {
-            this.rbjfx.rbhmf(primitive);
+            this.m_rdGDI.AddDrawDataToStencil(primitive);
         }
 
     }

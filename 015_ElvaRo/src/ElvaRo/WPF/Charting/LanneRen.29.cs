@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting
             // This decides the order of two steps: setting the clip rectangle, and pushing the
             // clip-area layer. When true, the rectangle is set before the layer is pushed;
             // otherwise it is set after.
-            bool clipFirst = rbjfw.rbhkf != ElvaRo.Common.InternalEnums.Destination.FileSVG;
+            bool clipFirst = rbjfw.m_destination != ElvaRo.Common.InternalEnums.Destination.FileSVG;
             // Each Y axis is handled on its own. Series, data points, shadows, bars and labels are
             // all gathered and drawn inside this axis's segment before the next axis starts.
             for (int yAxisIndex = 0; yAxisIndex < yAxisCount; yAxisIndex++)
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting
                 float bottom = rectGraph.Bottom;
                 float left = rectGraph.Left;
                 float right = rectGraph.Right;
-                Primitives.tawab blueColorDX = rbjfx.rbhmq(rectGraph, 0.0,
+                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi blueColorDX = m_rdGDI.MakeRectangle(rectGraph, 0.0,
                     ColorRD.White, ColorRD.White, 0.0);
                 YAxesLayout enumYAxesLayout = YAxesLayout.Layered;
                 if (m_viewXY.m_axisLayout != null)
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.Charting
                 foreach (ElvaRo.WPF.Charting.SeriesXY.BarSeries seriesShadow in (m_viewXY.m_bApplyZIndex ?
                      (from s in seriesList orderby s.m_zIndex select s).ToList<ElvaRo.WPF.Charting.SeriesXY.BarSeries>() : seriesList))
                 {
-                    Primitives.tawab clipGeometry = null;
+                    global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipGeometry = null;
                     bool hasClipAreas = seriesShadow.m_aClipAreas != null;
                     if (hasClipAreas)
                     {
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // The current clip rectangle is saved here and restored after the shadow
                         // is filled.
-                        RectangleRD rect = rbjfx.rbhmu();
+                        RectangleRD rect = m_rdGDI.GetClipRect();
                         // A new array of RectangleRD starts with all fields zero, so entries left
                         // untouched stay empty.
                         RectangleRD[] arectShadow = new RectangleRD[seriesShadow.m_BarSeriesDrawData.m_rectangles.Count];
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting
                             }
                         }
                         // The shadow uses one solid colour for all its rectangles.
-                        Primitives.tawab shadowColorDX = rbjfx.rbhmz(arectShadow, seriesShadow.m_shadow.m_color,
+                        global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi shadowColorDX = m_rdGDI.MakeRectListDrawData(arectShadow, seriesShadow.m_shadow.m_color,
                             seriesShadow.m_shadow.m_color, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, seriesShadow.m_shadow.m_color);
                         // Limiting to the stack segment only matters for stacked or segmented Y
                         // layouts. With layered axes, the whole graph rectangle is used.
@@ -199,39 +199,39 @@ namespace ElvaRo.WPF.Charting
                                 rectYAxis.Intersect(rectGraph);
                                 if (clipFirst)
                                 {
-                                    rbjfx.rbhmv(rectYAxis);
+                                    m_rdGDI.SetClipRect(rectYAxis);
                                 }
                                 if (hasClipAreas)
                                 {
                                     // Each push through rbhmh, rbhmg, rbhmj and rbhmi is matched
                                     // by one rbhmk further down, run under the same hasClipAreas
                                     // condition.
-                                    rbjfx.rbhmh();
-                                    rbjfx.rbhmg(blueColorDX);
-                                    rbjfx.rbhmj(clipGeometry);
-                                    rbjfx.rbhmi();
+                                    m_rdGDI.ClearStencil();
+                                    m_rdGDI.DrawDataAsStencil(blueColorDX);
+                                    m_rdGDI.ExcludeDrawDataFromStencil(clipGeometry);
+                                    m_rdGDI.ApplyStencil();
                                 }
                                 if (!clipFirst)
                                 {
-                                    rbjfx.rbhmv(rectYAxis);
+                                    m_rdGDI.SetClipRect(rectYAxis);
                                 }
                             }
                             else
                             {
                                 if (clipFirst)
                                 {
-                                    rbjfx.rbhmv(rectGraph);
+                                    m_rdGDI.SetClipRect(rectGraph);
                                 }
                                 if (hasClipAreas)
                                 {
-                                    rbjfx.rbhmh();
-                                    rbjfx.rbhmg(blueColorDX);
-                                    rbjfx.rbhmj(clipGeometry);
-                                    rbjfx.rbhmi();
+                                    m_rdGDI.ClearStencil();
+                                    m_rdGDI.DrawDataAsStencil(blueColorDX);
+                                    m_rdGDI.ExcludeDrawDataFromStencil(clipGeometry);
+                                    m_rdGDI.ApplyStencil();
                                 }
                                 if (!clipFirst)
                                 {
-                                    rbjfx.rbhmv(rectGraph);
+                                    m_rdGDI.SetClipRect(rectGraph);
                                 }
                             }
                         }
@@ -239,24 +239,24 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (clipFirst)
                             {
-                                rbjfx.rbhmv(rectGraph);
+                                m_rdGDI.SetClipRect(rectGraph);
                             }
                             if (hasClipAreas)
                             {
-                                rbjfx.rbhmh();
-                                rbjfx.rbhmg(blueColorDX);
-                                rbjfx.rbhmj(clipGeometry);
-                                rbjfx.rbhmi();
+                                m_rdGDI.ClearStencil();
+                                m_rdGDI.DrawDataAsStencil(blueColorDX);
+                                m_rdGDI.ExcludeDrawDataFromStencil(clipGeometry);
+                                m_rdGDI.ApplyStencil();
                             }
                             if (!clipFirst)
                             {
-                                rbjfx.rbhmv(rectGraph);
+                                m_rdGDI.SetClipRect(rectGraph);
                             }
                         }
                         // The shadow is filled after the clipping is set up. The saved clip
                         // rectangle is restored straight after the fill.
-                        rbjfx.rbhme(shadowColorDX, true);
-                        rbjfx.rbhmv(rect);
+                        m_rdGDI.DrawWithDrawData(shadowColorDX, true);
+                        m_rdGDI.SetClipRect(rect);
                     }
                     else
                     {
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Charting
                     // that has clip areas, whether or not its shadow was drawn.
                     if (hasClipAreas)
                     {
-                        rbjfx.rbhmk();
+                        m_rdGDI.DisableStencil();
                     }
                 }
                 List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>> listsLabels = new List<List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>>();
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting
                 foreach (ElvaRo.WPF.Charting.SeriesXY.BarSeries seriesBar in (m_viewXY.m_bApplyZIndex ?
                      (from s in seriesList orderby s.m_zIndex select s).ToList<ElvaRo.WPF.Charting.SeriesXY.BarSeries>() : seriesList))
                 {
-                    Primitives.tawab clipGeometry = null;
+                    global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipGeometry = null;
                     bool hasClipAreas = seriesBar.m_aClipAreas != null;
                     if (hasClipAreas)
                     {
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.Charting
                     int rectCount = seriesBar.m_BarSeriesDrawData.m_rectangles.Count;
                     // The clip rectangle in effect before this series is saved, and restored after
                     // its bars and labels are done.
-                    RectangleRD clipRectBackup = rbjfx.rbhmu();
+                    RectangleRD clipRectBackup = m_rdGDI.GetClipRect();
                     if (0 < rectCount)
                     {
                         bool highlighted = seriesBar.IsHighlighted();
@@ -399,36 +399,36 @@ namespace ElvaRo.WPF.Charting
                                         rectYAxis.Intersect(rectGraph);
                                         if (clipFirst)
                                         {
-                                            rbjfx.rbhmv(rectYAxis);
+                                            m_rdGDI.SetClipRect(rectYAxis);
                                         }
                                         if (hasClipAreas)
                                         {
-                                            rbjfx.rbhmh();
-                                            rbjfx.rbhmg(blueColorDX);
-                                            rbjfx.rbhmj(clipGeometry);
-                                            rbjfx.rbhmi();
+                                            m_rdGDI.ClearStencil();
+                                            m_rdGDI.DrawDataAsStencil(blueColorDX);
+                                            m_rdGDI.ExcludeDrawDataFromStencil(clipGeometry);
+                                            m_rdGDI.ApplyStencil();
                                         }
                                         if (!clipFirst)
                                         {
-                                            rbjfx.rbhmv(rectYAxis);
+                                            m_rdGDI.SetClipRect(rectYAxis);
                                         }
                                     }
                                     else
                                     {
                                         if (clipFirst)
                                         {
-                                            rbjfx.rbhmv(rectGraph);
+                                            m_rdGDI.SetClipRect(rectGraph);
                                         }
                                         if (hasClipAreas)
                                         {
-                                            rbjfx.rbhmh();
-                                            rbjfx.rbhmg(blueColorDX);
-                                            rbjfx.rbhmj(clipGeometry);
-                                            rbjfx.rbhmi();
+                                            m_rdGDI.ClearStencil();
+                                            m_rdGDI.DrawDataAsStencil(blueColorDX);
+                                            m_rdGDI.ExcludeDrawDataFromStencil(clipGeometry);
+                                            m_rdGDI.ApplyStencil();
                                         }
                                         if (!clipFirst)
                                         {
-                                            rbjfx.rbhmv(rectGraph);
+                                            m_rdGDI.SetClipRect(rectGraph);
                                         }
                                     }
                                 }
@@ -436,18 +436,18 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (clipFirst)
                                     {
-                                        rbjfx.rbhmv(rectGraph);
+                                        m_rdGDI.SetClipRect(rectGraph);
                                     }
                                     if (hasClipAreas)
                                     {
-                                        rbjfx.rbhmh();
-                                        rbjfx.rbhmg(blueColorDX);
-                                        rbjfx.rbhmj(clipGeometry);
-                                        rbjfx.rbhmi();
+                                        m_rdGDI.ClearStencil();
+                                        m_rdGDI.DrawDataAsStencil(blueColorDX);
+                                        m_rdGDI.ExcludeDrawDataFromStencil(clipGeometry);
+                                        m_rdGDI.ApplyStencil();
                                     }
                                     if (!clipFirst)
                                     {
-                                        rbjfx.rbhmv(rectGraph);
+                                        m_rdGDI.SetClipRect(rectGraph);
                                     }
                                 }
                                 // Bars are drawn with a border taken from rbkqy, so a highlighted
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.Charting
                                     seriesBar.m_colorBorderRD, false);
                                 if (hasClipAreas)
                                 {
-                                    rbjfx.rbhmk();
+                                    m_rdGDI.DisableStencil();
                                 }
                                 // The saved angles are put back after drawing, so the mirrored
                                 // directions never carry into the next frame.
@@ -737,12 +737,12 @@ namespace ElvaRo.WPF.Charting
                             RectangleRD orePostClipRectSegment = rbjgb;
                             if (inStackSegment)
                             {
-                                orePostClipRectSegment = rbjfx.rbhmu();
-                                rbjfx.rbhmv(rbjgb);
+                                orePostClipRectSegment = m_rdGDI.GetClipRect();
+                                m_rdGDI.SetClipRect(rbjgb);
                             }
                             else
                             {
-                                rbjfx.rbhmv(rectGraph);
+                                m_rdGDI.SetClipRect(rectGraph);
                             }
                             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listDrawColoredInterpolatedText =
                                 new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
@@ -803,16 +803,16 @@ namespace ElvaRo.WPF.Charting
                                                 new RectangleRD(rectGraph.Left,
                                                 segmentTop, rectGraph.Width, segmentHeight);
                                             rectYAxis.Intersect(ore1Positional);
-                                            rbjfx.rbhmv(rectYAxis);
+                                            m_rdGDI.SetClipRect(rectYAxis);
                                         }
                                         else
                                         {
-                                            rbjfx.rbhmv(ore1Positional);
+                                            m_rdGDI.SetClipRect(ore1Positional);
                                         }
                                     }
                                     else
                                     {
-                                        rbjfx.rbhmv(ore1Positional);
+                                        m_rdGDI.SetClipRect(ore1Positional);
                                     }
                                     // The label background and border are drawn before the text,
                                     // so the text lands on top.
@@ -850,17 +850,17 @@ namespace ElvaRo.WPF.Charting
                                             new RectangleRD(rectGraph.Left,
                                             segmentTop, rectGraph.Width, segmentHeight);
                                         rectYAxis.Intersect(rectGraph);
-                                        rbjfx.rbhmv(rectYAxis);
+                                        m_rdGDI.SetClipRect(rectYAxis);
                                     }
                                     else if (seriesBar.m_labelStyle.m_bOutside)
                                     {
-                                        rbjfx.rbhmv(rbjgb);
+                                        m_rdGDI.SetClipRect(rbjgb);
                                     }
                                     else
                                     {
-                                        rbjfx.rbhmv(rectGraph);
+                                        m_rdGDI.SetClipRect(rectGraph);
                                     }
-                                    rbjfx.rbhmr(
+                                    m_rdGDI.DrawRotatedStringBatch(
                                         listDrawColoredInterpolatedText);
                                 }
                             }
@@ -869,12 +869,12 @@ namespace ElvaRo.WPF.Charting
                             {
                                 // This restores the clip saved for segment-aligned labels, so the
                                 // next label starts from the same clip.
-                                rbjfx.rbhmv(orePostClipRectSegment);
+                                m_rdGDI.SetClipRect(orePostClipRectSegment);
                             }
                         }
                     }
                     // The clip from before this series is put back before the next series.
-                    rbjfx.rbhmv(clipRectBackup);
+                    m_rdGDI.SetClipRect(clipRectBackup);
                     // The series' draw data is freed only after its labels are laid out, because
                     // the label loop reads its rectangles and value indices.
                     seriesBar.FreeDrawData(false);
@@ -897,19 +897,19 @@ namespace ElvaRo.WPF.Charting
                             listDrawLabelsAfterRect_clippingRect[labelIndex];
                         // Each deferred label pushes its own clip-area layer and pops it at the
                         // end of the same pass.
-                        Primitives.tawab clipGeometry = null;
+                        global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipGeometry = null;
                         bool hasClipAreas = seriesDeferred.m_aClipAreas != null;
                         if (hasClipAreas)
                         {
                             clipGeometry = rbkbj(seriesDeferred,
                                 axisX.m_dMinimum, axisX.m_dMaximum,
                                 segmentTop, segmentHeight);
-                            rbjfx.rbhmh();
+                            m_rdGDI.ClearStencil();
                             // The deferred pass pushes rbjfz here, where the shadow and bar passes
                             // use blueColorDX.
-                            rbjfx.rbhmg(rbjfz);
-                            rbjfx.rbhmj(clipGeometry);
-                            rbjfx.rbhmi();
+                            m_rdGDI.DrawDataAsStencil(rbjfz);
+                            m_rdGDI.ExcludeDrawDataFromStencil(clipGeometry);
+                            m_rdGDI.ApplyStencil();
                         }
                         if (seriesDeferred.m_bLimitYToStackSegment)
                         {
@@ -920,16 +920,16 @@ namespace ElvaRo.WPF.Charting
                                     new RectangleRD(rectGraph.Left,
                                     segmentTop, rectGraph.Width, segmentHeight);
                                 rectYAxis.Intersect(ore1Positional);
-                                rbjfx.rbhmv(rectYAxis);
+                                m_rdGDI.SetClipRect(rectYAxis);
                             }
                             else
                             {
-                                rbjfx.rbhmv(ore1Positional);
+                                m_rdGDI.SetClipRect(ore1Positional);
                             }
                         }
                         else
                         {
-                            rbjfx.rbhmv(ore1Positional);
+                            m_rdGDI.SetClipRect(ore1Positional);
                         }
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(clipGeometry);
                         RenderBorderedFill(ore1Positional,
@@ -954,25 +954,25 @@ namespace ElvaRo.WPF.Charting
                                     new RectangleRD(rectGraph.Left,
                                     segmentTop, rectGraph.Width, segmentHeight);
                                 rectYAxis.Intersect(rectGraph);
-                                rbjfx.rbhmv(rectYAxis);
+                                m_rdGDI.SetClipRect(rectYAxis);
                             }
                             else
                             {
-                                rbjfx.rbhmv(rectGraph);
+                                m_rdGDI.SetClipRect(rectGraph);
                             }
                         }
                         else
                         {
-                            rbjfx.rbhmv(rectGraph);
+                            m_rdGDI.SetClipRect(rectGraph);
                         }
-                        rbjfx.rbhmr(labelTexts);
+                        m_rdGDI.DrawRotatedStringBatch(labelTexts);
                         if (inSegment)
                         {
-                            rbjfx.rbhmv(orePostClipRectSegment);
+                            m_rdGDI.SetClipRect(orePostClipRectSegment);
                         }
                         if (hasClipAreas)
                         {
-                            rbjfx.rbhmk();
+                            m_rdGDI.DisableStencil();
                         }
                     }
                 }
@@ -992,7 +992,7 @@ namespace ElvaRo.WPF.Charting
         {
             int rectCount = rectArray.Count;
             // The current clip rectangle is read once and passed to every rbkbs call.
-            RectangleRD rectClip = rbjfx.rbhmu();
+            RectangleRD rectClip = m_rdGDI.GetClipRect();
             PointFloat centerCorner = new PointFloat(0.5f, 0.5f);
             for (int index = 0; index < rectCount; index++)
             {

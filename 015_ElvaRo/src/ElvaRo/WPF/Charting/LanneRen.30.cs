@@ -35,8 +35,8 @@ namespace ElvaRo.WPF.Charting
             // Calculate position and size of legend box
             this.DoLegendBoxGraphLeftTopRightPositioning(legendBox);
 
-            int boxX = legendBox.rblrr.rbklp;
-            int boxY = legendBox.rblrr.rbkwo;
+            int boxX = legendBox.m_layoutInfo.rbklp;
+            int boxY = legendBox.m_layoutInfo.rbkwo;
 
             // If legend box is positioned differently than default, apply offset.
             if (!legendBox.m_bDraggedByUser)
@@ -49,23 +49,23 @@ namespace ElvaRo.WPF.Charting
             }
 
             // Set border variable.
-            int border = legendBox.m_iBorderWidth + legendBox.rblrr.rbkwr;
+            int border = legendBox.m_iBorderWidth + legendBox.m_layoutInfo.Padding;
 
             // Render legend box.
-            this.rbjkf(legendBox, boxX, boxY, legendBox.rblrr.rbkwp,
-                legendBox.rblrr.rbkwq, border, true);
+            this.rbjkf(legendBox, boxX, boxY, legendBox.m_layoutInfo.Width,
+                legendBox.m_layoutInfo.Height, border, true);
 
             bool advanceSeries = false;
             // Content is built only if this box has ordinary series or intensity series. When both
             // lists are empty or null, only the empty frame is drawn.
-            if ((legendBox.rblrr.rbkxs != null && legendBox.rblrr.rbkxs.Count > 0) ||
-                (legendBox.rblrr.rbkxt != null && legendBox.rblrr.rbkxt.Count > 0))
+            if ((legendBox.m_layoutInfo.rbkxs != null && legendBox.m_layoutInfo.rbkxs.Count > 0) ||
+                (legendBox.m_layoutInfo.rbkxt != null && legendBox.m_layoutInfo.rbkxt.Count > 0))
             {
                 // Check whether no ordinary series of this legend box is shown.
                 bool noSeriesShown = true;
-                if (legendBox.rblrr.rbkxs != null)
+                if (legendBox.m_layoutInfo.rbkxs != null)
                 {
-                    foreach (SeriesBaseXY series in legendBox.rblrr.rbkxs)
+                    foreach (SeriesBaseXY series in legendBox.m_layoutInfo.rbkxs)
                     {
                         if ((!(series is IntensitySeriesBase) && series.m_bShowInLegendBox) && series.m_iLegendBoxIndex == index)
                         {
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Charting
                 text = "";
 
                 if (legendBox.m_enumCategorization == LegendBoxCategorization.SeriesType)
-                    rbjzc(ref legendBox.rblrr, texts, items, index);
+                    rbjzc(ref legendBox.m_layoutInfo, texts, items, index);
                 // Render series in order of y axes.
                 else if (legendBox.m_enumCategorization == LegendBoxCategorization.YAxes)
                 {
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting
                         foreach (AxisY axis in m_viewXY.m_listYAxes)
                         {
                             // Add the axis title if any series of this legend box is assigned to this axis.
-                            foreach (SeriesBaseXY series in legendBox.rblrr.rbkxs
+                            foreach (SeriesBaseXY series in legendBox.m_layoutInfo.rbkxs
                                 .Where(s => s.m_bVisible && s.m_bShowInLegendBox)
                                 .OrderBy(s => s.m_iAssignYAxisIndex))
                             {
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Charting
                 else
                 {
                     // Sort series by Index.
-                    foreach (SeriesBaseXY series in legendBox.rblrr.rbkxs
+                    foreach (SeriesBaseXY series in legendBox.m_layoutInfo.rbkxs
                         .OrderBy(s => s.Index))
                     {
                         if (series.GetXAxisUnitScaleExtension(out text))
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting
                 // This index moves only when an entry that owns an item is drawn. textIndex moves
                 // for every entry, titles included.
                 int seriesIndex = 0; // Calculates series index
-                bool hasIntensitySeries = legendBox.rblrr.rbkxt != null && legendBox.rblrr.rbkxt.Count > 0;
+                bool hasIntensitySeries = legendBox.m_layoutInfo.rbkxt != null && legendBox.m_layoutInfo.rbkxt.Count > 0;
                 // The scale is drawn only when intensity series exist and the scale is enabled.
                 // Either condition alone is not enough.
                 bool showIntensityScale = hasIntensitySeries && legendBox.m_legendBoxIntensityScale.m_bVisible;
@@ -187,9 +187,9 @@ namespace ElvaRo.WPF.Charting
                     int scrollX = legendBox.m_horizontalScrollBar != null ? (int)legendBox.m_horizontalScrollBar.Value : 0;
                     int scrollY = legendBox.m_verticalScrollBar != null ? (int)legendBox.m_verticalScrollBar.Value : 0;
                     List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                    for (int row = 0; row < legendBox.rblrr.rbkws; row++)
+                    for (int row = 0; row < legendBox.m_layoutInfo.RowCount; row++)
                     {
-                        for (int column = 0; column < legendBox.rblrr.rbkwu; column++)
+                        for (int column = 0; column < legendBox.m_layoutInfo.ColumnCount; column++)
                         {
                             // This break leaves only the inner loop. Later outer passes hit it
                             // again immediately, so running out of entries ends the drawing.
@@ -197,8 +197,8 @@ namespace ElvaRo.WPF.Charting
 
                             // Legend box item is a title
                             if (texts[textIndex].m_bCategoryTitle)
-                                rbjju(legendBox, boxX, boxY, column, row, legendBox.rblrr.rbkwv, legendBox.rblrr.rbkwt, scrollX, scrollY, border,
-                                    legendBox.rblrr.rbkxi, legendBox.rblrq, texts, textIndex, out advanceSeries, textItems);
+                                rbjju(legendBox, boxX, boxY, column, row, legendBox.m_layoutInfo.ColumnWidth, legendBox.m_layoutInfo.ItemHeight, scrollX, scrollY, border,
+                                    legendBox.m_layoutInfo.CategoryFont, legendBox.rblrq, texts, textIndex, out advanceSeries, textItems);
                             else
                             {
                                 // The title helper sets advanceSeries through its out parameter.
@@ -224,17 +224,17 @@ namespace ElvaRo.WPF.Charting
                                 int checkBoxX, checkBoxY, iconX, iconY, scaleX, scaleY;
                                 this.rbjji(legendBox, boxX, boxY, border,
                                     scrollX, scrollY, row, column,
-                                    legendBox.rblrr.rbkwt, legendBox.rblrr.rbkwv, legendBox.rblrr.rbkww, showIntensityScale, hasIntensitySeries,
+                                    legendBox.m_layoutInfo.ItemHeight, legendBox.m_layoutInfo.ColumnWidth, legendBox.m_layoutInfo.TextHeight, showIntensityScale, hasIntensitySeries,
                                     out textX, out textY,
-                                    out checkBoxX, out checkBoxY, out iconX, out iconY, out scaleX, out scaleY, ref legendBox.rblrr.rbkxm);
+                                    out checkBoxX, out checkBoxY, out iconX, out iconY, out scaleX, out scaleY, ref legendBox.m_layoutInfo.rbkxm);
                                 // Render LegendItem
                                 if (item is IntensityGridSeries || item is IntensityMeshSeries)
                                 {
                                     IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
                                     rbjjl(scaleX, scaleY, checkBoxX, checkBoxY, intensitySeries,
-                                        legendBox.rblrr.rbkxj, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
+                                        legendBox.m_layoutInfo.rbkxj, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
                                         intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries),
-                                        intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBox.rblrr.rbkwx, ref legendBox.rblrr.rbkxm, ref legendBox.rblrr.rbkxn, ref legendBox.rblrr.rbkxo, texts, textItems, legendBox, false);
+                                        intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBox.m_layoutInfo.rbkwx, ref legendBox.m_layoutInfo.rbkxm, ref legendBox.m_layoutInfo.rbkxn, ref legendBox.m_layoutInfo.rbkxo, texts, textItems, legendBox, false);
                                 }
                                 else if (item is PersistentSeriesRenderingIntensityLayer)
                                 {
@@ -243,14 +243,14 @@ namespace ElvaRo.WPF.Charting
                                     // color here. They always pass visible, width 0, white and
                                     // PalettedByY.
                                     rbjjl(scaleX, scaleY, checkBoxX, checkBoxY, layer,
-                                    legendBox.rblrr.rbkxj, true, layer.m_bShowTextInLegendBox,
+                                    legendBox.m_layoutInfo.rbkxj, true, layer.m_bShowTextInLegendBox,
                                     0.0, ColorRD.White,
                                     SurfaceFillStyle.PalettedByY, layer.m_titleItem.rbnaw, layer.m_palette, layer.m_strUnitsText, 4,
-                                    legendBox.rblrr.rbkwx, ref legendBox.rblrr.rbkxm, ref legendBox.rblrr.rbkxn, ref legendBox.rblrr.rbkxo, texts, textItems, legendBox, false);
+                                    legendBox.m_layoutInfo.rbkwx, ref legendBox.m_layoutInfo.rbkxm, ref legendBox.m_layoutInfo.rbkxn, ref legendBox.m_layoutInfo.rbkxo, texts, textItems, legendBox, false);
                                 }
                                 else
-                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.rblrr.rbkxj, checkBoxX, checkBoxY,
-                                    legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.rblrr.rbkwt, legendBox.m_bShowCheckboxes, ref textItems);
+                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.m_layoutInfo.rbkxj, checkBoxX, checkBoxY,
+                                    legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.m_layoutInfo.ItemHeight, legendBox.m_bShowCheckboxes, ref textItems);
                             }
                             if (advanceSeries)
                                 seriesIndex++;
@@ -266,10 +266,10 @@ namespace ElvaRo.WPF.Charting
                     {
                         // The previous clip is restored so that later drawing is not limited to
                         // this legend box.
-                        RectangleRD previousClip = rbjfx.rbhmu();
-                        rbjfx.rbhmv(clipRect);
-                        rbjfx.rbhmr(textItems);
-                        rbjfx.rbhmv(previousClip);
+                        RectangleRD previousClip = m_rdGDI.GetClipRect();
+                        m_rdGDI.SetClipRect(clipRect);
+                        m_rdGDI.DrawRotatedStringBatch(textItems);
+                        m_rdGDI.SetClipRect(previousClip);
                     }
                     // Text items are disposed on every pass, so none can be reused across frames.
                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(textItems);
@@ -280,9 +280,9 @@ namespace ElvaRo.WPF.Charting
                     int scrollX = legendBox.m_horizontalScrollBar != null ? (int)legendBox.m_horizontalScrollBar.Value : 0;
                     int scrollY = legendBox.m_verticalScrollBar != null ? (int)legendBox.m_verticalScrollBar.Value : 0;
                     List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                    for (int column = 0; column < legendBox.rblrr.rbkwu; column++)
+                    for (int column = 0; column < legendBox.m_layoutInfo.ColumnCount; column++)
                     {
-                        for (int row = 0; row < legendBox.rblrr.rbkws; row++)
+                        for (int row = 0; row < legendBox.m_layoutInfo.RowCount; row++)
                         {
                             if (textIndex >= texts.Count || seriesIndex >= items.Count) break;
 
@@ -301,9 +301,9 @@ namespace ElvaRo.WPF.Charting
                                 // shifted back by the scroll amount. For example, boxX 100, border
                                 // 3, column 1, cell width 80 and scrollX 10 give 173. The +1 on Y
                                 // lines titles up with the +1 applied to item text below.
-                                int titleX = boxX + border + column * legendBox.rblrr.rbkwv - scrollX;
-                                int titleY = boxY + border + row * legendBox.rblrr.rbkwt - scrollY + 1;
-                                RectangleRD textSize = rbjbe.Invoke(titleText, legendBox.rblrr.rbkxi);
+                                int titleX = boxX + border + column * legendBox.m_layoutInfo.ColumnWidth - scrollX;
+                                int titleY = boxY + border + row * legendBox.m_layoutInfo.ItemHeight - scrollY + 1;
+                                RectangleRD textSize = rbjbe.Invoke(titleText, legendBox.m_layoutInfo.CategoryFont);
                                 RectangleRD titleRect = new RectangleRD((float)titleX, (float)titleY, textSize.Width, textSize.Height);
 
                                 // The title is emitted only when rbjzd accepts the rectangle. When
@@ -312,8 +312,8 @@ namespace ElvaRo.WPF.Charting
                                 if (rbjzd(legendBox, ref titleRect, false))
                                 {
                                     if (titleRect.Width < textSize.Width)
-                                        rbjzb(ref titleText, legendBox.rblrr.rbkxi, rbjbe, ref titleRect, titleX);
-                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), legendBox.rblrr.rbkxi, legendBox.rblrq, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref texts[textIndex].m_rectTextMeasured);
+                                        rbjzb(ref titleText, legendBox.m_layoutInfo.CategoryFont, rbjbe, ref titleRect, titleX);
+                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), legendBox.m_layoutInfo.CategoryFont, legendBox.rblrq, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref texts[textIndex].m_rectTextMeasured);
                                     // The measured size is stored on the item even when the text
                                     // was shortened.
                                     titleItem.m_rectFTextMeasured = textSize;
@@ -334,9 +334,9 @@ namespace ElvaRo.WPF.Charting
                                 int checkBoxX, checkBoxY, iconX, iconY, scaleX, scaleY;
                                 this.rbjjj(legendBox, boxX, boxY, border,
                                     scrollX, scrollY, row, column,
-                                    legendBox.rblrr.rbkwt, legendBox.rblrr.rbkwv, legendBox.rblrr.rbkww, showIntensityScale, noSeriesShown,
+                                    legendBox.m_layoutInfo.ItemHeight, legendBox.m_layoutInfo.ColumnWidth, legendBox.m_layoutInfo.TextHeight, showIntensityScale, noSeriesShown,
                                     out textX, out textY,
-                                    out checkBoxX, out checkBoxY, out iconX, out iconY, out scaleX, out scaleY, ref legendBox.rblrr.rbkxm);
+                                    out checkBoxX, out checkBoxY, out iconX, out iconY, out scaleX, out scaleY, ref legendBox.m_layoutInfo.rbkxm);
 
                                 // Item text is moved down one pixel to match the +1 offset of
                                 // titles in this layout.
@@ -345,23 +345,23 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
 
-                                    rbkck(scaleX, scaleY, intensitySeries, legendBox.rblrr.rbkxj, legendBox.rblrr.rbkwz, false, checkBoxX, checkBoxY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
+                                    rbkck(scaleX, scaleY, intensitySeries, legendBox.m_layoutInfo.rbkxj, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
                                         intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
-                                        legendBox.rblrr.rbkwx, ref legendBox.rblrr.rbkxm, ref legendBox.rblrr.rbkxn, ref legendBox.rblrr.rbkxo, texts, textItems, legendBox);
+                                        legendBox.m_layoutInfo.rbkwx, ref legendBox.m_layoutInfo.rbkxm, ref legendBox.m_layoutInfo.rbkxn, ref legendBox.m_layoutInfo.rbkxo, texts, textItems, legendBox);
 
                                 }
                                 else if (item is PersistentSeriesRenderingIntensityLayer)
                                 {
                                     PersistentSeriesRenderingIntensityLayer layer = item as PersistentSeriesRenderingIntensityLayer;
-                                    rbkck(scaleX, scaleY, layer, legendBox.rblrr.rbkxj, legendBox.rblrr.rbkwz, false, checkBoxX, checkBoxY, true, layer.m_bShowTextInLegendBox,
+                                    rbkck(scaleX, scaleY, layer, legendBox.m_layoutInfo.rbkxj, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, true, layer.m_bShowTextInLegendBox,
                                         0.0, ColorRD.White,
                                         SurfaceFillStyle.PalettedByY, layer.m_titleItem.rbnaw, layer.m_palette, layer.m_strUnitsText, 4,
-                                        legendBox.rblrr.rbkwx, ref legendBox.rblrr.rbkxm, ref legendBox.rblrr.rbkxn, ref legendBox.rblrr.rbkxo, texts, textItems, legendBox);
+                                        legendBox.m_layoutInfo.rbkwx, ref legendBox.m_layoutInfo.rbkxm, ref legendBox.m_layoutInfo.rbkxn, ref legendBox.m_layoutInfo.rbkxo, texts, textItems, legendBox);
 
                                 }
                                 else
-                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.rblrr.rbkxj, checkBoxX, checkBoxY,
-                                    legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.rblrr.rbkwt, legendBox.m_bShowCheckboxes, ref textItems);
+                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.m_layoutInfo.rbkxj, checkBoxX, checkBoxY,
+                                    legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.m_layoutInfo.ItemHeight, legendBox.m_bShowCheckboxes, ref textItems);
                             }
                             if (advanceSeries) seriesIndex++;
 
@@ -373,10 +373,10 @@ namespace ElvaRo.WPF.Charting
                         RectangleRD clipRect = rbjze(legendBox, true);
                         if (clipRect.Height > 0 && clipRect.Width > 0)
                         {
-                            RectangleRD previousClip = rbjfx.rbhmu();
-                            rbjfx.rbhmv(clipRect);
-                            rbjfx.rbhmr(textItems);
-                            rbjfx.rbhmv(previousClip);
+                            RectangleRD previousClip = m_rdGDI.GetClipRect();
+                            m_rdGDI.SetClipRect(clipRect);
+                            m_rdGDI.DrawRotatedStringBatch(textItems);
+                            m_rdGDI.SetClipRect(previousClip);
                         }
                         global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(textItems);
                     }
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting
                 BorderType.Inner, borderWidth, borderColor, borderColor);
             this.m_viewXY.rblup = previousArea;
             bounds = new RectangleRD((float)x, (float)y, (float)width, (float)height);
-            this.rbjfx.rbhmv(bounds);
+            this.m_rdGDI.SetClipRect(bounds);
         }
     }
 }

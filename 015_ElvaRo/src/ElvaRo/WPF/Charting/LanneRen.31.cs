@@ -451,13 +451,13 @@ namespace ElvaRo.WPF.Charting
                 m_viewXY.rblup = savedRect;
                 // The clip is saved, narrowed to the visible part of the band for the grid, and
                 // restored afterwards. The same pattern is used for every band.
-                RectangleRD savedClip = rbjfx.rbhmu();
-                rbjfx.rbhmv(clipRect);
+                RectangleRD savedClip = m_rdGDI.GetClipRect();
+                m_rdGDI.SetClipRect(clipRect);
                 rbkco(item, scaleX, scaleY,
                     gridWidth, gridHeight,
                     scaleLength, scaleThickness,
                     steps, 0);
-                rbjfx.rbhmv(savedClip);
+                m_rdGDI.SetClipRect(savedClip);
             }
             // Both borders count, because the label offset must clear the border above and the
             // border below the scale.
@@ -551,13 +551,13 @@ namespace ElvaRo.WPF.Charting
                         (int)clipRect.Y, (int)clipRect.Width, (int)clipRect.Height);
                     rbkcu(fillStyle, segmentRect, segmentFill, segmentRect);
                     m_viewXY.rblup = savedRect;
-                    RectangleRD savedClip = rbjfx.rbhmu();
-                    rbjfx.rbhmv(clipRect);
+                    RectangleRD savedClip = m_rdGDI.GetClipRect();
+                    m_rdGDI.SetClipRect(clipRect);
                     rbkco(item, segmentX, scaleY,
                         gridWidth, gridHeight,
                         segmentWidth, scaleThickness,
                         steps, stepIndex);
-                    rbjfx.rbhmv(savedClip);
+                    m_rdGDI.SetClipRect(savedClip);
                 }
                 // Draw the intersection color range
                 if (0 < contourWidth && stepIndex < stepCount - 1)
@@ -638,8 +638,8 @@ namespace ElvaRo.WPF.Charting
             segmentRect = new RectangleRD(scaleX, scaleY, scaleLength, scaleThickness);
             if (ClipToLegendContent(legendBox, ref segmentRect, true))
             {
-                RectangleRD savedClip = rbjfx.rbhmu();
-                rbjfx.rbhmv(segmentRect);
+                RectangleRD savedClip = m_rdGDI.GetClipRect();
+                m_rdGDI.SetClipRect(segmentRect);
                 contourCount = contourRects.Count;
                 for (int contourIndex = 0; contourIndex < contourCount; contourIndex++)
                 {
@@ -647,7 +647,7 @@ namespace ElvaRo.WPF.Charting
                     contourFills[contourIndex].Dispose();
                 }
                 contourFills.Clear();
-                rbjfx.rbhmv(savedClip);
+                m_rdGDI.SetClipRect(savedClip);
             }
             // The border stroke is centred on the scale edge, so its outline is offset outward by
             // half the border width.
@@ -663,11 +663,11 @@ namespace ElvaRo.WPF.Charting
                 borderLine.m_enumPattern = LinePattern.Solid;
                 borderLine.m_enumAntiAliasing = LineAntialias.None;
                 borderLine.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
-                RectangleRD savedClip = rbjfx.rbhmu();
-                rbjfx.rbhmv(clipRect);
+                RectangleRD savedClip = m_rdGDI.GetClipRect();
+                m_rdGDI.SetClipRect(clipRect);
                 // The top and bottom segments are extended by another half width at both ends so
                 // the corners are fully covered where the strokes meet.
-                rbjfx.rbhme(rbjfx.rbhmo(new PointFloat[] {
+                m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData(new PointFloat[] {
                     new PointFloat(borderLeft - borderWidth/2, borderTop),
                     new PointFloat(borderRight + borderWidth/2, borderTop),
                     new PointFloat(borderRight, borderTop),
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.Charting
                     new PointFloat(borderLeft, borderBottom),
                     new PointFloat(borderLeft, borderTop)
                 }.ToRenderingType(), true, borderLine, false), true);
-                rbjfx.rbhmv(savedClip);
+                m_rdGDI.SetClipRect(savedClip);
             }
             if (segmentFill != null)
             {

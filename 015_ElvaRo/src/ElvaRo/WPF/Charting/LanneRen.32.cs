@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting
             // first position is not 0 or whose last position is not 1.
             gradientBrush.InterpolationColors = colorBlend;
             scaleRectangle.m_brushRect = gradientBrush;
-            rbjfx.FillRectangle(scaleRectangle, true);
+            m_rdGDI.FillRectangle(scaleRectangle, true);
         }
 
         /// <summary>
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting
             {
                 foreach (ElvaRo.WPF.Charting.ChartTools.LegendBoxBuilder.Rectangle rectangle in rectangles)
                 {
-                    rbjfx.FillRectangle(rectangle, true);
+                    m_rdGDI.FillRectangle(rectangle, true);
                 }
             }
         }
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting
                 lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
                 lineStyle.m_dWidth = wireframeStyle.m_dWidth;
                 lineStyle.m_iPatternScale = wireframeStyle.m_iPatternScale;
-                rectangles.Add(rbjfx.ToRectangle(linePoints, true, lineStyle, false));
+                rectangles.Add(m_rdGDI.ToRectangle(linePoints, true, lineStyle, false));
                 lineStyle.Dispose();
             }
             // Vertical lines are cut into stepY pieces so that each piece can carry the spectrum
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting
                     lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
                     lineStyle.m_dWidth = wireframeStyle.m_dWidth;
                     lineStyle.m_iPatternScale = wireframeStyle.m_iPatternScale;
-                    rectangles.Add(rbjfx.ToRectangle(linePoints, true, lineStyle, false));
+                    rectangles.Add(m_rdGDI.ToRectangle(linePoints, true, lineStyle, false));
                     lineStyle.Dispose();
                 }
             }
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.Charting
                         lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
                         lineStyle.m_dWidth = wireframeStyle.m_dWidth;
                         lineStyle.m_iPatternScale = wireframeStyle.m_iPatternScale;
-                        rectangles.Add(rbjfx.ToRectangle(linePoints, true, lineStyle, false));
+                        rectangles.Add(m_rdGDI.ToRectangle(linePoints, true, lineStyle, false));
                         lineStyle.Dispose();
                         segmentIndex++;
                     }
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     linePoints[0] = new PointFloat(x, lineY);
                     linePoints[1] = new PointFloat(x + width, lineY);
-                    rectangles.Add(rbjfx.ToRectangle(linePoints, true, wireframeStyle, false));
+                    rectangles.Add(m_rdGDI.ToRectangle(linePoints, true, wireframeStyle, false));
                 }
             }
             segmentIndex = 0.0;
@@ -507,13 +507,13 @@ namespace ElvaRo.WPF.Charting
                     lineStyle.m_iPatternScale = wireframeStyle.m_iPatternScale;
                     double percent = 100 * segmentIndex / segmentCount;
                     lineStyle.m_color = previousColor.CalculateGradient(stepColor, percent);
-                    rectangles.Add(rbjfx.ToRectangle(linePoints, true, lineStyle, false));
+                    rectangles.Add(m_rdGDI.ToRectangle(linePoints, true, lineStyle, false));
                     lineStyle.Dispose();
                     segmentIndex++;
                 }
                 else
                 {
-                    rectangles.Add(rbjfx.ToRectangle(linePoints, true, wireframeStyle, false));
+                    rectangles.Add(m_rdGDI.ToRectangle(linePoints, true, wireframeStyle, false));
                 }
             }
             return rectangles;
@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.Charting
                     }
                 }
             }
-            rectangles.Add(rbjfx.GetRandomDotsAlgorithm(dotPoints, dotColors));
+            rectangles.Add(m_rdGDI.GetRandomDotsAlgorithm(dotPoints, dotColors));
             return rectangles;
         }
 
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.Charting
             }
             // All dots go into a single rectangle produced by GetRandomDotsAlgorithm.
             List<ElvaRo.WPF.Charting.ChartTools.LegendBoxBuilder.Rectangle> rectangles = new List<ElvaRo.WPF.Charting.ChartTools.LegendBoxBuilder.Rectangle>(1);
-            rectangles.Add(rbjfx.GetRandomDotsAlgorithm(dotPoints, dotColors));
+            rectangles.Add(m_rdGDI.GetRandomDotsAlgorithm(dotPoints, dotColors));
             return rectangles;
         }
 

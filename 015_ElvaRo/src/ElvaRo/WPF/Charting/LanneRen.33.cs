@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.Charting
                         pls.m_lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 
                         // Allocate path template representing legend item line
-                        var aLineLegendItemPath = rbjfx.rbhnl(iIconWidth, new[]
+                        var aLineLegendItemPath = m_rdGDI.MakeLegendIconLineDrawData(iIconWidth, new[]
                         {
                             new PointFloat(iIconX,                iIconY),
                             new PointFloat(iIconX + iIconWidth,    iIconY),
@@ -67,10 +67,10 @@ namespace ElvaRo.WPF.Charting
                             // The value from rbhmu is handed back to rbhmv after drawing. This
                             // keeps the validation rect in force for this icon only, and it must
                             // be restored even when more icons follow.
-                            var tempScale = rbjfx.rbhmu();
-                            rbjfx.rbhmv(legendValidationScaleRect);
-                            rbjfx.rbhme(aLineLegendItemPath, true);
-                            rbjfx.rbhmv(tempScale);
+                            var tempScale = m_rdGDI.GetClipRect();
+                            m_rdGDI.SetClipRect(legendValidationScaleRect);
+                            m_rdGDI.DrawWithDrawData(aLineLegendItemPath, true);
+                            m_rdGDI.SetClipRect(tempScale);
                         }
                     }
                     #endregion Line
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting
                             pointIconY += (int)vector.Y;
                         }
                         // Allocate path template representing legend item points
-                        var aPointsLegendItemPath = rbjfx.rbhmy(new[]
+                        var aPointsLegendItemPath = m_rdGDI.MakeShapeListDrawData(new[]
                         {
                             new PointFloat(pointIconX + iIconWidth/2, pointIconY)
                         }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(pls.m_pointStyle),
@@ -136,10 +136,10 @@ namespace ElvaRo.WPF.Charting
                         var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, true);
                         if (legendValidationScaleRect.Width > 0 && legendValidationScaleRect.Height > 0)
                         {
-                            var tempScale = rbjfx.rbhmu();
-                            rbjfx.rbhmv(legendValidationScaleRect);
-                            rbjfx.rbhme(aPointsLegendItemPath, true);
-                            rbjfx.rbhmv(tempScale);
+                            var tempScale = m_rdGDI.GetClipRect();
+                            m_rdGDI.SetClipRect(legendValidationScaleRect);
+                            m_rdGDI.DrawWithDrawData(aPointsLegendItemPath, true);
+                            m_rdGDI.SetClipRect(tempScale);
                         }
 
                         aPointsLegendItemPath?.Dispose();
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting
                         style.Color = (System.Windows.Media.Color)block.m_color;
                         style.AntiAliasing = LineAntialias.Normal;
                         style.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
-                        var icon = rbjfx.rbhnl(iIconWidth, new[]
+                        var icon = m_rdGDI.MakeLegendIconLineDrawData(iIconWidth, new[]
                         {
                             new PointFloat(iIconX,               iIconY),
                             new PointFloat(iIconX + iIconWidth,  iIconY),
@@ -167,10 +167,10 @@ namespace ElvaRo.WPF.Charting
                         var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, false);
                         if (legendValidationScaleRect.Width > 0 && legendValidationScaleRect.Height > 0)
                         {
-                            var tempScale = rbjfx.rbhmu();
-                            rbjfx.rbhmv(legendValidationScaleRect);
-                            rbjfx.rbhme(icon, true);
-                            rbjfx.rbhmv(tempScale);
+                            var tempScale = m_rdGDI.GetClipRect();
+                            m_rdGDI.SetClipRect(legendValidationScaleRect);
+                            m_rdGDI.DrawWithDrawData(icon, true);
+                            m_rdGDI.SetClipRect(tempScale);
                         }
                         style.Dispose();
                         icon.Dispose();
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting
                     iLines.m_lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 
                     // Allocate path template representing legend item line
-                    var aLinesLegendItemPath = rbjfx.rbhnl(iIconWidth, new[]
+                    var aLinesLegendItemPath = m_rdGDI.MakeLegendIconLineDrawData(iIconWidth, new[]
                     {
                         new PointFloat(iIconX,                iIconY),
                         new PointFloat(iIconX + iIconWidth,    iIconY),
@@ -195,10 +195,10 @@ namespace ElvaRo.WPF.Charting
                     var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, true);
                     if (legendValidationScaleRect.Width > 0 && legendValidationScaleRect.Height > 0)
                     {
-                        var tempScale = rbjfx.rbhmu();
-                        rbjfx.rbhmv(legendValidationScaleRect);
-                        rbjfx.rbhme(aLinesLegendItemPath, true);
-                        rbjfx.rbhmv(tempScale);
+                        var tempScale = m_rdGDI.GetClipRect();
+                        m_rdGDI.SetClipRect(legendValidationScaleRect);
+                        m_rdGDI.DrawWithDrawData(aLinesLegendItemPath, true);
+                        m_rdGDI.SetClipRect(tempScale);
                     }
                     iLines.m_lineStyle.m_dashStyle = tempLineStyle;
                 }
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.Charting
                     // gives 4, and 3 gives 0.
                     iLines.m_lineStyle.m_dWidth = iIconHeight / 4;
                     // Allocate path template representing legend item line
-                    var cLinesLegendItemPath = rbjfx.rbhnl(iIconWidth, new[]
+                    var cLinesLegendItemPath = m_rdGDI.MakeLegendIconLineDrawData(iIconWidth, new[]
                     {
                         new PointFloat(iIconX,                iIconY),
                         new PointFloat(iIconX + iIconWidth,    iIconY),
@@ -228,10 +228,10 @@ namespace ElvaRo.WPF.Charting
                     var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, true);
                     if (legendValidationScaleRect.Width > 0 && legendValidationScaleRect.Height > 0)
                     {
-                        var tempScale = rbjfx.rbhmu();
-                        rbjfx.rbhmv(legendValidationScaleRect);
-                        rbjfx.rbhme(cLinesLegendItemPath, true);
-                        rbjfx.rbhmv(tempScale);
+                        var tempScale = m_rdGDI.GetClipRect();
+                        m_rdGDI.SetClipRect(legendValidationScaleRect);
+                        m_rdGDI.DrawWithDrawData(cLinesLegendItemPath, true);
+                        m_rdGDI.SetClipRect(tempScale);
                     }
                 }
                 else if (series is ElvaRo.WPF.Charting.SeriesXY.BarSeries)
@@ -266,31 +266,31 @@ namespace ElvaRo.WPF.Charting
                         // Line Under Bar
                         if (m_viewXY.BarViewOptions.Orientation == BarsOrientation.Vertical)
                         {
-                            var tempPath = rbjfx.rbhmu();
+                            var tempPath = m_rdGDI.GetClipRect();
                             var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, true);
-                            rbjfx.rbhmv(legendValidationScaleRect);
+                            m_rdGDI.SetClipRect(legendValidationScaleRect);
                             // With vertical bars, a 2 px black baseline sits along the bottom of
                             // the item.
-                            rbjfx.rbhmw(
+                            m_rdGDI.DrawRect(
                                 new RectangleRD(iIconX, iItemY + iItemHeight - 2, iIconWidth, 2),
                                 Color.Black);
-                            rbjfx.rbhmv(tempPath);
+                            m_rdGDI.SetClipRect(tempPath);
                         }
                         else
                         {
-                            var tempPath = rbjfx.rbhmu();
+                            var tempPath = m_rdGDI.GetClipRect();
                             var legendValidationScaleRect = GetLegendContentRectangle(lgnBox, false);
-                            rbjfx.rbhmv(legendValidationScaleRect);
+                            m_rdGDI.SetClipRect(legendValidationScaleRect);
                             // With horizontal bars, the baseline is a 2 px vertical strip,
                             // iIconWidth tall and centred on the item. For example, with
                             // iIconWidth 20 and iItemHeight 14, it starts 3 px above iItemY.
-                            rbjfx.rbhmw(
+                            m_rdGDI.DrawRect(
                                 new RectangleRD(
                                     iIconX + 1,
                                     iItemY - (iIconWidth - iItemHeight) / 2,
                                     2,
                                     iIconWidth), Color.Black);
-                            rbjfx.rbhmv(tempPath);
+                            m_rdGDI.SetClipRect(tempPath);
                         }
                         m_viewXY.rblup = tmparea;
                     }
@@ -352,13 +352,13 @@ namespace ElvaRo.WPF.Charting
                         {
                             // The OHLC sticks sit at one quarter and three quarters of the icon
                             // width, each centred on its stick width.
-                            rbjfx.rbhmw(
+                            m_rdGDI.DrawRect(
                                 new RectangleRD(iIconX + iIconWidth / 4 - iStock.m_iStickWidth / 2 - 1, iItemY - 2, iStock.m_iStickWidth, iIconHeight - 1),
                                 iStock.m_colorStickUp);
                             rbkby(
                                 new RectangleRD(iIconX, iIconY - iIconHeight / 3 - 1, width, 3 * iIconHeight / 4),
                                 iStock.m_fillUpIcon, true);
-                            rbjfx.rbhmw(
+                            m_rdGDI.DrawRect(
                                 new RectangleRD(iIconX + iIconWidth - iIconWidth / 4 - iStock.m_iStickWidth / 2 - 1, iItemY - 2, iStock.m_iStickWidth, iIconHeight - 1),
                                 iStock.m_colorStickDown);
                             rbkby(
@@ -375,35 +375,35 @@ namespace ElvaRo.WPF.Charting
                             // positions. The first tick path runs from a low left tick to a high
                             // right tick.
                             var ln = iIconX + iIconWidth / 4 - 2;
-                            rbjfx.rbhmw(
+                            m_rdGDI.DrawRect(
                                 new RectangleRD(ln, iItemY - 2, 2, iIconHeight - 1),
                                 iStock.m_colorStickUp);
 
-                            var candlePath = rbjfx.rbhmo(
+                            var candlePath = m_rdGDI.MakeLineDrawData(
                                     new[] {
                                         new PointFloat(ln-3, iItemY+iIconHeight-6),
                                         new PointFloat(ln, iItemY+iIconHeight-6),
                                         new PointFloat(ln+1, iItemY+9),
                                         new PointFloat(ln+5, iItemY+9)
                                     }.ToRenderingType(), true, cndlLineStyle, false);
-                            rbjfx.rbhme(candlePath, true);
+                            m_rdGDI.DrawWithDrawData(candlePath, true);
 
                             ln = iIconX + iIconWidth - iIconWidth / 4 - 2;
-                            rbjfx.rbhmw(
+                            m_rdGDI.DrawRect(
                                 new RectangleRD(ln, iItemY - 2, 2, iIconHeight - 1),
                                 iStock.m_colorStickDown);
 
                             cndlLineStyle.m_color = iStock.m_colorStickDown;
                             // The second candle reuses the line style with the other colour, so
                             // the colour must be set before this path is built.
-                            candlePath = rbjfx.rbhmo(
+                            candlePath = m_rdGDI.MakeLineDrawData(
                                     new[] {
                                         new PointFloat(ln-3, iItemY+3),
                                         new PointFloat(ln, iItemY+3),
                                         new PointFloat(ln+1, iItemY+iIconHeight-6),
                                         new PointFloat(ln+5, iItemY+iIconHeight-6)
                                     }.ToRenderingType(), true, cndlLineStyle, false);
-                            rbjfx.rbhme(candlePath, true);
+                            m_rdGDI.DrawWithDrawData(candlePath, true);
 
                             // The style is disposed only after both paths are built.
                             cndlLineStyle.Dispose();
@@ -460,10 +460,10 @@ namespace ElvaRo.WPF.Charting
                                 new PointFloat(x2, y1),new PointFloat(x3, y4), new PointFloat(x3, y3)
                             };
                         }
-                        var fill = rbjfx.rbhnb(
+                        var fill = m_rdGDI.MakeTriangleDrawData(
                             iconPts.ToRenderingType(),
                             iHighLow.m_fill.m_color, false);
-                        rbjfx.rbhme(fill, true);
+                        m_rdGDI.DrawWithDrawData(fill, true);
 
                         if (iHighLow.m_bLineVisibleLow && series is ElvaRo.WPF.Charting.SeriesXY.HighLowSeries)
                         {
@@ -477,14 +477,14 @@ namespace ElvaRo.WPF.Charting
                             {
                                 iHighLow.m_lineStyleLow.m_dWidth = 2;
                             }
-                            var lLowPath = rbjfx.rbhmo(
+                            var lLowPath = m_rdGDI.MakeLineDrawData(
                                     new[]{new PointFloat(x1,y4),new PointFloat(x2,y5),new PointFloat(x3,y5),
                          }.ToRenderingType(), false, iHighLow.m_lineStyleLow, false);
 
 
                             iHighLow.m_lineStyleLow.m_dashStyle = tempLineStyle;
                             iHighLow.m_lineStyleLow.m_dWidth = tempLineWidth;
-                            rbjfx.rbhme(lLowPath, true);
+                            m_rdGDI.DrawWithDrawData(lLowPath, true);
                         }
                         if (iHighLow.m_bLineVisible)
                         {
@@ -496,13 +496,13 @@ namespace ElvaRo.WPF.Charting
                             }
                             iHighLow.m_lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered; // Disable antialiasing - seems to help preventing artifacts
 
-                            var lPath = rbjfx.rbhmo(
+                            var lPath = m_rdGDI.MakeLineDrawData(
                                     new[]{new PointFloat(x1,y2),new PointFloat(x2,y1),new PointFloat(x3,y3),
                         }.ToRenderingType(), false, iHighLow.m_lineStyle, false);
 
                             iHighLow.m_lineStyle.m_dashStyle = tempLineStyle;
                             iHighLow.m_lineStyle.m_dWidth = tempLineWidth;
-                            rbjfx.rbhme(lPath, true);
+                            m_rdGDI.DrawWithDrawData(lPath, true);
                         }
 
                         // Point markers in this icon are sized against half the icon width, not
@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.Charting
                                 pointIconY += (int)vec.Y - 4;
                             }
                             // Allocate path template representing legend item points
-                            var aPointsLegendItemPath = rbjfx.rbhmy(new[]
+                            var aPointsLegendItemPath = m_rdGDI.MakeShapeListDrawData(new[]
                             {
                                 new PointFloat(pointIconX + iIconWidth/2, pointIconY+iIconHeight/2)
                             }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(iHighLow.m_pointStyleLow),
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.Charting
                             iHighLow.m_pointStyleLow.m_dWidth = width;
                             iHighLow.m_pointStyleLow.m_dHeight = height;
                             iHighLow.m_pointStyleLow.m_dBorderWidth = border;
-                            rbjfx.rbhme(aPointsLegendItemPath, true);
+                            m_rdGDI.DrawWithDrawData(aPointsLegendItemPath, true);
                         }
 
                         if (iHighLow.m_bPointsVisibleHigh)
@@ -594,7 +594,7 @@ namespace ElvaRo.WPF.Charting
                                 pointIconY += (int)vec.Y;
                             }
                             // Allocate path template representing legend item points
-                            var aPointsLegendItemPath = rbjfx.rbhmy(new[]
+                            var aPointsLegendItemPath = m_rdGDI.MakeShapeListDrawData(new[]
                             {
                                 new PointFloat(pointIconX + iIconWidth/2, pointIconY-iIconHeight/2)
                             }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(iHighLow.m_pointStyleHigh),
@@ -603,7 +603,7 @@ namespace ElvaRo.WPF.Charting
                             iHighLow.m_pointStyleHigh.m_dWidth = width;
                             iHighLow.m_pointStyleHigh.m_dHeight = height;
                             iHighLow.m_pointStyleHigh.m_dBorderWidth = border;
-                            rbjfx.rbhme(aPointsLegendItemPath, true);
+                            m_rdGDI.DrawWithDrawData(aPointsLegendItemPath, true);
                         }
                         m_viewXY.rblup = tmparea;
                     }
@@ -633,10 +633,10 @@ namespace ElvaRo.WPF.Charting
                             new PointFloat(x2, y4), new PointFloat(x3, y3), new PointFloat(x2, y1),
                             new PointFloat(x2, y4), new PointFloat(x3, y5), new PointFloat(x3, y3)
                         };
-                        var fill = rbjfx.rbhnb(
+                        var fill = m_rdGDI.MakeTriangleDrawData(
                             vertices.ToRenderingType(),
                             iPolygon.m_fill.m_color, false);
-                        rbjfx.rbhme(fill, true);
+                        m_rdGDI.DrawWithDrawData(fill, true);
                         if (iPolygon.m_bBorderVisible)
                         {
                             var tempLineStyle = iPolygon.m_lineStyle.m_dashStyle;
@@ -647,14 +647,14 @@ namespace ElvaRo.WPF.Charting
                             {
                                 iPolygon.m_lineStyle.m_dWidth = 2;
                             }
-                            var lBorderPath = rbjfx.rbhmo(
+                            var lBorderPath = m_rdGDI.MakeLineDrawData(
                                     new[]{new PointFloat(x1,y4),new PointFloat(x1,y2),new PointFloat(x2,y1),new PointFloat(x3,y3),new PointFloat(x3,y5),new PointFloat(x2,y4),
                         new PointFloat(x1,y4)
                          }.ToRenderingType(), false, iPolygon.m_lineStyle, false);
 
                             iPolygon.m_lineStyle.m_dashStyle = tempLineStyle;
                             iPolygon.m_lineStyle.m_dWidth = tempLineWidth;
-                            rbjfx.rbhme(lBorderPath, true);
+                            m_rdGDI.DrawWithDrawData(lBorderPath, true);
                         }
                         m_viewXY.rblup = tmparea;
                     }
@@ -687,10 +687,10 @@ namespace ElvaRo.WPF.Charting
                 var checkBoxRect = new RectangleRD(iCheckBoxX, iItemY, iItemHeight, iItemHeight);
                 if (ClipToLegendContent(lgnBox, ref checkBoxRect, true))
                 {
-                    var tempScale = rbjfx.rbhmu();
-                    rbjfx.rbhmv(checkBoxRect);
-                    rbjfx.rbhnc(iCheckBoxX, iItemY, iItemHeight, lgnBox.rbliy, series.m_bVisible, lgnBox.rblis, lgnBox.rblit);
-                    rbjfx.rbhmv(tempScale);
+                    var tempScale = m_rdGDI.GetClipRect();
+                    m_rdGDI.SetClipRect(checkBoxRect);
+                    m_rdGDI.DrawCheckBox(iCheckBoxX, iItemY, iItemHeight, lgnBox.rbliy, series.m_bVisible, lgnBox.rblis, lgnBox.rblit);
+                    m_rdGDI.SetClipRect(tempScale);
                     // The stored rectangle is where the check box was drawn. When the box is not
                     // shown, it is set to Empty so no stale rectangle is kept.
                     series.rbmdn.rblmk = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);

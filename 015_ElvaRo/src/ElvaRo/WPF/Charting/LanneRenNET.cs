@@ -369,13 +369,13 @@ namespace ElvaRo.WPF.Charting
                         lineColor = cursor.m_lineStyle.m_color;
                     }
                     // drawToChart selects the device: m_rd when true, otherwise the render target
-                    // wrapper rbjfx.
+                    // wrapper m_rdGDI.
                     if (drawToChart)
                     {
                         m_rd.DrawRect(lineRect, lineColor);
                         return;
                     }
-                    rbjfx.rbhmw(lineRect, lineColor);
+                    m_rdGDI.DrawRect(lineRect, lineColor);
                     return;
                 }
                 else if (cursor.m_enumStyle == CursorStyle.PointTracking)
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.Charting
                         m_rd.DrawRect(lineRect, lineColor);
                         return;
                     }
-                    rbjfx.rbhmw(lineRect, lineColor);
+                    m_rdGDI.DrawRect(lineRect, lineColor);
                     return;
                 }
                 else if (cursor.m_enumStyle == CursorStyle.PointTracking)
@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.Charting
         /// X or Y axes, the graph area has no size, or no X axis has data. The finally block always
         /// restores the size fields that DPI scaling changed.
         /// </summary>
-        private void RenderViewXY(tawaa renderTarget)
+        private void RenderViewXY(global::ElvaRo.RenderingEngines.Gdi.DeviceContext renderTarget)
         {
             if (m_viewXY == null)
             {
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.Charting
             // Only the rbhwf render kind is scaled down, and only when the X DPI factor is not 1.
             // Sizes are then worked in device-independent units; for example, 1920 pixels at 1.5
             // gives 1280.
-            bool scaleDpi = renderTarget.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG && global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor != 1f;
+            bool scaleDpi = renderTarget.m_destination == ElvaRo.Common.InternalEnums.Destination.FileSVG && global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor != 1f;
             if (scaleDpi)
             {
                 rbixd = (int)(rbixd / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor);
@@ -660,15 +660,15 @@ namespace ElvaRo.WPF.Charting
             }
             try
             {
-                rbjfx = new tawae(renderTarget, this);
+                m_rdGDI = new global::ElvaRo.RenderingEngines.Gdi.RenderDeviceGDIPlus(renderTarget, this);
                 rbjfw = renderTarget;
-                rbjid(rbjfx);
-                rbiwq = renderTarget.rbhkf;
+                rbjid(m_rdGDI);
+                rbiwq = renderTarget.m_destination;
                 if (m_viewXY.m_autoLabelLocator != null)
                 {
                     m_viewXY.m_autoLabelLocator.m_bRecalculate = true;
                 }
-                rbjfx.rbhlr = false;
+                m_rdGDI.m_bExportBitmapsWithSVG = false;
                 rbjgb = RectangleRD.Empty;
                 if (m_title != null && m_title.m_bVisible && !m_title.rbkqd)
                 {
@@ -691,26 +691,26 @@ namespace ElvaRo.WPF.Charting
                 // target and reset the transform.
                 if (rbiwq == ElvaRo.Common.InternalEnums.Destination.Print)
                 {
-                    if (rbjfx.rbhlj != null)
+                    if (m_rdGDI.m_graphics != null)
                     {
-                        rbjfx.rbhlj.TranslateTransform(rbixx.X, (float)(int)rbixx.Y);
+                        m_rdGDI.m_graphics.TranslateTransform(rbixx.X, (float)(int)rbixx.Y);
                     }
-                    if (rbjfx.rbhlk != null)
+                    if (m_rdGDI.m_graphicsSVG != null)
                     {
-                        rbjfx.rbhlk.rbrgg((float)(int)rbixx.X, (float)(int)rbixx.Y);
+                        m_rdGDI.m_graphicsSVG.rbrgg((float)(int)rbixx.X, (float)(int)rbixx.Y);
                     }
                 }
                 else
                 {
-                    rbjfx.rbhmv(rbjgb);
-                    rbjfx.rbhak(m_iColorRenderDeviceClear);
-                    if (rbjfx.rbhlj != null)
+                    m_rdGDI.SetClipRect(rbjgb);
+                    m_rdGDI.Clear(m_iColorRenderDeviceClear);
+                    if (m_rdGDI.m_graphics != null)
                     {
-                        rbjfx.rbhlj.ResetTransform();
+                        m_rdGDI.m_graphics.ResetTransform();
                     }
-                    if (rbjfx.rbhlk != null)
+                    if (m_rdGDI.m_graphicsSVG != null)
                     {
-                        rbjfx.rbhlk.rbrge();
+                        m_rdGDI.m_graphicsSVG.rbrge();
                     }
                 }
                 m_viewXY.rbluo = m_viewXY.rblnt();
@@ -718,12 +718,12 @@ namespace ElvaRo.WPF.Charting
                 {
                     rbjfz.Dispose();
                 }
-                rbjfz = rbjfx.rbhmq(m_viewXY.rbluo, 0d, ColorRD.White, ColorRD.White, 0d);
+                rbjfz = m_rdGDI.MakeRectangle(m_viewXY.rbluo, 0d, ColorRD.White, ColorRD.White, 0d);
                 if (rbjga != null)
                 {
                     rbjga.Dispose();
                 }
-                rbjga = rbjfx.rbhmq(new RectangleRD(0f, 0f, (float)rbixd, (float)rbixc), 0d, ColorRD.White, ColorRD.White, 0d);
+                rbjga = m_rdGDI.MakeRectangle(new RectangleRD(0f, 0f, (float)rbixd, (float)rbixc), 0d, ColorRD.White, ColorRD.White, 0d);
                 rbkbx();
                 // A graph area with no size, for example when the margins fill the control, skips
                 // all series drawing. The message is reported only when margins are not
@@ -771,17 +771,17 @@ namespace ElvaRo.WPF.Charting
                 m_viewXY.rbluo.Y = m_viewXY.rbluo.Y + 1;
                 m_viewXY.rbluo.Width = m_viewXY.rbluo.Width - 1;
                 m_viewXY.rbluo.Height = m_viewXY.rbluo.Height - 1;
-                rbjfx.rbhmv(m_viewXY.rblup);
+                m_rdGDI.SetClipRect(m_viewXY.rblup);
                 // The transform is saved here because the map drawing below may change it, and it
                 // is restored after the map.
                 System.Drawing.Drawing2D.Matrix transform = null;
-                if (rbjfw.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
+                if (rbjfw.m_destination == ElvaRo.Common.InternalEnums.Destination.FileSVG)
                 {
-                    transform = rbjfx.rbhlk.rbhdj;
+                    transform = m_rdGDI.m_graphicsSVG.rbhdj;
                 }
                 else
                 {
-                    transform = rbjfx.rbhlj.Transform;
+                    transform = m_rdGDI.m_graphics.Transform;
                 }
                 if (rbjut())
                 {
@@ -827,16 +827,16 @@ namespace ElvaRo.WPF.Charting
                     rbjuv(false);
                     rbjed = true;
                 }
-                if (rbjfw.rbhkf == ElvaRo.Common.InternalEnums.Destination.FileSVG)
+                if (rbjfw.m_destination == ElvaRo.Common.InternalEnums.Destination.FileSVG)
                 {
-                    rbjfx.rbhlk.rbhdj = transform;
+                    m_rdGDI.m_graphicsSVG.rbhdj = transform;
                 }
                 else
                 {
-                    rbjfx.rbhlj.Transform = transform;
+                    m_rdGDI.m_graphics.Transform = transform;
                 }
                 m_viewXY.rblot(null, true);
-                rbjfx.rbhmv(m_viewXY.rblup);
+                m_rdGDI.SetClipRect(m_viewXY.rblup);
                 if (m_viewXY.m_listXAxes != null)
                 {
                     foreach (AxisX axis in m_viewXY.m_listXAxes)
@@ -935,7 +935,7 @@ namespace ElvaRo.WPF.Charting
                         rbjfn[index].rbqog();
                     }
                 }
-                rbjfx.rbhmu();
+                m_rdGDI.GetClipRect();
                 if (rbiwq == ElvaRo.Common.InternalEnums.Destination.Print)
                 {
                     m_viewXY.rbluo = savedGraphArea;
@@ -944,7 +944,7 @@ namespace ElvaRo.WPF.Charting
                         rbkbv();
                     }
                 }
-                rbjfx.rbhmv(rbjgb);
+                m_rdGDI.SetClipRect(rbjgb);
                 // Axes are drawn after the series, with the clip reset to rbjgb, so they are not
                 // clipped to the graph area.
                 if (features[8] > 0)

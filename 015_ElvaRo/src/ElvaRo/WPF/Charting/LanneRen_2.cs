@@ -106,27 +106,27 @@ namespace ElvaRo.WPF.Charting
                 int boundsIndex = series.rbnlp();
                 if (series.rbnwq)
                 {
-                    // Depending on rbjfw.rbhkf, the graph area clip is set either before or after
+                    // Depending on rbjfw.m_destination, the graph area clip is set either before or after
                     // the clip-area mask.
-                    bool setClipFirst = (rbjfw.rbhkf != global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
+                    bool setClipFirst = (rbjfw.m_destination != global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
                     if (setClipFirst)
                     {
-                        rbjfx.rbhmv(graphArea);
+                        m_rdGDI.SetClipRect(graphArea);
                     }
                     if (series.m_aClipAreas != null)
                     {
-                        global::tawab clipShape = rbkbj(series, minX, maxX, topPix, heightPix);
+                        global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipShape = rbkbj(series, minX, maxX, topPix, heightPix);
                         // The mask covers the whole control surface.
-                        global::tawab maskRect = rbjfx.rbhmq(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, rbixd, rbixc), 0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0);
+                        global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi maskRect = m_rdGDI.MakeRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, rbixd, rbixc), 0, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0);
                         // The rbhmh call below after the fill and border pairs with this one.
-                        rbjfx.rbhmh();
-                        rbjfx.rbhmf(maskRect);
-                        rbjfx.rbhmj(clipShape);
-                        rbjfx.rbhmi();
+                        m_rdGDI.ClearStencil();
+                        m_rdGDI.AddDrawDataToStencil(maskRect);
+                        m_rdGDI.ExcludeDrawDataFromStencil(clipShape);
+                        m_rdGDI.ApplyStencil();
                     }
                     if (!setClipFirst)
                     {
-                        rbjfx.rbhmv(graphArea);
+                        m_rdGDI.SetClipRect(graphArea);
                     }
                     if (series.rbnwt != null && series.rbnwt.Length > 0)
                     {
@@ -134,18 +134,18 @@ namespace ElvaRo.WPF.Charting
                         {
                             // With the rbiqn fill style, no fill is drawn; the border may still be
                             // drawn.
-                            global::tawab fillShape = new global::tawab(global::tawab.hsgym.rbhla);
+                            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi fillShape = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.hsgym.rbhla);
                             fillShape.rbhks(series.rbnwt);
                             fillShape.rbhkm = new System.Drawing.SolidBrush(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(series.m_fill.m_color));
-                            rbjfx.rbhme(fillShape, true);
+                            m_rdGDI.DrawWithDrawData(fillShape, true);
                             // The shape and its brush are made new for each series, so they are
                             // released right after drawing.
                             fillShape.Dispose();
                         }
                         if (series.m_bBorderVisible)
                         {
-                            global::tawab borderShape = rbjfx.rbhmo(series.rbnwt, false, series.m_lineStyle, true);
-                            rbjfx.rbhme(borderShape, true);
+                            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi borderShape = m_rdGDI.MakeLineDrawData(series.rbnwt, false, series.m_lineStyle, true);
+                            m_rdGDI.DrawWithDrawData(borderShape, true);
                             borderShape.Dispose();
                         }
                     }
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting
                     // applied.
                     if (series.m_aClipAreas != null)
                     {
-                        rbjfx.rbhmh();
+                        m_rdGDI.ClearStencil();
                     }
                     if (series.m_title.m_bVisible)
                     {
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Charting
                         // added straight to the label list.
                         if (autoPlace == true && !title.rbkqd)
                         {
-                            m_viewXY.m_autoLabelLocator.rbhzp(new global::ElvaRo.WPF.Charting.Titles.AutoLabelItem(titleText));
+                            m_viewXY.m_autoLabelLocator.Add(new global::ElvaRo.WPF.Charting.Titles.AutoLabelItem(titleText));
                         }
                         else
                         {
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        private global::tawab rbkbj(ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, double minX, double maxX, float segmentTop, float segmentHeight)
+        private global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi rbkbj(ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, double minX, double maxX, float segmentTop, float segmentHeight)
         {
             // rbnxu is called before rbnxj is read.
             series.rbnxu();
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.Charting
             double maxY = series.m_axisY.m_dMaximum;
             // This shape holds two corner points per visible clip area: X areas first, then Y
             // areas.
-            global::tawab outputFeedbackMode = new global::tawab(global::tawab.hsgym.rbhkz);
+            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi outputFeedbackMode = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.hsgym.rbhkz);
             double[] xClip = new double[clipCount * 2];
             double[] yClip = new double[clipCount * 2];
             int i_xclip = 0;
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.Charting
             }
             // The real title is added last, so it is drawn over its shadow or outline.
             texts.Add(titleText);
-            rbjfx.rbhmr(texts);
+            m_rdGDI.DrawRotatedStringBatch(texts);
             // This forces the size to be measured again the next time the title is laid out.
             title.rbgwz = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
         }
@@ -488,10 +488,10 @@ namespace ElvaRo.WPF.Charting
             {
                 yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
-            bool setClipFirst = (rbjfw.rbhkf != global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
+            bool setClipFirst = (rbjfw.m_destination != global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
             // The base clip rbjgb is set once before the loop. Per collection, the clip is then
             // set to that collection's graph area.
-            rbjfx.rbhmv(rbjgb);
+            m_rdGDI.SetClipRect(rbjgb);
             foreach (ElvaRo.WPF.Charting.SeriesXY.LineCollection collection in m_viewXY.m_bApplyZIndex ?
                 m_viewXY.m_listLineCollections.OrderBy(x => x.m_iZIndex).ToList() :
                 m_viewXY.m_listLineCollections)
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (!outsideView)
                 {
-                    global::tawab shape = null;
+                    global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi shape = null;
                     if (pass == 0 && collection.rbnqu != null)
                     {
                         shape = collection.rbnqu;
@@ -587,40 +587,40 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (setClipFirst)
                         {
-                            rbjfx.rbhmv(graphArea);
+                            m_rdGDI.SetClipRect(graphArea);
                         }
                         if (collection.m_aClipAreas != null)
                         {
                             // Clip strips use this collection's own Y axis segment.
                             collection.m_axisY.GetGraphSegmentTopAndHeight(out topPix, out heightPix);
-                            global::tawab clipShape = rbkbj(collection, minX, maxX, topPix, heightPix);
-                            rbjfx.rbhmj(clipShape);
-                            rbjfx.rbhmi();
+                            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipShape = rbkbj(collection, minX, maxX, topPix, heightPix);
+                            m_rdGDI.ExcludeDrawDataFromStencil(clipShape);
+                            m_rdGDI.ApplyStencil();
                         }
                         if (!setClipFirst)
                         {
-                            rbjfx.rbhmv(graphArea);
+                            m_rdGDI.SetClipRect(graphArea);
                         }
-                        rbjfx.rbhme(shape, true);
+                        m_rdGDI.DrawWithDrawData(shape, true);
                         // This closes the clip-area state opened before drawing. It runs only when
                         // clip areas were applied.
                         if (collection.m_aClipAreas != null)
                         {
-                            rbjfx.rbhmk();
+                            m_rdGDI.DisableStencil();
                         }
                     }
                 }
             }
         }
 
-        private global::tawab rbkbm(ElvaRo.RenderingDefinitions.PointFloat[] points, Fill fill)
+        private global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi rbkbm(ElvaRo.RenderingDefinitions.PointFloat[] points, Fill fill)
         {
             // A null or empty point array gives no shape.
             if (points == null || points.Length < 1)
             {
                 return null;
             }
-            global::tawab outputFeedbackMode = new global::tawab(global::tawab.hsgym.rbhla);
+            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi outputFeedbackMode = new global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi(global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi.hsgym.rbhla);
             // The points are trimmed to the graph margins before they become the fill polygon.
             ElvaRo.RenderingDefinitions.PointFloat[] new_pl = rbkbn(points);
             outputFeedbackMode.rbhks(new_pl);

@@ -298,8 +298,8 @@ namespace ElvaRo.WPF.Charting
 					{
 						barLength -= lineWidth;
 					}
-					this.rbjfx.rbhmw(new RectangleRD((float)scaleX, scaleY + (float)lineWidth, (float)axisY.m_miniScale.m_iThickness, (float)barLength), axisY.m_miniScale.m_color);
-					this.rbjfx.rbhmw(new RectangleRD((float)(scaleX - tickLength / 2 + axisY.m_miniScale.m_iThickness / 2), scaleY, (float)tickLength, (float)lineWidth), axisY.m_miniScale.m_color);
+					this.m_rdGDI.DrawRect(new RectangleRD((float)scaleX, scaleY + (float)lineWidth, (float)axisY.m_miniScale.m_iThickness, (float)barLength), axisY.m_miniScale.m_color);
+					this.m_rdGDI.DrawRect(new RectangleRD((float)(scaleX - tickLength / 2 + axisY.m_miniScale.m_iThickness / 2), scaleY, (float)tickLength, (float)lineWidth), axisY.m_miniScale.m_color);
 					int bottomTickWidth = tickGap;
 					// A short bottom stub is used when the X bar is drawn and starts at this
 					// corner. A full-length tick is drawn when there is no X bar there, or when
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						bottomTickWidth = tickLength;
 					}
-					this.rbjfx.rbhmw(new RectangleRD((float)(scaleX - tickLength / 2 + axisY.m_miniScale.m_iThickness / 2), scaleY + (float)scaleHeight - (float)lineWidth, (float)bottomTickWidth, (float)lineWidth), axisY.m_miniScale.m_color);
+					this.m_rdGDI.DrawRect(new RectangleRD((float)(scaleX - tickLength / 2 + axisY.m_miniScale.m_iThickness / 2), scaleY + (float)scaleHeight - (float)lineWidth, (float)bottomTickWidth, (float)lineWidth), axisY.m_miniScale.m_color);
 					if (axisY.m_miniScale.m_labelY.m_bVisible)
 					{
 						string yLabelText = axisY.m_miniScale.rblsn.ToString(axisY.m_miniScale.rblsp) + " " + axisY.m_units.m_strTitleText;
@@ -384,12 +384,12 @@ namespace ElvaRo.WPF.Charting
 					startTickY = barY - tickLength / 2 + axisY.m_miniScale.m_iThickness / 2;
 					startTickHeight = tickLength;
 				}
-				this.rbjfx.rbhmw(new RectangleRD((float)barX, barY, (float)barWidth, (float)axisY.m_miniScale.m_iThickness), axisY.m_miniScale.m_color);
+				this.m_rdGDI.DrawRect(new RectangleRD((float)barX, barY, (float)barWidth, (float)axisY.m_miniScale.m_iThickness), axisY.m_miniScale.m_color);
 				if (drawStartTick)
 				{
-					this.rbjfx.rbhmw(new RectangleRD((float)scaleX, startTickY, (float)lineWidth, (float)startTickHeight), axisY.m_miniScale.m_color);
+					this.m_rdGDI.DrawRect(new RectangleRD((float)scaleX, startTickY, (float)lineWidth, (float)startTickHeight), axisY.m_miniScale.m_color);
 				}
-				this.rbjfx.rbhmw(new RectangleRD((float)(scaleX + scaleWidth - lineWidth), barY - tickLength / 2 + axisY.m_miniScale.m_iThickness / 2, (float)lineWidth, (float)tickLength), axisY.m_miniScale.m_color);
+				this.m_rdGDI.DrawRect(new RectangleRD((float)(scaleX + scaleWidth - lineWidth), barY - tickLength / 2 + axisY.m_miniScale.m_iThickness / 2, (float)lineWidth, (float)tickLength), axisY.m_miniScale.m_color);
 				if (axisY.m_miniScale.m_labelX.m_bVisible)
 				{
 					string xLabelText = axisY.m_miniScale.rblsm.ToString(axisY.m_miniScale.rblso) + " " + axisX.m_units.m_strTitleText;
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.Charting
 
                     labels.AddRange(axisY.m_miniScale.m_labelX.m_shadow.rblgf(item2));
 					labels.Add(item2);
-					axisY.m_miniScale.m_labelX.rbgwz = this.rbjfx.rbhne(xLabelText, axisY.m_miniScale.m_labelX.m_font);
+					axisY.m_miniScale.m_labelX.rbgwz = this.m_rdGDI.MeasureString(xLabelText, axisY.m_miniScale.m_labelX.m_font);
 					PointFloat alignmentPosition2 = this.rbjol(item2, this.rbjbe);
 					RectangleRD rectangleRD2 = new RectangleRD(alignmentPosition2.X - axisY.m_miniScale.m_labelX.rbgwz.Width / 2f, alignmentPosition2.Y - axisY.m_miniScale.m_labelX.rbgwz.Height / 2f, axisY.m_miniScale.m_labelX.rbgwz.Width, axisY.m_miniScale.m_labelX.rbgwz.Height);
 					this.RenderBorderedFill(rectangleRD2, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style, (float)axisY.m_miniScale.m_labelX.m_border.m_dWidth ,axisY.m_miniScale.m_labelX.m_border.m_color1, axisY.m_miniScale.m_labelX.m_border.m_color2);
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting
 		// renderers: Canvas
 		internal void RenderBorderedFill(RectangleRD rect, PointFloat origin, Fill fill, bool clip, RectangleRD clipRect, double angle, BorderType borderType, float borderWidth, ColorRD borderColor1, ColorRD borderColor2)
 		{
-			if (this.rbjfx == null)
+			if (this.m_rdGDI == null)
 			{
 				return;
 			}
@@ -443,8 +443,8 @@ namespace ElvaRo.WPF.Charting
 			RectangleRD previousClip = this.rbjgb;
 			if (clip)
 			{
-				previousClip = this.rbjfx.rbhmu();
-				this.rbjfx.rbhmv(clipRect);
+				previousClip = this.m_rdGDI.GetClipRect();
+				this.m_rdGDI.SetClipRect(clipRect);
 			}
 			if (fill.m_enumStyle != RectFillStyle.Empty)
 			{
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
 			SizeFloat bitmapSize = new SizeFloat(rect.Width, rect.Height);
 			if (borderType != BorderType.None && 0f < borderWidth)
 			{
-				this.rbjfx.rbhmx(rect, origin.ToRenderingType(), angle, borderType, borderWidth, borderColor1, borderColor2);
+				this.m_rdGDI.DrawRotatedBorder(rect, origin.ToRenderingType(), angle, borderType, borderWidth, borderColor1, borderColor2);
 				// An inner border draws inside the rectangle, so the bitmap area is kept at least
 				// 1 px in each dimension. This stops a thin rectangle from producing a zero-sized
 				// bitmap.
@@ -477,15 +477,15 @@ namespace ElvaRo.WPF.Charting
 			// current clip and sets it back again around its own drawing.
 			if (clip)
 			{
-				this.rbjfx.rbhmv(previousClip);
+				this.m_rdGDI.SetClipRect(previousClip);
 			}
 			if (fill.m_enumStyle == RectFillStyle.Bitmap)
 			{
 				RectangleRD currentClip = RectangleRD.Empty;
 				if (clip)
 				{
-					currentClip = this.rbjfx.rbhmu();
-					this.rbjfx.rbhmv(previousClip);
+					currentClip = this.m_rdGDI.GetClipRect();
+					this.m_rdGDI.SetClipRect(previousClip);
 				}
 				float inset = 0f;
 				if (borderType == BorderType.Inner)
@@ -503,16 +503,16 @@ namespace ElvaRo.WPF.Charting
 					// The rotated offsets are cut to whole pixels before they are added.
 					position.X += (int)rotated.X;
 					position.Y -= (int)rotated.Y;
-					this.rbjfx.rbhnh(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), position.ToRenderingType(), bitmapSize.ToRenderingType(), fill.m_bitmapFill, angle, inset);
+					this.m_rdGDI.DrawRotatedTexturedRect(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), position.ToRenderingType(), bitmapSize.ToRenderingType(), fill.m_bitmapFill, angle, inset);
 				}
 				else
 				{
 					PointFloat position = new PointFloat(rect.X + rect.Width / 2f, rect.Y + rect.Height / 2f);
-					this.rbjfx.rbhnh(origin.ToRenderingType(), position.ToRenderingType(), bitmapSize.ToRenderingType(), fill.m_bitmapFill, angle, inset);
+					this.m_rdGDI.DrawRotatedTexturedRect(origin.ToRenderingType(), position.ToRenderingType(), bitmapSize.ToRenderingType(), fill.m_bitmapFill, angle, inset);
 				}
 				if (clip)
 				{
-					this.rbjfx.rbhmv(currentClip);
+					this.m_rdGDI.SetClipRect(currentClip);
 				}
 			}
 		}
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.Charting
 			var left3 = left2 + lineWidthHalf;
 			var right1 = right2 - lineWidthHalf;
 
-			this.rbjfx.rbhnn(false);
+			this.m_rdGDI.EnableAntiAlias(false);
 			// The path goes around the border clockwise and closes back at its first point. The
 			// extra points at each corner extend the line outward by half a width, so the corners
 			// are fully filled without antialiasing.
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.Charting
 				new PointFloat(left2,top2),
 				new PointFloat(left3,top2),
 			};
-			rbjfx.rbhme(rbjfx.rbhmo(points.ToRenderingType(), true, borderPen, false), true);
+			m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, borderPen, false), true);
 			// The pen is created for this call only, so it is disposed once the geometry has been
 			// drawn.
 			borderPen.Dispose();
@@ -612,10 +612,10 @@ namespace ElvaRo.WPF.Charting
 				{
 					// A Matrix canvas has its own transform. The transform is cleared so the
 					// background covers rbixx in untransformed coordinates, and is then put back.
-					var transform = rbjfx.rbhlj.Transform;
-					rbjfx.rbhlj.ResetTransform();
+					var transform = m_rdGDI.m_graphics.Transform;
+					m_rdGDI.m_graphics.ResetTransform();
 					this.RenderFill(this.rbixx, this.m_fillBackground, false);
-					rbjfx.rbhlj.Transform = transform;
+					m_rdGDI.m_graphics.Transform = transform;
 				}
 				else
 				{
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.Charting
 		// Renderers: Canvas
 		private void RenderFill(RectangleRD rect, Fill fill, bool clipToGraph)
 		{
-			if (this.rbjfx == null || fill == null || fill.m_enumStyle == RectFillStyle.Empty)
+			if (this.m_rdGDI == null || fill == null || fill.m_enumStyle == RectFillStyle.Empty)
 			{
 				return;
 			}
@@ -637,14 +637,14 @@ namespace ElvaRo.WPF.Charting
 			// caller's clip is restored afterwards.
 			if (clipToGraph)
 			{
-				rectangleRD = this.rbjfx.rbhmu();
-				this.rbjfx.rbhmv(m_viewXY.rblup);
+				rectangleRD = this.m_rdGDI.GetClipRect();
+				this.m_rdGDI.SetClipRect(m_viewXY.rblup);
 			}
 			PointFloat tmp = new PointFloat(0.5f, 0.5f);
 			this.RenderFillBrush(rect, tmp, 0.0, fill, true);
 			if (clipToGraph)
 			{
-				this.rbjfx.rbhmv(rectangleRD);
+				this.m_rdGDI.SetClipRect(rectangleRD);
 			}
 		}
 		#endregion
@@ -679,18 +679,18 @@ namespace ElvaRo.WPF.Charting
 				{
 					// The ToColor gradient type passes the main colour twice, which gives a solid
 					// fill. Any other type blends from m_color to rbive.
-					brush = this.rbjfx.rbhmq(rect, angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.ToColor) ? fill.m_color : fill.m_colorGradient, gradientAngle);
+					brush = this.m_rdGDI.MakeRectangle(rect, angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.ToColor) ? fill.m_color : fill.m_colorGradient, gradientAngle);
 				}
 				else
 				{
-					brush = this.rbjfx.rbhmq(center, position, width, height, (float)angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.ToColor) ? fill.m_color : fill.m_colorGradient);
+					brush = this.m_rdGDI.MakeRectangle(center, position, width, height, (float)angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.ToColor) ? fill.m_color : fill.m_colorGradient);
 				}
 			}
 			else
 			{
-				brush = this.rbjfx.rbhmq(rect, 0.0,fill.m_color,(fill.m_enumGradientFillType==GradientFillType.ToColor)? fill.m_color : fill.m_colorGradient, gradientAngle);
+				brush = this.m_rdGDI.MakeRectangle(rect, 0.0,fill.m_color,(fill.m_enumGradientFillType==GradientFillType.ToColor)? fill.m_color : fill.m_colorGradient, gradientAngle);
 			}
-			this.rbjfx.rbhme(brush, true);
+			this.m_rdGDI.DrawWithDrawData(brush, true);
 		}
 		#endregion
 		#region "Legend Box"
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			// The method returns when there is no list, no boxes, no canvas, or no visible box. In
 			// those cases rblup and the clip are left unchanged.
-			if (this.m_viewXY.m_listLegendBoxes == null || this.m_viewXY.m_listLegendBoxes.Count < 1 || this.rbjfx == null)
+			if (this.m_viewXY.m_listLegendBoxes == null || this.m_viewXY.m_listLegendBoxes.Count < 1 || this.m_rdGDI == null)
 			{
 				return;
 			}
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.Charting
 
             m_viewXY.rblup = rectangle;
 
-			rbjfx.rbhmv(rbjgb);
+			m_rdGDI.SetClipRect(rbjgb);
 		}
 		#endregion
 

@@ -893,11 +893,11 @@ namespace ElvaRo.WPF.Charting
 			{
 				if( this.rbjfw.m_type == BackgroundFillType.Filter )
 				{
-					matOld = this.rbjfx.m_filter.m_transform;
+					matOld = this.m_rdGDI.m_filter.m_transform;
 				} 
 				else
 				{
-					matOld = this.rbjfx.m_brush.Transform;
+					matOld = this.m_rdGDI.m_brush.Transform;
 				} 
 			} 
 			if( bHaveLogoTilesInMap2 || bHaveLogoTilesForest2 || bHaveLogoTilesPale2 || bHaveLogoTilesNight2 || bHaveLogoTilesDark2 )
@@ -963,11 +963,11 @@ namespace ElvaRo.WPF.Charting
 			{
 				if( this.rbjfw.m_type == BackgroundFillType.Filter )
 				{
-					this.rbjfx.m_filter.m_transform = matOld;
+					this.m_rdGDI.m_filter.m_transform = matOld;
 				} 
 				else
 				{
-					this.rbjfx.m_brush.Transform = matOld;
+					this.m_rdGDI.m_brush.Transform = matOld;
 				} 
 			} 
 		}

@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.Charting
 											// auto placement go straight to the drawn label list.
 											if (autoPlacement && !title.rbkqd)
 											{
-												this.m_viewXY.m_autoLabelLocator.rbhzp(new global::ElvaRo.WPF.Charting.Titles.AutoLabelItem(label));
+												this.m_viewXY.m_autoLabelLocator.Add(new global::ElvaRo.WPF.Charting.Titles.AutoLabelItem(label));
 											}
 											else
 											{

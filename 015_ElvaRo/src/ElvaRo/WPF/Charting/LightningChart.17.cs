@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.Charting
 
         /// <summary>
         /// Draws every X axis of the XY view, through the rendering engine or, with
-        /// useRenderingEngine false, through the off-screen device rbjfx. Labels that have no
+        /// useRenderingEngine false, through the off-screen device m_rdGDI. Labels that have no
         /// clipping of their own are collected in commonLabels and drawn once after all axes, so no
         /// axis clip rectangle cuts them.
         /// </summary>
@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.Charting
             }
             else
             {
-                savedClip = rbjfx.rbhmu();
+                savedClip = m_rdGDI.GetClipRect();
             }
             bool settingA = true;
             bool settingB = false;
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                            rbjfx.rbhmv(rbjgb);
+                            m_rdGDI.SetClipRect(rbjgb);
                         }
                         rbjwr(axisX, 0, passCount, axisPosition, m_viewXY.rbluo.Height, axisIndex, axisX.m_dMinimum,
                             axisX.m_dMaximum, settingC, axisState, settingA, settingB, true, ref drawItems, ref commonLabels, ref primaryLabels, useRenderingEngine);
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                rbjfx.rbhmr(drawItems);
+                                m_rdGDI.DrawRotatedStringBatch(drawItems);
                             }
                         }
                         if (0 < primaryLabels.Count)
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                rbjfx.rbhmv(axisX.m_rectPrimaryRange);
+                                m_rdGDI.SetClipRect(axisX.m_rectPrimaryRange);
                             }
                             rbjwr(axisX, 0, passCount, axisPosition, m_viewXY.rbluo.Height, axisIndex, axisX.m_dMinimum,
                                 axisX.m_dMaximum, settingC, axisState, settingA, settingB, true, ref firstPassItems, ref commonLabels,
@@ -183,8 +183,8 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    rbjfx.rbhmv(axisX.m_rectPrimaryRange);
-                                    rbjfx.rbhmr(firstPassItems);
+                                    m_rdGDI.SetClipRect(axisX.m_rectPrimaryRange);
+                                    m_rdGDI.DrawRotatedStringBatch(firstPassItems);
                                 }
                                 axisX.m_rectPrimaryRange.X = savedX;
                                 axisX.m_rectPrimaryRange.Width = savedWidth;
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                rbjfx.rbhmv(RectangleRD.Empty);
+                                m_rdGDI.SetClipRect(RectangleRD.Empty);
                             }
                             global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(firstPassItems);
                         }
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                rbjfx.rbhmv(axisX.m_rectSecondaryRange);
+                                m_rdGDI.SetClipRect(axisX.m_rectSecondaryRange);
                             }
                             // The range is shifted up by one full range, so ticks show the values
                             // of the new sweep rather than repeat the old ones.
@@ -288,8 +288,8 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    rbjfx.rbhmv(axisX.m_rectSecondaryRange);
-                                    rbjfx.rbhmr(secondPassItems);
+                                    m_rdGDI.SetClipRect(axisX.m_rectSecondaryRange);
+                                    m_rdGDI.DrawRotatedStringBatch(secondPassItems);
                                 }
                                 axisX.m_rectSecondaryRange.X = savedX;
                                 axisX.m_rectSecondaryRange.Width = savedWidth;
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                rbjfx.rbhmv(RectangleRD.Empty);
+                                m_rdGDI.SetClipRect(RectangleRD.Empty);
                             }
                             global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(secondPassItems);
                         }
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        rbjfx.rbhmv(RectangleRD.Empty);
+                        m_rdGDI.SetClipRect(RectangleRD.Empty);
                     }
                     // With scale breaks, each segment is drawn with its own min and max. rbqio
                     // tells the drawing code which segment is current.
@@ -372,10 +372,10 @@ namespace ElvaRo.WPF.Charting
                     {
                         // In device mode the clip is reset again just before rendering, so no
                         // earlier clip cuts the items.
-                        rbjfx.rbhmv(RectangleRD.Empty);
+                        m_rdGDI.SetClipRect(RectangleRD.Empty);
                         if (items.Count > 0)
                         {
-                            rbjfx.rbhmr(items);
+                            m_rdGDI.DrawRotatedStringBatch(items);
                         }
                     }
                     if (0 < secondaryLabels.Count)
@@ -428,12 +428,12 @@ namespace ElvaRo.WPF.Charting
             }
             else
             {
-                rbjfx.rbhmv(rbjgb);
+                m_rdGDI.SetClipRect(rbjgb);
                 if (commonLabels.Count > 0)
                 {
-                    rbjfx.rbhmr(commonLabels);
+                    m_rdGDI.DrawRotatedStringBatch(commonLabels);
                 }
-                rbjfx.rbhmv(savedClip);
+                m_rdGDI.SetClipRect(savedClip);
             }
             // The label objects hold disposable resources, so they are released once they have
             // been drawn.
@@ -516,7 +516,7 @@ namespace ElvaRo.WPF.Charting
         [NonSerialized]
         float[] rbjfk;
         [NonSerialized]
-        internal tawae rbjfx;
+        internal global::ElvaRo.RenderingEngines.Gdi.RenderDeviceGDIPlus m_rdGDI;
         [NonSerialized]
         private ElvaRo.RenderingDefinitions.RectangleRD rbjgb;
         [NonSerialized]

@@ -199,8 +199,8 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    prevClip = rbjfx.rbhmu();
-                    rbjfx.rbhmv(clipRect);
+                    prevClip = m_rdGDI.GetClipRect();
+                    m_rdGDI.SetClipRect(clipRect);
                 }
 
                 if (useRenderer)
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting
                 else
                 {
                     DrawScaleWireframeExport(series, pos_x, pos_y, Value, Value2, stepWidth, sDim2, _steps, 0);
-                    rbjfx.rbhmv(prevClip);
+                    m_rdGDI.SetClipRect(prevClip);
                 }
             }
 
@@ -333,8 +333,8 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        prevClip = rbjfx.rbhmu();
-                        rbjfx.rbhmv(clipRect);
+                        prevClip = m_rdGDI.GetClipRect();
+                        m_rdGDI.SetClipRect(clipRect);
                     }
 
                     if (useRenderer)
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                         DrawScaleWireframeExport(series, offsetX + startPos_x, offsetY + startPos_y, Value, Value2, stepWidth, sDim2, _steps, i);
-                        rbjfx.rbhmv(prevClip);
+                        m_rdGDI.SetClipRect(prevClip);
                     }
                 }
 
@@ -512,8 +512,8 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    ElvaRo.RenderingDefinitions.RectangleRD prevClip = rbjfx.rbhmu();
-                    var drawElements = rbjfx.CreateLines(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(pal_t - border / 2.0f, pal_r)
+                    ElvaRo.RenderingDefinitions.RectangleRD prevClip = m_rdGDI.GetClipRect();
+                    var drawElements = m_rdGDI.CreateLines(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(pal_t - border / 2.0f, pal_r)
                                                                         , new ElvaRo.RenderingDefinitions.PointFloat(pal_u + border / 2.0f, pal_r)
                                                                         // Vertical line 1.
                                                                         , new ElvaRo.RenderingDefinitions.PointFloat(pal_u, pal_r)
@@ -525,10 +525,10 @@ namespace ElvaRo.WPF.Charting
                                                                         , new ElvaRo.RenderingDefinitions.PointFloat(pal_t, pal_b)
                                                                         , new ElvaRo.RenderingDefinitions.PointFloat(pal_t, pal_r)}, true, border, global::LinePatternRD.Solid, 1, global::MiterOptPoints.None, legendSurf.m_theme.GetLineColor(), global::LineThicknessRD.Thin, true, false);
 
-                    rbjfx.rbhmv(rect);
-                    rbjfx.Draw(drawElements, true);
+                    m_rdGDI.SetClipRect(rect);
+                    m_rdGDI.Draw(drawElements, true);
                     global::RenderElement.Release(drawElements);
-                    rbjfx.rbhmv(prevClip);
+                    m_rdGDI.SetClipRect(prevClip);
                 }
             }
 

@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.Charting
                     layer.rbeqa = this.m_rd.GetRenderTarget();
                 }
                 this.m_rd.SetRenderTarget(0, ref layer.rbfbk, false);
-                // When rbjaz is 9, rbrar(false) is called after binding the layer target. rbjaz 9
+                // When m_iRenderEngine is 9, rbrar(false) is called after binding the layer target. m_iRenderEngine 9
                 // also changes the copy extent below.
                 if (this.m_iRenderEngine == 9)
                 {
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.Charting
                     this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, false);
                     if (this.m_iRenderEngine == 9)
                     {
-                        // When rbjaz is 9, the copy covers one pixel less in width and height than
+                        // When m_iRenderEngine is 9, the copy covers one pixel less in width and height than
                         // the layer size.
                         this.m_rd.DrawTexture(layer.m_oldTexture, 0, 0, m_iWidth - 1, m_iHeight - 1);
                     }
@@ -770,7 +770,7 @@ namespace ElvaRo.WPF.Charting
                 layer.rbeqa = this.m_rd.GetRenderTarget();
             }
             this.m_rd.SetRenderTarget(0, ref layer.rblsy, false);
-            // The rbjaz 9 case is recorded on the layer so the matching rbrar(false) pairing is
+            // The m_iRenderEngine 9 case is recorded on the layer so the matching rbrar(false) pairing is
             // known later.
             layer.m_bUseBeginSceneEndScene = (this.m_iRenderEngine == 9);
             if (layer.m_bUseBeginSceneEndScene)

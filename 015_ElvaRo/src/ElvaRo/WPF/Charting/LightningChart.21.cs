@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.Charting
                         m_rd.ClearRenderTarget(layer.m_defaultrendertarget, 0.0f, 0);
                     }
 
-                    // When rbjaz is 9 the texture is drawn one pixel smaller in each direction;
+                    // When m_iRenderEngine is 9 the texture is drawn one pixel smaller in each direction;
                     // ResetIntensitySizeInGPU applies the same one-pixel margin.
                     if (m_iRenderEngine == 9)
                         m_rd.DrawTexture(layer.m_lastRenderTarget, 0, 0, width - 1, height - 1);

@@ -69,11 +69,11 @@ namespace ElvaRo.WPF.Charting
                     {
                         // Modify available rendering rectangle to fit grid segment area.
                         var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[c], axis.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[c] - this.m_viewXY.rblum.SegmentTops[c]);
-                        this.rbjfx.rbhmv(rect);
+                        this.m_rdGDI.SetClipRect(rect);
                     }
                     else
                     {
-                        this.rbjfx.rbhmv(axis.m_rectPrimaryRange);
+                        this.m_rdGDI.SetClipRect(axis.m_rectPrimaryRange);
                     }
                     if (annotationsOnly)
                     {
@@ -173,11 +173,11 @@ namespace ElvaRo.WPF.Charting
                     {
                         // Modify available rendering rectangle to fit grid segment area.
                         var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[c], axis.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[c] - this.m_viewXY.rblum.SegmentTops[c]);
-                        this.rbjfx.rbhmv(rect);
+                        this.m_rdGDI.SetClipRect(rect);
                     }
                     else
                     {
-                        this.rbjfx.rbhmv(axis.m_rectPrimaryRange);
+                        this.m_rdGDI.SetClipRect(axis.m_rectPrimaryRange);
                     }
 
                     // The segment index of part 0 is reset before the parts are drawn. The loops
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.Charting
                     axis.m_rectPrimaryRange.Y = 0;
                     axis.m_rectPrimaryRange.Height = this.rbixc;
                     // Restore canvas.
-                    this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                    this.m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 					
                     // Part 2 is drawn only when it has a positive width, which also keeps its clip
                     // from being set to an empty or inverted rectangle.
@@ -212,11 +212,11 @@ namespace ElvaRo.WPF.Charting
                         {
                             // Modify available rendering rectangle to fit grid segment area.
                             var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.m_rectSecondaryRange.Left, this.m_viewXY.rblum.SegmentTops[c1], axis.m_rectSecondaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[c1] - this.m_viewXY.rblum.SegmentTops[c1]);
-                            this.rbjfx.rbhmv(rect);
+                            this.m_rdGDI.SetClipRect(rect);
                         }
                         else
                         {
-                            this.rbjfx.rbhmv(axis.m_rectSecondaryRange);
+                            this.m_rdGDI.SetClipRect(axis.m_rectSecondaryRange);
                         }
                         if (annotationsOnly || axis.m_rectSecondaryRange.Width <= 0)
                         {
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting
                         // been drawn.
                         axis.m_rectSecondaryRange.Height = this.rbixc;
                         // Restore canvas.
-                        this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                        this.m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                     }
                 }
             }
@@ -245,11 +245,11 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Modify available rendering rectangle to fit grid segment area.
                     var rect = new ElvaRo.RenderingDefinitions.RectangleRD(axis.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[c], axis.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[c] - this.m_viewXY.rblum.SegmentTops[c]);
-                    this.rbjfx.rbhmv(rect);
+                    this.m_rdGDI.SetClipRect(rect);
                 }
                 else
                 {
-                    this.rbjfx.rbhmv(axis.m_rectPrimaryRange);
+                    this.m_rdGDI.SetClipRect(axis.m_rectPrimaryRange);
                 }
 
                 // Without sweeping, nothing is drawn when the axis has no segments in its first
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Charting
 				int tmpMarginRightX = this.rbjez;
 				int tmpMarginLeft = this.m_viewXY.m_iMarginLeft;
 				int tmpMarginRight = this.m_viewXY.m_iMarginRight;
-				var bkup = this.rbjfx.rbhmu();
+				var bkup = this.m_rdGDI.GetClipRect();
 				// When the split area is active, each segment is clipped to its own X range.
 				// Otherwise the whole part rectangle is used.
 				var isSplitAreaActive = axis.HasScaleBreaksInRange(part);
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.Charting
 				this.rbjez = tmpMarginRightX;
 				this.m_viewXY.m_iMarginLeft = tmpMarginLeft;
 				this.m_viewXY.m_iMarginRight = tmpMarginRight;
-				this.rbjfx.rbhmv(bkup);
+				this.m_rdGDI.SetClipRect(bkup);
 			}
 		}
 
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.Charting
 			if (skipScaleRendering == false)
 			{
 				rbkbg(axis, part, partCount, min, max, axisIndex, activeSeg);
-				this.rbjfx.rbhmv(area);
+				this.m_rdGDI.SetClipRect(area);
 			}
 
 			// Annotations flagged both behind and behind-axes are drawn before the width check, so
@@ -508,10 +508,10 @@ namespace ElvaRo.WPF.Charting
             // Feature slot 8 gates all of the grid, band, line and series drawing below.
             if (this._featureNumbers[8] > 0)
             {
-                this.rbjfx.rbhmv(area);
+                this.m_rdGDI.SetClipRect(area);
                 this.rbkak(axis, min, max, true, part);
                 
-                this.rbjfx.rbhmv(area);
+                this.m_rdGDI.SetClipRect(area);
                 this.rbkbi(axis, global::tawaq.rbhvm, min, max, part, area);
                 this.rbjyg(false, axis, global::tawaq.rbhvm, min, max, part, area, segmentIndex);
                 
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.Charting
                 }
             }
 
-            this.rbjfx.rbhmv(area);
+            this.m_rdGDI.SetClipRect(area);
 			if(renderOverlays == true)
 			{
                 if (this._featureNumbers[8] > 0)
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (part != 1 && partCount != 2)
                 {
-                    this.rbjfx.rbhmv(area);
+                    this.m_rdGDI.SetClipRect(area);
                 }
 			}
 
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.Charting
                 var upperRec = new ElvaRo.RenderingDefinitions.RectangleRD(area.X, 0, area.Width, this.rbixc);
 
                 //Set full XAxis Area
-                this.rbjfx.rbhmv(area);
+                this.m_rdGDI.SetClipRect(area);
                 this.rbjyg(false, axis, global::tawaq.rbhvn, min, max, part, area, segmentIndex);
                 this.rbkbi(axis, global::tawaq.rbhvn, min, max, part, area);
                 foreach (var imageDesignBackground in this.m_viewXY.rbluf)
@@ -580,11 +580,11 @@ namespace ElvaRo.WPF.Charting
                     this.rbkbk(area, imageDesignBackground);
                 }
                 //Reset
-                this.rbjfx.rbhmv(upperRec);
+                this.m_rdGDI.SetClipRect(upperRec);
 
                 this.rbkal(axis, min, max, part);
                 //Reset
-                this.rbjfx.rbhmv(upperRec);
+                this.m_rdGDI.SetClipRect(upperRec);
 
                 this.rbkak(axis, min, max, false, part);
 
@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.Charting
 
             // The clip is cleared before the fields are restored, so the next segment starts
             // without a clip.
-            this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+            this.m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 			this.rbixd = tmpRbixd;
 			this.rbjex = tmpRbjex;
 			this.rbjez = tmpRbjez;
@@ -616,13 +616,13 @@ namespace ElvaRo.WPF.Charting
 				ElvaRo.WPF.Charting.Axes.AxisX a = this.m_viewXY.m_listXAxes[i];
                 var gridSegmentIndex = a.m_iGridSegmentIndex;
                 var doSegmentedXArea = false;
-                this.rbjfx.rbhmv(this.rbjgb);
+                this.m_rdGDI.SetClipRect(this.rbjgb);
                 if (gridSegmentIndex >= 0 && gridSegmentIndex < this.m_viewXY.rblum.SegmentCount)
                 {
                     a.m_rectPrimaryRange = this.rbjud(a);
                     // Modify available rendering rectangle to fit grid segment area.
                     var rect = new ElvaRo.RenderingDefinitions.RectangleRD(a.m_rectPrimaryRange.Left, this.m_viewXY.rblum.SegmentTops[gridSegmentIndex], a.m_rectPrimaryRange.Width, this.m_viewXY.rblum.SegmentBottoms[gridSegmentIndex] - this.m_viewXY.rblum.SegmentTops[gridSegmentIndex]);
-                    this.rbjfx.rbhmv(rect);
+                    this.m_rdGDI.SetClipRect(rect);
                     doSegmentedXArea = true;
                 }
                 // The count test is always true for a list that is not null, so the else branch
@@ -643,7 +643,7 @@ namespace ElvaRo.WPF.Charting
                 if (doSegmentedXArea)
                 {
                     // Restore canvas.
-                    this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+                    this.m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                 }
 			}
 		}
@@ -665,8 +665,8 @@ namespace ElvaRo.WPF.Charting
 			// The old graphics is released and the field set to null before the new one is stored
 			// and the view is initialised again. This way nothing keeps drawing to the released
 			// object.
-			this.rbjfx.rbgbz();
-			this.rbjfx = null;
+			this.m_rdGDI.Flush();
+			this.m_rdGDI = null;
 			this.rbiwq = graphics;
 			this.m_viewXY.rbjki(false);
 			this.rbjif();
@@ -723,7 +723,7 @@ namespace ElvaRo.WPF.Charting
 			
 			// The grouped back and front items of all annotations are handed over together after
 			// the loop.
-			this.rbjfx.rbhmr(listBackAndFore);
+			this.m_rdGDI.DrawRotatedStringBatch(listBackAndFore);
 		}
 
 		/// <summary>
@@ -768,33 +768,33 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (this.m_viewXY != null && this.m_viewXY.m_map != null && this.m_viewXY.m_map.m_listTileLayers != null)
 			{
-                var bkupClient = this.rbjfx.rbhmu();
-                this.rbjfx.rbhmv(this.m_viewXY.rblup);
+                var bkupClient = this.m_rdGDI.GetClipRect();
+                this.m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 
                 // Store old transform
                 System.Drawing.Drawing2D.Matrix oldTransform;
                 // Which kind of transform is saved depends on the active graphics type, and the
                 // same type decides how it is restored.
-                if (this.rbjfw.rbhkf == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
+                if (this.rbjfw.m_destination == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
                 {
-                    oldTransform = this.rbjfx.rbhlk.rbhdj;
+                    oldTransform = this.m_rdGDI.m_graphicsSVG.rbhdj;
                 }
                 else
                 {
-                    oldTransform = this.rbjfx.rbhlj.Transform;
+                    oldTransform = this.m_rdGDI.m_graphics.Transform;
                 }
 
                 // The transform is reset, except for the rbhwb graphics type, so the tiles are
                 // drawn without the chart's current transform.
-                if (this.rbjfw.rbhkf != global::ElvaRo.Common.InternalEnums.Destination.Print)
+                if (this.rbjfw.m_destination != global::ElvaRo.Common.InternalEnums.Destination.Print)
                 {
-                    if (this.rbjfw.rbhkf == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
+                    if (this.rbjfw.m_destination == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
                     {
-                        this.rbjfx.rbhlk.rbrge();
+                        this.m_rdGDI.m_graphicsSVG.rbrge();
                     }
                     else
                     {
-                        this.rbjfx.rbhlj.ResetTransform();
+                        this.m_rdGDI.m_graphics.ResetTransform();
                     }
                 }
 
@@ -807,15 +807,15 @@ namespace ElvaRo.WPF.Charting
 				}
 
                 // Restore transform.
-                if (this.rbjfw.rbhkf == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
+                if (this.rbjfw.m_destination == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
                 {
-                    this.rbjfx.rbhlk.rbhdj = oldTransform;
+                    this.m_rdGDI.m_graphicsSVG.rbhdj = oldTransform;
                 }
                 else
                 {
-                    this.rbjfx.rbhlj.Transform = oldTransform;
+                    this.m_rdGDI.m_graphics.Transform = oldTransform;
                 }
-                this.rbjfx.rbhmv(bkupClient);
+                this.m_rdGDI.SetClipRect(bkupClient);
 			}
 		}
 		#endregion
@@ -826,7 +826,7 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		private void rbkaa()
 		{
-			if (this.m_viewXY == null || this.rbjfx == null)
+			if (this.m_viewXY == null || this.m_rdGDI == null)
 			{
 				return;
 			}
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.Charting
 			this.rbkab(map);
 
 			// Render the chart and its objects.
-			this.rbjfx.rbhmv(this.m_viewXY.rblup);
+			this.m_rdGDI.SetClipRect(this.m_viewXY.rblup);
 			// The map is drawn over the whole index range of rborv, clipped to the graph area.
 			this.rbkac(map, 0, map.m_aLayers.Length - 1);
 
@@ -897,8 +897,8 @@ namespace ElvaRo.WPF.Charting
 
                         // The clip is set to the graph area again for each image, because drawing
                         // may change it.
-                        this.rbjfx.rbhmv(this.m_viewXY.rblup);
-                        this.rbjfx.rbhnh(angle, center, size, fill, 0, 0);
+                        this.m_rdGDI.SetClipRect(this.m_viewXY.rblup);
+                        this.m_rdGDI.DrawRotatedTexturedRect(angle, center, size, fill, 0, 0);
                         // Each image builds its own fill, and the fill is disposed right after
                         // that image is drawn.
                         fill.Dispose();

@@ -95,8 +95,8 @@ namespace ElvaRo.WPF.Charting
 							if (lineSeriesCursor.m_enumStyle == CursorStyle.HairCrossTracking || lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking || lineSeriesCursor.m_bSnapToPoints)
 							{
 								IList<ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase> allLineSeries = this.m_viewXY.GetAllLineSeries();
-								ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.rbjfx.rbhmu();
-								this.rbjfx.rbhmv(this.m_viewXY.rbluo);
+								ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rdGDI.GetClipRect();
+								this.m_rdGDI.SetClipRect(this.m_viewXY.rbluo);
 								bool pointFound = false;
 								double nearestDistance = 0d;
 								double dXValue = lineSeriesCursor.m_dXValue;
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting
 															lineY = bottomCoord - 0.5f;
 														}
 														ElvaRo.RenderingDefinitions.RectangleRD horizontalLine = new ElvaRo.RenderingDefinitions.RectangleRD((float)this.m_viewXY.m_iMarginLeft, lineY, (float)(this.rbixd - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight), lineWidth);
-														this.rbjfx.rbhmw(horizontalLine, color);
+														this.m_rdGDI.DrawRect(horizontalLine, color);
 													}
 													else
 													{
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting
 															lineY = lineSeriesCoordinateSolveResult.CoordTop - lineWidth / 2f;
 														}
 														ElvaRo.RenderingDefinitions.RectangleRD horizontalLine2 = new ElvaRo.RenderingDefinitions.RectangleRD((float)this.m_viewXY.m_iMarginLeft, lineY, (float)(this.rbixd - this.m_viewXY.m_iMarginLeft - this.m_viewXY.m_iMarginRight), lineWidth);
-														this.rbjfx.rbhmw(horizontalLine2, color);
+														this.m_rdGDI.DrawRect(horizontalLine2, color);
 														if (singlePoint)
 														{
 															if (lineSeriesCursor.m_bThinHairCross)
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.Charting
 															lineY = lineSeriesCoordinateSolveResult.CoordBottom - lineWidth / 2f;
 														}
 														horizontalLine2.Y = lineY;
-														this.rbjfx.rbhmw(horizontalLine2, color);
+														this.m_rdGDI.DrawRect(horizontalLine2, color);
 													}
 												}
 												else if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Charting
 								// from the search is left active.
 								if (anyTracked || !this.rbjzk(xCoord))
 								{
-									this.rbjfx.rbhmv(previousClip);
+									this.m_rdGDI.SetClipRect(previousClip);
 								}
 							}
 							int cursorTop = 0;
@@ -391,12 +391,12 @@ namespace ElvaRo.WPF.Charting
 								lineStyle.m_dWidth = lineSeriesCursor.m_lineStyle.m_dWidth;
 								lineStyle.m_iPatternScale = lineSeriesCursor.m_lineStyle.m_iPatternScale;
 								float lineX = (float)(lineSeriesCursor.rblsb.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
-								Primitives.tawab lineGeometry = this.rbjfx.rbhmo(new ElvaRo.RenderingDefinitions.PointFloat[]
+								global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi lineGeometry = this.m_rdGDI.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
 								{
 									new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Top),
 									new ElvaRo.RenderingDefinitions.PointFloat(lineX, lineSeriesCursor.rblsb.Bottom)
 								}, true, lineStyle, false);
-								this.rbjfx.rbhme(lineGeometry, true);
+								this.m_rdGDI.DrawWithDrawData(lineGeometry, true);
 								lineStyle.Dispose();
 								if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
 								{
@@ -404,8 +404,8 @@ namespace ElvaRo.WPF.Charting
 									// for the tracking points and then restored, because the
 									// shared style object is changed in place. The fifth colour is
 									// forced to gray and is restored the same way.
-									ElvaRo.RenderingDefinitions.RectangleRD savedClip = this.rbjfx.rbhmu();
-									this.rbjfx.rbhmv(this.m_viewXY.rbluo);
+									ElvaRo.RenderingDefinitions.RectangleRD savedClip = this.m_rdGDI.GetClipRect();
+									this.m_rdGDI.SetClipRect(this.m_viewXY.rbluo);
 									ElvaRo.RenderingDefinitions.ColorRD savedColor1 = lineSeriesCursor.m_pointStyle.m_color1RD;
 									ElvaRo.RenderingDefinitions.ColorRD savedColor2 = lineSeriesCursor.m_pointStyle.m_color2RD;
 									ElvaRo.RenderingDefinitions.ColorRD savedColor3 = lineSeriesCursor.m_pointStyle.m_color3RD;
@@ -418,34 +418,34 @@ namespace ElvaRo.WPF.Charting
 									lineSeriesCursor.m_pointStyle.rbkqz = ElvaRo.RenderingDefinitions.ColorRD.Gray;
 									foreach (ElvaRo.RenderingDefinitions.PointInt point in trackPoints)
 									{
-										this.rbjfx.rbhnf(ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(lineSeriesCursor.m_pointStyle), point.X, point.Y);
+										this.m_rdGDI.DrawPointShape(ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(lineSeriesCursor.m_pointStyle), point.X, point.Y);
 									}
 									lineSeriesCursor.m_pointStyle.m_color1RD = savedColor1;
 									lineSeriesCursor.m_pointStyle.m_color2RD = savedColor2;
 									lineSeriesCursor.m_pointStyle.m_color3RD = savedColor3;
 									lineSeriesCursor.m_pointStyle.m_colorBorderRD = savedColor4;
 									lineSeriesCursor.m_pointStyle.rbkqz = savedColor5;
-									this.rbjfx.rbhmv(savedClip);
+									this.m_rdGDI.SetClipRect(savedClip);
 								}
 							}
 							else
 							{
 								float lineX2 = (float)(lineSeriesCursor.rblsb.Left + lineSeriesCursor.m_lineStyle.m_dWidth / 2.0);
-								Primitives.tawab lineGeometry2 = this.rbjfx.rbhmo(new ElvaRo.RenderingDefinitions.PointFloat[]
+								global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi lineGeometry2 = this.m_rdGDI.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
 								{
 									new ElvaRo.RenderingDefinitions.PointFloat(lineX2, lineSeriesCursor.rblsb.Top),
 									new ElvaRo.RenderingDefinitions.PointFloat(lineX2, lineSeriesCursor.rblsb.Bottom)
 								}, true, lineSeriesCursor.m_lineStyle, false);
-								this.rbjfx.rbhme(lineGeometry2, true);
+								this.m_rdGDI.DrawWithDrawData(lineGeometry2, true);
 								if (lineSeriesCursor.m_enumStyle == CursorStyle.PointTracking)
 								{
-									ElvaRo.RenderingDefinitions.RectangleRD savedClip2 = this.rbjfx.rbhmu();
-									this.rbjfx.rbhmv(this.m_viewXY.rbluo);
+									ElvaRo.RenderingDefinitions.RectangleRD savedClip2 = this.m_rdGDI.GetClipRect();
+									this.m_rdGDI.SetClipRect(this.m_viewXY.rbluo);
 									foreach (ElvaRo.RenderingDefinitions.PointInt point2 in trackPoints)
 									{
-										this.rbjfx.rbhnf(ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(lineSeriesCursor.m_pointStyle), point2.X, point2.Y);
+										this.m_rdGDI.DrawPointShape(ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(lineSeriesCursor.m_pointStyle), point2.X, point2.Y);
 									}
-									this.rbjfx.rbhmv(savedClip2);
+									this.m_rdGDI.SetClipRect(savedClip2);
 								}
 							}
 						}
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> rangeClippedLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(9);
 			List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> graphClippedLabels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-			ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.rbjfx.rbhmu();
+			ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rdGDI.GetClipRect();
 			// The graph clip combines the graph area with the current clip.
 			ElvaRo.RenderingDefinitions.RectangleRD graphClip = ElvaRo.RenderingDefinitions.RectangleRD.Intersect(this.m_viewXY.rblup, previousClip);
 			if (this.m_viewXY.m_listChartEventMarkers != null)
@@ -592,19 +592,19 @@ namespace ElvaRo.WPF.Charting
 						// separate list. Each branch puts the previous clip back.
 						if (chartEventMarker.m_bClipInsideGraph)
 						{
-							this.rbjfx.rbhmv(graphClip);
+							this.m_rdGDI.SetClipRect(graphClip);
 							this.rbkam<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref graphClippedLabels, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
-							this.rbjfx.rbhmv(previousClip);
+							this.m_rdGDI.SetClipRect(previousClip);
 						}
 						else if (!chartEventMarker.m_bClipInsideXRange)
 						{
-							this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+							this.m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
 							this.rbkam<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref unclippedLabels, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
-							this.rbjfx.rbhmv(previousClip);
+							this.m_rdGDI.SetClipRect(previousClip);
 						}
 						else
 						{
-							this.rbjfx.rbhmv(previousClip);
+							this.m_rdGDI.SetClipRect(previousClip);
 							this.rbkam<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref rangeClippedLabels, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
 						}
 					}
@@ -613,20 +613,20 @@ namespace ElvaRo.WPF.Charting
 			// The labels are drawn in three groups, each under the same clip its markers used.
 			if (0 < unclippedLabels.Count)
 			{
-				this.rbjfx.rbhmv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-				this.rbjfx.rbhmr(unclippedLabels);
-				this.rbjfx.rbhmv(previousClip);
+				this.m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+				this.m_rdGDI.DrawRotatedStringBatch(unclippedLabels);
+				this.m_rdGDI.SetClipRect(previousClip);
 			}
 			if (0 < rangeClippedLabels.Count)
 			{
-				this.rbjfx.rbhmv(previousClip);
-				this.rbjfx.rbhmr(rangeClippedLabels);
+				this.m_rdGDI.SetClipRect(previousClip);
+				this.m_rdGDI.DrawRotatedStringBatch(rangeClippedLabels);
 			}
 			if (0 < graphClippedLabels.Count)
 			{
-				this.rbjfx.rbhmv(graphClip);
-				this.rbjfx.rbhmr(graphClippedLabels);
-				this.rbjfx.rbhmv(previousClip);
+				this.m_rdGDI.SetClipRect(graphClip);
+				this.m_rdGDI.DrawRotatedStringBatch(graphClippedLabels);
+				this.m_rdGDI.SetClipRect(previousClip);
 			}
 		}
 		
@@ -657,7 +657,7 @@ namespace ElvaRo.WPF.Charting
 					bitmapFill.rbikd = shapeStyle.m_bitmapImage;
 					bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
 					bitmapFill.rbijz = ElvaRo.RenderingDefinitions.ColorRD.White;
-					this.rbjfx.rbhnh(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new ElvaRo.RenderingDefinitions.PointFloat(x, y), new ElvaRo.RenderingDefinitions.SizeFloat((float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight), bitmapFill, (float)shapeStyle.m_dAngle, 0f);
+					this.m_rdGDI.DrawRotatedTexturedRect(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new ElvaRo.RenderingDefinitions.PointFloat(x, y), new ElvaRo.RenderingDefinitions.SizeFloat((float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight), bitmapFill, (float)shapeStyle.m_dAngle, 0f);
 					bitmapFill.Dispose();
 				}
 				else if (marker.rbkpi != ChartEventMarkerColorShift.None)
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.Charting
 					shapeStyle.m_color3 = shapeStyle.m_color3.CalculateGradient(white, 50.0);
 					shapeStyle.m_colorBorder = shapeStyle.m_colorBorder.CalculateGradient(white, 50.0);
 					shapeStyle.m_colorBitmapImageTint = shapeStyle.m_colorBitmapImageTint.CalculateGradient(white, 50.0);
-					this.rbjfx.rbhnf(shapeStyle, xPixel, MathRoutines.RoundToInt((double)y));
+					this.m_rdGDI.DrawPointShape(shapeStyle, xPixel, MathRoutines.RoundToInt((double)y));
 					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker)
 					{
 						this.rbkan(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, shapeStyle, marker.m_axisY, xPixel);
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					this.rbjfx.rbhnf(shapeStyle, xPixel, MathRoutines.RoundToInt((double)y));
+					this.m_rdGDI.DrawPointShape(shapeStyle, xPixel, MathRoutines.RoundToInt((double)y));
 					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker)
 					{
 						this.rbkan(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, shapeStyle, marker.m_axisY, xPixel);

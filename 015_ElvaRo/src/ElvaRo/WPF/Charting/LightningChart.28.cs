@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			float top = graphRectangle.Top;
 
-			rbjfx.DrawRectangle(new RectangleRD(0f, 0f, rbixd, rbixc),
+			m_rdGDI.DrawRectangle(new RectangleRD(0f, 0f, rbixd, rbixc),
 				0d,
 				ColorRD.White,
 				ColorRD.White, 0d);
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting
 					if (series.m_shadow.m_bVisible)
 					{
 						//store clip data
-						RectangleRD clBackup = rbjfx.rbhmu();
+						RectangleRD clBackup = m_rdGDI.GetClipRect();
 						RectangleRD[] shadowRects = new RectangleRD[seriesRectangleCount];
 						RectangleRD rect;
 						for (int count = 0; count < seriesRectangleCount; count++)
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting
 								shadowRects[count].Width = 0f;
 						}
 
-						var shAreaSeries = rbjfx.DrawRectangles(shadowRects, series.m_shadow.m_color, series.m_shadow.m_color, GradientFillRD.Solid, 0f, series.m_shadow.m_color);
+						var shAreaSeries = m_rdGDI.DrawRectangles(shadowRects, series.m_shadow.m_color, series.m_shadow.m_color, GradientFillRD.Solid, 0f, series.m_shadow.m_color);
 
 						RectangleRD limitRect;
 
@@ -207,22 +207,22 @@ namespace ElvaRo.WPF.Charting
 						// The two device types need the clip rectangle set in a different order
 						// relative to the clip area.
 						if (zLibrary)
-							rbjfx.rbhmv(limitRect);
+							m_rdGDI.SetClipRect(limitRect);
 
 						//clipping
 						if (clipArea != null)
 						{
-							rbjfx.SetClipArea(clipArea);
-							rbjfx.ResetClipArea();
+							m_rdGDI.SetClipArea(clipArea);
+							m_rdGDI.ResetClipArea();
 						}
 
 						if (zLibrary == false)
-							rbjfx.rbhmv(limitRect);
+							m_rdGDI.SetClipRect(limitRect);
 
-						rbjfx.DrawAreas(shAreaSeries, true);
+						m_rdGDI.DrawAreas(shAreaSeries, true);
 
 						// Restore clip areas
-						rbjfx.rbhmv(clBackup);
+						m_rdGDI.SetClipRect(clBackup);
 					}
 					else
 					{
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						clipArea = ClipSeriesWithAxisY(series, axisX.m_dMinimum, axisX.m_dMaximum, seriesTop, graphSegmentHeight);
 					}
-					var tbackup = rbjfx.rbhmu();
+					var tbackup = m_rdGDI.GetClipRect();
 					bool highLighted = series.IsHighlighted();
 					if (highLighted)
 					{
@@ -331,16 +331,16 @@ namespace ElvaRo.WPF.Charting
 						}
 
 						if (zLibrary)
-							rbjfx.rbhmv(limitRect);
+							m_rdGDI.SetClipRect(limitRect);
 						// bar clipping
 						if (clipArea != null)
 						{
-							rbjfx.SetClipArea(clipArea);
-							rbjfx.ResetClipArea();
+							m_rdGDI.SetClipArea(clipArea);
+							m_rdGDI.ResetClipArea();
 						}
 
 						if (zLibrary == false)
-							rbjfx.rbhmv(limitRect);
+							m_rdGDI.SetClipRect(limitRect);
 
 						// Fill and rectangle counts match at this point, so each bar gets its own
 						// fill.
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting
 							RectangleRD clipBackup = rbjgb;
 							if (exactPositioning)
 							{
-								clipBackup = rbjfx.rbhmu();
+								clipBackup = m_rdGDI.GetClipRect();
 							}
 
 							List<AreaInfo> drawingInfos = new List<AreaInfo>();
@@ -601,10 +601,10 @@ namespace ElvaRo.WPF.Charting
 										// the label, so the background cannot spill into other
 										// segments.
 										tmpcliprect.CopyClippingOf(rectangleRD);
-										rbjfx.rbhmv(tmpcliprect);
+										m_rdGDI.SetClipRect(tmpcliprect);
 									}
 									else
-										rbjfx.rbhmv(rectangleRD);
+										m_rdGDI.SetClipRect(rectangleRD);
 
 									DrawLabelBackground(rectangleRD, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.LabelAntialiasing,
 										series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth,
@@ -627,12 +627,12 @@ namespace ElvaRo.WPF.Charting
 									{
 										RectangleRD tmpcliprect = new RectangleRD(graphRectangle.Left, top, graphRectangle.Width, graphSegmentHeight);
 										tmpcliprect.CopyClippingOf(graphRectangle);
-										rbjfx.rbhmv(tmpcliprect);
+										m_rdGDI.SetClipRect(tmpcliprect);
 									}
 									else
-										rbjfx.rbhmv(graphRectangle);
+										m_rdGDI.SetClipRect(graphRectangle);
 
-									rbjfx.DrawTexts(drawingInfos);
+									m_rdGDI.DrawTexts(drawingInfos);
 								}
 
 								// The restore happens only in the visible branch. An off-range
@@ -644,12 +644,12 @@ namespace ElvaRo.WPF.Charting
 							// repeat this in the second pass.
 							if (exactPositioning)
 							{
-								rbjfx.rbhmv(clipBackup);
+								m_rdGDI.SetClipRect(clipBackup);
 							}
 						}
 					}
 
-					rbjfx.rbhmv(tbackup);
+					m_rdGDI.SetClipRect(tbackup);
 					// Draw data is freed after labels, because the label loop still reads the
 					// rectangles.
 					series.FreeDrawData(false);
@@ -679,10 +679,10 @@ namespace ElvaRo.WPF.Charting
 						{
 							RectangleRD tmpcliprect = new RectangleRD(graphRectangle.Left, top, graphRectangle.Width, graphSegmentHeight);
 							tmpcliprect.CopyClippingOf(labelRect);
-							rbjfx.rbhmv(tmpcliprect);
+							m_rdGDI.SetClipRect(tmpcliprect);
 						}
 						else
-							rbjfx.rbhmv(labelRect);
+							m_rdGDI.SetClipRect(labelRect);
 
 						DrawLabelBackground(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.LabelAntialiasing,
 							series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth,
@@ -692,16 +692,16 @@ namespace ElvaRo.WPF.Charting
 						{
 							RectangleRD tmpcliprect = new RectangleRD(graphRectangle.Left, top, graphRectangle.Width, graphSegmentHeight);
 							tmpcliprect.CopyClippingOf(graphRectangle);
-							rbjfx.rbhmv(tmpcliprect);
+							m_rdGDI.SetClipRect(tmpcliprect);
 						}
 						else
-							rbjfx.rbhmv(graphRectangle);
+							m_rdGDI.SetClipRect(graphRectangle);
 
-						rbjfx.DrawTexts(drawingInfos);
+						m_rdGDI.DrawTexts(drawingInfos);
 
 						if (exactPositioning)
 						{
-							rbjfx.rbhmv(clipBackup);
+							m_rdGDI.SetClipRect(clipBackup);
 						}
 					}
 				}

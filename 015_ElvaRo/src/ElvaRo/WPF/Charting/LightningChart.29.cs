@@ -134,12 +134,12 @@ namespace ElvaRo.WPF.Charting
                 rbkcj(fillStyle, stepRect, fill, pixelRect);
                 // The current clip is saved and restored around the wireframe preview, so later
                 // drawing isn't limited to this band.
-                RectangleRD previousClip = rbjfx.rbhmu();
-                rbjfx.rbhmv(clipRect);
+                RectangleRD previousClip = m_rdGDI.GetClipRect();
+                m_rdGDI.SetClipRect(clipRect);
                 // The preview is anchored at the band's bottom edge. It is drawn 1 px shorter than
                 // the band so it does not overlap the next separator.
                 rbkce(series, scaleLeft, offsetY + currentY + stepHeight, gridWidth, gridHeight, scaleWidth, stepHeight - 1f, steps, 0, drawDownwards);
-                rbjfx.rbhmv(previousClip);
+                m_rdGDI.SetClipRect(previousClip);
             }
             if (0f < separatorHeight)
             {
@@ -241,10 +241,10 @@ namespace ElvaRo.WPF.Charting
                     RectangleRD stepPixelRect = new RectangleRD((float)(int)stepClip.X, (float)(int)stepClip.Y, (float)(int)stepClip.Width, (float)(int)stepClip.Height);
                     m_viewXY.rblup = stepPixelRect;
                     rbkcj(fillStyle, stepRect, fill, stepPixelRect);
-                    RectangleRD stepPreviousClip = rbjfx.rbhmu();
-                    rbjfx.rbhmv(stepClip);
+                    RectangleRD stepPreviousClip = m_rdGDI.GetClipRect();
+                    m_rdGDI.SetClipRect(stepClip);
                     rbkce(series, scaleLeft, labelY + stepHeight, gridWidth, gridHeight, scaleWidth, stepHeight - 1f, steps, i, drawDownwards);
-                    rbjfx.rbhmv(stepPreviousClip);
+                    m_rdGDI.SetClipRect(stepPreviousClip);
                 }
                 if (!drawDownwards)
                 {
@@ -365,8 +365,8 @@ namespace ElvaRo.WPF.Charting
                 lineStyle.m_enumPattern = LinePattern.Solid;
                 lineStyle.m_enumAntiAliasing = LineAntialias.None;
                 lineStyle.m_dashStyle = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
-                RectangleRD previousFrameClip = rbjfx.rbhmu();
-                rbjfx.rbhmv(frameRect);
+                RectangleRD previousFrameClip = m_rdGDI.GetClipRect();
+                m_rdGDI.SetClipRect(frameRect);
                 // The horizontal edges extend by half the border width on each side so the corners
                 // meet without notches.
                 PointFloat topLeftOuter = new PointFloat(frameLeft - frameWidth / 2f, frameTop);
@@ -388,8 +388,8 @@ namespace ElvaRo.WPF.Charting
                     bottomLeft,
                     topLeft
                 };
-                rbjfx.rbhme(rbjfx.rbhmo(borderPoints.ToRenderingType(), true, lineStyle, false), true);
-                rbjfx.rbhmv(previousFrameClip);
+                m_rdGDI.DrawWithDrawData(m_rdGDI.MakeLineDrawData(borderPoints.ToRenderingType(), true, lineStyle, false), true);
+                m_rdGDI.SetClipRect(previousFrameClip);
                 lineStyle.Dispose();
             }
             if (fill != null)
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void rbkce(object series, float x, float y, float gridWidth, float gridHeight, float width, float height, List<PaletteStep> steps, int stepIndex, bool reversed)
         {
-            List<tawab> primitives = null;
+            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> primitives = null;
             if (series is SurfaceGridSeries3D)
             {
                 SurfaceGridSeries3D surfaceGrid = series as SurfaceGridSeries3D;
@@ -439,9 +439,9 @@ namespace ElvaRo.WPF.Charting
             }
             if (primitives != null)
             {
-                foreach (tawab primitive in primitives)
+                foreach (global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi primitive in primitives)
                 {
-                    rbjfx.rbhme(primitive, true);
+                    m_rdGDI.DrawWithDrawData(primitive, true);
                 }
             }
         }
@@ -472,14 +472,14 @@ namespace ElvaRo.WPF.Charting
             RectangleRD checkboxRect = new RectangleRD(checkboxX, checkboxY, legendBox.rbljo, legendBox.rbljo);
             if (ClipToLegendContent(legendBox, ref checkboxRect, true))
             {
-                RectangleRD previousClip = rbjfx.rbhmu();
-                rbjfx.rbhmv(checkboxRect);
-                rbjfx.rbhnc(checkboxX, checkboxY, legendBox.rbljo, legendBox.rbliy, isVisible, legendBox.rblis, legendBox.rblit);
-                rbjfx.rbhmv(previousClip);
+                RectangleRD previousClip = m_rdGDI.GetClipRect();
+                m_rdGDI.SetClipRect(checkboxRect);
+                m_rdGDI.DrawCheckBox(checkboxX, checkboxY, legendBox.rbljo, legendBox.rbliy, isVisible, legendBox.rblis, legendBox.rblit);
+                m_rdGDI.SetClipRect(previousClip);
             }
         }
 
-        private List<tawab> rbkcg(float x, float y, float width, float height, LineStyle wireframeStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, float gridWidth, float gridHeight, bool gradient, bool reversed)
+        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> rbkcg(float x, float y, float width, float height, LineStyle wireframeStyle, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, float gridWidth, float gridHeight, bool gradient, bool reversed)
         {
             LineStyle lineStyle = new LineStyle((IChartNode)null);
             lineStyle.m_color = wireframeStyle.m_color;
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.Charting
             {
                 lineStyle.m_color = steps[stepIndex].m_color;
             }
-            List<tawab> result = null;
+            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> result = null;
             switch (wireframeType)
             {
                 case SurfaceWireframeType3D.WireframePalettedByValue:
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.Charting
             return result;
         }
 
-        private List<tawab> rbkcg(float x, float y, float width, float height, float gridWidth, float gridHeight, LineStyle wireframeStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, float cellWidth, float cellHeight, bool gradient, bool reversed)
+        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> rbkcg(float x, float y, float width, float height, float gridWidth, float gridHeight, LineStyle wireframeStyle, WaterfallWireframeType wireframeType, List<PaletteStep> steps, int stepIndex, float cellWidth, float cellHeight, bool gradient, bool reversed)
         {
             LineStyle lineStyle = new LineStyle((IChartNode)null);
             lineStyle.m_color = wireframeStyle.m_color;
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.Charting
             {
                 lineStyle.m_color = steps[stepIndex].m_color;
             }
-            List<tawab> result = null;
+            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> result = null;
             switch (wireframeType)
             {
                 case WaterfallWireframeType.Wireframe:
@@ -552,9 +552,9 @@ namespace ElvaRo.WPF.Charting
         /// Draws a grid whose colour sweeps the spectrum from left to right, interpolated between
         /// neighbouring spectrum entries. The spectrum needs at least two colours.
         /// </summary>
-        private List<tawab> rbkch(float x, float y, float width, float height, float gridWidth, float gridHeight, SurfaceWireframeType3D wireframeType, LineStyle wireframeStyle)
+        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> rbkch(float x, float y, float width, float height, float gridWidth, float gridHeight, SurfaceWireframeType3D wireframeType, LineStyle wireframeStyle)
         {
-            List<tawab> list = new List<tawab>();
+            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> list = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
             PointFloat[] points = new PointFloat[2];
             y -= 1f;
             int colorCount = ColorSpectrumArray.Length;
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.Charting
                 lineStyle.m_enumPattern = wireframeStyle.m_enumPattern;
                 lineStyle.m_dWidth = wireframeStyle.m_dWidth;
                 lineStyle.m_iPatternScale = wireframeStyle.m_iPatternScale;
-                list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, lineStyle, false));
+                list.Add(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, lineStyle, false));
                 lineStyle.Dispose();
             }
             for (float lineY = y; y - height < lineY; lineY -= gridHeight)
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.Charting
                     segmentStyle.m_enumPattern = wireframeStyle.m_enumPattern;
                     segmentStyle.m_dWidth = wireframeStyle.m_dWidth;
                     segmentStyle.m_iPatternScale = wireframeStyle.m_iPatternScale;
-                    list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, segmentStyle, false));
+                    list.Add(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, segmentStyle, false));
                     segmentStyle.Dispose();
                 }
             }
@@ -623,9 +623,9 @@ namespace ElvaRo.WPF.Charting
         /// Draws grid lines for one band. In gradient mode the colour blends from the previous
         /// step's colour to this one along the band height; reversed drawing swaps the ends.
         /// </summary>
-        private List<tawab> rbkci(float x, float y, float width, float height, float gridWidth, float gridHeight, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, LineStyle lineStyle, bool gradient, bool reversed)
+        private List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> rbkci(float x, float y, float width, float height, float gridWidth, float gridHeight, SurfaceWireframeType3D wireframeType, List<PaletteStep> steps, int stepIndex, LineStyle lineStyle, bool gradient, bool reversed)
         {
-            List<tawab> list = new List<tawab>();
+            List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> list = new List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
             ColorRD color = steps[stepIndex].m_color;
             ColorRD previousColor = 1 <= stepIndex ? steps[stepIndex - 1].m_color : color;
             double lineIndex = 0.0;
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.Charting
                         segmentStyle.m_enumPattern = lineStyle.m_enumPattern;
                         segmentStyle.m_dWidth = lineStyle.m_dWidth;
                         segmentStyle.m_iPatternScale = lineStyle.m_iPatternScale;
-                        list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, segmentStyle, false));
+                        list.Add(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, segmentStyle, false));
                         lineIndex += 1.0;
                         segmentStyle.Dispose();
                     }
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     points[0] = new PointFloat(lineX, y);
                     points[1] = new PointFloat(lineX, y - height);
-                    list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, lineStyle, false));
+                    list.Add(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, lineStyle, false));
                 }
             }
             lineIndex = 0.0;
@@ -711,13 +711,13 @@ namespace ElvaRo.WPF.Charting
                 {
                     double rowPercent = 100.0 * lineIndex / lineCount;
                     rowStyle.m_color = previousColor.CalculateGradient(color, rowPercent);
-                    list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, rowStyle, false));
+                    list.Add(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, rowStyle, false));
                     lineIndex += 1.0;
                 }
                 else
                 {
                     rowStyle.m_color = lineStyle.m_color;
-                    list.Add(rbjfx.rbhmo(points.ToRenderingType(), true, rowStyle, false));
+                    list.Add(m_rdGDI.MakeLineDrawData(points.ToRenderingType(), true, rowStyle, false));
                 }
                 rowStyle.Dispose();
             }

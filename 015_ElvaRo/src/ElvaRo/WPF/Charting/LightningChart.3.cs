@@ -1134,7 +1134,7 @@ namespace ElvaRo.WPF.Charting
 				}
 			}
 
-			// Deferred mode series draw through rbkcc and clip with rbjfx, while others use m_rd.
+			// Deferred mode series draw through rbkcc and clip with m_rdGDI, while others use m_rd.
 			// The two paths must stay paired.
 			if (is_DefferredModeSeries)
 			{
@@ -1165,7 +1165,7 @@ namespace ElvaRo.WPF.Charting
 
 			if (is_DefferredModeSeries)
 			{
-				rbjfx.rbhmv(new RenderingDefinitions.RectangleRD(i_x, i_y, i_w, i_h));
+				m_rdGDI.SetClipRect(new RenderingDefinitions.RectangleRD(i_x, i_y, i_w, i_h));
 			}
 			else
 			{

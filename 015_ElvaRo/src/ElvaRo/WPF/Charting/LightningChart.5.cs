@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Charting
 		#region Annotations
 		private void CollectVisibleAnnotations()
 		{
-			rbjel.Clear();
+			m_listDrawedAnnotations.Clear();
 			rbjeq.Clear();
 			rbjes.Clear();
 
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting
 					if (annotation.m_bVisible)
 					{
 						// Annotations drawn behind the axes are collected first, so they come
-						// before all other visible annotations in rbjel.
+						// before all other visible annotations in m_listDrawedAnnotations.
 						if (annotation.m_bBehind && annotation.m_bRenderBehindAxes)
 						{
 							rbjeq.Add(annotation);
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (IsAnnotationInVisibleRange(annotation))
 					{
-						rbjel.Add(annotation);
+						m_listDrawedAnnotations.Add(annotation);
 					}
 				}
 			}
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					if (IsAnnotationInVisibleRange(annotation))
 					{
-						rbjel.Add(annotation);
+						m_listDrawedAnnotations.Add(annotation);
 					}
 				}
 			}

@@ -71,6 +71,7 @@ namespace ElvaRo.WPF.Charting
 				previous.Dispose();
 			}
 			m_currentDeviceType = RendererDeviceType.None;
+			m_iRenderEngine = -1;
 			rbjby = new List<EngineInitResult>();
 
 			EngineInitSettings settings = ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineInitSettings(m_renderOptions);
@@ -107,6 +108,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					m_rd = engine;
 					m_currentDeviceType = candidate;
+					m_iRenderEngine = d11 ? 11 : 9;
 					break;
 				}
 				if (engine != null)

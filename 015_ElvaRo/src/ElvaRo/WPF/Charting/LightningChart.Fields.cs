@@ -54,9 +54,13 @@ namespace ElvaRo.WPF.Charting
 		// Stencil of the graph area that series clip to.
 		internal DrawData rbjem;
 
-		// The GDI render target being drawn (set with the GDI engine rbjfx) and its destination.
-		internal Axes.tawaa rbjfw;
+		// The GDI render target being drawn (set with the GDI engine m_rdGDI) and its destination.
+		internal global::ElvaRo.RenderingEngines.Gdi.DeviceContext rbjfw;
 		internal ElvaRo.Common.InternalEnums.Destination rbiwq;
+		// Annotations drawn in the current frame, their batched texts (016 names), and the engine in use: 9 (RenderingEngine9), 11 (RenderingEngine11), -1 none.
+		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listDrawedAnnotations = new System.Collections.Generic.List<Annotations.AnnotationXY>();
+		internal System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listTextsDrawAnnotationsXY = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+		internal int m_iRenderEngine = -1;
 
 		// The common properties of the multi-series (block) rendering, rebuilt when the series count changes.
 		internal ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties rbjft;
@@ -120,7 +124,7 @@ namespace ElvaRo.WPF.Charting
 		/// Points the text measurer at the active engine, or at the GDI engine when one is given; with
 		/// neither, the measurer is cleared (016 BindableCharting's UpdateEngineDelegates).
 		/// </summary>
-		internal void rbjid(tawae gdi)
+		internal void rbjid(global::ElvaRo.RenderingEngines.Gdi.RenderDeviceGDIPlus gdi)
 		{
 			if (gdi == null && m_rd != null)
 			{
@@ -128,7 +132,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			else if (gdi != null)
 			{
-				rbjbe = new MeasureTextHandler(gdi.rbhne);
+				rbjbe = new MeasureTextHandler(gdi.MeasureString);
 			}
 			else
 			{

@@ -77,7 +77,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             float left = pass == 0 ? constantLine.m_axisX.m_rectPrimaryRange.Left : constantLine.m_axisX.m_rectSecondaryRange.Left;
                             float right = pass == 0 ? constantLine.m_axisX.m_rectPrimaryRange.Right : constantLine.m_axisX.m_rectSecondaryRange.Right;
                             bool hasScaleBreak = axisX.HasScaleBreaksInRange(pass);
-                            tawab linePath = null;
+                            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi linePath = null;
                             lineY = (float)MathRoutines.rblfn(constantLine.m_axisY.ValueToCoord(constantLine.m_dValue, segmentTop, segmentHeight));
                             if (axisX.m_activeAxisRange != null) {
                                 // Under a scale break the clip extent spans segments. The edge
@@ -143,7 +143,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                 }
                                 // The path spans the full render width between the two margins;
                                 // clipRect below trims it to the axis or segment extent.
-                                linePath = this.rbjfx.rbhmo(new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat (
+                                linePath = this.m_rdGDI.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat (
                                     this.rbjex, lineY), new ElvaRo.RenderingDefinitions.PointFloat (this.rbixd - this.rbjez, lineY)
                                     }
                                     , false, (float)(constantLine.m_lineStyle.m_dWidth + extraWidth), ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(constantLine.m_lineStyle.m_enumPattern), constantLine.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing
@@ -152,7 +152,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             }
                             else {
                                 constantLine.rbivr = false;
-                                linePath = this.rbjfx.rbhmo(new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat (
+                                linePath = this.m_rdGDI.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat (
                                     this.rbjex, lineY), new ElvaRo.RenderingDefinitions.PointFloat (this.rbixd - this.rbjez, lineY)
                                     }
                                     , false, (float)constantLine.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(constantLine.m_lineStyle.m_enumPattern), constantLine.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing
@@ -189,18 +189,18 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             // path is released right after it is applied, and the layer is popped
                             // only after the line is drawn.
                             if (constantLine.m_aClipAreas != null) {
-                                this.rbjfx.rbhmh();
-                                this.rbjfx.rbhmg(clipRect);
-                                tawab clipPath = this.rbkbj(constantLine, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
-                                this.rbjfx.rbhmj(clipPath);
-                                this.rbjfx.rbhmi();
+                                this.m_rdGDI.ClearStencil();
+                                this.m_rdGDI.DrawDataAsStencil(clipRect);
+                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipPath = this.rbkbj(constantLine, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+                                this.m_rdGDI.ExcludeDrawDataFromStencil(clipPath);
+                                this.m_rdGDI.ApplyStencil();
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(clipPath);
                             }
 
-                            this.rbjfx.rbhmv(drawRect);
-                            this.rbjfx.rbhme(linePath, true);
+                            this.m_rdGDI.SetClipRect(drawRect);
+                            this.m_rdGDI.DrawWithDrawData(linePath, true);
                             if (constantLine.m_aClipAreas != null) {
-                                this.rbjfx.rbhmk();
+                                this.m_rdGDI.DisableStencil();
                             }
                             // The path is created anew for each line and each pass, so it has to
                             // be disposed here.
@@ -311,7 +311,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 
             // The clip in effect on entry is restored at the end, so later rendering keeps its own
             // clip.
-            ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.rbjfx.rbhmu();
+            ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rdGDI.GetClipRect();
             if (pass == 0) {
                 center = annotation.m_pnRenderLocationCoord0;
                 size = annotation.m_renderFillSize0;
@@ -330,13 +330,13 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 if (annotation.m_shadow.m_bVisible) {
                     if (annotation.m_ddGDIShadowFillStencil != null) {
                         ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - size.Width / 2 + annotation.m_shadow.m_offset.m_iX, center.Y - size.Height / 2 + annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
-                        this.rbjfx.rbhmv(textArea);
-                        this.rbjfx.rbhmh();
+                        this.m_rdGDI.SetClipRect(textArea);
+                        this.m_rdGDI.ClearStencil();
                         this.rbkav(annotation.m_ddGDIShadowFillStencil);
 
-                        this.rbjfx.rbhnq(clipRegion);
+                        this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
 
-                        this.rbjfx.rbhmi();
+                        this.m_rdGDI.ApplyStencil();
                         Fill shadowFill = new Fill((IChartNode)null);
                         shadowFill.m_color = annotation.m_shadow.m_color;
                         shadowFill.m_enumGradientFillType = GradientFill.Solid;
@@ -344,7 +344,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             shadowRect,
                             annotation.m_pnRenderFillAnchor,
                             shadowFill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
-                        this.rbjfx.rbhmk();
+                        this.m_rdGDI.DisableStencil();
                         // The temporary shadow fill is made per draw and disposed here.
                         shadowFill.Dispose();
                     }
@@ -352,50 +352,50 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
 
             if (annotation.m_ddGDIArrowLineDrawData != null) {
-                this.rbjfx.rbhmv(backgroundArea);
+                this.m_rdGDI.SetClipRect(backgroundArea);
                 // When the fill geometry exists, the background layer is masked by a margin
                 // rectangle and the fill geometry together with any clip region.
                 // ReleaseAnnotationClip pops that layer only when a fill or clip was actually
                 // pushed.
                 if (annotation.IsFilledStyle() && annotation.m_ddGDIFillStencil != null) {
-                    this.rbjfx.rbhmh(this.rbjad);
+                    this.m_rdGDI.ClearStencil(this.rbjad);
                     if (annotation.m_bLimitInsideGraphMargins) {
-                        this.rbjfx.rbhmg(this.rbjfz);
+                        this.m_rdGDI.DrawDataAsStencil(this.rbjfz);
                     }
                     else {
-                        this.rbjfx.rbhmg(this.rbjga);
+                        this.m_rdGDI.DrawDataAsStencil(this.rbjga);
                     }
-                    this.rbjfx.rbhnq(annotation.m_ddGDIFillStencil);
+                    this.m_rdGDI.ExcludeDrawDataFromStencil(annotation.m_ddGDIFillStencil);
 
-                    this.rbjfx.rbhnq(clipRegion);
+                    this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
 
-                    this.rbjfx.rbhmi();
+                    this.m_rdGDI.ApplyStencil();
                 }
                 else {
                     this.ApplyAnnotationClip(annotation, clipRegion);
                 }
-                this.rbjfx.rbhme(annotation.m_ddGDIArrowLineDrawData);
+                this.m_rdGDI.DrawWithDrawData(annotation.m_ddGDIArrowLineDrawData);
                 if (annotation.m_ddGDIArrowBeginTip != null) {
-                    this.rbjfx.rbhme(annotation.m_ddGDIArrowBeginTip);
+                    this.m_rdGDI.DrawWithDrawData(annotation.m_ddGDIArrowBeginTip);
                 }
                 if (annotation.m_ddGDIArrowEndTip != null) {
-                    this.rbjfx.rbhme(annotation.m_ddGDIArrowEndTip);
+                    this.m_rdGDI.DrawWithDrawData(annotation.m_ddGDIArrowEndTip);
                 }
                 this.ReleaseAnnotationClip(annotation.m_ddGDIFillStencil, clipRegion);
             }
 
-            this.rbjfx.rbhmv(textArea);
+            this.m_rdGDI.SetClipRect(textArea);
             // With break clipping active, the fill, border and text are drawn only when the
             // annotation flag allows drawing across the break.
             if (!clipOnScaleBreak || annotation.rbquy) {
                 if (annotation.m_ddGDIFillStencil != null) {
                     if (annotation.m_fill.m_enumStyle != RectFillStyle.None) {
                         if (annotation.IsFilledStyle()) {
-                            this.rbjfx.rbhmh();
+                            this.m_rdGDI.ClearStencil();
                             this.rbkav(annotation.m_ddGDIFillStencil);
 
-                            this.rbjfx.rbhnq(clipRegion);
-                            this.rbjfx.rbhmi();
+                            this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
+                            this.m_rdGDI.ApplyStencil();
                             ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - size.Width / 2, center.Y - size.Height / 2, size.Width, size.Height);
 
                             this.RenderBorderedFill(
@@ -409,7 +409,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                 0,
                                 ColorRD.Transparent,
                                 ColorRD.Transparent);
-                            this.rbjfx.rbhmk();
+                            this.m_rdGDI.DisableStencil();
                         }
                     }
                 }
@@ -422,7 +422,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                     bool clipped = this.ApplyAnnotationClip(annotation, clipRegion);
                     this.RenderAnnotationText(annotation, textLocation, textAnchor);
                     if (clipped) {
-                        this.rbjfx.rbhmk();
+                        this.m_rdGDI.DisableStencil();
                     }
                 }
             }
@@ -433,35 +433,35 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             if (clipRegion != null) {
                 clipRegion.Dispose();
             }
-            this.rbjfx.rbhmv(previousClip);
+            this.m_rdGDI.SetClipRect(previousClip);
             return result;
         }
 
     /// <summary>
     ///      Renders the border of an annotation.
     /// </summary>
-    private void RenderAnnotationBorder(int pass, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, tawab borderPath, global::ElvaRo.RenderingEngine.DrawData clipRegion) {
+    private void RenderAnnotationBorder(int pass, ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi borderPath, global::ElvaRo.RenderingEngine.DrawData clipRegion) {
         // An opaque border is drawn as a stroked path. A translucent one is filled as a rectangle
         // masked by the border path, which avoids darker spots where stroke segments overlap.
         if (annotation.m_lineStyleBorder.m_color.A == 255) {
             if (clipRegion != null) {
-                this.rbjfx.rbhmh(this.rbjad);
-                this.rbjfx.rbhmg(borderPath);
-                this.rbjfx.rbhnq(clipRegion);
-                this.rbjfx.rbhmi();
+                this.m_rdGDI.ClearStencil(this.rbjad);
+                this.m_rdGDI.DrawDataAsStencil(borderPath);
+                this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
+                this.m_rdGDI.ApplyStencil();
             }
-            this.rbjfx.rbhme(borderPath, true);
+            this.m_rdGDI.DrawWithDrawData(borderPath, true);
             if (clipRegion != null) {
-                this.rbjfx.rbhmk();
+                this.m_rdGDI.DisableStencil();
             }
         }
         else {
-            this.rbjfx.rbhmh(this.rbjad);
-            this.rbjfx.rbhmg(borderPath);
+            this.m_rdGDI.ClearStencil(this.rbjad);
+            this.m_rdGDI.DrawDataAsStencil(borderPath);
             if (clipRegion != null) {
-                this.rbjfx.rbhnq(clipRegion);
+                this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
             }
-            this.rbjfx.rbhmi();
+            this.m_rdGDI.ApplyStencil();
             ElvaRo.RenderingDefinitions.RectangleRD borderRect;
             if (pass == 0) {
                 borderRect = annotation.m_rectBorder0;
@@ -473,7 +473,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // fill itself is overwritten.
             annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.m_color;
             this.RenderBorderedFill(borderRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5F, 0.5F), annotation.m_fillBorder, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
-            this.rbjfx.rbhmk();
+            this.m_rdGDI.DisableStencil();
         }
     }
 
@@ -482,7 +482,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     /// </summary>
     private void ReleaseAnnotationClip(global::ElvaRo.RenderingEngine.DrawData fillRegion, global::ElvaRo.RenderingEngine.DrawData clipRegion) {
         if (fillRegion != null || clipRegion != null) {
-            this.rbjfx.rbhmk();
+            this.m_rdGDI.DisableStencil();
         }
     }
 
@@ -491,15 +491,15 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
     /// </summary>
     private bool ApplyAnnotationClip(ElvaRo.WPF.Charting.Annotations.AnnotationXY annotation, global::ElvaRo.RenderingEngine.DrawData clipRegion) {
         if (clipRegion != null) {
-            this.rbjfx.rbhmh(this.rbjad);
+            this.m_rdGDI.ClearStencil(this.rbjad);
             if (annotation.m_bLimitInsideGraphMargins) {
-                this.rbjfx.rbhmg(this.rbjfz);
+                this.m_rdGDI.DrawDataAsStencil(this.rbjfz);
             }
             else {
-                this.rbjfx.rbhmg(this.rbjga);
+                this.m_rdGDI.DrawDataAsStencil(this.rbjga);
             }
-            this.rbjfx.rbhnq(clipRegion);
-            this.rbjfx.rbhmi();
+            this.m_rdGDI.ExcludeDrawDataFromStencil(clipRegion);
+            this.m_rdGDI.ApplyStencil();
             return true;
         }
         return false;
@@ -570,7 +570,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             annotation.m_listBatchTexts.Add(textItem);
                         }
                         else {
-                            this.rbjfx.rbhms(rowText, shadowPosition, textZoomCenter, 
+                            this.m_rdGDI.DrawRotatedAnchoredString(rowText, shadowPosition, textZoomCenter, 
                             global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref shadowRect);
                         }
                     }
@@ -591,7 +591,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                 annotation.m_listBatchTexts.Add(textItem);
                             }
                             else {
-                                this.rbjfx.rbhms(rowText, contrastPosition, textZoomCenter, 
+                                this.m_rdGDI.DrawRotatedAnchoredString(rowText, contrastPosition, textZoomCenter, 
                                 global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, font, annotation.m_textStyle.m_shadow.rblgd, annotation.m_dAngle, ref contrastRect);
                             }
                         }
@@ -630,7 +630,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         annotation.m_listBatchTexts.Add(textItem);
                     }
                     else {
-                        this.rbjfx.rbhms(rowText, rowPosition, textZoomCenter, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rowRect);
+                        this.m_rdGDI.DrawRotatedAnchoredString(rowText, rowPosition, textZoomCenter, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, font, annotation.m_textStyle.m_color, annotation.m_dAngle, ref rowRect);
                     }
                 }
             }
@@ -731,7 +731,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 }
                 lineY += lineSpacing;
             }
-            tawab linesPath = this.rbjfx.rbhmo(linePoints, true, (float)scaleBreak.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.rbkpf, scaleBreak.m_lineStyle.m_dashStyle, false, false);
+            global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi linesPath = this.m_rdGDI.MakeLineDrawData(linePoints, true, (float)scaleBreak.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(scaleBreak.m_lineStyle.m_enumPattern), scaleBreak.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.rbkpf, scaleBreak.m_lineStyle.m_dashStyle, false, false);
             // The clip is limited to the graph area. If the gap lies fully outside it, nothing is
             // drawn.
             if (m_viewXY.rbluo.Right < gapRight) {
@@ -742,12 +742,12 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             }
             if (gapLeft < gapRight) {
                 // Limit the gap line to current axis' margins
-                ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.rbjfx.rbhmu();
-                this.rbjfx.rbhmv(new ElvaRo.RenderingDefinitions.RectangleRD(gapLeft, top, gapRight - gapLeft, bottom - top - 1));
-                this.rbjfx.rbhme(linesPath, true);
+                ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rdGDI.GetClipRect();
+                this.m_rdGDI.SetClipRect(new ElvaRo.RenderingDefinitions.RectangleRD(gapLeft, top, gapRight - gapLeft, bottom - top - 1));
+                this.m_rdGDI.DrawWithDrawData(linesPath, true);
                 // The path is disposed only when the gap was drawn.
                 linesPath.Dispose();
-                this.rbjfx.rbhmv(previousClip);
+                this.m_rdGDI.SetClipRect(previousClip);
             }
             break;
         default:

@@ -109,10 +109,10 @@ namespace ElvaRo.WPF.Charting
     this.m_rd.CurrentEffectSetValue(global_tawgm.rbqwg(80781), 1.0f / (texH - 1));
     this.m_rd.CurrentEffectCommitChanges();
     this.m_rd.CurrentEffectBeginPass(0);
-    // When rbjaz is 9 the blurred texture is drawn one pixel narrower and shorter than texW and
+    // When m_iRenderEngine is 9 the blurred texture is drawn one pixel narrower and shorter than texW and
     // texH; every other value uses the full size. The point bitmap further down follows the same
     // split.
-    if (this.rbjaz == 9)
+    if (this.m_iRenderEngine == 9)
     {
      this.m_rd.DrawTexture(this.rbiyb, 
       0, 0, texW - 1, texH - 1
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.Charting
        // rbizs records whether the point bitmap rbnur is missing or invalid at the moment it is
        // drawn.
        rbizs = !this.m_rd.IsTextureDisposed(pls.rbnur);
-       if (rbjaz == 9)
+       if (m_iRenderEngine == 9)
        {
         this.m_rd.DrawTexture(pls.rbnur, (int)fRect.Left, (int)fRect.Top, (int)fRect.Width, (int)fRect.Height);
        }

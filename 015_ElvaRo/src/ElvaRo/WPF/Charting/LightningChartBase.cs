@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.Charting
         /// <summary>
         /// Draws a band whose value range lies on the Y axis, so it runs across the graph width
         /// between two vertical positions. The same routine serves chart drawing (drawToChart true,
-        /// through m_rd) and tooltip drawing (through rbjfx).
+        /// through m_rd) and tooltip drawing (through m_rdGDI).
         /// </summary>
         private void rbjyh(ElvaRo.WPF.Charting.SeriesXY.Band band, bool drawToChart, ElvaRo.WPF.Charting.Axes.AxisX xAxis, tawaq area, double minimum, double maximum, int partIndex, ElvaRo.RenderingDefinitions.RectangleRD graphClip, AxisRange segment, bool setClipFirst, ElvaRo.WPF.Charting.Axes.AxisY yAxis, ElvaRo.RenderingDefinitions.RectangleRD tooltipClip)
         {
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Charting
             // below after them. Tooltip drawing never skips it.
             if (setClipFirst)
             {
-                rbjfx.rbhmv(tooltipClip);
+                m_rdGDI.SetClipRect(tooltipClip);
             }
             bool hasClipAreas = (band.m_aClipAreas != null && 0 < band.m_aClipAreas.Count);
             if (hasClipAreas)
@@ -221,12 +221,12 @@ namespace ElvaRo.WPF.Charting
                 else
                 {
                     // The tooltip path builds its clip with rbkbj instead of rbjue. Its open/close
-                    // pair is on rbjfx, not m_rd.
+                    // pair is on m_rdGDI, not m_rd.
                     var tmpClip = rbkbj(band, minimum, maximum, segTop, segHeight);
-                    rbjfx.rbhmh();
-                    rbjfx.rbhmf(rbjfz);
-                    rbjfx.rbhmj(tmpClip);
-                    rbjfx.rbhmi();
+                    m_rdGDI.ClearStencil();
+                    m_rdGDI.AddDrawDataToStencil(rbjfz);
+                    m_rdGDI.ExcludeDrawDataFromStencil(tmpClip);
+                    m_rdGDI.ApplyStencil();
                     global::ElvaRo.RenderingEngine.DrawData.Dispose(tmpClip);
                 }
             }
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.Charting
             }
             if (!drawToChart && !setClipFirst)
             {
-                rbjfx.rbhmv(tooltipClip);
+                m_rdGDI.SetClipRect(tooltipClip);
             }
             if (drawToChart)
             {
@@ -268,8 +268,8 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    rbjfx.rbhmh();
-                    rbjfx.rbhmk();
+                    m_rdGDI.ClearStencil();
+                    m_rdGDI.DisableStencil();
                 }
             }
             // graphClip is restored on whichever target was used, so later drawing is not left
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.Charting
             }
             else
             {
-                rbjfx.rbhmv(graphClip);
+                m_rdGDI.SetClipRect(graphClip);
             }
         }
         /// <summary>
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting
 
             if (setClipFirst)
             {
-                rbjfx.rbhmv(tooltipClip);
+                m_rdGDI.SetClipRect(tooltipClip);
             }
 
             bool hasClipAreas = (band.m_aClipAreas != null && 0 < band.m_aClipAreas.Count);
@@ -445,10 +445,10 @@ namespace ElvaRo.WPF.Charting
                     rbkdy(band, ref seg_top, ref seg_height);
 
                     var tmpClip = rbkbj(band, minimum, maximum, seg_top, seg_height);
-                    rbjfx.rbhmh();
-                    rbjfx.rbhmf(rbjfz);
-                    rbjfx.rbhmj(tmpClip);
-                    rbjfx.rbhmi();
+                    m_rdGDI.ClearStencil();
+                    m_rdGDI.AddDrawDataToStencil(rbjfz);
+                    m_rdGDI.ExcludeDrawDataFromStencil(tmpClip);
+                    m_rdGDI.ApplyStencil();
                     global::ElvaRo.RenderingEngine.DrawData.Dispose(tmpClip);
                 }
             }
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.Charting
             }
             if (!drawToChart && !setClipFirst)
             {
-                rbjfx.rbhmv(tooltipClip);
+                m_rdGDI.SetClipRect(tooltipClip);
             }
             if (drawToChart)
             {
@@ -499,8 +499,8 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    rbjfx.rbhmh();
-                    rbjfx.rbhmk();
+                    m_rdGDI.ClearStencil();
+                    m_rdGDI.DisableStencil();
                 }
             }
         }

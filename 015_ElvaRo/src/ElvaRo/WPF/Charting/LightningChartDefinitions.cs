@@ -606,18 +606,18 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                RectangleRD previousClip = rbjfx.rbhmu();
+                                RectangleRD previousClip = m_rdGDI.GetClipRect();
                                 if (segment != null)
                                 {
-                                    rbjfx.rbhmv(segment.DrawRectangle);
+                                    m_rdGDI.SetClipRect(segment.DrawRectangle);
                                 }
                                 else
                                 {
-                                    rbjfx.rbhmv(new RectangleRD((float)rbjex, (float)rbjey, (float)state.rbklf, (float)(rbixc - rbjey - rbjfa)));
+                                    m_rdGDI.SetClipRect(new RectangleRD((float)rbjex, (float)rbjey, (float)state.rbklf, (float)(rbixc - rbjey - rbjfa)));
                                 }
-                                global::tawab strips = rbjfx.rbhmz(rbjeo.ToArray(), axis.rbqlw, axis.rbqlw, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, axis.rbqlw);
-                                rbjfx.rbhme(strips, true);
-                                rbjfx.rbhmv(previousClip);
+                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi strips = m_rdGDI.MakeRectListDrawData(rbjeo.ToArray(), axis.rbqlw, axis.rbqlw, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, axis.rbqlw);
+                                m_rdGDI.DrawWithDrawData(strips, true);
+                                m_rdGDI.SetClipRect(previousClip);
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(strips);
                             }
                         }
@@ -656,15 +656,15 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                global::tawab minorGrid = rbjfx.rbhmo(rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi minorGrid = m_rdGDI.MakeLineDrawData(rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                 if (segment != null)
                                 {
-                                    global::tawab clip = rbjfx.rbhmq(segment.DrawRectangle, 0d, ColorRD.White, ColorRD.White, 0d);
-                                    rbjfx.rbhmg(clip);
-                                    rbjfx.rbhmi();
+                                    global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clip = m_rdGDI.MakeRectangle(segment.DrawRectangle, 0d, ColorRD.White, ColorRD.White, 0d);
+                                    m_rdGDI.DrawDataAsStencil(clip);
+                                    m_rdGDI.ApplyStencil();
                                     clip.Dispose();
                                 }
-                                rbjfx.rbhme(minorGrid, true);
+                                m_rdGDI.DrawWithDrawData(minorGrid, true);
                                 minorGrid.Dispose();
                             }
                         }
@@ -680,8 +680,8 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                global::tawab minorGrid = rbjfx.rbhmo(rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
-                                rbjfx.rbhme(minorGrid, true);
+                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi minorGrid = m_rdGDI.MakeLineDrawData(rbjzj(minorGridPoints.ToRenderingType(), true, axis.m_minorGrid), true, 1f, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(axis.m_minorGrid.m_enumPattern), axis.m_minorGrid.m_iPatternScale, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorGrid.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                                m_rdGDI.DrawWithDrawData(minorGrid, true);
                                 minorGrid.Dispose();
                             }
                         }
@@ -693,7 +693,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                rbjfx.rbhmk();
+                                m_rdGDI.DisableStencil();
                             }
                         }
                     }
@@ -750,28 +750,28 @@ namespace ElvaRo.WPF.Charting
                                 gridLineStyle.m_enumPattern = axis.m_majorGrid.m_enumPattern;
                                 gridLineStyle.m_iPatternScale = axis.m_majorGrid.m_iPatternScale;
                                 gridLineStyle.m_dWidth = 1d;
-                                global::tawab majorGrid;
+                                global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi majorGrid;
                                 if (axis.m_bCustomTicksEnabled)
                                 {
                                     int[] gridColors = axis.rbqmn(majorTickPoints, customTickColors, customTickFlags, rbixc, rbixd, axis.m_majorGrid);
-                                    majorGrid = rbjfx.rbhmp(ExtendLinesToGraphArea(majorGridPoints, true).ToRenderingType(), true, gridLineStyle, false, gridColors);
+                                    majorGrid = m_rdGDI.MakeCustomLineDrawData(ExtendLinesToGraphArea(majorGridPoints, true).ToRenderingType(), true, gridLineStyle, false, gridColors);
                                 }
                                 else
                                 {
-                                    majorGrid = rbjfx.rbhmo(ExtendLinesToGraphArea(majorGridPoints, true).ToRenderingType(), true, gridLineStyle, false);
+                                    majorGrid = m_rdGDI.MakeLineDrawData(ExtendLinesToGraphArea(majorGridPoints, true).ToRenderingType(), true, gridLineStyle, false);
                                 }
                                 if (segment != null)
                                 {
-                                    global::tawab clip = rbjfx.rbhmq(segment.DrawRectangle, 0d, ColorRD.White, ColorRD.White, 0d);
-                                    rbjfx.rbhmh();
-                                    rbjfx.rbhmg(clip);
-                                    rbjfx.rbhmi();
+                                    global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clip = m_rdGDI.MakeRectangle(segment.DrawRectangle, 0d, ColorRD.White, ColorRD.White, 0d);
+                                    m_rdGDI.ClearStencil();
+                                    m_rdGDI.DrawDataAsStencil(clip);
+                                    m_rdGDI.ApplyStencil();
                                     clip.Dispose();
                                 }
-                                rbjfx.rbhme(majorGrid, true);
+                                m_rdGDI.DrawWithDrawData(majorGrid, true);
                                 if (segment != null)
                                 {
-                                    rbjfx.rbhmk();
+                                    m_rdGDI.DisableStencil();
                                 }
                                 gridLineStyle.Dispose();
                             }
@@ -844,9 +844,9 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        global::tawab clip = rbjfx.rbhmq(clipRect, 0d, ColorRD.White, ColorRD.White, 0d);
-                        rbjfx.rbhmg(clip);
-                        rbjfx.rbhmi();
+                        global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi clip = m_rdGDI.MakeRectangle(clipRect, 0d, ColorRD.White, ColorRD.White, 0d);
+                        m_rdGDI.DrawDataAsStencil(clip);
+                        m_rdGDI.ApplyStencil();
                         clip.Dispose();
                     }
                 }
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else
                 {
-                    rbjfx.rbhmw(axisRect, axis.m_axisColor);
+                    m_rdGDI.DrawRect(axisRect, axis.m_axisColor);
                 }
                 // The bar is highlighted only while the axis is hovered, mouse scrolling is
                 // allowed and highlighting is enabled. The highlight is an inner rectangle inset
@@ -912,8 +912,8 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                         PointFloat[] minorPoints = rbjwj(minorTickPoints, state.rbklg, state.rbklh);
-                        global::tawab minorTicks = rbjfx.rbhmo(minorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
-                        rbjfx.rbhme(minorTicks, true);
+                        global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi minorTicks = m_rdGDI.MakeLineDrawData(minorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                        m_rdGDI.DrawWithDrawData(minorTicks, true);
                         minorTicks.Dispose();
                     }
                 }
@@ -961,17 +961,17 @@ namespace ElvaRo.WPF.Charting
                         tickLineStyle.m_enumPattern = LinePattern.Solid;
                         tickLineStyle.m_iPatternScale = 1;
                         tickLineStyle.m_dWidth = 1d;
-                        global::tawab majorTicks = null;
+                        global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi majorTicks = null;
                         PointFloat[] majorPoints = rbjwj(majorTickPoints, rbjex, rbixd - rbjez);
                         if (axis.m_bCustomTicksEnabled)
                         {
-                            rbjfx.rbhmo(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customTickColors, ref majorTicks);
+                            m_rdGDI.MakeLineDrawData(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customTickColors, ref majorTicks);
                         }
                         else
                         {
-                            majorTicks = rbjfx.rbhmo(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                            majorTicks = m_rdGDI.MakeLineDrawData(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                         }
-                        rbjfx.rbhme(majorTicks, true);
+                        m_rdGDI.DrawWithDrawData(majorTicks, true);
                         tickLineStyle.Dispose();
                         if (majorTicks != null)
                         {
@@ -987,7 +987,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        rbjfx.rbhmk();
+                        m_rdGDI.DisableStencil();
                     }
                 }
 
@@ -1033,7 +1033,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                            rbjfx.rbhmw(axis.m_rectScaleNibMax, axis.m_scaleNib.m_color);
+                            m_rdGDI.DrawRect(axis.m_rectScaleNibMax, axis.m_scaleNib.m_color);
                         }
                         if (axis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMaxNib || axis.m_eOverlapState == AxisXYBase.OverlapState.NibMax)
                         {
@@ -1053,7 +1053,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                            rbjfx.rbhmw(new RectangleRD(axis.m_rectScaleNibMax.X + 1f, axis.m_rectScaleNibMax.Y + 1f, axis.m_rectScaleNibMax.Width - 2f, axis.m_rectScaleNibMax.Height - 2f), nibInnerColor);
+                            m_rdGDI.DrawRect(new RectangleRD(axis.m_rectScaleNibMax.X + 1f, axis.m_rectScaleNibMax.Y + 1f, axis.m_rectScaleNibMax.Width - 2f, axis.m_rectScaleNibMax.Height - 2f), nibInnerColor);
                         }
                     }
                     if (atMinimum)
@@ -1064,7 +1064,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                            rbjfx.rbhmw(axis.m_rectScaleNibMin, axis.m_scaleNib.m_color);
+                            m_rdGDI.DrawRect(axis.m_rectScaleNibMin, axis.m_scaleNib.m_color);
                         }
                         if (axis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMinNib || axis.m_eOverlapState == AxisXYBase.OverlapState.NibMin)
                         {
@@ -1084,7 +1084,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         else
                         {
-                            rbjfx.rbhmw(new RectangleRD(axis.m_rectScaleNibMin.X + 1f, axis.m_rectScaleNibMin.Y + 1f, axis.m_rectScaleNibMin.Width - 2f, axis.m_rectScaleNibMin.Height - 2f), nibInnerColor);
+                            m_rdGDI.DrawRect(new RectangleRD(axis.m_rectScaleNibMin.X + 1f, axis.m_rectScaleNibMin.Y + 1f, axis.m_rectScaleNibMin.Width - 2f, axis.m_rectScaleNibMin.Height - 2f), nibInnerColor);
                         }
                     }
                 }

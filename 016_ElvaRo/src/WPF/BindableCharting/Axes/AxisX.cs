@@ -17,6 +17,7 @@ using System.Threading.Tasks;
 namespace ElvaRo.WPF.BindableCharting.Axes
 {
     using PointDouble2D = ElvaRo.RenderingDefinitions.PointDouble2D;
+    using Shape_TextBufferProxy = ElvaRo.RenderingEngine.DrawData;
     /// <summary>
     /// X axis class.
     /// </summary>
@@ -442,14 +443,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         internal override void FreeDrawData()
         {
             base.FreeDrawData();
-            Shape_TextBufferProxy.fdmrp(m_listTextBuffers2);
-            Shape_TextBufferProxy.fdmrp(m_listTextBuffers4);
-            tcwxo.cwnai(m_textBuffer2);
-            tcwxo.cwnai(m_textBuffer4);
-            tcwxo.cwnai(m_textBuffer1);
-            tcwxo.cwnai(m_textBuffer3);
-            Shape_TextBufferProxy.fdmrp(m_listTextBuffers1);
-            Shape_TextBufferProxy.fdmrp(m_listTextBuffers3);
+            Shape_TextBufferProxy.Dispose(m_listTextBuffers2);
+            Shape_TextBufferProxy.Dispose(m_listTextBuffers4);
+            Shape_TextBufferProxy.Dispose(m_textBuffer2);
+            Shape_TextBufferProxy.Dispose(m_textBuffer4);
+            Shape_TextBufferProxy.Dispose(m_textBuffer1);
+            Shape_TextBufferProxy.Dispose(m_textBuffer3);
+            Shape_TextBufferProxy.Dispose(m_listTextBuffers1);
+            Shape_TextBufferProxy.Dispose(m_listTextBuffers3);
             if (m_title != null)
             {
                 m_title.FreeDrawData();

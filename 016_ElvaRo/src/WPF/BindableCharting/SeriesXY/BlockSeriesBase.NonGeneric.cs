@@ -1281,11 +1281,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 naubr = graphWidth;
             }
         }
-        internal virtual void uwnvs(double minX, double maxX, int refreshLevel,
+        internal virtual void RefreshRenderingData(double minX, double maxX, int refreshLevel,
             int renderPass, ref ColorRD[] colors, ref float[][] transforms, ref double[][,] bins,
             ref float[][][] data, ref float[][][,] data2, ref double[][][,] data3,
-            int graphWidth, bool reversedY, gtatg renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
+            int graphWidth, bool reversedY, MultiSeriesCommonProperties renderData, bool forceUpdate, int seriesIndex)
         {
+            // Only the GDI pass (forceUpdate true) grabs the visible range alone.
+            bool grabVisible = forceUpdate;
             naubc = false;
             if (m_chart == null || m_chart.m_viewXY == null || m_axisX == null || m_axisY == null)
             {
@@ -1347,30 +1349,30 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             if (nauch)
             {
                 bins[seriesIndex] = m_aBinPoints;
-                renderData.npywh[seriesIndex] = false;
-                renderData.npyvz[seriesIndex] = m_iBinCountToRender * 2;
+                renderData.IsSingleFloat[seriesIndex] = false;
+                renderData.PointCount[seriesIndex] = m_iBinCountToRender * 2;
                 renderData.npywi[seriesIndex] = false;
-                renderData.npywd[seriesIndex] = m_iBinStartIndexForAllData;
-                renderData.npywe[seriesIndex] = m_iBinStartIndexForAllData;
-                renderData.npywf[seriesIndex] = m_iBinIndexActive;
-                renderData.npyvx[seriesIndex, 0] = ((m_aBinPoints != null) ? m_aBinPoints[m_iBinStartIndexForAllData, 0] : minX);
-                renderData.npywm[seriesIndex] = 0;
-                renderData.npywl[seriesIndex] = renderData.npyvz[seriesIndex];
-                renderData.npywn = true;
+                renderData.AllStartIndex[seriesIndex] = m_iBinStartIndexForAllData;
+                renderData.NewStartIndex[seriesIndex] = m_iBinStartIndexForAllData;
+                renderData.NewEndIndex[seriesIndex] = m_iBinIndexActive;
+                renderData.AxisMin[seriesIndex, 0] = ((m_aBinPoints != null) ? m_aBinPoints[m_iBinStartIndexForAllData, 0] : minX);
+                renderData.RenderIndex[seriesIndex] = 0;
+                renderData.RenderCount[seriesIndex] = renderData.PointCount[seriesIndex];
+                renderData.RequireRefresh = true;
             }
             else
             {
                 bins[seriesIndex] = null;
-                renderData.npywh[seriesIndex] = (this is SampleDataBlockSeries);
-                renderData.npyvz[seriesIndex] = m_iActualPointCount;
+                renderData.IsSingleFloat[seriesIndex] = (this is SampleDataBlockSeries);
+                renderData.PointCount[seriesIndex] = m_iActualPointCount;
                 renderData.npywi[seriesIndex] = grabVisible;
-                renderData.npywd[seriesIndex] = nauaw;
-                renderData.npywe[seriesIndex] = m_iFirstNewBlockIndex;
-                renderData.npywf[seriesIndex] = nauav;
-                renderData.npyvx[seriesIndex, 0] = minX;
-                renderData.npywm[seriesIndex] = nauax;
-                renderData.npywl[seriesIndex] = nauaz;
-                renderData.npywn = m_bRefreshAllDDFromBlocks;
+                renderData.AllStartIndex[seriesIndex] = nauaw;
+                renderData.NewStartIndex[seriesIndex] = m_iFirstNewBlockIndex;
+                renderData.NewEndIndex[seriesIndex] = nauav;
+                renderData.AxisMin[seriesIndex, 0] = minX;
+                renderData.RenderIndex[seriesIndex] = nauax;
+                renderData.RenderCount[seriesIndex] = nauaz;
+                renderData.RequireRefresh = m_bRefreshAllDDFromBlocks;
                 // In raw mode the render state is consumed here: the upload position catches up to
                 // the write position and the pending-change flags clear, so the next frame only
                 // sends new samples.
@@ -1379,28 +1381,28 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 nauco = false;
                 naubc = true;
             }
-            renderData.npyvx[seriesIndex, 1] = m_axisY.m_dMinimum;
-            renderData.npyvy[seriesIndex, 0] = nauce;
-            renderData.npyvy[seriesIndex, 1] = naucf;
+            renderData.AxisMin[seriesIndex, 1] = m_axisY.m_dMinimum;
+            renderData.AxisFactor[seriesIndex, 0] = nauce;
+            renderData.AxisFactor[seriesIndex, 1] = naucf;
             // With clamping, the limits are the Y axis range; in raw sample mode they stay in axis
             // units, otherwise they are scaled to pixels relative to the offset.
             if (m_eLimitYToSegment == LimitYToSegment.ClampToSegment)
             {
-                if (renderData.npywh[seriesIndex])
+                if (renderData.IsSingleFloat[seriesIndex])
                 {
-                    renderData.npyvw[seriesIndex, 0] = m_axisY.m_dMinimum;
-                    renderData.npyvw[seriesIndex, 1] = m_axisY.m_dMaximum;
+                    renderData.YAxisMinMax[seriesIndex, 0] = m_axisY.m_dMinimum;
+                    renderData.YAxisMinMax[seriesIndex, 1] = m_axisY.m_dMaximum;
                     return;
                 }
-                renderData.npyvw[seriesIndex, 0] = -m_dOffset * naucf;
-                renderData.npyvw[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * naucf;
+                renderData.YAxisMinMax[seriesIndex, 0] = -m_dOffset * naucf;
+                renderData.YAxisMinMax[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * naucf;
                 return;
             }
             else
             {
                 // Without clamping the limits are the full double range so nothing is cut.
-                renderData.npyvw[seriesIndex, 0] = Double.MinValue;
-                renderData.npyvw[seriesIndex, 1] = Double.MaxValue;
+                renderData.YAxisMinMax[seriesIndex, 0] = Double.MinValue;
+                renderData.YAxisMinMax[seriesIndex, 1] = Double.MaxValue;
             }
         }
         /// <summary>

@@ -947,7 +947,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_ddMajorGrid = null;
 			m_ddMinorGrid = null;
 
-			m_rectTextMeasured = new RectangleRD();
+			m_rectLabelMeasure = new RectangleRD();
 
 			m_textList.DisposeAllAndClear();
 			m_textList = new List<BatchTextDrawItem>();

@@ -523,7 +523,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal virtual void svngh(ViewXY view, int moveDelta, ref int panStartCoord, int currentCoord, int lengthPx, ref double newMinimum, ref double newMaximum, double range)
         {
-            double deltaValue = view.PixelRangeToValueRange(this, moveDelta, moveDelta, -1, range);
+            double deltaValue = view.ValueCoordTransformationByLength(this, moveDelta, moveDelta, -1, range);
             newMinimum = m_dPanStartMin + deltaValue;
             if (m_bMouseDragSnapToDiv)
             {

@@ -21,9 +21,6 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         #region Data
 
         internal int m_iAssignXAxisIndex;
-        // The X axis the marker is bound to (the one at m_iAssignXAxisIndex; 016 m_axisOfMarkerX).
-        [NonSerialized]
-        internal ElvaRo.WinForms.Charting.Axes.AxisX m_axisX;
         internal double m_dXValue;
         internal bool m_bBindToXAxis = true;
         internal bool m_bClipInsideXRange = true;

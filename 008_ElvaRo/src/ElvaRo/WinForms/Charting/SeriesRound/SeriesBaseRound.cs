@@ -829,7 +829,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 						(float)m_lineStyle.m_dWidth,
 						RenderTools.ConvertLinePattern(m_lineStyle.m_enumPattern),
 						(Antialias)m_lineStyle.m_enumAntiAliasing,
-						m_lineStyle.m_colorRD.ToColorBGRA(),
+						m_lineStyle.natja.ToColorBGRA(),
 						LineCapStyle.NOTSET, true, false
 					);
 				}

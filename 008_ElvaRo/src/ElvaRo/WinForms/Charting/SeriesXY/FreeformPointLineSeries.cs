@@ -1807,12 +1807,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (iPass == 0 && this.m_axisX.PrepareScaleBreakPass(iPass) && this.m_axisX.m_segmentScaler != null && this.m_axisX.m_currentSegment != null)
             {
                 bUseSegment = true;
-                AxisXMin = this.m_axisX.m_currentSegment.Bounds.Left;
-                AxisXMax = this.m_axisX.m_currentSegment.Bounds.Right;
+                AxisXMin = this.m_axisX.m_currentSegment.oqoit.Left;
+                AxisXMax = this.m_axisX.m_currentSegment.oqoit.Right;
                 scaleX = this.m_axisX.m_segmentScaler.Transform.Scale;
-                AxisXSize = this.m_axisX.m_currentSegment.Bounds.Width;
-                fXMin = this.m_axisX.m_currentSegment.MinValue;
-                fXMax = this.m_axisX.m_currentSegment.MaxValue;
+                AxisXSize = this.m_axisX.m_currentSegment.oqoit.Width;
+                fXMin = this.m_axisX.m_currentSegment.oqoio;
+                fXMax = this.m_axisX.m_currentSegment.oqoip;
             }
 
             bool bLogY = this.m_axisY.m_scaleType == ScaleType.Logarithmic;
@@ -2305,12 +2305,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // actually exist.
                 if (pass == 0 && m_axisX.m_segments != null && 0 < m_axisX.m_segments.Count && m_axisX.m_currentSegment != null && m_axisX.m_segmentScaler != null)
                 {
-                    axisXMin = m_axisX.m_currentSegment.Bounds.Left;
-                    axisXMax = m_axisX.m_currentSegment.Bounds.Right;
+                    axisXMin = m_axisX.m_currentSegment.oqoit.Left;
+                    axisXMax = m_axisX.m_currentSegment.oqoit.Right;
                     scaleX = m_axisX.m_segmentScaler.Transform.Scale;
-                    axisXSize = m_axisX.m_currentSegment.Bounds.Width;
-                    xMin = m_axisX.m_currentSegment.MinValue;
-                    xMax = m_axisX.m_currentSegment.MaxValue;
+                    axisXSize = m_axisX.m_currentSegment.oqoit.Width;
+                    xMin = m_axisX.m_currentSegment.oqoio;
+                    xMax = m_axisX.m_currentSegment.oqoip;
                 }
 
                 bool reverseX = m_axisX.m_bReversed;
@@ -2611,12 +2611,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             this.m_axisX.PrepareScaleBreakPass(iPass);
             if (iPass == 0 && this.m_axisX.m_segments != null && 0 < this.m_axisX.m_segments.Count && this.m_axisX.m_currentSegment != null && this.m_axisX.m_segmentScaler != null)
             {
-                fXAxisMin_Normal = this.m_axisX.m_currentSegment.Bounds.Left;
-                fXAxisMax_Normal = this.m_axisX.m_currentSegment.Bounds.Right;
+                fXAxisMin_Normal = this.m_axisX.m_currentSegment.oqoit.Left;
+                fXAxisMax_Normal = this.m_axisX.m_currentSegment.oqoit.Right;
                 fXScale = this.m_axisX.m_segmentScaler.Transform.Scale;
-                fXAxisSize_Normal = this.m_axisX.m_currentSegment.Bounds.Width;
-                fXMin = this.m_axisX.m_currentSegment.MinValue;
-                fXMax = this.m_axisX.m_currentSegment.MaxValue;
+                fXAxisSize_Normal = this.m_axisX.m_currentSegment.oqoit.Width;
+                fXMin = this.m_axisX.m_currentSegment.oqoio;
+                fXMax = this.m_axisX.m_currentSegment.oqoip;
             }
 
             bool bXReverse = this.m_axisX.m_bReversed;

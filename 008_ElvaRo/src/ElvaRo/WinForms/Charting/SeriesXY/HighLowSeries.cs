@@ -150,13 +150,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             #region Default values
             m_lineStyleLow.m_dWidth = 2f;
             m_lineStyleLow.m_enumAntiAliasing = LineAntialias.Normal;
-            ChartTools.SetColorRD(ref m_lineStyleLow.m_colorRD, ColorRD.Red, ref m_lineStyleLow.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyleLow.natja, ColorRD.Red, ref m_lineStyleLow.m_colorUI);
             #endregion
 
             // Set current value to constructed attribs
             m_lineStyleLow.SetCurrentValue(LineStyle.WidthProperty, m_lineStyleLow.m_dWidth);
             m_lineStyleLow.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyleLow.m_enumAntiAliasing);
-            m_lineStyleLow.SetCurrentValue(LineStyle.ColorProperty, ChartControl.ConvertColorToWPFSolidColorBrush(m_lineStyleLow.m_colorRD));
+            m_lineStyleLow.SetCurrentValue(LineStyle.ColorProperty, ChartControl.ConvertColorToWPFSolidColorBrush(m_lineStyleLow.natja));
 
             // Set current value of dependency property LineStyleLow too
             SetCurrentValue(LineStyleLowProperty, m_lineStyleLow);

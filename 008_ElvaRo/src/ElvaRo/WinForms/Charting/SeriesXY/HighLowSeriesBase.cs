@@ -250,7 +250,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			base.CreateLineStyle();
 			m_lineStyle.m_dWidth = 2;
 			m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
-			ChartTools.SetupFillColor(ref m_lineStyle.m_colorRD, ColorRD.Lime, ref m_lineStyle.m_colorUI);
+			ChartTools.SetupFillColor(ref m_lineStyle.natja, ColorRD.Lime, ref m_lineStyle.m_colorUI);
 		}	
 		
 		protected override void CreateTitle()
@@ -746,8 +746,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 rightEdge = axisXRef.m_currentSegmentRect.m_rectBounds.Right;
                 scaleX = axisXRef.m_scrollState.m_mapping.m_dScale;
                 drawWidth = axisXRef.m_currentSegmentRect.m_rectBounds.Width;
-                minX = axisXRef.m_currentSegmentRect.m_dMin;
-                maxX = axisXRef.m_currentSegmentRect.m_dMax;
+                minX = axisXRef.m_currentSegmentRect.oqoio;
+                maxX = axisXRef.m_currentSegmentRect.oqoip;
             }
 
             int startIndex;
@@ -2232,9 +2232,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (m_nearestSide != NearestSide.Low || this.m_lineStyleLow == null)
             {
-                return m_lineStyle.m_colorRD;
+                return m_lineStyle.natja;
             }
-            return m_lineStyleLow.m_colorRD;
+            return m_lineStyleLow.natja;
         }
 
         PointDouble2D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat position,
@@ -2455,7 +2455,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							ChartRenderHelper.ToRenderPattern(m_lineStyleLow.m_enumPattern),
 							m_lineStyleLow.m_iPatternScale,
 							(LineAntialias)m_lineStyleLow.m_enumAntiAliasing,
-							m_lineStyleLow.m_colorRD.ToArgb(),
+							m_lineStyleLow.natja.ToArgb(),
 							m_lineStyleLow.m_renderShape,
 							true,
 							false,
@@ -2488,7 +2488,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						ChartRenderHelper.ToRenderPattern(m_lineStyle.m_enumPattern),
 						m_lineStyle.m_iPatternScale,
 						(LineAntialias)m_lineStyle.m_enumAntiAliasing,
-						m_lineStyle.m_colorRD.ToArgb(),
+						m_lineStyle.natja.ToArgb(),
 						m_lineStyle.m_renderShape,
 						true,
 						false,

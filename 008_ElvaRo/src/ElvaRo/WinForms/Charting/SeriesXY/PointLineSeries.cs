@@ -2482,12 +2482,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (callId == 0 && m_axisX.m_activeSegment != null && m_axisX.m_scaleBreakLayout != null)
             {
                 bScaleBreaksActive = true;
-                dChartXPos_Min = m_axisX.m_activeSegment.m_screenRect.Left;
-                dChartXPos_Max = m_axisX.m_activeSegment.m_screenRect.Right;
+                dChartXPos_Min = m_axisX.m_activeSegment.oqoit.Left;
+                dChartXPos_Max = m_axisX.m_activeSegment.oqoit.Right;
                 dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
-                dChartWidth = m_axisX.m_activeSegment.m_screenRect.Width;
-                beginView = m_axisX.m_activeSegment.m_dMin;
-                endView = m_axisX.m_activeSegment.m_dMax;
+                dChartWidth = m_axisX.m_activeSegment.oqoit.Width;
+                beginView = m_axisX.m_activeSegment.oqoio;
+                endView = m_axisX.m_activeSegment.oqoip;
             }
             int iStartIndex = -1;
             PointFloat[] aPtFu = null;
@@ -2923,12 +2923,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             if (callId == 0 && m_axisX.m_activeSegment != null && m_axisX.m_scaleBreakLayout != null)
             {
-                dChartXPos_Min = m_axisX.m_activeSegment.m_screenRect.Left;
-                dChartXPos_Max = m_axisX.m_activeSegment.m_screenRect.Right;
+                dChartXPos_Min = m_axisX.m_activeSegment.oqoit.Left;
+                dChartXPos_Max = m_axisX.m_activeSegment.oqoit.Right;
                 dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
-                dChartWidth = m_axisX.m_activeSegment.m_screenRect.Width;
-                beginView = m_axisX.m_activeSegment.m_dMin;
-                endView = m_axisX.m_activeSegment.m_dMax;
+                dChartWidth = m_axisX.m_activeSegment.oqoit.Width;
+                beginView = m_axisX.m_activeSegment.oqoio;
+                endView = m_axisX.m_activeSegment.oqoip;
             }
             int iStartIndex = -1;
             SeriesErrorPoint[] aResult = null;

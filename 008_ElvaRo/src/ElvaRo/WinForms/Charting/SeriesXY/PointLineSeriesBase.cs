@@ -1888,7 +1888,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 			else
 			{
-				state.SearchBounds = state.SegmentArea.Bounds;
+				state.SearchBounds = state.SegmentArea.oqoit;
 				fGapLeftXBound = float.MinValue;
 				fGapRightXBound = float.MaxValue;
 			}

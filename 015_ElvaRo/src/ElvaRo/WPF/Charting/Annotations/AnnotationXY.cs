@@ -1045,7 +1045,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 			}
 			else if (m_sizing == AnnotationXYSizing.Automatic)
 			{
-				if (m_rectTextMeasured.IsEmpty && m_Chart.rbjfx != null)
+				if (m_rectTextMeasured.IsEmpty && m_Chart.m_rdGDI != null)
 				{
 					rbqtp(onPrimaryFactory: true);
 				}
@@ -1498,7 +1498,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 					return;
 				}
 			}
-			else if (m_Chart == null || m_Chart.rbjfx == null)
+			else if (m_Chart == null || m_Chart.m_rdGDI == null)
 			{
 				return;
 			}

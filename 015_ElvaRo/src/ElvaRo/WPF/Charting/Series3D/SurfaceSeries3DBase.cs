@@ -77,6 +77,14 @@ namespace ElvaRo.WPF.Charting.Series3D
         /// <summary>Fill colour handed to the mesh builder.</summary>
         [NonSerialized]
         internal ColorRD rbogb = ColorRD.White;
+        /// <summary>Prebuilt static wireframe vertex buffer and its draw data type (the chart draws it when set).</summary>
+        [NonSerialized]
+        internal object rbofs;
+        [NonSerialized]
+        internal DrawDataType3D rboft;
+        /// <summary>Contour line colour handed to the surface effect.</summary>
+        [NonSerialized]
+        internal ColorRD rbogc = ColorRD.Black;
 
         #endregion
 

@@ -149,9 +149,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							// Snaps to whichever end of the bar is nearer in value: the base level
 							// or the bar's reference value. Example: base 0, value 10, cursor at 7
 							// gives 10; cursor at 2 gives 0.
-							if (Math.Abs(valueX - BaseLevel) < Math.Abs(valueX - m_BarSeriesDrawData.m_refValues[i]))
+							if (Math.Abs(valueX - BaseLevel) < Math.Abs(valueX - m_BarSeriesDrawData.m_values[i]))
 								bestValue = BaseLevel;
-							else bestValue = m_BarSeriesDrawData.m_refValues[i];
+							else bestValue = m_BarSeriesDrawData.m_values[i];
 							// Only X is set here; the highlight Y is taken from the cursor once
 							// the winner is known.
 							bestHighlightPoint.X = m_axisX.GetScreenCoord(bestValue);
@@ -200,9 +200,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							rectIndex = i;
 							// Same snap as the horizontal case, but on the Y value: base level or
 							// bar value, whichever is nearer to the cursor.
-							if (Math.Abs(valueY - BaseLevel) < Math.Abs(valueY - m_BarSeriesDrawData.m_refValues[i]))
+							if (Math.Abs(valueY - BaseLevel) < Math.Abs(valueY - m_BarSeriesDrawData.m_values[i]))
 								bestValue = BaseLevel;
-							else bestValue = m_BarSeriesDrawData.m_refValues[i];
+							else bestValue = m_BarSeriesDrawData.m_values[i];
 							bestHighlightPoint.Y = m_axisY.GetScreenCoord(bestValue);
 						}
 					}
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             
 			// Draw data is created before the fill, shadow, labels and title, which attach to this
 			// series.
-			m_BarSeriesDrawData = new BarSeriesDrawData(this);
+			m_BarSeriesDrawData = new XYBarRenderingData(this);
 			
 			m_colorBorderUI = ColorTools.ToColor(m_colorBorderRD);
 
@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
 			// Fields marked NonSerialized come back null after deserialization and must be rebuilt
 			// here before any drawing or hit-testing.
-			m_BarSeriesDrawData = new BarSeriesDrawData(this);
+			m_BarSeriesDrawData = new XYBarRenderingData(this);
 			m_rects = new List<RectangleRD>();
 			m_bValuesCreatedByDesignerRandomizer = false;
 
@@ -850,14 +850,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (m_BarSeriesDrawData != null)
             {
                 // Unlike the other overload, this one tests the unclipped draw rectangles and maps
-                // a hit back through m_rectangleIndexes to an index in Values, since drawn
+                // a hit back through m_dataIndexs to an index in Values, since drawn
                 // rectangles need not follow value order one to one.
                 for (int j = 0; j < m_BarSeriesDrawData.m_rectangles.Count; j++)
                 {
                     RectangleRD rectangle = m_BarSeriesDrawData.m_rectangles[j];
                     if ((x >= rectangle.X) && (x <= rectangle.Right) && (y>= rectangle.Y) && (y <= rectangle.Bottom))
                     {
-                        valueIndex = m_BarSeriesDrawData.m_rectangleIndexes[j];
+                        valueIndex = m_BarSeriesDrawData.m_dataIndexs[j];
                         return true;
                     }
                 }
@@ -896,16 +896,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			int removedCount = count;
 			// The count is limited to the list length, but position is not checked; a position
 			// near the end can still go past it.
-			if (m_BarSeriesDrawData.m_rectanglesDataCursor.Count < count) removedCount = m_BarSeriesDrawData.m_rectanglesDataCursor.Count;
+			if (m_BarSeriesDrawData.m_fills.Count < count) removedCount = m_BarSeriesDrawData.m_fills.Count;
 
 			int removedIndex = position;
 			for (int i = 0; i < removedCount; i++)
 			{
 				// Each removed rectangle is disposed before the range is taken out of the list.
-				m_BarSeriesDrawData.m_rectanglesDataCursor[removedIndex++].Dispose();
+				m_BarSeriesDrawData.m_fills[removedIndex++].Dispose();
 			}
 
-            m_BarSeriesDrawData.m_rectanglesDataCursor.RemoveRange(position, removedCount);
+            m_BarSeriesDrawData.m_fills.RemoveRange(position, removedCount);
 		}
 
 
@@ -1287,7 +1287,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		private List<RectangleRD> m_rects = new List<RectangleRD>();
 		internal double m_dBaseLevel;
 		[NonSerialized]
-		internal BarSeriesDrawData m_BarSeriesDrawData;
+		internal XYBarRenderingData m_BarSeriesDrawData;
 		internal Fill m_fillLegendIcon;
 		[NonSerialized]
 		internal WorkerThread m_threadLoadValuesFromCSV;

@@ -18,19 +18,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	public class HighLowSeriesBase : PointLineSeriesBase, ITrackable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader, ISingleLineSeriesSolveResultReturningSeries, IDataCursor<PointDouble2D>
 	{
 		// Fields that this class reads and writes and that none of its files declared.
-		internal int rbneh;
 		internal int rbntn;
 		internal int rbntt;
 		internal int rbntu;
-		internal double rbntv;
-		internal int rbnty;
-		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rbnuh;
-		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> rbnul;
-		internal global::System.Collections.Generic.List<PagedDrawData> rbnug = new global::System.Collections.Generic.List<PagedDrawData>();
-		internal global::System.Collections.Generic.List<PagedDrawData> rbnuk = new global::System.Collections.Generic.List<PagedDrawData>();
-		internal global::ElvaRo.RenderingEngine.DrawData rbnum;
-		internal global::ElvaRo.RenderingEngine.DrawData rbnui;
-		internal float rbnup;
 		internal int rbnuu;
 		internal int rbnuv;
 		internal int rbnxm;
@@ -2425,7 +2415,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// In scroll mode each list holds a single item. Otherwise a new set of items is added when
 		/// no existing item matches the current axis layout.
 		/// </summary>
-		internal int rbnlp()
+		internal override int rbnlp()
 		{
 			if (m_axisX == null)
 			{

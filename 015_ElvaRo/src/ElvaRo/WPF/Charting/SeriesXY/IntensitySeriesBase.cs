@@ -95,7 +95,46 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal ColorRD m_colorCursored;
 		internal bool m_bColorInterpolation;
 		internal bool m_intensityGridIsTooBig;
-		internal bool[] m_aHasPointsChangedSinceLastDrawdataUpdate = new bool[] { true, true };
+
+		// The chart's draw state on the series (LightningChart.18, LanneRen.30), matched by use and order to
+		// the Bindable copy's fields (names in the comments). Page 0 lists hold one PagedDrawData per X-axis range.
+		internal ColorRD rbnnx = ColorRD.Green;	// m_toneColor
+		[NonSerialized] internal bool[] rbnem = new bool[] { true, true };	// m_aHasPointsChangedSinceLastDrawdataUpdate
+		[NonSerialized] internal List<PagedDrawData> rbnny = new List<PagedDrawData>();	// m_ddIntensity0
+		[NonSerialized] internal DrawData rbnnz;	// m_ddIntensity1
+		[NonSerialized] internal List<PagedDrawData> rbnoa = new List<PagedDrawData>();	// m_ddIntensityCross0
+		[NonSerialized] internal DrawData rbnob;	// m_ddIntensityCross1
+		[NonSerialized] internal List<PagedDrawData> rbnoc = new List<PagedDrawData>();	// m_ddWireframe0
+		[NonSerialized] internal DrawData rbnod;	// m_ddWireframe1
+		[NonSerialized] internal List<PagedDrawData> rbnoe = new List<PagedDrawData>();	// m_aDDContourLines0
+		[NonSerialized] internal List<DrawData> rbnof;	// m_aDDContourLines1
+		[NonSerialized] internal List<PagedDrawData> rbnog = new List<PagedDrawData>();	// m_ddNodes0
+		[NonSerialized] internal DrawData rbnoh;	// m_ddNodes1
+		[NonSerialized] internal object rbnoi, rbnoj;	// m_vbStaticSurface0/1
+		[NonSerialized] internal object rbnok, rbnol;	// m_ibStaticSurface0/1
+		[NonSerialized] internal object rbnom, rbnon;	// m_ibStaticSurfaceCross0/1
+		[NonSerialized] internal int rbnop;	// m_iVertexStrideSize
+		[NonSerialized] internal int m_staticSurfaceDrawDataType;
+		[NonSerialized] internal List<BatchTextDrawItem> rbnox, rbnoy;	// m_aDDContourLabels0/1
+
+		/// <summary>
+		/// Page whose axis range holds the active X range (016 GetAndAddActivePageIndex); if none does, a
+		/// page is appended to every page list, so one index is valid in each.
+		/// </summary>
+		internal int rbnps()
+		{
+			for (int i = 0; i < rbnny.Count; ++i)
+			{
+				if (rbnny[i].Contains(m_axisX.m_activeAxisRange))
+					return i;
+			}
+			rbnny.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+			rbnoa.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+			rbnoc.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+			rbnog.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+			rbnoe.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+			return rbnny.Count - 1;
+		}
 
 		#endregion
 

@@ -44,6 +44,60 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal int rbnuy;
 		internal int[] rbnva;
 		internal int[] rbnvb;
+		// The chart's draw state on the series (LightningChart.Core, LanneRen.24/.27/.28), matched by use to
+		// the Bindable copy's fields (names in the comments). Page 0 lists hold one PagedDrawData per X-axis range.
+		[NonSerialized] internal List<PagedDrawData> rbnug = new List<PagedDrawData>();	// m_ddLineList0
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnuh = new List<global::ElvaRo.RenderingEngine.DrawData>();	// m_ddLineList1
+		[NonSerialized] internal List<PagedDrawData> rbnuk = new List<PagedDrawData>();	// m_ddPointsList0
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnul = new List<global::ElvaRo.RenderingEngine.DrawData>();	// m_ddPointsList1
+		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnui;	// m_ddLineNewData
+		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnuj;	// m_ddPoints
+		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnek;	// m_ddLegendIconLine
+		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnum;	// m_ddLegendIconPoint
+		[NonSerialized] internal double rbnuo;	// m_dLinePreviousUpdateLastPointX
+		[NonSerialized] internal double rbntw;	// m_dLineXAxisMaxPreviousRound
+		[NonSerialized] internal float rbnep;	// m_fLinePreviousUpdateCoordX
+		[NonSerialized] internal float rbnuq;	// m_fScrollModeShiftError
+		[NonSerialized] internal object rbnut;	// vertex buffer of the first line block
+		[NonSerialized] internal int rbnop;	// m_iVertexStrideSize
+		[NonSerialized] internal bool rbnvc;	// m_bAddedNaNPoints
+		[NonSerialized] internal bool rbnen;	// m_bPointsAddedSinceCursorResolverFullUpdate
+		[NonSerialized] internal bool m_bCancelRendering;	// set by RaiseBeforeSeriesRenderingEvent: skip the series in this pass
+		[NonSerialized] internal float rbnub, rbnuc, rbnud, rbnue;	// print extents (m_fPrintXMin/XMax/YMin/YMax)
+
+		/// <summary>
+		/// Index of the draw data page for the X axis' current range (016 GetActivePageIndex). Outside
+		/// scroll mode there is one page; else a page is added when none holds the range.
+		/// </summary>
+		internal virtual int rbnlp()
+		{
+			if (m_axisX == null)
+			{
+				return -1;
+			}
+			if (m_axisX.m_enumScrollMode != XAxisScrollMode.None)
+			{
+				if (rbnug.Count < 1)
+				{
+					rbnug.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+				}
+				if (rbnuk.Count < 1)
+				{
+					rbnuk.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+				}
+				return 0;
+			}
+			for (int i = 0; i < rbnug.Count; i++)
+			{
+				if (rbnug[i].Contains(m_axisX.m_activeAxisRange))
+				{
+					return i;
+				}
+			}
+			rbnug.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+			rbnuk.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+			return rbnug.Count - 1;
+		}
 
 		// Fields that this class reads and writes and that none of its files declared.
 		internal int m_iHighlightedPointIndex;

@@ -401,6 +401,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[Description(@"Occurs just before the rendering of the series takes place.")]
 		public event BeforeSeriesRenderingEventHandler BeforeSeriesRendering;
 
+		/// <summary>
+		/// Raises BeforeSeriesRendering before the chart draws the series; a handler may cancel it.
+		/// </summary>
+		internal void RaiseBeforeSeriesRenderingEvent(ref bool cancelSeriesRendering)
+		{
+			bool cancelRendering = false;
+			if (BeforeSeriesRendering != null)
+			{
+				BeforeSeriesRenderingEventArgs e = new BeforeSeriesRenderingEventArgs();
+				e.CancelSeriesRendering = cancelRendering;
+				e.Series = this;
+				BeforeSeriesRendering(this, e);
+				cancelRendering = e.CancelSeriesRendering;
+			}
+			cancelSeriesRendering = cancelRendering;
+		}
+
 		#endregion Events 
 
 		#region Methods
@@ -1224,14 +1241,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					// from the new fill, so every slot follows it.
 					if ( sender == (object) bar.m_fill )
 					{
-						foreach ( Fill fill in bar.m_fillCache.m_listFills )
+						foreach ( Fill fill in bar.m_BarSeriesDrawData.m_fills )
 						{
 							fill.Dispose();
 						}
 
-						for ( int p = 0; p < bar.m_fillCache.m_listFills.Count; p++ )
+						for ( int p = 0; p < bar.m_BarSeriesDrawData.m_fills.Count; p++ )
 						{
-							bar.m_fillCache.m_listFills[p] = new Fill( (IChartNode) bar.m_fill );
+							bar.m_BarSeriesDrawData.m_fills[p] = new Fill( (IChartNode) bar.m_fill );
 						}
 
 						flags |= 32;

@@ -49,6 +49,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		/// <summary>Axis maximum that the geometry was last built for.</summary>
 		[NonSerialized] internal double m_dPreviousMaxX = double.MinValue;
+		/// <summary>Set by a BeforeSeriesRendering handler to skip this series in the pass.</summary>
+		[NonSerialized] internal bool m_bCancelRendering;
 
 		/// <summary>X up to which the coordinates of pass 0 and pass 1 were taken.</summary>
 		[NonSerialized] internal double m_dBuiltToX = double.MinValue;

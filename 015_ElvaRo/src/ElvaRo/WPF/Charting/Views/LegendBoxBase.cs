@@ -1610,8 +1610,8 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 }
   #endregion
 
-  #region rbrjg
-  internal override bool rbrjg(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::tawar context, bool flag1, bool flag2, bool flag3) {
+  #region InteractiveDeviceStateChanged
+  internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus context, bool flag1, bool flag2, bool flag3) {
 
     bool	changed	= false;
     // Border hit-testing runs only while the pointer is idle over the box or a selection is in
@@ -1782,7 +1782,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
     // The last flag tells the base class whether the pointer is on a resize border, so it can
     // start a resize instead of a drag.
-    return base.rbrjg(args, eventType, context, flag1, flag2, m_resizeBorder!= ResizeBorder.None);
+    return base.InteractiveDeviceStateChanged(args, eventType, context, flag1, flag2, m_resizeBorder!= ResizeBorder.None);
   }
   #endregion
 

@@ -930,7 +930,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             {
                 if (!ChartTools.IsddValueUndefined(m_ptDragValue.m_X) && !ChartTools.IsddValueUndefined(m_ptDragValue.m_Y))
                 {
-                    iTestX = (int)series.m_viewXYDataOwner.ValueToCoordPx(m_ptDragValue.m_X, xMinimum, xMaximum);
+                    iTestX = (int)series.m_viewXYDataOwner.ValueToCoordNonDPI(m_ptDragValue.m_X, xMinimum, xMaximum);
                     iTestY = (int)series.m_owner.ValueToCoord(m_ptDragValue.m_Y, false);
                 }
                 else
@@ -941,14 +941,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             }
             else
             {
-                iTestX = (int)series.m_viewXYDataOwner.ValueToCoordPx(m_dXValue, xMinimum, xMaximum);
+                iTestX = (int)series.m_viewXYDataOwner.ValueToCoordNonDPI(m_dXValue, xMinimum, xMaximum);
                 iTestY = (int)series.m_owner.ValueToCoord(m_dYValue, false);
             }
             if (series.SolveDataPointCoordFromPositionSafe(iTestX, iTestY, out solvedXCoord, out solvedYCoord, out minDistIndex, false, bDisableSolvingForXAxisEventMarkerForCleanVerticalLineRendering))
             {
                 solveResult.CoordBottom = solveResult.CoordTop = series.m_owner.ValueToCoord(solvedYCoord, false);
                 solveResult.MinIndex = minDistIndex;
-                solveResult.NearestX = series.m_viewXYDataOwner.ValueToCoordPx(solvedXCoord, xMinimum, xMaximum);
+                solveResult.NearestX = series.m_viewXYDataOwner.ValueToCoordNonDPI(solvedXCoord, xMinimum, xMaximum);
                 solveResult.PointCount = 1;
                 solveResult.SolveStatus = LineSeriesSolveStatus.OK;
             }
@@ -973,7 +973,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             {
                 if (!ChartTools.IsddValueUndefined(m_ptDragValue.m_X) && !ChartTools.IsddValueUndefined(m_ptDragValue.m_Y))
                 {
-                    iTestX = (int)series.m_viewXYDataOwner.ValueToCoordPx(m_ptDragValue.m_X, xMinimum, xMaximum);
+                    iTestX = (int)series.m_viewXYDataOwner.ValueToCoordNonDPI(m_ptDragValue.m_X, xMinimum, xMaximum);
                     iTestY = (int)series.m_owner.ValueToCoord(m_ptDragValue.m_Y, false);
                 }
                 else
@@ -984,14 +984,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             }
             else
             {
-                iTestX = (int)series.m_viewXYDataOwner.ValueToCoordPx(m_dXValue, xMinimum, xMaximum);
+                iTestX = (int)series.m_viewXYDataOwner.ValueToCoordNonDPI(m_dXValue, xMinimum, xMaximum);
                 iTestY = (int)series.m_owner.ValueToCoord(m_dYValue, false);
             }
             if (series.SolveNearestSampleByCoord(iTestX, iTestY, out solvedXCoord, out solvedYCoord, out minDistIndex))
             {
                 solveResult.CoordBottom = solveResult.CoordTop = series.m_owner.ValueToCoord(solvedYCoord, false);
                 solveResult.MinIndex = minDistIndex;
-                solveResult.NearestX = series.m_viewXYDataOwner.ValueToCoordPx(solvedXCoord, xMinimum, xMaximum);
+                solveResult.NearestX = series.m_viewXYDataOwner.ValueToCoordNonDPI(solvedXCoord, xMinimum, xMaximum);
                 solveResult.PointCount = 1;
                 solveResult.SolveStatus = LineSeriesSolveStatus.OK;
             }
@@ -1011,8 +1011,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             }
             else
             {
-                pointX = (int)m_viewXYDataOwner.ValueToCoordPx(m_dXValue, false, null);
-                pointY = (int)m_owner.ValueToCoordPx(m_dYValue);
+                pointX = (int)m_viewXYDataOwner.ValueToCoordNonDPI(m_dXValue, false, null);
+                pointY = (int)m_owner.ValueToCoordNonDPI(m_dYValue);
             }
         }
 
@@ -1159,7 +1159,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                         if (0 <= iIndexMinDistance)
                         {
                             minDataPointX = reader.GetX(iIndexMinDistance);
-                            tempResult.CoordBottom = tempResult.CoordTop = m_owner.ValueToCoordPx(reader.GetY(iIndexMinDistance));
+                            tempResult.CoordBottom = tempResult.CoordTop = m_owner.ValueToCoordNonDPI(reader.GetY(iIndexMinDistance));
                         }
                         else
                         {
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                     if (0 <= iIndexMinDistance)
                     {
                         tempResult.MinIndex = iIndexMinDistance;
-                        tempResult.NearestX = xAxis.ValueToCoordPx(minDataPointX, xMinimum, xMaximum);
+                        tempResult.NearestX = xAxis.ValueToCoordNonDPI(minDataPointX, xMinimum, xMaximum);
                         tempResult.PointCount = 1;
                         tempResult.SolveStatus = LineSeriesSolveStatus.OK;
                     }
@@ -1348,10 +1348,10 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                     }
                     break;
                 case SeriesEventMarkerVerticalPosition.AtYValue:
-                    normalPasteCoordinateY = m_owner.ValueToCoordPx(m_dYValue);
+                    normalPasteCoordinateY = m_owner.ValueToCoordNonDPI(m_dYValue);
                     break;
                 case SeriesEventMarkerVerticalPosition.ZeroLevel:
-                    normalPasteCoordinateY = m_owner.ValueToCoordPx(0d);
+                    normalPasteCoordinateY = m_owner.ValueToCoordNonDPI(0d);
                     break;
                 case SeriesEventMarkerVerticalPosition.YAxisTop:
                     normalPasteCoordinateY = fGraphTop;
@@ -1372,7 +1372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             {
                 if (!objectImplementsTrackable && !(series is FreeformPointLineSeries) || m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
                 {
-                    normalPasteCoordinateY = m_owner.ValueToCoordPx(m_ptDragValue.m_Y);
+                    normalPasteCoordinateY = m_owner.ValueToCoordNonDPI(m_ptDragValue.m_Y);
                 }
             }
             else

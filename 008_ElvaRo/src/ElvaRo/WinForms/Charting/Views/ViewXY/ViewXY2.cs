@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 								// Linear Y adds the pixel offset converted to a value onto the
 								// pan-start minimum and keeps the current span. Example: start
 								// minimum 10, offset 2.5, current range 0..20 gives 12.5..32.5.
-								double newMin = GetDistance(axisY, 0, deltaY, -1, -1);
+								double newMin = ValueCoordTransformationByLength(axisY, 0, deltaY, -1, -1);
 								double oldMin = axisY.m_dPanStartMinimum;
 
 								double diff = (axisY.m_dMaximum - axisY.m_dMinimum);
@@ -468,13 +468,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 									// neither branch runs and earlier zoom values stay.
 									if (axisX.m_dRangeRevertMinimum > axisX.m_dRangeRevertMaximum)
 									{
-										axisX.m_dZoomTo = axisX.m_dRangeRevertMaximum;
-										axisX.m_dZoomFrom = axisX.m_dRangeRevertMinimum;
+										axisX.m_dBeforeZoomMin = axisX.m_dRangeRevertMaximum;
+										axisX.m_dBeforeZoomMax = axisX.m_dRangeRevertMinimum;
 									}
 									else if (axisX.m_dRangeRevertMaximum > axisX.m_dRangeRevertMinimum)
 									{
-										axisX.m_dZoomTo = axisX.m_dRangeRevertMinimum;
-										axisX.m_dZoomFrom = axisX.m_dRangeRevertMaximum;
+										axisX.m_dBeforeZoomMin = axisX.m_dRangeRevertMinimum;
+										axisX.m_dBeforeZoomMax = axisX.m_dRangeRevertMaximum;
 									}
 								}
 							}
@@ -489,13 +489,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 									if (axisY.m_dRangeRevertMinimum > axisY.m_dRangeRevertMaximum)
 									{
-										axisY.m_dZoomTo = axisY.m_dRangeRevertMaximum;
-										axisY.m_dZoomFrom = axisY.m_dRangeRevertMinimum;
+										axisY.m_dBeforeZoomMin = axisY.m_dRangeRevertMaximum;
+										axisY.m_dBeforeZoomMax = axisY.m_dRangeRevertMinimum;
 									}
 									else if (axisY.m_dRangeRevertMaximum > axisY.m_dRangeRevertMinimum)
 									{
-										axisY.m_dZoomTo = axisY.m_dRangeRevertMinimum;
-										axisY.m_dZoomFrom = axisY.m_dRangeRevertMaximum;
+										axisY.m_dBeforeZoomMin = axisY.m_dRangeRevertMinimum;
+										axisY.m_dBeforeZoomMax = axisY.m_dRangeRevertMaximum;
 									}
 								}
 							}
@@ -590,7 +590,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 								}
 								// Axes with zooming disabled receive their current range, so
 								// applying the zoom leaves them unchanged.
-								ChartTools.AssignMinMax<double>(newXMin, newXMax, out axisX.m_dZoomTo, out axisX.m_dZoomFrom);
+								ChartTools.AssignMinMax<double>(newXMin, newXMax, out axisX.m_dBeforeZoomMin, out axisX.m_dBeforeZoomMax);
 							}
 						}
 					}
@@ -635,7 +635,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 											}
 										}
 									}
-									ChartTools.AssignMinMax<double>(newYMin, newYMax, out axisY.m_dZoomTo, out axisY.m_dZoomFrom);
+									ChartTools.AssignMinMax<double>(newYMin, newYMax, out axisY.m_dBeforeZoomMin, out axisY.m_dBeforeZoomMax);
 								}
 							}
 						}
@@ -696,8 +696,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							{
 								pstrUnitsTextOfZoomedAxis = mouseDownOnAxisY.m_units.m_strTitleText;
 							}
-							mouseDownOnAxisY.m_dZoomTo = newYMin;
-							mouseDownOnAxisY.m_dZoomFrom = newYMax;
+							mouseDownOnAxisY.m_dBeforeZoomMin = newYMin;
+							mouseDownOnAxisY.m_dBeforeZoomMax = newYMax;
 							bYAxesZoomed = true;
 						}
 						if (m_zoomPanOptions.m_bRectangleZoomUnitsLinkYAxes || rectangleZoomMode == RectangleZoomMode.HorizontalAndVertical)
@@ -711,8 +711,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 										if (m_zoomPanOptions.m_bRectangleZoomUnitsLinkYAxes && axisY.m_units.m_strTitleText == pstrUnitsTextOfZoomedAxis)
 										{
 											bYAxesZoomed = true;
-											axisY.m_dZoomTo = newYMin;
-											axisY.m_dZoomFrom = newYMax;
+											axisY.m_dBeforeZoomMin = newYMin;
+											axisY.m_dBeforeZoomMax = newYMax;
 										}
 										else
 										{
@@ -788,32 +788,32 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 						if (cozix2 < cozix1)
 						{
-							axisXAspectZoom.m_dZoomTo = cozix2;
-							axisXAspectZoom.m_dZoomFrom = cozix1;
+							axisXAspectZoom.m_dBeforeZoomMin = cozix2;
+							axisXAspectZoom.m_dBeforeZoomMax = cozix1;
 						}
 						else
 						{
-							axisXAspectZoom.m_dZoomTo = cozix1;
-							axisXAspectZoom.m_dZoomFrom = cozix2;
+							axisXAspectZoom.m_dBeforeZoomMin = cozix1;
+							axisXAspectZoom.m_dBeforeZoomMax = cozix2;
 						}
 
 						// About-origin zoom mirrors the range around m_dZoomOrigin. Example:
 						// origin 5 and edge 3 give the other edge 7.
 						if (m_zoomPanOptions.m_bRectangleZoomAboutOrigin)
 						{
-							axisXAspectZoom.m_dZoomTo = cozix2;
-							axisXAspectZoom.m_dZoomFrom = axisXAspectZoom.m_dZoomOrigin + (axisXAspectZoom.m_dZoomOrigin - cozix2);
+							axisXAspectZoom.m_dBeforeZoomMin = cozix2;
+							axisXAspectZoom.m_dBeforeZoomMax = axisXAspectZoom.m_dZoomOrigin + (axisXAspectZoom.m_dZoomOrigin - cozix2);
 						}
 						else
 						{
-							axisXAspectZoom.m_dZoomTo = cozix2;
-							axisXAspectZoom.m_dZoomFrom = cozix1;
+							axisXAspectZoom.m_dBeforeZoomMin = cozix2;
+							axisXAspectZoom.m_dBeforeZoomMax = cozix1;
 						}
 					}
 					else
 					{
-						axisXAspectZoom.m_dZoomTo = axisXAspectZoom.m_dMinimum;
-						axisXAspectZoom.m_dZoomFrom = axisXAspectZoom.m_dMaximum;
+						axisXAspectZoom.m_dBeforeZoomMin = axisXAspectZoom.m_dMinimum;
+						axisXAspectZoom.m_dBeforeZoomMax = axisXAspectZoom.m_dMaximum;
 					}
 
 					if (axisYAspectZoom.m_bZoomingEnabled)
@@ -823,30 +823,30 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 						if (cziy1 < cziy2)
 						{
-							axisYAspectZoom.m_dZoomTo = cziy1;
-							axisYAspectZoom.m_dZoomFrom = cziy2;
+							axisYAspectZoom.m_dBeforeZoomMin = cziy1;
+							axisYAspectZoom.m_dBeforeZoomMax = cziy2;
 						}
 						else
 						{
-							axisYAspectZoom.m_dZoomTo = cziy2;
-							axisYAspectZoom.m_dZoomFrom = cziy1;
+							axisYAspectZoom.m_dBeforeZoomMin = cziy2;
+							axisYAspectZoom.m_dBeforeZoomMax = cziy1;
 						}
 
 						if (m_zoomPanOptions.m_bRectangleZoomAboutOrigin)
 						{
-							axisYAspectZoom.m_dZoomTo = cziy1;
-							axisYAspectZoom.m_dZoomFrom = axisYAspectZoom.m_dZoomOrigin + (axisYAspectZoom.m_dZoomOrigin - cziy1);
+							axisYAspectZoom.m_dBeforeZoomMin = cziy1;
+							axisYAspectZoom.m_dBeforeZoomMax = axisYAspectZoom.m_dZoomOrigin + (axisYAspectZoom.m_dZoomOrigin - cziy1);
 						}
 						else
 						{
-							axisYAspectZoom.m_dZoomTo = cziy1;
-							axisYAspectZoom.m_dZoomFrom = cziy2;
+							axisYAspectZoom.m_dBeforeZoomMin = cziy1;
+							axisYAspectZoom.m_dBeforeZoomMax = cziy2;
 						}
 					}
 					else
 					{
-						axisYAspectZoom.m_dZoomTo = axisYAspectZoom.m_dMinimum;
-						axisYAspectZoom.m_dZoomFrom = axisYAspectZoom.m_dMaximum;
+						axisYAspectZoom.m_dBeforeZoomMin = axisYAspectZoom.m_dMinimum;
+						axisYAspectZoom.m_dBeforeZoomMax = axisYAspectZoom.m_dMaximum;
 					}
 
 					// Every other zoom-enabled axis keeps its current range in aspect mode.
@@ -856,8 +856,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						{
 							if (!ReferenceEquals(axisX, axisXAspectZoom) && axisX.m_bZoomingEnabled)
 							{
-								axisX.m_dZoomTo = axisX.m_dMinimum;
-								axisX.m_dZoomFrom = axisX.m_dMaximum;
+								axisX.m_dBeforeZoomMin = axisX.m_dMinimum;
+								axisX.m_dBeforeZoomMax = axisX.m_dMaximum;
 							}
 						}
 					}
@@ -868,8 +868,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						{
 							if (!ReferenceEquals(axisY, axisYAspectZoom) && axisY.m_bZoomingEnabled)
 							{
-								axisY.m_dZoomTo = axisY.m_dMinimum;
-								axisY.m_dZoomFrom = axisY.m_dMaximum;
+								axisY.m_dBeforeZoomMin = axisY.m_dMinimum;
+								axisY.m_dBeforeZoomMax = axisY.m_dMaximum;
 							}
 						}
 					}
@@ -901,15 +901,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			if (yAxesLayout == YAxesLayout.Stacked)
 			{
-				axisY.m_dZoomTo = axisY.m_dMinimum;
-				axisY.m_dZoomFrom = axisY.m_dMaximum;
+				axisY.m_dBeforeZoomMin = axisY.m_dMinimum;
+				axisY.m_dBeforeZoomMax = axisY.m_dMaximum;
 			}
 			else
 			{
 				if (axisY.m_iSegmentIndex != iSegmentIndex)
 				{
-					axisY.m_dZoomTo = axisY.m_dMinimum;
-					axisY.m_dZoomFrom = axisY.m_dMaximum;
+					axisY.m_dBeforeZoomMin = axisY.m_dMinimum;
+					axisY.m_dBeforeZoomMax = axisY.m_dMaximum;
 				}
 				else
 				{
@@ -949,8 +949,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						newYMin = swap;
 					}
 
-					axisY.m_dZoomTo = newYMin;
-					axisY.m_dZoomFrom = newYMax;
+					axisY.m_dBeforeZoomMin = newYMin;
+					axisY.m_dBeforeZoomMax = newYMax;
 				}
 			}
 		}
@@ -980,7 +980,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				// Skips when nothing changed, avoiding freeing draw data and invalidating series
 				// data.
-				if (axisXYBase.m_dMinimum == axisXYBase.m_dZoomTo && axisXYBase.m_dMaximum == axisXYBase.m_dZoomFrom)
+				if (axisXYBase.m_dMinimum == axisXYBase.m_dBeforeZoomMin && axisXYBase.m_dMaximum == axisXYBase.m_dBeforeZoomMax)
 				{
 					return;
 				}
@@ -1004,7 +1004,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					}
 				}
 
-				axisXYBase.SetRange(axisXYBase.m_dZoomTo, axisXYBase.m_dZoomFrom);
+				axisXYBase.SetRange(axisXYBase.m_dBeforeZoomMin, axisXYBase.m_dBeforeZoomMax);
 			}
 		}
 

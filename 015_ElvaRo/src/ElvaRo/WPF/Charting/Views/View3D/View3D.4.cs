@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // so that two objects are never left in a pressed state.
             if (item is Axis3DBase)
             {
-                (item as Axis3DBase).rbmps(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, tawar.rbhvq);
+                (item as Axis3DBase).rbmps(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                 if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == null)
                 {
                     mibMouseOn.Item = item;
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else if (item is Rectangle3D)
             {
-                (item as Rectangle3D).rbmps(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, tawar.rbhvq);
+                (item as Rectangle3D).rbmps(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                 if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == null)
                 {
                     mibMouseOn.Item = item;
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
             else if (item is Polygon3D)
             {
-                (item as Polygon3D).rbmps(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, tawar.rbhvq);
+                (item as Polygon3D).rbmps(eventArguments, UserInteractiveDeviceEventType.ButtonDown, rbmot, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                 if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle && mibMouseOn.Item == null)
                 {
                     mibMouseOn.Item = item;
@@ -414,15 +414,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					bool flag = false;
 
 					if (interactiveObject is Axis3DBase)
-						flag = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, tawar.rbhvq);
+						flag = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 					else if (interactiveObject is WallBase)
-						flag = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, tawar.rbhvq);
+						flag = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 					else if (interactiveObject is SeriesBase3D)
-						flag = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, tawar.rbhvq);
+						flag = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 					else if (interactiveObject is MeshModel)
-						flag = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, tawar.rbhvq);
+						flag = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 					else if (interactiveObject is VolumeModel)
-						flag = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, tawar.rbhvq);
+						flag = HandleDeviceMoveAction(eventArguments, eventType, interactiveObject, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
 					else
 						flag = HandleDeviceMoveAction(eventArguments, false, interactiveObject);
 
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// when it is that same hit. That lets each object distinguish between "under the
 			// pointer and closest" and "merely considered".
 			UserInteractiveObject itemToHandle = FindClosestObjectUnderPointer(eventArguments, rbmot) as UserInteractiveObject;
-			if (itemToHandle != null && (HandleDeviceMoveAction(eventArguments, eventType, itemToHandle, tawar.rbhvo)))
+			if (itemToHandle != null && (HandleDeviceMoveAction(eventArguments, eventType, itemToHandle, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)))
 			{
 				// A hover that moves to a new object idles the one recorded in rblom.
 				if (rblom != null && rblom != itemToHandle as UserInteractiveObject)
@@ -600,9 +600,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// series
 			foreach (SeriesBase3D series in allSeries)
 			{
-				tawar arg = tawar.rbhvp;
+				global::ElvaRo.Common.InternalEnums.PositionOverStatus arg = global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
 				if (itemToHandle == series)
-					arg = tawar.rbhvo;
+					arg = global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
 
 				if (series.m_bVisible && (series != activeObject) && 
 					(HandleDeviceMoveAction(eventArguments, eventType, series, arg)))
@@ -617,9 +617,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				{
 					if (meshModel.m_bVisible && (meshModel != activeObject))
 					{
-						tawar arg = tawar.rbhvp;
+						global::ElvaRo.Common.InternalEnums.PositionOverStatus arg = global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
 						if (itemToHandle == meshModel)
-							arg = tawar.rbhvo;
+							arg = global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
 
 						if (HandleDeviceMoveAction(eventArguments, eventType, meshModel, arg))
 							return true;
@@ -631,9 +631,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				{
 					if (volumeModel.m_bVisible && (volumeModel != activeObject))
 					{
-						tawar arg = tawar.rbhvp;
+						global::ElvaRo.Common.InternalEnums.PositionOverStatus arg = global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
 						if (itemToHandle == volumeModel)
-							arg = tawar.rbhvo;
+							arg = global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
 
 						if (HandleDeviceMoveAction(eventArguments, eventType, volumeModel, arg))
 							return true;
@@ -646,16 +646,16 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// and the active object.
 			foreach (var axis_title in axis_titles)
 			{
-				if (HandleDeviceMoveAction(eventArguments, eventType, axis_title, tawar.rbhvq))
+				if (HandleDeviceMoveAction(eventArguments, eventType, axis_title, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown))
 					return true;
 			}
 
 			// walls
 			foreach (WallBase wall in GetWalls())
 			{
-				tawar arg = tawar.rbhvp;
+				global::ElvaRo.Common.InternalEnums.PositionOverStatus arg = global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
 				if (itemToHandle == wall)
-					arg = tawar.rbhvo;
+					arg = global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
 
 				if (wall.m_bVisible && (wall != activeObject) &&
 					(HandleDeviceMoveAction(eventArguments, eventType, wall, arg)))
@@ -669,9 +669,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				foreach (Rectangle3D rectangle3d in m_listRectangles)
 				{
-					tawar arg = tawar.rbhvp;
+					global::ElvaRo.Common.InternalEnums.PositionOverStatus arg = global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver;
 					if (itemToHandle == rectangle3d)
-						arg = tawar.rbhvo;
+						arg = global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver;
 
 					if (rectangle3d.m_bVisible && (rectangle3d != activeObject) &&
 						(HandleDeviceMoveAction(eventArguments, eventType, rectangle3d, arg)))
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				}
 				if (flag2)
 				{
-					item.rbrjg(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, tawar.rbhvq, false, bIsOutsideGraphArea, false);
+					item.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
 					if (item.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 					{
 						if (mibMouseOn.Item == null)

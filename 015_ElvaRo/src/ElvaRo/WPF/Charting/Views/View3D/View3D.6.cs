@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// Builds the legend box layout for the 3D series. Returns null when the owner is not a
         /// LightningChart chart. The percent and context values are passed through to the layout object.
         /// </summary>
-        internal tawdq CalculateLegendBoxLayout(float percent, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler context)
+        internal global::LegendBox3DLayout CalculateLegendBoxLayout(float percent, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler context)
         {
             LightningChart chart = m_Parent as LightningChart;
 
@@ -297,14 +297,14 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 // The longest title length is measured only when at least one series is shown.
                 // Otherwise it stays 0.
-                int nMaxLegendSeriesTitleLength = tawdo.rbkxr(m_legendBox3D.rbljq, context);
+                int nMaxLegendSeriesTitleLength = global::LegendBoxLayout.MeasureTextHeight(m_legendBox3D.rbljq, context);
                 if (nMaxSeriesTitleLength < nMaxLegendSeriesTitleLength)
                 {
                     nMaxSeriesTitleLength = nMaxLegendSeriesTitleLength;
                 }
             }
 
-            tawdq legendBoxLayoutInfo = new tawdq(m_legendBox3D, context, percent, nMaxSeriesTitleLength)
+            global::LegendBox3DLayout legendBoxLayoutInfo = new global::LegendBox3DLayout(m_legendBox3D, context, percent, nMaxSeriesTitleLength)
             {
                 rbkyi = surfaceSeriesUniformEntries
             };
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         legendBox.m_layout, 4, legendBoxLayoutInfo.rbkxj, legendBoxLayoutInfo.rbkxk, legendBoxLayoutInfo.rbkxl, nScaleBorderWidth, surfaceSeries, palette, title, suffix,
                         context,
                         ref legendBoxLayoutInfo.rbkwy,
-                        ref legendBoxLayoutInfo.rbkwz,
+                        ref legendBoxLayoutInfo.TitleHeight,
                         ref legendBoxLayoutInfo.rbkxa,
                         ref legendBoxLayoutInfo.rbkxb,
                         ref nMaxSurfaceTitleLength, ref nMaxSurfaceRangeAnnouncementLength, ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength,
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (legendBoxLayoutInfo.rbkys)
             {
                 taweo.rbllv(legendBox, legendBox.m_legendBoxSurfaceScale, legendBoxLayoutInfo.rbkwy,
-                    legendBoxLayoutInfo.rbkwz, legendBoxLayoutInfo.rbkxa, legendBoxLayoutInfo.rbkxb,
+                    legendBoxLayoutInfo.TitleHeight, legendBoxLayoutInfo.rbkxa, legendBoxLayoutInfo.rbkxb,
                     nMaxSurfaceTitleLength, nMaxSurfaceRangeAnnouncementLength, nMaxSurfacePrefixLength, nMaxSurfaceSuffixLength,
                     nMaxSurfaceUnitsLength, nMaxSurfaceExponentLength, legendBoxLayoutInfo.rbkxe, legendBoxLayoutInfo.rbkxf,
                     surfaceApplyOwnStyles, legendBoxLayoutInfo.rbkxk, nScaleBorderWidth,
@@ -413,15 +413,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     rbrjr();
                 }
 
-                legendBoxLayoutInfo.rbkws = 1;
+                legendBoxLayoutInfo.RowCount = 1;
                 // The width term is at least the longest legend title plus 8, at least rbkxq plus
                 // twice rbkwr, and at least the surface scale value rbkxf.
-                legendBoxLayoutInfo.rbkwt = Math.Max(legendBoxLayoutInfo.rbkwt, nMaxSeriesTitleLength + 8);
-                legendBoxLayoutInfo.rbkwt = Math.Max(legendBoxLayoutInfo.rbkwt, legendBoxLayoutInfo.rbkxq + legendBoxLayoutInfo.rbkwr * 2);
-                legendBoxLayoutInfo.rbkwt = Math.Max(legendBoxLayoutInfo.rbkwt, legendBoxLayoutInfo.rbkxf);
+                legendBoxLayoutInfo.ItemHeight = Math.Max(legendBoxLayoutInfo.ItemHeight, nMaxSeriesTitleLength + 8);
+                legendBoxLayoutInfo.ItemHeight = Math.Max(legendBoxLayoutInfo.ItemHeight, legendBoxLayoutInfo.rbkxq + legendBoxLayoutInfo.Padding * 2);
+                legendBoxLayoutInfo.ItemHeight = Math.Max(legendBoxLayoutInfo.ItemHeight, legendBoxLayoutInfo.rbkxf);
                 // This is the starting value for rbkwv. Both layout branches below overwrite it
                 // with the larger of the last measured title width and the header width.
-                legendBoxLayoutInfo.rbkwv = (int)legendBoxLayoutInfo.rbkxe;
+                legendBoxLayoutInfo.ColumnWidth = (int)legendBoxLayoutInfo.rbkxe;
 
                 float titleCalculator = legendBoxLayoutInfo.rbkxe;
 
@@ -537,42 +537,42 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                     // rbkwv is the width of one entry cell. It is the last measured title width,
                     // or the header width if that is larger.
-                    legendBoxLayoutInfo.rbkwv = Math.Max((int)titleCalculator, nHeaderWidth);
-                    legendBoxLayoutInfo.rbkwu = nEntryNo;
-                    legendBoxLayoutInfo.rbkws = 1;
+                    legendBoxLayoutInfo.ColumnWidth = Math.Max((int)titleCalculator, nHeaderWidth);
+                    legendBoxLayoutInfo.ColumnCount = nEntryNo;
+                    legendBoxLayoutInfo.RowCount = 1;
 
                     // Row-span wrapping applies only in HorizontalRowSpan layout, and only when
                     // the combined width of all entries (rbkwv * nEntryNo) exceeds chart.rbixd.
                     // Plain Horizontal layout keeps everything on a single row however wide it
                     // gets.
-                    if (legendBoxLayoutInfo.rbkwv * nEntryNo > chart.rbixd && legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                    if (legendBoxLayoutInfo.ColumnWidth * nEntryNo > chart.rbixd && legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
                     {
                         // The row count rounds the width ratio up. For example, 5 entries 100 wide
                         // in a 300 wide chart give ceil(500 / 300) = 2 rows.
-                        legendBoxLayoutInfo.rbkws = (int)Math.Ceiling(
-                                    (double)((float)legendBoxLayoutInfo.rbkwv * (float)nEntryNo / chart.rbixd));
+                        legendBoxLayoutInfo.RowCount = (int)Math.Ceiling(
+                                    (double)((float)legendBoxLayoutInfo.ColumnWidth * (float)nEntryNo / chart.rbixd));
 
                         // There can never be more rows than entries, so each row holds at least
                         // one entry.
-                        if (legendBoxLayoutInfo.rbkws > nEntryNo)
+                        if (legendBoxLayoutInfo.RowCount > nEntryNo)
                         {
-                            legendBoxLayoutInfo.rbkws = nEntryNo;
+                            legendBoxLayoutInfo.RowCount = nEntryNo;
                         }
 
                         // Entries per row is the floor of entries / rows. In the example that is
                         // floor(5 / 2) = 2, which leaves one entry uncovered.
-                        legendBoxLayoutInfo.rbkwu = (int)Math.Floor(
-                            (double)((float)nEntryNo / (float)legendBoxLayoutInfo.rbkws));
+                        legendBoxLayoutInfo.ColumnCount = (int)Math.Floor(
+                            (double)((float)nEntryNo / (float)legendBoxLayoutInfo.RowCount));
 
                         // Without this guard a zero entries-per-row value would make the loop
                         // below spin forever.
-                        if (0 < legendBoxLayoutInfo.rbkwu)
+                        if (0 < legendBoxLayoutInfo.ColumnCount)
                         {
                             // Rows are added until rows * entries-per-row covers every entry. In
                             // the example, 2 * 2 < 5 raises the row count to 3.
-                            while (legendBoxLayoutInfo.rbkwu * legendBoxLayoutInfo.rbkws < nEntryNo)
+                            while (legendBoxLayoutInfo.ColumnCount * legendBoxLayoutInfo.RowCount < nEntryNo)
                             {
-                                legendBoxLayoutInfo.rbkws++;
+                                legendBoxLayoutInfo.RowCount++;
                             }
                         }
                     }
@@ -617,9 +617,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         // Each entry takes at least the row height rbkwt. A taller measured entry
                         // adds its own height instead.
-                        if (nEntryHeight < legendBoxLayoutInfo.rbkwt)
+                        if (nEntryHeight < legendBoxLayoutInfo.ItemHeight)
                         {
-                            noOfEntriesInSeries += legendBoxLayoutInfo.rbkwt;
+                            noOfEntriesInSeries += legendBoxLayoutInfo.ItemHeight;
                         }
                         else
                         {
@@ -636,36 +636,36 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (m_listPointLineSeries3D != null && m_listPointLineSeries3D.Count > 0 && legendBoxLayoutInfo.rbkyo)
                         {
-                            nNoOfScaleEntries += legendBoxLayoutInfo.rbkwt;
+                            nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
                         }
                         if (m_listBarSeries3D != null && m_listBarSeries3D.Count > 0 && legendBoxLayoutInfo.rbkxz)
                         {
-                            nNoOfScaleEntries += legendBoxLayoutInfo.rbkwt;
+                            nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
                         }
                         // Unlike the point-line and bar lists, the waterfall and surface lists are
                         // dereferenced without a null check. Their property setters replace null
                         // with an empty list.
                         if (m_listWaterfallSeries3D.Count > 0 && legendBoxLayoutInfo.rbkyp)
                         {
-                            nNoOfScaleEntries += legendBoxLayoutInfo.rbkwt;
+                            nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
                         }
                         if (m_listSurfaceGridSeries3D.Count > 0 && legendBoxLayoutInfo.rbkyq)
                         {
-                            nNoOfScaleEntries += legendBoxLayoutInfo.rbkwt;
+                            nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
                         }
                         if (m_listSurfaceMeshSeries3D.Count > 0 && legendBoxLayoutInfo.rbkyr)
                         {
-                            nNoOfScaleEntries += legendBoxLayoutInfo.rbkwt;
+                            nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
                         }
                     }
 
                     int nWholeHeight = noOfEntriesInSeries + nNoOfScaleEntries;
 
-                    legendBoxLayoutInfo.rbkwv = Math.Max((int)titleCalculator, nHeaderWidth);
+                    legendBoxLayoutInfo.ColumnWidth = Math.Max((int)titleCalculator, nHeaderWidth);
 
                     // The initial row count is the stacked height divided by the row height,
                     // truncated to an integer.
-                    legendBoxLayoutInfo.rbkws = (int)((float)nWholeHeight / (float)legendBoxLayoutInfo.rbkwt);
+                    legendBoxLayoutInfo.RowCount = (int)((float)nWholeHeight / (float)legendBoxLayoutInfo.ItemHeight);
 
                     // Column spanning applies only in VerticalColumnSpan layout, and only when the
                     // stacked height exceeds chart.rbixc. Plain Vertical layout keeps a single
@@ -674,22 +674,22 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         // The column count rounds the height ratio up. For example, a stacked
                         // height of 500 in a 300 high chart gives ceil(500 / 300) = 2 columns.
-                        legendBoxLayoutInfo.rbkwu = (int)Math.Ceiling((double)((float)nWholeHeight / (float)chart.rbixc));
+                        legendBoxLayoutInfo.ColumnCount = (int)Math.Ceiling((double)((float)nWholeHeight / (float)chart.rbixc));
 
                         // Rows per column is the height split across columns and then divided by
                         // the row height rbkwt. Both casts truncate, so the result can come out as
                         // 0.
-                        legendBoxLayoutInfo.rbkws = (int)((float)nWholeHeight / (float)legendBoxLayoutInfo.rbkwu / legendBoxLayoutInfo.rbkwt);
+                        legendBoxLayoutInfo.RowCount = (int)((float)nWholeHeight / (float)legendBoxLayoutInfo.ColumnCount / legendBoxLayoutInfo.ItemHeight);
 
                         // A zero row count would make the loop below spin forever, so the column
                         // adjustment is skipped in that case.
-                        if (0 < legendBoxLayoutInfo.rbkws)
+                        if (0 < legendBoxLayoutInfo.RowCount)
                         {
                             // The integer division nWholeHeight / rbkwt is the total entry count.
                             // Columns are added until columns * rows covers that count.
-                            while (legendBoxLayoutInfo.rbkwu * legendBoxLayoutInfo.rbkws < nWholeHeight / legendBoxLayoutInfo.rbkwt)
+                            while (legendBoxLayoutInfo.ColumnCount * legendBoxLayoutInfo.RowCount < nWholeHeight / legendBoxLayoutInfo.ItemHeight)
                             {
-                                legendBoxLayoutInfo.rbkwu++;
+                                legendBoxLayoutInfo.ColumnCount++;
                             }
                         }
                     }
@@ -701,15 +701,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             taweo.rblmb(
                 m_Parent as LightningChart,
                 legendBox,
-                legendBoxLayoutInfo.rbkwu,
-                legendBoxLayoutInfo.rbkwv,
-                legendBoxLayoutInfo.rbkws,
-                legendBoxLayoutInfo.rbkwt,
+                legendBoxLayoutInfo.ColumnCount,
+                legendBoxLayoutInfo.ColumnWidth,
+                legendBoxLayoutInfo.RowCount,
+                legendBoxLayoutInfo.ItemHeight,
                 out legendBoxLayoutInfo.rbklp,
                 out legendBoxLayoutInfo.rbkwo,
-                out legendBoxLayoutInfo.rbkwp,
-                out legendBoxLayoutInfo.rbkwq,
-                legendBoxLayoutInfo.rbkwr);
+                out legendBoxLayoutInfo.Width,
+                out legendBoxLayoutInfo.Height,
+                legendBoxLayoutInfo.Padding);
 
             return legendBoxLayoutInfo;
         }

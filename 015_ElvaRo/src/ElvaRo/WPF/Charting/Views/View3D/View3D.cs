@@ -726,9 +726,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             if( m_wallLeft != null ) {
                 m_wallLeft.m_wallType = WallType.Left;
-                m_wallLeft.rbmzd.X = -1;
-                m_wallLeft.rbmzd.Y = 0;
-                m_wallLeft.rbmzd.Z = 0;
+                m_wallLeft.m_vWallNormal.X = -1;
+                m_wallLeft.m_vWallNormal.Y = 0;
+                m_wallLeft.m_vWallNormal.Z = 0;
                 m_wallLeft.SetNewParent(this);
             }
 
@@ -741,9 +741,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             if( m_wallRight != null ) {
                 m_wallRight.m_wallType = WallType.Right;
-                m_wallRight.rbmzd.X = 1;
-                m_wallRight.rbmzd.Y = 0;
-                m_wallRight.rbmzd.Z = 0;
+                m_wallRight.m_vWallNormal.X = 1;
+                m_wallRight.m_vWallNormal.Y = 0;
+                m_wallRight.m_vWallNormal.Z = 0;
                 m_wallRight.SetNewParent(this);
             }
 
@@ -756,9 +756,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             if( m_wallBack != null ) {
                 m_wallBack.m_wallType = WallType.Back;
-                m_wallBack.rbmzd.X = 0;
-                m_wallBack.rbmzd.Y = 0;
-                m_wallBack.rbmzd.Z = 1;
+                m_wallBack.m_vWallNormal.X = 0;
+                m_wallBack.m_vWallNormal.Y = 0;
+                m_wallBack.m_vWallNormal.Z = 1;
                 m_wallBack.SetNewParent(this);
             }
 
@@ -771,9 +771,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             if( m_wallFront != null ) {
                 m_wallFront.m_wallType = WallType.Front;
-                m_wallFront.rbmzd.X = 0;
-                m_wallFront.rbmzd.Y = 0;
-                m_wallFront.rbmzd.Z = -1;
+                m_wallFront.m_vWallNormal.X = 0;
+                m_wallFront.m_vWallNormal.Y = 0;
+                m_wallFront.m_vWallNormal.Z = -1;
                 m_wallFront.SetNewParent(this);
             }
 
@@ -786,9 +786,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             if( m_wallTop != null ) {
                 m_wallTop.m_wallType = WallType.Top;
-                m_wallTop.rbmzd.X = 0;
-                m_wallTop.rbmzd.Y = 1;
-                m_wallTop.rbmzd.Z = 0;
+                m_wallTop.m_vWallNormal.X = 0;
+                m_wallTop.m_vWallNormal.Y = 1;
+                m_wallTop.m_vWallNormal.Z = 0;
                 m_wallTop.SetNewParent(this);
             }
             rbmym = true;
@@ -800,9 +800,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             if( m_wallBottom != null ) {
                 m_wallBottom.m_wallType = WallType.Bottom;
-                m_wallBottom.rbmzd.X = 0;
-                m_wallBottom.rbmzd.Y = -1;
-                m_wallBottom.rbmzd.Z = 0;
+                m_wallBottom.m_vWallNormal.X = 0;
+                m_wallBottom.m_vWallNormal.Y = -1;
+                m_wallBottom.m_vWallNormal.Z = 0;
                 m_wallBottom.SetNewParent(this);
             }
             rbmym = true;

@@ -1910,7 +1910,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
         }
 
-        internal virtual bool HandleDeviceMoveAction(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, UserInteractiveObject interactiveObject, DeviceMoveContext context)
+        internal virtual bool HandleDeviceMoveAction(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, UserInteractiveObject interactiveObject, global::ElvaRo.Common.InternalEnums.PositionOverStatus context)
         {
             bool bHandled = false;
             if (interactiveObject is Axis3DBase)

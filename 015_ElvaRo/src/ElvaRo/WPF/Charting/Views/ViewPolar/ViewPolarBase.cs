@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
                     if (((mousedObj as Sector)).m_bIsBehind != front)
                     {
-                        mousedObj.rbrjg(eventArguments, eventType, InteractionDefaults.rbhvq, false, bIsOutsideGraphArea, false);
+                        mousedObj.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
 
                         // The first sector not reported Outside becomes rbgkq and stops the
                         // search.

@@ -113,14 +113,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             #region AnnotationsXY
 
-            iAnnotationCount = rbemg.rbjel.Count;
+            iAnnotationCount = rbemg.m_listDrawedAnnotations.Count;
             // Annotations are skipped entirely while the interaction state equals the value this
             // method stores when it starts a zoom. That keeps them from taking presses during one.
             if (rblnu != fifsw.rblnw && iAnnotationCount > 0)
             {
                 for (int i = iAnnotationCount - 1; i >= 0; i--)
                 {
-                    AnnotationXY annotationXYTemp = rbemg.rbjel[i];
+                    AnnotationXY annotationXYTemp = rbemg.m_listDrawedAnnotations[i];
                     // Only annotations drawn in front of everything are tried here. Those that
                     // render behind the series or behind the axes are tried later, in the order
                     // they are drawn.
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Those with both flags are left for the last annotation pass below.
             if (rblnu != fifsw.rblnw && iAnnotationCount > 0)
             {
-                for (int i = iAnnotationCount - 1; i >= 0; i--) if (rbemg.rbjel[i].m_bVisible && (rbemg.rbjel[i].m_bBehind ^ rbemg.rbjel[i].m_bRenderBehindAxes) && HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverActiveArea, rbemg.rbjel[i])) return true;
+                for (int i = iAnnotationCount - 1; i >= 0; i--) if (rbemg.m_listDrawedAnnotations[i].m_bVisible && (rbemg.m_listDrawedAnnotations[i].m_bBehind ^ rbemg.m_listDrawedAnnotations[i].m_bRenderBehindAxes) && HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverActiveArea, rbemg.m_listDrawedAnnotations[i])) return true;
             }
 
             #endregion
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 // This pass handles annotations that have both behind flags set. They are the
                 // lowest priority of all interactive objects.
-                for (int i = iAnnotationCount - 1; i >= 0; i--) if (rbemg.rbjel[i].m_bVisible && rbemg.rbjel[i].m_bBehind && rbemg.rbjel[i].m_bRenderBehindAxes) if (HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverActiveArea, rbemg.rbjel[i])) return true;
+                for (int i = iAnnotationCount - 1; i >= 0; i--) if (rbemg.m_listDrawedAnnotations[i].m_bVisible && rbemg.m_listDrawedAnnotations[i].m_bBehind && rbemg.m_listDrawedAnnotations[i].m_bRenderBehindAxes) if (HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverActiveArea, rbemg.m_listDrawedAnnotations[i])) return true;
             }
 
             #endregion

@@ -1,0 +1,15 @@
+namespace ElvaRo.WPF.BindableCharting.Views.View3D
+{
+	/// <summary>
+	/// One picked object under the pointer in a 3D view: the object, its distance along the pick ray
+	/// and the button state of the event. View3D and ViewPie3D sort these nearest first.
+	/// </summary>
+	internal struct UserInteractiveObjectHitInfo3D
+	{
+		internal object UserInteractiveObject;
+
+		internal float HitDistance;
+
+		internal ButtonState ButtonStates;
+	}
+}

@@ -1,0 +1,48 @@
+// FontUsage: copied from 015_ElvaRo/src/ElvaRo/WPF/Charting/Titles/FontUsage.cs (the WPF flavour's copy, joined there from 016_ElvaRo), adapted to ElvaRo.WPF.ChartingMVVM; 017/018's titles and TitleBase use it.
+using System.ComponentModel;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// Where a default font is used. DefaultFonts.Create gives the font for each value.
+	/// </summary>
+	[Description("Where a default font is used.")]
+	internal enum FontUsage
+	{
+		Default,
+		AnnotationBase,
+		AnnotationMapPowered,
+		AxisBaseLabels,
+		AxisPolarBaseLabels,
+		AxisSmithBaseLabels,
+		AxisXTitle,
+		AxisYTitle,
+		AxisYUnits,
+		Axis3DTitle,
+		Axis3DUnits,
+		BandTitle,
+		BarSeries3DLabels,
+		BarSeries3DTitle,
+		ChartHint,
+		ChartTitle,
+		ContourLineTextStyle,
+		DataCursorLabel,
+		DataCursorResultTableRow,
+		DataCursorResultTableTitle,
+		EvaluationNag,
+		HighLowSeriesBaseTitle,
+		HighLowSeriesTitle,
+		ImageLayerTitle,
+		LegendBox3DCategory,
+		LegendBoxItemTitle,
+		LegendBoxPolarCategory,
+		LegendBoxXYCategory,
+		PieSliceTitle,
+		PolarSectorTitle,
+		PolygonSeriesTitle,
+		RenderingDebugInfo,
+		SeriesBaseRoundTitle,
+		SeriesTitle,
+		SubscriptionEndedNag
+	}
+}
