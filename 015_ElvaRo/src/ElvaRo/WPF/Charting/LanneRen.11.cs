@@ -67,14 +67,14 @@ namespace ElvaRo.WPF.Charting
 					ElvaRo.RenderingDefinitions.ColorRD vAppColor;
 					if (series.m_mouseHighlight == Highlight.Blink)
 					{
-						series.rbivr = true;
+						series.m_bIsDrawnHighlighted = true;
 						// Counted once for each blinking series drawn.
 						rbixa++;
 						vAppColor = rbiwi;
 					}
 					else
 					{
-						series.rbivr = true;
+						series.m_bIsDrawnHighlighted = true;
 						vAppColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 					}
 					// The highlight color is mixed into this material property with an amount of
@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					series.rbivr = false;
+					series.m_bIsDrawnHighlighted = false;
 				}
 				m_rd.SetMaterial(m_view3D.rbmxs);
 				if (shadersEnabled)

@@ -58,16 +58,16 @@ namespace ElvaRo.WPF.Charting {
 
                     if (series.IsHighlighted()) {
                         if (series.m_mouseHighlight == Highlight.Blink) {
-                            series.rbivr = true;
+                            series.m_bIsDrawnHighlighted = true;
                             rbixa++;
                             highlightColor = rbiwi;
                         }
                         else if (series.m_mouseHighlight == Highlight.Simple) {
-                            series.rbivr = true;
+                            series.m_bIsDrawnHighlighted = true;
                             highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                         }
                         else {
-                            series.rbivr = false;
+                            series.m_bIsDrawnHighlighted = false;
                             highlightColor = material.rbihq;
                         }
                         // The highlight color is mixed in with factor 50. Mesh models use 25.
@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting {
                         }
                     }
                     else {
-                        series.rbivr = false;
+                        series.m_bIsDrawnHighlighted = false;
                         // Not highlighted: rbihq becomes transparent black. rbjrn sends the same
                         // transparent black to the shader for non-highlighted series.
                         material.rbihq = RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0);
@@ -442,19 +442,19 @@ namespace ElvaRo.WPF.Charting {
                     if (bar.rbkzw.IsHighlighted()) {
                         RenderingDefinitions.ColorRD highlightColor;
                         if (bar.rbkzw.m_mouseHighlight == Highlight.Blink) {
-                            series.rbivr = true;
+                            series.m_bIsDrawnHighlighted = true;
                             this.rbixa++;
                             highlightColor = this.rbiwi;
                         }
                         else {
-                            series.rbivr = true;
+                            series.m_bIsDrawnHighlighted = true;
                             highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                         }
 
                         material.rbihq = material.rbihq.rbhbi(highlightColor, 50);
                     }
                     else {
-                        series.rbivr = false;
+                        series.m_bIsDrawnHighlighted = false;
                     }
                     m_rd.SetMaterial(material);
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);

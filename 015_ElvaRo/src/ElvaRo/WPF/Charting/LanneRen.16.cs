@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.Charting
                         else
                         {
                           // Without clip areas, the cached clip geometry on the series is cleared.
-                          a_Series.rbnxj = null;
+                          a_Series.m_aClipAreasInternal = null;
                         }
                         #endregion CalculateClipAreaGeometry
 
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.Charting
                       }
                       else
                       {
-                        aa_Series.rbnxj = null;
+                        aa_Series.m_aClipAreasInternal = null;
                         // A null is added so that the geometry list stays aligned with the other
                         // batch lists.
                         pg_Geos.Add(null);
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.Charting
                           // Blink highlight flags the series and raises a shared counter, then
                           // draws with the control's blink colour in place of the series highlight
                           // colour.
-                          aa_Series.rbivr = true;
+                          aa_Series.m_bIsDrawnHighlighted = true;
                           rbixa++;
                           colorToUse = this.rbiwn;
                         }

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting {
             }
             // The highlight state is captured before drawing so that the draw pass and later mouse
             // handling see the same value.
-            series.rbivr = series.IsHighlighted();
+            series.m_bIsDrawnHighlighted = series.IsHighlighted();
             global::ElvaRo.RenderingEngine.DrawData upGeometry, downGeometry, bodyGeometry;
             ElvaRo.RenderingDefinitions.StockSeriesPointCoordinates[] coordinates;
             // A full rebuild also clears the viewport's rebuild flag and records the end value the
@@ -280,16 +280,16 @@ namespace ElvaRo.WPF.Charting {
                     // caller knows an animation is running.
                     if (series.IsHighlighted()) {
                         if (series.m_mouseHighlight == Highlight.Blink) {
-                            series.rbivr = true;
+                            series.m_bIsDrawnHighlighted = true;
                             rbixa++;
                             fill.m_color = fill.m_color.CalculateGradient(rbiwi, 50);
                             fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(rbiwi, 50);
                         } else {
-                            series.rbivr = true;
+                            series.m_bIsDrawnHighlighted = true;
                             fill.m_color = fill.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
                             fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
                         }
-                    } else series.rbivr = false;
+                    } else series.m_bIsDrawnHighlighted = false;
                     FillShape(bodyRect, origin, fill, true, graphArea, 0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
                     fill.m_color = oldColor;
                     fill.m_colorGradient = oldGradientColor;
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting {
                         if ((line.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.Zero) || (!line.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.First)) {
                             ElvaRo.WPF.Charting.Axes.AxisY yAxis = line.m_axisY;
                             yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-                            line.rbnxy(ref skip);
+                            line.RaiseBeforeSeriesRenderingEvent(ref skip);
                             if (!skip) {
                                 // The cached line geometry is discarded whenever the highlight
                                 // state or highlight mode differs from before, so it is rebuilt
@@ -387,12 +387,12 @@ namespace ElvaRo.WPF.Charting {
                                         // A highlighted line is drawn 2 px wider with a 50% blend
                                         // toward the highlight colour.
                                         if (line.m_mouseHighlight == Highlight.Blink) {
-                                            line.rbivr = true;
+                                            line.m_bIsDrawnHighlighted = true;
                                             highlightColor = rbiwi;
                                             rbixa++;
                                             extraWidth = 2;
                                         } else {
-                                            line.rbivr = true;
+                                            line.m_bIsDrawnHighlighted = true;
                                             highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                                             extraWidth = 2;
                                         }
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting {
                                             new PointFloat(rbixd - rbjez, y)
                                         }, false, (float)(line.m_lineStyle.m_dWidth + extraWidth), line.m_lineStyle.m_enumPattern.ToRDLinePattern(), line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).ToArgb(), line.m_lineStyle.m_dashStyle, true, false);
                                     } else {
-                                        line.rbivr = false;
+                                        line.m_bIsDrawnHighlighted = false;
                                         line.rbnfn = m_rd.MakeLineDrawData(new PointFloat[] {
                                             new PointFloat(rbjex, y),
                                             new PointFloat(rbixd - rbjez, y)
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Charting {
                                     global::ElvaRo.RenderingEngine.DrawData clipGeometry = rbjue(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
                                     m_rd.ClearDataFromStencil(clipGeometry);
                                     global::ElvaRo.RenderingEngine.DrawData.Dispose(clipGeometry);
-                                } else line.rbnxj = null;
+                                } else line.m_aClipAreasInternal = null;
                                 m_rd.DrawWithDrawData(line.rbnfn);
                                 if (line.m_aClipAreas != null) m_rd.DisableStencil();
                                 // The geometry is dropped after drawing while scrolling, because
@@ -532,7 +532,7 @@ namespace ElvaRo.WPF.Charting {
                                     }
                                 }
                                 ElvaRo.WPF.Charting.Axes.AxisY yAxis = band.m_axisY;
-                                band.rbnxy(ref skip);
+                                band.RaiseBeforeSeriesRenderingEvent(ref skip);
                                 if (!skip) {
                                     ElvaRo.RenderingDefinitions.RectangleRD area;
                                     if (band.m_enumBinding == AxisBinding.XAxis) area = clipArea;
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.Charting {
                                     ElvaRo.RenderingDefinitions.ColorRD oldGradientColor = band.m_fill.m_colorGradient;
                                     ElvaRo.RenderingDefinitions.ColorRD oldBitmapTint = band.m_fill.m_bitmapFill.rbijz;
                                     if (band.IsHighlighted()) {
-                                        band.rbivr = true;
+                                        band.m_bIsDrawnHighlighted = true;
                                         if (band.m_mouseHighlight == Highlight.Blink) {
                                             // Bands blend 40% toward the highlight colour, which
                                             // is lighter than the 50% used for candles and lines.
@@ -568,13 +568,13 @@ namespace ElvaRo.WPF.Charting {
                                             band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 40);
                                             band.m_fill.m_bitmapFill.rbijz = band.m_fill.m_bitmapFill.rbijz.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 40);
                                         }
-                                    } else band.rbivr = false;
+                                    } else band.m_bIsDrawnHighlighted = false;
                                     // Without band clipping, the clip on the offscreen target is
                                     // reset to empty before drawing.
                                     if (!clipBands) m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
                                     if (band.m_enumBinding == AxisBinding.YAxis) rbjyh(band, clipBands, xAxis, layer, minimum, maximum, viewportIndex, clipArea, scale, useClipTarget, yAxis, clipRect);
                                     else rbjyi(band, clipBands, xAxis, layer, minimum, maximum, viewportIndex, clipArea, scale, useClipTarget, clipRect);
-                                    if (band.rbivr) {
+                                    if (band.m_bIsDrawnHighlighted) {
                                         band.m_fill.m_color = oldColor;
                                         band.m_fill.m_colorGradient = oldGradientColor;
                                         band.m_fill.m_bitmapFill.rbijz = oldBitmapTint;

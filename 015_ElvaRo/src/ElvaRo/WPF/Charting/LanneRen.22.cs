@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting
 							// rbnxy can set bReversed through the ref argument. The flag is
 							// declared once per vertical axis and is not reset between series, so
 							// after it turns true no later series of this axis is added.
-							barSeries.rbnxy(ref bReversed);
+							barSeries.RaiseBeforeSeriesRenderingEvent(ref bReversed);
 							if (!bReversed)
 							{
 								// Add series to list of coresponding bar series.
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.Charting
 									barSeries.UpdateVisibleBars(rectGraphBounds);
 									// Clear previous render parameters.
 									barSeries.m_BarSeriesDrawData.m_rectangles.Clear();
-									barSeries.m_BarSeriesDrawData.rbkzz.Clear();
+									barSeries.m_BarSeriesDrawData.m_dataIndexs.Clear();
 								}
 								// Calculate maximal samples in bar series.
 								Int32 barSeriesSamples = barSeries.m_aValues.Length;
@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.Charting
 						}
 						else
 						{
-							barSeriesForLabels.rbnxj = null;
+							barSeriesForLabels.m_aClipAreasInternal = null;
 						}
 						if (barSeriesForLabels.m_bLimitYToStackSegment)
 						{

@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.Charting
                     // instead.
                     if (!(pointLineSeriesBase.m_iAssignXAxisIndex < 0 || pointLineSeriesBase.m_iAssignYAxisIndex < 0))
                     {
-                        if (!pointLineSeriesBase.rbnuf)
+                        if (!pointLineSeriesBase.m_bCancelRendering)
                         {
                             // When rbnxq reports the series is not ready for this view, rbrjb is
                             // called first. Validation then follows.
@@ -567,7 +567,7 @@ namespace ElvaRo.WPF.Charting
 
                                             pointLineSeriesBase.rbneh = -1;
                                             pointLineSeriesBase.rbnuo = minimum;
-                                            pointLineSeriesBase.rbnvk();
+                                            pointLineSeriesBase.IsDataBreakingEnabled();
                                             int m_iSplitPointsTemp = 0;
                                             if (renderPass == 0)
                                             {
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.Charting
 
                                             List<int[]> m_pointFiguresList = null;
 
-                                            List<PointFloat[]> pointsData = pointLineSeriesBase.rbrlv(minimum, maximum,
+                                            List<PointFloat[]> pointsData = pointLineSeriesBase.GetLineCoordinates(minimum, maximum,
                                                 this.rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 
                                                 renderPass, xOffset, 
                                                 m_iSplitPointsTemp, 0, false,

@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (highLowSeriesBase.m_bVisible || drawHidden)
                 {
-                    if ((highLowSeriesBase.m_axisY != null) && (highLowSeriesBase.rbnuf == false))
+                    if ((highLowSeriesBase.m_axisY != null) && (highLowSeriesBase.m_bCancelRendering == false))
                     {
                         if (!highLowSeriesBase.AssignHighlightingToProperAxis(this.m_viewXY))
                         {

@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 if (barSeries.m_axisY == axisY)
                                 {
-                                    barSeries.rbnxy(ref noValues);
+                                    barSeries.RaiseBeforeSeriesRenderingEvent(ref noValues);
                                     if (!noValues)
                                     {
                                         seriesList.Add(barSeries);
@@ -299,27 +299,27 @@ namespace ElvaRo.WPF.Charting
                             // 50.
                             seriesBar.m_colorBorderRD.CalculateGradient(ColorRD.Black, 50.0);
                         }
-                        seriesBar.rbivr = highlighted;
+                        seriesBar.m_bIsDrawnHighlighted = highlighted;
                         {
                             // The per-rectangle fill list grows to match the rectangle count. Each
                             // new entry is made from the series fill through Fill.rbikj.
-                            while (seriesBar.m_BarSeriesDrawData.rbkzy.Count < rectCount)
+                            while (seriesBar.m_BarSeriesDrawData.m_fills.Count < rectCount)
                             {
-                                seriesBar.m_BarSeriesDrawData.rbkzy.Add(Fill.HandleFill(seriesBar.m_fill, true));
+                                seriesBar.m_BarSeriesDrawData.m_fills.Add(Fill.HandleFill(seriesBar.m_fill, true));
                             }
                         }
                         {
-                            if (seriesBar.m_BarSeriesDrawData.rbkzy.Count > seriesBar.m_BarSeriesDrawData.m_rectangles.Count)
+                            if (seriesBar.m_BarSeriesDrawData.m_fills.Count > seriesBar.m_BarSeriesDrawData.m_rectangles.Count)
                             {
-                                for (int fillIndex = seriesBar.m_BarSeriesDrawData.m_rectangles.Count; fillIndex < seriesBar.m_BarSeriesDrawData.rbkzy.Count; fillIndex++)
+                                for (int fillIndex = seriesBar.m_BarSeriesDrawData.m_rectangles.Count; fillIndex < seriesBar.m_BarSeriesDrawData.m_fills.Count; fillIndex++)
                                 {
-                                    seriesBar.rbncm(seriesBar.m_BarSeriesDrawData.m_rectangles.Count,
-                                        seriesBar.m_BarSeriesDrawData.rbkzy.Count - seriesBar.m_BarSeriesDrawData.m_rectangles.Count);
+                                    seriesBar.RemoveRectangles(seriesBar.m_BarSeriesDrawData.m_rectangles.Count,
+                                        seriesBar.m_BarSeriesDrawData.m_fills.Count - seriesBar.m_BarSeriesDrawData.m_rectangles.Count);
                                 }
                             }
                             // fillCount is read after the list is resized, so the highlight and
                             // restore loops walk exactly the current fills.
-                            int fillCount = seriesBar.m_BarSeriesDrawData.rbkzy.Count;
+                            int fillCount = seriesBar.m_BarSeriesDrawData.m_fills.Count;
                             // The series fill's colours, texture colour, gradient direction and
                             // gradient type are captured here, before any highlight changes. The
                             // restore step further down puts the colours back from these values.
@@ -340,40 +340,40 @@ namespace ElvaRo.WPF.Charting
                                         // In blink mode each fill's colour, second colour and
                                         // texture colour is blended 50 with rbiwi. Simple mode
                                         // blends them with DefaultColors.SimpleHighlightGradient instead.
-                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_color =
+                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_color =
                                             fillColorOriginal.CalculateGradient(rbiwi, 50.0);
-                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].rbive =
+                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].rbive =
                                             gradientColor2_original.CalculateGradient(rbiwi, 50.0);
-                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_bitmapFill.rbijz =
+                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_bitmapFill.rbijz =
                                             textureColor.CalculateGradient(rbiwi, 50.0);
-                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
+                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
                                     }
                                 }
                                 else if (seriesBar.m_mouseHighlight == Highlight.Simple)
                                 {
                                     for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                     {
-                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_color =
+                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_color =
                                             fillColorOriginal.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].rbive =
+                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].rbive =
                                             gradientColor2_original.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_bitmapFill.rbijz =
+                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_bitmapFill.rbijz =
                                             textureColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                        seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
+                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
                                     }
                                 }
                             }
                             {
                                 // Each fill's gradient direction is backed up here, before some of
                                 // them are overridden for this draw only.
-                                int directionCount = seriesBar.m_BarSeriesDrawData.rbkzy.Count;
+                                int directionCount = seriesBar.m_BarSeriesDrawData.m_fills.Count;
                                 List<double> listAngleBackups = null;
                                 if (0 < directionCount)
                                 {
                                     listAngleBackups = new List<double>(directionCount);
                                     for (int angleIndex = 0; angleIndex < directionCount; angleIndex++)
                                     {
-                                        listAngleBackups.Add(seriesBar.m_BarSeriesDrawData.rbkzy[angleIndex].m_dGradientDirection);
+                                        listAngleBackups.Add(seriesBar.m_BarSeriesDrawData.m_fills[angleIndex].m_dGradientDirection);
                                     }
                                     for (int angleIndex = 0; angleIndex < directionCount; angleIndex++)
                                     {
@@ -381,9 +381,9 @@ namespace ElvaRo.WPF.Charting
                                         // direction is mirrored from the series fill's original
                                         // direction. For example, 90 becomes 270 and 450 becomes
                                         // 270. Because C# % keeps the sign, -90 becomes 450.
-                                        if (seriesBar.m_BarSeriesDrawData.rbkzx[angleIndex] < 0)
+                                        if (seriesBar.m_BarSeriesDrawData.m_values[angleIndex] < 0)
                                         {
-                                            seriesBar.m_BarSeriesDrawData.rbkzy[angleIndex].m_dGradientDirection =
+                                            seriesBar.m_BarSeriesDrawData.m_fills[angleIndex].m_dGradientDirection =
                                                 360 - (gradientDirectionOriginal % 360);
                                         }
                                     }
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting
                                 // Bars are drawn with a border taken from rbkqy, so a highlighted
                                 // series shows the darkened border set above.
                                 DrawBarRectangles(seriesBar.m_BarSeriesDrawData.m_rectangles,
-                                    seriesBar.m_BarSeriesDrawData.rbkzy, 0,
+                                    seriesBar.m_BarSeriesDrawData.m_fills, 0,
                                     (float)seriesBar.m_dBorderWidth,
                                     seriesBar.m_colorBorderRD, false);
                                 if (hasClipAreas)
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     for (int angleIndex = 0; angleIndex < directionCount; angleIndex++)
                                     {
-                                        seriesBar.m_BarSeriesDrawData.rbkzy[angleIndex].m_dGradientDirection = listAngleBackups[angleIndex];
+                                        seriesBar.m_BarSeriesDrawData.m_fills[angleIndex].m_dGradientDirection = listAngleBackups[angleIndex];
                                     }
                                 }
                             }
@@ -478,9 +478,9 @@ namespace ElvaRo.WPF.Charting
                                 seriesBar.m_fill.m_colorGradient = gradientColor2_original;
                                 for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                 {
-                                    seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_color = fillColorOriginal;
-                                    seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].rbive = gradientColor2_original;
-                                    seriesBar.m_BarSeriesDrawData.rbkzy[fillIndex].m_bitmapFill.rbijz = textureColor;
+                                    seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_color = fillColorOriginal;
+                                    seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].rbive = gradientColor2_original;
+                                    seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_bitmapFill.rbijz = textureColor;
                                 }
                             }
                         }
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.Charting
                         RectangleRD rectBar = seriesBar.m_BarSeriesDrawData.m_rectangles[rectIndex];
                         // rbkzz maps a rectangle to its value index. A negative entry falls back
                         // to the rectangle's own index.
-                        int valueIndex = seriesBar.m_BarSeriesDrawData.rbkzz[rectIndex];
+                        int valueIndex = seriesBar.m_BarSeriesDrawData.m_dataIndexs[rectIndex];
                         if (valueIndex < 0)
                         {
                             valueIndex = rectIndex;

@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting
 
 						RectangleRD rect = new RectangleRD(left, barY, width, barThickness);
 						AdjustBarRectangle(ref rect);
-						series.RenderData.m_rectangles.Add(rect);
+						series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 
 						if (axisY.m_bReversed)
 						{
@@ -169,8 +169,8 @@ namespace ElvaRo.WPF.Charting
 						}
 						// Values and Indices are appended in the same order as the rectangles, so
 						// the three lists stay parallel per series.
-						series.RenderData.Values.Add(value);
-						series.RenderData.Indices.Add(group.SeriesIndices[i]);
+						series.m_BarSeriesDrawData.m_values.Add(value);
+						series.m_BarSeriesDrawData.m_dataIndexs.Add(group.SeriesIndices[i]);
 					}
 				}
 				else if (options.m_enumStacking == BarsStacking.Stack)
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.Charting
 								positiveWidth = (int)positiveWidth;
 								RectangleRD rect = new RectangleRD(positiveCoord, barY, positiveWidth, barThickness);
 								AdjustBarRectangle(ref rect);
-								series.RenderData.m_rectangles.Add(rect);
+								series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 								positiveCoord += positiveWidth;
 							}
 							else
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.Charting
 								positiveCoord -= positiveWidth;
 								RectangleRD rect = new RectangleRD(positiveCoord, barY, positiveWidth, barThickness);
 								AdjustBarRectangle(ref rect);
-								series.RenderData.m_rectangles.Add(rect);
+								series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 							}
 						}
 						else
@@ -296,13 +296,13 @@ namespace ElvaRo.WPF.Charting
 								negativeCoord -= negativeWidth;
 								// A series without render data ends layout for all remaining
 								// groups, not just this series.
-								if (series.RenderData == null)
+								if (series.m_BarSeriesDrawData == null)
 								{
 									return;
 								}
 								RectangleRD rect = new RectangleRD(negativeCoord, barY, negativeWidth, barThickness);
 								AdjustBarRectangle(ref rect);
-								series.RenderData.m_rectangles.Add(rect);
+								series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 							}
 							else
 							{
@@ -330,12 +330,12 @@ namespace ElvaRo.WPF.Charting
 								negativeCoord = (int)negativeCoord;
 								RectangleRD rect = new RectangleRD(negativeCoord, barY, negativeWidth, barThickness);
 								AdjustBarRectangle(ref rect);
-								series.RenderData.m_rectangles.Add(rect);
+								series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 								negativeCoord += negativeWidth;
 							}
 						}
-						series.RenderData.Indices.Add(group.SeriesIndices[i]);
-						series.RenderData.Values.Add(value);
+						series.m_BarSeriesDrawData.m_dataIndexs.Add(group.SeriesIndices[i]);
+						series.m_BarSeriesDrawData.m_values.Add(value);
 					}
 				}
 				else if (options.m_enumStacking == BarsStacking.StackStretchToSum)
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.Charting
 							}
 							RectangleRD rect = new RectangleRD(coord, barY, width, barThickness);
 							AdjustBarRectangle(ref rect);
-							series.RenderData.m_rectangles.Add(rect);
+							series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 							coord += width;
 						}
 						else
@@ -426,12 +426,12 @@ namespace ElvaRo.WPF.Charting
 							}
 							RectangleRD rect = new RectangleRD(coord, barY, width, barThickness);
 							AdjustBarRectangle(ref rect);
-							series.RenderData.m_rectangles.Add(rect);
+							series.m_BarSeriesDrawData.m_rectangles.Add(rect);
 						}
 						// Stored values here are the absolute offsets from base level, not the
 						// scaled sums.
-						series.RenderData.Values.Add(value);
-						series.RenderData.Indices.Add(group.SeriesIndices[i]);
+						series.m_BarSeriesDrawData.m_values.Add(value);
+						series.m_BarSeriesDrawData.m_dataIndexs.Add(group.SeriesIndices[i]);
 					}
 				}
 			}

@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.Charting
                     highlightColor = series.rbnjt;
                 }
             }
-            series.rbivr = highlighted;
+            series.m_bIsDrawnHighlighted = highlighted;
             // Top and height are taken from whichever limit coordinate is smaller, so the band is
             // the same whatever their order.
             float limitTop = high < low ? high : low;

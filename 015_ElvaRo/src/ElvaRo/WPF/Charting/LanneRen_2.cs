@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.Charting
                     continue;
                 }
                 bool isEmpty = false;
-                series.rbnxy(ref isEmpty);
+                series.RaiseBeforeSeriesRenderingEvent(ref isEmpty);
                 // A series is drawn only in the call for its own X axis and only when it has data.
                 if (series.m_axisX != axisX || isEmpty == true)
                 {
@@ -275,14 +275,14 @@ namespace ElvaRo.WPF.Charting
         private global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi rbkbj(ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, double minX, double maxX, float segmentTop, float segmentHeight)
         {
             // rbnxu is called before rbnxj is read.
-            series.rbnxu();
+            series.UpdateInternalClipAreaList();
             // A null is returned when there is nothing to clip or the axes are not resolved. The
             // caller passes it on as the clip shape.
-            if (series.rbnxj == null || series.m_axisX == null || series.m_axisY == null)
+            if (series.m_aClipAreasInternal == null || series.m_axisX == null || series.m_axisY == null)
             {
                 return null;
             }
-            ClipArea[] clipAreas = series.rbnxj.ToArray();
+            ClipArea[] clipAreas = series.m_aClipAreasInternal.ToArray();
             if (clipAreas == null || series.m_axisX == null || series.m_axisY == null)
             {
                 return null;

@@ -54,12 +54,12 @@ namespace ElvaRo.WPF.Charting
                             // The counter goes up once per blinking highlighted series per frame,
                             // not once per frame.
                             ++this.rbixa;
-                            smithLineSeries.rbivr = true;
+                            smithLineSeries.m_bIsDrawnHighlighted = true;
                             blendColor = this.rbiwi;
                         }
                         else
                         {
-                            smithLineSeries.rbivr = true;
+                            smithLineSeries.m_bIsDrawnHighlighted = true;
                             blendColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                         }
                         // The highlight colour is a 50/50 blend of the series' own line colour
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.Charting
                         smithLineSeries.m_lineStyle.m_color = originalColor.CalculateGradient(blendColor, 50.0);
                     }
                     else
-                        smithLineSeries.rbivr = false;
+                        smithLineSeries.m_bIsDrawnHighlighted = false;
                     // `|` binds tighter than `||`, so the condition reads: dirty, or (some round
                     // series is hovered, or this one is highlighted). Any hover anywhere forces
                     // every visible series on this axis to rebuild.

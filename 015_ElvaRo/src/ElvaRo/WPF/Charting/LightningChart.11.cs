@@ -26,12 +26,12 @@ namespace ElvaRo.WPF.Charting
 		private global::ElvaRo.RenderingEngine.DrawData CreateClipAreaData(SeriesBaseXY series, double dXMin, double dXMax,
 		  float fYStart, float fYEnd)
 		{
-			series.rbnxu();
-			if (series.rbnxj == null || series.m_axisX == null ||
+			series.UpdateInternalClipAreaList();
+			if (series.m_aClipAreasInternal == null || series.m_axisX == null ||
 			  series.m_axisY == null)
 				return null;
 
-			ClipArea[] areas = series.rbnxj.ToArray();
+			ClipArea[] areas = series.m_aClipAreasInternal.ToArray();
 			int iNumClipAreas = areas.Length;
 			if (iNumClipAreas == 0)
 				return null;

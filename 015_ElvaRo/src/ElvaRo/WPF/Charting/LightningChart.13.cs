@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.Charting
 							else
 							{
 								bool skipSeries = false;
-								series.rbnxy(ref skipSeries);
+								series.RaiseBeforeSeriesRenderingEvent(ref skipSeries);
 								if (series.m_axisX == axisX && !skipSeries)
 								{
 									float offset;
@@ -88,20 +88,20 @@ namespace ElvaRo.WPF.Charting
 											// and rbixa is incremented once per blinking series
 											// per frame. In other highlight modes it gets the
 											// series' own rbnjt colour.
-											series.rbivr = true;
+											series.m_bIsDrawnHighlighted = true;
 											this.rbiwy.m_color = this.rbiwn;
 											this.rbixa++;
 											blinking = true;
 										}
 										else
 										{
-											series.rbivr = true;
+											series.m_bIsDrawnHighlighted = true;
 											this.rbiwy.m_color = series.rbnjt;
 										}
 									}
 									else
 									{
-										series.rbivr = false;
+										series.m_bIsDrawnHighlighted = false;
 									}
 									// Geometry is rebuilt when blinking, when the series is marked
 									// for update, when the X axis scrolls, or when the cache for
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
 										}
 										else
 										{
-											series.rbnxj = null;
+											series.m_aClipAreasInternal = null;
 											clipGeometry = null;
 										}
 										if (mode == 0)
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting
 										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clipGeometry);
 										// rbivr is set again here from the highlight state read
 										// before the fill.
-										series.rbivr = highlighted;
+										series.m_bIsDrawnHighlighted = highlighted;
 										global::ElvaRo.RenderingEngine.DrawData lineGeometry = null;
 										if (mode == 0 && series.rbnwk != null && series.rbnwk.Count > 0 && series.rbnwk[index].ListDrawData.Count > 0)
 										{
@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.Charting
 							global::ElvaRo.WPF.Charting.Axes.AxisY axisY = collection.m_axisY;
 							if (axisY != null)
 							{
-								collection.rbnxy(ref skipSeries);
+								collection.RaiseBeforeSeriesRenderingEvent(ref skipSeries);
 								graphArea = fullArea;
 								float offset;
 								float size;
@@ -532,11 +532,11 @@ namespace ElvaRo.WPF.Charting
 										collection.FreeDataLineStroke(mode, false);
 										this.rbixa++;
 									}
-									collection.rbivr = true;
+									collection.m_bIsDrawnHighlighted = true;
 								}
 								else
 								{
-									collection.rbivr = false;
+									collection.m_bIsDrawnHighlighted = false;
 								}
 								bool forceUpdate = false;
 								if (segmented && mode == 0 && 0 <= axisX.m_iVisibleRangeIndex0)
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.Charting
 										}
 										else
 										{
-											collection.rbnxj = null;
+											collection.m_aClipAreasInternal = null;
 										}
 										this.m_rd.DrawWithDrawData(lines);
 										// rbhmk is called only when the clip branch ran, which

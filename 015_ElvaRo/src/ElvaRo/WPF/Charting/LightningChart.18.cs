@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.Charting
 
                 // rbnxy may set skipSeries. It is passed by ref and never reset in this loop, so
                 // once set it also skips every later series in this call.
-                series.rbnxy(ref skipSeries);
+                series.RaiseBeforeSeriesRenderingEvent(ref skipSeries);
                 if (!series.m_bVisible || skipSeries)
                 {
                     continue;
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.Charting
                 else
                 {
                     // With no clip areas, rbnxj is cleared so no earlier clip result lingers.
-                    series.rbnxj = null;
+                    series.m_aClipAreasInternal = null;
                 }
 
                 bool skipDraw = false;
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.Charting
                     if (!skipDraw)
                     {
                         bool highlighted = series.IsHighlighted();
-                        series.rbivr = highlighted;
+                        series.m_bIsDrawnHighlighted = highlighted;
 
                         // Mesh series are always drawn with antialiasing on; it is turned off
                         // again after the pass.

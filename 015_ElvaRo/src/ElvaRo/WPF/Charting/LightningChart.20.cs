@@ -67,9 +67,9 @@ namespace ElvaRo.WPF.Charting
             }
             // The flag is reset before being passed by ref, so only a true written by this call
             // skips the update.
-            series.rbnuf = false;
-            series.rbnxy(ref series.rbnuf);
-            if (series.rbnuf)
+            series.m_bCancelRendering = false;
+            series.RaiseBeforeSeriesRenderingEvent(ref series.m_bCancelRendering);
+            if (series.m_bCancelRendering)
             {
                 return;
             }
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting
                 // A change in rbneh across rbnlh means the sample set changed size. That alone is
                 // enough to re-emit fill and lines.
                 flag6 = (previousCount != series.rbneh);
-                bool flag7 = series.rbnvk();
+                bool flag7 = series.IsDataBreakingEnabled();
                 // double.MinValue means no earlier X position was recorded, so there is no
                 // baseline to shift from. Otherwise the shift is the current pixel of the previous
                 // X minus the shift already applied. For example, 250.4 px minus 10.0 gives 240.4.
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting
                                     bool m_bLineVisibleLow = series.m_bLineVisibleLow;
                                     if (series.IsHighlighted())
                                     {
-                                        series.rbivr = true;
+                                        series.m_bIsDrawnHighlighted = true;
                                         LineStyle lineStyle = new LineStyle(null);
                                         // Highlighted lines are drawn 2 units wider than the
                                         // configured width, with pattern, scale and anti-aliasing
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.Charting
                                     }
                                     else
                                     {
-                                        series.rbivr = false;
+                                        series.m_bIsDrawnHighlighted = false;
                                         List<global::ElvaRo.RenderingEngine.DrawData> list3 = null;
                                         if (series.m_lineStyleLow != null)
                                         {
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting
                                 if (series.IsHighlighted())
                                 {
                                     LightningChart.dkaml highlightColors = new LightningChart.dkaml();
-                                    series.rbivr = true;
+                                    series.m_bIsDrawnHighlighted = true;
                                     // The steady highlight blends with a fixed default colour.
                                     // Blink uses rbiwi and advances rbixa, matching the line
                                     // highlight.
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     // Unhighlighted markers pass array8 directly as the colour
                                     // list for both sides.
-                                    series.rbivr = false;
+                                    series.m_bIsDrawnHighlighted = false;
                                     if (segmentIndex == 0)
                                     {
                                         if (pointShapeStyle != null)

@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.Charting
                         // value array, so lengths 3 and 5 give 5.
                         if (value.m_axisY == axisY && value.m_aValues != null)
                         {
-                            value.rbnxy(ref enough);
+                            value.RaiseBeforeSeriesRenderingEvent(ref enough);
                             if (!enough)
                             {
                                 series.Add(value);
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting
                                     if (value.m_BarSeriesDrawData != null)
                                     {
                                         value.m_BarSeriesDrawData.m_rectangles.Clear();
-                                        value.m_BarSeriesDrawData.rbkzz.Clear();
+                                        value.m_BarSeriesDrawData.m_dataIndexs.Clear();
                                     }
                                 }
                                 int valueCount = value.m_aValues.Length;
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        series2.rbnxj = null;
+                        series2.m_aClipAreasInternal = null;
                     }
                     if (series2.m_shadow.m_bVisible)
                     {
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        series3.rbnxj = null;
+                        series3.m_aClipAreasInternal = null;
                     }
                     RectangleRD scissorBox = m_rd.GetClipRect();
 
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting
                         series3.m_colorBorderRD.CalculateGradient(ColorRD.Black, 50.0);
                     }
                     // The highlight state found this frame is stored on the series in rbivr.
-                    series3.rbivr = barHighlighted;
+                    series3.m_bIsDrawnHighlighted = barHighlighted;
 
                     int rectCount = series3.m_BarSeriesDrawData.m_rectangles.Count;
                     if (0 < rectCount)
@@ -268,18 +268,18 @@ namespace ElvaRo.WPF.Charting
                         // The fill list is grown to one entry per rectangle, each built by
                         // Fill.rbikj from the series fill. Entries beyond the rectangle count are
                         // dropped through rbncm, so fill n always belongs to rectangle n.
-                        while (series3.m_BarSeriesDrawData.rbkzy.Count < rectCount)
+                        while (series3.m_BarSeriesDrawData.m_fills.Count < rectCount)
                         {
-                            series3.m_BarSeriesDrawData.rbkzy.Add(Fill.HandleFill(series3.m_fill, true));
+                            series3.m_BarSeriesDrawData.m_fills.Add(Fill.HandleFill(series3.m_fill, true));
                         }
-                        if (series3.m_BarSeriesDrawData.rbkzy.Count > series3.m_BarSeriesDrawData.m_rectangles.Count)
+                        if (series3.m_BarSeriesDrawData.m_fills.Count > series3.m_BarSeriesDrawData.m_rectangles.Count)
                         {
-                            for (int extraIndex = series3.m_BarSeriesDrawData.m_rectangles.Count; extraIndex < series3.m_BarSeriesDrawData.rbkzy.Count; extraIndex++)
+                            for (int extraIndex = series3.m_BarSeriesDrawData.m_rectangles.Count; extraIndex < series3.m_BarSeriesDrawData.m_fills.Count; extraIndex++)
                             {
-                                series3.rbncm(series3.m_BarSeriesDrawData.m_rectangles.Count, series3.m_BarSeriesDrawData.rbkzy.Count - series3.m_BarSeriesDrawData.m_rectangles.Count);
+                                series3.RemoveRectangles(series3.m_BarSeriesDrawData.m_rectangles.Count, series3.m_BarSeriesDrawData.m_fills.Count - series3.m_BarSeriesDrawData.m_rectangles.Count);
                             }
                         }
-                        int fillCount = series3.m_BarSeriesDrawData.rbkzy.Count;
+                        int fillCount = series3.m_BarSeriesDrawData.m_fills.Count;
                         ColorRD mColor = series3.m_fill.m_color;
                         ColorRD gradientColor = series3.m_fill.m_colorGradient;
                         GradientFill m_enumGradientFillType = series3.m_fill.m_enumGradientFillType;
@@ -295,26 +295,26 @@ namespace ElvaRo.WPF.Charting
                                 rbixa++;
                                 for (int n = 0; n < fillCount; n++)
                                 {
-                                    series3.m_BarSeriesDrawData.rbkzy[n].m_color = mColor.CalculateGradient(rbiwi, 50.0);
-                                    series3.m_BarSeriesDrawData.rbkzy[n].rbive = gradientColor.CalculateGradient(rbiwi, 50.0);
+                                    series3.m_BarSeriesDrawData.m_fills[n].m_color = mColor.CalculateGradient(rbiwi, 50.0);
+                                    series3.m_BarSeriesDrawData.m_fills[n].rbive = gradientColor.CalculateGradient(rbiwi, 50.0);
                                     if (series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        series3.m_BarSeriesDrawData.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(rbiwi, 50.0);
+                                        series3.m_BarSeriesDrawData.m_fills[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(rbiwi, 50.0);
                                     }
-                                    series3.m_BarSeriesDrawData.rbkzy[n].m_enumGradientFillType = m_enumGradientFillType;
+                                    series3.m_BarSeriesDrawData.m_fills[n].m_enumGradientFillType = m_enumGradientFillType;
                                 }
                             }
                             else if (series3.m_mouseHighlight == Highlight.Simple)
                             {
                                 for (int n = 0; n < fillCount; n++)
                                 {
-                                    series3.m_BarSeriesDrawData.rbkzy[n].m_color = mColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    series3.m_BarSeriesDrawData.rbkzy[n].rbive = gradientColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series3.m_BarSeriesDrawData.m_fills[n].m_color = mColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series3.m_BarSeriesDrawData.m_fills[n].rbive = gradientColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     if (series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        series3.m_BarSeriesDrawData.rbkzy[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                        series3.m_BarSeriesDrawData.m_fills[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     }
-                                    series3.m_BarSeriesDrawData.rbkzy[n].m_enumGradientFillType = m_enumGradientFillType;
+                                    series3.m_BarSeriesDrawData.m_fills[n].m_enumGradientFillType = m_enumGradientFillType;
                                 }
                             }
                         }
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.Charting
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(camera4);
                             }
                         }
-                        rbjyo(series3.m_BarSeriesDrawData.m_rectangles, series3.m_BarSeriesDrawData.rbkzy, 0, (float)series3.m_dBorderWidth, series3.m_colorBorderRD, useClipRectangles);
+                        rbjyo(series3.m_BarSeriesDrawData.m_rectangles, series3.m_BarSeriesDrawData.m_fills, 0, (float)series3.m_dBorderWidth, series3.m_colorBorderRD, useClipRectangles);
                         if (useClipRectangles)
                         {
                             m_rd.DisableStencil();
@@ -362,9 +362,9 @@ namespace ElvaRo.WPF.Charting
                             series3.m_fill.m_colorGradient = gradientColor;
                             for (int n = 0; n < fillCount; n++)
                             {
-                                series3.m_BarSeriesDrawData.rbkzy[n].m_color = mColor;
-                                series3.m_BarSeriesDrawData.rbkzy[n].rbive = gradientColor;
-                                series3.m_BarSeriesDrawData.rbkzy[n].m_bitmapFill.rbijz = bitmapColor;
+                                series3.m_BarSeriesDrawData.m_fills[n].m_color = mColor;
+                                series3.m_BarSeriesDrawData.m_fills[n].rbive = gradientColor;
+                                series3.m_BarSeriesDrawData.m_fills[n].m_bitmapFill.rbijz = bitmapColor;
                             }
                         }
                     }
@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.Charting
                         // rbkzz maps each rectangle to the index of its value. A negative entry
                         // means the rectangle index is the value index, so rbkzz[3] = -1 reads
                         // value 3.
-                        int valueIndex = series3.m_BarSeriesDrawData.rbkzz[rectIndex];
+                        int valueIndex = series3.m_BarSeriesDrawData.m_dataIndexs[rectIndex];
                         if (valueIndex < 0)
                         {
                             valueIndex = rectIndex;

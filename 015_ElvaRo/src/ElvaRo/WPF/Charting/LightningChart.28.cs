@@ -263,22 +263,22 @@ namespace ElvaRo.WPF.Charting
 					if (seriesRectangleCount > 0)
 					{
 						//ensure there are enough bar fills
-						while (series.m_BarSeriesDrawData.m_fAreas.Count < seriesRectangleCount)
+						while (series.m_BarSeriesDrawData.m_fills.Count < seriesRectangleCount)
 						{
-							series.m_BarSeriesDrawData.m_fAreas.Add(Fill.CloneWithoutGradientStops(series.m_fill, true));
+							series.m_BarSeriesDrawData.m_fills.Add(Fill.CloneWithoutGradientStops(series.m_fill, true));
 						}
 
 						// Extra fills beyond the rectangle count are removed, so that both lists
 						// end up the same length.
-						if (series.m_BarSeriesDrawData.m_fAreas.Count > series.m_BarSeriesDrawData.m_rectangles.Count)
+						if (series.m_BarSeriesDrawData.m_fills.Count > series.m_BarSeriesDrawData.m_rectangles.Count)
 						{
-							for (int i = series.m_BarSeriesDrawData.m_rectangles.Count; i < series.m_BarSeriesDrawData.m_fAreas.Count; i++)
+							for (int i = series.m_BarSeriesDrawData.m_rectangles.Count; i < series.m_BarSeriesDrawData.m_fills.Count; i++)
 							{
-								series.RemoveBarFill(series.m_BarSeriesDrawData.m_rectangles.Count, series.m_BarSeriesDrawData.m_fAreas.Count - series.m_BarSeriesDrawData.m_rectangles.Count);
+								series.RemoveRectangles(series.m_BarSeriesDrawData.m_rectangles.Count, series.m_BarSeriesDrawData.m_fills.Count - series.m_BarSeriesDrawData.m_rectangles.Count);
 							}
 						}
 
-						int bCount = series.m_BarSeriesDrawData.m_fAreas.Count;
+						int bCount = series.m_BarSeriesDrawData.m_fills.Count;
 
 						// The original colors are saved so that highlight tinting can be undone
 						// after drawing. Otherwise the brightening would build up from frame to
@@ -298,20 +298,20 @@ namespace ElvaRo.WPF.Charting
 								rbixa++;
 								for (int i = 0; i < bCount; i++)
 								{
-									series.m_BarSeriesDrawData.m_fAreas[i].m_color = backupStartColor.ChangeBrightnessRelative(rbiwi, 50d);
-									series.m_BarSeriesDrawData.m_fAreas[i].m_endColor = backupEndColor.ChangeBrightnessRelative(rbiwi, 50d);
-									series.m_BarSeriesDrawData.m_fAreas[i].m_bitmapFill.m_color = backupBitmapFill.ChangeBrightnessRelative(rbiwi, 50d);
-									series.m_BarSeriesDrawData.m_fAreas[i].m_enumGradientFillType = oldgf;
+									series.m_BarSeriesDrawData.m_fills[i].m_color = backupStartColor.ChangeBrightnessRelative(rbiwi, 50d);
+									series.m_BarSeriesDrawData.m_fills[i].m_endColor = backupEndColor.ChangeBrightnessRelative(rbiwi, 50d);
+									series.m_BarSeriesDrawData.m_fills[i].m_bitmapFill.m_color = backupBitmapFill.ChangeBrightnessRelative(rbiwi, 50d);
+									series.m_BarSeriesDrawData.m_fills[i].m_enumGradientFillType = oldgf;
 								}
 							}
 							else if (series.m_mouseHighlight == Highlight.Simple)
 							{
 								for (int i = 0; i < bCount; i++)
 								{
-									series.m_BarSeriesDrawData.m_fAreas[i].m_color = backupStartColor.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
-									series.m_BarSeriesDrawData.m_fAreas[i].m_endColor = backupEndColor.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
-									series.m_BarSeriesDrawData.m_fAreas[i].m_bitmapFill.m_color = backupBitmapFill.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
-									series.m_BarSeriesDrawData.m_fAreas[i].m_enumGradientFillType = oldgf;
+									series.m_BarSeriesDrawData.m_fills[i].m_color = backupStartColor.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
+									series.m_BarSeriesDrawData.m_fills[i].m_endColor = backupEndColor.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
+									series.m_BarSeriesDrawData.m_fills[i].m_bitmapFill.m_color = backupBitmapFill.ChangeBrightnessRelative(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50d);
+									series.m_BarSeriesDrawData.m_fills[i].m_enumGradientFillType = oldgf;
 								}
 							}
 						}
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.Charting
 
 						// Fill and rectangle counts match at this point, so each bar gets its own
 						// fill.
-						DrawBarFills(series.m_BarSeriesDrawData.m_rectangles, series.m_BarSeriesDrawData.m_fAreas, 0, (float)series.m_dBorderWidth, series.m_highLightColor, false);
+						DrawBarFills(series.m_BarSeriesDrawData.m_rectangles, series.m_BarSeriesDrawData.m_fills, 0, (float)series.m_dBorderWidth, series.m_highLightColor, false);
 
 						// color restoration
 						if (highLighted)
@@ -354,9 +354,9 @@ namespace ElvaRo.WPF.Charting
 
 							for (int i = 0; i < bCount; i++)
 							{
-								series.m_BarSeriesDrawData.m_fAreas[i].m_color = backupStartColor;
-								series.m_BarSeriesDrawData.m_fAreas[i].m_endColor = backupEndColor;
-								series.m_BarSeriesDrawData.m_fAreas[i].m_bitmapFill.m_color = backupBitmapFill;
+								series.m_BarSeriesDrawData.m_fills[i].m_color = backupStartColor;
+								series.m_BarSeriesDrawData.m_fills[i].m_endColor = backupEndColor;
+								series.m_BarSeriesDrawData.m_fills[i].m_bitmapFill.m_color = backupBitmapFill;
 							}
 						}
 					}
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.Charting
 							continue;
 						// A negative label index means the label uses the bar's own position as
 						// the value index.
-						int valueIndex = series.m_BarSeriesDrawData.labelindices[i];
+						int valueIndex = series.m_BarSeriesDrawData.m_dataIndexs[i];
 						if (valueIndex < 0)
 							valueIndex = i;
 						if (series.m_labelStyle.m_bVisible && series.m_aValues[valueIndex].Text != null && series.m_aValues[valueIndex].Text.Length > 0)

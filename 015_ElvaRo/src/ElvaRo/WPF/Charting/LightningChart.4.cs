@@ -441,9 +441,9 @@ namespace ElvaRo.WPF.Charting
                 }
                 rect = new RectangleRD(x, y2, width, height);
                 ClipRectangleVertically(ref rect);
-                bars.SeriesList[i].rbncd.m_rectangles.Add(rect);
-                bars.SeriesList[i].rbncd.rbkzx.Add(value);
-                bars.SeriesList[i].rbncd.rbkzz.Add(bars.SeriesIndices[i]);
+                bars.SeriesList[i].m_BarSeriesDrawData.m_rectangles.Add(rect);
+                bars.SeriesList[i].m_BarSeriesDrawData.m_values.Add(value);
+                bars.SeriesList[i].m_BarSeriesDrawData.m_dataIndexs.Add(bars.SeriesIndices[i]);
             }
         }
 
@@ -671,9 +671,9 @@ namespace ElvaRo.WPF.Charting
 
                 ClipRectangleVertically(ref rect);
 
-                bars.SeriesList[i].rbncd.m_rectangles.Add(rect);
-                bars.SeriesList[i].rbncd.rbkzx.Add(value);
-                bars.SeriesList[i].rbncd.rbkzz.Add(bars.SeriesIndices[i]);
+                bars.SeriesList[i].m_BarSeriesDrawData.m_rectangles.Add(rect);
+                bars.SeriesList[i].m_BarSeriesDrawData.m_values.Add(value);
+                bars.SeriesList[i].m_BarSeriesDrawData.m_dataIndexs.Add(bars.SeriesIndices[i]);
 
             }
         }
@@ -831,7 +831,7 @@ namespace ElvaRo.WPF.Charting
                 // x has already been advanced at this point. A bar without rbncd ends the whole
                 // group: later bars in it get no rectangles, and the returned x points past this
                 // bar.
-                if (bars.SeriesList[i].rbncd is null)
+                if (bars.SeriesList[i].m_BarSeriesDrawData is null)
                 {
                     break;
                 }
@@ -846,9 +846,9 @@ namespace ElvaRo.WPF.Charting
                 }
 
                 ClipRectangleVertically(ref rect);
-                bars.SeriesList[i].rbncd.m_rectangles.Add(rect);
-                bars.SeriesList[i].rbncd.rbkzx.Add(barValue);
-                bars.SeriesList[i].rbncd.rbkzz.Add(bars.SeriesIndices[i]);
+                bars.SeriesList[i].m_BarSeriesDrawData.m_rectangles.Add(rect);
+                bars.SeriesList[i].m_BarSeriesDrawData.m_values.Add(barValue);
+                bars.SeriesList[i].m_BarSeriesDrawData.m_dataIndexs.Add(bars.SeriesIndices[i]);
             }
             return x;
         }

@@ -61,20 +61,20 @@ namespace ElvaRo.WPF.Charting
                                 // Advances the blink counter once per blinking series drawn.
                                 this.rbixa++;
 
-                                item.rbivr = true;
+                                item.m_bIsDrawnHighlighted = true;
 
                                 highlightColor = this.rbiwi;
                             }
                             else if (item.m_mouseHighlight == Highlight.Simple)
                             {
-                                item.rbivr = true;
+                                item.m_bIsDrawnHighlighted = true;
                                 highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                             }
                             else
                             {
                                 // A highlight mode other than Blink or Simple draws in the normal
                                 // colour and counts as not highlighted for the rest of the frame.
-                                item.rbivr = false;
+                                item.m_bIsDrawnHighlighted = false;
 
                                 highlightColor = savedColor;
                                 isHighlighted = false;
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.Charting
                             }
                         }
                         else
-                            item.rbivr = false;
+                            item.m_bIsDrawnHighlighted = false;
 
                         bool upToDate = series == null || series.rboav;
 
@@ -324,17 +324,17 @@ namespace ElvaRo.WPF.Charting
                                 highlighted = true;
                                 if (sector.m_mouseHighlight == Highlight.Blink)
                                 {
-                                    sector.rbivr = true;
+                                    sector.m_bIsDrawnHighlighted = true;
                                     this.rbiwx.m_color = sector.Fill.m_color.CalculateGradient(this.rbiwl, 50.0d);
                                 }
                                 else
                                 {
-                                    sector.rbivr = true;
+                                    sector.m_bIsDrawnHighlighted = true;
                                     this.rbiwx.m_color = sector.Fill.m_color.CalculateGradient(ColorRD.White, 50.0d);
                                 }
                             }
                             else
-                                sector.rbivr = false;
+                                sector.m_bIsDrawnHighlighted = false;
 
                             // Redraw Sector only when there is a reason
                             if (sector.rbmdm || sector.m_bCurrentStateChanged || highlighted)

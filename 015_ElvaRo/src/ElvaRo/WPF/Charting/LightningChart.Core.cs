@@ -36,9 +36,9 @@ namespace ElvaRo.WPF.Charting
         {
             // The flag is cleared first because rbnxy only ever sets it through the ref, so a true
             // value left from an earlier pass would otherwise skip this series for good.
-            series.rbnuf = false;
-            series.rbnxy(ref series.rbnuf);
-            if (series.rbnuf)
+            series.m_bCancelRendering = false;
+            series.RaiseBeforeSeriesRenderingEvent(ref series.m_bCancelRendering);
+            if (series.m_bCancelRendering)
             {
                 return;
             }
@@ -337,8 +337,8 @@ namespace ElvaRo.WPF.Charting
 
                 // rbneh == -2 continues the line even when no earlier line points were counted.
                 bool continueLine = previousLineCount > 0 || series.rbneh == -2;
-                bool specialLine = series.rbnvk();
-                bool freeformOption = series.rbnvi() && series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries;
+                bool specialLine = series.IsDataBreakingEnabled();
+                bool freeformOption = series.HasUserDefinedColorShapingHandler() && series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries;
 
                 var segmentIndices = (global::System.Collections.Generic.List<int[]>)null;
 
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         lineMode = 2;
                     }
-                    var lineSegments = series.rbrlv(visibleXMin, visibleXMax, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, segment, auxValue, lineMode, pixelOffset, freeformOption, out segmentIndices, true);
+                    var lineSegments = series.GetLineCoordinates(visibleXMin, visibleXMax, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, segment, auxValue, lineMode, pixelOffset, freeformOption, out segmentIndices, true);
 
                     // The line changes when rbrlv altered the stored line point count. Freeform
                     // series are always treated as changed.
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.Charting
 
                                     // rbnvj may change points and break indices by ref. A non-null
                                     // result holds break positions.
-                                    int[] breaks = series.rbnvj(ref points, segment, option1, option2, ref breakIndices);
+                                    int[] breaks = series.NotifyCustomColoringAndShaping(ref points, segment, option1, option2, ref breakIndices);
 
                                     bool directPoints = true;
 
@@ -506,22 +506,22 @@ namespace ElvaRo.WPF.Charting
                                             rbixa++;
                                             lineColor = series.m_lineStyle.m_color.CalculateGradient(rbiwi, 50).ToArgb();
                                             lineWidth = (float)(series.m_lineStyle.m_dWidth + 2.0);
-                                            series.rbivr = true;
+                                            series.m_bIsDrawnHighlighted = true;
                                         }
                                         else if (series.m_mouseHighlight == Highlight.Simple)
                                         {
                                             lineColor = series.m_lineStyle.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50).ToArgb();
                                             lineWidth = (float)(series.m_lineStyle.m_dWidth + 2.0);
-                                            series.rbivr = true;
+                                            series.m_bIsDrawnHighlighted = true;
                                         }
                                         else
                                         {
-                                            series.rbivr = false;
+                                            series.m_bIsDrawnHighlighted = false;
                                         }
                                     }
                                     else
                                     {
-                                        series.rbivr = false;
+                                        series.m_bIsDrawnHighlighted = false;
                                     }
 
                                     global::ElvaRo.RenderingDefinitions.LineDrawDataType previousFormat = global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined;
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.Charting
                                 ElvaRo.RenderingDefinitions.ColorRD color2 = series.m_pointStyle.m_color2RD;
                                 ElvaRo.RenderingDefinitions.ColorRD color3 = series.m_pointStyle.m_color3RD;
 
-                                series.rbivr = true;
+                                series.m_bIsDrawnHighlighted = true;
 
                                 ElvaRo.RenderingDefinitions.ColorRD highlightColor;
                                 if (series.m_mouseHighlight == Highlight.Blink)
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             else
                             {
-                                series.rbivr = false;
+                                series.m_bIsDrawnHighlighted = false;
 
                                 if (useLotsOfPixels)
                                 {
@@ -1065,13 +1065,13 @@ namespace ElvaRo.WPF.Charting
 
             // A set rbnuf flag from an earlier check skips the series before the flag is reset and
             // checked again.
-            if (!series.m_bVisible || series.m_axisY == null || series.rbnuf)
+            if (!series.m_bVisible || series.m_axisY == null || series.m_bCancelRendering)
             {
                 return;
             }
 
-            series.rbnuf = false;
-            series.rbnxy(ref series.rbnuf);
+            series.m_bCancelRendering = false;
+            series.RaiseBeforeSeriesRenderingEvent(ref series.m_bCancelRendering);
 
             rbjyd(series, visibleXMin, visibleXMax, segment, auxValue);
         }

@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.Charting
 
 				if (itemPie.IsHighlighted())
 				{
-					itemPie.rbivr = (itemPie.m_mouseHighlight != Highlight.OFF);
+					itemPie.m_bIsDrawnHighlighted = (itemPie.m_mouseHighlight != Highlight.OFF);
 
 					ColorRD colorFrame = DefaultColors.SimpleHighlightGradient.ToColorRD();
 					if (itemPie.m_bBlinkOnMouseOver)
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				else
 				{
-					itemPie.rbivr = false;
+					itemPie.m_bIsDrawnHighlighted = false;
 				}
 
 				m_rd.SetMaterial(materialDraw);

@@ -62,7 +62,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         constantLine.m_axisY.GetGraphSegmentTopAndHeight(
                             out segmentTop,
                             out segmentHeight);
-                        constantLine.rbnxy(ref skipLine);
+                        constantLine.RaiseBeforeSeriesRenderingEvent(ref skipLine);
                         if (!skipLine) {
                             float gap = -1;
                             bool reversed = axisX.m_bReversed;
@@ -127,7 +127,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                     ;
                                 float extraWidth = 0;
                                 if (constantLine.m_mouseHighlight == Highlight.Blink) {
-                                    constantLine.rbivr = true;
+                                    constantLine.m_bIsDrawnHighlighted = true;
                                     highlightColor = this.rbiwi
                                         ;
                                     // Each blinking highlight drawn bumps this counter once per
@@ -136,7 +136,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                     extraWidth = 2;
                                 }
                                 else {
-                                    constantLine.rbivr = true;
+                                    constantLine.m_bIsDrawnHighlighted = true;
                                     highlightColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors
                                         .rbipu);
                                     extraWidth = 2;
@@ -151,7 +151,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                                     , true, false);
                             }
                             else {
-                                constantLine.rbivr = false;
+                                constantLine.m_bIsDrawnHighlighted = false;
                                 linePath = this.m_rdGDI.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat (
                                     this.rbjex, lineY), new ElvaRo.RenderingDefinitions.PointFloat (this.rbixd - this.rbjez, lineY)
                                     }

@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting
       continue;
      axisY = m_viewXY.m_listYAxes[pls.m_iAssignYAxisIndex];
     }
-    if (pls.m_axisX != null && !pls.rbnuf)
+    if (pls.m_axisX != null && !pls.m_bCancelRendering)
     {
      // bUseAnyPalette is recalculated for each series, so the begin and end calls for the effect
      // below always pair up within the same series.
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.Charting
       global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clipGeometry);
      }
      else
-      pls.rbnxj = null;
+      pls.m_aClipAreasInternal = null;
      bool showErrorBars = false;
      if (pls is ElvaRo.WPF.Charting.SeriesXY.PointLineSeries asPLS) showErrorBars = asPLS.m_errorBarSettings.m_bShowXError || asPLS.m_errorBarSettings.m_bShowYError;
      else if (pls is ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries fplsr) showErrorBars = fplsr.m_errorBarSettings.m_bShowXError || fplsr.m_errorBarSettings.m_bShowYError;

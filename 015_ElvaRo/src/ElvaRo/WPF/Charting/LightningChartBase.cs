@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting
             else
             {
                 // Without clip areas, the stored rbnxj is reset to null.
-                band.rbnxj = null;
+                band.m_aClipAreasInternal = null;
             }
             if (!drawToChart && !setClipFirst)
             {
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.Charting
             }
             else
             {
-                band.rbnxj = null;
+                band.m_aClipAreasInternal = null;
             }
             if (!drawToChart && !setClipFirst)
             {

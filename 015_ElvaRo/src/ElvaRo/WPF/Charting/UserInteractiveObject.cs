@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.Charting
 
         /// <summary>
         /// These fields are serialized, unlike the interaction state below. m_bUserInteraction is
-        /// the value ProcessEvent checks and is kept in step with AllowUserInteraction.
+        /// the value InteractiveDeviceStateChanged checks and is kept in step with AllowUserInteraction.
         /// </summary>
         internal bool m_bUserInteraction = true;
         internal bool m_bEnableCursorTracking = true;
@@ -41,17 +41,22 @@ namespace ElvaRo.WPF.Charting
         internal InteractionState m_enumPrevState;
 
         /// <summary>
-        /// Holds the result of the last ProcessEvent call.
+        /// Holds the result of the last InteractiveDeviceStateChanged call.
         /// </summary>
         [NonSerialized]
         internal bool m_bCurrentStateChanged;
+        /// <summary>
+        /// Set by the chart each frame to whether the item was drawn highlighted; read back to restore its colours.
+        /// </summary>
+        [NonSerialized]
+        internal bool m_bIsDrawnHighlighted;
         [NonSerialized]
         internal bool m_bOwnerAvailable;
         [NonSerialized]
         internal UserInteractiveDeviceEventArgs m_userInteractiveDeviceEventArgs;
         
         /// <summary>
-        /// Set on every ProcessEvent call that gets past the owner and parent checks; InvokeEvent
+        /// Set on every InteractiveDeviceStateChanged call that gets past the owner and parent checks; InvokeEvent
         /// and the button handlers read it.
         /// </summary>
         [NonSerialized]
@@ -180,7 +185,7 @@ namespace ElvaRo.WPF.Charting
         #endregion
 
         /// <summary>
-        /// Without an owner, ProcessEvent returns false until one is set.
+        /// Without an owner, InteractiveDeviceStateChanged returns false until one is set.
         /// </summary>
         public UserInteractiveObject()
         {
@@ -228,7 +233,7 @@ namespace ElvaRo.WPF.Charting
         public virtual bool IsPositionOver(int x, int y, bool useDIP = false)
         {
             // The base hit test never reports the pointer as over, so without an override only
-            // EventType.Read makes the object count as hovered.
+            // PositionOverStatus.IsOver makes the object count as hovered.
             return false;
         }
 
@@ -244,7 +249,7 @@ namespace ElvaRo.WPF.Charting
         /// when the state changed in a way that needs handling. Events are raised separately by
         /// InvokeEvent.
         /// </summary>
-        internal virtual bool ProcessEvent(UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs, UserInteractiveDeviceEventType userInteractiveDeviceEventType, EventType eventType, bool read, bool write, bool changeCursor)
+        internal virtual bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs, UserInteractiveDeviceEventType userInteractiveDeviceEventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus overStatus, bool dontAllowCursorChange, bool isOutsideGraphArea, bool isCursorInsideResizingMargin)
         {
             // Without an owner, a parent or the parent's render data nothing is tracked, and the
             // mouse positions and states keep their old values.
@@ -286,13 +291,13 @@ namespace ElvaRo.WPF.Charting
                 m_interactionState = InteractionState.Idle;
                 return false;
             }
-            // Read forces the pointer to count as over and ForceOff as outside; any other event
-            // type is decided by hit testing in pixels, since useDIP is left false.
-            if (eventType == EventType.Read)
+            // IsOver forces the pointer to count as over and NotOver as outside; Unknown
+            // is decided by hit testing in pixels, since useDIP is left false.
+            if (overStatus == global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)
             {
                 m_bMouseIsOver = true;
             }
-            else if (eventType == EventType.ForceOff)
+            else if (overStatus == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
             {
                 m_bMouseIsOver = false;
             }
@@ -503,7 +508,7 @@ namespace ElvaRo.WPF.Charting
         #region InvokeEvents
 
         /// <summary>
-        /// Raises at most one mouse event for the state set by the last ProcessEvent and returns
+        /// Raises at most one mouse event for the state set by the last InteractiveDeviceStateChanged and returns
         /// what the parent's handled-event call returns.
         /// </summary>
         internal override bool InvokeEvent()
@@ -647,7 +652,7 @@ namespace ElvaRo.WPF.Charting
             if (userInteractiveObject.m_bUserInteraction == value)
                 return;
             userInteractiveObject.m_bUserInteraction = value;
-            // The field is updated before the change is raised, so ProcessEvent sees the new value
+            // The field is updated before the change is raised, so InteractiveDeviceStateChanged sees the new value
             // from then on.
             userInteractiveObject.OnPropertyChanged(0, null);
         }

@@ -1074,7 +1074,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				var lastCoordX = 0f;
 				var shiftedX = 0.0;
 				var yRange = height - 1.0;
-				var dataBreaking = rbnvk();
+				var dataBreaking = IsDataBreakingEnabled();
 				var breakOnNaN = dataBreaking && m_dataBreaking.rbipe;
 				for (var i = startIndex; i < m_iPointCount; i++)
 				{

@@ -188,12 +188,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 if (natxl == UserInteractiveDeviceState.Zoom)
                 {
                     // Should proceed with the zoom select by rectangle.
-                    this.natxy.X = m_XAxisPrimary3D.ScreenToValue(Math.Min(this.natxm.X, this.natxn.X), this.m_dimensions.m_dWidth);
-                    this.natxy.Y = m_YAxisPrimary3D.ScreenToValue(Math.Min(this.natxm.Y, this.natxn.Y), this.m_dimensions.m_dHeight);
-                    this.natxy.Z = m_ZAxisPrimary3D.ScreenToValue(Math.Min(this.natxm.Z, this.natxn.Z), this.m_dimensions.m_dDepth);
-                    this.natxz.X = m_XAxisPrimary3D.ScreenToValue(Math.Max(this.natxm.X, this.natxn.X), this.m_dimensions.m_dWidth);
-                    this.natxz.Y = m_YAxisPrimary3D.ScreenToValue(Math.Max(this.natxm.Y, this.natxn.Y), this.m_dimensions.m_dHeight);
-                    this.natxz.Z = m_ZAxisPrimary3D.ScreenToValue(Math.Max(this.natxm.Z, this.natxn.Z), this.m_dimensions.m_dDepth);
+                    this.natxy.X = m_XAxisPrimary3D.ScreenToValue(Math.Min(this.m_v3FrontTopLeft.X, this.m_v3BackBottomRight.X), this.m_dimensions.m_dWidth);
+                    this.natxy.Y = m_YAxisPrimary3D.ScreenToValue(Math.Min(this.m_v3FrontTopLeft.Y, this.m_v3BackBottomRight.Y), this.m_dimensions.m_dHeight);
+                    this.natxy.Z = m_ZAxisPrimary3D.ScreenToValue(Math.Min(this.m_v3FrontTopLeft.Z, this.m_v3BackBottomRight.Z), this.m_dimensions.m_dDepth);
+                    this.natxz.X = m_XAxisPrimary3D.ScreenToValue(Math.Max(this.m_v3FrontTopLeft.X, this.m_v3BackBottomRight.X), this.m_dimensions.m_dWidth);
+                    this.natxz.Y = m_YAxisPrimary3D.ScreenToValue(Math.Max(this.m_v3FrontTopLeft.Y, this.m_v3BackBottomRight.Y), this.m_dimensions.m_dHeight);
+                    this.natxz.Z = m_ZAxisPrimary3D.ScreenToValue(Math.Max(this.m_v3FrontTopLeft.Z, this.m_v3BackBottomRight.Z), this.m_dimensions.m_dDepth);
                     // The primary ranges are set only after both natxy and natxz are filled.
                     // Setting X earlier would not change the screen corners, but it keeps all six
                     // values from one consistent state.
@@ -204,12 +204,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // Secondary axes map the same screen corners through their own scales, so they
                     // zoom to the same box as the primaries. These values are computed from natxm
                     // and natxn, not from the primary results already applied.
-                    double secondaryX1 = m_XAxisSecondary3D.ScreenToValue(Math.Min(this.natxm.X, this.natxn.X), this.m_dimensions.m_dWidth);
-                    double secondaryY1 = m_YAxisSecondary3D.ScreenToValue(Math.Min(this.natxm.Y, this.natxn.Y), this.m_dimensions.m_dHeight);
-                    double secondaryZ1 = m_ZAxisSecondary3D.ScreenToValue(Math.Min(this.natxm.Z, this.natxn.Z), this.m_dimensions.m_dDepth);
-                    double secondaryX2 = m_XAxisSecondary3D.ScreenToValue(Math.Max(this.natxm.X, this.natxn.X), this.m_dimensions.m_dWidth);
-                    double secondaryY2 = m_YAxisSecondary3D.ScreenToValue(Math.Max(this.natxm.Y, this.natxn.Y), this.m_dimensions.m_dHeight);
-                    double secondaryZ2 = m_ZAxisSecondary3D.ScreenToValue(Math.Max(this.natxm.Z, this.natxn.Z), this.m_dimensions.m_dDepth);
+                    double secondaryX1 = m_XAxisSecondary3D.ScreenToValue(Math.Min(this.m_v3FrontTopLeft.X, this.m_v3BackBottomRight.X), this.m_dimensions.m_dWidth);
+                    double secondaryY1 = m_YAxisSecondary3D.ScreenToValue(Math.Min(this.m_v3FrontTopLeft.Y, this.m_v3BackBottomRight.Y), this.m_dimensions.m_dHeight);
+                    double secondaryZ1 = m_ZAxisSecondary3D.ScreenToValue(Math.Min(this.m_v3FrontTopLeft.Z, this.m_v3BackBottomRight.Z), this.m_dimensions.m_dDepth);
+                    double secondaryX2 = m_XAxisSecondary3D.ScreenToValue(Math.Max(this.m_v3FrontTopLeft.X, this.m_v3BackBottomRight.X), this.m_dimensions.m_dWidth);
+                    double secondaryY2 = m_YAxisSecondary3D.ScreenToValue(Math.Max(this.m_v3FrontTopLeft.Y, this.m_v3BackBottomRight.Y), this.m_dimensions.m_dHeight);
+                    double secondaryZ2 = m_ZAxisSecondary3D.ScreenToValue(Math.Max(this.m_v3FrontTopLeft.Z, this.m_v3BackBottomRight.Z), this.m_dimensions.m_dDepth);
 
                     m_XAxisSecondary3D.SetRange(secondaryX1, secondaryX2);
                     m_YAxisSecondary3D.SetRange(secondaryY1, secondaryY2);

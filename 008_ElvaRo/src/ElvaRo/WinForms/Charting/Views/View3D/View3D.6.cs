@@ -264,8 +264,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 
                 // A rectangle in the XY plane covers the whole depth, from the back face to the
                 // front face.
-                natxm.Z = -pos;
-                natxn.Z = pos;
+                m_v3FrontTopLeft.Z = -pos;
+                m_v3BackBottomRight.Z = pos;
 
                 if (m_zoomPanOptions.m_bLimitZoomInsideGraph)
                 {
@@ -278,17 +278,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // with its X and is not sorted separately.
                 if (natxp.X < pvTarget.X)
                 {
-                    natxm.X = natxp.X;
-                    natxm.Y = natxp.Y;
-                    natxn.X = pvTarget.X;
-                    natxn.Y = pvTarget.Y;
+                    m_v3FrontTopLeft.X = natxp.X;
+                    m_v3FrontTopLeft.Y = natxp.Y;
+                    m_v3BackBottomRight.X = pvTarget.X;
+                    m_v3BackBottomRight.Y = pvTarget.Y;
                 }
                 else
                 {
-                    natxm.X = pvTarget.X;
-                    natxm.Y = pvTarget.Y;
-                    natxn.X = natxp.X;
-                    natxn.Y = natxp.Y;
+                    m_v3FrontTopLeft.X = pvTarget.X;
+                    m_v3FrontTopLeft.Y = pvTarget.Y;
+                    m_v3BackBottomRight.X = natxp.X;
+                    m_v3BackBottomRight.Y = natxp.Y;
                 }
                 
                 #endregion zoomXY 
@@ -311,22 +311,22 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 // Here natxm takes the top and natxn the bottom. This is the reverse of the ZoomZ
                 // case, which sets natxm.Y to -halfHeight.
-                natxm.Y = halfHeight;
-                natxn.Y = -halfHeight;
+                m_v3FrontTopLeft.Y = halfHeight;
+                m_v3BackBottomRight.Y = -halfHeight;
 
                 if (natxp.X < pvTarget.X)
                 {
-                    natxm.X = natxp.X;
-                    natxm.Z = natxp.Z;
-                    natxn.X = pvTarget.X;
-                    natxn.Z = pvTarget.Z;
+                    m_v3FrontTopLeft.X = natxp.X;
+                    m_v3FrontTopLeft.Z = natxp.Z;
+                    m_v3BackBottomRight.X = pvTarget.X;
+                    m_v3BackBottomRight.Z = pvTarget.Z;
                 }
                 else
                 {
-                    natxm.X = pvTarget.X;
-                    natxm.Z = pvTarget.Z;
-                    natxn.X = natxp.X;
-                    natxn.Z = natxp.Z;
+                    m_v3FrontTopLeft.X = pvTarget.X;
+                    m_v3FrontTopLeft.Z = pvTarget.Z;
+                    m_v3BackBottomRight.X = natxp.X;
+                    m_v3BackBottomRight.Z = natxp.Z;
                 }
                 #endregion zoomXZ
             }
@@ -346,24 +346,24 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     if (pos < pvTarget.Z) pvTarget.Z = pos;
                 }
 
-                natxm.X = -halfWidth;
-                natxn.X = halfWidth;
+                m_v3FrontTopLeft.X = -halfWidth;
+                m_v3BackBottomRight.X = halfWidth;
 
                 // Unlike the other planes, this branch puts the larger Y in natxm, so natxm.Y is
                 // never less than natxn.Y.
                 if (natxp.Y < pvTarget.Y)
                 {
-                    natxm.Y = pvTarget.Y;
-                    natxm.Z = pvTarget.Z;
-                    natxn.Y = natxp.Y;
-                    natxn.Z = natxp.Z;
+                    m_v3FrontTopLeft.Y = pvTarget.Y;
+                    m_v3FrontTopLeft.Z = pvTarget.Z;
+                    m_v3BackBottomRight.Y = natxp.Y;
+                    m_v3BackBottomRight.Z = natxp.Z;
                 }
                 else
                 {
-                    natxm.Y = natxp.Y;
-                    natxm.Z = natxp.Z;
-                    natxn.Y = pvTarget.Y;
-                    natxn.Z = pvTarget.Z;
+                    m_v3FrontTopLeft.Y = natxp.Y;
+                    m_v3FrontTopLeft.Z = natxp.Z;
+                    m_v3BackBottomRight.Y = pvTarget.Y;
+                    m_v3BackBottomRight.Z = pvTarget.Z;
                 }
                 #endregion zoomYZ
             }
@@ -402,18 +402,18 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // the area is a slab across the graph.
                 if (natxp.X < pvTarget.X)
                 {
-                    natxm.X = natxp.X;
-                    natxn.X = pvTarget.X;
+                    m_v3FrontTopLeft.X = natxp.X;
+                    m_v3BackBottomRight.X = pvTarget.X;
                 }
                 else
                 {
-                    natxm.X = pvTarget.X;
-                    natxn.X = natxp.X;
+                    m_v3FrontTopLeft.X = pvTarget.X;
+                    m_v3BackBottomRight.X = natxp.X;
                 }
-                natxm.Y = halfHeight;
-                natxm.Z = -pos;
-                natxn.Y = -halfHeight;
-                natxn.Z = pos;
+                m_v3FrontTopLeft.Y = halfHeight;
+                m_v3FrontTopLeft.Z = -pos;
+                m_v3BackBottomRight.Y = -halfHeight;
+                m_v3BackBottomRight.Z = pos;
             }
             else if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomY)
             {
@@ -450,18 +450,18 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // the full box.
                 if (natxp.Y < pvTarget.Y)
                 {
-                    natxm.Y = natxp.Y;
-                    natxn.Y = pvTarget.Y;
+                    m_v3FrontTopLeft.Y = natxp.Y;
+                    m_v3BackBottomRight.Y = pvTarget.Y;
                 }
                 else
                 {
-                    natxm.Y = pvTarget.Y;
-                    natxn.Y = natxp.Y;
+                    m_v3FrontTopLeft.Y = pvTarget.Y;
+                    m_v3BackBottomRight.Y = natxp.Y;
                 }
-                natxm.X = -halfWidth;
-                natxm.Z = -pos;
-                natxn.X = halfWidth;
-                natxn.Z = pos;
+                m_v3FrontTopLeft.X = -halfWidth;
+                m_v3FrontTopLeft.Z = -pos;
+                m_v3BackBottomRight.X = halfWidth;
+                m_v3BackBottomRight.Z = pos;
             }
             else if (m_deviceButtonActionCurrentMouse == UserInteractiveDeviceButtonAction3D.ZoomZ)
             {
@@ -498,18 +498,18 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // and Y span the full box.
                 if (natxp.Z < pvTarget.Z)
                 {
-                    natxm.Z = natxp.Z;
-                    natxn.Z = pvTarget.Z;
+                    m_v3FrontTopLeft.Z = natxp.Z;
+                    m_v3BackBottomRight.Z = pvTarget.Z;
                 }
                 else
                 {
-                    natxm.Z = pvTarget.Z;
-                    natxn.Z = natxp.Z;
+                    m_v3FrontTopLeft.Z = pvTarget.Z;
+                    m_v3BackBottomRight.Z = natxp.Z;
                 }
-                natxm.X = -halfWidth;
-                natxm.Y = -halfHeight;
-                natxn.X = halfWidth;
-                natxn.Y = halfHeight;
+                m_v3FrontTopLeft.X = -halfWidth;
+                m_v3FrontTopLeft.Y = -halfHeight;
+                m_v3BackBottomRight.X = halfWidth;
+                m_v3BackBottomRight.Y = halfHeight;
             }
 
             // An area becomes ZoomOut only for a right-to-left drag with ZoomOut selected. Every
@@ -529,7 +529,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (natxl == ZoomAreaState.ZoomIn)
             {
                 m_lcIntObj.m_rd.DrawZoomArea(ref natxj, ref natxk, natxl,
-                    m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, natxm, natxn, 
+                    m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight, 
                     m_zoomPanOptions.m_zoomAreaColor.ToColorRD(), m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern,
                     m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale, 
                     m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, 
@@ -538,7 +538,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             else
             {
                 m_lcIntObj.m_rd.DrawZoomArea(ref natxj, ref natxk, natxl,
-                    m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, natxm, natxn,
+                    m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight,
                     m_zoomPanOptions.m_zoomAreaColor.ToColorRD(), m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern,
                     m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
                     m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, 

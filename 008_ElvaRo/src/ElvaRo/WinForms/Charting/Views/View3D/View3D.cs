@@ -1231,6 +1231,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         [NonSerialized] private SharpDX.Vector3 m_vec3RayCastingStart;
         [NonSerialized] private SharpDX.Vector3 m_vec3RayCastingEnd;
+        [NonSerialized] private SharpDX.Vector3 m_v3FrontTopLeft;
+        [NonSerialized] private SharpDX.Vector3 m_v3BackBottomRight;
         [NonSerialized] private SharpDX.Ray m_rayRayCastingStart;
 
         [NonSerialized] private SharpDX.Vector3 m_vec3RayCastingStartForRotate;

@@ -805,7 +805,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			m_listLegendBoxes = null;
 			m_map = null;
 			m_zoomPanOptions = null;
-			natqq = null;
+			m_zoomingInfo = null;
 			m_arrPersistentGraphics = null;
 			natqk = null;
 			natql = null;
@@ -843,7 +843,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			natre = new List<PersistentSeriesRenderingLayerBase>();
 			natqw = true;
 
-			natqq = new InternalState();
+			m_zoomingInfo = new MouseTrackingState();
 
 			// Range change info module
 			natqz = new Stack<List<RangeChangeInfo>>(10);

@@ -873,8 +873,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
         /// IsActive keep their values; use Clear to reset those as well.
         /// </summary>
         private void ResetTrackingState() {
-            natqq.MinX = natqq.MinY = natqq.MaxX = natqq.MaxY = 0;
-            natqq.Operation = itxdb.sjvbb;
+            m_zoomingInfo.MinX = m_zoomingInfo.MinY = m_zoomingInfo.MaxX = m_zoomingInfo.MaxY = 0;
+            m_zoomingInfo.Operation = ZoomState.Idle;
         }
         /// <summary>
         /// This holds the state of one mouse drag: a pixel bounding box, the start and end points,
@@ -889,7 +889,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
             public PointFloat EndPoint;
             public AxisY YAxis;
             public AxisX XAxis;
-            public itxdb Operation;
+            public ZoomState Operation;
             public bool IsActive;
             public MouseTrackingState() {
             }
@@ -917,7 +917,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                 EndPoint.Y = 0f;
                 YAxis = null;
                 XAxis = null;
-                Operation = itxdb.sjvbb;
+                Operation = ZoomState.Idle;
                 IsActive = false;
             }
         }

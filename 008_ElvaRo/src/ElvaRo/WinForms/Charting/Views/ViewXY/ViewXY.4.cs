@@ -463,7 +463,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 m_2v2dRubberBandZoomBegin = RectangleRD.Empty;
                 m_2v2dRubberBandZoomEnd = RectangleRD.Empty;
                 m_interactionMode = InteractionMode.UserInteraction;
-                natqq.Reset();
+                m_zoomingInfo.Clear();
             }
             else if (m_interactionMode == InteractionMode.SelectMapLocation)
             {

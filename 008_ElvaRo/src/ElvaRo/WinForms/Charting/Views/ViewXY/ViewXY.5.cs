@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             bUserInteractiveDeviceIsOverGraphNow = !m_bUserInteractiveDeviceIsOverGraph;
 
             natrj = false;
-            natqq.m_bButtonDown = false;
+            m_zoomingInfo.m_bButtonDown = false;
 
             #region Title UserInteraction
             // Objects are offered the press in a fixed order, and the first handler returning true

@@ -569,7 +569,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 // The clamping area is preset before HandleRectangleZoomingRectangleMove, and that
                 // call may change it. The value is read again for None and ZoomRightToLeft below.
-                natqq.m_clampingArea = ClampingArea.ZoomLeftToRight;
+                m_zoomingInfo.m_clampingArea = ClampingArea.ZoomLeftToRight;
 
                 bool bZoomThresholdExceeded;
 
@@ -612,13 +612,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 HandleRectangleZoomingRectangleMove(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iMouseX, iMouseY);
 
                 // A None clamping area draws nothing, yet the move still counts as handled.
-                if (natqq.m_clampingArea == ClampingArea.None)
+                if (m_zoomingInfo.m_clampingArea == ClampingArea.None)
                     return true;
 
-                int iX1 = natqq.m_iX1;
-                int iX2 = natqq.m_iX2;
-                int iY1 = natqq.m_iY1;
-                int iY2 = natqq.m_iY2;
+                int iX1 = m_zoomingInfo.m_iX1;
+                int iX2 = m_zoomingInfo.m_iX2;
+                int iY1 = m_zoomingInfo.m_iY1;
+                int iY2 = m_zoomingInfo.m_iY2;
 
                 m_pointMouseZoomCurrent.X = iMouseX;
                 m_pointMouseZoomCurrent.Y = iMouseY;
@@ -627,7 +627,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // two segments drawn as a cross: (X1,Y1)-(X2,Y2) and (X1,Y2)-(X2,Y1). line2 is the
                 // closed outline; its fifth point repeats the first. Example: X1=20, Y1=90,
                 // X2=120, Y2=40 gives a stored box at (20, 40) with width 100 and height 50.
-                if (m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.RectangleZoomIn && natqq.m_clampingArea == ClampingArea.ZoomRightToLeft)
+                if (m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.RectangleZoomIn && m_zoomingInfo.m_clampingArea == ClampingArea.ZoomRightToLeft)
                 {
                     RenderingDefinitions.PointFloat[] line1 = new RenderingDefinitions.PointFloat[] {
                         new RenderingDefinitions.PointFloat(iX1, iY1), new RenderingDefinitions.PointFloat(iX2, iY2),

@@ -24,10 +24,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 			// Axis selection runs once per drag. wkgnc is set right after it, so later calls keep
 			// the start point and axes stored here until wkgnc is cleared elsewhere.
-			if (m_listXAxes != null && m_listYAxes != null && !natqq.wkgnc)
+			if (m_listXAxes != null && m_listYAxes != null && !m_zoomingInfo.IsActive)
 			{
-				natqq.fohhk();
-				natqq.wkgnc = true;
+				m_zoomingInfo.Clear();
+				m_zoomingInfo.IsActive = true;
 				AxisY axisY = null;
 				// The Y axis is the first zoom-enabled one. In Layered layout its position does
 				// not matter; otherwise its segment must contain currentY, and axisY ends null if
@@ -50,86 +50,86 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					}
 				}
 				AxisX zoomRectXAxis = GetZoomingXAxis();
-				natqq.wkgmx.X = startX;
-				natqq.wkgmx.Y = startY;
-				natqq.wkgna = zoomRectXAxis;
-				natqq.wkgmz = axisY;
+				m_zoomingInfo.StartPoint.X = startX;
+				m_zoomingInfo.StartPoint.Y = startY;
+				m_zoomingInfo.XAxis = zoomRectXAxis;
+				m_zoomingInfo.YAxis = axisY;
 			}
-			natqq.fohhj();
+			m_zoomingInfo.ResetBounds();
 			int num;
 			int num2;
 			int num3;
 			int num4;
-			if (rectangleZoomMode == RectangleZoomMode.AboutXYZoomOrigin && natqq.wkgna != null)
+			if (rectangleZoomMode == RectangleZoomMode.AboutXYZoomOrigin && m_zoomingInfo.XAxis != null)
 			{
 				if (startX == currentX && startY == currentY)
 				{
-					natqq.wkgnb = itxdb.sjvbb;
+					m_zoomingInfo.Operation = ZoomState.Idle;
 				}
 				else
 				{
-					AxisX axisX = natqq.wkgna;
+					AxisX axisX = m_zoomingInfo.XAxis;
 					float num5 = axisX.xqrne(axisX.m_dZoomOrigin);
-					bool flag = natqq.wkgmx.X < num5;
+					bool flag = m_zoomingInfo.StartPoint.X < num5;
 					// wkgmy still holds the point from the previous call here; it is overwritten
 					// with the current point only further down, so this compares the last
 					// position, not currentX, with the origin.
-					bool flag2 = natqq.wkgmy.X < num5;
-					natqq.wkgnb = ((flag ^ flag2) ? itxdb.sjvbd : itxdb.sjvbc);
+					bool flag2 = m_zoomingInfo.EndPoint.X < num5;
+					m_zoomingInfo.Operation = ((flag ^ flag2) ? ZoomState.ZoomingOut : ZoomState.ZoomingIn);
 				}
 			}
 			else if (rectangleZoomMode == RectangleZoomMode.Vertical)
 			{
 				if (startY < currentY)
 				{
-					natqq.wkgnb = itxdb.sjvbc;
+					m_zoomingInfo.Operation = ZoomState.ZoomingIn;
 				}
 				else if (currentY < startY)
 				{
-					natqq.wkgnb = itxdb.sjvbd;
+					m_zoomingInfo.Operation = ZoomState.ZoomingOut;
 				}
 				else
 				{
-					natqq.wkgnb = itxdb.sjvbb;
+					m_zoomingInfo.Operation = ZoomState.Idle;
 				}
 			}
 			else if (rectangleZoomMode == RectangleZoomMode.AboutYAxisZoomOrigin)
 			{
 				if (startX == currentX && startY == currentY)
 				{
-					natqq.wkgnb = itxdb.sjvbb;
+					m_zoomingInfo.Operation = ZoomState.Idle;
 				}
 				else
 				{
 					int num6 = startY;
-					AxisY axisY2 = natqq.wkgmz;
+					AxisY axisY2 = m_zoomingInfo.YAxis;
 					if (axisY2 != null)
 					{
 						num6 = (int)axisY2.faozf(axisY2.m_dZoomOrigin);
 					}
-					natqq.wkgnb = ((currentX < startX && num6 < currentY) ? itxdb.sjvbd : itxdb.sjvbc);
+					m_zoomingInfo.Operation = ((currentX < startX && num6 < currentY) ? ZoomState.ZoomingOut : ZoomState.ZoomingIn);
 				}
 			}
 			else if (startX < currentX)
 			{
-				natqq.wkgnb = itxdb.sjvbc;
+				m_zoomingInfo.Operation = ZoomState.ZoomingIn;
 			}
 			else if (currentX < startX)
 			{
-				natqq.wkgnb = itxdb.sjvbd;
+				m_zoomingInfo.Operation = ZoomState.ZoomingOut;
 			}
 			else
 			{
-				natqq.wkgnb = itxdb.sjvbb;
+				m_zoomingInfo.Operation = ZoomState.Idle;
 			}
-			ChartTools.whyob(startX, currentX, out natqq.wkgmt, out natqq.wkgmv);
-			ChartTools.whyob(startY, currentY, out natqq.wkgmu, out natqq.wkgmw);
-			num = natqq.wkgmt;
-			num2 = natqq.wkgmv;
-			num3 = natqq.wkgmu;
-			num4 = natqq.wkgmw;
-			natqq.wkgmy.X = currentX;
-			natqq.wkgmy.Y = currentY;
+			ChartTools.whyob(startX, currentX, out m_zoomingInfo.MinX, out m_zoomingInfo.MaxX);
+			ChartTools.whyob(startY, currentY, out m_zoomingInfo.MinY, out m_zoomingInfo.MaxY);
+			num = m_zoomingInfo.MinX;
+			num2 = m_zoomingInfo.MaxX;
+			num3 = m_zoomingInfo.MinY;
+			num4 = m_zoomingInfo.MaxY;
+			m_zoomingInfo.EndPoint.X = currentX;
+			m_zoomingInfo.EndPoint.Y = currentY;
 			Action action = nihsb;
 			// A mode whose needed axis is missing calls nihsb and returns, leaving the rectangle
 			// as whyob gave it above. Past this switch wkgmz is non-null wherever
@@ -139,28 +139,28 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			case RectangleZoomMode.AboutXAxisZoomOrigin:
 			case RectangleZoomMode.AboutYAxisZoomOrigin:
 			case RectangleZoomMode.AboutXYZoomOrigin:
-				if (natqq.wkgna == null || natqq.wkgmz == null)
+				if (m_zoomingInfo.XAxis == null || m_zoomingInfo.YAxis == null)
 				{
 					action();
 					return;
 				}
 				break;
 			case RectangleZoomMode.HorizontalAndVertical:
-				if (natqq.wkgna == null || natqq.wkgmz == null)
+				if (m_zoomingInfo.XAxis == null || m_zoomingInfo.YAxis == null)
 				{
 					action();
 					return;
 				}
 				break;
 			case RectangleZoomMode.Horizontal:
-				if (natqq.wkgna == null)
+				if (m_zoomingInfo.XAxis == null)
 				{
 					action();
 					return;
 				}
 				break;
 			case RectangleZoomMode.Vertical:
-				if (natqq.wkgmz == null)
+				if (m_zoomingInfo.YAxis == null)
 				{
 					action();
 					return;
@@ -279,10 +279,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				num4 = (int)pointFloat2.Y;
 				break;
 			}
-			natqq.wkgmt = num;
-			natqq.wkgmu = num3;
-			natqq.wkgmv = num2;
-			natqq.wkgmw = num4;
+			m_zoomingInfo.MinX = num;
+			m_zoomingInfo.MinY = num3;
+			m_zoomingInfo.MaxX = num2;
+			m_zoomingInfo.MaxY = num4;
 		}
 
 		/// <summary>
@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 			else
 			{
-				natqq.wkgmz.GetGraphSegmentTopAndHeight(out var segmentTop, out var segmentHeight);
+				m_zoomingInfo.YAxis.GetGraphSegmentTopAndHeight(out var segmentTop, out var segmentHeight);
 				ChartTools.whyoe((int)segmentTop, (int)(segmentTop + segmentHeight), ref posTop, ref posBottom);
 			}
 		}
@@ -312,7 +312,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		private bool GetXRangeAboutZoomOrigin(int posOnDeviceX, bool limitInsideGraph, out int posLeft, out int posRight)
 		{
-			AxisX axisX = natqq.wkgna;
+			AxisX axisX = m_zoomingInfo.XAxis;
 			if (axisX == null)
 			{
 				posLeft = (posRight = 0);
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		private bool GetYRangeAboutZoomOrigin(int posOnDeviceY, bool limitInsideGraph, out int posTop, out int posBottom)
 		{
-			AxisY axisY = natqq.wkgmz;
+			AxisY axisY = m_zoomingInfo.YAxis;
 			axisY.faoyy(posOnDeviceY, out var num);
 			double num2 = num - axisY.m_dZoomOrigin;
 			if (num2 < 0.0)

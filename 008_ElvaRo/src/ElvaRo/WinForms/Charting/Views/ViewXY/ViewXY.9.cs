@@ -667,15 +667,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     float x0XAxis = axisX.getGraphIntPixelX(axisX.m_dZoomOrigin, false, null);
 
-                    if (x0XAxis < natqq.EndPoint.X)
+                    if (x0XAxis < m_zoomingInfo.EndPoint.X)
                     {
-                        width = (int)natqq.EndPoint.X;
+                        width = (int)m_zoomingInfo.EndPoint.X;
                     }
                     else
                     {
                         width = (int)x0XAxis;
                     }
-                    int moveLeft = (int)(x0XAxis - natqq.EndPoint.X);
+                    int moveLeft = (int)(x0XAxis - m_zoomingInfo.EndPoint.X);
                     if (moveLeft < 0) moveLeft = -moveLeft;
 
                     xMin = width - 2 * moveLeft;
@@ -685,15 +685,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 if (mode != RectangleZoomMode.AboutXAxisZoomOrigin)
                 {
                     float y0YAxis = axisY.getGraphIntPixelY(axisY.m_dZoomOrigin);
-                    if (y0YAxis < natqq.EndPoint.Y)
+                    if (y0YAxis < m_zoomingInfo.EndPoint.Y)
                     {
-                        height = (int)natqq.EndPoint.Y;
+                        height = (int)m_zoomingInfo.EndPoint.Y;
                     }
                     else
                     {
                         height = (int)y0YAxis;
                     }
-                    int moveUp = (int)(natqq.EndPoint.Y - y0YAxis);
+                    int moveUp = (int)(m_zoomingInfo.EndPoint.Y - y0YAxis);
                     if (moveUp < 0) moveUp = -moveUp;
 
                     yMin = height - 2 * moveUp;
@@ -738,24 +738,24 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 case RectangleZoomMode.Horizontal:
                 case RectangleZoomMode.Vertical:
                 case RectangleZoomMode.HorizontalAndVertical:
-                    if (natqq.StartPoint.X < natqq.EndPoint.X)
+                    if (m_zoomingInfo.StartPoint.X < m_zoomingInfo.EndPoint.X)
                     {
-                        xMin = (int)natqq.StartPoint.X;
+                        xMin = (int)m_zoomingInfo.StartPoint.X;
                         width = xMin + (int)newWidth;
                     }
                     else
                     {
-                        width = (int)natqq.StartPoint.X;
+                        width = (int)m_zoomingInfo.StartPoint.X;
                         xMin = width - (int)newWidth;
                     }
-                    if (natqq.StartPoint.Y < natqq.EndPoint.Y)
+                    if (m_zoomingInfo.StartPoint.Y < m_zoomingInfo.EndPoint.Y)
                     {
-                        yMin = (int)natqq.StartPoint.Y;
+                        yMin = (int)m_zoomingInfo.StartPoint.Y;
                         height = yMin + (int)newHeight;
                     }
                     else
                     {
-                        height = (int)natqq.StartPoint.Y;
+                        height = (int)m_zoomingInfo.StartPoint.Y;
                         yMin = height - (int)newHeight;
                     }
                     break;
@@ -763,14 +763,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 case RectangleZoomMode.AboutXAxisZoomOrigin:
                     xMin = (int)(axisX.getGraphIntPixelX(axisX.m_dZoomOrigin, false, null) - newWidth / 2);
                     width = xMin + (int)newWidth;
-                    if (natqq.EndPoint.Y < natqq.StartPoint.Y)
+                    if (m_zoomingInfo.EndPoint.Y < m_zoomingInfo.StartPoint.Y)
                     {
-                        height = (int)natqq.StartPoint.Y;
+                        height = (int)m_zoomingInfo.StartPoint.Y;
                         yMin = height - (int)newHeight;
                     }
                     else
                     {
-                        yMin = (int)natqq.StartPoint.Y;
+                        yMin = (int)m_zoomingInfo.StartPoint.Y;
                         height = yMin + (int)newHeight;
                     }
                     break;
@@ -778,14 +778,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 case RectangleZoomMode.AboutYAxisZoomOrigin:
                     yMin = (int)(axisY.getGraphIntPixelY(axisY.m_dZoomOrigin) - newHeight / 2);
                     height = yMin + (int)newHeight;
-                    if (natqq.EndPoint.X < natqq.StartPoint.X)
+                    if (m_zoomingInfo.EndPoint.X < m_zoomingInfo.StartPoint.X)
                     {
-                        width = (int)natqq.StartPoint.X;
+                        width = (int)m_zoomingInfo.StartPoint.X;
                         xMin = width - (int)newWidth;
                     }
                     else
                     {
-                        xMin = (int)natqq.StartPoint.X;
+                        xMin = (int)m_zoomingInfo.StartPoint.X;
                         width = xMin + (int)newWidth;
                     }
                     break;

@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			if (m_Chart == null || m_zoomPanOptions == null || m_zoomPanOptions.m_rectangleZoomingThreshold == null) return;
 
 			UpdateZoomRanges(mouseUpX, mouseUpY, mouseDownX, mouseDownY);
-			if (natqq.m_eShiftState == ShiftStates.RMBDragging)
+			if (m_zoomingInfo.m_eShiftState == ShiftStates.RMBDragging)
 			{
 				if (m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.Default)
 				{
@@ -419,7 +419,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					{
 						// Turns the right-button drag into a left-button rectangle zoom handled
 						// further down.
-						natqq.m_eShiftState = ShiftStates.LMBDragging;
+						m_zoomingInfo.m_eShiftState = ShiftStates.LMBDragging;
 					}
 					else if (m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomActionXY.ZoomOut)
 					{
@@ -514,20 +514,20 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					}
 					// Only RectangleZoomIn continues to the rectangle zoom; every other
 					// right-button action ends here.
-					if (natqq.m_eShiftState != ShiftStates.LMBDragging)
+					if (m_zoomingInfo.m_eShiftState != ShiftStates.LMBDragging)
 					{
 						return;
 					}
 				}
 			}
 			
-			if (natqq.m_eShiftState == ShiftStates.LMBDragging)
+			if (m_zoomingInfo.m_eShiftState == ShiftStates.LMBDragging)
 			{
 				RectangleZoomMode rectangleZoomMode = m_zoomPanOptions.m_rectangleZoomMode;
-				int mouseX = natqq.m_iMouseDownX;
-				int mouseY = natqq.m_iMouseDownY;
-				int mouseX2 = natqq.m_iMouseUpX;
-				int mouseY2 = natqq.m_iMouseUpY;
+				int mouseX = m_zoomingInfo.m_iMouseDownX;
+				int mouseY = m_zoomingInfo.m_iMouseDownY;
+				int mouseX2 = m_zoomingInfo.m_iMouseUpX;
+				int mouseY2 = m_zoomingInfo.m_iMouseUpY;
 
 				// A rectangle narrower or shorter than the threshold is ignored, so a plain click
 				// does not zoom.
@@ -648,7 +648,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						double newYMax = double.NaN;
 						string pstrUnitsTextOfZoomedAxis = null;
 						int iSegmentIndex = 0;
-						AxisY mouseDownOnAxisY = natqq.m_rectangleZoomingMouseDownAxis;
+						AxisY mouseDownOnAxisY = m_zoomingInfo.m_rectangleZoomingMouseDownAxis;
 						if (mouseDownOnAxisY != null)
 						{
 							iSegmentIndex = mouseDownOnAxisY.m_iSegmentIndex;

@@ -1234,10 +1234,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             List<PointFloat> list = new List<PointFloat>(50);
             float labelHeight = lli.m_RenderItem.RenderingSize.Height;
 
-            int count = sb.m_rectCollection.m_rectangles.Count;
+            int count = sb.m_BarSeriesDrawData.m_rectangles.Count;
             for (int i = 0; i < count; i++)
             {
-                RectangleRD rect = sb.m_rectCollection.m_rectangles[i];
+                RectangleRD rect = sb.m_BarSeriesDrawData.m_rectangles[i];
                 float ptMiddle = (rect.Left + rect.Right) / 2.0f;
 
                 if (ptMiddle < m_Chart.m_viewXY.m_iMarginLeft) continue;
@@ -1571,7 +1571,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             else
             {
                 List<int[]> indexes = null;
-                List<PointFloat[]> polylines = plsb.ConvertToPolylines(plsb.m_axisX.m_dMinimum, plsb.m_axisX.m_dMaximum, m_Chart.rbixd,
+                List<PointFloat[]> polylines = plsb.GetLineCoordinates(plsb.m_axisX.m_dMinimum, plsb.m_axisX.m_dMaximum, m_Chart.rbixd,
                     m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, plsb.m_axisX.m_dMinimum, 1, plsb.m_fPixelDistance, false, out indexes, false);
                 List<PointFloat> points = new List<PointFloat>();
                 if (polylines != null)
