@@ -10,6 +10,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Views.ViewRound;
 using ElvaRo.WPF.Charting.Views.ViewXY;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting
 {
@@ -610,7 +611,7 @@ namespace ElvaRo.WPF.Charting
             // the resize timer.
             if (this.m_renderOptions != null && this.m_renderOptions.m_bUpdateOnResize)
             {
-                global::ElvaRo.WPF.BindableCharting.DpiHelper.rjqzm();
+                DpiHelper.rjqzm();
                 this.FreeDrawData(false);
                 this.ApplySize(width, height, true);
                 // The repaint and invalidate happen only when rjper is rjqit or rjqiu. In any
@@ -720,8 +721,8 @@ namespace ElvaRo.WPF.Charting
             // axis.
             if (convertToPixels)
             {
-                double num = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(width, false);
-                height = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(height, true);
+                double num = DpiHelper.DipToPx(width, false);
+                height = DpiHelper.DipToPx(height, true);
                 width = num;
             }
             // The cast truncates. For example, 100.7 px is stored as 100.
@@ -752,8 +753,8 @@ namespace ElvaRo.WPF.Charting
             this.rjpcm = height;
             if (convertToPixels)
             {
-                double num = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(width, false);
-                height = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(height, true);
+                double num = DpiHelper.DipToPx(width, false);
+                height = DpiHelper.DipToPx(height, true);
                 width = num;
             }
             this.rjpcf = (int)width;

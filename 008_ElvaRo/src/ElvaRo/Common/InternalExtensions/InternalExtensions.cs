@@ -1,4 +1,3 @@
-// InternalExtensions: joined from 016_ElvaRo/src/WPF/BindableCharting/Extensions/InternalExtensions.cs (the bindable flavour's copy), its flavour names pointed at this flavour's; 008 and 011 hold none.
 // Joined from 015_ElvaRo/src/ElvaRo/Common/InternalExtensions/InternalExtensions.cs (this flavour holds no copy), adapted to ElvaRo.WinForms.Charting:
 // its aliases point at this flavour's types, and the members that do not fit this flavour are left out.
 using System;

@@ -51,6 +51,7 @@ using BitmapPlat = System.Drawing.Bitmap;
 using ColorPlat = System.Drawing.Color;
 using RectanglePlat = System.Drawing.Rectangle;
 using RectangleFPlat = System.Drawing.RectangleF;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.Common.InternalExtensions
 {
@@ -1573,8 +1574,8 @@ namespace ElvaRo.Common.InternalExtensions
             // When dipToPixels is set, the X and Y axes are scaled separately by the horizontal
             // and vertical DPI flags.
             if (dipToPixels)
-                return new CoordXY(global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(source.X, true), 
-                    global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(source.Y, false));
+                return new CoordXY(DpiHelper.DipToPx(source.X, true), 
+                    DpiHelper.DipToPx(source.Y, false));
             else
                 return new CoordXY(source.X, source.Y);
         }        

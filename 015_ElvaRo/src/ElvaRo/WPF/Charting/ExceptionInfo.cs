@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Runtime;
 using System.Text;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
  
  
@@ -496,7 +497,7 @@ FinalizationSurvivors: {this.FinalizationSurvivors}", this);
             disposedCount = LightningChart.GetDisposedChartCount();
             undisposedCount = CreatedCount - AliveCount - DisposedCount;
             debuggerAttached = Debugger.IsAttached;
-            isDPIAware = global::ElvaRo.WPF.BindableCharting.DpiHelper.IsWindowDPIAwarenessEnabled();
+            isDPIAware = DpiHelper.IsWindowDPIAwarenessEnabled();
             deploymentKeyChanged = LightningChart.DeploymentKeyChanged();
 
             if (chart != null)

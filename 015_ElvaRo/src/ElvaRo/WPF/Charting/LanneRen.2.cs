@@ -6,6 +6,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewXY;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting
 {
@@ -101,10 +102,10 @@ namespace ElvaRo.WPF.Charting
 
         internal void RenewDpiStatus()
         {
-            global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiAware = rbjah;
-            global::ElvaRo.WPF.BindableCharting.DpiHelper.rbiuv();
-            rbjaj = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
-            rbjak = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
+            DpiHelper.DpiAware = rbjah;
+            DpiHelper.rbiuv();
+            rbjaj = DpiHelper.DpiXFactor;
+            rbjak = DpiHelper.DpiYFactor;
 
             // Without a render device only the flag is set, and the factors are not passed on
             // here.

@@ -12,6 +12,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views.ViewRound;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 #endregion
 
@@ -824,7 +825,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (e.Property == WidthProperty || e.Property == HeightProperty)
 				{
-					chart.ResizeHeadless(global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(chart.Width, true), global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(chart.Height, false), false);
+					chart.ResizeHeadless(DpiHelper.DipToPx(chart.Width, true), DpiHelper.DipToPx(chart.Height, false), false);
 					return;
 				}
 				// Any property other than Width or Height reaching this handler is rejected.

@@ -1,3 +1,4 @@
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 namespace ElvaRo.WPF.Charting
 {
     using global::System;
@@ -98,7 +99,7 @@ namespace ElvaRo.WPF.Charting
             if (m_bRenderOptionsChanged)
             {
                 m_bRenderOptionsChanged = false;
-                global::ElvaRo.WPF.BindableCharting.DpiHelper.Reset();
+                DpiHelper.Reset();
                 AdaptChartToDPI();
                 m_bResized = true;
             }

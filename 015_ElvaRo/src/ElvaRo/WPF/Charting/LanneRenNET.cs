@@ -1,3 +1,4 @@
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 namespace ElvaRo.WPF.Charting
 {
     #region Custom namespace imports
@@ -650,11 +651,11 @@ namespace ElvaRo.WPF.Charting
             // Only the rbhwf render kind is scaled down, and only when the X DPI factor is not 1.
             // Sizes are then worked in device-independent units; for example, 1920 pixels at 1.5
             // gives 1280.
-            bool scaleDpi = renderTarget.m_destination == ElvaRo.Common.InternalEnums.Destination.FileSVG && global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor != 1f;
+            bool scaleDpi = renderTarget.m_destination == ElvaRo.Common.InternalEnums.Destination.FileSVG && DpiHelper.DpiXFactor != 1f;
             if (scaleDpi)
             {
-                rbixd = (int)(rbixd / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor);
-                rbixc = (int)(rbixc / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
+                rbixd = (int)(rbixd / DpiHelper.DpiXFactor);
+                rbixc = (int)(rbixc / DpiHelper.DpiYFactor);
                 rbixe = rbixd;
                 rbixf = rbixc;
             }

@@ -24,6 +24,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Label = ElvaRo.WPF.Charting.Annotations.Label;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting
 {
@@ -459,8 +460,8 @@ namespace ElvaRo.WPF.Charting
 			// Places the notice near the bottom-right corner: inside the right and bottom margins,
 			// moved inward by half the notice size plus 10 px, then converted to DIPs and scaled
 			// by the DPI factor.
-			this.rbiyt.rbokn.m_pnLocation.m_dX = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor * global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(this.rbixd - this.rbiwd.m_iMarginRight - this.rbiyt.rbokn.m_size.m_dWidth / 2.0 - 10.0, true);
-			this.rbiyt.rbokn.m_pnLocation.m_dY = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor * global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(this.rbixc - this.rbiwd.m_iMarginBottom - this.rbiyt.rbokn.m_size.m_dHeight / 2.0 - 10.0, true);
+			this.rbiyt.rbokn.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip(this.rbixd - this.rbiwd.m_iMarginRight - this.rbiyt.rbokn.m_size.m_dWidth / 2.0 - 10.0, true);
+			this.rbiyt.rbokn.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip(this.rbixc - this.rbiwd.m_iMarginBottom - this.rbiyt.rbokn.m_size.m_dHeight / 2.0 - 10.0, true);
 			this.rbjwc(this.rbiyt.rbokn);
 		}
 

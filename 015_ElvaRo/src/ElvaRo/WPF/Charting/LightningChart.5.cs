@@ -25,6 +25,7 @@ using ElvaRo.WPF.Charting.Axes;
 using ElvaRo;
 using ElvaRo.Licensing;
 using ElvaRo.WPF.Charting.Annotations;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 
 #pragma warning disable SA1300
@@ -152,7 +153,7 @@ namespace ElvaRo.WPF.Charting
 			var engineOptions = GraphWindowOptionsFactory.rbhtt(m_renderOptions);
 			engineOptions.rbgvn = rbjah;
 			engineOptions.rbgvl = rbjay;
-			engineOptions.rbgvm = new SizeFloat(global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor, global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
+			engineOptions.rbgvm = new SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
 			engineOptions.rbgvk = rbjoc();
 			return engineOptions;
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting
 {
@@ -77,7 +78,7 @@ namespace ElvaRo.WPF.Charting
 			EngineInitSettings settings = ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineInitSettings(m_renderOptions);
 			settings.wpfControl = true;
 			settings.HeadlessMode = m_bHeadlessMode;
-			settings.sizeDPIFactor = new ElvaRo.RenderingDefinitions.SizeFloat((float)global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor, (float)global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
+			settings.sizeDPIFactor = new ElvaRo.RenderingDefinitions.SizeFloat((float)DpiHelper.DpiXFactor, (float)DpiHelper.DpiYFactor);
 			settings.designMode = System.ComponentModel.DesignerProperties.GetIsInDesignMode(this);
 
 			RendererDeviceType[] candidates = GetDeviceCandidates(m_renderOptions.m_deviceType);

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.Charting.TypeConverters;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting
 {
@@ -240,8 +241,8 @@ namespace ElvaRo.WPF.Charting
         internal static void ConvertIntPairToPx(ref int x, ref int y)
         {
             // The cast drops any fraction of the converted value, so a result of 13.75 becomes 13.
-            x = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
-            y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(y, false);
+            x = (int)DpiHelper.DipToPx(x, true);
+            y = (int)DpiHelper.DipToPx(y, false);
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Windows.Media;
 using System.Windows.Markup;
 using Drawing = System.Drawing;
 using ElvaRo.WPF.Charting.TypeConverters;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting
 {
@@ -347,7 +348,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			// Example: size 12 with line spacing 1.15 gives 13.8 + 0.5, truncated to 14. With a
 			// DPI factor of 1.25 that becomes 17.5, truncated to 17.
-			get { return (int)(ScaleByLineSpacing((float)m_dFontSize) * global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor); }
+			get { return (int)(ScaleByLineSpacing((float)m_dFontSize) * DpiHelper.DpiYFactor); }
 		}
 
 		internal System.Windows.FontStyle m_fontStyle = System.Windows.FontStyles.Normal;

@@ -8,6 +8,7 @@ using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewPolar;
 using ElvaRo.WPF.Charting.Views.ViewRound;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.Axes
 {
@@ -960,7 +961,7 @@ namespace ElvaRo.WPF.Charting.Axes
       }
       // With useDip the device-pixel result is divided by the DPI factors to give
       // device-independent units; otherwise the factors are 1.
-      PointFloat pointNewDpi = useDip ? new PointFloat(global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor, global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor) : new PointFloat(1.0f, 1.0f);
+      PointFloat pointNewDpi = useDip ? new PointFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor) : new PointFloat(1.0f, 1.0f);
       x = ((float)(m_centerPoint.X + radius * Math.Cos(calcRenderedCircularAngleRad))) / pointNewDpi.X;
       y = ((float)(m_centerPoint.Y - radius * Math.Sin(calcRenderedCircularAngleRad))) / pointNewDpi.Y;
 

@@ -9,6 +9,7 @@ using ElvaRo.WPF.Charting;
 using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.SeriesPolar;
 using ElvaRo.WPF.Charting.Views;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.CustomControls
 {   
@@ -980,7 +981,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
                     // Shifts the tooltip 25 units up and left of the pointer, so it sits clear of
                     // the cursor. The value is converted from device-independent units to pixels.
                     HDChart.ViewPolar.Annotations[1].LocationScreenCoords = 
-                        new PointDoubleXY(global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(p1.X - 25, true), global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(p1.Y - 25, true));//sets the location of the hover over message
+                        new PointDoubleXY(DpiHelper.DipToPx(p1.X - 25, true), DpiHelper.DipToPx(p1.Y - 25, true));//sets the location of the hover over message
                 }
                 else
                 {

@@ -6,6 +6,7 @@ using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using Shape = ElvaRo.RenderingDefinitions.RenderingDefsViewXY.Shape;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.EventMarkers
 {
@@ -397,15 +398,15 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 				{
 					maximumHitTestDisplacement = m_axisY.m_majorTickStyle.m_iLineLength / 2;
 				}
-				if (maximumHitTestDisplacement < 2 * (float)global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor)
+				if (maximumHitTestDisplacement < 2 * (float)DpiHelper.DpiXFactor)
 				{
-					maximumHitTestDisplacement = (int)(2 * (float)global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor);
+					maximumHitTestDisplacement = (int)(2 * (float)DpiHelper.DpiXFactor);
 				}
 
 				// Only y is converted from DIP to pixels; x is compared unconverted.
 				if (useDIP)
 				{
-					y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)y, false);
+					y = (int)DpiHelper.DipToPx((float)y, false);
 				}
 
 				if (-maximumHitTestDisplacement <= (m_iSolveRequests - x) && 

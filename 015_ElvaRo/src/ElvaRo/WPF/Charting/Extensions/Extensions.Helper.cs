@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Text;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 
 namespace ElvaRo.WPF.Charting.Extensions
@@ -31,7 +32,7 @@ namespace ElvaRo.WPF.Charting.Extensions
         {
             // X and width scale by the horizontal factor, Y and height by the vertical one; at
             // factor 1.5, a 150 px wide rect becomes 100 DIP.
-            return new System.Drawing.RectangleF(PX.Left / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor, PX.Top / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor, PX.Width / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor, PX.Height / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
+            return new System.Drawing.RectangleF(PX.Left / DpiHelper.DpiXFactor, PX.Top / DpiHelper.DpiYFactor, PX.Width / DpiHelper.DpiXFactor, PX.Height / DpiHelper.DpiYFactor);
         }
 
         /// <summary>
@@ -39,7 +40,7 @@ namespace ElvaRo.WPF.Charting.Extensions
         /// </summary>
         public static System.Drawing.RectangleF DipToPx(this System.Drawing.RectangleF Dip)
         {
-            return new System.Drawing.RectangleF(Dip.Left * global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor, Dip.Top * global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor, Dip.Width * global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor, Dip.Height * global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
+            return new System.Drawing.RectangleF(Dip.Left * DpiHelper.DpiXFactor, Dip.Top * DpiHelper.DpiYFactor, Dip.Width * DpiHelper.DpiXFactor, Dip.Height * DpiHelper.DpiYFactor);
         }
 
         /// <summary>
@@ -49,7 +50,7 @@ namespace ElvaRo.WPF.Charting.Extensions
         {
             // At a factor of 1.25, 100 px gives 80 DIP; a zero factor gives infinity, not an
             // exception, since the division is floating point.
-            return PX / (UseXDirection ? global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor : global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
+            return PX / (UseXDirection ? DpiHelper.DpiXFactor : DpiHelper.DpiYFactor);
         }
 
         /// <summary>
@@ -57,7 +58,7 @@ namespace ElvaRo.WPF.Charting.Extensions
         /// </summary>
         public static float PxToDip(this float PX, bool UseXDirection = true)
         {
-            PX = PX / (UseXDirection ? global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor : global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
+            PX = PX / (UseXDirection ? DpiHelper.DpiXFactor : DpiHelper.DpiYFactor);
             return PX;
         }
 
@@ -66,7 +67,7 @@ namespace ElvaRo.WPF.Charting.Extensions
         /// </summary>
         public static double PxToDip(this double PX, bool UseXDirection = true)
         {
-            PX = PX / (UseXDirection ? global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor : global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
+            PX = PX / (UseXDirection ? DpiHelper.DpiXFactor : DpiHelper.DpiYFactor);
             return PX;
         }
 
@@ -76,7 +77,7 @@ namespace ElvaRo.WPF.Charting.Extensions
         public static float DipToPx(this int DIP, bool UseXDirection = true)
         {
             // The reverse of PxToDip: at factor 1.25, 80 DIP gives 100 px.
-            return DIP * (UseXDirection ? global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor : global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
+            return DIP * (UseXDirection ? DpiHelper.DpiXFactor : DpiHelper.DpiYFactor);
         }
 
         /// <summary>
@@ -84,7 +85,7 @@ namespace ElvaRo.WPF.Charting.Extensions
         /// </summary>
         public static float DipToPx(this float DIP, bool UseXDirection = true)
         {
-            DIP = DIP * (UseXDirection ? global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor : global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
+            DIP = DIP * (UseXDirection ? DpiHelper.DpiXFactor : DpiHelper.DpiYFactor);
             return DIP;
         }
 
@@ -93,7 +94,7 @@ namespace ElvaRo.WPF.Charting.Extensions
         /// </summary>
         internal static double DipToPx(this double DIP, bool UseXDirection = true)
         {
-            DIP = DIP * (UseXDirection ? global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor : global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor);
+            DIP = DIP * (UseXDirection ? DpiHelper.DpiXFactor : DpiHelper.DpiYFactor);
             return DIP;
         }
 

@@ -4,6 +4,7 @@ using ElvaRo.WPF.Charting.Views.ViewPolar;
 using System;
 using System.ComponentModel;
 using System.Threading;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 namespace ElvaRo.WPF.Charting.SeriesPolar
 {
 	[Serializable]
@@ -85,8 +86,8 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 					// Handlers see coordinates divided by the DPI factors, in device-independent
 					// units. They are multiplied back afterwards. For example, at a factor of 1.5,
 					// a device X of 300 is shown as 200.
-					num2 = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
-					num3 = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
+					num2 = DpiHelper.DpiXFactor;
+					num3 = DpiHelper.DpiYFactor;
 				}
 				for (int i = 0; i < num; i++)
 				{

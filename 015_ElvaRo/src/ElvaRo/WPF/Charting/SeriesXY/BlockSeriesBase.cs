@@ -9,6 +9,7 @@ using ElvaRo.WPF.Charting.EventMarkers;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using ElvaRo.WPF.Charting.Views.ViewXY;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
@@ -235,7 +236,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             if (useDIP)
             {
-                x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
+                x = DpiHelper.DipToPx(x, true);
             }
             bool bReversedX = m_axisX.m_bReversed;
             lock (m_lockPointsChanged)
@@ -310,15 +311,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 float d2 = (float)Math.Abs(dX2 - x);
                 if (d1 < d2)
                 {
-                    result.NearestX = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(dX, true) : dX;
+                    result.NearestX = useDIP ? DpiHelper.PxToDip(dX, true) : dX;
                     result.MinIndex = nResult;
-                    result.CoordBottom = result.CoordTop = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(dBottom, false) : dBottom;
+                    result.CoordBottom = result.CoordTop = useDIP ? DpiHelper.PxToDip(dBottom, false) : dBottom;
                 }
                 else
                 {
-                    result.NearestX = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(dX2, true) : dX2;
+                    result.NearestX = useDIP ? DpiHelper.PxToDip(dX2, true) : dX2;
                     result.MinIndex = nResult + 1;
-                    result.CoordBottom = result.CoordTop = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(dBottom2, false) : dBottom2;
+                    result.CoordBottom = result.CoordTop = useDIP ? DpiHelper.PxToDip(dBottom2, false) : dBottom2;
                 }
                 return result;
             }
@@ -336,7 +337,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             if (useDIP)
             {
-                y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)y, false);
+                y = (int)DpiHelper.DipToPx((float)y, false);
             }
             double dVal;
             if (m_Chart != null && m_axisX != null && m_axisY != null && 0 < m_iPointCount)
@@ -370,7 +371,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
                     if (useDIP)
                     {
-                        x = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)x, true);
+                        x = (int)DpiHelper.DipToPx((float)x, true);
                     }
                     PointFloat ptTarget = new PointFloat(x, y);
                     // Raw mode walks from the found sample outward in both directions while

@@ -1,3 +1,4 @@
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 namespace ElvaRo.WPF.Charting.SeriesXY
 {  
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
@@ -1400,7 +1401,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
 
             if (useDIP)
-                y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)y, false);
+                y = (int)DpiHelper.DipToPx((float)y, false);
 
 
             if (m_Chart != null && m_axisX != null && m_axisY != null && 0 < m_iPointCount &&
@@ -1557,7 +1558,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return new DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
             }
             if (useDIP) {
-                x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
+                x = DpiHelper.DipToPx(x, true);
             }
             lock (m_lockPointsChanged) {
                 // Search matching X from all stacks, because all might contain points near mouse

@@ -1,3 +1,4 @@
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 // FreeformPointLineSeries: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/FreeformPointLineSeries.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
@@ -1565,7 +1566,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			LineSeriesCoordinateSolveResult result = new LineSeriesCoordinateSolveResult();
 			result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
 			if (useDIP)
-				x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
+				x = DpiHelper.DipToPx(x, true);
 			// Returns an empty list when the coordinate is outside the area this series can solve.
 			if (!CoordOfPointIsInRange((int)x, m_iPointCount, m_dataBreaking, false))
 				return NormalsPointIndexes;

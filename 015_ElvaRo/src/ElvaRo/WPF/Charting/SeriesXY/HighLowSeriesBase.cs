@@ -10,6 +10,7 @@ using ElvaRo.WPF.Charting.DataCursor;
 using ElvaRo.WPF.Charting.EventMarkers;
 using ElvaRo.WPF.Charting.Views;
 using ElvaRo.WPF.Charting.Views.ViewXY;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
@@ -1389,7 +1390,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			var blockIndex = -1;
 			if (useDIP)
 			{
-				x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
+				x = DpiHelper.DipToPx(x, true);
 			}
 			lock (m_lockCursorResolverData)
 			{

@@ -13,6 +13,7 @@ using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.SeriesXY;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.ViewXY;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
@@ -639,8 +640,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // to match them.
             if (useDIP)
             {
-                detectPixel.X *= global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
-                detectPixel.Y *= global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
+                detectPixel.X *= DpiHelper.DpiXFactor;
+                detectPixel.Y *= DpiHelper.DpiYFactor;
             }
 
             // The hit tolerance is half the line width plus one pixel. For example, width 2 gives

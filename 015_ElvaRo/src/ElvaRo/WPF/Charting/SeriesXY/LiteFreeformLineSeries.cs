@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
@@ -329,7 +330,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         throw new ObjectDisposedException("LiteFreeformLineSeries", "SolveYCoordsAtXCoord method");
       IList<LineSeriesCoordinateSolveResult> solveResultList = (IList<LineSeriesCoordinateSolveResult>) new List<LineSeriesCoordinateSolveResult>();
       if (useDIP)
-        x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
+        x = DpiHelper.DipToPx(x, true);
       // Returns an empty list when the coordinate is off the graph or X maps to NaN.
       if (!this.IsCoordinateWithinLimits((int) x, this.m_iPointCount, (double[]) null, false))
         return solveResultList;
@@ -479,12 +480,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       if (this.IsDisposed)
         throw new ObjectDisposedException("Base Series", "IsPositionOver method");
       if (useDIP)
-        y = (int) global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float) y, false);
+        y = (int) DpiHelper.DipToPx((float) y, false);
       double xValue;
       if (this.m_preCalc == null || this.m_axisX == null || this.m_axisY == null || !this.m_axisX.CoordToValue(x, out xValue, false, useDIP) || this.m_iPointCount <= 1)
         return false;
       if (useDIP)
-        x = (int) global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float) x, true);
+        x = (int) DpiHelper.DipToPx((float) x, true);
       int pointBlockIndex = this.m_iRingBufferStart;
       int blockLengthAdd = 0;
       double yValue;

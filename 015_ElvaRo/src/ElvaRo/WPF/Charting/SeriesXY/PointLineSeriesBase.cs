@@ -11,6 +11,7 @@ using ElvaRo.WPF.Charting.DataCursor;
 using ElvaRo.WPF.Charting.EventMarkers;
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.WPF.Charting.Views.ViewXY;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
@@ -1245,8 +1246,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				float fDpiXFactor = 1, fDpiYFactor = 1;
 				if (m_Chart != null)
 				{
-					fDpiXFactor = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
-					fDpiYFactor = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
+					fDpiXFactor = DpiHelper.DpiXFactor;
+					fDpiYFactor = DpiHelper.DpiYFactor;
 				}
 				for (int i = 0; i < count; i++)
 				{

@@ -6,6 +6,7 @@ using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.DataCursor;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 
 namespace ElvaRo.WPF.Charting.SeriesXY
@@ -89,7 +90,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // first. At 150 % scaling, 100 DIP becomes 150 px.
             if (useDIP)
             {
-                x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
+                x = DpiHelper.DipToPx(x, true);
             }
 
             // This stays -1 for the secondary axis, which makes the internal solver search every
@@ -702,8 +703,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // and truncated to whole units first.
             if (hittedCursor.m_bSnapToNearestDataPoint)
             {
-                int mouse_in_pixels_x_scaled = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(mouse_in_pixels.X, true);
-                int mouse_in_pixels_y_scaled = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(mouse_in_pixels.Y, false);
+                int mouse_in_pixels_x_scaled = (int)DpiHelper.PxToDip(mouse_in_pixels.X, true);
+                int mouse_in_pixels_y_scaled = (int)DpiHelper.PxToDip(mouse_in_pixels.Y, false);
 
                 return this.ResolveClosestPoint(mouse_in_pixels_x_scaled, mouse_in_pixels_y_scaled, out result_y_axis);
             }

@@ -5,6 +5,7 @@ using System.ComponentModel;
 
 using ElvaRo.WPF.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.Views
 {
@@ -117,7 +118,7 @@ namespace ElvaRo.WPF.Charting.Views
 				{
 					// Without a live chart, only the margin origin is known, scaled by the system
 					// DPI factor, and the size stays 0.
-					marginsRect = new Rect((int)(m_iMarginLeft / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor), (int)(m_iMarginTop / global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor), 0, 0);
+					marginsRect = new Rect((int)(m_iMarginLeft / DpiHelper.DpiXFactor), (int)(m_iMarginTop / DpiHelper.DpiYFactor), 0, 0);
 				}
 			}
 			else

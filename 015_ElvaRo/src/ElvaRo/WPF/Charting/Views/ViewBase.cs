@@ -18,6 +18,7 @@ using ElvaRo.WPF.Charting.Views.ViewRound;
 using ElvaRo.WPF.Charting.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;
 using System.Diagnostics;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.Views
 {
@@ -1656,8 +1657,8 @@ namespace ElvaRo.WPF.Charting.Views
             get
             {
                 // Convert device pixels to DIPs.
-                float xR = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
-                float yR = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
+                float xR = DpiHelper.DpiXFactor;
+                float yR = DpiHelper.DpiYFactor;
                 return new Thickness((int)(m_iMarginLeft / xR), (int)(m_iMarginTop / yR), (int)(m_iMarginRight / xR), (int)(m_iMarginBottom / yR));
             }
             // Negative values are clamped to zero after conversion to device pixels. At factor
@@ -1665,8 +1666,8 @@ namespace ElvaRo.WPF.Charting.Views
             set
             {
                 // Convert DIPs to device pixels.
-                float xR = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor;
-                float yR = global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiYFactor;
+                float xR = DpiHelper.DpiXFactor;
+                float yR = DpiHelper.DpiYFactor;
 
                 m_iMarginLeft = (int)(value.Left * xR);
                 m_iMarginRight = (int)(value.Right * xR);

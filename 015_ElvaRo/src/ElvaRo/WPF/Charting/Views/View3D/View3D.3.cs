@@ -7,6 +7,7 @@ using System.Collections.Generic;
 
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 
 namespace ElvaRo.WPF.Charting.Views.View3D
@@ -573,8 +574,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			// 100 DIP becomes 150 px.
 			if (useDIP)
 			{
-				xx = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(xx, true);
-				yy = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(yy, true);
+				xx = DpiHelper.DipToPx(xx, true);
+				yy = DpiHelper.DipToPx(yy, true);
 			}
 			SharpDX.Ray ray = ScreenPointToRay(new SharpDX.Vector2(xx, yy));
 			//Convert destination point from result

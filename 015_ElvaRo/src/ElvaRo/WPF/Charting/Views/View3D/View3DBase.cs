@@ -11,6 +11,7 @@ using ElvaRo.WPF.Charting.Annotations;
 using ElvaRo.WPF.Charting.Axes;
 using ElvaRo.WPF.Charting.Series3D;
 using SharpDX;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.Views.View3D
 {
@@ -899,8 +900,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             if (bToDip)
             {
-                vScreenPoint.X = global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(vScreenPoint.X, true);
-                vScreenPoint.Y = global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(vScreenPoint.Y, false);
+                vScreenPoint.X = DpiHelper.PxToDip(vScreenPoint.X, true);
+                vScreenPoint.Y = DpiHelper.PxToDip(vScreenPoint.Y, false);
             }
 
             return vScreenPoint;
@@ -922,8 +923,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             if (bToDip)
             {
-                tVector2f.X = global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(tVector2f.X, true);
-                tVector2f.Y = global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(tVector2f.Y, false);
+                tVector2f.X = DpiHelper.PxToDip(tVector2f.X, true);
+                tVector2f.Y = DpiHelper.PxToDip(tVector2f.Y, false);
             }
 
             return tVector2f;
