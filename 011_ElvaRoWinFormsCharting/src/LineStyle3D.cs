@@ -4,6 +4,7 @@ using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using ElvaRo.RenderingDefinitions;
+using RD_Object = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -5,6 +5,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.TypeConverters;
+using FilledGrid = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting
 {

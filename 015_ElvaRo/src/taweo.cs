@@ -585,11 +585,11 @@ internal class taweo
         legendBoxXY.m_layoutInfo.ItemHeight = itemHeight;
         legendBoxXY.m_layoutInfo.ColumnWidth = columnWidth;
         legendBoxXY.m_layoutInfo.TextHeight = textHeight;
-        legendBoxXY.m_layoutInfo.rbkwx = titleLineCount;
+        legendBoxXY.m_layoutInfo.TextWidth = titleLineCount;
         legendBoxXY.m_layoutInfo.TitleHeight = titleHeight;
-        legendBoxXY.m_layoutInfo.rbkxn = scaleLocation;
-        legendBoxXY.m_layoutInfo.rbkxm = titleLocation;
-        legendBoxXY.m_layoutInfo.rbkxo = unitsLocation;
+        legendBoxXY.m_layoutInfo.ContentOrigin = scaleLocation;
+        legendBoxXY.m_layoutInfo.Origin = titleLocation;
+        legendBoxXY.m_layoutInfo.ItemOrigin = unitsLocation;
         return true;
     }
 
@@ -733,10 +733,10 @@ internal class taweo
         legendBoxXY.m_layoutInfo.rbklp = x;
         legendBoxXY.m_layoutInfo.rbkwo = y;
         legendBoxXY.m_layoutInfo.Padding = padding;
-        legendBoxXY.m_layoutInfo.rbkxs = seriesList;
-        legendBoxXY.m_layoutInfo.rbkxt = scaleItems;
+        ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Series = seriesList;
+        ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Items = scaleItems;
         legendBoxXY.m_layoutInfo.CategoryFont = categoryFont;
-        legendBoxXY.m_layoutInfo.rbkxj = itemFont;
+        legendBoxXY.m_layoutInfo.TitleFont = itemFont;
     }
 
     /// <summary>
@@ -778,7 +778,7 @@ internal class taweo
                 {
                     if (freeformSeries.m_bShowInLegendBox && freeformSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17214), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxu, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17214), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasFreeformPointLineSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -787,7 +787,7 @@ internal class taweo
             {
                 if (pointLineSeries.m_bShowInLegendBox && pointLineSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17197), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxv, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17197), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasPointLineSeries, ref state.ItemCount);
                     break;
                 }
             }
@@ -797,7 +797,7 @@ internal class taweo
                 {
                     if (sampleDataSeries.m_bShowInLegendBox && sampleDataSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17105), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxw, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17105), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasSampleDataSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -817,7 +817,7 @@ internal class taweo
             {
                 if (constantLineSeries.m_bShowInLegendBox && constantLineSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(16633), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxy, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(16633), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasConstantLines, ref state.ItemCount);
                     break;
                 }
             }
@@ -827,7 +827,7 @@ internal class taweo
                 {
                     if (barSeries.m_bShowInLegendBox && barSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(16616), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxz, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(16616), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasBarSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -838,7 +838,7 @@ internal class taweo
                 {
                     if (band.m_bShowInLegendBox && band.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24304), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkya, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24304), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasBands, ref state.ItemCount);
                         break;
                     }
                 }
@@ -847,7 +847,7 @@ internal class taweo
             {
                 if (areaSeries.m_bShowInLegendBox && areaSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24318), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyb, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24318), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasAreaSeries, ref state.ItemCount);
                     break;
                 }
             }
@@ -855,7 +855,7 @@ internal class taweo
             {
                 if (highLowSeries.m_bShowInLegendBox && highLowSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24292), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyc, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24292), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasHighLowSeries, ref state.ItemCount);
                     break;
                 }
             }
@@ -865,7 +865,7 @@ internal class taweo
                 {
                     if (intensityGridSeries.m_bShowInLegendBox && intensityGridSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24303), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyd, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24303), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasIntensityGridSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -874,7 +874,7 @@ internal class taweo
             {
                 if (intensityMeshSeries.m_bShowInLegendBox && intensityMeshSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24223), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkye, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24223), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasIntensityMeshSeries, ref state.ItemCount);
                     break;
                 }
             }
@@ -884,7 +884,7 @@ internal class taweo
                 {
                     if (polygonSeries.m_bShowInLegendBox && polygonSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24200), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyf, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24200), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasPolygonSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -895,7 +895,7 @@ internal class taweo
                 {
                     if (stockSeries.m_bShowInLegendBox && stockSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24241), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyg, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24241), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasStockSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -906,7 +906,7 @@ internal class taweo
                 {
                     if (lineCollection.m_bShowInLegendBox && lineCollection.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24255), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyj, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24255), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasLineCollections, ref state.ItemCount);
                         break;
                     }
                 }
@@ -939,7 +939,7 @@ internal class taweo
                 {
                     if (digitalLineSeries.m_bShowInLegendBox && digitalLineSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24096), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyn, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24096), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasDigitalLineSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -949,7 +949,7 @@ internal class taweo
                 ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer intensityLayer = layerBase as ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer;
                 if (intensityLayer != null && intensityLayer.m_bShowTextInLegendBox)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24028), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyh, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24028), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasHeatMaps, ref state.ItemCount);
                     break;
                 }
             }
@@ -1052,9 +1052,9 @@ internal class taweo
             }
             // A category width kept in the measurement record from earlier counts toward the
             // column width as well.
-            if (state.MaxCategoryWidth < legendBox.m_layoutInfo.rbkxh)
+            if (state.MaxCategoryWidth < legendBox.m_layoutInfo.ScrollOffset)
             {
-                state.MaxCategoryWidth = legendBox.m_layoutInfo.rbkxh;
+                state.MaxCategoryWidth = legendBox.m_layoutInfo.ScrollOffset;
             }
             // The column width is the widest of entries, headers and scale entries, and never less
             // than the width passed in, so all columns are the same width.
@@ -1249,9 +1249,9 @@ internal class taweo
             {
                 checkboxWidth = legendBox.m_iCheckBoxSize + 4;
             }
-            if (state.MaxCategoryWidth < legendBox.m_layoutInfo.rbkxh)
+            if (state.MaxCategoryWidth < legendBox.m_layoutInfo.ScrollOffset)
             {
-                state.MaxCategoryWidth = legendBox.m_layoutInfo.rbkxh;
+                state.MaxCategoryWidth = legendBox.m_layoutInfo.ScrollOffset;
             }
             columnWidth = (int)System.Math.Max((float)columnWidth, maxWidth);
             columnWidth = System.Math.Max(columnWidth, minItemWidth);

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Drawing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingDefinitions.InternalExtensions;
@@ -137,6 +138,32 @@ namespace ElvaRo.Core.Tests
         {
             var span = new SvgTspanElement("t") { Rotate = new ElvaRo.SvgNet.SvgTypes.SvgNumList(10, 20) };
             Assert.Equal("<tspan rotate=\"10 20\">t</tspan>", span.WriteSVGString());
+        }
+
+        [Fact]
+        public void SvgGraphics_DrawsWithTransformAndClipAndDropsTheExclusionOnReset()
+        {
+            var svg = new ElvaRo.SvgNet.SvgGraphics(100, 50);
+            svg.SetClip(new System.Drawing.RectangleF(10, 10, 80, 30));
+            var hole = new System.Drawing.Drawing2D.GraphicsPath();
+            hole.AddRectangle(new System.Drawing.RectangleF(20, 20, 5, 5));
+            svg.SetClip(hole, System.Drawing.Drawing2D.CombineMode.Exclude);
+            svg.TranslateTransform(5, 0, System.Drawing.Drawing2D.MatrixOrder.Append);
+            svg.FillPolygon(System.Drawing.Brushes.Red, new[] { new System.Drawing.PointF(0, 0), new System.Drawing.PointF(4, 0), new System.Drawing.PointF(0, 4) });
+            svg.ResetExcludePath();
+            svg.DrawLine(System.Drawing.Pens.Blue, new System.Drawing.PointF(0, 0), new System.Drawing.PointF(1, 1));
+
+            var doc = System.Xml.Linq.XDocument.Parse(svg.WriteSVGString());
+            System.Xml.Linq.XNamespace ns = "http://www.w3.org/2000/svg";
+            var clips = doc.Descendants(ns + "clipPath").ToList();
+            Assert.Equal(2, clips.Count);
+            Assert.Equal("url(#clip1)", (string)clips[1].Attribute("clip-path"));
+            Assert.Equal("evenodd", (string)clips[1].Element(ns + "path").Attribute("clip-rule"));
+            var polygon = doc.Descendants(ns + "polygon").Single();
+            Assert.Equal("matrix(1 0 0 1 5 0)", (string)polygon.Attribute("transform"));
+            Assert.Equal("#ff0000", (string)polygon.Attribute("fill"));
+            Assert.Equal("url(#clip2)", (string)polygon.Parent.Attribute("clip-path"));
+            Assert.Equal("url(#clip1)", (string)doc.Descendants(ns + "line").Single().Parent.Attribute("clip-path"));
         }
     }
 

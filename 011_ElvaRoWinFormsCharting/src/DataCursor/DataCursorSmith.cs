@@ -12,6 +12,7 @@ using SharpDX;
 using IRenderingObject = ElvaRo.RenderingEngine.DrawData;
 using FontRD = ElvaRo.RenderingDefinitions.SharedFont;
 using DataCursorData = global::gtaze;
+using TextPicture = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 
 namespace ElvaRo.WinForms.Charting.DataCursor
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ElvaRo.WinForms.Charting.Axes;
+using tcxab = global::Lcal;
 
 namespace ElvaRo.WinForms.Charting.Internal
 {

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using SharpDX;
+using MeshPieBuilder = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 {

@@ -9,6 +9,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.TypeConverters;
+using RenderProperty = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {

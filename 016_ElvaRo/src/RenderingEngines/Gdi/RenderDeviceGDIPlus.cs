@@ -2,6 +2,7 @@ using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.BindableCharting;
+using ElvaRo.SvgNet;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -5,6 +5,7 @@ using System.ComponentModel;
 
 using ElvaRo.RenderingDefinitions;
 using System.Drawing.Imaging;
+using IImageFileRef = ElvaRo.RenderingDefinitions.IBitmapData;
 
 namespace ElvaRo.WinForms.Charting
 {

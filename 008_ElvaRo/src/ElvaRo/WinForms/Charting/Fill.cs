@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using ElvaRo.RenderingDefinitions;
 using System.Runtime.Serialization;
+using BrushResource = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -733,7 +733,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-        void ibisj(ElvaRo.WinForms.Charting.EventMarkers.PolarEventMarker marker, List<ElvaRo.RenderingEngine.ICoreText> listTexts)
+        void ibisj(ElvaRo.WinForms.Charting.EventMarkers.PolarEventMarker marker, List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTexts)
 		{
 			ElvaRo.WinForms.Charting.Axes.AxisPolar axPolar = marker.natkr;
 			if (axPolar != null)

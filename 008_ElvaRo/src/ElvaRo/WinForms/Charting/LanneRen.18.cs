@@ -16,6 +16,7 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using SolidRD = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 namespace ElvaRo.WinForms.Charting
 {
     public sealed partial class LightningChart : UserControl, IChartNode

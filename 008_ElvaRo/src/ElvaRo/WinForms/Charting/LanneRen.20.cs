@@ -13,6 +13,7 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using System.Windows.Forms;
 using System.Threading.Tasks;
 using System.Text;
+using RenderResource = ElvaRo.RenderingEngine.DrawData;
 
 #endregion
 

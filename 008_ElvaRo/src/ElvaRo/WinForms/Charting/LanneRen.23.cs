@@ -20,6 +20,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Maps;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Annotations;
+using PolygonSeriesTextDetails = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 
 
 

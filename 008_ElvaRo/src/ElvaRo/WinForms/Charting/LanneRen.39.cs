@@ -8,6 +8,7 @@ using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using AxisSegment = global::Lcal;
 
 namespace ElvaRo.WinForms.Charting
 {

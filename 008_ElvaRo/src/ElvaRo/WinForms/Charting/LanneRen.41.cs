@@ -18,8 +18,10 @@ using ElvaRo.WinForms.Charting.Views.ViewPolar;
 using SharpDX.Mathematics.Interop;
 using System.Runtime.CompilerServices;
 using System.Drawing.Text;
-using ElvaRo.WinForms.Charting.Views.View2D.Full2DRenderings;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using BarRD = global::Lcal;
+using RoutinesBase = ElvaRo.RenderingEngine.DrawData;
+using Routines2D = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting
 {

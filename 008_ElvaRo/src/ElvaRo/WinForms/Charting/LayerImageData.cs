@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using TextureBitmap = ElvaRo.RenderingDefinitions.IBitmapData;
 
 namespace ElvaRo.WinForms.Charting
 {

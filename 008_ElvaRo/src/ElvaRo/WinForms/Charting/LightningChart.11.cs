@@ -8,10 +8,10 @@ using ElvaRo.WinForms.Charting.Views.ViewXY;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using static ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.SeriesXY;
 using static ElvaRo.WinForms.Charting.Views.RenderOptionsCommon;
 using static ElvaRo.WinForms.Charting.Views.View2D;
-using static ElvaRo.WinForms.Charting.Views.ViewPie3D;
+using ElvaRo.WinForms.Charting.Views.ViewPie3D;
 using static ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
 
 namespace ElvaRo.WinForms.Charting

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 
 using ElvaRo.RenderingEngine;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using ElementTriggerInfo = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -15,6 +15,7 @@ using ElvaRo.WinForms.Charting.Views.ViewXY;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Views.View3D;
+using PolygonSeriesTitleInstance = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 
 namespace ElvaRo.WinForms.Charting {
 public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable

@@ -105,7 +105,7 @@ namespace ElvaRo.WinForms.Charting
         /// Bitmap image (supplied by the user).
         /// </summary>
         [NonSerialized()]
-        internal RD.Bitmap m_bitmapImageRd = null;
+        internal RD.IBitmapData m_bitmapImageRd = null;
         /// <summary>
         /// Bitmap resource.
         /// Is set to -1, if last image is released and is not available.

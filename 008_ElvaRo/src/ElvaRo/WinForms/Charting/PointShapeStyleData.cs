@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using ElvaRo.RenderingDefinitions;
 using RD = ElvaRo.RenderingDefinitions;
+using TextureBitmap = ElvaRo.RenderingDefinitions.IBitmapData;
 
 namespace ElvaRo.WinForms.Charting
 {

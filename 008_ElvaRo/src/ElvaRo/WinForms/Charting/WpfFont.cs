@@ -5,6 +5,7 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows;
 using System;
+using ElvaRo.WinForms.Charting.TypeConverters;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -1,4 +1,5 @@
 using System;
+using ElvaRo.SvgNet;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;

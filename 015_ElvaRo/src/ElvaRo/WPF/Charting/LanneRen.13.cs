@@ -12,7 +12,7 @@ namespace ElvaRo.WPF.Charting
         /// column-major, draws markers, check boxes and palettes, then draws all collected texts in
         /// one pass clipped to the legend area.
         /// </summary>
-        private void RenderLegendBoxPolar(global::tawds layoutInfo)
+        private void RenderLegendBoxPolar(global::LegendBoxPolarLayout layoutInfo)
         {
             // Nothing is drawn, and the clip is not reset, when there is no renderer or the legend
             // box is missing or hidden.
@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Charting
             // shifts both together.
             int margin = 5;
             List<ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase> source = this.m_viewPolar.rbmiz();
-            this.rbjkf(polar, layoutInfo.rbklp, layoutInfo.rbkwo, layoutInfo.rbkwp, layoutInfo.rbkwq, margin, false);
+            this.rbjkf(polar, layoutInfo.rbklp, layoutInfo.rbkwo, layoutInfo.Width, layoutInfo.Height, margin, false);
             // Entries are built only when there are round items or sectors; an empty chart still
             // gets the frame drawn just above.
             if ((source.Count > 0) || ((this.m_viewPolar.m_listSectors != null) && (this.m_viewPolar.m_listSectors.Count > 0)))
@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Each type group starts with a header entry (third argument true) only when
                     // layoutInfo says that group is present; headers get no entry in entryObjects.
-                    if (layoutInfo.rbkyt)
+                    if (layoutInfo.HasAreaSeries)
                     {
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(polar.rbmiq, RectangleRD.Empty, true));
                     }
@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.Charting
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(item.m_title.m_strTitleText, RectangleRD.Empty, false));
                         entryObjects.Add(item);
                     }
-                    if (layoutInfo.rbkyo)
+                    if (layoutInfo.HasPointSeries)
                     {
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(polar.rbmir, RectangleRD.Empty, true));
                     }
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(lineSeries.m_title.m_strTitleText, RectangleRD.Empty, false));
                         entryObjects.Add(lineSeries);
                     }
-                    if (layoutInfo.rbkyu)
+                    if (layoutInfo.HasSectors)
                     {
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(polar.rbmis, RectangleRD.Empty, true));
                     }
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting
                             entryObjects.Add(sector);
                         }
                     }
-                    if (layoutInfo.rbkyv)
+                    if (layoutInfo.HasMarkers)
                     {
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(polar.rbmit, RectangleRD.Empty, true));
                     }
@@ -149,9 +149,9 @@ namespace ElvaRo.WPF.Charting
                     int scrollX = (polar.m_horizontalScrollBar != null) ? ((int)polar.m_horizontalScrollBar.Value) : 0;
                     int scrollY = (polar.m_verticalScrollBar != null) ? ((int)polar.m_verticalScrollBar.Value) : 0;
                     List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                    for (int row = 0; row < layoutInfo.rbkws; row++)
+                    for (int row = 0; row < layoutInfo.RowCount; row++)
                     {
-                        for (int column = 0; column < layoutInfo.rbkwu; column++)
+                        for (int column = 0; column < layoutInfo.ColumnCount; column++)
                         {
                             if (entryIndex >= entries.Count)
                             {
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting
                                 // Header cells go to rbjju, which decides through advanceItem
                                 // whether an item slot was used; in this method only the
                                 // non-header branch sets it to true itself.
-                                this.rbjju(polar, layoutInfo.rbklp, layoutInfo.rbkwo, column, row, layoutInfo.rbkwv, layoutInfo.rbkwt, scrollX, scrollY, margin, layoutInfo.rbkxi, polar.rblrq, entries, entryIndex, out advanceItem, texts);
+                                this.rbjju(polar, layoutInfo.rbklp, layoutInfo.rbkwo, column, row, layoutInfo.ColumnWidth, layoutInfo.ItemHeight, scrollX, scrollY, margin, layoutInfo.CategoryFont, polar.rblrq, entries, entryIndex, out advanceItem, texts);
                             }
                             else
                             {
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
                                     // palette, and they also need a non-empty one.
                                     usePalette = (item is ElvaRo.WPF.Charting.SeriesPolar.IntensityGridSeriesPolar) && (((object)roundItem != null) && ((roundItem.m_palette != null) && (0 < roundItem.m_palette.rblhg.Count)));
                                 }
-                                this.rbjji(polar, layoutInfo.rbklp, layoutInfo.rbkwo, margin, scrollX, scrollY, row, column, layoutInfo.rbkwt, layoutInfo.rbkwv, layoutInfo.rbkww, layoutInfo.rbkyx, false, out int textX, out int textY, out int markerX, out int markerY, out int checkBoxX, out int checkBoxY, out int paletteX, out int paletteY, ref layoutInfo.rbkxm);
+                                this.rbjji(polar, layoutInfo.rbklp, layoutInfo.rbkwo, margin, scrollX, scrollY, row, column, layoutInfo.ItemHeight, layoutInfo.ColumnWidth, layoutInfo.TextHeight, layoutInfo.HasAxes, false, out int textX, out int textY, out int markerX, out int markerY, out int checkBoxX, out int checkBoxY, out int paletteX, out int paletteY, ref layoutInfo.Origin);
                                 if (gdiRender)
                                 {
                                     // GDI text lands higher than WPF text, so it is moved down 2
@@ -215,11 +215,11 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 if (usePalette)
                                 {
-                                    this.rbjjl(paletteX, paletteY, markerX, markerY, roundItem, layoutInfo.rbkxj, roundItem.m_bVisible, roundItem.m_bShowInLegendBox, 0.0, ColorRD.Transparent, SurfaceFillStyle.PalettedByValue, roundItem.m_title, roundItem.m_palette, roundItem.m_strUnitsText, 4, layoutInfo.rbkwx, ref layoutInfo.rbkxm, ref layoutInfo.rbkxn, ref layoutInfo.rbkxo, entries, texts, polar, true);
+                                    this.rbjjl(paletteX, paletteY, markerX, markerY, roundItem, layoutInfo.TitleFont, roundItem.m_bVisible, roundItem.m_bShowInLegendBox, 0.0, ColorRD.Transparent, SurfaceFillStyle.PalettedByValue, roundItem.m_title, roundItem.m_palette, roundItem.m_strUnitsText, 4, layoutInfo.TextWidth, ref layoutInfo.Origin, ref layoutInfo.ContentOrigin, ref layoutInfo.ItemOrigin, entries, texts, polar, true);
                                 }
                                 else
                                 {
-                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.rbkxj, markerX, markerY, polar.m_iLegendBoxCheckBoxSize, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
+                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.TitleFont, markerX, markerY, polar.m_iLegendBoxCheckBoxSize, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
                                 }
                             }
                             if (advanceItem)
@@ -248,9 +248,9 @@ namespace ElvaRo.WPF.Charting
                     int scrollX = (polar.m_horizontalScrollBar != null) ? ((int)polar.m_horizontalScrollBar.Value) : 0;
                     int scrollY = (polar.m_verticalScrollBar != null) ? ((int)polar.m_verticalScrollBar.Value) : 0;
                     List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> texts = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-                    for (int column = 0; column < layoutInfo.rbkwu; column++)
+                    for (int column = 0; column < layoutInfo.ColumnCount; column++)
                     {
-                        for (int row = 0; row < layoutInfo.rbkws; row++)
+                        for (int row = 0; row < layoutInfo.RowCount; row++)
                         {
                             if (entryIndex >= entries.Count)
                             {
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting
                             bool advanceItem = false;
                             if (entries[entryIndex].m_bCategoryTitle)
                             {
-                                this.rbjju(polar, layoutInfo.rbklp, layoutInfo.rbkwo, column, row, layoutInfo.rbkwv, layoutInfo.rbkwt, scrollX, scrollY, margin, layoutInfo.rbkxi, polar.rblrq, entries, entryIndex, out advanceItem, texts);
+                                this.rbjju(polar, layoutInfo.rbklp, layoutInfo.rbkwo, column, row, layoutInfo.ColumnWidth, layoutInfo.ItemHeight, scrollX, scrollY, margin, layoutInfo.CategoryFont, polar.rblrq, entries, entryIndex, out advanceItem, texts);
                             }
                             else
                             {
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     usePalette = (item is ElvaRo.WPF.Charting.SeriesPolar.IntensityGridSeriesPolar) && (((object)roundItem != null) && ((roundItem.m_palette != null) && (0 < roundItem.m_palette.rblhg.Count)));
                                 }
-                                this.rbjjj(polar, layoutInfo.rbklp, layoutInfo.rbkwo, margin, scrollX, scrollY, row, column, layoutInfo.rbkwt, layoutInfo.rbkwv, layoutInfo.rbkww, layoutInfo.rbkyx, layoutInfo.rbkyw, out int textX, out int textY, out int markerX, out int markerY, out int checkBoxX, out int checkBoxY, out int paletteX, out int paletteY, ref layoutInfo.rbkxm);
+                                this.rbjjj(polar, layoutInfo.rbklp, layoutInfo.rbkwo, margin, scrollX, scrollY, row, column, layoutInfo.ItemHeight, layoutInfo.ColumnWidth, layoutInfo.TextHeight, layoutInfo.HasAxes, layoutInfo.ShowSeriesTitles, out int textX, out int textY, out int markerX, out int markerY, out int checkBoxX, out int checkBoxY, out int paletteX, out int paletteY, ref layoutInfo.Origin);
                                 if (gdiRender)
                                 {
                                     // In the vertical layout GDI needs the marker and check box
@@ -307,11 +307,11 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 if (usePalette)
                                 {
-                                    this.rbjjk(paletteX, paletteY, roundItem, layoutInfo.rbkxj, layoutInfo.rbkwy, false, markerX, markerY, roundItem.m_bVisible, roundItem.m_bShowInLegendBox, 0.0, ColorRD.Transparent, SurfaceFillStyle.PalettedByValue, roundItem.m_title, roundItem.m_palette, roundItem.m_strUnitsText, 4, layoutInfo.rbkwx, ref layoutInfo.rbkxm, ref layoutInfo.rbkxn, ref layoutInfo.rbkxo, entries, texts, polar);
+                                    this.rbjjk(paletteX, paletteY, roundItem, layoutInfo.TitleFont, layoutInfo.IconWidth, false, markerX, markerY, roundItem.m_bVisible, roundItem.m_bShowInLegendBox, 0.0, ColorRD.Transparent, SurfaceFillStyle.PalettedByValue, roundItem.m_title, roundItem.m_palette, roundItem.m_strUnitsText, 4, layoutInfo.TextWidth, ref layoutInfo.Origin, ref layoutInfo.ContentOrigin, ref layoutInfo.ItemOrigin, entries, texts, polar);
                                 }
                                 else
                                 {
-                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.rbkxj, markerX, markerY, polar.m_iLegendBoxCheckBoxSize, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
+                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.TitleFont, markerX, markerY, polar.m_iLegendBoxCheckBoxSize, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
                                 }
                             }
                             if (advanceItem)

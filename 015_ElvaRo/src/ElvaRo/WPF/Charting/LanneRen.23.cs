@@ -20,9 +20,9 @@ namespace ElvaRo.WPF.Charting
 	    /// headings appear. Only series whose legend box index equals index are taken. The order of
 	    /// the blocks is the order shown in the legend.
 	    /// </summary>
-	    private void AddViewXYLegendItems(ref tawdp headers, List<ElvaRo.RenderingDefinitions.TextWithDimensions> items, List<object> objects, int index)
+	    private void AddViewXYLegendItems(global::LegendBoxXYLayout headers, List<ElvaRo.RenderingDefinitions.TextWithDimensions> items, List<object> objects, int index)
 	    {
-	        if (headers.rbkxu)
+	        if (headers.HasFreeformPointLineSeries)
 	        {
 	            // Heading entries are marked by the true flag and carry no object.
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78674), RectangleRD.Empty, true));
@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Charting
 	                items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 	                objects.Add(entry);
 	            }
-	        if (headers.rbkxv)
+	        if (headers.HasPointLineSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78657), RectangleRD.Empty, true));
 	        }
@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.Charting
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 	            objects.Add(entry);
 	        }
-	        if (headers.rbkxw)
+	        if (headers.HasSampleDataSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78709), RectangleRD.Empty, true));
 	        }
@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.Charting
                     items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
                     objects.Add(entry);
                 }
-	        if (headers.rbkxy)
+	        if (headers.HasConstantLines)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78699), RectangleRD.Empty, true));
 	        }
@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 	            objects.Add(entry);
 	        }
-	        if (headers.rbkxz)
+	        if (headers.HasBarSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78618), RectangleRD.Empty, true));
 	        }
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting
 			        items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 			        objects.Add(entry);
 			    }
-	        if (headers.rbkya)
+	        if (headers.HasBands)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78599), RectangleRD.Empty, true));
 	        }
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Charting
                     items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
                     objects.Add(entry);
                 }
-	        if (headers.rbkyb)
+	        if (headers.HasAreaSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78605), RectangleRD.Empty, true));
 	        }
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.Charting
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 	            objects.Add(entry);
 	        }
-	        if (headers.rbkyc)
+	        if (headers.HasHighLowSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78603), RectangleRD.Empty, true));
 	        }
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 	            objects.Add(entry);
 	        }
-	        if (headers.rbkyd)
+	        if (headers.HasIntensityGridSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78654), RectangleRD.Empty, true));
 	        }
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.Charting
                     items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
                     objects.Add(entry);
                 }
-	        if (headers.rbkye)
+	        if (headers.HasIntensityMeshSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78638), RectangleRD.Empty, true));
 	        }
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.Charting
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
 	            objects.Add(entry);
 	        }
-	        if (headers.rbkyf)
+	        if (headers.HasPolygonSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78559), RectangleRD.Empty, true));
 	        }
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting
                     items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
                     objects.Add(entry);
                 }
-	        if (headers.rbkyg)
+	        if (headers.HasStockSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78528), RectangleRD.Empty, true));
 	        }
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.Charting
                     items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
                     objects.Add(entry);
                 }
-	        if (headers.rbkyj)
+	        if (headers.HasLineCollections)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78699), RectangleRD.Empty, true));
 	        }
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Charting
                     items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.m_title.m_strTitleText, RectangleD.Empty, false));
                     objects.Add(entry);
                 }
-	        if (headers.rbkyh)
+	        if (headers.HasHeatMaps)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78542), RectangleRD.Empty, true));
 	        }
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.Charting
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.rbrkr(), RectangleRD.Empty, false));
 	            objects.Add(entry);
 	        }
-	        if (headers.rbkyn)
+	        if (headers.HasDigitalLineSeries)
 	        {
 	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(tawgm.rbqwg(78519), RectangleRD.Empty, true));
 	        }

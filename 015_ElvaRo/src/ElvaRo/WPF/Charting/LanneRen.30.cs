@@ -58,14 +58,14 @@ namespace ElvaRo.WPF.Charting
             bool advanceSeries = false;
             // Content is built only if this box has ordinary series or intensity series. When both
             // lists are empty or null, only the empty frame is drawn.
-            if ((legendBox.m_layoutInfo.rbkxs != null && legendBox.m_layoutInfo.rbkxs.Count > 0) ||
-                (legendBox.m_layoutInfo.rbkxt != null && legendBox.m_layoutInfo.rbkxt.Count > 0))
+            if ((((global::LegendBoxXYLayout)legendBox.m_layoutInfo).Series != null && ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).Series.Count > 0) ||
+                (((global::LegendBoxXYLayout)legendBox.m_layoutInfo).Items != null && ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).Items.Count > 0))
             {
                 // Check whether no ordinary series of this legend box is shown.
                 bool noSeriesShown = true;
-                if (legendBox.m_layoutInfo.rbkxs != null)
+                if (((global::LegendBoxXYLayout)legendBox.m_layoutInfo).Series != null)
                 {
-                    foreach (SeriesBaseXY series in legendBox.m_layoutInfo.rbkxs)
+                    foreach (SeriesBaseXY series in ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).Series)
                     {
                         if ((!(series is IntensitySeriesBase) && series.m_bShowInLegendBox) && series.m_iLegendBoxIndex == index)
                         {
@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.Charting
                 text = "";
 
                 if (legendBox.m_enumCategorization == LegendBoxCategorization.SeriesType)
-                    rbjzc(ref legendBox.m_layoutInfo, texts, items, index);
+                    AddViewXYLegendItems((global::LegendBoxXYLayout)legendBox.m_layoutInfo, texts, items, index);
                 // Render series in order of y axes.
                 else if (legendBox.m_enumCategorization == LegendBoxCategorization.YAxes)
                 {
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting
                         foreach (AxisY axis in m_viewXY.m_listYAxes)
                         {
                             // Add the axis title if any series of this legend box is assigned to this axis.
-                            foreach (SeriesBaseXY series in legendBox.m_layoutInfo.rbkxs
+                            foreach (SeriesBaseXY series in ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).Series
                                 .Where(s => s.m_bVisible && s.m_bShowInLegendBox)
                                 .OrderBy(s => s.m_iAssignYAxisIndex))
                             {
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Charting
                 else
                 {
                     // Sort series by Index.
-                    foreach (SeriesBaseXY series in legendBox.m_layoutInfo.rbkxs
+                    foreach (SeriesBaseXY series in ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).Series
                         .OrderBy(s => s.Index))
                     {
                         if (series.GetXAxisUnitScaleExtension(out text))
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.Charting
                 // This index moves only when an entry that owns an item is drawn. textIndex moves
                 // for every entry, titles included.
                 int seriesIndex = 0; // Calculates series index
-                bool hasIntensitySeries = legendBox.m_layoutInfo.rbkxt != null && legendBox.m_layoutInfo.rbkxt.Count > 0;
+                bool hasIntensitySeries = ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).Items != null && ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).Items.Count > 0;
                 // The scale is drawn only when intensity series exist and the scale is enabled.
                 // Either condition alone is not enough.
                 bool showIntensityScale = hasIntensitySeries && legendBox.m_legendBoxIntensityScale.m_bVisible;
@@ -226,15 +226,15 @@ namespace ElvaRo.WPF.Charting
                                     scrollX, scrollY, row, column,
                                     legendBox.m_layoutInfo.ItemHeight, legendBox.m_layoutInfo.ColumnWidth, legendBox.m_layoutInfo.TextHeight, showIntensityScale, hasIntensitySeries,
                                     out textX, out textY,
-                                    out checkBoxX, out checkBoxY, out iconX, out iconY, out scaleX, out scaleY, ref legendBox.m_layoutInfo.rbkxm);
+                                    out checkBoxX, out checkBoxY, out iconX, out iconY, out scaleX, out scaleY, ref legendBox.m_layoutInfo.Origin);
                                 // Render LegendItem
                                 if (item is IntensityGridSeries || item is IntensityMeshSeries)
                                 {
                                     IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
                                     rbjjl(scaleX, scaleY, checkBoxX, checkBoxY, intensitySeries,
-                                        legendBox.m_layoutInfo.rbkxj, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
+                                        legendBox.m_layoutInfo.TitleFont, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
                                         intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries),
-                                        intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBox.m_layoutInfo.rbkwx, ref legendBox.m_layoutInfo.rbkxm, ref legendBox.m_layoutInfo.rbkxn, ref legendBox.m_layoutInfo.rbkxo, texts, textItems, legendBox, false);
+                                        intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox, false);
                                 }
                                 else if (item is PersistentSeriesRenderingIntensityLayer)
                                 {
@@ -243,13 +243,13 @@ namespace ElvaRo.WPF.Charting
                                     // color here. They always pass visible, width 0, white and
                                     // PalettedByY.
                                     rbjjl(scaleX, scaleY, checkBoxX, checkBoxY, layer,
-                                    legendBox.m_layoutInfo.rbkxj, true, layer.m_bShowTextInLegendBox,
+                                    legendBox.m_layoutInfo.TitleFont, true, layer.m_bShowTextInLegendBox,
                                     0.0, ColorRD.White,
                                     SurfaceFillStyle.PalettedByY, layer.m_titleItem.rbnaw, layer.m_palette, layer.m_strUnitsText, 4,
-                                    legendBox.m_layoutInfo.rbkwx, ref legendBox.m_layoutInfo.rbkxm, ref legendBox.m_layoutInfo.rbkxn, ref legendBox.m_layoutInfo.rbkxo, texts, textItems, legendBox, false);
+                                    legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox, false);
                                 }
                                 else
-                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.m_layoutInfo.rbkxj, checkBoxX, checkBoxY,
+                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.m_layoutInfo.TitleFont, checkBoxX, checkBoxY,
                                     legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.m_layoutInfo.ItemHeight, legendBox.m_bShowCheckboxes, ref textItems);
                             }
                             if (advanceSeries)
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.Charting
                                     scrollX, scrollY, row, column,
                                     legendBox.m_layoutInfo.ItemHeight, legendBox.m_layoutInfo.ColumnWidth, legendBox.m_layoutInfo.TextHeight, showIntensityScale, noSeriesShown,
                                     out textX, out textY,
-                                    out checkBoxX, out checkBoxY, out iconX, out iconY, out scaleX, out scaleY, ref legendBox.m_layoutInfo.rbkxm);
+                                    out checkBoxX, out checkBoxY, out iconX, out iconY, out scaleX, out scaleY, ref legendBox.m_layoutInfo.Origin);
 
                                 // Item text is moved down one pixel to match the +1 offset of
                                 // titles in this layout.
@@ -345,22 +345,22 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
 
-                                    rbkck(scaleX, scaleY, intensitySeries, legendBox.m_layoutInfo.rbkxj, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
+                                    rbkck(scaleX, scaleY, intensitySeries, legendBox.m_layoutInfo.TitleFont, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
                                         intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
-                                        legendBox.m_layoutInfo.rbkwx, ref legendBox.m_layoutInfo.rbkxm, ref legendBox.m_layoutInfo.rbkxn, ref legendBox.m_layoutInfo.rbkxo, texts, textItems, legendBox);
+                                        legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox);
 
                                 }
                                 else if (item is PersistentSeriesRenderingIntensityLayer)
                                 {
                                     PersistentSeriesRenderingIntensityLayer layer = item as PersistentSeriesRenderingIntensityLayer;
-                                    rbkck(scaleX, scaleY, layer, legendBox.m_layoutInfo.rbkxj, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, true, layer.m_bShowTextInLegendBox,
+                                    rbkck(scaleX, scaleY, layer, legendBox.m_layoutInfo.TitleFont, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, true, layer.m_bShowTextInLegendBox,
                                         0.0, ColorRD.White,
                                         SurfaceFillStyle.PalettedByY, layer.m_titleItem.rbnaw, layer.m_palette, layer.m_strUnitsText, 4,
-                                        legendBox.m_layoutInfo.rbkwx, ref legendBox.m_layoutInfo.rbkxm, ref legendBox.m_layoutInfo.rbkxn, ref legendBox.m_layoutInfo.rbkxo, texts, textItems, legendBox);
+                                        legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox);
 
                                 }
                                 else
-                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.m_layoutInfo.rbkxj, checkBoxX, checkBoxY,
+                                    rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.m_layoutInfo.TitleFont, checkBoxX, checkBoxY,
                                     legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.m_layoutInfo.ItemHeight, legendBox.m_bShowCheckboxes, ref textItems);
                             }
                             if (advanceSeries) seriesIndex++;

@@ -43,14 +43,14 @@ namespace ElvaRo.WPF.Charting
             this.rbjkf(legendBoxXY, x, y, legendBoxXY.m_layoutInfo.Width, legendBoxXY.m_layoutInfo.Height, borderOffset, false);
             // When both lists are null or empty, only the box frame drawn above appears, with no
             // titles or items.
-            if ((legendBoxXY.m_layoutInfo.rbkxs != null && legendBoxXY.m_layoutInfo.rbkxs.Count > 0) || (legendBoxXY.m_layoutInfo.rbkxt != null && legendBoxXY.m_layoutInfo.rbkxt.Count > 0))
+            if ((((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Series != null && ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Series.Count > 0) || (((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Items != null && ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Items.Count > 0))
             {
                 // This stays true unless a non-intensity series is shown in this box. Only the
                 // column-wise layout call reads it.
                 bool onlyIntensitySeries = true;
-                if (legendBoxXY.m_layoutInfo.rbkxs != null)
+                if (((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Series != null)
                 {
-                    foreach (SeriesBaseXY series in legendBoxXY.m_layoutInfo.rbkxs)
+                    foreach (SeriesBaseXY series in ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Series)
                     {
                         if (!(series is IntensitySeriesBase) && series.m_bShowInLegendBox && series.m_iLegendBoxIndex == index)
                         {
@@ -67,8 +67,8 @@ namespace ElvaRo.WPF.Charting
                 bool advance;
                 if (legendBoxXY.m_enumCategorization == LegendBoxCategorization.SeriesType)
                 {
-                    // With SeriesType categorization, rbjzc fills both lists.
-                    this.rbjzc(ref legendBoxXY.m_layoutInfo, titles, items, index);
+                    // With SeriesType categorization, AddViewXYLegendItems fills both lists.
+                    this.AddViewXYLegendItems((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo, titles, items, index);
                 }
                 else if (legendBoxXY.m_enumCategorization == LegendBoxCategorization.YAxes)
                 {
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.Charting
                             // An axis heading is added at most once, and only if at least one
                             // shown series of this box is assigned to that axis index. Axes with
                             // no such series get no heading.
-                            foreach (SeriesBaseXY series in from sxy in legendBoxXY.m_layoutInfo.rbkxs
+                            foreach (SeriesBaseXY series in from sxy in ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Series
                                                             where sxy.m_bShowInLegendBox
                                                             orderby sxy.m_iLegendBoxRowIndex
                                                             select sxy)
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // In this branch the series list is not filtered by the show-in-legend flag or
                     // the box index. Only the ordering and rbrjy decide what is listed.
-                    foreach (SeriesBaseXY series in from sxy in legendBoxXY.m_layoutInfo.rbkxs
+                    foreach (SeriesBaseXY series in from sxy in ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Series
                                                     orderby sxy.m_iLegendBoxRowIndex
                                                     select sxy)
                     {
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.Charting
                 int j = 0;
                 // The intensity scale is shown only when this box has intensity series and its
                 // scale setting is visible.
-                bool hasIntensitySeries = legendBoxXY.m_layoutInfo.rbkxt != null && legendBoxXY.m_layoutInfo.rbkxt.Count > 0;
+                bool hasIntensitySeries = ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Items != null && ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Items.Count > 0;
                 bool showIntensityScale = hasIntensitySeries && legendBoxXY.m_legendBoxIntensityScale.m_bVisible;
                 // The two branches differ in loop order. Here rbkws is the outer loop and rbkwu
                 // the inner loop; below they are swapped, so items fill the other direction first.
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
                                         colorRD = (obj as PersistentSeriesRenderingIntensityLayer).m_titleItem.m_color;
                                     }
                                 }
-                                this.rbjji(legendBoxXY, x, y, borderOffset, scrollX, scrollY, k, l, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_layoutInfo.ColumnWidth, legendBoxXY.m_layoutInfo.TextHeight, showIntensityScale, hasIntensitySeries, out int itemX, out int itemY, out int titleX, out int titleY, out int checkBoxX, out int checkBoxY, out int scaleX, out int scaleY, ref legendBoxXY.m_layoutInfo.rbkxm);
+                                this.rbjji(legendBoxXY, x, y, borderOffset, scrollX, scrollY, k, l, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_layoutInfo.ColumnWidth, legendBoxXY.m_layoutInfo.TextHeight, showIntensityScale, hasIntensitySeries, out int itemX, out int itemY, out int titleX, out int titleY, out int checkBoxX, out int checkBoxY, out int scaleX, out int scaleY, ref legendBoxXY.m_layoutInfo.Origin);
                                 // Grid and mesh series get a colour-scale item, and the flag
                                 // passes 4 and true to rbjjl. Intensity layers take the same path
                                 // with fixed values: visible, zero contour width, white and
@@ -214,16 +214,16 @@ namespace ElvaRo.WPF.Charting
                                 if (obj is IntensityGridSeries || obj is IntensityMeshSeries)
                                 {
                                     IntensitySeriesBase intensitySeries = obj as IntensitySeriesBase;
-                                    this.rbjjl(scaleX, scaleY, titleX, titleY, intensitySeries, legendBoxXY.m_layoutInfo.rbkxj, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.rbkwx, ref legendBoxXY.m_layoutInfo.rbkxm, ref legendBoxXY.m_layoutInfo.rbkxn, ref legendBoxXY.m_layoutInfo.rbkxo, titles, drawItems, legendBoxXY, true);
+                                    this.rbjjl(scaleX, scaleY, titleX, titleY, intensitySeries, legendBoxXY.m_layoutInfo.TitleFont, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, drawItems, legendBoxXY, true);
                                 }
                                 else if (obj is PersistentSeriesRenderingIntensityLayer)
                                 {
                                     PersistentSeriesRenderingIntensityLayer intensityLayer = obj as PersistentSeriesRenderingIntensityLayer;
-                                    this.rbjjl(scaleX, scaleY, titleX, titleY, intensityLayer, legendBoxXY.m_layoutInfo.rbkxj, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.rbnaw, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.rbkwx, ref legendBoxXY.m_layoutInfo.rbkxm, ref legendBoxXY.m_layoutInfo.rbkxn, ref legendBoxXY.m_layoutInfo.rbkxo, titles, drawItems, legendBoxXY, true);
+                                    this.rbjjl(scaleX, scaleY, titleX, titleY, intensityLayer, legendBoxXY.m_layoutInfo.TitleFont, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.rbnaw, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, drawItems, legendBoxXY, true);
                                 }
                                 else
                                 {
-                                    this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.m_layoutInfo.rbkxj, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_bShowCheckboxes, ref drawItems);
+                                    this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.m_layoutInfo.TitleFont, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_bShowCheckboxes, ref drawItems);
                                 }
                             }
                             if (advance)
@@ -282,20 +282,20 @@ namespace ElvaRo.WPF.Charting
                             }
                             // This call receives onlyIntensitySeries where the row-wise path
                             // passes hasIntensitySeries.
-                            this.rbjjj(legendBoxXY, x, y, borderOffset, verticalScrollX, verticalScrollY, k, l, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_layoutInfo.ColumnWidth, legendBoxXY.m_layoutInfo.TextHeight, showIntensityScale, onlyIntensitySeries, out int itemX, out int itemY, out int titleX, out int titleY, out int checkBoxX, out int checkBoxY, out int scaleX, out int scaleY, ref legendBoxXY.m_layoutInfo.rbkxm);
+                            this.rbjjj(legendBoxXY, x, y, borderOffset, verticalScrollX, verticalScrollY, k, l, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_layoutInfo.ColumnWidth, legendBoxXY.m_layoutInfo.TextHeight, showIntensityScale, onlyIntensitySeries, out int itemX, out int itemY, out int titleX, out int titleY, out int checkBoxX, out int checkBoxY, out int scaleX, out int scaleY, ref legendBoxXY.m_layoutInfo.Origin);
                             if (obj is IntensityGridSeries || obj is IntensityMeshSeries)
                             {
                                 IntensitySeriesBase intensitySeries = obj as IntensitySeriesBase;
-                                this.rbjjk(scaleX, scaleY, intensitySeries, legendBoxXY.m_layoutInfo.rbkxj, legendBoxXY.m_layoutInfo.TitleHeight, false, titleX, titleY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.rbkwx, ref legendBoxXY.m_layoutInfo.rbkxm, ref legendBoxXY.m_layoutInfo.rbkxn, ref legendBoxXY.m_layoutInfo.rbkxo, titles, verticalDrawItems, legendBoxXY);
+                                this.rbjjk(scaleX, scaleY, intensitySeries, legendBoxXY.m_layoutInfo.TitleFont, legendBoxXY.m_layoutInfo.TitleHeight, false, titleX, titleY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, verticalDrawItems, legendBoxXY);
                             }
                             else if (obj is PersistentSeriesRenderingIntensityLayer)
                             {
                                 PersistentSeriesRenderingIntensityLayer intensityLayer = obj as PersistentSeriesRenderingIntensityLayer;
-                                this.rbjjk(scaleX, scaleY, intensityLayer, legendBoxXY.m_layoutInfo.rbkxj, legendBoxXY.m_layoutInfo.TitleHeight, false, titleX, titleY, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.rbnaw, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.rbkwx, ref legendBoxXY.m_layoutInfo.rbkxm, ref legendBoxXY.m_layoutInfo.rbkxn, ref legendBoxXY.m_layoutInfo.rbkxo, titles, verticalDrawItems, legendBoxXY);
+                                this.rbjjk(scaleX, scaleY, intensityLayer, legendBoxXY.m_layoutInfo.TitleFont, legendBoxXY.m_layoutInfo.TitleHeight, false, titleX, titleY, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.rbnaw, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, verticalDrawItems, legendBoxXY);
                             }
                             else
                             {
-                                this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.m_layoutInfo.rbkxj, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_bShowCheckboxes, ref verticalDrawItems);
+                                this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.m_layoutInfo.TitleFont, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_bShowCheckboxes, ref verticalDrawItems);
                             }
                         }
                         if (advance)

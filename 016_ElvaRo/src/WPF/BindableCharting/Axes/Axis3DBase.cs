@@ -29,25 +29,25 @@ namespace ElvaRo.WPF.BindableCharting.Axes
     {
         #region Fields
 		[NonSerialized]
-		internal global::ElvaRo.RenderingEngine.DrawData m_drawObject1;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddAxis3D;
 
 		[NonSerialized]
-		internal global::ElvaRo.RenderingEngine.DrawData m_drawObject2;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddAxis3DDragNibBegin;
 
 		[NonSerialized]
-		internal global::ElvaRo.RenderingEngine.DrawData m_drawObject3;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddAxis3DDragNibEnd;
 
 		[NonSerialized]
-		internal global::ElvaRo.RenderingEngine.DrawData m_drawObject4;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddMajorTicks3D;
 
 		[NonSerialized]
-		internal global::ElvaRo.RenderingEngine.DrawData m_drawObject5;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddMinorTicks3D;
 
 		[NonSerialized]
-		internal List<jjkoa> m_drawItems;
+		internal List<BatchTextDrawItem> m_listBatchAxisLabels;
 
 		[NonSerialized]
-		internal bool m_bNeedsRedraw = true;
+		internal bool m_bIsDrawDataDirty = true;
 
 		[NonSerialized]
 		internal bool m_bCreateAtStart = true;
@@ -55,40 +55,40 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		internal AxisDimension3D m_dimension;
 
 		[NonSerialized]
-		internal double[] m_cachedValues;
+		internal double[] m_aTickValuesMinor;
 
 		[NonSerialized]
-		internal jjkoa m_drawItem1;
+		internal BatchTextDrawItem m_btdiTitle;
 
 		[NonSerialized]
-		internal jjkoa m_drawItem2;
+		internal BatchTextDrawItem m_btdiUnits;
 
 		[NonSerialized]
-		internal List<jjkoa> m_drawItemsA;
+		internal List<BatchTextDrawItem> m_listBtdiTitleShadow;
 
 		[NonSerialized]
-		internal List<jjkoa> m_drawItemsB;
+		internal List<BatchTextDrawItem> m_listBtdiUnitsShadow;
 
 		[NonSerialized]
-		internal bool m_bStateFlag;
+		internal bool m_bSwitchGridFillOnAxisLast;
 
 		[NonSerialized]
-		internal double m_dStateValue;
+		internal double m_dLastGridFillGridRange;
 
 		[NonSerialized]
 		private SharpDX.Ray m_lastRay;
 
 		[NonSerialized]
-		internal SharpDX.BoundingBox m_axisBounds;
+		internal SharpDX.BoundingBox m_boundingBox;
 
 		[NonSerialized]
-		internal SharpDX.BoundingBox m_minimumNibBounds;
+		internal SharpDX.BoundingBox m_boundingBoxScaleNibBegin;
 
 		[NonSerialized]
-		internal SharpDX.BoundingBox m_maximumNibBounds;
+		internal SharpDX.BoundingBox m_boundingBoxScaleNibEnd;
 
 		[NonSerialized]
-		internal SharpDX.BoundingBox m_axisPickBounds;
+		internal SharpDX.BoundingBox m_boundingBoxWheel;
 
 		[NonSerialized]
 		private int m_iDragStartX;
@@ -109,16 +109,16 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		private double m_dDragStartLogMaximum;
 
 		[NonSerialized]
-		internal SharpDX.Plane m_dragPlane;
+		internal SharpDX.Plane m_planeAxis;
 
 		[NonSerialized]
 		internal float m_fHitDistance;
 
 		[NonSerialized]
-		internal HitPart m_hitPart;
+		internal OverlapState m_enumMouseOverState;
 
 		[NonSerialized]
-		internal DragMode m_dragMode;
+		internal AxisAction m_enumMouseActionState;
 
 		public static readonly DependencyProperty CornerAlignmentProperty;
 
@@ -369,48 +369,48 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				{
 					m_axisDragNib.Dispose();
 				}
-				if (m_drawItem1 != null)
+				if (m_btdiTitle != null)
 				{
-					m_drawItem1.Dispose();
+					m_btdiTitle.Dispose();
 				}
-				if (m_drawItem2 != null)
+				if (m_btdiUnits != null)
 				{
-					m_drawItem2.Dispose();
+					m_btdiUnits.Dispose();
 				}
-				if (m_drawItems != null)
+				if (m_listBatchAxisLabels != null)
 				{
-					m_drawItems.DisposeAllAndClear();
+					m_listBatchAxisLabels.DisposeAllAndClear();
 				}
-				if (m_drawItemsA != null)
+				if (m_listBtdiTitleShadow != null)
 				{
-					m_drawItemsA.DisposeAllAndClear();
+					m_listBtdiTitleShadow.DisposeAllAndClear();
 				}
-				if (m_drawItemsB != null)
+				if (m_listBtdiUnitsShadow != null)
 				{
-					m_drawItemsB.DisposeAllAndClear();
+					m_listBtdiUnitsShadow.DisposeAllAndClear();
 				}
 				if (m_material != null)
 				{
 					m_material.Dispose();
 				}
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject3);
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject1);
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject2);
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject4);
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject5);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis3DDragNibEnd);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis3D);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis3DDragNibBegin);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMajorTicks3D);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMinorTicks3D);
 			}
-			m_drawObject3 = null;
-			m_drawObject1 = null;
-			m_drawObject2 = null;
-			m_drawObject4 = null;
-			m_drawObject5 = null;
-			m_cachedValues = null;
+			m_ddAxis3DDragNibEnd = null;
+			m_ddAxis3D = null;
+			m_ddAxis3DDragNibBegin = null;
+			m_ddMajorTicks3D = null;
+			m_ddMinorTicks3D = null;
+			m_aTickValuesMinor = null;
 			m_axisDragNib = null;
-			m_drawItem1 = null;
-			m_drawItem2 = null;
-			m_drawItems = null;
-			m_drawItemsA = null;
-			m_drawItemsB = null;
+			m_btdiTitle = null;
+			m_btdiUnits = null;
+			m_listBatchAxisLabels = null;
+			m_listBtdiTitleShadow = null;
+			m_listBtdiUnitsShadow = null;
 			m_material = null;
 			m_title = null;
 			m_units = null;
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_units.m_dDistanceToAxis = 8.0;
 			m_units.m_strTitleText = "";
 			m_units.m_alignment = AxisTitleAlignment3D.OutsideEnd;
-			ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.mtujp, ref m_units.m_color);
+			ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.SetCurrentValue(TitleBase.VisibleProperty, m_units.m_bVisible);
             m_units.SetCurrentValue(TitleBase.AngleProperty, m_units.m_dAngle);
@@ -529,19 +529,19 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		internal override void FreeDrawData()
 		{
 			base.FreeDrawData();
-			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject3);
-			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject1);
-			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject2);
-			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject5);
-			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject4);
-			m_drawObject3 = null;
-			m_drawObject1 = null;
-			m_drawObject2 = null;
-			m_drawItem1 = null;
-			m_drawItemsA = null;
-			m_drawItem2 = null;
-			m_drawItemsB = null;
-			m_bNeedsRedraw = true;
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis3DDragNibEnd);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis3D);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis3DDragNibBegin);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMinorTicks3D);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMajorTicks3D);
+			m_ddAxis3DDragNibEnd = null;
+			m_ddAxis3D = null;
+			m_ddAxis3DDragNibBegin = null;
+			m_btdiTitle = null;
+			m_listBtdiTitleShadow = null;
+			m_btdiUnits = null;
+			m_listBtdiUnitsShadow = null;
+			m_bIsDrawDataDirty = true;
 		}
 
 		/// <summary>
@@ -551,12 +551,12 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		[OnDeserialized]
 		protected void OnDeserialized(StreamingContext context)
 		{
-			m_dragPlane = default(SharpDX.Plane);
-			m_hitPart = HitPart.None;
-			m_dragMode = DragMode.None;
-			m_bNeedsRedraw = true;
+			m_planeAxis = default(SharpDX.Plane);
+			m_enumMouseOverState = OverlapState.NotOver;
+			m_enumMouseActionState = AxisAction.Idle;
+			m_bIsDrawDataDirty = true;
 			m_bCreateAtStart = true;
-			m_drawItems = new List<jjkoa>();
+			m_listBatchAxisLabels = new List<BatchTextDrawItem>();
 		}
 
 		private void SetTitle(AxisTitle3D title)
@@ -612,7 +612,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		internal double CoordWToValue(double coord, double size)
 		{
 			double valuePerUnit = 0.0;
-			if (m_scaleType == AxisScaleType.Linear)
+			if (m_scaleType == ScaleType.Linear)
 			{
 				double range = m_dMaximum - m_dMinimum;
 				if (size != 0.0)
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		internal float ValueToCoordW(double value, double size)
 		{
 			double unitsPerValue = 0.0;
-			if (m_scaleType == AxisScaleType.Linear)
+			if (m_scaleType == ScaleType.Linear)
 			{
 				if (m_dMaximum - m_dMinimum != 0.0)
 				{
@@ -735,7 +735,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			{
 				coords = new float[values.Length];
 			}
-			if (m_scaleType == AxisScaleType.Linear)
+			if (m_scaleType == ScaleType.Linear)
 			{
 				double unitsPerValue = 0.0;
 				if (m_dMaximum - m_dMinimum != 0.0)
@@ -784,7 +784,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				coords = new float[conversion.RowCount, conversion.ColumnCount];
 			}
 			conversion.Result = coords;
-			if (m_scaleType == AxisScaleType.Linear)
+			if (m_scaleType == ScaleType.Linear)
 			{
 				conversion.Scale = 0.0;
 				if (m_dMaximum - m_dMinimum != 0.0)
@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// values are seconds turned into DateTime ticks. If that conversion throws, the result
         /// stays at DateTime.MaxValue, so the formatting still produces text.
         /// </summary>
-        internal string FormatMaximumValue()
+        internal string GetAxisMaxValueString()
         {
             string text = m_dMaximum.ToString("0.000");
             if (m_valueType == AxisValueType.Number)
@@ -940,7 +940,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else if (m_dimension == AxisDimension3D.X)
             {
-                text = FormatAxisValue(m_dMaximum, "", "0.000", recalculateDivSpacing: true);
+                text = FormatAxisValue(m_dMaximum, "", "0.000", true);
             }
             else if (m_dimension == AxisDimension3D.Y)
             {
@@ -948,46 +948,46 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else if (m_dimension == AxisDimension3D.Z)
             {
-                text = FormatAxisValue(m_dMaximum, "", "0.000", recalculateDivSpacing: true);
+                text = FormatAxisValue(m_dMaximum, "", "0.000", true);
             }
             return text;
         }
 
-        internal double[] CalculateDivisions(Vector2 start, Vector2 end, out string error)
+        internal double[] CalculateAutoMajorTicks(Vector2 start, Vector2 end, out string error)
         {
             int divCount = 1;
-            string value = FormatMaximumValue();
-            Rectangle labelRect = m_chart.mtuvd(value, m_labelsFont);
+            string value = GetAxisMaxValueString();
+            RectangleRD labelRect = m_chart.m_measureString(value, m_labelsFont);
             double divSpacing = CalculateDivSpacing(start, end, out divCount, labelRect);
             if (double.IsNaN(divSpacing))
             {
                 error = "Division spacing not calculable";
                 return null;
             }
-            return muctr(divSpacing, m_dMinimum, m_dMaximum, out error);
+            return CalculateTicksFromMinStep(divSpacing, m_dMinimum, m_dMaximum, out error);
         }
 
         /// <summary>
         /// Estimates how many labels fit along the projected axis. The length is capped by
-        /// m_chart.mturb and m_chart.mturc, and each label takes its largest projected extent plus
+        /// m_chart.m_iClientSizeH and m_chart.m_iClientSizeW, and each label takes its largest projected extent plus
         /// m_dAutoDivSpacePercent. For example, an axis 400 long with labels 40 long and 25%
         /// spacing gives 400 / 50 = 8 divisions. The spacing is never smaller than cdMinRange, and
         /// one more division is counted when the maximum falls on a spacing boundary.
         /// </summary>
-        internal double CalculateDivSpacing(Vector2 start, Vector2 end, out int divCount, Rectangle labelRect)
+        internal double CalculateDivSpacing(Vector2 start, Vector2 end, out int divCount, RectangleRD labelRect)
         {
             int count;
             double spacing;
             float axisLength = (start - end).Length();
-            if (m_chart.mturb < axisLength)
+            if (m_chart.m_iClientSizeH < axisLength)
             {
-                axisLength = m_chart.mturb;
+                axisLength = m_chart.m_iClientSizeH;
             }
-            if (m_chart.mturc < axisLength)
+            if (m_chart.m_iClientSizeW < axisLength)
             {
-                axisLength = m_chart.mturc;
+                axisLength = m_chart.m_iClientSizeW;
             }
-            float labelLength = jjkvf.mtxdd(labelRect, m_dLabelsAngle, start - end);
+            float labelLength = Tools3D.CalculateRectProjectionOnVector(labelRect, m_dLabelsAngle, start - end);
             if (labelLength < labelRect.Width)
             {
                 labelLength = labelRect.Width;
@@ -1024,13 +1024,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             List<WallBase> list = new List<WallBase>();
             View3D view3D = m_owner as View3D;
-            foreach (WallBase wall in view3D.mtzam)
+            foreach (WallBase wall in view3D.GetWalls())
             {
-                if ((object)wall.mtzkn() == this)
+                if ((object)wall.GetDim1Axis() == this)
                 {
                     list.Add(wall);
                 }
-                else if ((object)wall.mtzko() == this)
+                else if ((object)wall.GetDim2Axis() == this)
                 {
                     list.Add(wall);
                 }
@@ -1038,20 +1038,20 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             return list;
         }
 
-        internal bool HandleUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus hitType)
+        internal bool InteractiveObjectStateChanged(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus hitType)
         {
             m_lastRay = ray;
-            HitPart previousHitPart = m_hitPart;
-            DragMode previousDragMode = m_dragMode;
+            OverlapState previousHitPart = m_enumMouseOverState;
+            AxisAction previousDragMode = m_enumMouseActionState;
             UserInteractiveObject.InteractionState previousState = m_interactionState;
             // The base handler runs first and can update the hit part and pointer fields that the
             // branches below read.
-            base.anglq(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
-            if (m_chart.mtuqb == null)
+            base.InteractiveDeviceStateChanged(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
+            if (m_chart.m_activeView3D == null)
             {
                 return false;
             }
-            View3DBase view = m_chart.mtuqb;
+            View3DBase view = m_chart.m_activeView3D;
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool secondaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             bool buttonDownPrimary = eventType == UserInteractiveDeviceEventType.ButtonDown && primaryPressed;
@@ -1059,9 +1059,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             // A primary button-down on either nib starts a scale drag and captures the range, both
             // log bounds and the pointer position at that moment. It returns at once so that the
             // same event cannot also start a scroll.
-            if (m_bAllowMouseScaling && buttonDownPrimary && (m_hitPart == HitPart.MinimumNib || m_hitPart == HitPart.MaximumNib))
+            if (m_bAllowMouseScaling && buttonDownPrimary && (m_enumMouseOverState == OverlapState.OverMinNib || m_enumMouseOverState == OverlapState.OverMaxNib))
             {
-                m_dragMode = (m_hitPart == HitPart.MinimumNib) ? DragMode.ScaleMinimum : DragMode.ScaleMaximum;
+                m_enumMouseActionState = (m_enumMouseOverState == OverlapState.OverMinNib) ? AxisAction.DraggingMinNib : AxisAction.DraggingMaxNib;
                 m_iDragStartX = m_iMouseX;
                 m_iDragStartY = m_iMouseY;
                 m_dDragStartMinimum = m_dMinimum;
@@ -1073,10 +1073,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
             double startValue;
             double currentValue;
-            if (m_dragMode == DragMode.ScaleMinimum)
+            if (m_enumMouseActionState == AxisAction.DraggingMinNib)
             {
                 m_interactionState = UserInteractiveObject.InteractionState.Drag;
-                if (m_scaleType == AxisScaleType.Linear)
+                if (m_scaleType == ScaleType.Linear)
                 {
                     if (GetDragValues(ref ray, view, out startValue, out currentValue))
                     {
@@ -1107,7 +1107,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     double newLogMinimum = GetDraggedLogValue(view, ray, m_dDragStartMinimum);
                     if (m_bMouseDragSnapToDiv)
                     {
-                        newLogMinimum = ChartTools.mtuec(newLogMinimum, m_dLogBase);
+                        newLogMinimum = ChartTools.RoundToNearestLog(newLogMinimum, m_dLogBase);
                     }
                     bool clamped = false;
                     // Dragging the minimum below the log clamp pins it at m_dZeroLogClamp. If the
@@ -1126,10 +1126,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     }
                 }
             }
-            else if (m_dragMode == DragMode.ScaleMaximum)
+            else if (m_enumMouseActionState == AxisAction.DraggingMaxNib)
             {
                 m_interactionState = UserInteractiveObject.InteractionState.Drag;
-                if (m_scaleType == AxisScaleType.Linear)
+                if (m_scaleType == ScaleType.Linear)
                 {
                     if (GetDragValues(ref ray, view, out startValue, out currentValue))
                     {
@@ -1150,7 +1150,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     double newLogMaximum = GetDraggedLogValue(view, ray, m_dDragStartMaximum);
                     if (m_bMouseDragSnapToDiv)
                     {
-                        newLogMaximum = ChartTools.mtuec(newLogMaximum, m_dLogBase);
+                        newLogMaximum = ChartTools.RoundToNearestLog(newLogMaximum, m_dLogBase);
                     }
                     // The maximum has no log clamp here. Keeping it strictly above the minimum is
                     // enough, because the minimum is already at least the clamp.
@@ -1163,8 +1163,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
             // The hovered nib counts as well as an active scale drag, so pointing at a nib shows
             // the IdleOver state even before any button is pressed.
-            bool scaling = m_dragMode == DragMode.ScaleMinimum || m_dragMode == DragMode.ScaleMaximum
-                || m_hitPart == HitPart.MinimumNib || m_hitPart == HitPart.MaximumNib;
+            bool scaling = m_enumMouseActionState == AxisAction.DraggingMinNib || m_enumMouseActionState == AxisAction.DraggingMaxNib
+                || m_enumMouseOverState == OverlapState.OverMinNib || m_enumMouseOverState == OverlapState.OverMaxNib;
             if (scaling && m_interactionState != UserInteractiveObject.InteractionState.Drag)
             {
                 m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
@@ -1172,9 +1172,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
             // A scroll starts only from the axis line, and only when no nib is hit and no scale
             // drag is running. Nib hits take priority over the line.
-            if (m_hitPart == HitPart.Line && !scaling && m_bAllowMouseScrolling && buttonDownPrimary)
+            if (m_enumMouseOverState == OverlapState.OverAxis && !scaling && m_bAllowMouseScrolling && buttonDownPrimary)
             {
-                m_dragMode = DragMode.Scroll;
+                m_enumMouseActionState = AxisAction.DraggingAxis;
                 m_iDragStartX = m_iMouseX;
                 m_iDragStartY = m_iMouseY;
                 m_dDragStartMinimum = m_dMinimum;
@@ -1184,7 +1184,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 return true;
             }
 
-            if (m_dragMode == DragMode.Scroll && eventType == UserInteractiveDeviceEventType.Moved)
+            if (m_enumMouseActionState == AxisAction.DraggingAxis && eventType == UserInteractiveDeviceEventType.Moved)
             {
                 m_interactionState = UserInteractiveObject.InteractionState.Drag;
                 double oldMinimum = m_dMinimum;
@@ -1192,7 +1192,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 double newMinimum = oldMinimum;
                 double newMaximum = oldMaximum;
                 bool clamped = false;
-                if (m_scaleType == AxisScaleType.Linear)
+                if (m_scaleType == ScaleType.Linear)
                 {
                     // On a linear scale, GetDragValues converts both ray hits with the drag-start
                     // range, so delta is a value difference in the original scale. For example,
@@ -1216,11 +1216,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 else
                 {
-                    SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
+                    SharpDX.Ray startRay = view.ConvertScreenCoordToRayFromCameraLocation(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
                     SharpDX.Vector3 startPoint;
-                    m_dragPlane.Intersects(ref startRay, out startPoint);
+                    m_planeAxis.Intersects(ref startRay, out startPoint);
                     SharpDX.Vector3 currentPoint;
-                    m_dragPlane.Intersects(ref ray, out currentPoint);
+                    m_planeAxis.Intersects(ref ray, out currentPoint);
                     double size = 0.0;
                     float shift = 0f;
                     if (this is AxisX3D)
@@ -1262,19 +1262,19 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 // This is called with the range from before this event, so it always runs after a
                 // scroll move, whether or not SetRange changed anything.
-                mucua(oldMinimum, oldMaximum);
+                CheckAndRestoreAxisRangeOnPan(oldMinimum, oldMaximum);
             }
 
             // When neither button is down, any drag state left over from a missed button-up is
             // cleared here. The cursor is reset only if a drag was actually in progress.
             if (!primaryPressed && !secondaryPressed)
             {
-                if (m_dragMode != DragMode.None)
+                if (m_enumMouseActionState != AxisAction.Idle)
                 {
                     SetChartCursor(MouseCursors.Default);
                 }
-                m_dragMode = DragMode.None;
-                if (m_hitPart != HitPart.None)
+                m_enumMouseActionState = AxisAction.Idle;
+                if (m_enumMouseOverState != OverlapState.NotOver)
                 {
                     m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
                 }
@@ -1286,21 +1286,21 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
             if (eventType == UserInteractiveDeviceEventType.ButtonUp)
             {
-                m_dragMode = DragMode.None;
+                m_enumMouseActionState = AxisAction.Idle;
                 if (m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_interactionState = UserInteractiveObject.InteractionState.Release;
-                    m_bNeedsRedraw = true;
+                    m_bIsDrawDataDirty = true;
                 }
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonClicked)
             {
-                if (m_hitPart != HitPart.None)
+                if (m_enumMouseOverState != OverlapState.NotOver)
                 {
                     m_interactionState = UserInteractiveObject.InteractionState.Selected;
                 }
             }
-            else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked && m_hitPart != HitPart.None)
+            else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked && m_enumMouseOverState != OverlapState.NotOver)
             {
                 m_interactionState = UserInteractiveObject.InteractionState.Open;
             }
@@ -1308,8 +1308,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             // The change flag is set only when the hit part, the drag mode or the interaction
             // state differs from the values at entry. That flag drives the redraw request, and the
             // return value also reports a state that differs from m_enumPrevState.
-            m_bRefreshDraw = previousHitPart != m_hitPart || previousDragMode != m_dragMode || previousState != m_interactionState;
-            m_bNeedsRedraw = m_bRefreshDraw;
+            m_bRefreshDraw = previousHitPart != m_enumMouseOverState || previousDragMode != m_enumMouseActionState || previousState != m_interactionState;
+            m_bIsDrawDataDirty = m_bRefreshDraw;
             return m_bRefreshDraw || m_interactionState != m_enumPrevState;
         }
 
@@ -1322,9 +1322,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// </summary>
         private double GetDraggedLogValue(View3DBase view, SharpDX.Ray ray, double startValue)
         {
-            SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
-            m_dragPlane.Intersects(ref startRay, out var startPoint);
-            m_dragPlane.Intersects(ref ray, out var currentPoint);
+            SharpDX.Ray startRay = view.ConvertScreenCoordToRayFromCameraLocation(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
+            m_planeAxis.Intersects(ref startRay, out SharpDX.Vector3 startPoint);
+            m_planeAxis.Intersects(ref ray, out SharpDX.Vector3 currentPoint);
             double coord = 0.0;
             double size = 0.0;
             double savedMinimum = m_dMinimum;
@@ -1339,7 +1339,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 float startCoordX = ValueToCoordW(startValue, view.m_dimensions.m_dWidth);
                 // The shift direction follows the nib's reversal flag, matching the linear delta
-                // in HandleUserInteraction.
+                // in InteractiveObjectStateChanged.
                 float shiftX = (!m_axisDragNib.m_bReversed) ? (currentPoint.X - startPoint.X) : (startPoint.X - currentPoint.X);
                 coord = startCoordX + shiftX;
                 size = view.m_dimensions.m_dWidth;
@@ -1378,15 +1378,15 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             currentValue = 0.0;
             // The start ray comes from m_iMouseDownX/m_iMouseDownY, not m_iDragStartX/Y. CalculateDragValues swaps
             // those fields for this reason.
-            SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(m_iMouseDownX, m_iMouseDownY));
+            SharpDX.Ray startRay = view.ConvertScreenCoordToRayFromCameraLocation(new SharpDX.Vector2(m_iMouseDownX, m_iMouseDownY));
             SharpDX.Vector3 startPoint;
             startPoint = default(SharpDX.Vector3);
             SharpDX.Vector3 currentPoint;
             currentPoint = default(SharpDX.Vector3);
-            if (m_dragPlane.Normal != SharpDX.Vector3.Zero)
+            if (m_planeAxis.Normal != SharpDX.Vector3.Zero)
             {
-                m_dragPlane.Intersects(ref startRay, out startPoint);
-                m_dragPlane.Intersects(ref ray, out currentPoint);
+                m_planeAxis.Intersects(ref startRay, out startPoint);
+                m_planeAxis.Intersects(ref ray, out currentPoint);
             }
             double startCoord = 0.0;
             double currentCoord = 0.0;
@@ -1435,14 +1435,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             int savedDownX = m_iMouseDownX;
             int savedDownY = m_iMouseDownY;
-            m_iMouseDownX = m_chart.mtuqb.m_pnMouseDownCoord.X;
-            m_iMouseDownY = m_chart.mtuqb.m_pnMouseDownCoord.Y;
+            m_iMouseDownX = m_chart.m_activeView3D.m_pnMouseDownCoord.X;
+            m_iMouseDownY = m_chart.m_activeView3D.m_pnMouseDownCoord.Y;
             m_iMouseX = mouseX;
             m_iMouseY = mouseY;
             m_dDragStartMinimum = startMinimum;
             m_dDragStartMaximum = startMaximum;
-            SharpDX.Ray ray = m_chart.mtuqb.mtzip(new SharpDX.Vector2(mouseX, mouseY));
-            GetDragValues(ref ray, m_chart.mtuqb, out startValue, out currentValue);
+            SharpDX.Ray ray = m_chart.m_activeView3D.ConvertScreenCoordToRayFromCameraLocation(new SharpDX.Vector2(mouseX, mouseY));
+            GetDragValues(ref ray, m_chart.m_activeView3D, out startValue, out currentValue);
             m_iMouseDownX = savedDownX;
             m_iMouseDownY = savedDownY;
         }
@@ -1451,7 +1451,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
             {
-                if (m_bAllowMouseScaling && (m_dragMode == DragMode.ScaleMinimum || m_dragMode == DragMode.ScaleMaximum))
+                if (m_bAllowMouseScaling && (m_enumMouseActionState == AxisAction.DraggingMinNib || m_enumMouseActionState == AxisAction.DraggingMaxNib))
                 {
                     SetChartCursor(MouseCursors.Scroll3D);
                 }
@@ -1466,7 +1466,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else if (m_interactionState == UserInteractiveObject.InteractionState.IdleOver)
             {
-                if (m_bAllowMouseScaling && (m_hitPart == HitPart.MinimumNib || m_hitPart == HitPart.MaximumNib))
+                if (m_bAllowMouseScaling && (m_enumMouseOverState == OverlapState.OverMinNib || m_enumMouseOverState == OverlapState.OverMaxNib))
                 {
                     SetChartCursor(MouseCursors.Scroll3D);
                 }
@@ -1498,60 +1498,60 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             float distance = 0f;
             if (useDIP)
             {
-                UserInteractiveObject.mtwmo(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             }
             // Hit testing uses the last ray seen by the interaction or hit-test calls, not x and
             // y.
-            return HitTest(x, y, m_lastRay, out distance, out m_hitPart);
+            return HitTest(x, y, m_lastRay, out distance, out m_enumMouseOverState);
         }
 
         /// <summary>
         /// Nibs are tested before the axis line, so a ray that crosses both selects a nib. A
         /// degenerate (zero-size) axis box never hits.
         /// </summary>
-        internal bool HitTest(int x, int y, SharpDX.Ray ray, out float distance, out HitPart part)
+        internal bool HitTest(int x, int y, SharpDX.Ray ray, out float distance, out OverlapState part)
         {
             distance = float.MaxValue;
-            part = HitPart.None;
+            part = OverlapState.NotOver;
             m_lastRay = ray;
             if (!m_bUserInteraction)
             {
                 return false;
             }
-            if ((m_axisBounds.Maximum - m_axisBounds.Minimum).LengthSquared() == 0f)
+            if ((m_boundingBox.Maximum - m_boundingBox.Minimum).LengthSquared() == 0f)
             {
                 return false;
             }
             SharpDX.Vector3 hitPoint;
             hitPoint = default(SharpDX.Vector3);
-            if (ray.Intersects(ref m_minimumNibBounds, out hitPoint))
+            if (ray.Intersects(ref m_boundingBoxScaleNibBegin, out hitPoint))
             {
                 distance = SharpDX.Vector3.Distance(ray.Position, hitPoint);
-                part = HitPart.MinimumNib;
-                m_bNeedsRedraw = true;
+                part = OverlapState.OverMinNib;
+                m_bIsDrawDataDirty = true;
                 m_fHitDistance = distance;
                 return true;
             }
-            if (ray.Intersects(ref m_maximumNibBounds, out hitPoint))
+            if (ray.Intersects(ref m_boundingBoxScaleNibEnd, out hitPoint))
             {
                 distance = SharpDX.Vector3.Distance(ray.Position, hitPoint);
-                part = HitPart.MaximumNib;
-                m_bNeedsRedraw = true;
+                part = OverlapState.OverMaxNib;
+                m_bIsDrawDataDirty = true;
                 m_fHitDistance = distance;
                 return true;
             }
             // The wider pick box is tried only when the visible axis box misses, which makes the
             // thin line easier to grab.
-            bool hit = ray.Intersects(ref m_axisBounds, out hitPoint);
+            bool hit = ray.Intersects(ref m_boundingBox, out hitPoint);
             if (!hit)
             {
-                hit = ray.Intersects(ref m_axisPickBounds, out hitPoint);
+                hit = ray.Intersects(ref m_boundingBoxWheel, out hitPoint);
             }
             if (hit)
             {
                 distance = SharpDX.Vector3.Distance(ray.Position, hitPoint);
-                part = HitPart.Line;
-                m_bNeedsRedraw = true;
+                part = OverlapState.OverAxis;
+                m_bIsDrawDataDirty = true;
                 m_fHitDistance = distance;
                 return hit;
             }
@@ -1563,7 +1563,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             distance = float.MaxValue;
             m_lastRay = ray;
             SharpDX.Vector3 hitPoint;
-            if (ray.Intersects(ref m_axisPickBounds, out hitPoint))
+            if (ray.Intersects(ref m_boundingBoxWheel, out hitPoint))
             {
                 distance = SharpDX.Vector3.Distance(ray.Position, hitPoint);
                 return true;
@@ -1572,18 +1572,18 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         }
 
         /// <summary>
-        /// Custom ticks in mucrn take precedence. Otherwise a linear axis returns m_iGridDivCount +
+        /// Custom ticks in m_aTickValuesMajor0 take precedence. Otherwise a linear axis returns m_iGridDivCount +
         /// 1 evenly spaced values, with both ends set exactly to avoid rounding drift. A zero
         /// division count makes the step non-finite, and only the index-0 entry is written last, as
         /// the maximum.
         /// </summary>
         public double[] GetMajorTicks()
         {
-            if (mucrn != null)
+            if (m_aTickValuesMajor0 != null)
             {
-                return mucrn;
+                return m_aTickValuesMajor0;
             }
-            if (m_scaleType == AxisScaleType.Linear)
+            if (m_scaleType == ScaleType.Linear)
             {
                 double[] array = new double[m_iGridDivCount + 1];
                 double step = (m_dMaximum - m_dMinimum) / (double)m_iGridDivCount;
@@ -1595,25 +1595,25 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 array[m_iGridDivCount] = m_dMaximum;
                 return array;
             }
-            return mucto();
+            return CalculateMajorTicksLog();
         }
 
         internal double RayToAxisValue(SharpDX.Ray ray)
         {
             SharpDX.Vector3 hitPoint;
-            if (ray.Intersects(ref m_axisPickBounds, out hitPoint))
+            if (ray.Intersects(ref m_boundingBoxWheel, out hitPoint))
             {
                 if (m_dimension == AxisDimension3D.X)
                 {
-                    return CoordWToValue(hitPoint.X, m_chart.mtuqb.m_dimensions.m_dWidth);
+                    return CoordWToValue(hitPoint.X, m_chart.m_activeView3D.m_dimensions.m_dWidth);
                 }
                 if (m_dimension == AxisDimension3D.Y)
                 {
-                    return CoordWToValue(hitPoint.Y, m_chart.mtuqb.m_dimensions.m_dHeight);
+                    return CoordWToValue(hitPoint.Y, m_chart.m_activeView3D.m_dimensions.m_dHeight);
                 }
                 if (m_dimension == AxisDimension3D.Z)
                 {
-                    return CoordWToValue(hitPoint.Z, m_chart.mtuqb.m_dimensions.m_dDepth);
+                    return CoordWToValue(hitPoint.Z, m_chart.m_activeView3D.m_dimensions.m_dDepth);
                 }
             }
             return double.NaN;
@@ -1622,7 +1622,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         internal float CoordWOnRay(SharpDX.Ray ray)
         {
             SharpDX.Vector3 hitPoint;
-            if (ray.Intersects(ref m_axisPickBounds, out hitPoint))
+            if (ray.Intersects(ref m_boundingBoxWheel, out hitPoint))
             {
                 if (m_dimension == AxisDimension3D.X)
                 {
@@ -1638,6 +1638,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
             }
             return float.NaN;
+        }
+
+        /// <summary>Ray over the axis's wheel area; coordW is the 3D world coordinate along the axis where it hits.</summary>
+        internal bool IsMouseOverWheelArea(SharpDX.Ray ray, out float coordW)
+        {
+            coordW = CoordWOnRay(ray);
+            return !float.IsNaN(coordW);
         }
 
         internal int FindCustomTickIndex(double value)
@@ -1658,9 +1665,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
             bool flag = base.SetSubNodeOwners(owner);
-            if (m_drawItems == null)
+            if (m_listBatchAxisLabels == null)
             {
-                m_drawItems = new List<jjkoa>();
+                m_listBatchAxisLabels = new List<BatchTextDrawItem>();
             }
             if (m_material != null)
             {
@@ -1703,9 +1710,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             AllowScalingProperty = DependencyProperty.Register("AllowScaling", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(true, OnAllowScalingChanged));
             AllowScrollingProperty = DependencyProperty.Register("AllowScrolling", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(true, OnAllowScrollingChanged));
             DragSnapToDivProperty = DependencyProperty.Register("DragSnapToDiv", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(false, OnDragSnapToDivChanged));
-            LabelTicksGapProperty = ChartNode.RegisterDependencyProperty<double, Axis3DBase>("LabelTicksGap", 0.5, AxisBase.mucux, AxisBase.mucwc, AxisBase.mucvv);
-            MaximumProperty.OverrideMetadata(typeof(Axis3DBase), new FrameworkPropertyMetadata(100.0, FrameworkPropertyMetadataOptions.AffectsRender, AxisBase.mtwrk, new ChartNode.CoerceValueDelegate(AxisBase.mtwry).Invoke));
-            AxisThicknessProperty.OverrideMetadata(typeof(Axis3DBase), new PropertyMetadata(0.5, AxisBase.mucuw, new ChartNode.CoerceValueDelegate(AxisBase.mucwb).Invoke));
+            LabelTicksGapProperty = ChartNode.RegisterDependencyProperty<double, Axis3DBase>("LabelTicksGap", 0.5, AxisBase.LabelTicksGapChanged, AxisBase.CoerceLabelTicksGap, AxisBase.ValidateLabelTicksGap);
+            MaximumProperty.OverrideMetadata(typeof(Axis3DBase), new FrameworkPropertyMetadata(100.0, FrameworkPropertyMetadataOptions.AffectsRender, AxisBase.MaximumChanged, new ChartNode.CoerceValueDelegate(AxisBase.CoerceMaximum).Invoke));
+            AxisThicknessProperty.OverrideMetadata(typeof(Axis3DBase), new PropertyMetadata(0.5, AxisBase.AxisThicknessChanged, new ChartNode.CoerceValueDelegate(AxisBase.CoerceAxisThickness).Invoke));
         }
 
 		internal static void OnCornerAlignmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1826,7 +1833,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		protected override void Construct()
 		{
 			base.Construct();
-            mucsd = (DefaultColors.mtujm).ToColorRD();
+            m_axisColor = (DefaultColors.YAxis).ToColorRD();
 			m_dAxisThickness = 0.5;
 			m_alignment = AxisAlignment3D.Outside;
 			m_dMinimum = 0.0;
@@ -1836,28 +1843,28 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			CreateTitle();
 			CreateUnits();
 			CreateDragNib();
-            SetCurrentValue(AxisBase.AxisColorProperty, (mucsd).ToPlatColor());
+            SetCurrentValue(AxisBase.AxisColorProperty, (m_axisColor).ToPlatColor());
             SetCurrentValue(AxisBase.AxisThicknessProperty, m_dAxisThickness);
             SetCurrentValue(AxisBase.MinimumProperty, m_dMinimum);
             SetCurrentValue(AxisBase.MaximumProperty, m_dMaximum);
             SetCurrentValue(LabelTicksGapProperty, m_dLabelTickGap);
-			m_drawItems = new List<jjkoa>();
+			m_listBatchAxisLabels = new List<BatchTextDrawItem>();
 		}
 
-        internal enum HitPart
+        internal enum OverlapState
         {
-            None,
-            Line,
-            MinimumNib,
-            MaximumNib
+            NotOver,
+            OverAxis,
+            OverMinNib,
+            OverMaxNib
         }
 
-        internal enum DragMode
+        internal enum AxisAction
         {
-            None,
-            Scroll,
-            ScaleMinimum,
-            ScaleMaximum
+            Idle,
+            DraggingAxis,
+            DraggingMinNib,
+            DraggingMaxNib
         }
 
         private sealed class SurfaceConversion

@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 {
                     segmentIndex = m_axisX.GetSweepPageIndexFromCoordinate(x);
                 }
-                List<AxisRange> listSegmentsX = (segmentIndex == 0) ? m_axisX.navbq.yxkhn : m_axisX.navbq.yxkho;
+                List<AxisRange> listSegmentsX = (segmentIndex == 0) ? m_axisX.m_drawingSettings.ListVisibleRangePage0 : m_axisX.m_drawingSettings.ListVisibleRangePage1;
                 AxisRange axisSegmentX = null;
                 for (int nn = 0; nn < listSegmentsX.Count; nn++)
                 {

@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using System;
+using RendererText = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
+using PolylineCacheItem = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {

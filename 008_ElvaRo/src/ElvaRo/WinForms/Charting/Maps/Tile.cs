@@ -19,6 +19,7 @@ using System.Net;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System;
+using TileBitmap = ElvaRo.RenderingDefinitions.IBitmapData;
 
 namespace ElvaRo.WinForms.Charting.Maps
 {

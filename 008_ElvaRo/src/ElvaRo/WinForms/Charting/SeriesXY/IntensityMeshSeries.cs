@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Maps the public intensity fill style to the renderer's surface fill style. Paletted
         /// becomes PalettedByY, and None or any unlisted value yields None.
         /// </summary>
-        internal static ElvaRo.DirectXInit.XY.SurfaceFillStyle GetSurfaceMeshFillStyle(IntensitySeriesBase surfaceSeries)
+        internal static ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle GetSurfaceMeshFillStyle(IntensitySeriesBase surfaceSeries)
         {
             ElvaRo.DirectXInit.XY.SurfaceFillStyle eStyle =
                 ElvaRo.DirectXInit.XY.SurfaceFillStyle.None;

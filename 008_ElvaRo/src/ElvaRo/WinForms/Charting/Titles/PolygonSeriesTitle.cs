@@ -220,14 +220,14 @@ namespace ElvaRo.WinForms.Charting.Titles
 		#region Public properties
 		
 		[Description("Vertical alignment within Y axis.")]
-		public ElvaRo.WinForms.Charting.Titles.PolygonTitleAlignmentVertical VerticalAlign
+		public ElvaRo.WinForms.Charting.PolygonTitleAlignmentVertical VerticalAlign
 		{ 
 			get { return m_enumVertAlign; }
 			set { this.m_enumVertAlign = value; this.RaiseChanged(this, this, 0U, ""); }
 		}
 
 		[Description("Horizontal alignment within X axis.")]
-		public ElvaRo.WinForms.Charting.Titles.PolygonTitleAlignmentHorizontal HorizontalAlign
+		public ElvaRo.WinForms.Charting.PolygonTitleAlignmentHorizontal HorizontalAlign
 		{ 
 			get { return m_enumHorizAlign; }
 			set { this.m_enumHorizAlign = value; this.RaiseChanged(this, this, 0U, ""); }

@@ -12,6 +12,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
+using PolygonRD = ElvaRo.RenderingEngine.DrawData;
 using static ElvaRo.WinForms.Charting.Views.View3D.View3D;
 
 

@@ -455,9 +455,9 @@ namespace ElvaRo.WPF.Charting.Axes
             else
             {
                 int divCount;
-                formatInfo.MinStep = rbqdd(minimum, maximum, graphWidth, out divCount);
+                formatInfo.MinStep = CalculateTickSpace(minimum, maximum, graphWidth, out divCount);
             }
-            double[] positions = rbqdf(formatInfo.MinStep, minimum, maximum, out format);
+            double[] positions = CalculateTicksFromMinStep(formatInfo.MinStep, minimum, maximum, out format);
             formatInfo.AutoLabelsFormat = format;
             return positions;
         }
@@ -2320,7 +2320,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             firstX = pointLineSeries3.m_points[0].X;
                         }
                         pointLineSeries3.DeletePointsBeforeX(xLimit);
-                        pointLineSeries3.rbncn(firstX, xLimit);
+                        pointLineSeries3.RaiseOldDataDropped(firstX, xLimit);
                     }
                     else if (series is SampleDataSeries)
                     {
@@ -2334,14 +2334,14 @@ namespace ElvaRo.WPF.Charting.Axes
                         SampleDataBlockSeries sampleDataBlockSeries = series as SampleDataBlockSeries;
                         double dFirstSampleTimeStamp2 = sampleDataBlockSeries.m_dFirstSampleTimeStamp;
                         sampleDataBlockSeries.DeleteSamplesBeforeX(xLimit, false);
-                        sampleDataBlockSeries.rbncn(dFirstSampleTimeStamp2, xLimit);
+                        sampleDataBlockSeries.RaiseOldDataDroppedEvent(dFirstSampleTimeStamp2, xLimit);
                     }
                     else if (series is LiteLineSeries)
                     {
                         LiteLineSeries liteLineSeries = series as LiteLineSeries;
-                        double firstX2 = liteLineSeries.rbnsg(0);
+                        double firstX2 = liteLineSeries.GetSeriesXFromIndex(0);
                         liteLineSeries.DeletePointsBeforeX(xLimit, false);
-                        liteLineSeries.rbncn(firstX2, xLimit);
+                        liteLineSeries.NotifyOldDataDropped(firstX2, xLimit);
                     }
                     else if (series is HighLowSeriesBase)
                     {
@@ -2464,7 +2464,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         else
                         {
                             int divCount;
-                            divSpacing = rbqdd(minimum, maximum, graphWidth, out divCount);
+                            divSpacing = CalculateTickSpace(minimum, maximum, graphWidth, out divCount);
                         }
                         double roundedSpacing = divSpacing;
                         string format = global::tawgm.rbqwg(77127);
@@ -2567,7 +2567,7 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             if (m_bCustomTicksEnabled)
             {
-                majorTickLength = Math.Max(majorTickLength, rbqdu());
+                majorTickLength = Math.Max(majorTickLength, GetCustomAxisMaxTickLength());
             }
             int minorTickLength = 0;
             if (m_minorTickStyle != null && m_minorTickStyle.m_bVisible)
@@ -2754,11 +2754,11 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else if (isLogarithmic)
             {
-                values = rbqdc();
+                values = CalculateMajorTicksLog();
             }
             else
             {
-                values = rbqdb(minimum, maximum, graphWidth);
+                values = CalculateMajorTicks(minimum, maximum, graphWidth);
             }
             return values;
         }
@@ -4458,7 +4458,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                 m_dMinimum = m_dMaximum - range;
                                 Dropold();
                                 bool hasChanged = false;
-                                rbqda(ref hasChanged);
+                                RaiseRangeChangedEvent(ref hasChanged);
                                 if (hasChanged)
                                 {
                                     flags |= 32768;
@@ -4479,7 +4479,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                 m_dMinimum = m_dScrollPos - gap;
                                 m_dMaximum = m_dMinimum + range;
                                 bool hasChanged = false;
-                                rbqda(ref hasChanged);
+                                RaiseRangeChangedEvent(ref hasChanged);
                                 if (hasChanged)
                                 {
                                     flags |= 32768;
@@ -4518,7 +4518,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                 m_dMinimum = m_dMaximum - range;
                                 Dropold();
                                 bool hasChanged = false;
-                                rbqda(ref hasChanged);
+                                RaiseRangeChangedEvent(ref hasChanged);
                                 if (hasChanged)
                                 {
                                     flags |= 32768;
@@ -4531,7 +4531,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                 m_dMinimum -= m_dSteppingInterval;
                                 m_dMaximum = m_dMinimum + range;
                                 bool hasChanged = false;
-                                rbqda(ref hasChanged);
+                                RaiseRangeChangedEvent(ref hasChanged);
                                 if (hasChanged)
                                 {
                                     flags |= 32768;
@@ -4556,7 +4556,7 @@ namespace ElvaRo.WPF.Charting.Axes
                                 m_dMinimum += range * (double)sweeps;
                                 Dropold();
                                 bool hasChanged = false;
-                                rbqda(ref hasChanged);
+                                RaiseRangeChangedEvent(ref hasChanged);
                                 if (hasChanged)
                                 {
                                     flags |= 32768;
@@ -4585,7 +4585,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             Dropold();
                             flags |= 128u;
                             bool hasChanged = false;
-                            rbqda(ref hasChanged);
+                            RaiseRangeChangedEvent(ref hasChanged);
                             if (hasChanged)
                             {
                                 flags |= 32768;
@@ -4753,7 +4753,7 @@ namespace ElvaRo.WPF.Charting.Axes
         {
             base.Construct();
 
-            ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.XAxis, ref rbqbp);
+            ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.XAxis, ref m_axisColor);
 
             m_valueType = AxisValueType.Number;
             m_cursorNibScaleDrag = MouseCursors.SizeWE;

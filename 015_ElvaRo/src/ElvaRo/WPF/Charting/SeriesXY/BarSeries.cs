@@ -1288,6 +1288,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal double m_dBaseLevel;
 		[NonSerialized]
 		internal XYBarRenderingData m_BarSeriesDrawData;
+		[NonSerialized]
+		internal global::ElvaRo.RenderingEngine.DrawData rbncc;	// bar shadows (016 m_ddBarShadows): the chart builds, draws and frees it
 		internal Fill m_fillLegendIcon;
 		[NonSerialized]
 		internal WorkerThread m_threadLoadValuesFromCSV;

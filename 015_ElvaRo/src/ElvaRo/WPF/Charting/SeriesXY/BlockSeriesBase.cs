@@ -20,11 +20,6 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     [System.ComponentModel.Description("Base class for block series.")]
     public abstract class BlockSeriesBase : SeriesBaseXY, ElvaRo.WPF.Charting.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
     {
-        // Fields that this class reads and writes and that none of its files declared.
-        internal int rbneq;
-
-        // Fields that this class reads and writes and that none of its files declared.
-
         /// <summary>
         /// Owned title, legend and drawing resources are released only when disposing, but the
         /// references are cleared either way.
@@ -35,16 +30,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (disposing)
             {
                 m_title?.Dispose();
-                naucm?.Dispose();
-                naucl?.Dispose();
+                rbnel?.Dispose();
+                rbnek?.Dispose();
                 if (m_listSeriesEventMarkers != null)
                 {
                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_listSeriesEventMarkers);
                 }
             }
             m_title = null;
-            naucm = null;
-            naucl = null;
+            rbnel = null;
+            rbnek = null;
             m_listSeriesEventMarkers = null;
         }
         #region --- Construct ---
@@ -65,10 +60,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             base.Construct();
             CreateTitle();
-            nauat = 0;
+            rbncs = 0;
             m_iPointCount = 0;
-            natja = ColorRD.Yellow;
-            m_colorRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(natja);
+            m_color = ColorRD.Yellow;
+            m_colorRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(m_color);
         }
         protected override void CreateTitle()
         {
@@ -215,7 +210,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 throw new ObjectDisposedException(tawgm.rbqwg(10736), tawgm.rbqwg(10718));
             }
-            naucg = true;
+            rbnef = true;
             base.InvalidateData();
         }
         /// <summary>
@@ -377,7 +372,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // Raw mode walks from the found sample outward in both directions while
                     // segment distances keep shrinking. Once distance starts growing, farther
                     // segments cannot be closer and the walk stops.
-                    if (!nauch)
+                    if (!rbneg)
                     {
                         uwnvk(result, ref min, ref nextmin, out var pt);
                         float dPointDistance = float.MaxValue;
@@ -451,7 +446,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 return false;
             }
-            return naubm || (m_iBinStartIndexForAllData <= binIndex && !(binIndex > m_iBinIndexActive));
+            return rbndl || (m_iBinStartIndexForAllData <= binIndex && !(binIndex > m_iBinIndexActive));
         }
         /// <summary>
         /// Colors are stored only as a System.Drawing.Color, so the render color is rebuilt from it
@@ -460,8 +455,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [OnDeserialized]
         void RestoreAfterDeserialization(StreamingContext context)
         {
-            natja = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorRef);
-            naucr = -1;
+            m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorRef);
+            rbneq = -1;
         }
         /// <summary>
         /// Tests the bin under the cursor, then neighbouring bins backward and forward. It checks
@@ -651,7 +646,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     throw new ObjectDisposedException(tawgm.rbqwg(12246), tawgm.rbqwg(12230));
                 }
                 m_colorRef = value;
-                natja = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorRef);
+                m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorRef);
                 OnPropertyChanged(this, this, 96u, "");
             }
         }
@@ -708,7 +703,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         internal int inhwd()
         {
-            int n = m_iStartBlockIndexForAllData + nauat - 1;
+            int n = m_iStartBlockIndexForAllData + rbncs - 1;
             if (m_iBlockCapacity <= n)
             {
                 n -= m_iBlockCapacity;
@@ -745,7 +740,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             blockIndex = -1;
             indexInBlock = -1;
             int min = m_iStartBlockIndexForAllData;
-            int max = (min + nauat - 1) % m_iBlockCapacity;
+            int max = (min + rbncs - 1) % m_iBlockCapacity;
             if (max < 0) return false;
             // When the filled blocks wrap around the end of the table, the start indices are no
             // longer sorted as a whole, so the search is limited to the sorted run that can hold
@@ -848,9 +843,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             point = new PointDouble2D();
             lock (m_lockPointsChanged)
             {
-                if (nauby)
+                if (rbndx)
                 {
-                    throw new Exception(tawgm.rbqwg(11172) + nauct);
+                    throw new Exception(tawgm.rbqwg(11172) + rbnes);
                 }
                 if (m_iPointCount <= index)
                 {
@@ -924,8 +919,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             double y0, double x1, double y1, bool keepOrder = false)
         {
             m_iBinIndexActive = binIndex;
-            naubl[binIndex, BIN_X0] = x;
-            naubl[binIndex, BIN_Y0] = y;
+            rbndk[binIndex, BIN_X0] = x;
+            rbndk[binIndex, BIN_Y0] = y;
             if (x0 < x1 || keepOrder)
             {
                 m_aBinPoints[binIndex, BIN_X0] = x0;
@@ -944,11 +939,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (lastBinIndex < ++binIndex)
             {
                binIndex = 0;
-                naubm = true;
+                rbndl = true;
             }
             // Once the ring is full and the write reaches the oldest bin, the oldest bin moves
             // forward one slot (wrapping), so the newest bin always overwrites the oldest one.
-            if (naubm && m_iBinStartIndexForAllData == binIndex)
+            if (rbndl && m_iBinStartIndexForAllData == binIndex)
             {
                 m_iBinStartIndexForAllData = binIndex + 1;
                 if (lastBinIndex < m_iBinStartIndexForAllData)
@@ -961,7 +956,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual void uwnvq(double minX, double maxX, int lastIndex)
         {
-            nauav = lastIndex;
+            rbncu = lastIndex;
         }
 
         /// <summary>
@@ -971,39 +966,39 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual void inhxl(double minX, double maxX, float graphWidth, bool grabVisible)
         {
-            if (nauau == m_iBlockCapacity)
+            if (rbnct == m_iBlockCapacity)
             {
-                nauau = 0;
-                naucg = true;
+                rbnct = 0;
+                rbnef = true;
             }
             if (grabVisible)
             {
                 double w = (maxX - minX) * 1.2;
                 double min = minX - w / 10;
                 int first = uwnvu(min, out var nn, out var numn);
-                nauaw = nn;
-                nauax = numn;
+                rbncv = nn;
+                rbncw = numn;
                 double max = min + w;
                 int hit = uwnvu(max, out nn, out numn);
-                nauaz = hit - first + 1;
-                nauav = nn;
+                rbncy = hit - first + 1;
+                rbncu = nn;
             }
             else
             {
                 // Without grabbing, the last block to draw is the one before the write position,
                 // wrapping to the final block when that is zero.
-                nauav = nauas - 1;
-                if (nauav < 0) nauav = m_iBlockCapacity - 1;
+                rbncu = rbncr - 1;
+                if (rbncu < 0) rbncu = m_iBlockCapacity - 1;
                 // No new blocks since the last upload and no pending full resend: the limits stay
                 // as they are.
-                if (nauau == nauas && !naucg) return;
+                if (rbnct == rbncr && !rbnef) return;
             }
-            if (naucg)
+            if (rbnef)
             {
-                nauau = m_iStartBlockIndexForAllData;
+                rbnct = m_iStartBlockIndexForAllData;
             }
-            naucc = minX;
-            naucd = maxX;
+            rbneb = minX;
+            rbnec = maxX;
         }
         /// <summary>
         /// Rebuilds or extends the min/max bins for the visible X range. It reuses earlier work
@@ -1016,13 +1011,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (m_aBinPoints == null)
             {
-                naubp = 0;
-                nauci = -1;
+                rbndo = 0;
+                rbneh = -1;
             }
             // Same width and range as last time with a valid resume index: only the live-bin count
             // needs refreshing.
-            if (!nauco && graphWidth == naubr && m_aBinPoints != null && naubz == minX &&
-                nauca == maxX && 0 <= nauci)
+            if (!rbnen && graphWidth == rbndq && m_aBinPoints != null && rbndy == minX &&
+                rbndz == maxX && 0 <= rbneh)
             {
                 inhwk(minX);
                 return;
@@ -1031,8 +1026,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 // In the second render pass, when the view lies before the scroll position, the
                 // existing bins are kept.
-                if (renderPass == 2 && refreshLevel == 0 && maxX < m_axisX.m_dScrollPos && graphWidth == naubr &&
-                    m_aBinPoints != null && 0 <= nauci)
+                if (renderPass == 2 && refreshLevel == 0 && maxX < m_axisX.m_dScrollPos && graphWidth == rbndq &&
+                    m_aBinPoints != null && 0 <= rbneh)
                 {
                     inhwk(minX);
                     return;
@@ -1040,15 +1035,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 else
                 {
                     inhwi(graphWidth);
-                    int n = nauci;
+                    int n = rbneh;
                     double dPrevVal = float.MaxValue, dPrevVal2 = float.MinValue;
                     bool bForceRefresh = false;
-                    if (0 < nauci)
+                    if (0 < rbneh)
                     {
                         int firstIndex = uwnvu(minX, out var blockIndex, out var indexInBlock);
                         // If the first visible sample is older than the oldest bin, the bins no
                         // longer cover the view and must be rebuilt.
-                        if (GetSeriesXFromIndex(firstIndex) < naubl[m_iBinStartIndexForAllData, BIN_X0])
+                        if (GetSeriesXFromIndex(firstIndex) < rbndk[m_iBinStartIndexForAllData, BIN_X0])
                         {
                             bForceRefresh = (refreshLevel == 0);
                         }
@@ -1056,11 +1051,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             // Outside sweeping mode, a newest bin that ends before the last
                             // visible sample also forces a rebuild.
-                            if (!m_axisX.navbp && !nauco && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
+                            if (!m_axisX.navbp && !rbnen && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
                                 int lastIndex = uwnvu(maxX, out blockIndex, out indexInBlock);
                                 double dLastX = GetSeriesXFromIndex(lastIndex);
-                                if (naubl[m_iBinIndexActive, BIN_Y0] < dLastX)
+                                if (rbndk[m_iBinIndexActive, BIN_Y0] < dLastX)
                                 {
                                     bForceRefresh = (refreshLevel == 0);
                                 }
@@ -1074,56 +1069,56 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         // of the range and 64 machine epsilons of the largest bound. Smaller
                         // changes count as pure scrolling so rounding noise does not trigger a
                         // rebuild.
-                        double dRangePrev = nauca - naubz;
+                        double dRangePrev = rbndz - rbndy;
                         double dRange = maxX - minX;
                         double dMovementAbs = Math.Abs(dRangePrev - dRange);
                         double d1error = Math.Max(Math.Abs(dRangePrev), Math.Abs(dRange)) / 100000000;
-                        double d2error = Math.Max(Math.Max(Math.Abs(naubz), Math.Abs(nauca)), Math.Max(Math.Abs(minX), Math.Abs(maxX))) * 32 * 2.220446049250313E-16;
+                        double d2error = Math.Max(Math.Max(Math.Abs(rbndy), Math.Abs(rbndz)), Math.Max(Math.Abs(minX), Math.Abs(maxX))) * 32 * 2.220446049250313E-16;
                         double deltaerror = Math.Max(d1error, d2error);
                         bCheckScrollPos = dMovementAbs <= deltaerror;
                     }
-                    if (bForceRefresh || !bCheckScrollPos || naubt != m_axisX.m_bReversed ||
-                        (minX < naucc && refreshLevel == 0))
+                    if (bForceRefresh || !bCheckScrollPos || rbnds != m_axisX.m_bReversed ||
+                        (minX < rbneb && refreshLevel == 0))
                     {
-                        nauci = -1;
+                        rbneh = -1;
                     }
                     bool bBegin = false;
                     // Full restart: remembers the width, scroll mode and axis direction used,
                     // empties the ring and seeds the running min and max from the first visible
                     // sample.
-                    if (bForceRefresh || (refreshLevel == 0 && (0 > nauci || graphWidth != naubr || m_axisX.m_enumScrollMode != naubs)))
+                    if (bForceRefresh || (refreshLevel == 0 && (0 > rbneh || graphWidth != rbndq || m_axisX.m_enumScrollMode != rbndr)))
                     {
                         bBegin = true;
-                        naubr = graphWidth;
-                        naubs = m_axisX.m_enumScrollMode;
-                        naubt = m_axisX.m_bReversed;
-                        naubp = 0;
+                        rbndq = graphWidth;
+                        rbndr = m_axisX.m_enumScrollMode;
+                        rbnds = m_axisX.m_bReversed;
+                        rbndo = 0;
                         m_iBinStartIndexForAllData = 0;
                         m_iBinIndexActive = m_iBinStartIndexForAllData;
-                        naubm = false;
+                        rbndl = false;
                         m_iBinCountToRender = 0;
-                        naucg = true;
-                        n = uwnvu(minX, out nauba, out _);
-                        nauci = -1;
-                        naubd = naube = n;
-                        naubg = naubh = minX;
-                        naubb = m_aSampleIndex[nauba];
-                        GetYValueAtIndex(n, ref nauba, ref naubb, out dPrevVal); dPrevVal2 = dPrevVal;
-                        naubf = m_iPointsPerPixel;
-                        naubi = Double.NaN;
+                        rbnef = true;
+                        n = uwnvu(minX, out m_iStartBlockIndexForReader, out _);
+                        rbneh = -1;
+                        rbndc = rbndd = n;
+                        rbndf = rbndg = minX;
+                        m_iIndexToBlockStartForReader = m_aSampleIndex[m_iStartBlockIndexForReader];
+                        GetYValueAtIndex(n, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dPrevVal); dPrevVal2 = dPrevVal;
+                        rbnde = m_iPointsPerPixel;
+                        rbndh = Double.NaN;
                     }
                     if (refreshLevel == 0)
                     {
-                        naubz = minX;
-                        nauca = maxX;
+                        rbndy = minX;
+                        rbndz = maxX;
                     }
                     bool bReversedX = m_axisX.m_bReversed;
                     if (refreshLevel == 0)
                     {
-                        naubu = m_Chart.m_viewXY.m_iMarginLeft;
+                        rbndt = m_Chart.m_viewXY.m_iMarginLeft;
                         if (bReversedX)
                         {
-                            naubu = m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight;
+                            rbndt = m_Chart.rbixd - m_Chart.m_viewXY.m_iMarginRight;
                         }
                     }
                     GetSeriesXFromIndex(n);
@@ -1132,54 +1127,54 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // bin was complete, a new bin is opened at the next slot, wrapping to zero and
                     // marking the ring full. Otherwise the partial bin's min, max and bounds are
                     // restored.
-                    if (1 <= nauci)
+                    if (1 <= rbneh)
                     {
-                        if (nauci == m_iPointCount)
+                        if (rbneh == m_iPointCount)
                         {
                             inhwk(minX);
                             return;
                         }
                         else
                         {
-                            if (naubf == 0)
+                            if (rbnde == 0)
                             {
                                 nComputed++;
                                 if (nComputed == length + 1)
                                 {
                                     nComputed = 0;
-                                    naubm = true;
+                                    rbndl = true;
                                 }
                                 m_iBinIndexActive = nComputed;
-                                naubf = m_iPointsPerPixel;
-                                naubd = naube = end = begin = nauci;
-                                if (GetYValueAtIndex(nauci, ref nauba, ref naubb, out dPrevVal))
+                                rbnde = m_iPointsPerPixel;
+                                rbndc = rbndd = end = begin = rbneh;
+                                if (GetYValueAtIndex(rbneh, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dPrevVal))
                                 {
-                                    dPrevVal2 = naubh = naubg = dPrevVal;
+                                    dPrevVal2 = rbndg = rbndf = dPrevVal;
                                 }
                                 else
                                 {
                                     // The resume sample cannot be read, so the running extremes
                                     // are set to sentinels and the pass stops.
-                                    naubg = Double.MaxValue;
-                                    naubh = Double.MinValue;
+                                    rbndf = Double.MaxValue;
+                                    rbndg = Double.MinValue;
                                     return;
                                 }
                             }
                             else
                             {
-                                dPrevVal = naubg;
-                                dPrevVal2 = naubh;
-                                end = naube;
-                                begin = naubd;
+                                dPrevVal = rbndf;
+                                dPrevVal2 = rbndg;
+                                end = rbndd;
+                                begin = rbndc;
                             }
                         }
                     }
                     double dMin = dPrevVal, dMax = dPrevVal2;
                     if (bBegin)
                     {
-                        naubd = naube = n;
-                        naubg = dMin;
-                        naubh = dMax;
+                        rbndc = rbndd = n;
+                        rbndf = dMin;
+                        rbndg = dMax;
                     }
                     int nComputed2 = nComputed;
                     int n2 = n;
@@ -1187,29 +1182,29 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // The per-type worker fills bins up to maxX and returns false to abandon the
                     // pass without saving state.
                     if (!uwnvr(maxX, ref n, ref nComputed, ref bKeepIndex, n2, length, ref dMax, ref dMin, ref begin, ref end)) return;
-                    naubd = begin;
-                    naube = end;
-                    naubg = dMin;
-                    naubh = dMax;
-                    naucc = minX;
-                    naucd = maxX;
+                    rbndc = begin;
+                    rbndd = end;
+                    rbndf = dMin;
+                    rbndg = dMax;
+                    rbneb = minX;
+                    rbnec = maxX;
                     if (bKeepIndex)
                     {
-                        nauci = n;
+                        rbneh = n;
                     }
                     else
                     {
                         // The resume index steps back one sample so the last sample is binned
                         // again next time. If that moves before the cached block start, the cached
                         // block steps back too (never past the first block).
-                        nauci = n - 1;
-                        if (nauci < naubb)
+                        rbneh = n - 1;
+                        if (rbneh < m_iIndexToBlockStartForReader)
                         {
-                            if (nauba != m_iStartBlockIndexForAllData)
+                            if (m_iStartBlockIndexForReader != m_iStartBlockIndexForAllData)
                             {
-                                nauba--;
+                                m_iStartBlockIndexForReader--;
                             }
-                            naubb = m_aSampleIndex[nauba];
+                            m_iIndexToBlockStartForReader = m_aSampleIndex[m_iStartBlockIndexForReader];
                         }
                     }
                     // The live-bin count is refreshed only when a new bin was written.
@@ -1217,7 +1212,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         inhwk(minX);
                     }
-                    nauco = false;
+                    rbnen = false;
                 }
             }
         }
@@ -1229,8 +1224,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (m_aBinPoints == null)
             {
                 m_aBinPoints = new double[length, 4];
-                naubl = new double[length, 2];
-                nauci = -1;
+                rbndk = new double[length, 2];
+                rbneh = -1;
             }
             else if (m_aBinPoints.GetLength(0) < length)
             {
@@ -1241,13 +1236,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     array[i, 1] = m_aBinPoints[i, 1];
                     array[i, 2] = m_aBinPoints[i, 2];
                     array[i, 3] = m_aBinPoints[i, 3];
-                    array2[i, 0] = naubl[i, 0];
-                    array2[i, 1] = naubl[i, 1];
+                    array2[i, 0] = rbndk[i, 0];
+                    array2[i, 1] = rbndk[i, 1];
                 }
                 m_aBinPoints = array;
-                naubl = array2;
-                naubm = false;
-                nauci = -1;
+                rbndk = array2;
+                rbndl = false;
+                rbneh = -1;
             }
             // Index of the last usable bin slot, used as the wrap target.
             m_iBinMaxIndex = m_aBinPoints.GetLength(0) - 1;
@@ -1265,33 +1260,33 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // Skips the rebuild only when nothing changed since the last pass (same visible range,
             // width, no pending invalidation); an empty series (no filled blocks) also returns at
             // once.
-            if (!nauco &&
-                minX == naucc && maxX == naucd && !naucg &&
-                graphWidth == naubr || nauat < 1) return;
+            if (!rbnen &&
+                minX == rbneb && maxX == rbnec && !rbnef &&
+                graphWidth == rbndq || rbncs < 1) return;
             lock (m_lockPointsChanged)
             {
-                if (nauby)
+                if (rbndx)
                 {
-                    throw new Exception(tawgm.rbqwg(10893) + nauct);
+                    throw new Exception(tawgm.rbqwg(10893) + rbnes);
                 }
                 if (refreshLevel == 0)
                 {
                     uwnvv(minX, maxX, graphWidth);
-                    nauce = m_axisX.navbt.vuomg;
+                    rbned = m_axisX.navbt.vuomg;
                 }
                 m_axisY.GetGraphSegmentTopAndHeight(out var yTop, out var yHeight);
-                naucf = yHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
+                rbnee = yHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
                 // Bin width is the integer number of X units per pixel. While it is at most the
                 // threshold the raw samples are drawn directly; above it the data is reduced into
                 // bins of min/max pairs.
-                if (0 < m_iPointsPerPixel && m_iPointsPerPixel <= naubx)
+                if (0 < m_iPointsPerPixel && m_iPointsPerPixel <= rbndw)
                 {
                     // Switching between raw and binned mode invalidates the resume index so the
                     // next pass starts over.
-                    if (nauch)
+                    if (rbneg)
                     {
-                        nauch = false;
-                        nauci = -1;
+                        rbneg = false;
+                        rbneh = -1;
                     }
                     inhxl(minX, maxX, graphWidth, grabVisible);
                 }
@@ -1300,14 +1295,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // A non-positive bin width is forced to one so the binning loop always
                     // advances.
                     if (m_iPointsPerPixel < 0) m_iPointsPerPixel = 1;
-                    if (!nauch)
+                    if (!rbneg)
                     {
-                        nauch = true;
-                        nauci = -1;
+                        rbneg = true;
+                        rbneh = -1;
                     }
                     inhwh(forceUpdate, minX, maxX, graphWidth, refreshLevel, renderPass, seriesIndex);
                 }
-                naubr = graphWidth;
+                rbndq = graphWidth;
             }
         }
         internal virtual void uwnvs(double minX, double maxX, int refreshLevel,
@@ -1315,7 +1310,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             ref float[][][] data, ref float[][][,] data2, ref double[][][,] data3,
             int graphWidth, bool reversedY, gtatg renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
         {
-            naubc = false;
+            rbndb = false;
             if (m_Chart == null || m_Chart.m_viewXY == null || m_axisX == null || m_axisY == null)
             {
                 transforms[seriesIndex] = new float[4];
@@ -1328,14 +1323,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             else if (m_bGrabVisible != grabVisible)
             {
                 m_bGrabVisible = grabVisible;
-                naucg = true;
+                rbnef = true;
             }
             if (m_bVisible && 0 < m_iPointCount)
             {
                 // If the requested maximum X lies at or before the oldest kept bin, the stored
                 // bins cannot cover the view and a rebuild is forced.
                 bool bForceRefresh = (m_aBinPoints != null && maxX <= m_aBinPoints[m_iBinStartIndexForAllData, BIN_X0]);
-                if (nauco || naucg || refreshLevel == 1 || graphWidth != naubr || !(m_axisX.m_enumScrollMode == naubs) || bForceRefresh || m_axisX.m_bReversed != naubt)
+                if (rbnen || rbnef || refreshLevel == 1 || graphWidth != rbndq || !(m_axisX.m_enumScrollMode == rbndr) || bForceRefresh || m_axisX.m_bReversed != rbnds)
                 {
                     ywedz(seriesIndex, forceUpdate, graphWidth, minX, maxX, refreshLevel, renderPass, grabVisible);
                 }
@@ -1353,7 +1348,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 else
                 {
-                    colors[seriesIndex] = natja;
+                    colors[seriesIndex] = m_color;
                 }
                 inhxw(minX, maxX, reversedY, grabVisible, out var offsetX, out var scaleX);
                 mjlqa(out var offsetY, out var scaleY);
@@ -1368,12 +1363,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             else
             {
                 transforms[seriesIndex] = new float[4];
-                nauaz = 0;
+                rbncy = 0;
                 m_iBinCountToRender = 0;
             }
             // Binned mode hands the bin ring to the renderer: vertex count is two per bin, and the
             // oldest and newest bin slots tell it where the ring starts and wraps.
-            if (nauch)
+            if (rbneg)
             {
                 bins[seriesIndex] = m_aBinPoints;
                 renderData.npywh[seriesIndex] = false;
@@ -1393,24 +1388,24 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 renderData.npywh[seriesIndex] = (this is SampleDataBlockSeries);
                 renderData.npyvz[seriesIndex] = m_iPointCount;
                 renderData.npywi[seriesIndex] = grabVisible;
-                renderData.npywd[seriesIndex] = nauaw;
-                renderData.npywe[seriesIndex] = nauau;
-                renderData.npywf[seriesIndex] = nauav;
+                renderData.npywd[seriesIndex] = rbncv;
+                renderData.npywe[seriesIndex] = rbnct;
+                renderData.npywf[seriesIndex] = rbncu;
                 renderData.npyvx[seriesIndex, 0] = minX;
-                renderData.npywm[seriesIndex] = nauax;
-                renderData.npywl[seriesIndex] = nauaz;
-                renderData.npywn = naucg;
+                renderData.npywm[seriesIndex] = rbncw;
+                renderData.npywl[seriesIndex] = rbncy;
+                renderData.npywn = rbnef;
                 // In raw mode the render state is consumed here: the upload position catches up to
                 // the write position and the pending-change flags clear, so the next frame only
                 // sends new samples.
-                nauau = nauas;
-                naucg = false;
-                nauco = false;
-                naubc = true;
+                rbnct = rbncr;
+                rbnef = false;
+                rbnen = false;
+                rbndb = true;
             }
             renderData.npyvx[seriesIndex, 1] = m_axisY.m_dMinimum;
-            renderData.npyvy[seriesIndex, 0] = nauce;
-            renderData.npyvy[seriesIndex, 1] = naucf;
+            renderData.npyvy[seriesIndex, 0] = rbned;
+            renderData.npyvy[seriesIndex, 1] = rbnee;
             // With clamping, the limits are the Y axis range; in raw sample mode they stay in axis
             // units, otherwise they are scaled to pixels relative to the offset.
             if (m_eLimitYToSegment == LimitYToSegment.ClampToSegment)
@@ -1421,8 +1416,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     renderData.npyvw[seriesIndex, 1] = m_axisY.m_dMaximum;
                     return;
                 }
-                renderData.npyvw[seriesIndex, 0] = -m_dOffset * naucf;
-                renderData.npyvw[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * naucf;
+                renderData.npyvw[seriesIndex, 0] = -m_dOffset * rbnee;
+                renderData.npyvw[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * rbnee;
                 return;
             }
             else
@@ -1549,14 +1544,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal void inhwk(double minX)
         {
             if (m_aBinPoints == null) return;
-            naubc = true;
+            rbndb = true;
             int lastBin = m_iBinIndexActive;
-            if (naubf == m_iPointsPerPixel)
+            if (rbnde == m_iPointsPerPixel)
             {
                 lastBin--;
                 if (lastBin < 0)
                 {
-                    if (naubm)
+                    if (rbndl)
                     {
                         lastBin = m_iBinMaxIndex;
                     }
@@ -1577,7 +1572,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 m_iBinCountToRender = m_aBinPoints.GetLength(0) - m_iBinStartIndexForAllData + lastBin + 1;
             }
-            nauay = mjlpw(minX);
+            rbncx = mjlpw(minX);
         }
         internal override void FreeDrawData(bool freeAll = false)
         {
@@ -1585,7 +1580,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (freeAll)
             {
                 m_aBinPoints = null;
-                naubl = null;
+                rbndk = null;
                 if (m_listSeriesEventMarkers != null && 0 < m_listSeriesEventMarkers.Count)
                 {
                     foreach (SeriesEventMarker eventMarker in m_listSeriesEventMarkers)
@@ -1594,18 +1589,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                 }
             }
-            if (naucm != null)
+            if (rbnel != null)
             {
-                naucm.Dispose();
-                naucm = null;
+                rbnel.Dispose();
+                rbnel = null;
             }
-            naucg = true;
-            nauau = m_iStartBlockIndexForAllData;
+            rbnef = true;
+            rbnct = m_iStartBlockIndexForAllData;
         }
         internal void inhwl(string operation, bool busy)
         {
-            nauby = busy;
-            nauct = operation;
+            rbndx = busy;
+            rbnes = operation;
         }
         public virtual bool SolveNearestSampleByValue(double xValue, double yValue, out double nearestSampleXValue, out double nearestSampleYValue, out int nearestIndex)
         {
@@ -1660,7 +1655,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             lock (m_lockPointsChanged)
             {
-                if (nauby)
+                if (rbndx)
                 {
                     throw new Exception(tawgm.rbqwg(11426));
                 }
@@ -1669,15 +1664,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_iBinIndexActive = -1;
                 m_iBinStartIndexForAllData = 0;
                 m_iBinCountToRender = 0;
-                naubp = 0;
-                naubm = false;
-                nauau = 0;
-                nauci = -1;
+                rbndo = 0;
+                rbndl = false;
+                rbnct = 0;
+                rbneh = -1;
                 m_iStartBlockIndexForAllData = 0;
-                nauba = 0;
-                naubb = 0;
-                nauat = 0;
-                nauas = 0;
+                m_iStartBlockIndexForReader = 0;
+                m_iIndexToBlockStartForReader = 0;
+                rbncs = 0;
+                rbncr = 0;
                 m_stat.Reset();
                 m_stat.PointCount = m_iPointCount;
                 m_stat.StatDataValid = false;
@@ -1687,8 +1682,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 inhwl(tawgm.rbqwg(11495), false);
             }
-            naucn[0] = true;
-            naucn[1] = true;
+            rbnem[0] = true;
+            rbnem[1] = true;
             FreeDrawData(reset);
         }
         internal override long opkac()
@@ -1720,7 +1715,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 dBottomStay += heightCoord;
             }
-            offsetY = 1 - (dBottomStay) / m_Chart.lmtcs * 2 + (float)(m_dOffset * naucf * scaleY);
+            offsetY = 1 - (dBottomStay) / m_Chart.lmtcs * 2 + (float)(m_dOffset * rbnee * scaleY);
         }
 
         /// <summary>
@@ -1732,7 +1727,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             offsetX = 0;
             float widthRatio = (float)m_Chart.ibitf() / (float)m_Chart.rbixd;
-            if (!nauch)
+            if (!rbneg)
             {
                 scaleX = uwnvn(widthRatio, maxX - minX, m_Chart.rbixd);
                 double val = minX, val2 = maxX;
@@ -1745,16 +1740,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     val = minX - w / 10;
                     val2 = val + w;
                 }
-                var min = uwnvu(val, out nauaw, out nauax);
+                var min = uwnvu(val, out rbncv, out rbncw);
                 var max = uwnvu(val2, out _, out _);
                 // One extra sample on each side keeps the lines to off-screen neighbours drawn;
                 // the count is capped at the samples that remain.
-                nauaz = max - min + 2;
-                if (m_iPointCount <= min + nauaz - 1)
+                rbncy = max - min + 2;
+                if (m_iPointCount <= min + rbncy - 1)
                 {
-                    nauaz = m_iPointCount - min;
+                    rbncy = m_iPointCount - min;
                 }
-                if (0 < nauaz)
+                if (0 < rbncy)
                 {
                     double firstX = GetSeriesXFromIndex(min);
                     float yReference = m_Chart.lmtkp;
@@ -1771,15 +1766,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             else
             {
                 scaleX = inhxh(m_Chart.rbixd);
-                if (!naubc) inhwk(minX);
+                if (!rbndb) inhwk(minX);
                 if (m_iBinCountToRender <= 0) return;
                 double firstBinX = m_aBinPoints[m_iBinStartIndexForAllData, 0];
-                nauay = 0;
-                nauaz = m_iBinCountToRender;
+                rbncx = 0;
+                rbncy = m_iBinCountToRender;
                 if (grabVisible)
                 {
                     // With visible grabbing two vertices are counted per bin.
-                    nauaz *= 2;
+                    rbncy *= 2;
                 }
                 double xRange = maxX - minX;
                 float yReference2 = m_Chart.lmtkp;
@@ -1801,7 +1796,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             else
             {
-                return m_title.natja;
+                return m_title.m_color;
             }
         }
 
@@ -1819,7 +1814,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         internal override ColorRD GetTitleColor()
         {
-            return natja;
+            return m_color;
         }
         #endregion
 
@@ -1908,120 +1903,120 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         internal const int BIN_X0 = 0, BIN_Y0 = 1, BIN_X1 = 2, BIN_Y1 = 3;
         [System.NonSerialized]
-        internal XAxisScrollMode naubs;
+        internal XAxisScrollMode rbndr;
         [System.NonSerialized]
-        internal bool naubt;
+        internal bool rbnds;
         [System.NonSerialized]
-        internal float naubu;
+        internal float rbndt;
         [System.NonSerialized]
-        internal float naubv;
+        internal float rbndu;
         [System.NonSerialized]
         internal int m_iPointsPerPixel;
         [System.NonSerialized]
-        internal int naubx = 3;
+        internal int rbndw = 3;
         [System.NonSerialized]
-        internal bool nauby;
+        internal bool rbndx;
         [System.NonSerialized]
-        internal string nauct;
+        internal string rbnes;
         [System.NonSerialized]
-        internal double naubz;
+        internal double rbndy;
         [System.NonSerialized]
-        internal double nauca;
+        internal double rbndz;
         [System.NonSerialized]
         internal int m_iPointCount;
         [System.NonSerialized]
-        internal double naucb = double.MinValue;
+        internal double rbnea = double.MinValue;
         [System.NonSerialized]
-        internal double nauce;
+        internal double rbned;
         [System.NonSerialized]
-        internal double naucf;
+        internal double rbnee;
         [System.NonSerialized]
-        internal double naucc = double.MaxValue;
+        internal double rbneb = double.MaxValue;
         [System.NonSerialized]
-        internal double naucd = double.MaxValue;
+        internal double rbnec = double.MaxValue;
         [System.NonSerialized]
-        internal bool nauch;
+        internal bool rbneg;
         [System.NonSerialized]
         internal int[] m_aSampleIndex;
         [System.NonSerialized]
         internal double[,] m_aBinPoints;
         [System.NonSerialized]
-        internal double[,] naubl;
+        internal double[,] rbndk;
         [System.NonSerialized]
-        internal bool naubm;
+        internal bool rbndl;
         [System.NonSerialized]
         internal int m_iBinIndexActive;
         [System.NonSerialized]
         internal int m_iBinCountToRender;
         [System.NonSerialized]
-        internal int naubp;
+        internal int rbndo;
         [System.NonSerialized]
         internal int m_iBinMaxIndex;
         [System.NonSerialized]
-        internal int nauci = -1;
+        internal int rbneh = -1;
         [System.NonSerialized]
         internal LineSeriesStat m_stat;
         [System.NonSerialized]
-        internal float naubr = float.MinValue;
+        internal float rbndq = float.MinValue;
         [System.NonSerialized]
-        internal bool naucg = true;
+        internal bool rbnef = true;
         [System.NonSerialized]
-        internal gtanv naucl;
+        internal global::ElvaRo.RenderingEngine.DrawData rbnek;
         [System.NonSerialized]
-        internal gtanv naucm;
+        internal global::ElvaRo.RenderingEngine.DrawData rbnel;
         [System.NonSerialized]
-        internal bool[] naucn = new bool[2] { true, true };
+        internal bool[] rbnem = new bool[2] { true, true };
         [System.NonSerialized]
-        internal bool nauco = true;
+        internal bool rbnen = true;
         [System.NonSerialized]
-        internal bool naucp = false;
+        internal bool rbneo = false;
         [System.NonSerialized]
-        internal float naucq = float.MinValue;
+        internal float rbnep = float.MinValue;
         [System.NonSerialized]
-        internal int naucr = -1;
+        internal int rbneq = -1;
         [System.NonSerialized]
         private bool m_bGrabVisible;
         internal double m_dLineWidth = 1;
         [NonSerialized]
-        internal ColorRD natja;
+        internal ColorRD m_color;
         [NonSerialized]
         internal int m_iBlockCapacity;
         [NonSerialized]
         internal int m_iStartBlockIndexForAllData;
         [NonSerialized]
-        internal int nauas;
+        internal int rbncr;
         [NonSerialized]
-        internal int nauat;
+        internal int rbncs;
         [NonSerialized]
-        internal int nauau;
+        internal int rbnct;
         [NonSerialized]
-        internal int nauav;
+        internal int rbncu;
         [NonSerialized]
-        internal int nauaw;
+        internal int rbncv;
         [NonSerialized]
-        internal int nauax;
+        internal int rbncw;
         [NonSerialized]
-        internal int nauay;
+        internal int rbncx;
         [NonSerialized]
-        internal int nauaz;
+        internal int rbncy;
         [NonSerialized]
-        internal int nauba;
+        internal int m_iStartBlockIndexForReader;
         [NonSerialized]
-        internal int naubb;
+        internal int m_iIndexToBlockStartForReader;
         [NonSerialized]
-        internal bool naubc;
+        internal bool rbndb;
         [NonSerialized]
-        internal int naubd;
+        internal int rbndc;
         [NonSerialized]
-        internal int naube;
+        internal int rbndd;
         [NonSerialized]
-        internal int naubf;
+        internal int rbnde;
         [NonSerialized]
-        internal double naubg;
+        internal double rbndf;
         [NonSerialized]
-        internal double naubh;
+        internal double rbndg;
         [NonSerialized]
-        internal double naubi = double.NaN;
+        internal double rbndh = double.NaN;
         [NonSerialized]
         internal int m_iBinStartIndexForAllData;
         internal const int ciSampleBlocksInitCount = 1000;
@@ -2048,21 +2043,21 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (!(m_Parent is ViewXY)) return;
             if (m_bVisible)
             {
-                if (naucl == null || rebuild)
+                if (rbnek == null || rebuild)
                 {
-                    gtanv.cfdum(ref naucl);
-                    naucl = engine.xwzgf(width, new PointFloat[2]
+                    gtanv.cfdum(ref rbnek);
+                    rbnek = engine.xwzgf(width, new PointFloat[2]
                     {
                         new PointFloat(x, y),
                         new PointFloat(x + width, y)
-                    }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, natja.ivhfw(), gtasd.nkutr, true, false);
+                    }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, m_color.ivhfw(), gtasd.nkutr, true, false);
                 }
                 RectangleRD clientRD = LightningChart.GetLegendContentRectangle(legendBox, false);
                 if (0 < clientRD.Width && 0 < clientRD.Height)
                 {
                     RectangleRD previousClip = engine.xwzea();
                     engine.xwzic(clientRD);
-                    engine.xwzdk(naucl);
+                    engine.xwzdk(rbnek);
                     engine.xwzic(previousClip);
                 }
             }
@@ -2076,7 +2071,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 LineStyle lineStyle = new LineStyle((IChartNode)null);
                 lineStyle.Width = m_dLineWidth;
                 lineStyle.Pattern = LinePattern.Solid;
-                lineStyle.Color = (System.Drawing.Color)natja;
+                lineStyle.Color = (System.Drawing.Color)m_color;
                 lineStyle.AntiAliasing = LineAntialias.Normal;
                 lineStyle.natjn = gtasd.nkutr;
                 ElvaRo.RenderingEngines.Gdi.DrawDataGdi line = graphics.MakeLegendIconLineDrawData(width, new PointFloat[2]
@@ -2216,14 +2211,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 int index;
                 int lastIndex;
                 double x1Value, y1Value;
-                if (this.nauch)
+                if (this.rbneg)
                 {
                     // Starts one bin before the bin under the cursor so the segment entering it is
                     // considered, wrapping to the last slot when the ring is full.
                     index = this.mjlpw(xValue) - 1;
                     if (index < 0)
                     {
-                        if (this.naubm) index = lastBin;
+                        if (this.rbndl) index = lastBin;
                         else index = 0;
                     }
                     lastIndex = m_iBinIndexActive;
@@ -2244,7 +2239,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 int blockStart = this.m_aSampleIndex[blockIndex];
                 PointDouble2D pair;
-                if (this.nauch)
+                if (this.rbneg)
                 {
                     x1Value = this.m_aBinPoints[index, BIN_X0];
                     y1Value = this.m_aBinPoints[index, BIN_Y0] + m_dOffset;
@@ -2273,10 +2268,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     while (index++ != lastIndex)
                     {
                         double x2Value, y2Value;
-                        if (this.nauch)
+                        if (this.rbneg)
                         {
                             // On reaching the end of a full ring the walk wraps to slot zero.
-                            if (lastBin <= index && this.naubm)
+                            if (lastBin <= index && this.rbndl)
                             {
                                 index = 0;
                             }

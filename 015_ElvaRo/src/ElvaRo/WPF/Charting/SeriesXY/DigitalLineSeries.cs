@@ -27,20 +27,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         // Message of the ObjectDisposedException that the members throw once the series is disposed.
         internal const string c_szSeriesDisposedErrorMessage = "The series has been disposed and cannot be used.";
-        internal bool rbnds;
         internal long rbnsd;
 
         // Fields that this class reads and writes and that none of its files declared.
-        internal bool rbndl;
-        internal int rbndq;
-        internal global::ElvaRo.WPF.Charting.XAxisScrollMode rbndr;
-        internal float rbndu;
-        internal double rbneb;
-        internal double rbnec;
-        internal double rbnee;
-        internal bool rbnef;
-        internal bool rbneg;
-        internal bool rbnen;
         internal uint[][] rbnff;
 
         #region --- [Internal] ---
@@ -207,7 +196,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
             lock (m_lockPointsChanged)
             {
-                if (nauby)
+                if (rbndx)
                 {
                     throw new Exception("Chart is going to crash after exception: " + rbnes);
                 }
@@ -1377,11 +1366,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (rbnff != null)
             {
-                bool oldState = nauby;
-                nauby = false;
+                bool oldState = rbndx;
+                rbndx = false;
                 var max = rbrkv(m_nMMCount - 1);
-                rbnej.XMax = max.X;
-                nauby = oldState;
+                m_stat.XMax = max.X;
+                rbndx = oldState;
             }
         }
 
@@ -1733,7 +1722,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             lock (m_lockPointsChanged)
             {
-                if (nauby)
+                if (rbndx)
                 {
                     throw new Exception("Chart is going to crash after exception: " + rbnes);
                 }
@@ -2006,7 +1995,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_dSamplingFrequency = value;
                 // The X maximum follows from the first stamp, the count and the frequency. For
                 // example, 0 + (100-1)/50 gives 1.98.
-                rbnej.XMax = m_dFirstSampleTimeStamp + (m_iPointCount - 1) / m_dSamplingFrequency;
+                m_stat.XMax = m_dFirstSampleTimeStamp + (m_iPointCount - 1) / m_dSamplingFrequency;
                 OnPropertyChanged(this, this, 32u, "");
             }
         }
@@ -2024,7 +2013,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
                 m_dFirstSampleTimeStamp = value;
-                rbnej.XMax = m_dFirstSampleTimeStamp + (m_iPointCount - 1) / m_dSamplingFrequency;
+                m_stat.XMax = m_dFirstSampleTimeStamp + (m_iPointCount - 1) / m_dSamplingFrequency;
                 OnPropertyChanged(this, this, 32u, "");
             }
         }

@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     internal PointDouble2D[] m_aPoints = new PointDouble2D[0];
 
     [NonSerialized]
-    internal LineSeriesStat rbnej;
+    internal LineSeriesStat m_stat;
     #endregion
 
     #region Runtime calculated members
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		ConstructFill();
 		ConstructBorder();
 		CreateTitle();
-		rbnej.StatDataValid = false;
+		m_stat.StatDataValid = false;
 
 		SetStartColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(rbnjt));
 	}
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			m_bPointsChanged = true;
 			m_iPointCount = iNewPointCount;
 			m_bPointsCreatedByDesignerRandomizer = false;
-			rbnej.PointCount = m_iPointCount;
+			m_stat.PointCount = m_iPointCount;
 		}
 	}
 
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		#endregion
 		lock (m_lockPointsChanged)
 		{
-			rbnej.StatDataValid = false;
+			m_stat.StatDataValid = false;
 			double pxvalX, pxvalY;
 			double pxmin = Double.MaxValue;
 			double pxmax = Double.MinValue;
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			double pymax = Double.MinValue;
 
 			int iPointCount = m_iPointCount;
-			this.rbnej.PointCount = iPointCount;
+			this.m_stat.PointCount = iPointCount;
 			#region create this series point value triangle - for highlight hit test
 			// The bounding box of all data points doubles as series statistics and as the rough
 			// highlight hit rectangle.
@@ -477,15 +477,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				if (pxvalX < pxmin) pxmin = pxvalX;
 				if (pxvalX > pxmax) pxmax = pxvalX;
 			}
-			this.rbnej.XMin = pxmin;
-			this.rbnej.XMax = pxmax;
-			this.rbnej.VisibleYMax = pymax;
-			this.rbnej.VisibleYMin = pymin;
+			this.m_stat.XMin = pxmin;
+			this.m_stat.XMax = pxmax;
+			this.m_stat.VisibleYMax = pymax;
+			this.m_stat.VisibleYMin = pymin;
 
-			this.rbnej.VisibleXMin = pxmin;
-			this.rbnej.VisibleXMax = pxmax;
+			this.m_stat.VisibleXMin = pxmin;
+			this.m_stat.VisibleXMax = pxmax;
 
-			this.rbnej.StatDataValid = true;
+			this.m_stat.StatDataValid = true;
 			#endregion
 			this.rbnwq = false;
 
@@ -1764,7 +1764,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	[System.ComponentModel.Description("Statistics of the line series.")]
 	public LineSeriesStat Statistics
 	{
-		get { return this.rbnej; }
+		get { return this.m_stat; }
 	}
 
 	/// <summary>
@@ -1812,8 +1812,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 
 			PointDouble2D point = default(PointDouble2D);
-			point.X = m_series.rbnxz(values[0]);
-			point.Y = m_series.rbnxz(values[1]);
+			point.X = m_series.ConvertStringToDouble(values[0]);
+			point.Y = m_series.ConvertStringToDouble(values[1]);
 			m_points.Add(point);
 			return true;
 		}

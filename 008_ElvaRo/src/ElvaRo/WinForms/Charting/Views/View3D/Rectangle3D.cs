@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using Model3D = ElvaRo.RenderingEngine.DrawData;
+using RGBDataContainer = ElvaRo.RenderingDefinitions.IBitmapData;
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {   

@@ -5,6 +5,8 @@ using System.Numerics;
 using System.Windows;
 using System;
 using ElvaRo.WPF.BindableCharting;
+using ElvaRo.WinForms.Charting.Axes;
+using VolumeShader = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {

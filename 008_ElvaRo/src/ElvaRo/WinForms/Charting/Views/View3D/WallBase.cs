@@ -9,6 +9,7 @@ using System.Linq;
 using System.Windows.Media;
 using System.Windows;
 using System;
+using DriverResource = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {

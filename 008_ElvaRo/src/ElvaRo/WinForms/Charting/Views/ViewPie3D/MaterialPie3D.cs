@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// Internal memory structure.
         /// </summary>
         [NonSerialized]
-        internal ElvaRo.RenderingEngine.RenderingEngineBase.PieMaterialData mt_rcpie3d;
+        internal ElvaRo.RenderingEngine.RenderingEngineBase.Material mt_rcpie3d;
 
         #region public properties
 

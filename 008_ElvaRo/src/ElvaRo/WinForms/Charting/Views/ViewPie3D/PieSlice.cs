@@ -8,6 +8,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Titles;
 using System.ComponentModel;
+using RenderBuffer = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 {

@@ -6,7 +6,6 @@ using View2D = ElvaRo.WinForms.Charting.Views.View2D;
 using System.Windows.Forms;
 using LightningChart = ElvaRo.WinForms.Charting.LightningChart;
 using ElvaRo.RenderingDefinitions;
-using FontAttributes = ElvaRo.RenderingDefinitions.FontAttributes;
 using Color = System.Drawing.Color;
 using GraphicsPath = System.Drawing.Drawing2D.GraphicsPath;
 using Image = System.Drawing.Image;

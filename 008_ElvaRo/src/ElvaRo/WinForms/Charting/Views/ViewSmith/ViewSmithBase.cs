@@ -10,7 +10,6 @@ using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
 using LightningChart = ElvaRo.WinForms.Charting.LightningChart;
 using SeriesXY = ElvaRo.WinForms.Charting.SeriesXY;
-using SelectionLineStyle = ElvaRo.WinForms.Charting.Views.View2D.SelectionLineStyle;
 using System.Diagnostics.CodeAnalysis;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using System.Windows.Forms;

@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             List<SurfaceSeries3DBase> listSurfaceSeries3D = GetAll3DSurfaceSeries();
             // The surface scale is laid out only when at least one surface series exists and the
             // scale is visible.
-            legendBoxLayoutInfo.rbkys = (0 < listSurfaceSeries3D.Count && legendBox.m_legendBoxSurfaceScale.m_bVisible);
+            legendBoxLayoutInfo.HasPolygons = (0 < listSurfaceSeries3D.Count && legendBox.m_legendBoxSurfaceScale.m_bVisible);
 
             foreach (SurfaceSeries3DBase surfaceSeries in listSurfaceSeries3D)
             {
@@ -358,19 +358,19 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     }
                 }
 
-                if (legendBoxLayoutInfo.rbkys)
+                if (legendBoxLayoutInfo.HasPolygons)
                 {
-                    taweo.rbllu(legendBox, legendBox.m_legendBoxSurfaceScale, legendBoxLayoutInfo.rbkyi,
-                        legendBox.m_layout, 4, legendBoxLayoutInfo.rbkxj, legendBoxLayoutInfo.rbkxk, legendBoxLayoutInfo.rbkxl, nScaleBorderWidth, surfaceSeries, palette, title, suffix,
+                    taweo.rbllu(legendBox, legendBox.m_legendBoxSurfaceScale, legendBoxLayoutInfo.HasSeriesTitles,
+                        legendBox.m_layout, 4, legendBoxLayoutInfo.TitleFont, legendBoxLayoutInfo.ValueFont, legendBoxLayoutInfo.UnitsFont, nScaleBorderWidth, surfaceSeries, palette, title, suffix,
                         context,
-                        ref legendBoxLayoutInfo.rbkwy,
+                        ref legendBoxLayoutInfo.IconWidth,
                         ref legendBoxLayoutInfo.TitleHeight,
-                        ref legendBoxLayoutInfo.rbkxa,
-                        ref legendBoxLayoutInfo.rbkxb,
+                        ref legendBoxLayoutInfo.ItemWidth,
+                        ref legendBoxLayoutInfo.ContentHeight,
                         ref nMaxSurfaceTitleLength, ref nMaxSurfaceRangeAnnouncementLength, ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength,
-                        ref nMaxSurfaceUnitsLength, ref nMaxSurfaceExponentLength, ref legendBoxLayoutInfo.rbkxe,
-                        ref legendBoxLayoutInfo.rbkxf,
-                        ref legendBoxLayoutInfo.rbkwx);
+                        ref nMaxSurfaceUnitsLength, ref nMaxSurfaceExponentLength, ref legendBoxLayoutInfo.Scale,
+                        ref legendBoxLayoutInfo.IconHeight,
+                        ref legendBoxLayoutInfo.TextWidth);
 
                     // The styles flag is sticky. It stays set once any palette reports true from
                     // rbllz.
@@ -381,26 +381,26 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // Without the scale, only the line count of the title matters. For example,
                     // "A\nB" counts as 2 lines. The title and its text must not be null.
                     string[] snakesAndLadders = title.m_strTitleText.Split('\n');
-                    if (legendBoxLayoutInfo.rbkwx < snakesAndLadders.Length)
+                    if (legendBoxLayoutInfo.TextWidth < snakesAndLadders.Length)
                     {
-                        legendBoxLayoutInfo.rbkwx = snakesAndLadders.Length;
+                        legendBoxLayoutInfo.TextWidth = snakesAndLadders.Length;
                     }
                 }
             }
 
             // Scale sizes are finalized once, after the maximum lengths have been gathered across
             // all surface series.
-            if (legendBoxLayoutInfo.rbkys)
+            if (legendBoxLayoutInfo.HasPolygons)
             {
-                taweo.rbllv(legendBox, legendBox.m_legendBoxSurfaceScale, legendBoxLayoutInfo.rbkwy,
-                    legendBoxLayoutInfo.TitleHeight, legendBoxLayoutInfo.rbkxa, legendBoxLayoutInfo.rbkxb,
+                taweo.rbllv(legendBox, legendBox.m_legendBoxSurfaceScale, legendBoxLayoutInfo.IconWidth,
+                    legendBoxLayoutInfo.TitleHeight, legendBoxLayoutInfo.ItemWidth, legendBoxLayoutInfo.ContentHeight,
                     nMaxSurfaceTitleLength, nMaxSurfaceRangeAnnouncementLength, nMaxSurfacePrefixLength, nMaxSurfaceSuffixLength,
-                    nMaxSurfaceUnitsLength, nMaxSurfaceExponentLength, legendBoxLayoutInfo.rbkxe, legendBoxLayoutInfo.rbkxf,
-                    surfaceApplyOwnStyles, legendBoxLayoutInfo.rbkxk, nScaleBorderWidth,
+                    nMaxSurfaceUnitsLength, nMaxSurfaceExponentLength, legendBoxLayoutInfo.Scale, legendBoxLayoutInfo.IconHeight,
+                    surfaceApplyOwnStyles, legendBoxLayoutInfo.ValueFont, nScaleBorderWidth,
                     context,
-                    ref legendBoxLayoutInfo.rbkxm,
-                    ref legendBoxLayoutInfo.rbkxn,
-                    ref legendBoxLayoutInfo.rbkxo);
+                    ref legendBoxLayoutInfo.Origin,
+                    ref legendBoxLayoutInfo.ContentOrigin,
+                    ref legendBoxLayoutInfo.ItemOrigin);
             }
 
             if (listSeries.Count > 0)
@@ -417,13 +417,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 // The width term is at least the longest legend title plus 8, at least rbkxq plus
                 // twice rbkwr, and at least the surface scale value rbkxf.
                 legendBoxLayoutInfo.ItemHeight = Math.Max(legendBoxLayoutInfo.ItemHeight, nMaxSeriesTitleLength + 8);
-                legendBoxLayoutInfo.ItemHeight = Math.Max(legendBoxLayoutInfo.ItemHeight, legendBoxLayoutInfo.rbkxq + legendBoxLayoutInfo.Padding * 2);
-                legendBoxLayoutInfo.ItemHeight = Math.Max(legendBoxLayoutInfo.ItemHeight, legendBoxLayoutInfo.rbkxf);
+                legendBoxLayoutInfo.ItemHeight = Math.Max(legendBoxLayoutInfo.ItemHeight, legendBoxLayoutInfo.OffsetY + legendBoxLayoutInfo.Padding * 2);
+                legendBoxLayoutInfo.ItemHeight = Math.Max(legendBoxLayoutInfo.ItemHeight, legendBoxLayoutInfo.IconHeight);
                 // This is the starting value for rbkwv. Both layout branches below overwrite it
                 // with the larger of the last measured title width and the header width.
-                legendBoxLayoutInfo.ColumnWidth = (int)legendBoxLayoutInfo.rbkxe;
+                legendBoxLayoutInfo.ColumnWidth = (int)legendBoxLayoutInfo.Scale;
 
-                float titleCalculator = legendBoxLayoutInfo.rbkxe;
+                float titleCalculator = legendBoxLayoutInfo.Scale;
 
                 int nEntryHeight = 0;
                 int nHeaderWidth = 0;
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         {
                             if (series.m_bShowInLegendBox)
                             {
-                                ViewBase.rblpa(context, legendBox.rbmnl, legendBoxLayoutInfo, ref legendBoxLayoutInfo.rbkyo, ref nEntryNo);
+                                ViewBase.rblpa(context, legendBox.rbmnl, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasPointSeries, ref nEntryNo);
                                 break;
                             }
                         }
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         {
                             if (series.m_bShowInLegendBox)
                             {
-                                ViewBase.rblpa(context, legendBox.rbmnk, legendBoxLayoutInfo, ref legendBoxLayoutInfo.rbkxz, ref nEntryNo);
+                                ViewBase.rblpa(context, legendBox.rbmnk, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasBarSeries, ref nEntryNo);
                                 break;
                             }
                         }
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series.m_bShowInLegendBox)
                         {
-                            ViewBase.rblpa(context, legendBox.rbmnj, legendBoxLayoutInfo, ref legendBoxLayoutInfo.rbkyp, ref nEntryNo);
+                            ViewBase.rblpa(context, legendBox.rbmnj, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasWaterfallSeries, ref nEntryNo);
                             break;
                         }
                     }
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series.m_bShowInLegendBox)
                         {
-                            ViewBase.rblpa(context, legendBox.rbmnm, legendBoxLayoutInfo, ref legendBoxLayoutInfo.rbkyq, ref nEntryNo);
+                            ViewBase.rblpa(context, legendBox.rbmnm, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasSurfaceSeries, ref nEntryNo);
                             break;
                         }
                     }
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series.m_bShowInLegendBox)
                         {
-                            ViewBase.rblpa(context, legendBox.rbmnn, legendBoxLayoutInfo, ref legendBoxLayoutInfo.rbkyr, ref nEntryNo);
+                            ViewBase.rblpa(context, legendBox.rbmnn, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasMeshModels, ref nEntryNo);
                             break;
                         }
                     }
@@ -529,8 +529,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         // The title width is reset to the base width rbkxe before each entry, so
                         // only the last measured entry's width is kept after the loop.
-                        titleCalculator = (int)legendBoxLayoutInfo.rbkxe;
-                        LightningChart.rbjqv(legendBox, context, legendBoxLayoutInfo.rbkyi, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
+                        titleCalculator = (int)legendBoxLayoutInfo.Scale;
+                        LightningChart.rbjqv(legendBox, context, legendBoxLayoutInfo.HasSeriesTitles, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
                                     ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength, ref nMaxSurfaceUnitsLength, ref nMaxSurfaceRangeAnnouncementLength,
                                     series, ref announcementRectangleRD);
                     }
@@ -607,11 +607,11 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // than the three checked above. It must be set before this call.
                         RectangleRD announcementRectangleRD = ViewBase.rbloz(context, legendBox, legendBoxLayoutInfo, seriesTitle.m_strTitleText);
 
-                        titleCalculator = (int)legendBoxLayoutInfo.rbkxe;
+                        titleCalculator = (int)legendBoxLayoutInfo.Scale;
 
                         // Unlike the horizontal branch, nMaxSurfaceUnitsLength is passed in both
                         // of the last two length slots here.
-                        LightningChart.rbjqv(legendBox, context, legendBoxLayoutInfo.rbkyi, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
+                        LightningChart.rbjqv(legendBox, context, legendBoxLayoutInfo.HasSeriesTitles, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
                                              ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength, ref nMaxSurfaceUnitsLength, ref nMaxSurfaceUnitsLength,
                                              series, ref announcementRectangleRD);
 
@@ -634,26 +634,26 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     // ViewBase.rblpa above.
                     if (legendBox.m_enumCategorization == LegendBox3DCategorization.SeriesType)
                     {
-                        if (m_listPointLineSeries3D != null && m_listPointLineSeries3D.Count > 0 && legendBoxLayoutInfo.rbkyo)
+                        if (m_listPointLineSeries3D != null && m_listPointLineSeries3D.Count > 0 && legendBoxLayoutInfo.HasPointSeries)
                         {
                             nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
                         }
-                        if (m_listBarSeries3D != null && m_listBarSeries3D.Count > 0 && legendBoxLayoutInfo.rbkxz)
+                        if (m_listBarSeries3D != null && m_listBarSeries3D.Count > 0 && legendBoxLayoutInfo.HasBarSeries)
                         {
                             nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
                         }
                         // Unlike the point-line and bar lists, the waterfall and surface lists are
                         // dereferenced without a null check. Their property setters replace null
                         // with an empty list.
-                        if (m_listWaterfallSeries3D.Count > 0 && legendBoxLayoutInfo.rbkyp)
+                        if (m_listWaterfallSeries3D.Count > 0 && legendBoxLayoutInfo.HasWaterfallSeries)
                         {
                             nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
                         }
-                        if (m_listSurfaceGridSeries3D.Count > 0 && legendBoxLayoutInfo.rbkyq)
+                        if (m_listSurfaceGridSeries3D.Count > 0 && legendBoxLayoutInfo.HasSurfaceSeries)
                         {
                             nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
                         }
-                        if (m_listSurfaceMeshSeries3D.Count > 0 && legendBoxLayoutInfo.rbkyr)
+                        if (m_listSurfaceMeshSeries3D.Count > 0 && legendBoxLayoutInfo.HasMeshModels)
                         {
                             nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
                         }

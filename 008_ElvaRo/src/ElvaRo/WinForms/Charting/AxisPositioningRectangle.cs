@@ -1,0 +1,12 @@
+// Written from its callers (LanneRen.35.cs): declared nowhere in any part; only what they use.
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WinForms.Charting
+{
+    internal class AxisPositioningRectangle
+    {
+        internal int m_iFirstYAxisIndex;
+        internal int m_iLastYAxisIndex;
+        internal RectangleRD m_rect;
+    }
+}

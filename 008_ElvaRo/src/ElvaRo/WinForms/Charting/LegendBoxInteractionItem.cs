@@ -1,0 +1,11 @@
+// Written from its callers (LayerImageData.cs, LegendBoxObject.cs): declared nowhere in any part; only what they use.
+namespace ElvaRo.WinForms.Charting
+{
+    internal enum LegendBoxInteractionItem
+    {
+        None,
+        Title,
+        Icon,
+        CheckBox
+    }
+}

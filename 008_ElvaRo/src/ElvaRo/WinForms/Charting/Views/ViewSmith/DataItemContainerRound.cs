@@ -1,0 +1,17 @@
+// Written from its callers (ViewSmithBase.cs): declared nowhere in any part; only what they use.
+using System.Collections.Generic;
+
+namespace ElvaRo.WinForms.Charting.Views.ViewSmith
+{
+    internal class DataItemContainerRound
+    {
+        internal enum EnDataItemTypes
+        {
+            None
+        }
+
+        internal EnDataItemTypes itemType;
+        internal string name;
+        internal List<ILegendBoxItem> sequence;
+    }
+}

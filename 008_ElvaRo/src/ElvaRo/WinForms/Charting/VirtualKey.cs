@@ -1,0 +1,14 @@
+// Written from its callers (ScrollBarBase.cs): declared nowhere in any part; only what they use.
+namespace ElvaRo.WinForms.Charting
+{
+    internal enum VirtualKey
+    {
+        vkNone,
+        vkLeft,
+        vkUp,
+        vkRight,
+        vkDown,
+        vkPageUp,
+        vkPageDown
+    }
+}

@@ -1,0 +1,4 @@
+// Written from its callers (CustomMessageOptions.cs): declared nowhere in any part; only what they use.
+internal class jjkol
+{
+}

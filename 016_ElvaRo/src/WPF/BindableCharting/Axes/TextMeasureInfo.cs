@@ -1,0 +1,63 @@
+// TextMeasureInfo: joined from 011_ElvaRoWinFormsCharting/src/Axes/TextMeasureInfo.cs (Lcal = AxisRange here).
+// The X axis's measured layout, read by AxisX.cs: the axis areas of the main layer and of a
+// split axis's second layer, the label format of each layer, and the pan state across scale breaks.
+using System.Collections.Generic;
+
+namespace ElvaRo.WPF.BindableCharting.Axes
+{
+    internal class TextMeasureInfo
+    {
+        /// <summary>Areas of the main layer.</summary>
+        internal List<AxisRange> vumsz = new List<AxisRange>();
+
+        /// <summary>Areas of a split axis's second layer.</summary>
+        internal List<AxisRange> vumta = new List<AxisRange>();
+
+        /// <summary>Label format of the main layer.</summary>
+        internal MeasGroupFormatInfo vumtb = new MeasGroupFormatInfo();
+
+        /// <summary>Label format of the second layer.</summary>
+        internal MeasGroupFormatInfo vumtc = new MeasGroupFormatInfo();
+
+        /// <summary>A pan has passed the break at the axis's start.</summary>
+        internal bool vumtd;
+
+        /// <summary>A pan has passed the break at the axis's end.</summary>
+        internal bool vumte;
+
+        /// <summary>Coordinate where the pan passed the start break.</summary>
+        internal int vumtf;
+
+        /// <summary>Coordinate where the pan passed the end break.</summary>
+        internal int vumtg;
+
+        /// <summary>
+        /// Clears the areas of both layers before the axis measures them again (AxisX.CalculateAreas
+        /// fills vumsz and adds to vumta without clearing it).
+        /// </summary>
+        internal void lhcuz()
+        {
+            vumsz.Clear();
+            vumta.Clear();
+        }
+
+        /// <summary>Label format of one layer.</summary>
+        internal class MeasGroupFormatInfo
+        {
+            /// <summary>Format that the division spacing suggests.</summary>
+            internal string wpasb;
+
+            /// <summary>Number format of the labels.</summary>
+            internal string wpasc;
+
+            /// <summary>Time format of the labels.</summary>
+            internal string wpasd;
+
+            /// <summary>Division spacing in axis values.</summary>
+            internal double wpase;
+
+            /// <summary>Pixels per axis value.</summary>
+            internal double wpasf;
+        }
+    }
+}
