@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Linq;
 using ElvaRo.RenderingDefinitions;
+using borderType = ElvaRo.RenderingDefinitions.BorderType;
 
 /// <summary>
 /// This class contains a set of helper methods that are used to convert

@@ -5,6 +5,7 @@ using SharpDX;
 using ElvaRo.RenderingDefinitions;
 using PointFloat = ElvaRo.WinForms.Charting.PointFloat;
 using SizeFloat = ElvaRo.WinForms.Charting.SizeFloat;
+using PointDouble2D = ElvaRo.WinForms.Charting.PointDouble2D;
 
 /// <summary>
 /// Static tools for 2D handling.

@@ -14,6 +14,9 @@ using System.Linq;
 /// </summary>
 internal class LegendBoxLayout
 {
+	// Top-left corner of the box in pixels, set when the box is placed.
+	public int X;
+	public int Y;
 	public int Width;
 	public int Height;
 	public int ContentWidth;
@@ -56,9 +59,9 @@ internal class LegendBoxLayout
 	/// </summary>
 	public LegendBoxLayout( ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight )
 	{
-		TitleFont = legendBox.rbljq;
-		ValueFont = legendBox.rbljs;
-		UnitsFont = legendBox.rbljr;
+		TitleFont = legendBox.m_fontSeriesTitle;
+		ValueFont = legendBox.m_fontUnitsText;
+		UnitsFont = legendBox.m_fontValueText;
 		// A negative textHeight means "measure it"; zero or a positive value is used as given.
 		if( textHeight < 0 )
 		{
@@ -72,15 +75,15 @@ internal class LegendBoxLayout
 		RowHeight = TextHeight + 8;
 		// Writes the scaled checkbox size back into the legend box even when checkboxes are
 		// hidden. The cast truncates, so a base of 15 at scale 1.5 gives 22.
-		legendBox.rbljo = (int)( legendBox.m_iLegendBoxCheckBoxSizeBase * scale );
+		legendBox.m_iCheckBoxSize = (int)( legendBox.m_iLegendBoxCheckBoxSizeBase * scale );
 		if( legendBox.m_bShowCheckboxes )
 		{
 			// With checkboxes shown, the row grows to fit the box plus 8, so a 20 px box turns a
 			// 22 px row into 28.
-			RowHeight = System.Math.Max( RowHeight , legendBox.rbljo + 8 );
+			RowHeight = System.Math.Max( RowHeight , legendBox.m_iCheckBoxSize + 8 );
 		}
-		OffsetX = legendBox.rbliz;
-		OffsetY = legendBox.rblja;
+		OffsetX = legendBox.m_iIconWidth;
+		OffsetY = legendBox.m_iIconHeight;
 		// Border width plus 5, so a border of 2 gives a padding of 7.
 		Padding = legendBox.m_iBorderWidth + 5;
 	}

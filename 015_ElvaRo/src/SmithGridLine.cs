@@ -200,7 +200,7 @@ internal class SmithGridLine
 		PointFloat endPoint = EndPoint;
 		if (Kind == tawep.rbmft)
 		{
-			AxisPoint = tawak.rbhsc(Owner.Axis.anfgw(new PointDouble(0.0, Value)));
+			AxisPoint = global::ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(Owner.Axis.anfgw(new PointDouble(0.0, Value)));
 			if (endPoint.IsNaN)
 			{
 				endPoint = new PointFloat(1f, 0f);
@@ -309,7 +309,7 @@ internal class SmithGridLine
 			{
 				if (!startInside || !endInside || !clipPointInside)
 				{
-					List<PointFloat> intersections = tawak.rbhss(viewport, center, radius, Arc.rbmfu, Arc.EndAngle);
+					List<PointFloat> intersections = global::ElvaRo.Common.InternalExtensions.InternalExtensions.CircleIntersections(viewport, center, radius, Arc.rbmfu, Arc.EndAngle);
 					if (!startInside || !endInside)
 					{
 						// An arc with an endpoint outside the viewport and no crossing with it is
@@ -373,7 +373,7 @@ internal class SmithGridLine
 
 	internal SmithGridLine AddChild(double value, int level)
 	{
-		SmithGridLine child = new SmithGridLine(Owner, tawak.rbhtf(Kind), this, value, level);
+		SmithGridLine child = new SmithGridLine(Owner, global::ElvaRo.Common.InternalExtensions.InternalExtensions.Inverse(Kind), this, value, level);
 		AddChild(child);
 		return child;
 	}

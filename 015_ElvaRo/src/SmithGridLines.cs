@@ -216,9 +216,9 @@ internal class SmithGridLines
 	internal List<SmithGridLine> CreateExtraLines(tawep kind, RectangleRD viewport)
 	{
 		List<SmithGridLine> result = new List<SmithGridLine>();
-		if (ExtraLines[tawak.rbhte(kind)] != null)
+		if (ExtraLines[global::ElvaRo.Common.InternalExtensions.InternalExtensions.Int(kind)] != null)
         {
-			foreach (GridOptionsSmithExtraLine extraLine in ExtraLines[tawak.rbhte(kind)])
+			foreach (GridOptionsSmithExtraLine extraLine in ExtraLines[global::ElvaRo.Common.InternalExtensions.InternalExtensions.Int(kind)])
             {
 				SmithGridLine line = new SmithGridLine(this, kind, null, Axis.NormImg(extraLine.Value));
 				
@@ -238,7 +238,7 @@ internal class SmithGridLines
 
 	internal void AddLine(SmithGridLine line)
 	{
-		Lines[tawak.rbhte(line.Kind)].Add(line);
+		Lines[global::ElvaRo.Common.InternalExtensions.InternalExtensions.Int(line.Kind)].Add(line);
 	}
 
 	
@@ -332,7 +332,7 @@ internal class SmithGridLines
 				SmithGridLine neighbour = Lines[i][neighbourIndex];
 				// The parent is taken from the list holding lines of the other kind than the
 				// neighbour, walking back from the newest entry.
-				List<SmithGridLine> list = Lines[tawak.rbhtd(neighbour.Kind)];
+				List<SmithGridLine> list = Lines[global::ElvaRo.Common.InternalExtensions.InternalExtensions.InverseInt(neighbour.Kind)];
 				
 				int parentIndex = list.Count - 1;
 				SmithGridLine parent = null;
@@ -341,7 +341,7 @@ internal class SmithGridLines
 				while (parentIndex >= 0)
 				{
 					parent = list[parentIndex];
-					point = tawak.rbhsc(parent.PointAt(value));
+					point = global::ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(parent.PointAt(value));
 				
 					if (parent.Parent == null)
 					{
@@ -367,7 +367,7 @@ internal class SmithGridLines
 					{
 						minDistance = m_minSpacing / m_divisionFactor * 0.5 - m_spacingReduction;
 					}
-					PointFloat neighbourPoint = tawak.rbhsc(neighbour.PointAt(parent.Value));
+					PointFloat neighbourPoint = global::ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(neighbour.PointAt(parent.Value));
 					// The first parent whose crossing point is closer than the minimum distance to
 					// the neighbour stops the search; a root parent always ends it.
 					if (point.rbgwf(neighbourPoint) < minDistance)
@@ -377,11 +377,11 @@ internal class SmithGridLines
 					parentIndex--;
 				}
 
-				ChartPointFloat labelPoint = tawak.rbhsc(point);
+				ChartPointFloat labelPoint = global::ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(point);
                 Axis.m_View.CoordsToUCValue(ref labelPoint, false);
 
-				SmithGridLine line = new SmithGridLine(this, tawak.rbhtf(parent.Kind), parent, value, level);
-				line.EndPoint = tawak.rbhsc(labelPoint);
+				SmithGridLine line = new SmithGridLine(this, global::ElvaRo.Common.InternalExtensions.InternalExtensions.Inverse(parent.Kind), parent, value, level);
+				line.EndPoint = global::ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(labelPoint);
 
 				line.ValueStr = valueStr;
 				// Only lines whose parent is of the first kind get a mirrored twin; Update must
@@ -419,7 +419,7 @@ internal class SmithGridLines
 		pt.Y *= -1; //Axis angle is -Y
 		
 		PointFloat pt2 = Axis.m_View.rbmep(last.AxisPoint, false) + pt;
-		double limit2 = Axis.NormImg(Axis.CoordToValue(tawak.rbhsc(pt2), false).ImgValue);
+		double limit2 = Axis.NormImg(Axis.CoordToValue(global::ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(pt2), false).ImgValue);
 
 		// The larger of the two limits is used, so a line is at least MinSpacing away both along
 		// the axis and from the last label.

@@ -298,7 +298,7 @@ internal class taweo
         {
             return false;
         }
-        global::ElvaRo.RenderingDefinitions.SharedFont itemFont = legendBoxXY.rbljq;
+        global::ElvaRo.RenderingDefinitions.SharedFont itemFont = legendBoxXY.m_fontSeriesTitle;
         int textHeight = global::LegendBoxLayout.MeasureTextHeight(itemFont, measureText);
         // A fresh measurement record is made even for hidden boxes. The margin pass reads its size
         // fields, and hidden boxes are returned before those fields are set, so their sizes come
@@ -319,7 +319,7 @@ internal class taweo
         ElvaRo.WPF.Charting.PointInt unitsLocation = default(ElvaRo.WPF.Charting.PointInt);
         global::ElvaRo.RenderingDefinitions.SharedFont categoryFont = legendBoxXY.rblru;
         global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBoxXY.m_fontUnitsText;
-        global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBoxXY.rbljr;
+        global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBoxXY.m_fontValueText;
         // The base 4 px gap is scaled by the DPI factor. At scale 1.5 it is 6 px.
         int spacing = (int)(4f * scale);
         int itemHeight = textHeight + spacing;
@@ -481,28 +481,28 @@ internal class taweo
             // set, so a later switch to manual sizing keeps this size instead of measuring again.
             boxHeight = rowCount * itemHeight + 2 * padding;
             boxWidth = columnCount * columnWidth + 2 * padding;
-            legendBoxXY.rbljj = true;
-            legendBoxXY.rblji = true;
+            legendBoxXY.m_bHeightSet = true;
+            legendBoxXY.m_bWidthSet = true;
         }
         else
         {
             int currentHeight;
             // In manual-size mode, the first pass after the flag is cleared takes the content size
             // once. After that the user's stored height is kept and the content scrolls inside it.
-            if (!legendBoxXY.rbljj)
+            if (!legendBoxXY.m_bHeightSet)
             {
                 currentHeight = (boxHeight = rowCount * itemHeight + 2 * padding);
-                legendBoxXY.rbljj = true;
+                legendBoxXY.m_bHeightSet = true;
             }
             else
             {
                 currentHeight = legendBoxXY.m_iHeight;
             }
             int currentWidth;
-            if (!legendBoxXY.rblji)
+            if (!legendBoxXY.m_bWidthSet)
             {
                 currentWidth = (boxWidth = columnCount * columnWidth + 2 * padding);
-                legendBoxXY.rblji = true;
+                legendBoxXY.m_bWidthSet = true;
             }
             else
             {
@@ -607,10 +607,10 @@ internal class taweo
         // The lists are read without changing any draw order.
         view.m_bApplyZIndex = false;
         System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY> seriesList = view.rblvy(index);
-        global::ElvaRo.RenderingDefinitions.SharedFont itemFont = legendBoxXY.rbljq;
+        global::ElvaRo.RenderingDefinitions.SharedFont itemFont = legendBoxXY.m_fontSeriesTitle;
         global::ElvaRo.RenderingDefinitions.SharedFont categoryFont = legendBoxXY.rblru;
         _ = legendBoxXY.m_fontUnitsText;
-        _ = legendBoxXY.rbljr;
+        _ = legendBoxXY.m_fontValueText;
         if (((object)view.rblur) == null)
         {
             view.rblur = new System.Collections.Generic.List<ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingLayerBase>();
@@ -667,13 +667,13 @@ internal class taweo
                 // The drop point is stored as a fraction of the plot's right and bottom edges.
                 // Example: X 300 in an 800 px chart with a 100 px right margin gives 300 / 700 ≈
                 // 0.43.
-                legendBoxXY.rbkpt = (float)legendBoxXY.rblix.X / ((float)chartWidth - (float)view.m_iMarginRight);
-                legendBoxXY.rbkpx = (float)legendBoxXY.rblix.Y / ((float)chartHeight - (float)view.m_iMarginBottom);
+                legendBoxXY.rbkpt = (float)legendBoxXY.m_rectLegendBox.X / ((float)chartWidth - (float)view.m_iMarginRight);
+                legendBoxXY.rbkpx = (float)legendBoxXY.m_rectLegendBox.Y / ((float)chartHeight - (float)view.m_iMarginBottom);
                 // These flags record whether the drop landed left of the plot, right of it, or
                 // within its vertical range.
-                legendBoxXY.rbkpu = (legendBoxXY.rblix.X <= view.m_iMarginLeft);
-                legendBoxXY.rbkpv = ((float)(chartWidth - view.m_iMarginRight) <= (float)legendBoxXY.rblix.X);
-                legendBoxXY.rbkpw = ((float)view.m_iMarginTop <= (float)legendBoxXY.rblix.Y && (float)legendBoxXY.rblix.Y <= (float)(chartHeight - view.m_iMarginBottom));
+                legendBoxXY.rbkpu = (legendBoxXY.m_rectLegendBox.X <= view.m_iMarginLeft);
+                legendBoxXY.rbkpv = ((float)(chartWidth - view.m_iMarginRight) <= (float)legendBoxXY.m_rectLegendBox.X);
+                legendBoxXY.rbkpw = ((float)view.m_iMarginTop <= (float)legendBoxXY.m_rectLegendBox.Y && (float)legendBoxXY.m_rectLegendBox.Y <= (float)(chartHeight - view.m_iMarginBottom));
                 x = dragPosition.X;
                 y = dragPosition.Y;
             }
@@ -730,8 +730,8 @@ internal class taweo
         // The top-left corner is also stored in axis values.
         legendBoxXY.rbkqc = new ElvaRo.WPF.Charting.PointDouble2D(xValue, yValue);
 
-        legendBoxXY.m_layoutInfo.rbklp = x;
-        legendBoxXY.m_layoutInfo.rbkwo = y;
+        legendBoxXY.m_layoutInfo.X = x;
+        legendBoxXY.m_layoutInfo.Y = y;
         legendBoxXY.m_layoutInfo.Padding = padding;
         ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Series = seriesList;
         ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Items = scaleItems;
@@ -756,7 +756,7 @@ internal class taweo
         float maxWidth = -2.14748365E+09f;
         state.MaxCategoryWidth = int.MinValue;
         string itemText = "";
-        global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBox.rbljr;
+        global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBox.m_fontValueText;
         bool onlyIntensitySeries = true;
         foreach (ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series in seriesList)
         {
@@ -778,7 +778,7 @@ internal class taweo
                 {
                     if (freeformSeries.m_bShowInLegendBox && freeformSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17214), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasFreeformPointLineSeries, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(17214), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasFreeformPointLineSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -787,7 +787,7 @@ internal class taweo
             {
                 if (pointLineSeries.m_bShowInLegendBox && pointLineSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17197), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasPointLineSeries, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(17197), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasPointLineSeries, ref state.ItemCount);
                     break;
                 }
             }
@@ -797,7 +797,7 @@ internal class taweo
                 {
                     if (sampleDataSeries.m_bShowInLegendBox && sampleDataSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17105), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasSampleDataSeries, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(17105), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasSampleDataSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -808,7 +808,7 @@ internal class taweo
                 {
                     if (sampleDataBlockSeries.m_bShowInLegendBox && sampleDataBlockSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(17093), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxx, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(17093), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkxx, ref state.ItemCount);
                         break;
                     }
                 }
@@ -817,7 +817,7 @@ internal class taweo
             {
                 if (constantLineSeries.m_bShowInLegendBox && constantLineSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(16633), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasConstantLines, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(16633), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasConstantLines, ref state.ItemCount);
                     break;
                 }
             }
@@ -827,7 +827,7 @@ internal class taweo
                 {
                     if (barSeries.m_bShowInLegendBox && barSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(16616), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasBarSeries, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(16616), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasBarSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -838,7 +838,7 @@ internal class taweo
                 {
                     if (band.m_bShowInLegendBox && band.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24304), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasBands, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24304), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasBands, ref state.ItemCount);
                         break;
                     }
                 }
@@ -847,7 +847,7 @@ internal class taweo
             {
                 if (areaSeries.m_bShowInLegendBox && areaSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24318), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasAreaSeries, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24318), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasAreaSeries, ref state.ItemCount);
                     break;
                 }
             }
@@ -855,7 +855,7 @@ internal class taweo
             {
                 if (highLowSeries.m_bShowInLegendBox && highLowSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24292), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasHighLowSeries, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24292), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasHighLowSeries, ref state.ItemCount);
                     break;
                 }
             }
@@ -865,7 +865,7 @@ internal class taweo
                 {
                     if (intensityGridSeries.m_bShowInLegendBox && intensityGridSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24303), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasIntensityGridSeries, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24303), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasIntensityGridSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -874,7 +874,7 @@ internal class taweo
             {
                 if (intensityMeshSeries.m_bShowInLegendBox && intensityMeshSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24223), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasIntensityMeshSeries, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24223), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasIntensityMeshSeries, ref state.ItemCount);
                     break;
                 }
             }
@@ -884,7 +884,7 @@ internal class taweo
                 {
                     if (polygonSeries.m_bShowInLegendBox && polygonSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24200), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasPolygonSeries, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24200), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasPolygonSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -895,7 +895,7 @@ internal class taweo
                 {
                     if (stockSeries.m_bShowInLegendBox && stockSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24241), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasStockSeries, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24241), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasStockSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -906,7 +906,7 @@ internal class taweo
                 {
                     if (lineCollection.m_bShowInLegendBox && lineCollection.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24255), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasLineCollections, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24255), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasLineCollections, ref state.ItemCount);
                         break;
                     }
                 }
@@ -917,7 +917,7 @@ internal class taweo
                 {
                     if (liteLineSeries.m_bShowInLegendBox && liteLineSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24171), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyl, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24171), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkyl, ref state.ItemCount);
                         break;
                     }
                 }
@@ -928,7 +928,7 @@ internal class taweo
                 {
                     if (liteFreeformSeries.m_bShowInLegendBox && liteFreeformSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24078), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkym, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24078), legendBox.m_layoutInfo, ref legendBox.m_layoutInfo.rbkym, ref state.ItemCount);
                         break;
                     }
                 }
@@ -939,7 +939,7 @@ internal class taweo
                 {
                     if (digitalLineSeries.m_bShowInLegendBox && digitalLineSeries.m_iLegendBoxIndex == state.LegendBoxIndex)
                     {
-                        ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24096), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasDigitalLineSeries, ref state.ItemCount);
+                        ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24096), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasDigitalLineSeries, ref state.ItemCount);
                         break;
                     }
                 }
@@ -949,7 +949,7 @@ internal class taweo
                 ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer intensityLayer = layerBase as ElvaRo.WPF.Charting.Views.ViewXY.PersistentSeriesRenderingIntensityLayer;
                 if (intensityLayer != null && intensityLayer.m_bShowTextInLegendBox)
                 {
-                    ElvaRo.WPF.Charting.Views.ViewBase.rblpa(state.MeasureText, tawgm.rbqwg(24028), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasHeatMaps, ref state.ItemCount);
+                    ElvaRo.WPF.Charting.Views.ViewBase.MeasureLegendTitle(state.MeasureText, tawgm.rbqwg(24028), legendBox.m_layoutInfo, ref ((global::LegendBoxXYLayout)legendBox.m_layoutInfo).HasHeatMaps, ref state.ItemCount);
                     break;
                 }
             }
@@ -982,7 +982,7 @@ internal class taweo
                 }
                 if (legendBox.m_bShowIcons)
                 {
-                    entryWidth += legendBox.rbliz + 4;
+                    entryWidth += legendBox.m_iIconWidth + 4;
                 }
                 entryWidth += (int)(textSize.Width + 4f);
                 if ((float)entryWidth > maxWidth)
@@ -1121,7 +1121,7 @@ internal class taweo
                 }
                 if (legendBox.m_bShowIcons)
                 {
-                    entryWidth += legendBox.rbliz + 4;
+                    entryWidth += legendBox.m_iIconWidth + 4;
                 }
                 if ((float)entryWidth > maxWidth)
                 {
@@ -1623,7 +1623,7 @@ internal class taweo
                     {
                         if (!checkboxOffsetAdded && legendBox.m_bShowCheckboxes)
                         {
-                            scaleLocation.X += legendBox.rbliz + 4;
+                            scaleLocation.X += legendBox.m_iIconWidth + 4;
                         }
                     }
                     else if (!labelOffsetAdded)
@@ -1981,7 +1981,7 @@ internal class taweo
     internal static void rbllx(ElvaRo.WPF.Charting.Views.LegendBoxBase legendBox, ElvaRo.WPF.Charting.Views.LegendBoxSurfaces scaleSettings, bool onlyIntensitySeries, int spacing, global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, ref float maxItemWidth, object scaleItem, ElvaRo.WPF.Charting.ValueRangePalette palette, string unitsText, ref ElvaRo.RenderingDefinitions.RectangleRD titleSize)
     {
         int itemWidth = spacing;
-        global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBox.rbljr;
+        global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBox.m_fontValueText;
         global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
         int scaleSize = 0;
         bool horizontal = legendBox.m_layout == ElvaRo.WPF.Charting.LegendBoxLayout.Horizontal || legendBox.m_layout == ElvaRo.WPF.Charting.LegendBoxLayout.HorizontalRowSpan;
@@ -2104,7 +2104,7 @@ internal class taweo
             // scale entries line up with those rows.
             if (!horizontal && legendBox.m_bShowIcons && !onlyIntensitySeries)
             {
-                itemWidth += legendBox.rbliz + spacing;
+                itemWidth += legendBox.m_iIconWidth + spacing;
             }
             itemWidth += spacing;
         }
@@ -2215,7 +2215,7 @@ internal class taweo
             }
             else
             {
-                ElvaRo.WPF.Charting.AxisValueType axisValueType = ElvaRo.WPF.Charting.AxisValueType.Number;
+                ElvaRo.WPF.Charting.Axes.AxisValueType axisValueType = ElvaRo.WPF.Charting.Axes.AxisValueType.Number;
                 string format = tawgm.rbqwg(42313);
                 if (scaleItem is ElvaRo.WPF.Charting.SeriesXY.IntensitySeriesBase)
                 {
@@ -2235,11 +2235,11 @@ internal class taweo
                 }
                 switch (axisValueType)
                 {
-                case ElvaRo.WPF.Charting.AxisValueType.Number:
+                case ElvaRo.WPF.Charting.Axes.AxisValueType.Number:
                     text = value.ToString(format);
                     break;
-                case ElvaRo.WPF.Charting.AxisValueType.Time:
-                case ElvaRo.WPF.Charting.AxisValueType.DateTime:
+                case ElvaRo.WPF.Charting.Axes.AxisValueType.Time:
+                case ElvaRo.WPF.Charting.Axes.AxisValueType.DateTime:
                     // Negative times are formatted as their absolute value behind a fixed prefix,
                     // because a DateTime cannot hold negative ticks.
                     if (value < 0.0)
@@ -2259,11 +2259,11 @@ internal class taweo
                         text += dateTime.ToString();
                     }
                     break;
-                case ElvaRo.WPF.Charting.AxisValueType.MapCoordsDegrees:
-                case ElvaRo.WPF.Charting.AxisValueType.MapCoordsDegNESW:
-                case ElvaRo.WPF.Charting.AxisValueType.MapCoordsDegMinSecNESW:
-                case ElvaRo.WPF.Charting.AxisValueType.MapCoordsDegPadMinSecNESW:
-                    text = ElvaRo.WPF.Charting.Axes.AxisBase.rbqdn(value, format, ElvaRo.WPF.Charting.AxisDimension.Y, 1E-300, axisValueType);
+                case ElvaRo.WPF.Charting.Axes.AxisValueType.MapCoordsDegrees:
+                case ElvaRo.WPF.Charting.Axes.AxisValueType.MapCoordsDegNESW:
+                case ElvaRo.WPF.Charting.Axes.AxisValueType.MapCoordsDegMinSecNESW:
+                case ElvaRo.WPF.Charting.Axes.AxisValueType.MapCoordsDegPadMinSecNESW:
+                    text = ElvaRo.WPF.Charting.Axes.AxisBase.FormatValueToMapCoordinate(value, format, ElvaRo.WPF.Charting.AxisDimension.Y, 1E-300, axisValueType);
                     break;
                 }
             }
@@ -2303,26 +2303,26 @@ internal class taweo
         {
             height = rowCount * rowHeight + 2 * padding - 4;
             width = columnCount * columnWidth + 2 * padding;
-            legendBox.rbljj = true;
-            legendBox.rblji = true;
+            legendBox.m_bHeightSet = true;
+            legendBox.m_bWidthSet = true;
         }
         else
         {
             int currentHeight;
-            if (!legendBox.rbljj)
+            if (!legendBox.m_bHeightSet)
             {
                 currentHeight = (height = rowCount * rowHeight + 2 * padding - 4);
-                legendBox.rbljj = true;
+                legendBox.m_bHeightSet = true;
             }
             else
             {
                 currentHeight = legendBox.m_iHeight;
             }
             int currentWidth;
-            if (!legendBox.rblji)
+            if (!legendBox.m_bWidthSet)
             {
                 currentWidth = (width = columnCount * columnWidth + 2 * padding);
-                legendBox.rblji = true;
+                legendBox.m_bWidthSet = true;
             }
             else
             {

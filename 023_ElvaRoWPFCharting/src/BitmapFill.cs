@@ -12,9 +12,6 @@ namespace ElvaRo.WPF.Charting
 	[TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]
 	public class BitmapFill : ChartNode
 	{
-		// Fields that this class reads and writes and that none of its files declared.
-		internal global::ElvaRo.RenderingDefinitions.ColorRD rbijz;
-
 		public BitmapFill()
 			: this(null)
 		{
@@ -23,33 +20,33 @@ namespace ElvaRo.WPF.Charting
 		internal BitmapFillLayout m_enumLayout;
 		[NonSerialized]
 		[DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Hidden)]
-		internal BitmapFrame rjqpe; 
+		internal BitmapFrame m_image; 
 		internal int m_iImageAlpha = 255;
 		internal Color m_imageTintColorUI;
 		[NonSerialized]
-		internal cfrnx.ColorRD rjqpf = cfrnx.ColorRD.White;
+		internal cfrnx.ColorRD m_imageTintColor = cfrnx.ColorRD.White;
 		/// <summary>
 		/// Pixel width and height of the current image; both are 0 when there is no image.
 		/// </summary>
 		[NonSerialized]
-		internal int rjqpg;
+		internal int m_iImageWidth;
 		[NonSerialized]
-		internal int rjqph;
+		internal int m_iImageHeight;
 		[NonSerialized]
 		private bool m_bLayoutChanged;
 		[NonSerialized]
 		[DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Hidden)]
-		internal xtoux rjqpj;
+		internal IBitmapData m_bitmapData;
 		/// <summary>
 		/// Handle into the owning chart's resource store; -1 means nothing is allocated.
 		/// </summary>
 		[NonSerialized]
-		internal int rjlth = -1;
+		internal int m_texture = -1;
 		public BitmapFill(IChartNode owner) : base(owner) { InitTintColor();}
 
 		private void InitTintColor()
 		{
-			m_imageTintColorUI = rjqpf.rjomk();
+			m_imageTintColorUI = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_imageTintColor);
 		}
 
 			protected override void Dispose(bool disposing)
@@ -58,47 +55,47 @@ namespace ElvaRo.WPF.Charting
 			{
 				DisposeTexture();
 			}
-			rjqpe = null;
-			rjlth = -1;
+			m_image = null;
+			m_texture = -1;
 			base.Dispose(disposing);
 		}
 
 		internal void DisposeTexture()
 		{
 			// Frees the chart-side resource only when a handle is held.
-			if (0 <= rjlth)
-				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref rjlth);
+			if (0 <= m_texture)
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_texture);
 		}
 
 		private void SetImage(BitmapFrame image)
 		{
-			if (rjqpe != image)
+			if (m_image != image)
 			{
 				// The old image's chart resource is released before the image is swapped, so a
 				// stale texture is not reused.
-				if (0 <= rjlth)
-					ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref rjlth);
-				rjqpe = image;
-				if (rjqpe != null) 
+				if (0 <= m_texture)
+					ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_texture);
+				m_image = image;
+				if (m_image != null) 
 				{
 					// The pixel size is taken from the converted frame and truncated to int; for
 					// example, 100.7 becomes 100.
-					rjqpj = ChartTools.rjqsj(rjqpe);
-					var size = rjqpj.rjqzs();
-					rjqpg = (int)size.Width; rjqph = (int)size.Height;
+					m_bitmapData = ChartTools.rjqsj(m_image);
+					var size = m_bitmapData.rjqzs();
+					m_iImageWidth = (int)size.Width; m_iImageHeight = (int)size.Height;
 				}
 				else
 				{
-					rjqpg = 0;
-					rjqph = 0;
-					rjqpj = null;
+					m_iImageWidth = 0;
+					m_iImageHeight = 0;
+					m_bitmapData = null;
 				}
 			}
 		}
 		private void SetTintColor(Color color)
 		{
 			m_imageTintColorUI = color;
-			rjqpf = m_imageTintColorUI.ToColorRD();
+			m_imageTintColor = m_imageTintColorUI.ToColorRD();
 		}
 
 		private void SetAlpha(int alpha)
@@ -108,8 +105,8 @@ namespace ElvaRo.WPF.Charting
 			if (alpha != m_iImageAlpha)
 			{
 				m_iImageAlpha = alpha;
-				if (m_Chart != null && 0 <= rjlth)
-					ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref rjlth);
+				if (m_Chart != null && 0 <= m_texture)
+					ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_texture);
 			}
 		}
 
@@ -125,7 +122,7 @@ namespace ElvaRo.WPF.Charting
 		protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
 		{
 			// A deserialized fill owns no chart resource yet, and the image is not serialized.
-			rjlth = -1;
+			m_texture = -1;
 			// Rebuilds the non-serialized render tint from the serialized UI tint.
 			SetTintColor(m_imageTintColorUI);
 		}
@@ -135,7 +132,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			get
 			{
-				return rjqpe;
+				return m_image;
 			}
 			set
 			{
@@ -196,18 +193,18 @@ namespace ElvaRo.WPF.Charting
 				return null;
 			BitmapFill copy = new BitmapFill(source.rjqpt as IChartNode);
 			copy.m_enumLayout = source.m_enumLayout;
-			copy.rjqph = source.rjqph;
-			copy.rjqpg = source.rjqpg;
-			copy.rjqpf = source.rjqpf;
+			copy.m_iImageHeight = source.m_iImageHeight;
+			copy.m_iImageWidth = source.m_iImageWidth;
+			copy.m_imageTintColor = source.m_imageTintColor;
 			copy.m_imageTintColorUI = source.m_imageTintColorUI;
 			copy.m_iImageAlpha = source.m_iImageAlpha;
 			if (shareImage)
 			{
-				copy.rjqpe = source.rjqpe;
-				copy.rjlth = source.rjlth;
+				copy.m_image = source.m_image;
+				copy.m_texture = source.m_texture;
 			}
-			else if (source.rjqpe != null)
-				copy.rjqpe = (BitmapFrame)source.rjqpe.Clone();
+			else if (source.m_image != null)
+				copy.m_image = (BitmapFrame)source.m_image.Clone();
 			return copy;
 			}
 		public override string ToString()

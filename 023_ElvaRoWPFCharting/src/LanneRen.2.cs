@@ -38,38 +38,6 @@ namespace ElvaRo.WPF.Charting
     public sealed partial class LightningChart
         : ContentControl, IWeakEventListener, IChartNode
     {
-        // Fields that this class reads and writes and that none of its files declared.
-        internal global::ElvaRo.RenderingDefinitions.Double2 rjpcu;
-
-        // Fields that this class reads and writes and that none of its files declared.
-        internal bool m_bFireMouseLeaveEvent;
-        internal bool m_bMouseCaptureChanging;
-        internal bool rjpbg;
-        internal bool rjpbh;
-        internal bool rjpbi;
-        internal int rjpcf;
-        internal int rjpcg;
-        internal double rjpcl;
-        internal double rjpcm;
-        internal bool rjpdb;
-        internal global::System.Windows.Threading.DispatcherTimer rjpdd;
-        internal global::ElvaRo.RenderingDefinitions.RectangleRD rjpdr;
-        internal global::ElvaRo.RenderingDefinitions.Double2 rjpec;
-        internal global::ElvaRo.RenderingDefinitions.Double2 rjped;
-        internal global::System.Windows.Input.MouseButtonEventArgs rjpee;
-        internal global::System.Windows.Input.MouseButtonEventArgs rjpef;
-        internal bool rjpeq;
-        internal int rjpfo;
-        internal bool rjpiq;
-        internal global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.TextShadow> rjpiu;
-        internal global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.Maps.MapItemTitle> rjpix;
-        internal bool rjpkw;
-
-        // Fields that this class reads and writes and that none of its files declared.
-        internal bool rjpks;
-        internal bool rjpkt;
-        internal bool rjpkv;
-
         private void paintLegendBoxPolar(GraphicsPackage a_gp)
         {
             // Nothing is drawn without a renderer, a polar legend box, or when the box is hidden.

@@ -19,6 +19,42 @@ namespace ElvaRo.WPF.Charting
     /// </summary>
     public sealed partial class LightningChart : System.Windows.Controls.ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
+        // Fields that this class reads and writes and that none of its files declared.
+        internal global::ElvaRo.RenderingDefinitions.Double2 rjpcu;
+        internal bool m_bFireMouseLeaveEvent;
+        internal bool m_bMouseCaptureChanging;
+        internal bool rjpbg;
+        internal bool rjpbh;
+        internal bool rjpbi;
+        internal int rjpcf;
+        internal int rjpcg;
+        internal double rjpcl;
+        internal double rjpcm;
+        internal bool rjpdb;
+        internal global::System.Windows.Threading.DispatcherTimer rjpdd;
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rjpdr;
+        internal global::ElvaRo.RenderingDefinitions.Double2 rjpec;
+        internal global::ElvaRo.RenderingDefinitions.Double2 rjped;
+        internal global::System.Windows.Input.MouseButtonEventArgs rjpee;
+        internal global::System.Windows.Input.MouseButtonEventArgs rjpef;
+        internal bool rjpeq;
+        internal int rjpfo;
+        internal bool rjpiq;
+        internal global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.TextShadow> rjpiu;
+        internal global::System.Collections.Generic.IList<global::ElvaRo.WPF.Charting.Maps.MapItemTitle> rjpix;
+        internal bool rjpkw;
+        internal bool rjpks;
+        internal bool rjpkt;
+        internal bool rjpkv;
+
+        // The deferred resize's state (018 LanneRen.4's m_resizeState; a resize sets UpdateOnUiThreadWaitFlush,
+        // the resize timer WidthAndHeightUpdate, which applies the size) and the rendering thread's
+        // state (018's m_renUpdateThreadState). Neither flavour declares them.
+        internal enum ResizeUpdateState { None, WidthAndHeightUpdate, RefreshRequestWaitFlush, UpdateOnUiThreadWaitFlush }
+        internal enum RenderingUpdateThreadState { Idle, ResizeEventConsumptionRedepiction, InitialResizeEventConsumptionRedepiction }
+        internal ResizeUpdateState m_resizeState;
+        internal RenderingUpdateThreadState m_renUpdateThreadState;
+
         #region Overriden, - mouse input handling overrides
 
         /// <summary>
@@ -434,8 +470,8 @@ namespace ElvaRo.WPF.Charting
 
         private void DisposeRenderingEngines(bool dispose = true)
         {
-            // rjper is set to rjqis even when dispose is false.
-            this.rjper = cgyyg.rjqis;
+            // m_renUpdateThreadState is set to Idle even when dispose is false.
+            this.m_renUpdateThreadState = RenderingUpdateThreadState.Idle;
             if (dispose)
             {
                 // Both engines are copied to locals before the fields are cleared below, so their
@@ -614,9 +650,9 @@ namespace ElvaRo.WPF.Charting
                 DpiHelper.rjqzm();
                 this.FreeDrawData(false);
                 this.ApplySize(width, height, true);
-                // The repaint and invalidate happen only when rjper is rjqit or rjqiu. In any
+                // The repaint and invalidate happen only when m_renUpdateThreadState is ResizeEventConsumptionRedepiction or InitialResizeEventConsumptionRedepiction. In any
                 // other state, the size is applied and nothing is redrawn.
-                if (this.rjper == LightningChart.cgyyg.rjqit || this.rjper == LightningChart.cgyyg.rjqiu)
+                if (this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
                 {
                     this.rjpnb();
                     base.InvalidateVisual();
@@ -625,7 +661,7 @@ namespace ElvaRo.WPF.Charting
             }
             else
             {
-                // rjpel is also locked by OnResizeTimerTick, so the flags rjpdb and rjpek are
+                // rjpel is also locked by OnResizeTimerTick, so the flags rjpdb and m_resizeState are
                 // changed consistently between the resize path and the timer.
                 lock (this.rjpel)
                 {
@@ -634,11 +670,11 @@ namespace ElvaRo.WPF.Charting
                         this.rjpdb = false;
                         this.rjoku();
                     }
-                    // rjqip is left as it is. Any other state becomes rjqiq while a resize is
+                    // RefreshRequestWaitFlush is left as it is. Any other state becomes UpdateOnUiThreadWaitFlush while a resize is
                     // pending.
-                    if (this.rjpek != LightningChart.cgyyf.rjqip)
+                    if (this.m_resizeState != LightningChart.ResizeUpdateState.RefreshRequestWaitFlush)
                     {
-                        this.rjpek = LightningChart.cgyyf.rjqiq;
+                        this.m_resizeState = LightningChart.ResizeUpdateState.UpdateOnUiThreadWaitFlush;
                     }
                 }
 
@@ -678,15 +714,15 @@ namespace ElvaRo.WPF.Charting
             lock (this.rjpel)
             {
                 this.m_iUpdateCount--;
-                // Both pending states, rjqiq and rjqip, become rjqio under the lock.
-                if (this.rjpek == LightningChart.cgyyf.rjqiq || this.rjpek == LightningChart.cgyyf.rjqip)
+                // Both pending states, UpdateOnUiThreadWaitFlush and RefreshRequestWaitFlush, become WidthAndHeightUpdate under the lock.
+                if (this.m_resizeState == LightningChart.ResizeUpdateState.UpdateOnUiThreadWaitFlush || this.m_resizeState == LightningChart.ResizeUpdateState.RefreshRequestWaitFlush)
                 {
-                    this.rjpek = LightningChart.cgyyf.rjqio;
+                    this.m_resizeState = LightningChart.ResizeUpdateState.WidthAndHeightUpdate;
                 }
             }
             // This test runs outside the lock. Size is applied and the chart repainted only when
-            // the state is rjqin.
-            if (this.rjpek == LightningChart.cgyyf.rjqin)
+            // the state is WidthAndHeightUpdate.
+            if (this.m_resizeState == LightningChart.ResizeUpdateState.WidthAndHeightUpdate)
             {
                 this.ApplySize(base.ActualWidth, base.ActualHeight, true);
                 this.FullRepaint();
@@ -844,8 +880,8 @@ namespace ElvaRo.WPF.Charting
             }
             // This overwrites the true set by NotifyActiveViewResized with the failure state.
             this.rjpbh = result;
-            // This is true only when nothing threw and rjper is rjqit.
-            return !result && this.rjper == LightningChart.cgyyg.rjqit;
+            // This is true only when nothing threw and m_renUpdateThreadState is ResizeEventConsumptionRedepiction.
+            return !result && this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction;
         }
 
         private void NotifyActiveViewResized()
@@ -860,8 +896,8 @@ namespace ElvaRo.WPF.Charting
         private void DrawBackgroundRectangle(int width, int height)
         {
             RectangleRD rectanglRD = new RectangleRD(0f, 0f, (float)width, (float)height);
-            // Nothing is drawn without an engine, or outside the two states rjqit and rjqiu.
-            if (this.m_rd != null && (this.rjper == LightningChart.cgyyg.rjqit || this.rjper == LightningChart.cgyyg.rjqiu))
+            // Nothing is drawn without an engine, or outside the two states ResizeEventConsumptionRedepiction and InitialResizeEventConsumptionRedepiction.
+            if (this.m_rd != null && (this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || this.m_renUpdateThreadState == LightningChart.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction))
             {
                 this.m_rd.rjoei(rectanglRD, 0d, ColorRD.White, ColorRD.White, ref this.rjpiz);
             }
@@ -960,10 +996,10 @@ namespace ElvaRo.WPF.Charting
             {
                 this.rjpdg.rjurz.m_fill.rjqzw();
             }
-            if (this.rjpjj != null)
+            if (this.m_annotationMapPowered != null)
             {
                 // The partial free here uses rjxoh, not the rjxog passed to the views.
-                this.rjpjj.FreeDrawData(freeAll ? global::xtozc.rjonv : global::xtozc.rjxoh);
+                this.m_annotationMapPowered.FreeDrawData(freeAll ? global::xtozc.rjonv : global::xtozc.rjxoh);
             }
             // This extra step runs only when the engine reports FeatureNumberViewPie3D.
             if (this.m_rd != null && this.m_rd.rjwyn() == FeatureNumberViewPie3D)

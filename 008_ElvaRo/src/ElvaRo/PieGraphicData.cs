@@ -3,6 +3,7 @@ using SharpDX;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewPie3D;
 using ElvaRo.RenderingDefinitions;
+using RenderBuffer = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo
 {

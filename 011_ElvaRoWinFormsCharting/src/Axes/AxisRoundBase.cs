@@ -285,10 +285,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// Render colours are rebuilt from the serialized UI colours, since the render forms
 			// are not kept.
 			DoSetAxisColor(m_axisColorUI);
-			m_units.m_color = tcwxo.cwndp(m_units.m_colorUI);
-			m_title.m_color = tcwxo.cwndp(m_title.m_colorUI);
+			m_units.m_color = ChartExtensions.ColorToRD(m_units.m_colorUI);
+			m_title.m_color = ChartExtensions.ColorToRD(m_title.m_colorUI);
 			m_gridVisibilityOrder = s_gridVisibilityOrderDefault;
-			m_labelsFont=tcwxo.cwndj(m_labelsFontRef);
+			m_labelsFont=ChartExtensions.ToFontInfo(m_labelsFontRef);
 		}
 		/// <summary>
 		/// Disposes this axis.
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		{
 			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_amplitudeAxisBuffer);
 			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_gridLinesBuffer);
-			tcwxo.cwnai(m_ticksBuffer);
+			ChartExtensions.SafeDispose(m_ticksBuffer);
 			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_circleBuffer);
 			m_bAngularGridDirty = true;
 			m_bAngularCircleDirty = true;
@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_units = new ElvaRo.WinForms.Charting.Titles.RoundAxisTitle(this, tcwyr.hjswi);
 			m_units.m_strTitleText = "Units";
 			m_units.m_dAngle = 90;
-			ChartTools.AssignColor(ref m_units.m_color, tcwxo.cwndp(DefaultColors.PolarAxisUnits), ref m_units.m_colorUI);
+			ChartTools.AssignColor(ref m_units.m_color, ChartExtensions.ColorToRD(DefaultColors.PolarAxisUnits), ref m_units.m_colorUI);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
 			m_units.m_iRadialOffsetPercentage = 100;
 			m_units.m_iRadialOffsetPixels = 25;
@@ -519,7 +519,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private void DoSetAxisColor(Color newVal)
 		{
 			m_axisColorUI = newVal;
-			m_axisColor = tcwxo.cwndp(m_axisColorUI);
+			m_axisColor = ChartExtensions.ColorToRD(m_axisColorUI);
 		}
 		private void DoSetGridAngular(GridOptionsAngular newVal)
 		{
@@ -1222,7 +1222,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 					m_labelsFontRef.Dispose();
 				}
 				m_labelsFontRef = value;
-                m_labelsFont = tcwxo.cwndj(m_labelsFontRef);
+                m_labelsFont = ChartExtensions.ToFontInfo(m_labelsFontRef);
 				// If the new font cannot be converted, for example when it is null, the derived
 				// class recreates its default labels font.
 				if (m_labelsFont == null)
@@ -1259,9 +1259,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (CheckIfInvalidRefAndComplain(m_ViewBase)) return;
             AngularRenderSettings render = GetAngularRenderingSettings();
 
-			tcwxo.cwnai(m_gridLinesBuffer);
+			ChartExtensions.SafeDispose(m_gridLinesBuffer);
 			m_gridLinesBuffer = null;
-			tcwxo.cwnai(m_ticksBuffer);
+			ChartExtensions.SafeDispose(m_ticksBuffer);
 			m_ticksBuffer = null;
 			double sizeX = m_dAxisDiameter;
 			double sizeR = sizeX / 2.0;

@@ -1566,9 +1566,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 		[NonSerialized]
 		internal bool nvkjq = false;
 		[NonSerialized]
-		internal List<Graphics.Geometries.IGPoly> nauql = null;
+		internal List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> nauql = null;
 		[NonSerialized]
-		internal List<Graphics.Geometries.IGPoly> nauqm = null;
+		internal List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> nauqm = null;
 		[NonSerialized]
 		internal string nvkjt = null;
 		[NonSerialized]

@@ -20,6 +20,8 @@ namespace ElvaRo.WinForms.Charting.Views
     [Description("LegendBox shows the series names and line/point styles in a box.")]
     public class LegendBoxBase : DraggableObject
     {
+        /// <summary>The layout the legend box layout calculator last computed (position, size, rows, columns).</summary>
+        [NonSerialized] internal global::gtayr natnk;
         // Hooks that the subclasses override; the base does nothing.
         internal virtual bool IsPositionUpperSideOfView() { return false; }
         internal virtual void xycij(bool bMove, UserInteractiveObject mcc) { }
@@ -1310,7 +1312,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
                 else if (m_Chart.m_chartType == ActiveView.ViewPolar)
                 {
-                    AxisPolar axisPolar = natkr;
+                    AxisPolar axisPolar = m_axisPolar;
                     if (axisPolar == null)
                     {
                         axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[0];

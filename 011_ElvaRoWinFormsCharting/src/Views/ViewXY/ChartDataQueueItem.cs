@@ -3,10 +3,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
     internal class ChartDataQueueItem
     {
-        internal PositionChangedEventHandler Handler;
+        internal LineSeriesCursor.PositionChangedEventHandler Handler;
         internal object[] Arguments;
 
-        internal ChartDataQueueItem(PositionChangedEventHandler handler, object[] arguments)
+        internal ChartDataQueueItem(LineSeriesCursor.PositionChangedEventHandler handler, object[] arguments)
         {
             Handler = handler;
             Arguments = arguments;

@@ -258,7 +258,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// <summary>
 		///		User interaction proxy.
 		/// </summary>
-		internal override
+		internal
 		bool _UI_MakeMouseInteraction( UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, UserInteractiveObjectEventArgs objectEventArgs,
 			bool bWasOver, bool bAllowObjectInteraction, bool bAllowOtherHoveringToObject )
 		{

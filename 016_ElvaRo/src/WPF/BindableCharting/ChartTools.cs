@@ -379,6 +379,20 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary>
         /// Limits the value to the range [min, max].
         /// </summary>
+        /// <summary>
+        /// Picks the nearer of the two neighbouring powers by linear distance, not log distance.
+        /// Example: 30 in base 10 lies between 10 and 100, 20 &lt; 70, so the result is 10.
+        /// (Joined from 015_ElvaRo ChartTools.)
+        /// </summary>
+        internal static double RoundToNearestLog(double d, double baseee)
+        {
+            double log = Math.Log(d, baseee);
+            double v1 = Math.Pow(baseee, (int)Math.Floor(log));
+            double v2 = Math.Pow(baseee, (int)Math.Ceiling(log));
+
+            return d - v1 < v2 - d ? v1 : v2;
+        }
+
         internal static void FixDoubleValueToRange(ref double value, double min, double max)
         {
             if (value < min)

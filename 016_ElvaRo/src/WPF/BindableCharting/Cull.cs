@@ -23,6 +23,9 @@ namespace ElvaRo.WPF.BindableCharting
 		/// Cull counterclockwise defined triangles
 		/// </summary>
 		[DescriptionAttribute("Cull counterclockwise defined triangles")]
-		CounterClockwise = 3
+		CounterClockwise = 3,
+		/// <summary> The spelling that the chart's draw code passes to the engine (same value). </summary>
+		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+		Counterclockwise = CounterClockwise
 	}
 }

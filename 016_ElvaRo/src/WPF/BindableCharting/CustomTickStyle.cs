@@ -27,5 +27,8 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         [Description("Grid line only.")]
         Grid,
+        /// <summary> Another name the chart code uses for TickAndGrid (same value). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Both = TickAndGrid,
     }
 }

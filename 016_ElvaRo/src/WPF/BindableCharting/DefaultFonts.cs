@@ -24,6 +24,7 @@ namespace ElvaRo.WPF.BindableCharting
 				case FontUsage.LegendBox3DCategory:
 				case FontUsage.DataCursorResultTableTitle:
 					return new SharedFont("Tahoma", 10f, true, false);
+				case FontUsage.AxisXUnits:
 				case FontUsage.AxisYUnits:
 				case FontUsage.Axis3DUnits:
 					return new SharedFont("Tahoma", 10f, false, true);

@@ -16,6 +16,7 @@ namespace ElvaRo.WPF.BindableCharting
 		AxisSmithBaseLabels,
 		AxisXTitle,
 		AxisYTitle,
+		AxisXUnits,
 		AxisYUnits,
 		Axis3DTitle,
 		Axis3DUnits,

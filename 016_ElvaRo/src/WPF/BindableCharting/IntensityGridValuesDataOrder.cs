@@ -19,6 +19,9 @@ namespace ElvaRo.WPF.BindableCharting
         /// First dimension is rows, second columns.
         /// </summary>
         [Description("First dimension is rows, second columns.")]
-        RowsColumns
+        RowsColumns,
+        /// <summary> Another name the chart code uses for ColumnsRows (same value: ViewXY indexes the colours [col][row] for it). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        rowColumn = ColumnsRows,
     }
 }

@@ -1,4 +1,5 @@
 using ElvaRo.Common;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.Licensing;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

@@ -4,6 +4,7 @@ using System.Windows.Media;
 using ElvaRo.Common.InternalExtensions; // ToPlatColor, ToColorRD
 using ElvaRo.WPF.BindableCharting.Views.ViewRound;
 using ElvaRo.WPF.BindableCharting.Axes;
+using ElvaRo.RenderingDefinitions; // MediaColorExtensions.ToColorRD
 using ColorRD = ElvaRo.RenderingDefinitions.ColorRD;
 
 namespace ElvaRo.WPF.BindableCharting
@@ -268,8 +269,8 @@ namespace ElvaRo.WPF.BindableCharting
                 v.m_tbMarginBorder.SetCurrentValue(BindableCharting.Views.ThinBorder.ColorProperty, GraphBorder.ToPlatColor());
                 if (v.m_zoomPanOptions != null)
                 {
-                    if (v.m_zoomPanOptions.m_zoomRectLine != null) v.m_zoomPanOptions.m_zoomRectLine.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, ZoomLine.ToPlatColor());
-                    if (v.m_zoomPanOptions.m_zoomOutRectLine != null) v.m_zoomPanOptions.m_zoomOutRectLine.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, ZoomOutLine.ToPlatColor());
+                    if (v.m_zoomPanOptions.m_zoomRectLine != null) v.m_zoomPanOptions.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ZoomLine.ToPlatColor());
+                    if (v.m_zoomPanOptions.m_zoomOutRectLine != null) v.m_zoomPanOptions.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ZoomOutLine.ToPlatColor());
                     if (v.m_zoomPanOptions.m_zoomRectFill != null) v.m_zoomPanOptions.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ZoomFill.ToPlatColor());
                     if (v.m_zoomPanOptions.m_zoomOutRectFill != null) v.m_zoomPanOptions.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ZoomOutFill.ToPlatColor());
                 }
@@ -300,22 +301,22 @@ namespace ElvaRo.WPF.BindableCharting
                 }
                 foreach (Views.ViewXY.LineSeriesCursor c in v.m_listCursors ?? EmptyList<Views.ViewXY.LineSeriesCursor>.Value)
                 {
-                    c.m_lineStyle.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, LineCursor.ToPlatColor());
+                    c.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, LineCursor.ToPlatColor());
                 }
                 // XY annotations get only border, arrow and fill colors. The fill gradient and
                 // text colors are left as they are.
                 foreach (Annotations.AnnotationXY a in v.m_listAnnotations ?? EmptyList<Annotations.AnnotationXY>.Value)
                 {
-                    a.m_lineStyleBorder.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, AnnotationBorder.ToPlatColor());
-                    a.m_lineStyleArrow.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, AnnotationArrow.ToPlatColor());
+                    a.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, AnnotationBorder.ToPlatColor());
+                    a.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, AnnotationArrow.ToPlatColor());
                     a.m_fill.SetCurrentValue(Fill.ColorProperty, AnnotFill.ToPlatColor());
                 }                
                 // line series
                 int i2 = 0;
                 foreach (SeriesXY.PointLineSeriesBase s in v.GetAllLineSeries())
                 {
-                    if (useGradient) s.m_lineStyle.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToPlatColor());
-                    else s.m_lineStyle.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, Series[i2 % Series.Length].ToPlatColor());
+                    if (useGradient) s.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToPlatColor());
+                    else s.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, Series[i2 % Series.Length].ToPlatColor());
                     i2++;
                 }
                 // block series
@@ -332,16 +333,16 @@ namespace ElvaRo.WPF.BindableCharting
                 i2 = 0;
                 foreach (SeriesXY.LineCollection s in v.GetAllLineCollectionSeries())
                 {
-                    if (useGradient) s.m_lineStyle.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToPlatColor());
-                    else s.m_lineStyle.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, Series[i2 % Series.Length].ToPlatColor());
+                    if (useGradient) s.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToPlatColor());
+                    else s.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, Series[i2 % Series.Length].ToPlatColor());
                     i2++;
                 }
                 //high-low series
                 i2 = 0;
                 foreach (SeriesXY.HighLowSeriesBase s in v.GetAllHighLowSeries())
                 {
-                    if (useGradient) s.m_lineStyle.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToPlatColor());
-                    else s.m_lineStyle.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, Series[i2 % Series.Length].ToPlatColor());
+                    if (useGradient) s.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToPlatColor());
+                    else s.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, Series[i2 % Series.Length].ToPlatColor());
                     // The fill is derived from the line color that was just set: darker at weight
                     // 20 for the start and lighter at weight 40 for the end. The line color must
                     // therefore be assigned first, and the fill follows the theme blend.
@@ -374,8 +375,8 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     // Constant lines are always darkened at weight 20 on top of the palette color,
                     // so they stand apart from ordinary line series in the same slot.
-                    if (useGradient) s.m_lineStyle.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).CalculateGradient(ColorRD.Black, 20).ToPlatColor());
-                    else s.m_lineStyle.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, Series[i2 % Series.Length].CalculateGradient(ColorRD.Black, 20).ToPlatColor());
+                    if (useGradient) s.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, Series[i2 % Series.Length].CalculateGradient(ViewPie3DBackground, 50).CalculateGradient(ColorRD.Black, 20).ToPlatColor());
+                    else s.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, Series[i2 % Series.Length].CalculateGradient(ColorRD.Black, 20).ToPlatColor());
                     i2++;
                 }
                 // legend box
@@ -425,8 +426,8 @@ namespace ElvaRo.WPF.BindableCharting
                 }
                 foreach (Annotations.Annotation3D a in v.m_listAnnotations)
                 {
-                    a.m_lineStyleBorder.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, AnnotationBorder.ToPlatColor());
-                    a.m_lineStyleArrow.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, AnnotationArrow.ToPlatColor());
+                    a.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, AnnotationBorder.ToPlatColor());
+                    a.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, AnnotationArrow.ToPlatColor());
                     a.m_fill.SetCurrentValue(Fill.ColorProperty, AnnotFill.ToPlatColor());
                     a.m_fill.SetCurrentValue(Fill.GradientColorProperty, AnnotFillGradient.ToPlatColor());
                     a.m_textStyle.SetCurrentValue(Annotations.AnnotationTextStyle.ColorProperty, Annottext.ToPlatColor());
@@ -469,15 +470,15 @@ namespace ElvaRo.WPF.BindableCharting
                 ZoomPanOptionsRound o = p.GetZoomPanOptions();
                 if (o != null)
                 {
-                    o.m_zoomRectLine.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, ZoomLine.ToPlatColor());
-                    o.m_zoomOutRectLine.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, ZoomOutLine.ToPlatColor());
+                    o.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ZoomLine.ToPlatColor());
+                    o.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ZoomOutLine.ToPlatColor());
                     o.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ZoomFill.ToPlatColor());
                     o.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ZoomOutFill.ToPlatColor());
                 }
                 foreach (Annotations.AnnotationPolar a in p.m_listAnnotations)
                 {
-                    a.m_lineStyleBorder.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, AnnotationBorder.ToPlatColor());
-                    a.m_lineStyleArrow.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, AnnotationArrow.ToPlatColor());
+                    a.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, AnnotationBorder.ToPlatColor());
+                    a.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, AnnotationArrow.ToPlatColor());
                     a.m_fill.SetCurrentValue(Fill.ColorProperty, AnnotFill.ToPlatColor());
                     a.m_fill.SetCurrentValue(Fill.GradientColorProperty, AnnotFillGradient.ToPlatColor());
                     a.m_textStyle.SetCurrentValue(Annotations.AnnotationTextStyle.ColorProperty, Annottext.ToPlatColor());
@@ -508,8 +509,8 @@ namespace ElvaRo.WPF.BindableCharting
                 int l = 0;
                 foreach (SeriesPolar.PointLineSeriesPolar l2 in p.PointLineSeries)
                 {
-                    if (useGradient) l2.m_lineStyle.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, Series[l % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToPlatColor());
-                    else l2.m_lineStyle.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, Series[l % Series.Length].ToPlatColor());
+                    if (useGradient) l2.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, Series[l % Series.Length].CalculateGradient(ViewPie3DBackground, 50).ToPlatColor());
+                    else l2.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, Series[l % Series.Length].ToPlatColor());
                     l++;
                 }
                 // area series polar collection
@@ -523,7 +524,7 @@ namespace ElvaRo.WPF.BindableCharting
                     // The fill goes through the platform Color type and ToCurrentPlat, not through
                     // ToPlatColor like the other properties.
                     a2[i].SetCurrentValue(SeriesPolar.AreaSeriesPolar.FillColorProperty, AddAlpha((System.Windows.Media.Color)Series[i % Series.Length], alpha).ToCurrentPlat());
-                    a2[i].m_lineStyle.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, Series[i % Series.Length].CalculateGradient(ColorRD.White,30).ToPlatColor());
+                    a2[i].m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, Series[i % Series.Length].CalculateGradient(ColorRD.White,30).ToPlatColor());
                 }
                 // legend box
                 var l3 = p.m_legendBox;
@@ -551,8 +552,8 @@ namespace ElvaRo.WPF.BindableCharting
                 ZoomPanOptionsRound o = v.GetZoomPanOptions();
                 if (o != null)
                 {
-                    o.m_zoomRectLine.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, ZoomLine.ToPlatColor());
-                    o.m_zoomOutRectLine.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, ZoomOutLine.ToPlatColor());
+                    o.m_zoomRectLine.SetCurrentValue(LineStyle.ColorProperty, ZoomLine.ToPlatColor());
+                    o.m_zoomOutRectLine.SetCurrentValue(LineStyle.ColorProperty, ZoomOutLine.ToPlatColor());
                     o.m_zoomRectFill.SetCurrentValue(Fill.ColorProperty, ZoomFill.ToPlatColor());
                     o.m_zoomOutRectFill.SetCurrentValue(Fill.ColorProperty, ZoomOutFill.ToPlatColor());
                 }
@@ -569,8 +570,8 @@ namespace ElvaRo.WPF.BindableCharting
                 // Annotations
                 foreach (Annotations.AnnotationSmith a in m_viewSmith.m_listAnnotations)
                 {
-                    a.m_lineStyleBorder.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, AnnotationBorder.ToPlatColor());
-                    a.m_lineStyleArrow.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, AnnotationArrow.ToPlatColor());
+                    a.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, AnnotationBorder.ToPlatColor());
+                    a.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, AnnotationArrow.ToPlatColor());
                     a.m_fill.SetCurrentValue(Fill.ColorProperty, AnnotFill.ToPlatColor());
                     a.m_fill.SetCurrentValue(Fill.GradientColorProperty, AnnotFillGradient.ToPlatColor());
                     a.m_textStyle.SetCurrentValue(Annotations.AnnotationTextStyle.ColorProperty, Annottext.ToPlatColor());
@@ -596,8 +597,8 @@ namespace ElvaRo.WPF.BindableCharting
                 {
                     foreach (Annotations.Annotation3DPie a in v.m_listAnnotations ?? EmptyList<Annotations.Annotation3DPie>.Value)
                     {
-                        a.m_lineStyleBorder.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, AnnotationBorder.ToPlatColor());
-                        a.m_lineStyleArrow.SetCurrentValue(BindableCharting.Core.Settings.LineStyle.ColorProperty, AnnotationArrow.ToPlatColor());
+                        a.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, AnnotationBorder.ToPlatColor());
+                        a.m_lineStyleArrow.SetCurrentValue(LineStyle.ColorProperty, AnnotationArrow.ToPlatColor());
                         a.m_fill.SetCurrentValue(Fill.ColorProperty, AnnotFill.ToPlatColor());
                         a.m_fill.SetCurrentValue(Fill.GradientColorProperty, AnnotFillGradient.ToPlatColor());
                         a.m_textStyle.SetCurrentValue(Annotations.AnnotationTextStyle.ColorProperty, Annottext.ToPlatColor());

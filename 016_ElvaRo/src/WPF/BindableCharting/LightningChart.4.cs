@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.BindableCharting
 				if (Math.Abs(pA.Y) >= eps)
 					t.Y = (t.Y + (-pA.Y) / m_fDPIYCoeff) % 1.0f;
 
-				m_pfPixelAlignmentOffset = pA;
+				m_pfPixelAlignmentOffset = pA.ToRenderingType();
 
 				// After three correction passes the offset is reset to NaN and the translation to
 				// 0. This stops the alignment from oscillating between frames.

@@ -502,11 +502,11 @@ namespace ElvaRo.WPF.BindableCharting
 			{
 				// The reason tells the view whether the rendering engine itself is being replaced,
 				// in which case engine-bound resources must go too.
-				m_view3D.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_view3D.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 			}
 			if (m_viewXY != null)
 			{
-				m_viewXY.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_viewXY.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 				m_viewXY.FreeStaticXGridDrawData();
 				
 				m_viewXY.FreeAllLegendBoxIconData();
@@ -531,19 +531,19 @@ namespace ElvaRo.WPF.BindableCharting
 			}
 			if (m_viewPolar != null)
 			{
-				m_viewPolar.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_viewPolar.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 				m_viewPolar.FreeAllLegendBoxIconData();
 				m_viewPolar.PendingFreeLegendBoxIconData();
 			}
 			if (m_viewSmith != null)
 			{
-				m_viewSmith.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_viewSmith.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 				m_viewSmith.FreeAllLegendBoxIconData();
 				m_viewSmith.PendingFreeLegendBoxIconData();
 			}
 			if (m_viewPie3D != null)
 			{
-				m_viewPie3D.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.Default);
+				m_viewPie3D.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 				m_viewPie3D.FreeAllLegendBoxIconData();
 				m_viewPie3D.PendingFreeLegendBoxIconData();
 			}
@@ -577,7 +577,7 @@ namespace ElvaRo.WPF.BindableCharting
 
 			if (m_annotationMapPowered != null)
 			{
-				m_annotationMapPowered.FreeDrawData(engineChanging ? FreeDrawDataReason.Engine : FreeDrawDataReason.None);
+				m_annotationMapPowered.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 			}
 
 			// Needs to be done when 3D is using a Pie device.

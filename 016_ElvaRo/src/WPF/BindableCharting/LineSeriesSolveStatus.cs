@@ -20,6 +20,9 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         [Description("Matching point not found. Empty series?")]
         NoPointsFound,
+        /// <summary> Another name the chart code uses for OK (same value). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Found = OK,
     }
 
 }

@@ -19,6 +19,9 @@ namespace ElvaRo.WPF.BindableCharting
         [Description("Drop shadow with offset control.")]
         DropShadow = 1,
         [Description("High-contrast shading all around the text.")]
-        HighContrast = 2
+        HighContrast = 2,
+        /// <summary> Another name the chart code uses for Off (same value). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        None = Off,
     }
 }

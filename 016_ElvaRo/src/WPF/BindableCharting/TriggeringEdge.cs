@@ -20,6 +20,12 @@ namespace ElvaRo.WPF.BindableCharting
         [Description("Raising edge.")]
         Raising = 0,
         [Description("Falling edge.")]
-        Falling = 1
+        Falling = 1,
+        /// <summary> Another name the chart code uses for Raising (same value). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Rising = Raising,
+        /// <summary> Another name the chart code uses for Raising (same value). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Positive = Raising,
     }
 }

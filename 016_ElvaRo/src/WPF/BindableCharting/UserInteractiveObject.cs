@@ -65,6 +65,9 @@ namespace ElvaRo.WPF.BindableCharting
         internal int m_iDragStartItemPositionX;     // annotation's x-position in pixels when drag moving started
         [NonSerialized]
         internal int m_iDragStartItemPositionY;
+        /// <summary> Offset from the pointer to the item's anchor when a drag starts (event markers set it; titles read it). </summary>
+        [NonSerialized] internal int m_iDraggedOffsetStartX;
+        [NonSerialized] internal int m_iDraggedOffsetStartY;
         [NonSerialized]
         internal int m_iMouseMoveOffsetFromDownX;   // how many pixel mouse is now more right/left from the start of dragging
         [NonSerialized]

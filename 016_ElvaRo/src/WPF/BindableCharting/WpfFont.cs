@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.BindableCharting
                 font.UpdateHeight();
 
                 UpdateParentFonts(font);
-                font.NotifyChanged(0u, null);
+                font.InvalidateChart(0u, null);
             }
         }
 
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.BindableCharting
             x.m_strSizeDescriptor = newsize.ToString("F2");
 
             UpdateParentFonts(x);
-            x.NotifyChanged(0u, null);
+            x.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -321,12 +321,12 @@ namespace ElvaRo.WPF.BindableCharting
             if (((IChartNodeInt)x).Parent is Titles.TitleBase)
             {
                 Titles.TitleBase title = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.Titles.TitleBase;
-                title.m_fontXREx = RenderFontHelper.CreateRenderFont(title.m_fontRef);
+                title.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(title.m_fontRef);
                 // -1 marks the height as unknown so it is measured again.
-                title.m_fHeight = -1f;  // undefined
+                title.m_fCachedSize = -1f;  // undefined
 
                 // An empty rectangle forces the title bounds to be laid out again.
-                title.m_rect = RenderingDefinitions.RectangleRD.Empty;
+                title.m_rectTextMeasured = RenderingDefinitions.RectangleRD.Empty;
 
                 if (((IChartNodeInt)title).Parent is SeriesXY.BarSeries)
                 {
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.BindableCharting
                         {
                             // Every bar label rectangle depends on the font, so all are cleared; a
                             // null value array is skipped.
-                            barseries.m_aValues[iIndx].m_labelRect = RenderingDefinitions.RectangleRD.Empty;
+                            barseries.m_aValues[iIndx].m_rectText = RenderingDefinitions.RectangleRD.Empty;
                         }
                     }
                 }
@@ -357,14 +357,14 @@ namespace ElvaRo.WPF.BindableCharting
             else if (((IChartNodeInt)x).Parent is Axes.AxisBase)
             {
                 Axes.AxisBase axis = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.Axes.AxisBase;
-                axis.m_labelsFont = RenderFontHelper.CreateRenderFont(axis.m_labelsFontRef);
+                axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
                 // -1 marks the scale height as unknown so it is measured again.
                 axis.m_fHeightScale = -1f;
             }
             else if (((IChartNodeInt)x).Parent is Axes.AxisPolarBase)
             {
                 Axes.AxisPolarBase axis = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.Axes.AxisPolarBase;
-                axis.m_labelsFont = RenderFontHelper.CreateRenderFont(axis.m_labelsFontRef);
+                axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
 
                 if (((IChartNodeInt)axis).Parent is Views.ViewPolar.ViewPolar)
                 {
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.BindableCharting
             else if (((IChartNodeInt)x).Parent is Annotations.AnnotationTextStyle)
             {
                 Annotations.AnnotationTextStyle textstyle = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.Annotations.AnnotationTextStyle;
-                textstyle.m_fontXREx = RenderFontHelper.CreateRenderFont(textstyle.m_fontRef);
+                textstyle.m_fontXREx = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textstyle.m_fontRef);
                 // The annotation's cached draw data is freed so its text is measured and drawn
                 // again.
                 if (((IChartNodeInt)textstyle).Parent is Annotations.AnnotationBase)
@@ -394,23 +394,23 @@ namespace ElvaRo.WPF.BindableCharting
 
                 // The legend cannot tell which of its fonts changed, so every legend font is
                 // rebuilt.
-                legend.m_fontSeriesTitle = RenderFontHelper.CreateRenderFont(legend.m_fontSeriesTitleRef);
-                legend.m_fontUnitsText = RenderFontHelper.CreateRenderFont(legend.m_fontUnitsTextRef);
-                legend.m_fontValueText = RenderFontHelper.CreateRenderFont(legend.m_fontValueTextRef);
+                legend.m_fontSeriesTitle = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontSeriesTitleRef);
+                legend.m_fontUnitsText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontUnitsTextRef);
+                legend.m_fontValueText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontValueTextRef);
                 if (((IChartNodeInt)x).Parent is Views.ViewXY.LegendBoxXY)
                 {
                     Views.ViewXY.LegendBoxXY legend2D = ((IChartNodeInt)x).Parent as Views.ViewXY.LegendBoxXY;
-                    legend2D.m_fontCategory = RenderFontHelper.CreateRenderFont(legend2D.m_fontCategoryRef);
+                    legend2D.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend2D.m_fontCategoryRef);
                 }
                 else if (((IChartNodeInt)x).Parent is Views.View3D.LegendBox3D)
                 {
                     Views.View3D.LegendBox3D legend3D = ((IChartNodeInt)x).Parent as Views.View3D.LegendBox3D;
-                    legend3D.m_fontCategory = RenderFontHelper.CreateRenderFont(legend3D.m_fontCategoryRef);
+                    legend3D.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend3D.m_fontCategoryRef);
                 }
                 else if (((IChartNodeInt)x).Parent is Views.ViewPolar.LegendBoxPolar)
                 {
                     Views.ViewPolar.LegendBoxPolar legendPolar = ((IChartNodeInt)x).Parent as Views.ViewPolar.LegendBoxPolar;
-                    legendPolar.m_fontCategory = RenderFontHelper.CreateRenderFont(legendPolar.m_fontCategoryRef);
+                    legendPolar.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendPolar.m_fontCategoryRef);
                 }
 
                 if (((IChartNodeInt)legend).Parent is Views.ViewBase)
@@ -422,13 +422,13 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 DataCursor.ResultTable table = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.DataCursor.ResultTable;
                 // Both table fonts are rebuilt because the table cannot tell which one changed.
-                table.m_titleFont33 = RenderFontHelper.CreateRenderFont(table.m_titleFont);
-                table.m_dataRowFont33 = RenderFontHelper.CreateRenderFont(table.m_dataRowFont);
+                table.m_titleFontShared = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(table.m_titleFont);
+                table.m_dataRowFontShared = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(table.m_dataRowFont);
             }
             else if (((IChartNodeInt)x).Parent is DataCursor.DataCursor)
             {
                 DataCursor.DataCursor cursor = ((IChartNodeInt)x).Parent as ElvaRo.WPF.BindableCharting.DataCursor.DataCursor;
-                cursor.m_labelFont33 = RenderFontHelper.CreateRenderFont(cursor.m_labelFont);
+                cursor.m_labelFontShared = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(cursor.m_labelFont);
             }
         }
 
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.BindableCharting
             x.UpdateHeight();
 
             UpdateParentFonts(x);
-            x.NotifyChanged(0u, null);
+            x.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.BindableCharting
             x.UpdateHeight();
 
             UpdateParentFonts(x);
-            x.NotifyChanged(0u, null);
+            x.InvalidateChart(0u, null);
         }
 
         /// <summary>

@@ -558,8 +558,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 			if (m_legendBox3DPie != null)
 			{
-				m_legendBox3DPie.rjruc = null;
-				m_legendBox3DPie.rjrud = null;
+				m_legendBox3DPie.m_seriesVisibleStateChanged = null;
+				m_legendBox3DPie.m_seriesTitleMouseStateChanged = null;
 			}
 
 			if (base.UserInteractiveDeviceMoved(eventArguments, eventType, chart))
@@ -637,8 +637,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#region Legend box
 			if (m_legendBox3DPie != null && m_legendBox3DPie.m_bVisible && m_legendBox3DPie.m_bUserInteraction && m_legendBox3DPie != objectConsumedThisAction)
 			{
-				m_legendBox3DPie.rjruc = null;
-				m_legendBox3DPie.rjrud = null;
+				m_legendBox3DPie.m_seriesVisibleStateChanged = null;
+				m_legendBox3DPie.m_seriesTitleMouseStateChanged = null;
 
 				bool bOldStateForSlice;
 				bool bOldStateForSeries = false;
@@ -659,13 +659,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 						{
 							LegendBoxObject legendBoxObject = (LegendBoxObject)slice;
 							
-							PieSlice series = legendBoxObject.rjrxc as PieSlice;
+							PieSlice series = legendBoxObject.m_obj as PieSlice;
 							if (series != null)
 							{
 								bOldStateForSlice = series.rjrdr;
 								IHighlightingItemInt highlightSlice = series;
 
-								if (!stateIsUpdated && legendBoxObject.rjrxd(iMouseX, iMouseY, m_legendBox3DPie, this))
+								if (!stateIsUpdated && legendBoxObject.HandlePositionMoveTitle(iMouseX, iMouseY, m_legendBox3DPie, this))
 								{
 									if (highlightSlice != null)
 									{
@@ -715,7 +715,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 						IList<PieSlice> items = m_listPieItems;
 						foreach (PieSlice slice in items ?? Array.Empty<PieSlice>())
 						{
-							PieSlice series = ((LegendBoxObject)slice).rjrxc as PieSlice;
+							PieSlice series = ((LegendBoxObject)slice).m_obj as PieSlice;
 							if (series != null)
 							{
 								IHighlightingItemInt highlightSlice = series;
@@ -873,14 +873,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			{
 				if (iMouseX >= m_legendBox3DPie.m_rectLegendBox.X && iMouseX <= m_legendBox3DPie.m_rectLegendBox.Right && iMouseY >= m_legendBox3DPie.m_rectLegendBox.Y && iMouseY <= m_legendBox3DPie.m_rectLegendBox.Bottom)
 				{
-					m_legendBox3DPie.rjruc = null;
-					m_legendBox3DPie.rjrud = null;
+					m_legendBox3DPie.m_seriesVisibleStateChanged = null;
+					m_legendBox3DPie.m_seriesTitleMouseStateChanged = null;
 					if (m_legendBox3DPie.m_bShowCheckboxes && m_listPieItems != null)
 					{
 						IList<PieSlice> items = m_listPieItems;
 						foreach (PieSlice slice in items ?? Array.Empty<PieSlice>())
 						{
-							if (((LegendBoxObject)slice).rjrxe(iMouseX, iMouseY, m_legendBox3DPie, this))
+							if (((LegendBoxObject)slice).HandleButtonDownOrClickCheckBoxAndTitle(iMouseX, iMouseY, m_legendBox3DPie, this))
 							{
 								return true;
 							}
@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 						IList<PieSlice> items = m_listPieItems;
 						foreach (PieSlice slice in items ?? Array.Empty<PieSlice>())
 						{
-							if (((LegendBoxObject)slice).rjrxf(iMouseX, iMouseY, m_legendBox3DPie, this))
+							if (((LegendBoxObject)slice).HandleButtonDownOrClickTitleText(iMouseX, iMouseY, m_legendBox3DPie, this))
 							{
 								return true;
 							}
@@ -1033,14 +1033,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			{
 				if (iMouseX >= m_legendBox3DPie.m_rectLegendBox.X && iMouseX <= m_legendBox3DPie.m_rectLegendBox.Right && iMouseY >= m_legendBox3DPie.m_rectLegendBox.Y && iMouseY <= m_legendBox3DPie.m_rectLegendBox.Bottom)
 				{
-					m_legendBox3DPie.rjruc = null;
-					m_legendBox3DPie.rjrud = null;
+					m_legendBox3DPie.m_seriesVisibleStateChanged = null;
+					m_legendBox3DPie.m_seriesTitleMouseStateChanged = null;
 					if (m_legendBox3DPie.m_bShowCheckboxes && m_listPieItems != null)
 					{
 						IList<PieSlice> items = m_listPieItems;
 						foreach (PieSlice slice in items ?? Array.Empty<PieSlice>())
 						{
-							if (((LegendBoxObject)slice).rjrxe(iMouseX, iMouseY, m_legendBox3DPie, this))
+							if (((LegendBoxObject)slice).HandleButtonDownOrClickCheckBoxAndTitle(iMouseX, iMouseY, m_legendBox3DPie, this))
 							{
 								return true;
 							}
@@ -1051,7 +1051,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 						IList<PieSlice> items = m_listPieItems;
 						foreach (PieSlice slice in items ?? Array.Empty<PieSlice>())
 						{
-							if (((LegendBoxObject)slice).rjrxf(iMouseX, iMouseY, m_legendBox3DPie, this))
+							if (((LegendBoxObject)slice).HandleButtonDownOrClickTitleText(iMouseX, iMouseY, m_legendBox3DPie, this))
 							{
 								return true;
 							}
@@ -1180,20 +1180,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			{
 				if (iMouseX >= m_legendBox3DPie.m_rectLegendBox.X && iMouseX <= m_legendBox3DPie.m_rectLegendBox.Right && iMouseY >= m_legendBox3DPie.m_rectLegendBox.Y && iMouseY <= m_legendBox3DPie.m_rectLegendBox.Bottom)
 				{
-					m_legendBox3DPie.rjruc = null;
-					m_legendBox3DPie.rjrud = null;
+					m_legendBox3DPie.m_seriesVisibleStateChanged = null;
+					m_legendBox3DPie.m_seriesTitleMouseStateChanged = null;
 
 					if (m_legendBox3DPie.m_bShowCheckboxes && m_listPieItems != null)
 					{
 						IList<PieSlice> items = m_listPieItems;
 						foreach (PieSlice slice in items ?? Array.Empty<PieSlice>())
 						{
-							if (((LegendBoxObject)slice).rjrxg(iMouseX, iMouseY, m_legendBox3DPie, this))
+							if (((LegendBoxObject)slice).HandleButtonUpCheckBoxAndTitle(iMouseX, iMouseY, m_legendBox3DPie, this))
 							{
 								// The explode state flips only when the legend box records a
 								// checkbox hit during this release. Clicks elsewhere on an entry
 								// leave it unchanged.
-								if (m_legendBox3DPie.rjruc != null)
+								if (m_legendBox3DPie.m_seriesVisibleStateChanged != null)
 								{
 									slice.m_bExplode = !slice.m_bExplode;
 								}
@@ -1206,7 +1206,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 						IList<PieSlice> items = m_listPieItems;
 						foreach (PieSlice slice in items ?? Array.Empty<PieSlice>())
 						{
-							if (((LegendBoxObject)slice).rjrxh(iMouseX, iMouseY, m_legendBox3DPie, this))
+							if (((LegendBoxObject)slice).HandleButtonUpTitle(iMouseX, iMouseY, m_legendBox3DPie, this))
 							{
 								return true;
 							}

@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         void SetAutoAdjustMargins(bool bValue)
         {
-            if (Tools.Valid(m_Chart))
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
                 if (m_bAutoAdjustMargins != bValue)
                 {
@@ -653,11 +653,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // not Disabled. In that case a warning is logged and the value reverts to Layered.
                 if (m_YAxesLayout == YAxesLayout.Stacked || m_YAxesLayout == YAxesLayout.Segmented)
                 {
-                    if (Tools.Valid(m_Chart) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_zoomPanOptions != null && m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio != null)
+                    if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_zoomPanOptions != null && m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio != null)
                     {
-                        if (m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatio.Disabled)
+                        if (m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off)
                         {
-                            m_Chart.DebugMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this,
+                            m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this,
                                  "Setting Y axes layout to stacked or segmented does not work with defined aspect ratio (" + m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio.ToString() + "). Using Layered layout instead (default).",
                                  "", false, null);
                             // The early return skips the axis refresh and the property-change
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 // The axis layout and visibility are refreshed and the axes rearranged right away,
                 // before change listeners are notified.
-                if (Tools.Valid(m_Chart) && m_Chart.m_viewXY != null)
+                if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
                 {
                     m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
                     m_Chart.m_viewXY.DoLogicArrangeAxes(false);
@@ -699,7 +699,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                 // The gap feeds the segment layout at 375 and 412, so the axes are rearranged at
                 // once.
-                if (Tools.Valid(m_Chart) && m_Chart.m_viewXY != null)
+                if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
                 {
                     m_Chart.m_viewXY.DoLogicArrangeAxes(false);
                     m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 m_iYGridAxisIndex = value;
 
-                if (Tools.Valid(m_Chart) && m_Chart.m_viewXY != null)
+                if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
                 {
                     m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
                 }
@@ -776,7 +776,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 m_iXGridAxisIndex = value;
 
-                if (Tools.Valid(m_Chart) && m_Chart.m_viewXY != null)
+                if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
                 {
                     m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
                 }
@@ -798,7 +798,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 m_axisGridStrips = value;
 
-                if (Tools.Valid(m_Chart) && m_Chart.m_viewXY != null)
+                if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
                 {
                     m_Chart.m_viewXY.RefreshAxisLayoutAndAxisVisibilityForced();
                 }
@@ -1104,8 +1104,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // The render colors are initialized from defaults, and the UI copies are derived from
             // them so that both describe the same color.
-            m_colorXUI = m_colorX.ToColor();
-            m_colorYUI = m_colorY.ToColor();
+            m_colorXUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorX);
+            m_colorYUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorY);
         }
 
         protected override void Dispose(bool disposing)
@@ -1208,7 +1208,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             get
             {
-                return m_colorY.ToColor();
+                return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorY);
             }
         }
 

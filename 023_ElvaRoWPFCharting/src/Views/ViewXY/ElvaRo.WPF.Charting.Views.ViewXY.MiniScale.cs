@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 CreatePreferredSize();
                 // Copies the default green with alpha 160 into the UI colour so the two colour
                 // fields start out equal.
-                m_colorUI = m_color.ToColor();
+                m_colorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color);
         }
 
         // Will create this.m_preferredSize

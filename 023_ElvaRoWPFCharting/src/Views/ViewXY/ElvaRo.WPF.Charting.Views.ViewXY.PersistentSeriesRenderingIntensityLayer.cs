@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 else
                 {
-                    m_Chart.RemoveTextureReference(ref m_oldDataClipRect);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_oldDataClipRect);
                 }
             }
             // A redraw is requested only while texture recreation is flagged, which is true from
@@ -259,13 +259,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_palette.InitBackrefs();
             m_palette.m_dMinValue = 0;
             m_palette.m_listSteps.Add(
-            new PaletteStep(m_palette, ColorRD.FromArgb(0, 0, 0, 0).ToColor(), 0.0));
+            new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(0, 0, 0, 0)), 0.0));
             m_palette.m_listSteps.Add(
-                new PaletteStep(m_palette, ColorRD.FromArgb(255, 0, 0, 255).ToColor(), 30.0));
+                new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(255, 0, 0, 255)), 30.0));
             m_palette.m_listSteps.Add(
-                new PaletteStep(m_palette, ColorRD.FromArgb(255, 255, 255, 0).ToColor(), 60.0));
+                new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(255, 255, 255, 0)), 60.0));
             m_palette.m_listSteps.Add(
-                new PaletteStep(m_palette, ColorRD.FromArgb(255, 255, 0, 0).ToColor(), 100.0));
+                new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(255, 255, 0, 0)), 100.0));
             m_palette.SetNewParent(this);
         }
 
@@ -282,11 +282,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Releases the intensity-specific textures in addition to those the base class frees.
             if (0 <= m_oldTexture)
             {
-                m_Chart.RemoveTextureReference(ref m_oldTexture);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_oldTexture);
             }
             if (0 <= m_oldIntensityDataClipRect)
             {
-                m_Chart.RemoveTextureReference(ref m_oldIntensityDataClipRect);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_oldIntensityDataClipRect);
                 }
         }
 

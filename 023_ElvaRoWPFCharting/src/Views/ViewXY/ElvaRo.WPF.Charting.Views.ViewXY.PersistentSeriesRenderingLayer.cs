@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // Transparent is the default clear colour, so only the rendered series remain visible
             // over the chart.
-            Clear(ColorRD.Transparent.ToColor());
+            Clear(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.Transparent));
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             base.Removed();
             if (0 <= m_oldTexture)
             {
-                m_Chart.RemoveTextureReference(ref m_oldTexture);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_oldTexture);
             }
         }
 
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 CreateRenderingDataClip();
 
                 // Remove texture reference count by 1.
-                m_Chart.RemoveTextureReference(ref this.m_oldTexture);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref this.m_oldTexture);
 
                 // Texture value has been already multiplied, so rest of the existing texture value multiplications are skipped (set to 1)
                 m_fAlphaFactor = 1f;

@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // The old handle is dropped first so resizing never leaks a texture reference.
             if (this.m_oldDataClipRect >= 0)
             {
-                m_Chart.RemoveTextureReference(ref m_oldDataClipRect);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_oldDataClipRect);
             }
             if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 this.m_bTextureRecreatingCloneFromOldTexture = true;
                                 this.CreateRenderingDataClip();
                                 // Remove texture reference count by 1.
-                                m_Chart.RemoveTextureReference(ref layer.m_oldTexture);
+                                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref layer.m_oldTexture);
                             }
                         }
                     }
@@ -243,11 +243,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             if (0 <= m_oldDataClipRect)
             {
-                m_Chart.RemoveTextureReference(ref m_oldDataClipRect);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_oldDataClipRect);
             }
             if (0 <= m_oldLinearGradientEffect)
             {
-                m_Chart.RemoveTextureReference(ref m_oldLinearGradientEffect);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_oldLinearGradientEffect);
             }
             m_oldAABB = null;
         }

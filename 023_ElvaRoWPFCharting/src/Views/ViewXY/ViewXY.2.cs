@@ -223,8 +223,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         System.Collections.Generic.IList<Charting.SeriesXY.SeriesBaseXY> a = GetAll2DSeries();
 
                         // Cleared on every click inside the box, before any series hit test.
-                        ls.rjruc = null;
-                        ls.rjrud = null;
+                        ls.m_seriesVisibleStateChanged = null;
+                        ls.m_seriesTitleMouseStateChanged = null;
 
                         // In checkbox mode series are tested with rjrxe, otherwise with rjrxf. The
                         // first series that reports a hit ends dispatch. With
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             // 2. Annotations
             // 2.1 Annotations (behind series and grid)
-            int iAnnotationCount = m_Chart.rjpiy.Count;
+            int iAnnotationCount = m_Chart.m_listDrawedAnnotations.Count;
             // Passes 2.1 and 2.2 are skipped in the rjrym state, the same state that makes
             // SetZoomCursor return true.
             if (ZoomPanStateInternal != ZoomPanState.RectangleZooming)
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     for (int ia = iAnnotationCount - 1; 0 <= ia; ia--)
                     {
-                        AnnotationXY ac = m_Chart.rjpiy[ia];
+                        AnnotationXY ac = m_Chart.m_listDrawedAnnotations[ia];
                         // Each visible annotation is offered to exactly one of three passes,
                         // decided by its two flags: here when neither m_bBehind nor
                         // m_bRenderBehindAxes is set, in 3.6 when exactly one is set, and in 7
@@ -294,9 +294,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // 2.2 Highlight annotation
             if (ZoomPanStateInternal != ZoomPanState.RectangleZooming)
             {
-                if (m_Chart.rjpjj != null)
+                if (m_Chart.m_annotationMapPowered != null)
                 {
-                    AnnotationXY acH = m_Chart.rjpjj;
+                    AnnotationXY acH = m_Chart.m_annotationMapPowered;
                     // User interaction is enabled only for this call. Afterwards the flag is set
                     // to false rather than its prior value, and rjrdd and rjwky are reset, on
                     // every event.
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     acH.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bFirstInteraction, false);
                     if (acH.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
-                        m_Chart.rjpyw(acH, eventArguments);
+                        m_Chart.footerLinkAnnotation_onUserInteraction(acH, eventArguments);
                     }
                     acH.m_bUserInteraction = false;
                     acH.m_bSelected = false;
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // 3.6 Annotations (over series and grid)
             for (int ia = iAnnotationCount - 1; ia >= 0; ia--)
             {
-                AnnotationXY ac = m_Chart.rjpiy[ia];
+                AnnotationXY ac = m_Chart.m_listDrawedAnnotations[ia];
                 // The XOR admits annotations with exactly one of m_bBehind and m_bRenderBehindAxes
                 // set, so no annotation is also handled by pass 2.1 or pass 7.
                 if (ac.m_bVisible && ac.m_bBehind ^ ac.m_bRenderBehindAxes)
@@ -728,10 +728,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
 
             // 7. Annotations (infront of series & grid & axes)
-            iAnnotationCount = m_Chart.rjpiy.Count;
+            iAnnotationCount = m_Chart.m_listDrawedAnnotations.Count;
             for (int ia = iAnnotationCount - 1; ia >= 0; ia--)
             {
-                AnnotationXY ac = m_Chart.rjpiy[ia];
+                AnnotationXY ac = m_Chart.m_listDrawedAnnotations[ia];
                 if (ac.m_bVisible && ac.m_bBehind && ac.m_bRenderBehindAxes)
                 {
                     ac.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);

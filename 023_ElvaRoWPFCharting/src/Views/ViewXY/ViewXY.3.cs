@@ -73,15 +73,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 								IList<SeriesBaseXY> listSeries = GetAll2DSeries();
 
 								// reset the drawing
-								legendBox.rjrud = null;
-								legendBox.rjruc = null;
+								legendBox.m_seriesTitleMouseStateChanged = null;
+								legendBox.m_seriesVisibleStateChanged = null;
 								if(legendBox.m_bShowCheckboxes) {
 									foreach(SeriesBaseXY serie in listSeries) {
 										if(serie.rjrxg(mouseX, mouseY, legendBox, this)) {
 											// rjruc was set to null just above, so visibility
 											// flips only if rjrxg set rjruc again during this hit
 											// test.
-											if (legendBox.rjruc != null) {
+											if (legendBox.m_seriesVisibleStateChanged != null) {
 												serie.m_bVisible = !serie.m_bVisible;
 											}
 											// A bar series also needs rjsin after its visibility
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 
 
 			#region GRAPH ANNOTATIONS CHECK
-			int countAnnotation = m_Chart.rjpiy.Count;
+			int countAnnotation = m_Chart.m_listDrawedAnnotations.Count;
 			// Only annotations that are neither behind nor rendered behind axes are checked at
 			// this point; the behind-axes ones come later, after the titles.
 			if(ZoomPanStateInternal == default && countAnnotation > 0) {
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 				for (int i = annotationCount - 1; 0 <= i; i--) {
 					// annotationCount was read before the handlers ran, so rjleg.rjpiy must not
 					// shrink during this method.
-					AnnotationXY annotation = m_Chart.rjpiy[i];
+					AnnotationXY annotation = m_Chart.m_listDrawedAnnotations[i];
 					if(annotation.m_bVisible && annotation.m_bBehind == behind && annotation.m_bRenderBehindAxes == renderBehindAxes)
 						HandleDeviceButtonUpAction(eventArguments, eventType, bWasOutOfRange, ref canSelect, ref handled, annotation);
 				}

@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				// Series title locations from the form are switched off for this one update and
 				// the previous setting is restored afterwards.
 				m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm = false;
-				m_autoLabelLocator.UpdateLabelLocation();
+				m_autoLabelLocator.FullRecalculatePositions();
 				m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm = bUseSeriesTitleLocationsFromForm;
 			}
 
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
 							//Update Autolabelling
 							if (m_autoLabelLocator != null)
-								m_autoLabelLocator.UpdateLabelLocation();
+								m_autoLabelLocator.FullRecalculatePositions();
 
 							// Fire event for custom zooming.
 							fireEvent_fireLayoutZoomed();
@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 						//Update Autolabelling
 						if (m_autoLabelLocator != null)
 						{
-							m_autoLabelLocator.UpdateLabelLocation();
+							m_autoLabelLocator.FullRecalculatePositions();
 						}
 
 						fireEvent_fireLayoutZoomed();

@@ -144,8 +144,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // If multi axis not detected, fail
             if (m_zoomedXAxis == null && m_zoomedYAxis == null)
             {
-                if (!IsPositionOverGraphArea((int)(startPoint1.X / m_Chart.m_fScaleFactorX), (int)(startPoint1.Y / m_Chart.m_fScaleFactorY)) ||
-                    !IsPositionOverGraphArea((int)(endPoint1.X / m_Chart.m_fScaleFactorX), (int)(endPoint1.Y / m_Chart.m_fScaleFactorY)))
+                if (!IsPositionOverGraphArea((int)(startPoint1.X / m_Chart.rbjaj), (int)(startPoint1.Y / m_Chart.rbjak)) ||
+                    !IsPositionOverGraphArea((int)(endPoint1.X / m_Chart.rbjaj), (int)(endPoint1.Y / m_Chart.rbjak)))
                     return;
             }
 
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 foreach (AxisX a in zoomXAxes)
                 {
-                    a.DoSetRange(rjsec, rjsed, startPoint1, endPoint1);
+                    a.UpdateTouchZoom(rjsec, rjsed, startPoint1, endPoint1);
                 }
             }
             else if (direction == MultiTouchZoomDirection.YAxis)
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 }
                 foreach (AxisY a in zoomYAxes)
                 {
-                    a.DoSetRange(rjsee, rjsef, startPoint1, endPoint1);
+                    a.TouchZoom(rjsee, rjsef, startPoint1, endPoint1);
                 }
             }
             else if (direction == MultiTouchZoomDirection.Free)
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     }
                     foreach (AxisX a in zoomXAxes)
                     {
-                        a.DoSetRange(rjsec, rjsed, startPoint1, endPoint1);
+                        a.UpdateTouchZoom(rjsec, rjsed, startPoint1, endPoint1);
                     }
 
                     // Choose correct y axes to zoom from the detected ones.
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                             a.GetGraphSegmentTopAndHeight(out tempTop, out tempHeight);
                             if (tempTop <= fingersYPos && fingersYPos <= tempTop + tempHeight)
                             {
-                                a.DoSetRange(rjsee, rjsef, startPoint1, endPoint1);
+                                a.TouchZoom(rjsee, rjsef, startPoint1, endPoint1);
                             }
                             else
                             {
@@ -252,11 +252,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                     foreach (AxisX a in zoomXAxes)
                     {
-                        a.DoSetRange(rjsec, rjsed, startPoint1, endPoint1);
+                        a.UpdateTouchZoom(rjsec, rjsed, startPoint1, endPoint1);
                     }
                     foreach (AxisY a in zoomYAxes)
                     {
-                        a.DoSetRange(rjsee, rjsef, startPoint1, endPoint1);
+                        a.TouchZoom(rjsee, rjsef, startPoint1, endPoint1);
                     }
                 }
             }
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                     foreach (AxisX a in zoomXAxes)
                     {
-                        a.DoSetRange(rjsec, rjsed, startPoint1, endPoint1);
+                        a.UpdateTouchZoom(rjsec, rjsed, startPoint1, endPoint1);
                     }
                 }
                 // Channels are "one on top of the other"
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         }
                         foreach (AxisY a in zoomYAxes)
                         {
-                            a.DoSetRange(rjsee, rjsef, startPoint1, endPoint1);
+                            a.TouchZoom(rjsee, rjsef, startPoint1, endPoint1);
                         }
                     }
                     else
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 a.GetGraphSegmentTopAndHeight(out tempTop, out tempHeight);
                                 if (tempTop <= fingerPos && fingerPos <= tempTop + tempHeight)
                                 {
-                                    a.DoSetRange(rjsee, rjsef, startPoint1, endPoint1);
+                                    a.TouchZoom(rjsee, rjsef, startPoint1, endPoint1);
                                 }
                                 else
                                 {
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                         }
                         foreach (AxisX a in zoomXAxes)
                         {
-                            a.DoSetRange(rjsec, rjsed, startPoint1, endPoint1);
+                            a.UpdateTouchZoom(rjsec, rjsed, startPoint1, endPoint1);
                         }
 
                         // Choose correct y axes to zoom from the detected ones.
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                                 a.GetGraphSegmentTopAndHeight(out tempTop, out tempHeight);
                                 if (tempTop <= fingersYPos && fingersYPos <= tempTop + tempHeight)
                                 {
-                                    a.DoSetRange(rjsee, rjsef, startPoint1, endPoint1);
+                                    a.TouchZoom(rjsee, rjsef, startPoint1, endPoint1);
                                 }
                                 else
                                 {
@@ -381,11 +381,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
                         foreach (AxisX a in zoomXAxes)
                         {
-                            a.DoSetRange(rjsec, rjsed, startPoint1, endPoint1);
+                            a.UpdateTouchZoom(rjsec, rjsed, startPoint1, endPoint1);
                         }
                         foreach (AxisY a in zoomYAxes)
                         {
-                            a.DoSetRange(rjsee, rjsef, startPoint1, endPoint1);
+                            a.TouchZoom(rjsee, rjsef, startPoint1, endPoint1);
                         }
                     }
                 }
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             foreach (AxisX a in zoomXAxes)
             {
-                a.InitKeepInsideGraph(startPoint1, endPoint1);
+                a.StartTouchZoom(startPoint1, endPoint1);
             }
         }
         private void KeepInsideGraphCoordinates(ref PointFloat startPoint1, ref PointFloat endPoint1, List<AxisY> zoomYAxes)
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             foreach (AxisY a in zoomYAxes ?? Enumerable.Empty<AxisY>())
             {
-                a.InitKeepInsideGraph(startPoint1, endPoint1);
+                a.TouchZoomInitialize(startPoint1, endPoint1);
             }
         }       
 
@@ -858,10 +858,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             // Pixel edges become axis values. Top maps to yAtTop; whether that is the larger value
             // depends on the y axis direction.
-            xAxis.ConvertPixelToDouble(rectLeft, out xAtLeft, false);
-            yAxis.ConvertPixelToDouble(rectTop, out yAtTop);
-            xAxis.ConvertPixelToDouble(rectRight, out xAtRight, false);
-            yAxis.ConvertPixelToDouble(rectBottom, out yAtBottom);
+            xAxis.CoordToValuePx(rectLeft, out xAtLeft, false);
+            yAxis.CoordToValueNonDPI(rectTop, out yAtTop);
+            xAxis.CoordToValuePx(rectRight, out xAtRight, false);
+            yAxis.CoordToValueNonDPI(rectBottom, out yAtBottom);
         }
 
         protected override void HandleMarginsChanged()
@@ -891,8 +891,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             if (UseDIP)
             {
-                zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_Chart.m_fScaleFactorX);
-                zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_Chart.m_fScaleFactorY);
+                zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_Chart.rbjaj);
+                zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_Chart.rbjak);
             }
             ZoomPanGraph(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
 

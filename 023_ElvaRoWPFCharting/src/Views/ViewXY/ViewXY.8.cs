@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             }
             if (m_autoLabelLocator != null)
             {
-                m_autoLabelLocator.rjsao();
+                m_autoLabelLocator.FullRecalculatePositions();
             }
             global::ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(m_Chart, true);
         }
@@ -533,14 +533,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             //
             // Auto label locator.
             //
-            if (m_autoLabelLocator != null && m_autoLabelLocator.rjsal != null)
+            if (m_autoLabelLocator != null && m_autoLabelLocator.m_listItems != null)
             {
-                m_autoLabelLocator.rjsap();
+                m_autoLabelLocator.ClearItems();
             }
             // Items are disposed and the lists are cleared but kept, so they can be refilled.
             // Disposing twice is avoided by the Clear.
-            if (m_listMousedXAxisTitles != null) foreach (xtovi s in m_listMousedXAxisTitles) s.Dispose();
-            if (m_listMousedYAxisTitles != null) foreach (xtovi s in m_listMousedYAxisTitles) s.Dispose();
+            if (m_listMousedXAxisTitles != null) foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem s in m_listMousedXAxisTitles) s.Dispose();
+            if (m_listMousedYAxisTitles != null) foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem s in m_listMousedYAxisTitles) s.Dispose();
             if (m_listMousedXAxisTitles != null) m_listMousedXAxisTitles.Clear();
             if (m_listMousedYAxisTitles != null) m_listMousedYAxisTitles.Clear();
             if (m_Chart != null)
@@ -914,10 +914,10 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // Deserialization does not restore these working collections, so they are rebuilt here
             // before the view is used.
-            m_listPolygonSeriesTitles = new List<xtovi>(50);
-            m_listMousedYAxisTitles = new List<xtovi>(50);
-            m_listMousedXAxisTitles = new List<xtovi>(50);
-            m_listBandTitles = new List<xtovi>(50);
+            m_listPolygonSeriesTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(50);
+            m_listMousedYAxisTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(50);
+            m_listMousedXAxisTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(50);
+            m_listBandTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(50);
             rjsev = true;
             m_zoomingInfo = new ZoomingInfo();
             rjsey = new Stack<List<RangeChangeInfo>>(10);

@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					SeriesTitle ti = oProp as SeriesTitle;
 					if (!ti.m_bAutoPlacement)
 					{
-						m_autoLabelLocator.TitleTextChanged(ti);
+						m_autoLabelLocator.UpdateItemProperties(ti);
 					}
 				}
 
@@ -345,21 +345,21 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 				{
 					if (m_iCountVisibleSeries != iVisibleSeriesCount)
 					{
-						m_autoLabelLocator.rjsao();
+						m_autoLabelLocator.FullRecalculatePositions();
 						bFlushQueue = false;
 					}
 
 					SeriesTitle ti = oProp as SeriesTitle;
 					if (ti != null)
 					{
-						m_autoLabelLocator.TitleTextChanged(ti);
+						m_autoLabelLocator.UpdateItemProperties(ti);
 					}
 				}
 
 				m_iCountVisibleSeries = iVisibleSeriesCount;
 				if (bFlushQueue)
 				{
-					m_autoLabelLocator.rjsap();
+					m_autoLabelLocator.ClearItems();
 				}
 			}
 
@@ -872,7 +872,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 			base.BeginResize();
 
 			if (m_autoLabelLocator != null)
-				m_autoLabelLocator.rjsao();
+				m_autoLabelLocator.FullRecalculatePositions();
 
 			if (m_zoomPanOptions != null)
 			{

@@ -37,13 +37,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// of 50 so that typical use avoids regrowth.
         /// </summary>
         [NonSerialized()]
-        internal List<xtovi> m_listBlockSeriesSplitValues = new List<xtovi>(50);
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listBlockSeriesSplitValues = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(50);
         [NonSerialized()]
-        internal List<xtovi> m_listBlockSeriesSplitPixels = new List<xtovi>(50);
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listBlockSeriesSplitPixels = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(50);
         [NonSerialized()]
-        internal List<xtovi> m_listBlockSeriesSplitPixelsInteger = new List<xtovi>(50);
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listBlockSeriesSplitPixelsInteger = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(50);
         [NonSerialized()]
-        internal List<xtovi> m_listBlockSeriesSplitRectangles = new List<xtovi>(50);
+        internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listBlockSeriesSplitRectangles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(50);
         [NonSerialized()]
         internal bool d_bIfNotSingleJob_DisableParallel = true;
         [NonSerialized()]
@@ -488,8 +488,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 // DIP values are scaled to device pixels and truncated toward zero. For example,
                 // with a factor of 1.5, x = 101 becomes 151 (151.5 truncated).
-                x = (int)(x * this.m_Chart.m_fXFactorDIPToPixel);
-                y = (int)(y * this.m_Chart.m_fYFactorDIPToPixel);
+                x = (int)(x * this.m_Chart.rbjaj);
+                y = (int)(y * this.m_Chart.rbjak);
             }
             // Without a chart, no factor is available, so the coordinates are tested unscaled.
             return this.PositionOverGraph(new CoordXY(x, y));

@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     }
 
                     // Apu-tekstin uusiminen.
-                    if (m_autoLabelLocator != null) m_autoLabelLocator.rjsao();
+                    if (m_autoLabelLocator != null) m_autoLabelLocator.FullRecalculatePositions();
 
                     ZoomPanStateInternal = ZoomPanState.Finishing;
                 }
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // the Y pass starts below.
             if ((AnonObj.rjskg.m_scaleType == ScaleType.Linear) && (AnonObj.rjskh.m_scaleType == ScaleType.Linear))
             {
-                Parallel.For(0, AnonObj.rjmxj, xtopu.rjkym, new Action<int>(AnonObj.rjski));
+                Parallel.For(0, AnonObj.rjmxj, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj.rjski));
                 return;
             }
             if (AnonObj.rjskg.m_scaleType == ScaleType.Logarithmic)
@@ -603,16 +603,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     AnonObj2.rjskn = -AnonObj2.rjskn;
                 }
-                Parallel.For(0, AnonObj2.rjlof.rjmxj, xtopu.rjkym, new Action<int>(AnonObj2.rjsko));
+                Parallel.For(0, AnonObj2.rjlof.rjmxj, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj2.rjsko));
             }
             else
             {
-                Parallel.For(0, AnonObj.rjmxj, xtopu.rjkym, new Action<int>(AnonObj.rjskj));
+                Parallel.For(0, AnonObj.rjmxj, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj.rjskj));
             }
 
             if (AnonObj.rjskh.m_scaleType == ScaleType.Linear)
             {
-                Parallel.For(0, AnonObj.rjmxj, xtopu.rjkym, new Action<int>(AnonObj.rjskk));
+                Parallel.For(0, AnonObj.rjmxj, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj.rjskk));
                 return;
             }
 
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             {
                 AnonObj3.rjskn = -AnonObj3.rjskn;
             }
-            Parallel.For(0, AnonObj3.rjloh.rjmxj, xtopu.rjkym, new Action<int>(AnonObj3.rjskr));
+            Parallel.For(0, AnonObj3.rjloh.rjmxj, global::ElvaRo.LCMultiThreading.Options, new Action<int>(AnonObj3.rjskr));
         }
 
 

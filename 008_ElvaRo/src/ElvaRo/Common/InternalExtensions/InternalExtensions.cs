@@ -57,6 +57,7 @@ using BitmapPlat = System.Drawing.Bitmap;
 using ColorPlat = System.Drawing.Color;
 using RectanglePlat = System.Drawing.Rectangle;
 using RectangleFPlat = System.Drawing.RectangleF;
+using SurfaceWireframeType = ElvaRo.WinForms.Charting.SurfaceWireframeType;
 
 namespace ElvaRo.Common.InternalExtensions
 {

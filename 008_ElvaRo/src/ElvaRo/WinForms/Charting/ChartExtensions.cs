@@ -1038,7 +1038,7 @@ namespace ElvaRo.WinForms.Charting
                 wrnxa = (GradientFillPoint)style.m_enumGradientFill,
                 wrnww = (float)style.m_dHeight,
                 wrnws = (Shape)style.m_enumShape,
-                wrnwt = style.natip,
+                wrnwt = style.m_iTextureResourceImage,
                 wrnwv = (float)style.m_dWidth
                 };
             // The image's own size replaces the configured width and height only when
@@ -1204,7 +1204,7 @@ namespace ElvaRo.WinForms.Charting
             // caller always receives a filled object.
             if(data == null) { data = new MarkerSymbolData(); }
             data.m_bAntialiasing = style.m_bAntialiasing;
-            data.m_bitmapImage = style.natiq;
+            data.m_bitmapImage = style.m_bitmapImageRd;
             data.m_iBitmapAlphaLevel = style.m_iBitmapAlphaLevel;
             data.m_bUseImageSize = style.m_bUseImageSize;
             data.m_color1 = style.m_color1;

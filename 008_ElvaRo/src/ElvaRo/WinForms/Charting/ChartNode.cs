@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		protected virtual void SettingsChangedHandle()
 		{
-			Changed(this, this, 0, null);
+			ExecPropertyChanged(this, this, 0, null);
 		}
 	}
 

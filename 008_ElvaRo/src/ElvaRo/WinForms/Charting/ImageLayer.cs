@@ -7,7 +7,7 @@ using System.ComponentModel.Design;
 
 namespace ElvaRo.WinForms.Charting
 {
-    internal class ImageLayer
+    public class ImageLayer
     {
         /// <summary>
         /// List of images.

@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting
 					RenderingEngineBase.Material value = default(RenderingEngineBase.Material);
 					value.m_ambientColor = material.m_ambientColor;
 					value.m_diffuseColor = material.m_diffuseColor;
-					value.m_emissiveColor = value.m_emissiveColor.ivhfx(highlightColor, 50.0);
+					value.m_emissiveColor = value.m_emissiveColor.CalculateGradient(highlightColor, 50.0);
 					value.m_fSpecularPower = material.m_fSpecularPower;
 					value.m_specularColor = material.m_specularColor;
 					// An image alpha below 255 overrides the diffuse alpha, so a textured
@@ -205,16 +205,16 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
-					ColorRD diffuseColor = rectangleFill.m_material.m_3DMaterial.cwyhl;
+					ColorRD diffuseColor = rectangleFill.m_material.m_3DMaterial.m_diffuseColor;
 					if (alpha < 255)
 					{
 						// The alpha is forced into the shared material only for this draw call.
 						// The original diffuse colour is saved before and written back after, so
 						// the stored material keeps its own alpha.
-						rectangleFill.m_material.m_3DMaterial.cwyhl = ColorRD.FromArgb(alpha, rectangleFill.m_material.m_3DMaterial.cwyhl);
+						rectangleFill.m_material.m_3DMaterial.m_diffuseColor = ColorRD.FromArgb(alpha, rectangleFill.m_material.m_3DMaterial.m_diffuseColor);
 					}
 					m_rd.SetMaterial(rectangleFill.m_material.m_3DMaterial);
-					rectangleFill.m_material.m_3DMaterial.cwyhl = diffuseColor;
+					rectangleFill.m_material.m_3DMaterial.m_diffuseColor = diffuseColor;
 				}
 				m_rd.DrawWith3DDrawData(rectangle.natpf);
 				// Filtering is put back to None after each textured rectangle, so the next
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (polygon3D.m_bVisible)
 					{
-						if (polygon3D.m_material.m_3DMaterial.cwyhl.A < 255)
+						if (polygon3D.m_material.m_3DMaterial.m_diffuseColor.A < 255)
 						{
 							transparentPolygons.Add(polygon3D);
 						}
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Charting
 								RenderingEngineBase.Material value = default(RenderingEngineBase.Material);
 								value.m_ambientColor = material.m_ambientColor;
 								value.m_diffuseColor = material.m_diffuseColor;
-								value.m_emissiveColor = value.m_emissiveColor.ivhfx(highlightColor, 50.0);
+								value.m_emissiveColor = value.m_emissiveColor.CalculateGradient(highlightColor, 50.0);
 								value.m_fSpecularPower = material.m_fSpecularPower;
 								value.m_specularColor = material.m_specularColor;
 								m_rd.SetMaterial(value);
@@ -695,14 +695,14 @@ namespace ElvaRo.WinForms.Charting
 						RectangleRD viewRectangle = view.m_rectfMarginArea;
 						view.CalcCameraProjectionScaling();
 						this.m_rd.PrepareFor3D(false);
-						this.m_rd.qodnp(view.m_camera.matViewProjection);
+						this.m_rd.SetViewAndProjectionMatrix(view.m_camera.matViewProjection);
 						this.m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, SharpDX.Matrix.Identity);
 						this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 						this.m_rd.SetViewPort(viewRectangle);
 						this.m_rd.DrawWithDrawData(annotation3DBase.navef);
 						this.m_rd.SetViewPort(viewport);
 						view.CalcCameraProjectionScaling();
-						this.m_rd.qodnp(view.m_camera.matViewProjection);
+						this.m_rd.SetViewAndProjectionMatrix(view.m_camera.matViewProjection);
 						this.m_rd.EndRenderWPF();
 					}
 				}

@@ -74,7 +74,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     }
                     // Only the diffuse colour is tinted for highlighting. Ambient and specular
                     // stay as the material has them.
-                    material.m_emissiveColor = material.m_emissiveColor.ivhfx(color, 50.0);
+                    material.m_emissiveColor = material.m_emissiveColor.CalculateGradient(color, 50.0);
                 }
                 else
                 {
@@ -479,7 +479,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             SetTransparencyRenderTarget(series);
                             if (series.nauot != null)
                             {
-                                m_rd.xwzdq(series.nauoi, series.nauou);
+                                m_rd.DrawWithVertexBufferData3D(series.nauoi, series.nauou);
                             }
                             else
                             {
@@ -505,7 +505,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
-                            m_rd.xwzdq(series.nauoi, series.nauou);
+                            m_rd.DrawWithVertexBufferData3D(series.nauoi, series.nauou);
                         }
                         else
                         {
@@ -542,7 +542,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             SetTransparencyRenderTarget(series);
                             if (series.nauot != null)
                             {
-                                m_rd.xwzdq(series.nauoi, series.nauou);
+                                m_rd.DrawWithVertexBufferData3D(series.nauoi, series.nauou);
                             }
                             else
                             {
@@ -574,7 +574,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
-                            m_rd.xwzdq(series.nauoi, series.nauou);
+                            m_rd.DrawWithVertexBufferData3D(series.nauoi, series.nauou);
                         }
                         else
                         {
@@ -636,7 +636,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
-                            m_rd.xwzdq(series.nauoi, series.nauou);
+                            m_rd.DrawWithVertexBufferData3D(series.nauoi, series.nauou);
                         }
                         else
                         {
@@ -654,7 +654,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
-                            m_rd.xwzdq(series.nauoi, series.nauou);
+                            m_rd.DrawWithVertexBufferData3D(series.nauoi, series.nauou);
                         }
                         else
                         {
@@ -717,7 +717,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
-                            m_rd.xwzdq(series.nauoi, series.nauou);
+                            m_rd.DrawWithVertexBufferData3D(series.nauoi, series.nauou);
                         }
                         else
                         {
@@ -736,7 +736,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         SetTransparencyRenderTarget(series);
                         if (series.nauot != null)
                         {
-                            m_rd.xwzdq(series.nauoi, series.nauou);
+                            m_rd.DrawWithVertexBufferData3D(series.nauoi, series.nauou);
                         }
                         else
                         {

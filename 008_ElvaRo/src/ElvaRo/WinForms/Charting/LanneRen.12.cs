@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting
 					var pc_material = series.m_material.m_3DMaterial;
 					// Kept before cwyhm is blended or cleared. The 3D branch writes it back after
 					// the draw.
-					ElvaRo.RenderingDefinitions.ColorRD origPointColor = pc_material.cwyhm;
+					ElvaRo.RenderingDefinitions.ColorRD origPointColor = pc_material.m_emissiveColor;
 					if (series.IsHighlighted())
 					{
 						if (series.m_mouseHighlight == Highlight.Blink)
@@ -76,11 +76,11 @@ namespace ElvaRo.WinForms.Charting
 						else
 						{
 							series.natjj = false;
-							selectionColor = pc_material.cwyhm;
+							selectionColor = pc_material.m_emissiveColor;
 						}
 						// In the fallback branch selectionColor equals cwyhm, so the colour is
 						// blended with itself.
-						pc_material.cwyhm = pc_material.cwyhm.ivhfx(selectionColor, 50.0);
+						pc_material.m_emissiveColor = pc_material.m_emissiveColor.ivhfx(selectionColor, 50.0);
 						// In shader mode the material reaches the effect through
 						// SetPointLineSeries3DShaderParameters instead.
 						if (!bShaderMode)
@@ -91,14 +91,14 @@ namespace ElvaRo.WinForms.Charting
 						series.natjj = false;
 						// Unhighlighted points get a transparent selection colour, which matches
 						// the zero colour the shader path sends.
-						pc_material.cwyhm = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0);
+						pc_material.m_emissiveColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0);
 						if (!bShaderMode)
 						{
 							// With individual point colours only cwyho is copied; the rest of
 							// natyr's material is used as it is.
 							if (series.m_bIndividualPointColors && series.m_pointsType != PointsType3D.CompactPoints)
 							{
-								m_view3D.natyr.cwyho = pc_material.cwyho;
+								m_view3D.natyr.cwyho = pc_material.m_specularColor;
 								m_rd.SetMaterial(m_view3D.natyr);
 							}
 							else
@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Charting
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 					else
 					{
-						pc_material.cwyhm = origPointColor;
+						pc_material.m_emissiveColor = origPointColor;
 						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
 					}
 
@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Charting
 					bool isSelected = false;
 					selectionColor = series.m_lineStyle.natja;
 					// The cast to object makes this a reference comparison with the selected item.
-					if ((object)series == m_view3D.natom.asmbq || series.IsHighlighted())
+					if ((object)series == m_view3D.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem || series.IsHighlighted())
 					{
 						if (series.m_mouseHighlight == Highlight.Blink)
 						{
@@ -207,11 +207,11 @@ namespace ElvaRo.WinForms.Charting
 
 					var pc_material = new ElvaRo.RenderingEngine.RenderingEngineBase.Material
 					{
-						cwyhk = series.m_material.m_3DMaterial.cwyhk,
+						cwyhk = series.m_material.m_3DMaterial.m_ambientColor,
 						cwyhl = selectionColor,
-						cwyho = series.m_material.m_3DMaterial.cwyho,
-						cwyhm = series.m_material.m_3DMaterial.cwyhm,
-						cwyhn = series.m_material.m_3DMaterial.cwyhn,
+						cwyho = series.m_material.m_3DMaterial.m_specularColor,
+						cwyhm = series.m_material.m_3DMaterial.m_emissiveColor,
+						cwyhn = series.m_material.m_3DMaterial.m_fSpecularPower,
 					};
 
 					bool shading = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						m_rd.CurrentEffectSetValue(gtbbp.ljpln(84148), 16);
 						m_rd.CurrentEffectSetValue(gtbbp.ljpln(84128), 7);
-						m_rd.CurrentEffectSetTexture(gtbbp.ljpln(84114), series.m_pointStyle.m_shape2D.natip);
+						m_rd.CurrentEffectSetTexture(gtbbp.ljpln(84114), series.m_pointStyle.m_shape2D.m_iTextureResourceImage);
 					}
 					else
 					{
@@ -454,9 +454,9 @@ namespace ElvaRo.WinForms.Charting
 
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, item.dpxlo);
 
-				if (item.dpxlq != null)
+				if (item.m_ddDrawData != null)
 				{
-					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 
 					var pmat = series.m_material.natti;
 
@@ -486,22 +486,22 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
 					bool prevFillState = false;
-					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { item.dpxlq }, true);
-					if (item.dpxlq != null)
-						m_rd.DrawWith3DDrawData(item.dpxlq);
+					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { item.m_ddDrawData }, true);
+					if (item.m_ddDrawData != null)
+						m_rd.DrawWith3DDrawData(item.m_ddDrawData);
 					RestoreOITBlending(prevFillState);
 
 					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 				}
 
 				//VALUE LABLES
-				if (item.dpxlm != null)
+				if (item.m_valueAsString != null)
 				{
 					m_view3D.CalcCameraProjectionScaling();
-					var coord3d = m_view3D.Convert3DWorldCoordToScreenCoord(item.dpxlr.Maximum, false);
+					var coord3d = m_view3D.Convert3DWorldCoordToScreenCoord(item.m_boundingBox.Maximum, false);
 					// The shared value-label style takes each bar's text in turn, so afterwards it
 					// holds the last labelled bar's text.
-					series.m_valueLabelStyle.m_strTitleText = item.dpxlm;
+					series.m_valueLabelStyle.m_strTitleText = item.m_valueAsString;
 
 					// Text is drawn with Gouraud shading, and flat shading is put back afterwards.
 					if (m_view3D.m_bUseFlatShading)
@@ -513,20 +513,20 @@ namespace ElvaRo.WinForms.Charting
 
 					m_view3D.CalcCameraProjectionScaling();
 
-					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 					ibiqd(new PointFloat(coord3d.X, coord3d.Y), series.m_valueLabelStyle);
 
 					if (m_view3D.m_bUseFlatShading)
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Flat));
 
 					m_view3D.CalcCameraProjectionScaling();
-					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 				}
 
-				if (item.dpxln != null && item.dpxln.m_bVisible)
+				if (item.m_title != null && item.m_title.m_bVisible)
 				{
 					m_view3D.CalcCameraProjectionScaling();
-					var coord3d = m_view3D.Convert3DWorldCoordToScreenCoord(item.dpxlr.Maximum, false);
+					var coord3d = m_view3D.Convert3DWorldCoordToScreenCoord(item.m_boundingBox.Maximum, false);
 
 					if (m_view3D.m_bUseFlatShading)
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
@@ -534,14 +534,14 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, (float)lmtct, (float)lmtcs));
 
 					m_view3D.CalcCameraProjectionScaling();
-					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
-					ibiqd(new PointFloat(coord3d.X, coord3d.Y), item.dpxln);
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
+					ibiqd(new PointFloat(coord3d.X, coord3d.Y), item.m_title);
 
 					if (m_view3D.m_bUseFlatShading)
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Flat));
 
 					m_view3D.CalcCameraProjectionScaling();
-					m_rd.qodnp(m_view3D.m_camera.matViewProjection);
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 				}
 			}
 
@@ -563,8 +563,8 @@ namespace ElvaRo.WinForms.Charting
 		private int CompareBarDepth(ElvaRo.WinForms.Charting.Views.View3D.BarItemDrawData item1, ElvaRo.WinForms.Charting.Views.View3D.BarItemDrawData item2)
 		{
 			// Sorts descending by dpxlt. Depths 1, 5, 3 draw as 5, 3, 1, which is far to near.
-			if (item1.dpxlt < item2.dpxlt) return 1;
-			else if (item2.dpxlt < item1.dpxlt) return -1;
+			if (item1.m_dDistanceToCamera < item2.m_dDistanceToCamera) return 1;
+			else if (item2.m_dDistanceToCamera < item1.m_dDistanceToCamera) return -1;
 			else return 0;
 		}
 

@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // Only the model currently under the mouse, with highlighting turned on, gets a new
             // material; every other model reuses the one passed in.
-            if (m_view3D.natom.asmbq == model && model.m_mouseHighlight != Highlight.None)
+            if (m_view3D.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == model && model.m_mouseHighlight != Highlight.None)
             {
                 var highlightColor = material.m_emissiveColor;
                 if (model.m_mouseHighlight == Highlight.Blink)
@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Charting
                 highlighted.m_diffuseColor = material.m_diffuseColor;
                 // The blend starts from the new material's own default value for this slot, not
                 // from the source material's; only the other slots are copied from the source.
-                highlighted.m_emissiveColor = highlighted.m_emissiveColor.ivhfx(highlightColor, 50d);
+                highlighted.m_emissiveColor = highlighted.m_emissiveColor.CalculateGradient(highlightColor, 50d);
                 highlighted.m_fSpecularPower = material.m_fSpecularPower;
                 highlighted.m_specularColor = material.m_specularColor;
                 return highlighted;
@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting
                 title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center,
                 title.m_dAngle, ref title.m_rectText, false);
 
-            if (title == lmtbs.natom.asmbq &&
+            if (title == lmtbs.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem &&
                 title.m_mouseHighlight != Highlight.None)
             {
                 text.m_color = ibivs(title);

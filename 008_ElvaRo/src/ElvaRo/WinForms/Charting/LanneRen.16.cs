@@ -475,7 +475,7 @@ namespace ElvaRo.WinForms.Charting {
 			m_rd.SetClipRect(rdlegend);
 			this.m_viewPie3D.CalcCameraProjectionScaling();
 			m_rd.PrepareFor3D(false);
-			m_rd.qodnp(m_viewPie3D.m_camera.matViewProjection);
+			m_rd.SetViewAndProjectionMatrix(m_viewPie3D.m_camera.matViewProjection);
 			m_rd.EnableAntiAlias(true);
 			// Slices are drawn before the legend, so the legend ends up on top.
 			this.DrawPieSlices();
@@ -634,7 +634,7 @@ namespace ElvaRo.WinForms.Charting {
 					}
 					// A highlighted slice is blended 50 percent toward the highlight colour, or
 					// toward the blink colour when blinking is on.
-					shape.m_emissiveColor = shape.m_emissiveColor.ivhfx(dunce, 50);
+					shape.m_emissiveColor = shape.m_emissiveColor.CalculateGradient(dunce, 50);
 				}
 				else
 				{
@@ -663,7 +663,7 @@ namespace ElvaRo.WinForms.Charting {
 
 			this.m_viewPie3D.CalcCameraProjectionScaling();
 			//Reset world matrix
-			m_rd.qodnp(m_viewPie3D.m_camera.matViewProjection);
+			m_rd.SetViewAndProjectionMatrix(m_viewPie3D.m_camera.matViewProjection);
 
 			// Percentages & titles of each sector.
 			for(int i = 0; i < aLength; i++)
@@ -732,7 +732,7 @@ namespace ElvaRo.WinForms.Charting {
 			} // for(int i = 0; i < aLength; i++ )
 
 			this.m_viewPie3D.CalcCameraProjectionScaling();
-			m_rd.qodnp(m_viewPie3D.m_camera.matViewProjection);
+			m_rd.SetViewAndProjectionMatrix(m_viewPie3D.m_camera.matViewProjection);
 		}
 
 		/// <summary>

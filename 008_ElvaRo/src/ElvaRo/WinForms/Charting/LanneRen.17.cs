@@ -122,23 +122,23 @@ namespace ElvaRo.WinForms.Charting
 						// over it in the uqdye state with scrolling allowed.
 						if (axPolar.m_bUserInteraction && axPolar.m_mouseHighlight != Highlight.None &&
 							(
-							axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvu ||
-							(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.Axis && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye && axPolar.m_bAllowMouseScrolling)
+							axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvu ||
+							(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.Axis && axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye && axPolar.m_bAllowMouseScrolling)
 							))
 						{
 							if (axPolar.m_mouseHighlight == Highlight.Simple)
 							{
-								color = axPolar.m_axisColor.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
+								color = axPolar.m_axisColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 							}
 							else
 							{
 								this.lmtcq++;
-								color = axPolar.m_axisColor.ivhfx(this.lmtby, 50);
+								color = axPolar.m_axisColor.CalculateGradient(this.lmtby, 50);
 							}
 						}
 						else
 						{
-							color = axPolar.m_axisColor.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
+							color = axPolar.m_axisColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 						}
 						this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.AmplitudeAxisRenderedAngle, ElvaRo.RenderingDefinitions.WindowRD2.None, 0, axPolar.m_axisColor, axPolar.m_axisColor);
 						if (axPolar.m_bAllowMouseScaling)
@@ -152,14 +152,14 @@ namespace ElvaRo.WinForms.Charting
 							// the mouse in the uqdye state.
 							if (axPolar.m_bUserInteraction &&
 								(
-								axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvw ||
-								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNib && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
+								axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvw ||
+								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNib && axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
 							{
-								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
+								color = axPolar.m_scaleNib.natja.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 							}
 							else
 							{
-								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
+								color = axPolar.m_scaleNib.natja.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 							}
 
 							this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.WindowRD2.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
@@ -168,14 +168,14 @@ namespace ElvaRo.WinForms.Charting
 							location = new PointFloat(axPolar.navaj.Left, axPolar.navaj.Top);
 							if (axPolar.m_bUserInteraction &&
 								(
-								axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvx ||
-								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNibMax && axPolar.nauzv == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
+								axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.ksrvx ||
+								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNibMax && axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.ldoah.uqdye)))
 							{
-								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
+								color = axPolar.m_scaleNib.natja.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 							}
 							else
 							{
-								color = axPolar.m_scaleNib.natja.ivhfx(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
+								color = axPolar.m_scaleNib.natja.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 							}
 
 							size = new SizeFloat(axPolar.navaj.Size.Width, axPolar.navaj.Size.Height);
@@ -211,9 +211,9 @@ namespace ElvaRo.WinForms.Charting
 
 			ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase roundItemActive = null;
 			// An active round item forces the animation update for every item below.
-			if (this.m_viewPolar.natom.asmbq is ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase)
+			if (this.m_viewPolar.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase)
 			{
-				roundItemActive = (ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase)this.m_viewPolar.natom.asmbq;
+				roundItemActive = (ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase)this.m_viewPolar.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem;
 			}
 
 			for (int axisIndex = 0; axisIndex < this.m_viewPolar.m_listAxesPolar.Count; axisIndex++)
@@ -523,11 +523,11 @@ namespace ElvaRo.WinForms.Charting
 					}
 					// A sector without an axis gets one from its index; an index out of range
 					// leaves it null and the sector is skipped.
-					if (sector.natkr == null && sector.m_iAssignPolarAxisIndex >= 0 && sector.m_iAssignPolarAxisIndex < this.m_viewPolar.m_listAxesPolar.Count)
+					if (sector.m_axisPolar == null && sector.m_iAssignPolarAxisIndex >= 0 && sector.m_iAssignPolarAxisIndex < this.m_viewPolar.m_listAxesPolar.Count)
 					{
-						sector.natkr = this.m_viewPolar.m_listAxesPolar[sector.m_iAssignPolarAxisIndex];
+						sector.m_axisPolar = this.m_viewPolar.m_listAxesPolar[sector.m_iAssignPolarAxisIndex];
 					}
-					if (sector.natkr == null || sector.natkr != axPolar || !sector.m_bVisible || sector.m_bIsBehind != bBehind)
+					if (sector.m_axisPolar == null || sector.m_axisPolar != axPolar || !sector.m_bVisible || sector.m_bIsBehind != bBehind)
 					{
 						continue;
 					}
@@ -538,9 +538,9 @@ namespace ElvaRo.WinForms.Charting
 					// item has that role yet.
 					if (sector.m_eInteraction != 0)
 					{
-						if (this.m_viewPolar.natom.asmbq == null)
+						if (this.m_viewPolar.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
 						{
-							this.m_viewPolar.natom.asmbq = sector;
+							this.m_viewPolar.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = sector;
 						}
 					}
 					// Item highlight extra fill color
@@ -672,7 +672,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						ElvaRo.RenderingEngine.ICoreText textHandle1 = new ElvaRo.WinForms.Charting.Titles.CoreText(sector, title, title.m_strTitleText, sector.naumr, titleFont, title.m_color, ElvaRo.RenderingDefinitions.PointFloat.Empty, ElvaRo.RenderingDefinitions.PointFloat.Empty, title.m_dAngle, ref title.m_rectText, false);
 
-						if (this.m_viewPolar.natom.asmbq == title && title.m_mouseHighlight != Highlight.None)
+						if (this.m_viewPolar.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == title && title.m_mouseHighlight != Highlight.None)
 						{
 							textHandle1.m_color = this.ibivs(title);
 						}
@@ -773,7 +773,7 @@ namespace ElvaRo.WinForms.Charting
 					annotation.ChangeParentChartNode(this.m_viewPolar);
 				}
 				// Annotations with no axis are skipped.
-				if (!annotation.m_bVisible || annotation.natkr == null)
+				if (!annotation.m_bVisible || annotation.m_axisPolar == null)
 				{
 					continue;
 				}

@@ -40,13 +40,13 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.SetClipRect(RectangleRD.Empty);
                 m_title.m_rectDraw = RectangleRD.Empty;
                 // The view's natom must exist before natom.asmbq is read below.
-                if (view.natom == null)
+                if (view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph == null)
                 {
                     view.nihsk();
                 }
                 // The cached layout in lmtdw is only rebuilt when there is none yet or when the
                 // title is the view's asmbq object. Otherwise the earlier layout is reused.
-                if (this.m_titlePosition == null || (view != null && ((object)m_title == view.natom.asmbq)))
+                if (this.m_titlePosition == null || (view != null && ((object)m_title == view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)))
                 {
                     this.m_titlePosition = this.ibivx(view, this.lmtgt, false);
                 }
@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_title.m_rectText = this.lmtgt.Invoke(this.m_title.m_strTitleText, font);
                 }
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, m_titlePosition.xqvox, font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.xqvow, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.xqvov, m_title.m_dAngle, ref m_title.m_rectText, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, m_titlePosition.Location, font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.TextHorizAlign, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.xqvov, m_title.m_dAngle, ref m_title.m_rectText, false);
                 PointFloat pointFloat = ibimb( titleText, lmtgt );
                 // Centres the title box on the placed point. For example, a point of (200, 30) and
                 // a size of 80 x 20 give the box (160, 20, 80, 20).
@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting
                 list.AddRange( m_title.m_shadow.pchmz( titleText ) );
                 // The highlight colour is only applied while the title is the view's asmbq object
                 // and highlighting is not None.
-                if (view != null && ((object) this.m_title == view.natom.asmbq) && this.m_title.m_mouseHighlight != Highlight.None)
+                if (view != null && ((object) this.m_title == view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem) && this.m_title.m_mouseHighlight != Highlight.None)
                 {
                     titleText.m_color = this.ibivs( m_title );
                 }
@@ -95,8 +95,8 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Converts the title position plus half the rounded box size into axis
                         // values and stores them in natkn.
-                        axisX.xqrnh((int)(this.m_titlePosition.xqvox.X + this.m_title.m_rectDraw.Width / 2f), out double xValue, false);
-                        axisY.faoyy(this.m_titlePosition.xqvox.Y + this.m_title.m_rectDraw.Height / 2f, out double yValue);
+                        axisX.xqrnh((int)(this.m_titlePosition.Location.X + this.m_title.m_rectDraw.Width / 2f), out double xValue, false);
+                        axisY.faoyy(this.m_titlePosition.Location.Y + this.m_title.m_rectDraw.Height / 2f, out double yValue);
                         m_title.m_pointMouseMoveValuePosition = new PointDouble2D(xValue, yValue);
                     }
                 }
@@ -127,7 +127,7 @@ namespace ElvaRo.WinForms.Charting
             if (title.m_mouseHighlight == Highlight.Blink)
             {
                 this.lmtcq++;
-                return title.m_color.ivhfx( lmtby, 50.0 );
+                return title.m_color.CalculateGradient( lmtby, 50.0 );
             }
             // Near-grey means each pair of channels differs by less than 5.
             if (Math.Abs(num - num2) < 5 && Math.Abs(num - num3) < 5 && Math.Abs(num - LightningChart.SWP_HIDEWINDOW) < LightningChart.WM_ENABLE)
@@ -334,11 +334,11 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (useAlternate)
                 {
-                    layout.xqvox = this.ibjbl(this.m_title, ref layout.xqvov, ref layout.xqvow);
+                    layout.Location = this.ibjbl(this.m_title, ref layout.xqvov, ref layout.TextHorizAlign);
                 }
                 else
                 {
-                    layout.xqvox = this.ibiwr(this.m_title, ref layout.xqvov, ref layout.xqvow);
+                    layout.Location = this.ibiwr(this.m_title, ref layout.xqvov, ref layout.TextHorizAlign);
                 }
                 return layout;
             }
@@ -417,69 +417,69 @@ namespace ElvaRo.WinForms.Charting
                     y += g + (float)m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
                     // The text alignment is the mirror of the title position: left positions use
                     // Far, right positions use Near, and centre positions use Center.
-                    layout.xqvow = Alignment.Far;
+                    layout.TextHorizAlign = Alignment.Far;
                     break;
                 case ChartTitleAlignment.BottomLeft:
                     num9 = (float) m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num6;
                     y += (float) m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
-                    layout.xqvow = Alignment.Far;
+                    layout.TextHorizAlign = Alignment.Far;
                     break;
                 case ChartTitleAlignment.TopLeftMargin:
                     num9 = (float) num2 + (float) m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f);
                     y += g + (float)m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
-                    layout.xqvow = Alignment.Far;
+                    layout.TextHorizAlign = Alignment.Far;
                     break;
                 case ChartTitleAlignment.BottomLeftMargin:
                     num9 = (float) num2 + (float) m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f);
                     y += (float) m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
-                    layout.xqvow = Alignment.Far;
+                    layout.TextHorizAlign = Alignment.Far;
                     break;
                 case ChartTitleAlignment.TopCenter:
                     // Centred titles move by half the difference between left and right padding.
                     // Padding values of 40 and 10 shift the title 15 to the right.
                     num9 = (float) this.lmtct / 2f + (float) m_title.m_offset.m_iX + num6 / 2f - num7 / 2f;
                     y += g + (float)m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
-                    layout.xqvow = Alignment.Center;
+                    layout.TextHorizAlign = Alignment.Center;
                     break;
                 case ChartTitleAlignment.BottomCenter:
                     num9 = (float) this.lmtct / 2f + (float) m_title.m_offset.m_iX + num6 / 2f - num7 / 2f;
                     y += (float) m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
-                    layout.xqvow = Alignment.Center;
+                    layout.TextHorizAlign = Alignment.Center;
                     break;
                 case ChartTitleAlignment.TopRightMargin:
                     num9 = (float) this.lmtct - (float) num3 + (float) m_title.m_offset.m_iX - (float)((enumLineStyle == BorderType.Outer) ? g : 0f);
                     y += g + (float)m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
-                    layout.xqvow = Alignment.Near;
+                    layout.TextHorizAlign = Alignment.Near;
                     break;
                 case ChartTitleAlignment.BottomRightMargin:
                     num9 = (float) this.lmtct - (float) num3 + (float) m_title.m_offset.m_iX - (float)((enumLineStyle == BorderType.Outer) ? g : 0f);
                     y += (float) m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
-                    layout.xqvow = Alignment.Near;
+                    layout.TextHorizAlign = Alignment.Near;
                     break;
                 case ChartTitleAlignment.TopRight:
                     num9 = (float) this.lmtct + (float) m_title.m_offset.m_iX - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num7;
                     y += g + (float)m_title.m_offset.m_iY + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num4;
-                    layout.xqvow = Alignment.Near;
+                    layout.TextHorizAlign = Alignment.Near;
                     break;
                 case ChartTitleAlignment.BottomRight:
                     num9 = (float) this.lmtct + (float) m_title.m_offset.m_iX - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num7;
                     y += (float) m_title.m_offset.m_iY - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num5;
-                    layout.xqvow = Alignment.Near;
+                    layout.TextHorizAlign = Alignment.Near;
                     break;
                 case ChartTitleAlignment.LeftCenter:
                     num9 = (float) m_title.m_offset.m_iX + (float)((enumLineStyle == BorderType.Outer) ? g : 0f) + num6;
                     y += (float) m_title.m_offset.m_iY - num5 / 2f + num4 / 2f;
-                    layout.xqvow = Alignment.Far;
+                    layout.TextHorizAlign = Alignment.Far;
                     break;
                 case ChartTitleAlignment.RightCenter:
                     num9 = (float) this.lmtct + (float) m_title.m_offset.m_iX - (float)((enumLineStyle == BorderType.Outer) ? g : 0f) - num7;
                     y += (float) m_title.m_offset.m_iY - num5 / 2f + num4 / 2f;
-                    layout.xqvow = Alignment.Near;
+                    layout.TextHorizAlign = Alignment.Near;
                     break;
             }
             // The final anchor is truncated to whole pixels.
-            layout.xqvox.X = (float)((int)num9);
-            layout.xqvox.Y = (float)((int)y);
+            layout.Location.X = (float)((int)num9);
+            layout.Location.Y = (float)((int)y);
             return layout;
         }
         /// <summary>

@@ -183,14 +183,14 @@ namespace ElvaRo.WinForms.Charting
 			if (!string.IsNullOrEmpty(label))
 			{
 				maxLabelLength = label.Length;
-				maxLabelWidth = (int)Math.Ceiling(gtazi.bukpc(measureText(label, font), axis.m_dLabelsAngle, axisAngle));
+				maxLabelWidth = (int)Math.Ceiling(Tools3D.MaxProjectedExtent(measureText(label, font), axis.m_dLabelsAngle, axisAngle));
 				hasLabels = true;
 			}
 			label = (axis.m_bEndPointLabelsVisible ? axis.FormatAxisValue(rangeStart, formatString, valueFormat, true) : string.Empty);
 			if (!string.IsNullOrEmpty(label))
 			{
 				maxLabelLength = Math.Max(maxLabelLength, label.Length);
-				maxLabelWidth = Math.Max(maxLabelWidth, (int)Math.Ceiling(gtazi.bukpc(measureText(label, font), axis.m_dLabelsAngle, axisAngle)));
+				maxLabelWidth = Math.Max(maxLabelWidth, (int)Math.Ceiling(Tools3D.MaxProjectedExtent(measureText(label, font), axis.m_dLabelsAngle, axisAngle)));
 				hasLabels = true;
 			}
 			for (int i = 0; i < valueCount; i++)
@@ -203,7 +203,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						maxLabelLength = label.Length;
 					}
-					int width = (int)Math.Ceiling(gtazi.bukpc(measureText(label, font), axis.m_dLabelsAngle, axisAngle));
+					int width = (int)Math.Ceiling(Tools3D.MaxProjectedExtent(measureText(label, font), axis.m_dLabelsAngle, axisAngle));
 					if (maxLabelWidth < width)
 					{
 						maxLabelWidth = width;
@@ -321,7 +321,7 @@ namespace ElvaRo.WinForms.Charting
 				title.m_pointMouseMoveValuePosition = new PointDouble2D(dValue, dValue2);
 			}
 			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.m_rectText, false);
-			if ((object)title == this.m_viewXY.natom.asmbq && title.m_mouseHighlight != TitleMouseHighlightMode.None)
+			if ((object)title == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && title.m_mouseHighlight != TitleMouseHighlightMode.None)
 			{
 				textItem.m_color = this.ibivs(title);
 			}

@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
             }
-            m_rd.EnableAntiAlias(!m_rd.qodet());
+            m_rd.EnableAntiAlias(!m_rd.AntiAliasActive());
             foreach (PointLineSeriesBase series in seriesList)
             {
                 // Hidden series are still drawn when rendering a legend item. A negative axis

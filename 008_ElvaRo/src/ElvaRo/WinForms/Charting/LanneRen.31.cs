@@ -540,7 +540,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// The anti-aliasing state is turned off for drawing the error bars and turned back on
 			// at the end only if qodet reported it on.
-			bool useAntiAliasing = this.m_rd.qodet();
+			bool useAntiAliasing = this.m_rd.AntiAliasActive();
 			this.m_rd.EnableAntiAlias(false);
 			DrawData geometry = null;
 			List<DrawData> xErrorGeometries = null;

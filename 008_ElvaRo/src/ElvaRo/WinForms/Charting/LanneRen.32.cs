@@ -342,9 +342,9 @@ namespace ElvaRo.WinForms.Charting
 
 						// A bitmap handle is made when none exists yet (negative) or when xwzfe
 						// reports on the current one.
-						if ((serie.m_fill.m_enumStyle == RectFillStyle.Bitmap || serie.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && null != serie.m_fill.m_bitmapFill.m_image && (0 > serie.m_fill.m_bitmapFill.natip || m_rd.IsTextureDisposed(serie.m_fill.m_bitmapFill.natip)))
+						if ((serie.m_fill.m_enumStyle == RectFillStyle.Bitmap || serie.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && null != serie.m_fill.m_bitmapFill.m_image && (0 > serie.m_fill.m_bitmapFill.m_iImageSurfaceIx || m_rd.IsTextureDisposed(serie.m_fill.m_bitmapFill.m_iImageSurfaceIx)))
 						{
-							serie.m_fill.m_bitmapFill.natip = m_rd.CreateTexture(serie.m_fill.m_bitmapFill.natiq, serie.m_fill.m_bitmapFill.m_iImageAlpha);
+							serie.m_fill.m_bitmapFill.m_iImageSurfaceIx = m_rd.CreateTexture(serie.m_fill.m_bitmapFill.m_IImageFileRef, serie.m_fill.m_bitmapFill.m_iImageAlpha);
 						}
 
 
@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Charting
 								lmtcq++;
 								for (int highlighted_fills_iter = 0; highlighted_fills_iter < BarGraphicsCount; ++highlighted_fills_iter)
 								{
-									serie.nauan.fbhiz[highlighted_fills_iter].natja = OriginalColor1.CalculateGradient(lmtby, 50);
+									serie.nauan.fbhiz[highlighted_fills_iter].m_color = OriginalColor1.CalculateGradient(lmtby, 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].natjg = OriginalColor2.CalculateGradient(lmtby, 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].m_bitmapFill.natil = OriginalBitmapColor.CalculateGradient(lmtby, 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].m_enumGradientFillType = OriginalDirectionType;
@@ -408,7 +408,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								for (int highlighted_fills_iter = 0; highlighted_fills_iter < BarGraphicsCount; ++highlighted_fills_iter)
 								{
-									serie.nauan.fbhiz[highlighted_fills_iter].natja = OriginalColor1.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
+									serie.nauan.fbhiz[highlighted_fills_iter].m_color = OriginalColor1.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].natjg = OriginalColor2.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].m_bitmapFill.natil = OriginalBitmapColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
 									serie.nauan.fbhiz[highlighted_fills_iter].m_enumGradientFillType = OriginalDirectionType;
@@ -507,7 +507,7 @@ namespace ElvaRo.WinForms.Charting
 							serie.m_fill.m_colorGradient = OriginalColor2;
 							for (int bar_iter = 0; bar_iter < BarGraphicsCount; ++bar_iter)
 							{
-								serie.nauan.fbhiz[bar_iter].natja = OriginalColor1;
+								serie.nauan.fbhiz[bar_iter].m_color = OriginalColor1;
 								serie.nauan.fbhiz[bar_iter].natjg = OriginalColor2;
 								serie.nauan.fbhiz[bar_iter].m_bitmapFill.natil = OriginalBitmapColor;
 							}

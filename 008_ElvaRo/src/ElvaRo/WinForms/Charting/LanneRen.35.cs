@@ -8,6 +8,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting
 {

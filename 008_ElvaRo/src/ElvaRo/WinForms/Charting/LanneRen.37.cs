@@ -657,7 +657,7 @@ namespace ElvaRo.WinForms.Charting
 				if (symbol.m_enumShape == ElvaRo.WinForms.Charting.Shape.Bitmap && symbol.m_bitmapImage != null)
 				{
 					var bitmapFill = new BitmapFill((IChartNode)null);
-					bitmapFill.natiq = symbol.m_bitmapImage;
+					bitmapFill.m_IImageFileRef = symbol.m_bitmapImage;
 					bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
 					bitmapFill.m_imageTintColor = RenderingDefinitions.ColorRD.White;
 					// The bitmap is stretched to the symbol size around its centre, and the

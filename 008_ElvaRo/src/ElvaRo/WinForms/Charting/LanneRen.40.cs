@@ -272,7 +272,7 @@ namespace ElvaRo.WinForms.Charting
                                 lmtcq++;
                                 for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                 {
-                                    series.nauan.fbhiz[fillIndex].natja = color1.CalculateGradient(lmtby, 50.0);
+                                    series.nauan.fbhiz[fillIndex].m_color = color1.CalculateGradient(lmtby, 50.0);
                                     series.nauan.fbhiz[fillIndex].natjg = color2.CalculateGradient(lmtby, 50.0);
                                     series.nauan.fbhiz[fillIndex].m_bitmapFill.natil = backColor.CalculateGradient(lmtby, 50.0);
                                     series.nauan.fbhiz[fillIndex].m_enumGradientFillType = gradientFillType;
@@ -282,7 +282,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                 {
-                                    series.nauan.fbhiz[fillIndex].natja = color1.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series.nauan.fbhiz[fillIndex].m_color = color1.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     series.nauan.fbhiz[fillIndex].natjg = color2.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     series.nauan.fbhiz[fillIndex].m_bitmapFill.natil = backColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     series.nauan.fbhiz[fillIndex].m_enumGradientFillType = gradientFillType;
@@ -327,7 +327,7 @@ namespace ElvaRo.WinForms.Charting
                             series.m_fill.m_colorGradient = color2;
                             for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                             {
-                                series.nauan.fbhiz[fillIndex].natja = color1;
+                                series.nauan.fbhiz[fillIndex].m_color = color1;
                                 series.nauan.fbhiz[fillIndex].natjg = color2;
                                 series.nauan.fbhiz[fillIndex].m_bitmapFill.natil = backColor;
                             }

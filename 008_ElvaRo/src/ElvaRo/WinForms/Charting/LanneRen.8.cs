@@ -19,61 +19,61 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal void ibima(View3D view, Color ambientColor, Color diffuseColor, Color emissiveColor, Color specularColor, float specularPower, Color gridColorA, Color gridColorB)
         {
-            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_ambientColorUI, ambientColor, ref view.m_wallBack.m_material.m_3DMaterial.cwyhk);
-            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallBack.m_material.m_3DMaterial.cwyhl);
-            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallBack.m_material.m_3DMaterial.cwyhm);
-            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_specularColorUI, specularColor, ref view.m_wallBack.m_material.m_3DMaterial.cwyho);
+            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_ambientColorUI, ambientColor, ref view.m_wallBack.m_material.m_3DMaterial.m_ambientColor);
+            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallBack.m_material.m_3DMaterial.m_diffuseColor);
+            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallBack.m_material.m_3DMaterial.m_emissiveColor);
+            ChartTools.AssignColorUI(ref view.m_wallBack.m_material.m_specularColorUI, specularColor, ref view.m_wallBack.m_material.m_3DMaterial.m_specularColor);
             // Specular power goes into both fields in one chained assignment, matching the colour
             // pairs.
-            view.m_wallBack.m_material.m_dSpecularPowerUI = view.m_wallBack.m_material.m_3DMaterial.cwyhn = specularPower;
+            view.m_wallBack.m_material.m_dSpecularPowerUI = view.m_wallBack.m_material.m_3DMaterial.m_fSpecularPower = specularPower;
 
             // Back and front take gridColorA as Dim2 and gridColorB as Dim1.
             ChartTools.AssignColorUI(ref view.m_wallBack.m_colorWallGridDim2UI, gridColorA, ref view.m_wallBack.natzi);
             ChartTools.AssignColorUI(ref view.m_wallBack.m_colorWallGridDim1UI, gridColorB, ref view.m_wallBack.natzh);
 
-            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_ambientColorUI, ambientColor, ref view.m_wallFront.m_material.m_3DMaterial.cwyhk);
-            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallFront.m_material.m_3DMaterial.cwyhl);
-            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallFront.m_material.m_3DMaterial.cwyhm);
-            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_specularColorUI, specularColor, ref view.m_wallFront.m_material.m_3DMaterial.cwyho);
-            view.m_wallFront.m_material.m_dSpecularPowerUI = view.m_wallFront.m_material.m_3DMaterial.cwyhn = specularPower;
+            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_ambientColorUI, ambientColor, ref view.m_wallFront.m_material.m_3DMaterial.m_ambientColor);
+            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallFront.m_material.m_3DMaterial.m_diffuseColor);
+            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallFront.m_material.m_3DMaterial.m_emissiveColor);
+            ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_specularColorUI, specularColor, ref view.m_wallFront.m_material.m_3DMaterial.m_specularColor);
+            view.m_wallFront.m_material.m_dSpecularPowerUI = view.m_wallFront.m_material.m_3DMaterial.m_fSpecularPower = specularPower;
 
             ChartTools.AssignColorUI(ref view.m_wallFront.m_colorWallGridDim2UI, gridColorA, ref view.m_wallFront.natzi);
             ChartTools.AssignColorUI(ref view.m_wallFront.m_colorWallGridDim1UI, gridColorB, ref view.m_wallFront.natzh);
 
-            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_ambientColorUI, ambientColor, ref view.m_wallLeft.m_material.m_3DMaterial.cwyhk);
-            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallLeft.m_material.m_3DMaterial.cwyhl);
-            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallLeft.m_material.m_3DMaterial.cwyhm);
-            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_specularColorUI, specularColor, ref view.m_wallLeft.m_material.m_3DMaterial.cwyho);
-            view.m_wallLeft.m_material.m_dSpecularPowerUI = view.m_wallLeft.m_material.m_3DMaterial.cwyhn = specularPower;
+            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_ambientColorUI, ambientColor, ref view.m_wallLeft.m_material.m_3DMaterial.m_ambientColor);
+            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallLeft.m_material.m_3DMaterial.m_diffuseColor);
+            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallLeft.m_material.m_3DMaterial.m_emissiveColor);
+            ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_specularColorUI, specularColor, ref view.m_wallLeft.m_material.m_3DMaterial.m_specularColor);
+            view.m_wallLeft.m_material.m_dSpecularPowerUI = view.m_wallLeft.m_material.m_3DMaterial.m_fSpecularPower = specularPower;
 
             // Left, right, top and bottom take the grid colours the other way round from back and
             // front.
             ChartTools.AssignColorUI(ref view.m_wallLeft.m_colorWallGridDim2UI, gridColorB, ref view.m_wallLeft.natzi);
             ChartTools.AssignColorUI(ref view.m_wallLeft.m_colorWallGridDim1UI, gridColorA, ref view.m_wallLeft.natzh);
 
-            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_ambientColorUI, ambientColor, ref view.m_wallRight.m_material.m_3DMaterial.cwyhk);
-            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallRight.m_material.m_3DMaterial.cwyhl);
-            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallRight.m_material.m_3DMaterial.cwyhm);
-            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_specularColorUI, specularColor, ref view.m_wallRight.m_material.m_3DMaterial.cwyho);
-            view.m_wallRight.m_material.m_dSpecularPowerUI = view.m_wallRight.m_material.m_3DMaterial.cwyhn = specularPower;
+            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_ambientColorUI, ambientColor, ref view.m_wallRight.m_material.m_3DMaterial.m_ambientColor);
+            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallRight.m_material.m_3DMaterial.m_diffuseColor);
+            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallRight.m_material.m_3DMaterial.m_emissiveColor);
+            ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_specularColorUI, specularColor, ref view.m_wallRight.m_material.m_3DMaterial.m_specularColor);
+            view.m_wallRight.m_material.m_dSpecularPowerUI = view.m_wallRight.m_material.m_3DMaterial.m_fSpecularPower = specularPower;
 
             ChartTools.AssignColorUI(ref view.m_wallRight.m_colorWallGridDim2UI, gridColorB, ref view.m_wallRight.natzi);
             ChartTools.AssignColorUI(ref view.m_wallRight.m_colorWallGridDim1UI, gridColorA, ref view.m_wallRight.natzh);
 
-            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_ambientColorUI, ambientColor, ref view.m_wallTop.m_material.m_3DMaterial.cwyhk);
-            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallTop.m_material.m_3DMaterial.cwyhl);
-            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallTop.m_material.m_3DMaterial.cwyhm);
-            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_specularColorUI, specularColor, ref view.m_wallTop.m_material.m_3DMaterial.cwyho);
-            view.m_wallTop.m_material.m_dSpecularPowerUI = view.m_wallTop.m_material.m_3DMaterial.cwyhn = specularPower;
+            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_ambientColorUI, ambientColor, ref view.m_wallTop.m_material.m_3DMaterial.m_ambientColor);
+            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallTop.m_material.m_3DMaterial.m_diffuseColor);
+            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallTop.m_material.m_3DMaterial.m_emissiveColor);
+            ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_specularColorUI, specularColor, ref view.m_wallTop.m_material.m_3DMaterial.m_specularColor);
+            view.m_wallTop.m_material.m_dSpecularPowerUI = view.m_wallTop.m_material.m_3DMaterial.m_fSpecularPower = specularPower;
 
             ChartTools.AssignColorUI(ref view.m_wallTop.m_colorWallGridDim2UI, gridColorB, ref view.m_wallTop.natzi);
             ChartTools.AssignColorUI(ref view.m_wallTop.m_colorWallGridDim1UI, gridColorA, ref view.m_wallTop.natzh);
 
-            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_ambientColorUI, ambientColor, ref view.m_wallBottom.m_material.m_3DMaterial.cwyhk);
-            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallBottom.m_material.m_3DMaterial.cwyhl);
-            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallBottom.m_material.m_3DMaterial.cwyhm);
-            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_specularColorUI, specularColor, ref view.m_wallBottom.m_material.m_3DMaterial.cwyho);
-            view.m_wallBottom.m_material.m_dSpecularPowerUI = view.m_wallBottom.m_material.m_3DMaterial.cwyhn = specularPower;
+            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_ambientColorUI, ambientColor, ref view.m_wallBottom.m_material.m_3DMaterial.m_ambientColor);
+            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallBottom.m_material.m_3DMaterial.m_diffuseColor);
+            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_emissiveColorUI, emissiveColor, ref view.m_wallBottom.m_material.m_3DMaterial.m_emissiveColor);
+            ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_specularColorUI, specularColor, ref view.m_wallBottom.m_material.m_3DMaterial.m_specularColor);
+            view.m_wallBottom.m_material.m_dSpecularPowerUI = view.m_wallBottom.m_material.m_3DMaterial.m_fSpecularPower = specularPower;
 
             ChartTools.AssignColorUI(ref view.m_wallBottom.m_colorWallGridDim2UI, gridColorB, ref view.m_wallBottom.natzi);
             ChartTools.AssignColorUI(ref view.m_wallBottom.m_colorWallGridDim1UI, gridColorA, ref view.m_wallBottom.natzh);

@@ -1,7 +1,7 @@
 // Written from its callers (LayerImageData.cs, LegendBoxObject.cs): declared nowhere in any part; only what they use.
 namespace ElvaRo.WinForms.Charting
 {
-    internal enum LegendBoxInteractionItem
+    public enum LegendBoxInteractionItem
     {
         None,
         Title,

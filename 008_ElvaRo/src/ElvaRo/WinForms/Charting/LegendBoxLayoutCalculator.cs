@@ -8,6 +8,7 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewRound;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             // The anti-alias state is saved here and restored at the end, because
                             // both the layer style and each individual line style change it.
-                            bool bAntiAlansEnabledSave = m_rd.qodet();
+                            bool bAntiAlansEnabledSave = m_rd.AntiAliasActive();
                             //if club style line drawing is used (LyrLineStyle = null), anti-alias will be parameterized per style
                             if (lyrLineStyle != null)
                             {
@@ -202,13 +202,13 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // This runs only while lmtjv is set. The handle is passed by reference so it
                     // can be replaced.
-                    ChartExtensions.ReleaseRendererObject(this, ref mapBackground.natip);
+                    ChartExtensions.ReleaseRendererObject(this, ref mapBackground.m_resourceHandleMask);
                 }
 
                 //Check if graphics engine has image. If not: try to upload
-                if ((mapBackground.natip < 0) || (m_rd.IsTextureDisposed(mapBackground.natip)))
+                if ((mapBackground.m_resourceHandleMask < 0) || (m_rd.IsTextureDisposed(mapBackground.m_resourceHandleMask)))
                 {
-                    mapBackground.natip = m_rd.CreateTexture(mapBackground.nauqz, mapBackground.m_iImageAlpha);
+                    mapBackground.m_resourceHandleMask = m_rd.CreateTexture(mapBackground.nauqz, mapBackground.m_iImageAlpha);
                 }
 
                 //Actually drawing the background
@@ -253,10 +253,10 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 // Records whether the engine holds the image after the upload attempt.
-                lmtfh = !m_rd.IsTextureDisposed(mapBackground.natip);
+                lmtfh = !m_rd.IsTextureDisposed(mapBackground.m_resourceHandleMask);
 
                 m_rd.DrawTexture(
-                    mapBackground.natip,
+                    mapBackground.m_resourceHandleMask,
                     (int)rect2.Left,
                     (int)rect2.Top,
                     (int)rect2.Width,
@@ -493,7 +493,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // Emphasised regions are drawn without anti-aliasing. It is turned back on only if it
             // was on before.
-            bool bAntiAliasSName = m_rd.qodet();//enable DX antialiasing
+            bool bAntiAliasSName = m_rd.AntiAliasActive();//enable DX antialiasing
             m_rd.EnableAntiAlias(false);
 
             //draw emphasised regions here
@@ -692,9 +692,9 @@ namespace ElvaRo.WinForms.Charting
                         m_rd.SetClipRect(clipRect);
                     }
                     // check engine image existence update if engine is dx
-                    if ((fill.m_bitmapFill.natip < 0) || (m_rd.IsTextureDisposed(fill.m_bitmapFill.natip)))
+                    if ((fill.m_bitmapFill.m_iImageSurfaceIx < 0) || (m_rd.IsTextureDisposed(fill.m_bitmapFill.m_iImageSurfaceIx)))
                     {
-                        fill.m_bitmapFill.natip = m_rd.CreateTexture(fill.m_bitmapFill.natiq, fill.m_bitmapFill.m_iImageAlpha);
+                        fill.m_bitmapFill.m_iImageSurfaceIx = m_rd.CreateTexture(fill.m_bitmapFill.m_IImageFileRef, fill.m_bitmapFill.m_iImageAlpha);
                     }
                     //draw
 
@@ -708,7 +708,7 @@ namespace ElvaRo.WinForms.Charting
                     }
 
                     // lmtfh keeps the result of the bitmap draw.
-                    lmtfh = m_rd.DrawRotatedTexturedRect(pixelRect, rect, fill.m_bitmapFill.natip, (global::gtasc)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, 0d, 0f);
+                    lmtfh = m_rd.DrawRotatedTexturedRect(pixelRect, rect, fill.m_bitmapFill.m_iImageSurfaceIx, (global::gtasc)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, 0d, 0f);
 
                     if (m_renderOptions.m_uiAntiAliasLevel != 0)
                     {

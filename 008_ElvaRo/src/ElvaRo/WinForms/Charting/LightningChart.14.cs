@@ -893,7 +893,7 @@ namespace ElvaRo.WinForms.Charting
 						if (hardwareRendering)
 						{
 							m_rd.DrawRect(new RenderingDefinitions.RectangleRD(axisRect.X + 1, axisRect.Y + 1, axisRect.Width - 2, axisRect.Height - 2),
-								state.pwndr.m_axisColor.ivhfx(RenderingDefinitions.ColorRD.White, 50d));
+								state.pwndr.m_axisColor.CalculateGradient(RenderingDefinitions.ColorRD.White, 50d));
 						}
 					}
 					else if (state.pwndr.m_mouseHighlight == Highlight.Blink)
@@ -902,7 +902,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							lmtcq++;
 							m_rd.DrawRect(new RenderingDefinitions.RectangleRD(axisRect.X + 1, axisRect.Y + 1, axisRect.Width - 2, axisRect.Height - 2),
-								state.pwndr.m_axisColor.ivhfx(lmtby, 50d));
+								state.pwndr.m_axisColor.CalculateGradient(lmtby, 50d));
 						}
 					}
 				}
@@ -1069,7 +1069,7 @@ namespace ElvaRo.WinForms.Charting
 							state.pwndr.navai = startNib;
 						}
 					}
-					var nibColor = state.pwndr.m_scaleNib.natja.ivhfx(RenderingDefinitions.ColorRD.Black, 50d);
+					var nibColor = state.pwndr.m_scaleNib.natja.CalculateGradient(RenderingDefinitions.ColorRD.Black, 50d);
 					if (atMaximum)
 					{
 						if (hardwareRendering)
@@ -1084,12 +1084,12 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (state.pwndr.m_mouseHighlight == Highlight.Simple)
 							{
-								nibColor = state.pwndr.m_scaleNib.natja.ivhfx(RenderingDefinitions.ColorRD.White, 50d);
+								nibColor = state.pwndr.m_scaleNib.natja.CalculateGradient(RenderingDefinitions.ColorRD.White, 50d);
 							}
 							else if (state.pwndr.m_mouseHighlight == Highlight.Blink)
 							{
 								lmtcq++;
-								nibColor = state.pwndr.m_scaleNib.natja.ivhfx(lmtby, 50d);
+								nibColor = state.pwndr.m_scaleNib.natja.CalculateGradient(lmtby, 50d);
 							}
 						}
 						if (hardwareRendering)
@@ -1115,12 +1115,12 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (state.pwndr.m_mouseHighlight == Highlight.Simple)
 							{
-								nibColor = state.pwndr.m_scaleNib.natja.ivhfx(RenderingDefinitions.ColorRD.White, 50d);
+								nibColor = state.pwndr.m_scaleNib.natja.CalculateGradient(RenderingDefinitions.ColorRD.White, 50d);
 							}
 							else if (state.pwndr.m_mouseHighlight == Highlight.Blink)
 							{
 								lmtcq++;
-								nibColor = state.pwndr.m_scaleNib.natja.ivhfx(lmtby, 50d);
+								nibColor = state.pwndr.m_scaleNib.natja.CalculateGradient(lmtby, 50d);
 							}
 						}
 						if (hardwareRendering)
@@ -1224,7 +1224,7 @@ namespace ElvaRo.WinForms.Charting
 						renderedTitles.Add(titleItem);
 					}
 					state.pwndr.m_title.m_iDistanceFromAxis = savedDistance;
-					if (m_viewXY.natom.asmbq == state.pwndr.m_title && state.pwndr.m_title.m_mouseHighlight != Highlight.None)
+					if (m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == state.pwndr.m_title && state.pwndr.m_title.m_mouseHighlight != Highlight.None)
 					{
 						titleItem.m_color = ibivs(state.pwndr.m_title);
 					}
@@ -1284,7 +1284,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					state.pwndr.m_units.m_iDistanceFromAxis = savedDistance;
 
-					if (hardwareRendering && m_viewXY.natom.asmbq == state.pwndr.m_units 
+					if (hardwareRendering && m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == state.pwndr.m_units 
 						&& state.pwndr.m_units.m_mouseHighlight != Highlight.None)
 					{
 						unitsItem.m_color = ibivs(state.pwndr.m_units);

@@ -699,8 +699,8 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 // The bitmap texture is rebuilt when not yet created or when xwzfe
                                 // reports it for that id.
-                                if (series.m_pointStyle.natip < 0 || this.m_rd.IsTextureDisposed(series.m_pointStyle.natip))
-                                    series.m_pointStyle.natip = this.m_rd.CreateTexture(series.m_pointStyle.natiq, series.m_pointStyle.m_iBitmapAlphaLevel);
+                                if (series.m_pointStyle.m_iTextureResourceImage < 0 || this.m_rd.IsTextureDisposed(series.m_pointStyle.m_iTextureResourceImage))
+                                    series.m_pointStyle.m_iTextureResourceImage = this.m_rd.CreateTexture(series.m_pointStyle.m_bitmapImageRd, series.m_pointStyle.m_iBitmapAlphaLevel);
                             }
 
                             DrawData.DisposeAndNull(ref series.nauit);

@@ -20,7 +20,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         void ibixj(IList<HighLowSeriesBase> seriesList, int drawPass, AxisX xAxis, double rangeMin, double rangeMax, bool includeHidden, int sweepCount)
         {
-            bool prevAntialias = m_rd.qodet();
+            bool prevAntialias = m_rd.AntiAliasActive();
             RectangleRD graphRect = xAxis.navbl;
             if (drawPass != 0)
             {

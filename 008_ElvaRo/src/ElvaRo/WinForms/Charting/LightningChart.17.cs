@@ -8,6 +8,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
+using gtate = ElvaRo.RenderingDefinitions.DrawColumnForArea;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -420,16 +421,16 @@ namespace ElvaRo.WinForms.Charting
                                     // A bitmap marker is uploaded again through xwzbp, with the
                                     // style's alpha level, when its natip is negative or xwzfe
                                     // reports it.
-                                    if (series.m_pointStyleHigh.natip < 0 || m_rd.IsTextureDisposed(series.m_pointStyleHigh.natip))
+                                    if (series.m_pointStyleHigh.m_iTextureResourceImage < 0 || m_rd.IsTextureDisposed(series.m_pointStyleHigh.m_iTextureResourceImage))
                                     {
-                                        series.m_pointStyleHigh.natip = m_rd.CreateTexture(series.m_pointStyleHigh.natiq, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                        series.m_pointStyleHigh.m_iTextureResourceImage = m_rd.CreateTexture(series.m_pointStyleHigh.m_bitmapImageRd, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                     }
                                 }
                                 if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null && series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
                                 {
-                                    if (series.m_pointStyleLow.natip < 0 || m_rd.IsTextureDisposed(series.m_pointStyleLow.natip))
+                                    if (series.m_pointStyleLow.m_iTextureResourceImage < 0 || m_rd.IsTextureDisposed(series.m_pointStyleLow.m_iTextureResourceImage))
                                     {
-                                        series.m_pointStyleLow.natip = m_rd.CreateTexture(series.m_pointStyleLow.natiq, series.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                        series.m_pointStyleLow.m_iTextureResourceImage = m_rd.CreateTexture(series.m_pointStyleLow.m_bitmapImageRd, series.m_pointStyleLow.m_iBitmapAlphaLevel);
                                     }
                                 }
                                 PointColoringTarget enumPointColoringType = PointColoringTarget.Off;
@@ -490,7 +491,7 @@ namespace ElvaRo.WinForms.Charting
                                         highlightStyleHigh.natlb = pstyleHigh.natlb;
                                         highlightStyleHigh.natkx = pstyleHigh.natkx;
                                         highlightStyleHigh.natky = pstyleHigh.natky;
-                                        highlightStyleHigh.natip = ((PointShapeStyle)pstyleHigh).natip;
+                                        highlightStyleHigh.m_iTextureResourceImage = ((PointShapeStyle)pstyleHigh).m_iTextureResourceImage;
                                         highlightStyleHigh.m_colorBitmapImageTint = pstyleHigh.m_colorBitmapImageTint.CalculateGradient((ColorRD)highlightColor, 50d);
                                     }
                                     pointColors.lsoud = pointsMeta;
@@ -519,7 +520,7 @@ namespace ElvaRo.WinForms.Charting
                                         highlightStyleLow.natlb = pstyleLow.natlb;
                                         highlightStyleLow.natkx = pstyleLow.natkx;
                                         highlightStyleLow.natky = pstyleLow.natky;
-                                        highlightStyleLow.natip = ((PointShapeStyle)pstyleLow).natip;
+                                        highlightStyleLow.m_iTextureResourceImage = ((PointShapeStyle)pstyleLow).m_iTextureResourceImage;
                                         highlightStyleLow.m_colorBitmapImageTint = pstyleLow.m_colorBitmapImageTint.CalculateGradient((ColorRD)highlightColor, 50d);
                                     }
                                     if (drawDataIndex == 0)

@@ -384,7 +384,7 @@ public sealed partial class LightningChart : UserControl
 		{
 			return;
 		}
-		bool antialiasWas = m_rd.qodet();
+		bool antialiasWas = m_rd.AntiAliasActive();
 		float segmentTop = 0f;
 		float segmentHeight = 0f;
 		float lineY = 0f;
@@ -699,14 +699,14 @@ public sealed partial class LightningChart : UserControl
 					{
 						band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(lmtby, 40.0);
 						band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(lmtby, 40.0);
-						band.m_fill.m_bitmapFill.m_imageTintColor = band.m_fill.m_bitmapFill.m_imageTintColor.ivhfx(lmtby, 40.0);
+						band.m_fill.m_bitmapFill.m_imageTintColor = band.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(lmtby, 40.0);
 						lmtcq++;
 					}
 					else
 					{
 						band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 40.0);
 						band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 40.0);
-						band.m_fill.m_bitmapFill.m_imageTintColor = band.m_fill.m_bitmapFill.m_imageTintColor.ivhfx(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 40.0);
+						band.m_fill.m_bitmapFill.m_imageTintColor = band.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 40.0);
 					}
 				}
 				else

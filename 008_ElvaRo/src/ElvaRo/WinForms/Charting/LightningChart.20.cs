@@ -912,9 +912,9 @@ namespace ElvaRo.WinForms.Charting
                     if (cursor.m_pointStyle.m_enumShape == Shape.Bitmap)
                     {
                         // Registers the point bitmap and stores the entry it returns.
-                        if (cursor.m_pointStyle.natip < 0 || m_rd.IsValidBitmapEntry(cursor.m_pointStyle.natip))
+                        if (cursor.m_pointStyle.m_iTextureResourceImage < 0 || m_rd.IsValidBitmapEntry(cursor.m_pointStyle.m_iTextureResourceImage))
                         {
-                            cursor.m_pointStyle.natip = m_rd.RegisterBitmap(cursor.m_pointStyle.natiq, cursor.m_pointStyle.m_iBitmapAlphaLevel);
+                            cursor.m_pointStyle.m_iTextureResourceImage = m_rd.RegisterBitmap(cursor.m_pointStyle.m_bitmapImageRd, cursor.m_pointStyle.m_iBitmapAlphaLevel);
                         }
                     }
 

@@ -187,8 +187,8 @@ namespace ElvaRo.WinForms.Charting
 			// a new calculation.
 			if (string.IsNullOrEmpty(axis.m_miniScale.natpn) || string.IsNullOrEmpty(axis.m_miniScale.natpo))
 			{
-				axis.m_miniScale.natpj = this.m_viewXY.nihqv(xAxis, (int)axis.m_miniScale.m_preferredSize.m_dWidth / 2, 0, -1, -1.0);
-				axis.m_miniScale.natpk = this.m_viewXY.nihqv(axis, 0, (int)axis.m_miniScale.m_preferredSize.m_dHeight / 2, -1, -1.0);
+				axis.m_miniScale.natpj = this.m_viewXY.ValueCoordTransformationByLength(xAxis, (int)axis.m_miniScale.m_preferredSize.m_dWidth / 2, 0, -1, -1.0);
+				axis.m_miniScale.natpk = this.m_viewXY.ValueCoordTransformationByLength(axis, 0, (int)axis.m_miniScale.m_preferredSize.m_dHeight / 2, -1, -1.0);
 				// Only the size of the Y span is used, so a negative result is flipped.
 				if (axis.m_miniScale.natpk < 0.0)
 				{

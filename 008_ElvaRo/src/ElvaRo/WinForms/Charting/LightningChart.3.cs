@@ -164,8 +164,8 @@ namespace ElvaRo.WinForms.Charting
 				// A bitmap symbol is loaded again when it has no handle or when xwzfe reports true
 				// for the current one.
 				if(scrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
-					if(scrollBar.m_buttonOptions.m_symbol.natip < 0 || m_rd.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.natip))
-						scrollBar.m_buttonOptions.m_symbol.natip = m_rd.CreateTexture(scrollBar.m_buttonOptions.m_symbol.natiq, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+					if(scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage < 0 || m_rd.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage))
+						scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage = m_rd.CreateTexture(scrollBar.m_buttonOptions.m_symbol.m_bitmapImageRd, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
 				m_rd.MakeShapeListDrawData(ref scrollBar.natlh, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lbtnWidth / 2f + offsetX, iButtonY + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle = symbolAngle;
 				offsetX = 0;
@@ -358,8 +358,8 @@ namespace ElvaRo.WinForms.Charting
 					offsetY = 1;
 				}
 				if(scrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
-					if(scrollBar.m_buttonOptions.m_symbol.natip < 0 || m_rd.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.natip))
-						scrollBar.m_buttonOptions.m_symbol.natip = m_rd.CreateTexture(scrollBar.m_buttonOptions.m_symbol.natiq, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+					if(scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage < 0 || m_rd.IsTextureDisposed(scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage))
+						scrollBar.m_buttonOptions.m_symbol.m_iTextureResourceImage = m_rd.CreateTexture(scrollBar.m_buttonOptions.m_symbol.m_bitmapImageRd, scrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
 				m_rd.MakeShapeListDrawData(ref scrollBar.natlh, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(iX + lockowidth / 2f + offsetX, iButtonH1 + lbtnHeight / 2f + offsetY)}, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
 				scrollBar.m_buttonOptions.m_symbol.m_dAngle = symbolAngle;
 				offsetX = 0;

@@ -1395,7 +1395,7 @@ namespace ElvaRo.WinForms.Charting
                     // linear axes below.
                     SharpDX.Vector2 v = lRDpntAxisStartCorner - lRDpntAxisEndCorner;
 
-                    axis.nauxv = (int)(global::gtazi.bukpc(lRDrtfLongestLabelSize,
+                    axis.nauxv = (int)(global::Tools3D.MaxProjectedExtent(lRDrtfLongestLabelSize,
                         axis.m_dLabelsAngle, v) + 0.5);
 
                     if (axis.m_bCustomTicksEnabled)
@@ -1544,7 +1544,7 @@ namespace ElvaRo.WinForms.Charting
 
                     m_view3D.CalcCameraProjectionScaling();
 
-                    m_rd.qodnp(m_view3D.m_camera.matViewProjection);
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
                 }
 
                 for (int linti = 0; linti < lAxisCoordinateCount; linti++)
@@ -1745,7 +1745,7 @@ namespace ElvaRo.WinForms.Charting
 
                     m_view3D.CalcCameraProjectionScaling();
 
-                    m_rd.qodnp(m_view3D.m_camera.matViewProjection);
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
                 }
 
                 // For custom ticks, when xwzee() returns 11, nauwx is replaced by a buffer built
@@ -2001,7 +2001,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (axis.m_title != null && axis.nauxc != null)
                 {
-                    if (axis.m_title.m_mouseHighlight != Highlight.None && m_view3D.natom.asmbq == (object)axis.m_title)
+                    if (axis.m_title.m_mouseHighlight != Highlight.None && m_view3D.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)axis.m_title)
                     {
                         axis.nauxc.m_color = ibivs(axis.m_title);
                     }

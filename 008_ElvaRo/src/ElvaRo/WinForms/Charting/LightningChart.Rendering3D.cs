@@ -365,7 +365,7 @@ namespace ElvaRo.WinForms.Charting
 
             m_view3D.m_camera.kaymj();
             m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
-            m_rd.qodnp(m_view3D.m_camera.matViewProjection);
+            m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
             m_rd.EnableAntiAlias(true);
 
             int surfaceGridCount = m_view3D.m_listSurfaceGridSeries3D != null ? m_view3D.m_listSurfaceGridSeries3D.Count : 0;
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Charting
             m_rd.SetViewPort(viewRect);
             m_rd.SetClipRect(viewRect);
             m_view3D.CalcCameraProjectionScaling();
-            m_rd.qodnp(m_view3D.m_camera.matViewProjection);
+            m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 
             if (_featureNumbers[3] > 0)
             {

@@ -480,7 +480,7 @@ namespace ElvaRo.WinForms.Charting {
 
             List<BatchTextDrawItem> texts = new List<BatchTextDrawItem>();
             BatchTextDrawItem titleText = new BatchTextDrawItem(band, m_title, m_title.m_strTitleText, point, textStyle, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)vertAlign, m_title.m_dAngle, ref m_title.m_rectText, false);
-            if (object.ReferenceEquals(m_title, this.m_viewXY.natom.asmbq) && m_title.m_mouseHighlight != 0) {
+            if (object.ReferenceEquals(m_title, this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem) && m_title.m_mouseHighlight != 0) {
                 titleText.m_color = this.ibivs(m_title);
             }
 

@@ -761,11 +761,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 						RectangleRD pixelAlignedRect = new RectangleRD((int)bitmapRect.Left, (int)bitmapRect.Top, (int)bitmapRect.Width, (int)bitmapRect.Height);
 						// Creates the texture lazily. A negative handle means it has not been
 						// created yet.
-						if (m_fill.m_bitmapFill.natip < 0)
+						if (m_fill.m_bitmapFill.m_iImageSurfaceIx < 0)
 						{
-							m_fill.m_bitmapFill.natip = m_rd.CreateTexture(m_fill.m_bitmapFill.natiq, m_fill.m_bitmapFill.m_iImageAlpha);
+							m_fill.m_bitmapFill.m_iImageSurfaceIx = m_rd.CreateTexture(m_fill.m_bitmapFill.m_IImageFileRef, m_fill.m_bitmapFill.m_iImageAlpha);
 						}
-						lmtfh = m_rd.DrawRotatedTexturedRect(pixelAlignedRect, bitmapRect, m_fill.m_bitmapFill.natip, (gtasc)m_fill.m_bitmapFill.m_enumLayout, m_fill.m_bitmapFill.m_iImageWidth, m_fill.m_bitmapFill.m_iImageHeight, m_fill.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);
+						lmtfh = m_rd.DrawRotatedTexturedRect(pixelAlignedRect, bitmapRect, m_fill.m_bitmapFill.m_iImageSurfaceIx, (gtasc)m_fill.m_bitmapFill.m_enumLayout, m_fill.m_bitmapFill.m_iImageWidth, m_fill.m_bitmapFill.m_iImageHeight, m_fill.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);
 					}
 					m_fill.m_enumStyle = enumStyle;
 					if ((annotation.m_eInteraction != gtaxf.jhawe && annotation.m_bSelected) || annotation.natjk)

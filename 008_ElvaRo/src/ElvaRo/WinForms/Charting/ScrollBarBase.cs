@@ -764,7 +764,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Defines UI Interaction functionality for the scrollbar.
         /// </summary>
-        internal override bool InteractionObjectHandleInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, ModifiedByComponent modifiedBy, bool useClipping, bool deviceAbsolute, bool isDifferent)
+        internal bool InteractionObjectHandleInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, ModifiedByComponent modifiedBy, bool useClipping, bool deviceAbsolute, bool isDifferent)
         {
             if (!m_bUserInteraction || !m_bVisible) return false;
 

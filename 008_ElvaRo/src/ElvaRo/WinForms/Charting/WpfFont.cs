@@ -6,6 +6,7 @@ using System.Windows.Media;
 using System.Windows;
 using System;
 using ElvaRo.WinForms.Charting.TypeConverters;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting
 {

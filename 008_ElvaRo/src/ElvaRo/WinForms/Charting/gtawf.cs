@@ -14,6 +14,8 @@ using ElvaRo.RenderingEngines.Gdi;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WPF.BindableCharting;
 using PointFloatRD = ElvaRo.RenderingDefinitions.PointFloat;
+using gtaux = ElvaRo.SvgNet.SvgGraphics;
+using gtate = ElvaRo.RenderingDefinitions.DrawColumnForArea;
 
 namespace ElvaRo.WinForms.Charting
 {

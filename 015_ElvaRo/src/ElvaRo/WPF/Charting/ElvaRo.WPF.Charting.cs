@@ -19,9 +19,13 @@ namespace ElvaRo.WPF.Charting
 		internal double rbixk;
 		internal double rbixl;
 		internal int rbiyb;
-		internal global::tawfe rbiyh;
-		internal global::tawfd rbiyi;
-		internal global::tawff rbiyk;
+		// The nag overlays (016 _evaluationNag, _academicNag, _licensingNag, _subscriptionExpiredNag,
+		// _trialTimeAllmostOverNag; 015's tawfd..tawfi are the Nags classes under scrambled names).
+		internal Nags.EvaluationNag rbiyh;
+		internal Nags.AcademicNag rbiyi;
+		internal Nags.SubscriptionEndedNag rbiyj;
+		internal Nags.LicensingNag rbiyk;
+		internal Nags.TrialTimeAllmostOverNag rbiyt;
 		internal global::ElvaRo.RenderingDefinitions.RectangleRD rbiyw;
 		internal string rbizj;
 		internal string rbizm;
@@ -195,7 +199,7 @@ namespace ElvaRo.WPF.Charting
 							{
 								break;
 							}
-							global::ElvaRo.RenderingDefinitions.ColorRD itemColor = legendBox.rbliu;
+							global::ElvaRo.RenderingDefinitions.ColorRD itemColor = legendBox.m_colorSeriesTitle;
 							// By default all items share the box's text colour. With
 							// m_bUseSeriesTitlesColors each item takes its own slice title colour.
 							if (legendBox.m_bUseSeriesTitlesColors)
@@ -203,7 +207,7 @@ namespace ElvaRo.WPF.Charting
 								itemColor = slices[sliceIndex].m_title.m_color;
 							}
 							rbjji(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwr, scrollX, scrollY, j, k, layout.rbkwt, layout.rbkwv, layout.rbkww, bNaN: false, bValue: false, out var textX, out var textY, out var checkBoxX, out var checkBoxY, out var iconX, out var iconY, out _, out _, ref position);
-							RenderPieSliceLegendItem(slices[sliceIndex], iconX, iconY, layout.rbkxp, layout.rbkxq, checkBoxX, checkBoxY, legendBox.rbljo, legendBox.rbljq, textX, textY, itemColor, ref texts);
+							RenderPieSliceLegendItem(slices[sliceIndex], iconX, iconY, layout.rbkxp, layout.rbkxq, checkBoxX, checkBoxY, legendBox.m_iCheckBoxSize, legendBox.m_fontSeriesTitle, textX, textY, itemColor, ref texts);
 							sliceIndex++;
 							entryIndex++;
 						}
@@ -236,13 +240,13 @@ namespace ElvaRo.WPF.Charting
 							{
 								break;
 							}
-							global::ElvaRo.RenderingDefinitions.ColorRD itemColor = legendBox.rbliu;
+							global::ElvaRo.RenderingDefinitions.ColorRD itemColor = legendBox.m_colorSeriesTitle;
 							if (legendBox.m_bUseSeriesTitlesColors)
 							{
 								itemColor = slices[sliceIndex].m_title.m_color;
 							}
 							rbjjj(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwr, scrollX, scrollY, m, l, layout.rbkwt, layout.rbkwv, layout.rbkww, bNaN: false, bValue: false, out var textX, out var textY, out var checkBoxX, out var checkBoxY, out var iconX, out var iconY, out _, out _, ref position);
-							RenderPieSliceLegendItem(slices[sliceIndex], iconX, iconY, layout.rbkxp, layout.rbkxq, checkBoxX, checkBoxY, legendBox.rbljo, legendBox.rbljq, textX, textY, itemColor, ref texts);
+							RenderPieSliceLegendItem(slices[sliceIndex], iconX, iconY, layout.rbkxp, layout.rbkxq, checkBoxX, checkBoxY, legendBox.m_iCheckBoxSize, legendBox.m_fontSeriesTitle, textX, textY, itemColor, ref texts);
 							sliceIndex++;
 							entryIndex++;
 						}
@@ -281,7 +285,7 @@ namespace ElvaRo.WPF.Charting
 					global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
 					m_rd.SetClipRect(checkBoxRect);
 					// The checked state shown is the slice's m_bExplode flag.
-					m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, m_viewPie3D.m_legendBox3DPie.rbliy, slice.m_bExplode, m_viewPie3D.m_legendBox3DPie.rblis, m_viewPie3D.m_legendBox3DPie.rblit, m_viewPie3D.m_legendBox3DPie.m_checkMarkStyle);
+					m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, m_viewPie3D.m_legendBox3DPie.m_iCheckBoxBorderWidth, slice.m_bExplode, m_viewPie3D.m_legendBox3DPie.m_colorCheckBox, m_viewPie3D.m_legendBox3DPie.m_colorCheckMark, m_viewPie3D.m_legendBox3DPie.m_checkMarkStyle);
 					m_rd.SetClipRect(previousClip);
 				}
 				else
@@ -310,7 +314,7 @@ namespace ElvaRo.WPF.Charting
 			// title (if the box allows it) or while the slice is highlighted.
 			if (slice.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && m_viewPie3D.m_legendBox3DPie.m_bHighlightSeriesWhenMouseOverTitle || slice.IsHighlighted())
 			{
-				color = m_viewPie3D.m_legendBox3DPie.rblir;
+				color = m_viewPie3D.m_legendBox3DPie.m_colorHighlightSeriesTitle;
 			}
 			string text = slice.m_title.m_strTitleText;
 			global::ElvaRo.RenderingDefinitions.RectangleRD textSize = rbjbe(text, font);
@@ -358,7 +362,7 @@ namespace ElvaRo.WPF.Charting
 			try
 			{
 				m_viewPolar.rbmee.Clear();
-				rbjlb();
+				DrawBackground();
 				global::tawds layoutInfo = m_viewPolar.rbmip(rbjaj, rbjbe);
 				m_rd.SetMargins(m_viewPolar.m_iMarginLeft, m_viewPolar.m_iMarginTop, m_viewPolar.m_iMarginRight, m_viewPolar.m_iMarginBottom);
 				UpdateRoundViewCache();
@@ -528,17 +532,17 @@ namespace ElvaRo.WPF.Charting
 				{
 					// The title size is measured only while the cached size is Empty, so a text or
 					// font change needs the cache to be reset.
-					if (axis.m_title.rbgwz == global::ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+					if (axis.m_title.m_rectTextMeasured == global::ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 					{
-						axis.m_title.rbgwz = rbjbe(axis.m_title.m_strTitleText, axis.m_title.m_font);
+						axis.m_title.m_rectTextMeasured = rbjbe(axis.m_title.m_strTitleText, axis.m_title.m_font);
 					}
 					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = rbjsv(view, axis, axis.m_title, center, axis.m_dGridDiameterMax, dAmplitudeAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
 					view.rbmed.AddRange(texts);
 					global::ElvaRo.RenderingDefinitions.PointFloat titleCenter = rbjol(titleText, rbjbe);
 					// The box is centred on the text's anchor point. rbnbe keeps it with each edge
 					// truncated to an integer.
-					global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(titleCenter.X - axis.m_title.rbgwz.Width / 2f, titleCenter.Y - axis.m_title.rbgwz.Height / 2f, axis.m_title.rbgwz.Width, axis.m_title.rbgwz.Height);
-					axis.m_title.rbnbe = new global::ElvaRo.RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
+					global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(titleCenter.X - axis.m_title.m_rectTextMeasured.Width / 2f, titleCenter.Y - axis.m_title.m_rectTextMeasured.Height / 2f, axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
+					axis.m_title.m_rectDraw = new global::ElvaRo.RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
 					double titleAngle = axis.m_title.m_dAngle;
 					// A reversed axis mirrors the title angle. The drawn angle adds the axis angle
 					// in degrees: m_dAngle 10, reversed, axis at pi/2 gives -10 + 90 = 80.
@@ -551,17 +555,17 @@ namespace ElvaRo.WPF.Charting
 				}
 				if (axis.m_units != null && axis.m_units.m_bVisible)
 				{
-					if (axis.m_units.rbgwz == global::ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+					if (axis.m_units.m_rectTextMeasured == global::ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 					{
-						axis.m_units.rbgwz = rbjbe(axis.m_units.m_strTitleText, axis.m_units.m_font);
+						axis.m_units.m_rectTextMeasured = rbjbe(axis.m_units.m_strTitleText, axis.m_units.m_font);
 					}
 					// The units are placed with the angular axis angle, while the title uses the
 					// amplitude axis angle.
 					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText = rbjsv(view, axis, axis.m_units, center, axis.m_dGridDiameterMax, dAngularAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
 					view.rbmed.AddRange(texts);
 					global::ElvaRo.RenderingDefinitions.PointFloat unitsCenter = rbjol(unitsText, rbjbe);
-					global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(unitsCenter.X - axis.m_units.rbgwz.Width / 2f, unitsCenter.Y - axis.m_units.rbgwz.Height / 2f, axis.m_units.rbgwz.Width, axis.m_units.rbgwz.Height);
-					axis.m_units.rbnbe = new global::ElvaRo.RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
+					global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(unitsCenter.X - axis.m_units.m_rectTextMeasured.Width / 2f, unitsCenter.Y - axis.m_units.m_rectTextMeasured.Height / 2f, axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
+					axis.m_units.m_rectDraw = new global::ElvaRo.RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
 					double unitsAngle = axis.m_units.m_dAngle;
 					if (axis.m_bReversed)
 					{
@@ -631,36 +635,36 @@ namespace ElvaRo.WPF.Charting
 						{
 							if (axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rbqgg || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbwa.rbqgj && axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rblde))
 							{
-								axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
+								axisColor = axis.m_scaleNib.m_colorRD.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
 							}
 							else
 							{
-								axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+								axisColor = axis.m_scaleNib.m_colorRD.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 							}
 						}
 						else
 						{
-							axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+							axisColor = axis.m_scaleNib.m_colorRD.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 						}
-						m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
+						m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_colorRD, axis.m_scaleNib.m_colorRD);
 						amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.m_scaleNibRect2.Left, axis.m_scaleNibRect2.Top);
 						if (axis.m_bUserInteraction)
 						{
 							if (axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rbqgh || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbwa.rbqgk && axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rblde))
 							{
-								axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
+								axisColor = axis.m_scaleNib.m_colorRD.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
 							}
 							else
 							{
-								axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+								axisColor = axis.m_scaleNib.m_colorRD.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 							}
 						}
 						else
 						{
-							axisColor = axis.m_scaleNib.m_color.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+							axisColor = axis.m_scaleNib.m_colorRD.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 						}
 						amplitudeAxisThicknessSize = new global::ElvaRo.RenderingDefinitions.SizeFloat(axis.m_scaleNibRect2.Size.Width, axis.m_scaleNibRect2.Size.Height);
-						m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
+						m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_colorRD, axis.m_scaleNib.m_colorRD);
 					}
 				}
 				// Tick texts and then title and unit texts are drawn after the axis lines and

@@ -50,6 +50,10 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		[NonSerialized]internal ColorRD m_colorGradient = ColorRD.FromArgb(255, 140, 140, 140);
 		#endregion
+		/// <summary> Draw data of the fill, built by the chart when the fill is drawn (016 Fill). </summary>
+		[NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddFill;
+		/// <summary> Draw data of the stencil that clips the fill to its shape. </summary>
+		[NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddStencil;
 		#endregion
 		#endregion
 
@@ -82,6 +86,7 @@ namespace ElvaRo.WPF.Charting
 				// Brushes and the bitmap are disposed only when called from Dispose, but the
 				// references are always cleared.
 				this.DisposeBrushes();
+				FreeDrawData();
 				if (this.m_bitmapFill != null)
 					this.m_bitmapFill.Dispose();
 			}
@@ -91,6 +96,22 @@ namespace ElvaRo.WPF.Charting
 			base.Dispose(disposing);
 		}
 		#region ExtraDisposals
+		/// <summary>
+		/// Frees the draw data; the chart builds it again when the fill is drawn next (016 Fill).
+		/// </summary>
+		internal void FreeDrawData()
+		{
+			if (m_ddFill != null)
+			{
+				m_ddFill.Dispose();
+				m_ddFill = null;
+			}
+			if (m_ddStencil != null)
+			{
+				m_ddStencil.Dispose();
+				m_ddStencil = null;
+			}
+		}
 		internal void DisposeBrushes()
 		{
 			if (this.m_brush != null) 

@@ -53,7 +53,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						if (targetSeries.m_clvNSeriesLegendIconHandle == null || legendBox.m_bNSeriesModified || bScrollbarVisible)
 						{
 							targetSeries.m_clvNSeriesLegendIconHandle = m_rd.rbrad(new PointFloat(iIconX + iIconWidth / 2f, iIconY), new SizeFloat(iIconWidth, iIconHeight),
-								(tavvr)(target as ElvaRo.WPF.Charting.Series3D.BarSeries3D).m_shape, targetSeries.m_material.m_fill.m_color);
+								(tavvr)(target as ElvaRo.WPF.Charting.Series3D.BarSeries3D).m_shape, targetSeries.m_material.m_material.m_diffuseColor);
 						}
 
 						//Actual rendering of the icon
@@ -79,7 +79,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 							{
 								global::ElvaRo.RenderingEngine.DrawData.Dispose(targetCast.m_nseriesPointIcon);
 								targetCast.m_nseriesPointIcon = m_rd.rbrim(new PointFloat(iIconX + iIconWidth / 2, iIconY), iIconWidth, iIconHeight,
-									(tavvq)targetCast.m_pointStyle.m_shape, targetCast.m_material.m_fill.m_color);
+									(tavvq)targetCast.m_pointStyle.m_shape, targetCast.m_material.m_material.m_diffuseColor);
 							}
 
 							//Actual rendering of the icon
@@ -127,13 +127,13 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			// line.
 			ElvaRo.WPF.Charting.Series3D.SeriesBase3D src = target as ElvaRo.WPF.Charting.Series3D.SeriesBase3D;
 			// Caption size is measured once and then only its position is updated per call.
-			if (src.rbmdn.m_captionRectangle == RectangleRD.Empty)
+			if (src.m_legendBoxObject.m_rectLegendBoxTitleText == RectangleRD.Empty)
 			{
-				src.rbmdn.m_captionRectangle = rbjbe(sText, font);
+				src.m_legendBoxObject.m_rectLegendBoxTitleText = rbjbe(sText, font);
 			}
 
-			src.rbmdn.m_captionRectangle.X = iX;
-			src.rbmdn.m_captionRectangle.Y = iY - src.rbmdn.m_captionRectangle.Height / 2;
+			src.m_legendBoxObject.m_rectLegendBoxTitleText.X = iX;
+			src.m_legendBoxObject.m_rectLegendBoxTitleText.Y = iY - src.m_legendBoxObject.m_rectLegendBoxTitleText.Height / 2;
 
 			RectangleRD captionChange = RectangleRD.Empty;
 
@@ -157,13 +157,13 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				}
 				vecTextCache.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, sText, new ElvaRo.RenderingDefinitions.PointFloat(iX, iY + rcFontExtent.Y / 2), font, color,
 					global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref captionChange));
-				src.rbmdn.m_captionRectangle = new RectangleRD((int)rcTextRectangle.X, (int)rcTextRectangle.Y - rcFontExtent.Height / 2, (int)rcTextRectangle.Width, (int)rcTextRectangle.Height);
+				src.m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((int)rcTextRectangle.X, (int)rcTextRectangle.Y - rcFontExtent.Height / 2, (int)rcTextRectangle.Width, (int)rcTextRectangle.Height);
 			}
 			else
 			{
 				// An empty caption rectangle marks the caption as not shown, so nothing hit-tests
 				// against it.
-				src.rbmdn.m_captionRectangle = RectangleRD.Empty;
+				src.m_legendBoxObject.m_rectLegendBoxTitleText = RectangleRD.Empty;
 			}
 
 			if (bCaptionIconEnable)
@@ -179,7 +179,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						bIsVisible = target2.m_bVisible;
 						// Stored check box rectangle is what clicks are matched against; it is
 						// cleared when the box is scrolled out of view.
-						target2.rbmdn.rblmk = new RectangleRD((int)rectangleRD2.X, (int)rectangleRD2.Y, (int)rectangleRD2.Width, (int)rectangleRD2.Height);
+						target2.m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD((int)rectangleRD2.X, (int)rectangleRD2.Y, (int)rectangleRD2.Width, (int)rectangleRD2.Height);
 					}
 
 					RectangleRD rdRectangle = m_rd.GetClipRect();
@@ -190,7 +190,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 				else if ((object)target2 != null)
 				{
 					bIsVisible = target2.m_bVisible;
-					target2.rbmdn.rblmk = RectangleRD.Empty;
+					target2.m_legendBoxObject.m_rectLegendCheckBox = RectangleRD.Empty;
 				}
 			}
 		}
@@ -329,7 +329,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			{
 				// Depth of each wall from the camera is refreshed first, because the sort below
 				// reads the value written here.
-				m_rd.rbqzm(w.m_meshData, ref vCam, ref w.rbmzc);
+				m_rd.rbqzm(w.m_meshData, ref vCam, ref w.m_fClosestVertexDistanceSq);
 			}
 
 			List<ElvaRo.WPF.Charting.Views.View3D.WallBase> m_loc1 = new List<ElvaRo.WPF.Charting.Views.View3D.WallBase>();
@@ -338,7 +338,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			{
 				// Walls for which this test is true are left out of the result, so the returned
 				// list can be shorter than the input.
-				if (!w.CalculateAutoHide(vCam))
+				if (!w.IsAutoHiddenByViewPoint(vCam))
 					m_loc1.Add(w);
 			}
 
@@ -354,8 +354,8 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 		private static int CompareWallDepth(ElvaRo.WPF.Charting.Views.View3D.WallBase m_a, ElvaRo.WPF.Charting.Views.View3D.WallBase m_b)
 		{
 			// Larger depth sorts first, giving far-to-near drawing order.
-			if (m_a.rbmzc > m_b.rbmzc) return -1;
-			if (m_a.rbmzc == m_b.rbmzc) return 0;
+			if (m_a.m_fClosestVertexDistanceSq > m_b.m_fClosestVertexDistanceSq) return -1;
+			if (m_a.m_fClosestVertexDistanceSq == m_b.m_fClosestVertexDistanceSq) return 0;
 			return 1;
 		}
 
@@ -393,7 +393,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			if (volumeCount > 0)
 			{
 				bool bCameraStateChanged = bPreDrawerStateChanged;
-                m_rd.SetLighting(RDLight3DList(m_view3D), m_view3D.m_camera.cameraLocation);
+                m_rd.SetLighting(CreateLightList(m_view3D), m_view3D.m_camera.cameraLocation);
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 
@@ -438,11 +438,11 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			if (m_wall.m_Parent == null)
 				m_wall.SetNewParent(m_view3D);
 
-			if (m_wall.m_bGeometryModified)
+			if (m_wall.m_bIsDrawDataDirty)
 			{
-				m_wall.rbmkd();
+				m_wall.RebuildDrawData();
 			}
-			m_rd.SetMaterial(m_wall.m_material.m_fill);
+			m_rd.SetMaterial(m_wall.m_material.m_material);
 			m_rd.DrawWith3DDrawData(m_wall.m_meshData);
 		}
 
@@ -458,9 +458,9 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			if (m_wall.m_Parent == null)
 				m_wall.SetNewParent(m_view3D);
 
-			if (m_wall.m_bGeometryModified)
+			if (m_wall.m_bIsDrawDataDirty)
 			{
-				m_wall.rbmkd();
+				m_wall.RebuildDrawData();
 			}
 
 			if (m_wall.m_innerRing != null)
@@ -558,7 +558,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 			List<ElvaRo.WPF.Charting.Series3D.SeriesBase3D> m_seriesList = m_view3D.GetAll3DSeries();
 			lvct = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-			RDLight3DList l = RDLight3DList(m_view3D);
+			global::ElvaRo.WPF.BindableCharting.RDLight3DList l = CreateLightList(m_view3D);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
 
@@ -579,7 +579,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
 
 					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
-					rbjqi(false);
+					SetUseDirectLightOnly(false);
 
 					List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> thisSeriesLegendBoxItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 					rbjrm(a as ElvaRo.WPF.Charting.Series3D.PointLineSeries3D, out thisSeriesLegendBoxItems, iDynamicBgOffsetX, iDynamicBgOffsetY, iDrawBufferHeight);
@@ -606,7 +606,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52986), (float)(-m_view3D.m_dimensions.m_dDepth / 2));
 							m_rd.CurrentEffectSetValue(tawgm.rbqwg(52866), rbjdq ? 1 : 0);
 							m_rd.CurrentEffectCommitChanges();
-							rbjqh(m_view3D);
+							SetupShaderLights(m_view3D);
 						}
 					}
 
@@ -630,7 +630,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 					else
 						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 
-					rbjqi(surf.m_bSuppressLighting);
+					SetUseDirectLightOnly(surf.m_bSuppressLighting);
 
 					rbjrl(surf, out thisSeriesLegendBoxItems);
 
@@ -643,7 +643,7 @@ class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNod
 
 				//Restore the defaults
 				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
-				rbjqi(false);
+				SetUseDirectLightOnly(false);
 			}
 
 			//BAR SERIES

@@ -60,8 +60,8 @@ namespace ElvaRo.WPF.Charting
 					// after every rebuild.
 					series.m_title.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 				}
-				RDLight3DList lights = rbjqd(m_view3D);
-				ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh material = series.m_material.rbmjf;
+				global::ElvaRo.WPF.BindableCharting.RDLight3DList lights = CreateLightList(m_view3D);
+				ElvaRo.RenderingEngine.RenderingEngineBase.Material material = series.m_material.m_material;
 				if (series.IsHighlighted())
 				{
 					ElvaRo.RenderingDefinitions.ColorRD vAppColor;
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					// The highlight color is mixed into this material property with an amount of
 					// 50.0.
-					material.rbihq = material.rbihq.rbhbi(vAppColor, 50.0);
+					material.m_emissiveColor = material.m_emissiveColor.rbhbi(vAppColor, 50.0);
 				}
 				else
 				{
@@ -88,10 +88,10 @@ namespace ElvaRo.WPF.Charting
 				m_rd.SetMaterial(m_view3D.rbmxs);
 				if (shadersEnabled)
 				{
-					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52812), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.rbgzr));
-					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52849), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.rbihq));
-					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52839), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.rbgzs));
-					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52757), material.rbihr);
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52812), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.m_diffuseColor));
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52849), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.m_emissiveColor));
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52839), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.m_specularColor));
+					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52757), material.m_fSpecularPower);
 					// Negative half extents of the scene box. Example: width 200 gives -100.
 					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52763), (float)((0.0 - m_view3D.m_dimensions.m_dWidth) / 2.0));
 					m_rd.CurrentEffectSetValue(tawgm.rbqwg(52736), (float)((0.0 - m_view3D.m_dimensions.m_dHeight) / 2.0));
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.Charting
 				// Equal minimum and maximum make this an infinite or NaN double rather than
 				// throwing.
 				double vValueRange = m_view3D.m_dimensions.m_dHeight * series.m_dFastContourZoneRange / (series.m_axisY.m_dMaximum - series.m_axisY.m_dMinimum);
-				rbjrt(series);
+				SetFadeWalls(series);
 				// With suppressed lighting, null is passed instead of the light list.
 				if (!series.m_bSuppressLighting)
 				{
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.Charting
 							{
 								m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 							}
-							rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+							SetSpecularEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
-						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						SetSpecularEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						rbjrk(series);
 						if (series.rbofs != null)
 						{
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.Charting
 							{
 								m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 							}
-							rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+							SetSpecularEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 							m_rd.CurrentEffectBegin();
 							m_rd.CurrentEffectBeginPass(0);
 							rbjrk(series);
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
-						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						SetSpecularEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						rbjrk(series);
 						if (series.rbofs != null)
 						{
@@ -609,7 +609,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
-						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						SetSpecularEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						m_rd.CurrentEffectCommitChanges();
 						m_rd.CurrentEffectBegin();
 						m_rd.CurrentEffectBeginPass(0);
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 						}
-						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						SetSpecularEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						m_rd.CurrentEffectCommitChanges();
 						m_rd.CurrentEffectBegin();
 						m_rd.CurrentEffectBeginPass(0);
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					else
 					{
-						rbjsc(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
+						SetSpecularEnabled(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
 						rbjrk(series);
 						if (series.rbofs != null)
 						{
@@ -722,8 +722,8 @@ namespace ElvaRo.WPF.Charting
 						}
 					}
 				}
-				// Restores the rbjsc setting after the wireframe branches changed it.
-				rbjsc(true);
+				// Restores the SetSpecularEnabled setting after the wireframe branches changed it.
+				SetSpecularEnabled(true);
 				if (vInSeries)
 				{
 					m_rd.rbreh();
@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
 					m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
-					rbjsc(false);
+					SetSpecularEnabled(false);
 					rbjrk(series);
 					for (int i = 0; i < series.rbofi.Length; i++)
 					{
@@ -805,12 +805,12 @@ namespace ElvaRo.WPF.Charting
 					}
 					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(titlePoint.X, titlePoint.Y), series.m_title.m_font, series.m_title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectTextMeasured);
 					// Shadow labels go into the list ahead of the title label.
-					titleLabels.AddRange(series.m_title.m_shadow.rblgf(titleLabel));
+					titleLabels.AddRange(series.m_title.m_shadow.MakeShadowBatchTextDrawItems(titleLabel));
 					titleLabels.Add(titleLabel);
 					// Centres the title rectangle on the projected point. Example: point (300,
 					// 200) and size 80x20 give (260, 190, 80, 20).
 					ElvaRo.RenderingDefinitions.RectangleRD vRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)titlePoint.X - (float)series.m_title.m_rectTextMeasured.Width / 2f, (float)titlePoint.Y - (float)series.m_title.m_rectTextMeasured.Height / 2f, series.m_title.m_rectTextMeasured.Width, series.m_title.m_rectTextMeasured.Height);
-					FillShape(vRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
+					FillShape(vRect, new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
 				}
 			}
 			// Runs for hidden series too, so this value is always 0 when the method returns.

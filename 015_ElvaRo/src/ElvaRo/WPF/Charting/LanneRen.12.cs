@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.Charting {
                 // set culling
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
-                rbjqi(false);
+                SetUseDirectLightOnly(false);
 
                 // draw points of the series
                 if (series.m_bPointsVisible && series.m_pointStyle != null) {
@@ -47,11 +47,11 @@ namespace ElvaRo.WPF.Charting {
                     // uses, so these arguments must stay in step.
                     if (isPointSprite && !m_rd.CurrentEffectLoaded()) {
                         m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { shaderVariant, directionalLightCount, pointLightCount, 0 }));
-                        rbjqi(false);
+                        SetUseDirectLightOnly(false);
                     }
                     bool sprite2DEnabled = series.m_pointStyle.m_shapeType == ShapeType.Shape2D && series.m_pointStyle.m_shape2D != null;
-                    ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh material = series.m_material.rbmjf;
-                    RenderingDefinitions.ColorRD origAmbientColor = material.rbihq;
+                    ElvaRo.RenderingEngine.RenderingEngineBase.Material material = series.m_material.m_material;
+                    RenderingDefinitions.ColorRD origAmbientColor = material.m_emissiveColor;
 
                     // update material in case of highlighting
                     RenderingDefinitions.ColorRD highlightColor;
@@ -68,10 +68,10 @@ namespace ElvaRo.WPF.Charting {
                         }
                         else {
                             series.m_bIsDrawnHighlighted = false;
-                            highlightColor = material.rbihq;
+                            highlightColor = material.m_emissiveColor;
                         }
                         // The highlight color is mixed in with factor 50. Mesh models use 25.
-                        material.rbihq = material.rbihq.rbhbi(highlightColor, 50);
+                        material.m_emissiveColor = material.m_emissiveColor.rbhbi(highlightColor, 50);
 
                         // apply the highlight color to the material immediately if we don't support shader info
                         // as per point sprite
@@ -83,13 +83,13 @@ namespace ElvaRo.WPF.Charting {
                         series.m_bIsDrawnHighlighted = false;
                         // Not highlighted: rbihq becomes transparent black. rbjrn sends the same
                         // transparent black to the shader for non-highlighted series.
-                        material.rbihq = RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0);
+                        material.m_emissiveColor = RenderingDefinitions.ColorRD.FromArgb(0, 0, 0, 0);
                         if (!isPointSprite) {
                             // Individually colored points, other than CompactPoints, draw with the
                             // shared rbmxu material. Only rbgzs is taken from the series material.
                             if (series.m_bIndividualPointColors && series.m_pointsType != PointsType3D.CompactPoints) {
                                 // set material color for drawing shapes
-                                this.m_view3D.rbmxu.rbgzs = material.rbgzs;
+                                this.m_view3D.rbmxu.rbgzs = material.m_specularColor;
                                 m_rd.SetMaterial(m_view3D.rbmxu);
                             }
                             else {
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting {
                         m_rd.SetRenderState<global::ElvaRo.RenderingDefinitions.Cull>(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
                     }
                     else {
-                        m_rd.SetLighting(rbjqd(m_view3D), m_view3D.m_camera.cameraLocation);
+                        m_rd.SetLighting(CreateLightList(m_view3D), m_view3D.m_camera.cameraLocation);
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, series.rbocv);
                         // remove transformation matrix
                         m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.Charting {
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                     }
                     else {
-                        material.rbihq = origAmbientColor;
+                        material.m_emissiveColor = origAmbientColor;
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
                     }
 
@@ -208,12 +208,12 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.EnableAntiAlias((series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal));
                     // This copy of the series material only has its color rbgzr changed, which is
                     // what the per-joint loop below uses.
-                    ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh selectionMaterial = new ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh();
-                    selectionMaterial.rbgzq = series.m_material.rbmjf.rbgzq;
-                    selectionMaterial.rbgzr = highlightColor;
-                    selectionMaterial.rbgzs = series.m_material.rbmjf.rbgzs;
-                    selectionMaterial.rbihq = series.m_material.rbmjf.rbihq;
-                    selectionMaterial.rbihr = series.m_material.rbmjf.rbihr;
+                    ElvaRo.RenderingEngine.RenderingEngineBase.Material selectionMaterial = new ElvaRo.RenderingEngine.RenderingEngineBase.Material();
+                    selectionMaterial.m_ambientColor = series.m_material.m_material.m_ambientColor;
+                    selectionMaterial.m_diffuseColor = highlightColor;
+                    selectionMaterial.m_specularColor = series.m_material.m_material.m_specularColor;
+                    selectionMaterial.m_emissiveColor = series.m_material.m_material.m_emissiveColor;
+                    selectionMaterial.m_fSpecularPower = series.m_material.m_material.m_fSpecularPower;
 
                     // set shading mode
                     bool shaded = series.m_lineStyle.m_enumLineOptimization == LineOptimization.NormalWithShading;
@@ -247,17 +247,17 @@ namespace ElvaRo.WPF.Charting {
                                 // least as many entries as rbode.
                                 int actualPointIndex = series.rbodh[n].Index;
                                 if (effectenabled) {
-                                    selectionMaterial.rbgzr = highlightColor;
+                                    selectionMaterial.m_diffuseColor = highlightColor;
                                 }
                                 else if (series.m_pointsType == PointsType3D.Points) {
-                                    selectionMaterial.rbgzr = series.m_points[actualPointIndex].Color.ToColorRD();
+                                    selectionMaterial.m_diffuseColor = series.m_points[actualPointIndex].Color.ToColorRD();
                                 }
                                 else if (series.m_pointsType == PointsType3D.CompactPointsColor) {
-                                    selectionMaterial.rbgzr = RenderingDefinitions.ColorRD.FromArgb(series.m_pointsCompactColored[actualPointIndex].Color);
+                                    selectionMaterial.m_diffuseColor = RenderingDefinitions.ColorRD.FromArgb(series.m_pointsCompactColored[actualPointIndex].Color);
                                 }
 
                                 m_rd.SetMaterial(m_view3D.rbmxs);
-                                m_rd.ChangeVerticeColors3D(series.rbodc, selectionMaterial.rbgzr);
+                                m_rd.ChangeVerticeColors3D(series.rbodc, selectionMaterial.m_diffuseColor);
                                 m_rd.DrawMesh(series.rbodc);
                             }
                         }
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.Charting {
                         ref series.m_title.m_rectTextMeasured);
 
                     // first, all drop shadow, then the actual object
-                    titleDrawInfos.AddRange(series.m_title.m_shadow.rblgf(drawinfo));
+                    titleDrawInfos.AddRange(series.m_title.m_shadow.MakeShadowBatchTextDrawItems(drawinfo));
 
                     titleDrawInfos.Add(drawinfo);
 
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.Charting {
                 m_rd.DisableLights();
             }
         }
-        internal void rbjrn(ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series, int shaderVariant, int directionalLightCount, int pointLightCount, ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh material) {
+        internal void rbjrn(ElvaRo.WPF.Charting.Series3D.PointLineSeries3D series, int shaderVariant, int directionalLightCount, int pointLightCount, ElvaRo.RenderingEngine.RenderingEngineBase.Material material) {
             // The effect is built on demand. If it is still unavailable, no constants are set.
             if (!m_rd.CurrentEffectLoaded()) {
                 m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.BasicEffect, new int[] { shaderVariant, directionalLightCount, pointLightCount, 0 }));
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54058),
                         new SharpDX.Mathematics.Interop.RawColor4(1, 1, 1, 1));
                     m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53979),
-                        material.rbgzs.rbhdc());
+                        material.m_specularColor.rbhdc());
                 }
                 // The offsets are negative half extents of the view. For example, a width of 100
                 // gives -50.
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.Charting {
                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53711), new SharpDX.Vector2(1 / (float)rbixd, 1 / (float)rbixc));
                 if (series.IsHighlighted()) {
                     m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53748),
-                        material.rbihq.rbhdc());
+                        material.m_emissiveColor.rbhdc());
                 }
                 else {
                     m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53748),
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting {
 
                 // The constants are committed with rbqyf before rbjqh runs.
                 m_rd.CurrentEffectCommitChanges();
-                rbjqh(m_view3D);
+                SetupShaderLights(m_view3D);
             }
         }
 
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.Charting {
             Comparison<global::taweu> comparison = new Comparison<global::taweu>(this.CompareBarsByDepth);
             // Farthest bars come first, so nearer bars are drawn over the ones behind them.
             bars.Sort(comparison);
-            ElvaRo.RenderingEngine.RDLight3DList rdLights = this.rbjqd(this.m_view3D);
+            global::ElvaRo.WPF.BindableCharting.RDLight3DList rdLights = CreateLightList(this.m_view3D);
             m_rd.SetLighting(rdLights, m_view3D.m_camera.cameraLocation);
             m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
             m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.Charting {
                 // render bar
                 if (bar.rbmjj != null) {
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
-                    ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh material = series.m_material.rbmjf;
+                    ElvaRo.RenderingEngine.RenderingEngineBase.Material material = series.m_material.m_material;
                     // update material in case of highlighting
                     if (bar.rbkzw.IsHighlighted()) {
                         RenderingDefinitions.ColorRD highlightColor;
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.Charting {
                             highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                         }
 
-                        material.rbihq = material.rbihq.rbhbi(highlightColor, 50);
+                        material.m_emissiveColor = material.m_emissiveColor.rbhbi(highlightColor, 50);
                     }
                     else {
                         series.m_bIsDrawnHighlighted = false;
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.Charting {
             }
             // With no matching model, no render state is changed.
             if (count > 0) {
-                RDLight3DList lights = this.rbjqd(m_view3D);
+                global::ElvaRo.WPF.BindableCharting.RDLight3DList lights = CreateLightList(m_view3D);
                 // enable render effect
                 bool isplotareaeffectenabled = m_rd.GetDirectX() == (int)global::tavum.PointSprites;
                 if (isplotareaeffectenabled) {
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.Charting {
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77698), (float)-m_view3D.m_dimensions.m_dDepth / 2);
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77711), this.rbjdq ? 1 : 0);
                                 m_rd.CurrentEffectCommitChanges();
-                                rbjqh(m_view3D);
+                                SetupShaderLights(m_view3D);
                             }
                         }
                         else {

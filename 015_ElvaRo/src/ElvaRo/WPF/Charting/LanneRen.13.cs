@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Charting
             // shifts both together.
             int margin = 5;
             List<ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase> source = this.m_viewPolar.rbmiz();
-            this.rbjkf(polar, layoutInfo.rbklp, layoutInfo.rbkwo, layoutInfo.Width, layoutInfo.Height, margin, false);
+            this.DrawLegendBox(polar, layoutInfo.X, layoutInfo.Y, layoutInfo.Width, layoutInfo.Height, margin, false);
             // Entries are built only when there are round items or sectors; an empty chart still
             // gets the frame drawn just above.
             if ((source.Count > 0) || ((this.m_viewPolar.m_listSectors != null) && (this.m_viewPolar.m_listSectors.Count > 0)))
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (this.m_viewPolar.m_listSectors != null)
                     {
-                        foreach (ElvaRo.WPF.Charting.SeriesPolar.Sector sector in this.m_viewPolar.m_listSectors.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
+                        foreach (ElvaRo.WPF.Charting.SeriesPolar.Sector sector in this.m_viewPolar.m_listSectors.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxOrderIndex))
                         {
                             entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(sector.m_title.m_strTitleText, RectangleRD.Empty, false));
                             entryObjects.Add(sector);
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (this.m_viewPolar.m_listSectors != null)
                         {
-                            foreach (ElvaRo.WPF.Charting.SeriesPolar.Sector axisSector in this.m_viewPolar.m_listSectors.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxSortIndex))
+                            foreach (ElvaRo.WPF.Charting.SeriesPolar.Sector axisSector in this.m_viewPolar.m_listSectors.Where(s => s.m_bShowInLegendBox).OrderBy(s => s.m_iLegendBoxOrderIndex))
                             {
                                 entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(axisSector.m_title.m_strTitleText, RectangleRD.Empty, false));
                                 entryObjects.Add(axisSector);
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting
                                                                       select (s.m_iLegendBoxSortIndex, s.m_title.m_strTitleText, (object)s);
                     IEnumerable<(int, string, object)> sectorEntries = (this.m_viewPolar != null) && (this.m_viewPolar.m_listSectors != null) ? (from s in this.m_viewPolar.m_listSectors
                                                                                                                                                where s.m_bShowInLegendBox
-                                                                                                                                               select (s.m_iLegendBoxSortIndex, s.m_title.m_strTitleText, (object)s)) : Enumerable.Empty<(int, string, object)>();
+                                                                                                                                               select (s.m_iLegendBoxOrderIndex, s.m_title.m_strTitleText, (object)s)) : Enumerable.Empty<(int, string, object)>();
                     foreach ((int, string, object) entry in roundEntries.Concat(sectorEntries).OrderBy(t => t.Item1).ToList())
                     {
                         entries.Add(new global::ElvaRo.RenderingDefinitions.TextWithDimensions(entry.Item2, RectangleRD.Empty, false));
@@ -165,13 +165,13 @@ namespace ElvaRo.WPF.Charting
                                 // Header cells go to rbjju, which decides through advanceItem
                                 // whether an item slot was used; in this method only the
                                 // non-header branch sets it to true itself.
-                                this.rbjju(polar, layoutInfo.rbklp, layoutInfo.rbkwo, column, row, layoutInfo.ColumnWidth, layoutInfo.ItemHeight, scrollX, scrollY, margin, layoutInfo.CategoryFont, polar.rblrq, entries, entryIndex, out advanceItem, texts);
+                                this.AddLegendEntryLabel(polar, layoutInfo.X, layoutInfo.Y, column, row, layoutInfo.ColumnWidth, layoutInfo.ItemHeight, scrollX, scrollY, margin, layoutInfo.CategoryFont, polar.rblrq, entries, entryIndex, out advanceItem, texts);
                             }
                             else
                             {
                                 bool usePalette;
                                 advanceItem = true;
-                                ColorRD color = polar.rbliu;
+                                ColorRD color = polar.m_colorSeriesTitle;
                                 object item = entryObjects[itemIndex];
                                 ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase roundItem = item as ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase;
                                 // Without series title colors every entry uses the legend default;
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
                                     // palette, and they also need a non-empty one.
                                     usePalette = (item is ElvaRo.WPF.Charting.SeriesPolar.IntensityGridSeriesPolar) && (((object)roundItem != null) && ((roundItem.m_palette != null) && (0 < roundItem.m_palette.rblhg.Count)));
                                 }
-                                this.rbjji(polar, layoutInfo.rbklp, layoutInfo.rbkwo, margin, scrollX, scrollY, row, column, layoutInfo.ItemHeight, layoutInfo.ColumnWidth, layoutInfo.TextHeight, layoutInfo.HasAxes, false, out int textX, out int textY, out int markerX, out int markerY, out int checkBoxX, out int checkBoxY, out int paletteX, out int paletteY, ref layoutInfo.Origin);
+                                CalculateLegendEntryLayout(polar, layoutInfo.X, layoutInfo.Y, margin, scrollX, scrollY, row, column, layoutInfo.ItemHeight, layoutInfo.ColumnWidth, layoutInfo.TextHeight, layoutInfo.HasAxes, false, out int textX, out int textY, out int markerX, out int markerY, out int checkBoxX, out int checkBoxY, out int paletteX, out int paletteY, ref layoutInfo.Origin);
                                 if (gdiRender)
                                 {
                                     // GDI text lands higher than WPF text, so it is moved down 2
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.TitleFont, markerX, markerY, polar.m_iLegendBoxCheckBoxSize, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
+                                    this.DrawLegendBoxItem(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.TitleFont, markerX, markerY, polar.m_iLegendBoxCheckBoxSize, checkBoxX, checkBoxY, polar.m_iIconWidth, polar.m_iIconHeight, textX, textY, polar.m_bShowCheckboxes, ref texts);
                                 }
                             }
                             if (advanceItem)
@@ -262,13 +262,13 @@ namespace ElvaRo.WPF.Charting
                             bool advanceItem = false;
                             if (entries[entryIndex].m_bCategoryTitle)
                             {
-                                this.rbjju(polar, layoutInfo.rbklp, layoutInfo.rbkwo, column, row, layoutInfo.ColumnWidth, layoutInfo.ItemHeight, scrollX, scrollY, margin, layoutInfo.CategoryFont, polar.rblrq, entries, entryIndex, out advanceItem, texts);
+                                this.AddLegendEntryLabel(polar, layoutInfo.X, layoutInfo.Y, column, row, layoutInfo.ColumnWidth, layoutInfo.ItemHeight, scrollX, scrollY, margin, layoutInfo.CategoryFont, polar.rblrq, entries, entryIndex, out advanceItem, texts);
                             }
                             else
                             {
                                 bool usePalette;
                                 advanceItem = true;
-                                ColorRD color = polar.rbliu;
+                                ColorRD color = polar.m_colorSeriesTitle;
                                 object item = entryObjects[itemIndex];
                                 ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase roundItem = item as ElvaRo.WPF.Charting.Views.ViewRound.RoundItemBase;
                                 if (polar.m_bUseSeriesTitlesColors)
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     usePalette = (item is ElvaRo.WPF.Charting.SeriesPolar.IntensityGridSeriesPolar) && (((object)roundItem != null) && ((roundItem.m_palette != null) && (0 < roundItem.m_palette.rblhg.Count)));
                                 }
-                                this.rbjjj(polar, layoutInfo.rbklp, layoutInfo.rbkwo, margin, scrollX, scrollY, row, column, layoutInfo.ItemHeight, layoutInfo.ColumnWidth, layoutInfo.TextHeight, layoutInfo.HasAxes, layoutInfo.ShowSeriesTitles, out int textX, out int textY, out int markerX, out int markerY, out int checkBoxX, out int checkBoxY, out int paletteX, out int paletteY, ref layoutInfo.Origin);
+                                CalculateLegendItemLayout(polar, layoutInfo.X, layoutInfo.Y, margin, scrollX, scrollY, row, column, layoutInfo.ItemHeight, layoutInfo.ColumnWidth, layoutInfo.TextHeight, layoutInfo.HasAxes, layoutInfo.ShowSeriesTitles, out int textX, out int textY, out int markerX, out int markerY, out int checkBoxX, out int checkBoxY, out int paletteX, out int paletteY, ref layoutInfo.Origin);
                                 if (gdiRender)
                                 {
                                     // In the vertical layout GDI needs the marker and check box
@@ -307,11 +307,11 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 if (usePalette)
                                 {
-                                    this.rbjjk(paletteX, paletteY, roundItem, layoutInfo.TitleFont, layoutInfo.IconWidth, false, markerX, markerY, roundItem.m_bVisible, roundItem.m_bShowInLegendBox, 0.0, ColorRD.Transparent, SurfaceFillStyle.PalettedByValue, roundItem.m_title, roundItem.m_palette, roundItem.m_strUnitsText, 4, layoutInfo.TextWidth, ref layoutInfo.Origin, ref layoutInfo.ContentOrigin, ref layoutInfo.ItemOrigin, entries, texts, polar);
+                                    this.rbkck(paletteX, paletteY, roundItem, layoutInfo.TitleFont, layoutInfo.IconWidth, false, markerX, markerY, roundItem.m_bVisible, roundItem.m_bShowInLegendBox, 0.0, ColorRD.Transparent, SurfaceFillStyle.PalettedByValue, roundItem.m_title, roundItem.m_palette, roundItem.m_strUnitsText, 4, layoutInfo.TextWidth, ref layoutInfo.Origin, ref layoutInfo.ContentOrigin, ref layoutInfo.ItemOrigin, entries, texts, polar);
                                 }
                                 else
                                 {
-                                    this.rbjsw(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.TitleFont, markerX, markerY, polar.m_iLegendBoxCheckBoxSize, checkBoxX, checkBoxY, polar.rbliz, polar.rblja, textX, textY, polar.m_bShowCheckboxes, ref texts);
+                                    this.DrawLegendBoxItem(this.m_viewPolar.m_legendBox, entryObjects[itemIndex], entries[entryIndex].m_strText, color, layoutInfo.TitleFont, markerX, markerY, polar.m_iLegendBoxCheckBoxSize, checkBoxX, checkBoxY, polar.m_iIconWidth, polar.m_iIconHeight, textX, textY, polar.m_bShowCheckboxes, ref texts);
                                 }
                             }
                             if (advanceItem)
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.Charting
             {
                 text.m_color = this.rbjwa(title);
             }
-            texts.AddRange(title.m_shadow.rblgf(text));
+            texts.AddRange(title.m_shadow.MakeShadowBatchTextDrawItems(text));
             texts.Add(text);
             return text;
         }

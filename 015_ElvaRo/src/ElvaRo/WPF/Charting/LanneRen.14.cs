@@ -40,11 +40,11 @@ namespace ElvaRo.WPF.Charting
         	if (viewRound.m_legendBox.m_bShowIcons)
             {
                 Boolean scrolled = false;
-                if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.rbksc != 0)
+                if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_changedByUser != 0)
                 {
                     scrolled = true;
                 }
-                if (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.rbksc != 0)
+                if (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.m_changedByUser != 0)
                 {
         		    scrolled = true;
                 }
@@ -168,7 +168,7 @@ namespace ElvaRo.WPF.Charting
                 // on, or when the item is highlighted by other means.
                 if (roundSeries.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || roundSeries.IsHighlighted())
                 {
-                    color = legendBox.rblir;
+                    color = legendBox.m_colorHighlightSeriesTitle;
                 }
             }
             else if (series is Sector)
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Charting
                 Sector sector = series as Sector;
                 if (sector.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || sector.IsHighlighted())
                 {
-                    color = legendBox.rblir;
+                    color = legendBox.m_colorHighlightSeriesTitle;
                 }
             }
             textSize = rbjbe.Invoke(itemName, font);
@@ -193,21 +193,21 @@ namespace ElvaRo.WPF.Charting
                 // cannot be clicked.
                 if (series is SeriesBaseRound)
                 {
-                    (series as SeriesBaseRound).rbmdn.rblml = new ElvaRo.RenderingDefinitions.RectangleRD((int)textRect.X, (int)textRect.Y - textSize.Height / 2f, (int)textRect.Width, (int)textRect.Height);
+                    (series as SeriesBaseRound).rbmdn.m_rectLegendBoxTitleText = new ElvaRo.RenderingDefinitions.RectangleRD((int)textRect.X, (int)textRect.Y - textSize.Height / 2f, (int)textRect.Width, (int)textRect.Height);
                 }
                 else if (series is Sector)
                 {
-                    (series as Sector).rbmdn.rblml = new ElvaRo.RenderingDefinitions.RectangleRD((int)textRect.X, (int)textRect.Y - textSize.Height / 2f, (int)textRect.Width, (int)textRect.Height);
+                    (series as Sector).m_legendBoxObject.m_rectLegendBoxTitleText = new ElvaRo.RenderingDefinitions.RectangleRD((int)textRect.X, (int)textRect.Y - textSize.Height / 2f, (int)textRect.Width, (int)textRect.Height);
                 }
                 allElements.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, itemName, new ElvaRo.RenderingDefinitions.PointFloat(textX, textY + textSize.Y / 2f), font, color, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0d, ref textRect));
         	}
         	else if (series is SeriesBaseRound)
             {
-        	    (series as SeriesBaseRound).rbmdn.rblml = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+        	    (series as SeriesBaseRound).rbmdn.m_rectLegendBoxTitleText = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
         	}
         	else if (series is Sector)
             {
-        	    (series as Sector).rbmdn.rblml = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+        	    (series as Sector).m_legendBoxObject.m_rectLegendBoxTitleText = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
         	}
         	if (drawCheckBox)
             {
@@ -215,19 +215,19 @@ namespace ElvaRo.WPF.Charting
         		if (series is SeriesBaseRound)
                 {
         		    visible = (series as SeriesBaseRound).m_bVisible;
-        		    (series as SeriesBaseRound).rbmdn.rblmk = new ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
+        		    (series as SeriesBaseRound).rbmdn.m_rectLegendCheckBox = new ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
         		}
         		else if (series is Sector)
                 {
         		    visible = (series as Sector).m_bVisible;
-        		    (series as Sector).rbmdn.rblmk = new ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
+        		    (series as Sector).m_legendBoxObject.m_rectLegendCheckBox = new ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
         		}
         		ElvaRo.RenderingDefinitions.RectangleRD position = new ElvaRo.RenderingDefinitions.RectangleRD(checkBoxX, checkBoxY, checkBoxSize, checkBoxSize);
         		if (ClipToLegendContent(legendBox, ref position, false))
                 {
         		    ElvaRo.RenderingDefinitions.RectangleRD renderingViewport = m_rd.GetClipRect();
         		    m_rd.SetClipRect(position);
-        		    m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.rbliy, visible, viewRound.m_legendBox.rblis, viewRound.m_legendBox.rblit, viewRound.m_legendBox.m_checkMarkStyle);
+        		    m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.m_iCheckBoxBorderWidth, visible, viewRound.m_legendBox.m_colorCheckBox, viewRound.m_legendBox.m_colorCheckMark, viewRound.m_legendBox.m_checkMarkStyle);
         		    m_rd.SetClipRect(renderingViewport);
         		}
         	}
@@ -267,13 +267,13 @@ namespace ElvaRo.WPF.Charting
         	}
         	// Shadow elements are added before the title itself so the text is drawn on top of its
         	// shadow.
-        	seriesTitleElements.AddRange(roundSeriesTitle.m_shadow.rblgf(titleElement));
+        	seriesTitleElements.AddRange(roundSeriesTitle.m_shadow.MakeShadowBatchTextDrawItems(titleElement));
         	seriesTitleElements.Add(titleElement);
         	ElvaRo.RenderingDefinitions.PointFloat center = rbjol(titleElement, rbjbe);
         	ElvaRo.RenderingDefinitions.RectangleRD rCenter = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - roundSeriesTitle.m_rectTextMeasured.Width / 2f, center.Y - roundSeriesTitle.m_rectTextMeasured.Height / 2f, roundSeriesTitle.m_rectTextMeasured.Width, roundSeriesTitle.m_rectTextMeasured.Height);
         	// The title box is stored as whole pixels, truncated toward zero.
-        	roundSeriesTitle.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)rCenter.Left, (int)rCenter.Top, (int)rCenter.Width, (int)rCenter.Height);
-        	FillShape(rCenter, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), roundSeriesTitle.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, roundSeriesTitle.m_dAngle, roundSeriesTitle.m_border.m_style, (float)roundSeriesTitle.m_border.m_dWidth, roundSeriesTitle.m_border.m_color1, roundSeriesTitle.m_border.m_color2, false);
+        	roundSeriesTitle.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)rCenter.Left, (int)rCenter.Top, (int)rCenter.Width, (int)rCenter.Height);
+        	FillShape(rCenter, new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), roundSeriesTitle.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, roundSeriesTitle.m_dAngle, roundSeriesTitle.m_border.m_style, (float)roundSeriesTitle.m_border.m_dWidth, roundSeriesTitle.m_border.m_color1, roundSeriesTitle.m_border.m_color2, false);
         	view.rbmee.AddRange(seriesTitleElements);
         	m_rd.DrawRotatedStringBatch(seriesTitleElements, false);
         }
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.Charting
                     ElvaRo.RenderingDefinitions.RectangleRD sizeRemained = new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_viewSmith.rblpc.X, m_viewSmith.rblpc.Y);
                     m_rd.SetClipRect(sizeRemained);
                 }
-                rbjlb();
+                DrawBackground();
                 // The returned view matrix is kept and handed back near the end of the try block.
                 saveViewMatrix = m_viewSmith.rbmip(rbjaj, rbjbe);
                 m_rd.SetMargins(m_viewSmith.m_iMarginLeft, m_viewSmith.m_iMarginTop, m_viewSmith.m_iMarginRight, m_viewSmith.m_iMarginBottom);
@@ -500,12 +500,12 @@ namespace ElvaRo.WPF.Charting
                 view.rbmed.AddRange(titleElements);
                 ElvaRo.RenderingDefinitions.PointFloat titlePosition = rbjol(titleElement, rbjbe);
                 ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(titlePosition.X - axis.m_title.m_rectTextMeasured.Width / 2f, titlePosition.Y - axis.m_title.m_rectTextMeasured.Height / 2f, axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
-                axis.m_title.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
+                axis.m_title.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
                 Double titleAngle = axis.m_title.m_dAngle;
                 // The angle is stored in degrees, so the radian axis angle is converted before it
                 // is added.
                 titleAngle += MathRoutines.RadiansAsDegrees(angle);
-                FillShape(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, titleAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
+                FillShape(titleRect, new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, titleAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
                 axis.m_title.m_dDrawAngle = titleAngle;
             }
             if (axis.m_units != null && axis.m_units.m_bVisible)
@@ -520,9 +520,9 @@ namespace ElvaRo.WPF.Charting
                 view.rbmed.AddRange(titleElements);
                 ElvaRo.RenderingDefinitions.PointFloat unitsPosition = rbjol(unitsElement, rbjbe);
                 ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new ElvaRo.RenderingDefinitions.RectangleRD(unitsPosition.X - axis.m_units.m_rectTextMeasured.Width / 2f, unitsPosition.Y - axis.m_units.m_rectTextMeasured.Height / 2f, axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
-                axis.m_units.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
+                axis.m_units.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
                 Double unitsAngle = axis.m_units.m_dAngle + MathRoutines.RadiansAsDegrees(angle);
-                FillShape(unitsRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, unitsAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
+                FillShape(unitsRect, new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, unitsAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
                 axis.m_units.m_dDrawAngle = unitsAngle;
             }
             if (axis.rbqex)
@@ -568,14 +568,14 @@ namespace ElvaRo.WPF.Charting
                     origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                     if (axis.m_bUserInteraction && (axis.rbldj == AxisRoundBase.ifbvz.rbqgh || axis.m_mouseOverState == AxisRoundBase.ifbwa.rbqgk && axis.rbldj == 0))
                     {
-                        nibColor = axis.m_scaleNib.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 50d);
+                        nibColor = axis.m_scaleNib.m_colorRD.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 50d);
                     }
                     else
                     {
-                        nibColor = axis.m_scaleNib.m_color.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
+                        nibColor = axis.m_scaleNib.m_colorRD.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
                     }
                     size = new ElvaRo.RenderingDefinitions.SizeFloat(axis.m_scaleNibRect2.Size.Width, axis.m_scaleNibRect2.Size.Height);
-                    m_rd.DrawRotatedRectBordered(origin, position, size, nibColor, nibColor, global::ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, global::ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_color, axis.m_scaleNib.m_color);
+                    m_rd.DrawRotatedRectBordered(origin, position, size, nibColor, nibColor, global::ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, global::ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_colorRD, axis.m_scaleNib.m_colorRD);
                 }
             }
             // Titles and units are drawn last so they sit above the diameter line and handles.

@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting
         yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
       }
 
-      float f_int = this.rbjtp();
+      int f_int = this.GetGraphWidth();
       bool b_Reversed = aa_EventData.m_bReversed;
       aa_This.m_rd.EnableAntiAlias(true);
       // The shared batch buffer is reused across calls and is rebuilt only when its first
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting
         {
           if (ReferenceEquals(aa_List[bc_i].m_axisX, aa_EventData))
           {
-            aa_List[bc_i].rbnsq(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase,
+            aa_List[bc_i].RefreshRenderingData(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase,
               ref a_Colors, ref bb_fpsSegments, ref bb_lfpsYCoords,
               ref bb_fpsSegmentsGroupToGPU, ref bb_fpsSegmentsGroupToGPUWithMinMaxWithThresholdData,
               ref bb_lfpsXYWithMinMaxLines, f_int, b_Reversed, aa_This.rbjft, false, bc_i, bApplyYDataStack);
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.Charting
         for (int bc_i = 0; bc_i < bb_Count; bc_i++)
         {
           if (ReferenceEquals(aa_List[bc_i].m_axisX, aa_EventData))
-            aa_List[bc_i].rbnsq(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase,
+            aa_List[bc_i].RefreshRenderingData(aa_dYMinView, aa_dYMaxView, aa_iDir, aa_iPhase,
               ref a_Colors, ref bb_fpsSegments, ref bb_lfpsYCoords,
               ref bb_fpsSegmentsGroupToGPU, ref bb_fpsSegmentsGroupToGPUWithMinMaxWithThresholdData,
               ref bb_lfpsXYWithMinMaxLines, f_int, b_Reversed, aa_This.rbjft, false, bc_i, bApplyYDataStack);
@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.Charting
                         // released right after use; in batch mode it is kept in the batch buffer.
                         if (a_Series.m_aClipAreas != null)
                         {
-                          pg_Geo = rbjue(a_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
+                          pg_Geo = CreateClipAreaData(a_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
                           if (render)
                           {
                             m_rd.ClearStencil(rbjad, 0);
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.Charting
                       #region AxisHighlighting
                       if (render)
                       {
-                        rbjyw(aa_dYMinView, aa_dYMaxView, a_Series, aa_iDir, aa_iPhase);
+                        RenderSeriesEventMarkers(aa_dYMinView, aa_dYMaxView, a_Series, aa_iDir, aa_iPhase);
                       }
                       #endregion AxisHighlighting
                     }
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.Charting
                     var isVisible = aa_Series.rbjxe(aa_dYMinView, aa_dYMaxView);
                     // A digital series passes when it has at least one point, or when the helper
                     // reports it visible in the Y view range.
-                    if ((1 <= aa_Series.rbndn) || isVisible)
+                    if ((1 <= aa_Series.m_iBinCountToRender) || isVisible)
                     {
                       #region xSegmentAndRepeat
                       AxisRange dataRange_ = aa_EventData.m_segments.ListVisibleRangePage0[aa_EventData.m_iVisibleRangeIndex0];
@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.Charting
                         if (aa_IsSelection)
                           pg_Geo = rbkbj(aa_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
                         else
-                          pg_Geo = rbjue(aa_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
+                          pg_Geo = CreateClipAreaData(aa_Series, aa_dYMinView, aa_dYMaxView, rangeTop, rangeHeight);
 
                         if (render)
                         {
@@ -734,10 +734,10 @@ namespace ElvaRo.WPF.Charting
                             aa_Series.rbnee,
                             aa_Series.rbndu,
                             aa_Series.rbncx,
-                            aa_Series.rbndn,
+                            aa_Series.m_iBinCountToRender,
                             lineWidthToUse
                           };
-                      bb_fpsYCoordsSegments.Add(aa_Series.rbndj);
+                      bb_fpsYCoordsSegments.Add(aa_Series.m_aBinPoints);
                       a_parameters.Add(a_parameter);
                       segmentInfos.Add(aa_Series.rbnrq);
                       colors.Add(colorToUse);
@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.Charting
                         }
 
                         #region AxisHighlighting
-                        rbjyw(aa_dYMinView, aa_dYMaxView, aa_Series, aa_iDir, aa_iPhase);
+                        RenderSeriesEventMarkers(aa_dYMinView, aa_dYMaxView, aa_Series, aa_iDir, aa_iPhase);
                         #endregion AxisHighlighting
 
                         // In immediate mode the lists hold only the series just drawn and are

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.Charting
                         if (series.m_bVisible)//check if series visible
                         {
                             //validate axisXIndex and axisYIndex
-                            if (!series.AssignHighlightingToProperAxis(this.m_viewXY))//check if series needs to be attached 
+                            if (!series.CanHighlight(this.m_viewXY))//check if series needs to be attached 
                                 series.SetNewParent(this.m_viewXY);
 
                             // A negative index means the series could not be attached to an axis.
@@ -147,15 +147,15 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             if (series is PointLineSeriesBase)
                                             {
-                                                this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(series as PointLineSeriesBase);
+                                                this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as PointLineSeriesBase);
                                             }
                                             else if (series is LineCollection)
                                             {
-                                                this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(series as LineCollection);
+                                                this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as LineCollection);
                                             }
                                             else if (series is BlockSeriesBase)
                                             {
-                                                this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(series as BlockSeriesBase);
+                                                this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as BlockSeriesBase);
                                             }
                                         }
                                         // `continue` skips drawing and auto-placement registration
@@ -533,19 +533,19 @@ namespace ElvaRo.WPF.Charting
                                     // registered again for the types the locator accepts.
                                     if (placement == ElvaRo.WPF.Charting.TitlePlacement.UserPositioned && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement == true)
                                     {
-                                        this.m_viewXY.m_autoLabelLocator.rblrf(title);
+                                        this.m_viewXY.m_autoLabelLocator.RemoveTitle(title);
 
                                         if (series is PointLineSeriesBase)
                                         {
-                                            this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(series as PointLineSeriesBase);
+                                            this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as PointLineSeriesBase);
                                         }
                                         else if (series is LineCollection)
                                         {
-                                            this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(series as LineCollection);
+                                            this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as LineCollection);
                                         }
                                         else if (series is BlockSeriesBase)
                                         {
-                                            this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(series as BlockSeriesBase);
+                                            this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as BlockSeriesBase);
                                         }
                                     }
 
@@ -559,9 +559,9 @@ namespace ElvaRo.WPF.Charting
                                     // A previously stored rectangle in rbnbg is restored into
                                     // rbnbe first. Area titles, which skip lines 510 and 511, keep
                                     // the last rectangle given to them there.
-                                    if (title.rbnbg != RectangleRD.Empty)
+                                    if (title.m_rectDrawDX != RectangleRD.Empty)
                                     {
-                                        title.rbnbe = title.rbnbg;
+                                        title.m_rectDraw = title.m_rectDrawDX;
                                     }
 
                                     if (placement == ElvaRo.WPF.Charting.TitlePlacement.UserPositioned)
@@ -588,7 +588,7 @@ namespace ElvaRo.WPF.Charting
                                     // The rectangle is built around the computed centre rather
                                     // than the anchor, so alignment and angle are already taken
                                     // into account.
-                                    PointFloat center = rbjol(titleObject, rbjbe);
+                                    PointFloat center = rbjol(titleObject, rbjbe).ToChartType();
                                     RectangleRD titleRect = new RectangleRD(center.X - title.m_rectTextMeasured.Width / 2f, center.Y - title.m_rectTextMeasured.Height / 2f, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
 
                                     if (!isAreaTitle)
@@ -596,8 +596,8 @@ namespace ElvaRo.WPF.Charting
                                         // The bounds are truncated to whole pixels. For example, a
                                         // Left of 12.7 becomes 12. The same rectangle is stored in
                                         // both fields, so line 488 restores it on the next pass.
-                                        title.rbnbe = new RectangleRD((float)(int)titleRect.Left, (float)(int)titleRect.Top, (float)(int)titleRect.Width, (float)(int)titleRect.Height);
-                                        title.rbnbg = title.rbnbe;
+                                        title.m_rectDraw = new RectangleRD((float)(int)titleRect.Left, (float)(int)titleRect.Top, (float)(int)titleRect.Width, (float)(int)titleRect.Height);
+                                        title.m_rectDrawDX = title.m_rectDraw;
                                     }
 
                                     // Only fixed and locked placements are drawn directly.
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.Charting
 
                                         // Shadow objects are added before the title so that they
                                         // are drawn beneath it.
-                                        targetTitles.AddRange(title.m_shadow.rblgf(titleObject));
+                                        targetTitles.AddRange(title.m_shadow.MakeShadowBatchTextDrawItems(titleObject));
                                         targetTitles.Add(titleObject);
                                     }
                                     else
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.Charting
                                     ElvaRo.WPF.Charting.Titles.AutoLabelItem autoPlacedItem = null;
 
                                     RectangleRD titleBounds = new RectangleRD(
-                                        title.rbnbe.X, title.rbnbe.Y, title.rbnbe.Width, title.rbnbe.Height);
+                                        title.m_rectDraw.X, title.m_rectDraw.Y, title.m_rectDraw.Width, title.m_rectDraw.Height);
 
                                     // This mirrors the type test at line 78 but deliberately
                                     // excludes PolygonSeries and Band. Those titles never get an
@@ -754,12 +754,12 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         if (autoPlacedItem != null)
                                         {
-                                            this.m_viewXY.m_autoLabelLocator.Add(autoPlacedItem);
+                                            this.m_viewXY.m_autoLabelLocator.AddItem(autoPlacedItem);
                                         }
                                     }
                                     else if (titleObject != null)
                                     {
-                                        this.m_viewXY.m_autoLabelLocator.rblqc(titleObject);
+                                        this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(titleObject);
                                         this.m_viewXY.rblop.Add(titleObject);
                                     }
                                 }
@@ -809,7 +809,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             if (hiddenTitle != null)
                             {
-                                this.m_viewXY.m_autoLabelLocator.rblrf(hiddenTitle);
+                                this.m_viewXY.m_autoLabelLocator.RemoveTitle(hiddenTitle);
                             }
                         }
                     }

@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Clears the stored title rectangle before recalculating, so a stale rectangle
                     // from the previous frame is never used while placing the title.
-                    m_title.rbnbe = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                    m_title.m_rectDraw = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
                 }
                 // The later checks read view.rblol.rbgkq, so rblol must exist before the placement
                 // test below.
@@ -83,20 +83,20 @@ namespace ElvaRo.WPF.Charting
                 {
                     // The stored rectangle is truncated to whole pixels, while the float rectangle
                     // is still used for drawing the fill and border.
-                    m_title.rbnbe = new RenderingDefinitions.RectangleRD((int)rectangleRD.Location.X, (int)rectangleRD.Location.Y,
+                    m_title.m_rectDraw = new RenderingDefinitions.RectangleRD((int)rectangleRD.Location.X, (int)rectangleRD.Location.Y,
                         (int)rectangleRD.Size.Width, (int)rectangleRD.Size.Height);
                 }
                 // The fill and border are drawn before the text commands are rendered, so the text
                 // stays on top. The pivot (0.5, 0.5) rotates the box around its centre by the
                 // title angle.
                 FillShape(rectangleRD, 
-                    new RenderingDefinitions.PointFloat(0.5f, 0.5f),
+                    new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f),
                     m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle,
                     m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, false);
 
                 // The shadow commands are added to the list before the title command, so shadows
                 // are painted underneath the text.
-                IEnumerable<TextPaintCommand> shadowCommands = m_title.m_shadow.rblgf(titleCommand);
+                IEnumerable<TextPaintCommand> shadowCommands = m_title.m_shadow.MakeShadowBatchTextDrawItems(titleCommand);
                 listPaintCommands.AddRange(shadowCommands);
 
                 // The highlight colour is applied after the shadow commands were built from
@@ -134,8 +134,8 @@ namespace ElvaRo.WPF.Charting
                     {
                          // The screen point used here is the title origin shifted by half the
                          // stored title size, which is the centre of the title in pixels.
-                         axisX.CoordToValuePx((int)(rbiyg.rbhvx.X + (m_title.rbnbe.Width / 2f)), out userX, false);
-                         axisY.CoordToValueNonDPI((rbiyg.rbhvx.Y + (m_title.rbnbe.Height / 2f)), out userY);
+                         axisX.CoordToValuePx((int)(rbiyg.rbhvx.X + (m_title.m_rectDraw.Width / 2f)), out userX, false);
+                         axisY.CoordToValueNonDPI((rbiyg.rbhvx.Y + (m_title.m_rectDraw.Height / 2f)), out userY);
                         m_title.m_pointMouseMoveValuePosition = new PointDouble2D(userX, userY);
                     }
                 }
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.Charting
         {
             // Series titles are placed automatically only when auto placement is enabled and at
             // least one title is registered.
-            if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement  && m_viewXY.m_autoLabelLocator.rblpv.Count > 0)
+            if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement  && m_viewXY.m_autoLabelLocator.m_listItems.Count > 0)
 
             {
                 // The cache pad is swapped to rbhwa only for the location calculation and restored
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.Charting
                 // Series titles are drawn clipped to the area given by rblup. The previous drawing
                 // area is restored afterwards.
                 m_rd.SetClipRect(m_viewXY.rblup);
-                m_viewXY.m_autoLabelLocator.rblrd();
+                m_viewXY.m_autoLabelLocator.DrawLabels();
                 m_rd.SetClipRect(rectangleRD);
             }
         }
@@ -239,8 +239,8 @@ namespace ElvaRo.WPF.Charting
                       }
                       else
                       {
-                          rectangleRD = new RenderingDefinitions.RectangleRD(0, 0, label.m_fill.Bitmap.rbika,
-                              label.m_fill.Bitmap.rbikb);
+                          rectangleRD = new RenderingDefinitions.RectangleRD(0, 0, label.m_fill.Bitmap.m_iImageWidth,
+                              label.m_fill.Bitmap.m_iImageHeight);
                       }
 
                       label.m_size.Width = rectangleRD.Width;

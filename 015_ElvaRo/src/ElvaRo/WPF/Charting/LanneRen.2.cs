@@ -190,12 +190,12 @@ namespace ElvaRo.WPF.Charting
                     if (angle % 90 == 0 && fillCenter.X == 0.5 && fillCenter.Y == 0.5)
                     {
                         // No need to use rotation, coordinates are axis aligned
-                        m_rd.MakeRectangle(bounds, angle, ColorRD.White, ColorRD.White, ref fill.rbivf);
+                        m_rd.MakeRectangle(bounds, angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
                     }
                     else
                     {
                         // Apply rotation
-                        m_rd.MakeRectangle(centerWhite, cWhiteFill, w, h, (float)angle, ColorRD.White, ColorRD.White, ref fill.rbivf);
+                        m_rd.MakeRectangle(centerWhite, cWhiteFill, w, h, (float)angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
                     }
                 }
                 else
@@ -208,20 +208,20 @@ namespace ElvaRo.WPF.Charting
                         // Enlarge radius
                         w = (float)(w * Math.Sqrt(2) + 1);
                         h = (float)(h * Math.Sqrt(2) + 1);
-                        m_rd.MakeEllipseSectorDrawData(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m, ref fill.rbivf);
+                        m_rd.MakeEllipseSectorDrawData(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m, ref fill.m_ddStencil);
                     }
                     else
                     {
                         // For this case, circle in the middle
                         PointFloat[] tmp = null;
                         RectangleRD tmp2 = new RectangleRD();
-                        m_rd.MakeCircleSectorDrawData(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.m_colorGradient, m / 2 + 1, ref tmp, ref tmp2, ref fill.rbivf);
+                        m_rd.MakeCircleSectorDrawData(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.m_colorGradient, m / 2 + 1, ref tmp, ref tmp2, ref fill.m_ddStencil);
                     }
                 }
                 // The white fill is built into fill.rbivf before the main brush goes into
                 // fill.rbivd.
                 m_rd.ClearStencil(rbjad, 0);
-                m_rd.DrawDataAsStencil(fill.rbivf);
+                m_rd.DrawDataAsStencil(fill.m_ddStencil);
             }
             float a, b;
             a = bounds.Width;
@@ -232,11 +232,11 @@ namespace ElvaRo.WPF.Charting
                 case GradientFill.Solid:
                     if (angle % 90 == 0 && fillCenter.X == 0.5 && fillCenter.Y == 0.5)
                     {
-                        m_rd.MakeRectangle(bounds, angle, fill.m_color, fill.m_color, ref fill.rbivd);
+                        m_rd.MakeRectangle(bounds, angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
                     }
                     else
                     {
-                        m_rd.MakeRectangle(new PointFloat(center.X, center.Y), center2, w, h, (float)angle, fill.m_color, fill.m_color, ref fill.rbivd);
+                        m_rd.MakeRectangle(new PointFloat(center.X, center.Y), center2, w, h, (float)angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
                     }
                     break;
                 case GradientFill.Cylindrical:
@@ -310,11 +310,11 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
                         {
-                            m_rd.MakeCylinder(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.rbivd);
+                            m_rd.MakeCylinder(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
                         }
                         else if (fill.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.MakeRectangle(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.m_color, fill.m_colorGradient, ref fill.rbivd);
+                            m_rd.MakeRectangle(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
                         }
                         else
                         {
@@ -333,14 +333,14 @@ namespace ElvaRo.WPF.Charting
                                 // Enlarge radius
                                 w = (int)(w * Math.Sqrt(2) + 1);
                                 h = (int)(h * Math.Sqrt(2) + 1);
-                                m_rd.MakeEllipseSectorDrawData(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m2, ref fill.rbivd);
+                                m_rd.MakeEllipseSectorDrawData(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m2, ref fill.m_ddFill);
                             }
                             else
                             {
                                 // For this case, circle in the middle
                                 PointFloat[] tmp = null;
                                 RectangleRD tmp2 = new RectangleRD();
-                                m_rd.MakeCircleSectorDrawData(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.m_colorGradient, m2 / 2 + 1, ref tmp, ref tmp2, ref fill.rbivd);
+                                m_rd.MakeCircleSectorDrawData(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.m_colorGradient, m2 / 2 + 1, ref tmp, ref tmp2, ref fill.m_ddFill);
                             }
                         }
                     }
@@ -348,9 +348,9 @@ namespace ElvaRo.WPF.Charting
             }
 
             // Apply gradient fill
-            if (fill.rbivd != null)
+            if (fill.m_ddFill != null)
             {
-                m_rd.DrawWithDrawData(fill.rbivd);
+                m_rd.DrawWithDrawData(fill.m_ddFill);
             }
             // This runs only when the white-fill steps at the start ran, so the two stay paired.
             if (displayWholeDirectXSurface)
@@ -379,12 +379,12 @@ namespace ElvaRo.WPF.Charting
                     if (angle % 90 == 0)
                     {
                         // No need to use rotation, coordinates are axis aligned
-                        m_rd.MakeRectangle(bounds, angle, ColorRD.White, ColorRD.White, ref fill.rbivf);
+                        m_rd.MakeRectangle(bounds, angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
                     }
                     else
                     {
                         // Apply rotation
-                        m_rd.MakeRectangle(centerWhite, cWhiteFill, w, h, (float)angle, ColorRD.White, ColorRD.White, ref fill.rbivf);
+                        m_rd.MakeRectangle(centerWhite, cWhiteFill, w, h, (float)angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
                     }
                 }
                 else
@@ -397,18 +397,18 @@ namespace ElvaRo.WPF.Charting
                         // Enlarge radius
                         w = (float)(w * Math.Sqrt(2) + 1);
                         h = (float)(h * Math.Sqrt(2) + 1);
-                        m_rd.MakeEllipseSectorDrawData(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m, ref fill.rbivf);
+                        m_rd.MakeEllipseSectorDrawData(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m, ref fill.m_ddStencil);
                     }
                     else
                     {
                         // For this case, circle in the middle
                         PointFloat[] helper30 = null;
                         RectangleRD helper31 = new RectangleRD();
-                        m_rd.MakeCircleSectorDrawData(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.m_colorGradient, m / 2 + 1, ref helper30, ref helper31, ref fill.rbivf);
+                        m_rd.MakeCircleSectorDrawData(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.m_colorGradient, m / 2 + 1, ref helper30, ref helper31, ref fill.m_ddStencil);
                     }
                 }
                 m_rd.ClearStencil(rbjad, 0);
-                m_rd.DrawDataAsStencil(fill.rbivf);
+                m_rd.DrawDataAsStencil(fill.m_ddStencil);
             }
 
             float width, height;
@@ -467,11 +467,11 @@ namespace ElvaRo.WPF.Charting
                     // axis-aligned call is used.
                     if (angle % 90 == 0)
                     {
-                        m_rd.MakeRectangle(bounds, angle, fill.m_color, fill.m_color, ref fill.rbivd);
+                        m_rd.MakeRectangle(bounds, angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
                     }
                     else
                     {
-                        m_rd.MakeRectangle(new PointFloat(0.5f, 0.5f), center2, a, b, (float)angle, fill.m_color, fill.m_color, ref fill.rbivd);
+                        m_rd.MakeRectangle(new PointFloat(0.5f, 0.5f), center2, a, b, (float)angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
                     }
                     break;
                 case GradientFill.Cylindrical:
@@ -482,11 +482,11 @@ namespace ElvaRo.WPF.Charting
                         PointFloat centerHelp = new PointFloat(0.5f, 0.5f);
                         if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
                         {
-                            m_rd.MakeCylinder(centerHelp, center2, w2, h2, (float)r, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.rbivd);
+                            m_rd.MakeCylinder(centerHelp, center2, w2, h2, (float)r, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
                         }
                         else if (fill.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.MakeRectangle(centerHelp, center2, w2, h2, (float)r, fill.m_color, fill.m_colorGradient, ref fill.rbivd);
+                            m_rd.MakeRectangle(centerHelp, center2, w2, h2, (float)r, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
                         }
                         else
                         {
@@ -502,14 +502,14 @@ namespace ElvaRo.WPF.Charting
                                 // Enlarge radius
                                 a = (int)(a * Math.Sqrt(2) + 1);
                                 b = (int)(b * Math.Sqrt(2) + 1);
-                                m_rd.MakeEllipseSectorDrawData(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), a, b, fill.m_color, fill.m_colorGradient, m2, ref fill.rbivd);
+                                m_rd.MakeEllipseSectorDrawData(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), a, b, fill.m_color, fill.m_colorGradient, m2, ref fill.m_ddFill);
                             }
                             else
                             {
                                 // For this case, circle in the middle
                                 PointFloat[] helper37 = null;
                                 RectangleRD helper38 = new RectangleRD();
-                                m_rd.MakeCircleSectorDrawData(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.m_colorGradient, m2 / 2 + 1, ref helper37, ref helper38, ref fill.rbivd);
+                                m_rd.MakeCircleSectorDrawData(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.m_colorGradient, m2 / 2 + 1, ref helper37, ref helper38, ref fill.m_ddFill);
                             }
                         }
                     }
@@ -517,9 +517,9 @@ namespace ElvaRo.WPF.Charting
             }
 
             // Apply gradient fill
-            if (fill.rbivd != null)
+            if (fill.m_ddFill != null)
             {
-                m_rd.DrawWithDrawData(fill.rbivd);
+                m_rd.DrawWithDrawData(fill.m_ddFill);
             }
             if (displayWholeDirectXSurface)
             {
@@ -551,19 +551,19 @@ namespace ElvaRo.WPF.Charting
 				case LegendBoxPosition.GraphLeftMarginCenter:
 					// leftMarginLeft takes the X of the last visible left box, while
 					// leftMarginRight keeps the largest right edge seen.
-					leftMarginLeft = legendBoxXY.m_layoutInfo.rbklp;
-					if (leftMarginRight < legendBoxXY.m_layoutInfo.rbklp + legendBoxXY.m_layoutInfo.Width)
+					leftMarginLeft = legendBoxXY.m_layoutInfo.X;
+					if (leftMarginRight < legendBoxXY.m_layoutInfo.X + legendBoxXY.m_layoutInfo.Width)
 					{
-						leftMarginRight = legendBoxXY.m_layoutInfo.rbklp + legendBoxXY.m_layoutInfo.Width;
+						leftMarginRight = legendBoxXY.m_layoutInfo.X + legendBoxXY.m_layoutInfo.Width;
 					}
 					break;
 				case LegendBoxPosition.TopRight:
 				case LegendBoxPosition.RightCenter:
 				case LegendBoxPosition.BottomRight:
-					rightMarginRight = legendBoxXY.m_layoutInfo.rbklp + legendBoxXY.m_layoutInfo.Width;
-					if (legendBoxXY.m_layoutInfo.rbklp < rightMarginLeft)
+					rightMarginRight = legendBoxXY.m_layoutInfo.X + legendBoxXY.m_layoutInfo.Width;
+					if (legendBoxXY.m_layoutInfo.X < rightMarginLeft)
 					{
-						rightMarginLeft = legendBoxXY.m_layoutInfo.rbklp;
+						rightMarginLeft = legendBoxXY.m_layoutInfo.X;
 					}
 					break;
 				case LegendBoxPosition.GraphRightMarginCenter:
@@ -598,15 +598,15 @@ namespace ElvaRo.WPF.Charting
 					switch (legendBox.m_alignmentInVerticalMargin)
 					{
 					case AlignmentInVerticalMargin.Left:
-						legendBox.m_layoutInfo.rbklp = leftMarginLeft;
+						legendBox.m_layoutInfo.X = leftMarginLeft;
 						break;
 					case AlignmentInVerticalMargin.Center:
 						// For a span of 10..110 and a box width of 40, the center is 60 and X
 						// becomes 40.
-						legendBox.m_layoutInfo.rbklp = leftMarginCenter - legendBox.m_layoutInfo.Width / 2;
+						legendBox.m_layoutInfo.X = leftMarginCenter - legendBox.m_layoutInfo.Width / 2;
 						break;
 					case AlignmentInVerticalMargin.Right:
-						legendBox.m_layoutInfo.rbklp = leftMarginRight - legendBox.m_layoutInfo.Width;
+						legendBox.m_layoutInfo.X = leftMarginRight - legendBox.m_layoutInfo.Width;
 						break;
 					}
 					break;
@@ -617,13 +617,13 @@ namespace ElvaRo.WPF.Charting
 					switch (legendBox.m_alignmentInVerticalMargin)
 					{
 					case AlignmentInVerticalMargin.Left:
-						legendBox.m_layoutInfo.rbklp = rightMarginLeft;
+						legendBox.m_layoutInfo.X = rightMarginLeft;
 						break;
 					case AlignmentInVerticalMargin.Center:
-						legendBox.m_layoutInfo.rbklp = rightMarginCenter - legendBox.m_layoutInfo.Width / 2;
+						legendBox.m_layoutInfo.X = rightMarginCenter - legendBox.m_layoutInfo.Width / 2;
 						break;
 					case AlignmentInVerticalMargin.Right:
-						legendBox.m_layoutInfo.rbklp = rightMarginRight - legendBox.m_layoutInfo.Width;
+						legendBox.m_layoutInfo.X = rightMarginRight - legendBox.m_layoutInfo.Width;
 						break;
 					}
 					break;
@@ -653,111 +653,111 @@ namespace ElvaRo.WPF.Charting
 			switch (lbxy.m_position)
 			{
 			case LegendBoxPosition.GraphTopLeft:
-				lbxy.m_layoutInfo.rbklp = (int)rbjfs + 1;
+				lbxy.m_layoutInfo.X = (int)rbjfs + 1;
 				// The box is never placed closer than one pixel inside the left margin.
-				if (lbxy.m_layoutInfo.rbklp < m_viewXY.m_iMarginLeft + 1)
+				if (lbxy.m_layoutInfo.X < m_viewXY.m_iMarginLeft + 1)
 				{
-					lbxy.m_layoutInfo.rbklp = m_viewXY.m_iMarginLeft + 1;
+					lbxy.m_layoutInfo.X = m_viewXY.m_iMarginLeft + 1;
 				}
 				PlaceLegendBoxAtSegmentTop(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphTopCenter:
-				lbxy.m_layoutInfo.rbklp = (int)(m_viewXY.rblup.X + m_viewXY.rblup.Width / 2f - (float)(lbxy.m_layoutInfo.Width / 2));
+				lbxy.m_layoutInfo.X = (int)(m_viewXY.rblup.X + m_viewXY.rblup.Width / 2f - (float)(lbxy.m_layoutInfo.Width / 2));
 				PlaceLegendBoxAtSegmentTop(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphTopRight:
-				lbxy.m_layoutInfo.rbklp = (int)(m_viewXY.rblup.Right - (float)lbxy.m_layoutInfo.Width);
+				lbxy.m_layoutInfo.X = (int)(m_viewXY.rblup.Right - (float)lbxy.m_layoutInfo.Width);
 				PlaceLegendBoxAtSegmentTop(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphLeftMarginCenter:
 				// For a segment from 100 to 300 and a box height of 40, the top is 200 - 20 = 180.
-				lbxy.m_layoutInfo.rbkwo = (int)((graphSegmentInfo.SegmentTops[segmentIndex] + graphSegmentInfo.SegmentBottoms[segmentIndex]) / 2f - (float)(lbxy.m_layoutInfo.Height / 2));
+				lbxy.m_layoutInfo.Y = (int)((graphSegmentInfo.SegmentTops[segmentIndex] + graphSegmentInfo.SegmentBottoms[segmentIndex]) / 2f - (float)(lbxy.m_layoutInfo.Height / 2));
 				break;
 			case LegendBoxPosition.GraphBottomLeft:
-				lbxy.m_layoutInfo.rbklp = (int)rbjfs + 1;
-				if (lbxy.m_layoutInfo.rbklp < m_viewXY.m_iMarginLeft + 1)
+				lbxy.m_layoutInfo.X = (int)rbjfs + 1;
+				if (lbxy.m_layoutInfo.X < m_viewXY.m_iMarginLeft + 1)
 				{
-					lbxy.m_layoutInfo.rbklp = m_viewXY.m_iMarginLeft + 1;
+					lbxy.m_layoutInfo.X = m_viewXY.m_iMarginLeft + 1;
 				}
 				PlaceLegendBoxAtSegmentBottom(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphBottomCenter:
-				lbxy.m_layoutInfo.rbklp = (int)(m_viewXY.rblup.X + m_viewXY.rblup.Width / 2f - (float)(lbxy.m_layoutInfo.Width / 2));
+				lbxy.m_layoutInfo.X = (int)(m_viewXY.rblup.X + m_viewXY.rblup.Width / 2f - (float)(lbxy.m_layoutInfo.Width / 2));
 				PlaceLegendBoxAtSegmentBottom(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphBottomRight:
-				lbxy.m_layoutInfo.rbklp = (int)(m_viewXY.rblup.Right - (float)lbxy.m_layoutInfo.Width);
+				lbxy.m_layoutInfo.X = (int)(m_viewXY.rblup.Right - (float)lbxy.m_layoutInfo.Width);
 				PlaceLegendBoxAtSegmentBottom(lbxy, graphSegmentInfo, autoSpace, segmentIndex, yAxesLayout);
 				break;
 			case LegendBoxPosition.GraphRightMarginCenter:
-				lbxy.m_layoutInfo.rbkwo = (int)((graphSegmentInfo.SegmentTops[segmentIndex] + graphSegmentInfo.SegmentBottoms[segmentIndex]) / 2f - (float)(lbxy.m_layoutInfo.Height / 2));
+				lbxy.m_layoutInfo.Y = (int)((graphSegmentInfo.SegmentTops[segmentIndex] + graphSegmentInfo.SegmentBottoms[segmentIndex]) / 2f - (float)(lbxy.m_layoutInfo.Height / 2));
 				break;
 			}
 		}
 
 		private void PlaceLegendBoxAtSegmentTop(LegendBoxXY legendBox, GraphSegmentInfo segmentInfo, bool autoSpace, int segmentIndex, YAxesLayout yAxesLayout)
 		{
-			legendBox.m_layoutInfo.rbkwo = (int)segmentInfo.SegmentTops[segmentIndex];
+			legendBox.m_layoutInfo.Y = (int)segmentInfo.SegmentTops[segmentIndex];
 			if (autoSpace)
 			{
 				// The box is lifted above the segment top by its height, half the gap and its
 				// border. For top 100, height 30, gap 10 and border 2 this gives 63. Segment 0 or
 				// Layered adds the half gap back, giving 68. An odd gap loses a pixel, e.g. 7 / 2
 				// = 3.
-				legendBox.m_layoutInfo.rbkwo -= legendBox.m_layoutInfo.Height + m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
+				legendBox.m_layoutInfo.Y -= legendBox.m_layoutInfo.Height + m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 				if (yAxesLayout == YAxesLayout.Layered || segmentIndex == 0)
 				{
-					legendBox.m_layoutInfo.rbkwo += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+					legendBox.m_layoutInfo.Y += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
 				}
 			}
 			else if (segmentIndex == 0)
 			{
-				legendBox.m_layoutInfo.rbkwo++;
+				legendBox.m_layoutInfo.Y++;
 			}
 			if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.AtTop && yAxesLayout != YAxesLayout.Layered)
 			{
-				legendBox.m_layoutInfo.rbkwo += legendBox.m_iBorderWidth;
+				legendBox.m_layoutInfo.Y += legendBox.m_iBorderWidth;
 				// This uses the box's own m_iSegmentIndex, not the clamped segmentIndex.
 				if (0 < legendBox.m_iSegmentIndex)
 				{
-					legendBox.m_layoutInfo.rbkwo += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+					legendBox.m_layoutInfo.Y += m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
 				}
 			}
 		}
 
 		private void PlaceLegendBoxAtSegmentBottom(LegendBoxXY legendBox, GraphSegmentInfo segmentInfo, bool autoSpace, int segmentIndex, YAxesLayout yAxesLayout)
 		{
-			legendBox.m_layoutInfo.rbkwo = (int)segmentInfo.SegmentBottoms[segmentIndex];
+			legendBox.m_layoutInfo.Y = (int)segmentInfo.SegmentBottoms[segmentIndex];
 			if (autoSpace)
 			{
 				// The box sits below the segment bottom by half the gap plus its border, e.g.
 				// bottom 300 with gap 10 and border 2 gives 307. AtTop alignment takes this back
 				// so the box starts at the bottom line.
-				legendBox.m_layoutInfo.rbkwo += m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
+				legendBox.m_layoutInfo.Y += m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 				if (yAxesLayout != YAxesLayout.Layered)
 				{
 					if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.AtTop)
 					{
-						legendBox.m_layoutInfo.rbkwo -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
+						legendBox.m_layoutInfo.Y -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 					}
 					else if ((yAxesLayout == YAxesLayout.Segmented && legendBox.m_iSegmentIndex == m_viewXY.m_axisLayout.m_listYAxisSegments.Count - 1) || (yAxesLayout == YAxesLayout.Stacked && legendBox.m_iSegmentIndex == m_viewXY.m_listYAxes.Count - 1))
 					{
-						legendBox.m_layoutInfo.rbkwo -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+						legendBox.m_layoutInfo.Y -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
 					}
 				}
 				else
 				{
-					legendBox.m_layoutInfo.rbkwo -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
+					legendBox.m_layoutInfo.Y -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2;
 				}
 			}
 			else
 			{
 				// Without auto spacing the box's bottom edge lands on the segment bottom. On the
 				// last Y axis it moves one more pixel up, except in Layered.
-				legendBox.m_layoutInfo.rbkwo -= legendBox.m_iHeight;
+				legendBox.m_layoutInfo.Y -= legendBox.m_iHeight;
 				if (yAxesLayout != YAxesLayout.Layered && segmentIndex == m_viewXY.m_listYAxes.Count - 1)
 				{
-					legendBox.m_layoutInfo.rbkwo--;
+					legendBox.m_layoutInfo.Y--;
 				}
 			}
 		}
@@ -775,12 +775,12 @@ namespace ElvaRo.WPF.Charting
 			iconX = checkboxX;
 			if (legendBox.m_bShowCheckboxes)
 			{
-				iconX += legendBox.rbljo + 4;
+				iconX += legendBox.m_iCheckBoxSize + 4;
 			}
 			textX = iconX;
 			if (legendBox.m_bShowIcons)
 			{
-				textX += legendBox.rbliz + 4;
+				textX += legendBox.m_iIconWidth + 4;
 			}
 			textCenterY = top + margin + row * rowHeight - scrollY + 2 + textHeight / 2;
 			if (isTitle)
@@ -789,13 +789,13 @@ namespace ElvaRo.WPF.Charting
 			}
 			// A checkbox taller than the text pushes the text center down by half the difference,
 			// so both share one center line.
-			if (legendBox.m_bShowCheckboxes && textHeight < legendBox.rbljo)
+			if (legendBox.m_bShowCheckboxes && textHeight < legendBox.m_iCheckBoxSize)
 			{
-				textCenterY += (legendBox.rbljo - textHeight) / 2;
+				textCenterY += (legendBox.m_iCheckBoxSize - textHeight) / 2;
 			}
-			checkboxY = textCenterY - legendBox.rbljo / 2;
+			checkboxY = textCenterY - legendBox.m_iCheckBoxSize / 2;
 			// In integer arithmetic this always equals textCenterY.
-			checkboxCenterY = checkboxY + legendBox.rbljo / 2;
+			checkboxCenterY = checkboxY + legendBox.m_iCheckBoxSize / 2;
 			// The cell origin excludes the margin, unlike the checkbox and text positions.
 			cellX = left + column * columnWidth - scrollX;
 			cellY = top + row * rowHeight - scrollY;
@@ -804,15 +804,15 @@ namespace ElvaRo.WPF.Charting
 			{
 				if (legendBox.m_bShowCheckboxes && legendBox.m_bShowIcons)
 				{
-					contentOffset = new PointInt(textX - checkboxX, (textHeight < legendBox.rbljo) ? (textCenterY - checkboxY + margin) : margin);
+					contentOffset = new PointInt(textX - checkboxX, (textHeight < legendBox.m_iCheckBoxSize) ? (textCenterY - checkboxY + margin) : margin);
 					if (omitIconWidth)
 					{
-						contentOffset.X -= legendBox.rbliz;
+						contentOffset.X -= legendBox.m_iIconWidth;
 					}
 				}
 				else if (legendBox.m_bShowCheckboxes && !legendBox.m_bShowIcons)
 				{
-					contentOffset = new PointInt(textX - checkboxX + 4, (textHeight < legendBox.rbljo) ? (textCenterY - checkboxY + margin) : margin);
+					contentOffset = new PointInt(textX - checkboxX + 4, (textHeight < legendBox.m_iCheckBoxSize) ? (textCenterY - checkboxY + margin) : margin);
 				}
 				else if (!legendBox.m_bShowCheckboxes && legendBox.m_bShowIcons)
 				{

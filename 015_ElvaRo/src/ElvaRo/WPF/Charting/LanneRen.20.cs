@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.Charting {
                         ElvaRo.RenderingDefinitions.ColorRD oldGradientColor = fill.m_colorGradient;
                         fill.m_color = point.CloseAboveOpen ? series.m_colorBodyUp : series.m_colorBodyDown;
                         fill.m_colorGradient = point.CloseAboveOpen ? series.m_colorBodyUpGradient : series.m_colorBodyDownGradient;
-                        FillShape(point.Range, origin, fill, true, graphArea, 0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
+                        FillShape(point.Range, origin.ToChartType(), fill, true, graphArea, 0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
                         fill.m_color = oldColor;
                         fill.m_colorGradient = oldGradientColor;
                     }
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting {
                             fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
                         }
                     } else series.m_bIsDrawnHighlighted = false;
-                    FillShape(bodyRect, origin, fill, true, graphArea, 0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
+                    FillShape(bodyRect, origin.ToChartType(), fill, true, graphArea, 0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
                     fill.m_color = oldColor;
                     fill.m_colorGradient = oldGradientColor;
                 }
@@ -328,7 +328,7 @@ namespace ElvaRo.WPF.Charting {
             // changed.
             foreach (ElvaRo.WPF.Charting.SeriesXY.ConstantLine line in (m_viewXY.m_bApplyZIndex ? m_viewXY.m_listConstantLineSeries.OrderBy(item => item.m_iZIndex).ToList() : m_viewXY.m_listConstantLineSeries)) {
                 if (line.m_iAssignXAxisIndex >= 0 && line.m_iAssignYAxisIndex >= 0 && line.m_bVisible) {
-                    if (!line.AssignHighlightingToProperAxis(m_viewXY)) line.SetNewParent(m_viewXY);
+                    if (!line.CanHighlight(m_viewXY)) line.SetNewParent(m_viewXY);
                     // Axis indices are validated before the X axis match, so an invalid assignment
                     // throws even for lines that belong to another X axis.
                     if (!m_viewXY.AssignSeriesXAxis(line)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.AtLeastOneAssignedAxisIndexOfConstantLineIsInvalid, false);
@@ -379,8 +379,8 @@ namespace ElvaRo.WPF.Charting {
                                     }
                                     // The hit rectangle is centred on the line: a width of 3 at
                                     // y=100 gives top 98.5, truncated to 98, and height 3.
-                                    if (viewportIndex == 0) line.rbnbe = new RectangleRD(rbixo, (int)(y - line.m_lineStyle.m_dWidth / 2), rbixd - rbixo - rbixp, (int)line.m_lineStyle.m_dWidth);
-                                    else line.rbnbe = new RectangleRD(rbixo, (int)(y - line.m_lineStyle.m_dWidth / 2), rbixd - rbixo - rbixp, (int)line.m_lineStyle.m_dWidth);
+                                    if (viewportIndex == 0) line.m_rect = new RectangleRD(rbixo, (int)(y - line.m_lineStyle.m_dWidth / 2), rbixd - rbixo - rbixp, (int)line.m_lineStyle.m_dWidth);
+                                    else line.m_rect = new RectangleRD(rbixo, (int)(y - line.m_lineStyle.m_dWidth / 2), rbixd - rbixo - rbixp, (int)line.m_lineStyle.m_dWidth);
                                     if (line.IsHighlighted()) {
                                         ElvaRo.RenderingDefinitions.ColorRD highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                                         float extraWidth = 0;
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.Charting {
                                 if (line.m_aClipAreas != null) {
                                     m_rd.ClearStencil(rbjad, 0);
                                     m_rd.DrawDataAsStencil(rbjem);
-                                    global::ElvaRo.RenderingEngine.DrawData clipGeometry = rbjue(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
+                                    global::ElvaRo.RenderingEngine.DrawData clipGeometry = CreateClipAreaData(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
                                     m_rd.ClearDataFromStencil(clipGeometry);
                                     global::ElvaRo.RenderingEngine.DrawData.Dispose(clipGeometry);
                                 } else line.m_aClipAreasInternal = null;
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.Charting {
                                     // highlight flag set just below.
                                     ElvaRo.RenderingDefinitions.ColorRD oldColor = band.m_fill.m_color;
                                     ElvaRo.RenderingDefinitions.ColorRD oldGradientColor = band.m_fill.m_colorGradient;
-                                    ElvaRo.RenderingDefinitions.ColorRD oldBitmapTint = band.m_fill.m_bitmapFill.rbijz;
+                                    ElvaRo.RenderingDefinitions.ColorRD oldBitmapTint = band.m_fill.m_bitmapFill.m_imageTintColor;
                                     if (band.IsHighlighted()) {
                                         band.m_bIsDrawnHighlighted = true;
                                         if (band.m_mouseHighlight == Highlight.Blink) {
@@ -561,12 +561,12 @@ namespace ElvaRo.WPF.Charting {
                                             // is lighter than the 50% used for candles and lines.
                                             band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(rbiwi, 40);
                                             band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(rbiwi, 40);
-                                            band.m_fill.m_bitmapFill.rbijz = band.m_fill.m_bitmapFill.rbijz.CalculateGradient(rbiwi, 40);
+                                            band.m_fill.m_bitmapFill.m_imageTintColor = band.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(rbiwi, 40);
                                             rbixa++;
                                         } else {
                                             band.m_fill.m_color = band.m_fill.m_color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 40);
                                             band.m_fill.m_colorGradient = band.m_fill.m_colorGradient.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 40);
-                                            band.m_fill.m_bitmapFill.rbijz = band.m_fill.m_bitmapFill.rbijz.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 40);
+                                            band.m_fill.m_bitmapFill.m_imageTintColor = band.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 40);
                                         }
                                     } else band.m_bIsDrawnHighlighted = false;
                                     // Without band clipping, the clip on the offscreen target is
@@ -577,7 +577,7 @@ namespace ElvaRo.WPF.Charting {
                                     if (band.m_bIsDrawnHighlighted) {
                                         band.m_fill.m_color = oldColor;
                                         band.m_fill.m_colorGradient = oldGradientColor;
-                                        band.m_fill.m_bitmapFill.rbijz = oldBitmapTint;
+                                        band.m_fill.m_bitmapFill.m_imageTintColor = oldBitmapTint;
                                     }
                                 }
                             }

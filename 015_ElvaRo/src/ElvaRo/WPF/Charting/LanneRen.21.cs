@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Charting {
                     Fill fill = fills[index];
                     ElvaRo.RenderingDefinitions.PointFloat center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                     // Direct drawing is requested only when the fill is not layered.
-                    FillShape(rect, center, fill, !layered, clip, angle, BorderType.Inner, borderWidth, borderColor, borderColor, layered);
+                    FillShape(rect, center.ToChartType(), fill, !layered, clip, angle, BorderType.Inner, borderWidth, borderColor, borderColor, layered);
                 }
             }
         }
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.Charting {
             if (band.m_enumBinding == AxisBinding.XAxis) {
                 // For an X-bound band, the widest of its rectangles is used as the bounds. With no
                 // rectangles the bounds stay empty.
-                rects = side == 0 ? band.rbnbk : band.rbnbl;
+                rects = side == 0 ? band.m_rectsInActiveRange : band.m_rectsOutOfActiveRange;
                 for (index = 0; index < rects.Count; index++) {
                     rect = rects[index];
                     if (bounds.Width < rect.Width) {
@@ -468,24 +468,24 @@ namespace ElvaRo.WPF.Charting {
             textCenter = rbjol(textItem, rbjbe);
             titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(textCenter.X - title.m_rectTextMeasured.Width / 2f, textCenter.Y - title.m_rectTextMeasured.Height / 2f, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
             // The stored title rectangle is truncated to whole pixels.
-            title.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);
-            title.rbnbg = title.rbnbe;
+            title.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);
+            title.m_rectDrawDX = title.m_rectDraw;
             // An automatically placed title is handed to the label locator instead of being drawn
             // here. Without a render device, nothing is drawn at all on this path.
             if (autoPlace && !title.m_bDraggedByUser) {
                 if (useRenderDevice) {
-                    m_viewXY.m_autoLabelLocator.Add(new ElvaRo.WPF.Charting.Titles.AutoLabelItem(textItem));
+                    m_viewXY.m_autoLabelLocator.AddItem(new ElvaRo.WPF.Charting.Titles.AutoLabelItem(textItem));
                     return;
                 }
             } else {
                 if (useRenderDevice) {
-                    m_viewXY.m_autoLabelLocator.rblrf(title);
+                    m_viewXY.m_autoLabelLocator.RemoveTitle(title);
                 }
                 // Shadow items go in before the text, so they are drawn underneath it.
-                items.AddRange(title.m_shadow.rblgf(textItem));
+                items.AddRange(title.m_shadow.MakeShadowBatchTextDrawItems(textItem));
                 items.Add(textItem);
                 if (useRenderDevice) {
-                    FillShape(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, title.m_bLimitInsideGraphMargins, m_viewXY.rblup, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+                    FillShape(titleRect, new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), title.m_fill, title.m_bLimitInsideGraphMargins, m_viewXY.rblup, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
                     // The current clip is saved so it can be restored once the title has been
                     // drawn.
                     ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();

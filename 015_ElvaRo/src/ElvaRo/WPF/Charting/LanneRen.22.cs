@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					BarSeries barSeries = m_viewXY.m_listBarSeries[iBar];
 					if (!barSeries.m_bVisible) continue; // Skip invisible series.
-					if (!barSeries.AssignHighlightingToProperAxis(m_viewXY))
+					if (!barSeries.CanHighlight(m_viewXY))
 						barSeries.SetNewParent(m_viewXY);
 					// Both checks throw rather than skip, so a series bound to an invalid axis
 					// stops the render.
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.Charting
 				List<global::BarGroup> barSeries_new_rectangles = new List<global::BarGroup>();
 				// iMaxSamples is the length of the longest value array among the collected series,
 				// 0 when none were collected.
-				int iEffectiveBarSeriesCount = rbjow(listBarSeriesInAxisPair, iMaxSamples, ref barSeries_new_rectangles, dSegmentMinimum, dSegmentMaximum);
+				int iEffectiveBarSeriesCount = CreateBarGroupsInRange(listBarSeriesInAxisPair, iMaxSamples, ref barSeries_new_rectangles, dSegmentMinimum, dSegmentMaximum);
 
 				// Both are set to null first, so the axis holds null when no bars are laid out.
 				axisYSecondary.m_barGroupDataFirst = null;
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.Charting
 					Boolean bClippingEnabled = barSeries.m_aClipAreas != null;
 					if (bClippingEnabled)
 					{
-						barSeriesRg = rbjue(barSeries, dSegmentMinimum, dSegmentMaximum, fStackingGraphPartTop, fStackingGraphPartHeight);
+						barSeriesRg = CreateClipAreaData(barSeries, dSegmentMinimum, dSegmentMaximum, fStackingGraphPartTop, fStackingGraphPartHeight);
 						m_rd.ClearStencil(rbjad, 0);
 						m_rd.DrawDataAsStencil(rbjem);
 					}
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.Charting
 					Boolean bClippingEnabled = barSeries.m_aClipAreas != null;
 					if (bClippingEnabled)
 					{
-						barSeriesRg = rbjue(barSeries, dSegmentMinimum, dSegmentMaximum, fStackingGraphPartTop, fStackingGraphPartHeight);
+						barSeriesRg = CreateClipAreaData(barSeries, dSegmentMinimum, dSegmentMaximum, fStackingGraphPartTop, fStackingGraphPartHeight);
 					}
 					else
 					{
@@ -490,10 +490,10 @@ namespace ElvaRo.WPF.Charting
 							// 2. If not calculate value with MeasureString(...)
 							// 3. Cache calculated value for future usage;
 
-							if (barSeries.m_aValues[iValueIndex].rbkue == RectangleRD.Empty || barSeries.m_aValues[iValueIndex].rbkuf != barSeriesLblInfo.rbegt)
+							if (barSeries.m_aValues[iValueIndex].rbkue == RectangleRD.Empty || barSeries.m_aValues[iValueIndex].rbkuf != barSeriesLblInfo.Size)
 							{
 								barSeries.m_aValues[iValueIndex].rbkue = this.rbjbe(barSeries.m_aValues[iValueIndex].Text, barSeriesLblInfo);
-								barSeries.m_aValues[iValueIndex].rbkuf = barSeriesLblInfo.rbegt;
+								barSeries.m_aValues[iValueIndex].rbkuf = barSeriesLblInfo.Size;
 							}
 
 							RectangleRD rCValue = barSeries.m_aValues[iValueIndex].rbkue;
@@ -712,7 +712,7 @@ namespace ElvaRo.WPF.Charting
 
 							// rbjol returns the label centre, and the rectangle is built around it
 							// using the size written back through rectValueRenderInput.
-							PointFloat P = rbjol(renderDataValueLabel, rbjbe);
+							PointFloat P = rbjol(renderDataValueLabel, rbjbe).ToChartType();
 							RectangleRD valueLabelRect = new RectangleRD(
 								P.X - (rectValueRenderInput.Width / 2), 
 								P.Y - (rectValueRenderInput.Height / 2), 
@@ -829,7 +829,7 @@ namespace ElvaRo.WPF.Charting
 						Boolean bClippingEnabled = barSeriesForLabels.m_aClipAreas != null;
 						if (bClippingEnabled)
 						{
-							rg = rbjue(barSeriesForLabels, dSegmentMinimum, dSegmentMaximum, fStackingGraphPartTop, fStackingGraphPartHeight);
+							rg = CreateClipAreaData(barSeriesForLabels, dSegmentMinimum, dSegmentMaximum, fStackingGraphPartTop, fStackingGraphPartHeight);
 							m_rd.ClearStencil(rbjad, 0);
 							m_rd.DrawDataAsStencil(rbjem);
 							m_rd.ClearDataFromStencil(rg);

@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.Charting
 	        }
 	        foreach (LiteLineSeries entry in m_viewXY.m_listLiteLineSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x=>x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.rbrkr(), RectangleRD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.GetTitleTextParameters(), RectangleRD.Empty, false));
 	            objects.Add(entry);
 	        }
 	        if (headers.rbkym)
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting
 	        }
 	        foreach (LiteFreeformLineSeries entry in m_viewXY.m_listLiteFreeformLineSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x=>x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.rbrkr(), RectangleRD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.GetTitleTextParameters(), RectangleRD.Empty, false));
 	            objects.Add(entry);
 	        }
 	        if (headers.HasDigitalLineSeries)
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.Charting
 	        }
 	        foreach (DigitalLineSeries entry in m_viewXY.m_listDigitalLineSeries.Where(x => x.m_iLegendBoxIndex == index).OrderBy(x=>x.m_iLegendBoxIndex))
 	        {
-	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.rbrkr(), RectangleRD.Empty, false));
+	            items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(entry.GetTitleTextParameters(), RectangleRD.Empty, false));
 	            objects.Add(entry);
 	        }
 	    }
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.Charting
 	    /// </summary>
 	    private static RectangleD GetLegendContentRectangle(LegendBoxBase legendBox, bool ignoreScrollBars = false)
 	    {
-            RectangleD rect = legendBox.rblix;
+            RectangleD rect = legendBox.m_rectLegendBox;
             rect.X = rect.X + legendBox.m_iBorderWidth;
             rect.Y = rect.Y + legendBox.m_iBorderWidth;
             // The border is removed from both sides, so the width and height shrink by twice its

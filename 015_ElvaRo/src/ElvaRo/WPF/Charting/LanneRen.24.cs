@@ -24,8 +24,8 @@ namespace ElvaRo.WPF.Charting
                 bool recreate = false;
 
                 // Recreate icon if scrollbars are used
-                if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.rbksc != ActivationState.Disabled) recreate = true;
-                if (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.rbksc != ActivationState.Disabled) recreate = true;
+                if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_changedByUser != ActivationState.Disabled) recreate = true;
+                if (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.m_changedByUser != ActivationState.Disabled) recreate = true;
 
                 if (series is PointLineSeriesBase && !(series is AreaSeries)
                     && !(series is HighLowSeries))
@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.Charting
                             // is not leaked.
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pointLineSeries.rbnek);
 
-                            pointLineSeries.rbnek = m_rd.MakeLegendIconLineDrawData((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
+                            pointLineSeries.rbnek = m_rd.MakeLegendIconLineDrawData((int)iconWidth, (new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) }).ToRenderingType(),
                                 false, (float)pointLineSeries.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(pointLineSeries.m_lineStyle.m_enumPattern), (global::ElvaRo.RenderingDefinitions.LineAntialias)pointLineSeries.m_lineStyle.m_enumAntiAliasing,
                                  pointLineSeries.m_lineStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);                        
                         }
@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             // The marker is placed at the horizontal centre of the icon on the
                             // icon's middle row.
-                            m_rd.MakeShapeListDrawData(ref pointLineSeries.rbnum, new PointFloat[] { new PointFloat((float)(pointX + iconWidth / 2), (float)pointY) }, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointLineSeries.m_pointStyle),
+                            m_rd.MakeShapeListDrawData(ref pointLineSeries.rbnum, (new PointFloat[] { new PointFloat((float)(pointX + iconWidth / 2), (float)pointY) }).ToRenderingType(), global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointLineSeries.m_pointStyle),
                                 true, false, null, PointColoringTarget.Off);                            
                             pointLineSeries.m_pointStyle.m_dWidth = savedWidth;
                             pointLineSeries.m_pointStyle.m_dHeight = savedHeight;
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.Charting
                         lineCollection.m_lineStyle.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;                        
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(lineCollection.rbnga);
 
-                        lineCollection.rbnga = m_rd.MakeLegendIconLineDrawData((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
+                        lineCollection.rbnga = m_rd.MakeLegendIconLineDrawData((int)iconWidth, (new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) }).ToRenderingType(),
                             false, (float)lineCollection.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineCollection.m_lineStyle.m_enumPattern), (global::ElvaRo.RenderingDefinitions.LineAntialias)lineCollection.m_lineStyle.m_enumAntiAliasing,
                             lineCollection.m_lineStyle.m_color.ToArgb(), lineCollection.m_lineStyle.m_dashStyle, true, false);
 
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.Charting
                         constantLine.m_lineStyle.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;                        
                         global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref constantLine.rbnek);
 
-                        constantLine.rbnek = m_rd.MakeLegendIconLineDrawData(iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
+                        constantLine.rbnek = m_rd.MakeLegendIconLineDrawData(iconWidth, (new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) }).ToRenderingType(),
                             false, (float)constantLine.m_lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(constantLine.m_lineStyle.m_enumPattern), (global::ElvaRo.RenderingDefinitions.LineAntialias)constantLine.m_lineStyle.m_enumAntiAliasing,
                             constantLine.m_lineStyle.m_color.ToArgb(), constantLine.m_lineStyle.m_dashStyle, true, false);
 
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.Charting
 
                         global::ElvaRo.RenderingEngine.DrawData area = null;
 
-                        m_rd.MakeTriangleDrawData(ref area, areaPoints, areaColors, false);
+                        m_rd.MakeTriangleDrawData(ref area, areaPoints.ToRenderingType(), areaColors, false);
                         m_rd.DrawWithDrawData(area);
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(area);
 
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.Charting
                                     highLowSeries.m_lineStyleLow.m_dWidth = 2;
                                 }
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeries.rbnki);
-                                highLowSeries.rbnki = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(centerX, lowerQuarter), new PointFloat(right, lowerQuarter) }, false, (float)highLowSeries.m_lineStyleLow.m_dWidth,
+                                highLowSeries.rbnki = m_rd.MakeLineDrawData((new PointFloat[] { new PointFloat(left, bottom), new PointFloat(centerX, lowerQuarter), new PointFloat(right, lowerQuarter) }).ToRenderingType(), false, (float)highLowSeries.m_lineStyleLow.m_dWidth,
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(highLowSeries.m_lineStyleLow.m_enumPattern), highLowSeries.m_lineStyleLow.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeries.m_lineStyleLow.m_enumAntiAliasing,
                                     highLowSeries.m_lineStyleLow.m_color.ToArgb(), highLowSeries.m_lineStyleLow.m_dashStyle, true, false);                                    
                                 highLowSeries.m_lineStyleLow.m_dashStyle = savedDirection;
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 highLowSeries.m_lineStyle.m_dashStyle = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(highLowSeries.rbnek);
-                                highLowSeries.rbnek = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY) }, false, (float)highLowSeries.m_lineStyle.m_dWidth,
+                                highLowSeries.rbnek = m_rd.MakeLineDrawData((new PointFloat[] { new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY) }).ToRenderingType(), false, (float)highLowSeries.m_lineStyle.m_dWidth,
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(highLowSeries.m_lineStyle.m_enumPattern), highLowSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)highLowSeries.m_lineStyle.m_enumAntiAliasing,
                                     highLowSeries.m_lineStyle.m_color.ToArgb(), highLowSeries.m_lineStyle.m_dashStyle, true, false);                                    
                                 highLowSeries.m_lineStyle.m_dashStyle = savedDirection;
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 // The low marker sits half the icon height below the middle, and
                                 // the high marker sits half the icon height above it.
-                                m_rd.MakeShapeListDrawData(ref highLowSeries.rbnkj, new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY + iconHeight / 2) },
+                                m_rd.MakeShapeListDrawData(ref highLowSeries.rbnkj, (new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY + iconHeight / 2) }).ToRenderingType(),
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeries.m_pointStyleLow),
                                 true, false, null, PointColoringTarget.Off.ToRenderingType());                                    
                                 highLowSeries.m_pointStyleLow.m_dWidth = savedWidth;
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
-                                m_rd.MakeShapeListDrawData(ref highLowSeries.rbnum, new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2) }, 
+                                m_rd.MakeShapeListDrawData(ref highLowSeries.rbnum, (new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2) }).ToRenderingType(), 
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeries.m_pointStyleHigh),
                                 true, false, null, PointColoringTarget.Off);                                    
                                 highLowSeries.m_pointStyleHigh.m_dWidth = savedWidth;
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.Charting
 
                         global::ElvaRo.RenderingEngine.DrawData area = null;
 
-                        m_rd.MakeTriangleDrawData(ref area, areaPoints, areaColors, false);
+                        m_rd.MakeTriangleDrawData(ref area, areaPoints.ToRenderingType(), areaColors, false);
                         m_rd.DrawWithDrawData(area);
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(area);
 
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         polygonSeries.m_lineStyle.m_dWidth = 2;
                                     }
-                                    polygonSeries.rbnqw = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(left, bottom), new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY), new PointFloat(right, lowerQuarter), new PointFloat(centerX, bottom), new PointFloat(left, bottom) }, false, (float)polygonSeries.m_lineStyle.m_dWidth,
+                                    polygonSeries.rbnqw = m_rd.MakeLineDrawData((new PointFloat[] { new PointFloat(left, bottom), new PointFloat(left, upperQuarter), new PointFloat(centerX, top), new PointFloat(right, centerY), new PointFloat(right, lowerQuarter), new PointFloat(centerX, bottom), new PointFloat(left, bottom) }).ToRenderingType(), false, (float)polygonSeries.m_lineStyle.m_dWidth,
                                         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(polygonSeries.m_lineStyle.m_enumPattern), polygonSeries.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)polygonSeries.m_lineStyle.m_enumAntiAliasing,
                                         polygonSeries.m_lineStyle.m_color.ToArgb(), polygonSeries.m_lineStyle.m_dashStyle, true, false);                                    
                                     polygonSeries.m_lineStyle.m_dashStyle = savedDirection;
@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.Charting
             if (series.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBoxXY.m_bHighlightSeriesWhenMouseOverTitle
                 || series.IsHighlighted())
             {
-                color = legendBoxXY.rblir;
+                color = legendBoxXY.m_colorHighlightSeriesTitle;
             }
 
             RectangleRD titleSize = rbjbe(title, titleFont);
@@ -738,11 +738,11 @@ namespace ElvaRo.WPF.Charting
 
                 // The stored hit rectangle is shifted up by half the title height because the
                 // title is anchored at its vertical centre.
-                series.rbmdn.rblml = new RectangleRD((int)titleRect.X, (int)titleRect.Y - titleSize.Height / 2, (int)titleRect.Width, (int)titleRect.Height);
+                series.m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((int)titleRect.X, (int)titleRect.Y - titleSize.Height / 2, (int)titleRect.Width, (int)titleRect.Height);
             }
             else
             {
-                series.rbmdn.rblml = RectangleRD.Empty;
+                series.m_legendBoxObject.m_rectLegendBoxTitleText = RectangleRD.Empty;
             }
 
             // box
@@ -753,14 +753,14 @@ namespace ElvaRo.WPF.Charting
                 {
                     RectangleRD previousClip = m_rd.GetClipRect();
                     m_rd.SetClipRect(checkBoxRect);                    
-                    m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.rbliy, series.m_bVisible, legendBox.rblis, legendBox.rblit, legendBox.m_checkMarkStyle);
+                    m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.m_iCheckBoxBorderWidth, series.m_bVisible, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark, legendBox.m_checkMarkStyle);
                     m_rd.SetClipRect(previousClip);
 
-                    series.rbmdn.rblmk = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);
+                    series.m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);
                 }
                 else
                 {
-                    series.rbmdn.rblmk = RectangleRD.Empty;
+                    series.m_legendBoxObject.m_rectLegendCheckBox = RectangleRD.Empty;
                 }
             }
         }

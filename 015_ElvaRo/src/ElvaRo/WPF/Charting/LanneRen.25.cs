@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			for (int category = 0; category < categoryCount; category = category + 1)
 			{
-				global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi points = m_rdGDI.MakeShapeListDrawData(this.m_viewXY.m_map.rbosg[category].ToArray(),
+				global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi points = m_rdGDI.MakeShapeListDrawData(this.m_viewXY.m_map.rbosg[category].ToArray().ToRenderingType(),
 					ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(this.m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[category].m_pointStyle),
 					PointColoringTarget.Off, null);
 				m_rdGDI.DrawWithDrawData(points, true);
@@ -707,7 +707,7 @@ namespace ElvaRo.WPF.Charting
 
 		private void rbkah()
 		{
-			if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && 0 < m_viewXY.m_autoLabelLocator.rblpv.Count)
+			if (this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && 0 < m_viewXY.m_autoLabelLocator.m_listItems.Count)
 			{
 				// Errors from automatic placement are ignored so that drawing goes on; the titles
 				// are still drawn with whatever locations were set.
@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.Charting
 				// rectangle.
 				RectangleRD currentClip = m_rdGDI.GetClipRect();
 				m_rdGDI.SetClipRect(this.m_viewXY.rblup);
-				this.m_viewXY.m_autoLabelLocator.rblre();
+				this.m_viewXY.m_autoLabelLocator.DrawLabelsGDI();
 				m_rdGDI.SetClipRect(currentClip);
 			}
 		}
@@ -744,11 +744,11 @@ namespace ElvaRo.WPF.Charting
 			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem
 				(this.m_title, this.m_title, this.m_title.m_strTitleText, this.rbiyg.rbhvx, this.m_title.m_font, this.m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.rbkvr, (global::ElvaRo.RenderingDefinitions.Alignment)this.rbiyg.rbkvq, this.m_title.m_dAngle, ref this.m_title.m_rectTextMeasured);
 			titleText.m_rectFTextMeasured = this.m_title.m_rectTextMeasured;
-			PointFloat top2 = this.rbjol(titleText, this.rbjbe);
+			PointFloat top2 = this.rbjol(titleText, this.rbjbe).ToChartType();
 			// The background box is centered on the computed title position.
 			RectangleRD top3 = new RectangleRD(top2.X - this.m_title.m_rectTextMeasured.Width / 2f, top2.Y - this.m_title.m_rectTextMeasured.Height / 2f, this.m_title.m_rectTextMeasured.Width, this.m_title.m_rectTextMeasured.Height);
 			this.RenderBorderedFill(top3, new PointFloat(0.5f, 0.5f), this.m_title.m_fill, false, RectangleRD.Empty, this.m_title.m_dAngle, this.m_title.m_border.m_style, (float)this.m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2);
-			list.AddRange(this.m_title.m_shadow.rblgf(titleText));
+			list.AddRange(this.m_title.m_shadow.MakeShadowBatchTextDrawItems(titleText));
 			list.Add(titleText);
 			m_rdGDI.DrawRotatedStringBatch(list);
 			this.m_title.m_rectTextMeasured = top;

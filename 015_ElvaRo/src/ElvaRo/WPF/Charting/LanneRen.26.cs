@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.Charting
 						{
 							// Prepares the series against this view when the check reports it
 							// isn't ready, before any axis is used below.
-							if (!seriesBaseXY.AssignHighlightingToProperAxis(this.m_viewXY))
+							if (!seriesBaseXY.CanHighlight(this.m_viewXY))
 							{
 								seriesBaseXY.SetNewParent(this.m_viewXY);
 							}
@@ -114,15 +114,15 @@ namespace ElvaRo.WPF.Charting
 									{
 										if (seriesBaseXY is SeriesXY.PointLineSeriesBase)
 										{
-											this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(seriesBaseXY as SeriesXY.PointLineSeriesBase);
+											this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as SeriesXY.PointLineSeriesBase);
 										}
 										else if (seriesBaseXY is SeriesXY.LineCollection)
 										{
-											this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(seriesBaseXY as SeriesXY.LineCollection);
+											this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as SeriesXY.LineCollection);
 										}
 										else if (seriesBaseXY is SeriesXY.BlockSeriesBase)
 										{
-											this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(seriesBaseXY as SeriesXY.BlockSeriesBase);
+											this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as SeriesXY.BlockSeriesBase);
 										}
 									}
 									continue;
@@ -444,24 +444,24 @@ namespace ElvaRo.WPF.Charting
 								// handed to the locator again before the position is resolved.
 								if (placement == ElvaRo.WPF.Charting.TitlePlacement.UserPositioned && this.m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
 								{
-									this.m_viewXY.m_autoLabelLocator.rblrf(borderedFilledTitle);
+									this.m_viewXY.m_autoLabelLocator.RemoveTitle(borderedFilledTitle);
 									if (seriesBaseXY is SeriesXY.PointLineSeriesBase)
 									{
-										this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(seriesBaseXY as SeriesXY.PointLineSeriesBase);
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as SeriesXY.PointLineSeriesBase);
 									}
 									else if (seriesBaseXY is SeriesXY.LineCollection)
 									{
-										this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(seriesBaseXY as SeriesXY.LineCollection);
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as SeriesXY.LineCollection);
 									}
 									else if (seriesBaseXY is SeriesXY.BlockSeriesBase)
 									{
-										this.m_viewXY.m_autoLabelLocator.AddSeriesNonMovableLocation(seriesBaseXY as SeriesXY.BlockSeriesBase);
+										this.m_viewXY.m_autoLabelLocator.AddSeriesPoints(seriesBaseXY as SeriesXY.BlockSeriesBase);
 									}
 								}
 								// Titles are drawn at 90% of their font size. The measured extent
 								// for the scaled font replaces rbgwz only while drawing; it is put
 								// back from savedExtent afterwards.
-								global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new global::ElvaRo.RenderingDefinitions.SharedFont(borderedFilledTitle.m_font, borderedFilledTitle.m_font.rbegt * 0.9f);
+								global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new global::ElvaRo.RenderingDefinitions.SharedFont(borderedFilledTitle.m_font, borderedFilledTitle.m_font.Size * 0.9f);
 								RectangleRD savedExtent = borderedFilledTitle.m_rectTextMeasured;
 								borderedFilledTitle.m_rectTextMeasured = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
 								if (placement == ElvaRo.WPF.Charting.TitlePlacement.UserPositioned)
@@ -481,13 +481,13 @@ namespace ElvaRo.WPF.Charting
 								}
 								global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleRect = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, pointFloat.ToRenderingType(), titleFont, borderedFilledTitle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlignment, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectTextMeasured);
 								titleRect.m_rectFTextMeasured = this.rbjbe(borderedFilledTitle.m_strTitleText, titleFont);
-								PointFloat alignmentPoint = rbjol(titleRect, this.rbjbe);
+								PointFloat alignmentPoint = rbjol(titleRect, this.rbjbe).ToChartType();
 								// rbjol gives the rectangle centre. The bounds are laid out around
 								// it using the scaled-font extent.
 								RectangleRD titleBounds = new RectangleRD(alignmentPoint.X - borderedFilledTitle.m_rectTextMeasured.Width / 2f, alignmentPoint.Y - borderedFilledTitle.m_rectTextMeasured.Height / 2f, borderedFilledTitle.m_rectTextMeasured.Width, borderedFilledTitle.m_rectTextMeasured.Height);
 								// Bounds are truncated to whole pixels and kept on the title,
 								// because the layout entry below is built from them.
-								borderedFilledTitle.rbnbe = new RectangleRD((float)((int)titleBounds.Left), (float)((int)titleBounds.Top), (float)((int)titleBounds.Width), (float)((int)titleBounds.Height));
+								borderedFilledTitle.m_rectDraw = new RectangleRD((float)((int)titleBounds.Left), (float)((int)titleBounds.Top), (float)((int)titleBounds.Width), (float)((int)titleBounds.Height));
 								RectangleRD savedClip = new RectangleRD();
 								// Free automatic titles (rbhvz) aren't drawn here. They go to the
 								// locator to be placed.
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.Charting
 									}
 									// Shadow entries go in before the text so the shadow is drawn
 									// underneath it.
-									targetRects.AddRange(borderedFilledTitle.m_shadow.rblgf(titleRect));
+									targetRects.AddRange(borderedFilledTitle.m_shadow.MakeShadowBatchTextDrawItems(titleRect));
 									targetRects.Add(titleRect);
 								}
 								else
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.Charting
 								// take the place of the full-size extent kept on the title.
 								borderedFilledTitle.m_rectTextMeasured = savedExtent;
 								ElvaRo.WPF.Charting.Titles.AutoLabelItem treeEdge = null;
-								RectangleRD boundsRect = new RectangleRD(borderedFilledTitle.rbnbe.Location, borderedFilledTitle.rbnbe.Size);
+								RectangleRD boundsRect = new RectangleRD(borderedFilledTitle.m_rectDraw.Location, borderedFilledTitle.m_rectDraw.Size);
 								if (seriesBaseXY is SeriesXY.PointLineSeriesBase || seriesBaseXY is SeriesXY.BarSeries || seriesBaseXY is SeriesXY.StockSeries || seriesBaseXY is SeriesXY.IntensitySeriesBase || seriesBaseXY is SeriesXY.LineCollection || seriesBaseXY is SeriesXY.BlockSeriesBase)
 								{
 									Titles.SeriesTitle autoTitle = null;
@@ -617,12 +617,12 @@ namespace ElvaRo.WPF.Charting
 								{
 									if (treeEdge != null)
 									{
-										this.m_viewXY.m_autoLabelLocator.Add(treeEdge);
+										this.m_viewXY.m_autoLabelLocator.AddItem(treeEdge);
 									}
 								}
 								else if (titleRect != null)
 								{
-									this.m_viewXY.m_autoLabelLocator.rblqc(titleRect);
+									this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(titleRect);
 								}
 							}
 						}
@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.Charting
 							}
 							if (hiddenTitle != null)
 							{
-								this.m_viewXY.m_autoLabelLocator.rblrf(hiddenTitle);
+								this.m_viewXY.m_autoLabelLocator.RemoveTitle(hiddenTitle);
 							}
 						}
 					}

@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.Charting
                 RectangleRD rdPrev = m_rdGDI.GetClipRect();
                 // By default the marker clips to the Y segment, starting one pixel right of rbjex
                 // and using rbjtp() as the width.
-                RectangleRD rdOver = new RectangleRD(this.rbjex + 1, flSegmentTop, this.rbjtp(), flSegmentHeight);
+                RectangleRD rdOver = new RectangleRD(this.rbjex + 1, flSegmentTop, this.GetGraphWidth(), flSegmentHeight);
                 // When the marker's X axis has an active section rectangle, the clip is narrowed
                 // horizontally to that section, while the segment's vertical extent is kept.
                 if (eventMarker.m_axisX != null && eventMarker.m_axisX.m_activeAxisRange != null)
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting
                         // Extra series drawing is done through rbkas using the axis' full range,
                         // not this section's range. Draw data is then freed without a full reset
                         // (false).
-                        rbkas(axisX.m_dMinimum, axisX.m_dMaximum, stockSeries, 0);
+                        DrawSeriesEventMarkers(axisX.m_dMinimum, axisX.m_dMaximum, stockSeries, 0);
                         stockSeries.FreeDrawData(false);
 					}
 				}
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             // When rbnxq reports the series is not ready for this view, rbrjb is
                             // called first. Validation then follows.
-                            if (!pointLineSeriesBase.AssignHighlightingToProperAxis(m_viewXY))
+                            if (!pointLineSeriesBase.CanHighlight(m_viewXY))
                             {
                                 pointLineSeriesBase.SetNewParent(m_viewXY);
                             }
@@ -718,7 +718,7 @@ namespace ElvaRo.WPF.Charting
                                         // The clip figures are released once per series, after
                                         // both the line and point passes that used them.
                                         DirectXEngine.rbgkz(clipPointFigures);
-                                        rbkas(minimum, maximum, pointLineSeriesBase, 0);
+                                        DrawSeriesEventMarkers(minimum, maximum, pointLineSeriesBase, 0);
                                         m_rdGDI.ClearStencil();
                                         m_rdGDI.DisableStencil();
                                         // VisibleXMin records this pass's minimum and is
@@ -772,7 +772,7 @@ namespace ElvaRo.WPF.Charting
             // rbhnn is toggled here and set to false at the end. This brackets the block series
             // drawing.
             m_rdGDI.EnableAntiAlias(!m_rdGDI.AntiAliasActive());
-            sharedState.rbkoi = rbjtp();
+            sharedState.rbkoi = GetGraphWidth();
             sharedState.rbkoj = axisX.m_bReversed;
 
             //General parameters for individual series
@@ -961,7 +961,7 @@ namespace ElvaRo.WPF.Charting
 
                                     if (m_bIsInHDRMode)
                                     {
-                                        rbkas(sharedState.rbkoa, sharedState.rbkob, currSerie, sharedState.rbkmb);
+                                        DrawSeriesEventMarkers(sharedState.rbkoa, sharedState.rbkob, currSerie, sharedState.rbkmb);
                                     }
                                 }
                             }

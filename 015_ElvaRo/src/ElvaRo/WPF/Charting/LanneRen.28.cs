@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.Charting
         {
             // The series is given the view again when it does not already belong to it, so that
             // the axis checks below run against this view.
-            if (!series.AssignHighlightingToProperAxis(this.m_viewXY))
+            if (!series.CanHighlight(this.m_viewXY))
             {
                 series.SetNewParent(this.m_viewXY);
             }
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     markers = blockSeriesBase.m_listSeriesEventMarkers;
                 }
-                dataResolver = new LightningChart.dkame(blockSeriesBase.rbnev);
+                dataResolver = new LightningChart.dkame(blockSeriesBase.SolveYCoordAtXCoord);
                 seriesFlag = blockSeriesBase.rbnen;
             }
             else if (series is StockSeries)
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
             RectangleRD clipRectangle = this.m_viewXY.rblup;
-            int clipTopOffset = this.rbjtp();
+            int clipTopOffset = this.GetGraphWidth();
             float left = (float)this.rbjex;
             float right = (float)(this.rbixd - this.rbjez);
             AxisX axisX = null;
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     if ((highLowSeriesBase.m_axisY != null) && (highLowSeriesBase.m_bCancelRendering == false))
                     {
-                        if (!highLowSeriesBase.AssignHighlightingToProperAxis(this.m_viewXY))
+                        if (!highLowSeriesBase.CanHighlight(this.m_viewXY))
                         {
                             highLowSeriesBase.SetNewParent(this.m_viewXY);
                         }

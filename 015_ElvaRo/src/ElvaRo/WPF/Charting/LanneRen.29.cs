@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             // When rbnxq reports false for this view, rbrjb is run first, before
                             // the series' axis bindings are checked.
-                            if (!barSeries.AssignHighlightingToProperAxis(m_viewXY))
+                            if (!barSeries.CanHighlight(m_viewXY))
                             {
                                 barSeries.SetNewParent(m_viewXY);
                             }
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.Charting
                 List<BarGroup> dataPoints = new List<BarGroup>();
                 // rbjow fills dataPoints from the collected series within minimum and maximum, and
                 // returns how many points it produced.
-                int pointCount = rbjow(seriesList, maxValueCount, ref dataPoints, minimum, maximum);
+                int pointCount = CreateBarGroupsInRange(seriesList, maxValueCount, ref dataPoints, minimum, maximum);
                 // Both ends are cleared on every pass. An axis that ends with no points then holds
                 // null rather than the previous frame's first and last points.
                 axisY.m_barGroupDataFirst = null;
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting
                             // restore step further down puts the colours back from these values.
                             ColorRD fillColorOriginal = seriesBar.m_fill.m_color;
                             ColorRD gradientColor2_original = seriesBar.m_fill.m_colorGradient;
-                            ColorRD textureColor = seriesBar.m_fill.m_bitmapFill.rbijz;
+                            ColorRD textureColor = seriesBar.m_fill.m_bitmapFill.m_imageTintColor;
                             double gradientDirectionOriginal = seriesBar.m_fill.m_dGradientDirection;
                             GradientFill gradientFillTypeOriginal = seriesBar.m_fill.m_enumGradientFillType;
                             if (highlighted)
@@ -342,9 +342,9 @@ namespace ElvaRo.WPF.Charting
                                         // blends them with DefaultColors.SimpleHighlightGradient instead.
                                         seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_color =
                                             fillColorOriginal.CalculateGradient(rbiwi, 50.0);
-                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].rbive =
+                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_colorGradient =
                                             gradientColor2_original.CalculateGradient(rbiwi, 50.0);
-                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_bitmapFill.rbijz =
+                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_bitmapFill.m_imageTintColor =
                                             textureColor.CalculateGradient(rbiwi, 50.0);
                                         seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
                                     }
@@ -355,9 +355,9 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_color =
                                             fillColorOriginal.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].rbive =
+                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_colorGradient =
                                             gradientColor2_original.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_bitmapFill.rbijz =
+                                        seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_bitmapFill.m_imageTintColor =
                                             textureColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                         seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_enumGradientFillType = gradientFillTypeOriginal;
                                     }
@@ -479,8 +479,8 @@ namespace ElvaRo.WPF.Charting
                                 for (int fillIndex = 0; fillIndex < fillCount; fillIndex++)
                                 {
                                     seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_color = fillColorOriginal;
-                                    seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].rbive = gradientColor2_original;
-                                    seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_bitmapFill.rbijz = textureColor;
+                                    seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_colorGradient = gradientColor2_original;
+                                    seriesBar.m_BarSeriesDrawData.m_fills[fillIndex].m_bitmapFill.m_imageTintColor = textureColor;
                                 }
                             }
                         }
@@ -511,11 +511,11 @@ namespace ElvaRo.WPF.Charting
                             // only when the cache is empty or the style's rbegt differs from the
                             // stored rbkuf.
                             if (seriesBar.m_aValues[valueIndex].rbkue == RectangleRD.Empty
-                                || seriesBar.m_aValues[valueIndex].rbkuf != style.rbegt)
+                                || seriesBar.m_aValues[valueIndex].rbkuf != style.Size)
                             {
                                 seriesBar.m_aValues[valueIndex].rbkue =
                                     rbjbe(seriesBar.m_aValues[valueIndex].Text, style);
-                                seriesBar.m_aValues[valueIndex].rbkuf = style.rbegt;
+                                seriesBar.m_aValues[valueIndex].rbkuf = style.Size;
                             }
                             RectangleRD textSize = seriesBar.m_aValues[valueIndex].rbkue;
                             // For a rotated label, rbidr gives extents of the rotated box, and the
@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.Charting
                             // rbjol gives the label's centre. The bounding rectangle is centred on
                             // it using the cached size. With a centre of (100, 50) and a size of
                             // 40×12, the rectangle is (80, 44, 40, 12).
-                            PointFloat pfCenter = rbjol(cachedDrawNormal, rbjbe);
+                            PointFloat pfCenter = rbjol(cachedDrawNormal, rbjbe).ToChartType();
                             RectangleRD ore1Positional = new RectangleRD(
                                 pfCenter.X - tempTextSizeBackup.Width / 2,
                                 pfCenter.Y - tempTextSizeBackup.Height / 2,
@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.Charting
                                 if (seriesBar.m_labelStyle.m_shadow != null)
                                 {
                                     listDrawColoredInterpolatedText.AddRange(
-                                        seriesBar.m_labelStyle.m_shadow.rblgf(cachedDrawNormal));
+                                        seriesBar.m_labelStyle.m_shadow.MakeShadowBatchTextDrawItems(cachedDrawNormal));
                                 }
                                 listDrawColoredInterpolatedText.Add(cachedDrawNormal);
                                 if (drawAfterBars)

@@ -35,8 +35,8 @@ namespace ElvaRo.WPF.Charting
             // Calculate position and size of legend box
             this.DoLegendBoxGraphLeftTopRightPositioning(legendBox);
 
-            int boxX = legendBox.m_layoutInfo.rbklp;
-            int boxY = legendBox.m_layoutInfo.rbkwo;
+            int boxX = legendBox.m_layoutInfo.X;
+            int boxY = legendBox.m_layoutInfo.Y;
 
             // If legend box is positioned differently than default, apply offset.
             if (!legendBox.m_bDraggedByUser)
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.Charting
             int border = legendBox.m_iBorderWidth + legendBox.m_layoutInfo.Padding;
 
             // Render legend box.
-            this.rbjkf(legendBox, boxX, boxY, legendBox.m_layoutInfo.Width,
+            this.DrawLegendBox(legendBox, boxX, boxY, legendBox.m_layoutInfo.Width,
                 legendBox.m_layoutInfo.Height, border, true);
 
             bool advanceSeries = false;
@@ -197,15 +197,15 @@ namespace ElvaRo.WPF.Charting
 
                             // Legend box item is a title
                             if (texts[textIndex].m_bCategoryTitle)
-                                rbjju(legendBox, boxX, boxY, column, row, legendBox.m_layoutInfo.ColumnWidth, legendBox.m_layoutInfo.ItemHeight, scrollX, scrollY, border,
-                                    legendBox.m_layoutInfo.CategoryFont, legendBox.rblrq, texts, textIndex, out advanceSeries, textItems);
+                                AddLegendEntryLabel(legendBox, boxX, boxY, column, row, legendBox.m_layoutInfo.ColumnWidth, legendBox.m_layoutInfo.ItemHeight, scrollX, scrollY, border,
+                                    legendBox.m_layoutInfo.CategoryFont, legendBox.m_colorCategory, texts, textIndex, out advanceSeries, textItems);
                             else
                             {
                                 // The title helper sets advanceSeries through its out parameter.
                                 // Setting it here ensures every non-title entry consumes one item.
                                 advanceSeries = true;
                                 // General color, used only if the chart is not displaying series colors
-                                ColorRD color = legendBox.rbliu;
+                                ColorRD color = legendBox.m_colorSeriesTitle;
 
                                 object item = items[seriesIndex];
 
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 int textX, textY;
                                 int checkBoxX, checkBoxY, iconX, iconY, scaleX, scaleY;
-                                this.rbjji(legendBox, boxX, boxY, border,
+                                CalculateLegendEntryLayout(legendBox, boxX, boxY, border,
                                     scrollX, scrollY, row, column,
                                     legendBox.m_layoutInfo.ItemHeight, legendBox.m_layoutInfo.ColumnWidth, legendBox.m_layoutInfo.TextHeight, showIntensityScale, hasIntensitySeries,
                                     out textX, out textY,
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.Charting
                                     IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
                                     rbjjl(scaleX, scaleY, checkBoxX, checkBoxY, intensitySeries,
                                         legendBox.m_layoutInfo.TitleFont, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
-                                        intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries),
+                                        intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries),
                                         intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox, false);
                                 }
                                 else if (item is PersistentSeriesRenderingIntensityLayer)
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                     rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.m_layoutInfo.TitleFont, checkBoxX, checkBoxY,
-                                    legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.m_layoutInfo.ItemHeight, legendBox.m_bShowCheckboxes, ref textItems);
+                                    legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.m_iIconWidth, legendBox.m_iIconHeight, textX, textY, legendBox.m_layoutInfo.ItemHeight, legendBox.m_bShowCheckboxes, ref textItems);
                             }
                             if (advanceSeries)
                                 seriesIndex++;
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (titleRect.Width < textSize.Width)
                                         rbjzb(ref titleText, legendBox.m_layoutInfo.CategoryFont, rbjbe, ref titleRect, titleX);
-                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), legendBox.m_layoutInfo.CategoryFont, legendBox.rblrq, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref texts[textIndex].m_rectTextMeasured);
+                                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, titleText, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), legendBox.m_layoutInfo.CategoryFont, legendBox.m_colorCategory, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref texts[textIndex].m_rectTextMeasured);
                                     // The measured size is stored on the item even when the text
                                     // was shortened.
                                     titleItem.m_rectFTextMeasured = textSize;
@@ -325,14 +325,14 @@ namespace ElvaRo.WPF.Charting
                                 object item = items[seriesIndex];
                                 advanceSeries = true;
                                 // General color, used only if the chart is not displaying series colors
-                                ColorRD color = legendBox.rbliu;
+                                ColorRD color = legendBox.m_colorSeriesTitle;
 
                                 // Get series text item color
                                 if (legendBox.m_bUseSeriesTitlesColors && item is SeriesBaseXY)
                                     color = (item as SeriesBaseXY).GetLegendBoxColor();
                                 int textX, textY;
                                 int checkBoxX, checkBoxY, iconX, iconY, scaleX, scaleY;
-                                this.rbjjj(legendBox, boxX, boxY, border,
+                                CalculateLegendItemLayout(legendBox, boxX, boxY, border,
                                     scrollX, scrollY, row, column,
                                     legendBox.m_layoutInfo.ItemHeight, legendBox.m_layoutInfo.ColumnWidth, legendBox.m_layoutInfo.TextHeight, showIntensityScale, noSeriesShown,
                                     out textX, out textY,
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting
                                     IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
 
                                     rbkck(scaleX, scaleY, intensitySeries, legendBox.m_layoutInfo.TitleFont, legendBox.m_layoutInfo.TitleHeight, false, checkBoxX, checkBoxY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox,
-                                        intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
+                                        intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
                                         legendBox.m_layoutInfo.TextWidth, ref legendBox.m_layoutInfo.Origin, ref legendBox.m_layoutInfo.ContentOrigin, ref legendBox.m_layoutInfo.ItemOrigin, texts, textItems, legendBox);
 
                                 }
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                     rbkcv(legendBox, item as SeriesBaseXY, texts[textIndex].m_strText, color, legendBox.m_layoutInfo.TitleFont, checkBoxX, checkBoxY,
-                                    legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.rbliz, legendBox.rblja, textX, textY, legendBox.m_layoutInfo.ItemHeight, legendBox.m_bShowCheckboxes, ref textItems);
+                                    legendBox.m_iCheckBoxSize, iconX, iconY, legendBox.m_iIconWidth, legendBox.m_iIconHeight, textX, textY, legendBox.m_layoutInfo.ItemHeight, legendBox.m_bShowCheckboxes, ref textItems);
                             }
                             if (advanceSeries) seriesIndex++;
 

@@ -33,13 +33,13 @@ namespace ElvaRo.WPF.Charting
             // titleLines[0] exists even for an empty title.
             string[] titleLines = title.m_strTitleText.Split(new char[1] { Convert.ToChar(10) });
             global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
-            int scaleLabelHeight = (int)rbjbe(tawgm.rbqwg(68511), legendBox.rbljr).Height;
+            int scaleLabelHeight = (int)rbjbe(tawgm.rbqwg(68511), legendBox.m_fontValueText).Height;
             RectangleRD lineBounds = rbjbe(titleLines[0], titleFont);
             int lineHeight = (int)lineBounds.Height;
             // Title lines are placed in the last rows of the titleRows slots, so shorter titles
             // align with the bottom. For example, 3 rows and 1 line gives firstRow = 2.
             int firstRow = titleRows - titleLines.Length;
-            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? rbjke(item, legendBox.rbliu) : legendBox.rbliu;
+            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? rbjke(item, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
             // When rbllz rejects the series palette, the scale label height is treated as 0. This
             // moves the units text up, since its offset uses half of this height.
             if (item is IntensitySeriesBase)
@@ -139,19 +139,19 @@ namespace ElvaRo.WPF.Charting
             // entry.
             if (item is SeriesBaseXY)
             {
-                (item as SeriesBaseXY).rbmdn.rblml
+                (item as SeriesBaseXY).m_legendBoxObject.m_rectLegendBoxTitleText
                     = new RectangleRD((float)boundsX, (float)boundsY,
                     (float)boundsWidth, (float)boundsHeight);
             }
             else if (item is ElvaRo.WPF.Charting.Series3D.SeriesBase3D)
             {
-                (item as ElvaRo.WPF.Charting.Series3D.SeriesBase3D).rbmdn.rblml
+                (item as ElvaRo.WPF.Charting.Series3D.SeriesBase3D).m_legendBoxObject.m_rectLegendBoxTitleText
                     = new RectangleRD((float)boundsX, (float)boundsY,
                     (float)boundsWidth, (float)boundsHeight);
             }
             else if (item is ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar)
             {
-                (item as ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar).rbmdn.rblml
+                (item as ElvaRo.WPF.Charting.SeriesPolar.PointLineSeriesPolar).rbmdn.m_rectLegendBoxTitleText
                     = new RectangleRD((float)boundsX, (float)boundsY,
                     (float)boundsWidth, (float)boundsHeight);
             }
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.Charting
                         textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(unitsLine, RectangleRD.Empty, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, unitsLine,
                                     new ElvaRo.RenderingDefinitions.PointFloat(left + unitsX, top + unitsY),
-                                    unitsFont, legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
+                                    unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
                                     ref textItems[textItems.Count - 1].m_rectTextMeasured);
                         entry.m_rectFTextMeasured = rbjbe(unitsLine, unitsFont);
                         textEntries.Add(entry);
@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.Charting
             global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
             int lineHeight = (int)rbjbe(titleLines[0], title.m_font).Height;
             int firstRow = titleRows - titleLines.Length;
-            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? rbjke(item, legendBox.rbliu) : legendBox.rbliu;
+            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? rbjke(item, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
             // The highlight colour is used when the series is highlighted, or when it is hovered
             // and hover highlighting is enabled.
             if (item is IntensitySeriesBase)
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.Charting
                 IntensitySeriesBase intensitySeries = item as IntensitySeriesBase;
                 if (intensitySeries.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || intensitySeries.IsHighlighted())
                 {
-                    titleColor = legendBox.rblir;
+                    titleColor = legendBox.m_colorHighlightSeriesTitle;
                 }
             }
             else if (item is ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase)
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Charting
                     item as ElvaRo.WPF.Charting.Series3D.SurfaceSeries3DBase;
                 if (surfaceSeries.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || surfaceSeries.IsHighlighted())
                 {
-                    titleColor = legendBox.rblir;
+                    titleColor = legendBox.m_colorHighlightSeriesTitle;
                 }
             }
             else if (item is RoundItemBase)
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting
                 RoundItemBase roundItem = item as RoundItemBase;
                 if (roundItem.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legendBox.m_bHighlightSeriesWhenMouseOverTitle || roundItem.IsHighlighted())
                 {
-                    titleColor = legendBox.rblir;
+                    titleColor = legendBox.m_colorHighlightSeriesTitle;
                 }
             }
             int boundsX = 0;
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.Charting
                         textItems.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(unitsLine, RectangleRD.Empty, false));
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem entry = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaces, null, unitsLine,
                                     new ElvaRo.RenderingDefinitions.PointFloat(left + unitsX, top + unitsY), unitsFont,
-                                    legendBox.rbliw, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
+                                    legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0,
                                     ref textItems[textItems.Count - 1].m_rectTextMeasured);
                         entry.m_rectFTextMeasured = rbjbe(unitsLine, unitsFont);
                         textEntries.Add(entry);
@@ -342,8 +342,8 @@ namespace ElvaRo.WPF.Charting
             float scaleThickness = surfaces.m_iScaleSizeDim2;
             float offsetX = scaleOffset.X;
             float offsetY = scaleOffset.Y;
-            ColorRD labelColor = legendBox.rbliv;
-            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = legendBox.rbljr;
+            ColorRD labelColor = legendBox.m_colorSeriesValue;
+            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = legendBox.m_fontValueText;
             SizeDoubleXY gridSize = surfaces.m_sizeGrid;
             float scaleX = left + offsetX;
             float scaleY = top + offsetY;

@@ -689,15 +689,15 @@ namespace ElvaRo.WPF.Charting
                 {
                     var tempScale = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(checkBoxRect);
-                    m_rdGDI.DrawCheckBox(iCheckBoxX, iItemY, iItemHeight, lgnBox.rbliy, series.m_bVisible, lgnBox.rblis, lgnBox.rblit);
+                    m_rdGDI.DrawCheckBox(iCheckBoxX, iItemY, iItemHeight, lgnBox.m_iCheckBoxBorderWidth, series.m_bVisible, lgnBox.m_colorCheckBox, lgnBox.m_colorCheckMark);
                     m_rdGDI.SetClipRect(tempScale);
                     // The stored rectangle is where the check box was drawn. When the box is not
                     // shown, it is set to Empty so no stale rectangle is kept.
-                    series.rbmdn.rblmk = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);
+                    series.m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);
                 }
                 else
                 {
-                    series.rbmdn.rblmk = RectangleRD.Empty;
+                    series.m_legendBoxObject.m_rectLegendCheckBox = RectangleRD.Empty;
                 }
             }
         }

@@ -32,8 +32,8 @@ namespace ElvaRo.WPF.Charting
         private void rbjjm(int offsetX, int offsetY, int labelGap, object series, bool reversed, double contourLineWidth, ColorRD color, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<SeriesLabel> labels, List<RectLabelLinear> labelItems)
         {
             LegendBoxSurfaces scale = rbjjn(legendBox);
-            var labelColor = legendBox.rbliv;
-            var labelFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(legendBox.rbljr);
+            var labelColor = legendBox.m_colorSeriesValue;
+            var labelFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(legendBox.m_fontValueText);
             var sizeDoubleXy = scale.m_sizeGrid;
             var num1 = (float)position.Y + labelGap;
             var num2 = 0.0f;

@@ -28,42 +28,42 @@ namespace ElvaRo.WPF.Charting
 			// these themes, and rbked is not written for them.
 			if (theme == ColorTheme.CustomDynamicTheme)
 			{
-				rbjoj(CustomDynamicTheme);
+				ApplyThemeBasics(CustomDynamicTheme);
 				return;
 			}
 			if (theme == ColorTheme.Magma)
 			{
-				rbjoj(RedMagmaTheme);
+				ApplyThemeBasics(RedMagmaTheme);
 				return;
 			}
 			if (theme == ColorTheme.TurquoiseHexagon)
 			{
-				rbjoj(TurquoiseHexagon);
+				ApplyThemeBasics(TurquoiseHexagon);
 				return;
 			}
 			if (theme == ColorTheme.Paper)
 			{
-				rbjoj(Paper);
+				ApplyThemeBasics(Paper);
 				return;
 			}
 			if (theme == ColorTheme.Auroras)
 			{
-				rbjoj(Auroras);
+				ApplyThemeBasics(Auroras);
 				return;
 			}
 			if (theme == ColorTheme.BrushedMetal)
 			{
-				rbjoj(BrushedMetal);
+				ApplyThemeBasics(BrushedMetal);
 				return;
 			}
 			if (theme == ColorTheme.RedCarbon)
 			{
-				rbjoj(RedCarbon);
+				ApplyThemeBasics(RedCarbon);
 				return;
 			}
 			if (theme == ColorTheme.WorldCyberSpace)
 			{
-				rbjoj(WorldCyberSpace);
+				ApplyThemeBasics(WorldCyberSpace);
 				return;
 			}
 
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.Charting
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, cartesianMinorGridColor, ref item.m_minorGrid.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbq, annotationArrowColor, ref item.m_labelsFontColorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_axisColor, majorGridColor, ref item.m_axisColorUI);
-						ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_color, polarMajorGridColor, ref item.m_scaleNib.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_colorRD, polarMajorGridColor, ref item.m_scaleNib.m_colorUI);
 					}
 				}
 				if (viewXY1.m_listYAxes != null)
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.m_color, cartesianMinorGridColor, ref item.m_minorGrid.m_colorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.rbqbq, annotationArrowColor, ref item.m_labelsFontColorUI);
 						ChartTools.SetColorAndUpdateColorWPF(ref item.m_axisColor, majorGridColor, ref item.m_axisColorUI);
-						ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_color, polarMajorGridColor, ref item.m_scaleNib.m_colorUI);
+						ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_colorRD, polarMajorGridColor, ref item.m_scaleNib.m_colorUI);
 					}
 				}
 				if (viewXY1.m_listAnnotations != null)
@@ -475,14 +475,14 @@ namespace ElvaRo.WPF.Charting
 							// cast instead.
 							ChartTools.SetColorAndUpdateColorRD(ref item.m_fill.m_colorUI, legendBoxBackgroundColor2.ToPlatColor(), ref item.m_fill.m_color);
 							ChartTools.SetColorAndUpdateColorRD(ref item.m_fill.m_colorGradientUI, legendBoxTitleColor.ToPlatColor(), ref item.m_fill.m_colorGradient);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorBorderUI, legendBoxBorderColor.ToPlatColor(), ref item.rbkqy);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCategoryUI, legendBoxCategoryColor.ToPlatColor(), ref item.rblrq);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorSeriesTitleUI, legendBoxShadowColor.ToPlatColor(), ref item.rbliu);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCheckBoxUI, legendBoxItemColor.ToPlatColor(), ref item.rblis);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCheckMarkUI, (Color)legendBoxValueText, ref item.rblit);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorBorderUI, legendBoxBorderColor.ToPlatColor(), ref item.m_colorBorder);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCategoryUI, legendBoxCategoryColor.ToPlatColor(), ref item.m_colorCategory);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorSeriesTitleUI, legendBoxShadowColor.ToPlatColor(), ref item.m_colorSeriesTitle);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCheckBoxUI, legendBoxItemColor.ToPlatColor(), ref item.m_colorCheckBox);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorCheckMarkUI, (Color)legendBoxValueText, ref item.m_colorCheckMark);
 							ChartTools.SetColorAndUpdateColorRD(ref item.m_shadow.m_colorUI, (Color)legendBoxUnitText, ref item.m_shadow.m_color);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorSeriesValueUI, (Color)scrollBarBG1, ref item.rbliv);
-							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorUnitsUI, (Color)scrollBarBG2, ref item.rbliw);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorSeriesValueUI, (Color)scrollBarBG1, ref item.m_colorSeriesValue);
+							ChartTools.SetColorAndUpdateColorRD(ref item.m_colorUnitsUI, (Color)scrollBarBG2, ref item.m_colorUnits);
 						}
 					}
 				}
@@ -527,14 +527,14 @@ namespace ElvaRo.WPF.Charting
 				}
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_fill.m_color, legendBoxBackgroundColor2, ref view3D1.m_legendBox3D.m_fill.m_colorUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_fill.m_colorGradient, legendBoxTitleColor, ref view3D1.m_legendBox3D.m_fill.m_colorGradientUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rbkqy, legendBoxBorderColor, ref view3D1.m_legendBox3D.m_colorBorderUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_colorBorder, legendBoxBorderColor, ref view3D1.m_legendBox3D.m_colorBorderUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rblrq, legendBoxCategoryColor, ref view3D1.m_legendBox3D.m_colorCategoryUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rbliu, legendBoxShadowColor, ref view3D1.m_legendBox3D.m_colorSeriesTitleUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rblis, legendBoxItemColor, ref view3D1.m_legendBox3D.m_colorCheckBoxUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rblit, legendBoxValueText, ref view3D1.m_legendBox3D.m_colorCheckMarkUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_colorSeriesTitle, legendBoxShadowColor, ref view3D1.m_legendBox3D.m_colorSeriesTitleUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_colorCheckBox, legendBoxItemColor, ref view3D1.m_legendBox3D.m_colorCheckBoxUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_colorCheckMark, legendBoxValueText, ref view3D1.m_legendBox3D.m_colorCheckMarkUI);
 				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_shadow.m_color, legendBoxUnitText, ref view3D1.m_legendBox3D.m_shadow.m_colorUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rbliv, scrollBarBG1, ref view3D1.m_legendBox3D.m_colorSeriesValueUI);
-				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.rbliw, scrollBarBG2, ref view3D1.m_legendBox3D.m_colorUnitsUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_colorSeriesValue, scrollBarBG1, ref view3D1.m_legendBox3D.m_colorSeriesValueUI);
+				ChartTools.SetColorAndUpdateColorWPF(ref view3D1.m_legendBox3D.m_colorUnits, scrollBarBG2, ref view3D1.m_legendBox3D.m_colorUnitsUI);
 			}
 
 
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.m_color, (ElvaRo.RenderingDefinitions.ColorRD)ColorWithAlpha((Color)annotationArrowColorUI2, num3), ref item.m_gridOptionsAngular.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_gridOptionsAngular.rbivk, annotationArrowColor, ref item.m_gridOptionsAngular.m_colLabelColorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_title.m_color, borderColor2, ref item.m_title.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_color, polarAxisTextColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref item.m_scaleNib.m_colorUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref item.m_scaleNib.m_colorRD, polarAxisTextColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 30), ref item.m_scaleNib.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_majorGrid.rbivk, annotationArrowColor, ref item.m_majorGrid.m_colLabelColorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref item.m_minorGrid.rbivk, annotationArrowColor, ref item.m_minorGrid.m_colLabelColorUI);
 					// Ticks and grids run colors that are already alpha-scaled through rbiox once
@@ -639,11 +639,11 @@ namespace ElvaRo.WPF.Charting
 				{
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_fill.m_color, legendBoxBackgroundColor2, ref viewPolar1.m_legendBox.m_fill.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_fill.m_colorGradient, legendBoxTitleColor, ref viewPolar1.m_legendBox.m_fill.m_colorGradientUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rbkqy, legendBoxBorderColor, ref viewPolar1.m_legendBox.m_colorBorderUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_colorBorder, legendBoxBorderColor, ref viewPolar1.m_legendBox.m_colorBorderUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rblrq, legendBoxCategoryColor, ref viewPolar1.m_legendBox.m_colorCategoryUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rbliu, legendBoxShadowColor, ref viewPolar1.m_legendBox.m_colorSeriesTitleUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rblis, legendBoxItemColor, ref viewPolar1.m_legendBox.m_colorCheckBoxUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.rblit, legendBoxValueText, ref viewPolar1.m_legendBox.m_colorCheckMarkUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_colorSeriesTitle, legendBoxShadowColor, ref viewPolar1.m_legendBox.m_colorSeriesTitleUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_colorCheckBox, legendBoxItemColor, ref viewPolar1.m_legendBox.m_colorCheckBoxUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_colorCheckMark, legendBoxValueText, ref viewPolar1.m_legendBox.m_colorCheckMarkUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPolar1.m_legendBox.m_shadow.m_color, legendBoxUnitText, ref viewPolar1.m_legendBox.m_shadow.m_colorUI);
 				}
 			}
@@ -701,11 +701,11 @@ namespace ElvaRo.WPF.Charting
 				{
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_fill.m_color, legendBoxBackgroundColor2, ref viewSmith1.m_legendBox.m_fill.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_fill.m_colorGradient, legendBoxTitleColor, ref viewSmith1.m_legendBox.m_fill.m_colorGradientUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rbkqy, legendBoxBorderColor, ref viewSmith1.m_legendBox.m_colorBorderUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_colorBorder, legendBoxBorderColor, ref viewSmith1.m_legendBox.m_colorBorderUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rblrq, legendBoxCategoryColor, ref viewSmith1.m_legendBox.m_colorCategoryUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rbliu, legendBoxShadowColor, ref viewSmith1.m_legendBox.m_colorSeriesTitleUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rblis, legendBoxItemColor, ref viewSmith1.m_legendBox.m_colorCheckBoxUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.rblit, legendBoxValueText, ref viewSmith1.m_legendBox.m_colorCheckMarkUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_colorSeriesTitle, legendBoxShadowColor, ref viewSmith1.m_legendBox.m_colorSeriesTitleUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_colorCheckBox, legendBoxItemColor, ref viewSmith1.m_legendBox.m_colorCheckBoxUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_colorCheckMark, legendBoxValueText, ref viewSmith1.m_legendBox.m_colorCheckMarkUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewSmith1.m_legendBox.m_shadow.m_color, legendBoxUnitText, ref viewSmith1.m_legendBox.m_shadow.m_colorUI);
 				}
 			}
@@ -747,13 +747,13 @@ namespace ElvaRo.WPF.Charting
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_fill.m_color, legendBoxBackgroundColor2, ref viewPie3D1.m_legendBox3DPie.m_fill.m_colorUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_fill.m_colorGradient, legendBoxTitleColor, ref viewPie3D1.m_legendBox3DPie.m_fill.m_colorGradientUI);
 					// The category color is not set on the pie legend box.
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rbkqy, legendBoxBorderColor, ref viewPie3D1.m_legendBox3DPie.m_colorBorderUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rbliu, legendBoxShadowColor, ref viewPie3D1.m_legendBox3DPie.m_colorSeriesTitleUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rblis, legendBoxItemColor, ref viewPie3D1.m_legendBox3DPie.m_colorCheckBoxUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rblit, legendBoxValueText, ref viewPie3D1.m_legendBox3DPie.m_colorCheckMarkUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_colorBorder, legendBoxBorderColor, ref viewPie3D1.m_legendBox3DPie.m_colorBorderUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_colorSeriesTitle, legendBoxShadowColor, ref viewPie3D1.m_legendBox3DPie.m_colorSeriesTitleUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_colorCheckBox, legendBoxItemColor, ref viewPie3D1.m_legendBox3DPie.m_colorCheckBoxUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_colorCheckMark, legendBoxValueText, ref viewPie3D1.m_legendBox3DPie.m_colorCheckMarkUI);
 					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_shadow.m_color, legendBoxUnitText, ref viewPie3D1.m_legendBox3DPie.m_shadow.m_colorUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rbliv, scrollBarBG1, ref viewPie3D1.m_legendBox3DPie.m_colorSeriesValueUI);
-					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.rbliw, scrollBarBG2, ref viewPie3D1.m_legendBox3DPie.m_colorUnitsUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_colorSeriesValue, scrollBarBG1, ref viewPie3D1.m_legendBox3DPie.m_colorSeriesValueUI);
+					ChartTools.SetColorAndUpdateColorWPF(ref viewPie3D1.m_legendBox3DPie.m_colorUnits, scrollBarBG2, ref viewPie3D1.m_legendBox3DPie.m_colorUnitsUI);
 				}
 			}
 			// Scroll bars belong to the chart, not to a view, so they are themed whatever views

@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.Charting {
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_labelsFontColor, axisTitleColor2, ref viewXY.m_listXAxes[i].m_labelsFontColorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_title.m_color, axisLabelsColor2, ref viewXY.m_listXAxes[i].m_title.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_axisColor, axisLabelsColor2, ref viewXY.m_listXAxes[i].m_axisColorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_scaleNib.m_color, axisLabelsColor2.CalculateGradient(ColorRD.White, 30), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_scaleNib.m_colorRD, axisLabelsColor2.CalculateGradient(ColorRD.White, 30), ref viewXY.m_listXAxes[i].m_scaleNib.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_majorTickStyle.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listXAxes[i].m_majorTickStyle.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_minorTickStyle.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listXAxes[i].m_minorTickStyle.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listXAxes[i].m_majorGrid.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listXAxes[i].m_majorGrid.m_colorUI);
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.Charting {
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_labelsFontColor, axisTitleColor2, ref viewXY.m_listYAxes[i].m_labelsFontColorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_title.m_color, axisLabelsColor2, ref viewXY.m_listYAxes[i].m_title.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_axisColor, axisLabelsColor2, ref viewXY.m_listYAxes[i].m_axisColorUI);
-                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_scaleNib.m_color, axisLabelsColor2.CalculateGradient(ColorRD.White, 30), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
+                        ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_scaleNib.m_colorRD, axisLabelsColor2.CalculateGradient(ColorRD.White, 30), ref viewXY.m_listYAxes[i].m_scaleNib.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_majorTickStyle.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorTicks)), ref viewXY.m_listYAxes[i].m_majorTickStyle.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_minorTickStyle.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMinorTicks)), ref viewXY.m_listYAxes[i].m_minorTickStyle.m_colorUI);
                         ChartTools.SetColorAndUpdateColorWPF(ref viewXY.m_listYAxes[i].m_majorGrid.m_color, ((ColorRD)ColorWithAlpha((Color)axisColor, alphaMajorGrid)), ref viewXY.m_listYAxes[i].m_majorGrid.m_colorUI);
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.Charting {
                     
                     ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_title.m_color, axisLabelsColor2,
                         ref viewPolar.Axes[i].m_title.m_colorUI);
-                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_scaleNib.m_color,
+                    ChartTools.SetColorAndUpdateColorWPF(ref viewPolar.Axes[i].m_scaleNib.m_colorRD,
                         axisLabelsColor2.CalculateGradient(ColorRD.White, 30),
                         ref viewPolar.Axes[i].m_scaleNib.m_colorUI);
                     

@@ -4,6 +4,7 @@ namespace ElvaRo.WPF.Charting
 
     using SharpDX;
     using Size = System.Windows.Size;
+    using RDLight3DList = global::ElvaRo.WPF.BindableCharting.RDLight3DList;
 
     using ElvaRo.WPF.Charting.Annotations;
     using ElvaRo.WPF.Charting.Views;
@@ -59,9 +60,9 @@ namespace ElvaRo.WPF.Charting
 
             RDLight3DList lights = CreateLightList(m_view3D);
 
-            m_rd.SetLighting(lights, m_view3D.m_camera.rbmlk);
-            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.View, m_view3D.m_camera.rbmli);
-            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, m_view3D.m_camera.rbmll);
+            m_rd.SetLighting(lights, m_view3D.m_camera.cameraLocation);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.View, m_view3D.m_camera.viewMatrix);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, m_view3D.m_camera.projMatrix);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, true);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.ImageType, ElvaRo.RenderingDefinitions.ImageType.Material);
             m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
@@ -128,9 +129,9 @@ namespace ElvaRo.WPF.Charting
 
                 if (item.IsHighlighted())
                 {
-                    var material = rectangleFill.m_material.rbmjf;
+                    var material = rectangleFill.m_material.m_material;
 
-                    var highlightColor = material.rbihq;
+                    var highlightColor = material.m_emissiveColor;
                     if (item.m_mouseHighlight == Highlight.Blink)
                     {
                         // This counter is advanced once for every blinking item drawn in the
@@ -143,14 +144,14 @@ namespace ElvaRo.WPF.Charting
                         highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                     }
                     var highlightMaterial = new ElvaRo.RenderingEngine.RenderingEngineBase.MaterialRD();
-                    highlightMaterial.rbgzq = material.rbgzq;
-                    highlightMaterial.rbgzr = material.rbgzr;
+                    highlightMaterial.rbgzq = material.m_ambientColor;
+                    highlightMaterial.rbgzr = material.m_diffuseColor;
                     // The highlight color is combined with the copied value at a weight of 50.0;
                     // the original material is left untouched because a new material object is
                     // built.
                     highlightMaterial.rbihq = highlightMaterial.rbihq.rbhbi(highlightColor, 50.0);
-                    highlightMaterial.rbihr = material.rbihr;
-                    highlightMaterial.rbgzs = material.rbgzs;
+                    highlightMaterial.rbihr = material.m_fSpecularPower;
+                    highlightMaterial.rbgzs = material.m_specularColor;
 
                     // The highlight copy takes the image alpha as well, so a highlighted
                     // transparent fill stays transparent instead of turning opaque.
@@ -165,15 +166,15 @@ namespace ElvaRo.WPF.Charting
                     // The shared material's diffuse color is overwritten only for this draw call
                     // and restored right after, so the image alpha never stays in the rectangle's
                     // own material between frames.
-                    var originalDiffuse = rectangleFill.m_material.rbmjf.rbgzr;
+                    var originalDiffuse = rectangleFill.m_material.m_material.m_diffuseColor;
                     if (imageAlpha < 255)
                     {
                         // The image alpha replaces the diffuse alpha, so a fill with image alpha
                         // 100 is blended at 100 no matter what alpha its material holds.
-                        rectangleFill.m_material.rbmjf.rbgzr = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(imageAlpha, rectangleFill.m_material.rbmjf.rbgzr);
+                        rectangleFill.m_material.m_material.m_diffuseColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(imageAlpha, rectangleFill.m_material.m_material.m_diffuseColor);
                     }
-                    m_rd.SetMaterial(rectangleFill.m_material.rbmjf);
-                    rectangleFill.m_material.rbmjf.rbgzr = originalDiffuse;
+                    m_rd.SetMaterial(rectangleFill.m_material.m_material);
+                    rectangleFill.m_material.m_material.m_diffuseColor = originalDiffuse;
                 }
 
                 m_rd.DrawWith3DDrawData(item.rbfid);
@@ -258,7 +259,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // Only the material diffuse alpha decides transparency for polygons; there
                         // is no image alpha check.
-                        if (item.m_material.rbmjf.rbgzr.A < 255)
+                        if (item.m_material.m_material.m_diffuseColor.A < 255)
                         {
                             transparentPolygons.Add(item);
                         }
@@ -277,9 +278,9 @@ namespace ElvaRo.WPF.Charting
 
             RDLight3DList lights = CreateLightList(m_view3D);
 
-            m_rd.SetLighting(lights, m_view3D.m_camera.rbmlk);
-            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.View, m_view3D.m_camera.rbmli);
-            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, m_view3D.m_camera.rbmll);
+            m_rd.SetLighting(lights, m_view3D.m_camera.cameraLocation);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.View, m_view3D.m_camera.viewMatrix);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, m_view3D.m_camera.projMatrix);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, true);
 
             m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddressType.Clamp);
@@ -324,9 +325,9 @@ namespace ElvaRo.WPF.Charting
 
                         if (item.IsHighlighted())
                         {
-                            var material = item.m_material.rbmjf;
+                            var material = item.m_material.m_material;
 
-                            var highlightColor = material.rbihq;
+                            var highlightColor = material.m_emissiveColor;
                             if (item.m_mouseHighlight == Highlight.Blink)
                             {
                                 rbixa++;
@@ -337,17 +338,17 @@ namespace ElvaRo.WPF.Charting
                                 highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                             }
                             var highlightMaterial = new ElvaRo.RenderingEngine.RenderingEngineBase.MaterialRD();
-                            highlightMaterial.rbgzq = material.rbgzq;
-                            highlightMaterial.rbgzr = material.rbgzr;
+                            highlightMaterial.rbgzq = material.m_ambientColor;
+                            highlightMaterial.rbgzr = material.m_diffuseColor;
                             highlightMaterial.rbihq = highlightMaterial.rbihq.rbhbi(highlightColor, 50.0);
-                            highlightMaterial.rbihr = material.rbihr;
-                            highlightMaterial.rbgzs = material.rbgzs;
+                            highlightMaterial.rbihr = material.m_fSpecularPower;
+                            highlightMaterial.rbgzs = material.m_specularColor;
 
                             m_rd.SetMaterial(highlightMaterial);
                         }
                         else
                         {
-                            m_rd.SetMaterial(item.m_material.rbmjf);
+                            m_rd.SetMaterial(item.m_material.m_material);
                         }
 
                         // The second object is drawn first in HalfStencil mode, then the main
@@ -396,8 +397,8 @@ namespace ElvaRo.WPF.Charting
             SharpDX.Vector3 center1 = new SharpDX.Vector3(x1, y1, z1);
             SharpDX.Vector3 center2 = new SharpDX.Vector3(x2, y2, z2);
 
-            distance1 = SharpDX.Vector3.Distance(m_view3D.m_camera.rbmlk, center1);
-            distance2 = SharpDX.Vector3.Distance(m_view3D.m_camera.rbmlk, center2);
+            distance1 = SharpDX.Vector3.Distance(m_view3D.m_camera.cameraLocation, center1);
+            distance2 = SharpDX.Vector3.Distance(m_view3D.m_camera.cameraLocation, center2);
 
             if (distance1 < distance2)
             {
@@ -424,8 +425,8 @@ namespace ElvaRo.WPF.Charting
             SharpDX.Vector3 vector1 = new SharpDX.Vector3(x1, y1, z1);
             SharpDX.Vector3 vector2 = new SharpDX.Vector3(x2, y2, z2);
 
-            float distance1 = SharpDX.Vector3.Distance(m_view3D.m_camera.rbmlk, vector1);
-            float distance2 = SharpDX.Vector3.Distance(m_view3D.m_camera.rbmlk, vector2);
+            float distance1 = SharpDX.Vector3.Distance(m_view3D.m_camera.cameraLocation, vector1);
+            float distance2 = SharpDX.Vector3.Distance(m_view3D.m_camera.cameraLocation, vector2);
 
             if (distance1 < distance2)
             {
@@ -461,7 +462,7 @@ namespace ElvaRo.WPF.Charting
                             // stored location, so the light follows the camera.
                             if (item.m_bLocationFromCamera)
                             {
-                                location = view.m_camera.rbmlk;
+                                location = view.m_camera.cameraLocation;
                             }
                             // The direction runs from the light location to its target; if they
                             // coincide, the vector has zero length and normalizing gives no usable
@@ -478,7 +479,7 @@ namespace ElvaRo.WPF.Charting
                             SharpDX.Vector3 pointLocation = new SharpDX.Vector3((float)(item.m_location.m_dX), (float)(item.m_location.m_dY), (float)(item.m_location.m_dZ));
                             if (item.m_bLocationFromCamera)
                             {
-                                pointLocation = view.m_camera.rbmlk;
+                                pointLocation = view.m_camera.cameraLocation;
                             }
 
                             m_rd.CurrentEffectSetValue(ElvaRo.RenderingDefinitions.EffectVectorR3.PointLightsLocation + pointIndex.ToString() + ElvaRo.RenderingDefinitions.EffectVectorR3.PointLightsLocation_End, pointLocation);
@@ -547,9 +548,9 @@ namespace ElvaRo.WPF.Charting
             }
 
             RDLight3DList lights = CreateLightList(rbiwc);
-            m_rd.SetLighting(lights, rbiwc.m_camera.rbmlk);
-            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.View, rbiwc.m_camera.rbmli);
-            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, rbiwc.m_camera.rbmll);
+            m_rd.SetLighting(lights, rbiwc.m_camera.cameraLocation);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.View, rbiwc.m_camera.viewMatrix);
+            m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.Projection, rbiwc.m_camera.projMatrix);
             m_rd.DrawWith3DDrawData(rbiwc.rbmxl);
             m_rd.DisableLights();
 
@@ -574,7 +575,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             RDLight3DList lights = CreateLightList(m_view3D);
-            m_rd.SetLighting(lights, m_view3D.m_camera.rbmlk);
+            m_rd.SetLighting(lights, m_view3D.m_camera.cameraLocation);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.EffectParameter.IS3D, true);
             foreach (ElvaRo.WPF.Charting.Views.View3D.WallBase item in m_view3D.rbmrb)
             {
@@ -582,12 +583,12 @@ namespace ElvaRo.WPF.Charting
                 {
                     // Walls closer than the series bounding box are drawn before the series; fully
                     // transparent walls are skipped in this first loop only.
-                    if (item.rbmzc < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !item.m_bFullTransparent)
+                    if (item.m_fClosestVertexDistanceSq < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq && !item.m_bFullTransparent)
                     {
                         rbjre(item);
                     }
                 }
-                else if (item.rbmzc >= m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+                else if (item.m_fClosestVertexDistanceSq >= m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
                 {
                     // Walls at or beyond the closest series distance are drawn after, so each wall
                     // is handled by exactly one of the two calls.
@@ -607,12 +608,12 @@ namespace ElvaRo.WPF.Charting
             {
                 if (beforeSeries)
                 {
-                    if (item.rbmzc < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+                    if (item.m_fClosestVertexDistanceSq < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
                     {
                         rbjrf(item);
                     }
                 }
-                else if (item.rbmzc >= m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
+                else if (item.m_fClosestVertexDistanceSq >= m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
                 {
                     rbjrf(item);
                 }
@@ -685,7 +686,7 @@ namespace ElvaRo.WPF.Charting
                 // crosshair so it is rebuilt for the current position.
                 if (item.m_interactionState == UserInteractiveObject.InteractionState.Selected || item.m_eTargetCrosshair == TargetCrossHair.On)
                 {
-                    item.rbqpj = null;
+                    item.m_ddTargetProjection = null;
                 }
 
                 if (item.rbqqp[0])
@@ -697,7 +698,7 @@ namespace ElvaRo.WPF.Charting
 
                 if (item.m_eTargetCrosshair != TargetCrossHair.Off && item.m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
                 {
-                    if (item.rbqpj == null)
+                    if (item.m_ddTargetProjection == null)
                     {
                         item.rbrnm();
                     }
@@ -724,7 +725,7 @@ namespace ElvaRo.WPF.Charting
 
                         m_rd.SetViewPort(savedViewport);
 
-                        m_rd.DrawWithDrawData(item.rbqpj);
+                        m_rd.DrawWithDrawData(item.m_ddTargetProjection);
 
                         m_rd.SetViewPort(viewport);
                         view.rblpu();

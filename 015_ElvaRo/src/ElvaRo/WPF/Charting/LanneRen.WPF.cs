@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.Charting
                                             // rbjzn receives both result kinds. The digital result
                                             // is a placeholder with NoPointsFound status, because
                                             // only block series supply a digital result.
-                                            this.rbjzn(axisX, minimum, maximum, lineSeriesCursor, trackPoints, ref snapped, ref snappedX, originalX, ref nearestDelta, pointLineSeriesBase, pointLineSeriesBase.m_lineStyle.m_color, ref trackCoord, ref solveResult, ref digitalLineSeriesCoordinateSolveResult, true);
+                                            this.DrawCursorTrackingForSeries(axisX, minimum, maximum, lineSeriesCursor, trackPoints, ref snapped, ref snappedX, originalX, ref nearestDelta, pointLineSeriesBase, pointLineSeriesBase.m_lineStyle.m_color, ref trackCoord, ref solveResult, ref digitalLineSeriesCoordinateSolveResult, true);
                                         }
                                     }
                                 }
@@ -594,8 +594,8 @@ namespace ElvaRo.WPF.Charting
                                 digitalLineSeriesCoordinateSolveResult.MinIndex = digitalValueResult.NearestDataPointIndex;
                             }
                             digitalLineSeriesCoordinateSolveResult.PointCount = 1L;
-                            int iLowProgressiveSide = digitalLineSeries.rbncq;
-                            int progressiveIndex = digitalLineSeries.rbnei[iLowProgressiveSide];
+                            int iLowProgressiveSide = digitalLineSeries.m_iStartBlockIndexForAllData;
+                            int progressiveIndex = digitalLineSeries.m_aSampleIndex[iLowProgressiveSide];
                             // Y is clipped to the segment when either limit mode is active, and
                             // the result is passed to rbnsm.
                             bool limitY = digitalLineSeries.m_eLimitYToSegment != LimitYToSegmentMode.None || digitalLineSeries.m_bLimitYToStackSegment;
@@ -646,14 +646,14 @@ namespace ElvaRo.WPF.Charting
                             if (lineSeriesCoordinateSolveResult.MinIndex == valueResult.NearestDataPointIndex)
                             {
                                 PointDouble2D point;
-                                series.uwnvk(lineSeriesCoordinateSolveResult.MinIndex, out point);
+                                series.GetPointAtIndex(lineSeriesCoordinateSolveResult.MinIndex, out point);
                                 lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.m_axisY.ValueToCoordNonDPI(valueResult.YMin + series.m_dOffset));
                                 lineSeriesCoordinateSolveResult.NearestX = axisX.ValueToCoordPx(point.X, minimum, maximum);
                             }
                             else
                             {
                                 PointDouble2D previousPoint;
-                                series.uwnvk(lineSeriesCoordinateSolveResult.MinIndex, out previousPoint);
+                                series.GetPointAtIndex(lineSeriesCoordinateSolveResult.MinIndex, out previousPoint);
                                 lineSeriesCoordinateSolveResult.CoordTop = (lineSeriesCoordinateSolveResult.CoordBottom = series.m_axisY.ValueToCoordNonDPI(previousPoint.Y + series.m_dOffset));
                                 lineSeriesCoordinateSolveResult.NearestX = axisX.ValueToCoordPx(previousPoint.X, minimum, maximum);
                             }
@@ -671,10 +671,10 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        lineSeriesCoordinateSolveResult = series.inhwv(coord, -1, false);
+                        lineSeriesCoordinateSolveResult = series.SolveYCoordAtXCoordInt(coord, -1, false);
                     }
                 }
-                this.rbjzn(axisX, minimum, maximum, cursor, trackPoints, ref snapped, ref snappedX, originalX, ref nearestDelta, series, series.m_color, ref trackCoord, ref lineSeriesCoordinateSolveResult, ref digitalLineSeriesCoordinateSolveResult, track);
+                this.DrawCursorTrackingForSeries(axisX, minimum, maximum, cursor, trackPoints, ref snapped, ref snappedX, originalX, ref nearestDelta, series, series.m_color, ref trackCoord, ref lineSeriesCoordinateSolveResult, ref digitalLineSeriesCoordinateSolveResult, track);
             }
         }
     }

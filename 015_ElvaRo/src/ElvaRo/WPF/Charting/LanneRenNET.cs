@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting
                             digitalResult.MinIndex = digitalIndex + 1L;
                         }
                         double sampleX = digitalResult.MinIndex / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp;
-                        double sampleY = digitalSeries.rbrkv(digitalResult.MinIndex).Y;
+                        double sampleY = digitalSeries.GetDataPoint(digitalResult.MinIndex).Y;
                         // Y is shifted by the series offset before it is converted to a
                         // coordinate, so the mark matches the drawn, offset trace.
                         digitalResult.CoordTop = digitalResult.CoordBottom = digitalSeries.m_axisY.ValueToCoord(sampleY + digitalSeries.m_dOffset, false);
@@ -247,9 +247,9 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                         int indexInSegment;
-                        pointIndex = liteSeries.uwnvu(cursor.m_dXValue, out segmentIndex, out indexInSegment);
+                        pointIndex = liteSeries.GetIndexBelowOrAtX(cursor.m_dXValue, out segmentIndex, out indexInSegment);
                         // rbnei is indexed by the segment number that rbnsk returned.
-                        segmentStart = liteSeries.rbnei[segmentIndex];
+                        segmentStart = liteSeries.m_aSampleIndex[segmentIndex];
                     }
                     // GetPointAtIndex returns a point even for an index out of range, so this
                     // check guards the coordinate and nearest-value updates.
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (lineResult.SolveStatus != LineSeriesSolveStatus.OK)
                         {
-                            liteSeries.uwnvk(pointIndex, ref segmentIndex, ref segmentStart, out point);
+                            liteSeries.GetPointAtIndex(pointIndex, ref segmentIndex, ref segmentStart, out point);
                         }
                         lineResult.CoordTop = lineResult.CoordBottom = liteSeries.m_axisY.ValueToCoord(point.Y + liteSeries.m_dOffset, false);
                         lineResult.PointCount = 1;
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // The rbnbs flags are set on every band and constant line before the
                         // per-axis loop.
-                        band.rbnbs = true;
+                        band.m_bDraw2dDataValid = true;
                     }
                 }
                 if (m_viewXY.m_listConstantLineSeries != null)

@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 // When rbnxq is false, the series gets its axes assigned by rbrjb again before
                 // they are checked.
-                if (!series.AssignHighlightingToProperAxis(m_viewXY))
+                if (!series.CanHighlight(m_viewXY))
                 {
                     series.SetNewParent(m_viewXY);
                 }
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     // A hidden series still gets its title removed from the auto label locator, so
                     // that title is not placed this frame.
-                    m_viewXY.m_autoLabelLocator.rblrf(series.m_title);
+                    m_viewXY.m_autoLabelLocator.RemoveTitle(series.m_title);
                     continue;
                 }
                 bool isEmpty = false;
@@ -228,9 +228,9 @@ namespace ElvaRo.WPF.Charting
                         global::ElvaRo.RenderingDefinitions.SharedFont font = title.m_font;
                         // The size is measured only when it is empty. rbkbk resets it to empty
                         // after drawing, so each frame measures again.
-                        if (title.rbgwz == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+                        if (title.m_rectTextMeasured == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
                         {
-                            title.rbgwz = rbjbe(title.m_strTitleText, font);
+                            title.m_rectTextMeasured = rbjbe(title.m_strTitleText, font);
                         }
                         if (title.rbkqd == true)
                         {
@@ -238,20 +238,20 @@ namespace ElvaRo.WPF.Charting
                         }
                         // The title is drawn at 90% of the font size. For example, a 10 pt font
                         // gives 9 pt, and the size is measured again with that font.
-                        global::ElvaRo.RenderingDefinitions.SharedFont scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.rbegt * 0.9f);
+                        global::ElvaRo.RenderingDefinitions.SharedFont scaledFont = new global::ElvaRo.RenderingDefinitions.SharedFont(font, font.Size * 0.9f);
                         title.rbnax = scaledFont;
-                        title.rbgwz = rbjbe(title.m_strTitleText, scaledFont);
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, position, scaledFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, title.m_dAngle, ref title.rbgwz);
+                        title.m_rectTextMeasured = rbjbe(title.m_strTitleText, scaledFont);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, position, scaledFont, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, title.m_dAngle, ref title.m_rectTextMeasured);
                         titleText.m_rectFTextMeasured = rbjbe(title.m_strTitleText, scaledFont);
                         ElvaRo.RenderingDefinitions.PointFloat center = rbjol(titleText, rbjbe);
                         // The title rectangle is centred on the computed text centre.
-                        ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - (title.rbgwz.Width / 2), center.Y - (title.rbgwz.Height / 2), title.rbgwz.Width, title.rbgwz.Height);
-                        title.rbnbe = new ElvaRo.RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
+                        ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(center.X - (title.m_rectTextMeasured.Width / 2), center.Y - (title.m_rectTextMeasured.Height / 2), title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
+                        title.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)titleRect.Left, (int)titleRect.Top, (int)titleRect.Width, (int)titleRect.Height);
                         // Auto placement is skipped for titles with rbkqd set. Those titles are
                         // added straight to the label list.
                         if (autoPlace == true && !title.rbkqd)
                         {
-                            m_viewXY.m_autoLabelLocator.Add(new global::ElvaRo.WPF.Charting.Titles.AutoLabelItem(titleText));
+                            m_viewXY.m_autoLabelLocator.AddItem(new global::ElvaRo.WPF.Charting.Titles.AutoLabelItem(titleText));
                         }
                         else
                         {
@@ -262,12 +262,12 @@ namespace ElvaRo.WPF.Charting
                     {
                         // When the title is not visible, it is taken out of the auto label
                         // locator.
-                        m_viewXY.m_autoLabelLocator.rblrf(series.m_title);
+                        m_viewXY.m_autoLabelLocator.RemoveTitle(series.m_title);
                     }
                 }
                 else
                 {
-                    m_viewXY.m_autoLabelLocator.rblrf(series.m_title);
+                    m_viewXY.m_autoLabelLocator.RemoveTitle(series.m_title);
                 }
             }
         }
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.Charting
             ElvaRo.WPF.Charting.Titles.PolygonSeriesTitle title = series.m_title;
             global::ElvaRo.RenderingDefinitions.Alignment vertAlign = titleText.m_enumVerticalAlign;
             global::ElvaRo.RenderingDefinitions.Alignment horizAlign = titleText.m_enumHorizontalAlign;
-            ElvaRo.RenderingDefinitions.RectangleRD titleRect = title.rbnbe;
+            ElvaRo.RenderingDefinitions.RectangleRD titleRect = title.m_rectDraw;
             float posX = position.X;
             float posY = position.Y;
             global::ElvaRo.RenderingDefinitions.SharedFont font = title.rbnax;
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.Charting
             texts.Add(titleText);
             m_rdGDI.DrawRotatedStringBatch(texts);
             // This forces the size to be measured again the next time the title is laid out.
-            title.rbgwz = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+            title.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
         }
 
         private void rbkbl(ElvaRo.WPF.Charting.Axes.AxisX axisX, double minX, double maxX, int pass, ElvaRo.RenderingDefinitions.RectangleRD graphArea, bool behind, bool reserved)
@@ -879,13 +879,13 @@ namespace ElvaRo.WPF.Charting
             {
                 // With rbkqd set, the size is measured first, because rbkbp needs it to compute
                 // the position.
-                title.rbgwz = rbjbe(title.m_strTitleText, title.m_font);
+                title.m_rectTextMeasured = rbjbe(title.m_strTitleText, title.m_font);
                 position = rbkbp(title, ref vertAlign, ref horizAlign);
             }
-            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY, title, title.m_strTitleText, position, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.rbgwz);
+            global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(axisY, title, title.m_strTitleText, position, title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, title.m_dAngle, ref title.m_rectTextMeasured);
             titleText.m_rectFTextMeasured = rbjbe(title.m_strTitleText, title.m_font);
             // The shadow texts are added before the title, so the title is drawn on top.
-            texts.AddRange(title.m_shadow.rblgf(titleText));
+            texts.AddRange(title.m_shadow.MakeShadowBatchTextDrawItems(titleText));
             texts.Add(titleText);
             return titleText;
         }

@@ -196,14 +196,14 @@ namespace ElvaRo.WPF.Charting
 							bool flag4 = freeAll;
 							if (flag4)
 							{
-								global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref chartEventMarker.rbfid);
+								global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref chartEventMarker.m_dd);
 							}
 							else
 							{
-								bool flag5 = chartEventMarker.rbfid != null;
+								bool flag5 = chartEventMarker.m_dd != null;
 								if (flag5)
 								{
-									chartEventMarker.rbfid.rbrfh();
+									chartEventMarker.m_dd.rbrfh();
 								}
 							}
 						}
@@ -252,8 +252,8 @@ namespace ElvaRo.WPF.Charting
 			bool flag13 = this.m_fillBackground != null;
 			if (flag13)
 			{
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_fillBackground.rbivd);
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_fillBackground.rbivf);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_fillBackground.m_ddFill);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_fillBackground.m_ddStencil);
 			}
 			bool flag14 = this.rbjdx != null;
 			if (flag14)
@@ -419,12 +419,12 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.rbiyk == null;
 			if (flag)
 			{
-				this.rbiyk = new global::tawff();
+				this.rbiyk = new Nags.LicensingNag();
 			}
-			this.rbiyk.rbokn.m_strText = text;
-			this.rbiyk.rbokn.m_pnLocation.m_dX = this.rbixd / 2.0;
-			this.rbiyk.rbokn.m_pnLocation.m_dY = this.rbixc / 2.0;
-			this.rbjwc(this.rbiyk.rbokn);
+			this.rbiyk._label.m_strText = text;
+			this.rbiyk._label.m_pnLocation.m_dX = this.rbixd / 2.0;
+			this.rbiyk._label.m_pnLocation.m_dY = this.rbixc / 2.0;
+			this.rbjwc(this.rbiyk._label);
 		}
 
 		private void DrawCenterOverlay()
@@ -432,22 +432,22 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.rbiyh == null;
 			if (flag)
 			{
-				this.rbiyh = new global::tawfe(this);
+				this.rbiyh = new Nags.EvaluationNag(this);
 			}
-			this.rbiyh.rbokn.m_pnLocation.m_dX = this.rbixd / 2.0;
-			this.rbiyh.rbokn.m_pnLocation.m_dY = this.rbixc / 2.0;
+			this.rbiyh._label.m_pnLocation.m_dX = this.rbixd / 2.0;
+			this.rbiyh._label.m_pnLocation.m_dY = this.rbixc / 2.0;
 			// When rbjoc holds, the bitmap's rbikb and rbika are halved on each call. The halving
 			// acts on the stored bitmap values, so repeated calls keep shrinking them. Example:
 			// 200 becomes 100, then 50.
 			bool flag2 = this.rbjoc();
 			if (flag2)
 			{
-				int num = this.rbiyh.rbokn.m_fill.Bitmap.rbikb / 2;
-				this.rbiyh.rbokn.m_fill.Bitmap.rbikb = num;
-				int num2 = this.rbiyh.rbokn.m_fill.Bitmap.rbika / 2;
-				this.rbiyh.rbokn.m_fill.Bitmap.rbika = num2;
+				int num = this.rbiyh._label.m_fill.Bitmap.rbikb / 2;
+				this.rbiyh._label.m_fill.Bitmap.rbikb = num;
+				int num2 = this.rbiyh._label.m_fill.Bitmap.rbika / 2;
+				this.rbiyh._label.m_fill.Bitmap.rbika = num2;
 			}
-			this.rbjwc(this.rbiyh.rbokn);
+			this.rbjwc(this.rbiyh._label);
 		}
 
 		private void DrawStatusOverlay(string text, bool option)
@@ -455,14 +455,14 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.rbiyt == null;
 			if (flag)
 			{
-				this.rbiyt = new global::tawfi(this, text, option);
+				this.rbiyt = new Nags.TrialTimeAllmostOverNag(this, text, option);
 			}
 			// Places the notice near the bottom-right corner: inside the right and bottom margins,
 			// moved inward by half the notice size plus 10 px, then converted to DIPs and scaled
 			// by the DPI factor.
-			this.rbiyt.rbokn.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip(this.rbixd - this.rbiwd.m_iMarginRight - this.rbiyt.rbokn.m_size.m_dWidth / 2.0 - 10.0, true);
-			this.rbiyt.rbokn.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip(this.rbixc - this.rbiwd.m_iMarginBottom - this.rbiyt.rbokn.m_size.m_dHeight / 2.0 - 10.0, true);
-			this.rbjwc(this.rbiyt.rbokn);
+			this.rbiyt._label.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip(this.rbixd - this.rbiwd.m_iMarginRight - this.rbiyt._label.m_size.m_dWidth / 2.0 - 10.0, true);
+			this.rbiyt._label.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip(this.rbixc - this.rbiwd.m_iMarginBottom - this.rbiyt._label.m_size.m_dHeight / 2.0 - 10.0, true);
+			this.rbjwc(this.rbiyt._label);
 		}
 
 		private void DrawInfoOverlay()
@@ -470,11 +470,11 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.rbiyi == null;
 			if (flag)
 			{
-				this.rbiyi = new global::tawfd(this);
+				this.rbiyi = new Nags.AcademicNag(this);
 			}
-			this.rbiyi.rbokn.m_pnLocation.m_dX = this.rbixd / 2.0;
-			this.rbiyi.rbokn.m_pnLocation.m_dY = this.rbixc / 2.0;
-			this.rbjwc(this.rbiyi.rbokn);
+			this.rbiyi._label.m_pnLocation.m_dX = this.rbixd / 2.0;
+			this.rbiyi._label.m_pnLocation.m_dY = this.rbixc / 2.0;
+			this.rbjwc(this.rbiyi._label);
 		}
 
 		private void DrawCornerOverlay()
@@ -482,13 +482,13 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.rbiyj == null;
 			if (flag)
 			{
-				this.rbiyj = new global::tawfh(this);
+				this.rbiyj = new Nags.SubscriptionEndedNag(this);
 			}
 			// Centres the overlay half its size in from the bottom-right edge, so it sits flush in
 			// the corner.
-			this.rbiyj.rbokn.m_pnLocation.m_dX = this.rbixd - this.rbiyj.rbokn.m_size.m_dWidth / 2.0;
-			this.rbiyj.rbokn.m_pnLocation.m_dY = this.rbixc - this.rbiyj.rbokn.m_size.m_dHeight / 2.0;
-			this.rbjwc(this.rbiyj.rbokn);
+			this.rbiyj._label.m_pnLocation.m_dX = this.rbixd - this.rbiyj._label.m_size.m_dWidth / 2.0;
+			this.rbiyj._label.m_pnLocation.m_dY = this.rbixc - this.rbiyj._label.m_size.m_dHeight / 2.0;
+			this.rbjwc(this.rbiyj._label);
 		}
 
 		private void UpdateDeviceInfoText()
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting
 						}
 						else
 						{
-							point = new ElvaRo.RenderingDefinitions.PointFloat((float)this.rbiyh.rbokn.m_pnLocation.m_dX, (float)(this.rbiyh.rbokn.m_pnLocation.m_dY + this.rbiyh.rbokn.Size.Height / 2.0));
+							point = new ElvaRo.RenderingDefinitions.PointFloat((float)this.rbiyh._label.m_pnLocation.m_dX, (float)(this.rbiyh._label.m_pnLocation.m_dY + this.rbiyh._label.Size.Height / 2.0));
 						}
 						this.m_rd.DrawString(this.rbizj, point, this.rbizk, this.rbizl, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Far);
 					}
@@ -759,11 +759,11 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.rbiyh == null;
 			if (flag)
 			{
-				this.rbiyh = new global::tawfe(this);
+				this.rbiyh = new Nags.EvaluationNag(this);
 			}
-			this.rbiyh.rbokn.m_pnLocation.m_dX = this.rbixd / 2.0;
-			this.rbiyh.rbokn.m_pnLocation.m_dY = this.rbixc / 2.0;
-			this.rbkcw(this.rbiyh.rbokn);
+			this.rbiyh._label.m_pnLocation.m_dX = this.rbixd / 2.0;
+			this.rbiyh._label.m_pnLocation.m_dY = this.rbixc / 2.0;
+			this.rbkcw(this.rbiyh._label);
 		}
 
 		private void RenderTextOverlay(string text)
@@ -771,12 +771,12 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.rbiyk == null;
 			if (flag)
 			{
-				this.rbiyk = new global::tawff();
+				this.rbiyk = new Nags.LicensingNag();
 			}
-			this.rbiyk.rbokn.m_strText = text;
-			this.rbiyk.rbokn.m_pnLocation.m_dX = this.rbixd / 2.0;
-			this.rbiyk.rbokn.m_pnLocation.m_dY = this.rbixc / 2.0;
-			this.rbkcw(this.rbiyk.rbokn);
+			this.rbiyk._label.m_strText = text;
+			this.rbiyk._label.m_pnLocation.m_dX = this.rbixd / 2.0;
+			this.rbiyk._label.m_pnLocation.m_dY = this.rbixc / 2.0;
+			this.rbkcw(this.rbiyk._label);
 		}
 
 		private void RenderInfoOverlay()
@@ -784,11 +784,11 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.rbiyi == null;
 			if (flag)
 			{
-				this.rbiyi = new global::tawfd(this);
+				this.rbiyi = new Nags.AcademicNag(this);
 			}
-			this.rbiyi.rbokn.m_pnLocation.m_dX = this.rbixd / 2.0;
-			this.rbiyi.rbokn.m_pnLocation.m_dY = this.rbixc / 2.0;
-			this.rbkcw(this.rbiyi.rbokn);
+			this.rbiyi._label.m_pnLocation.m_dX = this.rbixd / 2.0;
+			this.rbiyi._label.m_pnLocation.m_dY = this.rbixc / 2.0;
+			this.rbkcw(this.rbiyi._label);
 		}
 
 		private void RenderStatusOverlay(string text, bool option)
@@ -796,11 +796,11 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.rbiyt == null;
 			if (flag)
 			{
-				this.rbiyt = new global::tawfi(this, text, option);
+				this.rbiyt = new Nags.TrialTimeAllmostOverNag(this, text, option);
 			}
-			this.rbiyt.rbokn.m_pnLocation.m_dX = this.rbixd / 2.0;
-			this.rbiyt.rbokn.m_pnLocation.m_dY = this.rbixc / 2.0;
-			this.rbkcw(this.rbiyt.rbokn);
+			this.rbiyt._label.m_pnLocation.m_dX = this.rbixd / 2.0;
+			this.rbiyt._label.m_pnLocation.m_dY = this.rbixc / 2.0;
+			this.rbkcw(this.rbiyt._label);
 		}
 
 		private void RenderCornerOverlay()
@@ -808,11 +808,11 @@ namespace ElvaRo.WPF.Charting
 			bool flag = this.rbiyj == null;
 			if (flag)
 			{
-				this.rbiyj = new global::tawfh(this);
+				this.rbiyj = new Nags.SubscriptionEndedNag(this);
 			}
-			this.rbiyj.rbokn.m_pnLocation.m_dX = this.rbixd - this.rbiyj.rbokn.m_size.m_dWidth / 2.0;
-			this.rbiyj.rbokn.m_pnLocation.m_dY = this.rbixc - this.rbiyj.rbokn.m_size.m_dHeight / 2.0;
-			this.rbkcw(this.rbiyj.rbokn);
+			this.rbiyj._label.m_pnLocation.m_dX = this.rbixd - this.rbiyj._label.m_size.m_dWidth / 2.0;
+			this.rbiyj._label.m_pnLocation.m_dY = this.rbixc - this.rbiyj._label.m_size.m_dHeight / 2.0;
+			this.rbkcw(this.rbiyj._label);
 		}
 
 		internal ElvaRo.RenderingDefinitions.RectangleRD ChartRectangle

@@ -85,16 +85,16 @@ namespace ElvaRo.WPF.Charting
 
 				if (is_axis_locked)
 				{
-					alignment = new PointFloat(axis.ValueToCoordPx(title.rbkqc.m_X, false,null) - title.rbgwz.Width / 2f, axisXPos);
+					alignment = new PointFloat(axis.ValueToCoordPx(title.rbkqc.m_X, false,null) - title.m_rectTextMeasured.Width / 2f, axisXPos);
 				}
 
 				else if (title.rbkpu)
 				{
-					alignment = new PointFloat(title.rbkpt * this.m_viewXY.m_iMarginLeft - title.rbgwz.Width / 2f, axisXPos);
+					alignment = new PointFloat(title.rbkpt * this.m_viewXY.m_iMarginLeft - title.m_rectTextMeasured.Width / 2f, axisXPos);
 				}
 				else if (title.rbkpv)
 				{
-					alignment = new PointFloat(this.rbixd - this.m_viewXY.m_iMarginRight + title.rbkpt * this.m_viewXY.m_iMarginRight - title.rbgwz.Width / 2f, axisXPos);
+					alignment = new PointFloat(this.rbixd - this.m_viewXY.m_iMarginRight + title.rbkpt * this.m_viewXY.m_iMarginRight - title.m_rectTextMeasured.Width / 2f, axisXPos);
 				}
 				else
 				{
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.Charting
 					{
                         axisXPos = m_viewXY.m_listYAxes[0].ValueToCoordNonDPI(title.rbkqc.m_Y);
 					}
-					alignment = new PointFloat(axis.ValueToCoordPx(title.rbkqc.m_X, false,null) - title.rbgwz.Width / 2f, axisXPos);
+					alignment = new PointFloat(axis.ValueToCoordPx(title.rbkqc.m_X, false,null) - title.m_rectTextMeasured.Width / 2f, axisXPos);
 
 				}
 			}
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.Charting
 			// unrotated title is anchored on its far vertical edge.
 			if (title.m_dAngle % 360.0 != 0.0)
 			{
-				alignment.X += (float)(title.rbgwz.Width / 2f);
+				alignment.X += (float)(title.m_rectTextMeasured.Width / 2f);
 				verticalAlignment = Alignment.Center;
 			}
 			else
@@ -335,16 +335,16 @@ namespace ElvaRo.WPF.Charting
 							yLabelPosY = scaleY + (float)scaleHeight;
 						}
 						Font fontY = axisY.m_miniScale.m_labelY.m_font;
-						Label item = new Label(axisY.m_miniScale.m_labelY, null, yLabelText, new PointFloat((float)yLabelPosX, yLabelPosY), fontY, axisY.m_miniScale.m_labelY.m_color, enumAlign2, enumAlign, axisY.m_miniScale.m_labelY.m_dAngle, ref axisY.m_miniScale.m_labelY.rbgwz);
+						Label item = new Label(axisY.m_miniScale.m_labelY, null, yLabelText, new PointFloat((float)yLabelPosX, yLabelPosY), fontY, axisY.m_miniScale.m_labelY.m_color, enumAlign2, enumAlign, axisY.m_miniScale.m_labelY.m_dAngle, ref axisY.m_miniScale.m_labelY.m_rectTextMeasured);
 
-                        labels.AddRange(axisY.m_miniScale.m_labelY.m_shadow.rblgf(item));
+                        labels.AddRange(axisY.m_miniScale.m_labelY.m_shadow.MakeShadowBatchTextDrawItems(item));
 						labels.Add(item);
 						// The label size is measured after the Label object has been created. The
 						// label background rectangle below is centred on the aligned label
 						// position, using this new size.
-						axisY.m_miniScale.m_labelY.rbgwz = this.rbjbe.Invoke(yLabelText, axisY.m_miniScale.m_labelY.m_font);
+						axisY.m_miniScale.m_labelY.m_rectTextMeasured = this.rbjbe.Invoke(yLabelText, axisY.m_miniScale.m_labelY.m_font);
 						PointFloat alignmentPosition = this.rbjol(item, this.rbjbe);
-						RectangleRD rectangleRD = new RectangleRD(alignmentPosition.X - axisY.m_miniScale.m_labelY.rbgwz.Width / 2f, alignmentPosition.Y - axisY.m_miniScale.m_labelY.rbgwz.Height / 2f, axisY.m_miniScale.m_labelY.rbgwz.Width, axisY.m_miniScale.m_labelY.rbgwz.Height);
+						RectangleRD rectangleRD = new RectangleRD(alignmentPosition.X - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width / 2f, alignmentPosition.Y - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height / 2f, axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height);
 						this.RenderBorderedFill(rectangleRD, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelY.m_dAngle, axisY.m_miniScale.m_labelY.m_border.m_style, (float)axisY.m_miniScale.m_labelY.m_border.m_dWidth ,axisY.m_miniScale.m_labelY.m_border.m_color1, axisY.m_miniScale.m_labelY.m_border.m_color2);
 					}
 				}
@@ -410,13 +410,13 @@ namespace ElvaRo.WPF.Charting
 						xLabelPosY = barY + (float)axisY.m_miniScale.m_iThickness + (float)axisY.m_miniScale.m_labelX.m_iDistance;
 					}
 					Font fontX = axisY.m_miniScale.m_labelX.m_font;
-					Label item2 = new Label(axisY.m_miniScale.m_labelX, null, xLabelText, new PointFloat((float)xLabelPosX, xLabelPosY), fontX, axisY.m_miniScale.m_labelX.m_color, enumAlign, alignment, axisY.m_miniScale.m_labelX.m_dAngle, ref axisY.m_miniScale.m_labelX.rbgwz);
+					Label item2 = new Label(axisY.m_miniScale.m_labelX, null, xLabelText, new PointFloat((float)xLabelPosX, xLabelPosY), fontX, axisY.m_miniScale.m_labelX.m_color, enumAlign, alignment, axisY.m_miniScale.m_labelX.m_dAngle, ref axisY.m_miniScale.m_labelX.m_rectTextMeasured);
 
-                    labels.AddRange(axisY.m_miniScale.m_labelX.m_shadow.rblgf(item2));
+                    labels.AddRange(axisY.m_miniScale.m_labelX.m_shadow.MakeShadowBatchTextDrawItems(item2));
 					labels.Add(item2);
-					axisY.m_miniScale.m_labelX.rbgwz = this.m_rdGDI.MeasureString(xLabelText, axisY.m_miniScale.m_labelX.m_font);
+					axisY.m_miniScale.m_labelX.m_rectTextMeasured = this.m_rdGDI.MeasureString(xLabelText, axisY.m_miniScale.m_labelX.m_font);
 					PointFloat alignmentPosition2 = this.rbjol(item2, this.rbjbe);
-					RectangleRD rectangleRD2 = new RectangleRD(alignmentPosition2.X - axisY.m_miniScale.m_labelX.rbgwz.Width / 2f, alignmentPosition2.Y - axisY.m_miniScale.m_labelX.rbgwz.Height / 2f, axisY.m_miniScale.m_labelX.rbgwz.Width, axisY.m_miniScale.m_labelX.rbgwz.Height);
+					RectangleRD rectangleRD2 = new RectangleRD(alignmentPosition2.X - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width / 2f, alignmentPosition2.Y - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2f, axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height);
 					this.RenderBorderedFill(rectangleRD2, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style, (float)axisY.m_miniScale.m_labelX.m_border.m_dWidth ,axisY.m_miniScale.m_labelX.m_border.m_color1, axisY.m_miniScale.m_labelX.m_border.m_color2);
 				}
 			}

@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
         {
             if (marker.rbfhb)
                 return;
-            PointFloat position = marker.rbpir + tawak.rbhtg(marker.m_offset);
+            PointFloat position = marker.rbpir + global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPF(marker.m_offset);
             // With clipping on, a marker is skipped when the value derived from its offset
             // position exceeds 1.0. It then adds no shapes, and its stored pixel position is not
             // updated.
@@ -163,8 +163,8 @@ namespace ElvaRo.WPF.Charting
             this.rbjyx<PointShapeStyle>(position.X, position.Y, marker, 0, ref shapes, false, true, null);
             // The pixel position is truncated to ints, not rounded. For example, 12.8 is stored as
             // 12.
-            marker.rbphx = (int) marker.rbphv.X;
-            marker.rbphy = (int) marker.rbphv.Y;
+            marker.m_iX = (int) marker.m_rectSymbolPage0.X;
+            marker.m_iY = (int) marker.m_rectSymbolPage0.Y;
         }
 
         private void rbjtj()
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting
                                     this.rbjju(legendBox, layout.rbklp, layout.rbkwo, column, row, layout.rbkwv, layout.rbkwt, scrollX, scrollY, layout.rbkwr, layout.rbkxj, legendBox.rblrq, items, itemIndex, out flag, shapes);
                                 else {
                                     flag = true;
-                                    ColorRD textColor = legendBox.rbliu;
+                                    ColorRD textColor = legendBox.m_colorSeriesTitle;
                                     if (legendBox.m_bUseSeriesTitlesColors)
                                     {
                                         SeriesBaseRound series = objectList[seriesIndex] as SeriesBaseRound;
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.Charting
                                     int iUnusedA;
                                     int iUnusedB;
                                     this.rbjji(legendBox, layout.rbklp, layout.rbkwo, layout.rbkwr, scrollX, scrollY, row, column, layout.rbkwt, layout.rbkwv, layout.rbkww, false, false, out iMinX, out iMaxX, out iMinY1, out iMinY2, out iMaxY1, out iMaxY2, out iUnusedA, out iUnusedB, ref legendPosition);
-                                    this.rbjsw(legendBox, objectList[seriesIndex], items[itemIndex].m_strText, textColor, layout.rbkxj, iMinY1, iMinY2, legendBox.rbljo, iMaxY1, iMaxY2, legendBox.rbliz, legendBox.rblja, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
+                                    this.DrawLegendBoxItem(legendBox, objectList[seriesIndex], items[itemIndex].m_strText, textColor, layout.rbkxj, iMinY1, iMinY2, legendBox.m_iCheckBoxSize, iMaxY1, iMaxY2, legendBox.m_iIconWidth, legendBox.m_iIconHeight, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
                                 }
                                 // The item index always advances, but the series index advances
                                 // only when the cell consumed a series. This keeps objectList
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.Charting
                                     this.rbjju(legendBox, layout.rbklp, layout.rbkwo, column, row, layout.rbkwv, layout.rbkwt, scrollX, scrollY, layout.rbkwr, layout.rbkxj, legendBox.rblrq, items, itemIndex, out flag, shapes);
                                 else {
                                     flag = true;
-                                    ColorRD textColor = legendBox.rbliu;
+                                    ColorRD textColor = legendBox.m_colorSeriesTitle;
                                     if (legendBox.m_bUseSeriesTitlesColors)
                                     {
                                         SeriesBaseRound series = objectList[seriesIndex] as SeriesBaseRound;
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.Charting
                                     iMaxX += 3;
                                     ++iMinY2;
                                     ++iMaxY2;
-                                    this.rbjsw(legendBox, objectList[seriesIndex], items[itemIndex].m_strText, textColor, layout.rbkxj, iMinY1, iMinY2, legendBox.rbljo, iMaxY1, iMaxY2, legendBox.rbliz, legendBox.rblja, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
+                                    this.DrawLegendBoxItem(legendBox, objectList[seriesIndex], items[itemIndex].m_strText, textColor, layout.rbkxj, iMinY1, iMinY2, legendBox.m_iCheckBoxSize, iMaxY1, iMaxY2, legendBox.m_iIconWidth, legendBox.m_iIconHeight, iMinX, iMaxX, legendBox.m_bShowCheckboxes, ref shapes);
                                 }
                                 if (flag)
                                     ++seriesIndex;
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Charting
             // Renderer state is reset, and the step after it runs, before the early returns below,
             // so they take effect even when the XY view is missing or has no axes.
             this.m_rd.InitializeXYDraw();
-            this.rbjlb();
+            this.DrawBackground();
             if (this.m_viewXY == null)
                 return;
             // Re-attaches the view when its owner reference points to a different chart.
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.Charting
                         // Y axes are laid out again only when at least one is hidden.
                         if (0 < this.rbjfn.Count && !this.rbjfn.TrueForAll((Predicate<AxisY>) (v => v.m_bVisible)))
                             this.rbjtm(this.rbjfn, axisLayout);
-                        this.m_viewXY.m_autoLabelLocator.rblqb();
+                        this.m_viewXY.m_autoLabelLocator.ClearNonMovableItems();
                         this.m_rd.SetClipRect(this.m_viewXY.rblup);
                         if (this.m_viewXY.m_listXAxes != null)
                         {
@@ -523,11 +523,11 @@ namespace ElvaRo.WPF.Charting
                             {
                                 // Every band and constant line is marked for redraw, and the
                                 // cached shape lists of each band are emptied.
-                                listBand.rbnbs = true;
-                                if (listBand.rbnbk != null)
-                                    listBand.rbnbk.Clear();
-                                if (listBand.rbnbl != null)
-                                    listBand.rbnbl.Clear();
+                                listBand.m_bDraw2dDataValid = true;
+                                if (listBand.m_rectsInActiveRange != null)
+                                    listBand.m_rectsInActiveRange.Clear();
+                                if (listBand.m_rectsOutOfActiveRange != null)
+                                    listBand.m_rectsOutOfActiveRange.Clear();
                             }
                         }
                         if (this.m_viewXY.m_listConstantLineSeries != null)

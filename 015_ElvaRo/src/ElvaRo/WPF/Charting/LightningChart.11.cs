@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.Charting
 						xAxis.rbqjc = -1;
 						xAxis.rbqbs = -1;
 
-						rbjfc.Add(xAxis.rbqjw(axisLayout, i, xAxis.m_dMinimum, xAxis.m_dMaximum, rbjbe, rbjtp()));
+						rbjfc.Add(xAxis.rbqjw(axisLayout, i, xAxis.m_dMinimum, xAxis.m_dMaximum, rbjbe, GetGraphWidth()));
 					}
 					else
 					{

@@ -912,50 +912,50 @@ namespace ElvaRo.WPF.Charting
 				{
 					sFooter = osl.Item1;
 				} 
-				this.rbjfu.Clear();
+				this.m_listMapPoweredLinks.Clear();
 				// Links are separated by newlines; each one is opened on a footer click.
 				if( ( osl != null ) && !string.IsNullOrEmpty( osl.Item3 ) )
 				{
-					this.rbjfu.AddRange( osl.Item3.Split( '\n' ) );
+					this.m_listMapPoweredLinks.AddRange( osl.Item3.Split( '\n' ) );
 				} 
-				if( this.rbjew != null )
+				if( this.m_annotationMapPowered != null )
 				{
-					this.rbjew.UpdateOnceOnLoad( m_viewXY );
-					this.rbjew.m_strText = sFooter;
-					if( this.rbjew.m_textStyle.m_renderer4_font != null )
+					this.m_annotationMapPowered.UpdateOnceOnLoad( m_viewXY );
+					this.m_annotationMapPowered.m_strText = sFooter;
+					if( this.m_annotationMapPowered.m_textStyle.m_renderer4_font != null )
 					{
 						// The old font is disposed before being replaced to release it.
-						this.rbjew.m_textStyle.m_renderer4_font.Dispose();
+						this.m_annotationMapPowered.m_textStyle.m_renderer4_font.Dispose();
 					} 
-					this.rbjew.m_textStyle.m_fontStyle = FontTools.CreateFontStyle( global::ElvaRo.WPF.Charting.DefaultFonts._11BoldSegoeUI );
-					this.rbjew.m_textStyle.m_renderer4_font = ChartHelper.CalcFont( this.rbjew.m_textStyle.m_fontStyle, null );
-					this.rbjew.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
-					this.rbjew.m_sizing = AnnotationXYSizing.ScreenCoordinates;
-					this.rbjew.m_shadow.m_bVisible = false;
-					this.rbjew.m_textStyle.m_color = ElvaRo.RenderingDefinitions.ColorRD.Black;
-					this.rbjew.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
-					this.rbjew.m_textStyle.m_shadow.m_shadowColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb( 100, 255, 255, 255 );
-					this.rbjew.m_bAllowDragging = false;
-					this.rbjew.m_bUserInteraction = false;
-					this.rbjew.m_fill.m_enumStyle = RectFillStyle.None;
-					this.rbjew.m_bBorderVisible = false;
-					this.rbjew.m_lineStyleArrow.m_color = ElvaRo.RenderingDefinitions.ColorRD.Transparent;
-					ElvaRo.RenderingDefinitions.RectangleRD rd_footerBounds = this.rbjbe( this.rbjew.m_strText, this.rbjew.m_textStyle.m_fontStyle );
-					this.rbjew.m_sizeScreenCoords = new SizeDoubleXY( this.rbjew, ( rd_footerBounds.Width + 5 ), ( rd_footerBounds.Height + 5 ) );
+					this.m_annotationMapPowered.m_textStyle.m_fontStyle = FontTools.CreateFontStyle( global::ElvaRo.WPF.Charting.DefaultFonts._11BoldSegoeUI );
+					this.m_annotationMapPowered.m_textStyle.m_renderer4_font = ChartHelper.CalcFont( this.m_annotationMapPowered.m_textStyle.m_fontStyle, null );
+					this.m_annotationMapPowered.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
+					this.m_annotationMapPowered.m_sizing = AnnotationXYSizing.ScreenCoordinates;
+					this.m_annotationMapPowered.m_shadow.m_bVisible = false;
+					this.m_annotationMapPowered.m_textStyle.m_color = ElvaRo.RenderingDefinitions.ColorRD.Black;
+					this.m_annotationMapPowered.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
+					this.m_annotationMapPowered.m_textStyle.m_shadow.m_shadowColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb( 100, 255, 255, 255 );
+					this.m_annotationMapPowered.m_bAllowDragging = false;
+					this.m_annotationMapPowered.m_bUserInteraction = false;
+					this.m_annotationMapPowered.m_fill.m_enumStyle = RectFillStyle.None;
+					this.m_annotationMapPowered.m_bBorderVisible = false;
+					this.m_annotationMapPowered.m_lineStyleArrow.m_color = ElvaRo.RenderingDefinitions.ColorRD.Transparent;
+					ElvaRo.RenderingDefinitions.RectangleRD rd_footerBounds = this.rbjbe( this.m_annotationMapPowered.m_strText, this.m_annotationMapPowered.m_textStyle.m_fontStyle );
+					this.m_annotationMapPowered.m_sizeScreenCoords = new SizeDoubleXY( this.m_annotationMapPowered, ( rd_footerBounds.Width + 5 ), ( rd_footerBounds.Height + 5 ) );
 					// Anchors the footer to the bottom right corner of the plot with a 5 pixel
 					// inset, using the center of its size.
-					float iX = (float) ( this.rbixd - m_viewXY.m_iMarginRight - ( this.rbjew.m_sizeScreenCoords.m_dWidth / 2.0 ) - 5.0 );
+					float iX = (float) ( this.rbixd - m_viewXY.m_iMarginRight - ( this.m_annotationMapPowered.m_sizeScreenCoords.m_dWidth / 2.0 ) - 5.0 );
 					float iY = this.rbixc - m_viewXY.m_iMarginBottom - ( rd_footerBounds.Height / 2.0F ) - 5.0F;
-					this.rbjew.m_pnLocationScreenCoords = new PointDoubleXY( this.rbjew, iX, iY );
-					this.rbjew.m_bDirty_a[0] = true;
+					this.m_annotationMapPowered.m_pnLocationScreenCoords = new PointDoubleXY( this.m_annotationMapPowered, iX, iY );
+					this.m_annotationMapPowered.m_bDirty_a[0] = true;
 					if( bUpdateDrawCall )
 					{
-						SetAnnotationDrawCallData( this.rbjew.m_axisRangeX.m_dMinimum, this.rbjew.m_axisRangeX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.rbjew, null );
+						SetAnnotationDrawCallData( this.m_annotationMapPowered.m_axisRangeX.m_dMinimum, this.m_annotationMapPowered.m_axisRangeX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.m_annotationMapPowered, null );
 					}
 					else
 					{
-						GetExistingAnnotationDrawData( this.rbjew.m_axisRangeX.m_dMinimum, this.rbjew.m_axisRangeX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.rbjew, null );
-						this.rbjew.m_bDirty_a[0] = true;
+						GetExistingAnnotationDrawData( this.m_annotationMapPowered.m_axisRangeX.m_dMinimum, this.m_annotationMapPowered.m_axisRangeX.m_dMaximum, 0, 1, ElvaRo.RenderingDefinitions.RectangleRD.Empty, this.m_annotationMapPowered, null );
+						this.m_annotationMapPowered.m_bDirty_a[0] = true;
 					}
 				}
 			} 
@@ -1012,7 +1012,7 @@ namespace ElvaRo.WPF.Charting
 		}
 		internal void footerLinkAnnotation_onUserInteraction( object o, UserInteractiveDeviceEventArgs e )
 		{
-			foreach( string sLink in this.rbjfu )
+			foreach( string sLink in this.m_listMapPoweredLinks )
 			{
 				if( !string.IsNullOrEmpty( sLink ) )
 				{

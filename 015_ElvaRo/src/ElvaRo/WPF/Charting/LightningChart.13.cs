@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				if (series.m_iPointCount != 0 && series.m_iAssignXAxisIndex >= 0 && series.m_iAssignYAxisIndex >= 0)
 				{
-					if (!series.AssignHighlightingToProperAxis(this.m_viewXY))
+					if (!series.CanHighlight(this.m_viewXY))
 					{
 						series.SetNewParent(this.m_viewXY);
 					}
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.Charting
 							// label locator.
 							if (!series.m_bVisible)
 							{
-								this.m_viewXY.m_autoLabelLocator.rblrf(series.m_title);
+								this.m_viewXY.m_autoLabelLocator.RemoveTitle(series.m_title);
 							}
 							else
 							{
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.Charting
 										global::ElvaRo.RenderingEngine.DrawData clipGeometry;
 										if (series.m_aClipAreas != null)
 										{
-											clipGeometry = this.rbjue(series, minX, maxX, offset, size);
+											clipGeometry = this.CreateClipAreaData(series, minX, maxX, offset, size);
 										}
 										else
 										{
@@ -220,9 +220,9 @@ namespace ElvaRo.WPF.Charting
 											// The measured text rectangle is cached in rbgwz and
 											// measured only while it is still Empty, so later
 											// frames reuse that size.
-											if (title.rbgwz == global::ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+											if (title.m_rectTextMeasured == global::ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 											{
-												title.rbgwz = this.rbjbe.Invoke(title.m_strTitleText, font);
+												title.m_rectTextMeasured = this.rbjbe.Invoke(title.m_strTitleText, font);
 											}
 											float titleX = 0f;
 											float titleY = 0f;
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.Charting
 												// text starts exactly at the segment top.
 												if (series.m_bLimitYToStackSegment && titleY < offset)
 												{
-													titleY = offset + title.rbgwz.Height / 2f;
+													titleY = offset + title.m_rectTextMeasured.Height / 2f;
 												}
 												horizAlign = global::ElvaRo.WPF.Charting.Alignment.Far;
 											}
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.Charting
 												// to 290.
 												if (series.m_bLimitYToStackSegment && offset + size < titleY)
 												{
-													titleY = offset + size - title.rbgwz.Height / 2f;
+													titleY = offset + size - title.m_rectTextMeasured.Height / 2f;
 												}
 												horizAlign = global::ElvaRo.WPF.Charting.Alignment.Near;
 											}
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Charting
 												// wins only when titleY is not below the lower one.
 												if (series.m_bLimitYToStackSegment)
 												{
-													float halfHeight = title.rbgwz.Height / 2f;
+													float halfHeight = title.m_rectTextMeasured.Height / 2f;
 													if (titleY < offset + halfHeight)
 													{
 														titleY = offset + halfHeight;
@@ -331,20 +331,20 @@ namespace ElvaRo.WPF.Charting
 												// position and may change both alignments.
 												titlePosition = this.rbjwx(title, ref horizAlign, ref vertAlign);
 											}
-											global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, new global::ElvaRo.RenderingDefinitions.PointFloat(titlePosition.X, titlePosition.Y), font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, title.m_dAngle, ref title.rbgwz);
+											global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, new global::ElvaRo.RenderingDefinitions.PointFloat(titlePosition.X, titlePosition.Y), font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlign, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlign, title.m_dAngle, ref title.m_rectTextMeasured);
 											global::ElvaRo.RenderingDefinitions.PointFloat position = this.rbjol(label, this.rbjbe);
-											global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(position.X - title.rbgwz.Width / 2f, position.Y - title.rbgwz.Height / 2f, title.rbgwz.Width, title.rbgwz.Height);
+											global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(position.X - title.m_rectTextMeasured.Width / 2f, position.Y - title.m_rectTextMeasured.Height / 2f, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
 											// The stored title rectangle is truncated to whole
 											// pixels, toward zero, for example -3.7 becomes -3,
 											// and rbnbg gets a copy of it.
-											title.rbnbe = new global::ElvaRo.RenderingDefinitions.RectangleRD((float)((int)titleRect.Left), (float)((int)titleRect.Top), (float)((int)titleRect.Width), (float)((int)titleRect.Height));
-											title.rbnbg = title.rbnbe;
+											title.m_rectDraw = new global::ElvaRo.RenderingDefinitions.RectangleRD((float)((int)titleRect.Left), (float)((int)titleRect.Top), (float)((int)titleRect.Width), (float)((int)titleRect.Height));
+											title.m_rectDrawDX = title.m_rectDraw;
 											// Titles that take part in auto placement go to the
 											// label locator. Titles positioned by rbjwx or without
 											// auto placement go straight to the drawn label list.
 											if (autoPlacement && !title.rbkqd)
 											{
-												this.m_viewXY.m_autoLabelLocator.Add(new global::ElvaRo.WPF.Charting.Titles.AutoLabelItem(label));
+												this.m_viewXY.m_autoLabelLocator.AddItem(new global::ElvaRo.WPF.Charting.Titles.AutoLabelItem(label));
 											}
 											else
 											{
@@ -353,12 +353,12 @@ namespace ElvaRo.WPF.Charting
 										}
 										else
 										{
-											this.m_viewXY.m_autoLabelLocator.rblrf(series.m_title);
+											this.m_viewXY.m_autoLabelLocator.RemoveTitle(series.m_title);
 										}
 									}
 									else
 									{
-										this.m_viewXY.m_autoLabelLocator.rblrf(series.m_title);
+										this.m_viewXY.m_autoLabelLocator.RemoveTitle(series.m_title);
 									}
 								}
 							}
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.Charting
 			global::ElvaRo.WPF.Charting.Titles.PolygonSeriesTitle title = series.m_title;
 			global::ElvaRo.RenderingDefinitions.Alignment horizAlign = label.m_enumVerticalAlign;
 			global::ElvaRo.RenderingDefinitions.Alignment vertAlign = label.m_enumHorizontalAlign;
-			global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = title.rbnbe;
+			global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = title.m_rectDraw;
 			float x = position.X;
 			float y = position.Y;
 			global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = this.m_rd.GetClipRect();
@@ -465,7 +465,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				this.m_rd.SetClipRect(previousClip);
 			}
-			this.m_viewXY.m_autoLabelLocator.rblqc(list);
+			this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(list);
 		}
 		/// <summary>
 		/// Draws line collections for one X axis. Only collections whose m_bBehind equals behind
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.Charting
 										{
 											this.m_rd.ClearStencil(this.rbjad, 0f);
 											this.m_rd.DrawDataAsStencil(this.rbjem);
-											global::ElvaRo.RenderingEngine.DrawData clipGeometry = this.rbjue(collection, minX, maxX, offset, size);
+											global::ElvaRo.RenderingEngine.DrawData clipGeometry = this.CreateClipAreaData(collection, minX, maxX, offset, size);
 											this.m_rd.ClearDataFromStencil(clipGeometry);
 											// The clip geometry is released right after it is
 											// applied with rbhnq and before the lines are drawn

@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.Charting
                     if (region.rboxr != null)
                     {
                         // The old combined fill is released before it is replaced.
-                        global::tawak.rbhtc(region.rboxr);
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(region.rboxr);
                     }
                     region.rboxr = m_rd.CombineDrawData(fillRenderables, false, false);
                     region.rboxt = bounds.ToArray();

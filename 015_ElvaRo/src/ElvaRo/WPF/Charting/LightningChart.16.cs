@@ -58,8 +58,8 @@ namespace ElvaRo.WPF.Charting {
                 }
                 // The bitmap is uploaded again when it has no handle yet (negative) or when the
                 // check on the stored handle passes, and the new handle is kept on the fill.
-                if (fill.m_bitmapFill.rjlth < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.rjlth)) {
-                    fill.m_bitmapFill.rjlth = m_rd.CreateTexture(fill.m_bitmapFill.rbikd, fill.m_bitmapFill.m_iImageAlpha);
+                if (fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.m_texture)) {
+                    fill.m_bitmapFill.m_texture = m_rd.CreateTexture(fill.m_bitmapFill.m_bitmapData, fill.m_bitmapFill.m_iImageAlpha);
                 }
                 float borderInset = 0f;
                 // An inner border lies inside the marker, so the bitmap is inset by the border
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.Charting {
                 if (borderType == BorderType.Inner) {
                     borderInset = borderWidth;
                 }
-                rbizs = m_rd.DrawRotatedTexturedRect(pivotPoint, new PointFloat(location.X, location.Y), new SizeFloat(markerSize.Width, markerSize.Height), fill.m_bitmapFill.rjlth, (global::ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.rbika, fill.m_bitmapFill.rbikb, fill.m_bitmapFill.rbijz, angle, borderInset);
+                rbizs = m_rd.DrawRotatedTexturedRect(pivotPoint, new PointFloat(location.X, location.Y), new SizeFloat(markerSize.Width, markerSize.Height), fill.m_bitmapFill.m_texture, (global::ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, angle, borderInset);
                 if (clipToGraph) {
                     m_rd.SetClipRect(previousBitmapClip);
                 }

@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.Charting
                 // is something to subtract from.
                 if ((series.m_aClipAreas != null) && (series.m_aClipAreas.Count > 0))
                 {
-                    RenderTarget clipTarget = this.rbjue(series, rangeMin, rangeMax, segmentTop, segmentHeight);
+                    global::ElvaRo.RenderingEngine.DrawData clipTarget = this.CreateClipAreaData(series, rangeMin, rangeMax, segmentTop, segmentHeight);
 
                     if (!stencilUsed)
                     {
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.ClearDataFromStencil(clipTarget);
                     // The clip target is released right after use; it is rebuilt for each series
                     // on each call.
-                    RenderTarget.rbgkz(clipTarget);
+                    global::ElvaRo.RenderingEngine.DrawData.Dispose(clipTarget);
                 }
                 else
                 {
@@ -617,9 +617,9 @@ namespace ElvaRo.WPF.Charting
                 // the current state. The paletted variants below need the shader.
                 if ((series.m_wireframeType == SurfaceWireframeType.Wireframe) || (series.m_wireframeType == SurfaceWireframeType.Dots))
                 {
-                    if ((targetIndex == 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
+                    if ((targetIndex == 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].ListDrawData.Count))
                     {
-                        m_rd.DrawWithDrawData(series.rbnoc[drawDataIndex].rblaf[0]);
+                        m_rd.DrawWithDrawData(series.rbnoc[drawDataIndex].ListDrawData[0]);
                     }
 
                     if ((targetIndex == 1) && (series.rbnod != null))
@@ -629,9 +629,9 @@ namespace ElvaRo.WPF.Charting
                 }
                 else if ((series.m_wireframeType == SurfaceWireframeType.WireframeSourcePointColored) || (series.m_wireframeType == SurfaceWireframeType.DotsSourcePointColored))
                 {
-                    if ((targetIndex == 0) && (series.rbnoc != null) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
+                    if ((targetIndex == 0) && (series.rbnoc != null) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].ListDrawData.Count))
                     {
-                        m_rd.DrawWithDrawData(series.rbnoc[drawDataIndex].rblaf[0]);
+                        m_rd.DrawWithDrawData(series.rbnoc[drawDataIndex].ListDrawData[0]);
                     }
 
                     if ((targetIndex == 1) && (series.rbnod != null))
@@ -660,9 +660,9 @@ namespace ElvaRo.WPF.Charting
                         m_rd.CurrentEffectBegin();
                         m_rd.CurrentEffectBeginPass(0);
 
-                        if ((targetIndex == 0) && (series.rbnoc.Count > 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
+                        if ((targetIndex == 0) && (series.rbnoc.Count > 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].ListDrawData.Count))
                         {
-                            m_rd.DrawWithDrawData(series.rbnoc[drawDataIndex].rblaf[0]);
+                            m_rd.DrawWithDrawData(series.rbnoc[drawDataIndex].ListDrawData[0]);
                         }
 
                         if ((targetIndex == 1) && (series.rbnod != null))
@@ -675,9 +675,9 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        if ((targetIndex == 0) && (series.rbnoc.Count > 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].rblaf.Count))
+                        if ((targetIndex == 0) && (series.rbnoc.Count > 0) && (series.rbnoc != null) && (0 < series.rbnoc.Count) && (0 < series.rbnoc[drawDataIndex].ListDrawData.Count))
                         {
-                            m_rd.DrawWithDrawData(series.rbnoc[drawDataIndex].rblaf[0]);
+                            m_rd.DrawWithDrawData(series.rbnoc[drawDataIndex].ListDrawData[0]);
                         }
 
                         if ((targetIndex == 1) && (series.rbnod != null))
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.Charting
                         // Draw countour lines.
                         m_rd.EnableAntiAlias(series.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
-                        RenderTarget labelMask = null;
+                        global::ElvaRo.RenderingEngine.DrawData labelMask = null;
 
                         int labelCount = 0;
 
@@ -725,10 +725,10 @@ namespace ElvaRo.WPF.Charting
                             labelMask = m_rd.MakeRectangleRotatedDrawData(labelRect, series.rbnox[labelIndex].m_dAngle, ColorRD.White);
                             m_rd.ClearDataFromStencil(labelMask);
 
-                            RenderTarget.rbiae(ref labelMask);
+                            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref labelMask);
                         }
 
-                        foreach (RenderTarget renderTarget in series.rbnoe[drawDataIndex].rblaf)
+                        foreach (global::ElvaRo.RenderingEngine.DrawData renderTarget in series.rbnoe[drawDataIndex].ListDrawData)
                         {
                             m_rd.DrawWithDrawData(renderTarget);
                         }
@@ -775,7 +775,7 @@ namespace ElvaRo.WPF.Charting
                         // Draw countour lines.
                         m_rd.EnableAntiAlias(series.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 
-                        RenderTarget labelMask = null;
+                        global::ElvaRo.RenderingEngine.DrawData labelMask = null;
 
                         int labelCount = 0;
 
@@ -806,12 +806,12 @@ namespace ElvaRo.WPF.Charting
 
                             // Each label mask is released with rbgkz inside the loop, and the last
                             // reference is then passed to rbiae after the loop.
-                            RenderTarget.rbgkz(labelMask);
+                            global::ElvaRo.RenderingEngine.DrawData.Dispose(labelMask);
                         }
 
-                        RenderTarget.rbiae(ref labelMask);
+                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref labelMask);
 
-                        foreach (RenderTarget renderTarget in series.rbnof)
+                        foreach (global::ElvaRo.RenderingEngine.DrawData renderTarget in series.rbnof)
                         {
                             m_rd.DrawWithDrawData(renderTarget);
                         }
@@ -852,10 +852,10 @@ namespace ElvaRo.WPF.Charting
                 // contour labels.
                 if (targetIndex == 0)
                 {
-                    if (0 < series.rbnog[drawDataIndex].rblaf.Count)
+                    if (0 < series.rbnog[drawDataIndex].ListDrawData.Count)
                     {
                         m_rd.EnableAntiAlias(true);
-                        m_rd.DrawWithDrawData(series.rbnog[drawDataIndex].rblaf[0]);
+                        m_rd.DrawWithDrawData(series.rbnog[drawDataIndex].ListDrawData[0]);
                         m_rd.EnableAntiAlias(false);
                     }
                 }
@@ -900,7 +900,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         // rbpaf[polygonIndex] is read in parallel with rbpae[polygonIndex] and
                         // must hold one flag for each target in the polygon.
-                        RenderTarget[] targets = stencilAreas[areaIndex].rbpae[polygonIndex];
+                        global::ElvaRo.RenderingEngine.DrawData[] targets = stencilAreas[areaIndex].rbpae[polygonIndex];
 
                         if ((targets == null) || (targets.Length == 0))
                         {
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.Charting
 
                     for (int polygonIndex = 0; polygonIndex < polygonCount; polygonIndex++)
                     {
-                        RenderTarget[] targets = stencilAreas[areaIndex].rbpae[polygonIndex];
+                        global::ElvaRo.RenderingEngine.DrawData[] targets = stencilAreas[areaIndex].rbpae[polygonIndex];
 
                         if ((targets == null) || (targets.Length == 0))
                         {
@@ -1073,9 +1073,9 @@ namespace ElvaRo.WPF.Charting
                         {
                             int drawDataIndex = series.rbnps();
 
-                            if (0 < series.rbnny[drawDataIndex].rblaf.Count)
+                            if (0 < series.rbnny[drawDataIndex].ListDrawData.Count)
                             {
-                                m_rd.DrawWithDrawData(series.rbnny[drawDataIndex].rblaf[0]);
+                                m_rd.DrawWithDrawData(series.rbnny[drawDataIndex].ListDrawData[0]);
                             }
                         }
                     }
@@ -1092,9 +1092,9 @@ namespace ElvaRo.WPF.Charting
                     {
                         int drawDataIndex = series.rbnps();
 
-                        if (series.rbnoa[drawDataIndex].rblaf.Count > 0)
+                        if (series.rbnoa[drawDataIndex].ListDrawData.Count > 0)
                         {
-                            m_rd.DrawWithDrawData(series.rbnoa[drawDataIndex].rblaf[0]);
+                            m_rd.DrawWithDrawData(series.rbnoa[drawDataIndex].ListDrawData[0]);
                         }
                     }
                 }

@@ -33,16 +33,16 @@ namespace ElvaRo.WPF.Charting
             IList<ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase> seriesList, int boundsIndex, ElvaRo.WPF.Charting.Axes.AxisX axisX, double minX, double maxX, bool renderAll, int pageCount)
         {
             // Saved so that the per-series antialias switches below don't leak into later drawing.
-            bool previousAntialias = m_rd.GetAntialiasing();
+            bool previousAntialias = m_rd.AntiAliasActive();
 
             ElvaRo.RenderingDefinitions.RectangleRD gridBounds;
             if (boundsIndex == 0)
             {
-                gridBounds = axisX.m_rcGridBoundsX;
+                gridBounds = axisX.m_rectPrimaryRange;
             }
             else
             {
-                gridBounds = axisX.m_rcGridBoundsX2;
+                gridBounds = axisX.m_rectSecondaryRange;
             }
             // The effect must be created once, before the series loop, with room for the widest
             // palette of any series in the list. For example, palettes of 3, 7 and 5 step colours
@@ -57,13 +57,13 @@ namespace ElvaRo.WPF.Charting
                 // The step colours are rebuilt whenever their count has drifted from the step
                 // count. This keeps the colour list and the step list the same length before they
                 // are measured or sent to the effect.
-                if (series.m_palette.m_listStepColors == null || stepCount != series.m_palette.m_listStepColors.Count)
+                if (series.m_palette.rblhf == null || stepCount != series.m_palette.rblhf.Count)
                 {
-                    series.m_palette.UpdateStepColors();
+                    series.m_palette.rblhk();
                 }
-                if (maxColorCount < series.m_palette.m_listStepColors.Count)
+                if (maxColorCount < series.m_palette.rblhf.Count)
                 {
-                    maxColorCount = series.m_palette.m_listStepColors.Count;
+                    maxColorCount = series.m_palette.rblhf.Count;
                 }
                 // The effect is enabled if at least one series actually uses a palette with steps.
                 // Series that don't use one are drawn with the effect still set, but they never
@@ -75,11 +75,11 @@ namespace ElvaRo.WPF.Charting
                 m_rd.CurrentEffectSet(m_rd.LoadEffect(ElvaRo.RenderingDefinitions.EffectFlags.MultiColorLineEffect, new int[] { maxColorCount }));
                 // If the multi-colour effect cannot be created, no series in this list is drawn at
                 // all. The method then returns before the antialiasing and the clip are restored.
-                if (!m_rd.IsEffectValid())
+                if (!m_rd.CurrentEffectLoaded())
                 {
                     return;
                 }
-                m_rd.CurrentEffectSetTechnique(StringHelper.ToString(80213));
+                m_rd.CurrentEffectSetTechnique(global::tawgm.rbqwg(80213));
             }
             // With no axis layout object present, the layout is treated as Layered.
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
@@ -93,33 +93,33 @@ namespace ElvaRo.WPF.Charting
                 // visibility test that follows.
                 if (highLow != null)
                 {
-                    highLow.SetOwnerView(m_viewXY);
+                    highLow.SetNewParent(m_viewXY);
                 }
                 // renderAll draws hidden series as well.
                 if (highLow.m_bVisible || renderAll)
                 {
-                    if (highLow.m_yAxis != null && !highLow.m_bDisposed)
+                    if (highLow.m_axisY != null && !highLow.m_bCancelRendering)
                     {
-                        if (!highLow.HasOwnerView(m_viewXY))
+                        if (!highLow.CanHighlight(m_viewXY))
                         {
-                            highLow.SetOwnerView(m_viewXY);
+                            highLow.SetNewParent(m_viewXY);
                         }
                         // The axis indexes are checked before anything is drawn. A series that
                         // points at a missing axis therefore stops the whole render with an
                         // exception, and it is not skipped.
-                        if (!m_viewXY.IsXAxisIndexValid(highLow))
+                        if (!m_viewXY.AssignSeriesXAxis(highLow))
                         {
-                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, StringHelper.ToString(80196), false);
+                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80196), false);
                         }
-                        if (!m_viewXY.IsYAxisIndexValid(highLow))
+                        if (!m_viewXY.AssignSeriesYAxis(highLow))
                         {
-                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, StringHelper.ToString(80152), false);
+                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tawgm.rbqwg(80152), false);
                         }
                         // In Layered mode every Y axis shares the full graph area, so the index is
                         // forced to 0. That also lets a series whose axis is not in the list still
                         // draw. In the other modes, an axis that is not in the list (index -1)
                         // causes the series to be skipped.
-                        int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(highLow.m_yAxis) : -1;
+                        int yAxisIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(highLow.m_axisY) : -1;
                         if (yAxesLayout == YAxesLayout.Layered)
                         {
                             yAxisIndex = 0;
@@ -136,12 +136,12 @@ namespace ElvaRo.WPF.Charting
                             // The change flag for this bounds slot is cleared before drawing, so a
                             // change made during this render is seen on the next one.
                             highLow.m_aHasPointsChangedSinceLastDrawdataUpdate[boundsIndex] = false;
-                            bool circularBuffer = highLow.m_bCircularBuffer;
+                            bool circularBuffer = highLow.rbnks;
                             float segmentTop;
                             float segmentHeight;
                             // The segment top and height feed both the stacked clip rectangle and
                             // the clip-area repositories below.
-                            highLow.m_yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                            highLow.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                             ElvaRo.RenderingDefinitions.RectangleRD clipRect = gridBounds;
                             // Limiting to the stack segment only has an effect when the Y axes are
                             // stacked or segmented. In Layered mode the whole grid is already the
@@ -160,18 +160,18 @@ namespace ElvaRo.WPF.Charting
                             // X-axis segments apply only to the main bounds, and only when the
                             // current segment index is in range. Any other case keeps the clip
                             // computed above.
-                            if (boundsIndex == 0 && axisX.IsSegmented(boundsIndex) && 0 <= axisX.m_iSegmentIndex && axisX.m_iSegmentIndex < axisX.m_dsSegments.m_listSegments.Count)
+                            if (boundsIndex == 0 && axisX.HasScaleBreaksInRange(boundsIndex) && 0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < axisX.m_segments.ListVisibleRangePage0.Count)
                             {
-                                Segment segment = axisX.m_dsSegments.m_listSegments[axisX.m_iSegmentIndex];
-                                ElvaRo.RenderingDefinitions.RectangleRD segmentBounds = segment.m_rcBounds;
+                                AxisRange segment = axisX.m_segments.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
+                                ElvaRo.RenderingDefinitions.RectangleRD segmentBounds = segment.DrawRectangle;
                                 // A series that is continuous over a scale break has its clip
                                 // widened by the gap of the break that starts this segment, so the
                                 // line can run into the gap. On a reversed axis the gap lies on
                                 // the left, so X also moves back by the gap. For example, X 100
                                 // with width 200 and a gap of 10 becomes X 90 with width 210.
-                                if (highLow.m_bContinuousOverScaleBreak && 0 <= segment.m_iStartBreakIndex)
+                                if (highLow.m_bContinuousOverScaleBreak && 0 <= segment.ScaleBreakIndex)
                                 {
-                                    float gap = (float)axisX.m_listScaleBreaks[segment.m_iStartBreakIndex].m_dGap;
+                                    float gap = (float)axisX.m_listScaleBreaks[segment.ScaleBreakIndex].m_dGap;
                                     segmentBounds.Width += gap;
                                     if (axisX.m_bReversed)
                                     {
@@ -201,16 +201,16 @@ namespace ElvaRo.WPF.Charting
                             {
                                 if ((highLow.m_palette.m_listSteps != null ? highLow.m_palette.m_listSteps.Count : 0) > 0)
                                 {
-                                    SetPaletteEffectParameters(highLow.m_yAxis, highLow.m_palette);
+                                    SetPaletteEffectParameters(highLow.m_axisY, highLow.m_palette);
                                     m_rd.CurrentEffectBegin();
                                     m_rd.CurrentEffectBeginPass(0);
                                 }
                             }
                             if (boundsIndex == 0)
                             {
-                                DataRepository repository = null;
+                                global::ElvaRo.RenderingEngine.DrawData repository = null;
                                 // Every primary-list lookup below uses this active data index.
-                                int dataIndex = highLow.GetActiveDataIndex();
+                                int dataIndex = highLow.rbnlp();
                                 // In scrolling mode the repositories go through the line scroll
                                 // cache. A circular buffer needs the circular variant so that
                                 // wrapped data is read in order. In other modes the repository is
@@ -219,36 +219,36 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (circularBuffer)
                                     {
-                                        repository = m_rd.ShiftDataX(highLow.m_listFillData[dataIndex].m_listRepositories, highLow.m_lineScrollCache);
+                                        repository = m_rd.ShiftDataX(highLow.rbnkc[dataIndex].ListDrawData, highLow.rbnkt);
                                     }
                                     else
                                     {
-                                        repository = m_rd.CombineDrawData(highLow.m_listFillData[dataIndex].m_listRepositories, highLow.m_lineScrollCache, true);
+                                        repository = m_rd.CombineDrawData(highLow.rbnkc[dataIndex].ListDrawData, highLow.rbnkt, true);
                                     }
                                 }
-                                else if (highLow.m_listFillData[dataIndex].m_listRepositories.Count > 0)
+                                else if (highLow.rbnkc[dataIndex].ListDrawData.Count > 0)
                                 {
-                                    repository = m_rd.CombineDrawData(highLow.m_listFillData[dataIndex].m_listRepositories, false, true);
+                                    repository = m_rd.CombineDrawData(highLow.rbnkc[dataIndex].ListDrawData, false, true);
                                 }
-                                DataRepository clipRepository = null;
+                                global::ElvaRo.RenderingEngine.DrawData clipRepository = null;
                                 // With no clip areas, the series' cached clip-area data is dropped
                                 // so that stale areas are not reused.
                                 if (highLow.m_aClipAreas != null)
                                 {
-                                    clipRepository = CreateClipAreaRepository(highLow, minX, maxX, segmentTop, segmentHeight);
+                                    clipRepository = CreateClipAreaData(highLow, minX, maxX, segmentTop, segmentHeight);
                                 }
                                 else
                                 {
-                                    highLow.m_clipAreaData = null;
+                                    highLow.m_aClipAreasInternal = null;
                                 }
                                 // Either mask flag routes the fill through the stencil path. The
                                 // plain draw is used only when both flags are off.
-                                bool useFillMask = highLow.m_bUseFillMask2 || highLow.m_bUseFillMask;
+                                bool useFillMask = highLow.rbnkx || highLow.rbnkw;
                                 if (repository != null)
                                 {
                                     // The repository is added to its source list. Later passes
                                     // therefore see one more entry in that list.
-                                    highLow.m_listFillData[dataIndex].AddRepository(repository);
+                                    highLow.rbnkc[dataIndex].AddDrawData(repository);
                                     m_rd.EnableAntiAlias(fillAntialias);
                                     object savedTarget = null;
                                     if (!useFillMask)
@@ -260,10 +260,10 @@ namespace ElvaRo.WPF.Charting
                                         // An offscreen target is used only when renderAll is set
                                         // and the renderer supports it. The saved target is
                                         // restored afterwards.
-                                        if (renderAll && m_rd.SupportsOffscreenTargets())
+                                        if (renderAll && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                                         {
-                                            savedTarget = m_rd.SaveRenderTarget();
-                                            m_rd.BeginOffscreenTarget();
+                                            savedTarget = m_rd.GetDepthStencilSurface();
+                                            m_rd.EnableAuxDepthStencilSurface();
                                         }
                                         // The fill shape is written into the stencil and then cut
                                         // by the clip areas. RenderFillEffect then paints only
@@ -274,14 +274,14 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             m_rd.ClearDataFromStencil(clipRepository);
                                         }
-                                        RenderFillEffect(highLow, false);
-                                        if (renderAll && m_rd.SupportsOffscreenTargets())
+                                        DrawHighLowSeriesArea(highLow, false);
+                                        if (renderAll && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                                         {
-                                            m_rd.RestoreRenderTarget(savedTarget);
+                                            m_rd.SetDepthStencilSurface(savedTarget);
                                         }
                                         if (savedTarget != null)
                                         {
-                                            m_rd.ReleaseRenderTarget(savedTarget);
+                                            m_rd.DisposeSurface(savedTarget);
                                         }
                                     }
                                     repository = null;
@@ -295,17 +295,17 @@ namespace ElvaRo.WPF.Charting
                                 // The reverse fill is drawn only when reverse data exists. In
                                 // scrolling mode it uses the scroll cache, but it never uses the
                                 // circular variant.
-                                if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && 0 < highLow.m_listFillDataReverse.Count)
+                                if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling && 0 < highLow.rbnke.Count)
                                 {
-                                    repository = m_rd.CombineDrawData(highLow.m_listFillDataReverse[dataIndex].m_listRepositories, highLow.m_lineScrollCache, true);
+                                    repository = m_rd.CombineDrawData(highLow.rbnke[dataIndex].ListDrawData, highLow.rbnkt, true);
                                 }
-                                else if (highLow.m_listFillDataReverse.Count > 0)
+                                else if (highLow.rbnke.Count > 0)
                                 {
-                                    repository = m_rd.CombineDrawData(highLow.m_listFillDataReverse[dataIndex].m_listRepositories, false, true);
+                                    repository = m_rd.CombineDrawData(highLow.rbnke[dataIndex].ListDrawData, false, true);
                                 }
                                 if (repository != null)
                                 {
-                                    highLow.m_listFillDataReverse[dataIndex].AddRepository(repository);
+                                    highLow.rbnke[dataIndex].AddDrawData(repository);
                                     m_rd.EnableAntiAlias(fillAntialias);
                                     object savedTargetReverse = null;
                                     if (!useFillMask)
@@ -314,10 +314,10 @@ namespace ElvaRo.WPF.Charting
                                     }
                                     else
                                     {
-                                        if (renderAll && m_rd.SupportsOffscreenTargets())
+                                        if (renderAll && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                                         {
-                                            savedTargetReverse = m_rd.SaveRenderTarget();
-                                            m_rd.BeginOffscreenTarget();
+                                            savedTargetReverse = m_rd.GetDepthStencilSurface();
+                                            m_rd.EnableAuxDepthStencilSurface();
                                         }
                                         m_rd.ClearStencil(rbjad, 0);
                                         m_rd.DrawDataAsStencil(repository);
@@ -325,10 +325,10 @@ namespace ElvaRo.WPF.Charting
                                         {
                                             m_rd.ClearDataFromStencil(clipRepository);
                                         }
-                                        RenderFillEffect(highLow, true);
-                                        if (renderAll && m_rd.SupportsOffscreenTargets())
+                                        DrawHighLowSeriesArea(highLow, true);
+                                        if (renderAll && m_rd.StencilTestOnRenderTargetTextureNeedsDepthStencilSurface())
                                         {
-                                            m_rd.RestoreRenderTarget(savedTargetReverse);
+                                            m_rd.SetDepthStencilSurface(savedTargetReverse);
                                         }
                                     }
                                     repository = null;
@@ -352,22 +352,22 @@ namespace ElvaRo.WPF.Charting
                                 // repositories at the active index. Inside this block, each line
                                 // is then drawn whenever its data exists, whatever its own
                                 // visibility flag.
-                                if (highLow.m_bLineVisible && 0 < highLow.m_listHighLineData.Count && 0 < highLow.m_listHighLineData[dataIndex].m_listRepositories.Count || highLow.m_bLineVisibleLow && 0 < highLow.m_listLowLineData.Count && 0 < highLow.m_listLowLineData[dataIndex].m_listRepositories.Count)
+                                if (highLow.m_bLineVisible && 0 < highLow.rbnka.Count && 0 < highLow.rbnka[dataIndex].ListDrawData.Count || highLow.m_bLineVisibleLow && 0 < highLow.rbnjy.Count && 0 < highLow.rbnjy[dataIndex].ListDrawData.Count)
                                 {
                                     // In scrolling mode the lines are drawn straight from the
                                     // scroll cache, with the low line first and the high line
                                     // second. No per-line cache is used.
                                     if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                                     {
-                                        if (0 < highLow.m_listLowLineData.Count)
+                                        if (0 < highLow.rbnjy.Count)
                                         {
                                             if (circularBuffer)
                                             {
-                                                repository = m_rd.ShiftDataX(highLow.m_listLowLineData[dataIndex].m_listRepositories, highLow.m_lineScrollCache);
+                                                repository = m_rd.ShiftDataX(highLow.rbnjy[dataIndex].ListDrawData, highLow.rbnkt);
                                             }
                                             else
                                             {
-                                                repository = m_rd.CombineDrawData(highLow.m_listLowLineData[dataIndex].m_listRepositories, highLow.m_lineScrollCache, true);
+                                                repository = m_rd.CombineDrawData(highLow.rbnjy[dataIndex].ListDrawData, highLow.rbnkt, true);
                                             }
                                             if (clipRepository != null)
                                             {
@@ -380,25 +380,25 @@ namespace ElvaRo.WPF.Charting
                                             }
                                             if (repository != null)
                                             {
-                                                highLow.m_listLowLineData[dataIndex].AddRepository(repository);
+                                                highLow.rbnjy[dataIndex].AddDrawData(repository);
                                                 m_rd.EnableAntiAlias(lowLineAntialias);
                                                 m_rd.DrawWithDrawData(repository);
                                                 repository = null;
                                             }
                                         }
-                                        if (0 < highLow.m_listHighLineData.Count)
+                                        if (0 < highLow.rbnka.Count)
                                         {
                                             if (circularBuffer)
                                             {
-                                                repository = m_rd.ShiftDataX(highLow.m_listHighLineData[dataIndex].m_listRepositories, highLow.m_lineScrollCache);
+                                                repository = m_rd.ShiftDataX(highLow.rbnka[dataIndex].ListDrawData, highLow.rbnkt);
                                             }
                                             else
                                             {
-                                                repository = m_rd.CombineDrawData(highLow.m_listHighLineData[dataIndex].m_listRepositories, highLow.m_lineScrollCache, true);
+                                                repository = m_rd.CombineDrawData(highLow.rbnka[dataIndex].ListDrawData, highLow.rbnkt, true);
                                             }
                                             if (repository != null)
                                             {
-                                                highLow.m_listHighLineData[dataIndex].AddRepository(repository);
+                                                highLow.rbnka[dataIndex].AddDrawData(repository);
                                                 m_rd.EnableAntiAlias(highLineAntialias);
                                                 m_rd.DrawWithDrawData(repository);
                                             }
@@ -414,41 +414,41 @@ namespace ElvaRo.WPF.Charting
                                         // sweeping mode across more than one page. The other cases
                                         // draw the repository directly.
                                         bool useLineCache = highLow.m_lineStyle.m_enumPattern == LinePattern.Solid && (axisX.m_enumScrollMode == XAxisScrollMode.Sweeping && pageCount > 1);
-                                        DataRepository lineRepository = null;
-                                        if (highLow.m_listLowLineData != null && 0 < highLow.m_listLowLineData.Count && 0 < highLow.m_listLowLineData[dataIndex].m_listRepositories.Count)
+                                        global::ElvaRo.RenderingEngine.DrawData lineRepository = null;
+                                        if (highLow.rbnjy != null && 0 < highLow.rbnjy.Count && 0 < highLow.rbnjy[dataIndex].ListDrawData.Count)
                                         {
-                                            repository = m_rd.CombineDrawData(highLow.m_listLowLineData[dataIndex].m_listRepositories, false, true);
+                                            repository = m_rd.CombineDrawData(highLow.rbnjy[dataIndex].ListDrawData, false, true);
                                             if (repository != null)
                                             {
-                                                highLow.m_listLowLineData[dataIndex].AddRepository(repository);
+                                                highLow.rbnjy[dataIndex].AddDrawData(repository);
                                             }
                                             // The line is drawn from the first repository of the
                                             // list, and not from the one just created. Any
                                             // repository created here only extends the list.
-                                            lineRepository = highLow.m_listLowLineData[dataIndex].m_listRepositories[0];
+                                            lineRepository = highLow.rbnjy[dataIndex].ListDrawData[0];
                                         }
                                         if (useLineCache && lineRepository != null)
                                         {
                                             // When the renderer reports that the cache no longer
                                             // matches the repository, the old cache is released
                                             // before it is rebuilt.
-                                            if (m_rd.NeedsCacheReset(lineRepository))
+                                            if (m_rd.IsDrawDataTooBigForVertexBuffer(lineRepository))
                                             {
                                                 useLineCache = false;
-                                                if (highLow.m_lowLineCache != null)
+                                                if (highLow.rbnkg != null)
                                                 {
-                                                    m_rd.ReleaseLineCache(ref highLow.m_lowLineCache);
-                                                    highLow.m_lowLineCache = null;
+                                                    m_rd.DisposeVertexBuffer(ref highLow.rbnkg);
+                                                    highLow.rbnkg = null;
                                                 }
                                             }
-                                            if (0 < highLow.m_listLowLineData[dataIndex].m_listRepositories.Count)
+                                            if (0 < highLow.rbnjy[dataIndex].ListDrawData.Count)
                                             {
                                                 // The low and high lines share one cached line
                                                 // count. Each call overwrites it just before the
                                                 // matching DrawCachedLine, so the low line must be
                                                 // drawn before the high cache is updated.
-                                                highLow.m_lowLineCache = m_rd.UpdateLineCache(highLow.m_lowLineCache, lineRepository, true, out highLow.m_iCachedLineCount);
-                                                useLineCache = highLow.m_lowLineCache != null;
+                                                highLow.rbnkg = m_rd.StoreVertexBufferDataFromVertices(highLow.rbnkg, lineRepository, true, out highLow.rbnop);
+                                                useLineCache = highLow.rbnkg != null;
                                             }
                                         }
                                         if (clipRepository != null)
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.Charting
                                             m_rd.EnableAntiAlias(lowLineAntialias);
                                             if (useLineCache)
                                             {
-                                                m_rd.DrawCachedLine(highLow.m_lowLineCache, lineRepository, highLow.m_iCachedLineCount);
+                                                m_rd.DrawWithVertexBufferData(highLow.rbnkg, lineRepository, highLow.rbnop);
                                             }
                                             else
                                             {
@@ -471,43 +471,43 @@ namespace ElvaRo.WPF.Charting
                                         }
                                         repository = null;
                                         lineRepository = null;
-                                        if (dataIndex < highLow.m_listHighLineData.Count && 0 < highLow.m_listHighLineData[dataIndex].m_listRepositories.Count)
+                                        if (dataIndex < highLow.rbnka.Count && 0 < highLow.rbnka[dataIndex].ListDrawData.Count)
                                         {
-                                            repository = m_rd.CombineDrawData(highLow.m_listHighLineData[dataIndex].m_listRepositories, false, true);
+                                            repository = m_rd.CombineDrawData(highLow.rbnka[dataIndex].ListDrawData, false, true);
                                             if (repository != null)
                                             {
-                                                highLow.m_listHighLineData[dataIndex].AddRepository(repository);
+                                                highLow.rbnka[dataIndex].AddDrawData(repository);
                                             }
                                         }
-                                        if (dataIndex < highLow.m_listHighLineData.Count && 0 < highLow.m_listHighLineData[dataIndex].m_listRepositories.Count)
+                                        if (dataIndex < highLow.rbnka.Count && 0 < highLow.rbnka[dataIndex].ListDrawData.Count)
                                         {
-                                            lineRepository = highLow.m_listHighLineData[dataIndex].m_listRepositories[0];
+                                            lineRepository = highLow.rbnka[dataIndex].ListDrawData[0];
                                         }
                                         // Unlike the low line, the high line tries the cache
                                         // whatever the line pattern or the scroll mode. If the
                                         // high data is empty, lineRepository is still null when
                                         // NeedsCacheReset is called here.
                                         useLineCache = true;
-                                        if (m_rd.NeedsCacheReset(lineRepository))
+                                        if (m_rd.IsDrawDataTooBigForVertexBuffer(lineRepository))
                                         {
                                             useLineCache = false;
-                                            if (highLow.m_highLineCache != null)
+                                            if (highLow.rbnkh != null)
                                             {
-                                                m_rd.ReleaseLineCache(ref highLow.m_highLineCache);
-                                                highLow.m_highLineCache = null;
+                                                m_rd.DisposeVertexBuffer(ref highLow.rbnkh);
+                                                highLow.rbnkh = null;
                                             }
                                         }
-                                        if (dataIndex < highLow.m_listHighLineData.Count && 0 < highLow.m_listHighLineData[dataIndex].m_listRepositories.Count)
+                                        if (dataIndex < highLow.rbnka.Count && 0 < highLow.rbnka[dataIndex].ListDrawData.Count)
                                         {
-                                            highLow.m_highLineCache = m_rd.UpdateLineCache(highLow.m_highLineCache, lineRepository, true, out highLow.m_iCachedLineCount);
-                                            useLineCache = highLow.m_highLineCache != null;
+                                            highLow.rbnkh = m_rd.StoreVertexBufferDataFromVertices(highLow.rbnkh, lineRepository, true, out highLow.rbnop);
+                                            useLineCache = highLow.rbnkh != null;
                                         }
                                         if (lineRepository != null)
                                         {
                                             m_rd.EnableAntiAlias(highLineAntialias);
                                             if (useLineCache)
                                             {
-                                                m_rd.DrawCachedLine(highLow.m_highLineCache, lineRepository, highLow.m_iCachedLineCount);
+                                                m_rd.DrawWithVertexBufferData(highLow.rbnkh, lineRepository, highLow.rbnop);
                                             }
                                             else
                                             {
@@ -526,42 +526,42 @@ namespace ElvaRo.WPF.Charting
                                 // over.
                                 if (highLow.m_bPointsVisibleLow || highLow.m_bPointsVisibleHigh)
                                 {
-                                    DataRepository lowPoints = null;
-                                    DataRepository highPoints = null;
+                                    global::ElvaRo.RenderingEngine.DrawData lowPoints = null;
+                                    global::ElvaRo.RenderingEngine.DrawData highPoints = null;
                                     if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                                     {
                                         if (circularBuffer)
                                         {
-                                            if (highLow.m_bPointsVisibleLow && 0 < highLow.m_listLowPointData.Count)
+                                            if (highLow.m_bPointsVisibleLow && 0 < highLow.rbnkk.Count)
                                             {
-                                                lowPoints = m_rd.ShiftDataX(highLow.m_listLowPointData[dataIndex].m_listRepositories, highLow.m_pointScrollCache);
+                                                lowPoints = m_rd.ShiftDataX(highLow.rbnkk[dataIndex].ListDrawData, highLow.rbnku);
                                             }
-                                            if (highLow.m_bPointsVisibleHigh && 0 < highLow.m_listHighPointData.Count)
+                                            if (highLow.m_bPointsVisibleHigh && 0 < highLow.rbnkm.Count)
                                             {
-                                                highPoints = m_rd.ShiftDataX(highLow.m_listHighPointData[dataIndex].m_listRepositories, highLow.m_pointScrollCache);
+                                                highPoints = m_rd.ShiftDataX(highLow.rbnkm[dataIndex].ListDrawData, highLow.rbnku);
                                             }
                                         }
                                         else
                                         {
-                                            if (highLow.m_bPointsVisibleLow && 0 < highLow.m_listLowPointData.Count)
+                                            if (highLow.m_bPointsVisibleLow && 0 < highLow.rbnkk.Count)
                                             {
-                                                lowPoints = m_rd.CombineDrawData(highLow.m_listLowPointData[dataIndex].m_listRepositories, highLow.m_pointScrollCache, true);
+                                                lowPoints = m_rd.CombineDrawData(highLow.rbnkk[dataIndex].ListDrawData, highLow.rbnku, true);
                                             }
-                                            if (highLow.m_bPointsVisibleHigh && 0 < highLow.m_listHighPointData.Count)
+                                            if (highLow.m_bPointsVisibleHigh && 0 < highLow.rbnkm.Count)
                                             {
-                                                highPoints = m_rd.CombineDrawData(highLow.m_listHighPointData[dataIndex].m_listRepositories, highLow.m_pointScrollCache, true);
+                                                highPoints = m_rd.CombineDrawData(highLow.rbnkm[dataIndex].ListDrawData, highLow.rbnku, true);
                                             }
                                         }
                                     }
                                     else
                                     {
-                                        if (highLow.m_bPointsVisibleLow && 0 < highLow.m_listLowPointData.Count)
+                                        if (highLow.m_bPointsVisibleLow && 0 < highLow.rbnkk.Count)
                                         {
-                                            lowPoints = m_rd.CombineDrawData(highLow.m_listLowPointData[dataIndex].m_listRepositories, false, true);
+                                            lowPoints = m_rd.CombineDrawData(highLow.rbnkk[dataIndex].ListDrawData, false, true);
                                         }
-                                        if (highLow.m_bPointsVisibleHigh && 0 < highLow.m_listHighPointData.Count)
+                                        if (highLow.m_bPointsVisibleHigh && 0 < highLow.rbnkm.Count)
                                         {
-                                            highPoints = m_rd.CombineDrawData(highLow.m_listHighPointData[dataIndex].m_listRepositories, false, true);
+                                            highPoints = m_rd.CombineDrawData(highLow.rbnkm[dataIndex].ListDrawData, false, true);
                                         }
                                     }
                                     if (highLow.m_pointStyleLow != null)
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.Charting
                                     }
                                     if (lowPoints != null)
                                     {
-                                        highLow.m_listLowPointData[dataIndex].AddRepository(lowPoints);
+                                        highLow.rbnkk[dataIndex].AddDrawData(lowPoints);
                                         m_rd.DrawWithDrawData(lowPoints);
                                     }
                                     if (highLow.m_pointStyleHigh != null)
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.Charting
                                     }
                                     if (highPoints != null)
                                     {
-                                        highLow.m_listHighPointData[dataIndex].AddRepository(highPoints);
+                                        highLow.rbnkm[dataIndex].AddDrawData(highPoints);
                                         m_rd.DrawWithDrawData(highPoints);
                                     }
                                     if (clipRepository != null)
@@ -599,27 +599,27 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 // The clip repository is built for each series and disposed after
                                 // that series' points, so it is never shared between series.
-                                DataRepository.SafeDispose(clipRepository);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(clipRepository);
                             }
                             else
                             {
                                 // Secondary-axis path. Fills, lines and points come from the flat
                                 // "2" lists, with no data index, no scroll cache and no offscreen
                                 // target. The fills always go through the stencil.
-                                DataRepository clipRepositoryX2 = null;
+                                global::ElvaRo.RenderingEngine.DrawData clipRepositoryX2 = null;
                                 if (highLow.m_aClipAreas != null)
                                 {
-                                    clipRepositoryX2 = CreateClipAreaRepository(highLow, minX, maxX, segmentTop, segmentHeight);
+                                    clipRepositoryX2 = CreateClipAreaData(highLow, minX, maxX, segmentTop, segmentHeight);
                                 }
                                 else
                                 {
-                                    highLow.m_clipAreaData = null;
+                                    highLow.m_aClipAreasInternal = null;
                                 }
-                                DataRepository repositoryX2 = null;
-                                repositoryX2 = m_rd.CombineDrawData(highLow.m_listFillData2, false, true);
+                                global::ElvaRo.RenderingEngine.DrawData repositoryX2 = null;
+                                repositoryX2 = m_rd.CombineDrawData(highLow.rbnkd, false, true);
                                 if (repositoryX2 != null)
                                 {
-                                    highLow.m_listFillData2.Add(repositoryX2);
+                                    highLow.rbnkd.Add(repositoryX2);
                                     m_rd.EnableAntiAlias(fillAntialias);
                                     m_rd.ClearStencil(rbjad, 0);
                                     m_rd.DrawDataAsStencil(repositoryX2);
@@ -627,12 +627,12 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         m_rd.ClearDataFromStencil(clipRepositoryX2);
                                     }
-                                    RenderFillEffect(highLow, false);
+                                    DrawHighLowSeriesArea(highLow, false);
                                 }
-                                repositoryX2 = m_rd.CombineDrawData(highLow.m_listFillDataReverse2, false, true);
+                                repositoryX2 = m_rd.CombineDrawData(highLow.rbnkf, false, true);
                                 if (repositoryX2 != null)
                                 {
-                                    highLow.m_listFillDataReverse2.Add(repositoryX2);
+                                    highLow.rbnkf.Add(repositoryX2);
                                     m_rd.EnableAntiAlias(fillAntialias);
                                     m_rd.ClearStencil(rbjad, 0);
                                     m_rd.DrawDataAsStencil(repositoryX2);
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.Charting
                                     {
                                         m_rd.ClearDataFromStencil(clipRepositoryX2);
                                     }
-                                    RenderFillEffect(highLow, true);
+                                    DrawHighLowSeriesArea(highLow, true);
                                 }
                                 if (highLow.m_bUsePalette && highLow.m_palette != null)
                                 {
@@ -655,9 +655,9 @@ namespace ElvaRo.WPF.Charting
                                 m_rd.DisableStencil();
                                 // The same rule applies as on the main path: once either line
                                 // qualifies, both are drawn from whatever data exists.
-                                if (highLow.m_bLineVisible && 0 < highLow.m_listHighLineData2.Count || highLow.m_bLineVisibleLow && 0 < highLow.m_listLowLineData2.Count)
+                                if (highLow.m_bLineVisible && 0 < highLow.rbnkb.Count || highLow.m_bLineVisibleLow && 0 < highLow.rbnjz.Count)
                                 {
-                                    repositoryX2 = m_rd.CombineDrawData(highLow.m_listLowLineData2, false, true);
+                                    repositoryX2 = m_rd.CombineDrawData(highLow.rbnjz, false, true);
                                     if (clipRepositoryX2 != null)
                                     {
                                         m_rd.ClearStencil(rbjad, 0);
@@ -666,14 +666,14 @@ namespace ElvaRo.WPF.Charting
                                     }
                                     if (repositoryX2 != null)
                                     {
-                                        highLow.m_listLowLineData2.Add(repositoryX2);
+                                        highLow.rbnjz.Add(repositoryX2);
                                         m_rd.EnableAntiAlias(lowLineAntialias);
                                         m_rd.DrawWithDrawData(repositoryX2);
                                     }
-                                    repositoryX2 = m_rd.CombineDrawData(highLow.m_listHighLineData2, false, true);
+                                    repositoryX2 = m_rd.CombineDrawData(highLow.rbnkb, false, true);
                                     if (repositoryX2 != null)
                                     {
-                                        highLow.m_listHighLineData2.Add(repositoryX2);
+                                        highLow.rbnkb.Add(repositoryX2);
                                         m_rd.EnableAntiAlias(highLineAntialias);
                                         m_rd.DrawWithDrawData(repositoryX2);
                                     }
@@ -690,19 +690,19 @@ namespace ElvaRo.WPF.Charting
                                         m_rd.DrawDataAsStencil(rbjem);
                                         m_rd.ClearDataFromStencil(clipRepositoryX2);
                                     }
-                                    repositoryX2 = m_rd.CombineDrawData(highLow.m_listLowPointData2, false, true);
+                                    repositoryX2 = m_rd.CombineDrawData(highLow.rbnkl, false, true);
                                     if (repositoryX2 != null)
                                     {
-                                        highLow.m_listLowPointData2.Add(repositoryX2);
+                                        highLow.rbnkl.Add(repositoryX2);
                                         // Unlike the main path, these two lines read the low and
                                         // high point styles without a null check.
                                         m_rd.EnableAntiAlias(highLow.m_pointStyleLow.m_bAntialiasing);
                                         m_rd.DrawWithDrawData(repositoryX2);
                                     }
-                                    DataRepository highPointsX2 = m_rd.CombineDrawData(highLow.m_listHighPointData2, false, true);
+                                    global::ElvaRo.RenderingEngine.DrawData highPointsX2 = m_rd.CombineDrawData(highLow.rbnkn, false, true);
                                     if (highPointsX2 != null)
                                     {
-                                        highLow.m_listHighPointData2.Add(highPointsX2);
+                                        highLow.rbnkn.Add(highPointsX2);
                                         m_rd.EnableAntiAlias(highLow.m_pointStyleHigh.m_bAntialiasing);
                                         m_rd.DrawWithDrawData(highPointsX2);
                                     }
@@ -711,12 +711,12 @@ namespace ElvaRo.WPF.Charting
                                         m_rd.DisableStencil();
                                     }
                                 }
-                                DataRepository.SafeDispose(clipRepositoryX2);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(clipRepositoryX2);
                             }
                             // Overlays are drawn after the fill, the lines and the points, so that
                             // they appear on top. They are drawn while the series clip rectangle
                             // is still set.
-                            RenderSeriesOverlays(minX, maxX, highLow, boundsIndex, pageCount);
+                            RenderSeriesEventMarkers(minX, maxX, highLow, boundsIndex, pageCount);
                         }
                     }
                 }

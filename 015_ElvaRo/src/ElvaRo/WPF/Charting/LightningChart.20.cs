@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.Charting
         /// </summary>
         private void rbjxp(HighLowSeriesBase series, int segmentIndex, double xMin, double xMax, double resolution, int reserved)
         {
-            if (!series.AssignHighlightingToProperAxis(m_viewXY))
+            if (!series.CanHighlight(m_viewXY))
             {
                 series.SetNewParent(m_viewXY);
             }
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.Charting
                     num2 = axisX.ValueToCoordPx(previousX, false, null) - previousShift;
                     if (series.m_bScrollModeShiftPixelRounding)
                     {
-                        num2 = this.rbjxz(series, num2);
+                        num2 = this.CorrectMarkerSizeNoVsync(series, num2);
                     }
                     flag5 = true;
                 }
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.Charting
                                 num2 = axisX.ValueToCoordPx(previousPointX, false, null) - previousPointShift;
                                 if (series.m_bScrollModeShiftPixelRounding)
                                 {
-                                    num2 = this.rbjxz(series, num2);
+                                    num2 = this.CorrectMarkerSizeNoVsync(series, num2);
                                 }
                             }
                             if (array != null)
@@ -531,13 +531,13 @@ namespace ElvaRo.WPF.Charting
                                         if (pointShapeStyle != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value5 = null;
-                                            this.m_rd.MakeShapeListDrawData(ref value5, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget.ToRenderingType());
+                                            this.m_rd.MakeShapeListDrawData(ref value5, array6.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget.ToRenderingType());
                                             series.rbnkk[segment].AddDrawData(value5);
                                         }
                                         if (pointShapeStyle2 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value6 = null;
-                                            this.m_rd.MakeShapeListDrawData(ref value6, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget.ToRenderingType());
+                                            this.m_rd.MakeShapeListDrawData(ref value6, array.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget.ToRenderingType());
                                             series.rbnkm[segment].AddDrawData(value6);
                                         }
                                     }
@@ -546,13 +546,13 @@ namespace ElvaRo.WPF.Charting
                                         if (pointShapeStyle != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value7 = null;
-                                            this.m_rd.MakeShapeListDrawData(ref value7, array6, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget.ToRenderingType());
+                                            this.m_rd.MakeShapeListDrawData(ref value7, array6.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle), !series.m_bUserInteraction, false, array8, pointColoringTarget.ToRenderingType());
                                             series.rbnkl.Add(value7);
                                         }
                                         if (pointShapeStyle2 != null)
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData value8 = null;
-                                            this.m_rd.MakeShapeListDrawData(ref value8, array, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget.ToRenderingType());
+                                            this.m_rd.MakeShapeListDrawData(ref value8, array.ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle2), !series.m_bUserInteraction, false, array8, pointColoringTarget.ToRenderingType());
                                             series.rbnkn.Add(value8);
                                         }
                                     }
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.Charting
                     series.rbnep += num2;
                     if (series.m_bScrollModeShiftPixelRounding)
                     {
-                        num2 = this.rbjxz(series, num2);
+                        num2 = this.CorrectMarkerSizeNoVsync(series, num2);
                     }
                 }
                 flag4 = true;

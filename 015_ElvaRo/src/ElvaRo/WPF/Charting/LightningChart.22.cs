@@ -107,8 +107,8 @@ namespace ElvaRo.WPF.Charting
                     axisY.rbqmx = groups;
                     // For example, with rbixc at 600 and a bottom margin of 40, plotBottom is 560.
                     int plotBottom = (int)rbixc - m_viewXY.m_iMarginBottom;
-                    int limits = rbjou(axisY, groupCount, groups, plotBottom);
-                    rbjot(axisX, axisY, groupCount, zeroCoord, groups, limits, zoomArea);
+                    int limits = ComputeHorizontalBarGroupPositions(axisY, groupCount, groups, plotBottom);
+                    ComputeHorizontalBarRectangles(axisX, axisY, groupCount, zeroCoord, groups, limits, zoomArea);
                     axisX.rbqik = groups[0];
                     axisX.rbqil = groups[groups.Count - 1];
                 }
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.Charting
                     bool useClipRectangles = series2.m_aClipAreas != null;
                     if (useClipRectangles)
                     {
-                        clipMask = rbjue(series2, axisMin, axisMax, segmentTop, height);
+                        clipMask = CreateClipAreaData(series2, axisMin, axisMax, segmentTop, height);
                     }
                     else
                     {
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting
                     bool useClipRectangles = series3.m_aClipAreas != null;
                     if (useClipRectangles)
                     {
-                        clipMask2 = rbjue(series3, axisMin, axisMax, seriesTop, height);
+                        clipMask2 = CreateClipAreaData(series3, axisMin, axisMax, seriesTop, height);
                     }
                     else
                     {
@@ -259,10 +259,10 @@ namespace ElvaRo.WPF.Charting
                         // rbfbk is negative or rbfzx accepts it.
                         if ((series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && series3.m_fill.m_bitmapFill != null)
                         {
-                            bitmapColor = series3.m_fill.m_bitmapFill.rbijz;
-                            if (series3.m_fill.m_bitmapFill.rbijy != null && (series3.m_fill.m_bitmapFill.rjlth < 0 || m_rd.IsTextureDisposed(series3.m_fill.m_bitmapFill.rjlth)))
+                            bitmapColor = series3.m_fill.m_bitmapFill.m_imageTintColor;
+                            if (series3.m_fill.m_bitmapFill.m_image != null && (series3.m_fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(series3.m_fill.m_bitmapFill.m_texture)))
                             {
-                                series3.m_fill.m_bitmapFill.rjlth = m_rd.CreateTexture(series3.m_fill.m_bitmapFill.rbikd, series3.m_fill.m_bitmapFill.m_iImageAlpha);
+                                series3.m_fill.m_bitmapFill.m_texture = m_rd.CreateTexture(series3.m_fill.m_bitmapFill.m_bitmapData, series3.m_fill.m_bitmapFill.m_iImageAlpha);
                             }
                         }
                         // The fill list is grown to one entry per rectangle, each built by
@@ -296,10 +296,10 @@ namespace ElvaRo.WPF.Charting
                                 for (int n = 0; n < fillCount; n++)
                                 {
                                     series3.m_BarSeriesDrawData.m_fills[n].m_color = mColor.CalculateGradient(rbiwi, 50.0);
-                                    series3.m_BarSeriesDrawData.m_fills[n].rbive = gradientColor.CalculateGradient(rbiwi, 50.0);
+                                    series3.m_BarSeriesDrawData.m_fills[n].m_colorGradient = gradientColor.CalculateGradient(rbiwi, 50.0);
                                     if (series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        series3.m_BarSeriesDrawData.m_fills[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(rbiwi, 50.0);
+                                        series3.m_BarSeriesDrawData.m_fills[n].m_bitmapFill.m_imageTintColor = bitmapColor.CalculateGradient(rbiwi, 50.0);
                                     }
                                     series3.m_BarSeriesDrawData.m_fills[n].m_enumGradientFillType = m_enumGradientFillType;
                                 }
@@ -309,10 +309,10 @@ namespace ElvaRo.WPF.Charting
                                 for (int n = 0; n < fillCount; n++)
                                 {
                                     series3.m_BarSeriesDrawData.m_fills[n].m_color = mColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    series3.m_BarSeriesDrawData.m_fills[n].rbive = gradientColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series3.m_BarSeriesDrawData.m_fills[n].m_colorGradient = gradientColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     if (series3.m_fill.m_enumStyle == RectFillStyle.Bitmap || series3.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                                     {
-                                        series3.m_BarSeriesDrawData.m_fills[n].m_bitmapFill.rbijz = bitmapColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                        series3.m_BarSeriesDrawData.m_fills[n].m_bitmapFill.m_imageTintColor = bitmapColor.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     }
                                     series3.m_BarSeriesDrawData.m_fills[n].m_enumGradientFillType = m_enumGradientFillType;
                                 }
@@ -363,8 +363,8 @@ namespace ElvaRo.WPF.Charting
                             for (int n = 0; n < fillCount; n++)
                             {
                                 series3.m_BarSeriesDrawData.m_fills[n].m_color = mColor;
-                                series3.m_BarSeriesDrawData.m_fills[n].rbive = gradientColor;
-                                series3.m_BarSeriesDrawData.m_fills[n].m_bitmapFill.rbijz = bitmapColor;
+                                series3.m_BarSeriesDrawData.m_fills[n].m_colorGradient = gradientColor;
+                                series3.m_BarSeriesDrawData.m_fills[n].m_bitmapFill.m_imageTintColor = bitmapColor;
                             }
                         }
                     }
@@ -595,14 +595,14 @@ namespace ElvaRo.WPF.Charting
                         // The measured text rectangle is cached on the value together with the
                         // font's rbegt. It is measured again only when the cache is empty or the
                         // font key differs.
-                        if (series3.m_aValues[valueIndex].rbkue == RectangleRD.Empty || series3.m_aValues[valueIndex].rbkuf != labelFont.rbegt)
+                        if (series3.m_aValues[valueIndex].rbkue == RectangleRD.Empty || series3.m_aValues[valueIndex].rbkuf != labelFont.Size)
                         {
                             series3.m_aValues[valueIndex].rbkue = rbjbe(series3.m_aValues[valueIndex].Text, labelFont);
-                            series3.m_aValues[valueIndex].rbkuf = labelFont.rbegt;
+                            series3.m_aValues[valueIndex].rbkuf = labelFont.Size;
                         }
                         RectangleRD textRect = series3.m_aValues[valueIndex].rbkue;
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series3, null, series3.m_aValues[valueIndex].Text, new ElvaRo.RenderingDefinitions.PointFloat(labelX, bottom), labelFont, series3.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)vertAlignment, series3.m_labelStyle.m_dAngle, ref textRect);
-                        PointFloat labelCenter = rbjol(labelText, rbjbe);
+                        PointFloat labelCenter = rbjol(labelText, rbjbe).ToChartType();
                         // The label rectangle has the cached text size and is centered on the
                         // point rbjol returns for the text, so culling uses the placed label and
                         // not the raw anchor.
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.Charting
                             // top of them.
                             if (series3.m_labelStyle.m_shadow != null)
                             {
-                                labelTexts.AddRange(series3.m_labelStyle.m_shadow.rblgf(labelText));
+                                labelTexts.AddRange(series3.m_labelStyle.m_shadow.MakeShadowBatchTextDrawItems(labelText));
                             }
                             labelTexts.Add(labelText);
                             if (applyYOffsetLater)

@@ -65,9 +65,9 @@ namespace ElvaRo.WPF.Charting
 								// both branches; without this the offset would be applied twice.
 								markerX = xAxis.ValueToCoordPx(item.m_pointMouseMoveValuePosition.m_X, false, null) - item.m_offset.m_iX;
 							} else {
-								markerX = item.m_itemDragStartX + item.m_itemDragOffsetX - item.m_offset.m_iX + item.rbnat;
+								markerX = item.m_itemDragStartX + item.m_itemDragOffsetX - item.m_offset.m_iX + item.m_iDraggedOffsetStartX;
 							}
-							markerY = item.m_itemDragStartY + item.m_itemDragOffsetY - item.m_offset.m_iY + item.rbnau;
+							markerY = item.m_itemDragStartY + item.m_itemDragOffsetY - item.m_offset.m_iY + item.m_iDraggedOffsetStartY;
 						} else {
 							double xValue;
 							double yValue;
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.Charting
 							// This assumes those lists hold at least one entry.
 							if (markerXAxis == null) { markerXAxis = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes[0] : null; }
 							if (markerYAxis == null) { markerYAxis = (m_viewXY.m_listYAxes != null) ? m_viewXY.m_listYAxes[0] : null; }
-							markerXAxis.CoordToValuePx((int) markerX + item.rbnat, out xValue, item.m_bClipInsideGraph);
+							markerXAxis.CoordToValuePx((int) markerX + item.m_iDraggedOffsetStartX, out xValue, item.m_bClipInsideGraph);
 							markerYAxis.CoordToValueNonDPI(markerY, out yValue);
 							item.m_pointMouseMoveValuePosition = new PointDouble2D(xValue, yValue);
 						}
@@ -119,11 +119,11 @@ namespace ElvaRo.WPF.Charting
 						// rbphv for pass 0 and rbphw for pass 1. RenderEventMarker writes these
 						// bounds during the call.
 						if (renderPass == 0) {
-							item.rbphx = (int) item.rbphv.X;
-							item.rbphy = (int) item.rbphv.Y;
+							item.m_iX = (int) item.m_rectSymbolPage0.X;
+							item.m_iY = (int) item.m_rectSymbolPage0.Y;
 						} else {
-							item.rbphx = (int) item.rbphw.X;
-							item.rbphy = (int) item.rbphw.Y;
+							item.m_iX = (int) item.m_rectSymbolPage1.X;
+							item.m_iY = (int) item.m_rectSymbolPage1.Y;
 						}
 					}
 				}
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.Charting
 		/// X or Y axis.
 		/// </summary>
 		private void RenderSeriesEventMarkers(double minimum, double maximum, ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY series, int renderPass, int seriesIndex) {
-			if (!series.AssignHighlightingToProperAxis(m_viewXY)) { series.SetNewParent(m_viewXY); }
+			if (!series.CanHighlight(m_viewXY)) { series.SetNewParent(m_viewXY); }
 			if (!m_viewXY.AssignSeriesXAxis(series)) { throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79111), false); }
 			if (!m_viewXY.AssignSeriesYAxis(series)) { throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, tawgm.rbqwg(79049), false); }
 			if (series.m_axisY == null || series.m_axisX == null) { return; }
@@ -196,9 +196,9 @@ namespace ElvaRo.WPF.Charting
 					markers = blockSeries.m_listSeriesEventMarkers;
 				}
 				if (blockSeries is ElvaRo.WPF.Charting.SeriesXY.SampleDataBlockSeries || blockSeries is ElvaRo.WPF.Charting.SeriesXY.LiteLineSeries) {
-					resolver = new dkame(blockSeries.rbnev);
+					resolver = new dkame(blockSeries.SolveYCoordAtXCoord);
 				} else if (blockSeries is ElvaRo.WPF.Charting.SeriesXY.LiteFreeformLineSeries) {
-					resolver = new dkame(blockSeries.rbnev);
+					resolver = new dkame(blockSeries.SolveYCoordAtXCoord);
 				}
 				seriesFlag = blockSeries.rbnen;
 			} else if (series is ElvaRo.WPF.Charting.SeriesXY.StockSeries) {
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting
 			}
 			if (markers.Count > 0) {
 				ElvaRo.RenderingDefinitions.RectangleRD originalClip = m_rd.GetClipRect();
-				int graphWidth = rbjtp();
+				int graphWidth = GetGraphWidth();
 				float graphLeft = rbjex;
 				float graphRight = rbixd - rbjez;
 				ElvaRo.WPF.Charting.Axes.AxisX xAxis = null;
@@ -248,11 +248,11 @@ namespace ElvaRo.WPF.Charting
 								}
 							}
 							if (renderPass == 0) {
-								item.rbphx = (int) item.rbphv.X;
-								item.rbphy = (int) item.rbphv.Y;
+								item.m_iX = (int) item.m_rectSymbolPage0.X;
+								item.m_iY = (int) item.m_rectSymbolPage0.Y;
 							} else {
-								item.rbphx = (int) item.rbphw.X;
-								item.rbphy = (int) item.rbphw.Y;
+								item.m_iX = (int) item.m_rectSymbolPage1.X;
+								item.m_iY = (int) item.m_rectSymbolPage1.Y;
 							}
 						}
 					}
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		private void RenderEventMarker<TStyle>(float x, float y, ElvaRo.WPF.Charting.EventMarkers.EventMarkerCommonBase<TStyle> marker, int renderPass, ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelTexts, bool clipHorizontally, bool labelOption, AxisRange clipArea = null) where TStyle : ChartNode {
 			if (ChartTools.IsNaN(x) || ChartTools.IsNaN(y)) { return; }
-			MarkerSymbolData style = marker.rbrpa;
+			MarkerSymbolData style = marker.SymbolData;
 			float lineWidth = (float) style.m_dBodyThickness;
 			m_rd.EnableAntiAlias(style.m_bAntialiasing);
 			Shape shape = style.m_enumShape;
@@ -296,9 +296,9 @@ namespace ElvaRo.WPF.Charting
 				if (shape == Shape.Bitmap) {
 					// The bitmap resource is created again when no id exists yet (negative) or
 					// when the renderer reports the stored id through rbfzx.
-					if (marker.rbrpb < 0 || m_rd.IsTextureDisposed(marker.rbrpb)) {
+					if (marker.SymbolTextureID < 0 || m_rd.IsTextureDisposed(marker.SymbolTextureID)) {
 						if (style.m_bitmapImage != null) {
-							marker.rbrpb = m_rd.CreateTexture(style.m_bitmapImage, style.m_iBitmapAlphaLevel);
+							marker.SymbolTextureID = m_rd.CreateTexture(style.m_bitmapImage, style.m_iBitmapAlphaLevel);
 						}
 					}
 				}
@@ -326,18 +326,18 @@ namespace ElvaRo.WPF.Charting
 					style.m_color3 = style.m_color3.CalculateGradient(highlightColor, 50.0);
 					style.m_colorBorder = style.m_colorBorder.CalculateGradient(highlightColor, 50.0);
 					style.m_colorBitmapImageTint = style.m_colorBitmapImageTint.CalculateGradient(highlightColor, 50.0);
-					ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.rbrpb);
-					m_rd.UpdatePointShapeDrawData(ref marker.rbfid, pixelX, pixelY, shapeParams);
+					ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.SymbolTextureID);
+					m_rd.UpdatePointShapeDrawData(ref marker.m_dd, pixelX, pixelY, shapeParams);
 					marker.rbpia = pixelX;
 					marker.rbpib = pixelY;
 					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker) { RenderSeriesMarkerVerticalLine(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, style, marker.m_axisY, pixelX); }
-					if (marker.rbfid != null) {
+					if (marker.m_dd != null) {
 						if (shape == Shape.Bitmap) {
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 						}
-						m_rd.DrawWithDrawData(marker.rbfid);
+						m_rd.DrawWithDrawData(marker.m_dd);
 					}
 					style.m_color1 = savedColor1;
 					style.m_color2 = savedColor2;
@@ -349,17 +349,17 @@ namespace ElvaRo.WPF.Charting
 					shapeParams.color3 = savedColor3.ToArgb();
 					shapeParams.rbhat = savedColor4.ToArgb();
 					shapeParams.rbhav = savedColor5.ToArgb();
-					m_rd.UpdatePointShapeDrawData(ref marker.rbfid, pixelX, pixelY, shapeParams);
+					m_rd.UpdatePointShapeDrawData(ref marker.m_dd, pixelX, pixelY, shapeParams);
 				} else {
 					// The shape is rebuilt only when it is missing, when rbiaf is set on it, or
 					// when its pixel position has changed. Otherwise the cached geometry is drawn
 					// as it is.
-					if (marker.rbfid == null || marker.rbfid.rbiaf || marker.rbpia != pixelX || marker.rbpib != pixelY) {
-						ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.rbrpb);
+					if (marker.m_dd == null || marker.m_dd.rbiaf || marker.rbpia != pixelX || marker.rbpib != pixelY) {
+						ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style, (tavvw) shape, marker.SymbolTextureID);
 						// When the new parameters pass the rbejs test against the previous ones,
 						// the old pixel position is passed along with rbhbe set, so the renderer
 						// can move the existing shape instead of rebuilding it.
-						if (shapeParams.rbejs(marker.rbphz) && marker.rbfid != null) {
+						if (shapeParams.rbejs(marker.m_ddPSD) && marker.m_dd != null) {
 							shapeParams.rbhbe = true;
 							shapeParams.rbhax.X = marker.rbpia;
 							shapeParams.rbhax.Y = marker.rbpib;
@@ -367,21 +367,21 @@ namespace ElvaRo.WPF.Charting
 							shapeParams.rbhax.X = pixelX;
 							shapeParams.rbhax.Y = pixelY;
 						}
-						m_rd.UpdatePointShapeDrawData(ref marker.rbfid, pixelX, pixelY, shapeParams);
+						m_rd.UpdatePointShapeDrawData(ref marker.m_dd, pixelX, pixelY, shapeParams);
 						marker.rbpia = pixelX;
 						marker.rbpib = pixelY;
-						marker.rbphz = shapeParams;
-						marker.rbphz.rbhax.X = pixelX;
-						marker.rbphz.rbhax.Y = pixelY;
+						marker.m_ddPSD = shapeParams;
+						marker.m_ddPSD.rbhax.X = pixelX;
+						marker.m_ddPSD.rbhax.Y = pixelY;
 					}
 					if (marker is ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker) { RenderSeriesMarkerVerticalLine(marker as ElvaRo.WPF.Charting.EventMarkers.SeriesEventMarker, style, marker.m_axisY, pixelX); }
-					if (marker.rbfid != null) {
+					if (marker.m_dd != null) {
 						if (shape == Shape.Bitmap) {
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MinFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
 							m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MipFilter, ElvaRo.RenderingDefinitions.TextureFilter.None);
 						}
-						m_rd.DrawWithDrawData(marker.rbfid);
+						m_rd.DrawWithDrawData(marker.m_dd);
 						if (shape == Shape.Bitmap) { m_rd.SetTexture(0, -1); }
 					}
 				}
@@ -402,16 +402,16 @@ namespace ElvaRo.WPF.Charting
 			// when a clip area is given, stores bounds only if they pass the rbgws test against
 			// that area; otherwise the previous bounds stay in place.
 			if (renderPass == 1) {
-				marker.rbphw = markerBounds;
+				marker.m_rectSymbolPage1 = markerBounds;
 			} else {
 				bool clipToXRange = true;
 				if (marker is ElvaRo.WPF.Charting.EventMarkers.ChartEventMarker) { clipToXRange = (marker as ElvaRo.WPF.Charting.EventMarkers.ChartEventMarker).m_bClipInsideXRange; }
 				if (clipArea != null & clipToXRange) {
 					if (markerBounds.IntersectsWith(clipArea.DrawRectangle)) {
-						marker.rbphv = markerBounds;
+						marker.m_rectSymbolPage0 = markerBounds;
 					}
 				} else {
-					marker.rbphv = markerBounds;
+					marker.m_rectSymbolPage0 = markerBounds;
 				}
 			}
 			if (marker.m_label != null && marker.m_label.m_bVisible) {
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.Charting
 				}
 				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem labelText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), marker.m_label.m_font, marker.m_label.m_color, (global::ElvaRo.RenderingDefinitions.Alignment) horizAlignment, (global::ElvaRo.RenderingDefinitions.Alignment) vertAlignment, marker.m_label.m_dAngle, ref marker.m_label.m_rectTextMeasured);
 				if (marker.m_label.m_shadow != null) {
-					labelTexts.AddRange(marker.m_label.m_shadow.rblgf(labelText));
+					labelTexts.AddRange(marker.m_label.m_shadow.MakeShadowBatchTextDrawItems(labelText));
 				}
 				labelTexts.Add(labelText);
 				// The measured label size is cached in rbgwz and measured again only while it is
@@ -460,11 +460,11 @@ namespace ElvaRo.WPF.Charting
 				// alignment. It is used for the label fill and border, and its integer copy in
 				// rbnbe is kept on the label.
 				ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD(labelCenter.X - marker.m_label.m_rectTextMeasured.Width / 2f, labelCenter.Y - marker.m_label.m_rectTextMeasured.Height / 2f, (float) marker.m_label.m_rectTextMeasured.Width, (float) marker.m_label.m_rectTextMeasured.Height);
-				FillShape(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), marker.m_label.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float) marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2, labelOption);
-				marker.m_label.rbnbe.X = (int) labelRect.X;
-				marker.m_label.rbnbe.Y = (int) labelRect.Y;
-				marker.m_label.rbnbe.Width = (int) labelRect.Width;
-				marker.m_label.rbnbe.Height = (int) labelRect.Height;
+				FillShape(labelRect, new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), marker.m_label.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float) marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2, labelOption);
+				marker.m_label.m_rectDraw.X = (int) labelRect.X;
+				marker.m_label.m_rectDraw.Y = (int) labelRect.Y;
+				marker.m_label.m_rectDraw.Width = (int) labelRect.Width;
+				marker.m_label.m_rectDraw.Height = (int) labelRect.Height;
 			}
 		}
 
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.Charting
 				// By default the line is clipped to the graph width, starting one pixel right of
 				// the left edge and spanning the Y-axis segment. When the marker's X axis has an
 				// rbqiv area, that area's horizontal extent is used instead.
-				ElvaRo.RenderingDefinitions.RectangleRD lineClip = new ElvaRo.RenderingDefinitions.RectangleRD(rbjex + 1, top, rbjtp(), height);
+				ElvaRo.RenderingDefinitions.RectangleRD lineClip = new ElvaRo.RenderingDefinitions.RectangleRD(rbjex + 1, top, GetGraphWidth(), height);
 				if (marker.m_axisX != null && marker.m_axisX.m_activeAxisRange != null) {
 					lineClip.X = marker.m_axisX.m_activeAxisRange.DrawRectangle.Left;
 					lineClip.Width = marker.m_axisX.m_activeAxisRange.DrawRectangle.Width;

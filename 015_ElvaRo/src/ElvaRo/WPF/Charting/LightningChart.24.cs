@@ -27,8 +27,8 @@ namespace ElvaRo.WPF.Charting
             }
 
             this.DoLegendBoxGraphLeftTopRightPositioning(legendBoxXY);
-            int x = legendBoxXY.m_layoutInfo.rbklp;
-            int y = legendBoxXY.m_layoutInfo.rbkwo;
+            int x = legendBoxXY.m_layoutInfo.X;
+            int y = legendBoxXY.m_layoutInfo.Y;
             // The offset applies only when rbkqd is false and an offset object exists. Otherwise
             // the box is drawn at its computed position.
             if (!legendBoxXY.m_bDraggedByUser && legendBoxXY.m_offset != null)
@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.Charting
             // The inset is the border width plus rblrr.rbkwr, and every item position below is
             // computed from it.
             int borderOffset = legendBoxXY.m_iBorderWidth + legendBoxXY.m_layoutInfo.Padding;
-            this.rbjkf(legendBoxXY, x, y, legendBoxXY.m_layoutInfo.Width, legendBoxXY.m_layoutInfo.Height, borderOffset, false);
+            this.DrawLegendBox(legendBoxXY, x, y, legendBoxXY.m_layoutInfo.Width, legendBoxXY.m_layoutInfo.Height, borderOffset, false);
             // When both lists are null or empty, only the box frame drawn above appears, with no
             // titles or items.
             if ((((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Series != null && ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Series.Count > 0) || (((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Items != null && ((global::LegendBoxXYLayout)legendBoxXY.m_layoutInfo).Items.Count > 0))
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.Charting
                             }
                             if (titles[i].m_bCategoryTitle)
                             {
-                                this.rbjju(legendBoxXY, x, y, l, k, legendBoxXY.m_layoutInfo.ColumnWidth, legendBoxXY.m_layoutInfo.ItemHeight, scrollX, scrollY, borderOffset, legendBoxXY.m_layoutInfo.CategoryFont, legendBoxXY.rblrq, titles, i, out advance, drawItems);
+                                this.AddLegendEntryLabel(legendBoxXY, x, y, l, k, legendBoxXY.m_layoutInfo.ColumnWidth, legendBoxXY.m_layoutInfo.ItemHeight, scrollX, scrollY, borderOffset, legendBoxXY.m_layoutInfo.CategoryFont, legendBoxXY.m_colorCategory, titles, i, out advance, drawItems);
                             }
                             else
                             {
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.Charting
                                 // together with i.
                                 advance = true;
                                 object obj = items[j];
-                                ColorRD colorRD = legendBoxXY.rbliu;
+                                ColorRD colorRD = legendBoxXY.m_colorSeriesTitle;
                                 // Series use their own colour and intensity layers use their title
                                 // colour. Any other object keeps the box default.
                                 if (legendBoxXY.m_bUseSeriesTitlesColors)
@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.Charting
                                         colorRD = (obj as PersistentSeriesRenderingIntensityLayer).m_titleItem.m_color;
                                     }
                                 }
-                                this.rbjji(legendBoxXY, x, y, borderOffset, scrollX, scrollY, k, l, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_layoutInfo.ColumnWidth, legendBoxXY.m_layoutInfo.TextHeight, showIntensityScale, hasIntensitySeries, out int itemX, out int itemY, out int titleX, out int titleY, out int checkBoxX, out int checkBoxY, out int scaleX, out int scaleY, ref legendBoxXY.m_layoutInfo.Origin);
+                                CalculateLegendEntryLayout(legendBoxXY, x, y, borderOffset, scrollX, scrollY, k, l, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_layoutInfo.ColumnWidth, legendBoxXY.m_layoutInfo.TextHeight, showIntensityScale, hasIntensitySeries, out int itemX, out int itemY, out int titleX, out int titleY, out int checkBoxX, out int checkBoxY, out int scaleX, out int scaleY, ref legendBoxXY.m_layoutInfo.Origin);
                                 // Grid and mesh series get a colour-scale item, and the flag
                                 // passes 4 and true to rbjjl. Intensity layers take the same path
                                 // with fixed values: visible, zero contour width, white and
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.Charting
                                 if (obj is IntensityGridSeries || obj is IntensityMeshSeries)
                                 {
                                     IntensitySeriesBase intensitySeries = obj as IntensitySeriesBase;
-                                    this.rbjjl(scaleX, scaleY, titleX, titleY, intensitySeries, legendBoxXY.m_layoutInfo.TitleFont, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, drawItems, legendBoxXY, true);
+                                    this.rbjjl(scaleX, scaleY, titleX, titleY, intensitySeries, legendBoxXY.m_layoutInfo.TitleFont, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, drawItems, legendBoxXY, true);
                                 }
                                 else if (obj is PersistentSeriesRenderingIntensityLayer)
                                 {
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                                 else
                                 {
-                                    this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.m_layoutInfo.TitleFont, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_bShowCheckboxes, ref drawItems);
+                                    this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.m_layoutInfo.TitleFont, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.m_iIconWidth, legendBoxXY.m_iIconHeight, itemX, itemY, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_bShowCheckboxes, ref drawItems);
                                 }
                             }
                             if (advance)
@@ -267,13 +267,13 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (titles[i].m_bCategoryTitle)
                         {
-                            this.rbjju(legendBoxXY, x, y, l, k, legendBoxXY.m_layoutInfo.ColumnWidth, legendBoxXY.m_layoutInfo.ItemHeight, verticalScrollX, verticalScrollY, borderOffset, legendBoxXY.m_layoutInfo.CategoryFont, legendBoxXY.rblrq, titles, i, out advance, verticalDrawItems);
+                            this.AddLegendEntryLabel(legendBoxXY, x, y, l, k, legendBoxXY.m_layoutInfo.ColumnWidth, legendBoxXY.m_layoutInfo.ItemHeight, verticalScrollX, verticalScrollY, borderOffset, legendBoxXY.m_layoutInfo.CategoryFont, legendBoxXY.m_colorCategory, titles, i, out advance, verticalDrawItems);
                         }
                         else
                         {
                             object obj = items[j];
                             advance = true;
-                            ColorRD colorRD = legendBoxXY.rbliu;
+                            ColorRD colorRD = legendBoxXY.m_colorSeriesTitle;
                             // Unlike the row-wise path, an intensity layer here keeps the box
                             // default colour even when series title colours are enabled.
                             if (legendBoxXY.m_bUseSeriesTitlesColors && (obj is SeriesBaseXY))
@@ -282,20 +282,20 @@ namespace ElvaRo.WPF.Charting
                             }
                             // This call receives onlyIntensitySeries where the row-wise path
                             // passes hasIntensitySeries.
-                            this.rbjjj(legendBoxXY, x, y, borderOffset, verticalScrollX, verticalScrollY, k, l, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_layoutInfo.ColumnWidth, legendBoxXY.m_layoutInfo.TextHeight, showIntensityScale, onlyIntensitySeries, out int itemX, out int itemY, out int titleX, out int titleY, out int checkBoxX, out int checkBoxY, out int scaleX, out int scaleY, ref legendBoxXY.m_layoutInfo.Origin);
+                            CalculateLegendItemLayout(legendBoxXY, x, y, borderOffset, verticalScrollX, verticalScrollY, k, l, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_layoutInfo.ColumnWidth, legendBoxXY.m_layoutInfo.TextHeight, showIntensityScale, onlyIntensitySeries, out int itemX, out int itemY, out int titleX, out int titleY, out int checkBoxX, out int checkBoxY, out int scaleX, out int scaleY, ref legendBoxXY.m_layoutInfo.Origin);
                             if (obj is IntensityGridSeries || obj is IntensityMeshSeries)
                             {
                                 IntensitySeriesBase intensitySeries = obj as IntensitySeriesBase;
-                                this.rbjjk(scaleX, scaleY, intensitySeries, legendBoxXY.m_layoutInfo.TitleFont, legendBoxXY.m_layoutInfo.TitleHeight, false, titleX, titleY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.rbnmw(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, verticalDrawItems, legendBoxXY);
+                                this.rbkck(scaleX, scaleY, intensitySeries, legendBoxXY.m_layoutInfo.TitleFont, legendBoxXY.m_layoutInfo.TitleHeight, false, titleX, titleY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.rbnnx, IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, verticalDrawItems, legendBoxXY);
                             }
                             else if (obj is PersistentSeriesRenderingIntensityLayer)
                             {
                                 PersistentSeriesRenderingIntensityLayer intensityLayer = obj as PersistentSeriesRenderingIntensityLayer;
-                                this.rbjjk(scaleX, scaleY, intensityLayer, legendBoxXY.m_layoutInfo.TitleFont, legendBoxXY.m_layoutInfo.TitleHeight, false, titleX, titleY, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.rbnaw, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, verticalDrawItems, legendBoxXY);
+                                this.rbkck(scaleX, scaleY, intensityLayer, legendBoxXY.m_layoutInfo.TitleFont, legendBoxXY.m_layoutInfo.TitleHeight, false, titleX, titleY, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ElvaRo.RenderingDefinitions.ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.rbnaw, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutInfo.TextWidth, ref legendBoxXY.m_layoutInfo.Origin, ref legendBoxXY.m_layoutInfo.ContentOrigin, ref legendBoxXY.m_layoutInfo.ItemOrigin, titles, verticalDrawItems, legendBoxXY);
                             }
                             else
                             {
-                                this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.m_layoutInfo.TitleFont, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.rbliz, legendBoxXY.rblja, itemX, itemY, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_bShowCheckboxes, ref verticalDrawItems);
+                                this.rbjzf(legendBoxXY, obj as SeriesBaseXY, titles[i].m_strText, colorRD, legendBoxXY.m_layoutInfo.TitleFont, titleX, titleY, legendBoxXY.m_iCheckBoxSize, checkBoxX, checkBoxY, legendBoxXY.m_iIconWidth, legendBoxXY.m_iIconHeight, itemX, itemY, legendBoxXY.m_layoutInfo.ItemHeight, legendBoxXY.m_bShowCheckboxes, ref verticalDrawItems);
                             }
                         }
                         if (advance)

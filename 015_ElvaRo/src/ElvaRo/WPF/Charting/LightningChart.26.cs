@@ -360,13 +360,13 @@ namespace ElvaRo.WPF.Charting
 								{
 									if (annotation.m_axisX == axis)
 									{
-										this.rbkbb(annotation.m_axisX.m_dMinimum, annotation.m_axisX.m_dMaximum, part, partCount, rect, annotation, activeSeg);
+										this.RenderAnnotation(annotation.m_axisX.m_dMinimum, annotation.m_axisX.m_dMaximum, part, partCount, rect, annotation, activeSeg);
 									}
 								}
 								else
 								{
 									// For compatibility, possible null axis will be rendered only on the first axis.
-									this.rbkbb(this.m_viewXY.m_listXAxes[0].m_dMinimum, this.m_viewXY.m_listXAxes[0].m_dMaximum, part, partCount, rect, annotation, null);
+									this.RenderAnnotation(this.m_viewXY.m_listXAxes[0].m_dMinimum, this.m_viewXY.m_listXAxes[0].m_dMaximum, part, partCount, rect, annotation, null);
 								}
 							}
 						}
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.Charting
             var activeSeg = this.rbjty(part, axis, segmentIndex);
 			if (skipScaleRendering == false)
 			{
-				rbkbg(axis, part, partCount, min, max, axisIndex, activeSeg);
+				RenderXAxisMajorGrid(axis, part, partCount, min, max, axisIndex, activeSeg);
 				this.m_rdGDI.SetClipRect(area);
 			}
 
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.Charting
                 this.rbkbi(axis, global::tawaq.rbhvm, min, max, part, area);
                 this.rbjyg(false, axis, global::tawaq.rbhvm, min, max, part, area, segmentIndex);
                 
-                this.rbkba(axis, global::tawaq.rbhvm, part, area);
+                this.RenderConstantLines(axis, global::tawaq.rbhvm, part, area);
 
                 this.rbkbl(axis, min, max, part, area, true, isSplitAreaActive);
 
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.Charting
 
                 this.rbkbl(axis, min, max, part, area, false, isSplitAreaActive);
 
-                this.rbkba(axis, global::tawaq.rbhvn, part, area);
+                this.RenderConstantLines(axis, global::tawaq.rbhvn, part, area);
 
                 // This rectangle covers the segment's X range at full control height. It is used
                 // as the clip after the images, so later items are not cut at the graph edges.
@@ -632,13 +632,13 @@ namespace ElvaRo.WPF.Charting
 					for (int j = 0; j < a.m_segments.ListVisibleRangePage0.Count; j++)
 					{
 						a.m_iVisibleRangeIndex0 = j;
-						this.rbkbg(a, 0, 1, a.m_segments.ListVisibleRangePage0[j].Minimum, a.m_segments.ListVisibleRangePage0[j].Maximum, i, a.m_segments.ListVisibleRangePage0[j]);
+						this.RenderXAxisMajorGrid(a, 0, 1, a.m_segments.ListVisibleRangePage0[j].Minimum, a.m_segments.ListVisibleRangePage0[j].Maximum, i, a.m_segments.ListVisibleRangePage0[j]);
 					}
 				}
 				else 
 				{
 					a.m_iVisibleRangeIndex0 = 0;
-					this.rbkbg(a, 0, 1, a.m_dMinimum, a.m_dMaximum, i, null);
+					this.RenderXAxisMajorGrid(a, 0, 1, a.m_dMinimum, a.m_dMaximum, i, null);
 				}
                 if (doSegmentedXArea)
                 {
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.Charting
 
 					// Only annotations that use layer grouping and actually drew something add
 					// their items to the shared list.
-					if (this.rbkbb(min, max, part, partCount, area, annotation, segment) != ElvaRo.RenderingDefinitions.RectangleRD.Empty && (annotation.m_bLayerGrouping == true))
+					if (this.RenderAnnotation(min, max, part, partCount, area, annotation, segment) != ElvaRo.RenderingDefinitions.RectangleRD.Empty && (annotation.m_bLayerGrouping == true))
 					{
 						listBackAndFore.AddRange(annotation.m_listBatchTexts);
 					}
@@ -891,9 +891,9 @@ namespace ElvaRo.WPF.Charting
 						BitmapFill fill = new BitmapFill(null);
 						System.Drawing.Bitmap originalBitmap = global::tawbh.rbhyo(mb.rbldh);
 						fill.m_enumLayout = BitmapFillLayout.Stretch;
-						fill.rbijz = ElvaRo.RenderingDefinitions.ColorRD.White;
+						fill.m_imageTintColor = ElvaRo.RenderingDefinitions.ColorRD.White;
 						global::tavws image = new global::tawbh(originalBitmap, false);
-						fill.rbijy = System.Windows.Media.Imaging.BitmapFrame.Create(new global::tawbe(image).rbhyo(image));
+						fill.m_image = System.Windows.Media.Imaging.BitmapFrame.Create(new global::tawbe(image).rbhyo(image));
 
                         // The clip is set to the graph area again for each image, because drawing
                         // may change it.

@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.Charting
 											{
 												SolveStatus = LineSeriesSolveStatus.NoPointsFound
 											};
-											this.rbjzn(xAxis, coordArgA, coordArgB, lineSeriesCursor, trackPoints, ref pointFound, ref nearestDistance, dXValue, ref nearestValue, pointLineSeriesBase, pointLineSeriesBase.m_lineStyle.m_color, ref seriesCoord, ref lineSeriesCoordinateSolveResult, ref digitalLineSeriesCoordinateSolveResult, true);
+											this.DrawCursorTrackingForSeries(xAxis, coordArgA, coordArgB, lineSeriesCursor, trackPoints, ref pointFound, ref nearestDistance, dXValue, ref nearestValue, pointLineSeriesBase, pointLineSeriesBase.m_lineStyle.m_color, ref seriesCoord, ref lineSeriesCoordinateSolveResult, ref digitalLineSeriesCoordinateSolveResult, true);
 										}
 									}
 								}
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.Charting
 								}
 								else
 								{
-									markerX = (float)(chartEventMarker.m_itemDragStartX + chartEventMarker.m_itemDragOffsetX - chartEventMarker.m_offset.m_iX + chartEventMarker.rbnat);
+									markerX = (float)(chartEventMarker.m_itemDragStartX + chartEventMarker.m_itemDragOffsetX - chartEventMarker.m_offset.m_iX + chartEventMarker.m_iDraggedOffsetStartX);
 								}
 								ElvaRo.WPF.Charting.Axes.AxisY axisY2 = chartEventMarker.m_axisY;
 								if (axisY2 != null)
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.Charting
 								}
 								else
 								{
-									markerY = (float)(chartEventMarker.m_itemDragStartY + chartEventMarker.m_itemDragOffsetY - chartEventMarker.m_offset.m_iY + chartEventMarker.rbnau);
+									markerY = (float)(chartEventMarker.m_itemDragStartY + chartEventMarker.m_itemDragOffsetY - chartEventMarker.m_offset.m_iY + chartEventMarker.m_iDraggedOffsetStartY);
 								}
 							}
 						}
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				return;
 			}
-			MarkerSymbolData shapeStyle = marker.rbrpa;
+			MarkerSymbolData shapeStyle = marker.SymbolData;
 			float bodyThickness = (float)shapeStyle.m_dBodyThickness;
 			// With range clipping on, the shape is drawn only if some part of its width overlaps
 			// the plot between the margins. The hit rectangle and label are still produced when
@@ -654,9 +654,9 @@ namespace ElvaRo.WPF.Charting
 					// Bitmap shapes are drawn stretched to the shape size, rotated about their
 					// centre, and the temporary fill is disposed afterwards.
 					BitmapFill bitmapFill = new BitmapFill(null);
-					bitmapFill.rbikd = shapeStyle.m_bitmapImage;
+					bitmapFill.m_bitmapData = shapeStyle.m_bitmapImage;
 					bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
-					bitmapFill.rbijz = ElvaRo.RenderingDefinitions.ColorRD.White;
+					bitmapFill.m_imageTintColor = ElvaRo.RenderingDefinitions.ColorRD.White;
 					this.m_rdGDI.DrawRotatedTexturedRect(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), new ElvaRo.RenderingDefinitions.PointFloat(x, y), new ElvaRo.RenderingDefinitions.SizeFloat((float)shapeStyle.m_dWidth, (float)shapeStyle.m_dHeight), bitmapFill, (float)shapeStyle.m_dAngle, 0f);
 					bitmapFill.Dispose();
 				}
@@ -719,11 +719,11 @@ namespace ElvaRo.WPF.Charting
 			// used here, write to the other slot.
 			if (pass == 1)
 			{
-				marker.rbphw = markerRect;
+				marker.m_rectSymbolPage1 = markerRect;
 			}
 			else
 			{
-				marker.rbphv = markerRect;
+				marker.m_rectSymbolPage0 = markerRect;
 			}
 			if (marker.m_label != null && marker.m_label.m_bVisible)
 			{
@@ -774,16 +774,16 @@ namespace ElvaRo.WPF.Charting
 				labelItem.m_rectFTextMeasured = this.rbjbe(marker.m_label.m_strTitleText, marker.m_label.m_font);
 				if (marker.m_label.m_shadow != null)
 				{
-					labels.AddRange(marker.m_label.m_shadow.rblgf(labelItem));
+					labels.AddRange(marker.m_label.m_shadow.MakeShadowBatchTextDrawItems(labelItem));
 				}
 				labels.Add(labelItem);
 				// The size stored on the label is measured with a font scaled to 90%. That size
 				// then sets the background rectangle centred on the label's anchor.
-				global::ElvaRo.RenderingDefinitions.SharedFont labelFont = new global::ElvaRo.RenderingDefinitions.SharedFont(marker.m_label.m_font, marker.m_label.m_font.rbegt * 0.9f);
+				global::ElvaRo.RenderingDefinitions.SharedFont labelFont = new global::ElvaRo.RenderingDefinitions.SharedFont(marker.m_label.m_font, marker.m_label.m_font.Size * 0.9f);
 				marker.m_label.m_rectTextMeasured = this.rbjbe(marker.m_label.m_strTitleText, labelFont);
 				ElvaRo.RenderingDefinitions.PointFloat labelCenter = this.rbjol(labelItem, this.rbjbe);
 				ElvaRo.RenderingDefinitions.RectangleRD labelRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)((double)labelCenter.X - (double)marker.m_label.m_rectTextMeasured.Width / 2.0), (float)((double)labelCenter.Y - (double)marker.m_label.m_rectTextMeasured.Height / 2.0), marker.m_label.m_rectTextMeasured.Width, marker.m_label.m_rectTextMeasured.Height);
-				this.RenderBorderedFill(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), marker.m_label.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float)marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2);
+				this.RenderBorderedFill(labelRect, new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), marker.m_label.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, marker.m_label.m_dAngle, marker.m_label.m_border.m_style, (float)marker.m_label.m_border.m_dWidth, marker.m_label.m_border.m_color1, marker.m_label.m_border.m_color2);
 			}
 		}
     }

@@ -14,8 +14,8 @@ namespace ElvaRo.WPF.Charting
         private void rbkcd(int offsetX, int offsetY, int spacing, object series, bool drawDownwards, double defaultSeparatorHeight, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<ElvaRo.RenderingDefinitions.TextWithDimensions> labelRects, List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labels)
         {
             LegendBoxSurfaces surfaces = rbjjn(legendBox);
-            ColorRD labelColor = legendBox.rbliv;
-            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = legendBox.rbljr;
+            ColorRD labelColor = legendBox.m_colorSeriesValue;
+            global::ElvaRo.RenderingDefinitions.SharedFont labelFont = legendBox.m_fontValueText;
             int scaleBorderWidth = surfaces.m_iScaleBorderWidth;
             SizeDoubleXY gridSize = surfaces.m_sizeGrid;
             float top = (float)(position.Y + spacing);
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.Charting
                 IntensitySeriesBase intensity = series as IntensitySeriesBase;
                 if (intensity.m_wireframeType != 0)
                 {
-                    primitives = rbkcg(x, y, width, height, intensity.m_lineStyleWireframe, global::tawak.rbhtk(intensity.m_wireframeType), steps, stepIndex, gridWidth, gridHeight, intensity.m_palette.m_type == PaletteType.Gradient, reversed);
+                    primitives = rbkcg(x, y, width, height, intensity.m_lineStyleWireframe, global::ElvaRo.Common.InternalExtensions.InternalExtensions.To3DType(intensity.m_wireframeType), steps, stepIndex, gridWidth, gridHeight, intensity.m_palette.m_type == PaletteType.Gradient, reversed);
                 }
             }
             if (primitives != null)
@@ -462,19 +462,19 @@ namespace ElvaRo.WPF.Charting
             if (series is SeriesBase3D)
             {
                 isVisible = (series as SeriesBase3D).m_bVisible;
-                (series as SeriesBase3D).rbmdn.rblmk = new RectangleRD(checkboxX, checkboxY, legendBox.rbljo, legendBox.rbljo);
+                (series as SeriesBase3D).m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD(checkboxX, checkboxY, legendBox.m_iCheckBoxSize, legendBox.m_iCheckBoxSize);
             }
             else if (series is SeriesBaseXY)
             {
                 isVisible = (series as SeriesBaseXY).m_bVisible;
-                (series as SeriesBaseXY).rbmdn.rblmk = new RectangleRD(checkboxX, checkboxY, legendBox.rbljo, legendBox.rbljo);
+                (series as SeriesBaseXY).m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD(checkboxX, checkboxY, legendBox.m_iCheckBoxSize, legendBox.m_iCheckBoxSize);
             }
-            RectangleRD checkboxRect = new RectangleRD(checkboxX, checkboxY, legendBox.rbljo, legendBox.rbljo);
+            RectangleRD checkboxRect = new RectangleRD(checkboxX, checkboxY, legendBox.m_iCheckBoxSize, legendBox.m_iCheckBoxSize);
             if (ClipToLegendContent(legendBox, ref checkboxRect, true))
             {
                 RectangleRD previousClip = m_rdGDI.GetClipRect();
                 m_rdGDI.SetClipRect(checkboxRect);
-                m_rdGDI.DrawCheckBox(checkboxX, checkboxY, legendBox.rbljo, legendBox.rbliy, isVisible, legendBox.rblis, legendBox.rblit);
+                m_rdGDI.DrawCheckBox(checkboxX, checkboxY, legendBox.m_iCheckBoxSize, legendBox.m_iCheckBoxBorderWidth, isVisible, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark);
                 m_rdGDI.SetClipRect(previousClip);
             }
         }

@@ -1140,16 +1140,16 @@ namespace ElvaRo.WPF.Charting
 			{
 				rbkcc(i_x, i_y, i_w, i_h,
 					i_borderWidthTemp,
-					ref i_legendBox.rblix, i_legendBox.m_shadow,
-					i_legendBox.m_iBorderWidth, i_legendBox.rbkqy,
+					ref i_legendBox.m_rectLegendBox, i_legendBox.m_shadow,
+					i_legendBox.m_iBorderWidth, i_legendBox.m_colorBorder,
 					i_legendBox.m_fill);
 			}
 			else
 			{
 				rbjkg(i_x, i_y, i_w, i_h,
 					i_borderWidthTemp,
-					ref i_legendBox.rblix, i_legendBox.m_shadow,
-					i_legendBox.m_iBorderWidth, i_legendBox.rbkqy,
+					ref i_legendBox.m_rectLegendBox, i_legendBox.m_shadow,
+					i_legendBox.m_iBorderWidth, i_legendBox.m_colorBorder,
 					i_legendBox.m_fill
 					);
 			}

@@ -692,11 +692,11 @@ namespace ElvaRo.WPF.Charting
 		{
 			// Render targets that are null add nothing to the combined text.
 			return ""
-				+ (rbiyh != null ? rbiyh.rbokn.m_strText.ToString() : "")
-				+ (rbiyi != null ? rbiyi.rbokn.m_strText.ToString() : "")
-				+ (rbiyj != null ? rbiyj.rbokn.m_strText.ToString() : "")
-				+ (rbiyk != null ? rbiyk.rbokn.m_strText.ToString() : "")
-				+ (rbiyt != null ? rbiyt.rbokn.m_strText.ToString() : "");
+				+ (rbiyh != null ? rbiyh._label.m_strText.ToString() : "")
+				+ (rbiyi != null ? rbiyi._label.m_strText.ToString() : "")
+				+ (rbiyj != null ? rbiyj._label.m_strText.ToString() : "")
+				+ (rbiyk != null ? rbiyk._label.m_strText.ToString() : "")
+				+ (rbiyt != null ? rbiyt._label.m_strText.ToString() : "");
 		}
 
 		#region Color theming

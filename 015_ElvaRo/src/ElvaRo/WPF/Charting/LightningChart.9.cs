@@ -306,10 +306,10 @@ namespace ElvaRo.WPF.Charting
                         // A sector without an axis is bound lazily to the axis at
                         // m_iAssignPolarAxisIndex; an index out of range leaves it unbound and
                         // undrawn.
-                        if (sector.rbkqg == null && 0 <= sector.m_iAssignPolarAxisIndex && sector.m_iAssignPolarAxisIndex < this.m_viewPolar.m_listAxesPolar.Count)
-                            sector.rbkqg = this.m_viewPolar.m_listAxesPolar[sector.m_iAssignPolarAxisIndex];
+                        if (sector.m_axisPolar == null && 0 <= sector.m_iAssignPolarAxisIndex && sector.m_iAssignPolarAxisIndex < this.m_viewPolar.m_listAxesPolar.Count)
+                            sector.m_axisPolar = this.m_viewPolar.m_listAxesPolar[sector.m_iAssignPolarAxisIndex];
 
-                        if (sector.rbkqg != null && sector.rbkqg == axis && sector.m_bVisible && sector.m_bIsBehind == behind)
+                        if (sector.m_axisPolar != null && sector.m_axisPolar == axis && sector.m_bVisible && sector.m_bIsBehind == behind)
                         {
                             bool highlighted = false;
                             // The first sector that takes pointer input becomes the mouse-over
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.Charting
                             if (sector.rbmdm || sector.m_bCurrentStateChanged || highlighted)
                                 sector.rbmkd();
 
-                            if (sector.rbobt != null)
+                            if (sector.m_primitiveFill != null)
                             {
                                 // Solid, non-bitmap fills are drawn straight from the geometry;
                                 // other fills are drawn through the geometry as a clip over the
@@ -354,28 +354,28 @@ namespace ElvaRo.WPF.Charting
                                 if (solidFill)
                                 {
                                     if (sector.IsHighlighted())
-                                        this.m_rd.ChangeVerticeColors2D(sector.rbobt, rbiwx.m_color.Color);
+                                        this.m_rd.ChangeVerticeColors2D(sector.m_primitiveFill, rbiwx.m_color.Color);
                                     else
-                                        this.m_rd.ChangeVerticeColors2D(sector.rbobt, sector.m_fill.m_color.Color);
-                                    this.m_rd.DrawWithDrawData(sector.rbobt);
+                                        this.m_rd.ChangeVerticeColors2D(sector.m_primitiveFill, sector.m_fill.m_color.Color);
+                                    this.m_rd.DrawWithDrawData(sector.m_primitiveFill);
                                 }
                                 else
                                 {
                                     this.m_rd.ClearStencil(rbjad, 0);
-                                    this.m_rd.DrawDataAsStencil(sector.rbobt);
-                                    RectangleRD rect = new RectangleRD((float)(int)sector.rbobq.X, (float)(int)sector.rbobq.Y, (float)(int)sector.rbobq.Width, (float)(int)sector.rbobq.Height);
+                                    this.m_rd.DrawDataAsStencil(sector.m_primitiveFill);
+                                    RectangleRD rect = new RectangleRD((float)(int)sector.m_rectBoundingBox.X, (float)(int)sector.m_rectBoundingBox.Y, (float)(int)sector.m_rectBoundingBox.Width, (float)(int)sector.m_rectBoundingBox.Height);
 
-                                    FillShape(sector.rbobq, sector.m_fill, false, rect);
+                                    FillShape(sector.m_rectBoundingBox, sector.m_fill, false, rect);
                                     // The highlight fill is drawn again on top of the normal fill,
                                     // so the highlight shows over gradients and bitmaps.
                                     if (sector.IsHighlighted())
-                                        FillShape(sector.rbobq, rbiwx, false, rect);
+                                        FillShape(sector.m_rectBoundingBox, rbiwx, false, rect);
 
                                     this.m_rd.DisableStencil();
                                 }
                             }
 
-                            if (sector.rbobu != null)
+                            if (sector.m_primitiveBorder != null)
                             {
                                 this.m_rd.EnableAntiAlias(sector.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal);
                                 bool clip = sector.ClipInsideGraph;
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.Charting
                                     this.m_rd.ClearStencil(rbjad, 0);
                                     this.m_rd.DrawDataAsStencil(clipGeometry);
                                 }
-                                this.m_rd.DrawWithDrawData(sector.rbobu);
+                                this.m_rd.DrawWithDrawData(sector.m_primitiveBorder);
                                 if (clip)
                                     this.m_rd.DisableStencil();
                                 this.m_rd.EnableAntiAlias(false);
@@ -422,31 +422,31 @@ namespace ElvaRo.WPF.Charting
 
                                 // Title text size is measured once and cached until rbgwz is reset
                                 // to empty.
-                                if (title.rbgwz == RectangleRD.Empty)
-                                    title.rbgwz = rbjbe(title.m_strTitleText, font);
+                                if (title.m_rectTextMeasured == RectangleRD.Empty)
+                                    title.m_rectTextMeasured = rbjbe(title.m_strTitleText, font);
 
                                 if (title.rbkqd)
-                                    sector.rbobr = axis.rbrnh(title);
+                                    sector.m_pointTitle = axis.rbrnh(title);
 
 
-                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.rbobr, font, title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, title.m_dAngle, ref title.rbgwz);
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.m_pointTitle, font, title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, title.m_dAngle, ref title.m_rectTextMeasured);
 
                                 if (this.m_viewPolar.mibMouseOn.Item == title && title.m_mouseHighlight != Highlight.None)
                                     titleText.m_color = rbjwa(title);
 
                                 // Shadow texts are added before the title text so they are drawn
                                 // beneath it.
-                                saTextForRender.AddRange(title.m_shadow.rblgf(titleText));
+                                saTextForRender.AddRange(title.m_shadow.MakeShadowBatchTextDrawItems(titleText));
                                 saTextForRender.Add(titleText);
 
 
 
 
                                 PointFloat position = rbjol(titleText, this.rbjbe);
-                                RectangleRD titleRect = new RectangleRD(position.X - title.rbgwz.Width / 2.0f, position.Y - title.rbgwz.Height / 2.0f, title.rbgwz.Width, title.rbgwz.Height);
+                                RectangleRD titleRect = new RectangleRD(position.X - title.m_rectTextMeasured.Width / 2.0f, position.Y - title.m_rectTextMeasured.Height / 2.0f, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
                                 // The stored title bounds are truncated to whole pixels, centered
                                 // on the computed position.
-                                title.rbnbe = new RectangleRD((float)(int)titleRect.Left, (float)(int)titleRect.Top, (float)(int)titleRect.Width, (float)(int)titleRect.Height);
+                                title.m_rectDraw = new RectangleRD((float)(int)titleRect.Left, (float)(int)titleRect.Top, (float)(int)titleRect.Width, (float)(int)titleRect.Height);
                                 FillShape(titleRect, new PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
 
                                 this.m_rd.DrawRotatedStringBatch(saTextForRender, false);
@@ -525,8 +525,8 @@ namespace ElvaRo.WPF.Charting
                 {
                     this.rbjyx<PointShapeStyle>(position.X, position.Y, marker, 0, ref texts, false, true, null);
                     // Stores the drawn position truncated to whole pixels.
-                    marker.rbphx = (int)marker.rbphv.X;
-                    marker.rbphy = (int)marker.rbphv.Y;
+                    marker.m_iX = (int)marker.m_rectSymbolPage0.X;
+                    marker.m_iY = (int)marker.m_rectSymbolPage0.Y;
                 }
             }
         }

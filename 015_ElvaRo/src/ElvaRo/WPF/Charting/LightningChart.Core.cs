@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.Charting
             }
             // Axis references are refreshed when they no longer match this view, before the index
             // checks below rely on them.
-            if (!series.AssignHighlightingToProperAxis(m_viewXY))
+            if (!series.CanHighlight(m_viewXY))
             {
                 series.SetNewParent(m_viewXY);
             }
@@ -130,8 +130,8 @@ namespace ElvaRo.WPF.Charting
             int layerIndex = series.rbnlp();
             // An empty cache for a visible line or point layer always forces a rebuild, even when
             // no data changed, so nothing visible is left undrawn.
-            if (series.m_bLineVisible && series.rbnug != null && series.rbnug[layerIndex].rblaf.Count == 0 ||
-                series.m_bPointsVisible && series.rbnuk != null && series.rbnuk[layerIndex].rblaf.Count == 0)
+            if (series.m_bLineVisible && series.rbnug != null && series.rbnug[layerIndex].ListDrawData.Count == 0 ||
+                series.m_bPointsVisible && series.rbnuk != null && series.rbnuk[layerIndex].ListDrawData.Count == 0)
             {
                 rebuildPrimary = true;
             }
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.Charting
                     int lineMode = 0;
                     if (segment == 0)
                     {
-                        if (series.rbnug[layerIndex].rblaf.Count == 0)
+                        if (series.rbnug[layerIndex].ListDrawData.Count == 0)
                         {
                             lineMode = 1;
                         }
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.Charting
                         bool anyDrawn = false;
                         for (int part = 0; part < lineSegments.Count; part++)
                         {
-                            ElvaRo.RenderingDefinitions.PointFloat[] points = lineSegments[part];
+                            PointFloat[] points = lineSegments[part];
                             // A part is drawn when the line changed, or when it is a two-point
                             // part and the axis flag for this segment is set. Other parts keep the
                             // old line state.
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     if (series.rbnug != null &&
                                         0 < series.rbnug.Count &&
-                                        0 < series.rbnug[layerIndex].rblaf.Count)
+                                        0 < series.rbnug[layerIndex].ListDrawData.Count)
                                     {
                                         global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rbnui);
                                     }
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.Charting
                                         if ((segment == 0 &&
                                             series.rbnug != null &&
                                             0 < series.rbnug.Count &&
-                                            0 < series.rbnug[layerIndex].rblaf.Count) ||
+                                            0 < series.rbnug[layerIndex].ListDrawData.Count) ||
                                             (segment == 1 &&
                                             series.rbnuh != null &&
                                             0 < series.rbnuh.Count))
@@ -528,7 +528,7 @@ namespace ElvaRo.WPF.Charting
 
                                     if (segment == 0)
                                     {
-                                        previousFormat = 0 < series.rbnug[layerIndex].rblaf.Count ? m_rd.GetDDType(series.rbnug[layerIndex].rblaf[0]) : default(global::ElvaRo.RenderingDefinitions.LineDrawDataType);
+                                        previousFormat = 0 < series.rbnug[layerIndex].ListDrawData.Count ? m_rd.GetDDType(series.rbnug[layerIndex].ListDrawData[0]) : default(global::ElvaRo.RenderingDefinitions.LineDrawDataType);
                                     }
                                     else
                                     {
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.Charting
                                     // rbqyq returns the format it used. A format that differs from
                                     // a non-default existing one marks the series so the next pass
                                     // frees and rebuilds all draw data.
-                                    if (m_rd.MakeLineDrawData(previousFormat, ref series.rbnui, directPoints ? points : global::taweh.rblgn(points), specialLine, lineWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.m_dashStyle, !directPoints, continueLine, directPoints ? breaks : global::taweh.rblgq(breaks), series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries) != previousFormat && previousFormat != default(global::ElvaRo.RenderingDefinitions.LineDrawDataType))
+                                    if (m_rd.MakeLineDrawData(previousFormat, ref series.rbnui, directPoints ? points.ToRenderingType() : Tools2D.SeparatePolylineSegmentCoordinates(points.ToRenderingType()), specialLine, lineWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.m_dashStyle, !directPoints, continueLine, directPoints ? breaks : Tools2D.SeparatePolylineSegmentColors(breaks), series is global::ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries) != previousFormat && previousFormat != default(global::ElvaRo.RenderingDefinitions.LineDrawDataType))
                                     {
                                         series.rbikn = true;
                                     }
@@ -627,7 +627,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     series.rbnep += shift;
 
-                    if (series.rbnug[layerIndex].rblaf.Count == 1)
+                    if (series.rbnug[layerIndex].ListDrawData.Count == 1)
                     {
                         series.rbnun += shift;
                     }
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 // Shift-only merges the layer moved by the shift. A rebuild merges
                                 // old and new pieces with the shift applied.
-                                merged = m_rd.ShiftDataX(series.rbnug[layerIndex].rblaf, shift);
+                                merged = m_rd.ShiftDataX(series.rbnug[layerIndex].ListDrawData, shift);
                                 series.PutRightByDelta(layerIndex, shift);
                             }
                             else
@@ -654,11 +654,11 @@ namespace ElvaRo.WPF.Charting
                                 {
                                     // Wide lines of this style skip the flag when data breaking is
                                     // on, so breaks stay separate.
-                                    merged = m_rd.CombineDrawData(series.rbnug[layerIndex].rblaf, shift, !series.m_dataBreaking.m_bEnabled);
+                                    merged = m_rd.CombineDrawData(series.rbnug[layerIndex].ListDrawData, shift, !series.m_dataBreaking.m_bEnabled);
                                 }
                                 else
                                 {
-                                    merged = m_rd.CombineDrawData(series.rbnug[layerIndex].rblaf, shift, true);
+                                    merged = m_rd.CombineDrawData(series.rbnug[layerIndex].ListDrawData, shift, true);
                                 }
                                 series.PutRightByDelta(layerIndex, shift);
                             }
@@ -678,18 +678,18 @@ namespace ElvaRo.WPF.Charting
                             global::ElvaRo.RenderingEngine.DrawData firstGeometry = null;
                             // Several pieces are first merged into one, so the sweep cache copies
                             // a single geometry.
-                            if (series.rbnug[layerIndex].rblaf.Count > 1)
+                            if (series.rbnug[layerIndex].ListDrawData.Count > 1)
                             {
-                                merged = m_rd.CombineDrawData(series.rbnug[layerIndex].rblaf, false, true);
-                                series.rbnug[layerIndex].rblaf.Clear();
+                                merged = m_rd.CombineDrawData(series.rbnug[layerIndex].ListDrawData, false, true);
+                                series.rbnug[layerIndex].ListDrawData.Clear();
                                 if (merged != null)
                                 {
                                     series.rbnug[layerIndex].rblad(merged);
                                 }
                             }
-                            if (series.rbnug[layerIndex].rblaf.Count > 0)
+                            if (series.rbnug[layerIndex].ListDrawData.Count > 0)
                             {
-                                firstGeometry = series.rbnug[layerIndex].rblaf[0];
+                                firstGeometry = series.rbnug[layerIndex].ListDrawData[0];
                             }
 
                             // When rbrbf reports the first geometry unsuitable, the cache is
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.Charting
                                 }
                             }
 
-                            if (useCache && series.rbnug[layerIndex].rblaf.Count > 0)
+                            if (useCache && series.rbnug[layerIndex].ListDrawData.Count > 0)
                             {
                                 series.rbnut = m_rd.rbrbg(series.rbnut, firstGeometry, true, out series.rbnop);
                             }
@@ -956,16 +956,16 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (shiftPointsOnly)
                             {
-                                mergedPoints = m_rd.ShiftDataX(series.rbnuk[layerIndex].rblaf, shift);
+                                mergedPoints = m_rd.ShiftDataX(series.rbnuk[layerIndex].ListDrawData, shift);
                             }
                             else
                             {
-                                mergedPoints = m_rd.CombineDrawData(series.rbnuk[layerIndex].rblaf, shift, true);
+                                mergedPoints = m_rd.CombineDrawData(series.rbnuk[layerIndex].ListDrawData, shift, true);
                             }
                         }
                         else
                         {
-                            mergedPoints = m_rd.CombineDrawData(series.rbnuk[layerIndex].rblaf, false, true);
+                            mergedPoints = m_rd.CombineDrawData(series.rbnuk[layerIndex].ListDrawData, false, true);
                         }
                         if (mergedPoints != null)
                         {

@@ -45,6 +45,10 @@ namespace ElvaRo.WPF.Charting
 		internal ElvaRo.RenderingDefinitions.ColorRD rbiwi;
 		internal int rbixa;
 
+		// The blink fill of map regions and its colour (016's m_fillBlinkOnMap, m_colorFillBlinkOnMap).
+		internal Fill rbiww;
+		internal ElvaRo.RenderingDefinitions.ColorRD rbiwk;
+
 		// The visible Y axes, collected anew in list order for each layout.
 		internal System.Collections.Generic.List<Axes.AxisY> rbjfn = new System.Collections.Generic.List<Axes.AxisY>();
 
@@ -61,6 +65,11 @@ namespace ElvaRo.WPF.Charting
 		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listDrawedAnnotations = new System.Collections.Generic.List<Annotations.AnnotationXY>();
 		internal System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listTextsDrawAnnotationsXY = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 		internal int m_iRenderEngine = -1;
+
+		// The map's "powered by" footer annotation and the links that a click on it opens (016 names; the
+		// footer draw fills both, and stays away while the annotation is null).
+		internal Annotations.AnnotationXY m_annotationMapPowered;
+		internal System.Collections.Generic.List<string> m_listMapPoweredLinks = new System.Collections.Generic.List<string>();
 
 		// The common properties of the multi-series (block) rendering, rebuilt when the series count changes.
 		internal ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties rbjft;
@@ -105,6 +114,14 @@ namespace ElvaRo.WPF.Charting
 			if (m_renderOptions == null)
 				return ChartUpdateTypes.Sync;
 			return m_renderOptions.UpdateType;
+		}
+
+		/// <summary>
+		/// The keyboard modifiers held now, as the chart's own flags (016 BindableCharting's GetModifierKeys).
+		/// </summary>
+		internal ElvaRo.Common.InternalEnums.ModKeys GetModifierKeys()
+		{
+			return global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToModKeys(System.Windows.Input.Keyboard.Modifiers);
 		}
 
 		/// <summary>

@@ -31,11 +31,11 @@ namespace ElvaRo.WPF.Charting
 		/// on; otherwise the caller's material is returned unchanged, so the shared material is
 		/// never modified here.
 		/// </summary>
-		RenderingEngineBase.jjbmh GetHighlightedMaterial(RenderingEngineBase.jjbmh idrMaterial, MeshModel m)
+		RenderingEngineBase.Material GetHighlightedMaterial(RenderingEngineBase.Material idrMaterial, MeshModel m)
 		{
 			if (this.m_view3D.mibMouseOn.Item == m && m.m_mouseHighlight != Highlight.OFF)
 			{
-				ColorRD colorNew = idrMaterial.rbihq;
+				ColorRD colorNew = idrMaterial.m_emissiveColor;
 				if (m.m_mouseHighlight == Highlight.Blink)
 				{
 					rbixa++;
@@ -46,14 +46,14 @@ namespace ElvaRo.WPF.Charting
 					colorNew = DefaultColors.SimpleHighlightGradient.ToColorRD();
 				}
 
-				RenderingEngineBase.jjbmh rem = new RenderingEngineBase.jjbmh();
-				rem.rbgzq = idrMaterial.rbgzq;
-				rem.rbgzr = idrMaterial.rbgzr;
+				RenderingEngineBase.Material rem = new RenderingEngineBase.Material();
+				rem.m_ambientColor = idrMaterial.m_ambientColor;
+				rem.m_diffuseColor = idrMaterial.m_diffuseColor;
 				// The mix starts from the new material's default color, not from the source
 				// material's color.
-				rem.rbihq = rem.rbihq.rbhbi(colorNew, 50);
-				rem.rbihr = idrMaterial.rbihr;
-				rem.rbgzs = idrMaterial.rbgzs;
+				rem.m_emissiveColor = rem.m_emissiveColor.rbhbi(colorNew, 50);
+				rem.m_fSpecularPower = idrMaterial.m_fSpecularPower;
+				rem.m_specularColor = idrMaterial.m_specularColor;
 
 				return rem;
 			}
@@ -85,32 +85,32 @@ namespace ElvaRo.WPF.Charting
 			}
 
 			// Shadow labels are added before the label itself so the label is drawn over them.
-			rtd.AddRange(title.m_shadow.rblgf(lc));
+			rtd.AddRange(title.m_shadow.MakeShadowBatchTextDrawItems(lc));
 			rtd.Add(lc);
 
 			RenderingDefinitions.PointFloat pf = this.rbjol(lc, rbjbe);
 			RectangleRD rect = new RectangleRD(pf.X - title.m_rectTextMeasured.Width / 2, pf.Y - title.m_rectTextMeasured.Height / 2,  title.m_rectTextMeasured.Width,  title.m_rectTextMeasured.Height);
 
 			// for tooltip checking
-			title.rbnbe.X = (int)rect.Location.X;
-			title.rbnbe.Y = (int)rect.Location.Y;
-			title.rbnbe.Width = (int)rect.Size.Width;
-			title.rbnbe.Height = (int)rect.Size.Height;
+			title.m_rectDraw.X = (int)rect.Location.X;
+			title.m_rectDraw.Y = (int)rect.Location.Y;
+			title.m_rectDraw.Width = (int)rect.Size.Width;
+			title.m_rectDraw.Height = (int)rect.Size.Height;
 
 			if (m_rd.GetDirectX() == FeatureNumberViewPie3D)
 			{ m_rd.InitializeXYDraw(); }
 
 
-			m_rd.SetRenderState(RDE.TransformType, TransformType.Normal2D);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 
 
-			this.FillShape(rect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty,
+			this.FillShape(rect, new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty,
 				title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth,
 				title.m_border.m_color1, title.m_border.m_color2, false);
 			m_rd.DrawRotatedStringBatch(rtd, false);
 
 			// The depth buffer is turned back on because 3D rendering continues after the title.
-			m_rd.SetRenderState(RDE.ZBufferEnabled, true);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 
 			m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
 		}
@@ -232,21 +232,21 @@ namespace ElvaRo.WPF.Charting
 							double sumWidth = 0;
 
 							// Each group with n bars contributes n−1 gaps.
-							m_view3D.m_barViewOptions.m_dBarSeriesTotalBarGapCount += (listBarGroup[i].m_listBarSeriesValue.Count - 1);
+							m_view3D.m_barViewOptions.m_dBarSeriesTotalBarGapCount += (listBarGroup[i].Values.Count - 1);
 
-							int c = listBarGroup[i].m_listBarSeriesValue.Count;
+							int c = listBarGroup[i].Values.Count;
 							for (int j = 0; j < c; j++)
 							{
 								// This adds the group's own X once per member and divides by the
 								// count, so the group X is left unchanged.
-								sumWidth += listBarGroup[i].m_dX;
+								sumWidth += listBarGroup[i].Location;
 
-								BarSeriesValue3D val = listBarGroup[i].m_listBarSeriesValue[j];
+								BarSeriesValue3D val = listBarGroup[i].Values[j];
 								val.m_iIndexGroup = j;
 								val.m_dPositionBottom = 0;
 							}
 
-							listBarGroup[i].m_dX = (sumWidth) / c;
+							listBarGroup[i].Location = (sumWidth) / c;
 						}
 
 						break;
@@ -266,10 +266,10 @@ namespace ElvaRo.WPF.Charting
 						{
 							double dBottom = 0;
 
-							for (int j = 0, c = listBarGroup[i].m_listBarSeriesValue.Count; j < c; j++)
+							for (int j = 0, c = listBarGroup[i].Values.Count; j < c; j++)
 							{
 								// Update all
-								BarSeriesValue3D val = listBarGroup[i].m_listBarSeriesValue[j];
+								BarSeriesValue3D val = listBarGroup[i].Values[j];
 
 								// Stacking places each bar on the running sum of the previous Y
 								// values in the group, so negative values move later bars down.
@@ -295,10 +295,10 @@ namespace ElvaRo.WPF.Charting
 						{
 							double dBottom = 0;
 
-							for (int j = 0, c = listBarGroup[i].m_listBarSeriesValue.Count; j < c; j++)
+							for (int j = 0, c = listBarGroup[i].Values.Count; j < c; j++)
 							{
 								// Update all
-								BarSeriesValue3D val = listBarGroup[i].m_listBarSeriesValue[j];
+								BarSeriesValue3D val = listBarGroup[i].Values[j];
 
 								val.m_dPositionBottom = dBottom;
 
@@ -374,14 +374,14 @@ namespace ElvaRo.WPF.Charting
 								if (listBarSeries[i].m_bVisible && j < listBarSeries[i].m_iActualPointCount)
 								{
 									// Bar preparation
-									barGroup.m_dX = indGroup;
+									barGroup.Location = indGroup;
 									widthSum += listBarSeries[i].m_dBarWidth * 0.5f;
 
 									listBarSeries[i].m_aValues[j].m_dXPosition = currentX;
 
 									barGroup.m_dSumValue += Math.Abs(listBarSeries[i].m_aValues[j].Y);
 
-									barGroup.m_listBarSeriesValue.Add(listBarSeries[i].m_aValues[j]);
+									barGroup.Values.Add(listBarSeries[i].m_aValues[j]);
 									barGroup.m_dWidth += listBarSeries[i].m_dBarWidth;
 
 									listBarSeries[i].m_aValues[j].m_barGroup = barGroup;
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting
 
 							// Indexes where no visible series has a value make no group, so group
 							// numbers stay dense.
-							if (0 < barGroup.m_listBarSeriesValue.Count)
+							if (0 < barGroup.Values.Count)
 							{
 								listBarGroup.Add(barGroup);
 								indGroup++;
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting
 									{
 										// Exact floating-point equality: X values differing by
 										// rounding fall into separate groups.
-										if (barGroup.m_dX == listBarSeries[indSeries].m_aValues[j].X)
+										if (barGroup.Location == listBarSeries[indSeries].m_aValues[j].X)
 										{
 											// Set when the value joins an existing group, despite
 											// the name; only when it stays false is a new group
@@ -440,11 +440,11 @@ namespace ElvaRo.WPF.Charting
 											// Add value
 											barGroup.m_dSumValue += Math.Abs(listBarSeries[indSeries].m_aValues[j].Y);
 
-											listBarSeries[indSeries].m_aValues[j].m_iIndexGroup = barGroup.m_listBarSeriesValue.Count;
+											listBarSeries[indSeries].m_aValues[j].m_iIndexGroup = barGroup.Values.Count;
 											// parent of current value
 											listBarSeries[indSeries].m_aValues[j].m_bseries = listBarSeries[indSeries];
 
-											barGroup.m_listBarSeriesValue.Add(listBarSeries[indSeries].m_aValues[j]);
+											barGroup.Values.Add(listBarSeries[indSeries].m_aValues[j]);
 											barGroup.m_dWidth += listBarSeries[indSeries].m_dBarWidth;
 
 											listBarSeries[indSeries].m_aValues[j].m_barGroup = barGroup;
@@ -464,12 +464,12 @@ namespace ElvaRo.WPF.Charting
 										listBarSeries[indSeries].m_aValues[j].m_bseries = listBarSeries[indSeries];
 
 
-										barGroup.m_dX = listBarSeries[indSeries].m_aValues[j].X;
+										barGroup.Location = listBarSeries[indSeries].m_aValues[j].X;
 
 										barGroup.m_dSumValue += Math.Abs(listBarSeries[indSeries].m_aValues[j].Y);
 
 
-										barGroup.m_listBarSeriesValue.Add(listBarSeries[indSeries].m_aValues[j]);
+										barGroup.Values.Add(listBarSeries[indSeries].m_aValues[j]);
 										barGroup.m_dWidth += listBarSeries[indSeries].m_dBarWidth;
 
 										listBarSeries[indSeries].m_aValues[j].m_barGroup = barGroup;
@@ -489,10 +489,10 @@ namespace ElvaRo.WPF.Charting
 							currentX = 0;
 							// Offsets inside a group are cumulative bar widths in the order of
 							// insertion, so series order decides placement.
-							for (j = 0; j < barGroup.m_listBarSeriesValue.Count; j++)
+							for (j = 0; j < barGroup.Values.Count; j++)
 							{
-								barGroup.m_listBarSeriesValue[j].m_dXPosition = currentX;
-								currentX += barGroup.m_listBarSeriesValue[j].m_bseries.m_dBarWidth;
+								barGroup.Values[j].m_dXPosition = currentX;
+								currentX += barGroup.Values[j].m_bseries.m_dBarWidth;
 							}
 						}
 						break;
@@ -664,14 +664,14 @@ namespace ElvaRo.WPF.Charting
 		}
 		/// <summary>
 		/// Specular highlights and environment mapping are switched together, and the opposite
-		/// value is passed to rbjqi.
+		/// value is passed to SetUseDirectLightOnly.
 		/// </summary>
 		private void SetSpecularEnabled(bool enabled)
 		{
-			m_rd.SetRenderState(RDE.SpecularHighlight, enabled);
-			m_rd.SetRenderState(RDE.EnvironmentMapping, enabled);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, enabled);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Lighting, enabled);
 
-			rbjqi(!enabled);
+			SetUseDirectLightOnly(!enabled);
 		}
 
 		#region Pie3D Rendering
@@ -700,13 +700,13 @@ namespace ElvaRo.WPF.Charting
 			m_rd.SetClipRect(rectCurrent);
 
 
-			m_rd.SetRenderState(RDE.TransformType, TransformType.Normal2D);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 
 
-			rbjlb();
+			DrawBackground();
 
 
-			m_rd.SetRenderState(RDE.TransformType, TransformType.Perspective3D);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 
 			var pointLcOffset = m_viewPie3D.rbmip(rbjaj, rbjbe);
 
@@ -767,8 +767,8 @@ namespace ElvaRo.WPF.Charting
 
 		private void RenderPieSlices()
 		{
-			m_rd.SetTransform(rdt.rbgpq, m_viewPie3D.m_camera.viewMatrix);
-			m_rd.SetTransform(rdt.rbgpr, m_viewPie3D.m_camera.projMatrix);
+			m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_viewPie3D.m_camera.viewMatrix);
+			m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_viewPie3D.m_camera.projMatrix);
 
 			// The wireframe flag is read before drawing; when set, depth is cleared again after
 			// the edges.
@@ -844,9 +844,9 @@ namespace ElvaRo.WPF.Charting
 
 			listDistanceSorter.Sort(new Comparison<PieItemAssistData>(CompareBackToFront));
 
-			RDLight3DList lights = rbjqd(m_viewPie3D);
+			global::ElvaRo.WPF.BindableCharting.RDLight3DList lights = CreateLightList(m_viewPie3D);
 			m_rd.SetLighting(lights, m_viewPie3D.m_camera.cameraLocation);
-			m_rd.SetRenderState(RDE.SpecularHighlight, true);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
 			int cSorted = listDistanceSorter.Count;
 			SharpDX.Matrix mtxSlice = m_mtxIdentity;
@@ -863,13 +863,13 @@ namespace ElvaRo.WPF.Charting
 				else
 				{ mtxSlice = m_mtxIdentity; }
 
-				m_rd.SetTransform(rdt.rbgqa, mtxSlice);
+				m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, mtxSlice);
 
-				RenderingEngineBase.jjbmh materialDraw = m_viewPie3D.m_material.rbmjf;
+				RenderingEngineBase.Material materialDraw = m_viewPie3D.m_material.rbmjf;
 
 				// The view's shared material is tinted in place for a highlighted slice and
 				// restored after the draw, so later slices get the untinted color.
-				ColorRD colorOld = materialDraw.rbihq;
+				ColorRD colorOld = materialDraw.m_emissiveColor;
 
 				if (itemPie.IsHighlighted())
 				{
@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.Charting
 					// Highlight mixes the frame color into the base color at weight 50; blinking
 					// uses the current blink color and advances the blink counter once per
 					// highlighted slice per frame.
-					materialDraw.rbihq = materialDraw.rbihq.rbhbi(colorFrame, 50);
+					materialDraw.m_emissiveColor = materialDraw.m_emissiveColor.rbhbi(colorFrame, 50);
 				}
 				else
 				{
@@ -897,17 +897,17 @@ namespace ElvaRo.WPF.Charting
 				m_rd.DrawWith3DDrawData(assistData.rbmjj);
 
 				// Undo-Modification
-				materialDraw.rbihq = colorOld;
+				materialDraw.m_emissiveColor = colorOld;
 			}
 
 
 			// Reset ModelView Matrix on Device
-			m_rd.SetTransform(rdt.rbgqa, m_mtxIdentity);
+			m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 
 
-			m_rd.SetRenderState(RDE.SpecularHighlight, false);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 			// fill lines between sectors in black
-			m_rd.SetRenderState(RDE.EdgeMaterialColor, ColorRD.Black.ToArgb());
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
 
 
 			m_rd.SetMaterial(m_viewPie3D.rbmxs);

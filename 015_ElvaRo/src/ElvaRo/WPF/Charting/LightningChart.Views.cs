@@ -33,6 +33,9 @@ namespace ElvaRo.WPF.Charting
 			m_renderOptions = new Views.RenderOptionsCommon(this);
 			m_chartOptions = new ChartOptions(this);
 			m_fillBackground = new Fill(this);
+			// The blink fill of map regions (016's m_fillBlinkOnMap), solid as 016 creates it.
+			rbiww = new Fill(null);
+			rbiww.m_enumGradientFillType = GradientFill.Solid;
 			m_title = new Titles.ChartTitle(this);
 			SetActiveView(m_chartType);
 		}

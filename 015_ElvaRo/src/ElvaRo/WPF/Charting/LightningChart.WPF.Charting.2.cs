@@ -699,9 +699,9 @@ namespace ElvaRo.WPF.Charting
                     m_rd.SetClipRect(AAArea);
                 }
 
-                if (fill.m_bitmapFill.rjlth < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.rjlth))
+                if (fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.m_texture))
                 {
-                    fill.m_bitmapFill.rjlth = m_rd.CreateTexture(fill.m_bitmapFill.ImageData, fill.m_bitmapFill.m_iImageAlpha);
+                    fill.m_bitmapFill.m_texture = m_rd.CreateTexture(fill.m_bitmapFill.ImageData, fill.m_bitmapFill.m_iImageAlpha);
                 }
 
                 RectangleRD rect = new RectangleRD((int)shape.Left, (int)shape.Top, (int)shape.Width, (int)shape.Height);
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.SetSamplerState(0, SamplerState.MagFilter, (TextureFilter)fill.m_bitmapSmoothingFilter);
                 }
 
-                rbizs = m_rd.FillBitmap(rect, shape, fill.m_bitmapFill.rjlth, (BitmapLayoutRD)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.PositionX, fill.m_bitmapFill.PositionY, fill.m_bitmapFill.Scale, 0d, 0f);
+                rbizs = m_rd.FillBitmap(rect, shape, fill.m_bitmapFill.m_texture, (BitmapLayoutRD)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.PositionX, fill.m_bitmapFill.PositionY, fill.m_bitmapFill.Scale, 0d, 0f);
 
                 // Reset sampler state
                 if (m_renderOptions.m_uiAntiAliasLevel != 0u)
@@ -825,9 +825,9 @@ namespace ElvaRo.WPF.Charting
                         m_rd.SetClipRect(AAArea);
                     }
 
-                    if (fill.m_bitmapFill.rjlth < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.rjlth))
+                    if (fill.m_bitmapFill.m_texture < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.m_texture))
                     {
-                        fill.m_bitmapFill.rjlth = m_rd.CreateTexture(fill.m_bitmapFill.ImageData, fill.m_bitmapFill.m_iImageAlpha);
+                        fill.m_bitmapFill.m_texture = m_rd.CreateTexture(fill.m_bitmapFill.ImageData, fill.m_bitmapFill.m_iImageAlpha);
                     }
 
                     if (fill.m_bitmapSmoothingFilter != BitmapSmoothingFilter.Disabled &&
@@ -869,12 +869,12 @@ namespace ElvaRo.WPF.Charting
                         center.X += (int)rotatedBitmapShapeOffset.X;
                         center.Y -= (int)rotatedBitmapShapeOffset.Y;
 
-                        rbizs = m_rd.FillBitmap(new PointFloat(0.5f, 0.5f), center, ReferenceSize, fill.m_bitmapFill.rjlth, (BitmapLayoutRD)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.PositionX, fill.m_bitmapFill.PositionY, fill.m_bitmapFill.Scale, angleDeg, fTmpThicknessOffset);
+                        rbizs = m_rd.FillBitmap(new PointFloat(0.5f, 0.5f), center, ReferenceSize, fill.m_bitmapFill.m_texture, (BitmapLayoutRD)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.PositionX, fill.m_bitmapFill.PositionY, fill.m_bitmapFill.Scale, angleDeg, fTmpThicknessOffset);
                     }
                     else
                     {
                         var center = new PointFloat(shape.X + shape.Width / 2, shape.Y + shape.Height / 2);
-                        rbizs = m_rd.FillBitmap(new PointFloat(position.X, position.Y), center, ReferenceSize, fill.m_bitmapFill.rjlth, (BitmapLayoutRD)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.PositionX, fill.m_bitmapFill.PositionY, fill.m_bitmapFill.Scale, angleDeg, fTmpThicknessOffset);
+                        rbizs = m_rd.FillBitmap(new PointFloat(position.X, position.Y), center, ReferenceSize, fill.m_bitmapFill.m_texture, (BitmapLayoutRD)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.PositionX, fill.m_bitmapFill.PositionY, fill.m_bitmapFill.Scale, angleDeg, fTmpThicknessOffset);
                     }
 
                     // Reset sampler state

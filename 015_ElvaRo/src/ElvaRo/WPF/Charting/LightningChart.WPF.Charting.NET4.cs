@@ -39,7 +39,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // Lines with a negative X or Y axis index, or that are hidden, are skipped without any
             // error.
             if (constantLine.m_iAssignXAxisIndex >= 0 && constantLine.m_iAssignYAxisIndex >= 0 && constantLine.m_bVisible) {
-                if (!constantLine.AssignHighlightingToProperAxis(this.m_viewXY)) {
+                if (!constantLine.CanHighlight(this.m_viewXY)) {
                     constantLine.SetNewParent(this.m_viewXY);
                 }
 
@@ -112,10 +112,10 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             // Example: lineY 100, width 3 gives top 98 (100 - 1.5 truncated) and
                             // height 3.
                             if (pass == 0) {
-                                constantLine.rbnbe = new RectangleRD(this.rbixo, (int)(lineY - constantLine.m_lineStyle.m_dWidth / 2d), this.rbixd - this.rbixo - this.rbixp, (int)constantLine.m_lineStyle.m_dWidth);
+                                constantLine.m_rect = new RectangleRD(this.rbixo, (int)(lineY - constantLine.m_lineStyle.m_dWidth / 2d), this.rbixd - this.rbixo - this.rbixp, (int)constantLine.m_lineStyle.m_dWidth);
                             }
                             else {
-                                constantLine.rbnbe = new RectangleRD(this.rbixo, (int)(lineY - constantLine.m_lineStyle.m_dWidth / 2d), this.rbixd - this.rbixo - this.rbixp, (int)constantLine.m_lineStyle.m_dWidth);
+                                constantLine.m_rect = new RectangleRD(this.rbixo, (int)(lineY - constantLine.m_lineStyle.m_dWidth / 2d), this.rbixd - this.rbixo - this.rbixp, (int)constantLine.m_lineStyle.m_dWidth);
                             }
 
                             RectangleRD clipRect;

@@ -14,6 +14,7 @@ using ElvaRo.WPF.Charting.Views.View3D;
 using SharpDX;
 using PointDouble3D = ElvaRo.RenderingDefinitions.PointDouble3D;
 using PointFloat3D = ElvaRo.RenderingDefinitions.PointFloat3D;
+using RDLight3DList = global::ElvaRo.WPF.BindableCharting.RDLight3DList;
 
 
 namespace ElvaRo.WPF.Charting
@@ -173,7 +174,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					this.m_rd.CurrentEffectSetTechnique(global::tawgm.rbqwg(59692));
 					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59597), m_view3D.m_camera.rbmls);
-					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59641), m_view3D.m_camera.rbmlk);
+					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59641), m_view3D.m_camera.cameraLocation);
 					this.m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(59629), 0);
 					// These offsets are minus half of each box dimension, so the shader receives
 					// the box corner at (-W/2, -H/2, -D/2). Example: a width of 200 gives -100.
@@ -204,8 +205,8 @@ namespace ElvaRo.WPF.Charting
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
 
 			// Apply camera matrices
-			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 
 			this.rbjqm();
 
@@ -229,7 +230,7 @@ namespace ElvaRo.WPF.Charting
 				int iLength = vertices3.Length;
 				for (int i = 0; i < iLength; ++i)
 				{
-					fDistance2 = global::SharpDX.Vector3.DistanceSquared(vertices3[i], m_view3D.m_camera.rbmlk);
+					fDistance2 = global::SharpDX.Vector3.DistanceSquared(vertices3[i], m_view3D.m_camera.cameraLocation);
 					if (fDistance2 < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
 					{
 						m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = fDistance2;
@@ -242,54 +243,54 @@ namespace ElvaRo.WPF.Charting
 				{
 					m_view3D.m_wallBack.SetNewParent(m_view3D);
 					listBoxCandidates.Add(m_view3D.m_wallBack);
-					if (m_view3D.m_wallBack.rbmdm)
+					if (m_view3D.m_wallBack.m_bIsDrawDataDirty)
 					{
-						m_view3D.m_wallBack.rbmkd(); // Recalc shape with axis divisions, if needed..
+						m_view3D.m_wallBack.RebuildDrawData(); // Recalc shape with axis divisions, if needed..
 					}
 				}
 				if (m_view3D.m_wallFront != null && m_view3D.m_wallFront.m_bVisible)
 				{
 					m_view3D.m_wallFront.SetNewParent(m_view3D);
 					listBoxCandidates.Add(m_view3D.m_wallFront);
-					if (m_view3D.m_wallFront.rbmdm)
+					if (m_view3D.m_wallFront.m_bIsDrawDataDirty)
 					{
-						m_view3D.m_wallFront.rbmkd(); // Recalc shape with axis divisions, if needed..
+						m_view3D.m_wallFront.RebuildDrawData(); // Recalc shape with axis divisions, if needed..
 					}
 				}
 				if (m_view3D.m_wallBottom != null && m_view3D.m_wallBottom.m_bVisible)
 				{
 					m_view3D.m_wallBottom.SetNewParent(m_view3D);
 					listBoxCandidates.Add(m_view3D.m_wallBottom);
-					if (m_view3D.m_wallBottom.rbmdm)
+					if (m_view3D.m_wallBottom.m_bIsDrawDataDirty)
 					{
-						m_view3D.m_wallBottom.rbmkd(); // Recalc shape with axis divisions, if needed..
+						m_view3D.m_wallBottom.RebuildDrawData(); // Recalc shape with axis divisions, if needed..
 					}
 				}
 				if (m_view3D.m_wallTop != null && m_view3D.m_wallTop.m_bVisible)
 				{
 					m_view3D.m_wallTop.SetNewParent(m_view3D);
 					listBoxCandidates.Add(m_view3D.m_wallTop);
-					if (m_view3D.m_wallTop.rbmdm)
+					if (m_view3D.m_wallTop.m_bIsDrawDataDirty)
 					{
-						m_view3D.m_wallTop.rbmkd(); // Recalc shape with axis divisions, if needed..
+						m_view3D.m_wallTop.RebuildDrawData(); // Recalc shape with axis divisions, if needed..
 					}
 				}
 				if (m_view3D.m_wallLeft != null && m_view3D.m_wallLeft.m_bVisible)
 				{
 					m_view3D.m_wallLeft.SetNewParent(m_view3D);
 					listBoxCandidates.Add(m_view3D.m_wallLeft);
-					if (m_view3D.m_wallLeft.rbmdm)
+					if (m_view3D.m_wallLeft.m_bIsDrawDataDirty)
 					{
-						m_view3D.m_wallLeft.rbmkd(); // Recalc shape with axis divisions, if needed..
+						m_view3D.m_wallLeft.RebuildDrawData(); // Recalc shape with axis divisions, if needed..
 					}
 				}
 				if (m_view3D.m_wallRight != null && m_view3D.m_wallRight.m_bVisible)
 				{
 					m_view3D.m_wallRight.SetNewParent(m_view3D);
 					listBoxCandidates.Add(m_view3D.m_wallRight);
-					if (m_view3D.m_wallRight.rbmdm)
+					if (m_view3D.m_wallRight.m_bIsDrawDataDirty)
 					{
-						m_view3D.m_wallRight.rbmkd(); // Recalc shape with axis divisions, if needed..
+						m_view3D.m_wallRight.RebuildDrawData(); // Recalc shape with axis divisions, if needed..
 					}
 				}
 				// Only visible, non-null walls are candidates. Each wall is prepared before
@@ -462,7 +463,7 @@ namespace ElvaRo.WPF.Charting
 						foreach (global::ElvaRo.RenderingEngine.DrawData pPudds in pudds)
 						{
 							if (pPudds != null)
-								this.m_rd.rbreb(pPudds, this.m_view3D.m_camera.rbmlk);
+								this.m_rd.rbreb(pPudds, this.m_view3D.m_camera.cameraLocation);
 						}
 						transRender.rbmqz = false;
 					}
@@ -492,8 +493,8 @@ namespace ElvaRo.WPF.Charting
 		private void RenderOrientationArrows()
 		{
 			#region Get Camera matrices
-			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-			SharpDX.Matrix orientBak = m_view3D.m_camera.rbmll;
+			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+			SharpDX.Matrix orientBak = m_view3D.m_camera.projMatrix;
 			this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmlm);
 			SharpDX.Matrix projBak = m_view3D.m_camera.rbmls;
 			// The arrow pass temporarily swaps the camera projection. It is restored at the end of
@@ -518,8 +519,8 @@ namespace ElvaRo.WPF.Charting
 			#endregion
 
 			#region Lighting
-			RDLight3DList lightList = rbjqd(rbiwc);
-			this.m_rd.SetLighting(lightList, rbiwc.m_camera.rbmlk);
+			RDLight3DList lightList = CreateLightList(rbiwc);
+			this.m_rd.SetLighting(lightList, rbiwc.m_camera.cameraLocation);
 			this.rbjsc(false);
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 			#endregion
@@ -624,11 +625,11 @@ namespace ElvaRo.WPF.Charting
 
 				if (m_view3D.rbmrl != null)
 				{
-					RDLight3DList lightList = rbjqd(m_view3D);
-					this.m_rd.SetLighting(lightList, m_view3D.m_camera.rbmlk);
+					RDLight3DList lightList = CreateLightList(m_view3D);
+					this.m_rd.SetLighting(lightList, m_view3D.m_camera.cameraLocation);
 
-					this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.rbmli);
-					this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.rbmll);
+					this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.viewMatrix);
+					this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.projMatrix);
 					this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, SharpDX.Matrix.Identity);
 
 					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);

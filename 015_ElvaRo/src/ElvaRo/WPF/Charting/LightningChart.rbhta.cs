@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.Charting
     if (!(pls.m_bVisible || bypassInvisibility)) continue;
     if (pls.m_iAssignXAxisIndex < 0 || pls.m_iAssignYAxisIndex < 0)
      continue;
-    if (!pls.AssignHighlightingToProperAxis(m_viewXY))
+    if (!pls.CanHighlight(m_viewXY))
      pls.SetNewParent(m_viewXY);
     // Axis indexes that cannot be resolved are treated as a configuration error and stop
     // rendering. Negative indexes were already skipped above.
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.Charting
      {
       this.m_rd.ClearStencil(this.rbjad, 0);
       this.m_rd.DrawDataAsStencil(this.rbjem);
-      global::ElvaRo.RenderingEngine.DrawData clipGeometry = rbjue(pls, y0, y1, yGraphSegment_Top, yGraphSegment_Height);
+      global::ElvaRo.RenderingEngine.DrawData clipGeometry = CreateClipAreaData(pls, y0, y1, yGraphSegment_Top, yGraphSegment_Height);
       this.m_rd.ClearDataFromStencil(clipGeometry);
       global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref clipGeometry);
      }
@@ -385,17 +385,17 @@ namespace ElvaRo.WPF.Charting
        // A scrolling X axis draws the buffer directly and does not use the rbnut path.
        if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
        {
-        if (pls.rbnug[si].rblaf.Count > 0)
+        if (pls.rbnug[si].ListDrawData.Count > 0)
         {
-         m_rd.DrawWithDrawData(pls.rbnug[si].rblaf[0]);
+         m_rd.DrawWithDrawData(pls.rbnug[si].ListDrawData[0]);
         }
        }
        else
        {
         global::ElvaRo.RenderingEngine.DrawData lineBuffer = null;
-        if (pls.rbnug[si].rblaf.Count > 0)
+        if (pls.rbnug[si].ListDrawData.Count > 0)
         {
-         lineBuffer = pls.rbnug[si].rblaf[0];
+         lineBuffer = pls.rbnug[si].ListDrawData[0];
         }
         if (lineBuffer != null)
         {
@@ -440,13 +440,13 @@ namespace ElvaRo.WPF.Charting
        this.m_rd.EnableAntiAlias(pls.m_pointStyle.m_bAntialiasing);
        if (mode == 0)
        {
-        if (pls.rbnuk[si].rblaf.Count > 0) m_rd.DrawWithDrawData(pls.rbnuk[si].rblaf[0]);
+        if (pls.rbnuk[si].ListDrawData.Count > 0) m_rd.DrawWithDrawData(pls.rbnuk[si].ListDrawData[0]);
        }
        else if (pls.rbnul.Count > 0) m_rd.DrawWithDrawData(pls.rbnul[0]);
       }
      }
      //RENDER ERRORBARS
-     rbjyw(y0, y1, pls, mode, pass);
+     RenderSeriesEventMarkers(y0, y1, pls, mode, pass);
      // This is undone whenever m_aClipAreas is not null, even when it is empty and no clip
      // geometry was pushed.
      if (null != pls.m_aClipAreas)

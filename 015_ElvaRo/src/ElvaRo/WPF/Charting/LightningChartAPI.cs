@@ -95,15 +95,15 @@ namespace ElvaRo.WPF.Charting
                 // In the sizing pass the text is measured only while the cached rectangle is
                 // empty. The drawing pass always measures again, so a changed text or font is
                 // picked up before it is drawn.
-                if (yAxisTitle.m_textRect == RectangleRD.Empty)
+                if (yAxisTitle.m_rectTextMeasured == RectangleRD.Empty)
                 {
-                    yAxisTitle.m_textRect = this.rbjbe.Invoke(yAxisTitle.m_strTitleText, yAxisTitle.m_font);
+                    yAxisTitle.m_rectTextMeasured = this.rbjbe.Invoke(yAxisTitle.m_strTitleText, yAxisTitle.m_font);
                 }
             }
             else
             {
-                yAxisTitle.m_textRect = this.rbjbe.Invoke(yAxisTitle.m_strTitleText, yAxisTitle.m_font);
-                rect.m_sizeRect = yAxisTitle.m_textRect;
+                yAxisTitle.m_rectTextMeasured = this.rbjbe.Invoke(yAxisTitle.m_strTitleText, yAxisTitle.m_font);
+                rect.m_sizeRect = yAxisTitle.m_rectTextMeasured;
             }
 			return rect;
 		}
@@ -461,19 +461,19 @@ namespace ElvaRo.WPF.Charting
                         }
 
                         TFontNET tmpFont = yAxis.m_miniScale.m_labelY.m_font;
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem( yAxis.m_miniScale.m_labelY, null, label, new ElvaRo.RenderingDefinitions.PointFloat(x,y), tmpFont, yAxis.m_miniScale.m_labelY.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelY.m_dAngle, ref yAxis.m_miniScale.m_labelY.m_textRect);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem( yAxis.m_miniScale.m_labelY, null, label, new ElvaRo.RenderingDefinitions.PointFloat(x,y), tmpFont, yAxis.m_miniScale.m_labelY.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelY.m_dAngle, ref yAxis.m_miniScale.m_labelY.m_rectTextMeasured);
 
                         axesRects.AddRange(yAxis.m_miniScale.m_labelY.m_shadow.CreateShadowTexts(tt));
                         axesRects.Add(tt);
                         // The label is measured again after the drawing object is created, so the
                         // background is sized from the current text rather than the previous
                         // frame's rectangle.
-                        yAxis.m_miniScale.m_labelY.m_textRect = this.rbjbe(label, tmpFont);
+                        yAxis.m_miniScale.m_labelY.m_rectTextMeasured = this.rbjbe(label, tmpFont);
                         
                         PointFloat tmt = GetAppropriatePointInPixels(tt, rbjbe);
-                        RectangleRD useTMt = new RectangleRD(tmt.X - yAxis.m_miniScale.m_labelY.m_textRect.Width/2,
-                            tmt.Y - yAxis.m_miniScale.m_labelY.m_textRect.Height/2, yAxis.m_miniScale.m_labelY.m_textRect.Width,
-                            yAxis.m_miniScale.m_labelY.m_textRect.Height);
+                        RectangleRD useTMt = new RectangleRD(tmt.X - yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Width/2,
+                            tmt.Y - yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Height/2, yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Width,
+                            yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Height);
 
                         DrawTextBackGround(useTMt,
                                             new PointFloat(.5f, .5f), yAxis.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty,
@@ -557,16 +557,16 @@ namespace ElvaRo.WPF.Charting
 
 
                         TFontNET tmpFont = yAxis.m_miniScale.m_labelX.m_font;
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelX, null, label, new ElvaRo.RenderingDefinitions.PointFloat(x, y), tmpFont, yAxis.m_miniScale.m_labelX.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelX.m_dAngle, ref yAxis.m_miniScale.m_labelX.m_textRect);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem tt = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelX, null, label, new ElvaRo.RenderingDefinitions.PointFloat(x, y), tmpFont, yAxis.m_miniScale.m_labelX.m_color, (TextDirection)rotationPoint, (TextDirection)textAlign, yAxis.m_miniScale.m_labelX.m_dAngle, ref yAxis.m_miniScale.m_labelX.m_rectTextMeasured);
 
                         axesRects.AddRange(yAxis.m_miniScale.m_labelX.m_shadow.CreateShadowTexts(tt));
                         axesRects.Add(tt);
-                        yAxis.m_miniScale.m_labelX.m_textRect = this.rbjbe(label, tmpFont);
+                        yAxis.m_miniScale.m_labelX.m_rectTextMeasured = this.rbjbe(label, tmpFont);
 
                         PointFloat tmt = GetAppropriatePointInPixels(tt, rbjbe);
-                        RectangleRD useTMt = new RectangleRD(tmt.X - yAxis.m_miniScale.m_labelX.m_textRect.Width / 2,
-                            tmt.Y - yAxis.m_miniScale.m_labelX.m_textRect.Height / 2, yAxis.m_miniScale.m_labelX.m_textRect.Width,
-                            yAxis.m_miniScale.m_labelX.m_textRect.Height);
+                        RectangleRD useTMt = new RectangleRD(tmt.X - yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Width / 2,
+                            tmt.Y - yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2, yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Width,
+                            yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Height);
 
                         DrawTextBackGround(useTMt,
                                             new PointFloat(.5f, .5f), yAxis.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty,

@@ -93,16 +93,16 @@ namespace ElvaRo.WPF.Charting
                 // The single & evaluates both operands. While rbnbs is false, the span starts at
                 // the edge stored in band.rbnbt by an earlier call and runs to the rbqiv edge,
                 // widened by the break gap.
-                if (!band.rbnbs & hasScaleBreak)
+                if (!band.m_bDraw2dDataValid & hasScaleBreak)
                 {
                     if (reversed)
                     {
                         left = xAxis.m_activeAxisRange.DrawRectangle.Left - gap - 0.5f;
-                        right = band.rbnbt;
+                        right = band.m_fCoordTotalRightBottom;
                     }
                     else
                     {
-                        left = band.rbnbt;
+                        left = band.m_fCoordTotalRightBottom;
                         right = xAxis.m_activeAxisRange.DrawRectangle.Right + gap;
                     }
                 }
@@ -136,16 +136,16 @@ namespace ElvaRo.WPF.Charting
                 // keeps the left edge, and a normal axis keeps the right edge.
                 if (reversed)
                 {
-                    band.rbnbt = (int)left;
+                    band.m_fCoordTotalRightBottom = (int)left;
                 }
                 else
                 {
-                    band.rbnbt = (int)right;
+                    band.m_fCoordTotalRightBottom = (int)right;
                 }
             }
             // This is cleared on every call, with or without a segment, so later calls take the
             // branch that uses rbnbt.
-            band.rbnbs = false;
+            band.m_bDraw2dDataValid = false;
 
             // The band sits one pixel inside both horizontal limits. With rbixd = 800, rbixo = 50
             // and rbixp = 20, it gets X = 51 and Width = 728, so the right edge is at 779.
@@ -189,13 +189,13 @@ namespace ElvaRo.WPF.Charting
                     // text height 14, resizeY is 18, Y moves up by 18 and Height becomes 50.
                     if (band.m_title != null && band.m_title.m_bVisible && !string.IsNullOrEmpty(band.m_title.m_strTitleText))
                     {
-                        var textSize = band.m_title.rbgwz;
+                        var textSize = band.m_title.m_rectTextMeasured;
                         // The measured size is cached on the title. It is measured again only
                         // while its height is below 1.
                         if (textSize.Height < 1)
                         {
                             textSize = m_rd.MeasureString(band.m_title.m_strTitleText, band.m_title.m_font);
-                            band.m_title.rbgwz = textSize;
+                            band.m_title.m_rectTextMeasured = textSize;
                         }
                         if (tmpRects[0].Height < textSize.Height * 2)
                         {
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.DrawDataAsStencil(titleClip);
                     global::ElvaRo.RenderingEngine.DrawData.Dispose(titleClip);
 
-                    var seriesClip = rbjue(band, minimum, maximum, segTop, segHeight);
+                    var seriesClip = CreateClipAreaData(band, minimum, maximum, segTop, segHeight);
                     m_rd.ClearDataFromStencil(seriesClip);
                     global::ElvaRo.RenderingEngine.DrawData.Dispose(seriesClip);
                 }
@@ -241,11 +241,11 @@ namespace ElvaRo.WPF.Charting
             }
             if (drawToChart)
             {
-                rbjyo(rects, fills, 0, borderWidth, band.rbkqy, hasClipAreas);
+                rbjyo(rects, fills, 0, borderWidth, band.m_color_BorderRD, hasClipAreas);
             }
             else
             {
-                rbkaz(rects, fills, 0, borderWidth, band.rbkqy, false);
+                rbkaz(rects, fills, 0, borderWidth, band.m_color_BorderRD, false);
             }
 
             // The title is drawn while the clip areas are still active, so it is clipped like the
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.Charting
             }
             else
             {
-                m_viewXY.m_autoLabelLocator.rblrf(band.m_title);
+                m_viewXY.m_autoLabelLocator.RemoveTitle(band.m_title);
             }
 
             if (hasClipAreas)
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.Charting
             float graphLeft = rbjex;
             float graphRight = rbixd - rbjez;
 
-            int graphWidth = rbjtp();
+            int graphWidth = GetGraphWidth();
 
             // A segment narrows the horizontal range. The right edge becomes the smaller of the
             // graph right and the segment right + 0.5, truncated. With graphRight 700, segment
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting
             // skipped.
             if (end < m_viewXY.m_iMarginLeft || rbixd - m_viewXY.m_iMarginRight < start)
             {
-                m_viewXY.m_autoLabelLocator.rblrf(band.m_title);
+                m_viewXY.m_autoLabelLocator.RemoveTitle(band.m_title);
                 return;
             }
 
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting
             }
             if (bandRect.Width <= 0 || bandRect.Height <= 0)
             {
-                m_viewXY.m_autoLabelLocator.rblrf(band.m_title);
+                m_viewXY.m_autoLabelLocator.RemoveTitle(band.m_title);
                 return;
             }
 
@@ -407,12 +407,12 @@ namespace ElvaRo.WPF.Charting
                     ElvaRo.RenderingDefinitions.RectangleRD[] tmpRects = rects.ToArray();
                     if (band.m_title != null && band.m_title.m_bVisible && !string.IsNullOrEmpty(band.m_title.m_strTitleText))
                     {
-                        var textSize = band.m_title.rbgwz;
+                        var textSize = band.m_title.m_rectTextMeasured;
                         // Unlike the Y-axis band, the cache is tested on Width.
                         if (textSize.Width < 1)
                         {
                             textSize = m_rd.MeasureString(band.m_title.m_strTitleText, band.m_title.m_font);
-                            band.m_title.rbgwz = textSize;
+                            band.m_title.m_rectTextMeasured = textSize;
                         }
                         // The strip is widened to twice the text height. Width 10 and text height
                         // 14 give resizeX 18, X moves left by 22 and Width becomes 46.
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.Charting
                     // range.
                     rbkdy(band, ref seg_top, ref seg_height);
 
-                    var seriesClip = rbjue(band, minimum, maximum, seg_top, seg_height);
+                    var seriesClip = CreateClipAreaData(band, minimum, maximum, seg_top, seg_height);
                     m_rd.ClearDataFromStencil(seriesClip);
                     global::ElvaRo.RenderingEngine.DrawData.Dispose(seriesClip);
                 }
@@ -462,11 +462,11 @@ namespace ElvaRo.WPF.Charting
             }
             if (drawToChart)
             {
-                rbjyo(rects, fills, 0, (float)band.m_dBorderWidth, band.rbkqy, hasClipAreas);
+                rbjyo(rects, fills, 0, (float)band.m_dBorderWidth, band.m_color_BorderRD, hasClipAreas);
             }
             else
             {
-                rbkaz(rects, fills, 0, (float)band.m_dBorderWidth, band.rbkqy, false);
+                rbkaz(rects, fills, 0, (float)band.m_dBorderWidth, band.m_color_BorderRD, false);
             }
             // tmp keeps the unclipped rectangle for title placement. The clipped copy is appended
             // to rbnbk for part 0 and to rbnbl otherwise.
@@ -474,11 +474,11 @@ namespace ElvaRo.WPF.Charting
             bandRect.Intersect(graphClip);
             if (partIndex == 0)
             {
-                band.rbnbk.Add(bandRect);
+                band.m_rectsInActiveRange.Add(bandRect);
             }
             else
             {
-                band.rbnbl.Add(bandRect);
+                band.m_rectsOutOfActiveRange.Add(bandRect);
             }
 
             if (band.m_title.m_bVisible)
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.Charting
             }
             else
             {
-                m_viewXY.m_autoLabelLocator.rblrf(band.m_title);
+                m_viewXY.m_autoLabelLocator.RemoveTitle(band.m_title);
             }
 
             if (hasClipAreas)
@@ -866,11 +866,11 @@ namespace ElvaRo.WPF.Charting
 
                             // The texture is created lazily while the handle is negative, then
                             // reused.
-                            if (annotationFill.m_bitmapFill.rjlth < 0)
+                            if (annotationFill.m_bitmapFill.m_texture < 0)
                             {
-                                annotationFill.m_bitmapFill.rjlth = m_rd.CreateTexture(annotationFill.m_bitmapFill.rbikd, annotationFill.m_bitmapFill.m_iImageAlpha);
+                                annotationFill.m_bitmapFill.m_texture = m_rd.CreateTexture(annotationFill.m_bitmapFill.m_bitmapData, annotationFill.m_bitmapFill.m_iImageAlpha);
                             }
-                            rbizs = m_rd.DrawRotatedTexturedRect(bitmapRect, bitmapArea, annotationFill.m_bitmapFill.rjlth, (ElvaRo.RenderingDefinitions.BitmapFillLayout)annotationFill.m_bitmapFill.m_enumLayout, annotationFill.m_bitmapFill.rbika, annotationFill.m_bitmapFill.rbikb, annotationFill.m_bitmapFill.rbijz, annotation.m_dAngle, 0f);
+                            rbizs = m_rd.DrawRotatedTexturedRect(bitmapRect, bitmapArea, annotationFill.m_bitmapFill.m_texture, (ElvaRo.RenderingDefinitions.BitmapFillLayout)annotationFill.m_bitmapFill.m_enumLayout, annotationFill.m_bitmapFill.m_iImageWidth, annotationFill.m_bitmapFill.m_iImageHeight, annotationFill.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);
                         }
 
                         annotationFill.m_enumStyle = fillStyle;

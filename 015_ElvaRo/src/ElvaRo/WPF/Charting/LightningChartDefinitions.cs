@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting
                 alignmentOffset = (int)(-axis.m_dAxisThickness / 2d);
             }
 
-            state.rbklf = rbjtp();
+            state.rbklf = GetGraphWidth();
             axis.m_rectAxisActiveArea.X = rbjex;
             axis.m_rectAxisActiveArea.Width = state.rbklf;
             if (axis.m_bLabelsVisible)
@@ -945,7 +945,7 @@ namespace ElvaRo.WPF.Charting
                         if (axis.m_bCustomTicksEnabled)
                         {
                             m_rd.DrawWithDrawData(customMajorTicks);
-                            global::tawak.rbhtc(customMajorTicks);
+                            global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(customMajorTicks);
                         }
                         else
                         {
@@ -1024,27 +1024,27 @@ namespace ElvaRo.WPF.Charting
                     // By default the inner part of a nib is the nib colour blended 50 % toward
                     // black. A hovered nib blends toward white for Simple highlighting, or toward
                     // rbiwi for Blink.
-                    ColorRD nibInnerColor = axis.m_scaleNib.m_color.rbhbi(ColorRD.Black, 50d);
+                    ColorRD nibInnerColor = axis.m_scaleNib.m_colorRD.rbhbi(ColorRD.Black, 50d);
                     if (atMaximum)
                     {
                         if (hardware)
                         {
-                            m_rd.DrawRect(axis.m_rectScaleNibMax, axis.m_scaleNib.m_color);
+                            m_rd.DrawRect(axis.m_rectScaleNibMax, axis.m_scaleNib.m_colorRD);
                         }
                         else
                         {
-                            m_rdGDI.DrawRect(axis.m_rectScaleNibMax, axis.m_scaleNib.m_color);
+                            m_rdGDI.DrawRect(axis.m_rectScaleNibMax, axis.m_scaleNib.m_colorRD);
                         }
                         if (axis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMaxNib || axis.m_eOverlapState == AxisXYBase.OverlapState.NibMax)
                         {
                             if (axis.m_mouseHighlight == Highlight.Simple)
                             {
-                                nibInnerColor = axis.m_scaleNib.m_color.rbhbi(ColorRD.White, 50d);
+                                nibInnerColor = axis.m_scaleNib.m_colorRD.rbhbi(ColorRD.White, 50d);
                             }
                             else if (axis.m_mouseHighlight == Highlight.Blink)
                             {
                                 rbixa++;
-                                nibInnerColor = axis.m_scaleNib.m_color.rbhbi(rbiwi, 50d);
+                                nibInnerColor = axis.m_scaleNib.m_colorRD.rbhbi(rbiwi, 50d);
                             }
                         }
                         if (hardware)
@@ -1060,22 +1060,22 @@ namespace ElvaRo.WPF.Charting
                     {
                         if (hardware)
                         {
-                            m_rd.DrawRect(axis.m_rectScaleNibMin, axis.m_scaleNib.m_color);
+                            m_rd.DrawRect(axis.m_rectScaleNibMin, axis.m_scaleNib.m_colorRD);
                         }
                         else
                         {
-                            m_rdGDI.DrawRect(axis.m_rectScaleNibMin, axis.m_scaleNib.m_color);
+                            m_rdGDI.DrawRect(axis.m_rectScaleNibMin, axis.m_scaleNib.m_colorRD);
                         }
                         if (axis.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMinNib || axis.m_eOverlapState == AxisXYBase.OverlapState.NibMin)
                         {
                             if (axis.m_mouseHighlight == Highlight.Simple)
                             {
-                                nibInnerColor = axis.m_scaleNib.m_color.rbhbi(ColorRD.White, 50d);
+                                nibInnerColor = axis.m_scaleNib.m_colorRD.rbhbi(ColorRD.White, 50d);
                             }
                             else if (axis.m_mouseHighlight == Highlight.Blink)
                             {
                                 rbixa++;
-                                nibInnerColor = axis.m_scaleNib.m_color.rbhbi(rbiwi, 50d);
+                                nibInnerColor = axis.m_scaleNib.m_colorRD.rbhbi(rbiwi, 50d);
                             }
                         }
                         if (hardware)
@@ -1118,7 +1118,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (axis.m_title != null && axis.m_title.m_bVisible)
                 {
-                    axis.m_title.rbnbe = RectangleRD.Empty;
+                    axis.m_title.m_rectDraw = RectangleRD.Empty;
                     int savedDistance = axis.m_title.m_iDistanceFromAxis;
                     if (titleAutoPlacement)
                     {
@@ -1162,9 +1162,9 @@ namespace ElvaRo.WPF.Charting
                         }
                     }
                     // Text size is measured only while rbgwz is Empty, and then reused.
-                    if (axis.m_title.rbgwz == RectangleRD.Empty)
+                    if (axis.m_title.m_rectTextMeasured == RectangleRD.Empty)
                     {
-                        axis.m_title.rbgwz = rbjbe(axis.m_title.m_strTitleText, axis.m_title.m_font);
+                        axis.m_title.m_rectTextMeasured = rbjbe(axis.m_title.m_strTitleText, axis.m_title.m_font);
                     }
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleLabel = CreateTitleAxisXIfNeeded(axis, axis.m_title, titleY, ref titleLabels, hardware, false);
                     if (hardware)
@@ -1177,10 +1177,10 @@ namespace ElvaRo.WPF.Charting
                         titleLabel.m_color = rbjwa(axis.m_title);
                     }
                     PointFloat titleCenter = rbjol(titleLabel, rbjbe);
-                    RectangleRD titleRect = new RectangleRD(titleCenter.X - axis.m_title.rbgwz.Width / 2f, titleCenter.Y - axis.m_title.rbgwz.Height / 2f, axis.m_title.rbgwz.Width, axis.m_title.rbgwz.Height);
+                    RectangleRD titleRect = new RectangleRD(titleCenter.X - axis.m_title.m_rectTextMeasured.Width / 2f, titleCenter.Y - axis.m_title.m_rectTextMeasured.Height / 2f, axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
                     // The title rectangle is centred on the label and stored truncated to whole
                     // pixels.
-                    axis.m_title.rbnbe = new RectangleRD((float)(int)titleRect.Left, (float)(int)titleRect.Top, (float)(int)titleRect.Width, (float)(int)titleRect.Height);
+                    axis.m_title.m_rectDraw = new RectangleRD((float)(int)titleRect.Left, (float)(int)titleRect.Top, (float)(int)titleRect.Width, (float)(int)titleRect.Height);
                     if (hardware)
                     {
                         FillShape(titleRect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_title.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
@@ -1192,7 +1192,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 if (axis.m_units != null && axis.m_units.m_bVisible)
                 {
-                    axis.m_units.rbnbe = RectangleRD.Empty;
+                    axis.m_units.m_rectDraw = RectangleRD.Empty;
                     titleY = axisY;
                     int savedDistance = axis.m_units.m_iDistanceFromAxis;
                     if (titleAutoPlacement)
@@ -1214,9 +1214,9 @@ namespace ElvaRo.WPF.Charting
                         }
                         axis.m_units.m_iDistanceFromAxis = 0;
                     }
-                    if (axis.m_units.rbgwz == RectangleRD.Empty)
+                    if (axis.m_units.m_rectTextMeasured == RectangleRD.Empty)
                     {
-                        axis.m_units.rbgwz = rbjbe(axis.m_units.m_strTitleText, axis.m_units.m_font);
+                        axis.m_units.m_rectTextMeasured = rbjbe(axis.m_units.m_strTitleText, axis.m_units.m_font);
                     }
                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsLabel = CreateTitleAxisXIfNeeded(axis, axis.m_units, titleY, ref titleLabels, hardware, true);
                     if (hardware)
@@ -1230,8 +1230,8 @@ namespace ElvaRo.WPF.Charting
                         unitsLabel.m_color = rbjwa(axis.m_units);
                     }
                     PointFloat unitsCenter = rbjol(unitsLabel, rbjbe);
-                    RectangleRD unitsRect = new RectangleRD(unitsCenter.X - axis.m_units.rbgwz.Width / 2f, unitsCenter.Y - axis.m_units.rbgwz.Height / 2f, axis.m_units.rbgwz.Width, axis.m_units.rbgwz.Height);
-                    axis.m_units.rbnbe = new RectangleRD((float)(int)unitsRect.Left, (float)(int)unitsRect.Top, (float)(int)unitsRect.Width, (float)(int)unitsRect.Height);
+                    RectangleRD unitsRect = new RectangleRD(unitsCenter.X - axis.m_units.m_rectTextMeasured.Width / 2f, unitsCenter.Y - axis.m_units.m_rectTextMeasured.Height / 2f, axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
+                    axis.m_units.m_rectDraw = new RectangleRD((float)(int)unitsRect.Left, (float)(int)unitsRect.Top, (float)(int)unitsRect.Width, (float)(int)unitsRect.Height);
                     if (hardware)
                     {
                         FillShape(unitsRect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_units.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);

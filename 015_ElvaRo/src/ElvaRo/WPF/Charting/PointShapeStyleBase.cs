@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.Charting.TypeConverters;
 
 
@@ -401,11 +402,11 @@ namespace ElvaRo.WPF.Charting
 
         internal void UpdateRenderingColors()
         {
-            m_color1RD   = m_color1UI.amwga();
-            m_color2RD   = m_color2UI.amwga();
-            m_color3RD   = m_color3UI.amwga();
-            m_colorBitmapImageTintRD   = m_colorBitmapImageTintUI.amwga();
-            m_colorBorderRD = m_colorBorderUI.amwga();
+            m_color1RD   = m_color1UI.ToColorRD();
+            m_color2RD   = m_color2UI.ToColorRD();
+            m_color3RD   = m_color3UI.ToColorRD();
+            m_colorBitmapImageTintRD   = m_colorBitmapImageTintUI.ToColorRD();
+            m_colorBorderRD = m_colorBorderUI.ToColorRD();
         }
 
 
@@ -591,11 +592,11 @@ namespace ElvaRo.WPF.Charting
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            m_colorBorderRD = m_colorBorderUI.amwga();
-            m_color1RD   = m_color1UI       .amwga();
-            m_color2RD   = m_color2UI     .amwga();
-            m_color3RD   = m_color3UI     .amwga();
-            m_colorBitmapImageTintRD         = m_colorBitmapImageTintUI.amwga();
+            m_colorBorderRD = m_colorBorderUI.ToColorRD();
+            m_color1RD   = m_color1UI       .ToColorRD();
+            m_color2RD   = m_color2UI     .ToColorRD();
+            m_color3RD   = m_color3UI     .ToColorRD();
+            m_colorBitmapImageTintRD         = m_colorBitmapImageTintUI.ToColorRD();
             m_bDeleteBitmaps         = true;
             m_iBitmapResourceIndex         = -1;
             m_iBitmapResourceIndex2         = -1;
@@ -645,7 +646,7 @@ namespace ElvaRo.WPF.Charting
             Direction linearGradientDirection,
             BitmapFrame bitmapImage) : base(owner)
         {
-            SetValues(shape, color1.amwga(), color2.amwga(), color3.amwga(), borderColor.amwga(),
+            SetValues(shape, color1.ToColorRD(), color2.ToColorRD(), color3.ToColorRD(), borderColor.ToColorRD(),
                 width, height, borderWidth, angle, bodyThickness,
                 gradientFill, linearGradientDirection, bitmapImage);
         }
@@ -730,7 +731,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             _this.SetShape(newValue);
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnWidthChanged(
@@ -748,7 +749,7 @@ namespace ElvaRo.WPF.Charting
             // An explicit width becomes the new explicit size. Width and height are recorded
             // together, so setting one also records the current value of the other.
             _this.StoreOrRestoreSize();
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnHeightChanged(
@@ -764,7 +765,7 @@ namespace ElvaRo.WPF.Charting
 
             _this.m_dHeight = newValue;
             _this.StoreOrRestoreSize();
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnColor1Changed(
@@ -780,7 +781,7 @@ namespace ElvaRo.WPF.Charting
 
             // Updates the UI and rendering copies of the color together, so the two never diverge.
             ChartTools.SetColorAndUpdateColorRD(ref _this.m_color1UI, newColor, ref _this.m_color1RD);
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnColor2Changed(
@@ -795,7 +796,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             ChartTools.SetColorAndUpdateColorRD(ref _this.m_color2UI, newColor, ref _this.m_color2RD);
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnColor3Changed(
@@ -810,7 +811,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             ChartTools.SetColorAndUpdateColorRD(ref _this.m_color3UI, newColor, ref _this.m_color3RD);
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnAngleChanged(
@@ -825,7 +826,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             _this.m_dAngle = newValue;
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnLinearGradientDirectionChanged(
@@ -840,7 +841,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             _this.m_enumLinearGradientDirection = newValue;
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnGradientFillChanged(
@@ -855,7 +856,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             _this.m_enumGradientFill = newValue;
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnBorderWidthChanged(
@@ -870,7 +871,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             _this.m_dBorderWidth = newValue;
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnBodyThicknessChanged(
@@ -885,7 +886,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             _this.m_dBodyThickness = newValue;
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnBorderColorChanged(
@@ -900,7 +901,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             ChartTools.SetColorAndUpdateColorRD(ref _this.m_colorBorderUI, newColor, ref _this.m_colorBorderRD);
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnBitmapImageChanged(
@@ -919,7 +920,7 @@ namespace ElvaRo.WPF.Charting
             // used by the other callbacks.
             _this.m_bitmapImage = newValue;
             _this.SetBitmapImage(newValue);
-            _this.amxoy(32u, null);
+            _this.SetProperty(32u, null);
         }
 
         internal static void OnBitmapAlphaLevelChanged(
@@ -941,7 +942,7 @@ namespace ElvaRo.WPF.Charting
                 _this.amtbt.amwhv(ref _this.m_iBitmapResourceIndex);
             }
 
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnBitmapImageTintColorChanged(
@@ -956,7 +957,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             ChartTools.SetColorAndUpdateColorRD(ref _this.m_colorBitmapImageTintUI, newColor, ref _this.m_colorBitmapImageTintRD);
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnUseImageSizeChanged(
@@ -973,7 +974,7 @@ namespace ElvaRo.WPF.Charting
             // SetUseImageSize stores the flag and resizes. The early return above prevents a
             // resize when the flag value does not change.
             _this.SetUseImageSize(newValue);
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         internal static void OnAntialiasingChanged(
@@ -988,7 +989,7 @@ namespace ElvaRo.WPF.Charting
             }
 
             _this.m_bAntialiasing = newValue;
-            _this.amxoy();
+            _this.SetProperty(0);
         }
 
         /// <summary>

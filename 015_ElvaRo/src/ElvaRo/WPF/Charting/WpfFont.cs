@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.Charting
 
 		/// <summary>Identifies the Family dependency property.</summary>
 		public static readonly DependencyProperty FamilyProperty =
-			DependencyProperty.Register(Localization.rbqwg(48528), typeof(FontFamily), typeof(WpfFont),
+			DependencyProperty.Register(global::tawgm.rbqwg(48528), typeof(FontFamily), typeof(WpfFont),
 				new PropertyMetadata(null, OnFamilyChanged));
 
 		/// <summary>
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.Charting
 				Titles.TitleBase title = font.m_Parent as Titles.TitleBase;
 				title.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(title.m_fontRef);
 				title.rbnbf = new RenderingDefinitions.SizeFloat(-1f, -1f);
-				title.rbgwz = RenderingDefinitions.RectangleRD.Empty;
+				title.m_rectTextMeasured = RenderingDefinitions.RectangleRD.Empty;
 				if (title.m_Parent is SeriesXY.BarSeries)
 				{
 					SeriesXY.BarSeries barSeries = title.m_Parent as SeriesXY.BarSeries;
@@ -160,9 +160,9 @@ namespace ElvaRo.WPF.Charting
 			else if (font.m_Parent is Views.LegendBoxBase)
 			{
 				Views.LegendBoxBase legend = font.m_Parent as Views.LegendBoxBase;
-				legend.rbljq = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontSeriesTitleRef);
-				legend.rbljs = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontUnitsTextRef);
-				legend.rbljr = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontValueTextRef);
+				legend.m_fontSeriesTitle = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontSeriesTitleRef);
+				legend.m_fontUnitsText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontUnitsTextRef);
+				legend.m_fontValueText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontValueTextRef);
 				if (font.m_Parent is Views.ViewXY.LegendBoxXY)
 				{
 					Views.ViewXY.LegendBoxXY legendXY = font.m_Parent as Views.ViewXY.LegendBoxXY;
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.Charting
 
 		/// <summary>Identifies the Size dependency property.</summary>
 		public static readonly DependencyProperty SizeProperty =
-		  DependencyProperty.Register(Localization.rbqwg(48543), typeof(double), typeof(WpfFont),
+		  DependencyProperty.Register(global::tawgm.rbqwg(48543), typeof(double), typeof(WpfFont),
 			new PropertyMetadata(12.0d, OnSizeChanged));
 		internal static void OnSizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting
 			font.CalculateHeight();
 			// The descriptor is rebuilt on every change, replacing any descriptor given to a
 			// constructor.
-			font.m_strSizeDescriptor = fontSize.ToString(Localization.rbqwg(48726));
+			font.m_strSizeDescriptor = fontSize.ToString(global::tawgm.rbqwg(48726));
 
 			UpdateOwnerFonts(font);
 
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.Charting
 				if (value == m_dFontSize)
 					return;
 				m_dFontSize = value;
-				m_strSizeDescriptor = m_dFontSize.ToString(Localization.rbqwg(48695));
+				m_strSizeDescriptor = m_dFontSize.ToString(global::tawgm.rbqwg(48695));
 
 				this.SetCurrentValue(SizeProperty, value);
 
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting
 
 		/// <summary>Identifies the Bold dependency property.</summary>
 		public static readonly DependencyProperty BoldProperty =
-		  DependencyProperty.Register(Localization.rbqwg(48516), typeof(bool), typeof(WpfFont),
+		  DependencyProperty.Register(global::tawgm.rbqwg(48516), typeof(bool), typeof(WpfFont),
 			new PropertyMetadata(false, OnBoldChanged));
 		internal static void OnBoldChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting
 
 		/// <summary>Identifies the Italic dependency property.</summary>
 		public static readonly DependencyProperty ItalicProperty =
-		  DependencyProperty.Register(Localization.rbqwg(48513), typeof(bool), typeof(WpfFont),
+		  DependencyProperty.Register(global::tawgm.rbqwg(48513), typeof(bool), typeof(WpfFont),
 			new PropertyMetadata(false, OnItalicChanged));
 		internal static void OnItalicChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.Charting
 
 		/// <summary>Identifies the HeightProperty dependency property.</summary>
 		public static readonly DependencyProperty HeightProperty =
-		  DependencyProperty.Register(Localization.rbqwg(48520), typeof(double), typeof(WpfFont),
+		  DependencyProperty.Register(global::tawgm.rbqwg(48520), typeof(double), typeof(WpfFont),
 			new PropertyMetadata(24.0d, OnHeightChanged));
 		/// <summary>
 		/// Height cannot hold any value other than HeightPixels. A differing value is replaced, and
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.Charting
 			m_ffWpfFontFamily = new FontFamily(family);
 			SetCurrentValue(FamilyProperty, m_ffWpfFontFamily);
 			SizeInternal = size;
-			m_strSizeDescriptor = size.ToString(Localization.rbqwg(48611));
+			m_strSizeDescriptor = size.ToString(global::tawgm.rbqwg(48611));
 			m_bBold = bold;
 			m_bItalic = italics;
 			SetCurrentValue(BoldProperty, m_bBold);
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (m_ffWpfFontFamily == null)
 			{
-				m_ffWpfFontFamily = new FontFamily(Localization.rbqwg(48621));
+				m_ffWpfFontFamily = new FontFamily(global::tawgm.rbqwg(48621));
 				SetCurrentValue(FamilyProperty, m_ffWpfFontFamily);
 			}
 		}
@@ -513,9 +513,9 @@ namespace ElvaRo.WPF.Charting
 		public override string ToString()
 		{
 			if (m_strSizeDescriptor != null)
-				return m_ffWpfFontFamily.ToString() + Localization.rbqwg(48619) + m_strSizeDescriptor;
+				return m_ffWpfFontFamily.ToString() + global::tawgm.rbqwg(48619) + m_strSizeDescriptor;
 			else
-				return m_ffWpfFontFamily.ToString() + Localization.rbqwg(48619) + m_dFontSize.ToString(Localization.rbqwg(48534));
+				return m_ffWpfFontFamily.ToString() + global::tawgm.rbqwg(48619) + m_dFontSize.ToString(global::tawgm.rbqwg(48534));
 		}
 
 

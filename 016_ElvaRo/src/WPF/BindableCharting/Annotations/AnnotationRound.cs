@@ -11,6 +11,8 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WPF.BindableCharting.Annotations
 {
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
     /// Annotation for round views (ViewPolar and ViewSmith).
     /// </summary>
@@ -39,7 +41,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
         [Description("Annotation has been resized by user.")]
         public event ResizedByUserEventHandler ResizedByUser;
 
-        protected abstract void SetLocationFromAxisValues(PointFloat Coords);
+        protected abstract void SetLocationFromAxisValues(ElvaRo.WPF.BindableCharting.PointFloat Coords);
 
         #region constructors
         public AnnotationRound(ElvaRo.WPF.BindableCharting.Views.ViewRound.ViewRoundBase owner):base(owner)
@@ -67,7 +69,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             set
             {
                 m_sizing = value;
-                InvalidateNode(this, this, ChartInvalidationFlags.None);
+                ChildPropertyChanged(this, this, 0u, String.Empty);
             }
             get
             {
@@ -75,7 +77,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             }
         }
 
-        internal override SizeFloat CalculateSizeInternalAxisValues(double w, double h, int sweepPageIndex = 0)
+        internal override SizeFloat GetSizeInScreenCoordinates(double w, double h, int sweepPageIndex = 0)
         {
 
             SizeFloat vAnnotationSizeAxisValues = new SizeFloat();
@@ -91,18 +93,18 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             {//calculate from text if text exists
                 // The text size is measured once and cached while it is empty. Hidden text or no
                 // measuring function leaves it empty, giving a box of just the padding.
-                if (m_textStyle.m_bVisible && m_sizeAutoTextUnitCoords.IsEmpty && m_Chart.MeasureString != null)
-                    m_sizeAutoTextUnitCoords = m_Chart.MeasureString(m_strText, m_textStyle.m_Font);
+                if (m_textStyle.m_bVisible && m_rectTextMeasured.IsEmpty && m_chart.m_rd != null)
+                    MeasureAnnotation(false);
 
                 //Triangle is drawn slightly different, thus a bit different approach for sizing has to be taken
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
-                    CalculateRequiredSpaceForTriangleAnnotation(m_sizeAutoTextUnitCoords, ref vAnnotationSizeAxisValues);
+                    TriangleAnnotationsAuto(m_rectTextMeasured, ref vAnnotationSizeAxisValues);
                 else
                 {
                     // Padding is added on both sides. For example, text of 40x12 with padding 3
                     // gives a box of 46x18.
-                    vAnnotationSizeAxisValues.Width = m_sizeAutoTextUnitCoords.Width + 2 * m_iAutoSizePadding;
-                    vAnnotationSizeAxisValues.Height = m_sizeAutoTextUnitCoords.Height + 2 * m_iAutoSizePadding;
+                    vAnnotationSizeAxisValues.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
+                    vAnnotationSizeAxisValues.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                 }
 
                 //use drop shadow to determine the space
@@ -122,7 +124,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             return vAnnotationSizeAxisValues;
         }
 
-        internal override SizeFloat CalculateSizeInternalAxisValues()
+        internal override SizeFloat GetSizeInScreenCoordinatesGDI()
         {
 
             SizeFloat vAnnotationSizeAxisValues = new SizeFloat();
@@ -138,16 +140,16 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             {//calculate from text if text exists
                 // This overload checks the renderer rather than the measuring function before
                 // measuring, and measures even when the text is hidden.
-                if (m_sizeAutoTextUnitCoords.IsEmpty && m_Chart.m_rd != null)
-                    m_sizeAutoTextUnitCoords = m_Chart.MeasureString(m_strText, m_textStyle.m_Font);
+                if (m_rectTextMeasured.IsEmpty && m_chart.m_rd != null)
+                    MeasureAnnotation(false);
 
                 //Triangle is drawn slightly different, thus a bit different approach for sizing has to be taken
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
-                    CalculateRequiredSpaceForTriangleAnnotation(m_sizeAutoTextUnitCoords, ref vAnnotationSizeAxisValues);
+                    TriangleAnnotationsAuto(m_rectTextMeasured, ref vAnnotationSizeAxisValues);
                 else
                 {
-                    vAnnotationSizeAxisValues.Width = m_sizeAutoTextUnitCoords.Width + 2 * m_iAutoSizePadding;
-                    vAnnotationSizeAxisValues.Height = m_sizeAutoTextUnitCoords.Height + 2 * m_iAutoSizePadding;
+                    vAnnotationSizeAxisValues.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
+                    vAnnotationSizeAxisValues.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                 }
 
                 //use drop shadow to determine the space
@@ -165,7 +167,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
             return vAnnotationSizeAxisValues;
         }
 
-        internal override void OnAnnotationRenderedInternal(PointFloat coord, PointFloat[] pnAnchorAxisValues, SizeFloat sizeAxisValues, PointFloat renderOffsetBefore, PointFloat vRenderOffsetAfter, float AlignmentPadctTop, float AlignmentPadctRight, float AlignmentPadctBottom, float AlignmentPadctLeft, bool bLocationAxisValuesSupported = true)
+        internal override void AdjustSizeAndLocation(PointFloat coord, PointFloat[] pnAnchorAxisValues, SizeFloat sizeAxisValues, PointFloat renderOffsetBefore, PointFloat vRenderOffsetAfter, float AlignmentPadctTop, float AlignmentPadctRight, float AlignmentPadctBottom, float AlignmentPadctLeft, bool bLocationAxisValuesSupported = true)
         {
             double angleMin = 0.0;
             double angleMax = 0.0;
@@ -209,7 +211,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 SharpDX.Matrix _rotationMatrix = SharpDX.Matrix.RotationZ((float)(-Math.PI * m_dAngle / 180));
                 v2 = SharpDX.Vector2.TransformCoordinate(v2, _rotationMatrix);
 
-                if (m_locationCoordSystem == CoordinateSystem.ChartScreen)
+                if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
                     m_pnLocationScreenCoords.m_dX = vRenderOffsetAfter.X + (v2.X);
                     m_pnLocationScreenCoords.m_dY = vRenderOffsetAfter.Y + (v2.Y);
@@ -232,7 +234,7 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
                 vArgs.Annotation = this;
                 vArgs.CancelRendering = bCancel;
                 vArgs.NewSize = new SizeFloat((float)w, (float)h);
-                vArgs.OldSize = sizeAxisValues.ToSize();
+                vArgs.OldSize = sizeAxisValues.ToSizeFloat();
                 vArgs.RadiusValueMax = radiusMax;
                 vArgs.RadiusValueMin = radiusMin;
 
@@ -242,14 +244,14 @@ namespace ElvaRo.WPF.BindableCharting.Annotations
 
             // If a handler cancels, the invalidation ignores node changes.
             if (bCancel)
-                vMask |= (uint)ChartInvalidationFlags.IgnoreNodeChanges;
+                vMask |= (uint)InvalidateChartFlags.CancelRendering;
 
-            InvalidateNode(this, this, vMask);
+            ChildPropertyChanged(this, this, vMask, String.Empty);
         }
 
-        internal override bool SetNewParent(IChartNodeInt Sender)
+        internal override bool SetSubNodeOwners(IChartNodeInt Sender)
         {
-            return base.SetNewParent(Sender);
+            return base.SetSubNodeOwners(Sender);
         }
     }
 }

@@ -912,7 +912,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// Current mouse drag mode.
 		/// </summary>
 		[NonSerialized]
-		internal DragMode m_dragMode;
+		internal State m_state;
 		/// <summary>
 		/// Element the mouse is currently over.
 		/// </summary>
@@ -921,7 +921,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// Element the mouse was over in the previous request.
 		/// </summary>
 		[NonSerialized]
-		internal MouseOverState m_oldMouseOverState;
+		internal MouseOverState m_prevMouseOverState;
 		[NonSerialized]
 		internal RectangleRD m_rectTickText;
 
@@ -930,22 +930,22 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		private const string csLabelsTestString = "paTu";
 		protected const double cdMinRange = 1e-300;
 		[NonSerialized]
-		internal RectangleRD m_rectNibMin;
+		internal RectangleRD m_rectScaleNibMin;
 		[NonSerialized]
-		internal RectangleRD m_rectNibMax;
+		internal RectangleRD m_rectScaleNibMax;
 		internal Color m_axisColorUI;
 		internal RoundAxisTitle m_title;
 		internal RoundAxisTitle m_units;
 		internal const double d_dLabelTicksGapDefault2D = 5d;
 		internal AxisDragNib m_scaleNib;
 		[NonSerialized]
-		internal VertexBuffer m_vertexBufferAngularGrid;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddGridAngular;
 		[NonSerialized]
-		internal VertexBuffer m_vertexBufferTickMarks;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddAngularTicks;
 		[NonSerialized]
-		internal VertexBuffer m_vertexBufferCircle;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddOuterCircle;
 		[NonSerialized]
-		internal VertexBuffer m_vertexBufferAxisLine;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddAxis;
 		[NonSerialized]
 		internal double m_diameter;
 		[NonSerialized]
@@ -955,7 +955,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		internal AngularUnits m_angularUnitDisplay;
 		internal GridOptionsAngular m_gridOptionsAngular;
 		[NonSerialized]
-		internal RectangleRD m_rectAmplitudeAxis;
+		internal RectangleRD m_rectAxisLine;
 		[NonSerialized]
 		internal RectangleRD m_rectAmplitudeScaleMin;
 		[NonSerialized]
@@ -993,11 +993,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		[NonSerialized]
 		internal bool m_bIsDirty = true;
 		[NonSerialized]
-		internal bool m_bIsAxisDirty = true;
+		internal bool m_bIsAxisDrawDataDirty = true;
 		[NonSerialized]
-		internal bool m_bIsAngularGridDirty = true;
+		internal bool m_bIsGridDrawDataDirty = true;
 		[NonSerialized]
-		internal bool m_bIsAngularDirty = true;
+		internal bool m_bIsAngularAxisDrawDataDirty = true;
 		internal int m_iGridDivCount = 5;
 		internal int m_iMarginOuter = 5;
 		internal bool m_bAntialiasing = true;
@@ -1008,13 +1008,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <summary>
 		/// Mouse drag modes of the axis.
 		/// </summary>
-		internal enum DragMode
+		internal enum State
 		{
-			NothingClicked,
-			AngularAxisClicked,
-			CircleClicked,
-			AmplitudeScaleArrowMinClicked,
-			AmplitudeScaleArrowMaxClicked,
+			Idle,
+			DragAxis,
+			DragCircumference,
+			DragScaleMin,
+			DragScaleMax,
 		}
 
 		/// <summary>
@@ -1022,11 +1022,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// </summary>
 		internal enum MouseOverState
 		{
-			Nothing,
-			AngularAxis,
-			AmplitudeAxis,
-			ScaleNibMin,
-			ScaleNibMax,
+			Free,
+			OverCircumference,
+			OverAxis,
+			OverScaleNibMin,
+			OverScaleNibMax,
 		}
 
 		/// <summary>
@@ -1093,23 +1093,23 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// </summary>
 		public override void SetProperCursor()
 		{
-			switch (m_dragMode)
+			switch (m_state)
 			{
-				case DragMode.NothingClicked:
+				case State.Idle:
 					SetChartCursor(MouseCursors.Default);
 					break;
-				case DragMode.CircleClicked:
+				case State.DragCircumference:
 					SetChartCursor(m_cursorCircDrag);
 					break;
-				case DragMode.AmplitudeScaleArrowMinClicked:
+				case State.DragScaleMin:
 					if (m_bAllowMouseScaling)
 						SetChartCursor(m_cursorNibScaleDrag);
 					break;
-				case DragMode.AmplitudeScaleArrowMaxClicked:
+				case State.DragScaleMax:
 					if (m_bAllowMouseScaling)
 						SetChartCursor(m_cursorNibScaleDrag);
 					break;
-				case DragMode.AngularAxisClicked:
+				case State.DragAxis:
 					break;
 			}
 		}
@@ -1124,8 +1124,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				if (value != m_drawCenter)
 				{
 					m_drawCenter = value;
-					m_bIsAxisDirty = true;
-					m_bIsAngularDirty = true;
+					m_bIsAxisDrawDataDirty = true;
+					m_bIsAngularAxisDrawDataDirty = true;
 				}
 			}
 		}
@@ -1194,22 +1194,22 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		{
 			// dirty
 			m_bIsDirty = true;
-			m_bIsAxisDirty = true;
-			m_bIsAngularGridDirty = true;
-			m_bIsAngularDirty = true;
+			m_bIsAxisDrawDataDirty = true;
+			m_bIsGridDrawDataDirty = true;
+			m_bIsAngularAxisDrawDataDirty = true;
 			// construction
 			m_iTicktextHeight = 10;
-			m_dragMode = DragMode.NothingClicked;
-			m_oldMouseOverState = MouseOverState.Nothing;
-			m_rectNibMin = new RectangleRD();
-			m_rectNibMax = new RectangleRD();
+			m_state = State.Idle;
+			m_prevMouseOverState = MouseOverState.Free;
+			m_rectScaleNibMin = new RectangleRD();
+			m_rectScaleNibMax = new RectangleRD();
 			m_rectTickText = new RectangleRD();
 			m_drawCenter = new PointFloatRD();
 			// Reset to the default order, not read back from the dependency property.
 			_gridVisibilityOrder = defaultGridVisibilityOrder;
 			m_diameter = 0;
 			m_tickTextDataAngular = null;
-			m_rectAmplitudeAxis = new RectangleRD();
+			m_rectAxisLine = new RectangleRD();
 			m_rectAmplitudeScaleMin = new RectangleRD();
 			m_rectAmplitudeScaleMax = new RectangleRD();
 
@@ -1267,7 +1267,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_title = null;
 			m_labelsFontRef = null;
 			m_labelsFont = null;
-			m_vertexBufferTickMarks = null;
+			m_ddAngularTicks = null;
 			m_ViewBase = null;
 			base.Dispose(disposing);
 		}
@@ -1278,17 +1278,17 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		internal virtual void FreeDrawData()
 		{
 			// dispose
-			VertexBuffer.DisposeAndNull(ref m_vertexBufferAxisLine);
-			VertexBuffer.DisposeAndNull(ref m_vertexBufferAngularGrid);
-			RenderTools.DisposeBuffer(m_vertexBufferTickMarks);
-			VertexBuffer.DisposeAndNull(ref m_vertexBufferCircle);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddGridAngular);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(m_ddAngularTicks);
+			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddOuterCircle);
 
 			// reset 'dirty' flags
-			m_bIsAngularGridDirty = true;
-			m_bIsAngularDirty = true;
-			m_bIsAxisDirty = true;
+			m_bIsGridDrawDataDirty = true;
+			m_bIsAngularAxisDrawDataDirty = true;
+			m_bIsAxisDrawDataDirty = true;
 			// DisposeBuffer does not clear the field, so it is nulled here.
-			m_vertexBufferTickMarks = null;
+			m_ddAngularTicks = null;
 		}
 
 		/// <summary>
@@ -1323,9 +1323,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			if (bInvalidateAll)
 			{
 				// update all
-				m_bIsAngularGridDirty = true;
-				m_bIsAxisDirty = true;
-				m_bIsAngularDirty = true;
+				m_bIsGridDrawDataDirty = true;
+				m_bIsAxisDrawDataDirty = true;
+				m_bIsAngularAxisDrawDataDirty = true;
 			}
 
 			return updatedAnything;
@@ -1475,8 +1475,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return false;
 			}
 			m_iMarginOuter = marginOuter;
-			m_bIsAxisDirty = true;
-			m_bIsAngularDirty = true;
+			m_bIsAxisDrawDataDirty = true;
+			m_bIsAngularAxisDrawDataDirty = true;
 			m_ViewBase?.ReArrangeAxes();
 			return true;
 		}
@@ -1510,7 +1510,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			{
 				m_tickMarkLocation = tickMarkLocation;
 				m_ViewBase?.ReArrangeAxes();
-				m_bIsAngularDirty = true;
+				m_bIsAngularAxisDrawDataDirty = true;
 				return true;
 			}
 			return false;
@@ -1526,7 +1526,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 			m_iAxisThickness = thickness;
 			m_ViewBase?.ReArrangeAxes();
-			m_bIsAngularDirty = true;
+			m_bIsAngularAxisDrawDataDirty = true;
 			return true;
 		}
 
@@ -1542,9 +1542,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			{
 				zoomScaleDirty = m_ViewBase.m_bZoomScaleDirty;
 			}
-			// A hidden circle is skipped unless forced. In that case m_bIsAngularDirty stays set
+			// A hidden circle is skipped unless forced. In that case m_bIsAngularAxisDrawDataDirty stays set
 			// until the circle is shown or forced.
-			if ((m_bAngularAxisCircleVisible && (m_bIsAngularDirty || m_vertexBufferCircle == null || zoomScaleDirty)) || forceUpdate)
+			if ((m_bAngularAxisCircleVisible && (m_bIsAngularAxisDrawDataDirty || m_ddOuterCircle == null || zoomScaleDirty)) || forceUpdate)
 			{
 				double radius = m_diameter / 2;
 				PointFloatRD[] circlePoints = null;
@@ -1552,8 +1552,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				double thickness = m_iAxisThickness;
 				// The arc radius is radius + thickness, so the circle line sits just outside the
 				// plotting diameter.
-				m_chart.m_rd.CreateArcBuffer(m_drawCenter, 0, 2 * System.Math.PI, 0, 0, radius + thickness, m_axisColor, m_axisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref m_vertexBufferCircle);
-				m_bIsAngularDirty = false;
+				m_chart.m_rd.CreateArcBuffer(m_drawCenter, 0, 2 * System.Math.PI, 0, 0, radius + thickness, m_axisColor, m_axisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref m_ddOuterCircle);
+				m_bIsAngularAxisDrawDataDirty = false;
 			}
 		}
 
@@ -1575,8 +1575,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				// event is raised last, so handlers see the new values and dirty flags.
 				m_dAmplitudeAxisRenderedAngleRad = value;
 				SetValue(AmplitudeAxisRenderedAngleKey, m_dAmplitudeAxisRenderedAngleRad.RadToDeg());
-				m_bIsAxisDirty = true;
-				m_bIsAngularGridDirty = true;
+				m_bIsAxisDrawDataDirty = true;
+				m_bIsGridDrawDataDirty = true;
 				RaiseAmplitudeAxisAngleChanged();
 			}
 		}
@@ -1597,8 +1597,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				// Only the angular geometry and grid are invalidated. The amplitude axis layout is
 				// unaffected.
 				m_dAngularAxisRenderedAngleRad = value;
-				m_bIsAngularDirty = true;
-				m_bIsAngularGridDirty = true;
+				m_bIsAngularAxisDrawDataDirty = true;
+				m_bIsGridDrawDataDirty = true;
 				RaiseAngularAxisAngleChanged();
 			}
 		}
@@ -1674,12 +1674,12 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			// new line settings.
 			if (args == m_gridOptionsAngular)
 			{
-				m_bIsAngularGridDirty = true;
-				if (m_vertexBufferAngularGrid != null)
+				m_bIsGridDrawDataDirty = true;
+				if (m_ddGridAngular != null)
 				{
-					m_vertexBufferAngularGrid.Dispose();
+					m_ddGridAngular.Dispose();
 				}
-				m_vertexBufferAngularGrid = null;
+				m_ddGridAngular = null;
 			}
 			// Forwarded with this axis as the sender, not the original child.
 			base.angla(this, args, flags, propName);
@@ -1764,8 +1764,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		internal bool IsInsideAmplitudeAxisDragArea(int x, int y)
 		{
 			PointFloatRD pointOrig = new PointFloatRD(
-							m_rectAmplitudeAxis.X,
-							m_rectAmplitudeAxis.Y);
+							m_rectAxisLine.X,
+							m_rectAxisLine.Y);
 			RotateAround(
 				m_drawCenter,
 				ref pointOrig,
@@ -1781,8 +1781,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			y_ = pTemp.Y;
 
 			// width and height halved
-			float w = m_rectAmplitudeAxis.Width / 2f;
-			float h = m_rectAmplitudeAxis.Height / 2f;
+			float w = m_rectAxisLine.Width / 2f;
+			float h = m_rectAxisLine.Height / 2f;
 			bool ret = ((pointOrig.X - w) <= x_ && x_ <= (pointOrig.X + w) &&
 						(pointOrig.Y - h - 2) <= y_ && y_ <= (pointOrig.Y + h + 2));
 			return ret;
@@ -1813,7 +1813,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		}
 		protected void RebuildAngularGrid()
 		{
-			// When this check fails, nothing is freed and m_bIsAngularGridDirty stays set, so the
+			// When this check fails, nothing is freed and m_bIsGridDrawDataDirty stays set, so the
 			// next render tries again.
 			if (CheckIfInvalidRefAndComplain(m_ViewBase))
 			{
@@ -1824,10 +1824,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 			// Old buffers are released before the new ones are built. If a visibility flag is off,
 			// the matching buffer stays null after this method.
-			RenderTools.DisposeBuffer(m_vertexBufferAngularGrid);
-			m_vertexBufferAngularGrid = null;
-			RenderTools.DisposeBuffer(m_vertexBufferTickMarks);
-			m_vertexBufferTickMarks = null;
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(m_ddGridAngular);
+			m_ddGridAngular = null;
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(m_ddAngularTicks);
+			m_ddAngularTicks = null;
 			double renderDiameter = m_diameter;
 			double renderRadius = renderDiameter / 2;
 			int divMajorThickness = settings.TickLength;
@@ -2173,11 +2173,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				MouseInteraction.Transparent,
 				true,
 				false);
-				m_vertexBufferTickMarks = buff;
+				m_ddAngularTicks = buff;
 			}
 			if (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible)
 			{
-				m_vertexBufferAngularGrid = m_chart.m_rd.CreateLineListBuffer(
+				m_ddGridAngular = m_chart.m_rd.CreateLineListBuffer(
 				pointLinesArr,
 				true,
 				(float)m_gridOptionsAngular.m_dLineWidth,
@@ -2191,7 +2191,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 
 			// Update flags
-			m_bIsAngularGridDirty = false;
+			m_bIsGridDrawDataDirty = false;
 		}
 		#endregion
 	}

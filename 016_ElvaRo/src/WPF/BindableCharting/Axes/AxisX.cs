@@ -12,6 +12,7 @@ using System.Linq;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.EventMarkers;
+using ElvaRo.WPF.BindableCharting.Extensions;
 using System.Threading.Tasks;
 
 namespace ElvaRo.WPF.BindableCharting.Axes
@@ -42,9 +43,18 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         [NonSerialized]
         internal Shape_TextBufferProxy m_textBuffer4;
         [NonSerialized]
-        internal tcwzk m_barLayout1;
+        internal BarGroupData m_barGroupDataFirst;
         [NonSerialized]
-        internal tcwzk m_barLayout2;
+        internal BarGroupData m_barGroupDataLast;
+        /// <summary>Axis value per pixel of the last pan across scale breaks (break gaps excluded).</summary>
+        [NonSerialized]
+        internal double m_dValuePerPixel;
+        /// <summary>Label font height plus margins, refreshed before the automatic division spacing uses it.</summary>
+        [NonSerialized]
+        internal int m_iLabelFontHeightPlusMargins;
+        /// <summary>Largest measured label extent; -1 or 0 when the labels must be measured again.</summary>
+        [NonSerialized]
+        internal float m_fCachedExtent = -1f;
 
         #endregion
 
@@ -74,11 +84,6 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         [NonSerialized]
         internal List<ScaleBreak> m_listScaleBreaks;
 
-        /// <summary>
-        /// First and last bar group along the axis, set by the chart for the bar margins, as on AxisY.
-        /// </summary>
-        [NonSerialized]
-        internal BarGroupData m_barGroupDataFirst, m_barGroupDataLast;
         [NonSerialized]
         internal int m_layerIndex;
         #endregion
@@ -179,13 +184,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             // value types take the number format.
             if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
             {
-                nvkrw = m_strLabelsTimeFormat;
+                m_strTickTextFormat = m_strLabelsTimeFormat;
             }
             else
             {
-                nvkrw = m_strLabelsNumberFormat;
+                m_strTickTextFormat = m_strLabelsNumberFormat;
             }
-            nvkrg = m_strLabelsTimeFormat;
+            m_strTimeFormat = m_strLabelsTimeFormat;
             if (!string.IsNullOrEmpty(m_strLabelsNumberFormat))
             {
                 m_measureInfo.vumtb.wpasc = m_strLabelsNumberFormat;
@@ -193,8 +198,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else
             {
-                m_measureInfo.vumtb.wpasc = Strings.ljpln(50942);
-                m_measureInfo.vumtc.wpasc = Strings.ljpln(50942);
+                m_measureInfo.vumtb.wpasc = StringTable.Get(50942);
+                m_measureInfo.vumtc.wpasc = StringTable.Get(50942);
             }
             if (!string.IsNullOrEmpty(m_strLabelsTimeFormat))
             {
@@ -203,8 +208,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else
             {
-                m_measureInfo.vumtb.wpasd = Strings.ljpln(50930);
-                m_measureInfo.vumtc.wpasd = Strings.ljpln(50930);
+                m_measureInfo.vumtb.wpasd = StringTable.Get(50930);
+                m_measureInfo.vumtc.wpasd = StringTable.Get(50930);
             }
         }
 
@@ -258,11 +263,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             // The units caption starts hidden, unrotated, without shadow, bottom-right aligned and
             // 25 pixels from the axis.
-            m_units = new AxisXTitle(this, UIElementType.AxisXUnits);
-            m_units.m_strTitleText = Strings.ljpln(50923);
+            m_units = new AxisXTitle(this, FontUsage.AxisXUnits);
+            m_units.m_strTitleText = StringTable.Get(50923);
             m_units.m_dAngle = 0.0;
             m_units.m_bVisible = false;
-            ChartTools.cyjff(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.natja);
+            ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
             m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.m_enumVertAlign = XAxisTitleAlignmentVertical.Bottom;
             m_units.m_enumHorizAlign = XAxisTitleAlignmentHorizontal.Right;            
@@ -401,7 +406,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 measGroupFormatInfo.wpase = rimya(valueMin, valueMax, lengthPx, out divCount);
             }
-            return rimyc(measGroupFormatInfo.wpase, valueMin, valueMax, out label);
+            return CalculateTicksFromMinStep(measGroupFormatInfo.wpase, valueMin, valueMax, out label);
         }
 
         /// <summary>
@@ -412,7 +417,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             // Example: 500 px, a 20 px label box and 25 % extra space give 500 / 25 = 20
             // divisions.
-            int count = (int)(lengthPx / (nvkqz * (100.0 + m_dAutoDivSpacePercent) / 100.0));
+            int count = (int)(lengthPx / (m_iLabelFontHeightPlusMargins * (100.0 + m_dAutoDivSpacePercent) / 100.0));
             double spacing;
             // With one division or fewer, the whole range becomes a single step.
             if (count <= 1)
@@ -480,7 +485,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             string text;
             if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
             {
-                string format = AxisBase.rimyg(m_dMaximum - m_dMinimum);
+                string format = AxisBase.GetTimeFormatByVisibleRange(m_dMaximum - m_dMinimum);
                 // For time axes the maximum in seconds is shown as a DateTime; values that do not
                 // convert fall back to DateTime.MaxValue, so the sample stays as wide as the
                 // widest date.
@@ -518,16 +523,16 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     catch
                     {
                     }
-                    text = Strings.ljpln(50885) + dateTime.ToString(format);
+                    text = StringTable.Get(50885) + dateTime.ToString(format);
                 }
             }
             else if (m_valueType == AxisValueType.Number)
             {
-                text = m_dMaximum.ToString(Strings.ljpln(50956));
+                text = m_dMaximum.ToString(StringTable.Get(50956));
             }
             else
             {
-                text = FormatAxisValue(m_dMaximum, "", Strings.ljpln(50945), true);
+                text = FormatAxisValue(m_dMaximum, "", StringTable.Get(50945), true);
             }
             // With no chart owner or renderer there is nothing to measure with, so a fixed 20 px
             // height is returned.
@@ -544,13 +549,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             // Both branches make the same call; the DIP choice has no effect here.
             if (useDip)
             {
-                bounds = m_chart.m_measureString.Invoke(text, nvksc);
+                bounds = m_chart.m_measureString.Invoke(text, m_labelsFont);
             }
             else
             {
-                bounds = m_chart.m_measureString.Invoke(text, nvksc);
+                bounds = m_chart.m_measureString.Invoke(text, m_labelsFont);
             }
-            return (int)Math.Ceiling((double)tcxam.hqdak(bounds, m_dLabelsAngle, direction));
+            return (int)Math.Ceiling((double)Tools3D.CalculateRectProjectionOnVector(bounds, m_dLabelsAngle, direction));
         }
 
         /// <summary>
@@ -1201,7 +1206,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
             }
 
-            return (float)ValueToCoordNonDPId(m_dMinimum, nvkrd, nvkrc, xValue, pixelsPerValue, interval, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight);
+            return (float)ValueToCoordNonDPId(m_dMinimum, m_dLogMinimum, m_dLogMaximum, xValue, pixelsPerValue, interval, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight);
         }
 
         /// <summary>
@@ -1485,7 +1490,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     else if (series is BlockSeriesBase)
                     {
                         BlockSeriesBase blockSeries = series as BlockSeriesBase;
-                        if (thorough || !blockSeries.nvjwr.StatDataValid)
+                        if (thorough || !blockSeries.m_stat.StatDataValid)
                         {
                             double xMin;
                             double xMax;
@@ -1498,8 +1503,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                         else
                         {
-                            extrema[i].Max = blockSeries.nvjwr.XMax;
-                            extrema[i].Min = blockSeries.nvjwr.XMin;
+                            extrema[i].Max = blockSeries.m_stat.XMax;
+                            extrema[i].Min = blockSeries.m_stat.XMin;
                             extrema[i].Valid = true;
                         }
                     }
@@ -1611,7 +1616,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     else if (series is PolygonSeries)
                     {
                         PolygonSeries polygonSeries = series as PolygonSeries;
-                        if (thorough || !polygonSeries.nvjwr.StatDataValid)
+                        if (thorough || !polygonSeries.m_stat.StatDataValid)
                         {
                             if (polygonSeries.GetMinMaxValues(out var xmin, out var xmax, out var _, out var _))
                             {
@@ -1621,8 +1626,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             }
                             return;
                         }
-                        extrema[i].Max = polygonSeries.nvjwr.XMax;
-                        extrema[i].Min = polygonSeries.nvjwr.XMin;
+                        extrema[i].Max = polygonSeries.m_stat.XMax;
+                        extrema[i].Min = polygonSeries.m_stat.XMin;
                         extrema[i].Valid = true;
                     }
                     else if (series is LineCollection)
@@ -1651,7 +1656,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     if (m_chart.m_viewXY.m_listYAxes != null)
                     {
                         IList<AxisY> yAxes = m_chart.m_viewXY.m_listYAxes;
-                        foreach (AxisY axis in yAxes ?? Empty<AxisY>.Instance)
+                        foreach (AxisY axis in yAxes ?? Enumerable.Empty<AxisY>())
                         {
                             bool hasBarsetsInYaxis = false;
                             foreach (SeriesBaseXY serie in m_chart.m_viewXY.GetSeriesOfAxisY(axis))
@@ -1665,32 +1670,32 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
                             if (hasBarsetsInYaxis)
                             {
-                                if (axis.nvktv != null)
+                                if (axis.m_barGroupDataFirst != null)
                                 {
                                     int temp = 0;
-                                    if (barOptions.m_enumStacking == BarsStacking.SideBySide)
+                                    if (barOptions.m_enumStacking == BarsStacking.None)
                                     {
-                                        temp = axis.nvktv.ghbgp + (axis.nvktv.ghbgl.Count - 1) * barOptions.m_iBarSpacing;
+                                        temp = axis.m_barGroupDataFirst.m_iBarsThicknessSum + (axis.m_barGroupDataFirst.m_listValues.Count - 1) * barOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        temp = axis.nvktv.ghbgp;
+                                        temp = axis.m_barGroupDataFirst.m_iBarsThicknessSum;
                                     }
                                     if (temp > leftExtent)
                                     {
                                         leftExtent = temp;
                                     }
                                 }
-                                if (axis.nvktw != null)
+                                if (axis.m_barGroupDataLast != null)
                                 {
                                     int temp = 0;
-                                    if (barOptions.m_enumStacking == BarsStacking.SideBySide)
+                                    if (barOptions.m_enumStacking == BarsStacking.None)
                                     {
-                                        temp = axis.nvktw.ghbgp + (axis.nvktw.ghbgl.Count - 1) * barOptions.m_iBarSpacing;
+                                        temp = axis.m_barGroupDataLast.m_iBarsThicknessSum + (axis.m_barGroupDataLast.m_listValues.Count - 1) * barOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        temp = axis.nvktw.ghbgp;
+                                        temp = axis.m_barGroupDataLast.m_iBarsThicknessSum;
                                     }
                                     if (temp > rightExtent)
                                     {
@@ -1702,8 +1707,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 AxisX axisX = new AxisX(null);
                                 axisX.m_dMinimum = barMin;
                                 axisX.m_dMaximum = barMax;
-                                barMin -= m_chart.m_viewXY.GetDistance(axisX, leftExtent, 0, -1, -1.0);
-                                barMax += m_chart.m_viewXY.GetDistance(axisX, rightExtent, 0, -1, -1.0);
+                                barMin -= m_chart.m_viewXY.PixelRangeToValueRange(axisX, leftExtent, 0, -1, -1.0);
+                                barMax += m_chart.m_viewXY.PixelRangeToValueRange(axisX, rightExtent, 0, -1, -1.0);
                                 axisX.Dispose();
                             }
                         }
@@ -1872,7 +1877,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 for (int index = ((m_chart.m_viewXY.m_listChartEventMarkers != null) ? m_chart.m_viewXY.m_listChartEventMarkers.Count : 0) - 1; index >= 0; index--)
                 {
                     ChartEventMarker chartEventMarker = m_chart.m_viewXY.m_listChartEventMarkers[index];
-                    if (chartEventMarker.natkp == this && chartEventMarker.m_dXValue < minValue)
+                    if (chartEventMarker.m_axisX == this && chartEventMarker.m_dXValue < minValue)
                     {
                         m_chart.m_viewXY.m_listChartEventMarkers[index].Dispose();
                         m_chart.m_viewXY.m_listChartEventMarkers.RemoveAt(index);
@@ -1882,7 +1887,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             if (m_chart.m_viewXY.m_listBarSeries != null)
             {
                 IList<BarSeries> listBarSeries = m_chart.m_viewXY.m_listBarSeries;
-                foreach (BarSeries barSeries in listBarSeries ?? Empty<BarSeries>.Instance)
+                foreach (BarSeries barSeries in listBarSeries ?? Enumerable.Empty<BarSeries>())
                 {
                     if (m_chart.m_viewXY.m_bDropOldSeriesData && m_chart.m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
                     {
@@ -1906,7 +1911,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 firstLocation = barSeries.m_aValues[0].Location;
                             }
                             barSeries.DeleteValuesBeforeX(minValue);
-                            barSeries.dmxuf(firstLocation, minValue);
+                            barSeries.RaiseOldDataDroppedEvent(firstLocation, minValue);
                         }
                     }
                 }
@@ -1953,9 +1958,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     if (series is PointLineSeries)
                     {
                         PointLineSeries pointLineSeries = series as PointLineSeries;
-                        if (pointLineSeries.natwq > 0)
+                        if (pointLineSeries.m_iActualPointCount > 0)
                         {
-                            if (pointLineSeries.m_pointsType == PointLineType.Double)
+                            if (pointLineSeries.m_pointsType == PointsType.Points)
                             {
                                 // The keep level is in tenths of the range. Example: level 10
                                 // keeps one whole range of old data before the minimum.
@@ -1984,8 +1989,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     else if (series is BlockSeriesBase)
                     {
                         BlockSeriesBase blockSeriesBase = series as BlockSeriesBase;
-                        PointDouble2D firstPoint;
-                        if (blockSeriesBase.uwnvk(0, out firstPoint) && m_chart.m_viewXY.m_bDropOldSeriesData && firstPoint.X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+                        ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D firstPoint;
+                        if (blockSeriesBase.GetPointAtIndex(0, out firstPoint) && m_chart.m_viewXY.m_bDropOldSeriesData && firstPoint.X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
                         {
                             dropData = true;
                             shiftData = true;
@@ -1994,7 +1999,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     else if (series is HighLowSeriesBase)
                     {
                         HighLowSeriesBase highLowSeriesBase = series as HighLowSeriesBase;
-                        if (highLowSeriesBase.natwq > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+                        if (highLowSeriesBase.m_iActualPointCount > 0 && highLowSeriesBase.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * (highLowSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
                         {
                             dropData = true;
                             shiftData = true;
@@ -2003,7 +2008,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     else if (series is StockSeries)
                     {
                         StockSeries stockSeries = series as StockSeries;
-                        if (0 < stockSeries.naukq && stockSeries.nvkef[0] < m_dMinimum - (m_dMaximum - m_dMinimum) * stockSeries.m_iScrollModePointsKeepLevel / 10.0)
+                        if (0 < stockSeries.m_iActualDataCount && stockSeries.nvkef[0] < m_dMinimum - (m_dMaximum - m_dMinimum) * stockSeries.m_iScrollModePointsKeepLevel / 10.0)
                         {
                             dropData = true;
                             shiftData = true;
@@ -2018,11 +2023,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     bool hasFirstCoord = false;
                     if (series is PointLineSeries)
                     {
-                        hasFirstCoord = (series as PointLineSeries).lvucu(this, out firstCoord);
+                        hasFirstCoord = (series as PointLineSeries).GetDrawDataFirstXCoord(this, out firstCoord);
                     }
                     else if (series is SampleDataSeries)
                     {
-                        hasFirstCoord = (series as SampleDataSeries).aiyuf(this, out firstCoord);
+                        hasFirstCoord = (series as SampleDataSeries).GetDrawDataFirstXCoord(this, out firstCoord);
                     }
                     else if (series is BlockSeriesBase)
                     {
@@ -2030,7 +2035,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     }
                     else if (series is HighLowSeriesBase)
                     {
-                        hasFirstCoord = (series as HighLowSeriesBase).bdpla(this, out firstCoord);
+                        hasFirstCoord = (series as HighLowSeriesBase).GetDrawDataFirstXCoord(this, out firstCoord);
                     }
                     if (hasFirstCoord)
                     {
@@ -2048,15 +2053,15 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 {
                     if (series is PointLineSeries)
                     {
-                        (series as PointLineSeries).lvucq(this, minValue);
+                        (series as PointLineSeries).FreeDrawDataBeforeX(this, minValue);
                     }
                     else if (series is SampleDataSeries)
                     {
-                        (series as SampleDataSeries).aiyug(this, minValue);
+                        (series as SampleDataSeries).FreeDrawDataBeforeX(this, minValue);
                     }
                     else if (series is HighLowSeriesBase)
                     {
-                        (series as HighLowSeriesBase).bdplb(this, minValue);
+                        (series as HighLowSeriesBase).FreeDrawDataBeforeX(this, minValue);
                     }
                 }
             }
@@ -2066,9 +2071,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 if (series is PointLineSeries)
                 {
                     PointLineSeries pointLineSeries2 = series as PointLineSeries;
-                    if (pointLineSeries2.natwq > 0)
+                    if (pointLineSeries2.m_iActualPointCount > 0)
                     {
-                        if (pointLineSeries2.m_pointsType == PointLineType.Double)
+                        if (pointLineSeries2.m_pointsType == PointsType.Points)
                         {
                             // Triggering keeps three ranges of history before the minimum and
                             // drops only past that.
@@ -2092,7 +2097,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 else if (series is BlockSeriesBase)
                 {
-                    if ((series as BlockSeriesBase).ulace(0) < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
+                    if ((series as BlockSeriesBase).GetXAtIndex(0) < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
                     {
                         dropData = true;
                     }
@@ -2100,7 +2105,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 else if (series is HighLowSeriesBase)
                 {
                     HighLowSeriesBase highLowSeriesBase2 = series as HighLowSeriesBase;
-                    if (highLowSeriesBase2.natwq > 0 && highLowSeriesBase2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
+                    if (highLowSeriesBase2.m_iActualPointCount > 0 && highLowSeriesBase2.m_points[0].X < m_dMinimum - (m_dMaximum - m_dMinimum) * 3.0)
                     {
                         dropData = true;
                     }
@@ -2131,28 +2136,28 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         }
                         // The first X is saved before deleting and passed on with the cut point.
                         pointLineSeries3.DeletePointsBeforeX(minValue);
-                        pointLineSeries3.lvucp(firstX, minValue);
+                        pointLineSeries3.RaiseOldDataDroppedEvent(firstX, minValue);
                     }
                     else if (series is SampleDataSeries)
                     {
                         SampleDataSeries sampleDataSeries2 = series as SampleDataSeries;
                         double firstX = sampleDataSeries2.m_dFirstSampleTimeStamp;
                         sampleDataSeries2.DeleteSamplesBeforeX(minValue, false);
-                        sampleDataSeries2.aiyuh(firstX, minValue);
+                        sampleDataSeries2.RaiseOldDataDroppedEvent(firstX, minValue);
                     }
                     else if (series is SampleDataBlockSeries)
                     {
                         SampleDataBlockSeries sampleDataBlockSeries = series as SampleDataBlockSeries;
                         double firstX = sampleDataBlockSeries.m_dFirstSampleTimeStamp;
                         sampleDataBlockSeries.DeleteSamplesBeforeX(minValue, false);
-                        sampleDataBlockSeries.pxedp(firstX, minValue);
+                        sampleDataBlockSeries.RaiseOldDataDroppedEvent(firstX, minValue);
                     }
                     else if (series is LiteLineSeries)
                     {
                         LiteLineSeries liteLineSeries = series as LiteLineSeries;
-                        double firstX = liteLineSeries.ulace(0);
+                        double firstX = liteLineSeries.GetXAtIndex(0);
                         liteLineSeries.DeletePointsBeforeX(minValue, false);
-                        liteLineSeries.ulabp(firstX, minValue);
+                        liteLineSeries.RaiseOldDataDroppedEvent(firstX, minValue);
                     }
                     else if (series is HighLowSeriesBase)
                     {
@@ -2163,7 +2168,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             firstX = highLowSeriesBase3.m_points[0].X;
                         }
                         highLowSeriesBase3.DeletePointsBeforeX(minValue);
-                        highLowSeriesBase3.bdpli(firstX, minValue);
+                        highLowSeriesBase3.RaiseOldDataDroppedEvent(firstX, minValue);
                     }
                     else if (series is StockSeries)
                     {
@@ -2174,7 +2179,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             firstX = DateTimeToAxisValue(stockSeries2.m_aDataPoints[0].Date);
                         }
                         stockSeries2.DeletePointsBeforeX(minValue, this, true);
-                        stockSeries2.dlkml(firstX, minValue);
+                        stockSeries2.RaiseOldDataDroppedEvent(firstX, minValue);
                     }
                 }
                 if (m_chart.m_viewXY.m_bDropOldEventMarkers)
@@ -2235,13 +2240,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// Height the axis needs below or above the graph: ticks, labels, title and units. The
         /// result is cached until m_clientSize is reset to a negative value.
         /// </summary>
-        internal float GetClientSize(ElvaRo.WPF.BindableCharting.Views.ViewXY.AxisLayout axisLayout, int axisIndex, double minValue, double maxValue, SizeCalculationDelegate sizeCalculation, int lengthPx, bool recalculate = false)
+        internal float GetClientSize(ElvaRo.WPF.BindableCharting.Views.ViewXY.AxisLayout axisLayout, int axisIndex, double minValue, double maxValue, LightningChart.delegateMeasureString sizeCalculation, int lengthPx, bool recalculate = false)
         {
             if (0f <= m_clientSize)
             {
                 return m_clientSize;
             }
-            TextBoxLook labelFont = nvksc;
+            ElvaRo.RenderingDefinitions.SharedFont labelFont = m_labelsFont;
             float labelsSize = 0f;
             if (m_bLabelsVisible)
             {
@@ -2260,7 +2265,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         for (int i = 0; i < labelCount; i++)
                         {
                             double val = divLabelValues[i];
-                            string text = rimyl(val);
+                            string text = DoFormatLabelValue(val);
                             if (text == null || text.Length == 0)
                             {
                                 text = FormatAxisValue(val, m_measureInfo.vumtb.wpasd, m_measureInfo.vumtb.wpasc, true);
@@ -2271,17 +2276,17 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         // their positions on the axis.
                         if (m_bEndPointLabelsVisible)
                         {
-                            string text = rimyl(minValue);
+                            string text = DoFormatLabelValue(minValue);
                             if (string.IsNullOrEmpty(text))
                             {
-                                string format = rimym(minValue);
+                                string format = GetAxisEndPointLabelFormat(minValue);
                                 text = FormatAxisValue(minValue, m_measureInfo.vumtb.wpasd, format, true);
                             }
                             m_listLabelWidths.Insert(0, CalculateClientWidth(text, labelFont, sizeCalculation));
-                            text = rimyl(maxValue);
+                            text = DoFormatLabelValue(maxValue);
                             if (string.IsNullOrEmpty(text))
                             {
-                                string format2 = rimym(maxValue);
+                                string format2 = GetAxisEndPointLabelFormat(maxValue);
                                 text = FormatAxisValue(maxValue, m_measureInfo.vumtb.wpasd, format2, true);
                             }
                             m_listLabelWidths.Add(CalculateClientWidth(text, labelFont, sizeCalculation));
@@ -2295,14 +2300,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 labelsSize = m_fCachedExtent;
                 if (m_bCustomTicksEnabled)
                 {
-                    labelsSize += rimyp();
+                    labelsSize += GetCustomAxisMaxTickLength();
                 }
             }
             if (m_title != null && m_title.m_bVisible)
             {
                 if (m_title.m_fCachedSize < 0f)
                 {
-                    m_title.m_fCachedSize = AxisBase.rimyq(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, sizeCalculation).Height;
+                    m_title.m_fCachedSize = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, sizeCalculation).Height;
                     // The title gets extra padding that grows with the log of its font size.
                     m_title.m_fLayoutValue = (float)Math.Log(m_title.m_font.Size, 10.0) * 5f;
                     m_title.m_fCachedSize += m_title.m_fLayoutValue;
@@ -2317,7 +2322,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 if (m_units.m_fCachedSize < 0f)
                 {
-                    m_units.m_fCachedSize = AxisBase.rimyq(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, sizeCalculation).Height;
+                    m_units.m_fCachedSize = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, sizeCalculation).Height;
                 }
                 m_unitsSize = m_units.m_fCachedSize;
             }
@@ -2463,7 +2468,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// degrees, swapping width and height for the odd quadrants. Example: 100 × 20 at 30° gives
         /// ceil(100·0.866 + 20·0.5) = 97.
         /// </summary>
-        internal static float CalculateClientWidth(string string_, TextBoxLook textBoxLook, double angleWanted, SizeCalculationDelegate delegate_)
+        internal static float CalculateClientWidth(string string_, ElvaRo.RenderingDefinitions.SharedFont textBoxLook, double angleWanted, LightningChart.delegateMeasureString delegate_)
         {
             RectangleRD rectangleRD = RectangleRD.Empty;
             if (delegate_ != null)
@@ -2515,7 +2520,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             double[] result = null;
             // The label font height is refreshed first because the automatic spacing is based on
             // it.
-            nvkqz = CalculateLabelFontHeightPlusMargins(m_chart.lmtik);
+            m_iLabelFontHeightPlusMargins = CalculateLabelFontHeightPlusMargins(m_chart.lmtik);
             TextMeasureInfo.MeasGroupFormatInfo measGroupFormatInfo = null;
             if (groupIndex == 0)
             {
@@ -2549,9 +2554,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else
             {
-                if (m_bCustomTicksEnabled && 0 < nvkrk.Count)
+                if (m_bCustomTicksEnabled && 0 < m_listSortedCustomAxisTicks.Count)
                 {
-                    List<CustomAxisTick> listCustomTicks = nvkri;
+                    CustomAxisTickCollection listCustomTicks = m_listSortedCustomTicks;
                     int customTicksCount = listCustomTicks.Count;
                     double[] valArray = new double[customTicksCount];
                     int valueCount = 0;
@@ -2577,11 +2582,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 else if (isLogarithmic)
                 {
-                    result = rimxz();
+                    result = CalculateMajorTicksLog();
                 }
                 else
                 {
-                    result = rimxy(minValue, maxValue, lengthPx);
+                    result = CalculateMajorTicks(minValue, maxValue, lengthPx);
                 }
                 if (m_bAutoFormatLabels)
                 {
@@ -2589,11 +2594,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     {
                         if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
                         {
-                            measGroupFormatInfo.wpasd = rimyf();
+                            measGroupFormatInfo.wpasd = CalculateAutolabelsFormatForLogAxis();
                         }
                         else
                         {
-                            measGroupFormatInfo.wpasc = rimyf();
+                            measGroupFormatInfo.wpasc = CalculateAutolabelsFormatForLogAxis();
                         }
                     }
                     else
@@ -2610,7 +2615,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             divCount = 2;
                         }
                         double axisMin = 0.0;
-                        rimyd((maxValue - minValue) / (divCount - 1), ref measGroupFormatInfo.wpasb, ref axisMin, double.NaN);
+                        CalculateAutolabelsFormat((maxValue - minValue) / (divCount - 1), ref measGroupFormatInfo.wpasb, ref axisMin, double.NaN);
                         if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
                         {
                             measGroupFormatInfo.wpasd = measGroupFormatInfo.wpasb;
@@ -2633,19 +2638,19 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             if (m_bZoomingEnabled)
             {
-                svngc();
+                TouchZoomStart();
                 if (HasEnabledScaleBreaks())
                 {
-                    float coord = ValueToCoordNonDPI(nvkvd, true, null);
-                    nvkvg = Math.Abs(coord - panCurrentPoint.X) < Math.Abs(coord - panStartPoint.X);
-                    nvkvh = CoordToBeginAxisValue((int)panStartPoint.X);
-                    nvkvi = CoordToBeginAxisValue((int)panCurrentPoint.X);
+                    float coord = ValueToCoordNonDPI(m_dStoredMin, true, null);
+                    m_bReverseTouchMinMax = Math.Abs(coord - panCurrentPoint.X) < Math.Abs(coord - panStartPoint.X);
+                    m_dTouchV1 = CoordToBeginAxisValue((int)panStartPoint.X);
+                    m_dTouchV2 = CoordToBeginAxisValue((int)panCurrentPoint.X);
                     return;
                 }
-                float coord2 = ValueToCoordNonDPI(nvkvd, false, null);
-                nvkvg = Math.Abs(coord2 - panCurrentPoint.X) < Math.Abs(coord2 - panStartPoint.X);
-                CoordToValueNonDPI((int)panStartPoint.X, out nvkvh, false);
-                CoordToValueNonDPI((int)panCurrentPoint.X, out nvkvi, false);
+                float coord2 = ValueToCoordNonDPI(m_dStoredMin, false, null);
+                m_bReverseTouchMinMax = Math.Abs(coord2 - panCurrentPoint.X) < Math.Abs(coord2 - panStartPoint.X);
+                CoordToValueNonDPI((int)panStartPoint.X, out m_dTouchV1, false);
+                CoordToValueNonDPI((int)panCurrentPoint.X, out m_dTouchV2, false);
             }
         }
 
@@ -2658,11 +2663,11 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 double range;
                 if (m_scaleType == ElvaRo.WPF.BindableCharting.ScaleType.Linear)
                 {
-                    range = nvkve - nvkvd;
+                    range = m_dStoredMax - m_dStoredMin;
                 }
                 else
                 {
-                    range = Math.Log(nvkve, m_dLogBase) - Math.Log(nvkvd, m_dLogBase);
+                    range = Math.Log(m_dStoredMax, m_dLogBase) - Math.Log(m_dStoredMin, m_dLogBase);
                 }
                 double panLength = Math.Abs(panStartPoint.X - panCurrentPoint.X);
                 double zoomLength = Math.Abs(zoomRectStartPoint.X - zoomRectEndpoint.X);
@@ -2683,28 +2688,28 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     if (m_bReversed)
                     {
                         double rightEdge = m_chart.m_iClientSizeW - viewXY.m_iMarginRight - 1.0;
-                        if (nvkvg)
+                        if (m_bReverseTouchMinMax)
                         {
-                            m_dZoomTo = (panCurrentPoint.X - rightEdge + pixelsPerValue * nvkvi) / pixelsPerValue;
+                            m_dBeforeZoomMin = (panCurrentPoint.X - rightEdge + pixelsPerValue * m_dTouchV2) / pixelsPerValue;
                         }
                         else
                         {
-                            m_dZoomTo = (panStartPoint.X - rightEdge + pixelsPerValue * nvkvh) / pixelsPerValue;
+                            m_dBeforeZoomMin = (panStartPoint.X - rightEdge + pixelsPerValue * m_dTouchV1) / pixelsPerValue;
                         }
                     }
                     else
                     {
                         double leftEdge = viewXY.m_iMarginLeft + 1.0;
-                        if (nvkvg)
+                        if (m_bReverseTouchMinMax)
                         {
-                            m_dZoomTo = (leftEdge + pixelsPerValue * nvkvi - panCurrentPoint.X) / pixelsPerValue;
+                            m_dBeforeZoomMin = (leftEdge + pixelsPerValue * m_dTouchV2 - panCurrentPoint.X) / pixelsPerValue;
                         }
                         else
                         {
-                            m_dZoomTo = (leftEdge + pixelsPerValue * nvkvh - panStartPoint.X) / pixelsPerValue;
+                            m_dBeforeZoomMin = (leftEdge + pixelsPerValue * m_dTouchV1 - panStartPoint.X) / pixelsPerValue;
                         }
                     }
-                    m_dZoomFrom = m_dZoomTo + newRange;
+                    m_dBeforeZoomMax = m_dBeforeZoomMin + newRange;
                 }
                 else
                 {
@@ -2712,38 +2717,38 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     if (m_bReversed)
                     {
                         double rightEdge = m_chart.m_iClientSizeW - viewXY.m_iMarginRight - 1.0;
-                        if (nvkvg)
+                        if (m_bReverseTouchMinMax)
                         {
-                            logMin = newRange * (panCurrentPoint.X - rightEdge + widthPx * Math.Log(nvkvi, m_dLogBase) / newRange) / widthPx;
+                            logMin = newRange * (panCurrentPoint.X - rightEdge + widthPx * Math.Log(m_dTouchV2, m_dLogBase) / newRange) / widthPx;
                         }
                         else
                         {
-                            logMin = newRange * (panStartPoint.X - rightEdge + widthPx * Math.Log(nvkvh, m_dLogBase) / newRange) / widthPx;
+                            logMin = newRange * (panStartPoint.X - rightEdge + widthPx * Math.Log(m_dTouchV1, m_dLogBase) / newRange) / widthPx;
                         }
                     }
                     else
                     {
                         double leftEdge = viewXY.m_iMarginLeft + 1.0;
-                        if (nvkvg)
+                        if (m_bReverseTouchMinMax)
                         {
-                            logMin = newRange * (panCurrentPoint.X - leftEdge - widthPx * Math.Log(nvkvi, m_dLogBase) / newRange) / (0.0 - widthPx);
+                            logMin = newRange * (panCurrentPoint.X - leftEdge - widthPx * Math.Log(m_dTouchV2, m_dLogBase) / newRange) / (0.0 - widthPx);
                         }
                         else
                         {
-                            logMin = newRange * (panStartPoint.X - leftEdge - widthPx * Math.Log(nvkvh, m_dLogBase) / newRange) / (0.0 - widthPx);
+                            logMin = newRange * (panStartPoint.X - leftEdge - widthPx * Math.Log(m_dTouchV1, m_dLogBase) / newRange) / (0.0 - widthPx);
                         }
                     }
-                    m_dZoomTo = Math.Pow(m_dLogBase, logMin);
-                    m_dZoomFrom = Math.Pow(m_dLogBase, nvkrd + newRange);
+                    m_dBeforeZoomMin = Math.Pow(m_dLogBase, logMin);
+                    m_dBeforeZoomMax = Math.Pow(m_dLogBase, m_dLogMinimum + newRange);
                 }
                 // A reversed or empty result is widened by the minimum range.
-                if (m_dZoomFrom <= m_dZoomTo)
+                if (m_dBeforeZoomMax <= m_dBeforeZoomMin)
                 {
-                    m_dZoomFrom = m_dZoomTo + cdMinRange;
+                    m_dBeforeZoomMax = m_dBeforeZoomMin + cdMinRange;
                 }
-                if (m_dZoomFrom == m_dZoomTo)
+                if (m_dBeforeZoomMax == m_dBeforeZoomMin)
                 {
-                    AxisBase.rimxj(ref m_dZoomTo, ref m_dZoomFrom, true);
+                    AxisBase.FixMinMaxValues(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
                 }
             }
         }
@@ -2751,7 +2756,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// <exclude/>
         public override string ToString()
         {
-            return Strings.ljpln(51008);
+            return StringTable.Get(51008);
         }
 
         /// <summary>
@@ -2776,7 +2781,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             if (m_listScaleBreaks != null)
             {
                 IList<ScaleBreak> scaleBreaks = m_listScaleBreaks;
-                foreach (ScaleBreak scaleBreak in scaleBreaks ?? Empty<ScaleBreak>.Instance)
+                foreach (ScaleBreak scaleBreak in scaleBreaks ?? Enumerable.Empty<ScaleBreak>())
                 {
                     if (scaleBreak != null)
                     {
@@ -2802,7 +2807,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 int colorIndex = 0;
                 if (ticks)
                 {
-                    List<CustomAxisTick> tickList = nvkri;
+                    CustomAxisTickCollection tickList = m_listSortedCustomTicks;
                     int count = tickList.Count;
                     double[] values = new double[count];
                     visible = new bool[count];
@@ -2821,7 +2826,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 if (minValue <= value && value <= maxValue)
                                 {
                                     values[valueCount++] = value;
-                                    colors[colorIndex] = tickList[i].natja.ToArgb();
+                                    colors[colorIndex] = tickList[i].m_color.ToArgb();
                                     colors[colorIndex + 1] = colors[colorIndex];
                                     colorIndex += 2;
                                 }
@@ -2838,7 +2843,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 else
                 {
-                    List<CustomAxisTick> gridList = nvkrj;
+                    CustomAxisTickCollection gridList = m_listSortedCustomGrids;
                     int count2 = gridList.Count;
                     lengths = new double[count2];
                     double[] values2 = new double[count2];
@@ -2851,7 +2856,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         {
                             if (gridList[j].m_style == CustomTickStyle.TickAndGrid || gridList[j].m_style == CustomTickStyle.Grid)
                             {
-                                colors[valueCount] = gridList[j].natja.ToArgb();
+                                colors[valueCount] = gridList[j].m_color.ToArgb();
                                 value = gridList[j].m_dValue;
                                 if (minValue <= value && value <= maxValue)
                                 {
@@ -3024,7 +3029,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             if (m_listScaleBreaks != null)
             {
                 IList<ScaleBreak> scaleBreaks = m_listScaleBreaks;
-                foreach (ScaleBreak scaleBreak in scaleBreaks ?? Empty<ScaleBreak>.Instance)
+                foreach (ScaleBreak scaleBreak in scaleBreaks ?? Enumerable.Empty<ScaleBreak>())
                 {
                     if (scaleBreak != null)
                     {
@@ -3079,8 +3084,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 float areaHeight = height;
                 float areaTop = 0f;
                 double currentValue = m_dMinimum;
-                double currentLog = nvkrd = LogClamp(m_dMinimum);
-                double maxLog = nvkrc = LogClamp(m_dMaximum);
+                double currentLog = m_dLogMinimum = LogClamp(m_dMinimum);
+                double maxLog = m_dLogMaximum = LogClamp(m_dMaximum);
                 int searchIndex = 0;
                 CalculateAreasForScaleBreaks1(width, ref leftStart, ref rightEnd, areaHeight, areaTop, ref currentValue, ref currentLog, maxLog, ref searchIndex, m_measureInfo.vumtb.wpasf, m_measureInfo.vumsz);
                 // The width left after the leading segment is what the remaining segments divide
@@ -3260,8 +3265,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 bool insideAtBegin = false;
                 bool insideAtEnd = false;
-                float gap = extraScaleBreaks[i].hxmxe(axisMin, out insideAtBegin);
-                float gap2 = extraScaleBreaks[i].hxmxf(axisMax, out insideAtEnd);
+                float gap = extraScaleBreaks[i].__GetBeginGap(axisMin, out insideAtBegin);
+                float gap2 = extraScaleBreaks[i].__GetEndGap(axisMax, out insideAtEnd);
                 if (m_bReversed)
                 {
                     if (scaleBreakEndGap < gap)
@@ -3284,7 +3289,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         scaleBreakEndGap = gap2;
                     }
                 }
-                if (extraScaleBreaks[i].hxmxd(axisMin, axisMax) && !insideAtBegin && !insideAtEnd)
+                if (extraScaleBreaks[i].__Fit(axisMin, axisMax) && !insideAtBegin && !insideAtEnd)
                 {
                     gaps += (float)extraScaleBreaks[i].m_dGap;
                 }
@@ -3440,7 +3445,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 coveredEnd = scaleBreak.m_dEnd;
                             }
                         }
-                        list.Add(scaleBreak.hxmxc());
+                        list.Add(scaleBreak.__GetCopy());
                     }
                 }
                 if (0 < list.Count)
@@ -3474,7 +3479,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             list[index].m_iGapRenderingIndex = index;
                             foreach (ScaleBreak scaleBreak2 in m_listScaleBreaksFromUser)
                             {
-                                if (scaleBreak2.hxmxg(list[index]))
+                                if (scaleBreak2.__IsSame(list[index]))
                                 {
                                     scaleBreak2.m_iGapRenderingIndex = list[index].m_iGapRenderingIndex;
                                 }
@@ -3484,7 +3489,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         {
                             foreach (ScaleBreak scaleBreak2 in m_listScaleBreaksFromUser)
                             {
-                                if (scaleBreak2.hxmxg(list[index]))
+                                if (scaleBreak2.__IsSame(list[index]))
                                 {
                                     list[index].m_iGapRenderingIndex = scaleBreak2.m_iGapRenderingIndex;
                                 }
@@ -3513,13 +3518,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 if (!(scaleBreak.m_dGap <= 0.0) && !(scaleBreak.m_dEnd <= scaleBreak.m_dBegin) && scaleBreak.m_bEnabled)
                 {
                     bool valueInsideOfBreak = false;
-                    float result = scaleBreak.hxmxe(m_dMinimum, out valueInsideOfBreak);
+                    float result = scaleBreak.__GetBeginGap(m_dMinimum, out valueInsideOfBreak);
                     if (0f < result)
                     {
                         scaleBreakMin = scaleBreak;
                         scaleBreakBeginGap = result;
                     }
-                    result = scaleBreak.hxmxf(m_dMaximum, out valueInsideOfBreak);
+                    result = scaleBreak.__GetEndGap(m_dMaximum, out valueInsideOfBreak);
                     if (0f < result)
                     {
                         scaleBreakMax = scaleBreak;
@@ -3554,7 +3559,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                             }
                             return lcal;
                         }
-                        if (lcal.DrawRectangle.jowil(screenX, screenY))
+                        if (lcal.DrawRectangle.Contains(screenX, screenY))
                         {
                             return lcal;
                         }
@@ -3569,7 +3574,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             if (m_listScaleBreaks != null)
             {
                 IList<ScaleBreak> list = m_listScaleBreaks;
-                foreach (ScaleBreak scaleBreak in list ?? Empty<ScaleBreak>.Instance)
+                foreach (ScaleBreak scaleBreak in list ?? Enumerable.Empty<ScaleBreak>())
                     if (scaleBreak.m_dBegin <= value && value <= scaleBreak.m_dEnd)
                     {
                         return scaleBreak;
@@ -3609,8 +3614,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 GetAreasForYLabelsAndXTicksForBrokenAxis(m_dMinimum, m_dMaximum, out extraScaleBreaks, out visibleRange, out gapsTotal);
                 ExtensionsClass.DisposeAllAndClear(extraScaleBreaks);
                 // The value per pixel excludes the break gaps from the width.
-                nvkuv = view.GetDistance(this, 100, 100, (int)(m_chart.ylcyv - gaps), visibleRange) / 100.0;
-                deltaValue = nvkuv * delta;
+                m_dValuePerPixel = view.PixelRangeToValueRange(this, 100, 100, (int)(m_chart.m_iClientSizeW - 1 - m_chart.m_iMarginLeft - m_chart.m_iMarginRight - gaps), visibleRange) / 100.0;
+                deltaValue = m_dValuePerPixel * delta;
                 bool beginAdjusted = false;
                 if (beginBreak != null)
                 {
@@ -3742,8 +3747,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             }
             else
             {
-                nvkuv = view.GetDistance(this, 100, 100, m_chart.m_iClientSizeW - 1 - m_chart.lmtkp - m_chart.lmtkr, -1.0) / 100.0;
-                deltaValue = nvkuv * delta;
+                m_dValuePerPixel = view.PixelRangeToValueRange(this, 100, 100, m_chart.m_iClientSizeW - 1 - m_chart.m_iMarginLeft - m_chart.m_iMarginRight, -1.0) / 100.0;
+                deltaValue = m_dValuePerPixel * delta;
             }
             if (beginBreak == null && endBreak == null)
             {
@@ -3764,20 +3769,20 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 if (scaleBreak.m_dEnd < value)
                 {
-                    value = scaleBreak.m_dEnd - (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * nvkuv;
+                    value = scaleBreak.m_dEnd - (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * m_dValuePerPixel;
                 }
                 else if (value < scaleBreak.m_dBegin)
                 {
-                    value = scaleBreak.m_dBegin + (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * nvkuv;
+                    value = scaleBreak.m_dBegin + (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * m_dValuePerPixel;
                 }
             }
             else if (scaleBreak.m_dEnd < value)
             {
-                value = scaleBreak.m_dEnd + (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * nvkuv;
+                value = scaleBreak.m_dEnd + (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * m_dValuePerPixel;
             }
             else if (value < scaleBreak.m_dBegin)
             {
-                value = scaleBreak.m_dBegin - (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * nvkuv;
+                value = scaleBreak.m_dBegin - (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * m_dValuePerPixel;
             }
             return value;
         }
@@ -3788,20 +3793,20 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             {
                 if (scaleBreak.m_dEnd < value)
                 {
-                    value = scaleBreak.m_dEnd - (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * nvkuv;
+                    value = scaleBreak.m_dEnd - (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * m_dValuePerPixel;
                 }
                 else if (value < scaleBreak.m_dBegin)
                 {
-                    value = scaleBreak.m_dBegin + (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * nvkuv;
+                    value = scaleBreak.m_dBegin + (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * m_dValuePerPixel;
                 }
             }
             else if (scaleBreak.m_dEnd < value)
             {
-                value = scaleBreak.m_dEnd + (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * nvkuv;
+                value = scaleBreak.m_dEnd + (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * m_dValuePerPixel;
             }
             else if (value < scaleBreak.m_dBegin)
             {
-                value = scaleBreak.m_dBegin - (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * nvkuv;
+                value = scaleBreak.m_dBegin - (scaleBreak.m_dGap - (double)gap) / scaleBreak.m_dGap * m_dValuePerPixel;
             }
             return value;
         }
@@ -3821,8 +3826,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// </summary>
         internal double CoordToBeginAxisValue2(int coord)
         {
-            int areaStart = m_chart.lmtde + 1;
-            int areaEnd = m_chart.m_iClientSizeW - m_chart.oapcs - 1;
+            int areaStart = m_chart.m_iMarginLeft + 1;
+            int areaEnd = m_chart.m_iClientSizeW - m_chart.m_iMarginRight - 1;
             int idx = -1;     
             if (areaStart <= coord && coord <= areaEnd)
             {
@@ -3962,8 +3967,8 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// </summary>
         internal double CoordToEndAxisValue(int coord)
         {
-            int areaStart = m_chart.lmtde + 1;
-            int areaEnd = m_chart.m_iClientSizeW - m_chart.oapcs - 1;
+            int areaStart = m_chart.m_iMarginLeft + 1;
+            int areaEnd = m_chart.m_iClientSizeW - m_chart.m_iMarginRight - 1;
             double pixelsPerValue = m_measureInfo.vumtb.wpasf;
             int idx = -1;
             if (areaStart <= coord && coord <= areaEnd)
@@ -4165,14 +4170,14 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 // before any state changes; the mode field stays as it was when this throws.
                 if (value != XAxisScrollMode.None && m_scaleType == ElvaRo.WPF.BindableCharting.ScaleType.Logarithmic)
                 {
-                    throw new Exception(Strings.ljpln(51113));
+                    throw new Exception(StringTable.Get(51113));
                 }
                 // Scale breaks and real-time scrolling are mutually exclusive, so switching to any
                 // scroll mode with an enabled break throws instead of silently ignoring the
                 // breaks.
                 if (HasEnabledScaleBreaks() && value != XAxisScrollMode.None)
                 {
-                    throw new Exception(Strings.ljpln(51176));
+                    throw new Exception(StringTable.Get(51176));
                 }
                 m_enumScrollMode = value;
                 // Re-assigning the current scroll position runs the new mode's scroll logic at
@@ -4200,7 +4205,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     m_bAllowMouseScaling = false;
                     if (value)
                     {
-                        throw new Exception(Strings.ljpln(51260));
+                        throw new Exception(StringTable.Get(51260));
                     }
                 }
                 else
@@ -4249,7 +4254,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 // then does data fall off the left side.
                                 DropOldData();
                                 bool revivedFlag = false;
-                                rimxx(ref revivedFlag);
+                                RaiseRangeChangedEvent(ref revivedFlag);
                                 if (revivedFlag)
                                 {
                                     flags |= 32768u;
@@ -4273,7 +4278,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 m_dMinimum = m_dScrollPos - scrollingGap;
                                 m_dMaximum = m_dMinimum + range;
                                 bool revivedFlag = false;
-                                rimxx(ref revivedFlag);
+                                RaiseRangeChangedEvent(ref revivedFlag);
                                 if (revivedFlag)
                                 {
                                     flags |= 32768u;
@@ -4313,7 +4318,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 m_dMinimum = m_dMaximum - range;
                                 DropOldData();
                                 bool revivedFlag = false;
-                                rimxx(ref revivedFlag);
+                                RaiseRangeChangedEvent(ref revivedFlag);
                                 if (revivedFlag)
                                 {
                                     flags |= 32768u;
@@ -4328,7 +4333,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 m_dMinimum -= m_dSteppingInterval;
                                 m_dMaximum = m_dMinimum + range;
                                 bool revivedFlag = false;
-                                rimxx(ref revivedFlag);
+                                RaiseRangeChangedEvent(ref revivedFlag);
                                 if (revivedFlag)
                                 {
                                     flags |= 32768u;
@@ -4354,7 +4359,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 m_dMinimum += range * (double)steps;
                                 DropOldData();
                                 bool revivedFlag = false;
-                                rimxx(ref revivedFlag);
+                                RaiseRangeChangedEvent(ref revivedFlag);
                                 if (revivedFlag)
                                 {
                                     flags |= 32768u;
@@ -4386,7 +4391,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                                 DropOldData();
                                 flags |= 128u;
                                 bool revivedFlag = false;
-                                rimxx(ref revivedFlag);
+                                RaiseRangeChangedEvent(ref revivedFlag);
                                 if (revivedFlag)
                                 {
                                     flags |= 32768u;
@@ -4560,7 +4565,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             base.Construct();
 
-            ChartTools.cyjff(ref m_axisColorUI, DefaultColors.XAxis, ref nvkrn);
+            ChartTools.SetColor(ref m_axisColorUI, DefaultColors.XAxis, ref m_axisColor);
             m_valueType = AxisValueType.Number;
             /* set mouse cursor shape to be cursor for the east-west direction */
             m_cursorNibScaleDrag = MouseCursors.SizeWE;
@@ -4634,17 +4639,17 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 // once.
                 if (m_enumScrollMode != XAxisScrollMode.None)
                 {
-                    throw new Exception(Strings.ljpln(51323));
+                    throw new Exception(StringTable.Get(51323));
                 }
                 if (m_scaleType != ElvaRo.WPF.BindableCharting.ScaleType.Linear)
                 {
-                    throw new Exception(Strings.ljpln(51276));
+                    throw new Exception(StringTable.Get(51276));
                 }
                 m_listScaleBreaksFromUser = value;
                 if (m_listScaleBreaksFromUser != null)
                 {
                     IList<ScaleBreak> list = m_listScaleBreaksFromUser;
-                    foreach (ScaleBreak scaleBreak2 in list ?? Empty<ScaleBreak>.Instance)
+                    foreach (ScaleBreak scaleBreak2 in list ?? Enumerable.Empty<ScaleBreak>())
                     {
                         scaleBreak2?.SetSubNodeOwners(this);
                     }
@@ -4682,7 +4687,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         /// Measures one label and records the tallest extent across the axis; for 90° angles width
         /// and height swap, and other angles use the rotated box.
         /// </summary>
-        private float CalculateClientWidth(string text, TextBoxLook labelFont, SizeCalculationDelegate sizeCalculation)
+        private float CalculateClientWidth(string text, ElvaRo.RenderingDefinitions.SharedFont labelFont, LightningChart.delegateMeasureString sizeCalculation)
         {
             if (m_dLabelsAngle == 0.0 || m_dLabelsAngle == 180.0 || m_dLabelsAngle == -180.0)
             {
@@ -4710,7 +4715,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 }
                 return rectangleRD.Height;
             }
-            m_fCachedExtent = Math.Max(m_fCachedExtent, AxisBase.rimyq(text, labelFont, m_dLabelsAngle, sizeCalculation).Height);
+            m_fCachedExtent = Math.Max(m_fCachedExtent, AxisBase.CalculateSizeOfString(text, labelFont, m_dLabelsAngle, sizeCalculation).Height);
             return AxisX.CalculateClientWidth(text, labelFont, m_dLabelsAngle, sizeCalculation);
         }
 

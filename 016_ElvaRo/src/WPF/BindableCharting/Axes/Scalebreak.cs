@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             if (this.m_lineStyle != null)
             {
                 // Makes the new style report its changes to this break.
-                this.m_lineStyle.OnChanged(this);
+                this.m_lineStyle.SetSubNodeOwners(this);
             }
         }
         private void __SetFill(Fill fill)
@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
             if (this.m_fill != null)
             {
-                this.m_fill.OnChanged(this);
+                this.m_fill.SetSubNodeOwners(this);
             }
         }
 
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             copy.m_iGapRenderingIndex = this.m_iGapRenderingIndex;
 
             // The copy is attached to this break's parent, not to this break.
-            copy.OnChanged(((IChartNodeInt)this).Parent);
+            copy.SetSubNodeOwners(((IChartNodeInt)this).Parent);
             return copy;
         }
         // true, if there are common coordinates
@@ -206,9 +206,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             atBegin = false;
 
-            if (this.__Parent is AxisX)
+            if (this.m_owner is AxisX)
             {
-                AxisX parent = this.__Parent as AxisX;
+                AxisX parent = this.m_owner as AxisX;
                 if (this.m_dBegin <= value && value <= this.m_dEnd)
                 {
                     // At exactly Begin the whole gap applies, and atBegin tells the caller so.
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     }
 
                     // begin to middle
-                    if (parent.m_scaleType == AxisScaleType.Linear)
+                    if (parent.m_scaleType == ScaleType.Linear)
                     {
                         return (float)((this.m_dEnd - value) / this.m_dRange * m_dGap);
                     }
@@ -245,9 +245,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes
         {
             atEnd = false;
 
-            if (this.__Parent is AxisX)
+            if (this.m_owner is AxisX)
             {
-                AxisX parent = this.__Parent as AxisX;
+                AxisX parent = this.m_owner as AxisX;
                 if (this.m_dBegin <= value && value <= this.m_dEnd)
                 {
                     if (value == this.m_dEnd)
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                     }
 
                     // middle to end
-                    if (parent.m_scaleType == AxisScaleType.Linear)
+                    if (parent.m_scaleType == ScaleType.Linear)
                     {
                         return (float)(m_dGap - (this.m_dEnd - value) / this.m_dRange * m_dGap);
                     }
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                    m_dRange = this.m_dEnd - this.m_dBegin;
                     // Flag 128 is sent for value and gap changes; Style, LineStyle and Fill
                     // changes send 0.
-                    OnChanged(this, this, 128u, "");
+                    InvalidateChart(128u);
                 }
             }
         }
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 {
                     this.m_dEnd = value;
                     m_dRange = this.m_dEnd - this.m_dBegin;
-                    OnChanged(this, this, 128u, "");
+                    InvalidateChart(128u);
                 }
             }
         }
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 if (value != this.m_bEnabled)
                 {
                     this.m_bEnabled = value;
-                    OnChanged(this, this, 128u, "");
+                    InvalidateChart(128u);
                 }
             }
         }
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
                 if (this.m_dGap != old)
                 {
-                    OnChanged(this, this, 128u, "");
+                    InvalidateChart(128u);
                 }
             }
         }
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 if (value != this.m_style)
                 {
                     this.m_style = value;
-                    OnChanged(this, this, 0u, "");
+                    InvalidateChart(0u);
                 }
             }
         }
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 if (value != this.m_lineStyle)
                 {
                     this.__SetLinestyle(value);
-                    OnChanged(this, this, 0u, "");
+                    InvalidateChart(0u);
                 }
             }
         }
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                 if (value != this.m_fill)
                 {
                     this.__SetFill(value);
-                    OnChanged(this, this, 0u, "");
+                    InvalidateChart(0u);
                 }
             }
         }
@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
                 if (this.m_dDiagonalLineSpacing != old)
                 {
-                    OnChanged(this, this, 128u, "");
+                    InvalidateChart(128u);
                 }
             }
         }

@@ -10,6 +10,7 @@ using ElvaRo.Common.InternalEnums;
 using ElvaRo.WPF.BindableCharting.DataCursor;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
+using View3D = ElvaRo.WPF.BindableCharting.Views.View3D;
 using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.BindableCharting.Series3D {

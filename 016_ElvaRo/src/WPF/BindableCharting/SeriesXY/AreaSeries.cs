@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             m_pointStyleHigh = newStyle;
             if (m_pointStyleHigh != null)
             {
-                m_pointStyleHigh.ysrit(this);
+                m_pointStyleHigh.SetSubNodeOwners(this);
             }
             else
             {
@@ -123,11 +123,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // Null or empty input changes nothing, raises no event and returns the current count.
             if (values == null || values.Length == 0)
             {
-                return nvjrc;
+                return m_iActualPointCount;
             }
 
             m_ioAddPointsToArray(values, true);
-            return nvjrc;
+            return m_iActualPointCount;
         }
         /// <summary>
         /// Copy array from client with some changes
@@ -137,15 +137,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             if (val == null || val.Length == 0)
             {
                 // Nothing to add!
-                return nvjrc;
+                return m_iActualPointCount;
             }
 
-            lock (nvkeb)
+            lock (m_lockDataPoints)
             {
                 // Expand storage size, if needed.
-                if (sendEvent && nvjrc + val.Length > m_points.Length)
+                if (sendEvent && m_iActualPointCount + val.Length > m_points.Length)
                 {
-                    int iNewSize = 6 * (nvjrc + val.Length) / 4;
+                    int iNewSize = 6 * (m_iActualPointCount + val.Length) / 4;
                     HighLowSeriesPoint[] newPoints = null;
                     try
                     {
@@ -160,51 +160,51 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         }
                         catch (System.OutOfMemoryException e)
                         {
-                            if (nvjeq != null)
+                            if (m_chart != null)
                             {
-                                nvjeq.qbtwo(MessageSeverity.RecoverableError,
+                                m_chart.HandleChartMessage(MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this,
                                     "Out of memory while copying Points arrays: ", e.StackTrace, false, e);
                             }
-                            return nvjrc;
+                            return m_iActualPointCount;
                         }
                     }
-                    System.Array.Copy(m_points, newPoints, nvjrc);
+                    System.Array.Copy(m_points, newPoints, m_iActualPointCount);
                     m_points = newPoints;
                 }
 
                 // Y is stored as YHigh, the field GetPoint, Points and SaveToCSV read back.
-                for (int i = nvjrc, n = val.Length; i < nvjrc + n; i++)
+                for (int i = m_iActualPointCount, n = val.Length; i < m_iActualPointCount + n; i++)
                 {
-                    m_points[i] = HighLowSeriesPoint.eudvc(val[i - nvjrc], 0);
+                    m_points[i] = HighLowSeriesPoint.FromAreaSeriesPoint(val[i - m_iActualPointCount], 0);
                 }
 
-                nvjrc += val.Length;
-                m_stat.PointCount = nvjrc;
-                if (nvjrc > 0)
+                m_iActualPointCount += val.Length;
+                m_stat.PointCount = m_iActualPointCount;
+                if (m_iActualPointCount > 0)
                 {
                     // XMin and XMax come from the first and last points, so they hold only when
                     // points are in ascending X order.
                     m_stat.XMin = m_points[0].X;
-                    m_stat.XMax = m_points[nvjrc - 1].X;
+                    m_stat.XMax = m_points[m_iActualPointCount - 1].X;
                 }
 
                 bool scrollCorrect = false;
-                if (nvjeq != null && nvjfz != null)
+                if (m_chart != null && m_axisX != null)
                 {
-                    scrollCorrect = nvjfz.m_enumScrollMode == XAxisScrollMode.Sweeping
-                               && nvjfz.m_dScrollPos > nvjfz.m_dMaximum;
+                    scrollCorrect = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
+                               && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;
                 }
                 // The first change flag is cleared only in sweeping scroll mode with the scroll
                 // position past the axis maximum; the second is always set.
                 m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !scrollCorrect;
                 m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-                nvjwv = true;
+                m_bPointsAddedSinceCursorResolverFullUpdate = true;
             }
             // Send event
-            ysris(this, this);
+            InvalidateChart();
 
-            return nvjrc;
+            return m_iActualPointCount;
         }
         /// <summary>
         /// Gets the point at the given index.
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         {
             // The out value is always assigned; an invalid index leaves it as a default point.
             point = new AreaSeriesPoint();
-            if (index >= 0 && index < nvjrc)
+            if (index >= 0 && index < m_iActualPointCount)
             {
                 point = AreaSeriesPoint.xvyfh(m_points[index]);
                 return true;
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// <param name="index">Point index.</param>
         public bool GetPoint(int index, out double xValue, out double yValue)
         {
-            if (index >= 0 && index < nvjrc)
+            if (index >= 0 && index < m_iActualPointCount)
             {
                 xValue = m_points[index].X;
                 yValue = m_points[index].YHigh;
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
             char cFirst, cRest;
-            bool ret = ChartTools.cyjem(file);
+            bool ret = ChartTools.FileReadyForAccess(file);
             if (!ret)
             {
                 return false;
@@ -257,10 +257,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // Points are gathered in a local list and assigned only when the whole read succeeds,
             // so a failed read keeps the current points.
             List<AreaSeriesPoint> points = new List<AreaSeriesPoint>();
-            ChartTools.cyjdr(separator, out cFirst, out cRest);
+            ChartTools.GetCSVSeparatorChars(separator, out cFirst, out cRest);
             try
             {
-                bool success = ChartTools.cyjep(file, separator, (s) =>
+                bool success = ChartTools.LoadFromCSVHelper(file, separator, (s) =>
                 {
                     // Each line must split into exactly two fields on the separator; any other
                     // count makes the read fail.
@@ -271,8 +271,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         return false;
                     }
                     AreaSeriesPoint pt = new AreaSeriesPoint();
-                    pt.X = fofqe(tok[0]);
-                    pt.Y = fofqe(tok[1]);
+                    pt.X = ParseDouble(tok[0]);
+                    pt.Y = ParseDouble(tok[1]);
                     points.Add(pt);
                     return true;
                 }).Item1;
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         {
             bool bRet = false;
 
-            ChartTools.cyjen(file);
+            ChartTools.DeleteFile(file);
             using (StreamWriter fs = File.CreateText(file))
             {
                 if (m_points != null)
@@ -305,14 +305,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     HighLowSeriesPoint pt;
                     char cFirst;
                     char cRest;
-                    ChartTools.cyjdr(separator, out cFirst, out cRest);
+                    ChartTools.GetCSVSeparatorChars(separator, out cFirst, out cRest);
                     fs.WriteLine("X Value" + cFirst.ToString() + " Y Value");
                     string line;
-                    // Only the first nvjrc entries are written, with YHigh as the Y column.
-                    for (int i = 0; i < nvjrc; i++)
+                    // Only the first m_iActualPointCount entries are written, with YHigh as the Y column.
+                    for (int i = 0; i < m_iActualPointCount; i++)
                     {
                         pt = m_points[i];
-                        line = string.Format("{0:F15}" + cFirst.ToString() + " {1:F15}", ChartTools.cyjds(pt.X, cRest), ChartTools.cyjds(pt.YHigh, cRest));
+                        line = string.Format("{0:F15}" + cFirst.ToString() + " {1:F15}", ChartTools.FormatValueForCSV(pt.X, cRest), ChartTools.FormatValueForCSV(pt.YHigh, cRest));
                         fs.WriteLine(line);
                     }
                 }
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         public double BaseValue
         {
             get { return m_dBaseValue; }
-            set { m_dBaseValue = value; ysris(this, this, 32); }
+            set { m_dBaseValue = value; InvalidateChart(32); }
         }
         
         /// <summary>
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         public override bool PointsVisible
         {
             get { return m_bPointsVisibleHigh; }
-            set { m_bPointsVisibleHigh = value; ysris(this, this, 32); }
+            set { m_bPointsVisibleHigh = value; InvalidateChart(32); }
         }
         
         /// <summary>
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         public override PointShapeStyle PointStyle
         {
             get { return m_pointStyleHigh; }
-            set { m_ioSetPointStyle(value); ysris(this, this, 32); }
+            set { m_ioSetPointStyle(value); InvalidateChart(32); }
         }
         
         /// <summary>
@@ -363,8 +363,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 // Returns a new copy of the stored points on every read; editing it changes
                 // nothing until it is assigned back.
-                AreaSeriesPoint[] ap = new AreaSeriesPoint[nvjrc];
-                for (int i = 0; i < nvjrc; i++)
+                AreaSeriesPoint[] ap = new AreaSeriesPoint[m_iActualPointCount];
+                for (int i = 0; i < m_iActualPointCount; i++)
                 {
                     ap[i].X = m_points[i].X;
                     ap[i].Y = m_points[i].YHigh;
@@ -386,9 +386,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 }
                 // Resetting the count makes the assignment replace the points instead of
                 // appending.
-                nvjrc = 0;
+                m_iActualPointCount = 0;
                 m_ioAddPointsToArray(value, false);
-                ysris(this, this, 32);
+                InvalidateChart(32);
             }
         }
     }

@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// <summary>
         /// DataCursor computation
         /// </summary>
-        PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat point, DataCursor.DataCursor dataCursor, 
+        PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(PointFloat point, DataCursor.DataCursor dataCursor, 
 			out PointFloat highlightPoint, out float distSquared)
         {
             // Outputs start as "no hit": NaN highlight and the largest squared distance, so a
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			// reported X of vertical bars, valueY drives the vertical case.
 			m_axisX.GetValueByPixel((int)point.X, out var valueX, false);
 			m_axisY.GetValueByPixel(point.Y, out var valueY);
-			var isHorizontal = (m_ownerView as Views.ViewXY.ViewXY).m_barViewOptions.m_orientation == BarsOrientation.Horizontal;
+			var isHorizontal = (m_owner as Views.ViewXY.ViewXY).m_barViewOptions.m_orientation == BarsOrientation.Horizontal;
 			double bestValue = double.NaN;
 			// Squared pixel distance from the cursor to the nearest bar edge seen so far, shared
 			// by all bars so that only the single nearest edge wins.
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetTitle(value);
-				OnPropertyChanged(this, this, ChartNodePropertyEvent.General, "");
+				InvalidateChart(ChartNodePropertyEvent.General);
 			}
 		}
         /// <summary>
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				SetFill(value);
 				// A fill change raises a values-count change as well as a color change, so bar
 				// draw data is rebuilt, not only recolored.
-				OnPropertyChanged(this, this, ChartNodePropertyEvent.ValuesCountChange | ChartNodePropertyEvent.ColorChange, "");
+				InvalidateChart(ChartNodePropertyEvent.ValuesCountChange | ChartNodePropertyEvent.ColorChange);
 			}
 		}
         /// <summary>
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetBarValueLabelsStyle(value);
-				OnPropertyChanged(this, this, ChartNodePropertyEvent.General, "");
+				InvalidateChart(ChartNodePropertyEvent.General);
 			}
 		}
         /// <summary>
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 				m_dBorderWidth = value;
 
-				OnPropertyChanged(this, this, ChartNodePropertyEvent.ValuesCountChange | ChartNodePropertyEvent.ColorChange, "");
+				InvalidateChart(ChartNodePropertyEvent.ValuesCountChange | ChartNodePropertyEvent.ColorChange);
 			}
 		}
         /// <summary>
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetBorderColor(value);
-				OnPropertyChanged(this, this, ChartNodePropertyEvent.ValuesCountChange | ChartNodePropertyEvent.ColorChange, "");
+				InvalidateChart(ChartNodePropertyEvent.ValuesCountChange | ChartNodePropertyEvent.ColorChange);
 			}
 		}
         /// <summary>
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetShadow(value);
-				OnPropertyChanged(this, this, ChartNodePropertyEvent.General, "");
+				InvalidateChart(ChartNodePropertyEvent.General);
 			}
 		}
         /// <summary>
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				// Values set through the property are user data, so the designer-randomizer flag
 				// is cleared.
 				m_bValuesCreatedByDesignerRandomizer = false;
-				OnPropertyChanged(this, this, ChartNodePropertyEvent.ValuesCountChange, "");
+				InvalidateChart(ChartNodePropertyEvent.ValuesCountChange);
 			}
 		}
         /// <summary>
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				// Values below 1 are raised to 1, so a bar is always at least one pixel thick.
 				if (value < 1) value = 1;
 				m_iBarThickness = value;
-				OnPropertyChanged(this, this, ChartNodePropertyEvent.ValuesCountChange, "");
+				InvalidateChart(ChartNodePropertyEvent.ValuesCountChange);
 			}
 		}
         /// <summary>
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				m_dBaseLevel = value;
-				OnPropertyChanged(this, this, ChartNodePropertyEvent.ValuesCountChange, "");
+				InvalidateChart(ChartNodePropertyEvent.ValuesCountChange);
 			}
 		}
         /// <summary>
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				m_bEnableCursorTracking = value;
-				OnPropertyChanged(this, this, ChartNodePropertyEvent.General, "");
+				InvalidateChart(ChartNodePropertyEvent.General);
 			}
 		}
 
@@ -478,9 +478,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 		internal override void ImplDispose(ChartNode obj)
 		{
-			if (m_bAttachedToViewer && m_ownerView != null && m_ownerView.Chart != null && m_ownerView.Chart.m_viewXY.m_listBarSeries != null)
+			if (m_bIsDisposedByOwner && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_viewXY.m_listBarSeries != null)
 			{
-				m_ownerView.Chart.m_viewXY.m_listBarSeries.Remove((BarSeries)obj);
+				m_owner.Chart.m_viewXY.m_listBarSeries.Remove((BarSeries)obj);
 			}
         }        
 
@@ -579,31 +579,31 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         #region  ---Interface implementation---
 
-        internal override bool GetLegendBoxItemInfo(out string text)
+        internal override bool IsTitleShownInLegendBox(out string text)
 		{
 			text = m_title.m_strTitleText;
 			return m_bShowInLegendBox;
         }
         
-        internal override ColorRD GetLegendBoxIconColorRD()
+        internal override ColorRD GetTitleTextColor()
         {
 			return m_title.m_color;
         }
         
-        internal override string GetLegendBoxText()
+        internal override string GetTitleText()
         {
 			if (m_title == null) return "";
 			return m_title.m_strTitleText;
         }
 
-        internal override SeriesTitle GetRefLegendBoxText()
+        internal override SeriesTitle GetTitle()
         {
 			return m_title;
         }
 
-        internal override bool SetNewParent(IChartNodeInt owner)
+        internal override bool SetSubNodeOwners(IChartNodeInt owner)
         {
-            bool changed = base.SetNewParent(owner);
+            bool changed = base.SetSubNodeOwners(owner);
             // A missing shadow is treated as a series that was never constructed, so all
             // sub-objects are built fresh instead of re-attached.
             if (m_shadow == null)
@@ -613,10 +613,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             else
             {
                 // Re-attaching reports whether any sub-object's owner changed.
-                changed |= m_shadow.AttachTo(this);
-                if (m_fill != null) changed |= m_fill.AttachTo(this);
-                if (m_labelStyle != null) changed |= m_labelStyle.AttachTo(this);
-                if (m_title != null) changed |= m_title.AttachTo(this);
+                changed |= m_shadow.SetSubNodeOwners(this);
+                if (m_fill != null) changed |= m_fill.SetSubNodeOwners(this);
+                if (m_labelStyle != null) changed |= m_labelStyle.SetSubNodeOwners(this);
+                if (m_title != null) changed |= m_title.SetSubNodeOwners(this);
             }
             return changed;
         }
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			if ( m_fill != null) m_fill.Dispose();
 			m_fill = fill;
 			if (m_fill != null)
-				m_fill.AttachTo(this);
+				m_fill.SetSubNodeOwners(this);
 			else CreateFill();
 		}
 
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			if ( m_labelStyle != null) m_labelStyle.Dispose();
 			m_labelStyle = BarValuelabelstyle;
 			if (m_labelStyle != null)
-				m_labelStyle.AttachTo(this);
+				m_labelStyle.SetSubNodeOwners(this);
 			else CreateBarValueLabelsStyle();
 		}
 
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			// The previous shadow is replaced without being disposed.
 			m_shadow = shadow;
 			if (m_shadow != null)
-				m_shadow.AttachTo(this);
+				m_shadow.SetSubNodeOwners(this);
 			else CreateShadow();
         }
 
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         {
             // The new array is created under the lock so readers never see a null array.
             lock (m_lockValues) m_aValues = new BarSeriesValue[ciValuesInitialSize];      
-            OnPropertyChanged(this, this, ChartNodePropertyEvent.ValuesCountChange, "");
+            InvalidateChart(ChartNodePropertyEvent.ValuesCountChange);
         }
 		
 		/// <summary>
@@ -807,7 +807,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
             if (useDIP)
             {
-                UserInteractiveObject.ConvertDipsToPixels(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             }
 
             // Hit-testing uses the visible clipped rectangles; edges count as inside.
@@ -842,7 +842,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
             if (useDIP)
             {
-                UserInteractiveObject.ConvertDipsToPixels(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             }
 
             if (m_barRenderingData != null)
@@ -985,7 +985,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				}
 			}
 			if (invalidateChart)
-				OnPropertyChanged(this, this, ChartNodePropertyEvent.ValuesCountChange, "");
+				InvalidateChart(ChartNodePropertyEvent.ValuesCountChange);
 			return bOk;
 		}
 
@@ -1076,7 +1076,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			}
 
             if (invalidateChart)
-                OnPropertyChanged(this, this, ChartNodePropertyEvent.ValuesCountChange, "");
+                InvalidateChart(ChartNodePropertyEvent.ValuesCountChange);
 			// Read outside the lock, so a concurrent change can make the returned index differ
 			// from where this value landed.
 			return m_aValues.Length - 1;
@@ -1108,7 +1108,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				}
 			}
             if (invalidateChart)
-                OnPropertyChanged(this, this, ChartNodePropertyEvent.ValuesCountChange, "");
+                InvalidateChart(ChartNodePropertyEvent.ValuesCountChange);
 			return bOk;
 		}
 
@@ -1243,7 +1243,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         #region Properties
 
-        internal override ColorRD GetLegendBoxIconFillColorRD()
+        internal override ColorRD GetDataCursorLabelColor()
         {
             return m_fill.m_color;
         }

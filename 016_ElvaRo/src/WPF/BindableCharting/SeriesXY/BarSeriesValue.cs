@@ -21,5 +21,17 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// <summary>Label text of the bar.</summary>
         [Description("Label text of the bar.")]
         public string Text;
+
+        /// <summary>Measured label text (LightningChart.35 measures it again when the font size changes).</summary>
+        [NonSerialized]
+        internal ElvaRo.RenderingDefinitions.RectangleRD m_rectText;
+
+        /// <summary>Font size the label was last measured with.</summary>
+        [NonSerialized]
+        internal float m_fLastFontHeight;
+
+        /// <summary>Screen rectangle of the bar for the data cursor; emptied when the bars are laid out again.</summary>
+        [NonSerialized]
+        internal ElvaRo.RenderingDefinitions.RectangleRD m_rectDataCursor;
     }
 }

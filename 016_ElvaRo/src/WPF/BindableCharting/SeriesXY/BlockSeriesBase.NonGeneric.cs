@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     // Raw mode walks from the found sample outward in both directions while
                     // segment distances keep shrinking. Once distance starts growing, farther
                     // segments cannot be closer and the walk stops.
-                    if (!nauch)
+                    if (!m_bRenderingDataPacked)
                     {
                         GetPointAtIndex(result, ref min, ref nextmin, out var pt);
                         float dPointDistance = float.MaxValue;
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         void RestoreAfterDeserialization(StreamingContext context)
         {
             m_color = ElvaRo.RenderingDefinitions.MediaColorExtensions.ToColorRD(m_colorRef);
-            naucr = -1;
+            m_iLinePreviousUpdateLastSampleIndex = -1;
         }
         /// <summary>
         /// Tests the bin under the cursor, then neighbouring bins backward and forward. It checks
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// Index of the last filled block in the circular block list, wrapping past the capacity;
         /// the first filled block plus the filled count minus one.
         /// </summary>
-        internal int inhwd()
+        internal int GetLastAddedBlockIndex()
         {
             int n = m_iStartBlockIndexForAllData + m_iBlocksInUseCount - 1;
             if (m_iBlockCapacity <= n)
@@ -819,9 +819,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             point = new PointDouble2D();
             lock (m_lockPointsChanged)
             {
-                if (nauby)
+                if (m_bModifyingDataPoints)
                 {
-                    throw new Exception(StringTable.Get(11172) + nauct);
+                    throw new Exception(StringTable.Get(11172) + m_strUsingDataPointLastUpdate);
                 }
                 if (m_iActualPointCount <= index)
                 {
@@ -992,8 +992,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
             // Same width and range as last time with a valid resume index: only the live-bin count
             // needs refreshing.
-            if (!nauco && graphWidth == naubr && m_aBinPoints != null && naubz == minX &&
-                nauca == maxX && 0 <= nauci)
+            if (!m_bPointsAddedSinceCursorResolverFullUpdate && graphWidth == m_fLastAvailableWidth && m_aBinPoints != null && m_dPrevUpdateXMin == minX &&
+                m_dPrevUpdateXMax == maxX && 0 <= nauci)
             {
                 inhwk(minX);
                 return;
@@ -1002,7 +1002,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 // In the second render pass, when the view lies before the scroll position, the
                 // existing bins are kept.
-                if (renderPass == 2 && refreshLevel == 0 && maxX < m_axisX.m_dScrollPos && graphWidth == naubr &&
+                if (renderPass == 2 && refreshLevel == 0 && maxX < m_axisX.m_dScrollPos && graphWidth == m_fLastAvailableWidth &&
                     m_aBinPoints != null && 0 <= nauci)
                 {
                     inhwk(minX);
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         {
                             // Outside sweeping mode, a newest bin that ends before the last
                             // visible sample also forces a rebuild.
-                            if (!m_axisX.navbp && !nauco && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
+                            if (!m_axisX.navbp && !m_bPointsAddedSinceCursorResolverFullUpdate && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
                                 int lastIndex = GetIndexBelowOrAtX(maxX, out blockIndex, out indexInBlock);
                                 double dLastX = GetSeriesXFromIndex(lastIndex);
@@ -1045,11 +1045,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         // of the range and 64 machine epsilons of the largest bound. Smaller
                         // changes count as pure scrolling so rounding noise does not trigger a
                         // rebuild.
-                        double dRangePrev = nauca - naubz;
+                        double dRangePrev = m_dPrevUpdateXMax - m_dPrevUpdateXMin;
                         double dRange = maxX - minX;
                         double dMovementAbs = Math.Abs(dRangePrev - dRange);
                         double d1error = Math.Max(Math.Abs(dRangePrev), Math.Abs(dRange)) / 100000000;
-                        double d2error = Math.Max(Math.Max(Math.Abs(naubz), Math.Abs(nauca)), Math.Max(Math.Abs(minX), Math.Abs(maxX))) * 32 * 2.220446049250313E-16;
+                        double d2error = Math.Max(Math.Max(Math.Abs(m_dPrevUpdateXMin), Math.Abs(m_dPrevUpdateXMax)), Math.Max(Math.Abs(minX), Math.Abs(maxX))) * 32 * 2.220446049250313E-16;
                         double deltaerror = Math.Max(d1error, d2error);
                         bCheckScrollPos = dMovementAbs <= deltaerror;
                     }
@@ -1062,11 +1062,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     // Full restart: remembers the width, scroll mode and axis direction used,
                     // empties the ring and seeds the running min and max from the first visible
                     // sample.
-                    if (bForceRefresh || (refreshLevel == 0 && (0 > nauci || graphWidth != naubr || m_axisX.m_enumScrollMode != naubs)))
+                    if (bForceRefresh || (refreshLevel == 0 && (0 > nauci || graphWidth != m_fLastAvailableWidth || m_axisX.m_enumScrollMode != m_lastXAxisScrollMode)))
                     {
                         bBegin = true;
-                        naubr = graphWidth;
-                        naubs = m_axisX.m_enumScrollMode;
+                        m_fLastAvailableWidth = graphWidth;
+                        m_lastXAxisScrollMode = m_axisX.m_enumScrollMode;
                         naubt = m_axisX.m_bReversed;
                         naubp = 0;
                         m_iBinStartIndexForAllData = 0;
@@ -1080,13 +1080,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         naubg = naubh = minX;
                         m_iIndexToBlockStartForReader = m_aSampleIndex[m_iStartBlockIndexForReader];
                         GetYValueAtIndex(n, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dPrevVal); dPrevVal2 = dPrevVal;
-                        naubf = m_iPointsPerPixel;
-                        naubi = Double.NaN;
+                        m_iRemainingPointCountInBin = m_iPointsPerPixel;
+                        m_dNextXMaxOnResample = Double.NaN;
                     }
                     if (refreshLevel == 0)
                     {
-                        naubz = minX;
-                        nauca = maxX;
+                        m_dPrevUpdateXMin = minX;
+                        m_dPrevUpdateXMax = maxX;
                     }
                     bool bReversedX = m_axisX.m_bReversed;
                     if (refreshLevel == 0)
@@ -1112,7 +1112,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         }
                         else
                         {
-                            if (naubf == 0)
+                            if (m_iRemainingPointCountInBin == 0)
                             {
                                 nComputed++;
                                 if (nComputed == length + 1)
@@ -1121,7 +1121,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                                     m_bBinDataWrapped = true;
                                 }
                                 m_iBinIndexActive = nComputed;
-                                naubf = m_iPointsPerPixel;
+                                m_iRemainingPointCountInBin = m_iPointsPerPixel;
                                 naubd = naube = end = begin = nauci;
                                 if (GetYValueAtIndex(nauci, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dPrevVal))
                                 {
@@ -1188,7 +1188,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     {
                         inhwk(minX);
                     }
-                    nauco = false;
+                    m_bPointsAddedSinceCursorResolverFullUpdate = false;
                 }
             }
         }
@@ -1236,22 +1236,22 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             // Skips the rebuild only when nothing changed since the last pass (same visible range,
             // width, no pending invalidation); an empty series (no filled blocks) also returns at
             // once.
-            if (!nauco &&
+            if (!m_bPointsAddedSinceCursorResolverFullUpdate &&
                 minX == naucc && maxX == naucd && !m_bRefreshAllDDFromBlocks &&
-                graphWidth == naubr || m_iBlocksInUseCount < 1) return;
+                graphWidth == m_fLastAvailableWidth || m_iBlocksInUseCount < 1) return;
             lock (m_lockPointsChanged)
             {
-                if (nauby)
+                if (m_bModifyingDataPoints)
                 {
-                    throw new Exception(StringTable.Get(10893) + nauct);
+                    throw new Exception(StringTable.Get(10893) + m_strUsingDataPointLastUpdate);
                 }
                 if (refreshLevel == 0)
                 {
                     UpdatePointsPerPixel(minX, maxX, graphWidth);
-                    nauce = m_axisX.navbt.vuomg;
+                    m_dXFactor = m_axisX.m_activePageSettings.XFactor;
                 }
                 m_axisY.GetGraphSegmentTopAndHeight(out var yTop, out var yHeight);
-                naucf = yHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
+                m_dYFactor = yHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
                 // Bin width is the integer number of X units per pixel. While it is at most the
                 // threshold the raw samples are drawn directly; above it the data is reduced into
                 // bins of min/max pairs.
@@ -1259,9 +1259,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 {
                     // Switching between raw and binned mode invalidates the resume index so the
                     // next pass starts over.
-                    if (nauch)
+                    if (m_bRenderingDataPacked)
                     {
-                        nauch = false;
+                        m_bRenderingDataPacked = false;
                         nauci = -1;
                     }
                     inhxl(minX, maxX, graphWidth, grabVisible);
@@ -1271,14 +1271,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     // A non-positive bin width is forced to one so the binning loop always
                     // advances.
                     if (m_iPointsPerPixel < 0) m_iPointsPerPixel = 1;
-                    if (!nauch)
+                    if (!m_bRenderingDataPacked)
                     {
-                        nauch = true;
+                        m_bRenderingDataPacked = true;
                         nauci = -1;
                     }
                     inhwh(forceUpdate, minX, maxX, graphWidth, refreshLevel, renderPass, seriesIndex);
                 }
-                naubr = graphWidth;
+                m_fLastAvailableWidth = graphWidth;
             }
         }
         internal virtual void RefreshRenderingData(double minX, double maxX, int refreshLevel,
@@ -1308,7 +1308,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 // If the requested maximum X lies at or before the oldest kept bin, the stored
                 // bins cannot cover the view and a rebuild is forced.
                 bool bForceRefresh = (m_aBinPoints != null && maxX <= m_aBinPoints[m_iBinStartIndexForAllData, BIN_X0]);
-                if (nauco || m_bRefreshAllDDFromBlocks || refreshLevel == 1 || graphWidth != naubr || !(m_axisX.m_enumScrollMode == naubs) || bForceRefresh || m_axisX.m_bReversed != naubt)
+                if (m_bPointsAddedSinceCursorResolverFullUpdate || m_bRefreshAllDDFromBlocks || refreshLevel == 1 || graphWidth != m_fLastAvailableWidth || !(m_axisX.m_enumScrollMode == m_lastXAxisScrollMode) || bForceRefresh || m_axisX.m_bReversed != naubt)
                 {
                     ywedz(seriesIndex, forceUpdate, graphWidth, minX, maxX, refreshLevel, renderPass, grabVisible);
                 }
@@ -1346,7 +1346,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             }
             // Binned mode hands the bin ring to the renderer: vertex count is two per bin, and the
             // oldest and newest bin slots tell it where the ring starts and wraps.
-            if (nauch)
+            if (m_bRenderingDataPacked)
             {
                 bins[seriesIndex] = m_aBinPoints;
                 renderData.IsSingleFloat[seriesIndex] = false;
@@ -1378,12 +1378,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 // sends new samples.
                 m_iFirstNewBlockIndex = m_iNextBlockAddIndex;
                 m_bRefreshAllDDFromBlocks = false;
-                nauco = false;
+                m_bPointsAddedSinceCursorResolverFullUpdate = false;
                 naubc = true;
             }
             renderData.AxisMin[seriesIndex, 1] = m_axisY.m_dMinimum;
-            renderData.AxisFactor[seriesIndex, 0] = nauce;
-            renderData.AxisFactor[seriesIndex, 1] = naucf;
+            renderData.AxisFactor[seriesIndex, 0] = m_dXFactor;
+            renderData.AxisFactor[seriesIndex, 1] = m_dYFactor;
             // With clamping, the limits are the Y axis range; in raw sample mode they stay in axis
             // units, otherwise they are scaled to pixels relative to the offset.
             if (m_eLimitYToSegment == LimitYToSegment.ClampToSegment)
@@ -1394,8 +1394,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     renderData.YAxisMinMax[seriesIndex, 1] = m_axisY.m_dMaximum;
                     return;
                 }
-                renderData.YAxisMinMax[seriesIndex, 0] = -m_dOffset * naucf;
-                renderData.YAxisMinMax[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * naucf;
+                renderData.YAxisMinMax[seriesIndex, 0] = -m_dOffset * m_dYFactor;
+                renderData.YAxisMinMax[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * m_dYFactor;
                 return;
             }
             else
@@ -1530,7 +1530,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             if (m_aBinPoints == null) return;
             naubc = true;
             int lastBin = m_iBinIndexActive;
-            if (naubf == m_iPointsPerPixel)
+            if (m_iRemainingPointCountInBin == m_iPointsPerPixel)
             {
                 lastBin--;
                 if (lastBin < 0)
@@ -1581,10 +1581,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             m_bRefreshAllDDFromBlocks = true;
             m_iFirstNewBlockIndex = m_iStartBlockIndexForAllData;
         }
-        internal void inhwl(string operation, bool busy)
+        internal void ModifyingDataPoints(string operation, bool busy)
         {
-            nauby = busy;
-            nauct = operation;
+            m_bModifyingDataPoints = busy;
+            m_strUsingDataPointLastUpdate = operation;
         }
         public virtual bool SolveNearestSampleByValue(double xValue, double yValue, out double nearestSampleXValue, out double nearestSampleYValue, out int nearestIndex)
         {
@@ -1639,11 +1639,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         {
             lock (m_lockPointsChanged)
             {
-                if (nauby)
+                if (m_bModifyingDataPoints)
                 {
                     throw new Exception(StringTable.Get(11426));
                 }
-                inhwl(StringTable.Get(11495), true);
+                ModifyingDataPoints(StringTable.Get(11495), true);
                 m_iActualPointCount = 0;
                 m_iBinIndexActive = -1;
                 m_iBinStartIndexForAllData = 0;
@@ -1664,7 +1664,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 {
                     CreateEmptyDataArray();
                 }
-                inhwl(StringTable.Get(11495), false);
+                ModifyingDataPoints(StringTable.Get(11495), false);
             }
             naucn[0] = true;
             naucn[1] = true;
@@ -1699,7 +1699,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 dBottomStay += heightCoord;
             }
-            offsetY = 1 - (dBottomStay) / m_chart.lmtcs * 2 + (float)(m_dOffset * naucf * scaleY);
+            offsetY = 1 - (dBottomStay) / m_chart.lmtcs * 2 + (float)(m_dOffset * m_dYFactor * scaleY);
         }
 
         /// <summary>
@@ -1711,7 +1711,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         {
             offsetX = 0;
             float widthRatio = (float)m_chart.ibitf() / (float)m_chart.m_iClientSizeW;
-            if (!nauch)
+            if (!m_bRenderingDataPacked)
             {
                 scaleX = CalculateXFactorNonPacked(widthRatio, maxX - minX, m_chart.m_iClientSizeW);
                 double val = minX, val2 = maxX;
@@ -1887,7 +1887,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
         internal const int BIN_X0 = 0, BIN_Y0 = 1, BIN_X1 = 2, BIN_Y1 = 3;
         [System.NonSerialized]
-        internal XAxisScrollMode naubs;
+        internal XAxisScrollMode m_lastXAxisScrollMode;
         [System.NonSerialized]
         internal bool naubt;
         [System.NonSerialized]
@@ -1899,27 +1899,27 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.NonSerialized]
         internal int naubx = 3;
         [System.NonSerialized]
-        internal bool nauby;
+        internal bool m_bModifyingDataPoints;
         [System.NonSerialized]
-        internal string nauct;
+        internal string m_strUsingDataPointLastUpdate;
         [System.NonSerialized]
-        internal double naubz;
+        internal double m_dPrevUpdateXMin;
         [System.NonSerialized]
-        internal double nauca;
+        internal double m_dPrevUpdateXMax;
         [System.NonSerialized]
         internal int m_iActualPointCount;
         [System.NonSerialized]
         internal double naucb = double.MinValue;
         [System.NonSerialized]
-        internal double nauce;
+        internal double m_dXFactor;
         [System.NonSerialized]
-        internal double naucf;
+        internal double m_dYFactor;
         [System.NonSerialized]
         internal double naucc = double.MaxValue;
         [System.NonSerialized]
         internal double naucd = double.MaxValue;
         [System.NonSerialized]
-        internal bool nauch;
+        internal bool m_bRenderingDataPacked;
         [System.NonSerialized]
         internal int[] m_aSampleIndex;
         [System.NonSerialized]
@@ -1941,7 +1941,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.NonSerialized]
         internal LineSeriesStat m_stat;
         [System.NonSerialized]
-        internal float naubr = float.MinValue;
+        internal float m_fLastAvailableWidth = float.MinValue;
         [System.NonSerialized]
         internal bool m_bRefreshAllDDFromBlocks = true;
         [System.NonSerialized]
@@ -1951,13 +1951,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.NonSerialized]
         internal bool[] naucn = new bool[2] { true, true };
         [System.NonSerialized]
-        internal bool nauco = true;
+        internal bool m_bPointsAddedSinceCursorResolverFullUpdate = true;
         [System.NonSerialized]
         internal bool naucp = false;
         [System.NonSerialized]
         internal float naucq = float.MinValue;
         [System.NonSerialized]
-        internal int naucr = -1;
+        internal int m_iLinePreviousUpdateLastSampleIndex = -1;
         [System.NonSerialized]
         private bool m_bGrabVisible;
         internal double m_dLineWidth = 1;
@@ -1994,13 +1994,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [NonSerialized]
         internal int naube;
         [NonSerialized]
-        internal int naubf;
+        internal int m_iRemainingPointCountInBin;
         [NonSerialized]
         internal double naubg;
         [NonSerialized]
         internal double naubh;
         [NonSerialized]
-        internal double naubi = double.NaN;
+        internal double m_dNextXMaxOnResample = double.NaN;
         [NonSerialized]
         internal int m_iBinStartIndexForAllData;
         internal const int ciSampleBlocksInitCount = 1000;
@@ -2195,7 +2195,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 int index;
                 int lastIndex;
                 double x1Value, y1Value;
-                if (this.nauch)
+                if (this.m_bRenderingDataPacked)
                 {
                     // Starts one bin before the bin under the cursor so the segment entering it is
                     // considered, wrapping to the last slot when the ring is full.
@@ -2223,7 +2223,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 }
                 int blockStart = this.m_aSampleIndex[blockIndex];
                 PointDouble2D pair;
-                if (this.nauch)
+                if (this.m_bRenderingDataPacked)
                 {
                     x1Value = this.m_aBinPoints[index, BIN_X0];
                     y1Value = this.m_aBinPoints[index, BIN_Y0] + m_dOffset;
@@ -2252,7 +2252,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     while (index++ != lastIndex)
                     {
                         double x2Value, y2Value;
-                        if (this.nauch)
+                        if (this.m_bRenderingDataPacked)
                         {
                             // On reaching the end of a full ring the walk wraps to slot zero.
                             if (lastBin <= index && this.m_bBinDataWrapped)

@@ -1,5 +1,7 @@
 // Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/ConstantLine.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
@@ -43,19 +45,19 @@ public class ConstantLine : SeriesBaseXY
 	internal bool m_bMouseMove = true;
 
 	[NonSerialized]
-	internal DrawData m_lineRenderData;
+	internal DrawData m_ddLine;
 
 	[NonSerialized]
-	internal DrawData m_deviceRenderData;
+	internal DrawData m_ddLegendIconLine;
 
 	[NonSerialized]
-	internal RectangleRD m_hitRect;
+	internal RectangleRD m_rectDraw;
 
 	[NonSerialized]
-	internal float m_lineCoord;
+	internal float m_fLastRenderRectEndX;
 
 	[NonSerialized]
-	internal bool m_renderDataChanged = true;
+	internal bool m_bFirstRender = true;
 
 	[NonSerialized]
 	private int m_dragOffsetY;
@@ -169,7 +171,7 @@ public class ConstantLine : SeriesBaseXY
 	{
 		m_axisY = axisY;
 		m_axisX = axisX;
-		muans(owner);
+		UpdateAxisIndexes(owner);
 		Construct();
 	}
 
@@ -183,9 +185,9 @@ public class ConstantLine : SeriesBaseXY
 	/// <summary>
 	/// Only a disposed line removes itself from the owning view's constant-line list.
 	/// </summary>
-	internal override void muegk(ChartNode node)
+	internal override void ImplDispose(ChartNode node)
 	{
-		if (mtqxf && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_viewXY.m_listConstantLineSeries != null)
+		if (m_bIsDisposedByOwner && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_viewXY.m_listConstantLineSeries != null)
 		{
 			m_owner.Chart.m_viewXY.m_listConstantLineSeries.Remove((ConstantLine)node);
 		}
@@ -199,8 +201,8 @@ public class ConstantLine : SeriesBaseXY
 	{
 		if (disposing)
 		{
-			DrawData.mtsbk(m_lineRenderData);
-			DrawData.mtsbk(m_deviceRenderData);
+			DrawData.Dispose(m_ddLine);
+			DrawData.Dispose(m_ddLegendIconLine);
 			if (m_lineStyle != null)
 			{
 				m_lineStyle.Dispose();
@@ -210,8 +212,8 @@ public class ConstantLine : SeriesBaseXY
 				m_title.Dispose();
 			}
 		}
-		m_lineRenderData = null;
-		m_deviceRenderData = null;
+		m_ddLine = null;
+		m_ddLegendIconLine = null;
 		m_lineStyle = null;
 		m_title = null;
 		base.Dispose(disposing);
@@ -238,30 +240,30 @@ public class ConstantLine : SeriesBaseXY
 		{
 			m_title.Dispose();
 		}
-		m_title = new SeriesTitle(this, jjktj.mtumq);
+		m_title = new SeriesTitle(this, FontUsage.SeriesTitle);
 		m_title.m_shadow.m_style = TextShadowStyle.Off;
 		m_title.m_enumHorizAlign = AlignmentHorizontal.Right;
 		m_title.m_enumVertAlign = AlignmentVertical.Top;
-		ChartTools.mtufq(ref m_title.mtsnw, ColorRD.Black, ref m_title.m_colorUI);
+		ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 		m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
 		m_title.SetCurrentValue(SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
 		m_title.SetCurrentValue(SeriesTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
-		m_title.SetCurrentValue(TitleBase.ColorProperty, jjkrh.mttmc(m_title.mtsnw));
+		m_title.SetCurrentValue(TitleBase.ColorProperty, (m_title.m_color).ToPlatColor());
 		SetCurrentValue(TitleProperty, m_title);
 	}
 
-	internal override bool muehn(out string title)
+	internal override bool IsTitleShownInLegendBox(out string title)
 	{
 		title = m_title.m_strTitleText;
 		return m_bShowInLegendBox;
 	}
 
-	internal override ColorRD mueie()
+	internal override ColorRD GetTitleTextColor()
 	{
-		return m_title.mtsnw;
+		return m_title.m_color;
 	}
 
-	internal override SeriesTitle mueif()
+	internal override SeriesTitle GetTitle()
 	{
 		return m_title;
 	}
@@ -273,24 +275,24 @@ public class ConstantLine : SeriesBaseXY
 	[OnDeserialized]
 	protected void OnDeserialized(StreamingContext context)
 	{
-		m_renderDataChanged = true;
-		m_title.mtsnw = jjkrh.mttis(m_title.m_colorUI);
+		m_bFirstRender = true;
+		m_title.m_color = (m_title.m_colorUI).ToColorRD();
 	}
 
 	/// <summary>
 	/// A missing style or title is recreated. Axes are resolved from their stored indices only if
 	/// they are unset and the index is 0 or above.
 	/// </summary>
-	internal override bool muegn(IChartNodeInt owner)
+	internal override bool SetSubNodeOwners(IChartNodeInt owner)
 	{
-		bool changed = base.muegn(owner);
+		bool changed = base.SetSubNodeOwners(owner);
 		if (m_lineStyle == null)
 		{
 			CreateLineStyle();
 		}
 		else
 		{
-			changed |= m_lineStyle.muegn(this);
+			changed |= m_lineStyle.SetSubNodeOwners(this);
 		}
 		if (m_title == null)
 		{
@@ -298,9 +300,9 @@ public class ConstantLine : SeriesBaseXY
 		}
 		else
 		{
-			changed |= m_title.muegn(this);
+			changed |= m_title.SetSubNodeOwners(this);
 		}
-		if (jjkrh.mttkf(m_chart, false))
+		if (m_chart.IsValidRef(false))
 		{
 			if (m_axisX == null && m_iAssignXAxisIndex >= 0)
 			{
@@ -316,7 +318,7 @@ public class ConstantLine : SeriesBaseXY
 
 	private void SetTitle(SeriesTitle title)
 	{
-		mtvbr(ref m_title, title);
+		SetMember(ref m_title, title, this, CreateTitle);
 	}
 
 	/// <summary>
@@ -332,7 +334,7 @@ public class ConstantLine : SeriesBaseXY
 		m_lineStyle = lineStyle;
 		if (m_lineStyle != null)
 		{
-			m_lineStyle.muegn(this);
+			m_lineStyle.SetSubNodeOwners(this);
 		}
 		else
 		{
@@ -384,25 +386,25 @@ public class ConstantLine : SeriesBaseXY
 		{
 			m_title.FreeDrawData();
 		}
-		DrawData.mttrk(ref m_lineRenderData);
-		m_lineCoord = 0f;
-		m_renderDataChanged = true;
+		DrawData.DisposeAndNull(ref m_ddLine);
+		m_fLastRenderRectEndX = 0f;
+		m_bFirstRender = true;
 		base.FreeDrawData(full);
 	}
 
-	internal override void muatd()
+	internal override void FreeLegendBoxIconData()
 	{
-		DrawData.mttrk(ref m_deviceRenderData);
-		base.muatd();
+		DrawData.DisposeAndNull(ref m_ddLegendIconLine);
+		base.FreeLegendBoxIconData();
 	}
 
 	public override bool IsPositionOver(int x, int y, bool useDIP = false)
 	{
 		if (useDIP)
 		{
-			UserInteractiveObject.mtwmo(ref x, ref y);
+			UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 		}
-		return m_hitRect.mtsnh(x, y);
+		return m_rectDraw.Contains(x, y);
 	}
 
 	protected override void SetItemDragStartPosition()
@@ -410,10 +412,10 @@ public class ConstantLine : SeriesBaseXY
 		base.SetItemDragStartPosition();
 		// The offset is taken between the hit rectangle top and the press Y position, so the line
 		// does not jump to the cursor during the drag.
-		m_dragOffsetY = (int)(m_hitRect.Y - (float)m_iMouseDownY);
+		m_dragOffsetY = (int)(m_rectDraw.Y - (float)m_iMouseDownY);
 	}
 
-	internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, PositionOverStatus context, bool keepCursor, bool captured, bool processed)
+	internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, ElvaRo.Common.InternalEnums.PositionOverStatus context, bool keepCursor, bool captured, bool processed)
 	{
 		if (!m_bVisible || !m_bUserInteraction)
 		{
@@ -445,7 +447,7 @@ public class ConstantLine : SeriesBaseXY
 				}
 				// The pixel is shifted by the drag offset, half the line width and 1 before it is
 				// converted to an axis value. If the conversion fails, Value is unchanged.
-				if (m_axisY.muddw(m_iMouseY + m_dragOffsetY + halfWidth + 1f, out val))
+				if (m_axisY.CoordToValueNonDPI(m_iMouseY + m_dragOffsetY + halfWidth + 1f, out val))
 				{
 					Value = val;
 				}
@@ -484,7 +486,7 @@ public class ConstantLine : SeriesBaseXY
 		{
 			cursor = MouseCursors.Default;
 		}
-		if (jjkrh.mttkf(m_chart, false) && m_chart.m_viewXY != null)
+		if (m_chart.IsValidRef(false) && m_chart.m_viewXY != null)
 		{
 			m_chart.m_viewXY.SetChartCursor(cursor);
 		}

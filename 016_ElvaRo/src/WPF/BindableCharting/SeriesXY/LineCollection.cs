@@ -1,98 +1,309 @@
-// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/LineCollection.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/LineCollection.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.ComponentModel;
 using System.Windows;
-using System.Windows.Media; // Color
-using System.Drawing; //Bitmap
-using ElvaRo.RenderingDefinitions;
-using ElvaRo.WPF.BindableCharting;
-using System.Threading.Tasks;
-using ElvaRo.WPF.BindableCharting.DataCursor;
-using ElvaRo.WPF.BindableCharting.Axes;
-using ElvaRo.WPF.BindableCharting.SeriesXY;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Shapes;
+using System.Runtime.Serialization;
+using System.ComponentModel;
+using System.Collections.Generic;
+
 using ElvaRo.WPF.BindableCharting.Titles;
+
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
+using ElvaRo.WPF.BindableCharting.Axes;
+using ElvaRo.WPF.BindableCharting.DataCursor;
+using ElvaRo.RenderingDefinitions;
+using System.IO;
+using System.Threading.Tasks;
+
+using VariableBuffer = global::ElvaRo.RenderingEngine.DrawData;
+using VariableBufferGroup = global::ElvaRo.RenderingDefinitions.BatchTextDrawItem;
+using SegmentMarkerCollection = global::jjkqy;
+using RenderHelper = ElvaRo.Common.InternalExtensions.InternalExtensions;
+using Pattern = global::jjkmw;
+using AntiAliasing = global::LineAntialias;
+using AxisSegmentRange = global::tasqq;
+using ParallelSettings = global::jjkim;
 
 namespace ElvaRo.WPF.BindableCharting.SeriesXY
 {
-    #region LineCollection
-
+    using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     /// <summary>
-	/// Line collection. Just a bunch of lines, going from point A to B. This is not a polyline. 
-	/// </summary>
+    /// Line collection. Just a bunch of lines, going from point A to B. This is not a polyline.
+    /// </summary>
     [Serializable]
-    [DescriptionAttribute("Line collection. Just a bunch of lines, going from point A to B. This is not a polyline. ")]
-    public class LineCollection : SeriesBaseXY, IDataCursor<PointDouble2D>
+    [Description("Line collection. Just a bunch of lines, going from point A to B. This is not a polyline. ")]
+    public class LineCollection
+      : SeriesBaseXY, IDataCursor<PointDouble2D>
     {
+        #region Dependency properties
+
+        /// <summary>
+        /// Dependency property for Title.
+        /// </summary>
+        public static readonly DependencyProperty TitleProperty =
+            DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(LineCollection),
+            new PropertyMetadata(null,
+            new PropertyChangedCallback(Title_Changed)));
+
+        /// <summary>
+        /// Gets or sets series title. This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets series title. This is a dependency property.")]
+        public SeriesTitle Title
+        {
+            get
+            {
+                return (SeriesTitle)GetValue(TitleProperty);
+            }
+            set
+            {
+                SetValue(TitleProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Dependency property for LineStyle.
+        /// </summary>
+        public static readonly DependencyProperty LineStyleProperty =
+            DependencyProperty.Register("LineStyle", typeof(LineStyle), typeof(LineCollection),
+            new PropertyMetadata(null,
+            new PropertyChangedCallback(LineStyle_Changed)));
+
+        /// <summary>
+        /// Gets or sets line style. This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets line style. This is a dependency property.")]
+        public virtual LineStyle LineStyle
+        {
+            get
+            {
+                return (LineStyle)GetValue(LineStyleProperty);
+            }
+            set
+            {
+                SetValue(LineStyleProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Dependency property for Lines.
+        /// </summary>
+        public static readonly DependencyProperty LinesProperty =
+            DependencyProperty.Register("Lines", typeof(SegmentLine[]), typeof(LineCollection),
+            new PropertyMetadata(null,
+            new PropertyChangedCallback(Lines_Changed)));
+
+        /// <summary>
+        /// Gets or sets line segments. This is a dependency property.
+        /// </summary>
+        [Description("Gets or sets line segments. This is a dependency property.")]
+        public SegmentLine[] Lines
+        {
+            get
+            {
+                return GetValue(LinesProperty) as SegmentLine[];
+            }
+            set
+            {
+                SetValue(LinesProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Dependency property for Statistics.
+        /// </summary>
+        public static readonly DependencyProperty StatisticsProperty =
+            DependencyProperty.Register("Statistics", typeof(LineSeriesStat), typeof(LineCollection),
+            new PropertyMetadata(default(LineSeriesStat),
+            new PropertyChangedCallback(UserInteractiveObject.mtwms)));
+
+        /// <summary>
+        /// Gets statistics of the series. This is a dependency property.
+        /// </summary>
+        [Description("Gets statistics of the series. This is a dependency property.")]
+        public LineSeriesStat Statistics
+        {
+            get
+            {
+                return (LineSeriesStat)GetValue(StatisticsProperty);
+            }
+        }
+
+        /// <summary>
+        /// Dependency property for Behind.
+        /// </summary>
+        public static readonly DependencyProperty BehindProperty =
+            DependencyProperty.Register("Behind", typeof(bool), typeof(LineCollection),
+            new PropertyMetadata(false,
+            new PropertyChangedCallback(Behind_Changed)));
+
+        /// <summary>
+        /// LineCollection will be drawn behind bars.
+        /// </summary>
+        [Description("LineCollection will be drawn behind bars.")]
+        public bool Behind
+        {
+            get
+            {
+                return (bool)GetValue(BehindProperty);
+            }
+            set
+            {
+                SetValue(BehindProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Dependency property for CursorTrackEnabled property.
+        /// </summary>
+        public static readonly DependencyProperty CursorTrackEnabledProperty =
+            ChartNode.RegisterDependencyProperty<bool, LineCollection>("CursorTrackEnabled", true, new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged), null, null);
+
+        /// <summary>
+        /// Cursor tracking enabled. This is a dependency property.
+        /// </summary>
+        [Description("Cursor tracking enabled. This is a dependency property.")]
+        public bool CursorTrackEnabled
+        {
+            get { return (bool)GetValue(CursorTrackEnabledProperty); }
+            set { SetValue(CursorTrackEnabledProperty, value); }
+        }
+
+        #endregion
+
+        #region Data members
+
+        /// <summary>
+        /// Point count limit below which the cached point arrays are reused.
+        /// </summary>
+        [NonSerialized]
+        private static readonly int MaxCachedPointCount = 8;
+
+        [NonSerialized]
+        internal VariableBuffer m_bufContextStrokeHighlightOff;
+        [NonSerialized]
+        internal VariableBuffer m_bufContextStrokeHighlightOn;
+        [NonSerialized]
+        internal SegmentMarkerCollection m_polyLineHighlightOff;
+        [NonSerialized]
+        internal SegmentMarkerCollection m_polyLineHighlightOn;
+        [NonSerialized]
+        internal VariableBuffer m_bufContextPointHighlightOff;
+        [NonSerialized]
+        internal VariableBuffer m_bufContextPointHighlightOn;
+
+        /// <summary>
+        /// Title.
+        /// </summary>
         internal SeriesTitle m_title;
+        /// <summary>
+        /// Line style.
+        /// </summary>
         internal LineStyle m_lineStyle;
+        /// <summary>
+        /// Series statistics.
+        /// </summary>
         internal LineSeriesStat m_stat;
-        internal bool m_bBehind = false;
-        internal SegmentLine[] m_aLineSegments = new SegmentLine[0];
+        /// <summary>
+        /// Will be drawn behind bars.
+        /// </summary>
+        internal bool m_bBehind;
+        /// <summary>
+        /// Point segments must be property assigned before using this property.
+        /// </summary>
+        internal SegmentLine[] m_aLineSegments =
+            new SegmentLine[0];
+        /// <summary>
+        /// Object for locking line segments.
+        /// </summary>
+        [NonSerialized]
+        private object m_lineSegmentsLock = new object();
+        /// <summary>
+        /// Line draw data. Not serializable.
+        /// </summary>
+        [NonSerialized]
+        internal List<VariableBufferGroup> m_listPointsCacheHighlightOff =
+            new List<VariableBufferGroup>();
+        /// <summary>
+        /// Line draw data is invalidated.
+        /// </summary>
+        [NonSerialized]
+        internal bool muaga = true;
+        /// <summary>
+        /// Marker draw data is invalidated.
+        /// </summary>
+        [NonSerialized]
+        internal bool muagb = true;
+
+        //Make sure you set this value every time new pointsarr is used
+        private int m_iCachePointCount = MaxCachedPointCount;
 
         [NonSerialized]
-        private object m_thisLock = new object();
-        [NonSerialized]
-        private static readonly int c_iInitialArraysLength = 8;
-        [NonSerialized]
-        internal List<LineCollectionPointCacheItem> m_listPointsCacheHighlightOff = new List<LineCollectionPointCacheItem>();
-        [NonSerialized]
-        internal bool m_bStrokeDataInvalidated = true;
-        [NonSerialized]
-        internal bool m_bHighlightStrokeDataInvalidated = true;
-        [NonSerialized]
-        internal BufferContext m_bufContextStrokeHighlightOff;
-        [NonSerialized]
-        internal BufferContext m_bufContextStrokeHighlightOn;
-        [NonSerialized]
-        internal RenderedPolyLine m_polyLineHighlightOff;
-        [NonSerialized]
-        internal RenderedPolyLine m_polyLineHighlightOn;
-        [NonSerialized]
-        internal BufferContext m_bufContextPointHighlightOff;
-        [NonSerialized]
-        internal BufferContext m_bufContextPointHighlightOn;
+        private PointDouble2D[] m_aCachePoints =
+          new PointDouble2D[MaxCachedPointCount];
 
-        // Cache for PointStrokeData
-        private int m_iCachePointCount = c_iInitialArraysLength;
         [NonSerialized]
-        private PointDouble2D[] m_aPointsDoubleCache = new PointDouble2D[c_iInitialArraysLength];
-        [NonSerialized]
-        private RenderingDefinitions.PointFloat[] m_aPointsFloat = new RenderingDefinitions.PointFloat[c_iInitialArraysLength];
+        private PointFloat[] m_aCachePointCoords =
+          new PointFloat[MaxCachedPointCount];
 
-		public LineCollection()
-		{
-			Construct();
-		}
+        #endregion
 
-        public LineCollection(ViewXY owner, AxisX axisX, AxisY axisY) : base (owner)
+        #region Construct and dispose
+
+        /// <summary>
+        /// Initializes a new instance of the LineCollection class.
+        /// </summary>
+        /// <param name="owner">Owner chart.</param>
+        /// <param name="axisX">Reference to the X axis that will be used by this series.</param>
+        /// <param name="axisY">Reference to the Y axis that will be used by this series.</param>
+        public LineCollection(ViewXY owner, AxisX axisX, AxisY axisY)
+          : base(owner)
         {
             m_axisY = axisY;
             m_axisX = axisX;
 
-            AreAxesVisiblyChanged(owner);
+            UpdateAxisIndexes(owner);
 
             Construct();
         }
 
-        #region Serialization
-        [System.Runtime.Serialization.OnDeserialized]
-        protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
-        {
-            // Fields marked NonSerialized come back null after deserialization. The cache list and
-            // the lock object are therefore recreated here before any draw or setter uses them.
-            m_listPointsCacheHighlightOff = new List<LineCollectionPointCacheItem>();
-            m_thisLock = new object();
-        }
-        #endregion
-
-        #region Dispose
         /// <summary>
-        /// Owned title, style, buffers and rendered polylines are disposed only when disposing is
-        /// true. The references are cleared in both cases.
+        /// Initializes a new instance of the LineCollection class.
         /// </summary>
+        public LineCollection()
+        {
+            Construct();
+        }
+
+        /// <summary>
+        /// Recreates the non-serialized members after deserialization.
+        /// </summary>
+        /// <param name="context">Streaming context.</param>
+        [OnDeserialized]
+        protected void OnDeserialized(StreamingContext context)
+        {
+            // Non-serialized fields are not restored, so the buffer list and the lock are rebuilt
+            // here. Without them, drawing and Lines_Changed would hit null.
+            m_listPointsCacheHighlightOff = new List<VariableBufferGroup>();
+            m_lineSegmentsLock = new object();
+        }
+
+        internal override void ImplDispose(ChartNode source)
+        {
+            // Removes the source from the view's line collection list only when m_bIsDisposedByOwner is set and
+            // the chain to that list exists.
+            if (m_bIsDisposedByOwner && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_viewXY.m_listLineCollections != null)
+            {
+                m_owner.Chart.m_viewXY.m_listLineCollections.Remove((LineCollection)source);
+            }
+        }
+
+        /// <summary>
+        /// Dispose managed and unmanaged resources.
+        /// </summary>
+        /// <param name="disposing">If true, managed resources should be disposed.</param>
         protected override void Dispose(bool disposing)
         {
             if (disposing)
@@ -105,12 +316,14 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 {
                     m_lineStyle.Dispose();
                 }
-                BufferContext.DisposeBufferContext(ref m_bufContextPointHighlightOff);
-                BufferContext.DisposeBufferContext(ref m_bufContextPointHighlightOn);
-                m_listPointsCacheHighlightOff.DisposeAllAndClear();
 
-                m_bufContextStrokeHighlightOff.SafeDispose();
-                BufferContext.DisposeBufferContext(ref m_bufContextStrokeHighlightOn);
+                // Disposes the buffers first, then nulls every field in both paths, so that a
+                // finalizer-path call leaves no references behind.
+                VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOff);
+                VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOn);
+                m_listPointsCacheHighlightOff.DisposeAllAndClear();
+                RenderHelper.NullSafeDispose(m_bufContextStrokeHighlightOff);
+                VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOn);
                 if (m_polyLineHighlightOff != null)
                 {
                     m_polyLineHighlightOff.Dispose();
@@ -120,6 +333,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     m_polyLineHighlightOn.Dispose();
                 }
             }
+
             m_title = null;
             m_lineStyle = null;
             m_bufContextPointHighlightOff = null;
@@ -129,38 +343,31 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             m_bufContextStrokeHighlightOn = null;
             m_polyLineHighlightOff = null;
             m_polyLineHighlightOn = null;
+
             base.Dispose(disposing);
         }
-        #endregion
 
-        #region Event handlers
-        internal override void ImplDispose(ChartNode node)
-        {
-            // A disposed series removes itself from the owning view's list of line collections, so
-            // the view no longer draws it.
-            if (m_bDisposed && m_viewXY != null && m_viewXY.Chart != null && m_viewXY.Chart.m_viewXY.m_listLineCollections != null)
-            {
-                m_viewXY.Chart.m_viewXY.m_listLineCollections.Remove((LineCollection)node);
-            }
-        }
-        #endregion
-
-        #region Construct
         /// <summary>
-        /// Defaults must exist before the title is created. The statistics start invalid until
-        /// segments are assigned.
+        /// Constructor initialization routine, which is automatically called by constructors.
         /// </summary>
         protected override void Construct()
         {
+            // Style and title are created after base construction, so that the defaults here
+            // replace any set by the base. The statistics start invalid until segments are
+            // assigned.
             base.Construct();
-            SetDefaults();
+
+            CreateLineStyle();
+
             CreateTitle();
+
             m_stat.StatDataValid = false;
+            SetCurrentValue(StatisticsProperty, m_stat);
         }
 
-        #endregion
-
-        #region CreateTitle
+        /// <summary>
+        /// Create and configure series title.
+        /// </summary>
         protected override void CreateTitle()
         {
             base.CreateTitle();
@@ -168,167 +375,350 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 m_title.Dispose();
             }
-
             m_title = new SeriesTitle(this);
-            m_title.m_shadow.PropagateSettings(m_title);
-
+            m_title.m_shadow.SetSubNodeOwners(m_title);
             m_title.m_bLimitInsideGraphMargins = true;
+            SetCurrentValue(TitleProperty, m_title);
         }
-        #endregion
 
-        #region SetDefaults
         /// <summary>
-        /// The default style is a black, 2 px line with normal anti-aliasing.
+        /// Create and configure line style.
         /// </summary>
-        private void SetDefaults()
+        private void CreateLineStyle()
         {
             if (m_lineStyle != null)
             {
                 m_lineStyle.Dispose();
             }
-
             m_lineStyle = new LineStyle(this);
-            ChartTools.SetColors(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
+
+            // Defaults: black color, width 2, normal anti-aliasing. They are pushed to the
+            // dependency properties with SetCurrentValue, so that local values set later still
+            // win.
+            ChartTools.SetColorRD(ref m_lineStyle.m_color, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_dWidth = 2;
             m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
+            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, RenderHelper.ToPlatColor(m_lineStyle.m_color));
+            m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, m_lineStyle.m_dWidth);
+            m_lineStyle.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
+
+            SetCurrentValue(LineStyleProperty, m_lineStyle);
         }
+
+        /// <summary>
+        /// Creates a new instance of the LineCollection class.
+        /// </summary>
+        /// <returns>New instance.</returns>
+        protected override Freezable CreateInstanceCore()
+        {
+            return new LineCollection();
+        }
+
         #endregion
 
-        #region Methods implementation : ILegend
-        internal override bool ILegend_SuggestItem(out string strLegendText)
+        #region Series Interface Implementation
+
+        /// <summary>
+        /// The matching series title will be set as output. 
+        /// </summary>
+        /// <returns>True if the series is showing in the legend box, false otherwise.</returns>
+        internal override bool IsTitleShownInLegendBox(out string strTitle)
         {
-            strLegendText = m_title.m_strTitleText;
+            strTitle = m_title.m_strTitleText;
             return m_bShowInLegendBox;
         }
 
-        internal override ColorRD ILegend_GetTitleColor()
+        /// <summary>
+        /// Gets legend box series title color.
+        /// </summary>
+        /// <returns>Color used for drawing the series title.</returns>
+        internal override ColorRD GetTitleTextColor()
         {
             return m_title.m_color;
         }
 
-        internal override ElvaRo.WPF.BindableCharting.Titles.SeriesTitle GetLegendBoxText()
+        internal override SeriesTitle GetTitle()
         {
             return m_title;
         }
+
+        /// <summary>
+        /// Gets the series title text.
+        /// </summary>
+        /// <returns>Title text, or empty string if there is no title.</returns>
+        internal override string GetTitleText()
+        {
+            if (m_title == null)
+            {
+                return "";
+            }
+            return m_title.m_strTitleText;
+        }
+
+        /// <summary>
+        /// Gets the series line color.
+        /// </summary>
+        /// <returns>Line color.</returns>
+        internal override ColorRD GetDataCursorLabelColor()
+        {
+            return m_lineStyle.m_color;
+        }
+
         #endregion
 
-        #region Y range
         /// <summary>
-        /// Gets the Y range that the line segments cover within the given X range.
+        /// Finds the Y range of the parts of all segments that fall inside [startX, endX], clipping
+        /// the segments that cross either limit. If no segment falls inside, min stays
+        /// double.MaxValue and max stays double.MinValue, but the method still returns true.
         /// </summary>
-        internal bool GetYRangeWithinX(out double dYMin, out double dYMax, double dXMin, double dXMax, bool bOption)
+        internal bool muagf(out double min, out double max, double startX, double endX, bool onlyVisible)
         {
-            // The sentinels stay in place when no segment touches the range, so dYMin > dYMax
-            // then, and the method still returns true.
-            dYMin = Double.MaxValue;
-            dYMax = Double.MinValue;
+            // Start values chosen so that the first value compared replaces them.
+            min = double.MaxValue;
+            max = double.MinValue;
 
-            foreach (SegmentLine segment in m_aLineSegments)
+            foreach (SegmentLine line in m_aLineSegments)
             {
-                // 0 = left of range, 1 = inside range, 3 = right of range
-                int iPosition = 0;
-                if (segment.AX >= dXMin)
+
+                // Each end point at or past startX adds 1 when it is not past endX and 3 when it
+                // is, so the sum tells where the segment lies. Example: A inside and B past the
+                // end gives 1 + 3 = 4; both inside gives 2; both before startX gives 0; both past
+                // endX gives 6. Sums 0 and 6 match no case, so those segments do not change the
+                // range.
+                int lineHitStatus = 0; // each point adds 1 when inside the X range, 3 when past its end
+
+                if (line.AX >= startX)
                 {
-                    iPosition += (segment.AX > dXMax) ? 3 : 1;
+
+                    lineHitStatus += (line.AX > endX) ? 3 : 1;
                 }
-                if (segment.BX >= dXMin)
+                if (line.BX >= startX)
                 {
-                    iPosition += (segment.BX > dXMax) ? 3 : 1;
+                    lineHitStatus += (line.BX > endX) ? 3 : 1;
                 }
 
-                if (iPosition == 2)
+                switch (lineHitStatus)
                 {
-                    // Both end points inside the range
-                    UpdateRange(segment.AY, ref dYMin, ref dYMax);
-                    UpdateRange(segment.BY, ref dYMin, ref dYMax);
-                }
-                else if (iPosition == 1)
-                {
-                    // One end point inside, the other left of the range
-                    double dSlope = (segment.AY - segment.BY) / (segment.AX - segment.BX);
-                    double dOffset = segment.AY - dSlope * segment.AX;
-                    double dYAtMin = dXMin * dSlope + dOffset;
-                    double dYInside = segment.AX > segment.BX ? segment.AY : segment.BY;
-                    UpdateRange(dYAtMin, ref dYMin, ref dYMax);
-                    UpdateRange(dYInside, ref dYMin, ref dYMax);
-                }
-                else if (iPosition == 4)
-                {
-                    // One end point inside, the other right of the range
-                    double dSlope = (segment.AY - segment.BY) / (segment.AX - segment.BX);
-                    double dOffset = segment.AY - dSlope * segment.AX;
-                    double dYAtMax = dXMax * dSlope + dOffset;
-                    double dYInside = segment.AX < segment.BX ? segment.AY : segment.BY;
-                    UpdateRange(dYAtMax, ref dYMin, ref dYMax);
-                    UpdateRange(dYInside, ref dYMin, ref dYMax);
-                }
-                else if (iPosition == 3)
-                {
-                    // Segment crosses the whole range
-                    double dSlope = (segment.AY - segment.BY) / (segment.AX - segment.BX);
-                    double dOffset = segment.AY - dSlope * segment.AX;
-                    double dYAtMin = dXMin * dSlope + dOffset;
-                    double dYAtMax = dXMax * dSlope + dOffset;
-                    UpdateRange(dYAtMin, ref dYMin, ref dYMax);
-                    UpdateRange(dYAtMax, ref dYMin, ref dYMax);
+                    case 2: // whole line inside the range
+                        {
+                            if (line.AY < min)
+                            {
+                                min = line.AY;
+                            }
+                            if (line.AY > max)
+                            {
+                                max = line.AY;
+                            }
+                            if (line.BY < min)
+                            {
+                                min = line.BY;
+                            }
+                            if (line.BY > max)
+                            {
+                                max = line.BY;
+                            }
+                            break;
+                        }
+                    case 1: // line crosses the range start
+                        {
+                            // Slope of the line through both end points. When AX equals BX the
+                            // division gives infinity or NaN, and that value goes on into min and
+                            // max.
+                            double a = (line.AY - line.BY) / (line.AX - line.BX);
+                            // Intercept, so that value = a * x + b. Example: A(0,0), B(10,20)
+                            // gives a = 2, b = 0, and at startX = 5 the value is 10.
+                            double b = line.AY - a * line.AX;
+                            // X holds the Y value of the line at startX, not an X coordinate. It
+                            // is the clipped end of the segment at the range start.
+                            double X = startX * a + b;
+                            // The end point that lies inside the range is the one with the larger
+                            // X, since the other one is before startX.
+                            double Y = line.AX > line.BX ? line.AY : line.BY;
+
+                            if (X < min)
+                            {
+                                min = X;
+                            }
+                            if (X > max)
+                            {
+                                max = X;
+                            }
+                            if (Y < min)
+                            {
+                                min = Y;
+                            }
+
+                            if (Y > max)
+                            {
+                                max = Y;
+                            }
+                            break;
+                        }
+
+                    case 4: // line crosses the range end
+                        {
+                            double a = (line.AY - line.BY) / (line.AX - line.BX);
+                            double b = line.AY - a * line.AX;
+                            double X = endX * a + b;
+                            // Here the end point inside the range is the one with the smaller X,
+                            // since the other one is past endX.
+                            double Y = line.AX < line.BX ? line.AY : line.BY;
+
+                            if (X < min)
+                            {
+                                min = X;
+                            }
+                            if (X > max)
+                            {
+                                max = X;
+                            }
+                            if (Y < min)
+                            {
+                                min = Y;
+                            }
+
+                            if (Y > max)
+                            {
+                                max = Y;
+                            }
+                            break;
+                        }
+
+                    // Sum 3 means one end point is before startX and the other is past endX. Both
+                    // ends are outside, so only the clipped values at startX and endX count.
+                    case 3: // line crosses both the range start and end
+                        {
+                            double a = (line.AY - line.BY) / (line.AX - line.BX);
+                            double b = line.AY - a * line.AX;
+                            double X1 = startX * a + b;
+                            double X2 = endX * a + b;
+
+                            if (X1 < min)
+                            {
+                                min = X1;
+                            }
+                            if (X1 > max)
+                            {
+                                max = X1;
+                            }
+                            if (X2 < min)
+                            {
+                                min = X2;
+                            }
+                            if (X2 > max)
+                            {
+                                max = X2;
+                            }
+                            break;
+                        }
                 }
             }
+
             return true;
         }
 
-        private static void UpdateRange(double dValue, ref double dMin, ref double dMax)
-        {
-            if (dValue < dMin)
-            {
-                dMin = dValue;
-            }
-            if (dValue > dMax)
-            {
-                dMax = dValue;
-            }
-        }
-        #endregion
+        #region Property changed
 
-        #region Title
-        private void SetTitle(SeriesTitle title)
+        private void UpdateTitle(SeriesTitle m)
         {
-            SetTitle(ref m_title, title);
+            mtvbr(ref m_title, m);
         }
-        #endregion
 
-        #region LineStyle
-        /// <summary>
-        /// The previous style is disposed only when it is a different object. Setting the same
-        /// instance again keeps it alive, and setting null restores the default style.
-        /// </summary>
-        private void SetLineStyle(LineStyle lineStyle)
+        private void UpdateLineStyle(LineStyle o)
         {
-            if (m_lineStyle != null && m_lineStyle != lineStyle)
+            // Disposes the old style only when it is being replaced. A null value makes a new
+            // default style, so LineStyle is never left empty.
+            if (m_lineStyle != null && m_lineStyle != o)
             {
                 m_lineStyle.Dispose();
             }
 
-            m_lineStyle = lineStyle;
+            m_lineStyle = o;
             if (m_lineStyle != null)
             {
-                m_lineStyle.PropagateSettings(this);
+                m_lineStyle.SetSubNodeOwners(this);
             }
             else
             {
-                SetDefaults();
+                CreateLineStyle();
             }
         }
+
+        /// <summary>
+        /// Title property changed.
+        /// </summary>
+        internal static void Title_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LineCollection series = (LineCollection)d;
+            SeriesTitle title = (SeriesTitle)e.NewValue;
+            // The change callback returns early when the field already holds the value, which
+            // stops the repeat that SetCurrentValue in CreateTitle would cause.
+            if (series.m_title == title)
+            {
+                return;
+            }
+            series.UpdateTitle(title);
+            series.InvalidateChart(0, null);
+        }
+
+        /// <summary>
+        /// LineStyle property changed.
+        /// </summary>
+        internal static void LineStyle_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LineCollection series = (LineCollection)d;
+            LineStyle lineStyle = (LineStyle)e.NewValue;
+            if (series.m_lineStyle == lineStyle)
+            {
+                return;
+            }
+            series.UpdateLineStyle(lineStyle);
+            series.InvalidateChart(32, null);
+        }
+
+        /// <summary>
+        /// Lines property changed.
+        /// </summary>
+        internal static void Lines_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LineCollection series = (LineCollection)d;
+            SegmentLine[] lines = (SegmentLine[])e.NewValue;
+            // The lock guards the swap and the recount of statistics. Setting the same array again
+            // does nothing, so changing elements in place needs InvalidateData.
+            lock (series.m_lineSegmentsLock)
+            {
+                if (series.m_aLineSegments == lines)
+                {
+                    return;
+                }
+                series.m_aLineSegments = lines;
+                series.InitializeStat();
+            }
+            series.InvalidateChart(32, null);
+        }
+
+        /// <summary>
+        /// Behind property changed.
+        /// </summary>
+        internal static void Behind_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LineCollection series = (LineCollection)d;
+            bool behind = (bool)e.NewValue;
+            if (series.m_bBehind == behind)
+            {
+                return;
+            }
+            series.m_bBehind = behind;
+            series.InvalidateChart(0, null);
+        }
+
         #endregion
 
-        #region Methods that we implement
-        /// <summary>
-        /// Checks if mouse position is over the line.
-        /// </summary>
+        #region Cursor interface implementation
+
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            // Hit testing needs graphics and the base bounds check. Device-pixel coordinates are
-            // then tested against the normal stroke caches first and the highlight stroke second.
-            if (m_graphics == null)
+            if (m_chart == null)
             {
                 return false;
             }
@@ -340,185 +730,291 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
             if (useDIP)
             {
-                UserInteractiveObject.ConvertDipToPixels(ref x, ref y);
+                ConvertDIPsToPixels(ref x, ref y);
             }
 
-            //Check standard
-            foreach (var cache in m_listPointsCacheHighlightOff)
+            // Detect if pointer is over line segments.
+            foreach (VariableBufferGroup value in m_listPointsCacheHighlightOff)
             {
-                if (cache.IsPointOverPolyLine(x, y, m_graphics.m_rd))
+                if (value.mtwti(x, y, m_chart.m_rd))
                 {
                     return true;
                 }
             }
-            //Check highlight
-            if (m_graphics.m_rd.IsPointOverStroke(m_bufContextStrokeHighlightOn, x, y))
+
+            // Detect if pointer is over marker (only center annotation point).
+            if (m_chart.m_rd.IsMouseOverDrawData(m_bufContextStrokeHighlightOn, x, y))
             {
                 return true;
             }
+
             return false;
         }
 
         /// <summary>
-        /// Builds the stroke buffers for one layer from the segments inside the given X range. Each
-        /// segment is fed as an independent pair of points, not as a polyline.
+        /// Finds the data point nearest to the given position.
         /// </summary>
-        internal void PointStrokeData(double dMinX, double dMaxX, int iLayer)
+        PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(PointFloat position, DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
         {
-            // Without a renderer or both axes, the existing buffers and invalidated flags are left
-            // as they are.
-            if (m_graphics == null || m_graphics.m_rd == null || m_axisX == null || m_axisY == null)
+            // Snaps either to the nearest end point in pixels or, through muaoj, to the nearest
+            // point along a segment. Both results stay NaN when no segment qualifies.
+            distance = float.MaxValue;
+            int count = m_aLineSegments != null ? m_aLineSegments.Length : 0;
+            if (!m_bVisible || count < 1)
+            {
+                nearestCoord = new PointFloat(float.NaN, float.NaN);
+                return new PointDouble2D(double.NaN, double.NaN);
+            }
+
+            // Only segments inside the X range of the axis segment under the pointer are
+            // considered. Without such a range the cursor gets NaN, just as it does for an empty
+            // or hidden series.
+            int segmentIndex = m_axisX.muddq(position.X);
+            AxisSegmentRange range = m_axisX.mudej((int)position.X, (int)position.Y, segmentIndex, false);
+            if (range == null)
+            {
+                nearestCoord = new PointFloat(float.NaN, float.NaN);
+                return new PointDouble2D(double.NaN, double.NaN);
+            }
+
+            float minDistance = float.MaxValue;
+            PointFloat nearest = new PointFloat(float.NaN, float.NaN);
+            PointDouble2D nearestValue = new PointDouble2D(double.NaN, double.NaN);
+            for (int i = 0; i < count; i++)
+            {
+                SegmentLine segment = m_aLineSegments[i];
+                double ax = segment.AX;
+                double ay = segment.AY;
+                double bx = segment.BX;
+                double by = segment.BY;
+
+                // Skip segments lying completely outside the X range.
+                if ((ax < range.Minimum && bx < range.Minimum) ||
+                    (range.Maximum < ax && range.Maximum < bx))
+                {
+                    continue;
+                }
+
+                if (cursor.m_bSnapToNearestDataPoint)
+                {
+                    // Adds 0.5 and truncates to round the value to the nearest pixel column. On a
+                    // reversed axis one pixel is taken off so the pixel matches the drawn line.
+                    float coordX = m_axisX.mtyav(ax, false, range) + 0.5f;
+                    if (m_axisX.m_bReversed)
+                    {
+                        coordX -= 1f;
+                    }
+                    // A NaN coordinate means the end point cannot be mapped onto the axis, so it
+                    // is skipped rather than compared.
+                    if (!float.IsNaN(coordX))
+                    {
+                        PointFloat pointA;
+                        pointA.X = (int)coordX;
+                        pointA.Y = (float)Math.Floor(m_axisY.mtyav(ay) + 0.5);
+                        float distA = MathRoutines.RelativeDistanceOfPoints(position, pointA);
+                        // Uses <= so that when distances tie, the later end point wins. B is
+                        // tested after A, so B wins over A of the same segment.
+                        if (distA <= minDistance)
+                        {
+                            minDistance = distA;
+                            nearestValue.m_X = ax;
+                            nearestValue.m_Y = ay;
+                            nearest = pointA;
+                        }
+                    }
+
+                    coordX = m_axisX.mtyav(bx, false, range) + 0.5f;
+                    if (m_axisX.m_bReversed)
+                    {
+                        coordX -= 1f;
+                    }
+                    if (!float.IsNaN(coordX))
+                    {
+                        PointFloat pointB;
+                        pointB.X = (int)coordX;
+                        pointB.Y = (float)Math.Floor(m_axisY.mtyav(by) + 0.5);
+                        float distB = MathRoutines.RelativeDistanceOfPoints(position, pointB);
+                        if (distB <= minDistance)
+                        {
+                            minDistance = distB;
+                            nearestValue.m_X = bx;
+                            nearestValue.m_Y = by;
+                            nearest = pointB;
+                        }
+                    }
+                }
+                else
+                {
+                    bool isOver;
+                    muaoj(position, ref minDistance, ref nearest, ref nearestValue, ax, ay, bx, by, range, m_bLimitYToStackSegment, out isOver, false);
+                }
+            }
+
+            nearestCoord = nearest;
+            return nearestValue;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Builds line draw buffers for the segments within [minX, maxX] for the given Y axis
+        /// index. Index 0 keeps its buffers in muafu and muafv, other indexes in muafw.
+        /// </summary>
+        internal void mtyqa(double minX, double maxX, int yAxisIndex)
+        {
+            if (m_chart == null || m_chart.m_rd == null || m_axisX == null || m_axisY == null)
             {
                 return;
             }
-
             if (m_aLineSegments == null)
             {
                 return;
             }
-            
-            int iSegmentsCount = m_aLineSegments.Length;
-            int iTotalPointCount = iSegmentsCount * 2;
-            PointDouble2D[] aPointsDouble = null;
-            RenderingDefinitions.PointFloat[] aPointsFloat = null;
 
-            // Array reuse: the cached pair is reused when the point count matches exactly. Counts
-            // below c_iInitialArraysLength replace the cache. Larger counts get fresh arrays on
-            // every call and leave the cache untouched.
-            if (iTotalPointCount == m_iCachePointCount)
+            int iSegs = m_aLineSegments.Length;
+            int iAllPointCount = iSegs * 2;
+
+            PointDouble2D[] aPoints = null;
+            PointFloat[] aPointsCoords = null;
+            // Point arrays are reused only while the point count is unchanged, or new cached
+            // arrays are made when the count is below MaxCachedPointCount. Larger arrays are
+            // allocated on every call so that big buffers are not kept alive. m_iCachePointCount
+            // must always match the length of the cached arrays.
+            if (iAllPointCount == m_iCachePointCount)
             {
-                aPointsDouble = m_aPointsDoubleCache;
-                aPointsFloat = m_aPointsFloat;
+                aPoints = m_aCachePoints;
+                aPointsCoords = m_aCachePointCoords;
             }
-            else if (iTotalPointCount < c_iInitialArraysLength)
+            else if (iAllPointCount < MaxCachedPointCount)
             {
-                m_aPointsDoubleCache = new PointDouble2D[iTotalPointCount];
-                m_aPointsFloat = new RenderingDefinitions.PointFloat[iTotalPointCount];
-                m_iCachePointCount = iTotalPointCount;
+                m_aCachePoints = new PointDouble2D[iAllPointCount];
+                m_aCachePointCoords = new PointFloat[iAllPointCount];
+                m_iCachePointCount = iAllPointCount;
 
-                aPointsDouble = m_aPointsDoubleCache;
-                aPointsFloat = m_aPointsFloat;
+                aPoints = m_aCachePoints;
+                aPointsCoords = m_aCachePointCoords;
             }
             else
             {
-                aPointsDouble = new PointDouble2D[iTotalPointCount];
-                aPointsFloat = new RenderingDefinitions.PointFloat[iTotalPointCount];
+                aPoints = new PointDouble2D[iAllPointCount];
+                aPointsCoords = new PointFloat[iAllPointCount];
             }
 
-            int i = 0;
-            for (int j = 0; j < iSegmentsCount; j++)
+            int n = 0;
+            for (int i = 0; i < iSegs; i++)
             {
-                // When m_bLimitYToStackSegment is off, every segment is kept. When it is on, a
-                // segment is dropped if both ends are left of dMinX, both are right of dMaxX, both
-                // are below the Y axis minimum, both are above its maximum, or A equals B. A
-                // segment that only partly leaves the view is still kept.
-                if (!m_bLimitYToStackSegment
-                    || (!(m_aLineSegments[j].AX < dMinX) || !(m_aLineSegments[j].BX <= dMinX))
-                    && (!(dMaxX < m_aLineSegments[j].AX) || !(dMaxX < m_aLineSegments[j].BX))
-                    && (!(m_aLineSegments[j].AY < m_axisY.m_dMinimum) || !(m_aLineSegments[j].BY < m_axisY.m_dMinimum))
-                    && (!(m_axisY.m_dMaximum < m_aLineSegments[j].AY) || !(m_axisY.m_dMaximum < m_aLineSegments[j].BY))
-                    && (m_aLineSegments[j].AX != m_aLineSegments[j].BX || m_aLineSegments[j].AY != m_aLineSegments[j].BY))
+                // With Y limited to the stack segment, segments that are entirely left of, right
+                // of, below or above the visible axis ranges are skipped, and so are zero-length
+                // segments. Points are written in A,B pairs, so the pairing holds even after
+                // skips.
+                if (m_bLimitYToStackSegment &&
+                    ((m_aLineSegments[i].AX < minX && m_aLineSegments[i].BX <= minX) ||
+                    (maxX < m_aLineSegments[i].AX && maxX < m_aLineSegments[i].BX) ||
+                    (m_aLineSegments[i].AY < m_axisY.m_dMinimum && m_aLineSegments[i].BY < m_axisY.m_dMinimum) ||
+                    (m_axisY.m_dMaximum < m_aLineSegments[i].AY && m_axisY.m_dMaximum < m_aLineSegments[i].BY) ||
+                    ((m_aLineSegments[i].AX == m_aLineSegments[i].BX) &&
+                     (m_aLineSegments[i].AY == m_aLineSegments[i].BY))))
                 {
-                    aPointsDouble[i].X = m_aLineSegments[j].AX;
-                    aPointsDouble[i].Y = m_aLineSegments[j].AY;
-                    // Tag keeps the source segment index, so PolyLineAngle can reach the data
-                    // values after filtering has shifted positions.
-                    aPointsDouble[i++].Tag = j;
-                    aPointsDouble[i].X = m_aLineSegments[j].BX;
-                    aPointsDouble[i].Y = m_aLineSegments[j].BY;
-                    aPointsDouble[i++].Tag = j;
+                    continue;
                 }
+
+                aPoints[n].m_X = m_aLineSegments[i].AX;
+                aPoints[n].m_Y = m_aLineSegments[i].AY;
+                // Tag keeps the source segment index. CalculateSegmentAngles uses it to look back
+                // at the data values when the two pixels coincide.
+                aPoints[n++].Tag = i;
+
+                aPoints[n].m_X = m_aLineSegments[i].BX;
+                aPoints[n].m_Y = m_aLineSegments[i].BY;
+                aPoints[n++].Tag = i;
             }
 
-            // no line segments are drawn if all points are huge NaN
-            if (i == 0)
+            // Nothing to draw when every segment was filtered out, and the draw-data flags are
+            // left as they were.
+            if (n == 0)
             {
                 return;
             }
 
-            // Filtering removed segments, so the double array is trimmed to the points actually
-            // kept, two per segment.
-            if (i != iTotalPointCount)
+            // Trims the array so that later code sees only the n points that were filled. Only
+            // aPoints is resized, and mtyay takes aPointsCoords by ref.
+            if (n != iAllPointCount)
             {
-                Array.Resize(ref aPointsDouble, i);
+                Array.Resize(ref aPoints, n);
             }
 
-            ViewXY viewxyu = (ViewXY)m_viewXY;
-            float fPixelYGraphTop = 0;
-            float fPixelYGraphHeight = 0;
-            m_axisY.GetGraphSegmentTopAndHeight(out fPixelYGraphTop, out fPixelYGraphHeight);
-            viewxyu.ValueToPixelCoord(iLayer, aPointsDouble, fPixelYGraphTop, fPixelYGraphHeight, dMinX, dMaxX, m_axisX, m_axisY, ref aPointsFloat);
+            ViewXY ev = (ViewXY)m_owner;
 
-            // One cache item exists per X-axis accuracy key. An item is added on first use, so its
-            // index is valid for the stroke calls below.
-            int iSegmentsCache = -1;
+            // draw line
+            float topDIP = 0;
+            float heightDIP = 0;
+            m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
+
+            ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
+              minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
+
+            // Finds the buffer group for the current X axis segment, or creates one. Each X axis
+            // segment keeps its own group of line buffers.
+            int index = -1;
             if (0 < m_listPointsCacheHighlightOff.Count)
             {
-                for (int iSegmentsStats = 0; iSegmentsStats < m_listPointsCacheHighlightOff.Count; iSegmentsStats++)
+                for (int i = 0; i < m_listPointsCacheHighlightOff.Count; i++)
                 {
-                    if (m_listPointsCacheHighlightOff[iSegmentsStats].DoesMatchAxis(m_axisX.CoordToValue_hasToBeAccurate))
+                    if (m_listPointsCacheHighlightOff[i].Contains(m_axisX.m_activeAxisRange))
                     {
-                        iSegmentsCache = iSegmentsStats;
+                        index = i;
                         break;
                     }
                 }
             }
 
-            if (iSegmentsCache < 0)
+            if (index < 0)
             {
-                m_listPointsCacheHighlightOff.Add(new LineCollectionPointCacheItem(m_axisX.CoordToValue_hasToBeAccurate));
-                iSegmentsCache = m_listPointsCacheHighlightOff.Count - 1;
+                m_listPointsCacheHighlightOff.Add(new VariableBufferGroup(m_axisX.m_activeAxisRange));
+                index = m_listPointsCacheHighlightOff.Count - 1;
             }
 
-            float[] aAngle = PolyLineAngle(aPointsFloat, aPointsDouble);
+            float[] angele = CalculateSegmentAngles(aPointsCoords, aPoints);
 
-            // When highlighted, the stroke is drawn 2 px wider than the style width. For example,
-            // width 2 becomes 4. Blink and the other modes differ only in colorHighlight, which
-            // the stroke calls below do not pass.
+            // draw line
             if (IsHighlighted())
             {
-                ColorRD colorHighlight = DefaultColors.HighlightColor.ToColorRD();
-                float fWidth = 0;
+                RenderHelper.ToColorRD(DefaultColors.SimpleHighlightGradient);
+
+                // Highlighted segments are drawn 2 units wider than the line style width.
+                float dx = 0;
                 if (m_mouseHighlight == Highlight.Blink)
                 {
-                    colorHighlight = m_graphics.BackgroundColor;
-                    fWidth = 2;
+                    dx = 2;
                 }
                 else
                 {
-                    colorHighlight = DefaultColors.HighlightColor.ToColorRD();
-                    fWidth = 2;
+                    RenderHelper.ToColorRD(DefaultColors.SimpleHighlightGradient);
+                    dx = 2;
                 }
 
-                if (iLayer == 0)
+                if (yAxisIndex == 0)
                 {
-                    // A context disposed elsewhere is dropped first, so PointStroke allocates a
-                    // new one instead of writing into a disposed buffer.
+                    // A buffer flagged by mttro is dropped and not reused, so a new one is created
+                    // by mudwc.
                     if (m_bufContextStrokeHighlightOff != null && m_bufContextStrokeHighlightOff.IsDisposed)
                     {
                         m_bufContextStrokeHighlightOff = null;
                     }
+                    // Only the first group reuses the buffer kept in muafv. Other groups always
+                    // get a fresh buffer.
+                    VariableBuffer first = (index == 0) ? m_bufContextStrokeHighlightOff : null;
+                    m_chart.m_rd.PointStroke(ref first, aPointsCoords, angele,
+                      (float)(m_lineStyle.m_dWidth + dx),
+                      (Pattern)m_lineStyle.m_enumPattern,
+                      m_lineStyle.m_iPatternScale,
+                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
+                      m_lineStyle.m_color.mtssf());
 
-                    // Only the first cache item recycles the persistent layer-0 context. Other
-                    // items get a fresh context that PointStroke creates, which the cache item
-                    // then owns.
-                    BufferContext tempBufferContext = iSegmentsCache == 0 ? m_bufContextStrokeHighlightOff : null;
-
-                    m_graphics.m_rd.PointStroke(
-                        ref tempBufferContext,
-                        aPointsFloat,
-                        aAngle,
-                        (float)(m_lineStyle.m_dWidth + fWidth),
-                        (DEStrokePattern)m_lineStyle.m_enumPattern,
-                        m_lineStyle.m_iPatternScale,
-                        (DEAntialias)m_lineStyle.m_enumAntiAliasing,
-                        m_lineStyle.m_color.ToColor());
-
-                    m_listPointsCacheHighlightOff[iSegmentsCache].AddPointStrokeBufferContext(tempBufferContext);
-
-                    if (iSegmentsCache == 0)
+                    m_listPointsCacheHighlightOff[index].mtwyz(first);
+                    if (index == 0)
                     {
-                        m_bufContextStrokeHighlightOff = tempBufferContext;
+                        m_bufContextStrokeHighlightOff = first;
                     }
                 }
                 else
@@ -527,44 +1023,34 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     {
                         m_bufContextStrokeHighlightOn = null;
                     }
-
-                    m_graphics.m_rd.PointStroke(
-                        ref m_bufContextStrokeHighlightOn,
-                        aPointsFloat,
-                        aAngle,
-                        (float)(m_lineStyle.m_dWidth + fWidth),
-                        (DEStrokePattern)m_lineStyle.m_enumPattern,
-                        m_lineStyle.m_iPatternScale,
-                        (DEAntialias)m_lineStyle.m_enumAntiAliasing,
-                        m_lineStyle.m_color.ToColor());
+                    m_chart.m_rd.PointStroke(ref m_bufContextStrokeHighlightOn, aPointsCoords, angele,
+                      (float)(m_lineStyle.m_dWidth + dx),
+                      (Pattern)m_lineStyle.m_enumPattern,
+                      m_lineStyle.m_iPatternScale,
+                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
+                      m_lineStyle.m_color.mtssf());
                 }
             }
             else
             {
-                if (iLayer == 0)
+                if (yAxisIndex == 0)
                 {
                     if (m_bufContextStrokeHighlightOff != null && m_bufContextStrokeHighlightOff.IsDisposed)
                     {
                         m_bufContextStrokeHighlightOff = null;
                     }
+                    VariableBuffer first = (index == 0) ? m_bufContextStrokeHighlightOff : null;
+                    m_chart.m_rd.PointStroke(ref first, aPointsCoords, angele,
+                      (float)m_lineStyle.m_dWidth,
+                      (Pattern)m_lineStyle.m_enumPattern,
+                      m_lineStyle.m_iPatternScale,
+                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
+                      m_lineStyle.m_color.mtssf());
 
-                    BufferContext tempBufferContext = iSegmentsCache == 0 ? m_bufContextStrokeHighlightOff : null;
-
-                    m_graphics.m_rd.PointStroke(
-                        ref tempBufferContext,
-                        aPointsFloat,
-                        aAngle,
-                        (float)m_lineStyle.m_dWidth,
-                        (DEStrokePattern)m_lineStyle.m_enumPattern,
-                        m_lineStyle.m_iPatternScale,
-                        (DEAntialias)m_lineStyle.m_enumAntiAliasing,
-                        m_lineStyle.m_color.ToColor());
-
-                    m_listPointsCacheHighlightOff[iSegmentsCache].AddPointStrokeBufferContext(tempBufferContext);
-
-                    if (iSegmentsCache == 0)
+                    m_listPointsCacheHighlightOff[index].mtwyz(first);
+                    if (index == 0)
                     {
-                        m_bufContextStrokeHighlightOff = tempBufferContext;
+                        m_bufContextStrokeHighlightOff = first;
                     }
                 }
                 else
@@ -573,231 +1059,197 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     {
                         m_bufContextStrokeHighlightOn = null;
                     }
-
-                    m_graphics.m_rd.PointStroke(
-                        ref m_bufContextStrokeHighlightOn,
-                        aPointsFloat,
-                        aAngle,
-                        (float)m_lineStyle.m_dWidth,
-                        (DEStrokePattern)m_lineStyle.m_enumPattern,
-                        m_lineStyle.m_iPatternScale,
-                        (DEAntialias)m_lineStyle.m_enumAntiAliasing,
-                        m_lineStyle.m_color.ToColor());
+                    m_chart.m_rd.PointStroke(ref m_bufContextStrokeHighlightOn, aPointsCoords, angele,
+                      (float)m_lineStyle.m_dWidth,
+                      (Pattern)m_lineStyle.m_enumPattern,
+                      m_lineStyle.m_iPatternScale,
+                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
+                      m_lineStyle.m_color.mtssf());
                 }
             }
 
-            // Only the layer that was just rebuilt is marked valid. Layer 0 is the normal stroke
-            // and any other layer is the highlight stroke.
-            if (iLayer == 0)
+            // Invalidated nothing remains to be invalidated.
+            if (yAxisIndex == 0)
             {
-                m_bStrokeDataInvalidated = false;
+                muaga = false;
             }
             else
             {
-                m_bHighlightStrokeDataInvalidated = false;
+                muagb = false;
             }
 
             InitializeStat();
         }
 
+
         /// <summary>
-        /// Gets the segments of the LineCollection that are along a given data X-axis coordinate point.
+        /// Returns the indexes of the segments whose drawn line lies within about half the line
+        /// width of the point. It returns null without axes or a ViewXY owner. Index order is not
+        /// defined when the parallel path runs.
         /// </summary>
-        /// <param name="x">X-coordinate of the point, in device independent pixels (DIPs).</param>
-        /// <param name="y">Y-coordinate of the point, in device independent pixels (DIPs).</param>
-        /// <param name="useDIP">true if given coordinates are DIP's, false if they are device pixels.</param>
-        /// <returns>List of indexes</returns>
         public IntList GetSegmentsAtPoint(double x, double y, bool useDIP = true)
         {
-            // Returns null when there are no axes or the view is not a ViewXY. An empty list means
-            // that nothing was hit.
             if (m_axisX == null || m_axisY == null)
             {
                 return null;
             }
-
-            ViewXY viewDone = m_viewXY as ViewXY;
-            if (viewDone == null)
+            ViewXY ev = m_owner as ViewXY;
+            if (ev == null)
             {
                 return null;
             }
 
-            double dXValue = Double.NaN;
-            m_axisX.CoordToValue((int)x, out dXValue, false, useDIP);
-            double dYValue = Double.NaN;
-            m_axisY.CoordToValue((float)y, out dYValue, useDIP);
+            // Convert point coord to value, to prevent convert segments coord to points.
+            double dx = 0;
+            m_axisX.CoordToValue((int)x, out dx, false, useDIP);
+            double dy = 0;
+            m_axisY.CoordToValue((float)y, out dy, useDIP);
 
-            int segmentCount = m_aLineSegments.Length;
-
-            float pixelYGraphTop = 0;
-            float pixelYGraphHeight = 0;
-            m_axisY.GetGraphSegmentTopAndHeight(out pixelYGraphTop, out pixelYGraphHeight);
-
-            Func<List<int>> createInit = () => new List<int>();
-            PointFloat detectPixel = new PointFloat((float)x, (float)y);
-
-            // Segment ends are converted to device pixels below, so a DIP mouse position is scaled
-            // to match them.
+            int count = m_aLineSegments.Length;
+            float topDIP;
+            float heightDIP;
+            m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
+            IntList indexHits = new IntList();
+            PointFloat po = new PointFloat((float)x, (float)y);
             if (useDIP)
             {
-                detectPixel.X *= DpiHelper.DpiXFactor;
-                detectPixel.Y *= DpiHelper.DpiYFactor;
+                // The point is scaled to device pixels so that it matches the segment coordinates
+                // given by mtyav.
+                po.X *= DpiHelper.DpiXFactor;
+                po.Y *= DpiHelper.DpiYFactor;
             }
+            // Hit tolerance is half the line width plus one pixel. Example: width 2 gives D = 2,
+            // so even a thin line gets a target about 3 px wide or more.
+            float D = (float)(m_lineStyle.m_dWidth / 2d) + 1; //thin line is not clickable -> set minimum width 3
 
-            // The hit tolerance is half the line width plus one pixel. For example, width 2 gives
-            // a tolerance of 2 px.
-            var detectionDistance = (float)(m_lineStyle.m_dWidth / 2) + 1;
-
-            var returnedSegments = new IntList();
-            // Below 100000 segments a sequential scan is used. At or above that, Parallel.For
-            // splits the work. In the parallel branch the returned indices are not in ascending
-            // order.
-            if (segmentCount < (int)(100000))
+            #region PLINQ implementation
+            // Small sets are tested on one thread. From 100000 segments up, Parallel.For fills a
+            // list per thread and merges the lists under a lock on indexHits.
+            if (count < 100000)
             {
-
-                for (int i = 0; i < segmentCount; ++i)
+                for (int i = 0; i < count; i++)
                 {
-                    double axiX = m_aLineSegments[i].AX;
-                    double axiY = m_aLineSegments[i].AY;
-                    double bxiX = m_aLineSegments[i].BX;
-                    double bxiY = m_aLineSegments[i].BY;
-
-                    RenderingDefinitions.PointFloat pixelA = viewDone.ValueToPixelCoord(axiX, axiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
-                    RenderingDefinitions.PointFloat pixelB = viewDone.ValueToPixelCoord(bxiX, bxiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
-
-                    // Cheap bounding-box rejection, widened by the tolerance, runs before the
-                    // exact point-to-line distance.
-                    if (detectPixel.X < pixelA.X - detectionDistance && detectPixel.X < pixelB.X - detectionDistance)
+                    double ax = m_aLineSegments[i].AX;
+                    double ay = m_aLineSegments[i].AY;
+                    double bx = m_aLineSegments[i].BX;
+                    double by = m_aLineSegments[i].BY;
+                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
+                    // optimized filtering
+                    if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
+                        (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
+                        (po.Y < aCoord.Y - D && po.Y < bCoord.Y - D) ||
+                        (aCoord.Y + D < po.Y && bCoord.Y + D < po.Y))
                     {
                         continue;
                     }
-                    if (pixelA.X + detectionDistance < detectPixel.X && pixelB.X + detectionDistance < detectPixel.X)
+                    // just an optimization
+                    PointFloat a;
+                    a.X = aCoord.X;
+                    a.Y = aCoord.Y;
+                    PointFloat b;
+                    b.X = bCoord.X;
+                    b.Y = bCoord.Y;
+                    if (MathRoutines.PointDistanceFromLine(a, b, po) <= D)
                     {
-                        continue;
-                    }
-                    if (detectPixel.Y < pixelA.Y - detectionDistance && detectPixel.Y < pixelB.Y - detectionDistance)
-                    {
-                        continue;
-                    }
-                    if (pixelA.Y + detectionDistance < detectPixel.Y && pixelB.Y + detectionDistance < detectPixel.Y)
-                    {
-                        continue;
-                    }
-
-                    PointFloat pointA;
-                    pointA.X = pixelA.X;
-                    pointA.Y = pixelA.Y;
-
-                    PointFloat pointB;
-                    pointB.X = pixelB.X;
-                    pointB.Y = pixelB.Y;
-                    if (MathRoutines.PointDistanceFromLine(pointA, pointB, detectPixel) <= detectionDistance)
-                    {
-                        returnedSegments.Add(i);
+                        indexHits.Add(i);
                     }
                 }
             }
             else
             {
-                // Each worker fills its own list from createInit. The per-thread lists are merged
-                // under a lock, so the shared IntList is never written concurrently.
-                Parallel.For(
-                    0,
-                    segmentCount,
-                    ParallelSettings.Options,
-                    createInit,
-
-                    (i, loopState, currentList) =>
+                Parallel.For(0, count, ParallelSettings.mtpwk, () =>
+                {
+                    return (new List<int>());
+                }, (i, loop, hits) =>
+                {
+                    double ax = m_aLineSegments[i].AX;
+                    double ay = m_aLineSegments[i].AY;
+                    double bx = m_aLineSegments[i].BX;
+                    double by = m_aLineSegments[i].BY;
+                    PointFloat aCoord = ev.mtyav(ax, ay, topDIP, heightDIP, m_axisX, m_axisY);
+                    PointFloat bCoord = ev.mtyav(bx, by, topDIP, heightDIP, m_axisX, m_axisY);
+                    // optimized filtering
+                    if ((po.X < aCoord.X - D && po.X < bCoord.X - D) ||
+                        (aCoord.X + D < po.X && bCoord.X + D < po.X) ||
+                        (po.Y < aCoord.Y - D && po.Y < bCoord.Y - D) ||
+                        (aCoord.Y + D < po.Y && bCoord.Y + D < po.Y))
                     {
-                        double axiX = m_aLineSegments[i].AX;
-                        double axiY = m_aLineSegments[i].AY;
-                        double bxiX = m_aLineSegments[i].BX;
-                        double bxiY = m_aLineSegments[i].BY;
-
-                        RenderingDefinitions.PointFloat pixelA = viewDone.ValueToPixelCoord(axiX, axiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
-                        RenderingDefinitions.PointFloat pixelB = viewDone.ValueToPixelCoord(bxiX, bxiY, pixelYGraphTop, pixelYGraphHeight, m_axisX, m_axisY);
-
-                        if (detectPixel.X < pixelA.X - detectionDistance && detectPixel.X < pixelB.X - detectionDistance)
-                        {
-                            return currentList;
-                        }
-                        if (pixelA.X + detectionDistance < detectPixel.X && pixelB.X + detectionDistance < detectPixel.X)
-                        {
-                            return currentList;
-                        }
-                        if (detectPixel.Y < pixelA.Y - detectionDistance && detectPixel.Y < pixelB.Y - detectionDistance)
-                        {
-                            return currentList;
-                        }
-                        if (pixelA.Y + detectionDistance < detectPixel.Y && pixelB.Y + detectionDistance < detectPixel.Y)
-                        {
-                            return currentList;
-                        }
-
-                        PointFloat pointA;
-                        pointA.X = pixelA.X;
-                        pointA.Y = pixelA.Y;
-
-                        PointFloat pointB;
-                        pointB.X = pixelB.X;
-                        pointB.Y = pixelB.Y;
-                        if (MathRoutines.PointDistanceFromLine(pointA, pointB, detectPixel) <= detectionDistance)
-                        {
-                            currentList.Add(i);
-                        }
-                        return currentList;
-                    },
-                    (partialList) =>
+                        return hits;
+                    }
+                    // just an optimization
+                    PointFloat a;
+                    a.X = aCoord.X;
+                    a.Y = aCoord.Y;
+                    PointFloat b;
+                    b.X = bCoord.X;
+                    b.Y = bCoord.Y;
+                    if (MathRoutines.PointDistanceFromLine(a, b, po) <= D)
                     {
-                        //sync
-                        lock (returnedSegments)
-                        {
-                            returnedSegments.AddRange(partialList);
-                        }
-                    });
+                        hits.Add(i);
+                    }
+                    return hits;
+
+                },
+                (hits) =>
+                {
+                    lock (indexHits)
+                    {
+                        indexHits.AddRange(hits);
+                    }
+                }
+                );
             }
+            #endregion
 
-            return returnedSegments;
+            return indexHits;
         }
 
         /// <summary>
-        /// Returns one angle per point pair, with two entries per segment. When both ends map to
-        /// the same pixel, the angle comes from the data values instead of pixel deltas, which
-        /// would give atan2(0,0). A vertical segment gets π/2 and a horizontal one gets 0.
+        /// Calculates the angle of each line segment.
         /// </summary>
-        private float[] PolyLineAngle(RenderingDefinitions.PointFloat[] aPointStrokeFloat, PointDouble2D[] aPointFloat)
+        /// <param name="aPoints">Segment end point coordinates.</param>
+        /// <param name="datas">Segment end point values, tagged with the segment index.</param>
+        /// <returns>Angle per segment.</returns>
+        private float[] CalculateSegmentAngles(PointFloat[] aPoints, PointDouble2D[] datas)
         {
-            int iSegments = aPointStrokeFloat.Length / 2;
-            float[] aAngle = new float[iSegments];
-            for (int i = 0; i < iSegments; i++)
+            // Expects coordinates in A,B pairs, one pair per segment, and gives one angle per
+            // pair.
+            int n = aPoints.Length / 2;
+            float[] angels = new float[n];
+            for (int i = 0; i < n; i++)
             {
-                if (aPointStrokeFloat[i * 2 + 1].Y == aPointStrokeFloat[i * 2].Y && aPointStrokeFloat[i * 2 + 1].X == aPointStrokeFloat[i * 2].X)
+                // When both ends map to the same pixel, the pixel angle would be undefined. The
+                // angle is then taken from the data values of the segment: vertical gives pi/2,
+                // horizontal gives 0, and any other segment uses its value slope.
+                if ((aPoints[i * 2 + 1].Y == aPoints[i * 2].Y) &&
+                    (aPoints[i * 2 + 1].X == aPoints[i * 2].X))
                 {
-                    // The Tag set in PointStrokeData holds the original index into
-                    // m_aLineSegments, so aPointFloat must be the filtered array that carries
-                    // those tags.
-                    int iLineSegment = (int)aPointFloat[i * 2].Tag;
-                    if (m_aLineSegments[iLineSegment].AX == m_aLineSegments[iLineSegment].BX)
+                    int index = (int)datas[i * 2].Tag;
+                    if (m_aLineSegments[index].AX == m_aLineSegments[index].BX)
                     {
-                        aAngle[i] = (float)Math.PI / 2; //90
+                        angels[i] = (float)(Math.PI / 2);
                     }
-                    else if (m_aLineSegments[iLineSegment].AY == m_aLineSegments[iLineSegment].BY)
+                    else if (m_aLineSegments[index].AY == m_aLineSegments[index].BY)
                     {
-                        aAngle[i] = 0;
+                        angels[i] = 0;
                     }
                     else
                     {
-                        aAngle[i] = ChartTools.atan2((float)(m_aLineSegments[iLineSegment].BY - m_aLineSegments[iLineSegment].AY),
-                                                    (float)(m_aLineSegments[iLineSegment].BX - m_aLineSegments[iLineSegment].AX));
+                        angels[i] = ChartTools.mtufi((float)(m_aLineSegments[index].BY - m_aLineSegments[index].AY),
+                          (float)(m_aLineSegments[index].BX - m_aLineSegments[index].AX));
                     }
                 }
                 else
                 {
-                    aAngle[i] = ChartTools.atan2(aPointStrokeFloat[i * 2 + 1].Y - aPointStrokeFloat[i * 2].Y, aPointStrokeFloat[i * 2 + 1].X - aPointStrokeFloat[i * 2].X);
+                    angels[i] = ChartTools.mtufi(aPoints[i * 2 + 1].Y - aPoints[i * 2].Y,
+                      aPoints[i * 2 + 1].X - aPoints[i * 2].X);
                 }
             }
-            return aAngle;
+            return angels;
         }
+
+        #region Rendering core
 
         public override void InvalidateData()
         {
@@ -806,114 +1258,121 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         }
 
         /// <summary>
-        /// Rebuilds one layer through the polyline renderer. All of that layer's stroke buffers are
-        /// freed first, including the reused layer-0 context.
+        /// Builds segment marker collections from every segment, with no filtering. A highlighted
+        /// series uses a temporary style with a 50-blended color and extra width for Blink and
+        /// Simple. That style is disposed right after mttdo uses it.
         /// </summary>
-        internal void PointStrokeInvalidate(double dMinX, double dMaxX, int iLayer)
+        internal void muagh(double minX, double maxX, int yAxisIndex)
         {
-            FreeDataLineStroke(iLayer, true);
-
-            if (m_graphics == null || m_graphics.m_rd == null)
+            mtuov(yAxisIndex, true);
+            if (m_chart == null || m_chart.m_rd == null)
             {
                 return;
             }
-
             if (m_aLineSegments == null)
             {
                 return;
             }
 
-            int iSegments = m_aLineSegments.Length;
-            PointDouble2D[] aPointDouble = new PointDouble2D[iSegments * 2];
-            int i = 0;
-            for (int j = 0; j < iSegments; j++)
+            int iSeg = m_aLineSegments.Length;
+            // Two points per segment, A then B, as mttdo expects in pairs.
+            PointDouble2D[] aPoints = new PointDouble2D[iSeg * 2];
+            int n = 0;
+            for (int i = 0; i < iSeg; i++)
             {
-                aPointDouble[i].X = m_aLineSegments[j].AX;
-                aPointDouble[i++].Y = m_aLineSegments[j].AY;
-                aPointDouble[i].X = m_aLineSegments[j].BX;
-                aPointDouble[i++].Y = m_aLineSegments[j].BY;
+                aPoints[n].m_X = m_aLineSegments[i].AX;
+                aPoints[n++].m_Y = m_aLineSegments[i].AY;
+                aPoints[n].m_X = m_aLineSegments[i].BX;
+                aPoints[n++].m_Y = m_aLineSegments[i].BY;
             }
 
-            ViewXY viewxy = (ViewXY)m_viewXY;
-            float fPixelYGraphTop = 0;
-            float fPixelYGraphHeight = 0;
-            m_axisY.GetGraphSegmentTopAndHeight(out fPixelYGraphTop, out fPixelYGraphHeight);
+            ViewXY ev = (ViewXY)m_owner;
+            float topDIP = 0;
+            float heightDIP = 0;
+            m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
+            PointFloat[] aPointsCoords = new PointFloat[aPoints.Length];
+            ev.mtyay(yAxisIndex, aPoints, topDIP, heightDIP,
+              minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
-            RenderingDefinitions.PointFloat[] aPointsFloat = new RenderingDefinitions.PointFloat[aPointDouble.Length];
-            viewxy.ValueToPixelCoord(iLayer, aPointDouble, fPixelYGraphTop, fPixelYGraphHeight, dMinX, dMaxX, m_axisX, m_axisY, ref aPointsFloat);
-
+            // Create segment marker collection.
             if (IsHighlighted())
             {
-                ColorRD colorOuterHighlight = DefaultColors.HighlightColor.ToColorRD();
-                float fWidth = 0;
+                ColorRD c = RenderHelper.ToColorRD(DefaultColors.SimpleHighlightGradient);
+                float extraThickness = 0;
+
                 if (m_mouseHighlight == Highlight.Blink)
                 {
-                    colorOuterHighlight = m_graphics.BackgroundColor;
-                    fWidth = 2;
+                    c = m_chart.mtuqh;
+                    extraThickness = 2;
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
                 {
-                    colorOuterHighlight = DefaultColors.HighlightColor.ToColorRD();
-                    fWidth = 2;
+                    c = RenderHelper.ToColorRD(DefaultColors.SimpleHighlightGradient);
+                    extraThickness = 2;
                 }
                 else
                 {
-                    colorOuterHighlight = m_lineStyle.m_color;
+                    c = m_lineStyle.m_color;
                 }
 
-                // A temporary style with no owner, disposed right after both render calls have
-                // used it.
-                LineStyle lineStyleHighlight = new LineStyle(null);
-                lineStyleHighlight.m_dWidth = (m_lineStyle.m_dWidth + fWidth);
-                lineStyleHighlight.m_enumPattern = m_lineStyle.m_enumPattern;
-                lineStyleHighlight.m_iPatternScale = m_lineStyle.m_iPatternScale;
-                lineStyleHighlight.m_patternSettings = m_lineStyle.m_patternSettings;
-                // The highlight colour is a 50/50 blend of the line colour and the outer colour.
-                // In the fallback mode the line is blended with itself, so the colour is kept and
-                // the width is not increased.
-                lineStyleHighlight.m_color = m_lineStyle.m_color.Blend(colorOuterHighlight, 50);
-                lineStyleHighlight.m_enumAntiAliasing = m_lineStyle.m_enumAntiAliasing;
+                // Make a custom linestyle for cursor over effect
+                LineStyle highlight = new LineStyle(null);
+                highlight.m_dWidth = m_lineStyle.m_dWidth + extraThickness;
+                highlight.m_enumPattern = m_lineStyle.m_enumPattern;
+                highlight.m_iPatternScale = m_lineStyle.m_iPatternScale;
+                highlight.mtwja = m_lineStyle.mtwja;
+                highlight.m_color = m_lineStyle.m_color.CalculateGradient(c, 50);
+                highlight.m_enumAntiAliasing = m_lineStyle.m_enumAntiAliasing;
 
-                if (iLayer == 0)
+                if (yAxisIndex == 0)
                 {
-                    m_polyLineHighlightOff = m_graphics.m_polyLineRenderer.RenderPolyLine(aPointsFloat, true, lineStyleHighlight, true);
+                    m_polyLineHighlightOff = m_chart.m_rdGDI.mttdo(
+                      aPointsCoords, true, highlight, true);
                 }
                 else
                 {
-                    m_polyLineHighlightOn = m_graphics.m_polyLineRenderer.RenderPolyLine(aPointsFloat, true, lineStyleHighlight, true);
+                    m_polyLineHighlightOn = m_chart.m_rdGDI.mttdo(
+                      aPointsCoords, true, highlight, true);
                 }
-                lineStyleHighlight.Dispose();
+                // The temporary style is owned here and disposed once the markers are built.
+                highlight.Dispose();
             }
             else
             {
-                if (iLayer == 0)
+                if (yAxisIndex == 0)
                 {
-                    m_polyLineHighlightOff = m_graphics.m_polyLineRenderer.RenderPolyLine(aPointsFloat, true, m_lineStyle, true);
+                    m_polyLineHighlightOff = m_chart.m_rdGDI.mttdo(
+                      aPointsCoords, true, m_lineStyle, true);
                 }
                 else
                 {
-                    m_polyLineHighlightOn = m_graphics.m_polyLineRenderer.RenderPolyLine(aPointsFloat, true, m_lineStyle, true);
+                    m_polyLineHighlightOn = m_chart.m_rdGDI.mttdo(
+                      aPointsCoords, true, m_lineStyle, true);
                 }
             }
         }
 
+        #endregion
+
+        #region API base
+
         /// <summary>
-        /// After Clear, Lines returns null. The draw and hit-test paths check for null, but
-        /// GetSegmentsAtPoint reads Length directly.
+        /// Remove all points from the serie, and data mining fails if used after all points have been cleared.
         /// </summary>
+
         public override void Clear()
         {
             FreeDrawData(true);
+            // After Clear, m_aLineSegments is null. Readers that take Length without checking for
+            // null, such as GetSegmentsAtPoint and muagf, will throw.
             m_aLineSegments = null;
 
-            ChartChange(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
 
-        /// <summary>
-        /// Frees draw data for one layer and marks it invalidated. bDisposeAll also releases the
-        /// persistent contexts for that layer.
-        /// </summary>
-        internal void FreeDataLineStroke(int iLayer, bool bDisposeAll = false)
+        /// <param name="axisIndex">Y-axis index [0,1].</param>
+        /// <param name="userCleared">Resources will be disposed if the statement is true.</param>
+        internal void mtuov(int axisIndex, bool userCleared = false)
         {
             base.FreeDrawData(false);
             if (m_title != null)
@@ -921,502 +1380,254 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 m_title.FreeDrawData();
             }
 
-            if (iLayer == 0)
+            if (axisIndex == 0)
             {
-                if (bDisposeAll)
+                if (userCleared)
                 {
                     m_listPointsCacheHighlightOff.DisposeAllAndClear();
-                    BufferContext.DisposeBufferContext(ref m_bufContextStrokeHighlightOff);
+                    VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOff);
                 }
                 else
                 {
-                    // When not disposing everything, the persistent layer-0 context is kept alive
-                    // so PointStrokeData can refill it. Only the extra per-cache contexts are
-                    // disposed.
-                    foreach (var pointCacheLight in m_listPointsCacheHighlightOff)
+                    foreach (VariableBufferGroup buffers in m_listPointsCacheHighlightOff)
                     {
-                        foreach (var bufContextItem in pointCacheLight.m_listPointStrokeBufferContext)
+                        foreach (object buffer in buffers.ListDrawData)
                         {
-                            BufferContext context = bufContextItem as BufferContext;
-                            if (context != null && context != m_bufContextStrokeHighlightOff)
+                            VariableBuffer vb = buffer as VariableBuffer;
+                            if (vb != null && vb != m_bufContextStrokeHighlightOff)
                             {
-                                context.Dispose();
+                                vb.Dispose();
                             }
                         }
                     }
                     m_listPointsCacheHighlightOff.Clear();
                 }
-                m_bStrokeDataInvalidated = true;
+                muaga = true;
             }
             else
             {
-                if (bDisposeAll)
+                if (userCleared)
                 {
-                    BufferContext.DisposeBufferContext(ref m_bufContextStrokeHighlightOn);
+                    VariableBuffer.DisposeBufferContext(ref m_bufContextStrokeHighlightOn);
                 }
-                m_bHighlightStrokeDataInvalidated = true;
+                muagb = true;
             }
         }
 
-        /// <summary>
-        /// Both layers are freed, and the title rectangles are reset so the layout is measured
-        /// again.
-        /// </summary>
-        internal override void FreeDrawData(bool bDisposeAll = false)
+        internal override void FreeDrawData(bool disposing = false)
         {
-            FreeDataLineStroke(0, bDisposeAll);
-            FreeDataLineStroke(1, bDisposeAll);
-
+            mtuov(0, disposing);
+            mtuov(1, disposing);
             if (m_title != null)
             {
-                m_title.m_rectTitle = RectangleRD.Empty;
-                m_title.m_rectLimitedBounds = RectangleRD.Empty;
+                m_title.mtznt = RectangleRD.Empty;
+                m_title.mtsnr = RectangleRD.Empty;
             }
         }
 
-        internal override void ColorsDispose()
+        internal override void FreeLegendBoxIconData()
         {
-            BufferContext.DisposeBufferContext(ref m_bufContextPointHighlightOff);
-            BufferContext.DisposeBufferContext(ref m_bufContextPointHighlightOn);
-            base.ColorsDispose();
+            VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOff);
+            VariableBuffer.DisposeBufferContext(ref m_bufContextPointHighlightOn);
+            base.FreeLegendBoxIconData();
         }
 
-        public override string ToString()
+        public override String ToString()
         {
-            return "";
+            String result = "";
+
+            return result;
         }
+
+        #endregion
 
         /// <summary>
-        /// PointCount counts end points, at two per segment, while VisiblePointCount counts
-        /// segments. With an empty array, the min/max fields keep their MaxValue/MinValue sentinels
-        /// but StatDataValid is still true. A null array leaves StatDataValid false.
+        /// Updates the series statistics.
         /// </summary>
         internal void InitializeStat()
         {
             m_stat.PointCount = 0;
             m_stat.StatDataValid = false;
             m_stat.VisiblePointCount = 0;
-
             if (m_aLineSegments != null)
             {
-                int iLineCount = m_aLineSegments.Length;
-                m_stat.PointCount = iLineCount * 2;
+                int nLineModelCount = m_aLineSegments.Length;
+                m_stat.PointCount = nLineModelCount * 2; // Every Data Model has 2 points.
 
-                //Min Max of XY axis
-                double dAXMin = Double.MaxValue;
-                double dAXMax = Double.MinValue;
-                double dAYMin = Double.MaxValue;
-                double dAYMax = Double.MinValue;
-
-                for (int i = 0; i < iLineCount; i++)
+                // Search min and max X values
+                double minX = double.MaxValue;
+                double maxX = double.MinValue;
+                // Search min and max Y values
+                double minY = double.MaxValue;
+                double maxY = double.MinValue;
+                for (int i = 0; i < nLineModelCount; i++)
                 {
-                    if (m_aLineSegments[i].AX < dAXMin)
+                    if (m_aLineSegments[i].AX < minX)
                     {
-                        dAXMin = m_aLineSegments[i].AX;
+                        minX = m_aLineSegments[i].AX;
                     }
-                    if (m_aLineSegments[i].AX > dAXMax)
+                    if (m_aLineSegments[i].AX > maxX)
                     {
-                        dAXMax = m_aLineSegments[i].AX;
+                        maxX = m_aLineSegments[i].AX;
                     }
-                    if (m_aLineSegments[i].BX < dAXMin)
+                    if (m_aLineSegments[i].BX < minX)
                     {
-                        dAXMin = m_aLineSegments[i].BX;
+                        minX = m_aLineSegments[i].BX;
                     }
-                    if (m_aLineSegments[i].BX > dAXMax)
+                    if (m_aLineSegments[i].BX > maxX)
                     {
-                        dAXMax = m_aLineSegments[i].BX;
+                        maxX = m_aLineSegments[i].BX;
                     }
-                    if (m_aLineSegments[i].AY < dAYMin)
+
+                    if (m_aLineSegments[i].AY < minY)
                     {
-                        dAYMin = m_aLineSegments[i].AY;
+                        minY = m_aLineSegments[i].AY;
                     }
-                    if (m_aLineSegments[i].AY > dAYMax)
+                    if (m_aLineSegments[i].AY > maxY)
                     {
-                        dAYMax = m_aLineSegments[i].AY;
+                        maxY = m_aLineSegments[i].AY;
                     }
-                    if (m_aLineSegments[i].BY < dAYMin)
+                    if (m_aLineSegments[i].BY < minY)
                     {
-                        dAYMin = m_aLineSegments[i].BY;
+                        minY = m_aLineSegments[i].BY;
                     }
-                    if (m_aLineSegments[i].BY > dAYMax)
+                    if (m_aLineSegments[i].BY > maxY)
                     {
-                        dAYMax = m_aLineSegments[i].BY;
+                        maxY = m_aLineSegments[i].BY;
                     }
                 }
-
-                m_stat.VisibleXMin = dAXMin;
-                m_stat.VisibleXMax = dAXMax;
-                m_stat.VisibleYMin = dAYMin;
-                m_stat.VisibleYMax = dAYMax;
-
-                m_stat.XMin = dAXMin;
-                m_stat.XMax = dAXMax;
-
-                m_stat.VisiblePointCount = iLineCount;
-
+                m_stat.VisibleXMin = minX;
+                m_stat.VisibleXMax = maxX;
+                m_stat.VisibleYMin = minY;
+                m_stat.VisibleYMax = maxY;
+                m_stat.XMin = minX;
+                m_stat.XMax = maxX;
+                m_stat.VisiblePointCount = nLineModelCount;
                 m_stat.StatDataValid = true;
             }
+
+            // Publishes the struct copy so that bindings on Statistics see the new values.
+            SetCurrentValue(StatisticsProperty, m_stat);
         }
 
-        /// <summary>
-        /// A missing style or title is recreated with defaults instead of being propagated.
-        /// </summary>
-        internal override bool SetNewParent(IChartNodeInt parent)
+        internal override bool SetSubNodeOwners(IChartNodeInt chart)
         {
-            bool bChanged = base.SetNewParent(parent);
+            // Reattaches the style and title to this series, creating defaults for any that are
+            // missing. It reports whether any attach changed something.
+            bool changed = base.SetSubNodeOwners(chart);
 
             if (m_lineStyle != null)
             {
-                bChanged |= m_lineStyle.PropagateSettings(this);
+                changed |= m_lineStyle.SetSubNodeOwners(this);
             }
             else
             {
-                SetDefaults();
+                CreateLineStyle();
             }
 
             if (m_title != null)
             {
-                bChanged |= m_title.PropagateSettings(this);
+                changed |= m_title.SetSubNodeOwners(this);
             }
             else
             {
                 CreateTitle();
             }
 
-            return bChanged;
+            return changed;
         }
-        #endregion
 
-        #region Methods : Import/Export
-        /// <summary>
-        /// Loads LineCollection from CSV file, that was saved with SaveToCSV method.
-        /// </summary>
+        #region IDataManipulator implementation.
+
+        #region CSV file i/o
+
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (ChartTools.CheckFile(file) == false)
+            if (!ChartTools.mtuex(file))
             {
                 return false;
             }
 
-            List<SegmentLine> list = new List<SegmentLine>();
-            char cSeparator;
-            char cSeparatorReal;
-            ChartTools.GetCSVSeparatorChars(separator, out cSeparator, out cSeparatorReal);
+            List<SegmentLine> listSegments = new List<SegmentLine>();
 
-            // The whole file must parse before Lines is replaced. On failure the current segments
-            // are kept.
-            if (ChartTools.ReadCsvFileLineByLine(file, separator, line => ParseLineFromCSV(line, cSeparator, list)).Item1)
+            char sepChar;
+            char sepCharDot;
+            ChartTools.mtueh(separator, out sepChar, out sepCharDot);
+            // Every line must hold exactly four fields: x1, y1, x2, y2. A false return for any
+            // line fails the whole load, and Lines is then left unchanged.
+            bool bSuccess = ChartTools.mtufa(file, separator, (line) =>
             {
-                Lines = list.ToArray();
+                // line is separated by the custom divider
+                string[] pieces = line.Split(sepChar);
+                // for this serie: "x1 ; y1 ; x2 ; y2"
+                if (pieces.Length != 4)
+                {
+                    return false;
+                }
+                SegmentLine segment = new SegmentLine();
+                segment.AX = ParseCsvDouble(pieces[0]);
+                segment.AY = ParseCsvDouble(pieces[1]);
+                segment.BX = ParseCsvDouble(pieces[2]);
+                segment.BY = ParseCsvDouble(pieces[3]);
+                listSegments.Add(segment);
+                return true;
+            }).Item1;
+
+            if (bSuccess)
+            {
+                // Assigned through the dependency property, so that Lines_Changed updates the
+                // statistics and redraws.
+                Lines = listSegments.ToArray();
                 return true;
             }
 
             return false;
         }
 
-        /// <summary>
-        /// Saves LineCollection to CSV file in .CSV format.
-        /// </summary>
         public override bool SaveToCSV(string file, SeparatorCSV separator)
         {
-            // True once the file has been created, even when there are no segments. In that case
-            // the file has no header row.
-            bool bReturn = false;
+            // This may fail, but the outcome doesn't matter
+            ChartTools.mtuey(file);
 
-            ChartTools.PrepareCsvFileToWriteToIt(file);
-
-            using (StreamWriter sw = File.CreateText(file))
+            // Open file
+            bool result = false;
+            using (StreamWriter writer = File.CreateText(file))
             {
                 if (m_aLineSegments != null)
                 {
-                    SegmentLine lineseg;
+                    char sepChar;
+                    char sepCharDot;
+                    ChartTools.mtueh(separator, out sepChar, out sepCharDot);
 
-                    char cSeparator;
-                    char cSeparatorReal;
-                    ChartTools.GetCSVSeparatorChars(separator, out cSeparator, out cSeparatorReal);
+                    // Write column headers
+                    writer.WriteLine("x1" + sepChar.ToString() + "y1" + sepChar.ToString() +
+                    "x2" + sepChar.ToString() + "y2" + sepChar.ToString());
 
-                    //write header
-                    sw.WriteLine("AX" + cSeparator + "AY" + cSeparator + "BX" + cSeparator + "BY" + cSeparator);
-
-                    //write coords to file
-                    int iCount = m_aLineSegments.Length;
-                    for (int i = 0; i < iCount; i++)
+                    // Write data
+                    int n = m_aLineSegments.Length;
+                    for (int i = 0; i < n; i++)
                     {
-                        lineseg = m_aLineSegments[i];
-                        //                                  AX                          AY                          BX                              BY
-                        string strWrite = ChartTools.FormatValueForCSV(lineseg.AX, cSeparatorReal) + cSeparator +
-                                          ChartTools.FormatValueForCSV(lineseg.AY, cSeparatorReal) + cSeparator +
-                                          ChartTools.FormatValueForCSV(lineseg.BX, cSeparatorReal) + cSeparator +
-                                          ChartTools.FormatValueForCSV(lineseg.BY, cSeparatorReal) + cSeparator;
+                        SegmentLine segment = m_aLineSegments[i];
+                        var strSegment = string.Format("{0}" + sepChar.ToString() + "{1}" + sepChar.ToString() + "{2}" + sepChar.ToString() + "{3}",
+                          ChartTools.mtuei(segment.AX, sepCharDot),
+                          ChartTools.mtuei(segment.AY, sepCharDot),
+                          ChartTools.mtuei(segment.BX, sepCharDot),
+                          ChartTools.mtuei(segment.BY, sepCharDot));
 
-                        sw.WriteLine(strWrite);
+                        writer.WriteLine(strSegment);
                     }
                 }
-                bReturn = true;
+                // True even when there are no segments, in which case the file is left empty with
+                // no header.
+                result = true;
             }
 
-            return bReturn;
+            return result;
         }
 
-        /// <summary>
-        /// A row is accepted only when it splits into exactly four fields, in the order AX, AY, BX,
-        /// BY.
-        /// </summary>
-        bool ParseLineFromCSV(string strLine, char cSeparator, List<SegmentLine> list)
-        {   
-            string[] split = strLine.Split(cSeparator);
-            if (split.Length != 4)
-            {
-                return false;
-            }
-            SegmentLine line = new SegmentLine();
-            line.AX = ParseCsvDouble(split[0]);
-            line.AY = ParseCsvDouble(split[1]);
-            line.BX = ParseCsvDouble(split[2]);
-            line.BY = ParseCsvDouble(split[3]);
-
-            list.Add(line);
-            return true;
-        }
         #endregion
 
-        #region IDataCursor<PointDouble2D> Members
-
-        PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat position, DataCursor.DataCursor cursor, out PointFloat snappedPosition, out float distance)
-        {
-            distance = float.MaxValue;
-
-            // The count here is segments, each giving two candidate points.
-            int iPointCount = m_aLineSegments != null ? m_aLineSegments.Length : 0;
-            // A hidden or empty series, or a position with no X-axis cache, reports NaN for both
-            // the data point and the snapped pixel, with distance left at float.MaxValue.
-            if (!m_bVisible || iPointCount < 1)
-            {
-                snappedPosition = (new RenderingDefinitions.PointFloat(float.NaN, float.NaN)).ToChartType();
-                return new PointDouble2D(Double.NaN, Double.NaN);
-            }
-
-            int iXAxisMatch = m_axisX.CoordToPixel_match_cache(position.X);
-            XAxisCacheItem xAxisCache = m_axisX.CoordToPixel_hasToBeAccurate((int)position.X, (int)position.Y, iXAxisMatch, false);
-            if (xAxisCache == null)
-            {
-                snappedPosition = (new RenderingDefinitions.PointFloat(float.NaN, float.NaN)).ToChartType();
-                return new PointDouble2D(Double.NaN, Double.NaN);
-            }
-            // Search area: the X-axis cache strip, clipped vertically to the graph segment between
-            // its top location and its bottom offset.
-            var poolBounds = new RectangleRD(xAxisCache.Rectangle.Left, (float)m_graphics.m_iYGraphSegmentTopLocation, xAxisCache.Rectangle.Width, (float)(m_graphics.m_iSeriesGraphHeight - m_graphics.m_iYGraphSegmentTopLocation - m_graphics.m_iYGraphSegmentBottomOffset));
-
-            //init tracking results
-            float fTrackingSnappedDistanceMin = float.MaxValue;
-            RenderingDefinitions.PointFloat pointTrackedAndSnapped = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
-            PointDouble2D pointTrackedReturned = new PointDouble2D(Double.NaN, Double.NaN);
-
-            for (int j = 0; j < iPointCount; j++)
-            {
-                SegmentLine lseg = m_aLineSegments[j];
-                double dX = lseg.AX;
-                double dY = lseg.AY;
-                double dX2 = lseg.BX;
-                double dY2 = lseg.BY;
-
-                // Skips segments whose ends both lie on the same side of the cached X window.
-                if (dX < xAxisCache.X_Current_Min && dX2 < xAxisCache.X_Current_Min)
-                {
-                    continue;
-                }
-                if (xAxisCache.X_Current_Max < dX && xAxisCache.X_Current_Max < dX2)
-                {
-                    continue;
-                }
-
-                // With snapping on, only the two end points are candidates. Because the test uses
-                // <=, a later point at equal distance replaces an earlier one. With snapping off,
-                // NearestSegment may return a point along the segment.
-                if (cursor.m_bSnapToNearestDataPoint)
-                {
-                    // On a reversed X axis the rounded pixel is moved one pixel left so it lines
-                    // up with the drawn end.
-                    float fPixelX = (m_axisX.m_bReversed) ? m_axisX.CoordToPixel(dX, false, xAxisCache) + 0.5f - 1 : m_axisX.CoordToPixel(dX, false, xAxisCache) + 0.5f;
-                    if (float.IsNaN(fPixelX) == false)
-                    {
-                        RenderingDefinitions.PointFloat posPixelsSnappedToNearestDataPoints_pixels;
-                        posPixelsSnappedToNearestDataPoints_pixels.X = (int)fPixelX;
-                        posPixelsSnappedToNearestDataPoints_pixels.Y = (float)Math.Floor(m_axisY.CoordToPixelWithinSegment(dY) + 0.5);
-
-                        float fDistancePixels = MathRoutines.PointDistance(position, posPixelsSnappedToNearestDataPoints_pixels);
-                        if (fDistancePixels <= fTrackingSnappedDistanceMin)
-                        {
-                            fTrackingSnappedDistanceMin = fDistancePixels;
-                            pointTrackedReturned.X = dX;
-                            pointTrackedReturned.Y = dY;
-                            pointTrackedAndSnapped = posPixelsSnappedToNearestDataPoints_pixels;
-                        }
-                    }
-
-
-                    fPixelX = (m_axisX.m_bReversed) ? m_axisX.CoordToPixel(dX2, false, xAxisCache) + 0.5f - 1 : m_axisX.CoordToPixel(dX2, false, xAxisCache) + 0.5f;
-                    if (float.IsNaN(fPixelX) == false)
-                    {
-                        RenderingDefinitions.PointFloat posPixelsSnappedToNearestDataPoints_pixels;
-                        posPixelsSnappedToNearestDataPoints_pixels.X = (int)fPixelX;
-                        posPixelsSnappedToNearestDataPoints_pixels.Y = (float)Math.Floor(m_axisY.CoordToPixelWithinSegment(dY2) + 0.5);
-
-                        float fDistancePixels = MathRoutines.PointDistance(position, posPixelsSnappedToNearestDataPoints_pixels);
-                        if (fDistancePixels <= fTrackingSnappedDistanceMin)
-                        {
-                            fTrackingSnappedDistanceMin = fDistancePixels;
-                            pointTrackedReturned.X = dX2;
-                            pointTrackedReturned.Y = dY2;
-                            pointTrackedAndSnapped = posPixelsSnappedToNearestDataPoints_pixels;
-                        }
-                    }
-                }
-                else
-                {
-                    bool foundtmp;
-                    NearestSegment(position, ref fTrackingSnappedDistanceMin, ref pointTrackedAndSnapped, ref pointTrackedReturned, dX, dY, dX2, dY2, xAxisCache, m_bLimitYToStackSegment, out foundtmp, false);
-                }
-            }
-            snappedPosition = pointTrackedAndSnapped.ToChartType();
-            return pointTrackedReturned;
-        }
         #endregion
 
-        #region Accessors - Legend related
-        internal override string ILegend_GetTitle()
-        {
-            if (m_title == null)
-            {
-                return "";
-            }
-            return m_title.m_strTitleText;
-        }
-
-        internal override ColorRD ILegend_GetColor()
-        {
-            return m_lineStyle.m_color;
-        }
-        #endregion
-
-        #region public Accessors
-        /// <summary>
-		/// Series title.
-		/// </summary>
-		[DescriptionAttribute("Series title.")]
-        public SeriesTitle Title
-		{
-			get
-			{
-				return m_title;
-			}
-			set
-			{
-				SetTitle(value);
-
-                //We can be sure that 0 axes are changed and all data is valid, but this change might change chart layout.
-                ChartChange(this, this, 0, "");
-			}
-		}
-
-		/// <summary>
-		/// Line style.
-		/// </summary>
-		[DescriptionAttribute("Line style.")]
-        public LineStyle LineStyle
-		{
-			get
-			{
-				return m_lineStyle;
-			}
-			set
-			{
-				SetLineStyle(value);
-                //We can be sure that 0 axes are changed and all data is valid
-                ChartChange(this, this, 32u, "");
-			}
-		}
-
-        /// <summary>
-        /// Statistics of the series.
-        /// </summary>
-        [DescriptionAttribute("Statistics of the series.")]
-        public LineSeriesStat Statistics
-        {
-            get
-            {
-                return m_stat;
-            }
-        }
-
-        /// <summary>
-		/// LineCollection will be drawn behind bars.
-		/// </summary>
-		[DescriptionAttribute("LineCollection will be drawn behind bars.")]
-        public bool Behind
-		{
-			get
-			{
-				return m_bBehind;	
-			}
-			set
-			{
-				m_bBehind = value;
-
-                //We can be sure that 0 axes are changed and all data is valid, but this change might change chart layout.
-                ChartChange(this, this, 0, "");
-			}
-		}
-		#endregion
-
-        #region Properties
-        /// <summary>
-        /// Line segments
-        /// </summary>
-        [DescriptionAttribute("Line segments")]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public SegmentLine[] Lines
-        {
-            get
-            {
-                return m_aLineSegments;
-            }
-            // The array is stored by reference, not copied. Changing its elements later needs
-            // InvalidateData to refresh the statistics.
-            set
-            {
-                // The lock pairs the array swap with the statistics update, so these two steps
-                // never interleave with another setter call.
-                lock (m_thisLock)
-                {
-                    m_aLineSegments = value;
-                    InitializeStat();
-                }
-
-                //We can be sure that 0 axes are changed and all data is valid.
-                ChartChange(this, this, 32u, "");
-            }
-        }
-
-        /// <summary>
-        /// Cursor tracking enabled.
-        /// </summary>
-        [DescriptionAttribute("Cursor tracking enabled.")]
-        public bool CursorTrackEnabled
-        {
-            get
-            {
-                return m_bEnableCursorTracking;
-            }
-            set
-            {
-                m_bEnableCursorTracking = value;
-
-                //We can be sure that 0 axes are changed and all data is valid, but this change might change chart layout.
-                ChartChange(this, this, 0, "");
-            }
-        }
-        #endregion
     }
-    #endregion
 }

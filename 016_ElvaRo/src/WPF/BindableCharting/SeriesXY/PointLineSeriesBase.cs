@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetLineStyle(value);
-				Modified(this, this, (uint)ModifyFlags.Rebuild, "");
+				InvalidateChart((uint)ModifyFlags.Rebuild);
 			}
 		}
 		///<Summary>
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				m_bPointsVisible = value;
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				InvalidateChart((uint)ModifyFlags.Draw);
 			}
 		}
 		///<summary>
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetPointStyle(value);
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				InvalidateChart((uint)ModifyFlags.Draw);
 			}
 		}
 		///<Summary>
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				m_pointsOptimization = value;
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				InvalidateChart((uint)ModifyFlags.Draw);
 			}
 		}
 		///<Summary>
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				m_bLineVisible = value;
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				InvalidateChart((uint)ModifyFlags.Draw);
 			}
 		}
 		///<Summary>
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetTitle(value);
-				Modified(this, this, (uint)ModifyFlags.Misc, "");
+				InvalidateChart((uint)ModifyFlags.Misc);
 			}
 		}
 		///<Summary>
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 					m_listSeriesEventMarkers = new SeriesEventMarkerList();
 				}
 
-				Modified(this, this, (uint)ModifyFlags.Misc, "");
+				InvalidateChart((uint)ModifyFlags.Misc);
 			}
 		}
 		///<summary>
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetPalette(value);
-				Modified(this, this, (uint)ModifyFlags.Draw, "");
+				InvalidateChart((uint)ModifyFlags.Draw);
 			}
 		}
 		///<summary>
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				m_bUsePalette = value;
-				Modified(this, this, (uint)ModifyFlags.Misc, "");
+				InvalidateChart((uint)ModifyFlags.Misc);
 			}
 		}
 		///<Summary>
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			set
 			{
 				SetDataBreaking(value);
-				Modified(this, this, (uint)ModifyFlags.Misc, "");
+				InvalidateChart((uint)ModifyFlags.Misc);
 			}
 		}
 		///<Summary>

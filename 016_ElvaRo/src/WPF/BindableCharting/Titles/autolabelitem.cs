@@ -6,6 +6,7 @@ using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Serialization;
 using ElvaRo.RenderingEngine;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 
 namespace ElvaRo.WPF.BindableCharting.Titles
 {

@@ -20,6 +20,7 @@ using RenderArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;
 using InteractionSource = gtaws;
 using InteractionModifiers = ElvaRo.Common.InternalEnums.ModKeys;
 using FontDefaults = gtaxp;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.Annotations
 {

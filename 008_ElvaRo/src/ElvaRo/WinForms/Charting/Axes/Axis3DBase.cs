@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_title.m_strTitleText = "";
 			m_title.m_dAngle = 0.0;
 			ChartTools.AssignColorUI(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
-			ColorRD colorRD = m_title.m_color.ivhfx(new ColorRD(200, 0, 0, 0), 50.0);
+			ColorRD colorRD = m_title.m_color.CalculateGradient(new ColorRD(200, 0, 0, 0), 50.0);
             ChartTools.AssignColorUI(ref m_title.m_shadow.m_colorUI, jjkrh.mttmc(colorRD), ref m_title.m_shadow.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;

@@ -15,6 +15,7 @@ using System.Runtime.Serialization;
 using System.Windows.Media;
 using System.Windows;
 using System;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {

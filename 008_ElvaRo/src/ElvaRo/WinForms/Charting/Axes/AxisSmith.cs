@@ -8,6 +8,7 @@ using System.Runtime.Serialization;
 using System;
 using RendererText = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 using PolylineCacheItem = ElvaRo.RenderingEngine.DrawData;
+using FontInfo = ElvaRo.RenderingDefinitions.SharedFont;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {

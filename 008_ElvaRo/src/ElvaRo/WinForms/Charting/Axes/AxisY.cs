@@ -9,6 +9,7 @@ using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
@@ -669,9 +670,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                         // The extents are taken after rotating the text bounds by the label angle:
                         // the vertical extent along (0,1) and the horizontal along (1,0). Both are
                         // rounded up to whole pixels and kept at the maximum over all labels.
-                        float t = global::gtazi.bukpc(textBounds, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
+                        float t = global::Tools3D.MaxProjectedExtent(textBounds, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
                         lastMaxMajorYHeight = (int)Math.Max(lastMaxMajorYHeight, Math.Ceiling(t));
-                        t = global::gtazi.bukpc(textBounds, m_dLabelsAngle, new SharpDX.Vector2(1f, 0f));
+                        t = global::Tools3D.MaxProjectedExtent(textBounds, m_dLabelsAngle, new SharpDX.Vector2(1f, 0f));
                         lastMaxXWidth = (int)Math.Max(lastMaxXWidth, Math.Ceiling(t));
                     }
                 }
@@ -732,9 +733,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // the taller one, because either end can produce the longest text (for example, a
                 // minus sign).
                 if (minBounds.Height < maxBounds.Height)
-                    labelHeight = global::gtazi.bukpc(maxBounds, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
+                    labelHeight = global::Tools3D.MaxProjectedExtent(maxBounds, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
                 else
-                    labelHeight = global::gtazi.bukpc(minBounds, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
+                    labelHeight = global::Tools3D.MaxProjectedExtent(minBounds, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
                 nauxv = (int)Math.Ceiling(labelHeight);
             }
 
@@ -757,9 +758,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                 RectangleRD minBounds = measureString.Invoke(m_dMinimum.ToString(formatString, CultureInfo.InvariantCulture), nauzl);
                 float labelHeight;
                 if (minBounds.Height < maxBounds.Height)
-                    labelHeight = global::gtazi.bukpc(maxBounds, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
+                    labelHeight = global::Tools3D.MaxProjectedExtent(maxBounds, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
                 else
-                    labelHeight = global::gtazi.bukpc(minBounds, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
+                    labelHeight = global::Tools3D.MaxProjectedExtent(minBounds, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
                 nauxv = (int)Math.Ceiling(labelHeight);
 
                 int newStepCount;
@@ -1129,7 +1130,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             bool barsResult = false;
             // Each bound series is examined in parallel. Each call writes only its own arrStat
             // slot, so no locking is needed.
-            Parallel.For(0, seriesCount, global::SM.DefaultParallelOptions, ParallelMethod);
+            Parallel.For(0, seriesCount, global::ElvaRo.SM.DefaultParallelOptions, ParallelMethod);
 
             #region Bars information:
             double barsMax = Double.MinValue;
@@ -1225,8 +1226,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                                 otherYaxis.ChangeParentChartNode(_viewXY);
                                 otherYaxis.m_dMinimum = barsMin;
                                 otherYaxis.m_dMaximum = barsMax;
-                                barsMin -= m_Chart.m_viewXY.nihqv(otherYaxis, 0, minPixels, -1, -1d);
-                                barsMax += m_Chart.m_viewXY.nihqv(otherYaxis, 0, maxPixels, -1, -1d);
+                                barsMin -= m_Chart.m_viewXY.ValueCoordTransformationByLength(otherYaxis, 0, minPixels, -1, -1d);
+                                barsMax += m_Chart.m_viewXY.ValueCoordTransformationByLength(otherYaxis, 0, maxPixels, -1, -1d);
 
                                 otherYaxis.Dispose();
                             }

@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         #region internal override CUIRect HitRectangle
 
-        internal override CUIRect HitRectangle
+        internal CUIRect HitRectangle
         {
             get
             {

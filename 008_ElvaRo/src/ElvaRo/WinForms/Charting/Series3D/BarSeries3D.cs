@@ -1086,7 +1086,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             // Mesh height is the distance between the axis-mapped base and top, so bars below the
             // base level get a positive height too.
             float num3 = (float)Math.Abs(num2 - num);
-            return m_Chart.m_rd.angbp(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl);
+            return m_Chart.m_rd.angbp(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreateBeveledBar(double yValue, double baseLevel, float width, float depth)
@@ -1097,7 +1097,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return m_Chart.m_rd.angbt(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl);
+            return m_Chart.m_rd.angbt(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
@@ -1107,7 +1107,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             // Round shapes use half the width as radius; the depth argument is not used for them.
-            return m_Chart.m_rd.angbr(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl);
+            return m_Chart.m_rd.angbr(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
@@ -1116,7 +1116,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return m_Chart.m_rd.angbs(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl, reversed);
+            return m_Chart.m_rd.angbs(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor, reversed);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreateRoundedCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel, int cornerDetailLevel)
@@ -1126,7 +1126,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num2 = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num3 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num4 = (float)Math.Abs(num3 - num2);
-            return m_Chart.m_rd.angbq(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl);
+            return m_Chart.m_rd.angbq(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
@@ -1135,7 +1135,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return m_Chart.m_rd.angbu(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.cwyhl, reversed);
+            return m_Chart.m_rd.angbu(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor, reversed);
         }
 
         /// <summary>

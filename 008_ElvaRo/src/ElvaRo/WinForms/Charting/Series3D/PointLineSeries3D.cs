@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
   /// </summary>
   [Serializable()]
   [DescriptionAttribute("3D Point line series. Allows drawing a line with points, or just line, or just points.")]
-  public class PointLineSeries3D : SeriesBase3D, IDataCursor<PointDouble3D>, ILegendBoxItem
+  public partial class PointLineSeries3D : SeriesBase3D, IDataCursor<PointDouble3D>, ILegendBoxItem
   {
     /// <summary>
     /// Initial point array size
@@ -1279,7 +1279,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             else
             {
               // render engine call
-              m_pointGraphics = m_Chart.m_rd.MakePointDrawData3D(m_worldPositions, this.m_material.m_3DMaterial.cwyhl, iCountt);
+              m_pointGraphics = m_Chart.m_rd.MakePointDrawData3D(m_worldPositions, this.m_material.m_3DMaterial.m_diffuseColor, iCountt);
             }
           }
           else
@@ -1357,12 +1357,12 @@ namespace ElvaRo.WinForms.Charting.Series3D
             PointShapeData pargs = ChartExtensions.ToShapeSettings3D(this.m_pointStyle);
             if (m_pointStyle.m_shapeType == ShapeType.Shape3D)
             {
-              pargs.color1 = this.m_material.m_3DMaterial.cwyhl.ToArgb();
+              pargs.color1 = this.m_material.m_3DMaterial.m_diffuseColor.ToArgb();
             }
             else if (m_pointStyle.m_shape2D != null && m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
             {
-              pargs.textureID = m_Chart.m_rd.CreateTexture(m_pointStyle.m_shape2D.natiq, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
-              m_pointStyle.m_shape2D.natip = pargs.textureID;
+              pargs.textureID = m_Chart.m_rd.CreateTexture(m_pointStyle.m_shape2D.m_bitmapImageRd, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
+              m_pointStyle.m_shape2D.m_iTextureResourceImage = pargs.textureID;
             }
 
             m_Chart.m_rd.MakePointDrawData3D(ref this.m_pointGraphics, positions, colors, size2d, size3d, pargs, this.m_bUseGSForPixelRendering);
@@ -1481,7 +1481,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           {
             verticesArray = new SharpDX.Vector3[iPointCount];
             m_renderColors = new RenderingDefinitions.ColorRD[iPointCount];
-            ColorRD lineC = m_material.m_3DMaterial.cwyhl;
+            ColorRD lineC = m_material.m_3DMaterial.m_diffuseColor;
 
             for (int i = 0; i < iPointCount; ++i)
             {
@@ -1621,9 +1621,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       // A non-negative natip marks a 2D bitmap handle held by the engine. It is released here so
       // it can be recreated on the next build.
-      if (m_pointStyle != null && m_pointStyle.m_shape2D != null && 0 <= m_pointStyle.m_shape2D.natip)
+      if (m_pointStyle != null && m_pointStyle.m_shape2D != null && 0 <= m_pointStyle.m_shape2D.m_iTextureResourceImage)
       {
-        ChartExtensions.ReleaseRendererObject(m_Chart, ref m_pointStyle.m_shape2D.natip);
+        ChartExtensions.ReleaseRendererObject(m_Chart, ref m_pointStyle.m_shape2D.m_iTextureResourceImage);
       }
 
       natsc = true;
@@ -2414,7 +2414,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           return RenderingDefinitions.ColorRD.FromArgb(m_pointsCompactColored[index].Color);
         case PointsType3D.CompactPoints:
         default:
-          return m_material.m_3DMaterial.cwyhl;
+          return m_material.m_3DMaterial.m_diffuseColor;
       }
     }
 
@@ -3209,7 +3209,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             width,
             height,
             (gtarq)this.m_pointStyle.m_shape,
-            this.m_material.m_3DMaterial.cwyhl);
+            this.m_material.m_3DMaterial.m_diffuseColor);
         }
 
         // Border

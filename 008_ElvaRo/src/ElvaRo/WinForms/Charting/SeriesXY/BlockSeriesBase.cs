@@ -8,6 +8,7 @@ using ElvaRo.WinForms.Charting.EventMarkers;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {

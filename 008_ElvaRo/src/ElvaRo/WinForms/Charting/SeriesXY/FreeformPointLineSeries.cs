@@ -2805,7 +2805,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return base.GetPoint(iIndex);
         }
 
-		internal override int p_getCoordAngleFromData(ref float xCoord, bool storePointCoordAndIndex, LineSeriesCoordinateSolveResult lsrLineCoordSolve, DigitalLineSeriesCoordinateSolveResult digitalLineCoordSolve, bool interpolate, double xRangeMin, double xRangeMax, XAxisSegment segment = null)
+		internal int p_getCoordAngleFromData(ref float xCoord, bool storePointCoordAndIndex, LineSeriesCoordinateSolveResult lsrLineCoordSolve, DigitalLineSeriesCoordinateSolveResult digitalLineCoordSolve, bool interpolate, double xRangeMin, double xRangeMax, XAxisSegment segment = null)
 		{
             if (segment != null)
             {

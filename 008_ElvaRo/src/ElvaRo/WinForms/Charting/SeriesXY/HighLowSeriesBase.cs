@@ -2420,7 +2420,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				
 				// The renderer's antialias and clip states are changed for the icon and restored
 				// at the end.
-				bool oldAntialias = rd.qodet();
+				bool oldAntialias = rd.AntiAliasActive();
 				rd.EnableAntiAlias(true);
 
 				DrawData fillPath = null;

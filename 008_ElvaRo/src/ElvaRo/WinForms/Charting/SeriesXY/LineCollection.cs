@@ -17,6 +17,7 @@ using System;
 using VariableBufferGroup = global::gtayy;
 using VariableBuffer = ElvaRo.RenderingEngine.DrawData;
 using SegmentMarkerCollection = ElvaRo.RenderingEngine.DrawData;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {

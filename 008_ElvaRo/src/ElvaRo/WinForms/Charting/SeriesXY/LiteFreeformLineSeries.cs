@@ -9,6 +9,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
@@ -475,7 +476,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			m_iRenderCount = natwq;
 		}
 
-		internal override void FillRenderBuffers(double xMin, double xMax, int firstIndex, int lastIndex, ref ColorRD[] colors, ref float[][] values, ref double[][,] points, ref float[][][] valueBlocks, ref float[][][,] floatPointBlocks, ref double[][][,] doublePointBlocks, int segment, bool reversed, SeriesRenderData renderData, bool highlighted, int slot)
+		internal void FillRenderBuffers(double xMin, double xMax, int firstIndex, int lastIndex, ref ColorRD[] colors, ref float[][] values, ref double[][,] points, ref float[][][] valueBlocks, ref float[][][,] floatPointBlocks, ref double[][][,] doublePointBlocks, int segment, bool reversed, SeriesRenderData renderData, bool highlighted, int slot)
 		{
 			base.FillRenderBuffers(xMin, xMax, firstIndex, lastIndex, ref colors, ref values, ref points, ref valueBlocks, ref floatPointBlocks, ref doublePointBlocks, segment, reversed, renderData, highlighted, slot);
 			// Only one data path is kept per slot, so the renderer does not pick up stale buffers

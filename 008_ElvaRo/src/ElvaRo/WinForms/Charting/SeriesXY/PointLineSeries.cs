@@ -2432,7 +2432,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// it records so the next call can continue from there. callId 1 uses the second index set.
         /// Only callId 0 uses scale-break segments.
         /// </summary>
-        internal override PointFloat[] GetRenderData(double beginView, double endView, int totalWidth, int marginLeft,
+        internal override ElvaRo.RenderingDefinitions.PointFloat[] GetRenderData(double beginView, double endView, int totalWidth, int marginLeft,
             int marginRight, int callId, double drawFromX, int pointsBefore, double xOffset, out int[] pointColors)
         {
             pointColors = new int[0];

@@ -14,6 +14,7 @@ using ElvaRo.WinForms.Charting.Views.ViewXY;
 using SharpDX;
 using SegmentArea = global::Lcal;
 using SpatialIndex = global::gtayy;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
@@ -824,13 +825,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			return CreateContinuousSeriesRenderData(dTranformationSegment_X_Begin, dTranformationSegment_Y_Begin, nTranformationSegment_width, nTranformationSegment_height, nLinePointLeft, nLinePointTop, dVisiblePointCoord_YBegin, nVisiblePointBeginCoordX, dVisiblePointBeginEndX, bPointsPresent, out listIndexesPerFillPath_Line, out listIndexesPerFillPath_Points, bReturnRenderPoints);
 		}
 
-		internal virtual List<PointFloat[]> CreateContinuousSeriesRenderData(double dTranformationSegment_X_Begin, double dTranformationSegment_Y_Begin, int nTranformationSegment_width, int nTranformationSegment_height, int nLinePointLeft, int nLinePointTop, double dVisiblePointCoord_YBegin, int nVisiblePointBeginCoordX, double dVisiblePointBeginEndX, bool bPointsPresent, out List<int[]> listIndexesPerFillPath_Line, out List<int[]> listIndexesPerFillPath_Points, bool bReturnRenderPoints = true)
+		internal virtual List<ElvaRo.RenderingDefinitions.PointFloat[]> CreateContinuousSeriesRenderData(double dTranformationSegment_X_Begin, double dTranformationSegment_Y_Begin, int nTranformationSegment_width, int nTranformationSegment_height, int nLinePointLeft, int nLinePointTop, double dVisiblePointCoord_YBegin, int nVisiblePointBeginCoordX, double dVisiblePointBeginEndX, bool bPointsPresent, out List<int[]> listIndexesPerFillPath_Line, out List<int[]> listIndexesPerFillPath_Points, bool bReturnRenderPoints = true)
 		{
 			int[] apPointIndeces;
 			return this.CreateContinuousSeriesRenderData(dTranformationSegment_X_Begin, dTranformationSegment_Y_Begin, nTranformationSegment_width, nTranformationSegment_height, nLinePointLeft, nLinePointTop, dVisiblePointCoord_YBegin, nVisiblePointBeginCoordX, dVisiblePointBeginEndX, out apPointIndeces, bPointsPresent, out listIndexesPerFillPath_Line, out listIndexesPerFillPath_Points, bReturnRenderPoints);
 		}
 
-		internal virtual List<PointFloat[]> CreateContinuousSeriesRenderData(double dTranformationSegment_X_Begin, double dTranformationSegment_Y_Begin, int nTranformationSegment_width, int nTranformationSegment_height, int nLinePointLeft, int nLinePointTop, double dVisiblePointCoord_YBegin, int nVisiblePointBeginCoordX, double dVisiblePointBeginEndX, out int[] apPointIndeces, bool bPointsPresent, out List<int[]> listIndexesPerFillPath_Line, out List<int[]> listIndexesPerFillPath_Points, bool bReturnRenderPoints = true)
+		internal virtual List<ElvaRo.RenderingDefinitions.PointFloat[]> CreateContinuousSeriesRenderData(double dTranformationSegment_X_Begin, double dTranformationSegment_Y_Begin, int nTranformationSegment_width, int nTranformationSegment_height, int nLinePointLeft, int nLinePointTop, double dVisiblePointCoord_YBegin, int nVisiblePointBeginCoordX, double dVisiblePointBeginEndX, out int[] apPointIndeces, bool bPointsPresent, out List<int[]> listIndexesPerFillPath_Line, out List<int[]> listIndexesPerFillPath_Points, bool bReturnRenderPoints = true)
 		{
 			apPointIndeces = new int[0];
 			listIndexesPerFillPath_Line = null;
@@ -846,7 +847,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <summary>
 		/// If no wrapping is implemented, then only one point array is returned.
 		/// </summary>
-		internal virtual PointFloat[] GetRenderData(double dTranformationSegment_X_Begin, double dTranformationSegment_Y_Begin, int nTranformationSegment_width, int nTranformationSegment_height, int nLinePointLeft, int nLinePointTop, double dVisiblePointCoord_YBegin, int nVisiblePointBeginCoordX, double dVisiblePointBeginEndX, out int[] apPointIndeces)
+		internal virtual ElvaRo.RenderingDefinitions.PointFloat[] GetRenderData(double dTranformationSegment_X_Begin, double dTranformationSegment_Y_Begin, int nTranformationSegment_width, int nTranformationSegment_height, int nLinePointLeft, int nLinePointTop, double dVisiblePointCoord_YBegin, int nVisiblePointBeginCoordX, double dVisiblePointBeginEndX, out int[] apPointIndeces)
 		{
 			apPointIndeces = new int[0];
 			return null;
@@ -855,7 +856,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <summary>
 		/// If no wrapping is implemented, then only one point array is returned.
 		/// </summary>
-		internal virtual PointFloat[] GetRenderData(double dTranformationSegment_X_Begin, double dTranformationSegment_Y_Begin, int nTranformationSegment_width, int nTranformationSegment_height, int nLinePointLeft, int nLinePointTop, double dVisiblePointCoord_YBegin, int nVisiblePointBeginCoordX, double dVisiblePointBeginEndX)
+		internal virtual ElvaRo.RenderingDefinitions.PointFloat[] GetRenderData(double dTranformationSegment_X_Begin, double dTranformationSegment_Y_Begin, int nTranformationSegment_width, int nTranformationSegment_height, int nLinePointLeft, int nLinePointTop, double dVisiblePointCoord_YBegin, int nVisiblePointBeginCoordX, double dVisiblePointBeginEndX)
 		{
 			int[] bTempDataPointIndeces = new int[0];
 			return this.GetRenderData(dTranformationSegment_X_Begin, dTranformationSegment_Y_Begin, nTranformationSegment_width, nTranformationSegment_height, nLinePointLeft, nLinePointTop, dVisiblePointCoord_YBegin, nVisiblePointBeginCoordX, dVisiblePointBeginEndX, out bTempDataPointIndeces);

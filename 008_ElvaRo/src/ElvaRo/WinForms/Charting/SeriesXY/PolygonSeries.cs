@@ -848,8 +848,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		internal void oswrt()
 		{
-			if (0 <= m_fill.m_bitmapFill.natip)
-			{ ChartExtensions.ReleaseRendererObject(m_Chart, ref m_fill.m_bitmapFill.natip); }
+			if (0 <= m_fill.m_bitmapFill.m_iImageSurfaceIx)
+			{ ChartExtensions.ReleaseRendererObject(m_Chart, ref m_fill.m_bitmapFill.m_iImageSurfaceIx); }
 		}
 
 		#endregion
@@ -1714,7 +1714,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				}
 
 				// fill
-				bool zprv2 = rd.qodet();
+				bool zprv2 = rd.AntiAliasActive();
 				rd.EnableAntiAlias(true);
 				global::ElvaRo.RenderingEngine.DrawData bb = null;
 				rd.MakeTriangleDrawData(ref bb, pts, c, false);

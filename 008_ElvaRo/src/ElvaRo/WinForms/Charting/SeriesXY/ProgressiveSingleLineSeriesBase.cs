@@ -1,3 +1,4 @@
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
     using ElvaRo.RenderingDefinitions;

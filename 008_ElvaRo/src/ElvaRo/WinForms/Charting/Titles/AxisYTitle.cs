@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Charting.Titles
             }
             m_font = global::gtaxq.uwaha(gtaxp.mytng);
             m_fontRef = ChartExtensions.ToFont(m_font, this);
-            ChartTools.AssignColorUI(ref m_shadow.m_colorUI, ChartExtensions.ToColor(m_color.ivhfx(ColorRD.FromArgb(200, 0, 0, 0), 90.0)), ref m_shadow.m_color);
+            ChartTools.AssignColorUI(ref m_shadow.m_colorUI, ChartExtensions.ToColor(m_color.CalculateGradient(ColorRD.FromArgb(200, 0, 0, 0), 90.0)), ref m_shadow.m_color);
             m_shadow.m_style = TextShadowStyle.DropShadow;
             m_shadow.m_offset.m_iX = 1;
             m_shadow.m_offset.m_iY = 1;

@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         internal Border m_border;
         internal Fill m_fill;
         [NonSerialized]
-        internal global::gtaya natzo = new global::gtaya(double.NaN, double.NaN);
+        internal ElvaRo.RenderingDefinitions.PointDouble2D natzo = new ElvaRo.RenderingDefinitions.PointDouble2D(double.NaN, double.NaN);
         [NonSerialized]
         internal int natzm;
         [NonSerialized]
@@ -28,7 +28,7 @@ namespace ElvaRo.WinForms.Charting.Titles
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            natzo = new global::gtaya(double.NaN, double.NaN);
+            natzo = new ElvaRo.RenderingDefinitions.PointDouble2D(double.NaN, double.NaN);
             m_border.m_color1 = ChartExtensions.ColorToRD(m_border.m_color1UI);
             m_border.m_color2 = ChartExtensions.ColorToRD(m_border.m_color2UI);
             m_fill.m_color = ChartExtensions.ColorToRD(m_fill.m_colorUI);

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Windows.Interop;
 using System.Windows;
 using System;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.Views
 {

@@ -682,8 +682,8 @@ namespace ElvaRo.WinForms.Charting.Views
                 {
                     legendBox.m_enumPreviousInteraction = legendBox.m_enumCurInteraction;
                     legendBox.m_bItemsHighlighted = true;
-                    if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item == null)
-                        this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = legendBox;
+                    if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
+                        this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox;
                     return true;
                 }
             }
@@ -738,7 +738,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
             bool bOnSeriesUpdate = this.UpdateObjectsOnDeviceMovedAllowed();
 
-            this.m_mouseOverUserInteractiveObject_LastTime = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item;
+            this.m_mouseOverUserInteractiveObject_LastTime = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem;
 
             UserInteractiveObject userInteractedMibBackup;
             UserInteractiveObject userInteractedMibNow;
@@ -753,9 +753,9 @@ namespace ElvaRo.WinForms.Charting.Views
             }
 
             // Remove reference to user interactive object if it is not being interacted anymore.
-            if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item != null && eventType == UserInteractiveDeviceEventType.Moved)
+            if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != null && eventType == UserInteractiveDeviceEventType.Moved)
             {
-                UserInteractiveObject interacted = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item as UserInteractiveObject;
+                UserInteractiveObject interacted = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                 if (interacted != null)
                 {
                     if (interacted.m_enumCurInteraction != UserInteractiveObject.InteractionState.Drag &&
@@ -765,12 +765,12 @@ namespace ElvaRo.WinForms.Charting.Views
                         interacted.m_enumCurInteraction != UserInteractiveObject.InteractionState.ContextMenuSelecting &&
                         interacted.m_enumCurInteraction != UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting)
                     {
-                        this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = null;
+                        this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                     }
                 }
                 else
                 {
-                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = null;
+                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 }
             }
 
@@ -785,9 +785,9 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (UserInteractiveDeviceMoved(eventArguments, eventType, chart))
                 {
                     bDevicehandled = true;
-                    if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item is UserInteractiveObject)
+                    if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is UserInteractiveObject)
                     {
-                        UserInteractiveObject userInteractive = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item as UserInteractiveObject;
+                        UserInteractiveObject userInteractive = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                         if (userInteractive.m_enumCurInteraction == UserInteractiveObject.InteractionState.Idle)
                         {
                             this.m_mouseOverUserInteractiveObject_LastTime = null;
@@ -819,13 +819,13 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 // Each button event starts with no captured object, so the handler below decides
                 // what gets captured.
-                this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = null;
+                this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 this.m_mouseOverUserInteractiveObject_Temp = this.m_mouseOverUserInteractiveObject_Current;
 
                 if (DeviceButtonDown(eventArguments, eventType, chart))
                 {
                     bDevicehandled = true;
-                    if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item == null)
+                    if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                     {
                         SetInteractiveObjectToIdle(this.m_mouseOverUserInteractiveObject_Current);
                         AnnotationBase currentAnnotation = this.m_mouseOverUserInteractiveObject_Current as AnnotationBase;
@@ -843,7 +843,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonUp)
             {
-                this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = null;
+                this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
 
                 if (DeviceButtonUp(eventArguments, eventType, chart))
                 {
@@ -867,9 +867,9 @@ namespace ElvaRo.WinForms.Charting.Views
 
                 this.OnDeviceButtonReleased();
 
-                if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item is UserInteractiveObject)
+                if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is UserInteractiveObject)
                 {
-                    UserInteractiveObject userInteractive = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item as UserInteractiveObject;
+                    UserInteractiveObject userInteractive = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                     if (userInteractive.m_enumCurInteraction == UserInteractiveObject.InteractionState.Idle)
                     {
                         DisposeUserInteractiveObject(userInteractive);
@@ -878,7 +878,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 
                 // After button up, the previously hovered object also has its draw data freed when
                 // it went idle and is not the one captured now.
-                if (this.m_mouseOverUserInteractiveObject_LastTime != this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item && this.m_mouseOverUserInteractiveObject_LastTime is UserInteractiveObject)
+                if (this.m_mouseOverUserInteractiveObject_LastTime != this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && this.m_mouseOverUserInteractiveObject_LastTime is UserInteractiveObject)
                 {
                     UserInteractiveObject userInteractiveSecond = this.m_mouseOverUserInteractiveObject_LastTime as UserInteractiveObject;
                     if (userInteractiveSecond.m_enumCurInteraction == UserInteractiveObject.InteractionState.Idle)
@@ -889,15 +889,15 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonClicked)
             {
-                this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = null;
+                this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 this.m_mouseOverUserInteractiveObject_Temp = this.m_mouseOverUserInteractiveObject_Current;
 
                 if (DeviceButtonClicked(eventArguments, eventType, chart))
                 {
                     // Make sure this is not the same obj as earlier
-                    if ((object)this.m_mouseOverUserInteractiveObject_Current != this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item)
+                    if ((object)this.m_mouseOverUserInteractiveObject_Current != this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
                     {
-                        this.m_mouseOverUserInteractiveObject_Current = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item as UserInteractiveObject;
+                        this.m_mouseOverUserInteractiveObject_Current = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                     }
 
                     if (this.m_mouseOverUserInteractiveObject_Current != null)
@@ -916,12 +916,12 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             else if (eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked)
             {
-                this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = null;
+                this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 this.m_mouseOverUserInteractiveObject_Temp = this.m_mouseOverUserInteractiveObject_Current;
 
                 if (DeviceButtonDoubleClicked(eventArguments, eventType, chart))
                 {
-                    this.m_mouseOverUserInteractiveObject_Current = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item as UserInteractiveObject;
+                    this.m_mouseOverUserInteractiveObject_Current = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                     if (this.m_mouseOverUserInteractiveObject_Current != null)
                     {
                         this.m_mouseOverUserInteractiveObject_Current.m_eLastButtonEventArgs = eventArguments;
@@ -936,7 +936,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             else if (eventType == UserInteractiveDeviceEventType.WheelScrolled)
             {
-                this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = null;
+                this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 if (WheelScrolled(eventArguments, chart))
                 {
                     bDevicehandled = true;
@@ -951,14 +951,14 @@ namespace ElvaRo.WinForms.Charting.Views
 
             if (bDevicehandled)
             {
-                if (this.HandleLegendBoxInnerInteraction(this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item, eventType, eventArguments))
+                if (this.HandleLegendBoxInnerInteraction(this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem, eventType, eventArguments))
                 {
                     if (bOnSeriesUpdate || eventType != UserInteractiveDeviceEventType.Moved)
                         this.ChartDesignChanged(this, this, 0u, "");
 
-                    if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item is LegendBoxBase)
+                    if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is LegendBoxBase)
                     {
-                        LegendBoxBase legendBox = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item as LegendBoxBase;
+                        LegendBoxBase legendBox = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as LegendBoxBase;
                         if (eventType != UserInteractiveDeviceEventType.Moved)
                         {
                             legendBox.HandleStateChangeStopInteraction();
@@ -967,7 +967,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     return true;
                 }
 
-                userInteractedMibNow = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item as UserInteractiveObject;
+                userInteractedMibNow = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                 if (userInteractedMibNow != null)
                 {
                     // When capture moves to a different object, the old one is set idle, stops its
@@ -1008,9 +1008,9 @@ namespace ElvaRo.WinForms.Charting.Views
                         DisposeUserInteractiveObject(userInteractedMibNow);
                     }
                 }
-                else if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item is Maps.MapItem)
+                else if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is Maps.MapItem)
                 {
-                    bOnSeriesUpdate |= this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item != this.m_mouseOverUserInteractiveObject_LastTime;
+                    bOnSeriesUpdate |= this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != this.m_mouseOverUserInteractiveObject_LastTime;
                 }
                 else
                 {
@@ -1477,7 +1477,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 legendBox.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
                 if (legendBox.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
-                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = legendBox;
+                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox;
                     bHandled = true;
                 }
             }
@@ -1547,7 +1547,7 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             //  This is for mouse clicking feature
             this.m_pnMouseDownCoord = Common.FnToPointInt(this.m_Chart.m_ptLastMousePosition, RoundingMode.Round);
-            this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = null;
+            this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
             return false;
         }
 
@@ -1661,7 +1661,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         hscrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
                         if (hscrollBar.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = hscrollBar;
+                            this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = hscrollBar;
                             return true;
                         }
                     }
@@ -1681,7 +1681,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 legendBox.m_horizontalScrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
                 if (legendBox.m_horizontalScrollBar.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
-                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = legendBox.m_horizontalScrollBar;
+                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox.m_horizontalScrollBar;
                     bHandled = true;
                 }
                 else
@@ -1700,7 +1700,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     legendBox.m_verticalScrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
                     if (legendBox.m_verticalScrollBar.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
-                        this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = legendBox.m_verticalScrollBar;
+                        this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox.m_verticalScrollBar;
                         bHandled = true;
                     }
                 }
@@ -1738,7 +1738,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         vscrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
                         if (vscrollBar.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = vscrollBar;
+                            this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = vscrollBar;
                             return true;
                         }
                     }
@@ -1790,27 +1790,27 @@ namespace ElvaRo.WinForms.Charting.Views
                 item.m_enumCurInteraction == UserInteractiveObject.InteractionState.Selected)
             {
                 bHandled = true;
-                if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item == null)
-                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = item;
+                if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
+                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = item;
             }
             else if (item.m_enumCurInteraction == UserInteractiveObject.InteractionState.IdleOver ||
                 item.m_enumCurInteraction == UserInteractiveObject.InteractionState.Release)
             {
-                if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item == null)
-                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = item;
+                if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
+                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = item;
                 bHandled = true;
             }
-            else if (item.m_enumCurInteraction == UserInteractiveObject.InteractionState.Idle && this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item == (object)item)
+            else if (item.m_enumCurInteraction == UserInteractiveObject.InteractionState.Idle && this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)item)
             {
                 // A selected annotation stays captured even once it is idle.
                 if (item is AnnotationBase)
                 {
                     if (!(item as AnnotationBase).m_bSelected)
-                        this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = null;
+                        this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 }
                 else
                 {
-                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = null;
+                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 }
             }
 
@@ -1840,9 +1840,9 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 // Legend boxes and bands moved as a whole take the capture even when another
                 // object already holds it.
-                if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item == null || item is LegendBoxBase || (item is Band && (item as Band).m_bMovingWholeBand))
+                if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null || item is LegendBoxBase || (item is Band && (item as Band).m_bMovingWholeBand))
                 {
-                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = item;
+                    this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = item;
                     if (this.m_mouseOverUserInteractiveObject_Current != item)
                         SetInteractiveObjectToIdle(this.m_mouseOverUserInteractiveObject_Current);
                     this.m_mouseOverUserInteractiveObject_Current = item;
@@ -1955,7 +1955,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 // The exit flag is set when this item is the captured object, even if it does not
                 // handle the event.
-                bExit = bExit | this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item == (object)item;
+                bExit = bExit | this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)item;
                 if (item.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false))
                 {
                     if (!interactedObjectFirst)
@@ -1964,8 +1964,8 @@ namespace ElvaRo.WinForms.Charting.Views
 
                     bExit = true;
                     
-                    if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item == null)
-                        this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = item;
+                    if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
+                        this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = item;
                 }
             }
         }
@@ -2018,12 +2018,12 @@ namespace ElvaRo.WinForms.Charting.Views
         /// </summary>
         internal virtual void StopUserInteraction()
         {
-            if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph != null && this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item is UserInteractiveObject)
+            if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph != null && this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is UserInteractiveObject)
             {
-                UserInteractiveObject tmp = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item as UserInteractiveObject;
+                UserInteractiveObject tmp = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                 SetInteractiveObjectToIdle(tmp);
                 tmp.HandleStateChangeStopInteraction();
-                this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Item = null;
+                this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
             }
 
             // int.MinValue cannot match a real position, so the next move is never treated as

@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
             if (disposing)
             {
-                WpfUtility.DisposeAndNull(ref m_lineLinkDataReal);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
 
                 if (this.m_locationAxisValues != null)
                 {
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
 
             // These fields are cleared even when called from a finalizer.
-            this.m_lineLinkDataReal = null;
+            this.m_ddTargetProjection = null;
             this.m_locationAxisValues = null;
 
             base.Dispose(disposing);
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             m_pnTargetAxisValues.m_dZ = zAxis.CoordinateToValue(prevZ + worldMoveZ, view.m_dimensions.m_dDepth);
 
             // Request render
-            HandlePropertyChanged(this, this, 0U, "");
+            OnPropertyChanged(this, this, 0U, "");
         }
 
         /// <summary>
@@ -357,10 +357,10 @@ namespace ElvaRo.WPF.Charting.Annotations
             };
 
             // DisposeAndNull leaves the field null.
-            if (this.m_lineLinkDataReal != null)
-                WpfUtility.DisposeAndNull(ref m_lineLinkDataReal);
+            if (this.m_ddTargetProjection != null)
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
 
-            this.m_lineLinkDataReal = view.m_sceneRendering.m_rd.CreatePolyline(posLines, true,
+            this.m_ddTargetProjection = view.m_sceneRendering.m_rd.CreatePolyline(posLines, true,
                 (float)m_lineStyleTargetCrosshair.m_dWidth, PolylineRenderMode.Default, (RenderLinePattern)m_lineStyleTargetCrosshair.m_enumPattern,
                 m_lineStyleTargetCrosshair.m_iPatternScale, (RenderAntiAliasing)m_lineStyleTargetCrosshair.m_enumAntiAliasing,
                 m_lineStyleTargetCrosshair.m_color, m_lineStyleTargetCrosshair.m_dPatternPhase);
@@ -474,9 +474,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         internal override void FreeDrawData(Annotation3DPropertyBasic typeInvalidData = Annotation3DPropertyBasic.Invalid)
         {
-            if (m_lineLinkDataReal != null)
+            if (m_ddTargetProjection != null)
             {
-                WpfUtility.DisposeAndNull(ref m_lineLinkDataReal);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
             }
 
             base.FreeDrawData(typeInvalidData);
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
             if (sender == this.m_lineStyleTargetCrosshair)
             {
-                WpfUtility.DisposeAndNull(ref m_lineLinkDataReal);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
             }
 
             base.OnPropertyChanged(this, nestedChild, flagsProperty, nameOfProperty);
@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 SetLocationAxisValues(value);
-                HandlePropertyChanged(this, this, 0U, "");
+                OnPropertyChanged(this, this, 0U, "");
             }
         }
 
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                         xAxis = view.m_XAxisSecondary3D;
                 }
 
-                HandlePropertyChanged(this, this, 96U, "");
+                OnPropertyChanged(this, this, 96U, "");
             }
         }
 
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 }
 
                 // The Y binding raises different flags from the X and Z bindings.
-                HandlePropertyChanged(this, this, 4192U, "");
+                OnPropertyChanged(this, this, 4192U, "");
             }
         }
 
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                         zAxis = view.m_ZAxisSecondary3D;
                 }
 
-                HandlePropertyChanged(this, this, 96U, "");
+                OnPropertyChanged(this, this, 96U, "");
             }
         }
     }

@@ -126,6 +126,12 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         internal Annotation3DSizing m_sizing;
 
+        /// <summary>
+        /// Projection of the target onto the axis walls, built by the annotation and drawn by the chart.
+        /// </summary>
+        [NonSerialized]
+        internal ElvaRo.RenderingEngine.DrawData m_ddTargetProjection;
+
         [NonSerialized]
         internal DrawDataPolygonScreenCoordEx m_drawDataEx;
 
@@ -230,7 +236,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 _setTargetAxisValues(value);
 
                 // this is nothing but cheap trick for updating rendering :-) 
-                NotifyChanged(this, this, 0, ""); 
+                OnPropertyChanged(this, this, 0, ""); 
             }
         }
 
@@ -246,7 +252,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 m_eTargetCrosshair = value;
 
                 // this is nothing but cheap trick for updating rendering :-) 
-                NotifyChanged(this, this, 0, ""); 
+                OnPropertyChanged(this, this, 0, ""); 
             }
         }
 
@@ -262,7 +268,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 _setTargetCrosshairLineStyle(value);
 
                 //nothing but cheap trick for updating rendering :-) 
-                NotifyChanged(this, this, 0, ""); 
+                OnPropertyChanged(this, this, 0, ""); 
             }
         }
 
@@ -278,7 +284,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 m_sizing = value;
 
                 // this is nothing but cheap trick for updating rendering :-) 
-                NotifyChanged(this, this, 0, ""); 
+                OnPropertyChanged(this, this, 0, ""); 
             }
         }
 
@@ -423,7 +429,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             sz.Height = 0;
 
             // Without a renderer text cannot be measured, so the size is reported as zero.
-            if (null == m_renderer)
+            if (null == m_Chart)
                 return sz;
 
             if (Annotation3DSizing.ScreenCoordinates == m_sizing)
@@ -433,11 +439,11 @@ namespace ElvaRo.WPF.Charting.Annotations
             }
             else if (Annotation3DSizing.Automatic == m_sizing)
             {
-                // Text is measured once and cached in m_textSize; the cache is reused while it is
+                // Text is measured once and cached in m_rectTextMeasured; the cache is reused while it is
                 // non-empty.
-                if (m_textStyle.m_bVisible && m_textSize.IsEmpty && m_renderer.m_rd != null)
+                if (m_textStyle.m_bVisible && m_rectTextMeasured.IsEmpty && m_Chart.m_rd != null)
                 {
-                    m_textSize = m_renderer.MeasureText(m_strText, m_textStyle.m_fTextFontRD);
+                    m_rectTextMeasured = m_Chart.rbjbe(m_strText, m_textStyle.m_font);
                 }
 
                 if (AnnotationStyle.Triangle == m_style || AnnotationStyle.TriangleArrow == m_style)
@@ -445,13 +451,13 @@ namespace ElvaRo.WPF.Charting.Annotations
                     //special case, size calculation is specific for triangle.
                     //  Origin is at top left corner of holding rectangle but text should be aligned so that it looks like placed to center.
                     //  Therefore text size must be calculated first.
-                    CalculateTriangleSize(m_textSize, ref sz);
+                    TriangleAnnotationsAuto(m_rectTextMeasured, ref sz);
                 }
                 else
                 {
                     // Padding is added on both sides, e.g. text 80x20 with padding 4 gives 88x28.
-                    sz.Width = m_textSize.Width + 2 * m_iAutoSizePadding;
-                    sz.Height = m_textSize.Height + 2 * m_iAutoSizePadding;
+                    sz.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
+                    sz.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                 }
 
                 if (TextShadowStyle.DropShadow == m_textStyle.m_shadow.m_style)
@@ -491,22 +497,22 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             if (Annotation3DSizing.Automatic == m_sizing)
             {
-                // Unlike the overload above, m_renderer is dereferenced without a null check here,
+                // Unlike the overload above, m_Chart is dereferenced without a null check here,
                 // so this path expects a renderer to be set.
-                if (m_textSize.IsEmpty && m_renderer.m_rd != null)
-                    m_textSize = m_renderer.MeasureText(m_strText, m_textStyle.m_fTextFontRD);
+                if (m_rectTextMeasured.IsEmpty && m_Chart.m_rd != null)
+                    m_rectTextMeasured = m_Chart.rbjbe(m_strText, m_textStyle.m_font);
 
                 if (AnnotationStyle.Triangle == m_style || AnnotationStyle.TriangleArrow == m_style)
                 {
                     // special case, size calculation is specific for triangle.
                     // Origin is at top left corner of holding rectangle but text should be aligned so that it looks like placed to center.
                     // Therefore text size must be calculated first.
-                    CalculateTriangleSize(m_textSize, ref sz);
+                    TriangleAnnotationsAuto(m_rectTextMeasured, ref sz);
                 }
                 else
                 {
-                    sz.Width = m_textSize.Width + 2 * m_iAutoSizePadding;
-                    sz.Height = m_textSize.Height + 2 * m_iAutoSizePadding;
+                    sz.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
+                    sz.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                 }
 
                 if (TextShadowStyle.DropShadow == m_textStyle.m_shadow.m_style)
@@ -616,7 +622,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             if (cancel)
                 uiUserResize |= 32768; // no redraw
-            NotifyChanged(this, this, uiUserResize, "");
+            OnPropertyChanged(this, this, uiUserResize, "");
         }
 
         protected override void HandleUserOverResizeNib()

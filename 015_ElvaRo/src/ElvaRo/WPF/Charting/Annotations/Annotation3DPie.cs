@@ -60,9 +60,9 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 // With no owner there is no camera to project through, so the target maps to the
                 // screen origin.
-                if(null == Owner) return new PointFloat(0,0);
+                if(null == m_Parent) return new PointFloat(0,0);
 
-                SharpDX.Vector2 vTargetScreenCoord = (Owner as ElvaRo.WPF.Charting.Views.View3D.View3DBase).ConvertWorldToScreen(
+                SharpDX.Vector2 vTargetScreenCoord = (m_Parent as ElvaRo.WPF.Charting.Views.View3D.View3DBase).ConvertWorldToScreen(
                     new SharpDX.Vector3((float)m_pnTargetAxisValues.X, (float)m_pnTargetAxisValues.Y, (float)m_pnTargetAxisValues.Z), false);
 
                 return new PointFloat(vTargetScreenCoord.X, vTargetScreenCoord.Y);
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             float fZ = (float)m_pnTargetAxisValues.m_dZ;
             float fY = (float)m_pnTargetAxisValues.m_dY;
 
-            ViewPie3D owner = Owner as ViewPie3D;
+            ViewPie3D owner = m_Parent as ViewPie3D;
 
             // The crosshair spans the view box centred on the origin, e.g. width 100 gives lines
             // from -50 to +50 through the target.
@@ -142,9 +142,9 @@ namespace ElvaRo.WPF.Charting.Annotations
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                if (null == Owner) return;
+                if (null == m_Parent) return;
 
-                ViewPie3D viewPie3D = Owner as ViewPie3D;
+                ViewPie3D viewPie3D = m_Parent as ViewPie3D;
 
                 SharpDX.Vector3 vTargetScreenCoord = new SharpDX.Vector3((float)m_pnTargetAxisValues.m_dX, (float)m_pnTargetAxisValues.m_dY, (float)m_pnTargetAxisValues.m_dZ);
 
@@ -224,20 +224,20 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         internal override void rbriy(ChartNode owner)
         {
-            if (m_isAdded && Owner != null && Owner.Chart != null)
+            if (m_isAdded && m_Parent != null && m_Chart != null)
             {
                 // The cast assumes the node passed in is a pie annotation; a different type would
                 // throw InvalidCastException.
-                if (Owner.Chart.m_viewPie3D.m_listAnnotations != null)
-                    Owner.Chart.m_viewPie3D.m_listAnnotations.Remove((Annotation3DPie)owner);
+                if (m_Chart.m_viewPie3D.m_listAnnotations != null)
+                    m_Chart.m_viewPie3D.m_listAnnotations.Remove((Annotation3DPie)owner);
             }
         }
 
         protected override void ApplyWheelChangeOnTarget()
         {
-            if (null == Owner) return;
+            if (null == m_Parent) return;
 
-            ViewPie3D viewPie3D = Owner as ViewPie3D;
+            ViewPie3D viewPie3D = m_Parent as ViewPie3D;
 
             // The target moves along the ray under the current mouse position, toward or away from
             // the viewer depending on the sign of m_dWheelChange.
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             m_pnTargetAxisValues.m_dZ += m_vVector.Z * m_dWheelChange;
         
             //This is to force repaint..    
-            NotifyChanged(this, this, 0, "");
+            OnPropertyChanged(this, this, 0, "");
         }
 
         #endregion
@@ -307,12 +307,12 @@ namespace ElvaRo.WPF.Charting.Annotations
         #region Public properties
 
         [System.ComponentModel.Browsable(false)]
-        [System.ComponentModel.Description("Owner view.")]
+        [System.ComponentModel.Description("m_Parent view.")]
         public ElvaRo.WPF.Charting.Views.ViewPie3D.ViewPie3D OwnerView
         {
             get
             {
-                return Owner as ElvaRo.WPF.Charting.Views.ViewPie3D.ViewPie3D;
+                return m_Parent as ElvaRo.WPF.Charting.Views.ViewPie3D.ViewPie3D;
             }
         }
 
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 }
 
                 // this is nothing but cheap trick for updating rendering :-) 
-                NotifyChanged(this, this, 0, ""); 
+                OnPropertyChanged(this, this, 0, ""); 
             }
         }
 

@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 		{
 			if (reason != FreeDrawDataReason.EngineChanged)
 			{
-				m_bRefreshDraw = true;
+				m_bCurrentStateChanged = true;
 				
 				if (m_aIsDrawDataDirty != null)
 				{
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				m_aIsDrawDataDirty[0] = true;
 				m_aIsDrawDataDirty[1] = true;
 
-				m_bRefreshDraw = true;
+				m_bCurrentStateChanged = true;
 			}
 
 			m_ddGDIFillStencil = null;

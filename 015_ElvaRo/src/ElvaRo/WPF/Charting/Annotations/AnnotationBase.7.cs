@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 						m_bSelected = true;
 						SetCurrentValue(SelectedProperty, m_bSelected);
 						bRet = true;
-						m_bRefreshDraw = true;
+						m_bCurrentStateChanged = true;
 						// Free draw datas on used in mouse event
 						FreeDrawData(InternalEnums.FreeDrawDataReason.MouseEvent);
 					}
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 					m_bSelected = false;
 					SetCurrentValue(SelectedProperty, m_bSelected);
 					bRet = true;
-					m_bRefreshDraw = true;
+					m_bCurrentStateChanged = true;
 					// Free draw datas on used in mouse event
 					FreeDrawData(InternalEnums.FreeDrawDataReason.MouseEvent);
 				}
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 				if (eventType == UserInteractiveDeviceEventType.Moved && !bAnyPrMPressed && !limitStateHandler &&
 					eOldMouseOverState != m_eMouseOverState)
 				{
-					m_bRefreshDraw = true;
+					m_bCurrentStateChanged = true;
 					return true;
 				}
 
@@ -761,19 +761,19 @@ namespace ElvaRo.WPF.Charting.Annotations
 							{
 								AdjustSizeAndLocation(m_pnRenderLocationCoordOnMouseDown0, m_aMouseDownRenderCorners0,
 									m_renderSizeBoxMouseDown0, m_pnRenderBoxCenterMouseDown0, m_pnRenderLocationCoordOnMouseDown0,
-									-m_iMouseMoveOffsetFromDownY,
-									m_iMouseMoveOffsetFromDownX,
-									m_iMouseMoveOffsetFromDownY,
-									-m_iMouseMoveOffsetFromDownX, false);
+									-m_itemDragOffsetY,
+									m_itemDragOffsetX,
+									m_itemDragOffsetY,
+									-m_itemDragOffsetX, false);
 							}
 							else if (iOvercase == 1)
 							{
 								AdjustSizeAndLocation(m_pnRenderLocationCoordOnMouseDown1, m_aMouseDownRenderCorners1,
 									m_renderSizeBoxMouseDown1, m_pnRenderBoxCenterMouseDown1, m_pnRenderLocationCoordOnMouseDown1,
-									-m_iMouseMoveOffsetFromDownY,
-									m_iMouseMoveOffsetFromDownX,
-									m_iMouseMoveOffsetFromDownY,
-									-m_iMouseMoveOffsetFromDownX, false);
+									-m_itemDragOffsetY,
+									m_itemDragOffsetX,
+									m_itemDragOffsetY,
+									-m_itemDragOffsetX, false);
 							}
 						} // Resize
 						else
@@ -793,8 +793,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 								// The total movement since the press is added to the location
 								// captured at mouse-down, so a missed event only delays the move
 								// and does not lose it.
-								m_pnLocationScreenCoords.m_dX = m_iMouseMoveOffsetFromDownX + m_pnScreenLocationOnMouseDown.X;
-								m_pnLocationScreenCoords.m_dY = m_iMouseMoveOffsetFromDownY + m_pnScreenLocationOnMouseDown.Y;
+								m_pnLocationScreenCoords.m_dX = m_itemDragOffsetX + m_pnScreenLocationOnMouseDown.X;
+								m_pnLocationScreenCoords.m_dY = m_itemDragOffsetY + m_pnScreenLocationOnMouseDown.Y;
 								m_pnLocationScreenCoords.UpdateDPValues();
 
 								if (LocationScreenCoordinatesChangedByUser != null)
@@ -811,8 +811,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 							}
 							else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
 							{
-								m_pnLocationRelativeOffset.m_dY = m_iMouseMoveOffsetFromDownY + m_pnRelativeOffsetOnMouseDown.Y;
-								m_pnLocationRelativeOffset.m_dX = m_iMouseMoveOffsetFromDownX + m_pnRelativeOffsetOnMouseDown.X;
+								m_pnLocationRelativeOffset.m_dY = m_itemDragOffsetY + m_pnRelativeOffsetOnMouseDown.Y;
+								m_pnLocationRelativeOffset.m_dX = m_itemDragOffsetX + m_pnRelativeOffsetOnMouseDown.X;
 								m_pnLocationRelativeOffset.UpdateDPValues();
 
 								if (LocationRelativeOffsetChangedByUser != null)

@@ -435,9 +435,9 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             // The UI colour and the rendering colour are set together so the two fields stay in
             // agreement.
-            ChartTools.SetColor(ref m_fill.m_colorUI, ColorRD.FromArgb(iFillAlpha, 255, 255, 192).ToPlatColor(), ref m_fill.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, ColorRD.FromArgb(iFillAlpha, 255, 255, 192).ToPlatColor(), ref m_fill.m_color);
 
-            ChartTools.SetColor(ref m_fill.m_colorGradientUI, ColorRD.FromArgb(iFillAlpha, 255, 128, 0).ToPlatColor(), ref m_fill.m_colorGradient);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, ColorRD.FromArgb(iFillAlpha, 255, 128, 0).ToPlatColor(), ref m_fill.m_colorGradient);
             m_fill.m_enumGradientFillType = GradientFill.Linear;
 
             // The fill's own dependency properties are refreshed from its fields so the bound

@@ -97,8 +97,8 @@ namespace ElvaRo.WPF.Charting.Annotations
 
         internal override void rbriy(ChartNode Sender)
         {
-            if ((m_bAddedToChart) && (m_Owner != null) && (m_Owner.Chart != null) && (m_Owner.Chart.m_viewPolar.m_listAnnotations != null))
-                m_Owner.Chart.m_viewPolar.m_listAnnotations.Remove((AnnotationPolar)Sender);
+            if ((m_bAddedToChart) && (m_Parent != null) && (m_Chart != null) && (m_Chart.m_viewPolar.m_listAnnotations != null))
+                m_Chart.m_viewPolar.m_listAnnotations.Remove((AnnotationPolar)Sender);
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             // Resolves the axis from the stored index when only the index is known; the list
             // indexer throws if the index is past the end of the axis list.
-            if (m_axis == null && m_Chart.Verify(false) && m_iAssignPolarAxisIndex >= 0)
+            if (m_axis == null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_iAssignPolarAxisIndex >= 0)
             {
                 m_axis = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 setIndex = true;
@@ -141,11 +141,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 
             // Otherwise the index follows the axis's current position, so an axis moved in the
             // list is still found; IndexOf gives -1 if the axis is gone.
-            if (!setIndex && m_axis != null && m_Chart.Verify(false))
+            if (!setIndex && m_axis != null && global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                 m_iAssignPolarAxisIndex = m_Chart.m_viewPolar.m_listAxesPolar.IndexOf(m_axis);
 
             if (m_pnTargetAxisValues != null)
-                b = b | m_pnTargetAxisValues.Verify(this);
+                b = b | m_pnTargetAxisValues.SetNewParent(this);
 
             return b;
         }
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 vLocationCenterScreenCoord.X = cx;
                 vLocationCenterScreenCoord.Y = cy;
             }
-            else if (m_locationCoordSystem == CoordinateSystem.ChartScreen)
+            else if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
             {
                 vLocationCenterScreenCoord.X = (float)m_pnLocationScreenCoords.m_dX;
                 vLocationCenterScreenCoord.Y = (float)m_pnLocationScreenCoords.m_dY;
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             if (m_locationAxisValues != null)
             {
                 // Verify attaches the point to this annotation as its owner.
-                m_locationAxisValues.Verify(this);//it must have it's owner assigned
+                m_locationAxisValues.SetNewParent(this);//it must have it's owner assigned
             }
             else
             {
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             m_pnTargetAxisValues = Sender;
             if (m_pnTargetAxisValues != null)
             {
-                m_pnTargetAxisValues.Verify(this);//it must have it's owner assigned
+                m_pnTargetAxisValues.SetNewParent(this);//it must have it's owner assigned
             }
             else
             {
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.Charting.Annotations
         /// </summary>
         bool SetAxis(int newUniqueId)
         {
-            if (m_Chart.Verify(false))
+            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
             {
                 var prevIndex = m_axis;
                 if (newUniqueId == -1)
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             {
                 // While the chart is verified, the getter returns the axis's live position, which
                 // can differ from the stored index.
-                if (m_Chart.Verify(false) && m_axis != null)
+                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_axis != null)
                     return m_Chart.m_viewPolar.m_listAxesPolar.IndexOf(m_axis);
                 return m_iAssignPolarAxisIndex;
             }

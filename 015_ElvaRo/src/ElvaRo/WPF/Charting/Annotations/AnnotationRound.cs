@@ -92,18 +92,18 @@ namespace ElvaRo.WPF.Charting.Annotations
             {//calculate from text if text exists
                 // The text size is measured once and cached while it is empty. Hidden text or no
                 // measuring function leaves it empty, giving a box of just the padding.
-                if (m_textStyle.m_bVisible && m_sizeAutoTextUnitCoords.IsEmpty && m_Chart.MeasureString != null)
-                    m_sizeAutoTextUnitCoords = m_Chart.MeasureString(m_strText, m_textStyle.m_Font);
+                if (m_textStyle.m_bVisible && m_rectTextMeasured.IsEmpty && m_Chart.rbjbe != null)
+                    m_rectTextMeasured = m_Chart.rbjbe(m_strText, m_textStyle.m_font);
 
                 //Triangle is drawn slightly different, thus a bit different approach for sizing has to be taken
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
-                    CalculateRequiredSpaceForTriangleAnnotation(m_sizeAutoTextUnitCoords, ref vAnnotationSizeAxisValues);
+                    TriangleAnnotationsAuto(m_rectTextMeasured, ref vAnnotationSizeAxisValues);
                 else
                 {
                     // Padding is added on both sides. For example, text of 40x12 with padding 3
                     // gives a box of 46x18.
-                    vAnnotationSizeAxisValues.Width = m_sizeAutoTextUnitCoords.Width + 2 * m_iAutoSizePadding;
-                    vAnnotationSizeAxisValues.Height = m_sizeAutoTextUnitCoords.Height + 2 * m_iAutoSizePadding;
+                    vAnnotationSizeAxisValues.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
+                    vAnnotationSizeAxisValues.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                 }
 
                 //use drop shadow to determine the space
@@ -139,16 +139,16 @@ namespace ElvaRo.WPF.Charting.Annotations
             {//calculate from text if text exists
                 // This overload checks the renderer rather than the measuring function before
                 // measuring, and measures even when the text is hidden.
-                if (m_sizeAutoTextUnitCoords.IsEmpty && m_Chart.m_rd != null)
-                    m_sizeAutoTextUnitCoords = m_Chart.MeasureString(m_strText, m_textStyle.m_Font);
+                if (m_rectTextMeasured.IsEmpty && m_Chart.m_rd != null)
+                    m_rectTextMeasured = m_Chart.rbjbe(m_strText, m_textStyle.m_font);
 
                 //Triangle is drawn slightly different, thus a bit different approach for sizing has to be taken
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
-                    CalculateRequiredSpaceForTriangleAnnotation(m_sizeAutoTextUnitCoords, ref vAnnotationSizeAxisValues);
+                    TriangleAnnotationsAuto(m_rectTextMeasured, ref vAnnotationSizeAxisValues);
                 else
                 {
-                    vAnnotationSizeAxisValues.Width = m_sizeAutoTextUnitCoords.Width + 2 * m_iAutoSizePadding;
-                    vAnnotationSizeAxisValues.Height = m_sizeAutoTextUnitCoords.Height + 2 * m_iAutoSizePadding;
+                    vAnnotationSizeAxisValues.Width = m_rectTextMeasured.Width + 2 * m_iAutoSizePadding;
+                    vAnnotationSizeAxisValues.Height = m_rectTextMeasured.Height + 2 * m_iAutoSizePadding;
                 }
 
                 //use drop shadow to determine the space
@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 SharpDX.Matrix _rotationMatrix = SharpDX.Matrix.RotationZ((float)(-Math.PI * m_dAngle / 180));
                 v2 = SharpDX.Vector2.TransformCoordinate(v2, _rotationMatrix);
 
-                if (m_locationCoordSystem == CoordinateSystem.ChartScreen)
+                if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
                     m_pnLocationScreenCoords.m_dX = vRenderOffsetAfter.X + (v2.X);
                     m_pnLocationScreenCoords.m_dY = vRenderOffsetAfter.Y + (v2.Y);

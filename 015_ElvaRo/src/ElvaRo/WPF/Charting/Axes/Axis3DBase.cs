@@ -1269,12 +1269,12 @@ namespace ElvaRo.WPF.Charting.Axes
             List<WallBase> gridWalls = new List<WallBase>();
             foreach (WallBase w in (this.m_Parent as View3D).rbmrb)
             {
-                if (w.rbmzn() == this)
+                if (w.GetDim1Axis() == this)
                 {
                     gridWalls.Add(w);
                     continue;
                 }
-                if (w.rbmzo() == this)
+                if (w.GetDim2Axis() == this)
                 {
                     gridWalls.Add(w);
                     continue;

@@ -24,6 +24,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
       // Fields that this class reads and writes and that none of its files declared.
       internal bool m_fDrawDataGridChanged;
+      internal bool m_bToNotifyAxisRangeChanged = true;
       internal bool m_fIsInnerMarginChanged;
       internal bool m_fMouseRelatedPntrStateChanged;
       internal global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.MouseOverState m_previousMouseOverState;
@@ -234,7 +235,7 @@ namespace ElvaRo.WPF.Charting.Axes
       // Minor ticks use the major tick colour at half its alpha, so the major style must exist
       // first, as Construct ensures.
       Color tickColor =
-        GeneralToolkits.ToColor(ColorRD.FromArgb(m_majorTickStyle.m_color.A / 2,
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(m_majorTickStyle.m_color.A / 2,
         m_majorTickStyle.m_color.R, m_majorTickStyle.m_color.G, m_majorTickStyle.m_color.B));
 
       ChartTools.SetColorAndUpdateColorRD(ref m_minorTickStyle.m_colorUI, tickColor, ref m_minorTickStyle.m_color);
@@ -247,7 +248,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
       // Grids use a quarter of their tick style's alpha so they stay fainter than the ticks.
       Color gridColor =
-        GeneralToolkits.ToColor(ColorRD.FromArgb(m_majorTickStyle.m_color.A / 4,
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(m_majorTickStyle.m_color.A / 4,
         m_majorTickStyle.m_color.R,
         m_majorTickStyle.m_color.G,
         m_majorTickStyle.m_color.B));
@@ -263,7 +264,7 @@ namespace ElvaRo.WPF.Charting.Axes
       m_minorGrid = new GridOptionsRound(this);
 
       Color gridColor =
-        GeneralToolkits.ToColor(new ColorRD((byte)(m_minorTickStyle.m_color.A / 4),
+        global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(new ColorRD((byte)(m_minorTickStyle.m_color.A / 4),
         m_minorTickStyle.m_color.R,
         m_minorTickStyle.m_color.G,
         m_minorTickStyle.m_color.B));
@@ -415,7 +416,7 @@ namespace ElvaRo.WPF.Charting.Axes
     {
 
       // if changed and process data automatically
-      if (GeneralToolkits.IsChartReady(m_ownerChart, false) && m_bToNotifyAxisRangeChanged && mRangeChanged != null)
+      if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_bToNotifyAxisRangeChanged && mRangeChanged != null)
       {
         // info
         RangeChangedPolarEventArgs rangeArgs = new RangeChangedPolarEventArgs();
@@ -451,7 +452,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
       if (m_majorGrid != null)
       {
-        m_majorGrid.SetBase(this);
+        m_majorGrid.SetNewParent(this);
       }
       else
       {
@@ -476,7 +477,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
       if (m_minorGrid != null)
       {
-        m_minorGrid.SetBase(this);
+        m_minorGrid.SetNewParent(this);
       }
       else
       {
@@ -500,7 +501,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
       if (m_majorTickStyle != null)
       {
-        m_majorTickStyle.SetBase(this);
+        m_majorTickStyle.SetNewParent(this);
       }
       GeneralToolkits.DisposeTransform(m_majorDivRadiiApproxTransform);
       m_majorDivRadiiApproxTransform = null;
@@ -522,7 +523,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
       if (m_minorTickStyle != null)
       {
-        m_minorTickStyle.SetBase(this);
+        m_minorTickStyle.SetNewParent(this);
       }
       else
       {
@@ -536,7 +537,7 @@ namespace ElvaRo.WPF.Charting.Axes
     /// </summary>
     public override void SetProperCursor()
     {
-      if (m_eActionOnDrag == ActionOnDrag.MoveAxisRange)
+      if (m_mouseDragState == MouseDragState.AxisDrag)
       {
         if (m_bAllowMouseScrolling)
         {
@@ -625,58 +626,58 @@ namespace ElvaRo.WPF.Charting.Axes
       retval = base.SetNewParent(pobjNewOwn);
 
       // pass on the call to all owned objects that derive from IChartNode
-      if (m_majorTickStyle != null) { retval |= m_majorTickStyle.SetBase(this); }
-      if (m_minorTickStyle != null) { retval |= m_minorTickStyle.SetBase(this); }
-      if (m_title != null) { retval |= m_title.SetBase(this); }
-      if (m_units != null) { retval |= m_units.SetBase(this); }
-      if (m_majorGrid != null) { retval |= m_majorGrid.SetBase(this); }
-      if (m_minorGrid != null) { retval |= m_minorGrid.SetBase(this); }
-      if (m_scaleNib != null) { retval |= m_scaleNib.SetBase(this); }
+      if (m_majorTickStyle != null) { retval |= m_majorTickStyle.SetNewParent(this); }
+      if (m_minorTickStyle != null) { retval |= m_minorTickStyle.SetNewParent(this); }
+      if (m_title != null) { retval |= m_title.SetNewParent(this); }
+      if (m_units != null) { retval |= m_units.SetNewParent(this); }
+      if (m_majorGrid != null) { retval |= m_majorGrid.SetNewParent(this); }
+      if (m_minorGrid != null) { retval |= m_minorGrid.SetNewParent(this); }
+      if (m_scaleNib != null) { retval |= m_scaleNib.SetNewParent(this); }
 
       return retval || mrenderedAngularAxisChanged;
     }
 
     /// <inheritdoc />
-    internal override bool ProcessMouseState(UserInteractiveDeviceEventArgs pargsMouseStateR, UserInteractiveDeviceEventType penumMouseEvent, UserInteractiveMouseState pobjMouseStd, bool pfIsAxisInteractionAllowed, bool pfOverControl
+    internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs pargsMouseStateR, UserInteractiveDeviceEventType penumMouseEvent, global::ElvaRo.Common.InternalEnums.PositionOverStatus pobjMouseStd, bool pfIsAxisInteractionAllowed, bool pfOverControl
       , bool pfIsDiameterInteractionAllowed)
     {
       if (!m_bVisible)
       {
         return false;
       }
-      base.ProcessMouseState(pargsMouseStateR, penumMouseEvent, pobjMouseStd, true, pfOverControl
+      base.InteractiveDeviceStateChanged(pargsMouseStateR, penumMouseEvent, pobjMouseStd, true, pfOverControl
         , pfIsDiameterInteractionAllowed);
 
       // save previous mouse state
       m_previousMouseOverState = m_mouseOverState;
 
       // init mouse over state
-      m_mouseOverState = MouseOverState.NotOver;
+      m_mouseOverState = MouseOverState.None;
 
       // detect mouse is pointing above this axis
       if (!pfOverControl)
       {
         // Range-end handles are checked before the axis lines, so they win when areas overlap.
-        if (m_bAllowMouseScaling && IsPoUnderAxisIDragArea(mvAxisIMinCoord, pargsMouseStateR))
+        if (m_bAllowMouseScaling && IsOverScaleNib(m_scaleNibRect1, pargsMouseStateR))
         {
           m_mouseOverState = MouseOverState.BottomOrLeft;
         }
-        else if (m_bAllowMouseScaling && IsPoUnderAxisIDragArea(mvAxisIMaxCoord, pargsMouseStateR))
+        else if (m_bAllowMouseScaling && IsOverScaleNib(m_scaleNibRect2, pargsMouseStateR))
         {
           m_mouseOverState = MouseOverState.TopOrRight;
         }
         else if (m_bDiamAxisLineVisible && IsPointerUnderDiameterAxis(m_iMouseX, m_iMouseY))
         {
-          m_mouseOverState = MouseOverState.OverDiameterAxis;
+          m_mouseOverState = MouseOverState.Axis;
         }
-        else if (m_bAngularAxisCircleVisible && IsPointerUnderAngularAxis(m_iMouseX, m_iMouseY))
+        else if (m_bAngularAxisCircleVisible && IsOverDragArea(m_iMouseX, m_iMouseY))
         {
-          m_mouseOverState = MouseOverState.OverAngularAxis;
+          m_mouseOverState = MouseOverState.Circle;
         }
 
       }
 
-      if (m_mouseOverState != MouseOverState.NotOver)
+      if (m_mouseOverState != MouseOverState.None)
       {
         HandleOver();
       }
@@ -687,9 +688,9 @@ namespace ElvaRo.WPF.Charting.Axes
 
       // Hovering while idle moves to IdleOver; other states are kept so an ongoing drag is not
       // reset.
-      if (m_mouseOverState != MouseOverState.NotOver && m_eInteractionState == InteractionState.Idle)
+      if (m_mouseOverState != MouseOverState.None && m_interactionState == InteractionState.Idle)
       {
-        m_eInteractionState = InteractionState.IdleOver;
+        m_interactionState = InteractionState.IdleOver;
       }
       if (m_previousMouseOverState != m_mouseOverState)
       {
@@ -700,16 +701,16 @@ namespace ElvaRo.WPF.Charting.Axes
       float centerY = m_centerPoint.Y;
 
       // process dragging
-      if (m_eInteractionState == InteractionState.Selecting)
+      if (m_interactionState == InteractionState.Selecting)
       {
         // On mouse down the start angle, projected length, origin and range are captured for the
         // drag computations.
-        if (penumMouseEvent == UserInteractiveDeviceEventType.Down)
+        if (penumMouseEvent == UserInteractiveDeviceEventType.ButtonDown)
         {
           // Screen Y grows downward, so it is subtracted from the centre to get a mathematical Y
           // for Atan2.
-          double vx = m_iMouseDownX - centerX;
-          double vy = centerY - m_iMouseDownY;
+          double vx = m_iSelectingMouseX - centerX;
+          double vy = centerY - m_iSelectingMouseY;
 
           double den = Math.Sqrt(vx * vx + vy * vy);
           vx /= den; vy /= den;
@@ -718,27 +719,27 @@ namespace ElvaRo.WPF.Charting.Axes
           // The pointer distance is projected onto the amplitude axis direction so that later
           // moves compare like with like in the drag computation.
           m_dOrigVectorLen =
-            MathRoutines.RightTriangle(den, m_dDragStartAngle - m_dAmplitudeAxisRenderedAngleRad);
+            MathRoutines.ProjectionLength(den, m_dDragStartAngle - m_dAmplitudeAxisRenderedAngleRad);
 
           m_dOrigAngleAtDragStart = mangleOriginRad;
 
           switch (m_mouseOverState)
           {
-            case MouseOverState.OverDiameterAxis:
+            case MouseOverState.Axis:
               if (m_bAllowMouseScrolling)
               {
-                m_eActionOnDrag = ActionOnDrag.MoveAxisRange;
+                m_mouseDragState = MouseDragState.AxisDrag;
                 m_dMinAmplitudeOrig = m_dMinAmplitude;
                 m_dMaxAmplitudeOrig = m_dMaxAmplitude;
               }
               break;
-            case MouseOverState.OverAngularAxis:
-              m_eActionOnDrag = ActionOnDrag.RotateAxis;
+            case MouseOverState.Circle:
+              m_mouseDragState = MouseDragState.CircleDrag;
               break;
             case MouseOverState.BottomOrLeft:
               if (m_bAllowMouseScaling)
               {
-                m_eActionOnDrag = ActionOnDrag.ResizeLeft;
+                m_mouseDragState = MouseDragState.ScaleNibFirst;
                 m_dMinAmplitudeOrig = m_dMinAmplitude;
                 m_dMaxAmplitudeOrig = m_dMaxAmplitude;
               }
@@ -746,15 +747,15 @@ namespace ElvaRo.WPF.Charting.Axes
             case MouseOverState.TopOrRight:
               if (m_bAllowMouseScaling)
               {
-                m_eActionOnDrag = ActionOnDrag.ResizeRight;
+                m_mouseDragState = MouseDragState.ScaleNibSecond;
                 m_dMinAmplitudeOrig = m_dMinAmplitude;
                 m_dMaxAmplitudeOrig = m_dMaxAmplitude;
               }
               break;
             // Pressing outside any active area starts no drag.
             default:
-              m_eActionOnDrag = ActionOnDrag.NoAction;
-              m_eInteractionState = InteractionState.IdleOver;
+              m_mouseDragState = MouseDragState.None;
+              m_interactionState = InteractionState.IdleOver;
               break;
           }
 
@@ -763,11 +764,11 @@ namespace ElvaRo.WPF.Charting.Axes
         }
         else if (penumMouseEvent == UserInteractiveDeviceEventType.Moved)
         {
-          m_eInteractionState = InteractionState.Drag;
+          m_interactionState = InteractionState.Drag;
         }
       }
 
-      if (m_eInteractionState == InteractionState.Drag)
+      if (m_interactionState == InteractionState.Drag)
       {
         double vx = m_iMouseX - centerX;
         double vy = centerY - m_iMouseY;
@@ -787,7 +788,7 @@ namespace ElvaRo.WPF.Charting.Axes
         }
 
         double dist =
-          MathRoutines.RightTriangle(den, angle - m_dAmplitudeAxisRenderedAngleRad);
+          MathRoutines.ProjectionLength(den, angle - m_dAmplitudeAxisRenderedAngleRad);
 
         // Radial drag distance in pixels is turned into amplitude units using the range captured
         // at drag start, so the scale does not drift while dragging; e.g. a 50 px move on a 200 px
@@ -807,9 +808,9 @@ namespace ElvaRo.WPF.Charting.Axes
           delta = ChartTools.RoundToNearestInterval(delta, m_dMajorDivMagnitude);
         }
 
-        switch (m_eActionOnDrag)
+        switch (m_mouseDragState)
         {
-          case ActionOnDrag.MoveAxisRange:
+          case MouseDragState.AxisDrag:
             if (m_bAllowMouseScrolling)
             {
               // The minimum is written to the field directly and only the MaxAmplitude setter
@@ -819,10 +820,10 @@ namespace ElvaRo.WPF.Charting.Axes
               MaxAmplitude = m_dMaxAmplitudeOrig + delta;
             }
             break;
-          case ActionOnDrag.RotateAxis:
+          case MouseDragState.CircleDrag:
             AngleOrigin = MathRoutines.RadiansAsDegrees(m_dOrigAngleAtDragStart + dragAngle);
             break;
-          case ActionOnDrag.ResizeLeft:
+          case MouseDragState.ScaleNibFirst:
             // A reversed scale nib flips the resize direction so the edge follows the pointer.
             if (m_scaleNib.m_bReversed)
             {
@@ -833,7 +834,7 @@ namespace ElvaRo.WPF.Charting.Axes
               MinAmplitude = m_dMinAmplitudeOrig + delta;
             }
             break;
-          case ActionOnDrag.ResizeRight:
+          case MouseDragState.ScaleNibSecond:
             if (m_scaleNib.m_bReversed)
             {
               delta = -delta;
@@ -850,26 +851,26 @@ namespace ElvaRo.WPF.Charting.Axes
 
         return true;
       }
-      else if (m_eInteractionState == InteractionState.Release)
+      else if (m_interactionState == InteractionState.Release)
       {
-        if (m_mouseOverState == MouseOverState.NotOver)
+        if (m_mouseOverState == MouseOverState.None)
         {
-          m_eInteractionState = InteractionState.Idle;
+          m_interactionState = InteractionState.Idle;
         }
       }
       else
       {
         // Any state other than Drag or Release clears the drag action.
-        m_eActionOnDrag = ActionOnDrag.NoAction;
+        m_mouseDragState = MouseDragState.None;
 
-        if (m_mouseOverState == MouseOverState.NotOver)
+        if (m_mouseOverState == MouseOverState.None)
         {
-          m_eInteractionState = InteractionState.Idle;
+          m_interactionState = InteractionState.Idle;
         }
       }
 
       // return true if mouse state changed
-      return m_eInteractionState != m_eOldInteractionState;
+      return m_interactionState != m_enumPrevState;
     }
 
 
@@ -970,7 +971,7 @@ namespace ElvaRo.WPF.Charting.Axes
     internal ElvaRo.RenderingDefinitions.PointFloat FromPolarCoord(double angle, double Amplitude, bool toNewDpi = false)
     {
 
-      return GeneralToolkits.ToRenderingPoint(ValueToCoord((IPointPolar)new PointPolar(Extensions.Extensions.RadToDeg(angle), Amplitude, null), toNewDpi));
+      return ValueToCoord((IPointPolar)new PointPolar(Extensions.Extensions.RadToDeg(angle), Amplitude, null), toNewDpi).ToRenderingType();
 
     }
 
@@ -981,7 +982,7 @@ namespace ElvaRo.WPF.Charting.Axes
     /// <returns></returns>
     public PointPolar CoordToValue(PointFloat Coord, bool UseDip = true)
     {
-      if (m_ownerChart == null)
+      if (m_Chart == null)
       {
         // Without a chart there is no geometry, so NaN marks an undefined result.
         return new PointPolar(Double.NaN, Double.NaN, null);
@@ -1014,7 +1015,7 @@ namespace ElvaRo.WPF.Charting.Axes
     {
       // This is the inverse of FromPolarCoord, so incoming DIP coordinates are multiplied by the
       // DPI scale to reach device pixels.
-      var multiplier = useDip ? new PointFloat(m_ownerChart.DpiScaleX, m_ownerChart.DpiScaleY) : new PointFloat(1.0f, 1.0f);
+      var multiplier = useDip ? new PointFloat(m_Chart.rbjaj, m_Chart.rbjak) : new PointFloat(1.0f, 1.0f);
 
       const double twoPi = 2.0 * Math.PI;
 
@@ -1102,7 +1103,7 @@ namespace ElvaRo.WPF.Charting.Axes
           ? (m_majorTickStyle.TickMarkWidth)
           : (1))
         , TickColor = ((m_majorTickStyle != null)
-        ? ((int)m_majorTickStyle.m_color.Get32BitValue())
+        ? ((int)m_majorTickStyle.m_color.ToArgb())
         : (0))
         , TickLength = ((m_majorTickStyle != null)
         ? (m_majorTickStyle.m_iLineLength)

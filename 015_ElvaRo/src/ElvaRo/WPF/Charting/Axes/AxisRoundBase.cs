@@ -956,6 +956,8 @@ namespace ElvaRo.WPF.Charting.Axes
             Circle = 2,
             ScaleNib = 3,
             Labels = 4,
+            BottomOrLeft = 5,
+            TopOrRight = 6,
         }
 
         internal MouseOverState m_mouseOverState;

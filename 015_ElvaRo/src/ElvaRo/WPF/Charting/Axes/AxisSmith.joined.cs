@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				throw new ArgumentException("Content diameter not calculated yet! Can not rebuild grid!");
 			}
-			if (!m_bVisible || CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_Chart.m_measureString) || CheckIfInvalidRefAndComplain(m_Chart.m_rd))
+			if (!m_bVisible || CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_Chart.rbjbe) || CheckIfInvalidRefAndComplain(m_Chart.m_rd))
 			{
 				return;
 			}
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.Charting.Axes
 				iTickLength = this.m_AngularTickStyle.m_iLineLength;
 			}
 
-			var testSize = m_Chart.m_measureString.Invoke("M555M", this.m_labelsFont);
+			var testSize = m_Chart.rbjbe.Invoke("M555M", this.m_labelsFont);
 			var constraint = this.m_View.ViewSize;
 			var vr = this.m_ViewBase.m_rectfMarginArea;
 
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				// In Normal mode Real and Img share one tree update, so a change on either side
 				// rebuilds both.
-				if (m_bIsGridDrawDataDirty || this.m_GridOptionsReal.m_bIsGridlineSettingsDirty || this.m_GridOptionsImg.m_bIsGridlineSettingsDirty)
+				if (m_bUpdateMeshedGrid || this.m_GridOptionsReal.m_bIsGridlineSettingsDirty || this.m_GridOptionsImg.m_bIsGridlineSettingsDirty)
 				{
 					this.m_ddGridReal.DisposeAllAndClear();
 					this.m_listRealLabels.DisposeAllAndClear();
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Charting.Axes
 					LineStyle gridStyleReal = new LineStyle(null)
 					{
 						m_color = this.m_GridOptionsReal.m_color,
-						m_enumJointMitering = LineJointMitering.Mitered,
+						m_dashStyle = LineJointMitering.Mitered,
 						m_enumPattern = m_GridOptionsReal.m_enumPattern,
 						m_iPatternScale = m_GridOptionsReal.m_iPatternScale,
 						m_dWidth = this.m_GridOptionsReal.m_dLineWidth
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.Charting.Axes
 					LineStyle gridStyleImg = new LineStyle(null)
 					{
 						m_color = this.m_GridOptionsImg.m_color,
-						m_enumJointMitering = LineJointMitering.Mitered,
+						m_dashStyle = LineJointMitering.Mitered,
 						m_enumPattern = this.m_GridOptionsImg.m_enumPattern,
 						m_iPatternScale = this.m_GridOptionsImg.m_iPatternScale,
 						m_dWidth = this.m_GridOptionsImg.m_dLineWidth
@@ -302,7 +302,7 @@ namespace ElvaRo.WPF.Charting.Axes
 							ls = new LineStyle(null)
 							{
 								m_color = custom.m_color,
-								m_enumJointMitering = LineJointMitering.Mitered,
+								m_dashStyle = LineJointMitering.Mitered,
 								m_enumPattern = custom.m_enumPattern,
 								m_iPatternScale = custom.m_iPatternScale,
 								m_dWidth = custom.m_dLineWidth
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				// In DivCount mode Real and Img are rebuilt separately, each only when its own
 				// settings or the whole grid are dirty.
-				if (m_bIsGridDrawDataDirty || m_GridOptionsReal.m_bIsGridlineSettingsDirty)
+				if (m_bUpdateMeshedGrid || m_GridOptionsReal.m_bIsGridlineSettingsDirty)
 				{
 					this.m_ddGridReal.DisposeAllAndClear();
 					if (this.m_listRealLabels != null)
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.Charting.Axes
 						var gridStyleReal = new LineStyle(null)
 						{
 							m_color = m_GridOptionsReal.m_color,
-							m_enumJointMitering = LineJointMitering.Mitered,
+							m_dashStyle = LineJointMitering.Mitered,
 							m_enumPattern = m_GridOptionsReal.m_enumPattern,
 							m_iPatternScale = m_GridOptionsReal.m_iPatternScale,
 							m_dWidth = this.m_GridOptionsReal.m_dLineWidth
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
 					m_GridOptionsReal.m_bIsGridlineSettingsDirty = false;
 				}
-				if (m_bIsGridDrawDataDirty || m_GridOptionsImg.m_bIsGridlineSettingsDirty)
+				if (m_bUpdateMeshedGrid || m_GridOptionsImg.m_bIsGridlineSettingsDirty)
 				{
 					this.m_ddGridImg.DisposeAllAndClear();
 					this.m_listImgLabels.DisposeAllAndClear();
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.Charting.Axes
 						#region Grid Img preparation
 						var gridStyleImg = new LineStyle(null)
 						{
-							m_enumJointMitering = LineJointMitering.Mitered,
+							m_dashStyle = LineJointMitering.Mitered,
 							m_color = this.m_GridOptionsImg.m_color,
 							m_enumPattern = this.m_GridOptionsImg.m_enumPattern,
 							m_iPatternScale = this.m_GridOptionsImg.m_iPatternScale,
@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			// dirty.
 			RebuildAngularGrid();
 
-			m_bIsGridDrawDataDirty = false;
+			m_bUpdateMeshedGrid = false;
 		}
 
 		internal DrawData MakeArcDrawData(Views.ViewSmith.GridLine line, LineStyle lineStyle)
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.Charting.Axes
 						sLabel = eventArgs.RealValueAsString;
 					}
 				}
-				var tmpSizeD = this.m_Chart.m_measureString.Invoke(sLabel, labelsFont);
+				var tmpSizeD = this.m_Chart.rbjbe.Invoke(sLabel, labelsFont);
 				if (axisDirection == AxisDirection.Real)
 				{
 					// for real{ vertical}
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				// The label box passed on is the unrotated text size, not the rotated bounds
 				// computed above.
-				measures = this.m_Chart.m_measureString.Invoke(sLabel, labelsFont);
+				measures = this.m_Chart.rbjbe.Invoke(sLabel, labelsFont);
 				var bt = new BatchTextDrawItem(
 				this.m_AngularTickStyle,
 				null,
@@ -760,7 +760,7 @@ namespace ElvaRo.WPF.Charting.Axes
 						m_enumPattern = options.m_enumPattern,
 						m_iPatternScale = options.m_iPatternScale,
 						m_dWidth = options.m_dLineWidth,
-						m_enumJointMitering = LineJointMitering.Mitered //hardcoded
+						m_dashStyle = LineJointMitering.Mitered //hardcoded
 					};
 					bUseWhichGridOptions = MakeGridDrawData(val, axisDirection, lineStyle2, labelsFont, labelColor2, vr, URad, out DD, out label, ref CircleRadiuses[i], out CircleCenterPoints[i]);
 				}
@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			RectangleRD measures;
 			double fLblBaselineAngle;
 			double fTotalAngle;
-			var tmpSize = this.m_Chart.m_measureString.Invoke(labelText, labelsFont);
+			var tmpSize = this.m_Chart.rbjbe.Invoke(labelText, labelsFont);
 			if (line.Type == Views.ViewSmith.GridLineType.Real)
 			{
 				// for real{ vertical}
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
 			if (bDrawLabel == true)
 			{
-				this.m_Chart.m_measureString.Invoke(labelText, labelsFont);
+				this.m_Chart.rbjbe.Invoke(labelText, labelsFont);
 
 				label = new BatchTextDrawItem(
 					line,
@@ -913,7 +913,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				return;
 			}
-			var testSize = m_Chart.m_measureString.Invoke("M555", m_labelsFont);
+			var testSize = m_Chart.rbjbe.Invoke("M555", m_labelsFont);
 			double dViewDiameter = m_dGridDiameterMax;
 			if (!m_bVisible || dViewDiameter < 1)
 				return;
@@ -937,14 +937,14 @@ namespace ElvaRo.WPF.Charting.Axes
 			// center.
 			PointFloatRD scaleNibPoint = new PointFloatRD(pointsWhole[1].X - fScaleNibWidth / 2, pointsWhole[1].Y + fScaleNibHeight / 2 - 2);
 			AxisRoundBase.RotateAround(m_centerPoint, ref scaleNibPoint, fDiagonalDistance);
-			m_rectScaleNibMax = new RectangleRD(scaleNibPoint.X, scaleNibPoint.Y, fScaleNibWidth, fScaleNibHeight);
+			m_scaleNibRect2 = new RectangleRD(scaleNibPoint.X, scaleNibPoint.Y, fScaleNibWidth, fScaleNibHeight);
 			this.m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(fDiagonalDistance);
 
 			// The old axis draw data is released before it is replaced so it is not leaked.
 			m_ddAxis.NullSafeDispose();
 			m_ddAxis = m_Chart.m_rd.MakeLineDrawData(pointsWhole, true, (float)m_iAxisThickness, LinePattern.Solid, 1, LineAntialias.None, m_axisColor.ToArgb(), LineJointMitering.Mitered, true, false);
 
-			m_bIsAxisDrawDataDirty = false;
+			m_bUpdateGraphicsData = false;
 		}
 
 		private string CreateAxisLabelFormat(double divSize)

@@ -265,8 +265,8 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// </summary>
 		internal override void FreeDrawData()
 		{
-			m_bIsAxisDrawDataDirty = true;
-			m_bIsGridDrawDataDirty = true;
+			m_bUpdateGraphicsData = true;
+			m_bUpdateMeshedGrid = true;
 			m_ddIntersection.NullSafeDispose();
 			m_ddIntersection = null;
 			m_ddMidIntersection.NullSafeDispose();
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			DrawData.Dispose(m_ddGridImg);
 			m_ddGridReal = null;
 			m_ddGridImg = null;
-			DrawData.DisposeAndNull(ref m_ddGridAngular);
+			DrawData.DisposeAndNull(ref m_angularGridGraphics);
 			DrawData.DisposeAndNull(ref m_ddAxis);
 			base.FreeDrawData();
 		}
@@ -284,20 +284,20 @@ namespace ElvaRo.WPF.Charting.Axes
 		/// Any change in the angular tick style drops the cached tick geometry. Scale nib changes
 		/// only mark the axis dirty.
 		/// </summary>
-		internal override void ChildPropertyChanged(object relayer, object source, uint flags, string param)
+		internal override void OnPropertyChanged(object relayer, object source, uint flags, string param)
 		{
 			if (source == m_AngularTickStyle)
 			{
-				m_bIsAxisDrawDataDirty = true;
-				m_ddAngularTicks.NullSafeDispose();
-				m_ddAngularTicks = null;
+				m_bUpdateGraphicsData = true;
+				m_angularTicksGraphics.NullSafeDispose();
+				m_angularTicksGraphics = null;
 			}
 			if (relayer == m_scaleNib)
-				m_bIsAxisDrawDataDirty = true;
+				m_bUpdateGraphicsData = true;
 
 			// Passes this as the relayer, so the base class sees the axis as the node that relays
 			// the change.
-			base.ChildPropertyChanged(this, source, flags, param);
+			base.OnPropertyChanged(this, source, flags, param);
 		}
 
 		/// <summary>
@@ -309,11 +309,11 @@ namespace ElvaRo.WPF.Charting.Axes
 		{
 			get
 			{
-				return m_bIsGridDrawDataDirty ||
+				return m_bUpdateMeshedGrid ||
 					this.m_GridOptionsReal != null && this.m_GridOptionsReal.m_bIsGridlineSettingsDirty ||
 					this.m_GridOptionsImg != null && this.m_GridOptionsImg.m_bIsGridlineSettingsDirty ||
-					(this.m_AngularTickStyle.Visible && m_ddAngularTicks == null) ||
-					(m_bAngularLabelsVisible && m_ddGridAngular == null);
+					(this.m_AngularTickStyle.Visible && m_angularTicksGraphics == null) ||
+					(m_bAngularLabelsVisible && m_angularGridGraphics == null);
 			}
 		}
 
@@ -332,14 +332,14 @@ namespace ElvaRo.WPF.Charting.Axes
 				{
 					// 128u is a change flag passed up the node chain. Its meaning is defined by
 					// the callers of ChildPropertyChanged.
-					ChildPropertyChanged(this, this, 128u, string.Empty);
+					OnPropertyChanged(this, this, 128u, string.Empty);
 				}
 			}
 		}
 		void SetShowAbsValues(bool value)
 		{
 			m_bShowAbsValues = value;
-			m_bIsGridDrawDataDirty = true;
+			m_bUpdateMeshedGrid = true;
 		}
 		/// <summary>
 		/// Null resets to a new default grid instead of storing null. Returns true when the stored
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			if (m_GridType != value)
 			{
 				m_GridType = value;
-				m_bIsGridDrawDataDirty = true;
+				m_bUpdateMeshedGrid = true;
 				return true;
 			}
 			return false;
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			{
 				m_dGridSpacing = dSpacing;
 				if (m_GridType == GridTypeSmith.Distance)
-					m_bIsGridDrawDataDirty = true;
+					m_bUpdateMeshedGrid = true;
 				return true;
 			}
 			return false;
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			if (value != m_bDrawGridOutside)
 			{
 				m_bDrawGridOutside = value;
-				m_bIsGridDrawDataDirty = true;
+				m_bUpdateMeshedGrid = true;
 				return true;
 			}
 			return false;
@@ -478,7 +478,7 @@ namespace ElvaRo.WPF.Charting.Axes
 			// Only a change in grid ownership forces the grid to be rebuilt. Other sub-node
 			// changes are only reported through the return value.
 			if (bGridOptionChanged)
-				m_bIsGridDrawDataDirty = true;
+				m_bUpdateMeshedGrid = true;
 			if (m_scaleNib != null)
 				bChanged |= m_scaleNib.SetNewParent(this);
 			return bChanged;
@@ -494,55 +494,55 @@ namespace ElvaRo.WPF.Charting.Axes
 			base.InteractiveDeviceStateChanged(eventArgs, eventType, overStatus, true, bIsOutsideGraphArea, isCursorInsideResizingMargin);
 
 			m_prevMouseOverState = m_mouseOverState;
-			m_mouseOverState = MouseOverState.Free;
+			m_mouseOverState = MouseOverState.None;
 			if (!bIsOutsideGraphArea)
 			{
 				// Priority order matters. The scale nib wins over the axis line, which wins over
 				// the circumference, so overlapping hit areas resolve to a single state.
-				if (m_bAllowMouseScaling && DevicePositionOverScaleNib(m_rectScaleNibMax, eventArgs))
-					m_mouseOverState = MouseOverState.OverScaleNibMax;
+				if (m_bAllowMouseScaling && IsOverScaleNib(m_scaleNibRect2, eventArgs))
+					m_mouseOverState = MouseOverState.TopOrRight;
 				else if (m_bDiamAxisLineVisible && PositionOverlapAxis(m_iMouseX, m_iMouseY))
-					m_mouseOverState = MouseOverState.OverAxis;
-				else if (m_bAngularAxisCircleVisible && PositionOverlapCircumference(m_iMouseX, m_iMouseY))
-					m_mouseOverState = MouseOverState.OverCircumference;
+					m_mouseOverState = MouseOverState.Axis;
+				else if (m_bAngularAxisCircleVisible && IsOverDragArea(m_iMouseX, m_iMouseY))
+					m_mouseOverState = MouseOverState.Circle;
 			}
 
-			if (m_mouseOverState != MouseOverState.Free)
+			if (m_mouseOverState != MouseOverState.None)
 				HandleOver();
 			else
 				HandleNotOver();
 
-			if (m_mouseOverState != MouseOverState.Free && m_interactionState == UserInteractiveObject.InteractionState.Idle)
+			if (m_mouseOverState != MouseOverState.None && m_interactionState == UserInteractiveObject.InteractionState.Idle)
 				m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
 
 			if (m_prevMouseOverState != m_mouseOverState)
-				m_bRefreshDraw = true;
+				m_bCurrentStateChanged = true;
 
 			if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
 			{
-				if (eventType == UserInteractiveDeviceEventType.Down)
+				if (eventType == UserInteractiveDeviceEventType.ButtonDown)
 				{
 					// Snapshot taken on every press, so each drag scales from the value at its own
 					// start.
 					m_dOrigRefValue = m_dRefValue;
 					switch (m_mouseOverState)
 					{
-						case MouseOverState.OverAxis:
+						case MouseOverState.Axis:
 							if (m_bAllowMouseScaling)
-								m_state = State.DragAxis;
+								m_mouseDragState = MouseDragState.AxisDrag;
 							break;
-						case MouseOverState.OverScaleNibMax:
+						case MouseOverState.TopOrRight:
 							if (m_bAllowMouseScaling)
-								m_state = State.DragScaleMax;
+								m_mouseDragState = MouseDragState.ScaleNibSecond;
 							break;
 						// A press that is not on a draggable part ends selection, and later moves
 						// do not rescale.
 						default:
-							m_state = State.Idle;
+							m_mouseDragState = MouseDragState.None;
 							m_interactionState = UserInteractiveObject.InteractionState.IdleOver;
 							break;
 					}
-					m_bRefreshDraw = true;
+					m_bCurrentStateChanged = true;
 					return true;
 				}
 				if (eventType == UserInteractiveDeviceEventType.Moved)
@@ -554,14 +554,14 @@ namespace ElvaRo.WPF.Charting.Axes
 				// Only horizontal mouse travel since mouse-down rescales. The scale is always
 				// computed from m_dOrigRefValue, captured on Down, so repeated Moved events do not
 				// compound.
-				double dDelta = m_iMouseDownX - m_iMouseX;
-				switch (m_state)
+				double dDelta = m_iSelectingMouseX - m_iMouseX;
+				switch (m_mouseDragState)
 				{
-					case State.DragAxis:
-					case State.DragScaleMax:
+					case MouseDragState.AxisDrag:
+					case MouseDragState.ScaleNibSecond:
 						// The max scale nib drags the opposite way to the axis line unless the nib
 						// is reversed.
-						if (m_state != State.DragAxis && !m_scaleNib.Reversed)
+						if (m_mouseDragState != MouseDragState.AxisDrag && !m_scaleNib.Reversed)
 							dDelta *= -1;
 						if (m_bAllowMouseScaling)
 						{
@@ -579,24 +579,24 @@ namespace ElvaRo.WPF.Charting.Axes
 								ReferenceValue = Math.Pow(m_dOrigRefValue, 1 + dFactor);
 						}
 						break;
-					case State.Idle:
+					case MouseDragState.None:
 						break;
 				}
-				m_bRefreshDraw = true;
+				m_bCurrentStateChanged = true;
 				return true;
 			}
 
-			// While released and still hovering, m_state is kept; any other non-drag state resets
+			// While released and still hovering, m_mouseDragState is kept; any other non-drag state resets
 			// it to Idle.
 			if (m_interactionState == UserInteractiveObject.InteractionState.Release)
 			{
-				if (m_mouseOverState == MouseOverState.Free)
+				if (m_mouseOverState == MouseOverState.None)
 					m_interactionState = UserInteractiveObject.InteractionState.Idle;
 			}
 			else
 			{
-				m_state = State.Idle;
-				if (m_mouseOverState == MouseOverState.Free)
+				m_mouseDragState = MouseDragState.None;
+				if (m_mouseOverState == MouseOverState.None)
 					m_interactionState = UserInteractiveObject.InteractionState.Idle;
 			}
 

@@ -29,18 +29,14 @@ namespace ElvaRo.WPF.Charting.Axes
 
         // Fields that this class reads and writes and that none of its files declared.
         internal global::System.Windows.Input.Cursor m_cursorNibScaleDrag;
+        internal double m_dValuePerPixel;
         internal int rbqar;
         internal string rbqay;
         internal float rbqbs;
-        internal double rbqbt;
-        internal double rbqbu;
         internal string rbqby;
         internal string rbqbz;
         internal string rbqls;
         internal string rbqlt;
-        internal bool rbqma;
-        internal double rbqmb;
-        internal double rbqmc;
 
         /// <summary>
         /// The four draw-data slots and their lists are render resources only; they are never
@@ -1659,7 +1655,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     else if (seriesBaseXY is BlockSeriesBase)
                     {
                         BlockSeriesBase blockSeries = seriesBaseXY as BlockSeriesBase;
-                        if (thorough || !blockSeries.rbnej.StatDataValid)
+                        if (thorough || !blockSeries.m_stat.StatDataValid)
                         {
                             double xMin, xMax;
                             if (blockSeries.GetXMinMax(out xMin, out xMax))
@@ -1672,8 +1668,8 @@ namespace ElvaRo.WPF.Charting.Axes
                         }
                         else
                         {
-                            ranges[i].Max = blockSeries.rbnej.XMax;
-                            ranges[i].Min = blockSeries.rbnej.XMin;
+                            ranges[i].Max = blockSeries.m_stat.XMax;
+                            ranges[i].Min = blockSeries.m_stat.XMin;
                             ranges[i].IsValid = true;
                             return;
                         }
@@ -1788,7 +1784,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     else if (seriesBaseXY is PolygonSeries)
                     {
                         PolygonSeries polygonSeries = seriesBaseXY as PolygonSeries;
-                        if (thorough || !polygonSeries.rbnej.StatDataValid)
+                        if (thorough || !polygonSeries.m_stat.StatDataValid)
                         {
                             double xMin, xMax;
                             if (polygonSeries.GetMinMaxValues(out xMin, out xMax, out double _, out double _))
@@ -1801,8 +1797,8 @@ namespace ElvaRo.WPF.Charting.Axes
                         }
                         else
                         {
-                            ranges[i].Max = polygonSeries.rbnej.XMax;
-                            ranges[i].Min = polygonSeries.rbnej.XMin;
+                            ranges[i].Max = polygonSeries.m_stat.XMax;
+                            ranges[i].Min = polygonSeries.m_stat.XMin;
                             ranges[i].IsValid = true;
                             return;
                         }
@@ -2177,7 +2173,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     {
                         BlockSeriesBase blockSeriesBase = series as BlockSeriesBase;
                         PointDouble2D pointDouble2D;
-                        if (blockSeriesBase.uwnvk(0, out pointDouble2D) && m_Chart.m_viewXY.m_bDropOldSeriesData && pointDouble2D.X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
+                        if (blockSeriesBase.GetPointAtIndex(0, out pointDouble2D) && m_Chart.m_viewXY.m_bDropOldSeriesData && pointDouble2D.X < m_dMinimum - (m_dMaximum - m_dMinimum) * (blockSeriesBase.m_iScrollModePointsKeepLevel / 10.0))
                         {
                             flag = true;
                             flag2 = true;
@@ -2341,7 +2337,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         LiteLineSeries liteLineSeries = series as LiteLineSeries;
                         double firstX2 = liteLineSeries.GetSeriesXFromIndex(0);
                         liteLineSeries.DeletePointsBeforeX(xLimit, false);
-                        liteLineSeries.NotifyOldDataDropped(firstX2, xLimit);
+                        liteLineSeries.RaiseOldDataDroppedEvent(firstX2, xLimit);
                     }
                     else if (series is HighLowSeriesBase)
                     {
@@ -2767,25 +2763,25 @@ namespace ElvaRo.WPF.Charting.Axes
         #region TouchZoom
         /// <summary>
         /// Records the values under both fingers and which finger is nearer the range start
-        /// (rbqma). UpdateTouchZoom keeps those values pinned under the fingers.
+        /// (m_bReverseTouchMinMax). UpdateTouchZoom keeps those values pinned under the fingers.
         /// </summary>
         internal void StartTouchZoom(PointFloat point1, PointFloat point2)
         {
             if (m_bZoomingEnabled)
             {
-                rbqmm();
+                TouchZoomStart();
                 if (HasEnabledScaleBreaks())
                 {
-                    float startCoord = ValueToCoordPx(rbqlx, true, null);
-                    rbqma = Math.Abs(startCoord - point2.X) < Math.Abs(startCoord - point1.X);
-                    rbqmb = CoordToValueAcrossBreaks((int)point1.X);
-                    rbqmc = CoordToValueAcrossBreaks((int)point2.X);
+                    float startCoord = ValueToCoordPx(m_dStoredMin, true, null);
+                    m_bReverseTouchMinMax = Math.Abs(startCoord - point2.X) < Math.Abs(startCoord - point1.X);
+                    m_dTouchV1 = CoordToValueAcrossBreaks((int)point1.X);
+                    m_dTouchV2 = CoordToValueAcrossBreaks((int)point2.X);
                     return;
                 }
-                float startCoord2 = ValueToCoordPx(rbqlx, false, null);
-                rbqma = Math.Abs(startCoord2 - point2.X) < Math.Abs(startCoord2 - point1.X);
-                CoordToValuePx((int)point1.X, out rbqmb, false);
-                CoordToValuePx((int)point2.X, out rbqmc, false);
+                float startCoord2 = ValueToCoordPx(m_dStoredMin, false, null);
+                m_bReverseTouchMinMax = Math.Abs(startCoord2 - point2.X) < Math.Abs(startCoord2 - point1.X);
+                CoordToValuePx((int)point1.X, out m_dTouchV1, false);
+                CoordToValuePx((int)point2.X, out m_dTouchV2, false);
             }
         }
 
@@ -2797,11 +2793,11 @@ namespace ElvaRo.WPF.Charting.Axes
                 double startRange;
                 if (m_scaleType == ScaleType.Linear)
                 {
-                    startRange = rbqly - rbqlx;
+                    startRange = m_dStoredMax - m_dStoredMin;
                 }
                 else
                 {
-                    startRange = Math.Log(rbqly, m_dLogBase) - Math.Log(rbqlx, m_dLogBase);
+                    startRange = Math.Log(m_dStoredMax, m_dLogBase) - Math.Log(m_dStoredMin, m_dLogBase);
                 }
                 double startDistance = Math.Abs(startPoint1.X - startPoint2.X);
                 double currentDistance = Math.Abs(currentPoint1.X - currentPoint2.X);
@@ -2825,30 +2821,30 @@ namespace ElvaRo.WPF.Charting.Axes
                     if (m_bReversed)
                     {
                         double rightEdge = m_Chart.rbixd - view.m_iMarginRight - 1.0;
-                        if (rbqma)
+                        if (m_bReverseTouchMinMax)
                         {
                             // Solves for the minimum that puts the pinned finger's start value
                             // under its current position.
-                            rbqbt = (currentPoint2.X - rightEdge + pixelsPerValue * rbqmc) / pixelsPerValue;
+                            m_dBeforeZoomMin = (currentPoint2.X - rightEdge + pixelsPerValue * m_dTouchV2) / pixelsPerValue;
                         }
                         else
                         {
-                            rbqbt = (currentPoint1.X - rightEdge + pixelsPerValue * rbqmb) / pixelsPerValue;
+                            m_dBeforeZoomMin = (currentPoint1.X - rightEdge + pixelsPerValue * m_dTouchV1) / pixelsPerValue;
                         }
                     }
                     else
                     {
                         double leftEdge = view.m_iMarginLeft + 1.0;
-                        if (rbqma)
+                        if (m_bReverseTouchMinMax)
                         {
-                            rbqbt = (leftEdge + pixelsPerValue * rbqmc - currentPoint2.X) / pixelsPerValue;
+                            m_dBeforeZoomMin = (leftEdge + pixelsPerValue * m_dTouchV2 - currentPoint2.X) / pixelsPerValue;
                         }
                         else
                         {
-                            rbqbt = (leftEdge + pixelsPerValue * rbqmb - currentPoint1.X) / pixelsPerValue;
+                            m_dBeforeZoomMin = (leftEdge + pixelsPerValue * m_dTouchV1 - currentPoint1.X) / pixelsPerValue;
                         }
                     }
-                    rbqbu = rbqbt + newRange;
+                    m_dBeforeZoomMax = m_dBeforeZoomMin + newRange;
                 }
                 else
                 {
@@ -2856,39 +2852,39 @@ namespace ElvaRo.WPF.Charting.Axes
                     if (m_bReversed)
                     {
                         double rightEdge2 = m_Chart.rbixd - view.m_iMarginRight - 1.0;
-                        if (rbqma)
+                        if (m_bReverseTouchMinMax)
                         {
-                            logMinimum = newRange * ((currentPoint2.X - rightEdge2 + graphWidth * Math.Log(rbqmc, m_dLogBase) / newRange) / graphWidth);
+                            logMinimum = newRange * ((currentPoint2.X - rightEdge2 + graphWidth * Math.Log(m_dTouchV2, m_dLogBase) / newRange) / graphWidth);
                         }
                         else
                         {
-                            logMinimum = newRange * ((currentPoint1.X - rightEdge2 + graphWidth * Math.Log(rbqmb, m_dLogBase) / newRange) / graphWidth);
+                            logMinimum = newRange * ((currentPoint1.X - rightEdge2 + graphWidth * Math.Log(m_dTouchV1, m_dLogBase) / newRange) / graphWidth);
                         }
                     }
                     else
                     {
                         double leftEdge2 = view.m_iMarginLeft + 1.0;
-                        if (rbqma)
+                        if (m_bReverseTouchMinMax)
                         {
-                            logMinimum = newRange * ((currentPoint2.X - leftEdge2 - graphWidth * Math.Log(rbqmc, m_dLogBase) / newRange) / -graphWidth);
+                            logMinimum = newRange * ((currentPoint2.X - leftEdge2 - graphWidth * Math.Log(m_dTouchV2, m_dLogBase) / newRange) / -graphWidth);
                         }
                         else
                         {
-                            logMinimum = newRange * ((currentPoint1.X - leftEdge2 - graphWidth * Math.Log(rbqmb, m_dLogBase) / newRange) / -graphWidth);
+                            logMinimum = newRange * ((currentPoint1.X - leftEdge2 - graphWidth * Math.Log(m_dTouchV1, m_dLogBase) / newRange) / -graphWidth);
                         }
                     }
-                    rbqbt = Math.Pow(m_dLogBase, logMinimum);
-                    rbqbu = Math.Pow(m_dLogBase, m_dLogMinimum + newRange);
+                    m_dBeforeZoomMin = Math.Pow(m_dLogBase, logMinimum);
+                    m_dBeforeZoomMax = Math.Pow(m_dLogBase, m_dLogMinimum + newRange);
                 }
                 // Forces the maximum above the minimum by cdMinRange. If that addition is lost to
                 // rounding, rbqcl widens the limits.
-                if (rbqbu <= rbqbt)
+                if (m_dBeforeZoomMax <= m_dBeforeZoomMin)
                 {
-                    rbqbu = rbqbt + cdMinRange;
+                    m_dBeforeZoomMax = m_dBeforeZoomMin + cdMinRange;
                 }
-                if (rbqbu == rbqbt)
+                if (m_dBeforeZoomMax == m_dBeforeZoomMin)
                 {
-                    AxisBase.FixMinMaxValues(ref rbqbt, ref rbqbu, true);
+                    AxisBase.FixMinMaxValues(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
                 }
             }
         }
@@ -3727,9 +3723,9 @@ namespace ElvaRo.WPF.Charting.Axes
                 double valueRange, totalGap;
                 CreateSegments(m_dMinimum, m_dMaximum, out scaleBreaks, out valueRange, out totalGap);
                 global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear<ScaleBreak>(scaleBreaks);
-                // rbqln is the value change for one pixel of plot width, with the gaps excluded.
-                rbqln = view.PixelRangeToValueRange(this, 100, 100, (int)(m_Chart.rbkeb - gapsWidth), valueRange) / 100.0;
-                offset = rbqln * delta;
+                // m_dValuePerPixel is the value change for one pixel of plot width, with the gaps excluded.
+                m_dValuePerPixel = view.PixelRangeToValueRange(this, 100, 100, (int)(m_Chart.rbkeb - gapsWidth), valueRange) / 100.0;
+                offset = m_dValuePerPixel * delta;
                 bool minimumHandled = false;
                 if (minimumBreak != null)
                 {
@@ -3863,8 +3859,8 @@ namespace ElvaRo.WPF.Charting.Axes
             }
             else
             {
-                rbqln = view.PixelRangeToValueRange(this, 100, 100, m_Chart.rbixd - 1 - m_Chart.rbjex - m_Chart.rbjez, -1.0) / 100.0;
-                offset = rbqln * delta;
+                m_dValuePerPixel = view.PixelRangeToValueRange(this, 100, 100, m_Chart.rbixd - 1 - m_Chart.rbjex - m_Chart.rbjez, -1.0) / 100.0;
+                offset = m_dValuePerPixel * delta;
             }
             if (minimumBreak == null && maximumBreak == null)
             {
@@ -3889,20 +3885,20 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (scaleBreak.m_dEnd < value)
                 {
-                    value = scaleBreak.m_dEnd - (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * rbqln;
+                    value = scaleBreak.m_dEnd - (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * m_dValuePerPixel;
                 }
                 else if (value < scaleBreak.m_dBegin)
                 {
-                    value = scaleBreak.m_dBegin + (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * rbqln;
+                    value = scaleBreak.m_dBegin + (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * m_dValuePerPixel;
                 }
             }
             else if (scaleBreak.m_dEnd < value)
             {
-                value = scaleBreak.m_dEnd + (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * rbqln;
+                value = scaleBreak.m_dEnd + (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * m_dValuePerPixel;
             }
             else if (value < scaleBreak.m_dBegin)
             {
-                value = scaleBreak.m_dBegin - (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * rbqln;
+                value = scaleBreak.m_dBegin - (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * m_dValuePerPixel;
             }
             return value;
         }
@@ -3913,20 +3909,20 @@ namespace ElvaRo.WPF.Charting.Axes
             {
                 if (scaleBreak.m_dEnd < value)
                 {
-                    value = scaleBreak.m_dEnd - (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * rbqln;
+                    value = scaleBreak.m_dEnd - (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * m_dValuePerPixel;
                 }
                 else if (value < scaleBreak.m_dBegin)
                 {
-                    value = scaleBreak.m_dBegin + (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * rbqln;
+                    value = scaleBreak.m_dBegin + (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * m_dValuePerPixel;
                 }
             }
             else if (scaleBreak.m_dEnd < value)
             {
-                value = scaleBreak.m_dEnd + (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * rbqln;
+                value = scaleBreak.m_dEnd + (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * m_dValuePerPixel;
             }
             else if (value < scaleBreak.m_dBegin)
             {
-                value = scaleBreak.m_dBegin - (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * rbqln;
+                value = scaleBreak.m_dBegin - (scaleBreak.m_dGap - visibleGap) / scaleBreak.m_dGap * m_dValuePerPixel;
             }
             return value;
         }

@@ -169,11 +169,11 @@ namespace ElvaRo.WPF.Charting.Axes
         [NonSerialized]
         internal RenderingEngine.DrawData m_ddMajorTicks = null;
         [NonSerialized]
-        internal BarGroupData m_barGroupDataFirst = null;
+        internal global::BarGroup m_barGroupDataFirst = null;
         [NonSerialized]
-        internal BarGroupData m_barGroupDataLast = null;
+        internal global::BarGroup m_barGroupDataLast = null;
         [NonSerialized]
-        internal List<BarGroupData> m_listBarGroupData = null;
+        internal List<global::BarGroup> m_listBarGroupData = null;
 
         [NonSerialized]
         private AxisPositioningSettings m_sStoredPositioningSettings;
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.Charting.Axes
             m_units = new AxisYTitle(this, FontUsage.AxisYUnits);
             m_units.m_bVisible = false;
             m_units.m_dAngle = 0;
-            ChartTools.SetColor(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
             m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.m_enumHorizAlign = YAxisTitleAlignmentHorizontal.Left;
             m_units.m_enumVertAlign = YAxisTitleAlignmentVertical.Top;
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         private void CommonConstruct()
         {
-            ChartTools.SetColor(ref m_axisColorUI, DefaultColors.YAxis, ref m_axisColor);
+            ChartTools.SetColorAndUpdateColorRD(ref m_axisColorUI, DefaultColors.YAxis, ref m_axisColor);
             m_valueType = AxisValueType.Number;
             CreateMiniScale();
             CreateTitle();
@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.Charting.Axes
             double k = 0;
             // With UseDIP the pixel results are divided by the DPI factor. The same formulas as
             // the single-value ValueToCoord are used, repeated inline for the loop.
-            float divide = UseDIP?DpiHelper.DpiXFactor:1;
+            float divide = UseDIP?global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor:1;
             if (ScaleType.Linear == m_scaleType)
             {
                 if (m_dMaximum - m_dMinimum != 0)
@@ -1463,7 +1463,7 @@ namespace ElvaRo.WPF.Charting.Axes
                             }
                             if (axisXHasBars)
                             {
-                                if (null != axisX.m_barGroupDataFirst)
+                                if (null != axisX.m_barGroupLeft)
                                 {
                                     int thickness = 0;
                                     if (BarsStacking.None == barViewOptions.m_enumStacking)
@@ -1471,25 +1471,25 @@ namespace ElvaRo.WPF.Charting.Axes
                                         // Without stacking, the bars in a group sit side by side
                                         // with spacing between them. Example: thickness sum 30, 3
                                         // values, spacing 5 gives 30 + 2 * 5 = 40 pixels.
-                                        thickness = axisX.m_barGroupDataFirst.m_iBarsThicknessSum + (axisX.m_barGroupDataFirst.m_listValues.Count - 1) * barViewOptions.m_iBarSpacing;
+                                        thickness = axisX.m_barGroupLeft.TotalThickness + (axisX.m_barGroupLeft.Values.Count - 1) * barViewOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        thickness = axisX.m_barGroupDataFirst.m_iBarsThicknessSum;
+                                        thickness = axisX.m_barGroupLeft.TotalThickness;
                                     }
                                     if (thickness > totalThicknessMin)
                                         totalThicknessMin = thickness;
                                 }
-                                if (null != axisX.m_barGroupDataLast)
+                                if (null != axisX.m_barGroupRight)
                                 {
                                     int thickness = 0;
                                     if (BarsStacking.None == barViewOptions.m_enumStacking)
                                     {
-                                        thickness = axisX.m_barGroupDataLast.m_iBarsThicknessSum + (axisX.m_barGroupDataLast.m_listValues.Count - 1) * barViewOptions.m_iBarSpacing;
+                                        thickness = axisX.m_barGroupRight.TotalThickness + (axisX.m_barGroupRight.Values.Count - 1) * barViewOptions.m_iBarSpacing;
                                     }
                                     else
                                     {
-                                        thickness = axisX.m_barGroupDataLast.m_iBarsThicknessSum;
+                                        thickness = axisX.m_barGroupRight.TotalThickness;
                                     }
                                     if (thickness > totalThicknessMax)
                                         totalThicknessMax = thickness;
@@ -1645,7 +1645,7 @@ namespace ElvaRo.WPF.Charting.Axes
                 if (series is BarSeries && series.m_bVisible)
                 {
                     hasBars = true;
-                    tmp = (series as BarSeries).m_aValues.Count;
+                    tmp = (series as BarSeries).m_aValues.Length;
                     if (tmp > maxBarSeriesValues)
                         maxBarSeriesValues = tmp;
                 }
@@ -1673,7 +1673,7 @@ namespace ElvaRo.WPF.Charting.Axes
                     if (series is BarSeries && series.m_bVisible)
                     {
                         BarSeries barSeries = series as BarSeries;
-                        int valuesCount = barSeries.m_aValues.Count;
+                        int valuesCount = barSeries.m_aValues.Length;
                         for (int i = 0; i < valuesCount; i++)
                         {
                             if (!ignoreZeros || 0 != barSeries.m_aValues[i].Value)
@@ -1710,13 +1710,13 @@ namespace ElvaRo.WPF.Charting.Axes
                     bMins = new double[maxBarSeriesValues];
                     for (int k = 0; k < maxBarSeriesValues; k++)
                     {
-                        BarGroupData bgd = m_listBarGroupData[k];
-                        int tmpcount = bgd.m_listValues.Count;
+                        global::BarGroup bgd = m_listBarGroupData[k];
+                        int tmpcount = bgd.Values.Count;
                         double tmpmax = 0;
                         double tmpmin = 0;
                         for (int j = 0; j < tmpcount; j++)
                         {
-                            double value = bgd.m_listValues[j].Value;
+                            double value = bgd.Values[j].Value;
                             if (0 <= value)
                                 tmpmax += value;
                             else
@@ -1736,7 +1736,7 @@ namespace ElvaRo.WPF.Charting.Axes
                         if (series is BarSeries && series.m_bVisible)
                         {
                             BarSeries barSeries = series as BarSeries;
-                            int seriesValuesCount = barSeries.m_aValues.Count;
+                            int seriesValuesCount = barSeries.m_aValues.Length;
                             while (aMax.Count < seriesValuesCount)
                             {
                                 aMax.Add(0);
@@ -1931,10 +1931,10 @@ namespace ElvaRo.WPF.Charting.Axes
         /// </summary>
         internal float CalculateAxisWidth(Views.ViewXY.AxisLayout axisLayout, LightningChart.MeasureTextHandler measureString, out double Division)
         {
-            Alignment titleAlign= Alignment.Center;
-            Alignment unitsAlign = Alignment.Center;
-            Alignment majorTickAlign = Alignment.Center;
-            Alignment minorTickAlign = Alignment.Center;
+            Alignment titleAlign= global::ElvaRo.WPF.Charting.Alignment.Center;
+            Alignment unitsAlign = global::ElvaRo.WPF.Charting.Alignment.Center;
+            Alignment majorTickAlign = global::ElvaRo.WPF.Charting.Alignment.Center;
+            Alignment minorTickAlign = global::ElvaRo.WPF.Charting.Alignment.Center;
             double titleOffset = 0;
             double unitsOffset = 0;
             double lllMax = 0;
@@ -2030,7 +2030,7 @@ namespace ElvaRo.WPF.Charting.Axes
             // For side-aligned ticks, the alignment fraction splits ticks, gap and labels between
             // the two sides. With automatic title placement, the title and units are pushed past
             // the labels on their own side.
-            if (majorTickAlign != Alignment.Center)
+            if (majorTickAlign != global::ElvaRo.WPF.Charting.Alignment.Center)
             {
                 lllMax = Math.Max((majorTickLen * div_majorTickAlign), (minorTickLen * div_minorTickAlign))
                                        + (m_dLabelTickGap + valueLabelMaxSize) * div_majorTickAlign;
@@ -2055,7 +2055,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             double Unitsum;
             double UnitsMax;
-            if (unitsAlign != Alignment.Center)
+            if (unitsAlign != global::ElvaRo.WPF.Charting.Alignment.Center)
             {
                 Unitsum = axisThicknessLeft + (m_fUnitsWidth + unitsOffset) * div_unitsAlign;
                 UnitsMax = axisThicknessRight + (m_fUnitsWidth + unitsOffset) * (1 - div_unitsAlign);
@@ -2067,7 +2067,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
             double Titlesum;
             double TitleMax;
-            if (titleAlign != Alignment.Center)
+            if (titleAlign != global::ElvaRo.WPF.Charting.Alignment.Center)
             {
                 Titlesum = axisThicknessLeft + (m_fTitleWidth + titleOffset) * div_titleAlign;
                 TitleMax = axisThicknessRight + (m_fTitleWidth + titleOffset) * (1 - div_titleAlign);

@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			get { return this.m_dAxisIndicatorLength; }
 			set
 			{
-				if (rbikw(ref this.m_dAxisIndicatorLength, value))
+				if (SetTargetValueIfDifferentFrom(ref this.m_dAxisIndicatorLength, value))
 				{
 					this.OnPropertyChanged(this, this, 0, "");
 				}
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			get { return this.m_dAxisIndicatorWidth; }
 			set
 			{
-				if (rbikw(ref this.m_dAxisIndicatorWidth, value))
+				if (SetTargetValueIfDifferentFrom(ref this.m_dAxisIndicatorWidth, value))
 				{
 					this.OnPropertyChanged(this, this, 0, "");
 				}
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			get { return this.m_bLabelIndicatorInside; }
 			set
 			{
-				if (rbikw(ref this.m_bLabelIndicatorInside, value))
+				if (SetTargetValueIfDifferentFrom(ref this.m_bLabelIndicatorInside, value))
 				{
 					this.OnPropertyChanged(this, this, 0, "");
 				}
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			get { return this.m_bTrackSeries; }
 			set
 			{
-				if (rbikw(ref this.m_bTrackSeries, value))
+				if (SetTargetValueIfDifferentFrom(ref this.m_bTrackSeries, value))
 				{
 					this.OnPropertyChanged(this, this, 0, "");
 				}
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			get { return this.m_dPixelToleranceForTracking; }
 			set
 			{
-				if (rbikw(ref this.m_dPixelToleranceForTracking, value))
+				if (SetTargetValueIfDifferentFrom(ref this.m_dPixelToleranceForTracking, value))
 				{
 					this.OnPropertyChanged(this, this, 0, "");
 				}
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			get { return this.m_trackingPointStyle; }
 			set
 			{
-				if (rbikw(ref this.m_trackingPointStyle, value))
+				if (SetTargetValueIfDifferentFrom(ref this.m_trackingPointStyle, value))
 				{
 					this.OnPropertyChanged(this, this, 0, "");
 				}
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			get { return this.m_lineStyle; }
 			set
 			{
-				if (rbikw(ref this.m_lineStyle, value))
+				if (SetTargetValueIfDifferentFrom(ref this.m_lineStyle, value))
 				{
 					this.OnPropertyChanged(this, this, 0, "");
 				}
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			if (useObjectsColor)
 			{
 				RDLight3DList lights = LightningChart.rbjqd(this.m_view);
-				engine.SetLighting(lights, this.m_view.m_camera.rbmlk);
+				engine.SetLighting(lights, this.m_view.m_camera.cameraLocation);
 			}
 			this.m_Chart.rbjqi(!useObjectsColor);
 
@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			{
 				engine.CurrentEffectSetTechnique("ObjectColor");
 				engine.CurrentEffectSetValue("View", this.m_view.m_camera.rbmls);
-				engine.CurrentEffectSetValue("World", this.m_view.m_camera.rbmlk);
+				engine.CurrentEffectSetValue("World", this.m_view.m_camera.cameraLocation);
 				engine.CurrentEffectSetValue("UseFlatShading", 0);
 				engine.CurrentEffectSetValue("LightingOn", 0);
 				engine.CurrentEffectSetValue("AmbientObjectColor", tavxs.rbhdc(color));
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			// Set up rendering params.
 			this.rbpju(engine, true);
 
-			RenderingEngineBase.jjbmh material = this.m_trackingPointStyle.m_material.rbmjf;
+			RenderingEngineBase.jjbmh material = this.m_trackingPointStyle.m_material.m_material;
 
 			bool isShader = engine.GetDirectX() == 9;
 			if (isShader)
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				 UserInteractiveDeviceButton.None, UserInteractiveDeviceButtonState.Pressed,
 				 new CoordXY(point.X, point.Y), 0, UserInteractiveDeviceEventType.Moved);
 			System.Collections.Generic.List<SeriesBase3D> series = m_view.GetAll3DSeries();
-			List<tawdj> hits = new List<tawdj>();
+			List<ElvaRo.WPF.Charting.Views.View3D.UserInteractiveObjectHitInfo3D> hits = new List<ElvaRo.WPF.Charting.Views.View3D.UserInteractiveObjectHitInfo3D>();
 			m_view.rbmuq(series, hits, (int)point.X, (int)point.Y, ray, args);
 			List<IDataCursor<PointDouble3D>> trackables = new List<IDataCursor<PointDouble3D>>();
 
@@ -619,7 +619,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			List<IDataCursor<PointDouble3D>> equals = new List<IDataCursor<PointDouble3D>>(10);
 
 			float bestDistanceFromCamera = float.MaxValue;
-			SharpDX.Vector3 cameraPosition = m_view.m_camera.rbmlk;
+			SharpDX.Vector3 cameraPosition = m_view.m_camera.cameraLocation;
 			foreach (IDataCursor<PointDouble3D> trackable in trackables)
 			{
 				PointDouble3D v = trackable.rbrkj(point.ToChartType(), this, out PointFloat v1, out float distance);
@@ -1120,25 +1120,25 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			SeriesBase3D series = node as SeriesBase3D;
 			if (series != null)
 			{
-				axisX = series.rbmou as AxisX3D;
-				axisY = series.rbmov as AxisY3D;
-				axisZ = series.rbmow as AxisZ3D;
+				axisX = series.m_axisX as AxisX3D;
+				axisY = series.m_axisY as AxisY3D;
+				axisZ = series.m_axisZ as AxisZ3D;
 				return;
 			}
 			Polygon3D polygon = node as Polygon3D;
 			if (polygon != null)
 			{
-				axisX = polygon.rbmou as AxisX3D;
-				axisY = polygon.rbmov as AxisY3D;
-				axisZ = polygon.rbmow as AxisZ3D;
+				axisX = polygon.m_axisXUsed as AxisX3D;
+				axisY = polygon.m_axisYUsed as AxisY3D;
+				axisZ = polygon.m_axisZUsed as AxisZ3D;
 				return;
 			}
 			MeshModel mesh = node as MeshModel;
 			if (mesh != null)
 			{
-				axisX = mesh.rbmou as AxisX3D;
-				axisY = mesh.rbmov as AxisY3D;
-				axisZ = mesh.rbmow as AxisZ3D;
+				axisX = mesh.m_xAxis as AxisX3D;
+				axisY = mesh.m_yAxis as AxisY3D;
+				axisZ = mesh.m_zAxis as AxisZ3D;
 				return;
 			}
 		}
@@ -1427,7 +1427,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			/// </summary>
 			public AxisLinePoints(IChartNode owner) : base(owner)
 			{
-				this.m_view = (((DataCursor3D)m_Parent).rbiko as View3D);
+				this.m_view = (((DataCursor3D)m_Parent).m_Parent as View3D);
 				int length = IndexMaxXMinY + 1;
 				m_points = new SharpDX.Vector3[length];
 				m_calculated = new bool[length];
@@ -1437,7 +1437,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			internal override bool SetNewParent(IChartNodeInt owner)
 			{
 				bool changed = base.SetNewParent(owner);
-				this.SetView(((DataCursor3D)m_Parent).rbiko as View3D);
+				this.SetView(((DataCursor3D)m_Parent).m_Parent as View3D);
 				return changed;
 			}
 

@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             get { return m_bShowPolarAxisIndicator; }
             set
             {
-                if (rbikw(ref this.m_bShowPolarAxisIndicator, value))
+                if (SetTargetValueIfDifferentFrom(ref this.m_bShowPolarAxisIndicator, value))
                 {
                     OnPropertyChanged(this, this, 0u, "");
                 }

@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 double valueNorm = m_Chart.ViewSmith.m_Axis.AbsToNorm(x);
                 text = valueNorm.ToString("0.00" + "Ω");
             }
-            RectangleRD measuredSizeReal = m_Chart.m_measureString(text, GetFont());
+            RectangleRD measuredSizeReal = m_Chart.rbjbe(text, GetFont());
             RealTextSize = measuredSizeReal.Size;
 
             // The real label sits where the real value lies on the horizontal axis (imaginary part
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 double valueNorm2 = m_Chart.ViewSmith.m_Axis.AbsToNorm(y);
                 text2 = valueNorm2.ToString("j0.00" + "Ω");
             }
-            RectangleRD measuredSizeImg = m_Chart.m_measureString(text2, GetFont());
+            RectangleRD measuredSizeImg = m_Chart.rbjbe(text2, GetFont());
             ImgTextSize = measuredSizeImg.Size;
             imgTextPosPSmith.Normalize(m_Chart.ViewSmith.m_Axis.m_dRefValue);
             // This is the label's angle around the grid center in degrees. Y is negated because

@@ -732,17 +732,17 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             string label = axis.m_sLabelWithUnit;
             bool customTickFound = false;
-            if (axis.m_bCustomTicksEnabled && 0 < axis.m_collectionCustomTicks.Count) {
+            if (axis.m_bCustomTicksEnabled && 0 < axis.m_listSortedCustomAxisTicks.Count) {
                 // The scan starts at the tick that GetCustomTick gives for v and stops at the
                 // first tick beyond v. This assumes the ticks are in ascending value order.
-                for (int i = axis.GetCustomTick(v, axis.m_collectionCustomTicks); i < axis.m_collectionCustomTicks.Count; i++) {
-                    if (v - unitWidth <= axis.m_collectionCustomTicks[i].AxisValue && axis.m_collectionCustomTicks[i].AxisValue <= v + unitWidth) {
-                        if (string.IsNullOrEmpty(axis.m_collectionCustomTicks[i].LabelText)) break;
-                        label = axis.m_collectionCustomTicks[i].LabelText;
+                for (int i = axis.GetCustomTickIndexBelowOrAt(v, axis.m_listSortedCustomAxisTicks); i < axis.m_listSortedCustomAxisTicks.Count; i++) {
+                    if (v - unitWidth <= axis.m_listSortedCustomAxisTicks[i].AxisValue && axis.m_listSortedCustomAxisTicks[i].AxisValue <= v + unitWidth) {
+                        if (string.IsNullOrEmpty(axis.m_listSortedCustomAxisTicks[i].LabelText)) break;
+                        label = axis.m_listSortedCustomAxisTicks[i].LabelText;
                         customTickFound = true;
                         break;
                     }
-                    if (v < axis.m_collectionCustomTicks[i].AxisValue) {
+                    if (v < axis.m_listSortedCustomAxisTicks[i].AxisValue) {
                         break;
                     }
                 }

@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
         {
             if (kind == global::tawax.rbhwk)
             {
-                m_backGround.rbivg();
+                m_backGround.FreeDrawData();
             }
         }
 

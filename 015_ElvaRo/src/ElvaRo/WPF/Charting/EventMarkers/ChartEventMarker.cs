@@ -237,24 +237,24 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         }
 
         /// <summary>
-        /// rbphu is created on first read and refreshed from the symbol on every read.
+        /// m_symbolData is created on first read and refreshed from the symbol on every read.
         /// </summary>
-        internal override tawdz rbrpa
+        internal override MarkerSymbolData SymbolData
         {
             get
             {
-                if (this.rbphu == null)
+                if (this.m_symbolData == null)
                 {
-                    this.rbphu = new tawdz();
+                    this.m_symbolData = new MarkerSymbolData();
                 }
                 if (this.m_symbol != null)
                 {
-                    ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(this.m_symbol, ref this.rbphu);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(this.m_symbol, ref this.m_symbolData);
                 }
-                return this.rbphu;
+                return this.m_symbolData;
             }
         }
-        internal override Shape rbrms()
+        internal override Shape GetBasicShape()
         {
             if (this.m_symbol != null)
             {
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// <summary>
         /// Reads -1 without a symbol. Setting is ignored then.
         /// </summary>
-        internal override int rbrpb
+        internal override int SymbolTextureID
         {
             get
             {
@@ -306,10 +306,10 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 AxisX axisX2 = viewXY.m_listXAxes[0];
             }
-            // Offset from rbkpn to the symbol center, truncated to int. Example: rbphx 100.7,
+            // Offset from rbkpn to the symbol center, truncated to int. Example: m_iX 100.7,
             // width 10, rbkpn 103 gives (int)105.7 - 103 = 2.
-            this.rbnat = (int)(this.rbphx + this.m_symbol.Width / 2.0) - this.m_iMouseX;
-            this.rbnau = (int)(this.rbphy + this.m_symbol.Height / 2.0) - this.m_iMouseY;
+            this.m_iDraggedOffsetStartX = (int)(this.m_iX + this.m_symbol.Width / 2.0) - this.m_iMouseX;
+            this.m_iDraggedOffsetStartY = (int)(this.m_iY + this.m_symbol.Height / 2.0) - this.m_iMouseY;
         }
 
         protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
@@ -333,8 +333,8 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 if (axisX != null && axisY != null)
                 {
                     // X is clipped when either ClipInsideGraph or ClipInsideXRange is set.
-                    axisX.CoordToValuePx(x + this.rbnat, out double x2, this.m_bClipInsideGraph || this.m_bClipInsideXRange);
-                    int num = y + this.rbnau - this.m_offset.m_iY;
+                    axisX.CoordToValuePx(x + this.m_iDraggedOffsetStartX, out double x2, this.m_bClipInsideGraph || this.m_bClipInsideXRange);
+                    int num = y + this.m_iDraggedOffsetStartY - this.m_offset.m_iY;
                     // Clamps to the plot rows. Example: top margin 20, rbixc 400, bottom margin 30
                     // keeps num within 20..370.
                     if (this.m_bClipInsideGraph)
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             }
         }
 
-        internal override bool rbrjg(UserInteractiveDeviceEventArgs avwyh, UserInteractiveDeviceEventType avwyi, tawar avwyj, bool avwyk, bool avwyl, bool avwym)
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs avwyh, UserInteractiveDeviceEventType avwyi, global::ElvaRo.Common.InternalEnums.PositionOverStatus avwyj, bool avwyk, bool avwyl, bool avwym)
         {
             // Hidden or non-interactive markers ignore input and report false.
             if (!this.m_bVisible || !this.m_bUserInteraction)
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             }
             // Saved to detect whether handling changed X.
             double xValue = this.m_dXValue;
-            bool result = base.rbrjg(avwyh, avwyi, avwyj, avwyk, avwyl, avwym);
+            bool result = base.InteractiveDeviceStateChanged(avwyh, avwyi, avwyj, avwyk, avwyl, avwym);
             if (this.m_interactionState == UserInteractiveObject.InteractionState.Drag)
             {
                 // An unbound marker follows the mouse through its offset. A bound one converts to
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 }
                 else if (this.m_axisX != null)
                 {
-                    this.m_axisX.CoordToValuePx(this.m_iMouseX + this.rbnat + this.m_itemDragOffsetX, out this.m_dXValue, this.m_bClipInsideGraph);
+                    this.m_axisX.CoordToValuePx(this.m_iMouseX + this.m_iDraggedOffsetStartX + this.m_itemDragOffsetX, out this.m_dXValue, this.m_bClipInsideGraph);
                 }
             }
             // Equals treats NaN to NaN as no change, so no event fires then.

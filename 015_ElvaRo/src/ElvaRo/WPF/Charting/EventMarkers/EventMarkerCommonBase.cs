@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// The VisualObjectParts data.
         /// </summary>
         [NonSerialized]
-        internal tawdz rbphu;
+        internal MarkerSymbolData m_symbolData;
         private int m_zIndex;
 
         /// <summary>
@@ -42,46 +42,46 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// The bounding box of the symbol contents only.
         /// </summary>
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.RectangleRD rbphv;
+        internal ElvaRo.RenderingDefinitions.RectangleRD m_rectSymbolPage0;
 
         /// <summary>
         /// The bounding box including also the label.
         /// </summary>
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.RectangleRD rbphw;
+        internal ElvaRo.RenderingDefinitions.RectangleRD m_rectSymbolPage1;
 
         /// <summary>
         /// The X-coordinate difference when some draggable object has been moved by mouse dragging.
         /// </summary>		
         [NonSerialized]
-        internal int rbnat;
+        internal int m_iDraggedOffsetStartX;
 
         /// <summary>
         /// The Y-coordinate difference when some draggable object has been moved by mouse dragging.
         /// </summary>		
         [NonSerialized]
-        internal int rbnau;
+        internal int m_iDraggedOffsetStartY;
 
         /// <summary>
         /// The graph X-coordinate of the marker position.
         /// </summary>
         [NonSerialized]
-        internal int rbphx;
+        internal int m_iX;
 
         /// <summary>
         /// The graph Y-coordinate of the marker position.
         /// </summary>
         [NonSerialized]
-        internal int rbphy;
+        internal int m_iY;
 
         /// <summary>
         /// The automatic binding data.
         /// </summary>
         [NonSerialized]
-        internal global::ElvaRo.RenderingEngine.DrawData rbfid;
+        internal global::ElvaRo.RenderingEngine.DrawData m_dd;
 
         [NonSerialized]
-        internal tavxn rbphz;
+        internal PointShapeData m_ddPSD;
 
         [NonSerialized]
         internal int rbpia;
@@ -127,13 +127,13 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// <summary>
         /// The base class returns null, and derived markers that have parts data override this.
         /// </summary>
-        internal virtual tawdz rbrpa { get { return null; } }
+        internal virtual MarkerSymbolData SymbolData { get { return null; } }
 
         /// <summary>
         /// Fallback for markers that do not override it: it reports a missing implementation as an
         /// information message and returns Bitmap.
         /// </summary>
-        internal virtual Shape rbrms()
+        internal virtual Shape GetBasicShape()
         {
             m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55745), new System.Diagnostics.StackTrace().ToString(), false);
             return Shape.Bitmap;
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// <summary>
         /// Z index of event marker on mouse dragging or device scrolling.
         /// </summary>
-        internal virtual int rbrpb
+        internal virtual int SymbolTextureID
         {
             get { return m_zIndex; }
             set { m_zIndex = value; }
@@ -213,22 +213,22 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 		/// </summary>
 		internal virtual void FreeDrawData(bool disposing = false)
 		{
-			rbphv = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-			rbphw = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+			m_rectSymbolPage0 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+			m_rectSymbolPage1 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 			if (disposing)
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbfid);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_dd);
 			else
-				if (rbfid != null)
-				rbfid.rbrfh();
+				if (m_dd != null)
+				m_dd.rbrfh();
 			if (m_symbol is IDDContainer)
 				(m_symbol as IDDContainer).FreeDrawData();
 			// The z index is handed back only on final disposal and only when it is non-negative.
 			// A negative value means there is no symbol or no index was assigned.
-			if (disposing && 0<= rbrpb)
+			if (disposing && 0<= SymbolTextureID)
 			{
-				int zIndex = rbrpb;
+				int zIndex = SymbolTextureID;
 				 ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref zIndex);
-				rbrpb = zIndex;
+				SymbolTextureID = zIndex;
 			}
 			if (m_label != null)
 				m_label.FreeDrawData();
@@ -304,8 +304,8 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            rbphv = default(ElvaRo.RenderingDefinitions.RectangleRD);
-            rbphw = default(ElvaRo.RenderingDefinitions.RectangleRD);
+            m_rectSymbolPage0 = default(ElvaRo.RenderingDefinitions.RectangleRD);
+            m_rectSymbolPage1 = default(ElvaRo.RenderingDefinitions.RectangleRD);
             m_label.m_color = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_label.m_colorUI);
         }
 
@@ -313,19 +313,19 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// True when the symbol is anchored like a flag. The base class reports that it is not
         /// implemented and returns false.
         /// </summary>
-        internal virtual bool rbrmt()
+        internal virtual bool IsSymbolFlag()
         {
             m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55706), new System.Diagnostics.StackTrace().ToString(), false);
             return false;
         }
 
-        internal virtual float rbrmu()
+        internal virtual float SymbolWidth()
         {
             m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55347), new System.Diagnostics.StackTrace().ToString(), false);
             return 0.0f;
         }
 
-        internal virtual float rbrmv()
+        internal virtual float SymbolHeight()
         {
             m_Chart.OnChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tawgm.rbqwg(55246), new System.Diagnostics.StackTrace().ToString(), false);
             return 0.0f;
@@ -346,17 +346,17 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
             // The edges are inclusive, and a hit counts if the point is inside either the symbol
             // box or the full symbol-and-label box.
-            return rbphv.X <= x && x <= rbphv.Right && rbphv.Y <= y && y <= rbphv.Bottom
-                || rbphw.X <= x && x <= rbphw.Right && rbphw.Y <= y && y <= rbphw.Bottom;
+            return m_rectSymbolPage0.X <= x && x <= m_rectSymbolPage0.Right && m_rectSymbolPage0.Y <= y && y <= m_rectSymbolPage0.Bottom
+                || m_rectSymbolPage1.X <= x && x <= m_rectSymbolPage1.Right && m_rectSymbolPage1.Y <= y && y <= m_rectSymbolPage1.Bottom;
         }
 
-        internal override bool rbrjg(UserInteractiveDeviceEventArgs deviceArgs, UserInteractiveDeviceEventType eventType, tawar interactionKind, bool option1, bool option2, bool option3)
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs deviceArgs, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus interactionKind, bool option1, bool option2, bool option3)
         {
             // Hidden or non-interactive markers ignore device events. Otherwise the interaction
             // kind is always forced to rbhvq.
             if (!m_bVisible || !m_bUserInteraction)
                 return false;
-            return base.rbrjg(deviceArgs, eventType, tawar.rbhvq, option1, option2, option3);
+            return base.InteractiveDeviceStateChanged(deviceArgs, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, option1, option2, option3);
         }
 
 
@@ -372,20 +372,20 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             // Flag-like symbols keep X at the anchor and shift Y by the full height. Other symbols
             // use the centre. Example: a 10×10 rectangle at (100,50) grabbed at (96,47) gives
             // (4+5, 3+5) = (9, 8).
-            if (rbrmt())
+            if (IsSymbolFlag())
             {
-                rbnat = rbphx - m_iMouseX;
-                rbnau = (int)(rbphy - m_iMouseY + rbrmv());
+                m_iDraggedOffsetStartX = m_iX - m_iMouseX;
+                m_iDraggedOffsetStartY = (int)(m_iY - m_iMouseY + SymbolHeight());
             }
             else
             {
-                rbnat = (int)(rbphx - m_iMouseX + rbrmu() / 2);
-                rbnau = (int)(rbphy - m_iMouseY + rbrmv() / 2);
+                m_iDraggedOffsetStartX = (int)(m_iX - m_iMouseX + SymbolWidth() / 2);
+                m_iDraggedOffsetStartY = (int)(m_iY - m_iMouseY + SymbolHeight() / 2);
             }
 
             //Sets binding collection invalid
-            if (rbfid != null)
-                rbfid.rbrfh();
+            if (m_dd != null)
+                m_dd.rbrfh();
         }
 
         /// <summary>
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             // Adds the grab offset so the marker keeps its position relative to the cursor instead
             // of jumping to it.
-            base.SetItemDragPosition(x + rbnat, y + rbnau, FinalPosition);
+            base.SetItemDragPosition(x + m_iDraggedOffsetStartX, y + m_iDraggedOffsetStartY, FinalPosition);
         }
 
         internal override bool SetNewParent(IChartNodeInt owner)
@@ -418,8 +418,8 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 		internal override void OnPropertyChanged(object sender, object changedObject, uint changeFlags, string info)
 		{
 			// Any change makes the cached binding data invalid before the change is passed on.
-			if (rbfid != null)
-				rbfid.rbrfh();
+			if (m_dd != null)
+				m_dd.rbrfh();
 			base.OnPropertyChanged(this,changedObject, changeFlags, info);
 		}
 

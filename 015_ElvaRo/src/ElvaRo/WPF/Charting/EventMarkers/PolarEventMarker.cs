@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 // The target position includes the grab offset, so the marker keeps its position
                 // relative to the cursor.
-                PointFloat position = new PointFloat(x + rbnat, y + rbnau);
+                PointFloat position = new PointFloat(x + m_iDraggedOffsetStartX, y + m_iDraggedOffsetStartY);
                 double dAngle;
                 double dAmplitude;
                 switch (SnapToClosestPoint)

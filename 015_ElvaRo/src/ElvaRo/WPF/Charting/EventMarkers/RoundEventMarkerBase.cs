@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// </summary>
         private WeakReference m_snapeSeries = new WeakReference(null);
 
-        internal override Shape rbrms()
+        internal override Shape GetBasicShape()
         {
             if (m_symbol != null)
                 return m_symbol.m_enumShape;
@@ -33,14 +33,14 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 return Shape.Rectangle;
         }
 
-        internal override tawdz rbrpa
+        internal override MarkerSymbolData SymbolData
         {
             get
             {
-                if (rbphu == null)
-                    rbphu = new tawdz();
-                ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(m_symbol, ref rbphu);
-                return rbphu;
+                if (m_symbolData == null)
+                    m_symbolData = new MarkerSymbolData();
+                ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(m_symbol, ref m_symbolData);
+                return m_symbolData;
             }
         }
 
@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// The z index is stored on the symbol. With no symbol the getter returns -1, and setting
         /// it has no effect.
         /// </summary>
-        internal override int rbrpb
+        internal override int SymbolTextureID
         {
             get
             {
@@ -102,17 +102,17 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         /// <summary>
         /// These overrides assume a symbol exists and throw if m_symbol is null.
         /// </summary>
-        internal override bool rbrmt()
+        internal override bool IsSymbolFlag()
         {
             return m_symbol.m_enumShape == Shape.Flag || m_symbol.m_enumShape == Shape.FlagLightning;
         }
 
-        internal override float rbrmu()
+        internal override float SymbolWidth()
         {
             return (float)m_symbol.m_dWidth;
         }
 
-        internal override float rbrmv()
+        internal override float SymbolHeight()
         {
             return (float)m_symbol.m_dHeight;
         }
@@ -187,9 +187,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         }
 
         #region Mouse interaction
-        internal override bool rbrjg(UserInteractiveDeviceEventArgs deviceArgs, UserInteractiveDeviceEventType eventType, tawar interactionKind, bool option1, bool option2, bool option3)
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs deviceArgs, UserInteractiveDeviceEventType eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus interactionKind, bool option1, bool option2, bool option3)
         {
-            return base.rbrjg(deviceArgs, eventType, interactionKind, option1, option2, option3);
+            return base.InteractiveDeviceStateChanged(deviceArgs, eventType, interactionKind, option1, option2, option3);
         } 
         #endregion
         #endregion

@@ -155,15 +155,15 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 m_symbolData.m_bitmapImage = m_symbol.m_bitmapData;
                 m_symbolData.m_iBitmapAlphaLevel = m_symbol.m_iBitmapAlphaLevel;
                 m_symbolData.m_bUseImageSize = m_symbol.m_bUseImageSize;
-                m_symbolData.m_color1 = m_symbol.m_color1;
+                m_symbolData.m_color1 = m_symbol.m_color1RD;
                 m_symbolData.m_color1UI = m_symbol.m_color1UI;
-                m_symbolData.m_color2 = m_symbol.m_color2;
+                m_symbolData.m_color2 = m_symbol.m_color2RD;
                 m_symbolData.m_color2UI = m_symbol.m_color2UI;
-                m_symbolData.m_color3 = m_symbol.m_color3;
+                m_symbolData.m_color3 = m_symbol.m_color3RD;
                 m_symbolData.m_color3UI = m_symbol.m_color3UI;
                 m_symbolData.m_colorBitmapImageTint = m_symbol.m_colorBitmapImageTint;
                 m_symbolData.m_colorBitmapImageTintUI = m_symbol.m_colorBitmapImageTintUI;
-                m_symbolData.m_colorBorder = m_symbol.m_colorBorder;
+                m_symbolData.m_colorBorder = m_symbol.m_colorBorderRD;
                 m_symbolData.m_colorBorderUI = m_symbol.m_colorBorderUI;
                 m_symbolData.m_enumGradientFill = m_symbol.m_enumGradientFill;
                 m_symbolData.m_enumLinearGradientDirection = m_symbol.m_enumLinearGradientDirection;
@@ -294,9 +294,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             base.CreateSymbol();
 
             m_symbol = new SeriesMarkerPointShapeStyle(this);
-            ChartTools.SetColor(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1);
-            ChartTools.SetColor(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2);
-            ChartTools.SetColor(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3);
+            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1RD);
+            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2RD);
+            ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3RD);
             m_symbol.m_enumLinearGradientDirection = Direction.Right;
             m_symbol.m_enumShape = SeriesMarkerPointShape.Rectangle;
             m_symbol.m_dHeight = 10d;
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
             switch (enumEventType)
             {
-                case UserInteractiveDeviceEventType.MouseMove:
+                case UserInteractiveDeviceEventType.Moved:
                     // On MouseMove, free dragging is re-enabled before the hit test. It stays
                     // enabled only if the base hit test (symbol or label) succeeds. Hits found
                     // only through the cursor line or ticks below leave it false.
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             if (base.IsPositionOver(x, y, useDIP) == true)
                 return true;
 
-            if (enumEventType == UserInteractiveDeviceEventType.MouseMove)
+            if (enumEventType == UserInteractiveDeviceEventType.Moved)
                 m_bAllowFreeDragging = false;
 
             if (m_symbol != null && (m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxis || m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxisActive))
@@ -362,12 +362,12 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 // physical pixels. This keeps the line grabbable when the axis has no major tick
                 // style or very short ticks. For example, at 150% DPI the minimum half-width is 3
                 // px.
-                if (iTickHalfLength < 2 * DpiHelper.DpiXFactor)
-                    iTickHalfLength = (int)(2 * DpiHelper.DpiXFactor);
+                if (iTickHalfLength < 2 * global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor)
+                    iTickHalfLength = (int)(2 * global::ElvaRo.WPF.BindableCharting.DpiHelper.DpiXFactor);
 
                 // Only Y is converted from DIP to pixels here. X is compared against
                 // m_iDrawCenterCursorX as given.
-                if (useDIP == true) y=(int)DpiHelper.DipToPx(y, false);
+                if (useDIP == true) y=(int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(y, false);
 
                 // Hit when the pointer X is within iTickHalfLength of the drawn cursor centre, and
                 // its Y is inside the Y axis active area. m_iDrawCenterCursorX is -1 until a draw
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
                 double dXValue;
 
-                m_axisX.CoordToValueNonDPI(iMarkerX, out dXValue, m_bClipInsideGraph);
+                m_axisX.CoordToValuePx(iMarkerX, out dXValue, m_bClipInsideGraph);
 
                 double dYValue;
 
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 {
                     // A repaint is requested only when the interaction state changed, such as
                     // entering or leaving Drag.
-                    m_bRefreshDraw |= (m_enumPrevState != m_interactionState);
+                    m_bCurrentStateChanged |= (m_enumPrevState != m_interactionState);
                     return bCancelDraw;
                 }
 
@@ -507,23 +507,23 @@ namespace ElvaRo.WPF.Charting.EventMarkers
 
                         if (bCancelDisplay == true) uiRefreshDraw |= (uint)DrawCommand.DontDraw;
 
-                        m_bRefreshDraw |= !bCancelDisplay;
+                        m_bCurrentStateChanged |= !bCancelDisplay;
 
                         // While dragging, a refresh is forced even if a handler cancelled
                         // rendering, so the marker follows the pointer.
                         if (m_interactionState == InteractionState.Drag)
                         {
-                            m_bRefreshDraw = true;
+                            m_bCurrentStateChanged = true;
                         }
                     }
                     else
                     {
-                        m_bRefreshDraw |= (m_enumPrevState != m_interactionState);
+                        m_bCurrentStateChanged |= (m_enumPrevState != m_interactionState);
                     }
                 }
                 else
                 {
-                    m_bRefreshDraw |= (m_enumPrevState != m_interactionState);
+                    m_bCurrentStateChanged |= (m_enumPrevState != m_interactionState);
                 }
             }
 
@@ -681,20 +681,20 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 // (mouse-down plus move offset) is used instead.
                 if (!ChartTools.IsNaN(m_pointMouseMoveValuePosition.m_X) && !ChartTools.IsNaN(m_pointMouseMoveValuePosition.m_Y))
                 {
-                    ix = (int)ls.m_axisX.ValueToCoordNonDPI(m_pointMouseMoveValuePosition.m_X, xAxisMin, xAxisMax);
+                    ix = (int)ls.m_axisX.ValueToCoordPx(m_pointMouseMoveValuePosition.m_X, xAxisMin, xAxisMax);
                     // Y uses the DPI-aware conversion while X uses the non-DPI one, so the two
                     // coordinates given to the solver may differ in scale on high-DPI displays.
                     iy = (int)ls.m_axisY.ValueToCoord(m_pointMouseMoveValuePosition.m_Y);
                 }
                 else
                 {
-                    ix = m_iMouseDownX + m_iMouseMoveOffsetFromDownX;
-                    iy = m_iMouseDownY + m_iMouseMoveOffsetFromDownY;
+                    ix = m_iSelectingMouseX + m_itemDragOffsetX;
+                    iy = m_iSelectingMouseY + m_itemDragOffsetY;
                 }
             }
             else
             {
-                ix = (int)ls.m_axisX.ValueToCoordNonDPI(m_dXValue, xAxisMin, xAxisMax);
+                ix = (int)ls.m_axisX.ValueToCoordPx(m_dXValue, xAxisMin, xAxisMax);
                 iy = (int)ls.m_axisY.ValueToCoord(m_dYValue);
             }
 
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 // has no vertical extent.
                 res.CoordBottom = res.CoordTop = ls.m_axisY.ValueToCoord(nvaly);
                 res.MinIndex = iIndex;
-                res.NearestX = ls.m_axisX.ValueToCoordNonDPI(nvalx, xAxisMin, xAxisMax);
+                res.NearestX = ls.m_axisX.ValueToCoordPx(nvalx, xAxisMin, xAxisMax);
                 // PointCount 1 marks a usable single-point result.
                 res.PointCount = 1;
                 res.SolveStatus = LineSeriesSolveStatus.OK;
@@ -737,18 +737,18 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 if (!ChartTools.IsNaN(m_pointMouseMoveValuePosition.m_X) && !ChartTools.IsNaN(m_pointMouseMoveValuePosition.m_Y))
                 {
-                    ix = (int)ls.m_axisX.ValueToCoordNonDPI(m_pointMouseMoveValuePosition.m_X, xAxisMin, xAxisMax);
+                    ix = (int)ls.m_axisX.ValueToCoordPx(m_pointMouseMoveValuePosition.m_X, xAxisMin, xAxisMax);
                     iy = (int)ls.m_axisY.ValueToCoord(m_pointMouseMoveValuePosition.m_Y);
                 }
                 else
                 {
-                    ix = m_iMouseDownX + m_iMouseMoveOffsetFromDownX;
-                    iy = m_iMouseDownY + m_iMouseMoveOffsetFromDownY;
+                    ix = m_iSelectingMouseX + m_itemDragOffsetX;
+                    iy = m_iSelectingMouseY + m_itemDragOffsetY;
                 }
             }
             else
             {
-                ix = (int)ls.m_axisX.ValueToCoordNonDPI(m_dXValue, xAxisMin, xAxisMax);
+                ix = (int)ls.m_axisX.ValueToCoordPx(m_dXValue, xAxisMin, xAxisMax);
                 iy = (int)ls.m_axisY.ValueToCoord(m_dYValue);
             }
 
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 res.CoordBottom = res.CoordTop = ls.m_axisY.ValueToCoord(nvaly);
                 res.MinIndex = iIndex;
-                res.NearestX = ls.m_axisX.ValueToCoordNonDPI(nvalx, xAxisMin, xAxisMax);
+                res.NearestX = ls.m_axisX.ValueToCoordPx(nvalx, xAxisMin, xAxisMax);
                 res.PointCount = 1;
                 res.SolveStatus = LineSeriesSolveStatus.OK;
             }
@@ -772,12 +772,12 @@ namespace ElvaRo.WPF.Charting.EventMarkers
         {
             if (m_bDraggedByUser)
             {
-                iMarkerX = m_iMouseDownX + m_iDraggedOffsetStartX + m_iMouseMoveOffsetFromDownX;
-                iMarkerY = m_iMouseDownY + m_iDraggedOffsetStartY + m_iMouseMoveOffsetFromDownY;
+                iMarkerX = m_iSelectingMouseX + m_iDraggedOffsetStartX + m_itemDragOffsetX;
+                iMarkerY = m_iSelectingMouseY + m_iDraggedOffsetStartY + m_itemDragOffsetY;
             }
             else
             {
-                iMarkerX = (int)m_axisX.ValueToCoordNonDPI(m_dXValue);
+                iMarkerX = (int)m_axisX.ValueToCoordPx(m_dXValue);
                 iMarkerY = (int)m_axisY.ValueToCoordNonDPI(m_dYValue);
             }         
         }
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                 {
                     double dXValue;
 
-                    axisX.CoordToValueNonDPI(x + m_iDraggedOffsetStartX, out dXValue, m_bClipInsideGraph);
+                    axisX.CoordToValuePx(x + m_iDraggedOffsetStartX, out dXValue, m_bClipInsideGraph);
 
                     int iCoordY = y + m_iDraggedOffsetStartY;                
 
@@ -826,9 +826,9 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                         {
                             iCoordY = m_Chart.m_viewXY.m_iMarginTop;
                         }
-                        else if (m_Chart.m_iClientSizeH - m_Chart.m_viewXY.m_iMarginBottom < iCoordY)
+                        else if (m_Chart.rbixc - m_Chart.m_viewXY.m_iMarginBottom < iCoordY)
                         {
-                            iCoordY = m_Chart.m_iClientSizeH - m_Chart.m_viewXY.m_iMarginBottom;
+                            iCoordY = m_Chart.rbixc - m_Chart.m_viewXY.m_iMarginBottom;
                         }
                     }
 
@@ -960,7 +960,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
                     if (0 <= iIndex)
                     {
                         resCoordAtXPos.MinIndex = iIndex;
-                        resCoordAtXPos.NearestX = axisX.ValueToCoordNonDPI(nearestPointX, xAxisMin, xAxisMax);
+                        resCoordAtXPos.NearestX = axisX.ValueToCoordPx(nearestPointX, xAxisMin, xAxisMax);
                         // PointCount must be non-zero for the result to count as found; its exact
                         // value is not used.
                         resCoordAtXPos.PointCount = 1; //There has to be !=0, doesn't matter what
@@ -1235,7 +1235,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 double dXValue;
 
-                axisX.CoordToValueNonDPI((int)fX, out dXValue, m_bClipInsideGraph);
+                axisX.CoordToValuePx((int)fX, out dXValue, m_bClipInsideGraph);
 
                 double dYValue;
 
@@ -1253,7 +1253,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             }
 
             // The pending refresh request is cleared once a location has been produced.
-            m_bRefreshDraw = false;
+            m_bCurrentStateChanged = false;
 
             return true;
 
@@ -1289,7 +1289,7 @@ namespace ElvaRo.WPF.Charting.EventMarkers
             {
                 if (marker.m_Chart.IsValidRef() == true)
                 {
-                    marker.m_Chart.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting,
+                    marker.m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting,
                         marker, "Series is not trackable", "", true);
                 }
             }

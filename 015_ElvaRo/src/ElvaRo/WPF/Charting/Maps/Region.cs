@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.Charting.Maps
             rboxp = null;
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboxr);
             if (m_fillArea != null)
-                m_fillArea.rbivg();
+                m_fillArea.FreeDrawData();
         }
         #endregion
 

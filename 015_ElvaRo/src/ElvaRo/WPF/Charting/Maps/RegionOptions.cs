@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting.Maps
         internal void rbivg()
         {
             if (m_fill != null)
-                m_fill.rbivg();
+                m_fill.FreeDrawData();
         }
 
         #endregion

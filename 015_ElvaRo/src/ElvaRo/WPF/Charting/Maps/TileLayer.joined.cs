@@ -1656,7 +1656,7 @@ namespace ElvaRo.WPF.Charting.Maps
 								drawTile = tile;
 							}
 							
-							int coordx = (int)axisX.ValueToCoordNonDPI(tile.m_lon, false, null);
+							int coordx = (int)axisX.ValueToCoordPx(tile.m_lon, false, null);
 
 							if (targetX == Int32.MinValue)
 							{
@@ -1675,11 +1675,11 @@ namespace ElvaRo.WPF.Charting.Maps
 							int dX = 0;
 							if (bXYReversed) {
 								dX = targetX - coordx;
-								iTargetWidth = (int)(axisX.ValueToCoordNonDPI(tile.m_lon - tile.m_sizeDegreesHorizontal, false, null) - targetX);
+								iTargetWidth = (int)(axisX.ValueToCoordPx(tile.m_lon - tile.m_sizeDegreesHorizontal, false, null) - targetX);
 							}
 							else {
 								dX = coordx - targetX;
-								iTargetWidth = (int)(axisX.ValueToCoordNonDPI(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - targetX);
+								iTargetWidth = (int)(axisX.ValueToCoordPx(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - targetX);
 							}
 							
 							// fill the tile coordinate hole
@@ -1763,10 +1763,10 @@ namespace ElvaRo.WPF.Charting.Maps
 									}
 
 									targetY = (int)(axisY.ValueToCoordNonDPI(tile.m_lat) - 0.5f);
-									targetX = (int)axisX.ValueToCoordNonDPI(tile.m_lon, false, null);
+									targetX = (int)axisX.ValueToCoordPx(tile.m_lon, false, null);
 									tileHeight = (int)(axisY.ValueToCoordNonDPI(tile.m_lat - tile.m_sizeDegreesVertical) -
 											  targetY - 0.5f);
-									iTargetWidth = (int)(axisX.ValueToCoordNonDPI(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - targetX);
+									iTargetWidth = (int)(axisX.ValueToCoordPx(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - targetX);
 
 									if (drawToScreen) {
 										lc.m_rd.DrawTexture(tile.m_texture, targetX, targetY, iTargetWidth, tileHeight);
@@ -1840,12 +1840,12 @@ namespace ElvaRo.WPF.Charting.Maps
 							iTargetWidth = oHorizontalWidthForColumn[hole];
 						}
 						else {
-							targetX = (int)axisX.ValueToCoordNonDPI(tile.m_lon, false, null);
+							targetX = (int)axisX.ValueToCoordPx(tile.m_lon, false, null);
 							if (bXYReversed) {
-								iTargetWidth = (int)(axisX.ValueToCoordNonDPI(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - targetX);
+								iTargetWidth = (int)(axisX.ValueToCoordPx(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null) - targetX);
 							}
 							else {
-								iTargetWidth = (int)(targetX - axisX.ValueToCoordNonDPI(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null));
+								iTargetWidth = (int)(targetX - axisX.ValueToCoordPx(tile.m_lon + tile.m_sizeDegreesHorizontal, false, null));
 							}
 						}
 						int vHole = col - iStartTileY;

@@ -948,7 +948,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                         else
                         {
 							m_draw3DPointInstancedPositionBuffer = rd.RegisterDataToGPU_PointLine3D(m_closePointBufferForGetClosest,
-                                                                          m_material.m_diffuse.m_color, length);
+                                                                          m_material.m_material.m_diffuseColor, length);
                         }
                     }
                     else // not GS, but instancing
@@ -1027,7 +1027,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                         ShaderParameters cbData = ChartHelpers.GetStatePoint3D(m_pointStyle);
                         if (m_pointStyle.m_shapeType == ShapeType.Shape3D)
                         {
-                            cbData.color1 = m_material.m_diffuse.m_color.ToVector3();
+                            cbData.color1 = m_material.m_material.m_diffuseColor.ToVector3();
                         }
                         else if (m_pointStyle.m_shape2D != null && m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
                         {
@@ -1148,7 +1148,7 @@ namespace ElvaRo.WPF.Charting.Series3D
                         // one vertex per point.
                         lineVertices = new Vector3[pointsBufferLength];
                         m_ptsColorForLineDrawing = new ColorRD[pointsBufferLength];
-                        ColorRD matColor = m_material.m_diffuse.m_color;
+                        ColorRD matColor = m_material.m_material.m_diffuseColor;
                         for (int bufferIndex = 0; bufferIndex < pointsBufferLength; ++bufferIndex)
                         {
                             lineVertices[bufferIndex].X = m_closePointBufferForGetClosest[bufferIndex].X;

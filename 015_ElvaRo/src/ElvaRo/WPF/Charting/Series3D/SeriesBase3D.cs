@@ -162,6 +162,11 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         [NonSerialized]
         internal LegendBoxObject m_legendBoxObject;
+        /// <summary>
+        /// Set when the draw data must be built again before the next draw (016 m_bIsDrawDataDirty).
+        /// </summary>
+        [NonSerialized]
+        internal bool rbmdm = true;
         [NonSerialized]
         internal bool m_bAuxFlag;
 
@@ -595,8 +600,8 @@ namespace ElvaRo.WPF.Charting.Series3D
         {
             if (m_legendBoxObject != null)
             {
-                m_legendBoxObject.rblml = new RectangleRD();
-                m_legendBoxObject.rblmk = new RectangleRD();
+                m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD();
+                m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD();
             }
             MouseOverObjectLabel.rbiae(ref m_mouseOverLabel);
         }

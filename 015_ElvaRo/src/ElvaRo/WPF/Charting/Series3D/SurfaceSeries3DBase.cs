@@ -52,11 +52,6 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         #region Draw data (built by the subclasses, drawn by the chart)
 
-        /// <summary>
-        /// Set when the draw data must be built again before the next draw (rbmkd builds it).
-        /// </summary>
-        [NonSerialized]
-        internal bool rbmdm = true;
         /// <summary>Surface mesh.</summary>
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData rbofg;

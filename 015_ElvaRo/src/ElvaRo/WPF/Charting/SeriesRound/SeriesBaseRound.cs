@@ -346,8 +346,8 @@ namespace ElvaRo.WPF.Charting.SeriesRound
             rboau = null;
             if (rbmdn != null)
             {
-                rbmdn.rblml = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-                rbmdn.rblmk = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                rbmdn.m_rectLegendBoxTitleText = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                rbmdn.m_rectLegendCheckBox = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             }
         }
 

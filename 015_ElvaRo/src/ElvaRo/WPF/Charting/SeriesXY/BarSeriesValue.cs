@@ -22,5 +22,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <summary>Label text of the bar.</summary>
         [Description("Label text of the bar.")]
         public string Text;
+
+        // Label measure cache the chart keeps per value (016 m_rectText, m_fLastFontHeight): the measured
+        // text rectangle and the font size it was measured with.
+        [NonSerialized]
+        internal global::ElvaRo.RenderingDefinitions.RectangleRD rbkue;
+        [NonSerialized]
+        internal float rbkuf;
     }
 }

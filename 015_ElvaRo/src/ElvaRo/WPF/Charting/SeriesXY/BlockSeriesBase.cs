@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// one. NoPointsFound is returned when there are no axes or samples, when x is outside
         /// every segment, or when x is before the first sample or at the last one.
         /// </summary>
-        internal virtual LineSeriesCoordinateSolveResult inhwv(float x,
+        internal virtual LineSeriesCoordinateSolveResult SolveYCoordAtXCoordInt(float x,
             int segmentIndex = -1, bool useDIP = false)
         {
             if (IsDisposed)
@@ -258,10 +258,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_axisX.CoordToValuePx(MathRoutines.RoundToInt(x), out dVal, false);
                 int min = m_iStartBlockIndexForAllData;
                 int nMin = 0, max;
-                int nResult = uwnvu(dVal, out min, out nMin);
+                int nResult = GetIndexBelowOrAtX(dVal, out min, out nMin);
                 max = m_aSampleIndex[min];
                 PointDouble2D ptMin, ptMax;
-                if (!uwnvk(nResult, ref min, ref max, out ptMin))
+                if (!GetPointAtIndex(nResult, ref min, ref max, out ptMin))
                 {
                     return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 }
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     dMinVal = dMaxVal = ptMin.Y;
                 }
-                if (uwnvk(nResult + 1, ref min, ref max, out ptMax))
+                if (GetPointAtIndex(nResult + 1, ref min, ref max, out ptMax))
                 {
                     if (ptMax.Y < dMinVal)
                     {
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // times half of (width + 2).
                     double dCompensate = (hitVals[1] - hitVals[0]) /
                         m_axisX.navbu.oqoit.Width * (m_dLineWidth + 2) / 2;
-                    if (dVal < mjlpm() - dCompensate)
+                    if (dVal < rbrkw() - dCompensate)
                     {
                         return false;
                     }
@@ -355,14 +355,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     }
                     int min;
                     int nextmin;
-                    int result = uwnvu(dVal, out min, out nextmin);
+                    int result = GetIndexBelowOrAtX(dVal, out min, out nextmin);
                     if (result < 0 || m_iPointCount <= result)
                     {
                         return false;
                     }
                     nextmin = m_aSampleIndex[min];
                     float dWidth = (float)m_Chart.ibitf();
-                    uwnvv(m_axisX.m_dMinimum, m_axisX.m_dMaximum, dWidth);
+                    UpdatePointsPerPixel(m_axisX.m_dMinimum, m_axisX.m_dMaximum, dWidth);
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
                     if (useDIP)
                     {
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // segments cannot be closer and the walk stops.
                     if (!rbneg)
                     {
-                        uwnvk(result, ref min, ref nextmin, out var pt);
+                        GetPointAtIndex(result, ref min, ref nextmin, out var pt);
                         float dPointDistance = float.MaxValue;
                         float dPrevDistance = float.MaxValue;
                         PointFloat ptCoord = new PointFloat(m_axisX.ValueToCoord(pt.X, useDIP), m_axisY.ValueToCoord(pt.Y + m_dOffset, useDIP));
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         {
                             min = m_iStartBlockIndexForAllData;
                             nextmin = m_aSampleIndex[min];
-                            uwnvk(result, ref min, ref nextmin, out var pt2);
+                            GetPointAtIndex(result, ref min, ref nextmin, out var pt2);
                             PointFloat ptCoord2 = new PointFloat(m_axisX.ValueToCoord(pt2.X, useDIP), m_axisY.ValueToCoord(pt2.Y + m_dOffset, useDIP));
                             dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptCoord, ptCoord2, ptTarget);
                             if (dPointDistance <= dDistance)
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         nextmin = m_aSampleIndex[min];
                         while (result + 1 < m_iPointCount)
                         {
-                            uwnvk(result, ref min, ref nextmin, out var pt2);
+                            GetPointAtIndex(result, ref min, ref nextmin, out var pt2);
                             PointFloat ptCoord2 = new PointFloat(m_axisX.ValueToCoord(pt2.X, useDIP), 
                                 m_axisY.ValueToCoord(pt2.Y + m_dOffset, useDIP));
                             dPointDistance = MathRoutines.PointDistanceFromLineSegment(ptCoord, ptCoord2, ptTarget);
@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         // samples.
                         if (m_aBinPoints != null)
                         {
-                            if (IsPositionOverBins(mjlpw(dVal), ptTarget, useDIP))
+                            if (IsPositionOverBins(GetBinIndex(dVal), ptTarget, useDIP))
                             {
                                 return true;
                             }
@@ -555,10 +555,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             return false;
         }
-        internal LineSeriesCoordinateSolveResult inhwc(float x, int segmentIndex,
+        internal LineSeriesCoordinateSolveResult SolveYCoordAtXCoord(float x, int segmentIndex,
             int reserved = -1)
         {
-            return inhwv(x, segmentIndex, false);
+            return SolveYCoordAtXCoordInt(x, segmentIndex, false);
         }
         /// <summary>
         /// Walks forward from a cached block and its start index to the block holding index,
@@ -574,13 +574,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return false;
             }
             int block = blockIndex;
-            int count = uwnvl(block);
+            int count = GetPointCountInBlock(block);
             while (0 < count)
             {
                 if (index < blockStart + count)
                 {
                     blockIndex = block;
-                    value = uwnvm(block, index - blockStart);
+                    value = GetYValue(block, index - blockStart);
                     return true;
                 }
                 blockStart += count;
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     block = 0;
                 }
-                count = uwnvl(block);
+                count = GetPointCountInBlock(block);
             }
             return false;
         }
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Index of the last filled block in the circular block list, wrapping past the capacity;
         /// the first filled block plus the filled count minus one.
         /// </summary>
-        internal int inhwd()
+        internal int rbnew()
         {
             int n = m_iStartBlockIndexForAllData + rbncs - 1;
             if (m_iBlockCapacity <= n)
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal override PointDouble2D GetDataPoint(int index)
         {
             PointDouble2D pt;
-            if (0 <= index && index < whdff() && uwnvk(index, out pt))
+            if (0 <= index && index < GetPointCount() && GetPointAtIndex(index, out pt))
             {
                 return pt;
             }
@@ -725,7 +725,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             yValue = double.NaN;
             if (index < m_iPointCount)
             {
-                PointDouble2D pt = uqrxl(index);
+                PointDouble2D pt = GetDataPoint(index);
                 yValue = pt.Y;
                 return true;
             }
@@ -748,22 +748,22 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (max < min)
             {
                 // Circular buffer
-                if (m_aSampleIndex[0] <= index && index < m_aSampleIndex[max] + uwnvl(max))
+                if (m_aSampleIndex[0] <= index && index < m_aSampleIndex[max] + GetPointCountInBlock(max))
                 {
                     min = 0;
                 }
-                else if (m_aSampleIndex[min] <= index && index < m_aSampleIndex[m_iBlockCapacity - 1] + uwnvl(m_iBlockCapacity - 1))
+                else if (m_aSampleIndex[min] <= index && index < m_aSampleIndex[m_iBlockCapacity - 1] + GetPointCountInBlock(m_iBlockCapacity - 1))
                 {
                     max = m_iBlockCapacity - 1;
                 }
                 else if (max < min)
                 {
                     // Critical area
-                    if (m_aSampleIndex[0] <= index && index < m_aSampleIndex[max] + uwnvl(max))
+                    if (m_aSampleIndex[0] <= index && index < m_aSampleIndex[max] + GetPointCountInBlock(max))
                     {
                         min = 0;
                     }
-                    else if (m_aSampleIndex[min] <= index && index < m_aSampleIndex[m_iBlockCapacity - 1] + uwnvl(m_iBlockCapacity - 1))
+                    else if (m_aSampleIndex[min] <= index && index < m_aSampleIndex[m_iBlockCapacity - 1] + GetPointCountInBlock(m_iBlockCapacity - 1))
                     {
                         max = m_iBlockCapacity - 1;
                     }
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     if (max + 1 == n)
                     {
                         // Last is smaller
-                        if (index < m_aSampleIndex[max] + uwnvl(max))
+                        if (index < m_aSampleIndex[max] + GetPointCountInBlock(max))
                         {
                             // Is in range
                             blockIndex = max;
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // checks each block's end.
             for (n = min; n <= max; n++)
             {
-                if (0 <= index && index < m_aSampleIndex[n] + uwnvl(n))
+                if (0 <= index && index < m_aSampleIndex[n] + GetPointCountInBlock(n))
                 {
                     blockIndex = n;
                     indexInBlock = index - m_aSampleIndex[blockIndex];
@@ -830,15 +830,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// supplies its own.
         /// </summary>
         internal abstract double GetSeriesXFromIndex(int index);
-        internal virtual double mjlpm()
+        internal virtual double rbrkw()
         {
             return GetSeriesXFromIndex(0);
         }
-        internal virtual double inhxa()
+        internal virtual double rbrkx()
         {
             return GetSeriesXFromIndex(m_iPointCount - 1);
         }
-        internal virtual bool uwnvk(int index, out PointDouble2D point)
+        internal virtual bool GetPointAtIndex(int index, out PointDouble2D point)
         {
             point = new PointDouble2D();
             lock (m_lockPointsChanged)
@@ -853,19 +853,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 if (inhwf(index, out var block, out var indexInBlock))
                 {
-                    point = uwnvp(block, indexInBlock);
+                    point = GetSeriesDataPointFromBlock(block, indexInBlock);
                     return true;
                 }
             }
             return false;
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal virtual int uwnvl(int blockIndex)
+        internal virtual int GetPointCountInBlock(int blockIndex)
         {
             throw new NotSupportedException(tawgm.rbqwg(11058));
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal virtual double uwnvm(int blockIndex, int indexInBlock)
+        internal virtual double GetYValue(int blockIndex, int indexInBlock)
         {
             throw new NotSupportedException(tawgm.rbqwg(11010));
         }
@@ -873,11 +873,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Clip-space scale per X unit: the plot-to-view width ratio over the X range, doubled
         /// because clip space spans two units.
         /// </summary>
-        internal virtual float uwnvn(float widthRatio, double xRange, float chartWidth)
+        internal virtual float CalculateXFactorNonPacked(float widthRatio, double xRange, float chartWidth)
         {
             return 2 * (float)(widthRatio / xRange);
         }
-        internal virtual float uwnvo(float chartWidth, float widthRatio,
+        internal virtual float CalculateXOffsetNonPacked(float chartWidth, float widthRatio,
             float yReference, double firstX, double minX, double xRange, float scaleX)
         {
             throw new NotSupportedException();
@@ -893,7 +893,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // X's distance from minX as a fraction of the range.
             return (float)(-1F + 2 * (yReference / chartWidth + widthRatio * (firstX - minX) / xRange));
         }
-        internal virtual PointDouble2D uwnvp(int blockIndex, int indexInBlock)
+        internal virtual PointDouble2D GetSeriesDataPointFromBlock(int blockIndex, int indexInBlock)
         {
             throw new NotSupportedException(tawgm.rbqwg(11114));
         }
@@ -954,7 +954,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal virtual void uwnvq(double minX, double maxX, int lastIndex)
+        internal virtual void UpdateGDIDrawDataAtEngine(double minX, double maxX, int lastIndex)
         {
             rbncu = lastIndex;
         }
@@ -975,11 +975,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 double w = (maxX - minX) * 1.2;
                 double min = minX - w / 10;
-                int first = uwnvu(min, out var nn, out var numn);
+                int first = GetIndexBelowOrAtX(min, out var nn, out var numn);
                 rbncv = nn;
                 rbncw = numn;
                 double max = min + w;
-                int hit = uwnvu(max, out nn, out numn);
+                int hit = GetIndexBelowOrAtX(max, out nn, out numn);
                 rbncy = hit - first + 1;
                 rbncu = nn;
             }
@@ -1040,7 +1040,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     bool bForceRefresh = false;
                     if (0 < rbneh)
                     {
-                        int firstIndex = uwnvu(minX, out var blockIndex, out var indexInBlock);
+                        int firstIndex = GetIndexBelowOrAtX(minX, out var blockIndex, out var indexInBlock);
                         // If the first visible sample is older than the oldest bin, the bins no
                         // longer cover the view and must be rebuilt.
                         if (GetSeriesXFromIndex(firstIndex) < rbndk[m_iBinStartIndexForAllData, BIN_X0])
@@ -1053,7 +1053,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             // visible sample also forces a rebuild.
                             if (!m_axisX.navbp && !rbnen && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
-                                int lastIndex = uwnvu(maxX, out blockIndex, out indexInBlock);
+                                int lastIndex = GetIndexBelowOrAtX(maxX, out blockIndex, out indexInBlock);
                                 double dLastX = GetSeriesXFromIndex(lastIndex);
                                 if (rbndk[m_iBinIndexActive, BIN_Y0] < dLastX)
                                 {
@@ -1098,7 +1098,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         rbndl = false;
                         m_iBinCountToRender = 0;
                         rbnef = true;
-                        n = uwnvu(minX, out m_iStartBlockIndexForReader, out _);
+                        n = GetIndexBelowOrAtX(minX, out m_iStartBlockIndexForReader, out _);
                         rbneh = -1;
                         rbndc = rbndd = n;
                         rbndf = rbndg = minX;
@@ -1181,7 +1181,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     bool bKeepIndex = false;
                     // The per-type worker fills bins up to maxX and returns false to abandon the
                     // pass without saving state.
-                    if (!uwnvr(maxX, ref n, ref nComputed, ref bKeepIndex, n2, length, ref dMax, ref dMin, ref begin, ref end)) return;
+                    if (!ResampleToBins(maxX, ref n, ref nComputed, ref bKeepIndex, n2, length, ref dMax, ref dMin, ref begin, ref end)) return;
                     rbndc = begin;
                     rbndd = end;
                     rbndf = dMin;
@@ -1248,7 +1248,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_iBinMaxIndex = m_aBinPoints.GetLength(0) - 1;
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal virtual bool uwnvr(double maxX, ref int index, ref int binIndex,
+        internal virtual bool ResampleToBins(double maxX, ref int index, ref int binIndex,
             ref bool keepIndex, int startIndex, int lastBinIndex, ref double maxY, ref double minY,
             ref int beginIndex, ref int endIndex)
         {
@@ -1271,7 +1271,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 if (refreshLevel == 0)
                 {
-                    uwnvv(minX, maxX, graphWidth);
+                    UpdatePointsPerPixel(minX, maxX, graphWidth);
                     rbned = m_axisX.navbt.vuomg;
                 }
                 m_axisY.GetGraphSegmentTopAndHeight(out var yTop, out var yHeight);
@@ -1305,10 +1305,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 rbndq = graphWidth;
             }
         }
-        internal virtual void uwnvs(double minX, double maxX, int refreshLevel,
+        internal virtual void RefreshRenderingData(double minX, double maxX, int refreshLevel,
             int renderPass, ref ColorRD[] colors, ref float[][] transforms, ref double[][,] bins,
             ref float[][][] data, ref float[][][,] data2, ref double[][][,] data3,
-            int graphWidth, bool reversedY, gtatg renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
+            int graphWidth, bool reversedY, ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
         {
             rbndb = false;
             if (m_Chart == null || m_Chart.m_viewXY == null || m_axisX == null || m_axisY == null)
@@ -1351,7 +1351,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     colors[seriesIndex] = m_color;
                 }
                 inhxw(minX, maxX, reversedY, grabVisible, out var offsetX, out var scaleX);
-                mjlqa(out var offsetY, out var scaleY);
+                CalculateYFactorAndOffset(out var offsetY, out var scaleY);
                 transforms[seriesIndex] = new float[]
                 {
                     offsetX,
@@ -1371,30 +1371,30 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (rbneg)
             {
                 bins[seriesIndex] = m_aBinPoints;
-                renderData.npywh[seriesIndex] = false;
-                renderData.npyvz[seriesIndex] = m_iBinCountToRender * 2;
+                renderData.IsSingleFloat[seriesIndex] = false;
+                renderData.PointCount[seriesIndex] = m_iBinCountToRender * 2;
                 renderData.npywi[seriesIndex] = false;
-                renderData.npywd[seriesIndex] = m_iBinStartIndexForAllData;
-                renderData.npywe[seriesIndex] = m_iBinStartIndexForAllData;
-                renderData.npywf[seriesIndex] = m_iBinIndexActive;
-                renderData.npyvx[seriesIndex, 0] = ((m_aBinPoints != null) ? m_aBinPoints[m_iBinStartIndexForAllData, 0] : minX);
-                renderData.npywm[seriesIndex] = 0;
-                renderData.npywl[seriesIndex] = renderData.npyvz[seriesIndex];
-                renderData.npywn = true;
+                renderData.AllStartIndex[seriesIndex] = m_iBinStartIndexForAllData;
+                renderData.NewStartIndex[seriesIndex] = m_iBinStartIndexForAllData;
+                renderData.NewEndIndex[seriesIndex] = m_iBinIndexActive;
+                renderData.AxisMin[seriesIndex, 0] = ((m_aBinPoints != null) ? m_aBinPoints[m_iBinStartIndexForAllData, 0] : minX);
+                renderData.RenderIndex[seriesIndex] = 0;
+                renderData.RenderCount[seriesIndex] = renderData.PointCount[seriesIndex];
+                renderData.RequireRefresh = true;
             }
             else
             {
                 bins[seriesIndex] = null;
-                renderData.npywh[seriesIndex] = (this is SampleDataBlockSeries);
-                renderData.npyvz[seriesIndex] = m_iPointCount;
+                renderData.IsSingleFloat[seriesIndex] = (this is SampleDataBlockSeries);
+                renderData.PointCount[seriesIndex] = m_iPointCount;
                 renderData.npywi[seriesIndex] = grabVisible;
-                renderData.npywd[seriesIndex] = rbncv;
-                renderData.npywe[seriesIndex] = rbnct;
-                renderData.npywf[seriesIndex] = rbncu;
-                renderData.npyvx[seriesIndex, 0] = minX;
-                renderData.npywm[seriesIndex] = rbncw;
-                renderData.npywl[seriesIndex] = rbncy;
-                renderData.npywn = rbnef;
+                renderData.AllStartIndex[seriesIndex] = rbncv;
+                renderData.NewStartIndex[seriesIndex] = rbnct;
+                renderData.NewEndIndex[seriesIndex] = rbncu;
+                renderData.AxisMin[seriesIndex, 0] = minX;
+                renderData.RenderIndex[seriesIndex] = rbncw;
+                renderData.RenderCount[seriesIndex] = rbncy;
+                renderData.RequireRefresh = rbnef;
                 // In raw mode the render state is consumed here: the upload position catches up to
                 // the write position and the pending-change flags clear, so the next frame only
                 // sends new samples.
@@ -1403,28 +1403,28 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 rbnen = false;
                 rbndb = true;
             }
-            renderData.npyvx[seriesIndex, 1] = m_axisY.m_dMinimum;
-            renderData.npyvy[seriesIndex, 0] = rbned;
-            renderData.npyvy[seriesIndex, 1] = rbnee;
+            renderData.AxisMin[seriesIndex, 1] = m_axisY.m_dMinimum;
+            renderData.AxisFactor[seriesIndex, 0] = rbned;
+            renderData.AxisFactor[seriesIndex, 1] = rbnee;
             // With clamping, the limits are the Y axis range; in raw sample mode they stay in axis
             // units, otherwise they are scaled to pixels relative to the offset.
             if (m_eLimitYToSegment == LimitYToSegment.ClampToSegment)
             {
-                if (renderData.npywh[seriesIndex])
+                if (renderData.IsSingleFloat[seriesIndex])
                 {
-                    renderData.npyvw[seriesIndex, 0] = m_axisY.m_dMinimum;
-                    renderData.npyvw[seriesIndex, 1] = m_axisY.m_dMaximum;
+                    renderData.YAxisMinMax[seriesIndex, 0] = m_axisY.m_dMinimum;
+                    renderData.YAxisMinMax[seriesIndex, 1] = m_axisY.m_dMaximum;
                     return;
                 }
-                renderData.npyvw[seriesIndex, 0] = -m_dOffset * rbnee;
-                renderData.npyvw[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * rbnee;
+                renderData.YAxisMinMax[seriesIndex, 0] = -m_dOffset * rbnee;
+                renderData.YAxisMinMax[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * rbnee;
                 return;
             }
             else
             {
                 // Without clamping the limits are the full double range so nothing is cut.
-                renderData.npyvw[seriesIndex, 0] = Double.MinValue;
-                renderData.npyvw[seriesIndex, 1] = Double.MaxValue;
+                renderData.YAxisMinMax[seriesIndex, 0] = Double.MinValue;
+                renderData.YAxisMinMax[seriesIndex, 1] = Double.MaxValue;
             }
         }
         /// <summary>
@@ -1432,7 +1432,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// the bin ring between the oldest and newest bin. Returns -1 before any bins exist; values
         /// outside the live range snap to the first or last bin.
         /// </summary>
-        internal virtual int mjlpw(double x)
+        internal virtual int GetBinIndex(double x)
         {
             if (m_aBinPoints == null)
             {
@@ -1481,17 +1481,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <summary>
         /// Allocates the start-index table at the initial block capacity.
         /// </summary>
-        internal virtual void uwnvt()
+        /// <summary>
+        /// Pushes the point count into the subclass's bindable PointCount property.
+        /// </summary>
+        internal virtual void UpdatePointCountBindableProperty()
+        {
+        }
+        internal virtual void CreateEmptyDataArray()
         {
             m_iBlockCapacity = ciSampleBlocksInitCount;
             m_aSampleIndex = new int[m_iBlockCapacity];
         }
 
-        internal virtual int uwnvu(double x, out int blockIndex, out int indexInBlock)
+        internal virtual int GetIndexBelowOrAtX(double x, out int blockIndex, out int indexInBlock)
         {
             throw new NotSupportedException();
         }
-        internal virtual bool uwnvk(int index, ref int blockIndex,
+        internal virtual bool GetPointAtIndex(int index, ref int blockIndex,
             ref int blockStart, out PointDouble2D point)
         {
             throw new NotSupportedException();
@@ -1502,7 +1508,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// example a span of 5000 over 800 pixels gives 6.25 and a bin width of 6. The unrounded
         /// ratio is returned.
         /// </summary>
-        internal virtual double uwnvv(double minX, double maxX, float graphWidth)
+        internal virtual double UpdatePointsPerPixel(double minX, double maxX, float graphWidth)
         {
             double pointsPerPixel = (maxX - minX) / graphWidth;
             int pointsPerPixelInt = (int)pointsPerPixel;
@@ -1510,7 +1516,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (pointsPerPixelInt != m_iPointsPerPixel) m_iPointsPerPixel = pointsPerPixelInt;
             return pointsPerPixel;
         }
-        internal bool inhwj(double minX, double maxX)
+        internal bool rbjxe(double minX, double maxX)
         {
             if (m_listSeriesEventMarkers != null && 0 < m_listSeriesEventMarkers.Count)
             {
@@ -1572,7 +1578,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 m_iBinCountToRender = m_aBinPoints.GetLength(0) - m_iBinStartIndexForAllData + lastBin + 1;
             }
-            rbncx = mjlpw(minX);
+            rbncx = GetBinIndex(minX);
         }
         internal override void FreeDrawData(bool freeAll = false)
         {
@@ -1597,7 +1603,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             rbnef = true;
             rbnct = m_iStartBlockIndexForAllData;
         }
-        internal void inhwl(string operation, bool busy)
+        internal void ModifyingDataPoints(string operation, bool busy)
         {
             rbndx = busy;
             rbnes = operation;
@@ -1643,7 +1649,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 throw new ObjectDisposedException(tawgm.rbqwg(11626), tawgm.rbqwg(11612));
             }
-            inhxt();
+            ClearInt();
             OnPropertyChanged(this, this, 0u, "");
         }
         /// <summary>
@@ -1651,7 +1657,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// concurrent readers see the busy flag and throw. With reset the block table is
         /// reallocated and draw buffers are fully freed.
         /// </summary>
-        internal virtual void inhxt(bool reset = true)
+        internal virtual void ClearInt(bool reset = true)
         {
             lock (m_lockPointsChanged)
             {
@@ -1659,7 +1665,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     throw new Exception(tawgm.rbqwg(11426));
                 }
-                inhwl(tawgm.rbqwg(11495), true);
+                ModifyingDataPoints(tawgm.rbqwg(11495), true);
                 m_iPointCount = 0;
                 m_iBinIndexActive = -1;
                 m_iBinStartIndexForAllData = 0;
@@ -1678,15 +1684,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_stat.StatDataValid = false;
                 if (reset)
                 {
-                    uwnvt();
+                    CreateEmptyDataArray();
                 }
-                inhwl(tawgm.rbqwg(11495), false);
+                ModifyingDataPoints(tawgm.rbqwg(11495), false);
             }
             rbnem[0] = true;
             rbnem[1] = true;
             FreeDrawData(reset);
         }
-        internal override long opkac()
+        internal override long GetPureDataPointCount()
         {
             return m_iPointCount;
         }
@@ -1695,7 +1701,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// bottom of the segment is the reference, or the top when the axis is reversed and the
         /// scale is negated. The offset value is added in pixels.
         /// </summary>
-        internal virtual void mjlqa(out float offsetY, out float scaleY)
+        internal virtual void CalculateYFactorAndOffset(out float offsetY, out float scaleY)
         {
             m_axisY.GetGraphSegmentTopAndHeight(out var coordinateMin, out var heightCoord);
             _ = m_axisY.Minimum;
@@ -1729,7 +1735,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             float widthRatio = (float)m_Chart.ibitf() / (float)m_Chart.rbixd;
             if (!rbneg)
             {
-                scaleX = uwnvn(widthRatio, maxX - minX, m_Chart.rbixd);
+                scaleX = CalculateXFactorNonPacked(widthRatio, maxX - minX, m_Chart.rbixd);
                 double val = minX, val2 = maxX;
                 if (grabVisible)
                 {
@@ -1740,8 +1746,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     val = minX - w / 10;
                     val2 = val + w;
                 }
-                var min = uwnvu(val, out rbncv, out rbncw);
-                var max = uwnvu(val2, out _, out _);
+                var min = GetIndexBelowOrAtX(val, out rbncv, out rbncw);
+                var max = GetIndexBelowOrAtX(val2, out _, out _);
                 // One extra sample on each side keeps the lines to off-screen neighbours drawn;
                 // the count is capped at the samples that remain.
                 rbncy = max - min + 2;
@@ -1759,7 +1765,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         scaleX = -scaleX;
                         widthRatio = -widthRatio;
                     }
-                    offsetX = uwnvo(m_Chart.rbixd, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
+                    offsetX = CalculateXOffsetNonPacked(m_Chart.rbixd, widthRatio, yReference, firstX, minX, maxX - minX, scaleX);
                     return;
                 }
             }
@@ -2137,10 +2143,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             PointFloat ptClosestSnappedDataPoint = new PointFloat(float.NaN, float.NaN);
             if (cursor.m_bSnapToNearestDataPoint)
             {
-                int i = this.uwnvu(xValue, out int minIndex, out int minNextIndex);
+                int i = this.GetIndexBelowOrAtX(xValue, out int minIndex, out int minNextIndex);
                 int nextminnext = this.m_aSampleIndex[minIndex];
                 int iBack = i - 1;
-                while (this.uwnvk(i, ref minIndex, ref nextminnext, out var pt))
+                while (this.GetPointAtIndex(i, ref minIndex, ref nextminnext, out var pt))
                 {
                     pt.Y += m_dOffset;
                     var ptCoordDataPoint = viewXY.rjsie(pt.X, pt.Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
@@ -2171,7 +2177,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 while (0 <= iBack)
                 {
-                    var pt = this.uqrxl(iBack);
+                    var pt = this.GetDataPoint(iBack);
                     pt.m_Y += m_dOffset;
                     var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
                     if (!area.cqfcy(ptCoordDataPoint))
@@ -2215,7 +2221,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     // Starts one bin before the bin under the cursor so the segment entering it is
                     // considered, wrapping to the last slot when the ring is full.
-                    index = this.mjlpw(xValue) - 1;
+                    index = this.GetBinIndex(xValue) - 1;
                     if (index < 0)
                     {
                         if (this.rbndl) index = lastBin;
@@ -2233,7 +2239,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 else
                 {
-                    index = this.uwnvu(xValue, out blockIndex, out _);
+                    index = this.GetIndexBelowOrAtX(xValue, out blockIndex, out _);
                     if (index < 0) index = 0;
                     lastIndex = this.m_iPointCount - 1;
                 }
@@ -2246,7 +2252,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 }
                 else
                 {
-                    if (!this.uwnvk(index, ref blockIndex, ref blockStart, out pair))
+                    if (!this.GetPointAtIndex(index, ref blockIndex, ref blockStart, out pair))
                     {
                         snappedPoint = new PointFloat(float.NaN, float.NaN);
                         return new PointDouble2D(double.NaN, double.NaN);
@@ -2280,7 +2286,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         else
                         {
-                            if (!this.uwnvk(index, ref blockIndex, ref blockStart, out pair))
+                            if (!this.GetPointAtIndex(index, ref blockIndex, ref blockStart, out pair))
                             {
                                 break;
                             }

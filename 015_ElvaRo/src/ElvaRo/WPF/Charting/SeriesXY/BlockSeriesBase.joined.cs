@@ -1,1401 +1,634 @@
-// BlockSeriesBase: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesXY/BlockSeriesBase.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+// BlockSeriesBase<BLOCKDATATYPE>: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BlockSeriesBase.cs (the 016_ElvaRo flavour's copy, the typed base that SampleDataBlockSeries, joined from there, is written on); 015 and 023 hold none.
+using ElvaRo.Common;
+using ElvaRo.Common.InternalExtensions;
+using ElvaRo.WPF.Charting.Axes;
+using ElvaRo.WPF.Charting.Views.ViewXY;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
-using System.Windows;
-using ElvaRo.WPF.Charting.Axes;
-using ElvaRo.WPF.Charting.Titles;
-using ElvaRo.WPF.Charting.Views.ViewXY;
-using RD = ElvaRo.RenderingDefinitions;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.CompilerServices;
 
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
-    #region BlockSeriesBase
-
     /// <summary>
     /// Typed base class for block series.
     /// </summary>
-    [DescriptionAttribute("Typed base class for block series.")]
     [Serializable]
+    [Description("Typed base class for block series.")]
     public abstract class BlockSeriesBase<BLOCKDATATYPE> : BlockSeriesBase
     {
+        #region Fields (2).
+
+        [NonSerialized] internal BLOCKDATATYPE[] m_aaSamples = null; // each element is a variable-length input array with next x-index not set; = array of data arrays
+
+        #endregion Fields.
+
+
+        #region Constructors (3).
 
         /// <summary>
-        /// Block array. Blocks are stored in a circular list form with "seam" that is shifted when needed.
-        /// </summary>
-        [NonSerialized]
-        internal BLOCKDATATYPE[] m_blocks;
-
-        // Fields that this class reads and writes and that none of its files declared: the circular
-        // block list's bookkeeping (length, used count, first and end block, each block's first
-        // point index) and the drawing state.
-        [NonSerialized]
-        internal int m_iBlocksLength;
-        [NonSerialized]
-        internal int m_iBlockCount;
-        [NonSerialized]
-        internal int m_iStartBlock;
-        [NonSerialized]
-        internal int m_iEndBlock;
-        [NonSerialized]
-        internal int[] m_blockIndices;
-        [NonSerialized]
-        internal int m_iBufferOffsetStart;
-        [NonSerialized]
-        internal bool m_bRenderingActive;
-
-        #region Constructors
-
-        /// <summary>
-        /// Default constructor. Needed by presentation framework.
+        /// Initializes new instance without binding.
         /// </summary>
         public BlockSeriesBase()
         {
         }
 
         /// <summary>
-        /// Constructor
+        /// Initializes new instance
         /// </summary>
-        /// <param name="owner">Chart that owns this series.</param>
-        /// <param name="axisX">Assigned horizontal axis.</param>
-        /// <param name="axisY">Assigned vertical axis.</param>
-        public BlockSeriesBase(Views.ViewXY.ViewXY owner, AxisX axisX, AxisY axisY) : base(owner, axisX, axisY)
+        /// <param name="owner">The <see cref="ViewXY"/>' to which the series belongs.</param>
+        /// <param name="axisX">The horizontal axis.</param>
+        /// <param name="axisY">The vertical axis.</param>
+        public BlockSeriesBase(ViewXY owner, AxisX axisX, AxisY axisY)
+            : base(owner, axisX, axisY)
         {
         }
 
-        #endregion
+        #endregion Constructors.
+
+
+        #region Protected methods (3).
 
         /// <summary>
-        /// Destructor
+        /// Remove data which has been added to the samples series.
+        /// Memory is not freed unless SampleDataSeries is disposed.
         /// </summary>
-        /// <param name="disposing">If false, called from finalizer.</param>
+        public override void Clear()
+        {
+            base.Clear();
+            UpdatePointCountBindableProperty();
+        }
+
+        /// <summary>Releases the unmanaged resources used by the
+        /// <see cref="ElvaRo.WPF.Charting.SeriesXY.SampleDataBlockSeries"/> and optionally releases the managed resources.</summary>
+        /// <param name="disposing">true to release both managed and unmanaged resources; false to release only unmanaged
+        /// resources.</param>
         protected override void Dispose(bool disposing)
         {
+            // Draw data is freed only on an explicit dispose; the sample reference is dropped in
+            // both cases.
             if (disposing)
             {
-                // Drawing data is freed only on an explicit dispose, not from the finalizer.
                 FreeDrawData(true);
             }
 
-            // The block array is dropped in both paths so that no data stays reachable.
-            m_blocks = null;
+            m_aaSamples = null;
 
             base.Dispose(disposing);
         }
 
         /// <summary>
-        /// Partial class constructor
+        /// Constructs the series.
         /// </summary>
         protected override void Construct()
         {
             base.Construct();
 
-            // Initial blocks.
-            m_blocks = new BLOCKDATATYPE[ciSampleBlocksInitCount];
-
-            // Initial items.
-            m_blockIndices = new int[ciSampleBlocksInitCount];
-
-            // The cached length must follow the array, because the ring code wraps on this value
-            // instead of the array's length.
-            m_iBlocksLength = m_blocks.GetLength(0);
+            // Both arrays start at ciSampleBlocksInitCount slots and must always keep the same
+            // length, because slot i in one describes slot i in the other.
+            m_aaSamples = new BLOCKDATATYPE[ciSampleBlocksInitCount];
+            m_aSampleIndex = new int[ciSampleBlocksInitCount];
+            m_iBlockCapacity = m_aaSamples.GetLength(0);
         }
 
-        /// <summary>
-        /// Replaces the block array and recalculates point and block counts.
-        /// The next block is written after the last counted block.
-        /// </summary>
-        /// <param name="blocks"></param>
-        /// <param name="assign"></param>
-        internal void SetBlockArray(BLOCKDATATYPE[] blocks, bool assign = false)
-        {
-            // Earlier block data is released before the array reference is replaced.
-            ReleaseBlockData(assign);
-            m_blocks = blocks;
-            DoRecalculatePointCount();
+        #endregion Protected methods.
 
-            // The next block is written right after the counted blocks. This assumes the given
-            // array is filled from slot 0 without gaps.
-            m_iEndBlock = m_iBlockCount;
-            // A null array gives length 0.
-            m_iBlocksLength = (blocks != null) ? blocks.GetLength(0) : 0;
+
+        #region Internal methods (7).
+
+        /// <summary>
+        /// Directly assign new sample array to this series. All old contents of this series are deleted.
+        /// </summary>
+        /// <param name="value"></param>
+        /// <param name="clearSamplesArray"></param>
+        internal void SetSeriesData(BLOCKDATATYPE[] value, bool clearSamplesArray = false)
+        {
+            ClearInt(clearSamplesArray);
+
+            m_aaSamples = value;
+
+            UpdateActualPointAndBlockInUseCount();
+
+            // The next add position assumes the given blocks are packed from slot 0 with no gaps.
+            rbncr = rbncs; // Next block after end of data.
+            // A null array leaves zero capacity.
+            m_iBlockCapacity = value != null ? value.GetLength(0) : 0;
         }
 
+
         /// <summary>
-        /// Performs visible point count recalculation.
+        /// Use this function only after constructing the series if you build the series from scratch.
         /// </summary>
-        private void DoRecalculatePointCount()
+        private void UpdateActualPointAndBlockInUseCount()
         {
-            // Counts are rebuilt from scratch. Empty slots are skipped, so offsets count only the
-            // points in non-empty blocks, in array order.
             m_iPointCount = 0;
-            m_iBlockCount = 0;
-            if (m_blocks != null)
-            {
-                // The offset array must match the block array length so it can be indexed by the
-                // same slot numbers.
-                if (m_blockIndices == null || m_blockIndices.Length != m_blocks.GetLength(0))
-                {
-                    m_blockIndices = new int[m_blocks.GetLength(0)];
-                }
+            rbncs = 0;
 
-                for (int iIndex = 0; iIndex < m_blocks.GetLength(0); iIndex++)
+            if (m_aaSamples != null)
+            {
+                // The index array is reallocated whenever its length differs from the sample
+                // array's.
+                if(m_aSampleIndex == null || m_aSampleIndex.Length != m_aaSamples.GetLength(0))     
                 {
-                    if (m_blocks[iIndex] != null)
+                    m_aSampleIndex = new int[m_aaSamples.GetLength(0)];
+                }
+                for (int i = 0; i < m_aaSamples.GetLength(0); i++)
+                {
+                    // Null slots are skipped, so blocks in use need not be adjacent for this
+                    // count.
+                    if (m_aaSamples[i] != null)
                     {
-                        m_blockIndices[iIndex] = m_iPointCount;
-                        m_iPointCount += CalculateBlockPointCount(iIndex);
-                        m_iBlockCount++;
+                        m_aSampleIndex[i] = m_iPointCount;
+                        m_iPointCount += GetPointCountInBlock(i);
+                        rbncs++;
                     }
                 }
             }
-            SetLastPointIndexes();
+
+            UpdatePointCountBindableProperty();
         }
 
-        /// <summary>
-        /// Does nothing for block series.
+        /// <summary> 
+        /// Frees SampleDataBlockSeries drawing data pertaining to x-axis coordinates before xValue. 
         /// </summary>
-        internal void UpdateMaxX(AxisX axisX, double maxX)
+        /// <param name="xAxis">Axis on which xValue resides.</param>
+        /// <param name="xValue">Value on x-axis resepective to which graph drawings will be freed.</param>		
+        internal void FreeDrawDataBeforeX(AxisX xAxis, double xValue)
         {
-            // No regular data update.
+            return;
         }
 
         /// <summary>
-        /// Gets the data point count of a block.
-        /// Inlined.
+        /// Do not use this method, it would not work properly.
         /// </summary>
-        /// <param name="block">Block.</param>
-        /// <returns>Number of data points in the block.</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-        internal virtual int GetBlockDataPointCount(BLOCKDATATYPE block)
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        internal virtual int GetBlockLength(BLOCKDATATYPE data)
         {
-            // Each concrete series must override this. The add path calls it to skip empty blocks
-            // and to advance the point count.
-            throw new NotImplementedException("Virtual member [GetDataBlockPointCount] needs to be overridden in actual series class!");
+            throw new NotSupportedException("Not implemented.");
+        }
+
+        internal override void FreeLegendBoxIconData()
+        {
+            if (rbnek != null)
+            {
+                rbnek.Dispose();
+                rbnek = null;
+            }
         }
 
         /// <summary>
-        /// Number of points that lie before xValue, which DeletePointsBeforeX drops (016 BlockSeriesBase's
-        /// slot; each series overrides it).
+        /// Free draw data. This method is thread safe. 
         /// </summary>
+        /// <param name="engineChanged">If the free was called when the rendering engine changed.</param>
+        internal override void FreeDrawData(bool engineChanged = false)
+        {
+            base.FreeDrawData(engineChanged);
+
+            // Statistics are reset together with the draw data.
+            m_stat.Reset();
+        }
+
+        internal virtual void UpdateStatXMax()
+        {
+            if (m_aaSamples != null)
+            {
+                PointDouble2D lastPoint;
+                // The modifying flag is cleared only for this read and then restored. This lets
+                // the method run from AddBlockData, which has set the flag.
+                bool tempModifyLock = rbndx;
+                rbndx = false;
+
+                if (GetPointAtIndex(GetPointCount() - 1, out lastPoint))
+                {
+                    m_stat.XMax = lastPoint.m_X;
+                }
+
+                rbndx = tempModifyLock;
+            }
+        }
+
         internal virtual int CalculatePointsToDelete(double xValue)
         {
             throw new NotSupportedException();
         }
 
-        /// <summary>
-        /// Frees allocated resources used in drawing.
-        /// </summary>
-        internal override void FreeCachedResources()
+        internal virtual void UpdatePropertiesAfterDeletingBeforeX(int newAllDataStartBlock, int reducedSampleCount)
         {
-            if (m_pointHistory != null)
-            {
-                m_pointHistory.Dispose();
-                m_pointHistory = null;
-            }
-        }
+            int temp = newAllDataStartBlock;
 
-        /// <summary>
-        /// Used by AllowCache(). Typically frees device dependent resources.
-        /// </summary>
-        /// <param name="assigned">True, if free to call is assigned.</param>
-        internal override void FreeDrawData(bool assigned = false)
-        {
-            base.FreeDrawData(assigned);
-            // The draw data is reset after the base class frees its part.
-            m_drawData.Reset();
-        }
+            // Indices are rebased so the new start block begins at point 0. Blocks that started at
+            // 300 and 350 become 0 and 50.
+            int iIndexOffset = m_aSampleIndex[temp];
 
-        /// <summary>
-        /// Updates the X maximum of the draw data from the last block.
-        /// </summary>
-        internal virtual void OnXrangeUpdated()
-        {
-            if (m_blocks != null)
+            // The walk starts at the new start block and wraps at capacity, covering exactly the
+            // blocks still in use.
+            for (int i = 0; i < rbncs; i++)
             {
-                PointDouble2D pointTemp;
-                bool bRenderingActive = m_bRenderingActive;
-                // The rendering flag is cleared while the last position is read and then restored
-                // to its earlier value, so the caller's rendering state does not change.
-                m_bRenderingActive = false;
-                if (GetDataBlockLastPos(BlockCount() - 1, out pointTemp))
+                m_aSampleIndex[temp++] -= iIndexOffset;
+                if (m_iBlockCapacity <= temp)
                 {
-                    m_drawData.XMax = pointTemp.X;
-                }
-                m_bRenderingActive = bRenderingActive;
-            }
-        }
-
-        /// <summary>
-        /// Finds the last block index based on X value.
-        /// </summary>
-        /// <param name="valueX"></param>
-        /// <returns></returns>
-        internal virtual int FindLastBlockIndex(double valueX)
-        {
-            throw new NotImplementedException();
-        }
-
-        /// <summary>
-        /// Updates internal states for RemoveMany. Called from RemoveMany.
-        /// </summary>
-        /// <param name="newStartBlock"></param>
-        /// <param name="removedPointCount"></param>
-        internal virtual void OnDataRemoved(int newStartBlock, int removedPointCount)
-        {
-            // Offsets are rebased so the new start block begins at 0. Example: offsets 0, 100, 250
-            // with the first block removed become 0, 150 for the remaining blocks.
-            int blockIndex = newStartBlock;
-            int zeroIndexOffset = m_blockIndices[blockIndex];
-            for (int i = 0; i < m_iBlockCount; i++)
-            { // Minimum index will be zero. Cannot be less than zero.
-                m_blockIndices[blockIndex++] -= zeroIndexOffset;
-                if (m_iBlocksLength <= blockIndex)
-                { // Cycling positions.
-                    blockIndex = 0;
+                    temp = 0;
                 }
             }
-            // Continuing around the ring from the last used block, every unused slot gets index
-            // -1.
-            for (int i = m_iBlockCount; i < m_iBlocksLength; i++)
-            { // Rest should be equal to -1.
-                m_blockIndices[blockIndex++] = -1;
-                if (m_iBlocksLength <= blockIndex)
-                { // Cycling positions.
-                    blockIndex = 0;
-                }
-            }
-            m_iStartBlock = newStartBlock;
-            // The last rendered block restarts at the new start block.
-            m_iLastBlock = m_iStartBlock;
-            m_iPointCount -= removedPointCount;
 
-            m_bReset = true;
-            m_drawData.PointCount = m_iPointCount;
-
-            // The buffer offset moves back by the removed points. If it falls below zero, -1 marks
-            // that there is no buffered position.
-            m_iBufferOffsetStart -= removedPointCount;
-
-            if (m_iBufferOffsetStart < 0)
+            // The remaining slots, continuing around the ring, are marked -1 as unused.
+            for (int i = rbncs; i < m_iBlockCapacity; i++)
             {
-                m_iBufferOffsetStart = -1;
+                m_aSampleIndex[temp++] = -1;
+                if (m_iBlockCapacity <= temp)
+                {
+                    temp = 0;
+                }
             }
 
-            // The X-range update markers are in point indexes, so they shift by the same amount
-            // when a range update is pending.
-            if (m_bUpdateXrange)
+            m_iStartBlockIndexForAllData = newAllDataStartBlock;
+            rbnct = m_iStartBlockIndexForAllData;
+            m_iPointCount -= reducedSampleCount;
+
+            rbnef = true;
+
+            m_stat.PointCount = m_iPointCount;
+            // Indices held as absolute point positions are shifted by the number of removed
+            // points; a result below zero is clamped to -1.
+            rbneh -= reducedSampleCount;
+
+            if (rbneh < 0)
             {
-                m_iStateUpdateMinX -= removedPointCount;
-                m_iStateUpdateMaxX -= removedPointCount;
+                rbneh = -1; // To make sure.
             }
 
-            // Keep also other indexes synced...
-            m_iLastBlockStopX = m_iStartBlock;
-            // The X-stop tracking is reset to the new start block and its offset, which is 0 after
-            // rebasing.
-            m_iLastBlockStopXindex = m_blockIndices[m_iLastBlockStopX];
+            if (rbneg)
+            {
+                m_iLastXIndexOfLow -= reducedSampleCount;
+                m_iLastXIndexOfHigh -= reducedSampleCount;
+            }
+
+            // The reader restarts at the first remaining block, using that block's rebased start
+            // index.
+            m_iStartBlockIndexForReader = m_iStartBlockIndexForAllData;
+            m_iIndexToBlockStartForReader = m_aSampleIndex[m_iStartBlockIndexForReader];
         }
 
         /// <summary>
-        /// Adds a new data block to the end of the series.
+        /// Adds the given input data to SampleDataBlockSeries and returns actual data point count handled by object.
         /// </summary>
-        /// <param name="block">New data block.</param>
-        /// <param name="updateAxisRange">Set to true if Axis is updated based on the new data.</param>
-        /// <returns>Point count after adding, or -1 if the target slot was occupied.</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveInlining)]
-        internal int AddDataBlock(BLOCKDATATYPE block, bool updateAxisRange)
+        /// <param name="samples">Input sample array.</param>
+        /// <returns>Actual point count.</returns>
+        ///<effects>
+        /// Adds input data to SampleDataBlockSeries that can be viewed with Views.   
+        /// </effects>  
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        internal int AddBlockData(BLOCKDATATYPE samples, bool invalidateChart)
         {
-            // Adding is not allowed when disposed.
             if (IsDisposed)
-            {
-                // Adding is refused after disposal rather than writing into released arrays.
-                throw new ObjectDisposedException("BlockSeriesBase", "Tried to add new points after disposal.");
-            }
+                throw new ObjectDisposedException("SampleDataBlockSeries", @"Calling AddBlockData() on disposed item.");
 
-            // Test for points count...
-            if (block == null || GetBlockDataPointCount(block) == 0)
+            if (samples != null)
             {
-                // Null or empty blocks are ignored, and the point count stays the same.
-                return m_iPointCount;
-            }
-            lock (m_oPointCountLock)
-            {
-                // Changing data while rendering is active is refused, because it would change
-                // counts that the renderer is reading.
-                if (m_bRenderingActive)
+                // An empty block returns the current count without taking the lock or changing any
+                // state.
+                if (GetBlockLength(samples) == 0)
                 {
-                    throw new Exception("Adding of series point is not allowed with dynamic Y axis range during rendering. Called from [" + m_strRenderingStarter);
+                    return m_iPointCount;
                 }
-                TraceSection("blockadd1", true);
-
-                m_iBlockCount++;
-                // The slot after the previous array end, where blocks moved out of the
-                // wrapped-around front are placed if the array grows.
-                int iBlockIndex = m_iBlocksLength;
-                bool extendArray = false;
-
-                // BLOCKArray extension test.
-                if (m_iBlocksLength < m_iBlockCount)
-                {   // Array resize, if block count exceeds the block array size.
-                    // Growing by ciSampleBlocksInitCount slots at the end. The ring is then made
-                    // contiguous again by moving the blocks stored before m_iStartBlock behind the
-                    // old end. Example: with length 4, start 2 and all slots full, adding a block
-                    // resizes to 8 and moves slots 0 and 1 to slots 4 and 5.
-                    extendArray = true;
-                    m_iBlocksLength += ciSampleBlocksInitCount;
-                    Array.Resize(ref m_blocks, m_iBlocksLength);
-                    Array.Resize(ref m_blockIndices, m_iBlocksLength);
-
-                    // Move the blocks before the start behind the previous end of the array.
-                    for (int i = 0; i <= m_iStartBlock - 1; i++)
+                else
+                {
+                    lock (m_lockPointsChanged)
                     {
-                        if (m_iBlocksLength <= iBlockIndex)
+                        // Adding is refused while another data-point modification holds the flag;
+                        // the message names the last caller.
+                        if (rbndx)
+                            throw new Exception("Adding data during data point modifying is forbidden for BlockSeries. Last called at: " + rbnes);
+
+                        ModifyingDataPoints("AddBlockData", true);
+
+                        rbncs++;
+
+                        // Let's make sure we can save data with possibly new last index of sample.
+                        int index = m_iBlockCapacity;
+                        bool bufferGotIncreased = false;
+           
+                        if (m_iBlockCapacity < rbncs)
                         {
-                            iBlockIndex = 0;
+                            // Increase buffer array size.
+                            bufferGotIncreased = true;
+                            m_iBlockCapacity += ciSampleBlocksInitCount;
+
+                            // Growth adds ciSampleBlocksInitCount slots at the end. The loop below
+                            // moves the wrapped part of the ring (slots 0 to start-1) into the new
+                            // tail, so the in-use blocks become one contiguous run from
+                            // m_iStartBlockIndexForAllData. For example, with capacity 4, start 2,
+                            // blocks in 2,3,0,1 and a step of 4, slots 0 and 1 move to 4 and 5.
+                            Array.Resize(ref m_aaSamples, m_iBlockCapacity);
+                            Array.Resize(ref m_aSampleIndex, m_iBlockCapacity);
+
+                            // Normalize indices, and move the already-in-use array's position.
+                            for (int i = 0; i <= m_iStartBlockIndexForAllData - 1; i++)
+                            {
+                                // The copy target can run past the end when more slots are in use
+                                // before start than were added; it then wraps to slot 0.
+                                if (m_iBlockCapacity <= index)
+                                {
+                                    index = 0;
+                                }
+
+                                // A moved block must land on an empty slot; an occupied target
+                                // means the ring bookkeeping no longer matches the array.
+                                if (m_aaSamples[index] != null)
+                                {
+                                    throw new Exception(@"Adding data array destination not null.");
+                                }
+                                else
+                                {
+                                    if (m_aaSamples[i] == null)
+                                    {
+                                        // A null source slot ends the wrapped run, so nothing
+                                        // after it needs moving.
+                                        break;
+                                    }
+
+                                    m_aaSamples[index] = m_aaSamples[i];
+                                    m_aSampleIndex[index++] = m_aSampleIndex[i];
+                                    m_aaSamples[i] = default(BLOCKDATATYPE);
+                                    m_aSampleIndex[i] = -1;
+                                }
+                            }
+
+                            // Adjust pointers.
+                            if (rbncr <= m_iStartBlockIndexForAllData)
+                            {
+                                // A next-add index at or before start pointed into the wrapped
+                                // run, which now sits old-capacity slots later. In the example
+                                // above, 2 becomes 2 + 4 = 6.
+                                rbncr += (m_iBlockCapacity - ciSampleBlocksInitCount);
+
+                                if (m_iBlockCapacity <= rbncr)
+                                {
+                                    rbncr %= m_iBlockCapacity;
+                                }
+                            }
+
+                            if (m_iStartBlockIndexForReader < m_iStartBlockIndexForAllData)
+                            {
+                                // The reader index is shifted by the same old capacity when it
+                                // pointed into the moved run.
+                                m_iStartBlockIndexForReader += (m_iBlockCapacity - ciSampleBlocksInitCount);
+
+                                if (m_iBlockCapacity <= m_iStartBlockIndexForReader)
+                                {
+                                    m_iStartBlockIndexForReader %= m_iBlockCapacity;
+                                }
+                            }
+
+                            // From normalized positions.
+                            if (rbnct < m_iStartBlockIndexForAllData)
+                            {
+                                if (ciSampleBlocksInitCount < (m_iBlockCapacity - ciSampleBlocksInitCount))
+                                {
+                                    rbnct += (m_iBlockCapacity - ciSampleBlocksInitCount);
+
+                                    if (m_iBlockCapacity <= rbnct)
+                                    {
+                                        rbnct %= m_iBlockCapacity;
+                                    }
+                                }
+                            }
                         }
-                        if (m_blocks[iBlockIndex] != null)
+
+                        // The add position wraps to slot 0 once it reaches the end of the array.
+                        if (rbncr == m_iBlockCapacity)
                         {
-                            throw new Exception("1. BLOCK was NOT NULL while performing block array extension!");
+                            rbncr = 0;
                         }
-                        if (m_blocks[i] == null)
+
+                        // The block is not stored when the target slot still holds one; -1 tells
+                        // the caller it was not added.
+                        if (m_aaSamples[rbncr] != null)
                         {
-                            break;
+                            return -1; 
                         }
-                        m_blocks[iBlockIndex] = m_blocks[i];
-                        m_blockIndices[iBlockIndex] = m_blockIndices[i];
-                        iBlockIndex++;
-                        // Vacated slots are set back to empty with index -1, the same state
-                        // OnDataRemoved gives unused slots.
-                        m_blocks[i] = default(BLOCKDATATYPE);
-                        m_blockIndices[i] = -1;
+
+                        m_aaSamples[rbncr] = samples;
+                        // Each slot records the series-wide index of its block's first point.
+                        // Blocks of 100 and 50 points get 0 and 100, and the next block gets 150.
+                        m_aSampleIndex[rbncr++] = m_iPointCount;
+
+                        // The ring has closed on the start block while free slots remain, so the
+                        // counts and indices disagree. This is logged only.
+                        if (rbncr == m_iStartBlockIndexForAllData && rbncs < m_iBlockCapacity)
+                        {
+                            Console.WriteLine(string.Format("{0} Adding data mismatch.\n buffer size increased: {1},\n rbncr: {2},\n m_iStartBlockIndexForAllData: {3},\n rbncs: {4},\n m_iBlockCapacity: {5}.", DateTime.Now, bufferGotIncreased, rbncr, m_iStartBlockIndexForAllData, rbncs, m_iBlockCapacity));
+                        }
+
+                        m_iPointCount += GetBlockLength(samples);
+
+                        UpdateStatXMax();
+
+                        // Both change flags are set so each consumer of them rebuilds from the new
+                        // points.
+                        rbnem[0] = rbnem[1] = true;
+
+                        rbnen = true;
+                        // The flag is only updated when the chart reference is valid and the chart
+                        // is not inside a begin/end update.
+                        if (m_Chart.IsValidRef() && m_Chart.m_iBeginEndUpdateCount == 0)
+                        {
+                            rbneo = !invalidateChart;
+                        }
+
+                        UpdatePointCountBindableProperty();
+
+                        ModifyingDataPoints("AddBlockData", false);
+
+                        m_stat.Reset();
                     }
 
-                    // Update other indexes...
-                    if (m_iEndBlock <= m_iStartBlock)
+                    // Invalidation runs after the lock has been released.
+                    if (invalidateChart)
                     {
-                        m_iEndBlock += m_iBlocksLength - ciSampleBlocksInitCount;
-                        if (m_iBlocksLength <= m_iEndBlock)
-                        {
-                            m_iEndBlock %= m_iBlocksLength;
-                        }
-                    }
-                    // The X-stop block is kept in step with the moved blocks in the same way as
-                    // the end block.
-                    if (m_iLastBlockStopX < m_iStartBlock)
-                    {
-                        m_iLastBlockStopX += m_iBlocksLength - ciSampleBlocksInitCount;
-                        if (m_iBlocksLength <= m_iLastBlockStopX)
-                        {
-                            m_iLastBlockStopX %= m_iBlocksLength;
-                        }
-                    }
-                    if ((m_iLastBlock < m_iStartBlock) && (ciSampleBlocksInitCount < (m_iBlocksLength - ciSampleBlocksInitCount)))
-                    {
-                        m_iLastBlock += m_iBlocksLength - ciSampleBlocksInitCount;
-                        if (m_iBlocksLength <= m_iLastBlock)
-                        {
-                            m_iLastBlock %= m_iBlocksLength;
-                        }
+                        OnPropertyChanged(this, this, 0u, "");
                     }
                 }
-                // The end index wraps to slot 0 when it reaches the array length, which keeps the
-                // storage circular.
-                if (m_iEndBlock == m_iBlocksLength)
-                {
-                    m_iEndBlock = 0;
-                }
-
-                // An occupied target slot means the ring is full at this position. The block is
-                // not stored and -1 is returned.
-                if (m_blocks[m_iEndBlock] != null)
-                {
-                    // BLOCK is not NULL.
-                    return -1;
-                }
-                m_blocks[m_iEndBlock] = block;
-
-                // Block beginning index.
-                m_blockIndices[m_iEndBlock++] = m_iPointCount;
-
-                // Reaching the start again while free slots remain is only logged. No shifting is
-                // done here.
-                if (m_iEndBlock == m_iStartBlock && m_iBlockCount < m_iBlocksLength)
-                {
-                    string currTime = DateTime.Now.ToString();
-                    Console.WriteLine(currTime + ", round done, extendArray: " + extendArray.ToString() + ", curStartBlock: " + m_iEndBlock.ToString() + ", curEndBlock: " + m_iStartBlock.ToString() + ", m_BlockCount: " + m_iBlockCount.ToString() + ", blocksLength: " + m_iBlocksLength.ToString() + ". Not shifting!");
-                }
-
-                // Recalculate PointCount.
-                m_iPointCount += GetBlockDataPointCount(block);
-
-                // Must run after m_iPointCount includes the new block, so the last block's final X
-                // becomes the draw data maximum.
-                OnXrangeUpdated();
-
-                m_stateMod[0] = true;
-                m_stateMod[1] = true;
-                m_stateModAny = true;
-
-                // A redraw request is flagged only when the chart's fit view setting is 0, and
-                // only when the caller did not ask for an axis range update.
-                if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_enumFitView == 0)
-                {
-                    m_bReql = !updateAxisRange;
-                }
-                SetLastPointIndexes();
-                TraceSection("blockadd1", false);
-                m_drawData.Reset();
             }
 
-            // The view notification is sent after the lock is released.
-            if (updateAxisRange)
-            {
-                NotifyViewUpdated(this, this, 0u, "");
-            }
             return m_iPointCount;
         }
 
-        /// <summary>
-        /// Detects unexpected removal of block data from array.
-        /// </summary>
         [Conditional("DEBUG")]
-        private void DetectUnexpectedBlockBreak()
+        private void CheckContinuousDataBlock()
         {
-            // A valid ring has at most two changes between filled and empty slots: one run of
-            // data, possibly wrapping once across the array end. More changes mean a gap inside
-            // the data, which breaks in the debugger.
-            bool isNext = m_blocks[0] != null;
-            int breaks = 0;
-            for (int i = 1; i < m_iBlocksLength; i++)
+            bool bInUse = m_aaSamples[0] != null;
+            int iRangeCount = 0;
+            for (int i = 1; i < m_iBlockCapacity; i++)
             {
-                if (m_blocks[i] != null)
+                if (m_aaSamples[i] != null)
                 {
-                    if (!isNext)
+                    if (bInUse == false)
                     {
-                        breaks++;
-                        isNext = true;
+                        iRangeCount++;
+                        bInUse = true;
                     }
                 }
                 else
                 {
-                    if (isNext)
+                    if (bInUse == true)
                     {
-                        breaks++;
-                        isNext = false;
+                        iRangeCount++;
+                        bInUse = false;
                     }
                 }
             }
-            if (2 < breaks)
+            if (2 < iRangeCount)
             {
-                System.Diagnostics.Debugger.Break();
+                Debugger.Break();
             }
         }
 
-        /// <summary>
-        /// Detects unexpected mismatch of counter and array contents.
-        /// </summary>
         [Conditional("DEBUG")]
-        private void DetectUnexpectedNumberOfBlocks()
+        private void CheckBlockCountMatch()
         {
-            // The number of non-empty slots must equal m_iBlockCount. A mismatch breaks in the
-            // debugger.
-            int count = 0;
-            for (int i = 0; i < m_iBlocksLength; i++)
+            int iBlocksInUse = 0;
+            for (int i = 0; i < m_iBlockCapacity; i++)
             {
-                if (m_blocks[i] != null)
+                if (m_aaSamples[i] != null)
                 {
-                    count++;
+                    iBlocksInUse++;
                 }
             }
-            if (count != m_iBlockCount)
+            if (iBlocksInUse != rbncs)
             {
-                System.Diagnostics.Debugger.Break();
+                Debugger.Break();
             }
         }
 
         /// <summary>
-        /// Function to remove a number of points from the start of the series.
+        /// Delete points which are before the given value.
         /// </summary>
-        /// <param name="x">X-value used when shifting RectScroll axes</param>
-        /// <param name="noOfPoints"></param>
-        /// <param name="removingSeries"></param>
-        internal void RemoveMany(double x, int noOfPoints, bool removingSeries = true)
+        /// <param name="xValue"></param>
+        /// <param name="pointsToDelete"></param>
+        /// <param name="compactMemory"></param>
+        internal void DeleteDataBeforeX(double xValue, int pointsToDelete, bool compactMemory = true)
         {
-            // Zero or a negative count removes nothing.
-            if (noOfPoints < 1)
+            if (pointsToDelete < 1)
             {
                 return;
             }
 
             if (IsDisposed)
-            {
-                throw new ObjectDisposedException("BlockSeriesBase", "Tried to remove points after removal.");
-            }
-            lock (m_oPointCountLock)
-            {
-                if (m_bRenderingActive)
-                {
-                    throw new Exception("Removing of data points is not allowed with dynamic Y axis range during rendering. Called from [" + m_strRenderingStarter);
-                }
+                throw new ObjectDisposedException("SampleDataBlockSeries", @"Calling DeleteDataBeforeX() on disposed item.");
 
-                // BEGIN to remove points...
-                TraceSection("RemoveMany", true);
-                if (0 < noOfPoints)
-                {
-                    int block = m_iStartBlock;
-                    int removedPointCount = 0;
-                    int blockCount = m_iBlockCount;
-                    double dataStopX;
-                    // Only whole blocks are removed. A block larger than the remaining count stops
-                    // the loop and stays intact. Example: removing 150 points from blocks of 100
-                    // and 100 removes only the first block.
-                    while (0 < noOfPoints)
+            lock (m_lockPointsChanged)
+            {
+                if (rbndx)
+                    throw new Exception("Deleting samples during data point modify is forbidden for SampleDataBlockSeries. Last called at: " + rbnes);
+
+                ModifyingDataPoints("DeleteDataBeforeX", true);
+
+                if (pointsToDelete > 0)
+                {                    
+                    int iIndex = m_iStartBlockIndexForAllData;
+
+                    int iPointsDeleted = 0;
+
+                    int iOldBlocksInUseCount = rbncs; // For checking changes.
+
+                    // Only whole blocks are removed, oldest first. A block holding more points
+                    // than are left to delete stops the loop. With blocks of 100 and 100 and
+                    // pointsToDelete 150, only the first block and 100 points go.
+                    while (0 < pointsToDelete)
                     {
-                        if (m_blocks[block] != null)
+                        if (m_aaSamples[iIndex] != null)
                         {
-                            // Get count of the block.
-                            int blockPointCount = CalculateBlockPointCount(block);
-                            if (noOfPoints < blockPointCount)
+                            int iPointCountInBlock = GetPointCountInBlock(iIndex);
+                            if (iPointCountInBlock <= pointsToDelete)
                             {
-                                break;
+                                // Delete whole block.
+                                m_aaSamples[iIndex] = default(BLOCKDATATYPE);
+                                m_aSampleIndex[iIndex] = -1;
+                                rbncs--;
+
+                                iPointsDeleted += iPointCountInBlock;
+                                pointsToDelete -= iPointCountInBlock;
+
+                                iIndex++;
+                                if (iIndex == m_iBlockCapacity)
+                                {
+                                    iIndex = 0;
+                                }
                             }
                             else
                             {
-                                m_blocks[block] = default(BLOCKDATATYPE);
-                                m_blockIndices[block] = -1;
-
-                                // One block less to count with.
-                                m_iBlockCount--;
-                                removedPointCount += blockPointCount;
-                                noOfPoints -= blockPointCount;
-
-                                // Try next block
-                                block++;
-                                if (block == m_iBlocksLength)
-                                {
-                                    block = 0;
-                                }
+                                // Delete nothing.
+                                break;
                             }
                         }
                         else
                         {
-                            // No more data: reset to empty.
-                            m_iBlockCount = 0;
-                            block = 0;
-                            m_iEndBlock = 0;
-                            removedPointCount = m_iPointCount;
-                            m_iBufferOffsetStart = -1;
-                            m_dRemoveX = x;
+                            // All blocks deleted.
+                            rbncs = 0;
+                            iIndex = 0;
+                            rbncr = 0;
+                            iPointsDeleted = m_iPointCount; // All points deleted.
+                            rbneh = -1;
+                            m_dColumnPackingXMin = xValue;
                             break;
                         }
-                        // Coming back to the start block means one full circle is done, so the
-                        // loop stops.
-                        if (block == m_iStartBlock)
+
+                        // One full lap around the ring ends the loop even if points remain to
+                        // delete.
+                        if (iIndex == m_iStartBlockIndexForAllData)
                         {
                             break;
                         }
                     }
-                    // If the block count did not change, nothing was removed and no indexes are
-                    // touched.
-                    if (blockCount == m_iBlockCount)
+
+                    // When no block was removed, the indices are left untouched and the flag is
+                    // released before returning.
+                    if (iOldBlocksInUseCount == rbncs)
                     {
-                        TraceSection("RemoveMany", false);
+                        // Nothing changed.
+                        ModifyingDataPoints("DeleteDataBeforeX", false);
                         return;
                     }
 
-                    OnDataRemoved(block, removedPointCount);
+                    UpdatePropertiesAfterDeletingBeforeX(iIndex, iPointsDeleted);
 
-                    // Update last data x-stop position.
-                    if (0 <= m_iBufferOffsetStart && !FindPointBlock(m_iBufferOffsetStart, ref m_iLastBlockStopX, ref m_iLastBlockStopXindex, out dataStopX))
+                    // Slope calculation last point index might have changed.
+                    if (0 <= rbneh)
                     {
-                        m_iBufferOffsetStart = -1;
+                        double dYValueBeforeLast;
+                        if (!GetYValueAtIndex(rbneh,
+                                            ref m_iStartBlockIndexForReader,
+                                            ref m_iIndexToBlockStartForReader,
+                                            out dYValueBeforeLast))
+                        {
+                            rbneh = -1;
+                        }
                     }
                 }
-                TraceSection("RemoveMany", false);
-            }
 
+                ModifyingDataPoints("DeleteDataBeforeX", false);
+            }
         }
 
+        #endregion Internal methods.
+
+
+        #region Public methods (1).
+
         /// <summary>
-        /// Gets PointCount of non-null blocks.
-        /// </summary>
-        /// <returns>Number of points in all blocks.</returns>
+        /// Returns the actual point count this SampleDataSeriesAxisXY manages. 
+        /// </summary> 
+        /// <returns>The actual point count.</returns>
         public int ActualPointCount()
         {
             if (IsDisposed)
-            {
-                throw new ObjectDisposedException("BlockSeriesBase", "Tried to access disposed object BlockSeriesBase.");
-            }
+                throw new ObjectDisposedException("SampleDataBlockSeries", @"Calling ActualPointCount on disposed item.");
+
             return m_iPointCount;
         }
-    }
 
-    #endregion
-
-    /// <summary>
-    /// Constant line is a horizontal line attached to a Y-axis value.
-    /// </summary>
-    [DescriptionAttribute("Constant line is a horizontal line attached to a Y-axis value.")]
-    [Serializable]
-    public class ConstantLine : SeriesBaseXY
-    {
-        // Fields that this class reads and writes and that none of its files declared.
-        internal global::ElvaRo.WPF.Charting.UserInteractiveObject.InteractionState m_enumInteractionState;
-
-
-        #region Appearances.
-
-        /// <summary>
-        /// Title of series.
-        /// </summary>
-        internal SeriesTitle m_title;
-
-        /// <summary>
-        /// LineStyle.
-        /// </summary>
-        internal LineStyle m_lineStyle;
-
-        #endregion
-
-        #region Series creation.
-
-        /// <summary>
-        /// ConstantLine Y-axis value.
-        /// </summary>
-        internal double m_dValue;
-
-        /// <summary>
-        /// ConstantLine state of draw, behind or on front of LineStyle.
-        /// </summary>
-        internal bool m_bIsBehind;
-
-        /// <summary>
-        /// User settable Flag to enable/disable user moving the Constant line.
-        /// </summary>
-        internal bool m_bMouseMove = true;
-
-        #endregion
-
-        #region Internal states.
-
-        /// <summary>
-        /// Title device resources.
-        /// </summary>
-        [NonSerialized]
-        internal BitmapResource m_pTitle;
-
-        /// <summary>
-        /// Shadow of Title device resources.
-        /// </summary>
-        [NonSerialized]
-        internal BitmapResource m_pTitleShadow;
-
-        /// <summary>
-        /// Precalced rect of the actual line position in device independent coordinates. Y position will be updated.
-        /// </summary>
-        [NonSerialized]
-        internal RD.RectangleRD m_rect;
-
-        /// <summary>
-        /// Precalced half coordinate in device independent coordinates.
-        /// </summary>
-        [NonSerialized]
-        internal float m_yHalf;
-
-        /// <summary>
-        /// Need to update position.
-        /// </summary>
-        [NonSerialized]
-        internal bool m_bUpdateDIP = true;
-
-        #endregion
-
-        /// <summary>
-        /// Offset between mouse Y position and constant line mouse position on start of drag.
-        /// </summary>
-        [NonSerialized]
-        private int m_iOffset = 0;
-
-        #region Event types
-
-        /// <summary>
-        /// The delegate to use for handlers that receive the ValueChanged event.
-        /// </summary>
-        /// <param name="sender">Sender of the event.</param>
-        /// <param name="e">Event arguments.</param>
-        [DescriptionAttribute("The delegate to use for handlers that receive the ValueChanged event.")]
-        public delegate void ValueChangedEventHandler(object sender, ValueChangedEventArgs e);
-
-        /// <summary>
-        /// Value has been changed.
-        /// </summary>
-        [DescriptionAttribute("Value has been changed.")]
-        [field: NonSerialized]
-        public event ValueChangedEventHandler ValueChanged;
-
-        #endregion
-
-        #region Constructors
-
-        /// <summary>
-        /// Default constructor
-        /// </summary>
-        public ConstantLine()
-        {
-            Construct();
-        }
-
-        /// <summary>
-        /// Constructor
-        /// </summary>
-        /// <param name="owner">Chart that owns this series.</param>
-        /// <param name="axisX">Assigned horizontal axis.</param>
-        /// <param name="axisY">Assigned vertical axis.</param>
-        public ConstantLine(Views.ViewXY.ViewXY owner, AxisX axisX, AxisY axisY) : base((IChartNode)owner)
-        {
-            m_axisY = axisY;
-            m_axisX = axisX;
-            SetNewParent(owner);
-
-            Construct();
-        }
-
-        #endregion
-
-        /// <summary>
-        /// Partial class constructor
-        /// </summary>
-        protected override void Construct()
-        {
-            base.Construct();
-
-            CreateDefaultLineStyle();
-            CreateDefaultTitle();
-        }
-
-        /// <summary>
-        /// Destructor
-        /// </summary>
-        /// <param name="disposing">If false, called from finalizer.</param>
-        protected override void Dispose(bool disposing)
-        {
-            // Owned title bitmaps, style and title are disposed only on an explicit dispose.
-            // References are cleared in both paths.
-            if (disposing)
-            {
-                // free managed resources
-
-                BitmapResource.Release(m_pTitle);
-                BitmapResource.Release(m_pTitleShadow);
-
-                m_lineStyle?.Dispose();
-                m_title?.Dispose();
-            }
-
-            m_pTitle = null;
-            m_pTitleShadow = null;
-            m_lineStyle = null;
-            m_title = null;
-
-            base.Dispose(disposing);
-        }
-
-        /// <summary>
-        /// Creates default line style for the object.
-        /// </summary>
-        private void CreateDefaultLineStyle()
-        {
-            if (m_lineStyle != null)
-            {
-                m_lineStyle.Dispose();
-            }
-            m_lineStyle = new LineStyle((IChartNode)this);
-            // SetCurrentValue keeps the dependency property in step without replacing a local
-            // value set by the user.
-            SetCurrentValue(LineStyleProperty, m_lineStyle);
-        }
-
-        /// <summary>
-        /// Create default title for the object.
-        /// </summary>
-        private void CreateDefaultTitle()
-        {
-            if (m_title != null)
-            {
-                m_title.Dispose();
-            }
-            m_title = new SeriesTitle((IChartNode)this, ChartDefaults.ConstantLineTitle);
-            // The default title has no shadow, is aligned right and top, and is black. The
-            // matching dependency properties are then set so they show the same state.
-            m_title.m_shadow.m_style = TextShadowStyle.Off;
-            m_title.m_enumHorizAlign = AlignmentHorizontal.Right;
-            m_title.m_enumVertAlign = AlignmentVertical.Top;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_colorRD, RD.ColorRD.Black, ref m_title.m_colorUI);
-            m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
-            m_title.SetCurrentValue(SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
-            m_title.SetCurrentValue(SeriesTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartHelpers.CalcColor(m_title.m_colorRD));
-            SetCurrentValue(TitleProperty, m_title);
-        }
-
-        /// <summary>
-        /// Gets legend text and whether the series is shown in the legend.
-        /// </summary>
-        /// <returns></returns>
-        internal override bool GetXAxisUnitScaleExtension(out string text)
-        {
-            text = m_title.m_strTitleText;
-            return m_bShowInLegendBox;
-        }
-
-        /// <summary>
-        /// Gets primary color used in legend.
-        /// </summary>
-        /// <returns>ColorRD</returns>
-        internal override RD.ColorRD GetLegendBoxColor()
-        {
-            return m_title.m_colorRD;
-        }
-
-        /// <summary>
-        /// Gets series title used in legend.
-        /// </summary>
-        /// <returns>Series title.</returns>
-        internal override SeriesTitle GetLegendBoxText()
-        {
-            return m_title;
-        }
-
-        /// <summary>
-        /// Called when binary deserialization happens.
-        /// </summary>
-        /// <param name="context">StreamingContext</param>
-        [System.Runtime.Serialization.OnDeserialized]
-        protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
-        {
-            m_bUpdateDIP = true;
-            // The render color is derived again from the UI color after deserialization, and the
-            // position is marked for recalculation.
-            m_title.m_colorRD = ChartHelpers.GetRDColor(m_title.m_colorUI);
-        }
-
-        /// <summary>
-        /// Attaches the series to a chart.
-        /// </summary>
-        /// <param name="owner">To which the series is attached to.</param>
-        internal override bool SetNewParent(IChartNodeInt owner)
-        {
-            bool bChanged = base.SetNewParent(owner);
-
-            if (m_lineStyle == null)
-            {
-                CreateDefaultLineStyle();
-            }
-            else
-            {
-                bChanged |= m_lineStyle.AttachToChart(this);
-            }
-
-            if (m_title == null)
-            {
-                CreateDefaultTitle();
-            }
-            else
-            {
-                bChanged |= m_title.AttachToChart(this);
-            }
-
-            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
-            { // Attach to a chart.
-                // Axes not set directly are looked up by their stored index once a valid chart is
-                // available. A missing axis list leaves the axis null.
-                if (m_axisX == null && m_iAssignXAxisIndex >= 0)
-                {
-                    m_axisX = (m_Chart.m_viewXY.m_listXAxes != null) ? m_Chart.m_viewXY.m_listXAxes[m_iAssignXAxisIndex] : null;
-                }
-                if (m_axisY == null && m_iAssignYAxisIndex >= 0)
-                {
-                    m_axisY = (m_Chart.m_viewXY.m_listYAxes != null) ? m_Chart.m_viewXY.m_listYAxes[m_iAssignYAxisIndex] : null;
-                }
-            }
-            return bChanged;
-        }
-
-        #region Title.
-
-        /// <summary>
-        /// Sets a new series title.
-        /// </summary>
-        /// <param name="title">New title.</param>
-        private void SetTitle(SeriesTitle title)
-        {
-            // The old title is disposed only when it is being replaced by another object. Passing
-            // null installs a default title instead of leaving none.
-            if (m_title != null && m_title != title)
-            {
-                m_title.Dispose();
-            }
-            m_title = title;
-            if (m_title != null)
-            {
-                m_title.AttachToChart(this);
-            }
-            else
-            {
-                CreateDefaultTitle();
-            }
-        }
-
-        #endregion
-        #region Line style.
-
-        /// <summary>
-        /// Sets a new line style.
-        /// </summary>
-        /// <param name="style">LineStyle.</param>
-        private void SetLineStyle(LineStyle style)
-        {
-            // The same ownership rule as for the title: a replaced style is disposed, and null
-            // falls back to a default style.
-            if (m_lineStyle != null && m_lineStyle != style)
-            {
-                m_lineStyle.Dispose();
-            }
-            m_lineStyle = style;
-            if (m_lineStyle != null)
-            {
-                m_lineStyle.AttachToChart(this);
-            }
-            else
-            {
-                CreateDefaultLineStyle();
-            }
-        }
-
-        #endregion
-
-        #region Value.
-
-        /// <summary>
-        /// Sets Constant line Y-axis values.
-        /// </summary>
-        /// <param name="value"></param>
-        private void SetValue(double value)
-        {
-            bool bNotify = false;
-            // Notification and view update happen only when the value actually changes. The field
-            // is still assigned in either case.
-            if (m_dValue != value)
-            {
-                bNotify = true;
-            }
-            m_dValue = value;
-
-            if (bNotify)
-            {
-                // View update code 32 is sent for a value change. Bit 32768 is added when a
-                // handler sets CancelRendering.
-                uint code = 32u;
-                bool cancelRendering = false;
-                // The handler is copied to a local first, so an unsubscribe between the null check
-                // and the call cannot cause a null call.
-                ValueChangedEventHandler handler = ValueChanged;
-                if (handler != null)
-                {
-                    ValueChangedEventArgs e = new ValueChangedEventArgs() { NewValue = m_dValue, ConstantLine = this, CancelRendering = cancelRendering };
-                    handler(this, e);
-                    cancelRendering = e.CancelRendering;
-                }
-                if (cancelRendering)
-                {
-                    code |= 32768u;
-                }
-                SignalViewUpdate(code, null);
-            }
-        }
-        #endregion
-
-        /// <summary>
-        /// Free cache that uses device resources.
-        /// </summary>
-        public override void Clear()
-        {
-        }
-
-        /// <summary>
-        /// Free GPU resources.
-        /// </summary>
-        /// <param name="assigned"></param>
-        internal override void FreeDrawData(bool assigned = false)
-        {
-            m_title?.FreeDrawData();
-
-            BitmapResource.ReleaseObj(ref m_pTitle);
-
-            // Clearing the half coordinate and setting the update flag forces the line position to
-            // be recalculated at the next draw.
-            m_yHalf = 0;
-            m_bUpdateDIP = true;
-            base.FreeDrawData(assigned);
-        }
-
-        /// <summary>
-        /// Used by AllowCache. Typically frees device dependent resources.
-        /// </summary>
-        internal override void FreeCachedResources()
-        {
-            BitmapResource.ReleaseObj(ref m_pTitleShadow);
-            base.FreeCachedResources();
-        }
-
-        /// <summary>
-        /// Checks whether the position (in DIP) is inside the line rectangle.
-        /// </summary>
-        /// <param name="x">In DIP.</param>
-        /// <param name="y">In DIP.</param>
-        /// <returns>Boolean</returns>
-        public override bool IsPositionOver(int x, int y, bool useDIP = false)
-        {
-            if (useDIP)
-            {
-                // Pixel coordinates are converted to DIP first, because m_rect is kept in DIP.
-                UserInteractiveObject.ConvertPixelDIP(ref x, ref y);
-            }
-            return m_rect.ContainsBoundaryIncluded(x, y);
-        }
-
-        /// <summary>
-        /// Set the starting drag point on mouse down event.
-        /// </summary>
-        protected override void SetItemDragStartPosition()
-        {
-            base.SetItemDragStartPosition();
-            // Stores how far the line was from the grab point, so the line keeps that offset while
-            // dragging instead of jumping to the cursor.
-            m_iOffset = (int)(m_rect.Y - m_iSelectingMouseY);
-        }
-
-        /// <summary>
-        /// Handles an interactive device event.
-        /// </summary>
-        /// <param name="e">UserInteractiveDeviceEventArgs data</param>
-        /// <param name="enumEvent">Interaction event type.</param>
-        /// <param name="enumUpDown">Interaction event index info.</param>
-        /// <param name="forcedEventProcessing">True: Constant line is dragged, so it requests mouse events forced from chart.</param>
-        /// <param name="showCursorIdle"></param>
-        /// <param name="ignoreThisZOrder"></param>
-        /// <returns>True: If event was handled.</returns>
-        internal override bool MouseInteractionSeriesRender(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEvent, KeyPressing enumUpDown, bool forcedEventProcessing, bool showCursorIdle, bool ignoreThisZOrder)
-        {
-            // Hidden lines, or lines with interaction turned off, never handle mouse events.
-            if (!m_bVisible || !m_bUserInteraction)
-            {
-                return false;
-            }
-            // The base handler is always called with forced processing enabled, whatever this call
-            // received.
-            bool bHandled = base.MouseInteractionSeriesRender(e, enumEvent, enumUpDown, true, showCursorIdle, ignoreThisZOrder);
-            // Check if interesting...
-            if (m_enumInteractionState == UserInteractiveObject.InteractionState.None && m_enumInteractionState_VisualizationActualTarget == UserInteractiveObject.InteractionState.None)
-            {
-                // Not interested.
-                return false;
-            }
-
-            // Mouse is being dragged when intention to drag was noticed?
-            if (m_bMouseMove && m_enumInteractionState == UserInteractiveObject.InteractionState.Selecting)
-            {
-                // A drag starts only after the mouse moves more than 5 units from the press point,
-                // measured as the sum of the X and Y distances. Smaller moves stay as selection.
-                if (enumEvent == UserInteractiveDeviceEventType.Moved && (Math.Abs(m_iSelectingMouseX - m_iMouseX) + Math.Abs(m_iSelectingMouseY - m_iMouseY) > 5))
-                {   // Drag it up !!!
-                    m_enumInteractionState = UserInteractiveObject.InteractionState.Drag;
-                    SetItemDragStartPosition();
-                    bHandled = true;
-                }
-            }
-            if (m_enumInteractionState == UserInteractiveObject.InteractionState.Drag)
-            {
-                bHandled = true;
-                if (m_axisY != null)
-                {
-                    double dValue = 0;
-                    float lineThickness = 0;
-                    if (m_lineStyle != null)
-                    {
-                        lineThickness = (float)(m_lineStyle.m_dWidth / 2.0);
-                    }
-
-                    // The mouse Y plus the grab offset, half the line width and one more unit is
-                    // converted to an axis value. Example: width 4, mouse 200, offset -3 gives
-                    // position 200.
-                    if (m_axisY.CalcCoordInverse(m_iMouseY + m_iOffset + lineThickness + 1, out dValue))
-                    {
-                        Value = dValue;
-                    }
-                }
-
-                if (enumEvent == UserInteractiveDeviceEventType.ButtonUp)
-                {
-                    // The cursor is reset only when events are not being forced from the chart.
-                    if (!forcedEventProcessing)
-                    {
-                        SetChartCursor(MouseCursors.Default);
-                    }
-                    m_enumInteractionState = UserInteractiveObject.InteractionState.IdleOver;
-                    bHandled = true;
-                }
-                else if (m_enumInteractionState_VisualizationActualTarget != UserInteractiveObject.InteractionState.None && enumEvent == UserInteractiveDeviceEventType.ButtonUp)
-                {
-                    m_enumInteractionState = UserInteractiveObject.InteractionState.Release;
-                    bHandled = true;
-                }
-            }
-
-            if (!forcedEventProcessing)
-            {
-                SetProperCursor();
-            }
-
-            return bHandled;
-        }
-
-        /// <summary>
-        /// Sets proper cursor for user interaction visualization.
-        /// </summary>
-        public override void SetProperCursor()
-        {
-            System.Windows.Input.Cursor newcursor = MouseCursors.Default;
-            // The split cursor is shown in any interaction state, but only when moving by the user
-            // is allowed.
-            if (m_bUserInteraction && m_bMouseMove && m_enumInteractionState != UserInteractiveObject.InteractionState.None)
-            {
-                newcursor = MouseCursors.HSplit;
-            }
-            else
-            {
-                newcursor = MouseCursors.Default;
-            }
-
-            if (global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_viewXY != null)
-            {
-                m_Chart.m_viewXY.SetChartCursor(newcursor);    // Sets cursor of chart window.                
-            }
-        }
-
-
-        #region DependencyProperties
-
-        /// <summary>
-        /// Dependency property for ConstantLine title. 
-        /// </summary>
-        public static readonly DependencyProperty TitleProperty =
-            DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(ConstantLine), new PropertyMetadata(null, Title_Changed));
-
-        /// <summary>
-        /// Called when title value has changed.
-        /// </summary>
-        /// <param name="element"></param>
-        /// <param name="args"></param>
-        internal static void Title_Changed(DependencyObject element, DependencyPropertyChangedEventArgs args)
-        {
-            ConstantLine series = (ConstantLine)element;
-            SeriesTitle value = (SeriesTitle)args.NewValue;
-            // This guard stops re-entry. CreateDefaultTitle sets TitleProperty itself, and that
-            // calls back here with the title that is already stored.
-            if (series.m_title == value)
-            {
-                return;
-            }
-            series.SetTitle(value);
-            series.SignalViewUpdate(0u, null);
-        }
-
-        /// <summary>
-        /// Gets or sets series title. This is a dependency property.
-        /// </summary>
-        [DescriptionAttribute("Gets or sets series title. This is a dependency property.")]
-        public SeriesTitle Title
-        {
-            get
-            {
-                return (SeriesTitle)GetValue(TitleProperty);
-            }
-            set
-            {
-                SetValue(TitleProperty, value);
-            }
-        }
-
-
-        /// <summary>
-        /// Dependency property for LineStyle. 
-        /// </summary>
-        public static readonly DependencyProperty LineStyleProperty =
-            DependencyProperty.Register("LineStyle", typeof(LineStyle), typeof(ConstantLine), new PropertyMetadata(null, LineStyle_Changed));
-
-        /// <summary>
-        /// Called when line style has changed. 
-        /// </summary>
-        /// <param name="element"></param>
-        /// <param name="args"></param>
-        internal static void LineStyle_Changed(DependencyObject element, DependencyPropertyChangedEventArgs args)
-        {
-            ConstantLine series = (ConstantLine)element;
-            LineStyle value = (LineStyle)args.NewValue;
-            if (series.m_lineStyle == value)
-            {
-                return;
-            }
-            series.SetLineStyle(value);
-            series.SignalViewUpdate(64u, null);
-        }
-
-        /// <summary>
-        /// Gets or sets line style. This is a dependency property.
-        /// </summary>
-        [DescriptionAttribute("Gets or sets line style. This is a dependency property.")]
-        public LineStyle LineStyle
-        {
-            get
-            {
-                return (LineStyle)GetValue(LineStyleProperty);
-            }
-            set
-            {
-                SetValue(LineStyleProperty, value);
-            }
-        }
-
-        /// <summary>
-        /// Dependency property for Value
-        /// </summary>
-        public static readonly DependencyProperty ValueProperty =
-            DependencyProperty.Register("Value", typeof(double), typeof(ConstantLine), new PropertyMetadata(0.0, Value_Changed));
-
-        /// <summary>
-        /// Called when value has changed.
-        /// </summary>
-        /// <param name="element">Object on which the value was changed.</param>
-        /// <param name="args">The event data.</param>
-        internal static void Value_Changed(DependencyObject element, DependencyPropertyChangedEventArgs args)
-        {
-            ConstantLine series = (ConstantLine)element;
-            double newValue = (double)args.NewValue;
-            // Returning early when the value is equal avoids a second notification when the value
-            // already came from SetValue.
-            if (series.m_dValue == newValue)
-            {
-                return;
-            }
-            series.SetValue(newValue);
-        }
-
-        /// <summary>
-        /// Gets or sets constant line value. This is a dependency property.
-        /// </summary>
-        [DefaultValue(0.0)]
-        [DescriptionAttribute("Gets or sets constant line value. This is a dependency property.")]
-        public double Value
-        {
-            get
-            {
-                return (double)GetValue(ValueProperty);
-            }
-            set
-            {
-                SetValue(ValueProperty, value);
-            }
-        }
-
-        /// <summary>
-        /// Dependency property for Behind
-        /// </summary>
-        public static readonly DependencyProperty BehindProperty =
-            DependencyProperty.Register("Behind", typeof(bool), typeof(ConstantLine), new PropertyMetadata(false, Behind_Changed));
-
-        /// <summary>
-        /// Called when draw value is changed.
-        /// </summary>
-        /// <param name="element">Object on which the value was changed.</param>
-        /// <param name="args">Event data.</param>
-        internal static void Behind_Changed(DependencyObject element, DependencyPropertyChangedEventArgs args)
-        {
-            ConstantLine series = (ConstantLine)element;
-            bool newValue = (bool)args.NewValue;
-            if (series.m_bIsBehind == newValue)
-            {
-                return;
-            }
-            series.m_bIsBehind = newValue;
-            // View code 64 is sent for drawing order changes, the same code used for line style
-            // changes.
-            series.SignalViewUpdate(64u, null);
-        }
-
-        /// <summary>
-        /// Gets or sets is the constant line behind lineseries or on front of it. This is a dependency property.
-        /// </summary>
-        [DefaultValue(false)]
-        [DescriptionAttribute("Gets or sets is the constant line behind lineseries or on front of it. This is a dependency property.")]
-        public bool Behind
-        {
-            get
-            {
-                return (bool)GetValue(BehindProperty);
-            }
-            set
-            {
-                SetValue(BehindProperty, value);
-            }
-        }
-
-        /// <summary>
-        /// Dependency property for AllowMoveByUser. 
-        /// </summary>
-        public static readonly DependencyProperty AllowMoveByUserProperty =
-            DependencyProperty.Register("AllowMoveByUser", typeof(bool), typeof(ConstantLine), new PropertyMetadata(true, AllowMoveByUser_Changed));
-
-        /// <summary>
-        /// AllowMoveByUser value has changed.
-        /// </summary>
-        /// <param name="element">Object on which the value was changed.</param>
-        /// <param name="args">The event data.</param>
-        internal static void AllowMoveByUser_Changed(DependencyObject element, DependencyPropertyChangedEventArgs args)
-        {
-            ConstantLine series = (ConstantLine)element;
-            bool value = (bool)args.NewValue;
-            // No view update is sent here. The setting only affects later drag handling and the
-            // cursor.
-            series.m_bMouseMove = value;
-        }
-
-        /// <summary>
-        /// Gets or sets if allows user to move the band. This is a dependency property.
-        /// </summary>
-        [DefaultValue(false)]
-        [DescriptionAttribute("Gets or sets if allows user to move the band. This is a dependency property.")]
-        public bool AllowMoveByUser
-        {
-            get
-            {
-                return (bool)GetValue(AllowMoveByUserProperty);
-            }
-            set
-            {
-                SetValue(AllowMoveByUserProperty, value);
-            }
-        }
-
-        /// <summary>
-        /// Creates new instance of ConstantLine.
-        /// </summary>
-        /// <returns>ConstantLine</returns>
-        protected override Freezable CreateInstanceCore()
-        {
-            return new ConstantLine();
-        }
-        #endregion
+        #endregion Public methods.
     }
 }

@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
 		/// <summary>Don't use</summary>
-		override internal double uwnvv(
+		override internal double UpdatePointsPerPixel(
             double xMin,
             double xMax,
             float graphWidth
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		/// <summary>Don't use</summary>
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		override internal double uwnvm(int blockIndex, int wordIndex)
+		override internal double GetYValue(int blockIndex, int wordIndex)
         {
             return rbnff[blockIndex][wordIndex];
         }
@@ -404,12 +404,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <returns></returns>
         override internal double GetSeriesXFromIndex(int index)
         {
-            return rbrkv((long)index).X;
+            return GetDataPoint((long)index).X;
         }
 
 		/// <summary>Don't use</summary>
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		override internal int GetBlockDataPointCount(UInt32[] data)
+		override internal int GetBlockLength(UInt32[] data)
         {
             if (data is null)
             {
@@ -419,9 +419,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
 		/// <summary>Don't use</summary>
-		override internal void rbrli()
+		override internal void CreateEmptyDataArray()
         {
-            base.rbrli();
+            base.CreateEmptyDataArray();
             rbnff = new UInt32[m_iBlockCapacity][];
         }
 
@@ -437,17 +437,17 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// <summary>Don't use</summary>
 		override internal double rbrkx()
         {
-            return rbrkv(m_nMMCount - 1).X;
+            return GetDataPoint(m_nMMCount - 1).X;
         }
 
 		/// <summary>Don't use</summary>
-		override internal void uwnvq(
+		override internal void UpdateGDIDrawDataAtEngine(
             double xMin,   // Current minimum value of the horizontal axis
             double xMax,   // Current maximum value of the horizontal axis
             int segmentIndex    // Segment index
             )
         {
-            base.uwnvq(xMin, xMax, segmentIndex);
+            base.UpdateGDIDrawDataAtEngine(xMin, xMax, segmentIndex);
 
             _ = m_color;
             if (IsHighlighted())
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         #endregion
 
         /// <summary>Don't use</summary>
-		override internal float uwnvn(
+		override internal float CalculateXFactorNonPacked(
             float angleWidth,
             double valueRange,
             float graphWidth
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
 		/// <summary>Don't use</summary>
-		override internal float uwnvo(
+		override internal float CalculateXOffsetNonPacked(
             float transStep,
             float angleWidth,
             float graphWidth,
@@ -1362,13 +1362,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         #endregion
 
         /// <summary>Don't use</summary>
-        internal override void rbrls()
+        internal override void UpdateStatXMax()
         {
             if (rbnff != null)
             {
                 bool oldState = rbndx;
                 rbndx = false;
-                var max = rbrkv(m_nMMCount - 1);
+                var max = GetDataPoint(m_nMMCount - 1);
                 m_stat.XMax = max.X;
                 rbndx = oldState;
             }
@@ -1498,7 +1498,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <param name="dataArrayIndex"></param>
         /// <param name="sampleArrayIndex"></param>
         /// <returns></returns>
-		internal override PointDouble2D uwnvp(int dataArrayIndex, int sampleArrayIndex)
+		internal override PointDouble2D GetSeriesDataPointFromBlock(int dataArrayIndex, int sampleArrayIndex)
         {
             var time = m_dFirstSampleTimeStamp + m_aSampleIndex[dataArrayIndex] * 32L / m_dSamplingFrequency;
             var val = rbnff[dataArrayIndex][sampleArrayIndex];
@@ -1510,7 +1510,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         #region Lookup timestamp from index
         // Returns point of sample index. 
 		/// <summary>Don't use</summary>
-		override internal PointDouble2D rbrkv(long index)
+		override internal PointDouble2D GetDataPoint(long index)
         {
             var dataArrayIndex = m_iStartBlockIndexForAllData;
             var sampleArrayIndex = m_aSampleIndex[dataArrayIndex];
@@ -1524,7 +1524,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         #region Get Number of samples
 
         /// <remarks>Don't use</remarks>
-        internal override long opkac()
+        internal override long GetPureDataPointCount()
         {
             return m_nMMCount;
         }

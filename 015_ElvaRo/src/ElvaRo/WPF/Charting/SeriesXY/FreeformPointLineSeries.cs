@@ -32,6 +32,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	{
 		// Fields that this class reads and writes and that none of its files declared.
 		internal int m_iOverflowCount;
+		// Error bar draw data per X-axis page, built and merged by the chart (016 m_ddErrorBarsX0/X1/Y0/Y1).
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnib = new List<global::ElvaRo.RenderingEngine.DrawData>();
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnic = new List<global::ElvaRo.RenderingEngine.DrawData>();
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnid = new List<global::ElvaRo.RenderingEngine.DrawData>();
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnie = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		internal int rbnhv;
 		internal int rbnhx;
 		internal int rbnhz;

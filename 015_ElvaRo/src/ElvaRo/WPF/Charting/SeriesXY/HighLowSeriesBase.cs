@@ -752,15 +752,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			if (m_fill != null)
 			{
-				m_fill.rbivg();
+				m_fill.FreeDrawData();
 			}
 			if (m_fillReverse != null)
 			{
-				m_fillReverse.rbivg();
+				m_fillReverse.FreeDrawData();
 			}
 			if (m_fillLegendIcon != null)
 			{
-				m_fillLegendIcon.rbivg();
+				m_fillLegendIcon.FreeDrawData();
 			}
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnek);
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnki);
@@ -803,15 +803,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			var hasResources = false;
 			if (m_fill != null)
 			{
-				hasResources = m_fill.rbivd != null || m_fill.rbivf != null;
+				hasResources = m_fill.m_ddFill != null || m_fill.m_ddStencil != null;
 			}
 			if (m_fillReverse != null)
 			{
-				hasResources |= (m_fillReverse.rbivd != null || m_fillReverse.rbivf != null);
+				hasResources |= (m_fillReverse.m_ddFill != null || m_fillReverse.m_ddStencil != null);
 			}
 			if (m_fillLegendIcon != null)
 			{
-				hasResources |= (m_fillLegendIcon.rbivd != null || m_fillLegendIcon.rbivf != null);
+				hasResources |= (m_fillLegendIcon.m_ddFill != null || m_fillLegendIcon.m_ddStencil != null);
 			}
 			if (rbnkg != null)
 			{
@@ -849,23 +849,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// </summary>
 		internal void rbnlg()
 		{
-			if (m_fill != null && m_fill.m_bitmapFill != null && 0 <= m_fill.m_bitmapFill.rjlth)
+			if (m_fill != null && m_fill.m_bitmapFill != null && 0 <= m_fill.m_bitmapFill.m_texture)
 			{
-				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fill.m_bitmapFill.rjlth);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fill.m_bitmapFill.m_texture);
 			}
-			if (m_fillReverse != null && m_fillReverse.m_bitmapFill != null && 0 <= m_fillReverse.m_bitmapFill.rjlth)
+			if (m_fillReverse != null && m_fillReverse.m_bitmapFill != null && 0 <= m_fillReverse.m_bitmapFill.m_texture)
 			{
-				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fillReverse.m_bitmapFill.rjlth);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fillReverse.m_bitmapFill.m_texture);
 			}
-			if (m_fillLegendIcon != null && m_fillLegendIcon.m_bitmapFill != null && 0 <= m_fillLegendIcon.m_bitmapFill.rjlth)
+			if (m_fillLegendIcon != null && m_fillLegendIcon.m_bitmapFill != null && 0 <= m_fillLegendIcon.m_bitmapFill.m_texture)
 			{
-				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fillLegendIcon.m_bitmapFill.rjlth);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_fillLegendIcon.m_bitmapFill.m_texture);
 			}
 		}
 
-		internal override void FreeDrawData()
+		internal override void FreeLegendBoxIconData()
 		{
-			base.FreeDrawData();
+			base.FreeLegendBoxIconData();
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnki);
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnkj);
 		}

@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
 
             // A negative sweep page index means the X coordinate lies on no page of the X axis.
-            int iOfPage = m_axisX.GetSweepPageIndexFromCoordinate(refPos.X);
+            int iOfPage = m_axisX.GetRangeIndexAt(refPos.X);
             if (iOfPage < 0)
             {
                 return closestValue;
@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         double x;
                         // X is cast to int before conversion, so the reported X is snapped to a
                         // whole pixel while Y keeps its fraction.
-                        m_axisX.CoordToValueNonDPI((int)closestScreenCoord.X, out x, false);
+                        m_axisX.CoordToValuePx((int)closestScreenCoord.X, out x, false);
                         closestValue.X = x;
                         double y;
                         m_axisY.CoordToValueNonDPI(closestScreenCoord.Y, out y);

@@ -962,6 +962,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Both layers are freed, and the title rectangles are reset so the layout is measured
         /// again.
         /// </summary>
+        /// <summary>
+        /// Legend box icon line, built and drawn by the chart (016 m_ddLegendBoxIcon).
+        /// </summary>
+        [NonSerialized]
+        internal global::ElvaRo.RenderingEngine.DrawData rbnga;
+
+        internal override void FreeLegendBoxIconData()
+        {
+            base.FreeLegendBoxIconData();
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rbnga);
+        }
+
         internal override void FreeDrawData(bool bDisposeAll = false)
         {
             FreeDataLineStroke(0, bDisposeAll);

@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       }
     }
 
-    internal override double uwnvv(double minValue, double maxValue, float lengthInPx)
+    internal override double UpdatePointsPerPixel(double minValue, double maxValue, float lengthInPx)
     {
       // Every stored block is always treated as zoomed data; the range arguments are not used.
       this.m_zoomedDataIndex = this.m_dataBlockIndex - 1;
@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    internal override int uwnvl(int index)
+    internal override int GetPointCountInBlock(int index)
     {
       if (this.m_ptrZoomedDataBlocks[index] != null)
         return this.m_ptrZoomedDataBlocks[index].GetLength(0);
@@ -100,19 +100,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    internal override double uwnvm(int dataBlockIndex, int pointIndex)
+    internal override double GetYValue(int dataBlockIndex, int pointIndex)
     {
       return this.m_ptrZoomedDataBlocks[dataBlockIndex][pointIndex, 1];
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    internal override PointDouble2D uwnvp(int dataBlockIndex, int pointIndex)
+    internal override PointDouble2D GetSeriesDataPointFromBlock(int dataBlockIndex, int pointIndex)
     {
       return new PointDouble2D(this.m_ptrZoomedDataBlocks[dataBlockIndex][pointIndex, 0], this.m_ptrZoomedDataBlocks[dataBlockIndex][pointIndex, 1]);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    internal override int GetBlockDataPointCount(double[,] block)
+    internal override int GetBlockLength(double[,] block)
     {
       if (block == null)
         return 0;
@@ -130,19 +130,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
       return this.GetCoordAtIndex(index).m_X;
     }
 
-    internal override void uwnvq(double fadePercentage, double alphaPercentage, int rgbShiftRatio)
+    internal override void UpdateGDIDrawDataAtEngine(double fadePercentage, double alphaPercentage, int rgbShiftRatio)
     {
-      base.uwnvq(fadePercentage, alphaPercentage, rgbShiftRatio);
+      base.UpdateGDIDrawDataAtEngine(fadePercentage, alphaPercentage, rgbShiftRatio);
     }
 
-    internal override int uwnvu(double boundsMin, out int boundsBlockStart, out int boundsBlockIndex)
+    internal override int GetIndexBelowOrAtX(double boundsMin, out int boundsBlockStart, out int boundsBlockIndex)
     {
       boundsBlockStart = this.m_iRingBufferStart;
       boundsBlockIndex = 0;
       return 0;
     }
 
-    internal override float uwnvo(float graphLengthInPx, float scale, float offsetInPx, double coordInGraph, double graphCoordMin, double graphCoordLength, float shift)
+    internal override float CalculateXOffsetNonPacked(float graphLengthInPx, float scale, float offsetInPx, double coordInGraph, double graphCoordMin, double graphCoordLength, float shift)
     {
       // Maps a graph value into the -1..1 clip range. For example, with offset 0, scale 0.5 and a
       // value halfway along the range, the result is -1 + 2·(0.5·0.5) = -0.5.
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     /// point, so a caller asking for rising indexes resumes there instead of rescanning from the
     /// start.
     /// </summary>
-    internal override bool uwnvk(int index, ref int pointBlockIndex, ref int blockLengthAdd, out PointDouble2D coords)
+    internal override bool GetPointAtIndex(int index, ref int pointBlockIndex, ref int blockLengthAdd, out PointDouble2D coords)
     {
       coords = new PointDouble2D(double.NaN, double.NaN);
       if (this.m_iPointCount <= index)

@@ -174,13 +174,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		#endregion
 
-		internal override double uwnvv(double from, double to, float thickNess)
+		internal override double UpdatePointsPerPixel(double from, double to, float thickNess)
 		{
 			//Get first point
 			int fromIndex = SeriesBaseXY.__FindPointIndex(this, from, m_iPointCount);
 			int toIndex = SeriesBaseXY.__FindPointIndex(this, to, m_iPointCount);
 
-			if (toIndex == fromIndex) return base.uwnvv(from, to, thickNess);
+			if (toIndex == fromIndex) return base.UpdatePointsPerPixel(from, to, thickNess);
 
 			if (0 < fromIndex) 
 			{
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		internal override int GetOrganizedPointCount()
 		{
-			int nCount = uwnvl(m_iStartBlockIndexForAllData);
+			int nCount = GetPointCountInBlock(m_iStartBlockIndexForAllData);
 			if (m_bRollingMode)
 			{
 				// In rolling mode, removing the first block moves the remaining points down by its
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override int uwnvl(int block)
+		internal override int GetPointCountInBlock(int block)
 		{
 			if (m_points[block] != null)
 				return m_points[block].GetLength(0);
@@ -259,19 +259,19 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override double uwnvm(int block, int index)
+		internal override double GetYValue(int block, int index)
 		{
 			return m_points[block][index, 1];
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override PointDouble2D uwnvp(int block, int indexInBlock)
+		internal override PointDouble2D GetSeriesDataPointFromBlock(int block, int indexInBlock)
 		{
 			return new PointDouble2D(m_points[block][indexInBlock, 0], m_points[block][indexInBlock, 1]);
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override int GetBlockDataPointCount(double[,] oldestData)
+		internal override int GetBlockLength(double[,] oldestData)
 		{
 			if (oldestData != null)
 			{
@@ -291,9 +291,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return __GetPoint(index).X;
 		}
 
-		internal override void uwnvq(double newFrom, double newTo, int newSeries)
+		internal override void UpdateGDIDrawDataAtEngine(double newFrom, double newTo, int newSeries)
 		{
-			base.uwnvq(newFrom, newTo, newSeries);
+			base.UpdateGDIDrawDataAtEngine(newFrom, newTo, newSeries);
 		}
 
 		internal int GetRightMostPointIndex(int p, double x)
@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return nLow;
 		}
 
-		internal override int uwnvu(double x, out int globalBlockIndex, out int localBlockIndex)
+		internal override int GetIndexBelowOrAtX(double x, out int globalBlockIndex, out int localBlockIndex)
 		{
 			localBlockIndex = 0;
 			// With no first block, or x at or before the first X, the result is global index 0 in
@@ -429,12 +429,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return m_iPointCount;
 		}
 
-		internal override float uwnvn(float sizeX, double rangeX, float offset)
+		internal override float CalculateXFactorNonPacked(float sizeX, double rangeX, float offset)
 		{
 			return 2 / offset;
 		}
 
-		internal override float uwnvo(float x, float sizeX, float offset, double rangeY, double axisYMin, double sizeY, float yMin)
+		internal override float CalculateXOffsetNonPacked(float x, float sizeX, float offset, double rangeY, double axisYMin, double sizeY, float yMin)
 		{
 			return -1f + (float)(2d * ((offset / x) + ((rangeY - axisYMin) / sizeY * sizeX)));
 		}
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		#region Rolling overrides
 
-		internal override bool uwnvk(int index, ref int block, ref int indexInBlock, out PointDouble2D pnt)
+		internal override bool GetPointAtIndex(int index, ref int block, ref int indexInBlock, out PointDouble2D pnt)
 		{
 			pnt = new PointDouble2D(double.NaN, double.NaN);
 			if (m_iPointCount <= index) return false;
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			int iBlock = block;
 
 			//Take the amount of points in current block
-			int samplesInBlockCount = uwnvl(iBlock);
+			int samplesInBlockCount = GetPointCountInBlock(iBlock);
 
 			// Walks forward through the block ring from the cached block. block and indexInBlock
 			// are passed by ref so that sequential reads resume where the last one ended and do
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					{
 						iBlock = 0;
 					}
-					samplesInBlockCount = uwnvl(iBlock);
+					samplesInBlockCount = GetPointCountInBlock(iBlock);
 				}
 
 			}
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override bool uwnvr(double visibleMaxX, ref int segStartSampleIndex, ref int renderPointIndex, ref bool needDragReset, int nLastPoint, int nMaxPoint, ref double renderingMaxY, ref double renderingMinY, ref int renderMaxSegmentIndex, ref int renderMinSegmentIndex)
+		internal override bool ResampleToBins(double visibleMaxX, ref int segStartSampleIndex, ref int renderPointIndex, ref bool needDragReset, int nLastPoint, int nMaxPoint, ref double renderingMaxY, ref double renderingMinY, ref int renderMaxSegmentIndex, ref int renderMinSegmentIndex)
 		{
 			double[] axisXminMax;
 			m_axisX.CoordsToValues(new int[] { (int)m_axisX.m_ownerView.m_graphArea.Left, (int)m_axisX.m_ownerView.m_graphArea.Right }, out axisXminMax, false);

@@ -27,6 +27,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal double rbnsz;
 		internal int rbnta;
 		internal double rbntb;
+		// Error bar draw data per X-axis page, built and shifted by the chart (016 m_ddErrorBarsX0/X1/Y0/Y1).
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnib = new List<global::ElvaRo.RenderingEngine.DrawData>();
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnic = new List<global::ElvaRo.RenderingEngine.DrawData>();
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnid = new List<global::ElvaRo.RenderingEngine.DrawData>();
+		[NonSerialized] internal List<global::ElvaRo.RenderingEngine.DrawData> rbnie = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		// Fields that this class reads and writes and that none of its files declared.
 		internal int m_iPointsArrayUsedSizeError;
@@ -1478,6 +1483,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             m_dDrawFromMinValue = 0;
             m_dDrawFromXMinSecondIndex = double.MinValue;
             CleanUpGeometryLists();
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(rbnib);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(rbnic);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(rbnid);
+            global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(rbnie);
             m_bRegressionDataMustBeCalculated = true;
             m_iRegressionOldestPoint = -1;
             m_iPendingStartIndex = -1;

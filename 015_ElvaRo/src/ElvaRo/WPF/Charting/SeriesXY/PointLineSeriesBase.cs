@@ -922,7 +922,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 				// Pixels per X unit: with plot width 800 and an axis range of 0..100 the factor is
 				// 8, so distances are compared in screen space and not in mixed value units.
-				double tmpHorzCoordCoef = (double)(m_Chart.ControlWidth - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
+				double tmpHorzCoordCoef = (double)(m_Chart.rbixd - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
 				float vertSegmentTop, vertSegmentHeight;
 				m_axisY.GetGraphSegmentTopAndHeight(out vertSegmentTop, out vertSegmentHeight);
 				double tmpVertCoordCoef = (vertSegmentHeight) / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);

@@ -732,7 +732,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		this.FreeSegmentDrawData(1);
 
 		if (this.m_fill != null)
-			this.m_fill.rbivg();
+			this.m_fill.FreeDrawData();
 	}
 
 	/// <summary>
@@ -757,13 +757,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 		if (this.m_fill != null)
 		{
-			this.m_fill.rbivg();
+			this.m_fill.FreeDrawData();
 		}
 	}
 
-	internal override void FreeDrawData()
+	internal override void FreeLegendBoxIconData()
 	{
-		base.FreeDrawData();
+		base.FreeLegendBoxIconData();
 
 		global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbnga);
 		global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rbnqw);
@@ -775,9 +775,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 	internal void rbnlg()
 	{
 		// A negative bitmap handle means there is no fill image to pass to the engine.
-		if (0 <= this.m_fill.m_bitmapFill.rjlth)
+		if (0 <= this.m_fill.m_bitmapFill.m_texture)
 		{
-			ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref this.m_fill.m_bitmapFill.rjlth);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref this.m_fill.m_bitmapFill.m_texture);
 		}
 	}
 

@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override int uwnvl(int blockIndex)
+        internal override int GetPointCountInBlock(int blockIndex)
         {
             // Precondition: the block slot must be filled; an empty slot throws a
             // NullReferenceException here.
@@ -309,13 +309,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override double uwnvm(int blockIndex, int subindex)
+        internal override double GetYValue(int blockIndex, int subindex)
         {
             return m_aaSamples[blockIndex][subindex];
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override PointDouble2D uwnvp(int blockIndex, int subIndex)
+        internal override PointDouble2D GetSeriesDataPointFromBlock(int blockIndex, int subIndex)
         {
             // Block start index plus offset gives the global sample index, which the sampling rate
             // converts to x.
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override int GetBlockDataPointCount(float[] data)
+        internal override int GetBlockLength(float[] data)
         {
             // A null block counts as zero samples, so adding null is harmless for length
             // accounting.
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return m_dFirstSampleTimeStamp + ((double)index) / m_dSamplingFrequency;
         }
 
-        internal override void uwnvq(double axisMin, double axisMax, int renderBlockLastIndex)
+        internal override void UpdateGDIDrawDataAtEngine(double axisMin, double axisMax, int renderBlockLastIndex)
         {
             if (IsHighlighted())
             {
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// sample at or below. x before the first sample returns 0, and x past the end is clamped
         /// to the last index.
         /// </summary>
-        internal override int uwnvu(double x, out int blockIndex, out int indexAtBlock)
+        internal override int GetIndexBelowOrAtX(double x, out int blockIndex, out int indexAtBlock)
         {
             blockIndex = m_iStartBlockIndexForAllData;
             indexAtBlock = 0;
@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return -1;
         }
 
-        internal override bool uwnvk(int index, ref int startBlockIndex, ref int indexToBlockStart, out PointDouble2D value)
+        internal override bool GetPointAtIndex(int index, ref int startBlockIndex, ref int indexToBlockStart, out PointDouble2D value)
         {
             // When the index is out of range the point is NaN,NaN and false is returned, so
             // callers can tell a miss from a real zero.
@@ -440,9 +440,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Builds the normalised-device scale for unpacked drawing, mapping y values into the -1..1
         /// range of the client height.
         /// </summary>
-        internal override void mjlqa(out float yOffset, out float yFactor)
+        internal override void CalculateYFactorAndOffset(out float yOffset, out float yFactor)
         {
-            if (!m_bRenderingDataPacked)
+            if (!rbneg)
             {
                 m_axisY.GetGraphSegmentTopAndHeight(out float fStart, out float fHeight);
                 double dMin = m_axisY.Minimum;
@@ -473,18 +473,18 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             else
             {
-                base.mjlqa(out yOffset, out yFactor);
+                base.CalculateYFactorAndOffset(out yOffset, out yFactor);
             }
         }
 
-        internal override float uwnvn(float relativeWidth, double axisRange, float clientWidth)
+        internal override float CalculateXFactorNonPacked(float relativeWidth, double axisRange, float clientWidth)
         {
             // Each sample step is 1/rate in axis units. Dividing by the rate turns a per-unit
             // factor into a per-sample factor.
             return 2 * (float)((relativeWidth / axisRange) / m_dSamplingFrequency);
         }
 
-        internal override float uwnvo(float clientWidth, float relativeWidth, float xEdge, double axisValue, 
+        internal override float CalculateXOffsetNonPacked(float clientWidth, float relativeWidth, float xEdge, double axisValue, 
             double axisMin, double axisRange, float xFactor)
         {
             // The axis distance to the first drawn value is turned into samples by multiplying by
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Returns the real, fractional samples per pixel. The integer part drives binning.
         /// Example: range 10 s, 1000 Hz, 500 px gives 20.
         /// </summary>
-        internal override double uwnvv(double xAxisMin, double xAxisMax, float fAvailWidth)
+        internal override double UpdatePointsPerPixel(double xAxisMin, double xAxisMax, float fAvailWidth)
         {
             double dXRange = xAxisMax - xAxisMin;
             double dRealPointsPerPixel = dXRange * this.m_dSamplingFrequency / fAvailWidth;
@@ -600,11 +600,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             // The data lock keeps blocks from being swapped mid-seek. A modification in progress
             // throws instead of reading half-updated blocks.
-            lock (this.m_lockDataPoints)
+            lock (this.m_lockPointsChanged)
             {
-                if (m_bModifyingDataPoints)
+                if (rbndx)
                 {
-                    throw new Exception("Seeking trigger pos during data point modify is forbidden for SampleDataBlockSeries. Last called  at: " + m_strUsingDataPointLastUpdate);
+                    throw new Exception("Seeking trigger pos during data point modify is forbidden for SampleDataBlockSeries. Last called  at: " + rbnes);
                 }
                 
                 // A seek start before the first sample gives a negative index and fails outright
@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return firstX > Single.MinValue;
         }
 
-        internal override void OnXrangeUpdated()
+        internal override void UpdateStatXMax()
         {
             m_stat.XMax = m_dFirstSampleTimeStamp + (m_iPointCount - 1) / m_dSamplingFrequency;
         }
@@ -810,9 +810,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// </summary>
         /// <param name="newAllDataStartBlock">-</param>
         /// <param name="reducedSampleCount">-</param>
-        internal override void OnDataRemoved(int newAllDataStartBlock, int reducedSampleCount)
+        internal override void UpdatePropertiesAfterDeletingBeforeX(int newAllDataStartBlock, int reducedSampleCount)
         {
-            base.OnDataRemoved(newAllDataStartBlock, reducedSampleCount);
+            base.UpdatePropertiesAfterDeletingBeforeX(newAllDataStartBlock, reducedSampleCount);
             // The time stamp advances by exactly the dropped samples, keeping x of the remaining
             // samples unchanged. Example: 50 dropped at 25 Hz adds 2.0.
             m_dFirstSampleTimeStamp += reducedSampleCount / m_dSamplingFrequency;
@@ -882,7 +882,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// was consumed.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override bool uwnvr(double axisMax, ref int srcIndex, ref int dstBinPointIndex, ref bool allSamplesRead,
+        internal override bool ResampleToBins(double axisMax, ref int srcIndex, ref int dstBinPointIndex, ref bool allSamplesRead,
                                       int sourceIndexForUpdatedData,
                                       int maxBinPointIndex, ref double highY, ref double lowY, 
                                       ref int indexOfHigh, ref int indexOfLow)
@@ -982,15 +982,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal override void RefreshRenderingData(double minimum, double maximum, int sweepPageIndex, int sweepPageCount, ref ElvaRo.RenderingDefinitions.ColorRD[] aColors,
             ref float[][] aaOffsetAndFactor, ref double[][,] aaResampledDoubleData, ref float[][][] aaaSeriesOrigDataFloatSampleBlocks,
             ref float[][][,] aaaSeriesOrigDataFloatPointBlocks, ref double[][][,] aaaSeriesOrigDataDoublePointBlocks,
-            int availableWidth, bool xReversed, ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties properties, bool isGdi, int seriesIndex)
+            int availableWidth, bool xReversed, ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties properties, bool isGdi, int seriesIndex, bool grabVisible)
         {
             base.RefreshRenderingData(minimum, maximum, sweepPageIndex, sweepPageCount, ref aColors, ref aaOffsetAndFactor, ref aaResampledDoubleData,
                 ref aaaSeriesOrigDataFloatSampleBlocks, ref aaaSeriesOrigDataFloatPointBlocks, ref aaaSeriesOrigDataDoublePointBlocks,
-                availableWidth, xReversed, properties, isGdi, seriesIndex);
+                availableWidth, xReversed, properties, isGdi, seriesIndex, grabVisible);
 
             // Packed mode hands over resampled bins. Unpacked mode passes the raw float blocks for
             // the renderer to scale itself. Only one source is set per series.
-            if (m_bRenderingDataPacked)
+            if (rbneg)
             {
                 aaResampledDoubleData[seriesIndex] = m_aBinPoints;
                 aaaSeriesOrigDataFloatSampleBlocks[seriesIndex] = null;
@@ -1048,11 +1048,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return lsqr;//no point match
             }
 
-            lock (this.m_lockDataPoints)
+            lock (this.m_lockPointsChanged)
             {
-                if (m_bModifyingDataPoints)
+                if (rbndx)
                 {
-                    throw new Exception("SolveYValueAtXValue during data point modify is forbidden for SampleDataBlockSeries. Last called at: " + m_strUsingDataPointLastUpdate);
+                    throw new Exception("SolveYValueAtXValue during data point modify is forbidden for SampleDataBlockSeries. Last called at: " + rbnes);
                 }
 
                 // The fractional part is the interpolation weight between two neighbours. Example:

@@ -448,10 +448,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		internal virtual void FreeDrawData( bool dispose = false )
 		{
-			FreeDrawData();
+			FreeLegendBoxIconData();
 		}
 
-        internal virtual void FreeDrawData()
+        internal virtual void FreeLegendBoxIconData()
         {
             if( m_legendBoxObject != null )
             {

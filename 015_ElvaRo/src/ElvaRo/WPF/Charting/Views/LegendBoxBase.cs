@@ -23,6 +23,10 @@ public class LegendBoxBase : DraggableObject
 	internal bool m_bNeedRedraw;
 	internal object m_obj;
 	internal object m_objMouseDown;
+	// The legend entry owner whose check box was released on (visibility to toggle) and whose title was
+	// clicked or hovered; set by LegendBoxObject's hit tests, read and reset by the views (016 names).
+	internal object m_seriesVisibleStateChanged;
+	internal object m_seriesTitleMouseStateChanged;
 
 	// Fields that this class reads and writes and that none of its files declared.
 	internal global::ElvaRo.WPF.Charting.PointDouble2D rbkqc;
@@ -1642,8 +1646,8 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 				mouseY= 0;
 			}
 
-			int	hScrollHeight= (int)(m_horizontalScrollBar != null ? m_horizontalScrollBar.rbksj.Height : 0);
-			int	vScrollWidth= (int)(m_verticalScrollBar != null ? m_verticalScrollBar.rbksj.Width : 0);
+			int	hScrollHeight= (int)(m_horizontalScrollBar != null ? m_horizontalScrollBar.m_scrollBarBounds.Height : 0);
+			int	vScrollWidth= (int)(m_verticalScrollBar != null ? m_verticalScrollBar.m_scrollBarBounds.Width : 0);
 
 			// Hit-test order matters: the bottom-right grip is tested first and widened by the
 			// scroll bar thickness, so the corner between the two scroll bars resizes instead of
@@ -1915,9 +1919,9 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
 
     // The laid-out rectangle is stored for hit tests and for the resize grip size.
-    hsb.rbksj= new RectangleRD(x, y, width, height);
+    hsb.m_scrollBarBounds= new RectangleRD(x, y, width, height);
 
-    if (hsb.rbksd == null || hsb.rbkse == null)
+    if (hsb.m_upButtonGeometry == null || hsb.m_downButtonGeometry == null)
     {
       //---------------- draw scroll button 1,2
       ColorRD color1= hsb.m_buttonOptions.m_buttonShape.m_color1RD;
@@ -1925,13 +1929,13 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
 
       // The pressed first button is drawn with its gradient colors swapped; the originals are
       // restored right after building each button.
-      if (hsb.rbksc == ScrollBarBase.uarmg.rbkts && hsb.rbksb == ScrollBarBase.uarmf.rbkto)
+      if (hsb.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked && hsb.m_buttonState == ScrollBarBase.ScrollBarButtonState.upButton)
       {
         hsb.m_buttonOptions.m_buttonShape.m_color1RD = color2;
         hsb.m_buttonOptions.m_buttonShape.m_color2RD = color1;
       }
 
-      renderEngine.MakeShapeListDrawData(ref hsb.rbksd, 
+      renderEngine.MakeShapeListDrawData(ref hsb.m_upButtonGeometry, 
         new PointFloat[] { new PointFloat(x + iButtonW / 2.0f, yButton + iButtonH / 2.0f) }, 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_buttonOptions.m_buttonShape), 
         false, 
@@ -1942,13 +1946,13 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       hsb.m_buttonOptions.m_buttonShape.m_color1RD = color1;
       hsb.m_buttonOptions.m_buttonShape.m_color2RD = color2;
 
-	  if (hsb.rbksc == ScrollBarBase.uarmg.rbktt && hsb.rbksb == ScrollBarBase.uarmf.rbktp)
+	  if (hsb.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked && hsb.m_buttonState == ScrollBarBase.ScrollBarButtonState.downButton)
       {
         hsb.m_buttonOptions.m_buttonShape.m_color1RD = color2;
         hsb.m_buttonOptions.m_buttonShape.m_color2RD = color1;
       }
 
-      renderEngine.MakeShapeListDrawData(ref hsb.rbkse,
+      renderEngine.MakeShapeListDrawData(ref hsb.m_downButtonGeometry,
         new PointFloat[] { new PointFloat(x + width - iButtonW / 2.0f, yButton + iButtonH / 2.0f) },
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_buttonOptions.m_buttonShape),
         false, 
@@ -1960,7 +1964,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       hsb.m_buttonOptions.m_buttonShape.m_color2RD = color2;
     }
 
-    if (hsb.rbksf == null || hsb.rbksg == null)
+    if (hsb.m_upArrowGeometry == null || hsb.m_downArrowGeometry == null)
       {
       //-------------- draw marker 1,2
       float bt= (float)hsb.m_buttonOptions.m_symbol.m_dAngle;
@@ -1970,7 +1974,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       int o= 0, q= 0;
 
       // A pressed button shifts its symbol by one pixel in x and y.
-      if (hsb.rbksc == ScrollBarBase.uarmg.rbkts)
+      if (hsb.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked)
         {
         o= 1;
         q= 1;
@@ -1982,7 +1986,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
             hsb.m_buttonOptions.m_symbol.m_iBitmapResourceIndex = renderEngine.CreateTexture(hsb.m_buttonOptions.m_symbol.rbikd, hsb.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
         }
 
-      renderEngine.MakeShapeListDrawData(ref hsb.rbksf,
+      renderEngine.MakeShapeListDrawData(ref hsb.m_upArrowGeometry,
         new PointFloat[] { new PointFloat(x + iButtonW / 2.0f + o, yButton + iButtonH / 2.0f + q) }, 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_buttonOptions.m_symbol), 
         false, 
@@ -1994,13 +1998,13 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       o = 0;
       q = 0;
 
-	  if (hsb.rbksc == ScrollBarBase.uarmg.rbktt)
+	  if (hsb.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked)
         {
         o= 1;
         q= 1;
         }
 
-      renderEngine.MakeShapeListDrawData(ref hsb.rbksg,
+      renderEngine.MakeShapeListDrawData(ref hsb.m_downArrowGeometry,
         new PointFloat[] { new PointFloat(x + width - iButtonW / 2.0f + o, yButton + iButtonH / 2.0f + q) }, 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_buttonOptions.m_symbol), 
         false, 
@@ -2010,11 +2014,11 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       }
 
     // thumb
-    if (hsb.rbksh == null)
+    if (hsb.m_thumbGeometry == null)
     {
       ColorRD color1= hsb.m_scrollThumbOptions.m_buttonShape.m_color1RD;
       ColorRD color2= hsb.m_scrollThumbOptions.m_buttonShape.m_color2RD;
-      bool h= hsb.rbksc == ScrollBarBase.uarmg.rbktu || (hsb.m_interactionState == InteractionState.Selecting && hsb.rbksb == ScrollBarBase.uarmf.rbktq);
+      bool h= hsb.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged || (hsb.m_interactionState == InteractionState.Selecting && hsb.m_buttonState == ScrollBarBase.ScrollBarButtonState.scrollBox);
 
       if (h)
         {
@@ -2022,7 +2026,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         hsb.m_scrollThumbOptions.m_buttonShape.m_color2RD= color1;
         }
 
-      renderEngine.MakeShapeListDrawData(ref hsb.rbksh, 
+      renderEngine.MakeShapeListDrawData(ref hsb.m_thumbGeometry, 
         new PointFloat[] { new PointFloat(offsetX + length / 2, offsetY + bY1 / 2) }, 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_scrollThumbOptions.m_buttonShape),
         false, 
@@ -2054,12 +2058,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     // disable marker sorting
     if (ovalButtons)
       renderEngine.EnableAntiAlias(true);
-    renderEngine.DrawWithDrawData(hsb.rbksd);
-    renderEngine.DrawWithDrawData(hsb.rbkse);
+    renderEngine.DrawWithDrawData(hsb.m_upButtonGeometry);
+    renderEngine.DrawWithDrawData(hsb.m_downButtonGeometry);
     if (!ovalButtons)
       renderEngine.EnableAntiAlias(true);
-    renderEngine.DrawWithDrawData(hsb.rbksf);
-    renderEngine.DrawWithDrawData(hsb.rbksg);
+    renderEngine.DrawWithDrawData(hsb.m_upArrowGeometry);
+    renderEngine.DrawWithDrawData(hsb.m_downArrowGeometry);
     renderEngine.EnableAntiAlias(false);
 
     if (drawThumb)
@@ -2069,7 +2073,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         renderEngine.EnableAntiAlias(true);
         }
 
-      renderEngine.DrawWithDrawData(hsb.rbksh);
+      renderEngine.DrawWithDrawData(hsb.m_thumbGeometry);
 
       if (hsb.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
         {
@@ -2169,10 +2173,10 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       offsetX= x;
       }
 
-    m_verticalScrollBar.rbksj= new RectangleRD(x, y, width, height);
+    m_verticalScrollBar.m_scrollBarBounds= new RectangleRD(x, y, width, height);
 
     // borders
-    if (m_verticalScrollBar.rbksa && m_verticalScrollBar.rbksi == null)
+    if (m_verticalScrollBar.m_bHasKeyFocus && m_verticalScrollBar.m_focusGeometry == null)
       {
       float outerOffset= (float)(m_verticalScrollBar.m_lineStyle.m_dWidth / 2);
       float borderOffset = 0;
@@ -2183,9 +2187,9 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
           borderOffset  = (float)m_verticalScrollBar.m_border.m_dWidth;
       }
 
-      global::ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.rbksi);
+      global::ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.m_focusGeometry);
 
-      m_verticalScrollBar.rbksi = renderEngine.rbrid(
+      m_verticalScrollBar.m_focusGeometry = renderEngine.rbrid(
         new RectangleRD(x - outerOffset, y - outerOffset, (float)(width + 2 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(height + 2 * borderOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)),
         true,
         (float)m_verticalScrollBar.m_lineStyle.m_dWidth,
@@ -2197,19 +2201,19 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       }
 
     // start, end value buttons
-    if (m_verticalScrollBar.rbksd == null || m_verticalScrollBar.rbkse == null)
+    if (m_verticalScrollBar.m_upButtonGeometry == null || m_verticalScrollBar.m_downButtonGeometry == null)
     {
       // draw scroll button 1,2
       ColorRD color1= m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD;
       ColorRD color2= m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD;
 
-      if (m_verticalScrollBar.rbksc == ScrollBarBase.uarmg.rbkts && m_verticalScrollBar.rbksb == ScrollBarBase.uarmf.rbkto)
+      if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.upButton)
       {
         m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = color2;
         m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = color1;
       }
 
-      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksd, 
+      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_upButtonGeometry, 
         new PointFloat[] { new PointFloat( x + width / 2.0f, y + iButtonH / 2.0f) }, 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape),
         false, 
@@ -2220,13 +2224,13 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = color1;
       m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = color2;
 
-      if (m_verticalScrollBar.rbksc == ScrollBarBase.uarmg.rbktt && m_verticalScrollBar.rbksb == ScrollBarBase.uarmf.rbktp)
+      if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.downButton)
       {
         m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = color2;
         m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = color1;
       }
 
-      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbkse, 
+      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_downButtonGeometry, 
         new PointFloat[] { new PointFloat(x + width / 2.0f, offsetY + iButtonH / 2.0f) }, 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape),
         false, 
@@ -2238,14 +2242,14 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = color2;
     }
 
-    if (m_verticalScrollBar.rbksf == null || m_verticalScrollBar.rbksg == null)
+    if (m_verticalScrollBar.m_upArrowGeometry == null || m_verticalScrollBar.m_downArrowGeometry == null)
       {
       // draw marker 1,2
       float angle= (float)m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle;
       m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle+= 180;
       int	dx= 0, dy= 0;
 
-      if (m_verticalScrollBar.rbksc == ScrollBarBase.uarmg.rbkts)
+      if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonUpClicked)
         {
         dx= 1;
         dy= 1;
@@ -2257,7 +2261,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
             m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex = renderEngine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.rbikd, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
         }
 
-      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksf, 
+      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_upArrowGeometry, 
         new PointFloat[1] { new PointFloat(x + width / 2.0f + dx, y + iButtonH / 2.0f + dy) }, 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), 
         false, 
@@ -2269,13 +2273,13 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       dx = 0;
       dy = 0;
 
-      if (m_verticalScrollBar.rbksc == ScrollBarBase.uarmg.rbktt)
+      if (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.buttonDownClicked)
         {
         dx= 1;
         dy= 1;
         }
 
-      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksg, 
+      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_downArrowGeometry, 
         new PointFloat[] { new PointFloat(x + width / 2.0f + dx, offsetY + iButtonH / 2.0f + dy) }, 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), 
         false, 
@@ -2285,11 +2289,11 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       }
 
     // thumb
-    if (m_verticalScrollBar.rbksh == null)
+    if (m_verticalScrollBar.m_thumbGeometry == null)
     {
       ColorRD color1= m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD;
       ColorRD color2= m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD;
-      bool h= m_verticalScrollBar.rbksc == ScrollBarBase.uarmg.rbktu || (m_verticalScrollBar.m_interactionState == InteractionState.Selecting && m_verticalScrollBar.rbksb == ScrollBarBase.uarmf.rbktq);
+      bool h= m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged || (m_verticalScrollBar.m_interactionState == InteractionState.Selecting && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.scrollBox);
 
       if (h)
         {
@@ -2297,7 +2301,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD= color1;
         }
 
-      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.rbksh, 
+      renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_thumbGeometry, 
         new PointFloat[] { new PointFloat(offsetX + width / 2.0f, yThumb + thumbLength / 2) }, 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), 
         false, 
@@ -2312,8 +2316,8 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         }
       }
 
-    if (m_verticalScrollBar.rbksa)
-      renderEngine.DrawWithDrawData(m_verticalScrollBar.rbksi);
+    if (m_verticalScrollBar.m_bHasKeyFocus)
+      renderEngine.DrawWithDrawData(m_verticalScrollBar.m_focusGeometry);
 
     // background
     var rotationOrigin= new PointFloat(.5f, .5f);
@@ -2334,12 +2338,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
     // disable marker sorting
     if (ovalButtons)
       renderEngine.EnableAntiAlias(true);
-    renderEngine.DrawWithDrawData(m_verticalScrollBar.rbksd);
-    renderEngine.DrawWithDrawData(m_verticalScrollBar.rbkse);
+    renderEngine.DrawWithDrawData(m_verticalScrollBar.m_upButtonGeometry);
+    renderEngine.DrawWithDrawData(m_verticalScrollBar.m_downButtonGeometry);
     if (!ovalButtons)
       renderEngine.EnableAntiAlias(true);
-    renderEngine.DrawWithDrawData(m_verticalScrollBar.rbksf);
-    renderEngine.DrawWithDrawData(m_verticalScrollBar.rbksg);
+    renderEngine.DrawWithDrawData(m_verticalScrollBar.m_upArrowGeometry);
+    renderEngine.DrawWithDrawData(m_verticalScrollBar.m_downArrowGeometry);
     renderEngine.EnableAntiAlias(false);
 
     if (drawThumb)
@@ -2349,7 +2353,7 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         renderEngine.EnableAntiAlias(true);
         }
 
-      renderEngine.DrawWithDrawData(m_verticalScrollBar.rbksh);
+      renderEngine.DrawWithDrawData(m_verticalScrollBar.m_thumbGeometry);
 
       if (m_verticalScrollBar.m_scrollThumbOptions.m_style == ScrollButtonStyle.Oval)
         {

@@ -107,12 +107,12 @@ namespace ElvaRo.WPF.Charting.Views
 					// Margins are stored in device pixels and divided by the DPI scale to get
 					// DIPs, truncated to whole units. For example, a left margin of 60 at scale
 					// 1.5 gives 40.
-					marginsRect.X = (int)(m_iMarginLeft / m_Chart.DpiScaleX);
-					marginsRect.Y = (int)(m_iMarginTop / m_Chart.DpiScaleY);
+					marginsRect.X = (int)(m_iMarginLeft / m_Chart.rbjaj);
+					marginsRect.Y = (int)(m_iMarginTop / m_Chart.rbjak);
 					// The height and width are clamped to 0 when the margins exceed the control
 					// size.
-					marginsRect.Height = Math.Max((int)((m_Chart.ControlHeight - m_iMarginTop - m_iMarginBottom) / m_Chart.DpiScaleY), 0);
-					marginsRect.Width = Math.Max((int)((m_Chart.ControlWidth - m_iMarginLeft - m_iMarginRight) / m_Chart.DpiScaleX), 0);
+					marginsRect.Height = Math.Max((int)((m_Chart.rbixc - m_iMarginTop - m_iMarginBottom) / m_Chart.rbjak), 0);
+					marginsRect.Width = Math.Max((int)((m_Chart.rbixd - m_iMarginLeft - m_iMarginRight) / m_Chart.rbjaj), 0);
 				}
 				else
 				{
@@ -127,8 +127,8 @@ namespace ElvaRo.WPF.Charting.Views
 				marginsRect.Y = m_iMarginTop;
 				if (ChartHelpers.IsChartAlive(m_Chart, false))
 				{
-					marginsRect.Height = Math.Max(m_Chart.ControlHeight - m_iMarginTop - m_iMarginBottom, 0);
-					marginsRect.Width = Math.Max(m_Chart.ControlWidth - m_iMarginLeft - m_iMarginRight, 0);
+					marginsRect.Height = Math.Max(m_Chart.rbixc - m_iMarginTop - m_iMarginBottom, 0);
+					marginsRect.Width = Math.Max(m_Chart.rbixd - m_iMarginLeft - m_iMarginRight, 0);
 				}
 			}
 			return marginsRect;
@@ -142,8 +142,8 @@ namespace ElvaRo.WPF.Charting.Views
 			rc.Y = m_iMarginTop;
 			if (ChartHelpers.IsChartAlive(m_Chart, false))
 			{
-				rc.Height = Math.Max(m_Chart.ControlHeight - m_iMarginTop - m_iMarginBottom, 0);
-				rc.Width = Math.Max(m_Chart.ControlWidth - m_iMarginLeft - m_iMarginRight, 0);
+				rc.Height = Math.Max(m_Chart.rbixc - m_iMarginTop - m_iMarginBottom, 0);
+				rc.Width = Math.Max(m_Chart.rbixd - m_iMarginLeft - m_iMarginRight, 0);
 			}
 			return rc;
 		}

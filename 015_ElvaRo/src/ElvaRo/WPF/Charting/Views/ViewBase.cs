@@ -1518,9 +1518,9 @@ namespace ElvaRo.WPF.Charting.Views
         /// and 4, plus the text width and 4. With a 12px checkbox, margin 2, no icon and 50px text,
         /// that gives 4+20+54 = 78. The layout keeps the widest entry seen.
         /// </summary>
-        internal static RectangleRD MeasureLegendEntry(global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, LegendBoxBase legendBox, LegendLayoutInfo layout, string text)
+        internal static RectangleRD MeasureLegendEntry(global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, LegendBoxBase legendBox, global::LegendBoxLayout layout, string text)
         {
-            RectangleRD textRect = measureText(text, layout.m_entryFont);
+            RectangleRD textRect = measureText(text, layout.TitleFont);
             int iWidth = 4;
             if (legendBox.m_bShowCheckboxes)
             {
@@ -1531,9 +1531,9 @@ namespace ElvaRo.WPF.Charting.Views
                 iWidth += legendBox.m_iIconWidth + 4;
             }
             iWidth += (int)textRect.Width + 4;
-            if (layout.m_iEntryWidth < iWidth)
+            if (layout.Scale < iWidth)
             {
-                layout.m_iEntryWidth = iWidth;
+                layout.Scale = iWidth;
             }
             return textRect;
         }
@@ -1541,13 +1541,13 @@ namespace ElvaRo.WPF.Charting.Views
         /// <summary>
         /// Counts titles and tracks the widest title width, truncated to whole pixels.
         /// </summary>
-        internal static void MeasureLegendTitle(global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, string text, LegendLayoutInfo layout, ref bool bHasTitle, ref int iCount)
+        internal static void MeasureLegendTitle(global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText, string text, global::LegendBoxLayout layout, ref bool bHasTitle, ref int iCount)
         {
             iCount++;
-            RectangleRD textRect = measureText(text, layout.m_titleFont);
-            if (textRect.Width > layout.m_iTitleWidth)
+            RectangleRD textRect = measureText(text, layout.CategoryFont);
+            if (textRect.Width > layout.ScrollOffset)
             {
-                layout.m_iTitleWidth = (int)textRect.Width;
+                layout.ScrollOffset = (int)textRect.Width;
             }
             bHasTitle = true;
         }

@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 zoomPanOptionsObj.m_bAutoFit = value;
                 // A graph-level change is signalled so that axis ranges can be refitted to the
                 // data.
-                zoomPanOptionsObj.mtvhe(ChartSurfaceObjectChange3D.Graph, null);
+                zoomPanOptionsObj.InvalidateChart(0u, null);
             }));
 
         internal Boolean m_bAutoFit = false;
@@ -219,17 +219,17 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
         public static readonly DependencyProperty ZoomBoxColorProperty = DependencyProperty.Register(
             "ZoomBoxColor", typeof(Color), typeof(ZoomPanOptions3D),
-            new PropertyMetadata(DefaultColors.mtuke, (sender, e) =>
+            new PropertyMetadata(DefaultColors.ZoomRectangleFill, (sender, e) =>
             {
                 ZoomPanOptions3D zoomPanOptionsObj = (ZoomPanOptions3D)sender;
 
                 Color value = (Color)e.NewValue;
-                // Both m_colorZoomBoxUI and the cached render color mtzll are updated, and
+                // Both m_colorZoomBoxUI and the cached render color m_colorZoomBox are updated, and
                 // reallocation is requested only when the color actually changes.
                 if (value != zoomPanOptionsObj.m_colorZoomBoxUI)
                 {
-                    ChartTools.mtufp(ref zoomPanOptionsObj.m_colorZoomBoxUI, value, ref zoomPanOptionsObj.mtzll);
-                    zoomPanOptionsObj.mtvhe(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
+                    ChartTools.SetColor(ref zoomPanOptionsObj.m_colorZoomBoxUI, value, ref zoomPanOptionsObj.m_colorZoomBox);
+                    zoomPanOptionsObj.InvalidateChart(0u, null);
                 }
             }));
 
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
                 var lineStyle3D = (LineStyle3DZoomBox)e.NewValue;
                 if (zoomPanOptionsObj.SetZoomInBoxLineStyle(lineStyle3D))
-                    zoomPanOptionsObj.mtvhe(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
+                    zoomPanOptionsObj.InvalidateChart(0u, null);
             }));
 
         internal LineStyle3DZoomBox m_lineStyleEdgeZoomIn;
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
                 var lineStyle3D = (LineStyle3DZoomBox)e.NewValue;
                 if (zoomPanOptionsObj.SetZoomOutBoxLineStyle(lineStyle3D))
-                    zoomPanOptionsObj.mtvhe(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
+                    zoomPanOptionsObj.InvalidateChart(0u, null);
             }));
 
         internal LineStyle3DZoomBox m_lineStyleEdgeZoomOut;
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 if (zoomPanOptionsObj.m_bDrawFrontCrossWhenZoomingOut != value)
                 {
                     zoomPanOptionsObj.m_bDrawFrontCrossWhenZoomingOut = value;
-                    zoomPanOptionsObj.mtvhe(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
+                    zoomPanOptionsObj.InvalidateChart(0u, null);
                 }
             }));
 
@@ -353,14 +353,14 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
         #region BoxZoomOutFactor
 
-        public static readonly DependencyProperty BoxZoomOutFactorProperty = ChartNode.mtucz<double, ZoomPanOptions3D>(
+        public static readonly DependencyProperty BoxZoomOutFactorProperty = ChartNode.RegisterDependencyProperty<double, ZoomPanOptions3D>(
             nameof(BoxZoomOutFactor), 2.0, (sender, e) =>
             {
                 var zoomPanOptionsObj = (ZoomPanOptions3D)sender;
 
                 double value = (double)e.NewValue;
                 zoomPanOptionsObj.m_dAxisZoomOutFactor = value;
-            }, ZoomPanOptions3DBase.mtzme, null);
+            }, ZoomPanOptions3DBase.CoerceAtLeastOne, null);
 
         internal double m_dAxisZoomOutFactor = 2.0;
 
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         /// Not serialized. OnDeserialized rebuilds it from m_colorZoomBoxUI.
         /// </summary>
         [NonSerialized]
-        internal ColorRD mtzll = ChartTools.mttis(DefaultColors.mtuke);
+        internal ColorRD m_colorZoomBox = ChartTools.CalcColor(DefaultColors.ZoomRectangleFill);
 
         #endregion //3D properties        
 
@@ -453,8 +453,6 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             m_lineStyleEdgeZoomIn = null;
             m_lineStyleEdgeZoomOut = null;
             m_rectangleZoomingThreshold = null;
-            // Drops the reference used by GetAutoFitRange to enumerate series.
-            mtxvy = null;
             base.Dispose(disposing);
         }
 
@@ -534,12 +532,12 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
 
         /// <summary>
         /// Returns false with an inverted range (minimum at Double.MaxValue, maximum at
-        /// Double.MinValue) when mtucu is null. That range is empty, so any later min/max merge
+        /// Double.MinValue) when m_owner is null. That range is empty, so any later min/max merge
         /// overrides it.
         /// </summary>
         public Boolean GetAutoFitRange(out PointDouble3D minimum, out PointDouble3D maximum)
         {
-            if (mtucu == null)
+            if (m_owner == null)
             {
                 minimum = new PointDouble3D(Double.MaxValue, Double.MaxValue, Double.MaxValue);
                 maximum = new PointDouble3D(Double.MinValue, Double.MinValue, Double.MinValue);
@@ -548,7 +546,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             // When no series exist, these zero points are returned together with false.
             minimum = new PointDouble3D();
             maximum = new PointDouble3D();
-            List<SeriesBase3D> listSeries = mtxvy.muehz();
+            List<SeriesBase3D> listSeries = (m_owner as View3DBase).GetAutoFitSeries();
             if (0 < listSeries.Count)
             {
                 // The accumulators start inverted so that the first series reporting values sets
@@ -616,9 +614,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         [OnDeserialized()]
         void OnDeserialized(StreamingContext context)
         {
-            mtzll = ChartTools.mttis(m_colorZoomBoxUI);
-            m_lineStyleEdgeZoomIn.mtsnw = ChartTools.mttis(m_lineStyleEdgeZoomIn.m_colorUI);
-            m_lineStyleEdgeZoomOut.mtsnw = ChartTools.mttis(m_lineStyleEdgeZoomOut.m_colorUI);           
+            m_colorZoomBox = ChartTools.CalcColor(m_colorZoomBoxUI);
+            m_lineStyleEdgeZoomIn.m_color = ChartTools.CalcColor(m_lineStyleEdgeZoomIn.m_colorUI);
+            m_lineStyleEdgeZoomOut.m_color = ChartTools.CalcColor(m_lineStyleEdgeZoomOut.m_colorUI);           
         }
 
         public override String ToString()
@@ -635,18 +633,18 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         private void InitializeDefaults()
         {
             m_lineStyleEdgeZoomIn = new LineStyle3DZoomBox(this);
-            ChartTools.mtufq(ref m_lineStyleEdgeZoomIn.mtsnw, ChartTools.mttis(DefaultColors.mtukd), ref m_lineStyleEdgeZoomIn.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyleEdgeZoomIn.m_color, ChartTools.CalcColor(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomIn.m_colorUI);
             m_lineStyleEdgeZoomOut = new LineStyle3DZoomBox(this);
-            ChartTools.mtufq(ref m_lineStyleEdgeZoomOut.mtsnw, ChartTools.mttis(DefaultColors.mtukd), ref m_lineStyleEdgeZoomOut.m_colorUI);
+            ChartTools.SetColorRD(ref m_lineStyleEdgeZoomOut.m_color, ChartTools.CalcColor(DefaultColors.ZoomRectangle), ref m_lineStyleEdgeZoomOut.m_colorUI);
             // The threshold default is created before the zoom box color is set. The color line
-            // below reads mtzll, which is already initialized by its field initializer.
+            // below reads m_colorZoomBox, which is already initialized by its field initializer.
             SetDefaultRectangleZoomingThreshold();
-            m_colorZoomBoxUI = ChartTools.mttmc(mtzll);
+            m_colorZoomBoxUI = ChartTools.CalcColor(m_colorZoomBox);
 
-            m_lineStyleEdgeZoomIn.SetCurrentValue(LineStyle3DZoomBox.ColorProperty, DefaultColors.mtukd);
+            m_lineStyleEdgeZoomIn.SetCurrentValue(LineStyle3DZoomBox.ColorProperty, DefaultColors.ZoomRectangle);
             this.SetCurrentValue(ZoomInBoxLineStyleProperty, m_lineStyleEdgeZoomIn);
 
-            m_lineStyleEdgeZoomOut.SetCurrentValue(LineStyle3DZoomBox.ColorProperty, DefaultColors.mtukd);
+            m_lineStyleEdgeZoomOut.SetCurrentValue(LineStyle3DZoomBox.ColorProperty, DefaultColors.ZoomRectangle);
             this.SetCurrentValue(ZoomOutBoxLineStyleProperty, m_lineStyleEdgeZoomOut);
 
             this.SetCurrentValue(ZoomBoxColorProperty, m_colorZoomBoxUI);

@@ -20,7 +20,7 @@ using InternalEnums = ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {
-    using PointDouble2D = ElvaRo.RenderingDefinitions.PointDouble2D;
+    using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 	/// <summary>
 	///  [Keywords: Serializable]  Class used to add titles within a small bounding box around other graph objects which does not overlap with
 	///  any other objects. If locating the titles is not successful, they are placed in the center of each graph object.

@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			return this.m_legendBoxSurfaceScale;
 		}
 
-		internal override GDILegendBox FinalTest_GetMainLegendBox()
+		internal GDILegendBox FinalTest_GetMainLegendBox()
 		{
 			return ChartUtils.CreateGDILegendBox3DObject(this.m_enumCategorization);
 		}

@@ -577,12 +577,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_cameraVector = m_ownerView.m_camera.relativeViewPos;
             }
 
-            int colorArgb = m_material.m_3DMaterial.cwyhl.ToArgb();
+            int colorArgb = m_material.m_3DMaterial.m_diffuseColor.ToArgb();
             RenderingEngineBase.xwbyz materialParams = new RenderingEngineBase.xwbyz();
             materialParams.mtsqk = m_material.m_3DMaterial.mtsqk;
-            materialParams.cwyhl = m_material.m_3DMaterial.cwyhl;
-            materialParams.cwyhm = m_material.m_3DMaterial.cwyhm;
-            materialParams.cwyho = m_material.m_3DMaterial.cwyho;
+            materialParams.cwyhl = m_material.m_3DMaterial.m_diffuseColor;
+            materialParams.cwyhm = m_material.m_3DMaterial.m_emissiveColor;
+            materialParams.cwyho = m_material.m_3DMaterial.m_specularColor;
             materialParams.cwyhn = (float)m_material.SpecularPower;
             mtqyh = m_Chart.m_rd.mudwx(vertices, colorArgb, materialParams, out mtyzm);
             mtzaj = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;

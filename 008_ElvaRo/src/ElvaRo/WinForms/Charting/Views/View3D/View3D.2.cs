@@ -674,7 +674,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
         /// <summary>
         /// The base bitmaps are freed first. Then annotations release draw data of the same range.
         /// </summary>
-        internal override void FreeObjectsInternalBitmap(eFreeDrawDataRange freeMode = eFreeDrawDataRange.ALL) {
+        internal void FreeObjectsInternalBitmap(eFreeDrawDataRange freeMode = eFreeDrawDataRange.ALL) {
 
             base.FreeObjectsInternalBitmap(freeMode);
 

@@ -10,6 +10,7 @@ using SharpDX;
 using Point = System.Drawing.Point;
 
 using ElvaRo.RenderingDefinitions;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
@@ -269,7 +270,7 @@ using SCG = System.Collections.Generic;
       b.tibxi = this.m_camera.matViewProjection;
       // Every per-point input is copied into b before the loop starts. Each iteration writes only
       // its own index of tibwq, so iterations do not share writable state.
-      Parallel.For(0, pointCount, global::SM.DefaultParallelOptions, b.kheak);
+      Parallel.For(0, pointCount, global::ElvaRo.SM.DefaultParallelOptions, b.kheak);
 
       return b.tibwq;
     }
@@ -343,7 +344,7 @@ using SCG = System.Collections.Generic;
       c.fkfpr = b3dModelRectangle.Left;
       c.fkfpu = b3dModelRectangle.Top;
       c.fkfpp = this.m_camera.matViewProjection;
-      Parallel.For(0, coordsCount, global::SM.DefaultParallelOptions, c.cdfic);
+      Parallel.For(0, coordsCount, global::ElvaRo.SM.DefaultParallelOptions, c.cdfic);
 
       return c.fkfps;
     }
@@ -372,7 +373,7 @@ using SCG = System.Collections.Generic;
       b.hyyum = b3dModelRectangle.Left;
       b.hyyup = b3dModelRectangle.Top;
       b.hyyuk = this.m_camera.matViewProjection;
-      Parallel.For(0, pointCount, global::SM.DefaultParallelOptions,
+      Parallel.For(0, pointCount, global::ElvaRo.SM.DefaultParallelOptions,
       b.imqoz);
       return b.hyyun;
     }
@@ -429,11 +430,11 @@ using SCG = System.Collections.Generic;
       // mebto over dimension 1.
       if(b.xywlw <= b.xywlv)
       {
-            Parallel.For(0, b.xywlw, global::SM.DefaultParallelOptions, b.mebtn);
+            Parallel.For(0, b.xywlw, global::ElvaRo.SM.DefaultParallelOptions, b.mebtn);
       }
       else
       {
-            Parallel.For(0, b.xywlv, global::SM.DefaultParallelOptions, b.mebto);
+            Parallel.For(0, b.xywlv, global::ElvaRo.SM.DefaultParallelOptions, b.mebto);
       }
 
       return b.xywlo;
@@ -519,11 +520,11 @@ using SCG = System.Collections.Generic;
       // result has one array per dimension-0 index.
       if (b.alhxv & b.alhxx & b.alhxz)
       {
-        Parallel.For(0, xTicks, global::SM.DefaultParallelOptions, b.kcljf);
+        Parallel.For(0, xTicks, global::ElvaRo.SM.DefaultParallelOptions, b.kcljf);
       }
       else
       {
-        Parallel.For(0, xTicks, global::SM.DefaultParallelOptions, b.kcljg);
+        Parallel.For(0, xTicks, global::ElvaRo.SM.DefaultParallelOptions, b.kcljg);
       }
 
       return b.alhxu;
@@ -557,30 +558,30 @@ using SCG = System.Collections.Generic;
       // moves of one drag the same start point is passed, so the plane and the grab offset in
       // natxs stay fixed. wsnvw and dgneh reset natxr to double.MinValue, which forces a rebuild
       // after axis, wall or camera changes.
-      if (startPoint.X != this.natxr.X || startPoint.Y != this.natxr.Y || startPoint.Z != this.natxr.Z)
+      if (startPoint.X != this.m_movePointLast.X || startPoint.Y != this.m_movePointLast.Y || startPoint.Z != this.m_movePointLast.Z)
       {
         float startX = axisX.AxisValueToCoord(startPoint.X, this.m_dimensions.m_dWidth);
         float startY = axisY.AxisValueToCoord(startPoint.Y, this.m_dimensions.m_dHeight);
         float startZ = axisZ.AxisValueToCoord(startPoint.Z, this.m_dimensions.m_dDepth);
         Vector3 start = new Vector3(startX, startY, startZ);
         PointInt iniScreenPoint = this.dgndv(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
-        this.natxu = this.ysdax(new Vector2(iniScreenPoint.X, iniScreenPoint.Y));
-        this.natxv = Vector3.Distance(start, this.m_camera.relativeViewPos);
+        this.m_rayOnMovePoint = this.ysdax(new Vector2(iniScreenPoint.X, iniScreenPoint.Y));
+        this.m_fDistanceMovePoint = Vector3.Distance(start, this.m_camera.relativeViewPos);
         // The plane passes through the start point with its normal along the camera-to-point line,
         // so it faces the camera. This is the plane used for single-axis and all-axis moves.
         Vector3 normal = start - (this.m_camera.relativeViewPos);
-        this.natxt = new Plane(start, normal);
+        this.m_planeOnMovePointLast = new Plane(start, normal);
         // natxs keeps the axis values of the point under the cursor, not of the start point. Later
         // moves add only the difference from natxs, so the offset between cursor and point stays
         // the same while dragging.
-        bool hit = this.natxt.Intersects(ref this.natxu, out this.natxw);
+        bool hit = this.m_planeOnMovePointLast.Intersects(ref this.m_rayOnMovePoint, out this.m_pointIntersectStartW);
         if (hit) {
-          this.natxs.X = axisX.cakvy(this.natxw.X, this.m_dimensions.m_dWidth);
-          this.natxs.Y = axisY.cakvy(this.natxw.Y, this.m_dimensions.m_dHeight);
-          this.natxs.Z = axisZ.cakvy(this.natxw.Z, this.m_dimensions.m_dDepth);
-          this.natxr.X = startPoint.X;
-          this.natxr.Y = startPoint.Y;
-          this.natxr.Z = startPoint.Z;
+          this.m_movePointStart.X = axisX.cakvy(this.m_pointIntersectStartW.X, this.m_dimensions.m_dWidth);
+          this.m_movePointStart.Y = axisY.cakvy(this.m_pointIntersectStartW.Y, this.m_dimensions.m_dHeight);
+          this.m_movePointStart.Z = axisZ.cakvy(this.m_pointIntersectStartW.Z, this.m_dimensions.m_dDepth);
+          this.m_movePointLast.X = startPoint.X;
+          this.m_movePointLast.Y = startPoint.Y;
+          this.m_movePointLast.Z = startPoint.Z;
         }
       }
 
@@ -601,15 +602,15 @@ using SCG = System.Collections.Generic;
       // With exactly two axes chosen, the ray is cut with an axis-aligned plane through the grab
       // hit point natxw, so the third axis cannot change. With one axis or all three, the
       // camera-facing plane is used.
-      Plane plane = this.natxt;
+      Plane plane = this.m_planeOnMovePointLast;
       if (dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && !dimension.HasFlag(MovementDimension.Z)) {
-        plane = new Plane(this.natxw, new Vector3(0, 0, 1));
+        plane = new Plane(this.m_pointIntersectStartW, new Vector3(0, 0, 1));
       }
       else if (dimension.HasFlag(MovementDimension.X) && !dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z)) {
-        plane = new Plane(this.natxw, new Vector3(0, 1, 0));
+        plane = new Plane(this.m_pointIntersectStartW, new Vector3(0, 1, 0));
       }
       else if (!dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z)) {
-        plane = new Plane(this.natxw, new Vector3(1, 0, 0));
+        plane = new Plane(this.m_pointIntersectStartW, new Vector3(1, 0, 0));
       }
       
       Vector3 newCoordinates;
@@ -622,22 +623,22 @@ using SCG = System.Collections.Generic;
           float length = Vector3.Distance(newCoordinates, this.m_camera.relativeViewPos);
           Vector3 dir = newCoordinates - (this.m_camera.relativeViewPos);
           dir.Normalize();
-          newCoordinates += dir * (this.natxv - length);
+          newCoordinates += dir * (this.m_fDistanceMovePoint - length);
         }
 
         pointNew.X = startPoint.X;
         pointNew.Y = startPoint.Y;
         pointNew.Z = startPoint.Z;
         if (dimension.HasFlag(MovementDimension.X)) {
-          pointNew.X += axisX.cakvy(newCoordinates.X, this.m_dimensions.m_dWidth) - this.natxs.X;
+          pointNew.X += axisX.cakvy(newCoordinates.X, this.m_dimensions.m_dWidth) - this.m_movePointStart.X;
         }
 
         if (dimension.HasFlag(MovementDimension.Y)) {
-          pointNew.Y += axisY.cakvy(newCoordinates.Y, this.m_dimensions.m_dHeight) - this.natxs.Y;
+          pointNew.Y += axisY.cakvy(newCoordinates.Y, this.m_dimensions.m_dHeight) - this.m_movePointStart.Y;
         }
 
         if (dimension.HasFlag(MovementDimension.Z)) {
-          pointNew.Z += axisZ.cakvy(newCoordinates.Z, this.m_dimensions.m_dDepth) - this.natxs.Z;
+          pointNew.Z += axisZ.cakvy(newCoordinates.Z, this.m_dimensions.m_dDepth) - this.m_movePointStart.Z;
         }
 
         // If a NaN or infinite value comes out, for example from a logarithmic axis given a
@@ -993,7 +994,7 @@ using SCG = System.Collections.Generic;
       this.dgneg(this.m_ZAxisSecondary3D);
 
       // Reset data cursor camera control values.
-      this.natxr = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
+      this.m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
     }
 
     private void dgneg(Axis3DBase axis)
@@ -1046,7 +1047,7 @@ using SCG = System.Collections.Generic;
       }
 
       // Reset data cursor camera control values.
-      this.natxr = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
+      this.m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
     }
 
     /// <summary>

@@ -1244,7 +1244,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         [NonSerialized] private float m_fInteractionDistance;
         [NonSerialized] private SharpDX.Vector3 m_vec3InteractionStart;
 
-        [NonSerialized] private ElvaRo.WinForms.Charting.Components.ViewFrameBox m_frameBox;
+        [NonSerialized] private FrameBox m_frameBox;
 
         [NonSerialized] CameraViewChangedHandler m_cameraViewChangedHandler;
         [NonSerialized] DimensionsChangedHandler m_dimensionsChangedHandler;

@@ -12,6 +12,7 @@ using System.Threading;
 using System.Windows;
 using System;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
@@ -1471,7 +1472,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             PointFloat vViewArea = new PointFloat(fResult[0] + fResult[2], fResult[1] + fResult[3]);
             PointFloat vPaddingShift = new PointFloat();
 
-            Thickness zoomPadding = GetZoomPadding();
+            System.Windows.Forms.Padding zoomPadding = GetZoomPadding();
             PointFloat zoomMarginsF = Utils.ThicknessSums(zoomPadding);
 
             if (zoomMarginsF.Y > 0 || zoomMarginsF.X > 0)
@@ -1562,7 +1563,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Vector3 vTarget = Utils.ToVector3(m_camera.m_target);
 
             Vector3 vPointRight, vPointLeft, vPointTop, vPointBottom;
-            Thickness zoomPadding = GetZoomPadding();
+            System.Windows.Forms.Padding zoomPadding = GetZoomPadding();
             PointFloat zoomMarginsF = Utils.ThicknessSums(zoomPadding);
             if (zoomMarginsF.X > 0 || zoomMarginsF.Y > 0)
             {
@@ -2019,11 +2020,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <summary>
         /// Returns the zoom padding.
         /// </summary>
-        protected override Thickness GetZoomPadding()
+        protected override System.Windows.Forms.Padding GetZoomPadding()
         {
             ZoomPanOptions3DBase options = GetZoomPanOptions();
             if (options == null)
-                return default(Thickness);
+                return default(System.Windows.Forms.Padding);
             return options.m_ppZoomPadding;
         }
 

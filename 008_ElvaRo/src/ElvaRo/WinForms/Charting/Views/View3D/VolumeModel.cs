@@ -1139,6 +1139,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// unless Freezable copies them.
         /// </summary>
         protected override
+        Freezable CreateInstanceCore() { return new VolumeModel(m_Chart); }
 
         /// <summary>
         /// Releases the resources. Internal use only.

@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             get { return m_power; }
             // The render copy is a float, so precision is lost; for example 5.1 is stored as
             // 5.0999999.
-            set { m_power = value; mt_rcpie3d.fSpecularPower = (float)m_power; PropertiesChanged(this, this, 0); }
+            set { m_power = value; mt_rcpie3d.m_fSpecularPower = (float)m_power; PropertiesChanged(this, this, 0); }
         }
 
         #endregion public properties
@@ -107,21 +107,21 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         private void Init_ChartPie3DMaterial()
         {
             // Diffuse is always white here, because no property of this class changes it.
-            mt_rcpie3d.colorDiffuse = ColorRD.White;
+            mt_rcpie3d.m_diffuseColor = ColorRD.White;
 
             // Each value is written both to its field and to mt_rcpie3d, so the two copies start
             // out equal.
             m_ambientColor = ColorRD.Black;
-            mt_rcpie3d.colorAmbient = m_ambientColor;
+            mt_rcpie3d.m_ambientColor = m_ambientColor;
 
             m_emissiveColor = ColorRD.Black;
-            mt_rcpie3d.colorEmissive = m_emissiveColor;
+            mt_rcpie3d.m_emissiveColor = m_emissiveColor;
 
             m_specularColor = ColorRD.LightGray;
-            mt_rcpie3d.colorSpecular = m_specularColor;
+            mt_rcpie3d.m_specularColor = m_specularColor;
 
             m_power = 5f;
-            mt_rcpie3d.fSpecularPower = (float)m_power;
+            mt_rcpie3d.m_fSpecularPower = (float)m_power;
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             // The field and mt_rcpie3d must be updated together, because rendering reads only
             // mt_rcpie3d.
             m_ambientColor = colorRD;
-            mt_rcpie3d.colorAmbient = m_ambientColor;
+            mt_rcpie3d.m_ambientColor = m_ambientColor;
         }
 
         /// <summary>
@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         private void SetEmissiveColor(ColorRD colorRD)
         {
             m_emissiveColor = colorRD;
-            mt_rcpie3d.colorEmissive = m_emissiveColor;
+            mt_rcpie3d.m_emissiveColor = m_emissiveColor;
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         private void SetSpecularColor(ColorRD colorRD)
         {
             m_specularColor = colorRD;
-            mt_rcpie3d.colorSpecular = m_specularColor;
+            mt_rcpie3d.m_specularColor = m_specularColor;
         }
 
         /// <summary>
@@ -160,15 +160,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         private void Init_OnDeserialized(StreamingContext sc)
         {
             // Init the diffuse
-            mt_rcpie3d.colorDiffuse = ColorRD.White;
+            mt_rcpie3d.m_diffuseColor = ColorRD.White;
             // mt_rcpie3d is not serialized, so it is rebuilt here. Every material value, including
             // any serialized colour or power, is set back to the defaults used in
             // Init_ChartPie3DMaterial.
-            mt_rcpie3d.colorAmbient = m_ambientColor = ColorRD.Black;
-            mt_rcpie3d.colorEmissive = m_emissiveColor = ColorRD.Black;
-            mt_rcpie3d.colorSpecular = m_specularColor = ColorRD.LightGray;
+            mt_rcpie3d.m_ambientColor = m_ambientColor = ColorRD.Black;
+            mt_rcpie3d.m_emissiveColor = m_emissiveColor = ColorRD.Black;
+            mt_rcpie3d.m_specularColor = m_specularColor = ColorRD.LightGray;
             m_power = 5f;
-            mt_rcpie3d.fSpecularPower = (float)m_power;
+            mt_rcpie3d.m_fSpecularPower = (float)m_power;
         }
 
         //----------------------------------------------------------------------------

@@ -769,7 +769,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
 		}
 
-		internal override void FreeDrawData(FreeDrawDataLevel level = FreeDrawDataLevel.All)
+		internal void FreeDrawData(FreeDrawDataLevel level = FreeDrawDataLevel.All)
 		{
 			base.FreeDrawData(level);
 
@@ -1343,7 +1343,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			return false;
 		}
 
-		internal override bool HandleDeviceMoveAction(UserInteractiveDeviceEventArgs userInteractiveDeviceEventArguments, UserInteractiveDeviceEventType eventType, UserInteractiveObject userInteractionObject, UserInteractiveDataRangeAxis position)
+		internal bool HandleDeviceMoveAction(UserInteractiveDeviceEventArgs userInteractiveDeviceEventArguments, UserInteractiveDeviceEventType eventType, UserInteractiveObject userInteractionObject, UserInteractiveDataRangeAxis position)
 		{
 			bool moveWasDone = false;
 			if (userInteractionObject is PieSlice)
@@ -1643,7 +1643,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			return "ViewPie3D";
 		}
 
-		internal override List<LegendBoxItemGroup> GetLegendBoxItemGroups(int index = 0)
+		internal List<LegendBoxItemGroup> GetLegendBoxItemGroups(int index = 0)
 		{
 			if (m_legendBox3DPie != null)
 			{

@@ -1013,7 +1013,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         /// Create a single entry or a entry for each axes or for each series type in unit circle graphs LegendBox.
         /// </summary>
         /// <returns></returns>
-        internal override List<LegendBoxItemColection> CreateLegendBoxItems(int currSet = 0)
+        internal List<LegendBoxItemColection> CreateLegendBoxItems(int currSet = 0)
         {
             if (m_legendBox != null)
             {

@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
         /// <summary>
         /// Returns null when there is no legend box or its categorization is not handled here.
         /// </summary>
-        internal override List<DataItemContainerRound> GetLegendEntries(int bItemType = 0)
+        internal List<DataItemContainerRound> GetLegendEntries(int bItemType = 0)
         {
             if (m_legendBox != null)
             {

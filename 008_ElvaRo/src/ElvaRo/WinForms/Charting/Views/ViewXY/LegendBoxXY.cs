@@ -6,6 +6,7 @@ using System.Runtime.Serialization;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.SeriesXY;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
@@ -17,6 +18,20 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 	[Description("Legend box shows the series names and line/point styles in a box.")]
 	public class LegendBoxXY : LegendBoxBase
 	{
+		/// <summary>
+		/// Where SetPositionRelativeToGraph places the box and the size the box uses, in pixels.
+		/// </summary>
+		internal struct ActualPosition
+		{
+			internal int xPixels;
+			internal int yPixels;
+			internal int xPixelsUsed;
+			internal int yPixelsUsed;
+		}
+
+		[NonSerialized]
+		internal ActualPosition m_actualPosition;
+
 		#region Enumerations
 
 		/// <summary>
@@ -310,7 +325,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			return this.m_legendBoxIntensityScale;
 		}
 
-		internal override DX.ChartCategorization GetDXInitChartCategorization()
+		internal DX.ChartCategorization GetDXInitChartCategorization()
 		{
 			return this.m_enumCategorization.COMMonitorConvertChartCategorizationToDirectXInited();
 		}

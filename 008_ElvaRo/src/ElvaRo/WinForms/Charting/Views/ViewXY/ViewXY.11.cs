@@ -534,20 +534,20 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						case LegendBoxPosition.GraphLeftMarginCenter:
 							// The top of the left span comes from the last left box in list order,
 							// while the bottom is the largest lower edge.
-							legendTopMost = legend.m_renderingVariables.m_iPosY;
-							if (legendBottomMost < legend.m_renderingVariables.m_iPosY + legend.m_renderingVariables.m_iHeight)
+							legendTopMost = legend.natnk.cyjle;
+							if (legendBottomMost < legend.natnk.cyjle + legend.natnk.cyjlg)
 							{
-								legendBottomMost = legend.m_renderingVariables.m_iPosY + legend.m_renderingVariables.m_iHeight;
+								legendBottomMost = legend.natnk.cyjle + legend.natnk.cyjlg;
 							}
 							break;
 
 						case LegendBoxPosition.TopRight:
 						case LegendBoxPosition.RightCenter:
 						case LegendBoxPosition.BottomRight:
-							legendRightTopMargin = legend.m_renderingVariables.m_iPosY + legend.m_renderingVariables.m_iHeight;
-							if (legend.m_renderingVariables.m_iPosY < legendRightBottomMargin)
+							legendRightTopMargin = legend.natnk.cyjle + legend.natnk.cyjlg;
+							if (legend.natnk.cyjle < legendRightBottomMargin)
 							{
-								legendRightBottomMargin = legend.m_renderingVariables.m_iPosY;
+								legendRightBottomMargin = legend.natnk.cyjle;
 							}
 							break;
 
@@ -555,8 +555,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							// A box in the right margin center is measured against the bottom
 							// pixel row of the view.
 							legendRightTopMargin = viewHeight - 1;
-							if (legendRightTopMargin - legend.m_renderingVariables.m_iHeight < legendRightBottomMargin)
-								legendRightBottomMargin = legendRightTopMargin - legend.m_renderingVariables.m_iHeight;
+							if (legendRightTopMargin - legend.natnk.cyjlg < legendRightBottomMargin)
+								legendRightBottomMargin = legendRightTopMargin - legend.natnk.cyjlg;
 							break;
 					}
 				}
@@ -587,13 +587,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 								// at the bottom. For example, with a span of 100..300 and a box
 								// height of 40, Center gives 200 - 20 = 180.
 								case AlignmentInVerticalMargin.Left:
-									legend.m_renderingVariables.m_iPosY = legendTopMost;
+									legend.natnk.cyjle = legendTopMost;
 									break;
 								case AlignmentInVerticalMargin.Center:
-									legend.m_renderingVariables.m_iPosY = (midTopMargin) - legend.m_renderingVariables.m_iHeight / 2;
+									legend.natnk.cyjle = (midTopMargin) - legend.natnk.cyjlg / 2;
 									break;
 								case AlignmentInVerticalMargin.Right:
-									legend.m_renderingVariables.m_iPosY = legendBottomMost - legend.m_renderingVariables.m_iHeight;
+									legend.natnk.cyjle = legendBottomMost - legend.natnk.cyjlg;
 									break;
 							}
 							break;
@@ -605,13 +605,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							switch (legend.m_alignmentInVerticalMargin)
 							{
 								case AlignmentInVerticalMargin.Left:
-									legend.m_renderingVariables.m_iPosY = legendRightBottomMargin;
+									legend.natnk.cyjle = legendRightBottomMargin;
 									break;
 								case AlignmentInVerticalMargin.Center:
-									legend.m_renderingVariables.m_iPosY = midRightMargin - legend.m_renderingVariables.m_iHeight / 2;
+									legend.natnk.cyjle = midRightMargin - legend.natnk.cyjlg / 2;
 									break;
 								case AlignmentInVerticalMargin.Right:
-									legend.m_renderingVariables.m_iPosY = legendRightTopMargin - legend.m_renderingVariables.m_iHeight;
+									legend.natnk.cyjle = legendRightTopMargin - legend.natnk.cyjlg;
 									break;
 							}
 

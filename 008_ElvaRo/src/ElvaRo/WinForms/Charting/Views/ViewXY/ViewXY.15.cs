@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// entry is null, or when the categorization matches no case. Callers must handle a null
         /// result as well as an empty list.
         /// </summary>
-        internal override System.Collections.Generic.List<LegendSwatchAndText> CreateLegendBoxData(int iLegendBoxIndex = 0)
+        internal System.Collections.Generic.List<LegendSwatchAndText> CreateLegendBoxData(int iLegendBoxIndex = 0)
         {
             // Only the upper bound is checked, so a negative index is not caught here and will
             // throw when the list is indexed.

@@ -860,13 +860,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		private void ActivateBandInteraction(List<SeriesBaseXY> dragReceivers, Band band, SeriesBaseXY dataPoinSel, UserInteractiveObject.InteractionState seriesSelState)
 		{
-			if (natom.asmbq == null || band.m_eInteraction == UserInteractiveObject.InteractionState.Resize || band.nauab)
+			if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null || band.m_eInteraction == UserInteractiveObject.InteractionState.Resize || band.nauab)
 			{
-				if (natom.asmbq != band && natom.asmbq is SeriesBaseXY && !dragReceivers.Contains(natom.asmbq as SeriesBaseXY))
+				if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != band && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is SeriesBaseXY && !dragReceivers.Contains(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as SeriesBaseXY))
 				{
-					dragReceivers.Add(natom.asmbq as SeriesBaseXY);
+					dragReceivers.Add(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as SeriesBaseXY);
 				}
-				natom.asmbq = band;
+				m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = band;
 			}
 			// Every receiver except naton goes idle, and any bands among them have nauab cleared.
 			foreach (SeriesBaseXY item in dragReceivers)
@@ -913,9 +913,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					if (naton != (object)listYAxis || listYAxis.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
 						listYAxis.ProcessUserInteraction(deviceState, eventType, gtaws.apoit, true, tracking, false);
-						if (natom.asmbq is SeriesBaseXY)
+						if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is SeriesBaseXY)
 						{
-							SeriesBaseXY seriesBaseXY = natom.asmbq as SeriesBaseXY;
+							SeriesBaseXY seriesBaseXY = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as SeriesBaseXY;
 							if (seriesBaseXY.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 							{
 								if (listYAxis.m_bAllowSeriesDragDrop && listYAxis.navcg == Axes.AxisXYBase.OverlapState.RectLine && listYAxis != seriesBaseXY.natkq)
@@ -932,7 +932,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						{
 							// With several active axes, the last one in the list ends up in
 							// natom.asmbq.
-							natom.asmbq = listYAxis;
+							m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = listYAxis;
 							flag = true;
 							if (listYAxis.nauxu != 0 || listYAxis.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 							{
@@ -957,23 +957,23 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				Double2 lmtfd = m_Chart.lmtfd;
 				int num = (int)lmtfd.X;
 				int num2 = (int)lmtfd.Y;
-				if (natom.asmbq is ConstantLine)
+				if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is ConstantLine)
 				{
 					if (m_Chart.IsPositionOver(num, num2))
 					{
 						SetChartCursor(MouseCursors.HSplit);
 					}
 				}
-				else if (natom.asmbq is Band)
+				else if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is Band)
 				{
 					if (m_Chart.IsPositionOver(num, num2))
 					{
-						(natom.asmbq as Band).SetProperCursor();
+						(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as Band).SetProperCursor();
 					}
 				}
-				else if (natom.asmbq is UserInteractiveObject)
+				else if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is UserInteractiveObject)
 				{
-					UserInteractiveObject userInteractiveObject = natom.asmbq as UserInteractiveObject;
+					UserInteractiveObject userInteractiveObject = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
 					// The No cursor is set only during a drag and only when it is not already
 					// shown; a series gets it only if its dragging is disabled.
 					if (userInteractiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag && m_Chart.Cursor != MouseCursors.No)

@@ -34,9 +34,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if ((axis != naton)||(axis.m_eInteraction != UserInteractiveObject.InteractionState.Normal))
                     {
                         axis.ProcessUserInteraction(eventArgs, eventType, global::gtaws.apoit, true, flag, false);
-                        if (natom.asmbq is SeriesBaseXY)
+                        if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is SeriesBaseXY)
                         {
-                            SeriesBaseXY series = (SeriesBaseXY)natom.asmbq;
+                            SeriesBaseXY series = (SeriesBaseXY)m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem;
                             if (series.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
                             {
                                 // A drop is allowed on an axis that permits series drag-drop, has
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             // Storing the axis here replaces the dragged series in natom.asmbq, so
                             // axes later in this loop no longer take part in the drop test.
-                            natom.asmbq = axis;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis;
                             handled = true;
                             if ((axis.nauxu != 0) || (axis.m_eInteraction == UserInteractiveObject.InteractionState.Drag))
                             {
@@ -77,21 +77,21 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 int x = (int)position.X;
                 int y = (int)position.Y;
 
-                if (natom.asmbq is ConstantLine)
+                if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is ConstantLine)
                 {
                     // The constant-line and band cursors are set only while natiy reports the
                     // position as over it.
                     if (m_Chart.IsPositionOver(x, y))
                         this.SetChartCursor(MouseCursors.HSplit);
                 }
-                else if (natom.asmbq is Band)
+                else if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is Band)
                 {
                     if (m_Chart.IsPositionOver(x, y))
-                        ((Band)natom.asmbq).SetProperCursor();
+                        ((Band)m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem).SetProperCursor();
                 }
                 else
                 {
-                    UserInteractiveObject draggedObject = natom.asmbq as UserInteractiveObject;
+                    UserInteractiveObject draggedObject = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                     if ((draggedObject != null) && (draggedObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag))
                     {
                         // A dragged series shows the No cursor only when its own dragging is
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 {
                                     ScrollPan(scrollUp, axis);
 
-                                    natom.asmbq = axis;
+                                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis;
 
                                     // Only the single-axis modes stop here. PanAll and ZoomAll go
                                     // on to the X axes and then to the view-wide wheel zoom below.
@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                                        ScrollZoom(scrollUp, axis, y, value, segmentTop, segmentHeight);
 
-                                       natom.asmbq = axis;
+                                       m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis;
 
                                        if (zoomAxisUnderMouse)
                                            return true;
@@ -236,7 +236,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 {
                                     ScrollPan(scrollUp, axis);
 
-                                    natom.asmbq = axis;
+                                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis;
 
                                     if (panAxisUnderMouse)
                                         return true;
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 {
                                     ScrollZoom(scrollUp, axis, x);
 
-                                    natom.asmbq = axis;
+                                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis;
 
                                     if (zoomAxisUnderMouse)
                                         return true;
@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                                 m_map.nauqj = fillVisible;
                                                 m_map.nauqk = lineVisible;
 
-                                                natom.asmbq = line;
+                                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = line;
 
                                                 return true;
                                             }
@@ -737,7 +737,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                                         m_map.nauqj = fillVisible;
                                                         m_map.nauqk = lineVisible;
 
-                                                        natom.asmbq = region;
+                                                        m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = region;
 
                                                         return true;
                                                     }
@@ -757,7 +757,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 // m_map.nauqh is always null here, so this clears natom.asmbq. It returns true
                 // only when the cursor has just left an item.
-                natom.asmbq = m_map.nauqh;
+                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_map.nauqh;
                 return true;
             }
 

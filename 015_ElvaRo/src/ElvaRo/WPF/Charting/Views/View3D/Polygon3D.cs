@@ -701,12 +701,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			}
 
 			//get other lightning params
-			int iLightningMode = m_material.m_material.m_diffuse.ToArgb();
+			int iLightningMode = m_material.m_material.m_diffuseColor.ToArgb();
 			LightningParam lightningParams = new LightningParam();
-			lightningParams.m_ambient = m_material.m_material.m_ambient;
-			lightningParams.m_diffuse = m_material.m_material.m_diffuse;
-			lightningParams.m_specular = m_material.m_material.m_specular;
-			lightningParams.m_emission = m_material.m_material.m_emission;
+			lightningParams.m_ambient = m_material.m_material.m_ambientColor;
+			lightningParams.m_diffuse = m_material.m_material.m_diffuseColor;
+			lightningParams.m_specular = m_material.m_material.m_specularColor;
+			lightningParams.m_emission = m_material.m_material.m_emissiveColor;
 			lightningParams.m_shininess = (float)m_material.SpecularPower;
 
 			//get normals from raw points to prevent dimension corruption on 3D display

@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // Only the grid walls that belong to the given axis are freed.
             foreach (WallBase item in axis.GetGridWalls())
             {
-                item.FreeDiagramStyleMemory();
+                item.FreeDrawData();
             }
         }
 

@@ -966,27 +966,27 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			if (m_wallBack != null)
 			{
-				m_wallBack.InvalidateDrawData();
+				m_wallBack.FreeDrawData();
 			}
 			if (m_wallFront != null)
 			{
-				m_wallFront.InvalidateDrawData();
+				m_wallFront.FreeDrawData();
 			}
 			if (m_wallLeft != null)
 			{
-				m_wallLeft.InvalidateDrawData();
+				m_wallLeft.FreeDrawData();
 			}
 			if (m_wallRight != null)
 			{
-				m_wallRight.InvalidateDrawData();
+				m_wallRight.FreeDrawData();
 			}
 			if (m_wallTop != null)
 			{
-				m_wallTop.InvalidateDrawData();
+				m_wallTop.FreeDrawData();
 			}
 			if (m_wallBottom != null)
 			{
-				m_wallBottom.InvalidateDrawData();
+				m_wallBottom.FreeDrawData();
 			}
 
 			// Wall changes also clear the cached drag start, so the next MovePoint call rebuilds

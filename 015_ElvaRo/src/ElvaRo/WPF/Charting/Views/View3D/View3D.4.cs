@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
         /// <summary>
         /// Every visible candidate is hit-tested against the pointer ray and the nearest hit is
-        /// returned, or null when nothing is hit. The list rbmki is reused between calls to avoid
+        /// returned, or null when nothing is hit. The list m_listNearestMousedObjects is reused between calls to avoid
         /// allocating a new one each time, and it is cleared first so that hits from the previous
         /// event are never mixed in.
         /// </summary>
@@ -235,13 +235,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		{
 			Object obj = null;
 			List<SeriesBase3D> list = GetAll3DSeries();
-			if (rbmki == null)
+			if (m_listNearestMousedObjects == null)
 			{
-				rbmki = new List<global::tawdj>(10);
+				m_listNearestMousedObjects = new List<UserInteractiveObjectHitInfo3D>(10);
 			}
 			else
 			{
-				rbmki.Clear();
+				m_listNearestMousedObjects.Clear();
 			}
 			Double2 rbizo = base.m_Chart.rjped;
 			int x = (int)rbizo.X; // mouse x position
@@ -255,8 +255,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					// below are tested on visibility alone.
 					if (meshModel.m_bVisible && meshModel.m_bUserInteraction && meshModel.IsPositionOver(x, y, ray, out distance))
 					{
-						global::tawdj item = CreateHitResult(eventArguments, distance, meshModel);
-						rbmki.Add(item);
+						UserInteractiveObjectHitInfo3D item = CreateHitResult(eventArguments, distance, meshModel);
+						m_listNearestMousedObjects.Add(item);
 					}
 				}
 			}
@@ -266,20 +266,20 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				{
 					if (volumeModel.m_bVisible && volumeModel.IsPositionOver(x, y, ray, out distance))
 					{
-						global::tawdj item2 = CreateHitResult(eventArguments, distance, volumeModel);
-						rbmki.Add(item2);
+						UserInteractiveObjectHitInfo3D item2 = CreateHitResult(eventArguments, distance, volumeModel);
+						m_listNearestMousedObjects.Add(item2);
 					}
 				}
 			}
-			HitTestSeries(list, rbmki, x, y, ray, eventArguments);
+			HitTestSeries(list, m_listNearestMousedObjects, x, y, ray, eventArguments);
 			foreach (WallBase wallBase in GetWalls())
 			{
 				// A wall is skipped when rbmzw reports it against the current camera state, even
 				// if the ray hits it.
-				if (wallBase.m_bVisible && wallBase.IntersectionCheckWall(x, y, ray, out distance) && !wallBase.rbmzw(base.m_camera.rbmlk))
+				if (wallBase.m_bVisible && wallBase.IsPositionOver(x, y, ray, out distance) && !wallBase.IsAutoHiddenByViewPoint(base.m_camera.cameraLocation))
 				{
-					global::tawdj item3 = CreateHitResult(eventArguments, distance, wallBase);
-					rbmki.Add(item3);
+					UserInteractiveObjectHitInfo3D item3 = CreateHitResult(eventArguments, distance, wallBase);
+					m_listNearestMousedObjects.Add(item3);
 				}
 			}
 			foreach (Axis3DBase axis3DBase in GetAxes())
@@ -290,8 +290,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				// short-circuits.
 				if (axis3DBase.m_bVisible && (axis3DBase.rbmpt(x, y, ray, out distance, out value) || axis3DBase.HitTestAxisLine(ray, out distance)))
 				{
-					global::tawdj item4 = CreateHitResult(eventArguments, distance, axis3DBase);
-					rbmki.Add(item4);
+					UserInteractiveObjectHitInfo3D item4 = CreateHitResult(eventArguments, distance, axis3DBase);
+					m_listNearestMousedObjects.Add(item4);
 				}
 			}
 			if (m_listRectangles != null)
@@ -300,8 +300,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				{
 					if (rectangle3DRef.m_bVisible && rectangle3DRef.IsPositionOver(x, y, ray, out distance))
 					{
-						global::tawdj item5 = CreateHitResult(eventArguments, distance, rectangle3DRef);
-						rbmki.Add(item5);
+						UserInteractiveObjectHitInfo3D item5 = CreateHitResult(eventArguments, distance, rectangle3DRef);
+						m_listNearestMousedObjects.Add(item5);
 					}
 				}
 			}
@@ -312,19 +312,19 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 					SharpDX.Vector3 vector;
 					if (polygon3DRef.m_bVisible && polygon3DRef.TestIntersection(x, y, ray, out distance, out vector))
 					{
-						global::tawdj item6 = CreateHitResult(eventArguments, distance, polygon3DRef);
-						rbmki.Add(item6);
+						UserInteractiveObjectHitInfo3D item6 = CreateHitResult(eventArguments, distance, polygon3DRef);
+						m_listNearestMousedObjects.Add(item6);
 					}
 				}
 			}
 			// An ascending sort by ray distance puts the closest hit at index 0. Ties keep no
 			// defined order, because List.Sort is not stable.
-			Comparison<tawdj> comparison = new Comparison<tawdj>(CompareHitDistances);
-			rbmki.Sort(comparison);
+			Comparison<UserInteractiveObjectHitInfo3D> comparison = new Comparison<UserInteractiveObjectHitInfo3D>(CompareHitDistances);
+			m_listNearestMousedObjects.Sort(comparison);
 
-			if (rbmki.Count > 0)
+			if (m_listNearestMousedObjects.Count > 0)
 			{
-				obj = rbmki[0].rbkvs;
+				obj = m_listNearestMousedObjects[0].UserInteractiveObject;
 			}
 			else
 			{
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// that list, since List&lt;T&gt; is not safe for concurrent Add. The order of the hits is
         /// nondeterministic, which is why the caller sorts by distance afterwards.
         /// </summary>
-        internal void HitTestSeries(List<SeriesBase3D> seriesList, List<global::tawdj> hits, int x, int y, Ray ray, UserInteractiveDeviceEventArgs eventArguments)
+        internal void HitTestSeries(List<SeriesBase3D> seriesList, List<UserInteractiveObjectHitInfo3D> hits, int x, int y, Ray ray, UserInteractiveDeviceEventArgs eventArguments)
 		{
 			ppcxn ppc = new ppcxn();
 			ppc.rbmxc = x;
@@ -351,13 +351,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			Parallel.ForEach(seriesList, global::tavrp.rbegm, new Action<SeriesBase3D>(ppc.rbmxh));
 		}
 
-        internal static global::tawdj CreateHitResult(UserInteractiveDeviceEventArgs eventArguments, float distance, Object target)
+        internal static UserInteractiveObjectHitInfo3D CreateHitResult(UserInteractiveDeviceEventArgs eventArguments, float distance, Object target)
 		{
-			return new global::tawdj
+			return new UserInteractiveObjectHitInfo3D
 			{
-				rbkvs = target,
-				rbkvt = distance,
-				rbkvu = eventArguments.ButtonsState
+				UserInteractiveObject = target,
+				HitDistance = distance,
+				ButtonStates = eventArguments.ButtonsState
 			};
 		}
 
@@ -365,13 +365,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         /// The comparison is on distance only. A NaN distance is neither less than nor equal to
         /// another value, so it compares as 1 in both directions.
         /// </summary>
-        internal static int CompareHitDistances(global::tawdj first, global::tawdj second)
+        internal static int CompareHitDistances(UserInteractiveObjectHitInfo3D first, UserInteractiveObjectHitInfo3D second)
 		{
-			if (first.rbkvt < second.rbkvt)
+			if (first.HitDistance < second.HitDistance)
 			{
 				return -1;
 			}
-			if (first.rbkvt == second.rbkvt)
+			if (first.HitDistance == second.HitDistance)
 			{
 				return 0;
 			}
@@ -458,8 +458,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				// The per-move references on the legend box are cleared before it is evaluated
 				// again.
-				m_legendBox3D.rbljb = null;
-				m_legendBox3D.rbljc = null;
+				m_legendBox3D.m_seriesVisibleStateChanged = null;
+				m_legendBox3D.m_seriesTitleMouseStateChanged = null;
 				if (m_legendBox3D.m_bVisible && m_legendBox3D.m_bUserInteraction && m_legendBox3D != activeObject)
 				{
 					bool stateUpdated = false;
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 							// catches that change.
 							bool bVisibleUntilUpdate = false; // Previous state for visibility has to be remembered from the beginning to notice changes after evaluation.
 							bool bVisibleAfterUpdate = false;
-							SeriesBase3D series_base = item.rblmm as SeriesBase3D;
+							SeriesBase3D series_base = item.m_obj as SeriesBase3D;
 							if (series_base != null)
 							{
 								bVisibleUntilUpdate = series_base.rbkpz;
@@ -484,13 +484,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 								IHighlightingItemInt item_val2 = series_base as IHighlightingItemInt;
 
 								// Legend box item check
-								if (!bUpdated && item.rblmn(x, y, m_legendBox3D, this))
+								if (!bUpdated && item.HandlePositionMoveTitle(x, y, m_legendBox3D, this))
 								{
 									if (item is IHighlightingItemInt)
-										(item as IHighlightingItemInt).rbrjd(true);
+										(item as IHighlightingItemInt).SetHover(true);
 
 									if (item_val2 != null)
-										item_val2.rbrjf(true);
+										item_val2.SetLegendbox(true);
 
 									stateUpdated = true;
 									bUpdated = true;
@@ -498,10 +498,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 								else
 								{
 									if (item is IHighlightingItemInt)
-										(item as IHighlightingItemInt).rbrjd(false);
+										(item as IHighlightingItemInt).SetHover(false);
 
 									if (item_val2 != null)
-										item_val2.rbrjf(false);
+										item_val2.SetLegendbox(false);
 
 									if (bVisibleUntilUpdate != series_base.rbkpz)
 										stateUpdated = true;
@@ -536,13 +536,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 						foreach (SeriesBase3D item4 in allSeries)
 						{
 							LegendBoxObject item3 = (LegendBoxObject)item4;
-							SeriesBase3D item2 = item3.rblmm as SeriesBase3D;
+							SeriesBase3D item2 = item3.m_obj as SeriesBase3D;
 							if (item2 != null)
 							{
 								IHighlightingItemInt item_val3 = item2 as IHighlightingItemInt;
 
 								if (item_val3 != null)
-									item_val3.rbrjf(false);
+									item_val3.SetLegendbox(false);
 							}
 						}
 

@@ -19,7 +19,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
     {
         /// <summary>
         /// Reloads the fill bitmaps of axis titles, annotations, rectangles and surface series, and
-        /// reloads mesh model resources when tawak.rbhtb accepts the rendering object rbemg. Null
+        /// reloads mesh model resources when global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef accepts the rendering object rbemg. Null
         /// axes, fills and lists are skipped.
         /// </summary>
         internal void ReloadFillTextures()
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 }
             }
 
-            // The mesh models are touched only when tawak.rbhtb returns true for rbemg.
+            // The mesh models are touched only when global::ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef returns true for rbemg.
             if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_listMeshModels != null)
             {
                 foreach (MeshModel mesh in m_listMeshModels)
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 // The longest title length is measured only when at least one series is shown.
                 // Otherwise it stays 0.
-                int nMaxLegendSeriesTitleLength = global::LegendBoxLayout.MeasureTextHeight(m_legendBox3D.rbljq, context);
+                int nMaxLegendSeriesTitleLength = global::LegendBoxLayout.MeasureTextHeight(m_legendBox3D.m_fontSeriesTitle, context);
                 if (nMaxSeriesTitleLength < nMaxLegendSeriesTitleLength)
                 {
                     nMaxSeriesTitleLength = nMaxLegendSeriesTitleLength;
@@ -416,9 +416,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 legendBoxLayoutInfo.RowCount = 1;
                 // The width term is at least the longest legend title plus 8, at least rbkxq plus
                 // twice rbkwr, and at least the surface scale value rbkxf.
-                legendBoxLayoutInfo.ItemHeight = Math.Max(legendBoxLayoutInfo.ItemHeight, nMaxSeriesTitleLength + 8);
-                legendBoxLayoutInfo.ItemHeight = Math.Max(legendBoxLayoutInfo.ItemHeight, legendBoxLayoutInfo.OffsetY + legendBoxLayoutInfo.Padding * 2);
-                legendBoxLayoutInfo.ItemHeight = Math.Max(legendBoxLayoutInfo.ItemHeight, legendBoxLayoutInfo.IconHeight);
+                legendBoxLayoutInfo.RowHeight = Math.Max(legendBoxLayoutInfo.RowHeight, nMaxSeriesTitleLength + 8);
+                legendBoxLayoutInfo.RowHeight = Math.Max(legendBoxLayoutInfo.RowHeight, legendBoxLayoutInfo.OffsetY + legendBoxLayoutInfo.Padding * 2);
+                legendBoxLayoutInfo.RowHeight = Math.Max(legendBoxLayoutInfo.RowHeight, legendBoxLayoutInfo.IconHeight);
                 // This is the starting value for rbkwv. Both layout branches below overwrite it
                 // with the larger of the last measured title width and the header width.
                 legendBoxLayoutInfo.ColumnWidth = (int)legendBoxLayoutInfo.Scale;
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         {
                             if (series.m_bShowInLegendBox)
                             {
-                                ViewBase.rblpa(context, legendBox.rbmnl, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasPointSeries, ref nEntryNo);
+                                ViewBase.MeasureLegendTitle(context, legendBox.rbmnl, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasPointSeries, ref nEntryNo);
                                 break;
                             }
                         }
@@ -453,7 +453,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         {
                             if (series.m_bShowInLegendBox)
                             {
-                                ViewBase.rblpa(context, legendBox.rbmnk, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasBarSeries, ref nEntryNo);
+                                ViewBase.MeasureLegendTitle(context, legendBox.rbmnk, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasBarSeries, ref nEntryNo);
                                 break;
                             }
                         }
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series.m_bShowInLegendBox)
                         {
-                            ViewBase.rblpa(context, legendBox.rbmnj, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasWaterfallSeries, ref nEntryNo);
+                            ViewBase.MeasureLegendTitle(context, legendBox.rbmnj, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasWaterfallSeries, ref nEntryNo);
                             break;
                         }
                     }
@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series.m_bShowInLegendBox)
                         {
-                            ViewBase.rblpa(context, legendBox.rbmnm, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasSurfaceSeries, ref nEntryNo);
+                            ViewBase.MeasureLegendTitle(context, legendBox.rbmnm, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasSurfaceSeries, ref nEntryNo);
                             break;
                         }
                     }
@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (series.m_bShowInLegendBox)
                         {
-                            ViewBase.rblpa(context, legendBox.rbmnn, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasMeshModels, ref nEntryNo);
+                            ViewBase.MeasureLegendTitle(context, legendBox.rbmnn, legendBoxLayoutInfo, ref legendBoxLayoutInfo.HasMeshModels, ref nEntryNo);
                             break;
                         }
                     }
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // entry count therefore covers both headers and series entries.
                         nEntryNo++;
 
-                        RectangleRD announcementRectangleRD = ViewBase.rbloz(context, legendBox, legendBoxLayoutInfo, seriesTitle.m_strTitleText);
+                        RectangleRD announcementRectangleRD = ViewBase.MeasureLegendEntry(context, legendBox, legendBoxLayoutInfo, seriesTitle.m_strTitleText);
 
                         // The title width is reset to the base width rbkxe before each entry, so
                         // only the last measured entry's width is kept after the loop.
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         // As in the horizontal branch, seriesTitle is null for series types other
                         // than the three checked above. It must be set before this call.
-                        RectangleRD announcementRectangleRD = ViewBase.rbloz(context, legendBox, legendBoxLayoutInfo, seriesTitle.m_strTitleText);
+                        RectangleRD announcementRectangleRD = ViewBase.MeasureLegendEntry(context, legendBox, legendBoxLayoutInfo, seriesTitle.m_strTitleText);
 
                         titleCalculator = (int)legendBoxLayoutInfo.Scale;
 
@@ -617,9 +617,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                         // Each entry takes at least the row height rbkwt. A taller measured entry
                         // adds its own height instead.
-                        if (nEntryHeight < legendBoxLayoutInfo.ItemHeight)
+                        if (nEntryHeight < legendBoxLayoutInfo.RowHeight)
                         {
-                            noOfEntriesInSeries += legendBoxLayoutInfo.ItemHeight;
+                            noOfEntriesInSeries += legendBoxLayoutInfo.RowHeight;
                         }
                         else
                         {
@@ -636,26 +636,26 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         if (m_listPointLineSeries3D != null && m_listPointLineSeries3D.Count > 0 && legendBoxLayoutInfo.HasPointSeries)
                         {
-                            nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
+                            nNoOfScaleEntries += legendBoxLayoutInfo.RowHeight;
                         }
                         if (m_listBarSeries3D != null && m_listBarSeries3D.Count > 0 && legendBoxLayoutInfo.HasBarSeries)
                         {
-                            nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
+                            nNoOfScaleEntries += legendBoxLayoutInfo.RowHeight;
                         }
                         // Unlike the point-line and bar lists, the waterfall and surface lists are
                         // dereferenced without a null check. Their property setters replace null
                         // with an empty list.
                         if (m_listWaterfallSeries3D.Count > 0 && legendBoxLayoutInfo.HasWaterfallSeries)
                         {
-                            nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
+                            nNoOfScaleEntries += legendBoxLayoutInfo.RowHeight;
                         }
                         if (m_listSurfaceGridSeries3D.Count > 0 && legendBoxLayoutInfo.HasSurfaceSeries)
                         {
-                            nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
+                            nNoOfScaleEntries += legendBoxLayoutInfo.RowHeight;
                         }
                         if (m_listSurfaceMeshSeries3D.Count > 0 && legendBoxLayoutInfo.HasMeshModels)
                         {
-                            nNoOfScaleEntries += legendBoxLayoutInfo.ItemHeight;
+                            nNoOfScaleEntries += legendBoxLayoutInfo.RowHeight;
                         }
                     }
 
@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                     // The initial row count is the stacked height divided by the row height,
                     // truncated to an integer.
-                    legendBoxLayoutInfo.RowCount = (int)((float)nWholeHeight / (float)legendBoxLayoutInfo.ItemHeight);
+                    legendBoxLayoutInfo.RowCount = (int)((float)nWholeHeight / (float)legendBoxLayoutInfo.RowHeight);
 
                     // Column spanning applies only in VerticalColumnSpan layout, and only when the
                     // stacked height exceeds chart.rbixc. Plain Vertical layout keeps a single
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         // Rows per column is the height split across columns and then divided by
                         // the row height rbkwt. Both casts truncate, so the result can come out as
                         // 0.
-                        legendBoxLayoutInfo.RowCount = (int)((float)nWholeHeight / (float)legendBoxLayoutInfo.ColumnCount / legendBoxLayoutInfo.ItemHeight);
+                        legendBoxLayoutInfo.RowCount = (int)((float)nWholeHeight / (float)legendBoxLayoutInfo.ColumnCount / legendBoxLayoutInfo.RowHeight);
 
                         // A zero row count would make the loop below spin forever, so the column
                         // adjustment is skipped in that case.
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         {
                             // The integer division nWholeHeight / rbkwt is the total entry count.
                             // Columns are added until columns * rows covers that count.
-                            while (legendBoxLayoutInfo.ColumnCount * legendBoxLayoutInfo.RowCount < nWholeHeight / legendBoxLayoutInfo.ItemHeight)
+                            while (legendBoxLayoutInfo.ColumnCount * legendBoxLayoutInfo.RowCount < nWholeHeight / legendBoxLayoutInfo.RowHeight)
                             {
                                 legendBoxLayoutInfo.ColumnCount++;
                             }
@@ -704,9 +704,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 legendBoxLayoutInfo.ColumnCount,
                 legendBoxLayoutInfo.ColumnWidth,
                 legendBoxLayoutInfo.RowCount,
-                legendBoxLayoutInfo.ItemHeight,
-                out legendBoxLayoutInfo.rbklp,
-                out legendBoxLayoutInfo.rbkwo,
+                legendBoxLayoutInfo.RowHeight,
+                out legendBoxLayoutInfo.X,
+                out legendBoxLayoutInfo.Y,
                 out legendBoxLayoutInfo.Width,
                 out legendBoxLayoutInfo.Height,
                 legendBoxLayoutInfo.Padding);

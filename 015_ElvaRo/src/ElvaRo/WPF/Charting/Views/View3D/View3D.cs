@@ -520,8 +520,8 @@ Vector3 _mouseDownPointWorld = new Vector3();
             // The back wall's two grid colours are exchanged. The first is saved here because the
             // next call overwrites it before it is written into the second.
             ColorRD colorWallGridTemp = m_wallBack.m_colorWallGridDim1;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim1, m_wallBack.rbmzj, ref m_wallBack.m_colorWallGridDim1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.rbmzj, colorWallGridTemp, ref m_wallBack.m_colorWallGridDim2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim1, m_wallBack.m_colorWallGridDim2, ref m_wallBack.m_colorWallGridDim1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim2, colorWallGridTemp, ref m_wallBack.m_colorWallGridDim2UI);
             m_wallBack.m_wallGridStrips = global::tawan.rbhvl;
             _walls_2d.Add(m_wallBack);
         }
@@ -542,8 +542,8 @@ Vector3 _mouseDownPointWorld = new Vector3();
             // Same exchange of the two grid colours as on the back wall, using this wall's own
             // first colour.
             colorWallGridTemp = m_wallFront.m_colorWallGridDim1;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim1, m_wallFront.rbmzj, ref m_wallFront.m_colorWallGridDim1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.rbmzj, colorWallGridTemp, ref m_wallFront.m_colorWallGridDim2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim1, m_wallFront.m_colorWallGridDim2, ref m_wallFront.m_colorWallGridDim1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim2, colorWallGridTemp, ref m_wallFront.m_colorWallGridDim2UI);
             m_wallFront.m_wallGridStrips = global::tawan.rbhvl;
             _walls_2d.Add(m_wallFront);
         }
@@ -726,9 +726,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             if( m_wallLeft != null ) {
                 m_wallLeft.m_wallType = WallType.Left;
-                m_wallLeft.m_vWallNormal.X = -1;
-                m_wallLeft.m_vWallNormal.Y = 0;
-                m_wallLeft.m_vWallNormal.Z = 0;
+                m_wallLeft.m_vNormalOut.X = -1;
+                m_wallLeft.m_vNormalOut.Y = 0;
+                m_wallLeft.m_vNormalOut.Z = 0;
                 m_wallLeft.SetNewParent(this);
             }
 
@@ -741,9 +741,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             if( m_wallRight != null ) {
                 m_wallRight.m_wallType = WallType.Right;
-                m_wallRight.m_vWallNormal.X = 1;
-                m_wallRight.m_vWallNormal.Y = 0;
-                m_wallRight.m_vWallNormal.Z = 0;
+                m_wallRight.m_vNormalOut.X = 1;
+                m_wallRight.m_vNormalOut.Y = 0;
+                m_wallRight.m_vNormalOut.Z = 0;
                 m_wallRight.SetNewParent(this);
             }
 
@@ -756,9 +756,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             if( m_wallBack != null ) {
                 m_wallBack.m_wallType = WallType.Back;
-                m_wallBack.m_vWallNormal.X = 0;
-                m_wallBack.m_vWallNormal.Y = 0;
-                m_wallBack.m_vWallNormal.Z = 1;
+                m_wallBack.m_vNormalOut.X = 0;
+                m_wallBack.m_vNormalOut.Y = 0;
+                m_wallBack.m_vNormalOut.Z = 1;
                 m_wallBack.SetNewParent(this);
             }
 
@@ -771,9 +771,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             if( m_wallFront != null ) {
                 m_wallFront.m_wallType = WallType.Front;
-                m_wallFront.m_vWallNormal.X = 0;
-                m_wallFront.m_vWallNormal.Y = 0;
-                m_wallFront.m_vWallNormal.Z = -1;
+                m_wallFront.m_vNormalOut.X = 0;
+                m_wallFront.m_vNormalOut.Y = 0;
+                m_wallFront.m_vNormalOut.Z = -1;
                 m_wallFront.SetNewParent(this);
             }
 
@@ -786,9 +786,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             if( m_wallTop != null ) {
                 m_wallTop.m_wallType = WallType.Top;
-                m_wallTop.m_vWallNormal.X = 0;
-                m_wallTop.m_vWallNormal.Y = 1;
-                m_wallTop.m_vWallNormal.Z = 0;
+                m_wallTop.m_vNormalOut.X = 0;
+                m_wallTop.m_vNormalOut.Y = 1;
+                m_wallTop.m_vNormalOut.Z = 0;
                 m_wallTop.SetNewParent(this);
             }
             rbmym = true;
@@ -800,9 +800,9 @@ Vector3 _mouseDownPointWorld = new Vector3();
 
             if( m_wallBottom != null ) {
                 m_wallBottom.m_wallType = WallType.Bottom;
-                m_wallBottom.m_vWallNormal.X = 0;
-                m_wallBottom.m_vWallNormal.Y = -1;
-                m_wallBottom.m_vWallNormal.Z = 0;
+                m_wallBottom.m_vNormalOut.X = 0;
+                m_wallBottom.m_vNormalOut.Y = -1;
+                m_wallBottom.m_vNormalOut.Z = 0;
                 m_wallBottom.SetNewParent(this);
             }
             rbmym = true;
@@ -924,7 +924,7 @@ Vector3 _mouseDownPointWorld = new Vector3();
         [NonSerialized]
         internal PointDouble3D _rangeStartLimits;
         [NonSerialized]
-        private System.Collections.Generic.List<global::tawdj> _renderObjects;
+        private System.Collections.Generic.List<UserInteractiveObjectHitInfo3D> m_listNearestMousedObjects;
 
 
         #endregion

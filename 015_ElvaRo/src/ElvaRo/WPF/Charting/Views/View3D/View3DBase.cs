@@ -207,13 +207,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         private void Init()
         {
             m_materialSpecular = new RenderingEngineBase.Material();
-            m_materialSpecular.Ambient = ColorRD.FromArgb(0);
-            m_materialSpecular.Emissive = ColorRD.FromArgb(0);
-            m_materialSpecular.Diffuse = ColorRD.FromArgb(255, 255, 255, 255);
-            m_materialSpecular.Specular = ColorRD.FromArgb(255, 255, 255, 255);
-            m_materialSpecular.Power = 1f;
+            m_materialSpecular.m_ambientColor = ColorRD.FromArgb(0);
+            m_materialSpecular.m_emissiveColor = ColorRD.FromArgb(0);
+            m_materialSpecular.m_diffuseColor = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.m_specularColor = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.m_fSpecularPower = 1f;
 
-            m_materialDiffuse.Diffuse = ColorRD.White;
+            m_materialDiffuse.m_diffuseColor = ColorRD.White;
 
             //Default settings
             Margins = new Thickness(0, 0, 0, 0);
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 return false;
             if (m_camera == null)
                 return false;
-            return (wall.m_bVisible && !wall.IsHiddenFrom(m_camera.cameraLocation));
+            return (wall.m_bVisible && !wall.IsAutoHiddenByViewPoint(m_camera.cameraLocation));
         }
 
         #region Point/Vector Utilities
@@ -1917,7 +1917,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (interactiveObject is Axis3DBase)
                 (interactiveObject as Axis3DBase).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is WallBase)
-                (interactiveObject as WallBase).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is SeriesBase3D)
                 (interactiveObject as SeriesBase3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is MeshModel)
@@ -2039,13 +2039,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
             m_materialDefault = new RenderingEngineBase.Material();
             m_materialSpecular = new RenderingEngineBase.Material();
-            m_materialSpecular.Ambient = ColorRD.FromArgb(0);
-            m_materialSpecular.Emissive = ColorRD.FromArgb(0);
-            m_materialSpecular.Diffuse = ColorRD.FromArgb(255, 255, 255, 255);
-            m_materialSpecular.Specular = ColorRD.FromArgb(255, 255, 255, 255);
-            m_materialSpecular.Power = 1f;
+            m_materialSpecular.m_ambientColor = ColorRD.FromArgb(0);
+            m_materialSpecular.m_emissiveColor = ColorRD.FromArgb(0);
+            m_materialSpecular.m_diffuseColor = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.m_specularColor = ColorRD.FromArgb(255, 255, 255, 255);
+            m_materialSpecular.m_fSpecularPower = 1f;
             m_materialDiffuse = new RenderingEngineBase.Material();
-            m_materialDiffuse.Diffuse = ColorRD.White;
+            m_materialDiffuse.m_diffuseColor = ColorRD.White;
         }
 
         #endregion

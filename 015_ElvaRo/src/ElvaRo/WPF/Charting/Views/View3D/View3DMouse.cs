@@ -509,12 +509,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // The first entry in rbmki is kept as it is. Every later entry is set to idle, so at
             // most one stays active.
-            int countKeyValueList = rbmki.Count;
+            int countKeyValueList = m_listNearestMousedObjects.Count;
             if (1 < countKeyValueList)
             {
                 for (int i = 1; i < countKeyValueList; i++)
                 {
-                    ViewBase.SetInteractiveObjectToIdle(rbmki[i].Object as UserInteractiveObject);
+                    ViewBase.SetInteractiveObjectToIdle(m_listNearestMousedObjects[i].UserInteractiveObject as UserInteractiveObject);
                 }
             }
 

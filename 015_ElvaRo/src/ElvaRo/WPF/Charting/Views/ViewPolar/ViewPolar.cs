@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       axis.FreeDrawData();
       if (m_listSectors != null)
       foreach (Sector sec in m_listSectors)
-        sec.FreeDrawData();
+        sec.FreePrimitives();
     }
 
     /// <summary>
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         foreach (Sector sec in m_listSectors)
         {
           if ((sec.m_axis == axis))
-            sec.FreeDrawData();
+            sec.FreePrimitives();
         }
 
       if (m_dataCursor != null)

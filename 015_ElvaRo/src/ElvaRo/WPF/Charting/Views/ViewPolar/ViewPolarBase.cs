@@ -210,7 +210,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 int X = (int)pp.X;
                 int Y = (int)pp.Y;
                 // The bounds test is inclusive on all four edges.
-                if (X >= m_legendBox.rblix.X && X <= m_legendBox.rblix.Right && Y >= m_legendBox.rblix.Y && Y <= m_legendBox.rblix.Bottom)
+                if (X >= m_legendBox.m_rectLegendBox.X && X <= m_legendBox.m_rectLegendBox.Right && Y >= m_legendBox.m_rectLegendBox.Y && Y <= m_legendBox.m_rectLegendBox.Bottom)
                 {
                     if (m_legendBox.m_bShowCheckboxes)
                     {
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                         {
                             Sector series2D = m_listSectors[i];
 
-                            if (((LegendBoxObject)series2D).rblmo(X, Y, m_legendBox, this) )
+                            if (((LegendBoxObject)series2D).HandleButtonDownOrClickCheckBoxAndTitle(X, Y, m_legendBox, this) )
                             {
                                 return true;
                             }
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                         {
                             Sector series2D = m_listSectors[i];
 
-                            if (((LegendBoxObject)series2D).rblmp(X, Y, m_legendBox, this) )
+                            if (((LegendBoxObject)series2D).HandleButtonDownOrClickTitleText(X, Y, m_legendBox, this) )
                             {
                                 return true;
                             }
@@ -261,9 +261,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                     {
                         Sector series2D = m_listSectors[i];
 
-                        if (((LegendBoxObject)series2D).rblmq(X, Y, m_legendBox, this))
+                        if (((LegendBoxObject)series2D).HandleButtonUpCheckBoxAndTitle(X, Y, m_legendBox, this))
                         {
-                            if (m_legendBox.rbljb != null)
+                            if (m_legendBox.m_seriesVisibleStateChanged != null)
                             {
                                 series2D.m_bVisible = !series2D.m_bVisible;
                             }
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                     {
                         Sector series2D = m_listSectors[i];
 
-                        if (((LegendBoxObject)series2D).rblmr(X, Y, m_legendBox, this) )
+                        if (((LegendBoxObject)series2D).HandleButtonUpTitle(X, Y, m_legendBox, this) )
                         {
                             bExit = true;
                             bKeepLooking = false;

@@ -841,8 +841,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			RD_DX::PointFloat center=this.mtykg;
 			double num=(double)this.mtyiw;
-			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.m_Chart.mtuui : (double)1) - (double)center.X) / num);
-			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.m_Chart.mtuuj : (double)1) - (double)center.Y) / (double)(-num));
+			screenCoords.X=(float)(((double)screenCoords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - (double)center.X) / num);
+			screenCoords.Y=(float)(((double)screenCoords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - (double)center.Y) / (double)(-num));
 		}
 		internal void mtyjr(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
@@ -852,8 +852,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			RD_DX::PointFloat center=this.mtykg;
 			double num=(double)this.mtyiw;
-			coords.X=(float)(((double)coords.X * (useDip ? this.m_Chart.mtuui : (double)1) - (double)center.X) / num);
-			coords.Y=(float)(((double)coords.Y * (useDip ? this.m_Chart.mtuuj : (double)1) - (double)center.Y) / (double)(-num));
+			coords.X=(float)(((double)coords.X * (useDip ? this.m_Chart.rbjaj : (double)1) - (double)center.X) / num);
+			coords.Y=(float)(((double)coords.Y * (useDip ? this.m_Chart.rbjak : (double)1) - (double)center.Y) / (double)(-num));
 		}
 
 		public PointUnitCircle CoordsToUCValue(PointFloat screenCoords, bool useDip=true)
@@ -877,16 +877,16 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		{
 			RD_DX::PointFloat center=this.mtykg;
 			double num=(double)this.mtyiw;
-			coords.X=(float)((double)coords.X * num / (useDip ? this.m_Chart.mtuui : (double)1) + (double)center.X);
-			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_Chart.mtuuj : (double)1) + (double)center.Y);
+			coords.X=(float)((double)coords.X * num / (useDip ? this.m_Chart.rbjaj : (double)1) + (double)center.X);
+			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_Chart.rbjak : (double)1) + (double)center.Y);
 		}
 
 		internal void mtyjs(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
 			RD_DX::PointFloat center=this.mtykg;
 			double num=(double)this.mtyiw;
-			coords.X=(float)((double)coords.X * num / (useDip ? this.m_Chart.mtuui : (double)1) + (double)center.X);
-			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_Chart.mtuuj : (double)1) + (double)center.Y);
+			coords.X=(float)((double)coords.X * num / (useDip ? this.m_Chart.rbjaj : (double)1) + (double)center.X);
+			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_Chart.rbjak : (double)1) + (double)center.Y);
 		}
 
 		public PointFloat UCValueToCoord(PointFloat ucValue, bool useDip=true)
@@ -1084,13 +1084,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				if (x >= this.m_legendBox.mtxfx.X && x <= this.m_legendBox.mtxfx.Right && y >= this.m_legendBox.mtxfx.Y && y <= this.m_legendBox.mtxfx.Bottom)
 				{
 					List<RoundItemBase> roundItemBases=this.GetChildsList();
-					this.m_legendBox.mtxgb=null;
-					this.m_legendBox.mtxgc=null;
+					this.m_legendBox.m_seriesVisibleStateChanged=null;
+					this.m_legendBox.m_seriesTitleMouseStateChanged=null;
 					if (this.m_legendBox.m_bShowCheckboxes)
 					{
 						foreach (RoundItemBase roundItemBase in roundItemBases)
 						{
-							if (!((LegendBoxObject)roundItemBase).mtxkl(x, y, this.m_legendBox, this))
+							if (!((LegendBoxObject)roundItemBase).HandleButtonDownOrClickCheckBoxAndTitle(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1101,7 +1101,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					{
 						foreach (RoundItemBase roundItemBase1 in roundItemBases)
 						{
-							if (!((LegendBoxObject)roundItemBase1).mtxkm(x, y, this.m_legendBox, this))
+							if (!((LegendBoxObject)roundItemBase1).HandleButtonDownOrClickTitleText(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1255,19 +1255,19 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			int y=(int)position.Y;
 			if (this.m_legendBox!=null && this.m_legendBox.m_bVisible)
 			{
-				this.m_legendBox.mtxgb=null;
-				this.m_legendBox.mtxgc=null;
+				this.m_legendBox.m_seriesVisibleStateChanged=null;
+				this.m_legendBox.m_seriesTitleMouseStateChanged=null;
 				if (this.m_legendBox.m_bShowCheckboxes)
 				{
 					foreach (RoundItemBase roundItemBase in this.GetChildsList())
 					{
-						if (!((LegendBoxObject)roundItemBase).mtxkn(x, y, this.m_legendBox, this))
+						if (!((LegendBoxObject)roundItemBase).HandleButtonUpCheckBoxAndTitle(x, y, this.m_legendBox, this))
 						{
 							continue;
 						}
 						// Visibility is toggled only when the checkbox hit set mtxgb. A hit
 						// elsewhere on the entry just frees the item's draw data.
-						if (this.m_legendBox.mtxgb!=null)
+						if (this.m_legendBox.m_seriesVisibleStateChanged!=null)
 						{
 							roundItemBase.m_bVisible=!roundItemBase.m_bVisible;
 							roundItemBase.SetCurrentValue(RoundItemBase.VisibleProperty, roundItemBase.m_bVisible);
@@ -1280,7 +1280,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				{
 					foreach (RoundItemBase roundItemBase1 in this.GetChildsList())
 					{
-						if (!((LegendBoxObject)roundItemBase1).mtxko(x, y, this.m_legendBox, this))
+						if (!((LegendBoxObject)roundItemBase1).HandleButtonUpTitle(x, y, this.m_legendBox, this))
 						{
 							continue;
 						}
@@ -1485,14 +1485,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				if (x >= this.m_legendBox.mtxfx.X && x <= this.m_legendBox.mtxfx.Right && y >= this.m_legendBox.mtxfx.Y && y <= this.m_legendBox.mtxfx.Bottom)
 				{
-					this.m_legendBox.mtxgb=null;
-					this.m_legendBox.mtxgc=null;
+					this.m_legendBox.m_seriesVisibleStateChanged=null;
+					this.m_legendBox.m_seriesTitleMouseStateChanged=null;
 					IEnumerator enumerator=this.GetLegedBoxObjectContainersIterator();
 					if (this.m_legendBox.m_bShowCheckboxes)
 					{
 						while (enumerator.MoveNext())
 						{
-							if (!((ILegendBoxObjectContainer)enumerator.Current).getLegendBoxObject().mtxkl(x, y, this.m_legendBox, this))
+							if (!((ILegendBoxObjectContainer)enumerator.Current).getLegendBoxObject().HandleButtonDownOrClickCheckBoxAndTitle(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1502,7 +1502,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					else if (!this.m_legendBox.m_bMoveFromSeriesTitle)
 					{
 						while (enumerator.MoveNext()) {
-							if (!((ILegendBoxObjectContainer)enumerator.Current).getLegendBoxObject().mtxkm(x, y, this.m_legendBox, this))
+							if (!((ILegendBoxObjectContainer)enumerator.Current).getLegendBoxObject().HandleButtonDownOrClickTitleText(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1686,8 +1686,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				}
 				if (this.m_legendBox!=null)
 				{
-					this.m_legendBox.mtxgb=null;
-					this.m_legendBox.mtxgc=null;
+					this.m_legendBox.m_seriesVisibleStateChanged=null;
+					this.m_legendBox.m_seriesTitleMouseStateChanged=null;
 					if (this.m_legendBox.m_bVisible && this.m_legendBox.m_bUserInteraction && this.m_legendBox!=handledObject)
 					{
 						bool legendChanged=false;
@@ -1709,7 +1709,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 								if (interactiveItem!=null && legendBoxObject!=null)
 								{
 									bool highlightedBefore=interactiveItem.mtwmn;
-									if (!itemFound && legendBoxObject.mtxkk(x, y, this.m_legendBox, this))
+									if (!itemFound && legendBoxObject.HandlePositionMoveTitle(x, y, this.m_legendBox, this))
 									{
 										if (highlightingItem!=null)
 										{

@@ -1,0 +1,18 @@
+// Written from its callers: declared nowhere in any part; only what they use.
+namespace ElvaRo.WinForms.Charting.Maps
+{
+    internal class MapConversion
+    {
+        internal class PolyLineItem
+        {
+        }
+
+        internal class PolygonItem
+        {
+        }
+
+        internal class PointItem
+        {
+        }
+    }
+}

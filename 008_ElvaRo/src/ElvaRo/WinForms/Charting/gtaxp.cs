@@ -1,0 +1,26 @@
+// Written from its callers: declared nowhere in any part; only what they use.
+/// <summary>
+/// Font presets: which default font a chart element takes (TitleBase and its subclasses take one in
+/// their constructors; gtaxq.uwaha turns it into a font).
+/// </summary>
+internal enum gtaxp
+{
+    /// <summary>Chart title (ChartTitle).</summary>
+    mytmm,
+    /// <summary>Licence text drawn over the chart (LanneRen.5).</summary>
+    mytmn,
+    /// <summary>Rendering debug info (LanneRen.5).</summary>
+    mytmo,
+    /// <summary>Event marker title.</summary>
+    mytmt,
+    /// <summary>Annotation text.</summary>
+    mytmw,
+    /// <summary>Y axis title.</summary>
+    mytng,
+    /// <summary>Y axis units.</summary>
+    mytnh,
+    /// <summary>Bar series labels.</summary>
+    mytni,
+    /// <summary>Bordered filled title default.</summary>
+    mytnx
+}

@@ -1,0 +1,4 @@
+// Written from its callers: declared nowhere in any part; only what they use.
+internal class gtayl
+{
+}

@@ -1,0 +1,6 @@
+// Written from its callers: declared nowhere in any part; only what they use.
+internal struct gtaxl
+{
+    internal double qckdw;
+    internal double qckdx;
+}

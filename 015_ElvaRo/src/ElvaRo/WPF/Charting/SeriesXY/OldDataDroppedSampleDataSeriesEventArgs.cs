@@ -1,0 +1,10 @@
+// OldDataDroppedSampleDataSeriesEventArgs: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/OldDataDroppedSampleDataSeriesEventArgs.cs (the 017_ElvaRo flavour's copy); 015 and 023 hold none.
+namespace ElvaRo.WPF.Charting.SeriesXY;
+
+/// <summary>
+/// Old-data-dropped arguments for a SampleDataSeries.
+/// </summary>
+public class OldDataDroppedSampleDataSeriesEventArgs : OldDataDroppedEventArgs
+{
+	public SampleDataSeries Series;
+}

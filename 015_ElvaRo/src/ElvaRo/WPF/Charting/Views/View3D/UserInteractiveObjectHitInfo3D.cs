@@ -1,0 +1,16 @@
+// UserInteractiveObjectHitInfo3D: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/UserInteractiveObjectHitInfo3D.cs (the 016_ElvaRo flavour's copy);
+// 015 names it global::tawdj (View3D.4's hit list: rbkvs object, rbkvt distance, rbkvu buttons, in this order).
+namespace ElvaRo.WPF.Charting.Views.View3D
+{
+	/// <summary>
+	/// One object under the pointer in the 3D view: the object, its distance along the pick ray and the button states.
+	/// </summary>
+	internal struct UserInteractiveObjectHitInfo3D
+	{
+		internal object UserInteractiveObject;
+
+		internal float HitDistance;
+
+		internal ButtonState ButtonStates;
+	}
+}

@@ -1,0 +1,80 @@
+// The chart's IChartNodeInt side, joined from 011_ElvaRoWinFormsCharting/src/LanneRen.5.cs (ysris/ysrit = this
+// flavour's ChildPropertyChanged/SetSubNodeOwners): the chart is the root node of its tree, so it is its own Chart and
+// Parent, and ChildPropertyChanged is where every node's change arrives last. The 011 handler's WinForms back colour
+// and its undeclared helpers (effect-timer gate, scroll bar and auto-label refreshes) have no counterpart here; the
+// title, background, axis, draw-data and repaint parts use this flavour's members.
+namespace ElvaRo.WPF.BindableCharting
+{
+    public sealed partial class LightningChart
+    {
+        IChartNodeInt IChartNodeInt.Parent => this;
+
+        LightningChart IChartNodeInt.Chart => this;
+
+        /// <summary> The chart has no owner to change. </summary>
+        bool IChartNodeInt.SetSubNodeOwners(IChartNodeInt ownerNode)
+        {
+            return false;
+        }
+
+        void IChartNodeInt.ChildPropertyChanged(object relayer, object source, uint flags, string param)
+        {
+            ChildPropertyChanged(relayer, source, flags, param);
+        }
+
+        /// <summary>
+        /// A change of the chart or of one of its nodes: a title change, or an X axis change with
+        /// bit 2, puts the title back to its automatic position; a background change updates the
+        /// clearing colour and checks the font quality; bit 1024 frees the draw data; the chart
+        /// repaints unless bit 32768 is set.
+        /// </summary>
+        internal void ChildPropertyChanged(object sender, object changedItem, uint transactionCode, string details)
+        {
+            if (m_bDisposing || m_bDisposed)
+                return;
+            if (sender is Titles.ChartTitle)
+            {
+                ResetTitlePosition();
+                if (m_chartType == ActiveView.ViewXY)
+                {
+                    m_bUpdateAutomaticMargins = true;
+                }
+            }
+            else if (changedItem != null && changedItem == (object)m_fillBackground)
+            {
+                m_iColorRenderDeviceClear = m_fillBackground.m_color.ToArgb();
+                HighqualityFontConflictCheck();
+            }
+            else if (changedItem is Axes.AxisX)
+            {
+                if ((transactionCode & 2u) == 2u)
+                {
+                    ResetTitlePosition();
+                }
+            }
+
+            // Bit 1024 releases the frame draw data.
+            if ((transactionCode & 1024u) == 1024u)
+            {
+                FreeAllDrawData(false);
+            }
+
+            // Bit 32768 suppresses the repaint for this notice.
+            if ((transactionCode & 32768u) != 32768u)
+            {
+                RequestRenderingWpf();
+            }
+        }
+
+        /// <summary> Invalidation of the chart itself, in the form that ChartNode offers its nodes. </summary>
+        internal void InvalidateChart()
+        {
+            InvalidateChart(0u, null);
+        }
+
+        internal void InvalidateChart(uint flags, string param = null)
+        {
+            ChildPropertyChanged(this, this, flags, param);
+        }
+    }
+}
