@@ -253,5 +253,39 @@ namespace ElvaRo.WinForms.Charting {
 			font.Dispose();
 			return ft;
 		}
+
+		/// <summary>
+		/// The default font for where it is used (joined from 016's DefaultFonts.Create; the
+		/// axes, polar axes and the map notice ask for theirs by FontUsage).
+		/// </summary>
+		internal static ElvaRo.RenderingDefinitions.SharedFont Create(FontUsage usage)
+		{
+			switch (usage)
+			{
+				case FontUsage.AxisXTitle:
+				case FontUsage.AxisYTitle:
+				case FontUsage.Axis3DTitle:
+				case FontUsage.LegendBoxXYCategory:
+				case FontUsage.LegendBoxPolarCategory:
+				case FontUsage.LegendBox3DCategory:
+				case FontUsage.DataCursorResultTableTitle:
+					return new ElvaRo.RenderingDefinitions.SharedFont("Tahoma", 10f, true, false);
+				case FontUsage.AxisYUnits:
+				case FontUsage.Axis3DUnits:
+					return new ElvaRo.RenderingDefinitions.SharedFont("Tahoma", 10f, false, true);
+				case FontUsage.ChartTitle:
+					return new ElvaRo.RenderingDefinitions.SharedFont("Tahoma", 13f, true, false);
+				case FontUsage.EvaluationNag:
+				case FontUsage.SubscriptionEndedNag:
+					return new ElvaRo.RenderingDefinitions.SharedFont("Tahoma", 14f, true, false);
+				case FontUsage.ChartHint:
+				case FontUsage.RenderingDebugInfo:
+				case FontUsage.AnnotationMapPowered:
+				case FontUsage.ContourLineTextStyle:
+					return new ElvaRo.RenderingDefinitions.SharedFont("Tahoma", 9f, false, false);
+				default:
+					return new ElvaRo.RenderingDefinitions.SharedFont("Tahoma", 10f, false, false);
+			}
+		}
 	}
 }

@@ -125,9 +125,9 @@ internal class LegendBoxXYLayout : LegendBoxLayout
 	/// </summary>
 	public LegendBoxXYLayout( ElvaRo.WPF.Charting.Views.ViewXY.LegendBoxXY legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
 	{
-		CategoryFont = legendBox.rblru;
+		CategoryFont = legendBox.m_fontCategory;
 		// With Categorization.None, CategoryTitleHeight stays 0 and RowHeight is left unchanged.
-		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.Categorization.None )
+		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.LegendBoxCategorization.None )
 		{
 			CategoryTitleHeight = MeasureTextHeight( CategoryFont , measureText );
 			RowHeight = System.Math.Max( RowHeight , CategoryTitleHeight );
@@ -145,8 +145,8 @@ internal class LegendBox3DLayout : LegendBoxLayout
 	public bool HasSeriesTitles;
 	public LegendBox3DLayout( ElvaRo.WPF.Charting.Views.View3D.LegendBox3D legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
 	{
-		CategoryFont = legendBox.rblru;
-		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.Categorization.None )
+		CategoryFont = legendBox.m_fontCategory;
+		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.LegendBoxCategorization.None )
 		{
 			CategoryTitleHeight = MeasureTextHeight( CategoryFont , measureText );
 			RowHeight = System.Math.Max( RowHeight , CategoryTitleHeight );
@@ -181,7 +181,7 @@ internal class LegendBoxPolarLayout : LegendBoxLayout
 	public LegendBoxPolarLayout( ElvaRo.WPF.Charting.Views.ViewPolar.LegendBoxPolar legendBox , global::ElvaRo.WPF.Charting.LightningChart.MeasureTextHandler measureText , float scale , int textHeight ) : base( (ElvaRo.WPF.Charting.Views.LegendBoxBase)legendBox , measureText , scale , textHeight )
 	{
 		CategoryFont = legendBox.rblru;
-		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.Categorization.None )
+		if( legendBox.m_enumCategorization != ElvaRo.WPF.Charting.LegendBoxCategorization.None )
 		{
 			CategoryTitleHeight = MeasureTextHeight( CategoryFont , measureText );
 			RowHeight = System.Math.Max( RowHeight , CategoryTitleHeight );

@@ -252,7 +252,7 @@ internal class SmithGridLines
 		int count = firstCount + Lines[1].Count;
 		// Lines are updated concurrently; each iteration touches only its own line, and the lists
 		// must not change during the loop.
-		System.Threading.Tasks.Parallel.For(0, count, tavrp.rbegm, (i) =>
+		System.Threading.Tasks.Parallel.For(0, count, global::ElvaRo.LCMultiThreading.Options, (i) =>
 		{
 			SmithGridLine line = (i < firstCount) ? Lines[0][i] : Lines[1][i - firstCount];
 

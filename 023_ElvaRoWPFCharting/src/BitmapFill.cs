@@ -80,8 +80,8 @@ namespace ElvaRo.WPF.Charting
 				{
 					// The pixel size is taken from the converted frame and truncated to int; for
 					// example, 100.7 becomes 100.
-					m_bitmapData = ChartTools.rjqsj(m_image);
-					var size = m_bitmapData.rjqzs();
+					m_bitmapData = ChartTools.Make32BitBitmapData(m_image);
+					var size = m_bitmapData.GetSize();
 					m_iImageWidth = (int)size.Width; m_iImageHeight = (int)size.Height;
 				}
 				else
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.Charting
 		{
 			if (source == null)
 				return null;
-			BitmapFill copy = new BitmapFill(source.rjqpt as IChartNode);
+			BitmapFill copy = new BitmapFill(source.m_Parent as IChartNode);
 			copy.m_enumLayout = source.m_enumLayout;
 			copy.m_iImageHeight = source.m_iImageHeight;
 			copy.m_iImageWidth = source.m_iImageWidth;

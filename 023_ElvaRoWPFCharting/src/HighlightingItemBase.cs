@@ -128,10 +128,10 @@ namespace ElvaRo.WPF.Charting
         protected virtual bool InvokeHighlightedStateChangedEvent(HighlightStateSource source)
         {
             // When chart events are disabled nothing is raised and false is returned.
-            if (CC.IsChartEventsEnabled(m_owner, false))
+            if (CC.IsChartEventsEnabled(m_Parent, false))
             {
                 HighlightedStateEventArgs ea = new HighlightedStateEventArgs(this, source, IsHighlighted());
-                return ((IChartNodeInt)m_owner).ExecuteChartEvent(HighlightedStateChanged, new object[] { this, ea });
+                return ((IChartNodeInt)m_Parent).ExecuteChartEvent(HighlightedStateChanged, new object[] { this, ea });
             }
             return false;
         }

@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.Charting
                 return;
             }
 
-            var userInteractiveDeviceEventArgs = global::xtoyp.rjomg(eventArgs, this, UserInteractiveDeviceEventType.Moved);
+            var userInteractiveDeviceEventArgs = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToUserDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.Moved);
 
             this.UpdateMousePosition(userInteractiveDeviceEventArgs);
 
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.Charting
             // The raw press is kept even though the view gets the wrapped arguments.
             this.rjpee = eventArgs;
 
-            var userInteractiveDeviceEventArgs = global::xtoyp.rjomg(eventArgs, this, UserInteractiveDeviceEventType.ButtonDown);
+            var userInteractiveDeviceEventArgs = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToUserDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDown);
 
             // With isButtonDown set, the press position goes to rjpec and rjped is left alone. The
             // move comparison against rjpcu is therefore not disturbed by a press.
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.Charting
 
             this.rjpef = eventArgs;
 
-            UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs = global::xtoyp.rjomg(eventArgs, this, UserInteractiveDeviceEventType.ButtonUp);
+            UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToUserDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonUp);
 
             // Capture is kept while rjrpp reports true for the release. Otherwise it is released,
             // with the flag guarding the resulting move.
@@ -333,13 +333,13 @@ namespace ElvaRo.WPF.Charting
             Action action = () => PerformanceCounters.rjxpn();
             UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs = null;
 
-            if (rjpds != null)
+            if (rbiyt != null)
             {
-                // A null rjpgn counts as status 0. The hit test below runs only when rjpds exists
+                // A null rjpgn counts as status 0. The hit test below runs only when rbiyt exists
                 // and the status is 2.
                 if ((this.rjpgn != null ? (int)this.rjpgn.Status : 0) == 2)
                 {
-                    userInteractiveDeviceEventArgs = global::xtoyp.rjomg(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
+                    userInteractiveDeviceEventArgs = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToUserDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
 
                     if ((this.rjpdv).rjnoh((float)userInteractiveDeviceEventArgs.Position.X, (float)userInteractiveDeviceEventArgs.Position.Y))
                     {
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.Charting
             // that block did not run.
             if (userInteractiveDeviceEventArgs == null)
             {
-                userInteractiveDeviceEventArgs = global::xtoyp.rjomg(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
+                userInteractiveDeviceEventArgs = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToUserDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
             }
 
             this.DispatchInteractiveDeviceEvent(userInteractiveDeviceEventArgs);
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.Charting
             // This marks that a double click happened, for the next OnMouseLeftButtonClicked.
             this.rjpkw = true;
 
-            var userInteractiveDeviceEventArgs = global::xtoyp.rjomg(eventArgs, this, UserInteractiveDeviceEventType.ButtonDoubleClicked);
+            var userInteractiveDeviceEventArgs = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToUserDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDoubleClicked);
 
             this.DispatchInteractiveDeviceEvent(userInteractiveDeviceEventArgs);
             action();
@@ -489,10 +489,10 @@ namespace ElvaRo.WPF.Charting
                 }
                 this.rjpoy(global::xtozc.rjonv);
                 this.FreeDrawData(true);
-                global::xtozs.rjorp(ref this.rjpiz);
-                global::xtozs.rjorp(ref this.rjpja);
-                global::xtozs.rjorp(ref this.rjpbp);
-                global::xtozs.rjorp(ref this.rjpik);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpiz);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpja);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpbp);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpik);
                 this.rjpft = null;
                 this.m_rd = (this.m_OrgEngine = null);
                 if (this.rjpkp != null)
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     this.rjpiu.Clear();
                 }
-                global::xtozs.rjnck(this.rjpiw);
+                ElvaRo.RenderingEngine.DrawData.Dispose(this.rjpiw);
                 if (this.rjpix != null)
                 {
                     IList<ElvaRo.WPF.Charting.Maps.MapItemTitle> list2 = this.rjpix;
@@ -819,9 +819,9 @@ namespace ElvaRo.WPF.Charting
             if (width != 0 && height != 0)
             {
                 this.rjqbw();
-                global::xtozs.rjorp(ref this.rjpja);
-                global::xtozs.rjorp(ref this.rjpiz);
-                global::xtoyp.rjokw(this, ref this.rjpda);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpja);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpiz);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref this.rjpda);
                 if (this.m_rd != null)
                 {
                     this.rjpoy(global::xtozc.rjoob);
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.Charting
                         // E_OUTOFMEMORY
                         if (exSharpDX.ResultCode == new SharpDX.Result(unchecked((int)0x8007000E)))
                         {
-                            this.rjprt(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, exSharpDX.Source, exSharpDX.Message, exSharpDX.StackTrace, false, exSharpDX);
+                            this.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, exSharpDX.Source, exSharpDX.Message, exSharpDX.StackTrace, false, exSharpDX);
                         }
 
                         this.DisposeRenderingEngines(true);
@@ -905,34 +905,34 @@ namespace ElvaRo.WPF.Charting
 
         internal void FreeDrawData(bool freeAll = false)
         {
-            if (this.rjpdj != null)
+            if (this.rbiyk != null)
             {
-                ((IDDContainer)this.rjpdj).FreeDrawData();
+                ((IDDContainer)this.rbiyk).FreeDrawData();
             }
-            if (this.rjpdh != null)
+            if (this.rbiyi != null)
             {
-                ((IDDContainer)this.rjpdh).FreeDrawData();
+                ((IDDContainer)this.rbiyi).FreeDrawData();
             }
-            if (this.rjpdg != null)
+            if (this.rbiyh != null)
             {
-                ((IDDContainer)this.rjpdg).FreeDrawData();
+                ((IDDContainer)this.rbiyh).FreeDrawData();
             }
-            if (this.rjpdi != null)
+            if (this.rbiyj != null)
             {
-                ((IDDContainer)this.rjpdi).FreeDrawData();
+                ((IDDContainer)this.rbiyj).FreeDrawData();
             }
-            if (this.rjpds != null)
+            if (this.rbiyt != null)
             {
-                ((IDDContainer)this.rjpds).FreeDrawData();
+                ((IDDContainer)this.rbiyt).FreeDrawData();
             }
             if (this.m_view3D != null)
             {
-                // freeAll selects rjonv. Otherwise rjxog is used for every view.
-                this.m_view3D.rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
+                // The views free all their draw data whatever the reason (their FreeDrawData takes none).
+                this.m_view3D.FreeDrawData();
             }
             if (this.m_viewXY != null)
             {
-                this.m_viewXY.rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
+                this.m_viewXY.FreeDrawData();
                 this.m_viewXY.FreeStaticXGridDrawData();
                 this.m_viewXY.FreeAllLegendBoxIconData();
                 this.m_viewXY.PendingFreeLegendBoxIconData();
@@ -954,19 +954,19 @@ namespace ElvaRo.WPF.Charting
             }
             if (this.m_viewPolar != null)
             {
-                ((ViewRoundBase)this.m_viewPolar).rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
+                ((ViewRoundBase)this.m_viewPolar).FreeDrawData();
                 this.m_viewPolar.FreeAllLegendBoxIconData();
                 this.m_viewPolar.PendingFreeLegendBoxIconData();
             }
             if (this.m_viewSmith != null)
             {
-                this.m_viewSmith.rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
+                this.m_viewSmith.FreeDrawData();
                 this.m_viewSmith.FreeAllLegendBoxIconData();
                 this.m_viewSmith.PendingFreeLegendBoxIconData();
             }
             if (m_viewPie3D != null)
             {
-                this.m_viewPie3D.rjqzw(freeAll ? xtozc.rjonv : xtozc.rjxog);
+                this.m_viewPie3D.FreeDrawData();
                 this.m_viewPie3D.FreeAllLegendBoxIconData();
                 this.m_viewPie3D.PendingFreeLegendBoxIconData();
             }
@@ -981,25 +981,25 @@ namespace ElvaRo.WPF.Charting
             // This runs only when rjpda is zero or more.
             if (0 <= this.rjpda)
             {
-                global::xtoyp.rjokw(this, ref this.rjpda);
+                global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref this.rjpda);
             }
             // These three resources are kept on a partial free and released only when freeAll is
             // set.
             if (freeAll)
             {
-                global::xtozs.rjorp(ref this.rjpja);
-                global::xtozs.rjorp(ref this.rjpiz);
-                global::xtozs.rjorp(ref this.rjpbp);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpja);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpiz);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.rjpbp);
             }
-            global::xtozs.rjnck(this.rjpiw);
-            if (this.rjpdg != null && this.rjpdg.rjurz != null && this.rjpdg.rjurz.m_fill != null)
+            ElvaRo.RenderingEngine.DrawData.Dispose(this.rjpiw);
+            if (this.rbiyh != null && this.rbiyh._label != null && this.rbiyh._label.m_fill != null)
             {
-                this.rjpdg.rjurz.m_fill.rjqzw();
+                this.rbiyh._label.m_fill.FreeDrawData();
             }
             if (this.m_annotationMapPowered != null)
             {
-                // The partial free here uses rjxoh, not the rjxog passed to the views.
-                this.m_annotationMapPowered.FreeDrawData(freeAll ? global::xtozc.rjonv : global::xtozc.rjxoh);
+                // A partial free passes None as the reason.
+                this.m_annotationMapPowered.FreeDrawData(freeAll ? ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged : ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
             }
             // This extra step runs only when the engine reports FeatureNumberViewPie3D.
             if (this.m_rd != null && this.m_rd.rjwyn() == FeatureNumberViewPie3D)

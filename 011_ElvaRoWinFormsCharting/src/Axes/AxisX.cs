@@ -462,10 +462,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             base.FreeDrawData();
             Shape_TextBufferProxy.Dispose(m_listTextBuffers2);
             Shape_TextBufferProxy.Dispose(m_listTextBuffers4);
-            tcwxo.cwnai(m_textBuffer2);
-            tcwxo.cwnai(m_textBuffer4);
-            tcwxo.cwnai(m_textBuffer1);
-            tcwxo.cwnai(m_textBuffer3);
+            ChartExtensions.SafeDispose(m_textBuffer2);
+            ChartExtensions.SafeDispose(m_textBuffer4);
+            ChartExtensions.SafeDispose(m_textBuffer1);
+            ChartExtensions.SafeDispose(m_textBuffer3);
             Shape_TextBufferProxy.Dispose(m_listTextBuffers1);
             Shape_TextBufferProxy.Dispose(m_listTextBuffers3);
             if (m_title != null)

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Titles;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting.EventMarkers
 {
@@ -303,7 +304,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             m_valueRect = new RectangleRD();
             m_amplitudeRect = new RectangleRD();
-            m_label.m_color = tcwxo.cwndp(m_label.m_colorUI);
+            m_label.m_color = ChartExtensions.ColorToRD(m_label.m_colorUI);
         }
         #endregion
 
@@ -496,7 +497,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             ChartTools.Check(ref fill.m_colorRD, f.m_colorRD, ref fill.m_colorUI);
             // The gradient colour is rebuilt from the source's UI colour, while the main colour is
             // copied from the render colour.
-            ChartTools.Check(ref fill.m_colorGradientRD, tcwxo.cwndp(f.m_colorGradientUI), ref fill.m_colorGradientUI);
+            ChartTools.Check(ref fill.m_colorGradientRD, ChartExtensions.ColorToRD(f.m_colorGradientUI), ref fill.m_colorGradientUI);
             fill.m_enumGradientFillType = f.m_enumGradientFillType;
             fill.m_enumStyle = f.m_enumStyle;
             return fill;
@@ -518,12 +519,12 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         private void setc(System.Drawing.Color c)
         {
             m_colorUI = c;
-            m_colorRD = tcwxo.cwndp(m_colorUI);
+            m_colorRD = ChartExtensions.ColorToRD(m_colorUI);
         }
         private void setr(System.Drawing.Color c)
         {
             m_colorGradientUI = c;
-            m_colorGradientRD = tcwxo.cwndp(m_colorGradientUI);
+            m_colorGradientRD = ChartExtensions.ColorToRD(m_colorGradientUI);
         }
 
         internal override bool ChangeParentChartNode(IChartNodeInt parent)
@@ -538,8 +539,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            m_colorRD = tcwxo.cwndp(m_colorUI);
-            m_colorGradientRD = tcwxo.cwndp(m_colorGradientUI);
+            m_colorRD = ChartExtensions.ColorToRD(m_colorUI);
+            m_colorGradientRD = ChartExtensions.ColorToRD(m_colorGradientUI);
         }
 
         #region --Public properties.

@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             {
                 // Created lazily once, then refreshed from the symbol on every read.
                 if (m_uniformData == null) { m_uniformData = new ElvaRo.WinForms.Charting.MarkerSymbolData(); }
-                tcwxo.cwnct(m_symbol, ref m_uniformData);
+                ChartExtensions.CopyTo(m_symbol, ref m_uniformData);
                 return m_uniformData;
             }
         }

@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
 using dgjti = ElvaRo.WinForms.Charting.LightningChart.dgjti;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting.EventMarkers
 {

@@ -769,7 +769,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			}
 			set
 			{
-				this.m_colorSimpleHighlight = global::tcwxo.cwndp(value);
+				this.m_colorSimpleHighlight = ChartExtensions.ColorToRD(value);
 				this.ExecPropertyChanged(this, this, 16384u, "");
 			}
 		}
@@ -1526,7 +1526,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				// rewound for a later reload.
 				if (ownsStream)
 				{
-                    global::tcwxo.cwnai(stream);
+                    ChartExtensions.SafeDispose(stream);
                 }
             }
 		}
@@ -2243,7 +2243,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_landOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
             this.m_landOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxt);
-            this.m_landOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_landOptions.m_itemNameTextStyle.m_font, this.m_landOptions.m_itemNameTextStyle);
+            this.m_landOptions.m_itemNameTextStyle.m_fontRef = ChartExtensions.ToFont(this.m_landOptions.m_itemNameTextStyle.m_font, this.m_landOptions.m_itemNameTextStyle);
             ChartTools.AssignColor(ref this.m_landOptions.m_lineStyle.natja, Map.ColorBorder, ref this.m_landOptions.m_lineStyle.m_colorUI);
             this.m_landOptions.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
             // Land borders are 1.8 wide and antialiased. Lake borders are hidden by default.
@@ -2265,7 +2265,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_lakeOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
             this.m_lakeOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxu);
-            this.m_lakeOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_lakeOptions.m_itemNameTextStyle.m_font, this.m_lakeOptions.m_itemNameTextStyle);
+            this.m_lakeOptions.m_itemNameTextStyle.m_fontRef = ChartExtensions.ToFont(this.m_lakeOptions.m_itemNameTextStyle.m_font, this.m_lakeOptions.m_itemNameTextStyle);
             this.m_lakeOptions.m_bShowLine = false;
             ChartTools.AssignColor(ref this.m_lakeOptions.m_lineStyle.natja, Map.ColorLakeFill2, ref this.m_lakeOptions.m_lineStyle.m_colorUI);
         }
@@ -2287,7 +2287,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_riverOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
             this.m_riverOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxv);
-            this.m_riverOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_riverOptions.m_itemNameTextStyle.m_font, this.m_riverOptions.m_itemNameTextStyle);
+            this.m_riverOptions.m_itemNameTextStyle.m_fontRef = ChartExtensions.ToFont(this.m_riverOptions.m_itemNameTextStyle.m_font, this.m_riverOptions.m_itemNameTextStyle);
         }
 
         void CreateDefaultRoadOptions()
@@ -2306,7 +2306,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_roadOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
             this.m_roadOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxw);
-            this.m_roadOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_roadOptions.m_itemNameTextStyle.m_font, this.m_roadOptions.m_itemNameTextStyle);
+            this.m_roadOptions.m_itemNameTextStyle.m_fontRef = ChartExtensions.ToFont(this.m_roadOptions.m_itemNameTextStyle.m_font, this.m_roadOptions.m_itemNameTextStyle);
             // The shadow colors are semi-transparent white (alpha 60 and 200) so road labels stay
             // readable over dark lines.
             ChartTools.AssignColor(
@@ -2331,7 +2331,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 this.m_otherOptions.m_itemNameTextStyle.m_fontRef.Dispose();
             }
             this.m_otherOptions.m_itemNameTextStyle.m_font = global::gtaxp.bnqlm(global::tcwyr.hjsxx);
-            this.m_otherOptions.m_itemNameTextStyle.m_fontRef = global::tcwxo.cwndl(this.m_otherOptions.m_itemNameTextStyle.m_font, this.m_otherOptions.m_itemNameTextStyle);
+            this.m_otherOptions.m_itemNameTextStyle.m_fontRef = ChartExtensions.ToFont(this.m_otherOptions.m_itemNameTextStyle.m_font, this.m_otherOptions.m_itemNameTextStyle);
             this.m_otherOptions.m_fill.m_enumGradientFillType = GradientFill.Radial;
             ChartTools.AssignColor(ref this.m_otherOptions.m_fill.m_color, Map.ColorOthersRegion1, ref this.m_otherOptions.m_fill.m_colorUI);
             ChartTools.AssignColor(ref this.m_otherOptions.m_fill.m_colorGradient, Map.ColorOthersRegion2, ref this.m_otherOptions.m_fill.m_colorGradientUI);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Diagnostics;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting.Maps
 {

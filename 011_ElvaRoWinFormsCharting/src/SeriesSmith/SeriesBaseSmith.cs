@@ -10,6 +10,8 @@ using ElvaRo.WinForms.Charting.Views.ViewSmith;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using ElvaRo.WinForms.Charting.DataCursor;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 
 namespace ElvaRo.WinForms.Charting.SeriesSmith
 {
@@ -57,12 +59,12 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
 
         internal override bool ChangeParentChartNode(IChartNodeInt newParent)
         {
-            var oldParent = m_parent;
+            var oldParent = m_Parent;
             bool bRes = base.ChangeParentChartNode(newParent);
 
             // Re-reads the axis when the parent changed or no axis is set yet, so a series built
             // with the parameterless constructor picks up its view's axis once attached.
-            if (oldParent != m_parent || m_axisSmith == null)
+            if (oldParent != m_Parent || m_axisSmith == null)
             {
                 // Without a chart there is nothing to attach to, so the parent change is reported
                 // as not handled.
@@ -73,7 +75,7 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
 
                 if (newParent != null)
                 {
-                    ViewSmith viewSmith = m_parent as ViewSmith;
+                    ViewSmith viewSmith = m_Parent as ViewSmith;
                     // Only a ViewSmith has a Smith axis; any other parent is rejected with an
                     // exception.
                     if (viewSmith == null)

@@ -7,6 +7,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.TypeConverters;
 using ElvaRo.WinForms.Charting.Views;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {

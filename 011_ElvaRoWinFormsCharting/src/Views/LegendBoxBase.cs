@@ -10,6 +10,7 @@ using ElvaRo.WinForms.Charting.Series3D;
 using ElvaRo.WinForms.Charting.SeriesPolar;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
+using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 
 namespace ElvaRo.WinForms.Charting.Views
 {
@@ -53,17 +54,17 @@ namespace ElvaRo.WinForms.Charting.Views
         internal int m_iHeight = 0;
         internal int m_iWidth = 0;
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD natku = global::tcwxo.cwndp(Charting.DefaultColors.LegendBoxBorder);
+        internal ElvaRo.RenderingDefinitions.ColorRD natku = ChartExtensions.ColorToRD(Charting.DefaultColors.LegendBoxBorder);
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD nvjhn = global::tcwxo.cwndp(Charting.DefaultColors.LegendBoxCheckBox);
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhn = ChartExtensions.ColorToRD(Charting.DefaultColors.LegendBoxCheckBox);
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD nvjho = global::tcwxo.cwndp(Charting.DefaultColors.LegendBoxCheckMark);
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjho = ChartExtensions.ColorToRD(Charting.DefaultColors.LegendBoxCheckMark);
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD nvjhp = global::tcwxo.cwndp(Charting.DefaultColors.LegendBoxText);
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhp = ChartExtensions.ColorToRD(Charting.DefaultColors.LegendBoxText);
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD nvjhq = global::tcwxo.cwndp(Charting.DefaultColors.LegendBoxText);
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhq = ChartExtensions.ColorToRD(Charting.DefaultColors.LegendBoxText);
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD nvjhr = global::tcwxo.cwndp(Charting.DefaultColors.LegendBoxText);
+        internal ElvaRo.RenderingDefinitions.ColorRD nvjhr = ChartExtensions.ColorToRD(Charting.DefaultColors.LegendBoxText);
         internal System.Drawing.Color m_colorHighlightSeriesTitleUI;
         internal System.Drawing.Color m_colorBorderUI;
         internal System.Drawing.Color m_colorCheckBoxUI;
@@ -550,7 +551,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 fontRef.Dispose();
             }
             fontRef = font;
-            fontDefinition = global::tcwxo.cwndj(fontRef);
+            fontDefinition = ChartExtensions.ToFontInfo(fontRef);
         }
 
         internal virtual bool wkqjl()
@@ -849,7 +850,7 @@ namespace ElvaRo.WinForms.Charting.Views
         private void CreateSeriesTitleFont()
         {
             nvjip = global::gtaxp.bnqlm(global::tcwyr.hjsxh);
-            m_fontSeriesTitleRef = global::tcwxo.cwndl(nvjip, this);
+            m_fontSeriesTitleRef = ChartExtensions.ToFont(nvjip, this);
         }
         [Description("Series title color."), DefaultValue(typeof(System.Drawing.Color), "White")]
         public System.Drawing.Color SeriesTitleColor
@@ -880,7 +881,7 @@ namespace ElvaRo.WinForms.Charting.Views
         private void CreateUnitsFont()
         {
             nvjir = global::gtaxp.bnqlm(global::tcwyr.hjsxi);
-            m_fontUnitsTextRef = global::tcwxo.cwndl(nvjir, this);
+            m_fontUnitsTextRef = ChartExtensions.ToFont(nvjir, this);
         }
         [Description("Series value label color."), DefaultValue(typeof(System.Drawing.Color), "White")]
         public System.Drawing.Color ValueLabelColor
@@ -911,7 +912,7 @@ namespace ElvaRo.WinForms.Charting.Views
         private void CreateValueLabelFont()
         {
             nvjiq = global::gtaxp.bnqlm(global::tcwyr.hjsxj);
-            m_fontValueTextRef = global::tcwxo.cwndl(nvjiq, this);
+            m_fontValueTextRef = ChartExtensions.ToFont(nvjiq, this);
         }
         [Description("Units text color."), DefaultValue(typeof(System.Drawing.Color), "White")]
         public System.Drawing.Color UnitsColor
@@ -1350,9 +1351,9 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             // Font definitions and render colours are not serialized, so they are rebuilt here
             // from the serialized Font and Color fields.
-            nvjip = global::tcwxo.cwndj(m_fontSeriesTitleRef);
-            nvjir = global::tcwxo.cwndj(m_fontUnitsTextRef);
-            nvjiq = global::tcwxo.cwndj(m_fontValueTextRef);
+            nvjip = ChartExtensions.ToFontInfo(m_fontSeriesTitleRef);
+            nvjir = ChartExtensions.ToFontInfo(m_fontUnitsTextRef);
+            nvjiq = ChartExtensions.ToFontInfo(m_fontValueTextRef);
             nvjif = pegdv.None;
             nvjhu = 20;
             nvjhv = 20;
@@ -1362,13 +1363,13 @@ namespace ElvaRo.WinForms.Charting.Views
             // The rendered rectangle is cleared. Hit tests use an empty rectangle until the next
             // layout.
             nvjhs = default(ElvaRo.RenderingDefinitions.RectangleRD);
-            nvjhm = global::tcwxo.cwndp(m_colorHighlightSeriesTitleUI);
-            natku = global::tcwxo.cwndp(m_colorBorderUI);
-            nvjhn = global::tcwxo.cwndp(m_colorCheckBoxUI);
-            nvjho = global::tcwxo.cwndp(m_colorCheckMarkUI);
-            nvjhp = global::tcwxo.cwndp(m_colorSeriesTitleUI);
-            nvjhq = global::tcwxo.cwndp(m_colorSeriesValueUI);
-            nvjhr = global::tcwxo.cwndp(m_colorUnitsUI);
+            nvjhm = ChartExtensions.ColorToRD(m_colorHighlightSeriesTitleUI);
+            natku = ChartExtensions.ColorToRD(m_colorBorderUI);
+            nvjhn = ChartExtensions.ColorToRD(m_colorCheckBoxUI);
+            nvjho = ChartExtensions.ColorToRD(m_colorCheckMarkUI);
+            nvjhp = ChartExtensions.ColorToRD(m_colorSeriesTitleUI);
+            nvjhq = ChartExtensions.ColorToRD(m_colorSeriesValueUI);
+            nvjhr = ChartExtensions.ColorToRD(m_colorUnitsUI);
         }
 
         public enum LegendBoxScrollBarVisibility
@@ -1786,7 +1787,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 engine.MakeShapeListDrawData(ref scrollBar.natlf, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + buttonWidth / 2f, buttonY + buttonHeight / 2f)
-                }, global::tcwxo.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false,
+                }, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false,
                 null, PointColoringTarget.Off);
                 scrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
                 scrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
@@ -1799,7 +1800,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 engine.MakeShapeListDrawData(ref scrollBar.natlg, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat((float)left + (float)width - buttonWidth / 2f, buttonY + buttonHeight / 2f)
-                }, global::tcwxo.cwnch(scrollBar.m_buttonOptions.m_buttonShape), false, false,
+                }, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_buttonShape), false, false,
                 null, PointColoringTarget.Off);
                 scrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
                 scrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
@@ -1830,7 +1831,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 engine.MakeShapeListDrawData(ref scrollBar.natlh, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + buttonWidth / 2f + pressOffsetX, buttonY + buttonHeight / 2f + pressOffsetY)
-                }, global::tcwxo.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null,
+                }, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null,
                 PointColoringTarget.Off);
                 scrollBar.m_buttonOptions.m_symbol.m_dAngle = angle;
                 pressOffsetX = 0;
@@ -1843,7 +1844,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 engine.MakeShapeListDrawData(ref scrollBar.natli, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat((float)left + (float)width - buttonWidth / 2f + pressOffsetX, buttonY + buttonHeight / 2f + pressOffsetY)
-                }, global::tcwxo.cwnch(scrollBar.m_buttonOptions.m_symbol), false, false, null,
+                }, ChartExtensions.ToShapeSettings(scrollBar.m_buttonOptions.m_symbol), false, false, null,
                 PointColoringTarget.Off);
             }
             if (scrollBar.natlj == null)
@@ -1861,7 +1862,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 engine.MakeShapeListDrawData(ref scrollBar.natlj, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(thumbX + thumbWidth / 2, thumbY + thumbHeight / 2)
-                }, global::tcwxo.cwnch(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false,
+                }, ChartExtensions.ToShapeSettings(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false,
                 null, PointColoringTarget.Off);
                 if (thumbPressed)
                 {
@@ -2029,7 +2030,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlf, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f, topButtonY + buttonHeight / 2f)
-                }, global::tcwxo.cwnch(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                }, ChartExtensions.ToShapeSettings(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
                 if (m_verticalScrollBar.natle == ScrollBarBase.xapax.xlacr && m_verticalScrollBar.natld ==
@@ -2041,7 +2042,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlg, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f, bottomButtonY + buttonHeight / 2f)
-                }, global::tcwxo.cwnch(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                }, ChartExtensions.ToShapeSettings(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1 = color1;
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2 = color2;
             }
@@ -2066,7 +2067,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlh, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f + pressOffsetX, topButtonY + buttonHeight / 2f + pressOffsetY)
-                }, global::tcwxo.cwnch(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                }, ChartExtensions.ToShapeSettings(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
                 m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle = angle;
                 pressOffsetX = 0;
                 pressOffsetY = 0;
@@ -2078,7 +2079,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.natli, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(left + width / 2f + pressOffsetX, bottomButtonY + buttonHeight / 2f + pressOffsetY)
-                }, global::tcwxo.cwnch(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                }, ChartExtensions.ToShapeSettings(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
             }
             if (m_verticalScrollBar.natlj == null)
             {
@@ -2093,7 +2094,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 engine.MakeShapeListDrawData(ref m_verticalScrollBar.natlj, new[]
                 {
                 new ElvaRo.RenderingDefinitions.PointFloat(thumbX + width / 2f, thumbY + thumbLength / 2)
-                }, global::tcwxo.cwnch(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                }, ChartExtensions.ToShapeSettings(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
                 if (thumbPressed)
                 {
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1 = thumbColor1;

@@ -121,11 +121,11 @@ namespace ElvaRo.WPF.Charting.CustomControls
 		{
 			if (m_zoomBarOptions != null)
 			{
-				m_zoomBarOptions.SeriesToUse.PointlineSeries.OptionsChanged -= OnPointlineOptionsChanged;
-				m_zoomBarOptions.SeriesToUse.FreeformPointlineSeries.OptionsChanged -= OnFreeformPointlineOptionsChanged;
-				m_zoomBarOptions.SeriesToUse.AreaSeries.OptionsChanged -= OnAreaOptionsChanged;
-				m_zoomBarOptions.SeriesToUse.HighlowSeries.OptionsChanged -= OnHighlowOptionsChanged;
-				m_zoomBarOptions.OptionsChanged -= OnZoomBarOptionsChanged;
+				m_zoomBarOptions.SeriesToUse.PointlineSeries.OptionsPropertyChanged -= OnPointlineOptionsChanged;
+				m_zoomBarOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged -= OnFreeformPointlineOptionsChanged;
+				m_zoomBarOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged -= OnAreaOptionsChanged;
+				m_zoomBarOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged -= OnHighlowOptionsChanged;
+				m_zoomBarOptions.OptionsPropertyChanged -= OnZoomBarOptionsChanged;
 			}
 			if (m_zoomChart != null)
 			{
@@ -245,13 +245,13 @@ namespace ElvaRo.WPF.Charting.CustomControls
 		private void OnZoomBarOptionsChanged(object sender, ZoomBarOptions.PropertyChangedInOptions e)
 		{
 			m_zoomChart.BeginUpdate();
-			if (e.ChangedProperty == PropertyToChange.ShowYAxisRange && m_annotationDraggable != null)
+			if (e.PropertyToChange == PropertyToChange.ShowYAxisRange && m_annotationDraggable != null)
 			{
-				m_annotationDraggable.Visible = m_zoomBarOptions.ShowYAxisRange;
-				m_annotationUpper.Visible = m_zoomBarOptions.ShowYAxisRange;
-				m_annotationLower.Visible = m_zoomBarOptions.ShowYAxisRange;
+				m_annotationDraggable.Visible = m_zoomBarOptions.ShowYaxis;
+				m_annotationUpper.Visible = m_zoomBarOptions.ShowYaxis;
+				m_annotationLower.Visible = m_zoomBarOptions.ShowYaxis;
 			}
-			if (e.ChangedProperty == PropertyToChange.AutoFit)
+			if (e.PropertyToChange == PropertyToChange.AutoFit)
 			{
 				InvalidateAutoscale();
 			}
@@ -262,11 +262,11 @@ namespace ElvaRo.WPF.Charting.CustomControls
 		{
 			if (m_zoomBarOptions != null)
 			{
-				m_zoomBarOptions.SeriesToUse.PointlineSeries.OptionsChanged += OnPointlineOptionsChanged;
-				m_zoomBarOptions.SeriesToUse.FreeformPointlineSeries.OptionsChanged += OnFreeformPointlineOptionsChanged;
-				m_zoomBarOptions.SeriesToUse.AreaSeries.OptionsChanged += OnAreaOptionsChanged;
-				m_zoomBarOptions.SeriesToUse.HighlowSeries.OptionsChanged += OnHighlowOptionsChanged;
-				m_zoomBarOptions.OptionsChanged += OnZoomBarOptionsChanged;
+				m_zoomBarOptions.SeriesToUse.PointlineSeries.OptionsPropertyChanged += OnPointlineOptionsChanged;
+				m_zoomBarOptions.SeriesToUse.FreeformPointlineSeries.OptionsPropertyChanged += OnFreeformPointlineOptionsChanged;
+				m_zoomBarOptions.SeriesToUse.AreaSeries.OptionsPropertyChanged += OnAreaOptionsChanged;
+				m_zoomBarOptions.SeriesToUse.HighlowSeries.OptionsPropertyChanged += OnHighlowOptionsChanged;
+				m_zoomBarOptions.OptionsPropertyChanged += OnZoomBarOptionsChanged;
 			}
 		}
 
@@ -275,17 +275,17 @@ namespace ElvaRo.WPF.Charting.CustomControls
 			m_zoomChart.BeginUpdate();
 			for (int i = 0; i < m_chart.ViewXY.HighLowSeries.Count; i++)
 			{
-				if (e.ChangedProperty == PropertyToChange.Line)
+				if (e.PropertyToChange == PropertyToChange.Lines)
 				{
 					m_zoomChart.ViewXY.HighLowSeries[i].LineVisibleHigh = m_zoomBarOptions.SeriesToUse.HighlowSeries.LineVisible;
 					m_zoomChart.ViewXY.HighLowSeries[i].LineVisibleLow = m_zoomBarOptions.SeriesToUse.HighlowSeries.LineVisible;
 				}
-				else if (e.ChangedProperty == PropertyToChange.Points)
+				else if (e.PropertyToChange == PropertyToChange.Points)
 				{
 					m_zoomChart.ViewXY.HighLowSeries[i].PointsVisibleHigh = m_zoomBarOptions.SeriesToUse.HighlowSeries.PointsVisible;
 					m_zoomChart.ViewXY.HighLowSeries[i].PointsVisibleLow = m_zoomBarOptions.SeriesToUse.HighlowSeries.PointsVisible;
 				}
-				else if (e.ChangedProperty == PropertyToChange.Fill)
+				else if (e.PropertyToChange == PropertyToChange.Fill)
 				{
 					m_zoomChart.ViewXY.HighLowSeries[i].Fill.GradientColor = m_zoomBarOptions.SeriesToUse.HighlowSeries.FillVisible ? m_chart.ViewXY.HighLowSeries[i].Fill.GradientColor : Colors.Transparent;
 					m_zoomChart.ViewXY.HighLowSeries[i].Fill.Color = m_zoomBarOptions.SeriesToUse.HighlowSeries.FillVisible ? m_chart.ViewXY.HighLowSeries[i].Fill.Color : Colors.Transparent;
@@ -301,15 +301,15 @@ namespace ElvaRo.WPF.Charting.CustomControls
 			m_zoomChart.BeginUpdate();
 			for (int i = 0; i < m_chart.ViewXY.AreaSeries.Count; i++)
 			{
-				if (e.ChangedProperty == PropertyToChange.Line)
+				if (e.PropertyToChange == PropertyToChange.Lines)
 				{
 					m_zoomChart.ViewXY.AreaSeries[i].LineVisible = m_zoomBarOptions.SeriesToUse.AreaSeries.LineVisible;
 				}
-				else if (e.ChangedProperty == PropertyToChange.Points)
+				else if (e.PropertyToChange == PropertyToChange.Points)
 				{
 					m_zoomChart.ViewXY.AreaSeries[i].PointsVisible = m_zoomBarOptions.SeriesToUse.AreaSeries.PointsVisible;
 				}
-				else if (e.ChangedProperty == PropertyToChange.Fill)
+				else if (e.PropertyToChange == PropertyToChange.Fill)
 				{
 					m_zoomChart.ViewXY.AreaSeries[i].Fill.GradientColor = m_zoomBarOptions.SeriesToUse.AreaSeries.FillVisible ? m_chart.ViewXY.AreaSeries[i].Fill.GradientColor : Colors.Transparent;
 					m_zoomChart.ViewXY.AreaSeries[i].Fill.Color = m_zoomBarOptions.SeriesToUse.AreaSeries.FillVisible ? m_chart.ViewXY.AreaSeries[i].Fill.Color : Colors.Transparent;
@@ -323,11 +323,11 @@ namespace ElvaRo.WPF.Charting.CustomControls
 			m_zoomChart.BeginUpdate();
 			for (int i = 0; i < m_chart.ViewXY.FreeformPointLineSeries.Count; i++)
 			{
-				if (e.ChangedProperty == PropertyToChange.Line)
+				if (e.PropertyToChange == PropertyToChange.Lines)
 				{
 					m_zoomChart.ViewXY.FreeformPointLineSeries[i].LineVisible = m_zoomBarOptions.SeriesToUse.FreeformPointlineSeries.LineVisible;
 				}
-				else if (e.ChangedProperty == PropertyToChange.Points)
+				else if (e.PropertyToChange == PropertyToChange.Points)
 				{
 					m_zoomChart.ViewXY.FreeformPointLineSeries[i].PointsVisible = m_zoomBarOptions.SeriesToUse.FreeformPointlineSeries.PointsVisible;
 				}
@@ -340,11 +340,11 @@ namespace ElvaRo.WPF.Charting.CustomControls
 			m_zoomChart.BeginUpdate();
 			for (int i = 0; i < m_chart.ViewXY.PointLineSeries.Count; i++)
 			{
-				if (e.ChangedProperty == PropertyToChange.Line)
+				if (e.PropertyToChange == PropertyToChange.Lines)
 				{
 					m_zoomChart.ViewXY.PointLineSeries[i].LineVisible = m_zoomBarOptions.SeriesToUse.PointlineSeries.LineVisible;
 				}
-				else if (e.ChangedProperty == PropertyToChange.Points)
+				else if (e.PropertyToChange == PropertyToChange.Points)
 				{
 					m_zoomChart.ViewXY.PointLineSeries[i].PointsVisible = m_zoomBarOptions.SeriesToUse.PointlineSeries.PointsVisible;
 				}
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 
 				m_zoomChart.ViewXY.Bands.Add(m_freemovingBarender);
 			}
-			if (m_chart.ViewXY.YAxes.Count == 1 && m_zoomBarOptions.ShowYAxisRange)
+			if (m_chart.ViewXY.YAxes.Count == 1 && m_zoomBarOptions.ShowYaxis)
 			{
 				if (m_annotationUpper != null)
 				{
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 				m_chart.ViewXY.YAxes[0].RangeChanged += YAxis1_RangeChanged;
 				m_chart.ViewXY.XAxes[0].RangeChanged += XAxis1_RangeChanged;
 			}
-			else if (m_chart.ViewXY.YAxes.Count > 1 && m_zoomBarOptions.ShowYAxisRange)
+			else if (m_chart.ViewXY.YAxes.Count > 1 && m_zoomBarOptions.ShowYaxis)
 			{
 				if (m_annotationUpper != null)
 				{
@@ -981,7 +981,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 			// Before the frame exists, the visibility branches only attach or detach range
 			// handlers. Initialize repeats the same attach step afterwards, so with one Y axis
 			// each handler can end up attached twice.
-			if (m_chart.ViewXY.YAxes.Count == 1 && m_zoomBarOptions.ShowYAxisRange)
+			if (m_chart.ViewXY.YAxes.Count == 1 && m_zoomBarOptions.ShowYaxis)
 			{
 				if (m_annotationDraggable != null)
 				{
@@ -992,7 +992,7 @@ namespace ElvaRo.WPF.Charting.CustomControls
 				m_chart.ViewXY.YAxes[0].RangeChanged += YAxis1_RangeChanged;
 				m_chart.ViewXY.XAxes[0].RangeChanged += XAxis1_RangeChanged;
 			}
-			else if (!m_zoomBarOptions.ShowYAxisRange)
+			else if (!m_zoomBarOptions.ShowYaxis)
 			{
 				if (m_annotationDraggable != null)
 				{

@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            m_Chart.ReportMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "HighLow.AddValues: Out of memory", ex.StackTrace, false, ex);
+                            m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "HighLow.AddValues: Out of memory", ex.StackTrace, false, ex);
                         }
                     }
                     

@@ -445,7 +445,7 @@ namespace ElvaRo.PrivateExtensions
         /// </summary>
         internal SmithGridLine AddNewLine(double ValueImg, int number)
         {
-            SmithGridLine line = new SmithGridLine(m_AxisHandler, tcwxo.cwnan(m_Type), this, ValueImg, number);
+            SmithGridLine line = new SmithGridLine(m_AxisHandler, ChartExtensions.Toggle(m_Type), this, ValueImg, number);
             AddLine(line);
             return line;
         }

@@ -220,9 +220,9 @@ namespace ElvaRo.PrivateExtensions
         {
             List<SmithGridLine> RList = new List<SmithGridLine>();
 
-            if (m_ExtraLineOptions[tcwxo.cwnam(type)] != null)
+            if (m_ExtraLineOptions[ChartExtensions.OrientationIndexAlt(type)] != null)
             {
-                foreach (GridOptionsSmithExtraLine element in m_ExtraLineOptions[tcwxo.cwnam(type)] ?? gtaxq<GridOptionsSmithExtraLine>.nknce)
+                foreach (GridOptionsSmithExtraLine element in m_ExtraLineOptions[ChartExtensions.OrientationIndexAlt(type)] ?? gtaxq<GridOptionsSmithExtraLine>.nknce)
                 {
                     SmithGridLine line = new SmithGridLine(this, type, null, m_Axis.NormImg(element.Value));
 
@@ -243,7 +243,7 @@ namespace ElvaRo.PrivateExtensions
 
         internal void RegisterLine(SmithGridLine turnCircleModule)
         {
-            m_Lines[tcwxo.cwnam(turnCircleModule.m_Type)].Add(turnCircleModule);
+            m_Lines[ChartExtensions.OrientationIndexAlt(turnCircleModule.m_Type)].Add(turnCircleModule);
         }
 
         /// <summary>
@@ -333,7 +333,7 @@ namespace ElvaRo.PrivateExtensions
                     int ulim = m_Lines[moduleNumber].Count - 1;
                     SmithGridLine line = m_Lines[moduleNumber][ulim];
 
-                    List<SmithGridLine> addTo = m_Lines[tcwxo.cwnal(line.m_Type)];
+                    List<SmithGridLine> addTo = m_Lines[ChartExtensions.OrientationIndex(line.m_Type)];
 
                     int i;
                     SmithGridLine addToLine = null;
@@ -375,7 +375,7 @@ namespace ElvaRo.PrivateExtensions
                     PointFloat point = tcwxo.hqdoa(prevValueImg);
                     m_Axis.m_View.CoordsToUCValue(ref point, false);
 
-                    SmithGridLine newLine = new SmithGridLine(this, tcwxo.cwnan(addToLine.m_Type), addToLine, increment, steps);
+                    SmithGridLine newLine = new SmithGridLine(this, ChartExtensions.Toggle(addToLine.m_Type), addToLine, increment, steps);
                     newLine.Pivot = tcwxo.hqdob(point);
                     newLine.m_Text = gridTextDesc;
 

@@ -155,18 +155,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 if (rd.SupportsSetOutputDestination())
                 {
                     int oldDestination = rd.GetCurrentOutputDestination();
-                    if (m_iTexture < 0)
+                    if (m_texture < 0)
                     {
                         // The texture is created on demand at the chart's render-target size.
-                        m_iTexture = rd.GetTexture(chart.RenderTargetWidth, chart.RenderTargetHeight);
+                        m_texture = rd.GetTexture(chart.RenderTargetWidth, chart.RenderTargetHeight);
                     }
-                    rd.SetOutputDestinationTexture(0, ref m_iTexture, false);
+                    rd.SetOutputDestinationTexture(0, ref m_texture, false);
                     rd.ClearBackdrop(m_cTextureBGColor, 1.0f, 0);
                     rd.SetOutputDestinationTexture(0, ref oldDestination, true);////set old rendering destination
                 }
                 else
                 {
-                    Tools.DestroyTexture(m_owner, ref m_iTexture);
+                    Tools.DestroyTexture(m_owner, ref m_texture);
                 }
             }
             if (m_bPixelArrayDirty)

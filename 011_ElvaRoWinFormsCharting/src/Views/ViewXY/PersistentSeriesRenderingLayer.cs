@@ -83,13 +83,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 return;
             }
 
-            if (0 <= m_iTexture && m_ownerView != null && Tools.IsOk(m_ownerView.m_owner, false) && m_ownerView.m_owner.m_rd != null)
+            if (0 <= m_texture && m_ownerView != null && Tools.IsOk(m_ownerView.m_owner, false) && m_ownerView.m_owner.m_rd != null)
             {
                 // The old texture is handed over as a source and m_iTexture is set to -1. A new
                 // texture is created and the old one destroyed, and the pending flag tells the
                 // rendering pass to apply the alpha.
-                m_oldTexture = m_iTexture;
-                m_iTexture = -1;
+                m_oldTexture = m_texture;
+                m_texture = -1;
                 m_bAlphaMultiplyPending = true;
 
                 ClearTextureUsingInternalBitmap();

@@ -17,6 +17,9 @@ namespace ElvaRo.WPF.BindableCharting
 		/// Use axis values.
 		/// </summary>
 		[DescriptionAttribute("Use axis values.")]
-		AxisValues
+		AxisValues,
+		/// <summary> Another name the annotation code compares against (same value). </summary>
+		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+		Screen = ScreenCoordinates
 	}
 }

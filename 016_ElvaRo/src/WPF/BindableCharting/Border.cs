@@ -52,12 +52,12 @@ namespace ElvaRo.WPF.BindableCharting
         private void SetColor1(Color color)
         {
             m_color1UI = color;
-            m_color1 = tasnc.amwga(m_color1UI);
+            m_color1 = ChartTools.CalcColor(m_color1UI);
         }
         private void SetColor2(Color color)
         {
             m_color2UI = color;
-            m_color2 = tasnc.amwga(m_color2UI);
+            m_color2 = ChartTools.CalcColor(m_color2UI);
         }
         /// <summary>
         /// Converts both UI colours, then pushes them into the dependency properties. The fields
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.BindableCharting
             return "";
         }
  
-        public static readonly DependencyProperty Color1Property = DependencyProperty.Register(tastd.anfys(12992), typeof(Color), typeof(Border), new PropertyMetadata(Colors.Gray, OnColor1Changed));
+        public static readonly DependencyProperty Color1Property = DependencyProperty.Register(StringTable.Get(12992), typeof(Color), typeof(Border), new PropertyMetadata(Colors.Gray, OnColor1Changed));
 
         internal static void OnColor1Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.BindableCharting
             // Skips repeat values, including the ones SyncColors writes back.
             if (border.m_color1UI == value) { return; }
             border.SetColor1(value);
-            border.amxoy();
+            border.InvalidateChart();
         }
 
         [Description("Gets or sets primary color. This is a dependency property.")]
@@ -107,14 +107,14 @@ namespace ElvaRo.WPF.BindableCharting
             get { return (Color)GetValue(Color1Property); }
             set { SetValue(Color1Property, value); }
         }
-        public static readonly DependencyProperty Color2Property = DependencyProperty.Register(tastd.anfys(13007), typeof(Color), typeof(Border), new PropertyMetadata(Colors.Black, OnColor2Changed));
+        public static readonly DependencyProperty Color2Property = DependencyProperty.Register(StringTable.Get(13007), typeof(Color), typeof(Border), new PropertyMetadata(Colors.Black, OnColor2Changed));
         internal static void OnColor2Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var border = (Border)d;
             var value = (Color)e.NewValue;
             if (border.m_color2UI == value) { return; }
             border.SetColor2(value);
-            border.amxoy();
+            border.InvalidateChart();
         }
         [Description("Gets or sets secondary color. This is a dependency property.")]
         [DefaultValue(typeof(Color), "Black")]
@@ -123,14 +123,14 @@ namespace ElvaRo.WPF.BindableCharting
             get { return (Color)GetValue(Color2Property); }
             set { SetValue(Color2Property, value); }
         }
-        public static readonly DependencyProperty StyleProperty = DependencyProperty.Register(tastd.anfys(13046), typeof(BorderType), typeof(Border), new PropertyMetadata(BorderType.Inner, OnStyleChanged));
+        public static readonly DependencyProperty StyleProperty = DependencyProperty.Register(StringTable.Get(13046), typeof(BorderType), typeof(Border), new PropertyMetadata(BorderType.Inner, OnStyleChanged));
         internal static void OnStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var border = (Border)d;
             var value = (BorderType)e.NewValue;
             if (border.m_style == value) { return; }
             border.m_style = value;
-            border.amxoy();
+            border.InvalidateChart();
         }
         [Description("Gets or sets border style. This is a dependency property.")]
         [DefaultValue(BorderType.Inner)]
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.BindableCharting
             set { SetValue(StyleProperty, value); }
         }
         public static readonly DependencyProperty WidthProperty =
-            amynf<double, Border>(tastd.anfys(13052), 2, OnWidthChanged, CoerceWidth);
+            RegisterDependencyProperty<double, Border>(StringTable.Get(13052), 2, OnWidthChanged, CoerceWidth);
 
         internal static void OnWidthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.BindableCharting
             var value = (double)e.NewValue;
             if (border.m_dWidth == value) { return; }
             border.m_dWidth = value;
-            border.amxoy();
+            border.InvalidateChart();
         }
 
         /// <summary>

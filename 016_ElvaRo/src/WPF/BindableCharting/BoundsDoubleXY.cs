@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// Defaults to 0 like the other three, so a parameterless instance is the zero range 0..0
         /// on both axes.
         /// </summary>
-        public static readonly DependencyProperty XMinProperty = DependencyProperty.Register(tastd.anfys(12292), typeof(double), typeof(BoundsDoubleXY), new PropertyMetadata(0.0, OnXMinChanged));
+        public static readonly DependencyProperty XMinProperty = DependencyProperty.Register(StringTable.Get(12292), typeof(double), typeof(BoundsDoubleXY), new PropertyMetadata(0.0, OnXMinChanged));
 
         internal static void OnXMinChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.BindableCharting
             // UpdateDependencyProperties.
             if (bounds.m_dXMin == value) { return; }
             bounds.m_dXMin = value;
-            bounds.amxoy();
+            bounds.InvalidateChart();
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.BindableCharting
             get { return (double)(GetValue(XMinProperty)); }
             set { SetValue(XMinProperty, value); }
         }
-        public static readonly DependencyProperty XMaxProperty = DependencyProperty.Register(tastd.anfys(12289), typeof(double), typeof(BoundsDoubleXY), new PropertyMetadata(0.0, OnXMaxChanged));
+        public static readonly DependencyProperty XMaxProperty = DependencyProperty.Register(StringTable.Get(12289), typeof(double), typeof(BoundsDoubleXY), new PropertyMetadata(0.0, OnXMaxChanged));
 
         internal static void OnXMaxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.BindableCharting
             var value = (double)e.NewValue;
             if (bounds.m_dXMax == value) { return; }
             bounds.m_dXMax = value;
-            bounds.amxoy();
+            bounds.InvalidateChart();
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.BindableCharting
             get { return (double)(GetValue(XMaxProperty)); }
             set { SetValue(XMaxProperty, value); }
         }
-        public static readonly DependencyProperty YMinProperty = DependencyProperty.Register(tastd.anfys(12302), typeof(double), typeof(BoundsDoubleXY), new PropertyMetadata(0.0, OnYMinChanged));
+        public static readonly DependencyProperty YMinProperty = DependencyProperty.Register(StringTable.Get(12302), typeof(double), typeof(BoundsDoubleXY), new PropertyMetadata(0.0, OnYMinChanged));
 
         internal static void OnYMinChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.BindableCharting
             var value = (double)e.NewValue;
             if (bounds.m_dYMin == value) { return; }
             bounds.m_dYMin = value;
-            bounds.amxoy();
+            bounds.InvalidateChart();
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.BindableCharting
             get { return (double)(GetValue(YMinProperty)); }
             set { SetValue(YMinProperty, value); }
         }
-        public static readonly DependencyProperty YMaxProperty = DependencyProperty.Register(tastd.anfys(12299), typeof(double), typeof(BoundsDoubleXY), new PropertyMetadata(0.0, OnYMaxChanged));
+        public static readonly DependencyProperty YMaxProperty = DependencyProperty.Register(StringTable.Get(12299), typeof(double), typeof(BoundsDoubleXY), new PropertyMetadata(0.0, OnYMaxChanged));
 
         internal static void OnYMaxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.BindableCharting
             var value = (double)e.NewValue;
             if (bounds.m_dYMax == value) { return; }
             bounds.m_dYMax = value;
-            bounds.amxoy();
+            bounds.InvalidateChart();
         }
 
         /// <summary>

@@ -5,6 +5,9 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.Common.InternalExtensions;
+using AxisXOrientationPlane = ElvaRo.WPF.BindableCharting.PlaneXAxis3D; // the axes' m_orientationPlane types
+using AxisYOrientationPlane = ElvaRo.WPF.BindableCharting.PlaneYAxis3D;
+using AxisZOrientationPlane = ElvaRo.WPF.BindableCharting.PlaneZAxis3D;
 
 namespace ElvaRo.WPF.BindableCharting
 {

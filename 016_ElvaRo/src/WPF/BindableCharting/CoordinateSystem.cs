@@ -23,6 +23,11 @@ namespace ElvaRo.WPF.BindableCharting
 		/// Use axis values.
 		/// </summary>
 		[DescriptionAttribute("Use axis values.")]
-		AxisValues
+		AxisValues,
+		/// <summary> Other names the annotation code compares against (same values). </summary>
+		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+		Screen = ScreenCoordinates,
+		[Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+		AxisCoordinate = AxisValues
 	}
 }

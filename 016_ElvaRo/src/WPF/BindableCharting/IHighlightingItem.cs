@@ -1,4 +1,5 @@
-// Joined from 018_ElvaRoWPFChartingMVVM/src/IHighlightingItem.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
+// Joined from 018_ElvaRoWPFChartingMVVM/src/IHighlightingItem.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting:
+// IHighlightingItemInt lists what this flavour's HighlightingItemBase implements and its views call (SetHover, SetInternalHL).
 using System.ComponentModel;
 
 namespace ElvaRo.WPF.BindableCharting
@@ -47,14 +48,14 @@ namespace ElvaRo.WPF.BindableCharting
         bool InvokeHighlightedStateChangedEvent(HighlightStateSource reason);
 
         /// <summary>
-        /// forceUnhighlight asks for the highlight to be cleared unconditionally rather than left
-        /// to the normal reset rules.
+        /// Pointer over the item (legend box entry) or not; set by the views' mouse handling.
         /// </summary>
-        void ResetHighlight(bool forceUnhighlight);
+        void SetHover(bool isOver);
+
         /// <summary>
-        /// Turns highlighting permission on or off for the item, which is separate from its
-        /// Highlight style and from its current highlighted state.
+        /// Highlight switched on or off from inside the chart (legend box hover), raising
+        /// HighlightedStateChanged with the LegendBox source when the state changes.
         /// </summary>
-        void SetHighlightingAllowed(bool allowHighlighting);
+        void SetInternalHL(bool highlighted);
     }
 }

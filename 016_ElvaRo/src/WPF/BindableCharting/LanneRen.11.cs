@@ -19,6 +19,8 @@ using ElvaRo.Common;
 using ElvaRo.WPF.BindableCharting.Extensions;
 using ElvaRo.WPF.BindableCharting.EventMarkers;
 using ElvaRo.WPF.BindableCharting.Views.ViewPolar;
+using MouseHighlight = ElvaRo.WPF.BindableCharting.Highlight; // another name of the item highlight enum
+using static ElvaRo.WPF.BindableCharting.Views.View2D; // nested ZoomPanState2D
 
 
 namespace ElvaRo.WPF.BindableCharting

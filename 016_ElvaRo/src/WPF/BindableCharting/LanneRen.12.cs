@@ -1,4 +1,5 @@
 using ViewBase = ElvaRo.WPF.BindableCharting.Views.ViewBase;
+using MouseHighlight = ElvaRo.WPF.BindableCharting.Highlight; // another name of the item highlight enum
 namespace ElvaRo.WPF.BindableCharting
 {
     using Annotations;

@@ -18,6 +18,7 @@ using ElvaRo.WPF.BindableCharting.Views;
 using ElvaRo.WPF.BindableCharting.Maps;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.Common;
+using static ElvaRo.WPF.BindableCharting.Views.View2D; // nested ZoomPanState2D
 
 namespace ElvaRo.WPF.BindableCharting
 {

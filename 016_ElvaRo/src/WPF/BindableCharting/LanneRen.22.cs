@@ -17,6 +17,7 @@ using ElvaRo.WPF.BindableCharting.Views.View3D;
 using ElvaRo.WPF.BindableCharting.Views.ViewXY;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingEngines.Gdi;
+using static ElvaRo.WPF.BindableCharting.UserInteractiveObject; // nested InteractionState
 
 namespace ElvaRo.WPF.BindableCharting
 {

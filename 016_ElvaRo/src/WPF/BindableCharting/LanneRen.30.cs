@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
+using static ElvaRo.WPF.BindableCharting.Views.View2D; // nested ZoomPanState2D
 namespace ElvaRo.WPF.BindableCharting
 {
 	/// <summary>

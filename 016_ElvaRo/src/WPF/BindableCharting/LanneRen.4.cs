@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.BindableCharting
         /// </summary>
         /// <param name="eventDelegate">Delegate event </param>
         /// <param name="paramsArray">array of object parameters like : new object[] {sender, e}</param>
-        internal bool RaiseEvent(Delegate eventDelegate, object[] paramsArray)
+        internal bool RaiseEvent(Delegate eventDelegate, params object[] paramsArray)
         {
             // Nothing is raised while there is no active view. In that case the caller gets false.
             if (eventDelegate == null || m_activeView == null)

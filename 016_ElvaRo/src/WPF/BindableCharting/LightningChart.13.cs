@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingDefinitions.InternalExtensions;
+using MouseHighlight = ElvaRo.WPF.BindableCharting.Highlight; // another name of the item highlight enum
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Linq;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingDefinitions.InternalExtensions; // ToRawColor4
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WPF.BindableCharting.Views.View3D;
 using ElvaRo.WPF.BindableCharting.Series3D;

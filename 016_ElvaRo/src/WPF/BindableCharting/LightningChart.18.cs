@@ -14,6 +14,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingDefinitions.InternalExtensions;
 using ElvaRo.Common.InternalExtensions;
+using static ElvaRo.WPF.BindableCharting.UserInteractiveObject; // nested InteractionState
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -23,6 +23,7 @@ using ChartCoordinateTooltip = ElvaRo.WPF.BindableCharting.Misc.ChartCoordinateT
 #endif
 using WinForms = System.Windows.Forms;
 using System.Windows.Threading;
+using static ElvaRo.WPF.BindableCharting.Views.View2D; // nested ZoomPanState2D
 
 namespace ElvaRo.WPF.BindableCharting
 {

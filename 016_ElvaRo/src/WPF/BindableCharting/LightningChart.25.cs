@@ -16,6 +16,7 @@ using ColorRD = ElvaRo.RenderingDefinitions.ColorRD;
 using RectangleRD = ElvaRo.RenderingDefinitions.RectangleRD;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using StockSeriesPointCoordinates = ElvaRo.RenderingDefinitions.StockSeriesPointCoordinates;
+using static ElvaRo.WPF.BindableCharting.UserInteractiveObject; // nested InteractionState
 
 namespace ElvaRo.WPF.BindableCharting {
     /// <summary>

@@ -20,6 +20,7 @@ using SmoothLineFittingType = ElvaRo.Common.Enums.SmoothLineFittingType;
 using SysColor = System.Drawing.Color;
 using System.Windows.Media;
 using System.Linq.Expressions;
+using MouseHighlight = ElvaRo.WPF.BindableCharting.Highlight; // another name of the item highlight enum
 
 namespace ElvaRo.WPF.BindableCharting
 {

@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Microsoft.Win32;
+using MouseHighlight = ElvaRo.WPF.BindableCharting.Highlight; // another name of the item highlight enum
 
 namespace ElvaRo.WPF.BindableCharting
 {

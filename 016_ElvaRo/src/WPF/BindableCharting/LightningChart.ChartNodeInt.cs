@@ -72,6 +72,12 @@ namespace ElvaRo.WPF.BindableCharting
             InvalidateChart(0u, null);
         }
 
+        /// <summary> The form that the file loader calls with the chart as the sender (017's timer-callback shape). </summary>
+        internal void InvalidateChart(object sender)
+        {
+            InvalidateChart(0u, null);
+        }
+
         internal void InvalidateChart(uint flags, string param = null)
         {
             ChildPropertyChanged(this, this, flags, param);

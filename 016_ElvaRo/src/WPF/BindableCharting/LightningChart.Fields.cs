@@ -271,5 +271,19 @@ namespace ElvaRo.WPF.BindableCharting
         private const int WM_NCMOUSEMOVE = 0x00A0;
         private const int WM_DPICHANGED = 0x02E0;
         private const int SWP_SHOWWINDOW = 0x0040;
+        // The clamp range for line end coordinates before they go to the engine; the same values as the
+        // GDI device's (RenderDeviceGDIPlus MIN_/MAX_COORDINATE_ON_CLIP).
+        private const float MIN_COORDINATE_ON_CLIP = -1000000.0f;
+        private const float MAX_COORDINATE_ON_CLIP = 1000000.0f;
+        // Feature numbers that the partial files compare and return; LightningChart.4's function-key
+        // mapping gives their values (F11 -> FeatureNumberViewPie3D, F12 -> FeatureNumberViewSmith),
+        // and LightningChart.5 compares the first with the engine's DirectX version (11).
+        private const int FeatureNumberViewPie3D = 11;
+        private const int FeatureNumberViewSmith = 12;
+        /// <summary> True when the current engine is the Direct3D 11 one (GetDirectX() gives 11). </summary>
+        internal bool IsDirect3D11Rendering
+        {
+            get { return m_rd != null && m_rd.GetDirectX() == 11; }
+        }
     }
 }

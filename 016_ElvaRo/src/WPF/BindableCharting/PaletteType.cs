@@ -23,6 +23,9 @@ namespace ElvaRo.WPF.BindableCharting
         /// Gradient palette, smooth steps.
         /// </summary>
         [Description("Gradient palette, smooth steps.")]
-        Gradient
+        Gradient,
+        /// <summary> The name the chart's surface shaders use for Uniform (stepped zones; same value). </summary>
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Step = Uniform
     }
 }

@@ -83,7 +83,7 @@ namespace ElvaRo.WPF.BindableCharting
             RaiseDependenciesInternally();
             // This reports the whole update once, even if neither value changed. The push above
             // stays silent because the fields were written first.
-            OnItemChanged(this, this, 0, "");
+            InvalidateChart(0u, "");
         }
         public override string ToString()
         {
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.BindableCharting
             // RaiseDependenciesInternally.
             if (thisIntance.m_dWidth == newValue) return;
             thisIntance.m_dWidth = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0u, null);
         }
         internal static void HeightPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.BindableCharting
             double newValue = (double)e.NewValue;
             if (thisIntance.m_dHeight == newValue) return;
             thisIntance.m_dHeight = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0u, null);
         }
         #endregion
         #region ValidateValueCallbacks
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.BindableCharting
             get { return (double)GetValue(WidthProperty); }
             set { SetValue(WidthProperty, value); }
         }
-        public static readonly DependencyProperty WidthProperty = DefineDependencyProperty<double, SizeDoubleXY>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
+        public static readonly DependencyProperty WidthProperty = RegisterDependencyProperty<double, SizeDoubleXY>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
         /// <summary>
         /// Gets or sets Height value. This is a dependency property.
         /// </summary>
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.BindableCharting
             get { return (double)GetValue(HeightProperty); }
             set { SetValue(HeightProperty, value); }
         }
-        public static readonly DependencyProperty HeightProperty = DefineDependencyProperty<double, SizeDoubleXY>("Height", 0, HeightPropertyChanged, ValidateHeightValue);
+        public static readonly DependencyProperty HeightProperty = RegisterDependencyProperty<double, SizeDoubleXY>("Height", 0, HeightPropertyChanged, ValidateHeightValue);
         protected override Freezable CreateInstanceCore()
         {
             // Clones start without an owner. The copied property values then reach the fields

@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.BindableCharting
             if (depth < 0) depth = 0;
             m_dDepth = depth;
             RaiseDependenciesInternally();
-            OnItemChanged(this, this, 0, "");
+            InvalidateChart(0u, "");
         }
         public override string ToString()
         {
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.BindableCharting
             // being reported a second time.
             if (thisIntance.m_dWidth == newValue) return;
             thisIntance.m_dWidth = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0u, null);
         }
         internal static void HeightPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.BindableCharting
             double newValue = (double)e.NewValue;
             if (thisIntance.m_dHeight == newValue) return;
             thisIntance.m_dHeight = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0u, null);
         }
         internal static void DepthPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.BindableCharting
             double newValue = (double)e.NewValue;
             if (thisIntance.m_dDepth == newValue) return;
             thisIntance.m_dDepth = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0u, null);
         }
         #endregion
         #region ValidateValueCallbacks
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.BindableCharting
             get { return (double)GetValue(WidthProperty); }
             set { SetValue(WidthProperty, value); }
         }
-        public static readonly DependencyProperty WidthProperty = DefineDependencyProperty<double, SizeDoubleXYZ>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
+        public static readonly DependencyProperty WidthProperty = RegisterDependencyProperty<double, SizeDoubleXYZ>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
         /// <summary>
         /// Gets or sets Height value. This is a dependency property.
         /// </summary>
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.BindableCharting
             get { return (double)GetValue(HeightProperty); }
             set { SetValue(HeightProperty, value); }
         }
-        public static readonly DependencyProperty HeightProperty = DefineDependencyProperty<double, SizeDoubleXYZ>("Height", 0, HeightPropertyChanged, ValidateHeightValue);
+        public static readonly DependencyProperty HeightProperty = RegisterDependencyProperty<double, SizeDoubleXYZ>("Height", 0, HeightPropertyChanged, ValidateHeightValue);
         /// <summary>
         /// Gets or sets Depth value. This is a dependency property.
         /// </summary>
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.BindableCharting
             get { return (double)GetValue(DepthProperty); }
             set { SetValue(DepthProperty, value); }
         }
-        public static readonly DependencyProperty DepthProperty = DefineDependencyProperty<double, SizeDoubleXYZ>("Depth", 0, DepthPropertyChanged, ValidateDepthValue);
+        public static readonly DependencyProperty DepthProperty = RegisterDependencyProperty<double, SizeDoubleXYZ>("Depth", 0, DepthPropertyChanged, ValidateDepthValue);
 
         protected override Freezable CreateInstanceCore()
         {

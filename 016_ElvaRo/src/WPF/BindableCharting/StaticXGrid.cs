@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.BindableCharting
             uint newValue = (uint)e.NewValue;
             if (thisIntance.m_uiDivCount == newValue) return;
             thisIntance.m_uiDivCount = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0u, null);
         }
         internal static void BehindPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.BindableCharting
             bool newValue = (bool)e.NewValue;
             if (thisIntance.m_bBehind == newValue) return;
             thisIntance.m_bBehind = newValue;
-            thisIntance.OnItemChanged(0, null);
+            thisIntance.InvalidateChart(0u, null);
         }
         #endregion
         /// <summary>

@@ -248,6 +248,19 @@ namespace ElvaRo.WPF.BindableCharting
             /// <summary>Other user interactive device button up. </summary>
             [System.ComponentModel.Description("Other user interactive device button up.")]
             OtherUserInteractiveDeviceButtonRelease,
+            /// <summary> Other names that the chart and views compare against for the neutral state (each "state != X" test means "not Idle"). </summary>
+            [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+            Inactive = Idle,
+            [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+            Unspecified = Idle,
+            [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+            Unknown = Idle,
+            [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+            None = Idle,
+            [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+            Normal = Idle,
+            [System.ComponentModel.Browsable(false), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+            Default = Idle,
         }
 
         #endregion

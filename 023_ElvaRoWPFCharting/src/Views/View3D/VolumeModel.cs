@@ -791,12 +791,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             }
         }
 
-        internal bool AEvent_UserInteractiveMouseDeviceMove(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type, Ray ptRay, MouseCursorType mouseCursorType)
+        internal bool InteractiveObjectStateChanged(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type, Ray ptRay, global::ElvaRo.Common.InternalEnums.PositionOverStatus mouseCursorType)
         {
             // The latest pick ray is kept so the public IsPositionOver overload can test against
             // it.
             m_ptRay = ptRay;
-            bool changed = base.AEvent_UserInteractiveDevice(e, type, mouseCursorType, true, false, false);
+            bool changed = base.InteractiveDeviceStateChanged(e, type, mouseCursorType, true, false, false);
             return changed;
         }
 

@@ -669,14 +669,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 								{
 									if (highlightSlice != null)
 									{
-										highlightSlice.rjxkj(true);
+										highlightSlice.SetLegendbox(true);
 									}
 									bOldStateForSeries = true;
 									stateIsUpdated = true;
 								}
 								else if (highlightSlice != null)
 								{
-									highlightSlice.rjxkj(false);
+									highlightSlice.SetLegendbox(false);
 								}
 
 								// A change in a slice's highlight state is mirrored into the
@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 								IHighlightingItemInt highlightSlice = series;
 								if (highlightSlice != null)
 								{
-									highlightSlice.rjxkj(false);
+									highlightSlice.SetLegendbox(false);
 								}
 							}
 						}
@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			var hitObject = HitTestPieSlices(iMouseX, iMouseY, eventArguments.ButtonsState, rjswj);
 			if (hitObject is PieSlice)
 			{
-				if (HandleDeviceMoveAction(eventArguments, eventType, hitObject as PieSlice, InteractionDrawData.rjona))
+				if (HandleDeviceMoveAction(eventArguments, eventType, hitObject as PieSlice, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown))
 				{
 					return true;
 				}
@@ -807,7 +807,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				IList<PieSlice> items = m_listPieItems;
 				foreach (PieSlice slice in items ?? Array.Empty<PieSlice>())
 				{
-					if (slice != objectConsumedThisAction && HandleDeviceMoveAction(eventArguments, eventType, slice, InteractionDrawData.rjona))
+					if (slice != objectConsumedThisAction && HandleDeviceMoveAction(eventArguments, eventType, slice, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown))
 					{
 						return true;
 					}
@@ -1005,7 +1005,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			#region Title
 			if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
 			{
-				m_Chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, InteractionDrawData.rjona, true, isChartFocused, false);
+				m_Chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, isChartFocused, false);
 				if (m_Chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 				{
 					mibMouseOn.Item = m_Chart.m_title;
@@ -1063,7 +1063,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					return true;
 				}
-				m_legendBox3DPie.InteractiveDeviceStateChanged(eventArguments, eventType, InteractionDrawData.rjona, false, isChartFocused, false);
+				m_legendBox3DPie.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, isChartFocused, false);
 				if (m_legendBox3DPie.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 				{
 					mibMouseOn.Item = m_legendBox3DPie;
@@ -1078,7 +1078,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			{
 				Annotation3DPie annotation = m_listAnnotations[i];
 
-				annotation.InteractiveDeviceStateChanged(eventArguments, eventType, InteractionDrawData.rjona, false, false, false);
+				annotation.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, false, false);
 				if (annotation.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 				{
 					mibMouseOn.Item = annotation;
@@ -1113,7 +1113,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				foreach (PieSlice slice in items ?? Array.Empty<PieSlice>())
 				{
 					SeriesTitle3D title = slice.m_title;
-					title.InteractiveDeviceStateChanged(eventArguments, eventType, InteractionDrawData.rjona, true, isChartFocused, false);
+					title.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, isChartFocused, false);
 					if (title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 					{
 						mibMouseOn.Item = title;
@@ -1130,7 +1130,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			{
 				if (hitObject is PieSlice)
 				{
-					(hitObject as PieSlice).rjxkk(eventArguments, eventType, rjswj, InteractionDrawData.rjomy);
+					(hitObject as PieSlice).InteractiveDeviceStateChanged(eventArguments, eventType, rjswj, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
 				}
 
 				if (hitObject.m_interactionState != UserInteractiveObject.InteractionState.Idle)
@@ -1253,7 +1253,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 
 				if (hitObject is PieSlice)
 				{
-					bEventConsumed = (hitObject as PieSlice).rjxkk(eventArguments, eventType, rjswj, InteractionDrawData.rjomy);
+					bEventConsumed = (hitObject as PieSlice).InteractiveDeviceStateChanged(eventArguments, eventType, rjswj, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
 				}
 
 				if (bEventConsumed)
@@ -1304,7 +1304,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 				{
 					if (activeIdle.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && activeIdle.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 					{
-						activeIdle.rjxkk(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, InteractionDrawData.rjona, false, isChartFocused, false);
+						activeIdle.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, isChartFocused, false);
 
 						if (activeIdle.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 						{
@@ -1331,14 +1331,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
 			UserInteractiveDeviceEventArgs eventArguments,
 			UserInteractiveDeviceEventType eventType,
 			UserInteractiveObject interactiveObject,
-			InteractionDrawData drawData
+			global::ElvaRo.Common.InternalEnums.PositionOverStatus drawData
 		)
 		{
 			bool consumed = false;
 
 			if (interactiveObject is PieSlice)
 			{
-				(interactiveObject as PieSlice).rjxkk(eventArguments, eventType, rjswj, drawData);
+				(interactiveObject as PieSlice).InteractiveDeviceStateChanged(eventArguments, eventType, rjswj, drawData);
 			}
 			else
 			{

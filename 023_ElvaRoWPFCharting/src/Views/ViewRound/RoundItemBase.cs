@@ -21,6 +21,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 	public class RoundItemBase : HighlightingItemBase, ILegendBoxObjectContainer
 	{
 		#region --- Internal fields ---
+		[NonSerialized] internal bool rbmdm = true; // draw data must be rebuilt (016 m_bIsDrawDataDirty; the chart and the series read it under this name)
 		
 		// Is the series drawn outside the graph area?
 		internal bool m_bDrawOutside;

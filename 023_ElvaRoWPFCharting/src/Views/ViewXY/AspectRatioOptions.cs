@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 					// forced back to Off with a warning.
 					if (viewOwnerXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || viewOwnerXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
 					{
-						viewOwnerXY.m_Chart.rjprt(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, LocalizationRuntime.rjwxm(51490) + aspectRatioValue.ToString() + LocalizationRuntime.rjwxm(51560), "", false, null);
+						viewOwnerXY.m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, LocalizationRuntime.rjwxm(51490) + aspectRatioValue.ToString() + LocalizationRuntime.rjwxm(51560), "", false, null);
 						m_aspectRatio = ViewAspectRatio.Off;
 					}
 					else

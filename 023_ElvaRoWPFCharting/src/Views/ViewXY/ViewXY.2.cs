@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 UserInteractiveObject uiO = mibMouseOn.Item as UserInteractiveObject;
                 if (uiO != null)
                 {
-                    uiO.rjxkk(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
+                    uiO.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bFirstInteraction, false);
                     if (uiO.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         return true;
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 AxisXYBase ax = axes[ai];
                 if (ax != null && ax.m_bVisible)
                 {
-                    ax.rjxkk(eventArguments, eventType, PositionOverStatus.Unknown, true, bFirstInteraction, false);
+                    ax.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bFirstInteraction, false);
                     // All visible axes receive the event. The last axis not in rjsnf state becomes
                     // the stored object.
                     if (ax.rjwfv != AxisXYBase.mmaib.rjsnf)
@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             for (int i = 0; i < seriesList.Count; i++)
             {
                 SeriesBaseXY seriesBaseXY2 = seriesList[i];
-                seriesBaseXY2.rjxkk(eventArguments, eventType, PositionOverStatus.Unknown, true, firstInteraction, false);
+                seriesBaseXY2.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, firstInteraction, false);
                 if (seriesBaseXY2.m_interactionState != 0)
                 {
                     result = true;

@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 						// ret becomes true when the axis already held in mibMouseOn.Item is visited,
 						// even if rjxkk reports nothing.
 						ret |= mibMouseOn.Item == axis;
-						bool tmp = axis.rjxkk(eventArguments, eventType, PositionOverStatus.Unknown, true, bWasOutOfRange, false);
+						bool tmp = axis.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bWasOutOfRange, false);
 						if (tmp) {
 							// Only the first axis that reports a hit while canSelect is true
 							// becomes mibMouseOn.Item; later hits are set idle instead.
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 					for(int i = 0; i < axes.Count; i++) {
 						AxisXYBase axis = axes[i];
 						if(axis != null) {
-							axis.rjxkk(eventArguments, eventType, PositionOverStatus.Unknown, true, bWasOutOfRange, false);
+							axis.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bWasOutOfRange, false);
 							// The drop completes on the first axis, Y before X, whose rjwfv is
 							// kerfj.rjwgy and that allows series drag-drop. Returning here means
 							// later axes never get rjxkk.

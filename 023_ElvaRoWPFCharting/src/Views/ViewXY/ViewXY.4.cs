@@ -936,7 +936,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // An axis is skipped only when it is rjrzb and still in Normal state.
                 if (!object.ReferenceEquals(rjrzb, axis) || axis.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    axis.rjxkk(args, eventType, PositionOverStatus.Unknown, true, flag, false);
+                    axis.InteractiveDeviceStateChanged(args, eventType, PositionOverStatus.Unknown, true, flag, false);
                     
                     //XY graph custom cursors
                     if (mibMouseOn.Item is ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY)

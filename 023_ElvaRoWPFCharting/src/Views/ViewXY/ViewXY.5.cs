@@ -242,11 +242,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
 
             base.WheelScrolled(eventArguments, chart);
 
-            KeyModifiers modifierKeys = m_Chart.GetModifierKeys();
+            global::ElvaRo.Common.InternalEnums.ModKeys modifierKeys = m_Chart.GetModifierKeys();
             SetModifierKeys(modifierKeys);
             bool aspectRatioLocked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
-            bool shiftNotPlocked = m_zoomPanOptions.m_bShiftEnabled && (m_Chart.GetModifierKeys() & KeyModifiers.Shift) != 0;
-            bool ctrlNotPlocked = m_zoomPanOptions.m_bCtrlEnabled && (m_Chart.GetModifierKeys() & KeyModifiers.Control) != 0;
+            bool shiftNotPlocked = m_zoomPanOptions.m_bShiftEnabled && (m_Chart.GetModifierKeys() & global::ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
+            bool ctrlNotPlocked = m_zoomPanOptions.m_bCtrlEnabled && (m_Chart.GetModifierKeys() & global::ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
 
             if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.NoAction &&
                 m_Chart.MouseDraggingObject == null && eventArguments.Delta != 0)

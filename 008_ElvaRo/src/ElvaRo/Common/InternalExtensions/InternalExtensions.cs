@@ -1575,7 +1575,7 @@ namespace ElvaRo.Common.InternalExtensions
                 font.Weight == SharedFontWeight.Bold,
                 font.Style == SharedFontStyle.Italic);
 
-            if (owner != null) res.SetSubNodeOwners(owner);
+            if (owner != null) res.ChangeParentChartNode(owner);
 
             return res;
         }

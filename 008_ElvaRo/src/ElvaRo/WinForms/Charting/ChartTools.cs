@@ -1,5 +1,5 @@
 // ChartTools: joined from 018_ElvaRoWPFChartingMVVM/src/ChartTools.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-using Color = System.Windows.Media.Color;
+using Color = System.Drawing.Color;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Axes;
@@ -715,7 +715,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // Accepts "#AARRGGBB", "#RRGGBB" and named colours. Unrecognised text throws from
             // ColorConverter.
-            return (Color)System.Windows.Media.ColorConverter.ConvertFromString(hex);
+            return System.Drawing.ColorTranslator.FromHtml(hex);
         }
 
         /// <summary>
@@ -1601,12 +1601,12 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// The same blend on System.Drawing colours.
+        /// The same blend on WPF colours.
         /// </summary>
-        public static System.Drawing.Color CalcGradient(System.Drawing.Color colorFrom, System.Drawing.Color colorTo, double positionPercents)
+        public static System.Windows.Media.Color CalcGradient(System.Windows.Media.Color colorFrom, System.Windows.Media.Color colorTo, double positionPercents)
         {
             Color ret = CalcGradient(Color.FromArgb(colorFrom.A, colorFrom.R, colorFrom.G, colorFrom.B), Color.FromArgb(colorTo.A, colorTo.R, colorTo.G, colorTo.B), positionPercents);
-            return System.Drawing.Color.FromArgb(ret.A, ret.R, ret.G, ret.B);
+            return System.Windows.Media.Color.FromArgb(ret.A, ret.R, ret.G, ret.B);
         }
 
         /// <summary>
@@ -2567,7 +2567,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         /// <param name="color"></param>
         /// <returns></returns>
-        public static int ColorToInt(Color color)
+        public static int ColorToInt(System.Windows.Media.Color color)
         {
             // Packs as 0xAARRGGBB. Example: opaque red is 0xFFFF0000, which is negative as an int.
             return color.A << 24 | color.R << 16 | color.G << 8 | color.B;
@@ -2578,7 +2578,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         /// <param name="color"></param>
         /// <returns></returns>
-        public static System.Drawing.Color MediaColorToDrawingColor(Color color)
+        public static System.Drawing.Color MediaColorToDrawingColor(System.Windows.Media.Color color)
         {
             return System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
         }

@@ -20,6 +20,7 @@ using ElvaRo.WinForms.Charting.Views.View3D;
 using ElvaRo.WinForms.Charting.Maps;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
+using RDLight3DList = ElvaRo.WPF.BindableCharting.RDLight3DList;
 
 namespace ElvaRo.WinForms.Charting;
 

@@ -1,3 +1,5 @@
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using RDLight3DList = ElvaRo.WPF.BindableCharting.RDLight3DList;
 namespace ElvaRo.WinForms.Charting {
 
 	#region using

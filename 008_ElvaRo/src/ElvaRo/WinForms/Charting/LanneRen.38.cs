@@ -12,6 +12,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.SeriesXY;
+using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 
 
 namespace ElvaRo.WinForms.Charting

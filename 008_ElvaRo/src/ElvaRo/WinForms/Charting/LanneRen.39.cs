@@ -9,6 +9,7 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 using AxisSegment = global::Lcal;
+using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -5,6 +5,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.Series3D;
 using ElvaRo.WinForms.Charting.Views.View3D;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using RDLight3DList = ElvaRo.WPF.BindableCharting.RDLight3DList;
 
 namespace ElvaRo.WinForms.Charting
 {

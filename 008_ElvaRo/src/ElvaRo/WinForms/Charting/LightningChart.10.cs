@@ -11,6 +11,7 @@ using ElvaRo.WinForms.Charting.Maps;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
+using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 
 #endregion
 

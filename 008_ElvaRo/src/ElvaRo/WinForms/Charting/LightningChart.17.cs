@@ -9,6 +9,7 @@ using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using gtate = ElvaRo.RenderingDefinitions.DrawColumnForArea;
+using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 
 namespace ElvaRo.WinForms.Charting
 {

@@ -945,7 +945,7 @@ namespace ElvaRo.WinForms.Charting
 				ExtractSectionClipBounds(clipFilter, out minX, out maxX, out minY, out maxY, out minZ, out maxZ);
 				return true;
 			}
-			CalculateSectionClipBounds(clipFilter, meshModel.m_XAxis, meshModel.m_YAxis, meshModel.m_ZAxis, out minX, out maxX, out minY, out maxY, out minZ, out maxZ);
+			CalculateSectionClipBounds(clipFilter, meshModel.m_xAxis, meshModel.m_yAxis, meshModel.m_zAxis, out minX, out maxX, out minY, out maxY, out minZ, out maxZ);
 			return true;
 		}
 
@@ -991,21 +991,21 @@ namespace ElvaRo.WinForms.Charting
 				return false;
 			}
 
-			if (meshModel.m_XAxis == null)
+			if (meshModel.m_xAxis == null)
 			{
 				// Missing mesh axes are taken from the 3D view's primary or secondary axis set,
 				// according to the binding.
-				meshModel.m_XAxis = meshModel.m_xAxisBinding == MeshComponent.AxisBinding.Primary ? m_view3D.m_XAxisPrimary3D : m_view3D.m_XAxisSecondary3D;
+				meshModel.m_xAxis = meshModel.m_xAxisBinding == MeshComponent.AxisBinding.Primary ? m_view3D.m_XAxisPrimary3D : m_view3D.m_XAxisSecondary3D;
 			}
-			if (meshModel.m_YAxis == null)
+			if (meshModel.m_yAxis == null)
 			{
-				meshModel.m_YAxis = meshModel.m_yAxisBinding == MeshComponent.AxisBinding.Primary ? m_view3D.m_YAxisPrimary3D : m_view3D.m_YAxisSecondary3D;
+				meshModel.m_yAxis = meshModel.m_yAxisBinding == MeshComponent.AxisBinding.Primary ? m_view3D.m_YAxisPrimary3D : m_view3D.m_YAxisSecondary3D;
 			}
-			if (meshModel.m_ZAxis == null)
+			if (meshModel.m_zAxis == null)
 			{
-				meshModel.m_ZAxis = meshModel.m_zAxisBinding == MeshComponent.AxisBinding.Primary ? m_view3D.m_ZAxisPrimary3D : m_view3D.m_ZAxisSecondary3D;
+				meshModel.m_zAxis = meshModel.m_zAxisBinding == MeshComponent.AxisBinding.Primary ? m_view3D.m_ZAxisPrimary3D : m_view3D.m_ZAxisSecondary3D;
 			}
-			return (meshModel.m_XAxis != null) && (meshModel.m_YAxis != null) && (meshModel.m_ZAxis != null);
+			return (meshModel.m_xAxis != null) && (meshModel.m_yAxis != null) && (meshModel.m_zAxis != null);
 		}
 
 

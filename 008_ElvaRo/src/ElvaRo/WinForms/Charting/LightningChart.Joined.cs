@@ -554,7 +554,7 @@ namespace ElvaRo.WinForms.Charting
 		internal static RDLight3DList CreateRELightsList(View3DBase view)
 		{
 			var list = new RDLight3DList();
-			view.m_chart.m_iEnabledDirectionalLightCount = view.m_chart.m_iEnabledPointLightCount = 0;
+			view.m_Chart.m_iEnabledDirectionalLightCount = view.m_Chart.m_iEnabledPointLightCount = 0;
 			if (view.m_listLights != null)
 			{
 				foreach (var light in view.m_listLights)
@@ -567,9 +567,9 @@ namespace ElvaRo.WinForms.Charting
 						list.Add(new ElvaRo.RenderingDefinitions.Light3D(light.m_bEnabled, (ElvaRo.RenderingDefinitions.LightType)light.m_type, light.m_ambientColor, light.m_diffuseColor, light.m_specularColor, pt3D_target, light.m_bLocationFromCamera, pt3D_loc, light.m_dSpotlightDistribution, light.m_dSpotlightConeAngle, light.m_dAttn0, light.m_dAttn1, light.m_dAttn2));
 
 						if (light.m_type == LightType.SunLight)
-							view.m_chart.m_iEnabledDirectionalLightCount++;
+							view.m_Chart.m_iEnabledDirectionalLightCount++;
 						else
-							view.m_chart.m_iEnabledPointLightCount++;
+							view.m_Chart.m_iEnabledPointLightCount++;
 					}
 				}
 			}
@@ -760,7 +760,7 @@ namespace ElvaRo.WinForms.Charting
             // owner.
             if (cursor.m_owner == null)
                 cursor.m_owner = this;
-            cursor.SetSubNodeOwners(cursor.m_owner);
+            cursor.ChangeParentChartNode(cursor.m_owner);
             cursor.UpdateRenderingData(m_rd, refLocation);
             cursor.Render(m_rd);
         }
@@ -2698,7 +2698,7 @@ namespace ElvaRo.WinForms.Charting
 							// before its axes are used below.
 							if (!seriesBaseXY.opjyo(this.m_viewXY))
 							{
-								seriesBaseXY.SetSubNodeOwners(this.m_viewXY);
+								seriesBaseXY.ChangeParentChartNode(this.m_viewXY);
 							}
 							// A series without an assigned X or Y axis index is skipped without
 							// drawing its title.
@@ -3757,7 +3757,7 @@ namespace ElvaRo.WinForms.Charting
                     m_annotationMapPowered.m_bBorderVisible = false;
                     m_annotationMapPowered.m_lineStyleArrow.m_color = ColorRD.Transparent;
                     m_annotationMapPowered.m_axisX = (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[0] : null);
-                    this.m_annotationMapPowered.SetSubNodeOwners(m_viewXY);
+                    this.m_annotationMapPowered.ChangeParentChartNode(m_viewXY);
                 }
 
                 RectangleRD textRect = lmtgt(m_annotationMapPowered.m_strText, m_annotationMapPowered.m_textStyle.m_font);
@@ -3873,7 +3873,7 @@ namespace ElvaRo.WinForms.Charting
               
             // Owner links are set again on each frame, so sub-nodes attached since the last frame
             // have a valid owner before they are used.
-            this.m_view3D.SetSubNodeOwners(this);
+            this.m_view3D.ChangeParentChartNode(this);
             // Legend box icon data queued for release is freed here, on the render path, and the
             // flag is cleared so this runs once for each request.
             if (this.m_view3D.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
@@ -3931,7 +3931,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (scatterSeries.m_owner == null || scatterSeries.m_chart == null)
                     {
-                        scatterSeries.SetSubNodeOwners(m_view3D);
+                        scatterSeries.ChangeParentChartNode(m_view3D);
                     }
 
                     if (scatterSeries.m_pointsType == PointsType3D.CompactPointsColor)
@@ -3972,7 +3972,7 @@ namespace ElvaRo.WinForms.Charting
                             var obj = light;
                             if (obj != null)
                             {
-                                light.SetSubNodeOwners(m_view3D);
+                                light.ChangeParentChartNode(m_view3D);
                             }
 
                             if (light.m_type == LightType.PointsLight)
@@ -4083,7 +4083,7 @@ namespace ElvaRo.WinForms.Charting
                     List<WallBase> listTempDrawDataSorting = new List<WallBase>();
                     if (m_view3D.m_wallBack != null && m_view3D.m_wallBack.m_bVisible)
                     {
-                        m_view3D.m_wallBack.SetSubNodeOwners(m_view3D);
+                        m_view3D.m_wallBack.ChangeParentChartNode(m_view3D);
                         listTempDrawDataSorting.Add(m_view3D.m_wallBack);
                         if (m_view3D.m_wallBack.m_bIsDrawDataDirty)
                         {
@@ -4092,7 +4092,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (m_view3D.m_wallFront != null && m_view3D.m_wallFront.m_bVisible)
                     {
-                        m_view3D.m_wallFront.SetSubNodeOwners(m_view3D);
+                        m_view3D.m_wallFront.ChangeParentChartNode(m_view3D);
                         listTempDrawDataSorting.Add(m_view3D.m_wallFront);
                         if (m_view3D.m_wallFront.m_bIsDrawDataDirty)
                         {
@@ -4101,7 +4101,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (m_view3D.m_wallBottom != null && m_view3D.m_wallBottom.m_bVisible)
                     {
-                        m_view3D.m_wallBottom.SetSubNodeOwners(m_view3D);
+                        m_view3D.m_wallBottom.ChangeParentChartNode(m_view3D);
                         listTempDrawDataSorting.Add(m_view3D.m_wallBottom);
                         if (m_view3D.m_wallBottom.m_bIsDrawDataDirty)
                         {
@@ -4110,7 +4110,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (m_view3D.m_wallTop != null && m_view3D.m_wallTop.m_bVisible)
                     {
-                        m_view3D.m_wallTop.SetSubNodeOwners(m_view3D);
+                        m_view3D.m_wallTop.ChangeParentChartNode(m_view3D);
                         listTempDrawDataSorting.Add(m_view3D.m_wallTop);
                         if (m_view3D.m_wallTop.m_bIsDrawDataDirty)
                         {
@@ -4119,7 +4119,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (m_view3D.m_wallLeft != null && m_view3D.m_wallLeft.m_bVisible)
                     {
-                        m_view3D.m_wallLeft.SetSubNodeOwners(m_view3D);
+                        m_view3D.m_wallLeft.ChangeParentChartNode(m_view3D);
                         listTempDrawDataSorting.Add(m_view3D.m_wallLeft);
                         if (m_view3D.m_wallLeft.m_bIsDrawDataDirty)
                         {
@@ -4128,7 +4128,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (m_view3D.m_wallRight != null && m_view3D.m_wallRight.m_bVisible)
                     {
-                        m_view3D.m_wallRight.SetSubNodeOwners(m_view3D);
+                        m_view3D.m_wallRight.ChangeParentChartNode(m_view3D);
                         listTempDrawDataSorting.Add(m_view3D.m_wallRight);
                         if (m_view3D.m_wallRight.m_bIsDrawDataDirty)
                         {
@@ -4377,7 +4377,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Sub-node owners are set before the axis lists are read, so the nodes created or
             // replaced since the last frame point back to this chart.
-            m_viewXY.SetSubNodeOwners(this);
+            m_viewXY.ChangeParentChartNode(this);
 
             // Nothing can be laid out without at least one X axis and one Y axis.
             if (m_viewXY.m_listXAxes == null || m_viewXY.m_listXAxes.Count < 1 ||
@@ -4697,7 +4697,7 @@ namespace ElvaRo.WinForms.Charting
                     AxisX axisX = m_viewXY.m_listXAxes[iXIndex];
 
                     if (axisX != null)
-                        axisX.SetSubNodeOwners(m_viewXY);
+                        axisX.ChangeParentChartNode(m_viewXY);
 
                     bool bSweep = axisX.m_enumScrollMode == XAxisScrollMode.Sweeping;
                     RenderPagesGDI(bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, bSweep);

@@ -341,13 +341,13 @@ namespace ElvaRo.WinForms.Charting
         [Description("Border color.")]
         public System.Drawing.Color BorderColor
         {
-            get { return ColorConversions.ToColor(m_buttonShape.colorBorder); }
+            get { return ColorConversions.ToColor(m_buttonShape.m_colorBorder); }
             set
             {
                 // Keeps the UI colour and the drawing colour in step; both have to be set
                 // together.
                 m_buttonShape.m_colorBorderUI = value;
-                m_buttonShape.colorBorder = ColorConversions.ToColorRD(m_buttonShape.m_colorBorderUI);
+                m_buttonShape.m_colorBorder = ColorConversions.ToColorRD(m_buttonShape.m_colorBorderUI);
                 
                 ChangeParentChartNode(this, this, 0, "");
             }

@@ -220,14 +220,21 @@ namespace ElvaRo.WPF.Charting
         internal static void SetColorAndUpdateColorRD(ref System.Windows.Media.Color wpfColor, System.Windows.Media.Color colorToSet, ref ColorRD colorRD)
         {
             wpfColor = colorToSet;
-            colorRD = wpfColor.ConvertWpfColorToFormat();
+            colorRD = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(wpfColor);
         }
 
         internal static void SetColorAndUpdateColorWPF(ref ColorRD colorRD, ColorRD colorToSet, ref System.Windows.Media.Color wpfColor)
         {
             colorRD = colorToSet;
-            wpfColor = colorRD.ConvertFormatToWpfColor();
+            wpfColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorRD);
         }
+
+        // SetColor and SetColorRD are the callers' other names for the two above (016 ChartTools.SetColor/SetColorRD).
+        internal static void SetColor(ref System.Windows.Media.Color wpfColor, System.Windows.Media.Color colorToSet, ref ColorRD colorRD) { SetColorAndUpdateColorRD(ref wpfColor, colorToSet, ref colorRD); }
+
+        internal static void SetColor(ref ColorRD colorRD, ColorRD colorToSet, ref System.Windows.Media.Color wpfColor) { SetColorAndUpdateColorWPF(ref colorRD, colorToSet, ref wpfColor); }
+
+        internal static void SetColorRD(ref ColorRD colorRD, ColorRD colorToSet, ref System.Windows.Media.Color wpfColor) { SetColorAndUpdateColorWPF(ref colorRD, colorToSet, ref wpfColor); }
 
         /// <summary>
         /// Converts RectangleRD to RectangleXY helper structure.
@@ -397,7 +404,7 @@ namespace ElvaRo.WPF.Charting
         /// <returns></returns>
         internal ColorRD UpdateColor(ColorRD colorToSet, ref System.Windows.Media.Color wpfColor)
         {
-            wpfColor = colorToSet.ConvertFormatToWpfColor();
+            wpfColor = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(colorToSet);
             return colorToSet;
         }
 

@@ -2332,5 +2332,13 @@ namespace ElvaRo.WPF.Charting
         }
 
         internal delegate bool CsvLineReader(string line);
+
+        /// <summary>
+        /// The image as 32-bit bitmap data, the form that the engine makes textures from (016 ChartTools).
+        /// </summary>
+        internal static ElvaRo.RenderingDefinitions.IBitmapData Make32BitBitmapData(System.Windows.Media.Imaging.BitmapFrame image)
+        {
+            return new ElvaRo.RenderingEngine.BitmapDataWpf(image, true);
+        }
     }
 }

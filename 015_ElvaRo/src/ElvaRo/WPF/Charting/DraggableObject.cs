@@ -257,9 +257,9 @@ namespace ElvaRo.WPF.Charting
 
 					AxisX axisX = null;
                     AxisY axisY = null;
-					if (m_owner is SeriesXY.SeriesBaseXY)
+					if (m_Parent is SeriesXY.SeriesBaseXY)
 					{
-						SeriesXY.SeriesBaseXY ser = m_owner as SeriesXY.SeriesBaseXY;
+						SeriesXY.SeriesBaseXY ser = m_Parent as SeriesXY.SeriesBaseXY;
 						if (ser is SeriesXY.Band)
 						{
 							// A band bound to Y leaves axisX null, so it falls back to the first X
@@ -274,10 +274,10 @@ namespace ElvaRo.WPF.Charting
 							axisY = ser.m_axisY;
 						}
 					}
-					else if (m_owner is AxisX)
-						axisX = m_owner as AxisX;
-					else if (m_owner is AxisY)
-						axisY = m_owner as AxisY;
+					else if (m_Parent is AxisX)
+						axisX = m_Parent as AxisX;
+					else if (m_Parent is AxisY)
+						axisY = m_Parent as AxisY;
 					else
 					{
 						axisX = m_axisX;
@@ -316,12 +316,12 @@ namespace ElvaRo.WPF.Charting
 				else if (m_Chart.m_chartType == ActiveView.ViewPolar)
 				{
 					AxisPolar axis = m_axisPolar;
-					if (m_owner is AxisPolar)
-						axis = m_owner as AxisPolar;
-					else if (m_owner is Views.ViewRound.RoundItemBase)
-						axis = (m_owner as Views.ViewRound.RoundItemBase).m_axisPolar;
-					else if (m_owner is SeriesPolar.Sector)
-						axis = (m_owner as SeriesPolar.Sector).m_axisPolar;
+					if (m_Parent is AxisPolar)
+						axis = m_Parent as AxisPolar;
+					else if (m_Parent is Views.ViewRound.RoundItemBase)
+						axis = (m_Parent as Views.ViewRound.RoundItemBase).m_axisPolar;
+					else if (m_Parent is SeriesPolar.Sector)
+						axis = (m_Parent as SeriesPolar.Sector).m_axisPolar;
 
                     if (axis != null)
 					{
@@ -340,8 +340,8 @@ namespace ElvaRo.WPF.Charting
 						axis.CoordToValue(x, y, dGridRadius, out valueX, out valueY, false);
 
                         // Sector's BeginAngle fix
-                        if (m_owner is SeriesPolar.Sector)
-                            valueX -= (m_owner as SeriesPolar.Sector).m_dBeginAngle;
+                        if (m_Parent is SeriesPolar.Sector)
+                            valueX -= (m_Parent as SeriesPolar.Sector).m_dBeginAngle;
                     }
 				}
 

@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting
 				{
 					global::ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new global::ElvaRo.RenderingDefinitions.PointFloat((float)rjped.X, (float)rjped.Y);
 					m_viewPolar.m_dataCursor.SetNewParent(m_viewPolar);
-					rbjpq(m_viewPolar.m_dataCursor, cursorPosition, false);
+					UpdateDataCursor(m_viewPolar.m_dataCursor, cursorPosition, false);
 				}
 				m_viewPolar.rbfis();
 			}
@@ -465,13 +465,13 @@ namespace ElvaRo.WPF.Charting
 				axisPolar.rbqft(false);
 				// Each axis applies its own anti-aliasing flag for its grid shapes.
 				m_rd.EnableAntiAlias(axisPolar.m_bAntialiasing);
-				if (axisPolar.m_gridOptionsAngular != null && axisPolar.m_gridOptionsAngular.m_bVisible && axisPolar.rbqfa != null)
+				if (axisPolar.m_gridOptionsAngular != null && axisPolar.m_gridOptionsAngular.m_bVisible && axisPolar.m_angularGridGraphics != null)
 				{
-					m_rd.DrawWithDrawData(axisPolar.rbqfa);
+					m_rd.DrawWithDrawData(axisPolar.m_angularGridGraphics);
 				}
-				if (axisPolar.m_bAngularAxisCircleVisible && axisPolar.rbqfc != null)
+				if (axisPolar.m_bAngularAxisCircleVisible && axisPolar.m_amplitudeAxisGraphics != null)
 				{
-					m_rd.DrawWithDrawData(axisPolar.rbqfc);
+					m_rd.DrawWithDrawData(axisPolar.m_amplitudeAxisGraphics);
 				}
 				if (axisPolar.rblgw != null)
 				{
@@ -489,15 +489,15 @@ namespace ElvaRo.WPF.Charting
 						m_rd.DrawWithDrawData(shape);
 					}
 				}
-				if (axisPolar.rbqfb != null)
+				if (axisPolar.m_angularTicksGraphics != null)
 				{
-					m_rd.DrawWithDrawData(axisPolar.rbqfb);
+					m_rd.DrawWithDrawData(axisPolar.m_angularTicksGraphics);
 				}
-				if (axisPolar.rbqff != null)
+				if (axisPolar.m_angularLabels != null)
 				{
 					// Grid texts are drawn after all grid shapes of the axis, so they sit on top
 					// of them.
-					m_rd.DrawRotatedStringBatch(axisPolar.rbqff, false);
+					m_rd.DrawRotatedStringBatch(axisPolar.m_angularLabels, false);
 				}
 			}
 		}
@@ -536,7 +536,7 @@ namespace ElvaRo.WPF.Charting
 					{
 						axis.m_title.m_rectTextMeasured = rbjbe(axis.m_title.m_strTitleText, axis.m_title.m_font);
 					}
-					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = rbjsv(view, axis, axis.m_title, center, axis.m_dGridDiameterMax, dAmplitudeAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = CreateRoundAxisTitle(view, axis, axis.m_title, center, axis.m_dGridDiameterMax, dAmplitudeAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
 					view.rbmed.AddRange(texts);
 					global::ElvaRo.RenderingDefinitions.PointFloat titleCenter = rbjol(titleText, rbjbe);
 					// The box is centred on the text's anchor point. rbnbe keeps it with each edge
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					// The units are placed with the angular axis angle, while the title uses the
 					// amplitude axis angle.
-					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText = rbjsv(view, axis, axis.m_units, center, axis.m_dGridDiameterMax, dAngularAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
+					global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText = CreateRoundAxisTitle(view, axis, axis.m_units, center, axis.m_dGridDiameterMax, dAngularAxisRenderedAngleRad, axis.m_innerCircleRadiusPercentage, ref texts);
 					view.rbmed.AddRange(texts);
 					global::ElvaRo.RenderingDefinitions.PointFloat unitsCenter = rbjol(unitsText, rbjbe);
 					global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(unitsCenter.X - axis.m_units.m_rectTextMeasured.Width / 2f, unitsCenter.Y - axis.m_units.m_rectTextMeasured.Height / 2f, axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
@@ -635,16 +635,16 @@ namespace ElvaRo.WPF.Charting
 						{
 							if (axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rbqgg || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbwa.rbqgj && axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rblde))
 							{
-								axisColor = axis.m_scaleNib.m_colorRD.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
+								axisColor = axis.m_scaleNib.m_colorRD.CalculateGradient(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
 							}
 							else
 							{
-								axisColor = axis.m_scaleNib.m_colorRD.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+								axisColor = axis.m_scaleNib.m_colorRD.CalculateGradient(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 							}
 						}
 						else
 						{
-							axisColor = axis.m_scaleNib.m_colorRD.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+							axisColor = axis.m_scaleNib.m_colorRD.CalculateGradient(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 						}
 						m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_colorRD, axis.m_scaleNib.m_colorRD);
 						amplitudeAxisThicknessPadding = new global::ElvaRo.RenderingDefinitions.PointFloat(axis.m_scaleNibRect2.Left, axis.m_scaleNibRect2.Top);
@@ -652,16 +652,16 @@ namespace ElvaRo.WPF.Charting
 						{
 							if (axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rbqgh || (axis.m_mouseOverState == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbwa.rbqgk && axis.rbldj == global::ElvaRo.WPF.Charting.Axes.AxisRoundBase.ifbvz.rblde))
 							{
-								axisColor = axis.m_scaleNib.m_colorRD.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
+								axisColor = axis.m_scaleNib.m_colorRD.CalculateGradient(global::ElvaRo.RenderingDefinitions.ColorRD.White, 50.0);
 							}
 							else
 							{
-								axisColor = axis.m_scaleNib.m_colorRD.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+								axisColor = axis.m_scaleNib.m_colorRD.CalculateGradient(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 							}
 						}
 						else
 						{
-							axisColor = axis.m_scaleNib.m_colorRD.rbhbi(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+							axisColor = axis.m_scaleNib.m_colorRD.CalculateGradient(global::ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
 						}
 						amplitudeAxisThicknessSize = new global::ElvaRo.RenderingDefinitions.SizeFloat(axis.m_scaleNibRect2.Size.Width, axis.m_scaleNibRect2.Size.Height);
 						m_rd.DrawRotatedRectBordered(origin, amplitudeAxisThicknessPadding, amplitudeAxisThicknessSize, axisColor, axisColor, ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_colorRD, axis.m_scaleNib.m_colorRD);

@@ -47,14 +47,12 @@ namespace ElvaRo.WPF.Charting
         bool InvokeHighlightedStateChangedEvent(HighlightStateSource reason);
 
         /// <summary>
-        /// forceUnhighlight asks for the highlight to be cleared unconditionally rather than left
-        /// to the normal reset rules.
+        /// Sets or clears the hover highlight (the user interactive device is over the item).
         /// </summary>
-        void ResetHighlight(bool forceUnhighlight);
+        void SetHover(bool hover);
         /// <summary>
-        /// Turns highlighting permission on or off for the item, which is separate from its
-        /// Highlight style and from its current highlighted state.
+        /// Sets or clears the highlight that comes from the item's legend box entry.
         /// </summary>
-        void SetHighlightingAllowed(bool allowHighlighting);
+        void SetLegendbox(bool legendbox);
     }
 }

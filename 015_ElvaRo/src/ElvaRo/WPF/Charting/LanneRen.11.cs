@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					// The highlight color is mixed into this material property with an amount of
 					// 50.0.
-					material.m_emissiveColor = material.m_emissiveColor.rbhbi(vAppColor, 50.0);
+					material.m_emissiveColor = material.m_emissiveColor.CalculateGradient(vAppColor, 50.0);
 				}
 				else
 				{
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting
 				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 				bool vInSeries = false;
 				// rbjpx sets vInSeries; rbjpy and rbreh below depend on it.
-				rbjpx(series, ref vInSeries, new global::ElvaRo.RenderingEngine.DrawData[1] { series.rbofg }, false);
+				CheckTransparencyPass(series, ref vInSeries, new global::ElvaRo.RenderingEngine.DrawData[1] { series.rbofg }, false);
 				// The None branch below is therefore reached only when contours are drawn.
 				if (drawContours || series.m_fillStyle != SurfaceFillStyle.None)
 				{

@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.Charting {
                             highlightColor = material.m_emissiveColor;
                         }
                         // The highlight color is mixed in with factor 50. Mesh models use 25.
-                        material.m_emissiveColor = material.m_emissiveColor.rbhbi(highlightColor, 50);
+                        material.m_emissiveColor = material.m_emissiveColor.CalculateGradient(highlightColor, 50);
 
                         // apply the highlight color to the material immediately if we don't support shader info
                         // as per point sprite
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.Charting {
                     if (sprite2DEnabled) {
                         m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
-                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.rbehs, RenderingDefinitions.ColorRD.Black.ToArgb());
+                        m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, RenderingDefinitions.ColorRD.Black.ToArgb());
 
                         // A highlighted 2D-shape series keeps the blended material set above.
                         // Otherwise the default rbmxs material replaces it.
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.Charting {
                     bool hastranspcolor = false;
                     // rbjpx and rbjpy must bracket the draw and receive the same hastranspcolor
                     // flag.
-                    this.rbjpx(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { series.rbodf }, true);
+                    this.CheckTransparencyPass(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { series.rbodf }, true);
                     m_rd.DrawWith3DDrawData(series.rbodf);
                     if (isPointSprite) {
                         // After the sprite pass, a color constant is left at transparent black.
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.SetMaterial(m_view3D.rbmxs);
 
                     bool hastranspcolor = false;
-                    rbjpx(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { series.rbnfn }, true);
+                    CheckTransparencyPass(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { series.rbnfn }, true);
 
                     m_rd.DrawWith3DDrawData(series.rbnfn);
 
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting {
                 // restore matrix
                 m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
                 m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
-                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.rbehs, RenderingDefinitions.ColorRD.Black.ToArgb());
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, RenderingDefinitions.ColorRD.Black.ToArgb());
 
                 m_rd.SetMaterial(m_view3D.rbmxs);
 
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(54058),
                         new SharpDX.Mathematics.Interop.RawColor4(1, 1, 1, 1));
                     m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53979),
-                        material.m_specularColor.rbhdc());
+                        ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.m_specularColor));
                 }
                 // The offsets are negative half extents of the view. For example, a width of 100
                 // gives -50.
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.Charting {
                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53711), new SharpDX.Vector2(1 / (float)rbixd, 1 / (float)rbixc));
                 if (series.IsHighlighted()) {
                     m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53748),
-                        material.m_emissiveColor.rbhdc());
+                        ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(material.m_emissiveColor));
                 }
                 else {
                     m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53748),
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.Charting {
             }
             // Bars from all visible series go into one list and are sorted together, so bars of
             // different series interleave by depth instead of being drawn series by series.
-            List<global::taweu> bars = new List<global::taweu>();
+            List<BarDrawItemData3D> bars = new List<BarDrawItemData3D>();
             foreach (ElvaRo.WPF.Charting.Series3D.BarSeries3D barSeries in barSeriesList) {
                 if (barSeries.m_bVisible) {
                     if (barSeries.rbmdm) {
@@ -412,12 +412,12 @@ namespace ElvaRo.WPF.Charting {
                     bars.AddRange(barSeries.rbocb);
                 }
             }
-            // Each bar's depth rbmjn is worked out from the current camera matrix here. This has
+            // Each bar's depth DistanceToCamera is worked out from the current camera matrix here. This has
             // to happen before the sort, or the sort would order the bars by stale depths.
-            foreach (global::taweu bar in bars) {
-                bar.rbmjp(m_view3D.m_camera.cameraLocation);
+            foreach (BarDrawItemData3D bar in bars) {
+                bar.CalculateDistanceToCamera(m_view3D.m_camera.cameraLocation);
             }
-            Comparison<global::taweu> comparison = new Comparison<global::taweu>(this.CompareBarsByDepth);
+            Comparison<BarDrawItemData3D> comparison = new Comparison<BarDrawItemData3D>(this.CompareBarsByDepth);
             // Farthest bars come first, so nearer bars are drawn over the ones behind them.
             bars.Sort(comparison);
             global::ElvaRo.WPF.BindableCharting.RDLight3DList rdLights = CreateLightList(this.m_view3D);
@@ -428,20 +428,20 @@ namespace ElvaRo.WPF.Charting {
             m_view3D.rblpu();
             ElvaRo.RenderingDefinitions.RectangleRD viewport = m_view3D.rblof;
             m_rd.SetClipRect(viewport);
-            foreach (global::taweu bar in bars) {
-                ElvaRo.WPF.Charting.Series3D.BarSeries3D series = bar.rbkzw;
+            foreach (BarDrawItemData3D bar in bars) {
+                ElvaRo.WPF.Charting.Series3D.BarSeries3D series = bar.Series;
                 // set for each bargeometry
                 m_rd.SetViewPort(viewport);
-                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, bar.rbmkx);
+                m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, bar.TransformMatrix);
 
                 // render bar
-                if (bar.rbmjj != null) {
+                if (bar.Geometry != null) {
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                     ElvaRo.RenderingEngine.RenderingEngineBase.Material material = series.m_material.m_material;
                     // update material in case of highlighting
-                    if (bar.rbkzw.IsHighlighted()) {
+                    if (bar.Series.IsHighlighted()) {
                         RenderingDefinitions.ColorRD highlightColor;
-                        if (bar.rbkzw.m_mouseHighlight == Highlight.Blink) {
+                        if (bar.Series.m_mouseHighlight == Highlight.Blink) {
                             series.m_bIsDrawnHighlighted = true;
                             this.rbixa++;
                             highlightColor = this.rbiwi;
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.Charting {
                             highlightColor = DefaultColors.SimpleHighlightGradient.ToColorRD();
                         }
 
-                        material.m_emissiveColor = material.m_emissiveColor.rbhbi(highlightColor, 50);
+                        material.m_emissiveColor = material.m_emissiveColor.CalculateGradient(highlightColor, 50);
                     }
                     else {
                         series.m_bIsDrawnHighlighted = false;
@@ -461,22 +461,22 @@ namespace ElvaRo.WPF.Charting {
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
                     bool hastranspcolor = false;
-                    rbjpx(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { bar.rbmjj }, true);
+                    CheckTransparencyPass(series, ref hastranspcolor, new global::ElvaRo.RenderingEngine.DrawData[] { bar.Geometry }, true);
 
-                    if (bar.rbmjj != null) {
-                        m_rd.DrawWith3DDrawData(bar.rbmjj);
+                    if (bar.Geometry != null) {
+                        m_rd.DrawWith3DDrawData(bar.Geometry);
                     }
 
                     rbjpy(hastranspcolor);
                     m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
                 }
-                if (bar.rbmkv != null) {
+                if (bar.TitleText != null) {
                     m_view3D.rblpu();
-                    // The label is anchored at the screen projection of rbmkz.Maximum.
-                    SharpDX.Vector2 vector = m_view3D.rbmxz(bar.rbmkz.Maximum, false);
+                    // The label is anchored at the screen projection of Bounds.Maximum.
+                    SharpDX.Vector2 vector = m_view3D.rbmxz(bar.Bounds.Maximum, false);
                     // Every bar of a series shares the one m_valueLabelStyle, so its text is
                     // overwritten for each bar just before drawing.
-                    series.m_valueLabelStyle.m_strTitleText = bar.rbmkv;
+                    series.m_valueLabelStyle.m_strTitleText = bar.TitleText;
                     // Under flat shading, the shade mode is switched to Gouraud only while the
                     // label draws and is set back to Flat afterwards.
                     if (m_view3D.m_bUseFlatShading) {
@@ -493,16 +493,16 @@ namespace ElvaRo.WPF.Charting {
                     m_view3D.rblpu();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
                 }
-                if (bar.rbmkw != null && bar.rbmkw.m_bVisible) {
+                if (bar.Title != null && bar.Title.m_bVisible) {
                     m_view3D.rblpu();
-                    SharpDX.Vector2 vector2 = m_view3D.rbmxz(bar.rbmkz.Maximum, false);
+                    SharpDX.Vector2 vector2 = m_view3D.rbmxz(bar.Bounds.Maximum, false);
                     if (m_view3D.m_bUseFlatShading) {
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
                     }
                     m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)rbixd, (float)rbixc));
                     m_view3D.rblpu();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.rbmls);
-                    rbjrs(new PointFloat(vector2.X, vector2.Y), bar.rbmkw);
+                    rbjrs(new PointFloat(vector2.X, vector2.Y), bar.Title);
                     if (m_view3D.m_bUseFlatShading) {
                         m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Flat));
                     }
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.Charting {
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
             m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.rbehs, RenderingDefinitions.ColorRD.Black.ToArgb());
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, RenderingDefinitions.ColorRD.Black.ToArgb());
             m_rd.SetMaterial(m_view3D.rbmxs);
             m_rd.DisableLights();
         }
@@ -527,14 +527,14 @@ namespace ElvaRo.WPF.Charting {
         /// <summary>
         /// Sorts bars so that the farthest one comes first.
         /// </summary >
-        private int CompareBarsByDepth(global::taweu first, global::taweu second) {
-            // The larger rbmjn sorts first. For example, depths 5 and 2 put the bar at 5 ahead of
+        private int CompareBarsByDepth(BarDrawItemData3D first, BarDrawItemData3D second) {
+            // The larger DistanceToCamera sorts first. For example, depths 5 and 2 put the bar at 5 ahead of
             // the bar at 2. Equal depths return 0, and List.Sort is not stable, so tied bars may
             // be drawn in any order.
-            if (first.rbmjn < second.rbmjn) {
+            if (first.DistanceToCamera < second.DistanceToCamera) {
                 return 1;
             }
-            else if (second.rbmjn < first.rbmjn) {
+            else if (second.DistanceToCamera < first.DistanceToCamera) {
                 return -1;
             }
             return 0;
@@ -640,9 +640,9 @@ namespace ElvaRo.WPF.Charting {
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(53369), 9);
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77788), 1f);
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77786),
-                                origcolor.rbhdc());
+                                ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(origcolor));
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77775),
-                                    origambcolor.rbhdc());
+                                    ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(origambcolor));
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77821), m_view3D.m_camera.rbmls);
                                 m_rd.CurrentEffectSetValue(global::tawgm.rbqwg(77801), m_view3D.m_camera.cameraLocation);
                                 // These are negative half extents, as in rbjrn.
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.Charting {
                     bool hasTransparentColor = false;
                     // The transparency check covers both fill and wireframe data, passing null for
                     // whichever is absent.
-                    this.rbjpx(model, ref hasTransparentColor, new global::ElvaRo.RenderingEngine.DrawData[] { model.m_mesh != null ? model.m_mesh.rbgjc : null, model.rbmoy != null ? model.rbmoy.rbgjc : null }, true);
+                    this.CheckTransparencyPass(model, ref hasTransparentColor, new global::ElvaRo.RenderingEngine.DrawData[] { model.m_mesh != null ? model.m_mesh.rbgjc : null, model.rbmoy != null ? model.rbmoy.rbgjc : null }, true);
 
                     // fill
                     if (model.m_mesh != null) {

@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (roundSeries.m_pointStyle.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(roundSeries.m_pointStyle.m_iBitmapResourceIndex))
                             {
-                                roundSeries.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture(roundSeries.m_pointStyle.rbikd, roundSeries.m_pointStyle.m_iBitmapAlphaLevel);
+                                roundSeries.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture(roundSeries.m_pointStyle.m_renderingBitmap, roundSeries.m_pointStyle.m_iBitmapAlphaLevel);
                             }
                         }
                         ElvaRo.RenderingDefinitions.RectangleRD pointRect;
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     ElvaRo.RenderingDefinitions.PointFloat cursorPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rjped.X, (float)rjped.Y);
                     m_viewSmith.m_dataCursor.SetNewParent(m_viewSmith);
-                    rbjpq(m_viewSmith.m_dataCursor, cursorPosition, false);
+                    UpdateDataCursor(m_viewSmith.m_dataCursor, cursorPosition, false);
                 }
                 m_viewSmith.rbfis();
             }
@@ -434,21 +434,21 @@ namespace ElvaRo.WPF.Charting
         	}
         	m_rd.DrawWithDrawData(axisSmith.rbqhe);
         	m_rd.DrawWithDrawData(axisSmith.rbqhf);
-        	if (axisSmith.rbqfc != null)
+        	if (axisSmith.m_amplitudeAxisGraphics != null)
             {
-        	    m_rd.DrawWithDrawData(axisSmith.rbqfc);
+        	    m_rd.DrawWithDrawData(axisSmith.m_amplitudeAxisGraphics);
         	}
-        	if (axisSmith.m_gridOptionsAngular != null && axisSmith.m_gridOptionsAngular.m_bVisible && axisSmith.rbqfa != null)
+        	if (axisSmith.m_gridOptionsAngular != null && axisSmith.m_gridOptionsAngular.m_bVisible && axisSmith.m_angularGridGraphics != null)
             {
-        	    m_rd.DrawWithDrawData(axisSmith.rbqfa);
+        	    m_rd.DrawWithDrawData(axisSmith.m_angularGridGraphics);
         	}
-        	if (axisSmith.rbqfb != null)
+        	if (axisSmith.m_angularTicksGraphics != null)
             {
-        	    m_rd.DrawWithDrawData(axisSmith.rbqfb);
+        	    m_rd.DrawWithDrawData(axisSmith.m_angularTicksGraphics);
         	}
-        	if (axisSmith.rbqff != null)
+        	if (axisSmith.m_angularLabels != null)
             {
-        	    m_rd.DrawRotatedStringBatch(axisSmith.rbqff, false);
+        	    m_rd.DrawRotatedStringBatch(axisSmith.m_angularLabels, false);
         	}
         }
 
@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     axis.m_title.m_rectTextMeasured = rbjbe.Invoke(axis.m_title.m_strTitleText, axis.m_title.m_font);
                 }
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = rbjsv(view, axis, axis.m_title, center, radius, angle, 0d, ref titleElements);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleElement = CreateRoundAxisTitle(view, axis, axis.m_title, center, radius, angle, 0d, ref titleElements);
                 view.rbmed.AddRange(titleElements);
                 ElvaRo.RenderingDefinitions.PointFloat titlePosition = rbjol(titleElement, rbjbe);
                 ElvaRo.RenderingDefinitions.RectangleRD titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(titlePosition.X - axis.m_title.m_rectTextMeasured.Width / 2f, titlePosition.Y - axis.m_title.m_rectTextMeasured.Height / 2f, axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     axis.m_units.m_rectTextMeasured = rbjbe.Invoke(axis.m_units.m_strTitleText, axis.m_units.m_font);
                 }
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsElement = rbjsv(view, axis, axis.m_units, center, radius, angle, 0d, ref titleElements);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsElement = CreateRoundAxisTitle(view, axis, axis.m_units, center, radius, angle, 0d, ref titleElements);
                 // The same list already holds the title elements when the title is visible, so
                 // they are added to the view a second time here.
                 view.rbmed.AddRange(titleElements);
@@ -532,9 +532,9 @@ namespace ElvaRo.WPF.Charting
             m_rd.EnableAntiAlias(axis.m_bAntialiasing);
             if (axis.m_bDiamAxisLineVisible)
             {
-                if (axis.rbqfd != null)
+                if (axis.m_ddAxis != null)
                 {
-                    m_rd.DrawWithDrawData(axis.rbqfd);
+                    m_rd.DrawWithDrawData(axis.m_ddAxis);
                 }
                 ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                 ElvaRo.RenderingDefinitions.PointFloat position = new ElvaRo.RenderingDefinitions.PointFloat(axis.rbqfg.X, axis.rbqfg.Y);
@@ -568,11 +568,11 @@ namespace ElvaRo.WPF.Charting
                     origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
                     if (axis.m_bUserInteraction && (axis.rbldj == AxisRoundBase.ifbvz.rbqgh || axis.m_mouseOverState == AxisRoundBase.ifbwa.rbqgk && axis.rbldj == 0))
                     {
-                        nibColor = axis.m_scaleNib.m_colorRD.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.White, 50d);
+                        nibColor = axis.m_scaleNib.m_colorRD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 50d);
                     }
                     else
                     {
-                        nibColor = axis.m_scaleNib.m_colorRD.rbhbi(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
+                        nibColor = axis.m_scaleNib.m_colorRD.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50d);
                     }
                     size = new ElvaRo.RenderingDefinitions.SizeFloat(axis.m_scaleNibRect2.Size.Width, axis.m_scaleNibRect2.Size.Height);
                     m_rd.DrawRotatedRectBordered(origin, position, size, nibColor, nibColor, global::ElvaRo.RenderingDefinitions.Direction.None, axis.m_dAngleScaleNib, global::ElvaRo.RenderingDefinitions.BorderType.Outer, 1f, axis.m_scaleNib.m_colorRD, axis.m_scaleNib.m_colorRD);

@@ -472,7 +472,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         this.m_rd.SetClipRect(RectangleRD.Empty);
     }
 
-    private void RenderAnnotationsForSegments(AxisX xAxis, int pageIndex, int pageCount, List<ScreenwiseAxisSegment> segments, bool behind, bool behindAxes)
+    private void RenderAnnotationsForSegments(AxisX xAxis, int pageIndex, int pageCount, List<AxisRange> segments, bool behind, bool behindAxes)
     {
         if (segments == null || 0 >= segments.Count)
         {
@@ -486,27 +486,27 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         bool segmented = xAxis.HasScaleBreaksInRange(pageIndex);
         for (int i = 0; i < segments.Count; i++)
         {
-            ScreenwiseAxisSegment screenwiseAxisSegment = segments[i];
+            AxisRange screenwiseAxisSegment = segments[i];
             // Each segment temporarily becomes the plot area by setting the left and right margins
             // to its edges. The saved values are restored after the loop.
-            this.rbjex = (this.m_viewXY.m_iMarginLeft = (int)screenwiseAxisSegment.rbkzt.Left);
-            this.rbjez = (this.m_viewXY.m_iMarginRight = (int)(this.rbixd - screenwiseAxisSegment.rbkzt.Right));
+            this.rbjex = (this.m_viewXY.m_iMarginLeft = (int)screenwiseAxisSegment.DrawRectangle.Left);
+            this.rbjez = (this.m_viewXY.m_iMarginRight = (int)(this.rbixd - screenwiseAxisSegment.DrawRectangle.Right));
             RectangleRD segmentArea;
             if (pageIndex == 0)
             {
                 xAxis.m_iVisibleRangeIndex0 = i;
                 // In segmented mode each segment gets its own rectangle. The vertical extent
                 // always comes from rbqim, even on page 1.
-                segmentArea = ((!segmented) ? xAxis.m_rectPrimaryRange : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.m_rectPrimaryRange.Height));
+                segmentArea = ((!segmented) ? xAxis.m_rectPrimaryRange : new RectangleRD((int)screenwiseAxisSegment.DrawRectangle.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.DrawRectangle.Width, (int)xAxis.m_rectPrimaryRange.Height));
             }
             else
             {
                 xAxis.m_iVisibleRangeIndex1 = i;
-                segmentArea = ((!segmented) ? xAxis.m_rectSecondaryRange : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.m_rectPrimaryRange.Height));
+                segmentArea = ((!segmented) ? xAxis.m_rectSecondaryRange : new RectangleRD((int)screenwiseAxisSegment.DrawRectangle.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.DrawRectangle.Width, (int)xAxis.m_rectPrimaryRange.Height));
             }
             // The segment is taken again for this page and index after the area has been computed
             // from the list entry.
-            screenwiseAxisSegment = this.rbjty(pageIndex, xAxis, i);
+            screenwiseAxisSegment = rbjty(pageIndex, xAxis, i);
             IList<AnnotationXY> listAnnotations = this.m_viewXY.m_listAnnotations;
             if (listAnnotations == null)
             {
@@ -563,7 +563,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
     private void UpdateMargins(int previousXAxisCount, int previousYAxisCount, int marginLeft, int marginRight, int marginTop, int marginBottom, bool adjustMargins)
     {
-        this.rbjuj(adjustMargins);
+        this.UpdateXYMargins(adjustMargins);
         // Any change in visible axis counts or in any margin invalidates the layout. The axes are
         // then relaid using the width from the old margins.
         if (this.rbjfj != previousXAxisCount || this.rbjfp != previousYAxisCount || marginLeft != this.m_viewXY.m_iMarginLeft || marginTop != this.m_viewXY.m_iMarginTop || marginRight != this.m_viewXY.m_iMarginRight || marginBottom != this.m_viewXY.m_iMarginBottom)
@@ -579,12 +579,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
             this.m_viewXY.rbjkh();
             this.m_viewXY.rblum = this.m_viewXY.GetGraphSegmentInfo();
-            this.rbjuj(adjustMargins);
+            this.UpdateXYMargins(adjustMargins);
             this.m_viewXY.rblum = this.m_viewXY.GetGraphSegmentInfo();
         }
     }
 
-    private void RenderSeriesForSegments(int pageIndex, int pageCount, bool renderOption1, bool renderOption2, int renderStage, AxisX xAxis, List<ScreenwiseAxisSegment> segments)
+    private void RenderSeriesForSegments(int pageIndex, int pageCount, bool renderOption1, bool renderOption2, int renderStage, AxisX xAxis, List<AxisRange> segments)
     {
         if (segments == null || 0 >= segments.Count)
         {
@@ -612,19 +612,19 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         this.m_viewXY.rblyx();
         for (int i = 0; i < segments.Count; i++)
         {
-            ScreenwiseAxisSegment screenwiseAxisSegment = segments[i];
-            this.rbjex = (this.m_viewXY.m_iMarginLeft = (int)screenwiseAxisSegment.rbkzt.Left);
-            this.rbjez = (this.m_viewXY.m_iMarginRight = (int)(this.rbixd - screenwiseAxisSegment.rbkzt.Right));
+            AxisRange screenwiseAxisSegment = segments[i];
+            this.rbjex = (this.m_viewXY.m_iMarginLeft = (int)screenwiseAxisSegment.DrawRectangle.Left);
+            this.rbjez = (this.m_viewXY.m_iMarginRight = (int)(this.rbixd - screenwiseAxisSegment.DrawRectangle.Right));
             RectangleRD segmentArea;
             if (pageIndex == 0)
             {
                 xAxis.m_iVisibleRangeIndex0 = i;
-                segmentArea = ((!segmented) ? xAxis.m_rectPrimaryRange : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.m_rectPrimaryRange.Height));
+                segmentArea = ((!segmented) ? xAxis.m_rectPrimaryRange : new RectangleRD((int)screenwiseAxisSegment.DrawRectangle.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.DrawRectangle.Width, (int)xAxis.m_rectPrimaryRange.Height));
             }
             else
             {
                 xAxis.m_iVisibleRangeIndex1 = i;
-                segmentArea = ((!segmented) ? xAxis.m_rectSecondaryRange : new RectangleRD((int)screenwiseAxisSegment.rbkzt.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.rbkzt.Width, (int)xAxis.m_rectPrimaryRange.Height));
+                segmentArea = ((!segmented) ? xAxis.m_rectSecondaryRange : new RectangleRD((int)screenwiseAxisSegment.DrawRectangle.X, (int)xAxis.m_rectPrimaryRange.Y, (int)screenwiseAxisSegment.DrawRectangle.Width, (int)xAxis.m_rectPrimaryRange.Height));
             }
             // Each segment is drawn with its own range (rbgqo..rbgqp) and the area computed above.
             // The segment index is passed so each segment can be identified.

@@ -53,20 +53,20 @@ namespace ElvaRo.WPF.Charting
       // the annotation passes and the optional slot 9 step run.
       if (this._featureNumbers[8] > 0)
       {
-        this.rbjxf(xAxis, yMinView, yMaxView, dir, viewValue, phase, axisFlag);
-        this.rbjxi(xAxis, yMinView, yMaxView, dir, viewValue, phase);
+        this.RenderPointLineSeries(xAxis, yMinView, yMaxView, dir, viewValue, phase, axisFlag);
+        this.DrawHighLowAndAreaSeries(xAxis, yMinView, yMaxView, dir, viewValue, phase);
         this.m_rd.SetClipRect(renderRect);
         this.rbjzl(xAxis, yMinView, yMaxView, true, dir);
         this.m_rd.SetClipRect(renderRect);
-        this.rbjuz(xAxis, tawaq.rbhvm, yMinView, yMaxView, dir, renderRect, axisFlag);
-        this.rbjyg(true, xAxis, tawaq.rbhvm, yMinView, yMaxView, dir, renderRect, rangeIndex);
-        this.rbjyf(xAxis, tawaq.rbhvm, dir, renderRect);
+        this.rbjuz(xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, yMinView, yMaxView, dir, renderRect, axisFlag);
+        this.DrawBands(true, xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, yMinView, yMaxView, dir, renderRect, rangeIndex);
+        this.DrawConstantLines(xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, dir, renderRect);
         this.rbjvb(xAxis, yMinView, yMaxView, dir, renderRect, true, axisFlag);
         // This step is limited to direction 0 or phases other than 2; the same rule guards the
         // later clip reset and the step before the stock stick series.
         if (dir != 1 && phase != 2)
         {
-          this.rbjys(xAxis, renderRect, axisFlag, rangeInfo);
+          this.RenderBarSeries(xAxis, renderRect, axisFlag, rangeInfo);
         }
       }
       this.m_rd.SetClipRect(renderRect);
@@ -95,12 +95,12 @@ namespace ElvaRo.WPF.Charting
         {
           this.rbjxw(xAxis);
         }
-        this.rbjzo(xAxis, yMinView, yMaxView, dir, viewValue, phase);
+        this.DrawHighLowSeriesOfAxis(xAxis, yMinView, yMaxView, dir, viewValue, phase);
         if (this.m_viewXY.m_listStockStickSeries.Count > 0)
         {
           if (this._featureNumbers[22] > 0)
           {
-            this.rbjyc(xAxis, yMinView, yMaxView, dir, viewValue, phase, true);
+            this.DrawStockSeries(xAxis, yMinView, yMaxView, dir, viewValue, phase, true);
           }
           else
           {
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Charting
         {
           if (this._featureNumbers[22] > 0)
           {
-            this.rbjyc(xAxis, yMinView, yMaxView, dir, viewValue, phase, false);
+            this.DrawStockSeries(xAxis, yMinView, yMaxView, dir, viewValue, phase, false);
           }
           else
           {
@@ -144,14 +144,14 @@ namespace ElvaRo.WPF.Charting
           }
         }
         this.rbjvb(xAxis, yMinView, yMaxView, dir, renderRect, false, axisFlag);
-        this.rbjyf(xAxis, tawaq.rbhvn, dir, renderRect);
+        this.DrawConstantLines(xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, dir, renderRect);
         // This rectangle spans from the top of the control down to the stored offset, across the
         // render rectangle's width; the next two steps are clipped to it and not to the series
         // area.
         RectangleRD topRect = new RectangleRD(renderRect.X, 0f, renderRect.Width, (float)this.rbixc);
         this.m_rd.SetClipRect(renderRect);
-        this.rbjyg(true, xAxis, tawaq.rbhvn, yMinView, yMaxView, dir, renderRect, rangeIndex);
-        this.rbjuz(xAxis, tawaq.rbhvn, yMinView, yMaxView, dir, renderRect, axisFlag);
+        this.DrawBands(true, xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, yMinView, yMaxView, dir, renderRect, rangeIndex);
+        this.rbjuz(xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, yMinView, yMaxView, dir, renderRect, axisFlag);
         // Each layer in the view's layer list is drawn in list order, clipped to the render
         // rectangle.
         foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem layer in this.m_viewXY.rbluf)
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.Charting
           this.rbjva(renderRect, layer);
         }
         this.m_rd.SetClipRect(topRect);
-        this.rbjyv(xAxis, yMinView, yMaxView, dir, rangeInfo);
+        this.RenderChartEventMarkers(xAxis, yMinView, yMaxView, dir, rangeInfo);
         this.m_rd.SetClipRect(topRect);
         this.rbjzl(xAxis, yMinView, yMaxView, false, dir);
         // The last annotation pass draws annotations marked to render behind the axes but not
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Charting
       // only its own index into the shared arrays, so no locking is needed.
       if (m_viewXY.m_bUseMultithreadingForBlockSeries && 1 < bb_Count)
       {
-        Parallel.For(0, bb_Count, tavrp.rbegm,
+        Parallel.For(0, bb_Count, global::ElvaRo.LCMultiThreading.Options,
           bc_i =>
         {
           if (ReferenceEquals(aa_List[bc_i].m_axisX, aa_EventData))
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.Charting
 
       if (m_viewXY.m_bUseMultithreadingForBlockSeries && 0 < bb_Count)
       {
-        Parallel.For(0, bb_Count, tavrp.rbegm,
+        Parallel.For(0, bb_Count, global::ElvaRo.LCMultiThreading.Options,
           bc_i =>
             {
               DigitalLineSeries aa_Series = m_viewXY.m_listDigitalLineSeries[bc_i];

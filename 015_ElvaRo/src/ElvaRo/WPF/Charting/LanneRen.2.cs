@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                         // Apply rotation
-                        m_rd.MakeRectangle(centerWhite, cWhiteFill, w, h, (float)angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
+                        m_rd.MakeRectangle(centerWhite.ToRenderingType(), cWhiteFill.ToRenderingType(), w, h, (float)angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
                     }
                 }
                 else
@@ -208,14 +208,14 @@ namespace ElvaRo.WPF.Charting
                         // Enlarge radius
                         w = (float)(w * Math.Sqrt(2) + 1);
                         h = (float)(h * Math.Sqrt(2) + 1);
-                        m_rd.MakeEllipseSectorDrawData(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m, ref fill.m_ddStencil);
+                        m_rd.MakeEllipseSectorDrawData(cWhiteFill.ToRenderingType(), 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m, ref fill.m_ddStencil);
                     }
                     else
                     {
                         // For this case, circle in the middle
                         PointFloat[] tmp = null;
                         RectangleRD tmp2 = new RectangleRD();
-                        m_rd.MakeCircleSectorDrawData(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.m_colorGradient, m / 2 + 1, ref tmp, ref tmp2, ref fill.m_ddStencil);
+                        m_rd.MakeCircleSectorDrawData(cWhiteFill.ToRenderingType(), 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.m_colorGradient, m / 2 + 1, ref tmp, ref tmp2, ref fill.m_ddStencil);
                     }
                 }
                 // The white fill is built into fill.rbivf before the main brush goes into
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        m_rd.MakeRectangle(new PointFloat(center.X, center.Y), center2, w, h, (float)angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
+                        m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.PointFloat(center.X, center.Y), center2.ToRenderingType(), w, h, (float)angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
                     }
                     break;
                 case GradientFill.Cylindrical:
@@ -310,11 +310,11 @@ namespace ElvaRo.WPF.Charting
                         }
                         if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
                         {
-                            m_rd.MakeCylinder(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+                            m_rd.MakeCylinder(new ElvaRo.RenderingDefinitions.PointFloat(center.X, center.Y), center2.ToRenderingType(), a, b, (float)r, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
                         }
                         else if (fill.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.MakeRectangle(new PointFloat(center.X, center.Y), center2, a, b, (float)r, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+                            m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.PointFloat(center.X, center.Y), center2.ToRenderingType(), a, b, (float)r, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
                         }
                         else
                         {
@@ -333,14 +333,14 @@ namespace ElvaRo.WPF.Charting
                                 // Enlarge radius
                                 w = (int)(w * Math.Sqrt(2) + 1);
                                 h = (int)(h * Math.Sqrt(2) + 1);
-                                m_rd.MakeEllipseSectorDrawData(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m2, ref fill.m_ddFill);
+                                m_rd.MakeEllipseSectorDrawData(center2.ToRenderingType(), 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m2, ref fill.m_ddFill);
                             }
                             else
                             {
                                 // For this case, circle in the middle
                                 PointFloat[] tmp = null;
                                 RectangleRD tmp2 = new RectangleRD();
-                                m_rd.MakeCircleSectorDrawData(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.m_colorGradient, m2 / 2 + 1, ref tmp, ref tmp2, ref fill.m_ddFill);
+                                m_rd.MakeCircleSectorDrawData(center2.ToRenderingType(), 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.m_colorGradient, m2 / 2 + 1, ref tmp, ref tmp2, ref fill.m_ddFill);
                             }
                         }
                     }
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.Charting
                     else
                     {
                         // Apply rotation
-                        m_rd.MakeRectangle(centerWhite, cWhiteFill, w, h, (float)angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
+                        m_rd.MakeRectangle(centerWhite.ToRenderingType(), cWhiteFill.ToRenderingType(), w, h, (float)angle, ColorRD.White, ColorRD.White, ref fill.m_ddStencil);
                     }
                 }
                 else
@@ -397,14 +397,14 @@ namespace ElvaRo.WPF.Charting
                         // Enlarge radius
                         w = (float)(w * Math.Sqrt(2) + 1);
                         h = (float)(h * Math.Sqrt(2) + 1);
-                        m_rd.MakeEllipseSectorDrawData(cWhiteFill, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m, ref fill.m_ddStencil);
+                        m_rd.MakeEllipseSectorDrawData(cWhiteFill.ToRenderingType(), 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), w, h, fill.m_color, fill.m_colorGradient, m, ref fill.m_ddStencil);
                     }
                     else
                     {
                         // For this case, circle in the middle
                         PointFloat[] helper30 = null;
                         RectangleRD helper31 = new RectangleRD();
-                        m_rd.MakeCircleSectorDrawData(cWhiteFill, 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.m_colorGradient, m / 2 + 1, ref helper30, ref helper31, ref fill.m_ddStencil);
+                        m_rd.MakeCircleSectorDrawData(cWhiteFill.ToRenderingType(), 0, Math.PI * 2, 0, 0, m / 2, fill.m_color, fill.m_colorGradient, m / 2 + 1, ref helper30, ref helper31, ref fill.m_ddStencil);
                     }
                 }
                 m_rd.ClearStencil(rbjad, 0);
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     else
                     {
-                        m_rd.MakeRectangle(new PointFloat(0.5f, 0.5f), center2, a, b, (float)angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
+                        m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), center2.ToRenderingType(), a, b, (float)angle, fill.m_color, fill.m_color, ref fill.m_ddFill);
                     }
                     break;
                 case GradientFill.Cylindrical:
@@ -482,11 +482,11 @@ namespace ElvaRo.WPF.Charting
                         PointFloat centerHelp = new PointFloat(0.5f, 0.5f);
                         if (fill.m_enumGradientFillType == GradientFill.Cylindrical)
                         {
-                            m_rd.MakeCylinder(centerHelp, center2, w2, h2, (float)r, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+                            m_rd.MakeCylinder(centerHelp.ToRenderingType(), center2.ToRenderingType(), w2, h2, (float)r, fill.m_colorGradient, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
                         }
                         else if (fill.m_enumGradientFillType == GradientFill.Linear)
                         {
-                            m_rd.MakeRectangle(centerHelp, center2, w2, h2, (float)r, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
+                            m_rd.MakeRectangle(centerHelp.ToRenderingType(), center2.ToRenderingType(), w2, h2, (float)r, fill.m_color, fill.m_colorGradient, ref fill.m_ddFill);
                         }
                         else
                         {
@@ -502,14 +502,14 @@ namespace ElvaRo.WPF.Charting
                                 // Enlarge radius
                                 a = (int)(a * Math.Sqrt(2) + 1);
                                 b = (int)(b * Math.Sqrt(2) + 1);
-                                m_rd.MakeEllipseSectorDrawData(center2, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), a, b, fill.m_color, fill.m_colorGradient, m2, ref fill.m_ddFill);
+                                m_rd.MakeEllipseSectorDrawData(center2.ToRenderingType(), 0, Math.PI * 2, MathRoutines.DegreesAsRadians(angle), a, b, fill.m_color, fill.m_colorGradient, m2, ref fill.m_ddFill);
                             }
                             else
                             {
                                 // For this case, circle in the middle
                                 PointFloat[] helper37 = null;
                                 RectangleRD helper38 = new RectangleRD();
-                                m_rd.MakeCircleSectorDrawData(center2, 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.m_colorGradient, m2 / 2 + 1, ref helper37, ref helper38, ref fill.m_ddFill);
+                                m_rd.MakeCircleSectorDrawData(center2.ToRenderingType(), 0, Math.PI * 2, 0, 0, m2 / 2, fill.m_color, fill.m_colorGradient, m2 / 2 + 1, ref helper37, ref helper38, ref fill.m_ddFill);
                             }
                         }
                     }

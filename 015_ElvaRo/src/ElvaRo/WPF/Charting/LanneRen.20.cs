@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.Charting {
          * 		Graph area rectangle.
          * 	</param>
         */
-        private void DrawConstantLines(ElvaRo.WPF.Charting.Axes.AxisX xAxis, ElvaRo.RenderingDefinitions.AxisIndex layer, int viewportIndex, ElvaRo.RenderingDefinitions.RectangleRD graphArea) {
+        private void DrawConstantLines(ElvaRo.WPF.Charting.Axes.AxisX xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter layer, int viewportIndex, ElvaRo.RenderingDefinitions.RectangleRD graphArea) {
             // The current antialiasing state is saved because each line sets its own setting, and
             // the state is restored once all lines are drawn.
             if (m_viewXY.m_listConstantLineSeries == null || m_viewXY.m_listConstantLineSeries.Count < 1) return;
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.Charting {
                         if (!m_viewXY.AssignSeriesYAxis(line)) throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, ElvaRo.Res.ConstantLineIndicesAreInvalid, false);
                         // Lines marked as behind are drawn in layer Zero, and all other lines are
                         // drawn in layer First.
-                        if ((line.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.Zero) || (!line.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.First)) {
+                        if ((line.m_bIsBehind && layer == global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind) || (!line.m_bIsBehind && layer == global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront)) {
                             ElvaRo.WPF.Charting.Axes.AxisY yAxis = line.m_axisY;
                             yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                             line.RaiseBeforeSeriesRenderingEvent(ref skip);
@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.Charting {
          * 		Index of X axis scale where axis is drawn
          * 	</param>
         */
-        private void DrawBands(bool clipBands, ElvaRo.WPF.Charting.Axes.AxisX xAxis, ElvaRo.RenderingDefinitions.AxisIndex layer, double minimum, double maximum, int viewportIndex, ElvaRo.RenderingDefinitions.RectangleRD clipArea, int scaleIndex = -1) {
+        private void DrawBands(bool clipBands, ElvaRo.WPF.Charting.Axes.AxisX xAxis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter layer, double minimum, double maximum, int viewportIndex, ElvaRo.RenderingDefinitions.RectangleRD clipArea, int scaleIndex = -1) {
             bool skip = false;
             // Width and margins are saved on entry and restored on every exit, including the
             // validation throws, because band drawing helpers may change them.
@@ -495,8 +495,8 @@ namespace ElvaRo.WPF.Charting {
                     if (band.m_bVisible) {
                         // Bands marked as behind are drawn only in layer Zero, and all other bands
                         // only in layer First.
-                        if (band.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.First) continue;
-                        else if (!band.m_bIsBehind && layer == ElvaRo.RenderingDefinitions.AxisIndex.Zero) continue;
+                        if (band.m_bIsBehind && layer == global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront) continue;
+                        else if (!band.m_bIsBehind && layer == global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind) continue;
                         if ((band.m_axisX == null && band.m_enumBinding == AxisBinding.XAxis) || (band.m_axisY == null && band.m_enumBinding == AxisBinding.YAxis)) band.SetNewParent(m_viewXY);
                         if (object.ReferenceEquals(band.m_axisX, xAxis)) {
                             if (band.m_enumBinding == AxisBinding.XAxis && !m_viewXY.AssignSeriesXAxis(band)) {

@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.Charting
 							}
 						}
 
-						rbjyo(barSeries.rbncd.m_rectangles, barSeries.rbncd.rbkzy, 0,
+						RenderFillRectangles(barSeries.rbncd.m_rectangles, barSeries.rbncd.rbkzy, 0,
 							(float)barSeries.m_dBorderWidth, barSeries.rbkqy, bClippingEnabled);
 
 						if (bClippingEnabled)

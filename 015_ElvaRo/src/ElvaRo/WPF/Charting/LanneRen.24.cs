@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.Charting
                             // bitmap has been disposed
                             if (pointLineSeries.m_pointStyle.rbkrd < 0 || m_rd.IsTextureDisposed(pointLineSeries.m_pointStyle.rbkrd))
                             {
-                                pointLineSeries.m_pointStyle.rbkrd = m_rd.CreateTexture(pointLineSeries.m_pointStyle.rbikd, pointLineSeries.m_pointStyle.m_iBitmapAlphaLevel);
+                                pointLineSeries.m_pointStyle.rbkrd = m_rd.CreateTexture(pointLineSeries.m_pointStyle.m_renderingBitmap, pointLineSeries.m_pointStyle.m_iBitmapAlphaLevel);
                             }
                         }
                         if (pointLineSeries.rbnum == null || legendBox.m_bDraggedByUser || recreate)
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.Charting
                             // just before the geometry is built.
                             if (pointLineSeries.m_pointStyle.m_enumShape == Shape.Bitmap && pointLineSeries.m_pointStyle.rbkrd < 0)
                             {
-                                pointLineSeries.m_pointStyle.rbkrd = m_rd.CreateTexture(pointLineSeries.m_pointStyle.rbikd, pointLineSeries.m_pointStyle.m_iBitmapAlphaLevel);
+                                pointLineSeries.m_pointStyle.rbkrd = m_rd.CreateTexture(pointLineSeries.m_pointStyle.m_renderingBitmap, pointLineSeries.m_pointStyle.m_iBitmapAlphaLevel);
                             }
                             // The marker is placed at the horizontal centre of the icon on the
                             // icon's middle row.
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.Charting
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref blockSeries.rbnek);
 
                             blockSeries.rbnek = m_rd.MakeLegendIconLineDrawData((int)iconWidth, new PointFloat[] { new PointFloat((float)iconX, (float)iconY), new PointFloat((float)(iconX + iconWidth), (float)iconY) },
-                                false, (float)blockSeries.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.Normal, blockSeries.m_color.rbhbh(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 
+                                false, (float)blockSeries.m_dLineWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, global::ElvaRo.RenderingDefinitions.LineAntialias.Normal, blockSeries.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, 
                                 true, false);
                         }
                         RectangleRD blockClip = GetLegendContentRectangle(legendBox, false);
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.Charting
                                 // bitmap has been disposed
                                 if (highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex))
                                 {
-                                    highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                    highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleLow.m_renderingBitmap, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
                             }
                             if (highLowSeries.rbnkj == null || legendBox.m_bDraggedByUser || recreate)
@@ -532,7 +532,7 @@ namespace ElvaRo.WPF.Charting
 
                                 if (highLowSeries.m_pointStyleLow.m_enumShape == Shape.Bitmap && highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex < 0)
                                 {
-                                    highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleLow.rbikd, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                    highLowSeries.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleLow.m_renderingBitmap, highLowSeries.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
                                 // The low marker sits half the icon height below the middle, and
                                 // the high marker sits half the icon height above it.
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.Charting
                                 // bitmap has been disposed
                                 if (highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex))
                                 {
-                                    highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                    highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.m_renderingBitmap, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
                             }
                             if (highLowSeries.rbnum == null || legendBox.m_bDraggedByUser || recreate)
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.Charting
 
                                 if (highLowSeries.m_pointStyleHigh.m_enumShape == Shape.Bitmap && highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex < 0)
                                 {
-                                    highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.rbikd, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                    highLowSeries.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeries.m_pointStyleHigh.m_renderingBitmap, highLowSeries.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
                                 m_rd.MakeShapeListDrawData(ref highLowSeries.rbnum, (new PointFloat[] { new PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2) }).ToRenderingType(), 
                                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeries.m_pointStyleHigh),

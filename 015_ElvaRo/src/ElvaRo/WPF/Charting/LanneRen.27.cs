@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.Charting
                 // rbjpn returns the marker outline as points, plus the Y segment top and height
                 // used for the clip rectangle below. pointFigures can split those points into
                 // several figures.
-                PointFloat[] aPoints = rbjpn(seriesData, axisY, index, out flSegmentTop, out flSegmentHeight, out pointFigures);
+                PointFloat[] aPoints = CreateAxisYLinePoints(seriesData, axisY, index, out flSegmentTop, out flSegmentHeight, out pointFigures);
                 SceneRenderPointFiguresData pointFiguresData = null;
                 // With exactly one figure, the simpler overload is used. Otherwise the overload
                 // that takes the whole figure array fills pointFiguresData by ref. Both paths

@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.Charting
                 }
                 else if (series is ProgressiveSingleLineSeriesBase)
                 {
-                    dataResolver = new LightningChart.dkame((series as ProgressiveSingleLineSeriesBase).rbnev);
+                    dataResolver = new LightningChart.dkame((series as ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord_Internal);
                 }
                 // StockSeries does not set seriesFlag, so it stays false.
                 seriesFlag = pointLineSeriesBase.rbnen;
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.Charting
                             {
                                 for (int k = 0; k < segments.Count; k++)
                                 {
-                                    tavxe[] segmentPoints = segments[k].rbnlr;
+                                    global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] segmentPoints = segments[k].rbnlr;
                                     if (segmentPoints != null)
                                     {
                                         List<global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi> reverseFillItems;

@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Charting
                     var rectangleRd3 = rbjbe(maxLabel, labelFont);
                     var num19 = offsetY + num1 + labelGap;
                     var num20 = reversed ? num19 + rectangleRd3.Height / 2f : num19 - rectangleRd3.Height / 2f;
-                    rectangleRd3.Location = new PointFloat((int)num14, (int)num20);
+                    rectangleRd3.Location = new ElvaRo.RenderingDefinitions.PointFloat((int)num14, (int)num20);
                     if (steps[index - 1].m_bShowLegendLabel && !rbgwu(labels, textRect) &&
                         !rbgwu(new List<SeriesLabel> { new SeriesLabel(input, textRect, false) }, rectangleRd3))
                     {

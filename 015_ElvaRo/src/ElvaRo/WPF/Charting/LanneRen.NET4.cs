@@ -597,7 +597,7 @@ namespace ElvaRo.WPF.Charting
       catch (Exception exc)
       {
         SaveToFileChartRenderUpdateBackToOrig(updateType);
-        ExceptionDispatchInfo( MessageSeverity.Warning, MessageType.SaveToFileFailed, this, "Invalid image export format.", exc.StackTrace,
+        OnChartMessage( MessageSeverity.Warning, MessageType.SaveToFileFailed, this, "Invalid image export format.", exc.StackTrace,
           true, exc );
         return false;
       }
@@ -623,12 +623,12 @@ namespace ElvaRo.WPF.Charting
           {
             m_isDCReinitializationRequired_Or_DCisUnified_Or_DeviceBufferSizeExceedsNativeDCLimits = true;
             ForceUpdateWholeChart();
-            ExceptionDispatchInfo( MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Engine DC was initialized, tried SaveToFile again.", new System.Diagnostics.StackTrace().ToString(),
+            OnChartMessage( MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Engine DC was initialized, tried SaveToFile again.", new System.Diagnostics.StackTrace().ToString(),
               false, null );
 
             if( false == m_rd.GetIsDCInitialized() )
             {
-              ExceptionDispatchInfo( MessageSeverity.Warning, MessageType.CantCompleteOperation, this, "Saving to file failed because of not having the engine DC initialized.", new System.Diagnostics.StackTrace().ToString(),
+              OnChartMessage( MessageSeverity.Warning, MessageType.CantCompleteOperation, this, "Saving to file failed because of not having the engine DC initialized.", new System.Diagnostics.StackTrace().ToString(),
                 false, null );
               return false; // returns here
             }
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.Charting
       }
       catch (Exception exc)
       {
-        ExceptionDispatchInfo( MessageSeverity.Warning, MessageType.SaveToFileFailed, this, "Unknown exception while rendering.", exc.StackTrace,
+        OnChartMessage( MessageSeverity.Warning, MessageType.SaveToFileFailed, this, "Unknown exception while rendering.", exc.StackTrace,
           true, exc );
       }
       finally
@@ -690,7 +690,7 @@ namespace ElvaRo.WPF.Charting
 
     private void SaveToFileWarnAboutInvalidFormatForThisChartType()
     {
-      ExceptionDispatchInfo( MessageSeverity.RecoverableError, MessageType.InvalidSaveFileFormat, this, "Exporting chart as metafile is supported only with chart views XYView and PolarView.", "",
+      OnChartMessage( MessageSeverity.RecoverableError, MessageType.InvalidSaveFileFormat, this, "Exporting chart as metafile is supported only with chart views XYView and PolarView.", "",
         true, null );
     }
 
@@ -878,11 +878,11 @@ namespace ElvaRo.WPF.Charting
         {
           m_isDCReinitializationRequired_Or_DCisUnified_Or_DeviceBufferSizeExceedsNativeDCLimits = true;
           ForceUpdateWholeChart();
-          ExceptionDispatchInfo( MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Engine DC was initialized, tried SaveToStream again.", new System.Diagnostics.StackTrace().ToString(),
+          OnChartMessage( MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Engine DC was initialized, tried SaveToStream again.", new System.Diagnostics.StackTrace().ToString(),
               false, null );
           if( false == m_rd.GetIsDCInitialized() )
           {
-            ExceptionDispatchInfo( MessageSeverity.Warning, MessageType.CantCompleteOperation, this, "Saving to file failed because of not having the engine DC initialized.", new System.Diagnostics.StackTrace().ToString(),
+            OnChartMessage( MessageSeverity.Warning, MessageType.CantCompleteOperation, this, "Saving to file failed because of not having the engine DC initialized.", new System.Diagnostics.StackTrace().ToString(),
               false, null );
             return false; // returns here
           }

@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.Charting
 
                 bool stateChanged = false;
 
-                rbjpx(item, ref stateChanged, new ElvaRo.RenderingDefinitions.GraphicsObjectRD[] { item.rbfid }, true);
+                CheckTransparencyPass(item, ref stateChanged, new ElvaRo.RenderingDefinitions.GraphicsObjectRD[] { item.rbfid }, true);
 
                 m_rd.SetTransform(ElvaRo.RenderingDefinitions.EffectMatrix.World, item.rbemh);
 
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         bool stateChanged = false;
 
-                        rbjpx(item, ref stateChanged, new ElvaRo.RenderingDefinitions.GraphicsObjectRD[] { item.rbfid, item.rbmqh }, true);
+                        CheckTransparencyPass(item, ref stateChanged, new ElvaRo.RenderingDefinitions.GraphicsObjectRD[] { item.rbfid, item.rbmqh }, true);
 
                         item.SeriesMatrix_Recalculate(m_view3D);
 

@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.Charting
                         // reloading.
                         if (lineSeriesCursor.m_pointStyle.m_enumShape == Shape.Bitmap && (lineSeriesCursor.m_pointStyle.m_iBitmapResourceIndex < 0 || this.m_rd.IsTextureDisposed(lineSeriesCursor.m_pointStyle.m_iBitmapResourceIndex)))
                         {
-                            lineSeriesCursor.m_pointStyle.m_iBitmapResourceIndex = this.m_rd.CreateTexture(lineSeriesCursor.m_pointStyle.rbikd, lineSeriesCursor.m_pointStyle.m_iBitmapAlphaLevel);
+                            lineSeriesCursor.m_pointStyle.m_iBitmapResourceIndex = this.m_rd.CreateTexture(lineSeriesCursor.m_pointStyle.m_renderingBitmap, lineSeriesCursor.m_pointStyle.m_iBitmapAlphaLevel);
                         }
                         if (lineSeriesCursor.IsHighlighted())
                         {

@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.Charting
 			ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = new ElvaRo.RenderingDefinitions.RectangleRD((float)x, (float)y, (float)width, (float)height);
 			bool flag5 = false;
 			ElvaRo.RenderingDefinitions.RectangleRD empty = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-			this.FillShape(rectangleRD, point, fill, true, empty, 0.0, BorderType.Inner, borderWidth, borderColor, borderColor, flag5);
+			this.FillShape(rectangleRD, point.ToChartType(), fill, true, empty, 0.0, BorderType.Inner, borderWidth, borderColor, borderColor, flag5);
 			// boxRect always receives the clamped size. A caller that passed a smaller width or
 			// height gets back the minimum.
 			boxRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)x, (float)y, (float)width, (float)height);
@@ -882,7 +882,7 @@ namespace ElvaRo.WPF.Charting
 					Fill fill = new Fill(null);
 					fill.m_color = annotation.m_shadow.m_color;
 					fill.m_enumGradientFillType = GradientFill.Solid;
-					this.FillShape(rectangleRD, annotation.m_pnRenderFillAnchor, fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+					this.FillShape(rectangleRD, annotation.m_pnRenderFillAnchor.ToChartType(), fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 					this.m_rd.DisableStencil();
 					this.m_rd.EnableAntiAlias(false);
 					fill.Dispose();
@@ -955,7 +955,7 @@ namespace ElvaRo.WPF.Charting
 					this.m_rd.EnableAntiAlias(false);
 				}
 				ElvaRo.RenderingDefinitions.RectangleRD rectangleRD2 = new ElvaRo.RenderingDefinitions.RectangleRD(point.X - size.Width / 2f, point.Y - size.Height / 2f, size.Width, size.Height);
-				this.FillShape(rectangleRD2, annotation.m_pnRenderFillAnchor, annotation.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+				this.FillShape(rectangleRD2, annotation.m_pnRenderFillAnchor.ToChartType(), annotation.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 				// The highlight is drawn when rbkpi is non-zero together with rbkpl, or when rbivs
 				// holds. It overlays the body with the highlight colour at alpha 100.
 				bool flag16 = (int)annotation.m_interactionState != 0 && annotation.m_bSelected || annotation.rbivs;
@@ -984,7 +984,7 @@ namespace ElvaRo.WPF.Charting
 						fill2.m_color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, color);
 						fill2.m_enumStyle = RectFillStyle.ColorOnly;
 						fill2.m_enumGradientFillType = GradientFill.Solid;
-						this.FillShape(rectangleRD2, annotation.m_pnRenderFillAnchor, fill2, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+						this.FillShape(rectangleRD2, annotation.m_pnRenderFillAnchor.ToChartType(), fill2, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 						fill2.Dispose();
 						fill2 = null;
 					}
@@ -1086,7 +1086,7 @@ namespace ElvaRo.WPF.Charting
 					rectangle = annotation.m_rectBorder1;
 				}
 				annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.m_color;
-				this.FillShape(rectangle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), annotation.m_fillBorder, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0.0, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+				this.FillShape(rectangle, new ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), annotation.m_fillBorder, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0.0, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 				this.m_rd.DisableStencil();
 			}
 		}

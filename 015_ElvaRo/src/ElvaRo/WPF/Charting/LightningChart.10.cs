@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.Charting
           List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> shapes,
           PointFloat center)
         {
-            if (marker.rbfhb)
+            if (marker.IsDisposed)
                 return;
             PointFloat position = marker.rbpir + global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPF(marker.m_offset);
             // With clipping on, a marker is skipped when the value derived from its offset
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.Charting
                 // items in the items list, because both are read by the same counters below.
                 foreach (SeriesBaseRound item in ((IEnumerable<RoundItemBase>) list).Where<RoundItemBase>((Func<RoundItemBase, bool>) (roundItem => roundItem is SeriesBaseRound)).OrderBy<RoundItemBase, int>((Func<RoundItemBase, int>) (roundItem => roundItem.Index)))
                 {
-                    if (item.rbfhb)
+                    if (item.IsDisposed)
                         return;
                     items.Add(new ElvaRo.RenderingDefinitions.TextWithDimensions(item.m_title.m_strTitleText, RectangleRD.Empty, false));
                     objectList.Add((object) item);
@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.Charting
                         {
                             PointFloat mouse = new PointFloat((float) this.rjped.X, (float) this.rjped.Y);
                             this.m_viewXY.m_dataCursor.SetNewParent(this.m_viewXY);
-                            this.rbjpq(this.m_viewXY.m_dataCursor, mouse, true);
+                            this.UpdateDataCursor(this.m_viewXY.m_dataCursor, mouse, true);
                         }
                         this.rbjne(this.m_viewXY);
                         this.m_viewXY.m_bResizing = false;

@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.Charting
 			if (areaPnts.Length > 0)
 			{
 				global::ElvaRo.RenderingEngine.DrawData tempRDAreaUnclipped = null;
-				m_rd.MakeTriangleDrawData(ref tempRDAreaUnclipped, areaPnts, -1,
+				m_rd.MakeTriangleDrawData(ref tempRDAreaUnclipped, areaPnts.ToRenderingType(), -1,
 				  true);
 				return tempRDAreaUnclipped;
 			}

@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				this.m_rd.SetClipRect(graphArea);
 			}
-			this.FillShape(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, graphArea, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+			this.FillShape(titleRect, new global::ElvaRo.WPF.Charting.PointFloat(0.5f, 0.5f), title.m_fill, false, graphArea, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
 			if (title.m_shadow.m_style == global::ElvaRo.WPF.Charting.TextShadowStyle.DropShadow)
 			{
 				global::ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new global::ElvaRo.RenderingDefinitions.PointFloat(x + (float)title.m_shadow.m_offset.m_iX, y + (float)title.m_shadow.m_offset.m_iY);

@@ -206,31 +206,31 @@ namespace ElvaRo.WPF.Charting
                                 !(num4 < m_viewXY.rblup.Top) && !(m_viewXY.rblup.Bottom < num4))
                             {
                                 global::ElvaRo.RenderingDefinitions.SharedFont shadow = mapItemTitle.m_font;
-                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(city2, mapItemTitle, city2.m_strName, new ElvaRo.RenderingDefinitions.PointFloat(num3, num4), shadow, mapItemTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, mapItemTitle.m_dAngle, ref city2.rbkue);
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem viewNodeText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(city2, mapItemTitle, city2.m_strName, new ElvaRo.RenderingDefinitions.PointFloat(num3, num4), shadow, mapItemTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, mapItemTitle.m_dAngle, ref city2.m_rectBounds);
                                 // The label size is measured once per city and cached; the shadow
                                 // widens it by the offset for a drop shadow or by 2 pixels for
                                 // high contrast.
-                                if (city2.rboll)
+                                if (city2.m_bUpdateNeeded)
                                 {
-                                    city2.rboll = false;
-                                    city2.rbkue = this.rbjbe(viewNodeText.m_strText, viewNodeText.m_font);
+                                    city2.m_bUpdateNeeded = false;
+                                    city2.m_rectBounds = this.rbjbe(viewNodeText.m_strText, viewNodeText.m_font);
                                     if (mapItemTitle.m_shadow.m_style == TextShadowStyle.DropShadow)
                                     {
-                                        city2.rbkue.Size = new SizeFloat(city2.rbkue.Width + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iX), city2.rbkue.Height + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iY));
+                                        city2.m_rectBounds.Size = new SizeFloat(city2.m_rectBounds.Width + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iX), city2.m_rectBounds.Height + Math.Abs(mapItemTitle.m_shadow.m_offset.m_iY));
                                     }
                                     else if (mapItemTitle.m_shadow.m_style == TextShadowStyle.HighContrast)
                                     {
-                                        city2.rbkue.Size = new SizeFloat(city2.rbkue.Width + 2f, city2.rbkue.Height + 2f);
+                                        city2.m_rectBounds.Size = new SizeFloat(city2.m_rectBounds.Width + 2f, city2.m_rectBounds.Height + 2f);
                                     }
-                                    viewNodeText.m_rectFTextMeasured = city2.rbkue;
+                                    viewNodeText.m_rectFTextMeasured = city2.m_rectBounds;
                                 }
-                                city2.rbkue.Location = new PointFloat(0f, 0f);
+                                city2.m_rectBounds.Location = new PointFloat(0f, 0f);
                                 // The label box is centred horizontally on the city and sits just
                                 // above it.
-                                city2.rbkue.rbgwv(num3 - city2.rbkue.Width / 2f, num4 - city2.rbkue.Height);
-                                viewNodeText.m_pnLocation.Y -= city2.rbkue.Height / 2f;
+                                city2.m_rectBounds.rbgwv(num3 - city2.m_rectBounds.Width / 2f, num4 - city2.m_rectBounds.Height);
+                                viewNodeText.m_pnLocation.Y -= city2.m_rectBounds.Height / 2f;
                                 this.rbjee.Add(viewNodeText);
-                                this.rbjef.Add(city2.rbkue);
+                                this.rbjef.Add(city2.m_rectBounds);
                                 // City labels are never rotated, so their angle entry is zero to
                                 // keep the parallel lists aligned.
                                 this.rbjeg.Add(0d);
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.Charting
                     if (0 < lists_points[i].Count)
                     {
                         global::ElvaRo.RenderingEngine.DrawData shapeCity = null;
-                        m_rd.MakeShapeListDrawData(ref shapeCity, lists_points[i].ToArray(),
+                        m_rd.MakeShapeListDrawData(ref shapeCity, lists_points[i].ToArray().ToRenderingType(),
                             ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(style),
                             !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off.ToRenderingType());
                         rbjej.Add(shapeCity);
@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.Charting
                     int num9 = list.Count;
                     for (int k = 0; k < num9; k++)
                     {
-                        line.rbmjj[k] = this.m_rd.MakeLineDrawData(list[k], false, (float)style.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(style.m_enumPattern), 
+                        line.rbmjj[k] = this.m_rd.MakeLineDrawData(list[k].ToRenderingType(), false, (float)style.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(style.m_enumPattern), 
                             style.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)style.m_enumAntiAliasing, style.m_color.ToArgb(), style.m_dashStyle, true, false);
                     }
 

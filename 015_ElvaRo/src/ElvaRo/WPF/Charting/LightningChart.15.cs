@@ -977,7 +977,7 @@ namespace ElvaRo.WPF.Charting
                     var line2D = (global::ElvaRo.WPF.Charting.Maps.Line)map.rbosm;
                     // Each line renderable is drawn once in the highlight color, and then its
                     // previous color is restored so the cached line keeps its own color.
-                    var highlightColor = rbiww.m_color.rbhbh();
+                    var highlightColor = rbiww.m_color.ToArgb();
                     var renderableCount = line2D.rbmjj.Length;
                     for (var i = 0; i < renderableCount; i++)
                     {

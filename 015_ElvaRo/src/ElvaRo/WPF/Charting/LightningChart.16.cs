@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.Charting {
                 if (borderType == BorderType.Inner) {
                     borderInset = borderWidth;
                 }
-                rbizs = m_rd.DrawRotatedTexturedRect(pivotPoint, new PointFloat(location.X, location.Y), new SizeFloat(markerSize.Width, markerSize.Height), fill.m_bitmapFill.m_texture, (global::ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, angle, borderInset);
+                rbizs = m_rd.DrawRotatedTexturedRect(pivotPoint.ToRenderingType(), new ElvaRo.RenderingDefinitions.PointFloat(location.X, location.Y), new ElvaRo.RenderingDefinitions.SizeFloat(markerSize.Width, markerSize.Height), fill.m_bitmapFill.m_texture, (global::ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, angle, borderInset);
                 if (clipToGraph) {
                     m_rd.SetClipRect(previousBitmapClip);
                 }

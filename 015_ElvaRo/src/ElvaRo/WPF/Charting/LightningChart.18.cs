@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.Charting
 
     using T105 = ImageDataRendering;
     using T703 = Texture2DDescription;
-    using T705 = TextureAddressMode;
+    using T705 = global::ElvaRo.RenderingDefinitions.TextureAddress;
 
     partial class LightningChart
     {
@@ -1033,25 +1033,25 @@ namespace ElvaRo.WPF.Charting
                         {
                             IntensityGridSeries gridSeries = (IntensityGridSeries)series;
 
-                            T705 addressU = T705.rbgpl;
-                            T705 addressV = T705.rbgpl;
+                            T705 addressU = T705.Wrap;
+                            T705 addressV = T705.Wrap;
                             int borderColor = 0;
 
-                            // The sampler state of slot 0 is saved when rbqxj reports true;
-                            // otherwise it falls back to rbgpl and a zero border color. Either way
+                            // The sampler state of slot 0 is saved when SupportGettingSamplerState reports true;
+                            // otherwise it falls back to Wrap and a zero border color. Either way
                             // it is restored after the texture draw, so later draws keep their
                             // addressing.
-                            if (m_rd.IsValidDevice())
+                            if (m_rd.SupportGettingSamplerState())
                             {
                                 addressU = (T705)m_rd.GetSamplerState(0, SamplerState.AddressU);
                                 addressV = (T705)m_rd.GetSamplerState(0, SamplerState.AddressV);
                                 borderColor = m_rd.GetSamplerState(0, SamplerState.BorderColor);
                             }
 
-                            // The grid texture is drawn with rbgpo addressing and a zero border
+                            // The grid texture is drawn with Border addressing and a zero border
                             // color, then the saved state is put back.
-                            m_rd.SetSamplerState(0, SamplerState.AddressU, T705.rbgpo);
-                            m_rd.SetSamplerState(0, SamplerState.AddressV, T705.rbgpo);
+                            m_rd.SetSamplerState(0, SamplerState.AddressU, T705.Border);
+                            m_rd.SetSamplerState(0, SamplerState.AddressV, T705.Border);
                             m_rd.SetSamplerState(0, SamplerState.BorderColor, 0);
 
                             m_rd.DrawWithDrawData(gridSeries.rbnlu);
@@ -1109,19 +1109,19 @@ namespace ElvaRo.WPF.Charting
                         {
                             IntensityGridSeries gridSeries = (IntensityGridSeries)series;
 
-                            T705 addressU = T705.rbgpl;
-                            T705 addressV = T705.rbgpl;
+                            T705 addressU = T705.Wrap;
+                            T705 addressV = T705.Wrap;
                             int borderColor = 0;
 
-                            if (m_rd.IsValidDevice())
+                            if (m_rd.SupportGettingSamplerState())
                             {
                                 addressU = (T705)m_rd.GetSamplerState(0, SamplerState.AddressU);
                                 addressV = (T705)m_rd.GetSamplerState(0, SamplerState.AddressV);
                                 borderColor = m_rd.GetSamplerState(0, SamplerState.BorderColor);
                             }
 
-                            m_rd.SetSamplerState(0, SamplerState.AddressU, T705.rbgpo);
-                            m_rd.SetSamplerState(0, SamplerState.AddressV, T705.rbgpo);
+                            m_rd.SetSamplerState(0, SamplerState.AddressU, T705.Border);
+                            m_rd.SetSamplerState(0, SamplerState.AddressV, T705.Border);
                             m_rd.SetSamplerState(0, SamplerState.BorderColor, 0);
 
                             m_rd.DrawWithDrawData(gridSeries.rbnlv);

@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Charting
                 {
                     for (int i = 0; i < list.Count; i++)
                     {
-                        tavxe[] samples = list[i].rbnlr;
+                        global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] samples = list[i].rbnlr;
                         // Sample lists flagged rbnls always pass 0. Otherwise 1 is passed only
                         // when points exist and rbqjp is false for this segment.
                         int flag8 = 0;
@@ -373,14 +373,14 @@ namespace ElvaRo.WPF.Charting
                                     // or again when rbfzx reports the existing handle.
                                     if (series.m_pointStyleHigh.m_iBitmapResourceIndex < 0 || this.m_rd.IsTextureDisposed(series.m_pointStyleHigh.m_iBitmapResourceIndex))
                                     {
-                                        series.m_pointStyleHigh.m_iBitmapResourceIndex = this.m_rd.CreateTexture(series.m_pointStyleHigh.rbikd, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
+                                        series.m_pointStyleHigh.m_iBitmapResourceIndex = this.m_rd.CreateTexture(series.m_pointStyleHigh.m_renderingBitmap, series.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                     }
                                 }
                                 if (series.m_bPointsVisibleLow && series.m_pointStyleLow != null && series.m_pointStyleLow.m_enumShape == Shape.Bitmap)
                                 {
                                     if (series.m_pointStyleLow.m_iBitmapResourceIndex < 0 || this.m_rd.IsTextureDisposed(series.m_pointStyleLow.m_iBitmapResourceIndex))
                                     {
-                                        series.m_pointStyleLow.m_iBitmapResourceIndex = this.m_rd.CreateTexture(series.m_pointStyleLow.rbikd, series.m_pointStyleLow.m_iBitmapAlphaLevel);
+                                        series.m_pointStyleLow.m_iBitmapResourceIndex = this.m_rd.CreateTexture(series.m_pointStyleLow.m_renderingBitmap, series.m_pointStyleLow.m_iBitmapAlphaLevel);
                                     }
                                 }
                                 PointColoringTarget pointColoringTarget = PointColoringTarget.Off;
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting
                                             // each other.
                                             if (100000 < array8.Length)
                                             {
-                                                Parallel.For(0, array8.Length, tavrp.rbegm, new Action<int>(highBlender.rbkmm));
+                                                Parallel.For(0, array8.Length, global::ElvaRo.LCMultiThreading.Options, new Action<int>(highBlender.rbkmm));
                                             }
                                             else
                                             {
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.Charting
                                             lowBlender.rbkmi = highlightColor;
                                             if (100000 < array8.Length)
                                             {
-                                                Parallel.For(0, array8.Length, tavrp.rbegm, new Action<int>(lowBlender.rbkmn));
+                                                Parallel.For(0, array8.Length, global::ElvaRo.LCMultiThreading.Options, new Action<int>(lowBlender.rbkmn));
                                             }
                                             else
                                             {

@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.Charting
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(camera4);
                             }
                         }
-                        rbjyo(series3.m_BarSeriesDrawData.m_rectangles, series3.m_BarSeriesDrawData.m_fills, 0, (float)series3.m_dBorderWidth, series3.m_colorBorderRD, useClipRectangles);
+                        RenderFillRectangles(series3.m_BarSeriesDrawData.m_rectangles, series3.m_BarSeriesDrawData.m_fills, 0, (float)series3.m_dBorderWidth, series3.m_colorBorderRD, useClipRectangles);
                         if (useClipRectangles)
                         {
                             m_rd.DisableStencil();

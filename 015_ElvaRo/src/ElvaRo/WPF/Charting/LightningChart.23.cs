@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.Charting
 				if (series is ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase) {
 					resolver = new dkame((series as ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase).rbnev);
 				} else if (series is ElvaRo.WPF.Charting.SeriesXY.ProgressiveSingleLineSeriesBase) {
-					resolver = new dkame((series as ElvaRo.WPF.Charting.SeriesXY.ProgressiveSingleLineSeriesBase).rbnev);
+					resolver = new dkame((series as ElvaRo.WPF.Charting.SeriesXY.ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord_Internal);
 				}
 				seriesFlag = pointLineSeries.rbnen;
 			} else if (series is ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase) {
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.Charting
 				float top;
 				float height;
 				int[] segmentLengths;
-				ElvaRo.RenderingDefinitions.PointFloat[] points = rbjpn(style, yAxis, x, out top, out height, out segmentLengths);
+				ElvaRo.RenderingDefinitions.PointFloat[] points = CreateAxisYLinePoints(style, yAxis, x, out top, out height, out segmentLengths);
 				// When there is exactly one segment length, its value goes to the single-length
 				// form of the call; otherwise the whole array is passed.
 				if (segmentLengths != null && segmentLengths.Length == 1) {

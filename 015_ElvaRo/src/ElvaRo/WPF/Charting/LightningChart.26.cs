@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.Charting
 							rect = axis.m_rectSecondaryRange;
 						}
 					}
-					AxisRange activeSeg = this.rbjty(part, axis, i);
+					AxisRange activeSeg = rbjty(part, axis, i);
 					var listAnnotations = this.m_viewXY.m_listAnnotations;
 					if (listAnnotations != null)
 					{
@@ -512,10 +512,10 @@ namespace ElvaRo.WPF.Charting
                 this.rbkak(axis, min, max, true, part);
                 
                 this.m_rdGDI.SetClipRect(area);
-                this.rbkbi(axis, global::tawaq.rbhvm, min, max, part, area);
-                this.rbjyg(false, axis, global::tawaq.rbhvm, min, max, part, area, segmentIndex);
+                this.rbkbi(axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, min, max, part, area);
+                this.DrawBands(false, axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, min, max, part, area, segmentIndex);
                 
-                this.RenderConstantLines(axis, global::tawaq.rbhvm, part, area);
+                this.RenderConstantLines(axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.Behind, part, area);
 
                 this.rbkbl(axis, min, max, part, area, true, isSplitAreaActive);
 
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.Charting
 
                 this.rbkbl(axis, min, max, part, area, false, isSplitAreaActive);
 
-                this.RenderConstantLines(axis, global::tawaq.rbhvn, part, area);
+                this.RenderConstantLines(axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, part, area);
 
                 // This rectangle covers the segment's X range at full control height. It is used
                 // as the clip after the images, so later items are not cut at the graph edges.
@@ -573,8 +573,8 @@ namespace ElvaRo.WPF.Charting
 
                 //Set full XAxis Area
                 this.m_rdGDI.SetClipRect(area);
-                this.rbjyg(false, axis, global::tawaq.rbhvn, min, max, part, area, segmentIndex);
-                this.rbkbi(axis, global::tawaq.rbhvn, min, max, part, area);
+                this.DrawBands(false, axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, min, max, part, area, segmentIndex);
+                this.rbkbi(axis, global::ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter.OnFront, min, max, part, area);
                 foreach (var imageDesignBackground in this.m_viewXY.rbluf)
                 {
                     this.rbkbk(area, imageDesignBackground);

@@ -163,10 +163,10 @@ namespace ElvaRo.WPF.Charting
                                 // space.
                                 this.m_rd.CurrentEffectSetValue("rbiwj", global::SharpDX.Matrix.OrthoOffCenterLH(0, this.rbixd, this.rbixc, 0, 0, 1));
 
-                                this.m_rd.CurrentEffectSetValue("rbjsl", new global::SharpDX.Vector2(intensityGrid.rbobi.X, intensityGrid.rbobi.Y));
-                                this.m_rd.CurrentEffectSetValue("rbixm", intensityGrid.rbobm);
-                                this.m_rd.CurrentEffectSetValue("rbixn", intensityGrid.rbobn);
-                                this.m_rd.CurrentEffectSetValue("rbixo", (float)intensityGrid.rbobk);
+                                this.m_rd.CurrentEffectSetValue("rbjsl", new global::SharpDX.Vector2(intensityGrid.m_centerPoint.X, intensityGrid.m_centerPoint.Y));
+                                this.m_rd.CurrentEffectSetValue("rbixm", intensityGrid.m_fStartAngleRad);
+                                this.m_rd.CurrentEffectSetValue("rbixn", intensityGrid.m_fAngleInc);
+                                this.m_rd.CurrentEffectSetValue("rbixo", (float)intensityGrid.m_dMinRadius);
                                 this.m_rd.CurrentEffectSetValue("rbixp", intensityGrid.m_fAmplitudeInc);
                             }
                             else
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.Charting
 
                         if (intensityGrid != null)
                         {
-                            this.m_rd.rbrel(ref intensityGrid.rbobh, intensityGrid.rbobi, (float)intensityGrid.rbobm, intensityGrid.rbobn, (float)intensityGrid.rbobk, intensityGrid.m_fAmplitudeInc);
+                            this.m_rd.rbrel(ref intensityGrid.m_drawData, intensityGrid.m_centerPoint, (float)intensityGrid.m_fStartAngleRad, intensityGrid.m_fAngleInc, (float)intensityGrid.m_dMinRadius, intensityGrid.m_fAmplitudeInc);
                         }
 
                         // Ends the multicolour state opened above, in the reverse order, before
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.Charting
                                     sector.m_pointTitle = axis.rbrnh(title);
 
 
-                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.m_pointTitle, font, title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, title.m_dAngle, ref title.m_rectTextMeasured);
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.m_pointTitle.ToRenderingType(), font, title.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, title.m_dAngle, ref title.m_rectTextMeasured);
 
                                 if (this.m_viewPolar.mibMouseOn.Item == title && title.m_mouseHighlight != Highlight.None)
                                     titleText.m_color = rbjwa(title);
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.Charting
 
 
 
-                                PointFloat position = rbjol(titleText, this.rbjbe);
+                                PointFloat position = rbjol(titleText, this.rbjbe).ToChartType();
                                 RectangleRD titleRect = new RectangleRD(position.X - title.m_rectTextMeasured.Width / 2.0f, position.Y - title.m_rectTextMeasured.Height / 2.0f, title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
                                 // The stored title bounds are truncated to whole pixels, centered
                                 // on the computed position.

@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.Charting
                                 (series.m_pointStyle.m_iBitmapResourceIndex < 0 ||
                                 m_rd.IsTextureDisposed(series.m_pointStyle.m_iBitmapResourceIndex)))
                             {
-                                series.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture(series.m_pointStyle.rbikd, series.m_pointStyle.m_iBitmapAlphaLevel);
+                                series.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture(series.m_pointStyle.m_renderingBitmap, series.m_pointStyle.m_iBitmapAlphaLevel);
                             }
 
                             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref series.rbnuj);

@@ -117,6 +117,34 @@ namespace ElvaRo.WPF.Charting
 		}
 
 		/// <summary>
+		/// A chart position in screen coordinates, truncated to whole pixels (016 LightningChart.4, the
+		/// chart manager's drag between charts).
+		/// </summary>
+		internal PointFloatXY PositionToScreen(PointFloatXY position)
+		{
+			System.Windows.Point scr = PointToScreen(new System.Windows.Point(position.X, position.Y));
+			return new PointFloatXY((float)((int)scr.X), (float)((int)scr.Y));
+		}
+
+		/// <summary>
+		/// A screen position in chart pixels (the inverse of PositionToScreen; WPF gives device-independent units).
+		/// </summary>
+		internal PointFloatXY PositionFromScreen(PointFloatXY position)
+		{
+			System.Windows.Point scr = PointFromScreen(new System.Windows.Point(position.X, position.Y));
+			return new PointFloatXY((float)ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(scr.X, true), (float)ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(scr.Y, false));
+		}
+
+		/// <summary>
+		/// Sets the control's cursor when it differs from the current one (016 LightningChart.4).
+		/// </summary>
+		internal void SetCursor(System.Windows.Input.Cursor cursor)
+		{
+			if (Cursor != cursor)
+				Cursor = cursor;
+		}
+
+		/// <summary>
 		/// The keyboard modifiers held now, as the chart's own flags (016 BindableCharting's GetModifierKeys).
 		/// </summary>
 		internal ElvaRo.Common.InternalEnums.ModKeys GetModifierKeys()

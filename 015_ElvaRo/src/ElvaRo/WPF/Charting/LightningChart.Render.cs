@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.Charting
 				rem.m_diffuseColor = idrMaterial.m_diffuseColor;
 				// The mix starts from the new material's default color, not from the source
 				// material's color.
-				rem.m_emissiveColor = rem.m_emissiveColor.rbhbi(colorNew, 50);
+				rem.m_emissiveColor = rem.m_emissiveColor.CalculateGradient(colorNew, 50);
 				rem.m_fSpecularPower = idrMaterial.m_fSpecularPower;
 				rem.m_specularColor = idrMaterial.m_specularColor;
 
@@ -885,7 +885,7 @@ namespace ElvaRo.WPF.Charting
 					// Highlight mixes the frame color into the base color at weight 50; blinking
 					// uses the current blink color and advances the blink counter once per
 					// highlighted slice per frame.
-					materialDraw.m_emissiveColor = materialDraw.m_emissiveColor.rbhbi(colorFrame, 50);
+					materialDraw.m_emissiveColor = materialDraw.m_emissiveColor.CalculateGradient(colorFrame, 50);
 				}
 				else
 				{

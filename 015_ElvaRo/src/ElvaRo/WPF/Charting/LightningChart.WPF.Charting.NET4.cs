@@ -342,7 +342,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         shadowFill.m_enumGradientFillType = GradientFill.Solid;
                         this.RenderBorderedFill(
                             shadowRect,
-                            annotation.m_pnRenderFillAnchor,
+                            annotation.m_pnRenderFillAnchor.ToChartType(),
                             shadowFill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
                         this.m_rdGDI.DisableStencil();
                         // The temporary shadow fill is made per draw and disposed here.
@@ -400,7 +400,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 
                             this.RenderBorderedFill(
                                 fillRect,
-                                annotation.m_pnRenderFillAnchor,
+                                annotation.m_pnRenderFillAnchor.ToChartType(),
                                 annotation.m_fill,
                                 false,
                                 textArea,
@@ -472,7 +472,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
             // The border fill takes the border line colour on every draw, so the colour set on the
             // fill itself is overwritten.
             annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.m_color;
-            this.RenderBorderedFill(borderRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5F, 0.5F), annotation.m_fillBorder, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
+            this.RenderBorderedFill(borderRect, new ElvaRo.WPF.Charting.PointFloat(0.5F, 0.5F), annotation.m_fillBorder, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, BorderType.None, 0, ColorRD.Transparent, ColorRD.Transparent);
             this.m_rdGDI.DisableStencil();
         }
     }

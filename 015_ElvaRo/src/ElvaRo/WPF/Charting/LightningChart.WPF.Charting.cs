@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.Charting
 			this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
 			RectangleRD rctBakViewport = RectangleRD.Empty;
 			this.m_rd.SetClipRect(rctBakViewport);
-			this.rbjlb();
+			this.DrawBackground();
 			#endregion
 
 			#region Init
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.Charting
 			{
 				ElvaRo.RenderingDefinitions.PointFloat ptCPosition = new ElvaRo.RenderingDefinitions.PointFloat((float)rjped.X, (float)rjped.Y);
 				m_view3D.m_dataCursor.rbpjx(0, iDirectionalLightCount, iPointLightCount);
-				this.rbjpq(m_view3D.m_dataCursor, ptCPosition, false);
+				this.UpdateDataCursor(m_view3D.m_dataCursor, ptCPosition, false);
 			}
 			#endregion
 			m_view3D.rblpu();
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.Charting
 
 					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
-					ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh flhVertexBinaryDefLayer = default(ElvaRo.RenderingEngine.RenderingEngineBase.jjbmh);
+					ElvaRo.RenderingEngine.RenderingEngineBase.Material flhVertexBinaryDefLayer = default(ElvaRo.RenderingEngine.RenderingEngineBase.Material);
 					flhVertexBinaryDefLayer.rbgzr = m_view3D.m_zoomPanOptions.rbnac;
 					this.m_rd.SetMaterial(flhVertexBinaryDefLayer);
 
@@ -649,7 +649,7 @@ namespace ElvaRo.WPF.Charting
 
 					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 
-					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.rbehs, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
+					this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
 
 					this.m_rd.SetMaterial(m_view3D.rbmxs);
 					this.m_rd.DisableLights();

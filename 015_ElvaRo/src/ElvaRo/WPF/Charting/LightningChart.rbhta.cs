@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.Charting
    System.Collections.Generic.List<PointLineSeriesBase> listPLS2 = new System.Collections.Generic.List<PointLineSeriesBase>();
    for (int i = 0; i < listPLS.Count; i++)//each series
    {
-    if ((listPLS[i].m_bVisible && listPLS[i].rbrmf()) || rbjxe(listPLS[i]))
+    if ((listPLS[i].m_bVisible && listPLS[i].HasPoints()) || rbjxe(listPLS[i]))
      listPLS2.Add(listPLS[i]);
     listPLS[i]?.SetNewParent(this.m_viewXY);
    }
@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.Charting
    System.Collections.Generic.List<PointLineSeriesBase> plsTobeDrawn = new System.Collections.Generic.List<PointLineSeriesBase>();
    for (int i = 0; i < listPLS.Count; i++)//each series
    {
-    if ((listPLS[i].m_bVisible && listPLS[i].rbrmf()) || rbjxe(listPLS[i]))
+    if ((listPLS[i].m_bVisible && listPLS[i].HasPoints()) || rbjxe(listPLS[i]))
      plsTobeDrawn.Add(listPLS[i]);
     listPLS[i]?.SetNewParent(this.m_viewXY);
    }

@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.Charting
             }
             if (drawToChart)
             {
-                rbjyo(rects, fills, 0, borderWidth, band.m_color_BorderRD, hasClipAreas);
+                RenderFillRectangles(rects, fills, 0, borderWidth, band.m_color_BorderRD, hasClipAreas);
             }
             else
             {
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.Charting
             }
             if (drawToChart)
             {
-                rbjyo(rects, fills, 0, (float)band.m_dBorderWidth, band.m_color_BorderRD, hasClipAreas);
+                RenderFillRectangles(rects, fills, 0, (float)band.m_dBorderWidth, band.m_color_BorderRD, hasClipAreas);
             }
             else
             {
@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.Charting
                 fill.m_color = annotation.m_shadow.m_color;
                 fill.m_enumGradientFillType = ElvaRo.WPF.Charting.GradientFill.Solid;
 
-                FillShape(shadowRect, annotation.m_pnRenderFillAnchor, fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+                FillShape(shadowRect, annotation.m_pnRenderFillAnchor.ToChartType(), fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 
                 m_rd.DisableStencil();
                 m_rd.EnableAntiAlias(false);
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.Charting
                         }
 
                         m_rd.ClearDataFromStencil(fillClip);
-                        FillShape(fillRect, annotation.m_pnRenderFillAnchor, annotationFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+                        FillShape(fillRect, annotation.m_pnRenderFillAnchor.ToChartType(), annotationFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 
                         if (centeredBitmap == true)
                         {
@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.Charting
                             highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
                             highlightFill.m_enumGradientFillType = GradientFill.Solid;
 
-                            FillShape(fillRect, annotation.m_pnRenderFillAnchor, highlightFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
+                            FillShape(fillRect, annotation.m_pnRenderFillAnchor.ToChartType(), highlightFill, true, drawArea, annotation.m_dAngle, ElvaRo.WPF.Charting.BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent, true);
 
                             highlightFill.Dispose();
                         }

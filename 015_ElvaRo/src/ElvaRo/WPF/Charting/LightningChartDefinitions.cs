@@ -905,14 +905,14 @@ namespace ElvaRo.WPF.Charting
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(minorTickCache[axisIndex]);
                             }
-                            minorTickCache[axisIndex] = m_rd.MakeLineDrawData(minorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                            minorTickCache[axisIndex] = m_rd.MakeLineDrawData(minorPoints.ToRenderingType(), true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                         }
                         m_rd.DrawWithDrawData(minorTickCache[axisIndex]);
                     }
                     else
                     {
                         PointFloat[] minorPoints = rbjwj(minorTickPoints, state.rbklg, state.rbklh);
-                        global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi minorTicks = m_rdGDI.MakeLineDrawData(minorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                        global::ElvaRo.RenderingEngines.Gdi.DrawDataGdi minorTicks = m_rdGDI.MakeLineDrawData(minorPoints.ToRenderingType(), true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_minorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                         m_rdGDI.DrawWithDrawData(minorTicks, true);
                         minorTicks.Dispose();
                     }
@@ -935,11 +935,11 @@ namespace ElvaRo.WPF.Charting
                             PointFloat[] majorPoints = rbjwj(majorTickPoints, state.rbklg, state.rbklh);
                             if (axis.m_bCustomTicksEnabled)
                             {
-                                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref customMajorTicks, majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customTickColors);
+                                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref customMajorTicks, majorPoints.ToRenderingType(), true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customTickColors);
                             }
                             else
                             {
-                                majorTickCache[axisIndex] = m_rd.MakeLineDrawData(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                                majorTickCache[axisIndex] = m_rd.MakeLineDrawData(majorPoints.ToRenderingType(), true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                             }
                         }
                         if (axis.m_bCustomTicksEnabled)
@@ -965,11 +965,11 @@ namespace ElvaRo.WPF.Charting
                         PointFloat[] majorPoints = rbjwj(majorTickPoints, rbjex, rbixd - rbjez);
                         if (axis.m_bCustomTicksEnabled)
                         {
-                            m_rdGDI.MakeLineDrawData(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customTickColors, ref majorTicks);
+                            m_rdGDI.MakeLineDrawData(majorPoints.ToRenderingType(), true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customTickColors, ref majorTicks);
                         }
                         else
                         {
-                            majorTicks = m_rdGDI.MakeLineDrawData(majorPoints, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                            majorTicks = m_rdGDI.MakeLineDrawData(majorPoints.ToRenderingType(), true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axis.m_majorTickStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                         }
                         m_rdGDI.DrawWithDrawData(majorTicks, true);
                         tickLineStyle.Dispose();
@@ -1024,7 +1024,7 @@ namespace ElvaRo.WPF.Charting
                     // By default the inner part of a nib is the nib colour blended 50 % toward
                     // black. A hovered nib blends toward white for Simple highlighting, or toward
                     // rbiwi for Blink.
-                    ColorRD nibInnerColor = axis.m_scaleNib.m_colorRD.rbhbi(ColorRD.Black, 50d);
+                    ColorRD nibInnerColor = axis.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.Black, 50d);
                     if (atMaximum)
                     {
                         if (hardware)
@@ -1039,12 +1039,12 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (axis.m_mouseHighlight == Highlight.Simple)
                             {
-                                nibInnerColor = axis.m_scaleNib.m_colorRD.rbhbi(ColorRD.White, 50d);
+                                nibInnerColor = axis.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.White, 50d);
                             }
                             else if (axis.m_mouseHighlight == Highlight.Blink)
                             {
                                 rbixa++;
-                                nibInnerColor = axis.m_scaleNib.m_colorRD.rbhbi(rbiwi, 50d);
+                                nibInnerColor = axis.m_scaleNib.m_colorRD.CalculateGradient(rbiwi, 50d);
                             }
                         }
                         if (hardware)
@@ -1070,12 +1070,12 @@ namespace ElvaRo.WPF.Charting
                         {
                             if (axis.m_mouseHighlight == Highlight.Simple)
                             {
-                                nibInnerColor = axis.m_scaleNib.m_colorRD.rbhbi(ColorRD.White, 50d);
+                                nibInnerColor = axis.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.White, 50d);
                             }
                             else if (axis.m_mouseHighlight == Highlight.Blink)
                             {
                                 rbixa++;
-                                nibInnerColor = axis.m_scaleNib.m_colorRD.rbhbi(rbiwi, 50d);
+                                nibInnerColor = axis.m_scaleNib.m_colorRD.CalculateGradient(rbiwi, 50d);
                             }
                         }
                         if (hardware)
@@ -1176,7 +1176,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         titleLabel.m_color = rbjwa(axis.m_title);
                     }
-                    PointFloat titleCenter = rbjol(titleLabel, rbjbe);
+                    PointFloat titleCenter = rbjol(titleLabel, rbjbe).ToChartType();
                     RectangleRD titleRect = new RectangleRD(titleCenter.X - axis.m_title.m_rectTextMeasured.Width / 2f, titleCenter.Y - axis.m_title.m_rectTextMeasured.Height / 2f, axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
                     // The title rectangle is centred on the label and stored truncated to whole
                     // pixels.
@@ -1229,7 +1229,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         unitsLabel.m_color = rbjwa(axis.m_units);
                     }
-                    PointFloat unitsCenter = rbjol(unitsLabel, rbjbe);
+                    PointFloat unitsCenter = rbjol(unitsLabel, rbjbe).ToChartType();
                     RectangleRD unitsRect = new RectangleRD(unitsCenter.X - axis.m_units.m_rectTextMeasured.Width / 2f, unitsCenter.Y - axis.m_units.m_rectTextMeasured.Height / 2f, axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
                     axis.m_units.m_rectDraw = new RectangleRD((float)(int)unitsRect.Left, (float)(int)unitsRect.Top, (float)(int)unitsRect.Width, (float)(int)unitsRect.Height);
                     if (hardware)

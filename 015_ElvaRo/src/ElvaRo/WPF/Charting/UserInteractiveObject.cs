@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.Charting
         {
             // Without an owner, a parent or the parent's render data nothing is tracked, and the
             // mouse positions and states keep their old values.
-            if (m_owner == null || base.Parent == null || base.Parent.m_rd == null)
+            if (m_Parent == null || base.Parent == null || base.Parent.m_rd == null)
                 return false;
             m_userInteractiveDeviceEventArgs = userInteractiveDeviceEventArgs;
 

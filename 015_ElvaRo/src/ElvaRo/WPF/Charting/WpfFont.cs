@@ -184,8 +184,8 @@ namespace ElvaRo.WPF.Charting
 			else if (font.m_Parent is DataCursor.ResultTable)
 			{
 				DataCursor.ResultTable resultTable = font.m_Parent as DataCursor.ResultTable;
-				resultTable.rbpms = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(resultTable.m_titleFont);
-				resultTable.rbpmt = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(resultTable.m_dataRowFont);
+				resultTable.m_titleRenderFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(resultTable.m_titleFont);
+				resultTable.m_dataRowRenderFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(resultTable.m_dataRowFont);
 			}
 			else if (font.m_Parent is DataCursor.DataCursor)
 			{

@@ -1794,7 +1794,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 			if (m_interactionState == InteractionState.Selecting)
 			{
-				if (eventType == UserInteractiveDeviceEventType.Down)
+				if (eventType == UserInteractiveDeviceEventType.ButtonDown)
 				{
 					double fX = m_iMouseDownX - fCenterX;
 					double fY = fCenterY - m_iMouseDownY;

@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				StringTable.Get(97018),
 				typeof(Color),
 				typeof(AxisRoundBase),
-				new PropertyMetadata(DefaultColors.AxisLine, OnAxisColorChanged));
+				new PropertyMetadata(DefaultColors.PolarAxis, OnAxisColorChanged));
 		/// <summary>
 		/// Gets or sets axis line color.
 		/// This is a dependency property.
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <see cref="AxisRoundBase.AxisThickness"/> property.
 		/// </summary>
 		public static readonly DependencyProperty AxisThicknessProperty =
-			RegisterDP<int, AxisRoundBase>(
+			RegisterDependencyProperty<int, AxisRoundBase>(
 				StringTable.Get(97004),
 				(int)4,
 				OnAxisThicknessChanged,
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <see cref="AxisRoundBase.LabelTicksGap"/> property.
 		/// </summary>
 		public static readonly DependencyProperty LabelTicksGapProperty =
-			RegisterDP<double, AxisRoundBase>(
+			RegisterDependencyProperty<double, AxisRoundBase>(
 				StringTable.Get(96786),
 				(double)5,
 				OnLabelTicksGapChanged,
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <see cref="AxisRoundBase.MajorDivCount"/> property.
 		/// </summary>
 		public static readonly DependencyProperty MajorDivCountProperty =
-			RegisterDP<int, AxisRoundBase>(
+			RegisterDependencyProperty<int, AxisRoundBase>(
 				StringTable.Get(96888),
 				(int)5,
 				OnMajorDivCountChanged,
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <see cref="AxisRoundBase.AngularAxisMajorDivCount"/> property.
 		/// </summary>
 		public static readonly DependencyProperty AngularAxisMajorDivCountProperty =
-			RegisterDP<int, AxisRoundBase>(
+			RegisterDependencyProperty<int, AxisRoundBase>(
 				StringTable.Get(97160),
 				(int)8,
 				OnAngularAxisMajorDivCountChanged,
@@ -678,7 +678,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			axisObj.SetGridOptionsAngular(newValue);
-			axisObj.m_bIsAngularGridDirty = true;
+			axisObj.m_bIsGridDrawDataDirty = true;
 			axisObj.InvalidateChart(1024u, null);
 		}
 		private static void OnAntiAliasingChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
@@ -891,7 +891,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <summary>
 		/// Applies a new value of the diameter axis line visibility.
 		///</summary>
-		internal static void OnDiamAxisLineVisibleChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
+		internal static void DiamAxisLineVisibleChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
 			AxisRoundBase axisObj = (AxisRoundBase)dependencyObject;
 			bool diamAxisLineVisible = (bool)e.NewValue;
@@ -923,7 +923,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		[NonSerialized]
 		internal MouseOverState m_prevMouseOverState;
 		[NonSerialized]
-		internal RectangleRD m_rectTickText;
+		internal RectangleRD m_rectTextMeasured;
 
 		internal ViewRoundBase m_ViewBase;
 
@@ -973,13 +973,17 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		internal double m_dAngularAxisRenderedAngleRad;
 		[NonSerialized]
 		internal bool m_bOwnedByPolarView;
+		/// <summary>Range-changed events are raised only while this is set (cleared while a range is set in steps).</summary>
+		internal bool m_bAllowRangeChangedEvent = true;
+		/// <summary>Set when the chart creates the axis itself (as on AxisBase).</summary>
+		internal bool m_bCreatedInternally;
 		internal WpfFont m_labelsFontRef;
 		internal CoreFont m_labelsFont;
 
 		[NonSerialized]
 		internal int m_iTicktextHeight = 10;
 		[NonSerialized]
-		internal ColorRD m_axisColor = (ColorRD)DefaultColors.AxisLine;
+		internal ColorRD m_axisColor = (ColorRD)DefaultColors.PolarAxis;
 		internal bool m_bAutoFormatLabels = true;
 		internal int m_iAxisThickness = 4;
 		internal double m_dLabelTickGap = 5d;
@@ -1035,18 +1039,19 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		internal struct AngularGridSettings
 		{
 			public bool TicksVisible;
-			public float TickLineWidth;
+			public float TickMarkWidth;
 			public int TickColor;
 			public int TickLength;
-			public float RadiusMultiplier;
-			public bool AutoHideLabels;
+			public float InnerCircleRadiusFactor;
+			public bool AllowAngularLabelRepositioning;
 			public Alignment TickAlignment;
 		}
 
 		protected abstract void CreateLabelsFont();
-		internal abstract PointFloatRD GetTitlePosition(BorderedFilledTitle title);
+		internal abstract PointFloatRD CalculateDraggedTitlePositionRound(BorderedFilledTitle title);
 		public abstract PointFloat ValueToCoord(IPointRound value, bool useDIP = true);
-		internal abstract AngularGridSettings GetSettingsForAngularGrid();
+		internal abstract AngularGridSettings GetAngularGridSettings();
+		internal abstract int GetTickLineLengthPx();
 		protected abstract void SetGridDivCount(int NewCount);
 
 		/// <summary>
@@ -1114,7 +1119,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 		}
 
-		internal PointFloatRD PointCenter
+		internal PointFloatRD DrawCenter
 		{
 			get { return m_drawCenter; }
 			set
@@ -1203,7 +1208,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_prevMouseOverState = MouseOverState.Free;
 			m_rectScaleNibMin = new RectangleRD();
 			m_rectScaleNibMax = new RectangleRD();
-			m_rectTickText = new RectangleRD();
+			m_rectTextMeasured = new RectangleRD();
 			m_drawCenter = new PointFloatRD();
 			// Reset to the default order, not read back from the dependency property.
 			_gridVisibilityOrder = defaultGridVisibilityOrder;
@@ -1294,12 +1299,12 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <summary>
 		/// Assigns the parent node of the axis.
 		/// </summary>
-		internal override bool anglb(IChartNodeInt sender)
+		internal override bool SetSubNodeOwners(IChartNodeInt sender)
 		{
 			// The owner chart is captured before the base call, so a change of chart can be
 			// detected and all geometry invalidated.
 			LightningChart chart = m_chart;
-			bool updatedAnything = base.anglb(sender);
+			bool updatedAnything = base.SetSubNodeOwners(sender);
 			bool bInvalidateAll = chart != m_chart;
 
 			if (sender != null)
@@ -1317,7 +1322,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			{
 				updatedAnything = true;
 				m_ViewBase = sender as ViewRoundBase;
-				PointCenter = m_ViewBase.m_pointViewCenter;
+				DrawCenter = m_ViewBase.m_pointViewCenter;
 			}
 
 			if (bInvalidateAll)
@@ -1441,7 +1446,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 			m_gridOptionsAngular = gridAngular;
-			m_gridOptionsAngular?.anglb(this);
+			m_gridOptionsAngular?.SetSubNodeOwners(this);
 		}
 		/// <summary>
 		/// The previous title is disposed only when a different object replaces it.
@@ -1453,7 +1458,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				m_title.Dispose();
 			}
 			m_title = title;
-			m_title?.anglb(this);
+			m_title?.SetSubNodeOwners(this);
 		}
 		private void SetUnits(RoundAxisTitle units)
 		{
@@ -1462,7 +1467,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				m_units.Dispose();
 			}
 			m_units = units;
-			m_units?.anglb(this);
+			m_units?.SetSubNodeOwners(this);
 		}
 		/// <summary>
 		/// Returns whether anything changed, so callers can skip notifying. The view re-arranges
@@ -1493,7 +1498,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			m_scaleNib = nib;
 			if (m_scaleNib != null)
 			{
-				m_scaleNib.anglb(this);
+				m_scaleNib.SetSubNodeOwners(this);
 			}
 			else
 			{
@@ -1562,7 +1567,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// values will cause some weird behavior.
 		/// </summary>
 		/// <value>The amplitude axis angle.</value>
-		internal double AmplitudeAxisAngleRad
+		internal double AmplitudeAxisRenderedAngleRad
 		{
 			get { return m_dAmplitudeAxisRenderedAngleRad; }
 			set
@@ -1585,7 +1590,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// values will cause some weird behavior.
 		/// </summary>
 		/// <value>The angular axis angle.</value>
-		internal double AngularAxisAngleRad
+		internal double AngularAxisRenderedAngleRad
 		{
 			get { return m_dAngularAxisRenderedAngleRad; }
 			set
@@ -1608,10 +1613,10 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			// The drag areas are stored in pixels, so DIP input is converted before testing.
 			if (useDIP)
 			{
-				UserInteractiveObject.DipToPixels(ref x, ref y);
+				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 			}
 			// Non-short-circuit OR: both tests always run.
-			return IsInsideAngularAxisDragArea(x, y) | IsInsideAmplitudeAxisDragArea(x, y);
+			return PositionOverlapCircumference(x, y) | PositionOverlapAxis(x, y);
 		}
 
 		/// <summary>
@@ -1629,25 +1634,25 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			}
 			// The sample text is measured lazily, once. If the font or renderer is unavailable,
 			// the rectangle stays empty with height 0, so measurement is retried on the next call.
-			if (m_rectTickText.Height == 0)
+			if (m_rectTextMeasured.Height == 0)
 			{
 				// Calculate height of ticks
 				if (m_labelsFont != null
 					&& m_chart.m_rd != null
 					&& m_chart.MeasureText != null)
 				{
-					m_rectTickText = m_chart.MeasureText(
+					m_rectTextMeasured = m_chart.MeasureText(
 					StringTable.Get(97501),
 					m_labelsFont);
 				}
 				else
 				{
-					m_rectTickText = new RectangleRD();
+					m_rectTextMeasured = new RectangleRD();
 				}
 			}
 			if (m_tickMarkLocation == RoundGridTickmarkLocation.Outside)
 			{
-				length -= (m_rectTickText.Height + ApplyMinMaxMarginThickness()) * 2f;
+				length -= (m_rectTextMeasured.Height + ApplyMinMaxMarginThickness()) * 2f;
 			}
 			if (!m_bAngularAxisCircleVisible)
 			{
@@ -1663,7 +1668,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// <summary>
 		/// Calls the base class's content change handler and invalidates the angular grid
 		/// </summary>
-		internal override void angla(object sender, object args, uint flags, string propName)
+		internal override void ChildPropertyChanged(object sender, object args, uint flags, string propName)
 		{
 			// Tick-style changes add flag 2u before forwarding.
 			if (args is AxisTickStyle)
@@ -1682,7 +1687,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				m_ddGridAngular = null;
 			}
 			// Forwarded with this axis as the sender, not the original child.
-			base.angla(this, args, flags, propName);
+			base.ChildPropertyChanged(this, args, flags, propName);
 		}
 
 		[global::System.ComponentModel.DescriptionAttribute("Event to format angle as a custom string.")]
@@ -1734,7 +1739,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// (m_iMouseX, m_iMouseY). After that the hit test becomes an axis-aligned box test. The
 		/// rectangle's X and Y are treated as its center, and the bounds are inclusive.
 		/// </summary>
-		internal bool IsInsideScaleNibs2D(RectangleRD nibMinNibMaxMaxArr, UserInteractiveDeviceEventArgs e)
+		internal bool DevicePositionOverScaleNib(RectangleRD nibMinNibMaxMaxArr, UserInteractiveDeviceEventArgs e)
 		{
 			double rotAngle = m_dAngleScaleNib;
 			PointFloatRD pointOrig = new PointFloatRD(nibMinNibMaxMaxArr.X, nibMinNibMaxMaxArr.Y);
@@ -1761,7 +1766,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// Same unrotate-then-box test for the amplitude axis. The box is padded by 2 pixels above
 		/// and below so a thin axis line can still be grabbed.
 		/// </summary>
-		internal bool IsInsideAmplitudeAxisDragArea(int x, int y)
+		internal bool PositionOverlapAxis(int x, int y)
 		{
 			PointFloatRD pointOrig = new PointFloatRD(
 							m_rectAxisLine.X,
@@ -1792,7 +1797,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 		/// m_iDrawRadiusOuterDragArea. These are only set by RebuildAngularGrid and stay 0 until
 		/// then, so only a click exactly on the center matches.
 		/// </summary>
-		internal bool IsInsideAngularAxisDragArea(int x, int y)
+		internal bool PositionOverlapCircumference(int x, int y)
 		{
 			double dx = x - m_drawCenter.X;
 			double dy = m_drawCenter.Y - y;
@@ -1820,7 +1825,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				return;
 			}
 
-			AngularGridSettings settings = GetSettingsForAngularGrid();
+			AngularGridSettings settings = GetAngularGridSettings();
 
 			// Old buffers are released before the new ones are built. If a visibility flag is off,
 			// the matching buffer stays null after this method.
@@ -1831,13 +1836,13 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			double renderDiameter = m_diameter;
 			double renderRadius = renderDiameter / 2;
 			int divMajorThickness = settings.TickLength;
-			// Half the horizontal slack between the view width and the circle. AutoHideLabels uses
+			// Half the horizontal slack between the view width and the circle. AllowAngularLabelRepositioning uses
 			// it to let labels extend past the view rectangle into that slack.
 			float dFromBorderOrigin = (float)(((m_ViewBase?.ViewWidth ?? 0) - m_diameter) / 2);
 
 			double magicScaler = 1;
 			CoreFont labelsFont = m_labelsFont;
-			m_rectTickText = m_chart.MeasureText(
+			m_rectTextMeasured = m_chart.MeasureText(
 				StringTable.Get(97507),
 				labelsFont);
 			// The drag ring used for hit-testing lies inside the circle for Inside ticks and
@@ -1847,7 +1852,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			{
 				m_iDrawRadiusOuterDragArea = (int)renderRadius;
 				m_iDrawRadiusInnerDragArea = (int)(renderRadius - m_iAxisThickness - divMajorThickness - m_labelsFont.Height);
-				magicScaler = m_iDrawRadiusInnerDragArea * 2f * System.Math.PI / m_rectTickText.Width;
+				magicScaler = m_iDrawRadiusInnerDragArea * 2f * System.Math.PI / m_rectTextMeasured.Width;
 			}
 			else if (m_tickMarkLocation == RoundGridTickmarkLocation.Outside)
 			{
@@ -1859,7 +1864,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				}
 				m_iDrawRadiusInnerDragArea = (int)renderRadius;
 				m_iDrawRadiusOuterDragArea = (int)(renderRadius + m_iAxisThickness + divMajorThickness + m_labelsFont.Height);
-				magicScaler = m_iDrawRadiusOuterDragArea * 2f * System.Math.PI / m_rectTickText.Width;
+				magicScaler = m_iDrawRadiusOuterDragArea * 2f * System.Math.PI / m_rectTextMeasured.Width;
 			}
 			// Works out how many sample labels fit around the circle: the circumference at the
 			// drag-area edge divided by the measured width of the sample text. The Inside branch
@@ -1942,7 +1947,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 			{
 				// Both arrays hold two points per spoke for a line-list buffer, so they are sized
 				// magicScaler × 2. In pointArr, index 2i is the tick start and 2i+1 is the tick
-				// end. In pointLinesArr, index 2i is the inner end at diameter × RadiusMultiplier
+				// end. In pointLinesArr, index 2i is the inner end at diameter × InnerCircleRadiusFactor
 				// and 2i+1 is the tick start on the circle.
 				pointArr = new PointFloatRD[(int)magicScaler * 2]; // tick marks
 			}
@@ -2001,7 +2006,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				m = -1;
 			}
 			double labelRadius = diamDiffCounterDivs + (m_labelsFont.Height / 2f + m_dLabelTickGap) * m;
-			double minMaxMarginedChainRadius = renderDiameter * settings.RadiusMultiplier;
+			double minMaxMarginedChainRadius = renderDiameter * settings.InnerCircleRadiusFactor;
 			// Labels are built inside this loop, so when both ticks and the angular grid are
 			// hidden, no labels are produced either, even if AngularLabelsVisible is true.
 			if (settings.TicksVisible || (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible))
@@ -2117,7 +2122,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 						diamEndDivs.X = (int)(m_drawCenter.X + (tickTextC * cosAngle));
 						diamEndDivs.Y = (int)(m_drawCenter.Y - (tickTextC * sinAngle));
 						// Check boundaries, don't draw outside axisrect
-						if (settings.AutoHideLabels)
+						if (settings.AllowAngularLabelRepositioning)
 						{
 							RectangleRD rectAutoHide = RenderTools.Inflate(rectDisplayed, (double)dFromBorderOrigin);
 							if (!rectAutoHide.Contains(rect2))
@@ -2165,7 +2170,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 				VertexBuffer buff = m_chart.m_rd.CreateLineListBuffer(
 				pointArr,
 				true,
-				settings.TickLineWidth,
+				settings.TickMarkWidth,
 				LinePatternRD.Solid,
 				1,
 				VertBufElementSnap.Near,

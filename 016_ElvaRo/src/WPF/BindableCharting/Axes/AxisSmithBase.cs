@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
 
 			if (m_interactionState == UserInteractiveObject.InteractionState.Selecting)
 			{
-				if (eventType == UserInteractiveDeviceEventType.Down)
+				if (eventType == UserInteractiveDeviceEventType.ButtonDown)
 				{
 					// Snapshot taken on every press, so each drag scales from the value at its own
 					// start.

@@ -3289,7 +3289,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
                         scaleBreakEndGap = gap2;
                     }
                 }
-                if (extraScaleBreaks[i].__Fit(axisMin, axisMax) && !insideAtBegin && !insideAtEnd)
+                if (extraScaleBreaks[i].Inside(axisMin, axisMax) && !insideAtBegin && !insideAtEnd)
                 {
                     gaps += (float)extraScaleBreaks[i].m_dGap;
                 }

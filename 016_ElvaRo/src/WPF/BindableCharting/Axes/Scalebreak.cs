@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.BindableCharting.Axes
             return !(this.m_dEnd < excludeRange.m_dBegin) && !(excludeRange.m_dEnd < this.m_dBegin);
         }
         // true if current range is fully enclosed in passed range
-        internal bool __Fit(double start, double end)
+        internal bool Inside(double start, double end)
         {
             // Both ends are inclusive, so a break equal to the range fits.
             return (start <= this.m_dBegin) && (this.m_dEnd <= end);

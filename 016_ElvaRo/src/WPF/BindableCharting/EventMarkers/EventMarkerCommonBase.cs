@@ -1,5 +1,6 @@
 // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/EventMarkers/EventMarkerCommonBase.cs (this flavour holds no copy), adapted to ElvaRo.WPF.BindableCharting.
 using System;
+using System.Windows;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.ComponentModel;
@@ -242,7 +243,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 		/// instance again only re-parents it. Null creates a default label, so m_label is never
 		/// left null.
 		/// </summary>
-		internal void rbpic(EventMarkerTitle label)
+		internal void SetLabel(EventMarkerTitle label)
         {
             if (m_label != null && m_label != label)
                 m_label.Dispose();
@@ -258,7 +259,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         /// Same rules as the label setter. Null calls CreateSymbol, which in the base class creates
         /// nothing.
         /// </summary>
-        internal void rbpid(SYMBOL symbol)
+        internal void SetSymbol(SYMBOL symbol)
         {
             if (m_symbol != null && m_symbol != symbol)
                 m_symbol.Dispose();
@@ -273,7 +274,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         /// <summary>
         /// Same rules as the label setter. Null creates a fresh zero offset.
         /// </summary>
-        internal void rbktf(PointIntXY offset)
+        internal void SetOffset(PointIntXY offset)
         {
             if (m_offset != null && m_offset != offset)
                 m_offset.Dispose();
@@ -289,7 +290,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         /// Returns true only when the value actually changed, so the caller raises a change
         /// notification only on a real change.
         /// </summary>
-        internal bool rbobx(bool clipInsideGraph)
+        internal bool SetClipInsideGraph(bool clipInsideGraph)
         {
             if (m_bClipInsideGraph != clipInsideGraph)
             {
@@ -432,12 +433,19 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         [Description("Defines if event marker is visible or not.")]
         public bool Visible
         {
-            get { return m_bVisible; }
-            set
-            {
-                m_bVisible = value;
-				ChildPropertyChanged(this, this, 0u, "");
-            }
+            get { return (bool)GetValue(VisibleProperty); }
+            set { SetValue(VisibleProperty, value); }
+        }
+
+        /// <summary>Dependency property for <see cref="Visible"/> (the subclasses set it in Construct).</summary>
+        public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register("Visible", typeof(bool),
+            typeof(EventMarkerCommonBase<SYMBOL>), new PropertyMetadata(true, OnVisibleChanged));
+
+        internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            EventMarkerCommonBase<SYMBOL> marker = (EventMarkerCommonBase<SYMBOL>)d;
+            marker.m_bVisible = (bool)e.NewValue;
+            marker.ChildPropertyChanged(marker, marker, 0u, "");
         }
 
         /// <summary>
@@ -446,12 +454,23 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         [Description("Event marker title label.")]
         public EventMarkerTitle Label
         {
-            get { return m_label; }
-            set
-            {
-                rbpic(value);
-				ChildPropertyChanged(this, this, 0u, "");
-            }
+            get { return (EventMarkerTitle)GetValue(LabelProperty); }
+            set { SetValue(LabelProperty, value); }
+        }
+
+        /// <summary>Dependency property for <see cref="Label"/> (the subclasses set it in Construct).</summary>
+        public static readonly DependencyProperty LabelProperty = DependencyProperty.Register("Label", typeof(EventMarkerTitle),
+            typeof(EventMarkerCommonBase<SYMBOL>), new PropertyMetadata(null, OnLabelChanged));
+
+        internal static void OnLabelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            EventMarkerCommonBase<SYMBOL> marker = (EventMarkerCommonBase<SYMBOL>)d;
+            EventMarkerTitle label = (EventMarkerTitle)e.NewValue;
+            // Set again by SetCurrentValue with the label just stored: nothing changes.
+            if (marker.m_label == label && label != null)
+                return;
+            marker.SetLabel(label);
+            marker.ChildPropertyChanged(marker, marker, 0u, "");
         }
 
         /// <summary>
@@ -463,7 +482,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
             get { return m_symbol; }
             set
             {
-                rbpid(value);
+                SetSymbol(value);
 				ChildPropertyChanged(this, this, 0u, "");
             }
         }
@@ -477,7 +496,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
             get { return m_offset; }
             set
             {
-                rbktf(value);
+                SetOffset(value);
 				ChildPropertyChanged(this, this, 0u, "");
             }
         }
@@ -487,7 +506,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
         {
             get { return m_bClipInsideGraph; }
             // Notifies only when the clipping value actually changes.
-            set { if (rbobx(value)) ChildPropertyChanged(this, this, 0u, ""); }
+            set { if (SetClipInsideGraph(value)) ChildPropertyChanged(this, this, 0u, ""); }
         }
     }
 

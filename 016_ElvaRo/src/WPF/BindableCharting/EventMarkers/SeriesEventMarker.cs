@@ -12,6 +12,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 using SolveYCoordAtXCoordDelegate = ElvaRo.WPF.BindableCharting.LightningChart.SolveYCoordAtXCoordDelegate;
+using PointDouble2D = ElvaRo.WPF.BindableCharting.SeriesXY.PointDouble2D;
 
 namespace ElvaRo.WPF.BindableCharting.EventMarkers
 {
@@ -334,7 +335,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 
             switch (enumEventType)
             {
-                case UserInteractiveDeviceEventType.MouseMove:
+                case UserInteractiveDeviceEventType.Moved:
                     // On MouseMove, free dragging is re-enabled before the hit test. It stays
                     // enabled only if the base hit test (symbol or label) succeeds. Hits found
                     // only through the cursor line or ticks below leave it false.
@@ -345,7 +346,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
             if (base.IsPositionOver(x, y, useDIP) == true)
                 return true;
 
-            if (enumEventType == UserInteractiveDeviceEventType.MouseMove)
+            if (enumEventType == UserInteractiveDeviceEventType.Moved)
                 m_bAllowFreeDragging = false;
 
             if (m_symbol != null && (m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxis || m_symbol.m_enumShape == SeriesMarkerPointShape.HollowYAxisActive))

@@ -390,6 +390,34 @@ namespace ElvaRo.Common.InternalExtensions
             return MathRoutines.AlignedRectLineIntersections(Rect, StartPoint, EndPoint);
         }
 
+        /// <summary>
+        /// Squared distance between two points (no square root: points 3 and 4 pixels apart give 25),
+        /// what Closest, the round views' hit tests and the nearest-point searches compare.
+        /// </summary>
+        static internal double DistanceCbSquareTo(this RDPoint a, RDPoint b)
+        {
+            double dx = (double)a.X - b.X, dy = (double)a.Y - b.Y;
+            return dx * dx + dy * dy;
+        }
+
+        static internal double DistanceCbSquareTo(this RDPoint a, Double2 b)
+        {
+            double dx = a.X - b.X, dy = a.Y - b.Y;
+            return dx * dx + dy * dy;
+        }
+
+        static internal double DistanceCbSquareTo(this Double2 a, RDPoint b)
+        {
+            double dx = a.X - b.X, dy = a.Y - b.Y;
+            return dx * dx + dy * dy;
+        }
+
+        static internal double DistanceCbSquareTo(this PointFloat a, PointFloat b)
+        {
+            double dx = (double)a.X - b.X, dy = (double)a.Y - b.Y;
+            return dx * dx + dy * dy;
+        }
+
         static internal RDPoint Closest(this List<RDPoint> list, RDPoint Point)
         {
             RDPoint cpt;

@@ -8,6 +8,9 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 	using ElvaRo.RenderingDefinitions;
 	using ElvaRo.WPF.BindableCharting;
 	using ElvaRo.WPF.BindableCharting.TypeConverters;
+	using Shape = ElvaRo.WPF.BindableCharting.Shape;
+	using GradientFillPoint = ElvaRo.WPF.BindableCharting.GradientFillPoint;
+	using Direction = ElvaRo.WPF.BindableCharting.Direction;
 
 	/// <summary>
 	/// CityOptions.

@@ -24,8 +24,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
     [Description("PolarSeries base class.")]
     public abstract class SeriesBaseRound : RoundItemBase, IDisposable, IDDContainer, ILegendBoxObjectContainer
     {
-        // Fields that this class reads and writes and that none of its files declared.
-        internal global::ElvaRo.WPF.BindableCharting.Views.LegendBoxObject rbmdn;
 
         /// <summary>
         /// Check given X-range if there is Y-values for it.
@@ -49,22 +47,25 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 
         ///<summary>For drawing</summary>
         [NonSerialized]
-        internal global::ElvaRo.RenderingEngine.DrawData rboar;
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddAreaData;
         ///<summary>For drawing</summary>
         [NonSerialized]
-        internal global::ElvaRo.RenderingEngine.DrawData rboas;
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLineData;
         ///<summary>For drawing</summary>
         [NonSerialized]
-        internal global::ElvaRo.RenderingEngine.DrawData rboat;
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddpointData;
         ///<summary>For drawing</summary>
         [NonSerialized]
-        internal global::ElvaRo.RenderingEngine.DrawData rbnek;
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
+        /// <summary>Set when the series' screen points have been calculated from the axis (SeriesBasePolar; LightningChart.18 reads it).</summary>
+        [NonSerialized]
+        internal bool m_bPointsPrecalculated;
         ///<summary>For drawing</summary>
         [NonSerialized]
-        internal global::ElvaRo.RenderingEngine.DrawData rbnum;
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconPoint;
         ///<summary>For drawing</summary>
         [NonSerialized]
-        internal global::ElvaRo.RenderingEngine.DrawData rboau;
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconArea;
         /// <summary>
         /// Not serialized; these are state for drawing and cursor tracking only.
         /// </summary>
@@ -145,7 +146,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
             // The lock object and legend entry are not serialized and must be recreated, and
             // drawing is marked out of date.
             this.m_lockDataPoints = new object();
-            rbmdn = new LegendBoxObject(this);
+            m_lbMouseObject = new LegendBoxObject(this);
             this.rbmdm = true;
         }
 
@@ -157,7 +158,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
             CreateDefaultPointStyle();
             CreateDefaultPalette();
             CreateDefaultTitle();
-            rbmdn = new LegendBoxObject(this);
+            m_lbMouseObject = new LegendBoxObject(this);
         }
 
 
@@ -252,7 +253,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
         /// Only does something for polar series: it recomputes cached screen coordinates, grows the
         /// cache when needed, and marks the series for redraw.
         /// </summary>
-        internal void rboba()
+        internal void UpdatePrecalculatedPoints()
         {
             if (this is SeriesBasePolar)
             {
@@ -328,27 +329,27 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
 
             // Sets rbmdm so the next draw builds everything again.
             rbmdm = true;
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboar);
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboas);
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref rboat);
-            rbobv();
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAreaData);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLineData);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddpointData);
+            FreeLegendBoxIconData();
         }
 
-        internal virtual void rbobv()
+        internal override void FreeLegendBoxIconData()
         {
 
-            // rbhtc is called on these fields before they are set to null, so at that point they
+            // Dispose is called on these fields before they are set to null, so at that point they
             // have to hold objects.
-            rbnek.rbhtc();
-            rbnum.rbhtc();
-            rboau.rbhtc();
-            rbnek = null;
-            rbnum = null;
-            rboau = null;
-            if (rbmdn != null)
+            m_ddLegendIconLine.Dispose();
+            m_ddLegendIconPoint.Dispose();
+            m_ddLegendIconArea.Dispose();
+            m_ddLegendIconLine = null;
+            m_ddLegendIconPoint = null;
+            m_ddLegendIconArea = null;
+            if (m_lbMouseObject != null)
             {
-                rbmdn.rblml = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
-                rbmdn.rblmk = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                m_lbMouseObject.m_rectLegendBoxTitleText = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                m_lbMouseObject.m_rectLegendCheckBox = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             }
         }
 
@@ -373,11 +374,11 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
                         return false;
 
             // Markers are tested first, then lines, then area fill.
-            if (m_bPointsVisible && m_chart.m_rd.IsMouseOverDrawData(rboat, x, y)) return true;
-            if (m_bLineVisible && m_chart.m_rd.IsMouseOverDrawData(rboas, x, y)) return true;
+            if (m_bPointsVisible && m_chart.m_rd.IsMouseOverDrawData(m_ddpointData, x, y)) return true;
+            if (m_bLineVisible && m_chart.m_rd.IsMouseOverDrawData(m_ddLineData, x, y)) return true;
 
             if (this is AreaSeriesPolar)
-                if (m_chart.m_rd.IsMouseOverDrawData(rboar, x, y)) return true;
+                if (m_chart.m_rd.IsMouseOverDrawData(m_ddAreaData, x, y)) return true;
 
             return false;
         }
@@ -459,7 +460,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesRound
         {
             // Cached coordinates are refreshed before the rebuild request so the next draw uses
             // them.
-            rboba();
+            UpdatePrecalculatedPoints();
             InvalidateChart(32u);
         }
         #endregion

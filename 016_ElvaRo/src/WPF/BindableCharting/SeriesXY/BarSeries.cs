@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		/// <summary>
 		/// Data point collection has changed. 
 		/// </summary>
-		internal void DataPointCollectionChanged(double minX, double droppedBeforeX)
+		internal void RaiseOldDataDroppedEvent(double minX, double droppedBeforeX)
 		{
 			// The event args are built only when a handler is attached, so dropping data costs
 			// nothing otherwise.

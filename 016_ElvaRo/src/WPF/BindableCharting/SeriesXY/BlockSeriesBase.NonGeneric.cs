@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
     /// </summary>
     [Serializable]
     [System.ComponentModel.Description("Base class for block series.")]
-    public abstract class BlockSeriesBase : SeriesBaseXY, ElvaRo.WPF.BindableCharting.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
+    public abstract class BlockSeriesBase : SeriesBaseXY, ElvaRo.WPF.BindableCharting.DataCursor.IDataCursor<PointDouble2D>
     {
         // Fields that this class reads and writes and that none of its files declared.
         internal int rbneq;
@@ -995,7 +995,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             if (!m_bPointsAddedSinceCursorResolverFullUpdate && graphWidth == m_fLastAvailableWidth && m_aBinPoints != null && m_dPrevUpdateXMin == minX &&
                 m_dPrevUpdateXMax == maxX && 0 <= nauci)
             {
-                inhwk(minX);
+                UpdateStartIndexAndColumnCount(minX);
                 return;
             }
             else
@@ -1005,12 +1005,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 if (renderPass == 2 && refreshLevel == 0 && maxX < m_axisX.m_dScrollPos && graphWidth == m_fLastAvailableWidth &&
                     m_aBinPoints != null && 0 <= nauci)
                 {
-                    inhwk(minX);
+                    UpdateStartIndexAndColumnCount(minX);
                     return;
                 }
                 else
                 {
-                    inhwi(graphWidth);
+                    UpdateBinSize(graphWidth);
                     int n = nauci;
                     double dPrevVal = float.MaxValue, dPrevVal2 = float.MinValue;
                     bool bForceRefresh = false;
@@ -1053,7 +1053,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         double deltaerror = Math.Max(d1error, d2error);
                         bCheckScrollPos = dMovementAbs <= deltaerror;
                     }
-                    if (bForceRefresh || !bCheckScrollPos || naubt != m_axisX.m_bReversed ||
+                    if (bForceRefresh || !bCheckScrollPos || m_bLastXAxisReverseStatus != m_axisX.m_bReversed ||
                         (minX < naucc && refreshLevel == 0))
                     {
                         nauci = -1;
@@ -1067,7 +1067,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                         bBegin = true;
                         m_fLastAvailableWidth = graphWidth;
                         m_lastXAxisScrollMode = m_axisX.m_enumScrollMode;
-                        naubt = m_axisX.m_bReversed;
+                        m_bLastXAxisReverseStatus = m_axisX.m_bReversed;
                         naubp = 0;
                         m_iBinStartIndexForAllData = 0;
                         m_iBinIndexActive = m_iBinStartIndexForAllData;
@@ -1107,7 +1107,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     {
                         if (nauci == m_iActualPointCount)
                         {
-                            inhwk(minX);
+                            UpdateStartIndexAndColumnCount(minX);
                             return;
                         }
                         else
@@ -1186,13 +1186,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     // The live-bin count is refreshed only when a new bin was written.
                     if (nComputed != nComputed2)
                     {
-                        inhwk(minX);
+                        UpdateStartIndexAndColumnCount(minX);
                     }
                     m_bPointsAddedSinceCursorResolverFullUpdate = false;
                 }
             }
         }
-        internal void inhwi(float graphWidth)
+        internal void UpdateBinSize(float graphWidth)
         {
             // Capacity is three bins per pixel, rounded down to an even number; 801 pixels give
             // 2402 bins.
@@ -1308,7 +1308,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 // If the requested maximum X lies at or before the oldest kept bin, the stored
                 // bins cannot cover the view and a rebuild is forced.
                 bool bForceRefresh = (m_aBinPoints != null && maxX <= m_aBinPoints[m_iBinStartIndexForAllData, BIN_X0]);
-                if (m_bPointsAddedSinceCursorResolverFullUpdate || m_bRefreshAllDDFromBlocks || refreshLevel == 1 || graphWidth != m_fLastAvailableWidth || !(m_axisX.m_enumScrollMode == m_lastXAxisScrollMode) || bForceRefresh || m_axisX.m_bReversed != naubt)
+                if (m_bPointsAddedSinceCursorResolverFullUpdate || m_bRefreshAllDDFromBlocks || refreshLevel == 1 || graphWidth != m_fLastAvailableWidth || !(m_axisX.m_enumScrollMode == m_lastXAxisScrollMode) || bForceRefresh || m_axisX.m_bReversed != m_bLastXAxisReverseStatus)
                 {
                     ywedz(seriesIndex, forceUpdate, graphWidth, minX, maxX, refreshLevel, renderPass, grabVisible);
                 }
@@ -1525,7 +1525,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// still filling with a full bin width of samples left, that bin is excluded from the
         /// count.
         /// </summary>
-        internal void inhwk(double minX)
+        internal void UpdateStartIndexAndColumnCount(double minX)
         {
             if (m_aBinPoints == null) return;
             naubc = true;
@@ -1556,7 +1556,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 m_iBinCountToRender = m_aBinPoints.GetLength(0) - m_iBinStartIndexForAllData + lastBin + 1;
             }
-            nauay = GetBinIndex(minX);
+            m_iDrawStartIndex = GetBinIndex(minX);
         }
         internal override void FreeDrawData(bool freeAll = false)
         {
@@ -1689,7 +1689,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 heightCoord = 1;
             }
-            scaleY = 2 / m_chart.lmtcs;
+            scaleY = 2 / m_chart.m_iClientSizeH;
             float dBottomStay = coordinateMin;
             if (m_axisY.m_bReversed)
             {
@@ -1699,7 +1699,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             {
                 dBottomStay += heightCoord;
             }
-            offsetY = 1 - (dBottomStay) / m_chart.lmtcs * 2 + (float)(m_dOffset * m_dYFactor * scaleY);
+            offsetY = 1 - (dBottomStay) / m_chart.m_iClientSizeH * 2 + (float)(m_dOffset * m_dYFactor * scaleY);
         }
 
         /// <summary>
@@ -1736,10 +1736,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                 if (0 < nauaz)
                 {
                     double firstX = GetSeriesXFromIndex(min);
-                    float yReference = m_chart.lmtkp;
+                    float yReference = m_chart.m_iMarginLeft;
                     if (reversedY)
                     {
-                        yReference = m_chart.m_iClientSizeW - m_chart.lmtkr;
+                        yReference = m_chart.m_iClientSizeW - m_chart.m_iMarginRight;
                         scaleX = -scaleX;
                         widthRatio = -widthRatio;
                     }
@@ -1750,10 +1750,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             else
             {
                 scaleX = inhxh(m_chart.m_iClientSizeW);
-                if (!naubc) inhwk(minX);
+                if (!naubc) UpdateStartIndexAndColumnCount(minX);
                 if (m_iBinCountToRender <= 0) return;
                 double firstBinX = m_aBinPoints[m_iBinStartIndexForAllData, 0];
-                nauay = 0;
+                m_iDrawStartIndex = 0;
                 nauaz = m_iBinCountToRender;
                 if (grabVisible)
                 {
@@ -1761,10 +1761,10 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     nauaz *= 2;
                 }
                 double xRange = maxX - minX;
-                float yReference2 = m_chart.lmtkp;
+                float yReference2 = m_chart.m_iMarginLeft;
                 if (reversedY)
                 {
-                    yReference2 = m_chart.m_iClientSizeW - m_chart.lmtkr;
+                    yReference2 = m_chart.m_iClientSizeW - m_chart.m_iMarginRight;
                     scaleX = -scaleX;
                     widthRatio = -widthRatio;
                 }
@@ -1857,7 +1857,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// candidate nearest the cursor; its values come from converting the pixel position back
         /// through the axes. NaN is returned when there is no candidate.
         /// </summary>
-        internal PointFloat inhwn(PointFloat point1, PointFloat point2, AxisRange segment,
+        internal PointFloat GetClosestPoint(PointFloat point1, PointFloat point2, AxisRange segment,
             RectangleRD area, int segmentIndex, long index1, long index2, PointFloat cursorPoint, ref float distance, out PointDouble2D value)
         {
             List<PointFloat> list0 = new List<PointFloat>(2);
@@ -1889,7 +1889,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.NonSerialized]
         internal XAxisScrollMode m_lastXAxisScrollMode;
         [System.NonSerialized]
-        internal bool naubt;
+        internal bool m_bLastXAxisReverseStatus;
         [System.NonSerialized]
         internal float naubu;
         [System.NonSerialized]
@@ -1932,6 +1932,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         internal int m_iBinIndexActive;
         [System.NonSerialized]
         internal int m_iBinCountToRender;
+        /// <summary>X and Y pixel edges the digital series' rectangles start from (DigitalLineSeries sets them, LanneRen.15 reads them).</summary>
+        internal float m_fEdgeHorizontal;
+        internal float m_fEdgeVertical;
         [System.NonSerialized]
         internal int naubp;
         [System.NonSerialized]
@@ -1945,9 +1948,9 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [System.NonSerialized]
         internal bool m_bRefreshAllDDFromBlocks = true;
         [System.NonSerialized]
-        internal gtanv naucl;
+        internal global::ElvaRo.RenderingEngine.DrawData naucl;
         [System.NonSerialized]
-        internal gtanv naucm;
+        internal global::ElvaRo.RenderingEngine.DrawData naucm;
         [System.NonSerialized]
         internal bool[] naucn = new bool[2] { true, true };
         [System.NonSerialized]
@@ -1980,7 +1983,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         [NonSerialized]
         internal int nauax;
         [NonSerialized]
-        internal int nauay;
+        internal int m_iDrawStartIndex;
         [NonSerialized]
         internal int nauaz;
         [NonSerialized]
@@ -2011,71 +2014,6 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         internal SeriesTitle m_title;
         internal System.Windows.Media.Color m_colorRef;
 
-        #region --- ILegendBoxItem ---
-
-        BorderedFilledTitle ILegendBoxItem.Title
-        {
-            get
-            {
-                return m_title;
-            }
-        }
-
-        void ILegendBoxItem.whdex(int x, int y, int width, int height,
-            bool rebuild, IRenderingEngine engine, Views.LegendBoxBase legendBox)
-        {
-            if (!(m_owner is ViewXY)) return;
-            if (m_bVisible)
-            {
-                if (naucl == null || rebuild)
-                {
-                    gtanv.cfdum(ref naucl);
-                    naucl = engine.xwzgf(width, new PointFloat[2]
-                    {
-                        new PointFloat(x, y),
-                        new PointFloat(x + width, y)
-                    }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, m_color.ivhfw(), gtasd.nkutr, true, false);
-                }
-                RectangleRD clientRD = LightningChart.GetLegendContentRectangle(legendBox, false);
-                if (0 < clientRD.Width && 0 < clientRD.Height)
-                {
-                    RectangleRD previousClip = engine.xwzea();
-                    engine.xwzic(clientRD);
-                    engine.xwzdk(naucl);
-                    engine.xwzic(previousClip);
-                }
-            }
-        }
-        void ILegendBoxItem.whdey(int x, int y, int width, int height,
-            ElvaRo.RenderingEngines.Gdi.RenderDeviceGDIPlus graphics, Views.LegendBoxBase legendBox)
-        {
-            if (!(m_owner is ViewXY)) return;
-            if (m_bVisible)
-            {
-                LineStyle lineStyle = new LineStyle((IChartNode)null);
-                lineStyle.Width = m_dLineWidth;
-                lineStyle.Pattern = LinePattern.Solid;
-                lineStyle.Color = m_colorRef;
-                lineStyle.AntiAliasing = LineAntialias.Normal;
-                lineStyle.natjn = gtasd.nkutr;
-                ElvaRo.RenderingEngines.Gdi.DrawDataGdi line = graphics.MakeLegendIconLineDrawData(width, new PointFloat[2]
-                {
-                    new PointFloat(x, y),
-                    new PointFloat(x + width, y)
-                }.ToRenderingType(), lineStyle);
-                RectangleRD clientRD = LightningChart.GetLegendContentRectangle(legendBox, true);
-                if (0 < clientRD.Width && 0 < clientRD.Height)
-                {
-                    RectangleRD previousClip = graphics.GetClipRect();
-                    graphics.SetClipRect(clientRD);
-                    graphics.DrawWithDrawData(line, true);
-                    graphics.SetClipRect(previousClip);
-                }
-                lineStyle.Dispose();
-                line.Dispose();
-            }
-        }
-        #endregion
         #endregion
 
         #region --- IDataCursor ---
@@ -2085,7 +2023,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
         /// horizontal gap squared exceeds the best squared distance. Otherwise it walks the line
         /// segments spanning the cursor X and intersects the one under it.
         /// </summary>
-        PointDouble2D ElvaRo.WPF.BindableCharting.DataCursor.IDataCursor<PointDouble2D>.rbrkj(PointFloat cursorPoint, ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out PointFloat snappedPoint, out float distance)
+        PointDouble2D ElvaRo.WPF.BindableCharting.DataCursor.IDataCursor<PointDouble2D>.GetNearestDataPoint(PointFloat cursorPoint, ElvaRo.WPF.BindableCharting.DataCursor.DataCursor cursor, out PointFloat snappedPoint, out float distance)
         {
             distance = float.MaxValue;
             if (!m_bEnableCursorTracking || !m_bVisible || m_iActualPointCount < 1)
@@ -2293,7 +2231,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                             {
                                 var P = new PointFloat(x1, y1);
                                 var Q = new PointFloat(x2, y2);
-                                snappedPoint = this.inhwn(P, Q, valueRange, area, segmentIndex, index - 1, index,
+                                snappedPoint = this.GetClosestPoint(P, Q, valueRange, area, segmentIndex, index - 1, index,
                                     cursorPoint, ref minDistance, out result);
                                 // A flat segment snaps at the segment's Y so rounding in the
                                 // back-conversion does not drift the value.

@@ -7,6 +7,7 @@ using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows.Media;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.BindableCharting.Axes;
 using ElvaRo.WPF.BindableCharting.DataCursor;
 using ElvaRo.WPF.BindableCharting.EventMarkers;
@@ -481,12 +482,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 			int alpha = 255;
 			m_palette.ClearSteps();
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Blue)), 0));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Teal)), 10));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Green)), 20));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Gold)), 30));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Red)), 50));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.White)), 100));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, (ColorRD.FromArgb(alpha, ColorRD.Blue)).ToPlatColor(), 0));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, (ColorRD.FromArgb(alpha, ColorRD.Teal)).ToPlatColor(), 10));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, (ColorRD.FromArgb(alpha, ColorRD.Green)).ToPlatColor(), 20));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, (ColorRD.FromArgb(alpha, ColorRD.Gold)).ToPlatColor(), 30));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, (ColorRD.FromArgb(alpha, ColorRD.Red)).ToPlatColor(), 50));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, (ColorRD.FromArgb(alpha, ColorRD.White)).ToPlatColor(), 100));
 			m_palette.m_type = PaletteType.Gradient;
 		}
 
@@ -509,13 +510,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				if (m_lineStyle != null)
 					m_lineStyle.Dispose();
 
-				if (m_drawDataCacheKey != null && ChartUtils.IsUsable(owner, false) && owner.m_rd != null)
-					owner.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
+				if (m_drawDataCacheKey != null && m_chart.IsValidRef(false) && m_chart.m_rd != null)
+					m_chart.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
 
 				if (m_pointStyle != null)
 					m_pointStyle.Dispose();
 
-				ChartUtils.ReleaseResource(owner, ref m_iRenderResourceId);
+				ChartUtils.ReleaseResource(m_chart, ref m_iRenderResourceId);
 
 				if (m_title != null)
 					m_title.Dispose();
@@ -716,8 +717,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			m_bIncrementalDrawActive = false;
 			if (m_drawDataCacheKey != null)
 			{
-				if (ChartUtils.IsUsable(owner, false) && owner.m_rd != null)
-					owner.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
+				if (m_chart.IsValidRef(false) && m_chart.m_rd != null)
+					m_chart.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
 				m_drawDataCacheKey = null;
 			}
 			if (m_listBlocksFirstSheet != null)
@@ -725,7 +726,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			if (m_listBlocksSecondSheet != null)
 				m_listBlocksSecondSheet.Clear();
 			if (m_iRenderResourceId >= 0)
-				ChartUtils.ReleaseResource(owner, ref m_iRenderResourceId);
+				ChartUtils.ReleaseResource(m_chart, ref m_iRenderResourceId);
 
 			m_fAccumulatedShift = 0f;
 			m_stat.PointCount = m_iPointCount;
@@ -828,7 +829,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			nearestY = 0.0;
 			int pointCount = m_iPointCount;
 
-			if (m_axisX == null || m_axisY == null || owner == null || owner.m_viewXY == null)
+			if (m_axisX == null || m_axisY == null || m_chart == null || m_chart.m_viewXY == null)
 				return false;
 
 			if (m_axisX.m_scaleType == ScaleType.Linear && m_axisY.m_scaleType == ScaleType.Linear)
@@ -840,7 +841,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 				// Pixels per X unit: with plot width 800 and an axis range of 0..100 the factor is
 				// 8, so distances are compared in screen space and not in mixed value units.
-				double tmpHorzCoordCoef = (double)(owner.ControlWidth - owner.m_viewXY.m_margins.Left - owner.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
+				double tmpHorzCoordCoef = (double)(m_chart.ControlWidth - m_chart.m_viewXY.m_margins.Left - m_chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
 				float vertSegmentTop, vertSegmentHeight;
 				m_axisY.GetGraphSegmentTopAndHeight(out vertSegmentTop, out vertSegmentHeight);
 				double tmpVertCoordCoef = (vertSegmentHeight) / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
@@ -930,7 +931,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 		{
 			// Hit testing uses the hit areas recorded while drawing, so before the first draw
 			// nothing is hit.
-			if (owner == null || owner.m_rd == null)
+			if (m_chart == null || m_chart.m_rd == null)
 				return false;
 
 			if (useDIP)
@@ -943,13 +944,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			{
 				for (int ai = 0; ai < m_aLineAreas.Count; ai++)
 				{
-					if (m_aLineAreas[ai].InsideRect(x, y, owner.m_rd))
+					if (m_aLineAreas[ai].InsideRect(x, y, m_chart.m_rd))
 						return true;
 				}
 				for (int ai = 0; ai < m_aLineAreaRects.Count; ai++)
 				{
 					global::ElvaRo.RenderingEngine.DrawData tmpRect = m_aLineAreaRects[ai];
-					if (owner.m_rd.IsHit(tmpRect, x, y))
+					if (m_chart.m_rd.IsHit(tmpRect, x, y))
 						return true;
 				}
 			}
@@ -978,13 +979,13 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				{
 					for (int ai = 0; ai < m_aPointAreas.Count; ai++)
 					{
-						if (m_aPointAreas[ai].InsideRect(x, y, owner.m_rd))
+						if (m_aPointAreas[ai].InsideRect(x, y, m_chart.m_rd))
 							return true;
 					}
 					for (int ai = 0; ai < m_aPointAreaRects.Count; ai++)
 					{
 						global::ElvaRo.RenderingEngine.DrawData tmpRect = m_aPointAreaRects[ai];
-						if (owner.m_rd.IsHit(tmpRect, x, y))
+						if (m_chart.m_rd.IsHit(tmpRect, x, y))
 							return true;
 					}
 				}
@@ -1020,7 +1021,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			else if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
 			{
 				// The DragDrop cursor is left in place.
-				if (owner.Cursor != MouseCursors.DragDrop) // Check for DragDrop to not steal it from SeriesXY while editing-dragging (that is dragging edit markers)
+				if (m_chart.Cursor != MouseCursors.DragDrop) // Check for DragDrop to not steal it from SeriesXY while editing-dragging (that is dragging edit markers)
 					SetChartCursor(MouseCursors.No);
 			}
 			else
@@ -1072,19 +1073,19 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 
 		protected virtual void ItemListChanged(object sender, ListChangedEventArgs e)
 		{
-			Modified(this, sender, (uint)ModifyFlags.Misc, "");
+			InvalidateChart((uint)ModifyFlags.Misc);
 		}
 
 		/// <summary>
 		/// A change that comes from the data-breaking options makes the cached draw data invalid,
 		/// so it is freed before the change is passed on.
 		/// </summary>
-		internal override void OnPropertyChanged(object sender, object member, uint modifyFlags, string strMember = "")
+		internal override void ChildPropertyChanged(object sender, object member, uint modifyFlags, string strMember)
 		{
 			if (member == m_dataBreaking)
 				FreeDrawData(false);
 
-			base.OnPropertyChanged(sender, member, modifyFlags, strMember);
+			base.ChildPropertyChanged(sender, member, modifyFlags, strMember);
 		}
 
 		internal override bool SetSubNodeOwners(IChartNodeInt sender)
@@ -1162,7 +1163,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 				int[] colorsT = new int[count];
 				PointFloat[] pointsT = new PointFloat[count];
 				float fDpiXFactor = 1, fDpiYFactor = 1;
-				if (owner != null)
+				if (m_chart != null)
 				{
 					fDpiXFactor = DpiHelper.DpiXFactor;
 					fDpiYFactor = DpiHelper.DpiYFactor;
@@ -1362,7 +1363,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			return newIndex;
 		}
 
-		int IDataReader.getPointCount() { return m_iPointCount; }
+		int IDataReader.ActualPointCount() { return m_iPointCount; }
 
 		/// <summary>
 		/// Cached visible Y limits are passed on only while the statistics are valid. With no
@@ -1491,7 +1492,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			{
 				Color color;
 				m_palette.GetColorByValue(m_dLastCursorY, out color);
-				return ChartUtils.ToColorRD(color);
+				return (color).ToColorRD();
 			}
 			if (IsCustomColoringActive() && m_aCustomColorIndices != null)
 			{
@@ -1825,7 +1826,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
 			}
 		}
 		#endregion
-		PointDouble2D IDataCursor<PointDouble2D>.rbrkj(PointFloat curPoint, DataCursor.DataCursor cursor, out PointFloat coord, out float bestY)
+		PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(PointFloat curPoint, DataCursor.DataCursor cursor, out PointFloat coord, out float bestY)
 		{
 			bestY = float.MaxValue;
 			coord = new PointFloat(float.NaN, float.NaN);

@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.BindableCharting.Titles
         private void InitializeClass()
         {
             m_bVisible = false;
-            m_strTitleText = tastd.anfys(57239);
+            m_strTitleText = StringTable.Get(57239);
             m_dAngle = 0;
             ChartTools.SetColorRD(ref m_color, ColorRD.Red, ref m_colorUI);
             CreateOfList();

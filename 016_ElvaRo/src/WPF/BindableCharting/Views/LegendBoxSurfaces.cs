@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using SWF = System.Windows.Forms;
 using System.ComponentModel;
+using ElvaRo.Common.InternalExtensions;
 
 using TD1=ElvaRo.WPF.BindableCharting.TypeConverters;
 using RD1=ElvaRo.RenderingDefinitions;
@@ -34,7 +35,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 		/// <summary>
 		/// Scale border color.
 		/// </summary>
-		public static readonly DependencyProperty ScaleBorderColorProperty =  DependencyProperty.Register("ScaleBorderColor", typeof(Color), typeof(LegendBoxSurfaces), new PropertyMetadata(DefaultColors.ScaleBorderColor, new PropertyChangedCallback(OnScaleBorderColorChanged)));
+		public static readonly DependencyProperty ScaleBorderColorProperty =  DependencyProperty.Register("ScaleBorderColor", typeof(Color), typeof(LegendBoxSurfaces), new PropertyMetadata(Colors.Black, new PropertyChangedCallback(OnScaleBorderColorChanged)));
 		/// <summary>
 		/// Scale border color.
 		/// </summary>
@@ -110,7 +111,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			SetDefaultSizeGrid();
 			// Derives the WPF color from the chart color so the two fields agree before the
 			// dependency property is seeded.
-			m_scaleBorderColorUI = m_scaleBorderColor.ToWMedia();
+			m_scaleBorderColorUI = m_scaleBorderColor.ToPlatColor();
             // SetCurrentValue seeds the value without replacing a local value or binding; the
             // change callback then sees an equal color and returns early.
             SetCurrentValue(ScaleBorderColorProperty, m_scaleBorderColorUI);
@@ -158,7 +159,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			// value from triggering a relayout.
 			legend.m_iScaleSizeDim1 = value;
 
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart();
 		}
 
 		/// <summary>
@@ -187,7 +188,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			if(legend.m_iScaleSizeDim2 == value) return;
 			legend.m_iScaleSizeDim2 = value;
 
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart();
 		}
 
 
@@ -212,7 +213,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			m_scaleBorderColorUI = value;
 			// Every color change goes through here so the WPF color and the chart color never
 			// differ.
-			m_scaleBorderColor = m_scaleBorderColorUI.ToChart();
+			m_scaleBorderColor = ChartTools.CalcColor(m_scaleBorderColorUI);
 		}
 		[System.Runtime.Serialization.OnDeserialized()]
 		protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
@@ -233,7 +234,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			legend.SetColor(value);
 
 			// Only the color changed, so a color notification is sent instead of a size change.
-			legend.Notify(GenericChartPropertyIds.ColorChange);
+			legend.InvalidateChart();
 		}
 
 		/// <summary>
@@ -262,7 +263,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			legend.m_iScaleBorderWidth = value;
 
 			// A border width change alters the scale's outer size, so a size change is sent.
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart();
 		}
 
 
@@ -293,7 +294,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			// A null value is never kept; it falls back to a new default 4 by 4 grid, which sets
 			// the property again.
 			if(m_sizeGrid != null)			
-				m_sizeGrid.SetChart(this);
+				m_sizeGrid.SetSubNodeOwners(this);
 			else
     			SetDefaultSizeGrid();
 		}
@@ -309,7 +310,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			if(legend.m_sizeGrid == value) return;
 			legend.SetSizeGrid(value);
 
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart();
 		}
 
 		/// <summary>
@@ -340,7 +341,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 
 			// Moving the title changes the layout, so it is reported as a size change, not a
 			// redraw only.
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart();
 		}
 
 		/// <summary>
@@ -369,7 +370,7 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			legend.m_bVisible = value;
 
 			// Hiding or showing the scale changes the space it takes, so a size change is sent.
-			legend.Notify(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart();
 		}
 		#endregion
         protected override void Dispose(bool disposing)

@@ -21,6 +21,8 @@ using InteractionSource = gtaws;
 using InteractionModifiers = ElvaRo.Common.InternalEnums.ModKeys;
 using FontDefaults = gtaxp;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 
 namespace ElvaRo.WinForms.Charting.Annotations
 {

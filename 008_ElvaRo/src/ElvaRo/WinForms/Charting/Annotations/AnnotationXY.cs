@@ -25,12 +25,12 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// <summary>
         /// Index of Y-axis where this lineseries is assigned to. Default value is 0.
         /// </summary>
-        public static readonly DependencyProperty AssignYAxisIndexProperty = ChartNode.amynf<int, AnnotationXY>
+        public static readonly DependencyProperty AssignYAxisIndexProperty = ChartNode.RegisterDependencyProperty<int, AnnotationXY>
             (Strings.AssignYAxisIndexProperty, 0, OnAssignYAxisIndexChanged, CoerceAssignYAxisIndex, ValidateAxisIndex);
         /// <summary>
         /// Index of X-axis where this lineseries is assigned to. Default value is 0.
         /// </summary>
-        public static readonly DependencyProperty AssignXAxisIndexProperty = ChartNode.amynf<int, AnnotationXY>
+        public static readonly DependencyProperty AssignXAxisIndexProperty = ChartNode.RegisterDependencyProperty<int, AnnotationXY>
             (Strings.AssignXAxisIndexProperty, 0, OnAssignXAxisIndexChanged, CoerceAssignXAxisIndex, ValidateAxisIndex);
 
         /// <summary>

@@ -10,6 +10,7 @@ using System.Runtime.Serialization;
 using System.Windows.Media;
 using System.Windows;
 using System;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
@@ -507,7 +508,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 // Each tick gets this axis as owner so its changes reach ChildPropertyChanged.
                 foreach (CustomAxisTick i in newValue)
                 {
-                    i.SetSubNodeOwners(axis);
+                    i.ChangeParentChartNode(axis);
                 }
             }
             axis.InvalidateChart(0u, null);
@@ -1327,7 +1328,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_majorTickStyle = value;
             if (m_majorTickStyle != null)
             {
-                m_majorTickStyle.SetSubNodeOwners(this);
+                m_majorTickStyle.ChangeParentChartNode(this);
             }
         }
         #endregion
@@ -1364,7 +1365,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_minorTickStyle = value;
             if (m_minorTickStyle != null)
             {
-                m_minorTickStyle.SetSubNodeOwners(this);
+                m_minorTickStyle.ChangeParentChartNode(this);
             }
         }
         #endregion
@@ -1744,7 +1745,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_fValueLabelMaxSize = 0;
             if (m_majorGrid != null)
             {
-                m_majorGrid.SetSubNodeOwners(this);
+                m_majorGrid.ChangeParentChartNode(this);
             }
         }
         #endregion
@@ -1783,7 +1784,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_fValueLabelMaxSize = 0;
             if (m_minorGrid != null)
             {
-                m_minorGrid.SetSubNodeOwners(this);
+                m_minorGrid.ChangeParentChartNode(this);
             }
         }
         #endregion
@@ -2711,15 +2712,15 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// </summary>
         internal override bool ChangeParentChartNode(IChartNodeInt ownerNode)
         {
-            bool flag = base.SetSubNodeOwners(ownerNode);
+            bool flag = base.ChangeParentChartNode(ownerNode);
             if (this.m_majorTickStyle != null)
-                flag |= this.m_majorTickStyle.SetSubNodeOwners(this);
+                flag |= this.m_majorTickStyle.ChangeParentChartNode(this);
             if (this.m_minorTickStyle != null)
-                flag |= this.m_minorTickStyle.SetSubNodeOwners(this);
+                flag |= this.m_minorTickStyle.ChangeParentChartNode(this);
             if (this.m_majorGrid != null)
-                flag |= this.m_majorGrid.SetSubNodeOwners(this);
+                flag |= this.m_majorGrid.ChangeParentChartNode(this);
             if (this.m_minorGrid != null)
-                flag |= this.m_minorGrid.SetSubNodeOwners(this);
+                flag |= this.m_minorGrid.ChangeParentChartNode(this);
             if (this.m_listCustomAxisTicks != null && this.m_listSortedCustomAxisTicks != null)
             {
                 if (this.m_listCustomAxisTicks.Count != this.m_iListCustomTicksListLastCount)
@@ -2727,7 +2728,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     foreach (CustomAxisTick customAxisTick in this.m_listCustomAxisTicks)
                     {
                         if (customAxisTick != null)
-                            flag |= customAxisTick.SetSubNodeOwners(this);
+                            flag |= customAxisTick.ChangeParentChartNode(this);
                     }
                     this.m_iListCustomTicksListLastCount = this.m_listCustomAxisTicks.Count;
                 }

@@ -986,11 +986,11 @@ namespace ElvaRo.WinForms.Charting.Axes
 			AngularAxisRenderedAngleRad = reversedFactor * m_dAngleOrigin + m_dAngleAxisStart;
 			if (m_eAmplitudeAxisAngleType.Equals(AxisAngleType.Absolute))
 			{
-				AmplitudeAxisRenderedAngleRad = reversedFactor * m_dAmplitudeAxisDeltaAngle;
+				m_dAmplitudeAxisRenderedAngleRad = reversedFactor * m_dAmplitudeAxisDeltaAngle;
 			}
 			else
 			{
-				AmplitudeAxisRenderedAngleRad = reversedFactor * m_dAngleOrigin + m_dAngleAxisStart + m_dAmplitudeAxisDeltaAngle;
+				m_dAmplitudeAxisRenderedAngleRad = reversedFactor * m_dAngleOrigin + m_dAngleAxisStart + m_dAmplitudeAxisDeltaAngle;
 			}
 		}
 
@@ -1192,7 +1192,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			if (m_majorGrid != null)
 			{
 				// Re-parents the new grid so its changes reach ChildPropertyChanged on this axis.
-				m_majorGrid.SetSubNodeOwners(this);
+				m_majorGrid.ChangeParentChartNode(this);
 			}
 			else
 			{
@@ -1215,7 +1215,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_minorGrid = value;
 			if (m_minorGrid != null)
 			{
-				m_minorGrid.SetSubNodeOwners(this);
+				m_minorGrid.ChangeParentChartNode(this);
 			}
 			else
 			{
@@ -1236,7 +1236,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_majorTickStyle = value;
 			if (m_majorTickStyle != null)
 			{
-				m_majorTickStyle.SetSubNodeOwners(this);
+				m_majorTickStyle.ChangeParentChartNode(this);
 			}
 
 			// Angular tick draw data is always dropped, even when the same style is set again.
@@ -1257,7 +1257,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_minorTickStyle = value;
 			if (m_minorTickStyle != null)
 			{
-				m_minorTickStyle.SetSubNodeOwners(this);
+				m_minorTickStyle.ChangeParentChartNode(this);
 			}
 			else
 			{
@@ -1691,34 +1691,34 @@ namespace ElvaRo.WinForms.Charting.Axes
 				m_View = ownerNode as ViewPolarBase;
 			}
 
-			returnValue = base.SetSubNodeOwners(ownerNode);
+			returnValue = base.ChangeParentChartNode(ownerNode);
 			if (m_majorTickStyle != null)
 			{
-				returnValue |= m_majorTickStyle.SetSubNodeOwners(this);
+				returnValue |= m_majorTickStyle.ChangeParentChartNode(this);
 			}
 			if (m_minorTickStyle != null)
 			{
-				returnValue |= m_minorTickStyle.SetSubNodeOwners(this);
+				returnValue |= m_minorTickStyle.ChangeParentChartNode(this);
 			}
 			if (m_title != null)
 			{
-				returnValue |= m_title.SetSubNodeOwners(this);
+				returnValue |= m_title.ChangeParentChartNode(this);
 			}
 			if (m_units != null)
 			{
-				returnValue |= m_units.SetSubNodeOwners(this);
+				returnValue |= m_units.ChangeParentChartNode(this);
 			}
 			if (m_majorGrid != null)
 			{
-				returnValue |= m_majorGrid.SetSubNodeOwners(this);
+				returnValue |= m_majorGrid.ChangeParentChartNode(this);
 			}
 			if (m_minorGrid != null)
 			{
-				returnValue |= m_minorGrid.SetSubNodeOwners(this);
+				returnValue |= m_minorGrid.ChangeParentChartNode(this);
 			}
 			if (m_scaleNib != null)
 			{
-				returnValue |= m_scaleNib.SetSubNodeOwners(this);
+				returnValue |= m_scaleNib.ChangeParentChartNode(this);
 			}
 
 			if (m_labelsFont != null)

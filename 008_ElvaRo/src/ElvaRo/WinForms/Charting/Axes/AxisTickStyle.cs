@@ -35,7 +35,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// DependencyProperty for the LineLength property.
 		/// </summary>
 		public static readonly DependencyProperty LineLengthProperty =
-			ChartNode.amynf<Int32, AxisTickStyle>("LineLength",
+			ChartNode.RegisterDependencyProperty<Int32, AxisTickStyle>("LineLength",
 			5,
 			new PropertyChangedCallback(OnLineLengthChanged),
 			new ChartNode.eiuij(CoerceLineLength),

@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		/// DependencyProperty for the TickMarkWidth property.
 		/// </summary>
 		public static readonly DependencyProperty TickMarkWidthProperty =
-			ChartNode.amynf<Int32, AxisTickStyleRound>("TickMarkWidth",
+			ChartNode.RegisterDependencyProperty<Int32, AxisTickStyleRound>("TickMarkWidth",
 			2,
 			new PropertyChangedCallback(OnTickMarkWidthChanged),
 			new ChartNode.eiuij(CoerceTickMarkWidth),

@@ -430,7 +430,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             axis.m_scaleNib = nib;
             if (nib != null)
             {
-                nib.SetSubNodeOwners(axis);
+                nib.ChangeParentChartNode(axis);
             }
             axis.InvalidateChart(0u, null);
         }

@@ -7,6 +7,7 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using IRenderingCompatibleImage = ElvaRo.RenderingEngine.DrawData;
 using IRenderingCompatibleFont = ElvaRo.RenderingDefinitions.SharedFont;
+using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 
 
 

@@ -784,49 +784,49 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// Identifies the Background dependency property.
         /// </summary>
         public readonly static DependencyProperty BackgroundProperty =
-            ChartNode.amynf<Fill, ResultTable>(global::tastd.anfys(33824), null, new PropertyChangedCallback(OnBackgroundChanged), null, null);
+            ChartNode.RegisterDependencyProperty<Fill, ResultTable>(global::tastd.anfys(33824), null, new PropertyChangedCallback(OnBackgroundChanged), null, null);
 
         /// <summary>
         /// Identifies the Border dependency property.
         /// </summary>
         public readonly static DependencyProperty BorderProperty =
-            ChartNode.amynf<Border, ResultTable>(global::tastd.anfys(34189), null, new PropertyChangedCallback(OnBorderChanged), null, null);
+            ChartNode.RegisterDependencyProperty<Border, ResultTable>(global::tastd.anfys(34189), null, new PropertyChangedCallback(OnBorderChanged), null, null);
 
         /// <summary>
         /// Identifies the Padding dependency property.
         /// </summary>
         public readonly static DependencyProperty PaddingProperty =
-            ChartNode.amynf<Thickness, ResultTable>(global::tastd.anfys(34280), new Thickness(), new PropertyChangedCallback(OnPaddingChanged), null, null);
+            ChartNode.RegisterDependencyProperty<Thickness, ResultTable>(global::tastd.anfys(34280), new Thickness(), new PropertyChangedCallback(OnPaddingChanged), null, null);
 
         /// <summary>
         /// Identifies the TitleFont dependency property.
         /// </summary>
         public readonly static DependencyProperty TitleFontProperty =
-            ChartNode.amynf<WpfFont, ResultTable>(global::tastd.anfys(34064), null, new PropertyChangedCallback(OnTitleFontChanged), null, null);
+            ChartNode.RegisterDependencyProperty<WpfFont, ResultTable>(global::tastd.anfys(34064), null, new PropertyChangedCallback(OnTitleFontChanged), null, null);
 
         /// <summary>
         /// Identifies the DataRowFont dependency property.
         /// </summary>
         public readonly static DependencyProperty DataRowFontProperty =
-            ChartNode.amynf<WpfFont, ResultTable>(global::tastd.anfys(34074), null, new PropertyChangedCallback(OnDataRowFontChanged), null, null);
+            ChartNode.RegisterDependencyProperty<WpfFont, ResultTable>(global::tastd.anfys(34074), null, new PropertyChangedCallback(OnDataRowFontChanged), null, null);
 
         /// <summary>
         /// Identifies the RotateAngle dependency property.
         /// </summary>
         public readonly static DependencyProperty RotateAngleProperty =
-            ChartNode.amynf<double, ResultTable>(global::tastd.anfys(34062), 0d, new PropertyChangedCallback(OnRotateAngleChanged), null, null);
+            ChartNode.RegisterDependencyProperty<double, ResultTable>(global::tastd.anfys(34062), 0d, new PropertyChangedCallback(OnRotateAngleChanged), null, null);
 
         /// <summary>
         /// Identifies the UseSeriesTitleColor dependency property.
         /// </summary>
         public readonly static DependencyProperty UseSeriesTitleColorProperty =
-            ChartNode.amynf<bool, ResultTable>(global::tastd.anfys(34098), true, new PropertyChangedCallback(OnUseSeriesTitleColorChanged), null, null);
+            ChartNode.RegisterDependencyProperty<bool, ResultTable>(global::tastd.anfys(34098), true, new PropertyChangedCallback(OnUseSeriesTitleColorChanged), null, null);
 
         /// <summary>
         /// Identifies the TextColor dependency property.
         /// </summary>
         public readonly static DependencyProperty TextColorProperty =
-            ChartNode.amynf<Color, ResultTable>(global::tastd.anfys(34094), DefaultColors.amyse, new PropertyChangedCallback(OnTextColorChanged), null, null);
+            ChartNode.RegisterDependencyProperty<Color, ResultTable>(global::tastd.anfys(34094), DefaultColors.amyse, new PropertyChangedCallback(OnTextColorChanged), null, null);
 
 
         #endregion

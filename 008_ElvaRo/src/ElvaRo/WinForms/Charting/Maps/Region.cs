@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_lineStyleBorder = value;
             if (m_lineStyleBorder != null)
             {
-                m_lineStyleBorder.SetSubNodeOwners(this);
+                m_lineStyleBorder.ChangeParentChartNode(this);
             }
             else
             {
@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_fillArea = value;
             if (m_fillArea != null)
             {
-                m_fillArea.SetSubNodeOwners(this);
+                m_fillArea.ChangeParentChartNode(this);
             }
             else
             {
@@ -404,14 +404,14 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             // Uses |= rather than ||, so the fill and the border are always re-owned. The result
             // is true if any of the three calls reports true.
-            bool ret = base.SetSubNodeOwners(ownerNode);
+            bool ret = base.ChangeParentChartNode(ownerNode);
             if (m_fillArea != null)
             {
-                ret |= m_fillArea.SetSubNodeOwners(this);
+                ret |= m_fillArea.ChangeParentChartNode(this);
             }
             if (m_lineStyleBorder != null)
             {
-                ret |= m_lineStyleBorder.SetSubNodeOwners(this);
+                ret |= m_lineStyleBorder.ChangeParentChartNode(this);
             }
             return ret;
         }

@@ -499,7 +499,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		{
 			if(tile == null)
 				return;
-			if(tile.ptBitmap == null)
+			if(tile.m_bitmap == null)
 				return;
 			if(tile.Status != Tile.TileStatus.Done)
 				return;
@@ -513,7 +513,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 				// the first check and here.
 				lock(tile.mExchangeData)
 				{
-					if(tile.ptBitmap == null)
+					if(tile.m_bitmap == null)
 						return;
 
 					// After a write fails, m_sLastLayerFolder equals m_sLayerFolder and later
@@ -554,7 +554,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 						if(fileStream == null)
 							throw new FileNotFoundException("Unable to write tile into cache folder.");
 
-						tile.ptBitmap.Save(fileStream, global::System.Drawing.Imaging.ImageFormat.Jpeg);
+						tile.m_bitmap.Save(fileStream, global::System.Drawing.Imaging.ImageFormat.Jpeg);
 						fileStream.Close();
 						fileStream = null;
 						this.m_sLastLayerFolder = null;

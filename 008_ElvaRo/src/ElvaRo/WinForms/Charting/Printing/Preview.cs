@@ -366,10 +366,10 @@ namespace ElvaRo.WinForms.Charting.Printing
             this.printDocument = new PrintDocument();
             // The page margins start from ChartPrintSettings and so use its units unchanged;
             // UpdateMarginControls later reads them as hundredths of an inch.
-            pageSettings.Margins.Left = this.settings.MarginLeft;
-            pageSettings.Margins.Top = this.settings.MarginTop;
-            pageSettings.Margins.Right = this.settings.MarginRight;
-            pageSettings.Margins.Bottom = this.settings.MarginBottom;
+            pageSettings.Margins.Left = this.settings.marginLeft;
+            pageSettings.Margins.Top = this.settings.marginTop;
+            pageSettings.Margins.Right = this.settings.marginRight;
+            pageSettings.Margins.Bottom = this.settings.marginBottom;
             printPreviewControl.Document = printDocument;
 
             if (!string.IsNullOrEmpty(title))
@@ -678,10 +678,10 @@ namespace ElvaRo.WinForms.Charting.Printing
 
             // The settings take the margins exactly as passed in, after the handlers above have
             // already written them into pageSettings.
-            this.settings.MarginLeft = margins.Left;
-            this.settings.MarginTop = margins.Top;
-            this.settings.MarginRight = margins.Right;
-            this.settings.MarginBottom = margins.Bottom;
+            this.settings.marginLeft = margins.Left;
+            this.settings.marginTop = margins.Top;
+            this.settings.marginRight = margins.Right;
+            this.settings.marginBottom = margins.Bottom;
 
         }
 
@@ -851,28 +851,28 @@ namespace ElvaRo.WinForms.Charting.Printing
                 // / 0.254 = 98.43, which is stored as 98, so a later round trip shows 24.892 mm
                 // and not 25.
                 this.pageSettings.Margins.Bottom = (int)(this.bottomMarginUpDown.Value / new decimal(254, 0, 0, false, 3));
-                this.settings.MarginBottom = this.pageSettings.Margins.Bottom;
+                this.settings.marginBottom = this.pageSettings.Margins.Bottom;
             }
             else
             {
                 if (sender == this.leftMarginUpDown)
                 {
                     this.pageSettings.Margins.Left = (int)(this.leftMarginUpDown.Value / new decimal(254, 0, 0, false, 3));
-                    this.settings.MarginLeft = this.pageSettings.Margins.Left;
+                    this.settings.marginLeft = this.pageSettings.Margins.Left;
                 }
                 else
                 {
                     if (sender == this.rightMarginUpDown)
                     {
                         this.pageSettings.Margins.Right = (int)(this.rightMarginUpDown.Value / new decimal(254, 0, 0, false, 3));
-                        this.settings.MarginRight = this.pageSettings.Margins.Right;
+                        this.settings.marginRight = this.pageSettings.Margins.Right;
                     }
                     else
                     {
                         if (sender == this.topMarginUpDown)
                         {
                             this.pageSettings.Margins.Top = (int)(this.topMarginUpDown.Value / new decimal(254, 0, 0, false, 3));
-                            this.settings.MarginTop = this.pageSettings.Margins.Top;
+                            this.settings.marginTop = this.pageSettings.Margins.Top;
                         }
                     }
                 }

@@ -10,6 +10,7 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Windows;
 using System;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting.Series3D
 {
@@ -414,9 +415,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         public static readonly DependencyProperty BarDepthProperty = DependencyProperty.Register("BarDepth", typeof(double), typeof(BarSeries3D), new PropertyMetadata(2.0, OnBarDepthChanged));
 
-        public static readonly DependencyProperty CornerPercentageProperty = ChartNode.amynf<double, BarSeries3D>("CornerPercentage", 25.0, OnCornerPercentageChanged, CoerceCornerPercentage, IsValidCornerPercentage);
+        public static readonly DependencyProperty CornerPercentageProperty = ChartNode.RegisterDependencyProperty<double, BarSeries3D>("CornerPercentage", 25.0, OnCornerPercentageChanged, CoerceCornerPercentage, IsValidCornerPercentage);
 
-        public static readonly DependencyProperty DetailLevelProperty = ChartNode.amynf<int, BarSeries3D>("DetailLevel", 60, OnDetailLevelChanged, CoerceDetailLevel, IsValidDetailLevel);
+        public static readonly DependencyProperty DetailLevelProperty = ChartNode.RegisterDependencyProperty<int, BarSeries3D>("DetailLevel", 60, OnDetailLevelChanged, CoerceDetailLevel, IsValidDetailLevel);
 
         public BarSeries3D()
             : base(null, Axis3DBinding.Primary, Axis3DBinding.Primary, Axis3DBinding.Primary)

@@ -18,6 +18,7 @@ using System.Globalization;
 using System.Collections.Generic;
 
 using SharpDX;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting.Series3D
 {

@@ -19,6 +19,7 @@ using ElvaRo.WinForms.Charting.Views.ViewRound;
 
 using LightningChart = ElvaRo.WinForms.Charting.LightningChart;
 using RenderData = ElvaRo.RenderingEngine.DrawData;
+using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 
 namespace ElvaRo.WinForms.Charting.SeriesRound
 {

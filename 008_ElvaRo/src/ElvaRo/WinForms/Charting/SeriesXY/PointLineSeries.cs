@@ -2095,8 +2095,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         for (int i = 0; i < m_iPointsArrayUsedSize; i++)
                         {
                             string str = string.Format("{0}" + cSep1.ToString() + "{1}",
-                                ChartTools.FormatDoubleForExport(m_points[i].X, cSep2),
-                                ChartTools.FormatDoubleForExport(m_points[i].Y, cSep2)
+                                ChartTools.DoubleValueToLineCSV(m_points[i].X, cSep2),
+                                ChartTools.DoubleValueToLineCSV(m_points[i].Y, cSep2)
                                 );
                             fu_cWriter.WriteLine(str);
                         }
@@ -2120,12 +2120,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         string str = string.Format("{0}" + cSep1.ToString() 
                             + "{1}" + cSep1.ToString() 
                             + "{2}" + cSep1.ToString() + "{3}" + cSep1.ToString() + "{4}" + cSep1.ToString() + "{5}",
-                            ChartTools.FormatDoubleForExport(fu_pterr.X, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.Y, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.ErrorXMinus, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.ErrorXPlus, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.ErrorYMinus, cSep2),
-                            ChartTools.FormatDoubleForExport(fu_pterr.ErrorYPlus, cSep2)
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.X, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.Y, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.ErrorXMinus, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.ErrorXPlus, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.ErrorYMinus, cSep2),
+                            ChartTools.DoubleValueToLineCSV(fu_pterr.ErrorYPlus, cSep2)
                             );
                         fu_cWriter.WriteLine(str);
                     }
@@ -2299,7 +2299,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         fu_dRight = m_points[index].X;
                         // Trailing break points are skipped. If all points are breaks, the X at
                         // index 0 is returned anyway.
-                        while ((ChartTools.DoubleIsNaN(fu_dRight) || ChartTools.DoubleIsNaN(m_points[index].Y)) && 0 < index)
+                        while ((ChartTools.IsNaN(fu_dRight) || ChartTools.IsNaN(m_points[index].Y)) && 0 < index)
                         {
                             fu_dRight = m_points[--index].X;
                         }
@@ -2321,7 +2321,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         int index = m_iPointsArrayUsedSize - 1;
                         fu_dRight = m_pointsWithErrors[index].X;
-                        while ((ChartTools.DoubleIsNaN(fu_dRight) || ChartTools.DoubleIsNaN(m_pointsWithErrors[index].Y)) && 0 < index)
+                        while ((ChartTools.IsNaN(fu_dRight) || ChartTools.IsNaN(m_pointsWithErrors[index].Y)) && 0 < index)
                         {
                             fu_dRight = m_pointsWithErrors[--index].X;
                         }
@@ -2638,7 +2638,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         if (m_dataBreaking.m_bBreakInValues)
                         {
-                            if (ChartTools.DoubleIsNaN(dX) || ChartTools.DoubleIsNaN(dY))
+                            if (ChartTools.IsNaN(dX) || ChartTools.IsNaN(dY))
                             {
                                 continue;
                             }

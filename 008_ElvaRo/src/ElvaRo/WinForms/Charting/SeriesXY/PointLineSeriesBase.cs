@@ -15,6 +15,7 @@ using SharpDX;
 using SegmentArea = global::Lcal;
 using SpatialIndex = global::gtayy;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
+using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {

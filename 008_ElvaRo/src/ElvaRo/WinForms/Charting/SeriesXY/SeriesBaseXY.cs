@@ -1,3 +1,4 @@
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
     using System;
@@ -1870,7 +1871,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // A NaN at the midpoint cannot be compared with x, so the bracket is scanned from
                 // the left for the first real value and then from the right, moving the kept
                 // bounds orig_i and orig_j only while x stays between them.
-                if (ChartTools.Any_NaN(val) && i != j)
+                if (ChartTools.IsNaN(val) && i != j)
                 {
                     bool looksAtNaN = true;
                     int saveIndi = i;
@@ -1879,7 +1880,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     while (looksAtNaN && i < ind)
                     {
                         val = listProxy.ycjiy(++i);
-                        looksAtNaN = ChartTools.Any_NaN(val);
+                        looksAtNaN = ChartTools.IsNaN(val);
                         if (looksAtNaN == false)
                         {
                             if (x < val)
@@ -1908,7 +1909,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     while (looksAtNaN && i < j)
                     {
                         val = listProxy.ycjiy(--j);
-                        looksAtNaN = ChartTools.Any_NaN(val);
+                        looksAtNaN = ChartTools.IsNaN(val);
                         if (looksAtNaN == false)
                         {
                             if (x <= val)
@@ -1928,7 +1929,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         // Only NaN values were found between the bracket ends. If the scan from
                         // the left never moved and the saved right bound holds a real value, that
                         // bound is the best answer; otherwise -1 means no usable point.
-                        if (i == saveIndi && ChartTools.Any_NaN(listProxy.ycjiy(orig_j)) == false)
+                        if (i == saveIndi && ChartTools.IsNaN(listProxy.ycjiy(orig_j)) == false)
                         {
                             return orig_j;
                         }
@@ -1984,15 +1985,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // A NaN delta means the value at ind is NaN, so i walks left and j walks right
                     // to the nearest real values. Both loops read the point before they check the
                     // index bound.
-                    bool isNaN = ChartTools.Any_NaN(comparisionDelta);
+                    bool isNaN = ChartTools.IsNaN(comparisionDelta);
                     if (isNaN)
                     {
-                        while (ChartTools.Any_NaN(listProxy.ycjiy(i)) && 0 <= i)
+                        while (ChartTools.IsNaN(listProxy.ycjiy(i)) && 0 <= i)
                         {
                             i--;
                         }
 
-                        while (ChartTools.Any_NaN(listProxy.ycjiy(j)) && j < n)
+                        while (ChartTools.IsNaN(listProxy.ycjiy(j)) && j < n)
                         {
                             ++j;
                         }
@@ -2003,17 +2004,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                     if (isNaN)
                     {
-                        if (ChartTools.Any_NaN(before) && ChartTools.Any_NaN(after))
+                        if (ChartTools.IsNaN(before) && ChartTools.IsNaN(after))
                         {
                             // Every value near the bracket is NaN. The middle index of the whole
                             // range is returned as a fallback.
                             return n / 2;
                         }
-                        else if (ChartTools.Any_NaN(before) == false && ChartTools.Any_NaN(after))
+                        else if (ChartTools.IsNaN(before) == false && ChartTools.IsNaN(after))
                         {
                             return i;
                         }
-                        else if (ChartTools.Any_NaN(before) && ChartTools.Any_NaN(after) == false)
+                        else if (ChartTools.IsNaN(before) && ChartTools.IsNaN(after) == false)
                         {
                             return j;
                         }
@@ -2026,8 +2027,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     else
                     {
-                        bool bnan = ChartTools.Any_NaN(before);
-                        bool ann = ChartTools.Any_NaN(after);
+                        bool bnan = ChartTools.IsNaN(before);
+                        bool ann = ChartTools.IsNaN(after);
 
                         if (bnan && ann)
                         {

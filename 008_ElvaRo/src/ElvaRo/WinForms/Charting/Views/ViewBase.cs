@@ -680,7 +680,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                 if (bTitleFound)
                 {
-                    legendBox.m_enumPreviousInteraction = legendBox.m_enumCurInteraction;
+                    legendBox.m_eInteractionPrev = legendBox.m_eInteraction;
                     legendBox.m_bItemsHighlighted = true;
                     if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                         this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox;
@@ -690,7 +690,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
             // When the pointer has left the legend while it is idle, all highlights are cleared;
             // Reset restarts the enumerator already used above.
-            if (legendBox.m_bItemsHighlighted && legendBox.m_enumCurInteraction == UserInteractiveObject.InteractionState.Idle)
+            if (legendBox.m_bItemsHighlighted && legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
             {
                 interiorObjects.Reset();
                 while (interiorObjects.MoveNext())
@@ -758,12 +758,12 @@ namespace ElvaRo.WinForms.Charting.Views
                 UserInteractiveObject interacted = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                 if (interacted != null)
                 {
-                    if (interacted.m_enumCurInteraction != UserInteractiveObject.InteractionState.Drag &&
-                        interacted.m_enumCurInteraction != UserInteractiveObject.InteractionState.Resize &&
-                        interacted.m_enumCurInteraction != UserInteractiveObject.InteractionState.Rotate &&
-                        interacted.m_enumCurInteraction != UserInteractiveObject.InteractionState.Selecting &&
-                        interacted.m_enumCurInteraction != UserInteractiveObject.InteractionState.ContextMenuSelecting &&
-                        interacted.m_enumCurInteraction != UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting)
+                    if (interacted.m_eInteraction != UserInteractiveObject.InteractionState.Drag &&
+                        interacted.m_eInteraction != UserInteractiveObject.InteractionState.Resize &&
+                        interacted.m_eInteraction != UserInteractiveObject.InteractionState.Rotate &&
+                        interacted.m_eInteraction != UserInteractiveObject.InteractionState.Selecting &&
+                        interacted.m_eInteraction != UserInteractiveObject.InteractionState.ContextMenuSelecting &&
+                        interacted.m_eInteraction != UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting)
                     {
                         this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                     }
@@ -788,7 +788,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is UserInteractiveObject)
                     {
                         UserInteractiveObject userInteractive = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
-                        if (userInteractive.m_enumCurInteraction == UserInteractiveObject.InteractionState.Idle)
+                        if (userInteractive.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
                         {
                             this.m_mouseOverUserInteractiveObject_LastTime = null;
                         }
@@ -870,7 +870,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is UserInteractiveObject)
                 {
                     UserInteractiveObject userInteractive = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
-                    if (userInteractive.m_enumCurInteraction == UserInteractiveObject.InteractionState.Idle)
+                    if (userInteractive.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
                     {
                         DisposeUserInteractiveObject(userInteractive);
                     }
@@ -881,7 +881,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (this.m_mouseOverUserInteractiveObject_LastTime != this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && this.m_mouseOverUserInteractiveObject_LastTime is UserInteractiveObject)
                 {
                     UserInteractiveObject userInteractiveSecond = this.m_mouseOverUserInteractiveObject_LastTime as UserInteractiveObject;
-                    if (userInteractiveSecond.m_enumCurInteraction == UserInteractiveObject.InteractionState.Idle)
+                    if (userInteractiveSecond.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
                     {
                         DisposeUserInteractiveObject(userInteractiveSecond);
                     }
@@ -975,10 +975,10 @@ namespace ElvaRo.WinForms.Charting.Views
                     if (userInteractedMibBackup != null && userInteractedMibBackup != userInteractedMibNow)
                     {
                         bOnSeriesUpdate |= userInteractedMibBackup.m_bObjectWaitingForPositionChangeCheck;
-                        if (userInteractedMibBackup.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
+                        if (userInteractedMibBackup.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             SetInteractiveObjectToIdle(userInteractedMibBackup);
-                            userInteractedMibBackup.m_enumPreviousInteraction = UserInteractiveObject.InteractionState.IdleOver;
+                            userInteractedMibBackup.m_eInteractionPrev = UserInteractiveObject.InteractionState.IdleOver;
                         }
                         userInteractedMibBackup.HandleStateChangeStopInteraction();
                         DisposeUserInteractiveObject(userInteractedMibBackup);
@@ -987,8 +987,8 @@ namespace ElvaRo.WinForms.Charting.Views
                     if (!userInteractedMibNow.HandleStateChangeStopInteraction() && userInteractedMibNow is AnnotationBase)
                     {
                         AnnotationBase annotation = userInteractedMibNow as AnnotationBase;
-                        if (annotation.m_enumCurInteraction == UserInteractiveObject.InteractionState.Resize ||
-                            annotation.m_enumCurInteraction == UserInteractiveObject.InteractionState.Rotate)
+                        if (annotation.m_eInteraction == UserInteractiveObject.InteractionState.Resize ||
+                            annotation.m_eInteraction == UserInteractiveObject.InteractionState.Rotate)
                         {
                             // A resize or rotate is finished on the next button down unless
                             // stopping the interaction already handled it.
@@ -1029,7 +1029,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
 
                 bOnSeriesUpdate = true;
-                if (eventType == UserInteractiveDeviceEventType.Moved && userInteractedMibBackup.m_enumCurInteraction != UserInteractiveObject.InteractionState.Drag)
+                if (eventType == UserInteractiveDeviceEventType.Moved && userInteractedMibBackup.m_eInteraction != UserInteractiveObject.InteractionState.Drag)
                 {
                     SetInteractiveObjectToIdle(userInteractedMibBackup);
                 }
@@ -1119,8 +1119,8 @@ namespace ElvaRo.WinForms.Charting.Views
                             SetChartCursor(MouseCursors.DragDrop);
                             return;
                         }
-                        if (m_mouseOverUserInteractiveObject_Current.m_enumCurInteraction == UserInteractiveObject.InteractionState.Drag ||
-                            m_mouseOverUserInteractiveObject_Current.m_enumCurInteraction == UserInteractiveObject.InteractionState.Selecting)
+                        if (m_mouseOverUserInteractiveObject_Current.m_eInteraction == UserInteractiveObject.InteractionState.Drag ||
+                            m_mouseOverUserInteractiveObject_Current.m_eInteraction == UserInteractiveObject.InteractionState.Selecting)
                         {
                             SetChartCursor(MouseCursors.No);
                             return;
@@ -1137,8 +1137,8 @@ namespace ElvaRo.WinForms.Charting.Views
                             SetChartCursor(MouseCursors.DragDrop);
                             return;
                         }
-                        if (m_mouseOverUserInteractiveObject_Current.m_enumCurInteraction == UserInteractiveObject.InteractionState.Drag ||
-                            m_mouseOverUserInteractiveObject_Current.m_enumCurInteraction == UserInteractiveObject.InteractionState.Selecting)
+                        if (m_mouseOverUserInteractiveObject_Current.m_eInteraction == UserInteractiveObject.InteractionState.Drag ||
+                            m_mouseOverUserInteractiveObject_Current.m_eInteraction == UserInteractiveObject.InteractionState.Selecting)
                         {
                             SetChartCursor(MouseCursors.No);
                             return;
@@ -1157,7 +1157,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
             if (m_mouseOverUserInteractiveObject_Current != null)
             {
-                if (m_mouseOverUserInteractiveObject_Current.m_enumCurInteraction == UserInteractiveObject.InteractionState.Idle)
+                if (m_mouseOverUserInteractiveObject_Current.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
                 {
                     SetChartCursor(MouseCursors.Default);
                     return;
@@ -1475,7 +1475,7 @@ namespace ElvaRo.WinForms.Charting.Views
             if (!bHandled)
             {
                 legendBox.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
-                if (legendBox.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
+                if (legendBox.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox;
                     bHandled = true;
@@ -1659,7 +1659,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     if (hscrollBar.m_bUserInteraction)
                     {
                         hscrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
-                        if (hscrollBar.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
+                        if (hscrollBar.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = hscrollBar;
                             return true;
@@ -1679,7 +1679,7 @@ namespace ElvaRo.WinForms.Charting.Views
             if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_bUserInteraction)
             {
                 legendBox.m_horizontalScrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
-                if (legendBox.m_horizontalScrollBar.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
+                if (legendBox.m_horizontalScrollBar.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox.m_horizontalScrollBar;
                     bHandled = true;
@@ -1698,7 +1698,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (legendBox.m_verticalScrollBar.m_bUserInteraction)
                 {
                     legendBox.m_verticalScrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
-                    if (legendBox.m_verticalScrollBar.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
+                    if (legendBox.m_verticalScrollBar.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
                         this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox.m_verticalScrollBar;
                         bHandled = true;
@@ -1736,7 +1736,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     if (vscrollBar.m_bUserInteraction)
                     {
                         vscrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
-                        if (vscrollBar.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
+                        if (vscrollBar.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = vscrollBar;
                             return true;
@@ -1780,27 +1780,27 @@ namespace ElvaRo.WinForms.Charting.Views
 
             item.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.Moved, gtaws.apoit, true, bIsOutsideGraphArea, false);
 
-            if (item.m_enumCurInteraction == UserInteractiveObject.InteractionState.IdleOver ||
-                item.m_enumCurInteraction == UserInteractiveObject.InteractionState.Drag ||
-                item.m_enumCurInteraction == UserInteractiveObject.InteractionState.Resize ||
-                item.m_enumCurInteraction == UserInteractiveObject.InteractionState.Rotate ||
-                item.m_enumCurInteraction == UserInteractiveObject.InteractionState.Selecting ||
-                item.m_enumCurInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting ||
-                item.m_enumCurInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting ||
-                item.m_enumCurInteraction == UserInteractiveObject.InteractionState.Selected)
+            if (item.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver ||
+                item.m_eInteraction == UserInteractiveObject.InteractionState.Drag ||
+                item.m_eInteraction == UserInteractiveObject.InteractionState.Resize ||
+                item.m_eInteraction == UserInteractiveObject.InteractionState.Rotate ||
+                item.m_eInteraction == UserInteractiveObject.InteractionState.Selecting ||
+                item.m_eInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting ||
+                item.m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting ||
+                item.m_eInteraction == UserInteractiveObject.InteractionState.Selected)
             {
                 bHandled = true;
                 if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                     this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = item;
             }
-            else if (item.m_enumCurInteraction == UserInteractiveObject.InteractionState.IdleOver ||
-                item.m_enumCurInteraction == UserInteractiveObject.InteractionState.Release)
+            else if (item.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver ||
+                item.m_eInteraction == UserInteractiveObject.InteractionState.Release)
             {
                 if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                     this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = item;
                 bHandled = true;
             }
-            else if (item.m_enumCurInteraction == UserInteractiveObject.InteractionState.Idle && this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)item)
+            else if (item.m_eInteraction == UserInteractiveObject.InteractionState.Idle && this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)item)
             {
                 // A selected annotation stays captured even once it is idle.
                 if (item is AnnotationBase)
@@ -1836,7 +1836,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
             item.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.ButtonDown, gtaws.apoit, true, bIsOutsideGraphArea, false);
 
-            if (item.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
+            if (item.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
             {
                 // Legend boxes and bands moved as a whole take the capture even when another
                 // object already holds it.
@@ -1979,10 +1979,10 @@ namespace ElvaRo.WinForms.Charting.Views
             if (mib == null)
                 return;
 
-            if (mib.m_enumCurInteraction != UserInteractiveObject.InteractionState.Idle)
+            if (mib.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
             {
-                mib.m_enumPreviousInteraction = mib.m_enumCurInteraction;
-                mib.m_enumCurInteraction = UserInteractiveObject.InteractionState.Idle;
+                mib.m_eInteractionPrev = mib.m_eInteraction;
+                mib.m_eInteraction = UserInteractiveObject.InteractionState.Idle;
             }
             // Always set, even when already idle, so the next dispatch re-checks the object's
             // position.

@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 m_vTargetRayDirection = new Vector3(camView.Direction.X, camView.Direction.Y, camView.Direction.Z);
 
                 // Distance to the position which we want to map 3d screen position when moving point 
-                float distance = Vector3.Distance(prevScreenPos, view.m_camera.m_vEye);
+                float distance = Vector3.Distance(prevScreenPos, view.m_camera.cameraLocation);
 
                 m_vTargetRayDirection.Normalize();
                 // The ray direction is scaled to 1.5 times the eye-to-target distance, so a target
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 m_vTargetRayDirection.Y *= distance * 1.5f;
                 m_vTargetRayDirection.Z *= distance * 1.5f;
 
-                Vector3 eyeTargetPlane = prevScreenPos - view.m_camera.m_vEye;
+                Vector3 eyeTargetPlane = prevScreenPos - view.m_camera.cameraLocation;
                 // The plane passes through the current target and faces the eye, so dragging keeps
                 // the target at the same depth from the camera and moves it only across the view.
                 m_planeTarget = new Plane(prevScreenPos, eyeTargetPlane);

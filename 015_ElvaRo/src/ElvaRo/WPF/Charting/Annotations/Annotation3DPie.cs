@@ -175,13 +175,13 @@ namespace ElvaRo.WPF.Charting.Annotations
                     //When the pointer does not point to the Pie, we want to have an intersection on a plane...
                     //..which is perpendicular to the camera line-of sight and reachea through the target point.
                     //First get the distance to the current target point from the viewer
-                    float fDistance = SharpDX.Vector3.Distance(vTargetScreenCoord, viewPie3D.m_camera.m_vViewerWorldPosition);
+                    float fDistance = SharpDX.Vector3.Distance(vTargetScreenCoord, viewPie3D.m_camera.cameraLocation);
 
                     //Scale the normalized line of sight vector from cursor position with the distance
                     m_vVector *= fDistance * 1.5f;
 
                     //Then create the direction vector from the target arrow, to the viewer
-                    SharpDX.Vector3 vPlaneFront = vTargetScreenCoord - viewPie3D.m_camera.m_vViewerWorldPosition;
+                    SharpDX.Vector3 vPlaneFront = vTargetScreenCoord - viewPie3D.m_camera.cameraLocation;
 
                     //Finally, create the Plane based on a point on the plane and a normal direction (towards the viewer)
                     m_planePolygon3DCoords = new SharpDX.Plane(vTargetScreenCoord, vPlaneFront);

@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                 return (false);//Chart not inited yet.
 
             if (useDIP)
-                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
+                UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
 
             int sweepPageIndex = m_axisX != null ? m_axisX.GetMouseSweepPageIndex(x) : 0;
             // A position left of all pages is tested as page 0, so the -1 guard in

@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             this.CreateFont();
             this.CreateShadow();
             // Text starts black.
-            this.SetColor(ColorRD.Black.ToMediaColor());
+            this.SetColor(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.Black));
         }
 
         protected override void Dispose(bool disposing)
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 this.m_bVisible = value;
-                this.NotifyChanged(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.Charting.Annotations
                     }
                     this.FontInternal = value;
                 }
-                this.NotifyChanged(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 this.m_enumVertAlign = value;
-                this.NotifyChanged(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 this.m_enumHorizAlign = value;
-                this.NotifyChanged(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 this.SetColor(value);
-                this.NotifyChanged(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 this.SetShadow(value);
-                this.NotifyChanged(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.Charting.Annotations
             set
             {
                 this.m_textAlignmentMultiLine = value;
-                this.NotifyChanged(this, this, 0, "");
+                this.OnPropertyChanged(this, this, 0, "");
             }
         }
     }

@@ -34,9 +34,8 @@ namespace ElvaRo.WPF.Charting.Axes
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqfh;
         internal global::ElvaRo.RenderingDefinitions.RectangleRD rbqfi;
 
-        // Draw data of the amplitude axis line and of its major and minor ticks, and the amplitude
-        // labels (016's names): built here, drawn by the chart.
-        internal global::ElvaRo.RenderingEngine.DrawData m_ddAxis;
+        // Draw data of the major and minor ticks of the amplitude axis, and the amplitude labels
+        // (016's names): built here, drawn by the chart. The axis line's m_ddAxis is AxisRoundBase's.
         internal global::ElvaRo.RenderingEngine.DrawData m_ddMajorAxisTicks;
         internal global::ElvaRo.RenderingEngine.DrawData m_ddMinorTicks;
         internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_textList = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
@@ -61,7 +60,7 @@ namespace ElvaRo.WPF.Charting.Axes
 
         internal override void rbriy(ChartNode avwyh) 
         {
-            if (rbfhb && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listAxesPolar != null) 
+            if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewPolar.m_listAxesPolar != null) 
             {
                 m_Parent.Chart.m_viewPolar.m_listAxesPolar.Remove((AxisPolar)avwyh);
             }

@@ -1151,6 +1151,12 @@ namespace ElvaRo.WPF.Charting.Axes
         [NonSerialized]
         internal global::ElvaRo.RenderingEngine.DrawData m_amplitudeAxisGraphics; // amplitude axis circle
 
+        /// <summary>
+        /// Draw data of the amplitude (diameter) axis line, built by the polar and Smith axes and drawn by the chart.
+        /// </summary>
+        [NonSerialized]
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddAxis;
+
         [NonSerialized]
         internal double m_dLabelsDiameter;
 

@@ -309,13 +309,13 @@ namespace ElvaRo.WPF.Charting.ChartManager
                 return;
 
             // Converts to value scale XY point.   
-            PointFloatXY mousePoint3D = _chart.rbjmc(_pointOnSeries);
+            PointFloatXY mousePoint3D = _chart.PositionToScreen(_pointOnSeries);
 
             // The loop visits every managed chart, including the source chart. The otherChart !=
             // _chart test below is what stops a series being dropped back onto its own chart.
             foreach (LightningChart otherChart in m_listCharts)
             {
-                PointIntXY mousePoint2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(otherChart.rbjmd(mousePoint3D));
+                PointIntXY mousePoint2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(otherChart.PositionFromScreen(mousePoint3D));
                 if (_view is ElvaRo.WPF.Charting.Views.ViewXY.ViewXY)
                 {
                     ElvaRo.WPF.Charting.Views.ViewXY.ViewXY v = (ElvaRo.WPF.Charting.Views.ViewXY.ViewXY)_view;
@@ -659,10 +659,10 @@ namespace ElvaRo.WPF.Charting.ChartManager
             foreach (LightningChart otherChart in m_listCharts)
             {
                 // Convert chart screen X,Y point to Scale absolute
-                PointFloatXY mousePoint3D = _chart.rbjmc(new PointFloatXY(_point.X, _point.Y));    // Convert to somewhat "value scale" XY point.   
+                PointFloatXY mousePoint3D = _chart.PositionToScreen(new PointFloatXY(_point.X, _point.Y));    // Convert to somewhat "value scale" XY point.   
 
                 // Convert relative to the world of "otherChart" rather than current chart where the drag&drop is initiated.
-                PointIntXY pointOther = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(otherChart.rbjmd(mousePoint3D));
+                PointIntXY pointOther = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(otherChart.PositionFromScreen(mousePoint3D));
                 if (otherChart.IsPositionOver(pointOther.X, pointOther.Y))
                 {
                     bDateTimeChart = true;
@@ -692,12 +692,12 @@ namespace ElvaRo.WPF.Charting.ChartManager
                                     if (_seriesUnderMouse is ElvaRo.WPF.Charting.SeriesXY.Band)
                                     {
                                         if ((_seriesUnderMouse as ElvaRo.WPF.Charting.SeriesXY.Band).m_enumBinding == AxisBinding.XAxis)
-                                            _chart.rbjme(MouseCursors.No);
+                                            _chart.SetCursor(MouseCursors.No);
                                         else
-                                            _chart.rbjme(MouseCursors.DragDrop);
+                                            _chart.SetCursor(MouseCursors.DragDrop);
                                     }
                                     else
-                                        _chart.rbjme(MouseCursors.DragDrop);
+                                        _chart.SetCursor(MouseCursors.DragDrop);
                                     bYAxisHandled = true;
                                     break;
                                 }
@@ -725,12 +725,12 @@ namespace ElvaRo.WPF.Charting.ChartManager
                                     if (_seriesUnderMouse is ElvaRo.WPF.Charting.SeriesXY.Band)
                                     {
                                         if ((_seriesUnderMouse as ElvaRo.WPF.Charting.SeriesXY.Band).m_enumBinding == AxisBinding.XAxis)
-                                            _chart.rbjme(MouseCursors.Hand);
+                                            _chart.SetCursor(MouseCursors.Hand);
                                         else
-                                            _chart.rbjme(MouseCursors.No);
+                                            _chart.SetCursor(MouseCursors.No);
                                     }
                                     else
-                                        _chart.rbjme(MouseCursors.DragDrop);
+                                        _chart.SetCursor(MouseCursors.DragDrop);
                                     bOverXAxis = true;
                                     break;
                                 }
@@ -752,11 +752,11 @@ namespace ElvaRo.WPF.Charting.ChartManager
                 {
                     if (_seriesUnderMouse is ElvaRo.WPF.Charting.SeriesXY.ConstantLine)
                     {
-                        _chart.rbjme(MouseCursors.No);
+                        _chart.SetCursor(MouseCursors.No);
                         return;
                     }
                     else
-                        _chart.rbjme(MouseCursors.No);
+                        _chart.SetCursor(MouseCursors.No);
                 }
                 else if (bDateTimeChart && overChart == _chart)
                 {
@@ -765,7 +765,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
                     // is left unchanged.
                     if (_seriesUnderMouse is ElvaRo.WPF.Charting.SeriesXY.ConstantLine)
                     {
-                        _chart.rbjme(MouseCursors.ScrollNS);
+                        _chart.SetCursor(MouseCursors.ScrollNS);
                         return;
                     }
                     else if (_seriesUnderMouse is ElvaRo.WPF.Charting.SeriesXY.Band)
@@ -774,7 +774,7 @@ namespace ElvaRo.WPF.Charting.ChartManager
                         return;
                     }
                     else
-                        _chart.rbjme(MouseCursors.No);
+                        _chart.SetCursor(MouseCursors.No);
                 }
             }
         }

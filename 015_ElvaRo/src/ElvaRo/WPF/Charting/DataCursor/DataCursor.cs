@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				{
 					ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_trackingPointDrawData);
 					m_trackingPointDrawData = null;
-					m_trackingPointStyle.m_iBitmapResourceIndex = engine.CreateTexture(m_trackingPointStyle.rbikd, m_trackingPointStyle.m_iBitmapAlphaLevel);
+					m_trackingPointStyle.m_iBitmapResourceIndex = engine.CreateTexture(m_trackingPointStyle.m_renderingBitmap, m_trackingPointStyle.m_iBitmapAlphaLevel);
                 }
             }
 			else
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				return;
 
             m_results.SetNewParent(this);
-            m_results.rbpnb(engine, this);
+            m_results.Measure(engine, this);
 
 			var resultSize = m_results.rbhyp;
             m_resultTableRect = new RectangleRD(point.X, point.Y - resultSize.Height, resultSize.Width, resultSize.Height);
@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			if (null == m_Chart)
 				return;
 			ElvaRo.RenderingDefinitions.RectangleRD ChartRect = new ElvaRo.RenderingDefinitions.RectangleRD((float)m_Chart.rbjex, (float)m_Chart.rbjey, m_Chart.rbkeb, m_Chart.rbkec);
-			m_results.rbfkr();
+			m_results.ClearResults();
 			if (!ChartRect.Contains(point))
 			{
 				m_bHasTrackedPoint = false;
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			if (m_bShowLabels)
 				DrawLabels(engine);
 			if (m_bShowResultTable
-				&& (0 < m_results.rbpmv.Count || (null != m_results.rbpmu && 0 < m_results.rbpmu.Count)))
+				&& (0 < m_results.m_groups.Count || (null != m_results.m_textRows && 0 < m_results.m_textRows.Count)))
 			{
 				var brdThick = (float)m_results.m_border.m_dWidth;
 				ElvaRo.RenderingDefinitions.RectangleRD loc = m_resultTableRect;
@@ -523,20 +523,20 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 var origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
 				// Line height comes from measuring a fixed sample string, so each text line
 				// advances by the same step whatever the text is.
-				var buf = engine.MeasureString(tawgm.rbqwg(55958), m_results.rbpmt);
+				var buf = engine.MeasureString(tawgm.rbqwg(55958), m_results.m_dataRowRenderFont);
 				var singleHeight = buf.Height;
 
 				// Custom rows, when present, replace the column table entirely. Rendering returns
 				// after them.
-				if (null != m_results.rbpmu && 0 < m_results.rbpmu.Count)
+				if (null != m_results.m_textRows && 0 < m_results.m_textRows.Count)
 				{
-					ElvaRo.RenderingDefinitions.ColorRD fontColor = m_results.rbpmr;
+					ElvaRo.RenderingDefinitions.ColorRD fontColor = m_results.m_textColor;
 					// The color indicator bar is as wide as the table and a quarter of a line
 					// high.
 					var csSize = new SizeFloat(loc.Width, singleHeight / 4);
 					start.Y += 2;
 					pos.Y = start.Y;
-					foreach (var cs in m_results.rbpmu)
+					foreach (var cs in m_results.m_textRows)
 					{
 						if (!string.IsNullOrEmpty(cs.Item2))
 						{
@@ -565,13 +565,13 @@ namespace ElvaRo.WPF.Charting.DataCursor
 							{
 								if (!string.IsNullOrEmpty(rb))
 								{
-									var size = engine.MeasureString(rb, m_results.rbpmt);
+									var size = engine.MeasureString(rb, m_results.m_dataRowRenderFont);
 									pos = start + new ElvaRo.RenderingDefinitions.PointFloat(size.Width / 2, singleHeight / 2);
 									Axes.AxisRoundBase.RotatePoint(offset, ref pos, combinedAngleRad);
 									pos += resultPos;
 									ElvaRo.RenderingDefinitions.RectangleRD rcBB = new ElvaRo.RenderingDefinitions.RectangleRD();
                                     using (var dd = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, rb, pos,
-										m_results.rbpmt,
+										m_results.m_dataRowRenderFont,
 										fontColor,
 										global::ElvaRo.RenderingDefinitions.Alignment.Center,
                                         global::ElvaRo.RenderingDefinitions.Alignment.Center,
@@ -590,9 +590,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				}
 
 				float columnX = start.X;
-				for (int columnIndex = 0; columnIndex < m_results.rbpmv.Count; columnIndex++)
+				for (int columnIndex = 0; columnIndex < m_results.m_groups.Count; columnIndex++)
 				{
-					var column = m_results.rbpmv[columnIndex];
+					var column = m_results.m_groups[columnIndex];
 					ElvaRo.RenderingDefinitions.RectangleRD colLoc = column.rbpng;
 					colLoc.X = columnX;
 					colLoc.Y = start.Y;
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					if (m_results.m_bUseSeriesTitleColor)
 						columnFontColor = GetSeriesTitleColor(column.rbhwi);
 					else
-						columnFontColor = m_results.rbpmr;
+						columnFontColor = m_results.m_textColor;
 					pos = colLoc.Location + new ElvaRo.RenderingDefinitions.PointFloat(colLoc.Width / 2, colLoc.Height / 2);
 					Axes.AxisRoundBase.RotatePoint(offset, ref pos, combinedAngleRad);
 					pos += resultPos;
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 					float titleHeight = colLoc.Height;
 					// The title bounding box is cleared after creation. The height is restored
 					// afterwards so the next row starts below the title's measured height.
-					var textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, column.rbhgm, pos, m_results.rbpms, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, combinedAngle, ref colLoc);
+					var textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, column.Title, pos, m_results.m_titleRenderFont, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, combinedAngle, ref colLoc);
 					textData.m_rectFTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 					engine.DrawRotatedString(textData);
 					colLoc.Height = titleHeight;
@@ -640,23 +640,23 @@ namespace ElvaRo.WPF.Charting.DataCursor
 							start.Y += 2;
 							localOffset = start.X;
 							start.X = localOffset + 4;
-							var size = engine.MeasureString(record.rbope, m_results.rbpmt);
+							var size = engine.MeasureString(record.Title, m_results.m_dataRowRenderFont);
 							pos = start + new ElvaRo.RenderingDefinitions.PointFloat(size.Width / 2, size.Height / 2);
 							Axes.AxisRoundBase.RotatePoint(offset, ref pos, combinedAngleRad);
 							pos += resultPos;
-							textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.rbope, pos, m_results.rbpmt, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, combinedAngle, ref size);
+							textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.Title, pos, m_results.m_dataRowRenderFont, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, combinedAngle, ref size);
 							engine.DrawRotatedString(textData);
 							// Values start after the widest label in the column plus
 							// ResultTable.ValueOffset and 4 px, so values line up across rows.
 							start.X += maxVal;
 							for (int valueIndex = 0; valueIndex < record.Values.Count; valueIndex++)
 							{
-								size = engine.MeasureString(record.Values[valueIndex], m_results.rbpmt);
+								size = engine.MeasureString(record.Values[valueIndex], m_results.m_dataRowRenderFont);
 								start.X += ResultTable.ValueOffset + 4;
 								pos = start + new ElvaRo.RenderingDefinitions.PointFloat(size.Width / 2, size.Height / 2);
 								Axes.AxisRoundBase.RotatePoint(offset, ref pos, combinedAngleRad);
 								pos += resultPos;
-								textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.Values[valueIndex], pos, m_results.rbpmt, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, combinedAngle, ref size);
+								textData = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(this, null, record.Values[valueIndex], pos, m_results.m_dataRowRenderFont, columnFontColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, combinedAngle, ref size);
 								engine.DrawRotatedString(textData);
 							}
 							start.Y += record.rbpnd;
@@ -672,7 +672,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 						lineEnd += resultPos;
 						engine.DrawPolyLine(new ElvaRo.RenderingDefinitions.PointFloat[] { lineStart, lineEnd }, (float)(brdThick / 2d), ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, m_results.m_border.m_color1.Color, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 						// A horizontal separator goes under every column except the last.
-						if (1 < m_results.rbpmv.Count && columnIndex < m_results.rbpmv.Count - 1)
+						if (1 < m_results.m_groups.Count && columnIndex < m_results.m_groups.Count - 1)
 						{
 							lineStart = new ElvaRo.RenderingDefinitions.PointFloat(colLoc.X, start.Y);
 							lineEnd = new ElvaRo.RenderingDefinitions.PointFloat(colLoc.Right, start.Y);
@@ -696,9 +696,9 @@ namespace ElvaRo.WPF.Charting.DataCursor
 		/// </summary>
 		internal void ClearCustomResults()
 		{
-			if (null == m_results.rbpmu)
-				m_results.rbpmu = new List<Tuple<ChartNode, string>>();
-			m_results.rbpmu.Clear();
+			if (null == m_results.m_textRows)
+				m_results.m_textRows = new List<Tuple<ChartNode, string>>();
+			m_results.m_textRows.Clear();
 		}
 		#region Dispose
 		/// <summary>

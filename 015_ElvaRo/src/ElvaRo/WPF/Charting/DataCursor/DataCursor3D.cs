@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			this.m_Chart.rbjqi(!useObjectsColor);
 
 			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, useObjectsColor);
-			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.rbehs, ColorRD.Black.Color);
+			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.Color);
 			engine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, useObjectsColor);
 		}
 
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 			// Set up rendering params.
 			this.rbpju(engine, true);
 
-			RenderingEngineBase.jjbmh material = this.m_trackingPointStyle.m_material.m_material;
+			RenderingEngineBase.Material material = this.m_trackingPointStyle.m_material.m_material;
 
 			bool isShader = engine.GetDirectX() == 9;
 			if (isShader)
@@ -1284,7 +1284,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				try
 				{
 					this.m_changeResultContent(this, args);
-					this.m_results.rbpmu.Add(new Tuple<ChartNode, string>(node, args.ResultContent));
+					this.m_results.m_textRows.Add(new Tuple<ChartNode, string>(node, args.ResultContent));
 					return true;
 				}
 				catch
@@ -1293,7 +1293,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 				}
 			}
 			// Clear the old custom content.
-			this.m_results.rbpmu.Clear();
+			this.m_results.m_textRows.Clear();
 			return false;
 		}
 		#endregion

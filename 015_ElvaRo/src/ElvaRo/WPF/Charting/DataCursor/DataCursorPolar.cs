@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
 			IList<IDataCursor<PointDouble3D>> trackedItems = new List<IDataCursor<PointDouble3D>>();
 			List<RoundItemBase> items = m_Chart.ViewPolar.rbmiz();
-			m_results.rbfkr();
+			m_results.ClearResults();
 
 			foreach (RoundItemBase roundItem in items)
             {
@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
                 try
                 {
                     ChangeResultContent(this, args);
-                    this.m_results.rbpmu.Add(new Tuple<ChartNode, string>(series, args.ResultContent));
+                    this.m_results.m_textRows.Add(new Tuple<ChartNode, string>(series, args.ResultContent));
                     return true;
                 }
                 catch
@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
 
             // Reached with no handler or after a failed handler. Queued handler text is dropped,
             // and the caller falls back to the standard rows.
-            this.m_results.rbpmu.Clear();
+            this.m_results.m_textRows.Clear();
             return false;
         }
 

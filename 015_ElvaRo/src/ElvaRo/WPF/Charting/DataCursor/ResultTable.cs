@@ -16,9 +16,6 @@ namespace ElvaRo.WPF.Charting.DataCursor
     [Description("Result table showing information about the closest data value to the mouse cursor.")]
     public class ResultTable : ChartNode
     {
-        // Fields that this class reads and writes and that none of its files declared.
-        internal global::System.Collections.Generic.List<global::System.Tuple<global::ElvaRo.WPF.Charting.ChartNode, string>> rbpmu;
-
         internal class ResultRow
         {
             internal string Title;

@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		/// <param name="caller">Parent object.</param>
 		internal override void rbriy(ChartNode caller)
 		{
-			if (IsParentsDisposing && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listBarSeries3D != null) 
+			if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listBarSeries3D != null) 
 			{
 				m_Parent.Chart.m_view3D.m_listBarSeries3D.Remove(caller as BarSeries3D);
 			}
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 							{
                                 if (RenderHelpers.CanReport(m_Chart, false))
 								{
-									m_Chart.AddMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Strings.BarSeries3D_AddPointsFailed, ex.StackTrace, false, ex);
+									m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, Strings.BarSeries3D_AddPointsFailed, ex.StackTrace, false, ex);
 								}
 								return this.m_iActualPointCount;
 							}

@@ -1286,7 +1286,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 
         internal override void rbriy(ChartNode node)
         {
-            if (m_bAutoRemoveFromOwner && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listPointLineSeries3D != null)
+            if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listPointLineSeries3D != null)
             {
                 m_Parent.Chart.m_view3D.m_listPointLineSeries3D.Remove((PointLineSeries3D)node);
             }
@@ -1797,7 +1797,7 @@ namespace ElvaRo.WPF.Charting.Series3D
 		/// </summary>
 		internal void ArrangePiPoints(Views.View3D.View3D view)
 		{
-            m_cameraPosition = view.m_camera.m_position;
+            m_cameraPosition = view.m_camera.cameraLocation;
 			// Rebuilt from scratch each time. Capacity is set to the point count so the list does
 			// not grow while filling.
 			if (m_arrayScreenCoordinateValuesWithIndexes == null)

@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		internal void UpdateRenderParameters()
 		{
 			m_centerPoint = m_axis.rbqgb;
-			m_dHalfSize = m_axis.rbqfe / 2.0;
+			m_dHalfSize = m_axis.m_dGridDiameterMax / 2.0;
 			double num;
 			double num2;
 			if (m_axis.m_bReversed)
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			{
 				return;
 			}
-			if (m_axis.rbqfe < 1.0)
+			if (m_axis.m_dGridDiameterMax < 1.0)
 			{
 				return;
 			}

@@ -712,7 +712,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
                         {
                             if(m_Chart != null)
                             {
-                                m_Chart.InvokeMessageEvent(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory, additional points could not be stored.", e.StackTrace, false, e);
+                                m_Chart.OnChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory, additional points could not be stored.", e.StackTrace, false, e);
                             }
                             // On failure, the existing points are kept and the error is reported
                             // as a chart message instead of an exception.

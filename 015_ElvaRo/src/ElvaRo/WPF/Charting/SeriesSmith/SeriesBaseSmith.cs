@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 // Bitmap markers get a new bitmap handle when none has been created yet or when
                 // rbfzx returns true for the current one.
                 if (m_pointStyle.m_enumShape == Shape.Bitmap && (m_pointStyle.m_iBitmapResourceIndex < 0 || m_Chart.m_rd.IsTextureDisposed(m_pointStyle.m_iBitmapResourceIndex)))
-                    m_pointStyle.m_iBitmapResourceIndex = m_Chart.m_rd.CreateTexture(m_pointStyle.rbikd, m_pointStyle.m_iBitmapAlphaLevel);
+                    m_pointStyle.m_iBitmapResourceIndex = m_Chart.m_rd.CreateTexture(m_pointStyle.m_renderingBitmap, m_pointStyle.m_iBitmapAlphaLevel);
 
                 if (IsHighlighted())
                 {
@@ -180,8 +180,8 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                     // The highlighted marker is 2 units larger each way, and every fill color is
                     // blended 50 with the highlight color.
                     tavxn pointStyle = new tavxn((tavvw)m_pointStyle.m_enumShape,
-                        (float)(m_pointStyle.m_dWidth + 2d), (float)(m_pointStyle.m_dHeight + 2d), m_pointStyle.m_color1RD.CalculateGradient(highlightColor,50).rbhbh(),
-                        m_pointStyle.m_color2RD.CalculateGradient(highlightColor,50).rbhbh(), m_pointStyle.m_color3RD.CalculateGradient(highlightColor,50).rbhbh(),
+                        (float)(m_pointStyle.m_dWidth + 2d), (float)(m_pointStyle.m_dHeight + 2d), m_pointStyle.m_color1RD.CalculateGradient(highlightColor,50).ToArgb(),
+                        m_pointStyle.m_color2RD.CalculateGradient(highlightColor,50).ToArgb(), m_pointStyle.m_color3RD.CalculateGradient(highlightColor,50).ToArgb(),
                         m_pointStyle.m_colorBorderRD.ToArgb(), (float)m_pointStyle.m_dBorderWidth, (float)m_pointStyle.m_dAngle, (float)m_pointStyle.m_dBodyThickness);
                     pointStyle.rbhar = (tavvv)m_pointStyle.m_enumGradientFill;
                     pointStyle.rbhas = (ElvaRo.RenderingDefinitions.Direction)m_pointStyle.m_enumLinearGradientDirection;

@@ -480,7 +480,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		internal override void rbriy(ChartNode obj)
 		{
-			if (m_bAttachedToViewer && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listBarSeries != null)
+			if (IsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listBarSeries != null)
 			{
 				m_Parent.Chart.m_viewXY.m_listBarSeries.Remove((BarSeries)obj);
 			}

@@ -1,3 +1,5 @@
+// BlockSeriesBase: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BlockSeriesBase.NonGeneric.cs (the 016_ElvaRo flavour's WPF copy of the block series base; 015 and 023 hold none), with this flavour's names for its members.
+// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/BlockSeriesBase.cs (the non-generic base; this flavour holds only the generic half), adapted to ElvaRo.WPF.Charting.
 // BlockSeriesBase: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/BlockSeriesBase.cs (the 008_ElvaRo flavour's copy); 015 and 023 hold none.
 using System;
 using System.Runtime.CompilerServices;
@@ -9,7 +11,6 @@ using ElvaRo.WPF.Charting.EventMarkers;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using ElvaRo.WPF.Charting.Views.ViewXY;
-using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WPF.Charting.SeriesXY
 {
@@ -18,7 +19,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     /// </summary>
     [Serializable]
     [System.ComponentModel.Description("Base class for block series.")]
-    public abstract class BlockSeriesBase : SeriesBaseXY, ElvaRo.WPF.Charting.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
+    public abstract class BlockSeriesBase : SeriesBaseXY, ElvaRo.WPF.Charting.DataCursor.IDataCursor<PointDouble2D>
     {
         /// <summary>
         /// Owned title, legend and drawing resources are released only when disposing, but the
@@ -63,7 +64,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             rbncs = 0;
             m_iPointCount = 0;
             m_color = ColorRD.Yellow;
-            m_colorRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(m_color);
+            m_colorRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color);
+            SetCurrentValue(TitleProperty, m_title);
         }
         protected override void CreateTitle()
         {
@@ -101,23 +103,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [System.ComponentModel.Description("Offset y value. This is added to each data value when rendering.")]
         public double OffsetY
         {
-            get
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(tawgm.rbqwg(12447), tawgm.rbqwg(12516));
-                }
-                return m_dOffset;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(tawgm.rbqwg(12490), (tawgm.rbqwg(12346)));
-                }
-                m_dOffset = value;
-                OnPropertyChanged(this, this, 0u, "");
-            }
+            get { return (double)GetValue(OffsetYProperty); }
+            set { SetValue(OffsetYProperty, value); }
+        }
+        public static readonly System.Windows.DependencyProperty OffsetYProperty =
+            System.Windows.DependencyProperty.Register("OffsetY", typeof(double), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(0.0, OffsetYChanged));
+        internal static void OffsetYChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.m_dOffset = (double)e.NewValue;
+            impl.SetProperty(0u, "");
         }
         /// <summary>
         /// Series event markers.
@@ -125,43 +120,42 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [System.ComponentModel.Description("Series event markers.")]
         public SeriesEventMarkerList SeriesEventMarkers
         {
-            get
+            get { return (SeriesEventMarkerList)GetValue(SeriesEventMarkersProperty); }
+            set { SetValue(SeriesEventMarkersProperty, value); }
+        }
+        public static readonly System.Windows.DependencyProperty SeriesEventMarkersProperty =
+            System.Windows.DependencyProperty.Register("SeriesEventMarkers", typeof(SeriesEventMarkerList), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata((SeriesEventMarkerList)null, SeriesEventMarkersChanged));
+        internal static void SeriesEventMarkersChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            // The outgoing markers are disposed before replacing the list. A null assignment
+            // is stored as an empty list, so the field is never left null.
+            var value = (SeriesEventMarkerList)e.NewValue;
+            if (impl.m_listSeriesEventMarkers == value)
+                return;
+            if (impl.m_listSeriesEventMarkers != null)
             {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(tawgm.rbqwg(12312), tawgm.rbqwg(12402));
-                }
-                return m_listSeriesEventMarkers;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(tawgm.rbqwg(12383), tawgm.rbqwg(13216));
-                }
-                // The outgoing markers are disposed before replacing the list. A null assignment
-                // is stored as an empty list, so the field is never left null.
-                foreach (SeriesEventMarker oldMarker in m_listSeriesEventMarkers)
+                foreach (SeriesEventMarker oldMarker in impl.m_listSeriesEventMarkers)
                 {
                     oldMarker.Dispose();
                 }
-                m_listSeriesEventMarkers = value;
-                if (m_listSeriesEventMarkers != null)
+            }
+            impl.m_listSeriesEventMarkers = value;
+            if (impl.m_listSeriesEventMarkers != null)
+            {
+                foreach (SeriesEventMarker eventMarker in impl.m_listSeriesEventMarkers)
                 {
-                    foreach (SeriesEventMarker eventMarker in m_listSeriesEventMarkers)
+                    if (eventMarker != null)
                     {
-                        if (eventMarker != null)
-                        {
-                            eventMarker.SetNewParent(this);
-                        }
+                        eventMarker.SetNewParent(impl);
                     }
                 }
-                else
-                {
-                    m_listSeriesEventMarkers = new SeriesEventMarkerList();
-                }
-                OnPropertyChanged(this, this, 0u, "");
             }
+            else
+            {
+                impl.m_listSeriesEventMarkers = new SeriesEventMarkerList();
+            }
+            impl.SetProperty(0u, "");
         }
         /// <summary>
         /// Tells how often the source data is cleared when using X axis scroll mode.
@@ -169,24 +163,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [System.ComponentModel.Description("Tells how often the source data is cleared when using X axis scroll mode.")]
         public int ScrollModePointsKeepLevel
         {
-            get
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(tawgm.rbqwg(13303), tawgm.rbqwg(13248));
-                }
-                return m_iScrollModePointsKeepLevel;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(tawgm.rbqwg(13076), tawgm.rbqwg(13060));
-                }
-                // Clamps the keep level to 1..100.
-                ChartTools.whyoe<int>(1, 100, ref value, ref value);
-                m_iScrollModePointsKeepLevel = value;
-            }
+            get { return (int)GetValue(ScrollModePointsKeepLevelProperty); }
+            set { SetValue(ScrollModePointsKeepLevelProperty, value); }
+        }
+        public static readonly System.Windows.DependencyProperty ScrollModePointsKeepLevelProperty =
+            System.Windows.DependencyProperty.Register("ScrollModePointsKeepLevel", typeof(int), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(5, ScrollModePointsKeepLevelChanged, CoerceScrollModePointsKeepLevel));
+        internal static void ScrollModePointsKeepLevelChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.m_iScrollModePointsKeepLevel = (int)e.NewValue;
         }
         /// <summary>
         /// DataCursor tracking enabled.
@@ -194,21 +179,22 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [System.ComponentModel.Description("DataCursor tracking enabled.")]
         public bool CursorTrackEnabled
         {
-            get
-            {
-                return m_bEnableCursorTracking;
-            }
-            set
-            {
-                m_bEnableCursorTracking = value;
-                OnPropertyChanged(this, this, 0u, "");
-            }
+            get { return (bool)GetValue(CursorTrackEnabledProperty); }
+            set { SetValue(CursorTrackEnabledProperty, value); }
+        }
+        public static readonly System.Windows.DependencyProperty CursorTrackEnabledProperty =
+            System.Windows.DependencyProperty.Register("CursorTrackEnabled", typeof(bool), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(true, CursorTrackEnabledChanged));
+        internal static void CursorTrackEnabledChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.m_bEnableCursorTracking = (bool)e.NewValue;
+            impl.SetProperty(0u, "");
         }
         public override void InvalidateData()
         {
             if (IsDisposed)
             {
-                throw new ObjectDisposedException(tawgm.rbqwg(10736), tawgm.rbqwg(10718));
+                throw new ObjectDisposedException(StringTable.Get(10736), StringTable.Get(10718));
             }
             rbnef = true;
             base.InvalidateData();
@@ -223,7 +209,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (IsDisposed)
             {
-                throw new ObjectDisposedException(tawgm.rbqwg(10539), tawgm.rbqwg(10502));
+                throw new ObjectDisposedException(StringTable.Get(10539), StringTable.Get(10502));
             }
             if (m_axisX == null || m_axisY == null || m_iPointCount < 1)
             {
@@ -231,7 +217,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             if (useDIP)
             {
-                x = DpiHelper.DipToPx(x, true);
+                x = global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
             }
             bool bReversedX = m_axisX.m_bReversed;
             lock (m_lockPointsChanged)
@@ -240,11 +226,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     segmentIndex = m_axisX.GetRangeIndexAt(x);
                 }
-                List<gtayw> listSegmentsX = (segmentIndex == 0) ? m_axisX.navbq.yxkhn : m_axisX.navbq.yxkho;
-                gtayw axisSegmentX = null;
+                List<AxisRange> listSegmentsX = (segmentIndex == 0) ? m_axisX.m_segments.ListVisibleRangePage0 : m_axisX.m_segments.ListVisibleRangePage1;
+                AxisRange axisSegmentX = null;
                 for (int nn = 0; nn < listSegmentsX.Count; nn++)
                 {
-                    if (listSegmentsX[nn].oqoit.Left <= x && x <= listSegmentsX[nn].oqoit.Right)
+                    if (listSegmentsX[nn].DrawRectangle.Left <= x && x <= listSegmentsX[nn].DrawRectangle.Right)
                     {
                         axisSegmentX = listSegmentsX[nn];
                         break;
@@ -306,15 +292,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 float d2 = (float)Math.Abs(dX2 - x);
                 if (d1 < d2)
                 {
-                    result.NearestX = useDIP ? DpiHelper.PxToDip(dX, true) : dX;
+                    result.NearestX = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(dX, true) : dX;
                     result.MinIndex = nResult;
-                    result.CoordBottom = result.CoordTop = useDIP ? DpiHelper.PxToDip(dBottom, false) : dBottom;
+                    result.CoordBottom = result.CoordTop = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(dBottom, false) : dBottom;
                 }
                 else
                 {
-                    result.NearestX = useDIP ? DpiHelper.PxToDip(dX2, true) : dX2;
+                    result.NearestX = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(dX2, true) : dX2;
                     result.MinIndex = nResult + 1;
-                    result.CoordBottom = result.CoordTop = useDIP ? DpiHelper.PxToDip(dBottom2, false) : dBottom2;
+                    result.CoordBottom = result.CoordTop = useDIP ? global::ElvaRo.WPF.BindableCharting.DpiHelper.PxToDip(dBottom2, false) : dBottom2;
                 }
                 return result;
             }
@@ -328,23 +314,23 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (IsDisposed)
             {
-                throw new ObjectDisposedException(tawgm.rbqwg(10294), tawgm.rbqwg(10278));
+                throw new ObjectDisposedException(StringTable.Get(10294), StringTable.Get(10278));
             }
             if (useDIP)
             {
-                y = (int)DpiHelper.DipToPx((float)y, false);
+                y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)y, false);
             }
             double dVal;
             if (m_Chart != null && m_axisX != null && m_axisY != null && 0 < m_iPointCount)
             {
                 if (m_axisX.CoordToValue(x, out dVal, false, useDIP))
                 {
-                    m_axisX.CoordsToValues(new int[]{ (int)m_axisX.navbu.oqoit.Left,
-                        (int)m_axisX.navbu.oqoit.Right }, out double[] hitVals, false);
+                    m_axisX.CoordsToValues(new int[]{ (int)m_axisX.m_activeAxisRange.DrawRectangle.Left,
+                        (int)m_axisX.m_activeAxisRange.DrawRectangle.Right }, out double[] hitVals, false);
                     // Converts the pixel tolerance to axis units: units per pixel of the axis
                     // times half of (width + 2).
                     double dCompensate = (hitVals[1] - hitVals[0]) /
-                        m_axisX.navbu.oqoit.Width * (m_dLineWidth + 2) / 2;
+                        m_axisX.m_activeAxisRange.DrawRectangle.Width * (m_dLineWidth + 2) / 2;
                     if (dVal < rbrkw() - dCompensate)
                     {
                         return false;
@@ -366,7 +352,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
                     if (useDIP)
                     {
-                        x = (int)DpiHelper.DipToPx((float)x, true);
+                        x = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx((float)x, true);
                     }
                     PointFloat ptTarget = new PointFloat(x, y);
                     // Raw mode walks from the found sample outward in both directions while
@@ -449,13 +435,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return rbndl || (m_iBinStartIndexForAllData <= binIndex && !(binIndex > m_iBinIndexActive));
         }
         /// <summary>
-        /// Colors are stored only as a System.Drawing.Color, so the render color is rebuilt from it
+        /// Colors are stored only as a UI color, so the render color is rebuilt from it
         /// after deserialization.
         /// </summary>
         [OnDeserialized]
         void RestoreAfterDeserialization(StreamingContext context)
         {
-            m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorRef);
+            m_color = ElvaRo.RenderingDefinitions.MediaColorExtensions.ToColorRD(m_colorRef);
             rbneq = -1;
         }
         /// <summary>
@@ -599,56 +585,49 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [System.ComponentModel.Description("Width of line.")]
         public double Width
         {
-            get
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(tawgm.rbqwg(11479), tawgm.rbqwg(11467));
-                }
-                return m_dLineWidth;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(tawgm.rbqwg(11307), (tawgm.rbqwg(11291)));
-                }
-                // Widths below one pixel are raised to one.
-                if (value < 1)
-                {
-                    m_dLineWidth = 1;
-                }
-                else
-                {
-                    m_dLineWidth = value;
-                }
-                OnPropertyChanged(this, this, 96u, "");
-            }
+            get { return (double)GetValue(WidthProperty); }
+            set { SetValue(WidthProperty, value); }
+        }
+
+        /// <summary>
+        /// Clamps the keep level to 1..100.
+        /// </summary>
+        private static object CoerceScrollModePointsKeepLevel(System.Windows.DependencyObject d, object value)
+        {
+            return Math.Max(1, Math.Min(100, (int)value));
+        }
+        /// <summary>
+        /// Widths below one pixel are raised to one.
+        /// </summary>
+        private static object CoerceWidth(System.Windows.DependencyObject d, object value)
+        {
+            return (double)value < 1 ? 1.0 : value;
+        }
+        public static readonly System.Windows.DependencyProperty WidthProperty =
+            System.Windows.DependencyProperty.Register("Width", typeof(double), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(1.0, WidthChanged, CoerceWidth));
+        internal static void WidthChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.m_dLineWidth = (double)e.NewValue;
+            impl.SetProperty(96u, "");
         }
         /// <summary>
         /// The line color.
         /// </summary>
         [System.ComponentModel.Description("Line color.")]
-        public System.Drawing.Color Color
+        public System.Windows.Media.Color Color
         {
-            get
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(tawgm.rbqwg(11387), tawgm.rbqwg(12278));
-                }
-                return m_colorRef;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(tawgm.rbqwg(12246), tawgm.rbqwg(12230));
-                }
-                m_colorRef = value;
-                m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorRef);
-                OnPropertyChanged(this, this, 96u, "");
-            }
+            get { return (System.Windows.Media.Color)GetValue(ColorProperty); }
+            set { SetValue(ColorProperty, value); }
+        }
+        public static readonly System.Windows.DependencyProperty ColorProperty =
+            System.Windows.DependencyProperty.Register("Color", typeof(System.Windows.Media.Color), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(System.Windows.Media.Colors.Yellow, ColorChanged));
+        internal static void ColorChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.m_colorRef = (System.Windows.Media.Color)e.NewValue;
+            impl.m_color = ElvaRo.RenderingDefinitions.MediaColorExtensions.ToColorRD(impl.m_colorRef);
+            impl.SetProperty(96u, "");
         }
         /// <summary>
         /// Series title.
@@ -656,23 +635,16 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [System.ComponentModel.Description("Series title.")]
         public SeriesTitle Title
         {
-            get
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(tawgm.rbqwg(12070), tawgm.rbqwg(12041));
-                }
-                return m_title;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(tawgm.rbqwg(12137), tawgm.rbqwg(12479));
-                }
-                inhvy(value);
-                OnPropertyChanged(this, this, 0u, "");
-            }
+            get { return (SeriesTitle)GetValue(TitleProperty); }
+            set { SetValue(TitleProperty, value); }
+        }
+        public static readonly System.Windows.DependencyProperty TitleProperty =
+            System.Windows.DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata((SeriesTitle)null, TitleChanged));
+        internal static void TitleChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.inhvy((SeriesTitle)e.NewValue);
+            impl.SetProperty(0u, "");
         }
         internal double m_dOffset;
 
@@ -735,7 +707,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// Maps a global sample index to a block and an offset within it using the start-index
         /// table. Returns false when the index lies outside the stored blocks.
         /// </summary>
-        internal bool inhwf(int index, out int blockIndex, out int indexInBlock)
+        internal bool FindBlockIndexes(int index, out int blockIndex, out int indexInBlock)
         {
             blockIndex = -1;
             indexInBlock = -1;
@@ -845,13 +817,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (rbndx)
                 {
-                    throw new Exception(tawgm.rbqwg(11172) + rbnes);
+                    throw new Exception(StringTable.Get(11172) + rbnes);
                 }
                 if (m_iPointCount <= index)
                 {
                     return false;
                 }
-                if (inhwf(index, out var block, out var indexInBlock))
+                if (FindBlockIndexes(index, out var block, out var indexInBlock))
                 {
                     point = GetSeriesDataPointFromBlock(block, indexInBlock);
                     return true;
@@ -862,12 +834,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual int GetPointCountInBlock(int blockIndex)
         {
-            throw new NotSupportedException(tawgm.rbqwg(11058));
+            throw new NotSupportedException(StringTable.Get(11058));
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual double GetYValue(int blockIndex, int indexInBlock)
         {
-            throw new NotSupportedException(tawgm.rbqwg(11010));
+            throw new NotSupportedException(StringTable.Get(11010));
         }
         /// <summary>
         /// Clip-space scale per X unit: the plot-to-view width ratio over the X range, doubled
@@ -895,7 +867,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
         internal virtual PointDouble2D GetSeriesDataPointFromBlock(int blockIndex, int indexInBlock)
         {
-            throw new NotSupportedException(tawgm.rbqwg(11114));
+            throw new NotSupportedException(StringTable.Get(11114));
         }
         public virtual bool GetXMinMax(out double xMin, out double xMax)
         {
@@ -1019,7 +991,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             if (!rbnen && graphWidth == rbndq && m_aBinPoints != null && rbndy == minX &&
                 rbndz == maxX && 0 <= rbneh)
             {
-                inhwk(minX);
+                rbnfb(minX);
                 return;
             }
             else
@@ -1029,12 +1001,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (renderPass == 2 && refreshLevel == 0 && maxX < m_axisX.m_dScrollPos && graphWidth == rbndq &&
                     m_aBinPoints != null && 0 <= rbneh)
                 {
-                    inhwk(minX);
+                    rbnfb(minX);
                     return;
                 }
                 else
                 {
-                    inhwi(graphWidth);
+                    rbnfa(graphWidth);
                     int n = rbneh;
                     double dPrevVal = float.MaxValue, dPrevVal2 = float.MinValue;
                     bool bForceRefresh = false;
@@ -1131,7 +1103,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     {
                         if (rbneh == m_iPointCount)
                         {
-                            inhwk(minX);
+                            rbnfb(minX);
                             return;
                         }
                         else
@@ -1210,13 +1182,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     // The live-bin count is refreshed only when a new bin was written.
                     if (nComputed != nComputed2)
                     {
-                        inhwk(minX);
+                        rbnfb(minX);
                     }
                     rbnen = false;
                 }
             }
         }
-        internal void inhwi(float graphWidth)
+        internal void rbnfa(float graphWidth)
         {
             // Capacity is three bins per pixel, rounded down to an even number; 801 pixels give
             // 2402 bins.
@@ -1267,12 +1239,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (rbndx)
                 {
-                    throw new Exception(tawgm.rbqwg(10893) + rbnes);
+                    throw new Exception(StringTable.Get(10893) + rbnes);
                 }
                 if (refreshLevel == 0)
                 {
                     UpdatePointsPerPixel(minX, maxX, graphWidth);
-                    rbned = m_axisX.navbt.vuomg;
+                    rbned = m_axisX.m_activePageSettings.XFactor;
                 }
                 m_axisY.GetGraphSegmentTopAndHeight(out var yTop, out var yHeight);
                 rbnee = yHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
@@ -1308,7 +1280,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal virtual void RefreshRenderingData(double minX, double maxX, int refreshLevel,
             int renderPass, ref ColorRD[] colors, ref float[][] transforms, ref double[][,] bins,
             ref float[][][] data, ref float[][][,] data2, ref double[][][,] data3,
-            int graphWidth, bool reversedY, ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
+            int graphWidth, bool reversedY, MultiSeriesCommonProperties renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
         {
             rbndb = false;
             if (m_Chart == null || m_Chart.m_viewXY == null || m_axisX == null || m_axisY == null)
@@ -1547,7 +1519,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// still filling with a full bin width of samples left, that bin is excluded from the
         /// count.
         /// </summary>
-        internal void inhwk(double minX)
+        internal void rbnfb(double minX)
         {
             if (m_aBinPoints == null) return;
             rbndb = true;
@@ -1622,7 +1594,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (IsDisposed)
             {
-                throw new ObjectDisposedException(tawgm.rbqwg(11732), tawgm.rbqwg(11536));
+                throw new ObjectDisposedException(StringTable.Get(11732), StringTable.Get(11536));
             }
             nearestIndex = -1;
             nearestSampleXValue = 0;
@@ -1647,10 +1619,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         {
             if (IsDisposed)
             {
-                throw new ObjectDisposedException(tawgm.rbqwg(11626), tawgm.rbqwg(11612));
+                throw new ObjectDisposedException(StringTable.Get(11626), StringTable.Get(11612));
             }
             ClearInt();
-            OnPropertyChanged(this, this, 0u, "");
+            SetProperty(0u, "");
         }
         /// <summary>
         /// Resets all sample, block and bin bookkeeping under the data lock while flagged busy, so
@@ -1663,9 +1635,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 if (rbndx)
                 {
-                    throw new Exception(tawgm.rbqwg(11426));
+                    throw new Exception(StringTable.Get(11426));
                 }
-                ModifyingDataPoints(tawgm.rbqwg(11495), true);
+                ModifyingDataPoints(StringTable.Get(11495), true);
                 m_iPointCount = 0;
                 m_iBinIndexActive = -1;
                 m_iBinStartIndexForAllData = 0;
@@ -1686,7 +1658,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     CreateEmptyDataArray();
                 }
-                ModifyingDataPoints(tawgm.rbqwg(11495), false);
+                ModifyingDataPoints(StringTable.Get(11495), false);
             }
             rbnem[0] = true;
             rbnem[1] = true;
@@ -1711,7 +1683,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 heightCoord = 1;
             }
-            scaleY = 2 / m_Chart.lmtcs;
+            scaleY = 2 / m_Chart.rbixc;
             float dBottomStay = coordinateMin;
             if (m_axisY.m_bReversed)
             {
@@ -1721,7 +1693,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             {
                 dBottomStay += heightCoord;
             }
-            offsetY = 1 - (dBottomStay) / m_Chart.lmtcs * 2 + (float)(m_dOffset * rbnee * scaleY);
+            offsetY = 1 - (dBottomStay) / m_Chart.rbixc * 2 + (float)(m_dOffset * rbnee * scaleY);
         }
 
         /// <summary>
@@ -1758,10 +1730,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 if (0 < rbncy)
                 {
                     double firstX = GetSeriesXFromIndex(min);
-                    float yReference = m_Chart.lmtkp;
+                    float yReference = m_Chart.rbjex;
                     if (reversedY)
                     {
-                        yReference = m_Chart.rbixd - m_Chart.lmtkr;
+                        yReference = m_Chart.rbixd - m_Chart.rbjez;
                         scaleX = -scaleX;
                         widthRatio = -widthRatio;
                     }
@@ -1772,7 +1744,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             else
             {
                 scaleX = inhxh(m_Chart.rbixd);
-                if (!rbndb) inhwk(minX);
+                if (!rbndb) rbnfb(minX);
                 if (m_iBinCountToRender <= 0) return;
                 double firstBinX = m_aBinPoints[m_iBinStartIndexForAllData, 0];
                 rbncx = 0;
@@ -1783,10 +1755,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     rbncy *= 2;
                 }
                 double xRange = maxX - minX;
-                float yReference2 = m_Chart.lmtkp;
+                float yReference2 = m_Chart.rbjex;
                 if (reversedY)
                 {
-                    yReference2 = m_Chart.rbixd - m_Chart.lmtkr;
+                    yReference2 = m_Chart.rbixd - m_Chart.rbjez;
                     scaleX = -scaleX;
                     widthRatio = -widthRatio;
                 }
@@ -1831,7 +1803,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// is the first pair with prev &lt; level &lt;= current; a negative edge is prev &gt; level
         /// &gt;= current. Returns the X of the crossing sample.
         /// </summary>
-        internal bool inhwm(out double triggerX, int startIndex, int blockIndex,
+        internal bool SeekTriggerPosInt(out double triggerX, int startIndex, int blockIndex,
             double level, double minX, double maxX, TriggeringEdge edge)
         {
             int nLastCA = m_aSampleIndex[blockIndex];
@@ -1852,7 +1824,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 bool b2 = GetYValueAtIndex(i, ref blockIndex, ref nLastCA, out val2);
                 if (b & b2)
                 {
-                    if (edge == TriggeringEdge.Positive)
+                    if (edge == TriggeringEdge.Raising)
                     {
                         if (val1 < level && level <= val2)
                         {
@@ -1879,7 +1851,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// candidate nearest the cursor; its values come from converting the pixel position back
         /// through the axes. NaN is returned when there is no candidate.
         /// </summary>
-        internal PointFloat inhwn(PointFloat point1, PointFloat point2, gtayw segment,
+        internal PointFloat GetClosestPoint(PointFloat point1, PointFloat point2, AxisRange segment,
             RectangleRD area, int segmentIndex, long index1, long index2, PointFloat cursorPoint, ref float distance, out PointDouble2D value)
         {
             List<PointFloat> list0 = new List<PointFloat>(2);
@@ -1954,6 +1926,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal int m_iBinIndexActive;
         [System.NonSerialized]
         internal int m_iBinCountToRender;
+        /// <summary>X and Y pixel edges the digital series' rectangles start from (DigitalLineSeries sets them, LanneRen.15 reads them).</summary>
+        internal float m_fEdgeHorizontal;
+        internal float m_fEdgeVertical;
         [System.NonSerialized]
         internal int rbndo;
         [System.NonSerialized]
@@ -2031,73 +2006,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
         #region --- Title, ITitled ---
         internal SeriesTitle m_title;
-        internal System.Drawing.Color m_colorRef;
+        internal System.Windows.Media.Color m_colorRef;
 
-        #region --- ILegendBoxItem ---
-
-        BorderedFilledTitle ILegendBoxItem.Title
-        {
-            get
-            {
-                return m_title;
-            }
-        }
-
-        void ILegendBoxItem.whdex(int x, int y, int width, int height,
-            bool rebuild, IRenderingEngine engine, Views.LegendBoxBase legendBox)
-        {
-            if (!(m_Parent is ViewXY)) return;
-            if (m_bVisible)
-            {
-                if (rbnek == null || rebuild)
-                {
-                    gtanv.cfdum(ref rbnek);
-                    rbnek = engine.xwzgf(width, new PointFloat[2]
-                    {
-                        new PointFloat(x, y),
-                        new PointFloat(x + width, y)
-                    }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, m_color.ivhfw(), gtasd.nkutr, true, false);
-                }
-                RectangleRD clientRD = LightningChart.GetLegendContentRectangle(legendBox, false);
-                if (0 < clientRD.Width && 0 < clientRD.Height)
-                {
-                    RectangleRD previousClip = engine.xwzea();
-                    engine.xwzic(clientRD);
-                    engine.xwzdk(rbnek);
-                    engine.xwzic(previousClip);
-                }
-            }
-        }
-        void ILegendBoxItem.whdey(int x, int y, int width, int height,
-            ElvaRo.RenderingEngines.Gdi.RenderDeviceGDIPlus graphics, Views.LegendBoxBase legendBox)
-        {
-            if (!(m_Parent is ViewXY)) return;
-            if (m_bVisible)
-            {
-                LineStyle lineStyle = new LineStyle((IChartNode)null);
-                lineStyle.Width = m_dLineWidth;
-                lineStyle.Pattern = LinePattern.Solid;
-                lineStyle.Color = (System.Drawing.Color)m_color;
-                lineStyle.AntiAliasing = LineAntialias.Normal;
-                lineStyle.natjn = gtasd.nkutr;
-                ElvaRo.RenderingEngines.Gdi.DrawDataGdi line = graphics.MakeLegendIconLineDrawData(width, new PointFloat[2]
-                {
-                    new PointFloat(x, y),
-                    new PointFloat(x + width, y)
-                }.ToRenderingType(), lineStyle);
-                RectangleRD clientRD = LightningChart.GetLegendContentRectangle(legendBox, true);
-                if (0 < clientRD.Width && 0 < clientRD.Height)
-                {
-                    RectangleRD previousClip = graphics.GetClipRect();
-                    graphics.SetClipRect(clientRD);
-                    graphics.DrawWithDrawData(line, true);
-                    graphics.SetClipRect(previousClip);
-                }
-                lineStyle.Dispose();
-                line.Dispose();
-            }
-        }
-        #endregion
         #endregion
 
         #region --- IDataCursor ---
@@ -2131,8 +2041,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             float segmentTop;
             float segmentHeight;
             this.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-            RectangleRD area = this.m_axisX.FindSegment((int)x, (int)cursorPoint.Y, segmentIndex, true).oqoit;
-            bool bClampY = this.m_eLimitYToSegment != LimitYToSegment.NoClamping;
+            RectangleRD area = this.m_axisX.FindSegment((int)x, (int)cursorPoint.Y, segmentIndex, true).DrawRectangle;
+            bool bClampY = this.m_eLimitYToSegment != LimitYToSegment.None;
             if (bClampY)
             {
                 area.Y = segmentTop;
@@ -2206,7 +2116,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
             else
             {
-                gtayw valueRange = this.m_axisX.FindSegment((int)x, (int)cursorPoint.Y, segmentIndex, true);
+                AxisRange valueRange = this.m_axisX.FindSegment((int)x, (int)cursorPoint.Y, segmentIndex, true);
                 if (valueRange == null)
                 {
                     snappedPoint = new PointFloat(float.NaN, float.NaN);
@@ -2315,7 +2225,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             {
                                 var P = new PointFloat(x1, y1);
                                 var Q = new PointFloat(x2, y2);
-                                snappedPoint = this.inhwn(P, Q, valueRange, area, segmentIndex, index - 1, index,
+                                snappedPoint = this.GetClosestPoint(P, Q, valueRange, area, segmentIndex, index - 1, index,
                                     cursorPoint, ref minDistance, out result);
                                 // A flat segment snaps at the segment's Y so rounding in the
                                 // back-conversion does not drift the value.

@@ -260,8 +260,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             if (rbneg)
             {
-                m_iLastXIndexOfLow -= reducedSampleCount;
-                m_iLastXIndexOfHigh -= reducedSampleCount;
+                rbndc -= reducedSampleCount;
+                rbndd -= reducedSampleCount;
             }
 
             // The reader restarts at the first remaining block, using that block's rebased start
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             rbncr = 0;
                             iPointsDeleted = m_iPointCount; // All points deleted.
                             rbneh = -1;
-                            m_dColumnPackingXMin = xValue;
+                            rbndy = xValue;
                             break;
                         }
 

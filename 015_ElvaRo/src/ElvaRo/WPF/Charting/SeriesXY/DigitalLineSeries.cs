@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         }
         internal override void rbriy(ChartNode node)
         {
-            if (!this.rbfhb || this.m_Parent == null || (object)this.m_Parent.Chart == (object)null || this.m_Parent.Chart.m_viewXY.m_listDigitalLineSeries == null)
+            if (!this.IsDisposed || this.m_Parent == null || (object)this.m_Parent.Chart == (object)null || this.m_Parent.Chart.m_viewXY.m_listDigitalLineSeries == null)
                 return;
             this.m_Parent.Chart.m_viewXY.m_listDigitalLineSeries.Remove((DigitalLineSeries)node);
         }
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         /// <returns></returns>
         public long AddBits(UInt32[] data, bool invalidateChart)
         {
-            int oldBlockCount = rbnfj(data, invalidateChart);
+            int oldBlockCount = AddBlockData(data, invalidateChart);
             // Each word holds 32 samples, so the returned word count times 32 is the bit count.
             // For example, 3 words give 96 bits.
             m_nMMCount = ((long)oldBlockCount) * 32;
@@ -307,13 +307,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             float graphWidth
             )
         {
-            int index1 = SeriesBaseXY.rbnyc(this, xMin, m_iPointCount);
-            int index2 = SeriesBaseXY.rbnyc(this, xMax, m_iPointCount);
+            int index1 = SeriesBaseXY.GetNearestIndex(this, xMin, m_iPointCount);
+            int index2 = SeriesBaseXY.GetNearestIndex(this, xMax, m_iPointCount);
 
             PointDouble2D point1;
-            rbnsm(index1, out point1);
+            GetPointAtIndex(index1, out point1);
             PointDouble2D point2;
-            rbnsm(index2, out point2);
+            GetPointAtIndex(index2, out point2);
             float coord2 = m_axisX.ValueToCoordPx(point2.X, false, (AxisRange)null);
             float coord1 = m_axisX.ValueToCoordPx(point1.X, false, (AxisRange)null);
             // Gives samples per horizontal pixel. The sign is dropped because reversed axes give
@@ -552,7 +552,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         double IDataReader.getX(int index)
         {
             PointDouble2D pt;
-            if (rbnsm(index, out pt))
+            if (GetPointAtIndex(index, out pt))
             {
                 return pt.X;
             }
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         double IDataReader.getY(int index)
         {
             double yVal;
-            if (rbnex(index, out yVal))
+            if (GetValueAtIndex(index, out yVal))
             {
                 return yVal;
             }
@@ -1026,7 +1026,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     var continuePrevious = 0 <= m_nLastMMBlockIndex;
                     if (continuePrevious)
                     {
-                        var firstRectIndex = rbrlh(xMin);
+                        var firstRectIndex = GetBinIndex(xMin);
                         if (0 <= firstRectIndex && xMin < m_aBinPoints[firstRectIndex, RECT_LEFT] && m_dFirstSampleTimeStamp <= xMin)
                         {
                             continuePrevious = false;
@@ -1397,7 +1397,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 m_axisX.CoordToValue(x, out double valueX, false, useDIP) &&
                 m_axisY.CoordToValue(y, out double valueY, false))
             {
-                var dataBlockIndex = rbrlh(valueX);
+                var dataBlockIndex = GetBinIndex(valueX);
                 if (dataBlockIndex < 0) return false;
 
                 // Get unit difference between two adjacent pixel values in horizontal direction
@@ -1587,7 +1587,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 var blockIndex = rbnsk(axisXVal, out dataArrayIndex, out sampleArrayIndex);
                 var sampleArrayStartIndex = m_aSampleIndex[dataArrayIndex];
                 PointDouble2D xy;
-                var yCoord = (m_eLimitYToSegment != YLimitToSegment.None) || m_bLimitYToStackSegment;
+                var yCoord = (m_eLimitYToSegment != LimitYToSegment.None) || m_bLimitYToStackSegment;
                 // search signal data containing mouse x
                 double minAxisYCoord, maxAxisYCoord;
                 if (rbnsm(blockIndex, ref dataArrayIndex, ref sampleArrayStartIndex, out xy, yCoord, false))
@@ -1737,7 +1737,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     return result;
                 }
 
-                var yCoord = (m_eLimitYToSegment != YLimitToSegment.None) || m_bLimitYToStackSegment;
+                var yCoord = (m_eLimitYToSegment != LimitYToSegment.None) || m_bLimitYToStackSegment;
 
                 int dataArrayIndex, sampleArrayIndex;
                 var blockLengthInBitsAdd = rbnsk(x, out dataArrayIndex, out sampleArrayIndex);
@@ -1825,8 +1825,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             var chart = m_Parent as ViewXY;
             m_axisY.GetGraphSegmentTopAndHeight(out float axisYGraphTop, out float axisYGraphHeight);
 
-            RectangleRD axisRect = m_axisX.FindSegment((int)mx, (int)mouse.Y, axisSegmentNdx, true).rbkzt;
-            var yCoord = (m_eLimitYToSegment != YLimitToSegment.None) || m_bLimitYToStackSegment;
+            RectangleRD axisRect = m_axisX.FindSegment((int)mx, (int)mouse.Y, axisSegmentNdx, true).DrawRectangle;
+            var yCoord = (m_eLimitYToSegment != LimitYToSegment.None) || m_bLimitYToStackSegment;
             // Use only single segment of axis, if wanted.
             if (yCoord) {
                 axisRect.Y = axisYGraphTop;
@@ -2066,7 +2066,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             set
             {
                 if (IsDisposed) throw new ObjectDisposedException("Series is disposed.", c_szSeriesDisposedErrorMessage);
-                SetBlockArray(value, false);
+                SetSeriesData(value, false);
                 OnPropertyChanged(this, this, 32u, "");
             }
         }

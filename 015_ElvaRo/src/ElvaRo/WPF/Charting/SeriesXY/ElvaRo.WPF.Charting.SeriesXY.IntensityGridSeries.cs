@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                             // contiguous block at byte 4·sizeY·column. The buffer is then
                             // column-major, so the texture is sized sizeY by sizeX and
                             // swapDimensions is set.
-                            Parallel.For(0, sizeX, tavrp.rbegm, column =>
+                            Parallel.For(0, sizeX, global::ElvaRo.LCMultiThreading.Options, column =>
                             {
                                 fixed (byte* pixelPtr = m_aPixels)
                                     Marshal.Copy(m_aFastColorsData[column], 0, new IntPtr(pixelPtr + 4 * (sizeY * column)), sizeY);
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                         else
                         {
-                            Parallel.For(0, sizeY, tavrp.rbegm, row =>
+                            Parallel.For(0, sizeY, global::ElvaRo.LCMultiThreading.Options, row =>
                             {
                                 fixed (byte* pixelPtr = m_aPixels)
                                     Marshal.Copy(m_aFastColorsData[row], 0, new IntPtr(pixelPtr + 4 * (sizeX * row)), sizeX);
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         // Per-point colours are written row-major at offset 4·(row·sizeX +
                         // column). Each parallel body pins the buffer itself, because a fixed
                         // pointer is only valid inside its own block.
-                        Parallel.For(0, sizeX, tavrp.rbegm, column =>
+                        Parallel.For(0, sizeX, global::ElvaRo.LCMultiThreading.Options, column =>
                         {
                             fixed (byte* pixelPtr = m_aPixels)
                             {
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 {
                     fixed (byte* pixelPtr = m_aPixels)
                     {
-                        int toneColor = rbnnx.rbhbh();
+                        int toneColor = rbnnx.ToArgb();
                         for (int offset = 0; offset < byteCount; offset += 4)
                             *(int*)(pixelPtr + offset) = toneColor;
                     }
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 // In both data orders the output is written row-major at 4·(row·sizeX + column).
                 // Only the read order of m_aFastValuesData differs: one array per column or one per row.
                 if (rbnow == IntensityGridValuesDataOrder.ColumnsRows)
-                    Parallel.For(0, sizeX, tavrp.rbegm, column =>
+                    Parallel.For(0, sizeX, global::ElvaRo.LCMultiThreading.Options, column =>
                     {
                         fixed (byte* pixelPtr = pixels)
                         {
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                         }
                     });
                 else
-                    Parallel.For(0, sizeY, tavrp.rbegm, row =>
+                    Parallel.For(0, sizeY, global::ElvaRo.LCMultiThreading.Options, row =>
                     {
                         fixed (byte* pixelPtr = pixels)
                         {
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     });
             }
             else
-                Parallel.For(0, sizeX, tavrp.rbegm, column =>
+                Parallel.For(0, sizeX, global::ElvaRo.LCMultiThreading.Options, column =>
                 {
                     fixed (byte* pixelPtr = pixels)
                     {

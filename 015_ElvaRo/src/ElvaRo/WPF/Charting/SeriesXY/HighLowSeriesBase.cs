@@ -44,10 +44,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal ColorRD rbnjv = ColorRD.Green;
 
 		[NonSerialized]
-		internal List<tawdd<tavxe>> rbnjw = new List<tawdd<tavxe>>();
+		internal List<DrawColumnsOnAxisRange<ElvaRo.RenderingDefinitions.DrawColumnForArea>> rbnjw = new List<DrawColumnsOnAxisRange<ElvaRo.RenderingDefinitions.DrawColumnForArea>>();
 
 		[NonSerialized]
-		internal List<tawdd<tavxe>> rbnjx = new List<tawdd<tavxe>>();
+		internal List<DrawColumnsOnAxisRange<ElvaRo.RenderingDefinitions.DrawColumnForArea>> rbnjx = new List<DrawColumnsOnAxisRange<ElvaRo.RenderingDefinitions.DrawColumnForArea>>();
 
 		[NonSerialized]
 		internal List<PagedDrawData> rbnjy = new List<PagedDrawData>();
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal float rbnku;
 
 		[NonSerialized]
-		internal tavxe rbnkv;
+		internal ElvaRo.RenderingDefinitions.DrawColumnForArea rbnkv;
 
 		[NonSerialized]
 		internal bool rbnkx;
@@ -168,11 +168,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
 		internal struct yswbj
 		{
-			public tavxe[] rbnlr;
+			public ElvaRo.RenderingDefinitions.DrawColumnForArea[] rbnlr;
 
 			public bool rbnls;
 
-			public yswbj(tavxe[] points, bool flag = false)
+			public yswbj(ElvaRo.RenderingDefinitions.DrawColumnForArea[] points, bool flag = false)
 			{
 				rbnlr = points;
 				rbnls = flag;
@@ -1408,7 +1408,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					for (var i = 0; i < list.Count; i++)
 					{
 						var block = list[i];
-						if (block.rbkvc <= x && x <= block.rbkvd)
+						if (block.MinX <= x && x <= block.MaxX)
 						{
 							blockIndex = i;
 							break;
@@ -1709,7 +1709,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				var firstKept = -1;
 				for (var i = 0; i < rbnjw.Count; i++)
 				{
-					if (coord <= rbnjw[i].rbkvc)
+					if (coord <= rbnjw[i].MinX)
 					{
 						firstKept = i;
 						break;
@@ -1751,15 +1751,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (segmentIndex == 1)
 					{
-						SolveNearestInBlock((int)coordX, ref result, rbnjx[blockIndex].rbkve);
+						SolveNearestInBlock((int)coordX, ref result, rbnjx[blockIndex].DrawColumns);
 					}
 					else
 					{
-						SolveNearestInBlock((int)coordX, ref result, rbnjw[blockIndex].rbkve);
+						SolveNearestInBlock((int)coordX, ref result, rbnjw[blockIndex].DrawColumns);
 					}
 					return result;
 				}
-				List<tawdd<tavxe>> list = null;
+				List<DrawColumnsOnAxisRange<ElvaRo.RenderingDefinitions.DrawColumnForArea>> list = null;
 				if (segmentIndex == 1)
 				{
 					list = rbnjx;
@@ -1775,9 +1775,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					for (var i = 0; i < list.Count; i++)
 					{
 						var block = list[i];
-						if (block.rbkvc <= coordX && coordX <= block.rbkvd)
+						if (block.MinX <= coordX && coordX <= block.MaxX)
 						{
-							var points = block.rbkve;
+							var points = block.DrawColumns;
 							if (points != null && points.Length != 0)
 							{
 								SolveNearestInBlock((int)coordX, ref result, points);
@@ -1808,7 +1808,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// axis. Coordinates outside the block clamp to the end point. Otherwise the loop narrows
 		/// to two neighbours and picks the closer one; on a tie it picks high.
 		/// </summary>
-		private void SolveNearestInBlock(int coordX, ref LineSeriesCoordinateSolveResult result, tavxe[] points)
+		private void SolveNearestInBlock(int coordX, ref LineSeriesCoordinateSolveResult result, ElvaRo.RenderingDefinitions.DrawColumnForArea[] points)
 		{
 			if (points != null)
 			{
@@ -1817,12 +1817,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				var reversed = m_axisX.m_bReversed;
 				if (reversed)
 				{
-					if (points[low].rbgxl <= coordX)
+					if (points[low].iX <= coordX)
 					{
 						ApplySolvedPoint(ref result, points[low]);
 						return;
 					}
-					if (coordX <= points[high].rbgxl)
+					if (coordX <= points[high].iX)
 					{
 						ApplySolvedPoint(ref result, points[high]);
 						return;
@@ -1830,12 +1830,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 				else
 				{
-					if (coordX <= points[low].rbgxl)
+					if (coordX <= points[low].iX)
 					{
 						ApplySolvedPoint(ref result, points[low]);
 						return;
 					}
-					if (points[high].rbgxl <= coordX)
+					if (points[high].iX <= coordX)
 					{
 						ApplySolvedPoint(ref result, points[high]);
 						return;
@@ -1845,7 +1845,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				while (true)
 				{
 					var point = points[middle];
-					if (coordX < point.rbgxl)
+					if (coordX < point.iX)
 					{
 						if (reversed)
 						{
@@ -1856,7 +1856,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 							high = middle;
 						}
 					}
-					else if (point.rbgxl < coordX)
+					else if (point.iX < coordX)
 					{
 						if (reversed)
 						{
@@ -1876,7 +1876,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					// stops here.
 					if (high - low < 2)
 					{
-						if (Math.Abs(points[low].rbgxl - coordX) < Math.Abs(points[high].rbgxl - coordX))
+						if (Math.Abs(points[low].iX - coordX) < Math.Abs(points[high].iX - coordX))
 						{
 							ApplySolvedPoint(ref result, points[low]);
 							break;
@@ -1897,42 +1897,42 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		/// Which stored coordinates become top and bottom depends on the Y axis direction, on
 		/// whether this is a HighLowSeries, and on the sign of rbgxv.
 		/// </summary>
-		private void ApplySolvedPoint(ref LineSeriesCoordinateSolveResult result, tavxe point)
+		private void ApplySolvedPoint(ref LineSeriesCoordinateSolveResult result, ElvaRo.RenderingDefinitions.DrawColumnForArea point)
 		{
-			result.MinIndex = point.rbfaw;
-			result.NearestX = point.rbgxl;
-			result.PointCount = point.rbgxm;
+			result.MinIndex = point.iMinIndex;
+			result.NearestX = point.iX;
+			result.PointCount = point.iPointsInColumn;
 			result.SolveStatus = LineSeriesSolveStatus.OK;
 			if (m_axisY.m_bReversed)
 			{
 				if (this is HighLowSeries)
 				{
-					if (0 <= point.rbgxv)
+					if (0 <= point.iReverseCount)
 					{
-						result.CoordTop = point.rbgxo;
-						result.CoordBottom = point.rbgxp;
+						result.CoordTop = point.fHighMinY;
+						result.CoordBottom = point.fLowMaxY;
 					}
 					else
 					{
-						result.CoordTop = point.rbgxq;
-						result.CoordBottom = point.rbgxn;
+						result.CoordTop = point.fLowMinY;
+						result.CoordBottom = point.fHighMaxY;
 					}
 				}
 				else
 				{
-					result.CoordTop = point.rbgxn;
-					result.CoordBottom = point.rbgxo;
+					result.CoordTop = point.fHighMaxY;
+					result.CoordBottom = point.fHighMinY;
 				}
 			}
-			else if (0 <= point.rbgxv)
+			else if (0 <= point.iReverseCount)
 			{
-				result.CoordTop = point.rbgxq;
-				result.CoordBottom = point.rbgxn;
+				result.CoordTop = point.fLowMinY;
+				result.CoordBottom = point.fHighMaxY;
 			}
 			else
 			{
-				result.CoordTop = point.rbgxo;
-				result.CoordBottom = point.rbgxp;
+				result.CoordTop = point.fHighMinY;
+				result.CoordBottom = point.fLowMaxY;
 			}
 		}
 
@@ -2138,8 +2138,8 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			rbnkn = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			rbnkk = new List<PagedDrawData>();
 			rbnkl = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			rbnjw = new List<tawdd<tavxe>>();
-			rbnjx = new List<tawdd<tavxe>>();
+			rbnjw = new List<DrawColumnsOnAxisRange<ElvaRo.RenderingDefinitions.DrawColumnForArea>>();
+			rbnjx = new List<DrawColumnsOnAxisRange<ElvaRo.RenderingDefinitions.DrawColumnForArea>>();
 			rbnkw = true;
 			UpdateRenderColors();
 		}
@@ -2559,7 +2559,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return double.NaN;
 		}
 
-		private int FindCoordIndex(float coordX, List<tawdd<tavxe>> blocks, out int blockIndex)
+		private int FindCoordIndex(float coordX, List<DrawColumnsOnAxisRange<ElvaRo.RenderingDefinitions.DrawColumnForArea>> blocks, out int blockIndex)
 		{
 			blockIndex = -1;
 			if (blocks == null)
@@ -2573,7 +2573,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				while (low != high)
 				{
 					var middle = (int)Math.Ceiling(((double)low + (double)high) / 2.0);
-					if (coordX < blocks[middle].rbkve[blocks[middle].rbkve.Length - 1].rbgxl)
+					if (coordX < blocks[middle].DrawColumns[blocks[middle].DrawColumns.Length - 1].iX)
 					{
 						low = middle;
 					}
@@ -2588,7 +2588,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				while (low != high)
 				{
 					var middle = (int)Math.Ceiling(((double)low + (double)high) / 2.0);
-					if (coordX < blocks[middle].rbkve[0].rbgxl)
+					if (coordX < blocks[middle].DrawColumns[0].iX)
 					{
 						high = middle - 1;
 					}
@@ -2599,7 +2599,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				}
 			}
 			blockIndex = low;
-			var points = blocks[low].rbkve;
+			var points = blocks[low].DrawColumns;
 			var pointLow = 0;
 			var pointHigh = points.Length - 1;
 			if (m_axisX.m_bReversed)
@@ -2607,7 +2607,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				while (pointLow != pointHigh)
 				{
 					var middle = (int)Math.Ceiling(((double)pointLow + (double)pointHigh) / 2.0);
-					if (coordX < points[middle].rbgxl)
+					if (coordX < points[middle].iX)
 					{
 						pointLow = middle;
 					}
@@ -2621,7 +2621,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			while (pointLow != pointHigh)
 			{
 				var middle = (int)Math.Ceiling(((double)pointLow + (double)pointHigh) / 2.0);
-				if (coordX < points[middle].rbgxl)
+				if (coordX < points[middle].iX)
 				{
 					pointHigh = middle - 1;
 				}

@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
         internal override double UpdatePointsPerPixel(double xAxisMin, double xAxisMax, float fAvailWidth)
         {
             // 1 point doesn't require decimation, so it's filtered out as earlier.
-            m_iPointsPerPixel = m_iMinPointPerPixelCountForColumnPacking - 1;
+            m_iPointsPerPixel = rbndw - 1;
             return m_iPointsPerPixel;
 
         }
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             return false;
         }
 
-        internal override void CalculateIndexesXFactorAndOffset(double xAxisMin, double xAxisMax, bool xReversed, out float xOffset, out float xFactor, bool gdi)
+        internal override void inhxw(double xAxisMin, double xAxisMax, bool xReversed, bool gdi, out float xOffset, out float xFactor)
         {
             rbneg = false;
 
@@ -388,13 +388,13 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // the -1..1 device range by CalculateXOffsetNonPacked.
             float graphWidth = m_Chart.GraphWidth / m_Chart.rbixd;
             xFactor = 2.0f / ((float)m_Chart.rbixd);
-            float xEdge = m_Chart.m_iMarginLeft;
+            float xEdge = m_Chart.rbjex;
 
             // With a reversed axis the offset is measured from the right margin and factor and
             // width are negated so X grows leftward.
             if (xReversed == true)
             {
-                xEdge = m_Chart.rbixd - m_Chart.m_iMarginRight;
+                xEdge = m_Chart.rbixd - m_Chart.rbjez;
                 xFactor = -xFactor;
                 graphWidth = -graphWidth;
             }
@@ -408,15 +408,15 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             // Every point is rendered from index 0, consistent with UpdatePointsPerPixel disabling
             // packing.
-            m_iDrawStartIndex = 0; // No downsampling for this Lite series
+            rbncx = 0; // No downsampling for this Lite series
             rbncy = m_iPointCount;
 
 
         }
 
-        internal override void RefreshRenderingData(double minimum, double maximum, int sweepPageIndex, int sweepPageCount, ref RenderingDefinitions.ColorRD[] aColors, ref float[][] aaOffsetAndFactor, ref double[][,] aaResampledDoubleData, ref float[][][] aaaSeriesOrigDataFloatSampleBlocks, ref float[][][,] aaaSeriesOrigDataFloatPointBlocks, ref double[][][,] aaaSeriesOrigDataDoublePointBlocks, int availableWidth, bool xReversed, RenderingDefinitions.MultiSeriesCommonProperties properties, bool isGdi, int seriesIndex)
+        internal override void RefreshRenderingData(double minimum, double maximum, int sweepPageIndex, int sweepPageCount, ref RenderingDefinitions.ColorRD[] aColors, ref float[][] aaOffsetAndFactor, ref double[][,] aaResampledDoubleData, ref float[][][] aaaSeriesOrigDataFloatSampleBlocks, ref float[][][,] aaaSeriesOrigDataFloatPointBlocks, ref double[][][,] aaaSeriesOrigDataDoublePointBlocks, int availableWidth, bool xReversed, RenderingDefinitions.MultiSeriesCommonProperties properties, bool isGdi, int seriesIndex, bool grabVisible)
         {
-            base.RefreshRenderingData(minimum, maximum, sweepPageIndex, sweepPageCount, ref aColors, ref aaOffsetAndFactor, ref aaResampledDoubleData, ref aaaSeriesOrigDataFloatSampleBlocks, ref aaaSeriesOrigDataFloatPointBlocks, ref aaaSeriesOrigDataDoublePointBlocks, availableWidth, xReversed, properties, isGdi, seriesIndex);
+            base.RefreshRenderingData(minimum, maximum, sweepPageIndex, sweepPageCount, ref aColors, ref aaOffsetAndFactor, ref aaResampledDoubleData, ref aaaSeriesOrigDataFloatSampleBlocks, ref aaaSeriesOrigDataFloatPointBlocks, ref aaaSeriesOrigDataDoublePointBlocks, availableWidth, xReversed, properties, isGdi, seriesIndex, grabVisible);
 
             // When data is unpacked the renderer receives the raw double point blocks directly,
             // and the other buffers are cleared so only one source is used for this series.
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 
             // The renderer needs the ring start block to read the blocks in order.
             properties.AllStartIndex[seriesIndex] = m_iStartBlockIndexForAllData;
-            properties.AxisFactor[seriesIndex, 0] = m_dXFactor;
+            properties.AxisFactor[seriesIndex, 0] = rbned;
         }
 
         /// <summary>
@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // Y is converted to pixels here but X only after CoordToValue, which takes the DIP
             // flag itself.
             if (useDIP)
-                y = (int)DpiHelper.DipToPx(y, false);
+                y = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(y, false);
             double xValue;
 
             if (m_Chart != null && m_axisX != null && m_axisY != null)
@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 double lineWidth = m_dLineWidth / 2.0;
 
                 if (useDIP)
-                    x = (int)DpiHelper.DipToPx(x, true);
+                    x = (int)global::ElvaRo.WPF.BindableCharting.DpiHelper.DipToPx(x, true);
 
                 float graphSegmentTop;
                 float graphSegmentHeight;
@@ -886,7 +886,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             // SetCurrentValue updates the count without replacing an existing binding on
             // PointCount.
             series.SetCurrentValue(LiteFreeformLineSeries.PointCountProperty, series.m_iPointCount);
-            series.InvalidateChart(32, null);
+            series.SetProperty(32, null);
         }
 
         #region Properties
@@ -992,7 +992,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 return;
 
             series.m_eLimitYToSegment = newVal;
-            series.InvalidateChart(0, null);
+            series.SetProperty(0, null);
 
         }
         #endregion

@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		#endregion Data/x-axis calcs
 
 		#region IDataReader --------------------------------
-		double IDataReader.GetXAtIndex(int index)
+		double IDataReader.getX(int index)
 		{
 			PointDouble2D dataPoint;
 			if(GetPointAtIndex(index, out dataPoint))
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			return double.NaN;
 		}
-		double IDataReader.GetYAtIndex(int index)
+		double IDataReader.getY(int index)
 		{
 			double value;
 			if(GetValueAtIndex(index, out value))
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			}
 			return double.NaN;
 		}
-		int IDataReader.ActualPointCount()
+		int IDataReader.getPointCount()
 		{
 			return m_iPointCount;
 		}
@@ -742,10 +742,10 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		#endregion ResampleToBins
 
 		internal override void RefreshRenderingData(double minimum, double maximum, int sweepPageIndex, int sweepPageCount, ref LCRD.ColorRD[] aColors, ref float[][] aaOffsetAndFactor, ref double[][,] aaResampledDoubleData,
-			ref Single[][][] aaaSeriesOrigDataFloatSampleBlocks, ref Single[][][,] aaaSeriesOrigDataFloatPointBlocks, ref double[][][,] aaaSeriesOrigDataDoublePointBlocks, int availableWidth, bool xReversed, LCRD.MultiSeriesCommonProperties properties, bool isGdi, int seriesIndex)
+			ref Single[][][] aaaSeriesOrigDataFloatSampleBlocks, ref Single[][][,] aaaSeriesOrigDataFloatPointBlocks, ref double[][][,] aaaSeriesOrigDataDoublePointBlocks, int availableWidth, bool xReversed, LCRD.MultiSeriesCommonProperties properties, bool isGdi, int seriesIndex, bool grabVisible)
 		{
 			base.RefreshRenderingData(minimum, maximum, sweepPageIndex, sweepPageCount, ref aColors, ref aaOffsetAndFactor, ref aaResampledDoubleData,
-				ref aaaSeriesOrigDataFloatSampleBlocks, ref aaaSeriesOrigDataFloatPointBlocks, ref aaaSeriesOrigDataDoublePointBlocks, availableWidth, xReversed, properties, isGdi, seriesIndex);
+				ref aaaSeriesOrigDataFloatSampleBlocks, ref aaaSeriesOrigDataFloatPointBlocks, ref aaaSeriesOrigDataDoublePointBlocks, availableWidth, xReversed, properties, isGdi, seriesIndex, grabVisible);
 			// Packed rendering uses resampled bins, so raw blocks are not passed; unpacked
 			// rendering passes the raw blocks directly.
 			if(rbneg)
@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				aaaSeriesOrigDataFloatPointBlocks[seriesIndex] = null;
 				aaaSeriesOrigDataDoublePointBlocks[seriesIndex] = m_aaSamples;
 			}
-			properties.AxisFactor[seriesIndex, 0] = m_dXFactor;
+			properties.AxisFactor[seriesIndex, 0] = rbned;
 		}
 
 		public override bool GetXMinMax(out double xMin, out double xMax)

@@ -671,6 +671,14 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		}
 
 		/// <summary>
+		/// True only after at least one point has been stored (joined from 008 PointLineSeriesBase.HasPoints).
+		/// </summary>
+		internal virtual bool HasPoints()
+		{
+			return 0 < m_iPointCount;
+		}
+
+		/// <summary>
 		/// The style is disposed only when a different instance replaces it. Passing null recreates
 		/// the default style.
 		/// </summary>

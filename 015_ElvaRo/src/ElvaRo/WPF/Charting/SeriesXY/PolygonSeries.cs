@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 				{
 					if (this.m_mouseHighlight == ElvaRo.WPF.Charting.Highlight.Simple)
 					{
-						iDrawColor = this.m_lineStyle.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50).rbhbh();
+						iDrawColor = this.m_lineStyle.m_color.CalculateGradient(global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50).ToArgb();
 					}
 					else
 					{

@@ -778,7 +778,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
             }
 
             bool bAscending = !xAxis.m_bReversed;
-            double dValue = m_dFirstSampleTimeStamp + (double)m_iDrawStartIndex / m_dSamplingFrequency;
+            double dValue = m_dFirstSampleTimeStamp + (double)rbncx / m_dSamplingFrequency;
             firstX = xAxis.ValueToCoordPx(dValue);
 
             if (bAscending)
@@ -1005,7 +1005,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                 aaaSeriesOrigDataDoublePointBlocks[seriesIndex] = null;
             }
 
-            properties.AxisFactor[seriesIndex, 0] = this.m_dXFactor;
+            properties.AxisFactor[seriesIndex, 0] = this.rbned;
         }
         #endregion
         #region Methods from ISingleLineSeriesSolveResultReturningSeries

@@ -1107,6 +1107,185 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			return	false;
 		}
 
+		// Joined from 016 SeriesBaseXY.GetNearestIndex (the series' nearest-index search; DigitalLineSeries, the
+		// lite series and the event markers call it).
+		/// <summary>
+		/// Finds the index of the data point whose x-value is nearest to the given x-value, skipping NaN values.
+		/// </summary>
+		internal static int GetNearestIndex(IDataReader reader, double x, int actualPointCount) {
+			// Binary search for the index whose x is nearest to x; assumes x-values ascend apart
+			// from NaN gaps. Returns -1 for an empty series, or when the whole searched range is
+			// NaN and no non-NaN neighbour is known.
+			if (actualPointCount < 1) {
+				return -1;
+			}
+			int low = 0;
+			int high = actualPointCount - 1;
+			int lastLow = low;
+			int lastHigh = high;
+			while (true) {
+				int mid = (low + high) / 2;
+				double midX = reader.getX(mid);
+				// A NaN at mid gives no order, so the loops below walk low up and high down to the
+				// nearest non-NaN values. That narrows the range without losing the ordering
+				// guarantee.
+				if (ChartTools.IsNaN(midX) && low != high) {
+					bool isNaN = true;
+					int startLow = low;
+					int startHigh = high;
+					while (isNaN && low < mid) {
+						low++;
+						midX = reader.getX(low);
+						isNaN = ChartTools.IsNaN(midX);
+						if (!isNaN) {
+							// A non-NaN value past x means the answer lies below it, so low falls
+							// back to the last known good bound.
+							if (x < midX) {
+								low = lastLow;
+							}
+							else {
+								lastLow = low;
+							}
+						}
+					}
+					if (isNaN) {
+						if (low == mid) {
+							low = lastLow;
+						}
+					}
+					else if (low == startLow) {
+						isNaN = true;
+					}
+					while (isNaN && low < high) {
+						high--;
+						midX = reader.getX(high);
+						isNaN = ChartTools.IsNaN(midX);
+						if (!isNaN) {
+							// The first non-NaN high that is still at or above x becomes the new
+							// upper bound. If it lies below x, high goes back to the previous
+							// bound and the walk stops.
+							if (x <= midX) {
+								lastHigh = high;
+							}
+							else {
+								high = lastHigh;
+								break;
+							}
+						}
+					}
+					if (isNaN) {
+						// The whole window is NaN. Fall back to the last known upper bound only if
+						// that bound holds a real value.
+						if (low == startLow && !ChartTools.IsNaN(reader.getX(lastHigh))) {
+							return lastHigh;
+						}
+						return -1;
+					}
+					// If the range shrank, search again. If it did not, compare the last known
+					// bounds directly; otherwise the loop would never end.
+					if (low != high) {
+						if (low != startLow || high != startHigh) {
+							continue;
+						}
+						low = lastLow;
+						high = lastHigh;
+						mid = low;
+						midX = reader.getX(mid);
+					}
+					else {
+						mid = low;
+					}
+				}
+				// The range has shrunk to one slot, because mid == low happens once high - low <=
+				// 1. Compare mid with its neighbours on each side and return whichever is closest.
+				if (mid == low) {
+					double midDiff = Math.Abs(midX - x);
+					// A difference within double.Epsilon counts as an exact hit.
+					if (midDiff <= double.Epsilon) {
+						return mid;
+					}
+					low = mid - 1;
+					if (low < 0) {
+						low = 0;
+					}
+					high = lastHigh;
+					bool isMidNaN = ChartTools.IsNaN(midDiff);
+					if (isMidNaN) {
+						// Walks outward past NaN neighbours. The index check comes after the read,
+						// so low can reach -1 and high can reach actualPointCount before the bound
+						// check ends the loop.
+						while (ChartTools.IsNaN(reader.getX(low)) && 0 <= low) {
+							low--;
+						}
+						while (ChartTools.IsNaN(reader.getX(high)) && high < actualPointCount) {
+							high++;
+						}
+					}
+					double lowX = reader.getX(low);
+					double highX = reader.getX(high);
+					if (isMidNaN) {
+						if (ChartTools.IsNaN(lowX) && ChartTools.IsNaN(highX)) {
+							// All neighbours are NaN, so the middle index is returned as a neutral
+							// choice. With 10 points this is index 5.
+							return actualPointCount / 2;
+						}
+						if (!ChartTools.IsNaN(lowX) && ChartTools.IsNaN(highX)) {
+							return low;
+						}
+						if (ChartTools.IsNaN(lowX) && !ChartTools.IsNaN(highX)) {
+							return high;
+						}
+						if (Math.Abs(lowX - x) < Math.Abs(highX - x)) {
+							return low;
+						}
+						return high;
+					}
+					bool isLowNaN = ChartTools.IsNaN(lowX);
+					bool isHighNaN = ChartTools.IsNaN(highX);
+					if (isLowNaN && isHighNaN) {
+						return mid;
+					}
+					if (!isLowNaN && isHighNaN) {
+						if (midDiff < Math.Abs(lowX - x)) {
+							return mid;
+						}
+						return low;
+					}
+					if (isLowNaN && !isHighNaN) {
+						if (midDiff < Math.Abs(highX - x)) {
+							return mid;
+						}
+						return high;
+					}
+					double lowDiff = Math.Abs(lowX - x);
+					double highDiff = Math.Abs(highX - x);
+					// On a tie, high beats mid and mid beats low. Worked example: x=5 with low=4,
+					// mid=5, high=6 gives mid, because midDiff 0 returns earlier.
+					if (highDiff <= midDiff && highDiff < lowDiff) {
+						return high;
+					}
+					if (lowDiff < midDiff) {
+						return low;
+					}
+					return mid;
+				}
+				// Standard bisection step. low and high stay at mid rather than mid±1, so the mid
+				// == low branch above is what ends the search.
+				if (midX < x) {
+					low = mid;
+				}
+				else if (x < midX) {
+					high = mid;
+				}
+				else {
+					return mid;
+				}
+				// Remember the last bounds that held real values, for the NaN walks.
+				lastLow = low;
+				lastHigh = high;
+			}
+		}
+
 		/// <summary>
 		/// Commas become periods, so "1,5" parses as 1.5. Any failure yields NaN.
 		/// </summary>

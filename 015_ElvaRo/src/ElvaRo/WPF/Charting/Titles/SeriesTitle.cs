@@ -62,7 +62,7 @@ namespace ElvaRo.WPF.Charting.Titles
         {
             // amvlw is rebuilt from the deserialized m_colorUI, matching how both are set together
             // in InitializeMembers.
-            m_color = m_colorUI.amwga();
+            m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
         }
         private void InitializeMembers()
         {

@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.Charting.Titles
         /// <returns>True if point is over object, false if not.</returns>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (useDIP) UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
+            if (useDIP) UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
             // For a rotated title the point is rotated by the angle around the centre of
             // m_rectDraw, so the axis-aligned test below applies to the rotated text.
             if (m_dAngle != 0)

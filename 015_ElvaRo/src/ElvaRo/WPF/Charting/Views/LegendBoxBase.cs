@@ -1936,12 +1936,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       }
 
       renderEngine.MakeShapeListDrawData(ref hsb.m_upButtonGeometry, 
-        new PointFloat[] { new PointFloat(x + iButtonW / 2.0f, yButton + iButtonH / 2.0f) }, 
+        (new PointFloat[] { new PointFloat(x + iButtonW / 2.0f, yButton + iButtonH / 2.0f) }).ToRenderingType(), 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_buttonOptions.m_buttonShape), 
         false, 
         false, 
         null,
-        PointColoringTarget.Off);
+        PointColoringTarget.Off.ToRenderingType());
 
       hsb.m_buttonOptions.m_buttonShape.m_color1RD = color1;
       hsb.m_buttonOptions.m_buttonShape.m_color2RD = color2;
@@ -1953,12 +1953,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       }
 
       renderEngine.MakeShapeListDrawData(ref hsb.m_downButtonGeometry,
-        new PointFloat[] { new PointFloat(x + width - iButtonW / 2.0f, yButton + iButtonH / 2.0f) },
+        (new PointFloat[] { new PointFloat(x + width - iButtonW / 2.0f, yButton + iButtonH / 2.0f) }).ToRenderingType(),
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_buttonOptions.m_buttonShape),
         false, 
         false, 
         null,
-        PointColoringTarget.Off);
+        PointColoringTarget.Off.ToRenderingType());
 
       hsb.m_buttonOptions.m_buttonShape.m_color1RD = color1;
       hsb.m_buttonOptions.m_buttonShape.m_color2RD = color2;
@@ -1983,16 +1983,16 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       if (hsb.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
         {
         if (hsb.m_buttonOptions.m_symbol.m_iBitmapResourceIndex < 0 || renderEngine.IsTextureDisposed(hsb.m_buttonOptions.m_symbol.m_iBitmapResourceIndex))
-            hsb.m_buttonOptions.m_symbol.m_iBitmapResourceIndex = renderEngine.CreateTexture(hsb.m_buttonOptions.m_symbol.rbikd, hsb.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+            hsb.m_buttonOptions.m_symbol.m_iBitmapResourceIndex = renderEngine.CreateTexture(hsb.m_buttonOptions.m_symbol.m_renderingBitmap, hsb.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
         }
 
       renderEngine.MakeShapeListDrawData(ref hsb.m_upArrowGeometry,
-        new PointFloat[] { new PointFloat(x + iButtonW / 2.0f + o, yButton + iButtonH / 2.0f + q) }, 
+        (new PointFloat[] { new PointFloat(x + iButtonW / 2.0f + o, yButton + iButtonH / 2.0f + q) }).ToRenderingType(), 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_buttonOptions.m_symbol), 
         false, 
         false,
         null,
-        PointColoringTarget.Off);
+        PointColoringTarget.Off.ToRenderingType());
 
       hsb.m_buttonOptions.m_symbol.m_dAngle = bt;
       o = 0;
@@ -2005,12 +2005,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         }
 
       renderEngine.MakeShapeListDrawData(ref hsb.m_downArrowGeometry,
-        new PointFloat[] { new PointFloat(x + width - iButtonW / 2.0f + o, yButton + iButtonH / 2.0f + q) }, 
+        (new PointFloat[] { new PointFloat(x + width - iButtonW / 2.0f + o, yButton + iButtonH / 2.0f + q) }).ToRenderingType(), 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_buttonOptions.m_symbol), 
         false, 
         false, 
         null,
-        PointColoringTarget.Off);
+        PointColoringTarget.Off.ToRenderingType());
       }
 
     // thumb
@@ -2027,12 +2027,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         }
 
       renderEngine.MakeShapeListDrawData(ref hsb.m_thumbGeometry, 
-        new PointFloat[] { new PointFloat(offsetX + length / 2, offsetY + bY1 / 2) }, 
+        (new PointFloat[] { new PointFloat(offsetX + length / 2, offsetY + bY1 / 2) }).ToRenderingType(), 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(hsb.m_scrollThumbOptions.m_buttonShape),
         false, 
         false, 
         null,
-        PointColoringTarget.Off);
+        PointColoringTarget.Off.ToRenderingType());
 
       if (h)
         {
@@ -2214,12 +2214,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       }
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_upButtonGeometry, 
-        new PointFloat[] { new PointFloat( x + width / 2.0f, y + iButtonH / 2.0f) }, 
+        (new PointFloat[] { new PointFloat( x + width / 2.0f, y + iButtonH / 2.0f) }).ToRenderingType(), 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape),
         false, 
         false, 
         null,
-        PointColoringTarget.Off);
+        PointColoringTarget.Off.ToRenderingType());
 
       m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = color1;
       m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = color2;
@@ -2231,12 +2231,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       }
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_downButtonGeometry, 
-        new PointFloat[] { new PointFloat(x + width / 2.0f, offsetY + iButtonH / 2.0f) }, 
+        (new PointFloat[] { new PointFloat(x + width / 2.0f, offsetY + iButtonH / 2.0f) }).ToRenderingType(), 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape),
         false, 
         false, 
         null,
-        PointColoringTarget.Off);
+        PointColoringTarget.Off.ToRenderingType());
 
       m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = color1;
       m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = color2;
@@ -2258,16 +2258,16 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
       if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_enumShape == Shape.Bitmap)
         {
         if (m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex < 0 || renderEngine.IsTextureDisposed(m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex))
-            m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex = renderEngine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.rbikd, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
+            m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapResourceIndex = renderEngine.CreateTexture(m_verticalScrollBar.m_buttonOptions.m_symbol.m_renderingBitmap, m_verticalScrollBar.m_buttonOptions.m_symbol.m_iBitmapAlphaLevel);
         }
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_upArrowGeometry, 
-        new PointFloat[1] { new PointFloat(x + width / 2.0f + dx, y + iButtonH / 2.0f + dy) }, 
+        (new PointFloat[1] { new PointFloat(x + width / 2.0f + dx, y + iButtonH / 2.0f + dy) }).ToRenderingType(), 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), 
         false, 
         false, 
         null,
-        PointColoringTarget.Off);
+        PointColoringTarget.Off.ToRenderingType());
 
       m_verticalScrollBar.m_buttonOptions.m_symbol.m_dAngle = angle;
       dx = 0;
@@ -2280,12 +2280,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         }
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_downArrowGeometry, 
-        new PointFloat[] { new PointFloat(x + width / 2.0f + dx, offsetY + iButtonH / 2.0f + dy) }, 
+        (new PointFloat[] { new PointFloat(x + width / 2.0f + dx, offsetY + iButtonH / 2.0f + dy) }).ToRenderingType(), 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), 
         false, 
         false, 
         null,
-        PointColoringTarget.Off);
+        PointColoringTarget.Off.ToRenderingType());
       }
 
     // thumb
@@ -2302,12 +2302,12 @@ internal bool IsOverHorizontalScrollBar(int x, int y) {
         }
 
       renderEngine.MakeShapeListDrawData(ref m_verticalScrollBar.m_thumbGeometry, 
-        new PointFloat[] { new PointFloat(offsetX + width / 2.0f, yThumb + thumbLength / 2) }, 
+        (new PointFloat[] { new PointFloat(offsetX + width / 2.0f, yThumb + thumbLength / 2) }).ToRenderingType(), 
         global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), 
         false, 
         false, 
         null,
-        PointColoringTarget.Off);
+        PointColoringTarget.Off.ToRenderingType());
 
       if (h)
         {

@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// </summary>
         internal virtual bool HandleDeviceEvent(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (DrawingEngine.IsValid(m_Chart, false) && m_Chart.m_eState != LightningChart.ChartState.Active)
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_eState != LightningChart.ChartState.Active)
             {
                 return false;
             }
@@ -697,12 +697,12 @@ namespace ElvaRo.WPF.Charting.Views
             }
             // A pending redraw is suppressed while BeginUpdate is active and animation requests
             // are still outstanding. It goes ahead when either counter allows it.
-            if ( bMouseOnChanged && DrawingEngine.IsValid(m_Chart, false) ) {
+            if ( bMouseOnChanged && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) ) {
                 bMouseOnChanged = m_Chart.m_iUpdateCount == 0 ||
                                 m_Chart.m_iAnimationRequestCounter <= 0;
             }
 
-            if (bMouseOnChanged || (DrawingEngine.IsValid(m_Chart, false) && m_Chart.m_bAnimationOn))
+            if (bMouseOnChanged || (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) && m_Chart.m_bAnimationOn))
             {
                 OnInvalidateRequest(this,this,0,"");
             }
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.Charting.Views
         /// </summary>
         internal virtual void SetChartCursor(Cursor eCursors)
         {
-            if (DrawingEngine.IsValid(m_Chart, false) &&
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false) &&
                 OwnerChart.Cursor != eCursors &&
                 OwnerChart.m_chartOptions.m_bAllowInternalMouseCursorChange)
                 OwnerChart.Cursor = eCursors;
@@ -1691,7 +1691,7 @@ namespace ElvaRo.WPF.Charting.Views
                     m_iMarginRight - m_iMarginLeft, m_iMarginBottom - m_iMarginTop);
 
                 m_margins = new Thickness(m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);
-                if (DrawingEngine.IsValid(m_Chart, false))
+                if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_Chart, false))
                 {
                     OwnerChart.RedrawGridAndData();
                     // The minimum height divides the vertical margins by the X factor and the

@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.Charting.Views
 					if (bSweeping)
 					{
 						action = storeAction;
-						this.m_Chart.AddMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "Sweeping is used in zoom disallowing mode.", "", true, null);
+						this.m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "Sweeping is used in zoom disallowing mode.", "", true, null);
 						return;
 					}
 				}

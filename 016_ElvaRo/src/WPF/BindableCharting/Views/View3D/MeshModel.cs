@@ -1,3 +1,4 @@
+using MouseHighlight = ElvaRo.WPF.BindableCharting.Highlight; // another name of the item highlight enum
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {
     using System;

@@ -223,14 +223,14 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         }
         /// <summary>
         /// The UI fields are assigned before SetCurrentValue. Each color callback therefore sees an
-        /// equal value and returns, without converting colors or calling InvalidateParent, and the
+        /// equal value and returns, without converting colors or calling InvalidateChart, and the
         /// render colors keep their initializers.
         /// </summary>
         public OrientationArrowsOptions3D(IChartNode owner) : base(owner)
         {
-            m_colorArrowXUI = ColorRD.Red.ToWPFColor();
-            m_colorArrowYUI = ColorRD.Green.ToWPFColor();
-            m_colorArrowZUI = ColorRD.Blue.ToWPFColor();
+            m_colorArrowXUI = ChartTools.CalcColor(ColorRD.Red);
+            m_colorArrowYUI = ChartTools.CalcColor(ColorRD.Green);
+            m_colorArrowZUI = ChartTools.CalcColor(ColorRD.Blue);
             SetCurrentValue(ColorArrowXProperty, m_colorArrowXUI);
             SetCurrentValue(ColorArrowYProperty, m_colorArrowYUI);
             SetCurrentValue(ColorArrowZProperty, m_colorArrowZUI);
@@ -259,9 +259,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         protected void OnDeserialized(StreamingContext context)
         {
             // Rebuilds the non-serialized render colors from the serialized WPF colors.
-            this.m_colorArrowX = m_colorArrowXUI.GetColorRD();
-            this.m_colorArrowY = m_colorArrowYUI.GetColorRD();
-            this.m_colorArrowZ = m_colorArrowZUI.GetColorRD();
+            this.m_colorArrowX = m_colorArrowXUI.ToColorRD();
+            this.m_colorArrowY = m_colorArrowYUI.ToColorRD();
+            this.m_colorArrowZ = m_colorArrowZUI.ToColorRD();
         }
         #endregion
 
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             }
 
             ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowXUI, newValue, ref val.m_colorArrowX);
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         /// <summary>
         /// Same pattern as the x-axis callback, for the y-axis color.
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             }
 
             ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowYUI, newValue, ref val.m_colorArrowY);
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         /// <summary>
         /// Same pattern as the x-axis callback, for the z-axis color.
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
             }
 
             ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowZUI, newValue, ref val.m_colorArrowZ);
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         /// <summary>
         /// Exact double comparison, so only an identical value is skipped. There is no range check,
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 return;
             }
             val.m_dArrowLength = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         /// <summary>
         /// As with the length, any width including zero or negative is stored.
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 return;
             }
             val.m_dArrowWidth = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         internal static void OnVisible(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 return;
             }
             val.m_bArrowVisible = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
 
         #endregion callbacks

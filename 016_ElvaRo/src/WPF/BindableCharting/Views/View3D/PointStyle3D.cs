@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         private void ConstructObject()
         {
             // Each Default* method assigns the field before SetCurrentValue. The change callback
-            // then sees an equal reference and returns without calling Set* or InvalidateParent.
+            // then sees an equal reference and returns without calling Set* or InvalidateChart.
             DefaultSize();
             DefaultRotation();
             DefaultShape2D();
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
         #region DP callbacks
 
         /// <summary>
-        /// Shape and shape-type callbacks store the value and call InvalidateParent only when it
+        /// Shape and shape-type callbacks store the value and call InvalidateChart only when it
         /// differs.
         /// </summary>
         internal static void OnShape(DependencyObject o, DependencyPropertyChangedEventArgs e)
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 return;
             }
             val.m_shape = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         internal static void OnShapeType(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 return;
             }
             val.m_shapeType = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         internal static void OnShape2DChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 return;
             }
             val.SetShape2D(newValue);
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         internal static void OnSize3D(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 return; ;
             }
             val.SetSize(newValue);
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         internal static void OnDetailLevel(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 return;
             }
             val.m_iDetailLevel = newValue;
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
         internal static void OnRotation3D(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.View3D
                 return; ;
             }
             val.SetRotation3D(newValue);
-            val.InvalidateParent();
+            val.InvalidateChart();
         }
 
         /// <summary>

@@ -18,6 +18,7 @@ using ElvaRo.WPF.BindableCharting.Titles;
 using ElvaRo.WPF.BindableCharting.TypeConverters;
 using SharpDX;
 using InternalEnums = ElvaRo.Common.InternalEnums;
+using static ElvaRo.WPF.BindableCharting.UserInteractiveObject; // nested InteractionState
 
 namespace ElvaRo.WPF.BindableCharting.Views.View3D
 {

@@ -1,3 +1,4 @@
+using static ElvaRo.WPF.BindableCharting.UserInteractiveObject; // nested InteractionState
 namespace ElvaRo.WPF.BindableCharting.Views.ViewSmith
 {
     using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;

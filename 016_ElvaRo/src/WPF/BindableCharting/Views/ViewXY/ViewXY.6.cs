@@ -7,6 +7,7 @@ using ElvaRo.WPF.BindableCharting.Maps;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.Common.InternalEnums;
+using static ElvaRo.WPF.BindableCharting.UserInteractiveObject; // nested InteractionState
 
 namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 {

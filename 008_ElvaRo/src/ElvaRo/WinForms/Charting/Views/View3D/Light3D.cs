@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				// is set; otherwise Target stays null.
 				this.m_target.ChangeParentChartNode(this);
 			}
-			else if(this.m_isCreatedByContructor)
+			else if(this.m_bIsCreatedByContructor)
 			{
 				this.this_inittarget();
 			}
@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			{
 				this.m_location.ChangeParentChartNode(this);
 			}
-			else if(this.m_isCreatedByContructor)
+			else if(this.m_bIsCreatedByContructor)
 			{
 				this.this_initlocation();
 			}

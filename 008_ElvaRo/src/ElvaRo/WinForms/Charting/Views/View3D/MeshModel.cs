@@ -726,7 +726,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // model, so its later changes reach ChildPropertyChanged.
             m_size = value;
             if (m_size != null)
-                m_size.SetSubNodeOwners(this);
+                m_size.ChangeParentChartNode(this);
             else
                 CreateSize();
             ExecPropertyChanged(this, this, 0u, "");
@@ -740,7 +740,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             m_rotation = value;
             if (m_rotation != null)
-                m_rotation.SetSubNodeOwners(this);
+                m_rotation.ChangeParentChartNode(this);
             else
                 CreateRotation();
             ExecPropertyChanged(this, this, 0u, "");
@@ -754,7 +754,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             m_position = value;
             if (m_position != null)
-                m_position.SetSubNodeOwners(this);
+                m_position.ChangeParentChartNode(this);
             else
                 CreatePosition();
             ExecPropertyChanged(this, this, 0u, "");
@@ -1746,7 +1746,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         internal override bool ChangeParentChartNode(IChartNodeInt ownerNode)
         {
-            bool r = base.SetSubNodeOwners(ownerNode);
+            bool r = base.ChangeParentChartNode(ownerNode);
             // A changed owner invalidates draw data. The axes are then taken from the new owner,
             // and the size, rotation and position nodes are re-owned.
             m_bIsDrawDataDirty |= r;
@@ -1754,13 +1754,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             UpdateAxesFromOwner();
 
             if (m_size != null)
-                r |= m_size.SetSubNodeOwners(this);
+                r |= m_size.ChangeParentChartNode(this);
 
             if (m_rotation != null)
-                r |= m_rotation.SetSubNodeOwners(this);
+                r |= m_rotation.ChangeParentChartNode(this);
 
             if (m_position != null)
-                r |= m_position.SetSubNodeOwners(this);
+                r |= m_position.ChangeParentChartNode(this);
 
             return r;
         }

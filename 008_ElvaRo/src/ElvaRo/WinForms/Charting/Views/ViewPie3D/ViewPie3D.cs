@@ -836,7 +836,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 					// Only an object in an active interaction state, not idle, hovered or
 					// released, gets the move first. If it declines the move, it loses its primary
 					// role.
-					if (userInteractiveObject != null && userInteractiveObject.m_enumInteractionState != UserInteractiveObject.InteractionState.IdleOver && userInteractiveObject.m_enumInteractionState != UserInteractiveObject.InteractionState.Idle && userInteractiveObject.m_enumInteractionState != UserInteractiveObject.InteractionState.Release)
+					if (userInteractiveObject != null && userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.IdleOver && userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle && userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Release)
 					{
 						userInteractionObject = userInteractiveObject;
 
@@ -848,7 +848,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 						m_UserInteractiveObjectInfo.m_UserInteractiveObject = null;
 						#endregion
 					}
-					else if (userInteractiveObject != null && userInteractiveObject.m_enumInteractionState == UserInteractiveObject.InteractionState.Idle)
+					else if (userInteractiveObject != null && userInteractiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
 					{
 						m_UserInteractiveObjectInfo.m_UserInteractiveObject = null;
 					}
@@ -1095,7 +1095,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
 			{
 				m_Chart.m_title.SendUserInteractiveDeviceEvent(eventArguments, eventType, UserInteractiveDataRangeAxis.None, true, isOverMarginArea, false);
-				if (m_Chart.m_title.m_enumInteractionState != UserInteractiveObject.InteractionState.Idle)
+				if (m_Chart.m_title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 				{
 					m_UserInteractiveObjectInfo.m_UserInteractiveObject = m_Chart.m_title;
 					return true;
@@ -1131,7 +1131,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				{
 					Annotation3DPie annotation = m_listAnnotations[z];
 					annotation.SendUserInteractiveDeviceEvent(eventArguments, eventType, UserInteractiveDataRangeAxis.None, false, false, false);
-					if (annotation.m_enumInteractionState != UserInteractiveObject.InteractionState.Idle)
+					if (annotation.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
 						m_UserInteractiveObjectInfo.m_UserInteractiveObject = annotation;
 						// Selecting one annotation deselects all the others, and the chart is
@@ -1165,7 +1165,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				{
 					SeriesTitle3D title = UserInteractionableObject.m_title;
 					title.SendUserInteractiveDeviceEvent(eventArguments, eventType, UserInteractiveDataRangeAxis.None, true, isOverMarginArea, false);
-					if (title.m_enumInteractionState != UserInteractiveObject.InteractionState.Idle)
+					if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
 						m_UserInteractiveObjectInfo.m_UserInteractiveObject = title;
 						return true;
@@ -1185,7 +1185,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 					(rayCastUserInteractionObject as PieSlice).SendUserInteractiveDeviceEvent(eventArguments, eventType, m_InputRay, UserInteractiveDataRangeAxis.X);
 				}
 
-				if (rayCastUserInteractionObject.m_enumInteractionState != UserInteractiveObject.InteractionState.Idle)
+				if (rayCastUserInteractionObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 				{
 					m_UserInteractiveObjectInfo.m_UserInteractiveObject = rayCastUserInteractionObject;
 
@@ -1323,10 +1323,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				UserInteractiveObject userInteractiveObject = m_UserInteractiveObjectInfo.m_UserInteractiveObject as UserInteractiveObject;
 				// A captured object that is not hovering gets the wheel first and keeps it while
 				// it stays non-idle. Otherwise the base class scans for a target.
-				if (userInteractiveObject != null && userInteractiveObject.m_enumInteractionState != UserInteractiveObject.InteractionState.IdleOver && userInteractiveObject.m_enumInteractionState != UserInteractiveObject.InteractionState.Idle)
+				if (userInteractiveObject != null && userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.IdleOver && userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 				{
 					userInteractiveObject.SendUserInteractiveDeviceEvent(eventArguments, eventType: UserInteractiveDeviceEventType.WheelScrolled, position: UserInteractiveDataRangeAxis.None, isOverUserInteractiveObject: false, isOverMarginArea: isOverMarginArea, ignoreUserInteractiveObjectGrading: false);
-					if (userInteractiveObject.m_enumInteractionState != UserInteractiveObject.InteractionState.Idle)
+					if (userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
 						return true;
 					}
@@ -1358,7 +1358,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			// A slice stays captured when it is the current primary object and only hovered, or
 			// when it is in any active state (drag, resize, rotate, selecting or selected); it
 			// becomes primary only if no other object already holds that role.
-			if ((((object)userInteractionObject == m_UserInteractiveObjectInfo.m_UserInteractiveObject) && userInteractionObject.m_enumInteractionState == UserInteractiveObject.InteractionState.IdleOver) || userInteractionObject.m_enumInteractionState == UserInteractiveObject.InteractionState.Drag || userInteractionObject.m_enumInteractionState == UserInteractiveObject.InteractionState.Resize || userInteractionObject.m_enumInteractionState == UserInteractiveObject.InteractionState.Rotate || userInteractionObject.m_enumInteractionState == UserInteractiveObject.InteractionState.Selecting || userInteractionObject.m_enumInteractionState == UserInteractiveObject.InteractionState.ContextMenuSelecting || userInteractionObject.m_enumInteractionState == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting || userInteractionObject.m_enumInteractionState == UserInteractiveObject.InteractionState.Selected)
+			if ((((object)userInteractionObject == m_UserInteractiveObjectInfo.m_UserInteractiveObject) && userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver) || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Resize || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Rotate || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selected)
 			{
 				userInteractionObject.m_bCaptured = true;
 				moveWasDone = true;
@@ -1368,7 +1368,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 					m_UserInteractiveObjectInfo.m_UserInteractiveObject = userInteractionObject;
 				}
 			}
-			else if (userInteractionObject.m_enumInteractionState == UserInteractiveObject.InteractionState.IdleOver || userInteractionObject.m_enumInteractionState == UserInteractiveObject.InteractionState.Release)
+			else if (userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Release)
 			{
 				if (m_UserInteractiveObjectInfo.m_UserInteractiveObject == null)
 				{
@@ -1376,7 +1376,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				}
 				moveWasDone = true;
 			}
-			else if (userInteractionObject.m_enumInteractionState == UserInteractiveObject.InteractionState.Idle && (object)userInteractionObject == m_UserInteractiveObjectInfo.m_UserInteractiveObject)
+			else if (userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Idle && (object)userInteractionObject == m_UserInteractiveObjectInfo.m_UserInteractiveObject)
 			{
 				if (userInteractionObject is AnnotationBase)
 				{

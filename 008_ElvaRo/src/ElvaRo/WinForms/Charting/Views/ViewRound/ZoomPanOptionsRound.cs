@@ -82,9 +82,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 
                 // Only a ViewBase owner recomputes its dimensions here, so the zoom area picks up
                 // the new padding at once; any other owner only gets the change notification.
-                if (m_parent is ViewBase)
+                if (m_Parent is ViewBase)
                 {
-                    (m_parent as ViewBase)._HandleDimensionUpdate();
+                    (m_Parent as ViewBase)._HandleDimensionUpdate();
                 }
                 // Notification is sent even when the owner is not a ViewBase, so listeners always
                 // see the padding change.

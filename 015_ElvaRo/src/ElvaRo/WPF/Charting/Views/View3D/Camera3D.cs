@@ -1152,7 +1152,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             {
                 string modeNote = m_eOrientationMode != OrientationModes.XYZ_Mixed ? " (orientation mode)" : "";
                 string text = string.Format("Camera orientation X={0}, Y={1}, Z={2}{3}: {4}", new object[] { m_dRotationX, m_dRotationY, m_dRotationZ, modeNote, message });
-                m_Chart.LogPropsImpossible(MessageSeverity.Warning, MessageType.ProblematicCameraOrientation, this, text, null, false, null);
+                m_Chart.OnChartMessage(MessageSeverity.Warning, MessageType.ProblematicCameraOrientation, this, text, null, false, null);
                 _orientationWarningLogged = true;
             }
         }

@@ -1632,7 +1632,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             // Uses the ray stored by the last interactive update, not a ray derived from x and y.
             var pickRay = this.m_pickRay;
-            if (useDIP) UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
+            if (useDIP) UserInteractiveObject.ConvertIntPairToPx(ref x, ref y);
             var r = this.IsPositionOver(x, y, pickRay, out var distance);
             return r && m_bUserInteraction;
         }

@@ -15,6 +15,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 	public class Polygon3D : TransparencyRenderItem, IDataCursor<PointDouble3D>
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		[NonSerialized] internal bool rbmdm = true; // draw data must be rebuilt (016 m_bIsDrawDataDirty; the chart and the series read it under this name)
 		internal bool m_bHasChangedState;
 		internal bool m_bTransparencyDefinition;
 		internal global::ElvaRo.WPF.Charting.UserInteractiveDeviceEventArgs m_eventArgs;
@@ -1019,7 +1020,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				return new PointDouble3D(double.NaN, double.NaN, double.NaN);
 		}
 
-		internal virtual bool HandleUserInteractiveDeviceEvent(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, Ray ray, InteractionEventSource eventSource)
+		internal virtual bool InteractiveObjectStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus eventSource)
 		{
 			if (!m_bUserInteraction)
 			{
@@ -1061,17 +1062,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			m_enumPrevState = m_interactionState;
 
-			if (eventSource == InteractionEventSource.Enter)
+			if (eventSource == global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)
 			{
 				m_bMouseOver = true;
 			}
-			if (eventSource == InteractionEventSource.Leave)
+			if (eventSource == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
 			{
 				m_bMouseOver = false;
 			}
 			// Hover is set directly on enter and leave events. Only a move performs an actual ray
 			// hit test.
-			if (eventSource == InteractionEventSource.Move)
+			if (eventSource == global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown)
 			{
 				float dummy = 0f;
 				Vector3 dummyV;

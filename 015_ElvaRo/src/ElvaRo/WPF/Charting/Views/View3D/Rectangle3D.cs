@@ -22,6 +22,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 	public class Rectangle3D : TransparencyRenderItem
 	{
 		// Fields that this class reads and writes and that none of its files declared.
+		[NonSerialized] internal bool rbmdm = true; // draw data must be rebuilt (016 m_bIsDrawDataDirty; the chart and the series read it under this name)
 		internal bool m_bSizeChanged;
 
 		// Fields that this class reads and writes and that none of its files declared.
@@ -484,7 +485,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 		/// Updates the hover state from a device event and returns true only when the interaction
 		/// state changed.
 		/// </summary>
-		internal virtual bool HandleEvents(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType deviceEventType, Ray ray, InteractionOverCheck overCheck)
+		internal virtual bool InteractiveObjectStateChanged(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType deviceEventType, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus overCheck)
 		{
 			if (!m_bUserInteraction)
 			{
@@ -519,15 +520,15 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			m_enumPrevState = m_interactionState;
 			// IsOver and IsOverNoActivation force the result without testing; only IsOverCheckZ
 			// performs the ray test. Any other value keeps the previous m_isOver.
-			if (overCheck == InteractionOverCheck.IsOver)
+			if (overCheck == global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)
 			{
 				m_isOver = true;
 			}
-			if (overCheck == InteractionOverCheck.IsOverNoActivation)
+			if (overCheck == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
 			{
 				m_isOver = false;
 			}
-			if (overCheck == InteractionOverCheck.IsOverCheckZ)
+			if (overCheck == global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown)
 			{
 				float tmp = 0;
 				m_isOver = IsPositionOver(m_iMouseX, m_iMouseY, ray, out tmp);

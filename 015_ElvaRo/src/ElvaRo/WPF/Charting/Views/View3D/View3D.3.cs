@@ -546,9 +546,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 				//Get ray
 				this.m_rayOnMovePoint = ScreenPointToRay(new SharpDX.Vector2(cntr.X, cntr.Y));
 
-				m_fDistanceMovePoint = SharpDX.Vector3.Distance(MoveOr, m_camera.m_position);
+				m_fDistanceMovePoint = SharpDX.Vector3.Distance(MoveOr, m_camera.cameraLocation);
 
-				SharpDX.Vector3 Direction = MoveOr - m_camera.m_position;
+				SharpDX.Vector3 Direction = MoveOr - m_camera.cameraLocation;
 				// The plane normal points from the camera to the start point, so the drag plane
 				// faces the viewer.
 				this.m_planeOnMovePointLast = new SharpDX.Plane(MoveOr, Direction);
@@ -604,8 +604,8 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 			{
 				if (dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z))
 				{
-					float newdistanceToStartPoint = SharpDX.Vector3.Distance(collisionPoint, m_camera.m_position);
-					SharpDX.Vector3 movement = collisionPoint - m_camera.m_position;
+					float newdistanceToStartPoint = SharpDX.Vector3.Distance(collisionPoint, m_camera.cameraLocation);
+					SharpDX.Vector3 movement = collisionPoint - m_camera.cameraLocation;
 					movement.Normalize();
 
 					// With all three axes free, the hit point is pushed along the camera ray until

@@ -1915,19 +1915,19 @@ namespace ElvaRo.WPF.Charting.Views.View3D
         {
             bool bHandled = false;
             if (interactiveObject is Axis3DBase)
-                (interactiveObject as Axis3DBase).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as Axis3DBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is WallBase)
                 (interactiveObject as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is SeriesBase3D)
-                (interactiveObject as SeriesBase3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as SeriesBase3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is MeshModel)
-                (interactiveObject as MeshModel).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as MeshModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is VolumeModel)
-                (interactiveObject as VolumeModel).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as VolumeModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is Rectangle3D)
-                (interactiveObject as Rectangle3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as Rectangle3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is Polygon3D)
-                (interactiveObject as Polygon3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as Polygon3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else
                 return base.HandleDeviceMoveAction(eventArguments, false, interactiveObject);
 

@@ -76,17 +76,17 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             // Tooltips are enabled only when the device is not over the graph area.
             bool bToolTipOn = !m_bUserInteractiveDeviceIsOverGraph;
-            Double2 point = m_Chart.m_pntMouseCoord;
+            Double2 point = m_Chart.rjped;
             int wx = (int)point.X;
             int wy = (int)point.Y;
 
             // Title
             if ( m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction )
             {
-                m_Chart.m_title.HandleDeviceButtonClicked(eventArguments, eventType, UserInteractionScope.Click, true, bToolTipOn, false);
-                if (m_Chart.m_title.m_selected != UserInteractiveObjectState.NONE)
+                m_Chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bToolTipOn, false);
+                if (m_Chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_interactionState.m_pouiUserInteractiveObjectClicked = m_Chart.m_title;
+                    mibMouseOn.Item = m_Chart.m_title;
                     return true;
                 }
             }
@@ -105,22 +105,22 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (m_legendBox3D != null &&
                 m_legendBox3D.m_bVisible && m_legendBox3D.m_bUserInteraction)
             {
-                if (wx >= m_legendBox3D.m_recBorder.X && wx <= m_legendBox3D.m_recBorder.Right &&
-                    wy >= m_legendBox3D.m_recBorder.Y && wy <= m_legendBox3D.m_recBorder.Bottom)
+                if (wx >= m_legendBox3D.m_rectLegendBox.X && wx <= m_legendBox3D.m_rectLegendBox.Right &&
+                    wy >= m_legendBox3D.m_rectLegendBox.Y && wy <= m_legendBox3D.m_rectLegendBox.Bottom)
                 {
                     // mouse is over the legend box
                     List<SeriesBase3D> listSeriesToCheck = GetAll3DSeries();
 
                     // The legend's hover references are cleared before the series re-evaluate them
                     // for this position.
-                    m_legendBox3D.m_seriesWithMouseOverValueText = null;
-                    m_legendBox3D.m_seriesWithMouseOnCheckBox = null;
+                    m_legendBox3D.m_seriesTitleMouseStateChanged = null;
+                    m_legendBox3D.m_seriesVisibleStateChanged = null;
                     // check if any series is clicked (only visibility able to be controlled by user interaction)
                     if (m_legendBox3D.m_bShowCheckboxes)
                     {
                         foreach (SeriesBase3D series in listSeriesToCheck)
                         {
-                            if (series.HandleDeviceButtonDownLegendBoxObject(wx, wy, m_legendBox3D, this))
+                            if (((LegendBoxObject)series).HandleButtonDownOrClickCheckBoxAndTitle(wx, wy, m_legendBox3D, this))
                             {
                                 return true;
                             }
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         foreach (SeriesBase3D series in listSeriesToCheck)
                         {
-                            if (series.HandleDeviceButtonDownOnLegendBoxObject(wx, wy, m_legendBox3D, this))
+                            if (((LegendBoxObject)series).HandleButtonDownOrClickTitleText(wx, wy, m_legendBox3D, this))
                             {
                                 return true;
                             }
@@ -141,10 +141,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 {
                     return true;
                 }
-                m_legendBox3D.HandleDeviceButtonClicked(eventArguments, eventType, UserInteractionScope.Click, false, bToolTipOn, false);
-                if (m_legendBox3D.m_selected != UserInteractiveObjectState.NONE)
+                m_legendBox3D.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bToolTipOn, false);
+                if (m_legendBox3D.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_interactionState.m_pouiUserInteractiveObjectClicked = m_legendBox3D;
+                    mibMouseOn.Item = m_legendBox3D;
                     return true;
                 }
             }
@@ -153,10 +153,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             for (int i = m_listAnnotations.Count - 1; i >= 0; i--)
             {
                 Annotation3D annotation = m_listAnnotations[i];
-                annotation.HandleDeviceButtonClicked(eventArguments, eventType, UserInteractionScope.Click, false, bToolTipOn, false);
-                if (annotation.m_selected != UserInteractiveObjectState.NONE)
+                annotation.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bToolTipOn, false);
+                if (annotation.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_interactionState.m_pouiUserInteractiveObjectClicked = annotation;
+                    mibMouseOn.Item = annotation;
 
                     // Only one annotation stays selected. The others are deselected and their draw
                     // data is freed, and a single repaint is raised only if any of them actually
@@ -187,10 +187,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             List<AxisTitle3D> listAxisTitles3D = GetAllAxisTitles3D(null);
             foreach (AxisTitle3D axisTitle3D in listAxisTitles3D)
             {
-                axisTitle3D.HandleDeviceButtonClicked(eventArguments, eventType, UserInteractionScope.Click, false, bToolTipOn, false);
-                if (axisTitle3D.m_selected != UserInteractiveObjectState.NONE)
+                axisTitle3D.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bToolTipOn, false);
+                if (axisTitle3D.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_interactionState.m_pouiUserInteractiveObjectClicked = axisTitle3D;
+                    mibMouseOn.Item = axisTitle3D;
                     return true;
                 }
             }
@@ -207,36 +207,36 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                 if (uioNearest is Axis3DBase)
                 {
-                    (uioNearest as Axis3DBase).HandleMouseOnHoverAction(eventArguments,  eventType, ray, UserInteractionScope.Hover);
+                    (uioNearest as Axis3DBase).InteractiveObjectStateChanged(eventArguments,  eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
                 else if (uioNearest is WallBase)
                 {
-                    (uioNearest as WallBase).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    (uioNearest as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
                 else if (uioNearest is SeriesBase3D)
                 {
-                    (uioNearest as SeriesBase3D).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    (uioNearest as SeriesBase3D).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
                 else if (uioNearest is MeshModel)
                 {
-                    (uioNearest as MeshModel).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    (uioNearest as MeshModel).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
                 else if(uioNearest is VolumeModel)
                 {
-                    (uioNearest as VolumeModel).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    (uioNearest as VolumeModel).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
                 else if (uioNearest is Rectangle3D)
                 {
-                    (uioNearest as Rectangle3D).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    (uioNearest as Rectangle3D).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
                 else if (uioNearest is Polygon3D)
                 {
-                    (uioNearest as Polygon3D).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    (uioNearest as Polygon3D).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
 
-                if (uioNearest.m_selected != UserInteractiveObjectState.NONE)
+                if (uioNearest.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_interactionState.m_pouiUserInteractiveObjectClicked = uioNearest;
+                    mibMouseOn.Item = uioNearest;
                     return true;
                 }
             }
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
             #region Title.
             
-            Double2 pntPointer = m_Chart.m_pntMouseCoord;
+            Double2 pntPointer = m_Chart.rjped;
             int wx = (int)pntPointer.X;
             int wy = (int)pntPointer.Y;
             if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
@@ -369,12 +369,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (m_legendBox3D != null &&
                 m_legendBox3D.m_bVisible && m_legendBox3D.m_bUserInteraction)
             {
-                if (wx >= m_legendBox3D.m_recBorder.X && wx <= m_legendBox3D.m_recBorder.Right &&
-                    wy >= m_legendBox3D.m_recBorder.Y && wy <= m_legendBox3D.m_recBorder.Bottom)
+                if (wx >= m_legendBox3D.m_rectLegendBox.X && wx <= m_legendBox3D.m_rectLegendBox.Right &&
+                    wy >= m_legendBox3D.m_rectLegendBox.Y && wy <= m_legendBox3D.m_rectLegendBox.Bottom)
                 {
                     // mouse is over the legend box
-                    m_legendBox3D.m_seriesWithMouseOnCheckBox = null;
-                    m_legendBox3D.m_seriesWithMouseOverValueText = null;
+                    m_legendBox3D.m_seriesVisibleStateChanged = null;
+                    m_legendBox3D.m_seriesTitleMouseStateChanged = null;
                     List<SeriesBase3D> listSeriesToCheck = this.GetAll3DSeries();
 
                     if (m_legendBox3D.m_bShowCheckboxes)
@@ -382,13 +382,13 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         foreach (SeriesBase3D series in listSeriesToCheck)
                         {
                             // check if any series is clicked (only visibility able to be controlled by user interaction)
-                            if (series.HandleDeviceButtonUpLegendBoxObject(wx, wy, m_legendBox3D, this))
+                            if (((LegendBoxObject)series).HandleButtonUpCheckBoxAndTitle(wx, wy, m_legendBox3D, this))
                             {
                                 // A checkbox hit toggles the series' visibility. Bar series need
                                 // the stacked-bar calculation rerun, because hiding or showing one
                                 // of them changes the stacking.
                                 bool bShouldRepaint = false;
-                                if (m_legendBox3D.m_seriesWithMouseOnCheckBox != null)
+                                if (m_legendBox3D.m_seriesVisibleStateChanged != null)
                                 {
                                     series.m_bVisible = !series.m_bVisible;
                                     bShouldRepaint |= series is BarSeries3D;
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         foreach (SeriesBase3D series in listSeriesToCheck)
                         {
                             // check if any series is clicked (only visibility able to be controlled by user interaction)
-                            if (series.HandleDeviceButtonUpOnLegendBoxObject(wx, wy, m_legendBox3D, this))
+                            if (((LegendBoxObject)series).HandleButtonUpTitle(wx, wy, m_legendBox3D, this))
                             {
                                 return true;
                             }
@@ -438,9 +438,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 HandleDeviceButtonUpAction(eventArguments, eventType, bToolTipOn, ref bStatesIdle, ref bRepaint, axisTitle3D);
                 // A clicked axis title is forgotten once the pointer is no longer over its click
                 // area.
-                if (m_interactionState.m_pouiUserInteractiveObjectClicked == axisTitle3D && axisTitle3D.m_bMouseIsOverClickArea == false)
+                if (mibMouseOn.Item == axisTitle3D && axisTitle3D.m_bMouseIsOverClickArea == false)
                 {
-                    m_interactionState.m_pouiUserInteractiveObjectClicked = null;
+                    mibMouseOn.Item = null;
                 }
                 bHandled |= bRepaint;
             }
@@ -462,31 +462,31 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
                 if (uioNearest is Axis3DBase)
                 {
-                    bUioHandledErrors = ((Axis3DBase)uioNearest).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    bUioHandledErrors = ((Axis3DBase)uioNearest).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
                 else if (uioNearest is WallBase)
                 {
-                    bUioHandledErrors = ((WallBase)uioNearest).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    bUioHandledErrors = ((WallBase)uioNearest).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
                 else if (uioNearest is SeriesBase3D)
                 {
-                    bUioHandledErrors = ((SeriesBase3D)uioNearest).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    bUioHandledErrors = ((SeriesBase3D)uioNearest).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
                 else if (uioNearest is MeshModel)
                 {
-                    bUioHandledErrors = ((MeshModel)uioNearest).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    bUioHandledErrors = ((MeshModel)uioNearest).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
                 else if (uioNearest is VolumeModel)
                 {
-                    bUioHandledErrors = ((VolumeModel)uioNearest).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    bUioHandledErrors = ((VolumeModel)uioNearest).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
                 else if (uioNearest is Rectangle3D)
                 {
-                    bUioHandledErrors = ((Rectangle3D)uioNearest).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    bUioHandledErrors = ((Rectangle3D)uioNearest).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
                 else if (uioNearest is Polygon3D)
                 {
-                    bUioHandledErrors = ((Polygon3D)uioNearest).HandleMouseOnHoverAction(eventArguments, eventType, ray, UserInteractionScope.Hover);
+                    bUioHandledErrors = ((Polygon3D)uioNearest).InteractiveObjectStateChanged(eventArguments, eventType, ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
                 }
 
                 // When the nearest object reacted, it becomes the clicked object unless one is
@@ -498,9 +498,9 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         ViewBase.SetInteractiveObjectToIdle(uioNearest);
                     }
-                    if (m_interactionState.m_pouiUserInteractiveObjectClicked == null)
+                    if (mibMouseOn.Item == null)
                     {
-                        m_interactionState.m_pouiUserInteractiveObjectClicked = uioNearest;
+                        mibMouseOn.Item = uioNearest;
                     }
                     bStatesIdle = false;
                     bHandled = true;
@@ -635,10 +635,10 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             // The ray at the press position is kept for later drag handling.
             m_rayMouseDown = CreatePickRay(new Vector2(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y));
             bool bToolTipOn = !m_bUserInteractiveDeviceIsOverGraph;
-            Double2 pntPointer = m_Chart.m_pntMouseCoord;
+            Double2 pntPointer = m_Chart.rjped;
             int wx = (int)pntPointer.X;
             int wy = (int)pntPointer.Y;
-            Double2 pntMouseDown = chart.m_pntMouseCoord;
+            Double2 pntMouseDown = chart.rjped;
 
             #region Scroll bars handling.
 
@@ -673,12 +673,12 @@ namespace ElvaRo.WPF.Charting.Views.View3D
             if (m_legendBox3D != null &&
                 m_legendBox3D.m_bVisible && m_legendBox3D.m_bUserInteraction)
             {
-                if (wx >= m_legendBox3D.m_recBorder.X && wx <= m_legendBox3D.m_recBorder.Right &&
-                    wy >= m_legendBox3D.m_recBorder.Y && wy <= m_legendBox3D.m_recBorder.Bottom)
+                if (wx >= m_legendBox3D.m_rectLegendBox.X && wx <= m_legendBox3D.m_rectLegendBox.Right &&
+                    wy >= m_legendBox3D.m_rectLegendBox.Y && wy <= m_legendBox3D.m_rectLegendBox.Bottom)
                 {
                     // mouse is over the legend box
-                    m_legendBox3D.m_seriesWithMouseOverValueText = null;
-                    m_legendBox3D.m_seriesWithMouseOnCheckBox = null;
+                    m_legendBox3D.m_seriesTitleMouseStateChanged = null;
+                    m_legendBox3D.m_seriesVisibleStateChanged = null;
                     List<SeriesBase3D> listSeriesToCheck = GetAll3DSeries();
 
                     // check if any series is clicked (only visibility able to be controlled by user interaction)
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                     {
                         foreach (SeriesBase3D series in listSeriesToCheck)
                         {
-                            if (series.HandleDeviceButtonDownLegendBoxObject(wx, wy, m_legendBox3D, this))
+                            if (((LegendBoxObject)series).HandleButtonDownOrClickCheckBoxAndTitle(wx, wy, m_legendBox3D, this))
                             {
                                 return true;
                             }
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                         foreach (SeriesBase3D series in listSeriesToCheck)
                         {
                             // check if any series is clicked (only visibility able to be controlled by user interaction)
-                            if (series.HandleDeviceButtonDownOnLegendBoxObject(wx, wy, m_legendBox3D, this))
+                            if (((LegendBoxObject)series).HandleButtonDownOrClickTitleText(wx, wy, m_legendBox3D, this))
                             {
                                 return true;
                             }
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
                 m_mouseDownPositionOnStartLocation = Coord.ToGraphics(pntMouseDown, CoordConversion.Default);
 
                 m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
-                m_vPanZoomStartCamLocation = m_camera.m_location;
+                m_vPanZoomStartCamLocation = m_camera.cameraLocation;
                 m_camRightOnStart = m_camera.m_camRight;
                 m_camUpOnStart = m_camera.m_camUp;
                 

@@ -1954,7 +1954,7 @@ namespace ElvaRo.WPF.Charting.Views.View3D
 
 			// Device-independent units are turned into pixels before the hit test.
 			if (useDIP)
-				ConvertDIPsToPixels(ref x, ref y);
+				ConvertIntPairToPx(ref x, ref y);
 			return IsPositionOver(x, y, this.m_mouseOverCheckPickRay, out distance);
         }
 

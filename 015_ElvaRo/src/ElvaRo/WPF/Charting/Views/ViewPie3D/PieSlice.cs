@@ -341,11 +341,11 @@ public class PieSlice : HighlightingItemBase, ILegendBoxObjectContainer
 
 
     /// <exclude/>
-    internal virtual bool PointIsOver(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type, Ray ray, InteractionDetail detail)
+    internal virtual bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type, Ray ray, global::ElvaRo.Common.InternalEnums.PositionOverStatus detail)
     {
         // The ray is stored for use by the hit test that the base call leads to.
         this.ray = ray;
-        return base.PointIsOver(e, type, detail, true, false, false);
+        return base.InteractiveDeviceStateChanged(e, type, detail, true, false, false);
     }
 
 

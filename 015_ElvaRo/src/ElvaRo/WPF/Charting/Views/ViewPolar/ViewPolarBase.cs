@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         {
             if (this.m_listEventMarkers != null)
             {
-                return new PrioritizedShapesEnumerator<RoundEventMarkerBase>(this.m_listEventMarkers, backToFront);
+                return new MultiListEnumerator<RoundEventMarkerBase>(this.m_listEventMarkers, backToFront);
             }
             return null;
         }
@@ -402,17 +402,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
         /// Always returns a collection. It is empty when there are no annotations, and backToFront
         /// is applied only to the non-empty case.
         /// </summary>
-        internal override PrioritizedShapes<AnnotationRound> GetAnnotations(bool backToFront = false)
+        internal override MultiList<AnnotationRound> GetAnnotations(bool backToFront = false)
         {
-            PrioritizedShapes<AnnotationRound> ps;
+            MultiList<AnnotationRound> ps;
             if (this.m_listAnnotations != null)
             {
-                ps = new PrioritizedShapes<AnnotationRound>(this.m_listAnnotations);
-                ps.rbkqo = backToFront;
+                ps = new MultiList<AnnotationRound>(this.m_listAnnotations);
+                ps.ReverseOrder = backToFront;
             }
             else
             {
-                ps = new PrioritizedShapes<AnnotationRound>();
+                ps = new MultiList<AnnotationRound>();
             }
             return ps;
         }

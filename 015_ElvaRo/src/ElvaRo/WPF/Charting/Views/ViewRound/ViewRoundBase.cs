@@ -99,9 +99,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		private bool m_bSizingDirty;
 		internal LegendBoxRound m_legendBox;
 		[NonSerialized]
-		internal List<jjkoa> mtyjg;
+		internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtyjg;
 		[NonSerialized]
-		internal List<jjkoa> mtyjh;
+		internal List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> mtyjh;
 		[NonSerialized]
 		private global::ElvaRo.RenderingEngine.DrawData m_contentMask;
 		[NonSerialized]
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 
 		internal abstract IEnumerator GetLegedBoxObjectContainersIterator();
 
-		internal abstract jjktp<ElvaRo.WPF.Charting.Annotations.AnnotationRound> GetAnnotations(bool interactive=false);
+		internal abstract MultiList<ElvaRo.WPF.Charting.Annotations.AnnotationRound> GetAnnotations(bool interactive=false);
 
 		internal abstract List<RoundItemBase> GetChildsList();
 
@@ -179,18 +179,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.CreateZoomPanOptions();
 			if (this.m_Chart!=null)
 			{
-				this.mtwrs(this.m_Chart.rbixd, this.m_Chart.rbixc);
+				this.SetViewSize(this.m_Chart.rbixd, this.m_Chart.rbixc);
 			}
 			else
 			{
-				this.mtwrs(100, 100);
+				this.SetViewSize(100, 100);
 			}
 			this.m_fDiameterNaturalPx=this.CalcNaturalDiameter();
 			// The zoom is reset silently, so no BeforeZooming or BeforePanning events fire during
 			// construction.
 			this.ResetZoom(true);
-			this.mtyjg=new List<jjkoa>(10);
-			this.mtyjh=new List<jjkoa>(10);
+			this.mtyjg=new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(10);
+			this.mtyjh=new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(10);
 			this.m_bConstructed=true;
 			// This creates the border only after m_bConstructed is set. CreatetbMarginBorder sets
 			// BorderProperty, and that triggers the property callback on this view.
@@ -240,8 +240,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				this.m_fillGraph.Dispose();
 			}
 			this.m_fillGraph=new Fill((IChartNode)this);
-			ChartTools.mtufp(ref this.m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref this.m_fillGraph.m_color);
-			ChartTools.mtufp(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref this.m_fillGraph.m_colorGradient);
+			ChartTools.SetColorAndUpdateColorRD(ref this.m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref this.m_fillGraph.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref this.m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref this.m_fillGraph.m_colorGradient);
 			this.m_fillGraph.m_enumGradientFillType=GradientFill.Radial;
 			this.m_fillGraph.SetCurrentValue(Fill.ColorProperty, this.m_fillGraph.m_colorUI);
 			this.m_fillGraph.SetCurrentValue(Fill.GradientColorProperty, this.m_fillGraph.m_colorGradientUI);
@@ -273,11 +273,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				}
 				if (this.mtyjg!=null)
 				{
-					this.mtyjg.DisposeAllAndClear<jjkoa>();
+					this.mtyjg.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 				}
 				if (this.mtyjh!=null)
 				{
-					this.mtyjh.DisposeAllAndClear<jjkoa>();
+					this.mtyjh.DisposeAllAndClear<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 				}
 				if (this.m_legendBox!=null)
 				{
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		internal void mtybf(jjkru freeMode=jjkru.mttnt)
 		{
-			jjktp<ElvaRo.WPF.Charting.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
+			MultiList<ElvaRo.WPF.Charting.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
 			if (annotations != null)
 			{
 				foreach (object annotation in annotations)
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				this.m_Chart.RenderingEngineChanged+=new LightningChart.RenderingEngineChangedHandler(this.OnRenderingEngineChanged);
 				if (firstAttach)
 				{
-					this.mtwrs(this.m_Chart.rbixd, this.m_Chart.rbixc);
+					this.SetViewSize(this.m_Chart.rbixd, this.m_Chart.rbixc);
 					this.ResetZoom(true);
 				}
 			}
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 					changed|=enumerator.Current.SetNewParent(this);
 				}
 			}
-			jjktp<ElvaRo.WPF.Charting.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
+			MultiList<ElvaRo.WPF.Charting.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
 			if (annotations != null)
 			{
 				foreach (ElvaRo.WPF.Charting.Annotations.AnnotationRound annotationRound in annotations)
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				this.FreeAllSeriesDrawData(false);
 				if (this.m_legendBox!=null && this.m_legendBox.m_bVisible)
 				{
-					this.muehf();
+					this.FreeAllLegendBoxIconData();
 				}
 				this.m_iItemCount=count;
 			}
@@ -493,8 +493,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			this.m_bAxesDirty=true;
 			this.m_bViewDirty=true;
 			this.m_bContentMaskDirty=true;
-			this.mtyjg=new List<jjkoa>(10);
-			this.mtyjh=new List<jjkoa>(10);
+			this.mtyjg=new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(10);
+			this.mtyjh=new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>(10);
 			this.m_contentMask=null;
 			this.m_fDiameterNaturalPx=this.CalcNaturalDiameter();
 		}
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			// size, plus the graph offset and half the graph extent rescaled. Example: graph 800
 			// wide at X offset 0, cursor X 400, factor 2. Relative = 0.5 and scaled = 400, so 400
 			// − 200 + 0 + 800/800·400/2 = 400, which keeps the cursor column fixed.
-			RD_DX::PointFloat center=point - offset + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.mtxnc) / graphSize * scaledSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.mtxnc) / graphSize * scaledSize / 2f;
+			RD_DX::PointFloat center=point - offset + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.graphArea) / graphSize * scaledSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.graphArea) / graphSize * scaledSize / 2f;
 			this.ZoomRelative(this.mtyjr(center, false), factor);
 		}
 
@@ -696,7 +696,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			if (this.m_Chart.m_iUpdateCount==0 && this.m_bViewDirty)
 			{
-				this.m_Chart.mtvci();
+				this.m_Chart.RestrictView();
 			}
 		}
 
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			RD_DX::PointFloat relative=point / graphSize;
 			RD_DX::PointFloat scaledSize=graphSize / (float)zoomScale;
 			RD_DX::PointFloat offset=relative * scaledSize;
-			RD_DX::PointFloat center=point - offset + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.mtxnc) / graphSize * scaledSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.mtxnc) / graphSize * scaledSize / 2f;
+			RD_DX::PointFloat center=point - offset + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.graphArea) / graphSize * scaledSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.graphArea) / graphSize * scaledSize / 2f;
 			this.ZoomAbsolute(this.mtyjr(center, false), zoomScale);
 		}
 		private void ZoomAbsolute(PointUnitCircle center, double zoomScale)
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			if (this.m_Chart.m_iUpdateCount==0 && this.m_bViewDirty)
 			{
-				this.m_Chart.mtvci();
+				this.m_Chart.RestrictView();
 			}
 		}
 
@@ -756,20 +756,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			MathRoutines.MakeRectPositive(ref rect);
 			RD_DX::PointFloat graphSize=this.mtxoc;
 			RD_DX::PointFloat rectSize=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(rect);
-			RD_DX::PointFloat center=ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(rect) + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.mtxnc) / graphSize * rectSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.mtxnc) / graphSize * rectSize / 2f;
+			RD_DX::PointFloat center=ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(rect) + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.graphArea) / graphSize * rectSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.graphArea) / graphSize * rectSize / 2f;
 			PointUnitCircle pointUnitCircle=this.mtyjr(center, false);
-			this.m_Chart.mttkl();
+			ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(this.m_Chart);
 			// The | operator is used so that both the center and the scale are applied, even when
 			// the center does not change.
 			bool changed=this.SetZoomCenter(pointUnitCircle, true) | this.SetZoomScale((float)System.Math.Abs(graphSize.X * this.m_dZoomScale / rect.Width), true);
-			this.m_Chart.mttkm(true);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.EndUpdateInternal(this.m_Chart, true);
 			if (changed)
 			{
 				this.HandleViewChanged();
 			}
 			if (this.m_Chart.m_iUpdateCount==0 && this.m_bViewDirty)
 			{
-				this.m_Chart.mtvci();
+				this.m_Chart.RestrictView();
 			}
 		}
 
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		/// </summary>
 		private float CalcNaturalDiameter()
 		{
-			RD_DX::RectangleRD rectangleRD=this.mtxnc;
+			RD_DX::RectangleRD rectangleRD=this.graphArea;
 			return System.Math.Min(rectangleRD.Width, rectangleRD.Height);
 		}
 
@@ -975,14 +975,14 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			// view-level data. It is the flag sent when AutoSizeMargins changes.
 			if ((flags & 1024) == 1024)
 			{
-				this.muehf();
+				this.FreeAllLegendBoxIconData();
 				this.FreeAllSeriesDrawData(false);
 				this.mtybf(jjkru.mttnt);
 				this.mtvef();
 			}
 			else if ((flags & 1) == 1)
 			{
-				this.muehf();
+				this.FreeAllLegendBoxIconData();
 				this.FreeAllSeriesDrawData(false);
 			}
 			// A round axis title change is treated as flag 16, so every round item refreshes its
@@ -1000,7 +1000,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			}
 			if (this.UpdateViewItemCount())
 			{
-				this.muehf();
+				this.FreeAllLegendBoxIconData();
 			}
 			base.OnPropertyChanged(this, item, flags, propertyName);
 		}
@@ -1467,7 +1467,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			if (this.m_Chart.m_title!=null && this.m_Chart.m_title.m_bVisible && this.m_Chart.m_title.m_bUserInteraction)
 			{
 				this.m_Chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, jjkro.mttmw, true, outsideGraph, false);
-				if (this.m_Chart.m_title.mtwlw!=0)
+				if (this.m_Chart.m_title.m_interactionState!=0)
 				{
 					this.mibMouseOn.Item=this.m_Chart.m_title;
 					return true;
@@ -1732,7 +1732,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 							}
 							if (itemFound)
 							{
-								this.m_legendBox.mtwlx=this.m_legendBox.m_interactionState;
+								this.m_legendBox.m_enumPrevState=this.m_legendBox.m_interactionState;
 								this.m_legendBox.mtxgn=true;
 								if (this.mibMouseOn.Item==null)
 								{
@@ -1934,7 +1934,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				this.m_legendBox.SetNewParent(this);
 			}
-			this.muehf();
+			this.FreeAllLegendBoxIconData();
 		}
 
 		/// <summary>
@@ -2161,9 +2161,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 				return RD_DX::RectangleRD.Empty;
 			}
 			ElvaRo.RenderingEngine.IRenderingEngine renderingEngine = this.m_Chart.m_rd;
-			RD_DX::RectangleRD previousClip = renderingEngine.mttdu();
-			RD_DX::RectangleRD rectangleRD = this.mtxnc;
-			renderingEngine.mttdv(rectangleRD);
+			RD_DX::RectangleRD previousClip = renderingEngine.GetClipRect();
+			RD_DX::RectangleRD rectangleRD = this.graphArea;
+			renderingEngine.SetClipRect(rectangleRD);
 			return previousClip;
 		}
 
@@ -2173,7 +2173,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 			{
 				return;
 			}
-			this.m_Chart.m_rd.mttdv(clip);
+			this.m_Chart.m_rd.SetClipRect(clip);
 		}
 
 		public override string ToString()
@@ -2388,9 +2388,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		public void ZoomToLabelsArea()
 		{
 			RD_DX::PointFloat padding=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeAsRDPF(this.GetZoomPadding());
-			double zoomScale=(double)System.Math.Min(this.mtxnc.Size.Width - padding.X, this.mtxnc.Size.Height - padding.Y) / (double)this.m_fDiameterNaturalPx;
+			double zoomScale=(double)System.Math.Min(this.graphArea.Size.Width - padding.X, this.graphArea.Size.Height - padding.Y) / (double)this.m_fDiameterNaturalPx;
 			double radius=this.CalcRadius(zoomScale);
-			RD_DX::PointFloat offset=ElvaRo.Common.InternalExtensions.InternalExtensions.CenterWithOffset(this.mtxnc) - ElvaRo.Common.InternalExtensions.InternalExtensions.CenterWithOffset(this.mtxnd);
+			RD_DX::PointFloat offset=ElvaRo.Common.InternalExtensions.InternalExtensions.CenterWithOffset(this.graphArea) - ElvaRo.Common.InternalExtensions.InternalExtensions.CenterWithOffset(this.mtxnd);
 			offset.Y = offset.Y * -1;
 			RD_DX::PointFloat center=offset / (float)radius;
 			this.SetZoomScale((double)((float)zoomScale), true);

@@ -144,20 +144,20 @@ namespace ElvaRo.WPF.Charting.Views.ViewSmith
       if (this.m_listEventMarkers == null)
         return null;
 
-      return new ReverseEnumeratorGeneric<EventMarkers.SmithEventMarker>(this.m_listEventMarkers, reverse);
+      return new MultiListEnumerator<EventMarkers.SmithEventMarker>(this.m_listEventMarkers, reverse);
     }
 
-    internal override ReadOnlyEnumeratorGeneric<ElvaRo.WPF.Charting.Annotations.AnnotationRound> GetAnnotations(bool reverse = false)
+    internal override MultiList<ElvaRo.WPF.Charting.Annotations.AnnotationRound> GetAnnotations(bool reverse = false)
     {
-      ReadOnlyEnumeratorGeneric<ElvaRo.WPF.Charting.Annotations.AnnotationRound> enumerator;
+      MultiList<ElvaRo.WPF.Charting.Annotations.AnnotationRound> enumerator;
       if (this.m_listAnnotations != null)
       {
-        enumerator = new ReadOnlyEnumeratorGeneric<ElvaRo.WPF.Charting.Annotations.AnnotationRound>(this.m_listAnnotations);
-        enumerator.ReverseEnum = reverse;
+        enumerator = new MultiList<ElvaRo.WPF.Charting.Annotations.AnnotationRound>(this.m_listAnnotations);
+        enumerator.ReverseOrder = reverse;
       }
       else
       {
-        enumerator = new ReadOnlyEnumeratorGeneric<ElvaRo.WPF.Charting.Annotations.AnnotationRound>();
+        enumerator = new MultiList<ElvaRo.WPF.Charting.Annotations.AnnotationRound>();
       }
 
       return enumerator;

@@ -1,4 +1,5 @@
-// LineSeriesCursor: joined from 018_ElvaRoWPFChartingMVVM/src/Views/ViewXY/LineSeriesCursor.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 015 and 023 hold none.
+// LineSeriesCursor: joined from 018_ElvaRoWPFChartingMVVM/src/Views/ViewXY/LineSeriesCursor.cs (the 018 flavour's copy; 015 and 023 hold none), in the form
+// the 016 BindableCharting team mended it to (016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/LineSeriesCursor.cs), namespace ElvaRo.WPF.Charting.
 using ElvaRo.RenderingDefinitions;
 using System;
 using System.Collections.Generic;
@@ -6,8 +7,6 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows;
 
-using ec = ElvaRo.ErrorCheck.ErrorChecking;
-using gi = ElvaRo.Debugging;
 
 namespace ElvaRo.WPF.Charting.Views.ViewXY
 {
@@ -18,12 +17,6 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
     [DescriptionAttribute("Line series cursor allows tracking and evaluating line series values.")]
     public class LineSeriesCursor : DraggableObject, IDisposable
     {
-        // Fields that this class reads and writes and that none of its files declared.
-        internal global::ElvaRo.RenderingDefinitions.RectangleRD rblsb;
-
-        // Fields that this class reads and writes and that none of its files declared.
-        internal bool m_bPositionSetByDrag;
-
         #region fields
 
         /// <summary>
@@ -46,11 +39,15 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         [NonSerialized]
         internal int m_iLastMouseX;
 
+        /// <summary> The cursor line's draw data; the chart's render pass builds and draws it. </summary>
         [NonSerialized]
-        internal Tooltip m_tooltip;
+        internal ElvaRo.RenderingEngine.DrawData m_dd;
+
+        /// <summary> True while the value comes from the user's drag rather than from ValueAtXAxis. </summary>
+        internal bool m_bPositionSetByDrag;
 
         /// <summary>
-        /// This mirrors ValueAtXAxis, is written by DMXValue, and is compared against new values to
+        /// This mirrors ValueAtXAxis, is written by UpdateValue, and is compared against new values to
         /// detect real moves.
         /// </summary>
         internal double m_dXValue;
@@ -62,9 +59,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         internal double m_dMouseGrabPadding = 1;
 
         [NonSerialized]
-        internal RectangleRD m_rectArea;
+        internal RectangleRD m_rectVerticalLine;
         [NonSerialized]
-        internal List<RectangleRD> m_surroudingRectsArea = new List<RectangleRD>();
+        internal List<RectangleRD> m_listTrackPointRectangles = new List<RectangleRD>();
 
         /// <summary>
         /// The delegate to use for handlers that receive the PositionChanged event.
@@ -96,7 +93,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // The axis index is taken from the owner's list only when the owner has a parent
             // owner. An axis missing from the list, or a missing list, gives -1. Otherwise the
             // index stays at its default of 0.
-            if (owner.m_parentOwner != null)
+            if (owner.m_owner != null)
             {
                 m_iAssignXAxisIndex = owner.m_listXAxes != null ? owner.m_listXAxes.IndexOf(axisX) : -1;
             }
@@ -122,7 +119,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // the same instance and returns early, without signalling the owner during
             // construction.
             this.m_lineStyle = new LineStyle(this);
-            ChartTools.CalculateColorsForPrimitive(ref this.m_lineStyle.m_color, DefaultColors.SeriesForBlackBackground.Cursor, ref this.m_lineStyle.m_colorUI);
+            ChartTools.SetColorRD(ref this.m_lineStyle.m_color, DefaultColors.LineSeriesCursor.ToColorRD(), ref this.m_lineStyle.m_colorUI);
             this.m_lineStyle.m_dWidth = 5;
             this.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, this.m_lineStyle.m_colorUI);
             this.m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, this.m_lineStyle.m_dWidth);
@@ -141,8 +138,8 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_pointStyle.m_dWidth = 16;
             // Alpha 150 of 255 gives semi-transparent black and white colours for the two parts of
             // the tracking marker.
-            ChartTools.CalculateColorsForPrimitive(ref this.m_pointStyle.m_color1RD, ColorRD.FromArgb(150, ColorRD.Black), ref this.m_pointStyle.m_color1UI);
-            ChartTools.CalculateColorsForPrimitive(ref this.m_pointStyle.m_color2RD, ColorRD.FromArgb(150, ColorRD.White), ref this.m_pointStyle.m_color2UI);
+            ChartTools.SetColorRD(ref this.m_pointStyle.m_color1, ColorRD.FromArgb(150, ColorRD.Black), ref this.m_pointStyle.m_color1UI);
+            ChartTools.SetColorRD(ref this.m_pointStyle.m_color2, ColorRD.FromArgb(150, ColorRD.White), ref this.m_pointStyle.m_color2UI);
             this.m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.ShapeProperty, this.m_pointStyle.m_enumShape);
             this.m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.AngleProperty, this.m_pointStyle.m_dAngle);
             this.m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.BorderWidthProperty, this.m_pointStyle.m_dBorderWidth);
@@ -165,15 +162,13 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     this.m_pointStyle.Dispose();
                 if (this.m_lineStyle != null)
                     this.m_lineStyle.Dispose();
-                if (m_surroudingRectsArea != null)
-                    m_surroudingRectsArea.Clear();
-                if (m_tooltip != null)
-                    m_tooltip.Dispose();
+                if (m_listTrackPointRectangles != null)
+                    m_listTrackPointRectangles.Clear();
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_dd);
             }
             m_pointStyle = null;
             m_lineStyle = null;
-            m_surroudingRectsArea = null;
-            m_tooltip = null;
+            m_listTrackPointRectangles = null;
             base.Dispose(disposing);
         }
 
@@ -182,7 +177,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // The list is not serialized and comes back null after deserialization. It is
             // recreated so that the hit test can iterate it.
-            m_surroudingRectsArea = new List<RectangleRD>();
+            m_listTrackPointRectangles = new List<RectangleRD>();
         }
 
         #endregion public methods
@@ -196,29 +191,29 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// </summary>
         void AssignXAxisIndexProxy(int value)
         {
-            if (ec.OwnerIsDefined(m_Parent, false))
+            if (m_owner != null)
             {
                 ElvaRo.WPF.Charting.Axes.AxisX oldReferenceXAxis = this.m_axisX;
                 if (value == -1)
                 {
                     this.m_axisX = null;
                 }
-                else if (0 <= value && value < (m_Chart.m_viewXY.m_listXAxes != null ? m_Chart.m_viewXY.m_listXAxes.Count : 0))
+                else if (0 <= value && value < (m_chart.m_viewXY.m_listXAxes != null ? m_chart.m_viewXY.m_listXAxes.Count : 0))
                 {
-                    this.m_axisX = m_Chart.m_viewXY.m_listXAxes[value];
+                    this.m_axisX = m_chart.m_viewXY.m_listXAxes[value];
                 }
                 else
                 {
                     // The exception is thrown before the field is updated, so m_iAssignXAxisIndex
                     // keeps its previous value.
-                    throw new Exception(gi.DEXRT.Lit("ViewXY.XAxes.Error.SetCursorAxisIndex"));
+                    throw new Exception("ViewXY.XAxes.Error.SetCursorAxisIndex");
                 }
                 this.m_iAssignXAxisIndex = value;
                 // A redraw is requested only when the axis reference itself changes. Re-assigning
                 // the index of the same axis causes no redraw.
                 if (this.m_axisX != oldReferenceXAxis)
                 {
-                    PropertyChange(this, this, 0, "");
+                    InvalidateChart(0, "");
                 }
             }
             m_iAssignXAxisIndex = value;
@@ -229,7 +224,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_lineStyle = style;
             if (this.m_lineStyle != null)
             {
-                this.m_lineStyle.SetSuperiorNode(this);
+                this.m_lineStyle.SetSubNodeOwners(this);
             }
             else
             {
@@ -245,18 +240,18 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             m_bPositionSetByDrag = false;
             // Only a real change of value notifies listeners and the owner. This check also ends
-            // the re-entrant call that DMXValue makes through the property callback.
+            // the re-entrant call that UpdateValue makes through the property callback.
             if (this.m_dXValue != value)
             {
                 // The value is stored before listeners run, so a handler that reads ValueAtXAxis
                 // already sees the new position.
-                DMXValue(value);
+                UpdateValue(value);
 
                 uint flags = 0;
                 bool proxyCancelRendering = false;
                 // Listeners are raised synchronously, and only while the cursor has an owner. A
                 // cursor without an owner stores the value silently.
-                if (ec.OwnerIsDefined(m_Parent, false))
+                if (m_owner != null)
                 {
                     if (this.m_aPositionChangedListeners != null) // If event has subscribers
                     {
@@ -277,7 +272,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 {
                     flags |= 32768u;
                 }
-                PropertyChange(this, this, flags, "");
+                InvalidateChart(flags, "");
             }
         }
 
@@ -286,7 +281,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// SetCurrentValue raises re-enters SetValueAtXAxisProxy with an equal value and stops at
         /// the equality check, without raising PositionChanged a second time.
         /// </summary>
-        internal void DMXValue(double value)
+        internal void UpdateValue(double value)
         {
             this.m_dXValue = value;
             SetCurrentValue(ValueAtXAxisProperty, value);
@@ -297,7 +292,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             this.m_pointStyle = style;
             if (this.m_pointStyle != null)
             {
-                this.m_pointStyle.SetSuperiorNode(this);
+                this.m_pointStyle.SetSubNodeOwners(this);
             }
             else
             {
@@ -330,7 +325,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         public ViewXY OwnerView
         {
             // This is null when the parent owner is not a ViewXY.
-            get { return this.m_parentOwner as ViewXY; }
+            get { return this.m_owner as ViewXY; }
         }
 
         #endregion public properties
@@ -341,26 +336,26 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// Set subnode owners.
         /// </summary>
         [DescriptionAttribute("Set subnode owners.")]
-        internal override bool SetNewParent(IChartNodeInt superiorParentOwner)
+        internal override bool SetSubNodeOwners(IChartNodeInt superiorParentOwner)
         {
             // The result is true if the base or any child style reports a change, because the
             // flags are combined with OR.
-            bool flag = base.SetNewParent(superiorParentOwner);
+            bool flag = base.SetSubNodeOwners(superiorParentOwner);
 
             if (m_pointStyle != null)
             {
-                flag |= m_pointStyle.SetSuperiorNode(this);
+                flag |= m_pointStyle.SetSubNodeOwners(this);
             }
 
             if (m_lineStyle != null)
             {
-                flag |= m_lineStyle.SetSuperiorNode(this);
+                flag |= m_lineStyle.SetSubNodeOwners(this);
             }
 
             // Check that the point is on the view and that the axis of this cursor exists in the view.
-            if (ec.OwnerIsDefined(m_Parent, false) && this.m_Chart.m_viewXY != null)
+            if (m_owner != null && this.m_chart.m_viewXY != null)
             {
-                ViewXY viewXY = this.m_Chart.m_viewXY;
+                ViewXY viewXY = this.m_chart.m_viewXY;
                 // When no axis is bound, the stored index is resolved against the view's current
                 // axis list. An index beyond the list leaves the axis null, with no exception
                 // here.
@@ -396,12 +391,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // comparisons use the same units as the stored areas.
             if (useDIP)
             {
-                ConvertMousePositionFromDIP(ref x, ref y);
+                ConvertIntPairToPx(ref x, ref y);
             }
             bool isOver = false;
             // The main area is widened horizontally by the grab padding on both sides, but not
             // vertically. With X 100, Right 105 and padding 3, x from 97 to 108 counts as over.
-            if (x >= m_rectArea.X - m_dMouseGrabPadding && x <= m_rectArea.Right + m_dMouseGrabPadding && y >= m_rectArea.Y && y <= m_rectArea.Bottom)
+            if (x >= m_rectVerticalLine.X - m_dMouseGrabPadding && x <= m_rectVerticalLine.Right + m_dMouseGrabPadding && y >= m_rectVerticalLine.Y && y <= m_rectVerticalLine.Bottom)
             {
                 isOver = true;
             }
@@ -410,7 +405,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 isOver = false;
                 // The surrounding areas are tested without padding. Any single hit makes the
                 // result true.
-                foreach (RectangleRD rect in m_surroudingRectsArea)
+                foreach (RectangleRD rect in m_listTrackPointRectangles)
                 {
                     if (x >= rect.X && x <= rect.Right && y >= rect.Y && y <= rect.Bottom)
                     {
@@ -421,293 +416,22 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             return isOver;
         }
 
-        internal override bool ProcessMouseEvents(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, GraphicsCore graphicsCore, bool isIdleMove, bool isDeviceOver, bool mouseButtonsPressed)
+        /// <summary>
+        /// While dragged, the cursor follows the pointer's X: the position is converted to a value
+        /// on the cursor's X axis and stored as ValueAtXAxis. Snapping to series points is done by
+        /// the chart's render pass (it calls UpdateValue and AddToEventList).
+        /// </summary>
+        protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
         {
-            // A hidden or non-interactive cursor, or one without a view, does not take mouse
-            // events and lets them pass on.
-            if ((m_Parent == null) || (m_Chart.m_viewXY == null) || (!m_bUserInteraction) || (!m_bVisible))
+            if (m_chart == null || m_chart.m_viewXY == null || m_axisX == null || !m_bUserInteraction || !m_bVisible)
             {
-                return false;
+                return;
             }
-
-            // The base handler is always called with isIdleMove set to true. The caller's flag is
-            // used only for the reset to idle at the end of this method.
-            bool retVal = base.ProcessMouseEvents(eventArgs, eventType, graphicsCore, true, isDeviceOver, mouseButtonsPressed);
-
-            if (InternalInteractionState == InteractionState.Drag)
-            {
-                bool forceRepaint = false;
-                //Dragging
-                m_iLastMouseX = m_iMouseX; // Lock X-coordinate
-                // When the drag did not start from the centre, a click or a button release ends
-                // it. The method returns before the value is changed.
-                if (!DragFromCenter)
-                {
-                    if (eventType == UserInteractiveDeviceEventType.ButtonClicked || eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked || eventType == UserInteractiveDeviceEventType.ButtonUp)
-                    {
-                        InternalInteractionState = InteractionState.Idle; // Lost focus
-                        ForceRepaint = true;
-                        return true;
-                    }
-                }
-                retVal = true;
-                double oldXValue = this.m_dXValue;
-                double mouseXinUnits;
-
-                try
-                {
-                    m_axisX.PixelsToUnits(m_iMouseX, out mouseXinUnits, false); // Calculate value at mouse x position.
-                    double newValue = this.m_dXValue;
-                    if (m_bSnapToPoints)
-                    {
-                        bool foundNearSeriesPoint = false;
-                        // This starts at Int32.MaxValue, so the first series solved at the mouse
-                        // position replaces it.
-                        float minPixelDistance = 2147483647;
-                        ElvaRo.WPF.Charting.SeriesXY.SeriesBaseXY minDistanceSeries = null;
-                        LineSeriesCoordinateSolveResult minDistanceSeriesPointStatus = new LineSeriesCoordinateSolveResult();
-                        minDistanceSeriesPointStatus.MinIndex = 0; // CS0165
-                        minDistanceSeriesPointStatus.PointCount = Int32.MinValue; // CS0165
-
-                        // High-low series are appended here so that they are searched in the same
-                        // loop as the line series.
-                        IList<ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase> allLineSeries = m_Chart.m_viewXY.GetAllLineSeries();
-                        foreach (ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase series in m_Chart.m_viewXY.GetAllHighLowSeries())
-                        {
-                            allLineSeries.Add(series);
-                        }
-
-                        foreach (ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase series in allLineSeries)
-                        {
-                            // A series is considered only if it is trackable, has cursor tracking
-                            // enabled, and uses the same X axis as this cursor.
-                            if (series is ElvaRo.WPF.Charting.SeriesXY.ITrackable && series.m_bEnableCursorTracking && series.m_axisX == m_axisX)
-                            {
-                                LineSeriesCoordinateSolveResult solveResult;
-                                solveResult = default(LineSeriesCoordinateSolveResult);
-                                if (series is ElvaRo.WPF.Charting.SeriesXY.ISingleLineSeriesSolveResultReturningSeries)
-                                {
-                                    solveResult = (series as ElvaRo.WPF.Charting.SeriesXY.ISingleLineSeriesSolveResultReturningSeries).SolveYCoordAtXCoord(m_iMouseX, false);
-                                }
-                                if (solveResult.SolveStatus == ISolveResult.ESolveStatus.OK)
-                                {
-                                    foundNearSeriesPoint = true;
-                                    // Each series keeps the index of its solved point. A change of
-                                    // that index forces a repaint even when the cursor value stays
-                                    // the same, so the tracking markers move.
-                                    if (series.m_lSolvedPointIndex != solveResult.MinIndex)
-                                    {
-                                        forceRepaint = true;
-                                        series.m_lSolvedPointIndex = solveResult.MinIndex;
-                                    }
-                                    // This is a distance in pixels along X. With the mouse at 120
-                                    // and the nearest point at 117, the distance is 3.
-                                    float distance = Math.Abs(m_iMouseX - solveResult.NearestX);
-                                    // The comparison is strict, so on equal distances the series
-                                    // found first wins. The search order is line and high-low
-                                    // series, then sample data block, lite line and digital
-                                    // series.
-                                    if (distance < minPixelDistance)
-                                    {
-                                        minPixelDistance = distance;
-                                        minDistanceSeries = series;
-                                        minDistanceSeriesPointStatus = solveResult;
-                                    } // end if
-                                }
-                            }
-                        }
-
-
-                        if (m_Chart.m_viewXY.m_listSampleDataBlockSeries != null && 0 < m_Chart.m_viewXY.m_listSampleDataBlockSeries.Count)
-                        {
-                            foreach (ElvaRo.WPF.Charting.SeriesXY.SampleDataBlockSeries series in m_Chart.m_viewXY.m_listSampleDataBlockSeries)
-                            {
-                                if (series.m_bEnableCursorTracking && series.m_axisX == m_axisX)
-                                {
-                                    LineSeriesCoordinateSolveResult solveResult = series.SolveYCoordAtXCoord(m_iMouseX, false);
-                                    if (solveResult.SolveStatus == ISolveResult.ESolveStatus.OK)
-                                    {
-                                        foundNearSeriesPoint = true;
-                                        if (series.m_lSolvedPointIndex != solveResult.MinIndex)
-                                        {
-                                            forceRepaint = true;
-                                            series.m_lSolvedPointIndex = solveResult.MinIndex;
-                                        }
-                                        float distance = Math.Abs(m_iMouseX - solveResult.NearestX);
-                                        if (distance < minPixelDistance)
-                                        {
-                                            minPixelDistance = distance;
-                                            minDistanceSeries = series;
-                                            minDistanceSeriesPointStatus = solveResult;
-                                        } // end if
-                                    }
-                                    else
-                                    {
-                                        // A failed solve clears the series' solved index to -1, so
-                                        // no stale point stays marked.
-                                        series.m_lSolvedPointIndex = -1;
-                                    }
-                                }
-                            }
-                        }
-
-                        if (m_Chart.m_viewXY.m_listLiteLineSeries != null && 0 < m_Chart.m_viewXY.m_listLiteLineSeries.Count)
-                        {
-                            foreach (ElvaRo.WPF.Charting.SeriesXY.LiteLineSeries series in m_Chart.m_viewXY.m_listLiteLineSeries)
-                            {
-                                if (series.m_bEnableCursorTracking && series.m_axisX == m_axisX)
-                                {
-                                    LineSeriesCoordinateSolveResult solveResult = series.SolveYCoordAtXCoord(m_iMouseX, false);
-                                    if (solveResult.SolveStatus == ISolveResult.ESolveStatus.OK)
-                                    {
-                                        foundNearSeriesPoint = true;
-                                        if (series.m_lSolvedPointIndex != solveResult.MinIndex)
-                                        {
-                                            forceRepaint = true;
-                                            series.m_lSolvedPointIndex = solveResult.MinIndex;
-                                        }
-                                        float distance = Math.Abs(m_iMouseX - solveResult.NearestX);
-                                        if (distance < minPixelDistance)
-                                        {
-                                            minPixelDistance = distance;
-                                            minDistanceSeries = series;
-                                            minDistanceSeriesPointStatus = solveResult;
-                                        } // end if
-                                    }
-                                    else
-                                    {
-                                        series.m_lSolvedPointIndex = -1;
-                                    }
-                                }
-                            }
-                        }
-
-                        // Digital series return a different result type, so their winning result
-                        // is kept in its own variable. If a digital series wins,
-                        // minDistanceSeriesPointStatus still holds the result of an earlier series
-                        // and is not used.
-                        DigitalLineSeriesCoordinateSolveResult digialSeriesSolveResult = default(DigitalLineSeriesCoordinateSolveResult);
-                        digialSeriesSolveResult.MinIndex = -1; // CS0165
-                        if (m_Chart.m_viewXY.m_listDigitalLineSeries != null && 0 < m_Chart.m_viewXY.m_listDigitalLineSeries.Count)
-                        {
-                            foreach (ElvaRo.WPF.Charting.SeriesXY.DigitalLineSeries series in m_Chart.m_viewXY.m_listDigitalLineSeries)
-                            {
-                                if (series.m_bEnableCursorTracking && series.m_axisX == m_axisX)
-                                {
-                                    DigitalLineSeriesCoordinateSolveResult solveResult = series.SolveYCoordAtXCoord(m_iMouseX, false);
-                                    if (solveResult.SolveStatus == ISolveResult.ESolveStatus.OK)
-                                    {
-                                        foundNearSeriesPoint = true;
-                                        if (series.m_lSolvedDigitalPointIndex != solveResult.MinIndex)
-                                        {
-                                            forceRepaint = true;
-                                            series.m_lSolvedDigitalPointIndex = solveResult.MinIndex;
-                                        }
-                                        float distance = Math.Abs(m_iMouseX - solveResult.NearestX);
-                                        if (distance < minPixelDistance)
-                                        {
-                                            minPixelDistance = distance;
-                                            minDistanceSeries = series;
-                                            digialSeriesSolveResult = solveResult;
-                                        } // end if
-                                    }
-                                    else
-                                    {
-                                        series.m_lSolvedPointIndex = -1;
-                                    }
-                                }
-                            }
-                        }
-
-                        // The cursor snaps to the X of the nearest point, with the lookup
-                        // depending on the series type. If no branch matches, or a near-point
-                        // lookup fails, newValue keeps the current position and the cursor does
-                        // not move.
-                        if (foundNearSeriesPoint)
-                        {
-                            if (minDistanceSeries is ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase)
-                            {
-                                newValue = (minDistanceSeries as ElvaRo.WPF.Charting.SeriesXY.HighLowSeriesBase).m_points[minDistanceSeriesPointStatus.MinIndex].X;
-                            }
-                            else if (minDistanceSeries is ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries)
-                            {
-                                newValue = (minDistanceSeries as ElvaRo.WPF.Charting.SeriesXY.FreeformPointLineSeries).m_aPoints[minDistanceSeriesPointStatus.MinIndex].X;
-                            }
-                            else if (minDistanceSeries is ElvaRo.WPF.Charting.SeriesXY.PointLineSeries)
-                            {
-                                ElvaRo.WPF.Charting.SeriesXY.PointLineSeries series = minDistanceSeries as ElvaRo.WPF.Charting.SeriesXY.PointLineSeries;
-                                if (series.m_pointsType == PointsType.ErrorPoints)
-                                {
-                                    newValue = series.m_pointsWithErrors[minDistanceSeriesPointStatus.MinIndex].X;
-                                }
-                                else
-                                {
-                                    newValue = series.m_points[minDistanceSeriesPointStatus.MinIndex].X;
-                                }
-                            }
-                            else if (minDistanceSeries is ElvaRo.WPF.Charting.SeriesXY.SampleDataSeries)
-                            {
-                                ElvaRo.WPF.Charting.SeriesXY.SampleDataSeries series = minDistanceSeries as ElvaRo.WPF.Charting.SeriesXY.SampleDataSeries;
-                                // The X of a sample is its time: the first timestamp plus the
-                                // index divided by the sampling frequency. For example, a first
-                                // timestamp of 10, index 250 and 100 Hz give 12.5.
-                                newValue = series.m_dFirstSampleTimeStamp + minDistanceSeriesPointStatus.MinIndex / series.m_dSamplingFrequency;
-                            }
-                            else if (minDistanceSeries is ElvaRo.WPF.Charting.SeriesXY.DigitalLineSeries)
-                            {
-                                ElvaRo.WPF.Charting.SeriesXY.DigitalLineSeries series = minDistanceSeries as ElvaRo.WPF.Charting.SeriesXY.DigitalLineSeries;
-                                PointDouble2D p;
-                                int stackRowIndex = series.m_lStackRowIndexToCheck;
-                                int segmentIndex = series.m_lSegmentAmountsPerStackRow[stackRowIndex];
-                                bool limitYToSegment = series.m_eLimitYToSegment != DigitalLineSeriesLimitYToSegment.No || series.m_bLimitYToStackSegment;
-                                // stackRowIndex and segmentIndex are passed by reference and may
-                                // be changed by the lookup. The point's X is used only when the
-                                // lookup succeeds.
-                                if (series.GetNearPointWithSegmentConstraining(digialSeriesSolveResult.MinIndex, ref stackRowIndex, ref segmentIndex, out p, limitYToSegment, false))
-                                {
-                                    newValue = p.X;
-                                }
-                            }
-                            else if (minDistanceSeries is ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase)
-                            {
-                                PointDouble2D p;
-                                if ((minDistanceSeries as ElvaRo.WPF.Charting.SeriesXY.BlockSeriesBase).GetNearPoint(minDistanceSeriesPointStatus.MinIndex, out p))
-                                {
-                                    newValue = p.X;
-                                }
-                            }
-                        }
-                        else
-                        {
-                            // If no series could be solved at the mouse position, the cursor
-                            // follows the mouse freely.
-                            newValue = mouseXinUnits;
-                        }
-                        m_bPositionSetByDrag = true;
-                        SetValueAtXAxisProxy(newValue);
-                    } // end if
-                    else
-                    {
-                        m_bPositionSetByDrag = true;
-                        SetValueAtXAxisProxy(mouseXinUnits);
-                        forceRepaint = !(mouseXinUnits == this.m_dXValue);
-                    }
-                }
-                catch
-                {
-                }
-                // A repaint is needed when the value moved, when the interaction state changed, or
-                // when a series' solved point changed while the value stayed the same.
-                ForceRepaint = ((oldXValue != this.m_dXValue) || (InternalInteractionState != ePreviousState) || (forceRepaint && oldXValue == this.m_dXValue));
-            } // end if
-
-            // Reset back to idle from selected state.
-            if (!isIdleMove && !DragFromCenter && this.InternalInteractionState != InteractionState.Drag && this.InternalInteractionState != InteractionState.Selecting && this.InternalInteractionState != InteractionState.Idle)
-            {
-                InternalInteractionState = InteractionState.Idle;
-            } // end if
-
-            return retVal;
+            m_bDraggedByUser = true;
+            double mouseXinUnits;
+            m_axisX.CoordToValue(x, out mouseXinUnits, false, false);
+            m_bPositionSetByDrag = true;
+            SetValueAtXAxisProxy(mouseXinUnits);
         }
 
         public override void SetProperCursor()
@@ -717,11 +441,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 // The split cursor is shown only when dragging is allowed and the cursor is
                 // hovered, dragged, selected or being released.
                 if (
-                    this.InternalInteractionState == InteractionState.IdleOver ||
-                    this.InternalInteractionState == InteractionState.Drag ||
-                    this.InternalInteractionState == InteractionState.Selecting ||
-                    this.InternalInteractionState == InteractionState.Selected ||
-                    this.InternalInteractionState == InteractionState.Release
+                    this.m_interactionState == InteractionState.IdleOver ||
+                    this.m_interactionState == InteractionState.Drag ||
+                    this.m_interactionState == InteractionState.Selecting ||
+                    this.m_interactionState == InteractionState.Selected ||
+                    this.m_interactionState == InteractionState.Release
                     )
                 {
                     SetChartCursor(MouseCursors.VSplit);
@@ -732,11 +456,11 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         }
 
         /// <summary>
-        /// Instead of calling listeners now, this queues one UI task that carries the delegate list
+        /// Instead of calling listeners now, this queues one after-draw entry that carries the delegate list
         /// as it is at this moment. Delegates are immutable, so handlers added later are not
         /// included. CancelRendering is not read back here.
         /// </summary>
-        internal void AddPositionChangedCallback(Queue<ElvaRo.Tasking.UITask> uiTaskQueue, double newValue)
+        internal void AddToEventList(Queue<DelegateListEntry> uiTaskQueue, double newValue)
         {
             if (this.m_aPositionChangedListeners != null) // If event has subscribers
             {
@@ -744,8 +468,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                 ev.CancelRendering = false;
                 ev.NewValue = newValue;
                 ev.Cursor = this;
-                ElvaRo.Tasking.UITask t = new Tasking.UITask(this.m_aPositionChangedListeners, this, ev);
-                uiTaskQueue.Enqueue(t);
+                uiTaskQueue.Enqueue(new DelegateListEntry(this.m_aPositionChangedListeners, new object[] { this, ev }));
             }
         }
 
@@ -799,7 +522,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_iAssignXAxisIndex == value)
                 return;
             cursor.AssignXAxisIndexProxy(value);
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0u, null);
         }
 
         internal static void OnLineStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -809,7 +532,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_lineStyle == value)
                 return;
             cursor.SetLineStyleProxy(value);
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0u, null);
         }
 
         internal static void OnThinHairCrossChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -819,7 +542,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (component.m_bThinHairCross == value)
                 return;
             component.m_bThinHairCross = value;
-            component.SignalOwnerWithResetChanges(0, null);
+            component.InvalidateChart(0u, null);
         }
 
         internal static void OnHairCrossColorMixingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -829,7 +552,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (component.m_bHairCrossColorMixing == value)
                 return;
             component.m_bHairCrossColorMixing = value;
-            component.SignalOwnerWithResetChanges(0, null);
+            component.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -849,7 +572,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_enumStyle == value)
                 return;
             cursor.m_enumStyle = value;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0u, null);
         }
 
         internal static void OnTrackPointChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -859,7 +582,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_pointStyle == value)
                 return;
             cursor.SetTrackPointProxy(value);
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0u, null);
         }
 
         internal static void OnFullHeightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -869,7 +592,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_bFullHeight == value)
                 return;
             cursor.m_bFullHeight = value;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0u, null);
         }
 
         internal static void OnSnapToPointsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -882,7 +605,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             // Switching snapping on or off also clears the flag that marks the position as set by
             // dragging.
             cursor.m_bPositionSetByDrag = false;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0u, null);
         }
 
         internal static void OnIndicateTrackingYRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -892,7 +615,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_bIndicateTrackYRange == value)
                 return;
             cursor.m_bIndicateTrackYRange = value;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0u, null);
         }
 
         internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -902,7 +625,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_bVisible == value)
                 return;
             cursor.m_bVisible = value;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0u, null);
         }
 
         internal static void OnBehindChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -912,7 +635,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_bBehind == value)
                 return;
             cursor.m_bBehind = value;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0u, null);
         }
 
         internal static void OnGrabPaddingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -922,7 +645,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
             if (cursor.m_dMouseGrabPadding == value)
                 return;
             cursor.m_dMouseGrabPadding = value;
-            cursor.SignalOwnerWithResetChanges(0, null);
+            cursor.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -1259,7 +982,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         /// Identifies the GrabPadding dependency property
         /// </summary>
         public static readonly DependencyProperty GrabPaddingProperty =
-            ChartNode.CreateDependencyProperty<double, LineSeriesCursor>("GrabPadding", 1.0, OnGrabPaddingChanged, OnGrabPaddingCoerce, null);
+            ChartNode.RegisterDependencyProperty<double, LineSeriesCursor>("GrabPadding", 1.0, OnGrabPaddingChanged, OnGrabPaddingCoerce, null);
 
         #endregion property dependency backers
     }

@@ -1,0 +1,45 @@
+// ChartNode.RegisterDependencyProperty: joined from 016_ElvaRo/src/WPF/BindableCharting/ChartNode.cs (the
+// 016 flavour's copy), with InvalidateChart; 008's nodes call both and no 008/011 piece holds them on ChartNode.
+using System.Windows;
+
+namespace ElvaRo.WinForms.Charting
+{
+    public partial class ChartNode
+    {
+        /// <summary>
+        /// Coerce callback as the nodes write it (same shape as System.Windows.CoerceValueCallback).
+        /// </summary>
+        internal delegate object CoerceValueDelegate(DependencyObject d, object e);
+
+        /// <summary>
+        /// Registers a dependency property.
+        /// </summary>
+        /// <param name="name">Dependency property name.</param>
+        /// <param name="defaultValue">Dependency property default value.</param>
+        /// <param name="propertyChangedCallback">Property changed callback.</param>
+        /// <returns>A dependency containing the specified property name, default value and property changed callback.</returns>
+        internal static DependencyProperty RegisterDependencyProperty<TYPE, OWNERTYPE>(string name, TYPE defaultValue, PropertyChangedCallback propertyChangedCallback,
+            CoerceValueDelegate coerceValueDelegate = null, ValidateValueCallback validateValueCallback = null)
+        {
+            DependencyProperty dp = null;
+            // A validation callback is used only together with a coerce delegate; passed alone it
+            // is ignored.
+            if (coerceValueDelegate != null && validateValueCallback != null)
+                dp = DependencyProperty.Register(name, typeof(TYPE), typeof(OWNERTYPE), new PropertyMetadata(defaultValue, propertyChangedCallback.Invoke, coerceValueDelegate.Invoke), validateValueCallback.Invoke);
+            else if (coerceValueDelegate != null)
+                dp = DependencyProperty.Register(name, typeof(TYPE), typeof(OWNERTYPE), new PropertyMetadata(defaultValue, propertyChangedCallback.Invoke, coerceValueDelegate.Invoke));
+            else
+                dp = DependencyProperty.Register(name, typeof(TYPE), typeof(OWNERTYPE), new PropertyMetadata(defaultValue, propertyChangedCallback.Invoke));
+            return dp;
+        }
+
+        /// <summary>
+        /// Notifies the chart of a change of this node (016's ChartNode.InvalidateChart; here it
+        /// goes through this node's own change relay).
+        /// </summary>
+        internal void InvalidateChart(uint flags, string param = null)
+        {
+            ExecPropertyChanged(this, this, flags, param);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+// DrawColumnsOnAxisRange: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/DrawColumnsOnAxisRange.cs (the 016_ElvaRo flavour's copy); 015 and 023 hold none (015's scrambled name: tawdd).
+namespace ElvaRo.WPF.Charting.SeriesXY
+{
+    /// <summary>
+    /// The draw columns of one X axis range of a sweep page, with the pixel span that they cover.
+    /// </summary>
+    /// <typeparam name="T">Column type.</typeparam>
+    internal class DrawColumnsOnAxisRange<T>
+    {
+        /// <summary>Columns in X order.</summary>
+        public T[] DrawColumns;
+
+        /// <summary>Left pixel of the range.</summary>
+        public float MinX;
+
+        /// <summary>Right pixel of the range.</summary>
+        public float MaxX;
+    }
+}

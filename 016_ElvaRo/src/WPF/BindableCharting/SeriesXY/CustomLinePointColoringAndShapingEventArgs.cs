@@ -1,0 +1,11 @@
+// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/SeriesXY/CustomLinePointColoringAndShapingEventArgs.cs (this flavour holds no copy), namespace adapted.
+
+namespace ElvaRo.WPF.BindableCharting.SeriesXY;
+
+/// <summary>
+/// Arguments for per-point custom coloring and shaping of a point line series.
+/// </summary>
+public class CustomLinePointColoringAndShapingEventArgs : CustomLinePointColoringAndShapingBaseEventArgs
+{
+	public PointLineSeriesBase Series;
+}
